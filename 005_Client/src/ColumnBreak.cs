@@ -1,0 +1,11 @@
+using Velledex.CCS.Client.Interfaces;
+
+/// <summary>
+/// Layout marker with no content or model context, built only from the result converter.
+/// </summary>
+public class ColumnBreak : ResultUidBase, IUidColumnBreak
+{
+    public ColumnBreak(IUidResultConverter resultConverter) : base(resultConverter)
+    {
+    }
+}

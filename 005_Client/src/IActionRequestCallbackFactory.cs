@@ -1,0 +1,11 @@
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+
+/// <summary>
+/// Creates the callback that handles action requests.
+/// </summary>
+public interface IActionRequestCallbackFactory
+{
+    IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, SystemId systemId);
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Supplies the layout information used as a data source.
+/// </summary>
+public interface IDataSourceProvider
+{
+    LayoutInformationBase GetDataSource();
+}

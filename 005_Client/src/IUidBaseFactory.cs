@@ -1,0 +1,10 @@
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Data;
+
+/// <summary>
+/// Creates a base view element from a record.
+/// </summary>
+public interface IUidBaseFactory
+{
+    IUidBase CreateUidBase(BaseRecord record, IModelContext modelContext, SystemId systemId);
+}

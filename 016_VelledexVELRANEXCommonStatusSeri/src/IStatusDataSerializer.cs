@@ -1,0 +1,16 @@
+using System;
+using System.Xml.Linq;
+
+namespace Velledex.VELRANEX.Common.Status.Serializer
+{
+    /// <summary>
+    /// A handler for one family of status data types; Serialize returns a StatusData element that
+    /// Deserialize reads back.
+    /// </summary>
+    public interface IStatusDataSerializer
+    {
+        bool IsSupported(Type statusDataType);
+        XElement Serialize(object statusData);
+        object Deserialize(XElement statusData);
+    }
+}

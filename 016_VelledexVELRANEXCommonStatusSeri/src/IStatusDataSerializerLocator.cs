@@ -1,0 +1,12 @@
+using System;
+
+namespace Velledex.VELRANEX.Common.Status.Serializer
+{
+    /// <summary>
+    /// Finds the data handler for a runtime type, or throws when none accepts it.
+    /// </summary>
+    public interface IStatusDataSerializerLocator
+    {
+        IStatusDataSerializer GetStatusDataSerializer(Type statusDataType);
+    }
+}

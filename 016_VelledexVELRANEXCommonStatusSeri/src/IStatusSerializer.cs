@@ -1,0 +1,13 @@
+using System.Xml.Linq;
+
+namespace Velledex.VELRANEX.Common.Status.Serializer
+{
+    /// <summary>
+    /// Turns a Status into a Status element and back, including all inner statuses.
+    /// </summary>
+    public interface IStatusSerializer
+    {
+        XElement Serialize(Status status);
+        Status Deserialize(XElement status);
+    }
+}

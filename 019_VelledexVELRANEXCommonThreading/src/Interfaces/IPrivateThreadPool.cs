@@ -1,0 +1,19 @@
+using System;
+
+using System.Threading;
+
+namespace Velledex.VELRANEX.Common.Threading.Interfaces
+{
+    public interface IPrivateThreadPool : IDisposable
+
+    {
+        uint MaxPrivatePoolSize { get; set; }
+        bool UsePrivateThreads { get; set; }
+        string ThreadPoolName { get; set; }
+        /// <summary>
+        /// State defaults to null and is passed unchanged to the callback.
+        /// </summary>
+        bool QueueUserWorkItem(WaitCallback proc, object state = null);
+    }
+
+}

@@ -1,0 +1,67 @@
+namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
+{
+    using System;
+    using System.Threading.Tasks;
+    using Velledex.VELRANEX.Common.Logging.Interfaces;
+    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+
+    using Velledex.VELRANEX.Async;
+    using Velledex.VELRANEX.Common.Async;
+    using Velledex.VELRANEX.Common.Data.Enums;
+    using Velledex.VELRANEX.Common.Status.Enums;
+    using Opc.Ua;
+    using Opc.Ua.Client;
+
+    public partial class CommunicationBridge
+    {
+        /// <summary>
+        /// Makes at most one connection attempt and returns true only if the bridge is still
+        /// connected at the end; any exception is logged and yields false.
+        /// </summary>
+        public async Task<bool> TryConnectAsync()
+        {
+            this._logger?.Log(new BridgeLogEntry("CommunicationBridge::TryConnectAsync(): (+)", "Communication Bridge", System.Diagnostics.TraceEventType.Information));
+
+            try
+            {
+                var connected = this.IsConnected;
+
+                if (connected)
+                {
+                    return true;
+                }
+
+                // ConnectServer runs on a pool thread so a blocking connect does not hold the
+                // caller's context.
+                connected = await Task.Run<bool>(this.ConnectServer).ConfigureAwait(false);
+
+                if (connected)
+                {
+                    // There is no timeout here: if serverState never reaches Running, this loop
+                    // polls every 50 ms indefinitely.
+                    while (this.serverState != ServerState.Running)
+                    {
+                        await Task.Delay(50).ConfigureAwait(false);
+                    }
+
+                    // The session is read only after the server reports Running.
+                    this.session = this.commServer.GetSession();
+                    this._clientName = this.session.SessionName;
+                }
+
+                this._logger?.Log(new BridgeLogEntry("CommunicationBridge::TryConnectAsync(): (-)", "Communication Bridge", System.Diagnostics.TraceEventType.Information));
+
+                // IsConnected is checked again because the connection can drop during the wait.
+                return connected && this.IsConnected;
+            }
+            catch (Exception ex)
+            {
+                var logEntry = new BridgeLogEntry("CommunicationBridge::TryConnectAsync(): (-) ERROR - Error while connecting to Comm Server: " + ex.Message, "Communication Bridge", System.Diagnostics.TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", ex);
+                _logger?.Log(logEntry);
+            }
+
+            return false;
+        }
+    }
+}

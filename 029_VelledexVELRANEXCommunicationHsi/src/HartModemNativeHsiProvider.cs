@@ -1,0 +1,106 @@
+namespace Velledex.VELRANEX.Communication.Hsi.HartModem.Bootstrapper
+{
+	using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
+	using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
+	using Velledex.VELRANEX.Common.DotNet.Interfaces;
+	using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
+	using Velledex.VELRANEX.Common.Logging.Interfaces;
+	using Velledex.VELRANEX.Common.Threading.Implementation;
+	using Velledex.VELRANEX.Common.Threading.Interfaces;
+	using Velledex.VELRANEX.HsiServices.Interfaces;
+	using Velledex.VELRANEX.Communication.Hsi.Common;
+	using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Factories;
+	using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces;
+	using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+	using System;
+
+	/// <summary>
+	/// Implementation of <see cref="IHartModemHsiProvider"/> for the AMS Hart Modem Library
+	/// type of Hsi.native.
+	/// </summary>
+	public class HartModemNativeHsiProvider : IHartModemHsiProvider
+	{
+		private readonly IDevicesCommSettings _hsiServicesInterface;
+
+		private readonly ILogger _deviceServicesLogger;
+
+		private readonly IConfigurationSettings _configurationServices;
+
+		private readonly IDotNetWrapper _dotNetProvider;
+
+		/// <summary>
+		/// An explicit constructor for a <see cref="HartModemNativeHsiProvider"/>
+		/// </summary>
+		/// <param name="settings">device's settings to determine which type of Service to obtain</param>
+		/// <param name="logger">Hsi Services logger</param>
+		/// <param name="configure">Configuration Manager</param>
+		/// <param name="dotNetProvider">.Net Wrapper</param>
+		public HartModemNativeHsiProvider(IDevicesCommSettings settings, ILogger logger, IConfigurationSettings configure, IDotNetWrapper dotNetProvider)
+		{
+			this._hsiServicesInterface = settings;
+			this._deviceServicesLogger = logger;
+			this._configurationServices = configure;
+			this._dotNetProvider = dotNetProvider;
+		}
+
+		#region Implementation IIoProvider
+
+		/// <summary>
+		/// Creates a Hsi-specific type of IoPort.
+		/// </summary>
+		/// <param name="hsiConfig">The configuration settings that are specified for the particular Hsi-specific IoPort.</param>
+		/// <returns>The specified Hsi-specific object.</returns>
+		public IHsiComm Create(IHsiConfiguration hsiConfig)
+		{
+			if (hsiConfig == null)
+			{
+				throw new ArgumentNullException("hsiConfig");
+			}
+
+			HartModemDriverDevice driver = new HartModemDriverDevice(
+					this._hsiServicesInterface,
+					this._configurationServices);
+
+			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
+
+			// This callback is created but not passed to any object built below.
+			HartLoggingCallback loggingCallback = new HartLoggingCallback(this._deviceServicesLogger);
+
+			// Now, here we choose the specific implementation of IHartModemDevice.
+
+			HartModemDeviceFactory changeModemFactory = new HartModemDeviceFactory(this._deviceServicesLogger);
+			// The factory decides which IHartModemDevice implementation is used; this provider
+			// depends only on the interface, so another modem implementation can be used without
+			// changing the pipeline.
+			IHartModemDevice modemDevice = changeModemFactory.CreateHartModemDevice();
+
+            // The facade adapts the modem device to IHostComm; the same instance is given to the
+            // request processor and to the channel, so both reach one modem.
+            IHostComm operator1 = new HartDeviceHsiModemFacade(modemDevice, this._deviceServicesLogger);
+
+			// The processor combines request building, response validation and transport, and is
+			// the only work item the dispatcher runs.
+			HartRequestProcessor requestProcessor = new HartRequestProcessor(driver, validator, operator1, this._deviceServicesLogger);
+
+			IPrivateThreadPool threadPool = new PrivateThreadPool(this._deviceServicesLogger);
+			// The pool name comes from the channel's "Name" entry, or is empty when that entry is
+			// missing.
+			threadPool.ThreadPoolName = hsiConfig.Get("Name", string.Empty);
+			// At most ten worker threads serve this channel, the same limit as in the other two
+			// providers.
+			threadPool.MaxPrivatePoolSize = 10;
+
+			HsiRequestDispatcher hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, threadPool, new HsiRequestQueueFactory(), this._deviceServicesLogger, this._configurationServices);
+
+			HartModemHsiComm protocol = new HartModemHsiComm(hsiRequestDispatcher, hsiConfig, operator1);
+
+			// The channel is returned only after Initialize completes; an exception from it
+			// propagates and the objects built above are not returned.
+			protocol.Initialize();
+
+			return protocol;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace EddWrapperXP.Interop.Proxy.pInvoke.Exceptions
+{
+    /// <summary>
+    /// Represents a exception  that occurs when an object is already created.
+    /// </summary>
+    public class ObjectAlreadyCreatedException : EddWrapperXPException
+    {
+        /// <summary>Initializes a new instance of the <see cref="ObjectAlreadyCreatedException" /> class.</summary>
+        public ObjectAlreadyCreatedException() : base() { }
+
+        /// <summary>Initializes a new instance of the <see cref="ObjectAlreadyCreatedException" /> class.</summary>
+        /// <param name="message">The message to attach to this exception.</param>
+        public ObjectAlreadyCreatedException(string message) : base(message) { }
+
+        /// <summary>Initializes a new instance of the <see cref="ObjectAlreadyCreatedException" /> class.</summary>
+        /// <param name="message">The message to attach to this exception.</param>
+        /// <param name="innerException">
+        /// The exception that is the cause of the current exception. If the 
+        /// <paramref name="innerException" /> parameter is not a null reference, 
+        /// the current exception is raised in a catch block that handles the 
+        /// inner exception.
+        /// </param>
+        public ObjectAlreadyCreatedException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}

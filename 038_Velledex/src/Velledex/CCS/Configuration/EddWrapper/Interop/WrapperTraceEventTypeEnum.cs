@@ -1,0 +1,19 @@
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
+{
+    public enum WrapperTraceEventTypeEnum
+    {
+        /// <summary>
+        /// Explicit values fix the numeric codes passed across the interop boundary.
+        /// </summary>
+        Critical = 0,
+        Error = 1,
+        Information = 2,
+        Resume = 3,
+        Start = 4,
+        Stop = 5,
+        Suspend = 6,
+        Transfer = 7,
+        Verbose = 8,
+        Warning = 9,
+    }
+}

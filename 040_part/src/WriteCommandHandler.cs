@@ -1,0 +1,357 @@
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.Command;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Fdi.Core;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+
+/// <summary>
+/// Encodes a command's request from workspace values and decodes its response into per-item
+/// results, running the variable actions defined for each item around both steps.
+/// </summary>
+public class WriteCommandHandler : 
+    CommandHandlerBase,
+    ICommandHandler
+{
+    private const RequestOperation ReadOperation = (RequestOperation)1;
+    private const RequestOperation WriteOperation = (RequestOperation)2;
+
+    private const VariableActionType PreReadAction = (VariableActionType)0;
+    private const VariableActionType PostReadAction = (VariableActionType)1;
+    private const VariableActionType PreWriteAction = (VariableActionType)2;
+    private const VariableActionType PostWriteAction = (VariableActionType)3;
+
+    private const WorkspaceId ActiveWorkspace = (WorkspaceId)1;
+
+    private const QualityEnum QualityGood = (QualityEnum)0;
+    private const QualityEnum QualityCommunicationFailure = (QualityEnum)9;
+    private const QualityEnum QualityBadStatus = (QualityEnum)11;
+    private const QualityEnum QualityNoData = (QualityEnum)13;
+
+    private const VariableTypeEnum OptionalValueType = (VariableTypeEnum)15;
+
+    private const ResponseCodeType SuccessResponse = (ResponseCodeType)0;
+    private const ResponseCodeType WarningResponse = (ResponseCodeType)1;
+    private const ResponseCodeType ErrorResponse = (ResponseCodeType)2;
+
+    private const ConfigurationStatusCode InvalidCommandDefinition = (ConfigurationStatusCode)3;
+    private const ConfigurationStatusCode TolerableValueStatusA = (ConfigurationStatusCode)25;
+    private const ConfigurationStatusCode TolerableValueStatusB = (ConfigurationStatusCode)26;
+    private const ConfigurationStatusCode TolerableValueStatusC = (ConfigurationStatusCode)53;
+    private const ConfigurationStatusCode ValueNotAvailable = (ConfigurationStatusCode)35;
+    private const ConfigurationStatusCode InvalidCommandItem = (ConfigurationStatusCode)36;
+    private const ConfigurationStatusCode PreReadActionAborted = (ConfigurationStatusCode)38;
+    private const ConfigurationStatusCode PostReadActionAborted = (ConfigurationStatusCode)39;
+    private const ConfigurationStatusCode PreWriteActionAborted = (ConfigurationStatusCode)40;
+    private const ConfigurationStatusCode PostWriteActionAborted = (ConfigurationStatusCode)41;
+
+    /// <summary>
+    /// The base receives one codec of each kind this handler uses, plus the action handler and
+    /// logger.
+    /// </summary>
+    public WriteCommandHandler(IEddService eddService, IActionHandler actionHandler, ILogger logger) : 
+        base(eddService, new hz(), new h3(), new h2(), new h4(), new h7(), new h8(), new h9(), new ia(), new ib(), new ic(), new id(), new ie(), new ig(), new il(), new im(), new @in('\0', true), new iq(), new ir(), new @is(), new it(), new h6(), actionHandler, logger)
+    {
+    }
+    
+    public void EncodeWriteCommand(RequestContext commandDefinition, IWorkspaceDirector workspaceDirector, WriteValueInfo valueInfo, CallHandleContext callHandleContext, out byte[] commandData)
+    {
+        if (commandDefinition == null)
+        {
+            throw new ArgumentNullException("commandDefinition");
+        }
+        if (workspaceDirector == null)
+        {
+            throw new ArgumentNullException("workspaceDirector");
+        }
+        ByteBuffer commandStyleData = new ByteBuffer();
+        // Pre-read actions run for every reply item before any request bytes are built, so an
+        // abort stops the read before anything is encoded.
+        foreach (CommandDataItem replyItem in ((CommandContainer)commandDefinition).s().ReplyItems)
+        {
+            if (replyItem is ReferenceItem readItem && commandDefinition.v() == ReadOperation)
+            {
+                object readValue = null;
+                if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, ((IDataProvider)commandDefinition).d9(), PreReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), readItem.ReferenceIdentifier, ref readValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                {
+                    throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(PreReadActionAborted), string.Format("The pre read action(s) aborted for ItemReference [{0}]", ((ReferenceIdentifier)readItem.ReferenceIdentifier).ToFullString()));
+                }
+            }
+        }
+        foreach (CommandDataItem requestItem in ((CommandContainer)commandDefinition).s().RequestItems)
+        {
+            if (requestItem is ReferenceItem referenceItem)
+            {
+                ParameterTypeAndSize parameterTypeAndSize = base.c.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
+                ValueCodec codec = a[parameterTypeAndSize.Type];
+                ICallContext callContext = workspaceDirector.CallContextManager.GetCallContext(callHandleContext.CallHandle);
+                object value;
+                // The value being written takes priority over anything in the call context, but
+                // only for the item whose identifier matches it.
+                if (valueInfo != null && ((ReferenceIdentifier)valueInfo.ValueIdentifier).Equals((ReferenceIdentifier)referenceItem.ReferenceIdentifier))
+                {
+                    value = valueInfo.Value;
+                }
+                else
+                {
+                    value = callContext.GetValue(referenceItem.ReferenceIdentifier);
+                    if (value == null)
+                    {
+                        Velledex.CCS.Common.Status.Status readStatus = null;
+                        GetValueSpecifier getValueSpecifier = new GetValueSpecifier((DdItemReferenceIdentifier)referenceItem.ReferenceIdentifier, callContext.Workspace.WorkspaceHandle, callHandleContext.Context);
+                        // The begin call is followed at once by the end call, so the read
+                        // completes synchronously and the callback does nothing.
+                        IAsyncResult pendingRead = workspaceDirector.BeginGetUnscaledValue(getValueSpecifier, callHandleContext, asyncResult => { }, null);
+                        Value readValue = workspaceDirector.EndGetUnscaledValue(pendingRead);
+                        bool noValueExpected = false;
+                        // A usable, non-default quality gives the value directly. A default
+                        // quality is accepted only when it wraps a bad-status quality with one of
+                        // the tolerable configuration codes, or when an optional-type parameter
+                        // reports no data.
+                        if (readValue.Quality.IsUsable && !readValue.Quality.IsDefault)
+                        {
+                            value = readValue.Data;
+                        }
+                        else
+                        {
+                            readStatus = (readValue.Quality.AdditionalInformation as Velledex.CCS.Common.Status.Status);
+                            if (readValue.Quality.IsDefault)
+                            {
+                                if (readValue.Quality.AdditionalInformation is DataQuality dataQuality)
+                                {
+                                    if (dataQuality.Quality == QualityBadStatus)
+                                    {
+                                        readStatus = (dataQuality.AdditionalInformation as Velledex.CCS.Common.Status.Status);
+                                        if (dataQuality.AdditionalInformation is Velledex.CCS.Common.Status.Status status && status.StatusData is ConfigurationStatusCode)
+                                        {
+                                            switch ((ConfigurationStatusCode)status.StatusData)
+                                            {
+                                                case TolerableValueStatusC:
+                                                case TolerableValueStatusB:
+                                                case TolerableValueStatusA:
+                                                    value = readValue.Data;
+                                                    break;
+                                            }
+                                        }
+                                    }
+                                    else if (dataQuality.Quality == QualityNoData && parameterTypeAndSize.Type == OptionalValueType)
+                                    {
+                                        // Here the value stays null and is handed to the codec as
+                                        // null instead of aborting the command.
+                                        noValueExpected = true;
+                                    }
+                                }
+                            }
+                        }
+                        // Any other missing value stops encoding; the status from the read quality
+                        // is attached as the inner status.
+                        if (value == null && !noValueExpected)
+                        {
+                            throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(ValueNotAvailable, readStatus), string.Format("Command [{0}] - could not retrieve Value for [{1}] - [{2}]", ((CommandContainer)commandDefinition).s().TransactionNumber, ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), readValue.Quality.Quality));
+                        }
+                    }
+                }
+                // Pre-write actions run after the value is resolved and may replace it through the
+                // ref argument before it is encoded. An abort throws and no command bytes are
+                // produced.
+                if (commandDefinition.v() == WriteOperation && !VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PreWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                {
+                    throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(PreWriteActionAborted), string.Format("The pre write action(s) aborted for ItemReference [{0}]", ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString()));
+                }
+                // Bit 0x8000 of the item flag selects the item's own bit width; otherwise the
+                // width is the parameter size in bytes times 8, e.g. a 4-byte parameter gives 32
+                // bits.
+                uint sizeBits = (uint)(((((int)referenceItem.Flag) & 0x8000) != 0) ? referenceItem.Width : parameterTypeAndSize.Size * 8);
+                codec.f(value, sizeBits, commandStyleData);
+            }
+            else if (requestItem is ConstantInteger constantInteger)
+            {
+                // Constant integers are written as they stand, with no codec lookup and no
+                // pre-write action.
+                ValueEncoder.dc((object)constantInteger.Value, commandStyleData);
+            }
+            else
+            {
+                string message = string.Format("Command: {0}:{1}/{2} has an invalid item", commandDefinition.u(), commandDefinition.t(), ((CommandContainer)commandDefinition).s().TransactionNumber);
+                throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(InvalidCommandItem), message);
+            }
+        }
+        // Only the filled length is copied, so the output array holds just the bytes that were
+        // written.
+        commandData = new byte[commandStyleData.f()];
+        Buffer.BlockCopy(commandStyleData.g(), 0, commandData, 0, commandStyleData.f());
+    }
+
+    /// <summary>
+    /// Returns true only when the command is treated as failed; every reference item then gets a
+    /// communication-failure quality and no decoding takes place. Otherwise it returns false with
+    /// one result per item.
+    /// </summary>
+    public bool TryProcessCommandResponse(RequestBase requestData, RequestContext commandDefinition, GpeResponseData response, IWorkspaceDirector workspaceDirector, CallHandleContext callHandleContext, out List<IResponseItem> commandResultsData)
+    {
+        if (commandDefinition == null)
+        {
+            throw new ArgumentNullException("commandDefinition");
+        }
+        if (response == null)
+        {
+            throw new ArgumentNullException("gpeResponseData");
+        }
+        if (workspaceDirector == null)
+        {
+            throw new ArgumentNullException("workspaceDirector");
+        }
+        commandResultsData = new List<IResponseItem>();
+        byte[] array = response.ResponseData;
+        List<CommandDataItem> list = ((CommandContainer)commandDefinition).s().ReplyItems.ToList();
+        // When a write gets no response bytes and the command defines no reply items, the request
+        // bytes and request items are decoded instead, so the written values are reported back as
+        // results.
+        if (commandDefinition.v() == WriteOperation && (array == null || array.Length == 0) && list.Count == 0)
+        {
+            array = requestData.RequestData;
+            list = ((CommandContainer)commandDefinition).s().RequestItems.ToList();
+        }
+        ByteBuffer buffer = new ByteBuffer(array);
+        // This check comes after the buffer is created, and list comes from ToList, so it does not
+        // catch a missing reply collection.
+        if (list == null)
+        {
+            throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(InvalidCommandDefinition));
+        }
+        bool failed = false;
+        if (response.ResponseCode != 0)
+        {
+            CommandResponseCode responseCode = base.c.GetCommandResponseCodeByCommandItemId(callHandleContext, commandDefinition.t(), ((CommandContainer)commandDefinition).s().TransactionNumber, (byte)response.ResponseCode);
+            if (responseCode.Type != SuccessResponse)
+            {
+                if (responseCode.Type == ErrorResponse || responseCode.Type == WarningResponse)
+                {
+                    // An error or warning response code alone does not fail the command; only an
+                    // error with an empty buffer and more than two reply items marks every item
+                    // failed. Any response type other than success, warning or error always fails.
+                    if (buffer.g().Length == 0 && list.Count > 2 && responseCode.Type == ErrorResponse)
+                    {
+                        failed = true;
+                    }
+                }
+                else
+                {
+                    failed = true;
+                }
+            }
+        }
+        if (failed)
+        {
+            foreach (CommandDataItem item in list)
+            {
+                if (item is ReferenceItem failedItem)
+                {
+                    commandResultsData.Add(new ResponseItem(failedItem.ReferenceIdentifier, null, new DataQuality(QualityCommunicationFailure, null, QualityGood)));
+                }
+            }
+            return true;
+        }
+        if (commandDefinition.v() == WriteOperation)
+        {
+            foreach (CommandDataItem requestItem in ((CommandContainer)commandDefinition).s().RequestItems.ToList())
+            {
+                if (requestItem is ReferenceItem writtenItem)
+                {
+                    bool isInReply = false;
+                    // The scan starts at index 2, so the first two reply items are never matched
+                    // against written items.
+                    for (int replyIndex = 2; replyIndex < list.Count; replyIndex++)
+                    {
+                        if (list[replyIndex] is ReferenceItem replyItem && ((ReferenceIdentifier)replyItem.ReferenceIdentifier).Equals((ReferenceIdentifier)writtenItem.ReferenceIdentifier))
+                        {
+                            isInReply = true;
+                            break;
+                        }
+                    }
+                    // A written item that does not come back in the reply would otherwise never
+                    // run its post-write actions, so they run here on the value held in the call
+                    // context. An abort is only logged and does not change any result.
+                    if (!isInReply)
+                    {
+                        object writtenValue = workspaceDirector.CallContextManager.GetCallContext(callHandleContext.CallHandle).GetValue(writtenItem.ReferenceIdentifier);
+                        if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), writtenItem.ReferenceIdentifier, ref writtenValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                        {
+                            ConfigurationStatus actionStatus = new ConfigurationStatus(PostWriteActionAborted);
+                            LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}].", commandDefinition.v(), ((ReferenceIdentifier)writtenItem.ReferenceIdentifier).ToFullString()), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
+                            ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("Status", actionStatus);
+                            base.a().Log(logEntry);
+                        }
+                    }
+                }
+            }
+        }
+        // Items are decoded in definition order from one shared buffer, so each codec consumes its
+        // bytes and the order here must match the wire layout.
+        for (int index = 0; index < list.Count; index++)
+        {
+            CommandDataItem item = list[index];
+            IResponseItem responseItem;
+            if (item is ReferenceItem referenceItem)
+            {
+                ParameterTypeAndSize parameterTypeAndSize = base.c.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
+                ValueCodec codec = a[parameterTypeAndSize.Type];
+                // Same width rule as when encoding, so a field is read with the width it was
+                // written with.
+                uint sizeBits = (uint)(((((int)referenceItem.Flag) & 0x8000) != 0) ? referenceItem.Width : parameterTypeAndSize.Size * 8);
+                object value = codec.g(sizeBits, buffer, parameterTypeAndSize.Size);
+                ConfigurationStatus actionStatus = null;
+                // Post actions may change the decoded value through the ref argument before it is
+                // stored in the result.
+                if (commandDefinition.v() == ReadOperation)
+                {
+                    if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, ((IDataProvider)commandDefinition).d9(), PostReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                    {
+                        actionStatus = new ConfigurationStatus(PostReadActionAborted);
+                    }
+                }
+                else if (commandDefinition.v() == WriteOperation)
+                {
+                    if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                    {
+                        actionStatus = new ConfigurationStatus(PostWriteActionAborted);
+                    }
+                }
+                DataQuality dataQuality = new DataQuality(QualityGood, null, QualityGood);
+                // An aborted post action discards the decoded value and reports bad status
+                // carrying the abort status. A null value with no abort is reported as no data.
+                if (actionStatus != null)
+                {
+                    LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}]. Setting DataQuality to {2}", commandDefinition.v(), ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), actionStatus.StatusData), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
+                    ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("Status", actionStatus);
+                    base.a().Log(logEntry);
+                    value = null;
+                    dataQuality = new DataQuality(QualityBadStatus, actionStatus, QualityGood);
+                }
+                else if (value == null)
+                {
+                    dataQuality = new DataQuality(QualityNoData, null, QualityGood);
+                }
+                responseItem = new ResponseItem(referenceItem.ReferenceIdentifier, value, dataQuality);
+            }
+            else
+            {
+                // Non-reference items are read as the response status and added as a status item
+                // in their position.
+                object statusValue = ValueEncoder.dd(buffer);
+                responseItem = new ResponseStatusItem((int)statusValue);
+            }
+            commandResultsData.Add(responseItem);
+        }
+        return false;
+    }
+}

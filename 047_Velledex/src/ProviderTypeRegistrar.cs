@@ -1,0 +1,67 @@
+using System;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces;
+using Velledex.VELRANEX.InformationModel.Bootstrapping;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Interfaces;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Data;
+
+/// <summary>
+/// Checks every provider and node type before recording it, and throws a plain Exception on the
+/// first mismatch.
+/// </summary>
+public class ProviderTypeRegistrar : IAddressSpaceRegistration
+{
+    private readonly IActivityRoot m_activityRoot;
+    private readonly IAttributeProviderHolder m_attributeProviderHolder;
+
+
+    public ProviderTypeRegistrar(IActivityRoot activityRoot, IAttributeProviderHolder attributeProviderHolder)
+    {
+        m_activityRoot = activityRoot;
+        m_attributeProviderHolder = attributeProviderHolder;
+    }
+
+    public void RegisterReferenceProvider(ReferenceProviderTypePackage providerTypePackage)
+    {
+        // IsAssignableFrom accepts classes implementing IReferenceProvider at any depth, and it
+        // also accepts the interface type itself.
+        if (!typeof(IReferenceProvider).IsAssignableFrom(providerTypePackage.ProviderType))
+            throw new Exception(string.Format("Provider type not derived from IReferenceProvider: {0}", providerTypePackage.ProviderType.FullName));
+
+        // Validation happens per node type, so when a later type fails, the earlier ones in the
+        // package are already registered and stay registered.
+        foreach (var nodeType in providerTypePackage.NodeTypes)
+        {
+            // IsSubclassOf excludes BaseNode itself, so unlike attribute providers a reference
+            // provider cannot be registered against the base type directly.
+            if (!nodeType.IsSubclassOf(typeof(BaseNode)))
+                throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
+
+            m_activityRoot.AddReferenceProvider(nodeType, providerTypePackage.ProviderType);
+        }
+    }
+
+    public void RegisterNodeAttributeProvider(NodeAttributeProviderTypePackage attributeProviderTypePackage)
+    {
+        if (!typeof(IAttributeProvider).IsAssignableFrom(attributeProviderTypePackage.ProviderType))
+            throw new Exception(string.Format("Attribute Provider type not derived from IAttributeProvider: {0}", attributeProviderTypePackage.ProviderType.FullName));
+
+        var baseNodeType = typeof(BaseNode);
+
+        foreach (var nodeType in attributeProviderTypePackage.NodeTypes)
+        {
+            // BaseNode itself is accepted here because IsSubclassOf returns false for the type
+            // itself, so an attribute provider can be attached to every node through the base
+            // type.
+            if (nodeType != baseNodeType)
+            {
+                if (!nodeType.IsSubclassOf(baseNodeType))
+                    throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
+            }
+
+            m_attributeProviderHolder.AddNodeAttributeProvider(nodeType, attributeProviderTypePackage.ProviderType);
+        }
+    }
+}

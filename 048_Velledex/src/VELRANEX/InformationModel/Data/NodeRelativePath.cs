@@ -1,0 +1,12 @@
+namespace Velledex.VELRANEX.InformationModel.Data
+{
+    public class NodeRelativePath
+    {
+        /// <summary>
+        /// Node from which RelativePath is resolved.
+        /// </summary>
+        public NodeId NodeId { get; set; }
+
+        public string RelativePath { get; set; }
+    }
+}

@@ -1,0 +1,356 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+/// <inheritdoc />
+public class SubscriptionRegistry : RegistryBase
+{
+    /// <summary>
+    /// Adds a subscriber to the subscribers registered for a node.
+    /// </summary>
+    /// <param name="node">Node the subscriber is registered for.</param>
+    /// <param name="subscriber">Subscriber to add.</param>
+    public void AddSubscriber(INode node, Subscriber subscriber)
+    {
+        // Held across the deleted check and the first registration so a node cannot be deleted
+        // between the check and hooking its Deleting event.
+        lock (this._syncLock)
+        {
+            if (node.IsDeleted())
+            {
+                // Unhooks in case this registry subscribed earlier; removing a handler that was
+                // never added has no effect.
+                node.Deleting -= this.NodeDeletingEvent;
+
+                throw new StatusException(
+                    new Status(
+                        StatusCodes.InformationModelStatus.DataUnavailable,
+                        StatusType.Bad,
+                        false),
+                    $"Node already deleted: {node.Name}");
+            }
+
+            // Get subscribers assigned to node id
+            if (!this._nodeSubscriptions.TryGetValue(node.Id, out Dictionary<string, Subscriber> subOperations))
+            {
+                // The handler is hooked only when the first subscriber for a node id arrives, so
+                // each node carries at most one handler from this registry.
+                node.Deleting += this.NodeDeletingEvent;
+
+                subOperations = new Dictionary<string, Subscriber>();
+                // The dictionary keyed by node id is the only record that the handler is hooked;
+                // removing the entry without unhooking would let a later add hook it a second
+                // time.
+                this._nodeSubscriptions.Add(node.Id, subOperations);
+
+                // Add subscriber
+                subOperations.Add(subscriber.Name, subscriber);
+            }
+            else if (!subOperations.ContainsKey(subscriber.Name))
+            {
+                // Add subscriber
+                subOperations.Add(subscriber.Name, subscriber);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs when a node is being deleted and drops every subscriber for it, so lookups by that id
+    /// afterwards find nothing.
+    /// </summary>
+    private void NodeDeletingEvent(object sender, NodeEventArgs<INode> args)
+    {
+        INode node = args.Value;
+
+        // Takes the same lock as AddSubscriber so removal cannot interleave with a subscriber
+        // being added to the same node.
+        lock (this._syncLock)
+        {
+            // Remove events
+            node.Deleting -= this.NodeDeletingEvent;
+
+            // Remove subscribers assigned to node id
+            this._nodeSubscriptions.Remove(node.Id);
+        }
+    }
+
+    /// <summary>
+    /// Gets a subscriber registered for a node by its name.
+    /// </summary>
+    /// <param name="nodeId">Id of the node.</param>
+    /// <param name="subName">Name of the subscriber.</param>
+    /// <param name="subscriber">The subscriber found, otherwise null.</param>
+    /// <returns>True if the subscriber was found.</returns>
+    public bool TryGetSubscriber(NodeId nodeId, string subName, out Subscriber subscriber)
+    {
+        // A missing node id and a missing subscriber name both give false with a null subscriber.
+        bool ret = false;
+        subscriber = null;
+
+        // Readers share the writers' lock because Dictionary is not safe for reading while another
+        // thread writes.
+        lock (this._syncLock)
+        {
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            {
+                if (dict.TryGetValue(subName, out subscriber))
+                {
+                    ret = true;
+                }
+            }
+        }
+
+        return ret;
+    }
+
+    /// <summary>
+    /// Gets all subscribers registered for a node.
+    /// </summary>
+    /// <param name="nodeId">Id of the node.</param>
+    /// <returns>The subscribers registered for the node.</returns>
+    public IEnumerable<Subscriber> GetSubscribers(NodeId nodeId)
+    {
+        // An unknown node id gives an empty list, never null.
+        List<Subscriber> ret = new List<Subscriber>();
+
+        lock (this._syncLock)
+        {
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            {
+                // Copied inside the lock so callers can enumerate the result while other threads
+                // add or remove subscribers.
+                ret = dict.Values.ToList();
+            }
+        }
+
+        return ret;
+    }
+
+    /// <summary>
+    /// Removes a subscriber registered for a node.
+    /// </summary>
+    /// <param name="nodeId">Id of the node.</param>
+    /// <param name="subName">Name of the subscriber.</param>
+    public void RemoveSubscriber(NodeId nodeId, string subName)
+    {
+        // An unknown node id or subscriber name is ignored; the node's entry stays even when its
+        // last subscriber is removed, so its Deleting handler stays hooked.
+        lock (this._syncLock)
+        {
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            {
+                dict.Remove(subName);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Inner dictionaries are keyed by subscriber name, so a second subscriber with a name already
+    /// registered for the node is dropped and the first one kept.
+    /// </summary>
+    private readonly IDictionary<NodeId, Dictionary<String, Subscriber>> _nodeSubscriptions = new Dictionary<NodeId, Dictionary<String, Subscriber>>();
+    private readonly object _syncLock = new object();
+}
+
+/// <inheritdoc />
+public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
+{
+    private readonly ISubscriptionProvider _asyncOperation;
+    private readonly INode _node;
+    private readonly SubscribeArgs _parameters;
+    private readonly ILogger _logger;
+
+    /// <summary>
+    /// Constructs an object for a subscribe operation on a node.
+    /// </summary>
+    /// <param name="node">Container node that the attribute is contained in.</param>
+    /// <param name="asyncOperation">Provider used for the subscribe calls.</param>
+    /// <param name="parameters">Parameters for the subscribe.</param>
+    /// <param name="logger">Logger</param>
+    public SubscribeSubOperation(
+        INode node, 
+        ISubscriptionProvider asyncOperation,
+        SubscribeArgs parameters,
+        ILogger logger)
+    {
+        this._node = node;
+        this._asyncOperation = asyncOperation;
+        this._parameters = parameters;
+        this._logger = logger;
+    }
+
+    /// <inheritdoc />
+    public IAsyncResult BeginRead(CallContext context, AsyncCallback callback, object state)
+    {
+        // The incoming context is not passed on; only the node and the arguments given at
+        // construction are used.
+        return this._asyncOperation.BeginSubscribe(this._node, this._parameters, callback, state);
+    }
+
+    /// <inheritdoc />
+    public IEnumerable<SubscribeResult> EndRead(IAsyncResult result)
+    {
+        // Always holds exactly one result, whether the subscribe succeeded or failed, so callers
+        // never see an exception from EndRead.
+        List<SubscribeResult> notifiees = new List<SubscribeResult>();
+
+        try
+        {
+            // Get result 
+            SubscribeResult notifier = this._asyncOperation.EndSubscribe(result);
+            notifiees.Add(notifier);
+        }
+        catch (StatusException ex)
+        {
+            // Missing fault data
+            notifiees.Add(new SubscribeResult()
+            {
+                Status = ex.Status,
+                Notifier = null
+            });
+
+            var entry = new LogEntry(
+                "Subscribe sub operation EndRun() ended unsuccessfully with StatusException.",
+                new List<string>() { "General", "Information Model" },
+                null,
+                TraceEventType.Error);
+
+            entry.ExtendedProperties.Add("SubOperation", this);
+            entry.ExtendedProperties.Add("Exception", ex);
+            this._logger.Log(entry);
+        }
+        catch (Exception ex)
+        {
+            // Any other exception is mapped to a generic Fail status so it is reported like a
+            // status failure.
+            Status status = new Status(
+                StatusCodes.InformationModelStatus.Fail,
+                StatusType.Bad,
+                false);
+
+            // Missing fault data
+            notifiees.Add(new SubscribeResult()
+            {
+                Status = status,
+                Notifier = null
+            });
+
+            var entry = new LogEntry(
+                "Unhandled exception occurred while executing EndRun() for subscribe sub operation.",
+                new List<string>() { "General", "Information Model" },
+                null,
+                TraceEventType.Error);
+
+            entry.ExtendedProperties.Add("SubOperation", this);
+            entry.ExtendedProperties.Add("Exception", ex);
+            this._logger.Log(entry);
+        }
+
+        return notifiees;
+    }
+}
+
+/// <inheritdoc />
+public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
+{
+    private readonly ISubscriptionProvider _asyncOperation;
+    private readonly ILogger _logger;
+    private readonly INode _node;
+    private readonly string _notificationMessageName;
+    private readonly CallContext _subscribeContext;
+    private readonly SubscribeResultItem _parameters;
+
+    /// <summary>
+    /// Constructs an object for an unsubscribe operation on a node.
+    /// </summary>
+    /// <param name="node">Node that sub operation is being called on.</param>
+    /// <param name="asyncOperation">Provider used for the unsubscribe calls.</param>
+    /// <param name="notificationMessageName">Name of notification needed to unsubscribe.</param>
+    /// <param name="parameters">Subscription item needed to complete request.</param>
+    /// <param name="logger">Logger</param>
+    /// <param name="subscribeContext">Context from subscribe operation.</param>
+    public UnsubscribeSubOperation(
+        INode node, 
+        ISubscriptionProvider asyncOperation,
+        string notificationMessageName, 
+        SubscribeResultItem parameters,
+        ILogger logger,
+        CallContext subscribeContext)
+    {
+        this._node = node;
+        this._asyncOperation = asyncOperation;
+        this._notificationMessageName = notificationMessageName;
+        this._parameters = parameters;
+        this._logger = logger;
+        this._subscribeContext = subscribeContext;
+    }
+
+    /// <inheritdoc />
+    public IAsyncResult BeginRead(CallContext context, AsyncCallback callback, object state)
+    {
+        // Uses the context captured from the subscribe call rather than the one passed here, so
+        // the unsubscribe runs with the same context the subscription was made under.
+        return this._asyncOperation.BeginUnsubscribe(this._node, this._notificationMessageName, this._parameters, this._subscribeContext, callback, state);
+    }
+
+    /// <inheritdoc />
+    public IEnumerable<UnsubscribeResult> EndRead(IAsyncResult result)
+    {
+        // Always holds exactly one result; failures become a result carrying only a status.
+        List<UnsubscribeResult> ret = new List<UnsubscribeResult>();
+
+        try
+        {
+            ret.Add(this._asyncOperation.EndUnsubscribe(result));
+        }
+        catch (StatusException ex)
+        {
+            ret.Add(new UnsubscribeResult()
+            {
+                Status = ex.Status
+            });
+
+            var entry = new LogEntry(
+                "Unsubscribe sub operation EndRun() ended unsuccessfully with StatusException.",
+                new List<string>() { "General", "Information Model" },
+                null,
+                TraceEventType.Error);
+
+            entry.ExtendedProperties.Add("SubOperation", this);
+            entry.ExtendedProperties.Add("Exception", ex);
+            this._logger.Log(entry);
+        }
+        catch (Exception ex)
+        {
+            // Exceptions other than StatusException are reported with a generic Fail status and
+            // logged.
+            Status status = new Status(
+                StatusCodes.InformationModelStatus.Fail,
+                StatusType.Bad,
+                false);
+
+            ret.Add(new UnsubscribeResult()
+            {
+                Status = status
+            });
+
+            var entry = new LogEntry(
+                "Unhandled exception occurred while executing EndRun() for unsubscribe sub operation.",
+                new List<string>() { "General", "Information Model" },
+                null,
+                TraceEventType.Error);
+
+            entry.ExtendedProperties.Add("SubOperation", this);
+            entry.ExtendedProperties.Add("Exception", ex);
+            this._logger.Log(entry);
+        }
+
+        return ret;
+    }
+}

@@ -1,0 +1,458 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+namespace Velledex.CCS.InformationModel.Framework.Core
+{
+    public class AttributeProviderManager : IAttributeProviderManager
+    {
+        private readonly ILogger logger;
+
+        private IDeviceInformationService deviceInformationService;
+
+        public IEnumerable<IAttributeProvider> AttributeProviders
+        {
+            get
+            {
+                return attributeProviders;
+            }
+        }
+
+        private List<IAttributeProvider> attributeProviders = new List<IAttributeProvider>();
+
+        public AttributeProviderManager(ILogger logger, IDeviceInformationService deviceInformationService)
+        {
+            this.logger = logger;
+            this.deviceInformationService = deviceInformationService;
+        }
+
+        public void AddAttributeProviders(IEnumerable<IAttributeProvider> providers)
+        {
+            // This replaces the whole provider set rather than appending to it. The list order
+            // becomes the lookup priority for FindProvider.
+            attributeProviders = providers.ToList();
+        }
+
+        public IAsyncResult BeginReadAllAttributes(INode node, SystemId systemId, CallContext callContext, AsyncCallback callback, object state)
+        {
+            // This can throw synchronously when the system's protocol cannot be resolved. In that
+            // case the callback is never invoked.
+            IProtocol protocol = GetProtocol(systemId);
+
+            return BeginReadInternal(node, GetAllReadableAttributes(), systemId, callContext, callback, state, protocol);
+        }
+
+        public IEnumerable<AttributeReadResult> EndReadAttributes(IAsyncResult ar)
+        {
+            return ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).EndInvoke();
+        }
+
+        public IAsyncResult BeginReadAttributes(INode node, IEnumerable<string> attributeNames, SystemId systemId, CallContext callContext, AsyncCallback callback, object state)
+        {
+            IProtocol protocol = GetProtocol(systemId);
+
+            return BeginReadInternal(node, attributeNames, systemId, callContext, callback, state, protocol);
+        }
+
+        public IEnumerable<AttributeReadResult> EndReadAllAttributes(IAsyncResult ar)
+        {
+            return ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).EndInvoke();
+        }
+
+        public IAsyncResult BeginWriteAttribute(INode node, string attributeName, object attributeValue, CallContext callContext, AsyncCallback callback, object state)
+        {
+            AsyncResult<AttributeWriteResult> asyncResult = new AsyncResult<AttributeWriteResult>(callback, state);
+
+            // The write goes only to the first matching AttributeWriteService. On failure it
+            // completes synchronously with the NoAttributeProvider status and does not invoke a
+            // provider.
+            Status status = FindProvider(attributeName, AttributeProviders, out AttributeWriteService provider);
+
+            if (!status.IsSuccessful)
+            {
+                AttributeWriteResult attributeWriteResult = new AttributeWriteResult
+                {
+                    AttributeName = attributeName,
+                    Status = status
+                };
+
+                asyncResult.SetAsCompleted(attributeWriteResult, null, true);
+            }
+            else
+            {
+                WriteAttributeRequest request = new WriteAttributeRequest(node, attributeName, attributeValue, callContext);
+
+                ReadOperation<AttributeWriteResult> aggregator = new ReadOperation<AttributeWriteResult>(logger);
+                aggregator.AddSource(new WriteSubOperation(provider, request, logger));
+                // The aggregator has exactly one source, so First takes that source's result.
+                aggregator.BeginReadSources(callContext, delegate(IAsyncResult iar)
+                {
+                    List<AttributeWriteResult> list = new List<AttributeWriteResult>
+                    {
+                        aggregator.EndReadSources(iar).First()
+                    };
+
+                    asyncResult.SetAsCompleted(list.First(), null, iar.CompletedSynchronously);
+                }, state);
+            }
+
+            return asyncResult;
+        }
+
+        public AttributeWriteResult EndWriteAttribute(IAsyncResult ar)
+        {
+            return ((AsyncResult<AttributeWriteResult>)ar).EndInvoke();
+        }
+
+        public IAsyncResult BeginSubscribe(INode node, SubscribeArgs subscribeSpecifier, AsyncCallback callback, object state)
+        {
+            AsyncResult<SubscribeResult> asyncResult = new AsyncResult<SubscribeResult>(callback, state);
+
+            // The provider is chosen by the name returned from subscribeSpecifier.m(). That value
+            // is also passed as the second argument of the rebuilt SubscribeArgs.
+            Status status = FindProvider(subscribeSpecifier.m(), AttributeProviders, out ISubscriptionProvider provider);
+
+            if (!status.IsSuccessful)
+            {
+                SubscribeResult subscribeResult = new SubscribeResult();
+                // The failure result carries both the status and an empty SubscribeResultItem.
+                subscribeResult.c(status);
+                subscribeResult.c(new SubscribeResultItem());
+                SubscribeResult objeto = subscribeResult;
+
+                asyncResult.SetAsCompleted(objeto, null, true);
+            }
+            else
+            {
+                // The arguments are rebuilt so this manager's deviceInformationService is
+                // attached. The other values are copied in the same order from the specifier.
+                SubscribeArgs subscribeArgs = new SubscribeArgs(subscribeSpecifier.n(), subscribeSpecifier.m(), subscribeSpecifier.l(), subscribeSpecifier.k(), subscribeSpecifier.j(), subscribeSpecifier.i(), deviceInformationService);
+                ReadOperation<SubscribeResult> aggregator = new ReadOperation<SubscribeResult>(logger);
+                aggregator.AddSource(new SubscribeSubOperation(node, provider, subscribeArgs, logger));
+                // The aggregated read runs in the context returned by k(), which is the fourth
+                // value passed to SubscribeArgs.
+                aggregator.BeginReadSources(subscribeSpecifier.k(), delegate(IAsyncResult iar)
+                {
+                    List<SubscribeResult> list = new List<SubscribeResult>
+                    {
+                        aggregator.EndReadSources(iar).First()
+                    };
+
+                    asyncResult.SetAsCompleted(list.First(), null, iar.CompletedSynchronously);
+                }, state);
+            }
+
+            return asyncResult;
+        }
+
+        public SubscribeResult EndSubscribe(IAsyncResult ar)
+        {
+            return ((AsyncResult<SubscribeResult>)ar).EndInvoke();
+        }
+
+        public IAsyncResult BeginUnsubscribe(INode node, string attributeName, SubscribeResultItem specifier, CallContext callContext, AsyncCallback callback, object state)
+        {
+            AsyncResult<UnsubscribeResult> asyncResult = new AsyncResult<UnsubscribeResult>(callback, state);
+
+            // Unsubscribe looks up the provider by the attribute name given here, not by anything
+            // stored in the specifier.
+            Status status = FindProvider(attributeName, AttributeProviders, out ISubscriptionProvider provider);
+
+            if (!status.IsSuccessful)
+            {
+                UnsubscribeResult unsubscribeResult = new UnsubscribeResult();
+                unsubscribeResult.b(status);
+                UnsubscribeResult objeto = unsubscribeResult;
+
+                asyncResult.SetAsCompleted(objeto, null, true);
+            }
+            else
+            {
+                ReadOperation<UnsubscribeResult> aggregator = new ReadOperation<UnsubscribeResult>(logger);
+                aggregator.AddSource(new UnsubscribeSubOperation(node, provider, attributeName, specifier, logger, callContext));
+                aggregator.BeginReadSources(callContext, delegate(IAsyncResult iar)
+                {
+                    List<UnsubscribeResult> list = new List<UnsubscribeResult>
+                    {
+                        aggregator.EndReadSources(iar).First()
+                    };
+
+                    asyncResult.SetAsCompleted(list.First(), null, iar.CompletedSynchronously);
+                }, state);
+            }
+
+            return asyncResult;
+        }
+
+        public UnsubscribeResult EndUnsubscribe(IAsyncResult ar)
+        {
+            return ((AsyncResult<UnsubscribeResult>)ar).EndInvoke();
+        }
+
+        public Status WriteAttributeDirect(SystemId systemId, INode node, string attributeName, object attributeValue, CallContext callContext)
+        {
+            // This path is synchronous and uses IAttributeWriteHandler, which is a different
+            // capability from the AttributeWriteService used by BeginWriteAttribute. The returned
+            // status reflects only whether a handler was found. The outcome of kd is not reported.
+            Status status = FindProvider(attributeName, AttributeProviders, out IAttributeWriteHandler provider);
+
+            if (status.IsSuccessful)
+            {
+                provider.kd(systemId, node, attributeName, attributeValue, callContext);
+            }
+
+            return status;
+        }
+
+        private IAsyncResult BeginReadInternal(INode node, IEnumerable<string> attributeNames, SystemId systemId, CallContext callContext, AsyncCallback callback, object state, IProtocol protocol)
+        {
+            AsyncResult<IEnumerable<AttributeReadResult>> asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
+
+            // Materialized once because the names are walked twice: once to group them by
+            // provider, and again after the read to restore order and fill gaps.
+            List<string> requestedNames = attributeNames as List<string> ?? attributeNames.ToList();
+
+            // Grouping works on distinct names, so each provider is asked once per name. The
+            // result list still follows requestedNames, so a repeated name yields a repeated
+            // entry.
+            IDictionary<IAttributeProvider, IEnumerable<string>> providerAttributes = GroupAttributesByProvider(requestedNames.Distinct(), AttributeProviders);
+
+            // No provider can read any requested name, so the call completes synchronously without
+            // starting a read. Every name, duplicates included, is reported as AttributeNotFound.
+            // An empty name list also lands here and completes with an empty sequence.
+            if (!providerAttributes.Any())
+            {
+                // This Select is lazy, so the results are built each time the caller enumerates
+                // them.
+                IEnumerable<AttributeReadResult> notFoundResults = requestedNames.Select(name => CreateAttributeNotFoundResult(name));
+
+                asyncResult.SetAsCompleted(notFoundResults, null, true);
+
+                return asyncResult;
+            }
+
+            var aggregator = new ReadOperation<AttributeReadResult>(logger);
+
+            foreach (var item in providerAttributes)
+            {
+                // Each provider gets only the names it claimed. The node, context, system and
+                // protocol are the same for every provider.
+                var specifier = new InternalReadSpecifier(node, item.Value, callContext, systemId, protocol);
+
+                aggregator.AddSource(new AttributeReadSubOperation(item.Key, specifier, logger));
+            }
+
+            // This callback may run on another thread, or inline when every source completes
+            // synchronously. That is why the completion flag is taken from the aggregated result
+            // rather than set to true.
+            aggregator.BeginReadSources(callContext, ar =>
+            {
+                ReadAllState readState = new ReadAllState();
+                readState.SetAsyncResult(ar);
+                readState.SetReader(aggregator);
+                readState.SetAttributeNames(requestedNames);
+
+                OnReadCompleted(readState, asyncResult);
+            }, state);
+
+            return asyncResult;
+        }
+
+        private void OnReadCompleted(ReadAllState aggregatedResult, IAsyncResult ar)
+        {
+            List<AttributeReadResult> list = new System.Collections.Generic.List<AttributeReadResult>();
+
+            List<AttributeReadResult> list2 = aggregatedResult.GetReader().EndReadSources(aggregatedResult.GetAsyncResult()).ToList();
+            AttributeReadResult attributeReadResult;
+
+            // The output keeps the caller's order and length. Results the providers returned for
+            // names that were not requested are dropped. A requested name with no matching result
+            // becomes AttributeNotFound.
+            foreach (string attributeName in aggregatedResult.GetAttributeNames())
+            {
+                // The first result with a matching name wins. If two providers both return the
+                // same name, the later one is ignored.
+                attributeReadResult = list2.Find(delegate(AttributeReadResult r)
+                {
+                    return r.AttributeName == attributeName;
+                });
+
+                if (attributeReadResult == null)
+                {
+                    attributeReadResult = CreateAttributeNotFoundResult(attributeName);
+                }
+
+                list.Add(attributeReadResult);
+            }
+
+            ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).SetAsCompleted(list, null, aggregatedResult.GetAsyncResult().CompletedSynchronously);
+        }
+
+        private AttributeReadResult CreateAttributeNotFoundResult(string attributeName)
+        {
+            return new AttributeReadResult
+            {
+                AttributeName = attributeName,
+                AttributeValue = null,
+                Status = new Status(StatusCodes.InformationModelStatus.AttributeNotFound, StatusType.UnRecoverable, false)
+            };
+        }
+
+        private IDictionary<IAttributeProvider, IEnumerable<string>> GroupAttributesByProvider(IEnumerable<string> requestedNames, IEnumerable<IAttributeProvider> providers)
+        {
+            Dictionary<IAttributeProvider, IEnumerable<string>> dictionary = new Dictionary<IAttributeProvider, IEnumerable<string>>();
+
+            List<IAttributeProvider> list = providers as List<IAttributeProvider> ?? providers.ToList();
+            List<string> attributeNames = requestedNames as List<string> ?? requestedNames.ToList();
+
+            foreach (IAttributeProvider attributeProvider in list)
+            {
+                // Intersect keeps the order of the requested names and removes duplicates. A name
+                // readable by several providers goes to each of them, and only the first returned
+                // result is used later.
+                List<string> matchingAttributes = attributeNames.Intersect(attributeProvider.GetReadableAttributes()).ToList();
+
+                if (matchingAttributes.Any())
+                {
+                    dictionary.Add(attributeProvider, matchingAttributes);
+                }
+            }
+
+            return dictionary;
+        }
+
+        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out AttributeWriteService provider)
+        {
+            provider = null;
+
+            // This status is the default and is returned unchanged when no provider matches.
+            // Callers check only IsSuccessful, and provider stays null in that case.
+            Status status = new Status(StatusCodes.InformationModelStatus.NoAttributeProvider, StatusType.UnRecoverable, false);
+
+            foreach (IAttributeProvider attributeProvider in providers)
+            {
+                // The scan stops at the first provider that is an AttributeWriteService and lists
+                // the name. Provider order therefore decides which writer handles a name claimed
+                // by more than one provider.
+                if (attributeProvider is AttributeWriteService
+                    && ((AttributeWriteService)attributeProvider).kf().Contains(attributeName))
+                {
+                    provider = (AttributeWriteService)attributeProvider;
+
+                    status = new Status(null, StatusType.UnRecoverable, true);
+
+                    break;
+                }
+            }
+            return status;
+        }
+
+        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out ISubscriptionProvider provider)
+        {
+            provider = null;
+
+            // When no ISubscriptionProvider lists the name, NoSubscriptionProvider is returned and
+            // provider stays null.
+            Status status = new Status(StatusCodes.InformationModelStatus.NoSubscriptionProvider, StatusType.UnRecoverable, false);
+
+            foreach (IAttributeProvider attributeProvider in providers)
+            {
+                if (attributeProvider is ISubscriptionProvider
+                     && ((ISubscriptionProvider)attributeProvider).j9().Contains(attributeName))
+                {
+                    provider = (ISubscriptionProvider)attributeProvider;
+
+                    status = new Status(null, StatusType.UnRecoverable, true);
+
+                    break;
+                }
+            }
+            return status;
+        }
+
+        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out IAttributeWriteHandler provider)
+        {
+            provider = null;
+
+            // When no IAttributeWriteHandler lists the name, NoWriteHandler is returned and
+            // provider stays null.
+            Status status = new Status(StatusCodes.InformationModelStatus.NoWriteHandler, StatusType.UnRecoverable, false);
+
+            foreach (IAttributeProvider attributeProvider in providers)
+            {
+                if (attributeProvider is IAttributeWriteHandler
+                     && ((IAttributeWriteHandler)attributeProvider).kc().Contains(attributeName))
+                {
+                    provider = (IAttributeWriteHandler)attributeProvider;
+
+                    status = new Status(null, StatusType.UnRecoverable, true);
+
+                    break;
+                }
+            }
+            return status;
+        }
+
+        /// <summary>
+        /// Names readable by more than one provider appear more than once here. BeginReadInternal
+        /// removes duplicates only for grouping, so a read-all result repeats those names.
+        /// </summary>
+        private IEnumerable<string> GetAllReadableAttributes()
+        {
+            List<string> list = new List<string>();
+
+            foreach (IAttributeProvider current in AttributeProviders)
+            {
+                list.AddRange(current.GetReadableAttributes());
+            }
+            return list;
+        }
+
+        private IProtocol GetProtocol(SystemId systemId)
+        {
+            // The protocol is looked up before any provider is involved. An unknown system throws
+            // StatusException to the caller instead of completing the async result with an error.
+            GetProtocolResult protocol = deviceInformationService.GetProtocol(systemId);
+
+            if (!protocol.Status.IsSuccessful)
+            {
+                throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceNotFound), "invalid protocol");
+            }
+            return protocol.Protocol;
+        }
+
+        /// <summary>
+        /// This holds what the completion handler needs after the aggregated read: the aggregator's
+        /// async result, the reader to end it, and the original requested names.
+        /// </summary>
+        private class ReadAllState
+        {
+            private IAsyncResult asyncResult;
+
+            private IEnumerable<string> attributeNames;
+
+            private IAsyncReadSourceHost<AttributeReadResult> reader;
+
+            public IAsyncResult GetAsyncResult() { return asyncResult; }
+
+            public void SetAsyncResult(IAsyncResult value) { asyncResult = value; }
+
+            public IEnumerable<string> GetAttributeNames() { return attributeNames; }
+
+            public void SetAttributeNames(IEnumerable<string> value) { attributeNames = value; }
+
+            public IAsyncReadSourceHost<AttributeReadResult> GetReader() { return reader; }
+
+            public void SetReader(IAsyncReadSourceHost<AttributeReadResult> value) { reader = value; }
+        }
+    }
+}

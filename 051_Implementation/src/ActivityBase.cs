@@ -1,0 +1,147 @@
+using System;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.InformationModel.Interfaces.Results;
+
+/// <summary>
+/// Data structure and announcement of a running activity.
+/// </summary>
+public abstract class ActivityBase : IRunningAction
+{
+    private IAsyncResult _state;
+    /// <summary>
+    /// Private backing delegate; subscribers go through the Finished accessors, which update it
+    /// atomically.
+    /// </summary>
+    private event EventHandler<ActivityEventArgs<IRunningAction>> _completed;
+
+    private IResult _result;
+    private SystemId _objectId;
+    private readonly CallContext _callContext;
+
+    #region Member variables.
+
+    private bool _isCompleted;
+
+    #endregion
+    #region Member variable accessors.
+
+    /// <summary>
+    /// Async state.
+    /// </summary>
+    public IAsyncResult PendingResult
+    {
+        get => _state;
+
+        private set => _state = value;
+    }
+
+    /// <summary>
+    /// Result of activity's execution.
+    /// </summary>
+    public IResult Result
+    {
+        get => _result;
+
+        set => _result = value;
+    }
+
+    /// <summary>
+    /// ID of participation object.
+    /// </summary>
+    public SystemId Target
+    {
+        get => _objectId;
+
+        private set => _objectId = value;
+    }
+
+    /// <summary>
+    /// The CallContext.
+    /// </summary>
+    public CallContext Context => _callContext;
+
+    /// <summary>
+    /// constructor
+    /// </summary>
+    /// <param name="state">Reference to async state.</param>
+    /// <param name="objectId">ID of the object.</param>
+    /// <param name="callContext">The CallContext.</param>
+    protected ActivityBase(IAsyncResult state, SystemId objectId, CallContext callContext)
+    {
+        PendingResult = state;
+        // Nothing in this class sets IsCompleted to true; derived classes own that through the
+        // protected setter.
+        IsCompleted = false;
+        Target = objectId;
+        _callContext = callContext;
+    }
+
+    /// <summary>
+    /// Announces to the subscribers that the activity has completed.
+    /// </summary>
+    protected void RaiseCompleted()
+    {
+        // Copying the delegate first means a subscriber removed on another thread between the null
+        // check and the call cannot cause a null reference.
+        var tempCompleted = _completed;
+
+        if (tempCompleted != null)
+        {
+            // Handlers run synchronously on the thread that raised completion, which may be the
+            // async callback thread.
+            tempCompleted(this, new ActivityEventArgs<IRunningAction>(this));
+        }
+    }
+
+    /// <summary>
+    /// Event that is announced when activity completes execution.
+    /// </summary>
+    public event EventHandler<ActivityEventArgs<IRunningAction>> Finished
+    {
+        add
+        {
+            EventHandler<ActivityEventArgs<IRunningAction>> oldCompleted;
+            EventHandler<ActivityEventArgs<IRunningAction>> tempCompleted = _completed;
+
+            // Lock-free add: if another thread changed the delegate between the read and
+            // CompareExchange, the loop retries with the new value so neither change is lost.
+            do
+            {
+                oldCompleted = tempCompleted;
+                tempCompleted = System.Threading.Interlocked.
+                    CompareExchange(ref _completed, oldCompleted + value, oldCompleted);
+            } while (tempCompleted != oldCompleted);
+        }
+        remove
+        {
+            EventHandler<ActivityEventArgs<IRunningAction>> oldCompleted;
+            EventHandler<ActivityEventArgs<IRunningAction>> tempCompleted = _completed;
+
+            // Same retry loop as add; removing a handler that was never added leaves the list
+            // unchanged.
+            do
+            {
+                oldCompleted = tempCompleted;
+                tempCompleted = System.Threading.Interlocked.
+                    CompareExchange(ref _completed, oldCompleted - value, oldCompleted);
+            }
+            while (tempCompleted != oldCompleted);
+        }
+    }
+
+    /// <summary>
+    /// If the activity has got the result, this value is set to true.
+    /// </summary>
+    public bool IsCompleted
+    {
+        get => _isCompleted;
+        protected set => _isCompleted = value;
+    }
+
+    /// <summary>
+    /// Abstract method which will be used to run activities asynchronously.
+    /// </summary>
+    public abstract void Invoke();
+    #endregion
+}

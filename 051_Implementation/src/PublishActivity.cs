@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.VELRANEX.InformationModel.Framework.Core.Subscription;
+using Velledex.VELRANEX.InformationModel.Interfaces.Results;
+using Velledex.VELRANEX.InformationModel.Interfaces.Specifiers;
+
+public class PublishActivity : PublishActivityBase
+{
+	public PublishActivity(IActionInvoker actionInvoker, ISubscriptionManager subscriptionManager, ILogger logger, IAddressSpace addressSpace, CallContext callContext)
+	{
+		this.actionInvoker = actionInvoker;
+		this.subscriptionManager = subscriptionManager;
+		this.logger = logger;
+		this.addressSpace = addressSpace;
+		this.callContext = callContext;
+	}
+
+	/// <summary>
+	/// Starts at most one read per language; a request arriving during a read sets one pending
+	/// flag, so any number of such requests collapse into one repeat.
+	/// </summary>
+	public void PublishNodes(DataTarget target, IEnumerable<string> languages)
+	{
+		foreach (string text in languages.ToList<string>())
+		{
+			bool startRead = false;
+			lock (this.syncRoot)
+			{
+				DataIdState dataIdState = this.GetState(text);
+				if (!dataIdState.IsReading)
+				{
+					dataIdState.IsReading = true;
+					startRead = true;
+				}
+				else if (!dataIdState.IsReadPending)
+				{
+					dataIdState.IsReadPending = true;
+				}
+			}
+			// The read starts outside the lock so the invoker is not called while syncRoot is
+			// held.
+			if (startRead)
+			{
+				this.Read(target, text);
+			}
+		}
+	}
+
+	private void Read(DataTarget target, string language)
+	{
+		ReadSpecifier readSpecifier = new ReadSpecifier(target.Node.NodeId, "/", new string[]
+		{
+			target.AttributeName
+		}, this.callContext, target.ReadOptions);
+		ReadCallbackContext context = new ReadCallbackContext(target, language);
+		this.actionInvoker.BeginInvokeAction<ReadSpecifier, SynchronousReadActivity, ReadResult>(readSpecifier.Id, readSpecifier.CallContext, readSpecifier, new AsyncCallback(this.ReadCallback), context);
+	}
+
+	/// <summary>
+	/// Must be called under syncRoot; creates and stores the state on first use of a language.
+	/// </summary>
+	private DataIdState GetState(string language)
+	{
+		DataIdState dataIdState = null;
+		if (this.dataIdStates.ContainsKey(language))
+		{
+			dataIdState = this.dataIdStates[language];
+		}
+		else
+		{
+			dataIdState = new DataIdState();
+			this.dataIdStates[language] = dataIdState;
+		}
+		return dataIdState;
+	}
+
+	/// <summary>
+	/// Publishes the result, then under the lock either starts the queued repeat or clears
+	/// IsReading so the next PublishNodes can read again.
+	/// </summary>
+	private void ReadCallback(IAsyncResult asyncResult)
+	{
+		try
+		{
+			ReadCallbackContext context = (ReadCallbackContext)asyncResult.AsyncState;
+			DataTarget t = context.Target;
+			// A failed read or publish is only logged, so the state below is still advanced and
+			// the language is not left marked as reading.
+			try
+			{
+				ReadResult readResult = this.actionInvoker.EndInvokeAction<ReadResult>(asyncResult);
+				this.subscriptionManager.InboundPublish(t, context.Language, readResult);
+			}
+			catch (Exception ex2)
+			{
+				LogEntry logEntry2 = new LogEntry(string.Format("An External unhandled exception occurred while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.Node.NodeId, t.AttributeName), new List<string>
+				{
+					"General",
+					"Information Model"
+				}, null, TraceEventType.Error);
+				logEntry2.ExtendedProperties.Add("NodeId", t.Node.NodeId);
+				logEntry2.ExtendedProperties.Add("AttributeName", t.AttributeName);
+				logEntry2.ExtendedProperties.Add("Language", context.Language);
+				logEntry2.ExtendedProperties.Add("Exception", ex2);
+				this.logger.Log(logEntry2);
+			}
+			lock (this.syncRoot)
+			{
+				try
+				{
+					DataIdState dataIdState = this.dataIdStates[context.Language];
+					// The pending flag is cleared before the repeat starts and IsReading stays
+					// true, keeping one read in flight.
+					if (dataIdState.IsReadPending)
+					{
+						dataIdState.IsReadPending = false;
+						this.Read(t, context.Language);
+					}
+					else
+					{
+						dataIdState.IsReading = false;
+					}
+				}
+				catch (Exception ex)
+				{
+					LogEntry logEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.Node.NodeId, t.AttributeName), new List<string>
+					{
+						"General",
+						"Information Model"
+					}, null, TraceEventType.Error);
+					logEntry.ExtendedProperties.Add("NodeId", t.Node.NodeId);
+					logEntry.ExtendedProperties.Add("AttributeName", t.AttributeName);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
+				}
+			}
+		}
+		catch (Exception ex3)
+		{
+			LogEntry logEntry3 = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity", new object[0]), new List<string>
+			{
+				"General",
+				"Information Model"
+			}, null, TraceEventType.Error);
+			logEntry3.ExtendedProperties.Add("Exception", ex3);
+			this.logger.Log(logEntry3);
+		}
+	}
+
+	private readonly IActionInvoker actionInvoker;
+
+	private readonly ISubscriptionManager subscriptionManager;
+
+	private readonly ILogger logger;
+
+	private readonly IAddressSpace addressSpace;
+
+	private readonly CallContext callContext;
+
+	private readonly IDictionary<string, DataIdState> dataIdStates = new Dictionary<string, DataIdState>();
+
+	private readonly object syncRoot = new object();
+}

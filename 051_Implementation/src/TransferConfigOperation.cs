@@ -1,0 +1,22 @@
+using Velledex.VELRANEX.Common.Async;
+using Velledex.VELRANEX.InformationModel.Interfaces.Results;
+using Velledex.VELRANEX.InformationModel.Interfaces.Specifiers;
+
+/// <summary>
+/// Holds one pending transfer: what was asked, the node it targets, and the result to complete.
+/// </summary>
+public class TransferConfigOperation
+{
+	public TransferConfigSpecifier Specifier { get; private set; }
+
+	public ITransferConfigNode TransferContext { get; private set; }
+
+	public AsyncResult<TransferConfigResult> AsyncResult { get; private set; }
+
+	public TransferConfigOperation(TransferConfigSpecifier specifier, ITransferConfigNode transferContext, AsyncResult<TransferConfigResult> asyncResult)
+	{
+		Specifier = specifier;
+		TransferContext = transferContext;
+		AsyncResult = asyncResult;
+	}
+}

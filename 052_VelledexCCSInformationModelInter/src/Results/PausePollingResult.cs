@@ -1,0 +1,32 @@
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+
+namespace Velledex.CCS.InformationModel.Interfaces.Results
+{
+    /// <summary>
+    /// Result of pausing polling on one node; only Id, Status and Node are carried.
+    /// </summary>
+    public class PausePollingResult : IResult
+    {
+        /// <summary>
+        /// Every property stays at its default until set.
+        /// </summary>
+        public PausePollingResult()
+        {
+        }
+
+        public PausePollingResult(SystemId id, Status status, Node node)
+        {
+            this.Id = id;
+            this.Status = status;
+            this.Node = node;
+        }
+
+        public SystemId Id { get; set; }
+
+        public Status Status { get; set; }
+
+        public Node Node { get; set; }
+    }
+}

@@ -1,0 +1,67 @@
+#region
+
+using Velledex.DeviceScreens.Common.LanguageResource;
+using Velledex.DeviceScreens.Interfaces;
+
+#endregion
+
+namespace Velledex.DeviceModel.Core.Helpers
+{
+    public static class MenuHelper
+    {
+        /// <summary>
+        /// Maps each menu source to its layout. Any source without a case here, including values
+        /// added to the enum later, falls through to the normal layout.
+        /// </summary>
+        public static LayoutStyle GetLayout(MenuSourceType menuType)
+        {
+            switch (menuType)
+            {
+                case MenuSourceType.Navigation:
+                    return LayoutStyle.Navigation;
+                case MenuSourceType.Unmanaged:
+                    return LayoutStyle.Unmanaged;
+                case MenuSourceType.Managed:
+                    return LayoutStyle.Managed;
+                case MenuSourceType.Default:
+                    return LayoutStyle.Normal;
+            }
+
+            return LayoutStyle.Normal;
+        }
+
+        /// <summary>
+        /// Sends both configuration menus to Calibration and passes every other menu through
+        /// unchanged, so the result is never one of those two configuration menus.
+        /// </summary>
+        public static DeviceMenu GetEddlMenu(DeviceMenu menu)
+        {
+            switch (menu)
+            {
+                case DeviceMenu.DeviceConfig:
+                    return DeviceMenu.Calibration;
+                case DeviceMenu.CCSDeviceConfiguration:
+                    return DeviceMenu.Calibration;
+                default:
+                    return menu;
+            }
+        }
+
+
+        /// <summary>
+        /// Looks up the localized label, using the enum name as the resource key.
+        /// </summary>
+        public static string HandleMenuLabel(DeviceMenu menu)
+        {
+            string label;
+
+            label = DeviceScreenResource.ResourceManager.GetString(menu.ToString());
+            // A missing resource or an empty string falls back to the raw enum name, so the label
+            // is never null or empty.
+            if (string.IsNullOrEmpty(label))
+                label = menu.ToString();
+
+            return label;
+        }
+    }
+}

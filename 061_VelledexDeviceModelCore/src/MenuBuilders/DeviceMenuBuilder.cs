@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceModel.Core.Interfaces;
+using Velledex.DeviceModel.Core.Logging;
+using Velledex.DeviceModel.Core.Models;
+using Velledex.DeviceModel.Core.Providers;
+using Velledex.DeviceModel.Core.RootMenuRules;
+using Velledex.DeviceModel.Core.Helpers;
+using MenuHelper = Velledex.DeviceModel.Core.Helpers.MenuHelper;
+using Velledex.DeviceUI.Compare.Common.Behavior;
+using Velledex.DeviceUI.UidRenderer.Common.Behaviors;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
+
+namespace Velledex.DeviceModel.Core.MenuBuilders
+{
+    public class DeviceMenuBuilder : IMenuBuilder
+    {
+        protected readonly ILogger Logger;
+
+        public DeviceMenuBuilder(ILogger logger)
+        {
+            Logger = logger;
+        }
+
+        /// <summary>
+        /// Builds the compare variant, which adds the retrieved group list to the log and wraps the
+        /// tools menu in read-only behaviour.
+        /// </summary>
+        public virtual List<ITopLevelMenuItem> Build(CompareMenuBuilderSpecifier specifier, IDeviceTypeInfoProvider deviceInfo, IDeviceDataSource dataSource)
+        {
+            List<ITopLevelMenuItem> menuList = new List<ITopLevelMenuItem>();
+            MenuBuilderLogEntry pMenuBuilderLogEntry = new MenuBuilderLogEntry("Retrieving Compare topLevelFunctionalGroup items");
+            Logger.Log(pMenuBuilderLogEntry);
+            List<ITopLevelFunctionalGroup> topLevelFunctionalGroups = dataSource.GetTopLevelFunctionalGroups(specifier.View);
+
+            var itemListLogMessage = new StringBuilder();
+            itemListLogMessage.AppendLine("topLevelFunctionalGroup items retrieved:");
+            foreach (var item in topLevelFunctionalGroups)
+            {
+                itemListLogMessage.AppendLine(
+                    $"\t[{item.BrowseName}] [{item.BrowsePath}] [{item.NodeId}]");
+            }
+
+            var logMessage = itemListLogMessage.ToString();
+            pMenuBuilderLogEntry = new MenuBuilderLogEntry(logMessage);
+            Logger.Log(pMenuBuilderLogEntry);
+
+
+            foreach (var viewMenu in specifier.Menus)
+            {
+                ITopLevelMenuItem topLevelMenu = GetSupportedViewMenu(viewMenu, specifier.MenuRules, topLevelFunctionalGroups, deviceInfo, dataSource, specifier.View);
+                // Only DeviceTopLevelMenuItem results are kept, so a null result or any other item
+                // type is dropped from the compare list.
+                DeviceTopLevelMenuItem pDeviceTopLevelMenuItem = topLevelMenu as DeviceTopLevelMenuItem;
+                if (pDeviceTopLevelMenuItem != null)
+                {
+                    // For comparison the tools menu is rebuilt with a nested renderer behaviour of
+                    // all false, while the outer flags are copied from the original item's
+                    // behaviour.
+                    if (viewMenu == DeviceMenu.DeviceIndTools)
+                    {
+                        IRendererBehavior pRendererBehavior = new RendererBehavior(false, false, false);
+                        ICompareRendererBehavior ppRendererBehavior = new CompareRendererBehavior(pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowValueOutOfRangeInputs, pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowUserMethodsToRun, pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowUipsToRun, pRendererBehavior);
+                        // The functional group is passed twice, once for each side of the
+                        // comparison.
+                        CompareDeviceTopLevelMenuItem pCompareIndTopLevelItem = new CompareDeviceTopLevelMenuItem(pDeviceTopLevelMenuItem.TopLevelFunctionalGroup, pDeviceTopLevelMenuItem.TopLevelFunctionalGroup, pDeviceTopLevelMenuItem.Layout, pDeviceTopLevelMenuItem.MenuSourceType, pDeviceTopLevelMenuItem.Label, pDeviceTopLevelMenuItem.Name, pDeviceTopLevelMenuItem.Help, ppRendererBehavior);
+                        menuList.Add(pCompareIndTopLevelItem);
+
+                    }
+                    else
+                    {
+                        menuList.Add(topLevelMenu);
+                    }
+                }
+            }
+            return menuList;
+        }
+
+        /// <summary>
+        /// Menus come back in the order of specifier.Menus, with unsupported ones left out.
+        /// </summary>
+        public virtual List<ITopLevelMenuItem> Build(MenuBuilderSpecifier specifier, IDeviceTypeInfoProvider deviceInfo, IDeviceDataSource dataSource)
+        {
+            List<ITopLevelMenuItem> menuList = new List<ITopLevelMenuItem>();
+            List<ITopLevelFunctionalGroup> topLevelFunctionalGroups = dataSource.GetTopLevelFunctionalGroups(specifier.View);
+
+
+            foreach (var viewMenu in specifier.Menus)
+            {
+                ITopLevelMenuItem topLevelMenu = GetSupportedViewMenu(viewMenu, specifier.MenuRules, topLevelFunctionalGroups, deviceInfo, dataSource, specifier.View);
+
+                if (topLevelMenu != null)
+                {
+                    menuList.Add(topLevelMenu);
+                }
+            }
+            return menuList;
+        }
+
+
+        /// <summary>
+        /// Function to return a ITopLevelMenuItem object representing the input View
+        /// </summary>
+        /// <param name="pView">Input View that must be supported</param>
+        /// <param name="pRules">List of all the rules that are specified under specifier</param>
+        /// <returns>ITopLevelMenuItem</returns>
+        private ITopLevelMenuItem GetSupportedViewMenu(DeviceMenu pView, List<IMenuRule> pRules
+            , List<ITopLevelFunctionalGroup> topLevelFunctionalGroups, IDeviceTypeInfoProvider deviceInfo
+            , IDeviceDataSource dataSource, IView view)
+        {
+
+            // These defaults apply when deviceInfo is null: no label override, Op source type,
+            // Scrollable layout, no source override, and image row breaks left on.
+            ITopLevelMenuItem topLevelMenuItem = null;
+            ITopLevelFunctionalGroup functionalGroup = null;
+            string menuLabel = String.Empty;
+            MenuSourceType menuType = MenuSourceType.Op;
+            LayoutStyle menuLayout = LayoutStyle.Scrollable;
+            string layoutMenuSourceOverride = String.Empty;
+            IMenuRule activeMenuRule = null;
+            bool rowBreakAfterNonInlineImage = true;
+
+
+            MenuBuilderLogEntry pMenuBuilderLogEntry;
+
+            if (deviceInfo != null)
+            {
+                // Check to see if the pView has been overridden
+                menuLabel = deviceInfo.GetLabelOverride(pView);
+                rowBreakAfterNonInlineImage = deviceInfo.RowbreakAfterNonInlineImage();
+
+                // Populate the return variables
+                menuType = deviceInfo.GetLayoutSourceOverride(pView);
+
+                menuLayout = MenuHelper.GetLayout(menuType);
+
+                layoutMenuSourceOverride = deviceInfo.GetLayoutMenuSourceOverride(pView);
+
+                var menuInformationLogMessage = new StringBuilder();
+                menuInformationLogMessage.AppendLine("Menu Override Information: ");
+                menuInformationLogMessage.AppendLine("\tMenuLabel: " + menuLabel);
+                menuInformationLogMessage.AppendLine($"\tMenuType: {menuType}");
+                menuInformationLogMessage.AppendLine($"\tMenuLayout: {menuLayout}");
+                menuInformationLogMessage.AppendLine("\tlayoutMenuSourceOverride: " + layoutMenuSourceOverride);
+                menuInformationLogMessage.AppendLine($"rowBreakAfterNonInlineImage: {rowBreakAfterNonInlineImage}");
+                var logMessage = menuInformationLogMessage.ToString();
+                pMenuBuilderLogEntry = new MenuBuilderLogEntry(logMessage);
+                Logger.Log(pMenuBuilderLogEntry);
+            }
+
+            // A non-empty source override bypasses the rule list entirely: the override rule looks
+            // the group up by that name, and the rules passed in are never consulted.
+            if (!String.IsNullOrEmpty(layoutMenuSourceOverride))
+            {
+                activeMenuRule = new OverrideRootMenuRule(Logger);
+                // Unlike the rule path, only Flow is forced to Row here; a Scrollable override
+                // still goes through the rule-based layout lookup below.
+                if (menuLayout == LayoutStyle.Flow && !rowBreakAfterNonInlineImage)
+                {
+                    activeMenuRule.SetMenuLayout(LayoutStyle.Row);
+                    menuLayout = LayoutStyle.Row;
+                }
+
+                functionalGroup = activeMenuRule.TryGetMenu(topLevelFunctionalGroups, layoutMenuSourceOverride);
+            }
+            else
+            {
+                // The rules look up the EDDL menu mapped from the requested view, not the view
+                // itself.
+                DeviceMenu activeDeviceMenu = MenuHelper.GetEddlMenu(pView);
+
+                foreach (IMenuRule pRule in pRules)
+                {
+                    // A wireless root-menu rule in the list makes the device root-menu rule skip
+                    // the operate menus, unless the layout is already Flow or Row; the loop then
+                    // falls through to the next rule.
+                    if (pRules.Any(rule => rule.GetType() == typeof(WirelessRootMenuRule))
+                        && pRule.GetType() == typeof(DeviceRootMenuRule)
+                        && menuLayout != LayoutStyle.Flow
+                        && menuLayout != LayoutStyle.Row
+                        && (activeDeviceMenu == DeviceMenu.OperateBasic || activeDeviceMenu == DeviceMenu.OperateAdvanced))
+                    {
+                        pMenuBuilderLogEntry = new MenuBuilderLogEntry("Skip the current rule if high latency and device_root_menu is existing but deviceinfo does not indicate to use EDDL rules based on the workflow for HART high latency device");
+                        Logger.Log(pMenuBuilderLogEntry);
+                        continue;
+                    }
+
+                    // The first rule that returns a group wins; it also supplies the menu type,
+                    // layout and behaviour used below.
+                    functionalGroup = pRule.TryGetMenu(topLevelFunctionalGroups, activeDeviceMenu);
+                    if (functionalGroup != null)
+                    {
+                        activeMenuRule = pRule;
+                        // With image row breaks turned off, Flow and Scrollable both become Row,
+                        // and the rule is told too, so the Scrollable step below is never reached
+                        // for this menu.
+                        if ((menuLayout == LayoutStyle.Flow || menuLayout == LayoutStyle.Scrollable) && !rowBreakAfterNonInlineImage)
+                        {
+                            activeMenuRule.SetMenuLayout(LayoutStyle.Row);
+                            menuLayout = LayoutStyle.Row;
+                        }
+                        break;
+                    }
+                }
+            }
+
+            // No group found means the menu is not supported; the non-compare Build drops the
+            // null, and the compare Build drops it through the type check.
+            if (functionalGroup == null)
+            {
+                return null;
+            }
+
+            pMenuBuilderLogEntry = new MenuBuilderLogEntry("funcionalGroup [BrowseName: " + functionalGroup?.BrowseName + " BrowsePath: " + functionalGroup?.BrowsePath + "]");
+            Logger.Log(pMenuBuilderLogEntry);
+
+            // Scrollable doubles as "not decided yet": the matching rule supplies the menu type,
+            // then the layout from the UID, and only if that is still Scrollable does the rule's
+            // default layout apply.
+            if (menuLayout == LayoutStyle.Scrollable)
+            {
+                // This logs the same group entry a second time.
+                Logger.Log(pMenuBuilderLogEntry);
+                menuType = activeMenuRule.GetMenuType();
+                menuLayout = activeMenuRule.GetMenuLayoutFromUid(dataSource, functionalGroup);
+                if (menuLayout == LayoutStyle.Scrollable)
+                {
+                    menuLayout = activeMenuRule.GetMenuLayout();
+                }
+            }
+
+            // Label priority runs deviceInfo override, then the group label from the data source,
+            // then the MenuHelper default; tools and setup menus skip the data-source label.
+            if (String.IsNullOrEmpty(menuLabel))
+            {
+                if (pView != DeviceMenu.DeviceIndTools && pView != DeviceMenu.Setup)
+                {
+                    menuLabel = dataSource.GetMenuLabel(functionalGroup);
+                }
+
+                if (String.IsNullOrEmpty(menuLabel))
+                {
+                    menuLabel = MenuHelper.HandleMenuLabel(pView);
+                }
+            }
+
+            // Build the menu given the building blocks (Functional Group, Label, and Rules) of the menu
+            topLevelMenuItem = new DeviceTopLevelMenuItem(
+                functionalGroup, menuLayout, menuType, menuLabel, pView, activeMenuRule.GetBehavior(), new DeviceParameterListProvider(view), "");
+
+            // Log out the completed menu that the logic accumulated
+            StringBuilder messageBuilder = new StringBuilder();
+            messageBuilder.AppendLine("topLevelMenu Information: ");
+            messageBuilder.AppendLine($"\nName: {topLevelMenuItem.Name}");
+            messageBuilder.AppendLine("\nLabel: " + topLevelMenuItem.Label);
+            messageBuilder.AppendLine("\nBrowsePath: " + topLevelMenuItem.BrowsePath);
+            pMenuBuilderLogEntry = new MenuBuilderLogEntry(messageBuilder.ToString());
+            Logger.Log(pMenuBuilderLogEntry);
+
+            return topLevelMenuItem;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Client.Interfaces.Results;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.Utilities.Common;
+
+namespace Velledex.DeviceModel.Core.Providers
+{
+    /// <summary>
+    /// This class provides the list of parameters used for some data screens.
+    /// </summary>
+    public class BlockParameterListProvider : IParameterModelListProvider
+    {
+        /// <inheritdoc />
+        public IEnumerable<IParameter> ParameterList => _parameterList;
+        /// <summary>
+        /// Starts empty rather than null so ParameterList can be read before GetAllParameters is
+        /// called.
+        /// </summary>
+        private IEnumerable<IParameter> _parameterList = new List<IParameter>();
+        private IBlock _block;
+
+        /// <summary>
+        /// Block parameter list provider constructor
+        /// </summary>
+        /// <param name="block">Block to get parameters from</param>
+        public BlockParameterListProvider(IBlock block)
+        {
+            _block = block;
+        }
+
+        /// <summary>
+        /// Get all the parameters requested
+        /// </summary>
+        /// <returns>returns a list of valid parameters</returns>
+        public IEnumerable<IParameter> GetAllParameters()
+        {
+            // A non-empty list is reused, so the block is queried once; an empty result is fetched
+            // again on every call.
+            if (_parameterList.Any())
+            {
+                return _parameterList;
+            }
+
+            var result = _block.GetAllParameters();
+
+            if (result.Status.IsSuccessful)
+            {
+                // Items whose own status failed are dropped, so the list can be shorter than the
+                // block's parameter count.
+                _parameterList = result.ItemsList.Where(o => o.Status.IsSuccessful).Select(o => o.Data).ToList();
+            }
+
+            // On a failed call the previous list, empty here, is returned instead of an error.
+            return _parameterList;
+        }
+    }
+}

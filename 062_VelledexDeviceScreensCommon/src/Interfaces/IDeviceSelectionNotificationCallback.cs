@@ -1,0 +1,32 @@
+using Velledex.DeviceScreens.Interfaces;
+using System.Threading.Tasks;
+
+namespace Velledex.DeviceScreens.Common.Interfaces
+{
+    /// <summary>
+    /// This interface call backs for selection change notifications
+    /// </summary>
+    public interface IDeviceSelectionNotificationCallback
+    {
+        /// <summary>
+        /// Notify change of device selection.
+        /// </summary>
+        Task NotifySelectionChangedAsync();
+
+        /// <summary>
+        /// Get the user selected value from Question popup (Yes scenario).
+        /// </summary>
+        UserInteractionResult UserSelectedValue();
+
+        /// <summary>
+        /// Saves will proceed to set the flag
+        /// </summary>
+        /// <param name="willProceed">true if no error</param>
+        void SaveWillProceed(bool willProceed);
+
+        /// <summary>
+        /// SwitchPerspectiveNotify to revert to last node
+        /// </summary>
+        void RevertToLastSelectedNodeForNodeSelection();
+    }
+}

@@ -1,0 +1,15 @@
+using Velledex.CCS.Client.Interfaces;
+
+namespace Velledex.DeviceScreens.Common.Interfaces
+{
+    /// <summary>
+    /// This is marker Interface to package a set of objects to help build the menu list
+    /// </summary>
+    public interface IGetNavigationItemListFromUidContentSpecifier : IGetNavigationItemListSpecifier
+    {
+        /// <summary>
+        /// The uid layout that the navigation item list is built from.
+        /// </summary>
+        IUidLayout UidBase { get; }
+    }
+}

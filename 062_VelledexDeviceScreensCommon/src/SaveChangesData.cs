@@ -1,0 +1,21 @@
+using System;
+using Velledex.DeviceScreens.Common.Interfaces;
+
+namespace Velledex.DeviceScreens.Common
+{
+    /// <summary>
+    /// Request to save pending changes without closing anything; only the handler is required,
+    /// SubWindowContent is null.
+    /// </summary>
+    public class SaveChangesData : SaveCancelBaseData, ISaveCancelData
+    {
+        public SaveChangesData(IEditableNodeModelHandler editableNodeModelHandler)
+        {
+            // Throws before assignment, so a request never carries a null handler.
+            if (editableNodeModelHandler == null) throw new ArgumentNullException("editableNodeModelHandler");
+            SubWindowContent = null;
+            Operation = SaveCancelOperation.SaveChanges;
+            EditableNodeModelHandler = editableNodeModelHandler;
+        }
+    }
+}

@@ -1,0 +1,595 @@
+namespace Velledex.DeviceScreens.ViewModel
+{
+    #region Namespace
+
+    using System;
+    using System.Collections.Concurrent;
+    using System.Diagnostics;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Text;
+    using System.Threading.Tasks;
+    using System.Windows.Input;
+    using Velledex.CCS.Common.Actions;
+    using Velledex.CCS.Common.Data;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.InformationModel.Data;
+    using Velledex.DeviceModel.Core.Navigations;
+    using Velledex.DeviceScreens.Common;
+    using Velledex.DeviceScreens.Common.Interfaces;
+    using Velledex.DeviceScreens.Common.ViewModels;
+    using Velledex.DeviceScreens.Interfaces;
+    using Velledex.DeviceUI.Actions.Interfaces;
+    using Velledex.DeviceUI.UidRenderer.Common;
+    using Velledex.DeviceUI.UidRenderer.Common.Events;
+    using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
+    using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
+    using Velledex.DeviceUI.UidRenderer.Interfaces;
+    using Velledex.Utilities.Common;
+
+    #endregion
+
+    /// <summary>
+    /// view model class of device screen shell.
+    /// </summary>
+    public partial class DeviceScreenShellViewModel : DeviceScreenBaseViewModel, IDeviceScreenShellViewModel, IMessengerMember, IDeviceScreenMainWindowCallback, IDisposable
+    {
+        #region Public Properties
+
+        /// <summary>
+        /// gets or sets copy all ToRight button tooltip.
+        /// </summary>
+        public string CopyAllToRightButtonTooltip
+        {
+            get
+            {
+                return this.ji;
+            }
+
+            private set
+            {
+                this.ji = value;
+                this.OnPropertyChanged("CopyAllToRightButtonTooltip");
+            }
+        }
+
+        /// <summary>
+        /// gets  current screen View model.
+        /// </summary>
+        public IDeviceScreenUiViewModel DeviceScreenViewModel
+        {
+            get
+            {
+                return this.iu;
+            }
+
+            set
+            {
+                this.iu = value;
+                OnPropertyChanged("DeviceScreenViewModel");
+            }
+        }
+
+        /// <summary>
+        /// gets offline device screen.
+        /// </summary>
+        public IDeviceScreenUiViewModel OfflineDeviceScreenViewModel
+        {
+            get
+            {
+                return this.an;
+            }
+
+            set
+            {
+                this.an = value;
+                OnPropertyChanged("OfflineDeviceScreenViewModel");
+            }
+        }
+
+        /// <summary>
+        /// gets online device screen.
+        /// </summary>
+        public IDeviceScreenUiViewModel OnlineDeviceScreenViewModel
+        {
+            get
+            {
+                return this.ao;
+            }
+
+            set
+            {
+                this.ao = value;
+                OnPropertyChanged("OnlineDeviceScreenViewModel");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets tool bar.
+        /// </summary>
+        public IDeviceScreenToolBarViewModel DeviceScreenToolBarViewModel
+        {
+            get
+            {
+                return this.iw;
+            }
+
+            set
+            {
+                this.iw = value;
+                OnPropertyChanged("DeviceScreenToolBarViewModel");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets window label bar for the device screens.
+        /// </summary>
+        public string WindowLabel
+        {
+            get
+            {
+                return this.p;
+            }
+
+            set
+            {
+                this.p = value;
+                OnPropertyChanged("WindowLabel");
+            }
+        }
+
+        /// <summary>
+        /// these member decides whether the device screen should reload or not
+        /// </summary>
+        public string TopLevelMenuSelected
+        {
+            get
+            {
+                return q;
+            }
+
+            set
+            {
+                q = value;
+                OnPropertyChanged("TopLevelMenuSelected");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets device screen menus selected.
+        /// </summary>
+        public DeviceMenu DeviceMenuSelected
+        {
+            get
+            {
+                return iv;
+            }
+
+            set
+            {
+                iv = value;
+                OnPropertyChanged("DeviceMenuSelected");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets Is current screen is loading.
+        /// </summary>
+        public bool IsInitializingView
+        {
+            get
+            {
+                return t;
+            }
+
+            set
+            {
+                t = value;
+                OnPropertyChanged("IsInitializingView");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets scanning device message to be displayed to the user.
+        /// </summary>
+        public string DeviceScreenMessage
+        {
+            get
+            {
+                return u;
+            }
+
+            set
+            {
+                u = value;
+                OnPropertyChanged("DeviceScreenMessage");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets messenger used for this member.
+        /// </summary>
+        public IDeviceMessenger Messenger
+        {
+            get
+            {
+                return ap;
+            }
+
+            set
+            {
+                ap = value;
+            }
+        }
+
+        /// <summary>
+        /// gets member name that is to be used for messaging.
+        /// </summary>
+        public MessengerName MemberName
+        {
+            get
+            {
+                return MessengerName.DeviceScreenShellVM;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets any errors or exception messages to be shown.
+        /// </summary>
+        [SuppressMessage("Microsoft.Performance", "CA1819:PropertiesShouldNotReturnArrays", Justification = "Required Return type")]
+        public FastThreadSafeCollection<DeviceScreenError> ErrorsList
+        {
+            get
+            {
+                return aq;
+            }
+
+            set
+            {
+                aq = value;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets device status.
+        /// </summary>
+        public string DeviceStatus
+        {
+            get
+            {
+                return w;
+            }
+
+            set
+            {
+                w = value;
+                OnPropertyChanged("DeviceStatus");
+            }
+        }
+
+        /// <summary>
+        /// gets or sets scan progress tracker.
+        /// </summary>
+        public IScanDeviceProgressTracker ScanDeviceProgressTracker
+        {
+            get
+            {
+                return ar;
+            }
+
+            set
+            {
+                ar = value;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets copy all to left command.
+        /// </summary>
+        public ICommand CopyAllToLeftCommand
+        {
+            get
+            {
+                return @as;
+            }
+
+            set
+            {
+                @as = value;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets copy all to right command.
+        /// </summary>
+        public ICommand CopyAllToRightCommand
+        {
+            get
+            {
+                return at;
+            }
+
+            set
+            {
+                at = value;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets Save command.
+        /// </summary>
+        public ICommand SaveCommand
+        {
+            get
+            {
+                return au;
+            }
+
+            private set
+            {
+                au = value;
+            }
+        }
+
+        /// <summary>
+        /// gets or sets Cancel command.
+        /// </summary>
+        public DelegateCommand CancelCommand
+        {
+            get
+            {
+                return av;
+            }
+
+            set
+            {
+                av = value;
+            }
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        /// <summary>
+        /// register the ull asynchronous parameter related changes
+        /// </summary>
+        /// <param name="parameterData">event data</param>
+        [SuppressMessage("SonarQube", "S3215:callingBaseBefore", Justification = "Need to call partial class method before")]
+        [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Maintains Sate")]
+        [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Maintains Sate")]
+        private void ParameterNotificationEvent(ParameteWithPendingWriteData parameterData)
+        {
+            // The reference id is the key of the pending-write dictionary, so one entry is kept
+            // per parameter; a second pending notification for the same id is not added again.
+            string paramRefIdExpr = parameterData.Parameter.ParameterReferenceId;
+            IParameterViewModel paramRemoved = parameterData.Parameter;
+            string logMessage = "ParametePendingWriteNotificationEvent(): RefId=" + paramRefIdExpr + ", Label=" + paramRemoved.Label + "...\n";
+            StringBuilder statusSb = new StringBuilder(logMessage);
+
+            // A notification with a pending write adds the parameter and one without removes it,
+            // so the dictionary holds exactly the parameters still waiting to be written.
+            if (parameterData.HasPendingWrite)
+            {
+                // TryAdd fails when the id is already present; the existing entry is kept and only
+                // the log records that nothing was added.
+                if (!ad.TryAdd(paramRefIdExpr, parameterData.Parameter))
+                {
+                    statusSb.Append("Parameter is NOT added to the list");
+                }
+                else
+                {
+                    statusSb.Append("Parameter is added to the list");
+                }
+            }
+            else if (!this.ad.TryRemove(paramRefIdExpr, out paramRemoved))
+            {
+                statusSb.Append("Parameter is NOT removed to the list");
+            }
+            else
+            {
+                statusSb.Append("Parameter is removed to the list");
+            }
+
+            // Every notification is logged once with the outcome appended, whether or not the
+            // dictionary changed.
+            ParameterLogEntry logEntry = new ParameterLogEntry(statusSb.ToString(), TraceEventType.Information);
+            Logger.Log(logEntry);
+        }
+
+        /// <summary>
+        /// completed handler of the asynchronous view initialization.
+        /// </summary>
+        /// <param name="state">handler object</param>
+        private void OnIntializeViewCompletion(object state)
+        {
+            // Clears the busy flag once the asynchronous view initialization has finished, so the
+            // view leaves its loading state.
+            IsInitializingView = false;
+        }
+
+        /// <summary>
+        /// Releases memory used.
+        /// </summary>
+        [SuppressMessage("Microsoft.Usage", "CA1816:CallGCSuppressFinalizeCorrectly", Justification = "Required as per design")]
+        private void ReleaseMemory()
+        {
+            // Each screen is disposed once and its field nulled, so calling this again skips
+            // already released screens. The fields are cleared directly, so no property change
+            // notification is raised.
+            if (iu != null)
+            {
+                iu.Dispose();
+                iu = null;
+            }
+
+            if (ao != null)
+            {
+                ao.Dispose();
+                ao = null;
+            }
+
+            if (an != null)
+            {
+                an.Dispose();
+                an = null;
+            }
+        }
+
+        /// <summary>
+        /// Process query device screen responses received from the other member.
+        /// </summary>
+        /// <returns> returns task handles completion of query device screen responses. </returns>
+        private async Task ProcessQueryDeviceScreenResponseAsync()
+        {
+            int status = 0;
+
+            // Polls the response queue at most AutoTryCounter times, waiting WaitTime between
+            // tries, so the longest wait is about AutoTryCounter times WaitTime; for example 10
+            // tries with 500 ms waits gives up after about 5 seconds.
+            for (int i = 0; i < AutoTryCounter; i++)
+            {
+                Tuple<MessengerName, QueryDeviceScreenResponse> message = null;
+
+                // Only the first response dequeued is handled; any later ones stay in the queue.
+                if (Messenger.QueryDeviceScreenResponse.TryDequeue(out message))
+                {
+                    QueryDeviceScreenResponseHandler(message);
+                    status = 1;
+                    break;
+                }
+
+                // ConfigureAwait(true) resumes on the captured context, so the handler runs on the
+                // UI thread that started the poll.
+                await Task.Delay(WaitTime).ConfigureAwait(true);
+            }
+
+            // No response arrived within all the tries, so the pending query is cancelled instead
+            // of waiting further.
+            if (0 == status)
+            {
+                PublishCancelRequest();
+            }
+        }
+
+        /// <summary>
+        /// Process scan device responses received from the other member.
+        /// </summary>
+        /// <returns> returns task handles completion of scan device responses. </returns>
+        [SuppressMessage("Microsoft.Usage", "CA2204:Literals should be spelled correctly", MessageId = "autoCopyWLResponse", Justification = "Not a technical term")]
+        private async Task ProcessAutoCopyResponseAsync()
+        {
+            int status = 0;
+            string autoCopyMessage = "autoCopyResponse";
+
+            // Uses the same bounded polling as the query response, with the same AutoTryCounter
+            // and WaitTime limits.
+            for (int i = 0; i < AutoTryCounter; i++)
+            {
+                Tuple<MessengerName, AutoCopyResponse> message = null;
+
+                if (Messenger.AutoCopyResponse.TryDequeue(out message))
+                {
+                    // The handler is awaited before the loop exits, so this task completes only
+                    // after the auto copy response has been fully processed.
+                    await ProcessAutoCopyResponseHandlerAsync(message).ConfigureAwait(true);
+                    status = 1;
+                    break;
+                }
+
+                await Task.Delay(WaitTime).ConfigureAwait(true);
+            }
+
+            // On timeout the messenger state under the "autoCopyResponse" key is reset so that a
+            // later auto copy can start over.
+            if (0 == status)
+            {
+                this.Messenger.Reset(autoCopyMessage);
+            }
+        }
+
+        /// <summary>
+        /// tells whether the cancel command can be executed.
+        /// </summary>
+        /// <param name="parameter">command parameter</param>
+        /// <returns>true</returns>
+        private bool CanExecuteCancelCommand(object parameter)
+        {
+            // Cancel is always enabled, whatever the current screen state.
+            return true;
+        }
+
+        /// <summary>
+        /// executes the cancel command.
+        /// </summary>
+        /// <param name="parameter">command parameter</param>
+        private void ExecuteCancelCommand(object parameter)
+        {
+            ((IDeviceScreenViewModel)DeviceScreenViewModel).Cancel();
+        }
+
+        /// <summary>
+        /// executes save command
+        /// </summary>
+        /// <returns>task that is handed over to the completion</returns>
+        private async Task ProcessSaveCommandAsync()
+        {
+            // Assumes DeviceScreenViewModel is set and that the save returns a result; with no
+            // current screen this throws.
+            ISaveCommandResult saveCommandResult = await ((IDeviceScreenUiViewModel)DeviceScreenViewModel).DeviceScreenViewModel.SaveCommand.ExecuteAsync();
+            // The next tab is opened only when the save asks for it; other statuses leave the
+            // current screen open.
+            if (saveCommandResult.Status == ManageCommandStatus.SuccessSelectNextScreen)
+            {
+                await OpenNextTabAsync(saveCommandResult.TabToBeOpened);
+            }
+        }
+
+        /// <summary>
+        /// handles the deive menu selected in toolbar
+        /// </summary>
+        /// <param name="deviceMenu">device menu to processes</param>
+        [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity", Justification = "Need to do all cases")]
+        [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Need to do all cases")]
+        private void ProcessDeviceMenuSelected(DeviceMenu deviceMenu)
+        {
+            // None, the copy view and the compare view always enable the show-view menu. Offline
+            // and online views enable it only when their screen's data source matches, and any
+            // other menu disables it.
+            switch (deviceMenu)
+            {
+                case DeviceMenu.None:
+                case DeviceMenu.ShowCopyView:
+                case DeviceMenu.ShowCompareView:
+                    EvaluateShowViewMenu(true);
+                    break;
+                case DeviceMenu.ShowOfflineView:
+                    // When there is no offline screen the menu state is left unchanged rather than
+                    // disabled.
+                    if (OfflineDeviceScreenViewModel != null)
+                    {
+                        // The offline view counts as valid only when the offline screen holds
+                        // configuration data.
+                        EvaluateShowViewMenu(OfflineDeviceScreenViewModel.GetNodeModelHandler().NodeDetails.NodeViewDataSource == ViewDataSource.Configuration);
+                    }
+
+                    break;
+                case DeviceMenu.ShowOnlineView:
+                case DeviceMenu.ShowDeviceView:
+                    if (DeviceScreenViewModel != null)
+                    {
+                        // The online and device views count as valid only when the current screen
+                        // holds measurement data. When there is no current screen, the menu state
+                        // is left unchanged.
+                        EvaluateShowViewMenu(DeviceScreenViewModel.GetNodeModelHandler().NodeDetails.NodeViewDataSource == ViewDataSource.Measurement);
+                    }
+
+                    break;
+                default:
+                    EvaluateShowViewMenu(false);
+                    break;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,243 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading.Tasks;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.DeviceScreens.Common.ApplicationResource;
+using Velledex.DeviceScreens.Common;
+using Velledex.Utilities.Common;
+using Velledex.DeviceScreens.Common.LanguageResource;
+using Velledex.DeviceScreens.Common.Messages;
+using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Common.ViewModels;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceScreens.ViewModel.Helpers;
+using Velledex.DeviceScreens.ViewModel.Events;
+using NodeSelectionChangedEvent = Velledex.DeviceScreens.ViewModel.Events.NodeSelectionChangedEvent;
+using ResumeCommunicationEvent = Velledex.DeviceScreens.ViewModel.Events.ResumeCommunicationEvent;
+using SuspendCommunicationEvent = Velledex.DeviceScreens.ViewModel.Events.SuspendCommunicationEvent;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.DeviceScreens.ViewModel.DeviceScreenTypes;
+using Velledex.CCS.Common.Data;
+using Velledex.DeviceScreens.ViewModel.Contracts;
+using ReadingSource = Velledex.DeviceScreens.Interfaces.Common.ReadingSource;
+using Velledex.DeviceScreens.ViewModel.ViewDataSourcePolicy;
+using Velledex.DeviceScreens.Common.Interaction;
+
+namespace Velledex.DeviceScreens.ViewModel
+{
+    public partial class DeviceScreenShellViewModel : DeviceScreenBaseViewModel, IDeviceScreenShellViewModel
+    {
+        private void OnNodeSelectionChangedAsync(ISelectedNodeInformation selectedNodeInformation)
+        {
+            if (!(selectedNodeInformation is null) && !(selectedNodeInformation.SelectedNode is null))
+            {
+                // The selection work runs on a thread-pool task that is not awaited, so this
+                // handler returns at once and any failure surfaces only through the catch in
+                // SelectedNodeChangedAsync.
+                Task.Run(() => SelectedNodeChangedAsync(selectedNodeInformation)).ConfigureAwait(false);
+            }
+            else
+            {
+                // A null selection or a null node is logged as a warning and otherwise ignored.
+                DeviceScreensLogEntry.NodeSelectionLogEntry logEntry = new DeviceScreensLogEntry.NodeSelectionLogEntry(
+                $"DeviceScreenShellViewModel.OnNodeSelectionChangedAsync.Could not continue, selectedNodeInformation is null or SelectedNode is null", TraceEventType.Warning);
+                Logger.Log(logEntry);
+            }
+        }
+
+        private async Task SelectedNodeChangedAsync(ISelectedNodeInformation selectedNodeInformation)
+        {
+            try
+            {
+                // The device screen must exist before OnInitializeView runs for the new selection.
+                CreateDeviceScreen();
+                await OnInitializeView(selectedNodeInformation);
+            }
+            catch (Exception ex)
+            {
+                // Every exception from creating or initializing the screen is reported to the user
+                // and not rethrown, because no caller awaits this task.
+                ErrorHandler.HandleError(GetType().Name, MethodInfo.GetCurrentMethod().Name,
+                            DeviceScreenResource.ErrorOnSubscriptionTypeBasicAddFiltersAsync, ex,
+                            ErrorDisposition.Notify);
+            }
+        }
+
+        private void ShowLockDeviceMessage(IDeviceNodeSelectionCallback callback)
+        {
+            PopUpMessage lockDeviceMessage = new PopUpMessage
+            {
+                Button = PopUpMessageButton.OK,
+                MessageContent = DeviceScreenResource.SisDeviceLock,
+                MessageTitle = DeviceScreenResource.DeviceAccessTitle,
+                Severity = PopoUpMessageSeverity.Information,
+                DeviceScreenViewModel = null
+            };
+            callback.DisplayMessage(lockDeviceMessage);
+        }
+
+        /// <summary>
+        /// Returns true only when a status entry is found and it is not the releasable
+        /// remote-access lock; the lock case shows a notice and returns false, as do failure, a
+        /// missing entry and an exception.
+        /// </summary>
+        private async Task<bool> TriggerLockDevice(IDeviceConnectionStatusServiceAdministrator deviceConnectionStatusAdministrator, SystemId systemId, IDeviceNodeSelectionCallback callback)
+        {
+            bool bRet = false;
+            try
+            {             
+                var tasks = await deviceConnectionStatusAdministrator.DeviceConnectionStatusService.CheckDeviceConnectionStatusAsync(systemId, Contract.DeviceConnectionStatusContractV01).ConfigureAwait(false);
+
+                if (tasks.IsSuccessfulCompletion)
+                {
+                    // Reading the status content is serialized on the content object for the
+                    // duration of the lookup.
+                    lock (tasks.ResultData.Content)
+                    {
+                        DeviceConnectionOperationStatus deviceConnectionOperationStatus;
+                        var op_result = tasks.ResultData.Content.TryGetValue(Contract.DeviceConnectionStatusContractV01.OperationDefinition, out deviceConnectionOperationStatus);
+                        if (op_result)
+                        {
+                            if (deviceConnectionOperationStatus.RemoteMonitoringStatus == @Interface.Bootstrapping.DeviceConnections.RemoteMonitoringStatus.RemoteAccessLockUserReleasableRedirectMaster)
+                            {
+                                ShowLockDeviceMessage(callback);
+                            }
+                            else
+                            {
+                                bRet = true;
+                            }
+                        }
+                        else
+                        {
+                            return bRet;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(GetType().Name, MethodInfo.GetCurrentMethod().Name, DeviceScreenShell.ErrorOnFetchingDeviceConnectionStatus, ex, ErrorDisposition.Notify);
+            }
+            return bRet;
+        }
+
+        private void OnCompare(CompareNodeDetails nodes)
+        {
+            // Reference values are inserted with true only when the source node reads from
+            // EtherNetIp.
+            InsertReferenceValue(nodes.NodeDetailsFrom.NodeViewDataSource == ViewDataSource.EtherNetIp);
+        }
+        private void OnUnsuccessfulInitialization(INodeDetails selectNode)
+        {
+            try
+            {
+                DeviceScreenViewModel dsOnlineVm;
+
+                // A dedicated online screen is preferred; otherwise the shared
+                // DeviceScreenViewModel is used for the notice and the revert.
+                if (OnlineDeviceScreenViewModel is null)
+                {
+                    dsOnlineVm = DeviceScreenViewModel as DeviceScreenViewModel;
+                }
+                else
+                {
+                    dsOnlineVm = OnlineDeviceScreenViewModel as DeviceScreenViewModel;
+                }
+
+                PopUpMessage msg = new PopUpMessage
+                {
+                    Button = PopUpMessageButton.OK,
+                    MessageContent = DeviceScreenResource.DeviceInformationUnavailable,
+                    MessageTitle = DeviceScreenResource.DeviceScreen,
+                    Severity = PopoUpMessageSeverity.Warning
+                };
+
+                // Throwing here sends a missing screen into the catch block, which reports it as
+                // fatal.
+                if (dsOnlineVm is null)
+                    throw new ArgumentNullException(nameof(dsOnlineVm));
+
+                ((IDeviceNodeSelectionCallback)dsOnlineVm.NavigationControlViewModel).DisplayMessage(msg);
+
+                ((IDeviceSelectionNotificationCallback)dsOnlineVm).RevertToLastSelectedNodeForNodeSelection();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(GetType().Name, nameof(OnUnsuccessfulInitialization), DeviceScreenResource.ErrorOnHandlingView, ex, ErrorDisposition.Fatal);
+                // In order to not interfere with the re-initialization happening after this initialization fails the boolean must be set to false
+                IsInitializingView = false;
+            }
+        }
+
+        /// <summary>
+        /// Handles the switch view.
+        /// </summary>
+        /// <param name="rendererLayout">The renderer layout.</param>
+        /// <param name="deviceMenu">The device menu.</param>
+        private  void HandleSwitchView(IRendererLayout rendererLayout, DeviceMenu deviceMenu)
+        {
+            // Both the layout selection and the forwarded HandleSwitchView call run under this
+            // lock, so concurrent switches are handled one at a time.
+            lock (iy)
+            {
+                DeviceScreenViewModel viewModel;
+
+                // TemplateOffline picks the offline screen; EtherNetIp and every other value fall
+                // through to the online screen.
+                switch (ix)
+                {
+                    case ViewDataSource.TemplateOffline:
+                        // When no dedicated offline or online screen exists, the shared
+                        // DeviceScreenViewModel is used instead.
+                        if (OfflineDeviceScreenViewModel is null)
+                        {
+                            viewModel = (DeviceScreenViewModel)DeviceScreenViewModel;
+                        }
+                        else
+                        {
+                            viewModel = (DeviceScreenViewModel)OfflineDeviceScreenViewModel;
+                        }
+                        break;
+                    case ViewDataSource.EtherNetIp:
+                    default:
+                        if (OnlineDeviceScreenViewModel is null)
+                        {
+                            viewModel = (DeviceScreenViewModel)DeviceScreenViewModel;
+                        }
+                        else
+                        {
+                            viewModel = (DeviceScreenViewModel)OnlineDeviceScreenViewModel;
+                        }
+                        break;
+                }
+
+                // If the chosen view model is not a DeviceScreenViewModel, or none exists, the
+                // switch is silently dropped.
+                if (!(viewModel is null))
+                {
+                    viewModel.HandleSwitchView(rendererLayout, deviceMenu);
+                }
+            }
+        }
+
+        #region SetupDeviceScreenLayout
+        private async Task<bool> OnSetupDeviceScreenLayout(DeviceMenu deviceMenu)
+        {
+            // A null menu is rejected before it could be added as an action parameter.
+            if (deviceMenu is null)
+                throw new ArgumentNullException("deviceMenu");
+
+            // The menu must be attached to the action context before the action runs, because
+            // PerformApplicationActionAsync receives only the action name.
+            GetApplicationActionContext(AppUiActionConstants.SetupDeviceScreenLayoutAction).AddParameter(deviceMenu);
+            await PerformApplicationActionAsync(
+                                                    AppUiActionConstants.SetupDeviceScreenLayoutAction,
+                                                    ReturnToUi.NotRequired);
+            // Always returns true once the action completes; a failing action surfaces as an
+            // exception, not as false.
+            return true;
+        }
+        #endregion
+    }
+}

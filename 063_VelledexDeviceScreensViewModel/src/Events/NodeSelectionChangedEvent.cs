@@ -1,0 +1,12 @@
+using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.Utilities.Common.Events;
+
+namespace Velledex.DeviceScreens.ViewModel.Events
+{
+    /// <summary>
+    /// Event is raised when the selected node in navigation tree gets changed.
+    /// </summary>
+    public class NodeSelectionChangedEvent : CompositePresentationEvent<ISelectedNodeInformation>
+    {
+    }
+}

@@ -1,0 +1,74 @@
+using Autofac;
+using Autofac.Features.Indexed;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.DeviceModel;
+using Velledex.DeviceScreens.Bootstrapping;
+using Velledex.DeviceScreens.Common;
+using Velledex.DeviceScreens.Common.Data;
+using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Common.LanguageResource;
+using Velledex.DeviceScreens.Common.Messages;
+using Velledex.DeviceScreens.Common.Utility;
+using Velledex.DeviceScreens.Common.ViewModels;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceScreens.Interfaces.Bootstrapping;
+using Velledex.DeviceScreens.Interfaces.Data;
+using Velledex.DeviceScreens.ViewModel.Common;
+using Velledex.DeviceUI.BulkEdit.Interfaces;
+using Velledex.DeviceUI.Compare.Interfaces;
+using Velledex.Utilities.Common.Extensions;
+using Velledex.Utilities.Common.ListExtensions;
+using System;
+using System.IO;
+using System.Threading.Tasks;
+
+namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
+{
+    public partial class SaveCancelServices : DeviceScreenBaseViewModel, ISaveCancelServices
+    {
+        #region Methods
+
+        public async Task<Status> SaveData(ISaveCancelData saveCancelData)
+        {
+            // Only the Cancel operation is accepted here; any other value throws
+            // InvalidDataException before any screen state is touched.
+            if (saveCancelData.Operation != SaveCancelOperation.Cancel) throw new InvalidDataException("saveCancelData is not of expected type!");
+            this.SetIsBusy(false);
+            DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenCancelComplete);
+            DeviceScreenHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
+
+            var isValidate = this.Validate(saveCancelData);
+            // A neutral status (no payload, Server type, false) is the result returned when
+            // validation fails.
+            var status = new Status(null, StatusType.Server, false);
+            if (isValidate)
+            {
+                DeviceScreenHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
+                DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Saving);
+                // The busy indicator message is awaited before the save starts, so the Saving
+                // indicator is sent before the handler runs.
+                await this.Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.BusyIndicator, DeviceScreenResource.Saving);
+                // The handler runs on a thread-pool thread so the WPF dispatcher thread stays
+                // responsive during the save; its status replaces the neutral default.
+                var saveCancelResult = await Task.Run(async () => await this.saveCancelDataHandler(saveCancelData));
+                status = saveCancelResult;
+            }
+            else
+            {
+                // On failed validation the busy flag is set back to true and the screen status
+                // moves to save-complete.
+                this.SetIsBusy(true);
+                DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenSaveComplete);
+            }
+            return status;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,23 @@
+namespace Velledex.DeviceUI.BulkEdit.Implementation.Factories
+{
+    using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
+    using Velledex.DeviceUI.UidRenderer.Common.LayoutRules;
+    using Velledex.DeviceUI.UidRenderer.Interfaces;
+
+    /// <summary>
+    /// Represents the factory to create the non-eddl layout rule
+    /// </summary>
+    public class BulkEditNonEddlLayoutRuleFactory : ILayoutRuleFactory
+    {
+        /// <summary>
+        /// Instantiates a non-eddl layout rule
+        /// </summary>
+        /// <returns>ILayoutRule</returns>
+        public ILayoutRule CreateLayoutRule()
+        {
+            // This builds NonEddlLayoutRule itself rather than BulkEditNonEddlLayoutRule, so it
+            // uses the base class settings.
+            return new NonEddlLayoutRule();
+        }
+    }
+}

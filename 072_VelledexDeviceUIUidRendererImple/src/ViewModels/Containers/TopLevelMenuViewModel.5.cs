@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
+using System.ComponentModel;
+using System.Diagnostics;
+using Velledex.DeviceUI.UidRenderer.Common;
+using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
+using Velledex.CCS.Client.Interfaces.Results;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Status;
+
+namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
+{
+
+    public partial class TopLevelMenuViewModel : ItemViewModel, IUidRenderer, 
+                                   IDisposable,
+                                   IPublishing<PublishContentResult, SubscribeToModelGoneResult>, 
+                                   IDynamicItem, 
+                                   IActionStateNotification,
+                                   IItemViewModelDataInitialization,
+                                   ISubscribable,
+                                   IItemBehavior
+    {
+        /// <summary>
+        /// Throws ArgumentException when s is not an IItemViewModel, before anything is logged or
+        /// stored.
+        /// </summary>
+        public override void OnErrorNotify<T>(IEnumerable<ErrorState> errorStates, T s)
+        {
+            var sourceVM = s as IItemViewModel;
+            if (sourceVM == null)
+            {
+                throw new ArgumentException("s is not of type of IItemViewModel!");
+            }
+
+            var msg = new StringBuilder();
+            msg.Append("\"" + Label + "\" Top Level Container was notified with an error.");
+            // A null errorStates is only skipped here; past the rc check, errorStates.ToList()
+            // below throws on null.
+            if (errorStates != null)
+            {
+                msg.Append("\n" + "ErrorStates: " + "\n\n");
+                foreach (var eror in errorStates.ToList())
+                {
+                    msg.Append(string.Format("\n{0}", eror));
+                }
+            }
+
+            // The error is logged and dropped while rc is set, so rh, ri and UniqueError keep
+            // their earlier contents.
+            if (rc)
+            {
+                // If the top level container is still processing a publish while an error is received, then ignore the error!
+                var logEntry = new RendererLogEntry.TopLevelContainerLogEntry("[TopLevelMenuViewModel] is still processing a publish while an error was received. The error will be ignored." + string.Format("\nError: {0}", msg),
+                                                                              new List<string> { "OnErrorNotify" },
+                                                                              TraceEventType.Information) { ExtendedProperties = { { "SourceStatus", sourceVM.Status } } };
+                Logger.Log(logEntry);
+                return;
+            }
+
+            Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry(msg.ToString(), new List<string> { "OnErrorNotify" }, TraceEventType.Information) { ExtendedProperties = { { "SourceStatus", sourceVM.Status } } });
+
+            // Every caller reaches this block only under lock rj, so updating rh and rebuilding
+            // the combined list happen as one step per notification.
+            lock (rj)
+            {
+                // Create a copy of all the top level container associated errors
+                // NOT the child ErrorStates
+                var errors = errorStates.ToList();
+
+                // rh keeps one list per child view model that currently reports errors; an empty
+                // report removes the child, so a recovered child stops adding errors.
+                if (rh.ContainsKey(sourceVM))
+                {
+                    // Update the ViewModel reference if it is saved in the dictionary
+                    if (errors.Count > 0)
+                    {
+                        rh[sourceVM].Clear();
+                        rh[sourceVM].AddRange(errors);
+                    }
+                    else
+                    {
+                        rh.Remove(sourceVM);
+                    }
+                }
+                else if (errors.Count > 0)
+                {
+                    // Lazy-spawn error list.
+                    rh.Add(sourceVM, errors);
+                }
+
+                // Push to primary error list
+                List<ErrorState> badItems = new List<ErrorState>();
+                // The combined list can repeat a state reported by several children; duplicates
+                // are removed when ri is rebuilt.
+                foreach (var error in rh.Values)
+                {
+                    badItems.AddRange(error);
+                }
+
+                HandleRemovePublishedAsync(badItems);
+            }
+        }
+        /// <summary>
+        /// Returns StatusData from this status first, then from each inner status depth-first, so
+        /// the root data is always at index 0. Null StatusData entries are kept.
+        /// </summary>
+        protected List<object> ExtractStatusData(Status sourceStatus)
+        {
+            List<object> errors_Lists = new List<object>();
+            errors_Lists.Add(sourceStatus.StatusData);
+            if (sourceStatus.InnerStatuses != null
+               && sourceStatus.InnerStatuses.Any())
+            {
+                foreach (var nextInnerStatus in sourceStatus.InnerStatuses)
+                {
+                    errors_Lists.AddRange(ExtractStatusData(nextInnerStatus));
+                }
+            }
+            return errors_Lists;
+        }
+        /// <summary>
+        /// Adds this container's own ErrorState unless it is None, then stores the distinct states
+        /// in ri. For example, child lists {A, B} and {B} plus own state A give ri = {A, B}.
+        /// </summary>
+        private void HandleRemovePublishedAsync(List<ErrorState> m_TempErrors)
+        {
+            if (base.ErrorState != ErrorState.None)
+                m_TempErrors.Add(base.ErrorState);
+
+            ri.Clear();
+            ri = m_TempErrors.Distinct().ToList();
+
+            // Only SubscribeToItemReturnedNull and SubscribeToItemFailed produce a user-facing
+            // message; every other state stays in ri but adds nothing to UniqueError.
+            if (base.UniqueError != null)
+            {
+                base.UniqueError.Clear();
+                foreach (var nextState in ri)
+                {
+                    var str = string.Empty;
+                    if (nextState == ErrorState.SubscribeToItemReturnedNull)
+                    {
+                        str = base.GetErrorMessage(nextState);
+                    }
+                    else if (nextState == ErrorState.SubscribeToItemFailed)
+                    {
+                        str = base.GetErrorMessage(nextState);
+                    }
+
+                    if (str != string.Empty)
+                    {
+
+                        base.UniqueError.Add(str);
+
+                    }
+                }
+            }
+
+            // The renderer callback is called even when UniqueError ends up empty, so it is also
+            // told when errors have cleared.
+            if (RendererErrorNotificationCallback != null)
+                RendererErrorNotificationCallback.OnRendererError(this);
+        }
+
+        public void UpdateBehavior(IRendererBehavior rendererBehavior)
+        {
+            RendererBehavior = rendererBehavior;
+        }
+
+        private void ItemListSubscribingAsyncCompleted(RunWorkerCompletedEventArgs e)
+        {
+            Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry("[" + GetType().Name + "] Container : " + Label + " -- Subscribing Published ItemList Ended",
+                TraceEventType.Information));
+        }
+
+        private async Task<bool> CheckForUpdateAsync()
+        {
+            return await e();
+        }
+    }
+}

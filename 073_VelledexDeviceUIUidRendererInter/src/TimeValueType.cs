@@ -1,0 +1,12 @@
+namespace Velledex.DeviceUI.UidRenderer.Interfaces
+{
+    /// <summary>
+    /// Underlying type of a time value.
+    /// </summary>
+    public enum TimeValueType : int
+    {
+        Double,
+        UInt,
+        Time
+    }
+}

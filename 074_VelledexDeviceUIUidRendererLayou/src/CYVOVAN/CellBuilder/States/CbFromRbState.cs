@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status.Services;
+using Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine;
+using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
+
+namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
+{
+    /// <summary>
+    /// State reached after a run break; no cell is open, so each transition starts from an empty
+    /// cell rather than from CellItemList.
+    /// </summary>
+    public class CbFromRbState : CellAnalyzerFsmStateBase<ILayoutItem>
+    {
+        #region Dynamically Generated
+        #endregion
+
+        public CbFromRbState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.CbFromRbState.ToString(),logger, layoutRule) { }
+        
+        public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
+        {
+            // A candidate here closes the input: an empty cell is added and the machine moves to
+            // EndState.
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.CandidateReceived, 
+                new StateTransition<ILayoutItem>(
+                    FinalCellAdded, 
+                    ErrorSet, 
+                    states[CellAnalyzerStateEnum.EndState]));
+            // The first inline item after a run break starts a new cell list, which later items in
+            // ItemReceivedState extend.
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.InLineItemReceived, 
+                new StateTransition<ILayoutItem>(
+                    AddItemToCurrentCell, 
+                    ErrorSet, 
+                    states[CellAnalyzerStateEnum.ItemReceivedState]));
+            // With no open cell, an empty cell is added before the item itself so the item still
+            // follows a cell boundary.
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.NoMoreItems, 
+                new StateTransition<ILayoutItem>(
+                    EmptyCell, 
+                    ErrorSet, 
+                    states[CellAnalyzerStateEnum.InLineItemState]));
+            // A blank entry adds an empty cell and moves to ItemFromRbState.
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.NullReceived,
+                new StateTransition<ILayoutItem>(
+                    EmptyString,
+                    ErrorSet,
+                    states[CellAnalyzerStateEnum.ItemFromRbState]));
+        }
+
+        /// <summary>
+        /// Any exception during a transition reaches ErrorSet, which does nothing, so a failed
+        /// action leaves the result lists as they were at the failure.
+        /// </summary>
+        private void EmptyString(ILayoutItem arg1, IContext arg2)
+        {
+            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            // Each call builds a new empty list so no two cells share one list.
+            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            conversion.MasterResultList.Add(clone);
+        }
+
+        private void EmptyCell(ILayoutItem item, IContext arg2)
+        {
+            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            conversion.MasterResultList.Add(clone);
+            // Order matters: the empty cell must precede the item in MasterResultList.
+            conversion.MasterResultList.Add(item);
+        }
+
+        private static void AddItemToCurrentCell(ILayoutItem item, IContext arg2)
+        {
+            var context = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            // Replaces rather than appends, discarding whatever CellItemList held before the
+            // break.
+            context.CellItemList = new List<ILayoutItem> {item};
+        }
+
+        private void FinalCellAdded(ILayoutItem item, IContext context)
+        {
+           
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            conversion.MasterResultList.Add(clone);
+        }
+        private void ErrorSet(Exception arg1, IContext arg2)
+        {
+        }
+    }
+}

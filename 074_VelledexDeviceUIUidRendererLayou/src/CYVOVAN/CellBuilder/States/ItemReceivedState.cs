@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status.Services;
+using Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine;
+using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
+
+namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
+{
+    /// <summary>
+    /// State holding an open cell in CellItemList; inline items extend it until a candidate, a
+    /// blank entry or the end of input closes it.
+    /// </summary>
+    public class ItemReceivedState : CellAnalyzerFsmStateBase<ILayoutItem>
+    {
+        #region Dynamically Generated
+        #endregion
+        public ItemReceivedState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.ItemReceivedState.ToString(),logger, layoutRule)
+        {
+        }
+
+        public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
+        {
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.CandidateReceived,
+                new StateTransition<ILayoutItem>(
+                    FinalCellAdded,
+                    ErrorSet,
+                    states[CellAnalyzerStateEnum.CbFromItemState]));
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.InLineItemReceived,
+                new StateTransition<ILayoutItem>(
+                    AddItemToCurrentCell,
+                    ErrorSet,
+                    states[CellAnalyzerStateEnum.ItemReceivedState]));
+            // At end of input the open cell is closed and the pending item follows it.
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.NoMoreItems,
+                new StateTransition<ILayoutItem>(
+                    ItemReceived,
+                    ErrorSet,
+                    states[CellAnalyzerStateEnum.InLineItemState]));
+            StateTransitions.Add(
+                CellAnalyzerFsmEventsEnum.NullReceived,
+                new StateTransition<ILayoutItem>(
+                    EmptyString,
+                    ErrorSet,
+                    states[CellAnalyzerStateEnum.ItemFromRbState]));
+        }
+
+        private void EmptyString(ILayoutItem arg1, IContext arg2)
+        {
+            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            // The cell wraps CellItemList itself; AddItemToCurrentCell in CbFromRbState replaces
+            // that list with a new one, so this cell is not affected later.
+            var clone = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
+            conversion.MasterResultList.Add(clone);
+        }
+
+        private void ItemReceived(ILayoutItem item, IContext context)
+        {
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var clone = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
+            conversion.MasterResultList.Add(clone);
+            conversion.MasterResultList.Add(item);
+        }
+
+        private static void AddItemToCurrentCell(ILayoutItem item, IContext context)
+        {
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            // Appends to the same list the next closed cell will wrap.
+            conversion.CellItemList.Add(item);
+        }
+
+        /// <summary>
+        /// Closes the open cell; CellItemList must be non-empty here or Last() throws.
+        /// </summary>
+        private void FinalCellAdded(ILayoutItem item, IContext context)
+        {
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var finalCell = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
+            conversion.MasterResultList.Add(finalCell);
+            // A wide image that is not inline ends its row, so an extra empty cell follows it. For
+            // example an image spanning XSpanCount 2 yields the closed cell and then one empty
+            // cell; a span of 1 yields only the closed cell.
+            if (conversion.CellItemList.Last() is IImageViewModel image && !image.IsInLineImage)
+            {
+                if (image.XSpanCount > 1)
+                {
+                    var lastCell = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+                    conversion.MasterResultList.Add(lastCell);
+                }
+            }
+        }
+        private void ErrorSet(Exception arg1, IContext arg2)
+        {
+        }
+    }
+}

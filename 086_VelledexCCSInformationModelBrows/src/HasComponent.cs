@@ -1,0 +1,9 @@
+namespace Velledex.CCS.InformationModel.BrowseFiltering
+{
+    /// <summary>
+    /// Public reference kind; matched by filters built from PublicReferenceType too.
+    /// </summary>
+    public class HasComponent : PublicReferenceType
+    {
+    }
+}

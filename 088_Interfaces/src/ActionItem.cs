@@ -1,0 +1,15 @@
+using Velledex.VELRANEX.Common.Actions;
+
+/// <summary>
+/// Change request that names the kind of action to run.
+/// </summary>
+public class ActionItem:BaseRequest
+{
+	public ActionTypeEnum ActionType { get; private set; }
+
+	public ActionItem(string name, ActionTypeEnum actionType)
+		: base(name)
+	{
+		ActionType = actionType;
+	}
+}

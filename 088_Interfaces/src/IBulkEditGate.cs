@@ -1,0 +1,13 @@
+using System;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+
+/// <summary>
+/// Same shape as ITransferGate, but used for bulk editing.
+/// </summary>
+public interface IBulkEditGate
+{
+	bool TryStartBulkEdit(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
+
+	bool TryAttachSubscription(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
+}

@@ -1,0 +1,12 @@
+using System;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+
+/// <summary>
+/// Listeners receive the changed item collections as old and new values.
+/// </summary>
+public interface IChangeNotifier:INode
+{
+	void AddChangeListener(EventHandler<ValueChangedArgs<ItemCollections>> handler);
+
+	void RemoveChangeListener(EventHandler<ValueChangedArgs<ItemCollections>> handler);
+}

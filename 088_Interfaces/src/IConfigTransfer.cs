@@ -1,0 +1,13 @@
+using System;
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+
+/// <summary>
+/// Asynchronous configuration transfer following the Begin/End pattern.
+/// </summary>
+public interface IConfigTransfer
+{
+	IAsyncResult BeginTransferConfig(TransferConfigSpecifier specifier, AsyncCallback callback, object state);
+
+	TransferConfigResult EndTransferConfig(IAsyncResult asyncResult);
+}

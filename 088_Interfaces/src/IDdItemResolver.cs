@@ -1,0 +1,26 @@
+using System;
+using System.Xml.Linq;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+
+/// <summary>
+/// Resolves device-description items from names and XML.
+/// </summary>
+public interface IDdItemResolver
+{
+	/// <summary>
+	/// The item type, owner type and reference identifier passed here are the same three inputs
+	/// ValidateDdItem checks.
+	/// </summary>
+	void LoadElement(XElement element, Type itemType, Type ownerType, DdItemReferenceIdentifier referenceIdentifier);
+
+	Type ResolveType(string name);
+
+	DdItemReferenceIdentifier ResolveReferenceIdentifier(string name);
+
+	DdItemReference ResolveLookup(string name);
+
+	/// <summary>
+	/// Returns a status and also a message through the out parameter.
+	/// </summary>
+	Velledex.VELRANEX.Common.Status.Status ValidateDdItem(Type itemType, Type ownerType, DdItemReferenceIdentifier referenceIdentifier, out string message);
+}

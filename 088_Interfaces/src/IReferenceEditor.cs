@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+
+/// <summary>
+/// Edits the references and transfer parameters of one system, chosen by SystemIdentifier.
+/// </summary>
+public interface IReferenceEditor
+{
+	SystemId SystemIdentifier { get; set; }
+
+	/// <summary>
+	/// Uses a Try pattern: the result reports whether the parameter was added.
+	/// </summary>
+	bool TryAddParameter(Reference reference, bool isReadOnly, ParameterTypeAndSize typeAndSize, DefaultValue defaultValue, string name);
+
+	bool IsReadOnly();
+
+	bool CanRemoveReference(Reference reference);
+
+	bool IsReferenceValid(Reference reference);
+
+	List<Reference> GetReferences();
+
+	/// <summary>
+	/// Transfer parameter containers are keyed by string name.
+	/// </summary>
+	Dictionary<string, TransferParameterContainer> GetTransferParameters();
+
+	/// <summary>
+	/// Returns a flag for each reference, keyed by string.
+	/// </summary>
+	Dictionary<string, bool> GetReferenceStates(List<Reference> references);
+}

@@ -1,0 +1,6 @@
+using Velledex.VELRANEX.Common.Data;
+
+public interface ISystemIdentified
+{
+	SystemId SystemId { get; }
+}

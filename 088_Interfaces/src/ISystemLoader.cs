@@ -1,0 +1,12 @@
+using System;
+using Velledex.VELRANEX.Common.Data;
+
+/// <summary>
+/// A false result from TryStartLoad means the load was not started.
+/// </summary>
+public interface ISystemLoader
+{
+	bool TryStartLoad(SubscriptionSpecifier specifier, Action<SubscriptionSpecifier> callback);
+
+	bool IsSystemAvailable(SystemId systemId);
+}

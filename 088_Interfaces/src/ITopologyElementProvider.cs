@@ -1,0 +1,7 @@
+/// <summary>
+/// Exposes the topology element node behind a display item.
+/// </summary>
+public interface ITopologyElementProvider
+{
+	Velledex.VELRANEX.InformationModel.Fdi.Interfaces.ITopologyElementNode TopologyElementNode { get; }
+}

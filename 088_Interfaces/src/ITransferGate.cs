@@ -1,0 +1,16 @@
+using System;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+
+/// <summary>
+/// Both calls use a Try pattern. A false result means the request was not accepted.
+/// </summary>
+public interface ITransferGate
+{
+	/// <summary>
+	/// The setup is passed to the callback, so its Tag can link the completion back to the request.
+	/// </summary>
+	bool TryStartTransfer(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
+
+	bool TryBindSubscription(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
+}

@@ -1,0 +1,9 @@
+using Velledex.VELRANEX.Common.Contexts;
+
+/// <summary>
+/// Builds an XML node and its owner for a resource menu node.
+/// </summary>
+public interface IXmlNodeFactory
+{
+	XmlNodeWrapper CreateXmlNode(IResourceMenuNode node, CallContext context);
+}

@@ -1,0 +1,19 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
+
+/// <summary>
+/// Change request that ties a reference to the workspace it applies to.
+/// </summary>
+public class WorkspaceReferenceItem2:BaseRequest
+{
+	public Reference Reference { get; private set; }
+
+	public WorkspaceHandle Workspace { get; private set; }
+
+	public WorkspaceReferenceItem2(string name, Reference reference, WorkspaceHandle workspace)
+		: base(name)
+	{
+		Reference = reference;
+		Workspace = workspace;
+	}
+}

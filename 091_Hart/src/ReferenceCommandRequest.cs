@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Data.Command;
+using System;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+
+/// <summary>
+/// Command message for a reference-addressed request that exposes the reference identifiers of its
+/// command's request and reply items.
+/// </summary>
+public class ReferenceCommandRequest : CommandMessage
+{
+  private uint _address;
+
+  public uint Address
+  {
+    get
+    {
+      return this._address;
+    }
+    private set
+    {
+      this._address = value;
+    }
+  }
+
+  public ReferenceCommandRequest(
+    uint address,
+    Velledex.CCS.Common.Data.SendRequest.RequestOperation requestOperation,
+    ICommandTransaction command,
+    string transactionId,
+    uint tryCount)
+    : base(requestOperation, command, transactionId, tryCount)
+  {
+    this.Address = address;
+  }
+
+  public override IEnumerable<IdedValueItemReferenceIdentifier> RequestIdentifiers
+  {
+    get
+    {
+      // Items that are not ReferenceItem are skipped, and the result is a new list on each get, so
+      // an empty request gives an empty list.
+      return this.Command.RequestItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
+    }
+  }
+
+  public override IEnumerable<IdedValueItemReferenceIdentifier> ReplyIdentifiers
+  {
+    get
+    {
+      // Same filtering as RequestIdentifiers, applied to the reply items.
+      return this.Command.ReplyItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
+    }
+  }
+}

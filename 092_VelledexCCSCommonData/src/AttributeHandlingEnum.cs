@@ -1,0 +1,16 @@
+using System;
+
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Flags enum, so Read | Write (value 3) means both access directions and NotDefined (0) means
+    /// neither.
+    /// </summary>
+    [Flags]
+    public enum AttributeHandlingEnum
+    {
+        NotDefined = 0,
+        Read = 1 << 0,
+        Write = 1 << 1,
+    }
+}

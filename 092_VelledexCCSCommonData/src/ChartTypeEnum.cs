@@ -1,0 +1,15 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Values are implicit from zero, so reordering members changes any stored or compared numbers.
+    /// </summary>
+    public enum ChartTypeEnum
+    {
+        Gauge,
+        HorizontalBar,
+        Scope,
+        Strip,
+        Sweep,
+        VerticalBar,
+    }
+}

@@ -1,0 +1,19 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Explicit numbers keep stored profile values stable if members are reordered; zero means no
+    /// profile was given.
+    /// </summary>
+    public enum EddProfile
+    {
+        NoProfileSpecified = 0,
+        Hart = 1,
+        FoundationFieldbus = 2,
+        Profibus = 3,
+        Profinet = 4,
+        Isa100 = 5,
+        GenericProtocolExtension = 6,
+        CommServer = 7,
+        
+    }
+}

@@ -1,0 +1,13 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Implicit values start at zero, so default(EditModeState) is None.
+    /// </summary>
+    public enum EditModeState
+    {
+        None,
+        Editing,
+        Exiting,
+        Aborting
+    }
+}

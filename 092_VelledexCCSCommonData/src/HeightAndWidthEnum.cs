@@ -1,0 +1,17 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Sizes ascend with the implicit values, so a larger number always means a larger size.
+    /// </summary>
+    public enum HeightAndWidthEnum
+    {
+        XxxSmall,
+        XxSmall,
+        XSmall,
+        Small,
+        Medium,
+        Large,
+        XLarge,
+        XxLarge
+    }
+}

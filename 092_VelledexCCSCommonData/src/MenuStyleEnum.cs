@@ -1,0 +1,16 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// NotDefined is last, so default(MenuStyleEnum) is Window, not NotDefined.
+    /// </summary>
+    public enum MenuStyleEnum
+    {
+        Window,
+        Dialog,
+        Page,
+        Group,
+        Menu,
+        Table,
+        NotDefined
+    }
+}

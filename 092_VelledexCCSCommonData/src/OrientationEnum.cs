@@ -1,0 +1,11 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Horizontal is zero and therefore the default.
+    /// </summary>
+    public enum OrientationEnum
+    {
+        Horizontal,
+        Vertical
+    }
+}

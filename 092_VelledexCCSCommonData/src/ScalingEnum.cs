@@ -1,0 +1,11 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Linear is zero and therefore the default scaling.
+    /// </summary>
+    public enum ScalingEnum
+    {
+        Linear,
+        Logarithmic
+    }
+}

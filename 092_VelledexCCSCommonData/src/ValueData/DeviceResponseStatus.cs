@@ -1,0 +1,67 @@
+using System;
+
+namespace Velledex.CCS.Common.Data.ValueData
+{
+    /// <summary>
+    /// Response status that pairs a command response code with the command item it answers;
+    /// compared by value.
+    /// </summary>
+    public class DeviceResponseStatus : CommunicationResponse
+    {
+        public CommandResponseCode CommandResponseCode { get; private set; }
+        public uint CommandItemId { get; private set; }
+
+        public DeviceResponseStatus(CommandResponseCode commandResponseCode, uint commandItemID)
+        {
+            CommandResponseCode = commandResponseCode;
+            CommandItemId = commandItemID;
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (!(obj is DeviceResponseStatus))
+            {
+                return false;
+            }
+
+
+            var object2DeviceResponse = obj as DeviceResponseStatus;
+
+            if (ReferenceEquals(this, object2DeviceResponse))
+            {
+                return true;
+            }
+
+            // Same code reference (including both null) counts as equal here, before the item ids
+            // are compared.
+            if (ReferenceEquals(CommandResponseCode, object2DeviceResponse.CommandResponseCode))
+            {
+                return true;
+            }
+
+            if (CommandItemId != object2DeviceResponse.CommandItemId)
+            {
+                return false;
+            }
+
+            // A null code on only one side never matches a non-null code.
+            if (CommandResponseCode == null || object2DeviceResponse.CommandResponseCode == null)
+            {
+                return false;
+            }
+
+            return CommandResponseCode.Equals(object2DeviceResponse.CommandResponseCode);
+        }
+
+        public override int GetHashCode()
+        {
+            if (CommandResponseCode != null)
+            {
+                // Convert.ToInt32 throws OverflowException for item ids above int.MaxValue.
+                return CommandResponseCode.GetHashCode() ^ Convert.ToInt32(CommandItemId);
+            }
+
+            return 0;
+        }
+    }
+}

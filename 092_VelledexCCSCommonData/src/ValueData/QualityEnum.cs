@@ -1,0 +1,32 @@
+namespace Velledex.CCS.Common.Data.ValueData
+{
+    /// <summary>
+    /// Good is zero, so a value whose quality was never set reads as Good.
+    /// </summary>
+    public enum QualityEnum
+    {
+        Good,
+        DominantParameterValuePending,
+        DependentParameterValuePending,
+        RefreshPending,
+        DdDefaultValue,
+        HostDefaultValue,
+        FileDefaultValue,
+        UserModified,
+        /// <summary>
+        /// Values from DeviceWarning on describe device or state problems rather than pending or
+        /// default sources.
+        /// </summary>
+        DeviceWarning,
+        DeviceError,
+        DeviceCommunicationError,
+        StatusError,
+        ConfigChanged,
+        InvalidDataFromDevice,
+        ExternalDefaultValue,
+        ShuttingDown,
+        Invalidated,
+        FailedToExecuteVariableRefreshAction,
+        ValueOutOfRange
+    }
+}

@@ -1,0 +1,17 @@
+namespace Velledex.CCS.Common.Data.ValueData
+{
+    /// <summary>
+    /// Success is zero and Undefined is last, so default(ResponseCodeType) is Success.
+    /// </summary>
+    public enum ResponseCodeType
+    {
+        Success,
+        MiscWarning,
+        DataEntryWarning,
+        DataEntryError,
+        ModeError,
+        ProcessError,
+        MiscError,
+        Undefined
+    }
+}

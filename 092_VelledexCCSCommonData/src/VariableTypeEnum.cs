@@ -1,0 +1,36 @@
+using System;
+using System.Text;
+
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Undefined is last, so default(VariableTypeEnum) is Float rather than Undefined; check for
+    /// Undefined explicitly where a type may be missing.
+    /// </summary>
+    public enum VariableTypeEnum
+    {
+        Float,
+        Double,
+        Integer,
+        UnsignedInteger,
+        Index,
+        Octet,
+        BitString,
+        Enumerated,
+        BitEnumerated,
+        Bit,
+        PackedAscii,
+        Ascii,
+        Password,
+        Euc,
+        Visible,
+        Date,
+        DateTime,
+        Time,
+        Duration,
+        TimeValue,
+        ConstantInteger,
+        Boolean,
+        Undefined
+    }
+}

@@ -1,0 +1,13 @@
+namespace Velledex.CCS.Common.Data
+{
+    /// <summary>
+    /// Xy is zero and therefore the default waveform type.
+    /// </summary>
+    public enum WaveFormTypeEnum
+    {
+        Xy,
+        Yt,
+        Horizontal,
+        Vertical
+    }
+}

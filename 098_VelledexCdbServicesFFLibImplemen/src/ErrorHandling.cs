@@ -1,0 +1,12 @@
+namespace Velledex.CdbServices.FfLib.Implementation
+{
+    /// <summary>
+    /// Has no members beyond an empty constructor.
+    /// </summary>
+    class ErrorHandling
+    {
+        public ErrorHandling()
+        {
+        }
+    }
+}

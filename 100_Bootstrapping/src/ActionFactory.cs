@@ -1,0 +1,88 @@
+using Velledex.CCS.Client.Implementation;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Interfaces;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+
+/// <summary>
+/// Every action it creates is a BlockSpecifierBase that shares this factory's managers, builder and
+/// logger. Only the node id and the context differ between them.
+/// </summary>
+public class ActionFactory : IActionFactory
+{
+    private readonly IActivityManager _activityManager;
+    private readonly ISubscriptionActivityManager _subscriptionActivityManager;
+    private readonly ILogger _logger;
+
+    private readonly IActionBuilder _actionBuilder;
+
+    public ActionFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionBuilder actionBuilder, ILogger logger)
+    {
+        this._activityManager = activityManager;
+        this._subscriptionActivityManager = subscriptionActivityManager;
+        this._actionBuilder = actionBuilder;
+        this._logger = logger;
+    }
+
+    public IAction CreateActionFromNodeId(Velledex.CCS.InformationModel.Data.NodeId nodeId, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    {
+        return new BlockSpecifierBase(nodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+    }
+
+    /// <summary>
+    /// Only node.NodeId is used, so this gives the same result as CreateActionFromNodeId for that
+    /// id. A null node throws NullReferenceException.
+    /// </summary>
+    public IAction CreateActionFromNode(Node node, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    {
+        return new BlockSpecifierBase(node.NodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+    }
+}
+
+/// <summary>
+/// The parameter factory and callback factory are not constructor arguments, because they are built
+/// after this object. Callers must assign both properties before calling
+/// CreateActionRequestCallback.
+/// </summary>
+public class ActionRequestCallbackFactory : IActionBuilder
+{
+    private readonly FunctionalGroupContext _functionalGroupContext;
+    private readonly ILogger _logger;
+
+    private IParameterFactory _parameterFactory;
+    private ActionCallbackBase _actionCallbackFactory;
+
+    public ActionRequestCallbackFactory(FunctionalGroupContext functionalGroupContext, ILogger logger)
+    {
+        this._functionalGroupContext = functionalGroupContext;
+        this._logger = logger;
+    }
+
+    public IParameterFactory ParameterFactory
+    {
+        get
+        {
+            return _parameterFactory;
+        }
+        set { _parameterFactory = value; }
+    }
+
+    public ActionCallbackBase ActionCallbackFactory
+    {
+        get
+        {
+            return _actionCallbackFactory;
+        }
+        set { _actionCallbackFactory = value; }
+    }
+
+    /// <summary>
+    /// Reads the properties at call time, so later assignments affect callbacks created afterwards
+    /// but not earlier ones.
+    /// </summary>
+    public IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    {
+        return new InstanceSpecifier(modelContext, this._functionalGroupContext, this.ParameterFactory, this.ActionCallbackFactory, this._logger, modelContextSystemId);
+    }
+}

@@ -1,0 +1,12 @@
+using Velledex.CCS.Client.Implementation;
+
+/// <summary>
+/// Each call returns a new, independent layout information object.
+/// </summary>
+public class LayoutInformationFactory : IProtocolHandler
+{
+    public LayoutInformation CreateLayoutInformation()
+    {
+        return new UidLayoutInformation();
+    }
+}

@@ -1,0 +1,37 @@
+using Velledex.CCS.Client.Implementation;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Interfaces;
+
+/// <summary>
+/// Builds unit relations for nodes, sharing the managers, logger and location factory among every
+/// relation it creates.
+/// </summary>
+public class UnitRelationFactory : IUnitRelationFactory
+{
+    private readonly IActivityManager _activityManager;
+    private readonly ILogger _logger;
+    private readonly ISubscriptionActivityManager _subscriptionActivityManager;
+    /// <summary>
+    /// Passed to each relation so it can resolve location uids.
+    /// </summary>
+    private readonly RelationFactoryBase _locationUidFactory;
+
+    /// <summary>
+    /// Parameter order differs from field order; the logger comes last here.
+    /// </summary>
+    public UnitRelationFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, RelationFactoryBase locationUidFactory, ILogger logger )
+    {
+        _activityManager = activityManager;
+        _logger = logger;
+        _subscriptionActivityManager = subscriptionActivityManager;
+        _locationUidFactory = locationUidFactory;
+    }
+
+    public IUnitRelation CreateUnitRelation( Node node, IModelContext context, SystemId readerSystemId )
+    {
+        return new UnitRelation( node, _activityManager, _subscriptionActivityManager, _locationUidFactory, _logger, context, readerSystemId );
+    }
+}

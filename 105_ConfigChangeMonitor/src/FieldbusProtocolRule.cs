@@ -1,0 +1,161 @@
+using System.Collections.Generic;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
+using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common;
+using Velledex.CCS.Configuration.Common.ActionHandler;
+using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
+using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
+using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
+using Velledex.CCS.Configuration.Common.ReferenceBuilder;
+using Velledex.CCS.Configuration.Common.Sync.UnsolicitedUI;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
+
+
+/// <summary>
+/// Protocol rule for the fieldbus protocol built on the common rule; it wires the fieldbus
+/// resolvers, menus, icon and reference list builders.
+/// </summary>
+public class FieldbusProtocolRule : CommonProtocolRule
+{
+	public FieldbusProtocolRule()
+	{
+		SetProtocol(new FieldbusProtocol());
+	}
+
+	public override List<IAttributeResolver> GetAttributeResolvers(
+		IEddService eddService,
+		IAttributeValueErrorHandlerLocator attributeValueErrorHandlerLocator,
+		ILogger logger,
+		IWorkspaceDirector workspaceDirector,
+		ICallContextManager callContextManager,
+		IDefaultValueResolver defaultValueResolver,
+		ScalingValueResolver scalingValueResolver,
+		IAxisMinMaxResolver axisMinMaxResolver,
+		bool isFdiCompliant)
+	{
+		// The fieldbus resolvers are appended after the base list, so they come after every base
+		// resolver in the returned list.
+		List<IAttributeResolver> resolver = base.GetAttributeResolvers(eddService, attributeValueErrorHandlerLocator, logger, workspaceDirector, callContextManager, defaultValueResolver, scalingValueResolver, axisMinMaxResolver, isFdiCompliant);
+
+		// The label resolver renders array indexes one-based and takes labels from parameter
+		// descriptions when they exist.
+		ParameterLabelResolver labelResolver = new ParameterLabelResolver(eddService, attributeValueErrorHandlerLocator, logger);
+		CompoundKeyAttributeResolver valueArrayElementResolver = new CompoundKeyAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
+
+		// The isFdiCompliant flag is passed on so default handling follows the same compliance
+		// mode as the base resolvers.
+		DefaultHandlingResolver minMaxValueAccumulator =
+			new DefaultHandlingResolver(eddService, attributeValueErrorHandlerLocator, logger, isFdiCompliant);
+
+		// Unlike the legacy rule, this rule also adds a single attribute resolver for index
+		// numbers.
+		SingleAttributeResolver indexNumberResolver = new SingleAttributeResolver(eddService,
+			attributeValueErrorHandlerLocator, logger);
+
+		resolver.Add(labelResolver);
+		resolver.Add(valueArrayElementResolver);
+		resolver.Add(minMaxValueAccumulator);
+		resolver.Add(indexNumberResolver);
+
+		return resolver;
+	}
+
+	public override IActionHandler CreateActionHandler(
+		ICircularDependencyChecker circularDependencyChecker,
+		IEddService eddService,
+		Velledex.CCS.Common.Data.View.IView view,
+		IWorkspaceDirector workspaceDirector,
+		IDynamicVariableScheduler dynamicVariableScheduler,
+		IDefaultValueResolver defaultValueResolver,
+		IAttributeResolverLocator attributeResolverLocator,
+		ICallContextManager callContextManager,
+		IReferenceBuilderLocator referenceBuilderLocator,
+		ILogger logger,
+		INotificationService notificationService,
+		IActionConfigureCallback actionConfigureCallback,
+		object actionConfigureCallbackState,
+		IActionModifier actionModifier,
+		IConfigChangeCounterService configService)
+	{
+		// A new action handler is created on each call, with every collaborator passed through
+		// unchanged.
+		return new ActionHandler(
+			circularDependencyChecker,
+			eddService,
+			view,
+			workspaceDirector,
+			dynamicVariableScheduler,
+			defaultValueResolver,
+			attributeResolverLocator,
+			callContextManager,
+			referenceBuilderLocator,
+			logger,
+			notificationService,
+			actionConfigureCallback,
+			actionConfigureCallbackState,
+			actionModifier,
+			configService);
+	}
+
+	public override ITopLevelMenuBuilder GetTopLevelMenuBuilder(
+		IEddService eddService,
+		IPackageService packageService,
+		SystemId systemId,
+		ILogger logger)
+	{
+		return new FieldbusTopLevelMenuService(eddService, packageService, systemId, logger);
+	}
+
+	public override IDeviceIconBuilder GetDeviceIconBuilder(IEddService eddService,
+															IBlockHandleResolver blockHandleResolver)
+	{
+		return new DeviceIconBuilder(eddService, blockHandleResolver);
+	}
+
+	public override IReferenceListBuilder GetReferenceListBuilder(
+		IEddService eddService,
+		ITopLevelMenuBuilder topLevelMenuBuilder,
+		EddWrapperItemTypeResolver eddWrapperItemTypeResolver,
+		IWorkspaceDirector workspaceDirector,
+		IReferenceBuilderLocator referenceBuilderLocator,
+		ParameterTypeResolver parameterTypeResolver,
+		IBlockHandleResolver blockHandleResolver,
+		IDeviceIconBuilder deviceIconBuilder,
+		ILogger logger)
+	{
+		// Fieldbus uses the non-HART reference list builder, and the icon builder is passed in so
+		// list entries can carry the device icon.
+		return new NonHartReferenceListBuilder(eddService, topLevelMenuBuilder, eddWrapperItemTypeResolver,
+											   workspaceDirector, referenceBuilderLocator, parameterTypeResolver,
+											   blockHandleResolver, deviceIconBuilder, logger);
+	}
+
+	public override ICommitActions GetCommitActions(IWorkspaceDirector workspaceDirector,
+													IEddService eddService,
+													IActionHandler actionHandler,
+													ILogger logger,
+													IActionConfigureCallback
+														configurationSpecifierUnsolicitedUICallback,
+													object
+														configurationSpecifierUnsolicitedUICallbackState)
+	{
+		// The workspace, service, handler and callback arguments are not used; a new CommitActions
+		// is returned each time.
+		return new CommitActions();
+	}
+
+	/// <summary>
+	/// The EDD service is always asked for the Local protocol, not the fieldbus protocol set in the
+	/// constructor.
+	/// </summary>
+	public override CommProtocolEnum GetProtocolForEddService()
+	{
+		return CommProtocolEnum.Local;
+	}
+}

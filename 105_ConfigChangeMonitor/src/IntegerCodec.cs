@@ -1,0 +1,81 @@
+using System;
+using Velledex.CCS.Common.Status;
+
+public class IntegerCodec : BaseCodec, IIntegerCodec, IValueCodec
+{
+    private const int BitsPerByte = 8;
+
+    /// <summary>
+    /// Writes bitLength/8 bytes of value, least significant byte first, with each byte's bits
+    /// mirrored. Bits beyond the low 32 are not written, and a bitLength that is not a multiple of
+    /// 8 is rounded down.
+    /// </summary>
+    public void WriteInteger(object value, uint bitLength, ByteBuffer buffer)
+    {
+        uint byteCount = bitLength / BitsPerByte;
+        if(buffer.f() + byteCount > buffer.g().Length)
+        {
+            throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength));
+        }
+        uint number = Convert.ToUInt32(value);
+        for(int byteIndex = 0; byteIndex < byteCount; byteIndex++)
+        {
+            byte source = (byte)(number >> byteIndex * BitsPerByte);
+            byte reversed = 0;
+            for(int bit = 0; bit < BitsPerByte; bit++)
+            {
+                // Mirrors the bit order within the byte; e.g. 0x01 becomes 0x80 and 0x03 becomes
+                // 0xC0.
+                if((1 << bit & source) == 0)
+                {
+                    continue;
+                }
+                reversed |= (byte)(0x80 >> bit);
+            }
+            buffer.g()[buffer.f()] = reversed;
+            int position = buffer.f();
+            buffer.e(position + 1);
+        }
+    }
+
+    /// <summary>
+    /// Reads length bytes using the reverse of WriteInteger: bytes are taken from the last to the
+    /// first, each bit-mirrored, and shifted into a uint, so the first buffer byte ends up least
+    /// significant. bitLength is not used.
+    /// </summary>
+    public object ReadInteger(uint bitLength, ByteBuffer buffer, ushort length)
+    {
+        if(buffer.f() + length <= buffer.g().Length)
+        {
+            uint result = 0;
+            int start = buffer.f();
+            int remaining = length;
+
+            while(remaining > 0)
+            {
+                // The byte is indexed from the fixed start, so advancing the buffer position
+                // inside the loop does not change which byte is read.
+                byte source = buffer.g()[start + remaining - 1];
+                byte reversed = 0;
+                for(int bit = 0; bit < BitsPerByte; bit++)
+                {
+                    if((1 << bit & source) == 0)
+                    {
+                        continue;
+                    }
+                    reversed |= (byte)(0x80 >> bit);
+                }
+                result <<= 8;
+                result |= reversed;
+                int position = buffer.f();
+                buffer.e(position + 1);
+                remaining--;
+            }
+            return result;
+        }
+        else
+        {
+            throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength), string.Format("{0}", buffer.g()));
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Velledex.CCS.Configuration.Interfaces.Items.DDItem
+{
+    /// <summary>
+    /// A keyword item with no name or id. The type itself identifies the
+    /// RelationDependentParameters keyword.
+    /// </summary>
+    public class RelationDependentParameters : AttributeKeywordItem
+    {
+        /// <summary>
+        /// There are no parameters, so every instance carries the same information.
+        /// </summary>
+        public RelationDependentParameters() : base()
+        {
+        }
+    }
+}

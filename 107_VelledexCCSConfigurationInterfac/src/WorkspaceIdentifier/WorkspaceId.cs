@@ -1,0 +1,20 @@
+namespace Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier
+{
+    /// <summary>
+    /// Device is 0, so an unset WorkspaceId reads as Device.
+    /// </summary>
+    public enum  WorkspaceId
+    {
+        Device,
+
+        Edit,
+
+        Method,
+
+        Download,
+
+        Upload,
+        
+        Unused
+    }
+}

@@ -1,0 +1,329 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+
+/// <summary>
+/// This is the attribute provider for access control nodes
+/// </summary>
+public class AccessControlAttributeProvider : IAttributeProvider, IAttributeReader
+{
+    #region - fields -
+    private readonly IPublishHandlerFactory publishHandlerFactory;
+
+    private readonly List<SubscriptionEntry> publishingSubscriptions;
+
+    #endregion - fields -
+
+    /// <summary>
+    /// Subscriptions start empty and are added by BeginSubscribe, one entry per call.
+    /// </summary>
+    public AccessControlAttributeProvider(IPublishHandlerFactory publishHandlerFactory)
+    {
+        this.publishHandlerFactory = publishHandlerFactory;
+        this.publishingSubscriptions = new List<SubscriptionEntry>();
+    }
+    #region - IAttributeProvider Implementation -
+
+    /// <summary>
+    /// Gets the attributes that are readable on the onject handled by this provider
+    /// For this provider the following attributes are handled
+    /// <list type="table">
+    /// <listheader>
+    /// <term><b>Attribute</b></term>
+    /// <description><b>Description</b></description>
+    /// </listheader>
+    /// <item>
+    /// <term>SystemId</term>
+    /// <description>Property to determine the ID of the current target</description>
+    /// </item>
+    /// <item>
+    /// <term>EditModeState</term>
+    /// <description>Property to determine If the variable is being edited</description>
+    /// </item>
+    /// </list>
+    /// </summary>
+    /// <returns>read/write result</returns>
+    public IEnumerable<string> GetReadableAttributes()
+    {
+        // Reads accept exactly these two names; anything else makes BeginReadAttributes throw.
+        var result = new List<string>();
+        result.Add("SystemId");
+        result.Add("EditModeState");
+        return result;
+    }
+
+    /// <summary>
+    /// Begins an asynchronous operation to read one or more of the published attributes of an INode.
+    /// </summary>
+    /// <param name="internalReadSpecifier">Contains the attributes to be read.</param>
+    /// <param name="callback">Callback to call upon completion of the asynchronous operation.</param>
+    /// <param name="state">Contextual state used by the application.</param>
+    /// <returns>An IAsyncResult which can be used to check the status of the operation at a later time.</returns>
+    public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
+    {
+        // The node must implement IAccessControlNode, and for EditModeState must also be a
+        // ConfigurationNode2, or the casts throw InvalidCastException.
+        var accessControlNode = (IAccessControlNode)internalReadSpecifier.Node;
+        var results = new List<AttributeReadResult>();
+
+        foreach (var attribute in internalReadSpecifier.AttributeIdentifiers)
+        {
+            // A null or empty name aborts the whole read with an exception instead of returning a
+            // per-attribute error status.
+            if (string.IsNullOrEmpty(attribute))
+            {
+                throw new ArgumentException(string.Format("Attribute can not be null or empty"));
+            }
+            var currentResult = new AttributeReadResult();
+            object value;
+            switch (attribute)
+            {
+                case "SystemId":
+                    currentResult.AttributeName = attribute;
+                    currentResult.Status = new Status();
+                    currentResult.AttributeValue = accessControlNode.GetSystemId();
+                    results.Add(currentResult);
+                    // continue moves to the next attribute; results keep the order the attributes
+                    // were requested in.
+                    continue;
+
+                case "EditModeState":
+                    value = ((ConfigurationNode2)accessControlNode).GetEditModeState();
+                    currentResult.AttributeName = attribute;
+                    currentResult.Status = new Status();
+                    currentResult.AttributeValue = value;
+                    results.Add(currentResult);
+                    continue;
+
+                default:
+                    // An unknown name throws, so results already gathered for earlier attributes
+                    // are discarded.
+                    throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attribute, internalReadSpecifier.Node.GetId()));
+            }
+        }
+        // The read is synchronous: the result is completed before returning, with
+        // completedSynchronously set to true.
+        var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
+        asyncResult.SetAsCompleted(results, null, true);
+        return asyncResult;
+    }
+
+    /// <summary>
+    /// Ends an asynchronous write operation.
+    /// </summary>
+    /// <param name="asyncResult">The IAsyncResult returned from BeginReadAttributes for this asynchronous operation.</param>
+    /// <returns>A Status.</returns>
+    public IEnumerable<AttributeReadResult> EndReadAttributes(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
+    }
+
+    #endregion - IAttributeProvider Implementation -
+
+    #region - IAttributeReader Implementation -
+
+    /// <summary>
+    /// Gets the attributes of the enclosing type, that can be subscribed to
+    /// </summary>
+    /// <returns>The Names of the attributes that can be monitored</returns>
+    public IEnumerable<string> GetReadableAttributeNames()
+    {
+        // Lists both names, but CheckInternalData lets only EditModeState be subscribed, so
+        // subscribing to SystemId throws.
+        var result = new List<string>();
+        result.Add("SystemId");
+        result.Add("EditModeState");
+
+        return result;
+    }
+
+    /// <summary>
+    /// Asynchronous implementation of Subscribe
+    /// </summary>
+    /// <param name="node">This is used to find the identifier of the INode</param>
+    /// <param name="context">subscription request</param>
+    /// <param name="callback">callback to consume states</param>
+    /// <param name="state">async state</param>
+    /// <returns>IAsyncResult</returns>
+    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest context, AsyncCallback callback, object state)
+    {
+        // Validation runs before the event handler is attached, so a rejected attribute leaves the
+        // node unchanged.
+        CheckInternalData(context.AttributeIdentifier, node);
+
+        ((ConfigurationNode2)node).PropertyChanged += this.AccessControlNodePropertyChanged;
+
+        // The entry keeps the publisher, node id and publish state so the change handler can
+        // publish without the original request.
+        var publishingSubscription = new SubscriptionId(context.OutBoundSubscriptionId);
+
+        SubscriptionEntry newHandler = new SubscriptionEntry
+        {
+            Subscription = publishingSubscription,
+            Tag = context.Publisher,
+            Node = node.Id,
+            Value = context.PublishState,
+        };
+
+        // Entries are never de-duplicated; two subscriptions for the same node make the change
+        // handler's Single call throw.
+        this.publishingSubscriptions.Add(newHandler);
+
+        IResultItem subscriptionResult = new SubscriptionIdList { Subscriptions = new List<SubscriptionId> { publishingSubscription } };
+
+        // create the publish handler according to the requested transport
+        IPublishHandler handler = this.publishHandlerFactory.CreateHandler(typeof(PublishHandler), context.Transport);
+
+        var multipleMonitoringResults = new SubscribeResult2
+        {
+            Status = new Status(),
+            Request = new WriteRequest
+            {
+                SubscribeResult = subscriptionResult,
+                Handler = handler,
+            },
+        };
+
+        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        asyncResult.SetAsCompleted(multipleMonitoringResults, null, true);
+        return asyncResult;
+    }
+
+    /// <summary>
+    /// ends asynchronous subscribe call.
+    /// <param name="asyncResult"></param>
+    /// </summary>
+    /// <returns>SubscribeResult2</returns>
+    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+    }
+
+    /// <summary>
+    /// async end Unsubscribe call
+    /// </summary>
+    /// <param name="node">if of the subscribed node</param>
+    /// <param name="attributeIdentifier">monitored attribute</param>
+    /// <param name="subscription">subscription to remove</param>
+    /// <param name="context">CallContext</param>
+    /// <param name="callback">callback to be called after operation is completed</param>
+    /// <param name="state">state object</param>
+    /// <returns>IAsyncResult</returns>
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeIdentifier, WriteRequest subscription, CallContext context, AsyncCallback callback, object state)
+    {
+        // Read before validation, so a null subscription or result fails here even for an invalid
+        // attribute.
+        var subscriptions = subscription.SubscribeResult.SubscriptionId.ToList();
+
+        CheckInternalData(attributeIdentifier, node);
+
+        // each InVariable can only manage one outbound subscription
+        if (subscriptions.Count() != 1)
+        {
+            throw new ArgumentException(
+                string.Format(
+                    "Unsubscribe with count of subscriptions {0} is invalid. It should always be one",
+                    subscriptions.Count()),
+                "outBoundSubscription");
+        }
+
+        // look up
+        var found = this.publishingSubscriptions.Any(
+                info => info.Subscription == subscriptions.First());
+        var accessControlNode = (IAccessControlNode)node;
+        if (found)
+        {
+            // A match clears every subscription entry, not only the matched one, and detaches the
+            // handler only from this node.
+            this.publishingSubscriptions.Clear();
+            ((ConfigurationNode2)accessControlNode).PropertyChanged -= this.AccessControlNodePropertyChanged;
+
+            var status = new Status();
+            var asyncResult = new AsyncResult<WriteResult>(callback, state);
+            asyncResult.SetAsCompleted(new WriteResult { Status = status }, null, true);
+            return asyncResult;
+        }
+
+        // An unknown id is not an exception: it completes normally with a not-found status in the
+        // WriteResult.
+        var notFoundStatus = new Status(StatusCodes.InformationModelStatus.FdiMonitorMultipleProviderSubscriptionNotFound, default(StatusType), false);
+
+        var notFoundAsyncResult = new AsyncResult<WriteResult>(callback, state);
+        notFoundAsyncResult.SetAsCompleted(new WriteResult { Status = notFoundStatus }, null, true);
+
+        return notFoundAsyncResult;
+    }
+
+    /// <summary>
+    /// Result of the asynchronous operation
+    /// </summary>
+    /// <param name="asyncResult">The Status</param>
+    /// <returns>WriteResult</returns>
+    public WriteResult EndUnsubscribe(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+    }
+
+    #endregion - IAttributeReader Implementation -
+
+    #region - Helpers -
+    /// <summary>
+    /// Method for validation of Monitor values
+    /// </summary>
+    /// <param name="monitorAttribute">monitoring attribute</param>
+    /// <param name="node">current node</param>
+    private static void CheckInternalData(string monitorAttribute, INode node)
+    {
+        // Only EditModeState may be monitored; the default branch distinguishes an unknown name
+        // from a null or empty one for the message.
+        switch (monitorAttribute)
+        {
+            case "EditModeState":
+                break;
+            default:
+                if (!string.IsNullOrEmpty(monitorAttribute))
+                {
+                    throw new ArgumentException(string.Format("Attribute {0} does not exists for the AccessControlAttributeProvider for node {1}", monitorAttribute, node.GetId()));
+                }
+
+                throw new ArgumentException(string.Format("Attribute can not be null or empty"));
+        }
+    }
+
+    /// <summary>
+    /// Method to check and publish property changes
+    /// </summary>
+    /// <param name="sender">sender of the event</param>
+    /// <param name="input">change arguments</param>
+    private void AccessControlNodePropertyChanged(object sender, ChangeEventArgs<ConfigurationNode2> input)
+    {
+        // The sender must be an INode, since its Id is used to find the matching subscription.
+        var senderNode = (INode)sender;
+
+        // Single throws when there is no entry for this node or more than one, so the null check
+        // below never sees null.
+        var current = this.publishingSubscriptions.Single(s => s.Node == senderNode.Id);
+
+        if (current != null)
+        {
+            ((IConfigurationPublishing)current.Tag).Publish(new PublishResult
+            {
+                PublishState = current.Value,
+                Status = new Status(null, StatusType.Publishing, true),
+                SubscriptionId = current.Subscription,
+            });
+        }
+
+    }
+    #endregion - Helpers -
+}

@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.BrowseFiltering;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Nodes;
+using Velledex.CCS.InformationModel.Fdi.References;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+/// <summary>
+/// Finds and lists a node's user actions by the node's SystemId through the uid context.
+/// </summary>
+public class ActionReferenceProvider : IReferenceProvider
+{
+    private readonly IUidContext _packageCollectionService;
+
+    public ActionReferenceProvider(IUidContext packageCollectionService)
+    {
+        _packageCollectionService = packageCollectionService;
+    }
+    
+    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
+    {
+        // This status is returned unchanged when no action matches or the match is not an
+        // AccessKeyItem, so the caller sees both cases alike.
+        Status status = new Status(StatusCodes.InformationModelStatus.Unknown, StatusType.Good, false);
+        // The cast comes before the lookup, so a source node that is not an
+        // IConfigurationReferenceNode throws even when no action would match.
+        var topologyElementNode = (IConfigurationReferenceNode) sourceNode;
+        validRefInfo = null;
+
+        if (_packageCollectionService.GetActionReference(sourceNode.GetSystemId(), targetBrowseName, out var reference))
+        {
+            var action = reference as AccessKeyItem;
+            if (action != null)
+            {
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(
+                    action.GetActionId(),
+                    topologyElementNode.GetFdiCommNodeTypeName(),
+                    topologyElementNode.GetDeviceType(),
+                    action.GetName(),
+                    new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
+                    topologyElementNode.GetDdDeviceIdentity(),
+                    action.GetPackageId());
+                status = new Status(null, StatusType.Good, true);
+            }
+        }
+
+        return status;
+    }
+
+    public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
+    {
+        var topologyElementNode = (IConfigurationReferenceNode)sourceNode;
+        var refInfos = new List<ReferenceInfo>();
+        foreach (var action in _packageCollectionService.GetActionReferences(sourceNode.GetSystemId()))
+        {
+            // Items that are not AccessKeyItem are skipped without notice, as in the single
+            // lookup.
+            if (action is AccessKeyItem actionReference)
+            {
+                var refInfo = ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(
+                    actionReference.GetActionId(),
+                    topologyElementNode.GetFdiCommNodeTypeName(),
+                    topologyElementNode.GetDeviceType(),
+                    actionReference.GetName(),
+                    new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
+                    topologyElementNode.GetDdDeviceIdentity(),
+                    actionReference.GetPackageId());
+                if (filter.Validate(refInfo))
+                    refInfos.Add(refInfo);
+            }
+        }
+
+        return refInfos;
+    }
+}

@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.VELRANEX.Common.Async;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.VELRANEX.InformationModel.Fdi;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using ConfigurationReference = Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference;
+
+public class AttributeProviderHandler
+{
+	public static readonly List<string> ReadPath = new List<string>
+	{
+		"Configuration",
+		"AttributeProvider",
+		"Read",
+		"General",
+		"Information Model"
+	};
+
+	public static readonly List<string> SubscribePath = new List<string>
+	{
+		"Configuration",
+		"AttributeProvider",
+		"Subscribe",
+		"General",
+		"Information Model"
+	};
+
+	public static void CheckAttributeExists(string attribute, INode node, IEnumerable<string> availableAttributes)
+	{
+		// Null and empty names are rejected before the lookup, so they never reach Contains.
+		if (string.IsNullOrEmpty(attribute))
+		{
+			throw new ArgumentException("Attribute can not be null or empty");
+		}
+		if (!availableAttributes.Contains(attribute))
+		{
+			throw new ArgumentException($"Attribute {attribute} doesn't exist for the IMS attribute provider for node {node.v()}");
+		}
+	}
+
+	public static void VisitAttributeNames(IEnumerable<string> attributes, INode node, IEnumerable<string> availableAttributes)
+	{
+		// Both sequences are materialized once so a lazy source is not re-enumerated for every
+		// attribute checked.
+		IList<string> attributeList = attributes as IList<string> ?? attributes.ToList();
+		IList<string> availableList = availableAttributes as IList<string> ?? availableAttributes.ToList();
+		foreach (string attribute in attributeList)
+		{
+			// Throws on the first empty or unknown name; names after it are not checked.
+			CheckAttributeExists(attribute, node, availableList);
+		}
+	}
+
+	public static Reference ResolveAttributeReference(IConfigurationNode node, IUidContext uidContext, ConfigurationReference reference, CallContext context)
+	{
+		// The identifier is cast without a check; a reference whose identifier is not an attribute
+		// access identifier throws InvalidCastException here.
+		string text = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
+		MemberReferenceItem actionHandler = new MemberReferenceItem(text, reference, node.ai());
+		// The member reference is registered with the uid context before the reference is looked
+		// up by the same key string.
+		uidContext.ew(node, actionHandler);
+		return node.GetReference(text, context);
+	}
+
+	public static AsyncResult<SubscribeResult2> BeginReadAttribute(SubscribeRequest request, AttributeReadInfo readInfo, WorkspaceHandle workspace, IConfigurationManager configurationManager, IPublishHandlerFactory publishHandlerFactory, AsyncCallback callback, object state)
+	{
+		SubscribeResult2 result;
+		SubscriptionRegistry registry = new SubscriptionRegistry();
+		Status attributeStatus = SubscribeAttributes(workspace, configurationManager, request, readInfo.h(), ref registry);
+		if (!attributeStatus.IsSuccessful)
+		{
+			// A failure rolls back every subscription recorded so far before reporting; items kept
+			// only as read-only keys hold no subscription id and need no undo.
+			result = CreateReadResult(CombineFailure(attributeStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+		}
+		else
+		{
+			Status collectionStatus = SubscribeCollections(workspace, configurationManager, request, readInfo.g(), ref registry);
+			if (!collectionStatus.IsSuccessful)
+			{
+				result = CreateReadResult(CombineFailure(collectionStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+			}
+			else
+			{
+				// The moniker and value steps run only after attribute and collection
+				// subscriptions succeeded; on failure here the registry already holds their ids,
+				// so UnsubscribeAll rolls back every stage done so far, not just this one.
+				Status thirdStatus = Subscribe(workspace, configurationManager, request, readInfo.f(), ref registry);
+				if (!thirdStatus.IsSuccessful)
+				{
+					result = CreateReadResult(CombineFailure(thirdStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+				}
+				else
+				{
+					Status fourthStatus = Subscribe(workspace, configurationManager, request, readInfo.e(), ref registry);
+					if (!fourthStatus.IsSuccessful)
+					{
+						result = CreateReadResult(CombineFailure(fourthStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+					}
+					else
+					{
+						result = CreatePublishResult(publishHandlerFactory, registry, request.k());
+					}
+				}
+			}
+		}
+		// All work is done synchronously above, so the async result is completed at once with
+		// completedSynchronously set to true before the caller sees it.
+		AsyncResult<SubscribeResult2> asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+		asyncResult.SetAsCompleted(result, null, true);
+		return asyncResult;
+	}
+
+	public static SubscribeResult2 CreateReadResult(Status status)
+	{
+		SubscribeResult2 result = new SubscribeResult2();
+		result.c(status);
+		// A failed read carries no write request, so callers must check the status before using
+		// it.
+		result.c((WriteRequest)null);
+		return result;
+	}
+
+	public static Status UnsubscribeAll(IConfigurationManager configurationManager, IEnumerable<SubscriptionId> subscriptionIds, CallContext context)
+	{
+		List<Status> failures = new List<Status>();
+		// Every id is tried even after a failure, so one stuck subscription does not leave the
+		// rest active; all failures are gathered into one status.
+		foreach (SubscriptionId subscriptionId in subscriptionIds)
+		{
+			UnsubscribeResult unsubscribeResult = ConfigurationSynchronousWrapper.Unsubscribe(new UnsubscribeSpecifier(subscriptionId, context), configurationManager);
+			if (!unsubscribeResult.Status.IsSuccessful)
+			{
+				failures.Add(unsubscribeResult.Status);
+			}
+		}
+		if (failures.Any())
+		{
+			return new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureItemStatus, StatusType.Global, failures, false);
+		}
+		// With no ids, or no failures, this reports success.
+		return new Status(null, StatusType.Global, true);
+	}
+
+	private static Status SubscribeAttributes(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, IEnumerable<AttributeFailure> attributes, ref SubscriptionRegistry registry)
+	{
+		Status result = new Status(null, StatusType.Global, true);
+		foreach (AttributeFailure current in attributes)
+		{
+			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeAttribute(new SubscribeAttributeSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k()), configurationManager);
+			if (subscribeResult.Status.IsSuccessful)
+			{
+				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
+			}
+			else if (subscribeResult.Status.StatusData is StatusCodes.CommonStatus && (StatusCodes.CommonStatus)subscribeResult.Status.StatusData == StatusCodes.CommonStatus.AttributeIsReadOnly)
+			{
+				registry.ItemKeys.Add(current);
+			}
+			else
+			{
+				// The first hard failure stops the loop, leaving earlier successes in the registry
+				// for the caller to unsubscribe; later items are never attempted.
+				result = new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, subscribeResult.Status, false);
+				return result;
+			}
+		}
+		return result;
+	}
+
+	private static Status SubscribeCollections(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, IEnumerable<AttributeRequest> collections, ref SubscriptionRegistry registry)
+	{
+		Status result = new Status(null, StatusType.Global, true);
+		foreach (AttributeRequest current in collections)
+		{
+			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeCollectionChange(new SubscribeCollectionChangeSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k()), configurationManager);
+			if (subscribeResult.Status.IsSuccessful)
+			{
+				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
+			}
+			else if (subscribeResult.Status.StatusData is StatusCodes.CommonStatus && (StatusCodes.CommonStatus)subscribeResult.Status.StatusData == StatusCodes.CommonStatus.AttributeIsReadOnly)
+			{
+				registry.ItemKeys.Add(current);
+			}
+			else
+			{
+				result = new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, subscribeResult.Status, false);
+				return result;
+			}
+		}
+		return result;
+	}
+
+	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, List<IMonikerSubscription> monikers, ref SubscriptionRegistry registry)
+	{
+		Status result = new Status(null, StatusType.Global, true);
+		foreach (IMonikerSubscription current in monikers)
+		{
+			SubscribeTranslateMonikerSpecifier specifier = new SubscribeTranslateMonikerSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k());
+			// The begin call gets an empty callback and the end call blocks until the result is
+			// ready, so this step runs synchronously like the wrapper calls above.
+			SubscribeResult subscribeResult = configurationManager.EndSubscribeModifiedVarList(configurationManager.BeginSubscribeTranslateMoniker(specifier, delegate
+			{
+			}, null));
+			if (subscribeResult.Status.IsSuccessful)
+			{
+				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
+			}
+			else if (subscribeResult.Status.StatusData is StatusCodes.CommonStatus && (StatusCodes.CommonStatus)subscribeResult.Status.StatusData == StatusCodes.CommonStatus.AttributeIsReadOnly)
+			{
+				registry.ItemKeys.Add(current);
+			}
+			else
+			{
+				result = new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, subscribeResult.Status, false);
+				return result;
+			}
+		}
+		return result;
+	}
+
+	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, List<IValueSubscription> values, ref SubscriptionRegistry registry)
+	{
+		Status result = new Status(null, StatusType.Global, true);
+		foreach (IValueSubscription current in values)
+		{
+			SubscribeValueSpecifier specifier = new SubscribeValueSpecifier(request.n(), current.b(), workspace, request.l(), request.j(), request.i(), request.k());
+			// Same synchronous begin/end pairing as for monikers.
+			SubscribeResult subscribeResult = configurationManager.EndSubscribeValue(configurationManager.BeginSubscribeValue(specifier, delegate
+			{
+			}, null));
+			if (subscribeResult.Status.IsSuccessful)
+			{
+				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
+			}
+			else if (subscribeResult.Status.StatusData is StatusCodes.CommonStatus && (StatusCodes.CommonStatus)subscribeResult.Status.StatusData == StatusCodes.CommonStatus.AttributeIsReadOnly)
+			{
+				registry.ItemKeys.Add(current);
+			}
+			else
+			{
+				result = new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, subscribeResult.Status, false);
+				return result;
+			}
+		}
+		return result;
+	}
+
+	private static SubscribeResult2 CreatePublishResult(IPublishHandlerFactory publishHandlerFactory, SubscriptionRegistry registry, CallContext context)
+	{
+		IPublishHandler item = publishHandlerFactory.ki(typeof(PublishActivity), context);
+		SubscribeResult2 result = new SubscribeResult2();
+		result.c(new Status(null, StatusType.Global, true));
+		WriteRequest writeRequest = new WriteRequest();
+		// The publish result carries the registry of both live subscriptions and read-only keys,
+		// together with the publish handler.
+		writeRequest.d(registry);
+		writeRequest.d(item);
+		result.c(writeRequest);
+		return result;
+	}
+
+	private static Status CombineFailure(Status subscribeStatus, Status unsubscribeStatus)
+	{
+		// When the rollback also failed, both statuses are reported, the unsubscribe failure
+		// listed first; otherwise only the subscribe failure is wrapped.
+		if (!unsubscribeStatus.IsSuccessful)
+		{
+			return new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, new List<Status>
+			{
+				unsubscribeStatus,
+				subscribeStatus
+			}, false);
+		}
+		return new Status(StatusCodes.InformationModelStatus.AttributeOrCollectionSubscriptionFailureCommonStatus, StatusType.Global, subscribeStatus, false);
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Pairs a handler with the subscribed node it should be invoked with.
+/// </summary>
+public class CallbackHolder
+{
+    public Action<ISubscribedNode> Handler;
+
+    public ISubscribedNode Payload;
+}

@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using BrowseFiltering = Velledex.VELRANEX.InformationModel.BrowseFiltering;
+using Data = Velledex.VELRANEX.InformationModel.Data;
+using Nodes = Velledex.VELRANEX.InformationModel.Fdi.Nodes;
+
+/// <summary>
+/// Supplies one bookmark child per stored WorkspaceConfigurationItem under the source node, looked
+/// up by node id in the root context.
+/// </summary>
+public class ConfigurationReferenceProvider : IReferenceProvider
+{
+    private readonly IUidContext _root;
+
+    public ConfigurationReferenceProvider(IUidContext aRoot)
+    {
+        _root = aRoot;
+    }
+
+    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out Data.ReferenceInfo validRefInfo)
+    {
+        // Starts as a failure with a default status code, so a missing bookmark or one of another
+        // type returns false with a null out value rather than UnknownNode.
+        Status status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
+
+        validRefInfo = null;
+
+        if (_root.TryGetBookmark(sourceNode.NodeId, targetBrowseName, out BookmarkEntry aBookmark))
+        {
+            // Bookmarks of other kinds are ignored here, so a name can exist in the store and
+            // still not resolve through this provider.
+            var item = aBookmark as WorkspaceConfigurationItem;
+
+            if (item != null)
+            {
+                validRefInfo = GetReferenceInfo(sourceNode, item);
+                status = new Status(null, default(StatusType), true);
+            }
+        }
+
+        return status;
+    }
+
+    public IEnumerable<Data.ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, Data.IFilter filter)
+    {
+        List<Data.ReferenceInfo> targetRefInfo = new List<Data.ReferenceInfo>();
+
+        // Entry order follows the store; non-configuration bookmarks are skipped and filtered-out
+        // items are dropped.
+        foreach (BookmarkEntry entry in _root.GetAllBookmarks(sourceNode.NodeId))
+        {
+            var item = entry as WorkspaceConfigurationItem;
+
+            if (item == null)
+            {
+                continue;
+            }
+
+            Data.ReferenceInfo refInfo = GetReferenceInfo(sourceNode, item);
+
+            if (filter.Validate(refInfo))
+            {
+                targetRefInfo.Add(refInfo);
+            }
+        }
+
+        return targetRefInfo;
+    }
+
+    private Data.ReferenceInfo GetReferenceInfo(INode sourceNode, WorkspaceConfigurationItem item)
+    {
+        // The cast throws unless the source node is a ConfigurationAwareNode.
+        var configurationNode = (ConfigurationAwareNode)sourceNode;
+
+        // BookmarkNode loads from these five keys; the manager and access control node come from
+        // the parent, the rest from the stored item.
+        var bookmarkInfoData = new Dictionary<string, object>
+                               {
+                                   { "ConfigurationManager",   configurationNode.Configuration.ConfigurationManager },
+                                   { "ConfigurationReference", item.ConfigurationReference },
+                                   { "WorkspaceId",            item.WorkspaceId },
+                                   { "AccessControlNode",      configurationNode.Configuration.CurrentAccessControlNode },
+                                   { "GeneratorType",          item.GeneratorType }
+                               };
+
+        return new Data.ReferenceInfo(new BrowseFiltering.HasComponentPrivate(),
+                                      new Data.NodeInfo(typeof(Nodes.BookmarkNode), item.Name,
+                                                        new BrowseFiltering.BookmarkType(), bookmarkInfoData));
+    }
+}

@@ -1,0 +1,296 @@
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.DotNet.Interfaces;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.Common.Status.StatusCodes;
+using Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem;
+using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.InformationModel.BrowseFiltering;
+using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.InformationModel.Fdi.Nodes;
+using Velledex.VELRANEX.InformationModel.Fdi.References;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+/// <summary>
+/// Provides the references of configuration items that hold elements (e.g. <see cref="ValueArray"/>), naming each
+/// element target by its item name and element index.
+/// </summary>
+public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNodeTypes
+{
+    #region Private Fields
+
+    /// <summary>
+    /// Wrapper of some useful .NET functions.
+    /// </summary>
+    private readonly IDotNetWrapper dotNetWrapper;
+
+    /// <summary>
+    /// The configuration item types reported as supported by this provider.
+    /// </summary>
+    private IEnumerable<Type> neverAgainChecker;
+
+    /// <summary>
+    /// Maps the configuration item type (e.g. <see cref="List"/>) to the corresponding target node type, node and
+    /// reference type.
+    /// </summary>
+    private readonly IDictionary<Type, NodeType> configurationTypeMap;
+
+    #endregion Private Fields
+
+    /// <summary>
+    /// Gets the configuration item types supported by this provider.
+    /// </summary>
+    public IEnumerable<Type> SupportedTypes
+    {
+        get
+        {
+            return this.neverAgainChecker;
+        }
+
+        private set
+        {
+            this.neverAgainChecker = value;
+        }
+    }
+
+    /// <summary>
+    /// Constructor.
+    /// </summary>
+    /// <param name="dotNetWrapper">Wrapper of some useful .NET functions.</param>
+    public ConfigurationReferenceProvider4(IDotNetWrapper dotNetWrapper)
+
+    {
+        this.dotNetWrapper = dotNetWrapper;
+
+        // Every mapped item type is reached through a HasComponent reference; the key must be the
+        // exact runtime type, since lookup uses GetType and not assignability.
+        this.configurationTypeMap = new Dictionary<Type, NodeType>
+        {
+            { typeof(Record), new NodeType(typeof(RecordType), typeof(RecordNode), typeof(HasComponent)) },
+            { typeof(ValueArray), new NodeType(typeof(ValueArrayType), typeof(ValueArrayNode), typeof(HasComponent)) },
+            { typeof(List), new NodeType(typeof(ListType), typeof(ListNode), typeof(HasComponent)) },
+            { typeof(Collection), new NodeType(typeof(CollectionType), typeof(CollectionNode), typeof(HasComponent)) },
+            { typeof(ReferenceArray), new NodeType(typeof(ReferenceArrayType), typeof(ReferenceArrayNode), typeof(HasComponent)) }
+        };
+
+        // Only value arrays and lists are reported as supported, although the map also covers
+        // records, collections and reference arrays as element types.
+        this.SupportedTypes = new List<Type>
+        {
+            typeof(ValueArray),
+            typeof(List)
+        };
+    }
+
+    /// <summary>
+    /// Looks up the reference info (including its target identity info) using the target browse name.
+    /// </summary>
+    /// <param name="sourceNode">The source node whose configuration browse name will be used for the search</param>
+    /// <param name="targetBrowseName">The target's browse name</param>
+    /// <param name="callContext">The context associated with this method call <see cref="CallContext"/>.</param>
+    /// <param name="validRefInfo">uses to hold the properly constructed <see cref="ReferenceInfo"/> to be validated (via an external filter) by the caller. if no reference 
+    /// could be built from this info <c>null</c>.</param>
+    /// <returns>a <see cref="Status"/> indicating success / failure.</returns>
+    public Status TryGetReferenceInfo(
+        INode sourceNode,
+        string targetBrowseName,
+        CallContext callContext,
+        out ReferenceInfo validRefInfo)
+    {
+        validRefInfo = null;
+        IConfigurationReferenceNode thisNode = (IConfigurationReferenceNode)sourceNode;
+
+        uint indexBasedLookup = 0;
+        // Only the text after the last underscore is parsed as the index, so "Item_3" yields 3; a
+        // name with no underscore is parsed whole, and a negative or non-numeric suffix fails the
+        // parse.
+        var isAnIndexBasedRequest = this.dotNetWrapper.UInt32TryParse(targetBrowseName.Split("_".ToCharArray()).Last(), ref indexBasedLookup);
+
+        if (!isAnIndexBasedRequest)
+        {
+            // A name without a numeric suffix is not an element of this provider, so success is
+            // returned with validRefInfo left null rather than an error; callers must check the
+            // out value, not just the status.
+            return new Status(InformationModelStatus.Successful);
+        }
+
+        var potential1 = ConfigurationReferenceProviderUtility.TryGetElementReferenceInfo(thisNode, indexBasedLookup, callContext, out ElementReference elementReference);
+
+        // The key is built before the status check, so it relies on elementReference being usable
+        // even when the lookup failed.
+        var elementReferenceName = this.BuildElementKey(elementReference);
+
+        if (!potential1.IsSuccessful)
+        {
+            return potential1;
+        }
+
+        // Variable elements are handled apart because their reference needs the variable type
+        // attribute; other items go through the type map.
+        if (((Reference)elementReference).DdItem is Variable)
+        {
+            potential1 = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.NodeId, thisNode.ConfigurationContext, elementReference, callContext, out VariableTypeEnum variableType);
+
+            if (!potential1.IsSuccessful)
+            {
+                return potential1;
+            }
+
+            // The parsed index alone is not enough: the whole requested name must equal "<item
+            // name>_<index>", so "Other_3" resolving to element 3 of "Item" is rejected as
+            // invalid.
+            if (targetBrowseName != elementReferenceName)
+            {
+                return new Status(InformationModelStatus.ItemNameInvalid);
+            }
+
+            return VariableReferenceProviderUtility.TryBuildVariableReference(
+                elementReference,
+                thisNode.NodeId,
+                thisNode.BrowseName,
+                thisNode.ConfigurationContext,
+                targetBrowseName,
+                false,
+                false,
+                false,
+                typeof(HasComponent),
+                variableType,
+                out validRefInfo);
+        }
+
+        // Element item types absent from the map (not a record, value array, list, collection or
+        // reference array) cannot be turned into a node, so the name is reported as not found.
+        if (!this.configurationTypeMap.TryGetValue(
+            ((Reference)elementReference).DdItem.GetType(),
+            out NodeType targetNodeType))
+        {
+            return new Status(InformationModelStatus.ItemNameNotFound);
+        }
+
+        // The name check comes after the type lookup, so an unmapped item reports not found even
+        // when the name would also mismatch.
+        if (targetBrowseName != elementReferenceName)
+        {
+            return new Status(InformationModelStatus.ItemNameInvalid);
+        }
+
+        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(
+            (Reference)elementReference,
+            thisNode.NodeId,
+            thisNode.BrowseName,
+            targetBrowseName,
+            targetNodeType,
+            thisNode.ConfigurationContext);
+
+        // potential1 here is still the successful status from the element lookup, as the failure
+        // branch has already returned.
+        return potential1;
+    }
+
+    /// <summary>
+    /// Returns all available target information (including IDs) using the source node's configuration data.
+    /// 
+    /// This method performs server-side filtering which will return all children accepted by the specified filter.
+    /// </summary>
+    /// <param name="sourceNode">The source node whose configuration data will be used to look up its target references.</param>
+    /// <param name="callContext">The context associated with this method call <see cref="CallContext"/>.</param>
+    /// <param name="filter">Provides a server side filter to be applied against the returned value.</param>
+    /// <returns>the references accepted by the filter.</returns>
+    public IEnumerable<ReferenceInfo> GetAllReferenceInfos(
+        INode sourceNode,
+        CallContext callContext,
+        IFilter filter)
+    {
+        var validRefInfos = new List<ReferenceInfo>();
+
+        IConfigurationReferenceNode thisNode = (IConfigurationReferenceNode)sourceNode;
+
+        foreach (Reference reference in ConfigurationReferenceProviderUtility.GetChildrenReferences(thisNode, AttributeKeyword.Elements, callContext))
+        {
+            ReferenceInfo refInfo;
+
+            switch (reference.DdItem)
+            {
+                case Variable _:
+                    // Determine the variable's type before building its reference.
+                    var variableAttrStatus = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.NodeId, thisNode.ConfigurationContext, reference, callContext, out VariableTypeEnum variableType);
+
+                    if (!variableAttrStatus.IsSuccessful)
+                    {
+                        // Unlike a failed build below, a failed type read aborts the whole listing
+                        // rather than skipping the element.
+                        throw new StatusException(variableAttrStatus, "Unable to read VariableType Attribute");
+                    }
+
+                    var variableResult = VariableReferenceProviderUtility.TryBuildVariableReference(
+                        reference,
+                        thisNode.NodeId, thisNode.BrowseName,
+                        thisNode.ConfigurationContext,
+                        this.BuildElementKey(reference),
+                        false,
+                        false,
+                        false,
+                        typeof(HasComponent),
+                        variableType,
+                        out refInfo);
+
+                    if (!variableResult.IsSuccessful)
+                    {
+                        // An element whose variable reference cannot be built is left out, and the
+                        // filter is not consulted for it.
+                        continue;
+                    }
+
+                    break;
+
+                default:
+                    // Error condition checker.
+                    if (!this.configurationTypeMap.TryGetValue(reference.DdItem.GetType(), out NodeType targetNodeType))
+                    {
+                        // Unmapped item types are skipped silently here, whereas
+                        // TryGetReferenceInfo reports them as not found.
+                        continue;
+                    }
+
+                    refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(
+                        reference,
+                        thisNode.NodeId,
+                        thisNode.BrowseName,
+                        this.BuildElementKey(reference),
+                        targetNodeType,
+                        thisNode.ConfigurationContext);
+                    break;
+            }
+
+            // Filtering happens after the reference is fully built, so the filter sees the same
+            // browse name a later lookup by name would accept.
+            if (!filter.Validate(refInfo))
+            {
+                continue;
+            }
+
+            validRefInfos.Add(refInfo);
+        }
+
+        return validRefInfos;
+    }
+
+    /// <summary>
+    /// Builds the browse name of an element as its item name followed by an underscore and its element index.
+    /// </summary>
+    /// <param name="elementReference">The element reference whose browse name is built.</param>
+    /// <returns>The element's browse name.</returns>
+    public string BuildElementKey(
+        Reference elementReference)
+    {
+        // The reference must be an ElementReference and its item an IdedItem, or the casts throw;
+        // for item "Temp" at index 2 this gives "Temp_2", which TryGetReferenceInfo parses back to
+        // index 2.
+        return $"{((IdedItem)elementReference.DdItem).Name}_{((ElementReference)elementReference).Index}";
+    }
+} // Type ConfigurationReferenceProvider4

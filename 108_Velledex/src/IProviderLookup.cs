@@ -1,0 +1,7 @@
+/// <summary>
+/// Finds an XML converter by key; returns false if none is found.
+/// </summary>
+public interface IProviderLookup
+{
+    bool TryGetProvider(string key, out IXmlConverter converter);
+}

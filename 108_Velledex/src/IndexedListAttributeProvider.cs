@@ -1,0 +1,34 @@
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+
+/// <summary>
+/// Only registers the indexed-list attribute names in both direction maps; reading them is done by
+/// the base mapper.
+/// </summary>
+public class IndexedListAttributeProvider : AttributeMapperBase
+{
+    public IndexedListAttributeProvider(IPublishHandlerFactory fdiAttributePublishHandlerFactory,
+        ILogger logger)
+        : base(fdiAttributePublishHandlerFactory, logger)
+    {
+        // Each registration must appear in both maps; a name added twice throws from Add.
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.IndexedReferenceArrayDescriptions), 
+            AttributeNameEnum.IndexedReferenceArrayDescriptions);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.IndexedItemType),
+            AttributeNameEnum.IndexedItemType);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.ListOfRanges),
+            AttributeNameEnum.ListOfRanges);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.UnscaledListOfRanges),
+            AttributeNameEnum.UnscaledListOfRanges);
+
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.IndexedReferenceArrayDescriptions, 
+            nameof(AttributeNameEnum.IndexedReferenceArrayDescriptions));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.IndexedItemType, 
+            nameof(AttributeNameEnum.IndexedItemType));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ListOfRanges, 
+            nameof(AttributeNameEnum.ListOfRanges));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledListOfRanges, 
+            nameof(AttributeNameEnum.UnscaledListOfRanges));
+    }
+}

@@ -1,0 +1,30 @@
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Class that provides Validity and ItemId attributes
+/// </summary>
+public class ItemIdAttributeProvider : ConfigurationAttributeProvider
+{
+    /// <summary>
+    /// Constructor with parameters.
+    /// </summary>
+    /// <param name="publishHandlerFactory"><see cref="IPublishHandlerFactory"/></param>
+    /// <param name="logger"><see cref="ILogger"/></param>
+    public ItemIdAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) : base(publishHandlerFactory, logger)
+    {
+        // Both maps are filled with the same pairs so a name read in and an enum written back
+        // round-trip; adding a name to one map without the other breaks that.
+        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.ValidityAttributeName);
+        StringToEnumAttributeMapping.Add("ItemId", AttributeNameEnum.ItemId);
+
+        // The reverse map must hold exactly the inverse of the pairs above.
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ValidityAttributeName, "Validity");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ItemId, "ItemId");
+    }
+}

@@ -1,0 +1,30 @@
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Class that provides Validity, Label and Help attributes
+/// </summary>
+public class LabelHelpAttributeProvider : ConfigurationAttributeProvider
+{
+    /// <summary>
+    /// Constructor with parameters.
+    /// </summary>
+    /// <param name="publishHandlerFactory"><see cref="IPublishHandlerFactory"/></param>
+    /// <param name="logger"><see cref="ILogger"/></param>
+    public LabelHelpAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) : base(publishHandlerFactory, logger)
+    {
+        // Each name added here must also be added to the reverse map below, so that lookups in
+        // both directions stay consistent.
+        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.ValidityAttributeName);
+        StringToEnumAttributeMapping.Add("Label", AttributeNameEnum.LabelAttributeName);
+        StringToEnumAttributeMapping.Add("Help", AttributeNameEnum.HelpAttributeName);
+
+        // These are the exact inverses of the three entries above; Validity is mapped here as well
+        // as in the item id provider.
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ValidityAttributeName, "Validity");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.LabelAttributeName, "Label");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.HelpAttributeName, "Help");
+    }
+}

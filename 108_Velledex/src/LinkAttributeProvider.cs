@@ -1,0 +1,209 @@
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.Configuration.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Common.Async;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Core.Subscription;
+using Velledex.VELRANEX.InformationModel.Data;
+
+/// <summary>
+/// Provider for the single "Value" attribute of a node. It builds the link layout on read and
+/// serves the interface definition through subscriptions. The base class is given "Value" as its
+/// only subscribed name, so SubscribedNames holds just that entry.
+/// </summary>
+public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+{
+	private readonly ConfigurationStore _linkingAdapter;
+	private readonly ILogger _logger;
+	private readonly IUiElementBuilder _renderingService;
+	private readonly IPublishHandlerFactory _publishHandlerFactory;
+
+	public LinkAttributeProvider(ConfigurationStore linkingAdapter, IPublishHandlerFactory publishHandlerFactory,
+						IUiElementBuilder renderingService, ISubscriptionManager subscriptionManager, ILogger logger)
+		: base(logger, subscriptionManager, new List<string> { "Value" })
+	{
+		_linkingAdapter = linkingAdapter;
+		_logger = logger;
+		_renderingService = renderingService;
+		_publishHandlerFactory = publishHandlerFactory;
+	}
+
+	public IEnumerable<string> GetReadableAttributes()
+	{
+		return SubscribedNames;
+	}
+
+	public IEnumerable<string> GetWritableAttributes()
+	{
+		return SubscribedNames;
+	}
+
+	public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
+	{
+		var attributeReadResults = new List<AttributeReadResult>();
+
+		var linkResult = new AttributeReadResult { AttributeName = "Value" };
+
+		// The names are checked against SubscribedNames before any work is done. The result below
+		// is always named "Value", whatever names were requested.
+		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.GetAttributeNames(), internalReadSpecifier.GetNode(), SubscribedNames);
+
+		try
+		{
+			var blockDefinitionContext = new AttributeReadInfo();
+
+			// The same root is passed as both layout arguments, so the link definition is
+			// generated into a single tree.
+			var links = UidLayoutFactory.CreateRoot();
+			this._linkingAdapter.GenerateLinkDefinition(links, links,
+														((IConfigurationReferenceNode)internalReadSpecifier.GetNode()).GetDevice(), 
+														new NodeContext((ConfigNodeAdapter)internalReadSpecifier.GetNode(), internalReadSpecifier.GetUserContext(), internalReadSpecifier.GetLocale()),
+														ref blockDefinitionContext);
+
+			// The layout and the read info filled in through the ref argument are boxed together,
+			// so a caller gets both in one value.
+			var linkDefinition = new AttributeValueBox(links, blockDefinitionContext);
+
+			// The UI element is built before the value is assigned. If it throws, the catch blocks
+			// leave AttributeValue null and the read reports failure.
+			this._renderingService.BuildUiElement(internalReadSpecifier.GetNode(), linkDefinition.GetLinkDefinition(), internalReadSpecifier.GetUserContext());
+
+			linkResult.AttributeValue = linkDefinition;
+			linkResult.Status = new Status(null, StatusType.Normal, true);
+		}
+		catch (StatusException ex)
+		{
+			linkResult.AttributeValue = null;
+			// The inner status from the exception is kept, so the caller can see the underlying
+			// cause.
+			linkResult.Status = new Status(StatusCodes.InformationModelStatus.ReadFailure, StatusType.Normal, ex.Status, false);
+
+			var logEntry = new LogEntry("Status exception occurred while reading link attribute.", 
+				new List<string>() { "General", "Information Model" }, 
+				null, TraceEventType.Error);
+
+			logEntry.ExtendedProperties.Add("Exception", ex);
+			_logger.Log(logEntry);
+		}
+		catch (Exception ex)
+		{
+			linkResult.AttributeValue = null;
+			linkResult.Status = new Status(StatusCodes.InformationModelStatus.ReadFailure, StatusType.Normal, false);
+
+			var logEntry = new LogEntry("Exception occurred while reading link attribute.", 
+				new List<string>() { "General", "Information Model" }, 
+				null, TraceEventType.Error);
+			logEntry.ExtendedProperties.Add("Exception", ex);
+			_logger.Log(logEntry);
+		}
+
+		// Exactly one result is returned on both success and failure. Errors never escape as
+		// exceptions from this point on.
+		attributeReadResults.Add(linkResult);
+
+		var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
+		// The result completes synchronously, so the callback runs before Begin returns.
+		asyncResult.SetAsCompleted(attributeReadResults, null, true);
+
+		return asyncResult;
+	}
+
+	public IEnumerable<AttributeReadResult> EndReadAttributes(IAsyncResult asyncResult)
+	{
+		return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
+	}
+
+	public IAsyncResult BeginGetUserInterfaceDefinition(INode node, SubscribeRequest specifier, AsyncCallback callback, object state)
+	{
+		AsyncResult<SubscribeResult2> asyncResult;
+
+		// A bad attribute name throws here, outside the try, so it reaches the caller instead of
+		// becoming a failed result.
+		AttributeProviderHandler.CheckAttributeExists(specifier.GetData(), node, SubscribedNames);
+
+		var configNode = (ConfigNodeAdapter)node;
+		var blockDefinitionContext = new AttributeReadInfo();
+
+		try
+		{
+			IConfigurationReferenceNode cfgRefNode = configNode;
+
+			var links = UidLayoutFactory.CreateRoot();
+			this._linkingAdapter.GenerateLinkDefinition(links, links,
+														cfgRefNode.GetDevice(), new NodeContext(configNode, specifier.GetUserContext(), specifier.GetLocale()),
+														ref blockDefinitionContext);
+
+			// Only the read info from link generation is passed on. The layout itself is not part
+			// of the subscribe request.
+			asyncResult = AttributeProviderHandler.BeginReadAttribute(specifier, blockDefinitionContext,
+				((IConfigurationNode)configNode).GetWorkspaceHandle(), ((IConfigurationNode)configNode).GetConfigurationManager(),
+				_publishHandlerFactory, callback, state);
+		}
+		catch (StatusException sEx)
+		{
+			// A generation failure still returns a completed result, with BadNodeInformationModel
+			// status, so End always has something to unwrap.
+			var result = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.BadNodeInformationModel, StatusType.Normal, sEx.Status, false));
+
+			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult.SetAsCompleted(result, null, true);
+
+			var logEntry = new LogEntry("Status Exception generating User Interface Definition.",
+				new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+
+			logEntry.ExtendedProperties.Add("Exception", sEx);
+			Logger.Log(logEntry);
+		}
+		catch (Exception ex)
+		{
+			var result = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.BadNodeInformationModel, StatusType.Normal, false));
+
+			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult.SetAsCompleted(result, null, true);
+
+			var logEntry = new LogEntry("Exception generating User Interface Definition.",
+				new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+			logEntry.ExtendedProperties.Add("Exception", ex);
+			Logger.Log(logEntry);
+		}
+
+		return asyncResult;
+	}
+
+	public SubscribeResult2 EndGetUserInterfaceDefinition(IAsyncResult result)
+	{
+		return ((AsyncResult<SubscribeResult2>)result).EndInvoke();
+	}
+
+	public IAsyncResult BeginMethodCall(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext,
+										AsyncCallback callback, object state)
+	{
+		AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
+		// Acts as the unsubscribe entry point. Every subscription id in the request is released
+		// through the node's configuration manager, and the combined status is returned.
+		var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).GetConfigurationManager(),
+			writeRequest.GetResultItem().GetSubscriptionIds(), callContext);
+		var results = new WriteResult();
+		results.SetStatus(status);
+
+		var asyncResult = new AsyncResult<WriteResult>(callback, state);
+		asyncResult.SetAsCompleted(results, null, true);
+
+		return asyncResult;
+	}
+
+	public WriteResult EndMethodCall(IAsyncResult result)
+	{
+		var results = ((AsyncResult<WriteResult>)result).EndInvoke();
+		return results;
+	}
+}

@@ -1,0 +1,42 @@
+using System.Xml.Linq;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
+
+/// <summary>
+/// Resolves the menu style for a Link element. A TableOverride child takes precedence over the
+/// incoming style.
+/// </summary>
+public class LinkMenuStyleResolver : IMenuStyleResolver, IMenuStyleNamed
+{
+    public ImsMenuStyle MenuStyle { get; private set; }
+
+    public string GetName
+    {
+        get { return "Link"; }
+    }
+
+    public IMenuStyleResolver GetResolverProvider
+    {
+        get { return this; }
+    }
+
+    public LinkMenuStyleResolver()
+    {
+        MenuStyle = ImsMenuStyle.Unspecified;
+    }
+
+    public ImsMenuStyle ResolveMenuStyle(XElement element, ImsMenuStyle menuStyle, Reference item, NodeContext context)
+    {
+        if (element.Element("TableOverride") != null)
+        {
+            return ImsMenuStyle.Table;
+        }
+        // An Unspecified incoming style passes through unchanged; any other style becomes this
+        // resolver's MenuStyle, which is Unspecified as built.
+        if (menuStyle == ImsMenuStyle.Unspecified)
+        {
+            return menuStyle;
+        }
+        return MenuStyle;
+    }
+}

@@ -1,0 +1,209 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.VELRANEX.Common.Async;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+
+/// <summary>
+/// Provider for the "LockStatus" attribute. It reads a node's lock state and pushes each lock
+/// change to the registered subscribers until they unsubscribe.
+/// </summary>
+public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
+{
+	private readonly IPublishHandlerFactory _publishHandlerFactory;
+
+	private readonly List<SubscriptionBinding> _publishInfoList;
+
+	public LockStatusAttributeProvider(IPublishHandlerFactory publishHandlerFactory)
+	{
+		_publishHandlerFactory = publishHandlerFactory;
+
+		_publishInfoList = new List<SubscriptionBinding>();
+	}
+
+	public IEnumerable<string> GetReadableAttributes()
+	{
+		return new List<string> { "LockStatus" };
+	}
+
+	public IEnumerable<string> GetWritableAttributes()
+	{
+		return new List<string> { "LockStatus" };
+	}
+
+	public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier,
+											AsyncCallback callback,
+											object state)
+	{
+		IList<string> attributeNames;
+		// An existing list is reused as it is. Any other sequence is copied once, so Count and
+		// First do not enumerate it again.
+		if (internalReadSpecifier.GetAttributeNames() is IList<string>)
+		{
+			attributeNames = internalReadSpecifier.GetAttributeNames() as IList<string>;
+		}
+		else
+		{
+			attributeNames = internalReadSpecifier.GetAttributeNames().ToList();
+		}
+		// Exactly one name is accepted. An empty request or several names throws instead of
+		// returning partial results.
+		if (attributeNames.Count != 1)
+		{
+			throw new ArgumentException("Invalid attribute count requested.  This provider only supports one attribute Value.");
+		}
+		ValidateReadAttributeData(attributeNames.First(), internalReadSpecifier.GetNode());
+		var accessControlNode = (IAccessControlNode)internalReadSpecifier.GetNode();
+		var readResults = new List<AttributeReadResult>();
+		var result = new AttributeReadResult();
+		var status = new Status(null, StatusType.Normal, true);
+		result.AttributeName = attributeNames.First();
+		result.Status = status;
+		var lockStatus = ((LockableNode)accessControlNode).GetLockStatus();
+		// A new LockStatus is built from the node's values, so the returned value is a separate
+		// object from the one the node returned.
+		result.AttributeValue = new LockStatus { IsLocked = lockStatus.IsLocked, UserContext = lockStatus.UserContext };
+		readResults.Add(result);
+		var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
+		asyncResult.SetAsCompleted(readResults, null, true);
+		return asyncResult;
+	}
+
+	public IEnumerable<AttributeReadResult> EndReadAttributes(IAsyncResult asyncResult)
+	{
+		return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
+	}
+
+	public IAsyncResult BeginSubscribe(INode node,
+									   SubscribeRequest specifier, AsyncCallback callback,
+									   object state)
+	{
+		ValidateReadAttributeData(specifier.GetData(), node);
+		var lockStatusNode = (LockableNode)(IAccessControlNode)node;
+		var subscriptionId = new SubscriptionId(specifier.GetSubscriptionName());
+		var publishInfo = new SubscriptionBinding();
+		publishInfo.SubscriptionId = subscriptionId;
+		publishInfo.State = specifier.GetPublishHandler();
+		publishInfo.NodeId = node.GetId();
+		publishInfo.Payload = specifier.GetPublishState();
+
+		// The binding is stored before the change handler is attached, so the first event can
+		// already find it.
+		_publishInfoList.Add(publishInfo);
+
+		// The handler is attached once per subscribe call on the node.
+		lockStatusNode.AddLockStatusChangedEventHandler(LockStatusChangedEventHandler);
+
+		var subscriptionInfo = new SubscriptionIdList();
+		subscriptionInfo.SetSubscriptionIds(new List<SubscriptionId> { subscriptionId });
+
+		// The publish handler returned to the client is created for the current connection. It is
+		// separate from the handler stored in the binding above, which comes from the request.
+		var publishHandler = _publishHandlerFactory.
+			CreatePublishHandlerForCurrentConnection(typeof(PublishHandler), specifier.GetUserContext());
+
+		var result = new SubscribeResult2();
+		result.SetStatus(new Status(null, StatusType.Normal, true));
+
+		var writeRequest = new WriteRequest();
+		writeRequest.SetResultItem(subscriptionInfo);
+		writeRequest.SetPublishHandler(publishHandler);
+		result.SetRequest(writeRequest);
+
+		var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+		asyncResult.SetAsCompleted(result, null, true);
+
+		return asyncResult;
+	}
+
+	public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+	{
+		return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+	}
+
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName,
+										 WriteRequest writeRequest, CallContext callContext,
+										 AsyncCallback callback, object state)
+	{
+		WriteResult result;
+		var subscriptionIds = writeRequest.GetResultItem().GetSubscriptionIds().ToList();
+		ValidateReadAttributeData(attributeName, node);
+
+		if (subscriptionIds.Count != 1)
+		{
+			// Exactly one id per unsubscribe call. Zero or several ids throw before any state
+			// changes.
+			throw new ArgumentException(string.Format("Unsubscribe with count of subscriptions {0} is invalid. It should always be one", subscriptionIds.Count), "outBoundSubscription");
+		}
+
+		var isSubscribed = _publishInfoList.Any(item => item.SubscriptionId == subscriptionIds.First());
+		var writableNode = (IAccessControlNode)node;
+
+		if (isSubscribed)
+		{
+			// A match on one id clears every stored binding, not only the matching one.
+			_publishInfoList.Clear();
+			((LockableNode)writableNode).RemoveLockStatusChangedEventHandler(LockStatusChangedEventHandler);
+			result = new WriteResult();
+			result.SetStatus(new Status(null, StatusType.Normal, true));
+		}
+		else
+		{
+			result = new WriteResult();
+			// An unknown id is reported as SubscriptionNotFound in the result instead of being
+			// thrown.
+			result.SetStatus(new Status(StatusCodes.InformationModelStatus.SubscriptionNotFound, StatusType.Normal, false));
+		}
+
+		var asyncResult = new AsyncResult<WriteResult>(callback, state);
+		asyncResult.SetAsCompleted(result, null, true);
+		return asyncResult;
+	}
+
+
+	public WriteResult EndUnsubscribe(IAsyncResult asyncResult)
+	{
+		var result = ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+		return result;
+	}
+
+	private void LockStatusChangedEventHandler(object sender, ChangeEventArgs<LockableNode> lockStatusChangedEventInfo)
+	{
+		var node = (INode)sender;
+		// Single throws when no binding has this node id or when more than one does. It never
+		// returns null, so the following check never skips a publish.
+		var publishInfo = _publishInfoList.Single(item => item.NodeId == node.GetId());
+		if (publishInfo != null)
+		{
+			var publishHandler = (IConfigurationPublishing)publishInfo.State;
+			var publishResult = new PublishResult
+			{
+				PublishState = publishInfo.Payload,
+				Status = new Status(null, StatusType.Notification, true),
+				SubscriptionId = publishInfo.SubscriptionId
+			};
+			// The subscriber's own publish state and subscription id are echoed back, so it can
+			// match the notification to its request.
+			publishHandler.Publish(publishResult);
+		}
+	}
+
+	private static void ValidateReadAttributeData(string attributeName, INode node)
+	{
+		// Null and empty names are rejected first, with their own message, before the name
+		// comparison runs.
+		if (string.IsNullOrEmpty(attributeName))
+			throw new ArgumentException("Attribute can not be null or empty");
+		if (attributeName != "LockStatus")
+			throw new ArgumentException(string.Format("Attribute {0} does not exists for the LockStatusAttributeProvider for node {1}", attributeName, node.GetName()));
+	}
+}

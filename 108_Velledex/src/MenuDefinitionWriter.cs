@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Fdi.Uid;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Nodes;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+
+/// <summary>
+/// Writes one menu-like element (Dialog, Group, Menu, Page, Table or Window) with its review,
+/// validity, attributes, child items and identifier attribute.
+/// </summary>
+public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElementUpdater, IElementRefUpdater
+{
+    private readonly IDictionary<AttributeNameEnum, string> attributeNames = new Dictionary<AttributeNameEnum, string>();
+    private readonly IDictionary<ImsMenuStyle, string> menuStyleNames = new Dictionary<ImsMenuStyle, string>();
+
+    private readonly IDictionary<ImsMenuStyle, UidType> menuStyleUidTypes = new Dictionary<ImsMenuStyle, UidType>();
+    private readonly IDictionary<Type, string> generatorNames = new Dictionary<Type, string>();
+
+
+    private readonly ISubUidRules subUidRules;
+    private readonly IXmlReferenceWriter referenceWriter;
+    private readonly IMenuStyleResolverFactory menuStyleResolverFactory;
+    private readonly IMenuStyleWriterFactory menuStyleWriterFactory;
+    private readonly IUidAttributeWriter uidAttributeWriter;
+
+
+    public MenuDefinitionWriter(
+        IDdElementWriterFactory elementWriterFactory,
+        ISubUidRules subUidRules,
+        IUidContext uidContext,
+        IXmlReferenceWriter referenceWriter,
+        IProviderLookup providerLookup,
+        IStatusXmlFactory statusFactory,
+        IValidityRule validityRule,
+        ILogger logger,
+        IMenuStyleResolverFactory menuStyleResolverFactory,
+        IDdItemTypeFilter itemTypeFilter,
+        IMenuStyleWriterFactory menuStyleWriterFactory,
+        IReferenceValidator referenceValidator,
+        IUidAttributeWriter uidAttributeWriter
+        )
+        : base(elementWriterFactory, statusFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger)
+    {
+
+
+        this.subUidRules = subUidRules;
+        this.referenceWriter = referenceWriter;
+        this.menuStyleResolverFactory = menuStyleResolverFactory;
+        this.menuStyleWriterFactory = menuStyleWriterFactory;
+        this.uidAttributeWriter = uidAttributeWriter;
+
+        // These three maps must hold the same menu styles; a style missing from any of them makes
+        // WriteElement or UpdateUiElement throw KeyNotFoundException.
+        menuStyleNames.Add(ImsMenuStyle.Dialog, "Dialog");
+
+        menuStyleNames.Add(ImsMenuStyle.Group, "Group");
+
+        menuStyleNames.Add(ImsMenuStyle.Menu, "Menu");
+
+        menuStyleNames.Add(ImsMenuStyle.Page, "Page");
+
+        menuStyleNames.Add(ImsMenuStyle.Table, "Table");
+
+        menuStyleNames.Add(ImsMenuStyle.Window, "Window");
+
+        menuStyleUidTypes.Add(ImsMenuStyle.Dialog, UidType.DialogUID);
+        menuStyleUidTypes.Add(ImsMenuStyle.Group, UidType.GroupUid);
+        menuStyleUidTypes.Add(ImsMenuStyle.Menu, UidType.MenuUID);
+        menuStyleUidTypes.Add(ImsMenuStyle.Page, UidType.PageUid);
+        menuStyleUidTypes.Add(ImsMenuStyle.Table, UidType.TableUid);
+        menuStyleUidTypes.Add(ImsMenuStyle.Window, UidType.WindowUid);
+
+        // Keys are generator types returned by h7(); a type not listed here makes
+        // UpdateElementReference throw.
+        generatorNames.Add(typeof(DialogUidGenerator), "Dialog");
+        generatorNames.Add(typeof(GroupUidGenerator), "Group");
+        generatorNames.Add(typeof(MenuUidGenerator), "Menu");
+        generatorNames.Add(typeof(PageUidGenerator), "Page");
+        generatorNames.Add(typeof(TableUidGenerator), "Table");
+        generatorNames.Add(typeof(WindowUidGenerator), "Window");
+
+        attributeNames.Add(AttributeNameEnum.Label, "Label");
+        attributeNames.Add(AttributeNameEnum.Help, "Help");
+        attributeNames.Add(AttributeNameEnum.Visibility, "Visibility");
+
+
+    }
+
+
+    protected override void WriteChildItems(Reference reference, NodeContext context, IDictionary<AttributeNameEnum, string> attributes, AttributeKeyword keyword, bool review, bool isUidRequest, ref XElement element, ref AttributeReadInfo readInfo)
+    {
+        // The empty IsCollection marker goes in before the base writes the children, so
+        // ItemElementBuilder.WriteReference sees it while they are written.
+        element.Add(new XElement("IsCollection"));
+
+        base.WriteChildItems(reference, context, attributes, keyword, review, isUidRequest, ref element, ref readInfo);
+
+        var preEdit = new XElement("PreEditActions");
+        var postEdit = new XElement("PostEditActions");
+        var preRead = new XElement("PreReadActions");
+        var postRead = new XElement("PostReadActions");
+        var preWrite = new XElement("PreWriteActions");
+        var postWrite = new XElement("PostWriteActions");
+
+        // The six action containers are always added after the children, even when empty, in this
+        // order.
+        element.Add(preEdit);
+        element.Add(postEdit);
+        element.Add(preRead);
+        element.Add(postRead);
+        element.Add(preWrite);
+        element.Add(postWrite);
+
+    }
+
+
+    private ImsMenuStyle ResolveMenuStyle(XElement source, Reference reference, NodeContext context)
+    {
+        ImsMenuStyle ims;
+
+        IMenuStyleResolver resolver = menuStyleResolverFactory.GetResolver(source.Name.LocalName);
+
+        // Page, Dialog, Window and Group all collapse to Group and Table maps straight to Table;
+        // only Menu and unknown names defer to the resolver, which may throw StatusException.
+        switch (source.Name.ToString())
+        {
+            case "Menu":
+                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.None, reference, context);
+                break;
+
+            case "Page":
+            case "Dialog":
+            case "Window":
+            case "Group":
+                ims = ImsMenuStyle.Group;
+                break;
+
+            case "Table":
+                ims = ImsMenuStyle.Table;
+                break;
+
+            default:
+                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.None, reference, context);
+                break;
+        }
+
+
+
+        return ims;
+    }
+
+
+    private void WriteUidAttribute(Type generatorType, Reference reference, ref XElement element)
+    {
+        uidAttributeWriter.gl(element, generatorType, reference.DdItem.GetType(), reference.Identifier);
+    }
+
+
+    private IElementWriter GetMenuStyleWriter(ImsMenuStyle menuStyle)
+    {
+        return menuStyleWriterFactory.GetMenuStyleWriter(menuStyle);
+    }
+
+
+
+    public void WriteElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+    {
+        bool bFetched = false;
+        XElement xGenElement1;
+        ImsMenuStyle ims3 = ImsMenuStyle.None;
+
+        try
+        {
+
+            // A resolver failure is reported as an ElementStatus on the parent and the element is
+            // skipped instead of aborting the whole build.
+            ims3 = ResolveMenuStyle(source, reference, context);
+
+            bFetched = true;
+
+        }
+        catch (StatusException exc)
+        {
+
+            statusReporter.AddStatus(parent, "ElementStatus", exc.Status);
+
+        }
+
+        if (!bFetched)
+        {
+            return;
+        }
+
+        xGenElement1 = new XElement(menuStyleNames[ims3]);
+
+        bool bReview = referenceWriter.TryGetReference(source, reference, ref xGenElement1);
+
+        // Validity is written first because IsValidityEnabled reads it from the new element; an
+        // invalid item is dropped before being added to the parent.
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xGenElement1, ref readInfo);
+
+        if (!IsValidityEnabled(xGenElement1, reference.DdItem))
+        {
+            return;
+        }
+
+        // Sub-identifier styles get only review, node id and attributes; other styles are added to
+        // the parent first and then get their full child item list.
+        if (subUidRules.IsSubUid(menuStyleUidTypes[ims3]))
+        {
+            AddReviewNodeId(reference, context, attributeNames, bReview, ref xGenElement1, ref readInfo);
+            parent.Add(xGenElement1);
+        }
+        else
+        {
+            // Whether the current identifier node is a request node is passed down so child items
+            // can be written for an identifier request.
+            bool bHasUidReq = context.UidNode() is UidRequestNode;
+
+            parent.Add(xGenElement1);
+
+            WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref xGenElement1, ref readInfo);
+        }
+
+        // The identifier attribute is set after the element is in the tree, so it uses the writer
+        // type of the resolved style.
+        WriteUidAttribute(GetMenuStyleWriter(ims3).GetType(), reference, ref xGenElement1);
+
+    }
+
+
+    public XElement UpdateUiElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+    {
+        // Unlike WriteElement, a StatusException from the resolver is not caught here and reaches
+        // the caller, and validity is not checked, so the element is always added and fully
+        // written.
+        ImsMenuStyle ims = ResolveMenuStyle(source, reference, context);
+
+        XElement xGenElement1 = new XElement(menuStyleNames[ims]);
+
+
+
+        parent.Add(xGenElement1);
+
+        //Render Review element
+        bool bReview = referenceWriter.TryGetReference(source, reference, ref xGenElement1);
+        bool bHasUidReq = context.UidNode() is UidRequestNode;
+
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xGenElement1, ref readInfo);
+
+        WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref xGenElement1, ref readInfo);
+
+
+
+        WriteUidAttribute(GetMenuStyleWriter(ims).GetType(), reference, ref xGenElement1);
+
+        return xGenElement1;
+
+    }
+
+
+    public void UpdateElementReference(IUidSourceNode sourceNode, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+    {
+        // The element name comes from the generator type of the source node, not from a resolved
+        // menu style.
+        XElement kss = new XElement(generatorNames[sourceNode.h7()]);
+
+        //Render Review element
+        kss.Add(new XElement("Review", false));
+
+        // Validity is checked before the remaining attributes are written, so an invalid item adds
+        // nothing to the parent.
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref kss, ref readInfo);
+
+        if (!IsValidityEnabled(kss, reference.DdItem))
+        {
+            return;
+        }
+
+        AddAttributeElements(attributeNames, context, reference, ref kss, ref readInfo);
+
+        kss.SetAttributeValue("NodeId", ((INode)sourceNode).u().ToString());
+
+        WriteUidAttribute(sourceNode.h7(), reference, ref kss);
+        // The element is attached only at the end, after its node id and identifier attribute are
+        // set.
+        parent.Add(kss);
+
+
+    }
+
+
+}

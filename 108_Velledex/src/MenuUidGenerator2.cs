@@ -1,0 +1,73 @@
+using System;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using ImsMenuStyle = Velledex.VELRANEX.InformationModel.Fdi.Interfaces.ImsMenuStyle;
+using IConfigurationNode = Velledex.VELRANEX.InformationModel.Fdi.Interfaces.IConfigurationNode;
+using HartProtocol = Velledex.VELRANEX.Common.Data.HartProtocol;
+using IProtocol = Velledex.VELRANEX.Common.Data.IProtocol;
+
+/// <summary>
+/// Provides services to inspect FDI Information Model nodes and retrieve UID layout information for
+/// FDI Menu nodes.
+/// </summary>
+public class MenuUidGenerator2 : IReferenceResolver
+{
+    private readonly IMenuStyleWriterFactory _layoutHandler;
+    private readonly IMenuStyleProvider _imsNodeProcessor;
+
+    public MenuUidGenerator2(IMenuStyleWriterFactory a_Handler, IMenuStyleProvider a_Processor)
+    {
+        _layoutHandler = a_Handler;
+        _imsNodeProcessor = a_Processor;
+    }
+
+    /// <summary>
+    /// Builds a fresh layout root per call and returns it with the attribute requests the writer
+    /// recorded, so the caller knows which attributes the layout depends on.
+    /// </summary>
+    public AttributeValueBox ResolveReference(Reference a_Reference, NodeContext a_Context)
+    {
+        var retrievedLayout = UidLayoutFactory.CreateRoot();
+        var layoutContext = new AttributeReadInfo();
+        var imsMenuStyle = _imsNodeProcessor.GetMenuStyle(a_Context.UidNode, a_Reference, a_Context.CallContext);
+        var menuStyle = AdjustMenuStyle(imsMenuStyle, a_Context.UidNode, a_Context.Protocol);
+        // The same root is passed as both parent and target element, so a top-level menu writes
+        // its members directly under the root.
+        _layoutHandler.GetMenuStyleWriter(menuStyle).RetrieveUidMemberLayout(retrievedLayout, retrievedLayout, a_Reference, a_Context, ref layoutContext);
+
+        return (new AttributeValueBox(retrievedLayout, layoutContext));
+    }
+
+    // Default, hard name and localized menu styles are replaced by a style chosen from the menu's location:
+    // online root menus, offline root menus (HART devices get their own style there) and all other menus.
+    private ImsMenuStyle AdjustMenuStyle(ImsMenuStyle originalMenuStyle, INode currentNode, IProtocol protocol)
+    {
+        var menuStyle = originalMenuStyle;
+        if (originalMenuStyle == ImsMenuStyle.HardName
+            || originalMenuStyle == ImsMenuStyle.Localized
+            || originalMenuStyle == ImsMenuStyle.Default)
+        {
+            // Root menu is tested before offline root menu; if an identifier held both segments,
+            // the online style would win.
+            if (currentNode.Identifier.Contains("/root_menu/"))
+            {
+                menuStyle = ImsMenuStyle.ActiveCenterline;
+            }
+            else if (currentNode.Identifier.Contains("/offline_root_menu/"))
+            {
+                // Only HART devices get the second centerline style in the offline root menu;
+                // every other protocol keeps the online root style.
+                menuStyle = protocol is HartProtocol ? ImsMenuStyle.ActiveCenterline2 : ImsMenuStyle.ActiveCenterline;
+            }
+            else
+            {
+                menuStyle = ImsMenuStyle.Standard;
+            }
+        }
+
+        return menuStyle;
+    }
+}

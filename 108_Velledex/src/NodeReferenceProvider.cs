@@ -1,0 +1,93 @@
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.BrowseFiltering;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Nodes;
+using Velledex.CCS.InformationModel.Fdi.References;
+using System.Collections.Generic;
+
+/// <summary>
+/// Creates Fdi plugin and axis references from a configuration UI tree node via the configuration reference node
+/// </summary>
+public class NodeReferenceProvider : IReferenceProvider
+{
+    #region Data
+
+    /// <summary>
+    /// Bookmark lookup keyed by source node Guid; only AttributeAccessInfo entries are turned into
+    /// references here.
+    /// </summary>
+    readonly IUidContext cache;
+
+    #endregion
+
+    /// <summary>
+    /// Constructs the node reference provider
+    /// </summary>
+    /// <param name="cache">the context that knows of all valid references available</param>
+    public NodeReferenceProvider(IUidContext cache)
+    {
+        this.cache = cache;
+    }
+
+    /// <inheritdoc/>
+    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
+    {
+        var referenceSuccess = new Status(null, StatusType.Success, true);
+        // Cast throws InvalidCastException if the source node is not an
+        // IConfigurationReferenceNode.
+        IConfigurationReferenceNode source = (IConfigurationReferenceNode)sourceNode;
+
+        validRefInfo = null;
+        BookmarkEntry bookmark = null;
+        if (cache.TryGetReferenceWithBrowseName(sourceNode.Guid, targetBrowseName, ref bookmark))
+        {
+            // A found bookmark of another kind falls through to BrowseNameInvalid, the same as a
+            // missing name.
+            if (bookmark is AttributeAccessInfo accessInfo)
+            {
+                // Single lookup builds the reference as a plugin (PluginType/PluginNode), while
+                // the full listing below builds axis nodes for the same bookmarks.
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Node,
+                                                                                        source.FdiId,
+                                                                                        source.PackageModule,
+                                                                                        accessInfo.Guid, new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)),
+                                                                                        source.ApplicationSideSharedState);
+                return referenceSuccess;
+
+            }
+        }
+
+        return new Status(StatusCodes.InformationModelStatus.BrowseNameInvalid);
+    }
+
+    /// <inheritdoc/>
+    public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
+    {
+        IConfigurationReferenceNode source = (IConfigurationReferenceNode)sourceNode;
+        List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
+        foreach (var bookmark in cache.GetAllReferences(sourceNode.Guid))
+        {
+            if (bookmark is AttributeAccessInfo accessInfo)
+            {
+                // Every AttributeAccessInfo is built as an axis reference here; the filter then
+                // decides which ones are kept.
+                var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Node,
+                                                                                       source.FdiId,
+                                                                                       source.PackageModule,
+                                                                                       accessInfo.Guid, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
+                                                                                       source.ApplicationSideSharedState);
+                if (filter.Validate(refInfo))
+                {
+                    referenceInfos.Add(refInfo);
+                }
+            }
+        }
+
+        // Empty list when no bookmark is an AttributeAccessInfo or the filter rejects all of them.
+        return referenceInfos;
+
+    }
+}

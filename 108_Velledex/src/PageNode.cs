@@ -1,0 +1,21 @@
+using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+
+/// <summary>
+/// Resource-file node for a page. All building is done by the base class, which gets UidType.Page
+/// and the "Page" element name. It registers under the state key "Display".
+/// </summary>
+public class PageNode : ResourceFileBuilder, IStateWriter, IXmlTransformer
+{
+    public string GetStateKey()
+    {
+        return "Display";
+    }
+
+    public PageNode(IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IUidContext uidContext,
+                    ISubUidRules subUidRules, ILogger logger)
+        : base(UidType.Page, "Page",
+               statusXmlFactory, stateWriterLookup, uidContext, subUidRules, logger)
+    {
+    }
+}

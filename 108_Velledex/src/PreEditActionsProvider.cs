@@ -1,0 +1,27 @@
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Framework.Core;
+
+/// <summary>
+/// The pre edit actions attribute provider.
+/// </summary>
+public class PreEditActionsProvider : ActionAttributeProvider
+{
+    /// <summary>
+    /// Initializes a new instance of the <see cref="PreEditActionsProvider"/> class.
+    /// </summary>
+    /// <param name="publishHandlerFactory">
+    /// The publish handler factory.
+    /// </param>
+    /// <param name="uidContext">
+    /// The uid context.
+    /// </param>
+    /// <param name="logger">
+    /// The logger.
+    /// </param>
+    public PreEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IUidContext uidContext, ILogger logger)
+        : base(uidContext, publishHandlerFactory, logger, "PreEditActions", AttributeKeyword.PreEditActions, ActionTypeEnum.PreEditAction)
+    {
+    }
+}

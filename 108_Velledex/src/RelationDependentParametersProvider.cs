@@ -1,0 +1,13 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Dependent-parameters list of a relation, exposed as "RelationDependentParameters".
+/// </summary>
+public class RelationDependentParametersProvider : RelationAttributeProviderBase
+{
+    public RelationDependentParametersProvider(IUidContext uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
+      : base("RelationDependentParameters", AttributeKeyword.RelationDependentParameters, uidContext, publishCallbackService, referenceFilter)
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using Velledex.CCS.InformationModel.Data;
+
+public abstract partial class ResourceReferenceProviderBase<TEntry> where TEntry : BookmarkEntry
+{
+    private readonly IUidContext uidContext;
+
+    #region Constructor
+    protected ResourceReferenceProviderBase(IUidContext uidContext)
+    {
+        this.uidContext = uidContext;
+    }
+    #endregion
+
+    #region Base Overridable
+    /// <summary>
+    /// Maps one entry to a child reference whose context comes from the source node.
+    /// </summary>
+    protected abstract ReferenceInfo BuildReferenceInfo(TEntry collection, ConfigurationNode3 sourceNode);
+    #endregion Base Overridable
+}

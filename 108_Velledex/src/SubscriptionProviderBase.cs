@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+
+public abstract class SubscriptionProviderBase
+{
+	private readonly ILogger _logger;
+
+	protected abstract void PrepareUnsubscribe(string attributeName, INode node);
+
+	protected SubscriptionProviderBase(ILogger logger)
+	{
+		this._logger = logger;
+	}
+
+	public virtual IAsyncResult BeginUnsubscribe2(INode node, string attributeName, WriteRequest outBoundSubscription, CallContext context, AsyncCallback callback, object state)
+	{
+		List<SubscriptionId> list = outBoundSubscription.Subscription.Ids.ToList<SubscriptionId>();
+		// PrepareUnsubscribe runs before the count check, so it is called even when the request is
+		// then rejected with an ArgumentException.
+		this.PrepareUnsubscribe(attributeName, node);
+		// Exactly one subscription id is accepted; zero or several ids throw before any
+		// unsubscribe is started.
+		if (list.Count<SubscriptionId>() != 1)
+		{
+			throw new ArgumentException(string.Format("Unsuscribe with count of subscriptions {0} is invalid. It should always be one", list.Count<SubscriptionId>()), "outBoundSubscription");
+		}
+		IConfigurationNode configuration = (IConfigurationNode)node;
+		UnsubscribeSpecifier specifier = new UnsubscribeSpecifier(list.First<SubscriptionId>(), context);
+		AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
+		Tuple<AsyncResult<WriteResult>, IConfigurationNode> state2 = new Tuple<AsyncResult<WriteResult>, IConfigurationNode>(asyncResult, configuration);
+		// The tuple carries the caller's result and the node so the callback can reach the same
+		// Manager for EndUnsubscribe.
+		configuration.Manager.BeginUnsubscribe(specifier, new AsyncCallback(this.UnSubscribeCallback), state2);
+		return asyncResult;
+	}
+
+	private void UnSubscribeCallback(IAsyncResult asyncResult)
+	{
+		try
+		{
+			Tuple<AsyncResult<WriteResult>, IConfigurationNode> tuple = (Tuple<AsyncResult<WriteResult>, IConfigurationNode>)asyncResult.AsyncState;
+			AsyncResult<WriteResult> item = tuple.Item1;
+			IConfigurationNode item2 = tuple.Item2;
+			WriteResult writeResult = new WriteResult();
+			// Starts as UnknownError so a throwing EndUnsubscribe still completes the caller with
+			// a failure status instead of leaving it waiting.
+			writeResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnknownError, StatusType.None, false));
+			try
+			{
+				UnsubscribeResult unsubscribeResult = item2.Manager.EndUnsubscribe(asyncResult);
+				// A successful status is wrapped as an inner status of a new one; a failed status
+				// is passed on unchanged.
+				Status status = unsubscribeResult.Status.IsSuccessful ? new Status(null, StatusType.None, unsubscribeResult.Status, true) : unsubscribeResult.Status;
+				writeResult.SetStatus(status);
+			}
+			catch (Exception ex)
+			{
+				this._logger.Log(new LogEntry("Exception unsubscribing Configuration attribute", AttributeProviderHandler.SubscribePath, null, TraceEventType.Error)
+				{
+					ExtendedProperties = 
+					{
+						{
+							"Exception",
+							ex
+						}
+					}
+				});
+			}
+			// Completes with completedSynchronously false, since this runs from the manager's
+			// callback.
+			item.SetAsCompleted(writeResult, null, false);
+		}
+		catch (Exception ex2)
+		{
+			this._logger.Log(new LogEntry("Unhandled exception in UnSubscribeCallback for Configuration AttributeProvider", AttributeProviderHandler.SubscribePath, null, TraceEventType.Error)
+			{
+				ExtendedProperties = 
+				{
+					{
+						"Exception",
+						ex2
+					}
+				}
+			});
+		}
+	}
+
+	public WriteResult EndUnsubscribe2(IAsyncResult asyncResult)
+	{
+		return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+	}
+}

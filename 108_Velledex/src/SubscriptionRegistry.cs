@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Subscription.Interfaces;
+
+/// <summary>
+/// Holds the subscription id for each item key, the item keys and whether the registry is enabled;
+/// it starts empty and disabled.
+/// </summary>
+public class SubscriptionRegistry : IResultItem
+{
+    public IDictionary<ItemKey, SubscriptionId> Subscriptions;
+
+    /// <summary>
+    /// A live view of the dictionary values, so it follows later changes to Subscriptions.
+    /// </summary>
+    public IEnumerable<SubscriptionId> SubscriptionIds
+    {
+        get
+        {
+            return this.Subscriptions.Values;
+        }
+
+    }
+
+    public IList<ItemKey> ItemKeys;
+
+    public bool Enabled { get; set; }
+
+    public SubscriptionRegistry()
+    {
+        this.Subscriptions = new Dictionary<ItemKey, SubscriptionId>();
+        this.ItemKeys = new List<ItemKey>();
+        this.Enabled = false;
+    }
+}

@@ -1,0 +1,246 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Framework.Core.Subscription;
+
+/// <summary>
+/// Serves the single "Value" attribute of a configuration reference node. Reads and subscriptions
+/// return the menu built from the node's reference. Writes cancel subscriptions instead of storing
+/// anything.
+/// </summary>
+public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+{
+    #region Fields
+
+    private readonly IReferenceResolver ReferenceResolver;
+    private readonly IUiElementBuilder UiElementBuilder;
+    private readonly IPublishHandlerFactory PublisherFactory;
+
+    #endregion
+
+    #region Construction
+
+    public UserInterfaceAttributeProvider(
+        IReferenceResolver referenceResolver,
+        IUiElementBuilder uiElementBuilder,
+        IPublishHandlerFactory publisherFactory,
+        ILogger logger,
+        ISubscriptionManager subManager) :
+        base(logger, subManager, new List<string>() { "Value" })
+    {
+        this.UiElementBuilder = uiElementBuilder;
+        this.ReferenceResolver = referenceResolver;
+        this.PublisherFactory = publisherFactory;
+    }
+
+    #endregion
+
+
+    #region IAttributeProvider Members
+
+    /// <see cref="IAttributeProvider.GetReadableAttributes"/>
+    public IEnumerable<string> GetReadableAttributes()
+    {
+        return this.SubscribedNames;
+    }
+
+    /// <see cref="IAttributeReader.GetWritableAttributes"/>
+    public IEnumerable<string> GetWritableAttributes()
+    {
+        return this.SubscribedNames;
+    }
+
+    /// <see cref="IAttributeProvider.BeginReadAttributes"/>
+    public IAsyncResult BeginReadAttributes(
+        InternalReadSpecifier internalReadSpecifier,
+        AsyncCallback callback,
+        object state)
+    {
+        List<AttributeReadResult> readResults = new List<AttributeReadResult>();
+
+        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, this.GetReadableAttributes());
+
+        // This cast is outside the try, so a node that is not a ConfigNodeAdapter throws to the
+        // caller instead of becoming a Bad result.
+        ConfigNodeAdapter container = (ConfigNodeAdapter)internalReadSpecifier.Node;
+
+        NodeContext nodeContext = new NodeContext(container, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
+
+        // Generation failures become one Bad "Value" result with a null value, so the caller
+        // always gets exactly one entry.
+        try
+        {
+            AttributeValueBox menuElement = this.GenerateMenu(container, nodeContext);
+
+            readResults.Add(
+                new AttributeReadResult()
+                {
+                    AttributeName = "Value",
+                    AttributeValue = menuElement,
+                    Status = new Status(),
+                });
+        }
+        catch (StatusException sex)
+        {
+            readResults.Add(
+                new AttributeReadResult()
+                {
+                    AttributeName = "Value",
+                    AttributeValue = null,
+                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, sex.Status),
+                });
+
+            LogEntry le = new LogEntry("Status Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+            le.ExtendedProperties.Add("Exception", sex);
+            this.Logger.Log(le);
+        }
+        catch (Exception ex)
+        {
+            readResults.Add(
+                new AttributeReadResult()
+                {
+                    AttributeName = "Value",
+                    AttributeValue = null,
+                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, false),
+                });
+
+            LogEntry le = new LogEntry("Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+            le.ExtendedProperties.Add("Exception", ex);
+            this.Logger.Log(le);
+        }
+
+        // Everything above ran on the caller's thread, so the result is completed before it is
+        // returned.
+        AsyncResult<IEnumerable<AttributeReadResult>> asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
+        asyncResult.SetAsCompleted(readResults, null, true);
+        return asyncResult;
+    }
+
+
+    /// <see cref="IAttributeProvider.EndReadAttributes"/>
+    public IEnumerable<AttributeReadResult> EndReadAttributes(IAsyncResult asyncResult)
+    {
+        // Throws if the IAsyncResult did not come from BeginReadAttributes.
+        return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
+    }
+
+    #endregion
+
+    #region IAttributeReader Members
+
+    /// <see cref="IAttributeReader.BeginGenerateUserInterface"/>
+    public IAsyncResult BeginGenerateUserInterface(
+        INode node,
+        SubscribeRequest request,
+        AsyncCallback callback,
+        object state)
+    {
+        AsyncResult<SubscribeResult2> asyncResult;
+
+        // Runs outside the try, so an unknown attribute name reaches the caller as an exception.
+        AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, this.SubscribedNames);
+
+        ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
+        NodeContext nodeContext = new NodeContext(configNode, request.CallContext, request.Protocol);
+
+        try
+        {
+            AttributeValueBox menuElement = this.GenerateMenu(configNode, nodeContext);
+            // On success, completion depends on BeginReadAttribute, which is given the menu's
+            // ReadInfo. Only the failure paths complete at once.
+            asyncResult = AttributeProviderHandler.BeginReadAttribute(
+                request,
+                menuElement.ReadInfo,
+                ((IConfigurationNode)configNode).WorkspaceHandle,
+                ((IConfigurationNode)configNode).ConfigurationManager,
+                this.PublisherFactory,
+                callback,
+                state);
+        }
+        catch (StatusException sex)
+        {
+            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
+                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status));
+            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult.SetAsCompleted(result, null, true);
+
+            LogEntry le = new LogEntry("Status Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+            le.ExtendedProperties.Add("Exception", sex);
+            this.Logger.Log(le);
+        }
+        catch (Exception ex)
+        {
+            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
+                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, false));
+            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult.SetAsCompleted(result, null, true);
+
+            LogEntry le = new LogEntry("Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+            le.ExtendedProperties.Add("Exception", ex);
+            this.Logger.Log(le);
+        }
+
+        return asyncResult;
+    }
+
+    /// <see cref="IAttributeReader.EndGenerateUserInterface"/>
+    public SubscribeResult2 EndGenerateUserInterface(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+    }
+
+    /// <see cref="IAttributeReader.BeginExecuteOperation"/>
+    public IAsyncResult BeginExecuteOperation(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    {
+        AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
+
+        ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
+        // A write does not set a value. It unsubscribes every ID carried in the written value.
+        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.Value.SubscriptionIds, callContext);
+
+        WriteResult writeResult = new WriteResult
+        {
+            Status = status
+        };
+
+        AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
+        asyncResult.SetAsCompleted(writeResult, null, true);
+        return asyncResult;
+    }
+
+    /// <see cref="IAttributeReader.EndExecuteOperation"/>
+    public WriteResult EndExecuteOperation(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+    }
+
+    #endregion
+
+    #region Internal Methods
+
+    /// <summary>
+    /// The node must also be an IConfigurationReferenceNode, or the cast throws; callers turn that
+    /// into a Bad status. The reference is resolved first because the builder fills the element
+    /// that resolution produced.
+    /// </summary>
+    private AttributeValueBox GenerateMenu(ConfigNodeAdapter container, NodeContext nodeContext)
+    {
+        AttributeValueBox menuElement = this.ReferenceResolver.ResolveReference(((IConfigurationReferenceNode)container).Reference, nodeContext);
+
+        // The menu returned is the resolved element, so the builder's changes must land on that
+        // element; anything the builder returns is not used.
+        this.UiElementBuilder.BuildUiElement(container, menuElement.Element, nodeContext.CallContext());
+
+        return menuElement;
+    }
+
+    #endregion
+}

@@ -1,0 +1,40 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Business logic for handling the label, help, limit, unit and scaling attributes of a variable
+/// </summary>
+public class VariableRangeAttributeProvider : ConfigurationAttributeProvider
+{
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    /// <param name="publishHandlerFactory"></param>
+    /// <param name="logger"></param>
+    public VariableRangeAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) : 
+        base(publishHandlerFactory, logger)
+    {
+        // This class derives straight from ConfigurationAttributeProvider, not
+        // AttributeMapperBase. So only these seven names are mapped. Label, Help, Units and ItemId
+        // are repeated here rather than inherited.
+        StringToEnumAttributeMapping.Add("Label", AttributeNameEnum.Label);
+        StringToEnumAttributeMapping.Add("Help", AttributeNameEnum.Help);
+        // MaxValue and MinValue map to Vmax and Vmin.
+        StringToEnumAttributeMapping.Add("MaxValue", AttributeNameEnum.Vmax);
+        StringToEnumAttributeMapping.Add("MinValue", AttributeNameEnum.Vmin);
+        StringToEnumAttributeMapping.Add("Units", AttributeNameEnum.Units);
+        StringToEnumAttributeMapping.Add("Scaling", AttributeNameEnum.Vscal);
+        StringToEnumAttributeMapping.Add("ItemId", AttributeNameEnum.ItemId);
+
+        // Reverse of the seven forward pairs. The two maps must list the same pairs.
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Label, "Label");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Help, "Help");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vmax, "MaxValue");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vmin, "MinValue");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Units, "Units");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vscal, "Scaling");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ItemId, "ItemId");
+    }
+}

@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.InformationModel.BrowseFiltering;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.References;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+public class VariableReferenceProvider : IReferenceProvider
+{
+	#region Method Implement from IReferenceProviderManager
+	private readonly IUidContext IndexNode;
+
+	public VariableReferenceProvider(IUidContext indexNode)
+	{
+		IndexNode = indexNode;
+	}
+
+	/// <summary>
+	/// Resolves a single browse name to a variable reference. The default status is a successful
+	/// "not found" result, so a missing member or a non-variable item is not treated as an error.
+	/// The cast requires the source node to be an IActionTypeProvider.
+	/// </summary>
+	public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
+	{
+		validRefInfo = null;
+		IActionTypeProvider provider = (IActionTypeProvider)sourceNode;
+		Status status = new Status(StatusCodes.InformationModelStatus.ReferenceNotFound, StatusType.Success, false);
+		BookmarkEntry entry = default(BookmarkEntry);
+		if (IndexNode.TryGetBlockMemberNode(sourceNode.Identifier, targetBrowseName, ref entry))
+		{
+			MemberReferenceItem memberItem = entry as MemberReferenceItem;
+			if (memberItem != null && memberItem.Values.DdItem is Variable)
+			{
+				VariableTypeEnum variableType;
+				status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationNode, memberItem.ID, memberItem.Values, callContext, out variableType);
+				if (status.IsSuccessful)
+				{
+					status = VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Values, provider.ConfigurationNode, provider.ID, memberItem.ID, ((BookmarkEntry)memberItem).BlockInstance, memberItem.BlockID, memberItem.BlockItemName, memberItem.ItemName, typeof(HasComponentPrivate), variableType, out validRefInfo);
+				}
+			}
+		}
+		return status;
+	}
+
+	/// <summary>
+	/// Unlike the single lookup, failing to read a variable's type aborts the whole listing with a
+	/// StatusException, while a reference that cannot be built only skips that member. The filter
+	/// sees only references that were built.
+	/// </summary>
+	public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
+	{
+		IActionTypeProvider provider = (IActionTypeProvider)sourceNode;
+		List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
+		foreach (BookmarkEntry entry in IndexNode.GetBlockMemberNodes(sourceNode.Identifier))
+		{
+			MemberReferenceItem memberItem = entry as MemberReferenceItem;
+			if (memberItem == null || !(memberItem.Values.DdItem is Variable))
+			{
+				continue;
+			}
+
+			VariableTypeEnum variableType;
+			Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationNode, memberItem.ID, memberItem.Values, callContext, out variableType);
+			if (!status.IsSuccessful)
+			{
+				throw new StatusException(status, "Unable to read VariableType Attribute");
+			}
+
+			ReferenceInfo referenceInfo;
+			if (!VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Values, provider.ConfigurationNode, provider.ID, memberItem.ID, ((BookmarkEntry)memberItem).BlockInstance, memberItem.BlockID, memberItem.BlockItemName, memberItem.ItemName, typeof(HasComponentPrivate), variableType, out referenceInfo).IsSuccessful)
+			{
+				continue;
+			}
+
+			if (filter.Validate(referenceInfo))
+			{
+				referenceInfos.Add(referenceInfo);
+			}
+		}
+		return referenceInfos;
+	}
+	#endregion
+}

@@ -1,0 +1,110 @@
+using System;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core.Services.Read;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
+{
+    /// <summary>
+    /// Node for a user action; the action type is fixed at construction, and actions are started
+    /// and cancelled through the configuration manager.
+    /// </summary>
+    public class UserActionNode : ConfigurationNode,
+        ConfigurationNode4, IActionTypeProvider, INode, IBookmarkable, IConfigurationReferenceNode, IConfigurationNode
+    {
+        private readonly ActionTypeEnum actionType; private Type bookmarkGeneratorType;
+        readonly object actionTypeLock = new object();
+        public UserActionNode(NodeData nodeData, INodeBuilder builder, IReferenceProviderManager referenceProviderManager, IAttributeProviderManager attributeProviderManager)
+          : base(nodeData, builder, referenceProviderManager, attributeProviderManager)
+        {
+            var data = nodeData.Data;
+            // Node data must carry an "ActionType" entry, or the node cannot be built and an
+            // ArgumentException names the "nodeData" parameter.
+            if (!data.ContainsKey("ActionType"))
+                throw new ArgumentException("ActionType not found in Node Data", "nodeData");
+            // The unboxing cast throws InvalidCastException if the stored value is not an
+            // ActionTypeEnum.
+            actionType = (ActionTypeEnum)data["ActionType"];
+            BookmarkGeneratorType = typeof(ReferenceItemWriter);
+        }
+
+        public ActionTypeEnum GetActionType()
+        {
+            ActionTypeEnum returnValue;
+            // The field is readonly and set only in the constructor, so the lock only orders the
+            // read with other holders of actionTypeLock.
+            lock (actionTypeLock)
+            {
+                returnValue = actionType;
+            }
+            return returnValue;
+        }
+
+        public IAsyncResult BeginInvokeAction(ActionRequest ic, AsyncCallback callback, object state)
+        {
+            // The trailing false is passed through unchanged to the specifier; the target is this
+            // node's configuration reference inside its workspace.
+            var specifier = new InvokeActionSpecifier(ConfigurationReference.Identifier, WorkspaceHandle, ic.GetSpecifier(), ic.GetParams(), ic.HandleArrays, false);
+            return ConfigurationManager.BeginInvokeAction(specifier, callback, state);
+        }
+
+        public InvokeActionResponse EndInvokeAction(IAsyncResult ar)
+        {
+            InvokeActionResult actionResult = this.ConfigurationManager.EndInvokeAction(ar);
+
+            // Only a successful status carries a running action id; on failure the response holds
+            // null, so callers must check the status before using the id for a cancel.
+            if (actionResult.Status.IsSuccessful)
+            {
+                var invResult = new InvokeActionResponse();
+                invResult.SetRunningAction(actionResult.RunningActionId);
+                invResult.SetReturnValue(actionResult.Status);
+                return (invResult);
+            }
+            else
+            {
+                var invResult = new InvokeActionResponse();
+                invResult.SetRunningAction(null);
+                invResult.SetReturnValue(actionResult.Status);
+                return (invResult);
+            }
+        }
+
+        /// <summary>
+        /// The running action id comes from an earlier EndInvokeAction response.
+        /// </summary>
+        public IAsyncResult BeginCancelAction(ActionId runningActionId, CallContext context, AsyncCallback callback, object state)
+        {
+            var specifier = new CancelActionSpecifier(runningActionId, context);
+            return ConfigurationManager.BeginCancelAction(specifier, callback, state);
+        }
+
+        /// <summary>
+        /// Any status, failed or not, is passed back to the caller and nothing is thrown for it.
+        /// </summary>
+        public CancelActionResponse EndCancelAction(IAsyncResult ar)
+        {
+            CancelActionResult actionResult = this.ConfigurationManager.EndCancelAction(ar);
+            var invResult = new CancelActionResponse();
+            invResult.SetReturnValue(actionResult.Status);
+            return (invResult);
+        }
+
+        /// <summary>
+        /// The setter is private, so the generator type is always ReferenceItemWriter unless this
+        /// class sets another.
+        /// </summary>
+        public Type BookmarkGeneratorType
+        {
+            get { return bookmarkGeneratorType; }
+            private set { bookmarkGeneratorType = value; }
+        }
+    }
+}

@@ -1,0 +1,158 @@
+#region
+
+using System.Collections.Generic;
+using System.Xml.Linq;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi.Nodes;
+using Velledex.CCS.InformationModel.Framework.Common;
+
+#endregion
+
+namespace Velledex.CCS.InformationModel.Fdi.Uid
+{
+    /// <summary>
+    ///     Provides the UID generation given a reference from a page.
+    /// </summary>
+    public class PageUidGenerator : ReferenceWriterBase, IElementWriter, IUiElementUpdater, IElementRefUpdater
+    {
+        /// <summary>
+        /// Decides whether a page is written as a reference by node id or with its child items
+        /// inline.
+        /// </summary>
+        private readonly ISubUidRules _subUidRules;
+        private readonly IXmlReferenceWriter _attributeFormatter;
+        private readonly IKeywordApplier _imageUidGenerator;
+        private readonly IUidAttributeWriter _bulkDataSourceUidGenerator;
+        /// <summary>
+        /// Label, Help and Visibility only. Validity is written and checked separately first on
+        /// every path.
+        /// </summary>
+        private readonly IDictionary<AttributeNameEnum, string> _attributesToFormat = new Dictionary<AttributeNameEnum, string>();
+
+        /// <summary>
+        ///     <inheritdoc />
+        /// </summary>
+        public PageUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IUidContext uidHandlerStore, IXmlReferenceWriter attributeFormatter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier imageUidGenerator, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
+        {
+            _subUidRules = subUidRules;
+            _attributeFormatter = attributeFormatter;
+            _imageUidGenerator = imageUidGenerator;
+
+            _bulkDataSourceUidGenerator = bulkDataSourceUidGenerator;
+            // Dictionary.Add throws on a duplicate key, so each attribute name may appear only
+            // once here.
+            _attributesToFormat.Add(AttributeNameEnum.Label, "Label");
+            _attributesToFormat.Add(AttributeNameEnum.Help, "Help");
+            _attributesToFormat.Add(AttributeNameEnum.Visibility, "Visibility");
+        }
+
+        /// <summary>
+        ///     <inheritdoc />
+        /// </summary>
+        public void WriteElement(XElement node, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo userTag)
+        {
+            // Passed by ref to the helpers below, so this variable always holds the element they
+            // last produced.
+            XElement xElement = new XElement("Page");
+            bool success = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            // Validity must be on the element before IsValidityEnabled reads it.
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref userTag);
+            // An invalid page returns before it is added. Unlike the menu path, Label, Help and
+            // Visibility are not written before this check.
+            if (!IsValidityEnabled(xElement, reference.DdItem))
+            {
+                return;
+            }
+
+            if (_subUidRules.IsSubUid(UidType.Page))
+            {
+                // In sub-UID mode the page is written as a reference by node id. It is added after
+                // AddReviewNodeId, so the requestor gets the instance that call leaves in
+                // xElement.
+                AddReviewNodeId(reference, policy, _attributesToFormat, success, ref xElement, ref userTag);
+                requestor.Add(xElement);
+            }
+            else
+            {
+                // True when the current UID node is the request node itself.
+                bool requestorIsOwnParent = policy.UidNode() is UidRequestNode;
+                // The page is attached before its children are written, so it already has its
+                // parent during WriteChildItems.
+                requestor.Add(xElement);
+                WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref userTag);
+            }
+
+            // Package markup is set last, on the element that is already attached.
+            PackageValidityFilter(reference, ref xElement);
+        }
+
+        /// <summary>
+        ///     <inheritdoc />
+        /// </summary>
+        public XElement UpdateUiElement(XElement node, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo localeUserTag)
+        {
+            // This path has no validity check. The page is always attached to the requestor and
+            // returned.
+            XElement xElement = new XElement("Page");
+            requestor.Add(xElement);
+            bool formattedAttributeAdded = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            bool requestorIsOwnParent = policy.UidNode() is UidRequestNode;
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy,reference, ref xElement, ref localeUserTag);
+            WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded,
+                requestorIsOwnParent, ref xElement, ref localeUserTag);
+            PackageValidityFilter(reference, ref xElement);
+            return xElement;
+        }
+
+        /// <summary>
+        ///     <inheritdoc />
+        /// </summary>
+        public void UpdateElementReference(IUidSourceNode menunode, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo localeUserTag)
+        {
+            XElement xElement = new XElement("Page");
+
+            // Review is always false for a reference written by node id.
+            xElement.Add(new XElement("Review", false));
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, policy,reference, ref xElement, ref localeUserTag);
+            // When invalid, nothing is added and no node id is written.
+            if (!IsValidityEnabled(xElement, reference.DdItem))
+            {
+                return;
+            }
+
+            AddAttributeElements(_attributesToFormat, policy, reference, ref xElement, ref localeUserTag);
+            // The cast throws InvalidCastException if menunode does not implement INode.
+            xElement.SetAttributeValue("NodeId", ((INode)menunode).Uid().ToString());
+            PackageValidityFilter(reference, ref xElement);
+            // The page is added last, only after all of its attributes are complete.
+            requestor.Add(xElement);
+        }
+
+        /// <summary>
+        /// <inheritdoc/>
+        /// </summary>
+        protected override void WriteChildItems(Reference reference, NodeContext policy, IDictionary<AttributeNameEnum,string> formattedAttributes, AttributeKeyword keyword, bool formattedSuccessfully, bool requestorIsOwnParent, ref XElement xElement, ref AttributeReadInfo userTag)
+        {
+            base.WriteChildItems(reference, policy, formattedAttributes, keyword, formattedSuccessfully, requestorIsOwnParent, ref xElement, ref userTag);
+
+            // The image keywords are applied after the base items, using the page element as both
+            // source and target.
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.ImagePath, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.IconPath, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.ButtonImage, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.MenuImage, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.DisplayImage, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.LayoutImage, ref userTag);
+        }
+
+        private void PackageValidityFilter(Reference reference, ref XElement xElement)
+        {
+            // The markup is keyed on this generator's type, the DD item's runtime type and the
+            // reference identifier.
+            _bulkDataSourceUidGenerator.SetPackageLocaleMarkup(xElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+        }
+    }
+}

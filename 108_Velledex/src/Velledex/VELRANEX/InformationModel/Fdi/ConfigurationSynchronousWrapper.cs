@@ -1,0 +1,470 @@
+using System;
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Contexts;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.Configuration.Interfaces;
+using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+
+namespace Velledex.VELRANEX.InformationModel.Fdi
+{
+    // WARNING: most callers using this class should really call it async, we really want to keep this very small and only for certain cases
+    public class ConfigurationSynchronousWrapper
+    {
+        /// <summary>
+        /// Shortcut for callers holding a configuration node. It takes the workspace handle and
+        /// configuration manager from that node and runs the same two-step lookup as the overload
+        /// below.
+        /// </summary>
+        public static Status TryGetChildren(IConfigurationNode configurationNode,
+                                   CallContext callContext, Reference reference, AttributeKeyword attributeKeyword, out IEnumerable<Reference> references)
+        {
+            return TryGetChildren(configurationNode.WorkspaceHandle, configurationNode.ConfigurationManager, callContext, reference, attributeKeyword, out references);
+        }
+
+        /// <summary>
+        /// Two requests run one after the other. The first finds the child of reference that
+        /// carries attributeKeyword. The second lists that child's children. The second request
+        /// needs the child's identifier from the first, so the order cannot be swapped.
+        /// </summary>
+        public static Status TryGetChildren(WorkspaceHandle workspaceHandle, IConfigurationManager configurationManager, CallContext context, Reference reference, AttributeKeyword attributeKeyword, out IEnumerable<Reference> references)
+        {
+            // The out parameter must be assigned before the early return below. Callers therefore
+            // get null, not an empty sequence, when the keyword lookup fails.
+            references = null;
+            // The End call waits for the Begin call it wraps, so the caller's thread is held until
+            // the request finishes. The empty callback and null state mean completion is seen only
+            // through the End call.
+            GetChildResult result = configurationManager.EndGetChildByAttributeKeyword(
+                configurationManager.BeginGetChildByAttributeKeyword(
+                    new GetChildByAttributeKeywordSpecifier(
+                        reference.Identifier,
+                        workspaceHandle,
+                        attributeKeyword,
+                        context),
+                    asyncResult => { }, null));
+
+            // result.Child is read only after this check. On failure the keyword lookup's status
+            // goes back to the caller unchanged, and no child listing is requested.
+            if (result.Status.IsSuccessful == false)
+            {
+                return result.Status;
+            }
+
+            IAsyncResult getChildrenAsyncResult = configurationManager.BeginGetChildren(new GetChildrenSpecifier(
+                    result.Child.Identifier,
+                    workspaceHandle,
+                    context),
+                asyncResult => { }, null);
+
+            // The second wait also holds the caller's thread, so this method blocks for two round
+            // trips in a row.
+            GetChildrenResult childrenResult = configurationManager.EndGetChildren(getChildrenAsyncResult);
+            Status status = childrenResult.Status;
+            // Children is handed out whatever the status is. Callers should check the returned
+            // status before trusting references.
+            references = childrenResult.Children;
+
+            return status;
+        }
+
+
+        /// <summary>
+        /// The node is cast to IConfigurationNode to reach its workspace handle and configuration
+        /// manager. Passing a reference node that does not implement that interface throws
+        /// InvalidCastException instead of returning a failed result.
+        /// </summary>
+        public static GetChildResult GetChildByAttributeKeyword(IConfigurationReferenceNode configurationNode, AttributeKeyword attributeKeyword, CallContext context)
+        {
+            GetChildByAttributeKeywordSpecifier specifier = new GetChildByAttributeKeywordSpecifier(
+                configurationNode.ConfigurationReference.Identifier,
+                ((IConfigurationNode)configurationNode).WorkspaceHandle,
+                attributeKeyword,
+                context);
+
+            IAsyncResult getChildAttributeKeywordAsyncResult = ((IConfigurationNode)configurationNode).ConfigurationManager.BeginGetChildByAttributeKeyword(specifier, asyncResult => { }, null);
+
+            return ((IConfigurationNode)configurationNode).ConfigurationManager.EndGetChildByAttributeKeyword(getChildAttributeKeywordAsyncResult);
+        }
+
+        /// <summary>
+        /// Unlike the overload above, the parent is given by referenceIdentifier. The node only
+        /// supplies the workspace and configuration manager.
+        /// </summary>
+        public static GetChildResult GetChildByAttributeKeyword(IConfigurationNode configurationNode, DdItemReferenceIdentifier referenceIdentifier, AttributeKeyword attributeKeyword, CallContext context)
+        {
+            GetChildByAttributeKeywordSpecifier specifier = new GetChildByAttributeKeywordSpecifier(
+                referenceIdentifier,
+                configurationNode.WorkspaceHandle,
+                attributeKeyword,
+                context);
+
+            IAsyncResult getChildAttributeKeywordAsyncResult =
+                configurationNode.ConfigurationManager.BeginGetChildByAttributeKeyword(specifier, asyncResult => { }, null);
+
+            return configurationNode.ConfigurationManager.EndGetChildByAttributeKeyword(getChildAttributeKeywordAsyncResult);
+        }
+
+        public static GetChildrenResult GetChildren(IConfigurationNode configurationNode, Reference reference, CallContext callContext)
+        {
+            GetChildrenSpecifier specifier = new GetChildrenSpecifier(
+                reference.Identifier,
+                configurationNode.WorkspaceHandle,
+                callContext);
+
+            IAsyncResult getChildrenAsyncResult = configurationNode.ConfigurationManager.BeginGetChildren(specifier, asyncResult => { }, null);
+
+            return configurationNode.ConfigurationManager.EndGetChildren(getChildrenAsyncResult);
+        }
+
+        /// <summary>
+        /// elementIndex is passed through as is. Whether it is out of range is decided by the
+        /// configuration manager and shows up in the result's status.
+        /// </summary>
+        public static GetChildResult GetChildByIndex(IConfigurationNode configurationNode, Reference reference, uint elementIndex, CallContext callContext)
+        {
+            GetChildByIndexSpecifier specifier = new GetChildByIndexSpecifier(
+                reference.Identifier,
+                configurationNode.WorkspaceHandle,
+                elementIndex,
+                callContext);
+
+            IAsyncResult getChildByIndexAsyncResult = configurationNode.ConfigurationManager.BeginGetChildByIndex(specifier, asyncResult => { }, null);
+
+            return configurationNode.ConfigurationManager.EndGetChildByIndex(getChildByIndexAsyncResult);
+        }
+
+        /// <summary>
+        /// This request is built from the node's configuration reference alone and carries no
+        /// workspace handle, unlike GetTopLevelMenuByName below.
+        /// </summary>
+        public static GetTopLevelMenusResult GetTopLevelMenus(ITopologyElementNode topologyElementNode, CallContext context)
+        {
+            GetTopLevelMenuSpecifier specifier = new GetTopLevelMenuSpecifier(
+                topologyElementNode.ConfigurationReference,
+                context);
+
+            IAsyncResult getTopLevelMenusAsyncResult = topologyElementNode.DdDevice.Connection.BeginGetTopLevelMenus(specifier, asyncResult => { }, null);
+
+            return topologyElementNode.DdDevice.Connection.EndGetTopLevelMenus(getTopLevelMenusAsyncResult);
+        }
+
+        /// <summary>
+        /// The lookup is keyed by the device connection's identifier plus the node's workspace
+        /// handle. The cast to ReferenceIdentifier throws InvalidCastException if the connection
+        /// identifier is of another type.
+        /// </summary>
+        public static GetTopLevelMenuByNameResult GetTopLevelMenuByName(ITopologyElementNode workspaceNode, string topLevelMenuName, CallContext context)
+        {
+            GetTopLevelMenuByNameSpecifier specifier = new GetTopLevelMenuByNameSpecifier(
+                (ReferenceIdentifier)workspaceNode.DdDevice.Connection.Identifier,
+                workspaceNode.WorkspaceHandle,
+                topLevelMenuName,
+                context);
+
+            IAsyncResult getTopLevelMenuByNameAsyncResult = workspaceNode.DdDevice.Connection.BeginGetTopLevelMenuByName(specifier, asyncResult => { }, null);
+
+            return workspaceNode.DdDevice.Connection.EndGetTopLevelMenuByName(getTopLevelMenuByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// The parameter, reference-array, collection, unit-relation and refresh-relation set
+        /// getters below share one shape. Each builds its specifier from the set node's
+        /// configuration reference and then waits on the device connection.
+        /// </summary>
+        public static GetParameterSetResult GetParameterSet(ISetNode parameterSetNode, CallContext context)
+        {
+            GetParameterSetSpecifier specifier = new GetParameterSetSpecifier(
+                parameterSetNode.ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getParameterSetAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetParameterSet(specifier, asyncResult => { }, null);
+
+            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetParameterSet(getParameterSetAsyncResult);
+        }
+
+        public static GetReferenceArraySetResult GetReferenceArraySet(ISetNode referenceArraySetNode, CallContext context)
+        {
+            GetReferenceArraySetSpecifier specifier = new GetReferenceArraySetSpecifier(
+                referenceArraySetNode.ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getReferenceArraySetAsyncResult = referenceArraySetNode.ConfigurationReference.DdDevice.Connection.BeginGetReferenceArraySet(specifier, asyncResult => { }, null);
+
+            return referenceArraySetNode.ConfigurationReference.DdDevice.Connection.EndGetReferenceArraySet(getReferenceArraySetAsyncResult);
+        }
+
+        public static GetCollectionSetResult GetCollectionSet(ISetNode collectionSetNode, CallContext context)
+        {
+            GetCollectionSetSpecifier specifier = new GetCollectionSetSpecifier(
+                collectionSetNode.ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getCollectionAsyncResult = collectionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetCollectionSet(specifier, asyncResult => { }, null);
+
+            return collectionSetNode.ConfigurationReference.DdDevice.Connection.EndGetCollectionSet(getCollectionAsyncResult);
+        }
+
+        public static GetUnitRelationSetResult GetUnitRelationSet(ISetNode unitRelationSetNode, CallContext context)
+        {
+            GetUnitRelationSetSpecifier specifier = new GetUnitRelationSetSpecifier(
+                unitRelationSetNode.ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getUnitRelationSetAsyncResult = unitRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetUnitRelationSet(specifier, asyncResult => { }, null);
+
+            return unitRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetUnitRelationSet(getUnitRelationSetAsyncResult);
+        }
+
+        public static GetRefreshRelationSetResult GetRefreshRelationSet(ISetNode refreshRelationSetNode, CallContext context)
+        {
+            GetRefreshRelationSetSpecifier specifier = new GetRefreshRelationSetSpecifier(
+                refreshRelationSetNode.ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getRefreshRelationSetAsyncResult = refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetRefreshRelationSet(specifier, asyncResult => { }, null);
+
+            return refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetRefreshRelationSet(getRefreshRelationSetAsyncResult);
+        }
+
+        /// <summary>
+        /// By-name lookups also pass the workspace handle, so the same name can resolve differently
+        /// in different workspaces.
+        /// </summary>
+        public static GetItemByNameResult GetUnitRelationByName(ISetNode unitRelationSetNode, string unitRelationName, CallContext context)
+        {
+            GetItemByNameSpecifier specifier = new GetItemByNameSpecifier(
+                unitRelationSetNode.ConfigurationReference.ConfigurationReference,
+                unitRelationSetNode.ConfigurationReference.WorkspaceHandle,
+                unitRelationName,
+                context);
+
+            IAsyncResult getUnitRelationByNameAsyncResult = unitRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetUnitRelationByName(specifier, asyncResult => { }, null);
+
+            return unitRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetUnitRelationByName(getUnitRelationByNameAsyncResult);
+        }
+
+        public static GetItemByNameResult GetRefreshRelationByName(ISetNode refreshRelationSetNode, string refreshRelationName, CallContext context)
+        {
+            GetItemByNameSpecifier specifier = new GetItemByNameSpecifier(
+                refreshRelationSetNode.ConfigurationReference.ConfigurationReference,
+                refreshRelationSetNode.ConfigurationReference.WorkspaceHandle,
+                refreshRelationName,
+                context);
+
+            IAsyncResult getRefreshRelationByNameAsyncResult = refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetRefreshRelationByName(specifier, asyncResult => { }, null);
+
+            return refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetRefreshRelationByName(getRefreshRelationByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// The result's status reports a name that is not found. This method adds no check of its
+        /// own.
+        /// </summary>
+        public static GetParameterByNameResult GetParameterByName(ISetNode parameterSetNode, string parameterName, CallContext context)
+        {
+            GetParameterByNameSpecifier specifier = new GetParameterByNameSpecifier(
+                parameterSetNode.ConfigurationReference.ConfigurationReference,
+                parameterSetNode.ConfigurationReference.WorkspaceHandle,
+                parameterName,
+                context);
+
+            IAsyncResult getParameterByNameAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetParameterByName(specifier, asyncResult => { }, null);
+
+            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetParameterByName(getParameterByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// Action lookups go through IActionSetHolder rather than ISetNode, but they reach the
+        /// device connection the same way.
+        /// </summary>
+        public static GetActionSetResult GetActionSet(IActionSetHolder actionSetNode, CallContext context)
+        {
+            GetActionSetSpecifier specifier = new GetActionSetSpecifier(
+                actionSetNode.ConfigurationReference.ConfigurationReference,
+                context);
+            IAsyncResult getActionSetAsyncResult = actionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetActionSet(specifier, asyncResult => { }, null);
+
+            return actionSetNode.ConfigurationReference.DdDevice.Connection.EndGetActionSet(getActionSetAsyncResult);
+        }
+
+        public static GetActionByNameResult GetActionByName(IActionSetHolder actionSetNode, string actionName, CallContext context)
+        {
+            GetActionByNameSpecifier specifier = new GetActionByNameSpecifier(
+                actionSetNode.ConfigurationReference.ConfigurationReference,
+                actionSetNode.ConfigurationReference.WorkspaceHandle,
+                actionName,
+                context);
+
+            IAsyncResult getActionByNameAsyncResult = actionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetActionByName(specifier, asyncResult => { }, null);
+
+            return actionSetNode.ConfigurationReference.DdDevice.Connection.EndGetActionByName(getActionByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// Like GetChildren, this goes through the node's configuration manager rather than the
+        /// device connection.
+        /// </summary>
+        public static GetChildResult GetChildByName(IConfigurationNode configurationNode, Reference reference, string browseName, CallContext callContext)
+        {
+            GetChildByNameSpecifier specifier = new GetChildByNameSpecifier(
+                reference.Identifier,
+                configurationNode.WorkspaceHandle,
+                browseName,
+                callContext);
+
+            IAsyncResult getChildByNameAsyncResult = configurationNode.ConfigurationManager.BeginGetChildByName(specifier, asyncResult => { }, null);
+
+            return configurationNode.ConfigurationManager.EndGetChildByName(getChildByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// The specifier is keyed by the device connection's identifier, not by the set's own
+        /// reference. The result therefore covers the whole connection in the node's workspace,
+        /// whichever set node is passed.
+        /// </summary>
+        public static GetCriticalParametersResult GetCriticalParameters(ISetNode parameterSetNode, CallContext context)
+        {
+            GetCriticalParametersSpecifier specifier = new GetCriticalParametersSpecifier(
+                parameterSetNode.ConfigurationReference.DdDevice.Connection.Identifier,
+                parameterSetNode.ConfigurationReference.WorkspaceHandle,
+                context);
+
+            IAsyncResult getCriticalParametersAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetCriticalParameters(specifier, asyncResult => { }, null);
+
+            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetCriticalParameters(getCriticalParametersAsyncResult);
+        }
+
+        /// <summary>
+        /// The configuration manager's identifier is passed alongside the item identifier. Both end
+        /// up in the specifier.
+        /// </summary>
+        public static GetParameterAncestorResult GetParameterAncestors(IConfigurationManager configurationManager,
+            DdItemReferenceIdentifier ddItemReferenceIdentifier, CallContext callContext, WorkspaceHandle workspaceHandle)
+        {
+            GetParameterAncestorSpecifier specifier = new GetParameterAncestorSpecifier(
+                configurationManager.Identifier,
+                ddItemReferenceIdentifier,
+                workspaceHandle,
+                callContext);
+
+            IAsyncResult getParameterAncestorsAsyncResult = configurationManager.BeginGetParameterAncestor(specifier, asyncResult => { }, null);
+
+            return configurationManager.EndGetParameterAncestor(getParameterAncestorsAsyncResult);
+        }
+
+        /// <summary>
+        /// attributeSpecifiers is forwarded unchanged, so an empty sequence is handled by the
+        /// configuration manager, not here.
+        /// </summary>
+        public static GetAttributesResult GetAttributes(IConfigurationManager configurationManager,
+            Reference configurationReference, WorkspaceHandle workspaceHandle, IEnumerable<AttributeSpecifier> attributeSpecifiers, CallContext callContext)
+        {
+            GetAttributesSpecifier specifier = new GetAttributesSpecifier(
+                configurationReference.Identifier,
+                workspaceHandle,
+                attributeSpecifiers,
+                callContext);
+
+            IAsyncResult getAttributesAsyncResult = configurationManager.BeginGetAttributes(specifier, asyncResult => { }, null);
+
+            return configurationManager.EndGetAttributes(getAttributesAsyncResult);
+        }
+
+        /// <summary>
+        /// The caller builds the specifier. This method only turns the request into a blocking
+        /// call.
+        /// </summary>
+        public static SubscribeResult SubscribeAttribute(SubscribeAttributeSpecifier attributeSpecifier,
+            IConfigurationManager configurationManager)
+        {
+            IAsyncResult subscribeAsyncResult = configurationManager.BeginSubscribeAttribute(attributeSpecifier, asyncResult => { }, null);
+
+            return configurationManager.EndSubscribeAttribute(subscribeAsyncResult);
+        }
+
+        public static SubscribeResult SubscribeCollectionChange(SubscribeCollectionChangeSpecifier collectionChangeSpecifier,
+            IConfigurationManager configurationManager)
+        {
+            IAsyncResult subscribeCollectionChangeAsyncResult = configurationManager.BeginSubscribeCollectionChange(collectionChangeSpecifier, asyncResult => { }, null);
+
+            return configurationManager.EndSubscribeCollectionChange(subscribeCollectionChangeAsyncResult);
+        }
+
+        /// <summary>
+        /// Unsubscribe blocks in the same way as the subscribe calls above.
+        /// </summary>
+        public static UnsubscribeResult Unsubscribe(UnsubscribeSpecifier unsubscribeSpecifier,
+            IConfigurationManager configurationManager)
+        {
+            IAsyncResult unsubscribeAsyncResult = configurationManager.BeginUnsubscribe(unsubscribeSpecifier, asyncResult => { }, null);
+
+            return configurationManager.EndUnsubscribe(unsubscribeAsyncResult);
+        }
+
+        /// <summary>
+        /// The cast to ReferenceIdentifier throws InvalidCastException if the manager's identifier
+        /// is of another type.
+        /// </summary>
+        public static GetWriteAsOneSetResult GetWriteAsOneSet(IConfigurationManager configurationManager, CallContext context)
+        {
+            GetWriteAsOneSetSpecifier specifier = new GetWriteAsOneSetSpecifier(
+                (ReferenceIdentifier)configurationManager.Identifier,
+                context);
+
+            IAsyncResult getWriteAsOneSetAsyncResult = configurationManager.BeginGetWriteAsOneSet(specifier, asyncResult => { }, null);
+
+            return configurationManager.EndGetWriteAsOneSet(getWriteAsOneSetAsyncResult);
+        }
+
+        /// <summary>
+        /// The holder is cast to ISetNode, and its reference is cast to
+        /// ConfigurationReferenceIdentifier. Either cast throws InvalidCastException if the object
+        /// is of another type. Unlike other by-name lookups, no workspace handle is passed.
+        /// </summary>
+        public static GetBlockByNameResult GetBlockByName(IBlockSetHolder blockSetNode, string blockName, CallContext context)
+        {
+            GetBlockByNameSpecifier specifier = new GetBlockByNameSpecifier(
+                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).ConfigurationReference.ConfigurationReference,
+                blockName,
+                context);
+
+            IAsyncResult getBlockByNameAsyncResult = ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.BeginGetBlockByName(specifier, asyncResult => { }, null);
+
+            return ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.EndGetBlockByName(getBlockByNameAsyncResult);
+        }
+
+        /// <summary>
+        /// Uses the same casts as GetBlockByName, with the same InvalidCastException if they do not
+        /// hold.
+        /// </summary>
+        public static GetBlockSetResult GetBlockSet(IBlockSetHolder blockSetNode, CallContext context)
+        {
+            GetBlockSetSpecifier specifier = new GetBlockSetSpecifier(
+                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).ConfigurationReference.ConfigurationReference,
+                context);
+
+            IAsyncResult getBlockSetAsyncResult = ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.BeginGetBlockSet(specifier, asyncResult => { }, null);
+
+            return ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.EndGetBlockSet(getBlockSetAsyncResult);
+        }
+
+        /// <summary>
+        /// The specifier carries only the call context. Which device's icon comes back depends
+        /// solely on the configuration manager the caller passes in.
+        /// </summary>
+        public static GetDeviceIconResult GetDeviceIcon(CallContext context, IConfigurationManager configurationManager)
+        {
+            GetDeviceIconSpecifier specifier = new GetDeviceIconSpecifier(
+                context);
+
+            IAsyncResult getDeviceIconAsyncResult = configurationManager.BeginGetDeviceIcon(specifier, asyncResult => { }, null);
+
+            return configurationManager.EndGetDeviceIcon(getDeviceIconAsyncResult);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+
+using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.Common.Data;
+
+namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+{
+    public class ResourceImageNode : BaseNode, global::ResourceImageNode
+    {
+        private string resourceImagePath;
+        private SystemId systemId;
+
+        public string ResourceImagePath
+        {
+            get { return resourceImagePath; }
+            private set { resourceImagePath = value; }
+        }
+
+        public SystemId SystemId
+        {
+            get { return systemId; }
+            private set { systemId = value; }
+        }
+
+        /// <summary>
+        /// Both dictionary entries are required. A missing key throws ArgumentException naming
+        /// nodeData, and a value of the wrong type fails at its cast.
+        /// </summary>
+        public ResourceImageNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager,
+              IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
+        {
+            if (!nodeData.DataDictionary.ContainsKey("ResourceImagePathKey")) {
+                throw new ArgumentException("ResourceImagePathKey not found in Node Data","nodeData");
+            }
+            ResourceImagePath = (string)nodeData.DataDictionary["ResourceImagePathKey"];
+            // The path is checked first, so a node data lacking both keys reports the path key.
+            if( !nodeData.DataDictionary.ContainsKey("SystemId") ) {
+                throw new ArgumentException("SystemIdKey not found in Node Data","nodeData");
+            }
+            SystemId = (SystemId)nodeData.DataDictionary["SystemId"];
+        }
+    }
+}

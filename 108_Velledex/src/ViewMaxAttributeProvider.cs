@@ -1,0 +1,23 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Business logic for handling the ViewMax attribute
+/// </summary>
+public class ViewMaxAttributeProvider : WritableAttributeProvider
+{
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    /// <param name="publishHandlerFactory"></param>
+    /// <param name="logger"></param>
+    public ViewMaxAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) :
+        base(publishHandlerFactory, logger)
+    {
+        // GetWritableAttributes returns the forward map's keys, so this entry makes "ViewMax" the
+        // one writable name.
+        StringToEnumAttributeMapping.Add("ViewMax", AttributeNameEnum.VviewMax);
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.VviewMax, "ViewMax");
+    }
+}

@@ -1,0 +1,23 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+
+/// <summary>
+/// Business logic for handling the ViewMin attribute
+/// </summary>
+public class ViewMinAttributeProvider : WritableAttributeProvider
+{
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    /// <param name="publishHandlerFactory"></param>
+    /// <param name="logger"></param>
+    public ViewMinAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) : 
+        base(publishHandlerFactory, logger)
+    {
+        // GetWritableAttributes returns the forward map's keys, so this entry makes "ViewMin" the
+        // one writable name.
+        StringToEnumAttributeMapping.Add("ViewMin", AttributeNameEnum.VviewMin);
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.VviewMin, "ViewMin");
+    }
+}

@@ -1,0 +1,86 @@
+using Velledex.VELRANEX.Configuration.Interfaces.Results;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
+using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.VELRANEX.Common.Async;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.VELRANEX.InformationModel.Framework.Core;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// Business logic for attributes that can be written back to the configuration
+/// </summary>
+public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttributeReader2
+{
+    /// <summary>
+    /// Constructor
+    /// </summary>
+    /// <param name="publishHandlerFactory"></param>
+    /// <param name="logger"></param>
+    public WritableAttributeProvider(IPublishHandlerFactory publishHandlerFactory, ILogger logger) :
+        base(publishHandlerFactory, logger)
+    {
+    }
+
+    #region Implementation of IAttributeReader2
+
+    /// <summary>
+    /// Every name in the forward map is writable. Derived classes choose which names by what they
+    /// add.
+    /// </summary>
+    public IEnumerable<string> GetWritableAttributes()
+    {
+        return StringToEnumAttributeMapping.Keys;
+    }
+
+    public IAsyncResult BeginWriteAttribute(IAttributeWriteSpecifier internalWriteSpecifier, AsyncCallback callback, object state)
+    {
+        // Assumes the node is an IConfigurationReferenceNode. A different node type fails here,
+        // before any write is started.
+        var configurationReferenceNode = (IConfigurationReferenceNode) internalWriteSpecifier.GetNode();
+        var result = new AsyncResult<AttributeWriteResult>(callback, state);
+        var attributeName = internalWriteSpecifier.GetAttributeName();
+        // Validation runs before the name is looked up in the forward map below.
+        this.ValidateAttributeName(attributeName, configurationReferenceNode);
+        var setAttributeSpecifier = new SetAttributeSpecifier(
+            configurationReferenceNode.GetNodeIdentification().Identifier,
+            configurationReferenceNode.GetRootToNodeName(),
+            new AttributeSpecifier(StringToEnumAttributeMapping[attributeName]),
+            internalWriteSpecifier.GetValue(),
+            internalWriteSpecifier.GetServiceContext());
+        // The callback takes the pending result and the write specifier back out of this state
+        // object.
+        var state1 = new WriteOperationState();
+        state1.SetResult((object)result);
+        state1.SetCustomStateObject((object)internalWriteSpecifier);
+        configurationReferenceNode.GetConfigurationProvider().BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
+        {
+            var state2 = (WriteOperationState) asyncResult.AsyncState;
+            var internalWriteSpecifier1 = (IAttributeWriteSpecifier) state2.GetCustomStateObject();
+            var configurationReferenceNode1 =
+                (IConfigurationReferenceNode)internalWriteSpecifier1.GetNode();
+            // The configuration status is passed through unchanged as the write result's status.
+            var setAttributeResult = configurationReferenceNode1.GetConfigurationProvider().EndSetAttribute(asyncResult);
+            var attributeWriteResult = new AttributeWriteResult();
+            attributeWriteResult.AttributeName = internalWriteSpecifier1.GetAttributeName();
+            attributeWriteResult.Status = setAttributeResult.Status;
+            ((AsyncResult<AttributeWriteResult>) state2.GetResult()).SetAsCompleted(attributeWriteResult,
+                null, false);
+        }), state1);
+        // May be returned while the configuration write is still pending. The callback completes
+        // it.
+        return result;
+    }
+
+    /// <summary>
+    /// Expects the IAsyncResult returned by BeginWriteAttribute.
+    /// </summary>
+    public AttributeWriteResult EndWriteAttribute(IAsyncResult asyncResult)
+    {
+        return ((AsyncResult<AttributeWriteResult>)asyncResult).EndInvoke();
+    }
+
+    #endregion
+}

@@ -1,0 +1,86 @@
+using ActiproSoftware.Windows.Controls.Gauge;
+using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
+using Velledex.DeviceUI.UidRenderer.View.Converters.Helpers;
+using System;
+using System.Windows;
+using System.Windows.Media;
+
+namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
+{
+	/// <summary>
+	/// Major label values come from the bound axis settings; without an IAxisViewModel data context
+	/// the scale defaults to 0 to 100 in 10 intervals.
+	/// </summary>
+	public class LinearTickMarkMajorLabel : LinearTickLabelMajor
+	{
+		private MeterChartTickMarkHelper helper = new MeterChartTickMarkHelper();
+
+		/// <summary>
+		///   Overrides GetValues
+		/// </summary>
+		protected override DoubleCollection GetValues()
+		{
+			DoubleCollection doubleCollection = new DoubleCollection();
+			double n = 10.0;
+			double minValue = 0.0;
+			double maxValue = 100.0;
+			bool isLog = false;
+			try
+			{
+				if (base.DataContext is IAxisViewModel axisViewModel)
+				{
+					minValue = base.Minimum;
+					maxValue = base.Maximum;
+					// A tick count of zero falls back to 10 intervals, which keeps the step
+					// division below from dividing by zero.
+					n = axisViewModel.TickMarks == 0 ? 10.0 : axisViewModel.TickMarks;
+					isLog = base.IsLogarithmic;
+				}
+
+				// A 0 to 0 range is widened to 0 to 100 so labels can still be produced.
+				if (minValue == 0 && maxValue == 0)
+				{
+					maxValue = 100.0;
+				}
+
+				//Put linear or Log ticks base on Logarithmic value
+				if (!isLog)
+				{
+					// When the maximum is not above the minimum, the collection stays empty.
+					if (maxValue > minValue)
+					{
+						minValue = helper.FormatValue(minValue);
+						maxValue = helper.FormatValue(maxValue);
+						// For example, 0 to 100 with 10 intervals gives a step of 10 and n+1
+						// labels: 0, 10, …, 100.
+						double n2 = (maxValue - minValue) / n;
+						doubleCollection.Add(helper.FormatValue(minValue));
+
+						for (int i = 1; (double)i <= n; i++)
+						{
+							double num4 = minValue + n2 * (double)i;
+							doubleCollection.Add(helper.FormatValue(num4));
+						}
+					}
+				}
+				else
+				{
+					double n3 = 10.0;
+					// A zero minimum becomes 1, since repeated multiplication from zero would
+					// never grow.
+					double num8 = helper.FormatValue(minValue == 0 ? 1.0 : minValue);
+					doubleCollection.Add(num8);
+					maxValue = helper.FormatValue(maxValue);
+					for (; num8 <= maxValue; num8 *= n3)
+					{
+						doubleCollection.Add(helper.FormatValue(num8));
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+			return doubleCollection;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Velledex.CCS.Fdi.Core;
+
+namespace Velledex.CCS.Configuration.Bootstrapper.Factories
+{
+    public class RequestContextFactory : IRequestContextFactory
+    {
+        /// <summary>
+        /// Each call builds a new context from the request, the result pair and the call context.
+        /// </summary>
+        public IRequestContext CreateRequestContext(ConfigurationRequest request, AsyncResultRefIdPair asyncResultRefIdPair, CallHandleContext context)
+        {
+            return new RequestContext(request, asyncResultRefIdPair, context);
+        }
+    }
+}

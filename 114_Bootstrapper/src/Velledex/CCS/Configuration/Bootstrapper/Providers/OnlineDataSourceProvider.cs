@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.View;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Threading.Implementation;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Communication.LockingManager.Interfaces;
+using Velledex.CCS.Configuration.Bootstrapper.Factories;
+using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceDirector;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.Common.Contexts;
+
+namespace Velledex.CCS.Configuration.Bootstrapper.Providers
+{
+    /// <summary>
+    /// Builds online data sources for views of type DeviceOnlineView; SetThreadPool must be called
+    /// before CreateDataSource, which throws otherwise.
+    /// </summary>
+    public class OnlineDataSourceProvider : IDataSourceProvider
+    {
+        private readonly ICircularDependencyChecker _circularDependencyChecker;
+        private readonly ILogger _logger;
+        private readonly IConfigurationSettings _settings;
+        private readonly ICommunicationManager _communicationManager;
+        private readonly IDdParamValueProvider _ddParamValueProvider;
+        private readonly ICommunicationLockingManager _communicationLockingManager;
+        private readonly IClearConfigChangeFlagService _clearConfigChangeFlagService;
+        private readonly IWorkspaceStorageFactory _workspaceStorageFactory;
+        private readonly IUserContextFactory _userContextFactory;
+        private readonly Type _supportedDataView;
+        /// <summary>
+        /// Not readonly because it is injected after construction through SetThreadPool rather than
+        /// through the constructor.
+        /// </summary>
+        private IPrivateThreadPool2 _threadPool;
+
+        public OnlineDataSourceProvider(ILogger logger, IConfigurationSettings settings, ICommunicationManager communicationManager, ICommunicationLockingManager communicationLockingManager, IDdParamValueProvider ddParamValueProvider, IClearConfigChangeFlagService   clearConfigChangeFlag, IWorkspaceStorageFactory workspaceStorageFactory,
+		IUserContextFactory userContextFactory)
+        {
+            _logger = logger;
+            _settings = settings;
+            _communicationManager = communicationManager;
+            _communicationLockingManager = communicationLockingManager;
+            _ddParamValueProvider = ddParamValueProvider;
+            _supportedDataView = typeof(DeviceOnlineView);
+            _clearConfigChangeFlagService = clearConfigChangeFlag;
+            _workspaceStorageFactory = workspaceStorageFactory;
+            _userContextFactory = userContextFactory;
+            // One checker instance is created per provider and shared by every data source and
+            // operation this provider creates.
+            _circularDependencyChecker = new CircularDependencyChecker2(logger);
+        }
+
+        public void SetThreadPool(IPrivateThreadPool2 threadpool)
+        {
+            _threadPool = threadpool;
+        }
+
+        public IDataSource CreateDataSource(IView view, IWorkspaceDirector workspaceDirector, IEddService eddService,
+            IDefaultValueResolver defaultValueResolver, IActionHandler actionHandler,
+            IDeviceInformationService deviceInformationService, ICommitActions commitActions, ISyncService syncService,
+            IBitEnumValueModificationRule bitEnumValueModificationRule, IAttributeResolverLocator attributeResolverLocator, IReferenceListBuilder referenceListBuilder, IConfigChangeCounterService configChangeCounterService)
+        {
+            // The thread pool has no constructor parameter, so a missing SetThreadPool call is
+            // only detected here, on first use.
+            if (_threadPool == null)
+            {
+                throw new NullReferenceException("ThreadPool was not set");
+            }
+            var dataSourceOperations = new List<DataSourceOperation>();
+            var eddCommitActions = new EddCommitActions(eddService, actionHandler, _logger);
+            var defaultValueCommitter = new EddDefaultValueCommitter(eddService, actionHandler, _logger);
+            var listActions = new EddListActions(eddService, actionHandler, _logger);
+
+            // Commit operations draw items from the device information service first and then from
+            // an empty source, in list order.
+            var itemSourcesForCommit = new List<IDeviceItemSource>{new DeviceInfoItemSource(deviceInformationService), new EmptyItemSource()};
+            var itemSourcesForDefaultValue = new List<IDeviceItemSource>{new ValueItemSource()};
+
+            // The order of adds is the order handed to OperationRouter; reordering may change
+            // which operation a request reaches.
+            dataSourceOperations.Add(new ParameterCommitOperation(new ItemSourceWrapper(itemSourcesForCommit), workspaceDirector, eddService, eddCommitActions, _logger, _settings, _circularDependencyChecker));
+            dataSourceOperations.Add(new ListItemOperation(workspaceDirector, eddService, listActions, _logger, _settings));
+            dataSourceOperations.Add(new DefaultValueOperation(new ItemSourceWrapper(itemSourcesForDefaultValue), workspaceDirector, eddService, defaultValueCommitter, _logger, _settings, _circularDependencyChecker));
+
+            var requestContextProvider = new RequestContextProvider(new RequestContextFactory(), _logger);
+            var onlineDataSourceInitializer = new OnlineDataSourceInitializer(workspaceDirector, _logger, _settings, _threadPool);
+            var operationRouter = new OperationRouter(dataSourceOperations, deviceInformationService);
+            var workspaceStorage = _workspaceStorageFactory.CreateLocalWorkspaceStorage(new DataItemFactory(_logger, _settings,
+                bitEnumValueModificationRule, defaultValueResolver), eddService, _logger, syncService);
+
+            // The data source and its initializer need each other, so the data source is built
+            // with the initializer and then passed back to it below.
+            var onlineDataSource = new OnlineDataSource( _logger, _settings, workspaceDirector, eddService, requestContextProvider,
+                operationRouter.GetOperations(view.SystemId), 
+                _communicationManager, _communicationLockingManager, workspaceStorage, _circularDependencyChecker, _ddParamValueProvider, 
+                configChangeCounterService, _clearConfigChangeFlagService, defaultValueResolver, commitActions,
+                attributeResolverLocator, onlineDataSourceInitializer, _userContextFactory, 
+                _threadPool);
+
+            // Initialization runs only after the data source is fully constructed, so the
+            // initializer never sees a partly built instance.
+            onlineDataSourceInitializer.Initialize(onlineDataSource, operationRouter.GetOperations(view.SystemId));
+            
+            return onlineDataSource;
+        }
+
+        /// <summary>
+        /// Reports the supported view type, fixed to DeviceOnlineView in the constructor.
+        /// </summary>
+        public Type DataSourceType => _supportedDataView;
+    }
+}

@@ -1,0 +1,236 @@
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
+using Velledex.CCS.Configuration.EddWrapperSupport.Values;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.MessageHandling.Exceptions;
+using Velledex.CCS.Configuration.Constants;
+using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
+using Velledex.CCS.Fdi.Core;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Status;
+
+namespace Velledex.CCS.Configuration.EddWrapperSupport
+{
+    /// <summary>
+    /// EddService provides full implementation for IEddService and IDisposable
+    /// EddService depends on EddWrapper and IBlockHandleResolver
+    /// </summary>
+    public partial class EddService : IEddService, IDisposable
+    {
+        #region Private Methods
+        /// <summary>
+        /// Fills fileElementDict with the file-reference feature of every member of each file in
+        /// the set of refId, keyed by the member's identifier. Only files whose handling permits
+        /// the requested direction (bWrite) are expanded, and entries already present in the
+        /// dictionary are left unchanged.
+        /// </summary>
+        void GetFileElements(Dictionary<IdedItemReferenceIdentifier, string> fileElementDict, ReferenceIdentifier refId, CallHandleContext context, bool bWrite)
+        {
+            if (_bDisposed)
+                throw new ObjectDisposedException("EddService has been disposed");
+            foreach (EddServiceReference item in GetFileSet(refId, context))
+            {
+                // The item to query is taken from the last element of the file reference's access
+                // key, which names the file itself.
+                ItemSpec spec0 = new ItemSpec
+                {
+                    _itemId = System.Linq.Enumerable.Last(item.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements).ItemId,
+                    _itemType = _eddWrapperItemTypeResolver.ResolveEddWrapperItemType(
+                        System.Linq.Enumerable.Last(item.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements).ItemType)
+                };
+                // The block instance comes from the requesting reference, not from the file
+                // reference, so every file is read in the caller's block.
+                int bi0 = GetBlockInstanceFromRefId(refId);
+                WrapperWorkspaceInformation wsinfo0 = new WrapperWorkspaceInformation
+                {
+                    BlockInstance = bi0
+                };
+                wsinfo0.callHandle = context.CallHandle;
+                wsinfo0.wsMaxAge = context.Context.MaxAge;
+                // Only the devSpecLang attribute is requested, so row 0 of the response holds the
+                // handling value when the count is nonzero.
+                WrapperAttributeEnum[] attrEnumArray0 = new WrapperAttributeEnum[1] { WrapperAttributeEnum.devSpecLang };
+                WrapperAttributeResponse response0 = default(WrapperAttributeResponse);
+                _eddWrapper.GetAttributes(ref spec0, ref wsinfo0, attrEnumArray0, context.Context.LanguageName, ref response0);
+                // Stays zero when the interpreter returns no attribute rows, which the filter
+                // below treats as unrestricted.
+                WrapperHandlingEnumerations handling0 = 0;
+                if (((IWrapperAttributeResponse)response0).GetAttributeCount() > 0)
+                {
+                    WrapperAttributeEnum attrName = default(WrapperAttributeEnum);
+                    WrapperValueArgument attrValue = default(WrapperValueArgument);
+                    EddWrapperErrorStruct err = default(EddWrapperErrorStruct);
+                    ((IWrapperAttributeResponse)response0).GetAttributeRow(0, ref attrName, ref attrValue, ref err);
+                    _converter.ConvertToObject(attrValue, out object vo0);
+                    // The converted value is read as a bit set of handling flags; a value that
+                    // does not fit in an unsigned 32-bit integer makes Convert throw.
+                    handling0 = (WrapperHandlingEnumerations)Convert.ToUInt32(vo0);
+                }
+                // An absent or zero handling value lets the file element through for both reads
+                // and writes; otherwise the read bit admits it only for a read request and the
+                // write bit only for a write request.
+                if ((handling0 == 0) ||
+                    (((handling0 & WrapperHandlingEnumerations.wrhRead) == WrapperHandlingEnumerations.wrhRead) && (!bWrite)) ||
+                    (((handling0 & WrapperHandlingEnumerations.wrhWrite) == WrapperHandlingEnumerations.wrhWrite) && (bWrite))
+                    )
+                {
+                    WrapperReferenceList referenceList = default(WrapperReferenceList);
+                    EddWrapperErrorStruct err00 = default(EddWrapperErrorStruct);
+                    // A nonzero return is an interpreter error code, reported as a StatusException
+                    // together with the error type from err00.
+                    int count0 = _eddWrapper.GetChildren(bi0, ref spec0, context.CallHandle, WrapperAttributeEnum.members, context.Context.LanguageName, ref referenceList, ref err00);
+                    if (count0 != 0)
+                        throw new StatusException(
+                            new EddWrapperStatus(
+                                new EddWrapperError(count0,
+                                    _wrapperInforResolver.GetErrorType(err00.erType))),
+                            "GetFileSet: (" + count0.ToString() + err00.erType.ToString() + ")");
+                    var refs0 = BuildEddServiceReferences(referenceList);
+                    IdedItemReferenceIdentifier ri0 = null;
+                    foreach (var serv in refs0)
+                    {
+                        EddServiceReferenceIdentifier evi0 = serv.EddServiceReferenceIdentifier;
+                        switch (evi0.ResolvedItemType)
+                        {
+                            case ItemTypeEnum.ItemTypeCommand:
+                            case ItemTypeEnum.ItemTypeCollection:
+                            case ItemTypeEnum.ItemTypeList:
+                            case ItemTypeEnum.ItemTypeMenu:
+                            case ItemTypeEnum.ItemTypeRecord:
+                                {
+                                    // The new key starts with the qualifier and variable-list
+                                    // elements of the requesting reference, followed by the
+                                    // child's own key elements, so the non-value identifier stays
+                                    // tied to the same qualified context as the request.
+                                    List<ReferenceIdentifierElement> xkl = new List<ReferenceIdentifierElement>();
+                                    // The exact runtime type is compared, so a subclass of either
+                                    // identifier type matches neither branch and contributes no
+                                    // prefix elements.
+                                    if (refId.GetType() == typeof(IDdAttributeAccessIdentifier))
+                                    {
+                                        foreach (var kelt in ((IDdAttributeAccessIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
+                                        {
+                                            switch (kelt.ItemType)
+                                            {
+                                                case ItemTypeEnum.ItemTypeQualifier:
+                                                case ItemTypeEnum.ItemTypeVariableList:
+                                                    xkl.Add(kelt);
+                                                    break;
+                                                default:
+                                                    break;
+                                            }
+                                        }
+                                    }
+                                    else if (refId.GetType() == typeof(Velledex.CCS.Common.Data.ReferenceIdentifier.IdedNonValueItemReferenceIdentifier))
+                                    {
+                                        foreach (var kelt in ((IdedItemReferenceIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
+                                        {
+                                            switch (kelt.ItemType)
+                                            {
+                                                case ItemTypeEnum.ItemTypeQualifier:
+                                                case ItemTypeEnum.ItemTypeVariableList:
+                                                    xkl.Add(kelt);
+                                                    break;
+                                                default:
+                                                    break;
+                                            }
+                                        }
+                                    }
+                                    foreach (var kelt in evi0.AttributeAccessKey.KeyElements.ToList())
+                                    {
+                                        xkl.Add(kelt);
+                                    }
+                                    ri0 = new IdedNonValueItemReferenceIdentifier(evi0.ResolvedItemType, new CompoundKey(xkl));
+                                }
+                                break;
+                            default:
+                                {
+                                    // Any other item type is treated as a value item, and its full
+                                    // access key is built relative to the requesting reference;
+                                    // the same key is passed for both key arguments of the value
+                                    // identifier.
+                                    var ree = _refIdBuilder.MakeFullValueAccessKey(refId, evi0.AttributeAccessKey);
+                                    ri0 = new IdedValueItemReferenceIdentifier(evi0.ResolvedItemType, ree, ree);
+                                }
+                                break;
+                        }
+                        // The first file reference recorded for an identifier is kept; later
+                        // children or file entries resolving to the same identifier are ignored
+                        // instead of raising a duplicate-key error.
+                        if (!fileElementDict.ContainsKey(ri0))
+                        {
+                            string sf0 = (string)serv.LookUpFeature(FeatureType.FeatureTypeFileReference).Value;
+                            fileElementDict.Add(ri0, sf0);
+                        }
+                    }
+                }
+            }
+        }
+        #endregion
+        #region IEddService Implementation
+        /// <summary>
+        /// Generates a collection of references to first-level descendants of a specified Parent object
+        /// </summary>
+        /// <param name="collectionSetSpecifier">(EddCollectionSetSpecifier) -- All-encapsulating input object for function</param>
+        /// <returns>(IEnumerable) -- service references encapsulation</returns>
+        /// <exception cref="StatusException"></exception>
+        public IEnumerable<EddServiceReference> GetCollectionSet(EddCollectionSetSpecifier collectionSetSpecifier)
+        {
+            // Each public entry point checks disposal first, so no interpreter call is made after
+            // Dispose.
+            if (_bDisposed)
+                throw new ObjectDisposedException("EddService has been disposed");
+            EddWrapperErrorStruct err0 = default(EddWrapperErrorStruct);
+            WrapperReferenceList referenceList = default(WrapperReferenceList);
+            // The requested language name is resolved before the call; GetFileElements passes the
+            // raw language name instead.
+            string strLang = ResolveLanguageName(collectionSetSpecifier.Context.Context.LanguageName);
+            int count = _eddWrapper.GetCollectionSet(
+                GetBlockInstanceFromRefId(collectionSetSpecifier.ParentReferenceIdentifier),
+                strLang,
+                ref referenceList,
+                ref err0);
+            // Zero means success; any other count is an interpreter error code and is raised with
+            // its resolved error type.
+            if (count != 0)
+            {
+                throw new StatusException(
+                    new EddWrapperStatus(
+                        new EddWrapperError(count,
+                            _wrapperInforResolver.GetErrorType(err0.erType))),
+                    "GetCollectionSet: (" + count.ToString() + err0.erType.ToString() + ")");
+            }
+            return BuildEddServiceReferences(referenceList);
+        }
+        /// <summary>
+        /// Generates a collection of references to all Blocks available
+        /// </summary>
+        /// <param name="context">(CallHandleContext) -- specifically opaque for Block</param>
+        /// <returns>(IEnumerable) -- service references encapsulation</returns> 
+        public IEnumerable<EddServiceReference> GetBlockSet(CallHandleContext context)
+        {
+            if (_bDisposed)
+                throw new ObjectDisposedException("EddService has been disposed");
+            // The block list comes from the block handle resolver alone, and context is not used.
+            return _blockHandleResolver.GetBlockSet();
+        }
+        /// <summary>
+        /// Gets by name the service reference to the specified block
+        /// </summary>
+        /// <param name="blockName">(string) -- name of block</param>
+        /// <param name="context">(CallHandleContext) -- specifically opaque for block</param>
+        /// <returns>(EddServiceReference) -- service resolved reference, or null</returns>
+        public EddServiceReference GetBlockByName(string blockName, CallHandleContext context)
+        {
+            if (_bDisposed)
+                throw new ObjectDisposedException("EddService has been disposed");
+            // Returns whatever the resolver gives for the name, which may be null when no block
+            // matches.
+            return _blockHandleResolver.GetBlockReferenceByName(blockName);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+
+namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+{
+    /// <summary>
+    /// Resolves the Style attribute of a menu into MenuStyleEnum. The source and target members
+    /// share names, but each one is mapped explicitly here, not converted by numeric value.
+    /// </summary>
+    public class MenuStyleValueResolver : IAttributeValueResolver
+    {
+        private IEnumerable<AttributeNameEnum> attributeNames;
+
+        public IEnumerable<AttributeNameEnum> AttributeNames
+        {
+            get
+            {
+                return attributeNames;
+            }
+
+            private set
+            {
+                attributeNames = value;
+            }
+        }
+        /// <summary>
+        /// Every accepted menu style must appear here. An unlisted value throws
+        /// KeyNotFoundException, so a new wrapper style needs a matching entry.
+        /// </summary>
+        private static readonly Dictionary<WrapperMenuStyleEnumerations, MenuStyleEnum>
+            MenuStyles = new Dictionary<WrapperMenuStyleEnumerations, MenuStyleEnum>
+            {
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleNone, MenuStyleEnum.WrapperMenuStyleNone },
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleAppltn, MenuStyleEnum.WrapperMenuStyleAppltn },
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleView, MenuStyleEnum.WrapperMenuStyleView },
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleList, MenuStyleEnum.WrapperMenuStyleList},
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleWindow, MenuStyleEnum.WrapperMenuStyleWindow},
+                { WrapperMenuStyleEnumerations.WrapperMenuStyleMenuTable, MenuStyleEnum.WrapperMenuStyleMenuTable },
+                { WrapperMenuStyleEnumerations.WrapperMenuStylePerspective, MenuStyleEnum.WrapperMenuStylePerspective }
+        };
+
+        public MenuStyleValueResolver()
+        {
+            AttributeNames = new List<AttributeNameEnum>
+            {
+                AttributeNameEnum.Style
+            };
+        }
+
+        public object ResolveAttributeValue(object eddWrapperAttributeValue)
+        {
+            // Unboxing requires the argument to be a boxed WrapperMenuStyleEnumerations. A null or
+            // mismatched type throws here.
+            var tmpEddWrapperAttributeValue = (WrapperMenuStyleEnumerations)eddWrapperAttributeValue;
+            if (!MenuStyles.TryGetValue(tmpEddWrapperAttributeValue, out MenuStyleEnum returnValue))
+            {
+                throw new KeyNotFoundException($"Style {tmpEddWrapperAttributeValue} not found");
+            }
+
+            return returnValue;
+        }
+    }
+}

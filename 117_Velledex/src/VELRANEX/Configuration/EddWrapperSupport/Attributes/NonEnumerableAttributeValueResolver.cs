@@ -1,0 +1,81 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.VELRANEX.Configuration.Common.Interfaces;
+using Velledex.VELRANEX.Configuration.Constants;
+using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+
+namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+{
+    /// <summary>
+    /// Handles attributes whose wrapper value already has the form the tool uses. It therefore does
+    /// no lookup and never raises the not-found error that the enum resolvers raise.
+    /// </summary>
+    public class NonEnumerableAttributeValueResolver : IAttributeValueResolver
+    {
+        private IEnumerable<AttributeNameEnum> attributeNames;
+
+        public IEnumerable<AttributeNameEnum> AttributeNames
+        {
+            get
+            {
+                return attributeNames;
+            }
+
+            private set
+            {
+                attributeNames = value;
+            }
+        }
+
+        /// <summary>
+        /// These names are claimed by this pass-through resolver. An attribute that needs
+        /// translation belongs with a dedicated resolver, not in this list.
+        /// </summary>
+        public NonEnumerableAttributeValueResolver()
+        {
+            AttributeNames = new List<AttributeNameEnum>
+            {
+                AttributeNameEnum.Autocollect,
+                AttributeNameEnum.Block,
+                AttributeNameEnum.Child,
+                AttributeNameEnum.ChildCount,
+                AttributeNameEnum.Class,
+                AttributeNameEnum.Default_Image,
+                AttributeNameEnum.DisplayFormat,
+                AttributeNameEnum.EditFormat,
+                AttributeNameEnum.Emphasis,
+                AttributeNameEnum.Help,
+                AttributeNameEnum.Label,
+                AttributeNameEnum.Max_Value,
+                AttributeNameEnum.Min_Value,
+                AttributeNameEnum.Options,
+                AttributeNameEnum.PostEditAction,
+                AttributeNameEnum.PostEditActionCount,
+                AttributeNameEnum.PostReadAction,
+                AttributeNameEnum.PostReadActionCount,
+                AttributeNameEnum.PreEditAction,
+                AttributeNameEnum.PreEditActionCount,
+                AttributeNameEnum.RefreshActions,
+                AttributeNameEnum.RefreshItems,
+                AttributeNameEnum.RefreshRelationCount,
+                AttributeNameEnum.RelationRefreshlist,
+                AttributeNameEnum.Scaling_Factor,
+                AttributeNameEnum.Type_Definition,
+                AttributeNameEnum.Value,
+                AttributeNameEnum.HandlingActions,
+                AttributeNameEnum.Constant_Unit
+            };
+
+        }
+
+        public object ResolveAttributeValue(object eddWrapperAttributeValue)
+        {
+            // Returns the same object, including null. No type check or copy is made, so callers
+            // receive whatever the wrapper produced.
+            return eddWrapperAttributeValue;
+        }
+    }
+}

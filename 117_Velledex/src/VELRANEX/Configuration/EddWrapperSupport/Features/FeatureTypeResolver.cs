@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+
+using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Features;
+using Velledex.VELRANEX.Fdi.Core;
+
+namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Features {
+    /// <summary>
+    /// Maps wrapper attribute types one to one onto internal feature types.
+    /// </summary>
+    public class FeatureTypeResolver : IFeatureTypeResolver {
+        private static readonly IDictionary<WrapperFeatureTypeEnum, FeatureType> FeatureTypes;
+
+
+        /// <summary>
+        /// Any wrapper type not listed in the static map throws KeyNotFoundException; there is no
+        /// fallback type.
+        /// </summary>
+        public FeatureType ResolveEddWrapperFeatureType( WrapperFeatureTypeEnum wrapperFeatureType ) {
+            FeatureType result;
+            if( !FeatureTypes.TryGetValue( wrapperFeatureType, out result ) ) {
+                throw new KeyNotFoundException( $"WrapperFeatureType {wrapperFeatureType} not found" );
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A new wrapper attribute type must be added to this map or resolving it will throw. Built
+        /// once and shared by all instances, the map is read-only afterwards.
+        /// </summary>
+        static FeatureTypeResolver() {
+            FeatureTypeResolver.FeatureTypes = new Dictionary<WrapperFeatureTypeEnum, FeatureType> {
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_ASCII        , FeatureType.ASCII },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_PACKED_ASCII , FeatureType.PACKED_ASCII },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_PASSWORD     , FeatureType.PASSWORD },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BIT_ENUM     , FeatureType.BIT_ENUM },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_ENUM         , FeatureType.ENUM },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_INDEX        , FeatureType.INDEX },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_INTEGER      , FeatureType.INTEGER },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_UNSIGNED     , FeatureType.UNSIGNED },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_FLOAT        , FeatureType.FLOAT },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_DOUBLE       , FeatureType.DOUBLE },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_DATE         , FeatureType.DATE },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_EUC          , FeatureType.EUC },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_TIME         , FeatureType.TIME },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_TIME_VALUE   , FeatureType.TIME_VALUE },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_DATE_AND_TIME, FeatureType.DATE_AND_TIME },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_DURATION     , FeatureType.DURATION },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BIT_ENUM_STATUS_CLASS, FeatureType.BIT_ENUM_STATUS_CLASS },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BOOLEAN      , FeatureType.BOOLEAN },
+                { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BITSTRING    , FeatureType.BITSTRING },
+            };
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Velledex.DeviceScreens.Interfaces
+{
+	public enum DeviceScreenStatus
+	{
+		/// <summary>
+		/// Loading is the zero value and so the default status.
+		/// </summary>
+		Loading,
+		Busy,
+		MethodRunning,
+		MethodAborted,
+		MethodFinished,
+		Error,
+		Ready,
+		UnImplemented
+	}
+}

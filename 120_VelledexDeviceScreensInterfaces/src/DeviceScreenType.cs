@@ -1,0 +1,20 @@
+namespace Velledex.DeviceScreens.Interfaces
+{
+	public enum DeviceScreenType
+	{
+		/// <summary>
+		/// Numbering is implicit, so inserting a member shifts every later value.
+		/// </summary>
+		Classic,
+		Offline,
+		Online,
+		Template,
+		Historic,
+		Conventional,
+        Compare,
+        BulkEdit,
+        DeltaV,
+        AuditTail,
+        Configurator
+	}
+}

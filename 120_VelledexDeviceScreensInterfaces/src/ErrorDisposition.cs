@@ -1,0 +1,17 @@
+namespace Velledex.DeviceScreens.Interfaces
+{
+	/// <summary>
+	/// Device Screen Error can have any of the following dispositions.
+	/// </summary>
+	public enum ErrorDisposition
+	{
+		/// <summary>
+		/// Critical is zero, so an unset disposition reads as Critical.
+		/// </summary>
+		Critical = 0,
+		ShowAsDialog = 1,
+		ShowToErrorBar = 2,
+		Log = 3,
+		Clear = 4,
+	}
+}

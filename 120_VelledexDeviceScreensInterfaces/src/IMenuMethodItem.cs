@@ -1,0 +1,37 @@
+namespace Velledex.DeviceScreens.Interfaces
+{
+	using System.Collections.Generic;
+	using System.Windows.Input;
+
+	using Velledex.CCS.Client.Interfaces;
+
+	/// <summary>
+	/// The Method menu item interface.
+	/// </summary>
+	public interface IMenuMethodItem : IMenuItem
+	{
+		/// <summary>
+		/// Gets the name of the menu item.
+		/// </summary>
+		/// <returns>The <see cref="string"/>.</returns>
+		string GetName();
+
+		/// <summary>
+		/// Gets the command for the menu item.
+		/// </summary>
+		/// <returns>The <see cref="ICommand"/>.</returns>
+		ICommand GetCommand();
+
+		/// <summary>
+		/// The sub menu.
+		/// </summary>
+		/// <returns>The <see cref="List{T}"/>.</returns>
+		List<IMenuMethodItem> SubMenu();
+
+		/// <summary>
+		/// Gets the associated method.
+		/// </summary>
+		/// <returns>The <see cref="IAction"/>.</returns>
+		IAction GetAction();
+	}
+}

@@ -1,0 +1,22 @@
+namespace Velledex.DeviceScreens.Interfaces
+{
+    /// <summary>
+    /// Provides a list of layout styles.
+    /// </summary>
+    public enum LayoutStyle
+    {
+        /// <summary>
+        /// NotDefined is first, so an unset LayoutStyle is zero and reads as NotDefined.
+        /// </summary>
+        NotDefined,
+        Default,
+        Cyvovan,
+        CyvovanWithNoRowbreaksAfterNonInlineImage,
+        NonEddl,
+        Table,
+        WriteAsOne,
+        CriticalParameters,
+        Compare,
+        BulkEdit
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants;
+using System.Windows.Forms;
+using System.Diagnostics;
+
+namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
+{
+    using Logging.Interfaces;
+
+    /// <summary>
+    /// This class represents the HART COM Port Manager.
+    /// Is managed by the AmsHartModemDriver.
+    /// Catches all Plug and play notifications from the operating system
+    /// regarding state of the HART COM Port.
+    /// </summary>
+    internal class InternalCOMPortManager : IDisposable
+    {
+        private PnpNotifier _window;
+        private bool isDisposed;
+        private ILogger _logger;
+        private bool _isThreadRunning;
+        private ApplicationContext _ctx;
+
+        /// <summary>
+        /// Event for notifying when a Modem is connected to the PC.
+        /// </summary>
+        public event Action ModemConnect;
+
+        /// <summary>
+        /// Event for notifying when a Modem is disconnected from the PC.
+        /// </summary>
+        public event Action ModemDisconnect;
+
+        /// <summary>
+        /// Constructor for creating an instance of InternalCOMPortManager object.
+        /// </summary>
+        /// <param name="logger">logger used by the InternalCOMPortManager</param>
+        public InternalCOMPortManager(ILogger logger)
+        {
+            // The notifier window and the application context are created on the started thread,
+            // not during construction.
+            _logger = logger;
+            _isThreadRunning = false;
+            // A separate thread is needed because Application.Run blocks until Application.Exit is
+            // called.
+            Thread t = new Thread(InitializePnpNotifier);
+            t.Name = "PnpNotifier Thread";
+            t.Start();
+        }
+
+        /// <summary>
+        /// Blocks in Application.Run until Dispose calls Application.Exit, so this thread lives as
+        /// long as the message loop.
+        /// </summary>
+        private void InitializePnpNotifier()
+        {
+            _window = new PnpNotifier(_logger);
+            _window.USBModemStateChange += new Action<ComPortState>(DoStateChange);
+            _ctx = new ApplicationContext();
+            CreateParams p = new CreateParams();
+            p.Parent = new IntPtr(-3);
+
+            Application.Run(_ctx);
+            isDisposed = false; 
+        }
+
+        /// <summary>
+        /// Constructor for creating an instance of InternalCOMPortManager object.
+        /// </summary>
+        public InternalCOMPortManager()
+            : this(null)
+        {
+        }
+
+        ~InternalCOMPortManager()
+        {
+            if(_logger != null)
+            {
+                Log("Destroying InternalCOMPortManager", TraceEventType.Information);
+            }
+            _window.USBModemStateChange -= new Action<ComPortState>(DoStateChange);
+            Dispose();
+        }
+
+        /// <summary>
+        /// Must run after the notifier thread has created _window.
+        /// </summary>
+        public void SetComPortName(string comPortName)
+        {
+            if(_logger != null)
+            {
+                Log("InternalCOMPortManager::SetComPortName Info: COM port to manage - " + comPortName, TraceEventType.Information);
+            }
+            _window.COMPortName = comPortName;
+        }
+        /// <summary>
+        /// Disposes the object.
+        /// </summary>
+        public void Dispose()
+        {
+            // A second call does nothing. Application.Exit asks every message loop in the
+            // application to end, not only the one started here.
+            if (!isDisposed)
+            {
+                if (_window != null)
+                {
+                    _window.Dispose();
+                    _window = null;
+                }
+                isDisposed = true;
+                GC.SuppressFinalize(this);
+                Application.Exit();
+            }
+        }
+
+        /// <summary>
+        /// Invoke subscribed callbacks based on state of the modem.
+        /// </summary>
+        /// <param name="ComPortState">current state of the hart modem</param>
+        private void DoStateChange(ComPortState ComPortState)
+        {
+            // Any state other than add is treated as a disconnect. The log line is written only
+            // when the event has a subscriber.
+            if (ComPortState == ComPortState.add)
+            {
+                if (ModemConnect != null)
+                {
+                    ModemConnect();
+                    if(_logger != null)
+                    {
+                        Log("InternalCOMPortManager::DoStateChange Info: Modem connected.", TraceEventType.Information);
+                    }
+                }
+            }
+            else
+            {
+                if (ModemDisconnect != null)
+                {
+                    ModemDisconnect();
+                    if(_logger != null)
+                    {
+                        Log("InternalCOMPortManager::DoStateChange Info: Modem disconnected.", TraceEventType.Information);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Callers must check _logger for null first, because this dereferences it.
+        /// </summary>
+        private void Log(string message, TraceEventType traceEventType)
+        {
+            LogEntry entry = new LogEntry(message, traceEventType);
+            if (_logger.ShouldLog(entry))
+            {
+                _logger.Log(entry);
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velledex.VELRANEX.Common.Logging.Interfaces {
+    /// <summary>
+    /// Implemented by objects that format themselves, indenting by the given count.
+    /// </summary>
+    public interface IFormattable {
+        string Format(uint indentationCount, IFormatter formatter);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Velledex.VELRANEX.Common.Logging.Interfaces {
+    public interface ILoggingRule {
+        /// <summary>
+        /// Returns whether the entry passes this rule's filter.
+        /// </summary>
+        bool ShouldAllow(LogEntry entry);
+    }
+}

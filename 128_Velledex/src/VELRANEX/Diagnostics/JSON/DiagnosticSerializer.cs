@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace Velledex.VELRANEX.Diagnostics.JSON
+{
+    public static class DiagnosticSerializer
+    {
+        /// <summary>
+        /// Uses default Newtonsoft settings, so property names are written as declared and null
+        /// members are kept.
+        /// </summary>
+        public static string Serialize(RootObject ro)
+        {
+            return JsonConvert.SerializeObject(ro);
+        }
+    }
+}

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.UipHosting.Interfaces;
+using Velledex.DeviceScreens.Common;
+using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Common.LanguageResource;
+using Velledex.DeviceScreens.Common.Messages;
+using Velledex.DeviceScreens.Factory;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceScreens.View;
+using Velledex.DeviceScreens.ViewModel.ViewModels;
+
+namespace Velledex.DeviceScreens
+{
+    public partial class DeviceScreen : ScreenLauncher, IDeviceScreenCallback, IUipClosingCallback, IUipErrorCallback
+    {
+    /// <summary>
+    /// When a recieved actionId is done, this method is called to remove the corresponding method from the action dictionary
+    /// </summary>
+    private void OnUidActionCompleted(object message)
+        {
+            if (message == null)
+            {
+                throw new ArgumentNullException(nameof(message));
+            }
+            if (!(message is ActionId))
+            {
+                throw new InvalidDataException("message is not ActionId");
+            }
+            ActionId actionId = message as ActionId;
+            // Any failure while removing or dispatching is passed to the error handler and never
+            // thrown back to the sender of the message.
+            try
+            {
+                // Only a successful removal with a non-null view goes on; an id that is not in the
+                // dictionary, or that was already removed, is ignored without error.
+                if (this.cr.TryRemove(actionId, out var deviceScreenMethodView) && deviceScreenMethodView != null)
+                {
+                    Application.Current.Dispatcher.Invoke(() =>
+                    {
+                        if (deviceScreenMethodView != null)
+                        {
+                            return;
+                        }
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(nameof(DeviceScreen), "Close Unsolicited UI Action View", "Unsolicited UI Action Error", ex);
+            }
+        }
+
+        private void OnUidActionCompleted(ActionStateEnum res, object result)
+        {
+            try
+            {
+                // The result is released only when it implements IDisposable; any other result, or
+                // null, is ignored, and a failing Dispose goes to the error handler.
+                var scanDeviceUidProgress = result as IDisposable;
+
+                if (scanDeviceUidProgress != null)
+                {
+                    scanDeviceUidProgress.Dispose();
+                }
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.HandleError(nameof(DeviceScreen), "OnUidActionCompleted", "Method Complete Error", ex);
+            }
+        }
+
+        private bool AddOrRefocusSubWindow(SubWindowMessage message)
+        {
+            if (message == null)
+            {
+                throw new ArgumentNullException(nameof(message));
+            }
+            // Uid is tried before UidBase, so a message carrying both is matched by Uid alone, and
+            // a message carrying neither gives false.
+            if (message.Uid != null)
+
+            {
+                return AddOrRefocusSubWindow(message.Uid);
+            }
+            if (message.UidBase != null)
+            {
+                return AddOrRefocusSubWindow(message.UidBase);
+            }
+            return false;
+        }
+
+        private bool AddOrRefocusSubWindow(IUid uid)
+
+        {
+            if (uid == null)
+            {
+                return false;
+            }
+            // A sub-window counts as open when its end node key matches and it is either not a
+            // navigation view model or one whose parent is not Hidden. The same test is repeated
+            // in the lookup below, so the two must stay the same.
+            if (!cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) ))))
+            {
+                return false;
+            }
+            // Single throws if two open sub-windows share the end node key, so the list must hold
+            // at most one visible window per key.
+            IUidScreenContentViewModel subWindowUid = cl.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
+            if (subWindowUid == null)
+            {
+                return false;
+            }
+            // Outside Dependent mode, or when there is no owner to refocus through, the lookup is
+            // only run again on the UI thread and its result returned; nothing is brought to the
+            // front.
+            if (cm != DeviceScreenMode.Dependent || co == null)
+            {
+                return Application.Current.Dispatcher.Invoke( 
+                  delegate
+                    {
+                        return cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
+                    }
+                );
+            }
+            return co.RefocusExistingSubWindow((IContent)subWindowUid);
+        }
+
+    
+        /// <summary>
+        /// To Handle Messages of type UidBase.
+        /// </summary>
+        /// <returns>Return Bool , indicating sucessfully added or gave a focus to existing ui </returns>
+    
+        private bool AddOrRefocusSubWindow(IUidBase uidBase)
+        {
+            if (uidBase == null)
+            {
+                return false;
+            }
+            // Unlike the IUid overload, this one compares the key one level deeper, through
+            // w.Uid.Uid, against the UidBase key.
+            if (!cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel)))))
+            {
+                return false;
+            }
+            IUidScreenContentViewModel subWindowUid = cl.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
+            if (subWindowUid == null)
+            {
+                return false;
+            }
+            if (cm != DeviceScreenMode.Dependent || co == null)
+            {
+
+                return Application.Current.Dispatcher.Invoke(
+                  delegate
+                  {
+                      return cl.OfType<IUidScreenContentViewModel>().ToList().Any(
+                      w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
+                  }
+              );
+            }
+            return co.RefocusExistingSubWindow((IContent)subWindowUid);
+        }
+
+        private void RemoveSubWindowFromTheList(ISubWindowContent contentViewModel)
+
+
+        {
+            if (contentViewModel == null)
+            {
+                throw new ArgumentNullException(nameof(contentViewModel));
+            }
+            if (!(contentViewModel is IContent))
+                throw new ArgumentException($"{nameof(contentViewModel)} must be an IContent");
+            try
+            {
+                // The match is by reference, so an equal but different view model is left in the
+                // list.
+                if (cl.Any(content => ReferenceEquals(content, contentViewModel)))
+                {
+                    cl.Remove(contentViewModel); 
+                }
+
+                 // The window is looked up and removed even if the content was not in the list, so
+                 // the sub-window list is trimmed in both cases.
+                 Window screenWindow = GetWindow(contentViewModel as IContent);
+                 if (screenWindow is DeviceScreenWindow)
+                {
+                    SubWindowsList.Remove(screenWindow as DeviceScreenWindow);
+                }
+             }
+            catch (Exception ex)
+            {
+                // Failures here are reported as Recovered, so closing a sub-window never throws to
+                // the caller.
+                ErrorHandler.HandleError(nameof(DeviceScreen), nameof(RemoveSubWindowFromTheList), DeviceScreenResource.ErrorOnRemoveSubwindow, ex, ErrorDisposition.Recovered);
+            }
+
+        }
+        /// <summary>
+        /// To Notify Host that the device screen has closed
+        /// </summary>
+        private void NotifyHostWindowIsClosing(object message)
+        {
+            try
+            {
+                // A failure to notify the host is reported as Terminated, unlike the sub-window
+                // errors, which are reported as Recovered.
+                cx.DeviceScreenHasClosed(this, null);
+            }
+            catch (Exception exception)
+            {
+                ErrorHandler.HandleError(nameof(DeviceScreen), nameof(NotifyHostWindowIsClosing),
+                    "Failed to notify host", exception, ErrorDisposition.Terminated);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                SubWindowsList?.Clear();
+                // The main view is cleared only when no actions are still running, so a live
+                // action keeps its view.
+                if (!ActionsList.Any())
+                {
+                    CurrentMainView = null;
+                }
+                cl?.Clear();
+                cp?.Dispose();
+                ScanDeviceProgressTracker.Dispose();
+                // In the default mode this screen only unregisters from the messenger. In any
+                // other mode it disposes the messenger, the main view model and the error handler
+                // outright.
+                if (cm == default(DeviceScreenMode))
+                {
+                    Messenger?.Unregister(this);
+                }
+                else
+                {
+                    CurrentMainViewModel?.Dispose();
+                    CurrentMainViewModel = null;
+                    Messenger?.Dispose();
+                    Messenger = null;
+                    ErrorHandler?.Dispose();
+                }
+                cq.Clear();
+            }
+        }
+
+        public Task<Status> OnUipClosingAsync(SystemId systemId, IUipInstanceId uipInstanceId)
+        {
+            // Allow close always
+            return Task.FromResult(new Status(null, StatusType.Okay, true));
+        }
+
+        public Task OnUipErrorAsync(IUipErrorInformation uipErrorNotification)
+        {
+            // Errors from the hosted UI are accepted and dropped here.
+            return Task.CompletedTask;
+        }
+
+        private void OnDataChangeFired()
+        {
+            // Any change in the data closes every open action.
+            CloseOpenActions();
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using Velledex.VELRANEX.Common.Data.Command;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.VELRANEX.Common.Data.SendRequest;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Base for configuration requests. Operation, transaction, name and request id are fixed at
+/// construction and only exposed through getters; subclasses supply the input and output
+/// references.
+/// </summary>
+public abstract class CommandRequest : IdentifiedValueProvider
+{
+    private RequestOperation operation;
+
+    private string name;
+
+    private uint requestId;
+
+    private ICommandTransaction transaction;
+
+    /// <summary>
+    /// Gets the requested operation.
+    /// </summary>
+    /// <returns>
+    /// The request operation.
+    /// </returns>
+    public RequestOperation GetOperation()
+    {
+        return this.operation;
+    }
+
+    /// <summary>
+    /// Gets the name.
+    /// </summary>
+    /// <returns>
+    /// The name.
+    /// </returns>
+    public string GetName()
+    {
+        return this.name;
+    }
+
+    /// <summary>
+    /// Gets the request identifier.
+    /// </summary>
+    /// <returns>
+    /// The request identifier.
+    /// </returns>
+    public uint GetRequestId()
+    {
+        return this.requestId;
+    }
+
+    /// <summary>
+    /// Gets the command transaction.
+    /// </summary>
+    /// <returns>
+    /// The command transaction.
+    /// </returns>
+    public ICommandTransaction GetTransaction()
+    {
+        return this.transaction;
+    }
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="CommandRequest"/> class.
+    /// </summary>
+    /// <param name="requestOperation">The request operation.</param>
+    /// <param name="translateCommandTransaction">The translate command transaction.</param>
+    /// <param name="zeroRevisionVectorIdentifier">The name.</param>
+    /// <param name="commandTransactionIdentifier">The request identifier.</param>
+    protected CommandRequest(RequestOperation requestOperation, ICommandTransaction translateCommandTransaction, string zeroRevisionVectorIdentifier, uint commandTransactionIdentifier)
+    {
+        this.operation = requestOperation;
+        this.transaction = translateCommandTransaction;
+        this.name = zeroRevisionVectorIdentifier;
+        this.requestId = commandTransactionIdentifier;
+    }
+}
+
+/// <summary>
+/// Splits a request's references into those it reads (inputs) and those it writes (outputs).
+/// </summary>
+public abstract class IdentifiedValueProvider
+{
+    /// <summary>
+    /// Gets the input identifiers.
+    /// </summary>
+    /// <returns></returns>
+    public abstract IEnumerable<IdedValueItemReferenceIdentifier> GetInputIdentifiers();
+
+    /// <summary>
+    /// Gets the output identifiers.
+    /// </summary>
+    /// <returns></returns>
+    public abstract IEnumerable<IdedValueItemReferenceIdentifier> GetOutputIdentifiers();
+}

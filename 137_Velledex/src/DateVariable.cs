@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Fdi.Core;
+
+/// <summary>
+/// Provides basic function for the Standard Velledex Variable: DateTime_0x08 of Date type.
+/// </summary>
+public class DateVariable : WorkspaceValueItem, IDateVariable
+{
+    #region Private Members
+    /// <summary>
+    /// Holds default(DateTime) until the first set; the time part is kept as given and is not cut
+    /// to a date.
+    /// </summary>
+    private DateTime m_SystemVariableValue;
+    #endregion
+
+    #region Properties
+
+    /// <summary>
+    /// Gets or sets the actual value of the variable.
+    /// </summary>
+    private DateTime SystemVariableValue
+    {
+        get { return m_SystemVariableValue; }
+
+
+        set { m_SystemVariableValue = value; }
+    }
+    #endregion
+
+    #region Constructors
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="DateVariable"/> class.
+    /// </summary>
+    /// <param name="deviceSpecificVariableIndex">The identifier for this variable instance.</param>
+    /// <param name="referenceIdentifierElement">The reference identifier element.</param>
+    /// <param name="iDeviceServiceConnection">The i device service connection.</param>
+    public DateVariable(uint deviceSpecificVariableIndex, List<ReferenceIdentifierElement> referenceIdentifierElement, IConfigurationSettings iDeviceServiceConnection) : base(deviceSpecificVariableIndex, referenceIdentifierElement, iDeviceServiceConnection)
+    {
+    }
+
+    #endregion
+
+    #region Internal Methods
+    
+    /// <summary>
+    /// Writes the variable value to device's memory.
+    /// </summary>
+    /// <param name="systemId">The device context.</param>
+    /// <param name="deviceVariableMediator">The device variable mediator.</param>
+    /// <param name="eddService">The eddService.</param>
+    /// <param name="variableReferenceIdentifier">IdedValueEdd Reference Identifier.</param>
+    /// <param name="variableValue">DateTime value of the variable.</param>
+    /// <param name="context">The context of a call to edd.</param>
+    protected override void SetValueCore(SystemId systemId, IDataSource deviceVariableMediator, IEddService eddService, IdedValueItemReferenceIdentifier variableReferenceIdentifier, object variableValue, CallHandleContext context)
+    {
+        // The type check runs before the unboxing cast so a value of the wrong type is rejected by
+        // AssertTypeEquals; a null value fails at GetType.
+        Type inputType = typeof(DateTime);
+        Type valueType = variableValue.GetType();
+        DateTime value;
+        AssertTypeEquals(inputType, valueType);
+        value = (DateTime)variableValue;
+        // No range is checked here; the 1900 to 2155 year limit is applied by a separate
+        // validator.
+        SystemVariableValue = value;
+
+        //this change value updates the workspace (in memory) without updating the edd.
+        this.IsModified = true;
+    }
+
+    /// <summary>
+    /// Writes the verified variable value to device's memory.
+    /// </summary>
+    /// <param name="systemId">The device context.</param>
+    /// <param name="deviceVariableMediator">The device variable mediator.</param>
+    /// <param name="eddService">The eddService.</param>
+    /// <param name="variableReferenceIdentifier">IdedValueEdd Reference Identifier.</param>
+    /// <param name="variableValue">DateTime value of the variable.</param>
+    /// <param name="context">The context of a call to edd.</param>
+    protected override void ForceSetValueCore(SystemId systemId, IDataSource deviceVariableMediator, IEddService eddService, IdedValueItemReferenceIdentifier variableReferenceIdentifier, object variableValue, CallHandleContext context)
+    {
+        // The forced path stores the value and sets IsModified exactly as SetValueCore does.
+        SetValueCore(systemId, deviceVariableMediator, eddService, variableReferenceIdentifier, variableValue, context);
+    }
+
+    /// <summary>
+    /// Builds modified keyed values.
+    /// </summary>
+    /// <returns>list of Keyed values</returns>
+    public override List<KeyedValue> BuildModifiedKeyedValues()
+    {
+        // Only delegates, so this type adds nothing to the modified keyed values.
+        return base.BuildModifiedKeyedValues();
+    }
+
+    /// <summary>
+    /// Reads variable value from device's memory.
+    /// </summary>
+    /// <param name="variableReferenceIdentifier">IdedValueEdd Reference Identifier.</param>
+    /// <returns>DateTime value of the variable.</returns>  
+    protected override object GetValueCore(IdedValueItemReferenceIdentifier variableReferenceIdentifier)
+    {
+        // Returns the stored DateTime boxed, including any time part it was given.
+        return SystemVariableValue;
+    }
+
+ 
+    #endregion
+}

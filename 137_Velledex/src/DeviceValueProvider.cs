@@ -1,0 +1,41 @@
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Fdi.Core;
+using System;
+
+public class DeviceValueProvider : IFileDefaultValueResolver
+{
+    private readonly IDeviceDescriptionFile _ddFile;
+
+    public DeviceValueProvider(IDeviceDescriptionFile ddFile)
+    {
+        // A null file is rejected here so ReadDefaultValue can use _ddFile without checking.
+        if (ddFile == null)
+        {
+            throw new ArgumentNullException(nameof(ddFile));
+        }
+
+        _ddFile = ddFile;
+    }
+
+    #region IFileDefaultValueResolver Members
+
+    public DefaultValue ReadDefaultValue(SystemId objectSystemId, IdedValueItemReferenceIdentifier objectValueItemId, CallHandleContext eddFileCallHandleContext)
+    {
+        object propertyValue = _ddFile.GetPropertyValue(objectSystemId, objectValueItemId, eddFileCallHandleContext);
+
+        // A null property value means the file has no default, so callers get null instead of a
+        // DefaultValue.
+        if (propertyValue == null)
+        {
+            return null;
+        }
+
+        // Only non-null values are wrapped, and every value read from the description file is
+        // marked Good_NonCascade.
+        return new DefaultValue(propertyValue, new DataQuality(QualityEnum.Good_NonCascade));
+    }
+
+    #endregion
+}

@@ -1,0 +1,49 @@
+using System;
+using Velledex.CCS.Common.Data.AttributeNames;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Configuration.Common;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Root;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.Fdi.Core;
+using GDD;
+
+/// <summary>
+/// Creates Link DD items and their reference identifiers.
+/// </summary>
+public class LinkFactory : DdItemProvider
+{
+	/// <inheritdoc />
+	public LinkFactory()
+	{
+		SetItemType(ItemTypeEnum.ddItemLink);
+	}
+
+	/// <inheritdoc />
+	public override Velledex.CCS.Configuration.Interfaces.Items.DDItem.DdItem CreateDdItem(EddServiceReference eddServiceReference)
+	{
+		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.Link();
+	}
+
+	/// <inheritdoc />
+	public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(
+		CompoundKey childAttributeAccessKey,
+		ReferenceIdentifier parentReferenceIdentifier)
+	{
+		if (childAttributeAccessKey == null)
+		{
+			throw new ArgumentNullException(nameof(childAttributeAccessKey));
+		}
+
+		if (parentReferenceIdentifier == null)
+		{
+			throw new ArgumentNullException(nameof(parentReferenceIdentifier));
+		}
+
+		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
+
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemLink, compoundAttributeAccessKey);
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using Velledex.CCS.Common.Data.AttributeNames;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Configuration.Common;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Root;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.Fdi.Core;
+using GDD;
+
+/// <summary>
+/// Creates Members DD items and their reference identifiers.
+/// </summary>
+public class MembersFactory : DdItemProvider
+{
+	/// <inheritdoc />
+	public MembersFactory()
+	{
+		SetItemType(ItemTypeEnum.ddItemMembers);
+	}
+
+	/// <inheritdoc />
+	public override Velledex.CCS.Configuration.Interfaces.Items.DDItem.DdItem CreateDdItem(EddServiceReference eddServiceReference)
+	{
+		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.Members();
+	}
+
+	/// <inheritdoc />
+	public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(
+		CompoundKey childAttributeAccessKey,
+		ReferenceIdentifier parentReferenceIdentifier)
+	{
+		if (childAttributeAccessKey == null)
+		{
+			throw new ArgumentNullException(nameof(childAttributeAccessKey));
+		}
+
+		if (parentReferenceIdentifier == null)
+		{
+			throw new ArgumentNullException(nameof(parentReferenceIdentifier));
+		}
+
+		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
+
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemMembers, compoundAttributeAccessKey);
+	}
+}

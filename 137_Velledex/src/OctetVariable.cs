@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
+
+/// <summary>
+/// Workspace item for an octet variable; all storage and value handling come from the bit-string
+/// base, so this class only fixes the type.
+/// </summary>
+public class OctetVariable : BitStringVariableBase, IOctetVariable
+{
+  #region Construction
+
+  public OctetVariable(uint configurationSourceId, List<ReferenceIdentifierElement> elements, IConfigurationSettings settings)
+    : base(configurationSourceId, elements, settings)
+  {
+  }
+
+  #endregion
+}

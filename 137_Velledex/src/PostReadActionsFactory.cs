@@ -1,0 +1,50 @@
+using System;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.AttributeNames;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Configuration.Common;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Root;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.Fdi.Core;
+using GDD;
+
+/// <summary>
+/// Creates POST_READ_ACTIONS DD items and their reference identifiers.
+/// </summary>
+public class PostReadActionsFactory : DdItemProvider
+{
+	/// <inheritdoc />
+	public PostReadActionsFactory()
+	{
+		SetItemType(ItemTypeEnum.ddItemPostReadActions);
+	}
+
+	/// <inheritdoc />
+	public override Velledex.CCS.Configuration.Interfaces.Items.DDItem.DdItem CreateDdItem(EddServiceReference eddServiceReference)
+	{
+		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.PostReadActions();
+	}
+
+	/// <inheritdoc />
+	public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(
+		CompoundKey childAttributeAccessKey,
+		ReferenceIdentifier parentReferenceIdentifier)
+	{
+		if (childAttributeAccessKey == null)
+		{
+			throw new ArgumentNullException(nameof(childAttributeAccessKey));
+		}
+
+		if (parentReferenceIdentifier == null)
+		{
+			throw new ArgumentNullException(nameof(parentReferenceIdentifier));
+		}
+
+		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
+
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemPostReadActions, compoundAttributeAccessKey);
+	}
+}

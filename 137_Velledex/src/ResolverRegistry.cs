@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A registry of dependency resolvers.
+/// </summary>
+public class ResolverRegistry : DependencyResolver
+{
+    /// <summary>
+    /// A container of dependency resolvers.
+    /// </summary>
+    private Dictionary<DependencyRelationBase, DependencyResolverBase> Resolvers { get; set; }
+
+    /// <summary>
+    /// Constructor.
+    /// </summary>
+    /// <param name="resolvers">Collection of resolver to group.</param>
+    public ResolverRegistry(IEnumerable<DependencyResolverBase> resolvers)
+    {
+        if (resolvers != null)
+        {
+            Resolvers = new Dictionary<DependencyRelationBase, DependencyResolverBase>();
+
+            foreach (DependencyResolverBase resolver in resolvers)
+            {
+                foreach (DependencyRelationBase key in resolver.GetKeys())
+                {
+                    // Add throws ArgumentException when two resolvers report equal keys, so each
+                    // key must have exactly one resolver.
+                    Resolvers.Add(key, resolver);
+                }
+            }
+        }
+        else throw new System.ArgumentNullException("resolvers");
+    }
+
+    /// <summary>
+    /// Returns the resolver for the dependency key. 
+    /// Only one resolver is bound.
+    /// </summary>
+    /// <param name="dependency">The type requested.</param>
+    /// <returns>The bound dependency resolver.</returns>
+    public DependencyResolverBase FindResolver(DependencyRelationBase dependency)
+    {
+        DependencyResolverBase found = null;
+
+        foreach (var kVP in Resolvers)
+        {
+            // Matching is by runtime type, not key equality, so the first entry of the same
+            // relation type wins whatever its keyword. Dictionary enumeration order decides which
+            // one that is.
+            if (kVP.Key.GetType() == dependency.GetType())
+            {
+                found = kVP.Value;
+                break;
+            }
+        }
+
+        if (found != null)
+            return found;
+
+        // A null dependency throws NullReferenceException before reaching here.
+        throw new KeyNotFoundException($"Type {dependency} not found when locating the dependency resolver.");
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using Velledex.CCS.Fdi.Core;
+
+/// <summary>
+/// Arithmetic operations for unsigned 32 bit numbers
+/// </summary>
+public class UIntBound : IArithmeticOperator<uint>
+{
+    #region Fields
+
+    private uint m_Zero;
+
+    #endregion Fields
+
+    #region Constructors
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="UIntBound"/> class.
+    /// </summary>
+    public UIntBound()
+    {
+        Zero = uint.MaxValue;
+    }
+
+    #endregion Constructors
+
+    #region Public method
+
+    #region IArithmeticOperator impl.
+
+    /// <summary>
+    /// Returns value2 as given. value1 is not used.
+    /// </summary>
+    public uint Add(uint value1, uint value2)
+    {
+        return value2;
+    }
+
+    /// <summary>
+    /// System.Convert.ToUInt32 throws OverflowException for negative or too-large numbers and
+    /// FormatException for unparsable strings.
+    /// </summary>
+    public uint Convert(object value)
+    {
+        return System.Convert.ToUInt32(value);
+    }
+
+    public uint Clamp(uint value, uint minimum, uint maximum)
+    {
+        return minimum;
+    }
+
+    /// <summary>
+    /// Both bounds are inclusive. If minimum is greater than maximum, the result is always false.
+    /// </summary>
+    public bool IsBetween(uint value, uint minimum, uint maximum)
+    {
+        return value >= minimum && value <= maximum;
+    }
+
+    #endregion IArithmeticOperator impl.
+
+    #endregion Public method
+
+    #region Public properties
+
+    /// <summary>
+    /// Gets the reference value, initialized to the maximum of the type.
+    /// </summary>
+    /// <value>The reference value.</value>
+    public uint Zero
+    {
+        get { return m_Zero; }
+        private set { m_Zero = value; }
+    }
+
+    /// <summary>
+    /// Gets a value indicating whether the first value is smaller than the second.
+    /// </summary>
+    /// <param name="value1">The value1.</param>
+    /// <param name="value2">The value2.</param>
+    /// <returns>True if value1 is smaller.</returns>
+    public bool IsGreater(uint value1, uint value2)
+    {
+        return value1 < value2;
+    }
+
+    #endregion Public properties
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Velledex.VELRANEX.Common.Data;
+using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.VELRANEX.Common.Status;
+using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.VELRANEX.Fdi.Core;
+
+public class UnsignedVariableValidator : IVariableValidator
+{
+    public VariableTypeEnum VariableType => VariableTypeEnum.Unsigned;
+
+    public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value, IEddService eddService, CallHandleContext context)
+    {
+        // Only these integer types pass; sbyte, short and long are rejected.
+        WorkspaceValueItem.AssertTypeOneOf(new List<Type> { typeof(ulong), typeof(int), typeof(byte), typeof(ushort), typeof(uint) }, value.GetType());
+        var enumeratedMinMaxReferences = AttributeReader.GetChildReferences((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.EnumeratedVariable, context);
+        var valid = false;
+        // Convert.ToUInt64 throws OverflowException for a negative int, so a value such as -1
+        // fails here rather than being reported as out of range.
+        var setValue = Convert.ToUInt64(value);
+        using (var iterator = enumeratedMinMaxReferences.GetEnumerator())
+            while (iterator.MoveNext())
+            {
+                var current = iterator.Current;
+                var minRef = current.LookUpFeature(FeatureType.MIN_VALUE);
+                var maxRef = current.LookUpFeature(FeatureType.MAX_VALUE);
+                var min = Convert.ToUInt64(minRef.Value);
+                var max = Convert.ToUInt64(maxRef.Value);
+                // Both bounds are inclusive and the first matching range wins; with ranges 0–10
+                // and 20–30, the value 15 is rejected.
+                if (setValue >= min && setValue <= max)
+                {
+                    valid = true;
+                    break;
+                }
+            }
+
+        // With no min–max ranges, the value is always rejected.
+        if (!valid) throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.OutOfRange_0012), $"UnsignedVariable::SetVariableValue() failed: {setValue} is out of range.");
+    }
+}

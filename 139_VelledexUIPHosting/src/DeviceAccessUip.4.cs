@@ -1,0 +1,305 @@
+namespace Velledex.UIPHosting
+{
+    using System;
+
+    using CCS.Common.Status;
+    using Fdi;
+    using Fdi.DeviceAccess;
+    using Fdi.Frame;
+
+    public partial class DeviceAccessUip:
+        IDeviceAccess,
+        IDeviceModel,
+        IDirectAccess,
+        IAccessControl
+    {
+        #region Device Access Methods
+
+        ///<param name="dataChangeCallback">A callback that is invoked when a data change notification event is received.</param>
+        public System.IAsyncResult BeginCreateSubscription(uint requestedUpdateRate,
+                                                           Fdi.DeviceAccess.DataChangeCallback dataChangeCallback,
+                                                           AsyncCallback callback,
+                                                           object asyncState)
+        {
+            // Subscription creation is delegated entirely to the subscription manager. The data
+            // change callback is passed through unchanged, so notifications come from that
+            // manager.
+            return this.subscriptionManager.BeginCreateSubscription( requestedUpdateRate,
+                                                                     dataChangeCallback,
+                                                                     callback,
+                                                                     asyncState );
+        }
+        /// <summary>
+        /// Must receive the result returned by BeginCreateSubscription. The subscription manager
+        /// owns the pairing and the completion of the request.
+        /// </summary>
+        public Fdi.DeviceAccess.SubscriptionId EndCreateSubscription(System.IAsyncResult asyncResult)
+        {
+            return this.subscriptionManager.EndCreateSubscription( asyncResult );
+        }
+
+        /// <summary>
+        /// Maps a status from the configuration, common, information model, communication manager
+        /// or description-library layers to one device-access status code. Any type or member not
+        /// listed, including null, returns the initial default below, so new enum members need
+        /// their own case or they fall through to it.
+        /// </summary>
+        private Fdi.DeviceAccess.StatusCode Status(Object status)
+        {
+            Fdi.DeviceAccess.StatusCode statusCode;
+
+            // The unchecked casts let constants with the top bit set convert to the status code
+            // type without a compile-time overflow error. This default survives every path where
+            // no inner case matches.
+            statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80000000 ) );
+
+            switch (status)
+            {
+                case StatusCodes.ConfigurationStatusCode configurationStatus:
+                    {
+                        switch (configurationStatus)
+                        {
+                            case StatusCodes.ConfigurationStatusCode.Success:
+                                {
+                                    statusCode = Fdi.DeviceAccess.StatusCode.Success;
+
+                                    break;
+                                }
+                            // Several unrelated source statuses share one target code here and in
+                            // later groups. The mapping is many-to-one, so the original status
+                            // cannot be recovered from the result.
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationInvalidProperty:
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationInvalidResult:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.GenericDeviceError:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80360000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationBusy:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80100000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.StatusBadOutOfRange: //Status is Out of Range
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803C0000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.ResponseCodeOverflow:
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationAccessRestricted:
+                            case StatusCodes.ConfigurationStatusCode.ModeIsReadOnly:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803D0000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.ResourceUnavailable:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808B0000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationResultsError:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80010000 ) );
+
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+                case StatusCodes.CommonStatus commonStatus:
+                    {
+                        switch (commonStatus)
+                        {
+                            case StatusCodes.CommonStatus.ConfigError:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.CommonStatus.NotYetImplemented:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80850000 ) );
+
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+                case StatusCodes.InformationModelStatus informationModelStatus:
+                    {
+                        switch (informationModelStatus)
+                        {
+                            // This success maps to a distinct constant rather than
+                            // StatusCode.Success, unlike the configuration and communication
+                            // manager success cases, so callers comparing against Success will not
+                            // treat it as equal.
+                            case StatusCodes.InformationModelStatus.Success:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x40000000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.InformationModelStatus.ConnectionNotAvailable:
+                            case StatusCodes.InformationModelStatus.NotInitialized:
+                            case StatusCodes.InformationModelStatus.OperationNotSucceed:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80330000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.InformationModelStatus.FunctionInvokeNotPermit:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803B0000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.InformationModelStatus.ExceptionThrown:
+                                {
+                                    // Shares its target code with the configuration errors above
+                                    // and CommonStatus.ConfigError.
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.InformationModelStatus.UnknowVariable:
+                            case StatusCodes.InformationModelStatus.InsufficientVariables:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803D0000 ) );
+
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+                case StatusCodes.CommunicationManagerStatus communicationManagerStatus:
+                    {
+                        switch (communicationManagerStatus)
+                        {
+                            case StatusCodes.CommunicationManagerStatus.GENERAL_ERROR:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80010000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.CommunicationManagerStatus.SUCCESS:
+                                {
+                                    statusCode = Fdi.DeviceAccess.StatusCode.Success;
+
+                                    break;
+                                }
+                            case StatusCodes.CommunicationManagerStatus.ControllerFailure:
+                            case StatusCodes.CommunicationManagerStatus.C_BADRESP:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80290000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.CommunicationManagerStatus.BAD_NODE_ADDRESS:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80890000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.CommunicationManagerStatus.ChannelFailure:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808B0000 ) );
+
+                                    break;
+                                }
+                            case StatusCodes.CommunicationManagerStatus.UnableToOpenSIF:
+                                {
+                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808D0000 ) );
+
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+                case EddWrapperErrorType eddWrapperError:
+                    {
+                        // Only SUCCESS is mapped here. Every other description-library error keeps
+                        // the default code.
+                        if (eddWrapperError == EddWrapperErrorType.SUCCESS)
+                        {
+                            statusCode = Fdi.DeviceAccess.StatusCode.Success;
+                        }
+
+                        break;
+                    }
+            }
+
+            return statusCode;
+        }
+
+        /// <summary>
+        /// Requests cancellation of a pending write started by this host. The write still has to be
+        /// ended through EndWrite to observe its outcome.
+        /// </summary>
+        public void CancelWrite(System.IAsyncResult asyncResult)
+        {
+            AsyncResult<FdiList<WriteResult>> asyncResultToCancel;
+            CancelTokenSource cts;
+
+            asyncResultToCancel = asyncResult as AsyncResult<FdiList<WriteResult>>;
+
+            this.trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information,
+                                  "UIP Hosting -  DoCancelWrite",
+                                  "Initiating CancelWrite operation.");
+
+            // Results that are not write results, including null, are rejected with an exception
+            // rather than ignored.
+            if (asyncResultToCancel == null)
+            {
+                this.trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information,
+                                      "UIP Hosting -  DoCancelWrite",
+                                      "Error: AsyncResult is unknown");
+
+                throw new FdiUnexpectedErrorException("asyncresult is unknown");
+            }
+
+            // The async state of a write request must be a CancelTokenSource. Any other state
+            // object makes this cast throw InvalidCastException.
+            cts = ( CancelTokenSource )(asyncResultToCancel.AsyncState);
+
+            // Cancelling twice, or after completion, returns without doing anything. This keeps
+            // the method idempotent.
+            if (cts.CancellationTokenSource.IsCancellationRequested ||
+                asyncResultToCancel.IsCompleted)
+            {
+                return;
+            }
+
+            // Cancellation is only requested when the token supports it. Otherwise the call
+            // silently does nothing.
+            if (cts.CancellationTokenSource.Token.CanBeCanceled)
+            {
+                cts.CancellationTokenSource.Cancel();
+            }
+
+            return;
+        }
+        
+        public FdiList<WriteResult> EndWrite(System.IAsyncResult asyncResult)
+        {
+            // A result of any other type causes the cast to throw InvalidCastException. EndInvoke
+            // supplies the write results.
+            return ((AsyncResult<FdiList<WriteResult>>)asyncResult).EndInvoke();
+        }
+
+        #endregion
+    }
+}

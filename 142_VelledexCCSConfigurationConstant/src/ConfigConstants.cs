@@ -1,0 +1,44 @@
+using System;
+
+namespace Velledex.CCS.Configuration.Constants
+{
+    /// <summary>
+    /// Fields are static readonly rather than const, so callers read them at run time and pick up
+    /// changed values without being rebuilt.
+    /// </summary>
+    public static class ConfigConstants
+    {
+        public static readonly uint Version = 0;
+
+        public static readonly string CommandStart = "CommandStart";
+        public static readonly string CommandEnd = "CommandEnd";
+
+        public static readonly uint HashValueOffset = 3;
+
+        /// <summary>
+        /// With these values the field table spans 162 - 152 = 10 units.
+        /// </summary>
+        public static readonly uint FieldTableBeginOffset = 152;
+        public static readonly uint FieldTableEndOffset = 162;
+
+        public static readonly uint ErrorSub_NotExist = 0x8002017A;
+
+        public static readonly uint BlockIdOffset = 207;
+        public static readonly uint FieldCount = 38;
+
+        /// <summary>
+        /// The text is '|'-separated: an untagged default first, then language code and text in
+        /// pairs, so a translation containing '|' would shift every later pair.
+        /// </summary>
+        public static readonly string NoHelpAvailable = @"No Help Available|de|Keine Hilfe verfügbar|ja|ﾍﾙﾌﾟが利用できません|ru|Справка отсутствует|zh|没有帮助可用|fr|Aide indisponible|pt|Nenhuma ajuda disponível";
+        public static readonly string NoLabelAvailable = @"No Label Available|de|Kein Kennzeichen verfügbar|ja|ﾗﾍﾞﾙが利用できません|ru|Метка отсутствует|zh|没有标签可用|fr|Etiquette indisponible|pt|Nenhum rótulo disponível";
+
+        public static readonly string DeviceIcon = "device_icon";
+
+        public static readonly string BlkIdString = @"BlkId";
+        public static readonly string ElementString = @"Element";
+        public static readonly string MemberString = @"Member";
+        public static readonly string ItemArrayString = @"Itemarray";
+        public static readonly string DIGVAL_RECORD = "DIGVAL_RECORD";
+    }
+}

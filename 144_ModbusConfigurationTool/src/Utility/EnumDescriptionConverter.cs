@@ -1,0 +1,49 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Reflection;
+using System.Windows.Data;
+
+namespace ModbusConfigurationTool.Utility
+{
+    /// <summary>
+    /// Turns an enum value into the text of its Description attribute for display; the reverse
+    /// direction is not supported.
+    /// </summary>
+    public class EnumDescriptionConverter : IValueConverter
+    {
+        private string GetEnumDescription(Enum enumObj)
+        {
+            FieldInfo fieldInfo = enumObj.GetType().GetField(enumObj.ToString());
+            object[] attribArray = fieldInfo.GetCustomAttributes(false);
+            if (attribArray.Length == 0)
+            {
+                return enumObj.ToString();
+            }
+            else
+            {
+                // Only the first custom attribute is read, and it is assumed to be a
+                // DescriptionAttribute.
+                DescriptionAttribute attrib = attribArray[0] as DescriptionAttribute;
+                return attrib.Description;
+            }
+        }
+
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // The value is cast to Enum below, so a bound value of another type throws here.
+            if (!string.IsNullOrEmpty(value.ToString()))
+            {
+                Enum myEnum = (Enum)value;
+                string description = GetEnumDescription(myEnum);
+                return description;
+            }
+            return string.Empty;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return string.Empty;
+        }
+    }
+}

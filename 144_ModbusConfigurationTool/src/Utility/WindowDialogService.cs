@@ -1,0 +1,82 @@
+using System.Collections.ObjectModel;
+using System.Windows;
+using ModbusConfigurationTool.View;
+
+namespace ModbusConfigurationTool.Utility
+{
+    using System;
+    using System.Linq;
+
+    /// <summary>
+    /// Shows message dialogs and keeps every popup it opens, keyed by id, so it can be closed
+    /// later.
+    /// </summary>
+    public static class WindowDialogService
+    {
+        public static ObservableCollection<Tuple<Guid, Window>> PopupCollection
+        {
+            get; set;
+        }
+        public static MessageBoxResult ShowMessageBox(MessageType notificationState, string message, MessageBoxButton messBoxButtons, bool isModelDialog = true)
+        {
+            if (PopupCollection == null)
+            {
+                PopupCollection = new ObservableCollection<Tuple<Guid, Window>>();
+            }
+            // The id lets CloseMessageBox find this dialog; a modeless caller has no other handle
+            // on it.
+            Guid messgBoxId = Guid.NewGuid();
+            var dialog = new MessageBoxWindow(messgBoxId, notificationState, message, messBoxButtons);
+            try
+            {
+                // Setting Owner or showing the dialog may fail, for example when no main window
+                // exists; the caller then gets None.
+                dialog.Owner = Application.Current.MainWindow;
+                PopupCollection.Add(new Tuple<Guid, Window>(messgBoxId, dialog));
+
+                if (isModelDialog)
+                {
+                    dialog.ShowDialog();
+                }
+                else
+                {
+                    // Show returns at once, so a modeless call returns the result before the user
+                    // has answered.
+                    dialog.Show();
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                return MessageBoxResult.None;
+            }
+            catch (Exception)
+            {
+                return MessageBoxResult.None;
+            }
+            // The entry stays in PopupCollection after the dialog closes; only CloseMessageBox
+            // removes it.
+            return dialog.MessageBoxResults;
+        }
+
+        public static void CloseMessageBox(Guid guid)
+        {
+            try
+            {
+                if (PopupCollection != null && PopupCollection.Count > 0)
+                {
+                    // Only the first entry with this id is used; an unknown id does nothing.
+                    var tuple = PopupCollection.Where(whr => whr.Item1 == guid).FirstOrDefault();
+                    if (tuple != null)
+                    {
+                        // Closes the window before removing the entry, so a failing Close leaves
+                        // the entry in place.
+                        tuple.Item2.Close();
+                        PopupCollection.Remove(tuple);
+                    }
+                }
+            }
+            catch (Exception)
+            { }
+        }
+    }
+}
