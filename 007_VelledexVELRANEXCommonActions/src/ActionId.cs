@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// Class encoding an Action Id that can be used to uniquely identify a particular action.

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Status;
 
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// Enumeration giving Different abort Types.

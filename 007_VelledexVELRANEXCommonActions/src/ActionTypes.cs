@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// Enumeration encoding a State for an Action.

@@ -1,7 +1,7 @@
 using System;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Status;
 
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// Class representing a callback interface for an asynchronous Simple Action Response

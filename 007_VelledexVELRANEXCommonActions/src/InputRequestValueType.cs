@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// Enenumeration of value type for an input request.

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Actions
+namespace Velledex.CCS.Common.Actions
 {
     /// <summary>
     /// A class encoding an For a Selection Animation.

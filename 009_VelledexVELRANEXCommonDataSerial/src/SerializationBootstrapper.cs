@@ -1,8 +1,8 @@
-namespace Velledex.VELRANEX.Common.Data.Serialization.Bootstrapping
+namespace Velledex.CCS.Common.Data.Serialization.Bootstrapping
 {
-	using Velledex.VELRANEX.Common.Data.Serialization.Implementation;
-	using Velledex.VELRANEX.Common.Data.Serialization.Interfaces;
-	using Velledex.VELRANEX.Common.DotNet.Interfaces;
+	using Velledex.CCS.Common.Data.Serialization.Implementation;
+	using Velledex.CCS.Common.Data.Serialization.Interfaces;
+	using Velledex.CCS.Common.DotNet.Interfaces;
 	using System.Collections.Generic;
 
 	public class SerializationBootstrapper

@@ -1,8 +1,8 @@
 using System;
 
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     /// <summary>
     /// Passes an entry that lists this rule's category among its own categories.
@@ -54,4 +54,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return string.Format("(Category == '{0}')", (object) this.Category);
         } // end public override string ToString()
     } // end public class CategoryRule : ILoggingRule
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

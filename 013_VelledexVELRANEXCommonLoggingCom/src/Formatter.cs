@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     /// <summary>
     /// Turns objects into log text, preferring a registered formatter for the exact runtime type
@@ -98,4 +98,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return sb.ToString();
         } // end public string GetIndentation(uint indentationCount)
     } // end public class Formatter : IFormatter
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     /// <summary>
     /// Combines two rules so an entry passes when either rule passes.
@@ -58,4 +58,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return string.Format("({0} OR {1})", (object) this.Rule1, (object) this.Rule2);
         } // end public override string ToString()
     } // end public class OrRule : ILoggingRule
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

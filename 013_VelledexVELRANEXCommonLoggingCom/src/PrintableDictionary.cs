@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     using System.Collections.Generic;
 
@@ -43,4 +43,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return sb.ToString();
         } // end public override string ToString()
     } // end public class PrintableDictionary
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     /// <summary>
     /// Wraps a collection so logging it prints one item per line instead of the type name.
@@ -45,4 +45,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return sb.ToString();
         } // end public override string ToString()
     } // end public class PrintableList
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

@@ -1,8 +1,8 @@
 using System.Diagnostics;
 
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
-namespace Velledex.VELRANEX.Common.Logging.Common
+namespace Velledex.CCS.Common.Logging.Common
 {
     /// <summary>
     /// The severity rule.
@@ -59,4 +59,4 @@ namespace Velledex.VELRANEX.Common.Logging.Common
             return string.Format("(Severity == {0})", this.Type);
         } // end public override string ToString()
     } // end public class SeverityRule : ILoggingRule
-} // end namespace Velledex.VELRANEX.Common.Logging.Common
+} // end namespace Velledex.CCS.Common.Logging.Common

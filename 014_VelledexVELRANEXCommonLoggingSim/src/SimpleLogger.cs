@@ -1,6 +1,6 @@
-namespace Velledex.VELRANEX.Common.Logging.Simple
+namespace Velledex.CCS.Common.Logging.Simple
 {
-  using Velledex.VELRANEX.Common.Logging.Interfaces;
+  using Velledex.CCS.Common.Logging.Interfaces;
 
   using System;
   using System.Collections.Generic;

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Status.Serializer;
+using Velledex.CCS.Common.Status.Serializer;
 
 
-namespace Velledex.VELRANEX.Common.Status.Bootstrapping
+namespace Velledex.CCS.Common.Status.Bootstrapping
 {
     public class StatusBootstrapper
     {

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Element names shared by the status serializer and the data handlers; renaming one breaks

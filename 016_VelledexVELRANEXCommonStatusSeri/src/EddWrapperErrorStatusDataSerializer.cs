@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Handles only EddWrapperError exactly; subclasses fail IsSupported and get no handler.

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Handles any enum type; the value is written by its name, so renaming a member breaks reading

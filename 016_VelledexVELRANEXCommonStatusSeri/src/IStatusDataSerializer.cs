@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Linq;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// A handler for one family of status data types; Serialize returns a StatusData element that

@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Finds the data handler for a runtime type, or throws when none accepts it.

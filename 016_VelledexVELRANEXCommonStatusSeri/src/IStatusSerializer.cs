@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Turns a Status into a Status element and back, including all inner statuses.

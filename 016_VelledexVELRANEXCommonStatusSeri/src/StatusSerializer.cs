@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Xml.Linq;
 
-namespace Velledex.VELRANEX.Common.Status.Serializer
+namespace Velledex.CCS.Common.Status.Serializer
 {
     /// <summary>
     /// Writes a status and its inner statuses recursively; read and write must keep the same

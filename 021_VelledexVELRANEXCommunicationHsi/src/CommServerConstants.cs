@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Common
 {
     /// <summary>
     /// These values are the key names looked up in configuration, not the settings themselves.

@@ -1,7 +1,7 @@
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Common
 {
-    using Velledex.VELRANEX.Common.Data;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
+    using Velledex.CCS.Common.Data;
+    using Velledex.CCS.Common.Logging.Interfaces;
     using System.Collections.Generic;
     using System.Diagnostics;
 

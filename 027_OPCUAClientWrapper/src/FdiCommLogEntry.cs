@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 /// <summary>
 ///     Wrapper class for a log entry, maintaining appropriate categories
@@ -31,7 +31,7 @@ public class FdiCommLogEntry : LogEntry
     /// <param name="systemId"></param>
     /// <param name="objEventSource"></param>
     /// <param name="enTraceLevel"></param>
-    public FdiCommLogEntry(Velledex.VELRANEX.Common.Data.SystemId systemId, string objEventSource, TraceEventType enTraceLevel)
+    public FdiCommLogEntry(Velledex.CCS.Common.Data.SystemId systemId, string objEventSource, TraceEventType enTraceLevel)
        : this(objEventSource, enTraceLevel)
     {
         // Formatting a null systemId yields an empty category rather than an exception.

@@ -5,8 +5,8 @@ using System.Threading;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Common.Status;
 
 /// <summary>
 /// HartModemHostComm provides a specialized communication channel for 
@@ -126,7 +126,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// <param name="configuration">Contains the necessary configuration data
     /// for the the HostComm.</param>
     /// <exception cref="System.ArgumentNullException"></exception>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     public void Initialize(IHsiConfiguration configuration)
     {
         if (configuration == null)
@@ -200,7 +200,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// </summary>
     /// <param name="hostspec">The hostspec.</param>
     /// <exception cref="System.ArgumentNullException"></exception>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     public void Send(HostSpecifierBase hostspec)
     {
         if (hostspec == null)
@@ -379,7 +379,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// </summary>
     /// <param name="configuration">The configuration.</param>
     /// <returns></returns>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private ConfigValidation ConfigurationKeysExist(IHsiConfiguration configuration)
     {
         ConfigValidation state = ConfigValidation.NoKeys;
@@ -407,7 +407,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// </summary>
     /// <param name="configuration">The configuration.</param>
     /// <returns></returns>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private ConfigChanges ValidateConfiguration(IHsiConfiguration configuration)
     {
         // The CommPort bit is always set. Callers test only the flags they care about, such as
@@ -463,7 +463,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// Defaults the configuration.
     /// </summary>
     /// <param name="configuration">The configuration.</param>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private void DefaultConfiguration(IHsiConfiguration configuration)
     {
         try
@@ -489,7 +489,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// <summary>
     /// Opens the com port.
     /// </summary>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private void OpenCommPort()
     {
         try
@@ -515,7 +515,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// Configures the with data from the passed HsiConfiguration.
     /// </summary>
     /// <param name="configuration">The configuration.</param>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private void LoadHsiConfiguration(IHsiConfiguration configuration)
     {
         try
@@ -540,7 +540,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// <summary>
     /// Configures the hart modem.
     /// </summary>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException"></exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
     private void ConfigureModem()
     {
         // The body runs exactly once. A fresh config object carries the current ModemSettings to
@@ -728,7 +728,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// Hsi Config has been updated.
     /// </summary>
     /// <param name="sender">The sender.</param>
-    /// <param name="e">The <see cref="Velledex.VELRANEX.Communication.Hsi.Interfaces.EventArgs{Velledex.VELRANEX.Communication.Hsi.Interfaces.IHsiConfiguration}"/> instance containing the event data.</param>
+    /// <param name="e">The <see cref="Velledex.CCS.Communication.Hsi.Interfaces.EventArgs{Velledex.CCS.Communication.Hsi.Interfaces.IHsiConfiguration}"/> instance containing the event data.</param>
     private void OnHsiConfigurationChanged(object sender, EventArgs<IHsiConfiguration> e)
     {
         // If the comm port has changed then we need to reconnect.

@@ -11,13 +11,13 @@ public class HartModemLogger : ILogger
     /// <summary>
     /// The "external" logger that will get all the log entries.
     /// </summary>
-    private readonly Velledex.VELRANEX.Common.Logging.Interfaces.ILogger _externalLogger;
+    private readonly Velledex.CCS.Common.Logging.Interfaces.ILogger _externalLogger;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="HartModemLogger"/> class.
     /// </summary>
     /// <param name="logger">The external logger, this is the logger that will get all the log entries.</param>
-    public HartModemLogger(Velledex.VELRANEX.Common.Logging.Interfaces.ILogger logger)
+    public HartModemLogger(Velledex.CCS.Common.Logging.Interfaces.ILogger logger)
     {
         if (logger == null)
         {
@@ -32,7 +32,7 @@ public class HartModemLogger : ILogger
     {
         // The incoming entry comes from the driver's logging interface, so it is rebuilt with the
         // same fields as the host's entry type before it is passed on.
-        var logEntry = new Velledex.VELRANEX.Common.Logging.Interfaces.LogEntry(
+        var logEntry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry(
             entry.Message,
             entry.Categories,
             entry.ExtendedProperties,
@@ -48,7 +48,7 @@ public class HartModemLogger : ILogger
     ///<inheritdoc cref="ILogger.LogFormat"/>
     public void LogFormat(LogEntry entry, string format, params object[] args)
     {
-        var logEntry = new Velledex.VELRANEX.Common.Logging.Interfaces.LogEntry(
+        var logEntry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry(
             entry.Message,
             entry.Categories,
             entry.ExtendedProperties,
@@ -69,7 +69,7 @@ public class HartModemLogger : ILogger
     private void AddCategory(
         string categoryToAdd,
         LogEntry extLogEntry,
-        Velledex.VELRANEX.Common.Logging.Interfaces.LogEntry logEntry)
+        Velledex.CCS.Common.Logging.Interfaces.LogEntry logEntry)
     {
         var found = false;
         // The comparison is ordinal and case-sensitive, so "hartmodem" does not count as a match.
@@ -93,7 +93,7 @@ public class HartModemLogger : ILogger
     {
         // The category is added here as in Log, so the external logger's filter sees the same
         // categories as the entry it would later receive.
-        var logEntry = new Velledex.VELRANEX.Common.Logging.Interfaces.LogEntry(
+        var logEntry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry(
             entry.Message,
             entry.Categories,
             entry.ExtendedProperties,

@@ -1,15 +1,15 @@
-namespace Velledex.VELRANEX.Communication.Hsi.HartModem.Bootstrapper
+namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 {
 	using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
 	using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
-	using Velledex.VELRANEX.Common.DotNet.Interfaces;
-	using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-	using Velledex.VELRANEX.Common.Logging.Interfaces;
-	using Velledex.VELRANEX.Common.Threading.Implementation;
-	using Velledex.VELRANEX.Common.Threading.Interfaces;
-	using Velledex.VELRANEX.HsiServices.Interfaces;
-	using Velledex.VELRANEX.Communication.Hsi.Common;
-	using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+	using Velledex.CCS.Common.DotNet.Interfaces;
+	using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+	using Velledex.CCS.Common.Logging.Interfaces;
+	using Velledex.CCS.Common.Threading.Implementation;
+	using Velledex.CCS.Common.Threading.Interfaces;
+	using Velledex.CCS.HsiServices.Interfaces;
+	using Velledex.CCS.Communication.Hsi.Common;
+	using Velledex.CCS.Communication.Hsi.Interfaces;
 	using System;
 
 	/// <summary>

@@ -1,6 +1,6 @@
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

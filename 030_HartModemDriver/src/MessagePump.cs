@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 /// <summary>
 /// Hidden form whose window handle receives the driver's WmHart notifications; the callback runs on

@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 
 /// <summary>
 /// configuration class to be provided to modem driver

@@ -1,13 +1,13 @@
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Data;
 using Microsoft.Win32.SafeHandles;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 /// <summary>
 /// Issues one overlapped read per ReadLoop call against a device handle it does not open, and

@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Data;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Specifiers;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Data;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
 using Microsoft.Win32.SafeHandles;
 
 internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, IDisposable, IPlugNPlayNotitificationCallback

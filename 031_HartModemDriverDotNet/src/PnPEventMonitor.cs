@@ -5,10 +5,10 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Specifiers;
 
 internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposable
 {

@@ -1,9 +1,9 @@
 using System;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Communication.Hsi.Common;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Communication.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.FoundationFieldbus;
-using Communication = Velledex.VELRANEX.Communication;
+using Communication = Velledex.CCS.Communication;
 
 public class HsiComm : HsiCommBase
 {

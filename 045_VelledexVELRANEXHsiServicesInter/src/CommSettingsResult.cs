@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.HsiServices.Interfaces
+namespace Velledex.CCS.HsiServices.Interfaces
 {
     public class CommSettingsResult : Dictionary<string, object>
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.HsiServices.Interfaces
+namespace Velledex.CCS.HsiServices.Interfaces
 {
     /// <summary>
     /// Specifies HSI provider instance type for the given HSI SID. <br />

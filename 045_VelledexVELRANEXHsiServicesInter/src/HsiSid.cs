@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.HsiServices.Interfaces
+namespace Velledex.CCS.HsiServices.Interfaces
 {
     /// <summary>
     /// Structure For HSI SID. 

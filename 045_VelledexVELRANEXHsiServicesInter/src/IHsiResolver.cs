@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
-namespace Velledex.VELRANEX.HsiServices.Interfaces
+namespace Velledex.CCS.HsiServices.Interfaces
 {
     /// <summary>
     /// Resolves HSI instance specifier from HSI Sid or Device Id

@@ -1,12 +1,12 @@
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status.Serializer;
-using Velledex.VELRANEX.Common.Threading.Implementation;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status.Serializer;
+using Velledex.CCS.Common.Threading.Implementation;
 using System;
 using System.Collections.Concurrent;
-using Velledex.VELRANEX.Diagnostics;
-using Velledex.VELRANEX.InformationModel.Bootstrapping.Events;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.InformationModel.Bootstrapping.Events;
 
 public class InformationModelThreadPool : PrivateThreadPoolWithQueue
 {

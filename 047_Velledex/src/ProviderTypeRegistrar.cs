@@ -1,11 +1,11 @@
 using System;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.InformationModel.Bootstrapping;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Interfaces;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.InformationModel.Bootstrapping;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
 
 /// <summary>
 /// Checks every provider and node type before recording it, and throws a plain Exception on the

@@ -1,9 +1,9 @@
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Class ModelNode.
 /// </summary>
-/// <seealso cref="Velledex.VELRANEX.InformationModel.Framework.Common.BaseNode" />
+/// <seealso cref="Velledex.CCS.InformationModel.Framework.Common.BaseNode" />
 public class ModelNode : BaseNode
 {
     #region Constructors

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Internal Address Space implementation

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Manager that manages the attribute providers that manage the attribute services.

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Represents service provider read operation.
@@ -19,7 +19,7 @@ using Velledex.VELRANEX.InformationModel.Framework.Common;
 public class ReadOperation<T> : IAsyncReadSourceHost<T>
 {
     /// <summary>Logging service.</summary>
-    private readonly Velledex.VELRANEX.Common.Logging.Interfaces.ILogger logger;
+    private readonly Velledex.CCS.Common.Logging.Interfaces.ILogger logger;
 
     /// <summary>Sync object.</summary>
     private readonly object syncObject = new object();
@@ -39,7 +39,7 @@ public class ReadOperation<T> : IAsyncReadSourceHost<T>
     /// <param name="logger">
     /// Logging service.
     /// </param>
-    public ReadOperation(Velledex.VELRANEX.Common.Logging.Interfaces.ILogger logger)
+    public ReadOperation(Velledex.CCS.Common.Logging.Interfaces.ILogger logger)
     {
         this.logger = logger;
     }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Interfaces;
 
 public class ProviderNodeBuilder : INodeBuilder
 {

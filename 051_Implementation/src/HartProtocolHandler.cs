@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.DotNet.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.DotNet.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Interfaces;
 
 /// <summary>
 /// Builds HART requests from transfer XML and renders HART replies back as receiveData XML;

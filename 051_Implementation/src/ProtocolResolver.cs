@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Status;
 
 /// <summary>
 /// Maps each device's protocol to the request builder whose ResponseType equals that protocol

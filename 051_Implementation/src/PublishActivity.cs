@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Framework.Core.Subscription;
-using Velledex.VELRANEX.InformationModel.Interfaces.Results;
-using Velledex.VELRANEX.InformationModel.Interfaces.Specifiers;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Framework.Core.Subscription;
+using Velledex.CCS.InformationModel.Interfaces.Results;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
 public class PublishActivity : PublishActivityBase
 {

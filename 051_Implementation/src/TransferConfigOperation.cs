@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.InformationModel.Interfaces.Results;
-using Velledex.VELRANEX.InformationModel.Interfaces.Specifiers;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.InformationModel.Interfaces.Results;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
 /// <summary>
 /// Holds one pending transfer: what was asked, the node it targets, and the result to complete.

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Status;
 
 public static class TransferXmlHelper
 {

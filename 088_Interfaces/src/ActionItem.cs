@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Actions;
+using Velledex.CCS.Common.Actions;
 
 /// <summary>
 /// Change request that names the kind of action to run.

@@ -1,8 +1,8 @@
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Bundles what is needed to start a transfer or bulk edit on one reference node. The gates hand

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
 /// <summary>
 /// Identifies a device-description item by its reference identifier.

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Node that reports read and write access as two independent flags.

@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Common.Actions;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Node that reports its action type and exposes the configuration manager and access control that

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Topology node that stands for a block and exposes its block reference.

@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Same shape as ITransferGate, but used for bulk editing.

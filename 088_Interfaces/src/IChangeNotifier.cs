@@ -1,5 +1,5 @@
 using System;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Listeners receive the changed item collections as old and new values.

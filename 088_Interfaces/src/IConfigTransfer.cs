@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
 /// <summary>
 /// Asynchronous configuration transfer following the Begin/End pattern.

@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Reference node that also reports the type of reference it holds.

@@ -1,6 +1,6 @@
 using System;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
 /// <summary>
 /// Resolves device-description items from names and XML.
@@ -22,5 +22,5 @@ public interface IDdItemResolver
 	/// <summary>
 	/// Returns a status and also a message through the out parameter.
 	/// </summary>
-	Velledex.VELRANEX.Common.Status.Status ValidateDdItem(Type itemType, Type ownerType, DdItemReferenceIdentifier referenceIdentifier, out string message);
+	Velledex.CCS.Common.Status.Status ValidateDdItem(Type itemType, Type ownerType, DdItemReferenceIdentifier referenceIdentifier, out string message);
 }

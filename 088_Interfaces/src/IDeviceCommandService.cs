@@ -1,10 +1,10 @@
 using System;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Device view node that sends commands, raw or structured, and can pause and resume polling.

@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
 /// <summary>
 /// Asynchronous device scan: BeginScanDevice starts it and EndScanDevice returns the result.

@@ -1,5 +1,5 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
 /// <summary>
 /// Lockable node that also reports and announces changes to its edit mode.

@@ -1,5 +1,5 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
 /// <summary>
 /// Subscribe with AddLockChanged and unsubscribe with the same handler instance through

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
 /// <summary>
 /// Names an item and the system it belongs to.

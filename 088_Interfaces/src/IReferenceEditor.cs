@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
 /// Edits the references and transfer parameters of one system, chosen by SystemIdentifier.

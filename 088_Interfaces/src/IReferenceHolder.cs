@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
 /// Holds one reference being edited. HasChanges is settable, so the holder does not track edits

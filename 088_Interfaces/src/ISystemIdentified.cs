@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
 public interface ISystemIdentified
 {

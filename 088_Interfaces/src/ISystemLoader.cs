@@ -1,5 +1,5 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Data;
 
 /// <summary>
 /// A false result from TryStartLoad means the load was not started.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Combines system loading, bulk edit and transfer gating with reference management, all addressed

@@ -3,5 +3,5 @@
 /// </summary>
 public interface ITopologyElementProvider
 {
-	Velledex.VELRANEX.InformationModel.Fdi.Interfaces.ITopologyElementNode TopologyElementNode { get; }
+	Velledex.CCS.InformationModel.Fdi.Interfaces.ITopologyElementNode TopologyElementNode { get; }
 }

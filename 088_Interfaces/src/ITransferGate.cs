@@ -1,6 +1,6 @@
 using System;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Both calls use a Try pattern. A false result means the request was not accepted.

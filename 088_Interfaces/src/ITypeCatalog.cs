@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
 /// Lists the types it supports and gives a display name for a reference.

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Associates a view node with the workspace it is shown in.

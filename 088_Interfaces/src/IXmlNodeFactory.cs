@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Contexts;
+using Velledex.CCS.Common.Contexts;
 
 /// <summary>
 /// Builds an XML node and its owner for a resource menu node.

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
 /// Change request that carries a single reference under a name.

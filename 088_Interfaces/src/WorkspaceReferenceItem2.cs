@@ -1,5 +1,5 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 
 /// <summary>
 /// Change request that ties a reference to the workspace it applies to.

@@ -1,11 +1,11 @@
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.ExternalServices.PackageServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.ReferenceBuilder;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -40,7 +40,7 @@ public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
         AddSupportedFeatures(typeof(FieldbusProtocol));
     }
 
-    private Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference CreateMenuItemReference(ReferenceIdentifier referenceIdentifier, MenuInfo menu)
+    private Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference CreateMenuItemReference(ReferenceIdentifier referenceIdentifier, MenuInfo menu)
     {
         IdedNonValueItemReferenceIdentifier menuReferenceIdentifier;
         var referenceIdentifierBuilder = new ReferenceIdentifierBuilder();
@@ -54,14 +54,14 @@ public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
         {
             menuReferenceIdentifier = referenceIdentifierBuilder.CreateNonValueAppendedReferenceIdentifier((DdItemReferenceIdentifier)referenceIdentifier, ItemTypeEnum.Menu, menu.ItemId.Id);
         }
-        var menuItem = new Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem.Menu(menu.Name);
-        return new Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference(menuReferenceIdentifier, menuItem);
+        var menuItem = new Velledex.CCS.Configuration.Interfaces.Items.DDItem.Menu(menu.Name);
+        return new Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference(menuReferenceIdentifier, menuItem);
     }
 
     /// <inheritdoc/>
     public override GetTopLevelMenusResult GetTopLevelMenus(GetTopLevelMenuSpecifier getTopLevelMenuSpecifier, CallHandleContext context)
     {
-        List<Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference> menuReferences = new List<Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference>();
+        List<Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference> menuReferences = new List<Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference>();
         List<ItemId> menuItemIds = new List<ItemId>();
         List<MenuInfo> menus = new List<MenuInfo>();
 

@@ -1,8 +1,8 @@
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.InformationModel.Fdi;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using IConfigurationNode = Velledex.VELRANEX.InformationModel.Fdi.Interfaces.IConfigurationNode;
-using DdAction = Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem.Action;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.InformationModel.Fdi;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using IConfigurationNode = Velledex.CCS.InformationModel.Fdi.Interfaces.IConfigurationNode;
+using DdAction = Velledex.CCS.Configuration.Interfaces.Items.DDItem.Action;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
 /// <summary>
 /// Provides services to inspect FDI Information Model nodes and retrieve UID layout information for
@@ -104,7 +104,7 @@ public class ActionUidGenerator : IKeywordApplier
         }
         catch (Exception ex)
         {
-            var status = new Status(Velledex.VELRANEX.Common.Status.StatusCodes.InformationModelStatus.GENERAL_EXCEPTION, StatusType.COR, false);
+            var status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.GENERAL_EXCEPTION, StatusType.COR, false);
             _statusXmlFactory.AddStatus(actionsElement, "AttributeStatus", status);
             var logEntry = new LogEntry("Unhandled exception occurred while generating UID for Actions", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("GeneratorService", this);

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Communication.Interfaces.CommInterface;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Communication.Interfaces.CommInterface;
+using Velledex.CCS.Common.Logging.Interfaces;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 
 public class AncestorQuery
 {
@@ -106,7 +106,7 @@ public class AncestorQuery
             // A failed request still adds a result with an error status, so the count still
             // reaches the number of paths and the query completes; the recursion then moves on to
             // the following path.
-            ProcessAncestor(index + 1, new GetParameterAncestorResult(new Velledex.VELRANEX.Common.Status.Status("Exception while processing edit paths", StatusType.Error, false), null));
+            ProcessAncestor(index + 1, new GetParameterAncestorResult(new Velledex.CCS.Common.Status.Status("Exception while processing edit paths", StatusType.Error, false), null));
         }
     }
 

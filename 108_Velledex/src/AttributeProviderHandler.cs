@@ -1,21 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using ConfigurationReference = Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using ConfigurationReference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 public class AttributeProviderHandler
 {

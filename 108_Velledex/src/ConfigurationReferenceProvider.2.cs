@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using BrowseFiltering = Velledex.VELRANEX.InformationModel.BrowseFiltering;
-using Data = Velledex.VELRANEX.InformationModel.Data;
-using Nodes = Velledex.VELRANEX.InformationModel.Fdi.Nodes;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Framework.Common;
+using BrowseFiltering = Velledex.CCS.InformationModel.BrowseFiltering;
+using Data = Velledex.CCS.InformationModel.Data;
+using Nodes = Velledex.CCS.InformationModel.Fdi.Nodes;
 
 /// <summary>
 /// Supplies one bookmark child per stored WorkspaceConfigurationItem under the source node, looked

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// This class provides IsCritical attribute for a Reference Node
@@ -109,7 +109,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
                 readResult.Add(new AttributeReadResult()
                 {
                     AttributeName = "IsCritical",
-                    Status = new Velledex.VELRANEX.Common.Status.Status(Velledex.VELRANEX.Common.Status.StatusCodes.InformationModelStatus.NotAvailable)
+                    Status = new Velledex.CCS.Common.Status.Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotAvailable)
                 });
                 var exceptionEntry = new LogEntry("Exception reading IsCritical attribute", AttributeProviderHandler.ReadPath, null, System.Diagnostics.TraceEventType.Error);
                 exceptionEntry.ExtendedProperties.Add("Exception", ex);
@@ -170,7 +170,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
         attribute.AttributeName = "IsCritical";
         // A successful status is built by hand here because the service response's own status is
         // not carried over on success.
-        attribute.Status = new Velledex.VELRANEX.Common.Status.Status(null, default(Velledex.VELRANEX.Common.Status.StatusType), true);
+        attribute.Status = new Velledex.CCS.Common.Status.Status(null, default(Velledex.CCS.Common.Status.StatusType), true);
         attribute.AttributeValue = CheckCriticalParameters(refNode, getCriticalParametersResult.CriticalParameterReferences);
         result.Add(attribute);
         return result;

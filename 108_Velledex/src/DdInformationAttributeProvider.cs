@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.ExternalServices.PackageServices.Interfaces;
-using Velledex.VELRANEX.Common.ExternalServices.PackageServices.Interfaces.Specifiers;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
+using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Attribute provider for Dd Information attribute
@@ -140,7 +140,7 @@ public class DdInformationAttributeProvider : IAttributeProvider
         catch (Exception)
         {
             // Any other exception is reported as NotAvailable, without its details.
-            attribute.Status = new Status(Velledex.VELRANEX.Common.Status.StatusCodes.InformationModelStatus.NotAvailable);
+            attribute.Status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotAvailable);
             attribute.AttributeValue = false;
         }
 

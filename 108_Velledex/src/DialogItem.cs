@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Fdi;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Resolves the menu style of dialog items
@@ -129,7 +129,7 @@ public class DialogItem : IMenuStyleResolver, IMenuStyleNamed
             foreach (var item in value)
             {
                 // The first child that is not a Menu is enough to decide, so the scan stops there.
-                if (!(item.DdItem is Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem.Menu))
+                if (!(item.DdItem is Velledex.CCS.Configuration.Interfaces.Items.DDItem.Menu))
                 {
                     containsNonMenuItem = true;
                     break;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 
 /// <summary>

@@ -1,19 +1,19 @@
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Core.Subscription;
-using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Core.Subscription;
+using Velledex.CCS.InformationModel.Data;
 
 /// <summary>
 /// Provider for the single "Value" attribute of a node. It builds the link layout on read and

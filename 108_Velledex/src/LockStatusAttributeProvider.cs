@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 /// <summary>
 /// Provider for the "LockStatus" attribute. It reads a node's lock state and pushes each lock

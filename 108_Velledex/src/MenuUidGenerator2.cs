@@ -1,13 +1,13 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using ImsMenuStyle = Velledex.VELRANEX.InformationModel.Fdi.Interfaces.ImsMenuStyle;
-using IConfigurationNode = Velledex.VELRANEX.InformationModel.Fdi.Interfaces.IConfigurationNode;
-using HartProtocol = Velledex.VELRANEX.Common.Data.HartProtocol;
-using IProtocol = Velledex.VELRANEX.Common.Data.IProtocol;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using ImsMenuStyle = Velledex.CCS.InformationModel.Fdi.Interfaces.ImsMenuStyle;
+using IConfigurationNode = Velledex.CCS.InformationModel.Fdi.Interfaces.IConfigurationNode;
+using HartProtocol = Velledex.CCS.Common.Data.HartProtocol;
+using IProtocol = Velledex.CCS.Common.Data.IProtocol;
 
 /// <summary>
 /// Provides services to inspect FDI Information Model nodes and retrieve UID layout information for

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.InformationModel.Data;
+using Velledex.CCS.InformationModel.Data;
 
 /// <summary>
 /// Plain holder for a node's id, parent id, child ids and name; nothing is validated, so every

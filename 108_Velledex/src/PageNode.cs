@@ -1,5 +1,5 @@
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 /// <summary>
 /// Resource-file node for a page. All building is done by the base class, which gets UidType.Page

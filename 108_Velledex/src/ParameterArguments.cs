@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Contexts;
+using Velledex.CCS.Common.Contexts;
 
 /// <summary>
 /// Inputs for one parameter write: the source definition, the element the output is appended to,

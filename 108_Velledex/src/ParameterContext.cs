@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Contexts;
+using Velledex.CCS.Common.Contexts;
 
 /// <summary>
 /// Immutable bundle of a definition element, node and call context, passed to the static attribute

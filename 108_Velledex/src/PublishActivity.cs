@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Framework.Core.Subscription;
-using Velledex.VELRANEX.InformationModel.Interfaces.Results;
-using Velledex.VELRANEX.InformationModel.Interfaces.Specifiers;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Framework.Core.Subscription;
+using Velledex.CCS.InformationModel.Interfaces.Results;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
 /// <summary>
 /// Tracks one read per language: a publish during a read sets a flag so exactly one more read
@@ -124,7 +124,7 @@ public class PublishActivity : IPublishHandler
             IConfigurationReferenceOperations referenceOperations = (IConfigurationReferenceOperations)dataItem.Node;
             // Starts as success so a failure of EndRead or publish alone does not reset the
             // languages; only a failed ApplyReadResult does.
-            Velledex.VELRANEX.Common.Status.Status status = new Velledex.VELRANEX.Common.Status.Status(null, StatusType.Success, true);
+            Velledex.CCS.Common.Status.Status status = new Velledex.CCS.Common.Status.Status(null, StatusType.Success, true);
             try
             {
                 ReadResult readResult = this.fdiAccessService.EndRead<ReadResult>(ar);

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Business logic for handling the range and format attributes provided by a Variable

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Status;
 using System;
 
 /// <summary>

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
 /// <summary>
 /// Plain holder for a title, reference identifier and version. No field is checked, and version as

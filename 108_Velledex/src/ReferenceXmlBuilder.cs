@@ -2,16 +2,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Fdi;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using CommonStatus = Velledex.VELRANEX.Common.Status.StatusCodes.CommonStatus;
-using InformationModelStatus = Velledex.VELRANEX.Common.Status.StatusCodes.InformationModelStatus;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using CommonStatus = Velledex.CCS.Common.Status.StatusCodes.CommonStatus;
+using InformationModelStatus = Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus;
 
 /// <summary>
 /// FDI Information Model - Source element serializer implementation.

@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Common.Actions;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Exposes refresh actions under the name "RefreshActions"; all behaviour comes from the base

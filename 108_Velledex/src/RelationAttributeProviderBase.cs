@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using ConfigurationReference = Velledex.VELRANEX.Configuration.Interfaces.Items.Reference.Reference;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using ConfigurationReference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 /// <summary>
 /// Reads and watches one relation list, either dependent or dominant, of a relation reference node.

@@ -1,5 +1,5 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Dependent-parameters list of a relation, exposed as "RelationDependentParameters".

@@ -1,6 +1,6 @@
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.Serializer;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.Serializer;
 
 /// <summary>
 /// FDI Information Model - Status serializer implementation.

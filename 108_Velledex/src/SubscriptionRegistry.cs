@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
+using Velledex.CCS.Common.Subscription.Interfaces;
 
 /// <summary>
 /// Holds the subscription id for each item key, the item keys and whether the registry is enabled;

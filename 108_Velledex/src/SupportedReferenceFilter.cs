@@ -1,5 +1,5 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
 /// FDI Information Model - Fdi reference validator implementation.

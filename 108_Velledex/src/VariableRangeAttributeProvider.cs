@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Attributes;
+using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
 /// Business logic for handling the label, help, limit, unit and scaling attributes of a variable

@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using Velledex.VELRANEX.Common.Data.Serialization.Interfaces;
+using Velledex.CCS.Common.Data.Serialization.Interfaces;
 
 public class HeightNode : IXmlConverter, INamedProvider
 {

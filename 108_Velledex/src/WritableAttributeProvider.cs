@@ -1,11 +1,11 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.InformationModel.Fdi.Attributes;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.InformationModel.Fdi.Attributes;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Framework.Core;
 using System;
 using System.Collections.Generic;
 

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Common.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Diagnostics;
-using Velledex.VELRANEX.HsiServices.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Common.Interfaces;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.HsiServices.Interfaces;
 
 public class HsiInstanceFactory : IHsiInstanceFactory
 {

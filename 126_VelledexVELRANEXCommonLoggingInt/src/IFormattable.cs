@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Logging.Interfaces {
+namespace Velledex.CCS.Common.Logging.Interfaces {
     /// <summary>
     /// Implemented by objects that format themselves, indenting by the given count.
     /// </summary>

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Logging.Interfaces
+namespace Velledex.CCS.Common.Logging.Interfaces
     {
         /// <summary>
         /// Central formatter that picks a registered object formatter for a value.

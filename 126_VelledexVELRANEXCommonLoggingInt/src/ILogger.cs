@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Logging.Interfaces {
+namespace Velledex.CCS.Common.Logging.Interfaces {
     /// <summary>
     /// ShouldLog lets callers skip building costly messages for entries that would be dropped.
     /// </summary>

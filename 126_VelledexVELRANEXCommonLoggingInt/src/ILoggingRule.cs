@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Logging.Interfaces {
+namespace Velledex.CCS.Common.Logging.Interfaces {
     public interface ILoggingRule {
         /// <summary>
         /// Returns whether the entry passes this rule's filter.

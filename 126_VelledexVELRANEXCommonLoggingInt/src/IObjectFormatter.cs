@@ -1,5 +1,5 @@
 using System;
-namespace Velledex.VELRANEX.Common.Logging.Interfaces
+namespace Velledex.CCS.Common.Logging.Interfaces
     {
   /// <summary>
   /// Formats one type of object; it takes the central formatter so nested values can be formatted

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Common.Logging.Interfaces{
+namespace Velledex.CCS.Common.Logging.Interfaces{
     /// <summary>
     /// A log entry whose categories and extended properties are always non-null after construction;
     /// only Message can be changed afterwards.

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Logging.Interfaces{
+namespace Velledex.CCS.Common.Logging.Interfaces{
     /// <summary>
     /// Category names for the categories of a log entry; the values are matched as plain strings.
     /// </summary>

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 
 public class LoggingFactory : ILoggingFactory
 {

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Data.Command;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
+using Velledex.CCS.Common.Data.Command;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 

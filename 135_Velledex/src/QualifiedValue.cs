@@ -1,5 +1,5 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.ValueData;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
 
 /// <seealso cref="ValueBase" />
 public class QualifiedValue : ValueBase

@@ -1,4 +1,4 @@
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Fdi.Core;
 
 /// <summary>
 ///     Implementation of <see cref="IBitEnumeratedVariable"/>.

@@ -2,22 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.View;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.StatusCodes;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.CircularDependencyChecker;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Configuration.DataSource.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.View;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Configuration.DataSource.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Fdi.Core;
 
 public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, ConfigurationWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
 {
@@ -245,7 +245,7 @@ public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, Configurati
 
         foreach (WriteValueInfo writeValueInfo in writeValueList)
         {
-            Velledex.VELRANEX.Common.Status.Status status = WriteVariableValue(writeValueInfo.ValueIdentifier, context, writeValueInfo.Value, true, forBuiltinSaveValues);
+            Velledex.CCS.Common.Status.Status status = WriteVariableValue(writeValueInfo.ValueIdentifier, context, writeValueInfo.Value, true, forBuiltinSaveValues);
 
             result.Add(new WriteValueInfoResult(writeValueInfo, status));
         }

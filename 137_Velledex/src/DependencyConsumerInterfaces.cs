@@ -1,8 +1,8 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Fdi.Core;
 using System;
 
 /// <summary>

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Fdi.Core;
 
 /// <summary>
 /// Represents the start of a defaulting invocation

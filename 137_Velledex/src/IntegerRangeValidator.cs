@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Fdi.Core;
-using Velledex.VELRANEX.Common.Status;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.Common.Status;
 
 /// <summary>
 /// Accepts a value when it lies inside at least one of the integer child items' min/max ranges,

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 
 /// <summary>
 /// Workspace item for an octet variable; all storage and value handling come from the bit-string

@@ -1,10 +1,10 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 
 public class OctetVariableValidator : IVariableValidator
 {

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Fdi.Core;
 
 public class PackedAsciiVariable : StringVariableBase, IPackedAsciiVariable
 {

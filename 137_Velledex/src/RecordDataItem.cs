@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.ValueData;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;

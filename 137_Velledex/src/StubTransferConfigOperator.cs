@@ -1,11 +1,11 @@
 using System;
-using Velledex.VELRANEX.Fdi.Core;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.StatusCodes;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.StatusCodes;
 
 /// <summary> Provides a stub TransferConfigOperator that reports every transfer as unsupported </summary>
 public class StubTransferConfigOperator : ITransferConfigOperator, IDisposable

@@ -1,20 +1,20 @@
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Common.Data.ValueData;
-using Velledex.VELRANEX.Common.Data.View;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.CircularDependencyChecker;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Common.Data.View;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
+using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -403,7 +403,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
     /// <param name="asyncResult">The async result.</param>
     /// <returns>Value object including value, status, quality, and timestamp.</returns>
     /// <exception cref="System.ArgumentNullException">Thrown if async result is null.</exception>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException">Thrown if the async state is invalid, with StatusCode.Argument.</exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException">Thrown if the async state is invalid, with StatusCode.Argument.</exception>
     public Value EndGetValue(IAsyncResult asyncResult)
     {
         if (asyncResult == null)
@@ -1401,7 +1401,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
         }
 
         // Check for device status
-        if (((DdItemReferenceIdentifier)referenceIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier)Velledex.VELRANEX.Fdi.Core.Constants.HartDeviceStatusRefId))
+        if (((DdItemReferenceIdentifier)referenceIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier)Velledex.CCS.Fdi.Core.Constants.HartDeviceStatusRefId))
         {
             // This runs after the dynamic check, so the device status reference always uses the
             // configured DeviceStatusMaxAge, whatever its class.
@@ -1531,7 +1531,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
     /// <param name="asyncResult">Async info.</param>
     /// <returns>Returns a GetSourceValueResult structure.</returns>
     /// <exception cref="System.ArgumentNullException">Thrown if async result is null.</exception>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException">Thrown if the async state is invalid, with StatusCode.Argument</exception>
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException">Thrown if the async state is invalid, with StatusCode.Argument</exception>
     public GetSourceValueResult EndGetSourceValue(IAsyncResult asyncResult)
     {
         if (asyncResult == null)
@@ -1577,7 +1577,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
     /// <param name="context">The context.</param>
     /// <param name="forBuiltinSaveValues">If true it is for save values.</param>
     /// <returns>Return a status.</returns>
-    /// <exception cref="Velledex.VELRANEX.Common.Status.StatusException">
+    /// <exception cref="Velledex.CCS.Common.Status.StatusException">
     /// Thrown if the variable could neither be found nor created in the storage.
     /// </exception>
     private Status WriteValue(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context, object value, bool forBuiltinSaveValues)

@@ -2,10 +2,10 @@ using System;
 using System.Diagnostics;
 using System.Collections.Generic;
 using System.Text;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Actions;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
 /// <summary>
 /// Handles Unsolicited UI Requests received from Com-link by logging them and sending auto-abort responses.
@@ -47,7 +47,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the auto-abort response
-        SimpleActionConfigureResponse response = new SimpleActionConfigureResponse(Velledex.VELRANEX.Common.Actions.AbortTypeEnum.Auto);
+        SimpleActionConfigureResponse response = new SimpleActionConfigureResponse(Velledex.CCS.Common.Actions.AbortTypeEnum.Auto);
 
         // The specifier is passed as the async state because the callback needs its
         // ResponseCallback to call EndRespondAction. Any other state object would make the cast in
@@ -124,7 +124,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the auto-abort response
-        SimpleActionConfigureResponse response = new SimpleActionConfigureResponse(Velledex.VELRANEX.Common.Actions.AbortTypeEnum.Auto);
+        SimpleActionConfigureResponse response = new SimpleActionConfigureResponse(Velledex.CCS.Common.Actions.AbortTypeEnum.Auto);
 
         // The specifier is passed as the async state so OnDelayMessageRequest can reach its
         // ResponseCallback. The types must match for the cast in the callback.
@@ -218,7 +218,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the auto-abort response
-        InputConfigureResponse response = new InputConfigureResponse(Velledex.VELRANEX.Common.Actions.AbortTypeEnum.Auto, null);
+        InputConfigureResponse response = new InputConfigureResponse(Velledex.CCS.Common.Actions.AbortTypeEnum.Auto, null);
 
         // The abort carries a null input value. The specifier is the async state that
         // OnInputRequest casts back.
@@ -288,7 +288,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the abort response
-        ParameterInputActionConfigureResponse response = new ParameterInputActionConfigureResponse(Velledex.VELRANEX.Common.Actions.ParameterInputActionResponseCode.Abort);
+        ParameterInputActionConfigureResponse response = new ParameterInputActionConfigureResponse(Velledex.CCS.Common.Actions.ParameterInputActionResponseCode.Abort);
 
         // This abort uses ParameterInputActionResponseCode.Abort rather than AbortTypeEnum.Auto.
         // The specifier is the async state that OnParameterInputRequest casts back.
@@ -357,7 +357,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the auto-abort response
-        SelectionConfigureResponse response = new SelectionConfigureResponse(Velledex.VELRANEX.Common.Actions.AbortTypeEnum.Auto, 0);
+        SelectionConfigureResponse response = new SelectionConfigureResponse(Velledex.CCS.Common.Actions.AbortTypeEnum.Auto, 0);
 
         // The abort is sent with a selection value of 0. The specifier is the async state that
         // OnSelectionRequest casts back.
@@ -428,7 +428,7 @@ public class UnsolicitedUiRequestHandler : IActionConfigureCallback
         _logDestination.Log(CurrentEntry);
 
         //Provide the auto-abort response
-        SelectionConfigureResponse response = new SelectionConfigureResponse(Velledex.VELRANEX.Common.Actions.AbortTypeEnum.Auto, 0);
+        SelectionConfigureResponse response = new SelectionConfigureResponse(Velledex.CCS.Common.Actions.AbortTypeEnum.Auto, 0);
 
         // The same SelectionConfigureResponse abort with value 0 is sent here as for
         // SelectionRequest. The specifier is the async state that OnUidRequest casts back.

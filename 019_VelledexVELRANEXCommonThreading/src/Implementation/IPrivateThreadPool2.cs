@@ -1,9 +1,9 @@
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Threading.Interfaces;
 using System;
 
-namespace Velledex.VELRANEX.Common.Threading.Implementation
+namespace Velledex.CCS.Common.Threading.Implementation
 {
     public interface IPrivateThreadPool2 : IDisposable
     {

@@ -2,7 +2,7 @@ using System;
 
 using System.Threading;
 
-namespace Velledex.VELRANEX.Common.Threading.Interfaces
+namespace Velledex.CCS.Common.Threading.Interfaces
 {
     public interface IPrivateThreadPool : IDisposable
 

@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
 using System;
 
 using System.Threading;
 
-namespace Velledex.VELRANEX.Common.Threading.Interfaces
+namespace Velledex.CCS.Common.Threading.Interfaces
 {
     /// <summary>
     /// Immutable record of one queued job: every field is set once in the constructor and only

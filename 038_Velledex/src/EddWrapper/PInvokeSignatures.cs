@@ -1,6 +1,6 @@
 namespace EddWrapper
 {
-    using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+    using Velledex.CCS.Configuration.EddWrapper.Interop;
     using EddWrapperXP.Interop.Proxy.pInvoke.shared.Async;
     using EddWrapperXP.Interop.Proxy.pInvoke.Serializers;
     using System;

@@ -3,13 +3,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Diagnostics.AccumulatorCalculations;
-using Velledex.VELRANEX.Diagnostics.AccumulatorEvents;
-using Velledex.VELRANEX.Diagnostics.StatisticEvents;
-using Velledex.VELRANEX.Diagnostics.StatisticsCalculations;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Diagnostics.AccumulatorCalculations;
+using Velledex.CCS.Diagnostics.AccumulatorEvents;
+using Velledex.CCS.Diagnostics.StatisticEvents;
+using Velledex.CCS.Diagnostics.StatisticsCalculations;
 
-namespace Velledex.VELRANEX.Diagnostics
+namespace Velledex.CCS.Diagnostics
 {
     /// <summary>
     /// Collects diagnostics in per-id collections of accumulators, latency calculators, statistics

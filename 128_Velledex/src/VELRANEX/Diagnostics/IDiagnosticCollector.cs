@@ -1,5 +1,5 @@
 using System;
-namespace Velledex.VELRANEX.Diagnostics
+namespace Velledex.CCS.Diagnostics
 {
     public interface IDiagnosticCollector
     {

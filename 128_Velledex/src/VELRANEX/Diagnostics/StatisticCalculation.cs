@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Diagnostics
+namespace Velledex.CCS.Diagnostics
 {
     public class StatisticCalculation
     {

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.InformationModel.Data
+namespace Velledex.CCS.InformationModel.Data
 {
     /// <summary>
     /// An implementation returns true to let a reference pass and false to exclude it.

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.InformationModel.Data
+namespace Velledex.CCS.InformationModel.Data
 {
     public class NodeRelativePath
     {

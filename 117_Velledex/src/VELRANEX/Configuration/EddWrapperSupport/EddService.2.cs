@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport
 {
     public partial class EddService : IEddService, IDisposable
     {

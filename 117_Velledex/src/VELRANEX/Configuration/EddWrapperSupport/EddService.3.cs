@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using EddWrapper;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces;
-using Velledex.VELRANEX.Configuration.Constants;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Constants;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport
 {
     public partial class EddService : IEddService, IDisposable
     {

@@ -1,25 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Contexts.Logging;
-using Velledex.VELRANEX.Common.Data.Arithmetic;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.StatusCodes;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.MethodSupport;
-using Velledex.VELRANEX.Configuration.Common.ReferenceBuilder;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Items;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.MethodSupport;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Methods;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Values;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
-using Velledex.VELRANEX.Fdi.Core.FdiTypes;
+using Velledex.CCS.Common.Contexts.Logging;
+using Velledex.CCS.Common.Data.Arithmetic;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Configuration.Common.Interfaces.MethodSupport;
+using Velledex.CCS.Configuration.Common.ReferenceBuilder;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.MethodSupport;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
+using Velledex.CCS.Configuration.EddWrapperSupport.Methods;
+using Velledex.CCS.Configuration.EddWrapperSupport.Values;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.Fdi.Core.FdiTypes;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport
 {
     public partial class EddService : IEddService, IDisposable
     {

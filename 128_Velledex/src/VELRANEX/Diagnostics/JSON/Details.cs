@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.Diagnostics.JSON
+namespace Velledex.CCS.Diagnostics.JSON
 {
     /// <summary>
     /// Both values stay null until set and are written out as JSON nulls.

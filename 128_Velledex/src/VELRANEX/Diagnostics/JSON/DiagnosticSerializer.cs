@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace Velledex.VELRANEX.Diagnostics.JSON
+namespace Velledex.CCS.Diagnostics.JSON
 {
     public static class DiagnosticSerializer
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.Diagnostics.JSON
+namespace Velledex.CCS.Diagnostics.JSON
 {
     public class Event
     {

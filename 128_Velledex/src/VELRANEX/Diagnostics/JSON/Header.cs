@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Diagnostics.JSON
+namespace Velledex.CCS.Diagnostics.JSON
 {
     /// <summary>
     /// Every member starts as null; TraceIds in particular is not created here, so callers must

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Diagnostics.JSON
+namespace Velledex.CCS.Diagnostics.JSON
 {
     public class RootObject
     {

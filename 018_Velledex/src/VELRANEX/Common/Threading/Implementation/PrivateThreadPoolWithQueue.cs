@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
-using Velledex.VELRANEX.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Threading.Interfaces;
+using Velledex.CCS.Common.Contexts;
 
 
-namespace Velledex.VELRANEX.Common.Threading.Implementation
+namespace Velledex.CCS.Common.Threading.Implementation
 {
     public abstract class PrivateThreadPoolWithQueue : IPrivateThreadPool2, IDisposable
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Interfaces
+namespace Velledex.CCS.Communication.Hsi.Interfaces
 {
     /// <summary>
     /// Specification for a queue for dispatching HSI requests.

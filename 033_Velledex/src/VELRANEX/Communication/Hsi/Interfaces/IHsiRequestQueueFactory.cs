@@ -1,8 +1,8 @@
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Threading.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Interfaces
+namespace Velledex.CCS.Communication.Hsi.Interfaces
 {
     /// <summary>
     /// Specification for a factory for producing HSI request queues.

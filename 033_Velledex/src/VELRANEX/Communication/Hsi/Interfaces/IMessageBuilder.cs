@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Communication.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Interfaces
+namespace Velledex.CCS.Communication.Hsi.Interfaces
 {
     /// <summary>
     /// Specification for an object that can create the bytecode for HSI messages.

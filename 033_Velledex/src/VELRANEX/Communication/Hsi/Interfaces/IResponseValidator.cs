@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Communication.Hsi.Interfaces
+namespace Velledex.CCS.Communication.Hsi.Interfaces
 {
     /// <summary>
     /// Specification for an object that can evaluate messages received from HSI devices.

@@ -1,10 +1,10 @@
 // ReSharper disable once CheckNamespace
-namespace Velledex.VELRANEX.Fdi.Core
+namespace Velledex.CCS.Fdi.Core
 {
     using System;
 
-    using Velledex.VELRANEX.Common.Actions;
-    using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+    using Velledex.CCS.Common.Actions;
+    using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
     /// <summary>
     ///     Defines a EddCollectionSetSpecifier class.

@@ -1,11 +1,11 @@
 // ReSharper disable once CheckNamespace
-namespace Velledex.VELRANEX.Fdi.Core
+namespace Velledex.CCS.Fdi.Core
 {
     using System;
 
-    using Velledex.VELRANEX.Common.Actions;
-    using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-    using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+    using Velledex.CCS.Common.Actions;
+    using Velledex.CCS.Common.Data.ReferenceIdentifier;
+    using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
     /// <summary>
     ///     Defines the EddParameterByNameSpecifier class used by te fdi to get the edd data.

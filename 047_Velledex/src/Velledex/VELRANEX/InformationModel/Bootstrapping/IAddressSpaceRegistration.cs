@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.InformationModel.Bootstrapping
+namespace Velledex.CCS.InformationModel.Bootstrapping
 {
     /// <summary>
     /// Registers provider descriptors with the address space, one method per provider kind.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.InformationModel.Bootstrapping
+namespace Velledex.CCS.InformationModel.Bootstrapping
 {
     /// <summary>
     /// Pairs one attribute provider type with the node types it serves; both properties are

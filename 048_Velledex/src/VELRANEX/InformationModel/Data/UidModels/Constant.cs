@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.InformationModel.Data.UidModels
+namespace Velledex.CCS.InformationModel.Data.UidModels
 {
     public class Constant : IXyValue
     {

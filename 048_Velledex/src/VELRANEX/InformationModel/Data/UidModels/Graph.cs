@@ -1,7 +1,7 @@
-namespace Velledex.VELRANEX.InformationModel.Data.UidModels
+namespace Velledex.CCS.InformationModel.Data.UidModels
 {
     using System.Collections.Generic;
-    using Velledex.VELRANEX.Common.Data;
+    using Velledex.CCS.Common.Data;
 
     /// <summary>
     /// Every setting is wrapped in an AttributeResult, so each one carries its own result and can

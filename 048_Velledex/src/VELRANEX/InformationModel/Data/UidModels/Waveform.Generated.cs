@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.InformationModel.Data.UidModels
+namespace Velledex.CCS.InformationModel.Data.UidModels
 {
     /// <summary>
     /// Each attribute is held as an AttributeResult rather than a bare value, so a caller must

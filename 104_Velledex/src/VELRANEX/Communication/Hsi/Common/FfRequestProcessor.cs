@@ -1,12 +1,12 @@
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     using System;
     using System.Collections.Generic;
     using System.Threading;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
-    using Velledex.VELRANEX.Common.Status;
-    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-    using Velledex.VELRANEX.Communication.Interfaces;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.Common.Status;
+    using Velledex.CCS.Communication.Hsi.Interfaces;
+    using Velledex.CCS.Communication.Interfaces;
 
     /// <summary>
     /// FfRequestProcessor.

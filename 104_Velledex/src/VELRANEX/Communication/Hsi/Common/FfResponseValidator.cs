@@ -1,7 +1,7 @@
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     using System;
-    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+    using Velledex.CCS.Communication.Hsi.Interfaces;
 
     /// <summary>
     /// FF Response Validator.

@@ -1,11 +1,11 @@
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     using System;
     using System.Linq;
-    using Velledex.VELRANEX.Common.DotNet.Interfaces;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
-    using Velledex.VELRANEX.Common.Status;
-    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+    using Velledex.CCS.Common.DotNet.Interfaces;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.Common.Status;
+    using Velledex.CCS.Communication.Hsi.Interfaces;
 
     /// <summary>
     ///     Hart Response validator

@@ -1,17 +1,17 @@
 #region Using Statements
 using System;
 using System.Threading;
-using cc = Velledex.VELRANEX.Common;
-using cmn = Velledex.VELRANEX.Common.Async;
-using ccslogInt = Velledex.VELRANEX.Common.Logging.Interfaces;
-using cmnstatus = Velledex.VELRANEX.Common.Status;
-using comm = Velledex.VELRANEX.Communication;
-using commint = Velledex.VELRANEX.Communication.Interfaces;
-using hsi = Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using hsig = Velledex.VELRANEX.HsiServices.Interfaces;
+using cc = Velledex.CCS.Common;
+using cmn = Velledex.CCS.Common.Async;
+using ccslogInt = Velledex.CCS.Common.Logging.Interfaces;
+using cmnstatus = Velledex.CCS.Common.Status;
+using comm = Velledex.CCS.Communication;
+using commint = Velledex.CCS.Communication.Interfaces;
+using hsi = Velledex.CCS.Communication.Hsi.Interfaces;
+using hsig = Velledex.CCS.HsiServices.Interfaces;
 #endregion
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// Base for host-side links: requests are accepted only while Initialized is true, and derived

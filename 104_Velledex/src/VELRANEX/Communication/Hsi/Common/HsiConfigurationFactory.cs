@@ -2,11 +2,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using hsi = Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using hsig = Velledex.VELRANEX.HsiServices.Interfaces;
+using hsi = Velledex.CCS.Communication.Hsi.Interfaces;
+using hsig = Velledex.CCS.HsiServices.Interfaces;
 #endregion
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// Holds one configuration per link instance, keyed by the instance's HsiSid.

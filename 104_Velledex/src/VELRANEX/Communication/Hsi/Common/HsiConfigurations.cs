@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.HsiServices.Interfaces;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// Registry of HSI configurations. Storage, lookup and removal are delegated to the factory,

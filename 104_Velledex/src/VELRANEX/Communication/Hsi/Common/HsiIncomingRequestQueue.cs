@@ -1,13 +1,13 @@
 using System;
 using System.Threading;
 
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Threading.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// Handles incoming requests to a HART Service Interface.

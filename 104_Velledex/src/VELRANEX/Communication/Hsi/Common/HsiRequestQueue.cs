@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Threading.Interfaces;
+using Velledex.CCS.Communication.Hsi.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// This is the hsi request queue sub system that queues, manages and processes

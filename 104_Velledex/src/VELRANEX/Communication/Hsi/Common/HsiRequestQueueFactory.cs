@@ -1,9 +1,9 @@
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Threading.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Threading.Interfaces;
+using Velledex.CCS.Communication.Hsi.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.Common
 {
     /// <summary>
     /// Factory responsible for creating the instances of <see cref="IHsiRequestQueue"/>

@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi
+namespace Velledex.CCS.InformationModel.Fdi
 {
     // WARNING: most callers using this class should really call it async, we really want to keep this very small and only for certain cases
     public class ConfigurationSynchronousWrapper

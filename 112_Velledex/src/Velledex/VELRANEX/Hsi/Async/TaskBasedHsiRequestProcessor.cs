@@ -1,13 +1,13 @@
 using System;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.Common;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Communication.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
 using System.Threading.Tasks;
 
-namespace Velledex.VELRANEX.Hsi.Async
+namespace Velledex.CCS.Hsi.Async
 {
     /// <summary>
     /// Processor that uses asynchronous tasks

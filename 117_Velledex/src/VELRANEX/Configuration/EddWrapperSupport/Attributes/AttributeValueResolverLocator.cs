@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
 using JetBrains.Annotations;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Maps each attribute name to the one resolver that declared it, so callers never choose a

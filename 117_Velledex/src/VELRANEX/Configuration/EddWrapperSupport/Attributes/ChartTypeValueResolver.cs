@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Translates the interpreter's chart type into ChartTypeEnum for the Type attribute.

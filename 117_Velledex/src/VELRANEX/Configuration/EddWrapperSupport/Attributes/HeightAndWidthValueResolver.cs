@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Configuration.Constants;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Configuration.Constants;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Maps a display-size value read for the Height or Width attribute to the tool's

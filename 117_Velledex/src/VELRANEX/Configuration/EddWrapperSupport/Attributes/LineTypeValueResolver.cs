@@ -1,12 +1,12 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Maps the DDLLineType attribute from the wrapper's LineType to the tool's LineTypeEnum.

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces;
-using Velledex.VELRANEX.Configuration.Constants;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces;
+using Velledex.CCS.Configuration.Constants;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Handles attributes whose wrapper value already has the form the tool uses. It therefore does

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 {
     /// <summary>
     /// Maps the Orientation attribute from the wrapper's Orientation to OrientationEnum. Only

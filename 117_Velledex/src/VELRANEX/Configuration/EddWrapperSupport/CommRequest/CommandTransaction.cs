@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.Command;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Configuration.Constants;
-using FdiConstants = Velledex.VELRANEX.Fdi.Core.Constants;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.Command;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Configuration.Constants;
+using FdiConstants = Velledex.CCS.Fdi.Core.Constants;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.CommRequest
+namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
 {
     /// <summary>
     ///     Command transaction.

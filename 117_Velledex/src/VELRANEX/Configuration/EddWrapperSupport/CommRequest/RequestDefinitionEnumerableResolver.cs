@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Velledex.VELRANEX.Common.Data.Command;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Common.Data.ValueData;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.CommRequest;
+using Velledex.CCS.Common.Data.Command;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.CommRequest;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.CommRequest
+namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
 {
     /// <summary>
     ///     Request definition enumerable resolver.

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-using Velledex.VELRANEX.Common.Data.BitEnumeration;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Features;
+using Velledex.CCS.Common.Data.BitEnumeration;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Features;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Features {
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Features {
     /// <summary>
     /// Converts a combined wrapper status-class flag value into the matching combination of
     /// internal status-class flags, one bit at a time.
@@ -17,15 +17,15 @@ namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Features {
         /// </summary>
         private static readonly IDictionary<WrapperBitEnumStatusClass, BitStatusClassEnum> StatusClassEnums;
 
-        public IEnumerable<Velledex.VELRANEX.Fdi.Core.FeatureType> FeatureTypes { get; private set; }
+        public IEnumerable<Velledex.CCS.Fdi.Core.FeatureType> FeatureTypes { get; private set; }
 
         /// <summary>
         /// This resolver only claims the status-class bit-enumeration feature type, so the locator
         /// hands it just those values.
         /// </summary>
         public BitStatusClassFeatureValueResolver() {
-            FeatureTypes = new List<Velledex.VELRANEX.Fdi.Core.FeatureType> { 
-                    Velledex.VELRANEX.Fdi.Core.FeatureType.BIT_ENUM_STATUS_CLASS 
+            FeatureTypes = new List<Velledex.CCS.Fdi.Core.FeatureType> { 
+                    Velledex.CCS.Fdi.Core.FeatureType.BIT_ENUM_STATUS_CLASS 
             };
         }
 

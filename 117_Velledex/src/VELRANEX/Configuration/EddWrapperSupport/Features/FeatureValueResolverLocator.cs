@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Features;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Features;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Features
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
 {
     /// <summary>
     /// Indexes the injected resolvers by every feature type each one declares.

@@ -1,5 +1,5 @@
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Parameter {
-    using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Parameter {
+    using Velledex.CCS.Common.Data.ReferenceIdentifier;
     using System.Collections.Generic;
     using System.Linq;
 

@@ -1,9 +1,9 @@
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Communication.Hsi.Interfaces;
 using System;
 using System.Threading.Tasks;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.CommServer
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 {
     /// <summary>
     /// Task-based contract for host communication; the bool results report success instead of

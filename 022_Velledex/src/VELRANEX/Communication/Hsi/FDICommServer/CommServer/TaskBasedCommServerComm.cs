@@ -1,15 +1,15 @@
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.CommServer
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 {
     using System;
     using System.Diagnostics;
     using System.Threading.Tasks;
-    using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-    using Velledex.VELRANEX.Common.Status;
-    using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-    using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi;
-    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
-    using Velledex.VELRANEX.HsiServices.Interfaces;
+    using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+    using Velledex.CCS.Common.Status;
+    using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+    using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi;
+    using Velledex.CCS.Communication.Hsi.Interfaces;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.HsiServices.Interfaces;
     
 
     public class TaskBasedCommServerComm : ITaskBasedCommServerComm

@@ -1,20 +1,20 @@
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.HsiServices.Interfaces;
-using Velledex.VELRANEX.Hsi.Async;
-using Velledex.VELRANEX.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using CommunicationManagerStatus = Velledex.VELRANEX.Common.Status.StatusCodes.CommunicationManagerStatus;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
+using Velledex.CCS.Hsi.Async;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using CommunicationManagerStatus = Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.CommServer
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 {
     /// <summary>
     /// Represents the class for async scheduling, processing net work and device request.

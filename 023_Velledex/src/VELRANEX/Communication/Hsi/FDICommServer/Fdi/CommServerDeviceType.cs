@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 {
    /// <summary>
    /// Mutable holder of public fields; none are validated and strings may stay null.

@@ -1,11 +1,11 @@
-using Velledex.VELRANEX.Async;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.HsiServices.Interfaces;
+using Velledex.CCS.Async;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 using Opc.Ua;
 using System;
 using System.Collections.Generic;
@@ -14,7 +14,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 {
     public partial class GenericFdiCommServer : IGenericFdiCommServer
     {

@@ -1,14 +1,14 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
 using Opc.Ua;
 using System;
-using Velledex.VELRANEX.HsiServices.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 {
     public partial class GenericFdiCommServer : IGenericFdiCommServer
     {

@@ -1,17 +1,17 @@
 #region Unmerged Usings
-using Velledex.VELRANEX.Common.Data.DDGraphs;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper.Core;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Common.Data.DDGraphs;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper.Core;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
 #endregion
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 {
     /// <summary>
     /// Generic FDI CommServer

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Opc.Ua;
 using Opc.Ua.Client;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 {
 
     public interface IOpcuaClientWrapper

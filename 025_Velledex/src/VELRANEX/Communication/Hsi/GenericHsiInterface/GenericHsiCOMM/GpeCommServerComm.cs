@@ -1,13 +1,13 @@
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Hsi.Async;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Hsi.Async;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
 
-namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
+namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
 {
     public class GpeCommServerComm : ITaskBasedHostComm
     {

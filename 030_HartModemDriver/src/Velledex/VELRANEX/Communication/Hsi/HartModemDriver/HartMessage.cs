@@ -1,7 +1,7 @@
 using System;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriver
+namespace Velledex.CCS.Communication.Hsi.HartModemDriver
 {
 	/// <summary>
 	/// Represent one message

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 #pragma warning disable CA1060 // Move pinvokes to native methods class
 #pragma warning disable CA1401 // P-Invoke declarations should not be visible
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet
+namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
 {
     internal static class DeviceInterfaceIds
     {

@@ -2,11 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces.Extensions;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces.Extensions;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet
+namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
 {
 internal class DeviceNotificationWindow : Form
 {

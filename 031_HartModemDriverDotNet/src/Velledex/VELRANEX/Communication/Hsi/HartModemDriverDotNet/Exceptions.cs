@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
 using System;
 
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet
+namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
 {
     /// <summary>
     /// The exception thrown when an operation is performed upon an invalid handle.

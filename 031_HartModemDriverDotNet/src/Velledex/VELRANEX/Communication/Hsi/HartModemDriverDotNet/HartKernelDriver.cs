@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces.Extensions;
-using Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet.Interfaces.Models;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces.Extensions;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Models;
 using Microsoft.Win32.SafeHandles;
 
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet
+namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
 {
     /// <summary>
     /// When code calls DeviceIOControl, the IO Request Manager allocates a single IRP for you and sends it to the I/O control code dispatch routine specified

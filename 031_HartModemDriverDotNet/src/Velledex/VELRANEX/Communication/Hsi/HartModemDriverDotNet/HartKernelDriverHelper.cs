@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces.Extensions;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 using Microsoft.Win32;
 
-namespace Velledex.VELRANEX.Communication.Hsi.HartModemDriverDotNet
+namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
 {
     /// <summary>
     /// Helper functions for the HartKernelDriver

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Communication.Hsi.UsbFfHierarchy
+namespace Velledex.CCS.Communication.Hsi.UsbFfHierarchy
 {
     using System.Collections.Generic;
     using System.Diagnostics;

@@ -14,8 +14,8 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Exceptions
         /// Initializes a new instance of the <see cref="UnsuccessfulErrorTypeException" /> class with the specified error type.
         /// </summary>
         /// <param name="errorType">The error type to specify.</param>
-        public UnsuccessfulErrorTypeException(Velledex.VELRANEX.Configuration.EddWrapper.Interop.ErrorType errorType)
-            : base(errorType != default(Velledex.VELRANEX.Configuration.EddWrapper.Interop.ErrorType)
+        public UnsuccessfulErrorTypeException(Velledex.CCS.Configuration.EddWrapper.Interop.ErrorType errorType)
+            : base(errorType != default(Velledex.CCS.Configuration.EddWrapper.Interop.ErrorType)
                 ? $"Received response error type of: {errorType} indicates a problem." +
                     $"\n Operation failed."
                 : null)

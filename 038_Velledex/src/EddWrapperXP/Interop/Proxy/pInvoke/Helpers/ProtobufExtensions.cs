@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
 using EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers;
 using Google.Protobuf.Collections;
 

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
 using EddWrapperXP.Interop.Proxy.pInvoke.Helpers;
 using EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers;
 using Google.Protobuf;

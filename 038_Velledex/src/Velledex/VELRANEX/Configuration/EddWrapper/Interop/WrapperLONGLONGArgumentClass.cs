@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
     /// <summary>
     /// Exposes the 64-bit signed field of a shared variant record; reads and writes go straight to

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
+using Velledex.CCS.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
 
     /// <summary>

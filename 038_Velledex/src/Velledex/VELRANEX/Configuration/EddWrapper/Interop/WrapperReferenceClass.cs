@@ -1,6 +1,6 @@
 using System.Linq;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
     /// <summary>
     /// A resolved item reference: the key rows give the item id and type at each step, and feature

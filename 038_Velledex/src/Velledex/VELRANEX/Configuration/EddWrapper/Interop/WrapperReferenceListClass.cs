@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+namespace Velledex.CCS.Configuration.EddWrapper.Interop;
 
 /// <summary>
 /// Fixed list of child references held in the order given at construction.

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
     /// <summary>
     /// Exposes the 64-bit unsigned field of a shared variant record; setting it mutates that record

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+namespace Velledex.CCS.Configuration.EddWrapper.Interop;
 
 /// <summary>
 /// Base argument that knows only its type; all three GetArgumentType entry points route through

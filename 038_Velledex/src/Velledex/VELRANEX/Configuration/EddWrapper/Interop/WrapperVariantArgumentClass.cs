@@ -1,7 +1,7 @@
-using Velledex.VELRANEX.Configuration.EddWrapperXProto;
+using Velledex.CCS.Configuration.EddWrapperXProto;
 using System;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
     /// <summary>
     /// Wraps a protobuf VariantXP whose oneof case decides the value type; this wrapper reads and

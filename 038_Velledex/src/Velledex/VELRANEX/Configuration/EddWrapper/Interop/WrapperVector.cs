@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapper.Interop
+namespace Velledex.CCS.Configuration.EddWrapper.Interop
 {
     public class WrapperVectorClass : IWrapperVector, WrapperVector
     {

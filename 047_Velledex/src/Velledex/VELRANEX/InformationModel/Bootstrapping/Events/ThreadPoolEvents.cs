@@ -1,9 +1,9 @@
 using System;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Diagnostics;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Diagnostics;
 
-namespace Velledex.VELRANEX.InformationModel.Bootstrapping.Events {
+namespace Velledex.CCS.InformationModel.Bootstrapping.Events {
 
     /// <summary>
     /// Records a thread pool's queue size and worker count as fixed at construction.

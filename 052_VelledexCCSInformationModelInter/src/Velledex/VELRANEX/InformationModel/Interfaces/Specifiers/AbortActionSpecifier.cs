@@ -1,8 +1,8 @@
-namespace Velledex.VELRANEX.InformationModel.Interfaces.Specifiers
+namespace Velledex.CCS.InformationModel.Interfaces.Specifiers
 {
-    using Velledex.VELRANEX.Common.Actions;
-    using Velledex.VELRANEX.Common.Contexts;
-    using Velledex.VELRANEX.Common.Data;
+    using Velledex.CCS.Common.Actions;
+    using Velledex.CCS.Common.Contexts;
+    using Velledex.CCS.Common.Data;
 
     /// <summary>
     /// Class that stores the input data required to perform Abort Action delivery request. This is used by <c>ICommunication and IResourceManagementInfo</c> interfaces.

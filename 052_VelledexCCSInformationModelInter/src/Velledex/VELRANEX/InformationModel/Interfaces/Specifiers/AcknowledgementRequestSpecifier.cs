@@ -1,8 +1,8 @@
-namespace Velledex.VELRANEX.InformationModel.Interfaces.Specifiers
+namespace Velledex.CCS.InformationModel.Interfaces.Specifiers
 {
-    using Velledex.VELRANEX.Common.Actions;
-    using Velledex.VELRANEX.Common.Data;
-    using Velledex.VELRANEX.InformationModel.Data;
+    using Velledex.CCS.Common.Actions;
+    using Velledex.CCS.Common.Data;
+    using Velledex.CCS.InformationModel.Data;
 
     /// <summary>
     /// Class that stores the input data required to perform Acknowledgement request delivery.This is used by IAppContext interfaces.

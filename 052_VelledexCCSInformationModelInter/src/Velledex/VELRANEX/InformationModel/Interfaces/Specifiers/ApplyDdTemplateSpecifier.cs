@@ -1,9 +1,9 @@
-namespace Velledex.VELRANEX.InformationModel.Interfaces.Specifiers
+namespace Velledex.CCS.InformationModel.Interfaces.Specifiers
 {
     using System;
-    using Velledex.VELRANEX.Common.Contexts;
-    using Velledex.VELRANEX.Common.Data;
-    using Velledex.VELRANEX.InformationModel.Data;
+    using Velledex.CCS.Common.Contexts;
+    using Velledex.CCS.Common.Data;
+    using Velledex.CCS.InformationModel.Data;
 
     /// <summary>
     /// Class that stores the input data required to perform Apply DD Template delivery request. This is used by <c>IConfiguration and IResourceConfiguration</c> interfaces.

@@ -1,7 +1,7 @@
-namespace Velledex.VELRANEX.InformationModel.Interfaces.Specifiers
+namespace Velledex.CCS.InformationModel.Interfaces.Specifiers
 {
-    using Velledex.VELRANEX.Common.Contexts;
-    using Velledex.VELRANEX.Common.Data;
+    using Velledex.CCS.Common.Contexts;
+    using Velledex.CCS.Common.Data;
 
     /// <summary>
     /// Class that stores the input data required to perform request to break lock of access controlled node delivery request

@@ -1,9 +1,9 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
-namespace Velledex.VELRANEX.Common.Data.BlockInfoManager
+namespace Velledex.CCS.Common.Data.BlockInfoManager
 {
     /// <summary>
     /// An object to conntain block info, including block reference, block type, and 

@@ -1,7 +1,7 @@
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
 
-namespace Velledex.VELRANEX.Common.Data.Command
+namespace Velledex.CCS.Common.Data.Command
 {
     /// <summary>
     /// The base object for all types of data contained within the command structure.

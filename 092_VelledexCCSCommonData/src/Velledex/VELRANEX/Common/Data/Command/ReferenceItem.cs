@@ -1,9 +1,9 @@
 using System;
 using JetBrains.Annotations;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Velledex.VELRANEX.Common.Data.Command
+namespace Velledex.CCS.Common.Data.Command
 {
     /// <summary>
     /// The command data item which encapsulates a parameter reference.

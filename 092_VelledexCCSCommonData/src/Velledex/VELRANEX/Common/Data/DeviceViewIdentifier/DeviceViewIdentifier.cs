@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
 
-namespace Velledex.VELRANEX.Common.Data.DeviceViewIdentifier
+namespace Velledex.CCS.Common.Data.DeviceViewIdentifier
 {
     /// <summary>
     /// Represents a device view, whose members are identified by SystemId and ViewBrowseName.

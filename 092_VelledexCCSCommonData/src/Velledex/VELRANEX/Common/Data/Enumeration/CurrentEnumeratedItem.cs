@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
 
-namespace Velledex.VELRANEX.Common.Data.Enumeration
+namespace Velledex.CCS.Common.Data.Enumeration
 {
     /// <summary>
     /// Current enumerated item

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Velledex.VELRANEX.Common.Data.Enumeration
+namespace Velledex.CCS.Common.Data.Enumeration
 {
     /// <summary>
     /// The base class for enumeration responses.

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Velledex.VELRANEX.Common.Data.Enumeration
+namespace Velledex.CCS.Common.Data.Enumeration
 {
     /// <summary>
     /// A Help class which encapsulates the Help returned from the server, or none, 

@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Common.Data.Enumeration
+namespace Velledex.CCS.Common.Data.Enumeration
 {
     /// <summary>
     /// An undescribed enumerated item class which just keeps the response

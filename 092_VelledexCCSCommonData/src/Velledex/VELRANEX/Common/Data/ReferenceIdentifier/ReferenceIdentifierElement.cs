@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
 
-namespace Velledex.VELRANEX.Common.Data.ReferenceIdentifier
+namespace Velledex.CCS.Common.Data.ReferenceIdentifier
 {
     /// <summary>
     /// Identifies a row in the UIF reference table.

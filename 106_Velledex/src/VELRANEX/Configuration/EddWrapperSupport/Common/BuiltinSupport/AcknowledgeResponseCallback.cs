@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
 	/// <summary>
 	/// Passes the user's answer to an acknowledgement prompt back to the wrapper's builtin

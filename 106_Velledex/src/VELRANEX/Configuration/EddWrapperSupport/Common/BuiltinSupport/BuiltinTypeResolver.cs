@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     /// <summary>
     /// Translates the interpreter's builtin type codes into the configuration layer's builtin type

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     /// <summary>
     /// Wraps an interpreter argument list and hands out configuration-side wrappers chosen by each

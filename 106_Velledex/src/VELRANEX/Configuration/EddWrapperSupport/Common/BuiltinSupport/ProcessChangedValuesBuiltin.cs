@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Data.SendRequest;
-using Velledex.VELRANEX.Common.ExternalServices.Notification.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     /// <summary>
     /// Runs a builtin that either commits the method workspace or, when the call flags equal the

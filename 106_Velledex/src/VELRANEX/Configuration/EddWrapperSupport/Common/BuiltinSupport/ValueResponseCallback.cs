@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Values;
-using Velledex.VELRANEX.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Values;
+using Velledex.CCS.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     /// <summary>
     /// Hands a value the user entered back to the interpreter, passing the raw object to the

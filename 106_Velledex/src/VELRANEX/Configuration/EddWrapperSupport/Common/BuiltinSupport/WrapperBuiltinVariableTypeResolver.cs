@@ -1,9 +1,9 @@
-using Velledex.VELRANEX.Common.Actions;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
 using System;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.BuiltinSupport
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     /// <summary>
     /// Maps a builtin variable type code to the kind of input request to show.

@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Diagnostics;
-using Velledex.VELRANEX.Diagnostics.JSON;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.Diagnostics.JSON;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Events
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.Events
 {
 	/// <summary>
 	/// Diagnostic record of one successful parameter value callback, shown as a timed span from the

@@ -1,21 +1,21 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.DefaultValueRule;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Attributes;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Data;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Events;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.Interfaces.Items;
-using Velledex.VELRANEX.Configuration.EddWrapperSupport.Values;
-using Velledex.VELRANEX.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Diagnostics;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Configuration.Common.Interfaces.DefaultValueRule;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Attributes;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Data;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Events;
+using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
+using Velledex.CCS.Configuration.EddWrapperSupport.Values;
+using Velledex.CCS.Configuration.EddWrapperXP.Common.Interfaces.EddWrapper;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Diagnostics;
+using Velledex.CCS.Fdi.Core;
 
-namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.ParamValueCallback
+namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.ParamValueCallback
 {
 	/// <summary>
 	/// Answers parameter value requests from the EDD engine by building a reference identifier from
@@ -70,7 +70,7 @@ namespace Velledex.VELRANEX.Configuration.EddWrapperSupport.Common.ParamValueCal
 		/// Returns 0 when a value was supplied and -2006 otherwise, including after an exception;
 		/// type, size and outputValue stay zero or null unless 0 is returned.
 		/// </summary>
-		public int GetValue(Velledex.VELRANEX.Configuration.EddWrapper.Interop.WrapperReference param, WrapperWorkspaceInformation wsInfo, out ParamType type, out ushort size, out WrapperValueArgument outputValue)
+		public int GetValue(Velledex.CCS.Configuration.EddWrapper.Interop.WrapperReference param, WrapperWorkspaceInformation wsInfo, out ParamType type, out ushort size, out WrapperValueArgument outputValue)
 		{
 			var returnValue = -2006;
 			type = 0;

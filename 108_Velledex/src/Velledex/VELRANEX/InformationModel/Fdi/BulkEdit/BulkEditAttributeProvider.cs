@@ -1,24 +1,24 @@
-using Velledex.VELRANEX.Common.Async;
-using Velledex.VELRANEX.Common.Contexts;
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Subscription.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.DDItem;
-using Velledex.VELRANEX.Configuration.Interfaces.Items.Reference;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.ExternalServices.BulkEditDataSourceAccess.Interfaces;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.BulkEdit
+namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
 {
     /// <summary>
     /// Serves the single attribute IsMarkedForBulkTransfer for configuration reference nodes,

@@ -1,6 +1,6 @@
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
-	using Velledex.VELRANEX.InformationModel.Framework.Common;
+	using Velledex.CCS.InformationModel.Framework.Common;
 
 	/// <summary>
 	/// Represents an edit workspace node in the fdi compliant device.
@@ -18,4 +18,4 @@ namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
 		{
 		}
 	} // End of the EditWorkspaceNode class
-} // End of the Velledex.VELRANEX.InformationModel.Fdi.Nodes name space
+} // End of the Velledex.CCS.InformationModel.Fdi.Nodes name space

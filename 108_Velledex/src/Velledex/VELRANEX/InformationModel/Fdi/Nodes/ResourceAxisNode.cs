@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Velledex.VELRANEX.Fdi.Core;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Data;
-using Velledex.VELRANEX.InformationModel.BrowseFiltering;
+using Velledex.CCS.Fdi.Core;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.BrowseFiltering;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
     /// <summary>
     /// Node for a resource axis. It rewrites link-valued Units, MinValue and MaxValue read results

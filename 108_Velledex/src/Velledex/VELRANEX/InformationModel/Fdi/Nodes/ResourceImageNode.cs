@@ -1,11 +1,11 @@
 using System;
 
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Framework.Core;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.Common.Data;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.Common.Data;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
     public class ResourceImageNode : BaseNode, global::ResourceImageNode
     {

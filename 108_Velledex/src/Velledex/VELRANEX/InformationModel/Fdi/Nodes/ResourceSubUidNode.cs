@@ -1,9 +1,9 @@
 using System;
 
-using Velledex.VELRANEX.InformationModel.Framework.Common;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
     public class ResourceSubUidNode : BaseResourceUidNode, global::ResourceFileNode, ConfigurationNode3, IConfigurationNode, INode
     {

@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Framework.Common;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
     /// <summary>
     /// Adds nothing to BaseUidNode; the separate type lets plain UID nodes be told apart by their

@@ -1,10 +1,10 @@
-using Velledex.VELRANEX.Common.Actions;
-using Velledex.VELRANEX.Configuration.Interfaces;
-using Velledex.VELRANEX.InformationModel.Fdi.Interfaces;
-using Velledex.VELRANEX.InformationModel.Framework.Common;
+using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Framework.Common;
 using System;
 
-namespace Velledex.VELRANEX.InformationModel.Fdi.Nodes
+namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
     public class UnsolicitedUiActionNode : BaseNode, IActionTypeProvider, INode
     {

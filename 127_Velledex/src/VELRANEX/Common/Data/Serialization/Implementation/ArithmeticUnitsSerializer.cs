@@ -1,14 +1,14 @@
 #region Using Directives
 
-using Velledex.VELRANEX.Common.Data.Serialization.Interfaces;
-using Velledex.VELRANEX.Common.Data.Units;
+using Velledex.CCS.Common.Data.Serialization.Interfaces;
+using Velledex.CCS.Common.Data.Units;
 using System;
 using System.Linq;
 using System.Xml.Linq;
 
 #endregion
 
-namespace Velledex.VELRANEX.Common.Data.Serialization.Implementation
+namespace Velledex.CCS.Common.Data.Serialization.Implementation
 {
    /// <summary>
    /// Describes an ArithmeticUnits serializer.

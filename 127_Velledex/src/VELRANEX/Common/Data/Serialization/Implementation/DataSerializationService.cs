@@ -1,6 +1,6 @@
 #region Using Directives
 
-using Velledex.VELRANEX.Common.Data.Serialization.Interfaces;
+using Velledex.CCS.Common.Data.Serialization.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,7 +8,7 @@ using System.Xml.Linq;
 
 #endregion
 
-namespace Velledex.VELRANEX.Common.Data.Serialization.Implementation
+namespace Velledex.CCS.Common.Data.Serialization.Implementation
 {
    /// <summary>
    /// Describes a data serialization service.

@@ -1,6 +1,6 @@
 #region Using Directives
 
-using Velledex.VELRANEX.Common.Data.Serialization.Interfaces;
+using Velledex.CCS.Common.Data.Serialization.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +11,7 @@ using System.Xml.Serialization;
 
 #endregion
 
-namespace Velledex.VELRANEX.Common.Data.Serialization.Implementation
+namespace Velledex.CCS.Common.Data.Serialization.Implementation
 {
    /// <summary>
    /// Describes a primitive floating point data serializer.

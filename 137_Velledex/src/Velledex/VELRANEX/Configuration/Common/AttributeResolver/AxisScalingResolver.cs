@@ -1,15 +1,15 @@
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.AttributeResolver;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
+namespace Velledex.CCS.Configuration.Common.AttributeResolver
 {
     /// <summary>
     /// Resolves the AxisScaling attribute and returns exactly one result, even when the value is
@@ -23,7 +23,7 @@ namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
         {
         }
 
-        public override bool CanResolve(Velledex.VELRANEX.Common.Data.ReferenceIdentifier.IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
+        public override bool CanResolve(Velledex.CCS.Common.Data.ReferenceIdentifier.IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
             if (ddAttributeAccessIdentifier == null)
             {

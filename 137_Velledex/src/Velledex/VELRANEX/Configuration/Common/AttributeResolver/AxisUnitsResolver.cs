@@ -1,15 +1,15 @@
-using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Configuration.Common.Interfaces.AttributeResolver;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
+namespace Velledex.CCS.Configuration.Common.AttributeResolver
 {
     /// <summary>
     /// Resolves units for axis items by reading the axis units index and turning it into unit

@@ -1,11 +1,11 @@
-using Velledex.VELRANEX.Configuration.Common.Interfaces.AttributeResolver;
-using Velledex.VELRANEX.Configuration.Interfaces.Results;
-using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-using Velledex.VELRANEX.Fdi.Core;
+using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
 
-namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
+namespace Velledex.CCS.Configuration.Common.AttributeResolver
 {
     /// <summary>
     /// Handles only the Length attribute, replacing a successful result that carries no value.

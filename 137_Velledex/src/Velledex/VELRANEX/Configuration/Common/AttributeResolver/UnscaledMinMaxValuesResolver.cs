@@ -1,16 +1,16 @@
-namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
+namespace Velledex.CCS.Configuration.Common.AttributeResolver
 {
     using System;
     using System.Collections.Generic;
 
-    using Velledex.VELRANEX.Common.Data;
-    using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
-    using Velledex.VELRANEX.Common.Status;
-    using Velledex.VELRANEX.Configuration.Common.Interfaces.AttributeResolver;
-    using Velledex.VELRANEX.Configuration.Interfaces.Results;
-    using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-    using Velledex.VELRANEX.Fdi.Core;
+    using Velledex.CCS.Common.Data;
+    using Velledex.CCS.Common.Data.ReferenceIdentifier;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.Common.Status;
+    using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+    using Velledex.CCS.Configuration.Interfaces.Results;
+    using Velledex.CCS.Configuration.Interfaces.Specifiers;
+    using Velledex.CCS.Fdi.Core;
 
     /// <inheritdoc />
     public class UnscaledMinMaxValuesResolver : AttributeResolver

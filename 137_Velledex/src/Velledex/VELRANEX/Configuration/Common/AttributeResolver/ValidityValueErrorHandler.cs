@@ -1,12 +1,12 @@
-namespace Velledex.VELRANEX.Configuration.Common.AttributeResolver
+namespace Velledex.CCS.Configuration.Common.AttributeResolver
 {
     using System;
     using System.Collections.Generic;
 
-    using Velledex.VELRANEX.Configuration.Common.Interfaces.AttributeResolver;
-    using Velledex.VELRANEX.Configuration.Interfaces.Results;
-    using Velledex.VELRANEX.Configuration.Interfaces.Specifiers;
-    using Velledex.VELRANEX.Fdi.Core;
+    using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+    using Velledex.CCS.Configuration.Interfaces.Results;
+    using Velledex.CCS.Configuration.Interfaces.Specifiers;
+    using Velledex.CCS.Fdi.Core;
 
     /// <summary>
     ///     ErrorHandler for attribute:Validity without default value

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.VELRANEX.Communication.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.FF_H1
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 {
     public class FFH1DeviceInformation : DeviceInformation
     {

@@ -1,13 +1,13 @@
-using Velledex.VELRANEX.Common.Data;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.StatusCodes;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
-using Velledex.VELRANEX.Communication.Hsi.Interfaces;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.HsiServices.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 using Opc.Ua;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.FF_H1
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 {
     public class FF_H1FdiCommServer : IProtocolHandler, IDisposable
     {
@@ -240,7 +240,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.FF_H1
         /// parses as an int service error. Only 0 counts as success, and any other value becomes
         /// the status code. Exceptions are logged and rethrown as StatusException.
         /// </summary>
-        public Velledex.VELRANEX.Common.Status.Status Connect(byte[] commRelId, ushort uiLinkId, byte bAddress, int iOrdinalNumber, bool bSifConnection)
+        public Velledex.CCS.Common.Status.Status Connect(byte[] commRelId, ushort uiLinkId, byte bAddress, int iOrdinalNumber, bool bSifConnection)
         {
             Status status;
 
@@ -914,7 +914,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.FF_H1
             bool result;
 
             result = true;
-            status = new Velledex.VELRANEX.Common.Status.Status() { IsSuccessful = true };
+            status = new Velledex.CCS.Common.Status.Status() { IsSuccessful = true };
 
             if (outputParams == null)
             {

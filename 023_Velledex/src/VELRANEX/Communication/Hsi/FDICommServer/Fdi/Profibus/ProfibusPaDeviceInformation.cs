@@ -1,6 +1,6 @@
-using Velledex.VELRANEX.Communication.Interfaces;
+using Velledex.CCS.Communication.Interfaces;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.Profibus
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 {
     /// <summary>
     /// This class only holds data, with no checks. Until set, Address, IdentNumber and

@@ -8,19 +8,19 @@ using System.Threading;
 using System.Xml;
 using System.Threading.Tasks;
 
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Common.Status.StatusCodes;
-using Velledex.VELRANEX.Communication.Interfaces;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.Common;
-using Velledex.VELRANEX.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.Communication.Hsi.Hierarchy;
+using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
+using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
 
 using Opc.Ua;
 
-using HsiSendRequest = Velledex.VELRANEX.Communication.Hsi.Interfaces.HsiRequestBase<Velledex.VELRANEX.Communication.Interfaces.SendRequestSpecifier, Velledex.VELRANEX.Communication.Interfaces.SendRequestResult>;
+using HsiSendRequest = Velledex.CCS.Communication.Hsi.Interfaces.HsiRequestBase<Velledex.CCS.Communication.Interfaces.SendRequestSpecifier, Velledex.CCS.Communication.Interfaces.SendRequestResult>;
 
-namespace Velledex.VELRANEX.Communication.Hsi.FDICommServer.Fdi.Profinet
+namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 {
 	/// <summary>
 	/// This class allows for the management of a connection to a

@@ -1,14 +1,14 @@
-namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 {
     using System;
     using System.Threading.Tasks;
-    using Velledex.VELRANEX.Common.Logging.Interfaces;
-    using Velledex.VELRANEX.Communication.Hsi.Interfaces;
+    using Velledex.CCS.Common.Logging.Interfaces;
+    using Velledex.CCS.Communication.Hsi.Interfaces;
 
-    using Velledex.VELRANEX.Async;
-    using Velledex.VELRANEX.Common.Async;
-    using Velledex.VELRANEX.Common.Data.Enums;
-    using Velledex.VELRANEX.Common.Status.Enums;
+    using Velledex.CCS.Async;
+    using Velledex.CCS.Common.Async;
+    using Velledex.CCS.Common.Data.Enums;
+    using Velledex.CCS.Common.Status.Enums;
     using Opc.Ua;
     using Opc.Ua.Client;
 

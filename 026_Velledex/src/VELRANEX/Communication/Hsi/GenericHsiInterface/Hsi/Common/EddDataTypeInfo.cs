@@ -1,4 +1,4 @@
-namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 {
     using System;
     using System.Linq.Expressions;

@@ -1,10 +1,10 @@
 #region Using Directives
 
-using Velledex.VELRANEX.Async;
-using Velledex.VELRANEX.Common.Logging.Interfaces;
-using Velledex.VELRANEX.Common.Status;
-using Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.OPCUAClientWrapper;
-using Velledex.VELRANEX.Communication.Hsi.Hierarchy.CommunicationServer;
+using Velledex.CCS.Async;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Communication.Hsi.GenericHsiInterface.OPCUAClientWrapper;
+using Velledex.CCS.Communication.Hsi.Hierarchy.CommunicationServer;
 using Opc.Ua;
 using Opc.Ua.Client;
 using System;
@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 #endregion
 
-namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
+namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 {
     /// <summary>
     /// Client side of the local OPC UA communication server. It caches the browsed server
@@ -169,7 +169,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Initialize(): (+)", "FDI Method", TraceEventType.Information));
             // Stays Failed when the method is missing or the output is malformed; only exceptions
             // are thrown.
-            Status returnStatus = new Status(InitializeServiceErrorCode.Failed, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(InitializeServiceErrorCode.Failed, Velledex.CCS.Common.Status.StatusType.Error, false);
             try
             {
                 NodeId methodNodeId;
@@ -205,7 +205,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                             // The status carries the ServiceError as its code. It is marked
                             // successful only when the call's own StatusCode is Good, whatever the
                             // ServiceError is.
-                            returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
+                            returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
                             if (serviceError != 0)
                             {
                                 _logger?.Log(new BridgeLogEntry($"GenericFdiCommServer::Initialize(): ERROR - ServiceError is {serviceError}", "FDI Method", TraceEventType.Error));
@@ -248,7 +248,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
         public Status Reset()
         {
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Reset(): (+)", "FDI Method", TraceEventType.Information));
-            Status returnStatus = new Status(ResetServiceErrorCode.Failed, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(ResetServiceErrorCode.Failed, Velledex.CCS.Common.Status.StatusType.Error, false);
             try
             {
                 NodeId methodNodeId;
@@ -287,7 +287,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                         }
                         else
                         {
-                            returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
+                            returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
                         }
                     }
                 }
@@ -313,7 +313,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
         public Status Scan(ExpandedNodeId channel, out System.Xml.XmlElement xmlElement)
         {
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Scan(): (+)", "FDI Method", TraceEventType.Information));
-            Status returnStatus = new Status(ScanServiceErrorCode.NotInitialized, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(ScanServiceErrorCode.NotInitialized, Velledex.CCS.Common.Status.StatusType.Error, false);
             xmlElement = null;
             try
             {
@@ -329,7 +329,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                         _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Scan(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
                         // A missing Scan method for the channel is reported as
                         // NotConnectedToNetwork.
-                        returnStatus = new Status(ScanServiceErrorCode.NotConnectedToNetwork, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                        returnStatus = new Status(ScanServiceErrorCode.NotConnectedToNetwork, Velledex.CCS.Common.Status.StatusType.Error, false);
                     }
                     else
                     {
@@ -357,7 +357,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                             }
                             else
                             {
-                                returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
+                                returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
 
                                 if (serviceError != 0)
                                 {
@@ -386,7 +386,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 le.ExtendedProperties.Add("Exception", e);
                 _logger?.Log(le);
 
-                returnStatus = new Status(ScanServiceErrorCode.Aborted, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                returnStatus = new Status(ScanServiceErrorCode.Aborted, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
             }
 
@@ -397,7 +397,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
         public Status ResetScan(ExpandedNodeId channel)
         {
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::ResetScan(): (+)", "FDI Method", TraceEventType.Information));
-            Status returnStatus = new Status(ResetScanServiceErrorCode.NotInitialized, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(ResetScanServiceErrorCode.NotInitialized, Velledex.CCS.Common.Status.StatusType.Error, false);
 
             // With no session or a disconnected one, ResetScan returns NotInitialized without
             // calling the server.
@@ -417,7 +417,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                     if (!GetMethodNParentFromRefDescList("ResetScan", channel, out methodNodeId, out parentMethodNodeId) || methodNodeId == NodeId.Null || parentMethodNodeId == NodeId.Null)
                     {
-                        returnStatus = new Status(ResetScanServiceErrorCode.NotConnected, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                        returnStatus = new Status(ResetScanServiceErrorCode.NotConnected, Velledex.CCS.Common.Status.StatusType.Error, false);
                     }
                     else
                     {
@@ -431,7 +431,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                             int serviceError;
                             if (serviceErrorVariant.Value != null && int.TryParse(serviceErrorVariant.Value.ToString(), out serviceError))
-                                returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
+                                returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
                         }
                     }
                 }
@@ -442,7 +442,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 le.ExtendedProperties.Add("Exception", e);
                 _logger?.Log(le);
 
-                returnStatus = new Status(ResetScanServiceErrorCode.NotConnected, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                returnStatus = new Status(ResetScanServiceErrorCode.NotConnected, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
             }
 
@@ -488,7 +488,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
         public Status Connect(byte[] commRelId, byte[] address, ExpandedNodeId channel)
         {
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Connect(): (+)", "FDI Method", TraceEventType.Information));
-            Status returnStatus = new Status(ConnectServiceErrorCode.FailedCancelled, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(ConnectServiceErrorCode.FailedCancelled, Velledex.CCS.Common.Status.StatusType.Error, false);
 
             // An empty commRelId returns FailedCancelled without calling the server.
             if (commRelId.Length == 0)
@@ -505,7 +505,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 if (!GetMethodNParentFromRefDescList("Connect", channel, out methodNodeId, out parentMethodNodeId) || methodNodeId == NodeId.Null || parentMethodNodeId == NodeId.Null)
                 {
                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Connect(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
-                    returnStatus = new Status(ConnectServiceErrorCode.FailedDeviceNotFound, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                    returnStatus = new Status(ConnectServiceErrorCode.FailedDeviceNotFound, Velledex.CCS.Common.Status.StatusType.Error, false);
                 }
                 else
                 {
@@ -548,12 +548,12 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                                 if (cscec == ConnectServiceErrorCode.Good)
                                 {
                                     // Good is the only outcome that marks the status successful.
-                                    returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, true);
+                                    returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, true);
                                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Connect(): connected to device", "FDI Method", TraceEventType.Information));
                                 }
                                 else if (serviceError >= -7 && serviceError <= -1)
                                 {
-                                    returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                                    returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, false);
                                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Connect(): ERROR - failed connect call with Service Error " + serviceError, "FDI Method", TraceEventType.Error));
                                 }
                             }
@@ -568,7 +568,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 _logger?.Log(le);
 
                 // Any exception during the call is reported as CallFailed.
-                returnStatus = new Status(ConnectServiceErrorCode.CallFailed, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                returnStatus = new Status(ConnectServiceErrorCode.CallFailed, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
             }
 
@@ -579,7 +579,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
         public Status Disconnect(byte[] commRelId, ExpandedNodeId channel)
         {
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Disconnect(): (+)", "FDI Method", TraceEventType.Information));
-            Status returnStatus = new Status(DisconnectServiceErrorCode.InvalidCommRelId, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+            Status returnStatus = new Status(DisconnectServiceErrorCode.InvalidCommRelId, Velledex.CCS.Common.Status.StatusType.Error, false);
 
             if (commRelId.Length == 0)
             {
@@ -607,7 +607,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 if (!GetMethodNParentFromRefDescList("Disconnect", channel, out methodNodeId, out parentMethodNodeId) || methodNodeId == NodeId.Null || parentMethodNodeId == NodeId.Null)
                 {
                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Disconnect(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
-                    returnStatus = new Status(DisconnectServiceErrorCode.NoExistingComm, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                    returnStatus = new Status(DisconnectServiceErrorCode.NoExistingComm, Velledex.CCS.Common.Status.StatusType.Error, false);
                 }
                 else
                 {
@@ -624,7 +624,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                         int serviceError;
                         if (serviceErrorVariant.Value != null && int.TryParse(serviceErrorVariant.Value.ToString(), out serviceError))
-                            returnStatus = new Status(serviceError, Velledex.VELRANEX.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
+                            returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, StatusCode.IsGood(callMethodResultCollection[0].StatusCode));
                     }
                 }
             }
@@ -634,7 +634,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 le.ExtendedProperties.Add("Exception", e);
                 _logger?.Log(le);
 
-                returnStatus = new Status(DisconnectServiceErrorCode.NoExistingComm, Velledex.VELRANEX.Common.Status.StatusType.Error, false);
+                returnStatus = new Status(DisconnectServiceErrorCode.NoExistingComm, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
             }
 
@@ -950,7 +950,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
             if (_opcuaClient == null)
             {
                 _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::BeginTransfer(): (-) ERROR - Comm Server is not created", "FDI Method", TraceEventType.Error));
-                throw new StatusException(new Status(Velledex.VELRANEX.Common.Status.StatusCodes.CommunicationManagerStatus.BadCommunicationManagerUnavailable, Velledex.VELRANEX.Common.Status.StatusType.Error, false), "Comm Server is not created");
+                throw new StatusException(new Status(Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus.BadCommunicationManagerUnavailable, Velledex.CCS.Common.Status.StatusType.Error, false), "Comm Server is not created");
             }
 
             ExpandedNodeId channel;
@@ -965,7 +965,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 if (commRelIdParts.Length <= 1)
                 {
                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::BeginTransfer(): (-) ERROR - Parsing error of communication relation ID", "FDI Method", TraceEventType.Error));
-                    throw new StatusException(new Status(Velledex.VELRANEX.Common.Status.StatusCodes.CommunicationManagerStatus.BadCommunicationManagerUnavailable, Velledex.VELRANEX.Common.Status.StatusType.Error, false), "Parsing error of communication relation ID");
+                    throw new StatusException(new Status(Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus.BadCommunicationManagerUnavailable, Velledex.CCS.Common.Status.StatusType.Error, false), "Parsing error of communication relation ID");
                 }
 
                 byte[] address = new UTF8Encoding().GetBytes(commRelIdParts[0]);
@@ -986,7 +986,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                         {
                             string message = "Device " + commRelIdText + " can't be connected.";
                             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::BeginTransfer(): (-) ERROR - " + message, "FDI Method", TraceEventType.Error));
-                            throw new StatusException(new Status(TransferServiceErrorCode.WrongModeForRequest, Velledex.VELRANEX.Common.Status.StatusType.Error, false), message, null);
+                            throw new StatusException(new Status(TransferServiceErrorCode.WrongModeForRequest, Velledex.CCS.Common.Status.StatusType.Error, false), message, null);
                         }
 
                         // The entry is added only after a successful Connect, so a failed attempt
@@ -1009,7 +1009,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 le.ExtendedProperties.Add("Exception", e);
                 _logger?.Log(le);
 
-                throw new StatusException(new Status(TransferServiceErrorCode.CancelledbyCaller, Velledex.VELRANEX.Common.Status.StatusType.Error, false), e.Message, e);
+                throw new StatusException(new Status(TransferServiceErrorCode.CancelledbyCaller, Velledex.CCS.Common.Status.StatusType.Error, false), e.Message, e);
             }
 
             try
@@ -1020,7 +1020,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 if (!GetMethodNParentFromRefDescList("Transfer", channel, out methodNodeId, out parentMethodNodeId) || methodNodeId == NodeId.Null || parentMethodNodeId == NodeId.Null)
                 {
                     _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::BeginTransfer(): (-) ERROR - method ID not found", "FDI Method", TraceEventType.Error));
-                    throw new StatusException(new Status(TransferServiceErrorCode.InvalidSendDataContent, Velledex.VELRANEX.Common.Status.StatusType.Error, false), "Transfer method ID not found");
+                    throw new StatusException(new Status(TransferServiceErrorCode.InvalidSendDataContent, Velledex.CCS.Common.Status.StatusType.Error, false), "Transfer method ID not found");
                 }
 
                 // Empty arrays, never null, are sent when no type info is given, so the server
@@ -1070,7 +1070,7 @@ namespace Velledex.VELRANEX.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 LogEntry le = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
                 le.ExtendedProperties.Add("Exception", e);
                 _logger?.Log(le);
-                throw new StatusException(new Status(TransferServiceErrorCode.FailedUnknownServiceId, Velledex.VELRANEX.Common.Status.StatusType.Error, false), e.Message, e.InnerException);
+                throw new StatusException(new Status(TransferServiceErrorCode.FailedUnknownServiceId, Velledex.CCS.Common.Status.StatusType.Error, false), e.Message, e.InnerException);
             }
 
             _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));

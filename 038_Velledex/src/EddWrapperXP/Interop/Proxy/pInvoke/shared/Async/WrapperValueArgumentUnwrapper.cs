@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 
 using EddWrapper;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
 
 namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
 {

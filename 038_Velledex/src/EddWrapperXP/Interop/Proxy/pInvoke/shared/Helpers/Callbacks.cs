@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 
 using EddWrapper;
-using Velledex.VELRANEX.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
 using EddWrapperXP.Interop.Proxy.pInvoke.Serializers;
 using EddWrapperXP.Interop.Proxy.pInvoke.shared.Async;
 

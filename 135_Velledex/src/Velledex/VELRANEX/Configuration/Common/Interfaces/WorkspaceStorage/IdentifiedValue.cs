@@ -1,6 +1,6 @@
-namespace Velledex.VELRANEX.Configuration.Common.Interfaces.WorkspaceStorage
+namespace Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage
 {
-    using Velledex.VELRANEX.Common.Data.ReferenceIdentifier;
+    using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
     /// <summary>
     /// Pairs a reference identifier with its value. Both are set once in the constructor and
