@@ -80,7 +80,12 @@ namespace Velledex.ModbusRTU.Driver
             _SerialPort.DataBits = 8;
             _SerialPort.DtrEnable = true;
             _SerialPort.RtsEnable = true;
-            _SerialPort.DiscardNull = false;
+            // Mono's SerialPort does not implement DiscardNull (its setter throws); it never
+            // discards nulls, which is the value set here.
+            if (Type.GetType("Mono.Runtime") == null)
+            {
+                _SerialPort.DiscardNull = false;
+            }
             _SerialPort.Handshake = Handshake.None;
             _ResponseTimeout = responseTimeout;
             _RetryCount = retryCount;

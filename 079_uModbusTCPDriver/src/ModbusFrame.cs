@@ -326,7 +326,7 @@ namespace uModbus.TCPDriver
         /// Method to get byte array representation of request
         /// </summary>
         /// <returns>byte array representation</returns>
-        public byte[] GetRequest()
+        public virtual byte[] GetRequest()
         {
             // Builds the frame as slave address, function code, then a body that depends on the
             // function code; multi-byte fields are written high byte first.

@@ -8,9 +8,9 @@ namespace Velledex.Modbus.Common.Utils
     /// Converts enum values to and from the text of their DescriptionAttribute, falling back to the
     /// member name when a member has none.
     /// </summary>
-    public class EnumUtility
+    public static class EnumUtility
     {
-        public static string GetEnumDescription(System.Enum value)
+        public static string GetEnumDescription(this System.Enum value)
         {
             // Combined flag values or numbers with no named member find no field, so the plain
             // ToString text is returned.
