@@ -1,4 +1,5 @@
 using Velledex.CCS.Common.Status;
+using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using System;
 using System.Globalization;
 using System.Text;

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using Velledex.CdbServices.QF.Interfaces;
-using Velledex.CdbServices.QF.LinkList.Circ.Single;
+using static Velledex.CdbServices.QF.LinkList.Circ.Single;
 using List = Velledex.CdbServices.QF.LinkList.Circ.Single.List<Velledex.CdbServices.QF.Event.Object>;
 
 namespace Velledex.CdbServices.QF

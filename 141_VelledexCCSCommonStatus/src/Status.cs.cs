@@ -48,7 +48,82 @@ namespace Velledex.CCS.Common.Status
         /// <summary>
         /// Unknown/not classified statatus type.
         /// </summary>
-        Unknown
+        Unknown,
+
+        // Codes the callers use, appended after the original members so their values stay the same.
+        ActionState,
+        Advice,
+        Append,
+        Assert,
+        Bad,
+        COR,
+        ClientEditModeFailed,
+        ClientStatus,
+        CommunicationError,
+        CompatibilityError,
+        Completed,
+        CompletedSuccessfully,
+        ConfigurationService,
+        Configuring,
+        ConstantPublishingServiceStatus,
+        Critical,
+        CriticalError,
+        Debug,
+        DeepFailure,
+        Default,
+        DeviceCommunication,
+        ERROR,
+        EddWrapperError,
+        Error,
+        ErrorServerError,
+        Exception,
+        FATAL,
+        Fail,
+        Failed,
+        Failure,
+        Fatal,
+        Faulted,
+        Fdi,
+        Fieldbus,
+        General,
+        Global,
+        Good,
+        Info,
+        Information,
+        InformationModelStatus,
+        Informational,
+        Informative,
+        InternalError,
+        LOCAL,
+        Local,
+        LocalCommunication,
+        Logic,
+        None,
+        Normal,
+        NotRetryable,
+        Notification,
+        OK,
+        Ok,
+        Okay,
+        Operational,
+        PS_Error_Status,
+        Persist,
+        Processing,
+        Publishing,
+        Retry,
+        Root,
+        Server,
+        Standard,
+        Status,
+        Succeeded,
+        Success,
+        Successful,
+        Supported,
+        UipService,
+        UnRecoverable,
+        Unexpected,
+        Warning,
+        error
     }
 
     /// <summary>
@@ -139,6 +214,57 @@ namespace Velledex.CCS.Common.Status
         /// </summary>
         public Status()
         { }
+
+        /// <summary>
+        /// Constructor for a status that carries only its data (type Unknown, not successful).
+        /// </summary>
+        /// <param name="data">Optional status data</param>
+        public Status(object data)
+            : this(data, StatusType.Unknown, false)
+        { }
+
+        /// <summary>
+        /// Constructor; the status is successful when the type is a success type (Success, Successful, Succeeded, Good, Ok, OK, Okay).
+        /// </summary>
+        /// <param name="data">Optional status data</param>
+        /// <param name="type">Status type</param>
+        public Status(object data, StatusType type)
+            : this(data, type, IsSuccessType(type))
+        { }
+
+        /// <summary>
+        /// Constructor for a status without data, successful when the type is a success type.
+        /// </summary>
+        /// <param name="status">Status type</param>
+        public Status(StatusType status)
+            : this(null, status)
+        { }
+
+        /// <summary>
+        /// Constructor for a status without data.
+        /// </summary>
+        /// <param name="status">Status type</param>
+        /// <param name="isSuccess">Whether the status is successful</param>
+        public Status(StatusType status, bool isSuccess)
+            : this(null, status, isSuccess)
+        { }
+
+        private static bool IsSuccessType(StatusType type)
+        {
+            switch (type)
+            {
+                case StatusType.Success:
+                case StatusType.Successful:
+                case StatusType.Succeeded:
+                case StatusType.Good:
+                case StatusType.Ok:
+                case StatusType.OK:
+                case StatusType.Okay:
+                    return true;
+                default:
+                    return false;
+            }
+        }
 
         /// <summary>
         /// Constructor.

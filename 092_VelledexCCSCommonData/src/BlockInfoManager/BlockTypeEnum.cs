@@ -1,13 +1,16 @@
 namespace Velledex.CCS.Common.Data.BlockInfoManager
 {
     /// <summary>
-    /// TypeNone is zero and therefore the default.
+    /// Undefined is zero and therefore the default.
     /// </summary>
     public enum BlockTypeEnum
     {
-        TypeNone,
+        Undefined,
         Resource,
         Transducer,
         Function,
+        // Short names the CFF reader (010) uses for the same block kinds.
+        FB = Function,
+        TB = Transducer,
     }
 }

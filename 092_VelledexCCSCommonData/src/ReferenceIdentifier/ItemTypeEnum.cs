@@ -89,6 +89,10 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
         /// </summary>
         RecordAsMenu = 74,
         ValueArrayAsMenu = 75,
-        ListAsMenu = 76
+        ListAsMenu = 76,
+        Keyword = 77,
+        // Key element kinds the CFF reader (010) looks for: the block index and the DD item of a static block.
+        ValueAccessRes = 78,
+        StaticBlock = 79
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.CCS.Common.Data.Items;
 
 namespace Velledex.CCS.Common.Data.ReferenceIdentifier
 {

@@ -3,10 +3,8 @@ using System.Diagnostics;
 using Velledex.CdbServices.QF.OOO;
 using Velledex.CdbServices.QF.Event.Signal;
 using Velledex.CdbServices.QF.Interfaces;
-using Velledex.CdbServices.QF.Core.NameTbl;
 
 using Kernel = Velledex.CdbServices.QF.Event.Signal.Kernel;
-using Id = Velledex.CdbServices.QF.Event.Signal.Id;
 
 namespace Velledex.CdbServices.QF.Event{
 	/// <summary>

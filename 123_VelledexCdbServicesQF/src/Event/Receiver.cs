@@ -2,9 +2,7 @@ using System;
 using Velledex.CdbServices.QF.Interfaces;
 using Velledex.CdbServices.QF.Event.Standard;
 using Velledex.CdbServices.QF.Event.Signal;
-using Velledex.CdbServices.QF.Core.NameTbl;
 using Ev = Velledex.CdbServices.QF.Event;
-using Id = Velledex.CdbServices.QF.Event.Signal.Id;
 using Velledex.CdbServices;
 
 namespace Velledex.CdbServices.QF.Event{

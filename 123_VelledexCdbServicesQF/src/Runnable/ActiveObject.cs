@@ -3,8 +3,7 @@ namespace Velledex.CdbServices.QF.Runnable
     using System;
     using Interfaces;
     using StateMachine;
-    using Event.Standard.Terminate;
-    using Transaction;
+    using static Event.Standard.Terminate;
 
     using static LinkList.Circ.Single;
     using static StateMachine.Hsm;

@@ -303,29 +303,29 @@ namespace Velledex.CdbServices.QF.StateMachine
 
             public StateDescriptor INIT_Override(DEL_CtrlHandler handler)
             {
-                return Event_Override(Q.Q_SIG_INIT, (Object ev) =>
+                return Event_Override(Q.Q_SIG_INIT, (DEL_StateHandler)((Object ev) =>
                 {
                     handler();
                     return SH_Action.HANDLED;
-                });
+                }));
             }
 
             public StateDescriptor ENTRY_Override(DEL_CtrlHandler handler)
             {
-                return Event_Override(Q.Q_SIG_ENTRY, (Object ev) =>
+                return Event_Override(Q.Q_SIG_ENTRY, (DEL_StateHandler)((Object ev) =>
                 {
                     handler();
                     return SH_Action.HANDLED;
-                });
+                }));
             }
 
             public StateDescriptor EXIT_Override(DEL_CtrlHandler handler)
             {
-                return Event_Override(Q.Q_SIG_EXIT, (Object ev) =>
+                return Event_Override(Q.Q_SIG_EXIT, (DEL_StateHandler)((Object ev) =>
                 {
                     handler();
                     return SH_Action.HANDLED;
-                });
+                }));
             }
 
             public StateDescriptor INIT_Remove()

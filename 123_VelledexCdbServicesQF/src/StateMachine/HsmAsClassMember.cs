@@ -6,7 +6,6 @@ using Velledex.CdbServices.QF.Event;
 using Velledex.CdbServices.QF.Event.Signal;
 using Velledex.CdbServices.QF.Event.Standard;
 using Kernel = Velledex.CdbServices.QF.Event.Signal.Kernel;
-using Velledex.CdbServices.QF.Core.NameTbl;
 
 using Base = Velledex.CdbServices.QF.Event.Signal.Base;
 

@@ -1,7 +1,5 @@
 using Velledex.CdbServices.QF.Event;
 using Velledex.CdbServices.QF.Event.Signal;
-using Velledex.CdbServices.QF.Core;
-using Velledex.CdbServices.QF.Core.NameTbl;
 using Base = Velledex.CdbServices.QF.Event.Signal.Base;
 
 namespace Velledex.CdbServices.QF.StateMachine{

@@ -7,9 +7,9 @@ using System.Threading;
 using Velledex.CdbServices.QF.Interfaces;
 using Velledex.CdbServices.QF.OOO;
 using Velledex.CdbServices.QF.Event;
-using Velledex.CdbServices.QF.LinkList.Circ.Double;
-using Velledex.CdbServices.QF.Event.Receiver;
-using Velledex.CdbServices.QF.StateMachine.Hsm;
+using static Velledex.CdbServices.QF.LinkList.Circ.Double;
+using static Velledex.CdbServices.QF.Event.Receiver;
+using static Velledex.CdbServices.QF.StateMachine.Hsm;
 using Velledex.CdbServices.QF.Runnable;
 using Standard = Velledex.CdbServices.QF.Event.Standard;
 using Signal = Velledex.CdbServices.QF.Event.Signal;
@@ -251,7 +251,7 @@ namespace Velledex.CdbServices.QF.Thread
          // Running is a specialized substate of thread running -> where it starts process run list
          RootState.INIT(() =>
          {
-            return Q_INIT(CurrentState["Running"]);
+            Q_INIT(CurrentState["Running"]);
          })
          .State("Running")
             .Event<Thread.Event.DisposeEventList>(ev => SH_Action.NOT_HANDLED_FINAL)
@@ -267,7 +267,7 @@ namespace Velledex.CdbServices.QF.Thread
          // Since we will want to add termination behavior while running, re-design this state calling the parent version
          TerminatingState.INIT_Override(() =>
          {
-            return Q_INIT(CurrentState["W4_Close"]);
+            Q_INIT(CurrentState["W4_Close"]);
          })
          .State("W4_Close")
          .ENTRY(() =>
@@ -402,7 +402,7 @@ namespace Velledex.CdbServices.QF.Thread
 
             // A thread-level request always goes to termination, even with zero runnables, and
             // stays queued.
-            if (l_Ev.RunLevel == RunLevel.THREAD)
+            if (l_Ev.RunLevel == runLevel.SHUTDOWN)
             {
                Q_TRAN(TerminatingState.Parent);
                return;

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
-using Velledex.CdbServices.QF.Core.NameTbl;
 
-using Id = Velledex.CdbServices.QF.Event.Signal.Id;
 using Base = Velledex.CdbServices.QF.Event.Signal.Base;
 
 namespace Velledex.CdbServices.QF.Event.Signal{

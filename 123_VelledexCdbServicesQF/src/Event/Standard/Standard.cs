@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Velledex.CdbServices.QF.Interfaces;
 using Velledex.CdbServices.QF.Event.Signal;
-using Velledex.CdbServices.QF.Core.NameTbl;
 using Kernel = Velledex.CdbServices.QF.Event.Signal.Kernel;
 using Base = Velledex.CdbServices.QF.Event.Signal.Base;
 

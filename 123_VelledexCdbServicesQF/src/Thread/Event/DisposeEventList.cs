@@ -1,7 +1,7 @@
 using System;
 using Velledex.CdbServices.QF.LinkList;
 using Velledex.CdbServices.QF.Event.Standard;
-using Velledex.CdbServices.QF.LinkList.Circ.Single;
+using static Velledex.CdbServices.QF.LinkList.Circ.Single;
 
 namespace Velledex.CdbServices.QF.Thread.Event
 {

@@ -4,10 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Diagnostics.AccumulatorCalculations;
-using Velledex.CCS.Diagnostics.AccumulatorEvents;
-using Velledex.CCS.Diagnostics.StatisticEvents;
-using Velledex.CCS.Diagnostics.StatisticsCalculations;
 
 namespace Velledex.CCS.Diagnostics
 {

@@ -113,8 +113,8 @@ namespace Velledex.CCS.Common.Data.Serialization.Implementation
                 XElement xAttributeAccessKey = xData.Descendants("AttributeAccessKey").First();
 
                 return new AttributeKeywordReferenceIdentifier(
-                    selectedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
-                    compoundKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value)
+                    resolvedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
+                    attributeAccessKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value)
                 );
             }
 
@@ -124,8 +124,8 @@ namespace Velledex.CCS.Common.Data.Serialization.Implementation
                 XElement xAttributeAccessKey = xData.Descendants("AttributeAccessKey").First();
 
                 return new IdedNonValueItemReferenceIdentifier(
-                    selectedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
-                    compoundKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value)
+                    resolvedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
+                    attributeAccessKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value)
                 );
             }
 
@@ -134,7 +134,7 @@ namespace Velledex.CCS.Common.Data.Serialization.Implementation
                 XElement xResolvedItemType = xData.Descendants("ResolvedItemType").First();
 
                 return new ItemKeywordReferenceIdentifier(
-                    selectedItemType: this.m_ConvertItemType(xResolvedItemType.Value)
+                    resolvedItemType: this.m_ConvertItemType(xResolvedItemType.Value)
                 );
             }
 
@@ -147,9 +147,9 @@ namespace Velledex.CCS.Common.Data.Serialization.Implementation
                 XElement xValueAccessKey = xData.Descendants("ValueAccessKey").First();
 
                 return new IdedValueItemReferenceIdentifier(
-                    selectedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
-                    compoundKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value),
-                    valueKey: this.m_ConvertAttributeKey(xValueAccessKey.Value)
+                    resolvedItemType: this.m_ConvertItemType(xResolvedItemType.Value),
+                    attributeAccessKey: this.m_ConvertAttributeKey(xAttributeAccessKey.Value),
+                    valueAccessKey: this.m_ConvertAttributeKey(xValueAccessKey.Value)
                 );
             }
 

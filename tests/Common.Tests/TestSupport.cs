@@ -1,0 +1,26 @@
+using System.Collections.Concurrent;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Logging.Interfaces;
+
+namespace Common.Tests
+{
+    internal class RecordingLogger : ILogger
+    {
+        public readonly ConcurrentQueue<LogEntry> Entries = new ConcurrentQueue<LogEntry>();
+
+        public bool ShouldLog(LogEntry entry) => true;
+
+        public void Log(LogEntry entry) => Entries.Enqueue(entry);
+
+        public void LogFormat(LogEntry entry, string format, params object[] args) => Entries.Enqueue(entry);
+    }
+
+    internal class NamedUser : IUserContext
+    {
+        public NamedUser(string name) { Name = name; }
+
+        public string Name { get; }
+
+        public bool IsEqual(IUserContext other) => other is NamedUser user && user.Name == Name;
+    }
+}
