@@ -115,6 +115,8 @@ namespace Common.Tests
                     }, null, "blocking"));
                 }
 
+                // Both workers are busy before any item may end, so a third would show here.
+                SpinWait.SpinUntil(() => threads.Count == 2, TimeSpan.FromSeconds(10));
                 release.Set();
                 Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
             }
