@@ -4,7 +4,6 @@ using System.Resources;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Velledex.CdbServices.FFLib.Implementation;
 using Velledex.CdbServices.FfLib.Interfaces;
 using Velledex.CdbServices.FfLib.PInvoke;
 

@@ -1,4 +1,4 @@
-namespace Velledex.CdbServices.FFLib.Implementation {
+namespace Velledex.CdbServices.FfLib.Implementation {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Velledex.CdbServices.FFLib.Implementation {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if ((resourceMan == null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Velledex.CdbServices.FFLib.Implementation.FflibErrorStrings", typeof(FflibErrorStrings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Velledex.CdbServices.FfLib.Implementation.FflibErrorStrings", typeof(FflibErrorStrings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -89,6 +89,18 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         /// Sits last, so its value equals the count of the members before it, usable as a range
         /// bound.
         /// </summary>
-        FflibEcLastEntry
+        FflibEcLastEntry,
+
+        // Short names the callers use for the codes above.
+        Success = FflibEcSuccess,
+        Ok = FflibEcSuccess,
+        CnfError = FflibEcFmsError,
+        ResponseError = FflibEcFmsError,
+        AckNackFailed = FflibEcSerialCommError,
+        DeviceNotFound = FflibEcDeviceIdNotFound,
+        DeviceConsideredOffline = FflibEcDeviceIsNotOnline,
+        CannotPerformOperationOnHandHeld = FflibEcIllegalOperationToHostStack,
+        CannotRestartWithoutResourceBlock = FflibEcNoFbInThisDevice,
+        InvalidSpecifier = FflibEcPtrOrLength
     }
 }

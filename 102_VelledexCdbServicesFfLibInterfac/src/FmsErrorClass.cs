@@ -12,6 +12,7 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         DeviceService = 5,
         DeviceAccess = 6,
         DeviceOd = 7,
-        DeviceOther = 8
+        DeviceOther = 8,
+        Block = DeviceOther
     }
 }

@@ -7,6 +7,7 @@ namespace Velledex.CdbServices.FfLib.Interfaces
     public enum FmsErrorCodes : uint
     {
         FmsEcUnknown = 0x0000,
+        FF_NO_ERROR = FmsEcUnknown,
         /// <summary>
         /// Equals 256, the start of the second block.
         /// </summary>
@@ -15,16 +16,16 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         /// <summary>
         /// Implicitly follows the previous member, so it is 513, one above the start of its block.
         /// </summary>
-        FmsEcDevAppUnreachable,
+        FmsEcDappAppUnreachable,
         /// <summary>
         /// Chained from the previous block start rather than the member above, so it lands on 768
         /// regardless of how many codes precede it.
         /// </summary>
-        FmsEcDevDefUnknown = FmsEcDappUnknownAppRef + 256,
+        FmsEcDdefUnknown = FmsEcDappUnknownAppRef + 256,
         FmsEcDdefObjectUndefined,
         FmsEcDdefObjectAttributesInconsistant,
         FmsEcDdefNameAlreadyExists,
-        FmsEcDresUnknown = FmsEcDevDefUnknown + 256,
+        FmsEcDresUnknown = FmsEcDdefUnknown + 256,
         FmsEcDresMemoryUnavailable,
         FmsEcDservUnknown = FmsEcDresUnknown + 256,
         FmsEcDsrvObjectStateConflict,

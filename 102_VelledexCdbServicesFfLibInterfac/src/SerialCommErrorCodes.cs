@@ -16,6 +16,7 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         SerialCommWaitForRspTimeout,
         SerialCommReject,
         SerialCommAbort,
-        SerialCommUndefinedService
+        SerialCommUndefinedService,
+        EicTxTransmitNackTimeout
     }
 }

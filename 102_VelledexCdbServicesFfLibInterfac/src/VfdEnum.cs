@@ -6,6 +6,9 @@ namespace Velledex.CdbServices.FfLib.Interfaces
     public enum VfdEnum
     {
         VfdNm = 0,
-        VfdFb
+        VfdFb,
+        Device = VfdNm,
+        Active = VfdFb,
+        Working = VfdFb
     }
 }

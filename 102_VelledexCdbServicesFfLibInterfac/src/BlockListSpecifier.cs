@@ -1,0 +1,9 @@
+namespace Velledex.CdbServices.FfLib.Interfaces
+{
+    public class BlockListSpecifier : DeviceSpecifierBase
+    {
+        public BlockListSpecifier(string deviceId) : base(deviceId)
+        {
+        }
+    }
+}
