@@ -481,7 +481,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                     return status;
                                 Boolean verifyHartVoltage = false;
                                 Single segAMeasVolt_hartPowerterm = segAVolt_hartPowerterm.m_Voltage;
-                                Single hartMeasVolt_hartPowerterm = hartMeasVolt_hartPowerterm.m_Voltage;
+                                Single hartMeasVoltValue_hartPowerterm = hartMeasVolt_hartPowerterm.m_Voltage;
                                 // SEG_A readings within 0.5 V of zero mean no supply, and the
                                 // external voltage is then forced to 0. Below 2 V, SEG_B is
                                 // trusted only when it is below 0.1 V and smaller in magnitude
@@ -491,7 +491,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                 {
                                     if (segAMeasVolt_hartPowerterm < 2f)
                                     {
-                                        if (hartMeasVolt_hartPowerterm < 0.1 && Math.Abs(hartMeasVolt_hartPowerterm) < segAMeasVolt_hartPowerterm)
+                                        if (hartMeasVoltValue_hartPowerterm < 0.1 && Math.Abs(hartMeasVoltValue_hartPowerterm) < segAMeasVolt_hartPowerterm)
                                             verifyHartVoltage = true;
                                     }
                                     else

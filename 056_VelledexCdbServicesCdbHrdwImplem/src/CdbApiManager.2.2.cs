@@ -3,18 +3,17 @@ using System.Diagnostics;
 using Velledex.CdbServices.CdbHrdwInterfaces;
 using static Velledex.CdbServices.CdbHrdwInterfaces.IDiagnostics;
 using static Velledex.CdbServices.CdbHrdwInterfaces.ICharacterization.CDataEnumeration;
+using EStatus = Velledex.CdbServices.CdbHrdwInterfaces.EStatus;
 using Velledex.CdbServices.CdbHrdwInterfaces.HrdwInterfaces;
-using Velledex.CdbServices.CdbHrdwImplementation.Validation;
-using Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData.CData;
-using Velledex.CdbServices.CdbHrdwInterfaces.CharacterizationData;
+using static Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData.CData;
 using Velledex.CdbServices.CdbHrdwInterfaces.HrdwComm;
 using Velledex.CdbServices.SerialCommInterfaces;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
 {
-    public static partial class CdbApiManager
+    public sealed partial class CdbApiManager
     {
-        public static partial class Diagnostics
+        public sealed partial class Diagnostics
         {
             /// <summary>
             /// Reads noise samples and applies the Aogndref characterization, then a per-sample

@@ -5,8 +5,8 @@ using System.Xml.Serialization;
 using System.Diagnostics;
 
 using Velledex.CdbServices.CdbHrdwInterfaces;
-using Velledex.CdbServices.CdbHrdwInterfaces.ICharacterization;
-using static Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData;
+using static Velledex.CdbServices.CdbHrdwInterfaces.ICharacterization;
+using Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData;
 using static Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData.CUser;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
@@ -137,8 +137,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     // Only a CData with a supported format version is kept. Anything else stores
                     // null, so readers of m_DataObject must expect null.
-                    if (formatVersion > CReport.EFormatVersion.LEGACY_FORMAT &&
-                        formatVersion < CReport.EFormatVersion.LAST_PLACEHOLDER &&
+                    if (formatVersion > CReport.EFormatVersion.INVALID &&
+                        formatVersion < CReport.EFormatVersion.MAX_SUPPORTED_FORMAT &&
                         dataObject != null && dataObject is CData)
                     {
                         _mLatestCharacterizationData.m_DataObject = dataObject;
@@ -397,8 +397,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     }
 
                     // Legacy/Unknown format cannot be read
-                    if (report.m_FormatVersion == CReport.EFormatVersion.LEGACY_FORMAT ||
-                        report.m_FormatVersion >= CReport.EFormatVersion.LAST_PLACEHOLDER)
+                    if (report.m_FormatVersion == CReport.EFormatVersion.INVALID ||
+                        report.m_FormatVersion >= CReport.EFormatVersion.MAX_SUPPORTED_FORMAT)
                     {
                         string text1 = "Wrong Characterization Data Format: " + report.m_FormatVersion.ToString();
                         CdbApiManager.Log(text1, null, TraceEventType.Error, EVerbosity.Critical);

@@ -1,13 +1,12 @@
 using Velledex.CdbServices.CdbHrdwInterfaces;
 using Velledex.CdbServices.CdbHrdwInterfaces.HrdwInterfaces;
 using static Velledex.CdbServices.CdbHrdwInterfaces.IDiagnostics;
-using Velledex.CdbServices.CdbHrdwImplementation.Validation;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
 {
-    public static partial class CdbApiManager
+    public sealed partial class CdbApiManager
     {
-        public static partial class Diagnostics
+        public sealed partial class Diagnostics
         {
             public sealed partial class Signal : SyncConfirmation, ISignal
             {

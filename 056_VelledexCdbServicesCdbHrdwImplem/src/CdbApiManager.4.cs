@@ -553,7 +553,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     #endregion
 
                     // The segment wait uses the configurable Timeout.
-                    Block(this.Timeout);
+                    Block(Timeout);
 
                     return m_Status;
                 }

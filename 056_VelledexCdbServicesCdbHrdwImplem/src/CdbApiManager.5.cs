@@ -5,7 +5,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
-using static Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData;
+using Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData;
 using CsvHelper.Configuration.Attributes;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
@@ -40,7 +40,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         transmitRequester = _mDelTransmitRequester;
                     }
                     UInt32 Result = transmitRequester(EScClient.ClientA, Request.m_Handle.m_UniqueId, RequestBuffer, Request.SizeOf(),
-                        BMultiClient: true);
+                        isRspExpected: true);
                     if (Result != (UInt32)EStatus.Ok)
                     {
                         Log("CalCfgRevert.Send(): Transmit unsuccessful", null, TraceEventType.Information, EVerbosity.Level5);
@@ -79,7 +79,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         transmitRequester = _mDelTransmitRequester;
                     }
                     UInt32 Result = transmitRequester(EScClient.ClientA, Request.m_Handle.m_UniqueId, RequestBuffer, Request.SizeOf(),
-                        BMultiClient: true);
+                        isRspExpected: true);
                     if (Result != (UInt32)EStatus.Ok)
                     {
                         Log("CalRestart.Send(): Transmit unsuccessful", null, TraceEventType.Information, EVerbosity.Level5);
@@ -293,7 +293,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     base.Send(null);
 
-                    EvCdbReq vCdbEventRequest;
+                    CEvCdbDcVoltageReq vCdbEventRequest;
                     // The high-accuracy request is sent only for AnalogPosHighCommonMode on
                     // firmware that supports it. Every other point, including that one on older
                     // firmware, uses the standard request.
@@ -321,7 +321,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         transmitRequester = _mDelTransmitRequester;
                     }
                     UInt32 Result = transmitRequester(EScClient.ClientA, vCdbEventRequest.m_Handle.m_UniqueId, RequestBuffer, vCdbEventRequest.SizeOf(),
-                        BMultiClient: true);
+                        isRspExpected: true);
 
                     if (Result != (UInt32)EStatus.Ok)
                     {

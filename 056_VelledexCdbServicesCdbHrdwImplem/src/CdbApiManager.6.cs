@@ -5,22 +5,19 @@ using Velledex.CdbServices.CdbHrdwInterfaces;
 using static Velledex.CdbServices.CdbHrdwInterfaces.IHrdwCfg;
 using static Velledex.CdbServices.CdbHrdwInterfaces.IDiagnostics;
 using static Velledex.CdbServices.CdbHrdwInterfaces.ICharacterization.CDataEnumeration;
+using EStatus = Velledex.CdbServices.CdbHrdwInterfaces.EStatus;
 using Velledex.CdbServices.CdbHrdwInterfaces.HrdwInterfaces;
-using Velledex.CdbServices.CdbHrdwImplementation.CdbCommsHandler;
-using Velledex.CdbServices.CdbHrdwImplementation.Validation;
-using Velledex.CdbServices.CdbHrdwInterfaces.CharacterizationData;
 using Velledex.CdbServices.CdbHrdwInterfaces.HrdwComm;
 using Velledex.CdbServices.SerialCommInterfaces;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
 {
-    public static partial class CdbApiManager
+    public sealed partial class CdbApiManager
     {
-        public static partial class Diagnostics
+        public sealed partial class Diagnostics
         {
             public sealed partial class Current : SyncConfirmation, ICurrent
             {
-                private static readonly int TempMeasTargetRate_Sec = 5;
 
                 /// <summary>
                 /// Handles a plain (non high-accuracy) current confirmation. The raw reading is
@@ -73,7 +70,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                             // characterization turns an Ok reading into a failure reported through
                             // ConfirmReceived.
                             evCurrentCnf.m_Status = Characterization.GetAdjustedMeasurement(
-                                curCharMeasPoint, ref measurement, EUnits.Microamps, _TempMeasManager.GetTemp(TempMeasManager.LegacyTempMeasIndex));
+                                curCharMeasPoint, ref measurement, EUnits.Microamps, _TempMeasManager.GetTemp((EAdcId)TempMeasManager.LegacyTempMeasIndex));
 
                             //Read the current polarity polynomial based on what measurement point is active
                             //We want to use this to determine the polarity of the common mode
@@ -91,7 +88,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                 // the already corrected one.
                                 float commonModeCurrentPolarity = _mCurrent;
                                 EStatus commonModePolarityStatus = Characterization.GetAdjustedMeasurement(
-                                                currentPolarityPointId, ref commonModeCurrentPolarity, EUnits.Microamps, _TempMeasManager.GetTemp(TempMeasManager.LegacyTempMeasIndex));
+                                                currentPolarityPointId, ref commonModeCurrentPolarity, EUnits.Microamps, _TempMeasManager.GetTemp((EAdcId)TempMeasManager.LegacyTempMeasIndex));
 
                                 if (commonModePolarityStatus != EStatus.Ok)
                                 {

@@ -9,7 +9,7 @@ using CDataEnumeration = Velledex.CdbServices.CdbHrdwInterfaces.ICharacterizatio
 
 namespace Velledex.CdbServices.CdbHrdwImplementation
 {
-    public sealed partial class CdbApiManager : SerialCommInterfaces.IScClient
+    public sealed partial class CdbApiManager
       {
 
           #region [CDB API Diagnostics Implementation]
@@ -614,7 +614,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                       _HartTermCurrentDacFeedbackMeas = new Diagnostics.Current((IDiagnostics.ECurrentMeasPt)IDiagnostics.ECurrentMeasPtEx.HART_TERM_CURRENT_SENSE, IsHighAccuracyMeasAndSrcSupported);
                   }
 
-                  public StartDacOutput(float startVal, float endVal, ushort numSteps, IDiagnostics.EOutOpts outOpts, byte outPeriod)
+                  public StartDacOutput(float startVal, float endVal, ushort numSteps, IDiagnostics.EOutOpts outOpts, byte outPeriod = 0)
                   {
                       // Initialize local varibles
                       m_StartVal = startVal;

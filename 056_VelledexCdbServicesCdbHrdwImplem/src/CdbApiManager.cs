@@ -5,8 +5,8 @@ using System.Runtime.InteropServices;
 using System.Threading;
 
 using Velledex.CdbServices.CdbHrdwInterfaces;
-using Velledex.CdbServices.CdbHrdwInterfaces.IHrdwCfg;
-using Velledex.CdbServices.CdbHrdwInterfaces.IHrdwStatus;
+using static Velledex.CdbServices.CdbHrdwInterfaces.IHrdwCfg;
+using static Velledex.CdbServices.CdbHrdwInterfaces.IHrdwStatus;
 using Velledex.CdbServices.LibSystemMxInterfaces;
 using Velledex.CdbServices.LibSystemMxImplementation;
 using Velledex.CdbServices.SerialCommInterfaces;
@@ -594,9 +594,9 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 		internal static void Log
 			(
 				string message, 
-				Dictionary<string, object> properties, 
-				System.Diagnostics.TraceEventType severity,
-				EVerbosity verbosity
+				Dictionary<string, object> properties = null, 
+				System.Diagnostics.TraceEventType severity = System.Diagnostics.TraceEventType.Information,
+				EVerbosity verbosity = EVerbosity.TRACE_LEVEL_INFORMATION
 			)
 		{
 			if (_mLogger != null)

@@ -15,7 +15,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
     /// Serial link client for the CDB, routing replies keyed by unique ID to the request objects
     /// waiting on them.
     /// </summary>
-    public class CdbHrdwScClient : SerialCommImplementation.ScClient, SciSI.IScClient
+    public partial class CdbHrdwScClient : SerialCommImplementation.ScClient, SciSI.IScClient
     {
         #region Interface event handlers
         protected sealed override void MsgRcvInd(IntPtr pData, IntPtr pUserId, ushort dataLen)
@@ -123,7 +123,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 case Q_SIG_CAL_CFG_REVERT_CNF:
                 case Q_SIG_CAL_RESTART_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbCnf)evMsg;
+                        CdbSI.CEvCdbCnf evCdbCnf = (CdbSI.CEvCdbCnf)evMsg;
                         CdbApiManager.SyncConfirmation cfmObj = confirmObj.Target as CdbApiManager.SyncConfirmation;
                         if (cfmObj != null)
                         {
@@ -133,7 +133,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_SET_MODE_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbSetModeCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbSetModeCnf)evMsg;
+                        CdbSI.CEvCdbSetModeCnf evCdbCnf = (CdbSI.CEvCdbSetModeCnf)evMsg;
                         CdbApiManager.HrdwCfg.SetMode cfmObj = confirmObj.Target as CdbApiManager.HrdwCfg.SetMode;
                         if (cfmObj != null)
                         {
@@ -143,7 +143,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_DC_VOLTAGE_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbDcVoltageCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbDcVoltageCnf)evMsg;
+                        CdbSI.CEvCdbDcVoltageCnf evCdbCnf = (CdbSI.CEvCdbDcVoltageCnf)evMsg;
                         CdbApiManager.Diagnostics.DcVoltage cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.DcVoltage;
                         if (cfmObj != null)
                         {
@@ -153,7 +153,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_CURRENT_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbCurrentCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbCurrentCnf)evMsg;
+                        CdbSI.CEvCdbCurrentCnf evCdbCnf = (CdbSI.CEvCdbCurrentCnf)evMsg;
                         CdbApiManager.Diagnostics.Current cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.Current;
                         if (cfmObj != null)
                         {
@@ -163,7 +163,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_NOISE_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbNoiseCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbNoiseCnf)evMsg;
+                        CdbSI.CEvCdbNoiseCnf evCdbCnf = (CdbSI.CEvCdbNoiseCnf)evMsg;
                         CdbApiManager.Diagnostics.Noise cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.Noise;
                         if (cfmObj != null)
                         {
@@ -173,7 +173,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_SIGNAL_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbSignalCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbSignalCnf)evMsg;
+                        CdbSI.CEvCdbSignalCnf evCdbCnf = (CdbSI.CEvCdbSignalCnf)evMsg;
                         CdbApiManager.Diagnostics.Signal cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.Signal;
                         if (cfmObj != null)
                         {
@@ -183,7 +183,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_TEMP_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbTempCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbTempCnf)evMsg;
+                        CEvCdbTempCnf evCdbCnf = (CEvCdbTempCnf)evMsg;
                         CdbApiManager.HrdwCfg.Temperature cfmObj = confirmObj.Target as CdbApiManager.HrdwCfg.Temperature;
                         if (cfmObj != null)
                         {
@@ -193,7 +193,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_SOFTWARE_REVISION_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbSoftwareRevisionCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbSoftwareRevisionCnf)evMsg;
+                        CEvCdbSoftwareRevisionCnf evCdbCnf = (CEvCdbSoftwareRevisionCnf)evMsg;
                         CdbApiManager.HrdwCfg.SoftwareRevision cfmObj = confirmObj.Target as CdbApiManager.HrdwCfg.SoftwareRevision;
                         if (cfmObj != null)
                         {
@@ -205,7 +205,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_DETECT_FF_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbDetectFfOnHartCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbDetectFfOnHartCnf)evMsg;
+                        CEvCdbDetectFfOnHartCnf evCdbCnf = (CEvCdbDetectFfOnHartCnf)evMsg;
                         CdbApiManager.Diagnostics.DetectFfOnHart cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.DetectFfOnHart;
                         if (cfmObj != null)
                         {
@@ -215,7 +215,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_DETECT_NETWORK_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbDetectNetworkCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbDetectNetworkCnf)evMsg;
+                        CEvCdbDetectNetworkCnf evCdbCnf = (CEvCdbDetectNetworkCnf)evMsg;
                         CdbApiManager.Diagnostics.DetectNetwork cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.DetectNetwork;
                         if (cfmObj != null)
                         {
@@ -225,7 +225,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_CAL_CFG_UPLD_SEG_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbCalCfgUpldSegCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbCalCfgUpldSegCnf)evMsg;
+                        CEvCdbCalCfgUpldSegCnf evCdbCnf = (CEvCdbCalCfgUpldSegCnf)evMsg;
                         CdbApiManager.Characterization.CalCfgUpldSeg cfmObj = confirmObj.Target as CdbApiManager.Characterization.CalCfgUpldSeg;
                         if (cfmObj != null)
                         {
@@ -237,7 +237,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 // voltage replies, through a different overload.
                 case Q_SIG_DIAGS_VOLTAGE_HIGH_ACC_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbDcVoltageHighAccCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbDcVoltageHighAccCnf)evMsg;
+                        CdbSI.CEvCdbDcVoltageHighAccCnf evCdbCnf = (CdbSI.CEvCdbDcVoltageHighAccCnf)evMsg;
                         CdbApiManager.Diagnostics.DcVoltage cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.DcVoltage;
                         if (cfmObj != null)
                         {
@@ -247,7 +247,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_CURRENT_HIGH_ACC_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbCurrentHighAccCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbCurrentHighAccCnf)evMsg;
+                        CdbSI.CEvCdbCurrentHighAccCnf evCdbCnf = (CdbSI.CEvCdbCurrentHighAccCnf)evMsg;
                         CdbApiManager.Diagnostics.Current cfmObj = confirmObj.Target as CdbApiManager.Diagnostics.Current;
                         if (cfmObj != null)
                         {
@@ -257,7 +257,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     break;
                 case Q_SIG_DIAGS_TEMP_WITH_MEAS_PT_CNF:
                     {
-                        CdbSI.EvCdbTrans.CEvCdbTempWithMeasPtCnf evCdbCnf = (CdbSI.EvCdbTrans.CEvCdbTempWithMeasPtCnf)evMsg;
+                        CEvCdbTempWithMeasPtCnf evCdbCnf = (CEvCdbTempWithMeasPtCnf)evMsg;
                         CdbApiManager.HrdwCfg.Temperature cfmObj = confirmObj.Target as CdbApiManager.HrdwCfg.Temperature;
                         if (cfmObj != null)
                         {

@@ -146,7 +146,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     CharacterizationData.CReport.EFormatVersion formatVersion = report.m_FormatVersion;
 
                     // Check if the data is in the expected format
-                    if ((formatVersion == CharacterizationData.CReport.EFormatVersion.INVALID) || (formatVersion >= CharacterizationData.CReport.EFormatVersion.NUM_FORMATS))
+                    if ((formatVersion == CharacterizationData.CReport.EFormatVersion.INVALID) || (formatVersion >= CharacterizationData.CReport.EFormatVersion.MAX_SUPPORTED_FORMAT))
                     {
                         Log("Format not supported", null, TraceEventType.Error, EVerbosity.Asserts);
                         status = EStatus.ERR_CHARACTERIZATION_FORMAT_NOT_SUPPORTED;
@@ -282,7 +282,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     return EStatus.ERR_INCOMPATIBLE_DATA;
                 }
 
-                if ((formatVersion >= CharacterizationData.CReport.EFormatVersion.NUM_FORMATS))
+                if ((formatVersion >= CharacterizationData.CReport.EFormatVersion.MAX_SUPPORTED_FORMAT))
                 {
                     Log("Characterization data format not supported", null, TraceEventType.Error, EVerbosity.Asserts);
                     return EStatus.ERR_CHARACTERIZATION_FORMAT_NOT_SUPPORTED;
@@ -525,7 +525,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     Log("Characterization Adjustment Sanity Check: Not Characterized", null, TraceEventType.Critical, EVerbosity.Algorithm);
                 }
                 else if ((CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.INVALID) ||
-                    (CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion >= CharacterizationData.CReport.EFormatVersion.NUM_FORMATS))
+                    (CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion >= CharacterizationData.CReport.EFormatVersion.MAX_SUPPORTED_FORMAT))
                 {
                     status = EStatus.ERR_CHARACTERIZATION_FORMAT_NOT_SUPPORTED;
                     Log("Characterization Adjustment Sanity Check: Format Not Supported", null, TraceEventType.Critical, EVerbosity.Algorithm);
@@ -657,7 +657,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     Log("Sanity Check: Not Characterized", null, TraceEventType.Critical, EVerbosity.Algorithm);
                 }
                 else if ((CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.INVALID) ||
-                    (CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion >= CharacterizationData.CReport.EFormatVersion.NUM_FORMATS))
+                    (CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion >= CharacterizationData.CReport.EFormatVersion.MAX_SUPPORTED_FORMAT))
                 {
                     Log("Sanity Check: Format Not Supported", null, TraceEventType.Critical, EVerbosity.Algorithm);
                 }

@@ -1,7 +1,7 @@
 using System.IO.Ports;
-using Velledex.CdbServices.CdbHrdwInterface;
-using Velledex.CdbServices.LibSystemMxInterface;
-using Velledex.CdbServices.SerialCommInterface;
+using Velledex.CdbServices.CdbHrdwInterfaces;
+using Velledex.CdbServices.LibSystemMxInterfaces;
+using Velledex.CdbServices.SerialCommInterfaces;
 using Velledex.Orthrus.Logger;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation

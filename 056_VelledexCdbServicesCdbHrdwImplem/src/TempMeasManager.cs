@@ -53,6 +53,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
             public TempMeasured HartTermTemp;
             public TempMeasured mATermTemp;
             public static byte LegacyTempMeasIndex = 0;   // Reference to hart Temp
+            public static byte LoopSsenseLoMeasIndex = 1;   // Reference to mA Temp (loop sense lo)
 
             private IHrdwCfg.ITemperature _cdbTemperature;
             private static TempMeasManager _mInstance;

@@ -139,6 +139,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
             lock (MgrLock)
             {
               m_DownloadProgress = 0;
+              m_HornetFlashLoader.m_AbortDownload = m_PicFlashLoader.m_AbortDownload = false;
               m_PhysicalPort.OpenPort();
 
               Log("Downloading PIC flash",null,TraceEventType.Start,EVerbosity.Verbose);

@@ -61,7 +61,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 }
             }
         }
-        public UInt16 NumInstProgramMemPage
+        public uint NumInstProgramMemPage
         {
             get
             {
@@ -93,7 +93,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
         /// <summary>
         /// Address words per instruction. Program addresses advance by 2 per instruction, not by 3.
         /// </summary>
-        public byte PicInstSizeWords
+        public uint PicInstSizeWords
         {
             get
             {

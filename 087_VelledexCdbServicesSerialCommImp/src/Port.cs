@@ -19,35 +19,35 @@ namespace Velledex.CdbServices.SerialCommImplementation
             switch (portId)
             {
                 case 1:
-                    ePortId = EPortId.ePort1;
+                    ePortId = EPortId.SerialPort1;
                     portName = "/dev/ttymxc0";
                     break;
                 case 2:
-                    ePortId = EPortId.ePort2;
+                    ePortId = EPortId.SerialPort2;
                     portName = "/dev/ttymxc1";
                     break;
                 case 3:
-                    ePortId = EPortId.ePort3;
+                    ePortId = EPortId.SerialPort3;
                     portName = "/dev/ttymxc2";
                     break;
                 case 4:
-                    ePortId = EPortId.ePort4;
+                    ePortId = EPortId.SerialPort4;
                     portName = "/dev/ttymxc3";
                     break;
                 case 5:
-                    ePortId = EPortId.ePort5;
+                    ePortId = EPortId.SerialPort5;
                     portName = "/dev/ttymxc4";
                     break;
                 case 6:
-                    ePortId = EPortId.ePort6;
+                    ePortId = EPortId.SerialPort6;
                     portName = "/dev/ttymxc5";
                     break;
                 case 7:
-                    ePortId = EPortId.ePort7;
+                    ePortId = EPortId.SerialPort7;
                     portName = "/dev/ttymxc6";
                     break;
                 case 8:
-                    ePortId = EPortId.ePort8;
+                    ePortId = EPortId.SerialPort8;
                     portName = "/dev/ttymxc7";
                     break;
 

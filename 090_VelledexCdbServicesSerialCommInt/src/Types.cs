@@ -57,7 +57,24 @@ namespace Velledex.CdbServices.SerialCommInterfaces
         ScClientDebug,
         ScClientUsbHostStk,
         ScClientUsbCdbHrdw,
-        ScClientUsbImx
+        ScClientUsbImx,
+
+        // Other spellings of the CDB hardware client used by its callers.
+        Cdb = ScClientCdbHrdw,
+        CDB_CLIENT = ScClientCdbHrdw,
+        CanEvent = ScClientCdbHrdw,
+        ClientA = ScClientCdbHrdw,
+        Application = ScClientCdbHrdw,
+        DIAGNOSTICS = ScClientCdbHrdw,
+        EM_SC_CLIENT_CDB2 = ScClientCdbHrdw
+    }
+
+    /// <summary>
+    /// Result of a transmit request, as ESerialCommStatus (another spelling used by callers).
+    /// </summary>
+    public enum ETxReqStatus : uint
+    {
+        TX_REQ_STATUS_SUCCESS = ESerialCommStatus.SerialCommSuccess
     }
 
     

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.IO;
 using Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData;
 using Velledex.CdbServices.CdbHrdwImplementation;
+using Velledex.CdbServices.CdbHrdwInterfaces;
 
 namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
 {

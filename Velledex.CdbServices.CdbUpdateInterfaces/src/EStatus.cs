@@ -1,0 +1,66 @@
+namespace Velledex.CdbServices.CdbUpdateInterfaces
+{
+    /// <summary>
+    /// Result of a firmware update step (Hornet main CPU and PIC co-processor boot loaders).
+    /// </summary>
+    public enum EStatus : uint
+    {
+        SUCCESS = 0,
+        OK = SUCCESS,
+
+        // board and serial link
+        UNKNOWN_ERROR_FROM_DEVICE,
+        PORT_NOT_OPEN,
+        ERRCOMM_DEV_DATA_WRITE,
+        ERR_RESPONSE_DATA_INVALID,
+
+        // Hornet boot loader
+        DEVICE_POLLING_FAILED,
+        DIDNT_RECEIVED_SET_ADDRESS_RSP,
+        DIDNT_RECEIVED_READ_PEROM_ID_RSP,
+        DIDNT_RECEIVE_READ_MEMORY_RSP,
+        DIDNT_RECIEVED_INIT_DOWNLOAD_RSP,
+        DIDNT_RECEIVE_PAGE_DOWNLOAD_RSP,
+        DIDNT_RECIEVED_TERMINATE_DOWNLOAD_RSP,
+        DIDNT_RECEIVE_ABORT_DOWNLOAD_RSP,
+        ERROR_INCORRECT_HORNET_MIN_SW_VERSION,
+        ERROR_BAD_HORNET_BIN_FILE,
+        TOO_BIG_FOR_ROM,
+        INVALID_SECTOR,
+        ROM_WRITE_PROTECTED,
+        SEQUENCE_ALREADY_ACTIVE,
+        BAD_DOMAIN_NUMBER,
+        TOO_MANY_DOMAINS,
+        BOOT_BLOCK_MISMATCH,
+        WRITE_FAILED,
+        PAGE_INVALID_SECTOR,
+        NOT_INITIATED,
+        INVALID_DOWNLOAD_MSG,
+        PAGE_DOWNLOAD_UNKNOWN_ERROR,
+        NOT_RECEIVED,
+        TERMINATE_WRITE_FAILED,
+        NOT_ACTIVE,
+        CHECKSUM_BAD,
+        CANNOT_WRITE_PEROMDIR,
+        TERMINATE_DOWNLOAD_UNKNOWN_ERROR,
+        INVALID_TERMINATE_DOWNLOAD_RSP,
+
+        // PIC boot loader
+        ERR_BOOT_BLOCK_VERSION_NOT_SUPPORTED,
+        ERR_DS_PIC30F_NOT_SUPPORTED,
+        ERR_CDB_REGION_EXTRACT_FAILURE,
+        ERR_HEX_RECORD_NOT_SUPPORTED,
+        ERR_PM_PAGE_NUM_OUT_OF_RANGE,
+        ERR_PM_PAGE_ADDRESS_NOT_IN_RANGE,
+        ERR_PAGE_ADDRESS_EXCEEDS_PAGE_SIZE,
+        ERR_READ_PM_TIMEOUT,
+        ERR_WRITE_PM_TIMEOUT,
+        ERR_WRITE_CM_TIMEOUT,
+        ERR_NEG_ACK,
+
+        // the download was stopped by AbortDownload
+        ERROR_USER_ABORT,
+        ABORT_DOWNLOAD = ERROR_USER_ABORT,
+        ERR_DOWNLOAD_ABORTED = ERROR_USER_ABORT
+    }
+}
