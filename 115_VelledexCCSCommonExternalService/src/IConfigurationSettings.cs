@@ -42,6 +42,11 @@ namespace Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces
         uint PollingResumeDelayTimeout { get; }
 
         /// <summary>
+        /// Gets the delay in milliseconds the dynamic variable scheduler waits when no poll item is due.
+        /// </summary>
+        int PollingDelayInMs { get; }
+
+        /// <summary>
         /// Gets the DirectAccessCommPriority of the InformationModel.
         /// </summary>
         uint DirectAccessCommPriority { get; }

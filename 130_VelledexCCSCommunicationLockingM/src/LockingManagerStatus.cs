@@ -48,7 +48,42 @@ namespace Velledex.CCS.Communication.LockingManager.Interfaces
         /// <summary>
         /// Default value=7-Attempt to Break a Locking Communincation fails because there is no Locked object.
         /// </summary>
-        NoLockedCommunicationToBreak
+        NoLockedCommunicationToBreak,
+
+        /// <summary>
+        /// Outcome not yet decided; the locking manager starts each call with it.
+        /// </summary>
+        Indeterminate,
+
+        /// <summary>
+        /// Communication is locked by another user, so it is not available to the requesting user.
+        /// </summary>
+        UnavailablebyAnotherUser,
+
+        /// <summary>
+        /// Communication is locked by the requesting user from another concurrent process of the same user.
+        /// </summary>
+        LockedbyConcurrentProcesses,
+
+        /// <summary>
+        /// A Lock/UnLock/QueryLockStatus/BreakLock call failed with an unexpected exception.
+        /// </summary>
+        UnexpectedException,
+
+        /// <summary>
+        /// No lock was found for the device to break.
+        /// </summary>
+        LockNotFound,
+
+        /// <summary>
+        /// Communication is locked in the caller's own context, so its requests may go on.
+        /// </summary>
+        LockedSameContext,
+
+        /// <summary>
+        /// Communication is locked by another user, so the caller's requests are refused.
+        /// </summary>
+        LockedAccessDenied
 
     }
 }

@@ -35,6 +35,12 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         public CallContext Context { get; private set; }
 
         /// <summary>
+        /// True when the write is part of a configuration transfer; the configuration manager then hands it to a
+        /// transfer-config operator instead of the plain set-attribute path. False unless the caller sets it.
+        /// </summary>
+        public bool IsTransferConfig { get; set; }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="SetAttributeSpecifier" /> class.
         /// </summary>        
         /// <param name="ddItemReferenceIdentifier">The DD Item.</param>

@@ -38,7 +38,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
         {
             if (Identifier is IdedValueItemReferenceIdentifier)
             {
-                if (Identifier.ResolvedItemType == ItemTypeEnum.BIT)
+                if (Identifier.ResolvedItemType == ItemTypeEnum.Bit)
                 {
 
                     // Copies every key element except the BIT ones, keeping their order, so the
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
                         while (enumerator.MoveNext())
                         {
                             var element = enumerator.Current;
-                            if (element.ItemType != ItemTypeEnum.BIT)
+                            if (element.ItemType != ItemTypeEnum.Bit)
                                 elements.Add(element);
                         }
                     }
@@ -62,7 +62,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
                     var newKey = new CompoundKey(elements);
                     // The same key is passed for both key arguments of the new primary-index
                     // identifier.
-                    var newIdentifier = new IdedValueItemReferenceIdentifier(ItemTypeEnum.PRIMARY_INDEX,
+                    var newIdentifier = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable,
                         newKey, newKey);
 
                     // Square brackets are removed from the name, e.g. "Status[3]" becomes

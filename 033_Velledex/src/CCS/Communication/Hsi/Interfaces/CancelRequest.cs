@@ -1,9 +1,6 @@
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Common.Async;
-using Guard = Velledex.CCS.Common.Status.Guard;
 using Status = Velledex.CCS.Common.Status.Status;
-using StatusCode = Velledex.CCS.Common.Status.StatusCode;
-using StatusDetail = Velledex.CCS.Common.Status.StatusDetail;
 
 namespace Velledex.CCS.Communication.Hsi.Interfaces
 {

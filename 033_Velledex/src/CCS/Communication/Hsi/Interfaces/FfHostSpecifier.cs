@@ -1,7 +1,6 @@
 using System;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.HsiServices.Interfaces;
-using Guard = Velledex.CCS.Common.Status.Guard;
 
 namespace Velledex.CCS.Communication.Hsi.Interfaces
 {

@@ -14,5 +14,19 @@ namespace Velledex.CCS.Communication.Hsi.Interfaces
         CompletedSuccess,
         CompletedNoResponse,
         CompletedOtherError,
+
+        // States the HART host comms (028, 060) and the response validator (104) set: the request
+        // was not sent, the device's reply status (0x20 to 0x24, else a communication error), a
+        // reply frame that is not a slave frame, and failures of the host side.
+        NotExecuted,
+        OperationCompleted,
+        EndBlock,
+        Continue,
+        DataToBeTransfered,
+        DataOverRun,
+        Communicaation_Error,
+        DeviceMalfunction,
+        HartError,
+        InternalError,
     }
 }

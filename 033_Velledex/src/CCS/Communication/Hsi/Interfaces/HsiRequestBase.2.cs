@@ -10,7 +10,7 @@ namespace Velledex.CCS.Communication.Hsi.Interfaces
     public abstract class HsiRequestBase : HsiRequestBase<SendRequestSpecifier, SendRequestResult>
     {
         protected HsiRequestBase(SendRequestSpecifier sendSpec, AsyncResult<SendRequestResult> sendRequestAsyncResult) 
-            : base(sendSpec, sendRequestAsyncResult, (sendSpecifier, status) => new SendRequestResult(sendSpecifier.Device, status))
+            : base(sendSpec, sendRequestAsyncResult, (sendSpecifier, status) => new SendRequestResult(sendSpecifier.Device, status, null))
         {
         }
     }

@@ -1,7 +1,4 @@
-using Guard = Velledex.CCS.Common.Status.Guard;
-using LogBook = Velledex.CCS.Common.Logging.Interfaces.LogBook;
 using Status = Velledex.CCS.Common.Status.Status;
-using StatusCode = Velledex.CCS.Common.Status.StatusCode;
 
 namespace Velledex.CCS.Communication.Hsi.Interfaces
 {

@@ -9,5 +9,25 @@ namespace Velledex.CCS.Communication.Hsi.Interfaces
         CompletedNoResponse,
         CompletedError,
         Retry,
+
+        // Names the host comms, validators and request processors (035, 101, 104, 112) use for the
+        // same outcomes: what a host comm sets must match what the processor's switch looks for.
+        Success = CompletedSuccess,
+        Complete = CompletedSuccess,
+        Completed = CompletedSuccess,
+        RequestSuccess = CompletedSuccess,
+        Failure = CompletedError,
+        Error = CompletedError,
+        RequestFailure = CompletedError,
+        CommlayerError = CompletedError,
+        Failed = Retry,
+        Pending = Retry,
+        RetryMultiSend = Retry,
+
+        // Outcomes of their own.
+        Cancelled,
+        InternalError,
+        Invalid,
+        UnexpectedError,
     }
 }
