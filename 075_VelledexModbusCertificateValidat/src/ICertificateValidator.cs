@@ -16,6 +16,9 @@ namespace Velledex.Modbus.CertificateValidator
         BadCertificateChainIncomplete = 5,
         BadCertificateIssuerTimeInvalid = 6,
         BadUserAccessDenied = 7,
+        BadCertificateRevoked = 8,
+        BadCertificateTimeInvalid = 9,
+        BadCertificateHostNameInvalid = 10,
     }
 
     /// <summary>
@@ -26,6 +29,10 @@ namespace Velledex.Modbus.CertificateValidator
         Device = 0,
         Application = 1,
         Others = 2,
+        CreateSession = 3,
+        Read = 4,
+        Write = 5,
+        Connect = 6,
     }
 
     /// <summary>

@@ -78,7 +78,13 @@ namespace Velledex.Modbus.CommManager
         /// Failed
         /// </summary>
         [Description("Failed")]
-        Failed = -1
+        Failed = -1,
+
+        /// <summary>
+        /// Failed / initialization failed
+        /// </summary>
+        [Description("Failed / initialization failed")]
+        Initialization_Failed = -2
     }
 
     /// <summary>
@@ -96,8 +102,13 @@ namespace Velledex.Modbus.CommManager
         /// Failed
         /// </summary>
         [Description("Failed")]
-        Failed = -1
+        Failed = -1,
 
+        /// <summary>
+        /// Failed / reset failed
+        /// </summary>
+        [Description("Failed / reset failed")]
+        Reset_Failed = -2
     }
 
     /// <summary>
@@ -139,7 +150,31 @@ namespace Velledex.Modbus.CommManager
         /// Connect Failed / invalid device identification.
         /// </summary>
         [Description("Connect Failed / invalid device identification")]
-        FailedInvalidDeviceIdentification = -5
+        FailedInvalidDeviceIdentification = -5,
+
+        /// <summary>
+        /// Connect Failed / address is null or invalid
+        /// </summary>
+        [Description("Connect Failed / address is null or invalid")]
+        NullInvalidArguements = -6,
+
+        /// <summary>
+        /// Connect Failed / communication relation identifier is null or invalid
+        /// </summary>
+        [Description("Connect Failed / communication relation identifier is null or invalid")]
+        NullInvalidArgumentsCommReln = -7,
+
+        /// <summary>
+        /// Connect Failed / invalid arguments
+        /// </summary>
+        [Description("Connect Failed / invalid arguments")]
+        InvalidArguments = -8,
+
+        /// <summary>
+        /// Connect Failed / general error
+        /// </summary>
+        [Description("Connect Failed / general error")]
+        GeneralError = -9
     }
 
     /// <summary>
@@ -163,7 +198,19 @@ namespace Velledex.Modbus.CommManager
         /// Disconnect Failed / invalid communication relation identifier.
         /// </summary>
         [Description("Disconnect Failed / invalid communication relation identifier")]
-        InvalidCommRelId = -2
+        InvalidCommRelId = -2,
+
+        /// <summary>
+        /// Disconnect Failed / communication relation identifier is null or invalid
+        /// </summary>
+        [Description("Disconnect Failed / communication relation identifier is null or invalid")]
+        NullInvalidArguments = -3,
+
+        /// <summary>
+        /// Disconnect Failed / general error
+        /// </summary>
+        [Description("Disconnect Failed / general error")]
+        GeneralError = -4
     }
 
     /// <summary>
@@ -211,7 +258,25 @@ namespace Velledex.Modbus.CommManager
         /// Transfer Failed / invalid receiveData format.
         /// </summary>
         [Description("Transfer Failed / invalid receiveData format")]
-        InvalidReceiveDataContent = -6
+        InvalidReceiveDataContent = -6,
+
+        /// <summary>
+        /// Transfer Failed / argument is null or invalid
+        /// </summary>
+        [Description("Transfer Failed / argument is null or invalid")]
+        NullInvalidArgument = -7,
+
+        /// <summary>
+        /// Transfer Failed / request data is null or invalid
+        /// </summary>
+        [Description("Transfer Failed / request data is null or invalid")]
+        NullInvalidArgumentReqData = -8,
+
+        /// <summary>
+        /// Transfer Failed / general error
+        /// </summary>
+        [Description("Transfer Failed / general error")]
+        GeneralError = -9
     }
 
     /// <summary>
@@ -247,7 +312,13 @@ namespace Velledex.Modbus.CommManager
         /// Failed / no device found , the topology scan is empty.
         /// </summary>
         [Description("Failed / no device found, the topologyScanResult is empty")]
-        NoDeviceFound = -3
+        NoDeviceFound = -3,
+
+        /// <summary>
+        /// Failed / scan failed
+        /// </summary>
+        [Description("Failed / scan failed")]
+        Scan_Failed = -4
     }
 
     /// <summary>
@@ -272,5 +343,11 @@ namespace Velledex.Modbus.CommManager
         /// </summary>
         [Description("Failed /not connected to a network")]
         NotConnected = -2,
+
+        /// <summary>
+        /// Failed / reset scan failed
+        /// </summary>
+        [Description("Failed / reset scan failed")]
+        Reset_Scan_Failed = -3,
     }
 }

@@ -3,7 +3,6 @@ using Velledex.Modbus.Configuration;
 using Velledex.Modbus.Common.Utils;
 using Velledex.ModbusRTU.Driver;
 using Velledex.ModbusRTU.Driver.Core;
-using GenericScanResult = Velledex.ModbusRTU.Driver.GenericScanResult;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -209,7 +208,7 @@ namespace Velledex.Modbus.CommManager
                 Logger.LogInfo($"ModbusRTUCommunicationChannelHandler::ScanNetwork:(+)");
                 // The port is opened only when it is not already connected. A failed open is
                 // logged, and the scan still runs, so every address then reports no device.
-                if (_CommunicationState == CommunicationState.Disconnect || _CommunicationState == CommunicationState.UnInitialize || _CommunicationState == CommunicationState.Aborted)
+                if (_CommunicationState != CommunicationState.Connect)
                 {
                     try
                     {
@@ -488,7 +487,7 @@ namespace Velledex.Modbus.CommManager
             try
             {
                 // Prepare the request message by converting the request object.               
-                var requestMessage = this.ToModbusFrame(header);
+                var requestMessage = ToModbusFrame(header);
                 // Resolves to 0 when the relation id is not mapped. The check at the top of
                 // Transfer makes sure it is mapped.
                 requestMessage.SlaveAddress = GetSlaveAddress(communicationRelId);
@@ -636,7 +635,7 @@ namespace Velledex.Modbus.CommManager
 
         }
 
-        private ModbusFrame Parse(byte[] buffer)
+        internal static ModbusFrame Parse(byte[] buffer)
         {
             ModbusFrame requestMessage = new ModbusFrame();
             if (buffer == null)
@@ -791,7 +790,7 @@ namespace Velledex.Modbus.CommManager
 
         }
 
-        private bool IsCoilOn(byte[] data)
+        private static bool IsCoilOn(byte[] data)
         {
             if (data[0] == 0xFF && data[1] == 0x00)
             {
@@ -811,7 +810,7 @@ namespace Velledex.Modbus.CommManager
                 _ScanStatus = ScanStatus.Aborted;
             } 
         }       
-        private string ParseToString(byte[] bufferData)
+        private static string ParseToString(byte[] bufferData)
         {
             char[] chars = new char[bufferData.Length];
 
@@ -832,7 +831,7 @@ namespace Velledex.Modbus.CommManager
         /// gives "FUNCTION", "", "3", ..., so a key's value sits two tokens after it, and count
         /// tracks that position. Unknown keys are ignored.
         /// </summary>
-        private ModbusFrame ToModbusFrame(string header)
+        internal static ModbusFrame ToModbusFrame(string header)
         {
             char[] propertyDelimiter = { '=', '"', ' ' };
             string[] headers = header.Split(propertyDelimiter);
@@ -907,7 +906,7 @@ namespace Velledex.Modbus.CommManager
         /// non-empty data, and identification frames always pass. Otherwise the byte length must
         /// equal the sum of the type sizes; for example, sizes 2 and 4 need 6 bytes.
         /// </summary>
-        private bool ValidateData(ModbusFrame modbusFrame, byte[] data, EddDataTypeInfo[] dataType)
+        internal static bool ValidateData(ModbusFrame modbusFrame, byte[] data, EddDataTypeInfo[] dataType)
         {
             if (data == null || dataType.Length == 0)
                 return true;

@@ -546,6 +546,27 @@ namespace Velledex.Modbus.CommManager
         public List<string> AvailableComPorts { get => _AvailableComPorts; set => _AvailableComPorts = value; }
 
         /// <summary>
+        /// Constructor
+        /// </summary>
+        public RtuParameterSetConfiguration()
+        {
+            // Five entries per array, one for each channel, with the defaults of a new
+            // ModbusRTUChannel, as TcpParameterSetConfiguration does for the TCP channels.
+            RtuParameterID = new Guid[5] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+            RtuComPort = new byte[5];
+            RtuBaudRate = new int[5] { 9600, 9600, 9600, 9600, 9600 };
+            RtuParityBit = new Parity[5] { Parity.None, Parity.None, Parity.None, Parity.None, Parity.None };
+            RtuStopBit = new StopBits[5] { StopBits.One, StopBits.One, StopBits.One, StopBits.One, StopBits.One };
+            RtuConnectTimeout = new int[5] { 100, 100, 100, 100, 100 };
+            RtuRequestTimeout = new int[5] { 100, 100, 100, 100, 100 };
+            RtuRetry = new int[5] { 3, 3, 3, 3, 3 };
+            RtuScanRangeStart = new byte[5] { 0, 0, 0, 0, 0 };
+            RtuScanRangeEnd = new byte[5] { 247, 247, 247, 247, 247 };
+            RtuActivateChannel = new bool[5] { false, false, false, false, false };
+            AvailableComPorts = new List<string>();
+        }
+
+        /// <summary>
         /// Get all available com ports list.
         /// </summary>
         private void GetComPortList()

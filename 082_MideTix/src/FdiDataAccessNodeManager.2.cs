@@ -2,10 +2,8 @@ namespace MideTix
 {
     using Velledex.Modbus.CertificateValidator;
     using Velledex.Modbus.CommManager;
-    using Velledex.Modbus.CommManager.Data.UI;
     using Velledex.Modbus.Common;
     using Velledex.Modbus.Common.Logger;
-    using Velledex.Modbus.Common.Message;
     using Velledex.Modbus.Common.Utils;
     using OPC.UA.UServer;
     using Opc.Ua;

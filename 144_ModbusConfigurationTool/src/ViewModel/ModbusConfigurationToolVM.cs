@@ -1,5 +1,6 @@
 using Velledex.Modbus.Common.Logger;
 using Velledex.Modbus.Configuration;
+using Velledex.Modbus.Common.Utils;
 using ModbusConfigurationTool.Model;
 using ModbusConfigurationTool.Utility;
 using ModbusConfigurationTool.View;
@@ -14,6 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.ServiceProcess;
 using System.IO.Ports;
 using System.IO;
+using BaudRateValue = Velledex.Modbus.CommManager.BaudRate;
 
 namespace ModbusConfigurationTool.ViewModel
 {

@@ -1,0 +1,9 @@
+namespace SOLLARIX.ESE.SOLRELIO.Common.OPC
+{
+    /// <summary>
+    /// Marks a class that hosts an OPC server application.
+    /// </summary>
+    public interface IOPCService
+    {
+    }
+}

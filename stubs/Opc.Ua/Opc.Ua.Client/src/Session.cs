@@ -1,0 +1,235 @@
+// Stand-in for the OPC UA .NET SDK (Opc.Ua.Client): a client session over the stand-in TCP transport
+// (Opc.Ua.Bindings), with the Browse, Read, Write and Call services.
+using System;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading.Tasks;
+using Opc.Ua.Bindings;
+
+namespace Opc.Ua.Client
+{
+    /// <summary>A session with a server at an opc.tcp endpoint URL.</summary>
+    public class Session : IDisposable
+    {
+        private readonly object m_lock = new object();
+        private TcpClient m_client;
+        private NetworkStream m_stream;
+        private NodeId m_authenticationToken;
+        private uint m_requestHandle;
+
+        private Session() { }
+
+        public string EndpointUrl { get; private set; }
+        public X509Certificate2 ServerCertificate { get; private set; }
+        public bool Connected { get { return m_client != null && m_client.Connected; } }
+
+        /// <summary>
+        /// Connects, creates a session (the client certificate is checked by the server) and activates it with the
+        /// user identity (anonymous when null). A user name password is encrypted with the server certificate.
+        /// </summary>
+        public static Task<Session> Create(string endpointUrl, X509Certificate2 clientCertificate, string applicationUri, string sessionName, IUserIdentity identity)
+        {
+            var uri = new Uri(endpointUrl);
+            var session = new Session { EndpointUrl = endpointUrl };
+            session.m_client = new TcpClient();
+            try
+            {
+                session.m_client.Connect(uri.Host, uri.Port);
+                session.m_stream = session.m_client.GetStream();
+
+                MessageDecoder created = session.Send(MessageTypes.CreateSession, e =>
+                {
+                    e.WriteByteString(clientCertificate != null ? clientCertificate.RawData : null);
+                    e.WriteString(applicationUri);
+                    e.WriteString(sessionName);
+                });
+                session.m_authenticationToken = created.ReadNodeId();
+                byte[] serverCertificate = created.ReadByteString();
+                session.ServerCertificate = serverCertificate != null ? new X509Certificate2(serverCertificate) : null;
+
+                UserIdentityToken token = identity != null ? identity.GetIdentityToken() : new AnonymousIdentityToken();
+                session.Send(MessageTypes.ActivateSession, e => session.WriteToken(e, token));
+                return Task.FromResult(session);
+            }
+            catch (Exception)
+            {
+                session.Dispose();
+                throw;
+            }
+        }
+
+        public BrowseResultCollection Browse(BrowseDescriptionCollection nodesToBrowse)
+        {
+            MessageDecoder d = Send(MessageTypes.Browse, e =>
+            {
+                e.WriteInt32(nodesToBrowse.Count);
+                foreach (BrowseDescription node in nodesToBrowse) e.WriteNodeId(node.NodeId);
+            });
+            var results = new BrowseResultCollection();
+            int count = d.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                var result = new BrowseResult { StatusCode = d.ReadStatusCode() };
+                int references = d.ReadInt32();
+                for (int j = 0; j < references; j++)
+                {
+                    var reference = new ReferenceDescription { ReferenceTypeId = d.ReadNodeId(), IsForward = d.ReadBoolean(), NodeId = d.ReadNodeId() };
+                    string browseName = d.ReadString();
+                    reference.BrowseName = browseName != null ? QualifiedName.Parse(browseName) : null;
+                    string displayName = d.ReadString();
+                    reference.DisplayName = displayName != null ? new LocalizedText(displayName) : null;
+                    reference.NodeClass = (NodeClass)d.ReadInt32();
+                    reference.TypeDefinition = d.ReadNodeId();
+                    result.References.Add(reference);
+                }
+                results.Add(result);
+            }
+            return results;
+        }
+
+        public ResponseHeader Read(RequestHeader requestHeader, double maxAge, TimestampsToReturn timestampsToReturn, ReadValueIdCollection nodesToRead, out DataValueCollection results, out DiagnosticInfoCollection diagnosticInfos)
+        {
+            MessageDecoder d = Send(MessageTypes.Read, e =>
+            {
+                e.WriteInt32(nodesToRead.Count);
+                foreach (ReadValueId node in nodesToRead)
+                {
+                    e.WriteNodeId(node.NodeId);
+                    e.WriteUInt32(node.AttributeId);
+                }
+            });
+            results = new DataValueCollection();
+            diagnosticInfos = new DiagnosticInfoCollection();
+            int count = d.ReadInt32();
+            for (int i = 0; i < count; i++) results.Add(d.ReadDataValue());
+            return new ResponseHeader();
+        }
+
+        public ResponseHeader Write(RequestHeader requestHeader, WriteValueCollection nodesToWrite, out StatusCodeCollection results, out DiagnosticInfoCollection diagnosticInfos)
+        {
+            MessageDecoder d = Send(MessageTypes.Write, e =>
+            {
+                e.WriteInt32(nodesToWrite.Count);
+                foreach (WriteValue node in nodesToWrite)
+                {
+                    e.WriteNodeId(node.NodeId);
+                    e.WriteUInt32(node.AttributeId);
+                    e.WriteString(node.IndexRange);
+                    e.WriteDataValue(node.Value);
+                }
+            });
+            results = new StatusCodeCollection();
+            diagnosticInfos = new DiagnosticInfoCollection();
+            int count = d.ReadInt32();
+            for (int i = 0; i < count; i++) results.Add(d.ReadStatusCode());
+            return new ResponseHeader();
+        }
+
+        public ResponseHeader Call(RequestHeader requestHeader, CallMethodRequestCollection methodsToCall, out CallMethodResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
+        {
+            MessageDecoder d = Send(MessageTypes.Call, e =>
+            {
+                e.WriteInt32(methodsToCall.Count);
+                foreach (CallMethodRequest method in methodsToCall)
+                {
+                    e.WriteNodeId(method.ObjectId);
+                    e.WriteNodeId(method.MethodId);
+                    e.WriteInt32(method.InputArguments.Count);
+                    foreach (Variant input in method.InputArguments) e.WriteVariant(input.Value);
+                }
+            });
+            results = new CallMethodResultCollection();
+            diagnosticInfos = new DiagnosticInfoCollection();
+            int count = d.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                var result = new CallMethodResult { StatusCode = d.ReadStatusCode() };
+                int inputs = d.ReadInt32();
+                for (int j = 0; j < inputs; j++) result.InputArgumentResults.Add(d.ReadStatusCode());
+                int outputs = d.ReadInt32();
+                for (int j = 0; j < outputs; j++) result.OutputArguments.Add(new Variant(d.ReadVariant()));
+                results.Add(result);
+            }
+            return new ResponseHeader();
+        }
+
+        public void Close()
+        {
+            if (m_stream != null && m_authenticationToken != null)
+            {
+                try
+                {
+                    Send(MessageTypes.CloseSession, e => { });
+                }
+                catch (Exception)
+                {
+                }
+            }
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            if (m_stream != null) m_stream.Dispose();
+            if (m_client != null) m_client.Close();
+            m_stream = null;
+            m_client = null;
+        }
+
+        private void WriteToken(MessageEncoder e, UserIdentityToken token)
+        {
+            UserNameIdentityToken userName = token as UserNameIdentityToken;
+            X509IdentityToken x509 = token as X509IdentityToken;
+            if (userName != null)
+            {
+                e.WriteInt32((int)UserTokenType.UserName);
+                e.WriteString(userName.UserName);
+                byte[] password = userName.DecryptedPassword != null ? Encoding.UTF8.GetBytes(userName.DecryptedPassword) : userName.Password;
+                RSA key = ServerCertificate != null ? ServerCertificate.GetRSAPublicKey() : null;
+                if (password != null && key != null)
+                {
+                    e.WriteByteString(key.Encrypt(password, RSAEncryptionPadding.OaepSHA1));
+                    e.WriteString("http://www.w3.org/2001/04/xmlenc#rsa-oaep");
+                }
+                else
+                {
+                    e.WriteByteString(password);
+                    e.WriteString(null);
+                }
+            }
+            else if (x509 != null)
+            {
+                e.WriteInt32((int)UserTokenType.Certificate);
+                e.WriteByteString(x509.CertificateData ?? (x509.Certificate != null ? x509.Certificate.RawData : null));
+            }
+            else
+            {
+                e.WriteInt32((int)UserTokenType.Anonymous);
+            }
+        }
+
+        /// <summary>Sends a request and returns the decoder of the response; a bad service result is thrown.</summary>
+        private MessageDecoder Send(string service, Action<MessageEncoder> write)
+        {
+            lock (m_lock)
+            {
+                if (m_stream == null) throw new ServiceResultException(StatusCodes.BadCommunicationError, "The session is closed.");
+                var encoder = new MessageEncoder();
+                encoder.WriteString(service);
+                encoder.WriteNodeId(m_authenticationToken);
+                encoder.WriteUInt32(++m_requestHandle);
+                write(encoder);
+                MessageFraming.WriteMessage(m_stream, encoder.ToArray());
+                byte[] response = MessageFraming.ReadMessage(m_stream);
+                if (response == null) throw new ServiceResultException(StatusCodes.BadCommunicationError, "The server closed the connection.");
+                var decoder = new MessageDecoder(response);
+                StatusCode result = decoder.ReadStatusCode();
+                byte[] payload = decoder.ReadByteString();
+                if (StatusCode.IsBad(result)) throw new ServiceResultException(result.Code, service + " failed: " + result);
+                return new MessageDecoder(payload ?? new byte[0]);
+            }
+        }
+    }
+}

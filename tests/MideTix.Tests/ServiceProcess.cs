@@ -1,0 +1,183 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using ModbusDevice;
+using Opc.Ua;
+using Opc.Ua.Client;
+using Velledex.Modbus.Configuration;
+
+namespace MideTix.Tests
+{
+    /// <summary>
+    /// Runs the service as users start it (`mono MideTix.exe`, MONO_IOMAP=all) from a copy of its files in a temp
+    /// folder, its endpoint moved to a free loopback port, behind a pseudo terminal (socat) so that Ctrl+C stops it.
+    /// The service keeps its channel configuration and certificate stores under CommonApplicationData, as the code
+    /// builds those paths; the configuration file there is replaced for the run (one active TCP channel "sim" to a
+    /// simulated Modbus TCP device with unit 2) and put back afterwards.
+    /// </summary>
+    public sealed class ServiceProcess : IDisposable
+    {
+        public static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velledex");
+        public static readonly string ServerFolder = Path.Combine(DataFolder, "Modbus FDI Comm Server");
+        public static readonly string ConfigurationFile = Path.Combine(ServerFolder, "Configuration", "Configuration.xml");
+        public static readonly string TrustedCertificates = Path.Combine(ServerFolder, "CertificateStores", "TrustedCertificates", "certs");
+
+        private readonly bool _dataFolderExisted = Directory.Exists(DataFolder);
+        private readonly byte[] _savedConfiguration;
+        private readonly Process _process;
+        private readonly StringBuilder _output = new StringBuilder();
+
+        public ServiceProcess()
+        {
+            _savedConfiguration = File.Exists(ConfigurationFile) ? File.ReadAllBytes(ConfigurationFile) : null;
+            Device = new TcpDevice();
+            Slave = Device.Add(2);
+            ChannelId = Guid.NewGuid();
+            var configuration = new ModbusConfiguration();
+            configuration.ModbusTCPChannel.Add(new ModbusTCPChannel
+            {
+                TcpChannelId = ChannelId, TcpChannelName = "sim", TcpIPAddress = IPAddress.Loopback.ToString(), TcpServerPort = Device.Port,
+                TcpConnectTimeout = 2000, TcpRequestTimeout = 500, TcpRetry = 0, TcpInterRequestDelay = 0,
+                TcpScanRangeStart = 1, TcpScanRangeEnd = 3, TcpActivateChannel = true
+            });
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigurationFile));
+            if (!EncryptDecryptXML.EncryptData(ConfigurationFile, configuration)) throw new InvalidOperationException("configuration not written");
+
+            Folder = Path.Combine(Path.GetTempPath(), "midetix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
+            string source = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (string file in Directory.GetFiles(source).Where(f => !Path.GetFileName(f).StartsWith("MideTix.Tests", StringComparison.Ordinal)))
+            {
+                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+            }
+            Port = FreePort();
+            EndpointUrl = "opc.tcp://127.0.0.1:" + Port + "/ModbusCommServer";
+            string configPath = Path.Combine(Folder, "OPC.UA.UServer.Config.xml");
+            File.WriteAllText(configPath, File.ReadAllText(configPath).Replace("opc.tcp://127.0.0.1:48031/ModbusCommServer", EndpointUrl));
+
+            var start = new ProcessStartInfo("socat", "- EXEC:\"mono MideTix.exe\",pty,setsid,ctty,stderr")
+            {
+                WorkingDirectory = Folder,
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _process = Process.Start(start);
+            _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+            WaitForEndpoint();
+        }
+
+        public TcpDevice Device { get; }
+        public ModbusSlave Slave { get; }
+        public Guid ChannelId { get; }
+        public string Folder { get; }
+        public int Port { get; }
+        public string EndpointUrl { get; }
+        public string Output { get { lock (_output) return _output.ToString(); } }
+        public bool HasExited { get { return _process.HasExited; } }
+
+        /// <summary>The service's log (Logs/ beside the program, as Log.Config names it).</summary>
+        public string Log
+        {
+            get
+            {
+                string logs = Path.Combine(Folder, "Logs");
+                if (!Directory.Exists(logs)) return string.Empty;
+                return string.Join(Environment.NewLine, Directory.GetFiles(logs).Select(f =>
+                {
+                    using (var stream = new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (var reader = new StreamReader(stream)) return reader.ReadToEnd();
+                }));
+            }
+        }
+
+        /// <summary>A client certificate made for the test client.</summary>
+        public static X509Certificate2 ClientCertificate { get; } = CertificateFactory.CreateCertificate("urn:localhost:MideTixTests", "MideTix Tests", "CN=MideTixTests, O=Tests", 2048, 12);
+
+        public Session Connect(X509Certificate2 certificate, IUserIdentity identity = null)
+        {
+            return Session.Create(EndpointUrl, certificate, "urn:localhost:MideTixTests", "tests", identity).GetAwaiter().GetResult();
+        }
+
+        /// <summary>Sends Ctrl+C through the terminal and waits for the process to end; returns its exit code.</summary>
+        public int Stop()
+        {
+            if (!_process.HasExited)
+            {
+                _process.StandardInput.Write("\u0003");
+                _process.StandardInput.Flush();
+                if (!_process.WaitForExit(20000)) _process.Kill();
+            }
+            _process.WaitForExit();
+            return _process.ExitCode;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Stop();
+            }
+            finally
+            {
+                _process.Dispose();
+                Device.Dispose();
+                if (_savedConfiguration != null) File.WriteAllBytes(ConfigurationFile, _savedConfiguration);
+                else if (File.Exists(ConfigurationFile)) File.Delete(ConfigurationFile);
+                if (!_dataFolderExisted && Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);
+                try
+                {
+                    Directory.Delete(Folder, true);
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
+        private void WaitForEndpoint()
+        {
+            var watch = Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < 60000)
+            {
+                if (_process.HasExited) throw new InvalidOperationException("MideTix ended: " + Output);
+                if (Output.Contains("Server started..."))
+                {
+                    try
+                    {
+                        using (var client = new TcpClient())
+                        {
+                            client.Connect(IPAddress.Loopback, Port);
+                            return;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                    }
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException("MideTix did not start: " + Output);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
