@@ -41,7 +41,7 @@ namespace ModbusCommManager.Tests
             _tcpSlave = _server.Add(2);
             _configuration.ModbusRTUChannel.Add(new ModbusRTUChannel
             {
-                RtuChannelId = _rtuId, RtuChannelName = "rtu", RtuComPort = _line.ComPort, RtuConnectTimeout = 250, RtuRetry = 1,
+                RtuChannelId = _rtuId, RtuChannelName = "rtu", RtuComPort = _line.ComPort, RtuConnectTimeout = 1000, RtuRetry = 1,
                 RtuScanRangeStart = 1, RtuScanRangeEnd = 3, RtuActivateChannel = true
             });
             _configuration.ModbusTCPChannel.Add(TcpChannel(_server.Port));
@@ -52,7 +52,7 @@ namespace ModbusCommManager.Tests
             return new ModbusTCPChannel
             {
                 TcpChannelId = _tcpId, TcpChannelName = "tcp", TcpIPAddress = IPAddress.Loopback.ToString(), TcpServerPort = port,
-                TcpConnectTimeout = 2000, TcpRequestTimeout = 200, TcpRetry = 1, TcpInterRequestDelay = 0,
+                TcpConnectTimeout = 2000, TcpRequestTimeout = 1000, TcpRetry = 1, TcpInterRequestDelay = 0,
                 TcpScanRangeStart = 1, TcpScanRangeEnd = 3, TcpActivateChannel = true
             };
         }

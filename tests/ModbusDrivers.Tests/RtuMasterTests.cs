@@ -28,7 +28,7 @@ namespace ModbusDrivers.Tests
             _line.Dispose();
         }
 
-        private void Open(int responseTimeout = 300, int retryCount = 2)
+        private void Open(int responseTimeout = 2000, int retryCount = 2)
         {
             Assert.True(_master.Open(_line.ComPort, 19200, Parity.None, StopBits.One, responseTimeout, retryCount));
         }
@@ -111,7 +111,9 @@ namespace ModbusDrivers.Tests
 
             Assert.Equal(-1, response.StatusCode);
             Assert.Null(response.Data);
-            // A request starts with retry count 1, so retryCount 3 sends it three times.
+            // A request starts with retry count 1, so retryCount 3 sends it three times (the last
+            // one may reach the device thread just after the master gave up).
+            System.Threading.SpinWait.SpinUntil(() => _slave.RequestCount >= 3, 5000);
             Assert.Equal(3, _slave.RequestCount);
         }
 

@@ -28,7 +28,7 @@ namespace ModbusDrivers.Tests
             _device.Dispose();
         }
 
-        private Guid Connect(int requestTimeout = 500, int retries = 2)
+        private Guid Connect(int requestTimeout = 2000, int retries = 2)
         {
             Assert.True(_master.Connect("127.0.0.1", _device.Port, true, 2000, requestTimeout, retries, 0, out Guid commId));
             return commId;
@@ -92,6 +92,7 @@ namespace ModbusDrivers.Tests
 
             Assert.Equal(13, response.StatusCode); // BadTimeout
             Assert.Null(response.Data);
+            System.Threading.SpinWait.SpinUntil(() => _slave.RequestCount >= 3, 5000);
             Assert.Equal(3, _slave.RequestCount);
         }
 

@@ -9,9 +9,8 @@ namespace ModbusDevice
 {
     /// <summary>
     /// Simulated RTU slaves on a serial line. new RtuDevice() makes its own pty pair and links
-    /// "Com&lt;ComPort&gt;" in the working folder for the master; new RtuDevice(path) serves an
-    /// existing serial device path. Frames with a bad CRC and frames for addresses not added are
-    /// ignored, as on a real bus; address 0 (broadcast) is carried out by all without answer.
+    /// "Com&lt;ComPort&gt;" in the working folder for the master. Frames with a bad CRC and frames
+    /// for addresses not added are ignored, as on a real bus; address 0 (broadcast) is carried out by all without answer.
     /// A test creates the device before opening "Com&lt;n&gt;" (see PtyPair.MapSetSignal). Test
     /// projects that load the RTU driver need xunit's shadowCopy off (xunit.runner.json), so Mono
     /// finds libkernel32.so beside the driver.
@@ -25,36 +24,26 @@ namespace ModbusDevice
         private readonly byte[] _buffer = new byte[512];
         private int _count;
 
-        public RtuDevice(byte comPort = 0, int baudRate = 9600, Parity parity = Parity.None, StopBits stopBits = StopBits.One)
-            : this(new PtyPair(comPort), null, baudRate, parity, stopBits)
+        /// <param name="comPort">n of "Com&lt;n&gt;"; 0 picks a free number</param>
+        public RtuDevice(byte comPort = 0)
         {
-        }
-
-        public RtuDevice(string devicePath, int baudRate = 9600, Parity parity = Parity.None, StopBits stopBits = StopBits.One)
-            : this(null, devicePath, baudRate, parity, stopBits)
-        {
-        }
-
-        private RtuDevice(PtyPair pty, string devicePath, int baudRate, Parity parity, StopBits stopBits)
-        {
-            PtyPair.MapSetSignal();
-            _pty = pty;
-            _port = new SerialPort(pty != null ? pty.DevicePath : devicePath, baudRate, parity, 8, stopBits);
+            _pty = new PtyPair(comPort);
+            _port = new SerialPort(_pty.DevicePath);
             try
             {
                 _port.Open();
             }
             catch
             {
-                _pty?.Dispose();
+                _pty.Dispose();
                 throw;
             }
             _thread = new Thread(Run) { IsBackground = true, Name = "RtuDevice " + _port.PortName };
             _thread.Start();
         }
 
-        /// <summary>n of the "Com&lt;n&gt;" link the master opens (pty mode only).</summary>
-        public byte ComPort => _pty?.ComPort ?? 0;
+        /// <summary>n of the "Com&lt;n&gt;" link the master opens.</summary>
+        public byte ComPort => _pty.ComPort;
 
         /// <summary>Slaves on this line by address.</summary>
         public ConcurrentDictionary<byte, ModbusSlave> Slaves { get; } = new ConcurrentDictionary<byte, ModbusSlave>();
@@ -200,7 +189,7 @@ namespace ModbusDevice
             catch (Exception)
             {
             }
-            _pty?.Dispose();
+            _pty.Dispose();
         }
     }
 }

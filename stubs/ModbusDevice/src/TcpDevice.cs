@@ -35,9 +35,6 @@ namespace ModbusDevice
         /// <summary>Slaves by unit id.</summary>
         public ConcurrentDictionary<byte, ModbusSlave> Units { get; } = new ConcurrentDictionary<byte, ModbusSlave>();
 
-        /// <summary>Number of connections accepted so far.</summary>
-        public int ConnectionCount { get; private set; }
-
         public ModbusSlave Add(byte unit, ModbusSlave slave = null)
         {
             slave = slave ?? new ModbusSlave();
@@ -55,7 +52,6 @@ namespace ModbusDevice
                     lock (_clients)
                     {
                         _clients.Add(client);
-                        ConnectionCount++;
                     }
                     new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
