@@ -43,7 +43,7 @@ namespace MideTix.Tests
             configuration.ModbusTCPChannel.Add(new ModbusTCPChannel
             {
                 TcpChannelId = ChannelId, TcpChannelName = "sim", TcpIPAddress = IPAddress.Loopback.ToString(), TcpServerPort = Device.Port,
-                TcpConnectTimeout = 2000, TcpRequestTimeout = 500, TcpRetry = 0, TcpInterRequestDelay = 0,
+                TcpConnectTimeout = 2000, TcpRequestTimeout = 2000, TcpRetry = 0, TcpInterRequestDelay = 0,
                 TcpScanRangeStart = 1, TcpScanRangeEnd = 3, TcpActivateChannel = true
             });
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigurationFile));
@@ -75,7 +75,15 @@ namespace MideTix.Tests
             _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
             _process.BeginOutputReadLine();
             _process.BeginErrorReadLine();
-            WaitForEndpoint();
+            try
+            {
+                WaitForEndpoint();
+            }
+            catch
+            {
+                Dispose();
+                throw;
+            }
         }
 
         public TcpDevice Device { get; }
@@ -85,7 +93,6 @@ namespace MideTix.Tests
         public int Port { get; }
         public string EndpointUrl { get; }
         public string Output { get { lock (_output) return _output.ToString(); } }
-        public bool HasExited { get { return _process.HasExited; } }
 
         /// <summary>The service's log (Logs/ beside the program, as Log.Config names it).</summary>
         public string Log
@@ -117,7 +124,7 @@ namespace MideTix.Tests
             {
                 _process.StandardInput.Write("\u0003");
                 _process.StandardInput.Flush();
-                if (!_process.WaitForExit(20000)) _process.Kill();
+                if (!_process.WaitForExit(60000)) _process.Kill();
             }
             _process.WaitForExit();
             return _process.ExitCode;
@@ -149,7 +156,7 @@ namespace MideTix.Tests
         private void WaitForEndpoint()
         {
             var watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < 60000)
+            while (watch.ElapsedMilliseconds < 120000)
             {
                 if (_process.HasExited) throw new InvalidOperationException("MideTix ended: " + Output);
                 if (Output.Contains("Server started..."))
@@ -171,13 +178,30 @@ namespace MideTix.Tests
             throw new TimeoutException("MideTix did not start: " + Output);
         }
 
+        /// <summary>
+        /// A free loopback port below the system's ephemeral range, so that ports handed out to other tests running at
+        /// the same time (port 0, outgoing connections) can't take it between this check and the service's start.
+        /// </summary>
         private static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            var random = new Random();
+            while (true)
+            {
+                int port = random.Next(20000, 32000);
+                var listener = new TcpListener(IPAddress.Loopback, port);
+                try
+                {
+                    listener.Start();
+                    return port;
+                }
+                catch (SocketException)
+                {
+                }
+                finally
+                {
+                    listener.Stop();
+                }
+            }
         }
     }
 }

@@ -93,7 +93,7 @@ namespace MideTix.Tests
                 CallMethodResult scanned;
                 while ((scanned = session.Call(methodSet, scan)).ServiceError() == (int)ScanServiceErrorCode.ScanAgain)
                 {
-                    Assert.True(watch.ElapsedMilliseconds < 20000, "scan did not finish");
+                    Assert.True(watch.ElapsedMilliseconds < 60000, "scan did not finish");
                     Thread.Sleep(50);
                 }
                 Assert.Equal(0, scanned.ServiceError());

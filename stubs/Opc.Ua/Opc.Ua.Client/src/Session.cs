@@ -23,7 +23,6 @@ namespace Opc.Ua.Client
 
         public string EndpointUrl { get; private set; }
         public X509Certificate2 ServerCertificate { get; private set; }
-        public bool Connected { get { return m_client != null && m_client.Connected; } }
 
         /// <summary>
         /// Connects, creates a session (the client certificate is checked by the server) and activates it with the
@@ -33,7 +32,8 @@ namespace Opc.Ua.Client
         {
             var uri = new Uri(endpointUrl);
             var session = new Session { EndpointUrl = endpointUrl };
-            session.m_client = new TcpClient();
+            // A server that stops answering ends a request with an error instead of leaving the client waiting for ever.
+            session.m_client = new TcpClient { ReceiveTimeout = 120000 };
             try
             {
                 session.m_client.Connect(uri.Host, uri.Port);

@@ -17,8 +17,6 @@ namespace Opc.Ua.Configuration
         public ApplicationType ApplicationType { get; set; }
         public string ConfigSectionName { get; set; }
         public Type ConfigurationType { get; set; }
-        public ApplicationConfiguration ApplicationConfiguration { get { return m_applicationConfiguration; } set { m_applicationConfiguration = value; } }
-        public ServerBase Server { get { return m_server; } }
 
         /// <summary>Loads the configuration file named in the app.config section ConfigSectionName.</summary>
         public async Task<ApplicationConfiguration> LoadApplicationConfiguration(bool silent)

@@ -41,7 +41,6 @@ namespace Opc.Ua
         public string ApplicationUri { get; set; }
         public string ProductUri { get; set; }
         public ApplicationType ApplicationType { get; set; }
-        public string SourceFilePath { get; private set; }
         public SecurityConfiguration SecurityConfiguration { get; set; } = new SecurityConfiguration();
         public ServerConfiguration ServerConfiguration { get; set; } = new ServerConfiguration();
         public CertificateValidator CertificateValidator { get; set; }
@@ -73,7 +72,6 @@ namespace Opc.Ua
             XmlElement root = document.DocumentElement;
             var configuration = new ApplicationConfiguration
             {
-                SourceFilePath = filePath,
                 ApplicationName = Text(root, "ApplicationName"),
                 ApplicationUri = Text(root, "ApplicationUri"),
                 ProductUri = Text(root, "ProductUri"),
@@ -110,8 +108,7 @@ namespace Opc.Ua
                     {
                         configuration.ServerConfiguration.UserTokenPolicies.Add(new UserTokenPolicy(ParseEnum<UserTokenType>(Text(policy, "TokenType")))
                         {
-                            PolicyId = Text(policy, "PolicyId"),
-                            SecurityPolicyUri = Text(policy, "SecurityPolicyUri")
+                            PolicyId = Text(policy, "PolicyId")
                         });
                     }
                 }

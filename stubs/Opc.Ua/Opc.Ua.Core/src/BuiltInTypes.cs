@@ -51,7 +51,6 @@ namespace Opc.Ua
             throw new ServiceResultException(StatusCodes.BadNodeIdInvalid, "Invalid node id: " + text);
         }
 
-        public static implicit operator NodeId(uint value) { return new NodeId(value); }
 
         public static bool operator ==(NodeId a, NodeId b)
         {
@@ -83,8 +82,6 @@ namespace Opc.Ua
         public ExpandedNodeId(NodeId nodeId) { InnerNodeId = nodeId; }
 
         public NodeId InnerNodeId { get; private set; }
-        public object Identifier { get { return InnerNodeId != null ? InnerNodeId.Identifier : null; } }
-        public ushort NamespaceIndex { get { return InnerNodeId != null ? InnerNodeId.NamespaceIndex : (ushort)0; } }
 
         public static implicit operator ExpandedNodeId(NodeId nodeId) { return nodeId == null ? null : new ExpandedNodeId(nodeId); }
 
@@ -145,8 +142,6 @@ namespace Opc.Ua
 
         public object Value { get; set; }
 
-        public static readonly Variant Null = new Variant(null);
-
         public override string ToString()
         {
             if (Value == null) return string.Empty;
@@ -163,9 +158,6 @@ namespace Opc.Ua
     /// <summary>A value with its status and time stamps.</summary>
     public class DataValue
     {
-        public DataValue() { }
-
-        public DataValue(Variant value) : this(value, StatusCodes.Good, DateTime.UtcNow) { }
 
         public DataValue(StatusCode statusCode) { StatusCode = statusCode; }
 
@@ -185,7 +177,6 @@ namespace Opc.Ua
             set { m_value = value is Variant ? ((Variant)value).Value : value; }
         }
 
-        public Variant WrappedValue { get { return new Variant(m_value); } set { m_value = value.Value; } }
         public StatusCode StatusCode { get; set; }
         public DateTime SourceTimestamp { get; set; }
         public DateTime ServerTimestamp { get; set; }
@@ -196,7 +187,6 @@ namespace Opc.Ua
     /// <summary>An encoded structure; Body holds the structure or its bytes.</summary>
     public class ExtensionObject
     {
-        public ExtensionObject() { }
 
         public ExtensionObject(object body) { Body = body; }
 
@@ -233,7 +223,6 @@ namespace Opc.Ua
     public class DiagnosticInfo
     {
         public StatusCode InnerStatusCode { get; set; }
-        public string AdditionalInfo { get; set; }
     }
 
     /// <summary>A numeric range for array values ("1:3").</summary>
@@ -271,8 +260,6 @@ namespace Opc.Ua
 
         public NamespaceTable() { m_uris.Add(Namespaces.OpcUa); }
 
-        public int Count { get { lock (m_lock) return m_uris.Count; } }
-
         /// <summary>Returns the index of a URI, or -1 if it is unknown.</summary>
         public int GetIndex(string uri) { lock (m_lock) return m_uris.IndexOf(uri); }
 
@@ -289,10 +276,6 @@ namespace Opc.Ua
                 return (ushort)index;
             }
         }
-
-        public string GetString(uint index) { lock (m_lock) return index < m_uris.Count ? m_uris[(int)index] : null; }
-
-        public string[] ToArray() { lock (m_lock) return m_uris.ToArray(); }
     }
 
     public class VariantCollection : List<Variant>
@@ -331,27 +314,14 @@ namespace Opc.Ua
         public const string OpcUa = "http://opcfoundation.org/UA/";
         public const string OpcUaXsd = "http://opcfoundation.org/UA/2008/02/Types.xsd";
         public const string OpcUaConfig = "http://opcfoundation.org/UA/SDK/Configuration.xsd";
-        public const string OpcUaNodeSet = "http://opcfoundation.org/UA/2011/03/UANodeSet.xsd";
     }
 
     /// <summary>Built-in data type ids (namespace 0).</summary>
     public static class DataTypeIds
     {
-        public static readonly NodeId Boolean = new NodeId(1u);
-        public static readonly NodeId Byte = new NodeId(3u);
         public static readonly NodeId Int32 = new NodeId(6u);
-        public static readonly NodeId String = new NodeId(12u);
         public static readonly NodeId ByteString = new NodeId(15u);
         public static readonly NodeId XmlElement = new NodeId(16u);
-        public static readonly NodeId Argument = new NodeId(296u);
-
-        /// <summary>Finds a data type by its name in a node set ("Int32", "i=6").</summary>
-        public static NodeId Find(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            var field = typeof(DataTypeIds).GetField(name);
-            return field != null ? (NodeId)field.GetValue(null) : NodeId.Parse(name);
-        }
     }
 
     /// <summary>Reference type ids (namespace 0).</summary>
@@ -360,16 +330,7 @@ namespace Opc.Ua
         public static readonly NodeId Organizes = new NodeId(35u);
         public static readonly NodeId HasModellingRule = new NodeId(37u);
         public static readonly NodeId HasTypeDefinition = new NodeId(40u);
-        public static readonly NodeId HasSubtype = new NodeId(45u);
-        public static readonly NodeId HasProperty = new NodeId(46u);
         public static readonly NodeId HasComponent = new NodeId(47u);
-
-        /// <summary>Finds a reference type by its name in a node set ("HasComponent", "i=47").</summary>
-        public static NodeId Find(string name)
-        {
-            var field = typeof(ReferenceTypeIds).GetField(name);
-            return field != null ? (NodeId)field.GetValue(null) : NodeId.Parse(name);
-        }
     }
 
     /// <summary>Object ids (namespace 0).</summary>
@@ -410,21 +371,14 @@ namespace Opc.Ua
         ObjectType = 8,
         VariableType = 16,
         ReferenceType = 32,
-        DataType = 64,
-        View = 128
+        DataType = 64
     }
 
     /// <summary>The states of a server.</summary>
     public enum ServerState
     {
         Running = 0,
-        Failed = 1,
-        NoConfiguration = 2,
-        Suspended = 3,
-        Shutdown = 4,
-        Test = 5,
-        CommunicationFault = 6,
-        Unknown = 7
+        Shutdown = 4
     }
 
     /// <summary>The kinds of application.</summary>
@@ -432,23 +386,18 @@ namespace Opc.Ua
     {
         Server = 0,
         Client = 1,
-        ClientAndServer = 2,
-        DiscoveryServer = 3
+        ClientAndServer = 2
     }
 
     /// <summary>Which time stamps a read returns.</summary>
     public enum TimestampsToReturn
     {
-        Source = 0,
-        Server = 1,
-        Both = 2,
-        Neither = 3
+        Both = 2
     }
 
     /// <summary>The status of a server.</summary>
     public class ServerStatusDataType
     {
-        public DateTime StartTime { get; set; }
         public ServerState State { get; set; }
         public uint SecondsTillShutdown { get; set; }
         public LocalizedText ShutdownReason { get; set; }

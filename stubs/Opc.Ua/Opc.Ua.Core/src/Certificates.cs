@@ -249,8 +249,6 @@ namespace Opc.Ua
         public bool AutoAcceptUntrustedCertificates { get; set; }
     }
 
-    public delegate void CertificateValidationEventHandler(CertificateValidator sender, CertificateValidationEventArgs e);
-
     public class CertificateValidationEventArgs : EventArgs
     {
         public CertificateValidationEventArgs(ServiceResult error, X509Certificate2 certificate)
@@ -276,8 +274,6 @@ namespace Opc.Ua
         private SecurityConfiguration m_configuration;
 
         public CertificateValidator() { }
-
-        public event CertificateValidationEventHandler CertificateValidation;
 
         public bool AutoAcceptUntrustedCertificates { get; set; }
 
@@ -345,14 +341,9 @@ namespace Opc.Ua
             throw ServiceResultException.Create(StatusCodes.BadCertificateUntrusted, "Certificate '{0}' is not trusted.", certificate.Subject);
         }
 
-        /// <summary>Raises CertificateValidation; with AutoAcceptUntrustedCertificates an untrusted certificate is accepted.</summary>
+        /// <summary>Decides on a failed certificate: with AutoAcceptUntrustedCertificates an untrusted certificate is accepted.</summary>
         protected void OnCertificateValidation(object sender, CertificateValidationEventArgs e)
         {
-            CertificateValidationEventHandler handler = CertificateValidation;
-            if (handler != null)
-            {
-                handler(this, e);
-            }
             if (AutoAcceptUntrustedCertificates && e.Error != null && e.Error.StatusCode == StatusCodes.BadCertificateUntrusted)
             {
                 e.Accept = true;

@@ -13,8 +13,6 @@ namespace Opc.Ua
     /// <summary>The context in which nodes are built and read: the namespace table.</summary>
     public class SystemContext : ISystemContext
     {
-        public SystemContext() { }
-
         public SystemContext(NamespaceTable namespaceUris) { NamespaceUris = namespaceUris; }
 
         public NamespaceTable NamespaceUris { get; set; }
@@ -56,9 +54,6 @@ namespace Opc.Ua
         public LocalizedText DisplayName { get; set; }
         public LocalizedText Description { get; set; }
         public bool ValidationRequired { get; set; }
-
-        /// <summary>Set when an attribute changed since the last ClearChangeMasks.</summary>
-        public bool ChangeMasks { get; protected set; }
 
         public IList<BaseInstanceState> Children { get { lock (m_children) return m_children.ToList(); } }
         public IList<IReference> References { get { lock (m_references) return m_references.ToList(); } }
@@ -120,29 +115,19 @@ namespace Opc.Ua
             }
         }
 
-        /// <summary>Writes one attribute; only DisplayName and (for variables) Value can be written.</summary>
+        /// <summary>Writes one attribute; only the Value of a variable can be written.</summary>
         public virtual ServiceResult WriteAttribute(ISystemContext context, uint attributeId, NumericRange indexRange, DataValue value)
         {
             if (!indexRange.IsEmpty)
             {
                 return StatusCodes.BadIndexRangeInvalid;
             }
-            if (attributeId == Attributes.DisplayName)
-            {
-                DisplayName = new LocalizedText(value != null && value.Value != null ? value.Value.ToString() : null);
-                ChangeMasks = true;
-                return ServiceResult.Good;
-            }
             return attributeId <= Attributes.ValueRank ? (ServiceResult)StatusCodes.BadWriteNotSupported : StatusCodes.BadAttributeIdInvalid;
         }
 
+        /// <summary>Ends a round of changes; with no subscriptions here nobody is told of them, so there is nothing to do.</summary>
         public void ClearChangeMasks(ISystemContext context, bool includeChildren)
         {
-            ChangeMasks = false;
-            if (includeChildren)
-            {
-                foreach (BaseInstanceState child in Children) child.ClearChangeMasks(context, true);
-            }
         }
 
         public override string ToString() { return (BrowseName != null ? BrowseName.Name : null) + " " + NodeId; }
@@ -185,11 +170,7 @@ namespace Opc.Ua
         public object Value
         {
             get { return m_value; }
-            set
-            {
-                m_value = value is Variant ? ((Variant)value).Value : value;
-                ChangeMasks = true;
-            }
+            set { m_value = value is Variant ? ((Variant)value).Value : value; }
         }
 
         public NodeId DataType { get; set; }
@@ -230,7 +211,6 @@ namespace Opc.Ua
     {
         public const byte CurrentRead = 1;
         public const byte CurrentWrite = 2;
-        public const byte CurrentReadOrWrite = 3;
     }
 
     public delegate ServiceResult GenericMethodCalledEventHandler(ISystemContext context, MethodState method, IList<object> inputArguments, IList<object> outputArguments);
@@ -276,8 +256,6 @@ namespace Opc.Ua
 
     public class NodeStateCollection : List<NodeState>
     {
-        public NodeStateCollection() { }
-        public NodeStateCollection(IEnumerable<NodeState> nodes) : base(nodes) { }
     }
 
     /// <summary>A dictionary keyed by node id.</summary>

@@ -14,18 +14,13 @@ namespace Opc.Ua
     {
         public NodeId AuthenticationToken { get; set; }
         public uint RequestHandle { get; set; }
-        public DateTime Timestamp { get; set; }
     }
 
     public class ResponseHeader
     {
-        public ResponseHeader() { Timestamp = DateTime.UtcNow; }
-
         public uint RequestHandle { get; set; }
         public StatusCode ServiceResult { get; set; }
         public DiagnosticInfo ServiceDiagnostics { get; set; }
-        public DateTime Timestamp { get; set; }
-        public StringCollection StringTable { get; set; }
     }
 
     public class ReadValueId
@@ -106,13 +101,10 @@ namespace Opc.Ua
 
     public class SignatureData
     {
-        public string Algorithm { get; set; }
-        public byte[] Signature { get; set; }
     }
 
     public class SignedSoftwareCertificate
     {
-        public byte[] CertificateData { get; set; }
     }
 
     public class SignedSoftwareCertificateCollection : List<SignedSoftwareCertificate> { }
@@ -135,7 +127,6 @@ namespace Opc.Ua
 
         public UserTokenType TokenType { get; set; }
         public string PolicyId { get; set; }
-        public string SecurityPolicyUri { get; set; }
     }
 
     public class UserTokenPolicyCollection : List<UserTokenPolicy> { }
@@ -204,9 +195,6 @@ namespace Opc.Ua
         public UserIdentity(string userName, string password)
             : this(new UserNameIdentityToken { UserName = userName, DecryptedPassword = password }) { }
 
-        public UserIdentity(X509Certificate2 certificate)
-            : this(new X509IdentityToken { Certificate = certificate, CertificateData = certificate != null ? certificate.RawData : null }) { }
-
         public UserIdentity(UserNameIdentityToken token)
         {
             m_token = token;
@@ -263,15 +251,6 @@ namespace Opc.Ua
                 }
             }
         }
-
-        public Type GetSystemType(string name)
-        {
-            lock (m_types)
-            {
-                Type type;
-                return m_types.TryGetValue(name, out type) ? type : null;
-            }
-        }
     }
 
     public class ServiceMessageContext
@@ -287,10 +266,8 @@ namespace Opc.Ua
     {
         public static class TraceMasks
         {
-            public const int None = 0;
             public const int Error = 1;
             public const int Information = 2;
-            public const int All = 0xFF;
         }
 
         public static void Trace(string message) { Trace(TraceMasks.Information, message); }

@@ -122,7 +122,6 @@ namespace Opc.Ua
 
         public static ServiceResult Good { get { return new ServiceResult(StatusCodes.Good); } }
 
-        public static bool IsGood(ServiceResult result) { return result == null || StatusCode.IsGood(result.StatusCode); }
         public static bool IsBad(ServiceResult result) { return result != null && StatusCode.IsBad(result.StatusCode); }
 
         /// <summary>Creates a result from an exception; a ServiceResultException keeps its own code.</summary>
@@ -154,8 +153,6 @@ namespace Opc.Ua
         {
             Result = result ?? new ServiceResult(StatusCodes.Bad);
         }
-
-        public ServiceResultException(uint code) : this(new ServiceResult(code)) { }
 
         public ServiceResultException(uint code, string message) : base(message)
         {

@@ -53,7 +53,7 @@ namespace Opc.Ua.Export
                 BaseVariableState variable = node as BaseVariableState;
                 if (variable != null)
                 {
-                    variable.DataType = DataTypeIds.Find(Resolve(element.GetAttribute("DataType")));
+                    variable.DataType = NodeId.Parse(Resolve(element.GetAttribute("DataType")));
                     int valueRank;
                     variable.ValueRank = int.TryParse(element.GetAttribute("ValueRank"), out valueRank) ? valueRank : ValueRanks.Scalar;
                     byte accessLevel;
@@ -65,7 +65,7 @@ namespace Opc.Ua.Export
                 {
                     foreach (XmlElement reference in references.ChildNodes.OfType<XmlElement>())
                     {
-                        NodeId referenceType = ReferenceTypeIds.Find(Resolve(reference.GetAttribute("ReferenceType")));
+                        NodeId referenceType = NodeId.Parse(Resolve(reference.GetAttribute("ReferenceType")));
                         bool isInverse = string.Equals(reference.GetAttribute("IsForward"), "false", StringComparison.OrdinalIgnoreCase);
                         NodeId target = ToNodeId(context, reference.InnerText.Trim());
                         node.AddReference(referenceType, isInverse, target);

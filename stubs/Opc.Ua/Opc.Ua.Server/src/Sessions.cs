@@ -55,7 +55,6 @@ namespace Opc.Ua.Server
     public class ApplicationDescription
     {
         public string ApplicationUri { get; set; }
-        public string ApplicationName { get; set; }
     }
 
     public class SessionDiagnosticsDataType
@@ -192,8 +191,6 @@ namespace Opc.Ua.Server
     /// <summary>A node found by a node manager.</summary>
     public class NodeHandle
     {
-        public NodeHandle() { }
-
         public NodeHandle(NodeId nodeId, NodeState node)
         {
             NodeId = nodeId;

@@ -34,9 +34,6 @@ namespace Opc.Ua.Server
         protected ServiceMessageContext MessageContext { get; private set; }
         protected object Lock { get { return m_lock; } }
 
-        /// <summary>The endpoints the server listens on.</summary>
-        public IList<IPEndPoint> Endpoints { get { lock (m_lock) return m_listeners.Select(l => (IPEndPoint)l.LocalEndpoint).ToList(); } }
-
         public override void Start(ApplicationConfiguration configuration)
         {
             m_configuration = configuration;
@@ -55,7 +52,6 @@ namespace Opc.Ua.Server
             };
             MessageContext.NamespaceUris = namespaces;
             m_serverInternal.DefaultSystemContext = new ServerSystemContext(m_serverInternal);
-            m_serverInternal.Status.Value.StartTime = DateTime.UtcNow;
             m_serverInternal.CoreNodeManager = new CoreNodeManager(m_serverInternal);
             m_serverInternal.NodeManager = CreateMasterNodeManager(m_serverInternal, configuration);
             m_serverInternal.NodeManager.Startup();
@@ -107,16 +103,10 @@ namespace Opc.Ua.Server
             return new MasterNodeManager(server, configuration, null);
         }
 
+        /// <summary>The properties the server reports about itself; the application says what they are.</summary>
         protected virtual ServerProperties LoadServerProperties()
         {
-            return new ServerProperties
-            {
-                ManufacturerName = "OPC Foundation",
-                ProductName = "OPC UA SDK stand-in",
-                SoftwareVersion = Utils.GetAssemblySoftwareVersion(),
-                BuildNumber = Utils.GetAssemblyBuildNumber(),
-                BuildDate = Utils.GetAssemblyTimestamp()
-            };
+            return new ServerProperties();
         }
 
         protected void SetServerState(ServerState state)
@@ -347,7 +337,7 @@ namespace Opc.Ua.Server
             var decoder = new MessageDecoder(body);
             var encoder = new MessageEncoder();
             string service = decoder.ReadString();
-            var header = new RequestHeader { AuthenticationToken = decoder.ReadNodeId(), RequestHandle = decoder.ReadUInt32(), Timestamp = DateTime.UtcNow };
+            var header = new RequestHeader { AuthenticationToken = decoder.ReadNodeId(), RequestHandle = decoder.ReadUInt32() };
             var payload = new MessageEncoder();
             ResponseHeader response;
             try
