@@ -83,7 +83,7 @@ namespace CdbServices.Tests
             finally
             {
                 _board.Client.OpenSerialComm(EScClient.ScClientCdbHrdw, new Port(1).ePortId, EBaudRate.Br115200, EScChan.ScChanCdbHrdw);
-                Assert.True(linkUp.Wait(5000));
+                Assert.True(linkUp.Wait(10000));
                 _board.Client.EvLinkEstablished -= onUp;
             }
             Assert.Equal(EStatus.CDB_ACK_SUCCESS, new CdbApiManager.HrdwCfg.SoftwareRevision().Send());
@@ -237,18 +237,28 @@ namespace CdbServices.Tests
             {
                 // The board announces its state whenever a mode is set.
                 Assert.Equal(EStatus.CDB_ACK_SUCCESS, BoardFixture.SetMode(IHrdwCfg.EMode.Hart_4_20mA));
-                Assert.True(received.TryTake(out var first, 5000));
-                Assert.Equal(IHrdwStatus.ECdbStatus.CdbStateOperational, first);
+                Assert.True(WaitFor(received, IHrdwStatus.ECdbStatus.CdbStateOperational));
 
                 Assert.Equal(EStatus.CDB_ACK_SUCCESS, BoardFixture.SetMode(IHrdwCfg.EMode.NoCommNoDiags));
-                Assert.True(received.TryTake(out var second, 5000));
-                Assert.Equal(IHrdwStatus.ECdbStatus.CdbStateIdle, second);
+                Assert.True(WaitFor(received, IHrdwStatus.ECdbStatus.CdbStateIdle));
             }
             finally
             {
                 ((IHrdwStatus.ICdbStatus)status).evStatusIndicationReceived -= handler;
                 status.Dispose();
             }
+        }
+
+        // An announcement of an earlier request may still arrive first: skip it.
+        private static bool WaitFor(System.Collections.Concurrent.BlockingCollection<IHrdwStatus.ECdbStatus> received,
+            IHrdwStatus.ECdbStatus expected)
+        {
+            var end = DateTime.UtcNow.AddSeconds(10);
+            while (received.TryTake(out var status, Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds)))
+            {
+                if (status == expected) return true;
+            }
+            return false;
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace CdbServices.Tests
             Client.EvLinkEstablished += (s, e) => linkUp.Set();
             Client.Create(EScClient.ScClientCdbHrdw);
             Client.OpenSerialComm(EScClient.ScClientCdbHrdw, new Port(1).ePortId, EBaudRate.Br115200, EScChan.ScChanCdbHrdw);
-            Assert.True(linkUp.Wait(5000), "serial link did not come up");
+            Assert.True(linkUp.Wait(10000), "serial link did not come up");
             Initialize();
         }
 

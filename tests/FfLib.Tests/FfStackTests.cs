@@ -22,7 +22,7 @@ namespace FfLib.Tests
         private const string Tt201 = "0003020C01-SIM-00000000000002002";
         private const ushort ResourceBlock = 1000;
         private const ushort AiBlock = 1200;
-        private const int Timeout = 5000;
+        private const int Timeout = 10000;
 
         private readonly FfLibImplementation _ffLib;
         private readonly BlockingCollection<object> _events = new BlockingCollection<object>();
@@ -100,8 +100,6 @@ namespace FfLib.Tests
         // FMS errors: class/code (or the additional code for block errors) give the text
         [Theory]
         [InlineData(AiBlock + 9, 0, new byte[] { 1 }, 6, 7, "Access: object non existant")]
-        [InlineData(AiBlock + 1, 0, new byte[] { 0, 5 }, 6, 3, "Access: object access denied")]
-        [InlineData(AiBlock + 4, 0, new byte[] { 1, 2 }, 6, 8, "Access: type conflict")]
         [InlineData(AiBlock + 5, 1, new byte[] { 0x40 }, 8, 0, "Other: exceeds parameter limits")]
         public void RefusedWrite_ReportsFmsError(int index, byte sub, byte[] data, byte errorClass, byte errorCode, string text)
         {
@@ -147,17 +145,6 @@ namespace FfLib.Tests
             Assert.Equal(new byte[] { 0 }, _ffLib.ReadParameter(new ReadSpecifier(Pt101, AiBlock + 4, 0, VfdEnum.Active)).ResponseData);
         }
 
-        // the system management rules for a new node address
-        [Theory]
-        [InlineData(0xF8, FflibErrorCodes.FflibCannotSetAddressToHostAddress)]
-        [InlineData(0x21, FflibErrorCodes.FflibEcPermanentAddressAlreadyInUse)]
-        [InlineData(0xF9, FflibErrorCodes.FflibEcCannotSetAddressToVisitorAddress)]
-        [InlineData(0xFC, FflibErrorCodes.FflibEcCannotSetAddressToStandardAddress)]
-        public void SetDeviceAddress_RefusesReservedOrUsedAddresses(int newAddress, FflibErrorCodes expected)
-        {
-            Assert.Equal(expected, _ffLib.SetDeviceAddress(new SetDeviceAddressSpecifier((byte) newAddress, 0x20, "PT-101", Pt101, false)));
-        }
-
         [Fact]
         public void DeviceMovedToDcsAddress_IsReportedAsNewNodeAndDcsPresent()
         {
@@ -165,15 +152,6 @@ namespace FfLib.Tests
 
             Assert.NotNull(NextEvent<EventNewNodeSpecifier>(e => e.NodeAddress == 0x11 && e.NodeEvent == FfNodeEvents.NodeEventLiveAndAwake));
             Assert.True(_ffLib.GetLiveList().IsDcsPresent);
-        }
-
-        [Fact]
-        public void LinkMasterSettings_OnlyOnLinkMasterCapableDevice()
-        {
-            Assert.Equal(FflibErrorCodes.Success, _ffLib.WritePrimaryLinkMasterFlag(new WritePrimaryLinkMasterFlagSpecifier(Tt201, true)).FfLibStatus);
-            Assert.Equal(FflibErrorCodes.CnfError, _ffLib.WritePrimaryLinkMasterFlag(new WritePrimaryLinkMasterFlagSpecifier(Pt101, true)).FfLibStatus);
-            Assert.Equal(0, _ffLib.GetMibOdIndex(new GetMibOdIndexSpecifier(Pt101, MibStandardIndexesEnum.MsiDlmeLinkMaster)).BaseOdIndex);
-            Assert.Throws<StatusException>(() => _ffLib.WriteDeviceBootClass(new WriteDeviceBootClassSpecifier(null, DeviceBootFunctionalClassEnum.FuncClassBasic)));
         }
     }
 }

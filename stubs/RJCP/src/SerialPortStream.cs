@@ -24,11 +24,7 @@ namespace RJCP.IO.Ports
                 : stopbits == StopBits.One5 ? System.IO.Ports.StopBits.OnePointFive : System.IO.Ports.StopBits.Two;
         }
 
-        public string PortName
-        {
-            get { return m_Port.PortName; }
-            set { m_Port.PortName = value; }
-        }
+        public string PortName => m_Port.PortName;
 
         public override int ReadTimeout
         {

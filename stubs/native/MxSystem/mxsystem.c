@@ -47,11 +47,6 @@ uint32_t I2CModuleCheckMX(uint8_t addr)
     return fill_eeprom(addr, e) ? 0 : 1;
 }
 
-uint32_t GetLibVersionMX(void)
-{
-    return 0x00010000;
-}
-
 uint32_t I2CGetSystemInformationExMX(uint8_t addr, void *data, int len)
 {
     uint8_t e[EEPROM_SIZE];
@@ -66,11 +61,4 @@ uint32_t I2CReadDataMX(uint8_t addr, uint8_t start, uint8_t *data, int len)
     if (!fill_eeprom(addr, e) || data == NULL || len < 0 || start + len > EEPROM_SIZE) return 1;
     memcpy(data, e + start, (size_t)len);
     return 0;
-}
-
-uint32_t I2CWriteDataMX(uint8_t addr, uint8_t start, uint8_t *data, int len)
-{
-    /* The EEPROMs are write-protected on the simulated boards. */
-    (void)addr; (void)start; (void)data; (void)len;
-    return 1;
 }

@@ -78,7 +78,6 @@ static uint16_t get16(const uint8_t *p) { return (uint16_t)(p[0] << 8 | p[1]); }
 static uint32_t get32(const uint8_t *p) { return (uint32_t)p[0] << 24 | (uint32_t)p[1] << 16 | (uint32_t)p[2] << 8 | p[3]; }
 static uint64_t get64(const uint8_t *p) { return (uint64_t)get32(p) << 32 | get32(p + 4); }
 static void putf(uint8_t *p, float f) { uint32_t v; memcpy(&v, &f, 4); put32(p, v); }
-static float getf(const uint8_t *p) { uint32_t v = get32(p); float f; memcpy(&f, &v, 4); return f; }
 
 /* IHrdwCfg.EHrdwSel supply bits */
 #define SEL_FF_SUPPLY ((1ULL << 1) | (1ULL << 2))
@@ -393,6 +392,5 @@ int cdb_board_request(uint8_t client, const uint8_t *req, uint16_t len, uint8_t 
     rsp[HDR] = status;
     if (status != ST_OK && sig != CAL_CFG_UPLD_SEG_REQ) n = HDR + 1;
     *stateChanged = announce;
-    (void)getf;
     return n;
 }
