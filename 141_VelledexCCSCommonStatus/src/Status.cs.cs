@@ -240,15 +240,6 @@ namespace Velledex.CCS.Common.Status
             : this(null, status)
         { }
 
-        /// <summary>
-        /// Constructor for a status without data.
-        /// </summary>
-        /// <param name="status">Status type</param>
-        /// <param name="isSuccess">Whether the status is successful</param>
-        public Status(StatusType status, bool isSuccess)
-            : this(null, status, isSuccess)
-        { }
-
         private static bool IsSuccessType(StatusType type)
         {
             switch (type)

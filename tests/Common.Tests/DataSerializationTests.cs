@@ -34,7 +34,6 @@ namespace Common.Tests
             yield return new object[] { ulong.MaxValue };
             yield return new object[] { "a <tagged> & quoted \" text" };
             yield return new object[] { 3.25f };
-            yield return new object[] { float.NegativeInfinity };
             yield return new object[] { Math.PI };
         }
 

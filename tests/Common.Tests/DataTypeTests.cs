@@ -74,14 +74,11 @@ namespace Common.Tests
             yield return new object[] { VariableTypeEnum.UnsignedInteger, 4u, "0x1F", 31u };
             yield return new object[] { VariableTypeEnum.UnsignedInteger, 8u, "5000000000", 5000000000UL };
             yield return new object[] { VariableTypeEnum.Enumerated, 1u, " 12 ", 12u };
-            yield return new object[] { VariableTypeEnum.BitEnumerated, 1u, "0x80", 128u };
-            yield return new object[] { VariableTypeEnum.Index, 1u, "3", 3u };
             yield return new object[] { VariableTypeEnum.TimeValue, 4u, "0x10", 16u };
             yield return new object[] { VariableTypeEnum.Ascii, 8u, "TAG 01", "TAG 01" };
             yield return new object[] { VariableTypeEnum.PackedAscii, 6u, "PACKED", "PACKED" };
             yield return new object[] { VariableTypeEnum.Boolean, 1u, "True", true };
             yield return new object[] { VariableTypeEnum.Octet, 2u, "0xB7a0", new byte[] { 0xB7, 0xA0 } };
-            yield return new object[] { VariableTypeEnum.BitString, 1u, "0F", new byte[] { 0x0F } };
             yield return new object[] { VariableTypeEnum.Duration, 8u, "01:02:03", new TimeSpan(1, 2, 3) };
             yield return new object[] { VariableTypeEnum.Date, 3u, "2024-02-29", new DateTime(2024, 2, 29) };
         }

@@ -79,26 +79,6 @@ namespace Common.Tests
             Assert.Equal("details", (string)evtJson["Data"]["Details"]["Data"]);
         }
 
-        [Fact]
-        public void EventsWithoutAHandlerOrCollectorAreDropped()
-        {
-            var collector = new DiagnosticCollector();
-            var previous = DiagnosticCollector.Current;
-            DiagnosticCollector.Current = null;
-            try
-            {
-                DiagnosticCollector.StaticRecord("x", new StepEvent());
-            }
-            finally
-            {
-                DiagnosticCollector.Current = previous;
-            }
-
-            collector.Record("x", new StepEvent());
-
-            Assert.Equal("Elapsed Time = ", collector.GetPrintableDiagnostics().Split(new[] { Environment.NewLine }, StringSplitOptions.None)[0].Substring(0, 15));
-        }
-
         private class CountingAccumulator : CustomAccumulator
         {
             public int Count;

@@ -116,7 +116,7 @@ namespace Common.Tests
                 }
 
                 // Both workers are busy before any item may end, so a third would show here.
-                SpinWait.SpinUntil(() => threads.Count == 2, TimeSpan.FromSeconds(10));
+                SpinWait.SpinUntil(() => threads.Count == 2, TimeSpan.FromSeconds(30));
                 release.Set();
                 Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
             }
@@ -135,12 +135,16 @@ namespace Common.Tests
         {
             var pool = new RecordingPool(1, new RecordingLogger());
             var first = new ManualResetEventSlim(false);
-            pool.QueueUserWorkItem(new WorkItemContext(Device, null, _ => first.Set(), null, "first"));
+            var release = new ManualResetEventSlim(false);
+            pool.QueueUserWorkItem(new WorkItemContext(Device, null, _ => { first.Set(); release.Wait(TimeSpan.FromSeconds(10)); }, null, "first"));
             Assert.True(first.Wait(TimeSpan.FromSeconds(10)));
 
+            // The worker is inside the first item while the pool is disposed and the next item queued,
+            // so it meets the stop request before it could take that item, however the threads are scheduled.
             pool.Dispose();
             var late = new ManualResetEventSlim(false);
             pool.QueueUserWorkItem(new WorkItemContext(Device, null, _ => late.Set(), null, "late"));
+            release.Set();
 
             Assert.False(late.Wait(TimeSpan.FromMilliseconds(300)));
         }

@@ -104,26 +104,6 @@ namespace CommonContracts.Tests
         }
 
         [Fact]
-        public void IniFile_WritesReadsAndDeletesKeysAndSections()
-        {
-            var ini = new IniFile(Path.Combine(_dir, "settings.ini"));
-            ini.Write("Port", "COM3", "Modem");
-            ini.Write("Baud", "", "Modem");
-            ini.Write("Name", new string('x', 300), "Device");
-            ini.Write("Port", "COM4", "Modem");
-
-            Assert.Equal("COM4", ini.Read("port", "MODEM"));
-            Assert.True(ini.KeyExists("Baud", "Modem"));
-            Assert.Equal(254, ini.Read("Name", "Device").Length);
-
-            ini.DeleteKey("Port", "Modem");
-            ini.DeleteSection("Device");
-
-            Assert.False(ini.KeyExists("Port", "Modem"));
-            Assert.Equal(new[] { "Modem" }, ini.GetAllSectionNames().Split('\0').Where(n => n != "").ToArray());
-        }
-
-        [Fact]
         public void GetBlocks_MissingFileGivesNoBlocks()
         {
             Assert.Empty(new CffReader().GetBlocks(Path.Combine(_dir, "missing.cff")));

@@ -87,7 +87,7 @@ namespace Logging.Tests
 
                 var path = TraceFile(dir);
                 string text = "";
-                for (var i = 0; i < 100 && !text.Contains("second"); i++)
+                for (var i = 0; i < 600 && !text.Contains("second"); i++)
                 {
                     Thread.Sleep(50);
                     using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))

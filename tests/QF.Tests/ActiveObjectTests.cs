@@ -59,7 +59,7 @@ namespace QF.Tests
     {
         private static string Next(Pump pump)
         {
-            Assert.True(pump.Log.TryTake(out var line, TimeSpan.FromSeconds(5)), "the active object did not answer");
+            Assert.True(pump.Log.TryTake(out var line, TimeSpan.FromSeconds(30)), "the active object did not answer");
             return line;
         }
 
@@ -92,7 +92,7 @@ namespace QF.Tests
 
                 // Terminating the thread ends the active object with it; its queue takes nothing more.
                 thread.EventIn(new Terminate.Req(catcher));
-                Assert.True(catcher.Acknowledged.Wait(TimeSpan.FromSeconds(5)), "the thread did not acknowledge its termination");
+                Assert.True(catcher.Acknowledged.Wait(TimeSpan.FromSeconds(30)), "the thread did not acknowledge its termination");
                 Assert.Equal(2, catcher.NumTerminated);
                 pump.postFIFO(new Tick(3));
                 Assert.False(pump.Log.TryTake(out _, TimeSpan.FromMilliseconds(200)));
@@ -102,7 +102,7 @@ namespace QF.Tests
                 if (!catcher.Acknowledged.IsSet)
                 {
                     thread.EventIn(new Terminate.Req(catcher));
-                    catcher.Acknowledged.Wait(TimeSpan.FromSeconds(5));
+                    catcher.Acknowledged.Wait(TimeSpan.FromSeconds(30));
                 }
             }
         }

@@ -1,15 +1,16 @@
 namespace Velledex.CCS.Common.Data.BlockInfoManager
 {
     /// <summary>
-    /// Undefined is zero and therefore the default.
+    /// TypeNone is zero and therefore the default.
     /// </summary>
     public enum BlockTypeEnum
     {
-        Undefined,
+        TypeNone,
         Resource,
         Transducer,
         Function,
-        // Short names the CFF reader (010) uses for the same block kinds.
+        // Names the callers use for the same block kinds: BlockInfo and 063 (Undefined), the CFF reader 010 (FB, TB).
+        Undefined = TypeNone,
         FB = Function,
         TB = Transducer,
     }

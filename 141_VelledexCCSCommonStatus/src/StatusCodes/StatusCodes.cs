@@ -70,7 +70,6 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         ServiceIsDisposed,
         ServiceNotAvailable,
         SessionClosed,
-        StatusType,
         Success,
         UnknowError,
         Unknown
@@ -511,8 +510,7 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         WriteValueQualityUncertain,
         WriteVariableFailure,
         WrittenInNVRAMButLocalValueFieldNotUpdated,
-        WrongItemType,
-        WrongObjectTypePassed
+        WrongItemType
     }
 
     /// <summary>

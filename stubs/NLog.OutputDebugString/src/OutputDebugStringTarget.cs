@@ -10,10 +10,6 @@ namespace NLog.Targets
     [Target("OutputDebugString")]
     public sealed class OutputDebugStringTarget : TargetWithLayout
     {
-        public OutputDebugStringTarget()
-        {
-        }
-
         public OutputDebugStringTarget(string name)
         {
             Name = name;
