@@ -29,11 +29,11 @@ namespace Velledex.CCS.Communication.Bootstrapping
             var hsiManager = new HsiManager(hsiInstanceFactory);
             // Assigned before the wrapper is built because the wrapper takes it; this lock manager
             // is also exposed on its own.
-            CommunicationLockManager = new CommunicationLockManager(notificationService);
+            CommunicationLockManager = new CommunicationLockingManager(notificationService);
             // The communication manager gets the validating wrapper, not the bare lock manager, so
             // its lock calls go through the validator.
-            var validatorLockManager = new ValidatorLockManager(CommunicationLockManager);
-            var communicationManager = new CommunicationManager(validatorLockManager, hsiManager, logger);
+            var validatorLockManager = new LockStatusChecker(CommunicationLockManager);
+            var communicationManager = new CommunicationManager(new RequestValidator(validatorLockManager), hsiManager, logger);
 
             CommunicationManager = communicationManager;
             HsiInstanceFactory = hsiInstanceFactory;

@@ -167,7 +167,8 @@ namespace Velledex.CCS.Communication.LockingManager.Implementation
                         lockingSpecifier.Device,
                         out lockingUser))
                     {
-                        lockingStatus = LockingManagerStatus.Locked;
+                        // The lock checker before a send reads whether the caller holds the lock.
+                        lockingStatus = lockingUser.IsEqual(lockingSpecifier.Context.UserContext) ? LockingManagerStatus.LockedSameContext : LockingManagerStatus.LockedAccessDenied;
 
                     }
                     else

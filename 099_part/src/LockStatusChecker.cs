@@ -5,6 +5,8 @@ using Velledex.CCS.Communication.LockingManager.Interfaces;
 using Velledex.CCS.Communication.Validator.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
 
+namespace Velledex.CCS.Communication.Validator.Implementation;
+
 /// <summary>
 /// Checks a device's lock before a send; Validate returns normally only when the device is unlocked
 /// or locked by the same context, and otherwise throws StatusException.
@@ -23,7 +25,7 @@ public class LockStatusChecker : LockAwareSenderBase
         _lockingManager = lockingManager;
     }
 
-    public void Validate(SpecifierBase sendSpec)
+    public override void Validate(SpecifierBase sendSpec)
     {
         if (sendSpec == null){
             //error

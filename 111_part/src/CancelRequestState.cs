@@ -6,6 +6,8 @@ using Velledex.CCS.Communication.Common.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Communication.Validator.Interfaces;
 
+namespace Velledex.CCS.Communication.Implementation;
+
 /// <summary>
 ///     Type used for capturing cancel request information.
 /// </summary>

@@ -8,6 +8,8 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Communication.Validator.Interfaces;
 
+namespace Velledex.CCS.Communication.Implementation;
+
 /// <summary>
 ///     Allows the application to communicate with field devices.
 /// </summary>

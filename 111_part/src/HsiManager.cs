@@ -3,6 +3,8 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Communication.Common.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
 
+namespace Velledex.CCS.Communication.Implementation;
+
 /// <summary>
 /// Manages all HSI operations for all the communication interface instances.
 /// </summary>

@@ -1,6 +1,8 @@
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Communication.Interfaces;
 
+namespace Velledex.CCS.Communication.Implementation;
+
 /// <summary>
 /// Pairs a device identification request with the result that completes when the device answers.
 /// Both parts stay replaceable through the public setters.

@@ -1,6 +1,8 @@
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Communication.Interfaces;
 
+namespace Velledex.CCS.Communication.Implementation;
+
 /// <summary>
 /// Pairs a general request with its pending result. The setters are protected, so outside code can
 /// set both only through the constructor.

@@ -9,6 +9,8 @@ using Velledex.CCS.Diagnostics.JSON;
 using Velledex.CCS.Communication.Common.Interfaces;
 using System;
 
+namespace Velledex.CCS.Communication.Common.Implementation;
+
 
 
 /// <summary>

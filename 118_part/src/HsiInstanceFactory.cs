@@ -9,6 +9,8 @@ using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.HsiServices.Interfaces;
 
+namespace Velledex.CCS.Communication.Common.Implementation;
+
 public class HsiInstanceFactory : IHsiInstanceFactory
 {
     public event Action<string, bool> HostConnectionEvent;

@@ -28,7 +28,6 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         AttributeIsReadOnly,
         Bad,
         BadAttributeUnknown,
-        Canceled,
         CommonBadNotSupported,
         Communication_PlantNotAvailable,
         ComponentUnAvailable,
@@ -47,7 +46,6 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidParameters,
         ItemNotFound,
         NORESPONSE,
-        NOT_FOUND,
         NoData,
         NoItems,
         NoOp,
@@ -58,12 +56,7 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         NotLockedForWriting,
         NotSupported,
         NullResult,
-        OK,
         ObjectDisposed,
-        ObjectDisposedException,
-        Ok,
-        OperationCanceled,
-        OperationCancelled,
         OperationFailed,
         SdcError,
         ServerNotConnected,
@@ -72,7 +65,17 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         SessionClosed,
         Success,
         UnknowError,
-        Unknown
+        Unknown,
+
+        // Other spellings of the members above.
+        Aborted = Cancelled,
+        Canceled = Cancelled,
+        OperationCanceled = Cancelled,
+        OperationCancelled = Cancelled,
+        NOT_FOUND = NotFound,
+        ObjectDisposedException = ObjectDisposed,
+        OK = Success,
+        Ok = Success
     }
 
     /// <summary>
@@ -107,7 +110,6 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         CommunicationManagerSpecificFailure,
         CommunicationManagerWorkerPoolShutdown,
         CommunicationTimeout,
-        CommunicationsErrors,
         ConnectionFailure,
         FFHSIIntializationFFStackFailure,
         Failure,
@@ -115,9 +117,7 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         FimsRequestHandler_NoHost,
         FimsRequestHandler_ResponseReceived,
         GeneralError,
-        HSIRequestCanceled,
         HSI_CONFIGURATION_NOT_FOUND,
-        HSI_NOT_FOUND,
         Healthy,
         HistoryDataRequestIsBeingProcessedByTheDevice,
         InternalError,
@@ -125,12 +125,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidConfiguration,
         InvalidDeviceAddress,
         InvalidParameter,
-        InvalidRequest,
-        InvalidResponseFromDevice,
         MissingRequiredData,
         NoResponse,
-        OK,
-        Ok,
         OperationIllegalForCurrentState,
         OperationNotCompleted,
         PROVIDER_NOT_FOUND,
@@ -141,7 +137,17 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         UNABLE_TO_ADD_HSI_PROVIDER,
         UnexpectedError,
         Unknown,
-        UnknownError
+        UnknownError,
+        CommNotInitialized,
+
+        // Other spellings of the members above.
+        HSI_NOT_FOUND = HsiNotFound,
+        OK = Success,
+        Ok = Success,
+        InvalidRequest = InvalidRequestError,
+        InvalidResponseFromDevice = InvalidResponseError,
+        CommunicationsErrors = CommunicationError,
+        HSIRequestCanceled = Cancel
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
     /// <summary>
     /// HSI Request wraps the specifier and result object, as well as containing the AsyncResult that is called when done.
     /// </summary>
-    public class FfHsiRequest : HsiRequestBase<SendRequestSpecifier, SendRequestResult>
+    public class FfHsiRequest : HsiRequestBase
     {
         #region Public methods
 

@@ -99,7 +99,7 @@ namespace Velledex.CCS.Hsi.Async
                             break;
                         default:
                             request.SetAsCompleted(
-                              new Status(StatusCodes.CommunicationManagerStatus.SendMessageFailedAtComms, StatusType.Error, false, "Invalid Request."),
+                              new Status(StatusCodes.CommunicationManagerStatus.SendMessageFailedAtComms, StatusType.Error, false),
                                 null);
 
                             exitLoop = true;
@@ -110,7 +110,7 @@ namespace Velledex.CCS.Hsi.Async
                 {
                     // Thrown out of the method, unlike IdentifyAsync, so the caller must handle it
                     // and the request stays uncompleted.
-                    throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.SendMessageFailedAtComms, StatusType.Error, false, "Empty Request."), "Received NULL request.");
+                    throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.SendMessageFailedAtComms, StatusType.Error, false), "Received NULL request.");
                 }
             }
 

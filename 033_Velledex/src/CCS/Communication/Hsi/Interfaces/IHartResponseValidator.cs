@@ -1,0 +1,9 @@
+namespace Velledex.CCS.Communication.Hsi.Interfaces
+{
+    /// <summary>
+    /// An HSI part that evaluates HART responses.
+    /// </summary>
+    public interface IHartResponseValidator : IResponseValidator
+    {
+    }
+}
