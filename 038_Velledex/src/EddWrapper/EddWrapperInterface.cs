@@ -166,7 +166,7 @@ public interface IEddWrapper : IDisposable
     int GetRefreshRelationSet(int BlockInstance, string languageName, out WrapperReferenceList itemlist,
         out EddWrapperErrorStruct erReturn);
 
-    int GetParameterListSet(int BlockInstance, string languageName, uint callHandle,
+    int GetVariableListSet(int BlockInstance, string languageName, uint callHandle,
         out WrapperReferenceList itemlist,
         out EddWrapperErrorStruct erReturn);
 

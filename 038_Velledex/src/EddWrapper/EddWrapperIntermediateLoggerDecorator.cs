@@ -532,10 +532,10 @@ namespace EddWrapper
             return 0;
         }
 
-        public virtual int GetParameterListSet(int BlockInstance, string languageName, uint callHandle,
+        public virtual int GetVariableListSet(int BlockInstance, string languageName, uint callHandle,
             out WrapperReferenceList itemlist, out EddWrapperErrorStruct erReturn)
         {
-            _mWrapperLogger.Log("method: GetParameterListSet, parameters: BlockInstance - " + BlockInstance + ", languageName - " + languageName + ", callHandle - " + callHandle, "eddwrapper_debug",
+            _mWrapperLogger.Log("method: GetVariableListSet, parameters: BlockInstance - " + BlockInstance + ", languageName - " + languageName + ", callHandle - " + callHandle, "eddwrapper_debug",
                 WrapperTraceEventTypeEnum.Information);
             itemlist = null;
             erReturn = new EddWrapperErrorStruct();

@@ -24,6 +24,7 @@ namespace EddWrapperXProto {
     [pbr::OriginalName("ProfileIsa100")] ProfileIsa100 = 5,
     [pbr::OriginalName("ProfileGenericProtocolExtension")] ProfileGenericProtocolExtension = 6,
     [pbr::OriginalName("ProfileCommServer")] ProfileCommServer = 7,
+    [pbr::OriginalName("WrapperEddProfileEddpCp", PreferredAlias = false)] WrapperEddProfileEddpCp = 0,
   }
 
   public enum WrapperAttributeEnum {
@@ -110,6 +111,7 @@ namespace EddWrapperXProto {
     [pbr::OriginalName("Visibility")] Visibility = 255,
     [pbr::OriginalName("Access")] Access = 256,
     [pbr::OriginalName("Guid")] Guid = 257,
+    [pbr::OriginalName("WrapperAttrEnumMin", PreferredAlias = false)] WrapperAttrEnumMin = 0,
   }
 
   public enum ItemType {
@@ -220,6 +222,7 @@ namespace EddWrapperXProto {
     [pbr::OriginalName("vtTimeValue")] VtTimeValue = 20,
     [pbr::OriginalName("vtObjectReference")] VtObjectReference = 21,
     [pbr::OriginalName("vtBoolean")] VtBoolean = 22,
+    [pbr::OriginalName("Byte", PreferredAlias = false)] Byte = 0,
   }
 
   public enum WrapperCommandType {
@@ -236,6 +239,7 @@ namespace EddWrapperXProto {
     [pbr::OriginalName("NoColumnWidthSpecified")] NoColumnWidthSpecified = 0,
     [pbr::OriginalName("EqualColumnWidth")] EqualColumnWidth = 1,
     [pbr::OriginalName("OptimizedColumnWidth")] OptimizedColumnWidth = 2,
+    [pbr::OriginalName("WrapperLayoutTypeFlat", PreferredAlias = false)] WrapperLayoutTypeFlat = 0,
   }
 
   public enum WrapperArgumentTypeEnumerations {

@@ -8,7 +8,7 @@ namespace EddWrapperXProto {
     ///Get parameter type and size response
     ///Wrapper.EDDGetParamTypeAndSize(int itemId, int itemType, string name, enum ParamType type, int size, enum EddErrorStatus eddStatus)
     /// </summary>
-    public sealed class GetParamTypeAndSizeExResponse : pb::IMessage<GetParamTypeAndSizeExResponse> {
+    public sealed class GetParamTypeAndSizeExResponse : pb::IMessage<GetParamTypeAndSizeExResponse>, pb::IBufferMessage {
       /// <summary>
       /// Carries a parameter's type and byte size. A field holding its default (Byte or 0) is never
       /// written, and it reads back the same as an absent field.

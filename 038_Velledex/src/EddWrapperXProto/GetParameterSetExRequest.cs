@@ -5,7 +5,7 @@ namespace EddWrapperXProto {
     /// <summary>
     /// Loads all/filtered items for the device to a ReferenceList object
     /// </summary>
-    public sealed class GetParameterSetExRequest : pb::IMessage<GetParameterSetExRequest> {
+    public sealed class GetParameterSetExRequest : pb::IMessage<GetParameterSetExRequest>, pb::IBufferMessage {
       /// <summary>
       /// Asks for the parameter set of one block in one language. Field 1 is the block instance (0
       /// means the whole device) and field 2 is the language name. Neither 0 nor an empty name is

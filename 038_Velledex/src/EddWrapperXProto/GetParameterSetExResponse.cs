@@ -7,7 +7,7 @@ namespace EddWrapperXProto {
     /// <summary>
     ///Response from Loads all/filtered items items for the device to a ReferenceList object
     /// </summary>
-    public sealed class GetParameterSetExResponse : pb::IMessage<GetParameterSetExResponse> {
+    public sealed class GetParameterSetExResponse : pb::IMessage<GetParameterSetExResponse>, pb::IBufferMessage {
       /// <summary>
       /// Holds at most one WrapperReferenceList of parameters under field 1. Unknown fields are
       /// kept and written back after it.

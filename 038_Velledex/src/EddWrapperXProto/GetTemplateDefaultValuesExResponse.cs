@@ -7,7 +7,7 @@ namespace EddWrapperXProto {
     /// <summary>
     /// GetTemplateDefaultValuesEx response
     /// </summary>
-    public sealed class GetTemplateDefaultValuesExResponse : pb::IMessage<GetTemplateDefaultValuesExResponse> {
+    public sealed class GetTemplateDefaultValuesExResponse : pb::IMessage<GetTemplateDefaultValuesExResponse>, pb::IBufferMessage {
       /// <summary>
       /// Holds at most one WrapperDefaultValues under field 1. Unknown fields read from the wire
       /// are kept and written back after the known field.

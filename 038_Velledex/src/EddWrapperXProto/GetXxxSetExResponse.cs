@@ -7,7 +7,7 @@ namespace EddWrapperXProto {
     /// <summary>
     ///Response from Loads all/filtered items  for the device to a ReferenceList object
     /// </summary>
-    public sealed class GetXxxSetExResponse : pb::IMessage<GetXxxSetExResponse> {
+    public sealed class GetXxxSetExResponse : pb::IMessage<GetXxxSetExResponse>, pb::IBufferMessage {
       /// <summary>
       /// Same shape as the parameter-set response: one optional WrapperReferenceList under field 1,
       /// plus any unknown fields.

@@ -535,7 +535,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
             // GPE transactions carry a command header, and every other transaction type is built
             // as a HART transaction keyed by its command identifier. Any new transaction type
             // therefore falls through to the HART branch.
-            if (response.WrapperCommandTransaction.CommandType == WrapperTransactionType.GpeType)
+            if (response.WrapperCommandTransaction.CommandType == WrapperCommandTransactionType.GpeCommand)
                 return new WrapperGpeCommandTransaction(response.WrapperCommandTransaction.CommandOperation.ToInterop(),
                     response.WrapperCommandTransaction.CommandHeader, requestDataReferences ?? new List<WrapperReference>(),
                     replyDataReferences ?? new List<WrapperReference>());

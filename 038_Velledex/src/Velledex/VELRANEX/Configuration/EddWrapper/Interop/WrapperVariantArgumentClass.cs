@@ -1,4 +1,4 @@
-using Velledex.CCS.Configuration.EddWrapperXProto;
+using EddWrapperXProto;
 using System;
 
 namespace Velledex.CCS.Configuration.EddWrapper.Interop

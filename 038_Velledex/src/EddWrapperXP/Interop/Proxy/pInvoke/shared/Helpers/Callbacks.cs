@@ -165,7 +165,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                         var argument = new EddWrapperXProto.WrapperValueArgument
                         {
                             ArgumentTypeEnumeration = EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeNone,
-                            Value = new EddWrapperXProto.VariantXP { VtNoValue = new EddWrapperXProto.VariantXP.Types.VtNull() }
+                            Value = new EddWrapperXProto.VariantXP { VtNoValue = new EddWrapperXProto.VariantXP_NoValue() }
                         };
 
                         break;
@@ -455,7 +455,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
             EddWrapperXProto.VariantXP variant = new EddWrapperXProto.VariantXP();
 
             if (value == null)
-                variant.VtNoValue =  new EddWrapperXProto.VariantXP.Types.VtNull{ };
+                variant.VtNoValue =  new EddWrapperXProto.VariantXP_NoValue{ };
 
             switch (value)
             {
@@ -480,7 +480,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                 // returned variant.
                 case EddWrapperXProto.SafeArrayXP v:
                                     variant.VtSafeArray = v; break;
-                default:            variant.VtNoValue =  new EddWrapperXProto.VariantXP.Types.VtNull{ }; break;
+                default:            variant.VtNoValue =  new EddWrapperXProto.VariantXP_NoValue{ }; break;
             }
 
             return variant;
