@@ -126,6 +126,7 @@ namespace Velledex.Modbus.CommManager
                             else
                             {
                                 isIpAddress = false;
+                                isErrorState = true;
                             }
                         }
                     }
@@ -550,8 +551,6 @@ namespace Velledex.Modbus.CommManager
         /// </summary>
         public RtuParameterSetConfiguration()
         {
-            // Five entries per array, one for each channel, with the defaults of a new
-            // ModbusRTUChannel, as TcpParameterSetConfiguration does for the TCP channels.
             RtuParameterID = new Guid[5] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
             RtuComPort = new byte[5];
             RtuBaudRate = new int[5] { 9600, 9600, 9600, 9600, 9600 };

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Opc.Ua;
 using Opc.Ua.Client;
+using Velledex.Modbus.CommManager;
 using Xunit;
 
 namespace MideTix.Tests
@@ -61,6 +64,20 @@ namespace MideTix.Tests
             var write = new WriteValue { NodeId = nodeId, AttributeId = Attributes.Value, Value = new DataValue(value, StatusCodes.Good, DateTime.UtcNow) };
             session.Write(null, new WriteValueCollection { write }, out results, out diagnostics);
             return results[0];
+        }
+
+        /// <summary>Calls Scan on a channel's MethodSet until the background scan has finished (no more ScanAgain).</summary>
+        public static CallMethodResult ScanUntilDone(this Session session, NodeId methodSet)
+        {
+            NodeId scan = session.Find(methodSet, "Scan");
+            var watch = Stopwatch.StartNew();
+            CallMethodResult scanned;
+            while ((scanned = session.Call(methodSet, scan)).ServiceError() == (int)ScanServiceErrorCode.ScanAgain)
+            {
+                Assert.True(watch.ElapsedMilliseconds < 60000, "scan did not finish");
+                Thread.Sleep(50);
+            }
+            return scanned;
         }
 
         /// <summary>The ServiceError output (the last output argument) of an FDI method.</summary>

@@ -19,7 +19,8 @@ namespace MideTix.Tests
     /// folder, its endpoint moved to a free loopback port, behind a pseudo terminal (socat) so that Ctrl+C stops it.
     /// The service keeps its channel configuration and certificate stores under CommonApplicationData, as the code
     /// builds those paths; the configuration file there is replaced for the run (one active TCP channel "sim" to a
-    /// simulated Modbus TCP device with unit 2) and put back afterwards.
+    /// simulated Modbus TCP device with unit 2, and on request one active RTU channel "line" to a simulated RTU slave
+    /// with address 2) and put back afterwards.
     /// </summary>
     public sealed class ServiceProcess : IDisposable
     {
@@ -33,9 +34,12 @@ namespace MideTix.Tests
         private readonly Process _process;
         private readonly StringBuilder _output = new StringBuilder();
 
-        public ServiceProcess()
+        /// <param name="rtuChannel">also an RTU channel on a serial line to a simulated RTU slave</param>
+        public ServiceProcess(bool rtuChannel = false)
         {
             _savedConfiguration = File.Exists(ConfigurationFile) ? File.ReadAllBytes(ConfigurationFile) : null;
+            Folder = Path.Combine(Path.GetTempPath(), "midetix-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Folder);
             Device = new TcpDevice();
             Slave = Device.Add(2);
             ChannelId = Guid.NewGuid();
@@ -46,16 +50,39 @@ namespace MideTix.Tests
                 TcpConnectTimeout = 2000, TcpRequestTimeout = 2000, TcpRetry = 0, TcpInterRequestDelay = 0,
                 TcpScanRangeStart = 1, TcpScanRangeEnd = 3, TcpActivateChannel = true
             });
+            if (rtuChannel)
+            {
+                // The device links "Com<n>" in the working folder: started, as a user does, in the service's folder.
+                string workingFolder = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(Folder);
+                try
+                {
+                    Line = new RtuDevice();
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(workingFolder);
+                }
+                RtuSlave = Line.Add(2);
+                configuration.ModbusRTUChannel.Add(new ModbusRTUChannel
+                {
+                    RtuChannelId = Guid.NewGuid(), RtuChannelName = "line", RtuComPort = Line.ComPort, RtuConnectTimeout = 3000, RtuRetry = 1,
+                    RtuScanRangeStart = 1, RtuScanRangeEnd = 2, RtuActivateChannel = true
+                });
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigurationFile));
             if (!EncryptDecryptXML.EncryptData(ConfigurationFile, configuration)) throw new InvalidOperationException("configuration not written");
 
-            Folder = Path.Combine(Path.GetTempPath(), "midetix-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Folder);
             string source = AppDomain.CurrentDomain.BaseDirectory;
             foreach (string file in Directory.GetFiles(source).Where(f => !Path.GetFileName(f).StartsWith("MideTix.Tests", StringComparison.Ordinal)))
             {
                 File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
             }
+            // Mono opens a pty as a serial port only with the stand-in set_signal (see ModbusDevice.PtyPair): the service
+            // gets it as a user does, a dllmap in the Mono configuration of its user (~/.mono/config), here in a home of its own.
+            Directory.CreateDirectory(Path.Combine(Folder, ".mono"));
+            File.WriteAllText(Path.Combine(Folder, ".mono", "config"),
+                $"<configuration><dllmap dll=\"MonoPosixHelper\" target=\"{Path.Combine(Folder, "libptyserial.so")}\" /></configuration>");
             Port = FreePort();
             EndpointUrl = "opc.tcp://127.0.0.1:" + Port + "/ModbusCommServer";
             string configPath = Path.Combine(Folder, "OPC.UA.UServer.Config.xml");
@@ -70,6 +97,7 @@ namespace MideTix.Tests
                 RedirectStandardError = true
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["HOME"] = Folder;
             _process = Process.Start(start);
             _process.OutputDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
             _process.ErrorDataReceived += (s, e) => { lock (_output) _output.AppendLine(e.Data); };
@@ -88,6 +116,8 @@ namespace MideTix.Tests
 
         public TcpDevice Device { get; }
         public ModbusSlave Slave { get; }
+        public RtuDevice Line { get; }
+        public ModbusSlave RtuSlave { get; }
         public Guid ChannelId { get; }
         public string Folder { get; }
         public int Port { get; }
@@ -140,6 +170,7 @@ namespace MideTix.Tests
             {
                 _process.Dispose();
                 Device.Dispose();
+                Line?.Dispose();
                 if (_savedConfiguration != null) File.WriteAllBytes(ConfigurationFile, _savedConfiguration);
                 else if (File.Exists(ConfigurationFile)) File.Delete(ConfigurationFile);
                 if (!_dataFolderExisted && Directory.Exists(DataFolder)) Directory.Delete(DataFolder, true);

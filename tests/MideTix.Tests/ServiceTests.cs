@@ -1,10 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using Opc.Ua;
 using Opc.Ua.Client;
@@ -46,6 +44,42 @@ namespace MideTix.Tests
         }
     }
 
+    /// <summary>The RTU channel's job: Scan and Transfer over a serial line (a pty pair) to a simulated RTU slave.</summary>
+    [Collection("MideTix service")]
+    public class RtuChannelTests
+    {
+        [Fact]
+        public void ScanAndTransferReachTheSimulatedRtuSlave()
+        {
+            using (var service = new ServiceProcess(rtuChannel: true))
+            {
+                service.RtuSlave.HoldingRegisters[10] = 0x1234;
+                service.RtuSlave.HoldingRegisters[11] = 0xABCD;
+                using (Session session = service.Connect(ServiceProcess.ClientCertificate))
+                {
+                    NodeId server = session.Find(ObjectIds.ObjectsFolder, "ModbusCommunicationServer");
+                    NodeId channel = session.FindStartingWith(server, "MBRTUChannel 1-line");
+                    NodeId methodSet = session.Find(channel, "MethodSet");
+                    NodeId providerSet = session.Find(channel, "ServiceProvider", "MethodSet");
+                    Assert.Equal(0, session.Call(server, session.Find(server, "Initialize")).ServiceError());
+
+                    CallMethodResult scanned = session.ScanUntilDone(methodSet);
+                    Assert.Equal(0, scanned.ServiceError());
+                    var network = (XmlElement)scanned.OutputArguments[0].Value;
+                    Assert.Equal(new[] { "2" }, network.SelectNodes("ConnectionPoint/@Address").Cast<XmlNode>().Select(a => a.Value));
+
+                    byte[] relation = { 0x10, 0x02 };
+                    Assert.Equal(0, session.Call(providerSet, session.Find(providerSet, "Connect"), relation, Encoding.ASCII.GetBytes("2")).ServiceError());
+                    CallMethodResult read = session.Call(providerSet, session.Find(providerSet, "Transfer"), relation,
+                        "FUNCTION=\"3\" READ_ADDRESS=\"10\" READ_COUNT=\"2\"", new byte[0], ServiceTests.EddTypes(0), ServiceTests.EddTypes(2));
+                    Assert.Equal(0, read.ServiceError());
+                    Assert.Equal(new byte[] { 0x12, 0x34, 0xAB, 0xCD }, read.OutputArguments[0].Value);
+                    session.Close();
+                }
+            }
+        }
+    }
+
     /// <summary>FDI methods, ParameterSet and access checks against one running service.</summary>
     [Collection("MideTix service")]
     public class ServiceTests : IClassFixture<ServiceTests.Running>
@@ -67,7 +101,7 @@ namespace MideTix.Tests
             _service = running.Service;
         }
 
-        private static ExtensionObject[] EddTypes(int count)
+        internal static ExtensionObject[] EddTypes(int count)
         {
             return Enumerable.Range(0, count).Select(i => new ExtensionObject(BitConverter.GetBytes((int)EddVariableType.EDD_VT_UNSIGNED).Concat(BitConverter.GetBytes(2)).ToArray())).ToArray();
         }
@@ -88,14 +122,7 @@ namespace MideTix.Tests
 
                 Assert.Equal(0, session.Call(server, initialize).ServiceError());
 
-                NodeId scan = session.Find(methodSet, "Scan");
-                var watch = Stopwatch.StartNew();
-                CallMethodResult scanned;
-                while ((scanned = session.Call(methodSet, scan)).ServiceError() == (int)ScanServiceErrorCode.ScanAgain)
-                {
-                    Assert.True(watch.ElapsedMilliseconds < 60000, "scan did not finish");
-                    Thread.Sleep(50);
-                }
+                CallMethodResult scanned = session.ScanUntilDone(methodSet);
                 Assert.Equal(0, scanned.ServiceError());
                 var network = (XmlElement)scanned.OutputArguments[0].Value;
                 Assert.Equal(new[] { "2" }, network.SelectNodes("ConnectionPoint/@Address").Cast<XmlNode>().Select(a => a.Value));
@@ -133,6 +160,25 @@ namespace MideTix.Tests
                 Assert.Equal(StatusCodes.Bad, session.Write(connectTimeout, new[] { 1, 2, 3, 4, 5, 6 }).Code);
                 Assert.Equal(new[] { 1500, 100, 100, 100, 100 }, session.Read(connectTimeout).Value);
                 Assert.Equal(1500, SavedChannel().TcpConnectTimeout);
+                session.Close();
+            }
+        }
+
+        /// <summary>
+        /// An entry that fails the address pattern refuses the whole write, also when an unchanged entry follows it;
+        /// nothing is taken or saved.
+        /// </summary>
+        [Fact]
+        public void IpAddressWriteWithAnInvalidEntryIsRefused()
+        {
+            using (Session session = _service.Connect(ServiceProcess.ClientCertificate))
+            {
+                NodeId addresses = session.Find(ObjectIds.ObjectsFolder, "ModbusCommunicationServer", "ParameterSet", "TcpIPAddress");
+                Assert.True(StatusCode.IsGood(session.Write(addresses, new[] { "127.0.0.1", "127.0.0.2", "", "", "" })));
+
+                Assert.Equal(StatusCodes.Bad, session.Write(addresses, new[] { "999.1.1.1", "127.0.0.2", "", "", "" }).Code);
+                Assert.Equal(new[] { "127.0.0.1", "127.0.0.2", "", "", "" }, session.Read(addresses).Value);
+                Assert.Equal("127.0.0.1", SavedChannel().TcpIPAddress);
                 session.Close();
             }
         }
