@@ -49,9 +49,8 @@ namespace Velledex.CCS.Communication.Interfaces
             }
 
             // Any manager status, including success values, is wrapped as StatusType.Error. The
-            // final flag is true only for CommunicationManagerStatus.Cancel, so a cancel can be
-            // told apart from other errors.
-            this.Status = new Velledex.CCS.Common.Status.Status(communicationManagerStatus, Common.Status.StatusType.Error, communicationManagerStatus == CommunicationManagerStatus.Cancel);
+            // final flag is true only for CommunicationManagerStatus.Success and its other spellings.
+            this.Status = new Velledex.CCS.Common.Status.Status(communicationManagerStatus, Common.Status.StatusType.Error, communicationManagerStatus == CommunicationManagerStatus.Success);
         }
 
         /// <summary>

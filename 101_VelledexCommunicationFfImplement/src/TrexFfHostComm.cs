@@ -11,6 +11,7 @@ using Velledex.CdbServices.FfLib.Interfaces;
 using Velledex.Communication.CommonImplementationXP;
 using Velledex.Communication.CommonInterfacesXP;
 using Velledex.Communication.Ff.Interfaces;
+using ResponseBase = Velledex.CdbServices.FfLib.Interfaces.FfLibResultBase;
 
 namespace Velledex.Communication.Ff.Implementation
 {
@@ -364,6 +365,61 @@ namespace Velledex.Communication.Ff.Implementation
         }
 
         /// <summary>
+        /// Get OD request implementation on the host side: the object description the device gives
+        /// for index 0 of its function block VFD (FfGetOdRequest names no index).
+        /// </summary>
+        /// <param name="ffGetOdSpecifier">Get OD specifier</param>
+        protected override void HostGetOdRequest(FfHostSpecifier ffGetOdSpecifier)
+        {
+            if (ffGetOdSpecifier == null)
+            {
+                throw new ArgumentNullException("ffGetOdSpecifier");
+            }
+            if (ffGetOdSpecifier.DeviceCommSettings == null)
+            {
+                throw new ArgumentNullException("ffGetOdSpecifier.DeviceCommSettings");
+            }
+            if (!Initialized)
+            {
+                ffGetOdSpecifier.FfCompletionState = HsiRequestCompletion.RequestFailure;
+                _logger.Log(new LogEntry("HostGetOdRequest Error (Not Initialized)", new List<string>(), null, TraceEventType.Error));
+                return;
+            }
+            lock (SyncReadRequest)
+            {
+                string deviceId = ffGetOdSpecifier.DeviceCommSettings.Get<string>("DeviceId", null);
+                const ushort odIndex = 0;
+                FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, FfLoggingFormatter.FormatGetOdRequest(deviceId, odIndex));
+
+                GetOdResult response = _ffLib.GetOd(new GetOdSpecifier(deviceId, odIndex, VfdEnum.Active));
+
+                if (response.FfLibStatus == FflibErrorCodes.Ok)
+                {
+                    ffGetOdSpecifier.FfCompletionState = HsiRequestCompletion.RequestSuccess;
+                    ffGetOdSpecifier.ResponseBytes = new byte[response.ResponseData.Length];
+                    response.ResponseData.CopyTo(ffGetOdSpecifier.ResponseBytes, 0);
+                    FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, FfLoggingFormatter.FormatSuccessfulGetOdResponse(deviceId, ffGetOdSpecifier.ResponseBytes));
+                }
+                else if (response.FfLibStatus == FflibErrorCodes.ResponseError)
+                {
+                    ffGetOdSpecifier.FfCompletionState = HsiRequestCompletion.RequestSuccess;
+                    ffGetOdSpecifier.ErrorClass = response.CnfErrorResponse.ErrorClass;
+                    ffGetOdSpecifier.ErrorCode = response.CnfErrorResponse.ErrorCode;
+                    if (response.CnfErrorResponse.HaveAdditionalCode)
+                        ffGetOdSpecifier.AddCode = (byte)response.CnfErrorResponse.AdditionalCode;
+                    FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, FfLoggingFormatter.FormatFmsError(deviceId, ffGetOdSpecifier));
+                }
+                else
+                {
+                    ffGetOdSpecifier.FfCompletionState = HsiRequestCompletion.RequestFailure;
+                    var descr = $"FFLib encountered an error. {response.FfLibStatus} : {response.FfLibStatusString} Error type: {response.FfLibStatusType} during get OD of index {odIndex}";
+                    FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, descr);
+                    throw new StatusException(new Status(0, StatusType.Error), descr);
+                }
+            }
+        }
+
+        /// <summary>
         /// Writes data to the Link master's schedule
         /// </summary>
         /// <param name="writeFbScheduleSpecifier">Specifier</param>
@@ -611,7 +667,7 @@ namespace Velledex.Communication.Ff.Implementation
                         // Manufacturer, type and revision are copied only on success. On failure
                         // they keep their prior values.
                         identifyRequest.FfCompletionState = HsiRequestCompletion.RequestSuccess;
-                        identifyRequest.ManufacturerId = response.MfgId;
+                        identifyRequest.ManufacturerId = response.ManufacturerId;
                         identifyRequest.DeviceType = response.DeviceType;
                         identifyRequest.DeviceRev = response.DeviceRev;
                     }
@@ -809,6 +865,7 @@ namespace Velledex.Communication.Ff.Implementation
             _ffLib.EBlockStaticDataChanged  -= OnBlockStaticDataChanged;
             _ffLib.EBlockStaticDataChangedAndReread -= OnBlockStaticDataChangedAndReread;
             _ffLib.EhNewUploadState -= OnNewUploadState;
+            _ffLib.Shutdown();
 
             Trace.WriteLine("Trex FF communications shutdown completed successfully");
             FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, "Trex FF Comm Logging Completed");

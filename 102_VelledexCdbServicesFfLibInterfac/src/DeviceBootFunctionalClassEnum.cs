@@ -8,6 +8,9 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         NotAssigned = 0,
         FuncClassBasic = 1,
         FuncClassLinkMaster = 2,
-        FuncClassBridger = 3
+        FuncClassBridger = 3,
+
+        // Other spellings the callers use for the members above.
+        Microcontroller = FuncClassBasic
     }
 }

@@ -22,6 +22,10 @@ namespace Velledex.CdbServices.FfLib.Interfaces
         /// <summary>
         /// Being last, its value equals the number of standard indexes before it.
         /// </summary>
-        MsiLast
+        MsiLast,
+
+        // Other spellings the callers use for the members above.
+        LinkMasterCapability = MsiDlmeLinkMaster,
+        DlmeVfdInformation = MsiDlmeLinkMaster
     }
 }

@@ -115,10 +115,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         Failure,
         FieldCommunicationFailure,
         FimsRequestHandler_NoHost,
-        FimsRequestHandler_ResponseReceived,
         GeneralError,
         HSI_CONFIGURATION_NOT_FOUND,
-        Healthy,
         HistoryDataRequestIsBeingProcessedByTheDevice,
         InternalError,
         InternalFault,
@@ -147,7 +145,9 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidRequest = InvalidRequestError,
         InvalidResponseFromDevice = InvalidResponseError,
         CommunicationsErrors = CommunicationError,
-        HSIRequestCanceled = Cancel
+        HSIRequestCanceled = Cancel,
+        FimsRequestHandler_ResponseReceived = Success,
+        Healthy = Success
     }
 
     /// <summary>

@@ -224,7 +224,31 @@ uint32_t Dragon_FI_WriteIndexAndReturnResponse(const uint8_t *devId, uint8_t vfd
     return rc;
 }
 
-/* object description: index, object code (7 variable, 9 record), data type, length, access (1 read, 2 write) */
+/* the description of the FB VFD's object dictionary itself (index 0, the OD header): the static OD spans
+   the blocks' parameters; no dynamic lists, no names, no access protection, addresses unused */
+static int od_header(Device *d, uint8_t *out)
+{
+    uint32_t first = 0xFFFF, last = 0;
+    for (int b = 0; b < d->nblocks; b++)
+        for (int i = 0; i < d->blocks[b].nparams; i++) {
+            uint32_t index = d->blocks[b].start + d->blocks[b].params[i].rel;
+            if (d->blocks[b].start < first) first = d->blocks[b].start;
+            if (index > last) last = index;
+        }
+    memset(out, 0, 37);
+    out[2] = 1;                          /* ROM/RAM flag */
+    be(out + 5, 1, 2);                   /* OD version */
+    be(out + 7, 0xFFFFFFFF, 4);          /* address of the OD description */
+    be(out + 13, first, 2);              /* first index of the static OD */
+    be(out + 15, 0xFFFFFFFF, 4);
+    be(out + 19, last - first + 1, 2);   /* its length */
+    be(out + 23, 0xFFFFFFFF, 4);         /* dynamic variable list OD: empty */
+    be(out + 31, 0xFFFFFFFF, 4);         /* dynamic program list OD: empty */
+    return 37;
+}
+
+/* object description: index, object code (7 variable, 9 record), data type, length, access (1 read, 2 write);
+   index 0 of the FB VFD gives the OD header */
 uint32_t Dragon_FI_GetOdIndexAndReturnResponse(const uint8_t *devId, uint8_t vfd, uint16_t index, uint8_t readMulti, FmsResponse **resp)
 {
     (void)readMulti;
@@ -237,7 +261,10 @@ uint32_t Dragon_FI_GetOdIndexAndReturnResponse(const uint8_t *devId, uint8_t vfd
         uint8_t rec[8];
         int n = vfd == VFD_NM ? nm_record(d, index, rec) : 0;
         Param *p = vfd == VFD_FB ? od_find(d, index, NULL) : NULL;
-        if (!n && !p) {
+        if (vfd == VFD_FB && index == 0) {
+            r->numBytes = (uint8_t)od_header(d, r->rawResponse);
+            r->eConfirmPduType = CNF_GET_OD_POSITIVE;
+        } else if (!n && !p) {
             rc = fms_error(r, FMS_CLASS_ACCESS, FMS_ACC_OBJECT_NON_EXISTENT, 0, 0);
         } else {
             uint8_t size = p ? p->size : (uint8_t)n;

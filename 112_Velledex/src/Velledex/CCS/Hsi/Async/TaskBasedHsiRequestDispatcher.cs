@@ -119,8 +119,9 @@ namespace Velledex.CCS.Hsi.Async
         /// </summary>
         public async Task<bool> CancelRequestAsync(CancelRequest hsiRequest)
         {
-            return await FindOrCreateQueueByBpcsId(hsiRequest.Specifier.Device).CancelRequestAsync(hsiRequest);
-            
+            var cancelled = await FindOrCreateQueueByBpcsId(hsiRequest.Specifier.Device).CancelRequestAsync(hsiRequest);
+            hsiRequest.SetAsCompleted(new Common.Status.Status(cancelled ? StatusCodes.CommonStatus.Success : StatusCodes.CommonStatus.NotFound, Common.Status.StatusType.Communication, cancelled));
+            return cancelled;
         }
 
 

@@ -77,10 +77,8 @@ namespace Velledex.CCS.Hsi.Async
                     var result = _validator.EvaluateResponse(sender);
                     switch (result)
                     {
-                        // Nothing is set on the request here, so completion on success is left to
-                        // the send and validation path.
                         case HsiRequestCompletion.Complete:
-                            // Nothing to do in this case.
+                            request.SetAsCompleted(new SendRequestResult(request.Specifier.Device, StatusCodes.CommunicationManagerStatus.Ok, _builder.DecomposeResponse(sender)));
                             exitLoop = true;
                             break;
                         case HsiRequestCompletion.CommlayerError:

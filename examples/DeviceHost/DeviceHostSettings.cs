@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
+
+namespace DeviceHost
+{
+    /// <summary>
+    /// The host's settings file (DeviceHost.settings.xml): the log folder (relative to the file), the configuration settings, and for each
+    /// HSI its sid, provider type, typed configuration values and the devices it serves with their typed settings.
+    /// A value is written as &lt;Value Key="..." Type="Int32|Byte|UInt32|Boolean|String"&gt;text&lt;/Value&gt;; the
+    /// readers cast stored values directly, so each value gets the exact type its reader asks for.
+    /// </summary>
+    public class DeviceHostSettings
+    {
+        public string LogFolder { get; set; }
+
+        /// <summary>Attributes of the ConfigurationSettings element, by property name.</summary>
+        public IDictionary<string, string> ConfigurationValues { get; set; }
+
+        public IList<HsiSettings> Hsis { get; set; }
+
+        public IEnumerable<DeviceSettings> Devices => Hsis.SelectMany(h => h.Devices);
+
+        public static DeviceHostSettings Load(string path)
+        {
+            var root = XDocument.Load(path).Root;
+            return new DeviceHostSettings
+            {
+                LogFolder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)root.Element("Log")?.Attribute("Folder") ?? string.Empty),
+                ConfigurationValues = (root.Element("ConfigurationSettings")?.Attributes() ?? Enumerable.Empty<XAttribute>())
+                    .ToDictionary(a => a.Name.LocalName, a => a.Value),
+                Hsis = root.Elements("Hsi").Select(ReadHsi).ToList()
+            };
+        }
+
+        private static HsiSettings ReadHsi(XElement hsi)
+        {
+            var settings = new HsiSettings
+            {
+                Sid = (string)hsi.Attribute("Sid"),
+                ProviderType = Type.GetType((string)hsi.Attribute("Provider"), true),
+                Values = new HsiConfigurationData()
+            };
+            ReadValues(hsi, settings.Values);
+            settings.Devices = hsi.Elements("Device").Select(d =>
+            {
+                var device = new DeviceSettings { Id = (string)d.Attribute("Id"), HsiSid = settings.Sid, Settings = new CommSettingsResult() };
+                ReadValues(d, device.Settings);
+                return device;
+            }).ToList();
+            return settings;
+        }
+
+        private static void ReadValues(XElement element, IDictionary<string, object> values)
+        {
+            foreach (var value in element.Elements("Value"))
+            {
+                var type = Type.GetType("System." + (string)value.Attribute("Type"), true);
+                values[(string)value.Attribute("Key")] = Convert.ChangeType(value.Value, type, CultureInfo.InvariantCulture);
+            }
+        }
+    }
+
+    /// <summary>One HSI instance: which provider type creates it, its configuration and the devices it serves.</summary>
+    public class HsiSettings
+    {
+        public string Sid { get; set; }
+
+        public Type ProviderType { get; set; }
+
+        public HsiConfigurationData Values { get; set; }
+
+        public IList<DeviceSettings> Devices { get; set; }
+    }
+
+    /// <summary>One device: its system id, the sid of the HSI serving it and its communication settings.</summary>
+    public class DeviceSettings
+    {
+        public string Id { get; set; }
+
+        public string HsiSid { get; set; }
+
+        public CommSettingsResult Settings { get; set; }
+    }
+}

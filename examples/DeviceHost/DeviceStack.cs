@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.Serialization.Bootstrapping;
+using Velledex.CCS.Common.DotNet.Implementation;
+using Velledex.CCS.Common.Logging.Common;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Logging.Simple;
+using Velledex.CCS.Common.Status.Bootstrapping;
+using Velledex.CCS.Communication.Bootstrapping;
+using Velledex.CCS.Communication.Common.Implementation;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
+using Velledex.Communication.CommonImplementationXP;
+using Velledex.Communication.Ff.Implementation;
+
+namespace DeviceHost
+{
+    /// <summary>
+    /// The host's part for the device stack: creates the host services from the settings and the layers'
+    /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
+    /// handheld's FF channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
+    /// HSIs and the logger.
+    /// </summary>
+    public class DeviceStack
+    {
+        public DeviceStack(DeviceHostSettings settings)
+        {
+            Settings = settings;
+        }
+
+        public DeviceHostSettings Settings { get; private set; }
+        public SimpleLogger Logger { get; private set; }
+        public StatusBootstrapper StatusBootstrapper { get; private set; }
+        public SerializationBootstrapper SerializationBootstrapper { get; private set; }
+        public CommunicationManagerBootstrapper CommunicationBootstrapper { get; private set; }
+        public HsiResolver Resolver { get; private set; }
+        public ConfigurationSettings ConfigurationSettings { get; private set; }
+        public NotificationService Notifications { get; private set; }
+        public DevicesCommSettings DevicesCommSettings { get; private set; }
+
+        /// <summary>
+        /// The host's logger: a SimpleLogger writing trace_&lt;date&gt;.log into the folder, each entry at once.
+        /// </summary>
+        public static SimpleLogger CreateLogger(string folder)
+        {
+            Directory.CreateDirectory(folder);
+            return new SimpleLogger(folder, true, true, false, false, new Formatter(), true);
+        }
+
+        /// <param name="moreProviders">HSI providers besides the host's own.</param>
+        public void Start(params IHsiProvider[] moreProviders)
+        {
+            Logger = CreateLogger(Settings.LogFolder);
+            Logger.Log(new LogEntry("DeviceHost starting", new List<string> { "DeviceHost" }, TraceEventType.Start));
+            StatusBootstrapper = new StatusBootstrapper();
+            StatusBootstrapper.CreateWithoutContainer();
+            SerializationBootstrapper = new SerializationBootstrapper();
+            SerializationBootstrapper.CreateWithoutContainer(new DotNetWrapper());
+
+            Resolver = new HsiResolver(Settings);
+            ConfigurationSettings = new ConfigurationSettings(Settings.ConfigurationValues);
+            Notifications = new NotificationService();
+            DevicesCommSettings = new DevicesCommSettings();
+            foreach (var device in Settings.Devices)
+            {
+                DevicesCommSettings.SetCommSetting(new SystemId(device.Id), device.Settings);
+            }
+            var providers = new List<IHsiProvider> { new FfHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings) };
+            providers.AddRange(moreProviders);
+            CommunicationBootstrapper = new CommunicationManagerBootstrapper();
+            CommunicationBootstrapper.CreateWithoutContainer(Logger, Resolver, providers, Notifications);
+            foreach (var hsi in Settings.Hsis)
+            {
+                CommunicationBootstrapper.HsiConfigurations.CreateConfig(new HsiInstanceSpecifier(hsi.ProviderType, new HsiSid(hsi.Sid)), hsi.Values);
+            }
+        }
+
+        public void Shutdown()
+        {
+            ((HsiInstanceFactory)CommunicationBootstrapper.HsiInstanceFactory).Shutdown();
+            Logger.Log(new LogEntry("DeviceHost stopped", new List<string> { "DeviceHost" }, TraceEventType.Stop));
+            Logger.AllowLogging(false);
+        }
+    }
+}
