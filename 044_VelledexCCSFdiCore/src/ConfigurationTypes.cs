@@ -39,7 +39,44 @@ namespace Velledex.CCS.Fdi.Core
         ProfileNumber,
 
         //Banner
-        Header
+        Header,
+
+        CompoundResolution,
+        ViewStyle,
+        ListElement,
+        FeatureName,
+        FeatureTypeFileReference,
+        BlockName,
+        BlockIndex,
+        BlockType,
+        Result,
+        MaxResultLength,
+        DecPoint,
+        EmphasisVar,
+        Indent,
+        Separator,
+        XAxis,
+        YAxisLabel,
+        AppendChar,
+        XUnit,
+        YUnit,
+        Format,
+
+        // Other spellings of the members above.
+        Name = SymbolName,
+        CommandName = SymbolName,
+        AttributeSymbolNameString = SymbolName,
+        Label = Description,
+        ElementIndex = Index,
+        ValidMax = MaxValue,
+        ValidMin = MinValue,
+        CommandNumber = CmdNumber,
+        Operation = CmdOperation,
+        RequestOperation = CmdOperation,
+        DataItemFlags = CmdDataItemFlag,
+        FunctionalClass = BitFunctionalClass,
+        BitEnumOutput = BitOutputClass,
+        CommandString = Header,
     }
 
     public enum ConfigActivity
@@ -56,7 +93,12 @@ namespace Velledex.CCS.Fdi.Core
     {
         ConfigurationArgumentTypeVariant, // var
         ConfigurationArgumentTypeReference, // ref:<type>
-        ConfigurationArgumentTypeCallback // cb
+        ConfigurationArgumentTypeCallback, // cb
+
+        // Other spellings of the members above.
+        Variant = ConfigurationArgumentTypeVariant,
+        CAT_BUILTIN_REFERENCE = ConfigurationArgumentTypeReference,
+        UIResponse = ConfigurationArgumentTypeCallback,
     }
 
     public enum ConfigurationBuiltinTypeEnums
@@ -86,7 +128,35 @@ namespace Velledex.CCS.Fdi.Core
         Configuration_GetResponseCode_Builtin,
         Configuration_SendCommand_Builtin,
         Configuration_GetCommError_Builtin,
-        Configuration_IsOffline_Builtin
+        Configuration_IsOffline_Builtin,
+
+        // Other spellings of the members above.
+        GetValue = Configuration_GetParamValue_Builtin,
+        SetValue = Configuration_SetParamValue_Builtin,
+        OnMethodExiting = Configuration_OnMethodExiting_Builtin,
+        AbortRequest = Configuration_AbortRequested_Builtin,
+        LogMessage = Configuration_LogMessage_Builtin,
+        SendCmdTrans = Configuration_SendCmdTrans_Builtin,
+        GetMoreStatus = Configuration_GetMoreStatus_Builtin,
+        ListInsert = Configuration_ListInsert_Builtin,
+        ListDeleteElementAt = Configuration_ListDeleteElementAt_Builtin,
+        AssignParamValue = Configuration_AssignParamValue_Builtin,
+        ProcessChangedValues = Configuration_ProcessChangedValues_Builtin,
+        Acknowledge = Configuration_AcknowledgementRequest_Builtin,
+        InfoRequest = Configuration_InfoRequest_Builtin,
+        ParameterInputRequest = Configuration_ParameterInputRequest_Builtin,
+        InputRequest = Configuration_InputRequest_Builtin,
+        DelayMessageRequest = Configuration_DelayMessageRequest_Builtin,
+        SelectionRequest = Configuration_SelectionRequest_Builtin,
+        UIDRequest = Configuration_UIDRequest_Builtin,
+        GetDynamicAttribute = Configuration_GetDynamicAttribute_Builtin,
+        SetDynamicAttribute = Configuration_SetDynamicAttribute_Builtin,
+        ReadValue = Configuration_ReadValue_Builtin,
+        WriteValue = Configuration_WriteValue_Builtin,
+        GetResponseCode = Configuration_GetResponseCode_Builtin,
+        SendCommand = Configuration_SendCommand_Builtin,
+        GetCommError = Configuration_GetCommError_Builtin,
+        IsOffline = Configuration_IsOffline_Builtin,
     }
 
     /// <summary>
@@ -104,6 +174,13 @@ namespace Velledex.CCS.Fdi.Core
         ConfigurationFailedComm,
         ConfigurationNoLanguageString,
         ConfigurationBuiltinOther,
+
+        // Other spellings of the members above.
+        ReturnSuccess = ConfigurationBuiltinSuccess,
+        BuiltinArgumentValueIsValid = ConfigurationBuiltinSuccess,
+        ReturnAbort = ConfigurationBuiltinAbort,
+        BuiltinArgumentValueTypeMismatch = ConfigurationBuiltinWrongDataType,
+        BuiltinArgumentValueUnknownError = ConfigurationBuiltinOther,
     }
 
     /// <summary>

@@ -10,7 +10,6 @@ using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Data.SendRequest;
 using System.Collections.Generic;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
-using Velledex.CCS.Common.BuiltinSupport;
 using Velledex.CCS.Common.Data.View;
 
 namespace Velledex.CCS.Fdi.Core
@@ -29,7 +28,7 @@ namespace Velledex.CCS.Fdi.Core
     /// <summary>
     /// Immutable outcome of running non-interactive method actions, handed back to the caller.
     /// </summary>
-    public class NonInteractiveActionsResult
+    public partial class NonInteractiveActionsResult
     {
         public NonInteractiveActionType NonInteractiveActionType { get; }
 

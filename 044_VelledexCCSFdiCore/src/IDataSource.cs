@@ -2,7 +2,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Common.Data.View;
-using Velledex.CCS.Common.Data.WritableValue;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Communication.Interfaces;

@@ -1,7 +1,6 @@
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.View;
-using Velledex.CCS.Common.Data.WritableValue;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;

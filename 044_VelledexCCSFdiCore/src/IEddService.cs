@@ -1,4 +1,3 @@
-using Velledex.CCS.Common.BuiltinSupport;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.BlockInfoManager;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;

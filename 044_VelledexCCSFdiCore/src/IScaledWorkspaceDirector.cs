@@ -16,7 +16,7 @@ namespace Velledex.CCS.Fdi.Core
         /// Begin/End pair; each call to BeginGetScaledValue is completed by passing its
         /// IAsyncResult to EndGetScaledValue.
         /// </summary>
-        System.IAsyncResult BeginGetScaledValue(GetValueSpecifier getSourceValueSpecifier, Common.Contexts.CallHandleContext context, System.AsyncCallback callback, object state);
+        System.IAsyncResult BeginGetScaledValue(GetValueSpecifier getSourceValueSpecifier, CallHandleContext context, System.AsyncCallback callback, object state);
         Value EndGetScaledValue(System.IAsyncResult asyncResult);
     }
 }

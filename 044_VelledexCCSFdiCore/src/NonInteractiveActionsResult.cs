@@ -3,7 +3,7 @@ using Velledex.CCS.Common.Actions;
 
 namespace Velledex.CCS.Fdi.Core
 {
-    public class NonInteractiveActionsResult
+    public partial class NonInteractiveActionsResult
     {
         public ConfigurationStatus ConfigurationStatus { get; set; }
         public AbortTypeEnum AbortTypeEnum { get; set; }

@@ -61,7 +61,7 @@
 
                switch (varTypeEnum)
                {
-                   case VariableTypeEnum.VarTypeInteger:
+                   case VariableTypeEnum.Integer:
                        varValue = Convert.ToInt64(rawEddValue);
                        // Eight-byte values already fill an Int64, so they keep their sign without
                        // adjustment.
@@ -94,16 +94,16 @@
                        }
                        break;
 
-                   case VariableTypeEnum.VarTypeUnsigned:
-                   case VariableTypeEnum.VarTypeFloat:
-                   case VariableTypeEnum.VarTypeEnum:
+                   case VariableTypeEnum.UnsignedInteger:
+                   case VariableTypeEnum.Float:
+                   case VariableTypeEnum.Enumerated:
                    // Unsigned, float, enum and unknown types pass through unchanged and are
                    // reported as converted.
                    default:
                        retUsePvc = true;
                        break;
 
-                   case VariableTypeEnum.VarTypeBoolean:
+                   case VariableTypeEnum.Boolean:
                        // A failed conversion is only logged and returns false, so callers must
                        // check the result.
                        try
@@ -121,7 +121,7 @@
                        }
                        break;
 
-                   case VariableTypeEnum.VarTypeOctetString:
+                   case VariableTypeEnum.Octet:
                        try
                        {
                            ccsValue = (Byte[])rawEddValue;
@@ -137,7 +137,7 @@
                        }
                        break;
 
-                   case VariableTypeEnum.VarTypeBitString:
+                   case VariableTypeEnum.BitString:
                        try
                        {
                            ccsValue = (Byte[])rawEddValue;
@@ -153,13 +153,13 @@
                        }
                        break;
 
-                   case VariableTypeEnum.VarTypeBitEnum:
+                   case VariableTypeEnum.BitEnumerated:
                        // Bit enums are handled as unsigned, so a set top bit stays positive.
                        ccsValue = Convert.ToUInt64(rawEddValue);
                        retUsePvc = true;
                        break;
 
-                   case VariableTypeEnum.VarTypeTimeValue:
+                   case VariableTypeEnum.TimeValue:
                        varValue = Convert.ToInt64(rawEddValue);
                        // Bits 16 to 51 hold the milliseconds in the day and the low 16 bits hold a
                        // day count.
@@ -183,7 +183,7 @@
                        retUsePvc = true;
                        break;
 
-                   case VariableTypeEnum.VarTypeTime:
+                   case VariableTypeEnum.Time:
                        varValue = Convert.ToInt64(rawEddValue);
                        // This uses the same layout as the time value, but the whole millisecond
                        // count is kept in a TimeSpan and there is no base date.
@@ -193,7 +193,7 @@
                        retUsePvc = true;
                        break;
 
-                   case VariableTypeEnum.VarTypeDateFormat:
+                   case VariableTypeEnum.Date:
                        dateValue = Convert.ToInt32(rawEddValue);
                        // The year is the low byte as an offset from 1900, followed by the month
                        // and then the day. 0x0F0578 gives 15 May 2020.
@@ -221,7 +221,7 @@
                        }
                        break;
 
-                   case VariableTypeEnum.VarTypeDateAndTime:
+                   case VariableTypeEnum.DateTime:
                        varValue = Convert.ToInt64(rawEddValue);
                        // Layout from the low bits: year byte, 4-bit month, 5-bit day, 5-bit hours,
                        // 6-bit minutes, then 16 bits of milliseconds that include the seconds.

@@ -6,7 +6,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items
     /// <summary>
     /// Converts item types in both directions between the wrapper enum and the workspace enum.
     /// </summary>
-    public interface IEddWrapperItemTypeResolver
+    public interface IEddWrapperItemTypeResolver : IVariableItemTypeResolver
     {
         ItemType ResolveEddWrapperItemType(ItemTypeEnum itemType);
 

@@ -1,0 +1,24 @@
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+
+namespace Velledex.CCS.Fdi.Core
+{
+    /// <summary>
+    /// Specifier for GetRefreshRelationByName: the name of the refresh relation to find among the items of the
+    /// parent's block.
+    /// </summary>
+    public class EddRefreshRelationByNameSpecifier
+    {
+        public EddRefreshRelationByNameSpecifier(ReferenceIdentifier parentReferenceIdentifier, string itemName, CallHandleContext context)
+        {
+            ParentReferenceIdentifier = parentReferenceIdentifier;
+            ItemName = itemName;
+            Context = context;
+        }
+
+        public ReferenceIdentifier ParentReferenceIdentifier { get; }
+
+        public string ItemName { get; }
+
+        public CallHandleContext Context { get; }
+    }
+}
