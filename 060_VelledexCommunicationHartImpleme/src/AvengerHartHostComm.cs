@@ -4,7 +4,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.Communication.HartInterfaces.AvengerXP;
 using Status = Velledex.CCS.Common.Status.Status;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using StatusException = Velledex.CCS.Common.Status.StatusException;
 using StatusType = Velledex.CCS.Common.Status.StatusType;
 

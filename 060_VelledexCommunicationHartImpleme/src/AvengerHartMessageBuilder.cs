@@ -14,7 +14,7 @@ using Velledex.Communication.HartInterfaces.AvengerXP;
 
 namespace Velledex.Communication.HartImplementation.AvengerXP
 {
-    public class AvengerHartMessageBuilder : HartMessageBuilder
+    public class AvengerHartMessageBuilder : HartMessageBuilder, IHartMessageBuilder
     {
         /// <summary>
         /// Host path prefixes select the identify mode; a path that matches none of them is treated

@@ -116,7 +116,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
 
                 // Address polling never retries; Any reads the retry count from configuration,
                 // falling back to 3, so it makes up to 4 passes over the addresses.
-                _pollingRetries = (pollingSpw.PollingType == HartPollingType.Address)?0:_config.Get<int>(AvengerHartHostComm.PollingRetries, DefaultPollingRetries);
+                _pollingRetries = (pollingSpw.PollingType == HartPollingType.ByPollingAddressNoRetry)?0:_config.Get<int>(AvengerHartHostComm.PollingRetries, DefaultPollingRetries);
 
                 Status status;
                 var startit = Environment.TickCount;
@@ -131,8 +131,8 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
 
                     switch (pollingSpw.PollingType)
                     {
-                        case HartPollingType.Any:
-                        case HartPollingType.Address:
+                        case HartPollingType.ByPollingAddress:
+                        case HartPollingType.ByPollingAddressNoRetry:
                             {
                                 List<uint> pollingAddresses = ParsePollingAddresses(pollingSpw.PollingValue);
                                 // Each pass first drops the addresses that already answered, so
@@ -163,15 +163,15 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                                 }
                                 break;
                             }
-                        case HartPollingType.Tag:
+                        case HartPollingType.ByLongTag:
                             identifySpw = CreateIdentifyByLongTagSpecifier(pollingSpw.PollingValue);
                             IdentifyDevice(identifySpw, ref foundDevices);
                             break;
-                        case HartPollingType.ShortTag:
+                        case HartPollingType.ByTag:
                             identifySpw = CreateIdentifyByTagSpecifier(pollingSpw.PollingValue);
                             IdentifyDevice(identifySpw, ref foundDevices);
                             break;
-                        case HartPollingType.UniqueId:
+                        case HartPollingType.ByUniqueId:
                             identifySpw = CreateIdentifyByUniqueIdSpecifier(pollingSpw.PollingValue);
                             IdentifyDevice(identifySpw, ref foundDevices);
                             break;

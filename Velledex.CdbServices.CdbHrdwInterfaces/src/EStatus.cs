@@ -10,6 +10,7 @@ namespace Velledex.CdbServices.CdbHrdwInterfaces
         // Success (every spelling the callers use).
         CDB_ACK_SUCCESS = 0x00,
         Success = CDB_ACK_SUCCESS,
+        NoError = CDB_ACK_SUCCESS,
         SUCCESS = CDB_ACK_SUCCESS,
         OK = CDB_ACK_SUCCESS,
         Ok = CDB_ACK_SUCCESS,

@@ -12,7 +12,7 @@ namespace DeviceHost
     /// <summary>
     /// The host's settings file (DeviceHost.settings.xml): the log folder (relative to the file), the configuration settings, and for each
     /// HSI its sid, provider type, typed configuration values and the devices it serves with their typed settings.
-    /// A value is written as &lt;Value Key="..." Type="Int32|Byte|UInt32|Boolean|String"&gt;text&lt;/Value&gt;; the
+    /// A value is written as &lt;Value Key="..." Type="Int32|Byte|UInt32|Boolean|String|Byte[]"&gt;text&lt;/Value&gt; (Byte[] in hex); the
     /// readers cast stored values directly, so each value gets the exact type its reader asks for.
     /// </summary>
     public class DeviceHostSettings
@@ -61,7 +61,9 @@ namespace DeviceHost
             foreach (var value in element.Elements("Value"))
             {
                 var type = Type.GetType("System." + (string)value.Attribute("Type"), true);
-                values[(string)value.Attribute("Key")] = Convert.ChangeType(value.Value, type, CultureInfo.InvariantCulture);
+                values[(string)value.Attribute("Key")] = type == typeof(byte[])
+                    ? Enumerable.Range(0, value.Value.Length / 2).Select(i => Convert.ToByte(value.Value.Substring(i * 2, 2), 16)).ToArray()
+                    : Convert.ChangeType(value.Value, type, CultureInfo.InvariantCulture);
             }
         }
     }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.Serialization.Bootstrapping;
 using Velledex.CCS.Common.DotNet.Implementation;
@@ -11,16 +12,18 @@ using Velledex.CCS.Common.Status.Bootstrapping;
 using Velledex.CCS.Communication.Bootstrapping;
 using Velledex.CCS.Communication.Common.Implementation;
 using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.Communication.Hsi.UsbFfInterface;
 using Velledex.CCS.HsiServices.Interfaces;
 using Velledex.Communication.CommonImplementationXP;
 using Velledex.Communication.Ff.Implementation;
+using Velledex.Communication.HartImplementation.AvengerXP;
 
 namespace DeviceHost
 {
     /// <summary>
     /// The host's part for the device stack: creates the host services from the settings and the layers'
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
-    /// handheld's FF channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
+    /// handheld's FF channel, its HART master, the PC's USB FF channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
     public class DeviceStack
@@ -67,7 +70,12 @@ namespace DeviceHost
             {
                 DevicesCommSettings.SetCommSetting(new SystemId(device.Id), device.Settings);
             }
-            var providers = new List<IHsiProvider> { new FfHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings) };
+            var providers = new List<IHsiProvider>
+            {
+                new FfHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings),
+                new UsbFfHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings),
+                new AvengerHartHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper(), new CallContext(new UserContext("DeviceHost"), "en", 0, "HART"))
+            };
             providers.AddRange(moreProviders);
             CommunicationBootstrapper = new CommunicationManagerBootstrapper();
             CommunicationBootstrapper.CreateWithoutContainer(Logger, Resolver, providers, Notifications);

@@ -36,7 +36,7 @@ namespace DeviceHost
                         continue;
                     }
                     Console.WriteLine("{0}: manufacturer id 0x{1:X6}, device type 0x{2:X4}, revision {3}", device.Id,
-                        info.ManufacturerCode, info.DeviceTypeCode, (info as FfDeviceInformation)?.DeviceRevision.ToString() ?? "-");
+                        info.ManufacturerCode, info.DeviceTypeCode, (info as FfDeviceInformation)?.DeviceRevision.ToString() ?? (info as HartDeviceInformationV5)?.DeviceSpecificCommandRevision.ToString() ?? "-");
                 }
             }
             finally

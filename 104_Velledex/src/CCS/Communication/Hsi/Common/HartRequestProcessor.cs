@@ -95,8 +95,8 @@ namespace Velledex.CCS.Communication.Hsi.Common
                     _hostComm.Send(hostSpecifier);
                     result = _responseValidator.EvaluateResponse(hostSpecifier);
                 }
-                // Any completion value other than Completed, Invalid or UnexpectedError leaves the
-                // request uncompleted, so a caller waiting on it would not be released.
+                // No reply (Cancelled) and a reply with an error status (Error) complete the request
+                // with a failure status, so a caller waiting on it is released.
                 switch (result)
                 {
                     case HsiRequestCompletion.Completed:
@@ -108,6 +108,12 @@ namespace Velledex.CCS.Communication.Hsi.Common
                         break;
                     case HsiRequestCompletion.UnexpectedError:
                         ((SendRequest)request).SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.InternalFault, StatusType.Append));
+                        break;
+                    case HsiRequestCompletion.Cancelled:
+                        ((SendRequest)request).SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.NoResponse, StatusType.Append));
+                        break;
+                    case HsiRequestCompletion.Error:
+                        ((SendRequest)request).SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.CommunicationsErrors, StatusType.Append));
                         break;
                 }
             }
@@ -196,6 +202,12 @@ namespace Velledex.CCS.Communication.Hsi.Common
                         break;
                     case HsiRequestCompletion.UnexpectedError:
                         identifyRequest.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.InternalFault, StatusType.Append));
+                        break;
+                    case HsiRequestCompletion.Cancelled:
+                        identifyRequest.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.NoResponse, StatusType.Append));
+                        break;
+                    case HsiRequestCompletion.Error:
+                        identifyRequest.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.CommunicationsErrors, StatusType.Append));
                         break;
                 }
             }

@@ -336,10 +336,11 @@ namespace Velledex.CCS.Communication.Hsi.Common
                 return;
             }
 
-            // Any status byte other than 0x20 to 0x24 is treated as a communication error, which
-            // the caller maps to HsiRequestCompletion.Error.
+            // Response code 0 (success) and 0x20 to 0x24 are mapped below; any other status byte is
+            // treated as a communication error, which the caller maps to HsiRequestCompletion.Error.
             switch (status)
             {
+                case 0x00:
                 case 0x20:
                     hartHostSpecifier.HartCompletionState = HartCompletion.OperationCompleted;
                     break;

@@ -1,0 +1,353 @@
+/* The simulated HART field device (a pressure transmitter), stand-in for the field device that the HART
+   masters (the handheld's HART stack, the HART modems) reach on the loop. Compiled into each HART stand-in
+   library (see hart_device.h). Its identity matches the EDD engine stand-in's HART description
+   (stubs/native/EddWrapperXP/hart_device.desc): manufacturer 0x1A, expanded device type 0x1A5E, device
+   revision 1, universal revision 7, PV in kPa (unit code 12) ranged 0.0 to 100.0.
+   It answers STX frames (delimiter 0x02 short / 0x82 long) addressed to its polling address, its unique
+   address (0x1A 0x5E + device id, top two bits of the first byte ignored) or, for commands 11 and 21, the
+   broadcast address (all zero). The reply is an ACK frame (0x06 / 0x86) echoing the request's address.
+   Commands: 0, 1, 2, 3, 6, 11, 12, 13, 15, 17, 18, 20, 21, 22, 38, 48; any other gives response code 64
+   (command not implemented), too short request data gives 5 (too few data bytes received). Writes (6,
+   17, 18, 22) set the configuration-changed flag (device status bit 0x40) and count the configuration
+   change counter up; command 38 clears the flag. */
+#include "hart_device.h"
+
+#include <pthread.h>
+#include <string.h>
+#include <time.h>
+
+#define RC_SUCCESS 0
+#define RC_INVALID_SELECTION 2
+#define RC_TOO_FEW_DATA_BYTES 5
+#define RC_INVALID_DATE 9
+#define RC_NOT_IMPLEMENTED 64
+
+#define STATUS_CONFIG_CHANGED 0x40
+
+#define CMD0_DATA_LEN 22
+
+static pthread_mutex_t dev_lock = PTHREAD_MUTEX_INITIALIZER;
+
+/* The device's state. Texts are kept as the device sends them (packed ASCII, or Latin-1 for the long tag). */
+static struct {
+    unsigned char polling_address;
+    unsigned char loop_current_mode;            /* 1: the loop current follows the PV */
+    unsigned char expanded_device_type[2];
+    unsigned char device_id[3];
+    unsigned char manufacturer_id[2];
+    unsigned char private_label_distributor[2];
+    unsigned char universal_revision, device_revision, software_revision, hardware_revision;
+    unsigned char physical_signaling, device_flags, request_preambles, response_preambles;
+    unsigned char last_device_variable, device_profile;
+    unsigned char tag[6];                       /* packed ASCII, 8 characters */
+    unsigned char descriptor[12];               /* packed ASCII, 16 characters */
+    unsigned char message[24];                  /* packed ASCII, 32 characters */
+    unsigned char date[3];                      /* day, month, year - 1900 */
+    unsigned char long_tag[32];                 /* ISO Latin-1, zero padded */
+    unsigned char pv_unit;
+    float upper_range_value, lower_range_value, damping;
+    unsigned char alarm_selection, transfer_function, write_protect, analog_channel_flags;
+    int config_changed;
+    unsigned short config_change_counter;
+    int initialized;
+} dev;
+
+/* Packs text (characters 0x20..0x5F, padded with spaces) into HART packed ASCII, 4 characters to 3 bytes. */
+static void pack_ascii(const char *text, unsigned char *out, size_t out_len)
+{
+    size_t chars = out_len / 3 * 4, n = strlen(text), i;
+    memset(out, 0, out_len);
+    for (i = 0; i < chars; i++) {
+        unsigned char c = i < n ? (unsigned char)text[i] : ' ';
+        unsigned v = c & 0x3F;
+        size_t bit = i * 6, byte = bit / 8, shift = bit % 8;
+        /* the 6 bits go most significant first, possibly across two bytes */
+        unsigned word = v << (10 - shift);
+        out[byte] |= (unsigned char)(word >> 8);
+        if (byte + 1 < out_len)
+            out[byte + 1] |= (unsigned char)(word & 0xFF);
+    }
+}
+
+static void init_device(void)
+{
+    if (dev.initialized)
+        return;
+    dev.polling_address = 0;
+    dev.loop_current_mode = 1;
+    dev.expanded_device_type[0] = 0x1A; dev.expanded_device_type[1] = 0x5E;
+    dev.device_id[0] = 0x12; dev.device_id[1] = 0x34; dev.device_id[2] = 0x56;
+    dev.manufacturer_id[0] = 0x00; dev.manufacturer_id[1] = 0x1A;
+    dev.private_label_distributor[0] = 0x00; dev.private_label_distributor[1] = 0x1A;
+    dev.universal_revision = 7;
+    dev.device_revision = 1;
+    dev.software_revision = 1;
+    dev.hardware_revision = 1;
+    dev.physical_signaling = 0;                 /* Bell 202 current */
+    dev.device_flags = 0;
+    dev.request_preambles = 5;
+    dev.response_preambles = 5;
+    dev.last_device_variable = 0;
+    dev.device_profile = 1;                     /* HART process automation device */
+    pack_ascii("PT-301", dev.tag, sizeof dev.tag);
+    pack_ascii("SIM PRESSURE", dev.descriptor, sizeof dev.descriptor);
+    pack_ascii("VELLEDEX SIMULATED HART DEVICE", dev.message, sizeof dev.message);
+    dev.date[0] = 15; dev.date[1] = 3; dev.date[2] = 124;   /* 15 March 2024 */
+    memset(dev.long_tag, 0, sizeof dev.long_tag);
+    memcpy(dev.long_tag, "Simulated pressure PT-301", 25);
+    dev.pv_unit = 12;                           /* kPa */
+    dev.upper_range_value = 100.0f;
+    dev.lower_range_value = 0.0f;
+    dev.damping = 0.5f;
+    dev.alarm_selection = 0;                    /* high */
+    dev.transfer_function = 0;                  /* linear */
+    dev.write_protect = 0;
+    dev.analog_channel_flags = 0;
+    dev.config_changed = 0;
+    dev.config_change_counter = 0;
+    dev.initialized = 1;
+}
+
+/* The pressure: a slow triangle wave between 45 and 55 kPa, one period a minute. */
+static float current_pv(void)
+{
+    struct timespec ts;
+    double t, phase;
+    clock_gettime(CLOCK_MONOTONIC, &ts);
+    t = (double)(ts.tv_sec % 60) + ts.tv_nsec / 1e9;
+    phase = t < 30.0 ? t / 30.0 : (60.0 - t) / 30.0;
+    return (float)(45.0 + 10.0 * phase);
+}
+
+static float percent_of_range(float pv)
+{
+    return (pv - dev.lower_range_value) / (dev.upper_range_value - dev.lower_range_value) * 100.0f;
+}
+
+static float loop_current(float pv)
+{
+    return dev.loop_current_mode ? 4.0f + 16.0f * percent_of_range(pv) / 100.0f : 4.0f;
+}
+
+static size_t put_float(unsigned char *p, float f)
+{
+    unsigned int u;
+    memcpy(&u, &f, sizeof u);
+    p[0] = (unsigned char)(u >> 24); p[1] = (unsigned char)(u >> 16);
+    p[2] = (unsigned char)(u >> 8); p[3] = (unsigned char)u;
+    return 4;
+}
+
+static size_t put_identity(unsigned char *p)
+{
+    p[0] = 254;
+    p[1] = dev.expanded_device_type[0]; p[2] = dev.expanded_device_type[1];
+    p[3] = dev.request_preambles;
+    p[4] = dev.universal_revision;
+    p[5] = dev.device_revision;
+    p[6] = dev.software_revision;
+    p[7] = (unsigned char)((dev.hardware_revision << 3) | (dev.physical_signaling & 0x07));
+    p[8] = dev.device_flags;
+    memcpy(p + 9, dev.device_id, 3);
+    p[12] = dev.response_preambles;
+    p[13] = dev.last_device_variable;
+    p[14] = (unsigned char)(dev.config_change_counter >> 8); p[15] = (unsigned char)dev.config_change_counter;
+    p[16] = 0;                                  /* extended field device status */
+    memcpy(p + 17, dev.manufacturer_id, 2);
+    memcpy(p + 19, dev.private_label_distributor, 2);
+    p[21] = dev.device_profile;
+    return CMD0_DATA_LEN;
+}
+
+static void config_change(void)
+{
+    dev.config_changed = 1;
+    dev.config_change_counter++;
+}
+
+static int valid_date(const unsigned char *d)
+{
+    return d[0] >= 1 && d[0] <= 31 && d[1] >= 1 && d[1] <= 12;
+}
+
+/* Runs one command: fills data (the reply's data bytes after the two status bytes) and *rc.
+   Returns the data length, or -1 when the device stays silent (a tag that is not its own). */
+static int run_command(unsigned char cmd, const unsigned char *req, size_t req_len, unsigned char *data, unsigned char *rc)
+{
+    float pv = current_pv();
+    size_t n = 0;
+
+    *rc = RC_SUCCESS;
+    switch (cmd) {
+    case 0:
+        return (int)put_identity(data);
+    case 1:
+        data[n++] = dev.pv_unit;
+        n += put_float(data + n, pv);
+        return (int)n;
+    case 2:
+        n += put_float(data + n, loop_current(pv));
+        n += put_float(data + n, percent_of_range(pv));
+        return (int)n;
+    case 3:
+        n += put_float(data + n, loop_current(pv));
+        data[n++] = dev.pv_unit;
+        n += put_float(data + n, pv);
+        return (int)n;
+    case 6:
+        if (req_len < 1) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        if (req[0] > 63) { *rc = RC_INVALID_SELECTION; return 0; }
+        dev.polling_address = req[0];
+        /* without the loop current mode byte (older masters), address 0 keeps the current signalling */
+        dev.loop_current_mode = req_len >= 2 ? (req[1] ? 1 : 0) : (req[0] == 0);
+        config_change();
+        data[n++] = dev.polling_address;
+        data[n++] = dev.loop_current_mode;
+        return (int)n;
+    case 11:
+        if (req_len < sizeof dev.tag) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        if (memcmp(req, dev.tag, sizeof dev.tag) != 0) return -1;
+        return (int)put_identity(data);
+    case 12:
+        memcpy(data, dev.message, sizeof dev.message);
+        return (int)sizeof dev.message;
+    case 13:
+        memcpy(data, dev.tag, 6);
+        memcpy(data + 6, dev.descriptor, 12);
+        memcpy(data + 18, dev.date, 3);
+        return 21;
+    case 15:
+        data[n++] = dev.alarm_selection;
+        data[n++] = dev.transfer_function;
+        data[n++] = dev.pv_unit;
+        n += put_float(data + n, dev.upper_range_value);
+        n += put_float(data + n, dev.lower_range_value);
+        n += put_float(data + n, dev.damping);
+        data[n++] = dev.write_protect;
+        data[n++] = 250;                        /* reserved */
+        data[n++] = dev.analog_channel_flags;
+        return (int)n;
+    case 17:
+        if (req_len < sizeof dev.message) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        memcpy(dev.message, req, sizeof dev.message);
+        config_change();
+        memcpy(data, dev.message, sizeof dev.message);
+        return (int)sizeof dev.message;
+    case 18:
+        if (req_len < 21) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        if (!valid_date(req + 18)) { *rc = RC_INVALID_DATE; return 0; }
+        memcpy(dev.tag, req, 6);
+        memcpy(dev.descriptor, req + 6, 12);
+        memcpy(dev.date, req + 18, 3);
+        config_change();
+        memcpy(data, req, 21);
+        return 21;
+    case 20:
+        memcpy(data, dev.long_tag, sizeof dev.long_tag);
+        return (int)sizeof dev.long_tag;
+    case 21:
+        if (req_len < sizeof dev.long_tag) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        if (memcmp(req, dev.long_tag, sizeof dev.long_tag) != 0) return -1;
+        return (int)put_identity(data);
+    case 22:
+        if (req_len < sizeof dev.long_tag) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        memcpy(dev.long_tag, req, sizeof dev.long_tag);
+        config_change();
+        memcpy(data, dev.long_tag, sizeof dev.long_tag);
+        return (int)sizeof dev.long_tag;
+    case 38:
+        dev.config_changed = 0;
+        data[n++] = (unsigned char)(dev.config_change_counter >> 8);
+        data[n++] = (unsigned char)dev.config_change_counter;
+        return (int)n;
+    case 48:
+        memset(data, 0, 9);                     /* device specific status 0..5, extended status, mode, standardized status 0 */
+        return 9;
+    default:
+        *rc = RC_NOT_IMPLEMENTED;
+        return 0;
+    }
+}
+
+static int is_broadcast(const unsigned char *addr)
+{
+    return (addr[0] & 0x3F) == 0 && addr[1] == 0 && addr[2] == 0 && addr[3] == 0 && addr[4] == 0;
+}
+
+static int is_own_unique_address(const unsigned char *addr)
+{
+    return (addr[0] & 0x3F) == (dev.expanded_device_type[0] & 0x3F) && addr[1] == dev.expanded_device_type[1]
+        && memcmp(addr + 2, dev.device_id, 3) == 0;
+}
+
+size_t hart_device_transact(const unsigned char *request, size_t len, unsigned char *reply, size_t cap)
+{
+    size_t i = 0, pos, addr_len, hdr_len, data_len, expansion, out;
+    const unsigned char *addr;
+    unsigned char delimiter, cmd, count, check = 0, rc, data[256];
+    int long_frame, n;
+
+    while (i < len && request[i] == 0xFF)
+        i++;
+    if (i >= len)
+        return 0;
+    delimiter = request[i];
+    if ((delimiter & 0x07) != 0x02)             /* only a master's request (STX) is answered */
+        return 0;
+    long_frame = (delimiter & 0x80) != 0;
+    expansion = (delimiter >> 5) & 0x03;
+    addr_len = long_frame ? 5 : 1;
+    hdr_len = 1 + addr_len + expansion + 2;     /* delimiter, address, expansion bytes, command, byte count */
+    if (len - i < hdr_len + 1)
+        return 0;
+    count = request[i + hdr_len - 1];
+    if (len - i < hdr_len + count + 1)
+        return 0;
+    for (pos = i; pos < i + hdr_len + count; pos++)
+        check ^= request[pos];
+    if (check != request[i + hdr_len + count])
+        return 0;
+    addr = request + i + 1;
+    cmd = request[i + 1 + addr_len + expansion];
+
+    pthread_mutex_lock(&dev_lock);
+    init_device();
+    if (long_frame) {
+        if (!is_own_unique_address(addr) && !(is_broadcast(addr) && (cmd == 11 || cmd == 21))) {
+            pthread_mutex_unlock(&dev_lock);
+            return 0;
+        }
+    } else if ((addr[0] & 0x3F) != dev.polling_address) {
+        pthread_mutex_unlock(&dev_lock);
+        return 0;
+    }
+    n = run_command(cmd, request + i + hdr_len, count, data, &rc);
+    if (n < 0) {
+        pthread_mutex_unlock(&dev_lock);
+        return 0;
+    }
+    data_len = (size_t)n;
+    if (cap < hdr_len + 2 + data_len + 1) {
+        pthread_mutex_unlock(&dev_lock);
+        return 0;
+    }
+
+    out = 0;
+    reply[out++] = (unsigned char)((delimiter & 0xF8) | 0x06);  /* ACK, same address form and expansion */
+    memcpy(reply + out, addr, addr_len + expansion);
+    reply[out] &= 0xBF;                         /* not in burst mode */
+    out += addr_len + expansion;
+    reply[out++] = cmd;
+    reply[out++] = (unsigned char)(data_len + 2);
+    reply[out++] = rc;
+    reply[out++] = dev.config_changed ? STATUS_CONFIG_CHANGED : 0;
+    memcpy(reply + out, data, data_len);
+    out += data_len;
+    pthread_mutex_unlock(&dev_lock);
+
+    check = 0;
+    for (pos = 0; pos < out; pos++)
+        check ^= reply[pos];
+    reply[out++] = check;
+    return out;
+}
