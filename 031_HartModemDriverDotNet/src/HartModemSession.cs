@@ -87,13 +87,13 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
             {
                 // The symbolic link is registered before CreateFile so that the port path from
                 // GetHartPortPath can be opened.
-                HartKernelDriver.Instance().RegisterSymbolicLink(PortName);
+                HartKernelDriver.Instance.RegisterSymbolicLink(PortName);
                 _hartModemFilehandle = NativeMethods.CreateFile(_formatedCommPortName,
                     NativeMethods.FileAccess.GENERIC_READ | NativeMethods.FileAccess.GENERIC_WRITE,
                     NativeMethods.FileShare.None,
                     IntPtr.Zero,
                     NativeMethods.FileMode.OpenExisting,
-                    NativeMethods.FileFlags.FILE_ATTRIBUTE_NORMAL,
+                    NativeMethods.FileFlags.FILE_ATTRIBUTE_NORMAL | NativeMethods.FileFlags.FILE_FLAG_OVERLAPPED,
                     IntPtr.Zero);
 
                 _logger.Log(new LogEntry(string.Format("Kernel32.CreateFile() was called to open port {0} on thread {1}", PortName, Thread.CurrentThread.ManagedThreadId), new List<string> { "HartModem" }, TraceEventType.Information));
@@ -296,12 +296,12 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
         if (_plugAndPlayNotificationSubscriptionId == null)
         {
             var subscribeToPnPEventNotificationSpecifier = new SubscribeToPnPEventNotificationSpecifier(this, targetComPortName);
-            _plugAndPlayNotificationSubscriptionId = HartKernelDriver.Instance().Driver().SubscribeToEventNotification(subscribeToPnPEventNotificationSpecifier, NotificationOptions.Default);
+            _plugAndPlayNotificationSubscriptionId = HartKernelDriver.Instance.Driver.Subscribe(subscribeToPnPEventNotificationSpecifier, NotificationOptions.Default);
         }
 
         PortName = targetComPortName;
         _hartModemConfiguration = configuration;
-        _formatedCommPortName = HartKernelDriver.Instance().GetHartPortPath(PortName);
+        _formatedCommPortName = HartKernelDriver.Instance.GetHartPortPath(PortName);
 
         // Order matters: the handle must exist before the read mask and protocol IOCTLs are sent,
         // and both mask updates read the current mask first.
@@ -598,7 +598,7 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
             // torn down.
             if (_plugAndPlayNotificationSubscriptionId != null)
             {
-                HartKernelDriver.Instance().Driver().UnSubscribeEventNotification(_plugAndPlayNotificationSubscriptionId);
+                HartKernelDriver.Instance.Driver.Unsubscribe(_plugAndPlayNotificationSubscriptionId);
                 _plugAndPlayNotificationSubscriptionId = null;
             }
 
@@ -735,7 +735,7 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
             // Invoke to unsubscribe for Plug and Play Event Notification
             if (_plugAndPlayNotificationSubscriptionId != null)
             {
-                HartKernelDriver.Instance().Driver().UnSubscribeEventNotification(_plugAndPlayNotificationSubscriptionId);
+                HartKernelDriver.Instance.Driver.Unsubscribe(_plugAndPlayNotificationSubscriptionId);
                 _plugAndPlayNotificationSubscriptionId = null;
             }
 

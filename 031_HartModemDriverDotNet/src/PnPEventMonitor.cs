@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet;
 using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces;
 using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Specifiers;

@@ -49,7 +49,14 @@ namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Consta
 
         HMSG_REQUEST_QUEUE_FULL = -6,
         
-        HMSG_TIMEOUT_EXPIRED = -7
+        HMSG_TIMEOUT_EXPIRED = -7,
+
+        COMM_FATAL_FAILURE = -8,
+
+        COMM_CHECKSUM_ERR = -9,
+
+        // Other spellings of the members above.
+        HART_MODEM_FAILED = HMSG_FAILURE
     }
 
     /// <summary>

@@ -10,6 +10,10 @@ namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Consta
         /// </summary>
         EvtPortArrival = 0,
 
-        EvtPortRemoval = 1
+        EvtPortRemoval = 1,
+
+        // Other spellings of the members above.
+        Arrival = EvtPortArrival,
+        Removal = EvtPortRemoval
     }
 }

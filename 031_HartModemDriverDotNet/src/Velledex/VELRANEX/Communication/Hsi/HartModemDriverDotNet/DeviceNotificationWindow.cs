@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 
 namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Models;
 using Microsoft.Win32.SafeHandles;
 

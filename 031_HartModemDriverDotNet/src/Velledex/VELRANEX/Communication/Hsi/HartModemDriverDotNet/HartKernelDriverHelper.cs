@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 using Microsoft.Win32;
 
 namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
