@@ -172,6 +172,11 @@ namespace Velledex.CCS.Common.Actions
         /// Response that Variable Action Failed.
         /// </summary>
         VariableActionFailed,
+        Timeout,
+
+        // Other spellings of the members above.
+        Cancel = UserAborted,
+        Complete = Success,
     }
 
     /// <summary>

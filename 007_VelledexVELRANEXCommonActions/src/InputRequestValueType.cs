@@ -24,5 +24,11 @@ namespace Velledex.CCS.Common.Actions
         /// Value Type String Type.
         /// </summary>
         ValueTypeString,
+        DateType,
+        EnumeratorListType,
+        TimeType,
+
+        // Other spellings of the members above.
+        StringType = ValueTypeString,
     }
 }

@@ -11,5 +11,11 @@ namespace Velledex.CCS.Common.Data
         Strip,
         Sweep,
         VerticalBar,
+        Algebraic,
+        Cam,
+        Curve,
+        Demand,
+        LogAxis,
+        Shedding,
     }
 }

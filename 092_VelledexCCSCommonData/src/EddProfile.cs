@@ -14,6 +14,15 @@ namespace Velledex.CCS.Common.Data
         Isa100 = 5,
         GenericProtocolExtension = 6,
         CommServer = 7,
-        
+        PA,
+        PNET_A,
+        PNET_B,
+        CC_LINK,
+        AML,
+        CYVOVAN,
+        FF_V512,
+
+        // Other spellings of the members above.
+        FF = FoundationFieldbus,
     }
 }

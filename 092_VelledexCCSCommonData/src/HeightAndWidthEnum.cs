@@ -12,6 +12,14 @@ namespace Velledex.CCS.Common.Data
         Medium,
         Large,
         XLarge,
-        XxLarge
+        XxLarge,
+        EddDisplaySizeDefault,
+        EddDisplaySizeQVGA,
+        EddDisplaySizeSVGA,
+        EddDisplaySizeVGA,
+        EddDisplaySize8x3,
+        EddDisplaySize8x4,
+        EddDisplaySize12x4,
+        EddDisplaySize20x4,
     }
 }

@@ -8,5 +8,8 @@ namespace Velledex.CCS.Common.Data
         NoColumnWidthSpecified,
         EqualColumnWidth,
         OptimizedColumnWidth,
+        Normal,
+        ESAV,
+        File,
     }
 }

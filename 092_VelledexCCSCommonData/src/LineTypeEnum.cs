@@ -20,6 +20,21 @@ namespace Velledex.CCS.Common.Data
         Data6,
         Data7,
         Data8,
-        Data9
+        Data9,
+        Block,
+        DataItem,
+        Line,
+        List,
+        Menu,
+        VariableChart,
+        Collection,
+        Method,
+        Refresh,
+        Unit,
+        Wao,
+        ItemArray,
+        VariableGrid,
+        Waveform,
+        Image,
     }
 }

@@ -11,6 +11,15 @@ namespace Velledex.CCS.Common.Data
         Group,
         Menu,
         Table,
-        NotDefined
+        NotDefined,
+        WrapperMenuStyleAppltn,
+        WrapperMenuStyleView,
+        WrapperMenuStyleList,
+        WrapperMenuStylePerspective,
+
+        // Other spellings of the members above.
+        WrapperMenuStyleNone = NotDefined,
+        WrapperMenuStyleWindow = Window,
+        WrapperMenuStyleMenuTable = Table,
     }
 }

@@ -6,6 +6,10 @@ namespace Velledex.CCS.Common.Data
     public enum OrientationEnum
     {
         Horizontal,
-        Vertical
+        Vertical,
+
+        // Other spellings of the members above.
+        WrapperHorizontal = Horizontal,
+        WrapperVertical = Vertical,
     }
 }

@@ -8,6 +8,10 @@ namespace Velledex.CCS.Common.Data
         Xy,
         Yt,
         Horizontal,
-        Vertical
+        Vertical,
+        None,
+        Data,
+        Burst,
+        Sample,
     }
 }

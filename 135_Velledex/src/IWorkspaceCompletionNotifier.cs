@@ -7,14 +7,7 @@ using Velledex.CCS.Fdi.Core;
 public interface IWorkspaceCompletionNotifier : ICommitWorkspace, IWritableWorkspace
 {
     /// <summary>
-    /// Registers a handler that is called on completion.
+    /// Raised on completion; handlers are added and removed as on any event.
     /// </summary>
-    /// <param name="handler">The handler to register.</param>
-    void RegisterCompletedHandler(Action handler);
-
-    /// <summary>
-    /// Unregisters a handler previously registered.
-    /// </summary>
-    /// <param name="handler">The handler to unregister.</param>
-    void UnregisterCompletedHandler(Action handler);
+    event Action ValueChanged;
 }

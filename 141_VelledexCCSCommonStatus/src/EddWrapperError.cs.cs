@@ -14,7 +14,18 @@ namespace Velledex.CCS.Common.Status
         ExceptionMfc,
         ExceptionOthers,
         MethodAborted,
-        None
+        None,
+        UnknownError,
+        BoundCheck,
+        OutOfMemory,
+        ItemNotFound,
+        InvalidArgument,
+        InvalidRefArgument,
+        InvalidValueArgument,
+
+        // Other spellings of the members above.
+        AllOk = None,
+        Other = ExceptionOthers,
     }
 
     /// <summary>

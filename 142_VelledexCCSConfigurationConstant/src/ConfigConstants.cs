@@ -23,6 +23,12 @@ namespace Velledex.CCS.Configuration.Constants
 
         public static readonly uint ErrorSub_NotExist = 0x8002017A;
 
+        /// <summary>
+        /// Item id of the HART status item that follows the response code (150) and the device
+        /// status (151) in every reply.
+        /// </summary>
+        public static readonly uint DeviceSpecificCommandCode = 152;
+
         public static readonly uint BlockIdOffset = 207;
         public static readonly uint FieldCount = 38;
 

@@ -46,5 +46,32 @@ namespace Velledex.CCS.Common.Data.BitEnumeration
         /// AllOutputs is bit 24, which is 16777216.
         /// </summary>
         AllOutputs = 1u << (int)BitOutputClassEnum.FDI_ALL_STATUS,
+        DEVICE,
+        PRIMARY_LOOP,
+        SECONDARY_LOOP,
+        MAINTENANCE,
+        ALARM,
+        MIRROR,
+        DEVICE_SPECIFIC_0,
+        DEVICE_SPECIFIC_1,
+        DEVICE_SPECIFIC_2,
+        DEVICE_SPECIFIC_3,
+        CONFIGURATION_CHANGED,
+        COLD_RESTART,
+        WARM_RESTART,
+        UPLOAD_TO_HOST,
+        NEEDS_MAINTENANCE,
+        DEVICE_VARIABLE_ALERT,
+        SIMULATION_ACTIVE,
+        FAILURE,
+        FUNCTION_CHECK,
+        OUT_OF_SPECIFICATION,
+
+        // Other spellings of the members above.
+        PROCESS = Process,
+        CORRECTABLE = Correctable,
+        UNCORRECTABLE = Uncorrectable,
+        SUMMARY = Summary,
+        DETAILS = Detail,
     }
 }

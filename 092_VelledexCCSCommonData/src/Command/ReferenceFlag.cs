@@ -11,6 +11,12 @@ namespace Velledex.CCS.Common.Data.Command
         NotDefined = 0,
         Info = 1 << 0,
         Index = 1 << 1,
-        WidthPresent = 1 << 15
+        WidthPresent = 1 << 15,
+        Start = 1 << 2,
+        EndOfMessage = 1 << 3,
+        Ignore = 1 << 4,
+
+        // Other spellings of the members above.
+        Unset = NotDefined,
     }
 }

@@ -8,6 +8,8 @@ namespace Velledex.CCS.Common.Data.SendRequest
         Command,
         Read,
         Write,
-        DataEx
+        DataEx,
+        Info,
+        ReadModifyWrite,
     }
 }

@@ -12,6 +12,16 @@ namespace Velledex.CCS.Common.Data.ValueData
         ModeError,
         ProcessError,
         MiscError,
-        Undefined
+        Undefined,
+        Command,
+        Communication,
+        CommunicationAndDevice,
+        CommunicationError,
+        Device,
+        False,
+
+        // Other spellings of the members above.
+        NoError = Success,
+        Mode = ModeError,
     }
 }

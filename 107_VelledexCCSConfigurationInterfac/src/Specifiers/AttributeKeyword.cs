@@ -147,7 +147,34 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         /// <summary>
         /// This keyword defines the relationship dependent(s).
         /// </summary>
-        RelationDependentParameters
+        RelationDependentParameters,
+        POST_RQST_ACTIONS,
+        POST_USER_ACTIONS,
+        REQUEST_ITEMS,
+        REPLY_ITEMS,
+        KEY_POINTS,
+        X_VALUES,
+        Y_VALUES,
+        UPDATE_ACTIONS,
+        COMPONENTS,
+        INTERFACES,
 
+        // Other spellings of the members above.
+        ELEMENTS = Elements,
+        ITEMS = Items,
+        MEMBERS = Members,
+        PRE_EDIT_ACTIONS = PreEditActions,
+        POST_EDIT_ACTIONS = PostEditActions,
+        PRE_READ_ACTIONS = PreReadActions,
+        POST_READ_ACTIONS = PostReadActions,
+        PRE_WRITE_ACTIONS = PreWriteActions,
+        POST_WRITE_ACTIONS = PostWriteActions,
+        REFRESH_ACTIONS = RefreshActions,
+        INIT_ACTIONS = InitActions,
+        EXIT_ACTIONS = ExitActions,
+        EDIT_ITEMS = EditItems,
+        DISPLAY_ITEMS = DisplayItems,
+        VECTORS = Vectors,
+        FILE = File,
     }
 }

@@ -137,6 +137,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         Unknown,
         UnknownError,
         CommNotInitialized,
+        BadCommunicationManagerUnavailable,
+        ProtocolNotSupported,
 
         // Other spellings of the members above.
         HSI_NOT_FOUND = HsiNotFound,
@@ -147,7 +149,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         CommunicationsErrors = CommunicationError,
         HSIRequestCanceled = Cancel,
         FimsRequestHandler_ResponseReceived = Success,
-        Healthy = Success
+        Healthy = Success,
+        NotFound = ProtocolNotSupported
     }
 
     /// <summary>
@@ -516,7 +519,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         WriteValueQualityUncertain,
         WriteVariableFailure,
         WrittenInNVRAMButLocalValueFieldNotUpdated,
-        WrongItemType
+        WrongItemType,
+        InvalidParameterForQuery
     }
 
     /// <summary>

@@ -47,5 +47,14 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
         /// Specify the item is potentially a hidden item.
         /// </summary>
         HiddenItem = 64,
+        IQ_AUTOWRITE_MASTER = 128,
+        IQ_AUTOWRITE_ON_DCON = 256,
+        IQ_AUTOWRITE_ON_DELETE = 512,
+        IQ_AUTOWRITE_ON_EDIT = 1024,
+        IQ_AUTOWRITE_ON_INSERT = 2048,
+
+        // Other spellings of the members above.
+        IQ_READ_ONLY = ReadOnlyItem,
+        IQ_HIDDEN = HiddenItem,
     }
 }

@@ -66,7 +66,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         NextFb = 10,
         ViewIndex = 11,
         NumOfView3 = 12,
-        NumOfView4 = 13
+        NumOfView4 = 13,
+
+        // Other spellings of the members above.
+        NextFB = NextFb,
     }
 
     /// <summary>

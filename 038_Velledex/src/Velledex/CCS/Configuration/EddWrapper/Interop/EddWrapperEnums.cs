@@ -15,7 +15,17 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         WrapperArgumentTypeReference,
         WrapperArgumentTypeAcknowledgeCallback,
         WrapperArgumentTypeLONGLONG,
-        WrapperArgumentTypeULONGLONG
+        WrapperArgumentTypeULONGLONG,
+
+        // Other spellings of the members above.
+        WrapperVariant = WrapperArgumentTypeVariant,
+        WrapperLONGLONG = WrapperArgumentTypeLONGLONG,
+        WrapperULONGLONG = WrapperArgumentTypeULONGLONG,
+        WRAPPER_ARG_TYPE_VARIANT = WrapperArgumentTypeVariant,
+        WRAPPER_ARG_TYPE_LONGLONG = WrapperArgumentTypeLONGLONG,
+        WRAPPER_ARG_TYPE_ULONGLONG = WrapperArgumentTypeULONGLONG,
+        WRAPPER_ARG_TYPE_BUILTIN_REFERENCE = WrapperArgumentTypeReference,
+        WRAPPER_ARG_TYPE_RESPONSE = WrapperArgumentTypeAcknowledgeCallback,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperAttributeEnum 
@@ -114,7 +124,96 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         KeywordRelationDependentParameters,
         Visibility,
         Access,
-        Guid
+        Guid,
+        WRAPPER_ATTRIBUTE_EDIT_DISPLAY,
+        WRAPPER_ATTRIBUTE_REF_ARRAY_ELEM,
+        WRAPPER_ATTRIBUTE_UNIT,
+        WRAPPER_ATTRIBUTE_TAG,
+        WRAPPER_ATTRIBUTE_LIMITS,
+        WRAPPER_ATTRIBUTE_MIN_VAL,
+        WRAPPER_ATTRIBUTE_MAX_VAL,
+        WRAPPER_ATTRIBUTE_INDEX_ITEM_ARRAY,
+        WRAPPER_ATTRIBUTE_DECIMAL,
+        WRAPPER_ATTRIBUTE_ESCAPE,
+        WRAPPER_ATTRIBUTE_NULL,
+        WRAPPER_ATTRIBUTE_VALUE_ARRAY,
+        WRAPPER_ATTRIBUTE_OFFSET,
+        WRAPPER_ATTRIBUTE_ARRAY_ELEM,
+        WRAPPER_ATTRIBUTE_ARRAY_NAME,
+        WRAPPER_ATTRIBUTE_COND_TYPE,
+        WRAPPER_ATTRIBUTE_SELECTN,
+        WRAPPER_ATTRIBUTE_SELECT_VAR,
+        WRAPPER_ATTRIBUTE_SELECT_VAL,
+        WRAPPER_ATTRIBUTE_BIT_ENUM,
+        WRAPPER_ATTRIBUTE_BIT_MASK,
+        WRAPPER_ATTRIBUTE_BIT_VALUE,
+        WRAPPER_ATTRIBUTE_TRANS_CURVE,
+        WRAPPER_ATTRIBUTE_TRANS_NUM_POINTS,
+        WRAPPER_ATTRIBUTE_TRANS_VALUES,
+        WRAPPER_ATTRIBUTE_CONTAINED_OBJ,
+        WRAPPER_ATTRIBUTE_COMPLEX,
+        WRAPPER_ATTRIBUTE_OBJ_INDEX,
+        WRAPPER_ATTRIBUTE_VALUE,
+        WRAPPER_ATTRIBUTE_ARRAY_TYPE,
+        WRAPPER_ATTRIBUTE_ENUM_VALUE,
+        WRAPPER_ATTRIBUTE_RESP_CODES,
+        WRAPPER_ATTRIBUTE_READ_HANDLING,
+        WRAPPER_ATTRIBUTE_WRITE_HANDLING,
+        WRAPPER_ATTRIBUTE_CHILDREN_VARIABLE,
+        WRAPPER_ATTRIBUTE_CHILDREN_METHOD,
+        WRAPPER_ATTRIBUTE_CHILDREN_EDD,
+        WRAPPER_ATTRIBUTE_CHILDREN_GRID_CELL,
+        WRAPPER_ATTRIBUTE_CHILDREN_IMAGE,
+        WRAPPER_ATTRIBUTE_CHILDREN_PACKAGE,
+        WRAPPER_ATTRIBUTE_CHILDREN_RELATION,
+        WRAPPER_ATTRIBUTE_CHILDREN_RESPONSE_CODE,
+        WRAPPER_ATTRIBUTE_CHILDREN_TRANSFER_FUNCTION,
+        WRAPPER_ATTRIBUTE_CHILDREN_MAP,
+        WRAPPER_ATTRIBUTE_CHILDREN_OPTION_GRID,
+        WRAPPER_ATTRIBUTE_CHILDREN_VALUE_REFERENCE,
+        WRAPPER_ATTRIBUTE_CHILDREN_GRID_ELEMENT,
+        WRAPPER_ATTRIBUTE_CHILDREN_CHART,
+        WRAPPER_ATTRIBUTE_CHILDREN_GRAPH,
+        WRAPPER_ATTRIBUTE_CHILDREN_COMPONENT_FOLDER,
+        WRAPPER_ATTRIBUTE_CHILDREN_COMPONENT_REFERENCE,
+        WRAPPER_ATTRIBUTE_CHILDREN_COMPONENT_RELATION,
+        WRAPPER_ATTRIBUTE_CHILDREN_ROW,
+        WRAPPER_ATTRIBUTE_CHILDREN_COLUMN,
+        VAR_ATTR_NUMBER_MEM,
+        MASTER_RID,
+        ID,
+        devSpecLang,
+        wrapperAttributeNameItem,
+
+        // Other spellings of the members above.
+        WRAPPER_ATTRIBUTE_UNKNOWN = Attribute_None,
+        WRAPPER_ATTRIBUTE_LABEL = Label,
+        WRAPPER_ATTRIBUTE_HELP = Help,
+        WRAPPER_ATTRIBUTE_VALIDITY = Validity,
+        WRAPPER_ATTRIBUTE_HANDLING = Handling,
+        WRAPPER_ATTRIBUTE_CONSTANT_UNIT = ConstantUnits,
+        WRAPPER_ATTRIBUTE_SCALE_FACTOR = ScalingFactor,
+        WRAPPER_ATTRIBUTE_INDEX = Indexed,
+        WRAPPER_ATTRIBUTE_NUM_ARRAY_ELEM = NumberOfElements,
+        WRAPPER_ATTRIBUTE_LINE_TYPE = LineType,
+        WRAPPER_ATTRIBUTE_ENUMS = KeywordEnumerations,
+        WRAPPER_ATTRIBUTE_RANGE = KeywordMinMaxValues,
+        WRAPPER_ATTRIBUTE_WAO = KeywordWaoItems,
+        WRAPPER_ATTRIBUTE_POST_EDIT_ACTION = KeywordPostEditActions,
+        WRAPPER_ATTRIBUTE_CHILDREN_MENU = KeywordMenuItems,
+        WRAPPER_ATTRIBUTE_CHILDREN_MENU2 = KeywordMenuItems,
+        WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS = KeywordMembers,
+        WRAPPER_ATTRIBUTE_CHILDREN_ARRAY = KeywordElements,
+        WRAPPER_ATTRIBUTE_CHILDREN_LIST = KeywordElements,
+        WRAPPER_ATTRIBUTE_CHILDREN_ENUM_VALUE = KeywordEnumerations,
+        WRAPPER_ATTRIBUTE_CHILDREN_AXIS_X = KeywordXAxis,
+        WRAPPER_ATTRIBUTE_CHILDREN_AXIS_Y = KeywordYAxis,
+        MinimumValue = MinAxisValue,
+        MaximumValue = MaxAxisValue,
+        ELEMENT_COUNT = count,
+        DIM_ELEMENT_COUNT = NumberOfElements,
+        VAR_ATTR_LIST_LIMIT = Capacity,
+        members = KeywordMembers,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperBuiltinEnumerations 
@@ -150,7 +249,33 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         Wrapper_WriteValue_Builtin,
         Wrapper_GetResponseCode_Builtin,
         Wrapper_IsOffline_Builtin,
-        Wrapper_GetCommError_Builtin
+        Wrapper_GetCommError_Builtin,
+        WRAPPER_BUILTIN_NOT_VALID,
+        WRAPPER_BUILTIN_INDEX_ITEM_ARRAY,
+        WRAPPER_BUILTIN_VARIABLE_LIST,
+        WRAPPER_BUILTIN_VARIABLE_ITEM_ARRAY,
+        WRAPPER_BUILTIN_OLD_VAR_REF_COMPL,
+        WRAPPER_BUILTIN_RESOLVE_RECORD_REFERENCE,
+        WRAPPER_BUILTIN_RESOLVE_ARRAY_REFERENCE,
+        WRAPPER_BUILTIN_RESOLVE_BLOCK_REFERENCE,
+        WRAPPER_BUILTIN_FIND_RECORD_SELECTOR,
+        WRAPPER_BUILTIN_FIND_ARRAY_SELECTOR,
+        WRAPPER_BUILTIN_FIND_LOCAL_RECORD_SELECTOR,
+        WRAPPER_BUILTIN_FIND_LOCAL_ARRAY_SELECTOR,
+        WRAPPER_BUILTIN_FIND_BLOCK_SELECTOR,
+        WRAPPER_BUILTIN_BLOCK_INSTANCE,
+        WRAPPER_BUILTIN_RESOLVE_LOCAL_RECORD_REFERENCE,
+        WRAPPER_BUILTIN_RESOLVE_LOCAL_ARRAY_REFERENCE,
+        WRAPPER_BUILTIN_FIND_LOCAL_BLOCK_SELECTOR,
+        WRAPPER_BUILTIN_DEVICE_INSTANCE,
+        WRAPPER_BUILTIN_RESOLVE_LIST_REFERENCE,
+        WRAPPER_BUILTIN_FIND_LIST_SELECTOR,
+        WRAPPER_BUILTIN_RESOLVE_LOCAL_LIST_REFERENCE,
+        WRAPPER_BUILTIN_FIND_LOCAL_LIST_SELECTOR,
+        WRAPPER_BUILTIN_LIST_ITEM_ARRAY,
+        WRAPPER_BUILTIN_RESOLVE_PARAM_REFERENCE,
+        WRAPPER_BUILTIN_RESOLVE_PROGRAM_REFERENCE,
+        WRAPPER_BUILTIN_UI_INTERACTION,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperBuiltinCompletionReturnCode 
@@ -163,7 +288,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         WRAPPER_BUILTIN_FAIL_RESPONSE,
         WRAPPER_BUILTIN_FAIL_COMM,
         WRAPPER_BUILTIN_NO_LANGUAGE_STRING,
-        WRAPPER_BUILTIN_OTHER
+        WRAPPER_BUILTIN_OTHER,
+
+        // Other spellings of the members above.
+        COMPRETURN_FAILURE = WRAPPER_BUILTIN_OTHER,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperBuiltinCompletionState 
@@ -171,7 +299,16 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
     {
         WrapperBuiltinContinue,
         WrapperBuiltinAbort,
-        WrapperBuiltinVariableActionFailed
+        WrapperBuiltinVariableActionFailed,
+        WrapperBuiltinUIOKButtonMask,
+        WrapperBuiltinUIAbortOKButtonMask,
+        EddStateTimeout,
+
+        // Other spellings of the members above.
+        EddStateNormal = WrapperBuiltinContinue,
+        EddStateAbort = WrapperBuiltinAbort,
+        CompletedSuccessfully = WrapperBuiltinContinue,
+        Aborted = WrapperBuiltinAbort,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperChangedParamActionsEnumerations 
@@ -179,7 +316,9 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
     {
         Discard,
         Save,
-        Send
+        Send,
+        BuiltinActionChangeParam,
+        BuiltinActionRepaintDisplay,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperDataItemFlagEnumerations 
@@ -191,8 +330,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// </summary>
         InfoItem = 0x0001,
         IndexItem = 0x0002,
-        WidthPresent = 0x8000
-
+        WidthPresent = 0x8000,
+        Start = 0x0004,
+        EndOfMessage = 0x0008,
+        Ignore = 0x0010,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperEndMethodEnumerations 
@@ -203,7 +344,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// </summary>
         MethodAborted,
         MethodSuccess,
-        MethodStillRunning
+        MethodStillRunning,
+
+        // Other spellings of the members above.
+        WE_METHOD_IN_PROGRESS = MethodStillRunning,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperFeatureTypeEnum 
@@ -228,7 +372,26 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         FeatureType_BitEnumFunctionalClass,
         FeatureType_BitEnumStatus,
         FeatureType_BitEnumOutput,
-        FeatureType_BitEnumActions
+        FeatureType_BitEnumActions,
+        DD_ATTR_TYPE_ASCII,
+        DD_ATTR_TYPE_PACKED_ASCII,
+        DD_ATTR_TYPE_PASSWORD,
+        DD_ATTR_TYPE_BIT_ENUM,
+        DD_ATTR_TYPE_ENUM,
+        DD_ATTR_TYPE_INDEX,
+        DD_ATTR_TYPE_INTEGER,
+        DD_ATTR_TYPE_UNSIGNED,
+        DD_ATTR_TYPE_FLOAT,
+        DD_ATTR_TYPE_DOUBLE,
+        DD_ATTR_TYPE_DATE,
+        DD_ATTR_TYPE_EUC,
+        DD_ATTR_TYPE_TIME,
+        DD_ATTR_TYPE_TIME_VALUE,
+        DD_ATTR_TYPE_DATE_AND_TIME,
+        DD_ATTR_TYPE_DURATION,
+        DD_ATTR_TYPE_BIT_ENUM_STATUS_CLASS,
+        DD_ATTR_TYPE_BOOLEAN,
+        DD_ATTR_TYPE_BITSTRING,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperCommandOperation 
@@ -237,14 +400,24 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         CommandOperation,
         ReadOperation,
         WriteOperation,
-        DataExOperation
+        DataExOperation,
+        Info,
+        CmdOpRMW,
+
+        // Other spellings of the members above.
+        Read = ReadOperation,
+        Write = WriteOperation,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperCommandType 
     public enum WrapperCommandType
     {
         FDI_READ_COMMAND,
-        FDI_WRITE_COMMAND
+        FDI_WRITE_COMMAND,
+
+        // Other spellings of the members above.
+        Read = FDI_READ_COMMAND,
+        Write = FDI_WRITE_COMMAND,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperEddProfile 
@@ -260,7 +433,17 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         ProfileProfinet = 4,
         ProfileIsa100 = 5,
         ProfileGenericProtocolExtension = 6,
-        ProfileCommServer = 7
+        ProfileCommServer = 7,
+        PA,
+        PNET_A,
+        PNET_B,
+        CC_LINK,
+        AML,
+        CYVOVAN,
+        FF_V512,
+
+        // Other spellings of the members above.
+        FF = ProfileFoundationFieldbus,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WrapperBitEnumStatusClass 
@@ -294,7 +477,34 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         FDI_DV_STATUS = 0x200000,
         FDI_TV_STATUS = 0x400000,
         FDI_AO_STATUS = 0x800000,
-        FDI_ALL_STATUS = 0x1000000
+        FDI_ALL_STATUS = 0x1000000,
+        DD_BIT_ENUM_STATUS_CLASS_DEVICE,
+        DD_BIT_ENUM_STATUS_CLASS_PRIM_LOOP,
+        DD_BIT_ENUM_STATUS_CLASS_SEC_LOOP,
+        DD_BIT_ENUM_STATUS_CLASS_MAINTENANCE,
+        DD_BIT_ENUM_STATUS_CLASS_ALARM,
+        DD_BIT_ENUM_STATUS_CLASS_MIRROR,
+        DD_BIT_ENUM_STATUS_DEVICE_SPECIFIC_0,
+        DD_BIT_ENUM_STATUS_DEVICE_SPECIFIC_1,
+        DD_BIT_ENUM_STATUS_DEVICE_SPECIFIC_2,
+        DD_BIT_ENUM_STATUS_DEVICE_SPECIFIC_3,
+        DD_BIT_ENUM_CLASS_CONFIGURATION_CHANGED,
+        DD_BIT_ENUM_CLASS_COLD_RESTART,
+        DD_BIT_ENUM_CLASS_WARM_RESTART,
+        DD_BIT_ENUM_CLASS_UPLOAD_TO_HOST,
+        DD_BIT_ENUM_STATUS_NEEDS_MAINTENANCE,
+        DD_BIT_ENUM_STATUS_DEVICE_VARIABLE_ALERT,
+        DD_BIT_ENUM_STATUS_SIMULATION_ACTIVE,
+        DD_BIT_ENUM_STATUS_FAILURE,
+        DD_BIT_ENUM_STATUS_FUNCTION_CHECK,
+        DD_BIT_ENUM_STATUS_OUT_OF_SPECIFICATION,
+
+        // Other spellings of the members above.
+        DD_BIT_ENUM_STATUS_CLASS_PROCESS = FDI_PROCESS_STATUS,
+        DD_BIT_ENUM_STATUS_CLASS_CORRECTABLE = FDI_CORRECTABLE_STATUS,
+        DD_BIT_ENUM_STATUS_CLASS_UNCORRECTABLE = FDI_UNCORRECTABLE_STATUS,
+        DD_BIT_ENUM_STATUS_CLASS_SUMMARY = FDI_SUMMARY_STATUS,
+        DD_BIT_ENUM_STATUS_CLASS_DETAILS = FDI_DETAIL_STATUS,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum CommProtocol 
@@ -308,7 +518,15 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         PROFIBUS_DP,
         PROFIBUS_PA,
         PROFINET,
-        GPE
+        GPE,
+        Bsc,
+        Isa100,
+        PpHdlc,
+        UserDefined,
+
+        // Other spellings of the members above.
+        Hart = HART,
+        Generic = GPE,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum ItemType 
@@ -416,7 +634,31 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// two names.
         /// </summary>
         ValueElementRef = 200,
-        Max = 200
+        Max = 200,
+        Components,
+        ExplicitLib,
+        ImplicitLib,
+        Interface,
+        Interfaces,
+        KeyPoints,
+        Lib,
+        PostRequestActions,
+        PostUserActions,
+        Program,
+        ReplyItems,
+        RequestItems,
+        Transaction,
+        UpdateActions,
+        Vector,
+        XValues,
+        YValues,
+
+        // Other spellings of the members above.
+        BLOCK_ITYPE = Block,
+        E_IT_Command = Command,
+        ResponseCodes = RespCodes,
+        VariableList = VarList,
+        WaO = Wao,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum ParamType 
@@ -490,6 +732,27 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         vtTimeValue,
         vtObjectReference,
         vtBoolean,
+        ATTR_CONST_STRING,
+        CUSTOM_INTEGER,
+        CUSTOM_UNSIGNED_INTEGER,
+        DATA,
+        FLOAT_AS_SINGLE,
+        LAST_TYPE,
+        MAX_TYPE,
+
+        // Other spellings of the members above.
+        ASCII = vtAscii,
+        BITSTRING = vtBitString,
+        BOOLEAN = vtBoolean,
+        DOUBLE = vtDouble,
+        ENUM = vtEnumerated,
+        FLOAT = vtFloat,
+        INTEGER = vtInteger,
+        PACKED_ASCII = vtPackedAscii,
+        PASSWORD = vtPassword,
+        UNSIGNED_INTEGER = vtUnsigned,
+        NO_VALUE_TYPE = vtUnused,
+        OBJECT = vtObjectReference,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum OutputClass 
@@ -583,7 +846,16 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// <summary>
         /// This item has the hidden attribute qualifier
         /// </summary>
-        FDI_HiddenItem = 0x0040
+        FDI_HiddenItem = 0x0040,
+        IQ_AUTOWRITE_MASTER = 0x0080,
+        IQ_AUTOWRITE_ON_DCON = 0x0100,
+        IQ_AUTOWRITE_ON_DELETE = 0x0200,
+        IQ_AUTOWRITE_ON_EDIT = 0x0400,
+        IQ_AUTOWRITE_ON_INSERT = 0x0800,
+
+        // Other spellings of the members above.
+        IQ_READ_ONLY = FDI_ReadOnlyItem,
+        IQ_HIDDEN = FDI_HiddenItem,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum ChartType 
@@ -597,7 +869,13 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         Scope,
         HorizontalBar,
         VerticalBar,
-        Gauge
+        Gauge,
+        ALGEBRAIC,
+        CAM,
+        CURVE,
+        DEMAND,
+        LOG_AXIS,
+        SHEDDING,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum Orientation 
@@ -605,6 +883,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
     {
         Horizontal,
         Vertical,
+
+        // Other spellings of the members above.
+        WrapperHorizontal = Horizontal,
+        WrapperVertical = Vertical,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum WaveformType 
@@ -614,6 +896,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         YTWaveform,
         HorizontalWaveform,
         VerticalWaveform,
+        NONE,
+        DATA_WAVEFORM,
+        BURST_WAVEFORM,
+        SAMPLE_WAVEFORM,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum LineType 
@@ -637,6 +923,21 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         Data7 = 0x0017,
         Data8 = 0x0018,
         Data9 = 0x0019,
+        WrapperEddBlock,
+        WrapperEddDataItem,
+        WrapperEddLine,
+        WrapperEddList,
+        WrapperEddMenu,
+        WrapperEddVariableChart,
+        WrapperEddCollection,
+        WrapperEddMethod,
+        WrapperEddRefresh,
+        WrapperEddUnit,
+        WrapperEddWao,
+        WrapperEddItemArray,
+        WrapperEddVariableGrid,
+        WrapperEddWaveform,
+        WrapperEddImage,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum DisplaySizeEnumerations 
@@ -653,7 +954,15 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         DisplaySizeLarge,
         DisplaySizeXLarge,
         DisplaySizeXXLarge,
-        DisplaySizeXXXSmall
+        DisplaySizeXXXSmall,
+        WrapperEddDisplaySizeDefault,
+        WrapperEddDisplaySizeQVGA,
+        WrapperEddDisplaySizeSVGA,
+        WrapperEddDisplaySizeVGA,
+        WrapperEddDisplaySize8x3,
+        WrapperEddDisplaySize8x4,
+        WrapperEddDisplaySize12x2,
+        WrapperEddDisplaySize20x4,
     }
 
     // TLBREFRec[2/21/2023, 6:41:52 PM]: Start of Enum ErrorType 
@@ -670,6 +979,19 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         ErType_ExceptionCOM,
         ErType_ExceptionMFC,
         ErType_ExceptionOthers,
-        ErType_MethodAborted
+        ErType_MethodAborted,
+        UNKNOWN_ERROR,
+        BOUND_CHECK,
+        OUT_OF_MEMORY,
+        ITEM_NOT_FOUND,
+        INVALID_ARGUMENT,
+        INVALID_REF_ARGUMENT,
+        INVALID_VALUE_ARGUMENT,
+        OTHER,
+
+        // Other spellings of the members above.
+        ALL_OK = ErType_None,
+        ExecutionStatus = ErType_None,
+        WrapperError = ErType_EddWrapper,
     }
 }

@@ -12,13 +12,22 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
     {
         Resource,
         Transducer,
-        Function
+        Function,
+
+        // Other spellings of the members above.
+        FUNCTION = Function,
+        RESOURCE = Resource,
+        TRANSDUCER = Transducer,
     }
 
     public enum AxisScalingEnumerations
     {
         Linear,
-        Log
+        Log,
+
+        // Other spellings of the members above.
+        SCALE_LINEAR = Linear,
+        SCALE_LOGARITHMIC = Log,
     }
 
     /// <summary>

@@ -12,6 +12,12 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// Values start at 1 and are distinct bits, so Read and Write can be combined as 3.
         /// </summary>
         FDI_Read = 1,
-        FDI_Write = 2
+        FDI_Write = 2,
+
+        // Other spellings of the members above.
+        HT_READ = FDI_Read,
+        HT_WRITE = FDI_Write,
+        wrhRead = FDI_Read,
+        wrhWrite = FDI_Write,
     }
 }

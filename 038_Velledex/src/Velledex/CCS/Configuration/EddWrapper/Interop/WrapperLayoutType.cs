@@ -18,6 +18,9 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// <summary>
         /// Column widths are optimized based on column data widths.
         /// </summary>
-        OptimizedColumnWidth
+        OptimizedColumnWidth,
+        Normal,
+        ESAV,
+        File,
     }
 }

@@ -17,5 +17,14 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         FDI_MENU,
         FDI_TABLE,
         FDI_NO_STYLE,
+        WrapperMenuStyleAppltn,
+        WrapperMenuStyleView,
+        WrapperMenuStyleList,
+        WrapperMenuStylePerspective,
+
+        // Other spellings of the members above.
+        WrapperMenuStyleNone = FDI_NO_STYLE,
+        WrapperMenuStyleWindow = FDI_WINDOW,
+        WrapperMenuStyleMenuTable = FDI_TABLE,
     }
 }

@@ -15,5 +15,14 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         ModeError = 4,
         ProcessError = 5,
         MiscError = 6,
+        CmdSpec,
+        Comm,
+        Device,
+        DeviceMode,
+        Both,
+        False,
+
+        // Other spellings of the members above.
+        NoError = Success,
     }
 }

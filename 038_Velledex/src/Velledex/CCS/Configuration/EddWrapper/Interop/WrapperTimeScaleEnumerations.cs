@@ -13,5 +13,11 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         Seconds = 1,
         Minutes = 2,
         Hours = 3,
+        WrapperTimeScale_Milliseconds,
+
+        // Other spellings of the members above.
+        WrapperTimeScale_Seconds = Seconds,
+        WrapperTimeScale_Minutes = Minutes,
+        WrapperTimeScale_Hours = Hours,
     }
 }

@@ -15,5 +15,17 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         Transfer = 7,
         Verbose = 8,
         Warning = 9,
+
+        // Other spellings of the members above.
+        TraceCritical = Critical,
+        TraceError = Error,
+        TraceInformation = Information,
+        TraceResume = Resume,
+        TraceStart = Start,
+        TraceStop = Stop,
+        TraceSuspend = Suspend,
+        TraceTransfer = Transfer,
+        TraceVerbose = Verbose,
+        TraceWarning = Warning,
     }
 }

@@ -116,5 +116,18 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
         /// Boolean type.
         /// </summary>
         WRAPPER_BOOLEAN,
+        WrapperBuiltinVariableIsList,
+        WrapperBuiltinVariableIsPercent,
+
+        // Other spellings of the members above.
+        WrapperBuiltinVariableIsDate = WRAPPER_EDD_DATE,
+        WrapperBuiltinVariableIsString = WRAPPER_ASCII,
+        WrapperBuiltinVariableIsBitString = WRAPPER_BITSTRING,
+        WrapperBuiltinVariableIsDouble = WRAPPER_DOUBLE,
+        WrapperBuiltinVariableIsInteger = WRAPPER_INTEGER,
+        WrapperBuiltinVariableIsUnsigned = WRAPPER_UNSIGNED,
+        WrapperBuiltinVariableIsTime = WRAPPER_TIME,
+        WrapperBuiltinVariableIsTimeValue = WRAPPER_TIME_VALUE,
+        WrapperBuiltinVariableIsDateTime = WRAPPER_DATE_AND_TIME,
     }
 }

@@ -8,6 +8,14 @@ public class WrapperReferenceListClass
     , WrapperReferenceList
 {
     private WrapperReference[] _children;
+
+    /// <summary>
+    /// An empty list, as a coclass is created before the engine fills an out argument.
+    /// </summary>
+    public WrapperReferenceListClass() : this(new WrapperReference[0])
+    {
+    }
+
     public WrapperReferenceListClass(WrapperReference[] children)
     {
         _children = children;
