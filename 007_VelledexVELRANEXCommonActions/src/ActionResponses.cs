@@ -26,6 +26,16 @@ namespace Velledex.CCS.Common.Actions
         /// Non User Abort.
         /// </summary>
         NonUserAbort,
+        AbortAll,
+        AbortAllOnAnyAbort,
+
+        // Other spellings of the members above.
+        NoAbort = None,
+        AbortCurrent = UserAbort,
+        Abort = UserAbort,
+        UiBuiltin = NoUiAbort,
+        Auto = NoUiAbort,
+        Skip = NonUserAbort,
     }
 
     /// <summary>
@@ -177,6 +187,8 @@ namespace Velledex.CCS.Common.Actions
         // Other spellings of the members above.
         Cancel = UserAborted,
         Complete = Success,
+        Abort = UserAborted,
+        ActionPerformed = Success,
     }
 
     /// <summary>

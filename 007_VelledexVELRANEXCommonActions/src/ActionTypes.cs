@@ -59,6 +59,16 @@ namespace Velledex.CCS.Common.Actions
         /// Action has been queued and cancelled.
         /// </summary>
         CancelledNotInvoked,
+
+        // Other spellings of the members above.
+        AlreadyActive = Running,
+        Continue = Running,
+        Cancelling = Aborting,
+        Abort = Aborting,
+        WaitingForInput = WaitingForFeedback,
+        Complete = Completed,
+        Succeeded = Completed,
+        Cancelled = Aborted,
     }
 
     /// <summary>
@@ -124,5 +134,41 @@ namespace Velledex.CCS.Common.Actions
         /// User Action Type.
         /// </summary>
         UserActions,
+        Method,
+        NotLocal,
+        Reference,
+        Shallow,
+        Variable,
+        VariableActivate,
+        VariableAdd,
+        VariableDelete,
+        VariableRemove,
+        ReadResponse,
+        WriteResponse,
+        Command,
+        CommandResponse,
+        CommandComplete,
+        MethodInvokeComplete,
+        DeviceConfiguration,
+        CapsuleUpdate,
+        WatchdogAction,
+        BatchSequencerConfiguration,
+        CommandLineInterface,
+        DeviceSimulation,
+        PreDownloadActions,
+        PostDownloadActions,
+        PreUploadActions,
+        PostUploadActions,
+
+        // Other spellings of the members above.
+        Unknown = UnknownActions,
+        None = UnknownActions,
+        BitAction = BitActions,
+        UserDefined = UserActions,
+        PostEdit = PostEditActions,
+        PreEdit = PreEditActions,
+        Read = PostReadActions,
+        Write = PostWriteActions,
+        PreCommand = PreReadActions,
     }
 }

@@ -16,6 +16,17 @@ namespace Velledex.CCS.Fdi.Core
         }
 
         /// <summary>
+        /// Carries the given value changes (the values just written to the view's device), so the
+        /// device workspaces of the view treat them as a value change.
+        /// </summary>
+        public InvalidateCacheEventArgs(ViewEnum view, SystemId systemId, ValueChangedEventArgs changes)
+            : base(systemId, changes.IsBuiltinSendWriteCmd)
+        {
+            View = view;
+            ValueList.AddRange(changes.ValueList);
+        }
+
+        /// <summary>
         /// The kind of view whose caches are meant.
         /// </summary>
         public ViewEnum View { get; private set; }

@@ -12,5 +12,9 @@ namespace Velledex.CCS.Common.Data
         NotDefined = 0,
         Read = 1 << 0,
         Write = 1 << 1,
+        RevertBy = 1 << 2,
+
+        // Other spellings of the members above.
+        ReadWrite = Read | Write,
     }
 }

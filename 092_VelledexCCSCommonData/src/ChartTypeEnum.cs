@@ -17,5 +17,6 @@ namespace Velledex.CCS.Common.Data
         Demand,
         LogAxis,
         Shedding,
+        Coil,
     }
 }

@@ -54,6 +54,11 @@ namespace Velledex.CCS.Common.Data
         CT_LOCAL_B = 1ul << 41,
         eddwrapperAttributeClassLocal = 1ul << 42,
         eddwrapperAttributeClassTempDesc = 1ul << 43,
+        Attribute = 1ul << 44,
+        GLOBAL = 1ul << 45,
+        NO_TRANSFER = 1ul << 46,
+        Published = 1ul << 47,
+        Pushed = 1ul << 48,
 
         // Other spellings of the members above.
         CT_NONE = NotDefined,
@@ -92,5 +97,6 @@ namespace Velledex.CCS.Common.Data
         CT_FACTORY = Factory,
         LocalA = CT_LOCAL_A,
         LocalB = CT_LOCAL_B,
+        Undefined = NotDefined,
     }
 }

@@ -21,5 +21,11 @@ namespace Velledex.CCS.Common.Data
         EddDisplaySize8x4,
         EddDisplaySize12x4,
         EddDisplaySize20x4,
+        Fixed,
+        Infinite,
+        WIDTH,
+
+        // Other spellings of the members above.
+        UNDEFINED = EddDisplaySizeDefault,
     }
 }

@@ -13,5 +13,9 @@ namespace Velledex.CCS.Common.Data
         MemberOfRecord = 4,
         ItemArray = 5,
         MemberOfMungedRecord = 6,
+
+        // Other spellings of the members above.
+        None = InvalidType,
+        SimplyVariable = SimpleVariable,
     }
 }

@@ -10,7 +10,7 @@ using System.Linq;
 /// <summary>
 /// A dependency resolver capable of resolving dependencies for attributes.
 /// </summary>
-public class AttributeDependencyResolver : DependencyResolverBase
+public class AttributeDependencyResolver : IActionSource
 {
     /// <summary>
     /// Used to find the attribute resolver that will read the requested attribute and record what
@@ -18,7 +18,7 @@ public class AttributeDependencyResolver : DependencyResolverBase
     /// </summary>
     private readonly IAttributeResolverLocator attributeResolverLocator;
     private readonly ILogger logger;
-    private readonly DependencyEvaluator relatedDependencyResolver;
+    private readonly ICallActionFactory relatedDependencyResolver;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="AttributeDependencyResolver"/> class.
@@ -26,7 +26,7 @@ public class AttributeDependencyResolver : DependencyResolverBase
     /// <param name="attributeResolverLocator"> The attribute Resolver Locator. </param>
     /// <param name="logger"> An ILogger component for logging information, warning, and errors. </param>
     /// <param name="relatedDependencyResolver"> A related dependency resolver. </param>
-    public AttributeDependencyResolver(IAttributeResolverLocator attributeResolverLocator, ILogger logger, DependencyEvaluator relatedDependencyResolver)
+    public AttributeDependencyResolver(IAttributeResolverLocator attributeResolverLocator, ILogger logger, ICallActionFactory relatedDependencyResolver)
     {
         // The logger has no null check here, yet every bad status other than plant-not-available
         // is logged through it.
@@ -42,7 +42,7 @@ public class AttributeDependencyResolver : DependencyResolverBase
 
         // This resolver answers only for attribute-name leaf nodes; an empty item is enough, since
         // matching is by type.
-        this.Entries = new List<DependencyRelationBase>()
+        this.Actions = new List<ReferenceValue>()
         {
             new AttributeNameItem(),
         };
@@ -55,10 +55,10 @@ public class AttributeDependencyResolver : DependencyResolverBase
     /// <summary>
     /// Gets or sets the dependency relations handled by this resolver.
     /// </summary>
-    public IEnumerable<DependencyRelationBase> Entries { get; set; }
+    public IEnumerable<ReferenceValue> Actions { get; set; }
 
     /// <inheritdoc/>
-    public DependencyResult ResolveDependencies(ICallContextManager contextManager, DataItemContext referenceNode, CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager contextManager, ItemIdentity referenceNode, CallHandleContext callHandleContext)
     {
         // The message names "dataId", not the parameter, so callers see that name in the
         // exception.
@@ -68,14 +68,14 @@ public class AttributeDependencyResolver : DependencyResolverBase
         }
 
         // The leaf node must be an AttributeNameItem, or this cast throws InvalidCastException.
-        var attributeNameEnum = ((AttributeNameItem)referenceNode.LeafNode).AttributeName;
+        var attributeNameEnum = ((AttributeNameItem)referenceNode.Value).AttributeName;
 
         // Find the correct dependecies for this request from the DD
         var attributeSpecifierList = new List<AttributeSpecifier>() { new AttributeSpecifier(attributeNameEnum) };
 
         // DataId must be a DdItemReferenceIdentifier; the single specifier asks for just the one
         // attribute being resolved.
-        var getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)referenceNode.DataId, referenceNode.LocalVariables, attributeSpecifierList, callHandleContext.Context);
+        var getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)referenceNode.Reference, referenceNode.Workspace, attributeSpecifierList, callHandleContext.Context);
 
         EddAttributesSpecifier requestSpecifier = new EddAttributesSpecifier(getAttributesSpecifier.DdItemReferenceIdentifier, getAttributesSpecifier.Attributes, callHandleContext);
 
@@ -122,15 +122,15 @@ public class AttributeDependencyResolver : DependencyResolverBase
         // change its relations.
         if (attributeNameEnum == AttributeNameEnum.Relations)
         {
-            dependencyList.Add((IdedValueItemReferenceIdentifier)referenceNode.DataId);
+            dependencyList.Add((IdedValueItemReferenceIdentifier)referenceNode.Reference);
         }
         else if (attributeNameEnum == AttributeNameEnum.Dependencies)
         {
             // For Dependencies, the item is added in its full reference form.
-            dependencyList.Add(((IdedValueItemReferenceIdentifier)referenceNode.DataId).ToFullReferenceIdentifier());
+            dependencyList.Add(((IdedValueItemReferenceIdentifier)referenceNode.Reference).ToFullReferenceIdentifier());
         }
 
         // The assembled list goes to the related evaluator; false is passed through unchanged.
-        return this.relatedDependencyResolver.ResolveDependencies(contextManager, callHandleContext, dependencyList, false, this.logger);
+        return this.relatedDependencyResolver.CreateCallAction(contextManager, callHandleContext, dependencyList, false, this.logger);
     }
 }

@@ -3,7 +3,7 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 /// <summary>
 /// Dependency relation identified by an attribute keyword.
 /// </summary>
-public class AttributeKey : DependencyRelationBase
+public class AttributeKey : ReferenceValue
 {
     /// <summary>The keyword</summary>
     public AttributeKeyword Keyword { get; set; }
@@ -48,7 +48,7 @@ public class AttributeKey : DependencyRelationBase
     /// <summary>Checks whether the relation refers to the same attribute.</summary>
     /// <param name="relation">The relation to compare with.</param>
     /// <returns>true if the relation is an equal attribute key, false otherwise.</returns>
-    public override bool MatchesKey(DependencyRelationBase relation)
+    public override bool IsEquivalentTo(ReferenceValue relation)
     {
         AttributeKey other = relation as AttributeKey;
         // A relation of any other type, or null, becomes null through the cast and so never

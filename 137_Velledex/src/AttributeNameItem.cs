@@ -4,7 +4,7 @@ using System;
 /// <summary>
 /// A node instance specifying dependency for an attribute.
 /// </summary>
-public class AttributeNameItem : DependencyRelationBase
+public class AttributeNameItem : ReferenceValue
 {
     /// <summary>
     /// Initializes a new instance of the <see cref="AttributeNameItem"/> class.
@@ -58,7 +58,7 @@ public class AttributeNameItem : DependencyRelationBase
     /// </summary>
     /// <param name="obj"> The object to compare with the current instance. </param>
     /// <returns> true if the specified object is equal to this instance; otherwise, false. </returns>
-    public override bool MatchesItem(DependencyRelationBase obj)
+    public override bool IsEquivalentTo(ReferenceValue obj)
     {
         // Any relation that is not an AttributeNameItem gives null here and so never matches.
         var item = obj as AttributeNameItem;

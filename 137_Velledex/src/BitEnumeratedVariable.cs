@@ -426,7 +426,7 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
 
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     }
 
     #endregion

@@ -89,7 +89,7 @@ public abstract class BitStringVariableBase : WorkspaceValueItem
     {
         // Every keyed value is rebuilt rather than only the changed ones, so a bit string is
         // always sent as a whole.
-        return base.BuildKeyedValues();
+        return base.GetValueList();
     }
 
     #endregion Public methods

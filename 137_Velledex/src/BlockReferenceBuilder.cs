@@ -50,7 +50,7 @@ public class BlockReferenceBuilder : ReferenceBuilderBase
         // throws InvalidCastException, and the same holds for the block type cast.
         var blkTag = (uint)eddServiceReference.LookUpFeature(FeatureType.BlockTag).Value;
         var blkType = (BlockTypeEnum)eddServiceReference.LookUpFeature(FeatureType.BlockType).Value;
-        var blkIndex = (uint)eddServiceReference.LookUpFeature(FeatureType.BlockIndex).Value;
+        var blkIndex = (uint)eddServiceReference.LookUpFeature(FeatureType.ProfileNumber).Value;
 
         return new BlockReference(ddItemRefKey, ddItem, blkInstance, blkTag, blkType, blkIndex);
     }

@@ -87,9 +87,9 @@ public class BoundedValue : IArithmeticOperator<double>
     /// Gets the MaxAllowedDeviation in double.
     /// Default value will be double.MaxValue
     /// </summary>
-    public double Zero()
+    public double Zero
     {
-        return _maxAllowedDoubleDeviation;
+        get { return _maxAllowedDoubleDeviation; }
     }
 
     /*************************************************/

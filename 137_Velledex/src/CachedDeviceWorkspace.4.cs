@@ -26,7 +26,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             {
                 // This should NEVER happen!!!  Log the problem and return...
                 LogEntry logEntry = new LogEntry(string.Format("state object error - expected [{0}] - actual [{1}]", typeof(ValueChangedEventArgs), state.GetType()), TraceEventType.Error);
-                AppLogger.Log(logEntry);
+                logger.Log(logEntry);
                 return;
             }
 
@@ -39,7 +39,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // Catch all exception handling here is intentional.  Throwing an exception would bring the app down, but there is no real
             // benefit anyway as there is nothing the app can do with this exception.  So just log it and move on...   
             LogEntry logEntry = new LogEntry("exception caught during notify", new List<string>() { "Configuration" }, new Dictionary<string, object>() { { "Exception", ex } }, TraceEventType.Error);
-            AppLogger.Log(logEntry);
+            logger.Log(logEntry);
         }
     }
 
@@ -54,7 +54,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             {
                 // This should NEVER happen!!!  Log the problem...
                 LogEntry logEntry = new LogEntry(string.Format("state object error - expected [{0}] - actual [{1}]", typeof(ValueChangedEventArgs), state.GetType()), TraceEventType.Error);
-                AppLogger.Log(logEntry);
+                logger.Log(logEntry);
             }
             else
             {
@@ -74,7 +74,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // Catch all exception handling here is intentional.  Throwing an exception would bring the app down, but there is no real
             // benefit anyway as there is nothing the app can do with this exception.  So just log it and move on...   
             LogEntry logEntry = new LogEntry("exception caught during notify", new List<string>() { "Configuration" }, new Dictionary<string, object>() { { "Exception", ex } }, TraceEventType.Error);
-            AppLogger.Log(logEntry);
+            logger.Log(logEntry);
         }
     }
 
@@ -103,7 +103,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 
         // If no resolver returns an ItemClass result, this is treated as a failure rather than as
         // "no match".
-        attributeResult = attributeResults.FirstOrDefault(r => r != null && r.Specifier.AttributeNameEnum == AttributeNameEnum.ItemClass);
+        attributeResult = attributeResults.FirstOrDefault(r => r != null && r.AttributeName == AttributeNameEnum.ItemClass);
         if (attributeResult == null)
         {
             // This exception propagates out of TryGetCachedValue, so an unresolvable item class
@@ -137,7 +137,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         if (variable == null)
         {
             LogEntry logEntry = new LogEntry(string.Format("Reference {0} not in storage - CACHE MISS", idedValueItemReferenceIdentifier.ToFullString()), new List<string>() { "General", "ParamCache" }, null, TraceEventType.Information);
-            AppLogger.Log(logEntry);
+            logger.Log(logEntry);
             // A cache miss still hands the caller a null variable, a null quality and the current
             // time as the timestamp.
             return refreshRequired;
@@ -165,7 +165,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // check must stay last.
             if (idedValueItemReferenceIdentifier.ValueAccessKeyEquals(Constants.HartDeviceStatusRefId))
             {
-                maxage = DefaultPriorities.DeviceStatusMaxAge;
+                maxage = configurationSettings.DeviceStatusMaxAge;
             }
             var timeSinceLastGet = now - timestamp;
             // Age is measured against the cached timestamp in milliseconds. For example, with a
@@ -174,14 +174,14 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             if (timeSinceLastGet.TotalMilliseconds > maxage)
             {
                 LogEntry logEntry = new LogEntry(string.Format("Reference {0} out of date], MaxAge[{1}] - CACHE MISS", idedValueItemReferenceIdentifier.ToFullString(), maxage), new List<string>() { "General", "ParamCache" }, null, TraceEventType.Information);
-                AppLogger.Log(logEntry);
+                logger.Log(logEntry);
                 return refreshRequired;
             }
             refreshRequired = false;
             return refreshRequired;
         }
         LogEntry logEntry2 = new LogEntry(string.Format("Reference {0} not usable - CACHE MISS", idedValueItemReferenceIdentifier.ToFullString()), new List<string>() { "General", "ParamCache" }, new Dictionary<string, object>() { { "Quality", quality } }, TraceEventType.Information);
-        AppLogger.Log(logEntry2);
+        logger.Log(logEntry2);
         return refreshRequired;
     }
 
@@ -213,7 +213,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
                 List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> extraValues = null;
                 // Get actions may rewrite the value and may supply extra values. When the actions
                 // return false, the cached value is kept but marked as old data pending refresh.
-                if (!actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Get, WorkspaceHandle, referenceIdentifier, ref value, ref extraValues))
+                if (!actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Get, WorkspaceHandle, referenceIdentifier, ref value, out extraValues))
                 {
                     dataQuality = new DataQuality(QualityEnum.OldDataPendingRefresh, dataQuality.AdditionalInformation);
                 }
@@ -253,7 +253,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             }
             // On a cache miss, the value is read from the data source. The specifier and the
             // pending result travel as the state so that the callback can complete the result.
-            GetSourceValueSpecifier specifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultPriorities.DefaultParameterReadPriority, context, true);
+            GetSourceValueSpecifier specifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, configurationSettings.DefaultParameterReadPriority, context, true);
             DataSource.BeginGetSourceValue(specifier, context, GetValueCallback2, new Tuple<GetSourceValueSpecifier, IAsyncResult>(specifier, result));
         }
         catch (ObjectDisposedException)

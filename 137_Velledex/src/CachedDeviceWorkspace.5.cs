@@ -178,7 +178,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 
         foreach (var wvi in wvis)
         {
-            var getValueAsyncResult = BeginGetValue(wvi.ValueIdentifier, context, CallbackCache.Instance.OnScanCompleted, null);
+            var getValueAsyncResult = BeginGetValue(wvi.ValueIdentifier, context, asyncResult => { }, null);
             Value writeValueResultValue = EndGetValue(getValueAsyncResult);
 
             if (writeValueResultValue.Quality.IsUsable)
@@ -247,7 +247,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             return false;
         }
 
-        if (cccDataSource.ReadConfigChangeCounter(context, cccRefId, ref cccValue))
+        if (cccDataSource.ReadConfigChangeCounter(context, cccRefId, out cccValue))
         {
             var symbol = GetParameterInfo(cccRefId, context);
             var isMemberOfRecord = GetEddService().IsMemberOfCharacteristicRecord(cccRefId, context);

@@ -184,7 +184,7 @@ public partial class CachedDeviceWorkspace
         // same order. No attribute values are read.
         while (index < list.Count())
         {
-            results.Add(new ValueAttributeResult(new ConfigurationStatus(), false));
+            results.Add(new ValueAttributeResult(new ConfigurationStatus(), false, list[index].AttributeName));
             ++index;
         }
         return results;

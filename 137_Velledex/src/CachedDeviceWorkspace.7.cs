@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
-using Velledex.CCS.Common.ExternalServices.Notification.Interfaces.Resolvers;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
@@ -18,7 +17,6 @@ using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Fdi.Core;
-using Velledex.CCS.Fdi.Core.Exceptions;
 using LogEntry = Velledex.CCS.Common.Logging.Interfaces.LogEntry;
 
 /// <summary>

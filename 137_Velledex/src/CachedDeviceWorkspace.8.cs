@@ -133,9 +133,9 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // synchronously with NotSupported, and no scan is started.
             var cfmANotSupported = new ConfigurationStatus(ConfigurationStatusCode.NotSupported);
             LogEntry cfmANotSupportedLe = new LogEntry(string.Format("Scan device is not supported by datasource {0}", this.DataSource), TraceEventType.Error);
-            if (AppLogger.ShouldLog(cfmANotSupportedLe))
+            if (logger.ShouldLog(cfmANotSupportedLe))
             {
-                AppLogger.Log(cfmANotSupportedLe);
+                logger.Log(cfmANotSupportedLe);
             }
 
             // this is a terminal state, need to finish this function with a failure.
@@ -183,9 +183,9 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             {
                 LogEntry ex1Le = new LogEntry("Status exception caught", TraceEventType.Error);
                 ex1Le.ExtendedProperties.Add("Exception", ex);
-                if (AppLogger.ShouldLog(ex1Le))
+                if (logger.ShouldLog(ex1Le))
                 {
-                    AppLogger.Log(ex1Le);
+                    logger.Log(ex1Le);
                 }
 
                 // this is a terminal state, need to finish this function with a failure.
@@ -213,9 +213,9 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             {
                 LogEntry ex2Le = new LogEntry("Exception caught", TraceEventType.Error);
                 ex2Le.ExtendedProperties.Add("Exception", ex);
-                if (AppLogger.ShouldLog(ex2Le))
+                if (logger.ShouldLog(ex2Le))
                 {
-                    AppLogger.Log(ex2Le);
+                    logger.Log(ex2Le);
                 }
 
                 // this is a terminal state, need to finish this function with a failure.
@@ -265,7 +265,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
     /// <returns>
     /// <code>true</code> if this is a relevant event.
     /// </returns>
-    private bool IsViewMatch(ConfigActivityChangedEventArgs e)
+    private bool IsViewMatch(InvalidateCacheEventArgs e)
     {
         // Only events for the same view enum as this workspace's view count as relevant.
         return e.View == this.GetView().ViewEnum;

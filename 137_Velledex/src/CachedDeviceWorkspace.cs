@@ -323,16 +323,15 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         foreach (var eddServiceReferenceIdentifier in eddServiceReferenceIdentifiers)
         {
             var valueAccessKey = referenceIdentifierBuilder.MakeValueAccessKey(eddServiceReferenceIdentifier.AttributeAccessKey);
-            var entry = new RefreshEntry();
-            entry.valueItemKey = referenceIdentifierBuilder.MakeFullValueReferenceIdentifier(eddServiceReferenceIdentifier.ResolvedItemType, eddServiceReferenceIdentifier.AttributeAccessKey, valueAccessKey);
+            var valueItemKey = referenceIdentifierBuilder.MakeFullValueReferenceIdentifier(eddServiceReferenceIdentifier.ResolvedItemType, eddServiceReferenceIdentifier.AttributeAccessKey, valueAccessKey);
 
             //// Variables that are changed themselves are not marked.
-            if (changes.Any(entry.MatchesValueChange))
+            if (changes.Any(change => valueItemKey.Equals(change.ReferenceIdentifier)))
             {
                 continue;
             }
 
-            var cachedVariable = this.GetWorkspaceStorage().Get(this.GetView().SystemId, entry.valueItemKey) as IVariable;
+            var cachedVariable = this.GetWorkspaceStorage().Get(this.GetView().SystemId, valueItemKey) as IVariable;
             // Dependents that are not in the cache have nothing to mark.
             if (cachedVariable == null)
             {
@@ -349,14 +348,14 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 
             // Disturbed is given as the fallback quality, and the secondary information of the old
             // quality is kept.
-            DataQuality refreshPendingQuality = new DataQuality(qualityEnum: QualityEnum.RefreshPending, secondaryQualityValue: cachedQuality.AdditionalInformation, fallbackQuality: QualityEnum.Disturbed);
+            DataQuality refreshPendingQuality = new DataQuality(QualityEnum.RefreshPending, cachedQuality.AdditionalInformation, QualityEnum.Disturbed);
             cachedVariable.SetValueAttribute(ValueAttributeNameEnum.Quality, refreshPendingQuality);
             var logEntry = new LogEntry(
-                        string.Format("Variable {0} is marked as RefreshPending", entry.valueItemKey),
+                        string.Format("Variable {0} is marked as RefreshPending", valueItemKey),
                         new List<string> { "General", "ConfigurationManager", "ParamCache" },
                         null,
                         TraceEventType.Information);
-            logEntry.ExtendedProperties.Add("Variable", entry.valueItemKey);
+            logEntry.ExtendedProperties.Add("Variable", valueItemKey);
             logEntry.ExtendedProperties.Add("Refresh Relation Variable", value.ReferenceIdentifier);
             logEntry.ExtendedProperties.Add("SourceValue", value.Value);
             this.logger.Log(logEntry);

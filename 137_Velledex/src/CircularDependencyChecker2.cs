@@ -135,7 +135,7 @@ public class CircularDependencyChecker2 : ICircularDependencyChecker
 	/// <returns>A boolean indicating whether there was a circular dependency or not</returns>
 	private bool CheckCircularDependency<TDependencyRecord, TCorrespondingDependencyRecord>(IDependencyRecorder dependencyRecorder)
 		where TDependencyRecord : class, IDependencyRecord
-		where TCorrespondingDependencyRecord : class, DependencyRecordBase
+		where TCorrespondingDependencyRecord : class, IDependencyRelation
 	{
 		// The returned stack holds only start records that were left without a matching end
 		// record.
@@ -155,7 +155,7 @@ public class CircularDependencyChecker2 : ICircularDependencyChecker
 	/// <returns> A Stack of IDependencyRecord objects for processing via the circular dependency checker</returns>
 	private Stack<TDependencyRecord> CreateStackFromIDependencyRecordList<TDependencyRecord, TCorrespondingDependencyRecord>(IEnumerable<IDependencyRecord> dependencyRecordList)
 		where TDependencyRecord : class, IDependencyRecord
-		where TCorrespondingDependencyRecord : class, DependencyRecordBase
+		where TCorrespondingDependencyRecord : class, IDependencyRelation
 	{
 		//Go through all the IDependencyRecords in the IDependencyRecorder
 		List<IDependencyRecord> dependencyRecordListCopy = dependencyRecordList.ToList();
@@ -181,7 +181,7 @@ public class CircularDependencyChecker2 : ICircularDependencyChecker
 				{
 					// Only the top of the stack is compared. An end record that matches a start
 					// further down is logged and dropped, and the stack is left unchanged.
-					if (tCorrespondingDependencyRecord.MatchesRecord((IDependencyRecord)stack.Peek()))
+					if (tCorrespondingDependencyRecord.DependsOn((IDependencyRecord)stack.Peek()))
 					{
 						//The ending record matches the top of the stack, so its starting record is popped off
 						stack.Pop();

@@ -4,8 +4,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Configuration.Interfaces;
-using Velledex.CCS.Fdi.Core.UtilityUI;
-using Velledex.CCS.Configuration.Common.Interfaces.ParameterTypeResolver;
 #pragma warning disable 67
 
 // Tracks running configuration activities and refuses an activity that conflicts with one in progress.

@@ -12,14 +12,12 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.CCS.Configuration.DataSource.Interfaces;
-using Velledex.CCS.Configuration.Interfaces.Items;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
 
-public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, ConfigurationWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
+public class DataSourceWorkspace : ModifiableWorkspace, IValueWriteHandler, ICommitWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
 {
     public DataSourceWorkspace(IDataSource storage, IEddService eddService, IView view, IDefaultValueResolver resolver, IWorkspaceStorage workspaceStorage, IAttributeResolverLocator attributeResolverLocator, ILogger logger, IConfigurationSettings configurationSettings, ICallContextManager callContextManager, ICircularDependencyChecker circularDepdendencyChecker, IActionHandler actionHandler)
         : base(storage, eddService, view, workspaceStorage, attributeResolverLocator, resolver, logger, configurationSettings, callContextManager, circularDepdendencyChecker, WorkspaceId.Mock, actionHandler)
@@ -38,9 +36,9 @@ public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, Configurati
         DataSource.NotifyValueWritten -= OnNotifyValueWritten;
     }
 
-    public override DatasourceId GetDatasourceId()
+    public override WorkspaceId GetDatasourceId()
     {
-        return DatasourceId.Mock;
+        return WorkspaceId.Mock;
     }
 
     /// <summary>
@@ -50,7 +48,7 @@ public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, Configurati
     {
     }
 
-    public void InsertListElement(IdedNonValueItemReferenceIdentifier listReferenceIdentifier, UInt32 index, UInt32 elements, CallHandleContext context)
+    public void WriteNonValueItemRange(IdedNonValueItemReferenceIdentifier listReferenceIdentifier, UInt32 index, UInt32 elements, CallHandleContext context)
     {
         IList list = GetWorkspaceStorage().GetContainer(GetView().SystemId, listReferenceIdentifier) as IList;
 
@@ -103,7 +101,7 @@ public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, Configurati
     /// Deletes the element at index. When the workspace holds no container for the list, only the
     /// data source is asked to delete, and no count update or cleanup follows.
     /// </summary>
-    public void DeleteListElement(IdedNonValueItemReferenceIdentifier listReferenceIdentifier, UInt32 index, CallHandleContext context)
+    public void WriteNonValueItem(IdedNonValueItemReferenceIdentifier listReferenceIdentifier, UInt32 index, CallHandleContext context)
     {
         IEnumerable<IdentifiedValue> removedElements = null;
         Tuple<DdItemReferenceIdentifier, object> listCount = null;
@@ -178,7 +176,7 @@ public class DataSourceWorkspace : ModifiableWorkspace, IWorkspace2, Configurati
     /// Variables whose read fails are skipped, so they stay pending and are not counted as failures
     /// on their own. saveResult stays null when nothing was written.
     /// </summary>
-    public bool TryWriteModifiedValues(IDataSource targetDataSource, CallHandleContext context, SystemId systemId, out List<WriteValueInfoResult> saveResult)
+    public bool TryWriteValues(IDataSource targetDataSource, CallHandleContext context, SystemId systemId, out List<WriteValueInfoResult> saveResult)
     {
         bool saveSuccessful = true;
         saveResult = null;

@@ -85,7 +85,7 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
         // specifier and async result carried in the tuple state.
         if (localVariable == null || !localVariable.IsModified)
         {
-            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultReadPriorities.DefaultParameterReadPriority, context, false);
+            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, ConfigurationSettings.DefaultParameterReadPriority, context, false);
             this.DataSource.BeginGetSourceValue(getSourceValueSpecifier, context, OnGetValueCompleted, new Tuple<GetSourceValueSpecifier, IAsyncResult>(getSourceValueSpecifier, asyncResult));
         }
         else
@@ -108,7 +108,7 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> affectedPublicIds = null;
             // OnAccess actions may replace returnValue by reference and report other values they
             // produced in affectedPublicIds.
-            bool handled = ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnAccess, WorkspaceHandle, referenceIdentifier, ref returnValue, ref affectedPublicIds);
+            bool handled = ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnAccess, WorkspaceHandle, referenceIdentifier, ref returnValue, out affectedPublicIds);
 
             if (handled)
             {

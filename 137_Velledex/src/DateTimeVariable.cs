@@ -112,6 +112,6 @@ public class DateTimeVariable : WorkspaceValueItem, IDateTimeVariable
     {
         // Only delegates to the base, so this type adds nothing of its own to the modified keyed
         // values.
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     }
 }

@@ -98,7 +98,7 @@ public class DateVariable : WorkspaceValueItem, IDateVariable
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
         // Only delegates, so this type adds nothing to the modified keyed values.
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ using Velledex.CCS.Fdi.Core;
 /// Applies a device-description template to the target workspace only when the template reports
 /// itself as valid.
 /// </summary>
-public class DdTemplateApplier : TemplateApplierBase
+public class DdTemplateApplier : IDdTemplateApplier
 {
     private readonly IEddService eddService;
     private readonly IWorkspaceDirector workspaceDirector;

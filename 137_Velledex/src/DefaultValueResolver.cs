@@ -15,7 +15,7 @@ using static System.FormattableString;
 /// <summary>
 /// Resolves a parameter's default value from the DefaultValue attribute of its device description.
 /// </summary>
-public class DefaultValueResolver : IHostDefaultValueResolver
+public class DefaultValueResolver : IDefaultValueReader
 {
 	private readonly IParameterObjectValueConverter _parameterObjectValueConverter;
 	private readonly IEddService _eddService;
@@ -43,7 +43,7 @@ public class DefaultValueResolver : IHostDefaultValueResolver
 	/// Returns null when the description gives no default, when conversion fails, or when a service
 	/// is already disposed.
 	/// </summary>
-	public DefaultValue ResolveDefaultValue(
+	public DefaultValue ReadDefaultValue(
 		IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier,
 		CallHandleContext callHandleContext)
 	{
@@ -86,7 +86,7 @@ public class DefaultValueResolver : IHostDefaultValueResolver
 				var parameterTypeAndSize = _eddService.GetParameterTypeAndSize(idedValueItemReferenceIdentifier, callHandleContext);
 				object value = null;
 
-				if (_parameterObjectValueConverter.ConvertRawEddValueToCcsValue(parameterTypeAndSize.Type, (uint)parameterTypeAndSize.Size, defaultValueAttributeResult.Value, ref value))
+				if (_parameterObjectValueConverter.ConvertRawEddValueToCcsValue(parameterTypeAndSize.Type, (uint)parameterTypeAndSize.Size, defaultValueAttributeResult.Value, out value))
 				{
 					defaultValue = new DefaultValue(value, new DataQuality(QualityEnum.Good, null));
 				}

@@ -10,17 +10,17 @@ using Velledex.CCS.Fdi.Core;
 public class DefaultValueResolver2 : IDefaultValueResolver
 {
     private readonly SystemId systemId;
-    private readonly IHostDefaultValueResolver hostDefaultValueResolver;
-    private readonly IFallbackDefaultValueResolver fallbackDefaultValueResolver;
-    private readonly IFileDefaultValueResolver fileDefaultValueResolver;
+    private readonly IDefaultValueReader hostDefaultValueResolver;
+    private readonly IDefaultValueFetcher fallbackDefaultValueResolver;
+    private readonly ISystemDefaultValueReader fileDefaultValueResolver;
     private readonly IExternalDefaultValueResolver externalDefaultValueResolver;
-    private readonly IListCountVariableDefaultValueResolver listCountVariableDefaultValueResolver;
+    private readonly IReferenceListProvider listCountVariableDefaultValueResolver;
     private readonly IEddService eddService;
 
     /// <summary>
     /// systemId is not null-checked, unlike every other dependency.
     /// </summary>
-    public DefaultValueResolver2(SystemId systemId, IHostDefaultValueResolver hostDefaultValueResolver, IFallbackDefaultValueResolver fallbackDefaultValueResolver, IFileDefaultValueResolver fileDefaultValueResolver, IExternalDefaultValueResolver externalDefaultValueResolver, IListCountVariableDefaultValueResolver listCountVariableDefaultValueResolver, IEddService eddService)
+    public DefaultValueResolver2(SystemId systemId, IDefaultValueReader hostDefaultValueResolver, IDefaultValueFetcher fallbackDefaultValueResolver, ISystemDefaultValueReader fileDefaultValueResolver, IExternalDefaultValueResolver externalDefaultValueResolver, IReferenceListProvider listCountVariableDefaultValueResolver, IEddService eddService)
     {
         if (hostDefaultValueResolver == null)
         {
@@ -78,29 +78,29 @@ public class DefaultValueResolver2 : IDefaultValueResolver
 
             if (result == null)
             {
-                result = this.fileDefaultValueResolver.ResolveDefaultValue(this.systemId, idedValueItemReferenceIdentifier, context);
+                result = this.fileDefaultValueResolver.ReadSystemDefaultValue(this.systemId, idedValueItemReferenceIdentifier, context);
             }
 
             if (result == null)
             {
-                result = this.hostDefaultValueResolver.ResolveDefaultValue(idedValueItemReferenceIdentifier, context);
+                result = this.hostDefaultValueResolver.ReadDefaultValue(idedValueItemReferenceIdentifier, context);
             }
 
             if (result == null)
             {
-                result = this.listCountVariableDefaultValueResolver.ResolveDefaultValue(idedValueItemReferenceIdentifier, context);
+                result = this.listCountVariableDefaultValueResolver.GetDefaultValue(idedValueItemReferenceIdentifier, context);
             }
 
             if (result == null)
             {
-                result = this.fallbackDefaultValueResolver.ResolveDefaultValue(idedValueItemReferenceIdentifier, context);
+                result = this.fallbackDefaultValueResolver.FetchDefaultValue(idedValueItemReferenceIdentifier, context);
             }
         }
         catch (StatusException ex)
         {
             // This runs even when the failure came from an earlier source, so the fallback is also
             // the recovery path after a failed lookup.
-            result = this.fallbackDefaultValueResolver.ResolveDefaultValue(idedValueItemReferenceIdentifier, context);
+            result = this.fallbackDefaultValueResolver.FetchDefaultValue(idedValueItemReferenceIdentifier, context);
         }
 
         // A null here means the fallback itself gave nothing, since every failure path ends at the
@@ -151,6 +151,6 @@ public class DefaultValueResolver2 : IDefaultValueResolver
     /// </summary>
     public IEnumerable<ListAndCountParameter> GetListCountVariableTable(DdItemReferenceIdentifier referenceIdentifier, CallHandleContext context)
     {
-        return this.listCountVariableDefaultValueResolver.GetListCountVariableTable(referenceIdentifier, context);
+        return this.listCountVariableDefaultValueResolver.GetListAndCountParameters(referenceIdentifier, context);
     }
 }

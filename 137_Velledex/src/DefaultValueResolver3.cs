@@ -12,7 +12,7 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 
-public class DefaultValueResolver3 : IFallbackDefaultValueResolver
+public class DefaultValueResolver3 : IDefaultValueFetcher
 {
     private readonly IEddService eddService;
     private readonly IArithmeticOperatorFactory operatorFactory;
@@ -47,7 +47,7 @@ public class DefaultValueResolver3 : IFallbackDefaultValueResolver
     /// failed attribute raises a StatusException. The value returned always has the quality
     /// NotApplicable, except when the service has been disposed.
     /// </summary>
-    public DefaultValue ResolveDefaultValue(IdedValueItemReferenceIdentifier valueDdItemReferenceIdentifier, CallHandleContext context)
+    public DefaultValue FetchDefaultValue(IdedValueItemReferenceIdentifier valueDdItemReferenceIdentifier, CallHandleContext context)
     {
         if (valueDdItemReferenceIdentifier == null)
         {
@@ -203,7 +203,7 @@ public class DefaultValueResolver3 : IFallbackDefaultValueResolver
                     rawValue = new TimeSpan(0, 0, 0, 0, 000);
                     break;
                 case VariableTypeEnum.Index:
-                case VariableTypeEnum.Packed:
+                case VariableTypeEnum.Bit:
                     rawValue = 0u;
                     break;
                 case VariableTypeEnum.Boolean:
@@ -270,10 +270,10 @@ public class DefaultValueResolver3 : IFallbackDefaultValueResolver
 
         foreach (EddServiceReference relatedReference in related)
         {
-            // The range minimum is read from the RelationType feature and the maximum from the Id
+            // The range minimum is read from the RelationType feature and the maximum from the MaxValue
             // feature, and each is converted to TType before it is compared.
             IFeature minimumFeature = relatedReference.LookUpFeature(FeatureType.RelationType);
-            IFeature maximumFeature = relatedReference.LookUpFeature(FeatureType.Id);
+            IFeature maximumFeature = relatedReference.LookUpFeature(FeatureType.MaxValue);
             object minimumRaw = minimumFeature.Value;
             object maximumRaw = maximumFeature.Value;
 
@@ -302,7 +302,7 @@ public class DefaultValueResolver3 : IFallbackDefaultValueResolver
         // Every candidate here is a clamped value and the result is resolution plus that value, so
         // the greatest sum picks the candidate nearest the top of the ranges. The sum starts at
         // zero, so when no sum is above zero the loop below finds no match and null is returned.
-        TType greatestSum = arWrapper.Zero();
+        TType greatestSum = arWrapper.Zero;
         var sums = new List<Tuple<TType, TType>>();
 
         foreach (Tuple<int, object> candidate in candidates)

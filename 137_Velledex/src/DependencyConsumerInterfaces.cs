@@ -6,10 +6,10 @@ using Velledex.CCS.Fdi.Core;
 using System;
 
 /// <summary>
-/// Closes the chain entry opened by a start request record; IsEquivalentTo pairs the two by
+/// Closes the chain entry opened by a start request record; DependsOn pairs the two by
 /// operation and variable reference.
 /// </summary>
-public class DependencyEndRequest : DependencyRecordBase, IDependencyRecord, IFormattable
+public class DependencyEndRequest : IDependencyRelation, IDependencyRecord, IFormattable
 {
   private readonly RequestOperation operation;
   private readonly IdedValueItemReferenceIdentifier logicalVariableReference;
@@ -26,7 +26,7 @@ public class DependencyEndRequest : DependencyRecordBase, IDependencyRecord, IFo
     this.operation = operation;
     this.logicalVariableReference = logicalVariableReference;
   }
-  public bool IsEquivalentTo(IDependencyRecord otherAsIDependencyRecord)
+  public bool DependsOn(IDependencyRecord otherAsIDependencyRecord)
   {
     bool result = false;
     // Only a DependencyStartRequestRecord can match; any other record type, including another end
@@ -45,11 +45,11 @@ public class DependencyEndRequest : DependencyRecordBase, IDependencyRecord, IFo
   public string Format(uint indentationCount, IFormatter formatter)
   {
     string indentation = formatter.GetIndentation(indentationCount);
-    return $"{indentation}DependencyEndRequest [{GetOperation()}, {formatter.Format(GetIdentifier())}]";
+    return $"{indentation}DependencyEndRequest [{GetOperation()}, {formatter.Format(GetIdentifier(), 0)}]";
   }
 }
 
-public class DependencyEndVarPostReadAction : DependencyRecordBase, IDependencyRecord, IFormattable
+public class DependencyEndVarPostReadAction : IDependencyRelation, IDependencyRecord, IFormattable
 {
   private readonly IdedValueItemReferenceIdentifier logicalVariableReference;
   public IdedValueItemReferenceIdentifier GetIdentifier()
@@ -60,7 +60,7 @@ public class DependencyEndVarPostReadAction : DependencyRecordBase, IDependencyR
   {
     this.logicalVariableReference = logicalVariableReference;
   }
-  public bool IsEquivalentTo(IDependencyRecord otherAsIDependencyRecord)
+  public bool DependsOn(IDependencyRecord otherAsIDependencyRecord)
   {
     bool result = false;
     // Only a start post-read action record can match, so a refresh start for the same variable is
@@ -79,12 +79,12 @@ public class DependencyEndVarPostReadAction : DependencyRecordBase, IDependencyR
     string indentation = formatter.GetIndentation(indentationCount);
     // The double space before the bracket is part of the printed line; changing it alters log
     // output that may be compared textually.
-    return $"{indentation}DependencyEndVarPostReadAction  [{formatter.Format(GetIdentifier())}]";
+    return $"{indentation}DependencyEndVarPostReadAction  [{formatter.Format(GetIdentifier(), 0)}]";
   }
 
 }
 
-public class DependencyEndVarRefreshAction : DependencyRecordBase, IDependencyRecord, IFormattable
+public class DependencyEndVarRefreshAction : IDependencyRelation, IDependencyRecord, IFormattable
 {
   private readonly IdedValueItemReferenceIdentifier logicalVariableReference;
   public IdedValueItemReferenceIdentifier GetIdentifier()
@@ -95,7 +95,7 @@ public class DependencyEndVarRefreshAction : DependencyRecordBase, IDependencyRe
   {
     this.logicalVariableReference = logicalVariableReference;
   }
-  public bool IsEquivalentTo(IDependencyRecord otherAsIDependencyRecord)
+  public bool DependsOn(IDependencyRecord otherAsIDependencyRecord)
   {
     bool result = false;
     // Only a start refresh action record can match, so a post-read start for the same variable is
@@ -112,14 +112,14 @@ public class DependencyEndVarRefreshAction : DependencyRecordBase, IDependencyRe
   public string Format(uint indentationCount, IFormatter formatter)
   {
     string indentation = formatter.GetIndentation(indentationCount);
-    return $"{indentation}DependencyEndVarRefreshAction  [{formatter.Format(GetIdentifier())}]";
+    return $"{indentation}DependencyEndVarRefreshAction  [{formatter.Format(GetIdentifier(), 0)}]";
   }
 
 }
 
 /// <summary>
-/// Unlike the end records, this one has no IsEquivalentTo and does not derive from
-/// DependencyRecordBase, so it never closes a start record.
+/// Unlike the end records, this one has no DependsOn and does not implement
+/// IDependencyRelation, so it never closes a start record.
 /// </summary>
 public class DependencyInfo : IDependencyRecord, IFormattable
 {
@@ -136,7 +136,7 @@ public class DependencyInfo : IDependencyRecord, IFormattable
   public string Format(uint indentationCount, IFormatter formatter)
   {
     string indentation = formatter.GetIndentation(indentationCount);
-    return $"{indentation}DependencyInfo [{formatter.Format(GetIdentifier())}]";
+    return $"{indentation}DependencyInfo [{formatter.Format(GetIdentifier(), 0)}]";
   }
 }
 

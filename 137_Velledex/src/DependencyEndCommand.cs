@@ -7,10 +7,10 @@ using Velledex.CCS.Common.Logging.Interfaces;
 /// This class provides common function to detect the End of a command,
 /// Used to determine if something is dependend upon a command.
 /// </summary>
-/// <seealso cref="DependencyRecordBase" />
+/// <seealso cref="IDependencyRelation" />
 /// <seealso cref="IDependencyRecord" />
 /// <seealso cref="IFormattable" />
-public class DependencyEndCommand : DependencyRecordBase, IDependencyRecord, IFormattable
+public class DependencyEndCommand : IDependencyRelation, IDependencyRecord, IFormattable
 {
     #region Instance Variables
 
@@ -63,7 +63,7 @@ public class DependencyEndCommand : DependencyRecordBase, IDependencyRecord, IFo
     /// </summary>
     /// <param name="other">The other.</param>
     /// <returns><c>true</c>, if the same <c>false</c> otherwise.</returns>
-    public bool MatchesRecord(IDependencyRecord other)
+    public bool DependsOn(IDependencyRecord other)
     {
         // Used to pair this end marker with the start record it closes; any other record type
         // gives false.
@@ -94,7 +94,7 @@ public class DependencyEndCommand : DependencyRecordBase, IDependencyRecord, IFo
         var spaces = formatter.GetIndentation(indentationCount);
 
         // The command element is passed to the formatter as stored and may be null.
-        string format = string.Format("{0}DependencyEndCommand [{1}]", spaces, formatter.Format(this.GetCommandElement()));
+        string format = string.Format("{0}DependencyEndCommand [{1}]", spaces, formatter.Format(this.GetCommandElement(), 0));
         return format;
     }
 }

@@ -8,10 +8,10 @@ using Velledex.CCS.Common.Logging.Interfaces;
 /// This class provides common functionality for marking the end of something
 /// being dependend upon, along with the data identifier
 /// </summary>
-/// <seealso cref="DependencyRecordBase" />
+/// <seealso cref="IDependencyRelation" />
 /// <seealso cref="IDependencyRecord" />
 /// <seealso cref="IFormattable" />
-public class DependencyEndDefaulting : DependencyRecordBase, IDependencyRecord, IFormattable
+public class DependencyEndDefaulting : IDependencyRelation, IDependencyRecord, IFormattable
 {
     #region Instance Variables
 
@@ -66,7 +66,7 @@ public class DependencyEndDefaulting : DependencyRecordBase, IDependencyRecord, 
     /// </summary>
     /// <param name="other">The other.</param>
     /// <returns><c>true</c>, if the same <c>false</c> otherwise.</returns>
-    public bool MatchesRecord(IDependencyRecord other)
+    public bool DependsOn(IDependencyRecord other)
     {
         // Marks where defaulting of one data item ends; pairing is by the item's identifier, not
         // by instance.
@@ -77,7 +77,7 @@ public class DependencyEndDefaulting : DependencyRecordBase, IDependencyRecord, 
         // Only a DependencyStartDefaultingRecord for an equal identifier matches. If the start
         // record's identifier is null, this throws NullReferenceException rather than returning
         // false.
-        if (dependencyRecord != null && dependencyRecord.ReferenceIdentifier().Equals(this.GetReferenceId()))
+        if (dependencyRecord != null && dependencyRecord.ReferenceIdentifier.Equals(this.GetReferenceId()))
         {
             isEquals = true;
         }
@@ -99,7 +99,7 @@ public class DependencyEndDefaulting : DependencyRecordBase, IDependencyRecord, 
 
         // The identifier is passed to the formatter as stored; it is not checked for null at
         // construction.
-        string format = string.Format("{0}DependencyEndDefaulting [{1}]", spaces, formatter.Format(this.GetReferenceId()));
+        string format = string.Format("{0}DependencyEndDefaulting [{1}]", spaces, formatter.Format(this.GetReferenceId(), 0));
         return format;
     }
 }

@@ -61,7 +61,7 @@ public class DependencyRecordValidator
     private Stack<TStart> FindStartDependencyRecord<TStart, TEnd>(
         IEnumerable<IDependencyRecord> dependencyRecordList)
         where TStart : class, IDependencyRecord
-        where TEnd : class, DependencyRecordBase
+        where TEnd : class, IDependencyRelation
     {
         // Starts are kept on a stack so each end record is matched against the most recent open
         // start, assuming properly nested start and end pairs.
@@ -100,7 +100,7 @@ public class DependencyRecordValidator
 
                 // Only the top of the stack is compared; an end matching a deeper start is still
                 // logged and leaves the stack unchanged.
-                if (dependencyEndRecord.IsEquivalentTo(startRecords.Peek()))
+                if (dependencyEndRecord.DependsOn(startRecords.Peek()))
                 {
                     startRecords.Pop();
                     continue;

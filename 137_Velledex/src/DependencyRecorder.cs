@@ -250,7 +250,7 @@ public class DependencyRecorder : IDependencyRecorder, IFormattable
                 {
                     // Relies on the full record text ending in "[id", as RequestIdRecord writes
                     // it, so the closing bracket added later completes a list such as "[5, 6, 7]".
-                    inRequestIdSequenceString += string.Format(", {0}", formatter.Format(((RequestIdRecord)dependencyRecord).GetRequestId()));
+                    inRequestIdSequenceString += string.Format(", {0}", formatter.Format(((RequestIdRecord)dependencyRecord).GetRequestId(), 0));
                 }
 
                 // Skips the request-start handling, so a run of ids does not close an open run of
@@ -278,7 +278,7 @@ public class DependencyRecorder : IDependencyRecorder, IFormattable
             {
                 // Later starts in a run add only their identifier, so one line lists every request
                 // sent together.
-                inRequestStartSequenceString += string.Format(", {0}", formatter.Format(((DependencyStartRequestRecord)dependencyRecord).ReferenceIdentifier));
+                inRequestStartSequenceString += string.Format(", {0}", formatter.Format(((DependencyStartRequestRecord)dependencyRecord).ReferenceIdentifier, 0));
             }
             else // reset request start sequence string
             {

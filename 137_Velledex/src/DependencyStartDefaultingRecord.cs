@@ -40,6 +40,6 @@ public class DependencyStartDefaultingRecord : IDependencyRecord, IFormattable
     {
         string indentation = formatter.GetIndentation(indentationCount);
 
-        return $"{indentation}DependencyStartDefaulting [{formatter.Format(ReferenceIdentifier)}]";
+        return $"{indentation}DependencyStartDefaulting [{formatter.Format(ReferenceIdentifier, 0)}]";
     }
 }

@@ -44,6 +44,6 @@ public class DependencyStartRequestRecord : IDependencyRecord, IFormattable
 
         // The operation is written with its default string form while the identifier goes through
         // the formatter.
-        return $"{indentation}DependencyStartRequest [{Operation}, {formatter.Format(ReferenceIdentifier)}]";
+        return $"{indentation}DependencyStartRequest [{Operation}, {formatter.Format(ReferenceIdentifier, 0)}]";
     }
 }

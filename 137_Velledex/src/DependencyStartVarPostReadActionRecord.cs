@@ -42,6 +42,6 @@ public class DependencyStartVarPostReadActionRecord : IDependencyRecord, IFormat
     {
         string indentation = formatter.GetIndentation(indentationCount);
 
-        return $"{indentation}DependencyStartVarPostReadAction [{formatter.Format(ReferenceIdentifier)}]";
+        return $"{indentation}DependencyStartVarPostReadAction [{formatter.Format(ReferenceIdentifier, 0)}]";
     }
 }

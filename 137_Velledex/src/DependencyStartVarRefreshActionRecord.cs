@@ -41,6 +41,6 @@ public class DependencyStartVarRefreshActionRecord : IDependencyRecord, IFormatt
     {
         string indentation = formatter.GetIndentation(indentationCount);
 
-        return $"{indentation}DependencyStartVarRefreshAction [{formatter.Format(ReferenceIdentifier)}]";
+        return $"{indentation}DependencyStartVarRefreshAction [{formatter.Format(ReferenceIdentifier, 0)}]";
     }
 }

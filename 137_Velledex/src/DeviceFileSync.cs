@@ -16,7 +16,7 @@ using static System.FormattableString;
 /// Collects every Good-quality parameter value listed in the device description file and passes
 /// them to the sync service in one write.
 /// </summary>
-public class DeviceFileSync : IDeviceDescriptionFile, IDisposable
+public class DeviceFileSync : IDeviceValueReader, IDisposable
 {
 	private readonly ISyncService _syncService;
 	private readonly IEddService _eddService;
@@ -85,7 +85,7 @@ public class DeviceFileSync : IDeviceDescriptionFile, IDisposable
 		_deviceWorkspace = deviceWorkspace;
 	}
 
-	public object ReadParameterValue(
+	public object ReadValue(
 		SystemId deviceSystemId,
 		IdedValueItemReferenceIdentifier idedValueItemRid,
 		CallHandleContext callHandleContext)

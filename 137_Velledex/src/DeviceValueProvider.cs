@@ -4,13 +4,13 @@ using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Fdi.Core;
 using System;
 
-public class DeviceValueProvider : IFileDefaultValueResolver
+public class DeviceValueProvider : ISystemDefaultValueReader
 {
-    private readonly IDeviceDescriptionFile _ddFile;
+    private readonly IDeviceValueReader _ddFile;
 
-    public DeviceValueProvider(IDeviceDescriptionFile ddFile)
+    public DeviceValueProvider(IDeviceValueReader ddFile)
     {
-        // A null file is rejected here so ReadDefaultValue can use _ddFile without checking.
+        // A null file is rejected here so ReadSystemDefaultValue can use _ddFile without checking.
         if (ddFile == null)
         {
             throw new ArgumentNullException(nameof(ddFile));
@@ -19,11 +19,11 @@ public class DeviceValueProvider : IFileDefaultValueResolver
         _ddFile = ddFile;
     }
 
-    #region IFileDefaultValueResolver Members
+    #region ISystemDefaultValueReader Members
 
-    public DefaultValue ReadDefaultValue(SystemId objectSystemId, IdedValueItemReferenceIdentifier objectValueItemId, CallHandleContext eddFileCallHandleContext)
+    public DefaultValue ReadSystemDefaultValue(SystemId objectSystemId, IdedValueItemReferenceIdentifier objectValueItemId, CallHandleContext eddFileCallHandleContext)
     {
-        object propertyValue = _ddFile.GetPropertyValue(objectSystemId, objectValueItemId, eddFileCallHandleContext);
+        object propertyValue = _ddFile.ReadValue(objectSystemId, objectValueItemId, eddFileCallHandleContext);
 
         // A null property value means the file has no default, so callers get null instead of a
         // DefaultValue.

@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
-using Velledex.CCS.Configuration.DataSource.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
@@ -16,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class DeviceWorkspace : ModifiableWorkspace, IScaledWorkspace, ConfigurationWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
+public class DeviceWorkspace : ModifiableWorkspace, IWorkspaceCompletionNotifier, ICommitWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
 {
   private readonly bool _enableWorkspaceLevelValidityFalseForFailSafeActuator;
 
@@ -64,9 +63,9 @@ public class DeviceWorkspace : ModifiableWorkspace, IScaledWorkspace, Configurat
     _enableWorkspaceLevelValidityFalseForFailSafeActuator = enableWorkspaceLevelValidityFalseForFailSafeActuator;
   }
 
-  public override DatasourceId GetDatasourceId()
+  public override WorkspaceId GetDatasourceId()
   {
-    return DatasourceId.Device;
+    return WorkspaceId.Device;
   }
 
   protected override void NotifyStateChanged()

@@ -102,6 +102,6 @@ public class DoubleVariable : WorkspaceValueItem, IDoubleVariable
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
         // Only delegates to the base implementation.
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     }
 }

@@ -64,7 +64,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
             // the backup variable returned through the out parameter is used.
             if (IsCachedValueFresh(context, referenceIdentifier, out backupVariable, out dataQuality, out timestamp))
             {
-                var source = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultReadPriorities.DefaultParameterReadPriority, context, false);
+                var source = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, ConfigurationSettings.DefaultParameterReadPriority, context, false);
                 // The specifier and this call's AsyncResult travel together in the state tuple.
                 // That is how the completion callback finds the reference identifier and the
                 // result to complete.
@@ -76,7 +76,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
                 // false.
                 value = backupVariable.GetValue(referenceIdentifier);
                 object originalValue = value;
-                if (ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnPostRead, WorkspaceHandle, referenceIdentifier, ref value, ref variableActionsChangedElements))
+                if (ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnPostRead, WorkspaceHandle, referenceIdentifier, ref value, out variableActionsChangedElements))
                 {
                     // Only when the read action left this value unchanged is the changed-elements
                     // list searched for an entry with the same value access key. That entry then
@@ -156,7 +156,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
             object value = backupVariable.GetValue(referenceIdentifier);
             object originalValue = value;
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> variableActionsChangedElements = null;
-            if (ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnPostRead, WorkspaceHandle, referenceIdentifier, ref value, ref variableActionsChangedElements))
+            if (ActionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.OnPostRead, WorkspaceHandle, referenceIdentifier, ref value, out variableActionsChangedElements))
             {
                 if (AreValuesEqual(originalValue, value))
                 {
@@ -195,7 +195,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
         }
         else
         {
-            var source = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultReadPriorities.DefaultParameterReadPriority, context, false);
+            var source = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, ConfigurationSettings.DefaultParameterReadPriority, context, false);
             // The completion is routed to GetValueCallback, which takes over default resolution
             // and the post-read actions.
             this.DataSource.BeginGetSourceValueWithoutPendingQuality(source, context, new AsyncCallback(GetValueCallback), new Tuple<GetSourceValueSpecifier, IAsyncResult>(source, ar));
@@ -296,7 +296,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
             DataQuality dataQuality;
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> variableActionsChangedElements = null;
             //for Actions
-            if (ActionHandler.ExecuteVariableActionsOnAccess(callContext, null, VariableActionType.OnPostRead, WorkspaceHandle, tuple.Item1.ReferenceIdentifier, ref value, ref variableActionsChangedElements))
+            if (ActionHandler.ExecuteVariableActionsOnAccess(callContext, null, VariableActionType.OnPostRead, WorkspaceHandle, tuple.Item1.ReferenceIdentifier, ref value, out variableActionsChangedElements))
             {
                 if (valueWithTimestamp != null)
                 {

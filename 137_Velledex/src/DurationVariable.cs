@@ -103,6 +103,6 @@ public class DurationVariable : WorkspaceValueItem, IDurationVariable
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
         // Only delegates to the base implementation.
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     }
 }

@@ -53,7 +53,7 @@ public class EnumeratedVariable : WorkspaceValueItem, IEnumeratedVariable
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

@@ -55,7 +55,7 @@ public class FloatVariable : WorkspaceValueItem, IFloatVariable
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

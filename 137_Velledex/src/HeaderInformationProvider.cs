@@ -10,7 +10,7 @@ using System.Diagnostics;
 /// Wraps the EDD service's header lookup so that failures come back as a status code instead of an
 /// exception.
 /// </summary>
-public class HeaderInformationProvider : ResultProviderBase
+public class HeaderInformationProvider : IHeaderInformationProvider
 {
   private readonly IEddService m_eddService;
   private readonly ILogger m_logger;
@@ -21,7 +21,7 @@ public class HeaderInformationProvider : ResultProviderBase
     m_logger = loggerArg;
   }
 
-  public GetHeaderInformationResult RetrieveHeaderInformation()
+  public GetHeaderInformationResult GetHeaderInformation()
   {
     DdHeaderInformation ddtHeaderInformation;
     GetHeaderInformationResult getHeaderInformationResult;

@@ -5,7 +5,6 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Contexts;
-using Velledex.CCS.Configuration.DataSource.Interfaces;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Fdi.Core;
 

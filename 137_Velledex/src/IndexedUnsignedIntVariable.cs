@@ -43,11 +43,11 @@ public class IndexedUnsignedIntVariable : IndexVariableBase, IReferenceArrayInde
 
 
     /// <summary>
-    /// Reports the same list as BuildKeyedValues.
+    /// Reports the same list as GetValueList.
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
 

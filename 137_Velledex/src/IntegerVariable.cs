@@ -53,7 +53,7 @@ public class IntegerVariable : WorkspaceValueItem, IIntegerVariable, IVariable, 
 
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return base.BuildSingleValueKeyedValues();
+        return base.GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

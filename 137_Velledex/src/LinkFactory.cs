@@ -1,14 +1,11 @@
 using System;
-using Velledex.CCS.Common.Data.AttributeNames;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
-using Velledex.CCS.Configuration.Interfaces.Root;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
-using GDD;
 
 /// <summary>
 /// Creates Link DD items and their reference identifiers.

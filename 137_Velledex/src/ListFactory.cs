@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.CCS.Common.Data.AttributeNames;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
-using Velledex.CCS.Configuration.Interfaces.Root;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
-using GDD;
 
 /// <summary>
 /// Creates List DD items and their reference identifiers.

@@ -107,7 +107,7 @@ public class LongRange : IArithmeticOperator<long>
     #endregion Public Methods
 }
 
-public class ListCountProvider : IListCountVariableDefaultValueResolver
+public class ListCountProvider : IReferenceListProvider
 {
     #region Private Fields
 
@@ -131,14 +131,14 @@ public class ListCountProvider : IListCountVariableDefaultValueResolver
 
     #region Public Methods
 
-    public DefaultValue FindDefaultValue(IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier, CallHandleContext context)
+    public DefaultValue GetDefaultValue(IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier, CallHandleContext context)
     {
         if (idedValueItemReferenceIdentifier == null)
             throw new ArgumentNullException(nameof(idedValueItemReferenceIdentifier));
 
         // The item reference is passed as the block reference; the block instance resolved from it
         // selects the cached table.
-        foreach (var countParam in this.GetListCountParameters(idedValueItemReferenceIdentifier, context))
+        foreach (var countParam in this.GetListAndCountParameters(idedValueItemReferenceIdentifier, context))
         {
             // The cast throws InvalidCastException if a count reference is not a
             // DdItemReferenceIdentifier.
@@ -153,7 +153,7 @@ public class ListCountProvider : IListCountVariableDefaultValueResolver
         return null;
     }
 
-    public void CollectReferences(IReferenceListBuilder referenceListBuilder, CallHandleContext context)
+    public void BuildReferenceList(IReferenceListBuilder referenceListBuilder, CallHandleContext context)
     {
         // Building the List Counts Catch.
         var blockSet = referenceListBuilder.GetBlockSet(new Velledex.CCS.Configuration.Interfaces.Specifiers.GetBlockSetSpecifier(new ConfigurationReferenceIdentifier(),
@@ -177,7 +177,7 @@ public class ListCountProvider : IListCountVariableDefaultValueResolver
 
         foreach (var blockRefId in blockRefIds)
         {
-            // While this flag is set, GetListCountParameters returns an empty list, so lookups
+            // While this flag is set, GetListAndCountParameters returns an empty list, so lookups
             // made during table building see no count parameters.
             this.isUpdateCachedListAndCountParameters = true;
             var tmp = this.eddService.GetBlockInstanceFromRefId(blockRefId);
@@ -188,7 +188,7 @@ public class ListCountProvider : IListCountVariableDefaultValueResolver
         }
     }
 
-    public IEnumerable<ListAndCountParameter> GetListCountParameters(ReferenceIdentifier blockRefId, CallHandleContext context)
+    public IEnumerable<ListAndCountParameter> GetListAndCountParameters(ReferenceIdentifier blockRefId, CallHandleContext context)
     {
         // Returns a fresh empty list rather than a partly built cached one.
         if (this.isUpdateCachedListAndCountParameters)

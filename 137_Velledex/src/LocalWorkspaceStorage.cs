@@ -8,6 +8,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
+using Velledex.CCS.Configuration.Common.Data;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -105,7 +106,7 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
             target = (IList)GetContainer(systemId, listRid);
             if (target == null)
             {
-                throw new StatusException(new Status(ConfigurationStatusCode.CoWodbjotzCwqpEoJqooih_0, StatusType.Bad));
+                throw new StatusException(new Status(ConfigurationStatusCode.ItemNotExist, StatusType.Bad));
             }
         }
 
@@ -168,7 +169,7 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
                 LogEntry log = new LogEntry("Updating list count parameter failed.", new List<string>() { "General", "Configuration" }, null, TraceEventType.Error);
                 log.ExtendedProperties.Add("List count reference identifier", listCountRid);
                 logger.Log(log);
-                throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.CoWodbjotzCwqpJmxly_2));
+                throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.FailedUpdatingListCount));
             }
         }
     }
@@ -254,11 +255,11 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
                         // status code. The failed read also carries the inner status.
                         if (attributeResult == null)
                         {
-                            throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.xCWaguiybyUHXRlEoz_1));
+                            throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.FailedGettingAttribute));
                         }
                         if (!attributeResult.Status.IsSuccessful)
                         {
-                            throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.xCWaguiybyUHXRlEoz_1, attributeResult.Status));
+                            throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.FailedGettingAttribute, attributeResult.Status));
                         }
 
                         // The LocalOrNonLocal attribute value is used as the item id of the

@@ -15,9 +15,9 @@ using Velledex.CCS.Fdi.Core;
 public class MemberReferenceBuilder : ReferenceBuilderBase
 {
     private readonly IEddWrapperItemTypeResolver _eddWrapperItemTypeResolver;
-    private readonly EddWrapperItemTypeResolver _recordMemberParentResolver;
+    private readonly IVariableItemTypeResolver _recordMemberParentResolver;
 
-    public MemberReferenceBuilder(IDdItemProviderLocator ddItemProviderLocator, IEddWrapperItemTypeResolver eddWrapperItemTypeResolver, EddWrapperItemTypeResolver recordMemberParentResolver) : base(ddItemProviderLocator)
+    public MemberReferenceBuilder(IDdItemProviderLocator ddItemProviderLocator, IEddWrapperItemTypeResolver eddWrapperItemTypeResolver, IVariableItemTypeResolver recordMemberParentResolver) : base(ddItemProviderLocator)
     {
         // Container types are set before the null check, so a null resolver still throws
         // afterwards.

@@ -18,9 +18,8 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 
-public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspace, IWritableWorkspace
+public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWritableWorkspace
 {
     protected bool IsChangeOperationActive = false;
     readonly ReferenceIdentifierBuilder _referenceIdentifierBuilder = new ReferenceIdentifierBuilder();
@@ -28,6 +27,11 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
     protected abstract void NotifyStateChanged();
 
     public abstract List<WriteValueInfoResult> WriteValues(SystemId systemId, List<WriteValueInfo> writeValueList, CallHandleContext context, bool forBuiltinSaveValues, bool shouldTrySyncCcc);
+
+    /// <summary>
+    /// Gets the identifier of the data this workspace stands for (the device, or a stand-in source).
+    /// </summary>
+    public abstract WorkspaceId GetDatasourceId();
 
     /// <summary>
     /// Constructor
@@ -223,7 +227,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
         return new CommitChangesResult(operationResult, pendingTransferResult);
     }
 
-    public void DiscardChanges2(CallHandleContext context)
+    public void DiscardChanges(CallHandleContext context)
     {
         lock (GetWorkspaceStorage())
         {
@@ -561,7 +565,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
         // variable is answered synchronously from workspace storage, with a fresh timestamp.
         if (variable == null || !variable.IsModified)
         {
-            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultPriorities.DefaultParameterReadPriority, context, true);
+            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, configurationSettings.DefaultParameterReadPriority, context, true);
             DataSource.BeginGetSourceValue(getSourceValueSpecifier, context, GetValueCallback2, new Tuple<GetSourceValueSpecifier, IAsyncResult>(getSourceValueSpecifier, result));
             return result;
         }
@@ -578,7 +582,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
         // discarded for this same item replaces it, and its quality is cleared to no specific
         // status. When the actions report false, the value is marked GoodPending and keeps the
         // resolved additional information.
-        if (actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Read, WorkspaceHandle, referenceIdentifier, ref value, ref discardedPendingVariables))
+        if (actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Read, WorkspaceHandle, referenceIdentifier, ref value, out discardedPendingVariables))
         {
             if (AreValuesEqual(initialValue, value))
             {
@@ -645,7 +649,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
 
         if (variable == null || !variable.IsModified)
         {
-            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, DefaultPriorities.DefaultParameterReadPriority, context, true);
+            var getSourceValueSpecifier = new GetSourceValueSpecifier(GetView().SystemId, referenceIdentifier, configurationSettings.DefaultParameterReadPriority, context, true);
             DataSource.BeginGetSourceValueWithoutPendingQuality(getSourceValueSpecifier, context, OnValueRetrieved, new Tuple<GetSourceValueSpecifier, IAsyncResult>(getSourceValueSpecifier, result));
             return result;
         }
@@ -660,7 +664,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
 
         List<KeyValuePair<IdedValueItemReferenceIdentifier, Object>> discardedPendingVariables = null;
 
-        if (actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Read, WorkspaceHandle, referenceIdentifier, ref value, ref discardedPendingVariables))
+        if (actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Read, WorkspaceHandle, referenceIdentifier, ref value, out discardedPendingVariables))
         {
             if (AreValuesEqual(initialValue, value))
             {
@@ -755,9 +759,9 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
         {
             LogEntry logEntry = new LogEntry("Exception occurred in BeginGetSourceValue().", new List<string> { "General", "WorkspaceStorage" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("Exception", exception);
-            if (AppLogger.ShouldLog(logEntry))
+            if (logger.ShouldLog(logEntry))
             {
-                AppLogger.Log(logEntry);
+                logger.Log(logEntry);
             }
 
             var sourceValue = new SourceValue(null,
@@ -925,9 +929,9 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
         {
             LogEntry logEntry = new LogEntry("Unhandled exception occurred in GetValueCallback().", new List<string> { "General", "ConfigurationManager" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("Exception", ex);
-            if (AppLogger.ShouldLog(logEntry))
+            if (logger.ShouldLog(logEntry))
             {
-                AppLogger.Log(logEntry);
+                logger.Log(logEntry);
             }
 
             sourceState = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InternalError);
@@ -955,7 +959,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
             List<KeyValuePair<IdedValueItemReferenceIdentifier, Object>> discardedPendingVariables = null;
             DataQuality quality;
 
-            if (actionHandler.ExecuteVariableActionsOnAccess(tuple.Item1.Context, null, VariableActionType.Read, WorkspaceHandle, tuple.Item1.ReferenceIdentifier, ref dataObject, ref discardedPendingVariables))
+            if (actionHandler.ExecuteVariableActionsOnAccess(tuple.Item1.Context, null, VariableActionType.Read, WorkspaceHandle, tuple.Item1.ReferenceIdentifier, ref dataObject, out discardedPendingVariables))
             {
                 // When there is no value at all, the quality falls back to no specific status
                 // instead of failing.
@@ -1001,7 +1005,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ConfigurationWorkspac
             logEntry.ExtendedProperties.Add("Exception", ex);
             logEntry.ExtendedProperties.Add("ReferenceIdentifier", tuple.Item1.ReferenceIdentifier);
 
-            AppLogger.Log(logEntry);
+            logger.Log(logEntry);
         }
 
         result.SetAsCompleted(value, exception, false);

@@ -4,7 +4,7 @@ using System;
 /// Dependency keyed by its moniker string; two instances are equal when their monikers match,
 /// compared ordinally and case-sensitively.
 /// </summary>
-public class MonikerDependency : DependencyRelationBase
+public class MonikerDependency : ReferenceValue
 {
     private string monikerString;
     public MonikerDependency(string moniker)
@@ -29,7 +29,7 @@ public class MonikerDependency : DependencyRelationBase
         return string.Equals(left.Moniker, right.Moniker);
     }
 
-    public override bool EqualsDependency(DependencyRelationBase other)
+    public override bool IsEquivalentTo(ReferenceValue other)
     {
         if (((object)other) == null)
         {

@@ -95,7 +95,7 @@ public class ParameterCacheSource : DataSourceWorkspace
 					LogEntry logEntry = new LogEntry(string.Format("Updating Cached Variable {0}", referenceIdentifier), new List<string> { "General", "ConfigurationManager", "ParamCache" }, TraceEventType.Information);
 					logEntry.ExtendedProperties.Add("Variable", referenceIdentifier);
 					logEntry.ExtendedProperties.Add("Value", sourceValue);
-					AppLogger.Log(logEntry);
+					logger.Log(logEntry);
 					// IsModified is saved before the forced write and restored after it, so a
 					// value pushed by the device does not mark a pending user edit as changed, or
 					// clear one.
@@ -114,12 +114,12 @@ public class ParameterCacheSource : DataSourceWorkspace
 						LogEntry logEntry = new LogEntry(string.Format("Creating Cached Variable {0}", referenceIdentifier), new List<string> { "General", "ConfigurationManager", "ParamCache" }, TraceEventType.Information);
 						logEntry.ExtendedProperties.Add("Variable", referenceIdentifier);
 						logEntry.ExtendedProperties.Add("Value", sourceValue);
-						AppLogger.Log(logEntry);
+						logger.Log(logEntry);
 					}
 					else
 					{
 						LogEntry logErrorEntry = new LogEntry("Variable is null after get/create from the workspace storage.", new List<string> { "General", "ConfigurationManager", "ParamCache" }, TraceEventType.Error);
-						AppLogger.Log(logErrorEntry);
+						logger.Log(logErrorEntry);
 					}
 				}
 			}
@@ -133,9 +133,9 @@ public class ParameterCacheSource : DataSourceWorkspace
 
 				// Both error paths remove the entry before logging, so the next read goes back to
 				// the data source.
-				if (AppLogger.ShouldLog(logEntry))
+				if (logger.ShouldLog(logEntry))
 				{
-					AppLogger.Log(logEntry);
+					logger.Log(logEntry);
 				}
 			}
 			catch (System.ObjectDisposedException)
@@ -150,9 +150,9 @@ public class ParameterCacheSource : DataSourceWorkspace
 				LogEntry logEntry = new LogEntry("Exception was caught.", new List<string> { "General", "ConfigurationManager", "ParamCache" }, TraceEventType.Error);
 				logEntry.ExtendedProperties.Add("Exception", exception);
 
-				if (AppLogger.ShouldLog(logEntry))
+				if (logger.ShouldLog(logEntry))
 				{
-					AppLogger.Log(logEntry);
+					logger.Log(logEntry);
 				}
 			}
 		}
@@ -195,7 +195,7 @@ public class ParameterCacheSource : DataSourceWorkspace
 		if (variable == null)
 		{
 			// Read the value from the data source when it is not cached.
-			GetSourceValueSpecifier specifier = new GetSourceValueSpecifier(this.GetView().SystemId, referenceIdentifier, DefaultPriorities.DefaultParameterReadPriority, context, true);
+			GetSourceValueSpecifier specifier = new GetSourceValueSpecifier(this.GetView().SystemId, referenceIdentifier, configurationSettings.DefaultParameterReadPriority, context, true);
 			// On a cache miss the result is finished later by OnValueRetrieved; the specifier and
 			// result travel in the state tuple.
 			this.DataSource.BeginGetSourceValueWithoutPendingQuality(specifier, context, new AsyncCallback(this.OnValueRetrieved), new Tuple<GetSourceValueSpecifier, IAsyncResult>(specifier, result));

@@ -34,7 +34,7 @@ public class PasswordVariable : StringVariableBase, IPasswordVariable
     WorkspaceValueItem.AssertTypeEquals(typeof(string), value.GetType());
     // No size or character check happens here; that is left to the validator, which runs before
     // assignment.
-    SetStringValue((string)value);
+    StringValue = (string)value;
     // Set after the value is stored, so a failed assertion leaves the item unmodified.
     IsModified = true;
   }

@@ -1,15 +1,12 @@
 using System;
 using Velledex.CCS.Common.Data;
-using Velledex.CCS.Common.Data.AttributeNames;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
-using Velledex.CCS.Configuration.Interfaces.Root;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
-using GDD;
 
 /// <summary>
 /// Creates POST_EDIT_ACTIONS DD items and their reference identifiers.

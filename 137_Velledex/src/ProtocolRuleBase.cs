@@ -5,7 +5,6 @@ using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
 using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
-using Velledex.CCS.Configuration.Common.Interfaces.IndexedRefArrayDesc;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
 using Velledex.CCS.Common.Data.View;
 using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
@@ -87,7 +86,7 @@ public abstract class ProtocolRuleBase : IProtocolRule
   /// <returns>
   /// The new instance of the action handler.
   /// </returns>
-  public abstract IActionHandler CreateActionHandler(
+  public abstract IActionHandler GetActionHandler(
     ICircularDependencyChecker configurationChecker, 
     IEddService eddService, 
     IView view, 
@@ -128,10 +127,10 @@ public abstract class ProtocolRuleBase : IProtocolRule
   public abstract IReferenceListBuilder GetReferenceListBuilder(
     IEddService eddService, 
           ITopLevelMenuBuilder topLevelMenuBuilder, 
-          EddWrapperItemTypeResolver eddWrapperItemTypeResolver,
+          IVariableItemTypeResolver eddWrapperItemTypeResolver,
           IWorkspaceDirector workspaceDirector,
     IReferenceBuilderLocator referenceBuilderLocator,
-          ParameterTypeResolver parameterTypeResolver, 
+          IParameterTypeResolver parameterTypeResolver, 
           IBlockHandleResolver blockHandleResolver,
           IDeviceIconBuilder deviceIconBuilder,
           ILogger logger);
@@ -187,7 +186,7 @@ public abstract class ProtocolRuleBase : IProtocolRule
       IWorkspaceDirector workspaceDirector,
       ICallContextManager callContextManager, 
       IDefaultValueResolver defaultValueResolver, 
-      ScalingValueResolver scalingValueResolver, 
+      IScalingValueResolver scalingValueResolver, 
       IAxisMinMaxResolver axisMinMaxResolver, 
       bool isFdiCompliant)
   {

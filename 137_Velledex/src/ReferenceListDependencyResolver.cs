@@ -9,7 +9,7 @@ using System.Linq;
 /// <summary>
 /// A dependency resolver capable of resolving dependencies for the children of a typed attribute.
 /// </summary>
-public class ReferenceListDependencyResolver : DependencyResolverBase
+public class ReferenceListDependencyResolver : IActionSource
 {
     /// <summary>
     /// Builds the child list of an item; calling it records the dependencies that are read.
@@ -17,7 +17,7 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
     private readonly IReferenceListBuilder referenceListBuilder;
     private readonly ILogger logger;
     private readonly IDictionary<AttributeKeyword, ItemTypeEnum> keywordToItemTypeConversionMap;
-    private readonly DependencyEvaluator relatedDependencyResolver;
+    private readonly ICallActionFactory relatedDependencyResolver;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="ReferenceListDependencyResolver"/> class.
@@ -25,7 +25,7 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
     /// <param name="referenceListBuilder"> The reference list builder. </param>
     /// <param name="logger"> An ILogger component for logging information, warning, and errors. </param>
     /// <param name="relatedDependencyResolver"> A related dependency resolver. </param>
-    public ReferenceListDependencyResolver(IReferenceListBuilder referenceListBuilder, ILogger logger, DependencyEvaluator relatedDependencyResolver)
+    public ReferenceListDependencyResolver(IReferenceListBuilder referenceListBuilder, ILogger logger, ICallActionFactory relatedDependencyResolver)
     {
         // The logger is not checked for null, but it is used on every failed child lookup.
         if (referenceListBuilder == null)
@@ -42,7 +42,7 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
         this.logger = logger;
         this.relatedDependencyResolver = relatedDependencyResolver;
         // Maps each typed attribute keyword to the item type of its children. A keyword missing
-        // from this map makes ResolveDependencies throw KeyNotFoundException, so a new typed
+        // from this map makes Create throw KeyNotFoundException, so a new typed
         // keyword needs an entry here.
         this.keywordToItemTypeConversionMap = new Dictionary<AttributeKeyword, ItemTypeEnum>()
         {
@@ -74,7 +74,7 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
         };
 
         // This resolver handles only AttributeKey leaf nodes.
-        this.Entries = new List<DependencyRelationBase>()
+        this.Actions = new List<ReferenceValue>()
         {
             new AttributeKey(),
         };
@@ -83,10 +83,10 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
     /// <summary>
     /// Gets or sets the dependency relations handled by this resolver.
     /// </summary>
-    public IEnumerable<DependencyRelationBase> Entries { get; set; }
+    public IEnumerable<ReferenceValue> Actions { get; set; }
 
     /// <inheritdoc/>
-    public DependencyResult ResolveDependencies(ICallContextManager contextManager, DataItemContext referenceNode, CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager contextManager, ItemIdentity referenceNode, CallHandleContext callHandleContext)
     {
         // The message names "dataId", not the parameter.
         if (referenceNode == null)
@@ -97,11 +97,11 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
         var subscriptionPropertiesDataIdElementList = new List<ReferenceIdentifierElement>();
 
         // The leaf node must be an AttributeKey, or this cast throws.
-        var attributeKeyword = ((AttributeKey)referenceNode.LeafNode).AttributeName;
+        var attributeKeyword = ((AttributeKey)referenceNode.Value).Keyword;
         ItemTypeEnum itemType = this.keywordToItemTypeConversionMap[attributeKeyword];
 
         // The child identifier is the parent's attribute access key with one more element added.
-        subscriptionPropertiesDataIdElementList.AddRange(((IdedItemReferenceIdentifier)referenceNode.DataId).AttributeAccessKey.KeyElements);
+        subscriptionPropertiesDataIdElementList.AddRange(((IdedItemReferenceIdentifier)referenceNode.Reference).AttributeAccessKey.KeyElements);
         // The new element is the child item type with index 0. For example, a key [A, B] with
         // Menu_Type becomes [A, B, (Menu, 0)].
         subscriptionPropertiesDataIdElementList.Add(new ReferenceIdentifierElement(itemType, 0));
@@ -114,7 +114,7 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
         var callContext = contextManager.GetCallContext(callHandleContext.CallHandle);
 
         // Retrieve the children so that the dependencies get recorded.
-        GetChildrenSpecifier getChildrenSpecifier = new GetChildrenSpecifier(subscriptionPropertiesIdentifier, referenceNode.LocalVariables, callHandleContext.Context);
+        GetChildrenSpecifier getChildrenSpecifier = new GetChildrenSpecifier(subscriptionPropertiesIdentifier, referenceNode.Workspace, callHandleContext.Context);
         // The result itself is not used; the call is made only for the dependencies it records.
         var childrenResult = this.referenceListBuilder.GetChildren(getChildrenSpecifier, callHandleContext);
 
@@ -140,6 +140,6 @@ public class ReferenceListDependencyResolver : DependencyResolverBase
         // A copy of what the recorder holds at this point, taken after the child lookup so that it
         // includes what that lookup recorded.
         List<IdedValueItemReferenceIdentifier> deps = callContext.DependencyRecorder.DependencyList.ToList();
-        return this.relatedDependencyResolver.ResolveDependencies(contextManager, callHandleContext, deps, false, this.logger);
+        return this.relatedDependencyResolver.CreateCallAction(contextManager, callHandleContext, deps, false, this.logger);
     }
 }

@@ -13,31 +13,25 @@ using Velledex.CCS.Common.Logging.Interfaces;
 /// <summary>
 /// This class resolves the dependencies of a data item through its relations.
 /// </summary>
-/// <seealso cref="DependencyResolverBase" />
-public class RelationsDependencyResolver : DependencyResolverBase
+/// <seealso cref="IActionSource" />
+public class RelationsDependencyResolver : IActionSource
 {
     /// <summary>
     /// Starts out holding a single StandardRelation, set by the constructor; a later SetRelations
     /// call replaces the whole sequence, and null is not rejected.
     /// </summary>
-    private IEnumerable<DependencyRelationBase> _relations;
+    private IEnumerable<ReferenceValue> _relations;
 
     /// <summary>
     /// Gets the relations.
     /// </summary>
-    /// <returns>
-    /// The relations.
-    /// </returns>
-    public IEnumerable<DependencyRelationBase> GetRelations()
-    {
-        return _relations;
-    }
+    public IEnumerable<ReferenceValue> Actions => _relations;
 
     /// <summary>
     /// Sets the relations.
     /// </summary>
     /// <param name="value">The relations.</param>
-    public void SetRelations(IEnumerable<DependencyRelationBase> value)
+    public void SetRelations(IEnumerable<ReferenceValue> value)
     {
         _relations = value;
     }
@@ -57,7 +51,7 @@ public class RelationsDependencyResolver : DependencyResolverBase
     /// <summary>
     /// The dependency evaluator
     /// </summary>
-    private readonly DependencyEvaluator dependencyEvaluator;
+    private readonly ICallActionFactory dependencyEvaluator;
 
     /// <summary>
     /// The is object model dependency capture mode
@@ -77,7 +71,7 @@ public class RelationsDependencyResolver : DependencyResolverBase
     /// <param name="isObjectModelDependencyCaptureMode">if set to <c>true</c> [is object model dependency capture mode].</param>
     /// <exception cref="ArgumentException">dependencyEvaluator</exception>
     /// <exception cref="System.ArgumentNullException">attributeResolverLocator</exception>
-    public RelationsDependencyResolver(IAttributeResolverLocator attributeResolverLocator, ILogger logger, DependencyEvaluator dependencyEvaluator, bool isObjectModelDependencyCaptureMode)
+    public RelationsDependencyResolver(IAttributeResolverLocator attributeResolverLocator, ILogger logger, ICallActionFactory dependencyEvaluator, bool isObjectModelDependencyCaptureMode)
     {
         if (attributeResolverLocator == null)
         {
@@ -93,7 +87,7 @@ public class RelationsDependencyResolver : DependencyResolverBase
 
         // Every new resolver starts with exactly one StandardRelation, so the relations are never
         // empty until SetRelations replaces them.
-        this.SetRelations(new List<DependencyRelationBase> { new StandardRelation() });
+        this.SetRelations(new List<ReferenceValue> { new StandardRelation() });
 
         this.attributeResolverLocator = attributeResolverLocator;
         this.logger = logger;
@@ -118,7 +112,7 @@ public class RelationsDependencyResolver : DependencyResolverBase
     /// or
     /// dataId</exception>
     /// <exception cref="ArgumentException">The data identifier is not an ided value item reference identifier.</exception>
-    public DependencyResult ResolveDependencies(ICallContextManager callContextManager, DataItemContext dataElement, CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager callContextManager, ItemIdentity dataElement, CallHandleContext callHandleContext)
     {
         if (callContextManager == null)
         {
@@ -130,9 +124,9 @@ public class RelationsDependencyResolver : DependencyResolverBase
             throw new ArgumentNullException("dataId");
         }
 
-        // DataId is typed loosely here; only the ided value item kind can be added to the
+        // The reference is typed loosely here; only the ided value item kind can be added to the
         // dependency list passed to the evaluator.
-        var dataId = dataElement.DataId as IdedValueItemReferenceIdentifier;
+        var dataId = dataElement.Reference as IdedValueItemReferenceIdentifier;
 
         if (dataId == null)
         {
@@ -147,14 +141,14 @@ public class RelationsDependencyResolver : DependencyResolverBase
 
         // Debug attributes are asked for only when both the workspace is scaled and the capture
         // mode flag was set at construction; otherwise only ValidityCheck is read.
-        if (callContext.Workspace is IScaledWorkspace && this.isObjectModelDependencyCaptureMode)
+        if (callContext.Workspace is IWorkspaceCompletionNotifier && this.isObjectModelDependencyCaptureMode)
         {
             attributeSpecifiers.Add(new AttributeSpecifier(AttributeNameEnum.Debug));
         }
 
         // This cast throws InvalidCastException if DataId is not a DdItemReferenceIdentifier, even
         // though the ided value check above passed.
-        var getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)dataElement.DataId, dataElement.FdiAttributeName, attributeSpecifiers, callHandleContext.Context);
+        var getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)dataElement.Reference, dataElement.Workspace, attributeSpecifiers, callHandleContext.Context);
 
         var eddAttributesSpecifier = new EddAttributesSpecifier(getAttributesSpecifier.DdItemReferenceIdentifier, getAttributesSpecifier.Attributes, callHandleContext);
 
@@ -181,8 +175,8 @@ public class RelationsDependencyResolver : DependencyResolverBase
                     {
                         // The count shown is the recorder's dependencies at the time of the bad
                         // status, so it can differ between entries as later resolvers record more.
-                        LogEntry log = new LogEntry(string.Format("Bad status when trying to resolve dependencies - dependency count - [{0}]", callContext.DependencyRecorder.DependencyList.Count()), sourceIds: new List<string> { "General", "Configuration" },
-                             parameters: new Dictionary<string, object>
+                        LogEntry log = new LogEntry(string.Format("Bad status when trying to resolve dependencies - dependency count - [{0}]", callContext.DependencyRecorder.DependencyList.Count()), categoriesToLog: new List<string> { "General", "Configuration" },
+                             properties: new Dictionary<string, object>
                              {
                                  {"Status", attributeResult.Status}
                              });
@@ -200,7 +194,7 @@ public class RelationsDependencyResolver : DependencyResolverBase
         // evaluator also sees the value itself.
         idedValueItemReferenceIdentifiers.Add(dataId);
 
-        return this.dependencyEvaluator.EvaluateDependencies(callContextManager, callHandleContext, idedValueItemReferenceIdentifiers, true, this.logger);
+        return this.dependencyEvaluator.CreateCallAction(callContextManager, callHandleContext, idedValueItemReferenceIdentifiers, true, this.logger);
     }
 
     #endregion

@@ -9,9 +9,8 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
-using Velledex.CCS.Fdi.Core.Extensions;
 
-public class RelationsDependencyResolver2 : DependencyEvaluator
+public class RelationsDependencyResolver2 : ICallActionFactory
 {
 	private readonly IEddService _eddService;
 	private readonly ILogger _logger;
@@ -46,7 +45,7 @@ public class RelationsDependencyResolver2 : DependencyEvaluator
 			System.Diagnostics.TraceEventType.Information));
 	}
 
-	public DependencyResult ResolveCircularDependencies(ICallContextManager callContextManager, CallHandleContext callHandleContext,
+	public ReferenceItemLists CreateCallAction(ICallContextManager callContextManager, CallHandleContext callHandleContext,
 		IEnumerable<IdedValueItemReferenceIdentifier> idedValueItemReferenceIdentifiers, bool revertedBy, ILogger logger)
 	{
 		if (callContextManager == null)
@@ -122,7 +121,7 @@ public class RelationsDependencyResolver2 : DependencyEvaluator
 			logger.Log(new LogEntry(logMessage, System.Diagnostics.TraceEventType.Warning));
 		}
 
-		return new DependencyResult(resolvedItems, itemsWithCircularDependencies);
+		return new ReferenceItemLists(resolvedItems, itemsWithCircularDependencies);
 	}
 
 	private void BuildDependencies(ICallContextManager callContextManager, CallHandleContext callHandle, IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier, bool revertedBy,

@@ -12,20 +12,20 @@ using Velledex.CCS.Fdi.Core;
 /// Resolves a moniker dependency by translating the moniker through the reference list builder; a
 /// failed lookup is logged but does not stop the result from being built.
 /// </summary>
-public class RelationsDependencyResolver3 : DependencyResolverBase
+public class RelationsDependencyResolver3 : IActionSource
 {
-    private IEnumerable<DependencyRelationBase> _itemTypes;
+    private IEnumerable<ReferenceValue> _itemTypes;
     private readonly IReferenceListBuilder referenceListBuilder;
     private readonly ILogger _logger;
-    private readonly DependencyEvaluator _relationsDependencyResolverCommonManager;
+    private readonly ICallActionFactory _relationsDependencyResolverCommonManager;
 
-    public IEnumerable<DependencyRelationBase> Dependencies
+    public IEnumerable<ReferenceValue> Actions
     {
         get => _itemTypes;
         private set => _itemTypes = value;
     }
 
-    public RelationsDependencyResolver3(IReferenceListBuilder referenceListBuilder, ILogger logger, DependencyEvaluator relationsDependencyResolverCommonManager)
+    public RelationsDependencyResolver3(IReferenceListBuilder referenceListBuilder, ILogger logger, ICallActionFactory relationsDependencyResolverCommonManager)
     {
         if (referenceListBuilder == null)
         {
@@ -39,7 +39,7 @@ public class RelationsDependencyResolver3 : DependencyResolverBase
 
         // The registered dependency carries an empty moniker, so it acts as the kind of dependency
         // this resolver handles, not a specific moniker.
-        Dependencies = new List<DependencyRelationBase>() {new MonikerDependency("") };
+        Actions = new List<ReferenceValue>() {new MonikerDependency("") };
         
         this.referenceListBuilder = referenceListBuilder;
         // The logger is not null-checked here, yet a failed lookup calls it, so a null logger
@@ -48,19 +48,19 @@ public class RelationsDependencyResolver3 : DependencyResolverBase
         _relationsDependencyResolverCommonManager =  relationsDependencyResolverCommonManager;
     }
 
-    public DependencyResult ResolveDependencies(ICallContextManager callContextManager, DataItemContext dependencyRecorder,  CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager callContextManager, ItemIdentity dependencyRecorder,  CallHandleContext callHandleContext)
     {
         if (dependencyRecorder == null)
         {
             throw new ArgumentNullException("dataId");
         }
 
-        var referenceIdentifier = dependencyRecorder.ItemReferenceIdentifier;
+        var referenceIdentifier = dependencyRecorder.Reference;
         // Throws InvalidCastException if the item's dependency is not a MonikerDependency; the
         // caller must route only moniker dependencies here.
-        var memberId = ((MonikerDependency)dependencyRecorder.Dependency).Moniker;
+        var memberId = ((MonikerDependency)dependencyRecorder.Value).Moniker;
         var translateMonikerSpecifier = new TranslateMonikerSpecifier(
-            referenceIdentifier, dependencyRecorder.DependencyAccessKey,
+            referenceIdentifier, dependencyRecorder.Workspace,
             memberId, callHandleContext.Context);
 
         // The call context is fetched before the lookup, so its dependency recorder also holds
@@ -82,6 +82,6 @@ public class RelationsDependencyResolver3 : DependencyResolverBase
         // translation, even when the lookup failed.
         var dependencyList = callContext.DependencyRecorder.DependencyList.ToList();
         // false is passed here while the unscaled resolver passes true.
-        return _relationsDependencyResolverCommonManager.AddCallbackAndCreateResult(callContextManager, callHandleContext, dependencyList, false, _logger);
+        return _relationsDependencyResolverCommonManager.CreateCallAction(callContextManager, callHandleContext, dependencyList, false, _logger);
     }
 }

@@ -3,26 +3,26 @@ using System.Collections.Generic;
 /// <summary>
 /// A registry of dependency resolvers.
 /// </summary>
-public class ResolverRegistry : DependencyResolver
+public class ResolverRegistry : IActionSourceLocator
 {
     /// <summary>
     /// A container of dependency resolvers.
     /// </summary>
-    private Dictionary<DependencyRelationBase, DependencyResolverBase> Resolvers { get; set; }
+    private Dictionary<ReferenceValue, IActionSource> Resolvers { get; set; }
 
     /// <summary>
     /// Constructor.
     /// </summary>
     /// <param name="resolvers">Collection of resolver to group.</param>
-    public ResolverRegistry(IEnumerable<DependencyResolverBase> resolvers)
+    public ResolverRegistry(IEnumerable<IActionSource> resolvers)
     {
         if (resolvers != null)
         {
-            Resolvers = new Dictionary<DependencyRelationBase, DependencyResolverBase>();
+            Resolvers = new Dictionary<ReferenceValue, IActionSource>();
 
-            foreach (DependencyResolverBase resolver in resolvers)
+            foreach (IActionSource resolver in resolvers)
             {
-                foreach (DependencyRelationBase key in resolver.GetKeys())
+                foreach (ReferenceValue key in resolver.Actions)
                 {
                     // Add throws ArgumentException when two resolvers report equal keys, so each
                     // key must have exactly one resolver.
@@ -39,9 +39,9 @@ public class ResolverRegistry : DependencyResolver
     /// </summary>
     /// <param name="dependency">The type requested.</param>
     /// <returns>The bound dependency resolver.</returns>
-    public DependencyResolverBase FindResolver(DependencyRelationBase dependency)
+    public IActionSource GetActionSource(ReferenceValue dependency)
     {
-        DependencyResolverBase found = null;
+        IActionSource found = null;
 
         foreach (var kVP in Resolvers)
         {

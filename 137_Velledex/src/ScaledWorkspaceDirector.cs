@@ -28,7 +28,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public ISubscriptionManager SubscriptionManager { get; set; }
 
-    private ScalingValueResolver ValueResolver { get; set; }
+    private IScalingValueResolver ValueResolver { get; set; }
 
     public ICallContextManager CallContextManager { get; private set; }
 
@@ -38,7 +38,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public ScaledWorkspaceDirector(
         IView view,
-        ScalingValueResolver scalingValueResolver,
+        IScalingValueResolver scalingValueResolver,
         ICallContextManager callContextManager,
         IConfigActivityManager configActivityManager,
         ILogger logger)
@@ -174,7 +174,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
                     if( commRequestResult.Value.Data != null )
                     {
                         var scalingSpec = new GetValueSpecifier( commRequestResult.ReferenceIdentifier, callContext.Workspace.WorkspaceHandle, callContext.Context.Context );
-                        var scaledValue = ValueResolver.GetScaledValue( scalingSpec, callContext.Context, commRequestResult.Value.Data );
+                        var scaledValue = ValueResolver.ToScaledValue( scalingSpec, callContext.Context, commRequestResult.Value.Data );
                         value = new Value( commRequestResult.Value, scaledValue );
                     }
                     commRequestReults.Add( new CommRequestResult( commRequestResult.ReferenceIdentifier, value ) );
@@ -361,7 +361,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
             // A value without data skips scaling and is returned with a null scaled part.
             if( unscaledValue.Data != null )
             {
-                scaledValue = ValueResolver.GetScaledValue( getValueSpecifier, tupleParams.Item2, unscaledValue.Data );
+                scaledValue = ValueResolver.ToScaledValue( getValueSpecifier, tupleParams.Item2, unscaledValue.Data );
             }
             else
             {
@@ -492,7 +492,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     /// <summary>
     /// Converts the given engineering value back to raw form before writing; only a
-    /// ConfigurationWorkspace accepts the write, any other workspace yields NotSupported.
+    /// ICommitWorkspace accepts the write, any other workspace yields NotSupported.
     /// </summary>
     public SetValueResult SetScaledValue( SetValueSpecifier setValueSpecifier, CallHandleContext context )
     {
@@ -506,11 +506,11 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
         GetValueSpecifier valueSpecifer = new GetValueSpecifier( setValueSpecifier.ReferenceIdentifier, setValueSpecifier.WorkspaceHandle, context.Context );
         // Scaling runs before the workspace check, so a conversion failure throws even for a
         // workspace that would have reported NotSupported.
-        object inputScaledValue = ValueResolver.GetUnscaledValue( valueSpecifer, context, setValueSpecifier.Value );
+        object inputScaledValue = ValueResolver.ToUnscaledValue( valueSpecifer, context, setValueSpecifier.Value );
 
         Status callResult = new ConfigurationStatus();
 
-        ConfigurationWorkspace workspace = this.GetWorkspace( setValueSpecifier.WorkspaceHandle ) as ConfigurationWorkspace;
+        ICommitWorkspace workspace = this.GetWorkspace( setValueSpecifier.WorkspaceHandle ) as ICommitWorkspace;
 
         if( workspace != null )
         {
@@ -565,13 +565,13 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
         {
             try
             {
-                IScaledWorkspace scaledWorkspace = workspace as IScaledWorkspace;
+                IWorkspaceCompletionNotifier scaledWorkspace = workspace as IWorkspaceCompletionNotifier;
 
-                // A scaled workspace is written through its ConfigurationWorkspace implementation
+                // A scaled workspace is written through its ICommitWorkspace implementation
                 // rather than through the interface.
                 if( scaledWorkspace != null )
                 {
-                    ( (ConfigurationWorkspace)scaledWorkspace ).SetValue( ddItemReferenceIdentifier, context, setValueSpecifier.Value );
+                    ( (ICommitWorkspace)scaledWorkspace ).SetValue( ddItemReferenceIdentifier, context, setValueSpecifier.Value );
                 }
                 else
                 {
@@ -612,7 +612,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
         {
             try
             {
-                var result = ((ConfigurationWorkspace)this.CallContextManager.GetCallContext(context.CallHandle).Workspace)
+                var result = ((ICommitWorkspace)this.CallContextManager.GetCallContext(context.CallHandle).Workspace)
                             .CommitChanges(false, context);
 
                 return result;
@@ -631,7 +631,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
     /// </summary>
     public DiscardChangesResult DiscardChanges(CallHandleContext context)
     {
-        ((ConfigurationWorkspace)this.CallContextManager.GetCallContext(context.CallHandle).Workspace).DiscardChanges(context);
+        ((ICommitWorkspace)this.CallContextManager.GetCallContext(context.CallHandle).Workspace).DiscardChanges(context);
 
         return new DiscardChangesResult( new ConfigurationStatus() );
     }
@@ -688,7 +688,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public GetModifiedVarListResult GetModifiedVarList( CallHandleContext context )
     {
-        return ( (ConfigurationWorkspace)this.CallContextManager.GetCallContext( context.CallHandle ).Workspace ).GetModifiedVarList( context );
+        return ( (ICommitWorkspace)this.CallContextManager.GetCallContext( context.CallHandle ).Workspace ).GetModifiedVariables( context );
     }
 
     public GetScanDeviceProgressResult GetScanDeviceProgress(CallHandleContext context)

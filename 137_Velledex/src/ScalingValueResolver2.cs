@@ -14,7 +14,7 @@ using System.Linq;
 /// <summary>
 /// Scales and descales values of a dd item with the item's scaling factor
 /// </summary>
-public class ScalingValueResolver2 : ScalingValueResolver
+public class ScalingValueResolver2 : IScalingValueResolver
 {
     private readonly IScalingFactorResolver m_scalingFactorResolver;
     private readonly IEddService m_eddService;
@@ -49,7 +49,7 @@ public class ScalingValueResolver2 : ScalingValueResolver
     /// <param name="originalValueObj">Value to scale</param>
     /// <param name="callHandleContext">Associated with the operation to retrieve the attibute values</param>
     /// <returns>The scaled value</returns>
-    public object GetScaledValue(GetValueSpecifier getValueSpecifier, CallHandleContext callHandleContext, object originalValueObj)
+    public object ToScaledValue(GetValueSpecifier getValueSpecifier, CallHandleContext callHandleContext, object originalValueObj)
     {
         // This multiplies by the factor for display. For example, 10 with factor 0.1 gives 1.0.
         return _GetScaledValue(getValueSpecifier, callHandleContext, originalValueObj, _ScaleValue, (x, y) => x * y);
@@ -57,9 +57,9 @@ public class ScalingValueResolver2 : ScalingValueResolver
 
     /// <summary>
     /// This divides a shown value by the factor for storage, which is the inverse of
-    /// GetScaledValue. For example, 1.0 with factor 0.1 gives 10.
+    /// ToScaledValue. For example, 1.0 with factor 0.1 gives 10.
     /// </summary>
-    public object GetDescaledValue(GetValueSpecifier getValueSpecifier, CallHandleContext callHandleContext, object scaledValueObj)
+    public object ToUnscaledValue(GetValueSpecifier getValueSpecifier, CallHandleContext callHandleContext, object scaledValueObj)
     {
         return _GetScaledValue(getValueSpecifier, callHandleContext, scaledValueObj, _DescaleValue, (x, y) => x / y);
     }

@@ -3,8 +3,8 @@
 /// <summary>
 /// This class provides the standard relation, which results in a value.
 /// </summary>
-/// <seealso cref="DependencyRelationBase" />
-public class StandardRelation : DependencyRelationBase
+/// <seealso cref="ReferenceValue" />
+public class StandardRelation : ReferenceValue
 {
     #region Constructors
 
@@ -61,7 +61,7 @@ public class StandardRelation : DependencyRelationBase
     /// </summary>
     /// <param name="relation">The relation.</param>
     /// <returns><c>true</c> if the relation matches; otherwise <c>false</c>.</returns>
-    public override bool MatchesRelation(DependencyRelationBase relation)
+    public override bool IsEquivalentTo(ReferenceValue relation)
     {
         var standardRelation = relation as StandardRelation;
 

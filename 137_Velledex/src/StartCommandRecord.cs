@@ -64,7 +64,7 @@ public class StartCommandRecord : IDependencyRecord, IFormattable
 
         return string.Format("{0}DependencyStartCommand [{1}]", 
                              indentation,
-                             formatter.Format(GetCommand()));
+                             formatter.Format(GetCommand(), 0));
     }
 
     #endregion  

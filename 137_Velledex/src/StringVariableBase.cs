@@ -34,7 +34,7 @@ public abstract class StringVariableBase : WorkspaceValueItem, IStringTypeVariab
     {
         // Adds nothing to the base list, so string variables are written as the base item builds
         // them.
-        return base.BuildModifiedKeyedValues();
+        return base.GetValueList();
     } // BuildModifiedKeyedValues method
 
     /// <summary>

@@ -16,16 +16,16 @@ public class SubscriptionIndex : ISubscriptionRegistry
     private const ItemTypeEnum ReferencedItemType = (ItemTypeEnum)4;
     private const ItemTypeEnum IdedValueItemType = (ItemTypeEnum)27;
 
-    private readonly IDictionary<DataItemContext, IList<ISubscriptionHandle>> _subscriptionIndexer;
-    private readonly IDictionary<DataItemContext, IList<DataItemContext>> mappingSubItemtoItemIndex;
+    private readonly IDictionary<ItemIdentity, IList<ISubscriptionHandle>> _subscriptionIndexer;
+    private readonly IDictionary<ItemIdentity, IList<ItemIdentity>> mappingSubItemtoItemIndex;
 
     /// <summary>
     /// The constructor
     /// </summary>
     public SubscriptionIndex()
     {
-        _subscriptionIndexer = new Dictionary<DataItemContext, IList<ISubscriptionHandle>>();
-        mappingSubItemtoItemIndex = new Dictionary<DataItemContext, IList<DataItemContext>>();
+        _subscriptionIndexer = new Dictionary<ItemIdentity, IList<ISubscriptionHandle>>();
+        mappingSubItemtoItemIndex = new Dictionary<ItemIdentity, IList<ItemIdentity>>();
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
     /// </summary>
     /// <param name="key"></param>
     /// <param name="value"></param>
-    public void Register(DataItemContext key, ISubscriptionHandle value)
+    public void Register(ItemIdentity key, ISubscriptionHandle value)
     {
         lock (_subscriptionIndexer)
         {
@@ -61,7 +61,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
     /// The references that were not linked to any subscribed reference before.
     /// Empty when the subscribed reference is not registered.
     /// </returns>
-    public IEnumerable<IdedValueItemReferenceIdentifier> SelectReferences(IEnumerable<DataItemContext> getPath, DataItemContext subscriptionPath)
+    public IEnumerable<IdedValueItemReferenceIdentifier> SelectReferences(IEnumerable<ItemIdentity> getPath, ItemIdentity subscriptionPath)
     {
         // Create output.
         var passiveResults = new List<IdedValueItemReferenceIdentifier>();
@@ -84,11 +84,11 @@ public class SubscriptionIndex : ISubscriptionRegistry
                 if (!mappingSubItemtoItemIndex.ContainsKey(i))
                 {
                     // Add a new non-exising element.
-                    mappingSubItemtoItemIndex.Add(i, new List<DataItemContext>() { subscriptionPath });
+                    mappingSubItemtoItemIndex.Add(i, new List<ItemIdentity>() { subscriptionPath });
 
                     // An item is returned only the first time it is linked. An explicit cast is
                     // used, so an identifier of another type throws.
-                    passiveResults.Add((IdedValueItemReferenceIdentifier)i.g());
+                    passiveResults.Add((IdedValueItemReferenceIdentifier)i.Reference);
                 }
                 else if (mappingSubItemtoItemIndex[i].SingleOrDefault(x => x == subscriptionPath) == null)
                 {
@@ -100,7 +100,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
         return passiveResults;
     }
 
-    public bool IsRegistered(DataItemContext key) 
+    public bool IsRegistered(ItemIdentity key) 
     {
         lock (_subscriptionIndexer)
         {
@@ -121,11 +121,11 @@ public class SubscriptionIndex : ISubscriptionRegistry
     /// <returns>
     /// The removed subscription. Returns null if none has the given id.
     /// </returns>
-    public ISubscriptionHandle TryGetSubscription(SubscriptionId subscriptionId, out IEnumerable<DataItemContext> removedActiveItems)
+    public ISubscriptionHandle TryGetSubscription(SubscriptionId subscriptionId, out IEnumerable<ItemIdentity> removedActiveItems)
     {
         ISubscriptionHandle result = null;
         // This stays empty when no handle matches or when other handles still share the key.
-        removedActiveItems = new List<DataItemContext>();
+        removedActiveItems = new List<ItemIdentity>();
         lock (_subscriptionIndexer)
         {
             // The keys are copied because a key may be removed inside the loop, and a live key
@@ -133,7 +133,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
             var keys = _subscriptionIndexer.Keys.ToList();
             foreach (var item in keys)
             {
-                var found = _subscriptionIndexer[item].FirstOrDefault(x => x.Callback().h() == subscriptionId);
+                var found = _subscriptionIndexer[item].FirstOrDefault(x => x.Callback().GetSubscriptionId() == subscriptionId);
                 if (found == null) continue;
 
                 result = found;
@@ -161,23 +161,23 @@ public class SubscriptionIndex : ISubscriptionRegistry
 
     }
 
-    public IEnumerable<DataItemContext> FilterItems(IEnumerable<DataItemContext> remaining)
+    public IEnumerable<ItemIdentity> FilterItems(IEnumerable<ItemIdentity> remaining)
     {
-        var results = new List<DataItemContext>();
+        var results = new List<ItemIdentity>();
         lock(mappingSubItemtoItemIndex)
         {
             foreach (var item in remaining)
             {
                 foreach (var entry in mappingSubItemtoItemIndex)
                 {
-                    // Entries whose e() differs from the requested item's are skipped before any
+                    // Entries whose workspace differs from the requested item's are skipped before any
                     // cast.
-                    if (!entry.Key.e().Equals(item.e())) continue;
+                    if (!entry.Key.Workspace.Equals(item.Workspace)) continue;
 
                     // These are explicit casts, so an identifier that is not a
                     // DdItemReferenceIdentifier throws InvalidCastException.
-                    var keyItem = (DdItemReferenceIdentifier)entry.Key.g();
-                    var requestedItem = (DdItemReferenceIdentifier)item.g();
+                    var keyItem = (DdItemReferenceIdentifier)entry.Key.Reference;
+                    var requestedItem = (DdItemReferenceIdentifier)item.Reference;
 
                     // A requested item and a stored key of the two special item types match across
                     // types. The identifier of type IdedValueItemType is expanded to its full
@@ -185,7 +185,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
                     // directions.
                     if (requestedItem.ResolvedItemType == ReferencedItemType && keyItem.ResolvedItemType == IdedValueItemType)
                     {
-                        var idedKey = entry.Key.g() as IdedValueItemReferenceIdentifier;
+                        var idedKey = entry.Key.Reference as IdedValueItemReferenceIdentifier;
                         if (idedKey != null && ((DdItemReferenceIdentifier)idedKey.ToFullReferenceIdentifier()).ValueAccessKeyEquals(requestedItem))
                         {
                             results.AddRange(mappingSubItemtoItemIndex[entry.Key]);
@@ -193,7 +193,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
                     }
                     else if (requestedItem.ResolvedItemType == IdedValueItemType && keyItem.ResolvedItemType == ReferencedItemType)
                     {
-                        var idedItem = item.g() as IdedValueItemReferenceIdentifier;
+                        var idedItem = item.Reference as IdedValueItemReferenceIdentifier;
                         if (idedItem != null && ((DdItemReferenceIdentifier)idedItem.ToFullReferenceIdentifier()).ValueAccessKeyEquals(keyItem))
                         {
                             results.AddRange(mappingSubItemtoItemIndex[entry.Key]);
@@ -212,7 +212,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
         return results.Distinct().ToList();
     }
 
-    public IEnumerable<ISubscriptionHandle> GetHandles(IEnumerable<DataItemContext> remaining)
+    public IEnumerable<ISubscriptionHandle> GetHandles(IEnumerable<ItemIdentity> remaining)
     {
         var results = new List<ISubscriptionHandle>();
         lock (_subscriptionIndexer)
@@ -232,9 +232,9 @@ public class SubscriptionIndex : ISubscriptionRegistry
 
     // Given supplied reference identifiers, it unlinks them from the given
     // subscribed reference. Returns the locations that are no longer linked.
-    public List<DataItemContext> CollectItems(IEnumerable<DataItemContext> path, DataItemContext subscriptionPath)
+    public List<ItemIdentity> CollectItems(IEnumerable<ItemIdentity> path, ItemIdentity subscriptionPath)
     {
-        var results = new List<DataItemContext>();
+        var results = new List<ItemIdentity>();
         lock (mappingSubItemtoItemIndex)
         {
             foreach (var ri in path)
@@ -269,7 +269,7 @@ public class SubscriptionIndex : ISubscriptionRegistry
     /// <summary>
     /// This only reports whether the key has links. It leaves both indexes unchanged.
     /// </summary>
-    public bool Unregister(DataItemContext key)
+    public bool Unregister(ItemIdentity key)
     {
         lock (mappingSubItemtoItemIndex)
         {
@@ -279,9 +279,9 @@ public class SubscriptionIndex : ISubscriptionRegistry
 
     // Unlinks the given subscribed reference from every linked item.
     // Returns the items that are no longer linked to any subscribed reference.
-    private List<DataItemContext> DetermineActiveReferenceIdentifiers(DataItemContext subscriptionPath)
+    private List<ItemIdentity> DetermineActiveReferenceIdentifiers(ItemIdentity subscriptionPath)
     {
-        var leftOvers = new List<DataItemContext>();
+        var leftOvers = new List<ItemIdentity>();
         lock (mappingSubItemtoItemIndex)
         {
             // The keys are copied because entries are removed inside the loop.

@@ -28,7 +28,7 @@
 
         private readonly IWorkspaceDirector workspaceDirector;
         private readonly ISubscriptionRegistry subscriptionRegistry;
-        private readonly DependencyResolver dependencyResolver;
+        private readonly IActionSourceLocator dependencyResolver;
         private readonly ICallContextManager callContextManager;
         private readonly IDynamicVariableScheduler dynamicVariableScheduler;
         private readonly IEddService eddService;
@@ -37,7 +37,7 @@
         private readonly IUserContextFactory userContextFactory;
 
         private readonly object stateLock = new object();
-        private readonly List<DataItemContext> pendingChanges = new List<DataItemContext>();
+        private readonly List<ItemIdentity> pendingChanges = new List<ItemIdentity>();
 
         private bool isShutdown = false;
         private bool isRefreshing = false;
@@ -47,7 +47,7 @@
         private readonly DefaultCallContext refreshCallContext; 
 
         public SubscriptionManager(SystemId systemIdIn, IWorkspaceDirector workspaceDirectorIn, ISubscriptionRegistry subscriptionDataProviderIn,
-            IDynamicVariableScheduler dynamicVariableSchedulerIn, DependencyResolver valueSourceFactoryIn,
+            IDynamicVariableScheduler dynamicVariableSchedulerIn, IActionSourceLocator valueSourceFactoryIn,
             ICallContextManager callContextManagerIn, IEddService eddServiceIn, ILogger loggerIn,
             IConfigurationSettings configurationSettingsIn, IUserContextFactory userContextFactoryIn)
         {
@@ -147,7 +147,7 @@
             }
 
             var relation = new StandardRelation();
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, spec.DdItemReferenceIdentifier, relation, spec.WorkspaceHandle);
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, context);
         }
@@ -163,7 +163,7 @@
             }
 
             var relation = new UnscaledValueDependency();
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, spec.DdItemReferenceIdentifier, relation, spec.WorkspaceHandle);
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, context);
         }
@@ -179,7 +179,7 @@
             // spec is used here without a null check, so a null spec throws NullReferenceException
             // instead of ArgumentNullException.
             var relation = new AttributeNameItem(spec.Attribute);
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, (DdItemReferenceIdentifier)spec.ReferenceIdentifier, relation, spec.WorkspaceHandle);
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, context);
         }
@@ -198,7 +198,7 @@
             }
 
             var relation = new AttributeKey(spec.AttributeKeyword);
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, (DdItemReferenceIdentifier)spec.ReferenceIdentifier, relation, spec.WorkspaceHandle);
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, context);
         }
@@ -217,7 +217,7 @@
             }
 
             var relation = new ValueAttributeDependency();
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, (DdItemReferenceIdentifier)spec.ReferenceIdentifier, relation, spec.WorkspaceHandle);
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, context);
         }
@@ -278,7 +278,7 @@
             }
 
             var relation = new MonikerDependency(spec.Moniker);
-            DataItemContext notifyIdentifier = new DataItemContext(
+            ItemIdentity notifyIdentifier = new ItemIdentity(
                 spec.Id, spec.ReferenceIdentifier, relation, spec.WorkspaceHandle);
 
             return CreateSubscription(notifyIdentifier, relation, spec.Interval, spec.PublishCallback, spec.PublishState, 
@@ -336,7 +336,7 @@
             var logEntry = new LogEntry(String.Format("Unsubscribe [{0}]", unsubscribeSpecifier.SubscriptionId));
             logger.Log(logEntry);
             SubscriptionId unsubDepsSubscriptionId = unsubscribeSpecifier.SubscriptionId;
-            IEnumerable<DataItemContext> unsubDepsDataIds;
+            IEnumerable<ItemIdentity> unsubDepsDataIds;
 
             UnsubscribeResult unsubDepsResult;
             // The result status depends only on whether the lookup returned null: null gives NoOp,
@@ -360,11 +360,11 @@
             // unregistered exactly once because the result is listed once with ToList.
             var itemsToRemove = unsubDepsDataIds.Where(UnregisterDataItem);
             var str = new StringBuilder();
-            IList<DataItemContext> depData = itemsToRemove as IList<DataItemContext> ?? itemsToRemove.ToList();
+            IList<ItemIdentity> depData = itemsToRemove as IList<ItemIdentity> ?? itemsToRemove.ToList();
 
             foreach (var depDatum in depData)
             {
-                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(depDatum.GetReference()), depDatum.GetRelation(), depDatum.GetWorkspaceHandle()));
+                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(depDatum.Reference), depDatum.Value, depDatum.Workspace));
             }
 
             var logEntry1 = new LogEntry(String.Format("Unsubscribe list to remove{0}{1}", Environment.NewLine, str));
@@ -398,9 +398,9 @@
             try
             {
                 // Changes without a workspace handle are dropped before conversion, because
-                // ToDataItem copies the handle into the DataItemContext that the registry is
+                // ToDataItem copies the handle into the ItemIdentity that the registry is
                 // queried with.
-                IEnumerable<DataItemContext> list = args.ValueList
+                IEnumerable<ItemIdentity> list = args.ValueList
                         .Where(vc => vc.WorkspaceHandle != null)
                         .ToList()
                         .Select(vc => ToDataItem(vc))
@@ -417,7 +417,7 @@
                         str = new StringBuilder();
                         foreach (var pending in pendingChanges)
                         {
-                            str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(pending.GetReference()), pending.GetRelation(), pending.GetWorkspaceHandle()));
+                            str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(pending.Reference), pending.Value, pending.Workspace));
                         }
 
                         logger.Log(new LogEntry(string.Format("Refresh Occurring{0}{1}", Environment.NewLine, str)));
@@ -427,7 +427,7 @@
                     str = new StringBuilder();
                     foreach (var pending in pendingChanges)
                     {
-                        str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(pending.GetReference()), pending.GetRelation(), pending.GetWorkspaceHandle()));
+                        str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(pending.Reference), pending.Value, pending.Workspace));
                     }
 
                     logger.Log(new LogEntry(string.Format("Clearing pending value change{0}{1}", Environment.NewLine, str)));
@@ -435,7 +435,7 @@
                     isRefreshing = true;
                 }
 
-                List<DataItemContext> values = new List<DataItemContext>(list);
+                List<ItemIdentity> values = new List<ItemIdentity>(list);
                 // Only one thread runs this refresh loop at a time; while isRefreshing is true,
                 // other callers just queue their changes in pendingChanges and return, and this
                 // loop keeps draining that queue until it is empty.
@@ -469,7 +469,7 @@
                             return;
                         }
 
-                        values = new List<DataItemContext>(pendingChanges);
+                        values = new List<ItemIdentity>(pendingChanges);
                         pendingChanges.Clear();
                     }
                 }
@@ -484,7 +484,7 @@
                 // If anything outside the per-pass handler throws, isRefreshing is reset so later
                 // notifications can start a new loop; without this every later change would only
                 // be queued and never processed.
-                IList<DataItemContext> list2 = this.pendingChanges;
+                IList<ItemIdentity> list2 = this.pendingChanges;
                 bool lockTaken = false;
                 try
                 {
@@ -512,7 +512,7 @@
             return new ReferenceIdentifierBuilder().MakeFullValueReferenceIdentifier(ddItemReferenceIdentifier.ResolvedItemType, ddItemReferenceIdentifier.ValueAccessKey, ddItemReferenceIdentifier.ValueAccessKey);
         }
 
-        private void AddPendingChanges(IEnumerable<DataItemContext> changes)
+        private void AddPendingChanges(IEnumerable<ItemIdentity> changes)
         {
             // Monitor.Enter re-enters the same pendingChanges lock that OnValueChanged already
             // holds, which is allowed because .NET monitors are reentrant.
@@ -550,9 +550,9 @@
             // workspaces looked up by id, not necessarily to this one.
             var dataNotification = (IDataNotification)workspaceDirector.GetWorkspace(workspaceHandle);
             dataNotification.NotifyValueChanged += OnValueChanged;
-            if (dataNotification is IScaledWorkspace)
+            if (dataNotification is IWorkspaceCompletionNotifier)
             {
-                ((IScaledWorkspace)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).AddValueChanged(PublishModifiedVarListChanged);
+                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).ValueChanged += PublishModifiedVarListChanged;
             }
 
             if (dataNotification is IDeviceWorkspace)
@@ -565,9 +565,9 @@
         {
             var dataNotification = (IDataNotification)workspaceDirector.GetWorkspace(workspaceHandle);
             dataNotification.NotifyValueChanged -= OnValueChanged;
-            if (dataNotification is IScaledWorkspace)
+            if (dataNotification is IWorkspaceCompletionNotifier)
             {
-                ((IScaledWorkspace)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).RemoveValueChanged(PublishModifiedVarListChanged);
+                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).ValueChanged -= PublishModifiedVarListChanged;
             }
 
             if (dataNotification is IDeviceWorkspace)
@@ -579,32 +579,32 @@
         }
 
         //Core function create subscription
-        private SubscribeResult CreateSubscription(DataItemContext notifyIdentifier, DependencyRelationBase relation, uint interval,
+        private SubscribeResult CreateSubscription(ItemIdentity notifyIdentifier, ReferenceValue relation, uint interval,
             IConfigurationPublishing publisher, object publishState, CallHandleContext context)
         {
             SubscribeResult subscribeResult;
-            DependencyRelationBase itemRelation = notifyIdentifier.GetRelation();
-            WorkspaceHandle ws = notifyIdentifier.GetWorkspaceHandle();
-            var logEntry = new LogEntry(String.Format("CreateSubscription [{0}], [{1}], [{2}]", FormatReferenceIdentifier(notifyIdentifier.GetReference()), notifyIdentifier.GetRelation(), notifyIdentifier.GetWorkspaceHandle()), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
+            ReferenceValue itemRelation = notifyIdentifier.Value;
+            WorkspaceHandle ws = notifyIdentifier.Workspace;
+            var logEntry = new LogEntry(String.Format("CreateSubscription [{0}], [{1}], [{2}]", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
             logger.Log(logEntry);
 
             // If this exact item is already registered, its dependencies are already resolved and
             // polled, so only a new handle is added and resolution is skipped.
             if (subscriptionRegistry.IsRegistered(notifyIdentifier))
             {
-                var logEntry1 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] already exists", FormatReferenceIdentifier(notifyIdentifier.GetReference()), notifyIdentifier.GetRelation(), notifyIdentifier.GetWorkspaceHandle()), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
+                var logEntry1 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] already exists", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                 logger.Log(logEntry1);
-                return RegisterSubscription(notifyIdentifier.GetSystemId(), notifyIdentifier, interval, publisher, publishState);
+                return RegisterSubscription(notifyIdentifier.SystemIdentity, notifyIdentifier, interval, publisher, publishState);
             }
 
-            var dependencyResult = dependencyResolver.GetResolver(itemRelation).ResolveDependencies(callContextManager, notifyIdentifier, context);
-            var list = dependencyResult.GetDependencies().Select(dependency => MakeDependent(dependency)).ToList();
+            var dependencyResult = dependencyResolver.GetActionSource(itemRelation).Create(callContextManager, notifyIdentifier, context);
+            var list = dependencyResult.FirstItems.Select(dependency => MakeDependent(dependency)).ToList();
 
             // An item that resolves to no dependencies gets no registration and no id; the caller
             // receives NotSubscribable with a null SubscriptionId.
             if (!list.Any())
             {
-                var logEntry2 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] not subscribable", FormatReferenceIdentifier(notifyIdentifier.GetReference()), notifyIdentifier.GetRelation(), notifyIdentifier.GetWorkspaceHandle()), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
+                var logEntry2 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] not subscribable", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                 this.logger.Log(logEntry2);
                 return new SubscribeResult { Status = new Status(CommonStatus.NotSubscribable, StatusType.Error, false), SubscriptionId = (SubscriptionId)null };
             }
@@ -612,10 +612,10 @@
             // The handle is registered before SelectReferences runs, so the registry already holds
             // this subscription when it chooses which references to poll.
             subscribeResult = RegisterSubscription(SystemId, notifyIdentifier, interval, publisher, publishState);
-            var dependentItems = new List<DataItemContext>();
+            var dependentItems = new List<ItemIdentity>();
             // Every dependency is stored with the relation of the subscription, not the relation
             // of the dependency, together with the subscribed item's workspace.
-            dependentItems.AddRange(list.Select(dependency => new DataItemContext(SystemId, dependency, relation, ws)));
+            dependentItems.AddRange(list.Select(dependency => new ItemIdentity(SystemId, dependency, relation, ws)));
             var pollItems = subscriptionRegistry.SelectReferences(dependentItems, notifyIdentifier);
             SchedulePollItems(context, dependencyResult, pollItems);
 
@@ -625,14 +625,14 @@
                 str.AppendLine(string.Format("\t[{0}]", FormatReferenceIdentifier(str2)));
             }
 
-            var logEntry3 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] has dependents{5}{3}{5}for [{4}]", FormatReferenceIdentifier(notifyIdentifier.GetReference()), notifyIdentifier.GetRelation(), notifyIdentifier.GetWorkspaceHandle(), str, subscribeResult.SubscriptionId, Environment.NewLine), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
+            var logEntry3 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] has dependents{5}{3}{5}for [{4}]", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace, str, subscribeResult.SubscriptionId, Environment.NewLine), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
             logger.Log(logEntry3);
 
             return subscribeResult;
         }
 
 
-        private SubscribeResult RegisterSubscription(SystemId systemId, DataItemContext dataItem,
+        private SubscribeResult RegisterSubscription(SystemId systemId, ItemIdentity dataItem,
             uint interval, IConfigurationPublishing publisher, object publishState)
         {
             // A new SubscriptionId is created on every call, so subscribing the same item twice
@@ -650,13 +650,13 @@
         /// subscription are removed from polling. Next, the dependencies are resolved again and
         /// scheduled. Last, the affected handles are released so subscribers publish.
         /// </summary>
-        private void RefreshDependencies(IEnumerable<DataItemContext> changes)
+        private void RefreshDependencies(IEnumerable<ItemIdentity> changes)
         {
             var str = new StringBuilder();
-            IList<DataItemContext> changeList = changes as IList<DataItemContext> ?? changes.ToList();
+            IList<ItemIdentity> changeList = changes as IList<ItemIdentity> ?? changes.ToList();
             foreach (var change in changeList)
             {
-                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(change.GetReference()), change.GetRelation(), change.GetWorkspaceHandle()));
+                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(change.Reference), change.Value, change.Workspace));
             }
 
             var logEntry = new LogEntry(String.Format("RefreshDependencies {0}{1}{0}", Environment.NewLine, str),
@@ -664,11 +664,11 @@
             logger.Log(logEntry);
 
             var filtered = subscriptionRegistry.FilterItems(changeList);
-            IList<DataItemContext> subscribeDataIds = filtered as IList<DataItemContext> ?? filtered.ToList();
+            IList<ItemIdentity> subscribeDataIds = filtered as IList<ItemIdentity> ?? filtered.ToList();
             str = new StringBuilder();
             foreach (var subscribeDataId in subscribeDataIds)
             {
-                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(subscribeDataId.GetReference()), subscribeDataId.GetRelation(), subscribeDataId.GetWorkspaceHandle()));
+                str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(subscribeDataId.Reference), subscribeDataId.Value, subscribeDataId.Workspace));
             }
 
             var logEntry2 = new LogEntry(String.Format("subscribeDataIds {0}{1}{0}", Environment.NewLine, str),
@@ -678,7 +678,7 @@
             foreach (var strA in subscribeDataIds)
             {
                 var strstrB = new LogEntry(String.Format("RefreshDependency - SubscriptionDataId [{0}], [{1}], [{2}]",
-                    FormatReferenceIdentifier(strA.GetReference()), strA.GetRelation(), strA.GetWorkspaceHandle()), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
+                    FormatReferenceIdentifier(strA.Reference), strA.Value, strA.Workspace), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                 logger.Log(strstrB);
                 // CollectItems gives the dependencies that are dropped for this subscription; they
                 // are removed from dynamic polling before the new set is scheduled.
@@ -687,10 +687,10 @@
                 str = new StringBuilder();
                 foreach (var strC in removedDependencies)
                 {
-                    str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(strC.GetReference()), strC.GetRelation(), strC.GetWorkspaceHandle()));
+                    str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(strC.Reference), strC.Value, strC.Workspace));
                 }
                 strstrB = new LogEntry(
-                    String.Format("RefreshDependency - removed dependencies{4}{0}{4}for [{1}], [{2}], [{3}]", str, FormatReferenceIdentifier(strA.GetReference()), strA.GetRelation(), strA.GetWorkspaceHandle(), Environment.NewLine),
+                    String.Format("RefreshDependency - removed dependencies{4}{0}{4}for [{1}], [{2}], [{3}]", str, FormatReferenceIdentifier(strA.Reference), strA.Value, strA.Workspace, Environment.NewLine),
                     new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                 logger.Log(strstrB);
 
@@ -699,16 +699,16 @@
 
             foreach (var dataItem in subscribeDataIds)
             {
-                var resolver = dependencyResolver.GetResolver(dataItem.GetRelation());
+                var resolver = dependencyResolver.GetActionSource(dataItem.Value);
                 // Each refresh runs in its own call context based on refreshCallContext; the
                 // finally block always destroys it, even if resolution throws.
-                var callContext = callContextManager.CreateCallContext(workspaceDirector.GetWorkspace(dataItem.GetWorkspaceHandle()), refreshCallContext, "refresh dependencies");
+                var callContext = callContextManager.CreateCallContext(workspaceDirector.GetWorkspace(dataItem.Workspace), refreshCallContext, "refresh dependencies");
                 try
                 {
-                    var dependencyResult = resolver.ResolveDependencies(callContextManager, dataItem, callContext);
-                    var dependencies = dependencyResult.GetDependencies().Select(dependency => MakeDependent(dependency)).ToList();
+                    var dependencyResult = resolver.Create(callContextManager, dataItem, callContext);
+                    var dependencies = dependencyResult.FirstItems.Select(dependency => MakeDependent(dependency)).ToList();
 
-                    DependencyRelationBase relation;
+                    ReferenceValue relation;
                     // A value-attribute resolver gives new dependencies the
                     // ValueAttributeDependency relation, and every other resolver gives
                     // StandardRelation. This matches the relations ToDataItem builds from incoming
@@ -722,17 +722,17 @@
                         relation = new StandardRelation();
                     }
 
-                    var newDependencies = new List<DataItemContext>();
-                    newDependencies.AddRange(dependencies.Select(dependency => new DataItemContext(SystemId, dependency, relation, dataItem.GetWorkspaceHandle())));
+                    var newDependencies = new List<ItemIdentity>();
+                    newDependencies.AddRange(dependencies.Select(dependency => new ItemIdentity(SystemId, dependency, relation, dataItem.Workspace)));
 
                     str = new StringBuilder();
                     foreach (var newDependency in newDependencies)
                     {
-                        str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(newDependency.GetReference()), newDependency.GetRelation(), newDependency.GetWorkspaceHandle()));
+                        str.AppendLine(string.Format("\t[{0}], [{1}], [{2}]", FormatReferenceIdentifier(newDependency.Reference), newDependency.Value, newDependency.Workspace));
                     }
 
                     var logEntry3 = new LogEntry(
-                        String.Format("RefreshDependency - new dependency{4}{0}{4}for [{1}], [{2}], [{3}]", str, FormatReferenceIdentifier(dataItem.GetReference()), dataItem.GetRelation(), dataItem.GetWorkspaceHandle(), Environment.NewLine),
+                        String.Format("RefreshDependency - new dependency{4}{0}{4}for [{1}], [{2}], [{3}]", str, FormatReferenceIdentifier(dataItem.Reference), dataItem.Value, dataItem.Workspace, Environment.NewLine),
                         new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                     logger.Log(logEntry3);
 
@@ -773,15 +773,15 @@
             }
         }
 
-        private void RemoveDynamicPollItems(IEnumerable<DataItemContext> dataItems)
+        private void RemoveDynamicPollItems(IEnumerable<ItemIdentity> dataItems)
         {
             foreach (var dataItem in dataItems)
             {
-                dynamicVariableScheduler.RemoveDynamicPollItem((IdedValueItemReferenceIdentifier)dataItem.GetReference());
+                dynamicVariableScheduler.RemoveDynamicPollItem((IdedValueItemReferenceIdentifier)dataItem.Reference);
             }
         }
 
-        private void SchedulePollItems(CallHandleContext context, DependencyResult dependencyResult, IEnumerable<IdedValueItemReferenceIdentifier> items)
+        private void SchedulePollItems(CallHandleContext context, ReferenceItemLists dependencyResult, IEnumerable<IdedValueItemReferenceIdentifier> items)
         {
             foreach (var item in items)
             {
@@ -793,7 +793,7 @@
                 // FirstOrDefault over the mapped booleans looks only at the first excluded item:
                 // the poll item is skipped only if it matches that first one, and an empty
                 // exclusion list never skips.
-                if (dependencyResult.GetExcludedItems().Select(excluded => ((DdItemReferenceIdentifier)item).ValueAccessKeyEquals((DdItemReferenceIdentifier)excluded)).FirstOrDefault())
+                if (dependencyResult.SecondItems.Select(excluded => ((DdItemReferenceIdentifier)item).ValueAccessKeyEquals((DdItemReferenceIdentifier)excluded)).FirstOrDefault())
                 {
                     continue;
                 }
@@ -809,7 +809,7 @@
             return eddService.IsThisClassDefined(item, context, ClassEnum.Dynamic);
         }
 
-        private bool UnregisterDataItem(DataItemContext dataItem)
+        private bool UnregisterDataItem(ItemIdentity dataItem)
         {
             // Inverts Unregister's result, so the Where in UnsubscribeDependencies keeps items for
             // which Unregister returned false; those items are then logged and their dynamic
@@ -817,9 +817,9 @@
             return !subscriptionRegistry.Unregister(dataItem);
         }
 
-        private DataItemContext ToDataItem(ValueChange valueChange)
+        private ItemIdentity ToDataItem(ValueChange valueChange)
         {
-            DependencyRelationBase relation;
+            ReferenceValue relation;
             // A change on the IsModifiedValue attribute maps to ValueAttributeDependency so it
             // matches value-attribute subscriptions; every other change maps to StandardRelation.
             if (valueChange.DependentAttribute == "IsModifiedValue")
@@ -831,7 +831,7 @@
                 relation = new StandardRelation();
             }
 
-            return new DataItemContext(SystemId, MakeDependent((ReferenceIdentifier)valueChange.ReferenceIdentifier), relation, valueChange.WorkspaceHandle);
+            return new ItemIdentity(SystemId, MakeDependent((ReferenceIdentifier)valueChange.ReferenceIdentifier), relation, valueChange.WorkspaceHandle);
         }
     }
 #pragma warning restore 1591

@@ -42,7 +42,7 @@ public class TimeValueLongVariable : WorkspaceValueItem, ITimeValueVariable
 
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

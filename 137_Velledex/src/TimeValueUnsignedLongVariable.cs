@@ -38,11 +38,11 @@ public class TimeValueUnsignedLongVariable : WorkspaceValueItem, ITimeValueVaria
     }
 
     /// <summary>
-    /// Reports the same list as BuildKeyedValues.
+    /// Reports the same list as GetValueList.
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

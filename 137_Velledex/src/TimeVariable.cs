@@ -43,6 +43,6 @@ public class TimeVariable : WorkspaceValueItem, ITimeVariable
 
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 }

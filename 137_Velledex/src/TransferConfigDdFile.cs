@@ -9,7 +9,7 @@ using Velledex.CCS.Fdi.Core;
 
 /// <summary>
 /// A class that reads host parameter values through the synchronise service.</summary>
-public class TransferConfigDdFile : IDeviceDescriptionFile, IDisposable
+public class TransferConfigDdFile : IDeviceValueReader, IDisposable
 {
 	/// <summary>
 	/// Every read goes to this service; the class keeps no values of its own.
@@ -39,12 +39,12 @@ public class TransferConfigDdFile : IDeviceDescriptionFile, IDisposable
 		logger.Log(new LogEntry("TransferConfigDdFile created", new List<string> { "General", "LifetimeManagement" }, TraceEventType.Information));
 	}
 
-	#region IDeviceDescriptionFile Members
+	#region IDeviceValueReader Members
 
 	/// <summary>
 	/// Applies the device workspace.</summary>
 	/// <param name="device">The device workspace.</param>
-	public void ApplyWorkspace(IDeviceWorkspace device)
+	public void SetDeviceWorkspace(IDeviceWorkspace device)
 	{
 	}
 
@@ -54,7 +54,7 @@ public class TransferConfigDdFile : IDeviceDescriptionFile, IDisposable
 	/// <param name="referenceIdentifier">The variable to be read.</param>
 	/// <param name="context">Identifies a method call handle context.</param>
 	/// <returns>The variable's value.</returns>
-	public object ReadParameter(SystemId systemId, IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context)
+	public object ReadValue(SystemId systemId, IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context)
 	{
 		// The system id and call context are not passed on, so the read depends only on the
 		// reference identifier.

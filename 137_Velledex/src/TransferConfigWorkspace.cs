@@ -565,7 +565,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
     /// <param name="context">Provides context to the call.</param>
     public void RecreateListAfterCountVariableValueReceived(SystemId systemId, IdedValueItemReferenceIdentifier possibleListCountVarRefId, object value, IEnumerable<ListAndCountParameter> listCountVarTable, IDataSource dataSource, CallHandleContext context)
     {
-        // Do nothing for the ConfigurationWorkspace
+        // Do nothing for the ICommitWorkspace
     }
 
     /// <summary>
@@ -1003,7 +1003,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
             // The actions may replace data through the ref parameter and may report values they
             // set on other references in changedValues.
-            if (this.ActionHandler.ExecuteVariableActionsOnAccess(specifier.Context, null, VariableActionType.PostRead, this.WorkspaceHandle, specifier.ReferenceIdentifier, ref data, ref changedValues))
+            if (this.ActionHandler.ExecuteVariableActionsOnAccess(specifier.Context, null, VariableActionType.PostRead, this.WorkspaceHandle, specifier.ReferenceIdentifier, ref data, out changedValues))
             {
                 quality = value != null ? value.Quality : new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 

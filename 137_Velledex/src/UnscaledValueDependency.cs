@@ -1,7 +1,7 @@
 /// <summary>
 /// Marker dependency with no state: every non-null instance equals every other, and all hash to 0.
 /// </summary>
-public class UnscaledValueDependency : DependencyRelationBase
+public class UnscaledValueDependency : ReferenceValue
 {
     public static bool operator ==(UnscaledValueDependency left, UnscaledValueDependency right)
     {
@@ -19,7 +19,7 @@ public class UnscaledValueDependency : DependencyRelationBase
         return true;
     }
 
-    public override bool EqualsDependency(DependencyRelationBase other)
+    public override bool IsEquivalentTo(ReferenceValue other)
     {
         if (((object)other) == null)
         {

@@ -10,19 +10,19 @@ using Velledex.CCS.Fdi.Core;
 /// <summary>
 /// Resolves an unscaled value dependency to the item's own reference identifier, with no lookup.
 /// </summary>
-public class UnscaledValueResolver : DependencyResolverBase
+public class UnscaledValueResolver : IActionSource
 {
-    private IEnumerable<DependencyRelationBase> _itemTypes;
+    private IEnumerable<ReferenceValue> _itemTypes;
     private readonly ILogger _logger;
-    private readonly DependencyEvaluator relationsDependencyResolverCommonManager;
+    private readonly ICallActionFactory relationsDependencyResolverCommonManager;
 
-    public IEnumerable<DependencyRelationBase> Dependencies
+    public IEnumerable<ReferenceValue> Actions
     {
         get => _itemTypes;
         set => _itemTypes = value;
     }
 
-    public UnscaledValueResolver(ILogger logger, DependencyEvaluator relationsDependencyResolverCommonManager)
+    public UnscaledValueResolver(ILogger logger, ICallActionFactory relationsDependencyResolverCommonManager)
     {
         if (relationsDependencyResolverCommonManager == null)
         {
@@ -31,31 +31,31 @@ public class UnscaledValueResolver : DependencyResolverBase
 
         // All UnscaledValueDependency instances compare equal, so this single entry matches any of
         // them.
-        Dependencies = new List<DependencyRelationBase>() {new UnscaledValueDependency() };
+        Actions = new List<ReferenceValue>() {new UnscaledValueDependency() };
 
         _logger = logger;
         this.relationsDependencyResolverCommonManager = relationsDependencyResolverCommonManager;
     }
 
-    public DependencyResult ResolveDependencies(ICallContextManager callContextManager, DataItemContext dependencyRecorder,  CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager callContextManager, ItemIdentity dependencyRecorder,  CallHandleContext callHandleContext)
     {
         // Throws InvalidCastException unless the item identifier is an
         // IdedValueItemReferenceIdentifier, and NullReferenceException if dependencyRecorder is
         // null.
-        IdedValueItemReferenceIdentifier referenceIdentifier = (IdedValueItemReferenceIdentifier)dependencyRecorder.ItemReferenceIdentifier;
+        IdedValueItemReferenceIdentifier referenceIdentifier = (IdedValueItemReferenceIdentifier)dependencyRecorder.Reference;
         var referenceIdentifierList = new List<IdedValueItemReferenceIdentifier>() { referenceIdentifier };
-        return relationsDependencyResolverCommonManager.AddCallbackAndCreateResult(callContextManager, callHandleContext, referenceIdentifierList, true, _logger);
+        return relationsDependencyResolverCommonManager.CreateCallAction(callContextManager, callHandleContext, referenceIdentifierList, true, _logger);
     }
 
     public bool Contains(object item)
     {
-        if (item is DependencyRelationBase)
+        if (item is ReferenceValue)
         {
-            foreach (var dependency in Dependencies)
+            foreach (var dependency in Actions)
             {
-                // DependencyRelationBase's equality is used here, not the derived operator, since
+                // ReferenceValue's equality is used here, not the derived operator, since
                 // both sides are typed as the base class.
-                if (dependency == (DependencyRelationBase)item)
+                if (dependency == (ReferenceValue)item)
                 {
                     return true;
                 }

@@ -41,11 +41,11 @@ public class UnsignedVariable : WorkspaceValueItem, IUnsignedVariable
     }
 
     /// <summary>
-    /// Reports the same list as BuildKeyedValues.
+    /// Reports the same list as GetValueList.
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
-        return BuildKeyedValues();
+        return GetValueList();
     }
 
     protected override object GetValueCore(IdedValueItemReferenceIdentifier referenceIdentifier)

@@ -112,7 +112,7 @@ public class ValueArrayIndex : IndexVariableBase, IValueArrayIndex, IIndexVariab
     {
         // Returns every keyed value, not only modified ones, so the result does not depend on
         // IsModified.
-        return this.BuildKeyedValues();
+        return this.GetValueList();
     }
 
     /// <summary>

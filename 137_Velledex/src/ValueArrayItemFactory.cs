@@ -19,7 +19,7 @@ public class ValueArrayItemFactory : DdItemProvider
           // The item id comes from the last key element, the one naming this entry itself; an
           // empty key element list makes Last throw InvalidOperationException.
           ReferenceIdentifierElement referenceIdentifierElement = eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
-          return (DdItem)new ValueArray(
+          return (DdItem)new Velledex.CCS.Configuration.Interfaces.Items.DDItem.ValueArray(
           eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString(), 
           referenceIdentifierElement.ItemId);
       }

@@ -2,7 +2,7 @@
 /// Marker dependency with no state: all non-null instances are equal and hash to 0, so any one
 /// matches the registered instance.
 /// </summary>
-public class ValueAttributeDependency : DependencyRelationBase
+public class ValueAttributeDependency : ReferenceValue
 {
     public static bool operator ==(ValueAttributeDependency left, ValueAttributeDependency right)
     {
@@ -19,7 +19,7 @@ public class ValueAttributeDependency : DependencyRelationBase
         return true;
     }
 
-    public override bool EqualsDependency(DependencyRelationBase other)
+    public override bool IsEquivalentTo(ReferenceValue other)
     {
         if (((object)other) == null)
         {

@@ -9,11 +9,11 @@ using Velledex.CCS.Fdi.Core;
 /// Maps a value attribute item to the full value reference built from its resolved item type and
 /// value access key.
 /// </summary>
-public class ValueAttributeResolver : DependencyResolverBase
+public class ValueAttributeResolver : IActionSource
 {
-    private IEnumerable<DependencyRelationBase> _itemTypes; 
+    private IEnumerable<ReferenceValue> _itemTypes; 
 
-    public IEnumerable<DependencyRelationBase> Dependencies
+    public IEnumerable<ReferenceValue> Actions
     {
         get => _itemTypes;
         set => _itemTypes = value;
@@ -21,16 +21,16 @@ public class ValueAttributeResolver : DependencyResolverBase
 
     public ValueAttributeResolver()
     {
-        Dependencies = new List<DependencyRelationBase>() {new ValueAttributeDependency() };
+        Actions = new List<ReferenceValue>() {new ValueAttributeDependency() };
     }
 
-    public DependencyResult ResolveDependencies(ICallContextManager callContextManager, DataItemContext dependencyRecorder, CallHandleContext callHandleContext)
+    public ReferenceItemLists Create(ICallContextManager callContextManager, ItemIdentity dependencyRecorder, CallHandleContext callHandleContext)
     {
         IdedValueItemReferenceIdentifier dataId = null;
 
         if(dependencyRecorder != null)
         {
-            dataId = dependencyRecorder.ItemReferenceIdentifier as IdedValueItemReferenceIdentifier;
+            dataId = dependencyRecorder.Reference as IdedValueItemReferenceIdentifier;
             if(dataId == null)
             {
                 throw new ArgumentException("referenceIdentifier is not a IdedValueItemReferenceIdentifier.");
@@ -51,6 +51,6 @@ public class ValueAttributeResolver : DependencyResolverBase
         var dependencyList = new List<IdedValueItemReferenceIdentifier>() { valueReferenceIdentifier };
         // No data is invalidated, and no callback is registered, unlike the other resolvers.
         var datasToInvalidate = new List<IdedValueItemReferenceIdentifier>();
-        return new DependencyResult(dependencyList, datasToInvalidate);
+        return new ReferenceItemLists(dependencyList, datasToInvalidate);
     }
 }

@@ -63,7 +63,7 @@ public class VisibleStringVariable : StringVariableBase, IVisibleVariable, IVari
         // checks must run VisibleVariableValidator first.
         var tempValue = (string)value;
 
-        this.Value = tempValue;
+        this.StringValue = tempValue;
         // Set after the value is stored so the flag only marks a completed assignment.
         this.IsModified = true;
     }

@@ -14,7 +14,7 @@ public class VisibleVariableValidator : StringVariableBase2, IVariableValidator
     /// <summary>
     /// Gets the variable type enum - VariableType 
     /// </summary>
-    public VariableTypeEnum VariableType => VariableTypeEnum.String;
+    public VariableTypeEnum VariableType => VariableTypeEnum.Visible;
 
     /// <summary>
     /// The validate variable value.

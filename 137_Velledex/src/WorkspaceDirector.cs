@@ -375,17 +375,17 @@ public class WorkspaceDirector : ITransferConfigWorkspaceDirector
         {
             try
             {
-                // A workspace that also implements IScaledWorkspace is written through
+                // A workspace that also implements IWorkspaceCompletionNotifier is written through
                 // ConfigurationWorkspace.SetScaledValue. Every other writable workspace goes
                 // through the plain SetValue.
-                IScaledWorkspace scaledWorkspace = workspace as IScaledWorkspace;
+                IWorkspaceCompletionNotifier scaledWorkspace = workspace as IWorkspaceCompletionNotifier;
                 if (scaledWorkspace == null)
                 {
                     workspace.SetValue(valueIdentifier, context, setValueSpecifier.Value);
                 }
                 else
                 {
-                    ((ConfigurationWorkspace)scaledWorkspace).SetScaledValue(valueIdentifier, context, setValueSpecifier.Value);
+                    ((ModifiableWorkspace)scaledWorkspace).SetScaledValue(valueIdentifier, context, setValueSpecifier.Value);
                 }
             }
             catch (Velledex.CCS.Common.Status.StatusException createdStatusException)

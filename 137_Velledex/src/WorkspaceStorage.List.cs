@@ -163,7 +163,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         // The service fills listCount by reference; a non-null result means the list length is
         // governed by a count variable whose reference is kept for later insert and delete.
-        var countInfo = eddService.GetListCount(this.ItemRid, context, ref this.listCount);
+        var countInfo = eddService.GetListCount(this.ItemRid, context, out this.listCount);
 
         if (countInfo != null)
         {

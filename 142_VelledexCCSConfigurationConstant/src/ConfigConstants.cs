@@ -46,5 +46,16 @@ namespace Velledex.CCS.Configuration.Constants
         public static readonly string MemberString = @"Member";
         public static readonly string ItemArrayString = @"Itemarray";
         public static readonly string DIGVAL_RECORD = "DIGVAL_RECORD";
+
+        /// <summary>
+        /// The call handle the call context manager never issues; 0 stands for no call.
+        /// </summary>
+        public static readonly uint ReservedCallHandle = 0;
+
+        /// <summary>
+        /// The most choices a UID selection menu may have to be sent to the user interface; no
+        /// smaller limit is known, so every menu is sent.
+        /// </summary>
+        public static readonly int MaxNumberOfMenuItems = int.MaxValue;
     }
 }

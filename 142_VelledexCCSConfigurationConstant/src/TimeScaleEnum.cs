@@ -9,6 +9,12 @@ namespace Velledex.CCS.Configuration.Constants
         WrapperTimeScale_Milliseconds,
         WrapperTimeScale_Seconds,
         WrapperTimeScale_Minutes,
-        WrapperTimeScale_Hours
+        WrapperTimeScale_Hours,
+        None,
+
+        // Other spellings of the members above.
+        Seconds = WrapperTimeScale_Seconds,
+        Minutes = WrapperTimeScale_Minutes,
+        Hours = WrapperTimeScale_Hours,
     }
 }

@@ -73,5 +73,6 @@ namespace Velledex.CCS.Common.Data.BitEnumeration
         UNCORRECTABLE = Uncorrectable,
         SUMMARY = Summary,
         DETAILS = Detail,
+        UNDEFINED = None,
     }
 }

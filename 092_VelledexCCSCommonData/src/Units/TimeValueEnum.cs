@@ -7,6 +7,11 @@ namespace Velledex.CCS.Common.Data.Units
     {
         Seconds,
         Minutes,
-        Hours
+        Hours,
+
+        // Other spellings of the members above.
+        Sec = Seconds,
+        Min = Minutes,
+        Hrs = Hours,
     }
 }

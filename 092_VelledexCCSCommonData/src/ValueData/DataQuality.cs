@@ -7,7 +7,7 @@ namespace Velledex.CCS.Common.Data.ValueData
     /// </summary>
     public class DataQuality
     {
-        public DataQuality(QualityEnum quality, object additionalInformation, QualityEnum secondaryQaulity = QualityEnum.Good)
+        public DataQuality(QualityEnum quality = QualityEnum.Good, object additionalInformation = null, QualityEnum secondaryQaulity = QualityEnum.Good)
         {
             Quality = quality;
             AdditionalInformation = additionalInformation;

@@ -14,5 +14,9 @@ namespace Velledex.CCS.Common.Data.View
         Template,
 
         Conventional,
+
+        // Other spellings of the members above.
+        RuntimeView = Online,
+        ConfigurationView = Offline,
     }
 }

@@ -8,5 +8,14 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         IsModified,
         Quality,
         TimeStamp,
+
+        // Other spellings of the members above.
+        DataQualityAttribute = Quality,
+        QUALITY = Quality,
+        QualityAttributeName = Quality,
+        TIMESTAMP = TimeStamp,
+        Timestamp = TimeStamp,
+        TimestampAttribute = TimeStamp,
+        UpdateTimeStamp = TimeStamp,
     }
 }

@@ -15,6 +15,23 @@ namespace Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier
 
         Upload,
         
-        Unused
+        Unused,
+
+        // Other spellings of the members above.
+        Offline = Device,
+        Online = Device,
+        Camera = Device,
+        CameraSVN = Device,
+        FieldbusConfiguration = Device,
+        MainWorkspace = Device,
+        Modified = Edit,
+        Target = Edit,
+        Mock = Unused,
+        DownLoadToInstrumentWorkspace = Download,
+        ModifiableWorkspace = Download,
+        UpLoadFromInstrumentWorkspace = Upload,
+        EnterpriseMethodWorkspace = Method,
+        UnImplicit = Method,
+        WorkspaceIdTypeRelativeContained = Method,
     }
 }

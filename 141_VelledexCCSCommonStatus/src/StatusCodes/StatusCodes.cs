@@ -139,6 +139,7 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         CommNotInitialized,
         BadCommunicationManagerUnavailable,
         ProtocolNotSupported,
+        EMPTY_RESULT,
 
         // Other spellings of the members above.
         HSI_NOT_FOUND = HsiNotFound,
@@ -520,7 +521,18 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         WriteVariableFailure,
         WrittenInNVRAMButLocalValueFieldNotUpdated,
         WrongItemType,
-        InvalidParameterForQuery
+        InvalidParameterForQuery,
+        CanNoReturnHeaderInformation,
+        EnumeratedItemSetNotFound,
+
+        // Other spellings of the members above.
+        AttributeUnsupported = UnsupportedAttribute,
+        DateTime_Out_Of_Range = ValueOutOfRange,
+        FAILED_TO_COMMIT_NON_MODIFIABLE_WORKSPACE_CHANGES = FailedToCommitChanges,
+        InvalidArgumentValue = INVALID_ARGUMENT_VALUE,
+        InvalidId = StatusInvalidIdentifier,
+        ItemAttributeNotDefined = AttributeDoesNotExist,
+        NullResult = NullReturn,
     }
 
     /// <summary>

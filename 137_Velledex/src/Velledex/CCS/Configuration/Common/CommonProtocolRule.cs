@@ -14,9 +14,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
-using Velledex.CCS.Configuration.Common.Interfaces.ParameterTypeResolver;
 using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
-using Velledex.CCS.Configuration.Common.Interfaces.EddWrapper;
 #pragma warning disable 67
 
 namespace Velledex.CCS.Configuration.Common
@@ -29,7 +27,7 @@ namespace Velledex.CCS.Configuration.Common
         /// Builds a fresh resolver list on each call; derived rules can override it to add, drop or
         /// replace entries.
         /// </summary>
-        public virtual List<IAttributeResolver> GetAttributeResolvers(IEddService eddService, IAttributeValueErrorHandlerLocator attributeValueErrorHandlerLocator, ILogger logger, IWorkspaceDirector workspaceDirector, ICallContextManager callContextManager, IDefaultValueResolver defaultValueResolver, ScalingValueResolver scalingValueResolver, IAxisMinMaxResolver axisMinMaxResolver, bool isFdiCompliant)
+        public virtual List<IAttributeResolver> GetAttributeResolvers(IEddService eddService, IAttributeValueErrorHandlerLocator attributeValueErrorHandlerLocator, ILogger logger, IWorkspaceDirector workspaceDirector, ICallContextManager callContextManager, IDefaultValueResolver defaultValueResolver, IScalingValueResolver scalingValueResolver, IAxisMinMaxResolver axisMinMaxResolver, bool isFdiCompliant)
         {
             // One dynamic-attributes resolver is shared by the validity and visibility resolvers
             // and is also added at the end of the list, so all three work on the same instance.
@@ -78,7 +76,7 @@ namespace Velledex.CCS.Configuration.Common
                     };
         }
 
-        public abstract IActionHandler CreateActionHandler(ICircularDependencyChecker circularDependencyChecker, IEddService eddService, Velledex.CCS.Common.Data.View.IView view, IWorkspaceDirector workspaceDirector, IDynamicVariableScheduler dynamicVariableScheduler, IDefaultValueResolver defaultValueResolver, IAttributeResolverLocator attributeResolverLocator, ICallContextManager callContextManager, IReferenceBuilderLocator referenceBuilderLocator, ILogger logger, INotificationService notificationService, IActionConfigureCallback createConfigurationSpecifierAsyncCallback
+        public abstract IActionHandler GetActionHandler(ICircularDependencyChecker circularDependencyChecker, IEddService eddService, Velledex.CCS.Common.Data.View.IView view, IWorkspaceDirector workspaceDirector, IDynamicVariableScheduler dynamicVariableScheduler, IDefaultValueResolver defaultValueResolver, IAttributeResolverLocator attributeResolverLocator, ICallContextManager callContextManager, IReferenceBuilderLocator referenceBuilderLocator, ILogger logger, INotificationService notificationService, IActionConfigureCallback createConfigurationSpecifierAsyncCallback
             , object createConfigurationSpecifierAsyncCallbackState
             , IActionModifier actionModifier
             , IConfigChangeCounterService configChangeCounterService);
@@ -87,7 +85,7 @@ namespace Velledex.CCS.Configuration.Common
 
         public abstract IDeviceIconBuilder GetDeviceIconBuilder(IEddService eddService, IBlockHandleResolver blockHandleResolver);
 
-        public abstract IReferenceListBuilder GetReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, EddWrapperItemTypeResolver eddWrapperItemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, ParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger);
+        public abstract IReferenceListBuilder GetReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, IVariableItemTypeResolver eddWrapperItemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, IParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger);
 
         public abstract ICommitActions GetCommitActions(IWorkspaceDirector workspaceDirector, IEddService eddService, IActionHandler actionHandler, ILogger logger, IActionConfigureCallback configurationSpecifierUnsolicitedUICallback, object configurationSpecifierUnsolicitedUICallbackState);
 

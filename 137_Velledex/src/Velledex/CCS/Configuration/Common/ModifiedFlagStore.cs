@@ -21,7 +21,7 @@ namespace Velledex.CCS.Configuration.Common
 
         public override List<KeyedValue> BuildModifiedKeyedValues()
         {
-            return base.BuildKeyedValues();
+            return base.GetValueList();
         }
 
         protected override void SetValueCore(SystemId systemId, IDataSource dataSource, IEddService eddService, IdedValueItemReferenceIdentifier referenceIdentifier, object value, CallHandleContext context)

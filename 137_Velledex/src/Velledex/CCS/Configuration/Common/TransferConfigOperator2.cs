@@ -25,7 +25,7 @@ using Velledex.CCS.Fdi.Core;
 
 namespace Velledex.CCS.Configuration.Common
 {
-    public class TransferConfigOperator2 : ITransferConfigOperator, IDisposable
+    public partial class TransferConfigOperator : ITransferConfigOperator, IDisposable
     {
         private readonly ITransferConfigWorkspaceDirector m_transferConfigWorkspaceDirector;
         private readonly IDataSource m_dataSource;
@@ -41,7 +41,7 @@ namespace Velledex.CCS.Configuration.Common
         private bool m_disposedValue;
         private readonly IView m_view;
 
-        public TransferConfigOperator2(ITransferConfigWorkspaceDirector transferConfigWorkspaceDirector, IDataSource dataSource, IActionHandler actionHandler, IReferenceListBuilder referenceListBuilder, IAttributeResolverLocator attributeResolverLocator, IEddService eddService, IEventFacilitator eventFacilitator, ILogger logger, INotificationService notificationService, IConfigChangeCounterService configChangeCounterService, IView view)
+        public TransferConfigOperator(ITransferConfigWorkspaceDirector transferConfigWorkspaceDirector, IDataSource dataSource, IActionHandler actionHandler, IReferenceListBuilder referenceListBuilder, IAttributeResolverLocator attributeResolverLocator, IEddService eddService, IEventFacilitator eventFacilitator, ILogger logger, INotificationService notificationService, IConfigChangeCounterService configChangeCounterService, IView view)
         {
             this.m_transferConfigWorkspaceDirector = transferConfigWorkspaceDirector;
             this.m_dataSource = dataSource;
@@ -352,7 +352,7 @@ namespace Velledex.CCS.Configuration.Common
                                 // and can still be read now. A counter unknown before the transfer
                                 // is skipped.
                                 if (cccRefIds.TryGetValue(cccRefId, out bool cccIsCurrent) && cccIsCurrent
-                                    && onlineDataSource.ReadConfigChangeCounter(callHandleContext, cccRefId, ref configurationChangeCounter))
+                                    && onlineDataSource.ReadConfigChangeCounter(callHandleContext, cccRefId, out configurationChangeCounter))
                                 {
                                     string symbolNameFromItemId = this.m_eddService.GetSymbolNameFromItemId(new ItemId(cccRefId.GetVariableItemId()), callHandleContext);
                                     ParameterTypeAndSize parameterTypeAndSize = this.m_eddService.GetParameterTypeAndSize(cccRefId, callHandleContext);
@@ -407,7 +407,7 @@ namespace Velledex.CCS.Configuration.Common
                 // The change event is published only if at least one value was written.
                 if (valueChangedEventArgs.ValueList.Any())
                 {
-                    this.m_eventFacilitator.Publish(spec.Destination.SystemId, new ParameterUpdatedEvent(spec.Destination.ViewEnum, spec.Destination.SystemId, valueChangedEventArgs));
+                    this.m_eventFacilitator.Publish(spec.Destination.SystemId, new InvalidateCacheEventArgs(spec.Destination.ViewEnum, spec.Destination.SystemId, valueChangedEventArgs));
                 }
             }
             catch (Exception exception)
@@ -820,7 +820,7 @@ namespace Velledex.CCS.Configuration.Common
 
             if (transferConfigStep == TransferConfigOperator.TransferConfigStep.TransferStep)
             {
-                IList<WriteValueInfo> parameterNeedsWrite = new List<WriteValueInfo>() { writeValueInfo };
+                List<WriteValueInfo> parameterNeedsWrite = new List<WriteValueInfo>() { writeValueInfo };
 
                 // The data source may return results for more keys than the one requested. Each
                 // result is stored under its own key. Only a failure of the requested key sets the

@@ -123,9 +123,9 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 				{
 					LogEntry entry = new LogEntry(
 					                              message: "Unhandled exception occurred while getting a value for a Variable Action.",
-					                              categories: new List<string>() { "General", "BuiltinSupport" },
-					                              extendedProperties: null,
-					                              eventType: TraceEventType.Warning);
+					                              categoriesToLog: new List<string>() { "General", "BuiltinSupport" },
+					                              properties: null,
+					                              severity: TraceEventType.Warning);
 
 					entry.ExtendedProperties.Add("Exception", ex);
 					if (_logger.ShouldLog(entry))
@@ -148,7 +148,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 
 					IWrapperActionCallback wrapperCallback = _eddService.StartVariableAction(actionReferenceIdentifier, actionDefinition,
 					                                                                          tempContext,
-					                                                                          this, ref handle, value,
+					                                                                          this, out handle, value,
 					                                                                          parameterTypeAndSize.Type,
 					                                                                          (uint)parameterTypeAndSize.Size);
 					// The offset is always zero for variable actions; bitValue is used only by the
@@ -179,7 +179,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 							return asyncResult;
 						}
 
-						IWrapperActionCallback wrapperCallback = _eddService.StartAction(actionItemId, actionDefinition, tempContext, this, ref handle);
+						IWrapperActionCallback wrapperCallback = _eddService.StartAction(actionItemId, actionDefinition, tempContext, this, out handle);
 						ActionTableEntry newActionEntry = new PostCommitActionTableEntry(tempContext, tempWorkspaceHandle, actionId, invokeActionSpecifier.ActionCallback,
 						                                                                 invokeActionSpecifier.ActionCallbackState, ref handle, CreateReference(actionItemId, tempContext),
 						                                                                 bitValue, workspaceHandle, localActionType, invokeActionSpecifier.ReferenceIdentifier,
@@ -191,9 +191,9 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 				{
 					LogEntry entry = new LogEntry(
 					                              message: "Unhandled exception occurred while executing the (burn_eeprom) Post Commit Action.",
-					                              categories: new List<string> { "General", "BuiltinSupport" },
-					                              extendedProperties: null,
-					                              eventType: TraceEventType.Error);
+					                              categoriesToLog: new List<string> { "General", "BuiltinSupport" },
+					                              properties: null,
+					                              severity: TraceEventType.Error);
 
 					entry.ExtendedProperties.Add("Exception", ex);
 					if (_logger.ShouldLog(entry))
@@ -253,7 +253,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 							}
 						}
 
-						IWrapperActionCallback wrapperCallback = _eddService.StartAction(actionItemId, actionDefinition, tempContext, this, ref handle);
+						IWrapperActionCallback wrapperCallback = _eddService.StartAction(actionItemId, actionDefinition, tempContext, this, out handle);
 						var inputRequestEntry = new UserActionTableEntry(tempContext, tempWorkspaceHandle, actionId, invokeActionSpecifier.ActionCallback,
 						                                                 invokeActionSpecifier.ActionCallbackState, ref handle, CreateReference(actionItemId, tempContext),
 						                                                 bitValue, workspaceHandle, localActionType, invokeActionSpecifier.ReferenceIdentifier,

@@ -153,7 +153,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                                     trackingCallContext.SetValue(idedValueItemReferenceIdentifier, currentValue);
                                 }
 
-                                var wrapperActionCallback = _eddService.StartVariableAction(idedValueItemReferenceIdentifier, definition.ToString(), contextToBeUsed, this, ref actionHandle, currentValue, parameterTypeAndSize.Type, (uint)parameterTypeAndSize.Size);
+                                var wrapperActionCallback = _eddService.StartVariableAction(idedValueItemReferenceIdentifier, definition.ToString(), contextToBeUsed, this, out actionHandle, currentValue, parameterTypeAndSize.Type, (uint)parameterTypeAndSize.Size);
                                 actionTableEntry = new SynchronousActionTableEntry(contextToBeUsed, newWorkspaceHandle, actionId, _unsolicitedUiCallback, _unsolicitedUiCallbackState, reference, 0, workspaceHandle, actionType, valuesSavedByBuiltinSaveValues, idedValueItemReferenceIdentifier, ddItemReferenceIdentifier, wrapperActionCallback);
                                 actionTableEntry.IsValueActionOfAParentMethod = isValueActionOfParentMethod;
                                 // The entry is added under the same lock that guards the count

@@ -7,10 +7,8 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.View;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.CCS.Configuration.Common.Constants;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
-using Velledex.CCS.Configuration.Interfaces.Characteristics.ItemResults;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -223,13 +221,13 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
         {
             IWorkspace workspace;
             IDataSource dataSource;
-            // Only a value action with a parent workspace handle of zero or more gets a workspace
+            // Only a value action with a parent workspace handle gets a workspace
             // of its own. It wraps the parent's workspace as its data source and is added as a
             // relative contained workspace.
-            if (isValueActionOfAParentMethod && parentWorkspaceHandle >= 0)
+            if (isValueActionOfAParentMethod && parentWorkspaceHandle != null)
             {
                 dataSource = (IDataSource)_workspaceDirector.GetWorkspace(parentWorkspaceHandle);
-                workspace = _workspaceFactory.CreateWorkspace<ConfigurationWorkspace>(dataSource, _view,
+                workspace = _workspaceFactory.CreateWorkspace<ICommitWorkspace>(dataSource, _view,
                     _defaultValueResolver, _attributeResolverLocator, _eddService);
                 newWorkspaceHandle = _workspaceDirector.AddWorkspaces(
                     new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.WorkspaceIdTypeRelativeContained, workspace));

@@ -1,10 +1,8 @@
 using Velledex.CCS.Common.Actions;
-using Velledex.CCS.Common.Data.Reference;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.View;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status.StatusCodes;
-using Velledex.CCS.Communication.Enumerations;
 using Velledex.CCS.Configuration.Constants;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -112,7 +110,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 								// The action is started and its table entry is added under the
 								// same lock, so a callback that arrives during the start can
 								// already find the entry.
-								coreWrapperActionCallback = _eddService.StartAction((DdItemReferenceIdentifier)idedNonValueItemReferenceIdentifier, nativeValue.ToString(), callHandleContext, this, ref actionHandle);
+								coreWrapperActionCallback = _eddService.StartAction((DdItemReferenceIdentifier)idedNonValueItemReferenceIdentifier, nativeValue.ToString(), callHandleContext, this, out actionHandle);
 								actionTableEntry = new MenuSynchronousActionTableEntry(callHandleContext, workspace, actionId, _unsolicitedUiCallback, _unsolicitedUiCallbackState, reference, 0, workspaceHandle, actionType, idedItemReferenceIdentifier, coreWrapperActionCallback) { IsValueActionOfAParentMethod = isValueActionOfAParentMethod };
 								_runningActionTable.Add(actionTableEntry);
 							}

@@ -8,7 +8,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Threading.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
-using Velledex.CCS.Configuration.Common.Exceptions;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
@@ -17,12 +16,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
-using Velledex.CCS.Configuration.Common.Interfaces.UnsolicitedHandler;
-using Velledex.CCS.Configuration.DataSource.Interfaces;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.EddWrapper;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Handler;
-using static Velledex.CCS.Communication.Interfaces.MessageServiceSendReceiveException;
 
 namespace Velledex.CCS.Configuration.Common.ActionHandler
 {

@@ -9,8 +9,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
-using Velledex.CCS.Configuration.Common.Interfaces.Resources;
-using Velledex.CCS.Configuration.DataSource.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;

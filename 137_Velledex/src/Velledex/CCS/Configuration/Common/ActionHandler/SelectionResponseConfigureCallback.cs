@@ -1,3 +1,4 @@
+using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -32,7 +33,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             // read it once it continues.
             _actionHandler.SetAbortType(_context, actionResponse.Abort);
             // The index is passed even when the answer is an abort.
-            _selectionCallback.UserResponse(actionResponse.Abort, actionResponse.Index);
+            _selectionCallback.UserResponse(actionResponse.Abort != AbortTypeEnum.None, actionResponse.Index);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously, so EndRespondAction never blocks.
             asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);

@@ -1,3 +1,4 @@
+using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -35,7 +36,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             // The abort type is set before the builtin callback is released, matching the
             // selection response.
             _actionHandler.SetAbortType(_context, actionResponse.Abort);
-            _acknowledgeCallback.UserResponse(actionResponse.Abort, (object)null);
+            _acknowledgeCallback.UserResponse(actionResponse.Abort != AbortTypeEnum.None, (object)null);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously, so EndRespondAction never blocks.
             asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);

@@ -1,7 +1,6 @@
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
-using Velledex.CCS.Configuration.Interfaces.DataSource;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 using System;

@@ -1,4 +1,5 @@
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;

@@ -71,7 +71,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         var firstChild = children.First();
                         childSpecifier = new EddChildrenSpecifier(
                             builder.CreateAppendedDdItemReferenceIdentifier(
-                                accessIdentifier, firstChild.EddServiceReferenceIdentifier.AttributeAccessKey),
+                                accessIdentifier, firstChild.EddServiceReferenceIdentifier.AttributeAccessKey, 1),
                             context);
 
                         // The prefix comes from the first grandchild, reached through parent, then

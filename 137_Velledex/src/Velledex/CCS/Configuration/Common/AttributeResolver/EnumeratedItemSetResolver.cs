@@ -58,7 +58,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 try
                 {
                     var keyElements = new List<ReferenceIdentifierElement>();
-                    var enumeratedItemSetElement = new ReferenceIdentifierElement(ItemTypeEnum.EnumeratedItemSet);
+                    var enumeratedItemSetElement = new ReferenceIdentifierElement(ItemTypeEnum.EnumeratedItemSet, 0);
 
                     // Order matters: the enumerated item set element is appended after the
                     // attribute's own key elements, so the compound key addresses the item set
@@ -84,7 +84,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         // while an empty sequence yields a successful status with an empty list.
                         if (null == enumeratedReference)
                         {
-                            status = new ConfigurationStatus(Common.Status.StatusCodes.ConfigurationStatusCode.EnumeratedItemSetNotFound);
+                            status = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.EnumeratedItemSetNotFound);
                         }
                         else
                         {
@@ -112,7 +112,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                     }
                                     else
                                     {
-                                        help1 = new Help((string)help.Value);
+                                        help1 = new Help((string)help.Value, true);
                                     }
 
                                     Help helpValue = help1;
@@ -138,7 +138,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 }
                 catch (ObjectDisposedException)
                 {
-                    var attrResult = new AttributeResult(new ConfigurationStatus(Common.Status.StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.EnumeratedItemSet);
+                    var attrResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.EnumeratedItemSet);
                     return new List<AttributeResult> { attrResult };
                 }
             }

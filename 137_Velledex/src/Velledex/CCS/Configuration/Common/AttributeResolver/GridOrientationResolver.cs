@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
             catch (ObjectDisposedException)
             {
-                var attrResult = new AttributeResult(new ConfigurationStatus(Common.Status.StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.GridOrientation);
+                var attrResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.GridOrientation);
                 return new List<AttributeResult> { attrResult };
             }
 

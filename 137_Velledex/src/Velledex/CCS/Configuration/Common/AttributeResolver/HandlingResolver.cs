@@ -54,7 +54,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 // The value is null and the status is ObjectDisposed, which is not successful, so
                 // the error handler passes this result through unchanged.
-                return new AttributeResult(new ConfigurationStatus(Common.Status.StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.Handling);
+                return new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.Handling);
             }
         }
     }

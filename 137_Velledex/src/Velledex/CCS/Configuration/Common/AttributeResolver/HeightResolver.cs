@@ -88,7 +88,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
             catch (ObjectDisposedException)
             {
-                var attrResult = new AttributeResult(new ConfigurationStatus(Common.Status.StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.Height);
+                var attrResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.Height);
                 return new List<AttributeResult> { attrResult };
             }
         }

@@ -263,7 +263,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         {
             switch (languageName)
             {
-                case Constants.Core.EN_US:
+                case "en-US":
                 default:
                     return string.Empty;
             }

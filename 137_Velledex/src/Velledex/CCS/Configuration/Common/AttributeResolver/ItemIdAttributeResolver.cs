@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     itemId = ddId.AttributeAccessKey.KeyElements.Last().ItemId;
                     break;
             }
-            var result = new AttributeResult(status, attributeValue: itemId, attributeName: AttributeNameEnum.ItemId);
+            var result = new AttributeResult(status, value: itemId, attributeName: AttributeNameEnum.ItemId);
             return CreateMultipleResults(attributesSpecifier, result);
         }
 

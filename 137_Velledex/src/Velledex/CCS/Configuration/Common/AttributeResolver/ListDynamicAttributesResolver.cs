@@ -85,9 +85,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.NotAListItem), "List item expected.");
 
             var ddItemReferenceIdentifier = (IdedNonValueItemReferenceIdentifier) attributeSpecifier.DdItemReferenceIdentifier;
-            // The workspace is cast to ConfigurationWorkspace because CreateElementRid reads the
+            // The workspace is cast to ICommitWorkspace because CreateElementRid reads the
             // list count through its IDataSource side.
-            var workspace = (ConfigurationWorkspace) _callContextManager.GetCallContext(context.CallHandle).Workspace;
+            var workspace = (ICommitWorkspace) _callContextManager.GetCallContext(context.CallHandle).Workspace;
             var elementRid = CreateElementRid(workspace, ddItemReferenceIdentifier, attributeSpecifier.Attribute.AttributeName, context);
 
             ((IWritableWorkspace) workspace).SetValue(elementRid, context, attributeSpecifier.Value);
@@ -124,7 +124,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 case AttributeNameEnum.ElementCount:
                     // GetListCount may return a count variable, fill cntView, or do both; cntView
                     // starts at zero so that an unfilled count can be detected.
-                    var countVariableRid = _eddService.GetListCount(listRid, context, ref cntView);
+                    var countVariableRid = _eddService.GetListCount(listRid, context, out cntView);
                     if (countVariableRid == null)
                     {
                         // With no count variable, the workspace is asked only when the service
@@ -196,7 +196,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 // A count of zero makes cntView - 1 wrap to uint.MaxValue, so a minimum on an
                 // empty list asks for an element that cannot exist.
-                var cntView = ((IDataSource) (ConfigurationWorkspace) workspace).GetListCount(listRid, _workspaceDirector.View.SystemId, context);
+                var cntView = ((IDataSource) (ICommitWorkspace) workspace).GetListCount(listRid, _workspaceDirector.View.SystemId, context);
 
                 keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.RecordDefinition, cntView - 1));
             }

@@ -1,5 +1,4 @@
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
-using Velledex.CCS.Configuration.Interfaces.AttributeResolution;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Common.Status;

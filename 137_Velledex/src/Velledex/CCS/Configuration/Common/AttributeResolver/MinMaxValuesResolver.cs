@@ -18,13 +18,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
     /// </summary>
     public class MinMaxValuesResolver : AttributeResolver
     {
-        private readonly ScalingValueResolver _scalingValueResolver;
+        private readonly IScalingValueResolver _scalingValueResolver;
 
         public MinMaxValuesResolver(
             IEddService eddService, 
             IAttributeValueErrorHandlerLocator errorHandlerLocator,
             ILogger logger, 
-            ScalingValueResolver scalingValueResolver) 
+            IScalingValueResolver scalingValueResolver) 
             : base(eddService, errorHandlerLocator, logger)
         {
             // Null is rejected here so a missing scaler fails at construction instead of on the
@@ -89,8 +89,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     // The scaler is given the subindex 0 identifier, not the child, so every pair
                     // is scaled in the context of that component.
                     var getValueSpecifier = new GetValueSpecifier(relativeItemIdentifier, null, context.Context);
-                    var minimum = _scalingValueResolver.Resolve(getValueSpecifier, context, minValue);
-                    var maximum = _scalingValueResolver.Resolve(getValueSpecifier, context, maxValue);
+                    var minimum = _scalingValueResolver.ToScaledValue(getValueSpecifier, context, minValue);
+                    var maximum = _scalingValueResolver.ToScaledValue(getValueSpecifier, context, maxValue);
 
                     var minMaxPair = new MinMaxPair(minimum, maximum);
                     maxMinPairsList.Add(minMaxPair);

@@ -5,6 +5,7 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.Units;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
+using Velledex.CCS.Configuration.Constants;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
@@ -78,14 +79,14 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     return GetArithmeticUnits(attributesSpecifier, attributeResults, context);
             }
 
-            var timeScale = (UnitsKind) timeScaleResult.Value;
+            var timeScale = (TimeScaleEnum) timeScaleResult.Value;
             // Only the three time kinds map to time units; any other scale falls back to
             // arithmetic units.
             switch (timeScale)
             {
-                case UnitsKind.Seconds:
-                case UnitsKind.Minutes:
-                case UnitsKind.Hours:
+                case TimeScaleEnum.Seconds:
+                case TimeScaleEnum.Minutes:
+                case TimeScaleEnum.Hours:
                     return GetTimeVariableUnits(timeScaleResult.Value);
                 default:
                     return GetArithmeticUnits(attributesSpecifier, attributeResults, context);
@@ -95,17 +96,17 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         private AttributeResult GetTimeVariableUnits(object timeScale)
         {
             TimeValueEnum timeValue;
-            var timeScaleEnumValue = (UnitsKind)timeScale;
+            var timeScaleEnumValue = (TimeScaleEnum)timeScale;
 
             switch (timeScaleEnumValue)
             {
-                case UnitsKind.Seconds:
+                case TimeScaleEnum.Seconds:
                     timeValue = TimeValueEnum.Sec;
                     break;
-                case UnitsKind.Minutes:
+                case TimeScaleEnum.Minutes:
                     timeValue = TimeValueEnum.Min;
                     break;
-                case UnitsKind.Hours:
+                case TimeScaleEnum.Hours:
                     timeValue = TimeValueEnum.Hrs;
                     break;
                 // Unreachable from GetUnitsResult, which only passes the three time kinds, but

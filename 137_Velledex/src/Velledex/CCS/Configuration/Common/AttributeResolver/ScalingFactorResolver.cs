@@ -94,18 +94,18 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         /// </summary>
         private AttributeResult MakeTimeValueScalingFactor(AttributeResult attributeResult)
         {
-            UnitsKind timeScale;
+            TimeScaleEnum timeScale;
             object timeValueScalingFactorValue;
             ConfigurationStatus timeValueScalingFactorStatus;
 
             if (!(attributeResult.Status.StatusData is StatusCodes.CommonStatus) ||
                 ((StatusCodes.CommonStatus)attributeResult.Status.StatusData != StatusCodes.CommonStatus.OK))
             {
-                timeScale = (UnitsKind)attributeResult.Value;
+                timeScale = (TimeScaleEnum)attributeResult.Value;
             }
             else
             {
-                timeScale = UnitsKind.None;
+                timeScale = TimeScaleEnum.None;
             }
 
             // Only the None case replaces this default status. The unit cases return it with their
@@ -113,19 +113,19 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             timeValueScalingFactorStatus = new ConfigurationStatus();
             switch (timeScale)
             {
-                case UnitsKind.None:
+                case TimeScaleEnum.None:
                     timeValueScalingFactorStatus = new ConfigurationStatus(StatusCodes.CommonStatus.OK);
                     timeValueScalingFactorValue = null;
                     break;
-                case UnitsKind.Seconds:
+                case TimeScaleEnum.Seconds:
                     // The fixed factors fall by 60 per step. Seconds is 60 times Minutes, and
                     // Minutes is 60 times Hours.
                     timeValueScalingFactorValue = 3.125e-05;
                     break;
-                case UnitsKind.Minutes:
+                case TimeScaleEnum.Minutes:
                     timeValueScalingFactorValue = 5.208333333333334e-07;
                     break;
-                case UnitsKind.Hours:
+                case TimeScaleEnum.Hours:
                     timeValueScalingFactorValue = 8.680555555555555e-09;
                     break;
                 default:

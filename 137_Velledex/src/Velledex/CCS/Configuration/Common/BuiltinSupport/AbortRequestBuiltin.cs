@@ -21,13 +21,13 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             {
                 case 2:
                     {
-                        // Argument 0 is the message and argument 1 must be an AcknowledgeArgument;
+                        // Argument 0 is the message and argument 1 must be an IConfigurationBuiltinUIResponseArgument;
                         // any other type makes the cast throw.
                         argumentList.GetArgument(0, out IConfigurationBuiltinArgument inputMessage);
-                        var inputMessageVariant = ((IArgumentVariant)inputMessage).GetVariant();
+                        var inputMessageVariant = ((IConfigurationBuiltinVariantArgument)inputMessage).GetVariant();
                         argumentList.GetArgument(1, out IConfigurationBuiltinArgument buttonAckCallback);
                         Velledex.CCS.Fdi.Core.IUIBuiltinCallback callback;
-                        ((AcknowledgeArgument)buttonAckCallback).GetAckBuiltinResponseCallback(out callback);
+                        ((IConfigurationBuiltinUIResponseArgument)buttonAckCallback).GetAckBuiltinResponseCallback(out callback);
                         _actionHandler.AcknowledgementRequest(context, inputMessageVariant.ToString(), ref callback);
                         break;
                     }

@@ -21,12 +21,12 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             IConfigurationBuiltinArgument argument;
             argumentList.GetArgument(0, out argument);
 
-            var message = ((IArgumentVariant)argument).GetVariant();
+            var message = ((IConfigurationBuiltinVariantArgument)argument).GetVariant();
 
             argumentList.GetArgument(1, out argument);
 
             IUIBuiltinCallback callback;
-            ((AcknowledgeArgument)argument).GetAckBuiltinResponseCallback(out callback);
+            ((IConfigurationBuiltinUIResponseArgument)argument).GetAckBuiltinResponseCallback(out callback);
 
             // The callback is passed by ref, so the action handler may replace it.
             _actionHandler.AcknowledgementRequest(context, message.ToString(), ref callback);

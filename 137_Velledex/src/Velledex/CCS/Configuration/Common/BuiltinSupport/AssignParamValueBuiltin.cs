@@ -41,14 +41,14 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             argumentList.GetArgument(0, out argument);
             // Argument 0 is an index that argument 1 resolves into the destination reference, and
             // argument 2 does the same for argument 3 as the source.
-            int localParameterRef = Convert.ToInt32(((IArgumentVariant)argument).GetVariant());
+            int localParameterRef = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)argument).GetVariant());
 
             argumentList.GetArgument(1, out argument);
             var outParam = (IArgumentReferenceResolver)argument;
             var outValueReference = outParam.GetValueReference(localParameterRef, context);
 
             argumentList.GetArgument(2, out argument);
-            int paramListRef = Convert.ToInt32(((IArgumentVariant)argument).GetVariant());
+            int paramListRef = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)argument).GetVariant());
 
             argumentList.GetArgument(3, out argument);
             var inParamlist = (IArgumentReferenceResolver)argument;

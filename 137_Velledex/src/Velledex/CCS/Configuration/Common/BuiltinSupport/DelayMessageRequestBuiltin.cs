@@ -31,10 +31,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
                     {
                         IConfigurationBuiltinArgument argument;
                         argumentList.GetArgument(0, out argument);
-                        message = ((IArgumentVariant)argument).GetVariant();
+                        message = ((IConfigurationBuiltinVariantArgument)argument).GetVariant();
 
                         argumentList.GetArgument(1, out argument);
-                        time = Convert.ToUInt32(((IArgumentVariant)argument).GetVariant());
+                        time = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)argument).GetVariant());
 
                         // A uint is never negative, so this test always takes the break.
                         if (time >= 0)
@@ -50,15 +50,15 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
                     {
                         IConfigurationBuiltinArgument argument;
                         argumentList.GetArgument(0, out argument);
-                        message = ((IArgumentVariant)argument).GetVariant();
+                        message = ((IConfigurationBuiltinVariantArgument)argument).GetVariant();
 
                         argumentList.GetArgument(1, out argument);
                         // Convert.ToUInt32 throws when the time value is negative or above uint
                         // range.
-                        time = Convert.ToUInt32(((IArgumentVariant)argument).GetVariant());
+                        time = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)argument).GetVariant());
 
                         argumentList.GetArgument(2, out argument);
-                        ((AcknowledgeArgument)argument).GetAckBuiltinResponseCallback(out callback);
+                        ((IConfigurationBuiltinUIResponseArgument)argument).GetAckBuiltinResponseCallback(out callback);
 
                         _actionHandler.DelayMessageRequest(context, message.ToString(), time, ref callback);
                         break;

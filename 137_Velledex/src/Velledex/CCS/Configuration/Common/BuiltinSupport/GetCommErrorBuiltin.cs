@@ -3,7 +3,6 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
     using Velledex.CCS.Fdi.Core;
     using Velledex.CCS.Communication.Interfaces;
     using Velledex.CCS.Common.Data.ValueData;
-    using Velledex.CCS.Fdi.Core.Common;
     using Velledex.CCS.Common.Data.ReferenceIdentifier;
     using System.Linq;
     using Velledex.CCS.Common.Data.SendRequest;
@@ -36,7 +35,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
                 {
                     IConfigurationBuiltinArgument argument;
                     argumentList.GetArgument(0, out argument);
-                    ((IArgumentVariant)argument).SetVariant(status.ErrorCode);
+                    ((IConfigurationBuiltinVariantArgument)argument).SetVariant(status.ErrorCode);
                 }
                 else
                 {

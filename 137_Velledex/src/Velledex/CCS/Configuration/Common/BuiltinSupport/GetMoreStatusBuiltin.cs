@@ -41,11 +41,11 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
                     IConfigurationBuiltinArgument callbackArg;
                     argumentList.GetArgument(0, out callbackArg);
-                    ((IArgumentVariant)callbackArg).SetVariant(extendedStatus);
+                    ((IConfigurationBuiltinVariantArgument)callbackArg).SetVariant(extendedStatus);
 
                     IConfigurationBuiltinArgument allBytesArg;
                     argumentList.GetArgument(1, out allBytesArg);
-                    ((IArgumentVariant)allBytesArg).SetVariant(commResponse.ReplyBytes);
+                    ((IConfigurationBuiltinVariantArgument)allBytesArg).SetVariant(commResponse.ReplyBytes);
 
                     // Argument 2 gets the reply byte count, which stays 0 when there are no reply
                     // bytes.
@@ -57,7 +57,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
                     IConfigurationBuiltinArgument byteCountArg;
                     argumentList.GetArgument(2, out byteCountArg);
-                    ((IArgumentVariant)byteCountArg).SetVariant(reply);
+                    ((IConfigurationBuiltinVariantArgument)byteCountArg).SetVariant(reply);
 
                 }
 

@@ -56,19 +56,19 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
                 IConfigurationBuiltinArgument errorClassArg;
                 argumentList.GetArgument(0, out errorClassArg);
-                ((IArgumentVariant)errorClassArg).SetVariant(status.ErrorClass);
+                ((IConfigurationBuiltinVariantArgument)errorClassArg).SetVariant(status.ErrorClass);
                 IConfigurationBuiltinArgument errorCodeArg;
                 argumentList.GetArgument(1, out errorCodeArg);
-                ((IArgumentVariant)errorCodeArg).SetVariant(status.ErrorCode);
+                ((IConfigurationBuiltinVariantArgument)errorCodeArg).SetVariant(status.ErrorCode);
                 IConfigurationBuiltinArgument addCodeArg;
                 argumentList.GetArgument(2, out addCodeArg);
-                ((IArgumentVariant)addCodeArg).SetVariant(status.AddCode);
+                ((IConfigurationBuiltinVariantArgument)addCodeArg).SetVariant(status.AddCode);
                 IConfigurationBuiltinArgument commandNoArg;
                 argumentList.GetArgument(3, out commandNoArg);
-                ((IArgumentVariant)commandNoArg).SetVariant(commandNo);
+                ((IConfigurationBuiltinVariantArgument)commandNoArg).SetVariant(commandNo);
                 IConfigurationBuiltinArgument addCodeNoArg;
                 argumentList.GetArgument(4, out addCodeNoArg);
-                ((IArgumentVariant)addCodeNoArg).SetVariant(addcode);
+                ((IConfigurationBuiltinVariantArgument)addCodeNoArg).SetVariant(addcode);
             }
             else
             {

@@ -19,10 +19,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 		public ConfigurationBuiltinArgumentReturnValues Execute(CallHandleContext context, IConfigurationBuiltinArgumentList argumentList)
 		{
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument message);
-			var messageArgumentValue = ((IArgumentVariant)message).GetVariant();
+			var messageArgumentValue = ((IConfigurationBuiltinVariantArgument)message).GetVariant();
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument delay);
-			var delayArgumentValue = ((IArgumentVariant)delay).GetVariant();
+			var delayArgumentValue = ((IConfigurationBuiltinVariantArgument)delay).GetVariant();
 
 			// The delay flag goes through Convert.ToBoolean, so any non-zero numeric variant means
 			// true and a null variant means false.

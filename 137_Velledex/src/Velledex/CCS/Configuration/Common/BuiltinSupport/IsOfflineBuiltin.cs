@@ -25,7 +25,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
 			// Argument 0 receives the result, and the call always reports no error.
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument argument);
-			((IArgumentVariant)argument).SetVariant(value);
+			((IConfigurationBuiltinVariantArgument)argument).SetVariant(value);
 
 			return returnValue;
 		}

@@ -21,7 +21,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 		public ConfigurationBuiltinArgumentReturnValues Execute(CallHandleContext context, IConfigurationBuiltinArgumentList argumentList)
 		{
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument listNameArgument);
-			var listNameArgumentValue = Convert.ToInt32(((IArgumentVariant)listNameArgument).GetVariant());
+			var listNameArgumentValue = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)listNameArgument).GetVariant());
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument listArgument);
 			// The integer in argument 0 tells the resolver what kind of reference argument 1
@@ -30,12 +30,12 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
 			argumentList.GetArgument(2, out IConfigurationBuiltinArgument indexArgument);
 			// Convert.ToUInt32 throws on a negative index instead of letting it wrap around.
-			var indexArgumentValue = Convert.ToUInt32(((IArgumentVariant)indexArgument).GetVariant());
+			var indexArgumentValue = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)indexArgument).GetVariant());
 
 			// The workspace is found through the handle that belongs to this call context, so the
 			// delete goes to the workspace that is running the method.
-			var workspace = (IWorkspace2)_workspaceDirector.GetWorkspace(_actionHandler.GetWorkspaceHandle(context));
-			workspace.DeleteListElement((IdedNonValueItemReferenceIdentifier)listReference, indexArgumentValue, context);
+			var workspace = (IValueWriteHandler)_workspaceDirector.GetWorkspace(_actionHandler.GetWorkspaceHandle(context));
+			workspace.WriteNonValueItem((IdedNonValueItemReferenceIdentifier)listReference, indexArgumentValue, context);
 
 			return ConfigurationBuiltinArgumentReturnValues.BUILTIN_NO_ERR;
 		}

@@ -22,13 +22,13 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 		public ConfigurationBuiltinArgumentReturnValues Execute(CallHandleContext context, IConfigurationBuiltinArgumentList argumentList)
 		{
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument listNameArgument);
-			var listNameArgumentValue = Convert.ToInt32(((IArgumentVariant)listNameArgument).GetVariant());
+			var listNameArgumentValue = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)listNameArgument).GetVariant());
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument listArgument);
 			var listReference = ((IArgumentReferenceResolver)listArgument).GetNonValueReference(listNameArgumentValue, context);
 
 			argumentList.GetArgument(2, out IConfigurationBuiltinArgument indexArgument);
-			var indexArgumentValue = Convert.ToUInt32(((IArgumentVariant)indexArgument).GetVariant());
+			var indexArgumentValue = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)indexArgument).GetVariant());
 
 			argumentList.GetArgument(3, out IConfigurationBuiltinArgument recordArgument);
 
@@ -39,10 +39,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 			// by its own id and not by the path that leads to it.
 			var recordElementId = ((IdedItemReferenceIdentifier)recordReference).AttributeAccessKey.KeyElements.Last().ItemId;
 
-			var workspace = (IWorkspace2)_workspaceDirector.GetWorkspace(_actionHandler.GetWorkspaceHandle(context));
+			var workspace = (IValueWriteHandler)_workspaceDirector.GetWorkspace(_actionHandler.GetWorkspaceHandle(context));
 			// The list reference is cast to a non-value identifier, and the cast throws if the
 			// resolver returned some other kind.
-			workspace.InsertRecord((IdedNonValueItemReferenceIdentifier)listReference, indexArgumentValue, recordElementId, context);
+			workspace.WriteNonValueItemRange((IdedNonValueItemReferenceIdentifier)listReference, indexArgumentValue, recordElementId, context);
 
 			return ConfigurationBuiltinArgumentReturnValues.BUILTIN_NO_ERR;
 		}

@@ -20,10 +20,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument message);
 			// Argument 0 is turned into an integer, so the log holds a number and not message
 			// text.
-			var messageArgumentValue = Convert.ToInt32(((IArgumentVariant)message).GetVariant());
+			var messageArgumentValue = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)message).GetVariant());
 
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument messageArgument);
-			var messageValue = Convert.ToInt32(((IArgumentVariant)message).GetVariant());
+			var messageValue = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)message).GetVariant());
 			// Entries are tagged "Builtin" and "LogMessage" and logged at Information level, for
 			// example "LogMessage::42".
 			var logMessage = new LogEntry(

@@ -35,7 +35,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 				throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ConfigDeviceOffline));
 
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument referenceTypeArgument);
-			var referenceTypeArgumentValue = Convert.ToInt32(((IArgumentVariant)referenceTypeArgument).GetVariant());
+			var referenceTypeArgumentValue = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)referenceTypeArgument).GetVariant());
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument referenceArgument);
 			// The read payload goes through the fieldbus path, using the reference resolved from

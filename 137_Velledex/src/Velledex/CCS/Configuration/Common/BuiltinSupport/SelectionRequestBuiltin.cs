@@ -18,13 +18,13 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 		public ConfigurationBuiltinArgumentReturnValues Execute(CallHandleContext context, IConfigurationBuiltinArgumentList argumentList)
 		{
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument selectionOptionsArgument);
-			var selectionOptionsArgumentValue = ((IArgumentVariant)selectionOptionsArgument).GetVariant();
+			var selectionOptionsArgumentValue = ((IConfigurationBuiltinVariantArgument)selectionOptionsArgument).GetVariant();
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument selectionCurrentSelectionArgument);
-			var selectionCurrentSelectionArgumentValue = ((IArgumentVariant)selectionCurrentSelectionArgument).GetVariant();
+			var selectionCurrentSelectionArgumentValue = ((IConfigurationBuiltinVariantArgument)selectionCurrentSelectionArgument).GetVariant();
 
 			argumentList.GetArgument(2, out IConfigurationBuiltinArgument callbackArgument);
-			((AcknowledgeArgument)callbackArgument).GetSelectBuiltinResponseCallback(out IUIBuiltinCallback callback);
+			((IConfigurationBuiltinUIResponseArgument)callbackArgument).GetSelectBuiltinResponseCallback(out IUIBuiltinCallback callback);
 
 			// The options and the current selection are passed as strings, together with a fixed
 			// 0.

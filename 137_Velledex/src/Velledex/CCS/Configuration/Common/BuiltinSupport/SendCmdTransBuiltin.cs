@@ -36,10 +36,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 				throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ConfigDeviceOffline));
 
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument commandNumberArgument);
-			var commandNumber = Convert.ToUInt32(((IArgumentVariant)commandNumberArgument).GetVariant());
+			var commandNumber = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)commandNumberArgument).GetVariant());
 
 			argumentList.GetArgument(1, out IConfigurationBuiltinArgument transactionNumberArgument);
-			var transactionNumber = Convert.ToUInt32(((IArgumentVariant)transactionNumberArgument).GetVariant());
+			var transactionNumber = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)transactionNumberArgument).GetVariant());
 
 			// Command and transaction numbers go through Convert.ToUInt32, which throws on
 			// negative values.
@@ -70,7 +70,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 						// Convert.ToByte throws on a value above 255 or below 0.
 						data[0] = Convert.ToByte(commRequestSourceValueResult.SourceValue.Data);
 					}
-					else if (responseCodeId == Constants.ConfigConstants.HartCommunicationStatusId)
+					else if (responseCodeId == Constants.ConfigConstants.DeviceSpecificCommandCode)
 					{
 						data[1] = Convert.ToByte(commRequestSourceValueResult.SourceValue.Data);
 					}
@@ -83,7 +83,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
 			//No error.
 			argumentList.GetArgument(2, out IConfigurationBuiltinArgument argument);
-			((IArgumentVariant)argument).SetVariant(data);
+			((IConfigurationBuiltinVariantArgument)argument).SetVariant(data);
 
 			return executionResult;
 

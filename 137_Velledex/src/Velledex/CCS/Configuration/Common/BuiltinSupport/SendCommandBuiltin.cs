@@ -35,7 +35,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 			argumentList.GetArgument(0, out IConfigurationBuiltinArgument commandNumberArgument);
 			// Convert.ToUInt32 throws on a negative command number, so nothing is sent in that
 			// case.
-			var commandNumber = Convert.ToUInt32(((IArgumentVariant)commandNumberArgument).GetVariant());
+			var commandNumber = Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)commandNumberArgument).GetVariant());
 
 			// The status is returned through an int out parameter and written to argument 1 only
 			// when the send succeeds.
@@ -44,7 +44,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 			if (executionResult == ConfigurationBuiltinArgumentReturnValues.BUILTIN_NO_ERR)
 			{
 				argumentList.GetArgument(1, out IConfigurationBuiltinArgument argument);
-				((IArgumentVariant)argument).SetVariant(statusData);
+				((IConfigurationBuiltinVariantArgument)argument).SetVariant(statusData);
 			}
 
 			// Any failure from the device is passed back to the caller unchanged.

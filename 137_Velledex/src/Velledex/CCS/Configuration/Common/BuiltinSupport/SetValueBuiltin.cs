@@ -84,11 +84,11 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             // Argument 0 is the write id; it is converted first because the reference in argument
             // 1 is resolved against it.
             argumentList.GetArgument(0, out var argument0);
-            var wrId = Convert.ToInt32(((IArgumentVariant)argument0).GetVariant());
+            var wrId = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)argument0).GetVariant());
             argumentList.GetArgument(1, out var argument1);
             var valueRef = ((IArgumentReferenceResolver)argument1).GetValueReference(wrId, context);
             argumentList.GetArgument(2, out var argument2);
-            var vntValue = ((IArgumentVariant)argument2).GetVariant();
+            var vntValue = ((IConfigurationBuiltinVariantArgument)argument2).GetVariant();
 
             // The declared EDD type and size of the target parameter decide how the raw value in
             // argument 2 is converted.
@@ -96,7 +96,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
             // The converter reads and writes vntValue in place; if conversion fails, nothing is
             // written to the workspace and the builtin reports Failure.
-            if (!_parameterObjectValueConverter.ConvertRawEddValueToCcsValue((ParameterType)varTypeSize.Type, (uint)varTypeSize.Size, vntValue, ref vntValue))
+            if (!_parameterObjectValueConverter.ConvertRawEddValueToCcsValue((Velledex.CCS.Common.Data.VariableTypeEnum)varTypeSize.Type, (uint)varTypeSize.Size, vntValue, out vntValue))
             {
                 return ConfigurationBuiltinArgumentReturnValues.Failure;
             }

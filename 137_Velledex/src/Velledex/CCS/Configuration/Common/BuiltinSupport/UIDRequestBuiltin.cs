@@ -25,13 +25,13 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             argumentList.GetArgument(0, out var argument0);
             // The UID is read as unsigned but cast to int when the reference is resolved, so
             // values above int.MaxValue wrap negative.
-            var uid = System.Convert.ToUInt32(((IArgumentVariant)argument0).GetVariant());
+            var uid = System.Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)argument0).GetVariant());
             argumentList.GetArgument(1, out var argument1);
             var referenceIdentifier = ((IArgumentReferenceResolver)argument1).GetNonValueReference((int)uid, context);
             argumentList.GetArgument(2, out var argument2);
-            var msgIndex = ((IArgumentVariant)argument2).GetVariant();
+            var msgIndex = ((IConfigurationBuiltinVariantArgument)argument2).GetVariant();
             argumentList.GetArgument(3, out var argument3);
-            ((AcknowledgeArgument)argument3).GetSelectBuiltinResponseCallback(out var uiBuiltinCallback);
+            ((IConfigurationBuiltinUIResponseArgument)argument3).GetSelectBuiltinResponseCallback(out var uiBuiltinCallback);
 
             // The message index is passed as its string form; Failure is returned only when the
             // action handler rejects the request.

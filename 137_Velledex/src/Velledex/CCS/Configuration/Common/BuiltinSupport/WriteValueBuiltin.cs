@@ -24,10 +24,10 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
             // exception instead of returning a failure code.
             if (!(_dataSource is IOnlineDataSource onlineDS))
             {
-                throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.UNABLE_TO_EXECUTE_SEND_REQUEST));
+                throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UNABLE_TO_EXECUTE_SEND_REQUEST));
             }
             argumentList.GetArgument(0, out var argument0);
-            var wrId = Convert.ToInt32(((IArgumentVariant)argument0).GetVariant());
+            var wrId = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)argument0).GetVariant());
             argumentList.GetArgument(1, out var argument1);
             var rpRef = ((IArgumentReferenceResolver)argument1).GetSimpleOrWholeParameterReference(wrId, context);
             var request = new FfSendRequestPayload(rpRef, RequestOperation.Write, true);

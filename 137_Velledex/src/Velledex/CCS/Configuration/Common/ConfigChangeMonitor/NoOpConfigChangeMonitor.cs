@@ -15,7 +15,7 @@ namespace Velledex.CCS.Configuration.Common.ConfigChangeMonitor
     public class NoOpConfigChangeMonitor : IConfigChangeMonitor, IDataNotification
     {
         private Action<ValueChangedEventArgs> _valueChanged;
-        public event Action<ValueChangedEventArgs> ValueChanged
+        public event Action<ValueChangedEventArgs> NotifyValueChanged
         {
             add
             {
@@ -53,10 +53,10 @@ namespace Velledex.CCS.Configuration.Common.ConfigChangeMonitor
             handler?.Invoke(obj);
         }
         /// <summary>
-        /// Relay event with the same thread-safe add and remove pattern as ValueChanged.
+        /// Relay event with the same thread-safe add and remove pattern as NotifyValueChanged.
         /// </summary>
         private Action<ValueChangedEventArgs> _valueChangedRelay;
-        public event Action<ValueChangedEventArgs> ValueChangedRelay
+        public event Action<ValueChangedEventArgs> NotifyValueWritten
         {
             add
             {

@@ -1,7 +1,6 @@
 using System.Linq;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
-using Velledex.CCS.Configuration.Interfaces.Util;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Diagnostics.JSON;
 using Velledex.CCS.Fdi.Core;

@@ -3,7 +3,6 @@ using System;
 namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 {
     using Velledex.CCS.Fdi.Core;
-    using Velledex.CCS.Fdi.Core.UtilityUI;
 
     #pragma warning disable 67
     

@@ -6,7 +6,6 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
     using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
     using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
     using Velledex.CCS.Common.Logging.Interfaces;
-    using Velledex.CCS.Configuration.Interfaces.Items;
     using Velledex.CCS.Configuration.Interfaces.Items.Reference;
     using Velledex.CCS.Configuration.Interfaces.Results;
     using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -29,7 +28,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
         /// <param name="blockHandleResolver">Reference to <see cref="IBlockHandleResolver" /></param>
         /// <param name="deviceIconBuilder">Reference to <see cref="IDeviceIconBuilder" /></param>
         /// <param name="logger">Reference to <see cref="ILogger" /></param>
-        public NonHartReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, EddWrapperItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, ParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
+        public NonHartReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, IVariableItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, IParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
            : base(eddService, topLevelMenuBuilder, itemTypeResolver, workspaceDirector, referenceBuilderLocator, parameterTypeResolver, blockHandleResolver, deviceIconBuilder, logger)
         {
         }

@@ -29,7 +29,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 		/// <summary>
 		/// Gets the item type resolver
 		/// </summary>
-		public EddWrapperItemTypeResolver ItemTypeResolver
+		public IVariableItemTypeResolver ItemTypeResolver
 		{
 			get
 			{
@@ -48,9 +48,9 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 		private readonly ITopLevelMenuBuilder _topLevelMenuBuilder;
 
 		/// <summary>
-		/// The EddWrapperItemTypeResolver object.
+		/// The IVariableItemTypeResolver object.
 		/// </summary>
-		private readonly EddWrapperItemTypeResolver _itemTypeResolver;
+		private readonly IVariableItemTypeResolver _itemTypeResolver;
 
 		/// <summary>
 		/// The ReferenceBuilderLocator object.
@@ -82,14 +82,14 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 		/// </summary>
 		/// <param name="eddService">The EddService instance.</param>
 		/// <param name="topLevelMenuBuilder">The top level menu builder instance.</param>
-		/// <param name="itemTypeResolver">The EddWrapperItemTypeResolver instance.</param>
+		/// <param name="itemTypeResolver">The IVariableItemTypeResolver instance.</param>
 		/// <param name="workspaceDirector">The IWorkspaceDirector instance.</param>
 		/// <param name="referenceBuilderLocator">The ReferenceBuilderLocator instance.</param>
-		/// <param name="parameterTypeResolver">The ParameterTypeResolver instance.</param>
+		/// <param name="parameterTypeResolver">The IParameterTypeResolver instance.</param>
 		/// <param name="blockHandleResolver">The BlockHandleResolver instance.</param>
 		/// <param name="deviceIconBuilder">The DeviceIconBuilder instance.</param>
 		/// <param name="logger">The Logger instance.</param>
-		public ReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, EddWrapperItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, ParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
+		public ReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, IVariableItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, IParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
 		{
 			// Every dependency except the logger is checked. The logger is called at the end of
 			// the constructor, so a null logger throws NullReferenceException there.
@@ -852,7 +852,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			// the marker and the index, so the name is left at position 0. Convert.ToUInt32 throws
 			// FormatException or OverflowException on a non-numeric index, and fewer than three
 			// components throw ArgumentOutOfRangeException.
-			if (monikerComponents[0].Equals(ConfigConstants.m))
+			if (monikerComponents[0].Equals(ConfigConstants.BlkIdString))
 			{
 				convertToUpperCase = true;
 				parentRefId = this.BuildEddParameterByNameSpecifier(Convert.ToUInt32(monikerComponents[1]), monikerComponents[2], context).ParentReferenceIdentifier;
@@ -952,12 +952,12 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 
 			// From here on, at least two components exist, so monikerParts[1] is valid in the next
 			// check.
-			if (string.Equals(monikerParts[0], ConfigConstants.p, StringComparison.OrdinalIgnoreCase))
+			if (string.Equals(monikerParts[0], ConfigConstants.ItemArrayString, StringComparison.OrdinalIgnoreCase))
 			{
 				return MonikerTypeEnum.ItemArray;
 			}
 
-			if (monikerParts[0].Contains(ConfigConstants.q) && string.Equals(monikerParts[1], ConfigConstants.o, StringComparison.OrdinalIgnoreCase))
+			if (monikerParts[0].Contains(ConfigConstants.DIGVAL_RECORD) && string.Equals(monikerParts[1], ConfigConstants.MemberString, StringComparison.OrdinalIgnoreCase))
 			{
 				return MonikerTypeEnum.MemberOfMungedRecord;
 			}
@@ -966,7 +966,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			// containing both is treated as an array element.
 			foreach (string component in monikerParts)
 			{
-				if (string.Equals(component, ConfigConstants.n, StringComparison.OrdinalIgnoreCase))
+				if (string.Equals(component, ConfigConstants.ElementString, StringComparison.OrdinalIgnoreCase))
 				{
 					return MonikerTypeEnum.ElementOfValueArray;
 				}
@@ -974,7 +974,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 
 			foreach (string component in monikerParts)
 			{
-				if (string.Equals(component, ConfigConstants.o, StringComparison.OrdinalIgnoreCase))
+				if (string.Equals(component, ConfigConstants.MemberString, StringComparison.OrdinalIgnoreCase))
 				{
 					return MonikerTypeEnum.MemberOfRecord;
 				}
@@ -1577,7 +1577,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 								{
 									// Any other shape yields IndexInvalid wrapping a Status built
 									// with StatusType.Ok.
-									status = new ConfigurationStatus(ConfigurationStatusCode.IndexInvalid, new Status("Invalid moniker found", StatusType.Ok, null, false));
+									status = new ConfigurationStatus(ConfigurationStatusCode.IndexInvalid, new Status("Invalid moniker found", StatusType.Ok, (Status)null, false));
 								}
 							}
 						}

@@ -58,7 +58,7 @@ namespace Velledex.CCS.Configuration.Common.WorkspaceStorage.DataItems
         public override List<KeyedValue> BuildModifiedKeyedValues()
         {
             // Returns the full keyed values, not just changed ones.
-            return BuildKeyedValues();
+            return GetValueList();
         }
 
         protected override object GetValueCore(IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier)
