@@ -31,13 +31,8 @@ namespace FFHsiInterface.Hsi.Common.Logger
 
         private Logger()
         {
-            // CodeBase is a URI, so the directory name keeps a "file:\" prefix, which is stripped
-            // before the path is combined.
-            string assemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-            if (!String.IsNullOrEmpty(assemblyPath) && assemblyPath.Contains("file:\\"))
-            {
-                assemblyPath = assemblyPath.Replace("file:\\", "");
-            }
+            // CodeBase is a URI; its local path is the assembly's file path on every platform.
+            string assemblyPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
             string configurationFile = Path.Combine(assemblyPath, "Log4NetConfig.xml");
           
             // With no configuration file, nothing is set up and no error is raised.

@@ -5,15 +5,19 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Opc.Ua.Bindings;
 
 namespace Opc.Ua.Client
 {
     /// <summary>A session with a server at an opc.tcp endpoint URL.</summary>
-    public class Session : IDisposable
+    public partial class Session : ISession, IDisposable
     {
         private readonly object m_lock = new object();
+        private Timer m_keepAliveTimer;
+        private int m_keepAliveInterval = 5000;
+        private bool m_keepAliveFailed;
         private TcpClient m_client;
         private NetworkStream m_stream;
         private NodeId m_authenticationToken;
@@ -23,15 +27,37 @@ namespace Opc.Ua.Client
 
         public string EndpointUrl { get; private set; }
         public X509Certificate2 ServerCertificate { get; private set; }
+        public string SessionName { get; private set; }
+
+        /// <summary>The server's namespace table, read when the session is created.</summary>
+        public NamespaceTable NamespaceUris { get; private set; } = new NamespaceTable();
+
+        /// <summary>True while the connection is open and the last keep-alive reached the server.</summary>
+        public bool Connected { get { return m_stream != null && !m_keepAliveFailed; } }
+
+        /// <summary>Milliseconds between keep-alives (reads of the server state).</summary>
+        public int KeepAliveInterval
+        {
+            get { return m_keepAliveInterval; }
+            set
+            {
+                m_keepAliveInterval = value;
+                if (m_keepAliveTimer != null) m_keepAliveTimer.Change(value, Timeout.Infinite);
+            }
+        }
+
+        /// <summary>Raised after each keep-alive, with the server state or the error.</summary>
+        public event KeepAliveEventHandler KeepAlive;
 
         /// <summary>
         /// Connects, creates a session (the client certificate is checked by the server) and activates it with the
         /// user identity (anonymous when null). A user name password is encrypted with the server certificate.
         /// </summary>
-        public static Task<Session> Create(string endpointUrl, X509Certificate2 clientCertificate, string applicationUri, string sessionName, IUserIdentity identity)
+        /// <param name="serverCertificateValidator">When given, the server certificate must pass it before the session is activated.</param>
+        public static Task<Session> Create(string endpointUrl, X509Certificate2 clientCertificate, string applicationUri, string sessionName, IUserIdentity identity, CertificateValidator serverCertificateValidator = null)
         {
             var uri = new Uri(endpointUrl);
-            var session = new Session { EndpointUrl = endpointUrl };
+            var session = new Session { EndpointUrl = endpointUrl, SessionName = sessionName };
             // A server that stops answering ends a request with an error instead of leaving the client waiting for ever.
             session.m_client = new TcpClient { ReceiveTimeout = 120000 };
             try
@@ -48,9 +74,12 @@ namespace Opc.Ua.Client
                 session.m_authenticationToken = created.ReadNodeId();
                 byte[] serverCertificate = created.ReadByteString();
                 session.ServerCertificate = serverCertificate != null ? new X509Certificate2(serverCertificate) : null;
+                if (serverCertificateValidator != null) serverCertificateValidator.Validate(session.ServerCertificate);
 
                 UserIdentityToken token = identity != null ? identity.GetIdentityToken() : new AnonymousIdentityToken();
                 session.Send(MessageTypes.ActivateSession, e => session.WriteToken(e, token));
+                session.FetchNamespaceTable();
+                session.m_keepAliveTimer = new Timer(session.OnKeepAlive, null, session.m_keepAliveInterval, Timeout.Infinite);
                 return Task.FromResult(session);
             }
             catch (Exception)
@@ -136,8 +165,9 @@ namespace Opc.Ua.Client
                 {
                     e.WriteNodeId(method.ObjectId);
                     e.WriteNodeId(method.MethodId);
-                    e.WriteInt32(method.InputArguments.Count);
-                    foreach (Variant input in method.InputArguments) e.WriteVariant(input.Value);
+                    VariantCollection inputs = method.InputArguments ?? new VariantCollection();
+                    e.WriteInt32(inputs.Count);
+                    foreach (Variant input in inputs) e.WriteVariant(input.Value);
                 }
             });
             results = new CallMethodResultCollection();
@@ -172,10 +202,64 @@ namespace Opc.Ua.Client
 
         public void Dispose()
         {
+            Timer timer = m_keepAliveTimer;
+            m_keepAliveTimer = null;
+            if (timer != null) timer.Dispose();
             if (m_stream != null) m_stream.Dispose();
             if (m_client != null) m_client.Close();
             m_stream = null;
             m_client = null;
+        }
+
+        private DataValueCollection ReadValues(NodeId nodeId)
+        {
+            DataValueCollection values;
+            DiagnosticInfoCollection diagnostics;
+            Read(null, 0, TimestampsToReturn.Both, new ReadValueIdCollection { new ReadValueId { NodeId = nodeId, AttributeId = Attributes.Value } }, out values, out diagnostics);
+            return values;
+        }
+
+        /// <summary>Reads the server's namespace table; a session the server refuses requests keeps the default one.</summary>
+        private void FetchNamespaceTable()
+        {
+            try
+            {
+                string[] uris = ReadValues(VariableIds.Server_NamespaceArray)[0].Value as string[];
+                if (uris != null) NamespaceUris = new NamespaceTable(uris);
+            }
+            catch (ServiceResultException)
+            {
+            }
+        }
+
+        /// <summary>Reads the server state and raises KeepAlive; a failed read marks the session not connected.</summary>
+        private void OnKeepAlive(object state)
+        {
+            KeepAliveEventArgs args;
+            try
+            {
+                object value = ReadValues(VariableIds.Server_ServerStatus_State)[0].Value;
+                m_keepAliveFailed = false;
+                args = new KeepAliveEventArgs(ServiceResult.Good, value is int ? (ServerState)(int)value : ServerState.Unknown, DateTime.UtcNow);
+            }
+            catch (Exception e)
+            {
+                m_keepAliveFailed = true;
+                args = new KeepAliveEventArgs(new ServiceResult(e, StatusCodes.BadCommunicationError), ServerState.Unknown, DateTime.UtcNow);
+            }
+            KeepAliveEventHandler handler = KeepAlive;
+            if (handler != null) handler(this, args);
+            Timer timer = m_keepAliveTimer;
+            if (timer != null)
+            {
+                try
+                {
+                    timer.Change(m_keepAliveInterval, Timeout.Infinite);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         private void WriteToken(MessageEncoder e, UserIdentityToken token)

@@ -14,7 +14,15 @@ namespace Opc.Ua.Configuration
 
         public ApplicationInstance() { }
 
+        /// <summary>The application's configuration (set by a client that builds it in code).</summary>
+        public ApplicationConfiguration ApplicationConfiguration
+        {
+            get { return m_applicationConfiguration; }
+            set { m_applicationConfiguration = value; }
+        }
+
         public ApplicationType ApplicationType { get; set; }
+        public string ApplicationName { get; set; }
         public string ConfigSectionName { get; set; }
         public Type ConfigurationType { get; set; }
 
@@ -86,6 +94,13 @@ namespace Opc.Ua.Configuration
                 security.TrustedPeerCertificates.Add(certificate);
             }
             return true;
+        }
+
+        /// <summary>Finds or creates the application certificate, at least of the configuration's minimum key size.</summary>
+        public Task<bool> CheckApplicationInstanceCertificates(bool silent)
+        {
+            SecurityConfiguration security = m_applicationConfiguration != null ? m_applicationConfiguration.SecurityConfiguration : null;
+            return CheckApplicationInstanceCertificate(silent, security != null ? security.MinimumCertificateKeySize : (ushort)0, 0);
         }
 
         public Task Start(ServerBase server)

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -44,6 +45,28 @@ namespace Opc.Ua
         public SecurityConfiguration SecurityConfiguration { get; set; } = new SecurityConfiguration();
         public ServerConfiguration ServerConfiguration { get; set; } = new ServerConfiguration();
         public CertificateValidator CertificateValidator { get; set; }
+        public bool DisableHiResClock { get; set; }
+        public TransportConfigurationCollection TransportConfigurations { get; set; } = new TransportConfigurationCollection();
+        public TransportQuotas TransportQuotas { get; set; } = new TransportQuotas();
+        public ClientConfiguration ClientConfiguration { get; set; }
+
+        /// <summary>
+        /// Checks a configuration built in code: it needs an application name and the stores of a security configuration;
+        /// a certificate validator for those stores is made when there is none.
+        /// </summary>
+        public Task Validate(ApplicationType applicationType)
+        {
+            if (string.IsNullOrEmpty(ApplicationName) || SecurityConfiguration == null || SecurityConfiguration.ApplicationCertificate == null)
+            {
+                throw ServiceResultException.Create(StatusCodes.BadConfigurationError, "The {0} configuration needs an application name and a security configuration.", applicationType);
+            }
+            if (CertificateValidator == null)
+            {
+                CertificateValidator = new CertificateValidator();
+                CertificateValidator.Update(SecurityConfiguration).Wait();
+            }
+            return Task.CompletedTask;
+        }
         public IList<XmlElement> Extensions { get { return m_extensions; } }
 
         /// <summary>

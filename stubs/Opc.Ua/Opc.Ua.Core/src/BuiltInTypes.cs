@@ -10,6 +10,11 @@ namespace Opc.Ua
     /// <summary>A node identifier: a namespace index and a numeric or string identifier.</summary>
     public class NodeId : IEquatable<NodeId>
     {
+        /// <summary>The null node id (ns=0;i=0).</summary>
+        public static readonly NodeId Null = new NodeId(0u);
+
+        public NodeId() : this(0u) { }
+
         public NodeId(uint value) : this(value, 0) { }
 
         public NodeId(uint value, ushort namespaceIndex)
@@ -81,9 +86,20 @@ namespace Opc.Ua
     {
         public ExpandedNodeId(NodeId nodeId) { InnerNodeId = nodeId; }
 
+        public ExpandedNodeId(uint value) : this(new NodeId(value)) { }
+
+        public ExpandedNodeId(ExpandedNodeId value) : this(value != null ? value.InnerNodeId : null) { }
+
+        /// <summary>The null expanded node id.</summary>
+        public static readonly ExpandedNodeId Null = new ExpandedNodeId((NodeId)null);
+
         public NodeId InnerNodeId { get; private set; }
 
+        public ushort NamespaceIndex { get { return InnerNodeId != null ? InnerNodeId.NamespaceIndex : (ushort)0; } }
+
         public static implicit operator ExpandedNodeId(NodeId nodeId) { return nodeId == null ? null : new ExpandedNodeId(nodeId); }
+
+        public static explicit operator NodeId(ExpandedNodeId nodeId) { return nodeId != null ? nodeId.InnerNodeId : null; }
 
         public static NodeId ToNodeId(ExpandedNodeId nodeId, NamespaceTable namespaceTable) { return nodeId != null ? nodeId.InnerNodeId : null; }
 
@@ -142,6 +158,14 @@ namespace Opc.Ua
 
         public object Value { get; set; }
 
+        public static implicit operator Variant(byte[] value) { return new Variant(value); }
+        public static implicit operator Variant(bool value) { return new Variant(value); }
+        public static implicit operator Variant(byte value) { return new Variant(value); }
+        public static implicit operator Variant(ushort value) { return new Variant(value); }
+        public static implicit operator Variant(int value) { return new Variant(value); }
+        public static implicit operator Variant(uint value) { return new Variant(value); }
+        public static implicit operator Variant(string value) { return new Variant(value); }
+
         public override string ToString()
         {
             if (Value == null) return string.Empty;
@@ -176,6 +200,9 @@ namespace Opc.Ua
             get { return m_value; }
             set { m_value = value is Variant ? ((Variant)value).Value : value; }
         }
+
+        /// <summary>The value as a variant.</summary>
+        public Variant WrappedValue { get { return new Variant(m_value); } }
 
         public StatusCode StatusCode { get; set; }
         public DateTime SourceTimestamp { get; set; }
@@ -260,6 +287,11 @@ namespace Opc.Ua
 
         public NamespaceTable() { m_uris.Add(Namespaces.OpcUa); }
 
+        /// <summary>A table of the given URIs, in their order (the first is namespace 0).</summary>
+        public NamespaceTable(IEnumerable<string> uris) { m_uris.AddRange(uris); }
+
+        public string[] ToArray() { lock (m_lock) return m_uris.ToArray(); }
+
         /// <summary>Returns the index of a URI, or -1 if it is unknown.</summary>
         public int GetIndex(string uri) { lock (m_lock) return m_uris.IndexOf(uri); }
 
@@ -327,6 +359,7 @@ namespace Opc.Ua
     /// <summary>Reference type ids (namespace 0).</summary>
     public static class ReferenceTypeIds
     {
+        public static readonly NodeId HierarchicalReferences = new NodeId(33u);
         public static readonly NodeId Organizes = new NodeId(35u);
         public static readonly NodeId HasModellingRule = new NodeId(37u);
         public static readonly NodeId HasTypeDefinition = new NodeId(40u);
@@ -338,6 +371,13 @@ namespace Opc.Ua
     {
         public static readonly NodeId RootFolder = new NodeId(84u);
         public static readonly NodeId ObjectsFolder = new NodeId(85u);
+    }
+
+    /// <summary>Variable ids (namespace 0) of the Server object.</summary>
+    public static class VariableIds
+    {
+        public static readonly NodeId Server_NamespaceArray = new NodeId(2255u);
+        public static readonly NodeId Server_ServerStatus_State = new NodeId(2259u);
     }
 
     /// <summary>Object type ids (namespace 0).</summary>
@@ -378,7 +418,13 @@ namespace Opc.Ua
     public enum ServerState
     {
         Running = 0,
-        Shutdown = 4
+        Failed = 1,
+        NoConfiguration = 2,
+        Suspended = 3,
+        Shutdown = 4,
+        Test = 5,
+        CommunicationFault = 6,
+        Unknown = 7
     }
 
     /// <summary>The kinds of application.</summary>

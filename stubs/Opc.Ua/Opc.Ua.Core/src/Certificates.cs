@@ -24,6 +24,7 @@ namespace Opc.Ua
         public static X509Certificate2 CreateCertificate(string applicationUri, string applicationName, string subjectName, ushort keySize, ushort lifetimeInMonths)
         {
             if (string.IsNullOrEmpty(subjectName)) subjectName = "CN=" + applicationName;
+            if (!subjectName.Contains("=")) subjectName = "CN=" + subjectName;
             var rsa = new RSACryptoServiceProvider(keySize < 1024 ? 2048 : keySize);
             RSAParameters key = rsa.ExportParameters(false);
             byte[] name = EncodeName(subjectName);
@@ -235,6 +236,7 @@ namespace Opc.Ua
         private static string NormalizeSubject(string subject)
         {
             if (string.IsNullOrEmpty(subject)) return null;
+            if (!subject.Contains("=")) subject = "CN=" + subject;
             return string.Join(",", subject.Split(',').Select(p => p.Trim()).OrderBy(p => p, StringComparer.Ordinal));
         }
     }
@@ -247,7 +249,12 @@ namespace Opc.Ua
         public CertificateTrustList TrustedPeerCertificates { get; set; } = new CertificateTrustList();
         public CertificateStoreIdentifier RejectedCertificateStore { get; set; } = new CertificateStoreIdentifier();
         public bool AutoAcceptUntrustedCertificates { get; set; }
+        public int NonceLength { get; set; }
+        public bool RejectSHA1SignedCertificates { get; set; }
+        public ushort MinimumCertificateKeySize { get; set; }
     }
+
+    public delegate void CertificateValidationEventHandler(CertificateValidator sender, CertificateValidationEventArgs e);
 
     public class CertificateValidationEventArgs : EventArgs
     {
@@ -260,6 +267,9 @@ namespace Opc.Ua
         public ServiceResult Error { get; private set; }
         public X509Certificate2 Certificate { get; private set; }
         public bool Accept { get; set; }
+
+        /// <summary>Accepts the certificate whatever its errors.</summary>
+        public bool AcceptAll { get; set; }
     }
 
     /// <summary>
@@ -276,6 +286,9 @@ namespace Opc.Ua
         public CertificateValidator() { }
 
         public bool AutoAcceptUntrustedCertificates { get; set; }
+
+        /// <summary>Raised for a certificate that failed validation, after the auto-accept rule; a handler may accept it.</summary>
+        public event CertificateValidationEventHandler CertificateValidation;
 
         /// <summary>Takes the stores and the auto-accept setting from the configuration.</summary>
         public virtual Task Update(SecurityConfiguration configuration)
@@ -311,8 +324,13 @@ namespace Opc.Ua
             catch (ServiceResultException e)
             {
                 var args = new CertificateValidationEventArgs(new ServiceResult(e), certificate);
-                lock (m_callbackLock) OnCertificateValidation(this, args);
-                if (!args.Accept)
+                lock (m_callbackLock)
+                {
+                    OnCertificateValidation(this, args);
+                    CertificateValidationEventHandler handler = CertificateValidation;
+                    if (handler != null) handler(this, args);
+                }
+                if (!args.Accept && !args.AcceptAll)
                 {
                     SaveCertificate(certificate);
                     throw new ServiceResultException(e, StatusCodes.BadSecurityChecksFailed);

@@ -21,6 +21,7 @@ namespace Opc.Ua
         public uint RequestHandle { get; set; }
         public StatusCode ServiceResult { get; set; }
         public DiagnosticInfo ServiceDiagnostics { get; set; }
+        public StringCollection StringTable { get; set; } = new StringCollection();
     }
 
     public class ReadValueId
@@ -70,6 +71,11 @@ namespace Opc.Ua
     public class BrowseDescription
     {
         public NodeId NodeId { get; set; }
+        public BrowseDirection BrowseDirection { get; set; }
+        public NodeId ReferenceTypeId { get; set; }
+        public bool IncludeSubtypes { get; set; }
+        public uint NodeClassMask { get; set; }
+        public uint ResultMask { get; set; }
     }
 
     public class ReferenceDescription
@@ -88,6 +94,7 @@ namespace Opc.Ua
     public class BrowseResult
     {
         public StatusCode StatusCode { get; set; }
+        public byte[] ContinuationPoint { get; set; }
         public ReferenceDescriptionCollection References { get; set; } = new ReferenceDescriptionCollection();
     }
 

@@ -43,6 +43,8 @@ namespace Opc.Ua
         public const uint BadServiceUnsupported = 0x801F0000;
         public const uint BadCommunicationError = 0x80200000;
         public const uint BadNotWritable = 0x80210000;
+        public const uint BadContinuationPointInvalid = 0x804A0000;
+        public const uint BadInvalidState = 0x80AF0000;
 
         private static Dictionary<uint, string> s_names;
 
@@ -120,9 +122,17 @@ namespace Opc.Ua
         public LocalizedText LocalizedText { get; private set; }
         public Exception InnerException { get; private set; }
 
+        /// <summary>The result this one was caused by; the stand-in's results have none.</summary>
+        public ServiceResult InnerResult { get; private set; }
+
+        /// <summary>The result of one operation of a service response (the diagnostics are not kept).</summary>
+        public ServiceResult(StatusCode code, int diagnosticsIndex, DiagnosticInfoCollection diagnosticInfos, StringCollection stringTable) : this(code) { }
+
         public static ServiceResult Good { get { return new ServiceResult(StatusCodes.Good); } }
 
         public static bool IsBad(ServiceResult result) { return result != null && StatusCode.IsBad(result.StatusCode); }
+
+        public static bool IsGood(ServiceResult result) { return result == null || StatusCode.IsGood(result.StatusCode); }
 
         /// <summary>Creates a result from an exception; a ServiceResultException keeps its own code.</summary>
         public static ServiceResult Create(Exception e, TranslationInfo translation, uint defaultCode)
@@ -210,6 +220,17 @@ namespace Opc.Ua
         public string Text { get; set; }
 
         public static implicit operator LocalizedText(string text) { return new LocalizedText(text); }
+
+        public static bool operator ==(LocalizedText a, LocalizedText b)
+        {
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : !ReferenceEquals(b, null) && a.Text == b.Text && a.Locale == b.Locale;
+        }
+
+        public static bool operator !=(LocalizedText a, LocalizedText b) { return !(a == b); }
+
+        public override bool Equals(object obj) { return this == obj as LocalizedText; }
+
+        public override int GetHashCode() { return (Text ?? string.Empty).GetHashCode(); }
 
         public override string ToString() { return Text; }
     }

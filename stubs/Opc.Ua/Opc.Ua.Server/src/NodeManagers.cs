@@ -205,6 +205,27 @@ namespace Opc.Ua.Server
             AddPredefinedNode(SystemContext, root);
         }
 
+        /// <summary>
+        /// Reads the Server object's namespace array and server state (what a client session reads when it connects and
+        /// for its keep-alive) from the server itself; other nodes as the base does.
+        /// </summary>
+        public override void Read(OperationContext context, double maxAge, IList<ReadValueId> nodesToRead, IList<DataValue> values, IList<ServiceResult> errors)
+        {
+            for (int ii = 0; ii < nodesToRead.Count; ii++)
+            {
+                if (values[ii] != null || nodesToRead[ii].AttributeId != Attributes.Value) continue;
+                if (nodesToRead[ii].NodeId == VariableIds.Server_ServerStatus_State)
+                {
+                    values[ii] = new DataValue((int)Server.CurrentState, StatusCodes.Good, DateTime.UtcNow);
+                }
+                else if (nodesToRead[ii].NodeId == VariableIds.Server_NamespaceArray)
+                {
+                    values[ii] = new DataValue(Server.NamespaceUris.ToArray(), StatusCodes.Good, DateTime.UtcNow);
+                }
+            }
+            base.Read(context, maxAge, nodesToRead, values, errors);
+        }
+
         /// <summary>Adds nodes of another manager to this one, so they are found through the core as well.</summary>
         public void ImportNodes(ISystemContext context, IEnumerable<NodeState> nodes)
         {

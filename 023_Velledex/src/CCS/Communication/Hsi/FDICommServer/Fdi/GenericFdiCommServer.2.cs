@@ -15,18 +15,18 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         /// <inheritdoc />
         public Task DisconnectOpcuaSessionAsync()
         {
-            if (this.myLogger != null)
+            if (this._logger != null)
             {
-                this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (+)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (+)", "FDI Method", TraceEventType.Information));
             }
 
             // With no client wrapper there is nothing to tear down; handlers and cached lists are
             // left as they are.
-            if (this.myOpcuaClientWrapper == null)
+            if (this._opcuaClientWrapper == null)
             {
-                if (this.myLogger != null)
+                if (this._logger != null)
                 {
-                    this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (-) ERROR - OPC-UA session is not existing", "FDI Method", TraceEventType.Error));
+                    this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (-) ERROR - OPC-UA session is not existing", "FDI Method", TraceEventType.Error));
                 }
 
                 return Task.CompletedTask;
@@ -34,20 +34,20 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             // Handlers are disposed before the node and device caches are cleared. Each group is
             // guarded by its own lock, so the two locks are never held together.
-            lock (this.myLockOpcuaConnection)
+            lock (this._connectionLockTarget)
             {
-                if (this.myProtocolHandlers != null && this.myProtocolHandlers.Count > 0)
+                if (this._protocolHandlers != null && this._protocolHandlers.Count > 0)
                 {
-                    foreach (var item in this.myProtocolHandlers.Values)
+                    foreach (var item in this._protocolHandlers.Values)
                     {
                         item.Dispose();
                     }
 
-                    this.myProtocolHandlers.Clear();
+                    this._protocolHandlers.Clear();
                 }
             }
 
-            lock (this.myLockOpcUaClientWrapper)
+            lock (this._opcuaClientWrapperLockTarget)
             {
                 // Clearing keeps the list instances, so any code holding a reference sees them
                 // empty rather than stale.
@@ -62,9 +62,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 }
             }
 
-            if (this.myLogger != null)
+            if (this._logger != null)
             {
-                this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (-)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::DisconnectOpcuaSessionAsync(): (-)", "FDI Method", TraceEventType.Information));
             }
 
             return Task.CompletedTask;
@@ -85,26 +85,26 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             try
             {
-                if (this.myLogger != null)
+                if (this._logger != null)
                 {
-                    this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): (+)", "FDI Method", TraceEventType.Information));
+                    this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): (+)", "FDI Method", TraceEventType.Information));
                 }
 
                 NodeId serverNodeId;
                 // Both ids must resolve to a non-null node before the call; otherwise the result
                 // becomes NoExistingComm instead of the generic Failed status.
-                if (this.FindMethodIdByName("Initialize", null, out serverNodeId, out NodeId objectId) && serverNodeId != NodeId.Null && objectId != NodeId.Null)
+                if (this.GetMethodNParentFromRefDescList("Initialize", null, out serverNodeId, out NodeId objectId) && serverNodeId != NodeId.Null && objectId != NodeId.Null)
                 {
                     // Initialize
                     CallMethodResultCollection resultsOut = null;
-                    StatusCode sc = this.myOpcuaClientWrapper.Call(objectId, serverNodeId, null, ref resultsOut);
+                    StatusCode sc = this._opcuaClientWrapper.Call(objectId, serverNodeId, null, out resultsOut);
 
                     // Check if call failed
                     if (resultsOut == null || resultsOut.Count <= 0 || !StatusCode.IsGood(resultsOut[0].StatusCode))
                     {
-                        if (this.myLogger != null)
+                        if (this._logger != null)
                         {
-                            this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - invalid results from Initialize call", "FDI Method", TraceEventType.Error));
+                            this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - invalid results from Initialize call", "FDI Method", TraceEventType.Error));
                         }
                     }
                     else
@@ -115,9 +115,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         // Make sure a result is returned
                         if (outParams == null || outParams.Count != 1)
                         {
-                            if (this.myLogger != null)
+                            if (this._logger != null)
                             {
-                                this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - invalid output argument from Initialize call", "FDI Method", TraceEventType.Error));
+                                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - invalid output argument from Initialize call", "FDI Method", TraceEventType.Error));
                             }
                         }
                         else
@@ -140,30 +140,30 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                 if (outResult == 0)
                                 {
                                     // Collect server node id and references
-                                    var res = this.GetScanNodeReferences();
+                                    var res = this.GetOpcuaServerInformationAsync();
                                     // Reading Result blocks the calling thread until
-                                    // GetScanNodeReferences completes; Initialize is synchronous,
+                                    // GetOpcuaServerInformationAsync completes; Initialize is synchronous,
                                     // so it waits here.
                                     if (res.Result.Item1)
                                     {
                                         // The node list and device list are replaced under the
                                         // same lock that Disconnect uses to clear them, so a
                                         // reader never sees one list updated without the other.
-                                        lock (this.myLockOpcUaClientWrapper)
+                                        lock (this._opcuaClientWrapperLockTarget)
                                         {
                                             this._serverNodeRefDescList = res.Result.Item2;
-                                            this.ServerCommunicationDevices = this.myOpcuaClientWrapper.GetServerCommunicationDevices();
+                                            this.ServerCommunicationDevices = this._opcuaClientWrapper.GetServerCommunicationDevices();
                                         }
 
                                         // This browse runs outside the lock and only after the
                                         // scan references were found.
-                                        this.CommServerDeviceType = this.BrowseServerType();
+                                        this.CommServerDeviceType = this.ReadCommServerDeviceType();
                                     }
                                     else
                                     {
-                                        if (this.myLogger != null)
+                                        if (this._logger != null)
                                         {
-                                            this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): Method Scan node not found.", "FDI Method", TraceEventType.Error));
+                                            this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): Method Scan node not found.", "FDI Method", TraceEventType.Error));
                                         }
 
                                         // A missing scan node overrides the server's zero answer,
@@ -178,9 +178,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 }
                 else
                 {
-                    if (this.myLogger != null)
+                    if (this._logger != null)
                     {
-                        this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
+                        this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
                     }
 
                     result = new Status(DisconnectServiceErrorCode.NoExistingComm, StatusType.Error);
@@ -192,9 +192,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 // Log the internal exception
                 var err = new CommServerLogEntry($"GenericFdiCommServer::Initialize(): (-) ERROR - {ex.Message}", "FDI Method", TraceEventType.Error);
                 err.ExtendedProperties.Add("Exception", ex);
-                if (this.myLogger != null)
+                if (this._logger != null)
                 {
-                    this.myLogger.Log(err);
+                    this._logger.Log(err);
                 }
 
                 // The status thrown is whatever result held when the exception occurred. This is
@@ -203,9 +203,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 throw new StatusException(result, ex.Message, ex.InnerException);
             }
 
-            if (this.myLogger != null)
+            if (this._logger != null)
             {
-                this.myLogger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): (-)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Initialize(): (-)", "FDI Method", TraceEventType.Information));
             }
 
             return result;

@@ -28,9 +28,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             // as an integer.
             Status status = null;
 
-            if (this.bd is not null)
+            if (this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): (+)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): (+)", "FDI Method", TraceEventType.Information));
             }
 
             status = new Status(ResetServiceErrorCode.Failed, StatusType.LOCAL, false);
@@ -41,19 +41,19 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 var listMethods = NodeId.Null;
                 // The lookup must succeed and both node ids must be non-null; otherwise the result
                 // is NoExistingComm instead of Failed, which tells the caller no method was found.
-                if (this.GetScanMethodNodeIds("Reset", null, out serverMethodId, out listMethods)
+                if (this.GetMethodNParentFromRefDescList("Reset", null, out serverMethodId, out listMethods)
                     && serverMethodId != NodeId.Null
                     && listMethods != NodeId.Null)
                 {
                     // When be is null, no call is made and nothing is logged, so the caller gets
                     // the initial Failed status.
-                    if (this.be is not null)
+                    if (this._opcuaClientWrapper is not null)
                     {
                         CallMethodResultCollection resp = null;
                         // The overall call status code is kept separately from the per-method
                         // result; the returned Status is marked successful only when this call
                         // status is also good.
-                        var statusCode             = this.be.Call(listMethods, serverMethodId, null, ref resp);
+                        var statusCode             = this._opcuaClientWrapper.Call(listMethods, serverMethodId, null, out resp);
 
                         if (resp != null && resp.Count > 0 && StatusCode.IsGood(resp[0].StatusCode) == true)
                         {
@@ -75,14 +75,14 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                             }
                             else
                             {
-                                this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - invalid output argument from Reset call",
+                                this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - invalid output argument from Reset call",
                                                                     "FDI Method",
                                                                     TraceEventType.Error));
                             }
                         }
                         else
                         {
-                            this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - invalid results from Reset call",
+                            this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - invalid results from Reset call",
                                                                 "FDI Method",
                                                                 TraceEventType.Error));
                         }
@@ -90,7 +90,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 }
                 else
                 {
-                    this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - method ID not found",
+                    this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): ERROR - method ID not found",
                                                         "FDI Method",
                                                         TraceEventType.Error));
                     status = new Status(DisconnectServiceErrorCode.NoExistingComm, StatusType.LOCAL, false);
@@ -100,16 +100,16 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             {
                 var logEntry = new CommServerLogEntry(string.Concat("GenericFdiCommServer::Reset: (-) ERROR - ", ex.Message), "FDI Method", TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", ex);
-                this.bd?.Log(logEntry);
+                this._logger?.Log(logEntry);
                 // The thrown StatusException carries the status current when the exception was
                 // raised, usually the initial Failed status. The exception's own inner exception
                 // is passed on, not the exception itself.
                 throw new StatusException(status, ex.Message, ex.InnerException);
             }
 
-            if (this.bd is not null)
+            if (this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): (-)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Reset(): (-)", "FDI Method", TraceEventType.Information));
             }
 
             return status;
@@ -127,9 +127,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         {
             Status status = null;
 
-            if (this.bd is not null)
+            if (this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (+)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (+)", "FDI Method", TraceEventType.Information));
             }
 
             // The initial NotInitialized status is returned when the method lookup or the reply
@@ -142,7 +142,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 var serverMethodId = NodeId.Null;
                 var listMethods = NodeId.Null;
 
-                if (this.GetScanMethodNodeIds("Scan", channel, out serverMethodId, out listMethods)
+                if (this.GetMethodNParentFromRefDescList("Scan", channel, out serverMethodId, out listMethods)
                     && serverMethodId != NodeId.Null
                     && listMethods != NodeId.Null)
                 {
@@ -150,7 +150,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
                     // Unlike Reset, be is not checked for null here, so a null be ends in the
                     // catch block and raises an Aborted StatusException.
-                    this.be.Call(listMethods, serverMethodId, null, ref channelsOutputArg);
+                    this._opcuaClientWrapper.Call(listMethods, serverMethodId, null, out channelsOutputArg);
 
                     if (channelsOutputArg is not null && channelsOutputArg.Count > 0 && StatusCode.IsGood(channelsOutputArg[0].StatusCode) == true)
                     {
@@ -171,9 +171,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                     // the error code to see whether the scan worked.
                                     status = new Status(errorCode, StatusType.LOCAL, true);
 
-                                    if (this.bd is not null)
+                                    if (this._logger is not null)
                                     {
-                                        this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): ServiceError is " + errorCode.ToString(),
+                                        this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): ServiceError is " + errorCode.ToString(),
                                                                            "FDI Method", TraceEventType.Information));
                                     }
 
@@ -192,33 +192,33 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                 }
                                 else
                                 {
-                                    this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - Scan method service error code is not integer",
+                                    this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - Scan method service error code is not integer",
                                                                         "FDI Method",
                                                                         TraceEventType.Error));
                                 }
                             }
                             else
                             {
-                                this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - Failed to retrieve Scan method service error code",
+                                this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - Failed to retrieve Scan method service error code",
                                                                     "FDI Method",
                                                                     TraceEventType.Error));
                             }
                         }
                         else
                         {
-                            this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - invalid output argument from Scan call",
+                            this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - invalid output argument from Scan call",
                                                                 "FDI Method", TraceEventType.Error));
                         }
                     }
                     else
                     {
-                        this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - invalid results from Scan call",
+                        this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - invalid results from Scan call",
                                                             "FDI Method", TraceEventType.Error));
                     }
                 }
                 else
                 {
-                    this.bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - method ID not found", "FDI Method",
+                    this._logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-) ERROR - method ID not found", "FDI Method",
                                                         TraceEventType.Error));
                 }
             }
@@ -226,7 +226,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             {
                 var logEntry = new CommServerLogEntry(string.Concat("GenericFdiCommServer::Scan: (-) ERROR - ", ex.Message), "FDI Method", TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", ex);
-                this.bd?.Log(logEntry);
+                this._logger?.Log(logEntry);
                 // The catch block replaces any status with Aborted, so exceptions from the call
                 // are always reported as an aborted scan.
                 status = new Status(ScanServiceErrorCode.Aborted, StatusType.LOCAL, false);
@@ -235,9 +235,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             // The exit trace is written only for a successful status, so failed paths log only
             // their error entry and no closing (-) line.
-            if (status.IsSuccessful && this.bd is not null)
+            if (status.IsSuccessful && this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::Scan(): (-)", "FDI Method", TraceEventType.Information));
             }
 
             return status;
@@ -255,14 +255,14 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         {
             IProtocolHandler protocolHandler = null;
 
-            if (this.bd is not null)
+            if (this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::ScanResult(): (+)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::ScanResult(): (+)", "FDI Method", TraceEventType.Information));
             }
 
             // The handler is chosen by channel, so the same XML can be read differently depending
             // on which channel it came from.
-            protocolHandler = this.GetProtocolHandlerObject(channel);
+            protocolHandler = this.FindProtocolHandler(channel);
 
             // A null element, for example from a failed Scan, or a channel without a handler
             // returns null rather than throwing.
@@ -275,9 +275,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             #region Logging
 
-            if (this.bd is not null)
+            if (this._logger is not null)
             {
-                this.bd.Log(new CommServerLogEntry("GenericFdiCommServer::ScanResult(): (-)", "FDI Method", TraceEventType.Information));
+                this._logger.Log(new CommServerLogEntry("GenericFdiCommServer::ScanResult(): (-)", "FDI Method", TraceEventType.Information));
             }
 
             #endregion Logging

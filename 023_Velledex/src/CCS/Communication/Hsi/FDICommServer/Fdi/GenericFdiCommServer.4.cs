@@ -25,16 +25,16 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         public Status ResetScan(string channel)
         {
             Status status;
-            logger?.Log(new CommServerLogEntry("GenericFdiCommServer::ResetScan(): (+)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::ResetScan(): (+)", "FDI Method", TraceEventType.Information));
             // Default result: stays NotInitialized whenever the call returns unusable results or a
             // non-integer output, so callers cannot tell those cases from a disconnected client.
             status = new Status(ResetScanServiceErrorCode.NotInitialized, StatusType.Critical, false);
 
             // Checked under the same lock BeginTransfer uses, but the lock is released before the
             // call, so the connection can still drop before Call runs.
-            lock (_transferLockObj)
+            lock (_opcuaClientWrapperLockTarget)
             {
-                if (opcuaClient.Connected() == false)
+                if (_opcuaClientWrapper.Connected() == false)
                 {
                     return status;
                 }
@@ -45,7 +45,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 NodeId devNodeId = new NodeId();
                 NodeId methodNodeId = new NodeId();
                 //Get the device and method NodeID
-                if (GetDataObjCommandMethodNodeId("ResetScan", channel, out devNodeId, out methodNodeId) == false
+                if (GetMethodNParentFromRefDescList("ResetScan", channel, out devNodeId, out methodNodeId) == false
                     || devNodeId == NodeId.Null || methodNodeId == NodeId.Null)
                 {
                     status = new Status(ResetScanServiceErrorCode.NotConnected, StatusType.Critical, false);
@@ -56,13 +56,13 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                     CallMethodResultCollection resultCollection = null;
                     // The transport-level status is kept apart from the per-method status in the
                     // result collection; both feed the final Status.
-                    opcStatus = opcuaClient.Call(methodNodeId, devNodeId, null, ref resultCollection);
+                    opcStatus = _opcuaClientWrapper.Call(methodNodeId, devNodeId, null, out resultCollection);
 
                     // Only the first result is examined, since one method on one object was
                     // called.
                     if (resultCollection == null || resultCollection.Count < 1 || !StatusCode.IsGood(resultCollection[0].StatusCode))
                     {
-                        logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): ERROR - invalid results from ResetScan call", "FDI Method", TraceEventType.Error));
+                        _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): ERROR - invalid results from ResetScan call", "FDI Method", TraceEventType.Error));
                     }
                     else
                     {
@@ -71,7 +71,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         // errors and leave the default status.
                         if (outputArguments == null || outputArguments.Count != 1)
                         {
-                            logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): ERROR - invalid output argument from ResetScan call", "FDI Method", TraceEventType.Error));
+                            _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): ERROR - invalid output argument from ResetScan call", "FDI Method", TraceEventType.Error));
                         }
                         else
                         {
@@ -94,7 +94,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             {
                 var clogEntry = new CommServerLogEntry(@"GenericFdiCommServer::ResetScan: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error);
                 clogEntry.ExtendedProperties.Add("Exception", ex);
-                logger?.Log(clogEntry);
+                _logger?.Log(clogEntry);
 
                 status = new Status(ResetScanServiceErrorCode.NotConnected, StatusType.Critical, false);
                 // Only the message and the inner exception are passed on, not the caught exception
@@ -102,73 +102,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 throw new StatusException(status, ex.Message, ex.InnerException);
             }
 
-            logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): (-)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::ResetScan(): (-)", "FDI Method", TraceEventType.Information));
             return status;
         }
-
-        #region BeginTransfer
-
-        async public Task BeginTransfer(string hostPath, RequestBase requestBase, object callIdentifier)
-        {
-            HsiRequestBase activeHsiRequest = requestBase as HsiRequestBase;
-            // Read before the task starts, so a request that is not an HsiRequestBase fails here
-            // with a NullReferenceException, not as a completed request.
-            String detail = activeHsiRequest.Specifier.Device.ToString();
-
-            await Task.Run(() =>
-            {
-                Status status = new Status(ResetScanServiceErrorCode.NotInitialized, StatusType.Critical, false);
-                Status requestStatus = null;
-
-                // A non-null cts marks a transfer in progress; only one transfer at a time is
-                // allowed per instance.
-                lock (m_cts)
-                {
-                    logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::BeginTransfer(): (+)", "FDI Method", TraceEventType.Information));
-
-                    if (cts != null)
-                    {
-                        logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::BeginTransfer(): This HsiClient is not in IDLE state", "FDI Method", TraceEventType.Information));
-                        requestStatus = new Status(CommServerStatusCodes.FailedTransferCall, StatusType.Configuring, false);
-                        // The request is completed before throwing so its waiter is released even
-                        // though the caller gets an exception.
-                        activeHsiRequest.SetAsCompleted(requestStatus, null);
-                        throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.OperationIllegalForCurrentState, StatusType.Critical, false), "HSIClient is not in Idle state");
-
-                    }
-                    // This token source is cleared only by Shutdown, so a second BeginTransfer on
-                    // this instance is rejected until then.
-                    cts = new CancellationTokenSource();
-                }
-
-
-                lock (_transferLockObj)
-                {
-                    if (opcuaClient == null)
-                    {
-                        // A missing client completes the request with a good status, yet the
-                        // method still throws.
-                        status = Status.NewGoodStatus("HSIClient is not initialized. No Client has connected");
-                        activeHsiRequest.SetAsCompleted(status, null);
-                        logger?.Log(new CommServerLogEntry("GenericFdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));
-                        throw new StatusException(status, "opcuaClientWrapper object is null. Not connected");
-                    }
-
-                    if (opcuaClient.Connected() == false)
-                    {
-                        status = new Status(ResetScanServiceErrorCode.NotConnected, StatusType.Critical, false);
-
-                        logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::BeginTransfer(): (-) ERROR - Not connected", "FDI Method", TraceEventType.Error));
-                        activeHsiRequest.SetAsCompleted(status, null);
-                        throw new StatusException(status, "opcuaClientWrapper object is null. Not connected");
-                    }
-                    logger?.Log(new CommServerLogEntry(detail, "GenericFdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));
-                }
-                
-            });
-        }
-
-        #endregion BeginTransfer
 
         /// <summary>
         /// Hands completion to the handler for the host path and returns its result; with no
@@ -179,17 +115,17 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             HsiRequestBase req = transferSpec.SendHsiRequest;
             String detail = transferSpec.SendHsiRequest.Specifier.Device.ToString();
 
-            logger.Log(new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (+)", "FDI Method", TraceEventType.Information));
+            _logger.Log(new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (+)", "FDI Method", TraceEventType.Information));
             try
             {
 
-                IProtocolHandler handler = HandlerForHostPath(transferSpec.HostPath);
+                IProtocolHandler handler = FindProtocolHandler(transferSpec.HostPath);
 
                 if (handler != null)
                 {
 
                     bool result = handler.TransferCompleted(transferSpec, args);
-                    logger.Log(new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (-)", "FDI Method", TraceEventType.Information));
+                    _logger.Log(new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (-)", "FDI Method", TraceEventType.Information));
                     return result;
                 }
 
@@ -206,14 +142,14 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 // trace.
                 CommServerLogEntry clogEntry = new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (-) ERROR - exception " + e.Message, "FDI Method", TraceEventType.Error); ;
                 clogEntry.ExtendedProperties.Add("StatusException", e);
-                logger?.Log(clogEntry);
+                _logger?.Log(clogEntry);
                 throw;
             }
             catch (Exception e)
             {
                 CommServerLogEntry clogEntry = new CommServerLogEntry(detail, @"GenericFdiCommServer::TransferCompleted(): (-) ERROR - exception " + e.Message, "FDI Method", TraceEventType.Error); ;
                 clogEntry.ExtendedProperties.Add("Exception", e);
-                logger?.Log(clogEntry);
+                _logger?.Log(clogEntry);
                 throw;
             }
         }
@@ -223,24 +159,23 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         /// </summary>
         public void Shutdown()
         {
-            logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): (+)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): (+)", "FDI Method", TraceEventType.Information));
 
-            // Clearing cts makes the instance accept a new BeginTransfer.
-            lock (m_cts)
+            lock (_connectionLockTarget)
             {
-                if (cts != null)
+                if (_cancellationTokenSource != null)
                 {
-                    logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): Initialize CancellationToken was cancelled.", "FDI Method", TraceEventType.Information));
+                    _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): Initialize CancellationToken was cancelled.", "FDI Method", TraceEventType.Information));
                     // Cancels the pending work before the client is shut down.
-                    cts.Cancel();
-                    cts = null;
+                    _cancellationTokenSource.Cancel();
+                    _cancellationTokenSource = null;
                 }
             }
 
-            if (opcuaClient != null)
-                opcuaClient.Shutdown();
+            if (_opcuaClientWrapper != null)
+                _opcuaClientWrapper.Shutdown();
 
-            logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): (-)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry(@"GenericFdiCommServer::Shutdown(): (-)", "FDI Method", TraceEventType.Information));
         }
         #endregion
     }

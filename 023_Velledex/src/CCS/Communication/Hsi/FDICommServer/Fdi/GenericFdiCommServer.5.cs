@@ -36,7 +36,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             // Validate the input event and current session variables
             if (pvEvent == null || pvSender == null)
             {
-                bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Session_ServerConnectionStatusUpdate(): ERROR - Current Session is null", "FDI Method", TraceEventType.Error));
+                _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Session_ServerConnectionStatusUpdate(): ERROR - Current Session is null", "FDI Method", TraceEventType.Error));
                 return;
             }
 
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 lvServerState = ServerState.CommunicationFault;
                 // The original CurrentState is overwritten above, so listeners only ever see
                 // CommunicationFault for a bad keep-alive, whatever the server reported.
-                bd?.Log(new CommServerLogEntry(string.Format("GenericFdiCommServer::Session_ServerConnectionStatusUpdate(): ERROR - KeepAliveEvent status is {0}", pvEvent.Status.StatusCode), "FDI Method", TraceEventType.Error));
+                _logger?.Log(new CommServerLogEntry(string.Format("GenericFdiCommServer::Session_ServerConnectionStatusUpdate(): ERROR - KeepAliveEvent status is {0}", pvEvent.Status.StatusCode), "FDI Method", TraceEventType.Error));
             }
 
             // Forward event handler
@@ -65,14 +65,14 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         {
 
             //If we have a registered delegate then we forward the method completion event.
-            if (o != null)
+            if (_methodCallCompleted != null)
             {
                 forward(pvSender, pvArgs);
             }
             //If we don't have a delegate registered we log a message to complain that the event is not registered.
             else
             {
-                bd?.Log(new CommServerLogEntry("GenericFdiCommServer::Session_CallCompletedUpdate(): (-) ERROR - event MethodCallCompleted is not defined", "FDI Method", TraceEventType.Error));
+                _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::Session_CallCompletedUpdate(): (-) ERROR - event MethodCallCompleted is not defined", "FDI Method", TraceEventType.Error));
             }
 
             void forward(object vSender, MethodCompletionEventArgs vEvent)
@@ -81,13 +81,13 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 {
                     // The delegate is read again at call time, so a listener removed between the
                     // null check and this call can make it null.
-                    o(vSender, vEvent);
+                    _methodCallCompleted(vSender, vEvent);
                 }
                 catch (Exception ex)
                 {
                     var lvLogEntry = new CommServerLogEntry("GenericFdiCommServer::Session_CallCompletedUpdate: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error);
                     lvLogEntry.ExtendedProperties.Add("Exception", ex);
-                    bd?.Log(lvLogEntry);
+                    _logger?.Log(lvLogEntry);
 
                     // The rethrow propagates the listener's exception back to the caller that
                     // raised the completion event, after it has been logged here.
@@ -102,17 +102,17 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         {
             // With no listener attached the state change is dropped silently, unlike method
             // completion, which logs an error.
-            n?.Invoke(pvSender, pvServerState);
+            _connectionStatusUpdate?.Invoke(pvSender, pvServerState);
         }
         #endregion
 
         public async Task BeginTransfer(string serverDefinition, RequestBase requestObject, object userSpecificObject)
         {
-            bd?.Log(new CommServerLogEntry("GenericFdiCommServer::BeginTransfer(): (+)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::BeginTransfer(): (+)", "FDI Method", TraceEventType.Information));
 
             // A null handler means the protocol in serverDefinition is not supported and the
             // transfer is rejected below.
-            var protocol = GetHandlerForProtocol(serverDefinition);
+            var protocol = FindProtocolHandler(serverDefinition);
 
             if (protocol != null)
             {
@@ -122,13 +122,13 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             }
             else
             {
-                bd?.Log(new CommServerLogEntry(serverDefinition, "GenericFdiCommServer::BeginTransfer(): (-) ERROR - Not supporting this protocol", "FDI Method", TraceEventType.Error));
+                _logger?.Log(new CommServerLogEntry(serverDefinition, "GenericFdiCommServer::BeginTransfer(): (-) ERROR - Not supporting this protocol", "FDI Method", TraceEventType.Error));
                 // Thrown after logging, so the closing log entry is never written for an
                 // unsupported protocol.
                 throw new StatusException(new Status(Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus.ProtocolNotSupported, StatusType.CommunicationError, false), "Not supporting this protocol");
             }
 
-            bd?.Log(new CommServerLogEntry("GenericFdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));
+            _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));
 
         }
 

@@ -96,8 +96,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             _opcuaClientWrapper.Initialize(_configuration.CertificateDir, _configuration.AutoAcceptUntrustedCert);
             // Subscribed once for the object's lifetime; the wrapper's keep-alive and
             // call-completion events are handled here and passed to this class's listeners.
-            _opcuaClientWrapper.ConnectionStatusUpdate += Opcua_KeepAlive_Notification;
-            _opcuaClientWrapper.CallCompleted += OpcuaClientWrapper_CallCompleted;
+            _opcuaClientWrapper.ConnectionStatusUpdate += Session_ServerConnectionStatusUpdate;
+            _opcuaClientWrapper.CallCompleted += Session_CallCompletedUpdate;
 
             _logger?.Log(new CommServerLogEntry("GenericFdiCommServer(): (-)", "FDI Method", System.Diagnostics.TraceEventType.Information));
         }
@@ -299,7 +299,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             // Runs after the node list is stored, since the device type is derived from the
             // freshly connected server.
-            CommServerDeviceType = RetrieveCommServerDeviceType();
+            CommServerDeviceType = ReadCommServerDeviceType();
 
             _logger?.Log(new CommServerLogEntry("GenericFdiCommServer::ConnectOpcuaServer(): (-)", "FDI Method", System.Diagnostics.TraceEventType.Information));
             return true;

@@ -29,7 +29,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 		/// </summary>
 		TransferCallNotPerformed,
 		TransferMethodNotFound,
-		FailedTransferCall
+		FailedTransferCall,
+
+		// Other spellings of the members above.
+		otherError = SendAsyncUnexplainedException
 	}
 
 	/// <summary>
@@ -69,7 +72,15 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 		NotInitialized = -1,
 		NotConnectedToNetwork = -2,
 		NoDeviceFound = -3,
-		Aborted = -4
+		Aborted = -4,
+		ServiceCommInitializationFailed = -5,
+
+		// Other spellings of the members above.
+		None = Success,
+		noError = Success,
+		DeviceOperationInProgress = ScanAgain,
+		ScanServiceNotInitialized = NotInitialized,
+		OperationAborted = Aborted
 	}
 
 	/// <summary>

@@ -22,7 +22,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
             _logger?.Log(new FDICommServer.Common.CommServerLogEntry("GenericFdiCommServer::ReadCommServerDeviceType(): (+)", "FDI Method", TraceEventType.Information));
 
-            commServerParameterSetList = GetCommServerParamSetList();
+            commServerParameterSetList = GetVariableReferenceDescriptionList();
 
             // With no parameters there is nothing to read, and callers get null instead of an
             // empty device type.
@@ -32,7 +32,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 return null;
             }
 
-            parameterSetDataValsList = _opcUaClientWrapper.ReadValue(commServerParameterSetList);
+            parameterSetDataValsList = _opcuaClientWrapper.ReadValue(commServerParameterSetList);
 
             // Anything other than exactly two entries per parameter breaks the pair layout the
             // loop below relies on, so the whole read is rejected.
@@ -142,7 +142,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
         private IProtocolHandler FindProtocolHandler(string hostPath)
         {
-            int serverDeviceNodeIndex, fieldDeviceNodeIndex, hsiParameterSetNodeIndex, serverCommNodeIndex, bdtParameterSetNodeIndex, ptsCipParameterSetNodeIndex;
+            int serverCommNodeIndex;
             List<ReferenceDescription> fdiParameterSetList;
             IProtocolHandler commProtocolHandler;
 
@@ -152,12 +152,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             commProtocolHandler = null;
 
 
-            lock (locker)
+            lock (_connectionLockTarget)
             {
                 // A handler is created only on the first request for a node; later requests fall
                 // through to the dictionary lookup below. The whole check-create-add sequence runs
                 // under the lock, so concurrent callers cannot add the same key twice.
-                if (ServerCommunicationDevices.Count > 0 && (this._serverComProtocolHandlerDic.Count == 0 || !this._serverComProtocolHandlerDic.ContainsKey(strNodeName)))
+                if (ServerCommunicationDevices.Count > 0 && (this._protocolHandlers.Count == 0 || !this._protocolHandlers.ContainsKey(strNodeName)))
                 {
                     ProtocolHandlerInfo protocolHandlerInfo = new ProtocolHandlerInfo();
                     // The indexer throws when strNodeName is not a known server communication
@@ -166,49 +166,35 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
                     serverCommNodeIndex = _serverNodeRefDescList.FindIndex(protocolHandlerInfo.FindProtocolOnServer);
 
-                    // Each search starts from the previous match, so nodes are found in list
-                    // order: server node from the communication node, field device after the
-                    // server node, then the parameter sets from the field device onward.
-                    serverDeviceNodeIndex = _serverNodeRefDescList.FindIndex(serverCommNodeIndex, FindServerNodeIndex);
-                    fieldDeviceNodeIndex = _serverNodeRefDescList.FindIndex(serverDeviceNodeIndex + 1, FindFieldDeviceNodeIndex);
-                    hsiParameterSetNodeIndex = _serverNodeRefDescList.FindIndex(fieldDeviceNodeIndex, FindFdiParameterSetNodeIndex);
-                    bdtParameterSetNodeIndex = _serverNodeRefDescList.FindIndex(fieldDeviceNodeIndex, FindBulkTransferParameterSetNodeIndex);
-                    ptsCipParameterSetNodeIndex = _serverNodeRefDescList.FindIndex(fieldDeviceNodeIndex, FindPTSCipParameterSetNodeIndex);
-
-                    // The field device may be at index 0, but the parameter sets are required at a
-                    // positive index. A -1 from any search leaves the handler uncreated.
-                    if (fieldDeviceNodeIndex >= 0 && hsiParameterSetNodeIndex > 0 && bdtParameterSetNodeIndex > 0 && ptsCipParameterSetNodeIndex > 0)
+                    // The handler gets the communication device's part of the browsed list: the
+                    // device node, then the MethodSets and methods browsed below it, up to the next
+                    // device.
+                    if (serverCommNodeIndex >= 0)
                     {
-                        // The handlers receive these four nodes in exactly this order: field
-                        // device, bulk transfer, PTS CIP, then HSI parameter set.
-                        fdiParameterSetList = new List<ReferenceDescription>();
-                        fdiParameterSetList.Add(_serverNodeRefDescList[fieldDeviceNodeIndex]);// FieldDevice NodeId
-                        fdiParameterSetList.Add(_serverNodeRefDescList[bdtParameterSetNodeIndex]);// BulkTransferParameterSet NodeId
-                        fdiParameterSetList.Add(_serverNodeRefDescList[ptsCipParameterSetNodeIndex]);// PTSCipParameterSet NodeId
-                        fdiParameterSetList.Add(_serverNodeRefDescList[hsiParameterSetNodeIndex]);// HSI ParameterSet NodeId
+                        fdiParameterSetList = _serverNodeRefDescList.Skip(serverCommNodeIndex).TakeWhile((node, index) => index == 0 || node.NodeClass == NodeClass.Method || node.BrowseName.Name == "MethodSet").ToList();
 
                         // Matching is by substring and checked in this order, so a channel name
                         // containing several type names gets the first match.
                         if (strChannelName.Contains("PROFINETDeviceType"))
                         {
-                            commProtocolHandler = new Fdi.Profinet.ProfinetFdiCommServer(_logger, fdiParameterSetList, _opcUaClientWrapper);
+                            commProtocolHandler = new Fdi.Profinet.ProfinetFdiCommServer(_logger, fdiParameterSetList, _opcuaClientWrapper);
                         }
                         else if (strChannelName.Contains("PROFIBUSDeviceType"))
                         {
-                            commProtocolHandler = new Fdi.Profibus.ProfibusFdiCommServer(_logger, fdiParameterSetList, _opcUaClientWrapper);
+                            commProtocolHandler = new Fdi.Profibus.ProfibusFdiCommServer(_logger, fdiParameterSetList, _opcuaClientWrapper);
                         }
                         else if (strChannelName.Contains("FFH1DeviceType"))
                         {
                             // Only the FF H1 handler also receives the device communication
                             // settings.
-                            commProtocolHandler = new Fdi.FF_H1.FF_H1FdiCommServer(_logger, fdiParameterSetList, _opcUaClientWrapper, _devicesCommSettings);
+                            commProtocolHandler = new Fdi.FF_H1.FF_H1FdiCommServer(_logger, fdiParameterSetList, _opcuaClientWrapper, _deviceCommSettings);
                         }
 
                         // An unrecognised channel type is not cached, so each later request for
                         // that node retries creation.
                         if (commProtocolHandler != null)
                         {
-                            this._serverComProtocolHandlerDic.Add(strNodeName, commProtocolHandler);
+                            this._protocolHandlers.Add(strNodeName, commProtocolHandler);
                             return commProtocolHandler;
                         }
                         else
@@ -226,7 +212,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
                 // Reached when server communication devices is empty or the node is already
                 // cached.
-                if (!(this._serverComProtocolHandlerDic.TryGetValue(strNodeName, out IProtocolHandler protocolHandlerdata)))
+                if (!(this._protocolHandlers.TryGetValue(strNodeName, out IProtocolHandler protocolHandlerdata)))
                 {
                     _logger?.Log(new FDICommServer.Common.CommServerLogEntry(hostPath, "GenericFdiCommServer::FindProtocolHandler(): ERROR - no protocol handler is found for " + strNodeName, "FDI Method", TraceEventType.Error));
                     return null;

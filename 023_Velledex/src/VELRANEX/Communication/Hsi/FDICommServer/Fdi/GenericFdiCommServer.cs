@@ -1,9 +1,7 @@
 #region Unmerged Usings
-using Velledex.CCS.Common.Data.DDGraphs;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
 using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper;
-using Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper.Core;
 using Velledex.CCS.Communication.Hsi.Hierarchy;
 #endregion
 using System;
@@ -40,7 +38,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             {
                 // The list is read only under its lock, so the index searches and the backward
                 // walk see one consistent list; the earlier null check is made outside the lock.
-                lock (this.m_ServerNodeRefDescListLockObj)
+                lock (this._opcuaClientWrapperLockTarget)
                 {
                     int methodIndex = -1;
 
@@ -62,7 +60,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                 "GenericFdiCommServer::GetMethodNParentFromRefDescList(): method ID = " + p_MethodId,
                                 "FDI Method",
                                 TraceEventType.Information);
-                            Logger?.Log(loggableMsgEntry);
+                            _logger?.Log(loggableMsgEntry);
                         }
                     }
                     else
@@ -75,13 +73,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         }
 
                         //look for the specified channel
-                        string channelId = this.ServerCommunicationDevices[p_ChannelId];
-                        // The channel is matched by comparing the DisplayName with the value
-                        // mapped from p_ChannelId, not with p_ChannelId itself.
+                        var channelId = this.ServerCommunicationDevices[p_ChannelId];
+                        // The channel is the communication device node that p_ChannelId maps to.
                         int channelIndex = this._serverNodeRefDescList.FindIndex(
                             (item) =>
-                            ((item.NodeClass == Opc.Ua.NodeClass.Variable) &&
-                            (item.DisplayName == channelId)));
+                            ((item.NodeClass == Opc.Ua.NodeClass.Object) &&
+                            (item.NodeId == channelId)));
 
                         if (channelIndex >= 0)
                         {
@@ -99,7 +96,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                     "GenericFdiCommServer::GetMethodNParentFromRefDescList(): method ID = " + p_MethodId,
                                     "FDI Method",
                                     TraceEventType.Information);
-                                Logger?.Log(loggableMsgEntry);
+                                _logger?.Log(loggableMsgEntry);
                             }
                         }
                         else
@@ -110,7 +107,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                 string.Format("Channel ID '{0}' not found in reference list.", channelId),
                                 "FDI Method",
                                 TraceEventType.Warning);
-                            Logger?.Log(LoggableMsgEntry);
+                            _logger?.Log(LoggableMsgEntry);
                         }
                     }
 
@@ -147,7 +144,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                            string.Format("GenericFdiCommServer::GetMethodNParentFromRefDescList(): method parent ID = {0}", p_MethodParentId),
                                            "FDI Method",
                                            TraceEventType.Information);
-                                    Logger?.Log(loggableMsgEntry);
+                                    _logger?.Log(loggableMsgEntry);
                                     retVal = true;
                                     break;
                                 }
@@ -156,7 +153,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         }
                         catch (Exception ex)
                         {
-                            Logger?.Log(new CommServerLogEntry(
+                            _logger?.Log(new CommServerLogEntry(
                                 p_MethodName,
                                 "Exception while finding parent node: " + ex.Message,
                                 "FDI Method",
@@ -183,7 +180,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             // apart from an empty list (no variables).
             List<Opc.Ua.ReferenceDescription> VariableReferenceDescriptionList = null;
 
-            lock (this.m_ServerNodeRefDescListLockObj)
+            lock (this._opcuaClientWrapperLockTarget)
             {
                 if (this._serverNodeRefDescList != null)
                 {
@@ -208,7 +205,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         "FDI Method",
                         TraceEventType.Error);
 
-                    Logger?.Log(loggableMsgEntry);
+                    _logger?.Log(loggableMsgEntry);
                 }
             }
 

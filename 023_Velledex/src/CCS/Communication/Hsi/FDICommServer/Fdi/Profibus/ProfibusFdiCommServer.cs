@@ -314,15 +314,15 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 						};
 
 						CallMethodResultCollection connectOutput = null;
-						StatusCode connectStatus = this.opcUaClientWrapper.Call(connParentObjId, connMethodId, input, ref connectOutput);
+						StatusCode connectStatus = this.opcUaClientWrapper.Call(connParentObjId, connMethodId, input, out connectOutput);
 
-						// The call must return exactly one output; any other count leaves the
+						// The call must return exactly one result; any other count leaves the
 						// preset CallFailed status.
 						if (connectOutput != null && connectOutput.Count == 1)
 						{
 							if (StatusCode.IsGood(connectStatus))
 							{
-								var serviceErrVariant = new Variant(connectOutput[0]);
+								var serviceErrVariant = new Variant(connectOutput[0].OutputArguments[0]);
 								if (serviceErrVariant.Value != null)
 								{
 									// parse service error first
@@ -422,7 +422,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 					if (disconnMethodId != NodeId.Null && disconParentObjId != NodeId.Null)
 					{
 						CallMethodResultCollection disconnectOutput = null;
-						StatusCode disconnectStatus = this.opcUaClientWrapper.Call(disconParentObjId, disconnMethodId, input, ref disconnectOutput);
+						StatusCode disconnectStatus = this.opcUaClientWrapper.Call(disconParentObjId, disconnMethodId, input, out disconnectOutput);
 
 						if (disconnectOutput != null && disconnectOutput.Count == 1)
 						{
@@ -653,7 +653,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 					// ValidateTransferResponse has already checked that output holds exactly three
 					// entries and that the third parses as an int, so indexing it here is in
 					// range.
-					var serviceErrorCode = Convert.ToInt32(output[2]);
+					var serviceErrorCode = Convert.ToInt32(output[2].Value);
 					var transferServiceErrorCode = (TransferServiceErrorCode)serviceErrorCode;
 
 					if (transferServiceErrorCode == TransferServiceErrorCode.InvalidReceiveDataContent)

@@ -278,7 +278,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     VariantCollection outputParams;
                     CallMethodResultCollection result = null;
 
-                    opcuaClientWrapper.Call(connectParentNodeId, connectMethodId, inputArgs, ref result);
+                    opcuaClientWrapper.Call(connectParentNodeId, connectMethodId, inputArgs, out result);
 
                     // The call result must be good and carry exactly one output, the service
                     // error.
@@ -365,7 +365,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     VariantCollection inputArgs = new VariantCollection() { commRelId };
                     CallMethodResultCollection result = null;
 
-                    StatusCode callStatus = opcuaClientWrapper.Call(disconnectParentNodeId, disconnectMethodId, inputArgs, ref result);
+                    StatusCode callStatus = opcuaClientWrapper.Call(disconnectParentNodeId, disconnectMethodId, inputArgs, out result);
 
                     if (StatusCode.IsGood(callStatus) && result != null && result.Count == 1)
                     {
