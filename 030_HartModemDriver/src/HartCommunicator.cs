@@ -1,6 +1,7 @@
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriver;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
@@ -16,11 +17,13 @@ namespace MideTix.Tests
 {
     /// <summary>
     /// Runs the service as users start it (`mono MideTix.exe`, MONO_IOMAP=all) from a copy of its files in a temp
-    /// folder, its endpoint moved to a free loopback port, behind a pseudo terminal (socat) so that Ctrl+C stops it.
+    /// folder, its endpoint moved to a free loopback port (or on request kept where its configuration puts it, where
+    /// the GPE channel looks for it), behind a pseudo terminal (socat) so that Ctrl+C stops it.
     /// The service keeps its channel configuration and certificate stores under CommonApplicationData, as the code
     /// builds those paths; the configuration file there is replaced for the run (one active TCP channel "sim" to a
     /// simulated Modbus TCP device with unit 2, and on request one active RTU channel "line" to a simulated RTU slave
-    /// with address 2) and put back afterwards.
+    /// with address 2) and put back afterwards. Only one service runs at a time on the machine (test projects run side
+    /// by side): a lock file held from start to Dispose makes the next one wait.
     /// </summary>
     public sealed class ServiceProcess : IDisposable
     {
@@ -29,14 +32,25 @@ namespace MideTix.Tests
         public static readonly string ConfigurationFile = Path.Combine(ServerFolder, "Configuration", "Configuration.xml");
         public static readonly string TrustedCertificates = Path.Combine(ServerFolder, "CertificateStores", "TrustedCertificates", "certs");
 
-        private readonly bool _dataFolderExisted = Directory.Exists(DataFolder);
+        /// <summary>The endpoint the service's configuration names.</summary>
+        public const string ConfiguredEndpointUrl = "opc.tcp://localhost:7001/MideTix";
+
+        private static readonly string LockFile = Path.Combine(Path.GetTempPath(), "velledex-midetix-service.lock");
+
+        private readonly int _lock;
+
+        private readonly bool _dataFolderExisted;
         private readonly byte[] _savedConfiguration;
         private readonly Process _process;
         private readonly StringBuilder _output = new StringBuilder();
 
         /// <param name="rtuChannel">also an RTU channel on a serial line to a simulated RTU slave</param>
-        public ServiceProcess(bool rtuChannel = false)
+        /// <param name="configuredEndpoint">serve on the configured endpoint instead of a free port</param>
+        public ServiceProcess(bool rtuChannel = false, bool configuredEndpoint = false)
         {
+            _lock = open(LockFile, 0x42, Convert.ToInt32("666", 8));
+            if (_lock < 0 || flock(_lock, 2) != 0) throw new IOException("lock " + LockFile + " not taken: " + Marshal.GetLastWin32Error());
+            _dataFolderExisted = Directory.Exists(DataFolder);
             _savedConfiguration = File.Exists(ConfigurationFile) ? File.ReadAllBytes(ConfigurationFile) : null;
             Folder = Path.Combine(Path.GetTempPath(), "midetix-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -83,10 +97,10 @@ namespace MideTix.Tests
             Directory.CreateDirectory(Path.Combine(Folder, ".mono"));
             File.WriteAllText(Path.Combine(Folder, ".mono", "config"),
                 $"<configuration><dllmap dll=\"MonoPosixHelper\" target=\"{Path.Combine(Folder, "libptyserial.so")}\" /></configuration>");
-            Port = FreePort();
-            EndpointUrl = "opc.tcp://127.0.0.1:" + Port + "/ModbusCommServer";
+            Port = configuredEndpoint ? new Uri(ConfiguredEndpointUrl).Port : FreePort();
+            EndpointUrl = configuredEndpoint ? ConfiguredEndpointUrl : "opc.tcp://127.0.0.1:" + Port + "/MideTix";
             string configPath = Path.Combine(Folder, "OPC.UA.UServer.Config.xml");
-            File.WriteAllText(configPath, File.ReadAllText(configPath).Replace("opc.tcp://127.0.0.1:48031/ModbusCommServer", EndpointUrl));
+            File.WriteAllText(configPath, File.ReadAllText(configPath).Replace(ConfiguredEndpointUrl, EndpointUrl));
 
             var start = new ProcessStartInfo("socat", "- EXEC:\"mono MideTix.exe\",pty,setsid,ctty,stderr")
             {
@@ -181,8 +195,18 @@ namespace MideTix.Tests
                 catch (IOException)
                 {
                 }
+                close(_lock);
             }
         }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int open(string path, int flags, int mode);
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int flock(int fd, int operation);
+
+        [DllImport("libc")]
+        private static extern int close(int fd);
 
         private void WaitForEndpoint()
         {

@@ -61,7 +61,7 @@ namespace MideTix.Tests
                     NodeId channel = session.FindStartingWith(server, "MBRTUChannel 1-line");
                     NodeId methodSet = session.Find(channel, "MethodSet");
                     NodeId providerSet = session.Find(channel, "ServiceProvider", "MethodSet");
-                    Assert.Equal(0, session.Call(server, session.Find(server, "Initialize")).ServiceError());
+                    Assert.Equal(0, session.Call(server, session.Find(server, "MethodSet", "Initialize")).ServiceError());
 
                     CallMethodResult scanned = session.ScanUntilDone(methodSet);
                     Assert.Equal(0, scanned.ServiceError());
@@ -114,8 +114,8 @@ namespace MideTix.Tests
             using (Session session = _service.Connect(ServiceProcess.ClientCertificate))
             {
                 NodeId server = session.Find(ObjectIds.ObjectsFolder, "ModbusCommunicationServer");
-                NodeId initialize = session.Find(server, "Initialize");
-                NodeId reset = session.Find(server, "Reset");
+                NodeId initialize = session.Find(server, "MethodSet", "Initialize");
+                NodeId reset = session.Find(server, "MethodSet", "Reset");
                 NodeId channel = session.FindStartingWith(server, "MBTCPChannel 1-sim");
                 NodeId methodSet = session.Find(channel, "MethodSet");
                 NodeId providerSet = session.Find(channel, "ServiceProvider", "MethodSet");
@@ -214,7 +214,7 @@ namespace MideTix.Tests
             using (Session session = _service.Connect(null))
             {
                 NodeId server = session.Find(ObjectIds.ObjectsFolder, "ModbusCommunicationServer");
-                CallMethodResult result = session.Call(server, session.Find(server, "Initialize"));
+                CallMethodResult result = session.Call(server, session.Find(server, "MethodSet", "Initialize"));
                 Assert.Equal(StatusCodes.BadUserAccessDenied, result.StatusCode.Code);
                 Assert.Empty(result.OutputArguments);
                 session.Close();

@@ -210,13 +210,13 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
 
         public void QueueSendRequest(SpecifierBase sendSpec, AsyncResult<SendRequestResult> sendRequestAsyncResult)
         {
-            this.logger?.Log(new LogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (+)", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (+)", TraceEventType.Information));
 
             // Requests arriving before Initialize or after Shutdown are dropped only with a log
             // entry; the async result is never completed for them.
             if (!this.Initialized || !(sendSpec is SendRequestSpecifier sendRequestSpecifier))
             {
-                this.logger?.Log(new LogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (-) ERROR - wrong input type", TraceEventType.Error));
+                this.logger?.Log(new FdiCommLogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (-) ERROR - wrong input type", TraceEventType.Error));
                 return;
             }
 
@@ -231,12 +231,12 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
             // Queuing is not awaited, so this method returns before the request is in the queue;
             // the request's result is delivered later through the async result.
             this.incomingQueue.AddRequestAsync(gpeHsiRequest).FireAndForget();
-            this.logger?.Log(new LogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (-)", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (-)", TraceEventType.Information));
         }
 
         public void QueueIdentifyRequest(IdentifyDeviceSpecifier identifyDeviceSpecifier, AsyncResult<IdentifyDeviceResult> identifyRequestAsyncResult)
         {
-            this.logger?.Log(new LogEntry(new SystemId(identifyDeviceSpecifier.HostPath), "TaskBasedGpeHsiComm::QueueIdentifyRequest(): shouldn't be called", TraceEventType.Warning));
+            this.logger?.Log(new FdiCommLogEntry(new SystemId(identifyDeviceSpecifier.HostPath), "TaskBasedGpeHsiComm::QueueIdentifyRequest(): shouldn't be called", TraceEventType.Warning));
         }
 
         public void Shutdown()

@@ -58,7 +58,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
 
         public async Task<bool> ShutdownAsync()
         {
-            this.logger?.Log(new c("GpeCommServerComm::ShutdownAsync(): (+)", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry("GpeCommServerComm::ShutdownAsync(): (+)", TraceEventType.Information));
             try
             {
                 // Cleared before the bridge is shut down so SendAsync returns false at once, even
@@ -76,18 +76,18 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
             catch (Exception ex)
             {
                 Status status = new Status(StatusCodes.CommunicationManagerStatus.Unknown, StatusType.Error, false);
-                this.logger?.Log(new c("GpeCommServerComm::ShutdownAsync(): (-) ERROR - Failed", TraceEventType.Information));
+                this.logger?.Log(new FdiCommLogEntry("GpeCommServerComm::ShutdownAsync(): (-) ERROR - Failed", TraceEventType.Information));
                 // Any failure becomes a StatusException with an error status; the bridge field is
                 // left set in that case, so a later call tries the same bridge again.
                 throw new StatusException(status, ex.Message, ex.InnerException);
             }
-            this.logger?.Log(new c("GpeCommServerComm::ShutdownAsync(): (-)", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry("GpeCommServerComm::ShutdownAsync(): (-)", TraceEventType.Information));
             return true;
         }
 
         private async Task ConnectToCommServerAsync()
         {
-            this.logger?.Log(new c("GpeCommServerComm::ConnectToCommServerAsync(): (+): - Connecting OPC-UA Server", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry("GpeCommServerComm::ConnectToCommServerAsync(): (+): - Connecting OPC-UA Server", TraceEventType.Information));
             lock (this.bridgeLock)
             {
                 if (this.bridge == null)
@@ -99,7 +99,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
             // The lock only guards creating the bridge and subscribing to it; the connect runs
             // outside the lock so an await never happens while it is held.
             await Task.WhenAll(this.bridge.ConnectAsync());
-            this.logger?.Log(new c("GpeCommServerComm::ConnectToCommServerAsync(): (-)", TraceEventType.Information));
+            this.logger?.Log(new FdiCommLogEntry("GpeCommServerComm::ConnectToCommServerAsync(): (-)", TraceEventType.Information));
         }
 
         private void OnConnectionChanged(string hostName, bool connected)

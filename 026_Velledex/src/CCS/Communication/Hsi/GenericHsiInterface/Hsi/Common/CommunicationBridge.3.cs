@@ -77,30 +77,6 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         }
 
         /// <summary>
-        /// This method can be used to connect to the HSI
-        /// </summary>
-        /// <returns>A task representing the asynchronous operation</returns>
-        public Task ConnectAsync() => Task.Run(
-            () =>
-        {
-            // Any requests still pending are completed with a CommunicationTimeout status and
-            // removed under the lock, so the cache is empty once the task finishes.
-            lock (this.pendingRequests)
-            {
-                foreach (var request in this.pendingRequests)
-                {
-                    // Set the result of the request as unsuccessful
-                    request.Value.SetAsCompleted(
-                        new Status(
-                            StatusCodes.CommunicationManagerStatus.CommunicationTimeout));
-                }
-
-                // Clear the cache
-                this.pendingRequests.Clear();
-            }
-        });
-
-        /// <summary>
         /// Completes all pending requests as unsuccessful and clears the cache
         /// </summary>
         private void CancelAllRequests()
@@ -133,29 +109,6 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         /// <param name="newConnectionStatus">The new connection status</param>
         private void RaiseConnectionChanged(string endpoint, bool newConnectionStatus) =>
             this.connectionChangedHandler?.Invoke(endpoint, newConnectionStatus);
-
-        /// <summary>
-        /// Disconnects from the HSI
-        /// </summary>
-        /// <returns>A value indicating whether the shutdown completed</returns>
-        public async Task<bool> ShutdownAsync()
-        {
-            _logger?.Log(new BridgeLogEntry("CommunicationBridge::ShutdownAsync(): (+)", "Communication Bridge", TraceEventType.Verbose));
-
-            // The event is raised on a thread pool thread, so subscribers do not run on the
-            // caller's thread. The endpoint passed is always "OPCEndpoint".
-            await Task.Run(
-                () =>
-            {
-                // Notify waiters that the communication with the OPC Server endpoint has been broken
-                this.RaiseConnectionChanged("OPCEndpoint", false);
-            }).ConfigureAwait(false);
-
-            _logger?.Log(new BridgeLogEntry("CommunicationBridge::ShutdownAsync(): (-)", "Communication Bridge", TraceEventType.Verbose));
-
-            // The method always reports true once the event has been raised.
-            return true;
-        }
 
         /// <summary>
         /// Returns a string which serves as an identifier of a request.

@@ -1,7 +1,6 @@
 namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 {
    using Communication.Hsi.GenericHsiInterface.OPCUAClientWrapper;
-   using Communication.Hsi.GenericHsiInterface.Scan;
    using Communication.Hsi.Hierarchy;
    using Velledex.CCS.Communication.Interfaces;
    using System.Collections.Concurrent;
@@ -170,15 +169,8 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
          {
             // The cast assumes the completed call yields a List<object>; any other result type
             // throws InvalidCastException here.
-            Bridge.HandleTransferCompleted(Request, (List<object>)ResultSource.e());
+            Bridge.HandleTransferCompleted(Request, (List<object>)ResultSource.OutputArguments());
          }
-      }
-
-      private sealed partial class AsyncScanContext
-      {
-         public CommunicationBridge Bridge;
-         public GpeScanSpecifier ScanSpecifier;
-         public Func<Task> Continuation;
       }
    }
 }

@@ -149,7 +149,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                 // Returns without Success and without any reset; the status stays at the last
                 // device's outcome.
-                if (!this.ScanSpecifier.GpeItems.Children.Any())
+                if (this.ScanSpecifier.GpeItems == null || !this.ScanSpecifier.GpeItems.Children.Any())
                 {
                     return;
                 }

@@ -117,7 +117,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 {
                     // isConnected is set only after watching completes without throwing; a throw
                     // here skips it and is handled in the catch.
-                    await WatchConnectionAsync();
+                    await HandleConnectionAsync();
 
                     isConnected = true;
                 }

@@ -17,7 +17,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
     /// </summary>
     public partial class CommunicationBridge
     {
-        private async Task HandleDisconnectAsync()
+        private async Task HandleDisconnectAsync(string caller)
         {
             _logger?.Log(new BridgeLogEntry("CommunicationBridge::HandleDisconnectAsync(): (+)", "Communication Bridge", TraceEventType.Information));
 
@@ -53,7 +53,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     throw new Exception("Failed to reconnect OPC-UA server");
                 }
 
-                await this.WatchConnectionAsync();
+                await this.HandleConnectionAsync();
 
                 _logger?.Log(new BridgeLogEntry("CommunicationBridge::HandleDisconnectAsync(): (-)", "Communication Bridge", TraceEventType.Information));
             }

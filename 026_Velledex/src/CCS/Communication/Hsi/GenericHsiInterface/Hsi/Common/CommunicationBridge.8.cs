@@ -42,12 +42,12 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                         $"Found Connected",
                         TraceEventType.Information));
 
-                    // The driver call runs on the thread pool and carries the bridge's
+                    // The scan runs on the thread pool and carries the bridge's
                     // cancellation token, so a shutdown that cancels the source can stop a scan
                     // that is still running.
-                    await Task.Run(() => _driver.HandleScanRequestAsync(
-                        scanSpecifier, 
-                        this.cancellationSource.Token))
+                    await Task.Run(
+                        new AsyncScanContext { Bridge = this, ScanSpecifier = scanSpecifier }.ScanDevices,
+                        this.cancellationSource.Token)
                         .ConfigureAwait(continueOnCapturedContext: false);
 
                     this._logger?.Log(new BridgeLogEntry(

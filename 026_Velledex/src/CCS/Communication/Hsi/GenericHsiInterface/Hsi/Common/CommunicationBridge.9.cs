@@ -5,7 +5,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Communication.Hsi.Hierarchy;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
-using Velledex.CCS.Communication.Interfaces.GpeObjectRequesters;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

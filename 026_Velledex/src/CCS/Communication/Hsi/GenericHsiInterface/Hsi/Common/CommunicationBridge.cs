@@ -44,7 +44,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
         private Action<string, bool> connectionChangedHandler;
         private bool isDisposed;
-        private static readonly object instanceLock;
+        private static readonly object instanceLock = new object();
         private static uint idCounter;
 
         public CommunicationBridge(ILogger logger, IHsiConfiguration configuration)

@@ -37,6 +37,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         FailedInvalidDeviceIdentification = -5,    //!< invalid device identification specifier
         FailedInvalidLinkIdArg = -6,      //!< invalid link id argument
         FailedInvalidOrdNumberArg = -7,    //!< invalid ord number argument
+
+        // Other spellings of the members above.
+        Good = Success
     }
 
     public enum DisconnectServiceErrorCode
@@ -63,7 +66,12 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         /// <summary>
         /// Returned when a reset arrives while the scan is still running.
         /// </summary>
-        Aborted = -4                       //!< Aborted because reset service was received in middle of scan
+        Aborted = -4,                      //!< Aborted because reset service was received in middle of scan
+        ChannelNotActivated = -5,
+
+        // Other spellings of the members above.
+        Successful = Success,
+        ScanAgainRequired = ScanAgain
     }
 
 

@@ -7,8 +7,6 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
     using Velledex.CCS.Async;
     using Velledex.CCS.Common.Async;
-    using Velledex.CCS.Common.Data.Enums;
-    using Velledex.CCS.Common.Status.Enums;
     using Opc.Ua;
     using Opc.Ua.Client;
 

@@ -3,7 +3,6 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
     using System;
     using System.Linq.Expressions;
     using System.Text;
-    using OPCUAClientWrapper.Common;
     using Opc.Ua;
     using Opc.Ua.Client;
 

@@ -4,7 +4,6 @@ using Velledex.CCS.Async;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Communication.Hsi.GenericHsiInterface.OPCUAClientWrapper;
-using Velledex.CCS.Communication.Hsi.Hierarchy.CommunicationServer;
 using Opc.Ua;
 using Opc.Ua.Client;
 using System;
