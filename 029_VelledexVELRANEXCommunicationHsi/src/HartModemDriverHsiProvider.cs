@@ -57,7 +57,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			// The driver builds HART requests from the device settings and configuration; a new
 			// instance is made for every call to Create, so channels do not share request state.
-			HartModemDriverDevice driver = new HartModemDriverDevice(
+			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
@@ -65,7 +65,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			// The same adapter instance is passed to both the request processor and the returned
 			// channel, so requests and channel setup reach one modem connection.
-			IHostComm operator1 = new HartDriverModemAdapter(new HartModemDriverCommunicator(this._deviceServicesLogger));
+			IHostComm operator1 = new HartModemHostComm(new HartCommunicator(this._deviceServicesLogger));
 
 			// The processor ties request building, response validation and modem transport
 			// together and is the only work item the dispatcher runs.
@@ -88,7 +88,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			// The channel takes the dispatcher, configuration and adapter; it is returned only
 			// after Initialize, so callers never receive an unstarted channel.
-			HartModemHsiComm protocol = new HartModemHsiComm(
+			HartHsiComm protocol = new HartHsiComm(
 											hsiRequestDispatcher,
 											hsiConfig,
 											operator1);

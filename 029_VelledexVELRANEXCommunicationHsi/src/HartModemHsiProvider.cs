@@ -54,7 +54,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 				throw new ArgumentNullException("hsiConfig");
 			}
 
-			HartModemDriverDevice driver = new HartModemDriverDevice(
+			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
@@ -63,11 +63,11 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			// Unlike the driver-based provider, this variant talks to the modem through the AMS
 			// modem controller, which reports its activity through a logging callback built on the
 			// same logger.
-			IHartCommunicator communicator = new AmsHartModemController(new HartLoggingCallback(this._deviceServicesLogger));
+			IHartCommunicator communicator = new AmsHartModemController(new HartModemLogger(this._deviceServicesLogger));
 
             // One adapter instance serves both the request processor and the returned channel, so
             // requests and channel setup use one modem connection.
-            IHostComm operator1 = new HartDriverModemAdapter(communicator);
+            IHostComm operator1 = new HartModemHostComm(communicator);
 
             // The processor combines request building, response validation and transport, and is
             // the only work item the dispatcher runs.
@@ -90,7 +90,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			// The channel is returned only after Initialize completes, so callers always get a
 			// started channel.
-			HartModemHsiComm protocol = new HartModemHsiComm(
+			HartHsiComm protocol = new HartHsiComm(
 											hsiRequestDispatcher,
 											hsiConfig,
 											operator1);

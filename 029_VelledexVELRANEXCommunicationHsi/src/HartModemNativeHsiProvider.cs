@@ -57,14 +57,14 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 				throw new ArgumentNullException("hsiConfig");
 			}
 
-			HartModemDriverDevice driver = new HartModemDriverDevice(
+			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
 			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
 
 			// This callback is created but not passed to any object built below.
-			HartLoggingCallback loggingCallback = new HartLoggingCallback(this._deviceServicesLogger);
+			HartModemLogger loggingCallback = new HartModemLogger(this._deviceServicesLogger);
 
 			// Now, here we choose the specific implementation of IHartModemDevice.
 
@@ -92,7 +92,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			HsiRequestDispatcher hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, threadPool, new HsiRequestQueueFactory(), this._deviceServicesLogger, this._configurationServices);
 
-			HartModemHsiComm protocol = new HartModemHsiComm(hsiRequestDispatcher, hsiConfig, operator1);
+			HartHsiComm protocol = new HartHsiComm(hsiRequestDispatcher, hsiConfig, operator1);
 
 			// The channel is returned only after Initialize completes; an exception from it
 			// propagates and the objects built above are not returned.

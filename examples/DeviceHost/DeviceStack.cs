@@ -13,6 +13,7 @@ using Velledex.CCS.Communication.Bootstrapping;
 using Velledex.CCS.Communication.Common.Implementation;
 using Velledex.CCS.Communication.Hsi.FDICommServer.CommServer;
 using Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM;
+using Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.Communication.Hsi.UsbFfInterface;
 using Velledex.CCS.HsiServices.Interfaces;
@@ -25,7 +26,7 @@ namespace DeviceHost
     /// <summary>
     /// The host's part for the device stack: creates the host services from the settings and the layers'
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
-    /// handheld's FF channel, its HART master, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
+    /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
     public class DeviceStack
@@ -78,7 +79,10 @@ namespace DeviceHost
                 new GpeHsiProvider(DevicesCommSettings, Logger),
                 new CommServerHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper()),
                 new UsbFfHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings),
-                new AvengerHartHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper(), new CallContext(new UserContext("DeviceHost"), "en", 0, "HART"))
+                new AvengerHartHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper(), new CallContext(new UserContext("DeviceHost"), "en", 0, "HART")),
+                new HartModemHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper()),
+                new HartModemDriverHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper()),
+                new HartModemNativeHsiProvider(DevicesCommSettings, Logger, ConfigurationSettings, new DotNetWrapper())
             };
             providers.AddRange(moreProviders);
             CommunicationBootstrapper = new CommunicationManagerBootstrapper();

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an HSI channel that carries HART requests (HartHsiComm).
+/// </summary>
+public interface IHartComm
+{
+}

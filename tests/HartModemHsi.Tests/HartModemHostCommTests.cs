@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using HartModem.Tests;
+using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
+using Velledex.CCS.Communication.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper;
+using Velledex.CCS.Communication.Hsi.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
+using Xunit;
+
+namespace HartModemHsi.Tests
+{
+    /// <summary>
+    /// 028's HartModemHostComm, the transport HartModemHsiProvider's channel sends through, over 124's
+    /// AmsHartModemController made ready as 124's own tests make it (its notifier window built before Connect; the
+    /// provider can't wait for it, see HartModemHsiJobTests.NotifierRace), on the simulated HART field device.
+    /// </summary>
+    [Collection("HartModem")]
+    public class HartModemHostCommTests
+    {
+        private sealed class DiscardingLogger : Logging.Interfaces.ILogger
+        {
+            public bool ShouldLog(Logging.Interfaces.LogEntry entry) => true;
+
+            public void Log(Logging.Interfaces.LogEntry entry) { }
+
+            public void LogFormat(Logging.Interfaces.LogEntry entry, string format, params object[] args) { }
+        }
+
+        /// <summary>The host communication opened on the modem at COM3 as the channel's Initialize opens it.</summary>
+        private static HartModemHostComm Open(uint timeoutMs)
+        {
+            var controller = new AmsHartModemController(new DiscardingLogger());
+            object listener = typeof(AmsHartModemController).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+            FieldInfo window = listener.GetType().GetField("_window", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(SpinWait.SpinUntil(() => window.GetValue(listener) != null, 30000), "no notifier window");
+
+            var hostComm = new HartModemHostComm(controller);
+            hostComm.Initialize(new HsiConfigurationImpl(new HsiInstanceSpecifier(typeof(HartModemHsiProvider), new HsiSid("HART-MODEM")), new HsiConfigurationData
+            {
+                { "CommPortAddress", HartModemEnvironment.ModemPort },
+                { "MasterType", (ushort)128 },
+                { "Timeout", timeoutMs }
+            }));
+            return hostComm;
+        }
+
+        [Fact]
+        public void Send_GivesTheRequestTheDevicesReply()
+        {
+            var hostComm = Open(30000);
+            try
+            {
+                var request = new HartHostSpecifier(HartFrames.ShortRequest(HartFrames.PrimaryMaster, 3), 0, "0");
+                hostComm.Send(request);
+
+                byte[] reply = request.HartMessageFromDevice;
+                Assert.NotNull(reply);
+                Assert.Equal(new byte[] { 0x06, HartFrames.PrimaryMaster, 3 }, reply.Take(3).ToArray());
+                Assert.Equal(12, HartFrames.ReplyData(reply)[4]); // kPa
+            }
+            finally
+            {
+                hostComm.Shutdown();
+            }
+        }
+
+        [Fact]
+        public void Send_ToAnAddressWithoutDevice_EndsAfterTheTimeoutAsInternalErrorWithoutReply()
+        {
+            var hostComm = Open(2000);
+            try
+            {
+                var request = new HartHostSpecifier(HartFrames.ShortRequest(HartFrames.PrimaryMaster | 5, 0), 0, "5");
+                var watch = Stopwatch.StartNew();
+                hostComm.Send(request);
+
+                Assert.True(watch.ElapsedMilliseconds >= 2000, $"ended after {watch.Elapsed}");
+                Assert.Equal(HartCompletion.InternalError, request.HartCompletionState);
+                Assert.Null(request.HartMessageFromDevice);
+            }
+            finally
+            {
+                hostComm.Shutdown();
+            }
+        }
+    }
+}
