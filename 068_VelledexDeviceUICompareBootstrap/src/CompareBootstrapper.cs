@@ -7,7 +7,7 @@ using Velledex.DeviceUI.Compare.Implementation.ViewModels;
 using Velledex.DeviceUI.Compare.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UIDRenderer.LayoutManager.Factory;
+using Velledex.DeviceUI.UidRenderer.LayoutManager.Factory;
 using Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN;
 using Velledex.Utilities.Common.Interfaces;
 

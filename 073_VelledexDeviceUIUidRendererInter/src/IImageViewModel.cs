@@ -4,7 +4,7 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
     /// Most members are attribute view models, so their values and quality come through
     /// subscriptions.
     /// </summary>
-    public interface IImageViewModel : IItemViewModel, ISubscribable, IItemViewModelDataInitialization, ISubWindowViewModel, IContainSubWindowCallback, IUipLaunchCallback, IAttributeNotificationCallback
+    public interface IImageViewModel : IItemViewModel, ILayoutItem, ISubscribable, IItemViewModelDataInitialization, ISubWindowViewModel, IContainSubWindowCallback, IUipLaunchCallback, IAttributeNotificationCallback
     {
         string Label { get; set; }
         IAttributeViewModel Help { get; set; }

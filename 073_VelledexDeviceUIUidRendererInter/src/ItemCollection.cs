@@ -11,8 +11,7 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
     public partial class ItemCollection<T> : ObservableCollection<T>, IEquatable<ItemCollection<T>>
     {
         /// <summary>
-        /// This uses the == operator, which no overload shown here redefines for this type, so it
-        /// compares references. It returns false for null.
+        /// This uses the == operator, which compares references. It returns false for null.
         /// </summary>
         public bool Equals(ItemCollection<T> itemCollection)
         {
@@ -39,6 +38,14 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
             }
 
             return hash;
+        }
+
+        /// <summary>
+        /// Reference equality.
+        /// </summary>
+        public static bool operator ==(ItemCollection<T> itemCollection1, ItemCollection<T> itemCollection2)
+        {
+            return ReferenceEquals(itemCollection1, itemCollection2);
         }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 
-namespace Velledex.DeviceUI.UIDRenderer.LayoutManager
+namespace Velledex.DeviceUI.UidRenderer.LayoutManager
 {
     /// <summary>
     /// represents the base class for any layout item within the hierachy of layout items in a screen

@@ -1,4 +1,4 @@
-using Velledex.DeviceUI.UIDRenderer.LayoutManager;
+using Velledex.DeviceUI.UidRenderer.LayoutManager;
 
 namespace Velledex.DeviceUI.UidRenderer.LayoutManager
 {

@@ -1,6 +1,6 @@
 using System;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UIDRenderer.LayoutManager;
+using Velledex.DeviceUI.UidRenderer.LayoutManager;
 
 namespace Velledex.DeviceUI.UidRenderer.LayoutManager
 {

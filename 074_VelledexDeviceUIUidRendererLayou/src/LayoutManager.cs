@@ -238,11 +238,10 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
                   // last row.
                   var nextRow = new RowLayoutItem(
                      column.LayoutItems.OfType<IRowLayoutItem>().Last().RowNumber + 1);
-                  column.AddLayoutItem(nextRow);
-
                   AddRowItemsToMapOfAllColumnItemsInHierarchy(remainingCells,
                      cellsWithSameSubRow,
                      nextRow);
+                  column.AddLayoutItem(nextRow);
                }
             }
 
@@ -258,11 +257,10 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
                   var rowNumber = rowItems.Count == 0 ? 0 : rowItems.Last().RowNumber + 1;
 
                   var nextRow = new RowLayoutItem(rowNumber);
-                  mainRow.AddLayoutItem(nextRow);
-
                   AddRowItemsToMapOfAllColumnItemsInHierarchy(remainingCells,
                      cellsWithSameSubRow,
                      nextRow);
+                  mainRow.AddLayoutItem(nextRow);
                }
                else
                {
@@ -306,7 +304,6 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
             var cellsInColumn = cellUnderEvaluation.Where(x => x.Column == columnIndex).ToList();
 
             var column = new ColumnLayoutItem(columnIndex, cell.XSpanCount);
-            row.AddLayoutItem(column);
 
             // Column indexes advance by each cell's span. With spans 2, 1 and 3, the columns start
             // at 0, 2 and 3.
@@ -338,18 +335,21 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
             {
                column.Cell = cell;
             }
+
+            row.AddLayoutItem(column);
          }
       }
 
       /// <summary>
       /// The container width is the widest row, measured as the sum of its cells' spans. For
-      /// example, rows with spans 1+2 and 4 give a width of 4. The ushort sum wraps past 65535.
+      /// example, rows with spans 1+2 and 4 give a width of 4. Sub-cells after the first sit under
+      /// their cell and add no width. The ushort sum wraps past 65535.
       /// </summary>
       private void DoColumnJustification(IEnumerable<ICellViewModel> currentCells)
       {
          ushort rowSpanUnderComparison = 0;
 
-         foreach (var cell in currentCells)
+         foreach (var cell in currentCells.Where(x => !(x.SubCellNumber > 0)))
          {
             rowSpanUnderComparison += cell.XSpanCount;
          }

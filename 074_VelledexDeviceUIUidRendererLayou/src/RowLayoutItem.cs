@@ -1,6 +1,6 @@
 using Velledex.Utilities.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UIDRenderer.LayoutManager;
+using Velledex.DeviceUI.UidRenderer.LayoutManager;
 
 namespace Velledex.DeviceUI.UidRenderer.LayoutManager
 {

@@ -4,7 +4,7 @@ using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Implementations.Factories.Parameters;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.DeviceUI.UIDRenderer.LayoutManager.Factory;
+using Velledex.DeviceUI.UidRenderer.LayoutManager.Factory;
 using Velledex.DeviceUI.UidRenderer.Implementations.LayoutRuleProviders;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using System.Diagnostics;

@@ -14,15 +14,16 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN
 
         public CyvovanComplexItemSizeFormatter()
         {
-            // Tuple order is (height, width): FiveByThirteen gives 5 rows and 13 columns.
-            _itemSizes.Add(HeightAndWidthEnum.OneByOne, new Tuple<ushort, ushort>(1, 1));
-            _itemSizes.Add(HeightAndWidthEnum.OneByThree, new Tuple<ushort, ushort>(1, 3));
-            _itemSizes.Add(HeightAndWidthEnum.OneByFive, new Tuple<ushort, ushort>(1, 5));
-            _itemSizes.Add(HeightAndWidthEnum.TwoBySeven, new Tuple<ushort, ushort>(2, 7));
-            _itemSizes.Add(HeightAndWidthEnum.ThreeByEight, new Tuple<ushort, ushort>(3, 8));
-            _itemSizes.Add(HeightAndWidthEnum.FourByNine, new Tuple<ushort, ushort>(4, 9));
-            _itemSizes.Add(HeightAndWidthEnum.FiveByEleven, new Tuple<ushort, ushort>(5, 11));
-            _itemSizes.Add(HeightAndWidthEnum.FiveByThirteen, new Tuple<ushort, ushort>(5, 13));
+            // Tuple order is (X span, Y span), as ISizeFormatter gives it: XxLarge is 5 columns wide
+            // and 13 rows high.
+            _itemSizes.Add(HeightAndWidthEnum.XxxSmall, new Tuple<ushort, ushort>(1, 1));
+            _itemSizes.Add(HeightAndWidthEnum.XxSmall, new Tuple<ushort, ushort>(1, 3));
+            _itemSizes.Add(HeightAndWidthEnum.XSmall, new Tuple<ushort, ushort>(1, 5));
+            _itemSizes.Add(HeightAndWidthEnum.Small, new Tuple<ushort, ushort>(2, 7));
+            _itemSizes.Add(HeightAndWidthEnum.Medium, new Tuple<ushort, ushort>(3, 8));
+            _itemSizes.Add(HeightAndWidthEnum.Large, new Tuple<ushort, ushort>(4, 9));
+            _itemSizes.Add(HeightAndWidthEnum.XLarge, new Tuple<ushort, ushort>(5, 11));
+            _itemSizes.Add(HeightAndWidthEnum.XxLarge, new Tuple<ushort, ushort>(5, 13));
         }
 
         /// <summary>

@@ -4,7 +4,7 @@ using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN;
 using Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder;
 
-namespace Velledex.DeviceUI.UIDRenderer.LayoutManager.Factory
+namespace Velledex.DeviceUI.UidRenderer.LayoutManager.Factory
 {
     public partial class LayoutManagerFactory : ILayoutManagerFactory
     {
@@ -29,27 +29,27 @@ namespace Velledex.DeviceUI.UIDRenderer.LayoutManager.Factory
                 case null: throw new ArgumentNullException(nameof(layoutRule));
                 default: switch (layoutRule.LayoutFormatRule)
                 {
-                    // These four heading formats share one layout manager.
-                    case LayoutFormat.HeadingCellFormat:
-                    case LayoutFormat.HeadingAllDataDisplay:
-                    case LayoutFormat.HeadingMultiColumnDisplay:
-                    case LayoutFormat.ConsoleDisplay:
+                    // These four grid formats share one layout manager.
+                    case LayoutFormat.Default:
+                    case LayoutFormat.Cyvovan:
+                    case LayoutFormat.CyvovanWithNoRowbreaksAfterNonInlineImage:
+                    case LayoutFormat.NonEddl:
                         return this.CreateCyvovanLayoutManager(layoutRule);
                     // Each of the following formats has its own creation method, though all of
                     // them currently build the same formatter, cell builder and layout manager
                     // combination.
-                    case LayoutFormat.NoHeadingAllDataDisplay:
+                    case LayoutFormat.Table:
                         return this.CreateCdapsLayoutManager(layoutRule);
-                    case LayoutFormat.NoHeadingMultiColumnDisplay:
+                    case LayoutFormat.WriteAsOne:
                         return this.CreateCdasLayoutManager(layoutRule);
-                    case LayoutFormat.NoHeadingCellFormat:
+                    case LayoutFormat.Compare:
                         return this.CreateCsvLayoutManager(layoutRule);
-                    case LayoutFormat.NoHeadingValueOnlyDisplay:
+                    case LayoutFormat.CriticalParameters:
                         return this.CreateEdvLayoutManager(layoutRule);
                     // No layout manager exists for these formats or for any unlisted value, so
                     // callers must handle a null result rather than an exception.
-                    case LayoutFormat.NoFormat:
-                    case LayoutFormat.Html:
+                    case LayoutFormat.NotDefined:
+                    case LayoutFormat.BulkEdit:
                     default:
                         return null;
                 }

@@ -52,19 +52,19 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder
             {
                 // Every state must be in the dictionary before any Initialize call, because each
                 // state looks up its transition targets by key from this same dictionary.
-                this._states.Add(CellAnalyzerStateEnum.RowIsEmpty, new RowIsEmptyState(this._logger, this._rule));
-                this._states.Add(CellAnalyzerStateEnum.ItemReceived, new ItemReceivedState(this._logger, this._rule));
-                this._states.Add(CellAnalyzerStateEnum.CbFromItem, new CbFromItemState(this._logger, this._rule));
-                this._states.Add(CellAnalyzerStateEnum.CbFromCb, new CbFromCbState(this._logger, this._rule));
-                this._states.Add(CellAnalyzerStateEnum.CbFromRb, new CbFromRbState(this._logger, this._rule));
+                this._states.Add(CellAnalyzerStateEnum.RowIsEmptyState, new RowIsEmptyState(this._logger, this._rule));
+                this._states.Add(CellAnalyzerStateEnum.ItemReceivedState, new ItemReceivedState(this._logger, this._rule));
+                this._states.Add(CellAnalyzerStateEnum.CbFromItemState, new CbFromItemState(this._logger, this._rule));
+                this._states.Add(CellAnalyzerStateEnum.CbFromCbState, new CbFromCbState(this._logger, this._rule));
+                this._states.Add(CellAnalyzerStateEnum.CbFromRbState, new CbFromRbState(this._logger, this._rule));
                 this._states.Add(CellAnalyzerStateEnum.EndState, new EndState(this._logger, this._rule));
 
                 // initialize state objects
-                this._states[CellAnalyzerStateEnum.RowIsEmpty].Initialize(this._states);
-                this._states[CellAnalyzerStateEnum.ItemReceived].Initialize(this._states);
-                this._states[CellAnalyzerStateEnum.CbFromItem].Initialize(this._states);
-                this._states[CellAnalyzerStateEnum.CbFromCb].Initialize(this._states);
-                this._states[CellAnalyzerStateEnum.CbFromRb].Initialize(this._states);
+                this._states[CellAnalyzerStateEnum.RowIsEmptyState].Initialize(this._states);
+                this._states[CellAnalyzerStateEnum.ItemReceivedState].Initialize(this._states);
+                this._states[CellAnalyzerStateEnum.CbFromItemState].Initialize(this._states);
+                this._states[CellAnalyzerStateEnum.CbFromCbState].Initialize(this._states);
+                this._states[CellAnalyzerStateEnum.CbFromRbState].Initialize(this._states);
                 this._states[CellAnalyzerStateEnum.EndState].Initialize(this._states);
             }
         }
@@ -104,7 +104,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder
             {
                 // The whole walk happens inside this one call: each state handles its item and
                 // hands off to the next until the machine stops.
-                this._states[CellAnalyzerStateEnum.RowIsEmpty].HandleEvent(this._cellAnalyzerContext);
+                this._states[CellAnalyzerStateEnum.RowIsEmptyState].HandleEvent(this._cellAnalyzerContext);
             }
 
             // Returns the context's list itself, so a later call replaces what the context holds

@@ -9,33 +9,33 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
     #endregion
 
     /// <summary>
-    /// State reached after a cell ended on a cell item; every transition first adds an empty
-    /// CellViewModel to the result.
+    /// State reached after a column break that followed a column break; every transition but
+    /// Item first adds an empty CellViewModel to the result.
     /// </summary>
     public class CbFromCbState : CellAnalyzerFsmStateBase<ILayoutItem>
     {
-        public CbFromCbState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.CbFromCb.ToString(), logger, layoutRule) { }
+        public CbFromCbState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.CbFromCbState.ToString(), logger, layoutRule) { }
         public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
         {
-            // The default event also adds an empty cell, then moves to EndState.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.DefaultTransition, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.DefaultFsmTransition(layoutItem, context)),
+            // At the end of input an empty cell is added, then the machine moves to EndState.
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.NoMoreItemToProcess, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.DefaultFsmTransition(layoutItem, context)),
                 new System.Action<System.Exception, IContext>((ex, context) => this.FsmBaseExceptionHandler(ex, context)),
                 states[CellAnalyzerStateEnum.EndState]));
             // A new cell item only starts a new open cell list; no cell is added to the results,
             // and control goes to ItemReceived.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.CbState, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.CbStateState(layoutItem, context)),
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Item, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.CbStateState(layoutItem, context)),
                 new System.Action<System.Exception, IContext>((ex, context) => this.FsmBaseExceptionHandler(ex, context)),
-                states[CellAnalyzerStateEnum.ItemReceived]));
+                states[CellAnalyzerStateEnum.ItemReceivedState]));
             // A row break adds an empty cell and then the break item itself, in that order, and
             // returns to RowIsEmpty.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.RbState, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.RbStateState(layoutItem, context)),
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Rowbreak, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.RbStateState(layoutItem, context)),
                 new System.Action<System.Exception, IContext>((ex, context) => this.FsmBaseExceptionHandler(ex, context)),
-                states[CellAnalyzerStateEnum.RowIsEmpty]));
-            // This transition points back at this same state, so repeated empty events each add
+                states[CellAnalyzerStateEnum.RowIsEmptyState]));
+            // This transition points back at this same state, so repeated column breaks each add
             // one more empty cell.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.EmptyState, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.EmptyStateState(layoutItem, context)),
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Columnbreak, new StateTransition<ILayoutItem>(new System.Action<ILayoutItem, IContext>((layoutItem, context) => this.EmptyStateState(layoutItem, context)),
                new System.Action<System.Exception, IContext>((ex, context) => this.FsmBaseExceptionHandler(ex, context)),
-               states[CellAnalyzerStateEnum.CbFromCb]));
+               states[CellAnalyzerStateEnum.CbFromCbState]));
         }
 
         #region State methods...

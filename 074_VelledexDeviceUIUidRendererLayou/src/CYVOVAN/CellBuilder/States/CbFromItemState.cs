@@ -17,7 +17,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         /// </summary>
         /// <param name="logger">The logger<see cref="ILogger"/>.</param>
         /// <param name="layoutRule">The layoutRule<see cref="ILayoutRule"/>.</param>
-        public CbFromItemState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.CB_FROM_ITEM.ToString(), logger, layoutRule)
+        public CbFromItemState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.CbFromItemState.ToString(), logger, layoutRule)
         { }
 
         /// <summary>
@@ -27,12 +27,12 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
         {
             // Every event that HandleEvent can raise needs an entry here, or the StateTransitions
-            // lookup fails; the states dictionary must already hold FINAL, ANALYZE_ITEM, ROW_BREAK
-            // and COLUMN_BREAK.
-            StateTransitions.Add(CellAnalyzerFsmEventsEnum.DONE, new StateTransition<ILayoutItem>(HandleDoneItem, HandleItemError, states[CellAnalyzerStateEnum.FINAL]));
-            StateTransitions.Add(CellAnalyzerFsmEventsEnum.ANALYZE_ITEM, new StateTransition<ILayoutItem>(HandleItemComplete, HandleItemError, states[CellAnalyzerStateEnum.ANALYZE_ITEM]));
-            StateTransitions.Add(CellAnalyzerFsmEventsEnum.ROW_BREAK, new StateTransition<ILayoutItem>(HandleRowBreakItem, HandleItemError, states[CellAnalyzerStateEnum.ROW_BREAK]));
-            StateTransitions.Add(CellAnalyzerFsmEventsEnum.COLUMN_BREAK, new StateTransition<ILayoutItem>(HandleColumnBreakItem, HandleItemError, states[CellAnalyzerStateEnum.COLUMN_BREAK]));
+            // lookup fails; the states dictionary must already hold EndState, ItemReceivedState,
+            // RowIsEmptyState and CbFromCbState.
+            StateTransitions.Add(CellAnalyzerFsmEventsEnum.NoMoreItemToProcess, new StateTransition<ILayoutItem>(HandleDoneItem, HandleItemError, states[CellAnalyzerStateEnum.EndState]));
+            StateTransitions.Add(CellAnalyzerFsmEventsEnum.Item, new StateTransition<ILayoutItem>(HandleItemComplete, HandleItemError, states[CellAnalyzerStateEnum.ItemReceivedState]));
+            StateTransitions.Add(CellAnalyzerFsmEventsEnum.Rowbreak, new StateTransition<ILayoutItem>(HandleRowBreakItem, HandleItemError, states[CellAnalyzerStateEnum.RowIsEmptyState]));
+            StateTransitions.Add(CellAnalyzerFsmEventsEnum.Columnbreak, new StateTransition<ILayoutItem>(HandleColumnBreakItem, HandleItemError, states[CellAnalyzerStateEnum.CbFromCbState]));
         }
 
         /// <summary>

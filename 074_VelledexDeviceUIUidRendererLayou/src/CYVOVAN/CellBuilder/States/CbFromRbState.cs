@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Status.Services;
 using Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -21,18 +20,18 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         
         public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
         {
-            // A candidate here closes the input: an empty cell is added and the machine moves to
-            // EndState.
+            // A further column break leaves this column empty: an empty cell is added and the
+            // machine moves to CbFromCbState.
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.CandidateReceived, 
+                CellAnalyzerFsmEventsEnum.Columnbreak, 
                 new StateTransition<ILayoutItem>(
                     FinalCellAdded, 
                     ErrorSet, 
-                    states[CellAnalyzerStateEnum.EndState]));
+                    states[CellAnalyzerStateEnum.CbFromCbState]));
             // The first inline item after a run break starts a new cell list, which later items in
             // ItemReceivedState extend.
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.InLineItemReceived, 
+                CellAnalyzerFsmEventsEnum.Item, 
                 new StateTransition<ILayoutItem>(
                     AddItemToCurrentCell, 
                     ErrorSet, 
@@ -40,18 +39,18 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
             // With no open cell, an empty cell is added before the item itself so the item still
             // follows a cell boundary.
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.NoMoreItems, 
+                CellAnalyzerFsmEventsEnum.Rowbreak, 
                 new StateTransition<ILayoutItem>(
                     EmptyCell, 
                     ErrorSet, 
-                    states[CellAnalyzerStateEnum.InLineItemState]));
-            // A blank entry adds an empty cell and moves to ItemFromRbState.
+                    states[CellAnalyzerStateEnum.RowIsEmptyState]));
+            // At the end of input an empty cell is added and the machine moves to EndState.
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.NullReceived,
+                CellAnalyzerFsmEventsEnum.NoMoreItemToProcess,
                 new StateTransition<ILayoutItem>(
                     EmptyString,
                     ErrorSet,
-                    states[CellAnalyzerStateEnum.ItemFromRbState]));
+                    states[CellAnalyzerStateEnum.EndState]));
         }
 
         /// <summary>

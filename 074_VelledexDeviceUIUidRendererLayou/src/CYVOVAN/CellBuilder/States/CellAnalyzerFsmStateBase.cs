@@ -47,23 +47,23 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
             {
                 CellAnalyzerContext<T> cellAnalyzerContext = (CellAnalyzerContext<T>)context;
 
-                // An exhausted enumerator raises DONE; Current is not valid after MoveNext returns
-                // false, so the DONE handler must not read the item it is passed.
+                // An exhausted enumerator raises NoMoreItemToProcess; Current is not valid after
+                // MoveNext returns false, so its handler must not read the item it is passed.
                 if (!cellAnalyzerContext.ItemListEnumerator.MoveNext())
                 {
-                    context.ItemEvent = CellAnalyzerFsmEventsEnum.DONE;
+                    context.ItemEvent = CellAnalyzerFsmEventsEnum.NoMoreItemToProcess;
                 }
                 else if (cellAnalyzerContext.ItemListEnumerator.Current is IColumnBreak)
                 {
-                    context.ItemEvent = CellAnalyzerFsmEventsEnum.COLUMN_BREAK;
+                    context.ItemEvent = CellAnalyzerFsmEventsEnum.Columnbreak;
                 }
                 else if (cellAnalyzerContext.ItemListEnumerator.Current is IRowBreak)
                 {
-                    context.ItemEvent = CellAnalyzerFsmEventsEnum.ROW_BREAK;
+                    context.ItemEvent = CellAnalyzerFsmEventsEnum.Rowbreak;
                 }
                 else
                 {
-                    context.ItemEvent = CellAnalyzerFsmEventsEnum.ANALYZE_ITEM;
+                    context.ItemEvent = CellAnalyzerFsmEventsEnum.Item;
                 }
 
                 // The base handling runs after ItemEvent is set, so it sees the event chosen for
@@ -86,6 +86,16 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
                 StateTransitions[context.ItemEvent].HandleError(ex, context);
                 throw;
             }
+        }
+
+        /// <summary>
+        /// Error handler of a transition. HandleEvent has already logged the exception and
+        /// rethrows it after this call, so nothing more is done here.
+        /// </summary>
+        /// <param name="ex">The exception.</param>
+        /// <param name="context">The context<see cref="IContext"/>.</param>
+        protected void FsmBaseExceptionHandler(Exception ex, IContext context)
+        {
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Status.Services;
 using Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -24,30 +23,30 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
         {
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.CandidateReceived,
+                CellAnalyzerFsmEventsEnum.Columnbreak,
                 new StateTransition<ILayoutItem>(
                     FinalCellAdded,
                     ErrorSet,
                     states[CellAnalyzerStateEnum.CbFromItemState]));
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.InLineItemReceived,
+                CellAnalyzerFsmEventsEnum.Item,
                 new StateTransition<ILayoutItem>(
                     AddItemToCurrentCell,
                     ErrorSet,
                     states[CellAnalyzerStateEnum.ItemReceivedState]));
-            // At end of input the open cell is closed and the pending item follows it.
+            // A row break closes the open cell and the break item follows it.
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.NoMoreItems,
+                CellAnalyzerFsmEventsEnum.Rowbreak,
                 new StateTransition<ILayoutItem>(
                     ItemReceived,
                     ErrorSet,
-                    states[CellAnalyzerStateEnum.InLineItemState]));
+                    states[CellAnalyzerStateEnum.RowIsEmptyState]));
             StateTransitions.Add(
-                CellAnalyzerFsmEventsEnum.NullReceived,
+                CellAnalyzerFsmEventsEnum.NoMoreItemToProcess,
                 new StateTransition<ILayoutItem>(
                     EmptyString,
                     ErrorSet,
-                    states[CellAnalyzerStateEnum.ItemFromRbState]));
+                    states[CellAnalyzerStateEnum.EndState]));
         }
 
         private void EmptyString(ILayoutItem arg1, IContext arg2)

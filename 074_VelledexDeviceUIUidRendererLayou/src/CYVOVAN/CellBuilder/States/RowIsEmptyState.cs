@@ -8,21 +8,21 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
 {
     public partial class RowIsEmptyState : CellAnalyzerFsmStateBase<ILayoutItem>
     {
-        public RowIsEmptyState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.RowIsEmpty.ToString(), logger, layoutRule) { }
+        public RowIsEmptyState(ILogger logger, ILayoutRule layoutRule) : base(CellAnalyzerStateEnum.RowIsEmptyState.ToString(), logger, layoutRule) { }
 
         public override void Initialize(Dictionary<CellAnalyzerStateEnum, CellAnalyzerFsmStateBase<ILayoutItem>> states)
         {
             // Adding an item while the row is empty opens a new cell holding just that item and
             // moves on to collecting further items for it.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.AddItemToCell, new StateTransition<ILayoutItem>(this.CreateNewCell, this.ExceptionAction, states[CellAnalyzerStateEnum.CollectingCellItems]));
-            // Ending a row that is still empty stores the incoming item itself as the row's result
-            // and stays in this state for the next row.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.EmptyRowEnd, new StateTransition<ILayoutItem>(this.AddEmptyRow, this.ExceptionAction, states[CellAnalyzerStateEnum.RowIsEmpty]));
-            // Starting a new cell from an empty row first stores an empty cell view model for this
-            // row, then moves to the new row state.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.NewCellBegin, new StateTransition<ILayoutItem>(this.NewRowBeginHandler, this.ExceptionAction, states[CellAnalyzerStateEnum.NewRow]));
-            // A fresh process start from here does no work and returns to idle.
-            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.ProcessBegin, new StateTransition<ILayoutItem>(this.StartAnalysisHandler, this.ExceptionAction, states[CellAnalyzerStateEnum.Idle]));
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Item, new StateTransition<ILayoutItem>(this.CreateNewCell, this.FsmBaseExceptionHandler, states[CellAnalyzerStateEnum.ItemReceivedState]));
+            // A row break on a row that is still empty stores the break item itself as the row's
+            // result and stays in this state for the next row.
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Rowbreak, new StateTransition<ILayoutItem>(this.AddEmptyRow, this.FsmBaseExceptionHandler, states[CellAnalyzerStateEnum.RowIsEmptyState]));
+            // A column break on an empty row first stores an empty cell view model for this row,
+            // then moves to CbFromRbState.
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.Columnbreak, new StateTransition<ILayoutItem>(this.NewRowBeginHandler, this.FsmBaseExceptionHandler, states[CellAnalyzerStateEnum.CbFromRbState]));
+            // At the end of input nothing is added and the machine moves to EndState.
+            this.StateTransitions.Add(CellAnalyzerFsmEventsEnum.NoMoreItemToProcess, new StateTransition<ILayoutItem>(this.StartAnalysisHandler, this.FsmBaseExceptionHandler, states[CellAnalyzerStateEnum.EndState]));
         }
 
         private void CreateNewCell(ILayoutItem layoutItem, IContext context)
