@@ -2,7 +2,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
-using Velledex.CCS.Configuration.Interfaces.DataSources.Online;
 
 /// <summary>
 /// Accepts requests only for one manufacturer's HART devices. Command 44 is handled as high

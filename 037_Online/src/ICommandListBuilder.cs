@@ -9,7 +9,7 @@ public interface ICommandListBuilder
     /// <summary>
     /// Check readiness before building any command list.
     /// </summary>
-    bool IsReady();
+    bool IsReady { get; }
 
     bool CanSendRequest(SystemId deviceId, IdedValueItemReferenceIdentifier itemId, RequestOperation operationType);
 

@@ -75,7 +75,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
             try 
             {
-                IdedValueItemReferenceIdentifier cccReferenceIdentifier = Translator.d6(referenceIdentifier, context);
+                IdedValueItemReferenceIdentifier cccReferenceIdentifier = Translator.ResolveReference(referenceIdentifier, context);
                 // A null translation, or one that maps back to the same value access key, means
                 // the parameter has no separate change counter; local and class-defined variables
                 // are also excluded. Returning null lets the caller fall back to the normal read

@@ -132,7 +132,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Set as completed.
 
-				result.SetAsCompleted(callbackValueCached, null, synchronously: true);
+				result.SetAsCompleted(callbackValueCached, null, completedSynchronously: true);
 
 				// Return the result.
 
@@ -162,7 +162,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Set as completed.
 
-				result.SetAsCompleted(callbackValue, null, synchronously: true);
+				result.SetAsCompleted(callbackValue, null, completedSynchronously: true);
 
 				// Return the result.
 
@@ -199,7 +199,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Otherwise, submit the request.
 
-				var deviceRequest = this.Translator.SubmitDeviceRequest(systemId, refId, null, context, RequestOperation.Get, ref this.ItemResolver, result, getSourceValueSpecifier.Priority);
+				var deviceRequest = this.Translator.CreateWriteRequest(systemId, refId, null, context, RequestOperation.Get, ref this.ItemResolver, result, getSourceValueSpecifier.Priority);
 
 				if (deviceRequest == null)
 				{
@@ -208,18 +208,18 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Check for null command specifier - could be in the event that there is a race condition of a disconnect.
 
-				if (deviceRequest.CommandSpecifier == null)
+				if (deviceRequest.Request == null)
 				{
-					throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InternalStateMachineInconsistency), string.Format("Detected null CommRequest for DeviceRequest {0}", deviceRequest.DeviceRequestId));
+					throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InternalStateMachineInconsistency), string.Format("Detected null CommRequest for DeviceRequest {0}", deviceRequest.Name));
 				}
 
 				// Form the specifier.
 
-				var specifier = new SendRequestSpecifier(systemId, deviceRequest.CommandSpecifier, context.Context);
+				var specifier = new SendRequestSpecifier(systemId, deviceRequest.Request, context.Context);
 
 				// Form the state.
 
-				var state2 = new Tuple<SendRequestSpecifier, string>(specifier, deviceRequest.DeviceRequestId);
+				var state2 = new Tuple<SendRequestSpecifier, string>(specifier, deviceRequest.Name);
 
 				// Perform the request.
 
@@ -319,7 +319,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 	/// <exception cref="Velledex.CCS.Common.Status.StatusException"></exception>
 	private bool CanReadItem(DdItemReferenceIdentifier fromReferenceIdentifier, CallHandleContext context)
 	{
-		if (!this.Translator.IsHandlingSupported())
+		if (!this.Translator.IsReady)
 		{
 			return false;
 		}
@@ -371,7 +371,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 			attributeRequestResults = results.ToList();
 		}
 
-		AttributeResult attributeRequestResult = attributeRequestResults.FirstOrDefault(r => r.AttributeName == attrName.ToString());
+		AttributeResult attributeRequestResult = attributeRequestResults.FirstOrDefault(r => r.AttributeName == attrName);
 
 		if (attributeRequestResult == null)
 		{
@@ -427,7 +427,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 			var pendingDependency = this.ItemResolver.LookupItem(requestState != null ? requestState.Item2 : (string)asyncResult.AsyncState);
 
-			var idsInDependency = pendingDependency.ResultSet.GetTraversedIds().ToList();
+			var idsInDependency = pendingDependency.ResultSet.GetReferences().ToList();
 
 			// Completion value for the item.
 
@@ -483,6 +483,6 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 	/// </returns>
 	private bool HasDefinition(IdedValueItemReferenceIdentifier idedRefId)
 	{
-		return this.Translator.IsDefined(idedRefId);
+		return this.Translator.IsReferenceSupported(idedRefId);
 	}
 }

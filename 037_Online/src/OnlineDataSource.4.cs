@@ -120,7 +120,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
         // Read before the try so the catch blocks can size their failure lists, even when parsing
         // throws.
-        var allListRefIds = DeviceStateTuple.ResultSet.GetReferenceIdentifiers().ToList();
+        var allListRefIds = DeviceStateTuple.ResultSet.GetReferences().ToList();
 
         List<SourceValue> sourceValueList = null;
         List<GetSourceValueResult> sourceargs = null;
@@ -152,11 +152,11 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             // Parse the values from the response object.  If there is an issue, this will throw an exception as if the device
             // failed to respond for the request.  This is extremely abnormal, only occurs when the device has
             // responded with garbage to the protocol request.
-            var dataqualityOfValues = Translator.ParseResponse(DeviceStateTuple.ResultSet, reply.Response, out completedRefIdsWorkList, out long receiveTick);
+            var dataqualityOfValues = Translator.ParseResponseQuality(DeviceStateTuple.ResultSet, reply.Response, out completedRefIdsWorkList, out long receiveTick);
 
             // Read again after parsing, because ParseResponse receives the result set and its
             // identifiers may differ from those read before the call.
-            allListRefIds = DeviceStateTuple.ResultSet.GetReferenceIdentifiers().ToList();
+            allListRefIds = DeviceStateTuple.ResultSet.GetReferences().ToList();
 
             // No parsed entries: every identifier and request gets a null value with the quality
             // returned by the parser.

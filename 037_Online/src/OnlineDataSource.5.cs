@@ -49,8 +49,8 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         // returns false with value 0.
         if (this.configChangeCounterService.HostWantsToMonitorCcc)
         {
-            var workspaceId = this.WorkspaceDirector().GetWorkspaceHandle(WorkspaceId.DD);
-            IWorkspace virtualWorkspace = this.WorkspaceDirector().GetWorkspace(workspaceId);
+            var workspaceId = this.WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.DD);
+            IWorkspace virtualWorkspace = this.WorkspaceDirector.GetWorkspace(workspaceId);
             // A fresh trace id is added to the caller's ones so this device read can be traced
             // apart from the request that triggered it.
             var traceId = new List<string>(context.Context.GetTraceIds())
@@ -58,10 +58,10 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                                   $"FDI:{"Read CCC from device"}:{Guid.NewGuid()}"
                               };
             var callContext = new CallContext(context.Context.UserContext, context.Context.LanguageName, 0, traceId);
-            var virtualCallHandle = this.WorkspaceDirector().CallContextManager.CreateCallContext(virtualWorkspace, callContext, "create temp context for getting CCC from device");
+            var virtualCallHandle = this.WorkspaceDirector.CallContextManager.CreateCallContext(virtualWorkspace, callContext, "create temp context for getting CCC from device");
 
             var specifier = new GetSourceValueSpecifier(
-                this.WorkspaceDirector().View.SystemId,
+                this.WorkspaceDirector.View.SystemId,
                 cccRefId,
                 this.configurationSettings.ConfigurationChangeCounterCommPriority,
                 virtualCallHandle,
@@ -77,7 +77,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     null));
             // The temporary call context is destroyed only after the synchronous end call returns;
             // if that call throws, this line is skipped.
-            this.WorkspaceDirector().CallContextManager.DestroyCallContext(virtualCallHandle.CallHandle, "remove temp context for getting CCC from device");
+            this.WorkspaceDirector.CallContextManager.DestroyCallContext(virtualCallHandle.CallHandle, "remove temp context for getting CCC from device");
             if (result.Status.IsSuccessful && result.Value.Quality.IsUsable)
             {
                 // A default-quality value is not a real device reading, so it is reported as
@@ -105,7 +105,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
     public bool IsCccCurrent(CallHandleContext context, IdedValueItemReferenceIdentifier cccRefId)
     {
         uint ccc;
-        var systemId = this.WorkspaceDirector().View.SystemId;
+        var systemId = this.WorkspaceDirector.View.SystemId;
         // If the counter cannot be read, stored values are treated as not current.
         if (!this.ReadConfigChangeCounter(context, cccRefId, out ccc))
         {
@@ -126,7 +126,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         List<IdedValueItemReferenceIdentifier> refIds,
         out List<IdedValueItemReferenceIdentifier> cccRefIds)
     {
-        return this.Translator().GetConfigChangeCounterRefIds(context, refIds, out cccRefIds);
+        return this.Translator.TryGetPendingReferences(context, refIds, out cccRefIds);
     }
 
     #endregion

@@ -23,7 +23,7 @@ public partial class OnlineDataSource
     private void QueueSendSourceValueCallback(IAsyncResult asynchResult)
     {
         var asynchState = (Tuple<AsyncRefIdPair, AsyncResult<SendCommRequestSourceValueResult>, CallContext>) asynchResult.AsyncState;
-        var callbackWorkItemContext = new WorkItemContext(WorkspaceDirector().View.SystemId, asynchState.Item3, ProcessSendRequest, asynchResult, "SendCommRequestSourceValueCallback");
+        var callbackWorkItemContext = new WorkItemContext(WorkspaceDirector.View.SystemId, asynchState.Item3, ProcessSendRequest, asynchResult, "SendCommRequestSourceValueCallback");
         threadPool.QueueUserWorkItem(callbackWorkItemContext);
     }
 
@@ -34,7 +34,7 @@ public partial class OnlineDataSource
     private void QueueSendWithResponseCallback(IAsyncResult asynchResult)
     {
         var asynchState = (Tuple<AsyncRefIdPair, AsyncResult<StatusSnapshot>, CallContext>)asynchResult.AsyncState;
-        var callbackWorkItemContext = new WorkItemContext(WorkspaceDirector().View.SystemId, asynchState.Item3, CompleteSendRequest, asynchResult, "SendCommRequestWithResponseCodeCallback");
+        var callbackWorkItemContext = new WorkItemContext(WorkspaceDirector.View.SystemId, asynchState.Item3, CompleteSendRequest, asynchResult, "SendCommRequestWithResponseCodeCallback");
         threadPool.QueueUserWorkItem(callbackWorkItemContext);
     }
 
@@ -49,13 +49,13 @@ public partial class OnlineDataSource
         var asynchState = (Tuple<AsyncRefIdPair, AsyncResult<SendCommRequestSourceValueResult>, CallContext>) asynchResult.AsyncState;
         var requestParameter = asynchState.Item1;
         var parameter = asynchState.Item2;
-        var systemId = WorkspaceDirector().View.SystemId;
-        var isBuiltinSendWriteCmd = ((OperationRequest)requestParameter).Operation() == RequestOperation.WriteRead
-            || ((OperationRequest)requestParameter).Operation() == RequestOperation.Write;
+        var systemId = WorkspaceDirector.View.SystemId;
+        var isBuiltinSendWriteCmd = ((OperationRequest)requestParameter).Operation == RequestOperation.WriteRead
+            || ((OperationRequest)requestParameter).Operation == RequestOperation.Write;
 
         var valueChangedEvent = new ValueChangedEventArgs(systemId, isBuiltinSendWriteCmd);
         var refIdList = new List<IdedValueItemReferenceIdentifier>();
-        callContextHolder.CallContext = ((OperationRequest)requestParameter).HandleContext();
+        callContextHolder.CallContext = ((OperationRequest)requestParameter).CallContext;
 
         // Starts as InvalidContext so that any path not assigning a result still completes the
         // caller with a failure.
@@ -66,8 +66,8 @@ public partial class OnlineDataSource
             responseState.Holder = callContextHolder;
             // Filled before EndSendRequest so the failure branches can still report one value
             // change per requested reference, even when ending the send throws.
-            refIdList = requestParameter.ReferenceIdentifiers().ToList();
-            responseState.SendResult = CommunicationManager().EndSendRequest(asynchResult);
+            refIdList = requestParameter.GetReferences().ToList();
+            responseState.SendResult = CommunicationManager.EndSendRequest(asynchResult);
 
             // A failed send yields no values; each requested reference gets a change built from
             // the send status so listeners see the failure.
@@ -80,7 +80,7 @@ public partial class OnlineDataSource
 
             var parseState = new ParseState();
             parseState.Holder = responseState;
-            parseState.Quality = Translator().ParseSendResponse(requestParameter, responseState.SendResult.Response, out var agReferenceIdentifierList, out _);
+            parseState.Quality = Translator.ParseResponseQuality(requestParameter, responseState.SendResult.Response, out var agReferenceIdentifierList, out _);
 
             // A null list means the reply could not be parsed; the raw response data is still
             // handed back with InvalidSendResponse.
@@ -106,13 +106,13 @@ public partial class OnlineDataSource
                 {
                     // A per-item error overrides the overall quality only while the overall
                     // quality is still usable; otherwise the overall quality wins.
-                    var dataQuality = value.Quality().IsError && parseState.Quality.IsUsable ? value.Quality() : parseState.Quality;
-                    var sourceValue = new SourceValue(value.DeviceValue(), dataQuality, DateTime.UtcNow);
+                    var dataQuality = value.Quality.IsError && parseState.Quality.IsUsable ? value.Quality : parseState.Quality;
+                    var sourceValue = new SourceValue(value.Value, dataQuality, DateTime.UtcNow);
 
-                    StoreLocalValue(callContextHolder.CallContext, dataQuality, value.ReferenceId(), sourceValue);
+                    StoreLocalValue(callContextHolder.CallContext, dataQuality, value.ReferenceId, sourceValue);
                     valueChangedEvent.ValueList.Add(
                         new ValueChange(
-                            value.ReferenceId(),
+                            value.ReferenceId,
                             null,
                             "ParameterValue",
                             sourceValue,
@@ -121,9 +121,9 @@ public partial class OnlineDataSource
 
                     commRequestSourceValueResultList.Add(
                         new CommRequestSourceValueResult(
-                            (DdItemReferenceIdentifier)value.ReferenceId(),
+                            (DdItemReferenceIdentifier)value.ReferenceId,
                             new SourceValue(
-                                value.DeviceValue(),
+                                value.Value,
                                 dataQuality,
                                 DateTime.UtcNow
                             )));
@@ -131,10 +131,10 @@ public partial class OnlineDataSource
                 catch (Exception parseResponseEx)
                 {
                     var logEntry = new LogEntry("[DoSendCommRequestSourceValue] Unable process parsed value", System.Diagnostics.TraceEventType.Error);
-                    ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("RefId", value.ReferenceId());
+                    ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("RefId", value.ReferenceId);
                     ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("Exception", parseResponseEx);
-                    if (Logger().ShouldLog(logEntry))
-                        Logger().Log(logEntry);
+                    if (Logger.ShouldLog(logEntry))
+                        Logger.Log(logEntry);
                 }
             }
 
@@ -156,8 +156,8 @@ public partial class OnlineDataSource
             exceptionState.StatusException = statusEx;
             var exEntry = new LogEntry("Unable to parse reply.", System.Diagnostics.TraceEventType.Error);
             ((IDictionary<string, object>)exEntry.ExtendedProperties).Add("Exception", exceptionState.StatusException);
-            if (Logger().ShouldLog(exEntry))
-                Logger().Log(exEntry);
+            if (Logger.ShouldLog(exEntry))
+                Logger.Log(exEntry);
             // Each requested reference is reported with the status carried by the exception.
             valueChangedEvent.ValueList.AddRange(refIdList.Select(exceptionState.BuildValueChangeFromException));
             result = new SendCommRequestSourceValueResult(exceptionState.StatusException.Status, null, null);
@@ -168,8 +168,8 @@ public partial class OnlineDataSource
             qualityState.Holder = callContextHolder;
             var exEntry = new LogEntry("Unable to parse reply", System.Diagnostics.TraceEventType.Error);
             ((IDictionary<string, object>)exEntry.ExtendedProperties).Add("Exception", ex);
-            if (Logger().ShouldLog(exEntry))
-                Logger().Log(exEntry);
+            if (Logger.ShouldLog(exEntry))
+                Logger.Log(exEntry);
             var configurationStatus = new ConfigurationStatus(ConfigurationStatusCode.InvalidContext);
             // Any other failure marks all requested references with error quality and
             // InvalidContext.

@@ -32,13 +32,13 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
          var systemId = WorkspaceDirector.View.SystemId;
       #endregion
 
-         var requestOperation = ((OperationRequest)operationData).RequestOperation;
+         var requestOperation = ((OperationRequest)operationData).Operation;
          // The flag marks the change as coming from a write or command, which later decides
          // whether the value-written notification is raised as well as value-changed.
          var valuechangedEvtArgs = new ValueChangedEventArgs(systemId, requestOperation == RequestOperation.Write || requestOperation == RequestOperation.Command);
 
          var valueList = new List<IdedValueItemReferenceIdentifier>();
-         var calcContext = ((OperationRequest)operationData).Context;
+         var calcContext = ((OperationRequest)operationData).CallContext;
 
          var returnStatus = new StatusSnapshot();
          bool successfulStatus = false;
@@ -47,7 +47,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
          {
             // The references are copied before EndSendRequest so the error branches can still
             // report one change per requested item when the send or parse fails.
-            valueList = operationData.ReferenceIdentifiers.ToList();
+            valueList = operationData.GetReferences().ToList();
             // EndSendRequest throws ObjectDisposedException once the communication side is torn
             // down; that case is handled below by reporting no value changes at all.
             SendRequestResult sendResult = CommunicationManager.EndSendRequest(sendAsyncResult); //throws ObjectDisposedException
@@ -59,7 +59,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
                // aTtmTicks is only copied into the result when parsing yields a parameter list; a
                // null list is treated as an unparsed reply.
-               DataQuality replyQuality = Translator.ParseResponse(operationData, sendResult.Response, out parameters, out aTtmTicks);
+               DataQuality replyQuality = Translator.ParseResponseQuality(operationData, sendResult.Response, out parameters, out aTtmTicks);
 
                if (parameters != null)
                {
@@ -80,8 +80,8 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                      var valueToUpdate = new SourceValue(valueItem.Value, quality, DateTime.UtcNow);
                      // The value is stored locally before the change is queued, so listeners
                      // notified in the finally block read the new value.
-                     StoreLocalValue(calcContext, quality, valueItem.Reference, valueToUpdate);
-                     valuechangedEvtArgs.ValueList.Add(new ValueChange(valueItem.Reference, null,
+                     StoreLocalValue(calcContext, quality, valueItem.ReferenceId, valueToUpdate);
+                     valuechangedEvtArgs.ValueList.Add(new ValueChange(valueItem.ReferenceId, null,
                          "ParameterValue", valueToUpdate, calcContext));
                   }
 
@@ -136,7 +136,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             {
                Logger.Log(logentry);
             }
-            DataQuality qualityForException = new DataQuality(status: new ConfigurationStatus(ConfigurationStatusCode.NETWORK_AND_SOFTWARE_COMMUNICATION_STATUS));
+            DataQuality qualityForException = new DataQuality(additionalInformation: new ConfigurationStatus(ConfigurationStatusCode.NETWORK_AND_SOFTWARE_COMMUNICATION_STATUS));
             valuechangedEvtArgs.ValueList.AddRange(valueList.Select(x => new ValueChange(x, null, null, new SourceValue(qualityForException, DateTime.UtcNow), calcContext)));
             returnStatus.Status.StatusData = ConfigurationStatusCode.NETWORK_AND_SOFTWARE_COMMUNICATION_STATUS;
          }
@@ -183,11 +183,11 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
       {
          // A request that is not an AsyncRefIdPair cannot be sent to the device and is reported as
          // COMMAND_REQUEST_NOT_CREATED.
-         var operationDescriptor = Translator.CreateCommandRequest(context, commandNumber) as AsyncRefIdPair;
+         var operationDescriptor = Translator.CreateReadRequest(context, commandNumber) as AsyncRefIdPair;
 
          if (operationDescriptor != null)
          {
-            var requestSpecifier = new SendRequestSpecifier(systemId, operationDescriptor.CommandRequest, context.Context);
+            var requestSpecifier = new SendRequestSpecifier(systemId, operationDescriptor.Request, context.Context);
             // The tuple is the state that CompleteSendRequest unpacks, so its element types and
             // order must stay in step with the cast there.
             CommunicationManager.BeginSendRequest(requestSpecifier, QueueSendWithResponseCallback, new Tuple<AsyncRefIdPair, AsyncResult<StatusSnapshot>, CallContext>(operationDescriptor, asyncResult, context.Context));
@@ -280,12 +280,12 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
       try
       {
-         OperationRequest operationData = Translator.CreateSourceRequest(context, requestPayload);
+         OperationRequest operationData = Translator.CreateSendRequest(context, requestPayload);
 
          var operationDescriptor = operationData as AsyncRefIdPair;
          if (operationDescriptor != null)
          {
-            var requestSpecifier = new SendRequestSpecifier(systemId, operationDescriptor.CommandRequest, context.Context);
+            var requestSpecifier = new SendRequestSpecifier(systemId, operationDescriptor.Request, context.Context);
 
             // The tuple type differs from the command path because the reply is completed through
             // QueueSendSourceValueCallback with a source-value result.
@@ -301,20 +301,20 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
             // Only writes are emulated locally; any other operation throws, and the catch below
             // turns that into a communication status on the result rather than a thrown exception.
-            if (operationDescriptorForDdItem.RequestOperation == RequestOperation.Write){
+            if (operationDescriptorForDdItem.Operation == RequestOperation.Write){
 
                   var res = new List<CommRequestSourceValueResult>();
-                  res.Add(new CommRequestSourceValueResult((DdItemReferenceIdentifier)operationDescriptorForDdItem.DdItemReference, operationDescriptorForDdItem.Value));
+                  res.Add(new CommRequestSourceValueResult((DdItemReferenceIdentifier)operationDescriptorForDdItem.ValueReference, operationDescriptorForDdItem.SourceValue));
                   // A local write reports an empty byte list because no reply came from a device.
                   var resultVal = new SendCommRequestSourceValueResult(new ConfigurationStatus(), res, new List<byte>());
 
                   // The value keeps the quality it was given by the caller rather than a quality
                   // derived from a reply.
-                  StoreLocalValue(context, operationDescriptorForDdItem.Value.Quality, operationDescriptorForDdItem.DdItemReference, operationDescriptorForDdItem.Value);
+                  StoreLocalValue(context, operationDescriptorForDdItem.SourceValue.Quality, operationDescriptorForDdItem.ValueReference, operationDescriptorForDdItem.SourceValue);
 
-                  var valuechangedEvtArgs = new ValueChangedEventArgs(WorkspaceDirector.View.SystemId, operationDescriptorForDdItem.RequestOperation == RequestOperation.Write);
-                  valuechangedEvtArgs.ValueList.Add(new ValueChange(operationDescriptorForDdItem.DdItemReference,
-                           null, "ParameterValue", operationDescriptorForDdItem.Value, context));
+                  var valuechangedEvtArgs = new ValueChangedEventArgs(WorkspaceDirector.View.SystemId, operationDescriptorForDdItem.Operation == RequestOperation.Write);
+                  valuechangedEvtArgs.ValueList.Add(new ValueChange(operationDescriptorForDdItem.ValueReference,
+                           null, "ParameterValue", operationDescriptorForDdItem.SourceValue, context));
 
                   // Written is raised before changed, matching the device path for writes and
                   // commands.

@@ -10,7 +10,6 @@ using Velledex.CCS.Common.Threading.Implementation;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Communication.LockingManager.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
-using Velledex.CCS.Configuration.Common.Interfaces.ConfigurationTransaction;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Fdi.Core;
@@ -247,7 +246,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
         // For HART, burst mode select, burst command number and polling address are not treated as
         // values, so they skip the CanReadItem check and go straight to the parameter provider.
-        if (Translator.ValueType() == typeof(HartProtocol))
+        if (Translator.ValueType == typeof(HartProtocol))
         {
             if (refId.ValueAccessKeyEquals(Constants.BurstModeSelectRefId)
                 || refId.ValueAccessKeyEquals(Constants.BurstCommandNumberRefId)

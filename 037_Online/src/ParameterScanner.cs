@@ -249,12 +249,12 @@ public class ParameterScanner : IScanDeviceController
 						// When any item failed with a local or device communication error, every
 						// result whose reference resolves through the write handler to the same
 						// value access key is dropped, so that value is not reported and is not
-						// saved. Restarting at zero after a removal keeps the indices valid, but
-						// it also skips the new element at index 0.
+						// saved. Restarting from the first element after a removal keeps the
+						// indices valid.
 						if (((DdItemReferenceIdentifier)refId).ValueAccessKeyEquals((DdItemReferenceIdentifier)resolvedRefId))
 						{
 							results.RemoveAt(i);
-							i = 0;
+							i = -1;
 						}
 					}
 					logger.Log(new LogEntry($"Communications error detected while scanning.  CCC value will not be saved. ", new List<string> { "Scanner", deviceId.ToString() }, null, TraceEventType.Warning));

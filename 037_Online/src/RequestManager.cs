@@ -12,7 +12,6 @@ using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.CCS.Configuration.Interfaces.DataSources.Online;
 using Velledex.CCS.Fdi.Core;
 
 /// <summary>
@@ -72,17 +71,17 @@ public class RequestManager : IItemValueProvider
             foreach (var allRequestContext in dictionary)
             {
                 strbld.AppendLine(String.Format("RequestContext - {0}, # of callers {1}, {2}",
-                allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.c6()));
+                allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
                 // Only READ requests are joined. A pending write to the same item never absorbs a
                 // read caller.
-                if (((OperationRequest)allRequestContext.Value.Request).c0() == RequestOperation.READ
-                    && allRequestContext.Value.Request.c3(referenceIdentifier))
+                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.READ
+                    && allRequestContext.Value.Request.CanHandle(referenceIdentifier))
                 {
                     result = true;
                     var requestContext = new ResultPair(asyncResult, referenceIdentifier);
                     allRequestContext.Value.AddAsyncResult(requestContext);
                     strbld.AppendLine(String.Format("Appended to RequestContext - {0}, # of callers {1}, {2}",
-                    allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.c6()));
+                    allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
                     // Stops at the first match, so a caller is attached to at most one context.
                     break;
                 }
@@ -119,13 +118,13 @@ public class RequestManager : IItemValueProvider
             foreach (var allRequestContext in dictionary)
             {
                 strbld.AppendLine(String.Format("RequestContext - {0}, # of Callers {1}, {2}",
-                    allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.c6()));
-                if (((OperationRequest)allRequestContext.Value.Request).c0() == RequestOperation.READ
-                    && allRequestContext.Value.Request.c3(referenceIdentifier))
+                    allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
+                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.READ
+                    && allRequestContext.Value.Request.CanHandle(referenceIdentifier))
                 {
                     // Skips the request's own entry, so callers are never merged into the context
                     // they came from.
-                    if (allRequestContext.Value.Request.cz() != readId)
+                    if (allRequestContext.Value.Request.Name != readId)
                     {
                         result = true;
                         // LookupItem removes the entry from the dictionary while this loop is
@@ -137,7 +136,7 @@ public class RequestManager : IItemValueProvider
                             allRequestContext.Value.AddAsyncResult(caller);
                         }
                         strbld.AppendLine(String.Format("Found RequestContext and updated - {0}, # of Callers {1}, {2}",
-                            allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.c6()));
+                            allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
                         break;
                     }
                 }
@@ -177,9 +176,9 @@ public class RequestManager : IItemValueProvider
         try
         {
             Monitor.Enter(requestDictionaryLock, ref lockTaken);
-            strbld.AppendLine(String.Format("AddRequest - {0} - Id[{1}]", referenceIdentifier.ToFullString(), request.cz()));
+            strbld.AppendLine(String.Format("AddRequest - {0} - Id[{1}]", referenceIdentifier.ToFullString(), request.Name));
 
-            if (((OperationRequest)request).c0() == RequestOperation.READ)
+            if (((OperationRequest)request).Operation == RequestOperation.READ)
             {
                 // The tag "Add" marks this path in the log of the nested call.
                 if (TryCompleteSourceValue(referenceIdentifier, asyncResult, "Add"))
@@ -191,14 +190,14 @@ public class RequestManager : IItemValueProvider
                     var rc = _requestContextFactory.CreateRequestContext(request, requestContext, context);
                     // Dictionary.Add throws if the id is already registered, so every request id
                     // must be unique among pending requests.
-                    dictionary.Add(request.cz(), rc);
+                    dictionary.Add(request.Name, rc);
                 }
             }
             else
             {
                 // Non-READ operations are never merged; each one always gets its own context.
                 var rc = _requestContextFactory.CreateRequestContext(request, requestContext, context);
-                dictionary.Add(request.cz(), rc);
+                dictionary.Add(request.Name, rc);
             }
         }
         finally

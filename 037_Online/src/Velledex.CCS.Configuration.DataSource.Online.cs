@@ -43,7 +43,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         var returnResults = new List<WriteValueInfoResult>();
         var requestedIdentifiers = new List<IdedValueItemReferenceIdentifier>();
 
-        var newValuesInfoList = Translator().FilterWriteValues(writeValueList, context);
+        var newValuesInfoList = Translator.FilterWriteValues(writeValueList, context);
         var useTriggers = false;
 
         var changedIdentifiers = new List<IdedValueItemReferenceIdentifier>();
@@ -74,12 +74,12 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                 {
                     if (currentWriteValueInfo.IsLocal)
                     {
-                        var storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage()).Get(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier);
+                        var storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage).Get(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier);
                         var variableExisted = true;
                         if (storageVariable == null)
                         {
                             variableExisted = false;
-                            storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage()).Create(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier, this, EddService(), context);
+                            storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage).Create(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier, this, EddService, context);
                         }
 
                         if (storageVariable == null)
@@ -104,11 +104,11 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
                         // The value is set even when unchanged; only the change notification is
                         // suppressed.
-                        storageVariable.SetValue(systemId, this, EddService(), currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value, context);
+                        storageVariable.SetValue(systemId, this, EddService, currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value, context);
 
                         if (forBuiltinSaveValues)
                         {
-                            WorkspaceDirector().CallContextManager.GetCallContext(context.CallHandle).PutValueToBuiltinSaveValuesStorage(currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value);
+                            WorkspaceDirector.CallContextManager.GetCallContext(context.CallHandle).PutValueToBuiltinSaveValuesStorage(currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value);
                         }
 
                         var newStatusOkay = new ConfigurationStatus();
@@ -146,19 +146,19 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                         cccRefIdsCollected = true;
                     }
 
-                    var requestPair = Translator().CreateWriteRequest(systemId, currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo, context, RequestOperation.Write, ref ItemResolver, new AsyncResult<GetSourceValueResult>(AsyncCallbacks.Instance.OnScanComplete, null), configurationSettings.DefaultParameterWritePriority);
-                    commitValueList = requestPair.GetRequestedIdentifiers().ToList();
-                    notifyIdentifiers = requestPair.GetAffectedIdentifiers().ToList();
+                    var requestPair = Translator.CreateWriteRequest(systemId, currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo, context, RequestOperation.Write, ref ItemResolver, new AsyncResult<GetSourceValueResult>(AsyncCallbacks.Instance.OnScanComplete, null), configurationSettings.DefaultParameterWritePriority);
+                    commitValueList = requestPair.GetReferences().ToList();
+                    notifyIdentifiers = requestPair.GetDependentReferences().ToList();
                     // Recorded before sending, so later items covered by this request are skipped
                     // even if the send fails.
                     requestedIdentifiers.AddRange(commitValueList);
-                    var sendRequestSpecifier = new SendRequestSpecifier(systemId, requestPair.GetRequest(), context.Context);
+                    var sendRequestSpecifier = new SendRequestSpecifier(systemId, requestPair.Request, context.Context);
 
-                    var asyncResult = CommunicationManager().BeginSendRequest(sendRequestSpecifier, AsyncCallbacks.Instance.OnNotifyComplete, null);
-                    sendResultHolder.SendResult = CommunicationManager().EndSendRequest(asyncResult);
+                    var asyncResult = CommunicationManager.BeginSendRequest(sendRequestSpecifier, AsyncCallbacks.Instance.OnNotifyComplete, null);
+                    sendResultHolder.SendResult = CommunicationManager.EndSendRequest(asyncResult);
                     // The request is released right after the synchronous send, before the result
                     // is inspected, so it is also released on a failed send.
-                    ItemResolver.ReleaseRequest(requestPair.GetRefId());
+                    ItemResolver.LookupItem(requestPair.Name);
 
                     if (!sendResultHolder.SendResult.Status.IsSuccessful)
                     {
@@ -171,11 +171,11 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     }
 
                     var sourceResult = new SourceResultHolder();
-                    sourceResult.Status = Translator().InterpretCommunicationResult(requestPair, sendResultHolder.SendResult.Response, out sourceResult.Response);
+                    sourceResult.Status = Translator.InterpretCommunicationResult(requestPair, sendResultHolder.SendResult.Response, out sourceResult.Response);
                     // Set once any send succeeds, even if the response later proves unusable; post
                     // actions and flag clearing then run for the whole batch.
                     useTriggers = true;
-                    var responseQuality = Translator().ParseResponseQuality(requestPair, sendResultHolder.SendResult.Response, out var parsedEntries, out _);
+                    var responseQuality = Translator.ParseResponseQuality(requestPair, sendResultHolder.SendResult.Response, out var parsedEntries, out _);
 
                     // A response without parsed entries is reported as a missing write response,
                     // unless interpreting the response already failed, in which case that status
@@ -203,7 +203,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     // the local path which saves unconditionally.
                     if (forBuiltinSaveValues)
                     {
-                        WorkspaceDirector().CallContextManager.GetCallContext(context.CallHandle).PutValueToBuiltinSaveValuesStorage(currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value);
+                        WorkspaceDirector.CallContextManager.GetCallContext(context.CallHandle).PutValueToBuiltinSaveValuesStorage(currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo.Value);
                     }
 
                     newValuesList = new List<SourceValue>();
@@ -221,19 +221,19 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
                         // An item's own error quality wins only when the overall response quality
                         // is usable; otherwise the response quality applies to every entry.
-                        var quality = ddValueItem.GetQuality().IsError && responseQuality.IsUsable ? ddValueItem.GetQuality() : responseQuality;
+                        var quality = ddValueItem.Quality.IsError && responseQuality.IsUsable ? ddValueItem.Quality : responseQuality;
 
-                        var sourceValue = new SourceValue(ddValueItem.GetValue(), quality, DateTime.UtcNow);
-                        StoreLocalValue(context, quality, ddValueItem.GetIdentifier(), sourceValue);
+                        var sourceValue = new SourceValue(ddValueItem.Value, quality, DateTime.UtcNow);
+                        StoreLocalValue(context, quality, ddValueItem.ReferenceId, sourceValue);
                         newValuesList.Add(sourceValue);
-                        notifyIdentifiers.Add(ddValueItem.GetIdentifier());
+                        notifyIdentifiers.Add(ddValueItem.ReferenceId);
 
                         // Results are added only for returned entries that match a requested
                         // identifier; affected-only entries are stored and notified but get no
                         // result.
                         foreach (var commitIdentifier in commitValueList)
                         {
-                            if (!((DdItemReferenceIdentifier)commitIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier)ddValueItem.GetIdentifier()))
+                            if (!((DdItemReferenceIdentifier)commitIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier)ddValueItem.ReferenceId))
                             {
                                 continue;
                             }
@@ -254,17 +254,17 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
                             if (sourceResult.Status.IsSuccessful)
                             {
-                                returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(ddValueItem.GetIdentifier(), ddValueItem.GetValue(), false), (Status)itemStatus));
+                                returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(ddValueItem.ReferenceId, ddValueItem.Value, false), (Status)itemStatus));
                             }
                             else
                             {
-                                returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(ddValueItem.GetIdentifier(), ddValueItem.GetValue(), false), sourceResult.Status, sourceResult.Response));
+                                returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(ddValueItem.ReferenceId, ddValueItem.Value, false), sourceResult.Status, sourceResult.Response));
                             }
 
                             // Only readable items are handed to the parameter value provider.
-                            if (CanReadItem((DdItemReferenceIdentifier)ddValueItem.GetIdentifier(), context))
+                            if (CanReadItem((DdItemReferenceIdentifier)ddValueItem.ReferenceId, context))
                             {
-                                ParamValueProvider().AddParameter(systemId, ddValueItem.GetIdentifier().ValueAccessKey.KeyElements.Last().ItemId, ddValueItem.GetValue());
+                                ParamValueProvider.AddParameter(systemId, ddValueItem.ReferenceId.ValueAccessKey.KeyElements.Last().ItemId, ddValueItem.Value);
                             }
                         }
                     }
@@ -290,9 +290,9 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     {
                         var diagnosticLogEntry = new LogEntry("Unable to write.", TraceEventType.Error);
                         diagnosticLogEntry.ExtendedProperties.Add("Exception", statusExceptionHolder.StatusException);
-                        if (Logger().ShouldLog(diagnosticLogEntry))
+                        if (Logger.ShouldLog(diagnosticLogEntry))
                         {
-                            Logger().Log(diagnosticLogEntry);
+                            Logger.Log(diagnosticLogEntry);
                         }
                     }
 
@@ -312,9 +312,9 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     var configStatusFailure = new ConfigStatusWriteFailure();
                     var diagnosticLogEntry = new LogEntry("Unable to parse write.", TraceEventType.Error);
                     diagnosticLogEntry.ExtendedProperties.Add("Exception", e);
-                    if (Logger().ShouldLog(diagnosticLogEntry))
+                    if (Logger.ShouldLog(diagnosticLogEntry))
                     {
-                        Logger().Log(diagnosticLogEntry);
+                        Logger.Log(diagnosticLogEntry);
                     }
 
                     // Any other exception is reported as UnableToScaleValue, whatever its actual

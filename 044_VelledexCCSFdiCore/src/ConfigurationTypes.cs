@@ -294,6 +294,7 @@ namespace Velledex.CCS.Fdi.Core
         BUILTIN_COMMUNICATIONS_ERROR = ConfigurationFailedComm,
         SendRequestError = ConfigurationFailedComm,
         ContextInvalidReturn = ConfigurationBuiltinOther,
+        Cancel = ConfigurationBuiltinAbort,
     }
 
     /// <summary>

@@ -21,5 +21,13 @@ namespace Velledex.CCS.Fdi.Core
             this.Quality = dataQuality;
             this.Timestamp = timestamp;
         }
+
+        /// <summary>
+        /// A snapshot without a value: only its quality (e.g. why no value came) and time.
+        /// </summary>
+        public SourceValue(DataQuality dataQuality, DateTime timestamp)
+            : this(null, dataQuality, timestamp)
+        {
+        }
     }
 }

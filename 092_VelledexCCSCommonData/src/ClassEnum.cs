@@ -98,5 +98,6 @@ namespace Velledex.CCS.Common.Data
         LocalA = CT_LOCAL_A,
         LocalB = CT_LOCAL_B,
         Undefined = NotDefined,
+        device = Device,
     }
 }

@@ -68,5 +68,13 @@ namespace Velledex.CCS.Common.Data.ValueData
         PendingPlausibilityCheck = Invalidated,
         UnknownQuality = Invalidated,
         Uncertain_NoSpecificReason = Uncertain,
+        good = Good,
+        GOODNONSPECIFIC = Good,
+        bad_NotConnected = DeviceCommunicationError,
+        BadNotConnected = DeviceCommunicationError,
+        NotConnected = DeviceCommunicationError,
+        OUTOFSERVICE = OutOfService,
+        UncertainInitialValue_NonCascade = DdDefaultValue,
+        Error = StatusError,
     }
 }

@@ -480,5 +480,6 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         FirstIndex = First,
         ValidRanges = MinMaxValues,
         Format = VariableSize,
+        AttributeHandling = Handling,
     }
 }

@@ -33,5 +33,9 @@ namespace Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier
         EnterpriseMethodWorkspace = Method,
         UnImplicit = Method,
         WorkspaceIdTypeRelativeContained = Method,
+        Current = Device,
+        DD = Device,
+        Primary = Device,
+        WORKSPACE_NOT_ASSOCIATED_ID_0 = Device,
     }
 }

@@ -533,6 +533,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidId = StatusInvalidIdentifier,
         ItemAttributeNotDefined = AttributeDoesNotExist,
         NullResult = NullReturn,
+        DataLengthOutsideRange = InvalidMessageLength,
+        InvalidObjectType = WrongObjectType,
     }
 
     /// <summary>

@@ -3,7 +3,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Common.Data.ValueData;
-using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService.Interfaces;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
@@ -16,15 +15,12 @@ using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
-using Velledex.CCS.Fdi.Core.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 
-namespace Velledex.CCS.Configuration.DataSource.Online
-{
     public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNotification, IDisposable, IScannable
     {
         /// <summary>
@@ -52,7 +48,7 @@ namespace Velledex.CCS.Configuration.DataSource.Online
             }
             // Written items are mapped to their data storage definition references. If nothing was
             // written or the mapping fails, no counter is read and no event is raised.
-            if (writtenList.Any<IdedValueItemReferenceIdentifier>() && this.Translator.TryGetDataStorageDefinitionReferencesForCvMember(context, writtenList, out List<IdedValueItemReferenceIdentifier> result))
+            if (writtenList.Any<IdedValueItemReferenceIdentifier>() && this.Translator.TryGetPendingReferences(context, writtenList, out List<IdedValueItemReferenceIdentifier> result))
             {
                 foreach (IdedValueItemReferenceIdentifier current in result)
                 {
@@ -106,7 +102,7 @@ namespace Velledex.CCS.Configuration.DataSource.Online
         {
             try
             {
-                if (!this.Translator.TryGetClearConfigChangeFlagRequest(out SendRequestPayload payload))
+                if (!this.Translator.TryGetPayload(out SendRequestPayload payload))
                     return;
                 if (SendBuiltin(context, payload, out SendCommRequestSourceValueResult _) == ConfigurationBuiltinArgumentReturnValues.Success)
                     return;
@@ -261,4 +257,3 @@ namespace Velledex.CCS.Configuration.DataSource.Online
             }
         }
     }
-}
