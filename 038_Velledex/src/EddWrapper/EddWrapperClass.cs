@@ -53,7 +53,7 @@ namespace EddWrapper
         private PInvokeSignatures.WrapperLoggerLogDelegate _logCallback;
 
         // The completion callback of each running action, by the native async result, kept until
-        // the action has been ended or cancelled.
+        // EndAction finds the action over (a cancelled action still completes through it).
         private readonly Dictionary<IntPtr, PInvokeSignatures.Wrapper_Method_Callback> _actionCallbacks =
             new Dictionary<IntPtr, PInvokeSignatures.Wrapper_Method_Callback>();
 
@@ -371,7 +371,6 @@ namespace EddWrapper
             finally
             {
                 ProtoWrapperArguments.Free(ref request);
-                ReleaseActionCallback(interop.self);
             }
         }
 
@@ -382,16 +381,19 @@ namespace EddWrapper
             var request = new ProtoWrapperArgument();
             var response = new ProtoWrapperArgument();
             ProtoWrapperArguments.Set(message, ref request, receiverFrees: false);
+            var result = WrapperEndMethodEnumerations.MethodStillRunning;
             try
             {
                 var call = ProtobufAsyncCallWithProtoResponseManager.Instance.Get(typeof(EndActionExRequest));
                 call(_handle, ref request, ref response, ref interop, out _);
-                return (WrapperEndMethodEnumerations)Parse<EndActionExResponse>(ref response).EndMethodResult;
+                result = (WrapperEndMethodEnumerations)Parse<EndActionExResponse>(ref response).EndMethodResult;
+                return result;
             }
             finally
             {
                 ProtoWrapperArguments.Free(ref request);
-                ReleaseActionCallback(interop.self);
+                if (result != WrapperEndMethodEnumerations.MethodStillRunning)
+                    ReleaseActionCallback(interop.self);
             }
         }
 

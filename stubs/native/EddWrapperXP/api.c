@@ -50,6 +50,7 @@ void pack_to(ProtoArg *out, const ProtobufCMessage *m)
 /* ---- variants ---- */
 static Variant *v_new(Arena *a, int kase) { Variant *v = NEW(a, VariantXP, variant_xp); v->oneof_vt_case = kase; return v; }
 static Variant *v_str(Arena *a, char *owned) { Variant *v = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_STRING); v->vt_string = akeep(a, owned); return v; }
+static Variant *v_i32(Arena *a, int32_t x) { Variant *v = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_INT32); v->vt_int32 = x; return v; }
 static Variant *v_u32(Arena *a, uint32_t x) { Variant *v = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT32); v->vt_uint32 = x; return v; }
 static Variant *v_dbl(Arena *a, double x) { Variant *v = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_DOUBLE); v->vt_double = x; return v; }
 static Variant *v_bool(Arena *a, int x) { Variant *v = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_BOOL); v->vt_bool = x != 0; return v; }
@@ -450,7 +451,7 @@ static void add_enumerations(Arena *a, RefList *l, const Item *var, const char *
 
 enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
        A_SIZE = 10, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
-       A_DEFINITION = 23, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
+       A_DEFINITION = 23, A_KEYWORDS = 200, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
        A_VISIBILITY = 255 };
 
 void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *response, ErrStruct *err, int32_t *pErCode)
@@ -465,7 +466,7 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
     int kind = req->attrenum;
     if ((int)req->item->_itemtype == IT_MINMAX) kind = A_MIN_MAX;
     else if ((int)req->item->_itemtype == IT_ENUMERATION) kind = A_ENUMERATIONS;
-    else if (kind != A_MENU_ITEMS && kind != A_MEMBERS && kind != A_ENUMERATIONS && kind != A_MIN_MAX)
+    else if (kind <= A_KEYWORDS)   /* no keyword named: the item's own list; other keywords the description holds nothing for give none */
         kind = it->itemType == IT_MENU ? A_MENU_ITEMS : it->itemType == IT_BLOCK || it->itemType == IT_UNIT ? A_MEMBERS
              : it->nvalues ? A_ENUMERATIONS : (it->hasMin || it->hasMax) ? A_MIN_MAX : 0;
     RefList *l = list_new(&a, it->nentries + it->nparams + it->nvalues + it->ndeps + 1);
@@ -505,9 +506,10 @@ static int attribute(Arena *a, Engine *e, const Item *it, int attr, const char *
     case A_VALIDITY: case A_VISIBILITY: *out = v_bool(a, 1); return 0;
     case A_CLASS: if (!isVar) break; *out = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT64); (*out)->vt_uint64 = it->cls; return 0;
     case A_DEFAULT: if (!isVar || !it->dflt) break; *out = v_typed(a, it, it->dflt); return 0;
-    case A_TYPE: if (!isVar) break; *out = v_u32(a, (uint32_t)it->ptype); return 0;
+    /* enumerated attributes (type, handling) are the engine's int enums */
+    case A_TYPE: if (!isVar) break; *out = v_i32(a, it->ptype); return 0;
     case A_SIZE: if (!isVar) break; *out = v_u32(a, (uint32_t)it->size); return 0;
-    case A_HANDLING: if (!isVar) break; *out = v_u32(a, it->handling); return 0;
+    case A_HANDLING: if (!isVar) break; *out = v_i32(a, (int32_t)it->handling); return 0;
     case A_UNITS: if (!it->unit) break; *out = v_str(a, translate(it->unit, lang)); return 0;
     case A_DISPLAY_FORMAT: case A_EDIT_FORMAT: if (!it->format) break; *out = v_str(a, strdup(it->format)); return 0;
     case A_DEFINITION: if (!it->definition) break; *out = v_str(a, strdup(it->definition)); return 0;

@@ -155,7 +155,8 @@ static int run_step(Action *a, Step *s)
         char *text = text_with_values(e, s->b, a->lang, &ws);
         variant(&v1, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_STRING)->vt_string = text;
         arg_variant(&l, &v1);
-        variant(&v2, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_INT32)->vt_int32 = s->var->ptype;
+        /* the block instance the variable's reference is resolved in (137's ParameterInputRequestBuiltin) */
+        variant(&v2, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_INT32)->vt_int32 = a->blockInstance;
         arg_variant(&l, &v2);
         arg_plain(&l, ARG_REFERENCE, s->var);
         arg_plain(&l, ARG_CALLBACK, NULL);

@@ -23,6 +23,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             _layoutMappings.Add(WrapperLayoutType.Normal, LayoutType.Normal);
             _layoutMappings.Add(WrapperLayoutType.ESAV, LayoutType.ESAV);
             _layoutMappings.Add(WrapperLayoutType.File, LayoutType.File);
+            _layoutMappings.Add(WrapperLayoutType.NoColumnWidthSpecified, LayoutType.NoColumnWidthSpecified);
+            _layoutMappings.Add(WrapperLayoutType.EqualColumnWidth, LayoutType.EqualColumnWidth);
+            _layoutMappings.Add(WrapperLayoutType.OptimizedColumnWidth, LayoutType.OptimizedColumnWidth);
 
             _profileMappings.Add(WrapperEddProfile.FF,     EddProfile.FF);
             _profileMappings.Add(WrapperEddProfile.FF_V512,EddProfile.FF_V512);
@@ -32,6 +35,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             _profileMappings.Add(WrapperEddProfile.PA,     EddProfile.PA);
             _profileMappings.Add(WrapperEddProfile.AML,    EddProfile.AML);
             _profileMappings.Add(WrapperEddProfile.CC_LINK,EddProfile.CC_LINK);
+            _profileMappings.Add(WrapperEddProfile.NoProfileSpecified, EddProfile.NoProfileSpecified);
+            _profileMappings.Add(WrapperEddProfile.ProfileHart, EddProfile.Hart);
+            _profileMappings.Add(WrapperEddProfile.ProfileProfibus, EddProfile.Profibus);
+            _profileMappings.Add(WrapperEddProfile.ProfileProfinet, EddProfile.Profinet);
+            _profileMappings.Add(WrapperEddProfile.ProfileIsa100, EddProfile.Isa100);
+            _profileMappings.Add(WrapperEddProfile.ProfileGenericProtocolExtension, EddProfile.GenericProtocolExtension);
+            _profileMappings.Add(WrapperEddProfile.ProfileCommServer, EddProfile.CommServer);
         }
 
 

@@ -67,11 +67,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var bErrorFound = false;
             var sbErrors = new StringBuilder();
             int listBlockIndex;
-            // Any nonzero entry in res marks a failed block; all failures are gathered first so a
-            // single exception lists every bad block.
+            // res holds the engine's instance of each block; a zero entry marks a failed block; all
+            // failures are gathered first so a single exception lists every bad block.
             for (listBlockIndex = 0; listBlockIndex < res.Count(); listBlockIndex++)
             {
-                if (res[listBlockIndex] != 0)
+                if (res[listBlockIndex] == 0)
                 {
                     bErrorFound = true;
                     // The message gives the block instance first and its position second.

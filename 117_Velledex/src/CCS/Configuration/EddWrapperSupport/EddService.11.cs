@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 var languageName = ResolveLanguageName(attributesSpecifier.Context.Context.LanguageName);
                 WrapperValueArgument value = null;
-                WrapperReference valueReference = null;
+                EddWrapper.Interop.WrapperReference valueReference = null;
                 EddWrapperErrorStruct errorStruct = default(EddWrapperErrorStruct);
 
                 var wrapperStatus = _eddWrapper.GetAxisMinMax(blockInstace,
@@ -87,9 +87,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                         wrapperAttributeEnum,
                         attributesSpecifier.Context.CallHandle,
                         languageName,
-                        ref value,
-                        ref valueReference,
-                        ref errorStruct);
+                        out value,
+                        out valueReference,
+                        out errorStruct);
 
                 // The value is converted before the status is checked. A converter exception on a
                 // failed call therefore surfaces instead of the wrapper error.
@@ -158,8 +158,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var wrapperStatus = _eddWrapper.GetParameterMemberNameByParamId(blockInstance,
                                                paramId, 
                                                languageName, 
-                                               ref memberName, 
-                                               ref errorStruct);
+                                               out memberName, 
+                                               out errorStruct);
 
             if (wrapperStatus != 0)
             {
@@ -190,7 +190,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // expects an instance, not an index.
             var blockInstance = _blockHandleResolver.GetBlockInstanceByIndex(blockIndex);
             var languageName = ResolveLanguageName(context.Context.LanguageName);
-            var wrapperStatus = _eddWrapper.GetCharacteristicsItemIdByBlock(blockInstance, languageName, ref memberItemID, ref errorStruct);
+            var wrapperStatus = _eddWrapper.GetCharacteristicsItemIdByBlock(blockInstance, languageName, out memberItemID, out errorStruct);
 
             // NOTE: since we don't need a GetParameter, any call to this service
             // that returns E_NOT_FOUND is an error for us

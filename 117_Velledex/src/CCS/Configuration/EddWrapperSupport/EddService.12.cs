@@ -6,16 +6,10 @@ using EddWrapper;
 using System.Runtime.InteropServices;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Logging.Interfaces;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Configuration.EddWrapper.Interop;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
-using Velledex.CCS.Common.Data.MethodReturnValues;
-using Velledex.CCS.Configuration.Interfaces.Operations;
-using Velledex.CCS.Configuration.Interfaces.SpecifierItems;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Eds;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Implementations.Contexts;
 using Velledex.CCS.Configuration.EddWrapperSupport.WrapperResolvers;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status.StatusCodes;
@@ -23,12 +17,8 @@ using Velledex.CCS.Configuration.Constants;
 using System.Collections.Concurrent;
 using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
 using Velledex.CCS.Common.Data.BlockInfoManager;
-using Velledex.CCS.Common.Data.SpecifierItems;
-using Velledex.CCS.Configuration.EddWrapper.Interop.Proxy.pInvoke;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
-using Velledex.CCS.Configuration.Common.Interfaces.Parameter;
-using Velledex.CCS.Configuration.Interfaces.Enumerations;
 
 namespace Velledex.CCS.Configuration.EddWrapperSupport
 {
@@ -117,7 +107,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var errorStruct = new EddWrapperErrorStruct();
 
             // get the referencelist for the variable table
-            int nStatus = _eddWrapper.GetListSet(blockInstance, ref referenceList, ref errorStruct);
+            int nStatus = _eddWrapper.GetListSet(blockInstance, out referenceList, out errorStruct);
 
             // A nonzero native status aborts the whole call; the message joins the status and the
             // error type with no separator.

@@ -11,13 +11,9 @@ using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
 using Velledex.CCS.Configuration.Constants;
 using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.Items;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Blocks;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.EddService;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Hart;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Menu;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Variables;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
@@ -62,9 +58,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 _eddServiceWrapperReferenceFactory
                     .GetWrapperReferenceReplicator(
                         (DdItemReferenceIdentifier)referenceIdentifier.ToFullReferenceIdentifier()),
-                ref paramType,
-                ref parameterSize,
-                ref eddWrapperError);
+                out paramType,
+                out parameterSize,
+                out eddWrapperError);
 
             if (result != 0)
                 throw new StatusException(new EddWrapperStatus(new EddWrapperError(result,
@@ -112,8 +108,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // once.
             int result = _eddWrapper.DoItemsExist(
                 itemIds.Select(itemId => itemId.Id).ToArray(),
-                ref statusValues,
-                ref eddWrapperError);
+                out statusValues,
+                out eddWrapperError);
 
             if (result != 0)
                 throw new StatusException(new EddWrapperStatus(new EddWrapperError(result,
@@ -141,7 +137,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             ItemId itemid;
             EddWrapperErrorStruct eddWrapperError = default(EddWrapperErrorStruct);
 
-            int result = _eddWrapper.GetItemIdFromSymbolName(symbolName, ref itemId, ref eddWrapperError);
+            int result = _eddWrapper.GetItemIdFromSymbolName(symbolName, out itemId, out eddWrapperError);
 
             if (result == 0)
             {
@@ -170,7 +166,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             string symbolName = null;
             EddWrapperErrorStruct eddWrapperError = default(EddWrapperErrorStruct);
 
-            int result = _eddWrapper.GetSymbolNameFromItemId(itemid.Id, ref symbolName, ref eddWrapperError);
+            int result = _eddWrapper.GetSymbolNameFromItemId(itemid.Id, out symbolName, out eddWrapperError);
 
             if (result != 0 || result != -932)
                 return symbolName;
@@ -193,8 +189,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // The language code is resolved to the wrapper's language name before the call. Any
             // nonzero result throws.
             if (_eddWrapper.GetStringTranslation(inputString, ResolveLanguageName(languageCode),
-                    ref translationString,
-                    ref eddWrapperError) == 0)
+                    out translationString,
+                    out eddWrapperError) == 0)
                 return translationString;
 
             throw new StatusException(new EddWrapperStatus(new EddWrapperError(eddWrapperError.ercode,
@@ -223,7 +219,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // A nonzero result throws before any references are built, so a partial list is never
             // returned.
             if (_eddWrapper.GetGridVectors(ref itemSpec, blockInst, context.CallHandle, languageCode,
-                    ref gridVectors, ref eddWrapperError)
+                    out gridVectors, out eddWrapperError)
                 != 0)
                 throw new StatusException(new EddWrapperStatus(new EddWrapperError(eddWrapperError.ercode,
                         _wrapperInforResolver.GetErrorType(eddWrapperError.erType))),
@@ -270,7 +266,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // Every grid vector gets the same identifier, a GridVectorItemType key with
                 // element 0. Vectors can only be told apart by their features, not by identifier.
                 var vector =
-                    new EddWrapperServiceReference(
+                    new ServiceReferenceList(
                         new EddServiceReferenceIdentifier(ItemTypeEnum.GridVectorItemType,
                             new CompoundKey(new List<ReferenceIdentifierElement>
                             {

@@ -229,12 +229,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // yields an empty list.
             while (lArrayElementCount < totalArrayElements)
             {
-                WrapperReference wrapperReference = default(WrapperReference);
+                EddWrapper.Interop.WrapperReference wrapperReference = default(EddWrapper.Interop.WrapperReference);
                 EddWrapperErrorStruct eddWrapperErrorStruct = default(EddWrapperErrorStruct);
 
                 // Every element is resolved through the same block instance and item id. The
                 // elements differ only by the ElementIndex feature attached below.
-                var iSpecifier = _eddWrapper.GetItemById(iArrItemID, iItemId, ref wrapperReference, ref eddWrapperErrorStruct);
+                var iSpecifier = _eddWrapper.GetItemById(iArrItemID, iItemId, out wrapperReference, out eddWrapperErrorStruct);
 
                 // A non-zero return from the wrapper aborts the whole enumeration. No partial list
                 // is returned, and the wrapper's error code and type are carried in the status.
@@ -313,10 +313,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             iItemId = Convert.ToUInt32(oAttribValue);
 
-            WrapperReference wrapperReference = default(WrapperReference);
+            EddWrapper.Interop.WrapperReference wrapperReference = default(EddWrapper.Interop.WrapperReference);
             EddWrapperErrorStruct eddWrapperErrorStruct = default(EddWrapperErrorStruct);
 
-            var iSpecifier = _eddWrapper.GetItemById(iArrItemID, iItemId, ref wrapperReference, ref eddWrapperErrorStruct);
+            var iSpecifier = _eddWrapper.GetItemById(iArrItemID, iItemId, out wrapperReference, out eddWrapperErrorStruct);
 
             if (0 != iSpecifier)
                 throw new StatusException(

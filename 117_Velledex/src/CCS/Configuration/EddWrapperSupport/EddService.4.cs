@@ -47,7 +47,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             // Any non-zero return from the wrapper is treated as failure; the wrapper's error code
             // and type are carried in the thrown status so callers can tell wrapper faults apart.
-            if (_eddWrapper.GetTemplateDefaultValues(0,ref itemSpec,context.CallHandle,language,ref wrapperDefaultValues,ref eddWrapperErrorStruct) != 0)
+            if (_eddWrapper.GetTemplateDefaultValues(0,ref itemSpec,context.CallHandle,language,out wrapperDefaultValues,out eddWrapperErrorStruct) != 0)
             {
                 throw new StatusException(new EddWrapperStatus(new EddWrapperError(eddWrapperErrorStruct.ercode, _wrapperInforResolver.GetErrorType(eddWrapperErrorStruct.erType))),
                         $"Error code and type returned from Edd Wrapper: {eddWrapperErrorStruct.ercode}, {eddWrapperErrorStruct.erType}");
@@ -57,17 +57,17 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             // The count read here bounds the loop below; when it stays zero, an empty list is
             // returned.
-            wrapperDefaultValues.GetDefaultValueCount(ref numberOfDefaults);
+            wrapperDefaultValues.GetDefaultValueCount(out numberOfDefaults);
 
             for(uint index = 0; index < numberOfDefaults; index++)
             {
                 WrapperDefaultValue defaultValue = default(WrapperDefaultValue);
-                wrapperDefaultValues.GetDefaultValue(index,ref defaultValue);
-                WrapperReference reference = default(WrapperReference);
-                defaultValue.GetReference(ref reference);
+                wrapperDefaultValues.GetDefaultValue(index,out defaultValue);
+                EddWrapper.Interop.WrapperReference reference = default(EddWrapper.Interop.WrapperReference);
+                defaultValue.GetReference(out reference);
                
                 WrapperValueArgument value = default(WrapperValueArgument);
-                defaultValue.GetValue(ref value);
+                defaultValue.GetValue(out value);
 
                 EddServiceReferenceIdentifier eddRefId = BuildReferenceIdentifier(reference); 
 
@@ -89,7 +89,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // returned; a rejected value is skipped without an error, so the result can hold
                 // fewer entries than the wrapper reported.
                 if (_parameterObjectValueConverter.ConvertRawEddValueToCcsValue(typeAndSize.Type,
-                    (uint) typeAndSize.Size, convertedValue, ref convertedValue))
+                    (uint) typeAndSize.Size, convertedValue, out convertedValue))
                 {
                     ddTemplateDefaults.Add(new DdTemplateDefault(defaultValueReferenceIdentifier, convertedValue));
                 }
@@ -145,8 +145,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // empty list without calling the wrapper.
             for (uint i = 0; i < count; i++)
             {
-                WrapperReference eddReference = default(WrapperReference);
-                if (_eddWrapper.GetItemById(listEleemntsHandle, itemId, ref eddReference, ref errorStruct) != 0)
+                EddWrapper.Interop.WrapperReference eddReference = default(EddWrapper.Interop.WrapperReference);
+                if (_eddWrapper.GetItemById(listEleemntsHandle, itemId, out eddReference, out errorStruct) != 0)
                 {
                     throw new StatusException(
                         new EddWrapperStatus(new EddWrapperError(errorStruct.ercode,
@@ -188,7 +188,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // Only the first child of the matching item type is returned; null when no child
             // matches.
             return parentChild.FirstOrDefault(c =>
-                _eddWrapperItemTypeResolver.GetItemType(c.DdItemReferenceIdentifier) ==
+                c.EddServiceReferenceIdentifier.ResolvedItemType ==
                 targetItemType);
         }
 

@@ -84,7 +84,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var itemSpec = _itemSpecResolver.GetEddWrapperItemSpec(attributesSpecifier.DdItemReferenceIdentifier);
             var blockInstance = GetBlockInstanceFromRefId(attributesSpecifier.DdItemReferenceIdentifier);
             var wrapperLanguageName = ResolveLanguageName(attributesSpecifier.Context.Context.LanguageName);
-            var result = _eddWrapper.GetImageData(ref itemSpec, blockInstance, attributesSpecifier.Context.CallHandle, wrapperLanguageName, ref wrapperImageData, ref wrapperErrorStruct);
+            var result = _eddWrapper.GetImageData(ref itemSpec, blockInstance, attributesSpecifier.Context.CallHandle, wrapperLanguageName, out wrapperImageData, out wrapperErrorStruct);
 
             if (result == 0)
             {
@@ -121,7 +121,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var wrapperAttributeEnums = _attributeNameResolver.ResolveEddWrapperAttributeNames(enums);
             var wrapperWorkspaceInformation = _wrapperInforResolver.ResolveEddWrapperItemType(wrapperWorkspace);
             var wrapperLanguageName = ResolveLanguageName(attributesSpecifier.Context.Context.LanguageName);
-            result = _eddWrapper.GetAttributes(wrapperItemSpec, wrapperWorkspaceInformation, wrapperAttributeEnums, wrapperLanguageName, ref wrapperAttributeResponse);
+            result = _eddWrapper.GetAttributes(wrapperItemSpec, wrapperWorkspaceInformation, wrapperAttributeEnums, wrapperLanguageName, out wrapperAttributeResponse);
             if (result == 0)
             {
                 rowCount = wrapperAttributeResponse.GetAttributeCount();
@@ -153,7 +153,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 try
                 {
-                    wrapperAttributeResponse.GetAttributeRow(rowIndex, ref wrapperAttributeEnum, ref valueArgument, ref errorStruct);
+                    wrapperAttributeResponse.GetAttributeRow(rowIndex, out wrapperAttributeEnum, out valueArgument, out errorStruct);
                     _converter.ConvertToObject(valueArgument, out obj);
 
                     Status status;
@@ -214,7 +214,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             attributePairs = new Dictionary<AttributeNameEnum, object>();
             var wrapperLanguageName = ResolveLanguageName(context.Context.LanguageName);
-            result = _eddWrapper.GetAttributes(ref itemSpec, ref wrapperWorkspaceInformation, wrapperAttributeEnums, wrapperLanguageName, ref wrapperAttributeResponse);
+            result = _eddWrapper.GetAttributes(ref itemSpec, ref wrapperWorkspaceInformation, wrapperAttributeEnums, wrapperLanguageName, out wrapperAttributeResponse);
             if (result == 0)
             {
                 rowCount = wrapperAttributeResponse.GetAttributeCount();
@@ -243,7 +243,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             for (uint rowIndx = 0; rowIndx < rowCount; rowIndx++)
             {
                 object obj = null;
-                wrapperAttributeResponse.GetAttributeRow(rowIndx, ref wrapperAttributeEnum, ref valueArgument, ref errorStruct);
+                wrapperAttributeResponse.GetAttributeRow(rowIndx, out wrapperAttributeEnum, out valueArgument, out errorStruct);
                 _converter.ConvertToObject(valueArgument, out obj);
                 if (errorStruct.erType != ErrorType.ExecutionStatus)
                 {
@@ -272,10 +272,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             EddWrapperErrorStruct errorStruct = default(EddWrapperErrorStruct);
             var wrapperRefIdReplicator =
                 _eddServiceWrapperReferenceFactory.GetWrapperReferenceReplicator(unitsUpdateRefId);
-            WrapperReference wrapperUnitsRefId = default(WrapperReference);
+            EddWrapper.Interop.WrapperReference wrapperUnitsRefId = default(EddWrapper.Interop.WrapperReference);
             var blockInstance = GetBlockInstanceFromRefId(unitsUpdateRefId);
             var wrapperLanguageName = ResolveLanguageName(context.Context.LanguageName);
-            var result = _eddWrapper.GetUnitsId(wrapperRefIdReplicator, blockInstance, context.CallHandle, wrapperLanguageName, ref wrapperUnitsRefId, ref errorStruct);
+            var result = _eddWrapper.GetUnitsId(wrapperRefIdReplicator, blockInstance, context.CallHandle, wrapperLanguageName, out wrapperUnitsRefId, out errorStruct);
 
             if (result != 0)
             {

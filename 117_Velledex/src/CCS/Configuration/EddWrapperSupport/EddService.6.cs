@@ -13,10 +13,8 @@ using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
 using Velledex.CCS.Configuration.EddWrapperSupport.Values;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Data.SendRequest;
-using Velledex.CCS.Common.Data.CommandService;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Configuration.Common.Utilities;
 using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
 
@@ -51,12 +49,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 throw new ArgumentNullException("referenceIdentifier");
 
             result = _eddWrapper.GetCommandList(_eddServiceWrapperReferenceFactory.GetWrapperReferenceReplicator((DdItemReferenceIdentifier)referenceIdentifier.ToFullReferenceIdentifier()),
-                                                _requestDefinitionEnumerableResolver.GetWrapperCommandType(operation), ref wrid, ref errorStruct);
+                                                _requestDefinitionEnumerableResolver.GetWrapperCommandType(operation), out wrid, out errorStruct);
 
             // Result codes -1743 and -1742 are reported as an invalid command operation before the
             // error struct is looked at, so they never reach the ercode switch below.
             if (result == -1743 || result == -1742)
-                throw new StatusException(StatusCodes.ConfigurationStatusCode.COMMAND_OPERATION_INVALID);
+                throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.COMMAND_OPERATION_INVALID));
             else switch (errorStruct.ercode)
                 {
                     // A NODE or BLOCK error from the wrapper is reported as a null reference
@@ -109,7 +107,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     uint referenceValue = 0;
 
 
-                    wcl.GetCommandIndexRow(commandrow, ref commandItemId, ref referenceValue);
+                    wcl.GetCommandIndexRow(commandrow, out commandItemId, out referenceValue);
                     // Each command index row names a single simple item by its id, so the
                     // one-element key serves as both arguments of the reference identifier.
                     CompoundKey referenceArguments =
@@ -157,7 +155,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // through unchanged.
                 result = _eddWrapper.GetCmdTransactionResponseCodeDefinition(ref commandSpecification, transactionNumber,
                                                             (ushort)responseCodeValue, context.CallHandle,
-                                                            ref responseCode, ref description, ref helpString, ref errorStruct);
+                                                            out responseCode, out description, out helpString, out errorStruct);
 
                 // When the wrapper fails without its own error code, the status is
                 // NOT_DEFINED_RESPONSE_CODE; the catch below handles both kinds the same way.

@@ -33,7 +33,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             itemSpec._itemType = ItemType.E_IT_Command;
 
             // invoke wrapper.
-            var resultCode = _eddWrapper.GetCommandTransaction(ref itemSpec, transactionNumber, context.CallHandle, ref commandTransaction, ref status);
+            var resultCode = _eddWrapper.GetCommandTransaction(ref itemSpec, transactionNumber, context.CallHandle, out commandTransaction, out status);
 
             if (resultCode != 0)
             {
@@ -129,7 +129,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             var status = default(EddWrapperErrorStruct);
 
-            var result = _eddWrapper.GetCommandItemIdByNumber(commandNumber, ref commandItemId, ref status);
+            var result = _eddWrapper.GetCommandItemIdByNumber(commandNumber, out commandItemId, out status);
 
             if (result != 0)
             {
@@ -153,7 +153,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             var status = default(EddWrapperErrorStruct);
 
-            var result = _eddWrapper.GetCommandItemIdByNumber(commandNumber, ref commandItemId, ref status);
+            var result = _eddWrapper.GetCommandItemIdByNumber(commandNumber, out commandItemId, out status);
 
             if (result != 0)
             {
@@ -191,7 +191,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var wrapperWorkspace = new WrapperWorkspace((uint)blockInstance, context);
             var eddWrapperItemType = _wrapperInforResolver.ResolveEddWrapperItemType(wrapperWorkspace);
             string language = ResolveLanguageName(context.Context.LanguageName);
-            var ret = _eddWrapper.GetParamOffset(blockInstance, parameterItemId, eddWrapperItemType, language, ref paramOffset, ref eddWrapperErrorStruct);
+            var ret = _eddWrapper.GetParamOffset(blockInstance, parameterItemId, eddWrapperItemType, language, out paramOffset, out eddWrapperErrorStruct);
 
             if (ret != 0)
             {
@@ -211,8 +211,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var ppEddWrapperReferenceList = default(WrapperReferenceList);
             var eddWrapperErrorStruct = default(EddWrapperErrorStruct);
 
-            var result = _eddWrapper.GetTemplateSet(GetBlockInstanceFromRefId(referenceIdentifier), ResolveLanguageName(context.Context.LanguageName), context.CallHandle, ref ppEddWrapperReferenceList,
-                ref eddWrapperErrorStruct);
+            var result = _eddWrapper.GetTemplateSet(GetBlockInstanceFromRefId(referenceIdentifier), ResolveLanguageName(context.Context.LanguageName), context.CallHandle, out ppEddWrapperReferenceList,
+                out eddWrapperErrorStruct);
 
             if (result != 0)
             {
@@ -228,7 +228,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
         /// <summary>
         /// Fetches the whole reference array set for the parent block and then filters it locally
-        /// by ReferenceType.
+        /// by symbol name.
         /// </summary>
         public EddServiceReference GetReferenceArrayByName(EddReferenceArrayByNameSpecifier referenceArrayByNameSpecifier)
         {
@@ -239,7 +239,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 int instance = GetBlockInstanceFromRefId(referenceArrayByNameSpecifier.ParentReferenceIdentifier);
                 string language = ResolveLanguageName(referenceArrayByNameSpecifier.Context.Context.LanguageName);
-                int ret = this._eddWrapper.GetReferenceArraySet(instance, language, ref referenceList, ref eddWrapperErrorStruct);
+                int ret = this._eddWrapper.GetReferenceArraySet(instance, language, out referenceList, out eddWrapperErrorStruct);
                 if (ret != 0)
                 {
                     throw new StatusException(new EddWrapperStatus(new EddWrapperError(ret, _wrapperInforResolver.GetErrorType(eddWrapperErrorStruct.erType))), "GetReferenceArrayByName: (" + ret + eddWrapperErrorStruct.erType + ")");
@@ -247,9 +247,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 var eddServiceReferences = this.BuildEddServiceReferences(referenceList);
 
-                // Only the first reference whose ReferenceType matches is returned. If the set is
+                // Only the first reference whose symbol name matches is returned. If the set is
                 // empty or nothing matches, the result is null and no exception is thrown.
-                return eddServiceReferences.FirstOrDefault(x => x.ReferenceType == referenceArrayByNameSpecifier.ReferenceType);
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(referenceArrayByNameSpecifier.ReferenceArrayName));
         }
 
         public EddServiceReference GetUnitRelationByName(EddUnitRelationByNameSpecifier unitRelationByNameSpecifier)
@@ -263,7 +263,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // Unlike the other relation and set lookups, the language name goes to the wrapper
                 // as it stands, without ResolveLanguageName.
                 string language = unitRelationByNameSpecifier.Context.Context.LanguageName;
-                int ret = this._eddWrapper.GetUnitRelationSet(instance, language, ref referenceList, ref eddWrapperErrorStruct);
+                int ret = this._eddWrapper.GetUnitRelationSet(instance, language, out referenceList, out eddWrapperErrorStruct);
                 if (ret != 0)
                 {
                     throw new StatusException(new EddWrapperStatus(new EddWrapperError(ret, _wrapperInforResolver.GetErrorType(eddWrapperErrorStruct.erType))), "GetUnitRelationByName: (" + ret + eddWrapperErrorStruct.erType + ")");
@@ -271,9 +271,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 var eddServiceReferences = this.BuildEddServiceReferences(referenceList);
 
-                // The first reference of the requested ReferenceType is returned, or null when the
+                // The first reference with the requested symbol name is returned, or null when the
                 // unit relation set has none.
-                return eddServiceReferences.FirstOrDefault(x => x.ReferenceType == unitRelationByNameSpecifier.ReferenceType);
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(unitRelationByNameSpecifier.ItemName));
         }
 
         public EddServiceReference GetRefreshRelationByName(EddRefreshRelationByNameSpecifier refreshRelationByNameSpecifier)
@@ -285,7 +285,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 int instance = GetBlockInstanceFromRefId(refreshRelationByNameSpecifier.ParentReferenceIdentifier);
                 string language = ResolveLanguageName(refreshRelationByNameSpecifier.Context.Context.LanguageName);
-                int ret = this._eddWrapper.GetRefreshRelationSet(instance, language, ref referenceList, ref eddWrapperErrorStruct);
+                int ret = this._eddWrapper.GetRefreshRelationSet(instance, language, out referenceList, out eddWrapperErrorStruct);
                 if (ret != 0)
                 {
                     throw new StatusException(new EddWrapperStatus(new EddWrapperError(ret, _wrapperInforResolver.GetErrorType(eddWrapperErrorStruct.erType))), "GetRefreshRelationByName: (" + ret + eddWrapperErrorStruct.erType + ")");
@@ -293,9 +293,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 var eddServiceReferences = this.BuildEddServiceReferences(referenceList);
 
-                // The first reference of the requested ReferenceType is returned, or null when the
+                // The first reference with the requested symbol name is returned, or null when the
                 // refresh relation set has none.
-                return eddServiceReferences.FirstOrDefault(x => x.ReferenceType == refreshRelationByNameSpecifier.ReferenceType);
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(refreshRelationByNameSpecifier.ItemName));
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var ppEddWrapperReferenceList = default(WrapperReferenceList);
             var eddWrapperErrorStruct = default(EddWrapperErrorStruct);
 
-            var result = this._eddWrapper.GetWriteAsOneSet(GetBlockInstanceFromRefId(referenceIdentifier), ResolveLanguageName(context.Context.LanguageName), ref ppEddWrapperReferenceList, ref eddWrapperErrorStruct);
+            var result = this._eddWrapper.GetWriteAsOneSet(GetBlockInstanceFromRefId(referenceIdentifier), ResolveLanguageName(context.Context.LanguageName), out ppEddWrapperReferenceList, out eddWrapperErrorStruct);
             if (result != 0)
             {
                 throw new StatusException(new EddWrapperStatus(new EddWrapperError(result, _wrapperInforResolver.GetErrorType(eddWrapperErrorStruct.erType))), "GetWriteAsOneSet: (" + result + eddWrapperErrorStruct.erType + ")");

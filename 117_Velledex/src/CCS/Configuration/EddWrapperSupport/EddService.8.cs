@@ -147,10 +147,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             value = ((IWrapperMethodAsynchResult)((WrapperMethodAsyncResult)asyncResult)).GetActionValue();
             object actionValue = null;
             _converter.ConvertToObject(value, out actionValue);
-            // Success compares the end status numerically against STATUS_OK, so any other end
-            // status, including an error, yields an unsuccessful result that still carries the
-            // converted value.
-            return new EddServiceActionResult(((int)status == (int)EddWrapperReturnCode.STATUS_OK), actionValue);
+            // Only MethodSuccess ends the action normally; any other end status yields an
+            // unsuccessful result that still carries the converted value.
+            return new EddServiceActionResult(status == WrapperEndMethodEnumerations.MethodSuccess, actionValue);
         }
 
 

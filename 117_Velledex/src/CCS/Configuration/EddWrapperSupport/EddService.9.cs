@@ -3,7 +3,6 @@ using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
 using Velledex.CCS.Configuration.EddWrapperSupport.Values;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.MessageHandling.Exceptions;
 using Velledex.CCS.Configuration.Constants;
 using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
 using Velledex.CCS.Fdi.Core;
@@ -54,7 +53,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // handling value when the count is nonzero.
                 WrapperAttributeEnum[] attrEnumArray0 = new WrapperAttributeEnum[1] { WrapperAttributeEnum.devSpecLang };
                 WrapperAttributeResponse response0 = default(WrapperAttributeResponse);
-                _eddWrapper.GetAttributes(ref spec0, ref wsinfo0, attrEnumArray0, context.Context.LanguageName, ref response0);
+                _eddWrapper.GetAttributes(ref spec0, ref wsinfo0, attrEnumArray0, context.Context.LanguageName, out response0);
                 // Stays zero when the interpreter returns no attribute rows, which the filter
                 // below treats as unrestricted.
                 WrapperHandlingEnumerations handling0 = 0;
@@ -63,7 +62,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     WrapperAttributeEnum attrName = default(WrapperAttributeEnum);
                     WrapperValueArgument attrValue = default(WrapperValueArgument);
                     EddWrapperErrorStruct err = default(EddWrapperErrorStruct);
-                    ((IWrapperAttributeResponse)response0).GetAttributeRow(0, ref attrName, ref attrValue, ref err);
+                    ((IWrapperAttributeResponse)response0).GetAttributeRow(0, out attrName, out attrValue, out err);
                     _converter.ConvertToObject(attrValue, out object vo0);
                     // The converted value is read as a bit set of handling flags; a value that
                     // does not fit in an unsigned 32-bit integer makes Convert throw.
@@ -81,7 +80,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     EddWrapperErrorStruct err00 = default(EddWrapperErrorStruct);
                     // A nonzero return is an interpreter error code, reported as a StatusException
                     // together with the error type from err00.
-                    int count0 = _eddWrapper.GetChildren(bi0, ref spec0, context.CallHandle, WrapperAttributeEnum.members, context.Context.LanguageName, ref referenceList, ref err00);
+                    int count0 = _eddWrapper.GetChildren(bi0, ref spec0, context.CallHandle, WrapperAttributeEnum.members, context.Context.LanguageName, out referenceList, out err00);
                     if (count0 != 0)
                         throw new StatusException(
                             new EddWrapperStatus(
@@ -191,8 +190,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             int count = _eddWrapper.GetCollectionSet(
                 GetBlockInstanceFromRefId(collectionSetSpecifier.ParentReferenceIdentifier),
                 strLang,
-                ref referenceList,
-                ref err0);
+                out referenceList,
+                out err0);
             // Zero means success; any other count is an interpreter error code and is raised with
             // its resolved error type.
             if (count != 0)

@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
-using Velledex.CCS.Configuration.Common.Interfaces.CommRequest;
 using Velledex.CCS.Configuration.Common.Interfaces.DefaultValueRule;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
@@ -15,7 +14,6 @@ using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.CommRequest
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Features;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.CCS.Configuration.EddWrapperSupport.CommRequests;
 using Velledex.CCS.Configuration.EddWrapperSupport.Values;
 using Velledex.CCS.Configuration.EddWrapperSupport.WrapperResolvers;
 using Velledex.CCS.Configuration.EddWrapper.Interop;
@@ -339,13 +337,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // The engine keeps the callbacks passed here, so they must all exist before this call;
             // the protocol enum is translated to the engine's own form first.
             var wrapperResult = _eddWrapper.Create(binaryFilePath, _protoResolver.ResolveProtocol(protocol),
-                paramCallback, builtinSupportCallback, eddLogger, engineConfiguration, ref errorStruct);
+                paramCallback, builtinSupportCallback, eddLogger, engineConfiguration, out errorStruct);
 
             if (wrapperResult != 0)
             {
                 // The return value of the engine call is the error code reported in the status,
                 // while the message text shows the code and type from the error struct.
-                var status = new Status(new EddWrapperStatus(new EddWrapperError(wrapperResult, _wrapperInforResolver.GetErrorType((int)errorStruct.erType))));
+                var status = new Status(new EddWrapperStatus(new EddWrapperError(wrapperResult, _wrapperInforResolver.GetErrorType(errorStruct.erType))));
                 string errMessage = $"Error code {errorStruct.ercode} and type {errorStruct.erType} returned from Edd Wrapper";
                 throw new StatusException(status, errMessage);
             }
@@ -380,10 +378,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // A block instance of 0 is used when the parent holds no block element or is a
             // configuration reference.
             int blockInstance = GetBlockInstanceFromRefId(parentReferenceIdentifier);
-            var wReference = default(WrapperReference);
+            var wReference = default(EddWrapper.Interop.WrapperReference);
             var errorStruct = default(EddWrapperErrorStruct);
 
-            int ret = _eddWrapper.GetItemById(blockInstance, itemId, ref wReference, ref errorStruct);
+            int ret = _eddWrapper.GetItemById(blockInstance, itemId, out wReference, out errorStruct);
             if (ret != 0)
             {
                 // These two engine return codes mean the lookup found nothing; callers of this
@@ -397,7 +395,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 else
                 {
                     // otherwise, we clearly have something to report
-                    var status = new Status(new EddWrapperStatus(new EddWrapperError(errorStruct.ercode, _wrapperInforResolver.GetErrorType((int)errorStruct.erType))));
+                    var status = new Status(new EddWrapperStatus(new EddWrapperError(errorStruct.ercode, _wrapperInforResolver.GetErrorType(errorStruct.erType))));
                     string errMessage = $"Error code and type returned from Edd Wrapper: {errorStruct.ercode}, {errorStruct.erType}";
                     throw new StatusException(status, errMessage);
                 }

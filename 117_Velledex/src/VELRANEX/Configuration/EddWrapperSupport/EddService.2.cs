@@ -31,7 +31,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var paramReference = _eddServiceWrapperReferenceFactory.GetWrapperReferenceReplicator((DdItemReferenceIdentifier) relationUpdateRefId.ToFullReferenceIdentifier());
             // The language name is passed through as it is, not through ResolveLanguageName as in
             // the block-set queries.
-            var errorCode = _eddWrapper.GetRelationWatchParameterIds(paramReference, blockInstance, context.CallHandle, context.Context.LanguageName, ref wrapperRefs, ref eddWrapperError);
+            var errorCode = _eddWrapper.GetRelationWatchParameterIds(paramReference, blockInstance, context.CallHandle, context.Context.LanguageName, out wrapperRefs, out eddWrapperError);
 
             if (errorCode != 0)
             {
@@ -65,7 +65,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var blockInstance = GetBlockInstanceFromRefId(unitsRefId);
             var paramReference = _eddServiceWrapperReferenceFactory.GetWrapperReferenceReplicator((DdItemReferenceIdentifier) unitsRefId.ToFullReferenceIdentifier());
             // The language name is passed unresolved, the same as in GetRelationWatchRefIds.
-            var errorCode = _eddWrapper.GetUpdateParameterIds(paramReference, blockInstance, context.CallHandle, context.Context.LanguageName, ref wrapperRefs, ref eddWrapperError);
+            var errorCode = _eddWrapper.GetUpdateParameterIds(paramReference, blockInstance, context.CallHandle, context.Context.LanguageName, out wrapperRefs, out eddWrapperError);
 
             if (errorCode != 0)
             {
@@ -110,7 +110,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // block instance only. The first caller's language therefore decides the cached
                 // result for every later language.
                 var languageName = ResolveLanguageName(context.Context.LanguageName);
-                var errorCode = _eddWrapper.GetReferenceArraySet(blockInstance, languageName, ref wrapperRefs, ref eddWrapperError);
+                var errorCode = _eddWrapper.GetReferenceArraySet(blockInstance, languageName, out wrapperRefs, out eddWrapperError);
 
                 if (errorCode != 0)
                 {
@@ -159,7 +159,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // The cache is keyed by block instance alone, so a result fetched in one language
                 // is also returned to callers asking in another.
                 var languageName = ResolveLanguageName(context.Context.LanguageName);
-                var errorCode = _eddWrapper.GetParameterSet(blockInstance, languageName, ref wrapperRefs, ref eddWrapperError);
+                var errorCode = _eddWrapper.GetParameterSet(blockInstance, languageName, out wrapperRefs, out eddWrapperError);
 
                 if (errorCode != 0)
                 {
@@ -229,7 +229,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     {
                         var eddWrapperError = default(EddWrapperErrorStruct);
                         var languageName = ResolveLanguageName(context.Context.LanguageName);
-                        var eddWrapperResult = _eddWrapper.GetCharacteristicsItemIdByBlock(blockInstance, languageName, ref characteristicsItemId, ref eddWrapperError);
+                        var eddWrapperResult = _eddWrapper.GetCharacteristicsItemIdByBlock(blockInstance, languageName, out characteristicsItemId, out eddWrapperError);
                         if (eddWrapperResult != 0)
                         {
                             throw new StatusException(
@@ -266,7 +266,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             var blockInstance = GetBlockInstanceFromRefId(unitSpecifier.ParentReferenceIdentifier);
             var languageName = ResolveLanguageName(context.Context.LanguageName);
-            var errorCode = _eddWrapper.GetUnitRelationSet(blockInstance, languageName, ref wrapperRefs, ref eddWrapperError);
+            var errorCode = _eddWrapper.GetUnitRelationSet(blockInstance, languageName, out wrapperRefs, out eddWrapperError);
             if (errorCode != 0)
             {
                 throw new StatusException(
@@ -292,7 +292,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             var blockInstance = GetBlockInstanceFromRefId(refreshSpecifier.ParentReferenceIdentifier);
             var languageName = ResolveLanguageName(context.Context.LanguageName);
-            var errorCode = _eddWrapper.GetRefreshRelationSet(blockInstance, languageName, ref wrapperRefs, ref eddWrapperError);
+            var errorCode = _eddWrapper.GetRefreshRelationSet(blockInstance, languageName, out wrapperRefs, out eddWrapperError);
 
             if (errorCode != 0)
             {

@@ -167,8 +167,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     parameterByNameSpecifier.Context)
                     .FirstOrDefault(
                         eddServiceReference =>
-                        eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey.IdentifierName.Equals(
-                            parameterByNameSpecifier.Name));
+                        eddServiceReference.LookUpFeature(FeatureType.Name).Value.Equals(
+                            parameterByNameSpecifier.ParameterName));
         }
 
 
@@ -183,7 +183,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 return new List<EddServiceReference>();
 
             IList<EddServiceReference> eddServiceReferences = new List<EddServiceReference>();
-            WrapperReference wReference;
+            EddWrapper.Interop.WrapperReference wReference;
             var count = wrapperReferenceList.GetChildCount();
             // Children are fetched by index from 0 to count - 1 and kept in wrapper order; lookups
             // by id or name rely on that order to pick the first match.
@@ -196,7 +196,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             return eddServiceReferences;
         }
 
-        private EddServiceReference BuildEddServiceReference(WrapperReference wrapperReference, IFeature additionalFeature)
+        private EddServiceReference BuildEddServiceReference(EddWrapper.Interop.WrapperReference wrapperReference, IFeature additionalFeature)
         {
             if (_bDisposed)
                 throw new ObjectDisposedException("EddService has been disposed");
@@ -209,7 +209,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             return new EddServiceReference(referenceIdentifier, features);
         }
 
-        private EddServiceReference BuildEddServiceReference(WrapperReference wrapperReference)
+        private EddServiceReference BuildEddServiceReference(EddWrapper.Interop.WrapperReference wrapperReference)
         {
             if (_bDisposed)
                 throw new ObjectDisposedException("EddService has been disposed");
@@ -227,7 +227,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 throw new ObjectDisposedException("EddService has been disposed");
 
             IList<EddServiceReferenceIdentifier> referenceIdentifiers = new List<EddServiceReferenceIdentifier>();
-            WrapperReference wReference;
+            EddWrapper.Interop.WrapperReference wReference;
             // Unlike BuildEddServiceReferences, this has no null check, so a null list throws
             // here.
             var count = wrapperReferenceList.GetChildCount();

@@ -1,23 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.CCS.Common.Contexts.Logging;
-using Velledex.CCS.Common.Data.Arithmetic;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
-using Velledex.CCS.Configuration.Common.Interfaces.MethodSupport;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
 using Velledex.CCS.Configuration.EddWrapper.Interop;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.MethodSupport;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.CCS.Configuration.EddWrapperSupport.Methods;
 using Velledex.CCS.Configuration.EddWrapperSupport.Values;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
-using Velledex.CCS.Fdi.Core.FdiTypes;
 
 namespace Velledex.CCS.Configuration.EddWrapperSupport
 {
@@ -89,7 +83,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var attributeEnum = new[] {wrapperAttributeEnum};
 
             var langName = ResolveLanguageName(context.Context.LanguageName);
-            status = _eddWrapper.GetAttributes(ref itemSpec, ref objTypeInfo, attributeEnum, langName, ref responseVar);
+            status = _eddWrapper.GetAttributes(ref itemSpec, ref objTypeInfo, attributeEnum, langName, out responseVar);
             IWrapperAttributeResponse response = responseVar;
 
             if (status == 0)
@@ -98,7 +92,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 {
                     var attribute = default(WrapperAttributeEnum);
                     var value = default(WrapperValueArgument);
-                    response.GetAttributeRow(0, ref attribute, ref value, ref error);
+                    response.GetAttributeRow(0, out attribute, out value, out error);
                     object valueVar;
                     _converter.ConvertToObject(value, out valueVar);
 
@@ -180,7 +174,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             languageName = ResolveLanguageName(context.Context.LanguageName);
 
             var status = _eddWrapper.GetChildren(blockInstance, ref itemSpec, context.CallHandle,
-                    childrenName, languageName, ref referenceList, ref error);
+                    childrenName, languageName, out referenceList, out error);
             {
                 // On failure only the error struct filled in by the wrapper is reported, not the
                 // raw status.
@@ -331,11 +325,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             }
 
             EddWrapperErrorStruct error = default(EddWrapperErrorStruct);
-            WrapperReference ret = default(WrapperReference);
+            EddWrapper.Interop.WrapperReference ret = default(EddWrapper.Interop.WrapperReference);
 
             var status =
-                _eddWrapper.GetItemById(blockInstance, Convert.ToUInt32(typeDefAttributeValue), ref ret,
-                                        ref error);
+                _eddWrapper.GetItemById(blockInstance, Convert.ToUInt32(typeDefAttributeValue), out ret,
+                                        out error);
             if (status != 0)
             {
                 throw new StatusException(

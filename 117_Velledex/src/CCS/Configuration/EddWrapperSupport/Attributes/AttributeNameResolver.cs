@@ -285,7 +285,22 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {ItemTypeEnum.Parameter, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
             {ItemTypeEnum.LocalParameter, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
             {ItemTypeEnum.Member, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
-            {ItemTypeEnum.Reference, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS}
+            {ItemTypeEnum.Reference, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
+            {ItemTypeEnum.Items, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MENU},
+            {ItemTypeEnum.Members, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
+            {ItemTypeEnum.Elements, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_ARRAY},
+            {ItemTypeEnum.Enumerations, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_ENUM_VALUE},
+            {ItemTypeEnum.BitEnumerations, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUMS},
+            {ItemTypeEnum.MinMaxValues, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RANGE},
+            {ItemTypeEnum.PreReadActions, WrapperAttributeEnum.KeywordPreReadActions},
+            {ItemTypeEnum.PostReadActions, WrapperAttributeEnum.KeywordPostReadActions},
+            {ItemTypeEnum.PreWriteActions, WrapperAttributeEnum.KeywordPreWriteActions},
+            {ItemTypeEnum.PostWriteActions, WrapperAttributeEnum.KeywordPostWriteActions},
+            {ItemTypeEnum.PreEditActions, WrapperAttributeEnum.KeywordPreEditActions},
+            {ItemTypeEnum.PostEditActions, WrapperAttributeEnum.KeywordPostEditActions},
+            {ItemTypeEnum.RefreshActions, WrapperAttributeEnum.KeywordRefreshActions},
+            {ItemTypeEnum.InitActions, WrapperAttributeEnum.KeywordInitActions},
+            {ItemTypeEnum.ExitActions, WrapperAttributeEnum.KeywordExithActions}
         };
     }
 }

@@ -7,7 +7,7 @@ using Velledex.CCS.Configuration.EddWrapper.Interop;
 
 namespace Velledex.CCS.Configuration.EddWrapperSupport.Blocks
 {
-    public class BlockTypeResolver : IBlockTypeResolver
+    public class BlockTypeResolver : Common.Interfaces.IBlockTypeEnumResolver
     {
         /// <summary>
         /// Built once per process and never changed afterwards, so lookups read it without locking.

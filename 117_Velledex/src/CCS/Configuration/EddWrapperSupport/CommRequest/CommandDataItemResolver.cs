@@ -17,12 +17,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
     /// </summary>
     public class CommandDataItemResolver : ICommandDataItemResolver
     {
-        private readonly IIdedValueReferenceParameterTypeResolver _parameterTypeResolver;
+        private readonly IParameterTypeResolver _parameterTypeResolver;
         private readonly IRequestDefinitionEnumerableResolver _requestDefinitionEnumerableResolver;
 
         #region Construction
 
-        public CommandDataItemResolver(IIdedValueReferenceParameterTypeResolver parameterTypeResolver,
+        public CommandDataItemResolver(IParameterTypeResolver parameterTypeResolver,
             IRequestDefinitionEnumerableResolver requestDefinitionEnumerableResolver)
         {
             // Both dependencies are checked here so that a missing one fails when the object is
@@ -56,7 +56,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
                 throw new ArgumentNullException("reference");
             }
 
-            // Only constant and command item types are accepted; any other type is reported as an
+            // Only constants and variable references are accepted; any other type is reported as an
             // invalid operation.
             ItemTypeEnum refItemType = reference.EddServiceReferenceIdentifier.ResolvedItemType;
             switch (refItemType)
@@ -64,7 +64,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
                 case ItemTypeEnum.Constant:
                     retVal = BuildCommandConstantDataItem(reference);
                     break;
-                case ItemTypeEnum.Command:
+                case ItemTypeEnum.Variable:
                     retVal = BuildCommandReferenceDataItem(reference);
                     break;
                 default:

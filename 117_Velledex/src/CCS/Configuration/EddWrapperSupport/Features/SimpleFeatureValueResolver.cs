@@ -38,7 +38,16 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
                 FeatureType.Result,
                 FeatureType.MaxResultLength,
                 FeatureType.DataItemFlags,
-                FeatureType.Format    // wrapper: display format
+                FeatureType.Format,   // wrapper: display format
+                FeatureType.SymbolName,
+                FeatureType.Index,
+                FeatureType.Value,
+                FeatureType.MenuQualifiers,
+                FeatureType.MemberName,
+                FeatureType.MemberId,
+                FeatureType.ParameterName,
+                FeatureType.CmdDataItemMask,
+                FeatureType.CmdDataItemWidth
             };
         }
         /// <summary>

@@ -81,7 +81,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.Plugin, ItemTypeEnum.Plugin),
             new ItemTypeMap(ItemType.Template, ItemTypeEnum.Template),
             new ItemTypeMap(ItemType.VariableList, ItemTypeEnum.VariableList),
-            new ItemTypeMap(ItemType.Vector, ItemTypeEnum.Vector)
+            new ItemTypeMap(ItemType.Vector, ItemTypeEnum.Vector),
+            new ItemTypeMap(ItemType.Block, ItemTypeEnum.Block),
+            new ItemTypeMap(ItemType.Const, ItemTypeEnum.Constant),
+            new ItemTypeMap(ItemType.Enumeration, ItemTypeEnum.Enumeration),
+            new ItemTypeMap(ItemType.MinMaxValues, ItemTypeEnum.MinMaxValues)
         };
 
         /// <summary>

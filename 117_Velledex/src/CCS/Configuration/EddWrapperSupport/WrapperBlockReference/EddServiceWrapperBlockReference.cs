@@ -14,7 +14,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperBlockReference
         private BlockTypeEnum BlockType { get; set; }
         private CharacteristicsRecord CharRecord { get; set; }
 
-        private readonly IBlockTypeResolver _blockTypeResolver = new BlockTypeResolver();
+        private readonly Common.Interfaces.IBlockTypeEnumResolver _blockTypeResolver = new BlockTypeResolver();
         /// <summary>
         /// Stores the values read from blockInfo so later calls read these fields instead of going
         /// back to blockInfo.

@@ -15,7 +15,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference
     /// </summary>
     public class EddServiceWrapperReference : IEddServiceWrapperReference
     {
-        private ReferenceIdentifier.ItemTypeEnum ResolvedItemType { get; set; }
+        private ItemTypeEnum ResolvedItemType { get; set; }
         private List<ReferenceIdentifierElement> KeyElements { get; set; }
         private readonly IEddWrapperItemTypeResolver _eddWrapperItemTypeResolver = new EddWrapperItemTypeResolver();
 
@@ -49,8 +49,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference
             // interpreter.
             for (i = 0; i < KeyElements.Count; i++)
             {
-                if (KeyElements[i].ItemType==ReferenceIdentifier.ItemTypeEnum.Aggregate ||
-                    KeyElements[i].ItemType==ReferenceIdentifier.ItemTypeEnum.AttributeAccess)
+                if (KeyElements[i].ItemType==ItemTypeEnum.Aggregate ||
+                    KeyElements[i].ItemType==ItemTypeEnum.AttributeAccess)
                 {
                     KeyElements.RemoveAt(i);
                     // Setting i to -1 makes the loop's i++ restart the scan at 0 after each
@@ -81,7 +81,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference
         public void GetReferenceKeyRow(uint nIndex, out uint itemId, out ItemType type)
         {
             itemId = KeyElements.ElementAt(Convert.ToInt32(nIndex)).ItemId;
-            ReferenceIdentifier.ItemTypeEnum itemType = KeyElements.ElementAt(Convert.ToInt32(nIndex)).ItemType;
+            ItemTypeEnum itemType = KeyElements.ElementAt(Convert.ToInt32(nIndex)).ItemType;
             type = _eddWrapperItemTypeResolver.ResolveEddWrapperItemType(itemType);
         }
 

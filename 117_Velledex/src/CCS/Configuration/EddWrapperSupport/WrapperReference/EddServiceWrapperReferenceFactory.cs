@@ -11,15 +11,15 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference
         /// Only Variable, Record and Array item types get a reference; any other type throws
         /// ArgumentOutOfRangeException before a reference is returned.
         /// </summary>
-        public WrapperReference GetWrapperReferenceReplicator(DdItemReferenceIdentifier ddItemReferenceIdentifier)
+        public EddWrapper.Interop.WrapperReference GetWrapperReferenceReplicator(DdItemReferenceIdentifier ddItemReferenceIdentifier)
         {
-            WrapperReference eddServiceTestWrapperReference = null;
+            EddWrapper.Interop.WrapperReference eddServiceTestWrapperReference = null;
             var eddServiceTestWrapperReferenceTemp=new EddServiceWrapperReference();
             switch (ddItemReferenceIdentifier.ResolvedItemType)
             {
-                case ReferenceIdentifier.ItemTypeEnum.Variable:
-                case ReferenceIdentifier.ItemTypeEnum.Record:
-                case ReferenceIdentifier.ItemTypeEnum.Array:
+                case ItemTypeEnum.Variable:
+                case ItemTypeEnum.Record:
+                case ItemTypeEnum.Array:
                     // The key path is built before the reference is handed out, so callers never
                     // see an empty reference.
                     eddServiceTestWrapperReferenceTemp.CreateWrapperReference(ddItemReferenceIdentifier);

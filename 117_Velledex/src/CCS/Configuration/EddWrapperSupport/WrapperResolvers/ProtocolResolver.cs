@@ -21,7 +21,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperResolvers
             { CommProtocolEnum.Hart, EddWrapper.Interop.CommProtocol.Hart },
             { CommProtocolEnum.UserDefined, EddWrapper.Interop.CommProtocol.UserDefined },
             { CommProtocolEnum.Generic, EddWrapper.Interop.CommProtocol.Generic },
-            { CommProtocolEnum.PpHdlc, EddWrapper.Interop.CommProtocol.PpHdlc }
+            { CommProtocolEnum.PpHdlc, EddWrapper.Interop.CommProtocol.PpHdlc },
+            { CommProtocolEnum.FF, EddWrapper.Interop.CommProtocol.FF }
         };
 
         /// <summary>

@@ -26,7 +26,15 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperResolvers
                                            {ErrorType.INVALID_ARGUMENT, EddWrapperErrorType.InvalidArgument},
                                            {ErrorType.INVALID_REF_ARGUMENT, EddWrapperErrorType.InvalidRefArgument},
                                            {ErrorType.INVALID_VALUE_ARGUMENT, EddWrapperErrorType.InvalidValueArgument},
-                                           {ErrorType.OTHER, EddWrapperErrorType.Other}
+                                           {ErrorType.OTHER, EddWrapperErrorType.Other},
+                                           {ErrorType.ErType_EddWrapper, EddWrapperErrorType.EddWrapper},
+                                           {ErrorType.ErType_EddEngine, EddWrapperErrorType.EddEngine},
+                                           {ErrorType.ErType_EddOrphanAttributeErrorFromEngine, EddWrapperErrorType.EddOrphanAttributeErrorFromEngine},
+                                           {ErrorType.ErType_System, EddWrapperErrorType.System},
+                                           {ErrorType.ErType_ExceptionCOM, EddWrapperErrorType.ExceptionCom},
+                                           {ErrorType.ErType_ExceptionMFC, EddWrapperErrorType.ExceptionMfc},
+                                           {ErrorType.ErType_ExceptionOthers, EddWrapperErrorType.ExceptionOthers},
+                                           {ErrorType.ErType_MethodAborted, EddWrapperErrorType.MethodAborted}
                                        };
 
         public WrapperWorkspaceInformation ResolveEddWrapperItemType(WrapperWorkspace wrapperWorkspace)

@@ -42,7 +42,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.Block,
                 AttributeNameEnum.Child,
                 AttributeNameEnum.ChildCount,
-                AttributeNameEnum.Class,
                 AttributeNameEnum.Default_Image,
                 AttributeNameEnum.DisplayFormat,
                 AttributeNameEnum.EditFormat,

@@ -49,7 +49,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
             {
                 {WrapperDataItemFlagEnumerations.EndOfMessage, ReferenceFlag.EndOfMessage},
                 {WrapperDataItemFlagEnumerations.Ignore, ReferenceFlag.Ignore},
-                {WrapperDataItemFlagEnumerations.Start, ReferenceFlag.Start}
+                {WrapperDataItemFlagEnumerations.Start, ReferenceFlag.Start},
+                {WrapperDataItemFlagEnumerations.InfoItem, ReferenceFlag.Info},
+                {WrapperDataItemFlagEnumerations.IndexItem, ReferenceFlag.Index},
+                {WrapperDataItemFlagEnumerations.WidthPresent, ReferenceFlag.WidthPresent}
             };
 
         /// <summary>

@@ -49,6 +49,22 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features {
                 { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BIT_ENUM_STATUS_CLASS, FeatureType.BIT_ENUM_STATUS_CLASS },
                 { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BOOLEAN      , FeatureType.BOOLEAN },
                 { WrapperFeatureTypeEnum.DD_ATTR_TYPE_BITSTRING    , FeatureType.BITSTRING },
+                { WrapperFeatureTypeEnum.FeatureType_SymbolName    , FeatureType.SymbolName },
+                { WrapperFeatureTypeEnum.FeatureType_Description   , FeatureType.Description },
+                { WrapperFeatureTypeEnum.FeatureType_Help          , FeatureType.Help },
+                { WrapperFeatureTypeEnum.FeatureType_Index         , FeatureType.Index },
+                { WrapperFeatureTypeEnum.FeatureType_Value         , FeatureType.Value },
+                { WrapperFeatureTypeEnum.FeatureType_MenuQualifiers, FeatureType.MenuQualifiers },
+                { WrapperFeatureTypeEnum.FeatureType_MemberName    , FeatureType.MemberName },
+                { WrapperFeatureTypeEnum.FeatureType_MemberID      , FeatureType.MemberId },
+                { WrapperFeatureTypeEnum.FeatureType_ParameterName , FeatureType.ParameterName },
+                { WrapperFeatureTypeEnum.FeatureType_MinValue      , FeatureType.MinValue },
+                { WrapperFeatureTypeEnum.FeatureType_MaxValue      , FeatureType.MaxValue },
+                { WrapperFeatureTypeEnum.FeatureType_CmdDataItemMask , FeatureType.CmdDataItemMask },
+                { WrapperFeatureTypeEnum.FeatureType_CmdDataItemWidth, FeatureType.CmdDataItemWidth },
+                { WrapperFeatureTypeEnum.FeatureType_CmdDataItemFlag , FeatureType.CmdDataItemFlag },
+                { WrapperFeatureTypeEnum.FeatureType_BitEnumFunctionalClass, FeatureType.BitFunctionalClass },
+                { WrapperFeatureTypeEnum.FeatureType_BitEnumOutput , FeatureType.BitOutputClass },
             };
         }
     }

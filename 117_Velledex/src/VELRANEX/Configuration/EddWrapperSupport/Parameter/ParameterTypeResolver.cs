@@ -4,12 +4,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Parameter {
     using System.Linq;
 
     /// <summary>
-    /// Decides whether a device-description item type is an editable parameter; only Real, Integer,
-    /// Unsigned and Enumerated qualify.
+    /// Decides whether a device-description item type is an editable parameter; only Variable, Real,
+    /// Integer, Unsigned and Enumerated qualify.
     /// </summary>
-    public class ParameterTypeResolver : ResolverBase {
+    public class ParameterTypeResolver : IParameterTypeResolver {
         static ParameterTypeResolver() {
             Parameters = new List<ItemTypeEnum> {
+            ItemTypeEnum.Variable,
             ItemTypeEnum.Real,
             ItemTypeEnum.Integer,
             ItemTypeEnum.Unsigned,

@@ -60,7 +60,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                 // An unmapped enum, an unknown call handle or a failing built-in all throw here
                 // and end in the catch blocks below, so the trailing log line only appears for a
                 // completed call.
-                results = this.builtinResolver.GetBuiltin(this.builtinTypeResolver.Resolve(wrapperBuiltinEnum)).Execute(callContext.Context, new ConfigurationBuiltinArgumentList(ref argumentList, this.logger, this.eddService));
+                results = (WrapperBuiltinCompletionReturnCode)this.builtinResolver.GetBuiltin(this.builtinTypeResolver.Resolve(wrapperBuiltinEnum)).Execute(callContext.Context, new ConfigurationBuiltinArgumentList(ref argumentList, this.logger, this.eddService));
                 this.logger.Log(new LogEntry(string.Format("Builtin {0} returned {1}", wrapperBuiltinEnum, results), new List<string> { "General", "BuiltinSupport" }, TraceEventType.Information));
             }
             catch (Velledex.CCS.Common.Status.StatusException ex)

@@ -2,8 +2,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
 {
     using System;
     using Velledex.CCS.Common.Data.ReferenceIdentifier;
-    using Velledex.CCS.Configuration.Common.Interfaces.Builtins;
-    using Velledex.CCS.Configuration.Common.Interfaces.DataEntities;
     using Velledex.CCS.Configuration.EddWrapper.Interop;
     using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Attributes;
     using Velledex.CCS.Configuration.Interfaces.Specifiers;
@@ -63,7 +61,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                         context,
                         blockRef,
                         wrapperAttributeNameEnum,
-                        ref dynamicValue) == 0)
+                        out dynamicValue) == 0)
             {
                 argumentList.GetArgument(EddWrapperFdiBuiltinArgOrder.GetDynamicAttributeResponse,
                     out var responseArgument);

@@ -51,6 +51,32 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             // The only entry whose target name differs in form from its source, so a search by
             // name for the UI interaction code will not find its configuration counterpart.
             _builtinTypes.Add(WrapperBuiltinEnumerations.WRAPPER_BUILTIN_UI_INTERACTION, ConfigurationBuiltinTypeEnums.CBT_UI);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_GetParamValue_Builtin, ConfigurationBuiltinTypeEnums.Configuration_GetParamValue_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_SetParamValue_Builtin, ConfigurationBuiltinTypeEnums.Configuration_SetParamValue_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_OnMethodExiting_Builtin, ConfigurationBuiltinTypeEnums.Configuration_OnMethodExiting_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_AbortRequested_Builtin, ConfigurationBuiltinTypeEnums.Configuration_AbortRequested_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_LogMessage_Builtin, ConfigurationBuiltinTypeEnums.Configuration_LogMessage_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_SendCmdTrans_Builtin, ConfigurationBuiltinTypeEnums.Configuration_SendCmdTrans_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_GetMoreStatus_Builtin, ConfigurationBuiltinTypeEnums.Configuration_GetMoreStatus_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_ListInsert_Builtin, ConfigurationBuiltinTypeEnums.Configuration_ListInsert_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_ListDeleteElementAt_Builtin, ConfigurationBuiltinTypeEnums.Configuration_ListDeleteElementAt_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_AssignParamValue_Builtin, ConfigurationBuiltinTypeEnums.Configuration_AssignParamValue_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_ProcessChangedValues_Builtin, ConfigurationBuiltinTypeEnums.Configuration_ProcessChangedValues_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_AcknowledgementRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_AcknowledgementRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_InfoRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_InfoRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_ParameterInputRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_ParameterInputRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_InputRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_InputRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_DelayMessageRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_DelayMessageRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_SelectionRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_SelectionRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_UIDRequest_Builtin, ConfigurationBuiltinTypeEnums.Configuration_UIDRequest_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_SendCommand_Builtin, ConfigurationBuiltinTypeEnums.Configuration_SendCommand_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_GetDynamicAttribute_Builtin, ConfigurationBuiltinTypeEnums.Configuration_GetDynamicAttribute_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_SetDynamicAttribute_Builtin, ConfigurationBuiltinTypeEnums.Configuration_SetDynamicAttribute_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_ReadValue_Builtin, ConfigurationBuiltinTypeEnums.Configuration_ReadValue_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_WriteValue_Builtin, ConfigurationBuiltinTypeEnums.Configuration_WriteValue_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_GetResponseCode_Builtin, ConfigurationBuiltinTypeEnums.Configuration_GetResponseCode_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_IsOffline_Builtin, ConfigurationBuiltinTypeEnums.Configuration_IsOffline_Builtin);
+            _builtinTypes.Add(WrapperBuiltinEnumerations.Wrapper_GetCommError_Builtin, ConfigurationBuiltinTypeEnums.Configuration_GetCommError_Builtin);
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             // The argument is fetched into a default-initialised value first and its kind is read
             // afterwards; each branch casts it to the concrete wrapper type that matches that
             // kind.
-            _argumentList.GetArgument(nIndex, ref argument);
+            _argumentList.GetArgument(nIndex, out argument);
             var argumentType = argument.GetArgumentType();
 
             switch (argumentType)

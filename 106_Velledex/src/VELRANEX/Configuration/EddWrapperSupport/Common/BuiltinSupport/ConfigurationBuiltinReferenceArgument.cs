@@ -12,7 +12,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
     /// Turns a builtin reference argument into a compound item key, optionally qualified by block
     /// and block instance, for either value or non-value access.
     /// </summary>
-    public class ConfigurationBuiltinReferenceArgument : DdItemReferenceValueChange, IConfigurationBuiltinArgument
+    public class ConfigurationBuiltinReferenceArgument : IArgumentReferenceResolver, IConfigurationBuiltinArgument
     {
         private readonly WrapperBuiltinReferenceArgument _argument;
         private readonly ILogger _logger;
@@ -42,12 +42,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
         /// Builds the key elements in the order the reference rows give them; a BLOCK row becomes
         /// two elements, Block followed by BlockInstance, both taken from GetBlockInfo.
         /// </summary>
-        private void GetCompoundKey(int blockInstance, CallHandleContext context, out ReferenceIdentifier.ItemTypeEnum resolvedItemType, out ReferenceIdentifier.CompoundKey compoundKey)
+        private void GetCompoundKey(int blockInstance, CallHandleContext context, out ItemTypeEnum resolvedItemType, out CompoundKey compoundKey)
         {
             var eddWrapperItemTypeResolver = new EddWrapperItemTypeResolver();
-            var reference = default(WrapperReference);
-            _argument.GetReference(ref reference);
-            var keyElements = new List<ReferenceIdentifier.ReferenceIdentifierElement>();
+            var reference = default(EddWrapper.Interop.WrapperReference);
+            _argument.GetReference(out reference);
+            var keyElements = new List<ReferenceIdentifierElement>();
 
             var blockFound = false;
             uint itemId = 0;
@@ -56,12 +56,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             // is reused for every row.
             for (var i = 0U; i < reference.GetReferenceKeyCount(); i++) 
             {
-                reference.GetReferenceKeyRow(i, ref itemId, ref itemType);
+                reference.GetReferenceKeyRow(i, out itemId, out itemType);
                 if (itemType == ItemType.BLOCK_ITYPE) 
                 {
                     var blockItem = _eddService.GetBlockInfo((int)itemId, context);
-                    keyElements.Add(new ReferenceIdentifier.ReferenceIdentifierElement(ReferenceIdentifier.ItemTypeEnum.Block, blockItem.Item1));
-                    keyElements.Add(new ReferenceIdentifier.ReferenceIdentifierElement(ReferenceIdentifier.ItemTypeEnum.BlockInstance, blockItem.Item2));
+                    keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Block, blockItem.Item1));
+                    keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.BlockInstance, blockItem.Item2));
                     blockFound = true;
                     // Block rows are not passed through the item type resolver, so the resolver
                     // needs no mapping for BLOCK_ITYPE.
@@ -69,7 +69,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                 }
 
                 var resolvedType = eddWrapperItemTypeResolver.ResolveItemType(itemType);
-                keyElements.Add(new ReferenceIdentifier.ReferenceIdentifierElement(resolvedType, itemId));
+                keyElements.Add(new ReferenceIdentifierElement(resolvedType, itemId));
             }
 
             // A blockInstance of zero means no outer block. When the reference already holds a
@@ -80,31 +80,31 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                 // BlockInstance is inserted first and Block after it, both at index 0, so the key
                 // begins with Block, BlockInstance, as in the in-reference case. For example, rows
                 // [Param 5] with a nonzero blockInstance give [Block, BlockInstance, Param 5].
-                keyElements.Insert(0, new ReferenceIdentifier.ReferenceIdentifierElement(ReferenceIdentifier.ItemTypeEnum.BlockInstance, blockItem.Item2));
-                keyElements.Insert(0, new ReferenceIdentifier.ReferenceIdentifierElement(ReferenceIdentifier.ItemTypeEnum.Block, blockItem.Item1));
+                keyElements.Insert(0, new ReferenceIdentifierElement(ItemTypeEnum.BlockInstance, blockItem.Item2));
+                keyElements.Insert(0, new ReferenceIdentifierElement(ItemTypeEnum.Block, blockItem.Item1));
             }
 
-            compoundKey = new ReferenceIdentifier.CompoundKey(keyElements);
+            compoundKey = new CompoundKey(keyElements);
             // The item type of the result comes from the reference's resolved type, not from the
             // last key row.
             resolvedItemType = eddWrapperItemTypeResolver.ResolveItemType(reference.GetResolvedItemType());
         }
 
-        public ReferenceIdentifier.IdedItemReferenceIdentifier GetSimpleOrWholeParameterReference(int blockInstance, CallHandleContext context)
+        public IdedItemReferenceIdentifier GetSimpleOrWholeParameterReference(int blockInstance, CallHandleContext context)
         {
             GetCompoundKey(blockInstance, context, out var resolvedType, out var compoundKey);
             
-            ReferenceIdentifier.IdedItemReferenceIdentifier resultedKey;
+            IdedItemReferenceIdentifier resultedKey;
 
             // Only Parameter items get a value key, with the compound key used as both arguments;
             // every other type gets a non-value key.
             switch (resolvedType)
             {
-                case ReferenceIdentifier.ItemTypeEnum.Parameter:
-                    resultedKey = new ReferenceIdentifier.IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
+                case ItemTypeEnum.Parameter:
+                    resultedKey = new IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
                     break;
                 default:
-                    resultedKey = new ReferenceIdentifier.IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
+                    resultedKey = new IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
                     break;
             }
             
@@ -112,20 +112,20 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             return resultedKey;
         }
 
-        public ReferenceIdentifier.IdedValueItemReferenceIdentifier GetValueReference(int blockInstance, CallHandleContext context)
+        public IdedValueItemReferenceIdentifier GetValueReference(int blockInstance, CallHandleContext context)
         {
             GetCompoundKey(blockInstance, context, out var resolvedType, out var compoundKey);
             // Always builds a value key, whatever type was resolved; choosing this method is the
             // caller's decision.
-            var resultKey = new ReferenceIdentifier.IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
+            var resultKey = new IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
             _logger.Log(new LogEntry($"GetValueReference: {resultKey.GetAttributeAccessKeyAsString()} ", new List<string> { "General", "BuiltinSupport" }, TraceEventType.Information));
             return resultKey;
         }
 
-        public ReferenceIdentifier.IdedNonValueItemReferenceIdentifier GetNonValueReference(int blockInstance, CallHandleContext context)
+        public IdedNonValueItemReferenceIdentifier GetNonValueReference(int blockInstance, CallHandleContext context)
         {
             GetCompoundKey(blockInstance, context, out var resolvedType, out var compoundKey);
-            var resultKey = new ReferenceIdentifier.IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
+            var resultKey = new IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
             _logger.Log(new LogEntry($"GetNonValueReference: {resultKey.GetAttributeAccessKeyAsString()} ", new List<string> { "General", "BuiltinSupport" }, TraceEventType.Information));
             return resultKey;
         }
@@ -134,22 +134,22 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
         /// Same type split as GetSimpleOrWholeParameterReference, but the result is returned as the
         /// base DdItemReferenceIdentifier type.
         /// </summary>
-        public ReferenceIdentifier.DdItemReferenceIdentifier GetListItemReference(int blockInstance, CallHandleContext context)
+        public DdItemReferenceIdentifier GetListItemReference(int blockInstance, CallHandleContext context)
         {
             GetCompoundKey(blockInstance, context, out var resolvedType, out var compoundKey);
-            ReferenceIdentifier.DdItemReferenceIdentifier resultKey;
+            DdItemReferenceIdentifier resultKey;
             switch (resolvedType)
             {
-                case ReferenceIdentifier.ItemTypeEnum.Parameter:
-                    resultKey = new ReferenceIdentifier.IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
+                case ItemTypeEnum.Parameter:
+                    resultKey = new IdedValueItemReferenceIdentifier(resolvedType, compoundKey, compoundKey);
                     break;
                 default:
-                    resultKey = new ReferenceIdentifier.IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
+                    resultKey = new IdedNonValueItemReferenceIdentifier(resolvedType, compoundKey);
                     break;
             }
             // The cast holds because both branches above create an IdedItemReferenceIdentifier
             // subtype.
-            _logger.Log(new LogEntry($"GetListItemReference: {((ReferenceIdentifier.IdedItemReferenceIdentifier)resultKey).GetAttributeAccessKeyAsString()} ", new List<string> { "General", "BuiltinSupport" }, TraceEventType.Information));
+            _logger.Log(new LogEntry($"GetListItemReference: {((IdedItemReferenceIdentifier)resultKey).GetAttributeAccessKeyAsString()} ", new List<string> { "General", "BuiltinSupport" }, TraceEventType.Information));
 
             return resultKey;
         }

@@ -47,7 +47,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             // Only argument index 1 is read here; it carries the call flags that choose between
             // the two paths below.
             argumentList.GetArgument(1, out builtinCallFlags);
-            var flags = Convert.ToInt32(builtinCallFlags.GetVariant());
+            var flags = Convert.ToInt32(((IConfigurationBuiltinVariantArgument)builtinCallFlags).GetVariant());
             const int dReqd = 2;
 
             // Any flags value other than 2 takes the commit path and returns straight away, so

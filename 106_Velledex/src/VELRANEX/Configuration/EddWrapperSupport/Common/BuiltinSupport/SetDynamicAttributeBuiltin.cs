@@ -32,17 +32,17 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             argumentList.GetArgument(0, out builtinNamespace);
             // The namespace must be read first because resolving the reference in argument 1
             // depends on it.
-            var nameSpace = System.Convert.ToInt32(builtinNamespace.GetVariant());
+            var nameSpace = System.Convert.ToInt32(((IConfigurationBuiltinVariantArgument)builtinNamespace).GetVariant());
             argumentList.GetArgument(1, out builtinReference);
             var itemIdReferenceIdentifier =
-                builtinReference.GetNonValueReference(nameSpace, context);
+                ((IConfigurationBuiltinNonValueReferenceArgument)builtinReference).GetNonValueReference(nameSpace, context);
             argumentList.GetArgument(2, out builtinMemberId);
             // The attribute id is cast to the enum without a range check, so the resolver receives
             // whatever number the interpreter passed.
-            var attributeNameEnum = (WrapperAttributeEnum)System.Convert.ToUInt32(builtinMemberId.GetVariant());
+            var attributeNameEnum = (WrapperAttributeEnum)System.Convert.ToUInt32(((IConfigurationBuiltinVariantArgument)builtinMemberId).GetVariant());
             var attributeNameSpecifier = _attributeNameResolver.ResolveAttributeSpecifierNameEnum(attributeNameEnum);
             argumentList.GetArgument(3, out builtinValue);
-            var value = builtinValue.GetVariant();
+            var value = ((IConfigurationBuiltinVariantArgument)builtinValue).GetVariant();
             var updateResult = _actionHandler.SetDynamicAttribute(context, itemIdReferenceIdentifier, attributeNameSpecifier, value);
             // Every status other than Success, whatever its cause, is reported to the interpreter
             // as a type mismatch.

@@ -6,7 +6,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.DefaultValueRule;
 using Velledex.CCS.Configuration.EddWrapper.Interop;
 using Velledex.CCS.Configuration.EddWrapperSupport.Attributes;
-using Velledex.CCS.Configuration.EddWrapperSupport.Common.Data;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Events;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items;
 using Velledex.CCS.Configuration.EddWrapperSupport.Values;
@@ -116,7 +115,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.ParamValueCallback
 					{
 						uint reference = 0;
 						ItemType itemType = default(ItemType);
-						param.GetReferenceKeyRow(i, ref reference, ref itemType);
+						param.GetReferenceKeyRow(i, out reference, out itemType);
 
 						var referenceElement = new ReferenceIdentifierElement(_eddWrapperItemTypeResolver.ResolveItemType(itemType), reference);
 						variableList.Add(referenceElement);

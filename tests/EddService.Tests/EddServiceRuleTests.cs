@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velledex.CCS.Common.Data.BlockInfoManager;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Fdi.Core;
+using Xunit;
+
+namespace EddService.Tests
+{
+    /// <summary>The rules and error paths of EddService that the jobs rest on.</summary>
+    public class EddServiceRuleTests : IDisposable
+    {
+        private readonly Engine _engine = new Engine();
+
+        public void Dispose() => _engine.Dispose();
+
+        private IEnumerable<EddServiceReference> KeywordChildren(uint variableId, ItemTypeEnum keyword) =>
+            _engine.Service.GetChildren(new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(keyword, new CompoundKey(new List<ReferenceIdentifierElement>
+            {
+                new ReferenceIdentifierElement(ItemTypeEnum.Variable, variableId), new ReferenceIdentifierElement(keyword, 0u),
+            })), _engine.Context));
+
+        [Fact]
+        public void A_variables_keyword_children_are_its_enumerations_and_an_action_list_it_has_none_of_is_empty()
+        {
+            _engine.CreateHart();
+            var units = KeywordChildren(0x4013, ItemTypeEnum.Enumerations).ToList();
+            Assert.All(units, u => Assert.Equal(ItemTypeEnum.Enumeration, u.EddServiceReferenceIdentifier.ResolvedItemType));
+            Assert.Equal(new uint[] { 6, 7, 8, 11, 12, 237 }, units.Select(u => Convert.ToUInt32(u.LookUpFeature(FeatureType.Value).Value)));
+            Assert.Equal("bar", units[1].LookUpFeature(FeatureType.Description).Value);
+
+            Assert.Empty(KeywordChildren(0x4013, ItemTypeEnum.PostEditActions));
+        }
+
+        [Fact]
+        public void A_range_bound_the_host_has_no_value_for_stays_undefined()
+        {
+            _engine.CreateHart();
+            var range = KeywordChildren(0x401A, ItemTypeEnum.MinMaxValues).Single();
+            Assert.False(range.LookUpFeature(FeatureType.MinValue).IsDefined);
+            Assert.Equal(400.0, Convert.ToDouble(range.LookUpFeature(FeatureType.MaxValue).Value));
+            Assert.Contains(0x401Bu, _engine.Asked);
+        }
+
+        [Fact]
+        public void An_attribute_the_item_lacks_is_an_error_row_beside_the_others()
+        {
+            _engine.CreateHart();
+            var results = _engine.Service.GetAttributes(new EddAttributesSpecifier(new IdedValueItemReferenceIdentifier(0x4002, ItemTypeEnum.Variable),
+                new[] { new AttributeSpecifier(AttributeNameEnum.ConstantUnits), new AttributeSpecifier(AttributeNameEnum.Label) }, _engine.Context)).ToList();
+            Assert.False(results[0].Status.IsSuccessful);
+            Assert.True(results[1].Status.IsSuccessful);
+            Assert.Equal("Device status", results[1].Value);
+        }
+
+        [Fact]
+        public void A_block_the_description_has_no_block_for_is_refused()
+        {
+            _engine.Create(Engine.Description("ff_device.desc"), CommProtocolEnum.FF);
+            var ex = Assert.Throws<StatusException>(() => _engine.Service.AddBlocks(new[]
+            {
+                new BlockInfo(1000, BlockTypeEnum.Resource, 0x0133, new CharacteristicsRecord { DDItemId = 0x80010001, Tag = "RB" }),
+                new BlockInfo(1400, BlockTypeEnum.Transducer, 0x9999, new CharacteristicsRecord { DDItemId = 0x80019999, Tag = "TB" }),
+            }, _engine.Context));
+            Assert.Equal(Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode.FailedToAddBlock, ex.Status.StatusData);
+        }
+    }
+}
