@@ -17,7 +17,7 @@ public class AddressSpace : IAddressSpace
 
    #region Fields
 
-   private readonly NodeResolver stateManager;
+   private readonly INodeRegistry stateManager;
 
    private readonly ILogger logger;
 
@@ -29,11 +29,11 @@ public class AddressSpace : IAddressSpace
    /// <param name="nodeBuilder">The node builder.</param>
    /// <param name="logger">The logger.</param>
    /// <param name="stateManager">The state manager.</param>
-   public AddressSpace(INodeBuilder nodeBuilder, NodeResolver stateManager, ILogger logger)
+   public AddressSpace(INodeBuilder nodeBuilder, INodeRegistry stateManager, ILogger logger)
    {
       this.stateManager = stateManager;
 
-      RootNode = nodeBuilder.CreateNode(new NodeInfo(typeof(RootNodeType), "Root", new BaseObjectType()), null);
+      RootNode = nodeBuilder.CreateNode(new NodeInfo(typeof(RootNode), "Root", new BaseObjectType()), null);
 
       this.logger = logger;
    }
@@ -127,7 +127,7 @@ public class AddressSpace : IAddressSpace
       {
          // Only a StatusException is rewrapped, keeping the same status. Other exceptions pass
          // through unchanged.
-         return this.stateManager.GetNode(systemId);
+         return this.stateManager.GetNodeBySystemId(systemId);
       }
       catch (StatusException ex)
       {

@@ -9,53 +9,53 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <inheritdoc />
-public class SubscriptionRegistry : RegistryBase
+public class SubscriptionRegistry : IReferenceStore
 {
     /// <summary>
     /// Adds a subscriber to the subscribers registered for a node.
     /// </summary>
     /// <param name="node">Node the subscriber is registered for.</param>
     /// <param name="subscriber">Subscriber to add.</param>
-    public void AddSubscriber(INode node, Subscriber subscriber)
+    public void AddReference(INode node, NamedItem subscriber)
     {
         // Held across the deleted check and the first registration so a node cannot be deleted
-        // between the check and hooking its Deleting event.
+        // between the check and hooking its NodeDeleted event.
         lock (this._syncLock)
         {
             if (node.IsDeleted())
             {
                 // Unhooks in case this registry subscribed earlier; removing a handler that was
                 // never added has no effect.
-                node.Deleting -= this.NodeDeletingEvent;
+                node.NodeDeleted -= this.NodeDeletingEvent;
 
                 throw new StatusException(
                     new Status(
                         StatusCodes.InformationModelStatus.DataUnavailable,
                         StatusType.Bad,
                         false),
-                    $"Node already deleted: {node.Name}");
+                    $"Node already deleted: {node.BrowseName}");
             }
 
             // Get subscribers assigned to node id
-            if (!this._nodeSubscriptions.TryGetValue(node.Id, out Dictionary<string, Subscriber> subOperations))
+            if (!this._nodeSubscriptions.TryGetValue(node.NodeId, out Dictionary<string, NamedItem> subOperations))
             {
                 // The handler is hooked only when the first subscriber for a node id arrives, so
                 // each node carries at most one handler from this registry.
-                node.Deleting += this.NodeDeletingEvent;
+                node.NodeDeleted += this.NodeDeletingEvent;
 
-                subOperations = new Dictionary<string, Subscriber>();
+                subOperations = new Dictionary<string, NamedItem>();
                 // The dictionary keyed by node id is the only record that the handler is hooked;
                 // removing the entry without unhooking would let a later add hook it a second
                 // time.
-                this._nodeSubscriptions.Add(node.Id, subOperations);
+                this._nodeSubscriptions.Add(node.NodeId, subOperations);
 
                 // Add subscriber
-                subOperations.Add(subscriber.Name, subscriber);
+                subOperations.Add(subscriber.GetName(), subscriber);
             }
-            else if (!subOperations.ContainsKey(subscriber.Name))
+            else if (!subOperations.ContainsKey(subscriber.GetName()))
             {
                 // Add subscriber
-                subOperations.Add(subscriber.Name, subscriber);
+                subOperations.Add(subscriber.GetName(), subscriber);
             }
         }
     }
@@ -64,19 +64,19 @@ public class SubscriptionRegistry : RegistryBase
     /// Runs when a node is being deleted and drops every subscriber for it, so lookups by that id
     /// afterwards find nothing.
     /// </summary>
-    private void NodeDeletingEvent(object sender, NodeEventArgs<INode> args)
+    private void NodeDeletingEvent(object sender, ValueEventArgs<INode> args)
     {
-        INode node = args.Value;
+        INode node = args.GetValue();
 
-        // Takes the same lock as AddSubscriber so removal cannot interleave with a subscriber
+        // Takes the same lock as AddReference so removal cannot interleave with a subscriber
         // being added to the same node.
         lock (this._syncLock)
         {
             // Remove events
-            node.Deleting -= this.NodeDeletingEvent;
+            node.NodeDeleted -= this.NodeDeletingEvent;
 
             // Remove subscribers assigned to node id
-            this._nodeSubscriptions.Remove(node.Id);
+            this._nodeSubscriptions.Remove(node.NodeId);
         }
     }
 
@@ -87,7 +87,7 @@ public class SubscriptionRegistry : RegistryBase
     /// <param name="subName">Name of the subscriber.</param>
     /// <param name="subscriber">The subscriber found, otherwise null.</param>
     /// <returns>True if the subscriber was found.</returns>
-    public bool TryGetSubscriber(NodeId nodeId, string subName, out Subscriber subscriber)
+    public bool TryGetReference(NodeId nodeId, string subName, out NamedItem subscriber)
     {
         // A missing node id and a missing subscriber name both give false with a null subscriber.
         bool ret = false;
@@ -97,7 +97,7 @@ public class SubscriptionRegistry : RegistryBase
         // thread writes.
         lock (this._syncLock)
         {
-            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, NamedItem> dict))
             {
                 if (dict.TryGetValue(subName, out subscriber))
                 {
@@ -114,14 +114,14 @@ public class SubscriptionRegistry : RegistryBase
     /// </summary>
     /// <param name="nodeId">Id of the node.</param>
     /// <returns>The subscribers registered for the node.</returns>
-    public IEnumerable<Subscriber> GetSubscribers(NodeId nodeId)
+    public IEnumerable<NamedItem> GetReferencesById(NodeId nodeId)
     {
         // An unknown node id gives an empty list, never null.
-        List<Subscriber> ret = new List<Subscriber>();
+        List<NamedItem> ret = new List<NamedItem>();
 
         lock (this._syncLock)
         {
-            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, NamedItem> dict))
             {
                 // Copied inside the lock so callers can enumerate the result while other threads
                 // add or remove subscribers.
@@ -137,13 +137,13 @@ public class SubscriptionRegistry : RegistryBase
     /// </summary>
     /// <param name="nodeId">Id of the node.</param>
     /// <param name="subName">Name of the subscriber.</param>
-    public void RemoveSubscriber(NodeId nodeId, string subName)
+    public void RemoveReferenceByName(NodeId nodeId, string subName)
     {
         // An unknown node id or subscriber name is ignored; the node's entry stays even when its
-        // last subscriber is removed, so its Deleting handler stays hooked.
+        // last subscriber is removed, so its NodeDeleted handler stays hooked.
         lock (this._syncLock)
         {
-            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, Subscriber> dict))
+            if (this._nodeSubscriptions.TryGetValue(nodeId, out Dictionary<string, NamedItem> dict))
             {
                 dict.Remove(subName);
             }
@@ -154,16 +154,16 @@ public class SubscriptionRegistry : RegistryBase
     /// Inner dictionaries are keyed by subscriber name, so a second subscriber with a name already
     /// registered for the node is dropped and the first one kept.
     /// </summary>
-    private readonly IDictionary<NodeId, Dictionary<String, Subscriber>> _nodeSubscriptions = new Dictionary<NodeId, Dictionary<String, Subscriber>>();
+    private readonly IDictionary<NodeId, Dictionary<String, NamedItem>> _nodeSubscriptions = new Dictionary<NodeId, Dictionary<String, NamedItem>>();
     private readonly object _syncLock = new object();
 }
 
 /// <inheritdoc />
-public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
+public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
 {
     private readonly ISubscriptionProvider _asyncOperation;
     private readonly INode _node;
-    private readonly SubscribeArgs _parameters;
+    private readonly NodeConfiguration _parameters;
     private readonly ILogger _logger;
 
     /// <summary>
@@ -176,7 +176,7 @@ public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
     public SubscribeSubOperation(
         INode node, 
         ISubscriptionProvider asyncOperation,
-        SubscribeArgs parameters,
+        NodeConfiguration parameters,
         ILogger logger)
     {
         this._node = node;
@@ -194,26 +194,25 @@ public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
     }
 
     /// <inheritdoc />
-    public IEnumerable<SubscribeResult> EndRead(IAsyncResult result)
+    public IEnumerable<StatusEntry> EndRead(IAsyncResult result)
     {
         // Always holds exactly one result, whether the subscribe succeeded or failed, so callers
         // never see an exception from EndRead.
-        List<SubscribeResult> notifiees = new List<SubscribeResult>();
+        List<StatusEntry> notifiees = new List<StatusEntry>();
 
         try
         {
             // Get result 
-            SubscribeResult notifier = this._asyncOperation.EndSubscribe(result);
+            StatusEntry notifier = this._asyncOperation.EndSubscribe(result);
             notifiees.Add(notifier);
         }
         catch (StatusException ex)
         {
             // Missing fault data
-            notifiees.Add(new SubscribeResult()
-            {
-                Status = ex.Status,
-                Notifier = null
-            });
+            StatusEntry failed = new StatusEntry();
+            failed.SetStatus(ex.Status);
+            failed.SetState(null);
+            notifiees.Add(failed);
 
             var entry = new LogEntry(
                 "Subscribe sub operation EndRun() ended unsuccessfully with StatusException.",
@@ -235,11 +234,10 @@ public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
                 false);
 
             // Missing fault data
-            notifiees.Add(new SubscribeResult()
-            {
-                Status = status,
-                Notifier = null
-            });
+            StatusEntry failed = new StatusEntry();
+            failed.SetStatus(status);
+            failed.SetState(null);
+            notifiees.Add(failed);
 
             var entry = new LogEntry(
                 "Unhandled exception occurred while executing EndRun() for subscribe sub operation.",
@@ -257,14 +255,14 @@ public class SubscribeSubOperation : IAsyncReadSource<SubscribeResult>
 }
 
 /// <inheritdoc />
-public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
+public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
 {
     private readonly ISubscriptionProvider _asyncOperation;
     private readonly ILogger _logger;
     private readonly INode _node;
     private readonly string _notificationMessageName;
     private readonly CallContext _subscribeContext;
-    private readonly SubscribeResultItem _parameters;
+    private readonly OperationState _parameters;
 
     /// <summary>
     /// Constructs an object for an unsubscribe operation on a node.
@@ -279,7 +277,7 @@ public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
         INode node, 
         ISubscriptionProvider asyncOperation,
         string notificationMessageName, 
-        SubscribeResultItem parameters,
+        OperationState parameters,
         ILogger logger,
         CallContext subscribeContext)
     {
@@ -300,10 +298,10 @@ public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
     }
 
     /// <inheritdoc />
-    public IEnumerable<UnsubscribeResult> EndRead(IAsyncResult result)
+    public IEnumerable<StatusHolder> EndRead(IAsyncResult result)
     {
         // Always holds exactly one result; failures become a result carrying only a status.
-        List<UnsubscribeResult> ret = new List<UnsubscribeResult>();
+        List<StatusHolder> ret = new List<StatusHolder>();
 
         try
         {
@@ -311,10 +309,9 @@ public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
         }
         catch (StatusException ex)
         {
-            ret.Add(new UnsubscribeResult()
-            {
-                Status = ex.Status
-            });
+            StatusHolder failed = new StatusHolder();
+            failed.SetStatus(ex.Status);
+            ret.Add(failed);
 
             var entry = new LogEntry(
                 "Unsubscribe sub operation EndRun() ended unsuccessfully with StatusException.",
@@ -335,10 +332,9 @@ public class UnsubscribeSubOperation : IAsyncReadSource<UnsubscribeResult>
                 StatusType.Bad,
                 false);
 
-            ret.Add(new UnsubscribeResult()
-            {
-                Status = status
-            });
+            StatusHolder failed = new StatusHolder();
+            failed.SetStatus(status);
+            ret.Add(failed);
 
             var entry = new LogEntry(
                 "Unhandled exception occurred while executing EndRun() for unsubscribe sub operation.",

@@ -9,7 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class NodeRegistry : NodeResolver
+public class NodeRegistry : INodeRegistry
 {
     private readonly ILogger _logger;
     private readonly Dictionary<NodeId, INode> _nodeDictionary = new Dictionary<NodeId, INode>();
@@ -52,7 +52,7 @@ public class NodeRegistry : NodeResolver
             {
                 // This is a linear scan over all nodes that returns the first access-control node
                 // whose SUID matches; other node types never match.
-                if (node is IAccessControlNode acnode && acnode.GetSuid() == systemId)
+                if (node is IAccessControlNode acnode && acnode.SystemId == systemId)
                 {
                     result = node;
                     break;
@@ -79,19 +79,19 @@ public class NodeRegistry : NodeResolver
             if(parent != null && parent.IsDeleted())
             {
                 throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelObsolete),
-                    string.Format("Parent already deleted - New node NodeId[{0}], Parent Node Id [{1}]", node.GetNodeId(), parent.GetNodeId()));
+                    string.Format("Parent already deleted - New node NodeId[{0}], Parent Node Id [{1}]", node.NodeId, parent.NodeId));
             }
 
             // When a node with the same system id is already registered, that instance is returned
             // and the new one is never added, so callers must use the return value.
-            if (_systemIdDictionary.TryGetValue(node.GetSystemId(), out obsoleteNode))
+            if (_systemIdDictionary.TryGetValue(node.BrowsePath, out obsoleteNode))
             {
                 node = obsoleteNode;
                 return node;
             }
 
-            _nodeDictionary.Add(node.GetNodeId(), node);
-            _systemIdDictionary.Add(node.GetSystemId(), node);
+            _nodeDictionary.Add(node.NodeId, node);
+            _systemIdDictionary.Add(node.BrowsePath, node);
         }
 
         return node;
@@ -105,7 +105,7 @@ public class NodeRegistry : NodeResolver
         {
             // The indexer throws KeyNotFoundException when the id is not registered.
             node = _nodeDictionary[nodeId];
-            _systemIdDictionary.Remove(node.GetSystemId());
+            _systemIdDictionary.Remove(node.BrowsePath);
             _nodeDictionary.Remove(nodeId);
         }
 
@@ -136,7 +136,7 @@ public class NodeRegistry : NodeResolver
 
             node.SetDeleted();
             node.NotifyDelete();
-            RemoveNode(node.GetNodeId());
+            RemoveNode(node.NodeId);
         }
     }
 
@@ -155,16 +155,16 @@ public class NodeRegistry : NodeResolver
         {
             // A running action node is only parked in the obsolete list and stays registered along
             // with its children; RemoveObsoleteNode deletes it later.
-            if (node.GetNodeType() is ActionType && node.IsRunning())
+            if (node.TypeDefinition is ActionType && node.IsLocked())
             {
-                if (_obsoleteNodes.ContainsKey(node.GetNodeId()))
+                if (_obsoleteNodes.ContainsKey(node.NodeId))
                 {
-                    _logger.Log(new LogEntry($"SubUid Node already in temporary obsolete nodes list: {node.GetNodeId()}",
+                    _logger.Log(new LogEntry($"SubUid Node already in temporary obsolete nodes list: {node.NodeId}",
                         new List<string> { "NodeRegistry", "NodeRemoval" }, System.Diagnostics.TraceEventType.Verbose));
                 }
                 else
                 {
-                    _obsoleteNodes.Add(node.GetNodeId(), node);
+                    _obsoleteNodes.Add(node.NodeId, node);
                 }
                 // Returning here skips deleting the parked node's children.
                 return;
@@ -177,7 +177,7 @@ public class NodeRegistry : NodeResolver
 
             node.SetDeleted();
             node.NotifyDelete();
-            RemoveNode(node.GetNodeId());
+            RemoveNode(node.NodeId);
         }
     }
 
@@ -218,7 +218,7 @@ public class NodeRegistry : NodeResolver
         }
 
         // Single throws unless exactly one registered node references nodeId.
-        nodes.Single(n => n.GetExistingReferences().Any(c => c.Target.NodeId == nodeId)).RemoveReference(node.GetNodeReference());
+        nodes.Single(n => n.GetExistingReferences().Any(c => c.Target.NodeId == nodeId)).RemoveReference(node.BrowseName);
     }
 
     public void DetachFromParents(NodeId nodeId)
@@ -231,8 +231,8 @@ public class NodeRegistry : NodeResolver
             node = _nodeDictionary[nodeId];
         }
 
-        // The parent keeps its forward reference; only an inverse reference to the node is added.
-        nodes.Single(n => n.GetExistingReferences().Any(c => c.Target.NodeId == nodeId)).AddInverseReference(node.GetNodeReference());
+        // The parent drops its reference of the node's name; the node itself stays registered.
+        nodes.Single(n => n.GetExistingReferences().Any(c => c.Target.NodeId == nodeId)).RemoveReferenceByName(node.BrowseName);
     }
 
     public void SetRunningState(NodeId nodeId, bool running)
@@ -243,7 +243,7 @@ public class NodeRegistry : NodeResolver
             {
                 // An unknown id raises a StatusException, which is logged as a warning and not
                 // rethrown.
-                GetNode(nodeId).SetRunning(running);
+                GetNode(nodeId).SetLocked(running);
 
             }
             catch (StatusException exc)

@@ -311,7 +311,7 @@ public class AttributeReadSubOperation : IAsyncReadSource<AttributeReadResult>
         {
             // A failed read still yields one entry per requested attribute, each carrying the
             // exception's own status, so callers see every name reported as failed.
-            foreach (var attribute in this.internalReadSpecifier.Attributes)
+            foreach (var attribute in this.internalReadSpecifier.AttributeNames)
             {
                 result.Add(HandleAttributeReadResultError(attribute, exception.Status));
             }
@@ -331,7 +331,7 @@ public class AttributeReadSubOperation : IAsyncReadSource<AttributeReadResult>
         {
             // Exceptions without a status are reported with a Bad status of type
             // CompatibilityError for every requested attribute.
-            foreach (var attribute in this.internalReadSpecifier.Attributes)
+            foreach (var attribute in this.internalReadSpecifier.AttributeNames)
             {
                 result.Add(HandleAttributeReadResultError(attribute, new Status(StatusCodes.InformationModelStatus.Bad, StatusType.CompatibilityError, false)));
             }

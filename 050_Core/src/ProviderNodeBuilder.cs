@@ -11,7 +11,7 @@ public class ProviderNodeBuilder : INodeBuilder
     private readonly IRootNodeIdProvider _rootNodeIdProvider;
     private readonly INodeFactory _nodeFactory;
     private readonly IReferenceProviderFactory _referenceProviderFactory;
-    private readonly NodeResolver _nodeCache;
+    private readonly INodeRegistry _nodeCache;
     private readonly ITypeLookup _referenceProviderTypesCache;
     private readonly IAttributeProviderFactory _attributeProviderFactory;
     private readonly ITypeMapper _attributeProviderTypesCache;
@@ -19,7 +19,7 @@ public class ProviderNodeBuilder : INodeBuilder
     public ProviderNodeBuilder(IRootNodeIdProvider rootNodeIdProvider,
         INodeFactory nodeFactory,
         IReferenceProviderFactory referenceProviderFactory,
-        NodeResolver nodeCache,
+        INodeRegistry nodeCache,
         ITypeLookup referenceProviderTypesCache,
         ITypeMapper attributeProviderTypesCache, 
         IAttributeProviderFactory attributeProviderFactory)
@@ -40,7 +40,7 @@ public class ProviderNodeBuilder : INodeBuilder
 
         if (parentNode != null)
         {
-            nodeIdentifier = parentNode.Path;
+            nodeIdentifier = parentNode.BrowsePath;
         }
 
         // The path is the parent's path plus "/" and the browse name. For example, parent "/Root"
@@ -48,11 +48,11 @@ public class ProviderNodeBuilder : INodeBuilder
         nodeIdentifier = nodeIdentifier + "/" + nodeInfo.BrowseName;
 
         var nodeData = new NodeData();
-        nodeData.NamespaceIndex(_rootNodeIdProvider.GetRootNodeId());
-        nodeData.BrowseName(nodeInfo.BrowseName);
-        nodeData.Path(nodeIdentifier);
-        nodeData.DataDictionary(nodeInfo.Data);
-        nodeData.TypeDefinition(nodeInfo.TypeDefinition);
+        nodeData.NodeId = _rootNodeIdProvider.GetRootNodeId();
+        nodeData.BrowseName = nodeInfo.BrowseName;
+        nodeData.BrowsePath = nodeIdentifier;
+        nodeData.Data = nodeInfo.Data;
+        nodeData.TypeDefinition = nodeInfo.TypeDefinition;
 
         // Providers are attached only after the factory builds the node, and the node is
         // registered with the cache last, once it is fully set up.
@@ -67,29 +67,29 @@ public class ProviderNodeBuilder : INodeBuilder
 
         // The node returned by the cache is handed back to the caller, not necessarily newNode
         // itself.
-        return _nodeCache.Add(newNode, parentNode);
+        return _nodeCache.RegisterNode(newNode, parentNode);
     }
 
     /// <inheritdoc />
     public void DeleteNode(NodeId nodeId)
     {
-        _nodeCache.Remove(nodeId);
+        _nodeCache.DeleteNode(nodeId);
     }
 
     public void ReleaseNode(NodeId nodeId)
     {
-        _nodeCache.Cache(nodeId);
+        _nodeCache.MoveNodeToObsolete(nodeId);
     }
 
     /// <inheritdoc />
     public void RemoveReference(NodeId nodeId)
     {
-        _nodeCache.RemoveFromParentNode(nodeId);
+        _nodeCache.RemoveFromParents(nodeId);
     }
 
-    public void UnlinkNode(NodeId nodeId)
+    public void DetachNode(NodeId nodeId)
     {
-        _nodeCache.AddToParentNode(nodeId);
+        _nodeCache.DetachFromParents(nodeId);
     }
 
     /// <summary>

@@ -16,8 +16,8 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
     /// <param name="request">Request describing the attribute to write.</param>
     /// <param name="logger">Logger</param>
     public WriteSubOperation(
-        AttributeWriteService asyncOperation,
-        WriteAttributeRequest request,
+        IAttributeWriter asyncOperation,
+        NodeRequest request,
         ILogger logger)
     {
         this._asyncOperation = asyncOperation;
@@ -30,7 +30,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
     {
         // The context argument is not used; the request given at construction decides what is
         // written.
-        return this._asyncOperation.BeginWrite(this._request, callback, state);
+        return this._asyncOperation.BeginWriteAttribute(this._request, callback, state);
     }
 
     /// <inheritdoc />
@@ -41,13 +41,13 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
         
         try
         {
-            ret.Add(this._asyncOperation.EndWrite(result));
+            ret.Add(this._asyncOperation.EndWriteAttribute(result));
         }
         catch (StatusException ex)
         {
             // The error reply keeps the requested attribute name so the caller can match the
             // failure to its attribute.
-            ret.Add(this._generateErrorReply(this._request.AttributeName, ex.Status));
+            ret.Add(this._generateErrorReply(this._request.GetName(), ex.Status));
 
             var entry = new LogEntry(
                 "Write Sub operation EndRun() ended unsuccessfully with StatusException.",
@@ -63,7 +63,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
         {
             // Exceptions other than StatusException become a generic Fail status for the same
             // attribute.
-            ret.Add(this._generateErrorReply(this._request.AttributeName, new Status(
+            ret.Add(this._generateErrorReply(this._request.GetName(), new Status(
                 StatusCodes.InformationModelStatus.Fail,
                 StatusType.Bad,
                 false)));
@@ -99,7 +99,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
         };
     }
 
-    private readonly AttributeWriteService _asyncOperation;
+    private readonly IAttributeWriter _asyncOperation;
     private readonly ILogger _logger;
-    private readonly WriteAttributeRequest _request;
+    private readonly NodeRequest _request;
 }

@@ -3,7 +3,7 @@ using Velledex.CCS.Common.Actions;
 /// <summary>
 /// Change request that names the kind of action to run.
 /// </summary>
-public class ActionItem:BaseRequest
+public class ActionItem:NamedItem
 {
 	public ActionTypeEnum ActionType { get; private set; }
 

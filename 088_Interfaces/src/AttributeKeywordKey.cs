@@ -4,7 +4,7 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 /// <summary>
 /// Identifies an attribute by its keyword and the Device Dependent Item it belongs to.
 /// </summary>
-public class AttributeKeywordKey : IdentifiedItem
+public class AttributeKeywordKey : IEquivalent
 {
 	/// <summary>
 	/// Attribute keyword
@@ -24,7 +24,7 @@ public class AttributeKeywordKey : IdentifiedItem
 	/// <param name="Value">the identifier of the Device Dependent Item</param>
 	public AttributeKeywordKey(AttributeKeyword Keyword, DdItemReferenceIdentifier Value)
 	{
-		// Both values are fixed at construction by the private setters. That keeps IsSameAs stable
+		// Both values are fixed at construction by the private setters. That keeps IsEquivalentTo stable
 		// for the whole life of the key.
 		this.AttributeKeyword = Keyword;
 		this.Identifier = Value;
@@ -35,7 +35,7 @@ public class AttributeKeywordKey : IdentifiedItem
 	/// </summary>
 	/// <param name="obj">the item to compare with</param>
 	/// <returns>true when keyword and identifier are equal</returns>
-	public bool IsSameAs(IdentifiedItem obj)
+	public bool IsEquivalentTo(IEquivalent obj)
 	{
 		// A null argument, or a key of another type such as AttributeNameKey, makes the cast yield
 		// null, so the method returns false. Keys by name and keys by keyword therefore never

@@ -4,7 +4,7 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 /// <summary>
 /// Identifies an attribute by its name and the Device Dependent Item it belongs to.
 /// </summary>
-public class AttributeNameKey : IdentifiedItem
+public class AttributeNameKey : IEquivalent
 {
 	/// <summary>
 	/// Creates a new instance of an AttributeNameKey
@@ -13,7 +13,7 @@ public class AttributeNameKey : IdentifiedItem
 	/// <param name="value">The identifier of the Device Dependent Item</param>
 	public AttributeNameKey(AttributeNameEnum attributeName, DdItemReferenceIdentifier value)
 	{
-		// Both values are fixed at construction by the private setters. That keeps IsSameAs stable
+		// Both values are fixed at construction by the private setters. That keeps IsEquivalentTo stable
 		// for the whole life of the key.
 		AttributeName = attributeName;
 		Identifier = value;
@@ -38,9 +38,9 @@ public class AttributeNameKey : IdentifiedItem
 	/// </summary>
 	/// <param name="obj">the item to compare with</param>
 	/// <returns>true when name and identifier are equal</returns>
-	public bool IsSameAs(IdentifiedItem obj)
+	public bool IsEquivalentTo(IEquivalent obj)
 	{
-		// A null argument, or one of another IdentifiedItem type, makes the cast yield null, so
+		// A null argument, or one of another IEquivalent type, makes the cast yield null, so
 		// the method returns false instead of throwing.
 		var other = obj as AttributeNameKey;
 		// The identifier comparison calls Equals on this instance's Identifier. If this key was

@@ -3,7 +3,7 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 /// <summary>
 /// Identifies a device-description item by its reference identifier.
 /// </summary>
-public class DdItemReference2:IdentifiedItem
+public class DdItemReference2:IEquivalent
 {
 	public DdItemReference2(DdItemReferenceIdentifier referenceIdentifier)
 	{
@@ -16,7 +16,7 @@ public class DdItemReference2:IdentifiedItem
 	/// Returns false for null and for any item that is not a DdItemReference2, whatever its
 	/// identifier.
 	/// </summary>
-	public bool IsEqualTo(IdentifiedItem other)
+	public bool IsEquivalentTo(IEquivalent other)
 	{
 		bool result = false;
 		DdItemReference2 item = other as DdItemReference2;

@@ -6,7 +6,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public interface IChangeNotifier:INode
 {
-	void AddChangeListener(EventHandler<ValueChangedArgs<ItemCollections>> handler);
+	void AddChangeListener(EventHandler<ValueEventArgs<ItemCollections>> handler);
 
-	void RemoveChangeListener(EventHandler<ValueChangedArgs<ItemCollections>> handler);
+	void RemoveChangeListener(EventHandler<ValueEventArgs<ItemCollections>> handler);
 }

@@ -6,9 +6,9 @@ using Velledex.CCS.Common.Data;
 /// </summary>
 public interface IEditableNode:ILockable
 {
-	void AddEditModeChanged(EventHandler<ValueChangedArgs<IEditableNode>> handler);
+	void AddEditModeChanged(EventHandler<ValueEventArgs<IEditableNode>> handler);
 
-	void RemoveEditModeChanged(EventHandler<ValueChangedArgs<IEditableNode>> handler);
+	void RemoveEditModeChanged(EventHandler<ValueEventArgs<IEditableNode>> handler);
 
 	EditModeState GetEditMode();
 }

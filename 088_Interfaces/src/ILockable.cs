@@ -7,9 +7,9 @@ using Velledex.CCS.Common.Data;
 /// </summary>
 public interface ILockable
 {
-	void AddLockChanged(EventHandler<ValueChangedArgs<ILockable>> handler);
+	void AddLockChanged(EventHandler<ValueEventArgs<ILockable>> handler);
 
-	void RemoveLockChanged(EventHandler<ValueChangedArgs<ILockable>> handler);
+	void RemoveLockChanged(EventHandler<ValueEventArgs<ILockable>> handler);
 
 	LockStatus GetLockStatus();
 }

@@ -72,7 +72,7 @@ public class ItemCollections
 	public void AddAttributeNameReference(AttributeNameKey state)
 	{
 		// This method and the other Add methods append without checking for duplicates or null.
-		// The same key can appear twice, and IsSameAs is not consulted.
+		// The same key can appear twice, and IsEquivalentTo is not consulted.
 		AttributeNameReferences.Add(state);
 	}
 

@@ -4,7 +4,7 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// <summary>
 /// A request for an action to be performed on a referenced item
 /// </summary>
-public class ReferenceAction : BaseRequest
+public class ReferenceAction : NamedItem
 {
 	/// <summary>
 	/// Creates a new instance of a ReferenceAction

@@ -5,7 +5,7 @@ using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 /// <summary>
 /// A request that refers to a typed item within a workspace
 /// </summary>
-public class TypedWorkspaceReference : BaseRequest
+public class TypedWorkspaceReference : NamedItem
 {
 	/// <summary>
 	/// Creates a new instance of a TypedWorkspaceReference

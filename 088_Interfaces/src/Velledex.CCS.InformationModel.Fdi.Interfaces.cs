@@ -1,4 +1,4 @@
-public class WorkspaceReferenceItem : BaseRequest
+public class WorkspaceReferenceItem : NamedItem
 {
     public Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference Reference { get; private set; }
 
@@ -11,7 +11,7 @@ public class WorkspaceReferenceItem : BaseRequest
     }
 }
 
-public class MenuStyleItem : BaseRequest
+public class MenuStyleItem : NamedItem
 {
     public Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference Reference { get; private set; }
 
@@ -56,7 +56,7 @@ public struct BlockReferenceState
     }
 }
 
-public class ReferenceIdentifierPair : IdentifiedItem
+public class ReferenceIdentifierPair : IEquivalent
 {
     public string Text { get; private set; }
 
@@ -72,7 +72,7 @@ public class ReferenceIdentifierPair : IdentifiedItem
     /// Two pairs match only when both the display text and the identifier agree; a null or non-pair
     /// item never matches, even if it carries the same identifier.
     /// </summary>
-    public bool IsSameReference(IdentifiedItem item)
+    public bool IsEquivalentTo(IEquivalent item)
     {
         ReferenceIdentifierPair other = item as ReferenceIdentifierPair;
         if (other == null)
@@ -93,7 +93,7 @@ public class ReferenceIdentifierPair : IdentifiedItem
     }
 }
 
-public class WorkspaceReferenceSettings : BaseRequest
+public class WorkspaceReferenceSettings : NamedItem
 {
     public Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference Reference { get; private set; }
 
@@ -121,7 +121,7 @@ public class WorkspaceReferenceSettings : BaseRequest
     }
 }
 
-public class ReferenceItem : BaseRequest
+public class ReferenceItem : NamedItem
 {
     public Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference Reference { get; private set; }
 
@@ -131,7 +131,7 @@ public class ReferenceItem : BaseRequest
     }
 }
 
-public class TitledItem : BaseRequest
+public class TitledItem : NamedItem
 {
     public string Title { get; private set; }
 
@@ -141,7 +141,7 @@ public class TitledItem : BaseRequest
     }
 }
 
-public class CaptionedItem : BaseRequest
+public class CaptionedItem : NamedItem
 {
     public string Caption { get; private set; }
 
@@ -151,7 +151,7 @@ public class CaptionedItem : BaseRequest
     }
 }
 
-public class DescribedItem : BaseRequest
+public class DescribedItem : NamedItem
 {
     public string Description { get; private set; }
 

@@ -4,7 +4,7 @@ using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 /// <summary>
 /// A request that refers to an item within a workspace
 /// </summary>
-public class WorkspaceReference : BaseRequest
+public class WorkspaceReference : NamedItem
 {
 	/// <summary>
 	/// Creates a new instance of the WorkspaceReference

@@ -4,7 +4,7 @@ using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 /// <summary>
 /// Change request that ties a reference to the workspace it applies to.
 /// </summary>
-public class WorkspaceReferenceItem2:BaseRequest
+public class WorkspaceReferenceItem2:NamedItem
 {
 	public Reference Reference { get; private set; }
 

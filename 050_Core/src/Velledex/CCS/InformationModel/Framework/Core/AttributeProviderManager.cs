@@ -72,10 +72,10 @@ namespace Velledex.CCS.InformationModel.Framework.Core
         {
             AsyncResult<AttributeWriteResult> asyncResult = new AsyncResult<AttributeWriteResult>(callback, state);
 
-            // The write goes only to the first matching AttributeWriteService. On failure it
+            // The write goes only to the first matching IAttributeWriter. On failure it
             // completes synchronously with the NoAttributeProvider status and does not invoke a
             // provider.
-            Status status = FindProvider(attributeName, AttributeProviders, out AttributeWriteService provider);
+            Status status = FindProvider(attributeName, AttributeProviders, out IAttributeWriter provider);
 
             if (!status.IsSuccessful)
             {
@@ -89,7 +89,7 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             }
             else
             {
-                WriteAttributeRequest request = new WriteAttributeRequest(node, attributeName, attributeValue, callContext);
+                NodeRequest request = new NodeRequest(node, attributeName, attributeValue, callContext);
 
                 ReadOperation<AttributeWriteResult> aggregator = new ReadOperation<AttributeWriteResult>(logger);
                 aggregator.AddSource(new WriteSubOperation(provider, request, logger));
@@ -113,21 +113,21 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return ((AsyncResult<AttributeWriteResult>)ar).EndInvoke();
         }
 
-        public IAsyncResult BeginSubscribe(INode node, SubscribeArgs subscribeSpecifier, AsyncCallback callback, object state)
+        public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeSpecifier, AsyncCallback callback, object state)
         {
-            AsyncResult<SubscribeResult> asyncResult = new AsyncResult<SubscribeResult>(callback, state);
+            AsyncResult<StatusEntry> asyncResult = new AsyncResult<StatusEntry>(callback, state);
 
-            // The provider is chosen by the name returned from subscribeSpecifier.m(). That value
-            // is also passed as the second argument of the rebuilt SubscribeArgs.
-            Status status = FindProvider(subscribeSpecifier.m(), AttributeProviders, out ISubscriptionProvider provider);
+            // The provider is chosen by the name returned from subscribeSpecifier.GetNodeAttribute(). That value
+            // is also passed as the second argument of the rebuilt NodeConfiguration.
+            Status status = FindProvider(subscribeSpecifier.GetNodeAttribute(), AttributeProviders, out ISubscriptionProvider provider);
 
             if (!status.IsSuccessful)
             {
-                SubscribeResult subscribeResult = new SubscribeResult();
-                // The failure result carries both the status and an empty SubscribeResultItem.
-                subscribeResult.c(status);
-                subscribeResult.c(new SubscribeResultItem());
-                SubscribeResult objeto = subscribeResult;
+                StatusEntry subscribeResult = new StatusEntry();
+                // The failure result carries both the status and an empty OperationState.
+                subscribeResult.SetStatus(status);
+                subscribeResult.SetState(new OperationState());
+                StatusEntry objeto = subscribeResult;
 
                 asyncResult.SetAsCompleted(objeto, null, true);
             }
@@ -135,14 +135,14 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             {
                 // The arguments are rebuilt so this manager's deviceInformationService is
                 // attached. The other values are copied in the same order from the specifier.
-                SubscribeArgs subscribeArgs = new SubscribeArgs(subscribeSpecifier.n(), subscribeSpecifier.m(), subscribeSpecifier.l(), subscribeSpecifier.k(), subscribeSpecifier.j(), subscribeSpecifier.i(), deviceInformationService);
-                ReadOperation<SubscribeResult> aggregator = new ReadOperation<SubscribeResult>(logger);
+                NodeConfiguration subscribeArgs = new NodeConfiguration(subscribeSpecifier.GetSystemId(), subscribeSpecifier.GetNodeAttribute(), subscribeSpecifier.GetIndex(), subscribeSpecifier.GetCallContext(), subscribeSpecifier.GetPublishing(), subscribeSpecifier.GetTag(), deviceInformationService);
+                ReadOperation<StatusEntry> aggregator = new ReadOperation<StatusEntry>(logger);
                 aggregator.AddSource(new SubscribeSubOperation(node, provider, subscribeArgs, logger));
-                // The aggregated read runs in the context returned by k(), which is the fourth
-                // value passed to SubscribeArgs.
-                aggregator.BeginReadSources(subscribeSpecifier.k(), delegate(IAsyncResult iar)
+                // The aggregated read runs in the context returned by GetCallContext(), which is the fourth
+                // value passed to NodeConfiguration.
+                aggregator.BeginReadSources(subscribeSpecifier.GetCallContext(), delegate(IAsyncResult iar)
                 {
-                    List<SubscribeResult> list = new List<SubscribeResult>
+                    List<StatusEntry> list = new List<StatusEntry>
                     {
                         aggregator.EndReadSources(iar).First()
                     };
@@ -154,14 +154,14 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return asyncResult;
         }
 
-        public SubscribeResult EndSubscribe(IAsyncResult ar)
+        public StatusEntry EndSubscribe(IAsyncResult ar)
         {
-            return ((AsyncResult<SubscribeResult>)ar).EndInvoke();
+            return ((AsyncResult<StatusEntry>)ar).EndInvoke();
         }
 
-        public IAsyncResult BeginUnsubscribe(INode node, string attributeName, SubscribeResultItem specifier, CallContext callContext, AsyncCallback callback, object state)
+        public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState specifier, CallContext callContext, AsyncCallback callback, object state)
         {
-            AsyncResult<UnsubscribeResult> asyncResult = new AsyncResult<UnsubscribeResult>(callback, state);
+            AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
 
             // Unsubscribe looks up the provider by the attribute name given here, not by anything
             // stored in the specifier.
@@ -169,19 +169,19 @@ namespace Velledex.CCS.InformationModel.Framework.Core
 
             if (!status.IsSuccessful)
             {
-                UnsubscribeResult unsubscribeResult = new UnsubscribeResult();
-                unsubscribeResult.b(status);
-                UnsubscribeResult objeto = unsubscribeResult;
+                StatusHolder unsubscribeResult = new StatusHolder();
+                unsubscribeResult.SetStatus(status);
+                StatusHolder objeto = unsubscribeResult;
 
                 asyncResult.SetAsCompleted(objeto, null, true);
             }
             else
             {
-                ReadOperation<UnsubscribeResult> aggregator = new ReadOperation<UnsubscribeResult>(logger);
+                ReadOperation<StatusHolder> aggregator = new ReadOperation<StatusHolder>(logger);
                 aggregator.AddSource(new UnsubscribeSubOperation(node, provider, attributeName, specifier, logger, callContext));
                 aggregator.BeginReadSources(callContext, delegate(IAsyncResult iar)
                 {
-                    List<UnsubscribeResult> list = new List<UnsubscribeResult>
+                    List<StatusHolder> list = new List<StatusHolder>
                     {
                         aggregator.EndReadSources(iar).First()
                     };
@@ -193,21 +193,21 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return asyncResult;
         }
 
-        public UnsubscribeResult EndUnsubscribe(IAsyncResult ar)
+        public StatusHolder EndUnsubscribe(IAsyncResult ar)
         {
-            return ((AsyncResult<UnsubscribeResult>)ar).EndInvoke();
+            return ((AsyncResult<StatusHolder>)ar).EndInvoke();
         }
 
-        public Status WriteAttributeDirect(SystemId systemId, INode node, string attributeName, object attributeValue, CallContext callContext)
+        public Status WriteAttributeSync(SystemId systemId, INode node, string attributeName, object attributeValue, CallContext callContext)
         {
-            // This path is synchronous and uses IAttributeWriteHandler, which is a different
-            // capability from the AttributeWriteService used by BeginWriteAttribute. The returned
-            // status reflects only whether a handler was found. The outcome of kd is not reported.
-            Status status = FindProvider(attributeName, AttributeProviders, out IAttributeWriteHandler provider);
+            // This path is synchronous and uses IMethodInvoker, which is a different
+            // capability from the IAttributeWriter used by BeginWriteAttribute. The returned
+            // status reflects only whether a handler was found. The outcome of InvokeMethod is not reported.
+            Status status = FindProvider(attributeName, AttributeProviders, out IMethodInvoker provider);
 
             if (status.IsSuccessful)
             {
-                provider.kd(systemId, node, attributeName, attributeValue, callContext);
+                provider.InvokeMethod(systemId, node, attributeName, attributeValue, callContext);
             }
 
             return status;
@@ -330,7 +330,7 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return dictionary;
         }
 
-        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out AttributeWriteService provider)
+        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out IAttributeWriter provider)
         {
             provider = null;
 
@@ -340,13 +340,13 @@ namespace Velledex.CCS.InformationModel.Framework.Core
 
             foreach (IAttributeProvider attributeProvider in providers)
             {
-                // The scan stops at the first provider that is an AttributeWriteService and lists
+                // The scan stops at the first provider that is an IAttributeWriter and lists
                 // the name. Provider order therefore decides which writer handles a name claimed
                 // by more than one provider.
-                if (attributeProvider is AttributeWriteService
-                    && ((AttributeWriteService)attributeProvider).kf().Contains(attributeName))
+                if (attributeProvider is IAttributeWriter
+                    && ((IAttributeWriter)attributeProvider).GetWritableAttributes().Contains(attributeName))
                 {
-                    provider = (AttributeWriteService)attributeProvider;
+                    provider = (IAttributeWriter)attributeProvider;
 
                     status = new Status(null, StatusType.UnRecoverable, true);
 
@@ -367,7 +367,7 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             foreach (IAttributeProvider attributeProvider in providers)
             {
                 if (attributeProvider is ISubscriptionProvider
-                     && ((ISubscriptionProvider)attributeProvider).j9().Contains(attributeName))
+                     && ((ISubscriptionProvider)attributeProvider).GetSubscribableAttributes().Contains(attributeName))
                 {
                     provider = (ISubscriptionProvider)attributeProvider;
 
@@ -379,20 +379,20 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return status;
         }
 
-        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out IAttributeWriteHandler provider)
+        private Status FindProvider(string attributeName, IEnumerable<IAttributeProvider> providers, out IMethodInvoker provider)
         {
             provider = null;
 
-            // When no IAttributeWriteHandler lists the name, NoWriteHandler is returned and
+            // When no IMethodInvoker lists the name, NoWriteHandler is returned and
             // provider stays null.
             Status status = new Status(StatusCodes.InformationModelStatus.NoWriteHandler, StatusType.UnRecoverable, false);
 
             foreach (IAttributeProvider attributeProvider in providers)
             {
-                if (attributeProvider is IAttributeWriteHandler
-                     && ((IAttributeWriteHandler)attributeProvider).kc().Contains(attributeName))
+                if (attributeProvider is IMethodInvoker
+                     && ((IMethodInvoker)attributeProvider).GetMethodNames().Contains(attributeName))
                 {
-                    provider = (IAttributeWriteHandler)attributeProvider;
+                    provider = (IMethodInvoker)attributeProvider;
 
                     status = new Status(null, StatusType.UnRecoverable, true);
 

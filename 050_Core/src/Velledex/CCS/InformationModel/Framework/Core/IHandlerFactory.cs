@@ -26,6 +26,6 @@ namespace Velledex.CCS.InformationModel.Framework.Core
         /// <summary>
         /// Creates a publish handler for the target type within the given call context.
         /// </summary>
-        PublishHandler CreatePublishHandler(Type toType, CallContext callContext);
+        IAttributeUpdater CreatePublishHandler(Type toType, CallContext callContext);
     }
 }

@@ -77,8 +77,9 @@ namespace Velledex.CCS.InformationModel.Framework.Core
                     new Status(
                         StatusCodes.InformationModelStatus.ReferenceNotFound,
                         StatusType.Error,
-                        statuses),
-                        $"Reference not found for the target node having {nameof(ModelConstants.BrowseName)}={browseName} with the source node having {nameof(ModelConstants.BrowseName)}={node.BrowseName()} and {nameof(ModelConstants.BrowsePath)}={node.BrowsePath()} " +
+                        statuses,
+                        false),
+                        $"Reference not found for the target node having {nameof(Constants.Attributes.BrowseName)}={browseName} with the source node having {nameof(Constants.Attributes.BrowseName)}={node.BrowseName} and {nameof(Constants.Attributes.BrowsePath)}={node.BrowsePath} " +
                         $"");
             }
 

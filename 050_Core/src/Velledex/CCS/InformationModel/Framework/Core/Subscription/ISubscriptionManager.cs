@@ -20,8 +20,8 @@ namespace Velledex.CCS.InformationModel.Framework.Core.Subscription
         /// <summary>
         /// Subscribes to a resource
         /// </summary>
-        /// <returns>An instance of CreatedSubscription</returns>
-        CreatedSubscription EndCreateSubscription(IAsyncResult asyncResult);
+        /// <returns>An instance of StatusSubscription</returns>
+        StatusSubscription EndCreateSubscription(IAsyncResult asyncResult);
 
         /// <summary>
         /// Deletes a subscription
@@ -38,17 +38,17 @@ namespace Velledex.CCS.InformationModel.Framework.Core.Subscription
         /// <summary>
         /// Inbound publish of attribute's data change, method call or config change
         /// </summary>
-        void InboundPublish(DataIdentifier dataId, String language, ReadResult readResult);
+        void InboundPublish(NodeKey dataId, String language, ReadResult readResult);
 
         /// <summary>
         /// Gets the OutboundSubData for reconcile on the mapped device using the given dataId
         /// </summary>
-        OutboundSubscriptionData GetOutboundSubDataForReconcile(DataIdentifier dataId);
+        ISubscriptionSource GetOutboundSubDataForReconcile(NodeKey dataId);
 
         /// <summary>
         /// Called after OutboundSubData reconcile on the mapped device comppletes
         /// </summary>        
-        void FinishOutboundSubDataReconcile(Status status, DataIdentifier dataId, OutboundSubscriptionData modifiedSubData);
+        void FinishOutboundSubDataReconcile(Status status, NodeKey dataId, ISubscriptionSource modifiedSubData);
 
         /// <summary>
         /// Gets the IConfigurationPublishing provider
