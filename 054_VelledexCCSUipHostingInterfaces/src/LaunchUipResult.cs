@@ -3,6 +3,7 @@ namespace Velledex.CCS.UipHosting.Interfaces
     using System;
     using System.Text;
     using Velledex.CCS.Common.Logging.Interfaces;
+    using IFormattable = Velledex.CCS.Common.Logging.Interfaces.IFormattable;
     using Velledex.CCS.Common.Status;
 
     /// <summary>

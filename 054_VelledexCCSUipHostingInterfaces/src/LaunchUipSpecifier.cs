@@ -5,6 +5,7 @@ namespace Velledex.CCS.UipHosting.Interfaces
     using Velledex.CCS.Common.Contexts;
     using Velledex.CCS.Common.Data;
     using Velledex.CCS.Common.Logging.Interfaces;
+    using IFormattable = Velledex.CCS.Common.Logging.Interfaces.IFormattable;
     /// <summary>
     /// Bundles everything a launcher needs to open one UIP, and formats itself for logging.
     /// </summary>

@@ -19,15 +19,6 @@ namespace Velledex.DeviceModel.Core
         }
     }
 
-    internal class MenuBuilderLogEntry : LogEntry
-    {
-        public MenuBuilderLogEntry(object message, IEnumerable<string> categories, TraceEventType severity)
-            : base(message, categories, severity)
-        {
-            this.Categories.Add("MenuBuilder");
-        }
-    }
-
     internal class ModifiedVariableListHandlerLogEntry : LogEntry
     {
         public ModifiedVariableListHandlerLogEntry(object message, IEnumerable<string> categories, TraceEventType severity)

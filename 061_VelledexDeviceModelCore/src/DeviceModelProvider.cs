@@ -84,8 +84,8 @@ namespace Velledex.DeviceModel.Core
 
             // Offline and compare screens share the template factory and the default offline
             // renderer.
-            if (deviceScreenInformation.DeviceScreenType == DeviceScreenType.OfflineDevice ||
-                deviceScreenInformation.DeviceScreenType == DeviceScreenType.CompareDevice)
+            if (deviceScreenInformation.DeviceScreenType == DeviceScreenType.Offline ||
+                deviceScreenInformation.DeviceScreenType == DeviceScreenType.Compare)
             {
                 protocolRuleFactory = new TemplateDeviceProtocolRuleFactory(deviceScreenInformation.DeviceProtocol,
                     deviceScreenInformation.IsHighLatencyDevice, deviceScreenInformation.ShouldShowHighLatencyWarning,
@@ -94,9 +94,9 @@ namespace Velledex.DeviceModel.Core
             }
             else
             {
-                // Only FdiOfflineTemplate gets the offline factory; every other screen type falls
+                // Only OfflineTemplate gets the offline factory; every other screen type falls
                 // through to the online factory.
-                protocolRuleFactory = deviceScreenInformation.DeviceScreenType == DeviceScreenType.FdiOfflineTemplate ? 
+                protocolRuleFactory = deviceScreenInformation.DeviceScreenType == DeviceScreenType.OfflineTemplate ? 
                     (IDeviceProtocolRuleFactory)new OfflineDeviceProtocolRuleFactory(deviceScreenInformation.DeviceProtocol,
                         deviceScreenInformation.IsHighLatencyDevice, deviceScreenInformation.ShouldShowHighLatencyWarning,
                         deviceScreenInformation.SelectedPage, logger) : 
@@ -104,7 +104,7 @@ namespace Velledex.DeviceModel.Core
                         deviceScreenInformation.IsHighLatencyDevice, deviceScreenInformation.ShouldShowHighLatencyWarning,
                         deviceScreenInformation.SelectedPage, logger);
                 
-                RendererBehavior = deviceScreenInformation.DeviceScreenType == DeviceScreenType.FdiOfflineTemplate ? 
+                RendererBehavior = deviceScreenInformation.DeviceScreenType == DeviceScreenType.OfflineTemplate ? 
                     (IRendererBehavior)new FdiOfflineRendererBehavior() : new DefaultOnlineRendererBehavior();
             }
 

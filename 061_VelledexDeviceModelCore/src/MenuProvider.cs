@@ -22,7 +22,7 @@ namespace Velledex.DeviceModel.Core
         private readonly Velledex.CCS.Common.Logging.Interfaces.ILogger logger;
         private readonly IDeviceProtocolRule deviceProtocolRule;
         private readonly IDeviceDataSource deviceDataSource;
-        private Page _selectedPage = null;
+        private Page _selectedPage;
         public Page SelectedPage
         {
             get { return _selectedPage; }
@@ -38,8 +38,8 @@ namespace Velledex.DeviceModel.Core
             // every menu builder this provider runs.
             this.deviceDataSource = new DeviceDataSource(logger);
             this.deviceProtocolRule = deviceProtocolRule;
-            // The selected page may be null. It is only stored and exposed through SelectedPage;
-            // no menu building here reads it.
+            // The selected page is only stored and exposed through SelectedPage; no menu building
+            // here reads it.
             _selectedPage = selectedPage;
             this.logger = logger;
         }

@@ -9,7 +9,7 @@ using Velledex.CCS.Fdi.Core;
 /// <summary>
 /// Represents a resolver that resolves attibutes for the device object.
 /// </summary>
-public class DeviceIconProvider : DeviceItemResolver
+public class DeviceIconProvider : DeviceIconBuilderBase
 {
     /// <summary>
     /// Initializes a new instance of the <see cref="DeviceIconProvider"/> class.
@@ -21,7 +21,7 @@ public class DeviceIconProvider : DeviceItemResolver
         : base(eddService)
     {
         // This provider serves only HART devices.
-        this.SetSupportedProtocol(typeof(HartProtocol));
+        this.SetBuilderType(typeof(HartProtocol));
     }
 
     /// <summary>
@@ -33,7 +33,7 @@ public class DeviceIconProvider : DeviceItemResolver
     {
         // The icon is looked up by its well-known symbol name, so a description without that
         // symbol has no icon.
-        ItemId icon = this.GetEddService().GetItemIdFromSymbolName(ConfigConstants.HartDeviceIconVariable, context);
+        ItemId icon = this.GetEddService().GetItemIdFromSymbolName(ConfigConstants.DeviceIcon, context);
 
         if (icon.IsDefined)
         {

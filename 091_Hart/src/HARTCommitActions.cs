@@ -41,7 +41,7 @@ public class HartCommitActions : ICommitActions
     // Variable 160 holds the device flags and variable 156 the universal revision; both are read
     // unscaled from the active workspace.
     var flagId = this.GetIdRef(160U);
-    var handle = this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.ActiveHandle);
+    var handle = this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device);
     // Blocking Begin/End read with an empty callback, so the call returns only when the value is
     // available.
     Value deviceFlagVal = this._workspaceDirector.EndGetUnscaledValue(_workspaceDirector.BeginGetUnscaledValue(new GetValueSpecifier(flagId, handle, context.Context), context, (c) => { }, null));
@@ -161,21 +161,21 @@ public class HartCommitActions : ICommitActions
               new ReferenceIdentifierElement(ItemTypeEnum.Method, 4108U)
             }));
       var specifier = new InvokeActionSpecifier((DdItemReferenceIdentifier) sourceId,
-        this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.ActiveHandle), this._callback, this._callbackContext,
+        this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), this._callback, this._callbackContext,
         context.Context, true);
-      var actionResult = this._actionHandler.BeginInvokeAction(specifier, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.ActiveHandle), context, (c) => { }, null);
+      var actionResult = this._actionHandler.BeginInvokeAction(specifier, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context, (c) => { }, null);
       this._actionHandler.EndInvokeAction(actionResult);
     }
     else if (methodExistsVals.ElementAt<bool>(1) && methodExistsVals.ElementAt<bool>(2))
     {
       // Variable 4011 is set to 0 before command 39 is sent, and the command relies on that value
       // being in place.
-      var setSpecifier = new SetValueSpecifier((DdItemReferenceIdentifier) this.GetIdRef(4011U), (object) 0, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.ActiveHandle), context.Context);
+      var setSpecifier = new SetValueSpecifier((DdItemReferenceIdentifier) this.GetIdRef(4011U), (object) 0, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context.Context);
       this._workspaceDirector.SetUnscaledValue(setSpecifier, context);
       var protocolPayload = new HartSendRequestPayload(39U, 0U);
       var sendRequestResult = default(SendCommRequestSourceValueResult);
       // The result of sending command 39 is neither checked nor logged.
-      onlineDataSource.SendBuiltin(context, (SendRequestPayload) protocolPayload, ref sendRequestResult);
+      onlineDataSource.SendBuiltin(context, (SendRequestPayload) protocolPayload, out sendRequestResult);
     }
     else
     {

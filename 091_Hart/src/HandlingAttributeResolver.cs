@@ -35,7 +35,7 @@ public class HandlingAttributeResolver : HandlingResolver
             if (attributesSpecifier.DdItemReferenceIdentifier.ResolvedItemType == ItemTypeEnum.BlockCharacteristic)
             {
                 // Block characteristics default to read-only.
-                attribute = new AttributeResult(status, AttributeHandlingEnum.ReadOnly, attribute.AttributeName);
+                attribute = new AttributeResult(status, AttributeHandlingEnum.Read, attribute.AttributeName);
             }
             else
             {

@@ -21,15 +21,14 @@ using IFdiCallContext = Velledex.CCS.Fdi.Core.ICallContext;
 
 public class HartCommandService :
     CommandServiceBase,
-    ICommandHandler,
-    IReadinessCheck
+    IWriteHandler
 {
-    private IHartItemsParser mHartItemsParser;
+    private ICommandBuilderFactory mHartItemsParser;
     private readonly IHartCommandHandler mCommandSelectorLocator;
     private readonly IConfigurationSettings configurationSettings;
     private ICircularDependencyChecker mCircularDependencyChecker;
 
-    private IHartItemsParser HartItemsParser
+    private ICommandBuilderFactory HartItemsParser
     {
         get
         {
@@ -54,7 +53,7 @@ public class HartCommandService :
     }
 
     private Type mProtocol;
-    public Type GetHartProtocolType
+    public Type ValueType
     {
         get { return mProtocol; }
         private set { mProtocol = value; }
@@ -63,7 +62,7 @@ public class HartCommandService :
     #region Constructor
 
     public HartCommandService(
-        IHartItemsParser hartItemsParser,
+        ICommandBuilderFactory hartItemsParser,
         IWorkspaceDirector workspaceDirector,
         IEddService eddService,
         IHartCommandHandler commandSelectorLocator,
@@ -82,7 +81,7 @@ public class HartCommandService :
             throw new ArgumentNullException("circularDependencyChecker");
 
         this.HartItemsParser = hartItemsParser;
-        this.GetHartProtocolType = typeof (HartProtocol);
+        this.ValueType = typeof (HartProtocol);
         this.mCommandSelectorLocator = commandSelectorLocator;
         this.configurationSettings = configurationSettings;
         this.CircularDependencyChecker = circularDependencyChecker;
@@ -92,7 +91,7 @@ public class HartCommandService :
 
     #region Public Functions
 
-    public IDeviceRequest BuildWriteRequest(SystemId systemId, IdedValueItemReferenceIdentifier referenceIdentifier, WriteValueInfo writeValueInfo, CallHandleContext callHandle, RequestOperation operation, ref IRequestFilter requestFilter, AsyncResult<GetSourceValueResult> currentResult, uint scanLimit)
+    public IReferenceRequestSource CreateWriteRequest(SystemId systemId, IdedValueItemReferenceIdentifier referenceIdentifier, WriteValueInfo writeValueInfo, CallHandleContext callHandle, RequestOperation operation, ref IItemValueProvider requestFilter, AsyncResult<GetSourceValueResult> currentResult, uint scanLimit)
     {
         HartDeviceRequest result = null;
         if (systemId == null)
@@ -105,7 +104,7 @@ public class HartCommandService :
 
         // When the filter merges this request into one already pending, the caller waits on that
         // request's result and no new device request is returned.
-        if (requestFilter.TryMerge(referenceIdentifier, currentResult, result, callHandle))
+        if (requestFilter.TryHandleCall(referenceIdentifier, currentResult, result, callHandle))
             return null;
 
         IFdiCallContext fdiCallContext = WorkspaceDirector.CallContextManager.GetCallContext(callHandle.CallHandle);
@@ -134,11 +133,11 @@ public class HartCommandService :
             HartRequestData hartRequestData = new HartRequestData((byte)transactionNumber, requestData, scanLimit, 0);
             result.UpdateRequest(commandRequest, hartRequestData);
 
-            fdiCallContext.DependencyRecorder.RecordRequestId(commandRequest.CommandItemId);
+            fdiCallContext.DependencyRecorder.RecordRequestId(commandRequest.GetRequestId());
 
             // When the filter combines this request with an existing group under the same key,
             // null is returned so the same command is not sent twice.
-            if (requestFilter.TryCombine(referenceIdentifier, result.RequestKey))
+            if (requestFilter.TryWriteValue(referenceIdentifier, result.Name))
                 result = null;
         }
         catch (ObjectDisposedException)
@@ -152,10 +151,10 @@ public class HartCommandService :
             // Every other request waiting in this group is failed with the same exception. This
             // lets them finish instead of waiting on a request that is never sent. The caller's
             // own result is left for the rethrow to report.
-            foreach (PendingRequest pendingRequest in requestFilter.GetRequestGroup(result.RequestKey).PendingRequests)
+            foreach (ResultPair pendingRequest in requestFilter.LookupItem(result.Name).ResultPairs)
             {
-                if (pendingRequest.AsyncResult != currentResult)
-                    pendingRequest.AsyncResult.SetAsCompleted(null, exception, false);
+                if (pendingRequest.Result != currentResult)
+                    pendingRequest.Result.SetAsCompleted(null, exception, false);
             }
             throw;
         }
@@ -163,7 +162,7 @@ public class HartCommandService :
         return result;
     }
 
-    public DataQuality ResolveResponseQuality(IDeviceRequest deviceRequest, ResponseBase responseBase, out List<HartResponseItem> responseItems, out long responseCode)
+    public DataQuality ParseResponseQuality(IReferenceRequestSource deviceRequest, ResponseBase responseBase, out List<ParsedResponseEntry> responseItems, out long responseCode)
     {
         HartDeviceRequest hartRequest;
         HartResponseData hartResponse;
@@ -195,32 +194,32 @@ public class HartCommandService :
         if (IsCommunicationError(hartResponse.HartResponseCode))
         {
             CommunicationStatus communicationStatus = new CommunicationStatus(hartResponse.HartResponseCode, hartRequest.CommandDefinition.Address);
-            responseItems = new List<HartResponseItem>();
-            foreach (IdedValueItemReferenceIdentifier replyParameter in deviceRequest.GetReplyParameters2())
+            responseItems = new List<ParsedResponseEntry>();
+            foreach (IdedValueItemReferenceIdentifier replyParameter in deviceRequest.GetReferences())
             {
                 // Every reply parameter gets the communication error quality, because no data
                 // could be parsed from the response.
-                responseItems.Add(new ResponseItem(replyParameter, null, new DataQuality(QualityEnum.CommunicationError, communicationStatus, QualityEnum.Good)));
+                responseItems.Add(new DdValueItem(replyParameter, null, new DataQuality(QualityEnum.DeviceCommunicationError, communicationStatus, QualityEnum.Good)));
             }
-            return new DataQuality(QualityEnum.CommunicationError, communicationStatus, QualityEnum.Good);
+            return new DataQuality(QualityEnum.DeviceCommunicationError, communicationStatus, QualityEnum.Good);
         }
 
         commandRequest = hartRequest.CommandDefinition;
         responseCode = hartResponse.HartResponseCode;
-        deserializationContext = hartRequest.CallHandleContext;
+        deserializationContext = hartRequest.CallContext;
         parsed = mCommandSelectorLocator.TryParseHartResponse(commandRequest, hartResponse, WorkspaceDirector, deserializationContext, out transactionNumber, out responseItems);
 
         // Response code 0 means success, so no response code lookup is needed.
         if (responseCode == 0)
             return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 
-        commandResponseCode = RequestSearch.GetCommandResponseCodeByCommandItemId(deserializationContext, commandRequest.CommandItemId,
-            ((CommandMessage)commandRequest).CommandInfo.TransactionNumber, (byte)responseCode);
+        commandResponseCode = RequestSearch.GetCommandResponseCodeByCommandItemId(deserializationContext, commandRequest.GetRequestId(),
+            ((CommandRequest)commandRequest).GetTransaction().TransactionNumber, (byte)responseCode);
 
         if (commandResponseCode.Type == ResponseCodeType.Success)
             return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 
-        deviceResponseStatus = new DeviceResponseStatus(commandResponseCode, commandRequest.CommandItemId);
+        deviceResponseStatus = new DeviceResponseStatus(commandResponseCode, commandRequest.GetRequestId());
 
         // Only a warning whose data could not be parsed is downgraded to DeviceWarning. A warning
         // with parsed data, or any error, sets DeviceError on the items that are already in error.
@@ -234,11 +233,11 @@ public class HartCommandService :
             errorQuality = new DataQuality(QualityEnum.DeviceError, deviceResponseStatus, QualityEnum.Good);
         }
 
-        foreach (HartResponseItem responseItem in responseItems)
+        for (int itemIndex = 0; itemIndex < responseItems.Count; itemIndex++)
         {
-            ResponseItem item = responseItem as ResponseItem;
+            DdValueItem item = responseItems[itemIndex] as DdValueItem;
             if (item != null && item.Quality.IsError)
-                item.Quality = errorQuality;
+                responseItems[itemIndex] = new DdValueItem(item.ReferenceId, item.Value, errorQuality);
         }
 
         // The overall quality stays Good even when the device reported a response code. Per-item
@@ -246,7 +245,7 @@ public class HartCommandService :
         return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
     }
 
-    public IRequestHandle CreateReadRequest(CallHandleContext callHandle, uint itemId)
+    public OperationRequest CreateReadRequest(CallHandleContext callHandle, uint itemId)
     {
         uint commandNumber;
         byte[] requestData;
@@ -288,7 +287,7 @@ public class HartCommandService :
         return new HartDeviceRequest(null, commandRequest, deviceRequest, operation, callHandle);
     }
 
-    public IRequestHandle CreateSendRequest(CallHandleContext callHandle, SendRequestPayload requestPayload)
+    public OperationRequest CreateSendRequest(CallHandleContext callHandle, SendRequestPayload requestPayload)
     {
         byte[] requestData;
         if (!(requestPayload is HartSendRequestPayload))
@@ -328,7 +327,7 @@ public class HartCommandService :
         return new HartDeviceRequest(null, commandRequest, deviceRequest, operation, callHandle);
     }
 
-    public bool TryCreateDefaultPayload(out SendRequestPayload requestPayload)
+    public bool TryGetPayload(out SendRequestPayload requestPayload)
     {
         // The default payload reads the current configuration counter command with transaction 0.
         requestPayload = new HartSendRequestPayload(ConfigConstants.mCurrentConfigurationCounterCommandNumber, 0);
@@ -373,7 +372,7 @@ public class HartCommandService :
         return retValue;
     }
 
-    public IdedValueItemReferenceIdentifier FindOrCreateReference(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext callContextHandle)
+    public IdedValueItemReferenceIdentifier ResolveReference(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext callContextHandle)
     {
         var currentIndexResult =
             RequestSearch.GetItemById(
@@ -388,7 +387,7 @@ public class HartCommandService :
         return new IdedValueItemReferenceIdentifier(ConfigConstants.mCurrentConfigurationCounter, ItemTypeEnum.Variable);
     }
 
-    public bool TryResolveUploadVariables(CallHandleContext callContext, List<IdedValueItemReferenceIdentifier> inBuiltInItemIds,
+    public bool TryGetPendingReferences(CallHandleContext callContext, List<IdedValueItemReferenceIdentifier> inBuiltInItemIds,
         out List<IdedValueItemReferenceIdentifier> outBuiltInItemIds)
     {
         // The configuration counter is reported only when the device description defines it.
@@ -411,7 +410,7 @@ public class HartCommandService :
         return false;
     }
 
-    public Velledex.CCS.Common.Status.Status GetResponseStatus(IDeviceRequest deviceRequest, ResponseBase responseBase,
+    public Velledex.CCS.Common.Status.Status InterpretCommunicationResult(IReferenceRequestSource deviceRequest, ResponseBase responseBase,
         out CommunicationResponse communicationResponse)
     {
         HartDeviceRequest hartRequest;
@@ -437,15 +436,15 @@ public class HartCommandService :
         }
 
         commandRequest = hartRequest.CommandDefinition;
-        deserializationContext = hartRequest.CallHandleContext;
+        deserializationContext = hartRequest.CallContext;
 
         // A nonzero code that the device description lists as Success still returns a default
         // status with no response.
         if (hartResponse.HartResponseCode != 0)
         {
             commandResponseCode = RequestSearch.GetCommandResponseCodeByCommandItemId(
-                deserializationContext, ((CommandMessage)commandRequest).CommandInfo.CommandItemId,
-                ((CommandMessage)commandRequest).CommandInfo.TransactionNumber, hartResponse.HartResponseCode);
+                deserializationContext, ((CommandRequest)commandRequest).GetTransaction().CommandItemId,
+                ((CommandRequest)commandRequest).GetTransaction().TransactionNumber, hartResponse.HartResponseCode);
 
             if (commandResponseCode.Type != ResponseCodeType.Success)
             {
@@ -457,7 +456,7 @@ public class HartCommandService :
                             deserializationContext.Context.LanguageName),
                         RequestSearch.GetStringTranslation(commandResponseCode.Help,
                             deserializationContext.Context.LanguageName)),
-                    ((CommandMessage)commandRequest).CommandInfo.CommandItemId);
+                    ((CommandRequest)commandRequest).GetTransaction().CommandItemId);
 
                 if (commandResponseCode.Type == ResponseCodeType.MiscWarning ||
                     commandResponseCode.Type == ResponseCodeType.DataEntryWarning)
@@ -473,7 +472,7 @@ public class HartCommandService :
         return new ConfigurationStatus();
     }
 
-    public bool IsDefaultAttributeReference(IdedValueItemReferenceIdentifier l_referenceIdentifier)
+    public bool IsReferenceSupported(IdedValueItemReferenceIdentifier l_referenceIdentifier)
     {
         // Only a Variable whose last attribute key element is the configuration counter counts as
         // the default attribute reference.
@@ -486,6 +485,18 @@ public class HartCommandService :
     #endregion
 
     #region Private Functions
+
+    /// <summary>
+    /// Refuses the request when the requests under way in the call already form a circular
+    /// dependency.
+    /// </summary>
+    private void CheckCircularDependency(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext callHandle, RequestOperation operation)
+    {
+        IFdiCallContext callContext = WorkspaceDirector.CallContextManager.GetCallContext(callHandle.CallHandle);
+        if (CircularDependencyChecker.CheckForRequestRecordCircularDependency(callContext.DependencyRecorder))
+            throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.CircularDependencyDetected),
+                string.Format("Circular dependency while building the {0} request for {1}.", operation, referenceIdentifier.ToFullString()));
+    }
 
     private uint ResolveIndexValue(CallHandleContext callHandle, IdedValueItemReferenceIdentifier referenceIdentifier,
         IdedValueItemReferenceIdentifier indexReference, uint indexValue)
@@ -591,17 +602,17 @@ public class HartCommandService :
         }
         else
         {
-            IWriteRequest writeRequest = HartItemsParser.CreateWriteRequest(systemId, referenceIdentifier, operation);
+            ICommandListBuilder writeRequest = HartItemsParser.GetCommandListBuilder(systemId, referenceIdentifier, operation);
 
             if (writeRequest == null)
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ParserNotFound));
 
             // Commands that would close a dependency loop are passed to the parser so that
-            // SelectCommands can avoid them.
+            // BuildCommandList can avoid them.
             IEnumerable<CommandListElement> circularCommands =
                 CircularDependencyChecker.GetCircularDependencyCausingCommands(fdiCallContext.DependencyRecorder);
             commandList = RequestSearch.GetCommandList(referenceIdentifier, operation, callHandle);
-            commandList = writeRequest.SelectCommands(systemId, referenceIdentifier, operation, commandList, circularCommands);
+            commandList = writeRequest.BuildCommandList(systemId, referenceIdentifier, operation, commandList, circularCommands);
         }
 
         statuses = new List<Velledex.CCS.Common.Status.Status>();
@@ -639,10 +650,10 @@ public class HartCommandService :
                         commandListElement.TransactionNumber);
                 bool isRequestItem = false;
 
-                // For a write, a command that lists the variable among its request items is
-                // skipped. Only a command that returns the variable in its reply is used to read
-                // it back.
-                if (operation == RequestOperation.Write)
+                // For a read, a command that lists the variable among its request items is
+                // skipped: it would send the variable. Only a command that returns the variable in
+                // its reply is used to read it.
+                if (operation == RequestOperation.Read)
                 {
                     foreach (CommandDataItem requestItem in commandTransaction.Transaction.RequestItems)
                     {
@@ -832,8 +843,8 @@ public class HartCommandService :
     }
     #endregion
 
-    bool IReadinessCheck.KeepAlive()
+    bool IWriteHandler.IsReady
     {
-        return this.KeepAlive();
+        get { return this.KeepAlive(); }
     }
 }

@@ -19,7 +19,7 @@ using System.Collections.Generic;
 /// Supplies the HART versions of the factory parts; every override only creates objects and keeps
 /// no state of its own.
 /// </summary>
-public class HartComponentFactory : DeviceFactoryBase
+public class HartComponentFactory : ProtocolRuleBase
 {
     public HartComponentFactory()
     {
@@ -48,7 +48,7 @@ public class HartComponentFactory : DeviceFactoryBase
         return baseResolvers;
     }
 
-    public override IActionHandler CreateActionHandler(ICircularDependencyChecker circularDependencyChecker, IEddService eddService, IView view, IWorkspaceDirector workspaceDirector, IDynamicVariableScheduler dynamicVariableScheduler, IDefaultValueResolver defaultValueResolver, IAttributeResolverLocator attributeResolverLocator, ICallContextManager callContextManager, IReferenceBuilderLocator referenceBuilderLocator, ILogger logger, INotificationService notificationService, IActionConfigureCallback configurationSpecifierUnsolicitedUICallback, object configurationSpecifierUnsolicitedUICallbackState, IActionModifier actionModifier, IConfigChangeCounterService configChangeCounterService)
+    public override IActionHandler GetActionHandler(ICircularDependencyChecker circularDependencyChecker, IEddService eddService, IView view, IWorkspaceDirector workspaceDirector, IDynamicVariableScheduler dynamicVariableScheduler, IDefaultValueResolver defaultValueResolver, IAttributeResolverLocator attributeResolverLocator, ICallContextManager callContextManager, IReferenceBuilderLocator referenceBuilderLocator, ILogger logger, INotificationService notificationService, IActionConfigureCallback configurationSpecifierUnsolicitedUICallback, object configurationSpecifierUnsolicitedUICallbackState, IActionModifier actionModifier, IConfigChangeCounterService configChangeCounterService)
     {
         // Every argument is passed straight on, including the callback state object, which the
         // handler gets untouched.
@@ -73,7 +73,7 @@ public class HartComponentFactory : DeviceFactoryBase
     /// This builder is the shared one rather than a HART subclass; HART only changes the menu and
     /// icon builders that are passed into it.
     /// </summary>
-    public override IReferenceListBuilder GetReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, ItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, ParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
+    public override IReferenceListBuilder GetReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder, IVariableItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator, IParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
     {
         return new ReferenceListBuilder(eddService, topLevelMenuBuilder, itemTypeResolver, workspaceDirector, referenceBuilderLocator, parameterTypeResolver, blockHandleResolver, deviceIconBuilder, logger);
     }

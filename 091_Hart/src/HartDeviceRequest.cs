@@ -7,7 +7,7 @@ using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Fdi.Core;
 
 //anything related to device communication and its parsing
-public class HartDeviceRequest : DeviceRequestBase
+public class HartDeviceRequest : HandledRequest
 {
     public ReferenceCommandRequest CommandDefinition { get; private set; }
 
@@ -31,7 +31,7 @@ public class HartDeviceRequest : DeviceRequestBase
     {
         lock(this)
         {
-            base.Update(request);
+            base.SetRequest(request);
             this.CommandDefinition = commandDefinition;
         }
     }
@@ -40,40 +40,40 @@ public class HartDeviceRequest : DeviceRequestBase
     /// A plain item id match only counts for first-value reads; any other operation, or a failed
     /// compare, falls through to asking the definition whether it holds the item.
     /// </summary>
-    public override bool MatchesReferenceIdentifier(IdedValueItemReferenceIdentifier commandItemId)
+    public override bool CanHandle(IdedValueItemReferenceIdentifier commandItemId)
     {
         bool isMatched = false;
         lock(this)
         {
             // Both ids are taken in full form and cast to the DD type, so an id of any other type
             // makes the cast throw.
-            if (RequestOperation == RequestOperation.GetItemFirstValue && ReferenceIdentifier != null)
+            if (Operation == RequestOperation.Read && ReferenceIdentifier != null)
                 isMatched = ((DdItemReferenceIdentifier)ReferenceIdentifier.ToFullReferenceIdentifier()).ValueAccessKeyEquals((DdItemReferenceIdentifier)commandItemId.ToFullReferenceIdentifier());
 
             if (!isMatched && CommandDefinition != null)
-                isMatched = CommandDefinition.Protocol.IsContainingItem(new HartProtocol(1), commandItemId.ToFullReferenceIdentifier(), RequestOperation);
+                isMatched = CommandDefinition.GetTransaction().IsContainingItem(new HartProtocol(1), commandItemId.ToFullReferenceIdentifier(), Operation);
         }
         return isMatched;
     }
 
     //get the write parameters for the command definition (as defined by spec)
-    public override IEnumerable<IdedValueItemReferenceIdentifier> GetWriteParameters2()
+    public override IEnumerable<IdedValueItemReferenceIdentifier> GetDependentReferences()
     {
         // These getters read the definition without the lock, so a concurrent update can hand back
         // the lists of either definition.
         if (CommandDefinition == null)
-            throw new InvalidOperationException(string.Format("Cannot GetWriteParameters() because HartDeviceRequest is missing its command Definition for id {0}", RequestId));
+            throw new InvalidOperationException(string.Format("Cannot GetWriteParameters() because HartDeviceRequest is missing its command Definition for id {0}", Name));
 
-        return CommandDefinition.RequestIdentifiers;
+        return CommandDefinition.GetInputIdentifiers();
     }
 
     //get the reply parameters for the command definition (as defined by spec)
-    public override IEnumerable<IdedValueItemReferenceIdentifier> GetReplyParameters2()
+    public override IEnumerable<IdedValueItemReferenceIdentifier> GetReferences()
     {
         if (CommandDefinition == null)
-            throw new InvalidOperationException(string.Format("Cannot GetReplyParameters() because HartDeviceRequest is missing its command Definition for id {0}", RequestId));
+            throw new InvalidOperationException(string.Format("Cannot GetReplyParameters() because HartDeviceRequest is missing its command Definition for id {0}", Name));
 
-        return CommandDefinition.ReplyIdentifiers;
+        return CommandDefinition.GetOutputIdentifiers();
     }
 
     public override string GetDescription()
@@ -81,16 +81,16 @@ public class HartDeviceRequest : DeviceRequestBase
         string commandDefinitionInfo;
         if (CommandDefinition != null)
         {
-            var replyParameters = string.Join (",", CommandDefinition.ReplyIdentifiers);
-            var writeParameters = string.Join (",", CommandDefinition.RequestIdentifiers);
+            var replyParameters = string.Join (",", CommandDefinition.GetOutputIdentifiers());
+            var writeParameters = string.Join (",", CommandDefinition.GetInputIdentifiers());
             // The placeholders are not in argument order; index 7 is the reference id, which may
             // be null and then prints as empty.
-            return string.Format ("Operation [{0}], RefId [{7}], CommandNumber [{3}], Name [{4}], Reply [{5}], Write [{6}], CommandItemID [{1}], Transaction [{2}], ", RequestOperation, CommandDefinition.CommandItemId, CommandDefinition.Protocol.TransactionNumber, CommandDefinition.Address, CommandDefinition.Name, replyParameters, writeParameters, ReferenceIdentifier?.ToFullString ());
+            return string.Format ("Operation [{0}], RefId [{7}], CommandNumber [{3}], Name [{4}], Reply [{5}], Write [{6}], CommandItemID [{1}], Transaction [{2}], ", Operation, CommandDefinition.GetRequestId(), CommandDefinition.GetTransaction().TransactionNumber, CommandDefinition.Address, CommandDefinition.GetName(), replyParameters, writeParameters, ReferenceIdentifier?.ToFullString ());
         }
         else
         {
             commandDefinitionInfo = (ReferenceIdentifier != null) ? ReferenceIdentifier.ToFullString () : " RefId not available";
-            return string.Format ("Operation [{0}], RefId [{1}], CommandDefinition not defined yet", RequestOperation, commandDefinitionInfo);
+            return string.Format ("Operation [{0}], RefId [{1}], CommandDefinition not defined yet", Operation, commandDefinitionInfo);
         }
     }
 }

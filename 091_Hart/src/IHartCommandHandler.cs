@@ -9,5 +9,5 @@ using System.Collections.Generic;
 public interface IHartCommandHandler
 {
     void WriteHartCommand(ReferenceCommandRequest request, IWorkspaceDirector workspaceDirector, WriteValueInfo writeValueInfo, CallHandleContext context, out uint commandNumber, out byte[] requestDataBytes);
-    bool TryParseHartResponse(ReferenceCommandRequest request, HartResponseData hartResponseData, IWorkspaceDirector workspaceDirector, CallHandleContext context, out uint commandNumber, out List<HartResponseItem> responseItems);
+    bool TryParseHartResponse(ReferenceCommandRequest request, HartResponseData hartResponseData, IWorkspaceDirector workspaceDirector, CallHandleContext context, out uint commandNumber, out List<ParsedResponseEntry> responseItems);
 }

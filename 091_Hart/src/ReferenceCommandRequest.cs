@@ -9,7 +9,7 @@ using Velledex.CCS.Common.Data.SendRequest;
 /// Command message for a reference-addressed request that exposes the reference identifiers of its
 /// command's request and reply items.
 /// </summary>
-public class ReferenceCommandRequest : CommandMessage
+public class ReferenceCommandRequest : CommandRequest
 {
   private uint _address;
 
@@ -36,22 +36,16 @@ public class ReferenceCommandRequest : CommandMessage
     this.Address = address;
   }
 
-  public override IEnumerable<IdedValueItemReferenceIdentifier> RequestIdentifiers
+  public override IEnumerable<IdedValueItemReferenceIdentifier> GetInputIdentifiers()
   {
-    get
-    {
       // Items that are not ReferenceItem are skipped, and the result is a new list on each get, so
       // an empty request gives an empty list.
-      return this.Command.RequestItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
-    }
+      return this.GetTransaction().RequestItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
   }
 
-  public override IEnumerable<IdedValueItemReferenceIdentifier> ReplyIdentifiers
+  public override IEnumerable<IdedValueItemReferenceIdentifier> GetOutputIdentifiers()
   {
-    get
-    {
-      // Same filtering as RequestIdentifiers, applied to the reply items.
-      return this.Command.ReplyItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
-    }
+      // Same filtering as GetInputIdentifiers, applied to the reply items.
+      return this.GetTransaction().ReplyItems.OfType<ReferenceItem>().Select<ReferenceItem, IdedValueItemReferenceIdentifier>((Func<ReferenceItem, IdedValueItemReferenceIdentifier>) (req => req.ReferenceIdentifier)).ToList<IdedValueItemReferenceIdentifier>();
   }
 }

@@ -15,7 +15,7 @@ using Velledex.CCS.Fdi.Core;
 /// Represents introspection class that implements dynamic reference building approach
 /// to provide full approach to building section of configuration API work.
 /// </summary>
-public class TopLevelMenuProvider : DynamicReferenceBuilder
+public class TopLevelMenuProvider : TopLevelMenuBuilderBase
 {
     /// <summary>
     /// List of top level menus to resolve.
@@ -40,7 +40,7 @@ public class TopLevelMenuProvider : DynamicReferenceBuilder
     public TopLevelMenuProvider(IEddService eddService, IPackageService packageService, SystemId systemId, ILogger logger)
         : base(eddService, packageService, systemId, logger)
     {
-        this.SetSupportedProtocol(typeof(HartProtocol));
+        this.SetBuilderType(typeof(HartProtocol));
     }
 
     /// <summary>
@@ -81,7 +81,7 @@ public class TopLevelMenuProvider : DynamicReferenceBuilder
         List<ItemId> menuItemIdsToResolve = new List<ItemId>();
         // Union merges the base symbols with the fixed list and drops duplicates, so each symbol
         // is looked up once.
-        IEnumerable<string> menuSymbols = base.GetTopLevelMenuSymbols().Union(TopLevelMenuProvider.TopLevelMenus);
+        IEnumerable<string> menuSymbols = base.GetNonDdSpecMenuNames().Union(TopLevelMenuProvider.TopLevelMenus);
 
         List<MenuInfo> menuInfos = new List<MenuInfo>();
         foreach (string menuSymbol in menuSymbols)

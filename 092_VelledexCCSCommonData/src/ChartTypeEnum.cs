@@ -18,5 +18,6 @@ namespace Velledex.CCS.Common.Data
         LogAxis,
         Shedding,
         Coil,
+        Line,
     }
 }

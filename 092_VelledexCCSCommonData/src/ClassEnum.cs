@@ -59,6 +59,7 @@ namespace Velledex.CCS.Common.Data
         NO_TRANSFER = 1ul << 46,
         Published = 1ul << 47,
         Pushed = 1ul << 48,
+        ItemDirectory = 1ul << 49,
 
         // Other spellings of the members above.
         CT_NONE = NotDefined,

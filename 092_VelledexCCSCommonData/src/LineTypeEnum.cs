@@ -36,5 +36,6 @@ namespace Velledex.CCS.Common.Data
         VariableGrid,
         Waveform,
         Image,
+        Default,
     }
 }

@@ -7,6 +7,7 @@ namespace Velledex.DeviceScreens.Interfaces
 	{
 		Connected,
 		NotConnected,
-		NotDetermined
+		NotDetermined,
+		InUse,
 	}
 }

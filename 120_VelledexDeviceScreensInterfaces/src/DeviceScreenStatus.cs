@@ -12,6 +12,11 @@ namespace Velledex.DeviceScreens.Interfaces
 		MethodFinished,
 		Error,
 		Ready,
-		UnImplemented
+		UnImplemented,
+		Created,
+		PopUp,
+		RendererFailed,
+		Disabled,
+		Offline,
 	}
 }

@@ -11,5 +11,9 @@ namespace Velledex.DeviceScreens.Interfaces
 		/// </summary>
 		AlwaysOn = 0,
 		MenuSpecific = 1,
+		Popup = 2,
+		ErrorBar = 3,
+		EventLogAndLogger = 4,
+		ShowBoth = 5,
 	}
 }

@@ -13,5 +13,10 @@ namespace Velledex.DeviceScreens.Interfaces
 		ShowToErrorBar = 2,
 		Log = 3,
 		Clear = 4,
+		ReThrow = 5,
+		Terminate = 6,
+		ReloadScreen = 7,
+		Warning = 8,
+		Block = 9,
 	}
 }

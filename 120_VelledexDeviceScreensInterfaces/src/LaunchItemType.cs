@@ -17,6 +17,18 @@ namespace Velledex.DeviceScreens.Interfaces
         TableWindow,
         WriteAsOne,
         CriticalParameters,
-        Other
+        Other,
+        Graph,
+        MethodUid,
+        AlertMethodUid,
+        ActionMethodUid,
+        UnsolActionMethodUid,
+        AlertSimulation,
+        MenuNew,
+        MenuEdit,
+        HelpScreenUid,
+        UidScreen,
+        DeviceScreen,
+        BlockInstance,
     }
 }

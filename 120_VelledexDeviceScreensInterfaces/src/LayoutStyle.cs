@@ -17,6 +17,18 @@ namespace Velledex.DeviceScreens.Interfaces
         WriteAsOne,
         CriticalParameters,
         Compare,
-        BulkEdit
+        BulkEdit,
+        TabStyle,
+        TileStyle,
+        ListStyle,
+        Navigation,
+        Unmanaged,
+        Managed,
+        Classic,
+        Ribbon,
+        OverPress,
+        Scroll,
+        WizardStyle,
+        Classic_Stretch,
     }
 }

@@ -14,6 +14,10 @@ namespace Velledex.DeviceScreens.Interfaces
         Diagnostics,
         Maintenance,
         Compare,
-        ConfigureForBulkTransfer
+        ConfigureForBulkTransfer,
+        CrossBlock,
+        Alerts,
+        Trends,
+        Primary,
     }
 }

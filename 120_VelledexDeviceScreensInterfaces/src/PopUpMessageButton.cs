@@ -13,6 +13,9 @@ namespace Velledex.DeviceScreens.Interfaces
         YesNo,
         YesNoCancel,
         YesNoHelp,
-        Close
+        Close,
+        None,
+        Custom,
+        OkCancelHelp,
     }
 }

@@ -16,6 +16,9 @@ namespace Velledex.DeviceScreens.Interfaces
         Asterisk,
         Exclamation,
         Stop,
-        None
+        None,
+        Critical,
+        Normal,
+        Success,
     }
 }

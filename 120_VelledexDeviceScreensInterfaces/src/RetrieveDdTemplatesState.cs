@@ -13,6 +13,7 @@ namespace Velledex.DeviceScreens.Interfaces
         /// <summary>
         /// Retrieve DD Template complete
         /// </summary>
-        Complete
+        Complete,
+        NotStart,
     }
 }

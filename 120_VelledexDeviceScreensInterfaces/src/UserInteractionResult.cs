@@ -13,5 +13,10 @@ namespace Velledex.DeviceScreens.Interfaces
         Yes,
         Ok,
         No,
+        Help,
+        Closed,
+        UnsavedChangesCancel,
+        UnsavedChangesSave,
+        UnsavedChangesDiscard,
     }
 }

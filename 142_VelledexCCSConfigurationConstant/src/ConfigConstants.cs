@@ -29,6 +29,29 @@ namespace Velledex.CCS.Configuration.Constants
         /// </summary>
         public static readonly uint DeviceSpecificCommandCode = 152;
 
+        /// <summary>
+        /// Item id of the HART configuration change counter variable, which commands 0 and 38 return.
+        /// The value is the one the simulated HART device's description gives it
+        /// (stubs/native/EddWrapperXP/hart_device.desc).
+        /// </summary>
+        public static readonly uint ConfigChangeCounterReferenceId = 0x400E;
+
+        /// <summary>
+        /// The configuration change counter as the HART command service names it.
+        /// </summary>
+        public static readonly uint mCurrentConfigurationCounter = ConfigChangeCounterReferenceId;
+
+        /// <summary>
+        /// HART command 38, Reset Configuration Changed Flag, which returns the counter.
+        /// </summary>
+        public static readonly uint mCurrentConfigurationCounterCommandNumber = 38;
+
+        /// <summary>
+        /// Item id of the HART extended device status variable, which command 0 returns. The value
+        /// is the one the simulated HART device's description gives it.
+        /// </summary>
+        public static readonly uint mExtendedDeviceStatusId = 0x400F;
+
         public static readonly uint BlockIdOffset = 207;
         public static readonly uint FieldCount = 38;
 

@@ -98,7 +98,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception ex)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while locking {key}.", new List<string> { "InitLock" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while locking {key}.", new List<string> { "InitLock" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -112,7 +112,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Lock status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "InitLock" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "InitLock" }, TraceEventType.Information);
 
         if (lockResult != null)
         {
@@ -156,7 +156,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception ex)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while unlocking {key}.", new List<string> { "ExitLock" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while unlocking {key}.", new List<string> { "ExitLock" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -170,7 +170,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Unlock status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "ExitLock" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "ExitLock" }, TraceEventType.Information);
 
         if (unlockResult != null)
         {
@@ -214,7 +214,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception ex)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while entering edit mode {key}.", new List<string> { "EnterEditMode" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while entering edit mode {key}.", new List<string> { "EnterEditMode" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -228,7 +228,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Enter edit mode status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "EnterEditMode" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "EnterEditMode" }, TraceEventType.Information);
 
         if (enterEditModeResult != null)
         {
@@ -276,7 +276,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception ex)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while aborting edit mode {key}.", new List<string> { "AbortEditMode" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while aborting edit mode {key}.", new List<string> { "AbortEditMode" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -290,7 +290,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Abort edit mode status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "AbortEditMode" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "AbortEditMode" }, TraceEventType.Information);
 
         if (abortEditModeResult != null)
         {
@@ -339,7 +339,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception ex)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while exiting edit mode {key}.", new List<string> { "ExitEditMode" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while exiting edit mode {key}.", new List<string> { "ExitEditMode" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -353,7 +353,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Exit edit mode status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "ExitEditMode" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "ExitEditMode" }, TraceEventType.Information);
 
         if (exitEditModeResult != null)
         {
@@ -440,7 +440,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
         // though nothing is thrown.
         status = new Status($"Fail to Subscribe to ModifiedVariableList. Error: {ex}", StatusType.Client, false);
 
-        DeviceModelLogEntry log = new DeviceModelLogEntry($"An error was encountered while subscribing to modified variable list {key}.", new List<string> { "SubscribeToModifiedVariableList" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry($"An error was encountered while subscribing to modified variable list {key}.", new List<string> { "SubscribeToModifiedVariableList" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -454,7 +454,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
           sb.Append($"{++counter}. Subscription to modified variable list status is NULL. There's something wrong here!!!\n");
         }
 
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "SubscribeToModifiedVariableList" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "SubscribeToModifiedVariableList" }, TraceEventType.Information);
 
         if (status != null)
         {
@@ -491,7 +491,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       catch (Exception ex)
       {
 
-        DeviceModelLogEntry log = new DeviceModelLogEntry("An error was encountered while calling UnsubscribeFromModifiedVariableListAsync() in DeviceModelAdministrator", new List<string> { "Dispose" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry("An error was encountered while calling UnsubscribeFromModifiedVariableListAsync() in DeviceModelAdministrator", new List<string> { "Dispose" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", ex } }
         };
@@ -536,7 +536,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
               }
               else
               {
-                DeviceModelLogEntry log = new DeviceModelLogEntry("Failed to get the parameter name attribute for Pre Commit Actions.", new List<string> { "GetPreCommitActions" }, TraceEventType.Error)
+                DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry("Failed to get the parameter name attribute for Pre Commit Actions.", new List<string> { "GetPreCommitActions" }, TraceEventType.Error)
                 {
                   ExtendedProperties = { { "Status", paramNameResult.Status } }
                 };
@@ -589,7 +589,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
               }
               else
               {
-                DeviceModelLogEntry log = new DeviceModelLogEntry("Failed to get the parameter name attribute for Post Commit Actions.", new List<string> { "GetPostCommitActions" }, TraceEventType.Error)
+                DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry("Failed to get the parameter name attribute for Post Commit Actions.", new List<string> { "GetPostCommitActions" }, TraceEventType.Error)
                 {
                   ExtendedProperties = { { "Status", paramNameResult.Status } }
                 };
@@ -687,7 +687,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       catch (Exception e)
       {
-        DeviceModelLogEntry log = new DeviceModelLogEntry("An error was encountered while getting device icon for " + key + ".", new List<string> { "GetDeviceIcon" }, TraceEventType.Error)
+        DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry("An error was encountered while getting device icon for " + key + ".", new List<string> { "GetDeviceIcon" }, TraceEventType.Error)
         {
           ExtendedProperties = { { "Error", e } }
         };
@@ -696,7 +696,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
       }
       finally
       {
-        DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb, new List<string> { "GetDeviceIcon" }, TraceEventType.Information);
+        DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb, new List<string> { "GetDeviceIcon" }, TraceEventType.Information);
 
         if (deviceIcon != null)
         {
@@ -793,7 +793,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
             }
             catch (Exception ex)
             {
-              DeviceModelLogEntry log = new DeviceModelLogEntry("An error was encountered while disposing items in DeviceModelAdministrator", new List<string> { "Dispose" }, TraceEventType.Error)
+              DeviceModelAdministratorLogEntry log = new DeviceModelAdministratorLogEntry("An error was encountered while disposing items in DeviceModelAdministrator", new List<string> { "Dispose" }, TraceEventType.Error)
               {
                 ExtendedProperties = { { "Error", ex } }
               };
@@ -802,7 +802,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
             }
             finally
             {
-              DeviceModelLogEntry logEntry = new DeviceModelLogEntry(sb.ToString(), new List<string>() { "Dispose" }, TraceEventType.Information);
+              DeviceModelAdministratorLogEntry logEntry = new DeviceModelAdministratorLogEntry(sb.ToString(), new List<string>() { "Dispose" }, TraceEventType.Information);
               _logger.Log(logEntry);
             }
 

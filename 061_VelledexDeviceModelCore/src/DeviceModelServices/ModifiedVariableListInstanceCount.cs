@@ -9,7 +9,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
 
         public ModifiedVariableListInstanceCount()
         {
-            refCount = 0;
+            refCount = 1;
         }
 
         /// <summary>

@@ -97,7 +97,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
         // Returns the cached IView for the key, or creates and caches a new one.
         public IView CreateDeviceViewModel(EditModeState editModeState, ViewDataSource deviceModelViewType, SystemId id, IModelContext modelContext)
         {
-            // Edit mode is part of the key, so ReadOnly and editable views of the same device are
+            // Edit mode is part of the key, so read-only (None) and editable views of the same device are
             // cached separately.
             var key = string.Format("{0}_{1}_{2}_{3}", id, modelContext.UserContext, deviceModelViewType, editModeState);
             IView view = null;
@@ -123,10 +123,10 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
         // Used by Historic Hamburger Menu
         public IView CreateHistoricView(SystemId id, IModelContext modelContext)
         {
-            // Historic views are always cached under ReadOnly, matching the key
+            // Historic views are always cached under None (read only), matching the key
             // CreateDeviceViewModel builds.
             var viewDataSource = ViewDataSource.Historic;
-            var key = string.Format("{0}_{1}_{2}_{3}", id, modelContext.UserContext, viewDataSource, EditModeState.ReadOnly);
+            var key = string.Format("{0}_{1}_{2}_{3}", id, modelContext.UserContext, viewDataSource, EditModeState.None);
             IView view = null;
             if (nodeModels.ContainsKey(key))
                 view = nodeModels[key];
@@ -135,7 +135,7 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices
                 // The access control model is created before the view, and its return value is not
                 // used; it only fills the cache.
                 CreateDeviceAccessControlModel(viewDataSource, id, modelContext);
-                view = CreateDeviceViewModel(EditModeState.ReadOnly, viewDataSource, id, modelContext);
+                view = CreateDeviceViewModel(EditModeState.None, viewDataSource, id, modelContext);
             }
             return view;
         }

@@ -22,7 +22,7 @@ namespace Velledex.DeviceModel.Core.DeviceTypeRules
             return new List<DeviceMenu>
                    {
                        DeviceMenu.TransmitterInfo, DeviceMenu.Calibration,
-                       DeviceMenu.Diagnostics, DeviceMenu.HartConfiguration,
+                       DeviceMenu.DeviceDiagnostics, DeviceMenu.HartConfiguration,
                        DeviceMenu.DeviceConfig
                    };
         }

@@ -55,10 +55,10 @@ namespace Velledex.DeviceModel.Core.DeviceTypeRules
             // these menus.
             return new List<DeviceMenu>()
             {
-                DeviceMenu.Overview,
+                DeviceMenu.ProcessVariables,
                 DeviceMenu.Details,
-                DeviceMenu.Diagnostics,
-                DeviceMenu.ServiceTools,
+                DeviceMenu.DeviceDiagnostics,
+                DeviceMenu.Maintenance,
                 DeviceMenu.Configure
             };
         }

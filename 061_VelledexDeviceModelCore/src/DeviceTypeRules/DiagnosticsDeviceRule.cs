@@ -17,7 +17,7 @@ namespace Velledex.DeviceModel.Core.DeviceTypeRules
             // Single-item list, rebuilt on every call.
             return new List<DeviceMenu>
                    {
-                      DeviceMenu.Diagnostics
+                      DeviceMenu.DeviceDiagnostics
                    };
         }
 

@@ -51,8 +51,7 @@ namespace Velledex.DeviceModel.Core.Factories
                 case DeviceScreenType.Conventional:
                     return new ConventionalDeviceRule();
 
-                // HistoricOrOffline maps to the historic rule and not to OfflineDeviceRule.
-                case DeviceScreenType.HistoricOrOffline:
+                case DeviceScreenType.Historic:
                     return new HistoricDeviceRule();
 
                 case DeviceScreenType.Compare:

@@ -34,9 +34,9 @@ namespace Velledex.DeviceModel.Core.Factories
                 case Protocol.FoundationFieldbus:
                     // Fieldbus uses a single offline rule whatever the page, with no CrossBlock
                     // special case.
-                    return new OfflineFfDeviceProtocolRule(Logger);
+                    return new OfflineMixedDeviceProtocolRule(Logger);
                 case Protocol.Gpe:
-                    return new OfflineGpeDeviceProtocalRule(Logger);
+                    return new OfflineGpeDeviceProtocolRule(Logger);
                 // Unsupported protocols are logged as a warning here, where the base factory logs
                 // an error. The exception thrown carries no message.
                 default:

@@ -24,10 +24,10 @@ namespace Velledex.DeviceModel.Core.Helpers
                 case MenuSourceType.Managed:
                     return LayoutStyle.Managed;
                 case MenuSourceType.Default:
-                    return LayoutStyle.Normal;
+                    return LayoutStyle.Default;
             }
 
-            return LayoutStyle.Normal;
+            return LayoutStyle.Default;
         }
 
         /// <summary>

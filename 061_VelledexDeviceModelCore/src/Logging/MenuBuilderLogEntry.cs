@@ -16,6 +16,13 @@ namespace Velledex.DeviceModel.Core.Logging
         }
 
         /// <summary>
+        /// An informational entry.
+        /// </summary>
+        public MenuBuilderLogEntry(string message) : this(message, TraceEventType.Information)
+        {
+        }
+
+        /// <summary>
         /// The MenuBuilder category is added on top of whatever categories the caller passes.
         /// </summary>
         public MenuBuilderLogEntry(SystemId systemId, string message, IEnumerable<string> categoriesToLog, TraceEventType severity) : base(systemId, message, categoriesToLog, severity)

@@ -76,11 +76,11 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
                 // create a top level menu intance
                 tlmi = GetMenuInfo(menu, specifier.MenuRules, blockMenus, deviceInfo, dataSource, specifier.View.BrowsePath) as IBlockTopLevelMenuItem;
-                if (menu == DeviceMenu.Diagnostics && tlmi != null)
+                if (menu == DeviceMenu.DeviceDiagnostics && tlmi != null)
                 {
-                    // The reference value is hidden in the inner behaviour while the three
-                    // permission flags are copied from the rule's behaviour.
-                    var baseBehavior = new RendererBehavior(shouldShowReferenceValue: false);
+                    // The inner behaviour allows nothing while the three permission flags are
+                    // copied from the rule's behaviour.
+                    var baseBehavior = new RendererBehavior(false, false, false);
                     var compareBehavior = new CompareRendererBehavior(
                         tlmi.RendererBehavior.ShouldAllowValueOutOfRangeInputs,
                         tlmi.RendererBehavior.ShouldAllowUserMethodsToRun,
@@ -88,7 +88,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                         baseBehavior);
 
                     // The same item list is passed for both sides of the comparison.
-                    var markd = new CompareBlockTopLevelMenuItem(tlmi.Items, tlmi.Items, tlmi.Label, tlmi.Name, specifier.View.BrowsePath, help: tlmi.Help, rendererBehavior: compareBehavior);
+                    var markd = new CompareBlockTopLevelMenuItem(tlmi.Items, tlmi.Items, tlmi.Label, tlmi.Name, specifier.View.BrowsePath, help: tlmi.Help, compareRendererBehavior: compareBehavior);
                     tlmis.Add(markd);
                 }
                 else if (tlmi != null)
@@ -135,10 +135,10 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                         var uidLayout = dataSource.GetUidLayout(node);
                         var layout = rule.GetMenuType();
                         // The UID layout takes priority; the rule's own layout is used only when
-                        // the UID gives Unknown.
+                        // the UID gives NotDefined.
                         var menuSourceType = rule.GetMenuLayoutFromUid(dataSource, node);
 
-                        if (menuSourceType == LayoutStyle.Unknown)
+                        if (menuSourceType == LayoutStyle.NotDefined)
                         {
                             menuSourceType = rule.GetMenuLayout();
                         }

@@ -115,12 +115,12 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         {
 
             // These defaults apply when deviceInfo is null: no label override, Op source type,
-            // Scrollable layout, no source override, and image row breaks left on.
+            // Default layout, no source override, and image row breaks left on.
             ITopLevelMenuItem topLevelMenuItem = null;
             ITopLevelFunctionalGroup functionalGroup = null;
             string menuLabel = String.Empty;
             MenuSourceType menuType = MenuSourceType.Op;
-            LayoutStyle menuLayout = LayoutStyle.Scrollable;
+            LayoutStyle menuLayout = LayoutStyle.Default;
             string layoutMenuSourceOverride = String.Empty;
             IMenuRule activeMenuRule = null;
             bool rowBreakAfterNonInlineImage = true;
@@ -158,12 +158,12 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             if (!String.IsNullOrEmpty(layoutMenuSourceOverride))
             {
                 activeMenuRule = new OverrideRootMenuRule(Logger);
-                // Unlike the rule path, only Flow is forced to Row here; a Scrollable override
+                // Unlike the rule path, only Cyvovan is forced to CyvovanWithNoRowbreaksAfterNonInlineImage here; a Default override
                 // still goes through the rule-based layout lookup below.
-                if (menuLayout == LayoutStyle.Flow && !rowBreakAfterNonInlineImage)
+                if (menuLayout == LayoutStyle.Cyvovan && !rowBreakAfterNonInlineImage)
                 {
-                    activeMenuRule.SetMenuLayout(LayoutStyle.Row);
-                    menuLayout = LayoutStyle.Row;
+                    activeMenuRule.SetMenuLayout(LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage);
+                    menuLayout = LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage;
                 }
 
                 functionalGroup = activeMenuRule.TryGetMenu(topLevelFunctionalGroups, layoutMenuSourceOverride);
@@ -177,12 +177,12 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 foreach (IMenuRule pRule in pRules)
                 {
                     // A wireless root-menu rule in the list makes the device root-menu rule skip
-                    // the operate menus, unless the layout is already Flow or Row; the loop then
+                    // the operate menus, unless the layout is already Cyvovan or CyvovanWithNoRowbreaksAfterNonInlineImage; the loop then
                     // falls through to the next rule.
                     if (pRules.Any(rule => rule.GetType() == typeof(WirelessRootMenuRule))
                         && pRule.GetType() == typeof(DeviceRootMenuRule)
-                        && menuLayout != LayoutStyle.Flow
-                        && menuLayout != LayoutStyle.Row
+                        && menuLayout != LayoutStyle.Cyvovan
+                        && menuLayout != LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage
                         && (activeDeviceMenu == DeviceMenu.OperateBasic || activeDeviceMenu == DeviceMenu.OperateAdvanced))
                     {
                         pMenuBuilderLogEntry = new MenuBuilderLogEntry("Skip the current rule if high latency and device_root_menu is existing but deviceinfo does not indicate to use EDDL rules based on the workflow for HART high latency device");
@@ -196,13 +196,13 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                     if (functionalGroup != null)
                     {
                         activeMenuRule = pRule;
-                        // With image row breaks turned off, Flow and Scrollable both become Row,
-                        // and the rule is told too, so the Scrollable step below is never reached
+                        // With image row breaks turned off, Cyvovan and Default both become CyvovanWithNoRowbreaksAfterNonInlineImage,
+                        // and the rule is told too, so the Default step below is never reached
                         // for this menu.
-                        if ((menuLayout == LayoutStyle.Flow || menuLayout == LayoutStyle.Scrollable) && !rowBreakAfterNonInlineImage)
+                        if ((menuLayout == LayoutStyle.Cyvovan || menuLayout == LayoutStyle.Default) && !rowBreakAfterNonInlineImage)
                         {
-                            activeMenuRule.SetMenuLayout(LayoutStyle.Row);
-                            menuLayout = LayoutStyle.Row;
+                            activeMenuRule.SetMenuLayout(LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage);
+                            menuLayout = LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage;
                         }
                         break;
                     }
@@ -219,16 +219,16 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             pMenuBuilderLogEntry = new MenuBuilderLogEntry("funcionalGroup [BrowseName: " + functionalGroup?.BrowseName + " BrowsePath: " + functionalGroup?.BrowsePath + "]");
             Logger.Log(pMenuBuilderLogEntry);
 
-            // Scrollable doubles as "not decided yet": the matching rule supplies the menu type,
-            // then the layout from the UID, and only if that is still Scrollable does the rule's
+            // Default doubles as "not decided yet": the matching rule supplies the menu type,
+            // then the layout from the UID, and only if that is still Default does the rule's
             // default layout apply.
-            if (menuLayout == LayoutStyle.Scrollable)
+            if (menuLayout == LayoutStyle.Default)
             {
                 // This logs the same group entry a second time.
                 Logger.Log(pMenuBuilderLogEntry);
                 menuType = activeMenuRule.GetMenuType();
                 menuLayout = activeMenuRule.GetMenuLayoutFromUid(dataSource, functionalGroup);
-                if (menuLayout == LayoutStyle.Scrollable)
+                if (menuLayout == LayoutStyle.Default)
                 {
                     menuLayout = activeMenuRule.GetMenuLayout();
                 }

@@ -4,7 +4,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.DeviceModel.Core.Extensions;
 using Velledex.DeviceModel.Core.Helpers;
 using Velledex.DeviceModel.Core.Interfaces;
 using Velledex.DeviceModel.Core.Logging;
@@ -149,7 +148,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
                         IUidLayout uidLayout = null;
                         var menuSourceType = MenuSourceType.Block;
-                        var layout = LayoutStyle.Standard;
+                        var layout = LayoutStyle.Default;
 
                         var rendererBehavior = menuRule.GetBehavior();
 
@@ -161,7 +160,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                             // instead.
                             layout = menuRule.GetMenuLayoutFromUid(data, funcGroup);
 
-                            if (layout == LayoutStyle.None)
+                            if (layout == LayoutStyle.NotDefined)
                                 layout = menuRule.GetMenuLayout();
                         });
 
@@ -190,8 +189,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             if (blockMenuItems.Count > 0)
                 blockMenuItems = SortBlockMenus(blockMenuItems);
 
-            // An empty ServiceTools menu is dropped before its label is resolved.
-            if (menu == DeviceMenu.ServiceTools && blockMenuItems.Count == 0)
+            // An empty Maintenance menu is dropped before its label is resolved.
+            if (menu == DeviceMenu.Maintenance && blockMenuItems.Count == 0)
                 return null;
 
             label = MenuHelper.HandleMenuLabel(menu);

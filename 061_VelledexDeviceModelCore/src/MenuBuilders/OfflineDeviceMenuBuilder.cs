@@ -57,11 +57,11 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             ITopLevelMenuItem topLevelMenu = null;
             ITopLevelFunctionalGroup group = null; 
             string menuLabel = string.Empty;
-            MenuSourceType menuType = MenuSourceType.None;
-            LayoutStyle menuLayout = LayoutStyle.NotSpecified;
+            MenuSourceType menuType = MenuSourceType.NotDefined;
+            LayoutStyle menuLayout = LayoutStyle.Default;
             string layoutMenuSourceOverride = string.Empty;
             IMenuRule menuRule = null;
-            // Stays true when deviceInfo is null, so the Singular layout switch below never fires
+            // Stays true when deviceInfo is null, so the CyvovanWithNoRowbreaksAfterNonInlineImage layout switch below never fires
             // without device info.
             bool rowBreakAfterNonInlineImage = true; // Default value for the rowBreakAfterNonInlineImage is true
             IMenuRule menuRuleToApply = null;
@@ -103,10 +103,10 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                     {
                         menuRuleToApply = ruleOverride;
 
-                        if ((menuLayout == LayoutStyle.Horizontal || menuLayout == LayoutStyle.NotSpecified) && !rowBreakAfterNonInlineImage)
+                        if ((menuLayout == LayoutStyle.Cyvovan || menuLayout == LayoutStyle.Default) && !rowBreakAfterNonInlineImage)
                         {
-                            menuRuleToApply.SetMenuLayout(LayoutStyle.Singular);
-                            menuLayout = LayoutStyle.Singular;
+                            menuRuleToApply.SetMenuLayout(LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage);
+                            menuLayout = LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage;
                         }
                         break;
                     }
@@ -116,12 +116,12 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             {
                 menuRule = new OverrideRootMenuRule(Logger);
 
-                // Here only Horizontal is forced to Singular; NotSpecified is handled by the
+                // Here only Cyvovan is forced to CyvovanWithNoRowbreaksAfterNonInlineImage; Default is handled by the
                 // shared check after the group is found.
-                if (menuLayout == LayoutStyle.Horizontal && !rowBreakAfterNonInlineImage)
+                if (menuLayout == LayoutStyle.Cyvovan && !rowBreakAfterNonInlineImage)
                 {
-                    menuRule.SetMenuLayout(LayoutStyle.Singular);
-                    menuLayout = LayoutStyle.Singular;
+                    menuRule.SetMenuLayout(LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage);
+                    menuLayout = LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage;
                 }
 
                 group = menuRule.TryGetMenu(groups, layoutMenuSourceOverride);
@@ -142,15 +142,15 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 menuRule = menuRuleToApply;
             }
 
-            // Repeats the Singular switch for both paths, so an override layout of NotSpecified
-            // also becomes Singular when row breaks after non-inline images are off.
-            if ((menuLayout == LayoutStyle.Horizontal || menuLayout == LayoutStyle.NotSpecified) && !rowBreakAfterNonInlineImage)
+            // Repeats the CyvovanWithNoRowbreaksAfterNonInlineImage switch for both paths, so an override layout of Default
+            // also becomes CyvovanWithNoRowbreaksAfterNonInlineImage when row breaks after non-inline images are off.
+            if ((menuLayout == LayoutStyle.Cyvovan || menuLayout == LayoutStyle.Default) && !rowBreakAfterNonInlineImage)
             {
                 if (menuRule != null)
                 {
-                    menuRule.SetMenuLayout(LayoutStyle.Singular);
+                    menuRule.SetMenuLayout(LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage);
                 }
-                menuLayout = LayoutStyle.Singular;
+                menuLayout = LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage;
             }
 
             var groupLogEntry = new MenuBuilderLogEntry($"funcionalGroup [BrowseName: {group.BrowseName} BrowsePath: {group.BrowsePath}]", TraceEventType.Information);
@@ -158,14 +158,14 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
             // Layout falls back first to the UID of the group, then to the rule default; menuType
             // is taken from the rule only in this case.
-            if (menuLayout == LayoutStyle.NotSpecified)
+            if (menuLayout == LayoutStyle.Default)
             {
                 Logger.Log(groupLogEntry);
 
                 menuType = menuRule.GetMenuType();
                 menuLayout = menuRule.GetMenuLayoutFromUid(dataSource, group);
 
-                if (menuLayout == LayoutStyle.NotSpecified)
+                if (menuLayout == LayoutStyle.Default)
                 {
                     menuLayout = menuRule.GetMenuLayout();
                 }
@@ -173,7 +173,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
             // An empty label on the offline or plain root menu falls back to the resource label;
             // other menus keep an empty label.
-            if (string.IsNullOrEmpty(menuLabel) && (menu == DeviceMenu.OfflineConfigurationRoot || menu == DeviceMenu.Root))
+            if (string.IsNullOrEmpty(menuLabel) && (menu == DeviceMenu.ConfigureOffline || menu == DeviceMenu.Root))
             {
                 menuLabel = DeviceScreenResource.ConfigureOfflineRootMenuLabel;
             }

@@ -1,8 +1,6 @@
-using Velledex.CCS.Common.Data.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
-using Velledex.CCS.InformationModel.Data.Interfaces;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Interfaces;
@@ -11,8 +9,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Velledex.DeviceUI.UidRenderer.Common;
-using Velledex.DeviceUI.UidRenderer.Common.ViewModel;
-using Velledex.CCS.Client.Data.Interfaces;
 
 namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
 {
@@ -90,11 +86,11 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             }
             catch (Exception e)
             {
-                var logEntry = new LogEntry("An exception occured while processing BuildMenuListAsync.");
                 // The categories hold the builder label and the first and last selected browse
                 // paths, which may be null.
-                logEntry.Categories = new List<string>(new[] { "SingleNodeNavigationControlMenuBuilder", selectedViews.FirstOrDefault()?.BrowsePath, selectedViews.LastOrDefault()?.BrowsePath });
-                logEntry.Severity = TraceEventType.Error;
+                var logEntry = new LogEntry("An exception occured while processing BuildMenuListAsync.",
+                    new List<string>(new[] { "SingleNodeNavigationControlMenuBuilder", selectedViews.FirstOrDefault()?.BrowsePath, selectedViews.LastOrDefault()?.BrowsePath }),
+                    TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", e);
                 Logger.Log(logEntry);
 

@@ -49,10 +49,10 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             // it.
             this.RendererBehavior = new DefaultOnlineRendererBehavior();
 
-            // This picks the data set for the menu. On the OnlineVariables page it takes the last
+            // This picks the data set for the menu. On the ProcessVariables page it takes the last
             // OfflineData entry. With no current view it takes PersistedOfflineData, falling back
             // to OfflineData. Otherwise it takes the first entry.
-            if (this.DeviceModelProvider.SelectedPage == Page.OnlineVariables)
+            if (this.DeviceModelProvider.SelectedPage == Page.ProcessVariables)
             {
                 // The loop does not break, so if several entries are OfflineData, the last one
                 // wins.
@@ -86,7 +86,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 SelectedNodeInformation = selectedNodeInformations.First();
             }
 
-            // Only the OnlineVariables branch can leave this null, when no entry is OfflineData.
+            // Only the ProcessVariables branch can leave this null, when no entry is OfflineData.
             // In that case the first entry is used, which throws if the list is empty.
             if (this.SelectedNodeInformation == null)
             {
@@ -150,14 +150,14 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             INavigationItemViewModel navigationItem;
             switch (topLevelMenu.Name)
             {
-                case DeviceMenu.ConfigVariables:
-                // Any unlisted menu name is built like ConfigVariables, against
+                case DeviceMenu.Configure:
+                // Any unlisted menu name is built like Configure, against
                 // SelectedNodeInformation's handler.
                 default:
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateBlockTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, DeviceModelProvider.GetProtocol(),
-                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.SelectedNodeInformation.NodeModelHandler, topLevelMenu.RendererBehavior);
+                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.SelectedNodeInformation).NodeModelHandler, topLevelMenu.RendererBehavior);
                     break;
-                case DeviceMenu.CompareVariables:
+                case DeviceMenu.Compare:
                     // The compare menu always gets a fixed all-false online behavior. Only the
                     // three flags from the menu's own behavior are carried into the compare
                     // behavior.
@@ -169,17 +169,16 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateCompareBlockTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, DeviceModelProvider.GetProtocol(),
                         isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, EditableNodeModelHandler, compareRendererBehavior);
                     break;
-                case DeviceMenu.OnlineVariables:
                 case DeviceMenu.ProcessVariables:
-                case DeviceMenu.DiagnosticVariables:
+                case DeviceMenu.DeviceDiagnostics:
                     // Live-value menus bind to CurrentNodeInformation's handler, so
                     // CurrentNodeInformation must be non-null whenever these menus appear.
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateBlockTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, DeviceModelProvider.GetProtocol(),
-                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.CurrentNodeInformation.NodeModelHandler, topLevelMenu.RendererBehavior);
+                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.CurrentNodeInformation).NodeModelHandler, topLevelMenu.RendererBehavior);
                     break;
-                case DeviceMenu.BulkEdit:
+                case DeviceMenu.ConfigureForBulkTransfer:
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateBulkEditBlockTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger,
-                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.SelectedNodeInformation.NodeModelHandler);
+                        isExpanded, this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.SelectedNodeInformation).NodeModelHandler);
                     break;
             }
 
@@ -195,32 +194,31 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             INavigationItemViewModel navigationItem;
             switch (topLevelMenu.Name)
             {
-                case DeviceMenu.ConfigVariables:
-                // Any unlisted menu name is built like ConfigVariables, against
+                case DeviceMenu.Configure:
+                // Any unlisted menu name is built like Configure, against
                 // SelectedNodeInformation's handler.
                 default:
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, isExpanded,
-                        this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.SelectedNodeInformation.NodeModelHandler, topLevelMenu.RendererBehavior);
+                        this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.SelectedNodeInformation).NodeModelHandler, topLevelMenu.RendererBehavior);
                     break;
-                case DeviceMenu.CompareVariables:
+                case DeviceMenu.Compare:
                     IRendererBehavior onlineRenderingBehavior = new RendererBehavior(false, false, false); //Current Behavior we want for comparing thus far
                     ICompareRendererBehavior compareRendererBehavior = new CompareRendererBehavior(topLevelMenu.RendererBehavior.ShouldAllowValueOutOfRangeInputs, topLevelMenu.RendererBehavior.ShouldAllowUserMethodsToRun,
                         topLevelMenu.RendererBehavior.ShouldAllowUipsToRun, onlineRenderingBehavior);
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateCompareTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, DeviceModelProvider.GetProtocol(), isExpanded,
                         this.SaveCancelServices, this.DisplayAreaViewModelFactory, EditableNodeModelHandler, compareRendererBehavior);
                     break;
-                case DeviceMenu.OnlineVariables:
                 case DeviceMenu.ProcessVariables:
-                case DeviceMenu.DiagnosticVariables:
+                case DeviceMenu.DeviceDiagnostics:
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, isExpanded,
-                    this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.CurrentNodeInformation.NodeModelHandler, topLevelMenu.RendererBehavior);
+                    this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.CurrentNodeInformation).NodeModelHandler, topLevelMenu.RendererBehavior);
                     break;
-                case DeviceMenu.BulkEdit:
+                case DeviceMenu.ConfigureForBulkTransfer:
                     // The device-level bulk edit also takes ParameterModelProvider, which this
                     // class never assigns. A subclass is expected to set it before the menu is
                     // built.
                     navigationItem = this.MainRootNavigationItemViewModelFactory.CreateBulkEditTopLevelMenuViewModel(topLevelMenu, ErrorHandler, Messenger, isExpanded, this.ParameterModelProvider,
-                        this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.SelectedNodeInformation.NodeModelHandler);
+                        this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.SelectedNodeInformation).NodeModelHandler);
                     break;
             }
 
@@ -234,11 +232,11 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             foreach (var topLevelMenu in topLevelMenus)
             {
                 INavigationItemViewModel navigationItemViewModel = null;
-                // A top-level menu is expanded when the selected page is OnlineVariables or when
+                // A top-level menu is expanded when the selected page is ProcessVariables or when
                 // the Page value equals the menu's DeviceMenu value. Because the two enums are
                 // compared as integers, their numbering must stay aligned.
                 var isExpanded =
-                    selectedPage == Page.OnlineVariables ||
+                    selectedPage == Page.ProcessVariables ||
                     (int)selectedPage == (int)topLevelMenu.Name;
                 switch (topLevelMenu)
                 {
@@ -252,7 +250,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                         // Items that are neither device nor block menus use the builder-wide
                         // RendererBehavior rather than one of their own.
                         navigationItemViewModel = this.MainRootNavigationItemViewModelFactory.CreateEmptyTopLeveItemViewModel(topLevelMenu, ErrorHandler, Messenger, isExpanded,
-                       this.SaveCancelServices, this.DisplayAreaViewModelFactory, this.SelectedNodeInformation.NodeModelHandler, RendererBehavior);
+                       this.SaveCancelServices, this.DisplayAreaViewModelFactory, ((INodeInformationHandler)this.SelectedNodeInformation).NodeModelHandler, RendererBehavior);
                         break;
                 };
 

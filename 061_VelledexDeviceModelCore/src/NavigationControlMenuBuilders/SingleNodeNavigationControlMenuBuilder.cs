@@ -150,7 +150,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                     // When the Configuration menu of a currently loaded source yields at least one
                     // item, the menus after it in the list are skipped. An empty Configuration
                     // result lets the loop continue.
-                    if (topMenu == DeviceMenu.Configuration
+                    if (topMenu == DeviceMenu.Configure
                         && SelectedNodeInformation.ViewDataSource == ViewDataSource.Currently_Loaded
                         && rootNavigationItems.Any())
                     {
@@ -181,7 +181,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
 
                 // The type stays Success while isSuccess is false; callers must check the success
                 // flag, not the type. The item collection is null on this path.
-                var status = new Status(status: StatusType.Success, isSuccess: false);
+                var status = new Status(null, StatusType.Success, false);
                 var buildMenuResult = new BuildMenuResult(status, null);
 
                 return buildMenuResult;

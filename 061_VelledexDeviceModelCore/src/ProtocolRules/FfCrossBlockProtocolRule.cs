@@ -61,7 +61,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         {
             // This reports the same protocol as FfDeviceProtocolRule, so the protocol value alone
             // cannot tell the two rules apart.
-            return Protocol.FIELDBUS_FOUNDATION;
+            return Protocol.FoundationFieldbus;
         }
     }
 }

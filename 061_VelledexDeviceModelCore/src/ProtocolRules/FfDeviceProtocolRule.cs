@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.InformationModel.Data.DeviceInformation;
 using Velledex.DeviceModel.Core.Interfaces;
 using Velledex.DeviceModel.Core.MenuBuilders;
 using Velledex.DeviceModel.Core.RootMenuRules;
@@ -58,7 +57,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         public Protocol GetProtocol()
         {
             // This is the same value that FfCrossBlockProtocolRule returns.
-            return Protocol.FIELDBUS_FOUNDATION;
+            return Protocol.FoundationFieldbus;
         }
     }
 }

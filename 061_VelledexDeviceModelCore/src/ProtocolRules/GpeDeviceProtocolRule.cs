@@ -37,7 +37,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
 
         public Protocol GetProtocol()
         {
-            return Protocol.GPE;
+            return Protocol.Gpe;
         }
     }
 }

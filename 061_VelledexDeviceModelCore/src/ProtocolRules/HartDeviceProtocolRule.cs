@@ -54,7 +54,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         {
             // The offline and template subclasses inherit this value because they do not override
             // it. That includes TemplateFFDeviceProtocolRule, which therefore reports HART.
-            return Protocol.HART;
+            return Protocol.Hart;
         }
     }
 }

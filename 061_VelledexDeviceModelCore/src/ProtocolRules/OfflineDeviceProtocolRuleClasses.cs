@@ -40,7 +40,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         /// </summary>
         public Protocol GetProtocol()
         {
-            return Protocol.HART;
+            return Protocol.Hart;
         }
     }
 
@@ -84,7 +84,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
 
         public Protocol GetProtocol()
         {
-            return Protocol.HART;
+            return Protocol.Hart;
         }
     }
 

@@ -52,7 +52,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         /// <returns>returns protocol of Hart device</returns>
         public Protocol GetProtocol()
         {
-            return Protocol.HART;
+            return Protocol.Hart;
         } 
 
         /// <summary>

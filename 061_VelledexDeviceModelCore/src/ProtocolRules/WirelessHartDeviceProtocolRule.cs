@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.InformationModel.Data.DeviceInformation;
 using Velledex.DeviceModel.Core.Interfaces;
 using Velledex.DeviceModel.Core.MenuBuilders;
 using Velledex.DeviceModel.Core.RootMenuRules;
@@ -61,7 +60,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         /// <returns>returns protocol of Hart device</returns>
         public Protocol GetProtocol()
         {
-            return Protocol.HART;
+            return Protocol.Hart;
         }
 
         /// <summary>

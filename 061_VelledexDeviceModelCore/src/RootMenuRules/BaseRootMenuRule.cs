@@ -95,10 +95,10 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
             // including null, falls back to Menu.
             if (dataSource.GetUidLayout(functionalGroup) is IUidTable)
             {
-                return LayoutStyle.Uid;
+                return LayoutStyle.Table;
             }
 
-            return LayoutStyle.Menu;
+            return LayoutStyle.Cyvovan;
         }
 
         /// <summary>

@@ -14,14 +14,14 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// Device Root Menu Rule
         /// </summary>
         public DeviceRootMenuRule(ILogger logger)
-            : base(LayoutStyle.Menu, logger)
+            : base(LayoutStyle.Cyvovan, logger)
         {
             // These four are the only kinds this rule accepts. Any other DeviceMenu makes
             // TryGetMenu log a warning and return null.
-            this.RootMenus.Add(DeviceMenu.DeviceMenu, "device_root_menu");
-            this.RootMenus.Add(DeviceMenu.PvMenu, "process_variables_root_menu");
-            this.RootMenus.Add(DeviceMenu.DiagnosticsMenu, "diagnostic_root_menu");
-            this.RootMenus.Add(DeviceMenu.MaintenanceMenu, "maintenance_root_menu");
+            this.RootMenus.Add(DeviceMenu.Configure, "device_root_menu");
+            this.RootMenus.Add(DeviceMenu.ProcessVariables, "process_variables_root_menu");
+            this.RootMenus.Add(DeviceMenu.DeviceDiagnostics, "diagnostic_root_menu");
+            this.RootMenus.Add(DeviceMenu.Maintenance, "maintenance_root_menu");
         }
 
 
@@ -32,7 +32,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         public override MenuSourceType GetMenuType()
         {
             // These root menus are read from EDDL rather than the base default, DTM.
-            return MenuSourceType.EDDL;
+            return MenuSourceType.Eddl;
         }
 
         /// <summary>

@@ -12,13 +12,13 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// Handheld Block Root Menu Rule
         /// </summary>
         public HandheldBlockRootMenuRule(ILogger logger)
-            : base(LayoutStyle.Uid, logger)
+            : base(LayoutStyle.Table, logger)
         {
             // All three kinds resolve to the same browse name, so each returns the first group
             // whose name contains "DefaultBlockMenu". MaintenanceMenu is not mapped.
-            this.RootMenus.Add(DeviceMenu.DeviceMenu, "DefaultBlockMenu");
-            this.RootMenus.Add(DeviceMenu.DiagnosticsMenu, "DefaultBlockMenu");
-            this.RootMenus.Add(DeviceMenu.PvMenu, "DefaultBlockMenu");
+            this.RootMenus.Add(DeviceMenu.Configure, "DefaultBlockMenu");
+            this.RootMenus.Add(DeviceMenu.DeviceDiagnostics, "DefaultBlockMenu");
+            this.RootMenus.Add(DeviceMenu.ProcessVariables, "DefaultBlockMenu");
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// <returns>Menu source type</returns>
         public override MenuSourceType GetMenuType()
         {
-            return MenuSourceType.HHNonEddl;
+            return MenuSourceType.HandHeldMenu;
         }
     }
 }

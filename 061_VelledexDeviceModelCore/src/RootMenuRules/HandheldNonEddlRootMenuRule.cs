@@ -17,10 +17,10 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// Handheld Non-Eddl Root Menu Rule
         /// </summary>
         public HandheldNonEddlRootMenuRule(ILogger logger)
-            : base(LayoutStyle.Handheld, logger)
+            : base(LayoutStyle.NonEddl, logger)
         {
             // Only DeviceMenu is mapped, so every other kind returns null with a warning.
-            this.RootMenus.Add(DeviceMenu.DeviceMenu, "root_menu");
+            this.RootMenus.Add(DeviceMenu.Configure, "root_menu");
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// <returns>Menu source type</returns>
         public override MenuSourceType GetMenuType()
         {
-            return MenuSourceType.HHNonEddl;
+            return MenuSourceType.HandHeldMenu;
         }
 
         /// <summary>

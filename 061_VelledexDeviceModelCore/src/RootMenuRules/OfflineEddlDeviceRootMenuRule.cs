@@ -14,11 +14,11 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// Offline Eddl Device Root Menu Rule
         /// </summary>
         public OfflineEddlDeviceRootMenuRule(ILogger logger)
-            : base(LayoutStyle.Menu, logger)
+            : base(LayoutStyle.Cyvovan, logger)
         {
             // Only the offline kind is mapped, under the same browse name the online device rule
             // uses for DeviceMenu.
-            this.RootMenus.Add(DeviceMenu.OfflineDeviceMenu, "device_root_menu");
+            this.RootMenus.Add(DeviceMenu.ConfigureOffline, "device_root_menu");
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// <returns>Menu source type</returns>
         public override MenuSourceType GetMenuType()
         {
-            return MenuSourceType.EDDL;
+            return MenuSourceType.Eddl;
         }
 
         /// <summary>

@@ -14,11 +14,11 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// Offline Fdi Device Root Menu Rule
         /// </summary>
         public OfflineFdiEddlDeviceRootMenuRule(ILogger logger)
-            : base(LayoutStyle.Menu, logger)
+            : base(LayoutStyle.Cyvovan, logger)
         {
             // This uses its own browse name, not "device_root_menu". With the base class's
             // substring matching, it only finds a group whose name contains "offline_root_menu".
-            this.RootMenus.Add(DeviceMenu.OfflineDeviceMenu, "offline_root_menu");
+            this.RootMenus.Add(DeviceMenu.ConfigureOffline, "offline_root_menu");
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         /// <returns>Menu source type</returns>
         public override MenuSourceType GetMenuType()
         {
-            return MenuSourceType.EDDL;
+            return MenuSourceType.Eddl;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Only the detail view menu is mapped, so lookups for any other menu of this offline
             // block rule find no root menu name here.
-            RootMenus.Add(DeviceMenu.DetailViewMenu, "DefaultBlockMenu");
+            RootMenus.Add(DeviceMenu.ConfigureOffline, "DefaultBlockMenu");
         }
 
         /// <inheritdoc />

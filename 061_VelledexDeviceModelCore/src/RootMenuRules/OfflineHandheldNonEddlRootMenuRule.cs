@@ -22,7 +22,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // The detail view is the only menu mapped; it points at the generic root menu of a
             // non-EDDL handheld device.
-            RootMenus.Add(DeviceMenu.DetailViewMenu, "root_menu");
+            RootMenus.Add(DeviceMenu.ConfigureOffline, "root_menu");
         }
 
         /// <inheritdoc />

@@ -19,7 +19,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Offline resources open straight on the configure menu through the detail view; no
             // default or diagnostic entry exists.
-            RootMenus.Add(DeviceMenu.DetailViewMenu, "ResourceConfigureMenu");
+            RootMenus.Add(DeviceMenu.ConfigureOffline, "ResourceConfigureMenu");
         }
 
         /// <inheritdoc />

@@ -19,7 +19,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Offline wireless devices map the detail view to the configure menu name used by the
             // online wireless rule.
-            RootMenus.Add(DeviceMenu.DetailViewMenu, "device_root_wha_menu");
+            RootMenus.Add(DeviceMenu.ConfigureOffline, "device_root_wha_menu");
         }
 
         /// <inheritdoc />

@@ -17,9 +17,9 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Resource menus are fixed: default, configure and diagnostic each map to their own
             // resource menu name.
-            RootMenus.Add(DeviceMenu.Default, "ResourceProcessVariablesMenu");
-            RootMenus.Add(DeviceMenu.ConfigureMenu, "ResourceConfigureMenu");
-            RootMenus.Add(DeviceMenu.DiagnosticMenu, "ResourceDiagnosticsMenu");
+            RootMenus.Add(DeviceMenu.ProcessVariables, "ResourceProcessVariablesMenu");
+            RootMenus.Add(DeviceMenu.Configure, "ResourceConfigureMenu");
+            RootMenus.Add(DeviceMenu.DeviceDiagnostics, "ResourceDiagnosticsMenu");
         }
 
         /// <inheritdoc />

@@ -19,7 +19,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Template devices only answer the configure menu; the rule uses the offline renderer
             // behavior since no live device is attached.
-            RootMenus.Add(DeviceMenu.ConfigureMenu, "device_root_menu");
+            RootMenus.Add(DeviceMenu.Configure, "device_root_menu");
         }
 
         /// <inheritdoc />

@@ -17,7 +17,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
             // The inherited handheld block mappings are dropped so that only the configure entry
             // below remains.
             RootMenus.Clear();
-            RootMenus.Add(DeviceMenu.ConfigureMenu, "DefaultBlockMenu");
+            RootMenus.Add(DeviceMenu.Configure, "DefaultBlockMenu");
         }
 
         /// <inheritdoc />

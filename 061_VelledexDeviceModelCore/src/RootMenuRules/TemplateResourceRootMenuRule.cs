@@ -17,7 +17,7 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
             // The three online resource mappings are dropped; a template resource offers only its
             // configure menu.
             RootMenus.Clear();
-            RootMenus.Add(DeviceMenu.ConfigureMenu, "ResourceConfigureMenu");
+            RootMenus.Add(DeviceMenu.Configure, "ResourceConfigureMenu");
         }
 
         /// <inheritdoc />

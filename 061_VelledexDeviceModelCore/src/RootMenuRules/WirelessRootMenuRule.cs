@@ -17,9 +17,9 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
         {
             // Each of the three menus maps to a distinct wireless root menu name; a menu not
             // listed has no root here.
-            RootMenus.Add(DeviceMenu.Default, "process_variables_root_wha_menu");
-            RootMenus.Add(DeviceMenu.DiagnosticMenu, "diagnostic_root_wha_menu");
-            RootMenus.Add(DeviceMenu.ConfigureMenu, "device_root_wha_menu");
+            RootMenus.Add(DeviceMenu.ProcessVariables, "process_variables_root_wha_menu");
+            RootMenus.Add(DeviceMenu.DeviceDiagnostics, "diagnostic_root_wha_menu");
+            RootMenus.Add(DeviceMenu.Configure, "device_root_wha_menu");
         }
 
         /// <inheritdoc />

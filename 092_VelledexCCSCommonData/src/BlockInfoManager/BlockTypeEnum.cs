@@ -9,6 +9,13 @@ namespace Velledex.CCS.Common.Data.BlockInfoManager
         Resource,
         Transducer,
         Function,
+        Device,
+        Secondary,
+        PartialSecondary,
+        Tertiary,
+        Tertiary1,
+        Tertiary2,
+        AGGREGATE_BLOCK,
         // Names the callers use for the same block kinds: BlockInfo and 063 (Undefined), the CFF reader 010 (FB, TB).
         Undefined = TypeNone,
         FB = Function,

@@ -40,6 +40,7 @@ namespace Velledex.CCS.Common.Data.ValueData
         Unavailable,
         NotAvailable,
         ValueNotInitialized,
+        ConstantFtPos,
 
         // Other spellings of the members above.
         NoSpecificQualitySubstatus = Good,

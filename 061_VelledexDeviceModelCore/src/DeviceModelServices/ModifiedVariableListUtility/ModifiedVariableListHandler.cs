@@ -207,8 +207,8 @@ namespace Velledex.DeviceModel.Core.DeviceModelServices.ModifiedVariableListUtil
 					string message = "Null published parameter result";
 					List<string> messageContext = new List<string>() { this.deviceView.BrowsePath, "Publish" };
 					messageContext.Add(this.deviceSubscriptionInformation?.DeviceSubscriptionId.ToString());
-					LogEntry logEntry = new LogEntry(message, messageContext, TraceEventType.Error);
-					this.logger.Log(logEntry);
+					LogEntry logObject = new LogEntry(message, messageContext, TraceEventType.Error);
+					this.logger.Log(logObject);
 					return;
 				}
 

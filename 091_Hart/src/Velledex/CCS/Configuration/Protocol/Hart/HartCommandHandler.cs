@@ -34,12 +34,12 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
         /// Initializes a new instance of the <see cref="HartCommandHandler"/> class.
         /// </summary>
         public HartCommandHandler(IEddService eddService, IActionHandler actionHandler, ILogger logger)
-            : base(eddService, new DataParserStub(), new DataTypeProvider(), new ActionFinder(),
-                new AssemblerStub(), new CacheProvider(), new AssemblerStub(), new DataShapeParser(),
-                new AssemblerStub(), new DataTypeUtilities(), new AssemblerStub(), new CommandProcessingClient(),
-                new CommandProcessingUtilities(), new CommandSender(), new AssemblerStub(),
-                new YieldingPollerHelper(), new StringFormatter('\0', true), new AssemblerStub(),
-                new CommandStatusComposer(), new ErrorHandler(), new AssemblerStub(), new HartCommandResponseProcessor(),
+            : base(eddService, new FloatCodec(), new DoubleCodec(), new IntegerCodec(),
+                new BitFieldCodec(), new ByteArrayCodec(), new BitFieldCodec(), new Base64Codec(),
+                new BitFieldCodec(), new PaddedStringCodec(), new BitFieldCodec(), new DateTimeCodec(),
+                new DateTimeCodec2(), new DefaultCodec(), new BitFieldCodec(),
+                new AlternateCodec(), new Base64Variant('\0', true), new BitFieldCodec(),
+                new BooleanCodec(), new ZeroPaddedStringCodec(), new BitFieldCodec(), new ByteCodec(),
                 actionHandler, logger)
         {
         }
@@ -73,36 +73,36 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> preReadChanges = null;
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> preWriteChanges = null;
 
-            var data = new PayloadBuffer();
-            commandNumber = request.Address();
+            var data = new ByteBuffer();
+            commandNumber = request.Address;
             // Command numbers of 254 and above do not fit the one byte command field. They are
             // sent as command 31, and the real number goes big-endian into the first two data
             // bytes. For example, 1024 becomes 0x04, 0x00.
-            if (request.Address() >= 254)
+            if (request.Address >= 254)
             {
                 // Extended commands carry the 16 bit command number in the data
-                data.Bytes[data.Position++] = Convert.ToByte(request.Address() >> 8 & 255u);
-                data.Bytes[data.Position++] = Convert.ToByte(request.Address() & 255u);
+                data.Buffer[data.Offset++] = Convert.ToByte(request.Address >> 8 & 255u);
+                data.Buffer[data.Offset++] = Convert.ToByte(request.Address & 255u);
                 commandNumber = 31u;
             }
 
-            foreach (var replyItem in ((CommandMessage)request).Definition().ReplyItems)
+            foreach (var replyItem in ((CommandRequest)request).GetTransaction().ReplyItems)
             {
                 // Pre-read actions run only for read requests and only for reference items. They
                 // run for all reply items before any request data is assembled, and the first
                 // abort stops the whole command.
-                if (!(replyItem is ReferenceItem) || request.Operation() != RequestOperation.Read)
+                if (!(replyItem is ReferenceItem) || request.GetOperation() != RequestOperation.Read)
                 {
                     continue;
                 }
 
                 var readItem = replyItem as ReferenceItem;
                 object readValue = null;
-                if (!actionExecutor.ExecuteVariableActions(context, ((CommandParameterSet)request).ReplyIdentifiers(),
+                if (!actionExecutor.ExecuteVariableActions(context, ((IdentifiedValueProvider)request).GetOutputIdentifiers(),
                         VariableActionType.PreRead,
-                        workspaceDirector.GetWorkspaceHandle(WorkspaceId.Configuration),
+                        workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
                         readItem.ReferenceIdentifier,
-                        ref readValue, ref preReadChanges))
+                        ref readValue, out preReadChanges))
                 {
                     throw new StatusException(
                         new ConfigurationStatus(
@@ -112,7 +112,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                 }
             }
 
-            foreach (var requestItem in ((CommandMessage)request).Definition().RequestItems)
+            foreach (var requestItem in ((CommandRequest)request).GetTransaction().RequestItems)
             {
                 if (requestItem is ReferenceItem)
                 {
@@ -162,7 +162,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                                 if (valueResult.Quality.IsDefault &&
                                     valueResult.Quality.AdditionalInformation is DataQuality innerQuality)
                                 {
-                                    if (innerQuality.Quality == QualityEnum.Bad)
+                                    if (innerQuality.Quality == QualityEnum.StatusError)
                                     {
                                         statusToInvoke = innerQuality.AdditionalInformation as Velledex.CCS.Common.Status.Status;
                                         if (statusToInvoke != null &&
@@ -174,7 +174,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                                             unscaledValue = valueResult.Data;
                                         }
                                     }
-                                    else if (innerQuality.Quality == QualityEnum.NoValue &&
+                                    else if (innerQuality.Quality == QualityEnum.InvalidDataFromDevice &&
                                              paramTypeAndSize.Type == VariableTypeEnum.Password)
                                     {
                                         acceptMissingValue = true;
@@ -191,7 +191,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                                         ConfigurationStatusCode.ReadingPreRequisiteValueFailed,
                                         statusToInvoke), string.Format(
                                         "Command [{0}]/[{1}] - could not retrieve Value for [{2}] - [{3}]",
-                                        commandNumber, ((CommandMessage)request).Definition().TransactionNumber,
+                                        commandNumber, ((CommandRequest)request).GetTransaction().TransactionNumber,
                                         item.ReferenceIdentifier.ToFullString(), valueResult.Quality.Quality));
                             }
                         }
@@ -199,11 +199,11 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
 
                     // Pre-write actions may replace the value through the ref argument before it
                     // is encoded. An abort stops the command before anything is sent.
-                    if (request.Operation() == RequestOperation.Write &&
-                        !actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PreWrite,
-                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Configuration),
+                    if (request.GetOperation() == RequestOperation.Write &&
+                        !actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PreWriteVariableAction,
+                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
                             item.ReferenceIdentifier,
-                            ref unscaledValue, ref preWriteChanges))
+                            ref unscaledValue, out preWriteChanges))
                     {
                         throw new StatusException(
                             new ConfigurationStatus(
@@ -218,7 +218,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     uint writeSize = (uint)paramTypeAndSize.Size;
                     if (paramTypeAndSize.Type != VariableTypeEnum.ByteString)
                     {
-                        writeSize = (item.Flag & DataTypeFlag.HasWidth) != 0
+                        writeSize = (item.Flag & ReferenceFlag.WidthPresent) != 0
                             ? (uint)item.Width
                             : (uint)(paramTypeAndSize.Size * 8);
                     }
@@ -227,7 +227,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     // unchanged so the caller still gets the original exception.
                     try
                     {
-                        assemblerFunc.Encode(unscaledValue, writeSize, data);
+                        assemblerFunc.SetIndexedValue(unscaledValue, writeSize, data);
                     }
                     catch (Exception e)
                     {
@@ -250,20 +250,20 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     var constant = requestItem as ConstantInteger;
                     // Constant items are encoded inline at their place in the definition's request
                     // item order.
-                    constantCodec.EncodeConstant(constant.Value, data);
+                    constantCodec.SetValue(constant.Value, data);
                 }
                 else
                 {
                     var error = string.Format("Command: {0}/{1} has an invalid item", commandNumber,
-                        ((CommandMessage)request).Definition().TransactionNumber);
+                        ((CommandRequest)request).GetTransaction().TransactionNumber);
                     throw new StatusException(
                         new ConfigurationStatus(ConfigurationStatusCode.InvalidCommandItem), error);
                 }
             }
 
             // Only the bytes written so far are copied, not the whole buffer.
-            commandData = new byte[data.Position];
-            Buffer.BlockCopy(data.Bytes, 0, commandData, 0, data.Position);
+            commandData = new byte[data.Offset];
+            Buffer.BlockCopy(data.Buffer, 0, commandData, 0, data.Offset);
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
         /// <param name="dataItems">The response items.</param>
         public bool TryParseHartResponse(ReferenceCommandRequest request, HartResponseData hartResponseData,
             IWorkspaceDirector workspaceDirector, CallHandleContext context, out uint commandNumber,
-            out List<HartResponseItem> dataItems)
+            out List<ParsedResponseEntry> dataItems)
         {
             if (request == null)
             {
@@ -305,7 +305,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             // read from the first two data bytes, and those bytes are removed so that item
             // decoding starts at the first reply item. For example, 0x04, 0x00 gives 1024. The
             // response data must hold at least two bytes here.
-            if (request.Address() >= 254)
+            if (request.Address >= 254)
             {
                 // Extended commands carry the 16 bit command number in the data
                 commandNumber = Convert.ToUInt32(responseData[0] << 8 | responseData[1]);
@@ -316,15 +316,15 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
 
             // This check runs after the extended number is unwrapped, so extended commands compare
             // their 16 bit number rather than 31.
-            if (request.Address() != commandNumber)
+            if (request.Address != commandNumber)
             {
                 throw new StatusException(new ConfigurationStatus(
                     ConfigurationStatusCode.CommandResponseMismatch));
             }
 
-            dataItems = new List<HartResponseItem>();
-            var data = new PayloadBuffer(responseData);
-            var itemList = ((CommandMessage)request).Definition().ReplyItems.ToList();
+            dataItems = new List<ParsedResponseEntry>();
+            var data = new ByteBuffer(responseData);
+            var itemList = ((CommandRequest)request).GetTransaction().ReplyItems.ToList();
             if (itemList == null)
             {
                 throw new StatusException(new ConfigurationStatus(
@@ -350,14 +350,14 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                 responseCode = hartResponseData.HartResponseCode;
             }
 
-            dataItems.Add(new ResponseItem(itemObject.ReferenceIdentifier, Convert.ToUInt32(responseCode),
+            dataItems.Add(new DdValueItem(itemObject.ReferenceIdentifier, Convert.ToUInt32(responseCode),
                 new DataQuality(QualityEnum.Good, null, QualityEnum.Good)));
-            var communicationStatusId = new IdedValueItemReferenceIdentifier(ConfigConstants.CommunicationStatusId,
+            var communicationStatusId = new IdedValueItemReferenceIdentifier(ConfigConstants.DeviceSpecificCommandCode,
                 ItemTypeEnum.Variable);
-            dataItems.Add(new ResponseItem(communicationStatusId, Convert.ToUInt32(communicationStatus),
+            dataItems.Add(new DdValueItem(communicationStatusId, Convert.ToUInt32(communicationStatus),
                 new DataQuality(QualityEnum.Good, null, QualityEnum.Good)));
             itemObject = (ReferenceItem)itemList[1];
-            dataItems.Add(new ResponseItem(itemObject.ReferenceIdentifier,
+            dataItems.Add(new DdValueItem(itemObject.ReferenceIdentifier,
                 Convert.ToUInt32(hartResponseData.HartFieldDeviceStatus),
                 new DataQuality(QualityEnum.Good, null, QualityEnum.Good)));
 
@@ -366,7 +366,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                 new List<ItemId> { new ItemId(FdiConstants.BurstModeSelectId) }, context);
             if (burstModeExists.ElementAt(0))
             {
-                dataItems.Add(new ResponseItem(FdiConstants.BurstModeSelectRefId, hartResponseData.BurstMode,
+                dataItems.Add(new DdValueItem(FdiConstants.BurstModeSelectRefId, hartResponseData.BurstMode,
                     new DataQuality(QualityEnum.Good, null, QualityEnum.Good)));
             }
 
@@ -380,17 +380,17 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             {
                 CommandResponseCode commandResponseCode =
                     ConfigurationProvider.GetCommandResponseCodeByCommandItemId(context,
-                        request.CommandItemId(),
-                        ((CommandMessage)request).Definition().TransactionNumber,
+                        request.GetRequestId(),
+                        ((CommandRequest)request).GetTransaction().TransactionNumber,
                         hartResponseData.HartResponseCode);
 
                 if (commandResponseCode.Type != ResponseCodeType.Success)
                 {
-                    if (commandResponseCode.Type == ResponseCodeType.Error ||
-                        commandResponseCode.Type == ResponseCodeType.Warning)
+                    if (commandResponseCode.Type == ResponseCodeType.MiscError ||
+                        commandResponseCode.Type == ResponseCodeType.MiscWarning)
                     {
-                        if (data.Bytes.Length == 0 && itemList.Count > 2 &&
-                            commandResponseCode.Type == ResponseCodeType.Error)
+                        if (data.Buffer.Length == 0 && itemList.Count > 2 &&
+                            commandResponseCode.Type == ResponseCodeType.MiscError)
                         {
                             dataMissing = true;
                         }
@@ -405,15 +405,15 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             if (dataMissing)
             {
                 // With no data, every reference reply item is still reported, with a null value
-                // and NoData quality, so callers see each expected item. Non-reference items are
+                // and DeviceError quality, so callers see each expected item. Non-reference items are
                 // skipped here.
                 for (var itemIndex = 2; itemIndex < itemList.Count; itemIndex++)
                 {
                     if (itemList[itemIndex] is ReferenceItem)
                     {
                         itemObject = itemList[itemIndex] as ReferenceItem;
-                        dataItems.Add(new ResponseItem(itemObject.ReferenceIdentifier, null,
-                            new DataQuality(QualityEnum.NoData, null, QualityEnum.Good)));
+                        dataItems.Add(new DdValueItem(itemObject.ReferenceIdentifier, null,
+                            new DataQuality(QualityEnum.DeviceError, null, QualityEnum.Good)));
                     }
                 }
 
@@ -426,9 +426,9 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             // the value from the call context. Echoed items get them later with the decoded value,
             // so each written item runs post-write once. Aborts here are only logged and do not
             // change any item's quality.
-            if (request.Operation() == RequestOperation.Write)
+            if (request.GetOperation() == RequestOperation.Write)
             {
-                foreach (var requestItem in ((CommandMessage)request).Definition().RequestItems.ToList())
+                foreach (var requestItem in ((CommandRequest)request).GetTransaction().RequestItems.ToList())
                 {
                     if (!(requestItem is ReferenceItem))
                     {
@@ -454,14 +454,14 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
 
                     object writtenValue = workspaceDirector.CallContextManager.GetCallContext(context.CallHandle)
                         .GetValue(writtenItem.ReferenceIdentifier);
-                    if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWrite,
-                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Configuration),
-                            writtenItem.ReferenceIdentifier, ref writtenValue, ref writtenItemChanges))
+                    if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWriteVariableAction,
+                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                            writtenItem.ReferenceIdentifier, ref writtenValue, out writtenItemChanges))
                     {
                         var status = new ConfigurationStatus(ConfigurationStatusCode.PostWriteActionAborted);
                         var logEntry = new LogEntry(
                             string.Format("The Post {0} Action(s) aborted for ItemReference [{1}].",
-                                request.Operation(), writtenItem.ReferenceIdentifier.ToFullString()),
+                                request.GetOperation(), writtenItem.ReferenceIdentifier.ToFullString()),
                             new List<string> { "General", "BuiltinSupport" },
                             System.Diagnostics.TraceEventType.Warning);
                         logEntry.ExtendedProperties.Add("Status", status);
@@ -472,7 +472,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
 
             for (var itemIndex = 2; itemIndex < itemList.Count; itemIndex++)
             {
-                HartResponseItem responseItem;
+                ParsedResponseEntry responseItem;
                 if (itemList[itemIndex] is ReferenceItem)
                 {
                     itemObject = itemList[itemIndex] as ReferenceItem;
@@ -481,27 +481,27 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     var assemblerFunc = assemblers[paramTypeAndSize.Type];
                     // The bit count follows the same rule as on the write side, but byte strings
                     // are not excluded here. The size in bytes is passed separately.
-                    var readSize = (itemObject.Flag & DataTypeFlag.HasWidth) != 0
+                    var readSize = (itemObject.Flag & ReferenceFlag.WidthPresent) != 0
                         ? itemObject.Width
                         : paramTypeAndSize.Size * 8;
-                    object value = assemblerFunc.Decode((uint)readSize, data, paramTypeAndSize.Size);
+                    object value = assemblerFunc.GetIndexedValue((uint)readSize, data, paramTypeAndSize.Size);
 
                     ConfigurationStatus actionStatus = null;
-                    if (request.Operation() == RequestOperation.Read)
+                    if (request.GetOperation() == RequestOperation.Read)
                     {
-                        if (!actionExecutor.ExecuteVariableActions(context, ((CommandParameterSet)request).ReplyIdentifiers(),
+                        if (!actionExecutor.ExecuteVariableActions(context, ((IdentifiedValueProvider)request).GetOutputIdentifiers(),
                                 VariableActionType.PostRead,
-                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Configuration),
-                                itemObject.ReferenceIdentifier, ref value, ref postReadChanges))
+                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                                itemObject.ReferenceIdentifier, ref value, out postReadChanges))
                         {
                             actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostReadActionAborted);
                         }
                     }
-                    else if (request.Operation() == RequestOperation.Write)
+                    else if (request.GetOperation() == RequestOperation.Write)
                     {
-                        if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWrite,
-                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Configuration),
-                                itemObject.ReferenceIdentifier, ref value, ref postWriteChanges))
+                        if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWriteVariableAction,
+                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                                itemObject.ReferenceIdentifier, ref value, out postWriteChanges))
                         {
                             actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostWriteActionAborted);
                         }
@@ -513,7 +513,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                         var logEntry = new LogEntry(
                             string.Format(
                                 "The Post {0} Action(s) aborted for ItemReference [{1}]. Setting DataQuality to {2}",
-                                request.Operation(), itemObject.ReferenceIdentifier.ToFullString(),
+                                request.GetOperation(), itemObject.ReferenceIdentifier.ToFullString(),
                                 actionStatus.StatusData),
                             new List<string> { "General", "BuiltinSupport" },
                             System.Diagnostics.TraceEventType.Warning);
@@ -522,23 +522,23 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                         // An aborted post action drops the decoded value and reports Bad quality
                         // with the abort status. The remaining items are still decoded.
                         value = null;
-                        quality = new DataQuality(QualityEnum.Bad, actionStatus, QualityEnum.Good);
+                        quality = new DataQuality(QualityEnum.StatusError, actionStatus, QualityEnum.Good);
                     }
                     else if (value == null)
                     {
-                        // A successful decode that yields null is reported as NoValue rather than
+                        // A successful decode that yields null is reported as InvalidDataFromDevice rather than
                         // Good.
-                        quality = new DataQuality(QualityEnum.NoValue, null, QualityEnum.Good);
+                        quality = new DataQuality(QualityEnum.InvalidDataFromDevice, null, QualityEnum.Good);
                     }
 
-                    responseItem = new ResponseItem(itemObject.ReferenceIdentifier, value, quality);
+                    responseItem = new DdValueItem(itemObject.ReferenceIdentifier, value, quality);
                 }
                 else
                 {
                     // Non-reference reply items are read as a constant from the data stream and
                     // become an error response item. Decoding order must follow the definition so
                     // that later offsets stay aligned.
-                    var constant = constantCodec.DecodeConstant(data);
+                    var constant = constantCodec.GetValue(data);
                     responseItem = new ErrorResponseItem((int)constant);
                 }
 

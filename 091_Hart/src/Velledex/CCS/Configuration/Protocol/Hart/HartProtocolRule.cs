@@ -34,7 +34,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
         {
             // The protocol is set in the constructor so it is in place before any factory method
             // on this rule is called.
-            SetProtocol(new HartProtocol(5u));
+            Protocol = new HartProtocol(5u);
         }
 
         public override List<IAttributeResolver> GetAttributeResolvers(
@@ -64,10 +64,10 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             // All four HART resolvers share only the EDD service, error handler locator and
             // logger. The default, scaling and axis resolvers and the FDI flag reach only the base
             // resolvers.
-            var hartValueAttributeResolver = new HartValueAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartRangeAttributeResolver = new HartRangeAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartUnitAttributeResolver = new HartUnitAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartDefaultAttributeResolver = new HartDefaultAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var hartValueAttributeResolver = new CycleTimeAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var hartRangeAttributeResolver = new BracketIndexLabelResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var hartUnitAttributeResolver = new ParameterHelpResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var hartDefaultAttributeResolver = new HandlingAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
 
             response.Add(hartValueAttributeResolver);
             response.Add(hartRangeAttributeResolver);
@@ -76,7 +76,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             return response;
         }
 
-        public override IActionHandler CreateActionHandler(
+        public override IActionHandler GetActionHandler(
             ICircularDependencyChecker circularDependencyChecker,
             IEddService eddService,
             IView view,
@@ -128,8 +128,8 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
         }
 
         public override IReferenceListBuilder GetReferenceListBuilder(IEddService eddService, ITopLevelMenuBuilder topLevelMenuBuilder,
-            ItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator,
-            ParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
+            IVariableItemTypeResolver itemTypeResolver, IWorkspaceDirector workspaceDirector, IReferenceBuilderLocator referenceBuilderLocator,
+            IParameterTypeResolver parameterTypeResolver, IBlockHandleResolver blockHandleResolver, IDeviceIconBuilder deviceIconBuilder, ILogger logger)
         {
             // HART uses the common reference list builder unchanged. All of its inputs, including
             // the top-level menu and icon builders, come from the caller.

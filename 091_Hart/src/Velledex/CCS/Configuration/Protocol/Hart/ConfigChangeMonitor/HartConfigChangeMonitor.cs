@@ -29,7 +29,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
         /// Identifier we are monitoring to check if a value has changed.
         /// </summary>
         private readonly IdedValueItemReferenceIdentifier _watchedIdentifier = new IdedValueItemReferenceIdentifier(
-            ConfigConstants.ConfigChangeCounterReferenceId, ItemType.ValueReference);
+            ConfigConstants.ConfigChangeCounterReferenceId, ItemType.Variable);
 
         private readonly ILogger _logger;
         private readonly IConfigurationSettings _configurationSettings;
@@ -97,7 +97,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
                         parTypeandSize = _eddService.GetParameterTypeAndSize(item.ReferenceIdentifier, context);
                         @class = _eddService.GetParameterClass(item.ReferenceIdentifier, context);
 
-                        var _parameter = new ParameterValue(item.ReferenceIdentifier, sourceValue.Data, symbolName, parTypeandSize, @class);
+                        var _parameter = new ParameterValue(item.ReferenceIdentifier, sourceValue.Data, symbolName, parTypeandSize, @class, _eddService.IsMemberOfCharacteristicRecord(item.ReferenceIdentifier, context));
 
                         var consistencyEvent = new ConfigChangeCounterChangedEvent(_view, _parameter, context.Context);
                         notificationService.ReportNotification(consistencyEvent);
@@ -111,7 +111,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
 
             // Poll the config change counter once it is known to be present on the device.
             if (!_subscribed &&
-                _eddService.GetItemById(new IdedNonValueItemReferenceIdentifier(ConfigConstants.ConfigChangeCounterReferenceId, ItemType.ValueReference), context) != null)
+                _eddService.GetItemById(new IdedNonValueItemReferenceIdentifier(ConfigConstants.ConfigChangeCounterReferenceId, ItemType.Variable), context) != null)
             {
                 // The EDD lookup runs on every call until it succeeds, so a device without the
                 // counter is checked each time and never polled. Max age and priority come from
@@ -124,17 +124,17 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
             return changedReferences;
         }
 
-        public event Action<ValueChangedEventArgs> ValueChanged;
-        public event Action<ValueChangedEventArgs> ValueChangedSecondary;
+        public event Action<ValueChangedEventArgs> NotifyValueChanged;
+        public event Action<ValueChangedEventArgs> NotifyValueWritten;
 
         protected virtual void RaiseValueChanged(ValueChangedEventArgs e)
         {
-            ValueChanged?.Invoke(e);
+            NotifyValueChanged?.Invoke(e);
         }
 
         protected virtual void RaiseValueChangedSecondary(ValueChangedEventArgs e)
         {
-            ValueChangedSecondary?.Invoke(e);
+            NotifyValueWritten?.Invoke(e);
         }
     }
 }
