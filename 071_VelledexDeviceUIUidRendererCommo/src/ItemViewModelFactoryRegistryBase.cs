@@ -8,7 +8,6 @@ namespace Velledex.DeviceUI.UidRenderer.Common
     using Velledex.CCS.Common.Logging.Interfaces;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
     using Velledex.Utilities.Common;
-    using Velledex.Utilities.Common.Extensions;
 
     #endregion
 

@@ -7,6 +7,7 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
     {
         Double,
         Int,
-        Unsigned
+        Unsigned,
+        Undefined,
     }
 }

@@ -9,6 +9,7 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         InitActionRunning = 1,
         RefreshActionRunning = 2,
         ExitActionRunning = 3,
-        InitActionAborted = 4
+        InitActionAborted = 4,
+        RefreshActionsPending = 5,
     }
 }

@@ -16,6 +16,8 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         ErrorInitializing,
         ErrorInitAction,
         ErrorExitAction,
-        ErrorWaveformHasNoValidAxes
+        ErrorWaveformHasNoValidAxes,
+        RenderingError,
+        Warning,
     }   
 }

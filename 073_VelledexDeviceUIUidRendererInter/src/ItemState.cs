@@ -74,6 +74,9 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         /// This indicates X-Y wave form is updating waveform data. Specifically this
         /// is used by the renderer view model (uid graph and primary view models viz., Vector and Uid Graph).
         /// </summary>
-        UpdatingWaveformData
+        UpdatingWaveformData,
+        Resubscribe,
+        AmsRead,
+        Composed,
     }
 }

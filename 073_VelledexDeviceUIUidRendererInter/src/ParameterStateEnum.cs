@@ -20,6 +20,10 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         WritePending              =   100,
         SuccessfullyWritten       =   110,
         ValueOutOfRange           =   120,
-        RefreshActionFailed       =   130
+        RefreshActionFailed       =   130,
+        ConstantParameter = 140,
+        Changed = 150,
+        MatchChanged = 160,
+        NotProcessedSet = 170,
     }
 }

@@ -7,6 +7,9 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
     {
         Double,
         UInt,
-        Time
+        Time,
+        Undefined,
+        Relative,
+        Absolute,
     }
 }

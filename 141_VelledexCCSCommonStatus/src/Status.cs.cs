@@ -123,7 +123,8 @@ namespace Velledex.CCS.Common.Status
         UnRecoverable,
         Unexpected,
         Warning,
-        error
+        error,
+        Uninitialized,
     }
 
     /// <summary>

@@ -771,11 +771,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
                 // stay available.
                 mDefaultParamFormatConversionTypeList = new List<GroupedParamFormatConversionType>();
 
-                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.FLOAT, ConversionTypeDef = GetDefaultFloatPointConversionTypeList() });
+                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.Double, ConversionTypeDef = GetDefaultFloatPointConversionTypeList() });
                 // Group order is FLOAT, INT, UINT, at indexes 0, 1 and 2, for any caller that
                 // indexes by position instead of matching VarType.
-                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.INT, ConversionTypeDef = GetDefaultIntUintConversionTypeList(ArithmeticValueType.INT) });
-                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.UINT, ConversionTypeDef = GetDefaultIntUintConversionTypeList(ArithmeticValueType.UINT) });
+                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.Int, ConversionTypeDef = GetDefaultIntUintConversionTypeList(ArithmeticValueType.Int) });
+                mDefaultParamFormatConversionTypeList.Add(new GroupedParamFormatConversionType() { VarType = ArithmeticValueType.Unsigned, ConversionTypeDef = GetDefaultIntUintConversionTypeList(ArithmeticValueType.Unsigned) });
 
                 #endregion
             }

@@ -47,7 +47,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.LayoutRules
             // 20 percent per column corresponds to five columns, which agrees with the five-column
             // first row of LayoutFormatRule.
             this.PercentagePerColumnGridLayout = 20;
-			this.LayoutFormatRule = LayoutFormat.FiveColumnsThenFourColumnsThenRest;
+			this.LayoutFormatRule = LayoutFormat.CriticalParameters;
         }
 
         #endregion

@@ -34,7 +34,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.LayoutRules
             this.IsColumnRowBreaksEnabled = true;
             this.IsColumnRowRuleEnabled = true;
             this.PercentagePerColumnGridLayout = 20;
-            this.LayoutFormatRule = LayoutFormat.ColumnBased;
+            this.LayoutFormatRule = LayoutFormat.Cyvovan;
             this.RowbreakOnNonInlineImages = true;
         }
     }

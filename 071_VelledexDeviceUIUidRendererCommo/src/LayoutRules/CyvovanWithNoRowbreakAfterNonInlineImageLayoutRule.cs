@@ -14,7 +14,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.LayoutRules
         {
             // The base constructor runs first and sets ColumnBased and the row break. This
             // constructor then overrides only those two settings and inherits everything else.
-            this.LayoutFormatRule = LayoutFormat.MixOfBoth;
+            this.LayoutFormatRule = LayoutFormat.CyvovanWithNoRowbreaksAfterNonInlineImage;
             this.RowbreakOnNonInlineImages = false;
         }
     }

@@ -164,7 +164,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.LayoutRules
             // This is the only setter that raises change notification through
             // RaiseAndSetIfChanged. It is also the only public setter, so the format is the only
             // setting that can change after construction and be seen by bound views.
-            this.LayoutFormatRule = LayoutFormat.WriteAsManyAsPossible;
+            this.LayoutFormatRule = LayoutFormat.Default;
             this.RowbreakOnNonInlineImages = true;
         }
         #endregion

@@ -35,7 +35,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.LayoutRules
             this.IsLayoutCentered = true;
             this.PercentagePerColumnGridLayout = 20;
             // RowbreakOnNonInlineImages is not set here, so it keeps the base default of true.
-            this.LayoutFormatRule = LayoutFormat.Grid;
+            this.LayoutFormatRule = LayoutFormat.NonEddl;
         }
     }
 }

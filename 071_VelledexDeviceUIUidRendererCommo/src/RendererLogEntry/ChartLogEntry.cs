@@ -11,6 +11,15 @@ namespace Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry
     public class ChartLogEntry : LogEntry
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="ChartLogEntry"/> class with Information severity.
+        /// </summary>
+        /// <param name="message">The message.</param>
+        public ChartLogEntry( string message )
+            : this( message, TraceEventType.Information )
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="ChartLogEntry"/> class.
         /// </summary>
         /// <param name="message">The message.</param>

@@ -84,7 +84,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         public QualityEnum GetQuality()
         {
             // With no quality set, the reported quality is BAD.
-            QualityEnum quality = QualityEnum.BAD;
+            QualityEnum quality = QualityEnum.Bad;
 
             if (Quality != null)
             {
@@ -101,7 +101,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         public QualityEnum GetSecondaryQuality()
         {
             // The secondary quality also falls back to BAD when no quality is set.
-            QualityEnum quality = QualityEnum.BAD;
+            QualityEnum quality = QualityEnum.Bad;
 
             if (Quality != null)
             {
@@ -233,8 +233,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 QualityEnum quality = this.Quality.Quality;
 
-                if (quality.Equals(QualityEnum.GOOD) ||
-                    quality.Equals(QualityEnum.NOT_CONNECTED))
+                if (quality.Equals(QualityEnum.Good) ||
+                    quality.Equals(QualityEnum.NotConnected))
                 {
                     isError = false;
                 }

@@ -18,24 +18,18 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
     using Velledex.CCS.Client.Interfaces;
     using Velledex.CCS.Common.Actions;
-    using Velledex.CCS.Common.Data.ConnectionData;
-    using Velledex.CCS.Common.Data.PathData.Endpoints;
     using Velledex.CCS.Common.Status;
     using Velledex.CCS.Common.Subscription.Interfaces;
-    using Velledex.DeviceUI.UidRenderer.Interfaces.DragDrop;
-    using Velledex.Utilities.Common.Helpers;
     using Velledex.CCS.Common.Async;
-    using Pathing = Velledex.CCS.Common.Data.PathData.Interfaces.Pathing;
     using System.Diagnostics.CodeAnalysis;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
-    using Velledex.CCS.InformationModel.Data.Formats.Enumerations;
 
     #endregion Using
 
     [ExcludeFromCodeCoverage]
     public abstract partial class ChartViewModel : ComplexItemViewModel, IChartViewModel
     {
-        public override async Task<Status> InitializeDataAsync()
+        public virtual async Task<Status> InitializeDataAsync()
         {
             lock (stateLock)
             {
@@ -58,7 +52,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 // Reached only if both awaited steps complete; an exception from either leaves the
                 // state at Initializing.
-                this.State = ItemState.Initialized;
+                this.State = ItemState.ReadyForSubscription;
             }
 
             // Always reports success; failures surface only as exceptions.

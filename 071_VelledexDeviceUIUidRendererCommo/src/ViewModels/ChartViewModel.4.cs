@@ -31,7 +31,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // Only the state check and change happen under the lock, which never spans an await.
             // That way a second call sees Subscribing and returns at once instead of subscribing
             // the sources again.
-            lock (this.iz)
+            lock (this.stateLock)
             {
                 // Only a chart waiting to resubscribe whose view is not the source view starts
                 // subscribing. A source view is marked Subscribed straight away.
@@ -42,7 +42,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 }
                 else if (this.View == ViewDataSource.Source)
                 {
-                    this.State = ItemState.Subscribed;
+                    this.State = ItemState.Ready;
                 }
             }
 
@@ -53,7 +53,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // still moves to Subscribed below.
             if (this.SourceList?.Any() != true)
             {
-                this.SourceItemState = ItemState.InitialisationError;
+                this.SourceItemState = ItemState.Error;
             }
             else
             {
@@ -87,7 +87,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             break;
 
                         default:
-                            var taskC = source.SubscribeAsync();
+                            var taskC = source.InitiateSubscriptionAsync();
                             tasks.Add(taskC);
                             break;
                     }
@@ -98,12 +98,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 await Task.WhenAll(tasks).ConfigureAwait(continueOnCapturedContext: false);
 
                 this.Logger.Log(new UidRendererLogEntry("Chart Sub init done", TraceEventType.Information));
-                this.SourceItemState = ItemState.Subscribed;
+                this.SourceItemState = ItemState.Ready;
             }
 
-            lock (this.iz)
+            lock (this.stateLock)
             {
-                this.State = ItemState.Subscribed;
+                this.State = ItemState.Ready;
             }
 
             return new Status(null, StatusType.Good, true);
@@ -116,7 +116,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // When the init actions were aborted, this returns before any exit action runs, so the
             // error state and the sources are left unchanged.
-            if (this.ComplexItemActionState == ComplexItemActionState.InitActionsAborted)
+            if (this.ComplexItemActionState == ComplexItemActionState.InitActionAborted)
             {
                 var message = string.Format("[{0}] Data: {1} -- Exit Actions will abort from aborted init actions", this.GetType().Name);
                 this.Logger.Log(new LogEntry(message, TraceEventType.Information));
@@ -128,7 +128,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             if (this.InitialSourceList == null || this.InitialSourceList.Count <= 0)
                 return;
 
-            this.ComplexItemActionState = ComplexItemActionState.ExitActionsInProgress;
+            this.ComplexItemActionState = ComplexItemActionState.ExitActionRunning;
 
             foreach (var source in this.InitialSourceList.ToList())
             {
@@ -144,13 +144,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             if (exitActionFailed)
-                this.SetErrorState(ErrorState.ExitActionsFailed, true);
+                this.SetErrorState(ErrorState.ErrorExitAction, true);
             else
-                this.SetErrorState(ErrorState.None, true);
+                this.SetErrorState(ErrorState.NoError, true);
 
             // The list itself is disposed only after every source has been handled.
             this.InitialSourceList.Dispose();
-            this.ComplexItemActionState = ComplexItemActionState.None;
+            this.ComplexItemActionState = ComplexItemActionState.NoActionRunning;
         }
     }
 }

@@ -4,20 +4,13 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.DeviceUI.UidRenderer.Common.Constants;
-using Velledex.DeviceUI.UidRenderer.Common.Enums;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Services;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Resources.CommonInterface;
 using Velledex.Utilities.Common;
 using SciChart.Core.Extensions;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using static Velledex.CCS.InformationModel.Data.NodeAqsExt;
-using static Velledex.DeviceUI.UidRenderer.Common.Helpers.Helper;
-using static Velledex.DeviceUI.UidRenderer.Common.SourceStatusHelper;
 
 
 namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
@@ -33,7 +26,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 		{
 			if (InitialSourceList != null && InitialSourceList.Count > 0)
 			{
-				this.ComplexItemActionState = ComplexItemActionState.InitActions;
+				this.ComplexItemActionState = ComplexItemActionState.InitActionRunning;
 				// Iterates a copy so the source list can change while awaits are pending.
 				foreach (ISourceViewModel item in InitialSourceList.ToList())
 				{
@@ -69,13 +62,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 				else
 				{
 					await UpdateSourceDataAsync();
-					this.ComplexItemActionState = ComplexItemActionState.NoState;
+					this.ComplexItemActionState = ComplexItemActionState.NoActionRunning;
 				}
 			}
 		}
 
 
-		public async Task InvokeRefreshActionsAsync(bool isInitialRefreshAction = false)
+		public override async Task InvokeRefreshActionsAsync(bool isInitialRefreshAction = false)
 		{
 			// Reset so only a success in this pass triggers the wait below.
 			this.IsRefreshAction = false;
@@ -91,7 +84,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 						this.HasRefreshActions = true;
 						if (isInitialRefreshAction)
 						{
-							this.ComplexItemActionState = ComplexItemActionState.RefreshActions;
+							this.ComplexItemActionState = ComplexItemActionState.RefreshActionRunning;
 						}
 						Status status = await ((ISourceActionsHandler)item).InvokeRefreshActionsAsync(this.Label);
 						if (status.IsSuccessful)
@@ -104,7 +97,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 				{
 					await WaitForRefreshActionCompletionAsync();
 				}
-				this.ComplexItemActionState = ComplexItemActionState.NoState;
+				this.ComplexItemActionState = ComplexItemActionState.NoActionRunning;
 				OnTickAddDataPoints();
 				// Cleared under the lock shared with whoever sets it, so a new refresh can start.
 				lock (RefreshActionLock)

@@ -31,7 +31,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 var uidChartContent = (IUidChartContent)item;
 
-                this.State = ItemState.Updating;
+                this.State = ItemState.BusyOperation;
 
                 var labelResult = uidChartContent.GetLabel();
 
@@ -66,7 +66,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 if (resultList != null && resultList.Status.IsSuccessful && resultList.ItemsList != null)
                 {
                     UidRendererServiceLocator.Instance.Logger.Log(new ChartLogEntry(string.Format("ChartViewModel: UpdateChartContent {0}", resultList.ItemsList.Count), System.Diagnostics.TraceEventType.Information));
-                    await this.UpdateSourceViewModelsAsync(resultList.ItemsList).ConfigureAwait(false);
+                    await this.UpdateSourceList(resultList.ItemsList).ConfigureAwait(false);
                 }
 
                 // Done 

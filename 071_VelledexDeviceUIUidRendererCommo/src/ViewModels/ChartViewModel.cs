@@ -48,7 +48,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // it to Complete.
                     if (publishResult.Status?.IsSuccessful == true)
                     {
-                        State = ItemState.Complete;
+                        State = ItemState.Ready;
 
                         if (publishResult.ContentValue != null)
                         {
@@ -92,10 +92,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 foreach (var source in SourceList)
                 {
-                    // SingleOrDefault throws if two initial sources share a DisplayIndex; that
+                    // SingleOrDefault throws if two initial sources share a Name; that
                     // exception stops the loop, so sources after it keep their scaling, and only a
                     // log entry is written.
-                    var initSource = InitialSourceList.SingleOrDefault(s => s.DisplayIndex == source.DisplayIndex);
+                    var initSource = InitialSourceList.SingleOrDefault(s => s.Name == source.Name);
 
                     if (initSource != null)
                     {
@@ -117,7 +117,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
 
                     // Serialises removal with other users of the same lock object on SourceList.
-                    lock (j)
+                    lock (_sourceListLock)
                     {
                         if (SourceList != null)
                         {
@@ -126,7 +126,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                 // Searches a snapshot copy, so SourceList can change while the
                                 // matching source is disposed. Indices that match nothing are
                                 // skipped.
-                                var source = SourceList.ToList().Find(s => s.DisplayIndex == sourceDisplayIndex);
+                                var source = SourceList.ToList().Find(s => s.Name == sourceDisplayIndex);
 
                                 if (source != null)
                                 {
@@ -186,14 +186,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             //Update limits
             if (parameters != null && parameters.ToString() == "Limits")
             {
-                Limits = new ObservableCollection<ILimitViewModel>(o.GetLimits(SourceList, null));
+                Limits = new ObservableCollection<ILimitViewModel>(LimitsResolver.GetLimits(SourceList, null));
 
                 foreach (var source in SourceList)
                 {
                     if (source.VerticalAxis != null)
                     {
                         // Sources without a vertical axis keep their existing Limits.
-                        source.Limits = new ObservableCollection<ILimitViewModel>(o.GetLimits(SourceList, source.VerticalAxis));
+                        source.Limits = new ObservableCollection<ILimitViewModel>(LimitsResolver.GetLimits(SourceList, source.VerticalAxis));
                     }
                 }
             }

@@ -213,7 +213,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // ErrorState is stored even when it is None, but only a real error is forwarded.
             ErrorState = errorState;
 
-            if (errorState == ErrorState.None)
+            if (errorState == ErrorState.NoError)
             {
                 return;
             }
@@ -256,9 +256,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 var errorStateList = errorStates.ToList();
 
                 // now we check the ones we will report on
-                if (errorStateList.Contains(ErrorState.None))
+                if (errorStateList.Contains(ErrorState.NoError))
                 {
-                    errorStateList.Remove(ErrorState.None);
+                    errorStateList.Remove(ErrorState.NoError);
                 }
 
                 // Each sender holds at most one entry, and a later report replaces its earlier
@@ -273,7 +273,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     }
                     else
                     {
-                        // A report carrying only ErrorState.None, or nothing, clears that sender's
+                        // A report carrying only ErrorState.NoError, or nothing, clears that sender's
                         // entry; this is how a child signals recovery.
                         _CurrentActionsErrorDictionaryHolder.Remove(viewModel);
                     }

@@ -166,9 +166,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                 Task.WhenAll(tasks).Wait();
                             }
 
-                            ErrorState = ErrorState.Normal;
+                            ErrorState = ErrorState.NoError;
                             _valueChangeCallbackDictionary?.Clear();
-                            ErrorCallback?.SetErrorState(ErrorState.Normal, true);
+                            ErrorCallback?.SetErrorState(ErrorState.NoError, true);
 
                             var currentContainerLayoutHeirarchy = ContainerLayoutHeirarchy;
                             ContainerLayoutHeirarchy = layoutHeirarchy;
@@ -208,7 +208,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                     lock (_stateLock)
                     {
-                        State = ItemState.Subscribed;
+                        State = ItemState.Ready;
                     }
                 }
 

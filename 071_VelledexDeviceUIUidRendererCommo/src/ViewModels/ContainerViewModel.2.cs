@@ -5,7 +5,6 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
-using Velledex.CCS.InformationModel.Data.IO;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common;
@@ -38,7 +37,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             // Serializes content updates so Status, Content, Label and Help are written together
             // as one set.
-            lock (l)
+            lock (_contentLock)
             {
                 SingleResult<IUidEditDisplayContent> returnValue = uidEditDisplay.GetContent();
                 // A null result, a failed status or missing data all take the error branch below.
@@ -57,12 +56,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // When returnValue is null the inner list holds a single null entry rather
                     // than being empty.
                     var innerStatus = new List<Status> { returnValue?.Status };
-                    Status = new Status(message, type, innerStatus);
+                    Status = new Status(message, type, innerStatus, false);
                     State  = ItemState.Error;
 
                     // Marks the item as a configuration error in addition to setting State to
                     // Error.
-                    SetErrorState(ErrorState.Configuration);
+                    SetErrorState(ErrorState.ErrorLoading);
                 }
             }
         }
@@ -128,9 +127,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <returns>This method does not return a value.</returns>
         protected override void Dispose(bool disposing)
         {
-            // Repeat calls return here, so resources are released at most once; o is set only
+            // Repeat calls return here, so resources are released at most once; _isDisposed is set only
             // after the release steps below.
-            if (o)
+            if (_isDisposed)
             {
                 return;
             }
@@ -143,10 +142,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                 // Each field is nulled after release so that later code and repeat paths find
                 // nothing left to dispose.
-                if (j != null)
+                if (_layoutContentProcessor != null)
                 {
-                    j.Dispose();
-                    j = null;
+                    _layoutContentProcessor.Dispose();
+                    _layoutContentProcessor = null;
                 }
 
                 if (SubWindowLaunchNotificationCallback != null)
@@ -165,88 +164,17 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     LayoutManager = null;
                 }
 
-                if (s != null)
+                if (_pendingPublishContentResultStateChanges != null)
                 {
-                    s.Clear();
-                    s = null;
+                    _pendingPublishContentResultStateChanges.Clear();
+                    _pendingPublishContentResultStateChanges = null;
                 }
             }
 
             // Set even when disposing is false, so a later managed Dispose call will not release
             // the managed resources.
-            o = true;
+            _isDisposed = true;
             base.Dispose(disposing);
-        }
-
-        /// <summary>
-        /// GetItemsAsync is method to be called to asynchronously populate a container view model's ItemsCollection and LayoutItems with
-        /// all of it's ItemViewModels needed to show the content.
-        /// </summary>
-        /// <returns></returns>
-        public virtual async Task<GetItemsResult> GetItemsAsync()
-        {
-            // Starts from the current Status; it is replaced below by either the layout error or
-            // the status of the layout fetch.
-            var getItemsResult = new GetItemsResult(Status);
-
-            //This is invoked from the IUipWindowContent interface
-            State = ItemState.Busy;
-
-            // Reads the spans from LayoutManager as it stands before this call, because the new
-            // manager is only assigned at the end of this method.
-            AssignSpanCount();
-
-            //populate property values for this View Model.
-            InitializeData();
-
-            //This will kick off the asynchronous tasks to download the child container layout objects.
-            SingleResult<IUidLayoutContent> getContentResult = await GetLayoutContentAsync(Content as IUidLayout<IUidLayoutContent>);
-
-            //Make sure this didn't throw any exceptions and that we got something back!
-            if ((getContentResult == null) || (getContentResult.Data == null))
-            {
-                getItemsResult.Status = new Status("Unable to get Container View Model Layout.", StatusType.Error);
-                return getItemsResult;
-            }
-
-            var layoutContent = getContentResult.Data;
-            getItemsResult.Status = getContentResult.Status;
-
-            // retrieve our layout manager.
-            LayoutManager = await j.GetLayoutManagerAsync(layoutContent);
-            return getItemsResult;
-        }
-
-        private async Task<SingleResult<IUidLayoutContent>> GetLayoutContentAsync(IUidLayout<IUidLayoutContent> layoutContent)
-        {
-            // Every exception, including a NullReferenceException from a null layoutContent, is
-            // turned into an error result so callers only need to inspect Status.
-            try
-            {
-                // GetContent is synchronous, so this method completes before its first await
-                // point.
-                SingleResult<IUidLayoutContent> returnValue = layoutContent.GetContent();
-
-                return returnValue;
-            }
-            catch (TimeoutException exception)
-            {
-                var result = new SingleResult<IUidLayoutContent>
-                {
-                    Status = new Status(exception.ToString(), StatusType.Error)
-                };
-
-                return result;
-            }
-            catch (Exception exception)
-            {
-                var result = new SingleResult<IUidLayoutContent>
-                {
-                    Status = new Status(exception.ToString(), StatusType.Error)
-                };
-
-                return result;
-            }
         }
 
         /// <summary>
@@ -282,10 +210,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             try
             {
-                if (j != null)
+                if (_layoutContentProcessor != null)
                 {
-                    j.Dispose();
-                    j = null;
+                    _layoutContentProcessor.Dispose();
+                    _layoutContentProcessor = null;
                 }
             }
             catch (Exception)
@@ -338,7 +266,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             // ToList passes a snapshot, so changes to ItemsCollection during processing do not
             // affect this call.
-            await ProcessLayoutAsync(ItemsCollection.ToList());
+            await ProcessLayoutAsync(ItemList.ToList());
         }
         #endregion
 
@@ -351,7 +279,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // Nothing below assigns Status, so the value returned is null unless Status is set
             // elsewhere while GetContentAsync is awaited.
             Status       = null;  // always set to null so the Status is refreshed for this method
-            var _data    = await j.GetContentAsync();
+            var _data    = await ContentProcessor.GetContentAsync();
 
             // A null result leaves Label, Help and ViewModelType unchanged.
             if (_data != null)
@@ -461,7 +389,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             if (publishContentResult != null && publishContentResult.Status.IsSuccessful)
             {
-                s.Push(publishContentResult.Data);
+                _pendingPublishContentResultStateChanges.Push(publishContentResult.Data);
                 return publishContentResult.Status;
             }
 

@@ -9,13 +9,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     using Velledex.CCS.Common.Subscription.Interfaces;
     using Velledex.CCS.InformationModel.Data;
     using Velledex.DeviceUI.UidRenderer.Common.Events;
-    using Velledex.DeviceUI.UidRenderer.Common.Exceptions;
     using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
     using Velledex.Utilities.Common.Interfaces;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
+    using System.ComponentModel;
     using System.Diagnostics;
     using System.Linq;
     using System.Threading.Tasks;
@@ -37,17 +37,17 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // The lock serializes concurrent callers, so only one subscription attempt runs at
                 // a time. The work is done synchronously and the method returns a completed task,
                 // so callers awaiting it gain no concurrency.
-                lock (l)
+                lock (_contentLock)
                 {
                     SingleResult<SubscriptionId> result = null;
                     var layout = UidNode as IUidLayout;
-                    if (layout is not null && r == null)
+                    if (layout is not null && _subscriptionId == null)
                     {
-                        if (s != null)
+                        if (_pendingPublishContentResultStateChanges != null)
                         {
                             // Pending publishes that were queued for an earlier subscription are
                             // dropped before subscribing again.
-                            s.Clear();
+                            _pendingPublishContentResultStateChanges.Clear();
                         }
 
                         Logger.Log(new LogEntry($"[{this.GetType().Name}] Item : {Label} -- Subscribe to Content Started"));
@@ -64,12 +64,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                         Status = result.Status;
 
-                        // Only a successful call stores the subscription id in r. A later call
-                        // retries only while r is still null, because the guard above skips the
-                        // subscribe once r is set.
+                        // Only a successful call stores the subscription id in _subscriptionId. A later call
+                        // retries only while _subscriptionId is still null, because the guard above skips the
+                        // subscribe once _subscriptionId is set.
                         if (result.Status.IsSuccessful)
                         {
-                            r = result.Data;
+                            _subscriptionId = result.Data;
                             Logger.Log(new LogEntry($"[{this.GetType().Name}] Item : {Label} -- Active Subscription to Content"));
 
                             var containerType = GetType().Name;
@@ -77,7 +77,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             // The tracked item carries the label and concrete type name, so the
                             // subscription can be traced back to this container after the
                             // SubscribeEvent is published.
-                            var trackedSubItem = new TrackedSubscriptionItem(r, trackingParameters);
+                            var trackedSubItem = new TrackedSubscriptionItem(_subscriptionId, trackingParameters);
                             EventAggregator.GetEvent<SubscribeEvent>().Publish(trackedSubItem);
                         }
                         else
@@ -87,8 +87,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             // state.
                             if ((CommonStatus)result.Status.StatusData != CommonStatus.DataCannotChange)
                             {
-                                State = ItemState.None;
-                                SetErrorState(ErrorState.SubscribeToContentError, true);
+                                State = ItemState.Uninitialized;
+                                SetErrorState(ErrorState.ErrorSubscribing, true);
                             }
 
                             Logger.Log(new LogEntry($"[{this.GetType().Name}] Item : {Label} -- Inactive Subscription to Content"));
@@ -148,12 +148,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 }
             }
 
-            // The current id r is published before Status and State change. If the subscription
-            // never succeeded, r is null.
-            EventAggregator.GetEvent<UnsubscribeEvent>().Publish(r);
+            // The current id _subscriptionId is published before Status and State change. If the subscription
+            // never succeeded, _subscriptionId is null.
+            EventAggregator.GetEvent<UnsubscribeEvent>().Publish(_subscriptionId);
             Status = subGoneResult?.Status;
-            State = ItemState.None;
-            SetErrorState(ErrorState.SubscribeToContentError, true);
+            State = ItemState.Uninitialized;
+            SetErrorState(ErrorState.ErrorSubscribing, true);
         }
 
         /// <summary>
@@ -166,21 +166,21 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             // start the workers only if the content has published something
             if (publishResult.Status.IsSuccessful &&
-                (publishResult.SubscriptionId == r))
+                (publishResult.SubscriptionId == _subscriptionId))
             {
-                if (s != null)
+                if (_pendingPublishContentResultStateChanges != null)
                 {
                     // The publish is queued even if a worker is already running, so that worker
                     // can pick it up. If s is null, only a worker start is triggered and the data
                     // itself is not queued.
-                    s.Push(publishResult);
+                    _pendingPublishContentResultStateChanges.Push(publishResult);
                 }
 
                 var startProcessing = false;
                 // Checking and setting IsProcessingContentPublish under lock t guarantees that one
                 // caller at most starts a worker. Resetting the flag is left to the worker. If the
                 // flag is never cleared, no further worker starts.
-                lock (t)
+                lock (_stateLock)
                 {
                     if (!IsProcessingContentPublish)
                     {
@@ -194,7 +194,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     // LongRunning asks the scheduler for a dedicated thread, so a worker that
                     // keeps processing does not hold a thread-pool thread.
-                    Task.Factory.StartNew(() => ProcessContentPublish(), TaskCreationOptions.LongRunning);
+                    Task.Factory.StartNew(() => ProcessContentPublishAsync(), TaskCreationOptions.LongRunning);
                 }
             }
             else
@@ -213,7 +213,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         private async Task ProcessContentPublishAsync()
         {
             // do nothing if we were initialized with a data object
-            if (UidNode.Content is IModelData data)
+            if (Content is IModelData data)
             {
                 return;
             }
@@ -250,7 +250,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <param name="lists">The lists.</param>
         private async Task UpdateStateByStateStraetgyAsync(List<IItemViewModel> lists)
         {
-            foreach (var childViewModel in lists)
+            foreach (var childViewModel in lists.OfType<ItemViewModel>())
             {
                 try
                 {
@@ -291,14 +291,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // and the loop then moves on to the remaining children.
                     if (ex is not WarningException)
                     {
-                        childViewModel.State = ItemState.SystemError;
-                        childViewModel.Status = new Status(CommonStatus.Exception, ex);
+                        childViewModel.State = ItemState.Error;
+                        childViewModel.Status = new Status(CommonStatus.Exception, StatusType.Error, new Status(ex.Message), false);
                         // The tooltip gets a status string only when an inner status code equals
                         // the exception message. Otherwise null is appended, which leaves the
                         // tooltip text unchanged.
-                        childViewModel.Tooltip += childViewModel.Status.InnerStatuses.FirstOrDefault(c => c.Code == ex.Message)?.StatusString;
+                        childViewModel.Tooltip += childViewModel.Status.InnerStatuses.FirstOrDefault(c => Equals(c.StatusData, ex.Message))?.StatusData;
 
-                        var message1 = string.Format("Item {0}: {1} -- NodeId: \"{2}\", \"{3}\", Exception while processing content... Exception: \n{4}", childViewModel.GetType().Name, childViewModel.Label, childViewModel.UidNode.Id, childViewModel.UidNode.BrowseName, ex.ToString());
+                        var message1 = string.Format("Item {0}: {1} -- NodeId: \"{2}\", \"{3}\", Exception while processing content... Exception: \n{4}", childViewModel.GetType().Name, (childViewModel as IParameterViewModel)?.Label ?? (childViewModel as IContainerViewModel)?.Label, (childViewModel as IParameterViewModel)?.ParameterReferenceId, (childViewModel as IParameterViewModel)?.BrowseName, ex.ToString());
                         var containerLogEntry1 = new ContainerLogEntry($"{GetType().Name}-{Label} :", message1, TraceEventType.Critical);
                         Logger.Log(containerLogEntry1);
                     }

@@ -124,13 +124,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
       ErrorState = errorState;
 
       List<ErrorState> states;
-      if (ErrorState == ErrorState.None)
+      if (ErrorState == ErrorState.NoError)
       {
         states = new List<ErrorState>();
       }
       else
       {
-        states = v.ToList();
+        states = _controllerErrors.ToList();
       }
 
       UpdateAndNotifyErrorCallback(states);
@@ -178,33 +178,33 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
       // Per-child states are replaced or removed, never appended, so a child that reports again
       // with fewer errors drops its old ones; an empty list (after stripping None) removes the
       // child entirely.
-      lock (ka)
+      lock (_errorDictionaryLock)
       {
         var states = errorStates != null ? errorStates.ToList() : new List<ErrorState>();
 
         // List.Remove drops only the first None; any further None entries stay in the list.
-        if (states.Contains(ErrorState.None))
+        if (states.Contains(ErrorState.NoError))
         {
-          states.Remove(ErrorState.None);
+          states.Remove(ErrorState.NoError);
         }
 
         if (states.Count <= 0)
         {
-          if (u.ContainsKey(sourceItemViewModel))
+          if (_errorDictionary.ContainsKey(sourceItemViewModel))
           {
-            u.Remove(sourceItemViewModel);
+            _errorDictionary.Remove(sourceItemViewModel);
           }
         }
         else
         {
-          if (!u.ContainsKey(sourceItemViewModel))
+          if (!_errorDictionary.ContainsKey(sourceItemViewModel))
           {
-            u.Add(sourceItemViewModel, states);
+            _errorDictionary.Add(sourceItemViewModel, states);
           }
           else
           {
-            u[sourceItemViewModel].Clear();
-            u[sourceItemViewModel].AddRange(states);
+            _errorDictionary[sourceItemViewModel].Clear();
+            _errorDictionary[sourceItemViewModel].AddRange(states);
           }
         }
 
@@ -212,7 +212,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         // its errors cannot hide errors still held by another.
         var allErrorStates = new List<ErrorState>();
 
-        foreach (var errorState in u.Values)
+        foreach (var errorState in _errorDictionary.Values)
         {
           allErrorStates.AddRange(errorState);
         }
@@ -256,25 +256,25 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     {
       // The container's own state is folded in before deduplication; for example, children
       // reporting A, B, A with own state B yield A, B.
-      if (ErrorState != ErrorState.None)
+      if (ErrorState != ErrorState.NoError)
       {
         errorStates.Add(ErrorState);
       }
 
-      // The list is cleared before v is reassigned, so any holder of the previous list instance
+      // The list is cleared before _controllerErrors is reassigned, so any holder of the previous list instance
       // also sees it emptied.
-      v.Clear();
-      v = errorStates.Distinct().ToList();
+      _controllerErrors.Clear();
+      _controllerErrors = errorStates.Distinct().ToList();
 
       if (ErrorCallback != null)
       {
         // The merged list is passed up to the parent container, which tracks it under this
         // container as its source.
-        ErrorCallback.OnErrorNotify(v, this);
+        ErrorCallback.OnErrorNotify(_controllerErrors, this);
         return;
       }
 
-      if (!o)
+      if (!_isDisposed)
       {
         Logger.Log(new UidRendererLogEntry("ErrorCallback is null", new List<string> { "UpdateAndNotifyErrorCallback" }, TraceEventType.Warning));
       }

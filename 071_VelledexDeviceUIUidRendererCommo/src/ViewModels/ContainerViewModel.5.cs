@@ -61,7 +61,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         private async Task ExecuteAsync()
         {
-            await d();
+            await LoadDataAsync();
         }
 
         private async Task ReleaseContainerAsync()

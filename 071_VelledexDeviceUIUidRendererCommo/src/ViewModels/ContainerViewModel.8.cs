@@ -3,8 +3,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
-using Velledex.DeviceUI.UidRenderer.Common.Services;
-using Velledex.DeviceUI.UidRenderer.Common.UiRefresh;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common;
 using System;
@@ -37,7 +35,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 bool isLayoutNode = false;
 
                 bool lockTaken = false;
-                var containerViewModelLock = containerViewModelSynchronizationToken; //synchronization object to make this method sequential
+                var containerViewModelLock = _contentLock; //synchronization object to make this method sequential
                 try
                 {
                     System.Threading.Monitor.Enter(containerViewModelLock, ref lockTaken);
@@ -77,7 +75,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         // result may be null here, so the inner status list can hold a single null
                         // entry.
                         this.Status =
-                            new Status("Unsuccessful GetContent(...) result.", StatusType.Error, new List<Status>() { result?.Status });
+                            new Status("Unsuccessful GetContent(...) result.", StatusType.Error, new List<Status>() { result?.Status }, false);
                         Logger.Log(new ContainerLogEntry(this.Label, "GetUidLayoutContentAsync(...) returned a Failed Status.", TraceEventType.Error));
                     }
 
@@ -85,7 +83,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                 // The lock is released across the awaited call above. It is taken again only to
                 // publish Content, so the network round trip never runs while holding it.
-                containerViewModelLock = containerViewModelSynchronizationToken;
+                containerViewModelLock = _contentLock;
                 lockTaken = false;
                 try
                 {
@@ -108,20 +106,20 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 else
                 {
                     this.Status = new Status("Null Container content.", StatusType.Error);
-                    this.State = ItemState.HasErrors;
-                    this.SetErrorState(ErrorState.UidError, true);
+                    this.State = ItemState.Error;
+                    this.SetErrorState(ErrorState.ErrorLoading, true);
                 }
 
                 // Once a processor exists it is kept for every later call, even if the content
                 // type changes. If the content matches neither type, no processor is set and no
                 // items are extracted.
-                if (this.rendererLayoutContentProcessor == null)
+                if (this._layoutContentProcessor == null)
                 {
                     //Processors are time-consuming objects to instantiate. Instantiate once, then re-use.
 
                     if (content is IUidLayoutContent)
                     {
-                        this.rendererLayoutContentProcessor = new RendererLayoutContentProcessor(
+                        this._layoutContentProcessor = new RendererLayoutContentProcessor(
                             this.Logger,
                             this.EventAggregator,
                             this.IsForBulkEdit); //dedicated class for Layout Content only
@@ -131,7 +129,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // up with the edit display processor.
                     if (content is IUidEditDisplayContent)
                     {
-                        this.rendererLayoutContentProcessor = new EditDisplayContentProcessor(
+                        this._layoutContentProcessor = new EditDisplayContentProcessor(
                             this.Logger,
                             this.IsForBulkEdit); //dedicated class for Edit Display
                     }
@@ -139,7 +137,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                 // When either is missing, getItemsResult stays null and the method returns null
                 // rather than a failed result.
-                if (this.rendererLayoutContentProcessor != null
+                if (this._layoutContentProcessor != null
                     && rendererLayoutContentInfo != null)
                 {
                     Logger.Log(
@@ -150,7 +148,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // Wall-clock timestamp used only to report elapsed milliseconds. For example,
                     // start 10:00:00.250 and end 10:00:01.000 logs 750 ms.
                     var stopwatch = DateTime.UtcNow;
-                    var result = await this.rendererLayoutContentProcessor.ExtractItemsAsync(// second pass: create the children
+                    var result = await this._layoutContentProcessor.ExtractItemsAsync(// second pass: create the children
                                                                                               rendererLayoutContentInfo,
                                                                                               this.UidNode);
                     var delta = DateTime.UtcNow - stopwatch;
@@ -192,7 +190,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                         // This uses a different lock from the one guarding UidNode and Content, so
                         // the item swap does not contend with those reads.
-                        var itemListLock = itemListSynchronizationToken;
+                        var itemListLock = _itemListLock;
                         lockTaken = false;
                         try
                         {
@@ -270,7 +268,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // The node supplies its own client, so each layout node fetches content through the
             // client it carries.
-            return await uidLayoutNode.UidClient.GetUidLayoutContentAsync<IUidLayoutContent>(uidLayoutNode);
+            return await Task.Run(() => uidLayoutNode.GetContent());
         }
     }
 }

@@ -160,7 +160,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             UidNode = uidItem;
             // The view model starts in LoadingData and only leaves it through the load path; on
             // failure it moves to Error.
-            State = ItemState.LoadingData;
+            State = ItemState.BusyOperation;
             _errorDictionary = new Dictionary<IItemViewModel, List<ErrorState>>();
             _controllerErrors = new List<ErrorState>();
             _layoutManagerFactory = layoutManagerFactory;
@@ -278,7 +278,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // reads the inner statuses must handle a null entry.
                     Status = new Status("Unsuccessful GetContent(...) result.", StatusType.Failure, new List<Status> { uidContent != null ? uidContent.Status : null }, false);
                     State = ItemState.Error;
-                    SetErrorState(ErrorState.ContentRetrievalFailure, true);
+                    SetErrorState(ErrorState.ErrorLoading, true);
                     return;
                 }
 

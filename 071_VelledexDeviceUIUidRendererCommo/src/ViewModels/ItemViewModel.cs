@@ -14,7 +14,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     using Velledex.Utilities.Common;
     using Velledex.Utilities.Common.ViewModels;
 
-    public abstract class ItemViewModel : BaseViewModel, IItemViewModel
+    public abstract partial class ItemViewModel : BaseViewModel, IItemViewModel, IItemErrorCallback, IErrorNotification
     {
         private readonly object lockObject = new object();
         private ILayoutRule layoutRule = new LayoutRule();
@@ -239,7 +239,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             // These setters go through RaiseAndSetIfChanged. Moving the spans from 0 to 1 raises
             // OnPropertyChanged, which queues a CalculateSize during construction.
-            this.State = ItemState.Update;
+            this.State = ItemState.Uninitialized;
             this.XSpanCount = 1;
             this.YSpanCount = 1;
             this.Status = null;

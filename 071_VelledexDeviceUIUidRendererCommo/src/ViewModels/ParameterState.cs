@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Timers;
 using Velledex.CCS.Common.Data;
+using ValueData = Velledex.CCS.Common.Data.ValueData;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;
 using Velledex.Utilities.Common.ViewModels;
@@ -99,18 +100,18 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // Setting State here also records Unknown as ChangedState. Unknown has no message, so
             // StateInformation is then set explicitly.
-            this.State = ParameterStateEnum.Unknown;
+            this.State = ParameterStateEnum.NotReady;
             this.StateInformation = string.Empty;
             // Each key can be added only once, so adding a state twice throws. Only states listed
             // here change StateInformation when State is set.
             analogMessages.Add(ParameterStateEnum.InvalidInput, ErrorMessages.ParameterInvalidInput);
-            analogMessages.Add(ParameterStateEnum.EditPending, ErrorMessages.ParameterEditPending);
+            analogMessages.Add(ParameterStateEnum.WritePending, ErrorMessages.ParameterEditPending);
             analogMessages.Add(ParameterStateEnum.SuccessfullyEdited, ErrorMessages.ParameterSuccessfullyEdited);
             analogMessages.Add(ParameterStateEnum.SuccessfullyWritten, ErrorMessages.ParameterSuccessfullyWritten);
-            analogMessages.Add(ParameterStateEnum.WriteError, ErrorMessages.ParameterErrorWriting);
-            analogMessages.Add(ParameterStateEnum.InvalidSubscription, ErrorMessages.ParameterInactiveSubscription);
+            analogMessages.Add(ParameterStateEnum.ErrorWriting, ErrorMessages.ParameterErrorWriting);
+            analogMessages.Add(ParameterStateEnum.InactiveSubscription, ErrorMessages.ParameterInactiveSubscription);
             analogMessages.Add(ParameterStateEnum.BadValueQuality, ErrorMessages.ParameterBadValueQuality);
-            analogMessages.Add(ParameterStateEnum.EditedWriteAsOne, ErrorMessages.ParameterEditedWriteAsOne);
+            analogMessages.Add(ParameterStateEnum.ModifiedWriteAsOneRelation, ErrorMessages.ParameterEditedWriteAsOne);
             analogMessages.Add(ParameterStateEnum.UncertainValueQuality, ErrorMessages.ParameterUncertainValueQuality);
             analogMessages.Add(ParameterStateEnum.RefreshActionFailed, ErrorMessages.RefreshActionFailedQuality);
         }
@@ -147,7 +148,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // shows.
                 if (state == ParameterStateEnum.SuccessfullyEdited ||
                     state == ParameterStateEnum.InvalidInput ||
-                    state == ParameterStateEnum.WriteError)
+                    state == ParameterStateEnum.ErrorWriting)
                 {
                     // A new edit after a completed write cancels the pending recheck, so the timer
                     // cannot later overwrite the edit with a refreshed state.
@@ -217,7 +218,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 return;
             }
 
-            SecondaryState = ParameterStateEnum.Valid;
+            SecondaryState = ParameterStateEnum.Ready;
         }
 
         /// <summary>
@@ -321,13 +322,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         }
 
         /// <summary>
-        /// Refreshes the state to <see cref="ParameterStateEnum.Valid"/>
+        /// Refreshes the state to <see cref="ParameterStateEnum.Ready"/>
         /// </summary>
         public void RefreshState()
         {
             lock (stateLock)
             {
-                this.State = ParameterStateEnum.Valid;
+                this.State = ParameterStateEnum.Ready;
             }
         }
 
@@ -358,11 +359,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 var currentValue = valueAttribute as IValueAttributeViewModel;
                 if (valueAttribute.IsSubscriptionActive && !valueAttribute.IsError)
                 {
-                    calculatedState = ParameterStateEnum.Valid;
+                    calculatedState = ParameterStateEnum.Ready;
                 }
                 else if (!valueAttribute.IsSubscriptionActive)
                 {
-                    calculatedState = ParameterStateEnum.InvalidSubscription;
+                    calculatedState = ParameterStateEnum.InactiveSubscription;
                 }
                 else if (currentValue?.DataQuality == null)
                 {

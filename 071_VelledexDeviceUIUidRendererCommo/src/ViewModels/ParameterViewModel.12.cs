@@ -4,18 +4,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     using Velledex.CCS.Common.Logging.Interfaces;
     using Velledex.CCS.Common.Status;
     using Velledex.CCS.Common.Subscription.Interfaces;
-    using Velledex.CCS.Common.Subscription.Interfaces.Notification;
     using Velledex.CCS.InformationModel.Data;
-    using Velledex.DeviceUI.UidRenderer.Common.DataTemplates;
-    using Velledex.DeviceUI.UidRenderer.Common.Enumerations;
-    using Velledex.DeviceUI.UidRenderer.Common.ExtensionMethods;
     using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
-    using Velledex.DeviceUI.UidRenderer.Common.Resource;
-    using Velledex.DeviceUI.UidRenderer.Common.RunLogic.Policies;
-    using Velledex.DeviceUI.UidRenderer.Common.ServiceLocator;
-    using Velledex.DeviceUI.UidRenderer.Common.Utility;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
-    using Velledex.Utilities.Common.Synchronization;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

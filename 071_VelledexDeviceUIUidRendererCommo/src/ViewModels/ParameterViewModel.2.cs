@@ -1,6 +1,7 @@
 using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.CCS.Common.Data;
+using ValueData = Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -17,7 +18,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         private void WriteValue()
         {
-            lock (na)
+            lock (_mutualExclusive)
             {
                 // The state is set before the write so that RevertState on failure can return to
                 // the state held before it.
@@ -26,7 +27,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 SingleResult<string> writeResult = null;
                 // nb is always taken inside na here, so any other path holding both must take them
                 // in the same order.
-                lock (nb)
+                lock (_saveSyncObj)
                 {
                     if (UidNode != null && IsMarkedForBulkTransfer != null)
                     {
@@ -88,7 +89,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 }
 
                 // This is reached only when the status reports success.
-                a(true);
+                SetValueWritten(true);
             }
         }
 
@@ -129,14 +130,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             bool flag = false;
             // The value is read under na, but validity is applied under ad after na is released.
-            lock (na)
+            lock (_mutualExclusive)
                 flag = Value != null && ((IAttributeViewModel)Value).Data != null;
             SetValueValidity(flag);
         }
 
         public void SetValueValidity(bool isValid)
         {
-            lock (ad)
+            lock (_validityLock)
             {
                 if (Value != null)
                     ((IOverruleDataAttributeViewModel)Value).SetValidity(isValid);
@@ -145,7 +146,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         public void UpdateValueSecondaryQuality(ValueData.QualityEnum secondaryQualityEnum)
         {
-            lock (ad)
+            lock (_validityLock)
             {
                 if (Value != null)
                     Value.DataQuality.UpdateSecondaryQuality(secondaryQualityEnum);

@@ -15,9 +15,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using Velledex.DeviceUI.UidRenderer.Interfaces.ViewModel.Service;
 using Velledex.CCS.Common.Async;
-using Velledex.DeviceUI.UidRenderer.Interfaces.Service;
 
 namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 {
@@ -221,7 +219,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         protected override void Dispose(bool disposing)
         {
             // Dispose runs only once; later calls return at once.
-            if (br)
+            if (isDisposed)
                 return;
 
             if (disposing)
@@ -231,11 +229,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 var awaitable = Task.Run(async () =>
                 {
                     if(IsSubscriptionSet == true)
-                        await TerminateSubscriptionAsync().ConfigureAwait(false);
+                        await UnsubscribeAsync().ConfigureAwait(false);
                 }).ConfigureAwait(false);
             }
 
-            br = true;
+            isDisposed = true;
             base.Dispose(disposing);
         }
         #endregion
@@ -265,7 +263,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// </summary>
         public async void ResetFlags()
         {
-            _ParameterState.ResetFlags();
+            ParameterStatus.ResetFlags();
 
             var value = Value as dynamic;
             // The value object is reached dynamically; a missing value yields false instead of
@@ -402,12 +400,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                                 // boxed number; a boxed value other than
                                                 // "Enumeration" is read as uint and turned into its
                                                 // decimal text.
-                                                var stringValue = classValue?.PrimitiveValue as string;
+                                                var stringValue = classValue?.Value as string;
                                                 // !! returns byte 37
                                                 // Enum 
                                                 if (stringValue == null)
                                                 {
-                                                    var objectValue = classValue?.BoxedValue;
+                                                    var objectValue = classValue?.Value;
 
                                                     stringValue = objectValue?.ToString();
 
@@ -415,7 +413,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                                     {
                                                         if (!stringValue.Equals("Enumeration", StringComparison.InvariantCultureIgnoreCase))
                                                         {
-                                                            stringValue = ((uint)classValue.BoxedValue).ToString();
+                                                            stringValue = ((uint)classValue.Value).ToString();
 
                                                         }
                                                         else
@@ -445,7 +443,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         var result = Value as dynamic;
                         result?.InitiateSubscription();
 
-                        Class.InitiateSubscription();
+                        _ = Class.SubscribeAsync();
                     }
 
                     catch (Exception e)

@@ -6,8 +6,8 @@ using Velledex.Utilities.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using System.Runtime.CompilerServices;
+using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Async;
 
@@ -19,12 +19,6 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     /// </summary>
     public abstract partial class ParameterViewModel : ItemViewModel, IParameterViewModel, IEquatable<ParameterViewModel>
     {
-        public async Task<Velledex.CCS.Common.Status.Status> UnsubscribeAsync()
-        {
-            
-            return await base.UnsubscribeAsync();
-        }
-
         protected virtual List<IAttributeViewModel> AddAdditionalAttributesSubscription() => new List<IAttributeViewModel>();
 
         protected virtual async Task PostSubscriptionsAsync() { }
@@ -92,22 +86,22 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     // Validity is re-read only for grid parameters. Elsewhere a Validity change is
                     // logged and nothing more.
-                    Task.Run(async () => await ValidityAttribute?.ReadAttributeDataAsync());
+                    Task.Run(async () => await ValidityFacade?.GetDataAsync(true));
                 }
                 else if (attribute.Name == "Visibility")
                 {
-                    Task.Run(async () => await VisibilityAttribute?.ReadAttributeDataAsync());
+                    Task.Run(async () => await VisibilityFacade?.GetDataAsync(true));
                 }
                 else if (attribute.Name == "IsModified")
                 {
                     Task.Run(async () =>
                     {
-                        await IsModifiedAttribute?.ReadAttributeDataAsync();
+                        await IsModified?.GetDataAsync(true);
                     });
                 }
                 else if (attribute.Name == "Value")
                 {
-                    Task.Run(async () => await Value?.ReadAttributeDataAsync());
+                    Task.Run(async () => await Value?.GetDataAsync(true));
                 }
             }
             catch (Exception e)

@@ -26,13 +26,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             // Priority order: a modified-load path first, then a sibling edit (MatchChanged), then
-            // a plain refresh only when f() is false. Reordering changes which state wins when
+            // a plain refresh only when IsValueFrozen() is false. Reordering changes which state wins when
             // several apply.
             if (isLoadForModified)
             {
-                if (f())
+                if (IsValueFrozen())
                 {
-                    ParameterStatus.SetState(ParameterStateEnum.Normal, Value.DataQuality.GetSecondaryQuality(), Value);
+                    ParameterStatus.SetState(ParameterStateEnum.Ready, Value.DataQuality.GetSecondaryQuality(), Value);
                 }
                 else
                 {
@@ -40,26 +40,26 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     ParameterStatus.SetSecondaryQuality(Value.DataQuality.GetSecondaryQuality());
                 }
             }
-            else if (ah)
+            else if (IsMatchingGroupModified)
             {
                 ParameterStatus.SetState(ParameterStateEnum.MatchChanged);
             }
-            else if (!f())
+            else if (!IsValueFrozen())
             {
-                lock (aa)
+                lock (_mutualExclusive)
                 {
                     if (Value != null)
                     {
                         // A sibling edit also counts as modified for the refresh, so the display
                         // stays flagged while either this value or a linked one differs.
-                        ParameterStatus.RefreshState(Value, IsParameterValueModified || ah);
+                        ParameterStatus.RefreshState(Value, IsParameterValueModified || IsMatchingGroupModified);
                     }
                 }
             }
 
             // Runs on every path that gets past the null status check, including when no branch
             // changed the state.
-            k();
+            RaisePropertyChange();
         }
 
         #endregion
@@ -71,7 +71,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // Every non-None state is logged, even when notification is suppressed or the state
             // has not changed.
-            if (errorState != ErrorState.None)
+            if (errorState != ErrorState.NoError)
             {
                 //log error
                 var logEntry = new RendererLogEntry.ParameterLogEntry($"\"{Label}\" Parameter updated error state from {ErrorState} to {errorState}. WillNotifyCallback? {willNotify}", new List<string> { nameof(ErrorCallback.OnErrorNotify) }, TraceEventType.Error);
@@ -166,32 +166,32 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         }
 
         /// <summary>
-        /// Holds ai for the whole recompute, so concurrent notifications from linked parameters
-        /// cannot interleave their reset of ah with another's state evaluation. ah is cleared first
+        /// Holds _matchingGroupLock for the whole recompute, so concurrent notifications from linked parameters
+        /// cannot interleave their reset of IsMatchingGroupModified with another's state evaluation. IsMatchingGroupModified is cleared first
         /// and is true afterwards only if another group member reports IsModified while an edit is
         /// in progress.
         /// </summary>
         public void Notify(IParameterViewModel parameterViewModel, bool isEditInProgress)
         {
-            lock (ai)
+            lock (_matchingGroupLock)
             {
-                ah = false;
+                IsMatchingGroupModified = false;
 
                 if (isEditInProgress)
                 {
-                    lock (af)
+                    lock (_writeAsOneParametersLock)
                     {
-                        if (ae != null)
+                        if (WriteAsOneItems != null)
                         {
-                            // Iterates a snapshot (ToList) taken under af, so the group list may
+                            // Iterates a snapshot (ToList) taken under _writeAsOneParametersLock, so the group list may
                             // be replaced or changed elsewhere without breaking this loop. Null
                             // entries, failed lookups and this parameter's own node are skipped.
-                            foreach (var matchingGroup in ae.ToList())
+                            foreach (var matchingGroup in WriteAsOneItems.ToList())
                             {
                                 if (matchingGroup != null && matchingGroup.Status != null && matchingGroup.Status.IsSuccessful && matchingGroup.Data != null && matchingGroup.Data != UidNode)
                                 {
                                     var isModified = new AggregateAttributeViewModel(matchingGroup.Data, new List<string> { nameof(IsModified) });
-                                    var modifiedAttributeViewModel = new AttributeViewModelFacade(nameof(IsModified), isModified, Logger, bu);
+                                    var modifiedAttributeViewModel = new AttributeViewModelFacade(nameof(IsModified), isModified, Logger, EventAggregator);
                                     // The result is read straight after this call without
                                     // awaiting, so Data is only usable if GetDataAsync(false) has
                                     // filled it by the time it returns; a non-bool or null Data
@@ -200,7 +200,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                                     if (modifiedAttributeViewModel.Data is bool && (bool)modifiedAttributeViewModel.Data)
                                     {
-                                        ah = true;
+                                        IsMatchingGroupModified = true;
                                         // One modified sibling is enough to mark the match-changed
                                         // state, so the remaining members are not queried.
                                         break;

@@ -194,7 +194,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // set.
             if (ParameterStatus != null)
             {
-                ParameterStatus.SetState(Interfaces.ParameterStateEnum.ReadWrite);
+                ParameterStatus.SetState(ParameterStateEnum.WritePending);
             }
 
             SingleResult<string> writeResult = null;

@@ -81,7 +81,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // has loaded, so they can read the initialized attributes.
             SetMaskFormat();
             GenerateMaskFormat();
-            return Status.Success;
+            return new Status(null, Velledex.CCS.Common.Status.StatusType.Success, true);
         }
 
         #endregion

@@ -663,7 +663,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     TraceEventType.Error));
 
                 // Any initialization failure here is reported as a communication error.
-                this.SetErrorState(ErrorState.CommunicationError, true);
+                this.SetErrorState(ErrorState.ErrorReading, true);
             }
 
             return Task.CompletedTask;
@@ -687,13 +687,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // back to 10.
                 switch (this.ChartHeightEnum)
                 {
-                    case HeightAndWidthEnum.ExtraSmall:
+                    case HeightAndWidthEnum.XSmall:
                     case HeightAndWidthEnum.Small:
                         this.TrendingTickMarks = (int)MajorDeltaByChartSize.SmallChartTickMark;
                         break;
                     case HeightAndWidthEnum.Medium:
                     case HeightAndWidthEnum.Large:
-                    case HeightAndWidthEnum.ExtraLarge:
+                    case HeightAndWidthEnum.XLarge:
                         this.TrendingTickMarks = (int)MajorDeltaByChartSize.MediumChartTickMark;
                         break;
                     default:

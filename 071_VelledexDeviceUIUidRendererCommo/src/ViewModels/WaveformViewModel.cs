@@ -661,12 +661,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
             else
             {
-                readWriteRequired = ((uint)Handling & (uint)AttributeHandlingEnum.ReadWriteEnabled) != 0;
+                readWriteRequired = ((uint)Handling & (uint)AttributeHandlingEnum.ReadWrite) != 0;
                 itemViewModel.IsReadOnly = !readWriteRequired;
             }
 
             itemViewModel.View = View;
-            itemViewModel.SetErrorNotificationCallback(this);
+            ((IItemErrorCallback)itemViewModel).SetErrorNotificationCallback(this);
             // If the created view model does not implement IParameterViewModel, the cast yields
             // null and the caller skips the point.
             return itemViewModel as IParameterViewModel;
@@ -762,7 +762,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 await ((IItemViewModelDataInitialization)VerticalAxis).InitializeDataAsync();
             }
 
-            State = ItemState.Initialized;
+            State = ItemState.ReadyForSubscription;
             // Success is always reported here. An axis that fails to load leaves VerticalAxis at
             // its previous value and still ends in Initialized.
             return new Status(null, Velledex.CCS.Common.Status.StatusType.Uninitialized, true);
@@ -784,14 +784,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // Only an initialized graph in a non-offline view subscribes. An offline view is
                 // marked Subscribed at once, with nothing to subscribe to. Any other state returns
                 // without changing anything.
-                if (State == ItemState.Initialized && ViewDataSource.Offline != View)
+                if (State == ItemState.ReadyForSubscription && ViewDataSource.Offline != View)
                 {
                     State = ItemState.Subscribing;
                     shouldSubscribe = true;
                 }
                 else if (ViewDataSource.Offline == View)
                 {
-                    State = ItemState.Subscribed;
+                    State = ItemState.Ready;
                 }
             }
             finally
@@ -820,7 +820,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             
             // State is written after the await and outside the lock. Once subscribing has started,
             // the lock no longer orders later state changes.
-            State = ItemState.Subscribed;
+            State = ItemState.Ready;
             return new Status(null, Velledex.CCS.Common.Status.StatusType.Uninitialized, true);
         }
 
