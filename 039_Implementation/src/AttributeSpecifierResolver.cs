@@ -30,16 +30,16 @@ public class AttributeSpecifierResolver
     /// </summary>
     private readonly List<AttributeNameEnum> _Hart5ChildAttributes = new List<AttributeNameEnum>
     {
-        AttributeNameEnum.Members, AttributeNameEnum.Members, AttributeNameEnum.Element, AttributeNameEnum.ResponseCode, AttributeNameEnum.Xref
+        AttributeNameEnum.Members, AttributeNameEnum.Members, AttributeNameEnum.ReferenceArrayElement, AttributeNameEnum.ResponseCodes, AttributeNameEnum.Xref
     };
 
     /// <summary>
     /// Menu and VarList items keep collection-change subscriptions and child lookups on the device;
     /// any other item type is sent to SceneBuilder.
     /// </summary>
-    private readonly List<ReferenceIdentifier.ItemTypeEnum> _Hart5SubscribeValidParents = new List<ReferenceIdentifier.ItemTypeEnum>
+    private readonly List<ItemTypeEnum> _Hart5SubscribeValidParents = new List<ItemTypeEnum>
     {
-        ReferenceIdentifier.ItemTypeEnum.Menu, ReferenceIdentifier.ItemTypeEnum.VarList
+        ItemTypeEnum.Menu, ItemTypeEnum.VariableList
     };
 
     /// <summary>
@@ -104,7 +104,7 @@ public class AttributeSpecifierResolver
                     {
                         var nonDeviceSpecifier = new GetAttributesSpecifier(
                             getAttributesSpecifier.DdItemReferenceIdentifier,
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.SceneBuilder),
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
                             nonDeviceAttributeSpecifiers,
                             getAttributesSpecifier.Context);
                         getAttributesSpecifiers.Add(nonDeviceSpecifier);
@@ -124,7 +124,7 @@ public class AttributeSpecifierResolver
                         // the full list sends the same set to SceneBuilder.
                         getAttributesSpecifiers.Add(new GetAttributesSpecifier(
                             getAttributesSpecifier.DdItemReferenceIdentifier,
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.SceneBuilder),
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
                             getAttributesSpecifier.Attributes,
                             getAttributesSpecifier.Context));
                     }
@@ -225,7 +225,7 @@ public class AttributeSpecifierResolver
                         return new SubscribeAttributeSpecifier(
                             subscribeAttributeSpecifier.Id,
                             (DdItemReferenceIdentifier)subscribeAttributeSpecifier.ReferenceIdentifier,
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.SceneBuilder),
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
                             subscribeAttributeSpecifier.Attribute,
                             subscribeAttributeSpecifier.Interval,
                             subscribeAttributeSpecifier.PublishCallback,
@@ -267,7 +267,7 @@ public class AttributeSpecifierResolver
                         return new SubscribeCollectionChangeSpecifier(
                             subscribeCollectionChangeSpecifier.Id,
                             referenceIdentifier,
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.SceneBuilder),
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
                             subscribeCollectionChangeSpecifier.AttributeKeyword,
                             subscribeCollectionChangeSpecifier.Interval,
                             subscribeCollectionChangeSpecifier.PublishCallback,
@@ -304,7 +304,7 @@ public class AttributeSpecifierResolver
                     {
                         return new GetChildrenSpecifier(
                             getChildrenSpecifier.DdItemReferenceIdentifier,
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.SceneBuilder),
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
                             getChildrenSpecifier.Context);
                     }
                 }

@@ -12,6 +12,8 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 /// <summary>
 /// A technology independent implementation of Ccs.Configuration.Interfaces.IConfigurationManager.
 /// </summary>
@@ -27,15 +29,15 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	/// <summary>
 	/// This function retrieves the CCS representation of an FDI block specified by object
 	/// reference.  This API is an object oriented version of GetBlockCcsByName. 
-	/// To get workspace handle which is same for all sessions, "GetWorkspaceHandle(WorkspaceId.View)" is used.
+	/// To get workspace handle which is same for all sessions, "GetWorkspaceHandle(WorkspaceId.Device)" is used.
 	/// </summary>
 	public IAsyncResult BeginGetBlockByName(GetBlockByNameSpecifier blockReferenceSpecifier, AsyncCallback callback, object state)
 	{
 		// The View handle is fetched here instead of being read from the specifier, so block
 		// lookups always run against the View workspace whatever workspace the caller holds.
 		return BeginExecuteWithHandle<GetBlockByNameSpecifier, GetBlockByNameResult>(blockReferenceSpecifier, 
-		                                                                  workspaceDirector.GetWorkspaceHandle(WorkspaceId.View),
-		                                                                  callback, state, s => s.GetBlockByNameResult(), GetBlockByName,
+		                                                                  workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
+		                                                                  callback, state, callbackCache.BuildGetBlockByNameResult, GetBlockByName,
 		                                                                  "GetBlockByName", 
 		                                                                  string.Format("{0}, RefId [{1}]", 
 		                                                                                blockReferenceSpecifier.BlockName,
@@ -64,8 +66,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 		// Commit always targets the Pending workspace, because the changes it applies live only
 		// there; the specifier carries no workspace of its own.
 		return BeginExecuteWithHandle<CommitChangesSpecifier, CommitChangesResult>(commitChangesSpecifier, 
-		                                                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Pending),
-		                                                                callback, state, cr => cr.CommitChangesResult(), CommitChanges2,
+		                                                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+		                                                                callback, state, callbackCache.BuildCommitChangesResult, CommitChanges2,
 		                                                                "CommitChanges", "");
 	}
 
@@ -89,8 +91,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 		// Discard uses the same Pending handle as commit, so both act on the same set of pending
 		// changes.
 		return BeginExecuteWithHandle<DiscardChangesSpecifier, DiscardChangesResult>(spec, 
-		                                                                  workspaceDirector.GetWorkspaceHandle(WorkspaceId.Pending),
-		                                                                  callback, state, dcr => dcr.DiscardChangesResult(), DiscardChanges2,
+		                                                                  workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+		                                                                  callback, state, callbackCache.BuildDiscardChangesResult, DiscardChanges2,
 		                                                                  "DiscardChanges", "");
 	}
 
@@ -111,9 +113,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	{
 		// The workspace object is resolved from the caller's handle before the call starts, and an
 		// invalid handle fails at this point rather than inside the operation.
-		return BeginExecuteInWorkspace<InvokeActionSpecifier, InvokeActionResult>(invokeActionSpecifier, workspaceDirector.GetWorkspace(invokeActionSpecifier.WorkspaceHandle), callback, state, iar => iar.InvokeActionResult(),
-		                                                    (specifier, context, asyncCallback, asyncState) => InvokeAction(invokeActionSpecifier, context, asyncCallback, asyncState),
-		                                                    asyncResult => EndInvokeActionCore(invokeActionSpecifier, asyncResult),
+		var invokeActionCaller = new InvokeActionCaller { Owner = this, Specifier = invokeActionSpecifier };
+		return BeginExecuteInWorkspace<InvokeActionSpecifier, InvokeActionResult>(invokeActionSpecifier, workspaceDirector.GetWorkspace(invokeActionSpecifier.WorkspaceHandle), callback, state, callbackCache.BuildInvokeActionResult,
+		                                                    invokeActionCaller.BeginInvokeAction2,
+		                                                    invokeActionCaller.EndInvokeAction2,
 		                                                    "InvokeAction", 
 		                                                    String.Format("{0}",
 		                                                                  invokeActionSpecifier.ReferenceIdentifier.ToFullString()));
@@ -136,10 +139,11 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	{	
 		// Templates are always applied in the Pending workspace, so their effect stays pending
 		// until CommitChanges or DiscardChanges.
+		var applyDdTemplateCaller = new ApplyDdTemplateCaller { Owner = this, Specifier = applyDdTemplateSpecifier };
 		return BeginExecuteWithHandle<ApplyDdTemplateSpecifier, ApplyDdTemplateResult>(applyDdTemplateSpecifier, 
-		                                                                    workspaceDirector.GetWorkspaceHandle(WorkspaceId.Pending),
-		                                                                    callback, state, a => a.ApplyDdTemplateResult(),
-		                                                                    (specifier, context) => ApplyDdTemplate(applyDdTemplateSpecifier, context),
+		                                                                    workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+		                                                                    callback, state, callbackCache.BuildApplyDdTemplateResult,
+		                                                                    applyDdTemplateCaller.ApplyDdTemplate,
 		                                                                    "ApplyDdTemplate", 
 		                                                                    string.Format("RefId [{0}]", 
 		                                                                                  applyDdTemplateSpecifier.ReferenceIdentifier.ToFullString()));
@@ -162,8 +166,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	{
 		// Cancellation resolves the RunningActions workspace rather than the workspace where the
 		// action was invoked, so the running action is found only by its RunningActionId.
-		return BeginExecuteWithHandle<CancelActionSpecifier, CancelActionResult>(cancelActionSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.RunningActions), 
-		                                                              callback, state, s => s.CancelActionResult(), CancelAction,
+		return BeginExecuteWithHandle<CancelActionSpecifier, CancelActionResult>(cancelActionSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Method), 
+		                                                              callback, state, callbackCache.BuildCancelActionResult, CancelAction,
 		                                                              "CancelAction", 
 		                                                              String.Format("{0}",
 		                                                                            cancelActionSpecifier.RunningActionId.ActionIdString));
@@ -188,7 +192,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	    // Child lookups use the caller's own workspace handle, so the same reference can resolve
 	    // differently in View and Pending.
 	    return BeginExecuteWithHandle<GetChildByNameSpecifier, GetChildResult>(nameSpecifier, nameSpecifier.WorkspaceHandle, 
-		                                                                callback, state, s => s.GetChildResult(), GetChildByName,
+		                                                                callback, state, callbackCache.BuildGetChildResult, GetChildByName,
 		                                                                "GetChildByName", 
 		                                                                string.Format("{0}, RefId [{1}]", 
 		                                                                              nameSpecifier.Name,
@@ -211,7 +215,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	public IAsyncResult BeginGetChildByAttributeKeyword(GetChildByAttributeKeywordSpecifier nameSpecifier, AsyncCallback callback, object state)
 	{
 		return BeginExecuteWithHandle<GetChildByAttributeKeywordSpecifier, GetChildResult>(nameSpecifier, nameSpecifier.WorkspaceHandle, 
-		                                                                              callback, state, s => s.GetChildResult(), GetChildByAttributeKeyword,
+		                                                                              callback, state, callbackCache.BuildGetChildAltResult, GetChildByAttributeKeyword,
 		                                                                              "GetChildByAttributeKeyword", 
 		                                                                              string.Format("{0}, RefId [{1}]", 
 		                                                                                            nameSpecifier.AttributeKeyword,
@@ -237,7 +241,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 		// Unlike the WithHandle variants, value reads pass separate Begin and End steps, because
 		// reading a scaled value is itself asynchronous.
 		return BeginExecuteInWorkspace<GetValueSpecifier, GetValueResult>(valueSpecifier, workspaceDirector.GetWorkspace(valueSpecifier.WorkspaceHandle), 
-		                                                      callback, state, s => s.GetValueResult(), BeginGetScaledValue, EndGetScaledValue,
+		                                                      callback, state, callbackCache.BuildGetValueResult, BeginGetScaledValue, EndGetScaledValue,
 		                                                      "GetValue", 
 		                                                      String.Format("{0}, {1}",
 		                                                                    valueSpecifier.DdItemReferenceIdentifier.ToFullString(),
@@ -263,10 +267,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	{
 		// The View handle is fetched separately and then turned into a workspace, because
 		// BeginExecuteInWorkspace takes the workspace object and not the handle.
-		var viewHandle = workspaceDirector.GetWorkspaceHandle(WorkspaceId.View);
+		var viewHandle = workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device);
 
 		return BeginExecuteInWorkspace<ScanDeviceSpecifier, ScanDeviceResult>(spec, workspaceDirector.GetWorkspace(viewHandle),
-		                                                                callback, state, sd => sd.ScanDeviceResults(), BeginScanDevice2, EndScanDevice2,
+		                                                                callback, state, callbackCache.BuildScanDeviceResult, BeginScanDevice2, EndScanDevice2,
 		                                                                "ScanDevice", 
 		                                                                "");
 	}
@@ -291,7 +295,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 		// This method uses the same specifier and result types as GetValue and differs only in the
 		// Begin and End steps it passes.
 		return BeginExecuteInWorkspace<GetValueSpecifier, GetValueResult>(valueSpecifier, workspaceDirector.GetWorkspace(valueSpecifier.WorkspaceHandle), 
-		                                                      callback, state, s => s.GetValueResult(), BeginGetUnscaledValue2, EndGetUnscaledValue2,
+		                                                      callback, state, callbackCache.BuildGetValueNullResult, BeginGetUnscaledValue2, EndGetUnscaledValue2,
 		                                                      "GetUnscaledValue", 
 		                                                      String.Format("{0}, {1}",
 		                                                                    valueSpecifier.DdItemReferenceIdentifier.ToFullString(),
@@ -318,7 +322,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 		// The workspace comes from the specifier, so nothing here checks that it is the scaled or
 		// derived container; that rule rests with the caller.
 		return BeginExecuteWithHandle<SetValueSpecifier, SetValueResult>(valueSpecifier, valueSpecifier.WorkspaceHandle, 
-		                                                      callback, state, s => s.SetValueResult(), SetScaledValue,
+		                                                      callback, state, callbackCache.BuildSetValueResult, SetScaledValue,
 		                                                      "SetScaledValue", string.Format("{0}, RefId [{1}]",
 		                                                                                      valueSpecifier.Value,
 		                                                                                      valueSpecifier.ReferenceIdentifier.ToFullString()));

@@ -7,6 +7,8 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 /// <summary>
 /// This class provides all the utilities for accessing the dds and calls internal to resolve all subscriptions, function calls etc.
 /// </summary>
@@ -31,7 +33,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       templateByNameSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new GetDdTemplateByNameResult(s),
+                                      callbackCache.BuildGetDdTemplateByNameResult,
                                       HandleGetDdTemplateByName,
                                       "GetDdTemplateByName",
                                       string.Format("{0}, Parent [{1}]", templateByNameSpecifier.TemplateSymbolName, templateByNameSpecifier.ParentReferenceIdentifier.ToFullString()));
@@ -64,10 +66,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       valueAttributesSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new GetValueAttributesResult(s),
+                                      callbackCache.BuildGetValueAttributesResult,
                                       HandleGetValueAttributes,
                                       "GetValueAttributes",
-                                      string.Format("Attributes [{0}], RefId [{1}]", string.Join(",", valueAttributesSpecifier.Attributes.Select(x => x.AttributeNameEnum)), valueAttributesSpecifier.DdItemReferenceIdentifier.ToFullString()));
+                                      string.Format("Attributes [{0}], RefId [{1}]", string.Join(",", valueAttributesSpecifier.Attributes.Select(x => x.AttributeName)), valueAttributesSpecifier.DdItemReferenceIdentifier.ToFullString()));
     }
 
     /// <summary>
@@ -97,7 +99,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeValueSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult1,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeValue",
                                       string.Format("RefId [{0}]", subscribeValueSpecifier.DdItemReferenceIdentifier.ToFullString()));
@@ -131,7 +133,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeValueSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult2,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeUnscaledValue",
                                       string.Format("RefId [{0}]", subscribeValueSpecifier.DdItemReferenceIdentifier.ToFullString()));
@@ -166,7 +168,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult3,
                                       subscriptionCaller.Subscribe,
                                       "Subscribe",
                                       string.Format("Attribute [{0}], RefId [{1}]", subscribeAttributeSpecifier.Attribute, subscribeAttributeSpecifier.ReferenceIdentifier.ToFullString()));
@@ -200,7 +202,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult4,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeCollection",
                                       string.Format("Keyword [{0}], RefId [{1}]", subscribeChildrenSpecifier.AttributeKeyword, subscribeChildrenSpecifier.ReferenceIdentifier.ToFullString()));
@@ -233,7 +235,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeValueAttributeSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult5,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeValue",
                                       string.Format("ValueAttribute [{0}], RefId [{1}]", subscribeValueAttributeSpecifier.Attribute.AttributeName, subscribeValueAttributeSpecifier.ReferenceIdentifier.ToFullString()));
@@ -264,7 +266,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                       subscribeSpecifier.WorkspaceHandle,
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult6,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeTranslateMoniker",
                                       string.Format("Moniker [{0}], RefId [{1}]", subscribeSpecifier.Moniker, subscribeSpecifier.ReferenceIdentifier.ToFullString()));
@@ -294,10 +296,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // An unsubscribe always runs in the device workspace no matter which workspace created the
         // subscription, so a subscription is removed by its id alone.
         return BeginExecuteWithHandle(unsubscribeSpecifier,
-                                      ((IWorkspaceDirector)workspaceDirector).GetWorkspaceHandle(WorkspaceId.DeviceWorkspace),
+                                      ((IWorkspaceDirector)workspaceDirector).GetWorkspaceHandle(WorkspaceId.Device),
                                       callback,
                                       state,
-                                      s => new UnsubscribeResult(s),
+                                      callbackCache.BuildUnsubscribeResult,
                                       unsubscribeCaller.Unsubscribe,
                                       "Unsubscribe",
                                       string.Format("SubId [{0}]", unsubscribeSpecifier.SubscriptionId));
@@ -329,10 +331,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
         // The log detail is empty because the specifier gives no identifier worth recording.
         return BeginExecuteWithHandle(subscribeModifiedVarListSpecifier,
-                                      GetWorkspaceHandle(WorkspaceId.EditWorkspace),
+                                      GetWorkspaceHandle(WorkspaceId.Edit),
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult7,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeModifiedVarList",
                                       "");
@@ -362,10 +364,10 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         ScanDeviceProgressSubscriptionCaller subscriptionCaller = new ScanDeviceProgressSubscriptionCaller { Owner = this, Specifier = spec };
 
         return BeginExecuteWithHandle(spec,
-                                      GetWorkspaceHandle(WorkspaceId.DeviceWorkspace),
+                                      GetWorkspaceHandle(WorkspaceId.Device),
                                       callback,
                                       state,
-                                      s => new SubscribeResult(s),
+                                      callbackCache.BuildSubscribeResult8,
                                       subscriptionCaller.Subscribe,
                                       "SubscribeScanDeviceProgress",
                                       "");
@@ -396,13 +398,13 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
         // ROM to RAM and RAM to ROM each get a dedicated workspace; every other pairing, including
         // a view copied onto itself, falls through to the general transfer workspace.
-        if ((spec.Source.ViewEnum == ViewEnum.ROM) && (spec.Destination.ViewEnum == ViewEnum.RAM))
+        if ((spec.Source.ViewEnum == ViewEnum.Offline) && (spec.Destination.ViewEnum == ViewEnum.Online))
         {
-            workspaceId = WorkspaceId.ReadRomRamConfigWorkspace;
+            workspaceId = WorkspaceId.Download;
         }
-        else if ((spec.Source.ViewEnum == ViewEnum.RAM) && (spec.Destination.ViewEnum == ViewEnum.ROM))
+        else if ((spec.Source.ViewEnum == ViewEnum.Online) && (spec.Destination.ViewEnum == ViewEnum.Offline))
         {
-            workspaceId = WorkspaceId.ReadRamRomConfigWorkspace;
+            workspaceId = WorkspaceId.Upload;
         }
         else
         {
@@ -415,8 +417,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // from the operator; the same workspaceId must be passed to both calls so the operator and
         // the workspace agree.
         transferConfigCaller.Operator = operatorFactory.Create(workspaceId,
-                                                               ConvertToInternalEquivalent(spec.Source),
-                                                               ConvertToInternalEquivalent(spec.Destination),
+                                                               CreateView(spec.Source),
+                                                               CreateView(spec.Destination),
                                                                spec.Context);
         // The workspace is taken from the operator instead of from the specifier's workspace
         // handle, so this call does not run in the workspace the caller named.
@@ -429,7 +431,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                                        workspace,
                                        callback,
                                        state,
-                                       s => new TransferConfigResult(s),
+                                       callbackCache.BuildTransferConfigResult,
                                        transferConfigCaller.BeginTransferConfig2,
                                        transferConfigCaller.EndTransferConfig2,
                                        "TransferConfig",

@@ -7,10 +7,10 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 public partial class ConfigurationManager : IConfigurationManager, IDisposable
 {
-    private readonly IScaledWorkspaceDirector workspaceDirector;
-
     /// <summary>
     /// Maps a transfer endpoint to the data view it reads or writes, built for the endpoint's
     /// SystemId. Only the four listed ViewEnum values produce a view; any other value returns null,
@@ -21,16 +21,16 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         IView view = null;
         switch (endPoint.ViewEnum)
         {
-            case ViewEnum.NetworkDesignerCurrent:
+            case ViewEnum.Template:
                 view = new TemplatesCurrentView(endPoint.SystemId);
                 break;
-            case ViewEnum.ToFromDevice:
+            case ViewEnum.Online:
                 view = new DeviceOnlineView(endPoint.SystemId);
                 break;
-            case ViewEnum.ToFromDeviceOffline:
+            case ViewEnum.Offline:
                 view = new DeviceOfflineView(endPoint.SystemId);
                 break;
-            case ViewEnum.History:
+            case ViewEnum.Historic:
                 view = new HistoryView(endPoint.SystemId);
                 break;
             // Unmapped view kinds fall through to the null initial value rather than throwing.
@@ -54,8 +54,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // The specifier is not consulted here; the request always runs against the Main workspace
         // handle, never a caller-chosen one.
-        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Main),
-            callback, state, f => new GetModifiedVarListResult(f), HandleGetModifiedVarList, "GetModifiedVarList", string.Empty);
+        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+            callback, state, callbackCache.BuildGetModifiedVarListResult, HandleGetModifiedVarList, "GetModifiedVarList", string.Empty);
     }
 
     public GetModifiedVarListResult EndGetModifiedVarList(IAsyncResult asyncResult)
@@ -67,8 +67,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // Scan progress, unit and refresh relation sets, device icons, polling pause/resume and
         // cache invalidation all run against the IO workspace, whatever the specifier holds.
-        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
-            callback, state, f => new GetScanDeviceProgressResult(f), HandleGetScanDeviceProgress, "GetScanDeviceProgress", string.Empty);
+        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+            callback, state, callbackCache.BuildGetScanDeviceProgressResult, HandleGetScanDeviceProgress, "GetScanDeviceProgress", string.Empty);
     }
 
     public GetScanDeviceProgressResult EndGetScanDeviceProgress(IAsyncResult asyncResult)
@@ -83,7 +83,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // begin/end pair. The full payload text is passed as the trace detail and is evaluated
         // before the call, so a null payload fails here rather than inside the workspace.
         return BeginExecuteInWorkspace(commRequestSpecifier, workspaceDirector.GetWorkspace(commRequestSpecifier.WorkspaceHandle),
-            callback, state, f => new SendCommRequestResult(f), BeginSendCommRequest, EndSendCommRequest, "SendRequest", $"{commRequestSpecifier.SendRequestPayload.ToFullString()}");
+            callback, state, callbackCache.BuildSendCommRequestResult, BeginSendCommRequest, EndSendCommRequest, "SendRequest", $"{commRequestSpecifier.SendRequestPayload.ToFullString()}");
     }
 
     public SendCommRequestResult EndSendRequest(IAsyncResult ar)
@@ -109,8 +109,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // The trace detail records only the parent reference identifier, formatted like "Parent
         // [x]".
-        return BeginExecuteWithHandle(sp, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
-            callback, state, f => new GetUnitRelationSetResult(f), HandleGetUnitRelationSet, "GetUnitRelationSet", string.Format("Parent [{0}]", sp.ParentReferenceIdentifier));
+        return BeginExecuteWithHandle(sp, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+            callback, state, callbackCache.BuildGetUnitRelationSetResult, HandleGetUnitRelationSet, "GetUnitRelationSet", string.Format("Parent [{0}]", sp.ParentReferenceIdentifier));
     }
 
     public GetUnitRelationSetResult EndGetUnitRelationSet(IAsyncResult asyncResult)
@@ -120,8 +120,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginGetRefreshRelationSet(GetRefreshRelationSetSpecifier sp, AsyncCallback callback, object state)
     {
-        return BeginExecuteWithHandle(sp, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
-            callback, state, f => new GetRefreshRelationSetResult(f), HandleGetRefreshRelationSet, "GetRefreshRelationSet", string.Format("Parent [{0}]", sp.ParentReferenceIdentifier));
+        return BeginExecuteWithHandle(sp, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+            callback, state, callbackCache.BuildGetRefreshRelationSetResult, HandleGetRefreshRelationSet, "GetRefreshRelationSet", string.Format("Parent [{0}]", sp.ParentReferenceIdentifier));
     }
 
     public GetRefreshRelationSetResult EndGetRefreshRelationSet(IAsyncResult asyncResult)
@@ -136,7 +136,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // WorkspaceHandle before the request starts, so either being null throws synchronously
         // from this Begin call.
         return BeginExecuteWithHandle(unitRelationByNameSpecifier, unitRelationByNameSpecifier.WorkspaceHandle,
-            callback, state, f => new GetItemByNameResult(f), HandleGetUnitRelationByName, "GetUnitRelationByName", string.Format("Name [{0}], Parent [{1}], {2}",
+            callback, state, callbackCache.GetItemByName, HandleGetUnitRelationByName, "GetUnitRelationByName", string.Format("Name [{0}], Parent [{1}], {2}",
                 unitRelationByNameSpecifier.ItemName, unitRelationByNameSpecifier.ParentReferenceIdentifier.ToFullString(),
                 unitRelationByNameSpecifier.WorkspaceHandle.WorkspaceId));
     }
@@ -151,7 +151,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // Same shape as the unit relation lookup and returns the same GetItemByNameResult type;
         // only the handler differs.
         return BeginExecuteWithHandle(refreshRelationByNameSpecifier, refreshRelationByNameSpecifier.WorkspaceHandle,
-            callback, state, f => new GetItemByNameResult(f), HandleGetRefreshRelationByName, "GetRefreshRelationByName", string.Format("Name [{0}], Parent [{1}], {2}",
+            callback, state, callbackCache.GetItemByNameOrDefault, HandleGetRefreshRelationByName, "GetRefreshRelationByName", string.Format("Name [{0}], Parent [{1}], {2}",
                 refreshRelationByNameSpecifier.ItemName, refreshRelationByNameSpecifier.ParentReferenceIdentifier.ToFullString(),
                 refreshRelationByNameSpecifier.WorkspaceHandle.WorkspaceId));
     }
@@ -163,8 +163,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginGetDeviceIcon(GetDeviceIconSpecifier spec, AsyncCallback callback, object state)
     {
-        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
-            callback, state, f => new GetDeviceIconResult(f), HandleGetDeviceIcon, "GetDeviceIcon", string.Empty);
+        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+            callback, state, callbackCache.GetDeviceIcon, HandleGetDeviceIcon, "GetDeviceIcon", string.Empty);
     }
 
     public GetDeviceIconResult EndGetDeviceIcon(IAsyncResult asyncResult)
@@ -174,7 +174,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginPausePolling(PausePollingSpecifier spec, AsyncCallback callback, object state)
     {
-        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
+        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
             callback, state, f => new PausePollingResult(f), HandlePausePolling, "PausePolling", string.Empty);
     }
 
@@ -185,7 +185,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginResumePolling(ResumePollingSpecifier spec, AsyncCallback callback, object state)
     {
-        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO),
+        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
             callback, state, f => new ResumePollingResult(f), HandleResumePolling, "ResumePolling", string.Empty);
     }
 
@@ -196,7 +196,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginInvalidateParameterCache(InvalidateParameterCacheSpecifier spec, AsyncCallback callback, object state)
     {
-        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.IO), callback,
+        return BeginExecuteWithHandle(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device), callback,
             state, f => new InvalidateParameterCacheResult(f), HandleInvalidateParameterCache, "InvalidateParameterCache", string.Empty);
     }
 
@@ -210,7 +210,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // Like the by-name lookups, this runs in the caller's workspace, and the detail string
         // requires a non-null ParentReferenceIdentifier and WorkspaceHandle at call time.
         return BeginExecuteWithHandle(translateMonikerSpecifier, translateMonikerSpecifier.WorkspaceHandle,
-            callback, state, f => new TranslateMonikerResult(f), HandleTranslateMoniker, "TranslateMoniker", string.Format("Moniker [{0}], Parent [{1}], {2}",
+            callback, state, callbackCache.TranslateMoniker, HandleTranslateMoniker, "TranslateMoniker", string.Format("Moniker [{0}], Parent [{1}], {2}",
                 translateMonikerSpecifier.Moniker, translateMonikerSpecifier.ParentReferenceIdentifier.ToFullString(),
                 translateMonikerSpecifier.WorkspaceHandle.WorkspaceId));
     }

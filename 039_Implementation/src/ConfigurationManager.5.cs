@@ -19,6 +19,8 @@ using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
 using ConfigurationStatus = Velledex.CCS.Fdi.Core.ConfigurationStatus;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 public partial class ConfigurationManager : IConfigurationManager, IDisposable
 {
     /// <summary>
@@ -381,7 +383,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
                 sp,
                 workspaceDirector.GetWorkspaceHandle(default(WorkspaceIdentifier.WorkspaceId)),
                 callback, state,
-                status => new GetCommandDefinitionByNumberAndTransactionResult(null, CallHandleContext.Null, status),
+                callbackCache.GetCommandDefinitionByNumberAndTransaction,
                 HandleGetCommandDefinitionByNumberAndTransaction,
                 "GetCommandDefinitionByNumberAndTransaction",
                 string.Format("Cmd [{0}], Transaction [{1}]", sp.CommandNumber, sp.TransactionNumber));

@@ -12,6 +12,8 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 #endregion
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 public partial class ConfigurationManager : IConfigurationManager, IDisposable
 {
     #region Implementation of IConfigurationManager

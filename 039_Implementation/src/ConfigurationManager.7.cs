@@ -19,6 +19,8 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 
 /// <summary>
 /// This class manages the configuration for a device by simulating FDI behavior. Parameter values are cached.

@@ -13,6 +13,8 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 
+namespace Velledex.CCS.Configuration.Implementation;
+
 public partial class ConfigurationManager : IConfigurationManager, IDisposable
 {
     #region Callback Cache

@@ -10,14 +10,16 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
-using Velledex.CCS.Common.Subscription.Interfaces.EventArgs;
 using Velledex.CCS.Common.Threading.Implementation;
 using Velledex.CCS.Common.Threading.Interfaces;
+using Velledex.CCS.Configuration.Common.ActionHandler;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.Fdi.Core;
+
+namespace Velledex.CCS.Configuration.Implementation;
 
 /// <summary>
 /// See <see cref="IConfigurationManager"/>.
@@ -25,21 +27,22 @@ using Velledex.CCS.Fdi.Core;
 public partial class ConfigurationManager : IConfigurationManager, IDisposable
 {
     private readonly Dictionary<ISpecifier, IAsyncResult> pendingResults = new Dictionary<ISpecifier, IAsyncResult>();
+    private readonly CallbackCache callbackCache = new CallbackCache();
 
     private readonly IReferenceListBuilder referenceListBuilder;
     private readonly IActionHandler actionHandler;
-    private readonly ConfigurationStore configurationStore;
+    private readonly IDdTemplateApplier configurationStore;
     private readonly IAttributeResolverLocator attributeResolverLocator;
     private readonly IScaledWorkspaceDirector workspaceDirector;
-    private readonly DataProvider dataProvider;
+    private readonly BitActionManager dataProvider;
     private readonly ISubscriptionManager subscriptionManager;
     private readonly ILogger logger;
     private readonly IEddService eddService;
     private readonly IDynamicVariableScheduler dynamicVariableScheduler;
-    private readonly ResourceProvider resourceProvider;
+    private readonly IDeviceValueReader resourceProvider;
     private readonly ICallContextManager callContextManager;
 
-    private readonly ConfigurationContext commandHost;
+    private readonly IHeaderInformationProvider commandHost;
     private readonly IPrivateThreadPool2 threadPool;
     private readonly ITransferConfigOperatorFactory operatorFactory;
     private volatile bool isDisposed;
@@ -115,9 +118,9 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// <param name="protocol">Protocol used for the communication</param>
     public ConfigurationManager(SystemId systemId, IReferenceListBuilder referenceListBuilder, IActionHandler actionHandler,
                                 IAttributeResolverLocator attributeResolverLocator, IScaledWorkspaceDirector scaledWorkspaceDirector,
-                                DataProvider dataProvider, ISubscriptionManager subscriptionManager, ICallContextManager callContextManager,
-                                ILogger logger, IEddService eddService, IDynamicVariableScheduler dynamicVariableScheduler, ResourceProvider resourceProvider,
-                                ConfigurationStore configurationStore, ConfigurationContext commandHost, IPrivateThreadPool2 threadPool, ITransferConfigOperatorFactory transferConfigOperatorFactory,
+                                BitActionManager dataProvider, ISubscriptionManager subscriptionManager, ICallContextManager callContextManager,
+                                ILogger logger, IEddService eddService, IDynamicVariableScheduler dynamicVariableScheduler, IDeviceValueReader resourceProvider,
+                                IDdTemplateApplier configurationStore, IHeaderInformationProvider commandHost, IPrivateThreadPool2 threadPool, ITransferConfigOperatorFactory transferConfigOperatorFactory,
                                 bool allowPartialEdd, IProtocol protocol)
     {
         this.logger = logger;
@@ -213,17 +216,17 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// <inheritdoc/>
     public IAsyncResult BeginGetTopLevelMenus(GetTopLevelMenuSpecifier menuSpecifier, AsyncCallback callback, object state)
     {
-        // Top-level menus, header information and block sets always run in the generic workspace
-        // rather than a per-device workspace.
-        return BeginDoTransaction<GetTopLevelMenuSpecifier, GetTopLevelMenusResult>(menuSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.GENERIC_WORKSPACE_ID), callback, state,
-                                                                                    errorStatus => new GetTopLevelMenusResult(GetTopLevelMenusStatus.Failure(errorStatus)),
+        // Top-level menus, header information and block sets always run in the device workspace,
+        // whatever workspace the caller holds.
+        return BeginExecuteWithHandle<GetTopLevelMenuSpecifier, GetTopLevelMenusResult>(menuSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), callback, state,
+                                                                                    errorStatus => new GetTopLevelMenusResult(errorStatus, null),
                                                                                     GetTopLevelMenusCore, "GetTopLevelMenus", $"Parent [{menuSpecifier.ParentReferenceIdentifier.ToFullString()}]");
     }
 
     /// <inheritdoc/>
     public GetTopLevelMenusResult EndGetTopLevelMenus(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<GetTopLevelMenusResult>(asyncResult);
+        return EndExecute<GetTopLevelMenusResult>(asyncResult);
     }
 
     /// <inheritdoc/>
@@ -233,29 +236,29 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // text still names the caller's original reference identifier.
         var updatedChildrenSpecifier = specifierTranslator.ResolveGetChildrenSpecifier(childrenSpecifier);
 
-        return BeginDoTransaction<GetChildrenSpecifier, GetChildrenResult>(updatedChildrenSpecifier, updatedChildrenSpecifier.WorkspaceHandle, callback, state,
-                                                                           errorStatus => new GetChildrenResult(GetChildrenStatus.Failure(errorStatus)),
+        return BeginExecuteWithHandle<GetChildrenSpecifier, GetChildrenResult>(updatedChildrenSpecifier, updatedChildrenSpecifier.WorkspaceHandle, callback, state,
+                                                                           errorStatus => new GetChildrenResult(errorStatus, null),
                                                                            GetChildrenCore, "GetChildren", $"Parent [{((ReferenceIdentifier)childrenSpecifier.DdItemReferenceIdentifier).ToFullString()}]");
     }
 
     /// <inheritdoc/>
     public GetChildrenResult EndGetChildren(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<GetChildrenResult>(asyncResult);
+        return EndExecute<GetChildrenResult>(asyncResult);
     }
 
     /// <inheritdoc/>
     public IAsyncResult BeginGetHeaderInformation(GetHeaderInformationSpecifier spec, AsyncCallback callback, object state)
     {
-        return BeginDoTransaction<GetHeaderInformationSpecifier, GetHeaderInformationResult>(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceId.GENERIC_WORKSPACE_ID), callback, state,
-                                                                                             errorStatus => new GetHeaderInformationResult(GetHeaderInformationStatus.Failure(errorStatus)),
-                                                                                             GetHeaderInformationCore, "GetTopLevelMenus", string.Empty);
+        return BeginExecuteWithHandle<GetHeaderInformationSpecifier, GetHeaderInformationResult>(spec, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), callback, state,
+                                                                                             errorStatus => new GetHeaderInformationResult(errorStatus, null),
+                                                                                             GetHeaderInformationCore, "GetHeaderInformation", string.Empty);
     }
 
     /// <inheritdoc/>
     public GetHeaderInformationResult EndGetHeaderInformation(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<GetHeaderInformationResult>(asyncResult);
+        return EndExecute<GetHeaderInformationResult>(asyncResult);
     }
 
     /// <inheritdoc/>
@@ -338,35 +341,35 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // The description string lists every requested attribute and the reference identifier, so
         // each split half is logged separately.
-        return BeginDoTransaction<GetAttributesSpecifier, GetAttributesResult>(attributesSpecifier, attributesSpecifier.WorkspaceHandle, callback, state,
-                                                                               errorStatus => new GetAttributesResult(GetAttributesStatus.Failure(errorStatus)),
-                                                                               GetAttributes, "GetAttributes", $"Attributes [{string.Join(",", attributesSpecifier.Attributes.Select(a => a.Attribute))}], RefId [{((ReferenceIdentifier)attributesSpecifier.DdItemReferenceIdentifier).ToFullString()}]");
+        return BeginExecuteWithHandle<GetAttributesSpecifier, GetAttributesResult>(attributesSpecifier, attributesSpecifier.WorkspaceHandle, callback, state,
+                                                                               errorStatus => new GetAttributesResult(errorStatus, null),
+                                                                               GetAttributes, "GetAttributes", $"Attributes [{string.Join(",", attributesSpecifier.Attributes.Select(a => a.AttributeName))}], RefId [{((ReferenceIdentifier)attributesSpecifier.DdItemReferenceIdentifier).ToFullString()}]");
     }
     
     /// <inheritdoc/>
     public GetAttributesResult EndGetAttributes(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<GetAttributesResult>(asyncResult);
+        return EndExecute<GetAttributesResult>(asyncResult);
     }
 
     /// <inheritdoc/>
     public IAsyncResult BeginSetAttribute(SetAttributeSpecifier setAttributeSpecifier, AsyncCallback callback, object state)
     {
-        return BeginDoTransaction<SetAttributeSpecifier, SetAttributeResult>(setAttributeSpecifier, setAttributeSpecifier.WorkspaceHandle, callback, state,
-                                                                             errorStatus => new SetAttributeResult(SetAttributeStatus.Failure(errorStatus)),
-                                                                             specifier =>
+        return BeginExecuteWithHandle<SetAttributeSpecifier, SetAttributeResult>(setAttributeSpecifier, setAttributeSpecifier.WorkspaceHandle, callback, state,
+                                                                             errorStatus => new SetAttributeResult(errorStatus),
+                                                                             (specifier, context) =>
                                                                              {
                                                                                  // Transfer-config writes get a new operator from the
                                                                                  // factory on every call. Other writes go through the
                                                                                  // plain set-attribute path.
                                                                                  if (specifier.IsTransferConfig)
                                                                                  {
-                                                                                     var transferConfigOperator = operatorFactory.Create(systemId, subscriptionManager);
+                                                                                     var transferConfigOperator = operatorFactory.Create(specifier.WorkspaceHandle.WorkspaceId, workspaceDirector.View, workspaceDirector.View, specifier.Context);
                                                                                      return GenericCallHandleTransferConfig(specifier, transferConfigOperator);
                                                                                  }
                                                                                  else
                                                                                  {
-                                                                                     return GenericCallSetAttribute(specifier);
+                                                                                     return new SetAttributeCaller { Owner = this, Specifier = specifier }.SetAttribute(specifier, context);
                                                                                  }
                                                                              }, "SetAttribute", $"Name [{setAttributeSpecifier.Attribute.AttributeName}], RefId [{((ReferenceIdentifier)setAttributeSpecifier.DdItemReferenceIdentifier).ToFullString()}], Value [{setAttributeSpecifier.Value}]");
     }
@@ -374,20 +377,20 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// <inheritdoc/>
     public SetAttributeResult EndSetAttribute(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<SetAttributeResult>(asyncResult);
+        return EndExecute<SetAttributeResult>(asyncResult);
     }
 
     /// <inheritdoc/>
     public IAsyncResult BeginGetBlockSet(GetBlockSetSpecifier blockReferencesSpecifier, AsyncCallback callback, object state)
     {
-        return BeginDoTransaction<GetBlockSetSpecifier, GetBlockSetResult>(blockReferencesSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.GENERIC_WORKSPACE_ID), callback, state,
-                                                                           errorStatus => new GetBlockSetResult(GetBlockSetStatus.Failure(errorStatus)),
+        return BeginExecuteWithHandle<GetBlockSetSpecifier, GetBlockSetResult>(blockReferencesSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), callback, state,
+                                                                           errorStatus => new GetBlockSetResult(errorStatus, null),
                                                                            GetBlockSet, "GetBlockSet", $"Parent [{((ReferenceIdentifier)blockReferencesSpecifier.ParentReferenceIdentifier).ToFullString()}]");
     }
 
     /// <inheritdoc/>
     public GetBlockSetResult EndGetBlockSet(IAsyncResult asyncResult)
     {
-        return EndDoTransaction<GetBlockSetResult>(asyncResult);
+        return EndExecute<GetBlockSetResult>(asyncResult);
     }
 }

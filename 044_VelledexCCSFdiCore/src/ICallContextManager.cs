@@ -1,3 +1,4 @@
+using System.Threading;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 
@@ -27,5 +28,21 @@ namespace Velledex.CCS.Fdi.Core
         bool AddDynamicVariable(IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier, CallHandleContext callHandleContext);
 
         void DestroyCallContext(uint callHandle, string usage);
+
+        /// <summary>
+        /// Opens this manager's read call: a call context for reading from the workspace under the
+        /// given call context. EndCall closes it.
+        /// </summary>
+        CallHandleContext GetReadContext(IWorkspace workspace, bool isInteractive, CallContext context);
+
+        /// <summary>
+        /// Cancels the read call opened by GetReadContext.
+        /// </summary>
+        CancellationTokenSource CallCancellationTokenSource { get; }
+
+        /// <summary>
+        /// Closes the read call opened by GetReadContext.
+        /// </summary>
+        void EndCall();
     }
 }

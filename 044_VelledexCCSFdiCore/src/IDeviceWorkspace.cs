@@ -6,6 +6,8 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Common.Data;
@@ -44,5 +46,12 @@ namespace Velledex.CCS.Fdi.Core
         /// found.
         /// </summary>
         bool GetConfigChangeCounterRefIds(CallHandleContext context, List<IdedValueItemReferenceIdentifier> refIds, out List<IdedValueItemReferenceIdentifier> cccRefIds);
+
+        /// <summary>
+        /// The task form of BeginGetSourceValue/EndGetSourceValue for the item. An item whose
+        /// validity is false (isInvalid) is not read; its task completes at once with a null
+        /// result. Cancelling the token source cancels the task.
+        /// </summary>
+        Task<GetSourceValueResult> GetSourceValueAsync(IdedValueItemReferenceIdentifier referenceIdentifier, bool isInvalid, CallHandleContext context, CancellationTokenSource cancellationTokenSource);
     }
 }

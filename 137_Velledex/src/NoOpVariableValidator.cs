@@ -12,7 +12,7 @@ public class NoOpVariableValidator : IVariableValidator
     ///     Gets the variable type of the validator.
     /// </summary>
     /// <value>The variable type.</value>
-    public VariableTypeEnum VariableType => VariableTypeEnum.Index;
+    public VariableTypeEnum VariableType => VariableTypeEnum.Boolean;
 
     /// <summary>
     /// Accepts the input data without any check.

@@ -34,11 +34,11 @@ namespace DeviceHost
                 LogFolder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)root.Element("Log")?.Attribute("Folder") ?? string.Empty),
                 ConfigurationValues = (root.Element("ConfigurationSettings")?.Attributes() ?? Enumerable.Empty<XAttribute>())
                     .ToDictionary(a => a.Name.LocalName, a => a.Value),
-                Hsis = root.Elements("Hsi").Select(ReadHsi).ToList()
+                Hsis = root.Elements("Hsi").Select(h => ReadHsi(h, Path.GetDirectoryName(Path.GetFullPath(path)))).ToList()
             };
         }
 
-        private static HsiSettings ReadHsi(XElement hsi)
+        private static HsiSettings ReadHsi(XElement hsi, string folder)
         {
             var settings = new HsiSettings
             {
@@ -49,7 +49,13 @@ namespace DeviceHost
             ReadValues(hsi, settings.Values);
             settings.Devices = hsi.Elements("Device").Select(d =>
             {
-                var device = new DeviceSettings { Id = (string)d.Attribute("Id"), HsiSid = settings.Sid, Settings = new CommSettingsResult() };
+                var device = new DeviceSettings
+                {
+                    Id = (string)d.Attribute("Id"), HsiSid = settings.Sid, Settings = new CommSettingsResult(),
+                    Protocol = (string)d.Attribute("Protocol"),
+                    ManufacturerId = d.Attribute("ManufacturerId") == null ? 0u : Convert.ToUInt32((string)d.Attribute("ManufacturerId"), 16),
+                    Description = d.Attribute("Description") == null ? null : Path.Combine(folder, (string)d.Attribute("Description"))
+                };
                 ReadValues(d, device.Settings);
                 return device;
             }).ToList();
@@ -80,7 +86,11 @@ namespace DeviceHost
         public IList<DeviceSettings> Devices { get; set; }
     }
 
-    /// <summary>One device: its system id, the sid of the HSI serving it and its communication settings.</summary>
+    /// <summary>
+    /// One device: its system id, the sid of the HSI serving it and its communication settings; for the configuration
+    /// engine its protocol (HART or FF), manufacturer id (hex) and the path of its device description (relative to the
+    /// settings file), each an attribute of the Device element.
+    /// </summary>
     public class DeviceSettings
     {
         public string Id { get; set; }
@@ -88,5 +98,11 @@ namespace DeviceHost
         public string HsiSid { get; set; }
 
         public CommSettingsResult Settings { get; set; }
+
+        public string Protocol { get; set; }
+
+        public uint ManufacturerId { get; set; }
+
+        public string Description { get; set; }
     }
 }

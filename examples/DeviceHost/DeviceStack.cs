@@ -16,6 +16,9 @@ using Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM;
 using Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.Communication.Hsi.UsbFfInterface;
+using Velledex.CCS.Configuration.Bootstrapper;
+using Velledex.CCS.Configuration.Bootstrapper.Factories;
+using Velledex.CCS.Configuration.Bootstrapper.Providers;
 using Velledex.CCS.HsiServices.Interfaces;
 using Velledex.Communication.CommonImplementationXP;
 using Velledex.Communication.Ff.Implementation;
@@ -26,7 +29,8 @@ namespace DeviceHost
     /// <summary>
     /// The host's part for the device stack: creates the host services from the settings and the layers'
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
-    /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings; Shutdown stops the
+    /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings, then the
+    /// configuration engine (ConfigurationBootStrapper, with the host's services and the online data source provider); Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
     public class DeviceStack
@@ -45,6 +49,12 @@ namespace DeviceHost
         public ConfigurationSettings ConfigurationSettings { get; private set; }
         public NotificationService Notifications { get; private set; }
         public DevicesCommSettings DevicesCommSettings { get; private set; }
+        public ConfigurationBootStrapper ConfigurationBootstrapper { get; private set; }
+        public DeviceInformationService DeviceInformation { get; private set; }
+        public PackageService Packages { get; private set; }
+
+        /// <summary>The configuration engine's factory (ConfigurationBootStrapper's), which creates a device's configuration.</summary>
+        public Velledex.CCS.Configuration.Interfaces.IConfigurationFactory ConfigurationFactory => ConfigurationBootstrapper.ConfigurationFactory;
 
         /// <summary>
         /// The host's logger: a SimpleLogger writing trace_&lt;date&gt;.log into the folder, each entry at once.
@@ -91,6 +101,17 @@ namespace DeviceHost
             {
                 CommunicationBootstrapper.HsiConfigurations.CreateConfig(new HsiInstanceSpecifier(hsi.ProviderType, new HsiSid(hsi.Sid)), hsi.Values);
             }
+
+            DeviceInformation = new DeviceInformationService(Settings);
+            Packages = new PackageService(Settings);
+            var userContexts = new UserContextFactory();
+            var onlineDataSources = new OnlineDataSourceProvider(Logger, ConfigurationSettings, CommunicationBootstrapper.CommunicationManager,
+                CommunicationBootstrapper.CommunicationLockManager, new DdParamValueProvider(), new ClearConfigChangeFlagService(), new WorkspaceStorageFactory(), userContexts);
+            ConfigurationBootstrapper = new ConfigurationBootStrapper();
+            ConfigurationBootstrapper.CreateWithoutContainer(Logger, DeviceInformation, Packages, Notifications, new SyncServiceFactory(), ConfigurationSettings,
+                new BlockManagement(), new[] { onlineDataSources }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
+                userContexts, new ActionModifierFactory(), new ConfigChangeCounterServiceFactory());
+            onlineDataSources.SetThreadPool(ConfigurationBootstrapper.ThreadPool);
         }
 
         public void Shutdown()

@@ -392,6 +392,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         VerticalZoomKey,
         Wrapper,
         WriteTimeoutKey,
+        Xref,
 
         // Other spellings of the members above.
         BitEnumeration = BitEnumeratedItemSet,

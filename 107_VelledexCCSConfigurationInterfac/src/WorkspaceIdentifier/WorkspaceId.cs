@@ -17,6 +17,8 @@ namespace Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier
         
         Unused,
 
+        TransferConfigWorkspace,
+
         // Other spellings of the members above.
         Offline = Device,
         Online = Device,

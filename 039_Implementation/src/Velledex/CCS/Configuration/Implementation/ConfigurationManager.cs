@@ -24,7 +24,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 valueSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => SetValueResult.Create(s),
+                this.callbackCache.BuildSetValueAltResult,
                 this.SetUnscaledValue2,
                 "SetUnscaledScaledValue",
                 $"{valueSpecifier.Value}, RefId [{valueSpecifier.ReferenceIdentifier.ToFullString()}]");
@@ -51,10 +51,10 @@ namespace Velledex.CCS.Configuration.Implementation
             // whatever handle the workspace director holds at that moment.
             var result = this.BeginExecuteWithHandle<GetParameterSetSpecifier, GetParameterSetResult>(
                 parameterSetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetParameterSetResult.Create(s),
+                this.callbackCache.BuildGetParameterSetResult,
                 this.GetParameterSet,
                 "GetParameterSet",
                 $"Parent [{parameterSetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -77,10 +77,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetReferenceArraySetSpecifier, GetReferenceArraySetResult>(
                 referenceArraySetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetReferenceArraySetResult.Create(s),
+                this.callbackCache.BuildGetReferenceArraySetResult,
                 this.GetReferenceArraySet,
                 "GetReferenceArraySet",
                 $"Parent [{referenceArraySetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -102,10 +102,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetCollectionSetSpecifier, GetCollectionSetResult>(
                 collectionSetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetCollectionSetResult.Create(s),
+                this.callbackCache.BuildGetCollectionSetResult,
                 this.GetCollectionSet,
                 "GetCollectionSet",
                 $"Parent [{collectionSetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -131,7 +131,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 childByIndexSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetChildResult.Create(s),
+                this.callbackCache.BuildGetChildSecondResult,
                 this.GetChildByIndex,
                 "GetChildByIndex",
                 $"{childByIndexSpecifier.Index}, RefId[{childByIndexSpecifier.DdItemReferenceIdentifier.ToFullString()}]");
@@ -160,7 +160,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 criticalParameterSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetCriticalParametersResult.Create(s),
+                this.callbackCache.BuildGetCriticalParametersResult,
                 this.GetCriticalParameters,
                 "GetCriticialParameters",
                 $"Parent [{criticalParameterSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -186,7 +186,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 parameterAncestorSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetParameterAncestorResult.Create(s),
+                this.callbackCache.BuildGetParameterAncestorResult,
                 this.GetParameterAncestor,
                 "GetParameterAncestor",
                 $"RefId [{parameterAncestorSpecifier.DdItemReferenceIdentifier.ToFullString()}]");
@@ -212,7 +212,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 referenceArrayByNameSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetReferenceArrayByNameResult.Create(s),
+                this.callbackCache.BuildGetReferenceArrayByNameResult,
                 this.GetReferenceArrayByName,
                 "GetReferenceArrayByName",
                 $"{referenceArrayByNameSpecifier.ReferenceArrayName}, Parent [{referenceArrayByNameSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -238,7 +238,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 parameterByNameSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetParameterByNameResult.Create(s),
+                this.callbackCache.BuildGetParameterByNameResult,
                 this.GetParameterByName,
                 "GetParameterByName",
                 $"{parameterByNameSpecifier.ParameterName}, Parent [{parameterByNameSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -261,10 +261,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetTopLevelMenuByNameSpecifier, GetTopLevelMenuByNameResult>(
                 topLevelMenuByNameSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetTopLevelMenuByNameResult.Create(s),
+                this.callbackCache.BuildGetTopLevelMenuByNameResult,
                 this.GetTopLevelMenuByName,
                 "GetTopLevelMenuByName",
                 $"{topLevelMenuByNameSpecifier.TopLevelMenuName}, Parent [{topLevelMenuByNameSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -286,10 +286,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetWriteAsOneSetSpecifier, GetWriteAsOneSetResult>(
                 writeAsOneSetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetWriteAsOneSetResult.Create(s),
+                this.callbackCache.BuildGetWriteAsOneSetResult,
                 this.GetWriteAsOneSet,
                 "GetWriteAsOneSet",
                 $"Parent [{writeAsOneSetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -311,10 +311,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetDdTemplateSetSpecifier, GetDdTemplateSetResult>(
                 templateSetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetDdTemplateSetResult.Create(s),
+                this.callbackCache.BuildGetDdTemplateSetResult,
                 this.GetDdTemplateSet,
                 "GetDdTemplateSet",
                 $"Parent [{templateSetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -337,10 +337,10 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             var result = this.BeginExecuteWithHandle<GetActionSetSpecifier, GetActionSetResult>(
                 actionSetSpecifier,
-                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.R1),
+                this.workspaceDirector.GetWorkspaceHandle(Interfaces.WorkspaceIdentifier.WorkspaceId.Device),
                 callback,
                 state,
-                s => GetActionSetResult.Create(s),
+                this.callbackCache.BuildGetActionSetResult,
                 this.HandleGetActionSet,
                 "GetActionSet",
                 $"Parent [{actionSetSpecifier.ParentReferenceIdentifier.ToFullString()}]");
@@ -366,7 +366,7 @@ namespace Velledex.CCS.Configuration.Implementation
                 actionByNameSpecifier.WorkspaceHandle,
                 callback,
                 state,
-                s => GetActionByNameResult.Create(s),
+                this.callbackCache.BuildGetActionByNameResult,
                 this.HandleGetActionByName,
                 "GetActionByName",
                 $"{actionByNameSpecifier.ActionSymbolName}, Parent [{actionByNameSpecifier.ParentReferenceIdentifier.ToFullString()}]");

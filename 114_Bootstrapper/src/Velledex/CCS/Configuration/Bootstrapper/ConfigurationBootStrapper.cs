@@ -10,33 +10,19 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data.View;
-using Velledex.CCS.Common.ExternalServices.DeviceServices;
 using Velledex.CCS.Common.Threading.Implementation;
 using Velledex.CCS.Configuration.Bootstrapper.Factories;
-using Velledex.CCS.Configuration.Commands;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.BitEnumValueModificationRule;
-using Velledex.CCS.Configuration.Common.Interfaces.ConfigurationSnapshot;
 using Velledex.CCS.Configuration.Common.Interfaces.DefaultValueRule;
 using Velledex.CCS.Configuration.Common.Interfaces.PublishSubscribe;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations.BlockItems;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations.MenuItems;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations.ParameterCollections;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations.Parameters;
-using Velledex.CCS.Configuration.DataSource.Online.SubModuleImplementations;
-using Velledex.CCS.Configuration.DataSource.Online.SubModuleImplementations.BlockItems;
-using Velledex.CCS.Configuration.DataSource.Online.SubModuleImplementations.MenuItems;
-using Velledex.CCS.Configuration.DataSource.Online.SubModuleImplementations.ParameterCollections;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
-using Velledex.CCS.Configuration.Implementation.ValueSynchronization;
 using Velledex.CCS.Configuration.Implementation;
+#if FF_GPE_PROTOCOLS
 using Velledex.CCS.Configuration.Protocol.Gpe;
+#endif
 using Velledex.CCS.Configuration.Protocol.Hart;
-using Velledex.CCS.Configuration.DataSource.Online.LazySubModuleImplementations.Diagnostics;
-using Velledex.CCS.Configuration.DataSource.Online.SubModuleImplementations.Diagnostics;
 using Velledex.CCS.Configuration.Bootstrapper.DefaultValueRules;
-using EventAggregator = Velledex.CCS.Configuration.DataSource.Online.EventAggregator;
 using Velledex.CCS.Configuration.Bootstrapper.Events;
 using Velledex.CCS.Diagnostics;
 
@@ -77,7 +63,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper
             // Default-value and bit-enum rules are each registered once per view type: device
             // offline, device online, history and current templates.
             var defaultValueRuleLocator = new DefaultValueRuleRegistry();
-            var bitEnumValueModificationRuleLocator = new BitEnumRuleRegistry();
+            var bitEnumValueModificationRuleLocator = new BitEnumValueModificationRuleLocator();
 
             defaultValueRuleLocator.RegisterRule(new DeviceOfflineDefaultValueRule());
             defaultValueRuleLocator.RegisterRule(new DeviceOnlineDefaultValueRule());
@@ -95,8 +81,10 @@ namespace Velledex.CCS.Configuration.Bootstrapper
             var protocolRuleLocator = new ProtocolRuleRegistry();
 
             protocolRuleLocator.AddProtocolRule(new HartProtocolRule());
+#if FF_GPE_PROTOCOLS // the GPE (040) and FF (105) rules: not yet in the build
             protocolRuleLocator.AddProtocolRule(new AdditionalProtocolRule());
             protocolRuleLocator.AddProtocolRule(new FurtherProtocolRule());
+#endif
             
             // create configuration factory 
             var configurationFactory = new ConfigurationFactory(logger, deviceInformationService, packageService, notificationService, syncServiceFactory, configurationSettings, blockManagement, dataSourceProviders, externalDefaultValueResolver, configChangeMonitorFactory, defaultValueRuleLocator, bitEnumValueModificationRuleLocator, protocolRuleLocator, factory, userContextFactory, ThreadPool, actionModifierFactory, changeCounterServiceFactory, eventFacilitator);

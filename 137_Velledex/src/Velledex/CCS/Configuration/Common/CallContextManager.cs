@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Threading;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Logging.Interfaces;
@@ -184,5 +185,36 @@ namespace Velledex.CCS.Configuration.Common
     }
 
     #endregion
+
+    /// <summary>
+    /// The call opened by GetReadContext, closed by EndCall.
+    /// </summary>
+    private CallHandleContext m_readContext;
+
+    /// <summary>
+    /// Opens this manager's read call in the workspace under the given call context.
+    /// </summary>
+    public CallHandleContext GetReadContext(IWorkspace workspace, bool isInteractive, CallContext context)
+    {
+      this.m_readContext = this.CreateCallContext(workspace, context, isInteractive ? "interactive read" : "read");
+      return this.m_readContext;
+    }
+
+    /// <summary>
+    /// Cancels the read call opened by GetReadContext.
+    /// </summary>
+    public CancellationTokenSource CallCancellationTokenSource { get; } = new CancellationTokenSource();
+
+    /// <summary>
+    /// Closes the read call opened by GetReadContext; without one open it does nothing.
+    /// </summary>
+    public void EndCall()
+    {
+      var readContext = Interlocked.Exchange(ref this.m_readContext, null);
+      if (readContext != null)
+      {
+        this.DestroyCallContext(readContext.CallHandle, "read completed");
+      }
+    }
   }
 }

@@ -28,10 +28,10 @@ namespace Velledex.CCS.Configuration.Bootstrapper.DefaultValueRules
         {
             if (!value.Quality.IsDefault) return false;
 
-            // True only when the default flag is set, the extra quality is GOOD_NON_COMPLIANT, and
+            // True only when the default flag is set, the extra quality is ValueOutOfRange, and
             // its status carries one of three configuration codes; every other path returns false.
             DataQuality dataQuality = value.Quality.AdditionalInformation as DataQuality;
-            if (dataQuality != null && dataQuality.Quality == QualityEnum.GOOD_NON_COMPLIANT)
+            if (dataQuality != null && dataQuality.Quality == QualityEnum.ValueOutOfRange)
             {
                 Status status = dataQuality.AdditionalInformation as Status;
                 if (status != null)

@@ -1,7 +1,6 @@
 using System;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
-using Velledex.CCS.Communication.Events;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Diagnostics.JSON;
 

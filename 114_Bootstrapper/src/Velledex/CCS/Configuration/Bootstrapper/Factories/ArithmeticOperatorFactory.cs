@@ -11,12 +11,12 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
     {
         private readonly Dictionary<Type, object> _operators = new Dictionary<Type, object>();
 
-        private readonly ArithmeticOperator<float> _singleOperator = new SingleOperator();
-        private readonly ArithmeticOperator<double> _doubleOperator = new DoubleOperator();
-        private readonly ArithmeticOperator<int> _int32Operator = new Int32Operator();
-        private readonly ArithmeticOperator<long> _int64Operator = new Int64Operator();
-        private readonly ArithmeticOperator<uint> _uint32Operator = new UInt32Operator();
-        private readonly ArithmeticOperator<ulong> _uint64Operator = new UInt64Operator();
+        private readonly IArithmeticOperator<float> _singleOperator = new FloatComparison();
+        private readonly IArithmeticOperator<double> _doubleOperator = new BoundedValue();
+        private readonly IArithmeticOperator<int> _int32Operator = new IntegerRange();
+        private readonly IArithmeticOperator<long> _int64Operator = new LongRange();
+        private readonly IArithmeticOperator<uint> _uint32Operator = new UIntBound();
+        private readonly IArithmeticOperator<ulong> _uint64Operator = new ULongBound();
 
         public ArithmeticOperatorFactory()
         {
@@ -28,11 +28,11 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             _operators.Add(typeof(ulong), _uint64Operator);
         }
 
-        public ArithmeticOperator<T> CreateArithmeticOperator<T>()
+        public IArithmeticOperator<T> CreateArithmeticOperator<T>()
         {
             // An unregistered T, such as short or decimal, throws KeyNotFoundException from the
             // indexer rather than returning null.
-            return _operators[typeof(T)] as ArithmeticOperator<T>;
+            return _operators[typeof(T)] as IArithmeticOperator<T>;
         }
     }
 }

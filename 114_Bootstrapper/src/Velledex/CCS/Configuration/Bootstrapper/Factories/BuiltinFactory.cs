@@ -62,8 +62,10 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             // GetBuiltin call, so builtins must tolerate reuse.
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.GetValue, new GetValueBuiltin(callContextManager, configurationSettings, workspaceDirector, actionHandler, eddService, defaultValueRule, protocol, logger));
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.SetValue, new SetValueBuiltin(workspaceDirector, actionHandler, eddService, parameterObjectValueConverter, logger));
+#if LEFT_OUT_BUILTINS // 106's two builtins that are left out of its build (see 106's project)
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.OnMethodExiting, new OnMethodExitingBuiltin(workspaceDirector, dataSource, actionHandler));
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.ProcessChangedValues, new ProcessChangedValuesBuiltin(workspaceDirector, dataSource, actionHandler, logger, eddService));
+#endif
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.AbortRequest, new AbortRequestBuiltin(actionHandler));
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.LogMessage, new LogMessageBuiltin(logger));
             _builtinTypes.Add(ConfigurationBuiltinTypeEnums.GetCommError, new GetCommErrorBuiltin(actionHandler));

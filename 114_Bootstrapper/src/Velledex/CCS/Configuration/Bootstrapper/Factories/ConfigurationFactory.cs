@@ -1,5 +1,6 @@
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.BlockInfoManager;
 using Velledex.CCS.Common.Data.View;
 using Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces;
 using Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService;
@@ -15,6 +16,7 @@ using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.ActionHandler;
 using Velledex.CCS.Configuration.Common.AttributeResolver;
 using Velledex.CCS.Configuration.Common.ConfigChangeMonitor;
+using Velledex.CCS.Configuration.Common.EventFacilitator;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
 using Velledex.CCS.Configuration.Common.Interfaces.BitEnumValueModificationRule;
@@ -26,7 +28,6 @@ using Velledex.CCS.Configuration.Common.Interfaces.PublishSubscribe;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceDirector;
 using Velledex.CCS.Configuration.Common.PublishSubscribe;
-using Velledex.CCS.Configuration.DataSource.Online;
 using Velledex.CCS.Configuration.EddWrapperSupport;
 using Velledex.CCS.Configuration.EddWrapperSupport.Attributes;
 using Velledex.CCS.Configuration.EddWrapperSupport.Blocks;
@@ -49,8 +50,10 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+#if FF_GPE_PROTOCOLS
 using Velledex.CCS.Configuration.Protocol.FF;
 using Velledex.CCS.Configuration.Protocol.Gpe;
+#endif
 using Velledex.CCS.Configuration.Protocol.Hart;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
@@ -219,81 +222,89 @@ public class ConfigurationFactory : IConfigurationFactory
 
         var ddItemProviders = new List<IDdItemProvider>
         {
-            new BootCodeFormatDdItemProvider(),
-            new BootOperationsDdItemProvider(),
-            new BootProtocolDdItemProvider(),
-            new CollectionMemberDdItemProvider(),
-            new Command3DdItemProvider(),
-            new CommandDetailsDdItemProvider(),
-            new CommandIndexDdItemProvider(),
-            new CommandNumberDdItemProvider(),
-            new CommandStatusDdItemProvider(),
-            new DeviceStatusItemDdItemProvider(),
-            new ExpectedRangeDdItemProvider(),
-            new FeatureDdItemProvider(),
-            new FormatDdItemProvider(),
-            new FormatModifierDdItemProvider(),
-            new HandlingPropertyDdItemProvider(),
-            new IndexItemArrayDdItemProvider(),
-            new InstanceDdItemProvider(),
-            new ItemDigitsDdItemProvider(),
-            new ItemInfoDdItemProvider(),
-            new ItemIndexDdItemProvider(),
-            new ItemLimitDdItemProvider(),
-            new ItemSetDdItemProvider(),
-            new ItemTypeDdItemProvider(),
-            new ItemsDdItemProvider(),
-            new MaskDdItemProvider(),
-            new MemberDdItemProvider(),
-            new MemberNameDdItemProvider(),
-            new NumberDdItemProvider(),
-            new ParametersDdItemProvider(),
-            new RequestIdentifierDdItemProvider(),
-            new ScopeDdItemProvider(),
-            new SensorSerialNumberDdItemProvider(),
-            new SubScopeDdItemProvider(),
-            new TransductionActionDdItemProvider(),
-            new TransductionActionIndicatorDdItemProvider(),
-            new TransductionDownloadStatusApplyDs1DdItemProvider(),
-            new TransductionDownloadStatusApplyDs2DdItemProvider(),
-            new TransductionDownloadStatusTransferDs1DdItemProvider(),
-            new TransductionDownloadStatusTransferDs2DdItemProvider(),
-            new TransductionDownloadStatusXDdItemProvider(),
-            new TransductionSourceDdItemProvider(),
-            new TransductionSourceIndicatorDdItemProvider(),
-            new TransductionSourceStatusDs1DdItemProvider(),
-            new TransductionSourceStatusDs2DdItemProvider(),
-            new TransductionSourceStatusXDdItemProvider(),
-            new TransductionStatusDs1DdItemProvider(),
-            new ItemAllDdItemProvider(),
-            new ItemCountDdItemProvider(),
-            new ItemsCountDdItemProvider(),
-            new SubItemsDdItemProvider(),
-            new SubItemsCountDdItemProvider(),
-            new ValueDdItemProvider(),
-            new ExpressionDdItemProvider(),
+            new ActionItemFactory(),
+            new AxisItemProvider(),
+            new BitItemProvider(),
+            new BlockItemFactory(),
+            new ChartFactory(),
+            new CollectionFactory(),
+            new ColumnBreakFactory(),
+            new ConstantItemFactory(),
+            new DataPointsXValuesFactory(),
+            new DataPointsYValuesFactory(),
+            new DisplayItemsFactory(),
+            new EditDisplayFactory(),
+            new EditItemsFactory(),
+            new ElementsFactory(),
+            new ExitActionsFactory(),
+            new FileItemFactory(),
+            new GraphFactory(),
+            new GridFactory(),
+            new ImageFactory(),
+            new InitActionsFactory(),
+            new ItemsFactory(),
+            new KeyPointsXValuesFactory(),
+            new KeyPointsYValuesFactory(),
+            new LinkFactory(),
+            new ListFactory(),
+            new MembersFactory(),
+            new MenuFactory(),
+            new PluginFactory(),
+            new PostEditActionsFactory(),
+            new PostReadActionsFactory(),
+            new PostWriteActionsItemFactory(),
+            new PreEditActionsItemFactory(),
+            new PreReadActionsItemFactory(),
+            new PreWriteActionsItemFactory(),
+            new RecordItemFactory(),
+            new ReferenceArrayItemFactory(),
+            new RefreshActionsItemFactory(),
+            new RefreshRelationItemFactory(),
+            new RelationDependentParametersItemFactory(),
+            new RelationDominantParametersItemFactory(),
+            new RowBreakItemFactory(),
+            new SourceItemFactory(),
+            new TemplateFactory(),
+            new UnitRelationItemFactory(),
+            new ValueArrayItemFactory(),
+            new VariableItemFactory(),
+            new VectorItemFactory(),
+            new VectorsItemFactory(),
+            new WaveFormItemFactory(),
+            new WriteAsOneItemFactory(),
+            new WriteAsOneItemsFactory(),
+            new XAxisItemFactory(),
+            new YAxisDdItemFactory(),
         };
 
         IDdItemProviderLocator ddItemProviderLocator = new DdItemProviderLocator(ddItemProviders);
 
         var itemQualifierValueResolver = new ItemQualifierValueResolver();
-        var indexedBaseReferenceBuilder = new IndexedBaseReferenceBuilder(ddItemProviderLocator);
+        var indexedBaseReferenceBuilder = new IndexedReferenceBuilder(ddItemProviderLocator);
 
         var referenceBuilders = new List<IReferenceBuilder>
         {
-            new ArrayXyItemSet2ReferenceBuilder(ddItemProviderLocator),
-            new ArrayItemReferenceBuilder(ddItemProviderLocator),
+            new ReferenceArrayReferenceBuilder(ddItemProviderLocator),
+#if OVERLAPPING_REFERENCE_BUILDERS // 137's builders for these take item types AttributeKeywordReferenceBuilder takes too; the locator keys by item type
+            new ElementReferenceBuilder(ddItemProviderLocator),
             new CollectionReferenceBuilder(ddItemProviderLocator),
-            new CommandReferenceBuilder(ddItemProviderLocator),
-            new IndexedBaseReferenceBuilder(ddItemProviderLocator),
-            new ItemArrayElementReferenceBuilder(ddItemProviderLocator, itemQualifierValueResolver),
-            new ItemArrayReferenceBuilder(ddItemProviderLocator, _eddWrapperItemTypeResolver, (IItemTypeResolver)_eddWrapperItemTypeResolver),
-            new ItemReferenceBuilder(ddItemProviderLocator),
-            new ItemSetReferenceBuilder(ddItemProviderLocator),
-            new MenuReferenceBuilder(ddItemProviderLocator),
-            new RecordReferenceBuilder(ddItemProviderLocator),
-            new CollectionElementReferenceBuilder(ddItemProviderLocator, indexedBaseReferenceBuilder),
-            new VariableListReferenceBuilder(ddItemProviderLocator)
+#endif
+            new ParameterReferenceBuilder(ddItemProviderLocator),
+            new IndexedReferenceBuilder(ddItemProviderLocator),
+#if OVERLAPPING_REFERENCE_BUILDERS
+            new ItemReferenceBuilder(ddItemProviderLocator, itemQualifierValueResolver),
+#endif
+            new MemberReferenceBuilder(ddItemProviderLocator, _eddWrapperItemTypeResolver, (IVariableItemTypeResolver)_eddWrapperItemTypeResolver),
+#if OVERLAPPING_REFERENCE_BUILDERS
+            new GenericReferenceBuilder(ddItemProviderLocator),
+#endif
+            new AttributeKeywordReferenceBuilder(ddItemProviderLocator),
+#if OVERLAPPING_REFERENCE_BUILDERS
+            new SimpleReferenceBuilder(ddItemProviderLocator),
+            new BlockReferenceBuilder(ddItemProviderLocator),
+#endif
+            new IndexedReferenceBuilder2(ddItemProviderLocator, indexedBaseReferenceBuilder),
+            new EnumerationReferenceBuilder(ddItemProviderLocator)
         };
 
         _ddHeaderResolver = new DdHeaderResolver();
@@ -305,7 +316,7 @@ public class ConfigurationFactory : IConfigurationFactory
         // views get a scheduler that does nothing, because they have no live device values to
         // poll. Registration happens once per factory instance, so each view type must be
         // registered before Create is called for that view.
-        _dynamicVariableSchedulerFactory.RegisterScheduler(typeof(DeviceOnlineView), o => new OnlineDynamicVariableScheduler(_configurationSettings, _logger, o, _userContextFactory));
+        _dynamicVariableSchedulerFactory.RegisterScheduler(typeof(DeviceOnlineView), o => new DynamicVariableScheduler(_configurationSettings, _logger, o, _userContextFactory));
         _dynamicVariableSchedulerFactory.RegisterScheduler(typeof(DeviceOfflineView), o => new DynamicVariableNopScheduler());
         _dynamicVariableSchedulerFactory.RegisterScheduler(typeof(TemplatesCurrentView), o => new DynamicVariableNopScheduler());
         _dynamicVariableSchedulerFactory.RegisterScheduler(typeof(HistoryView), o => new DynamicVariableNopScheduler());
@@ -370,9 +381,9 @@ public class ConfigurationFactory : IConfigurationFactory
                 _ddHeaderResolver,
                 callContextManager);
 
-            var deviceParameterLoader = new DeviceParameterLoader(valueConverter, eddService, _logger);
+            var deviceParameterLoader = new DefaultValueResolver(valueConverter, eddService, _logger);
             var scalingFactorResolver = new ScalingFactorResolver(eddService, _attributeValueErrorHandlerLocator, _logger);
-            var floatScalingResolver = new ScalingAttributeResolver(scalingFactorResolver, eddService, _logger);
+            var floatScalingResolver = new ScalingValueResolver2(scalingFactorResolver, eddService, _logger);
             var configActivityManager = new ConfigActivityManager();
 
             IScaledWorkspaceDirector scaledWorkspaceDirector = new ScaledWorkspaceDirector(
@@ -385,17 +396,17 @@ public class ConfigurationFactory : IConfigurationFactory
             var dynamicVariableScheduler = _dynamicVariableSchedulerFactory.Create(configurationSpecifier.View);
             var syncService = _syncServiceFactory.CreateSyncService(configurationSpecifier.View);
 
-            var editItemFactory = new EditItemFactory(syncService, eddService, callContextManager, _logger, _userContextFactory);
+            var editItemFactory = new DeviceFileSync(syncService, eddService, callContextManager, _logger, _userContextFactory);
 
-            var syncValueWrapper = new SyncValueWrapper((ISyncNotifier)editItemFactory);
+            var syncValueWrapper = new DeviceValueProvider(editItemFactory);
 
-            var userContextStorage = new UserContextStorage(eddService, _userContextFactory);
+            var userContextStorage = new ListCountProvider(eddService, _userContextFactory);
 
             var configRule = _protocolRuleLocator.LocateRule(protocol);
 
-            var arithExprFactory = new ArithmeticEvaluator(eddService, _arithmeticOperatorFactory, protocol, _logger);
+            var arithExprFactory = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
             var defaultValueResolver =
-                new DefaultValueResolver(
+                new DefaultValueResolver2(
                     configurationSpecifier.View.SystemId,
                     deviceParameterLoader,
                     arithExprFactory,
@@ -413,11 +424,7 @@ public class ConfigurationFactory : IConfigurationFactory
 
             if (!isFdiCompliantResult.Status.IsSuccessful)
             {
-                var item = new LogEntry($"Unable to get the information on whether FDI package is used or not for device [{configurationSpecifier.View.SystemId}]")
-                {
-                    Categories = new List<string> { "General", "ConfigurationManager" },
-                    Severity = TraceEventType.Error,
-                };
+                var item = new LogEntry($"Unable to get the information on whether FDI package is used or not for device [{configurationSpecifier.View.SystemId}]", new List<string> { "General", "ConfigurationManager" }, TraceEventType.Error);
                 item.ExtendedProperties.Add("Status", isFdiCompliantResult.Status);
 
                 _logger.Log(item);
@@ -512,7 +519,7 @@ public class ConfigurationFactory : IConfigurationFactory
             var referenceListBuilder = configRule.GetReferenceListBuilder(
                 eddService,
                 topLevelMenuBuilder,
-                (IItemTypeResolver)_eddWrapperItemTypeResolver,
+                (IVariableItemTypeResolver)_eddWrapperItemTypeResolver,
                 scaledWorkspaceDirector,
                 _referenceBuilderLocator,
                 _parameterTypeResolver,
@@ -520,22 +527,22 @@ public class ConfigurationFactory : IConfigurationFactory
                 iconBuilder,
                 _logger);
 
-            var dataSourceCreator = new DataSourceCreator(eddService, _logger);
+            var dataSourceCreator = new RelationsDependencyResolver2(eddService, _logger);
 
-            var configurationItemCreator = new WorkspaceConfigurationItemCreator(
-                new List<IConfigurationItemCreator>
+            var configurationItemCreator = new ResolverRegistry(
+                new List<IActionSource>
                     {
-                        new ActionsConfigurationItemCreator(attributeResolverLocator, _logger, dataSourceCreator),
-                        new ConfigurationItemsConfigurationItemCreator(referenceListBuilder, _logger, dataSourceCreator),
-                        new DataParameterReferenceCollectionConfigurationItemCreator(),
-                        new DescriptorReferenceConfigurationItemCreator(attributeResolverLocator, _logger, dataSourceCreator, isFdiCompliant),
-                        new StandardValueCommandConfigurationItemCreator(_logger, dataSourceCreator),
-                        new TransactionsConfigurationItemCreator(referenceListBuilder, _logger, dataSourceCreator),
+                        new AttributeDependencyResolver(attributeResolverLocator, _logger, dataSourceCreator),
+                        new ReferenceListDependencyResolver(referenceListBuilder, _logger, dataSourceCreator),
+                        new ValueAttributeResolver(),
+                        new RelationsDependencyResolver(attributeResolverLocator, _logger, dataSourceCreator, isFdiCompliant),
+                        new UnscaledValueResolver(_logger, dataSourceCreator),
+                        new RelationsDependencyResolver3(referenceListBuilder, _logger, dataSourceCreator),
                 });
 
-            var subscriptionStore = new SubscriptionStore();
+            var subscriptionStore = new SubscriptionIndex();
 
-            var subscriptionManager = new WorkspaceSubscriptionManager(
+            var subscriptionManager = new SubscriptionManager(
                 configurationSpecifier.View.SystemId,
                 scaledWorkspaceDirector,
                 subscriptionStore,
@@ -579,17 +586,17 @@ public class ConfigurationFactory : IConfigurationFactory
 
             // The edit item factory needs the workspace after it is created, so it is set here
             // rather than passed to its constructor.
-            editItemFactory.SetWorkspace(deviceWorkspace);
+            editItemFactory.SetDeviceWorkspace(deviceWorkspace);
 
             var localWorkspace =
-                (LocalWorkspace)workspaceFactory.CreateWorkspace<LocalWorkspace>(
+                (ICommitWorkspace)workspaceFactory.CreateWorkspace<ICommitWorkspace>(
                     deviceWorkspace,
                     configurationSpecifier.View,
                     defaultValueResolver,
                     attributeResolverLocator,
                     eddService);
 
-            scaledWorkspaceDirector.AddWorkspaces(new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.Local, localWorkspace));
+            scaledWorkspaceDirector.AddWorkspaces(new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.Edit, localWorkspace));
 
             // The scheduler is bound to the device workspace only once that workspace exists and
             // is registered.
@@ -631,7 +638,7 @@ public class ConfigurationFactory : IConfigurationFactory
                 new CreateEddEngineEvent(configurationSpecifier, getDdPathResult.Path, engineConfigurationInformation, createEddEngineLatency));
             configurationSpecifier.Context.Pop();
 
-            var blocks = new List<BlockInfoManager.BlockInfo>(
+            var blocks = new List<BlockInfo>(
                 _blockManagement.GetBlocks(configurationSpecifier.View.SystemId));
 
             // This call context is used both for adding blocks and for refreshing the local
@@ -651,13 +658,13 @@ public class ConfigurationFactory : IConfigurationFactory
 
             var bitActionManager = new BitActionManager(scaledWorkspaceDirector, actionHandler, eddService, _logger, configurationSpecifier.UnsolicitedUICallback, configurationSpecifier.UnsolicitedUICallbackState);
 
-            userContextStorage.UpdateLocalWorkspace(referenceListBuilder, createEddEngineCallContext);
+            userContextStorage.BuildReferenceList(referenceListBuilder, createEddEngineCallContext);
 
             callContextManager.DestroyCallContext(createEddEngineCallContext.CallHandle, "ConfigFactory");
 
-            var categoryAdapter = new CategoryAdapter(eddService, scaledWorkspaceDirector, attributeResolverLocator);
+            var categoryAdapter = new DdTemplateApplier(eddService, scaledWorkspaceDirector, attributeResolverLocator);
 
-            var passwordAgent = new PasswordAgent(eddService, _logger);
+            var passwordAgent = new HeaderInformationProvider(eddService, _logger);
 
             var transferConfigOperatorFactory = CreateTransferConfigOperatorFactory(protocol, callContextManager, configChangeCounterService);
 
@@ -673,7 +680,7 @@ public class ConfigurationFactory : IConfigurationFactory
                 _logger,
                 eddService,
                 dynamicVariableScheduler,
-                (ISyncNotifier)editItemFactory,
+                editItemFactory,
                 categoryAdapter,
                 passwordAgent,
                 _threadpool,
@@ -689,11 +696,7 @@ public class ConfigurationFactory : IConfigurationFactory
             // of UnrecoverableScenario.
             configurationStatus = statusException.Status;
 
-            var logEntry = new LogEntry("CreateConfiguration() ended unsuccessfully with StatusException.")
-            {
-                Categories = new List<string> { "General", "ConfigurationManager" },
-                Severity = TraceEventType.Error,
-            };
+            var logEntry = new LogEntry("CreateConfiguration() ended unsuccessfully with StatusException.", new List<string> { "General", "ConfigurationManager" }, TraceEventType.Error);
 
             logEntry.ExtendedProperties.Add("Exception", statusException);
 
@@ -701,11 +704,7 @@ public class ConfigurationFactory : IConfigurationFactory
         }
         catch (Exception ex)
         {
-            var logEntry = new LogEntry("Unhandled exception occurred in CreateConfiguration().")
-            {
-                Categories = new List<string> { "General", "ConfigurationManager" },
-                Severity = TraceEventType.Error,
-            };
+            var logEntry = new LogEntry("Unhandled exception occurred in CreateConfiguration().", new List<string> { "General", "ConfigurationManager" }, TraceEventType.Error);
 
             logEntry.ExtendedProperties.Add("Exception", ex);
 
@@ -738,9 +737,11 @@ public class ConfigurationFactory : IConfigurationFactory
     {
         var configurationProtocolLocator = new ProtocolRuleRegistry();
 
-        configurationProtocolLocator.AddProtocolRule(new HartRule());
+        configurationProtocolLocator.AddProtocolRule(new HartProtocolRule());
+#if FF_GPE_PROTOCOLS // the GPE (040) and FF (105) rules: not yet in the build
         configurationProtocolLocator.AddProtocolRule(new GpeRule());
         configurationProtocolLocator.AddProtocolRule(new FFRule());
+#endif
 
         IProtocolRule rule;
 
@@ -774,11 +775,7 @@ public class ConfigurationFactory : IConfigurationFactory
 
             if (statusData == null)
             {
-                var logEntry2 = new LogEntry(string.Format("An exception occurred while retrieving the Rule for the Protocol: {0}.", protocol))
-                {
-                    Categories = new List<string> { "General", "Configuration" },
-                    Severity = TraceEventType.Error,
-                };
+                var logEntry2 = new LogEntry(string.Format("An exception occurred while retrieving the Rule for the Protocol: {0}.", protocol), new List<string> { "General", "Configuration" }, TraceEventType.Error);
 
                 logEntry2.ExtendedProperties.Add("Exception", ex);
 
@@ -798,11 +795,7 @@ public class ConfigurationFactory : IConfigurationFactory
                 var logEntry = new LogEntry(string.Format(
                     "ProtocolRuleLocation.LocateRule() returned: {0} for Protocol: {1}.",
                     resultCode,
-                    protocol))
-                {
-                    Categories = new List<string> { "General", "Configuration" },
-                    Severity = TraceEventType.Error,
-                };
+                    protocol), new List<string> { "General", "Configuration" }, TraceEventType.Error);
 
                 _logger.Log(logEntry);
 
@@ -812,11 +805,7 @@ public class ConfigurationFactory : IConfigurationFactory
             var logEntry3 = new LogEntry(string.Format(
                 "ProtocolRuleLocation.LocateRule() returned: {0} for Protocol: {1}.",
                 resultCode,
-                protocol))
-            {
-                Categories = new List<string> { "General", "Configuration" },
-                Severity = TraceEventType.Information,
-            };
+                protocol), new List<string> { "General", "Configuration" }, TraceEventType.Information);
 
             _logger.Log(logEntry3);
 

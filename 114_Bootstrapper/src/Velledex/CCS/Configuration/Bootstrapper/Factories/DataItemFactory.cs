@@ -4,6 +4,8 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Configuration.Common.WorkspaceStorage;
+using Velledex.CCS.Configuration.Common.WorkspaceStorage.DataItems;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 using System;
@@ -53,33 +55,33 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
           dataItem = this.CreateVariable(eddService, itemId, context, parentKeyElements);
           break;
         case ItemTypeEnum.Block:
-          dataItem = new CompoundDataItem(this, itemId, parentKeyElements);
+          dataItem = new WorkspaceBlock(this, itemId, parentKeyElements);
           break;
         case ItemTypeEnum.Collection:
-          dataItem = new GroupDataItem(this, itemId, parentKeyElements);
+          dataItem = new DataItemCollection(this, itemId, parentKeyElements);
           break;
-        case ItemTypeEnum.Array:
+        case ItemTypeEnum.List:
           // An Array item keeps a reference to the service it was created with.
-          dataItem = new EddDataItem(this, itemId, eddService, parentKeyElements);
+          dataItem = new ListDataItem(this, itemId, eddService, parentKeyElements);
           break;
         case ItemTypeEnum.Record:
           dataItem = new RecordDataItem(this, itemId, parentKeyElements);
           break;
         case ItemTypeEnum.VariableList:
-          dataItem = new ListDataItem(this, itemId, parentKeyElements);
+          dataItem = new ValueArray(this, itemId, parentKeyElements);
           break;
-        case ItemTypeEnum.Reference:
-          dataItem = new ReferenceDataItem(this, itemId, parentKeyElements);
+        case ItemTypeEnum.ReferenceArray:
+          dataItem = new ReferenceArrayItem(this, itemId, parentKeyElements);
           break;
-        case ItemTypeEnum.Placeholder:
-          dataItem = new PlaceholderDataItem(this, itemId, parentKeyElements);
+        case ItemTypeEnum.BlockIndex:
+          dataItem = new BlockIndexItem(this, itemId, parentKeyElements);
           break;
         // Menu, Method, Command and VariableMember are named explicitly only to show they are
         // deliberately rejected; they share the default branch and raise INTERNAL.
         case ItemTypeEnum.Menu:
         case ItemTypeEnum.Method:
         case ItemTypeEnum.Command:
-        case ItemTypeEnum.VariableMember:
+        case ItemTypeEnum.Member:
         default:
           throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.INTERNAL), string.Format("Unexpected item type: {0}.", itemType.ToString()));
       }
@@ -115,45 +117,45 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       IVariable variable;
       switch (type)
       {
-        case VariableTypeEnum.Byte:
-          variable = new ByteVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Octet:
+          variable = new OctetVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         case VariableTypeEnum.Boolean:
           variable = new BooleanVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Reference:
-          variable = new ReferenceVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Ascii:
+          variable = new AsciiStringVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Container:
-          variable = new ContainerVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Euc:
+          variable = new StringVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Enum:
+        case VariableTypeEnum.Index:
           // Enum variables need a second round of service calls to find their value container, so
           // they are built separately instead of being constructed directly here.
           variable = CreateIndexVariable(eddService, itemId, context, parentKeyElements);
           break;
-        case VariableTypeEnum.Image:
-          variable = new ImageVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Visible:
+          variable = new VisibleStringVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         case VariableTypeEnum.Float:
           variable = new FloatVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Command:
-          variable = new CommandVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.PackedAscii:
+          variable = new PackedAsciiVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.BitEnum:
+        case VariableTypeEnum.BitEnumerated:
           // BitEnum is the only variable type that takes the modification rule, logger and default
           // value resolver in addition to the settings.
-          variable = new BitEnumVariable(itemId, parentKeyElements, _bitEnumValueModificationRule, _logger, _configurationSettings, _defaultValueResolver);
+          variable = new BitEnumeratedVariable(itemId, parentKeyElements, _bitEnumValueModificationRule, _logger, _configurationSettings, _defaultValueResolver);
           break;
-        case VariableTypeEnum.Settings:
-          variable = new SettingsVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Password:
+          variable = new PasswordVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         case VariableTypeEnum.Enumerated:
-          variable = new EnumVariable(itemId, parentKeyElements, _configurationSettings);
+          variable = new EnumeratedVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Blob:
-          variable = new BlobVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.BitString:
+          variable = new BitStringVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         case VariableTypeEnum.Integer:
           variable = new IntegerVariable(itemId, parentKeyElements, _configurationSettings);
@@ -161,8 +163,8 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         case VariableTypeEnum.Time:
           variable = new TimeVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Collection:
-          variable = new CollectionVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.DateTime:
+          variable = new DateTimeVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         case VariableTypeEnum.Date:
           variable = new DateVariable(itemId, parentKeyElements, _configurationSettings);
@@ -170,10 +172,10 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         case VariableTypeEnum.Duration:
           variable = new DurationVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Scalar:
-          variable = new ScalarVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.Double:
+          variable = new DoubleVariable(itemId, parentKeyElements, _configurationSettings);
           break;
-        case VariableTypeEnum.Unsigned:
+        case VariableTypeEnum.UnsignedInteger:
           // An Unsigned variable wider than 4 bytes becomes a StringVariable, so it is never held
           // as an UnsignedVariable; a size of exactly 4 still gives an UnsignedVariable.
           if (size <= 4)
@@ -185,13 +187,13 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             variable = new StringVariable(itemId, parentKeyElements, _configurationSettings);
           }
           break;
-        case VariableTypeEnum.Array:
-          variable = new ArrayVariable(itemId, parentKeyElements, _configurationSettings);
+        case VariableTypeEnum.TimeValue:
+          variable = new TimeValueUnsignedLongVariable(itemId, parentKeyElements, _configurationSettings);
           break;
         // Else and Invalid are rejected as NOT_SUPPORTED, unlike unknown item types, which are
         // reported as INTERNAL.
-        case VariableTypeEnum.Else:
-        case VariableTypeEnum.Invalid:
+        case VariableTypeEnum.Bit:
+        case VariableTypeEnum.Undefined:
         default:
           throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.NOT_SUPPORTED), string.Format("Unexpected variable data type: {0}.", type));
       }
@@ -228,7 +230,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       var eddRefId = builder.CreateReferenceIdentifier(parentKeyElements, ItemTypeEnum.Variable, itemId);
       var attributesSpecifier = new[]
       {
-        new AttributeSpecifier(AttributeNameEnum.Enums)
+        new AttributeSpecifier(AttributeNameEnum.IndexedItemId)
       };
       var eddAttributesSpecifier = new EddAttributesSpecifier(eddRefId, attributesSpecifier, context);
       var attributeResults = eddService.GetAttributes(eddAttributesSpecifier).ToArray();
@@ -252,13 +254,13 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       var resolvedItemType = eddService.GetItemById(eddRefId, arrayId, context).EddServiceReferenceIdentifier.ResolvedItemType;
       switch (resolvedItemType)
       {
-        case ItemTypeEnum.Collection:
-          return new CollectionIndexVariable(itemId, arrayId, parentKeyElements, _configurationSettings);
-        case ItemTypeEnum.Array:
-          return new ArrayIndexVariable(itemId, arrayId, parentKeyElements, _configurationSettings);
-        case ItemTypeEnum.VariableList:
+        case ItemTypeEnum.List:
+          return new UnsignedIndexVariable(itemId, arrayId, parentKeyElements, _configurationSettings);
+        case ItemTypeEnum.ValueArray:
+          return new ValueArrayIndex(itemId, arrayId, parentKeyElements, _configurationSettings);
+        case ItemTypeEnum.ReferenceArray:
           // A VariableList container is the only case that receives the logger.
-          return new LoggedIndexVariable(_logger, itemId, arrayId, parentKeyElements, _configurationSettings);
+          return new IndexedUnsignedIntVariable(_logger, itemId, arrayId, parentKeyElements, _configurationSettings);
         default:
           throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.INTERNAL),
             string.Format("Creating index variable {0} of unexpected container type {1}.", itemId, resolvedItemType));
@@ -296,11 +298,11 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       var variableRefId = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, compoundKey, compoundKey);
       // Defaults are set before the service call so both out parameters are assigned, as C#
       // requires, even though every failure path after this throws.
-      type = VariableTypeEnum.Null;
+      type = VariableTypeEnum.Undefined;
       size = 0;
       var attributesSpecifier = new[]
       {
-        new AttributeSpecifier(AttributeNameEnum.Kind),
+        new AttributeSpecifier(AttributeNameEnum.VariableType),
         new AttributeSpecifier(AttributeNameEnum.Size)
       };
       var eddAttributesSpecifier =
@@ -308,7 +310,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       var attributeResults = eddService.GetAttributes(eddAttributesSpecifier).ToList();
       // Results are looked up by attribute name rather than position, so the order in which the
       // service returns Kind and Size does not matter.
-      var attributeResult = attributeResults.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Kind);
+      var attributeResult = attributeResults.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.VariableType);
       // A missing Kind result is treated as an invalid argument; a present but failed result
       // rethrows the service's own status so the caller sees the original cause.
       if (attributeResult == null)

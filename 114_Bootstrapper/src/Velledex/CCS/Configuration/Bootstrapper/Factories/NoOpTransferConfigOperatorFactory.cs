@@ -12,7 +12,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         /// </summary>
         public ITransferConfigOperator Create(WorkspaceId workspaceId, IView source, IView destination, CallContext context)
         {
-            return new NoOpTransferConfigOperator();
+            return new StubTransferConfigOperator();
         }
     }
 }

@@ -1,3 +1,5 @@
+extern alias Online;
+
 using Velledex.CCS.Fdi.Core;
 
 namespace Velledex.CCS.Configuration.Bootstrapper.Factories
@@ -7,9 +9,9 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         /// <summary>
         /// Each call builds a new context from the request, the result pair and the call context.
         /// </summary>
-        public IRequestContext CreateRequestContext(ConfigurationRequest request, AsyncResultRefIdPair asyncResultRefIdPair, CallHandleContext context)
+        public Online::IRequestContext CreateRequestContext(IReferenceRequestSource request, ResultPair asyncResultRefIdPair, CallHandleContext context)
         {
-            return new RequestContext(request, asyncResultRefIdPair, context);
+            return new DeviceRequestContext(request, asyncResultRefIdPair, context);
         }
     }
 }

@@ -9,6 +9,7 @@ using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
 using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Threading.Implementation;
+using Velledex.CCS.Configuration.Common;
 using Velledex.CCS.Configuration.Common.AttributeResolver;
 using Velledex.CCS.Configuration.Common.Interfaces;
 using Velledex.CCS.Configuration.Common.Interfaces.AttributeResolver;
@@ -189,7 +190,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             ITransferConfigWorkspace transferConfigWorkspace;
             ISyncService syncService;
             ITransferConfigWorkspaceFactory workspaceFactory;
-            ReferenceListFinalizer referenceListFinalizer;
+            IReferenceListProvider referenceListFinalizer;
             IConfigActivityManager configActivityManager;
             IDynamicVariableScheduler dynamicVariableScheduler;
             ICommitActions commitActions;
@@ -241,9 +242,9 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                     _callContextManager
                 );
 
-                var parameterLoader = new DeviceParameterLoader(parameterObjectValueConverter, eddService, _logger);
+                var parameterLoader = new DefaultValueResolver(parameterObjectValueConverter, eddService, _logger);
 
-                var scalingFactorResolver = new ScalingAttributeResolver(
+                var scalingFactorResolver = new ScalingValueResolver2(
                     new ScalingFactorResolver(
                         eddService,
                         _attributeValueErrorHandlerLocator,
@@ -260,7 +261,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
 
                 // The director is created before any workspace exists. The workspace is registered
                 // with it later through AddWorkspaces, once it has been built.
-                workspaceDirector = new TransferConfigWorkspaceDirector(source, _callContextManager, configActivityManager, _logger);
+                workspaceDirector = new WorkspaceDirector(source, _callContextManager, configActivityManager, _logger);
 
                 // This is a scheduler that performs no scheduling.
                 dynamicVariableScheduler = new DynamicVariableNopScheduler();
@@ -269,18 +270,18 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
 
                 // The sync service is wrapped so that value updates made by default-value
                 // resolution pass through the notifier to the sync service.
-                var updateService = new SyncValueWrapper(new SyncServiceNotifier(syncService, _logger));
+                var updateService = new DeviceValueProvider(new TransferConfigDdFile(syncService, _logger));
 
                 // Held as a ReferenceListFinalizer so that the table it fills during setup can be
                 // cleared at the end of Create.
-                referenceListFinalizer = new UserContextStorage(eddService, _userContextFactory);
+                referenceListFinalizer = new ListCountProvider(eddService, _userContextFactory);
 
-                var arithmeticOperator = new ArithmeticEvaluator(eddService, _arithmeticOperatorFactory, protocol, _logger);
+                var arithmeticOperator = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
 
                 // A single instance is passed to the attribute resolvers, the action handler, the
                 // data item factory, the workspace factory and the workspace, so units and default
                 // values are resolved the same way everywhere.
-                IDefaultValueResolver unitRetrievalStrategy = new DefaultValueResolver(
+                IDefaultValueResolver unitRetrievalStrategy = new DefaultValueResolver2(
                     source.SystemId,
                     parameterLoader,
                     arithmeticOperator,
@@ -319,7 +320,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                 workspaceStorageFactory = new WorkspaceStorageFactory();
 
 
-                actionConfigureCallback = new ActionConfigureCallback(_logger);
+                actionConfigureCallback = new UnsolicitedUiRequestHandler(_logger);
                 // No help handler is supplied; the same null goes to both the action handler and
                 // the commit actions.
                 object helpHandler = null;
@@ -330,7 +331,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                 // The action handler needs the workspace factory, but the factory also needs the
                 // handler. The handler is therefore created first and receives the factory through
                 // SetWorkspaceFactory after the factory exists.
-                newActionHandler = _protocolRule.GetNewActionHandler(
+                newActionHandler = _protocolRule.GetActionHandler(
                         _circularDependencyChecker,
                         eddService,
                         source,
@@ -392,7 +393,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                 // The cast relies on the item-type resolver created in the constructor also
                 // implementing IItemTypeResolver. If it does not, this throws
                 // InvalidCastException.
-                referenceListBuilder = _protocolRule.GetReferenceListBuilder(eddService, topLevelMenuBuilder, (IItemTypeResolver)_eddWrapperItemTypeResolver, workspaceDirector, _referenceBuilderLocator, _parameterTypeResolver, blockHandleResolver, deviceIconBuilder, _logger);
+                referenceListBuilder = _protocolRule.GetReferenceListBuilder(eddService, topLevelMenuBuilder, (IVariableItemTypeResolver)_eddWrapperItemTypeResolver, workspaceDirector, _referenceBuilderLocator, _parameterTypeResolver, blockHandleResolver, deviceIconBuilder, _logger);
 
                 commitActions = _protocolRule.GetCommitActions(workspaceDirector, eddService, newActionHandler, _logger, actionConfigureCallback, helpHandler);
 
@@ -533,7 +534,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             // Reached only from the success branch, because the else branch always throws, so
             // every variable used here has been assigned. Clearing the table before returning
             // leaves nothing from setup in it.
-            referenceListFinalizer.ClearTable(referenceListBuilder, callHandleContext);
+            referenceListFinalizer.BuildReferenceList(referenceListBuilder, callHandleContext);
 
             // If anything between context creation and this line throws, the context is never
             // destroyed, because there is no finally.

@@ -60,13 +60,13 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             }
 
             this._workspaces.Add(typeof(TransferConfigWorkspace), (source, methodOnlineDataNotification, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                    new OnlineTransferWorkspace(source, (IDataNotification)methodOnlineDataNotification, eddservice, view, defaultvalueresolver, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, logger, configurationSettings, callContextManager, circularDependencyChecker, actionHandler));
+                    new ParameterCacheSource(source, (IDataNotification)methodOnlineDataNotification, eddservice, view, defaultvalueresolver, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, logger, configurationSettings, callContextManager, circularDependencyChecker, actionHandler));
 
             this._workspaces.Add(typeof(IDownloadWorkspace), (source, destination, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                    new DownloadTransferWorkspace(source, destination, eddservice, view, defaultvalueresolver, logger, configurationSettings, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, callContextManager, circularDependencyChecker, actionHandler));
+                    new DownloadWorkspace(source, destination, eddservice, view, defaultvalueresolver, logger, configurationSettings, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, callContextManager, circularDependencyChecker, actionHandler));
 
             this._workspaces.Add(typeof(IUploadWorkspace), (source, destination, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                    new UploadTransferWorkspace(source, destination, eddservice, view, defaultvalueresolver, logger, configurationSettings, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, callContextManager, circularDependencyChecker, actionHandler));
+                    new DataWorkspace(source, destination, eddservice, view, defaultvalueresolver, logger, configurationSettings, workspaceStorageFactory.CreateWorkspaceStorage(dataItemFactory), attributeresolverlocator, callContextManager, circularDependencyChecker, actionHandler));
         }
 
         IWorkspace IWorkspaceFactory.CreateWorkspace<TWorkspace>(IView view, IWorkspaceDirector workspaceDirector, IDefaultValueResolver defaultValueResolver, IAttributeResolverLocator attributeResolverLocator, IEddService eddService, IActionHandler actionHandler, Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces.IDeviceInformationService deviceInformationService, ICommitActions commitActions, Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces.ISyncService syncService, IReferenceListBuilder referenceListBuilder)

@@ -73,8 +73,8 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             // own storage. The other captured constructor arguments are shared by all workspaces.
             // Callers request this variant with CompliantWorkspaceMarker, not CompliantWorkspace.
             // It is the only variant that receives isFdiCompliant.
-            _workspaces.Add(typeof(CompliantWorkspaceMarker), (source, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                 new CompliantWorkspace(
+            _workspaces.Add(typeof(ICommitWorkspace), (source, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
+                 new DeviceWorkspace(
                      source,
                      eddservice,
                      view,
@@ -91,7 +91,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
 
             // Requesting TransferConfigWorkspace yields a StandardWorkspace instance.
             _workspaces.Add(typeof(TransferConfigWorkspace), (source, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                 new StandardWorkspace(
+                 new DataSourceWorkspace(
                      source,
                      eddservice,
                      view,
@@ -107,7 +107,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             // The key is the interface itself. Lookup is by exact type, so a concrete class that
             // implements IDeviceWorkspace does not match.
             _workspaces.Add(typeof(IDeviceWorkspace), (source, view, attributeresolverlocator, eddservice, defaultvalueresolver) =>
-                                         new DeviceWorkspace(
+                                         new CachedDeviceWorkspace(
                                              source,
                                              eddservice,
                                              view,

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+using Velledex.CCS.Configuration.Common;
+using Velledex.CCS.Configuration.Common.Data;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceDirector;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
@@ -20,29 +22,29 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             // differently.
             var variablevalidators = new List<IVariableValidator>
             {
-               new VariableValidator1(),
-               new VariableValidator2(),
-               new VariableValidator3(),
-               new VariableValidator4(),
-               new VariableValidator5(),
-               new VariableValidator6(),
-               new VariableValidator7(),
-               new VariableValidator8(),
-               new VariableValidator9(),
-               new VariableValidator10(),
-               new VariableValidator11(),
-               new VariableValidator12(),
-               new VariableValidator13(),
-               new VariableValidator14(),
-               new VariableValidator15(),
-               new VariableValidator16(),
-               new VariableValidator17(),
-               new VariableValidator18(),
-               new VariableValidator19(),
-               new VariableValidator20()
+               new DurationVariableValidator(),
+               new NoOpVariableValidator(),
+               new DoubleRangeValidator(),
+               new FloatRangeValidator(),
+               new BitStringSizeValidator(),
+               new StringVariableValidator(),
+               new Type19VariableValidator(),
+               new VisibleVariableValidator(),
+               new StringValueValidator(),
+               new DateRangeValidator(),
+               new UnsignedVariableValidator(),
+               new Type17VariableValidator(),
+               new StringVariableValidator2(),
+               new FeatureValueValidator(),
+               new IndexVariableValidator(),
+               new DateTimeMinimumValidator(),
+               new OctetVariableValidator(),
+               new IntegerRangeValidator(),
+               new EnumVariableValidator(),
+               new PackedAsciiVariableValidator()
             };
 
-            return new ValidatedWorkspaceStorage(dataItemFactory, variablevalidators);
+            return new DataItemWorkspace(dataItemFactory, variablevalidators);
         }
 
         /// <summary>
@@ -53,29 +55,29 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         {
             var variablevalidators = new List<IVariableValidator>
             {
-                new VariableValidator1(),
-                new VariableValidator2(),
-                new VariableValidator3(),
-                new VariableValidator4(),
-                new VariableValidator5(),
-                new VariableValidator6(),
-                new VariableValidator7(),
-                new VariableValidator8(),
-                new VariableValidator9(),
-                new VariableValidator10(),
-                new VariableValidator11(),
-                new VariableValidator12(),
-                new VariableValidator13(),
-                new VariableValidator14(),
-                new VariableValidator15(),
-                new VariableValidator16(),
-                new VariableValidator17(),
-                new VariableValidator18(),
-                new VariableValidator19(),
-                new VariableValidator20()
+                new DurationVariableValidator(),
+                new NoOpVariableValidator(),
+                new DoubleRangeValidator(),
+                new FloatRangeValidator(),
+                new BitStringSizeValidator(),
+                new StringVariableValidator(),
+                new Type19VariableValidator(),
+                new VisibleVariableValidator(),
+                new StringValueValidator(),
+                new DateRangeValidator(),
+                new UnsignedVariableValidator(),
+                new Type17VariableValidator(),
+                new StringVariableValidator2(),
+                new FeatureValueValidator(),
+                new IndexVariableValidator(),
+                new DateTimeMinimumValidator(),
+                new OctetVariableValidator(),
+                new IntegerRangeValidator(),
+                new EnumVariableValidator(),
+                new PackedAsciiVariableValidator()
             };
 
-            return new LocalValidatedWorkspaceStorage(dataItemFactory, variablevalidators, eddService, logger, syncService);
+            return new LocalWorkspaceStorage(dataItemFactory, variablevalidators, eddService, logger, syncService);
 
         }
     }

@@ -12,6 +12,7 @@ using Velledex.CCS.Configuration.Bootstrapper.Factories;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceDirector;
 using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
+using Velledex.CCS.Configuration.Protocol.Hart;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.Common.Contexts;
 
@@ -72,24 +73,30 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
             {
                 throw new NullReferenceException("ThreadPool was not set");
             }
-            var dataSourceOperations = new List<DataSourceOperation>();
-            var eddCommitActions = new EddCommitActions(eddService, actionHandler, _logger);
+            var dataSourceOperations = new List<IWriteHandler>();
+            var eddCommitActions = new HartCommandHandler(eddService, actionHandler, _logger);
+#if FF_GPE_PROTOCOLS // the FF (105) and GPE (040) handlers: not yet in the build
             var defaultValueCommitter = new EddDefaultValueCommitter(eddService, actionHandler, _logger);
             var listActions = new EddListActions(eddService, actionHandler, _logger);
+#endif
 
             // Commit operations draw items from the device information service first and then from
             // an empty source, in list order.
-            var itemSourcesForCommit = new List<IDeviceItemSource>{new DeviceInfoItemSource(deviceInformationService), new EmptyItemSource()};
+            var itemSourcesForCommit = new List<ICommandListBuilder>{new HartRequestFilter(deviceInformationService), new PriorityCommandSelector()};
+#if FF_GPE_PROTOCOLS
             var itemSourcesForDefaultValue = new List<IDeviceItemSource>{new ValueItemSource()};
+#endif
 
             // The order of adds is the order handed to OperationRouter; reordering may change
             // which operation a request reaches.
-            dataSourceOperations.Add(new ParameterCommitOperation(new ItemSourceWrapper(itemSourcesForCommit), workspaceDirector, eddService, eddCommitActions, _logger, _settings, _circularDependencyChecker));
+            dataSourceOperations.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, eddCommitActions, _logger, _settings, _circularDependencyChecker));
+#if FF_GPE_PROTOCOLS
             dataSourceOperations.Add(new ListItemOperation(workspaceDirector, eddService, listActions, _logger, _settings));
             dataSourceOperations.Add(new DefaultValueOperation(new ItemSourceWrapper(itemSourcesForDefaultValue), workspaceDirector, eddService, defaultValueCommitter, _logger, _settings, _circularDependencyChecker));
+#endif
 
-            var requestContextProvider = new RequestContextProvider(new RequestContextFactory(), _logger);
-            var onlineDataSourceInitializer = new OnlineDataSourceInitializer(workspaceDirector, _logger, _settings, _threadPool);
+            var requestContextProvider = new RequestManager(new RequestContextFactory(), _logger);
+            var onlineDataSourceInitializer = new ParameterScanner(workspaceDirector, _logger, _settings, _threadPool);
             var operationRouter = new OperationRouter(dataSourceOperations, deviceInformationService);
             var workspaceStorage = _workspaceStorageFactory.CreateLocalWorkspaceStorage(new DataItemFactory(_logger, _settings,
                 bitEnumValueModificationRule, defaultValueResolver), eddService, _logger, syncService);
@@ -97,7 +104,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
             // The data source and its initializer need each other, so the data source is built
             // with the initializer and then passed back to it below.
             var onlineDataSource = new OnlineDataSource( _logger, _settings, workspaceDirector, eddService, requestContextProvider,
-                operationRouter.GetOperations(view.SystemId), 
+                operationRouter.GetHandlerFor(view.SystemId), 
                 _communicationManager, _communicationLockingManager, workspaceStorage, _circularDependencyChecker, _ddParamValueProvider, 
                 configChangeCounterService, _clearConfigChangeFlagService, defaultValueResolver, commitActions,
                 attributeResolverLocator, onlineDataSourceInitializer, _userContextFactory, 
@@ -105,7 +112,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
 
             // Initialization runs only after the data source is fully constructed, so the
             // initializer never sees a partly built instance.
-            onlineDataSourceInitializer.Initialize(onlineDataSource, operationRouter.GetOperations(view.SystemId));
+            onlineDataSourceInitializer.SetDataSource(onlineDataSource, operationRouter.GetHandlerFor(view.SystemId));
             
             return onlineDataSource;
         }
