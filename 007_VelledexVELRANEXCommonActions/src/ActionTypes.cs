@@ -159,6 +159,8 @@ namespace Velledex.CCS.Common.Actions
         PostDownloadActions,
         PreUploadActions,
         PostUploadActions,
+        DeviceAction,
+        CancelAction,
 
         // Other spellings of the members above.
         Unknown = UnknownActions,

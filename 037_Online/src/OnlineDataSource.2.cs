@@ -92,7 +92,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
 			    IWorkspace cccWorkspace;
 			    {
-			    	WorkspaceHandle cccWorkspaceHandle = WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Current);
+			    	WorkspaceHandle cccWorkspaceHandle = WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Device);
 			    	cccWorkspace = WorkspaceDirector.GetWorkspace(cccWorkspaceHandle);
 			    }
 			    // The trace ids are copied, so adding the new id does not change the caller's
@@ -101,7 +101,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 			    traceIds.Add(string.Format("FDI:{0}:{1}", "Read CCC from workspace/device", Guid.NewGuid()));
 			    CallContext workspaceCallContext = new CallContext(context.Context.UserContext, context.Context.LanguageName, configurationSettings.ConfigurationChangeMaxAge, traceIds); 
 			    CallHandleContext workspaceContext = WorkspaceDirector.CallContextManager.CreateCallContext(cccWorkspace, workspaceCallContext, "create temp context for getting CCC from workspace/device");
-			    GetValueSpecifier getConfigChangeCounterSpecifier = new GetValueSpecifier(cccReferenceIdentifier, WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Current), workspaceContext.Context);
+			    GetValueSpecifier getConfigChangeCounterSpecifier = new GetValueSpecifier(cccReferenceIdentifier, WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), workspaceContext.Context);
 			    Value cccValue;
 
 			    try
@@ -153,7 +153,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // A disposed object means the session is gone or going away, so the value is
                 // reported as not connected rather than plain bad.
                 SourceValue badSourceValue =
-                    new SourceValue(null, new DataQuality(QualityEnum.BadNotConnected, null, 
+                    new SourceValue(null, new DataQuality(QualityEnum.DeviceCommunicationError, null, 
                         default(QualityEnum)), DateTime.UtcNow);
                 return new GetSourceValueResult(new ConfigurationStatus(ConfigurationStatusCode.ObjectDisposedError), badSourceValue);
             }
@@ -162,7 +162,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // The status from the exception is carried both in the result and in the quality,
                 // so callers see the same cause either way.
                 SourceValue badSourceValue =
-                    new SourceValue(null, new DataQuality(QualityEnum.Bad, statusException.Status, 
+                    new SourceValue(null, new DataQuality(QualityEnum.ShuttingDown, statusException.Status, 
                         default(QualityEnum)), DateTime.UtcNow);
                 return new GetSourceValueResult(statusException.Status, badSourceValue);
             }
@@ -176,7 +176,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // is ConfigChangeCounterValueNotDetermined, so callers reading only the result
                 // status see the counter failure.
                 SourceValue badSourceValue = new SourceValue(null, 
-                    new DataQuality(QualityEnum.Bad, new ConfigurationStatus(ConfigurationStatusCode.ObjectDisposedError), 
+                    new DataQuality(QualityEnum.ShuttingDown, new ConfigurationStatus(ConfigurationStatusCode.ObjectDisposedError), 
                         default(QualityEnum)), DateTime.UtcNow);
                 return new GetSourceValueResult(new ConfigurationStatus(ConfigurationStatusCode.ConfigChangeCounterValueNotDetermined), badSourceValue);
             }
@@ -221,7 +221,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 	        List<IdedValueItemReferenceIdentifier> referenceIdentifiers = new List<IdedValueItemReferenceIdentifier>(
 	            new IdedValueItemReferenceIdentifier[] {referenceIdentifier});
 
-	        DataQuality dataQuality = new DataQuality(QualityEnum.Bad, status, default(QualityEnum));
+	        DataQuality dataQuality = new DataQuality(QualityEnum.ShuttingDown, status, default(QualityEnum));
 
 	        SourceValue sourceValue = new SourceValue(null, dataQuality, DateTime.UtcNow);
 

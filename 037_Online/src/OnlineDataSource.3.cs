@@ -104,7 +104,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 					// Get it locally.
 
 					valueData = output.GetValue(refId);
-					valueQuality = QualityEnum.good;
+					valueQuality = QualityEnum.Good;
 				}
 				else
 				{
@@ -112,7 +112,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 					DefaultValue dv = this.DefaultValueResolver.GetDefaultValue(refId, context);
 
-					qualityStatus = new DataQuality(QualityEnum.bad_NotConnected, new Status(StatusCodes.ConfigurationStatusCode.LocalValueNotAvailable, StatusType.error, true), QualityEnum.good);
+					qualityStatus = new DataQuality(QualityEnum.DeviceCommunicationError, new Status(StatusCodes.ConfigurationStatusCode.LocalValueNotAvailable, StatusType.error, true), QualityEnum.Good);
 					valueData = dv.Data;
 					valueQuality = dv.Quality.Quality;
 				}
@@ -125,7 +125,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				var sourceValueCached = new SourceValue(
 					valueData,
-					new DataQuality(valueQuality, qualityStatus, QualityEnum.good),
+					new DataQuality(valueQuality, qualityStatus, QualityEnum.Good),
 					DateTime.UtcNow);
 
 				var callbackValueCached = new GetSourceValueResult(status, sourceValueCached);
@@ -145,7 +145,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 			{
 				DefaultValue dv = this.DefaultValueResolver.GetDefaultValue(refId, context);
 
-				var qualityInfo = new DataQuality(QualityEnum.bad_NotConnected, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.NotYetAvailableNoAttemptMade), QualityEnum.good);
+				var qualityInfo = new DataQuality(QualityEnum.DeviceCommunicationError, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.NotYetAvailableNoAttemptMade), QualityEnum.Good);
 
 				// Mask if necessary, concerning bit enumerated items.
 
@@ -155,7 +155,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				var sourceValue = new SourceValue(
 					valueToReport,
-					new DataQuality(QualityEnum.UncertainInitialValue_NonCascade, qualityInfo, QualityEnum.good),
+					new DataQuality(QualityEnum.DdDefaultValue, qualityInfo, QualityEnum.Good),
 					DateTime.UtcNow);
 
 				var callbackValue = new GetSourceValueResult(status, sourceValue);
@@ -171,7 +171,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 			// Mark that the request started.
 
-			callContext.DependencyRecorder.RecordRequestStart(RequestOperation.Get, refId);
+			callContext.DependencyRecorder.RecordRequestStart(RequestOperation.Read, refId);
 
 			try
 			{
@@ -199,7 +199,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Otherwise, submit the request.
 
-				var deviceRequest = this.Translator.CreateWriteRequest(systemId, refId, null, context, RequestOperation.Get, ref this.ItemResolver, result, getSourceValueSpecifier.Priority);
+				var deviceRequest = this.Translator.CreateWriteRequest(systemId, refId, null, context, RequestOperation.Read, ref this.ItemResolver, result, getSourceValueSpecifier.Priority);
 
 				if (deviceRequest == null)
 				{
@@ -229,7 +229,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 			{
 				// Mark that the request ended.
 
-				callContext.DependencyRecorder.RecordRequestEnd(RequestOperation.Get, refId);
+				callContext.DependencyRecorder.RecordRequestEnd(RequestOperation.Read, refId);
 			}
 		}
 		catch (StatusException e)
@@ -327,7 +327,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 		// Get the handling of the item.
 
 		AttributeHandlingEnum attrHandling;
-		Status status = this.GetAttributeStatus(fromReferenceIdentifier, AttributeNameEnum.AttributeHandling, context, out object value);
+		Status status = this.GetAttributeStatus(fromReferenceIdentifier, AttributeNameEnum.Handling, context, out object value);
 
 		if (!status.IsSuccessful)
 		{
@@ -343,7 +343,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 		int specifier = (int)attrHandling;
 
-		return (specifier & (int)AttributeHandlingEnum.read) == 0;
+		return (specifier & (int)AttributeHandlingEnum.Read) == 0;
 	}
 
 	/// <summary>
@@ -431,7 +431,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 			// Completion value for the item.
 
-			var status = new DataQuality(QualityEnum.bad_NotConnected, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ConfigurationManagerHasBeenDisposed), QualityEnum.good);
+			var status = new DataQuality(QualityEnum.DeviceCommunicationError, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ConfigurationManagerHasBeenDisposed), QualityEnum.Good);
 
 			List<SourceValue> results = this.CreateSourceValues(idsInDependency.Count, null, status);
 
@@ -471,7 +471,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 	/// </returns>
 	private bool IsClassDefined(IdedValueItemReferenceIdentifier idedRefId, CallHandleContext context)
 	{
-		return this.EddService.IsThisClassDefined(idedRefId, context, ClassEnum.device);
+		return this.EddService.IsThisClassDefined(idedRefId, context, ClassEnum.Device);
 	}
 
 	/// <summary>

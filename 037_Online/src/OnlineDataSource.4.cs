@@ -143,7 +143,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             // the reply status, without parsing the response.
             if (!reply.Status.IsSuccessful)
             {
-                var failedQuality = new DataQuality(QualityEnum.Bad, reply.Status, QualityEnum.OutOfService);
+                var failedQuality = new DataQuality(QualityEnum.ShuttingDown, reply.Status, QualityEnum.OutOfService);
                 sourceValueList = CreateSourceValues(allListRefIds.Count, null, failedQuality);
                 sourceargs = CreateSourceValueResults(DeviceStateTuple.ResultPairs, null, failedQuality);
                 return;
@@ -253,7 +253,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             // One failed result for each identifier read so far, not for each result pair.
             for (int i = 0; i < allListRefIds.Count; i++)
             {
-                sourceargs.Add(new GetSourceValueResult(new Status(null, StatusType.Fail, false), new SourceValue(null, new DataQuality(QualityEnum.NotConnected, null, QualityEnum.OutOfService), DateTime.Now)));
+                sourceargs.Add(new GetSourceValueResult(new Status(null, StatusType.Fail, false), new SourceValue(null, new DataQuality(QualityEnum.DeviceCommunicationError, null, QualityEnum.OutOfService), DateTime.Now)));
             }
 
             // Clear out the incoming reference identifiers when the callback is complete.
@@ -267,7 +267,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             if (Logger.ShouldLog(errorEntry)) { Logger.Log(errorEntry); }
             // The status from the exception goes into the quality, so callers see why parsing
             // failed.
-            var dataQualityValue = new DataQuality(QualityEnum.Bad, ex.Status, QualityEnum.OutOfService);
+            var dataQualityValue = new DataQuality(QualityEnum.ShuttingDown, ex.Status, QualityEnum.OutOfService);
             sourceValueList = CreateSourceValues(allListRefIds.Count, null, dataQualityValue);
             sourceargs = CreateSourceValueResults(DeviceStateTuple.ResultPairs, null, dataQualityValue);
             return;
@@ -279,7 +279,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             if (Logger.ShouldLog(errorEntry)) { Logger.Log(errorEntry); }
             // Any other error is reported as an unhandled-exception status, since it carries no
             // status of its own.
-            var dataQualityValue = new DataQuality(QualityEnum.Bad, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.StatusUnhandledException), QualityEnum.OutOfService);
+            var dataQualityValue = new DataQuality(QualityEnum.ShuttingDown, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.StatusUnhandledException), QualityEnum.OutOfService);
             sourceValueList = CreateSourceValues(allListRefIds.Count, null, dataQualityValue);
             sourceargs = CreateSourceValueResults(DeviceStateTuple.ResultPairs, null, dataQualityValue);
             return;

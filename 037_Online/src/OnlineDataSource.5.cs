@@ -49,7 +49,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         // returns false with value 0.
         if (this.configChangeCounterService.HostWantsToMonitorCcc)
         {
-            var workspaceId = this.WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.DD);
+            var workspaceId = this.WorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Device);
             IWorkspace virtualWorkspace = this.WorkspaceDirector.GetWorkspace(workspaceId);
             // A fresh trace id is added to the caller's ones so this device read can be traced
             // apart from the request that triggered it.

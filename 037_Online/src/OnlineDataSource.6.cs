@@ -50,7 +50,7 @@ public partial class OnlineDataSource
         var requestParameter = asynchState.Item1;
         var parameter = asynchState.Item2;
         var systemId = WorkspaceDirector.View.SystemId;
-        var isBuiltinSendWriteCmd = ((OperationRequest)requestParameter).Operation == RequestOperation.WriteRead
+        var isBuiltinSendWriteCmd = ((OperationRequest)requestParameter).Operation == RequestOperation.DataEx
             || ((OperationRequest)requestParameter).Operation == RequestOperation.Write;
 
         var valueChangedEvent = new ValueChangedEventArgs(systemId, isBuiltinSendWriteCmd);
@@ -173,7 +173,7 @@ public partial class OnlineDataSource
             var configurationStatus = new ConfigurationStatus(ConfigurationStatusCode.InvalidContext);
             // Any other failure marks all requested references with error quality and
             // InvalidContext.
-            qualityState.Quality = new DataQuality(QualityEnum.Error, configurationStatus, QualityEnum.Bad);
+            qualityState.Quality = new DataQuality(QualityEnum.StatusError, configurationStatus, QualityEnum.ShuttingDown);
             valueChangedEvent.ValueList.AddRange(refIdList.Select(qualityState.BuildValueChangeFromQualityContext));
             result = new SendCommRequestSourceValueResult(configurationStatus, null, null);
         }

@@ -24,7 +24,7 @@ internal class ResponseState
     /// <summary>The change of a reference whose send failed: bad, with the send's status.</summary>
     public ValueChange BuildValueChangeFromSendResult(IdedValueItemReferenceIdentifier referenceIdentifier)
     {
-        var sourceValue = new SourceValue(null, new DataQuality(QualityEnum.Bad, SendResult.Status), DateTime.UtcNow);
+        var sourceValue = new SourceValue(null, new DataQuality(QualityEnum.ShuttingDown, SendResult.Status), DateTime.UtcNow);
         return new ValueChange(referenceIdentifier, null, "ParameterValue", sourceValue, Holder.CallContext);
     }
 }
@@ -53,7 +53,7 @@ internal class ExceptionState
     /// <summary>The change of a reference whose reply failed: bad, with the exception's status.</summary>
     public ValueChange BuildValueChangeFromException(IdedValueItemReferenceIdentifier referenceIdentifier)
     {
-        var sourceValue = new SourceValue(null, new DataQuality(QualityEnum.Bad, StatusException.Status), DateTime.UtcNow);
+        var sourceValue = new SourceValue(null, new DataQuality(QualityEnum.ShuttingDown, StatusException.Status), DateTime.UtcNow);
         return new ValueChange(referenceIdentifier, null, "ParameterValue", sourceValue, Holder.CallContext);
     }
 }

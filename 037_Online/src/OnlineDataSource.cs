@@ -207,7 +207,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
     {
         var callHandleContext =
         WorkspaceDirector.CallContextManager.CreateCallContext
-            (WorkspaceDirector.GetWorkspace(WorkspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.WORKSPACE_NOT_ASSOCIATED_ID_0)),
+            (WorkspaceDirector.GetWorkspace(WorkspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device)),
                            defaultCallContext,
                             "clear config flag");
 
@@ -278,7 +278,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         {
             // A successful read is stamped good quality with the current UTC time.
             SourceValue sValue = new SourceValue(ParamValueProvider.ReadParamValue(systemId, itemId),
-                new DataQuality(QualityEnum.GOODNONSPECIFIC),
+                new DataQuality(QualityEnum.Good),
                              System.DateTime.UtcNow);
             return (new GetSourceValueResult(sValue));
         }
@@ -293,7 +293,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
             // The failed value has no data, OUTOFSERVICE quality and IdentificationFailed status,
             // and the result itself carries DsRequestFailed.
-            SourceValue sVlaue = new SourceValue(null, new DataQuality(QualityEnum.OUTOFSERVICE, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.IdentificationFailed), QualityEnum.GOODNONSPECIFIC), System.DateTime.UtcNow);
+            SourceValue sVlaue = new SourceValue(null, new DataQuality(QualityEnum.OUTOFSERVICE, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.IdentificationFailed), QualityEnum.Good), System.DateTime.UtcNow);
             return (new GetSourceValueResult(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DsRequestFailed), sVlaue));
         }
     }

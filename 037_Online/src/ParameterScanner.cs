@@ -342,7 +342,7 @@ public class ParameterScanner : IScanDeviceController
 		{
 			try
 			{
-				WorkspaceHandle workspaceHandle = workspaceDirector.GetWorkspaceHandle(WorkspaceId.Primary);
+				WorkspaceHandle workspaceHandle = workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device);
 				IWorkspace workspace = workspaceDirector.GetWorkspace(workspaceHandle);
 				// Each read gets its own call context on the primary workspace, and the callback
 				// destroys it.

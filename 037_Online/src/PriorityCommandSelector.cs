@@ -82,7 +82,7 @@ public class PriorityCommandSelector : CommandSelectorBase
         var identifiedCommandsResult = new List<int>();
 
         // priority logic when read operation is issued
-        if (requestOperation == RequestOperation.ReadItemValues)
+        if (requestOperation == RequestOperation.Read)
         {
             identifiedCommandsResult.AddRange(HighPriorityCommands);
         }

@@ -74,7 +74,7 @@ public class RequestManager : IItemValueProvider
                 allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
                 // Only READ requests are joined. A pending write to the same item never absorbs a
                 // read caller.
-                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.READ
+                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.Read
                     && allRequestContext.Value.Request.CanHandle(referenceIdentifier))
                 {
                     result = true;
@@ -119,7 +119,7 @@ public class RequestManager : IItemValueProvider
             {
                 strbld.AppendLine(String.Format("RequestContext - {0}, # of Callers {1}, {2}",
                     allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
-                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.READ
+                if (((OperationRequest)allRequestContext.Value.Request).Operation == RequestOperation.Read
                     && allRequestContext.Value.Request.CanHandle(referenceIdentifier))
                 {
                     // Skips the request's own entry, so callers are never merged into the context
@@ -178,7 +178,7 @@ public class RequestManager : IItemValueProvider
             Monitor.Enter(requestDictionaryLock, ref lockTaken);
             strbld.AppendLine(String.Format("AddRequest - {0} - Id[{1}]", referenceIdentifier.ToFullString(), request.Name));
 
-            if (((OperationRequest)request).Operation == RequestOperation.READ)
+            if (((OperationRequest)request).Operation == RequestOperation.Read)
             {
                 // The tag "Add" marks this path in the log of the nested call.
                 if (TryCompleteSourceValue(referenceIdentifier, asyncResult, "Add"))

@@ -163,7 +163,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     if (!sendResultHolder.SendResult.Status.IsSuccessful)
                     {
                         returnResults.AddRange(commitValueList.Select(sendResultHolder.BuildWriteResult));
-                        var failedQuality = new DataQuality(QualityEnum.Bad, sendResultHolder.SendResult.Status, 0);
+                        var failedQuality = new DataQuality(QualityEnum.ShuttingDown, sendResultHolder.SendResult.Status, 0);
                         // Notification values are all bad with no value, one per affected
                         // identifier, so subscribers see the failure.
                         newValuesList = CreateSourceValues(notifyIdentifiers.Count, null, failedQuality);
@@ -194,7 +194,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                             returnResults.AddRange(commitValueList.Select(sourceResult.BuildWriteResultWithResponse));
                         }
 
-                        var missingQuality = new DataQuality(QualityEnum.Bad, configStatusResult.ConfigStatus, 0);
+                        var missingQuality = new DataQuality(QualityEnum.ShuttingDown, configStatusResult.ConfigStatus, 0);
                         newValuesList = CreateSourceValues(notifyIdentifiers.Count, null, missingQuality);
                         continue;
                     }
@@ -302,7 +302,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     returnResults.AddRange(commitValueList.Select(statusExceptionHolder.BuildStatusExceptionWriteResult));
 
                     returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(currentWriteValueInfo.ValueIdentifier, null, false), statusExceptionHolder.StatusException.Status));
-                    var returnValueItemAndHvdValueQuality = new DataQuality(QualityEnum.Bad, statusExceptionHolder.StatusException.Status, 0);
+                    var returnValueItemAndHvdValueQuality = new DataQuality(QualityEnum.ShuttingDown, statusExceptionHolder.StatusException.Status, 0);
                     // notifyIdentifiers holds the affected identifiers if the request was created,
                     // otherwise it is empty and nothing is raised.
                     newValuesList = CreateSourceValues(notifyIdentifiers.Count, null, returnValueItemAndHvdValueQuality);
@@ -322,7 +322,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     configStatusFailure.ConfigStatus = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UnableToScaleValue);
                     returnResults.AddRange(commitValueList.Select(configStatusFailure.BuildConfigStatusFailureResult));
                     returnResults.Add(new WriteValueInfoResult(new WriteValueInfo(currentWriteValueInfo.ValueIdentifier, null, false), (Status)configStatusFailure.ConfigStatus));
-                    var returnValueItemAndHvdValueQuality = new DataQuality(QualityEnum.Bad, configStatusFailure.ConfigStatus, 0);
+                    var returnValueItemAndHvdValueQuality = new DataQuality(QualityEnum.ShuttingDown, configStatusFailure.ConfigStatus, 0);
                     newValuesList = CreateSourceValues(notifyIdentifiers.Count, null, returnValueItemAndHvdValueQuality);
                 }
                 finally

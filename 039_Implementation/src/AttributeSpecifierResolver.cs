@@ -30,7 +30,7 @@ public class AttributeSpecifierResolver
     /// </summary>
     private readonly List<AttributeNameEnum> _Hart5ChildAttributes = new List<AttributeNameEnum>
     {
-        AttributeNameEnum.Members, AttributeNameEnum.Members, AttributeNameEnum.ReferenceArrayElement, AttributeNameEnum.ResponseCodes, AttributeNameEnum.Xref
+        AttributeNameEnum.TypeDefinition, AttributeNameEnum.TypeDefinition, AttributeNameEnum.ReferenceArrayElement, AttributeNameEnum.ResponseCodes, AttributeNameEnum.Xref
     };
 
     /// <summary>

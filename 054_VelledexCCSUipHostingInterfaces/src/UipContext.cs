@@ -13,6 +13,11 @@ namespace Velledex.CCS.UipHosting.Interfaces
         /// <summary>
         /// Offline context
         /// </summary>
-        Offline = 1
+        Offline = 1,
+
+        /// <summary>
+        /// No specific context: the UIP is launched without an online or offline context.
+        /// </summary>
+        None
     }
 }

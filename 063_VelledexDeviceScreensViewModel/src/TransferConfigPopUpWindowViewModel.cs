@@ -382,7 +382,7 @@ namespace Velledex.DeviceScreens.ViewModel
                                 // anything else throws and lands in the outer catch of
                                 // PerformTransferConfig.
                                 Value value = (Value)attValue.Value;
-                                if (value.Quality.SecondaryQuality == QualityEnum.OutOfRange)
+                                if (value.Quality.SecondaryQuality == QualityEnum.ValueOutOfRange)
                                 {
                                     string val = value.Data.ToString();
 

@@ -20,5 +20,11 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         /// Read only; only the implementation decides whether UIPs may run.
         /// </summary>
         bool ShouldAllowUipsToRun { get; }
+
+        /// <summary>
+        /// Whether a chart source reads its parameters and axis limits again when its data is
+        /// initialized.
+        /// </summary>
+        bool RefreshChartOnInitData { get; set; }
     }
 }

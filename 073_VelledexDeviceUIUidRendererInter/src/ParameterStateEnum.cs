@@ -25,5 +25,6 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         Changed = 150,
         MatchChanged = 160,
         NotProcessedSet = 170,
+        ApplyingEdit = 180,
     }
 }

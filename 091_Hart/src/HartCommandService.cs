@@ -255,13 +255,13 @@ public class HartCommandService :
         RequestOperation operation = RequestOperation.Read;
 
         #region Figure out command number and transaction
-        IFeature operationFeature = commandTransaction.GetFeature(FeatureType.Operation);
+        IFeature operationFeature = commandTransaction.GetFeature(FeatureType.CmdOperation);
 
         if (operationFeature.IsDefined)
             operation = (RequestOperation)operationFeature.Value;
 
         commandNumber = 0;
-        IFeature commandNumberFeature = commandTransaction.GetFeature(FeatureType.CommandNumber);
+        IFeature commandNumberFeature = commandTransaction.GetFeature(FeatureType.CmdNumber);
 
         if (commandNumberFeature.IsDefined)
             commandNumber = Convert.ToUInt32(commandNumberFeature.Value);
@@ -303,7 +303,7 @@ public class HartCommandService :
             RequestSearch.GetCommandTransactionDefinitionByItemId(callHandle, commandItemId, transactionNumber);
         RequestOperation operation = RequestOperation.Read;
 
-        IFeature operationFeature = commandTransaction.GetFeature(FeatureType.Operation);
+        IFeature operationFeature = commandTransaction.GetFeature(FeatureType.CmdOperation);
 
         if (operationFeature.IsDefined)
             operation = (RequestOperation)operationFeature.Value;
@@ -673,9 +673,9 @@ public class HartCommandService :
                 if (!commandTransaction.Transaction.IsContainingItem(new HartProtocol(1), referenceIdentifier, operation))
                     continue;
 
-                uint commandNumber = Convert.ToUInt32(commandTransaction.GetFeature(FeatureType.CommandNumber).Value);
-                string commandName = (string)commandTransaction.GetFeature(FeatureType.CommandName).Value;
-                RequestOperation commandOperation = (RequestOperation)commandTransaction.GetFeature(FeatureType.Operation).Value;
+                uint commandNumber = Convert.ToUInt32(commandTransaction.GetFeature(FeatureType.CmdNumber).Value);
+                string commandName = (string)commandTransaction.GetFeature(FeatureType.SymbolName).Value;
+                RequestOperation commandOperation = (RequestOperation)commandTransaction.GetFeature(FeatureType.CmdOperation).Value;
 
                 ReferenceCommandRequest commandRequest = new ReferenceCommandRequest(commandNumber, commandOperation,
                     commandTransaction.Transaction, commandName, commandListElement.CommandId);

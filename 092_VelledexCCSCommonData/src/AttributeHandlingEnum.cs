@@ -16,7 +16,6 @@ namespace Velledex.CCS.Common.Data
 
         // Other spellings of the members above.
         ReadWrite = Read | Write,
-        read = Read,
         read_write = ReadWrite,
     }
 }

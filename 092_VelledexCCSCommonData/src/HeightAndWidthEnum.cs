@@ -24,6 +24,7 @@ namespace Velledex.CCS.Common.Data
         Fixed,
         Infinite,
         WIDTH,
+        Auto,
 
         // Other spellings of the members above.
         UNDEFINED = EddDisplaySizeDefault,

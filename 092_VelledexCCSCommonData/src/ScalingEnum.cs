@@ -6,6 +6,9 @@ namespace Velledex.CCS.Common.Data
     public enum ScalingEnum
     {
         Linear,
-        Logarithmic
+        Logarithmic,
+        On,
+        Off,
+        Undefined,
     }
 }

@@ -267,7 +267,7 @@ public class DefaultMenuProvider : IDefaultMenuSupport {
                                 new GetAttributesSpecifier(
                                         actionReference.Identifier,
                                         this.workspaceHandle,
-                                        new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.ClassAttribute) },
+                                        new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Class) },
                                         context),
                                 asyncResult => { },
                                 null));
@@ -284,7 +284,7 @@ public class DefaultMenuProvider : IDefaultMenuSupport {
                 // catch below turns that into a logged, skipped action.
                 AttributeResult attributeResult = attributeReferences.AttributeResults.Single(
                         possibleAttributeResult =>
-                                possibleAttributeResult.AttributeName == AttributeNameEnum.ClassAttribute);
+                                possibleAttributeResult.AttributeName == AttributeNameEnum.Class);
 
                 if (attributeResult.Status.IsSuccessful) {
                     // The attribute value is assumed to already hold a ClassEnum; any other value

@@ -86,7 +86,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         // six mapped in the constructor, and that is not caught as a StatusException.
         supportedElement = new XElement(_ImsMenuStyleNames[imsMenuStyle]);
         attributeSupported = _XmlReferenceWriter.TryGetReference(rootItem, reference, ref supportedElement);
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.ValidityCheck, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
         ProcessElement(rootItem, _MenuNodeAttributeNames, reference, nodeContext, readInfo, supportedElement);
 
         // Validity is checked after the Validity element has been added, so a disabled item or a
@@ -131,7 +131,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         bool attributeSupported = _XmlReferenceWriter.TryGetReference(rootItem, reference, ref supportedElement);
         bool isRequestNode = nodeContext.UidNode() is UidRequestNode;
 
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.ValidityCheck, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
         WriteChildItems(reference, nodeContext, _MenuNodeAttributeNames, AttributeKeyword.Reference, attributeSupported, isRequestNode, ref supportedElement, ref readInfo);
         GenerateMenuElement(GetMenuElementType(imsMenuStyle).GetType(), reference, ref supportedElement);
 
@@ -147,7 +147,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         XElement supportedElement = new XElement(_UidGeneratorNames[sourceNode.GetMenuType()]);
         // Elements built here always start with Review set to false.
         supportedElement.Add(new XElement("Review", false));
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.ValidityCheck, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
         bool isHartMenu = false;
         // Only a Menu element under the HART protocol counts as a HART menu; other protocols write
         // it fully.

@@ -108,11 +108,11 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
 
         var reference = translateResult.Reference;
         var specifier = new GetAttributesSpecifier(reference.Identifier, ((IConfigurationNode) node).WorkspaceHandle,
-            new List<AttributeSpecifier>() {new AttributeSpecifier(AttributeNameEnum.EngineeringUnits)}, internalReadSpecifier.ReadContext);
+            new List<AttributeSpecifier>() {new AttributeSpecifier(AttributeNameEnum.Units)}, internalReadSpecifier.ReadContext);
         // Records an EngineeringUnits failure entry against the referenced identifier before the
         // fetch starts. The entry travels with readInfo into the LinkLookupResult built in
         // ReadCallback.
-        readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.EngineeringUnits, reference.Identifier));
+        readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
         // The element order here must match the tuple cast in ReadCallback, or that cast throws.
         var readState = Tuple.Create(node, asyncResult, readInfo);
         ((IConfigurationNode) node).ConfigurationManager.BeginGetAttributes(specifier, ReadCallback, readState);
@@ -227,7 +227,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         try
         {
             var reference = translateResult.Reference;
-            readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.EngineeringUnits, reference.Identifier));
+            readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
             // On success, this replaces the local pending result with the one from the shared
             // read-and-subscribe helper.
             asyncResult = AttributeProviderHandler.BeginReadAttribute(subscribeRequest, readInfo, ((IConfigurationNode) frameworkNode).WorkspaceHandle,

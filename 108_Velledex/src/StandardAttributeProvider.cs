@@ -29,7 +29,7 @@ public class StandardAttributeProvider : ConfigurationAttributeProvider
 		StringToEnumAttributeMapping.Add("VariableType", AttributeNameEnum.VariableType);
 		StringToEnumAttributeMapping.Add("Class", AttributeNameEnum.Class);
 		StringToEnumAttributeMapping.Add("ItemId", AttributeNameEnum.ItemId);
-		StringToEnumAttributeMapping.Add("Size", AttributeNameEnum.Size);
+		StringToEnumAttributeMapping.Add("Size", AttributeNameEnum.VariableSize);
 
 		EnumToStringAttributeMapping.Add(AttributeNameEnum.Label, "Label");
 		EnumToStringAttributeMapping.Add(AttributeNameEnum.Help, "Help");
@@ -38,7 +38,7 @@ public class StandardAttributeProvider : ConfigurationAttributeProvider
 		EnumToStringAttributeMapping.Add(AttributeNameEnum.VariableType, "VariableType");
 		EnumToStringAttributeMapping.Add(AttributeNameEnum.Class, "Class");
 		EnumToStringAttributeMapping.Add(AttributeNameEnum.ItemId, "ItemId");
-		EnumToStringAttributeMapping.Add(AttributeNameEnum.Size, "Size");
+		EnumToStringAttributeMapping.Add(AttributeNameEnum.VariableSize, "Size");
 	}
 
 	#endregion

@@ -56,7 +56,7 @@ public class VariableReferenceProvider2 : IReferenceProvider
 
         // Items that are neither Bit nor Variable keep Unknown and the success-less
         // BrowseNameInvalid status, so they return that status below.
-        VariableTypeEnum variableType = VariableTypeEnum.Unknown;
+        VariableTypeEnum variableType = VariableTypeEnum.Undefined;
         if (memberItem.Item.DdItem is Bit)
         {
             variableType = VariableTypeEnum.BitEnumerated;
@@ -109,7 +109,7 @@ public class VariableReferenceProvider2 : IReferenceProvider
             {
                 // Only Bit and Variable items become references; anything else is dropped.
                 bool hasVariableType = false;
-                VariableTypeEnum variableType = VariableTypeEnum.Unknown;
+                VariableTypeEnum variableType = VariableTypeEnum.Undefined;
 
                 if (memberItem.Item.DdItem is Bit)
                 {

@@ -25,7 +25,7 @@ public class ActionItemFactory : DdItemProvider
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // The action is named by the Symbol feature's value converted to text.
-        return new Action((string) (eddServiceReference.LookUpFeature(FeatureType.Symbol).Value).ToString());
+        return new Action((string) (eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value).ToString());
     }
 
     /// <summary>

@@ -11,14 +11,14 @@ public class AxisItemProvider : DdItemProvider
 {
     public AxisItemProvider()
     {
-        this.SetItemType(ItemTypeEnum.axis);
+        this.SetItemType(ItemTypeEnum.Axis);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Takes the Name feature's value as the mnemonic; a missing Name feature is not checked
         // here.
-        string itemMnemonic = eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString();
+        string itemMnemonic = eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString();
         return new Axis(itemMnemonic);
     }
 
@@ -39,6 +39,6 @@ public class AxisItemProvider : DdItemProvider
         // The parent's key path is merged with the child's key before wrapping it as a non-value
         // identifier.
         var compoundKey = this.BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.axis, compoundKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Axis, compoundKey);
     }
 }

@@ -75,13 +75,13 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
         switch (startingKeyElements.Count)
         {
             case 2:
-                ValidateItemType (ItemTypeEnum.BitEnumeratedVariable, startingKeyElements[0].ItemType);
+                ValidateItemType (ItemTypeEnum.Variable, startingKeyElements[0].ItemType);
                 ValidateItemId (ItemId, startingKeyElements[0].ItemId);
                 // With two elements the second must address a bit, not another variable.
-                ValidateItemType (ItemTypeEnum.BitEnumerationItem, startingKeyElements[1].ItemType);
+                ValidateItemType (ItemTypeEnum.Bit, startingKeyElements[1].ItemType);
                 break;
             case 1:
-                ValidateItemType (ItemTypeEnum.BitEnumeratedVariable, startingKeyElements[0].ItemType);
+                ValidateItemType (ItemTypeEnum.Variable, startingKeyElements[0].ItemType);
                 ValidateItemId (ItemId, startingKeyElements[0].ItemId);
                 break;
             default:
@@ -133,7 +133,7 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
         // uint.MaxValue, so long, int and ulong inputs must lie in the uint range.
         var inputBitEnumValue = Convert.ToUInt32 (inputValue);
 
-        if (((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+        if (((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
         {
             // The mask of the addressed bit is the ItemId of the last key element.
             var bitMaskValue = referenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId;
@@ -247,7 +247,7 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
         
         var inputBitEnumValue = Convert.ToUInt32 (inputValue);
 
-        if (((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+        if (((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
         {
             var fullRefId = referenceIdentifier.ToFullReferenceIdentifier();
 
@@ -358,9 +358,9 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
     {
         // The valid masks are the BitEnumerationInfo values of all bit enumeration references
         // under this variable's ItemId. The DD is queried on every call.
-        var eddResolvedFeatureRef = new List<EddServiceReference>(GetChildReferences(eddService, ItemTypeEnum.BitEnumeratedVariable, ItemTypeEnum.BitEnumerationReference, ItemId, context));
+        var eddResolvedFeatureRef = new List<EddServiceReference>(GetChildReferences(eddService, ItemTypeEnum.Variable, ItemTypeEnum.BitEnumerations, ItemId, context));
 
-        return eddResolvedFeatureRef.Select (f => f.LookUpFeature (FeatureType.BitEnumerationInfo))
+        return eddResolvedFeatureRef.Select (f => f.LookUpFeature (FeatureType.Value))
             .Select (f => Convert.ToUInt32 (f.Value)).Select (v => v).ToList();
     }
 

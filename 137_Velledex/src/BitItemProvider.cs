@@ -10,12 +10,12 @@ public class BitItemProvider : DdItemProvider
 {
     public BitItemProvider()
     {
-        this.SetItemType(ItemTypeEnum.bit);
+        this.SetItemType(ItemTypeEnum.Bit);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
-        var d = eddServiceReference.LookUpFeature(FeatureType.Name);
+        var d = eddServiceReference.LookUpFeature(FeatureType.SymbolName);
         // The name is wrapped in brackets, so a Name value of 3 becomes the mnemonic "[3]".
         return new Bit(string.Format("[{0}]", d.Value));
     }
@@ -38,6 +38,6 @@ public class BitItemProvider : DdItemProvider
                                                         parentReferenceIdentifier);
         // The value key is derived from the merged key, so both keys point at the same location.
         CompoundKey valueCompoundKey = new ReferenceIdentifierBuilder().MakeValueAccessKey(compoundKey);
-        return new IdedValueItemReferenceIdentifier(ItemTypeEnum.bit, compoundKey, valueCompoundKey);
+        return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Bit, compoundKey, valueCompoundKey);
     }
 }

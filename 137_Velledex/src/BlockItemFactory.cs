@@ -46,7 +46,7 @@ public class BlockItemFactory : DdItemProvider
         // Get the Capitalized Casing Version of the set.
         var capitalizedElements = eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey
             .KeyElements
-            .Where(a => a.ItemType == ItemTypeEnum.BLOCK);
+            .Where(a => a.ItemType == ItemTypeEnum.Block);
 
         // The capitalized BLOCK elements are read first so their id forms the prefix; only the
         // last one survives because each pass overwrites the tag.

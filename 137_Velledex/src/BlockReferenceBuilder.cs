@@ -19,7 +19,7 @@ public class BlockReferenceBuilder : ReferenceBuilderBase
     {
         SetContainerItemTypes(new List<ItemTypeEnum>
         {
-            ItemTypeEnum.ITYPE_BLOCK
+            ItemTypeEnum.Block
         });
     }
 

@@ -74,7 +74,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         // The empty reference identifier and the empty list are passed as they stand. The returned
         // variables are the ones whose quality was set below the given quality, and those are
         // re-published.
-        var variables = GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, new ConfigurationReferenceIdentifier(), new List<IdedValueItemReferenceIdentifier>(), new DataQuality(QualityEnum.Poor_Uncertain_NotSpecificOrLimited_QuestionableValue_MaxConversionTimeExceeded));
+        var variables = GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, new ConfigurationReferenceIdentifier(), new List<IdedValueItemReferenceIdentifier>(), new DataQuality(QualityEnum.Invalidated));
 
         var args = new ValueChangedEventArgs(GetView().SystemId, false);
 

@@ -117,7 +117,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 						{
 							// The cached value is sent with unknown quality so that the refresh
 							// handler reads it again.
-							valueChangedEventArgs3.ValueList.Add(new ValueChange(referenceIdentifier, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), new DataQuality(QualityEnum.UnknownQuality), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
+							valueChangedEventArgs3.ValueList.Add(new ValueChange(referenceIdentifier, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), new DataQuality(QualityEnum.Invalidated), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
 						}
 					}
 				}
@@ -193,7 +193,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 			{
 				// Values below each invalidated id are set to pending plausibility quality. The
 				// ids of the changed values in list are passed along with them.
-				foreach (IVariable variable in GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, invalidatedId, list, new DataQuality(QualityEnum.PendingPlausibilityCheck)))
+				foreach (IVariable variable in GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, invalidatedId, list, new DataQuality(QualityEnum.Invalidated)))
 				{
 					valueChangedEventArgs3.ValueList.Add(new ValueChange(variable.RefId, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), variable.GetValueAttribute<DataQuality>(ValueAttributeNameEnum.Quality), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
 				}

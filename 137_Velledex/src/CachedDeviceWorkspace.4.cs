@@ -83,7 +83,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         AttributeResult attributeResult;
         bool b = false;
         List<AttributeSpecifier> specifiers = new List<AttributeSpecifier>();
-        specifiers.Add(new AttributeSpecifier(AttributeNameEnum.ItemClass));
+        specifiers.Add(new AttributeSpecifier(AttributeNameEnum.Class));
         EddAttributesSpecifier attSpec = new EddAttributesSpecifier(idedValueItemReferenceIdentifier, specifiers, context);
         IEnumerable<AttributeResolverContainer> attResolverContainers = base.GetAttributeResolverLocator().GetAttributeResolvers(attSpec);
         List<AttributeResult> attributeResults = new List<AttributeResult>();
@@ -103,7 +103,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 
         // If no resolver returns an ItemClass result, this is treated as a failure rather than as
         // "no match".
-        attributeResult = attributeResults.FirstOrDefault(r => r != null && r.AttributeName == AttributeNameEnum.ItemClass);
+        attributeResult = attributeResults.FirstOrDefault(r => r != null && r.AttributeName == AttributeNameEnum.Class);
         if (attributeResult == null)
         {
             // This exception propagates out of TryGetCachedValue, so an unresolvable item class
@@ -215,7 +215,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
                 // return false, the cached value is kept but marked as old data pending refresh.
                 if (!actionHandler.ExecuteVariableActionsOnAccess(context, null, VariableActionType.Get, WorkspaceHandle, referenceIdentifier, ref value, out extraValues))
                 {
-                    dataQuality = new DataQuality(QualityEnum.OldDataPendingRefresh, dataQuality.AdditionalInformation);
+                    dataQuality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, dataQuality.AdditionalInformation);
                 }
                 else if (base.AreValuesEqual(cachedValue, value))
                 {
@@ -231,7 +231,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
                         }
                     }
                 }
-                if (value != null && referenceIdentifier.ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+                if (value != null && referenceIdentifier.ResolvedItemType == ItemTypeEnum.Bit)
                 {
                     // A bit-enumeration item reports only its own bit, taken from the ItemId of
                     // its last key element. For example, ItemId 4 with a raw value of 6 gives 6 &
@@ -240,7 +240,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
                 }
                 if (base.IsValueInAllowedRange(referenceIdentifier, context, value))
                 {
-                    dataQuality.UpdateSecondaryQuality(QualityEnum.OutOfRange);
+                    dataQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
                 }
                 // The source timestamp comes from the cache, and the server timestamp is the
                 // current time. The quality goes through the quality chain before the value is
@@ -260,7 +260,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         {
             // If the source was disposed mid-call, the result still completes, with a null value
             // and OperationalError quality, so the caller's callback always runs.
-            Value value2 = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.OperationalError));
+            Value value2 = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.ShuttingDown));
             result.SetAsCompleted(value2, null, true);
         }
         return result;

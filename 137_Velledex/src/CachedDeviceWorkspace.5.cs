@@ -44,7 +44,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // A workspace that is being disposed reports Bad quality. This keeps it apart from
             // unexpected failures, which are logged below and report NonSpecific.
             var result = new GetSourceValueResult(new SourceValue(null,
-                new DataQuality(QualityEnum.Bad, null, QualityEnum.Substitute),
+                new DataQuality(QualityEnum.ShuttingDown, null, QualityEnum.Substitute),
                 DateTime.Now));
             asyncResult.SetAsCompleted(result, null, true);
         }
@@ -58,7 +58,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             // The exception is logged and not rethrown. The caller sees only a NonSpecific
             // substitute value with a null payload.
             var result = new GetSourceValueResult(new SourceValue(null,
-                new DataQuality(QualityEnum.NonSpecific, null, QualityEnum.Substitute),
+                new DataQuality(QualityEnum.StatusError, null, QualityEnum.Substitute),
                 DateTime.Now));
             asyncResult.SetAsCompleted(result, null, true);
         }

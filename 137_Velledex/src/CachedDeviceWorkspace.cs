@@ -137,7 +137,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         resolverLocator,
         callContextManager,
         circularDependencyChecker,
-        WorkspaceId.Offline,
+        WorkspaceId.Device,
         actionHandler)
     {
         // Both the notification service and the change monitor are required; other dependencies

@@ -32,7 +32,7 @@ public class ChartFactory : DdItemProvider
     {
         // The chart's name is the localized item name; a missing feature or a null value throws
         // here rather than producing an unnamed chart.
-        return new Chart(eddServiceReference.LookUpFeature(FeatureType.LocalizedItemName).Value.ToString());
+        return new Chart(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>

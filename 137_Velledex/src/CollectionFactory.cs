@@ -33,7 +33,7 @@ public class CollectionFactory : DdItemProvider
     {
         // The collection's name is the localized item name; a missing feature or a null value
         // throws.
-        return new Collection(eddServiceReference.LookUpFeature(FeatureType.LocalizedItemName).Value.ToString());
+        return new Collection(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>

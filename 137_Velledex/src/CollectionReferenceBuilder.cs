@@ -29,7 +29,7 @@ public class CollectionReferenceBuilder : ReferenceBuilderBase
 
         SetContainerItemTypes(new List<ItemTypeEnum>
         {
-            ItemTypeEnum.ITYPE_COLLECTION
+            ItemTypeEnum.Collection
         });
 
         this.ddItemProviderLocator = ddItemProviderLocator;
@@ -57,7 +57,7 @@ public class CollectionReferenceBuilder : ReferenceBuilderBase
                 parentReferenceIdentifier);
 
         // A null feature value throws NullReferenceException at ToString.
-        var collectionName = eddServiceReference.LookUpFeature(FeatureType.CollectionMemberInstance).Value.ToString();
+        var collectionName = eddServiceReference.LookUpFeature(FeatureType.MemberName).Value.ToString();
 
         return new CollectionReference(identifier, ddItem, collectionName);
     }

@@ -14,8 +14,8 @@ public class ConstantItemFactory : DdItemProvider
     /// </summary>
     public ConstantItemFactory()
     {
-        // Registers this factory under ItemTypeEnum.ConstantItem.
-        this.SetItemType(ItemTypeEnum.ConstantItem);
+        // Registers this factory under ItemTypeEnum.Constant.
+        this.SetItemType(ItemTypeEnum.Constant);
     }
 
     #endregion
@@ -32,7 +32,7 @@ public class ConstantItemFactory : DdItemProvider
         // The raw item value is passed through as an object with no conversion, so its runtime
         // type is whatever the service supplies.
         return new ConstantItem(
-                eddServiceReference.LookUpFeature(FeatureType.ItemValue).Value as object);
+                eddServiceReference.LookUpFeature(FeatureType.Value).Value as object);
     }
 
     /// <summary>

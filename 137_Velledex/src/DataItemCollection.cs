@@ -260,9 +260,9 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                 {
                     new ReferenceIdentifierElement(ItemTypeEnum.Collection,
                         collectionAccessKey),
-                    new ReferenceIdentifierElement(ItemTypeEnum.Expression, 0)
+                    new ReferenceIdentifierElement(ItemTypeEnum.Members, 0)
                 });
-            childrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Expression, compoundKey), context);
+            childrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Members, compoundKey), context);
             children = eddService.GetChildren(childrenSpecifier);
             list = children as List<EddServiceReference> ?? children.ToList<EddServiceReference>();
             // A collection with no members in the description is rejected outright.
@@ -278,7 +278,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     try
                     {
                         found = Convert.ToUInt32(
-                            current.LookUpFeature(FeatureType.Identifier).Value) == childAccessKey;
+                            current.LookUpFeature(FeatureType.MemberId).Value) == childAccessKey;
                     }
                     catch (Exception)
                     {
@@ -332,7 +332,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                             new ReferenceIdentifierElement(ItemTypeEnum.Collection,
                                 this.ItemId));
                         referenceIdentifierElements.Add(
-                            new ReferenceIdentifierElement(ItemTypeEnum.Expression, 0));
+                            new ReferenceIdentifierElement(ItemTypeEnum.Members, 0));
                         referenceIdentifierElements.Add(
                             new ReferenceIdentifierElement(ItemTypeEnum.Member,
                                 current.Key));
@@ -378,13 +378,13 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         identifiedValues = new List<IdentifiedValue>();
         try
         {
-            attributeAccessKey = this.BuildAttributeRid(itemRid, ItemTypeEnum.Expression);
+            attributeAccessKey = this.BuildAttributeRid(itemRid, ItemTypeEnum.Members);
             childrenSpecifier = new EddChildrenSpecifier(attributeAccessKey, context);
             // The type path gets the same Expression 0 step that BuildAttributeRid adds to the
             // data path, so the two identifiers stay parallel as member steps are appended.
             array = ((IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements.Concat((IEnumerable<ReferenceIdentifierElement>) new ReferenceIdentifierElement[1]
             {
-                new ReferenceIdentifierElement(ItemTypeEnum.Expression, 0U)
+                new ReferenceIdentifierElement(ItemTypeEnum.Members, 0U)
             }).ToArray<ReferenceIdentifierElement>();
             using (enumerator = eddService.GetChildren(childrenSpecifier).GetEnumerator())
             {
@@ -395,7 +395,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     // The first key element of the member's description reference supplies the
                     // member item's type and id.
                     keyElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray<ReferenceIdentifierElement>()[0];
-                    num = (uint)current.LookUpFeature(FeatureType.Identifier).Value;
+                    num = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                     keyElements = attributeAccessKey.AttributeAccessKey.KeyElements.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Member, num),
@@ -453,14 +453,14 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             // queried at all while the collection is empty.
             if (this.childDataItems.Count > 0)
             {
-                expressionRid = this.BuildAttributeRid(itemRid, ItemTypeEnum.Expression);
+                expressionRid = this.BuildAttributeRid(itemRid, ItemTypeEnum.Members);
                 getChildrenSpec = new EddChildrenSpecifier(expressionRid, context);
                 using (enumerator = eddService.GetChildren(getChildrenSpec).GetEnumerator())
                 {
                     while (enumerator.MoveNext())
                     {
                         current = enumerator.Current;
-                        memberId = (uint)current.LookUpFeature(FeatureType.Identifier).Value;
+                        memberId = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                         // This scans the keys because it matches member ids from the description
                         // against the ids stored here. It stops at the first match, and ids are
                         // unique dictionary keys. These reads happen without the lock.
@@ -515,7 +515,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         idedValueItemReferenceIdentifiers = new List<IdedValueItemReferenceIdentifier>();
         try
         {
-            identifier = this.BuildAttributeRid(dataRid1, ItemTypeEnum.Expression);
+            identifier = this.BuildAttributeRid(dataRid1, ItemTypeEnum.Members);
 
             EddChildrenSpecifier childrenSpecifier = new EddChildrenSpecifier(identifier, context);
             using (enumerator = eddService.GetChildren(childrenSpecifier).GetEnumerator())
@@ -525,7 +525,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     current = enumerator.Current;
                     ReferenceIdentifierBuilder builder = new ReferenceIdentifierBuilder();
                     ReferenceIdentifierElement keyElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray<ReferenceIdentifierElement>()[0];
-                    uint num = (uint)current.LookUpFeature(FeatureType.Identifier).Value;
+                    uint num = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                     IEnumerable<ReferenceIdentifierElement> keyElements = identifier.AttributeAccessKey.KeyElements.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Member, num),

@@ -20,7 +20,7 @@ using Velledex.CCS.Fdi.Core;
 public class DataSourceWorkspace : ModifiableWorkspace, IValueWriteHandler, ICommitWorkspace, IWritableWorkspace, IWorkspace, IDataNotification, IDisposable, IDataSource
 {
     public DataSourceWorkspace(IDataSource storage, IEddService eddService, IView view, IDefaultValueResolver resolver, IWorkspaceStorage workspaceStorage, IAttributeResolverLocator attributeResolverLocator, ILogger logger, IConfigurationSettings configurationSettings, ICallContextManager callContextManager, ICircularDependencyChecker circularDepdendencyChecker, IActionHandler actionHandler)
-        : base(storage, eddService, view, workspaceStorage, attributeResolverLocator, resolver, logger, configurationSettings, callContextManager, circularDepdendencyChecker, WorkspaceId.Mock, actionHandler)
+        : base(storage, eddService, view, workspaceStorage, attributeResolverLocator, resolver, logger, configurationSettings, callContextManager, circularDepdendencyChecker, WorkspaceId.Unused, actionHandler)
     {
     }
 
@@ -38,7 +38,7 @@ public class DataSourceWorkspace : ModifiableWorkspace, IValueWriteHandler, ICom
 
     public override WorkspaceId GetDatasourceId()
     {
-        return WorkspaceId.Mock;
+        return WorkspaceId.Unused;
     }
 
     /// <summary>

@@ -131,11 +131,11 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
             {
                 // A failed action keeps the value but marks it ActionFailed, preserving the
                 // additional information from the resolved quality.
-                secondaryQualityToUpdate = new DataQuality(QualityEnum.ActionFailed, secondaryQualityToUpdate.AdditionalInformation, QualityEnum.Good);
+                secondaryQualityToUpdate = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, secondaryQualityToUpdate.AdditionalInformation, QualityEnum.Good);
             }
 
             if ((null != returnValue) &&
-                (((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem))
+                (((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit))
             {
                 // For a bit enumeration, the last key element's ItemId acts as the bit mask and
                 // the result is 1u or 0u. For example, mask 0x04 with stored 0x06 gives 1, and

@@ -150,7 +150,7 @@ public abstract class DdItemProvider : IDdItemProvider
     {
         if (cmp.KeyElements.Count() >= 1)
         {
-            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.block;
+            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.Block;
         }
 
         return false;
@@ -160,7 +160,7 @@ public abstract class DdItemProvider : IDdItemProvider
     {
         if (cmp.KeyElements.Count() >= 1)
         {
-            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.record;
+            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.Record;
         }
 
         return false;
@@ -170,7 +170,7 @@ public abstract class DdItemProvider : IDdItemProvider
     {
         if (cmp.KeyElements.Count() >= 1)
         {
-            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.var_list;
+            return cmp.KeyElements.Last().ItemType == ItemTypeEnum.VariableList;
         }
 
         return false;

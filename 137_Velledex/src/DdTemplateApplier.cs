@@ -29,7 +29,7 @@ public class DdTemplateApplier : IDdTemplateApplier
 
     public ApplyDdTemplateResult ApplyDdTemplate(ApplyDdTemplateSpecifier specifier)
     {
-        var workspaceHandle = this.workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Target);
+        var workspaceHandle = this.workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit);
 
         var workspace = this.workspaceDirector.GetWorkspace(workspaceHandle);
 

@@ -59,7 +59,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
         {
             var query = new List<AttributeSpecifier>();
             var typeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.Type);
-            var sizeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.Size);
+            var sizeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.VariableSize);
             query.Add(typeAttributeSpecifier);
             query.Add(sizeAttributeSpecifier);
 
@@ -84,7 +84,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
             // or did not succeed. Both are needed before any branch can run.
             var varType = (VariableTypeEnum)typeResult.Value;
 
-            AttributeResult sizeResult = attributeList.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.Size);
+            AttributeResult sizeResult = attributeList.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.VariableSize);
 
             if (sizeResult == null)
             {
@@ -118,7 +118,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
                     }
 
                     break;
-                case VariableTypeEnum.Real:
+                case VariableTypeEnum.Float:
                     rawValue = GetNonEnumeratedValue<float>(valueDdItemReferenceIdentifier, context, 0, this.operatorFactory.CreateArithmeticOperator<float>());
 
                     break;
@@ -142,9 +142,9 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
                     rawValue = GetEnumeratedValue(eddServiceReference, context);
                     break;
                 case VariableTypeEnum.BitEnumerated:
-                    rawValue = GetMinimumValue(valueDdItemReferenceIdentifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.BitEnumerationAttribute, FeatureType.MinValues);
+                    rawValue = GetMinimumValue(valueDdItemReferenceIdentifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.BitEnumerations, FeatureType.MinValue);
                     break;
-                case VariableTypeEnum.String:
+                case VariableTypeEnum.Ascii:
                     // A size of zero gives an empty string.
                     rawValue = GetStringValue(size, '?');
                     break;
@@ -165,7 +165,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
                 case VariableTypeEnum.Date:
                     rawValue = string.Empty;
                     break;
-                case VariableTypeEnum.OctetString:
+                case VariableTypeEnum.Octet:
                     // Each byte is set to 0x20, the ASCII space, so the octet string matches the
                     // space-filled text types.
                     var buffer = new byte[(int)size];
@@ -176,13 +176,13 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
 
                     rawValue = buffer;
                     break;
-                case VariableTypeEnum.VisibleString:
+                case VariableTypeEnum.Visible:
                     rawValue = GetStringValue(size, ' ');
                     break;
-                case VariableTypeEnum.BasicTime:
+                case VariableTypeEnum.Duration:
                     rawValue = new DateTime(1900, 1, 1);
                     break;
-                case VariableTypeEnum.AbsoluteTime:
+                case VariableTypeEnum.DateTime:
                     if (this.protocol is FieldbusProtocol)
                     {
                         DateTime now = DateTime.UtcNow;
@@ -235,7 +235,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
                     break;
             }
 
-            value = new DefaultValue(rawValue, new DataQuality(QualityEnum.NotApplicable));
+            value = new DefaultValue(rawValue, new DataQuality(QualityEnum.HostDefaultValue));
         }
         catch (ObjectDisposedException)
         {
@@ -256,7 +256,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
     {
         object value = null;
 
-        var rangeIdentifier = (DdItemReferenceIdentifier)new ReferenceIdentifierBuilder().CreateAttributeKeywordReferenceIdentifier(valueDdItemReferenceIdentifier, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.SubRelation);
+        var rangeIdentifier = (DdItemReferenceIdentifier)new ReferenceIdentifierBuilder().CreateAttributeKeywordReferenceIdentifier(valueDdItemReferenceIdentifier, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.MinMaxValues);
 
         EddChildrenSpecifier eddChildrenSpecifier = new EddChildrenSpecifier(rangeIdentifier, context);
 
@@ -272,7 +272,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
         {
             // The range minimum is read from the RelationType feature and the maximum from the MaxValue
             // feature, and each is converted to TType before it is compared.
-            IFeature minimumFeature = relatedReference.LookUpFeature(FeatureType.RelationType);
+            IFeature minimumFeature = relatedReference.LookUpFeature(FeatureType.MinValue);
             IFeature maximumFeature = relatedReference.LookUpFeature(FeatureType.MaxValue);
             object minimumRaw = minimumFeature.Value;
             object maximumRaw = maximumFeature.Value;
@@ -418,12 +418,12 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
         }
 
         var query = new List<AttributeSpecifier>();
-        var enumerationAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.Enumeration);
+        var enumerationAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.EnumeratedItemSet);
         query.Add(enumerationAttributeSpecifier);
 
         EddAttributesSpecifier eddAttributesSpecifier = new EddAttributesSpecifier(valueDdItemReferenceIdentifier, query, context);
         IEnumerable<AttributeResult> attributeResults = eddService.GetAttributes(eddAttributesSpecifier);
-        AttributeResult valueAttributeResult = attributeResults.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.Enumeration);
+        AttributeResult valueAttributeResult = attributeResults.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.EnumeratedItemSet);
 
         if (valueAttributeResult == null)
         {
@@ -449,8 +449,8 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
                 return 0;
 
             case Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.Attribute:
-                var identifier = new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.VariableLocalAttribute, eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
-                return GetMinimumValue(identifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.VariableLocalAttribute, FeatureType.MinimumValueReference);
+                var identifier = new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.MinMaxValues, eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
+                return GetMinimumValue(identifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.MinMaxValues, FeatureType.MinValue);
 
             default:
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UnsupportedVariableType), "Unable to receive correct variable type");

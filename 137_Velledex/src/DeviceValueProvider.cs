@@ -34,7 +34,7 @@ public class DeviceValueProvider : ISystemDefaultValueReader
 
         // Only non-null values are wrapped, and every value read from the description file is
         // marked Good_NonCascade.
-        return new DefaultValue(propertyValue, new DataQuality(QualityEnum.Good_NonCascade));
+        return new DefaultValue(propertyValue, new DataQuality(QualityEnum.FileDefaultValue));
     }
 
     #endregion

@@ -187,14 +187,14 @@ public class DeviceWorkspace : ModifiableWorkspace, IWorkspaceCompletionNotifier
 
       object rawValue = defaultValueResolver.GetDefaultValue(referenceIdentifier, validityContext).Data;
 
-      DataQuality quality = new DataQuality(QualityEnum.NotAvailable, new Status(StatusCodes.ConfigurationStatusCode.CouldNotUpdateValueSetValueIsParameterUnavailable, StatusType.Fdi, true), QualityEnum.OK);
+      DataQuality quality = new DataQuality(QualityEnum.NotAvailable, new Status(StatusCodes.ConfigurationStatusCode.CouldNotUpdateValueSetValueIsParameterUnavailable, StatusType.Fdi, true), QualityEnum.Good);
 
       object updatedRawValue = new ValueBitMasker().MaskBitIfNecessary(referenceIdentifier, rawValue);
 
       // The range check uses the caller's context, not the validity context; DefaultValue is added
       // as secondary quality only when the masked default lies in range.
       if (IsValueInAllowedRange(referenceIdentifier, context, updatedRawValue))
-        quality.UpdateSecondaryQuality(QualityEnum.DefaultValue);
+        quality.UpdateSecondaryQuality(QualityEnum.DdDefaultValue);
 
       // Both timestamps take the moment of completion, since no device read produced the value.
       asyncResultTemp.SetAsCompleted(new Value(updatedRawValue, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), quality), null, true);

@@ -19,7 +19,7 @@ public class DisplayItemsFactory : DdItemProvider
     /// </summary>
     public DisplayItemsFactory()
     {
-        SetItemType(ItemTypeEnum.DISPLAY_ITEMS);
+        SetItemType(ItemTypeEnum.DisplayItems);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
@@ -45,6 +45,6 @@ public class DisplayItemsFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Display item lists carry no own id, so they are referenced by attribute keyword under
         // the parent's key.
-        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.DISPLAY_ITEMS, groupKey);
+        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.DisplayItems, groupKey);
     }
 }

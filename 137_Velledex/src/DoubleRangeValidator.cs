@@ -49,11 +49,11 @@ public class DoubleRangeValidator : IVariableValidator
 
         // Each child minimum reference gives one range, with its Value feature as the lower bound
         // and its Constraint feature as the upper bound.
-        var minRangeService = AttributeReader.GetChildReferences((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.minimum, context);
+        var minRangeService = AttributeReader.GetChildReferences((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.MinMaxValues, context);
         foreach (var minRange in minRangeService)
         {
             var minRangeVariable = minRange.LookUpFeature(FeatureType.Value);
-            var maxRangeVariable = minRange.LookUpFeature(FeatureType.Constraint);
+            var maxRangeVariable = minRange.LookUpFeature(FeatureType.MaxValue);
 
             var minRangeValue = Convert.ToDouble(minRangeVariable.Value);
             var maxRangeValue = Convert.ToDouble(maxRangeVariable.Value);

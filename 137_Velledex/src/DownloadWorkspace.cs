@@ -34,7 +34,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
                     ICircularDependencyChecker circularDependencyChecker,
                     IActionHandler actionHandler
         )
-        : base(parameterCachingDataSource, parameterReaderDataSource, parameterReaderDataSource, eddService, view, defaultValueResolver, workspaceLogger, configurationSettings, workspaceStorage, attributeResolverLocator, callContextManager, circularDependencyChecker, WorkspaceId.ModifiableWorkspace, actionHandler)
+        : base(parameterCachingDataSource, parameterReaderDataSource, parameterReaderDataSource, eddService, view, defaultValueResolver, workspaceLogger, configurationSettings, workspaceStorage, attributeResolverLocator, callContextManager, circularDependencyChecker, WorkspaceId.Download, actionHandler)
     {
         // DO NOT PLACE ANY LOGIC HERE!
     }
@@ -129,7 +129,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
         {
             // A retired workspace does not throw to the caller. The call completes synchronously
             // with a null value and the WorkspaceRetired quality.
-            Value value = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.Bad_CannotYetBeRead_WorkspaceRetired, null, QualityEnum.Good));
+            Value value = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.ShuttingDown, null, QualityEnum.Good));
             ar.SetAsCompleted(value, null, true);
         }
         return ar;

@@ -16,7 +16,7 @@ public class DurationVariableValidator : IVariableValidator
 
     public VariableTypeEnum VariableType
     {
-        get { return VariableTypeEnum.DurationVariable; }
+        get { return VariableTypeEnum.Duration; }
     }
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value, IEddService eddService, CallHandleContext context)

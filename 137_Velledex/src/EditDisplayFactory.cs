@@ -19,14 +19,14 @@ public class EditDisplayFactory : DdItemProvider
     /// </summary>
     public EditDisplayFactory()
     {
-        SetItemType(ItemTypeEnum.EDIT_DISPLAY);
+        SetItemType(ItemTypeEnum.EditDisplay);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Throws if the service reference is null or its ITEM_ID feature lookup yields nothing,
         // since Value is dereferenced directly.
-        return new EditDisplay(eddServiceReference.LookUpFeature(FeatureType.ITEM_ID).Value.ToString());
+        return new EditDisplay(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>
@@ -47,6 +47,6 @@ public class EditDisplayFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Edit displays have an id, so the identifier is the ided non-value kind rather than an
         // attribute keyword.
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.EDIT_DISPLAY, groupKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.EditDisplay, groupKey);
     }
 }

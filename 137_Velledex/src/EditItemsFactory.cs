@@ -19,7 +19,7 @@ public class EditItemsFactory : DdItemProvider
     /// </summary>
     public EditItemsFactory()
     {
-        SetItemType(ItemTypeEnum.EDIT_ITEMS);
+        SetItemType(ItemTypeEnum.EditItems);
     }
 
     /// <summary>
@@ -48,6 +48,6 @@ public class EditItemsFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Edit item lists are addressed by attribute keyword beneath the parent, having no id of
         // their own.
-        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.EDIT_ITEMS, groupKey);
+        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.EditItems, groupKey);
     }
 }

@@ -18,7 +18,7 @@ public class ElementsFactory : DdItemProvider
     /// </summary>
     public ElementsFactory()
     {
-        SetItemType(ItemTypeEnum.ELEMENTS);
+        SetItemType(ItemTypeEnum.Elements);
     }
 
     /// <summary>
@@ -46,6 +46,6 @@ public class ElementsFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Elements are referenced by attribute keyword under the parent's key rather than by an
         // item id.
-        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ELEMENTS, groupKey);
+        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Elements, groupKey);
     }
 }

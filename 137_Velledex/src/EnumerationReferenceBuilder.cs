@@ -50,7 +50,7 @@ public class EnumerationReferenceBuilder : ReferenceBuilderBase
 
         // The provider is looked up by Enumerator rather than by the resolved item type, unlike
         // the other builders.
-        IDdItemProvider ddItemProvider = ddItemProviderLocator.GetDdItemProvider(ItemTypeEnum.Enumerator);
+        IDdItemProvider ddItemProvider = ddItemProviderLocator.GetDdItemProvider(ItemTypeEnum.Enumeration);
         DdItem ddItem = ddItemProvider.CreateDdItem(eddServiceReference);
 
         // Construct the Key ItemTypeEnum.Variable.

@@ -18,7 +18,7 @@ public class ExitActionsFactory : DdItemProvider
     /// </summary>
     public ExitActionsFactory()
     {
-        SetItemType(ItemTypeEnum.EXIT_ACTIONS);
+        SetItemType(ItemTypeEnum.ExitActions);
     }
 
     /// <summary>
@@ -47,6 +47,6 @@ public class ExitActionsFactory : DdItemProvider
 
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Exit actions are addressed by attribute keyword beneath the parent, not by their own id.
-        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.EXIT_ACTIONS, groupKey);
+        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ExitActions, groupKey);
     }
 }

@@ -18,7 +18,7 @@ public class FeatureValueValidator : IVariableValidator
 
     public VariableTypeEnum VariableType
     {
-        get { return VariableTypeEnum.EnumeratedVariable; }
+        get { return VariableTypeEnum.Enumerated; }
     }
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value, IEddService eddService, CallHandleContext context)
@@ -40,10 +40,10 @@ public class FeatureValueValidator : IVariableValidator
         if (
             AttributeReader.GetChildReferences(
                 referenceIdentifier,
-                eddService, ItemTypeEnum.BitEnumerationItem, context)
+                eddService, ItemTypeEnum.Bit, context)
             .Select(
                 eddServiceReference =>
-                    eddServiceReference.LookUpFeature(FeatureType.BitEnumStatus))
+                    eddServiceReference.LookUpFeature(FeatureType.BitStatusClass))
             .Any(status => Convert.ToUInt32(status.Value) == number))
             return;
 

@@ -18,14 +18,14 @@ public class FileItemFactory : DdItemProvider
     /// </summary>
     public FileItemFactory()
     {
-        SetItemType(ItemTypeEnum.FILE);
+        SetItemType(ItemTypeEnum.File);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Throws if the service reference or its ITEM_ID feature value is missing, because Value
         // is dereferenced without a check.
-        return new File(eddServiceReference.LookUpFeature(FeatureType.ITEM_ID).Value.ToString());
+        return new File(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>
@@ -45,6 +45,6 @@ public class FileItemFactory : DdItemProvider
         }
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Files carry an id, so the identifier uses the ided non-value kind with the combined key.
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.FILE, groupKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.File, groupKey);
     }
 }

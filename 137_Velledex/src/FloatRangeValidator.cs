@@ -17,7 +17,7 @@ public class FloatRangeValidator : IVariableValidator
 
     public VariableTypeEnum VariableType
     {
-        get { return VariableTypeEnum.FloatVariable; }
+        get { return VariableTypeEnum.Float; }
     }
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value, IEddService eddService, CallHandleContext context)
@@ -38,10 +38,10 @@ public class FloatRangeValidator : IVariableValidator
 
         foreach (EddServiceReference eddServiceReference in AttributeReader.GetChildReferences(
             referenceIdentifier,
-            eddService, ItemTypeEnum.FloatingPointItem, context))
+            eddService, ItemTypeEnum.MinMaxValues, context))
         {
-            IFeature minimumValue = eddServiceReference.LookUpFeature(FeatureType.MinimumValue);
-            IFeature maximumValue = eddServiceReference.LookUpFeature(FeatureType.MaximumValue);
+            IFeature minimumValue = eddServiceReference.LookUpFeature(FeatureType.MinValue);
+            IFeature maximumValue = eddServiceReference.LookUpFeature(FeatureType.MaxValue);
             float minimum = Convert.ToSingle(minimumValue.Value);
             float maximum = Convert.ToSingle(maximumValue.Value);
 

@@ -17,15 +17,15 @@ public class GenericReferenceBuilder : ReferenceBuilderBase
     {
         SetContainerItemTypes(new List<ItemTypeEnum>
         {
-            ItemTypeEnum.ITYPE_RECORD,
-            ItemTypeEnum.ITYPE_COLLECTION,
-            ItemTypeEnum.ITYPE_CHART,
-            ItemTypeEnum.ITYPE_GRAPH,
-            ItemTypeEnum.YAXIS,
-            ItemTypeEnum.ITYPE_BLOCK,
-            ItemTypeEnum.ITYPE_IMAGE,
-            ItemTypeEnum.ITYPE_LIST,
-            ItemTypeEnum.ITYPE_FILE
+            ItemTypeEnum.Record,
+            ItemTypeEnum.Collection,
+            ItemTypeEnum.Chart,
+            ItemTypeEnum.Graph,
+            ItemTypeEnum.YAxis,
+            ItemTypeEnum.Block,
+            ItemTypeEnum.Image,
+            ItemTypeEnum.List,
+            ItemTypeEnum.File
         });
 
         // Has the same effect as the base constructor's assignment.

@@ -18,14 +18,14 @@ public class GraphFactory : DdItemProvider
     /// </summary>
     public GraphFactory()
     {
-        SetItemType(ItemTypeEnum.GRAPH);
+        SetItemType(ItemTypeEnum.Graph);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Throws if the service reference or its ITEM_ID feature value is missing, because Value
         // is dereferenced directly.
-        return new Graph(eddServiceReference.LookUpFeature(FeatureType.ITEM_ID).Value.ToString());
+        return new Graph(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>
@@ -45,6 +45,6 @@ public class GraphFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Graphs carry an id, so the identifier is the ided non-value kind rather than an
         // attribute keyword.
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.GRAPH, groupKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Graph, groupKey);
     }
 }

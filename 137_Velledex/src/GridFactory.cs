@@ -18,14 +18,14 @@ public class GridFactory : DdItemProvider
     /// </summary>
     public GridFactory()
     {
-        SetItemType(ItemTypeEnum.GRID);
+        SetItemType(ItemTypeEnum.Grid);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Throws if the service reference or its ITEM_ID feature value is missing, since Value is
         // used without a check.
-        return new Grid(eddServiceReference.LookUpFeature(FeatureType.ITEM_ID).Value.ToString());
+        return new Grid(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>
@@ -47,6 +47,6 @@ public class GridFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Grids carry an id, so the identifier is the ided non-value kind built from the combined
         // key.
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.GRID, groupKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Grid, groupKey);
     }
 }

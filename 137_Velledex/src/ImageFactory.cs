@@ -18,14 +18,14 @@ public class ImageFactory : DdItemProvider
     /// </summary>
     public ImageFactory()
     {
-        SetItemType(ItemTypeEnum.IMAGE);
+        SetItemType(ItemTypeEnum.Image);
     }
 
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Throws if the service reference or its ITEM_ID feature value is missing, because Value
         // is dereferenced directly.
-        return new Image(eddServiceReference.LookUpFeature(FeatureType.ITEM_ID).Value.ToString());
+        return new Image(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>
@@ -46,6 +46,6 @@ public class ImageFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Images carry an id, so the identifier is the ided non-value kind rather than an
         // attribute keyword.
-        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.IMAGE, groupKey);
+        return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Image, groupKey);
     }
 }

@@ -62,7 +62,7 @@ public class IndexedReferenceBuilder : ReferenceBuilderBase, IIndexedBaseReferen
         DdItem ddItem = ddItemProvider.CreateDdItem(eddServiceReference);
 
         // Feature - FDIFeatureObjectIndex.
-        uint ddItemIndex = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.ObjectIndex).Value);
+        uint ddItemIndex = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.Index).Value);
         // Construct the Key ItemTypeEnum.Variable.
         CompoundKey variableAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Variable, ddItemIndex);
 

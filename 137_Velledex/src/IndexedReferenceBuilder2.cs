@@ -76,7 +76,7 @@ public class IndexedReferenceBuilder2 : ReferenceBuilderBase
 
         // The item's name feature is numeric and must convert to a UInt32, since the compound key
         // is built from that number.
-        var name = System.Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.Name).Value);
+        var name = System.Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value);
         // The key is tagged as an indexed reference, not with the item's resolved type.
         var compoundKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.IndexedReference, name);
         var ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(compoundKey, parentReferenceIdentifier);
@@ -87,7 +87,7 @@ public class IndexedReferenceBuilder2 : ReferenceBuilderBase
         // exists.
         var indexedReferences = ((ServiceReferenceList)(object)eddServiceReference).GetItems().Select(e => GetIndexedBaseReferenceBuilder().Build(e, ddItemReferenceIdentifier)).ToList();
 
-        var labelFeature = eddServiceReference.LookUpFeature(FeatureType.Label);
+        var labelFeature = eddServiceReference.LookUpFeature(FeatureType.Description);
 
         // The label feature value is turned into a string, so the item must define a label; a
         // missing feature or value fails here.

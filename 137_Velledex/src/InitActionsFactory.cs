@@ -19,7 +19,7 @@ public class InitActionsFactory : DdItemProvider
     /// </summary>
     public InitActionsFactory()
     {
-        SetItemType(ItemTypeEnum.INIT_ACTIONS);
+        SetItemType(ItemTypeEnum.InitActions);
     }
 
     /// <summary>
@@ -48,6 +48,6 @@ public class InitActionsFactory : DdItemProvider
         CompoundKey groupKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Init actions are addressed by attribute keyword beneath the parent, having no id of
         // their own.
-        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.INIT_ACTIONS, groupKey);
+        return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.InitActions, groupKey);
     }
 }

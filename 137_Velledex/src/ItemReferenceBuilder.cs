@@ -50,7 +50,7 @@ public class ItemReferenceBuilder : ReferenceBuilderBase
         DdItem ddItem = ddItemProvider.CreateDdItem(eddServiceReference);
 
         // Feature - FDIFeatureObjectIndex.
-        uint itemIndex = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.ObjectIndex).Value);
+        uint itemIndex = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.Index).Value);
         // Same key shape as the indexed builder, so an item keeps one access key whether or not it
         // is qualified.
         CompoundKey variableAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Variable, itemIndex);
@@ -58,7 +58,7 @@ public class ItemReferenceBuilder : ReferenceBuilderBase
         DdItemReferenceIdentifier ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(variableAccessKey, parentReferenceIdentifier);
         // A direct cast, not Convert: the feature value must already box as the qualifier type or
         // an InvalidCastException is thrown.
-        ItemQualifierEnum itemQualifier = (ItemQualifierEnum)eddServiceReference.LookUpFeature(FeatureType.ItemQualifier).Value;
+        ItemQualifierEnum itemQualifier = (ItemQualifierEnum)eddServiceReference.LookUpFeature(FeatureType.MenuQualifiers).Value;
 
         return new ItemReference(ddItemReferenceIdentifier, ddItem, itemQualifier, itemIndex);
     }

@@ -15,7 +15,7 @@ public class ItemsFactory : DdItemProvider
 	/// <inheritdoc />
 	public ItemsFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemBlockItemArray);
+		SetItemType(ItemTypeEnum.Items);
 	}
 
 	/// <inheritdoc />
@@ -41,6 +41,6 @@ public class ItemsFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemBlockItemArray, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Items, compoundAttributeAccessKey);
 	}
 }

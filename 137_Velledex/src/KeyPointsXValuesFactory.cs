@@ -16,7 +16,7 @@ public class KeyPointsXValuesFactory : DdItemProvider
 	/// <inheritdoc />
 	public KeyPointsXValuesFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemKp_Dev_Var);
+		SetItemType(ItemTypeEnum.KeyPointsXValues);
 	}
 
 	/// <inheritdoc />
@@ -42,6 +42,6 @@ public class KeyPointsXValuesFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemKp_Dev_Var, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.KeyPointsXValues, compoundAttributeAccessKey);
 	}
 }

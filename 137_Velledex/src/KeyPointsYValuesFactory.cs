@@ -16,7 +16,7 @@ public class KeyPointsYValuesFactory : DdItemProvider
 	/// <inheritdoc />
 	public KeyPointsYValuesFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemKp_Dig_Var);
+		SetItemType(ItemTypeEnum.KeyPointsYValues);
 	}
 
 	/// <inheritdoc />
@@ -42,6 +42,6 @@ public class KeyPointsYValuesFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemKp_Dig_Var, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.KeyPointsYValues, compoundAttributeAccessKey);
 	}
 }

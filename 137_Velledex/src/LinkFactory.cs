@@ -15,7 +15,7 @@ public class LinkFactory : DdItemProvider
 	/// <inheritdoc />
 	public LinkFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemLink);
+		SetItemType(ItemTypeEnum.Link);
 	}
 
 	/// <inheritdoc />
@@ -41,6 +41,6 @@ public class LinkFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemLink, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Link, compoundAttributeAccessKey);
 	}
 }

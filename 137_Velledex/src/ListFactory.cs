@@ -17,7 +17,7 @@ public class ListFactory : DdItemProvider
 	/// <inheritdoc />
 	public ListFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemList);
+		SetItemType(ItemTypeEnum.List);
 	}
 
 	/// <inheritdoc />
@@ -27,7 +27,7 @@ public class ListFactory : DdItemProvider
 
 		var itemIdKeyElement = eddItemReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
 
-		var featureValue = eddServiceReference.LookUpFeature(FeatureType.FwRevision).Value;
+		var featureValue = eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value;
 
 		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.List(featureValue.ToString(), itemIdKeyElement.ItemId);
 	}
@@ -49,6 +49,6 @@ public class ListFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.ddItemList, compoundAttributeAccessKey);
+		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.List, compoundAttributeAccessKey);
 	}
 }

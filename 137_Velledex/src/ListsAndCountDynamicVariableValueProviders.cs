@@ -145,7 +145,7 @@ public class ListCountProvider : IReferenceListProvider
             if (((DdItemReferenceIdentifier)countParam.CountRefId).ValueAccessKeyEquals(idedValueItemReferenceIdentifier))
             {
                 // A count variable defaults to 0 with unknown quality.
-                return new DefaultValue(0, new Velledex.CCS.Common.Data.ValueData.DataQuality(Velledex.CCS.Common.Data.ValueData.QualityEnum.Unknown));
+                return new DefaultValue(0, new Velledex.CCS.Common.Data.ValueData.DataQuality(Velledex.CCS.Common.Data.ValueData.QualityEnum.HostDefaultValue));
             }
         }
 

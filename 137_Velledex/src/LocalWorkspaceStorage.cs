@@ -278,7 +278,7 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
                         // as CollectionMember; the child id is built from that pairing.
                         ItemTypeEnum memberType = (type == ItemTypeEnum.List || type == ItemTypeEnum.Record)
                             ? ItemTypeEnum.Member
-                            : ItemTypeEnum.CollectionMember;
+                            : ItemTypeEnum.Member;
                         DdItemReferenceIdentifier parentRid = referenceIdentifierBuilder.CreateSimpleRid(rid, type, itemId, memberType);
                         EddChildrenSpecifier childrenSpecifier = new EddChildrenSpecifier(parentRid, context);
 

@@ -58,7 +58,7 @@ public class MemberReferenceBuilder : ReferenceBuilderBase
         if (_recordMemberParentResolver.IsRecordMembers((DdItemReferenceIdentifier)parentReferenceIdentifier))
         {
             // Record members are keyed by their own object index as a Variable key.
-            uint memberRecordId = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.ObjectIndex).Value);
+            uint memberRecordId = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.Index).Value);
             CompoundKey memberAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Variable, memberRecordId);
             ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(memberAccessKey, parentReferenceIdentifier);
         }
@@ -66,14 +66,14 @@ public class MemberReferenceBuilder : ReferenceBuilderBase
         {
 
             // this handles when the reference identifier is an array (i.e. array - array member)
-            uint memberArrayId = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.ParentItemId).Value);
+            uint memberArrayId = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.MemberId).Value);
 
             CompoundKey memberAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Array, memberArrayId);
             ddItemReferenceIdentifier =  ddItemProvider.CreateDdItemReferenceIdentifier(memberAccessKey, parentReferenceIdentifier);
         }            
 
         // ItemName must be set; a null value throws here.
-        string itemName = eddServiceReference.LookUpFeature(FeatureType.ItemName).Value.ToString();
+        string itemName = eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString();
 
         ReferenceAttribute<string> itemHelp;
         ReferenceAttribute<string> itemLabel;
@@ -89,7 +89,7 @@ public class MemberReferenceBuilder : ReferenceBuilderBase
 
         itemHelp = new ReferenceAttribute<string>(helpText, helpFeature.IsDefined);
 
-        var labelFeature = eddServiceReference.LookUpFeature(FeatureType.Label);
+        var labelFeature = eddServiceReference.LookUpFeature(FeatureType.Description);
         string labelText = null;
         // Same rule as help: text is null unless defined and non-null, and definedness is passed
         // on separately.

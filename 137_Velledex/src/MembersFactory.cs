@@ -15,7 +15,7 @@ public class MembersFactory : DdItemProvider
 	/// <inheritdoc />
 	public MembersFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemMembers);
+		SetItemType(ItemTypeEnum.Members);
 	}
 
 	/// <inheritdoc />
@@ -41,6 +41,6 @@ public class MembersFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemMembers, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Members, compoundAttributeAccessKey);
 	}
 }

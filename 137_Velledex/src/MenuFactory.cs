@@ -16,13 +16,13 @@ public class MenuFactory : DdItemProvider
 	/// <inheritdoc />
 	public MenuFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemMenu);
+		SetItemType(ItemTypeEnum.Menu);
 	}
 
 	/// <inheritdoc />
 	public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
 	{
-		var featureValue = eddServiceReference.LookUpFeature(FeatureType.FwRevision).Value;
+		var featureValue = eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value;
 
 		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.Menu(featureValue.ToString());
 	}
@@ -44,6 +44,6 @@ public class MenuFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.ddItemMenu, compoundAttributeAccessKey);
+		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Menu, compoundAttributeAccessKey);
 	}
 }

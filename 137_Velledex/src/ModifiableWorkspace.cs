@@ -89,7 +89,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
                 DdItemReferenceIdentifier valueIdentifier = new IdedValueItemReferenceIdentifier(lastRefIdElement.ItemType, variableEntry.Key, variableEntry.Key);
                 // The Name feature is cast to string without a check. A missing item or feature
                 // makes this throw instead of skipping the entry.
-                var resolvedVariable = new Variable((string)GetEddService().GetItemById(valueIdentifier, callContext).LookUpFeature(FeatureType.Name).Value, lastRefIdElement.ItemId);
+                var resolvedVariable = new Variable((string)GetEddService().GetItemById(valueIdentifier, callContext).LookUpFeature(FeatureType.SymbolName).Value, lastRefIdElement.ItemId);
                 modifiedVariables.Add(new Reference(valueIdentifier, resolvedVariable));
             }
         }
@@ -459,8 +459,8 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             {
                 GetWorkspaceStorage().Remove(valueChange.ReferenceIdentifier);
                 RaiseSingleValueChanged(valueChange.ReferenceIdentifier, "IsModifiedValue", new SourceValue(valueChange.Value,
-                                                     new DataQuality(QualityEnum.NoSpecificQualitySubstatus, null,
-                                                                      QualityEnum.NoSpecificQualitySubstatus),
+                                                     new DataQuality(QualityEnum.Good, null,
+                                                                      QualityEnum.Good),
                                                      DateTime.UtcNow), valueChange.Context);
                 isStateChanged = true;
             }
@@ -532,12 +532,12 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         // quality chain applies.
         if (IsRelationWatched(valueIdentifier, context))
         {
-            return new DataQuality(QualityEnum.Uncertain, valueQualityFromDevice.AdditionalInformation, QualityEnum.NoSpecificQualitySubstatus);
+            return new DataQuality(QualityEnum.Uncertain, valueQualityFromDevice.AdditionalInformation, QualityEnum.Good);
         }
 
         if (HasUpdateDependents(valueIdentifier, context))
         {
-            return new DataQuality(QualityEnum.BadPending, valueQualityFromDevice.AdditionalInformation, QualityEnum.NoSpecificQualitySubstatus);
+            return new DataQuality(QualityEnum.BadPending, valueQualityFromDevice.AdditionalInformation, QualityEnum.Good);
         }
 
         return ApplyQualityChain(valueQualityFromDevice, context);
@@ -571,7 +571,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         }
 
         Timestamp valueTimestamp = new Timestamp(DateTime.UtcNow, DateTime.UtcNow);
-        var initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.NoSpecificQualitySubstatus);
+        var initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         var returnedQuality = ResolveQuality(initialQuality, referenceIdentifier, context);
         Object value = variable.GetValue(referenceIdentifier);
         Object initialValue = value;
@@ -591,7 +591,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
                     if (((DdItemReferenceIdentifier)keyValuePair.Key).ValueAccessKeyEquals(referenceIdentifier))
                     {
                         value = keyValuePair.Value;
-                        returnedQuality = new DataQuality(QualityEnum.NoSpecificQualitySubstatus, null, QualityEnum.NoSpecificQualitySubstatus);
+                        returnedQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                         break;
                     }
                 }
@@ -599,10 +599,10 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         }
         else
         {
-            returnedQuality = new DataQuality(QualityEnum.GoodPending, returnedQuality.AdditionalInformation, QualityEnum.NoSpecificQualitySubstatus);
+            returnedQuality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, returnedQuality.AdditionalInformation, QualityEnum.Good);
         }
 
-        if (value != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+        if (value != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
         {
             // For a bit-enumeration item the value is reduced to a single bit. The last key
             // element's ItemId is the bit mask, so the result is 1u if any masked bit is set in
@@ -615,7 +615,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         // therefore sees the 0/1 bit value, not the raw enumeration value.
         if (IsValueInAllowedRange(referenceIdentifier, context, value))
         {
-            returnedQuality.UpdateSecondaryQuality(QualityEnum.LocalOverride);
+            returnedQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
         }
 
         result.SetAsCompleted(new Value(value, valueTimestamp, returnedQuality), null, true);
@@ -655,7 +655,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         }
 
         Timestamp valueTimestamp = new Timestamp(DateTime.UtcNow, DateTime.UtcNow);
-        var initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.NoSpecificQualitySubstatus);
+        var initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         // Uses ApplyQualityChain instead of ResolveQuality, so modified relation-watch or update
         // dependents do not turn the result into Uncertain or BadPending.
         var returnedQuality = ApplyQualityChain(initialQuality, context);
@@ -673,7 +673,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
                     if (((DdItemReferenceIdentifier)keyValuePair.Key).ValueAccessKeyEquals(referenceIdentifier))
                     {
                         value = keyValuePair.Value;
-                        returnedQuality = new DataQuality(QualityEnum.NoSpecificQualitySubstatus, null, QualityEnum.NoSpecificQualitySubstatus);
+                        returnedQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                         break;
                     }
                 }
@@ -681,17 +681,17 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         }
         else
         {
-            returnedQuality = new DataQuality(QualityEnum.GoodPending, returnedQuality.AdditionalInformation, QualityEnum.NoSpecificQualitySubstatus);
+            returnedQuality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, returnedQuality.AdditionalInformation, QualityEnum.Good);
         }
 
-        if (value != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+        if (value != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
         {
             value = (referenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId & Convert.ToUInt64(value)) != 0 ? 1u : 0u;
         }
 
         if (IsValueInAllowedRange(referenceIdentifier, context, value))
         {
-            returnedQuality.UpdateSecondaryQuality(QualityEnum.LocalOverride);
+            returnedQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
         }
 
         result.SetAsCompleted(new Value(value, valueTimestamp, returnedQuality), null, true);
@@ -713,7 +713,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             if (parameter.IsModified)
             {
                 DateTime retrievedTimestamp = DateTime.UtcNow;
-                DataQuality initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.NoSpecificQualitySubstatus);
+                DataQuality initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                 DataQuality returnedQuality = ApplyQualityChain(initialQuality, getSourceValueSpecifier.Context);
                 var getSourceValueResult = new GetSourceValueResult(new SourceValue(parameter.GetValue(getSourceValueSpecifier.ReferenceIdentifier), returnedQuality, retrievedTimestamp));
                 result.SetAsCompleted(getSourceValueResult, null, true);
@@ -738,7 +738,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
                 if (parameter.IsModified)
                 {
                     DateTime retrievedTimestamp = DateTime.UtcNow;
-                    DataQuality initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.NoSpecificQualitySubstatus);
+                    DataQuality initialQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                     DataQuality returnedQuality = ResolveQuality(initialQuality, getSourceValueSpecifier.ReferenceIdentifier, context);
                     var getSourceValueResult = new GetSourceValueResult(new SourceValue(parameter.GetValue(getSourceValueSpecifier.ReferenceIdentifier), returnedQuality, retrievedTimestamp));
                     result.SetAsCompleted(getSourceValueResult, null, true);
@@ -751,7 +751,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         catch (ObjectDisposedException)
         {
             var sourceValue = new SourceValue(null,
-                                              new DataQuality(QualityEnum.Badout_of_servicesensor_failure, null, QualityEnum.NoSpecificQualitySubstatus), DateTime.Now);
+                                              new DataQuality(QualityEnum.DeviceError, null, QualityEnum.Good), DateTime.Now);
             var getSourceValueResult = new GetSourceValueResult(sourceValue);
             result.SetAsCompleted(getSourceValueResult, null, true);
         }
@@ -765,7 +765,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             }
 
             var sourceValue = new SourceValue(null,
-                                              new DataQuality(QualityEnum.BadDevice_failure, null, QualityEnum.NoSpecificQualitySubstatus), DateTime.Now);
+                                              new DataQuality(QualityEnum.DeviceError, null, QualityEnum.Good), DateTime.Now);
             var getSourceValueResult = new GetSourceValueResult(sourceValue);
             result.SetAsCompleted(getSourceValueResult, null, true);
         }
@@ -910,7 +910,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
 
                     if (IsValueInAllowedRange(tuple.Item1.ReferenceIdentifier, tuple.Item1.Context, dataObject))
                     {
-                        quality.UpdateSecondaryQuality(QualityEnum.LocalOverride);
+                        quality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
                     }
 
                     value = new Value(dataObject, timestamp, quality);
@@ -963,7 +963,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             {
                 // When there is no value at all, the quality falls back to no specific status
                 // instead of failing.
-                quality = value != null ? value.Quality : new DataQuality(QualityEnum.NoSpecificQualitySubstatus, null, QualityEnum.NoSpecificQualitySubstatus);
+                quality = value != null ? value.Quality : new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 
                 if (AreValuesEqual(initialValue, dataObject))
                 {
@@ -972,7 +972,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
                         if (((DdItemReferenceIdentifier)keyValuePair.Key).ValueAccessKeyEquals((DdItemReferenceIdentifier)tuple.Item1.ReferenceIdentifier))
                         {
                             dataObject = keyValuePair.Value;
-                            quality = new DataQuality(QualityEnum.NoSpecificQualitySubstatus, null, QualityEnum.NoSpecificQualitySubstatus);
+                            quality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                             break;
                         }
                     }
@@ -980,17 +980,17 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             }
             else
             {
-                quality = new DataQuality(QualityEnum.GoodPending, value != null ? value.Quality.AdditionalInformation : null, QualityEnum.NoSpecificQualitySubstatus);
+                quality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, value != null ? value.Quality.AdditionalInformation : null, QualityEnum.Good);
             }
 
-            if (dataObject != null && ((DdItemReferenceIdentifier)tuple.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+            if (dataObject != null && ((DdItemReferenceIdentifier)tuple.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
             {
                 dataObject = (tuple.Item1.ReferenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId & Convert.ToUInt64(dataObject)) != 0 ? 1u : 0u;
             }
 
             if (IsValueInAllowedRange(tuple.Item1.ReferenceIdentifier, tuple.Item1.Context, dataObject))
             {
-                quality.UpdateSecondaryQuality(QualityEnum.LocalOverride);
+                quality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
             }
 
             value = new Value(dataObject, timestamp, quality);
@@ -1054,12 +1054,12 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
 
             RaiseSingleValueChanged(referenceIdentifier, "ParameterValue", new SourceValue(value,
                                                          new DataQuality(QualityEnum.Good, null,
-                                                                          QualityEnum.NoSpecificQualitySubstatus),
+                                                                          QualityEnum.Good),
                                                          DateTime.UtcNow), context);
 
             RaiseSingleValueChanged(referenceIdentifier, "IsModifiedValue", new SourceValue(value,
                                                  new DataQuality(QualityEnum.Good, null,
-                                                                  QualityEnum.NoSpecificQualitySubstatus),
+                                                                  QualityEnum.Good),
                                                  DateTime.UtcNow), context);
 
             if (wasModified)

@@ -50,7 +50,7 @@ public class OctetVariableValidator : IVariableValidator
     StatusException statusException;
     // The limit comes from the device description at validation time, so the same array can pass
     // for one variable and fail for another.
-    var status = AttributeReader.TryReadAttribute(referenceIdentifier, eddService, AttributeNameEnum.ExpandedSize, context, out maximumSize);
+    var status = AttributeReader.TryReadAttribute(referenceIdentifier, eddService, AttributeNameEnum.VariableSize, context, out maximumSize);
 
     // A failed attribute read is reported as a communication failure, not as an out-of-range
     // value, so callers can tell the two apart.
@@ -58,7 +58,7 @@ public class OctetVariableValidator : IVariableValidator
     {
       statusException = new StatusException(
         new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.CommFail),
-        string.Format("OctetVariable::VerifyInputSize() failed. Item id: {0}, item type: {1}, attribute name: {2}, context: {3}.", referenceIdentifier, ItemTypeEnum.Variable, AttributeNameEnum.ExpandedSize, context));
+        string.Format("OctetVariable::VerifyInputSize() failed. Item id: {0}, item type: {1}, attribute name: {2}, context: {3}.", referenceIdentifier, ItemTypeEnum.Variable, AttributeNameEnum.VariableSize, context));
       throw statusException;
     }
 

@@ -204,7 +204,7 @@ public class ParameterCacheSource : DataSourceWorkspace
 
 		// Get the appropriate default value.
 		Timestamp timestamp = new Timestamp(DateTime.UtcNow, DateTime.UtcNow);
-		DataQuality defaultQuality = new DataQuality(QualityEnum.ValueNotInitialized, null, QualityEnum.Success);
+		DataQuality defaultQuality = new DataQuality(QualityEnum.ValueNotInitialized, null, QualityEnum.Good);
 		// Quality starts as not initialized, passed through the quality chain, and is then raised
 		// or lowered by the pre-read actions.
 		DataQuality originalDefaultQuality = this.ApplyQualityChain(defaultQuality, context);
@@ -229,7 +229,7 @@ public class ParameterCacheSource : DataSourceWorkspace
 					if (((DdItemReferenceIdentifier)updatedResult.Key).ValueAccessKeyEquals((DdItemReferenceIdentifier)referenceIdentifier) == true)
 					{
 						data = updatedResult.Value;
-						originalDefaultQuality = new DataQuality(QualityEnum.Success, null, QualityEnum.Success);
+						originalDefaultQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 						break;
 					}
 				}
@@ -239,11 +239,11 @@ public class ParameterCacheSource : DataSourceWorkspace
 		{
 			// When no pre-read action changed anything, the cached value is returned with
 			// Uncertain quality.
-			originalDefaultQuality = new DataQuality(QualityEnum.Uncertain, originalDefaultQuality.AdditionalInformation, QualityEnum.Success);
+			originalDefaultQuality = new DataQuality(QualityEnum.Uncertain, originalDefaultQuality.AdditionalInformation, QualityEnum.Good);
 		}
 
 		// The check on null comes first so Convert.ToUInt64 never sees a missing value.
-		if (data != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerated)
+		if (data != null && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
 		{
 			// Reduce the bit enumeration to the state of the referenced bit.
 			if ((referenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId & Convert.ToUInt64(data)) == 0)
@@ -260,7 +260,7 @@ public class ParameterCacheSource : DataSourceWorkspace
 		if (this.IsValueInAllowedRange(referenceIdentifier, context, data))
 		{
 			// The secondary quality is set to Pending only when the value is within range.
-			originalDefaultQuality.UpdateSecondaryQuality(QualityEnum.Pending);
+			originalDefaultQuality.UpdateSecondaryQuality(QualityEnum.RefreshPending);
 		}
 		
 		Value value = new Value(data, timestamp, originalDefaultQuality);

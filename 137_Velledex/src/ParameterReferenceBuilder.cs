@@ -42,7 +42,7 @@ public class ParameterReferenceBuilder : ReferenceBuilderBase
         DdItemReferenceIdentifier ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey, parentReferenceIdentifier);
 
         // Feature - FDIFeatureName.
-        IFeature nameFeature = eddServiceReference.LookUpFeature(FeatureType.Name);
+        IFeature nameFeature = eddServiceReference.LookUpFeature(FeatureType.SymbolName);
 
         return new ParameterReference(ddItemReferenceIdentifier, ddItem, nameFeature.Value.ToString());
     }

@@ -16,13 +16,13 @@ public class PluginFactory : DdItemProvider
 	/// <inheritdoc />
 	public PluginFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemPlugin);
+		SetItemType(ItemTypeEnum.Plugin);
 	}
 
 	/// <inheritdoc />
 	public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
 	{
-		var featureValue = eddServiceReference.LookUpFeature(FeatureType.FwRevision).Value;
+		var featureValue = eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value;
 
 		return new Velledex.CCS.Configuration.Interfaces.Items.DDItem.Plugin(featureValue.ToString());
 	}

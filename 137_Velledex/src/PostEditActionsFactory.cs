@@ -16,7 +16,7 @@ public class PostEditActionsFactory : DdItemProvider
 	/// <inheritdoc />
 	public PostEditActionsFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemPostEditActions);
+		SetItemType(ItemTypeEnum.PostEditActions);
 	}
 
 	/// <inheritdoc />
@@ -42,6 +42,6 @@ public class PostEditActionsFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemPostEditActions, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PostEditActions, compoundAttributeAccessKey);
 	}
 }

@@ -16,7 +16,7 @@ public class PostReadActionsFactory : DdItemProvider
 	/// <inheritdoc />
 	public PostReadActionsFactory()
 	{
-		SetItemType(ItemTypeEnum.ddItemPostReadActions);
+		SetItemType(ItemTypeEnum.PostReadActions);
 	}
 
 	/// <inheritdoc />
@@ -42,6 +42,6 @@ public class PostReadActionsFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.ddItemPostReadActions, compoundAttributeAccessKey);
+		return new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PostReadActions, compoundAttributeAccessKey);
 	}
 }

@@ -13,7 +13,7 @@ public class PostWriteActionsItemFactory : DdItemProvider
 {
     public PostWriteActionsItemFactory()
     {
-        this.SetItemType(ItemTypeEnum.PostWrite);
+        this.SetItemType(ItemTypeEnum.PostWriteActions);
     }
 
     /// <summary>
@@ -36,6 +36,6 @@ public class PostWriteActionsItemFactory : DdItemProvider
             throw new ArgumentNullException(nameof(parentReferenceIdentifier));
         CompoundKey attributeAccessKey = this.BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Keyed as an attribute keyword under the parent, not as an identified item.
-        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PostWrite, attributeAccessKey);
+        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PostWriteActions, attributeAccessKey);
     }
 }

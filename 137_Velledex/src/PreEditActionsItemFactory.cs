@@ -13,7 +13,7 @@ public class PreEditActionsItemFactory : DdItemProvider
 {
     public PreEditActionsItemFactory()
     {
-        this.SetItemType(ItemTypeEnum.PreEdit);
+        this.SetItemType(ItemTypeEnum.PreEditActions);
     }
 
     /// <summary>
@@ -36,6 +36,6 @@ public class PreEditActionsItemFactory : DdItemProvider
             throw new ArgumentNullException(nameof(parentReferenceIdentifier));
         CompoundKey attributeAccessKey = this.BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // Located as an attribute keyword of the parent via the combined key.
-        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreEdit, attributeAccessKey);
+        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreEditActions, attributeAccessKey);
     }
 }

@@ -13,7 +13,7 @@ public class PreReadActionsItemFactory : DdItemProvider
 {
     public PreReadActionsItemFactory()
     {
-        this.SetItemType(ItemTypeEnum.PreRead);
+        this.SetItemType(ItemTypeEnum.PreReadActions);
     }
 
     /// <summary>
@@ -36,6 +36,6 @@ public class PreReadActionsItemFactory : DdItemProvider
             throw new ArgumentNullException(nameof(parentReferenceIdentifier));
         CompoundKey attributeAccessKey = this.BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // The identifier is an attribute keyword beneath the parent.
-        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreRead, attributeAccessKey);
+        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreReadActions, attributeAccessKey);
     }
 }

@@ -12,7 +12,7 @@ public class PreWriteActionsItemFactory : DdItemProvider
 {
     public PreWriteActionsItemFactory()
     {
-        this.SetItemType(ItemTypeEnum.PreWrite);
+        this.SetItemType(ItemTypeEnum.PreWriteActions);
     }
 
     /// <summary>
@@ -34,6 +34,6 @@ public class PreWriteActionsItemFactory : DdItemProvider
             throw new ArgumentNullException(nameof(parentReferenceIdentifier));
         CompoundKey attributeAccessKey = this.BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
         // The pre-write actions are keyed as an attribute keyword of the parent.
-        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreWrite, attributeAccessKey);
+        return (DdItemReferenceIdentifier)new AttributeKeywordReferenceIdentifier(ItemTypeEnum.PreWriteActions, attributeAccessKey);
     }
 }

@@ -31,7 +31,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
 
     ///<summary>prepares key elements collection for use by others</summary>
     public RecordDataItem(IDataItemFactory dataItemFactory, uint itemId, IEnumerable<ReferenceIdentifierElement> keyElements)  // a key element is an itemtype and itemid pair
-        : base(itemId, ItemTypeEnum.RecordItem, keyElements)
+        : base(itemId, ItemTypeEnum.Record, keyElements)
     {
         if (dataItemFactory == null){throw new ArgumentNullException("dataItemFactory");}
 
@@ -64,7 +64,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
 
         ReferenceIdentifierElement firstElement = startingKeyElements[0];
         ValidateItemId(ItemId, firstElement.ItemId);
-        ValidateItemType(ItemTypeEnum.RecordItem, firstElement.ItemType);
+        ValidateItemType(ItemTypeEnum.Record, firstElement.ItemType);
 
         // A single element names the record itself, so no child is created.
         if (startingKeyElements.Count == 1)
@@ -138,7 +138,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
 
         ReferenceIdentifierElement firstElement = keyElements[0];
         ValidateItemId(ItemId, firstElement.ItemId);
-        ValidateItemType(ItemTypeEnum.RecordItem, firstElement.ItemType);
+        ValidateItemType(ItemTypeEnum.Record, firstElement.ItemType);
 
         var keyItemId = keyElements[2].ItemId;
         lock (ChildItems)
@@ -181,9 +181,9 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
                     // Each child key is prefixed with record, instance 0 and parameter elements,
                     // so a child key [V,5] under parameter 7 becomes [Record ItemId, Instance 0,
                     // Parameter 7, V, 5].
-                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.RecordItem, ItemId));
-                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.InstanceOfDdItem, 0));  // always instance 0
-                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.ParameterItem, kvp.Key));
+                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.Record, ItemId));
+                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.Members, 0));  // always instance 0
+                    referenceIdentifierElement.Add(new ReferenceIdentifierElement(ItemTypeEnum.Member, kvp.Key));
                     referenceIdentifierElement.AddRange(keyValue.Key.KeyElements);
                     result.Add(new KeyedValue(new CompoundKey(referenceIdentifierElement), keyValue.Parameter));
                 }
@@ -222,11 +222,11 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
         {
             // The record's instance RID is what the EDD service is asked for, so the members come
             // from the device description and not from the children held in this tree.
-            var recordRid = BuildAttributeRid(valueRid, ItemTypeEnum.InstanceOfDdItem);
+            var recordRid = BuildAttributeRid(valueRid, ItemTypeEnum.Members);
             EddChildrenSpecifier parameterSpecifier = new EddChildrenSpecifier((DdItemReferenceIdentifier)recordRid, context);
             // The type key is the type RID's key elements with instance 0 appended, matching the
             // data key built from recordRid.
-            List<ReferenceIdentifierElement> keyElements = ((IdedNonValueItemReferenceIdentifier)typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[]{new ReferenceIdentifierElement(ItemTypeEnum.InstanceOfDdItem, 0) }).ToList();
+            List<ReferenceIdentifierElement> keyElements = ((IdedNonValueItemReferenceIdentifier)typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[]{new ReferenceIdentifierElement(ItemTypeEnum.Members, 0) }).ToList();
             IEnumerable<EddServiceReference> eddServiceReferences = eddService.GetChildren(parameterSpecifier);
 
             foreach (EddServiceReference eddServiceRef in eddServiceReferences)
@@ -235,18 +235,18 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
                 // The first key element of the member's reference gives its item type and id. The
                 // parameter id comes from the Id feature and is cast to uint.
                 var recordParameter = eddServiceRef.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
-                uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.Id).Value;
+                uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.MemberId).Value;
 
                 // get rid for record member data value and its data type
                 var dataKeys = recordRid.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ParameterItem, paramId),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Member, paramId),
                     new ReferenceIdentifierElement(recordParameter.ItemType, recordParameter.ItemId),
                 });
                 DdItemReferenceIdentifier recordMemberRid = builder.CreateSimpleRid(recordParameter.ItemType, new CompoundKey(dataKeys));
 
                 // get rid for record member data value's type (typeof record member data value = typeRid)
                 var typeKeys = keyElements.Concat(new ReferenceIdentifierElement[] {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ParameterItem,  paramId),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Member,  paramId),
                     new ReferenceIdentifierElement(recordParameter.ItemType, recordParameter.ItemId),
                 });
                 DdItemReferenceIdentifier typeOfRecordMemberRid = builder.CreateSimpleRid(recordParameter.ItemType, new CompoundKey(typeKeys));
@@ -296,13 +296,13 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
             // With no children the EDD service is never queried and an empty list is returned.
             if (ChildItems.Count > 0)
             {
-                var recordParameterRid = BuildAttributeRid(referenceIdentifier, ItemTypeEnum.InstanceOfDdItem);
+                var recordParameterRid = BuildAttributeRid(referenceIdentifier, ItemTypeEnum.Members);
                 EddChildrenSpecifier parameterSpecifier = new EddChildrenSpecifier((DdItemReferenceIdentifier)recordParameterRid, context);
                 IEnumerable<EddServiceReference> eddServiceReferences = eddService.GetChildren(parameterSpecifier);
 
                 foreach (EddServiceReference eddServiceRef in eddServiceReferences)
                 {
-                    uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.Id).Value;
+                    uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.MemberId).Value;
 
                     // Now that we know the paramID get all the get the DataItem's for all of the records keys and get their Valid Identifiers so the client can access those variables
                     foreach (var keyValuePair in ChildItems)
@@ -312,7 +312,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
                             ReferenceIdentifierBuilder builder = new ReferenceIdentifierBuilder();
                             var recordParameter = eddServiceRef.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
                             var dataKeys = recordParameterRid.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] {
-                                new ReferenceIdentifierElement(ItemTypeEnum.ParameterItem, paramId),
+                                new ReferenceIdentifierElement(ItemTypeEnum.Member, paramId),
                                 new ReferenceIdentifierElement(recordParameter.ItemType, recordParameter.ItemId),
                             });
                             DdItemReferenceIdentifier recordMemberRid = builder.CreateSimpleRid(recordParameter.ItemType, new CompoundKey(dataKeys));
@@ -361,7 +361,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
 
         try
         {
-            var recordRid = BuildAttributeRid(valueRid, ItemTypeEnum.InstanceOfDdItem);
+            var recordRid = BuildAttributeRid(valueRid, ItemTypeEnum.Members);
             EddChildrenSpecifier parameterSpecifier = new EddChildrenSpecifier((DdItemReferenceIdentifier)recordRid, context);
             IEnumerable<EddServiceReference> eddServiceReferences = eddService.GetChildren(parameterSpecifier);
             
@@ -369,11 +369,11 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
             {
                 ReferenceIdentifierBuilder builder = new ReferenceIdentifierBuilder();
                 var recordParameter = eddServiceRef.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
-                uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.Id).Value;
+                uint paramId = (uint)eddServiceRef.LookUpFeature(FeatureType.MemberId).Value;
 
                 // get rid for record member data value and its data type
                 var dataKeys = recordRid.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ParameterItem, paramId),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Member, paramId),
                     new ReferenceIdentifierElement(recordParameter.ItemType, recordParameter.ItemId),
                 });
                 DdItemReferenceIdentifier recordMemberRid = builder.CreateSimpleRid(recordParameter.ItemType, new CompoundKey(dataKeys));
@@ -406,7 +406,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
         // before the first element is read.
         ReferenceIdentifierElement firstElement = keyElementList[0];
         ValidateItemId(ItemId, firstElement.ItemId);
-        ValidateItemType(ItemTypeEnum.RecordItem, firstElement.ItemType);
+        ValidateItemType(ItemTypeEnum.Record, firstElement.ItemType);
 
         if (keyElementList.Count == 1)
         {

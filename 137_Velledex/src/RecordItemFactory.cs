@@ -23,7 +23,7 @@ public class RecordItemFactory : DdItemProvider
         // Last throw InvalidOperationException.
         ReferenceIdentifierElement referenceIdentifierElement = eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last<ReferenceIdentifierElement>();
         // The manufacturer id is turned into a string. A missing feature or value will throw here.
-        return (DdItem)new Record(eddServiceReference.LookUpFeature(FeatureType.ManufacturerId).Value.ToString(), referenceIdentifierElement.ItemId);
+        return (DdItem)new Record(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString(), referenceIdentifierElement.ItemId);
     }
 
     public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

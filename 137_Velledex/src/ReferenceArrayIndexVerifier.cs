@@ -43,7 +43,7 @@ public class ReferenceArrayIndexVerifier
         // An index is valid only if some child's attribute feature value equals it exactly, so
         // sparse element numbers such as 1, 5 and 9 accept 5 but reject 2. With no children every
         // index fails.
-        if (childrenReferences.Select(childReference => childReference.LookUpFeature(FeatureType.Attribute)).Any(feature => Convert.ToUInt32(feature.Value) == elementIndex))
+        if (childrenReferences.Select(childReference => childReference.LookUpFeature(FeatureType.Index)).Any(feature => Convert.ToUInt32(feature.Value) == elementIndex))
         {
             success = true;
         }

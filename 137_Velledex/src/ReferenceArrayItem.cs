@@ -180,7 +180,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                 var keyElements = new List<ReferenceIdentifierElement>
                 {
                     new ReferenceIdentifierElement(ItemTypeEnum.Array, ItemId),
-                    new ReferenceIdentifierElement(ItemTypeEnum.Structure, 0U),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0U),
                     new ReferenceIdentifierElement(ItemTypeEnum.Element, keyValuePair.Key)
                 };
                 keyElements.AddRange(modifiedKeyedValue.Key.KeyElements);
@@ -353,14 +353,14 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
 
         try
         {
-            var attributeRid = BuildAttributeRid((IdedNonValueItemReferenceIdentifier) dataRid, ItemTypeEnum.Structure);
+            var attributeRid = BuildAttributeRid((IdedNonValueItemReferenceIdentifier) dataRid, ItemTypeEnum.Elements);
             var eddChildrenSpecifier = new EddChildrenSpecifier(attributeRid, context);
             // The type path is the type identifier's keys followed by Structure 0, mirroring the
             // data path built from attributeRid.
             var keyEleArray = ((IdedItemReferenceIdentifier) (IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements
                 .Concat(new[]
                 {
-                    new ReferenceIdentifierElement(ItemTypeEnum.Structure, 0U)
+                    new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0U)
                 }).ToArray();
             using (var enumerator = eddService.GetChildren(eddChildrenSpecifier).GetEnumerator())
             {
@@ -373,7 +373,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                     var referenceIdentifierElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
                     // The child's Rid feature is used as the element index in both the data and
                     // type paths.
-                    uint value = (uint) current.LookUpFeature(FeatureType.Rid).Value;
+                    uint value = (uint) current.LookUpFeature(FeatureType.Index).Value;
                     var keyElements = attributeRid.AttributeAccessKey.KeyElements.Concat(new[]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Element, value),
@@ -427,7 +427,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
             // device description is not queried at all.
             if (arrayElements.Count > 0)
             {
-                var attributeRid = BuildAttributeRid(idedNonValueItemReferenceIdentifier, ItemTypeEnum.Structure);
+                var attributeRid = BuildAttributeRid(idedNonValueItemReferenceIdentifier, ItemTypeEnum.Elements);
                 var eddChildrenSpecifier = new EddChildrenSpecifier(attributeRid, context);
                 // Children are materialized once because they are scanned again for every cached
                 // index.
@@ -437,7 +437,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                     foreach (var current2 in eddServiceReferences)
                     {
                         var rIdBuilder = new ReferenceIdentifierBuilder();
-                        var num = (uint)current2.LookUpFeature(FeatureType.Rid).Value;
+                        var num = (uint)current2.LookUpFeature(FeatureType.Index).Value;
                         // A cached index yields results only when the device description lists a
                         // child with the same Rid. Indices with no matching child add nothing.
                         if (num != index)
@@ -476,7 +476,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
         var result = new List<IdedValueItemReferenceIdentifier>();
         try
         {
-            var attributeRid = BuildAttributeRid((IdedNonValueItemReferenceIdentifier) dataRid, ItemTypeEnum.Structure);
+            var attributeRid = BuildAttributeRid((IdedNonValueItemReferenceIdentifier) dataRid, ItemTypeEnum.Elements);
             var eddChildrenSpecifier = new EddChildrenSpecifier(attributeRid, context);
             using (var enumerator = eddService.GetChildren(eddChildrenSpecifier).GetEnumerator())
             {
@@ -485,7 +485,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                     var current = enumerator.Current;
                     var rIdBuilder = new ReferenceIdentifierBuilder();
                     var referenceIdentifierElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
-                    uint value = (uint) current.LookUpFeature(FeatureType.Rid).Value;
+                    uint value = (uint) current.LookUpFeature(FeatureType.Index).Value;
                     var keyElements = attributeRid.AttributeAccessKey.KeyElements.Concat(new[]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Element, value),

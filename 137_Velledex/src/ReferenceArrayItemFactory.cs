@@ -19,7 +19,7 @@ public class ReferenceArrayItemFactory : DdItemProvider
     {
         // The ManufacturerId feature is required. If the lookup or its value is null, this throws
         // before the item is built.
-        return (DdItem)new ReferenceArray(eddServiceReference.LookUpFeature(FeatureType.ManufacturerId).Value.ToString());
+        return (DdItem)new ReferenceArray(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

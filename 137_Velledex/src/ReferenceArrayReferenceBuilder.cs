@@ -55,7 +55,7 @@ public class ReferenceArrayReferenceBuilder : ReferenceBuilderBase
         DdItemReferenceIdentifier ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey, parentReferenceIdentifier);
 
         // Feature - FDIFeatureName.
-        IFeature nameFeature = eddServiceReference.LookUpFeature(FeatureType.Name);
+        IFeature nameFeature = eddServiceReference.LookUpFeature(FeatureType.SymbolName);
 
         return new ReferenceArrayReference(ddItemReferenceIdentifier, ddItem, nameFeature.Value.ToString());
     }

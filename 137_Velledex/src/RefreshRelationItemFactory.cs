@@ -18,7 +18,7 @@ public class RefreshRelationItemFactory : DdItemProvider
     public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
     {
         // Needs the ManufacturerId feature to have a value, otherwise this throws.
-        return (DdItem)new RefreshRelation(eddServiceReference.LookUpFeature(FeatureType.ManufacturerId).Value.ToString());
+        return (DdItem)new RefreshRelation(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

@@ -133,7 +133,7 @@ public class RelationsDependencyResolver : IActionSource
             throw new ArgumentException("RefId is not a IdedValueItemReferenceIdentifier.");
         }
 
-        List<AttributeSpecifier> attributeSpecifiers = new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.ValidityCheck) };
+        List<AttributeSpecifier> attributeSpecifiers = new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) };
 
         // Assumes callHandleContext is not null; it is not checked above, so a null here throws
         // NullReferenceException rather than ArgumentNullException.

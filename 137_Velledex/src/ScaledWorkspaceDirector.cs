@@ -660,7 +660,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
     {
         // If no FieldbusConfiguration workspace is registered, the handle is null and the lookup
         // in GetWorkspace fails.
-        var workspace = (IDeviceWorkspace)GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration ) );
+        var workspace = (IDeviceWorkspace)GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device ) );
         return workspace.GetActualListCount( referenceIdentifier, context );
     }
 
@@ -670,7 +670,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
     /// </summary>
     public Status LockCommunication(CallHandleContext context)
     {
-        var handle = this.GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration );
+        var handle = this.GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device );
         var dataSource = this.GetWorkspace( handle ).DataSource;
 
         return dataSource.LockCommunication(
@@ -679,7 +679,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public Status UnlockCommunication(CallHandleContext context)
     {
-        var handle = this.GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration );
+        var handle = this.GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device );
         var dataSource = this.GetWorkspace( handle ).DataSource;
 
         return dataSource.UnlockCommunication(
@@ -699,7 +699,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public void InvalidateParameterCache(CallHandleContext context)
     {
-        var ws = this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration ) );
+        var ws = this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device ) );
         var ds = ws as IDeviceWorkspace;
 
         // A FieldbusConfiguration workspace that is not an IDeviceWorkspace is reported with a
@@ -727,7 +727,7 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
         try
         {
-            var workspace = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration) );
+            var workspace = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device) );
 
             result = workspace.EndScanDevice( ar );
         }
@@ -761,19 +761,19 @@ public class ScaledWorkspaceDirector : IScaledWorkspaceDirector, IWorkspaceDirec
 
     public bool IsCccCurrent( CallHandleContext context, IdedValueItemReferenceIdentifier cccRefId )
     {
-        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration ) );
+        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device ) );
         return ws.IsCccCurrent( context, cccRefId );
     }
 
     public bool ReadConfigChangeCounter( CallHandleContext context, IdedValueItemReferenceIdentifier cccRefId, out ParameterValue paramValue )
     {
-        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration ) );
+        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device ) );
         return ws.ReadConfigChangeCounter( context, cccRefId, out paramValue );
     }
 
     public bool GetConfigChangeCounterRefIds( CallHandleContext context, List<IdedValueItemReferenceIdentifier> refIds, out List<IdedValueItemReferenceIdentifier> cccRefIds )
     {
-        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.FieldbusConfiguration ) );
+        var ws = (IDeviceWorkspace)this.GetWorkspace( GetWorkspaceHandle( WorkspaceIdentifier.WorkspaceId.Device ) );
         return ws.GetConfigChangeCounterRefIds( context, refIds, out cccRefIds );
     }
 

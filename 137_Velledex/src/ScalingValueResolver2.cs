@@ -169,7 +169,7 @@ public class ScalingValueResolver2 : IScalingValueResolver
 
             List<AttributeSpecifier> scalingFactorSpecifierList = new List<AttributeSpecifier>();
 
-            AttributeSpecifier scalingFactorSpecifier = new AttributeSpecifier(AttributeNameEnum.Scaling_Factor);
+            AttributeSpecifier scalingFactorSpecifier = new AttributeSpecifier(AttributeNameEnum.ScalingFactor);
             scalingFactorSpecifierList.Add(scalingFactorSpecifier);
 
             scalingFactorGetAttributeValueSpecifier = new EddAttributesSpecifier(
@@ -178,13 +178,13 @@ public class ScalingValueResolver2 : IScalingValueResolver
 
             // The factor is read through the IAttributeResolver view of the resolver. Its value
             // may be any numeric box, or null.
-            AttributeResult scalingFactorAttribute = ((IAttributeResolver)m_scalingFactorResolver).GetAttributes(scalingFactorGetAttributeValueSpecifier, callHandleContext).First(x => x.AttributeName == AttributeNameEnum.Scaling_Factor);
+            AttributeResult scalingFactorAttribute = ((IAttributeResolver)m_scalingFactorResolver).GetAttributes(scalingFactorGetAttributeValueSpecifier, callHandleContext).First(x => x.AttributeName == AttributeNameEnum.ScalingFactor);
             scalingFactor = scalingFactorAttribute.Value;
         }
         catch (ObjectDisposedException)
         {
             //ignore with the logic below
-            variableType = VariableTypeEnum.UNDEFINED;
+            variableType = VariableTypeEnum.Undefined;
             scalingFactor = 1.0;
         }
     }
@@ -202,14 +202,14 @@ public class ScalingValueResolver2 : IScalingValueResolver
 
         switch (variableType)
         {
-            case VariableTypeEnum.FLOAT:
-            case VariableTypeEnum.DOUBLE:
+            case VariableTypeEnum.Float:
+            case VariableTypeEnum.Double:
                 // FLOAT is widened to double when scaling, per the scale lookup.
                 scaledValueObj = Convert.ChangeType(originalValueObj, _TypeToScale(variableType), new System.Globalization.NumberFormatInfo());
                 break;
-            case VariableTypeEnum.INTEGER:
-            case VariableTypeEnum.UNSIGNED_INTEGER:
-            case VariableTypeEnum.BIT_ENUMERATED:
+            case VariableTypeEnum.Integer:
+            case VariableTypeEnum.UnsignedInteger:
+            case VariableTypeEnum.BitEnumerated:
                 scaledValueObj = _ScaleIntegerValue(originalValueObj, scalingFactorObj, variableType);
                 break;
             default:
@@ -264,9 +264,9 @@ public class ScalingValueResolver2 : IScalingValueResolver
 
         switch (variableType)
         {
-            case VariableTypeEnum.INTEGER:
-            case VariableTypeEnum.UNSIGNED_INTEGER:
-            case VariableTypeEnum.BIT_ENUMERATED:
+            case VariableTypeEnum.Integer:
+            case VariableTypeEnum.UnsignedInteger:
+            case VariableTypeEnum.BitEnumerated:
                 isFloatingPoint = (scalingFactor is double) || (scalingFactor is float);
                 break;
         }
@@ -325,22 +325,22 @@ public class ScalingValueResolver2 : IScalingValueResolver
     /// This list, the switch in _ScaleValue and both lookups must list the same types. A type added
     /// to only one of them throws at run time.
     /// </summary>
-    private static readonly List<VariableTypeEnum> scalableTypes = new List<VariableTypeEnum>() { VariableTypeEnum.DOUBLE, VariableTypeEnum.FLOAT, VariableTypeEnum.INTEGER, VariableTypeEnum.UNSIGNED_INTEGER, VariableTypeEnum.BIT_ENUMERATED };
+    private static readonly List<VariableTypeEnum> scalableTypes = new List<VariableTypeEnum>() { VariableTypeEnum.Double, VariableTypeEnum.Float, VariableTypeEnum.Integer, VariableTypeEnum.UnsignedInteger, VariableTypeEnum.BitEnumerated };
     private static readonly Dictionary<VariableTypeEnum, Type> scaleVariableTypeEnumLookup = new Dictionary<VariableTypeEnum, Type>()
     {
-        { VariableTypeEnum.DOUBLE, typeof(double) },
-        { VariableTypeEnum.FLOAT, typeof(double) },
-        { VariableTypeEnum.INTEGER, typeof(long) },
-        { VariableTypeEnum.BIT_ENUMERATED, typeof(ulong) },
-        { VariableTypeEnum.UNSIGNED_INTEGER, typeof(ulong) }
+        { VariableTypeEnum.Double, typeof(double) },
+        { VariableTypeEnum.Float, typeof(double) },
+        { VariableTypeEnum.Integer, typeof(long) },
+        { VariableTypeEnum.BitEnumerated, typeof(ulong) },
+        { VariableTypeEnum.UnsignedInteger, typeof(ulong) }
     };
     private static readonly Dictionary<VariableTypeEnum, Type> descaleVariableTypeEnumLookup = new Dictionary<VariableTypeEnum, Type>()
     {
-        { VariableTypeEnum.DOUBLE, typeof(double) },
-        { VariableTypeEnum.FLOAT, typeof(float) },
-        { VariableTypeEnum.INTEGER, typeof(long) },
-        { VariableTypeEnum.BIT_ENUMERATED, typeof(ulong) },
-        { VariableTypeEnum.UNSIGNED_INTEGER, typeof(ulong) }
+        { VariableTypeEnum.Double, typeof(double) },
+        { VariableTypeEnum.Float, typeof(float) },
+        { VariableTypeEnum.Integer, typeof(long) },
+        { VariableTypeEnum.BitEnumerated, typeof(ulong) },
+        { VariableTypeEnum.UnsignedInteger, typeof(ulong) }
     };
 
     #endregion

@@ -17,7 +17,7 @@ public class SimpleReferenceBuilder : ReferenceBuilderBase
     {
         var containerItemTypes = new List<ItemTypeEnum>
         {
-            ItemTypeEnum.ITYPE_VAR
+            ItemTypeEnum.Variable
         };
         SetContainerItemTypes(containerItemTypes);
     }

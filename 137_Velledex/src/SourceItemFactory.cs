@@ -18,7 +18,7 @@ public class SourceItemFactory : DdItemProvider
   {
           // The item keeps only the entry's Name feature; a missing Name feature fails here rather
           // than producing an unnamed item.
-          return (DdItem)new Source(eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString());
+          return (DdItem)new Source(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
   }
 
   public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

@@ -13,10 +13,10 @@ public abstract class StringVariableBase2
 	/// </summary>
 	protected void VerifyInputStringSize2(DdItemReferenceIdentifier itemId, IEddService eddService, ItemTypeEnum itemType, AttributeNameEnum attributeName, string item, CallHandleContext context, out object size)
 	{
-		Status status = AttributeReader.TryReadAttribute(itemId, eddService, AttributeNameEnum.Size, context, out size);
+		Status status = AttributeReader.TryReadAttribute(itemId, eddService, AttributeNameEnum.VariableSize, context, out size);
 		if (!status.IsSuccessful)
 		{
-			throw new StatusException(status, $"StringVariable::VerifyInputStringSize() failed. Item id: {itemId}, item type: {ItemTypeEnum.Variable}, attribute name: {AttributeNameEnum.Size}, context: {context}.");
+			throw new StatusException(status, $"StringVariable::VerifyInputStringSize() failed. Item id: {itemId}, item type: {ItemTypeEnum.Variable}, attribute name: {AttributeNameEnum.VariableSize}, context: {context}.");
 		}
 
 		// Length counts UTF-16 chars, so a value exactly as long as size passes. For example, size

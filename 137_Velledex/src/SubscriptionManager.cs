@@ -552,7 +552,7 @@
             dataNotification.NotifyValueChanged += OnValueChanged;
             if (dataNotification is IWorkspaceCompletionNotifier)
             {
-                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).ValueChanged += PublishModifiedVarListChanged;
+                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit))).ValueChanged += PublishModifiedVarListChanged;
             }
 
             if (dataNotification is IDeviceWorkspace)
@@ -567,7 +567,7 @@
             dataNotification.NotifyValueChanged -= OnValueChanged;
             if (dataNotification is IWorkspaceCompletionNotifier)
             {
-                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Modified))).ValueChanged -= PublishModifiedVarListChanged;
+                ((IWorkspaceCompletionNotifier)workspaceDirector.GetWorkspace(workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit))).ValueChanged -= PublishModifiedVarListChanged;
             }
 
             if (dataNotification is IDeviceWorkspace)

@@ -32,7 +32,7 @@ public class TemplateFactory : DdItemProvider
     {
         // The template's name is the localized item name; a missing feature or a null value
         // throws.
-        return new DdTemplate(eddServiceReference.LookUpFeature(FeatureType.LocalizedItemName).Value.ToString());
+        return new DdTemplate(eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
     }
 
     /// <summary>

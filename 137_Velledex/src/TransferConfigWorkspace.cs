@@ -946,7 +946,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
                     // pair, and is then marked as OutOfRange.
                     if (this.IsValueInRange(specifier.ReferenceIdentifier, specifier.Context, data))
                     {
-                        quality.UpdateSecondaryQuality(QualityEnum.OutOfRange);
+                        quality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
                     }
 
                     value = new Value(data, timestamp, quality);
@@ -1026,15 +1026,15 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
             {
                 // When the actions fail, the earlier quality's additional information is kept
                 // under an ActionFailed quality.
-                quality = new DataQuality(QualityEnum.ActionFailed, value.Quality.AdditionalInformation, QualityEnum.Good);
+                quality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, value.Quality.AdditionalInformation, QualityEnum.Good);
             }
             else
             {
-                quality = new DataQuality(QualityEnum.ActionFailed, null, QualityEnum.Good);
+                quality = new DataQuality(QualityEnum.FailedToExecuteVariableRefreshAction, null, QualityEnum.Good);
             }
 
             // A bit of a bit enumeration is reported as 1 when set, else 0.
-            if (data != null && ((DdItemReferenceIdentifier)specifier.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+            if (data != null && ((DdItemReferenceIdentifier)specifier.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
             {
                 // For a bit-enumeration reference the last key element's ItemId is used as the bit
                 // mask, and the value collapses to 1u or 0u. For example, with ItemId 0x04, a data
@@ -1048,7 +1048,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
             // changed the data.
             if (this.IsValueInRange(specifier.ReferenceIdentifier, specifier.Context, data))
             {
-                quality.UpdateSecondaryQuality(QualityEnum.OutOfRange);
+                quality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
             }
 
             value = new Value(data, timestamp, quality);
@@ -1142,7 +1142,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
         // Get the Variable type
         var specifiers = new List<AttributeSpecifier>();
-        AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.TypeAttribute);
+        AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.VariableType);
         specifiers.Add(specifier);
         EddAttributesSpecifier eds = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, specifiers, context);
         AttributeResolverContainer resolver = this.AttributeResolverLocator.GetAttributeResolvers(eds).FirstOrDefault();
@@ -1151,7 +1151,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
             return result;
         }
 
-        VariableTypeEnum variableType = VariableTypeEnum.Unknown;
+        VariableTypeEnum variableType = VariableTypeEnum.Undefined;
         foreach (AttributeResult attribute in (List<AttributeResult>)resolver.AttributeResolver.GetAttributes(eds, context))
         {
             if (!attribute.Status.IsSuccessful)
@@ -1161,7 +1161,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
                 logEntry.ExtendedProperties.Add("Status", attribute.Status);
                 this.Logger.Log(logEntry);
             }
-            else if (attribute.AttributeName == AttributeNameEnum.TypeAttribute)
+            else if (attribute.AttributeName == AttributeNameEnum.VariableType)
             {
                 // If several successful type attributes are returned, the last one wins.
                 variableType = (VariableTypeEnum)attribute.Value;
@@ -1172,7 +1172,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
         {
             case VariableTypeEnum.Integer:
             case VariableTypeEnum.Float:
-            case VariableTypeEnum.FloatingPoint:
+            case VariableTypeEnum.Double:
             case VariableTypeEnum.Boolean:
                 break;
             default:
@@ -1245,7 +1245,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
         {
             // Get the MinMax resolver.
             var specifiers = new List<AttributeSpecifier>();
-            AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.DdMinMaxPairList);
+            AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.MinMaxValues);
             specifiers.Add(specifier);
             EddAttributesSpecifier eds = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, specifiers, context);
             AttributeResolverContainer resolver = this.AttributeResolverLocator.GetAttributeResolvers(eds).FirstOrDefault();
@@ -1263,7 +1263,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
                     logEntry.ExtendedProperties.Add("Status", attribute.Status);
                     this.Logger.Log(logEntry);
                 }
-                else if (attribute.AttributeName == AttributeNameEnum.DdMinMaxPairList)
+                else if (attribute.AttributeName == AttributeNameEnum.MinMaxValues)
                 {
                     // A value that is not a List<MinMaxPair> yields null here, so no range check
                     // is done.
@@ -1302,7 +1302,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
         // Get the Variable class
         var specifiers = new List<AttributeSpecifier>();
-        AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.ClassAttribute);
+        AttributeSpecifier specifier = new AttributeSpecifier(AttributeNameEnum.Class);
         specifiers.Add(specifier);
         EddAttributesSpecifier eddAttributes = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, specifiers, context);
         IEnumerable<AttributeResolverContainer> resolver = this.AttributeResolverLocator.GetAttributeResolvers(eddAttributes);
@@ -1315,7 +1315,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
         var valueAttributes = new List<AttributeResult>();
         // First throws when no resolver is found for the class attribute.
         valueAttributes.AddRange(resolvers.First().AttributeResolver.GetAttributes(resolvers.First().EddAttributesSpecifier, context));
-        AttributeResult varClass = valueAttributes.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.ClassAttribute);
+        AttributeResult varClass = valueAttributes.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.Class);
 
         if (varClass == null)
         {
@@ -1477,7 +1477,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
             // Any other failure is reported as InternalError quality, so BeginGetSourceValue does
             // not throw once the AsyncResult exists.
-            var result = new GetSourceValueResult(new SourceValue(null, new DataQuality(QualityEnum.InternalError, null, QualityEnum.Good), DateTime.Now));
+            var result = new GetSourceValueResult(new SourceValue(null, new DataQuality(QualityEnum.StatusError, null, QualityEnum.Good), DateTime.Now));
             asyncResult.SetAsCompleted(result, null, true);
         }
 

@@ -19,7 +19,7 @@ public class UnitRelationItemFactory : DdItemProvider
           // Only the Name feature is read from the entry; other features of the unit relation are
           // not copied into the item here.
           return (DdItem)new UnitRelation(
-          eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString());
+          eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
       }
 
   public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

@@ -8,13 +8,13 @@ using Velledex.CCS.Fdi.Core;
 
 public class UnsignedVariableValidator : IVariableValidator
 {
-    public VariableTypeEnum VariableType => VariableTypeEnum.Unsigned;
+    public VariableTypeEnum VariableType => VariableTypeEnum.UnsignedInteger;
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value, IEddService eddService, CallHandleContext context)
     {
         // Only these integer types pass; sbyte, short and long are rejected.
         WorkspaceValueItem.AssertTypeOneOf(new List<Type> { typeof(ulong), typeof(int), typeof(byte), typeof(ushort), typeof(uint) }, value.GetType());
-        var enumeratedMinMaxReferences = AttributeReader.GetChildReferences((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.EnumeratedVariable, context);
+        var enumeratedMinMaxReferences = AttributeReader.GetChildReferences((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.MinMaxValues, context);
         var valid = false;
         // Convert.ToUInt64 throws OverflowException for a negative int, so a value such as -1
         // fails here rather than being reported as out of range.
@@ -23,8 +23,8 @@ public class UnsignedVariableValidator : IVariableValidator
             while (iterator.MoveNext())
             {
                 var current = iterator.Current;
-                var minRef = current.LookUpFeature(FeatureType.MIN_VALUE);
-                var maxRef = current.LookUpFeature(FeatureType.MAX_VALUE);
+                var minRef = current.LookUpFeature(FeatureType.MinValue);
+                var maxRef = current.LookUpFeature(FeatureType.MaxValue);
                 var min = Convert.ToUInt64(minRef.Value);
                 var max = Convert.ToUInt64(maxRef.Value);
                 // Both bounds are inclusive and the first matching range wins; with ranges 0–10

@@ -34,7 +34,7 @@ public class ValueArray : DataItemBase, IValueArray
     /// <param name="instance">The instance</param>
     /// <param name="arrayTypeKey">The key of the array type</param>
     public ValueArray(IDataItemFactory dataItemFactory, uint instance, List<ReferenceIdentifierElement> arrayTypeKey)
-        : base(instance, ItemTypeEnum.ArrayOrCollectionOrRecord, arrayTypeKey)
+        : base(instance, ItemTypeEnum.ValueArray, arrayTypeKey)
     {
         // The factory is required because every element, cached or temporary, is built through it.
         if (dataItemFactory == null)
@@ -119,7 +119,7 @@ public class ValueArray : DataItemBase, IValueArray
         // The first key element must name this array, so a key meant for another item cannot reach
         // these elements.
         ValidateItemId(ItemId, topLevelKeyElement.ItemId);
-        ValidateItemType(ItemTypeEnum.ArrayOrCollectionOrRecord, topLevelKeyElement.ItemType);
+        ValidateItemType(ItemTypeEnum.ValueArray, topLevelKeyElement.ItemType);
 
         // slim the startingKeyElements down if necessary
         if (startingKeyElements.Count == 1)
@@ -194,7 +194,7 @@ public class ValueArray : DataItemBase, IValueArray
 
         var topLevelKeyElement = keyElements[0];
         ValidateItemId(ItemId, topLevelKeyElement.ItemId);
-        ValidateItemType(ItemTypeEnum.ArrayOrCollectionOrRecord, topLevelKeyElement.ItemType);
+        ValidateItemType(ItemTypeEnum.ValueArray, topLevelKeyElement.ItemType);
 
         // handle base case
         if (keyElements.Count == 1)
@@ -239,7 +239,7 @@ public class ValueArray : DataItemBase, IValueArray
         // pull the top key element and verify it's as expected
         var topLevelKeyElement = keyElements[0];
         ValidateItemId(ItemId, topLevelKeyElement.ItemId);
-        ValidateItemType(ItemTypeEnum.ArrayOrCollectionOrRecord, topLevelKeyElement.ItemType);
+        ValidateItemType(ItemTypeEnum.ValueArray, topLevelKeyElement.ItemType);
         var arrayIndex = keyElements[2].ItemId;
 
         lock (elements)
@@ -306,9 +306,9 @@ public class ValueArray : DataItemBase, IValueArray
                 // Each child key is made absolute by putting array, cell 0 and index before it.
                 // For example, child key {v} at index 2 becomes {array, cell 0, index 2, v}.
                 var listElementKeys = new List<ReferenceIdentifierElement> {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayOrCollectionOrRecord, ItemId),
+                    new ReferenceIdentifierElement(ItemTypeEnum.ValueArray, ItemId),
                     new ReferenceIdentifierElement(ItemTypeEnum.CellElement, 0), // arrays contain only one kind of child element, just use 0
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayIndex, element.Key)
+                    new ReferenceIdentifierElement(ItemTypeEnum.Index, element.Key)
                 };
                 listElementKeys.AddRange(monitoredParam.Key.KeyElements);
 
@@ -359,7 +359,7 @@ public class ValueArray : DataItemBase, IValueArray
         {
             // Name is requested before Count. The positional reads of results 0 and 1 below rely
             // on this order.
-            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Name), new AttributeSpecifier(AttributeNameEnum.Count) };
+            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition), new AttributeSpecifier(AttributeNameEnum.Count) };
             var eddSpecifier = new EddAttributesSpecifier(dataRid, requestedAttributes, context);
             var attributeResults = eddService.GetAttributes(eddSpecifier).ToArray();
             foreach (AttributeResult attributeResult in attributeResults)
@@ -370,7 +370,7 @@ public class ValueArray : DataItemBase, IValueArray
                     throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceCommFailure, attributeResult.Status));
                 }
             }
-            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Name);
+            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
             if (typeInfo == null)
             {
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceCommFailure), "Failed to get type definition");
@@ -398,7 +398,7 @@ public class ValueArray : DataItemBase, IValueArray
                 var subDataRidBuilder = new ReferenceIdentifierBuilder();
                 var subDataKeys = arrayAccessKeys.Concat(new[]
                 {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayIndex, i),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Index, i),
                     new ReferenceIdentifierElement(subDataRid.ItemType, subDataRid.ItemId)
                 });
                 // The data reference is the array access keys plus cell 0, then the index, then
@@ -409,7 +409,7 @@ public class ValueArray : DataItemBase, IValueArray
                 // build subtype rid
                 var subTypeKeys = typeAccessKeys.Concat(new[]
                 {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayIndex, i),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Index, i),
                     new ReferenceIdentifierElement(subDataRid.ItemType, subDataRid.ItemId)
                 });
                 var identifiedSubTypeRid = subDataRidBuilder.CreateSimpleRid(subDataRid.ItemType,
@@ -459,10 +459,10 @@ public class ValueArray : DataItemBase, IValueArray
 
             // we don't have an array definition so use the collection approach based on the cached child elements
             // get the element type
-            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Name) };
+            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition) };
             var eddSpecifier = new EddAttributesSpecifier(arrayRid, requestedAttributes, context);
             var attributeResults = eddService.GetAttributes(eddSpecifier).ToArray();
-            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Name);
+            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
             if (typeInfo == null)
             {
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceCommFailure), "Failed to get type definition");
@@ -493,7 +493,7 @@ public class ValueArray : DataItemBase, IValueArray
                 var subDataKeys = ((IdedItemReferenceIdentifier)identifiedArrayRid).AttributeAccessKey.KeyElements.Concat(new[]
                 {
                     new ReferenceIdentifierElement(ItemTypeEnum.CellElement, 0),
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayIndex, i),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Index, i),
                     new ReferenceIdentifierElement(subDataRid.ItemType, subDataRid.ItemId)
                 });
                 var identifiedSubDataRid = subDataRidBuilder.CreateSimpleRid(subDataRid.ItemType,
@@ -535,7 +535,7 @@ public class ValueArray : DataItemBase, IValueArray
         try
         {
             // Name must come before Count because the results are read by position below.
-            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Name), new AttributeSpecifier(AttributeNameEnum.Count) };
+            var requestedAttributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition), new AttributeSpecifier(AttributeNameEnum.Count) };
             var eddSpecifier = new EddAttributesSpecifier(dataRid, requestedAttributes, context);
             var attributeResults = eddService.GetAttributes(eddSpecifier).ToArray();
             foreach (AttributeResult attributeResult in attributeResults)
@@ -546,7 +546,7 @@ public class ValueArray : DataItemBase, IValueArray
                 }
             }
 
-            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Name);
+            var typeInfo = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
             if (typeInfo == null)
             {
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceCommFailure), "Failed to get type definition");
@@ -570,7 +570,7 @@ public class ValueArray : DataItemBase, IValueArray
                 var subDataRidBuilder = new ReferenceIdentifierBuilder();
                 var subDataKeys = arrayAccessKeys.Concat(new[]
                 {
-                    new ReferenceIdentifierElement(ItemTypeEnum.ArrayIndex, i),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Index, i),
                     new ReferenceIdentifierElement(subDataRid.ItemType, subDataRid.ItemId)
                 });
                 var identifiedSubDataRid = subDataRidBuilder.CreateSimpleRid(subDataRid.ItemType,

@@ -35,10 +35,10 @@ public class ValueArrayIndexVerifier
         
         // The element count comes from the CountReferenceOrValue attribute. A failed read is
         // rethrown with its own status before any size check.
-        var status = AttributeReader.TryReadAttribute(itemId, eddService, AttributeNameEnum.CountReferenceOrValue, context, out var arraySize);
+        var status = AttributeReader.TryReadAttribute(itemId, eddService, AttributeNameEnum.NumberOfElements, context, out var arraySize);
         if (!status.IsSuccessful)
         {
-            throw new StatusException(status, $"GetItemAttribute() failed. Container id: {itemId}, item type: {ItemTypeEnum.Array}, attribute name: {AttributeNameEnum.CountReferenceOrValue}, workspace id: {context}, item id: {arrayId}.");
+            throw new StatusException(status, $"GetItemAttribute() failed. Container id: {itemId}, item type: {ItemTypeEnum.Array}, attribute name: {AttributeNameEnum.NumberOfElements}, workspace id: {context}, item id: {arrayId}.");
         }
 
         var numberOfElements = Convert.ToUInt32(arraySize);

@@ -20,7 +20,7 @@ public class ValueArrayItemFactory : DdItemProvider
           // empty key element list makes Last throw InvalidOperationException.
           ReferenceIdentifierElement referenceIdentifierElement = eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
           return (DdItem)new Velledex.CCS.Configuration.Interfaces.Items.DDItem.ValueArray(
-          eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString(), 
+          eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString(), 
           referenceIdentifierElement.ItemId);
       }
 

@@ -21,7 +21,7 @@ public class VariableItemFactory : DdItemProvider
           // variable's id; an empty key element list throws.
           ReferenceIdentifierElement referenceIdentifierElement = eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
           return (DdItem)new Variable(
-          eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString(), 
+          eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString(), 
           referenceIdentifierElement.ItemId);
   }
 

@@ -47,7 +47,7 @@ public class VisibleVariableValidator : StringVariableBase2, IVariableValidator
             (DdItemReferenceIdentifier)referenceIdentifier,
             eddService,
             ItemTypeEnum.Variable,
-            AttributeNameEnum.ValidRanges,
+            AttributeNameEnum.MinMaxValues,
             myValue,
             context,
             out var validRange);

@@ -19,7 +19,7 @@ public class WaveFormItemFactory : DdItemProvider
           // Only the Name feature is used; a missing Name feature fails here instead of yielding
           // an unnamed waveform.
           return (DdItem)new WaveForm(
-          eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString());
+          eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
   }
 
   public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

@@ -270,7 +270,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                 data = resolvedDefaultValue.Data;
                 // The reason the real value was not used, either a status or the source quality,
                 // is kept as the additional information of the default quality.
-                primaryDataQuality = new DataQuality(resolvedDefaultValue.Quality.Quality, primaryQuality, QualityEnum.None);
+                primaryDataQuality = new DataQuality(resolvedDefaultValue.Quality.Quality, primaryQuality, QualityEnum.Good);
 
                 DataQuality finalQuality = resolveItemQuality
                     ? this.ResolveQuality(primaryDataQuality, referenceIdentifier, context)
@@ -344,7 +344,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                     // range, so true marks the value OutOfRange.
                     if (this.IsValueInAllowedRange(stateObj.Item1.ReferenceIdentifier, stateObj.Item1.Context, data))
                     {
-                        dataQuality.UpdateSecondaryQuality(QualityEnum.OutOfRange);
+                        dataQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
                     }
 
                     valueTemp = new Value(data, timestamp, dataQuality);
@@ -355,7 +355,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         {
             // A disposed object ends the read with a null, OutOfService value, so no default value
             // is resolved for it.
-            valueTemp = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.OutOfService, null, QualityEnum.None));
+            valueTemp = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.OutOfService, null, QualityEnum.Good));
         }
         catch (StatusException e)
         {
@@ -418,7 +418,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
             {
                 actionQuality = valueTemp != null
                     ? valueTemp.Quality
-                    : new DataQuality(QualityEnum.None, null, QualityEnum.None);
+                    : new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
 
                 // If the actions did not change the value itself, take it from the values the actions reported.
                 if (this.AreValuesEqual(originalData, currentData))
@@ -431,7 +431,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                             // A value taken from the action results gets a fresh quality with no
                             // additional information, which replaces any quality carried over from
                             // the source or the default.
-                            actionQuality = new DataQuality(QualityEnum.None, null, QualityEnum.None);
+                            actionQuality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
                             break;
                         }
                     }
@@ -443,14 +443,14 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                 // ActionExecutionFailed, and the earlier additional information is kept as its
                 // secondary detail.
                 actionQuality = new DataQuality(
-                    QualityEnum.ActionExecutionFailed,
+                    QualityEnum.FailedToExecuteVariableRefreshAction,
                     valueTemp != null ? valueTemp.Quality.AdditionalInformation : null,
-                    QualityEnum.None);
+                    QualityEnum.Good);
             }
 
             // A bit enumeration item only reports whether its bit is set.
             if (currentData != null
-                && ((DdItemReferenceIdentifier)stateObj.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.BitEnumerationItem)
+                && ((DdItemReferenceIdentifier)stateObj.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
             {
                 // The last key element's item id acts as the bit mask. For example, with mask
                 // 0x04, data 6 reports 1 and data 9 reports 0.
@@ -462,7 +462,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
 
             if (this.IsValueInAllowedRange(stateObj.Item1.ReferenceIdentifier, stateObj.Item1.Context, currentData))
             {
-                actionQuality.UpdateSecondaryQuality(QualityEnum.OutOfRange);
+                actionQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
             }
 
             valueTemp = new Value(currentData, actionTimestamp, actionQuality);
@@ -471,7 +471,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         {
             // A disposed object during defaulting or actions overrides any value built so far with
             // a null, OutOfService value.
-            valueTemp = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.OutOfService, null, QualityEnum.None));
+            valueTemp = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.OutOfService, null, QualityEnum.Good));
         }
         catch (Exception e)
         {
@@ -523,10 +523,10 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         // them reaches BeginGetArrayOrListValue, which completes the request with that error.
         uint lowerIndexBound = GetLowerIndexBound(referenceIdentifier, context);
         uint upperIndexBound = GetUpperIndexBound(referenceIdentifier, context);
-        VariableTypeEnum finalVariableType = (VariableTypeEnum)GetAttributeValue(referenceIdentifier, context, AttributeNameEnum.ElementType);
+        VariableTypeEnum finalVariableType = (VariableTypeEnum)GetAttributeValue(referenceIdentifier, context, AttributeNameEnum.VariableType);
         List<Value> resultValues = new List<Value>();
 
-        DataQuality quality = new DataQuality(QualityEnum.None, null, QualityEnum.None);
+        DataQuality quality = new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         Exception exception = null;
         try
         {
@@ -542,7 +542,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
             exception = e;
             quality = new DataQuality(QualityEnum.InvalidConversionInProgress,
                 new Status(StatusCodes.ConfigurationStatusCode.InputParameterValueUnacceptable, StatusType.Informative, false),
-                QualityEnum.None);
+                QualityEnum.Good);
             resultValues.Clear();
         }
         finally
@@ -588,7 +588,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         // FirstIndex attribute.
         AttributeNameEnum attributeName = ((DdItemReferenceIdentifier)idrr).ResolvedItemType == ItemTypeEnum.Array
             ? AttributeNameEnum.MemberId
-            : AttributeNameEnum.FirstIndex;
+            : AttributeNameEnum.First;
 
         var retuyrnObject = GetAttributeValue(idrr, context, attributeName);
 
@@ -1059,7 +1059,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                                     "ParameterValue",
                                     new SourceValue(
                                                         identifiedValue.Value,
-                                                        new DataQuality(QualityEnum.None, null, QualityEnum.None),
+                                                        new DataQuality(QualityEnum.Good, null, QualityEnum.Good),
                                                         DateTime.UtcNow),
                                     context));
         }
@@ -1146,13 +1146,13 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                     new DeviceResponseStatus(
                         new CommandResponseCode(responseStatus.CommandResponseCode.Value, responseStatus.CommandResponseCode.Type, description, help),
                         responseStatus.CommandItemId),
-                    QualityEnum.None);
+                    QualityEnum.Good);
 
                 // Each outer quality is rewrapped around the rebuilt link. This rebuild drops the
                 // secondary qualities of the outer links, which become None.
                 while (qualities.Count != 0)
                 {
-                    dataQuality = new DataQuality(qualities.Pop().Quality, dataQuality, QualityEnum.None);
+                    dataQuality = new DataQuality(qualities.Pop().Quality, dataQuality, QualityEnum.Good);
                 }
                 return dataQuality;
             }
@@ -1247,8 +1247,8 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         // attribute, report in range.
         if (varType != VariableTypeEnum.Double
             && varType != VariableTypeEnum.Integer
-            && varType != VariableTypeEnum.IntegerUnsigned
-            && varType != VariableTypeEnum.FloatingPoint)
+            && varType != VariableTypeEnum.UnsignedInteger
+            && varType != VariableTypeEnum.Double)
         {
             return result;
         }
@@ -1303,7 +1303,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         try
         {
             var requestedAttributes = new List<AttributeSpecifier>();
-            AttributeSpecifier requestedAttribute = new AttributeSpecifier(AttributeNameEnum.MinMaxList);
+            AttributeSpecifier requestedAttribute = new AttributeSpecifier(AttributeNameEnum.MinMaxValues);
             requestedAttributes.Add(requestedAttribute);
             EddAttributesSpecifier eddAttributesSpecifier = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, requestedAttributes, context);
             AttributeResolverContainer attributeResolverContainer = GetAttributeResolverLocator().GetAttributeResolvers(eddAttributesSpecifier).FirstOrDefault();
@@ -1327,7 +1327,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                         continue;
                     }
 
-                    if( r.AttributeName == AttributeNameEnum.MinMaxList )
+                    if( r.AttributeName == AttributeNameEnum.MinMaxValues )
                     {
                         // When several successful MinMaxList results arrive, the last one wins. A
                         // value of another type yields null, which the caller treats as in range.
@@ -1576,7 +1576,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                     break;
 
                 case ItemTypeEnum.Collection:
-                    childType = ItemTypeEnum.CollectionMember;
+                    childType = ItemTypeEnum.Member;
                     break;
 
                 // Any other item type is an invalid parameter; this StatusException is not caught

@@ -192,10 +192,10 @@ public class WorkspaceDirector : ITransferConfigWorkspaceDirector
                 // Camera or CameraSVN, not to an entry stored under Device or Offline. If several
                 // such entries exist, the one returned depends on the dictionary's enumeration
                 // order. If none exists, the method returns null.
-                case var _ when workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device || workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Offline:
+                case var _ when workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device || workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device:
                     foreach (KeyValuePair<Configuration.Interfaces.WorkspaceIdentifier.WorkspaceHandle, Tuple<Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId, IWorkspace>> workspaceIdAndHandle in this.WorkspaceTupleDictionary)
                     {
-                        if (workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Camera || workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.CameraSVN)
+                        if (workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device || workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device)
                         {
                             retWorkspaceHandle = workspaceIdAndHandle.Key;
                             break;

@@ -175,7 +175,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
             // Only integer or unsigned count variables are accepted, because GetListCount boxes
             // the new length as int or uint to match this type.
-            if (this.countParameterType != VariableTypeEnum.Integer && this.countParameterType != VariableTypeEnum.Unsigned)
+            if (this.countParameterType != VariableTypeEnum.Integer && this.countParameterType != VariableTypeEnum.UnsignedInteger)
             {
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.TypeMismatch), "List count variable must be of type integer or unsigned integer.");
             }
@@ -421,8 +421,8 @@ public class ListDataItem : DataItemBase, IList, IDataItem
                 var keyElements = new List<ReferenceIdentifierElement>();
 
                 keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.List, this.ItemId));
-                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0));
-                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, indexList));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, indexList));
                 keyElements.AddRange(keyedValue.Key.KeyElements);
 
                 keyedValues.Add(new KeyedValue(new CompoundKey(keyElements), keyedValue.Parameter));
@@ -444,7 +444,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
     {
         // Both capacity and member type are needed; any failed attribute aborts the insert before
         // the slots are touched.
-        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Capacity), new AttributeSpecifier(AttributeNameEnum.Members) };
+        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Capacity), new AttributeSpecifier(AttributeNameEnum.TypeDefinition) };
 
         var specifier = new EddAttributesSpecifier(listRid, attributes, context);
 
@@ -504,7 +504,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ListLengthExceeded));
         }
 
-        uint typeItemId = Convert.ToUInt32(values.First(result => result.AttributeName == AttributeNameEnum.Members).Value);
+        uint typeItemId = Convert.ToUInt32(values.First(result => result.AttributeName == AttributeNameEnum.TypeDefinition).Value);
 
         // The element being inserted must be of the list's member type.
         if (typeItemId != itemId)
@@ -585,13 +585,13 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         var valueList = new List<IdentifiedValue>();
 
-        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Members), new AttributeSpecifier(AttributeNameEnum.CachedValue) };
+        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition), new AttributeSpecifier(AttributeNameEnum.Count) };
 
         var specifier = new EddAttributesSpecifier(dataRid, attributes, context);
 
         AttributeResult[] values = eddService.GetAttributes(specifier).ToArray();
 
-        AttributeResult valueAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Members);
+        AttributeResult valueAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
         if (valueAttr == null)
         {
@@ -605,7 +605,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         uint typeItemId = (uint)valueAttr.Value;
 
-        AttributeResult countAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.CachedValue);
+        AttributeResult countAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Count);
 
         if (countAttr == null)
         {
@@ -640,18 +640,18 @@ public class ListDataItem : DataItemBase, IList, IDataItem
             this.workspaceItems.Insert((int)indexEntry, null);
         }
 
-        var baseIdedElements = dataRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0) }).ToArray();
+        var baseIdedElements = dataRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0) }).ToArray();
 
-        var baseValuedElements = ((IdedNonValueItemReferenceIdentifier)typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0) }).ToArray();
+        var baseValuedElements = ((IdedNonValueItemReferenceIdentifier)typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0) }).ToArray();
 
         // A new child item is built for every index, including unset slots, so references cover
         // the whole reported length.
         for (uint indexUpdatedEntry = 0; indexUpdatedEntry < itemCount; indexUpdatedEntry++)
         {
             var builder = new ReferenceIdentifierBuilder();
-            var extendedIdedElements = baseIdedElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
+            var extendedIdedElements = baseIdedElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Index, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
             var updatedEntryListRid = builder.CreateSimpleRid(typeInfo.ItemType, new CompoundKey(extendedIdedElements));
-            var extendedValuedElements = baseValuedElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
+            var extendedValuedElements = baseValuedElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Index, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
             var updatedEntryTypeRid = builder.CreateSimpleRid(typeInfo.ItemType, new CompoundKey(extendedValuedElements));
 
             IDataItem newItem = this.dataItemFactory.CreateDataItem(typeInfo.ItemType, typeInfo.ItemId, eddService, context, this.keyElements);
@@ -677,13 +677,13 @@ public class ListDataItem : DataItemBase, IList, IDataItem
             return workspaceItems;
         }
 
-        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Members) };
+        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition) };
 
         var specifier = new EddAttributesSpecifier(listRid, attributes, context);
 
         AttributeResult[] values = eddService.GetAttributes(specifier).ToArray();
 
-        AttributeResult attr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Members);
+        AttributeResult attr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
         if (attr == null)
         {
@@ -714,7 +714,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
             }
 
             var builder = new ReferenceIdentifierBuilder();
-            var elements = recordRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0), new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, (uint)highestSlotUpdated), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
+            var elements = recordRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0), new ReferenceIdentifierElement(ItemTypeEnum.Index, (uint)highestSlotUpdated), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
             var listRidEntry = builder.CreateSimpleRid(typeInfo.ItemType, new CompoundKey(elements));
 
             IEnumerable<IdentifiedValue> returnValue = childItem.GetElementRids(listRidEntry, eddService, wsStorage, systemId, context);
@@ -736,13 +736,13 @@ public class ListDataItem : DataItemBase, IList, IDataItem
     /// <returns>list element rids</returns>
     public List<IdentifiedValue> GetShiftedListElements(uint index, IdedNonValueItemReferenceIdentifier listRid, IEddService eddService, IWorkspaceStorage wsStorage, SystemId systemId, CallHandleContext context)
     {
-        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Members) };
+        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition) };
 
         var specifier = new EddAttributesSpecifier(listRid, attributes, context);
 
         AttributeResult[] values = eddService.GetAttributes(specifier).ToArray();
 
-        AttributeResult attr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Members);
+        AttributeResult attr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
         if (attr == null)
         {
@@ -773,7 +773,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
                 continue;
             }
 
-            var elements = listRid.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0), new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, (uint)indexEntry), typeInfo });
+            var elements = listRid.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0), new ReferenceIdentifierElement(ItemTypeEnum.Index, (uint)indexEntry), typeInfo });
             var listRidEntry = builder.CreateSimpleRid(typeInfo.ItemType, new CompoundKey(elements));
             IEnumerable<IdentifiedValue> returnValue = childItem.GetElementRids(listRidEntry, eddService, wsStorage, systemId, context);
             valueList.AddRange(returnValue);
@@ -801,13 +801,13 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         var valueList = new List<IdedValueItemReferenceIdentifier>();
 
-        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Members), new AttributeSpecifier(AttributeNameEnum.CachedValue) };
+        var attributes = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.TypeDefinition), new AttributeSpecifier(AttributeNameEnum.Count) };
 
         var specifier = new EddAttributesSpecifier(dataRid, attributes, context);
 
         AttributeResult[] values = eddService.GetAttributes(specifier).ToArray();
 
-        AttributeResult valueAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Members);
+        AttributeResult valueAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
         if (valueAttr == null)
         {
@@ -821,7 +821,7 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         uint typeItemId = (uint)valueAttr.Value;
 
-        AttributeResult countAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.CachedValue);
+        AttributeResult countAttr = values.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.Count);
 
         if (countAttr == null)
         {
@@ -856,14 +856,14 @@ public class ListDataItem : DataItemBase, IList, IDataItem
 
         ReferenceIdentifierElement typeInfo = eddService.GetItemById(dataRid, typeItemId, context).EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
 
-        var baseElements = dataRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListElements, 0) }).ToArray();
+        var baseElements = dataRidAsIdedItemId.AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Elements, 0) }).ToArray();
 
         // Each index gets a fresh child item only to compute its references; these children are
         // not stored in the slot list.
         for (uint indexUpdatedEntry = 0; indexUpdatedEntry < itemCount; indexUpdatedEntry++)
         {
             var builder = new ReferenceIdentifierBuilder();
-            var extendedElements = baseElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.ListIndex, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
+            var extendedElements = baseElements.Concat(new ReferenceIdentifierElement[] { new ReferenceIdentifierElement(ItemTypeEnum.Index, indexUpdatedEntry), new ReferenceIdentifierElement(typeInfo.ItemType, typeInfo.ItemId) });
             var updatedEntryListRid = builder.CreateSimpleRid(typeInfo.ItemType, new CompoundKey(extendedElements));
             IDataItem newItem = this.dataItemFactory.CreateDataItem(typeInfo.ItemType, typeInfo.ItemId, eddService, context, this.keyElements);
             IList<IdedValueItemReferenceIdentifier> returnValue = newItem.BuildAllElementRids(updatedEntryListRid, dataSource, eddService, wsStorage, systemId, context);

@@ -182,7 +182,7 @@ public abstract class WorkspaceValueItem
     /// identifier.</param>
     /// <param name="configSettings">Settings used in the process of building the data item.</param>
     protected WorkspaceValueItem(uint id, List<ReferenceIdentifierElement> startingKeyElements, IConfigurationSettings configSettings)
-        : base(id, ItemTypeEnum.Value, startingKeyElements)
+        : base(id, ItemTypeEnum.Variable, startingKeyElements)
     {
         // ItemId is assigned before the reference identifier is built, because the final key
         // element uses it.
@@ -201,9 +201,9 @@ public abstract class WorkspaceValueItem
             // key [(T,3),(Value,7)].
             keyElements = KeyElements.ToList();
         }
-        keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Value, ItemId));
+        keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Variable, ItemId));
         // The same key list is used for both compound keys of the identifier.
-        SetRefId(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Value, new CompoundKey(keyElements), new CompoundKey(keyElements)));
+        SetRefId(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(keyElements), new CompoundKey(keyElements)));
     }
 
     /// <summary>
@@ -218,7 +218,7 @@ public abstract class WorkspaceValueItem
     {
         // Only the first key element is checked against this item. An empty list throws before
         // validation runs.
-        ValidateItemType(ItemTypeEnum.Value, startingKeyElements[0].ItemType);
+        ValidateItemType(ItemTypeEnum.Variable, startingKeyElements[0].ItemType);
         ValidateItemId(ItemId, startingKeyElements[0].ItemId);
         return this;
     }
@@ -233,7 +233,7 @@ public abstract class WorkspaceValueItem
     {
         // As in Create, only the first element is checked, and the rest of the path is ignored
         // because a value item has no children to descend into.
-        ValidateItemType(ItemTypeEnum.Value, keyElements[0].ItemType);
+        ValidateItemType(ItemTypeEnum.Variable, keyElements[0].ItemType);
         ValidateItemId(ItemId, keyElements[0].ItemId);
         return this;
     }
@@ -323,7 +323,7 @@ public abstract class WorkspaceValueItem
         // relative to the parent.
         var keyElements = new List<ReferenceIdentifierElement>
         {
-            new ReferenceIdentifierElement(ItemTypeEnum.Value, ItemId)
+            new ReferenceIdentifierElement(ItemTypeEnum.Variable, ItemId)
         };
         retVal.Add(new KeyedValue(new CompoundKey(keyElements), this));
         return retVal;

@@ -18,7 +18,7 @@ public class WriteAsOneItemFactory : DdItemProvider
   {
           // Only the Name feature is taken; a missing Name feature fails here.
           return (DdItem)new WriteAsOne(
-          eddServiceReference.LookUpFeature(FeatureType.Name).Value.ToString());
+          eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.ToString());
   }
 
   public override DdItemReferenceIdentifier CreateDdItemReferenceIdentifier(

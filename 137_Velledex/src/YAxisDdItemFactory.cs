@@ -12,7 +12,7 @@ public class YAxisDdItemFactory : DdItemProvider
 {
     public YAxisDdItemFactory()
     {
-        SetItemType(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.YAXIS);
+        SetItemType(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.YAxis);
     }
 
     /// <summary>
@@ -41,6 +41,6 @@ public class YAxisDdItemFactory : DdItemProvider
         var compositeRef = BuildCompoundKey(
             childAttributeAccessKey, parentReferenceIdentifier);
 
-        return new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.YAXIS, compositeRef);
+        return new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.YAxis, compositeRef);
     }
 }

@@ -43,7 +43,7 @@ namespace Velledex.UIPHosting
             var result = false;
 
             // Default to unknown
-            variableTypeEnum = VariableTypeEnum.Unknown;
+            variableTypeEnum = VariableTypeEnum.Undefined;
 
             // Only the DataType attribute of the node at the browse path under the root node is
             // requested.
@@ -155,7 +155,7 @@ namespace Velledex.UIPHosting
                 case VariableTypeEnum.Integer:
                     result = UIPDataTypeEnum.Integer;
                     break;
-                case VariableTypeEnum.Unsigned:
+                case VariableTypeEnum.UnsignedInteger:
                     result = UIPDataTypeEnum.Unsigned;
                     break;
                 case VariableTypeEnum.Float:
@@ -200,10 +200,10 @@ namespace Velledex.UIPHosting
                 case VariableTypeEnum.Euc:
                     result = UIPDataTypeEnum.Euc;
                     break;
-                case VariableTypeEnum.OctetString:
+                case VariableTypeEnum.Octet:
                     result = UIPDataTypeEnum.OctetString;
                     break;
-                case VariableTypeEnum.VisibleString:
+                case VariableTypeEnum.Visible:
                     result = UIPDataTypeEnum.VisibleString;
                     break;
                 // Decimal has no UIPDataTypeEnum counterpart of its own and is reported to the
@@ -216,7 +216,7 @@ namespace Velledex.UIPHosting
                     break;
                 // Unknown yields type code 0 rather than a null value, so callers can tell an
                 // unknown type from one with no mapping at all.
-                case VariableTypeEnum.Unknown:
+                case VariableTypeEnum.Undefined:
                     return new UIntValue(0);
                 // Any model type not listed above has no mapping and produces a NullValue instead
                 // of a type code.

@@ -215,7 +215,7 @@ namespace Velledex.UIPHosting
                     return ConvertValues<double>(values, (object data) => new DoubleValue((double)data));
                 case VariableTypeEnum.Integer:
                     return ConvertValues<int>(values, (object data) => new IntValue((int)data));
-                case VariableTypeEnum.Unsigned:
+                case VariableTypeEnum.UnsignedInteger:
                     return ConvertValues<uint>(values, (object data) => new UIntValue((uint)data));
                 case VariableTypeEnum.UnsignedLong:
                     return ConvertValues<ulong>(values, (object data) => new ULongValue((ulong)data));

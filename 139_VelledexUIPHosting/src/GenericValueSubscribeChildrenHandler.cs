@@ -335,10 +335,10 @@ namespace Velledex.UIPHosting
                     retCode = StatusCode.Good;
                     break;
 
-                case QualityEnum.Bad:
+                case QualityEnum.ShuttingDown:
                 case QualityEnum.BadConfigError:
                 case QualityEnum.BadSensorFailure:
-                case QualityEnum.BadNotConnected:
+                case QualityEnum.DeviceCommunicationError:
                     retCode = StatusCode.Bad;
                     break;
 

@@ -52,6 +52,19 @@ namespace Velledex.CCS.Configuration.Constants
         /// </summary>
         public static readonly uint mExtendedDeviceStatusId = 0x400F;
 
+        /// <summary>
+        /// Item id of the FF configuration change counter, a block's static revision (ST_REV), which
+        /// every block holds and raises on each change of a static parameter. The value is the one
+        /// the simulated FF device's description gives it (stubs/native/EddWrapperXP/ff_device.desc).
+        /// </summary>
+        public static readonly uint CONFIG_CHANGE_COUNTER_ITEM_ID = 0x80020001;
+
+        /// <summary>
+        /// The FF configuration change counter as the FF communication handler names it: the
+        /// parameter a block's reference resolves to for its counter.
+        /// </summary>
+        public static readonly uint ItemId_Attr_Generalenum_member = CONFIG_CHANGE_COUNTER_ITEM_ID;
+
         public static readonly uint BlockIdOffset = 207;
         public static readonly uint FieldCount = 38;
 

@@ -42,23 +42,23 @@ namespace ConfigurationContracts.Tests
         {
             // HART: stored as GetCommandTransactionDefinitionByItemId stores them, read as HartCommandService reads them.
             var hart = new EddServiceCommandTransactionDefinition(
-                Features((FeatureType.RequestOperation, RequestOperation.Write), (FeatureType.Name, "write_tag_descriptor_date"), (FeatureType.CommandNumber, 18u)),
+                Features((FeatureType.CmdOperation, RequestOperation.Write), (FeatureType.SymbolName, "write_tag_descriptor_date"), (FeatureType.CmdNumber, 18u)),
                 null);
 
-            Assert.Equal(RequestOperation.Write, (RequestOperation)hart.GetFeature(FeatureType.Operation).Value);
-            Assert.Equal(18u, hart.GetFeature(FeatureType.CommandNumber).Value);
-            Assert.Equal("write_tag_descriptor_date", hart.GetFeature(FeatureType.CommandName).Value);
-            Assert.False(hart.GetFeature(FeatureType.CommandString).IsDefined);
+            Assert.Equal(RequestOperation.Write, (RequestOperation)hart.GetFeature(FeatureType.CmdOperation).Value);
+            Assert.Equal(18u, hart.GetFeature(FeatureType.CmdNumber).Value);
+            Assert.Equal("write_tag_descriptor_date", hart.GetFeature(FeatureType.SymbolName).Value);
+            Assert.False(hart.GetFeature(FeatureType.Header).IsDefined);
 
             // GPE: the transaction's header is the command string GpeRequestHandler sends.
             var gpe = new EddServiceCommandTransactionDefinition(
-                Features((FeatureType.RequestOperation, RequestOperation.Read), (FeatureType.Name, "read_level"), (FeatureType.Header, "RL")),
+                Features((FeatureType.CmdOperation, RequestOperation.Read), (FeatureType.SymbolName, "read_level"), (FeatureType.Header, "RL")),
                 null);
 
-            Assert.Equal(RequestOperation.Read, (RequestOperation)gpe.GetFeature(FeatureType.Operation).Value);
-            Assert.Equal("RL", gpe.GetFeature(FeatureType.CommandString).Value);
+            Assert.Equal(RequestOperation.Read, (RequestOperation)gpe.GetFeature(FeatureType.CmdOperation).Value);
+            Assert.Equal("RL", gpe.GetFeature(FeatureType.Header).Value);
             Assert.Equal("read_level", gpe.GetFeature(FeatureType.SymbolName).Value);
-            Assert.False(gpe.GetFeature(FeatureType.CommandNumber).IsDefined);
+            Assert.False(gpe.GetFeature(FeatureType.CmdNumber).IsDefined);
         }
 
         [Fact]
@@ -71,7 +71,7 @@ namespace ConfigurationContracts.Tests
                 Features((FeatureType.Value, 4u), (FeatureType.Description, "Field device malfunction")));
 
             Assert.Equal(4u, item.LookUpFeature(FeatureType.Value).Value);
-            Assert.Equal("Field device malfunction", item.LookUpFeature(FeatureType.Label).Value);
+            Assert.Equal("Field device malfunction", item.LookUpFeature(FeatureType.Description).Value);
 
             var help = item.LookUpFeature(FeatureType.Help);
             Assert.False(help.IsDefined);

@@ -87,7 +87,7 @@ namespace EddService.Tests
                         Asked.Add(id);
                         return new Done(Values.TryGetValue(id, out var v)
                             ? new Value(v, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality())
-                            : new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.Bad)));
+                            : new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.ShuttingDown)));
                     case "EndGetUnscaledValue": return ((Done)c.Args[0]).AsyncState;
                     default: return null;
                 }

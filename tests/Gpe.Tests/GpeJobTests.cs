@@ -27,7 +27,7 @@ namespace Gpe.Tests
         /// <summary>A Modbus holding register read ("function 3") of two registers, answered as two unsigned 16-bit values.</summary>
         internal static GpeRequestData ReadHoldingRegisters(int address, int count) =>
             new GpeRequestData($"FUNCTION=\"3\" READ_ADDRESS=\"{address}\" READ_COUNT=\"{count}\"", new List<ParameterTypeAndSize>(),
-                Enumerable.Range(0, count).Select(i => new ParameterTypeAndSize(VariableTypeEnum.Unsigned, 2)).ToList(), new byte[0], 60000);
+                Enumerable.Range(0, count).Select(i => new ParameterTypeAndSize(VariableTypeEnum.UnsignedInteger, 2)).ToList(), new byte[0], 60000);
 
         [Fact]
         public void HierarchyListsTheDevicesOfTheTcpAndRtuChannels()

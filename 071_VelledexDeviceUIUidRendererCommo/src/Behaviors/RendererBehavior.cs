@@ -79,6 +79,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Behaviors
             }
         }
 
+        /// <summary>
+        /// Whether a chart source reads its parameters and axis limits again when its data is
+        /// initialized (off unless set).
+        /// </summary>
+        public bool RefreshChartOnInitData { get; set; }
+
         #endregion
 
         #region Constructor

@@ -20,5 +20,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Data
         /// The execution is finished with an exception.
         /// </summary>
         ExecutedFinishedWithError,
+        Pending,
+        Unknown,
     }
 }

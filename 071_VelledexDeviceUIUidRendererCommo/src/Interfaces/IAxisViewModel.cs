@@ -78,5 +78,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Interfaces
         /// </summary>
         /// <returns>a Task</returns>
         Task UpdateViewRangeAsync(double viewMin, double viewMax);
+
+        /// <summary>
+        /// Reads the axis limits (minimum and maximum) again.
+        /// </summary>
+        void UpdateLimitData();
     }
 }

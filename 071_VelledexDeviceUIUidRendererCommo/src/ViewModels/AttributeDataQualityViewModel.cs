@@ -84,7 +84,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         public QualityEnum GetQuality()
         {
             // With no quality set, the reported quality is BAD.
-            QualityEnum quality = QualityEnum.Bad;
+            QualityEnum quality = QualityEnum.ShuttingDown;
 
             if (Quality != null)
             {
@@ -101,7 +101,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         public QualityEnum GetSecondaryQuality()
         {
             // The secondary quality also falls back to BAD when no quality is set.
-            QualityEnum quality = QualityEnum.Bad;
+            QualityEnum quality = QualityEnum.ShuttingDown;
 
             if (Quality != null)
             {
@@ -234,7 +234,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 QualityEnum quality = this.Quality.Quality;
 
                 if (quality.Equals(QualityEnum.Good) ||
-                    quality.Equals(QualityEnum.NotConnected))
+                    quality.Equals(QualityEnum.DeviceCommunicationError))
                 {
                     isError = false;
                 }

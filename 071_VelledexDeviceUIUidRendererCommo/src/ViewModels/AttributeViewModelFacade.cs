@@ -52,7 +52,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         public object Data
         {
             get => data;
-            protected set
+            set
             {
                 if (Equals(data, value))
                 {

@@ -60,7 +60,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     }
                     else if (dataQualityViewModel?.Quality.AdditionalInformation is DataQuality)
                     {
-                        if (((DataQuality)dataQualityViewModel.Quality.AdditionalInformation).Quality == QualityEnum.NotConnected)
+                        if (((DataQuality)dataQualityViewModel.Quality.AdditionalInformation).Quality == QualityEnum.DeviceCommunicationError)
                         {
                             // If the value is not connected then block it.
                             this.ParameterStatus.SetState(ParameterStateEnum.Bad);
@@ -77,7 +77,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             this.ParameterStatus.SetState(ParameterStateEnum.Visible);
                             this.SetErrorState(ErrorState.Disabled, true);
                         }
-                        else if (quality >= QualityEnum.Bad && quality <= QualityEnum.BadOutOfService)
+                        else if (quality >= QualityEnum.ShuttingDown && quality <= QualityEnum.BadOutOfService)
                         {
                             this.ParameterStatus.SetState(ParameterStateEnum.Bad);
                             this.SetErrorState(ErrorState.Disabled, true);

@@ -11,11 +11,5 @@ namespace Velledex.CCS.Common.Data.SendRequest
         DataEx,
         Info,
         ReadModifyWrite,
-
-        // Other spellings of the members above.
-        READ = Read,
-        Get = Read,
-        ReadItemValues = Read,
-        WriteRead = DataEx,
     }
 }

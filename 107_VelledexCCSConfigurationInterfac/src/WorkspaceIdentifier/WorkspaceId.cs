@@ -18,26 +18,5 @@ namespace Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier
         Unused,
 
         TransferConfigWorkspace,
-
-        // Other spellings of the members above.
-        Offline = Device,
-        Online = Device,
-        Camera = Device,
-        CameraSVN = Device,
-        FieldbusConfiguration = Device,
-        MainWorkspace = Device,
-        Modified = Edit,
-        Target = Edit,
-        Mock = Unused,
-        DownLoadToInstrumentWorkspace = Download,
-        ModifiableWorkspace = Download,
-        UpLoadFromInstrumentWorkspace = Upload,
-        EnterpriseMethodWorkspace = Method,
-        UnImplicit = Method,
-        WorkspaceIdTypeRelativeContained = Method,
-        Current = Device,
-        DD = Device,
-        Primary = Device,
-        WORKSPACE_NOT_ASSOCIATED_ID_0 = Device,
     }
 }

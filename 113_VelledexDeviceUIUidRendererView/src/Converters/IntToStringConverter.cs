@@ -293,7 +293,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                     break;
 
-                case VariableTypeEnum.Unsigned:
+                case VariableTypeEnum.UnsignedInteger:
                     if (Val == null)
                     {
                         if (Size <= 4)

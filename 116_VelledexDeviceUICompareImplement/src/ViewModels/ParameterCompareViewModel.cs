@@ -414,7 +414,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
                 List<ReferenceIdentifierElement> elements = parameter.IdedValueItemReferenceIdentifier.ValueAccessKey.KeyElements.ToList();
                 // Only the last key element decides whether the item is bit enumerated.
                 ReferenceIdentifierElement iDedItemElement = elements.LastOrDefault();
-                bool isBitEnumerated = iDedItemElement != null && iDedItemElement.ItemType == ItemTypeEnum.BitEnumerated;
+                bool isBitEnumerated = iDedItemElement != null && iDedItemElement.ItemType == ItemTypeEnum.Bit;
 
                 // Under HART the bit item is addressed by the reference string itself. Other
                 // protocols use the key elements.

@@ -62,10 +62,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // name aborts the whole call, including attributes already processed.
                 switch (attr.AttributeName)
                 {
-                        case AttributeNameEnum.MinimumValue:
+                        case AttributeNameEnum.MinValue:
                             wrapperAttributeEnum = WrapperAttributeEnum.MinimumValue;
                             break;
-                        case AttributeNameEnum.MaximumValue:
+                        case AttributeNameEnum.MaxValue:
                             wrapperAttributeEnum = WrapperAttributeEnum.MaximumValue;
                             break;
                     default:                                                        

@@ -63,7 +63,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 // position in the array, so child order from GetChildren does not matter. A member
                 // without that feature value cannot match. If no member carries the requested
                 // index, the result is null rather than an exception.
-                if (Convert.ToUInt32(member.LookUpFeature(FeatureType.ElementIndex).Value) == childByIndexSpecifier.Index)
+                if (Convert.ToUInt32(member.LookUpFeature(FeatureType.Index).Value) == childByIndexSpecifier.Index)
                 {
                     refResult = member;
                     break;
@@ -253,7 +253,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                         )
                     );
 
-                var featureInst = new Feature(FeatureType.ElementIndex, lArrayElementCount, true);
+                var featureInst = new Feature(FeatureType.Index, lArrayElementCount, true);
                 var item = BuildEddServiceReference(wrapperReference, featureInst);
                 lstEddRsrefs.Add(item);
 
@@ -335,7 +335,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             // The returned reference carries the requested index as its ElementIndex feature, so
             // it matches a member of the list enumerated with the same index.
-            var featureInst = new Feature(FeatureType.ElementIndex, childByIndexSpecifier.Index, true);
+            var featureInst = new Feature(FeatureType.Index, childByIndexSpecifier.Index, true);
             return BuildEddServiceReference(wrapperReference, featureInst);
         }
         #endregion

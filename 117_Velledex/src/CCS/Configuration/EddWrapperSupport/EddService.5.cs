@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     // error is rethrown as UnexpectedException rather than skipping that child.
                     try
                     {
-                        var featureName = reference.LookUpFeature(FeatureType.Name);
+                        var featureName = reference.LookUpFeature(FeatureType.SymbolName);
                         // Both sides go through Convert.ToString and an ordinal compare, so the
                         // Name feature matches only if its value prints as the same decimal digits
                         // as memberNameId. A numeric value of another type still matches when its

@@ -87,8 +87,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // follows, depending on the transaction type.
             var features = new Dictionary<FeatureType, IFeature>();
 
-            features.Add(FeatureType.RequestOperation, new Feature(FeatureType.RequestOperation, requestOperation, true));
-            features.Add(FeatureType.Name, new Feature(FeatureType.Name, name, true));
+            features.Add(FeatureType.CmdOperation, new Feature(FeatureType.CmdOperation, requestOperation, true));
+            features.Add(FeatureType.SymbolName, new Feature(FeatureType.SymbolName, name, true));
 
             // Only HART and GPE transactions are accepted. HART adds its command number and GPE
             // adds its header, and any other wrapper type throws NotSupportedException once the
@@ -97,7 +97,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             {
                 // CommandNumber is read through the IHartCommandTransaction interface rather than
                 // through the concrete type.
-                features.Add(FeatureType.CommandNumber, new Feature(FeatureType.CommandNumber, ((IHartCommandTransaction)commandTransactionHart).CommandNumber, true));
+                features.Add(FeatureType.CmdNumber, new Feature(FeatureType.CmdNumber, ((IHartCommandTransaction)commandTransactionHart).CommandNumber, true));
             }
             else if (commandTransaction is WrapperGpeCommandTransaction commandTransactionGpe)
             {
@@ -249,7 +249,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 // Only the first reference whose symbol name matches is returned. If the set is
                 // empty or nothing matches, the result is null and no exception is thrown.
-                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(referenceArrayByNameSpecifier.ReferenceArrayName));
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.SymbolName).Value.Equals(referenceArrayByNameSpecifier.ReferenceArrayName));
         }
 
         public EddServiceReference GetUnitRelationByName(EddUnitRelationByNameSpecifier unitRelationByNameSpecifier)
@@ -273,7 +273,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 // The first reference with the requested symbol name is returned, or null when the
                 // unit relation set has none.
-                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(unitRelationByNameSpecifier.ItemName));
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.SymbolName).Value.Equals(unitRelationByNameSpecifier.ItemName));
         }
 
         public EddServiceReference GetRefreshRelationByName(EddRefreshRelationByNameSpecifier refreshRelationByNameSpecifier)
@@ -295,7 +295,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                 // The first reference with the requested symbol name is returned, or null when the
                 // refresh relation set has none.
-                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.Name).Value.Equals(refreshRelationByNameSpecifier.ItemName));
+                return eddServiceReferences.FirstOrDefault(x => x.LookUpFeature(FeatureType.SymbolName).Value.Equals(refreshRelationByNameSpecifier.ItemName));
         }
 
         /// <summary>

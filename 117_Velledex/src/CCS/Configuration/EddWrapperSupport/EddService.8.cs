@@ -161,7 +161,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             }
             AttributeSpecifier[] attSpecifier = new AttributeSpecifier[]
             {
-                new AttributeSpecifier(AttributeNameEnum.attrDefinition)
+                new AttributeSpecifier(AttributeNameEnum.Definition)
             };
 
             EddAttributesSpecifier spec = new EddAttributesSpecifier(actionReferenceIdentifier, attSpecifier, context);
@@ -242,7 +242,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     // Each block's access key is turned into a full block reference so the
                     // overload can walk that block's file elements.
                     IdedNonValueItemReferenceIdentifier idedNonValueItemReferenceIdentifier =
-                        _refIdBuilder.MakeFullNonValueReferenceIdentifier(ItemTypeEnum.block, currBlockEddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
+                        _refIdBuilder.MakeFullNonValueReferenceIdentifier(ItemTypeEnum.Block, currBlockEddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
 
                     GetFileElements(idedItemReferenceIdentifierAndPolicyValueMap, idedNonValueItemReferenceIdentifier, context, bWrite);
                 }

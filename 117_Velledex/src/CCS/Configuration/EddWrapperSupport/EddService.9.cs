@@ -95,10 +95,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                         switch (evi0.ResolvedItemType)
                         {
                             case ItemTypeEnum.ItemTypeCommand:
-                            case ItemTypeEnum.ItemTypeCollection:
-                            case ItemTypeEnum.ItemTypeList:
-                            case ItemTypeEnum.ItemTypeMenu:
-                            case ItemTypeEnum.ItemTypeRecord:
+                            case ItemTypeEnum.Collection:
+                            case ItemTypeEnum.List:
+                            case ItemTypeEnum.Menu:
+                            case ItemTypeEnum.Record:
                                 {
                                     // The new key starts with the qualifier and variable-list
                                     // elements of the requesting reference, followed by the
@@ -115,7 +115,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                             switch (kelt.ItemType)
                                             {
                                                 case ItemTypeEnum.ItemTypeQualifier:
-                                                case ItemTypeEnum.ItemTypeVariableList:
+                                                case ItemTypeEnum.VariableList:
                                                     xkl.Add(kelt);
                                                     break;
                                                 default:
@@ -130,7 +130,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                             switch (kelt.ItemType)
                                             {
                                                 case ItemTypeEnum.ItemTypeQualifier:
-                                                case ItemTypeEnum.ItemTypeVariableList:
+                                                case ItemTypeEnum.VariableList:
                                                     xkl.Add(kelt);
                                                     break;
                                                 default:

@@ -436,7 +436,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             {
                 // Only the first block element in the key is used; later block elements are
                 // ignored.
-                if (temp.ItemType == ItemTypeEnum.block)
+                if (temp.ItemType == ItemTypeEnum.Block)
                 {
                     uint temp2 = temp.ItemId;
                     iRet = _blockHandleResolver.GetBlockInstanceByIndex(temp2);

@@ -167,7 +167,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     parameterByNameSpecifier.Context)
                     .FirstOrDefault(
                         eddServiceReference =>
-                        eddServiceReference.LookUpFeature(FeatureType.Name).Value.Equals(
+                        eddServiceReference.LookUpFeature(FeatureType.SymbolName).Value.Equals(
                             parameterByNameSpecifier.ParameterName));
         }
 

@@ -67,7 +67,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 
         /// <summary>
         /// Converts one wrapper attribute back to the configuration enum. An unmapped value does
-        /// not throw. It is logged and resolved to AttributeNameEnum.Id.
+        /// not throw. It is logged and resolved to AttributeNameEnum.ItemId.
         /// </summary>
         public AttributeNameEnum ResolveAttributeSpecifierNameEnum(WrapperAttributeEnum wrapperAttributeEnum)
         {
@@ -77,7 +77,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 // real Id from a failed lookup by the return value alone. Id also has no key in
                 // AttributeNameEnums, so passing this result back through
                 // ResolveEddWrapperAttributeNames logs a second miss.
-                attributeNameEnum = AttributeNameEnum.Id;
+                attributeNameEnum = AttributeNameEnum.ItemId;
                 var logEntry = new LogEntry($"Unable to convert attribute name {wrapperAttributeEnum}", TraceEventType.Error)
                 {
                     ExtendedProperties = { { "Exception", new KeyNotFoundException($"WrapperAttributeEnum {wrapperAttributeEnum} not found") } }
@@ -125,22 +125,22 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALIDITY, AttributeNameEnum.Validity },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_REF_ARRAY_ELEM, AttributeNameEnum.ReferenceArrayElement },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LABEL, AttributeNameEnum.Label },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNKNOWN, AttributeNameEnum.Unknown },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNKNOWN, AttributeNameEnum.NotDefined },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CONSTANT_UNIT, AttributeNameEnum.ConstantUnits },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNIT, AttributeNameEnum.Units },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_TAG, AttributeNameEnum.Tag},
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LIMITS, AttributeNameEnum.Limits},
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MIN_VAL, AttributeNameEnum.MinimumValue},
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MAX_VAL, AttributeNameEnum.MaximumValue},
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MIN_VAL, AttributeNameEnum.MinValue},
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MAX_VAL, AttributeNameEnum.MaxValue},
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LINE_TYPE, AttributeNameEnum.LineType },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_INDEX_ITEM_ARRAY, AttributeNameEnum.IndexItemArray },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_INDEX, AttributeNameEnum.Index },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_DECIMAL, AttributeNameEnum.Decimal },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUMS, AttributeNameEnum.Enumerations },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUMS, AttributeNameEnum.EnumeratedItemSet },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ESCAPE, AttributeNameEnum.Escape },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NULL, AttributeNameEnum.InitializedValueNull },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALUE_ARRAY, AttributeNameEnum.InitializedValueArray },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SCALE_FACTOR, AttributeNameEnum.ScaleFactor },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SCALE_FACTOR, AttributeNameEnum.ScalingFactor },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_OFFSET, AttributeNameEnum.Offset },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_ELEM, AttributeNameEnum.ArrayElements },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_NAME, AttributeNameEnum.ArrayNames },
@@ -148,7 +148,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECTN, AttributeNameEnum.Selection },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECT_VAR, AttributeNameEnum.SelectVariable },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECT_VAL, AttributeNameEnum.SelectValue },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_ENUM, AttributeNameEnum.BitEnumeration },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_ENUM, AttributeNameEnum.BitEnumeratedItemSet },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_MASK, AttributeNameEnum.BitMask },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_VALUE, AttributeNameEnum.BitValue },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_TRANS_CURVE, AttributeNameEnum.TransferCurve },
@@ -157,8 +157,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CONTAINED_OBJ, AttributeNameEnum.ObjectReference },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_COMPLEX, AttributeNameEnum.Complex },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_OBJ_INDEX, AttributeNameEnum.ObjectIndex },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NUM_ARRAY_ELEM, AttributeNameEnum.NumberOfArrayElements },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RANGE, AttributeNameEnum.Ranges },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NUM_ARRAY_ELEM, AttributeNameEnum.NumberOfElements },
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RANGE, AttributeNameEnum.MinMaxValues },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALUE, AttributeNameEnum.Value },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_TYPE, AttributeNameEnum.ArrayElementType },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUM_VALUE, AttributeNameEnum.EnumValue },
@@ -182,22 +182,22 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.Validity, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALIDITY },
             {AttributeNameEnum.ReferenceArrayElement, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_REF_ARRAY_ELEM },
             {AttributeNameEnum.Label, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LABEL },
-            {AttributeNameEnum.Unknown, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNKNOWN },
+            {AttributeNameEnum.NotDefined, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNKNOWN },
             {AttributeNameEnum.ConstantUnits, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CONSTANT_UNIT },
             {AttributeNameEnum.Units, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_UNIT },
             {AttributeNameEnum.Tag, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_TAG},
             {AttributeNameEnum.Limits, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LIMITS},
-            {AttributeNameEnum.MinimumValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MIN_VAL},
-            {AttributeNameEnum.MaximumValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MAX_VAL},
+            {AttributeNameEnum.MinValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MIN_VAL},
+            {AttributeNameEnum.MaxValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_MAX_VAL},
             {AttributeNameEnum.LineType, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LINE_TYPE },
             {AttributeNameEnum.IndexItemArray, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_INDEX_ITEM_ARRAY },
             {AttributeNameEnum.Decimal, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_DECIMAL },
-            {AttributeNameEnum.Enumerations, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUMS },
+            {AttributeNameEnum.EnumeratedItemSet, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUMS },
             {AttributeNameEnum.Escape, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ESCAPE },
             {AttributeNameEnum.InitializedValueNull, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NULL },
             {AttributeNameEnum.InitializedValueArray, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALUE_ARRAY },
             {AttributeNameEnum.Index, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_INDEX },
-            {AttributeNameEnum.ScaleFactor, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SCALE_FACTOR },
+            {AttributeNameEnum.ScalingFactor, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SCALE_FACTOR },
             {AttributeNameEnum.Offset, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_OFFSET },
             {AttributeNameEnum.ArrayElements, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_ELEM },
             {AttributeNameEnum.ArrayNames, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_NAME },
@@ -205,7 +205,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.Selection, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECTN },
             {AttributeNameEnum.SelectVariable, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECT_VAR },
             {AttributeNameEnum.SelectValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_SELECT_VAL },
-            {AttributeNameEnum.BitEnumeration, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_ENUM },
+            {AttributeNameEnum.BitEnumeratedItemSet, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_ENUM },
             {AttributeNameEnum.BitMask, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_MASK },
             {AttributeNameEnum.BitValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_BIT_VALUE },
             {AttributeNameEnum.TransferCurve, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_TRANS_CURVE },
@@ -214,8 +214,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.ObjectReference, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CONTAINED_OBJ },
             {AttributeNameEnum.Complex, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_COMPLEX },
             {AttributeNameEnum.ObjectIndex, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_OBJ_INDEX },
-            {AttributeNameEnum.NumberOfArrayElements, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NUM_ARRAY_ELEM },
-            {AttributeNameEnum.Ranges, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RANGE },
+            {AttributeNameEnum.NumberOfElements, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_NUM_ARRAY_ELEM },
+            {AttributeNameEnum.MinMaxValues, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RANGE },
             {AttributeNameEnum.Value, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_VALUE },
             {AttributeNameEnum.ArrayElementType, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ARRAY_TYPE },
             {AttributeNameEnum.EnumValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUM_VALUE },
@@ -264,7 +264,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {ItemTypeEnum.GridElement, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_GRID_ELEMENT},
             {ItemTypeEnum.Chart, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_CHART},
             {ItemTypeEnum.Graph, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_GRAPH},
-            {ItemTypeEnum.Waveform, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
+            {ItemTypeEnum.WaveForm, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
             {ItemTypeEnum.Source, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
             {ItemTypeEnum.File, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},
             {ItemTypeEnum.Record, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MEMBERS},

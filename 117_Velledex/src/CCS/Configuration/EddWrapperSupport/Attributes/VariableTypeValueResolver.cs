@@ -22,19 +22,19 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 { EddWrapper.ParamType.BOOLEAN, VariableTypeEnum.Boolean },
                 { EddWrapper.ParamType.FLOAT, VariableTypeEnum.Float },
                 { EddWrapper.ParamType.DOUBLE, VariableTypeEnum.Double },
-                { EddWrapper.ParamType.ENUM, VariableTypeEnum.Enum },
+                { EddWrapper.ParamType.ENUM, VariableTypeEnum.Enumerated },
                 { EddWrapper.ParamType.INTEGER, VariableTypeEnum.Integer },
-                { EddWrapper.ParamType.UNSIGNED_INTEGER, VariableTypeEnum.Unsigned },
+                { EddWrapper.ParamType.UNSIGNED_INTEGER, VariableTypeEnum.UnsignedInteger },
                 { EddWrapper.ParamType.ASCII, VariableTypeEnum.Ascii },
                 { EddWrapper.ParamType.BITSTRING, VariableTypeEnum.BitString },
                 { EddWrapper.ParamType.CUSTOM_INTEGER, VariableTypeEnum.CustomInteger },
                 { EddWrapper.ParamType.CUSTOM_UNSIGNED_INTEGER, VariableTypeEnum.CustomUnsigned },
                 { EddWrapper.ParamType.PASSWORD, VariableTypeEnum.Password },
-                { EddWrapper.ParamType.PACKED_ASCII, VariableTypeEnum.Packed },
+                { EddWrapper.ParamType.PACKED_ASCII, VariableTypeEnum.PackedAscii },
                 { EddWrapper.ParamType.FLOAT_AS_SINGLE, VariableTypeEnum.F_Single },
-                { EddWrapper.ParamType.ATTR_CONST_STRING, VariableTypeEnum.Const },
+                { EddWrapper.ParamType.ATTR_CONST_STRING, VariableTypeEnum.ConstantInteger },
                 { EddWrapper.ParamType.DATA, VariableTypeEnum.Data },
-                { EddWrapper.ParamType.NO_VALUE_TYPE, VariableTypeEnum.No_type },
+                { EddWrapper.ParamType.NO_VALUE_TYPE, VariableTypeEnum.Undefined },
                 { EddWrapper.ParamType.MAX_TYPE, VariableTypeEnum.Max_type },
                 { EddWrapper.ParamType.LAST_TYPE, VariableTypeEnum.Last_type },
                 { EddWrapper.ParamType.OBJECT, VariableTypeEnum.Object },
@@ -47,7 +47,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
         {
             AttributeNames = new List<AttributeNameEnum>
             {
-                AttributeNameEnum.TYPE
+                AttributeNameEnum.VariableType
             };
         }
 

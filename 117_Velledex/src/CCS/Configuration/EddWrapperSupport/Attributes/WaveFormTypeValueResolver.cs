@@ -25,7 +25,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
 
         public WaveFormTypeValueResolver()
         {
-            AttributeNames = new List<AttributeNameEnum> { AttributeNameEnum.WAVEFORM_TYPE };
+            AttributeNames = new List<AttributeNameEnum> { AttributeNameEnum.WaveFormType };
         }
 
         /// <summary>

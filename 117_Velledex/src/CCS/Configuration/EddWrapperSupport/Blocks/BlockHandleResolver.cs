@@ -80,7 +80,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Blocks
         private EddServiceReference MakeReferenceIdentifierForBlock(uint blockItemId, uint blockIndex, string blockName, BlockTypeEnum blockType, uint profileNumber)
         {
             var idElement = new ReferenceIdentifierElement(ItemTypeEnum.BLOCK_ITEM_ID, blockItemId);
-            var indexElement = new ReferenceIdentifierElement(ItemTypeEnum.INDEX, blockIndex);
+            var indexElement = new ReferenceIdentifierElement(ItemTypeEnum.Index, blockIndex);
             // The compound key orders the item id before the index.
             var blockKey = new CompoundKey(new List<ReferenceIdentifierElement>() { idElement, indexElement });
 
@@ -91,7 +91,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Blocks
             blockRefFeatureList.Add(FeatureType.BlockType, new Feature(FeatureType.BlockType, blockType, true));
             blockRefFeatureList.Add(FeatureType.ProfileNumber, new Feature(FeatureType.ProfileNumber, profileNumber, true));
             // Each feature is stored under the same FeatureType it carries.
-            return new EddServiceReference(new EddServiceReferenceIdentifier(ItemTypeEnum.INDEX, blockKey), blockRefFeatureList);
+            return new EddServiceReference(new EddServiceReferenceIdentifier(ItemTypeEnum.Index, blockKey), blockRefFeatureList);
         }
 
         /// <summary>

@@ -116,7 +116,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
 
         private CommandDataItem BuildCommandReferenceDataItem(EddServiceReference reference)
         {
-            object dataItemFlagFeatureVal = reference.LookUpFeature(FeatureType.DataItemFlags).Value;
+            object dataItemFlagFeatureVal = reference.LookUpFeature(FeatureType.CmdDataItemFlag).Value;
             // The feature value may be any boxed integral type; Enum.ToObject turns it into the
             // wrapper flag enum before it is resolved to reference flags.
             var dataItemFlag = (WrapperDataItemFlagEnumerations)Enum.ToObject(typeof(WrapperDataItemFlagEnumerations), dataItemFlagFeatureVal);

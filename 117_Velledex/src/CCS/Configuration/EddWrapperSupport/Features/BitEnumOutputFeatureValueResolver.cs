@@ -15,7 +15,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
 
         public BitEnumOutputFeatureValueResolver()
         {
-            FeatureTypes = new List<FeatureType> { FeatureType.BitEnumOutput };
+            FeatureTypes = new List<FeatureType> { FeatureType.BitOutputClass };
         }
 
         public object ResolveFeatureValue(object eddWrapperAttributeValue)

@@ -24,40 +24,40 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
         private static readonly Dictionary<WrapperClassEnumerations, ClassEnum> Classes =
             new Dictionary<WrapperClassEnumerations, ClassEnum>
             {
-                {WrapperClassEnumerations.CT_NONE, ClassEnum.CT_NONE},
-                {WrapperClassEnumerations.CT_DIAGNOSTIC, ClassEnum.CT_DIAGNOSTIC},
-                {WrapperClassEnumerations.CT_DYNAMIC, ClassEnum.CT_DYNAMIC},
-                {WrapperClassEnumerations.CT_SERVICE, ClassEnum.CT_SERVICE},
-                {WrapperClassEnumerations.CT_CORRECTION, ClassEnum.CT_CORRECTION},
-                {WrapperClassEnumerations.CT_COMPUTATION, ClassEnum.CT_COMPUTATION},
-                {WrapperClassEnumerations.CT_ANALOG_INPUT, ClassEnum.CT_ANALOG_INPUT},
-                {WrapperClassEnumerations.CT_ANALOG_OUTPUT, ClassEnum.CT_ANALOG_OUTPUT},
-                {WrapperClassEnumerations.CT_HART, ClassEnum.CT_HART},
-                {WrapperClassEnumerations.CT_LOCAL_DISPLAY, ClassEnum.CT_LOCAL_DISPLAY},
-                {WrapperClassEnumerations.CT_FREQUENCY_INPUT, ClassEnum.CT_FREQUENCY_INPUT},
-                {WrapperClassEnumerations.CT_DISCRETE_INPUT, ClassEnum.CT_DISCRETE_INPUT},
-                {WrapperClassEnumerations.CT_DEVICE, ClassEnum.CT_DEVICE},
+                {WrapperClassEnumerations.CT_NONE, ClassEnum.NotDefined},
+                {WrapperClassEnumerations.CT_DIAGNOSTIC, ClassEnum.Diagnostic},
+                {WrapperClassEnumerations.CT_DYNAMIC, ClassEnum.Dynamic},
+                {WrapperClassEnumerations.CT_SERVICE, ClassEnum.Service},
+                {WrapperClassEnumerations.CT_CORRECTION, ClassEnum.Correction},
+                {WrapperClassEnumerations.CT_COMPUTATION, ClassEnum.Computation},
+                {WrapperClassEnumerations.CT_ANALOG_INPUT, ClassEnum.AnalogInput},
+                {WrapperClassEnumerations.CT_ANALOG_OUTPUT, ClassEnum.AnalogOutput},
+                {WrapperClassEnumerations.CT_HART, ClassEnum.Hart},
+                {WrapperClassEnumerations.CT_LOCAL_DISPLAY, ClassEnum.LocalDisplay},
+                {WrapperClassEnumerations.CT_FREQUENCY_INPUT, ClassEnum.FrequencyInput},
+                {WrapperClassEnumerations.CT_DISCRETE_INPUT, ClassEnum.DiscrteInput},
+                {WrapperClassEnumerations.CT_DEVICE, ClassEnum.Device},
                 {WrapperClassEnumerations.CT_LOCAL_A, ClassEnum.CT_LOCAL_A},
                 {WrapperClassEnumerations.CT_LOCAL_B, ClassEnum.CT_LOCAL_B},
-                {WrapperClassEnumerations.CT_INPUT, ClassEnum.CT_INPUT},
-                {WrapperClassEnumerations.CT_OPERATE, ClassEnum.CT_OPERATE},
-                {WrapperClassEnumerations.CT_ALARM, ClassEnum.CT_ALARM},
-                {WrapperClassEnumerations.CT_ANALOG_CHANNEL, ClassEnum.CT_ANALOG_CHANNEL},
-                {WrapperClassEnumerations.CT_CONTAINED, ClassEnum.CT_CONTAINED},
-                {WrapperClassEnumerations.CT_DIGITAL_INPUT, ClassEnum.CT_DIGITAL_INPUT},
-                {WrapperClassEnumerations.CT_DIGITAL_OUTPUT, ClassEnum.CT_DIGITAL_OUTPUT},
-                {WrapperClassEnumerations.CT_DISCRETE_OUTPUT, ClassEnum.CT_DISCRETE_OUTPUT},
-                {WrapperClassEnumerations.CT_FREQUENCY_OUTPUT, ClassEnum.CT_FREQUENCY_OUTPUT},
-                {WrapperClassEnumerations.CT_TUNE, ClassEnum.CT_TUNE},
-                {WrapperClassEnumerations.CT_OUTPUT, ClassEnum.CT_OUTPUT},
-                {WrapperClassEnumerations.CT_DISCRETE, ClassEnum.CT_DISCRETE},
-                {WrapperClassEnumerations.CT_BACKGROUND, ClassEnum.CT_BACKGROUND},
-                {WrapperClassEnumerations.CT_FREQUENCY, ClassEnum.CT_FREQUENCY},
-                {WrapperClassEnumerations.CT_MODE, ClassEnum.CT_MODE},
-                {WrapperClassEnumerations.CT_RANGE, ClassEnum.CT_RANGE},
-                {WrapperClassEnumerations.CT_OPTIONAL, ClassEnum.CT_OPTIONAL},
-                {WrapperClassEnumerations.CT_TEMPORARY, ClassEnum.CT_TEMPORARY},
-                {WrapperClassEnumerations.CT_FACTORY, ClassEnum.CT_FACTORY}
+                {WrapperClassEnumerations.CT_INPUT, ClassEnum.Input},
+                {WrapperClassEnumerations.CT_OPERATE, ClassEnum.Operate},
+                {WrapperClassEnumerations.CT_ALARM, ClassEnum.Alarm},
+                {WrapperClassEnumerations.CT_ANALOG_CHANNEL, ClassEnum.AnalogChannel},
+                {WrapperClassEnumerations.CT_CONTAINED, ClassEnum.Contained},
+                {WrapperClassEnumerations.CT_DIGITAL_INPUT, ClassEnum.DigitalInput},
+                {WrapperClassEnumerations.CT_DIGITAL_OUTPUT, ClassEnum.DigitalOutput},
+                {WrapperClassEnumerations.CT_DISCRETE_OUTPUT, ClassEnum.DiscreteOutput},
+                {WrapperClassEnumerations.CT_FREQUENCY_OUTPUT, ClassEnum.FrequencyOutput},
+                {WrapperClassEnumerations.CT_TUNE, ClassEnum.Tune},
+                {WrapperClassEnumerations.CT_OUTPUT, ClassEnum.Output},
+                {WrapperClassEnumerations.CT_DISCRETE, ClassEnum.Discrete},
+                {WrapperClassEnumerations.CT_BACKGROUND, ClassEnum.Background},
+                {WrapperClassEnumerations.CT_FREQUENCY, ClassEnum.Frequency},
+                {WrapperClassEnumerations.CT_MODE, ClassEnum.Mode},
+                {WrapperClassEnumerations.CT_RANGE, ClassEnum.Range},
+                {WrapperClassEnumerations.CT_OPTIONAL, ClassEnum.Optional},
+                {WrapperClassEnumerations.CT_TEMPORARY, ClassEnum.Temporary},
+                {WrapperClassEnumerations.CT_FACTORY, ClassEnum.Factory}
             };
         /// <summary>
         /// Feature Enum: Functional Class
@@ -66,7 +66,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
         {
             // this (receiving the XP property value) is the only type resolver which receives the whole eddWrapperAttribute value,
             // all the others receive the enumerated variable
-            FeatureTypes = new List<FeatureType> { FeatureType.FunctionalClass };
+            FeatureTypes = new List<FeatureType> { FeatureType.BitFunctionalClass };
         }
         /// <summary>
         /// Get Class
@@ -96,7 +96,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
         {
             // CT_NONE is the starting value that matched classes are OR-ed into, and it is also
             // what a null attribute value returns.
-            var retVal = ClassEnum.CT_NONE;
+            var retVal = ClassEnum.NotDefined;
 
             if (eddWrapperAttributeValue == null)
             {

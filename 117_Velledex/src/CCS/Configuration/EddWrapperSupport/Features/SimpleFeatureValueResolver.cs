@@ -21,11 +21,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
             // simple = pass through
             FeatureTypes = new List<FeatureType>
             {
-                FeatureType.Label,       // wrapper: label
+                FeatureType.Description,       // wrapper: label
                 FeatureType.Help,        // wrapper: help
                 FeatureType.DecPoint,    // wrapper: dec point
-                FeatureType.ValidMax,    // wrapper: max value
-                FeatureType.ValidMin,    // wrapper: min value
+                FeatureType.MaxValue,    // wrapper: max value
+                FeatureType.MinValue,    // wrapper: min value
                 FeatureType.EmphasisVar, // wrapper: display control emphasis
                 FeatureType.Indent,      // wrapper: display control indent
                 FeatureType.Separator,   // wrapper: display control separator
@@ -37,7 +37,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features
                 FeatureType.YUnit,       // wrapper: display control y-axis unit
                 FeatureType.Result,
                 FeatureType.MaxResultLength,
-                FeatureType.DataItemFlags,
+                FeatureType.CmdDataItemFlag,
                 FeatureType.Format,   // wrapper: display format
                 FeatureType.SymbolName,
                 FeatureType.Index,

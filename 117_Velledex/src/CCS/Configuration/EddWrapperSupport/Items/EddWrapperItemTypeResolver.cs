@@ -26,7 +26,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.Items, ItemTypeEnum.Items),
             new ItemTypeMap(ItemType.Menu, ItemTypeEnum.Menu),
             new ItemTypeMap(ItemType.Variable, ItemTypeEnum.Variable),
-            new ItemTypeMap(ItemType.Array, ItemTypeEnum.VariableArray),
+            new ItemTypeMap(ItemType.Array, ItemTypeEnum.ValueArray),
             new ItemTypeMap(ItemType.List, ItemTypeEnum.List),
             new ItemTypeMap(ItemType.Record, ItemTypeEnum.Record),
             new ItemTypeMap(ItemType.Collection, ItemTypeEnum.Collection),
@@ -66,7 +66,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.YValues, ItemTypeEnum.YValues),
             new ItemTypeMap(ItemType.Source, ItemTypeEnum.Source),
             new ItemTypeMap(ItemType.Vectors, ItemTypeEnum.Vectors),
-            new ItemTypeMap(ItemType.Waveform, ItemTypeEnum.Waveform),
+            new ItemTypeMap(ItemType.Waveform, ItemTypeEnum.WaveForm),
             new ItemTypeMap(ItemType.RequestItems, ItemTypeEnum.RequestItems),
             new ItemTypeMap(ItemType.ReplyItems, ItemTypeEnum.ReplyItems),
             new ItemTypeMap(ItemType.UpdateActions, ItemTypeEnum.UpdateActions),
@@ -100,7 +100,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.Items, ItemTypeEnum.Items),
             new ItemTypeMap(ItemType.Menu, ItemTypeEnum.Menu),
             new ItemTypeMap(ItemType.Variable, ItemTypeEnum.Variable),
-            new ItemTypeMap(ItemType.Array, ItemTypeEnum.VariableArray),
+            new ItemTypeMap(ItemType.Array, ItemTypeEnum.ValueArray),
             new ItemTypeMap(ItemType.List, ItemTypeEnum.List),
             new ItemTypeMap(ItemType.Record, ItemTypeEnum.Record),
             new ItemTypeMap(ItemType.Record, ItemTypeEnum.ReferenceRecord),
@@ -142,7 +142,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.YValues, ItemTypeEnum.YValues),
             new ItemTypeMap(ItemType.Source, ItemTypeEnum.Source),
             new ItemTypeMap(ItemType.Vectors, ItemTypeEnum.Vectors),
-            new ItemTypeMap(ItemType.Waveform, ItemTypeEnum.Waveform),
+            new ItemTypeMap(ItemType.Waveform, ItemTypeEnum.WaveForm),
             new ItemTypeMap(ItemType.RequestItems, ItemTypeEnum.RequestItems),
             new ItemTypeMap(ItemType.ReplyItems, ItemTypeEnum.ReplyItems),
             new ItemTypeMap(ItemType.UpdateActions, ItemTypeEnum.UpdateActions),
@@ -332,7 +332,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             if (keyElementsCount <= 1) return false;
             var containerType = identifier.AttributeAccessKey.KeyElements.ElementAt(keyElementsCount - 2).ItemType;
             var isValueArrayElement = identifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.Elements &&
-                                      (containerType == ItemTypeEnum.VariableArray ||
+                                      (containerType == ItemTypeEnum.ValueArray ||
                                        containerType == ItemTypeEnum.ReferenceArray);
             return isValueArrayElement;
         }

@@ -51,7 +51,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 
 			switch (varTypeEnum)
 			{
-				case VariableTypeEnum.VARIABLE_TYPE_INTEGER:
+				case VariableTypeEnum.Integer:
 					lval = Convert.ToInt64(valueFromWrapper);
 					// Values already below the sign bit, or 8-byte values, pass through unchanged.
 					// A size of 0 throws because it indexes -1.
@@ -72,12 +72,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 						result = true;
 					}
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_UNSIGNED:
-				case VariableTypeEnum.VARIABLE_TYPE_FLOAT:
+				case VariableTypeEnum.UnsignedInteger:
+				case VariableTypeEnum.Float:
 					result = true;
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_OCTETSTRING:
-				case VariableTypeEnum.VARIABLE_TYPE_BITSTRING:
+				case VariableTypeEnum.Octet:
+				case VariableTypeEnum.BitString:
 					try
 					{
 						valueForCCS = (byte[])valueFromWrapper;
@@ -90,7 +90,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 						_logger.Log(exceptionLogEntry);
 					}
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_HART_DATE:
+				case VariableTypeEnum.Date:
 					var dateValue = Convert.ToInt32(valueFromWrapper);
 					// Bytes from low to high are year offset from 1900, month and day, e.g.
 					// 0x0F0676 gives 1 Jun 1918 (0x76 = 118).
@@ -110,7 +110,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 						_logger.Log(exceptionLogEntry);
 					}
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_DATE_AND_TIME:
+				case VariableTypeEnum.DateTime:
 					totalValue = Convert.ToInt64(valueFromWrapper);
 					// Fields are year offset from 2000 in 7 bits, then month, day and hour, then
 					// minutes in the fifth byte. The top 16 bits hold milliseconds, which are cut
@@ -133,7 +133,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 						_logger.Log(exceptionLogEntry);
 					}
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_TIME_VALUE:
+				case VariableTypeEnum.TimeValue:
 					totalValue = Convert.ToInt64(valueFromWrapper);
 					// The low 16 bits are days and the next 36 bits are milliseconds. Casting to
 					// uint keeps only 32 of those 36 bits.
@@ -153,7 +153,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 					valueForCCS = baseTime.Add(timeSpan);
 					result = true;
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_TIME:
+				case VariableTypeEnum.Time:
 					totalValue = Convert.ToInt64(valueFromWrapper);
 					milliseconds = (uint)((totalValue & 0x000fffffffff0000L) >> 16);
 					days = (int)(totalValue & 0x000000000000ffffL);
@@ -167,7 +167,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Values
 					valueForCCS = timeSpan;
 					result = true;
 					break;
-				case VariableTypeEnum.VARIABLE_TYPE_ENUMERATED:
+				case VariableTypeEnum.Enumerated:
 					valueForCCS = Convert.ToUInt64(valueFromWrapper);
 					result = true;
 					break;

@@ -21,7 +21,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
         /// </summary>
         private static readonly Dictionary<WrapperClassEnumerations, ClassEnum> Classes = new Dictionary<WrapperClassEnumerations, ClassEnum>
         {
-            { WrapperClassEnumerations.CT_NONE, ClassEnum.None },
+            { WrapperClassEnumerations.CT_NONE, ClassEnum.NotDefined },
             { WrapperClassEnumerations.CT_DIAGNOSTIC, ClassEnum.Diagnostic },
             { WrapperClassEnumerations.CT_DYNAMIC, ClassEnum.Dynamic },
             { WrapperClassEnumerations.CT_SERVICE, ClassEnum.Service },
@@ -32,7 +32,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             { WrapperClassEnumerations.CT_HART, ClassEnum.Hart },
             { WrapperClassEnumerations.CT_LOCAL_DISPLAY, ClassEnum.LocalDisplay },
             { WrapperClassEnumerations.CT_FREQUENCY_INPUT, ClassEnum.FrequencyInput },
-            { WrapperClassEnumerations.CT_DISCRETE_INPUT, ClassEnum.DiscreteInput },
+            { WrapperClassEnumerations.CT_DISCRETE_INPUT, ClassEnum.DiscrteInput },
             { WrapperClassEnumerations.CT_DEVICE, ClassEnum.Device },
             { WrapperClassEnumerations.CT_LOCAL_A, ClassEnum.LocalA },
             { WrapperClassEnumerations.CT_LOCAL_B, ClassEnum.LocalB },

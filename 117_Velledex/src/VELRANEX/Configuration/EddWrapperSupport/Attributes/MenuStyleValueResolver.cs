@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
         {
             AttributeNames = new List<AttributeNameEnum>
             {
-                AttributeNameEnum.Style
+                AttributeNameEnum.MenuStyle
             };
         }
 

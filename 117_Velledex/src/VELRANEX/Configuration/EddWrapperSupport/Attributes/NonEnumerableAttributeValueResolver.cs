@@ -48,8 +48,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.Emphasis,
                 AttributeNameEnum.Help,
                 AttributeNameEnum.Label,
-                AttributeNameEnum.Max_Value,
-                AttributeNameEnum.Min_Value,
+                AttributeNameEnum.MaxValue,
+                AttributeNameEnum.MinValue,
                 AttributeNameEnum.Options,
                 AttributeNameEnum.PostEditAction,
                 AttributeNameEnum.PostEditActionCount,
@@ -61,11 +61,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.RefreshItems,
                 AttributeNameEnum.RefreshRelationCount,
                 AttributeNameEnum.RelationRefreshlist,
-                AttributeNameEnum.Scaling_Factor,
-                AttributeNameEnum.Type_Definition,
+                AttributeNameEnum.ScalingFactor,
+                AttributeNameEnum.TypeDefinition,
                 AttributeNameEnum.Value,
                 AttributeNameEnum.HandlingActions,
-                AttributeNameEnum.Constant_Unit
+                AttributeNameEnum.ConstantUnits
             };
 
         }

@@ -14,7 +14,7 @@ namespace Velledex.CCS.Configuration.Common
         {
             get
             {
-                return VariableTypeEnum.LockIndicatorVariable;
+                return VariableTypeEnum.BitEnumerated;
             }
         }
 

@@ -144,13 +144,13 @@ namespace Velledex.CCS.Configuration.Common
                 // outer catch turns that into FailedOther.
                 if (spec.Source.ViewEnum == ViewEnum.RuntimeView && spec.Destination.ViewEnum == ViewEnum.ConfigurationView)
                 {
-                    rootWorkspaceHandle = this.m_transferConfigWorkspaceDirector.GetWorkspaceHandle(WorkspaceId.UpLoadFromInstrumentWorkspace);
+                    rootWorkspaceHandle = this.m_transferConfigWorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Upload);
                     rootMenuName = "upload_from_device_root_menu";
                     transferConfigStep = TransferConfigOperator.TransferConfigStep.TransferStep;
                 }
                 else if (spec.Source.ViewEnum == ViewEnum.ConfigurationView && spec.Destination.ViewEnum == ViewEnum.RuntimeView)
                 {
-                    rootWorkspaceHandle = this.m_transferConfigWorkspaceDirector.GetWorkspaceHandle(WorkspaceId.DownLoadToInstrumentWorkspace);
+                    rootWorkspaceHandle = this.m_transferConfigWorkspaceDirector.GetWorkspaceHandle(WorkspaceId.Download);
                     rootMenuName = "download_to_device_root_menu";
                     // A download first runs StartConfigStep as a dry pass. It checks validity,
                     // quality and range without running actions or writing. Setting
@@ -183,7 +183,7 @@ namespace Velledex.CCS.Configuration.Common
                 // is not written a second time.
                 Dictionary<CompoundKey, WriteValueInfoResult> writes = new Dictionary<CompoundKey, WriteValueInfoResult>();
                 Dictionary<CompoundKey, WriteValueInfoResult> results = new Dictionary<CompoundKey, WriteValueInfoResult>();
-                Reference rootMenu = new Reference(this.m_referenceIdentifierBuilder.CreateNonValueItemReferenceIdentifier(ItemTypeEnum.MenuItem, rootMenuItemId.Id), new Menu(rootMenuName));
+                Reference rootMenu = new Reference(this.m_referenceIdentifierBuilder.CreateNonValueItemReferenceIdentifier(ItemTypeEnum.Menu, rootMenuItemId.Id), new Menu(rootMenuName));
                 IOnlineDataSource onlineDataSource = this.m_dataSource as IOnlineDataSource;
                 Dictionary<IdedValueItemReferenceIdentifier, bool> cccRefIds = new Dictionary<IdedValueItemReferenceIdentifier, bool>();
 
@@ -191,7 +191,7 @@ namespace Velledex.CCS.Configuration.Common
                 // compares against the pre-transfer state. This happens only for a download with
                 // an online data source. Otherwise cccRefIds stays empty and no counter is ever
                 // reported.
-                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace
+                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.Download
                     && onlineDataSource != null
                     && onlineDataSource.GetConfigChangeCounterRefIds(callHandleContext, new List<IdedValueItemReferenceIdentifier>(), out List<IdedValueItemReferenceIdentifier> currentCccRefIds))
                 {
@@ -313,7 +313,7 @@ namespace Velledex.CCS.Configuration.Common
 
                 // The download notification needs an online data source, because the counter
                 // lookups below go through it.
-                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace && onlineDataSource != null)
+                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.Download && onlineDataSource != null)
                 {
                     List<IdedValueItemReferenceIdentifier> writtenRefIds = new List<IdedValueItemReferenceIdentifier>();
                     TransferConfigurationEvent transferConfigurationEvent = new TransferConfigurationEvent(status, m_view, m_transferConfigWorkspaceDirector.View, callHandleContext.Context);
@@ -378,7 +378,7 @@ namespace Velledex.CCS.Configuration.Common
 
                 // An upload is always notified when some values succeeded, whether or not the data
                 // source is online. No counters are involved.
-                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.UpLoadFromInstrumentWorkspace)
+                if (rootWorkspaceHandle.WorkspaceId == WorkspaceId.Upload)
                 {
                     TransferConfigurationEvent transferConfigurationEvent = new TransferConfigurationEvent(status, m_view, m_transferConfigWorkspaceDirector.View, callHandleContext.Context);
                     foreach (KeyValuePair<CompoundKey, WriteValueInfoResult> writeValueInfoResult in writes)
@@ -473,7 +473,7 @@ namespace Velledex.CCS.Configuration.Common
             // without side effects from actions.
             if (transferConfigStep == TransferConfigOperator.TransferConfigStep.TransferStep)
             {
-                ActionTypeEnum preActionType = workspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace
+                ActionTypeEnum preActionType = workspaceHandle.WorkspaceId == WorkspaceId.Download
                     ? ActionTypeEnum.PreDownloadActions
                     : ActionTypeEnum.PreUploadActions;
                 NonInteractiveActionsResult preActionsResult = this.ExecuteNonInteractiveActions(menuIdentifier, preActionType, workspaceHandle, callHandleContext);
@@ -506,7 +506,7 @@ namespace Velledex.CCS.Configuration.Common
                     case AbortTypeEnum.Skip:
                     case AbortTypeEnum.Abort:
                         sb.AppendLine(" - Skipping due to Action abort");
-                        return new ConfigurationStatus(workspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace
+                        return new ConfigurationStatus(workspaceHandle.WorkspaceId == WorkspaceId.Download
                             ? ConfigurationStatusCode.PreDownloadActionsSkipped
                             : ConfigurationStatusCode.PreUploadActionsSkipped);
 
@@ -522,11 +522,11 @@ namespace Velledex.CCS.Configuration.Common
             // items the menu contains.
             IList<ReferenceIdentifierElement> referenceIdentifierElements = new List<ReferenceIdentifierElement>
                 {
-                    new ReferenceIdentifierElement(ItemTypeEnum.MenuItem, menuItemId),
-                    new ReferenceIdentifierElement(ItemTypeEnum.MenuAList, 0u)
+                    new ReferenceIdentifierElement(ItemTypeEnum.Menu, menuItemId),
+                    new ReferenceIdentifierElement(ItemTypeEnum.Items, 0u)
                 };
             GetChildrenSpecifier getChildrenSpecifier = new GetChildrenSpecifier(
-                new AttributeKeywordReferenceIdentifier(ItemTypeEnum.MenuAList, new CompoundKey(referenceIdentifierElements)),
+                new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Items, new CompoundKey(referenceIdentifierElements)),
                 workspaceHandle,
                 callHandleContext.Context);
             GetChildrenResult getChildren = this.m_referenceListBuilder.GetChildren(getChildrenSpecifier, callHandleContext);
@@ -557,7 +557,7 @@ namespace Velledex.CCS.Configuration.Common
             // unless a post action fails or hits a UI builtin.
             if (transferConfigStep == TransferConfigOperator.TransferConfigStep.TransferStep)
             {
-                ActionTypeEnum postActionType = workspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace
+                ActionTypeEnum postActionType = workspaceHandle.WorkspaceId == WorkspaceId.Download
                     ? ActionTypeEnum.PostDownloadActions
                     : ActionTypeEnum.PostUploadActions;
                 NonInteractiveActionsResult postActionsResult = this.ExecuteNonInteractiveActions(menuIdentifier, postActionType, workspaceHandle, callHandleContext);
@@ -614,7 +614,7 @@ namespace Velledex.CCS.Configuration.Common
             // the walk go on past them. Unknown item types fail with FailedFeatureNotSupported.
             switch (reference.Identifier.ResolvedItemType)
             {
-                case ItemTypeEnum.MenuItem:
+                case ItemTypeEnum.Menu:
                 {
                     ConfigurationStatus menuStatus = this.ProcessMenu(reference, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
                     if (menuStatus.IsSuccessful)
@@ -641,7 +641,7 @@ namespace Velledex.CCS.Configuration.Common
                     break;
                 }
 
-                case ItemTypeEnum.VarItem:
+                case ItemTypeEnum.Variable:
                 {
                     ConfigurationStatus writeValue = this.ProcessValue(reference, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
                     if (!writeValue.IsSuccessful)
@@ -659,21 +659,21 @@ namespace Velledex.CCS.Configuration.Common
                     break;
                 }
 
-                case ItemTypeEnum.RecordItem:
-                case ItemTypeEnum.CollectionItem:
-                case ItemTypeEnum.VariableListItem:
-                case ItemTypeEnum.BlockItem:
+                case ItemTypeEnum.Record:
+                case ItemTypeEnum.Collection:
+                case ItemTypeEnum.VariableList:
+                case ItemTypeEnum.Block:
                 {
-                    status = this.ProcessContainer(reference, ItemTypeEnum.MembersAList, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
+                    status = this.ProcessContainer(reference, ItemTypeEnum.Members, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
                     break;
                 }
 
                 case ItemTypeEnum.ArrayItem:
-                case ItemTypeEnum.ListItem:
+                case ItemTypeEnum.List:
                 case ItemTypeEnum.ItemArrayItem:
-                case ItemTypeEnum.ValueArrayItem:
+                case ItemTypeEnum.ValueArray:
                 {
-                    status = this.ProcessContainer(reference, ItemTypeEnum.ElementsAList, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
+                    status = this.ProcessContainer(reference, ItemTypeEnum.Elements, transferConfigStep, workspaceHandle, transferConfigEndPoint, callHandleContext, writes, results, sb, level);
                     break;
                 }
 
@@ -682,7 +682,7 @@ namespace Velledex.CCS.Configuration.Common
                 case ItemTypeEnum.EditDisplay:
                 case ItemTypeEnum.Refresh:
                 case ItemTypeEnum.Unit:
-                case ItemTypeEnum.WaoItem:
+                case ItemTypeEnum.WriteAsOne:
                 case ItemTypeEnum.Blob:
                 case ItemTypeEnum.Plugin:
                 case ItemTypeEnum.Chart:
@@ -792,7 +792,7 @@ namespace Velledex.CCS.Configuration.Common
             // recorded with ValueQualityBad, and that status stops its siblings.
             if (quality.IsError
                 || !quality.IsUsable
-                || (workspaceHandle.WorkspaceId == WorkspaceId.UpLoadFromInstrumentWorkspace && quality.IsDefault))
+                || (workspaceHandle.WorkspaceId == WorkspaceId.Upload && quality.IsDefault))
             {
                 ConfigurationStatus qualityStatus = new ConfigurationStatus(ConfigurationStatusCode.ValueQualityBad);
                 results[valueAccessKey] = new WriteValueInfoResult(writeValueInfo, qualityStatus);
@@ -804,7 +804,7 @@ namespace Velledex.CCS.Configuration.Common
 
             // The range check applies only to download. On upload an out-of-range secondary
             // quality is written as is.
-            if (workspaceHandle.WorkspaceId == WorkspaceId.DownLoadToInstrumentWorkspace && quality.SecondaryQuality == QualityEnum.OutOfRange)
+            if (workspaceHandle.WorkspaceId == WorkspaceId.Download && quality.SecondaryQuality == QualityEnum.ValueOutOfRange)
             {
                 // Mark this parameter as not transferrable since it failed a check
                 ConfigurationStatus outOfRangeStatus = new ConfigurationStatus(ConfigurationStatusCode.ValueOutOfRange);

@@ -73,7 +73,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             var templateSpecifier = new GetDdTemplateByNameSpecifier(
                 ConfigurationManager.Identifier,
-                ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Current),
+                ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device),
                 templateName,
                 context);
 

@@ -44,7 +44,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
         {
             {VariableTypeEnum.Float, new NodeType(typeof(VariableType), typeof(ArithmeticVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Integer, new NodeType(typeof(VariableType), typeof(ArithmeticVariableNode), typeof(HasComponent)) },
-            {VariableTypeEnum.Unsigned, new NodeType(typeof(VariableType), typeof(ArithmeticVariableNode), typeof(HasComponent)) },
+            {VariableTypeEnum.UnsignedInteger, new NodeType(typeof(VariableType), typeof(ArithmeticVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Double, new NodeType(typeof(VariableType), typeof(ArithmeticVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Visible, new NodeType(typeof(VariableType), typeof(StringVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Ascii, new NodeType(typeof(VariableType), typeof(StringVariableNode), typeof(HasComponent)) },

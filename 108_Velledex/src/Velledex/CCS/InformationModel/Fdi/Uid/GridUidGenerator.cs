@@ -40,7 +40,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
       // Shared by WriteElement, UpdateUiElement and UpdateElementReference. The XML element names
       // come from the values.
-      _gridAttributeMapping.Add(AttributeNameEnum.LABEL, "Label");
+      _gridAttributeMapping.Add(AttributeNameEnum.Label, "Label");
       _gridAttributeMapping.Add(AttributeNameEnum.HelpAttribute, "Help");
       _gridAttributeMapping.Add(AttributeNameEnum.Height, "Height");
       _gridAttributeMapping.Add(AttributeNameEnum.Width, "Width");
@@ -79,7 +79,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             new Dictionary<AttributeNameEnum, string>
             {
                       { AttributeNameEnum.HelpAttribute, "Help"},
-                      { AttributeNameEnum.LABEL, "Label"},
+                      { AttributeNameEnum.Label, "Label"},
                       { AttributeNameEnum.Visibility, "Visibility"}
             }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
         AddNodeIdAttribute(reference, nodeContext, ref gridNodeTypeDefinitionElement);

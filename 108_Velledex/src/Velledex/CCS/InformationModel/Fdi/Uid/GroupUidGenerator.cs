@@ -35,7 +35,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       _uidAttributeWriter = uidAttributeWriter;
 
       // Label, Help and Visibility only. Groups carry no size, orientation or handling.
-      _groupAttributeMapping.Add(AttributeNameEnum.LABEL, "Label");
+      _groupAttributeMapping.Add(AttributeNameEnum.Label, "Label");
       _groupAttributeMapping.Add(AttributeNameEnum.HelpAttribute, "Help");
       _groupAttributeMapping.Add(AttributeNameEnum.Visibility, "Visibility");
     }

@@ -244,7 +244,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             // Stays Unknown when the Type read fails. That value is still passed on to node id
             // generation.
-            var variableType = VariableTypeEnum.Unknown;
+            var variableType = VariableTypeEnum.Undefined;
             var configurationNode = (IConfigurationNode)nodeContext.UidNode;
 
             var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(

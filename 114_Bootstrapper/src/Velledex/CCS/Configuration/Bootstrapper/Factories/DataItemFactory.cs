@@ -303,7 +303,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       var attributesSpecifier = new[]
       {
         new AttributeSpecifier(AttributeNameEnum.VariableType),
-        new AttributeSpecifier(AttributeNameEnum.Size)
+        new AttributeSpecifier(AttributeNameEnum.VariableSize)
       };
       var eddAttributesSpecifier =
         new EddAttributesSpecifier(variableRefId, attributesSpecifier, context);
@@ -327,7 +327,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
       // The Kind value is cast directly to VariableTypeEnum; a value outside the known members
       // passes here and is rejected later by the default branch in CreateVariable.
       type = (VariableTypeEnum) attributeResult.Value;
-      attributeResult = attributeResults.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Size);
+      attributeResult = attributeResults.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.VariableSize);
       if (attributeResult == null)
       {
         throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.INVALID_ARGUMENT_VALUE),

@@ -38,10 +38,10 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             {
                 switch (element.ItemType)
                 {
-                    case ItemTypeEnum.VariableItemType:
-                    case ItemTypeEnum.ValueArrayItemType:
-                    case ItemTypeEnum.RecordItemType:
-                    case ItemTypeEnum.ListItemType:
+                    case ItemTypeEnum.Variable:
+                    case ItemTypeEnum.ValueArray:
+                    case ItemTypeEnum.Record:
+                    case ItemTypeEnum.List:
                         hasActionOwner = true;
                         break;
                     default:
@@ -69,19 +69,19 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                         actionType = ActionTypeEnum.Method;
                         result = true;
                         return result;
-                    case ItemTypeEnum.WriteItemType:
+                    case ItemTypeEnum.PostWriteActions:
                         actionType = ActionTypeEnum.Write;
                         result = true;
                         return result;
-                    case ItemTypeEnum.ReadItemType:
+                    case ItemTypeEnum.PostReadActions:
                         actionType = ActionTypeEnum.Read;
                         result = true;
                         return result;
-                    case ItemTypeEnum.ReadRequestType:
+                    case ItemTypeEnum.PreReadActions:
                         actionType = ActionTypeEnum.ReadResponse;
                         result = true;
                         return result;
-                    case ItemTypeEnum.WriteRequestType:
+                    case ItemTypeEnum.PreWriteActions:
                         actionType = ActionTypeEnum.WriteResponse;
                         result = true;
                         return result;
@@ -123,7 +123,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             for (int i = 0; i < access.AttributeAccessKey.KeyElements.Count(); i++)
             {
                 var part = access.AttributeAccessKey.KeyElements.ElementAt(i);
-                if (part.ItemType != ItemTypeEnum.BitEnumerationType)
+                if (part.ItemType != ItemTypeEnum.Bit)
                 {
                     continue;
                 }
@@ -149,7 +149,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 var part = access.AttributeAccessKey.KeyElements.ElementAt(i);
                 switch (part.ItemType)
                 {
-                    case ItemTypeEnum.VariableItemType:
+                    case ItemTypeEnum.Variable:
                         parts.Add(new ReferenceIdentifierElement(part.ItemType, part.ItemId));
                         result = true;
                         break;
@@ -167,7 +167,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             ReferenceIdentifierBuilder builder = new ReferenceIdentifierBuilder();
             // The access key is derived from the action's reference together with the shortened
             // compound key, so both describe the same variable.
-            return builder.MakeFullValueReferenceIdentifier(ItemTypeEnum.VariableItemType, compoundKey, builder.MakeFullValueAccessKey(actionReferenceIdentifier, compoundKey));
+            return builder.MakeFullValueReferenceIdentifier(ItemTypeEnum.Variable, compoundKey, builder.MakeFullValueAccessKey(actionReferenceIdentifier, compoundKey));
         }
 
         public InvokeActionResult EndInvokeAction(IAsyncResult asyncResult)

@@ -75,7 +75,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                         // An unimplicit workspace id marks this as a value action run from a
                         // parent method; this decides how the workspace and context are created
                         // and is stored on the table entry.
-                        var isValueActionOfParentMethod = workspaceHandle.WorkspaceId == WorkspaceId.UnImplicit;
+                        var isValueActionOfParentMethod = workspaceHandle.WorkspaceId == WorkspaceId.Method;
 
                         CreateNewWorkspaceAndContext(createCallContextResult, isValueActionOfParentMethod, workspaceHandle, out var newWorkspaceHandle, out var contextToBeUsed);
                         var trackingCallContext = _workspaceDirector.CallContextManager.GetCallContext(contextToBeUsed.CallHandle);

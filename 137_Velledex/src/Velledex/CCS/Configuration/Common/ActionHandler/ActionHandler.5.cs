@@ -61,7 +61,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 string symbolName = _eddService.GetSymbolNameFromItemId(
                     new ItemId(idedItemReferenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemId), context);
                 IDictionary<FeatureType, IFeature> features = new Dictionary<FeatureType, IFeature>();
-                features.Add(FeatureType.Name, new Feature(FeatureType.Name, symbolName, true));
+                features.Add(FeatureType.SymbolName, new Feature(FeatureType.SymbolName, symbolName, true));
                 EddServiceReference deviceEddServiceReference =
                     new EddServiceReference(eddServiceReferenceIdentifier, features);
                 reference = _referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.DeviceInstance)
@@ -230,7 +230,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 workspace = _workspaceFactory.CreateWorkspace<ICommitWorkspace>(dataSource, _view,
                     _defaultValueResolver, _attributeResolverLocator, _eddService);
                 newWorkspaceHandle = _workspaceDirector.AddWorkspaces(
-                    new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.WorkspaceIdTypeRelativeContained, workspace));
+                    new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.Method, workspace));
             }
             else
             {

@@ -48,7 +48,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 					foreach (var action in actions)
 					{
 						string actionString;
-						var actionName = action.LookUpFeature(FeatureType.ItemName);
+						var actionName = action.LookUpFeature(FeatureType.SymbolName);
 						IWrapperActionCallback coreWrapperActionCallback;
 
 						if (actionName == null)
@@ -63,7 +63,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 
 						// The same test is repeated for each action because the workspace handle
 						// does not change inside the loop.
-						isValueActionOfAParentMethod = workspaceHandle.WorkspaceId == WorkspaceId.EnterpriseMethodWorkspace;
+						isValueActionOfAParentMethod = workspaceHandle.WorkspaceId == WorkspaceId.Method;
 						CreateNewWorkspaceAndContext(tempcallHandleContext, isValueActionOfAParentMethod, workspaceHandle, out workspace, out callHandleContext);
 						var callContext = _workspaceDirector.CallContextManager.GetCallContext(callHandleContext.CallHandle);
 

@@ -37,7 +37,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
         /// </summary>
         ~BitActionManager()
         {
-            _workspaceDirector.GetWorkspace(_workspaceDirector.GetWorkspaceHandle(WorkspaceId.MainWorkspace))
+            _workspaceDirector.GetWorkspace(_workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device))
                 .NotifyValueChanged -= OnValueChanged;
             var logEntry = new LogEntry("BitActionManager deleted",
                 new List<string> { "General", "LifetimeManagement" },
@@ -62,7 +62,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             _eventLogger.Log(logEntry);
             // Subscribing to value changes of the main workspace is the last step, after all
             // fields and the status list are set, because OnValueChanged uses them.
-            _workspaceDirector.GetWorkspace(_workspaceDirector.GetWorkspaceHandle(WorkspaceId.MainWorkspace))
+            _workspaceDirector.GetWorkspace(_workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device))
                 .NotifyValueChanged += OnValueChanged;
         }
 
@@ -87,14 +87,14 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                     if (bitReferenceIdentifier.ValueAccessKey.KeyElements.Last().ItemType !=
                         ItemTypeEnum.BitEnumItemType ||
                         _eddService.GetParameterTypeAndSize(vc.ReferenceIdentifier, vc.Context).Type !=
-                        VariableTypeEnum.BitEnum)
+                        VariableTypeEnum.BitEnumerated)
                     {
                         continue;
                     }
 
                     var innerContext = _workspaceDirector.CallContextManager.CreateCallContext(
                         _workspaceDirector.GetWorkspace(
-                            _workspaceDirector.GetWorkspaceHandle(WorkspaceId.MainWorkspace)), vc.Context.Context,
+                            _workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device)), vc.Context.Context,
                         "Finding bit actions");
 
                     try
@@ -115,7 +115,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                             while (actionDef.MoveNext())
                             {
                                 var current = actionDef.Current;
-                                var methodFeature = current.LookUpFeature(FeatureType.MethodId);
+                                var methodFeature = current.LookUpFeature(FeatureType.BitActions);
                                 // Action definitions without a method id have nothing to run and
                                 // are ignored.
                                 if (!methodFeature.IsDefined)
@@ -124,7 +124,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                                 }
 
                                 var enabled = false;
-                                var bitMask = Convert.ToUInt32(current.LookUpFeature(FeatureType.BitMask).Value);
+                                var bitMask = Convert.ToUInt32(current.LookUpFeature(FeatureType.Value).Value);
 
                                 // A value with no data is skipped for each action definition
                                 // rather than being treated as zero, so no bit is cleared or set
@@ -233,7 +233,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             var actionSpecifier = new InvokeActionSpecifier(
                 new ReferenceIdentifierBuilder().MakeFullNonValueReferenceIdentifier(bitReferenceIdentifier,
                     ItemTypeEnum.BitEnumBitActionItemType, methodId),
-                _workspaceDirector.GetWorkspaceHandle(WorkspaceId.MainWorkspace), _unsolicitedUICallback,
+                _workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), _unsolicitedUICallback,
                 _unsolicitedUICallbackState, context.Context, false);
 
             AsyncCallback callback = obj => { };
@@ -242,7 +242,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             // EndInvokeAction, so this call blocks the value-change handler until the bit's method
             // finishes.
             var asyncResult = _actionHandler.BeginInvokeAction(actionSpecifier,
-                _workspaceDirector.GetWorkspaceHandle(WorkspaceId.MainWorkspace), context, callback, null);
+                _workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context, callback, null);
             _actionHandler.EndInvokeAction(asyncResult);
         }
     }

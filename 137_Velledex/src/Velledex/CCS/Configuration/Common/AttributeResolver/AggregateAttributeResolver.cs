@@ -378,11 +378,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     IFeature idFeature;
                     if (variableElement.ItemType == ItemTypeEnum.IndividualElement)
                     {
-                        idFeature = fileResult.LookUpFeature(FeatureType.VariableStructure);
+                        idFeature = fileResult.LookUpFeature(FeatureType.MemberId);
                     }
                     else
                     {
-                        idFeature = fileResult.LookUpFeature(FeatureType.BlockReference);
+                        idFeature = fileResult.LookUpFeature(FeatureType.MemberId);
                     }
 
                     // The children are searched in order and the first child whose id feature

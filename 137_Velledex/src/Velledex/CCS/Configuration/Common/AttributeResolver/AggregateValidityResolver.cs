@@ -122,7 +122,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
             catch (ObjectDisposedException)
             {
-                result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ServerNotConnected), null, AttributeNameEnum.AggregatedValidityValue);
+                result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ServerNotConnected), null, AttributeNameEnum.Validity);
             }
 
             return result;
@@ -227,7 +227,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             var listElement = attrKey.KeyElements.ElementAt(keyElementIndex);
             var attrList = new List<AttributeSpecifier>
             {
-                new AttributeSpecifier(AttributeNameEnum.BadInLimitValue)
+                new AttributeSpecifier(AttributeNameEnum.Validity)
             };
             var builder = new ReferenceIdentifierBuilder();
             var attributeSpecifier = new EddAttributesSpecifier(
@@ -246,7 +246,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             var itemList = items.ToList();
 
-            result = itemList.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.BadInLimitValue);
+            result = itemList.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Validity);
             if (result == null)
             {
                 var configurationStatus = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.StatusNotAvailable);
@@ -287,7 +287,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             // Direct variable references are left to other resolvers; this one handles only
             // indirect access paths.
-            result = attributeName == AttributeNameEnum.AggregatedValidityValue && !IsDirectVariableReferenceId(ddAttributeAccessIdentifier);
+            result = attributeName == AttributeNameEnum.Validity && !IsDirectVariableReferenceId(ddAttributeAccessIdentifier);
             return result;
         }
 

@@ -167,7 +167,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             var keyElement = key.KeyElements.ElementAt(keyElementIndex);
 
             var attributesSpec = new EddAttributesSpecifier((DdItemReferenceIdentifier)(new ReferenceIdentifierBuilder()).CreateNonValueAppendedReferenceIdentifier(attributesSpecifier.DdItemReferenceIdentifier,
-                keyElement.ItemType, keyElement.ItemId), new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.IsVisible) }, context);
+                keyElement.ItemType, keyElement.ItemId), new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Visibility) }, context);
 
             var isVisibleResults = _listDynamicAttributesResolver.GetAttributes(attributesSpec, context);
             if (isVisibleResults == null)
@@ -179,7 +179,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             var listResults = isVisibleResults as IList<AttributeResult> ?? isVisibleResults.ToList();
             var results = listResults;
-            result = results.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.IsVisible);
+            result = results.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Visibility);
             if (result == null)
             {
                 var status = new ConfigurationStatus(Status.StatusCodes.ConfigurationStatusCode.AttributeUnsupported);
@@ -238,7 +238,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     // Only indirect references asking for ValueAndStatus are claimed by this
                     // resolver.
                     result = !IsDirectVariableReferenceId(ddAttributeAccessIdentifier);
-                    result &= attributeName == AttributeNameEnum.ValueAndStatus;
+                    result &= attributeName == AttributeNameEnum.Visibility;
                     break;
             }
             return result;

@@ -106,7 +106,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 // The check runs on the trimmed path, so ItemArrayElement or CollectionMember
                 // elements before the first aggregate type do not count.
-                if(TrimUnimportantTerms(attributeAccessIdentifier.AttributeAccessKey.KeyElements).Any(keyElement => (keyElement.ItemType == ItemTypeEnum.ItemArrayElement || keyElement.ItemType == ItemTypeEnum.CollectionMember)))
+                if(TrimUnimportantTerms(attributeAccessIdentifier.AttributeAccessKey.KeyElements).Any(keyElement => (keyElement.ItemType == ItemTypeEnum.ItemArrayElement || keyElement.ItemType == ItemTypeEnum.Member)))
                 {
                     isDirectVariableReference = false;
                 }

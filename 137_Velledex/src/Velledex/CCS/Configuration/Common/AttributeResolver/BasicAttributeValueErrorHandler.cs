@@ -34,7 +34,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // get this handling through AttributeNames.
             AttributeNames = new List<AttributeNameEnum>
                                  {
-                                     AttributeNameEnum.ID,
+                                     AttributeNameEnum.ItemId,
                                      AttributeNameEnum.ClassKey,
                                      AttributeNameEnum.FormatKey,
                                      AttributeNameEnum.LabelKey,

@@ -104,16 +104,16 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     FunctionalClass functionalClass;
                     BitStatusClass bitStatusClass;
                     var outputClassList = new List<BitOutputClass>();
-                    IFeature itemInfo = eddServiceReference.LookUpFeature(FeatureType.ItemInformation);
+                    IFeature itemInfo = eddServiceReference.LookUpFeature(FeatureType.Value);
                     IFeature labelFeature =
-                        eddServiceReference.LookUpFeature(FeatureType.Label);
+                        eddServiceReference.LookUpFeature(FeatureType.Description);
                     IFeature helpFeature =
                         eddServiceReference.LookUpFeature(FeatureType.Help);
-                    IFeature classFeature = eddServiceReference.LookUpFeature(FeatureType.Class);
+                    IFeature classFeature = eddServiceReference.LookUpFeature(FeatureType.BitFunctionalClass);
                     IFeature observabilityRangeFeature =
-                        eddServiceReference.LookUpFeature(FeatureType.ObservabilityRange);
+                        eddServiceReference.LookUpFeature(FeatureType.BitStatusClass);
                     IFeature modesAffectedFeature =
-                        eddServiceReference.LookUpFeature(FeatureType.ModesAffected);
+                        eddServiceReference.LookUpFeature(FeatureType.BitOutputClass);
                     IList indicators = null;
                     // A child matches only when both item information and label are defined and
                     // the item information converts to the same uint as the last key element's
@@ -140,7 +140,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         }
                         else
                         {
-                            functionalClass = new FunctionalClass(ClassEnum.Undefined, false);
+                            functionalClass = new FunctionalClass(ClassEnum.NotDefined, false);
                         }
 
                         if (observabilityRangeFeature.IsDefined)

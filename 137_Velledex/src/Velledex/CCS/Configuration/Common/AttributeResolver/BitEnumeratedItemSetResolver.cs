@@ -41,11 +41,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         {
             // Only the last key element decides; an empty key has no last element, so Last()
             // throws instead of returning false.
-            if (ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.BitEnumeratedItemset)
+            if (ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.BitEnumerations)
             {
                 // A bit-enumerated item set answers just the BitEnumeratedItems attribute; every
                 // other attribute name on the same key is left to other resolvers.
-                return attributeName == AttributeNameEnum.BitEnumeratedItems;
+                return attributeName == AttributeNameEnum.BitEnumeratedItemSet;
             }
             else
             {
@@ -72,7 +72,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                 foreach (EddServiceReference eddServiceReference in eddServiceReferences)
                 {
-                    IFeature itemKeyFeature = eddServiceReference.LookUpFeature(FeatureType.ItemKey);
+                    IFeature itemKeyFeature = eddServiceReference.LookUpFeature(FeatureType.Value);
 
                     if (!itemKeyFeature.IsDefined)
                     {
@@ -80,7 +80,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         continue;
                     }
 
-                    IFeature labelFeature = eddServiceReference.LookUpFeature(FeatureType.Label);
+                    IFeature labelFeature = eddServiceReference.LookUpFeature(FeatureType.Description);
 
                     if (!labelFeature.IsDefined)
                     {
@@ -104,7 +104,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         help = new Help(string.Empty, false);
                     }
 
-                    IFeature functionalClassFeature = eddServiceReference.LookUpFeature(FeatureType.FunctionalClass);
+                    IFeature functionalClassFeature = eddServiceReference.LookUpFeature(FeatureType.BitFunctionalClass);
 
                     FunctionalClass functionalClass;
 
@@ -119,7 +119,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         functionalClass = new FunctionalClass(default(ClassEnum), false);
                     }
 
-                    IFeature valueStatusClassFeature = eddServiceReference.LookUpFeature(FeatureType.BitStatus);
+                    IFeature valueStatusClassFeature = eddServiceReference.LookUpFeature(FeatureType.BitStatusClass);
 
                     BitStatusClass bitStatusClass;
 
@@ -132,7 +132,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         bitStatusClass = new BitStatusClass(default(BitStatusClassEnum), false);
                     }
 
-                    IFeature bitDefinitionsFeature = eddServiceReference.LookUpFeature(FeatureType.BitEnumerations);
+                    IFeature bitDefinitionsFeature = eddServiceReference.LookUpFeature(FeatureType.BitOutputClass);
 
                     List<BitOutputClass> bitOutputClasss = new List<BitOutputClass>();
 
@@ -178,7 +178,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 }
             }
 
-            AttributeResult attributeResult = new AttributeResult(status, bitEnumeratedItems, AttributeNameEnum.BitEnumeratedItems);
+            AttributeResult attributeResult = new AttributeResult(status, bitEnumeratedItems, AttributeNameEnum.BitEnumeratedItemSet);
 
             return CreateMultipleResults(attributesSpecifier, attributeResult);
         }
@@ -201,13 +201,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // id 0 goes after the existing key elements. For example, a key [Record 5,
                 // BitEnumeratedItemset 7] becomes [Record 5, BitEnumeratedItemset 7,
                 // BitEnumeratedItems 0].
-                ReferenceIdentifierElement keyPart = new ReferenceIdentifierElement(ItemTypeEnum.BitEnumeratedItems, 0);
+                ReferenceIdentifierElement keyPart = new ReferenceIdentifierElement(ItemTypeEnum.BitEnumerations, 0);
 
                 keyParts.AddRange(ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements);
                 keyParts.Add(keyPart);
                 CompoundKey compoundKey = new CompoundKey(keyParts);
 
-                EddChildrenSpecifier eddChildrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.BitEnumeratedItems, compoundKey), context);
+                EddChildrenSpecifier eddChildrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.BitEnumerations, compoundKey), context);
 
                 eddServiceReferences = EddService.GetChildren(eddChildrenSpecifier);
                 status = new ConfigurationStatus();

@@ -77,7 +77,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 foreach (EddServiceReference eddServiceReference in eddServiceReferences)
                 {
-                    IFeature itemKeyFeature = eddServiceReference.LookUpFeature(FeatureType.ItemKey);
+                    IFeature itemKeyFeature = eddServiceReference.LookUpFeature(FeatureType.Value);
 
                     // The first item whose key equals the bit's ItemId wins, and any later
                     // duplicates are ignored.

@@ -53,7 +53,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             return ddAttributeAccessIdentifier.AttributeAccessKey
                        .KeyElements.Last()
                        .ItemType == ItemTypeEnum.ItemRef &&
-                   attributeName == AttributeNameEnum.BitLabel;
+                   attributeName == AttributeNameEnum.Label;
         }
 
         /// <summary>
@@ -106,14 +106,14 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 while (enumeratedItems.MoveNext())
                 {
                     var item = enumeratedItems.Current;
-                    var symbolNumberFeature = item.LookUpFeature(FeatureType.SymbolNumber);
+                    var symbolNumberFeature = item.LookUpFeature(FeatureType.Value);
 
                     // Items without a symbol number are skipped. Convert.ToUInt32 throws if a
                     // defined value is negative or not numeric.
                     if (symbolNumberFeature.IsDefined
                         && Convert.ToUInt32(symbolNumberFeature.Value) == bitItemIdentifier.AttributeAccessKey.KeyElements.Last().ItemId)
                     {
-                        var labelFeature = item.LookUpFeature(FeatureType.Label);
+                        var labelFeature = item.LookUpFeature(FeatureType.Description);
 
                         // A matching item without a label ends the search straight away with
                         // DataElementNotDefined. Later items are not looked at.

@@ -99,7 +99,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             // The result is always reported under Prefix, whatever attribute names the specifier
             // holds.
-            var finalResult = new AttributeResult(status, prefix, AttributeNameEnum.Prefix);
+            var finalResult = new AttributeResult(status, prefix, AttributeNameEnum.ChildPrefix);
 
             return CreateMultipleResults(attributesSpecifier, finalResult);
         }
@@ -115,7 +115,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         {
             // Only the attribute name is checked here. Unsupported item types are only rejected
             // later, in GetAttributes.
-            return attributeName == AttributeNameEnum.Prefix;
+            return attributeName == AttributeNameEnum.ChildPrefix;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 throw new ArgumentNullException(nameof(ddAttributeAccessIdentifier));
             }
 
-            return (attributeName == AttributeNameEnum.EddCycleTime);
+            return (attributeName == AttributeNameEnum.CycleTime);
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(
@@ -76,7 +76,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 result = new AttributeResult(
                     new ConfigurationStatus(StatusCodes.CommonStatus.ServiceIsDisposed),
                     null,
-                    AttributeNameEnum.EddCycleTime);
+                    AttributeNameEnum.CycleTime);
             }
 
             return new List<AttributeResult>

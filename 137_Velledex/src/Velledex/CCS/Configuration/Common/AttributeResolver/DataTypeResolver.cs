@@ -49,7 +49,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             // Stays Undefined_type only if a branch returns without assigning; each branch either
             // sets it or throws.
-            VariableTypeEnum variableType = VariableTypeEnum.Undefined_type;
+            VariableTypeEnum variableType = VariableTypeEnum.Undefined;
 
             switch (attributesSpecifier.DdItemReferenceIdentifier.ResolvedItemType)
             {

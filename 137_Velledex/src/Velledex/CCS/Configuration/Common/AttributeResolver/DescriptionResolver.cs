@@ -72,9 +72,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 									new ReferenceIdentifierElement(ItemTypeEnum.Record, 0u)
 								})), context)))
 								{
-									if (Convert.ToUInt32(child.LookUpFeature(FeatureType.SubIndex).Value) == itemSubIndex)
+									if (Convert.ToUInt32(child.LookUpFeature(FeatureType.Index).Value) == itemSubIndex)
 									{
-										IFeature feature = child.LookUpFeature(FeatureType.VariableName);
+										IFeature feature = child.LookUpFeature(FeatureType.Description);
 										if (feature != null && feature.Value != null)
 										{
 											attributeResult = new AttributeResult(new ConfigurationStatus(), feature.Value.ToString(), AttributeNameEnum.Description);

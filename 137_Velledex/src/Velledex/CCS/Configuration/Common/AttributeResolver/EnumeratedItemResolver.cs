@@ -52,7 +52,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                 // The value is always read from the online workspace, unscaled, so it compares
                 // with the raw enumeration values.
-                GetValueSpecifier getUnscaledValueSpecifier = new GetValueSpecifier(attributesSpecifier.DdItemReferenceIdentifier, _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Online), context.Context);
+                GetValueSpecifier getUnscaledValueSpecifier = new GetValueSpecifier(attributesSpecifier.DdItemReferenceIdentifier, _workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device), context.Context);
 
                 // The begin/end pair is called back to back, so this blocks until the value
                 // arrives; the callback is empty.
@@ -159,13 +159,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 List<ReferenceIdentifierElement> elements = new List<ReferenceIdentifierElement>();
                 // The extra element with unknown type and index 0 is appended after the attribute
                 // key to address its children.
-                ReferenceIdentifierElement element = new ReferenceIdentifierElement(ItemTypeEnum.UnknownItemType, 0);
+                ReferenceIdentifierElement element = new ReferenceIdentifierElement(ItemTypeEnum.Enumerations, 0);
                 elements.AddRange(ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements);
                 elements.Add(element);
 
                 CompoundKey key = new CompoundKey(elements);
 
-                EddChildrenSpecifier childrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.UnknownItemType, key), context);
+                EddChildrenSpecifier childrenSpecifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Enumerations, key), context);
                 eddServiceReferences = EddService.GetChildren(childrenSpecifier);
 
                 // A null list means the item was not found; an empty list stays successful and

@@ -58,7 +58,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 try
                 {
                     var keyElements = new List<ReferenceIdentifierElement>();
-                    var enumeratedItemSetElement = new ReferenceIdentifierElement(ItemTypeEnum.EnumeratedItemSet, 0);
+                    var enumeratedItemSetElement = new ReferenceIdentifierElement(ItemTypeEnum.Enumerations, 0);
 
                     // Order matters: the enumerated item set element is appended after the
                     // attribute's own key elements, so the compound key addresses the item set
@@ -68,7 +68,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                     var compoundKey = new CompoundKey(keyElements);
 
-                    var specifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.EnumeratedItemSet, compoundKey), context);
+                    var specifier = new EddChildrenSpecifier(new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Enumerations, compoundKey), context);
 
                     List<EnumeratedItem> enumeratedItemSet = null;
                     IEnumerable<EddServiceReference> enumeratedReference = EddService.GetChildren(specifier);

@@ -85,8 +85,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                 switch (type)
                 {
-                    case VariableTypeEnum.HartDateAndTime:
-                    case VariableTypeEnum.HartTime:
+                    case VariableTypeEnum.DateTime:
+                    case VariableTypeEnum.TimeValue:
                     case VariableTypeEnum.Duration:
                     case VariableTypeEnum.Time:
                         // The format result is passed as null so the time path never reads a
@@ -109,8 +109,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                 switch (type)
                 {
-                    case VariableTypeEnum.HartDateAndTime:
-                    case VariableTypeEnum.HartTime:
+                    case VariableTypeEnum.DateTime:
+                    case VariableTypeEnum.TimeValue:
                     case VariableTypeEnum.Duration:
                     case VariableTypeEnum.Time:
                         retVal = GetTimeFormat(allResults, type, formatResult);
@@ -164,7 +164,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     return "18.8f";
                 case VariableTypeEnum.Integer:
                     return "d";
-                case VariableTypeEnum.Unsigned:
+                case VariableTypeEnum.UnsignedInteger:
                     return "u";
                 // Types with no default, and Float or Double under any other attribute, yield an
                 // empty string.
@@ -174,7 +174,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         }
 
         /// <summary>
-        /// Gets the time format specific to AttributeNameEnum.Format
+        /// Gets the time format specific to AttributeNameEnum.VariableSize
         /// </summary>
         /// <param name="errorHandledResults">AttributeResult IEnumerable with error handling handled results</param>
         /// <param name="variableType">Type of the variable</param>
@@ -187,7 +187,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // with true here, so a missing style comes back as an unsuccessful result rather than
             // a null.
             AttributeResult dateStyleResult = FetchAttribute(errorHandledResults, AttributeNameEnum.DateStyle, true);
-            AttributeResult timeStyleResult = FetchAttribute(errorHandledResults, AttributeNameEnum.TimeStyle, true);
+            AttributeResult timeStyleResult = FetchAttribute(errorHandledResults, AttributeNameEnum.TimeFormat, true);
             if (dateStyleResult.Status.IsSuccessful)
             {
                 retVal = Convert.ToString(dateStyleResult.Value);
@@ -209,17 +209,17 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 switch (variableType)
                 {
-                    case VariableTypeEnum.HartDateAndTime:
+                    case VariableTypeEnum.DateTime:
                         retVal = "%F %T";
                         break;
-                    case VariableTypeEnum.HartTime:
+                    case VariableTypeEnum.TimeValue:
                     case VariableTypeEnum.Duration:
                         retVal = "%T";
                         break;
                     // A Time variable whose Format attribute converts to a number above 4 gets
                     // date and time, e.g. 5 gives "%F %T" and 4 gives "%T". Format is fetched here
                     // even when the resolver's own attribute is EditFormat or DisplayFormat.
-                    case VariableTypeEnum.Time when Convert.ToUInt32(FetchAttribute(errorHandledResults, AttributeNameEnum.Format, false).Value) > 4:
+                    case VariableTypeEnum.Time when Convert.ToUInt32(FetchAttribute(errorHandledResults, AttributeNameEnum.VariableSize, false).Value) > 4:
                         retVal = "%F %T";
                         break;
                     case VariableTypeEnum.Time:
@@ -250,9 +250,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 new List<AttributeSpecifier>
                 {
                     new AttributeSpecifier(AttributeNameEnum.Type),
-                    new AttributeSpecifier(AttributeNameEnum.Format),
+                    new AttributeSpecifier(AttributeNameEnum.VariableSize),
                     new AttributeSpecifier(_attributeName),
-                    new AttributeSpecifier(AttributeNameEnum.TimeStyle),
+                    new AttributeSpecifier(AttributeNameEnum.TimeFormat),
                     new AttributeSpecifier(AttributeNameEnum.DateStyle)
                 };
 

@@ -48,7 +48,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 throw new ArgumentNullException(nameof(ddAttributeAccessIdentifier));
             }
 
-            return attributeName == AttributeNameEnum.GridOrientation;
+            return attributeName == AttributeNameEnum.Orientation;
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
             catch (ObjectDisposedException)
             {
-                var attrResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.GridOrientation);
+                var attrResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null, AttributeNameEnum.Orientation);
                 return new List<AttributeResult> { attrResult };
             }
 

@@ -30,7 +30,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                         AttributeNameEnum attributeName)
         {
             // Help is resolved for every item type except parameter lists.
-            if (attributeName == AttributeNameEnum.HELP &&
+            if (attributeName == AttributeNameEnum.Help &&
                 ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType !=
                 ItemTypeEnum.IT_PARAMETER_LIST)
             {
@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     {
                         var noHelpResult = new AttributeResult(new ConfigurationStatus(),
                                                                GetNoHelpAvailableString(originalAttributesSpecifier.Context.Context.LanguageName),
-                                                               AttributeNameEnum.HELP);
+                                                               AttributeNameEnum.Help);
 
                         aggregateInfo.AppendString(noHelpResult);
 
@@ -167,7 +167,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     // turn into the no-help text.
                     helpResult = new AttributeResult(new ConfigurationStatus(),
                                                      string.Empty,
-                                                     AttributeNameEnum.HELP);
+                                                     AttributeNameEnum.Help);
                 }
 
                 aggregateInfo.AppendString(helpResult);
@@ -273,7 +273,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                    EddAttributesSpecifier originalAttributesSpecifier,
                                    out AttributeResult attributeResult)
         {
-            var attributesSpecifier = new AttributeSpecifier(AttributeNameEnum.HELP);
+            var attributesSpecifier = new AttributeSpecifier(AttributeNameEnum.Help);
 
             return GetAttributeIfAvailable(referenceIdentifierElement, originalAttributesSpecifier, attributesSpecifier, out attributeResult);
         }
@@ -285,7 +285,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // Member help is looked up across the whole element chain, not just one element.
             return GetAttributeIfAvailable(referenceIdentifierElements,
                                            originalAttributesSpecifier,
-                                           FeatureType.MemberItemHelp,
+                                           FeatureType.Help,
                                            out attributeResult);
         }
     }

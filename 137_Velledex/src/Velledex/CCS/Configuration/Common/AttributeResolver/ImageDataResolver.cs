@@ -22,7 +22,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                         AttributeNameEnum attributeName)
         {
             // Only the attribute name matters; any item type is accepted.
-            return attributeName == AttributeNameEnum.IMAGE_DATA;
+            return attributeName == AttributeNameEnum.ImageData;
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(EddAttributesSpecifier attributesSpecifier,
@@ -33,7 +33,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             var imageData = EddService.GetImageData(attributesSpecifier);
             var attributeResult = new AttributeResult(new ConfigurationStatus(),
                                                       imageData,
-                                                      AttributeNameEnum.IMAGE_DATA);
+                                                      AttributeNameEnum.ImageData);
 
             // The single result is expanded by CreateMultipleResults according to the specifier,
             // so one request can return several results.

@@ -30,7 +30,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         /// <returns>bool</returns>
         public override bool CanResolve(IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
-            return attributeName == AttributeNameEnum.name;
+            return attributeName == AttributeNameEnum.IndexedItemName;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 switch (attributesSpecifier.DdItemReferenceIdentifier.ResolvedItemType)
                 {
                     case ItemTypeEnum.Variable:
-                        var labelSpecifier = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.label) };
+                        var labelSpecifier = new AttributeSpecifier[] { new AttributeSpecifier(AttributeNameEnum.Label) };
                         var labelAttributesSpecifier = new EddAttributesSpecifier(attributesSpecifier.DdItemReferenceIdentifier, labelSpecifier, context);
                         labelResult = EddService.GetAttributes(labelAttributesSpecifier).ToArray();
 
@@ -73,7 +73,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         }
                         else
                         {
-                            attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.NotFound), null, AttributeNameEnum.name);
+                            attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.NotFound), null, AttributeNameEnum.IndexedItemName);
                             break;
                         }
 
@@ -104,22 +104,22 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                         // A lookup that returns no item or no ItemType feature throws here and is
                         // reported as NotFound by the general handler.
-                        var typeFeature = EddService.GetItemById(new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.ItemType, compoundKey), context).LookUpFeature(FeatureType.ItemType);
+                        var typeFeature = EddService.GetItemById(new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.ItemType, compoundKey), context).LookUpFeature(FeatureType.Type);
 
-                        attributeResult = new AttributeResult(new ConfigurationStatus(), typeFeature.Value.ToString(), AttributeNameEnum.name);
+                        attributeResult = new AttributeResult(new ConfigurationStatus(), typeFeature.Value.ToString(), AttributeNameEnum.IndexedItemName);
                         break;
                     default:
-                        attributeResult = new AttributeResult(new ConfigurationStatus(), "", AttributeNameEnum.name);
+                        attributeResult = new AttributeResult(new ConfigurationStatus(), "", AttributeNameEnum.IndexedItemName);
                         break;
                 }
             }
             catch (ObjectDisposedException)
             {
-                attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.SessionClosed), null, AttributeNameEnum.name);
+                attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.SessionClosed), null, AttributeNameEnum.IndexedItemName);
             }
             catch (Exception)
             {
-                attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.NotFound), null, AttributeNameEnum.name);
+                attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.NotFound), null, AttributeNameEnum.IndexedItemName);
             }
 
             return new List<AttributeResult> { attributeResult };

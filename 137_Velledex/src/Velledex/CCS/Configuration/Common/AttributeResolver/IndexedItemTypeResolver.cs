@@ -26,7 +26,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         public override bool CanResolve(IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
             // Only the type attribute is handled; the attribute access identifier is ignored.
-            return attributeName == AttributeNameEnum.type;
+            return attributeName == AttributeNameEnum.IndexedItemType;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             try
             {
                 var typeAttributes = new List<AttributeSpecifier>();
-                var typeSpecifier = new AttributeSpecifier(AttributeNameEnum.label);
+                var typeSpecifier = new AttributeSpecifier(AttributeNameEnum.Label);
                 typeAttributes.Add(typeSpecifier);
                 var typeAttributesSpecifier = new EddAttributesSpecifier(parentItem, typeAttributes, context);
                 labelResult = EddService.GetAttributes(typeAttributesSpecifier).ToList();
@@ -64,12 +64,12 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // value makes this throw, and that exception is not caught here.
                 var typeId = EddService.GetItemById(attributesSpecifier.DdItemReferenceIdentifier, Convert.ToUInt32(labelResult.Last().Value), context).EddServiceReferenceIdentifier.ResolvedItemType;
 
-                var result = new AttributeResult(new ConfigurationStatus(), typeId, AttributeNameEnum.type);
+                var result = new AttributeResult(new ConfigurationStatus(), typeId, AttributeNameEnum.IndexedItemType);
                 return CreateMultipleResults(attributesSpecifier, result);
             }
             catch (ObjectDisposedException)
             {
-                var result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.SessionClosed), null, AttributeNameEnum.type);
+                var result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.SessionClosed), null, AttributeNameEnum.IndexedItemType);
                 return new List<AttributeResult>{result};
             }
         }

@@ -26,7 +26,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
         public override bool CanResolve(IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
-            return attributeName == AttributeNameEnum.IndexedRefArray;
+            return attributeName == AttributeNameEnum.IndexedReferenceArrayDescriptionSet;
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(EddAttributesSpecifier attributesSpecifier, CallHandleContext context)
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             try
             {
                 var attributeSpecifiers = new List<AttributeSpecifier>();
-                var numItemsSpecifier = new AttributeSpecifier(AttributeNameEnum.CountSize);
+                var numItemsSpecifier = new AttributeSpecifier(AttributeNameEnum.NumberOfElements);
                 attributeSpecifiers.Add(numItemsSpecifier);
                 EddAttributesSpecifier childAttributesSpecifier = new EddAttributesSpecifier(ddId, attributeSpecifiers, context);
                 // The CountSize value read here becomes the array element of the compound key
@@ -71,8 +71,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 foreach (var descObject in descObjects)
                 {
                     var index = descObject.LookUpFeature(FeatureType.Index);
-                    var nameFeature = descObject.LookUpFeature(FeatureType.RefName);
-                    var descFeature = descObject.LookUpFeature(FeatureType.ItemDescription);
+                    var nameFeature = descObject.LookUpFeature(FeatureType.SymbolName);
+                    var descFeature = descObject.LookUpFeature(FeatureType.Description);
 
                     // Missing or undefined names and descriptions become empty strings so every
                     // entry still carries both texts.
@@ -85,13 +85,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     descriptions.Add(new IndexedReferenceArrayDescription(Convert.ToUInt32(index.Value), name, desc));
                 }
 
-                var result = new AttributeResult(new ConfigurationStatus(), (object)descriptions, AttributeNameEnum.IndexedRefArray);
+                var result = new AttributeResult(new ConfigurationStatus(), (object)descriptions, AttributeNameEnum.IndexedReferenceArrayDescriptionSet);
 
                 return CreateMultipleResults(attributesSpecifier, result);
             }
             catch (ObjectDisposedException)
             {
-                var result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposedException), null, AttributeNameEnum.IndexedRefArray);
+                var result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposedException), null, AttributeNameEnum.IndexedReferenceArrayDescriptionSet);
 
                 return new List<AttributeResult> { result };
             }

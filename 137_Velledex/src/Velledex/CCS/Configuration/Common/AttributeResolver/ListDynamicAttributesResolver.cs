@@ -62,8 +62,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // Only maximum, minimum and element count are accepted, whatever the identifier.
             switch (attributeName)
             {
-                case AttributeNameEnum.MaximumNumber:
-                case AttributeNameEnum.MinimumNumber:
+                case AttributeNameEnum.First:
+                case AttributeNameEnum.Last:
                 case AttributeNameEnum.ElementCount:
                     return true;
                 default:
@@ -143,8 +143,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     value = new Value(cntView,new Timestamp(DateTime.UtcNow,DateTime.UtcNow),new DataQuality());
                     break;
 
-                case AttributeNameEnum.MaximumNumber:
-                case AttributeNameEnum.MinimumNumber:
+                case AttributeNameEnum.First:
+                case AttributeNameEnum.Last:
                     var elementRid = CreateElementRid(workspace, listRid, attributeSpecifier.AttributeName, context);
                     // The callback is empty because EndGetValue waits for the result; the call is
                     // synchronous.
@@ -188,7 +188,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.ListElementAccess, 0));
 
             // Maximum reads record definition 0; minimum reads the last one, at count minus one.
-            if (attributeName == AttributeNameEnum.MaximumNumber)
+            if (attributeName == AttributeNameEnum.First)
             {
                 keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.RecordDefinition, 0));
             }

@@ -21,7 +21,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         public MenuStyleValueErrorHandler() : base()
         {
             AttributeNames = new List<AttributeNameEnum>() {
-                AttributeNameEnum.Style
+                AttributeNameEnum.MenuStyle
             };
         }
 

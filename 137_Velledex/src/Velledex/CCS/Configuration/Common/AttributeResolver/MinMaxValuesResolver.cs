@@ -73,8 +73,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // An item with no children yields a successful result holding an empty pair list.
                 foreach (var child in children)
                 {
-                    var childMinFeature = child.LookUpFeature(FeatureType.Min);
-                    var childMaxFeature = child.LookUpFeature(FeatureType.Max);
+                    var childMinFeature = child.LookUpFeature(FeatureType.MinValue);
+                    var childMaxFeature = child.LookUpFeature(FeatureType.MaxValue);
 
                     // Both bounds must be defined; one missing bound fails the whole attribute,
                     // not just that pair.

@@ -33,7 +33,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // Only identifiers whose last key element is a parameter are handled; an empty key
             // element list would make Last throw.
             var lastKeyElementItemTypeIsParam = ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.Parameter;
-            return attributeName == AttributeNameEnum.EngineeringUnits && lastKeyElementItemTypeIsParam;
+            return attributeName == AttributeNameEnum.Units && lastKeyElementItemTypeIsParam;
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(EddAttributesSpecifier attributesSpecifier, CallHandleContext context)
@@ -43,7 +43,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 //We need Type and Time Units for parameters
                 var attributeSpecifications = new List<AttributeSpecifier>
                 {
-                    new AttributeSpecifier(AttributeNameEnum.ArithmeticTypePrimary),
+                    new AttributeSpecifier(AttributeNameEnum.VariableType),
                     new AttributeSpecifier(AttributeNameEnum.TimeScale)
                 };
 
@@ -60,7 +60,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 // A disposed handle is reported as an InvalidHandle result for EngineeringUnits
                 // instead of throwing.
-                var attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.InvalidHandle), null, AttributeNameEnum.EngineeringUnits);
+                var attributeResult = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.InvalidHandle), null, AttributeNameEnum.Units);
                 return new List<AttributeResult>() { attributeResult };
             }
         }
@@ -115,7 +115,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidData), "Received unexpected value for Time Scale");
             }
 
-            return new AttributeResult(new ConfigurationStatus(), new TimeValueUnits(timeValue), AttributeNameEnum.EngineeringUnits);
+            return new AttributeResult(new ConfigurationStatus(), new TimeValueUnits(timeValue), AttributeNameEnum.Units);
         }      
     }
 }

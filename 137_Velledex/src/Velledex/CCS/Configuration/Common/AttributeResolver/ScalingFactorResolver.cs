@@ -52,7 +52,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 var timeScaleResult = FetchAttribute(dataList, AttributeNameEnum.TimeScale, false);
                 // The time-scale value is cast directly, so a null or non-enum value throws here
                 // instead of falling through to the stored factor.
-                if ((VariableTypeEnum)timeScaleResult.Value == VariableTypeEnum.VisString)
+                if ((VariableTypeEnum)timeScaleResult.Value == VariableTypeEnum.Visible)
                 {
                     var timeValueResult = FetchAttribute(dataList, AttributeNameEnum.TimeValue, true);
 

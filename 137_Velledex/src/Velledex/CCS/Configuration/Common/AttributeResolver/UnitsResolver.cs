@@ -21,7 +21,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
     public abstract class UnitsResolver : AttributeResolver
     {
         protected IWorkspaceDirector WorkspaceDirector { get; set; }
-        const AttributeNameEnum AttributeName = AttributeNameEnum.UnitsIndex;
+        const AttributeNameEnum AttributeName = AttributeNameEnum.Units;
         /// <summary>
         /// The workspace director is required because units without an ISO code can only be found
         /// by reading a live variable value.
@@ -38,7 +38,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         protected AttributeResult GetArithmeticUnits(EddAttributesSpecifier attributesSpecifier,
             IEnumerable<AttributeResult> errorHandledResults, CallHandleContext context)
         {
-            var attributeResult = FetchAttribute(errorHandledResults, AttributeNameEnum.IsoCode, true);
+            var attributeResult = FetchAttribute(errorHandledResults, AttributeNameEnum.ConstantUnits, true);
             var data = attributeResult.Value;
             // An empty ISO code counts as absent, so a blank string falls through to the
             // units-relation lookup instead of producing empty units.
@@ -47,7 +47,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 return  GetUnitRelationDefinedUnits(attributesSpecifier, context);
             }
             // Units taken from the ISO code are never flagged as default.
-            return new AttributeResult(new ConfigurationStatus(), new ArithmeticUnits(false, data.ToString()), AttributeNameEnum.UnitsIndex);
+            return new AttributeResult(new ConfigurationStatus(), new ArithmeticUnits(false, data.ToString()), AttributeNameEnum.Units);
         }
 
         private AttributeResult GetUnitRelationDefinedUnits(EddAttributesSpecifier attributesSpecifier, CallHandleContext context)
@@ -81,14 +81,14 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     var parameterType = EddService.GetParameterTypeAndSize(referenceIdentifier, context).Type;
                     switch (parameterType)
                     {
-                        case VariableTypeEnum.EnumeratedVariable:
+                        case VariableTypeEnum.Enumerated:
                         case VariableTypeEnum.Double:
                             // Enumerated variables and doubles are both matched against an
                             // enumeration child list, but each uses its own enumeration item type.
                             var attRefId = MakeAttKeyRefIdentifier(referenceIdentifier,
-                                parameterType == VariableTypeEnum.EnumeratedVariable
-                                    ? ItemTypeEnum.DDParameterEnumerationItem
-                                    : ItemTypeEnum.DDVariableEnumerationItem);
+                                parameterType == VariableTypeEnum.Enumerated
+                                    ? ItemTypeEnum.Enumerations
+                                    : ItemTypeEnum.Enumerations);
                             var collection = EddService.GetChildren(new EddChildrenSpecifier(attRefId, context));
                             object calculatedUnits = null;
                             ConfigurationStatus unitsStatus;
@@ -105,9 +105,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                 {
                                     // The first child whose value equals the index wins; later
                                     // duplicates are ignored.
-                                    if (Convert.ToUInt32(eddChild.LookUpFeature(FeatureType.ValueFeature).Value) == index)
+                                    if (Convert.ToUInt32(eddChild.LookUpFeature(FeatureType.Value).Value) == index)
                                     {
-                                        var value = eddChild.LookUpFeature(FeatureType.Name).Value.ToString();
+                                        var value = eddChild.LookUpFeature(FeatureType.SymbolName).Value.ToString();
                                         calculatedUnits = new ArithmeticUnits(isDefault, value);
                                         foundItem = true;
                                         break;
@@ -124,13 +124,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                             else
                                 unitsStatus = new ConfigurationStatus(ConfigurationStatusCode.InvalidAttributeForVariable);
 
-                            attributeResult = new AttributeResult(unitsStatus, calculatedUnits, AttributeNameEnum.UnitsIndex);
+                            attributeResult = new AttributeResult(unitsStatus, calculatedUnits, AttributeNameEnum.Units);
                             break;
                         case VariableTypeEnum.Ascii:
                             if (dataQuality.Quality.IsUsable)
-                                attributeResult = new AttributeResult(new ConfigurationStatus(), new ArithmeticUnits(dataQuality.Quality.IsDefault, dataQuality.Data.ToString()), AttributeNameEnum.UnitsIndex);
+                                attributeResult = new AttributeResult(new ConfigurationStatus(), new ArithmeticUnits(dataQuality.Quality.IsDefault, dataQuality.Data.ToString()), AttributeNameEnum.Units);
                             else
-                                attributeResult = new AttributeResult(new ConfigurationStatus(ConfigurationStatusCode.InvalidAttributeForVariable), null, AttributeNameEnum.UnitsIndex);
+                                attributeResult = new AttributeResult(new ConfigurationStatus(ConfigurationStatusCode.InvalidAttributeForVariable), null, AttributeNameEnum.Units);
                             break;
                         default:
                             // Units variables of any other type are rejected with
@@ -139,14 +139,14 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     }
                 }
                 else
-                    attributeResult = new AttributeResult(status, null, AttributeNameEnum.UnitsIndex);
+                    attributeResult = new AttributeResult(status, null, AttributeNameEnum.Units);
 
             }
             catch (ObjectDisposedException)
             {
                 // A disposed async operation becomes an AsyncOperationNotTracked result with no
                 // units, instead of an exception.
-                attributeResult = new AttributeResult(new ConfigurationStatus(CommonStatus.AsyncOperationNotTracked), null, AttributeNameEnum.UnitsIndex);
+                attributeResult = new AttributeResult(new ConfigurationStatus(CommonStatus.AsyncOperationNotTracked), null, AttributeNameEnum.Units);
             }
 
             return attributeResult;

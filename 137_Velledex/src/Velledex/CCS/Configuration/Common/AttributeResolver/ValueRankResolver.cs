@@ -28,7 +28,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             if (ddAttributeAccessIdentifier == null)
                 throw new ArgumentNullException("ddAttributeAccessIdentifier");
 
-            return attributeName == AttributeNameEnum.VALUE_RANK;
+            return attributeName == AttributeNameEnum.ValueRank;
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(EddAttributesSpecifier attributesSpecifier, CallHandleContext context)
@@ -41,8 +41,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             switch (attributesSpecifier.DdItemReferenceIdentifier.ResolvedItemType)
             {
-                case ItemTypeEnum.VALUE_ARRAY:
-                case ItemTypeEnum.LIST:
+                case ItemTypeEnum.ValueArray:
+                case ItemTypeEnum.List:
                     {
                         // The outer array or list counts as the first dimension. The call below
                         // adds one for each nested array or list element type.
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         CalculateValueRank(attributesSpecifier.DdItemReferenceIdentifier, context, ref valueRank);
                         break;
                     }
-                case ItemTypeEnum.VARIABLE:
+                case ItemTypeEnum.Variable:
                     {
                         break;
                     }
@@ -62,7 +62,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     }
             }
 
-            return new List<AttributeResult>() { new AttributeResult(new ConfigurationStatus(), valueRank, AttributeNameEnum.VALUE_RANK) };
+            return new List<AttributeResult>() { new AttributeResult(new ConfigurationStatus(), valueRank, AttributeNameEnum.ValueRank) };
         }
 
         private void CalculateValueRank(DdItemReferenceIdentifier ddItemReferenceIdentifier, CallHandleContext context, ref int nValueRank)
@@ -71,7 +71,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // exactly one TYPE attribute is asked for.
             var attributeResult = EddService
                 .GetAttributes(new EddAttributesSpecifier(ddItemReferenceIdentifier,
-                    new[] { new AttributeSpecifier(AttributeNameEnum.TYPE) }, context))
+                    new[] { new AttributeSpecifier(AttributeNameEnum.VariableType) }, context))
                 .Single();
 
             if (!attributeResult.Status.IsSuccessful)
@@ -88,12 +88,12 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             switch (typeItem.EddServiceReferenceIdentifier.ResolvedItemType)
             {
-                case ItemTypeEnum.VALUE_ARRAY:
-                case ItemTypeEnum.LIST:
+                case ItemTypeEnum.ValueArray:
+                case ItemTypeEnum.List:
                     {
                         break;
                     }
-                case ItemTypeEnum.VARIABLE:
+                case ItemTypeEnum.Variable:
                     {
                         // A variable element type ends the chain without adding to the rank.
                         return;

@@ -42,7 +42,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
         public override bool CanResolve(IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
-            return attributeName == AttributeNameEnum.MaxViewValue || attributeName == AttributeNameEnum.MinViewValue;
+            return attributeName == AttributeNameEnum.ViewMax || attributeName == AttributeNameEnum.ViewMin;
         }
 
         /// <summary>
@@ -57,11 +57,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             switch (attributeSpecifier.Attribute.AttributeName)
             {
-                case AttributeNameEnum.MaxViewValue:
-                    attribute = AttributeNameEnum.MaxAxisValue;
+                case AttributeNameEnum.ViewMax:
+                    attribute = AttributeNameEnum.MaxValue;
                     break;
-                case AttributeNameEnum.MinViewValue:
-                    attribute = AttributeNameEnum.MinAxisValue;
+                case AttributeNameEnum.ViewMin:
+                    attribute = AttributeNameEnum.MinValue;
                     break;
                 default:
                     throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.AttributeNotFound));
@@ -71,8 +71,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // ignored.
             var axisSpecifier = new EddAttributesSpecifier(attributeSpecifier.DdItemReferenceIdentifier, new List<AttributeSpecifier>()
             {
-                new AttributeSpecifier(AttributeNameEnum.MaxAxisValue),
-                new AttributeSpecifier(AttributeNameEnum.MinAxisValue)
+                new AttributeSpecifier(AttributeNameEnum.MaxValue),
+                new AttributeSpecifier(AttributeNameEnum.MinValue)
             }, context);
             results = _axisMinMaxResolver.GetAttributes(axisSpecifier, context);
 
@@ -173,11 +173,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     // including values already resolved.
                     switch (attributeName)
                     {
-                        case AttributeNameEnum.MaxViewValue:
-                            axisSpecifiers.Add(new AttributeSpecifier(AttributeNameEnum.MaxAxisValue));
+                        case AttributeNameEnum.ViewMax:
+                            axisSpecifiers.Add(new AttributeSpecifier(AttributeNameEnum.MaxValue));
                             break;
-                        case AttributeNameEnum.MinViewValue:
-                            axisSpecifiers.Add(new AttributeSpecifier(AttributeNameEnum.MinAxisValue));
+                        case AttributeNameEnum.ViewMin:
+                            axisSpecifiers.Add(new AttributeSpecifier(AttributeNameEnum.MinValue));
                             break;
                         default:
                             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.AttributeNotFound));
@@ -198,13 +198,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                     // Any result other than MaxAxisValue is mapped to MinViewValue, so the wrapped
                     // resolver's statuses and values pass through under the view names.
-                    if (resultItem.AttributeName == AttributeNameEnum.MaxAxisValue)
+                    if (resultItem.AttributeName == AttributeNameEnum.MaxValue)
                     {
-                        attName = AttributeNameEnum.MaxViewValue;
+                        attName = AttributeNameEnum.ViewMax;
                     }
                     else
                     {
-                        attName = AttributeNameEnum.MinViewValue;
+                        attName = AttributeNameEnum.ViewMin;
                     }
 
                     AttributeResult result = new AttributeResult(resultItem.Status, resultItem.Value, attName);

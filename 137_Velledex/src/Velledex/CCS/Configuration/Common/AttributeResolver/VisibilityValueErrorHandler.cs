@@ -17,7 +17,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
         public VisibilityValueErrorHandler()
         {
-            AttributeNames = new List<AttributeNameEnum>(){ AttributeNameEnum.VisibilityValue};
+            AttributeNames = new List<AttributeNameEnum>(){ AttributeNameEnum.Visibility};
         }
 
         public AttributeResult ErrorHandleAttributeResult(AttributeResult attributeResult)

@@ -35,7 +35,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // alone.
             if (ddAttributeAccessIdentifier == null) { throw new ArgumentNullException(nameof(ddAttributeAccessIdentifier)); }
             
-            return attributeName == AttributeNameEnum.WIDTH;
+            return attributeName == AttributeNameEnum.Width;
         }
 
         /// <inheritdoc/>
@@ -77,7 +77,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             catch(ObjectDisposedException)
             {
                 // When this exception occurs, we should send a common status 'Connection Lost' to the host. 
-                result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ConnectionLost), null, AttributeNameEnum.WIDTH);
+                result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ConnectionLost), null, AttributeNameEnum.Width);
             }
 
             // The caller always gets exactly one result, whether from the service, the default or

@@ -31,7 +31,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
                 // The casts assume a Fieldbus response and payload, and Last throws if the key has
                 // no elements.
-                if (((FfSendRequestPayload)sendRequestPayload).ReferenceIdentifier.AttributeAccessKey.KeyElements.ToList().Last().ItemType == ItemTypeEnum.VARIABLE)
+                if (((FfSendRequestPayload)sendRequestPayload).ReferenceIdentifier.AttributeAccessKey.KeyElements.ToList().Last().ItemType == ItemTypeEnum.Variable)
                 {
                     IConfigurationBuiltinArgument argument;
                     argumentList.GetArgument(0, out argument);

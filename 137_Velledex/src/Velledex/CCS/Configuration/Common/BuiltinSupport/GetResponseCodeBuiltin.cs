@@ -36,7 +36,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
                 // Only a response for a variable is accepted; any other final item type makes the
                 // context invalid.
-                if (keyElements.Last().ItemType != ItemTypeEnum.VARIABLE)
+                if (keyElements.Last().ItemType != ItemTypeEnum.Variable)
                 {
                     return ConfigurationBuiltinArgumentReturnValues.ContextInvalidReturn;
                 }

@@ -352,11 +352,11 @@ namespace Velledex.CCS.Configuration.Common.Data
                 // Only structured item types may be expanded into element identifiers. Any other
                 // type raises an invalid-identifier status that names the item id of the last key
                 // element.
-                if (itemType != ItemTypeEnum.RECORD
+                if (itemType != ItemTypeEnum.Record
                     && itemType != ItemTypeEnum.ARRAY
-                    && itemType != ItemTypeEnum.LIST
-                    && itemType != ItemTypeEnum.COLLECTION
-                    && itemType != ItemTypeEnum.FILE)
+                    && itemType != ItemTypeEnum.List
+                    && itemType != ItemTypeEnum.Collection
+                    && itemType != ItemTypeEnum.File)
                 {
                     ReferenceIdentifierElement referenceIdentifierElement = ((IdedItemReferenceIdentifier)containerRid).AttributeAccessKey.KeyElements.Last();
                     string message = string.Format("GetContainerElements() receives non-container item ({0}, {1})", referenceIdentifierElement.ItemId, itemType.ToString());
@@ -371,13 +371,13 @@ namespace Velledex.CCS.Configuration.Common.Data
 
                 IEnumerable<AttributeSpecifier> attrSpecifiers = new AttributeSpecifier[1]
                 {
-                    new AttributeSpecifier(AttributeNameEnum.TYPE_DEFINITION)
+                    new AttributeSpecifier(AttributeNameEnum.TypeDefinition)
                 };
                 EddAttributesSpecifier attributesSpecifier = new EddAttributesSpecifier((DdItemReferenceIdentifier)containerRid, attrSpecifiers, context);
                 AttributeResult[] array = eddService.GetAttributes(attributesSpecifier).ToArray();
                 // The type definition is fetched only as a check; its value is not used. A missing
                 // or failed result stops the call before any element identifiers are built.
-                AttributeResult attributeResult = array.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TYPE_DEFINITION);
+                AttributeResult attributeResult = array.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
                 if (attributeResult == null)
                     throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.StatusAttributeNotFound), "Failed to get type definition");
@@ -405,7 +405,7 @@ namespace Velledex.CCS.Configuration.Common.Data
             {
                 IEnumerable<AttributeSpecifier> attrSpecifiers = new AttributeSpecifier[1]
                 {
-                    new AttributeSpecifier(AttributeNameEnum.VAR_TYPE)
+                    new AttributeSpecifier(AttributeNameEnum.VariableType)
                 };
                 EddAttributesSpecifier attributesSpecifier = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, attrSpecifiers, context);
                 // Single throws unless exactly one result comes back for the one requested

@@ -453,7 +453,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 				ItemTypeEnum actualItemType = childSpecifier.DdItemReferenceIdentifier.ResolvedItemType;
 				if (actualItemType == ItemTypeEnum.BitEnumeration)
 				{
-					actualItemType = ItemTypeEnum.VariableReference;
+					actualItemType = ItemTypeEnum.Variable;
 				}
 
 				Reference childReference = this._referenceBuilderLocator.GetReferenceBuilder(actualItemType).Build(eddServiceReference, childSpecifier.DdItemReferenceIdentifier);
@@ -536,7 +536,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			}
 
 			var eddReferences = this._eddService.GetCriticalParameters(criticalParameterSpecifier, context);
-			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.CriticalParameter), eddReferences, criticalParameterSpecifier.ParentReferenceIdentifier);
+			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.CriticalParameters), eddReferences, criticalParameterSpecifier.ParentReferenceIdentifier);
 
 			return new GetCriticalParametersResult(new ConfigurationStatus(), references);
 		}
@@ -597,10 +597,10 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 
 					switch (currentElement.ItemType)
 					{
-						case ItemTypeEnum.VariableReference:
-						case ItemTypeEnum.RecordReference:
+						case ItemTypeEnum.Variable:
+						case ItemTypeEnum.Record:
 						case ItemTypeEnum.ArrayReference:
-						case ItemTypeEnum.ListReference:
+						case ItemTypeEnum.List:
 							{
 								EddServiceReference tempEddServiceReference = this._eddService.GetParameterById(referenceIdentifier, currentElement.ItemId, context);
 								Reference tempReference = this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.Parameter).Build(tempEddServiceReference, referenceIdentifier);
@@ -775,7 +775,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 		public GetWriteAsOneSetResult GetWriteAsOneSet(GetWriteAsOneSetSpecifier writeAsOneSetSpecifier, CallHandleContext context)
 		{
 			var eddReferences = this._eddService.GetWriteAsOneSet(writeAsOneSetSpecifier.ParentReferenceIdentifier, context);
-			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.WaO), eddReferences, writeAsOneSetSpecifier.ParentReferenceIdentifier);
+			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.WriteAsOne), eddReferences, writeAsOneSetSpecifier.ParentReferenceIdentifier);
 
 			return new GetWriteAsOneSetResult(new ConfigurationStatus(), references);
 		}
@@ -1407,7 +1407,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 							// The record member's Name feature is used as a top-level parameter
 							// name. The member is then resolved again as a parameter under the
 							// original parent.
-							string mungedMemberName = eddChildByNameResult.LookUpFeature(FeatureType.Name).Value.ToString();
+							string mungedMemberName = eddChildByNameResult.LookUpFeature(FeatureType.SymbolName).Value.ToString();
 							EddParameterByNameSpecifier eddParameterByNameSpecifier =
 								new EddParameterByNameSpecifier(
 									parentReferenceIdentifier,

@@ -30,7 +30,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 throw new ArgumentNullException(nameof(ddAttributeAccessIdentifier));
             }
 
-            return attributeName == AttributeNameEnum.AxisScaling;
+            return attributeName == AttributeNameEnum.Scaling;
         }
 
         public override IEnumerable<AttributeResult> GetAttributes(EddAttributesSpecifier attributesSpecifier, CallHandleContext context)
@@ -60,7 +60,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // A disposed session becomes an ObjectDisposed status result instead of an
                 // exception.
                 result = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed), null,
-                    AttributeNameEnum.AxisScaling);
+                    AttributeNameEnum.Scaling);
             }
 
             return new List<AttributeResult>() { result };

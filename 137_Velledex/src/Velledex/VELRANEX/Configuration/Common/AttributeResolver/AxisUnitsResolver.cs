@@ -31,7 +31,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // ArgumentNullException.
             if (ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.Axis)
             {
-                return attributeName == AttributeNameEnum.AxisUnits;
+                return attributeName == AttributeNameEnum.Units;
             }
 
             return false;
@@ -51,7 +51,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                 // Only the units index is requested, whatever attributes the caller asked for; the
                 // requested attributes are applied again in CreateMultipleResults.
-                var attributeSpecifier = new AttributeSpecifier(AttributeNameEnum.AxisUnitsIndex);
+                var attributeSpecifier = new AttributeSpecifier(AttributeNameEnum.Units);
                 attributeSpecifierList.Add(attributeSpecifier);
 
                 // The new specifier keeps the caller's item reference and context, so the index is
@@ -72,7 +72,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // A disposed session gives a single ObjectDisposed result for AxisUnits, whatever
                 // attributes were requested.
                 var attRes = new AttributeResult(new ConfigurationStatus(StatusCodes.CommonStatus.ObjectDisposed),
-                    null, AttributeNameEnum.AxisUnits);
+                    null, AttributeNameEnum.Units);
                 result = new List<AttributeResult>() { attRes };
             }
             return result;

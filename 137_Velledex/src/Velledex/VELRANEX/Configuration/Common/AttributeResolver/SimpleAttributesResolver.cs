@@ -21,24 +21,24 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         /// </summary>
         private static readonly List<AttributeNameEnum> SupportedNonAggregateAttributes = new List<AttributeNameEnum>
         {
-            AttributeNameEnum.SCALING_FACTOR,
-            AttributeNameEnum.MINVAL,
-            AttributeNameEnum.MIN_VALUE,
-            AttributeNameEnum.MAXVAL,
-            AttributeNameEnum.MAX_VALUE,
+            AttributeNameEnum.ScalingFactor,
+            AttributeNameEnum.MinValue,
+            AttributeNameEnum.MinValue,
+            AttributeNameEnum.MaxValue,
+            AttributeNameEnum.MaxValue,
             AttributeNameEnum.LOCKED,
             AttributeNameEnum.POST_FUNCTIONS,
             AttributeNameEnum.PROCESSVAR_DATAINDEX,
             AttributeNameEnum.OFFSET_VALUES,
             AttributeNameEnum.GRAPH_ANNOTATION,
-            AttributeNameEnum.TYPE,
-            AttributeNameEnum.LABEL,
+            AttributeNameEnum.VariableType,
+            AttributeNameEnum.Label,
             AttributeNameEnum.UNIT_RELATION,
             AttributeNameEnum.TIME_LENGTH,
             AttributeNameEnum.TIME_VALUE_ARRAY,
             AttributeNameEnum.DATE_FORMAT,
             AttributeNameEnum.NUMBER_FORMAT,
-            AttributeNameEnum.ENUMS,
+            AttributeNameEnum.EnumeratedItemSet,
             AttributeNameEnum.RESPONSE_CODES,
             AttributeNameEnum.MASK,
             AttributeNameEnum.STRING_ENCODING_FORMAT,
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         /// </summary>
         private static readonly List<AttributeNameEnum> AggregateAttributes = new List<AttributeNameEnum>
         {
-            AttributeNameEnum.VALIDITY,
+            AttributeNameEnum.Validity,
             AttributeNameEnum.EVENT_OBJECT
         };
 
@@ -113,11 +113,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     // The type is known without querying the EDD
                     foreach (AttributeSpecifier attributeSpecifier in attributesSpecifier.Attributes)
                     {
-                        if (attributeSpecifier.AttributeName == AttributeNameEnum.TYPE)
+                        if (attributeSpecifier.AttributeName == AttributeNameEnum.VariableType)
                         {
                             // TYPE is always reported as BIT_ENUMERATED with a successful status
                             // for this item kind; the EDD is never asked.
-                            presetResults.Add(new AttributeResult(new ConfigurationStatus(), VariableTypeEnum.BIT_ENUMERATED, AttributeNameEnum.TYPE));
+                            presetResults.Add(new AttributeResult(new ConfigurationStatus(), VariableTypeEnum.BitEnumerated, AttributeNameEnum.VariableType));
                         }
                         else
                         {

@@ -26,7 +26,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         /// <inheritdoc />
         public override bool CanResolve(IDdAttributeAccessIdentifier ddAttributeAccessIdentifier, AttributeNameEnum attributeName)
         {
-            return attributeName == AttributeNameEnum.UNSCALED_MIN_MAX_VALUES;
+            return attributeName == AttributeNameEnum.UnscaledMinMaxValues;
         }
 
         /// <inheritdoc />
@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             // A DD_VARIABLE element with id 0 is appended to the attribute access key so that the
             // children of the attribute are queried as variables.
-            ReferenceIdentifierElement referenceIdentifierElement = new ReferenceIdentifierElement(ItemTypeEnum.DD_VARIABLE, 0u);
+            ReferenceIdentifierElement referenceIdentifierElement = new ReferenceIdentifierElement(ItemTypeEnum.MinMaxValues, 0u);
 
             childrenKeyElements.AddRange(attributeAccessId.AttributeAccessKey.KeyElements);
             childrenKeyElements.Add(referenceIdentifierElement);
@@ -55,7 +55,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             EddChildrenSpecifier childrenSpecifier =
                 new EddChildrenSpecifier(
-                                         new AttributeKeywordReferenceIdentifier(ItemTypeEnum.DD_VARIABLE, childrenKey),
+                                         new AttributeKeywordReferenceIdentifier(ItemTypeEnum.MinMaxValues, childrenKey),
                                          context
                                         );
 
@@ -88,7 +88,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // With no children the result is still successful but holds an empty list.
             IEnumerable<MinMaxPair> unscaledMinMaxValues = minMaxPairs;
 
-            AttributeResult result = new AttributeResult(new ConfigurationStatus(), unscaledMinMaxValues, AttributeNameEnum.UNSCALED_MIN_MAX_VALUES);
+            AttributeResult result = new AttributeResult(new ConfigurationStatus(), unscaledMinMaxValues, AttributeNameEnum.UnscaledMinMaxValues);
 
             // The same result is turned into the results for the whole specifier, not only
             // UNSCALED_MIN_MAX_VALUES.

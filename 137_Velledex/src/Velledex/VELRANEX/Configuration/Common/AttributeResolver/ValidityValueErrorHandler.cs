@@ -29,7 +29,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // This handler applies only to VALIDITY.
             AttributeNames = new List<AttributeNameEnum>
             {
-                AttributeNameEnum.VALIDITY
+                AttributeNameEnum.Validity
             };
         }
 

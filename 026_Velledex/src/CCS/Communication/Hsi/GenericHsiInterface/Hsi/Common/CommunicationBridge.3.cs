@@ -229,7 +229,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 // Entries of type None are skipped but keep their slot, so the result always has
                 // the input's length and order. For example, [Float, None, Ascii] gives [Float
                 // info, null, Ascii info]; callers must expect null elements.
-                if (parameterTypeAndSizeList[index].Type == VariableTypeEnum.None)
+                if (parameterTypeAndSizeList[index].Type == VariableTypeEnum.Undefined)
                 {
                     continue;
                 }
@@ -257,11 +257,11 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     variableType = EddVariableType.Boolean;
                     break;
 
-                case VariableTypeEnum.Bitstring:
+                case VariableTypeEnum.BitString:
                     variableType = EddVariableType.Bitstring;
                     break;
 
-                case VariableTypeEnum.Time_Value:
+                case VariableTypeEnum.TimeValue:
                     variableType = EddVariableType.TimeValue;
                     break;
 
@@ -296,7 +296,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     variableType = EddVariableType.Integer;
                     break;
 
-                case VariableTypeEnum.BitEnum:
+                case VariableTypeEnum.BitEnumerated:
                     variableType = EddVariableType.BitEnumerated;
                     break;
 
@@ -308,11 +308,11 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     variableType = EddVariableType.Visible;
                     break;
 
-                case VariableTypeEnum.Date_And_Time:
+                case VariableTypeEnum.DateTime:
                     variableType = EddVariableType.DateAndTime;
                     break;
 
-                case VariableTypeEnum.Unsigned:
+                case VariableTypeEnum.UnsignedInteger:
                     variableType = EddVariableType.UnsignedInteger;
                     break;
 
