@@ -21,7 +21,7 @@ using Velledex.CCS.Fdi.Core;
 /// Handles the requests for the GPE device.
 /// Creates the device requests and evaluates the responses of the GPE device.
 /// </summary>
-public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilityProvider
+public class GpeRequestHandler : GpeProtocolBase, IWriteHandler
 {
     #region Fields
 
@@ -38,7 +38,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <summary>
     /// Gets or sets the command selector locator.
     /// </summary>
-    private IHartItemsParser CommandSelectorLocator { get; set; }
+    private ICommandBuilderFactory CommandSelectorLocator { get; set; }
 
     /// <summary>
     /// Gets or sets the circular dependency checker.
@@ -51,7 +51,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <value>
     /// The type of the protocol.
     /// </value>
-    public Type GpeProtocolType { get; private set; }
+    public Type ValueType { get; private set; }
 
     #endregion Fields
 
@@ -72,7 +72,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// or hartItemsParser
     /// or circularDependencyChecker
     /// </exception>
-    public GpeRequestHandler(IHartItemsParser commandSelectorLocator,
+    public GpeRequestHandler(ICommandBuilderFactory commandSelectorLocator,
                              IWorkspaceDirector aWorkspace,
                              IEddService aEddService,
                              ICommandHandler hartItemsParser,
@@ -97,7 +97,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
         this.configurationSettings = aConfigurationSettings;
 
         this.CommandSelectorLocator = commandSelectorLocator;
-        this.GpeProtocolType = typeof(GpeProtocol);
+        this.ValueType = typeof(GpeProtocol);
 
         this.commandHandler = hartItemsParser;
 
@@ -127,12 +127,12 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// systemId
     /// or referenceIdentifier
     /// </exception>
-    public GpeRequest CreateGpeRequest(SystemId systemid,
+    public AsyncRefIdPair CreateWriteRequest(SystemId systemid,
                                        IdedValueItemReferenceIdentifier referenceIdentifier,
                                        WriteValueInfo requestValue,
                                        CallHandleContext callContext,
                                        RequestOperation operation,
-                                       ref IRequestRouter requestRouter,
+                                       ref IItemValueProvider requestRouter,
                                        AsyncResult<GetSourceValueResult> result,
                                        uint id)
     {
@@ -150,7 +150,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         // When the router resolves the request, for example by joining it to a pending read of the
         // same value, no new device request is built and null is returned.
-        if (requestRouter.Resolve(referenceIdentifier, result, deviceRequest, callContext))
+        if (requestRouter.TryHandleCall(referenceIdentifier, result, deviceRequest, callContext))
         {
             return null;
         }
@@ -164,14 +164,14 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
                 this.GetDefinition(systemid, referenceIdentifier.ToFullReferenceIdentifier(), operation, requestValue, callContext, out string transStr, out byte[] commandStream);
 
             List<ParameterTypeAndSize> paramDefSendList = new List<ParameterTypeAndSize>();
-            foreach (IdedValueItemReferenceIdentifier paramSendID in ((IDataProvider)transDef).RequestParameters)
+            foreach (IdedValueItemReferenceIdentifier paramSendID in ((IdentifiedValueProvider)transDef).GetInputIdentifiers())
             {
                 ParameterTypeAndSize paramDef = this.EddService.GetParameterTypeAndSize(paramSendID, callContext);
                 paramDefSendList.Add(paramDef);
             }
 
             List<ParameterTypeAndSize> paramDefReceiveList = new List<ParameterTypeAndSize>();
-            foreach (IdedValueItemReferenceIdentifier paramReceiveID in ((IDataProvider)transDef).ResponseParameters)
+            foreach (IdedValueItemReferenceIdentifier paramReceiveID in ((IdentifiedValueProvider)transDef).GetOutputIdentifiers())
             {
                 ParameterTypeAndSize paramDef = this.EddService.GetParameterTypeAndSize(paramReceiveID, callContext);
                 paramDefReceiveList.Add(paramDef);
@@ -183,7 +183,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
             // The command id is recorded only after the request is fully initialized, so a failed
             // build leaves no request id in the dependency recorder.
-            icc.DependencyRecorder.RecordRequestId(((CommandContainer)transDef).Transaction.CommandItemId);
+            icc.DependencyRecorder.RecordRequestId(((CommandRequest)transDef).GetTransaction().CommandItemId);
         }
         catch (ObjectDisposedException)
         {
@@ -194,16 +194,16 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
             // On failure every other read waiting on the same value handle is completed with the
             // exception, so none of them waits forever. The caller's own result is skipped because
             // the rethrow reports the failure to it.
-            foreach (PendingValueRead reference
-                     in requestRouter.GetValueManagerHandlersForValue(deviceRequest.ValueManagerHandle).References)
+            foreach (ResultPair reference
+                     in requestRouter.LookupItem(deviceRequest.Name).ResultPairs)
             {
                 // Skip the result that belongs to this request
-                if (reference.OldResult == result)
+                if (reference.Result == result)
                 {
                     continue;
                 }
 
-                reference.OldResult.SetAsCompleted(null, e, false);
+                reference.Result.SetAsCompleted(null, e, false);
             }
 
             throw;
@@ -222,10 +222,10 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <returns>The quality of the communication result.</returns>
     /// <exception cref="ArgumentNullException">deviceRequest or responseBase</exception>
     /// <exception cref="StatusException">The request or the response has the wrong type.</exception>
-    public DataQuality ProcessResponse(
-        GpeRequest deviceRequest,
+    public DataQuality ParseResponseQuality(
+        AsyncRefIdPair deviceRequest,
         ResponseBase responseBase,
-        out List<IResponseItem> valueDataItems,
+        out List<ParsedResponseEntry> valueDataItems,
         out long bytesRead)
     {
         // Input validation
@@ -261,23 +261,23 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
                 gpeResponse.Status,
                 deviceRequestObject.RequestSide.Mode);
 
-            valueDataItems = new List<IResponseItem>();
-            foreach (IdedValueItemReferenceIdentifier reference in deviceRequest.ReferenceIdentifiers)
+            valueDataItems = new List<ParsedResponseEntry>();
+            foreach (IdedValueItemReferenceIdentifier reference in deviceRequest.GetReferences())
             {
-                valueDataItems.Add(new ResponseItem(
+                valueDataItems.Add(new DdValueItem(
                     reference,
                     null,
-                    new DataQuality(QualityEnum.CommunicationError, communicationStatus, QualityEnum.Legal)));
+                    new DataQuality(QualityEnum.DeviceCommunicationError, communicationStatus, QualityEnum.Good)));
             }
 
-            return new DataQuality(QualityEnum.CommunicationError, communicationStatus, QualityEnum.Legal);
+            return new DataQuality(QualityEnum.DeviceCommunicationError, communicationStatus, QualityEnum.Good);
         }
 
         RequestContext requestContext = deviceRequestObject.RequestSide;
-        CallHandleContext callContext = deviceRequestObject.ReadWriteSide;
-        RequestBase requestData = deviceRequestObject.RequestData;
+        CallHandleContext callContext = deviceRequestObject.CallContext;
+        RequestBase requestData = deviceRequestObject.Request;
 
-        bool parsed = this.commandHandler.ParseResponse(
+        bool parsed = this.commandHandler.TryProcessCommandResponse(
             requestData,
             requestContext,
             gpeResponse,
@@ -289,47 +289,47 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         if (bytesRead == 0)
         {
-            return new DataQuality(QualityEnum.Legal, null, QualityEnum.Legal);
+            return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         }
 
         CommandResponseCode code = this.EddService.GetCommandResponseCodeByCommandItemId(
             callContext,
-            requestContext.CommandItemId,
-            ((CommandContainer)requestContext).Transaction.TransactionNumber,
+            requestContext.GetRequestId(),
+            ((CommandRequest)requestContext).GetTransaction().TransactionNumber,
             (byte)bytesRead);
 
         if (code.Type == ResponseCodeType.Success)
         {
-            return new DataQuality(QualityEnum.Legal, null, QualityEnum.Legal);
+            return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         }
 
-        DeviceResponseStatus d = new DeviceResponseStatus(code, requestContext.CommandItemId);
+        DeviceResponseStatus d = new DeviceResponseStatus(code, requestContext.GetRequestId());
         DataQuality responseQuality;
 
-        // Bad is used only when parsing failed and the code is a warning or an error. Any other
+        // StatusError is used only when parsing failed and the code is a warning or an error. Any other
         // non-success code gives Uncertain.
-        if (!parsed && (code.Type == ResponseCodeType.Warning || code.Type == ResponseCodeType.Error))
+        if (!parsed && (code.Type == ResponseCodeType.MiscWarning || code.Type == ResponseCodeType.MiscError))
         {
-            responseQuality = new DataQuality(QualityEnum.Bad, d, QualityEnum.Legal);
+            responseQuality = new DataQuality(QualityEnum.StatusError, d, QualityEnum.Good);
         }
         else
         {
-            responseQuality = new DataQuality(QualityEnum.Uncertain, d, QualityEnum.Legal);
+            responseQuality = new DataQuality(QualityEnum.Uncertain, d, QualityEnum.Good);
         }
 
         // Only items whose quality already shows an error take the response quality. Items that
         // parsed well keep their own quality.
-        foreach (IResponseItem item in valueDataItems)
+        for (int itemIndex = 0; itemIndex < valueDataItems.Count; itemIndex++)
         {
-            if (item is ResponseItem responseItem && responseItem.Quality.IsError)
+            if (valueDataItems[itemIndex] is DdValueItem responseItem && responseItem.Quality.IsError)
             {
-                responseItem.Quality = responseQuality;
+                valueDataItems[itemIndex] = new DdValueItem(responseItem.ReferenceId, responseItem.Value, responseQuality);
             }
         }
 
-        // The overall result stays Legal when the device returns an error code, because the code
+        // The overall result stays Good when the device returns an error code, because the code
         // is reported through the quality of each item.
-        return new DataQuality(QualityEnum.Legal, null, QualityEnum.Legal);
+        return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
     }
 
     /// <summary>
@@ -363,7 +363,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
             }
 
             var specifier = new AttributeSpecifier[] {
-                new AttributeSpecifier(AttributeNameEnum.IndexItemId) };
+                new AttributeSpecifier(AttributeNameEnum.IndexedItemId) };
 
             var eddAttributesSpecifier = new EddAttributesSpecifier(
                 arrayItemId,
@@ -455,7 +455,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         icc = this.Workspace.CallContextManager.GetCallContext(callContext.CallHandle);
 
-        ICommandTransactionResolver resolver = this.CommandSelectorLocator.GetCommandTransactionResolver(systemId, referenceIdentifier, requestOperation);
+        ICommandListBuilder resolver = this.CommandSelectorLocator.GetCommandListBuilder(systemId, referenceIdentifier, requestOperation);
         if (resolver == null)
         {
             throw new StatusException(
@@ -469,7 +469,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         IEnumerable<CommandListElement> commandList = this.EddService.GetCommandList(referenceIdentifier, requestOperation, callContext);
 
-        commandList = resolver.FilterCommandList(systemId, referenceIdentifier, requestOperation, commandList, cce);
+        commandList = resolver.BuildCommandList(systemId, referenceIdentifier, requestOperation, commandList, cce);
 
         statusInfo = new List<Status>();
 
@@ -543,13 +543,13 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
                     continue;
                 }
 
-                RequestOperation op = (RequestOperation)def.GetFeature(FeatureType.Operation).Value;
-                transactionString = (string)def.GetFeature(FeatureType.CommandString).Value;
+                RequestOperation op = (RequestOperation)def.GetFeature(FeatureType.CmdOperation).Value;
+                transactionString = (string)def.GetFeature(FeatureType.Header).Value;
                 string symbolName = (string)def.GetFeature(FeatureType.SymbolName).Value;
 
                 RequestContext toBeFilled = new RequestContext(transactionString, op, def.Transaction, symbolName, def.Transaction.CommandItemId);
 
-                this.commandHandler.ResolveWriteValuesInCommand(toBeFilled, this.Workspace, aWriteValueInfo, callContext, out commandStream);
+                this.commandHandler.EncodeWriteCommand(toBeFilled, this.Workspace, aWriteValueInfo, callContext, out commandStream);
 
                 return toBeFilled;
             }
@@ -615,7 +615,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <param name="payload">The payload.</param>
     /// <returns>Never returns.</returns>
     /// <exception cref="InvalidOperationException">Always.</exception>
-    public IDeviceRequest SendDirectRequest(CallHandleContext callContext, SendRequestPayload payload)
+    public OperationRequest CreateSendRequest(CallHandleContext callContext, SendRequestPayload payload)
     {
         throw new InvalidOperationException("GPE does not support direct requests");
     }
@@ -626,7 +626,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <param name="callContext">The call handle context.</param>
     /// <param name="commandId">The command identifier.</param>
     /// <returns>The device request for the command.</returns>
-    public IDeviceRequest CreateReadRequest(CallHandleContext callContext, uint commandId)
+    public OperationRequest CreateReadRequest(CallHandleContext callContext, uint commandId)
     {
         string symbolName;
         string transactionString;
@@ -641,7 +641,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
         // When no operation feature is defined, op stays 0 and the command string stays empty.
         RequestOperation op = 0;
 
-        IFeature direction = ecsd.GetFeature(FeatureType.Operation);
+        IFeature direction = ecsd.GetFeature(FeatureType.CmdOperation);
 
         if (direction.IsDefined)
         {
@@ -649,7 +649,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
         }
 
         transactionString = "";
-        IFeature commandStringFeature = ecsd.GetFeature(FeatureType.CommandString);
+        IFeature commandStringFeature = ecsd.GetFeature(FeatureType.Header);
 
         if (commandStringFeature.IsDefined)
         {
@@ -664,12 +664,12 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
         icc = this.Workspace.CallContextManager.GetCallContext(callContext.CallHandle);
 
         // The command stream is resolved with no write values, so this request only reads.
-        this.commandHandler.ResolveWriteValuesInCommand(trans, this.Workspace, null, callContext, out byte[] commandStream);
+        this.commandHandler.EncodeWriteCommand(trans, this.Workspace, null, callContext, out byte[] commandStream);
         icc.DependencyRecorder.RecordRequestId(commandId);
 
         paramDefSendList = new List<ParameterTypeAndSize>();
 
-        foreach (IdedValueItemReferenceIdentifier paramSendID in ((IDataProvider)trans).RequestParameters)
+        foreach (IdedValueItemReferenceIdentifier paramSendID in ((IdentifiedValueProvider)trans).GetInputIdentifiers())
         {
             ParameterTypeAndSize paramDef = this.EddService.GetParameterTypeAndSize(paramSendID, callContext);
             paramDefSendList.Add(paramDef);
@@ -677,7 +677,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         paramDefReceiveList = new List<ParameterTypeAndSize>();
 
-        foreach (IdedValueItemReferenceIdentifier paramReceiveID in ((IDataProvider)trans).ResponseParameters)
+        foreach (IdedValueItemReferenceIdentifier paramReceiveID in ((IdentifiedValueProvider)trans).GetOutputIdentifiers())
         {
             ParameterTypeAndSize paramDef = this.EddService.GetParameterTypeAndSize(paramReceiveID, callContext);
             paramDefReceiveList.Add(paramDef);
@@ -695,7 +695,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// </summary>
     /// <param name="outdeviceRequest">The payload.</param>
     /// <returns>A boolean indicating if a payload is available.</returns>
-    public bool TryDequeuePayload(out SendRequestPayload outdeviceRequest)
+    public bool TryGetPayload(out SendRequestPayload outdeviceRequest)
     {
         outdeviceRequest = null;
 
@@ -709,7 +709,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <param name="wasHandled">list of variables to find</param>
     /// <param name="toBeHandled">variable dependencies found in the command</param>
     /// <returns>True if we handled the list of variables</returns>
-    public bool TryGetDependentItems(CallHandleContext callContext,
+    public bool TryGetPendingReferences(CallHandleContext callContext,
                                      List<IdedValueItemReferenceIdentifier> wasHandled,
                                      out List<IdedValueItemReferenceIdentifier> toBeHandled)
     {
@@ -774,7 +774,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <param name="idedValueItemReferenceIdentifier">The ided value item reference identifier.</param>
     /// <param name="callHandleContext">The call handle context.</param>
     /// <returns>Always null</returns>
-    public IdedValueItemReferenceIdentifier GetParentReference(
+    public IdedValueItemReferenceIdentifier ResolveReference(
         IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier,
         CallHandleContext callHandleContext)
     {
@@ -789,7 +789,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <param name="communicationResponse">The communication response.</param>
     /// <returns>The status</returns>
     /// <exception cref="StatusException">The request or the response has the wrong type.</exception>
-    public Status GetResponseStatus(GpeRequest deviceRequest, ResponseBase responseBase, out CommunicationResponse communicationResponse)
+    public Status InterpretCommunicationResult(AsyncRefIdPair deviceRequest, ResponseBase responseBase, out CommunicationResponse communicationResponse)
     {
         GpeResponseData gpeResponse = responseBase as GpeResponseData;
 
@@ -817,7 +817,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
         }
 
         RequestContext requestContext = deviceRequestObject.RequestSide;
-        CallHandleContext callContext = deviceRequestObject.ReadWriteSide;
+        CallHandleContext callContext = deviceRequestObject.CallContext;
         uint responseCode = gpeResponse.ResponseCode;
 
         if (responseCode == 0)
@@ -828,8 +828,8 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         CommandResponseCode code = this.EddService.GetCommandResponseCodeByCommandItemId(
             callContext,
-            requestContext.CommandItemId,
-            ((CommandContainer)requestContext).Transaction.TransactionNumber,
+            requestContext.GetRequestId(),
+            ((CommandRequest)requestContext).GetTransaction().TransactionNumber,
             (byte)responseCode);
 
         if (code.Type == ResponseCodeType.Success)
@@ -845,9 +845,9 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
 
         communicationResponse = new DeviceResponseStatus(
             new CommandResponseCode(code.Value, code.Type, description, help),
-            requestContext.CommandItemId);
+            requestContext.GetRequestId());
 
-        if (code.Type == ResponseCodeType.Error || code.Type == ResponseCodeType.Warning)
+        if (code.Type == ResponseCodeType.MiscError || code.Type == ResponseCodeType.MiscWarning)
         {
             return new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DeviceResponseError);
         }
@@ -885,12 +885,12 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
             var eddServiceParameter = new List<ReferenceIdentifierElement>()
             {
                 new ReferenceIdentifierElement(ItemTypeEnum.Variable, itemId.Id),
-                new ReferenceIdentifierElement(ItemTypeEnum.ValueKeyVarNumberMembership, 0u)
+                new ReferenceIdentifierElement(ItemTypeEnum.Member, 0u)
             };
 
             var specifier = new EddChildrenSpecifier(
                 new AttributeKeywordReferenceIdentifier(
-                    ItemTypeEnum.ValueKeyVarNumberMembership,
+                    ItemTypeEnum.Member,
                     new CompoundKey(eddServiceParameter)),
                 callContext);
 
@@ -915,7 +915,7 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// </summary>
     /// <param name="type">The item.</param>
     /// <returns>Always false</returns>
-    public bool IsSupportedItem(IdedValueItemReferenceIdentifier type)
+    public bool IsReferenceSupported(IdedValueItemReferenceIdentifier type)
     {
         return false;
     }
@@ -926,9 +926,9 @@ public class GpeRequestHandler : GpeProtocolBase, IGpeRequestHandler, ICapabilit
     /// <returns>
     ///   <c>true</c> if this module is enabled; otherwise, <c>false</c>.
     /// </returns>
-    bool ICapabilityProvider.IsModuleEnabled()
+    bool IWriteHandler.IsReady
     {
-        return base.IsEnabled;
+        get { return base.IsEnabled; }
     }
 
     #endregion Methods

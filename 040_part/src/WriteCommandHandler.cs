@@ -8,6 +8,7 @@ using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
+using Velledex.CCS.Configuration.Protocol.Hart;
 using Velledex.CCS.Fdi.Core;
 using System;
 using System.Collections.Generic;
@@ -19,7 +20,7 @@ using System.Linq;
 /// results, running the variable actions defined for each item around both steps.
 /// </summary>
 public class WriteCommandHandler : 
-    CommandHandlerBase,
+    HartCommandProcessor,
     ICommandHandler
 {
     private const RequestOperation ReadOperation = (RequestOperation)1;
@@ -59,7 +60,7 @@ public class WriteCommandHandler :
     /// logger.
     /// </summary>
     public WriteCommandHandler(IEddService eddService, IActionHandler actionHandler, ILogger logger) : 
-        base(eddService, new hz(), new h3(), new h2(), new h4(), new h7(), new h8(), new h9(), new ia(), new ib(), new ic(), new id(), new ie(), new ig(), new il(), new im(), new @in('\0', true), new iq(), new ir(), new @is(), new it(), new h6(), actionHandler, logger)
+        base(eddService, new FloatCodec(), new DoubleCodec(), new IntegerCodec(), new BitFieldCodec(), new ByteArrayCodec(), new BitFieldCodec(), new Base64Codec(), new BitFieldCodec(), new PaddedStringCodec(), new BitFieldCodec(), new DateTimeCodec(), new DateTimeCodec2(), new DefaultCodec(), new BitFieldCodec(), new AlternateCodec(), new Base64Variant('\0', true), new BitFieldCodec(), new BooleanCodec(), new ZeroPaddedStringCodec(), new BitFieldCodec(), new ByteCodec(), actionHandler, logger)
     {
     }
     
@@ -76,23 +77,23 @@ public class WriteCommandHandler :
         ByteBuffer commandStyleData = new ByteBuffer();
         // Pre-read actions run for every reply item before any request bytes are built, so an
         // abort stops the read before anything is encoded.
-        foreach (CommandDataItem replyItem in ((CommandContainer)commandDefinition).s().ReplyItems)
+        foreach (CommandDataItem replyItem in ((CommandRequest)commandDefinition).GetTransaction().ReplyItems)
         {
-            if (replyItem is ReferenceItem readItem && commandDefinition.v() == ReadOperation)
+            if (replyItem is ReferenceItem readItem && commandDefinition.GetOperation() == ReadOperation)
             {
                 object readValue = null;
-                if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, ((IDataProvider)commandDefinition).d9(), PreReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), readItem.ReferenceIdentifier, ref readValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                if (!actionExecutor.ExecuteVariableActions(callHandleContext, ((IdentifiedValueProvider)commandDefinition).GetOutputIdentifiers(), PreReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), readItem.ReferenceIdentifier, ref readValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
                 {
                     throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(PreReadActionAborted), string.Format("The pre read action(s) aborted for ItemReference [{0}]", ((ReferenceIdentifier)readItem.ReferenceIdentifier).ToFullString()));
                 }
             }
         }
-        foreach (CommandDataItem requestItem in ((CommandContainer)commandDefinition).s().RequestItems)
+        foreach (CommandDataItem requestItem in ((CommandRequest)commandDefinition).GetTransaction().RequestItems)
         {
             if (requestItem is ReferenceItem referenceItem)
             {
-                ParameterTypeAndSize parameterTypeAndSize = base.c.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
-                ValueCodec codec = a[parameterTypeAndSize.Type];
+                ParameterTypeAndSize parameterTypeAndSize = base.ConfigurationProvider.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
+                IIndexedValueAccessor codec = assemblers[parameterTypeAndSize.Type];
                 ICallContext callContext = workspaceDirector.CallContextManager.GetCallContext(callHandleContext.CallHandle);
                 object value;
                 // The value being written takes priority over anything in the call context, but
@@ -156,14 +157,14 @@ public class WriteCommandHandler :
                         // is attached as the inner status.
                         if (value == null && !noValueExpected)
                         {
-                            throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(ValueNotAvailable, readStatus), string.Format("Command [{0}] - could not retrieve Value for [{1}] - [{2}]", ((CommandContainer)commandDefinition).s().TransactionNumber, ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), readValue.Quality.Quality));
+                            throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(ValueNotAvailable, readStatus), string.Format("Command [{0}] - could not retrieve Value for [{1}] - [{2}]", ((CommandRequest)commandDefinition).GetTransaction().TransactionNumber, ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), readValue.Quality.Quality));
                         }
                     }
                 }
                 // Pre-write actions run after the value is resolved and may replace it through the
                 // ref argument before it is encoded. An abort throws and no command bytes are
                 // produced.
-                if (commandDefinition.v() == WriteOperation && !VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PreWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                if (commandDefinition.GetOperation() == WriteOperation && !actionExecutor.ExecuteVariableActions(callHandleContext, null, PreWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
                 {
                     throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(PreWriteActionAborted), string.Format("The pre write action(s) aborted for ItemReference [{0}]", ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString()));
                 }
@@ -171,24 +172,24 @@ public class WriteCommandHandler :
                 // width is the parameter size in bytes times 8, e.g. a 4-byte parameter gives 32
                 // bits.
                 uint sizeBits = (uint)(((((int)referenceItem.Flag) & 0x8000) != 0) ? referenceItem.Width : parameterTypeAndSize.Size * 8);
-                codec.f(value, sizeBits, commandStyleData);
+                codec.SetIndexedValue(value, sizeBits, commandStyleData);
             }
             else if (requestItem is ConstantInteger constantInteger)
             {
                 // Constant integers are written as they stand, with no codec lookup and no
                 // pre-write action.
-                ValueEncoder.dc((object)constantInteger.Value, commandStyleData);
+                constantCodec.SetValue((object)constantInteger.Value, commandStyleData);
             }
             else
             {
-                string message = string.Format("Command: {0}:{1}/{2} has an invalid item", commandDefinition.u(), commandDefinition.t(), ((CommandContainer)commandDefinition).s().TransactionNumber);
+                string message = string.Format("Command: {0}:{1}/{2} has an invalid item", commandDefinition.GetName(), commandDefinition.GetRequestId(), ((CommandRequest)commandDefinition).GetTransaction().TransactionNumber);
                 throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(InvalidCommandItem), message);
             }
         }
         // Only the filled length is copied, so the output array holds just the bytes that were
         // written.
-        commandData = new byte[commandStyleData.f()];
-        Buffer.BlockCopy(commandStyleData.g(), 0, commandData, 0, commandStyleData.f());
+        commandData = new byte[commandStyleData.Offset];
+        Buffer.BlockCopy(commandStyleData.Buffer, 0, commandData, 0, commandStyleData.Offset);
     }
 
     /// <summary>
@@ -196,7 +197,7 @@ public class WriteCommandHandler :
     /// communication-failure quality and no decoding takes place. Otherwise it returns false with
     /// one result per item.
     /// </summary>
-    public bool TryProcessCommandResponse(RequestBase requestData, RequestContext commandDefinition, GpeResponseData response, IWorkspaceDirector workspaceDirector, CallHandleContext callHandleContext, out List<IResponseItem> commandResultsData)
+    public bool TryProcessCommandResponse(RequestBase requestData, RequestContext commandDefinition, GpeResponseData response, IWorkspaceDirector workspaceDirector, CallHandleContext callHandleContext, out List<ParsedResponseEntry> commandResultsData)
     {
         if (commandDefinition == null)
         {
@@ -210,16 +211,16 @@ public class WriteCommandHandler :
         {
             throw new ArgumentNullException("workspaceDirector");
         }
-        commandResultsData = new List<IResponseItem>();
+        commandResultsData = new List<ParsedResponseEntry>();
         byte[] array = response.ResponseData;
-        List<CommandDataItem> list = ((CommandContainer)commandDefinition).s().ReplyItems.ToList();
+        List<CommandDataItem> list = ((CommandRequest)commandDefinition).GetTransaction().ReplyItems.ToList();
         // When a write gets no response bytes and the command defines no reply items, the request
         // bytes and request items are decoded instead, so the written values are reported back as
         // results.
-        if (commandDefinition.v() == WriteOperation && (array == null || array.Length == 0) && list.Count == 0)
+        if (commandDefinition.GetOperation() == WriteOperation && (array == null || array.Length == 0) && list.Count == 0)
         {
             array = requestData.RequestData;
-            list = ((CommandContainer)commandDefinition).s().RequestItems.ToList();
+            list = ((CommandRequest)commandDefinition).GetTransaction().RequestItems.ToList();
         }
         ByteBuffer buffer = new ByteBuffer(array);
         // This check comes after the buffer is created, and list comes from ToList, so it does not
@@ -231,7 +232,7 @@ public class WriteCommandHandler :
         bool failed = false;
         if (response.ResponseCode != 0)
         {
-            CommandResponseCode responseCode = base.c.GetCommandResponseCodeByCommandItemId(callHandleContext, commandDefinition.t(), ((CommandContainer)commandDefinition).s().TransactionNumber, (byte)response.ResponseCode);
+            CommandResponseCode responseCode = base.ConfigurationProvider.GetCommandResponseCodeByCommandItemId(callHandleContext, commandDefinition.GetRequestId(), ((CommandRequest)commandDefinition).GetTransaction().TransactionNumber, (byte)response.ResponseCode);
             if (responseCode.Type != SuccessResponse)
             {
                 if (responseCode.Type == ErrorResponse || responseCode.Type == WarningResponse)
@@ -239,7 +240,7 @@ public class WriteCommandHandler :
                     // An error or warning response code alone does not fail the command; only an
                     // error with an empty buffer and more than two reply items marks every item
                     // failed. Any response type other than success, warning or error always fails.
-                    if (buffer.g().Length == 0 && list.Count > 2 && responseCode.Type == ErrorResponse)
+                    if (buffer.Buffer.Length == 0 && list.Count > 2 && responseCode.Type == ErrorResponse)
                     {
                         failed = true;
                     }
@@ -256,14 +257,14 @@ public class WriteCommandHandler :
             {
                 if (item is ReferenceItem failedItem)
                 {
-                    commandResultsData.Add(new ResponseItem(failedItem.ReferenceIdentifier, null, new DataQuality(QualityCommunicationFailure, null, QualityGood)));
+                    commandResultsData.Add(new DdValueItem(failedItem.ReferenceIdentifier, null, new DataQuality(QualityCommunicationFailure, null, QualityGood)));
                 }
             }
             return true;
         }
-        if (commandDefinition.v() == WriteOperation)
+        if (commandDefinition.GetOperation() == WriteOperation)
         {
-            foreach (CommandDataItem requestItem in ((CommandContainer)commandDefinition).s().RequestItems.ToList())
+            foreach (CommandDataItem requestItem in ((CommandRequest)commandDefinition).GetTransaction().RequestItems.ToList())
             {
                 if (requestItem is ReferenceItem writtenItem)
                 {
@@ -284,12 +285,12 @@ public class WriteCommandHandler :
                     if (!isInReply)
                     {
                         object writtenValue = workspaceDirector.CallContextManager.GetCallContext(callHandleContext.CallHandle).GetValue(writtenItem.ReferenceIdentifier);
-                        if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), writtenItem.ReferenceIdentifier, ref writtenValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                        if (!actionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), writtenItem.ReferenceIdentifier, ref writtenValue, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
                         {
                             ConfigurationStatus actionStatus = new ConfigurationStatus(PostWriteActionAborted);
-                            LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}].", commandDefinition.v(), ((ReferenceIdentifier)writtenItem.ReferenceIdentifier).ToFullString()), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
+                            LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}].", commandDefinition.GetOperation(), ((ReferenceIdentifier)writtenItem.ReferenceIdentifier).ToFullString()), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
                             ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("Status", actionStatus);
-                            base.a().Log(logEntry);
+                            base.GetLogger().Log(logEntry);
                         }
                     }
                 }
@@ -300,28 +301,28 @@ public class WriteCommandHandler :
         for (int index = 0; index < list.Count; index++)
         {
             CommandDataItem item = list[index];
-            IResponseItem responseItem;
+            ParsedResponseEntry responseItem;
             if (item is ReferenceItem referenceItem)
             {
-                ParameterTypeAndSize parameterTypeAndSize = base.c.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
-                ValueCodec codec = a[parameterTypeAndSize.Type];
+                ParameterTypeAndSize parameterTypeAndSize = base.ConfigurationProvider.GetParameterTypeAndSize(referenceItem.ReferenceIdentifier, callHandleContext);
+                IIndexedValueAccessor codec = assemblers[parameterTypeAndSize.Type];
                 // Same width rule as when encoding, so a field is read with the width it was
                 // written with.
                 uint sizeBits = (uint)(((((int)referenceItem.Flag) & 0x8000) != 0) ? referenceItem.Width : parameterTypeAndSize.Size * 8);
-                object value = codec.g(sizeBits, buffer, parameterTypeAndSize.Size);
+                object value = codec.GetIndexedValue(sizeBits, buffer, parameterTypeAndSize.Size);
                 ConfigurationStatus actionStatus = null;
                 // Post actions may change the decoded value through the ref argument before it is
                 // stored in the result.
-                if (commandDefinition.v() == ReadOperation)
+                if (commandDefinition.GetOperation() == ReadOperation)
                 {
-                    if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, ((IDataProvider)commandDefinition).d9(), PostReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                    if (!actionExecutor.ExecuteVariableActions(callHandleContext, ((IdentifiedValueProvider)commandDefinition).GetOutputIdentifiers(), PostReadAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
                     {
                         actionStatus = new ConfigurationStatus(PostReadActionAborted);
                     }
                 }
-                else if (commandDefinition.v() == WriteOperation)
+                else if (commandDefinition.GetOperation() == WriteOperation)
                 {
-                    if (!VariableActionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
+                    if (!actionExecutor.ExecuteVariableActions(callHandleContext, null, PostWriteAction, workspaceDirector.GetWorkspaceHandle(ActiveWorkspace), referenceItem.ReferenceIdentifier, ref value, out List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> _))
                     {
                         actionStatus = new ConfigurationStatus(PostWriteActionAborted);
                     }
@@ -331,9 +332,9 @@ public class WriteCommandHandler :
                 // carrying the abort status. A null value with no abort is reported as no data.
                 if (actionStatus != null)
                 {
-                    LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}]. Setting DataQuality to {2}", commandDefinition.v(), ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), actionStatus.StatusData), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
+                    LogEntry logEntry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}]. Setting DataQuality to {2}", commandDefinition.GetOperation(), ((ReferenceIdentifier)referenceItem.ReferenceIdentifier).ToFullString(), actionStatus.StatusData), (IEnumerable<string>)new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
                     ((IDictionary<string, object>)logEntry.ExtendedProperties).Add("Status", actionStatus);
-                    base.a().Log(logEntry);
+                    base.GetLogger().Log(logEntry);
                     value = null;
                     dataQuality = new DataQuality(QualityBadStatus, actionStatus, QualityGood);
                 }
@@ -341,14 +342,14 @@ public class WriteCommandHandler :
                 {
                     dataQuality = new DataQuality(QualityNoData, null, QualityGood);
                 }
-                responseItem = new ResponseItem(referenceItem.ReferenceIdentifier, value, dataQuality);
+                responseItem = new DdValueItem(referenceItem.ReferenceIdentifier, value, dataQuality);
             }
             else
             {
                 // Non-reference items are read as the response status and added as a status item
                 // in their position.
-                object statusValue = ValueEncoder.dd(buffer);
-                responseItem = new ResponseStatusItem((int)statusValue);
+                object statusValue = constantCodec.GetValue(buffer);
+                responseItem = new ErrorResponseItem((int)statusValue);
             }
             commandResultsData.Add(responseItem);
         }

@@ -90,14 +90,14 @@ public class AbortActionActivity : ActivityBase
     {
         // Starts as an empty completion so that after a failed EndInvokeAction the result below
         // can still read ActiveOmittedActions.
-        ActionCompletion data = new ActionCompletion();
+        ActionStatusHolder data = new ActionStatusHolder();
         Status status;
 
         try
         {
             // The cast relies on Invoke having passed the action manager as the async state.
             data = ((IActionManager)callback.AsyncState).EndInvokeAction(callback);
-            status = data.Status;
+            status = data.GetStatus();
         }
         catch (StatusException exception)
         {
@@ -120,7 +120,7 @@ public class AbortActionActivity : ActivityBase
 
         // Runs on success and on both failure paths, so exactly one result is stored and
         // completion raised once per callback.
-        Result = new AbortActionResult(Target, data.ActiveOmittedActions, status);
+        Result = new AbortActionResult(Target, data.GetActionId(), status);
         RaiseCompleted();
     }
 }

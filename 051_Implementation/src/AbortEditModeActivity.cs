@@ -76,7 +76,7 @@ public class AbortEditModeActivity : NodeActivityBase
 
             // A busy device is not interrupted; the activity completes at once with InvalidState
             // and no node in the result.
-            if (!_actionManagerResolver.ResolveForNode(_node).IsBusy)
+            if (!_actionManagerResolver.ResolveForNode(_node).HasRunningActions())
             {
                 // Completion is left to AbortEditModCallback, so this branch must not raise
                 // completion itself.
@@ -134,7 +134,7 @@ public class AbortEditModeActivity : NodeActivityBase
         try
         {
             resultStatus = _node.EndAbortEditMode(result);
-            _bulkTransferTracker.Release(_node.DeviceId);
+            _bulkTransferTracker.Release(_node.SystemId);
         }
         catch (StatusException statusException)
         {

@@ -14,7 +14,7 @@ public class AccessControlRequest
     private readonly IAccessControlNode _node;
 
     private CallContext _callContext;
-    private readonly AsyncResult<AccessControlResult> _asyncResult;
+    private readonly AsyncResult<CommitViewState> _asyncResult;
     private readonly string _description;
 
     /// <summary>
@@ -28,7 +28,7 @@ public class AccessControlRequest
         IAccessControlNode node,
         string description,
         CallContext callContext,
-        AsyncResult<AccessControlResult> asyncResult)
+        AsyncResult<CommitViewState> asyncResult)
     {
         _node = node;
         // Assigned through the property rather than the field, so any logic later added to the
@@ -56,7 +56,7 @@ public class AccessControlRequest
     /// <summary>
     /// Async Result Handler
     /// </summary>
-    public AsyncResult<AccessControlResult> Result => _asyncResult;
+    public AsyncResult<CommitViewState> Result => _asyncResult;
 
     /// <summary>
     /// Description of the request

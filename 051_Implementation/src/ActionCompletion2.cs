@@ -14,7 +14,7 @@ public class ActionCompletion2
 
     private ActionRequestContext pending;
 
-    private AsyncResult<ActionOutcome> result;
+    private AsyncResult<ActionStatusSnapshot> result;
 
     private bool completed;
 
@@ -32,12 +32,12 @@ public class ActionCompletion2
         this.pending = value;
     }
 
-    public AsyncResult<ActionOutcome> GetResult()
+    public AsyncResult<ActionStatusSnapshot> GetResult()
     {
         return this.result;
     }
 
-    public void SetResult(AsyncResult<ActionOutcome> value)
+    public void SetResult(AsyncResult<ActionStatusSnapshot> value)
     {
         this.result = value;
     }

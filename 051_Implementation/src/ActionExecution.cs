@@ -26,12 +26,12 @@ public class ActionExecution
     /// <summary>
     /// This is the list of results waiting on the action.
     /// </summary>
-    public IList<AsyncResult<ActionCompletion>> Results { get; private set; }
+    public IList<AsyncResult<ActionStatusHolder>> Results { get; private set; }
 
     /// <summary>
     /// This is the action object being executed.
     /// </summary>
-    public ActionBase Action { get; private set; }
+    public ActionBase SubAction { get; set; }
 
     /// <summary>
     /// This is the context that receives the action's outcome.
@@ -44,7 +44,7 @@ public class ActionExecution
     /// <param name="context">Request context for this action</param>
     /// <param name="initialRuningState">Runtime state for this action (the initial state to be more specific).</param>
     /// <param name="results">List of results waiting on this action.</param>
-    public ActionExecution(ActionRequestContext context, RunningActionState initialRuningState, IList<AsyncResult<ActionCompletion>> results)
+    public ActionExecution(ActionRequestContext context, RunningActionState initialRuningState, IList<AsyncResult<ActionStatusHolder>> results)
     {
         Context = context;
         RunningState = initialRuningState;
@@ -70,6 +70,6 @@ public class ActionExecution
     {
         // Action stays null until this is called, so readers must not assume the action object
         // exists as soon as the execution is created.
-        Action = action;
+        SubAction = action;
     }
 }

@@ -14,7 +14,7 @@ public class ActionRequestContext
     /// Arguments are assigned without validation, so a null owner, context or callback is kept as
     /// is.
     /// </summary>
-    public ActionRequestContext(SystemId systemId, ModelNode owner, CallContext context, IActionRequestCallback requestCallback, object payload, ActionId action, Reference targetReference)
+    public ActionRequestContext(SystemId systemId, ActionNode owner, CallContext context, IActionRequestCallback requestCallback, object payload, ActionId action, Reference targetReference)
     {
         SystemId = systemId;
         Owner = owner;
@@ -26,7 +26,7 @@ public class ActionRequestContext
     }
 
     public SystemId SystemId { get; set; }
-    public ModelNode Owner { get; set; }
+    public ActionNode Owner { get; set; }
     public CallContext Context { get; set; }
     public IActionRequestCallback RequestCallback { get; set; }
     public object Payload { get; set; }

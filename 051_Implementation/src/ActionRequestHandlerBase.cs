@@ -22,6 +22,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Framework.Common;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 /// <summary>
 /// Base class that handles the action requests raised by the configuration and forwards them to the requesting clients.
@@ -39,7 +40,7 @@ public abstract class ActionRequestHandlerBase
 	/// client.
 	/// </summary>
 	private readonly IResponseCallbackFactory callbackFactory;
-	private readonly INodeContainer nodeContainer;
+	private readonly IReferenceStore nodeContainer;
 	private readonly INotificationService notificationService;
 
 	/// <summary>
@@ -53,7 +54,7 @@ public abstract class ActionRequestHandlerBase
 	protected ActionRequestHandlerBase(ILogger logger,
 									IPrivateThreadPool2 threadPool,
 									IResponseCallbackFactory callbackFactory,
-									INodeContainer nodeContainer,
+									IReferenceStore nodeContainer,
 									INotificationService notificationService)
 	{
 		this.logger = logger;
@@ -85,12 +86,12 @@ public abstract class ActionRequestHandlerBase
 			// Only these three states raise a notification. All other states reach the client only
 			// through the queued state update. The update is queued before the notification is
 			// reported, but it runs later on the pool, so the client may see either one first.
-			if (specifier.ActionState == ActionStateEnum.Canceling ||
-				specifier.ActionState == ActionStateEnum.DelayPending ||
-				specifier.ActionState == ActionStateEnum.InputLocalPending)
+			if (specifier.ActionState == ActionStateEnum.Aborting ||
+				specifier.ActionState == ActionStateEnum.TimeDelay ||
+				specifier.ActionState == ActionStateEnum.WaitingForFeedback)
 			{
 				this.notificationService.ReportNotification(
-					new ActionStateChangedEvent(requestContext.Owner.GetActionId().GetIdentifier(), specifier.ActionState, callerType,
+					new ActionStateChangedEvent(requestContext.Owner.GetActionId().ActionIdString, specifier.ActionState, callerType,
 											  requestContext.Context));
 			}
 		}
@@ -486,7 +487,7 @@ public abstract class ActionRequestHandlerBase
 			ctx = (ActionRequest)parameter;
 			DelayRequestSpecifier spec = new DelayRequestSpecifier(ctx.SystemId, ctx.Action,
 																   ctx.Sequence, ctx.State, ctx.Parameter, ctx.Name, ctx.Timeout,
-																   ctx.ResponseCallback, ctx.Node, ctx.ActionType, ctx.Priority);
+																   ctx.ResponseCallback, ctx.FdiObjectId, ctx.ActionType, ctx.Priority);
 			ctx.RequestCallback.DelayRequest(spec);
 		}
 		catch (Exception e)
@@ -565,8 +566,8 @@ public abstract class ActionRequestHandlerBase
 	private NodeId GetUidTargetNodeId(INode actionNode, Reference reference, CallContext context, WorkspaceHandle selectedWorkspace)
 	{
 		string identifier = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
-		UidReferenceOperation resolver = new UidReferenceOperation(identifier, reference, selectedWorkspace);
-		nodeContainer.Resolve(actionNode, resolver);
+		WorkspaceReferenceItem resolver = new WorkspaceReferenceItem(identifier, reference, selectedWorkspace);
+		nodeContainer.AddReference(actionNode, resolver);
 		var referenceOrSetTarget = actionNode.GetReference(identifier, context).Target;
 		return referenceOrSetTarget.NodeId;
 	}
@@ -698,8 +699,8 @@ public abstract class ActionRequestHandlerBase
 	private NodeId GetActionTargetNodeId(INode actionNode, Reference reference, CallContext context, WorkspaceHandle selectedWorkspace)
 	{
 		string identifier = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
-		ParameterReferenceOperation resolver = new ParameterReferenceOperation(identifier, reference, selectedWorkspace);
-		nodeContainer.Resolve(actionNode, resolver);
+		WorkspaceReferenceSettings resolver = new WorkspaceReferenceSettings(identifier, reference, selectedWorkspace);
+		nodeContainer.AddReference(actionNode, resolver);
 		var referenceOrSetTarget = actionNode.GetReference(identifier, context).Target;
 		return referenceOrSetTarget.NodeId;
 	}
@@ -735,8 +736,8 @@ public abstract class ActionRequestHandlerBase
 			// The node container entry and the action reference are removed before the response
 			// starts, so the node no longer lists the action while the configuration processes the
 			// answer.
-			nodeContainer.Remove(((ActionContextBase)context).Node.GetNodeId(), ((ActionContextBase)context).ActionName);
-			((ActionContextBase)context).Node.RemoveActionReference(((ActionContextBase)context).ActionName);
+			nodeContainer.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
+			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
 			SelectionConfigureResponse configureResult = new SelectionConfigureResponse(context.Node.Abort,
 				context.Node.Index);
 			// Completion is reported through OnSelectionConfigurationCompleted with the context as
@@ -826,7 +827,7 @@ public abstract class ActionRequestHandlerBase
 		{
 			// Same ordering as the selection response: the container entry and node reference are
 			// removed before the reply is started.
-			nodeContainer.Remove(((ActionContextBase)context).Node.GetNodeId(), ((ActionContextBase)context).ActionName);
+			nodeContainer.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
 			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
 			ParameterInputActionConfigureResponse result = new ParameterInputActionConfigureResponse(context.Node.ReponseCode);
 			context.ActionName.BeginRespondAction(result, OnParameterInputConfigurationCompleted, context);

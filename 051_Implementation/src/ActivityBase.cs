@@ -13,7 +13,7 @@ public abstract class ActivityBase : IRunningAction
     /// Private backing delegate; subscribers go through the Finished accessors, which update it
     /// atomically.
     /// </summary>
-    private event EventHandler<ActivityEventArgs<IRunningAction>> _completed;
+    private event EventHandler<ValueEventArgs<IRunningAction>> _completed;
 
     private IResult _result;
     private SystemId _objectId;
@@ -90,19 +90,19 @@ public abstract class ActivityBase : IRunningAction
         {
             // Handlers run synchronously on the thread that raised completion, which may be the
             // async callback thread.
-            tempCompleted(this, new ActivityEventArgs<IRunningAction>(this));
+            tempCompleted(this, new ValueEventArgs<IRunningAction>(this));
         }
     }
 
     /// <summary>
     /// Event that is announced when activity completes execution.
     /// </summary>
-    public event EventHandler<ActivityEventArgs<IRunningAction>> Finished
+    public event EventHandler<ValueEventArgs<IRunningAction>> Finished
     {
         add
         {
-            EventHandler<ActivityEventArgs<IRunningAction>> oldCompleted;
-            EventHandler<ActivityEventArgs<IRunningAction>> tempCompleted = _completed;
+            EventHandler<ValueEventArgs<IRunningAction>> oldCompleted;
+            EventHandler<ValueEventArgs<IRunningAction>> tempCompleted = _completed;
 
             // Lock-free add: if another thread changed the delegate between the read and
             // CompareExchange, the loop retries with the new value so neither change is lost.
@@ -115,8 +115,8 @@ public abstract class ActivityBase : IRunningAction
         }
         remove
         {
-            EventHandler<ActivityEventArgs<IRunningAction>> oldCompleted;
-            EventHandler<ActivityEventArgs<IRunningAction>> tempCompleted = _completed;
+            EventHandler<ValueEventArgs<IRunningAction>> oldCompleted;
+            EventHandler<ValueEventArgs<IRunningAction>> tempCompleted = _completed;
 
             // Same retry loop as add; removing a handler that was never added leaves the list
             // unchanged.

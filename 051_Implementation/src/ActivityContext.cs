@@ -15,7 +15,7 @@ public class ActivityContext
     /// its setter.
     /// </summary>
     private readonly CallContext _callContext;
-    private List<AsyncResult<ActionCompletion>> _asyncResults;
+    private List<AsyncResult<ActionStatusHolder>> _asyncResults;
     private ActionNode _owner;
     private ActionId _primaryActionId;
     private ActionId _secondaryActionId;
@@ -28,7 +28,7 @@ public class ActivityContext
         } 
     }
     
-    public List<AsyncResult<ActionCompletion>> AsyncResults
+    public List<AsyncResult<ActionStatusHolder>> AsyncResults
     { 
          get 
          { 
@@ -76,7 +76,7 @@ public class ActivityContext
         } 
     }
 
-    public ActivityContext(CallContext callContext, List<AsyncResult<ActionCompletion>> asyncResults, ActionNode owner, ActionId primaryActionId, ActionId secondaryActionId)
+    public ActivityContext(CallContext callContext, List<AsyncResult<ActionStatusHolder>> asyncResults, ActionNode owner, ActionId primaryActionId, ActionId secondaryActionId)
     {
         _callContext = callContext;
         // The list is stored as given, not copied, so the caller and this context share the same

@@ -36,7 +36,7 @@ public class ActivityDispatcher2 : IActionController, IActionCanceller
         }
 
         // The handler is attached outside the lock, after the activity is tracked.
-        activity.AddFinished(this.OnActivityFinished);
+        activity.Finished += this.OnActivityFinished;
 
         try
         {
@@ -46,16 +46,16 @@ public class ActivityDispatcher2 : IActionController, IActionCanceller
         {
             // If Invoke throws, the activity is untracked here. Otherwise a waiting start would
             // never see the list empty.
-            activity.RemoveFinished(this.OnActivityFinished);
+            activity.Finished -= this.OnActivityFinished;
             OnActivityCompleted(activity);
             throw;
         }
     }
 
-    private void OnActivityFinished(object sender, ActivityEventArgs<IRunningAction> e)
+    private void OnActivityFinished(object sender, ValueEventArgs<IRunningAction> e)
     {
-        var activity = e.b();
-        activity.RemoveFinished(this.OnActivityFinished);
+        var activity = e.GetValue();
+        activity.Finished -= this.OnActivityFinished;
         this.OnActivityCompleted(activity);
     }
 

@@ -80,7 +80,7 @@ public class ActivityExecutor : IActionInvoker
                 // The handler is attached after StartAction, so an activity finishing before line
                 // 272 would not reach OnActivityCompleted.
                 IActionCanceller canceller = _activityScheduler.StartAction(activity); //activity added for execution
-                activity.AddFinished(OnActivityCompleted<TResult>);
+                activity.Finished += OnActivityCompleted<TResult>;
                 canceller.Cancel(activity);
             }
             catch (StatusException exception)
@@ -136,15 +136,15 @@ public class ActivityExecutor : IActionInvoker
         }
     }
 
-    private void OnActivityCompleted<TResult>(object o, ActivityEventArgs<IRunningAction> args)
+    private void OnActivityCompleted<TResult>(object o, ValueEventArgs<IRunningAction> args)
         where TResult : class, IResult
     {
-        var activity = args.Activity;
+        var activity = args.GetValue();
         try
         {
             // Unsubscribed first so a second Finished event from the same activity does not
             // complete the AsyncResult twice.
-            activity.RemoveFinished(OnActivityCompleted<TResult>);
+            activity.Finished -= OnActivityCompleted<TResult>;
             WorkItemContext workItemContext = new WorkItemContext(activity.Target, activity.Context,
                 InvokeCallback<TResult>, 
                 activity,

@@ -34,7 +34,7 @@ public class ActivityManager : IActivityManager, ISubscriptionActivityManager, I
     /// <summary>
     /// Gets the root node Id of the address space for the activity manager.
     /// </summary>
-    public NodeId RootNodeId => mAddressSpace.Root.Id;
+    public NodeId RootNodeId => mAddressSpace.RootNode.NodeId;
     
 
     #region Specifier methods

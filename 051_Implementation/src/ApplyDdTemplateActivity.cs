@@ -54,26 +54,25 @@ public class ApplyDdTemplateActivity : NodeActivityBase
             }
 
             // This cast throws InvalidCastException if the node is not an IViewNode or its
-            // AdministrativeInterface is not an EditModeContext; the general catch reports that
+            // AccessControlNode is not an IEditableNode; the general catch reports that
             // case.
-            var deviceNode = (EditModeContext)((IViewNode)this.node).AdministrativeInterface;
+            var deviceNode = (IEditableNode)((IViewNode)this.node).AccessControlNode;
 
-            if (deviceNode.EditModeState != Velledex.CCS.Common.Data.EditModeState.EditMode)
+            if (deviceNode.GetEditMode() != Velledex.CCS.Common.Data.EditModeState.Editing)
             {
                 throw new StatusException(new Status(StatusCodes.InformationModelStatus.DeviceNodeOutOfEditMode), "Must be in EditMode in order to apply a DD Template.");
             }
 
             // Set the DD Template.
-            this.node.SetDdTemplate(this.Specifier.TemplateName, this.Specifier.CallContext, this.ReadCallback, null);
+            this.node.BeginGetDdTemplateByName(this.Specifier.TemplateName, this.Specifier.CallContext, this.ReadCallback, null);
         }
         catch (StatusException ex)
         {
             this.Result = new ApplyDdTemplateResult(this.Target, ex.Status, null);
 
-            var logEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.");
+            var logEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -86,10 +85,9 @@ public class ApplyDdTemplateActivity : NodeActivityBase
             // code, only from the log.
             this.Result = new ApplyDdTemplateResult(this.Target, new Status(), null);
 
-            var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for Apply DD Template activity.");
+            var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for Apply DD Template activity.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -107,16 +105,15 @@ public class ApplyDdTemplateActivity : NodeActivityBase
 
         try
         {
-            status = this.node.EndSetDdTemplate(ar);
+            status = this.node.EndInvokeStatus(ar);
         }
         catch (StatusException ex)
         {
             status = ex.Status;
 
-            var logEntry = new LogEntry("ReadCallback() ended unsuccessfully with statusException.");
+            var logEntry = new LogEntry("ReadCallback() ended unsuccessfully with statusException.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -125,10 +122,9 @@ public class ApplyDdTemplateActivity : NodeActivityBase
         {
             status = new Status();
 
-            var logEntry = new LogEntry("Unhandled exception occurred while executing ReadCallback() for Apply DD Template activity.");
+            var logEntry = new LogEntry("Unhandled exception occurred while executing ReadCallback() for Apply DD Template activity.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -141,7 +137,7 @@ public class ApplyDdTemplateActivity : NodeActivityBase
                                 status,
                                 new Velledex.CCS.InformationModel.Data.Node()
                                 {
-                                    NodeId = node.Id,
+                                    NodeId = node.NodeId,
                                     BrowseName = node.BrowseName,
                                     BrowsePath = node.BrowsePath,
                                     TypeDefinition = node.TypeDefinition,

@@ -77,11 +77,11 @@ public class BreakLockAccessControlActivity : ActivityBase
 
             // Direct access is left before the lock is broken, and a failed exit stops the break
             // entirely so the lock stays in place.
-            if (device != null && device.NodeState == Velledex.CCS.InformationModel.Implementation.DeviceNodeState.DirectAccess)
+            if (device != null && device.NodeState() == Velledex.CCS.InformationModel.Implementation.DeviceNodeState.DirectAccess)
             {
                 // Runs the exit synchronously on the device's own id with the path "/", reusing
                 // this activity's call context and id.
-                DirectAccessResult exitDararesult = ExitDirectAccessActivity.ExecuteExitDirectAccess(new ExitDirectAccessSpecifier(((Velledex.CCS.InformationModel.Framework.Common.INode)device).Id, "/", this.Specifier.CallContext, false, this.Specifier.Id), this.addressSpace, this.logger, this.communicationLockManager, this.actionManagerResolver, this.notificationService);
+                DirectAccessResult exitDararesult = ExitDirectAccessActivity.ExecuteExitDirectAccess(new ExitDirectAccessSpecifier(((Velledex.CCS.InformationModel.Framework.Common.INode)device).NodeId, "/", this.Specifier.CallContext, false, this.Specifier.Id), this.addressSpace, this.logger, this.communicationLockManager, this.actionManagerResolver, this.notificationService);
 
                 if (!exitDararesult.Status.IsSuccessful)
                 {
@@ -98,10 +98,9 @@ public class BreakLockAccessControlActivity : ActivityBase
             // callback will follow.
             this.Result = new BreakLockAccessControlResult(this.Target, ex.Status, null);
 
-            var logEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.");
+            var logEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -114,10 +113,9 @@ public class BreakLockAccessControlActivity : ActivityBase
             // code, only from the log.
             this.Result = new BreakLockAccessControlResult(this.Target, new Status(), null);
 
-            var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for break lock access control activity.");
+            var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for break lock access control activity.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -142,10 +140,9 @@ public class BreakLockAccessControlActivity : ActivityBase
         {
             status = ex.Status;
 
-            var logEntry = new LogEntry("BreakLockAccessControlCallback() ended unsuccessfully with statusException.");
+            var logEntry = new LogEntry("BreakLockAccessControlCallback() ended unsuccessfully with statusException.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -154,10 +151,9 @@ public class BreakLockAccessControlActivity : ActivityBase
         {
             status = new Status();
 
-            var logEntry = new LogEntry("Unhandled exception occurred while executing BreakLockAccessControlCallback() for break lock access control activity.");
+            var logEntry = new LogEntry("Unhandled exception occurred while executing BreakLockAccessControlCallback() for break lock access control activity.", TraceEventType.Error);
             logEntry.Categories.Add("General");
             logEntry.Categories.Add("Information Model");
-            logEntry.Severity = TraceEventType.Error;
             logEntry.ExtendedProperties.Add("Activity", this);
             logEntry.ExtendedProperties.Add("Exception", ex);
             this.logger.Log(logEntry);
@@ -165,7 +161,7 @@ public class BreakLockAccessControlActivity : ActivityBase
         
         // The result describes the node whose lock was targeted, whatever the status; node is set
         // because this callback only runs after Invoke assigned it.
-        var breakLockAccessControlResult = new BreakLockAccessControlResult(this.Target, status, new Node() { NodeId = this.node.Id, BrowseName = this.node.BrowseName, BrowsePath = this.node.BrowsePath, TypeDefinition = this.node.TypeDefinition });
+        var breakLockAccessControlResult = new BreakLockAccessControlResult(this.Target, status, new Node() { NodeId = this.node.NodeId, BrowseName = this.node.BrowseName, BrowsePath = this.node.BrowsePath, TypeDefinition = this.node.TypeDefinition });
 
         this.Result = breakLockAccessControlResult;
         base.RaiseCompleted();

@@ -94,11 +94,11 @@ public class DeleteAccessControlActivity : ActivityBase
 
             // The callback is unregistered before the configuration managers are taken, so no UI
             // action arrives for a node being removed.
-            _unsolicitedUiActionManager.UnregisterUnsolicitedUiActionCallback(DeviceNode.Id);
+            _unsolicitedUiActionManager.UnregisterUnsolicitedUiActionCallback(DeviceNode.SystemId);
 
             // Takes the managers out of the action manager; from here this method is responsible
             // for shutting them down and disposing them.
-            var configMgrs = _unsolicitedUiActionManager.RemoveConfigurationManagers(DeviceNode.Id);
+            var configMgrs = _unsolicitedUiActionManager.RemoveConfigurationManagers(DeviceNode.SystemId);
 
             foreach (IConfigurationManager configurationManager in configMgrs)
             {
@@ -107,7 +107,7 @@ public class DeleteAccessControlActivity : ActivityBase
                 configurationManager.ShutdownSubscription();
             }
 
-            DeviceNode.PerformContextOperation(Specifier.CallContext);
+            DeviceNode.Unlock(Specifier.CallContext);
 
             foreach (IConfigurationManager configurationManager in configMgrs)
             {

@@ -52,7 +52,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <summary>
     /// This holds the node container.
     /// </summary>
-    private readonly INodeContainer nodeContainer;
+    private readonly IReferenceStore nodeContainer;
 
     /// <summary>
     /// The root action of the device.
@@ -102,7 +102,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <summary>
     /// This holds the edit mode controller.
     /// </summary>
-    private readonly EditModeController editModeController;
+    private readonly INodeRegistry editModeController;
 
     /// <summary>
     /// Lock object for thread safety.
@@ -123,10 +123,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         ILogger logger,
         IPrivateThreadPool2 privateThreadPool,
         IResponseCallbackFactory responseCallbackFactory,
-        INodeContainer nodeContainer,
+        IReferenceStore nodeContainer,
         INotificationService notificationService,
         IParameterBrowsePathBuilder parameterBrowsePathBuilder,
-        EditModeController editModeController)
+        INodeRegistry editModeController)
         : base(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService)
     {
         this.logger = logger;
@@ -136,7 +136,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         // The root action is a sentinel that starts Completed with no context, so
         // HasRunningActions is false until a real request replaces its execution.
         this.rootAction = new DefaultAction();
-        this.rootAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionCompletion>>());
+        this.rootAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionStatusHolder>>());
         // Initial state is fully idle: no direct access, no exit edit waiting or running, no scan
         // and no transfer config, so the first request of any kind can start at once.
         this.directAccessState = DirectAccessState.None;
@@ -191,7 +191,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     // waiting scan request with that single scan result.
                     ScanDeviceRequest request = this.scanRequests.First();
                     var scanState = new Tuple<ActionDispatcher, SystemId, CallContext>(request.Dispatcher, clientSystemId, callContext);
-                    request.Dispatcher.BeginScan(request.Specifier, this.ScanDeviceCallback, scanState);
+                    request.Dispatcher.BeginScanDevice(request.Specifier, this.ScanDeviceCallback, scanState);
                     this.scanInProgress = true;
                     handled = true;
                 }
@@ -284,7 +284,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     this.scanInProgress = true;
                     // The dispatcher and the specifier's system id and context travel in the async
                     // state so the callback can call EndScan and resume queued work.
-                    dispatcher.BeginScan(specifier, this.ScanDeviceCallback, new Tuple<ActionDispatcher, SystemId, CallContext>(dispatcher, specifier.SystemId, specifier.Context));
+                    dispatcher.BeginScanDevice(specifier, this.ScanDeviceCallback, new Tuple<ActionDispatcher, SystemId, CallContext>(dispatcher, specifier.SystemId, specifier.Context));
                 }
             }
         }
@@ -310,7 +310,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         var clientState = (Tuple<ActionDispatcher, SystemId, CallContext>)result.AsyncState;
         try
         {
-            scanResult = clientState.Item1.EndScan(result);
+            scanResult = clientState.Item1.EndScanDevice(result);
         }
         catch (Exception ex)
         {
@@ -385,7 +385,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         AsyncCallback callback,
         object state)
     {
-        AsyncResult<AccessControlResult> asyncResult = new AsyncResult<AccessControlResult>(callback, state);
+        AsyncResult<CommitViewState> asyncResult = new AsyncResult<CommitViewState>(callback, state);
         Status operationStatus = null;
         Exception e = null;
 
@@ -427,7 +427,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
 
         if (operationStatus != null)
         {
-            AccessControlResult accessControlResult = new AccessControlResult();
+            CommitViewState accessControlResult = new CommitViewState();
             accessControlResult.Status = operationStatus;
             asyncResult.SetAsCompleted(accessControlResult, e, true);
         }
@@ -441,7 +441,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <param name="result">Defines the IAsyncResult.</param>
     private void ExitEditModeCallback(IAsyncResult result)
     {
-        AccessControlResult exitEditResult = null;
+        CommitViewState exitEditResult = null;
         var clientState = (Tuple<SystemId, CallContext>)result.AsyncState;
         Exception exp = null;
 
@@ -454,7 +454,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         catch (Exception ex)
         {
             Status status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
-            exitEditResult = new AccessControlResult();
+            exitEditResult = new CommitViewState();
             exitEditResult.Status = status;
             exp = ex;
             var logEntry = new LogEntry(
@@ -489,8 +489,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// IActionManager.EndTransferConfig method implementation.
     /// </summary>
     /// <param name="result">Defines IAsyncResult instance.</param>
-    /// <returns>Returns the AccessControlResult instance.</returns>
-    public AccessControlResult EndTransferConfig(IAsyncResult result)
+    /// <returns>Returns the CommitViewState instance.</returns>
+    public CommitViewState EndTransferConfig(IAsyncResult result)
     {
         lock (this.syncRoot)
         {
@@ -499,7 +499,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             this.exitEditState = ResultKind.Success;
         }
 
-        return ((AsyncResult<AccessControlResult>)result).EndInvoke();
+        return ((AsyncResult<CommitViewState>)result).EndInvoke();
     }
 
     /// <summary>
@@ -619,7 +619,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <param name="state">Defines the object instance.</param>
     /// <returns>Returns the IAsyncResult instance.</returns>
     public IAsyncResult BeginTransferConfigSpecified(
-        ITransferConfigNode transferNode,
+        IConfigTransfer transferNode,
         TransferConfigSpecifier specifier,
         AsyncCallback callback,
         object state)
@@ -636,7 +636,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             // lock is read from there.
             IViewNode viewNode = transferNode as IViewNode;
 
-            if (viewNode == null || viewNode.GetAccessControlNode() == null)
+            if (viewNode == null || viewNode.AccessControlNode == null)
             {
                 logEntry = new LogEntry(
                     string.Format("[{0}] Failed to perform the TransferConfig operation due to an error with getting the AccessControlNode.", this.GetHashCode()),
@@ -651,7 +651,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             {
                 // The transfer requires that the node is locked and that the lock belongs to the
                 // same user context as the caller.
-                lockStatus = ((ViewNodeAccessor)viewNode.GetAccessControlNode()).GetLockStatus();
+                lockStatus = ((ILockable)viewNode.AccessControlNode).GetLockStatus();
 
                 if (!lockStatus.IsLocked)
                 {
@@ -783,7 +783,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
 
         try
         {
-            ITransferConfigNode transferNode = clientState.TransferContext;
+            IConfigTransfer transferNode = clientState.TransferContext;
             var responseResult = transferNode.EndTransferConfig(result);
 
             // Each parameter error is mapped to a single edit browse path; Single throws if the
@@ -798,7 +798,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     TransferConfigParameterErrorResult parameterErrorResult = new TransferConfigParameterErrorResult(
                         this.parameterBrowsePathBuilder.GetEditBrowsePaths(
                             (IViewNode)configureNode,
-                            ((IViewNode)configureNode).GetEditViewClone(),
+                            ((IViewNode)configureNode).ConfigurationManager,
                             clientState.Specifier.CallContext,
                             new List<DdItemReferenceIdentifier>() { errorResult.ReferenceId }).Single(),
                         errorResult.Status);
@@ -994,7 +994,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     public IAsyncResult BeginInvokeNodeAction(INode node, ActionRequest4 request, AsyncCallback callback, object state)
     {
         ActionBase owner;
-        AsyncResult<ActionOutcome> asyncResult = new AsyncResult<ActionOutcome>(callback, state);
+        AsyncResult<ActionStatusSnapshot> asyncResult = new AsyncResult<ActionStatusSnapshot>(callback, state);
         // A fresh action id is generated for every invocation and returned to the caller even when
         // the request is only queued.
         ActionId actionId = new ActionId();
@@ -1015,17 +1015,15 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         completion.SetCompleted(false);
         bool started = false;
         WorkspaceHandle workspaceHandle = actionNode.WorkspaceHandle;
-        ActionOutcome outcome = null;
+        ActionStatusSnapshot outcome = null;
 
         lock (this.syncRoot)
         {
             if (this.directAccessState != DirectAccessState.None)
             {
-                outcome = new ActionOutcome
-                {
-                    Status = new Status(StatusCodes.InformationModelStatus.DirectAccessInProgress, default(StatusType), false),
-                    ActionId = null
-                };
+                outcome = new ActionStatusSnapshot();
+                outcome.SetStatus(new Status(StatusCodes.InformationModelStatus.DirectAccessInProgress, default(StatusType), false));
+                outcome.SetActionId(null);
             }
             else
             {
@@ -1042,7 +1040,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     Status status = owner.IsAborting
                         ? new Status(StatusCodes.InformationModelStatus.ActionAborting, default(StatusType), false)
                         : new Status(StatusCodes.InformationModelStatus.ActionCancelled, default(StatusType), false);
-                    outcome = new ActionOutcome { Status = status, ActionId = null };
+                    outcome = new ActionStatusSnapshot();
+                    outcome.SetStatus(status);
+                    outcome.SetActionId(null);
                 }
                 else if (owner.Execution.RunningState != RunningActionState.Completed || this.scanInProgress || this.exitEditState != ResultKind.Success)
                 {
@@ -1057,13 +1057,15 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         workspaceHandle,
                         0u,
                         0u);
-                    outcome = new ActionOutcome { Status = new Status(null, default(StatusType), true), ActionId = actionId };
+                    outcome = new ActionStatusSnapshot();
+                    outcome.SetStatus(new Status(null, default(StatusType), true));
+                    outcome.SetActionId(actionId);
                 }
                 else
                 {
                     // The execution is replaced under the lock so concurrent calls see the owner
                     // as busy, but the node is contacted outside the lock.
-                    owner.Execution = new ActionExecution(completion.GetPending(), RunningActionState.PendingInvoked, new List<AsyncResult<ActionCompletion>>());
+                    owner.Execution = new ActionExecution(completion.GetPending(), RunningActionState.PendingInvoked, new List<AsyncResult<ActionStatusHolder>>());
                     started = true;
                 }
             }
@@ -1098,7 +1100,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         ActionNode actionNode = (ActionNode)completion.GetPending().Owner;
         // Marks the node as having an action in progress before configuring; the flag is cleared
         // when configuring fails or the action completes or aborts.
-        this.editModeController.SetActionInProgress(((INode)actionNode).NodeId, true);
+        this.editModeController.SetRunningState(((INode)actionNode).NodeId, true);
         actionNode.BeginConfigureAction(configureRequest, this.ConfigureActionCallback, completion);
     }
 
@@ -1113,7 +1115,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             ActionCompletion2 completion = (ActionCompletion2)result.AsyncState;
             ActionRequestContext pending = completion.GetPending();
             ConfigureResult configureResult = ((ActionNode)pending.Owner).EndConfigureAction(result);
-            ActionOutcome outcome;
+            ActionStatusSnapshot outcome;
 
             if (configureResult.Status.IsSuccessful)
             {
@@ -1145,7 +1147,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     }
                 }
 
-                outcome = new ActionOutcome { Status = configureResult.Status, ActionId = pending.Action };
+                outcome = new ActionStatusSnapshot();
+                outcome.SetStatus(configureResult.Status);
+                outcome.SetActionId(pending.Action);
 
                 // Queued requests were already answered when queued, so only directly started ones
                 // are completed here.
@@ -1165,15 +1169,17 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     actionId = execution.Context.Action;
                 }
 
-                this.editModeController.SetActionInProgress(((INode)pending.Owner).NodeId, false);
-                outcome = new ActionOutcome { Status = configureResult.Status, ActionId = null };
+                this.editModeController.SetRunningState(((INode)pending.Owner).NodeId, false);
+                outcome = new ActionStatusSnapshot();
+                outcome.SetStatus(configureResult.Status);
+                outcome.SetActionId(null);
                 completion.GetResult().SetAsCompleted(outcome, null, false);
                 this.QueueStateUpdate(
                     pending.SystemId,
                     pending.Context,
                     ActionTypeEnum.DeviceAction,
                     pending,
-                    ActionStateEnum.Removed,
+                    ActionStateEnum.CancelledNotInvoked,
                     pending.TargetReference,
                     ((ActionNode)pending.Owner).WorkspaceHandle,
                     0u,
@@ -1198,10 +1204,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// IActionManager.EndInvokeNodeAction method implementation.
     /// </summary>
     /// <param name="result">Defines IAsyncResult instance.</param>
-    /// <returns>Returns the ActionOutcome instance.</returns>
-    public ActionOutcome EndInvokeNodeAction(IAsyncResult result)
+    /// <returns>Returns the ActionStatusSnapshot instance.</returns>
+    public ActionStatusSnapshot EndInvokeNodeAction(IAsyncResult result)
     {
-        return ((AsyncResult<ActionOutcome>)result).EndInvoke();
+        return ((AsyncResult<ActionStatusSnapshot>)result).EndInvoke();
     }
 
     /// <summary>
@@ -1236,8 +1242,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <returns>Returns the IAsyncResult instance.</returns>
     public IAsyncResult BeginInvokeAction(ActionId actionId, CallContext callContext, AsyncCallback callback, object state)
     {
-        AsyncResult<ActionCompletion> asyncResult = new AsyncResult<ActionCompletion>(callback, state);
-        ActionCompletion completion = null;
+        AsyncResult<ActionStatusHolder> asyncResult = new AsyncResult<ActionStatusHolder>(callback, state);
+        ActionStatusHolder completion = null;
 
         try
         {
@@ -1279,7 +1285,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                                 if (!((ActionNode)subExecution.Context.Owner).EndAbortAction(abortResult).Status.IsSuccessful)
                                 {
                                     var logEntry = new LogEntry(
-                                        string.Format("Aborting failed to sub-actions for action node {0}", ((INode)subExecution.Context.Owner).DisplayName),
+                                        string.Format("Aborting failed to sub-actions for action node {0}", ((INode)subExecution.Context.Owner).BrowseName),
                                         new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
                                     this.logger.Log(logEntry);
                                 }
@@ -1287,7 +1293,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                             catch (Exception exp)
                             {
                                 var logEntry = new LogEntry(
-                                    string.Format("Status exception occurred while executing abort action for action node {0}", ((INode)subExecution.Context.Owner).DisplayName),
+                                    string.Format("Status exception occurred while executing abort action for action node {0}", ((INode)subExecution.Context.Owner).BrowseName),
                                     new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
                                 logEntry.ExtendedProperties.Add("Exception", exp);
                                 this.logger.Log(logEntry);
@@ -1296,7 +1302,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
 
                         ActivityContext activityContext = new ActivityContext(
                             callContext,
-                            new List<AsyncResult<ActionCompletion>>() { asyncResult },
+                            new List<AsyncResult<ActionStatusHolder>>() { asyncResult },
                             (ActionNode)owner.Execution.Context.Owner,
                             owner.Execution.Context.Action,
                             owner.Execution.Id);
@@ -1307,11 +1313,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     }
                     else
                     {
-                        completion = new ActionCompletion
-                        {
-                            Status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false),
-                            ActionId = null
-                        };
+                        completion = new ActionStatusHolder();
+                        completion.SetStatus(new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false));
+                        completion.SetActionId(null);
                     }
                 }
                 else if (owner.PendingRequests.Any(request => request.GetPending().Action == actionId))
@@ -1322,11 +1326,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 }
                 else
                 {
-                    completion = new ActionCompletion
-                    {
-                        Status = new Status(StatusCodes.InformationModelStatus.ActionNotFound, default(StatusType), false),
-                        ActionId = null
-                    };
+                    completion = new ActionStatusHolder();
+                    completion.SetStatus(new Status(StatusCodes.InformationModelStatus.ActionNotFound, default(StatusType), false));
+                    completion.SetActionId(null);
                 }
             }
         }
@@ -1334,7 +1336,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         {
             // Errors, including unknown ids, are reported as a failed completion instead of being
             // thrown to the caller.
-            completion = new ActionCompletion { Status = exp.Status, ActionId = null };
+            completion = new ActionStatusHolder();
+            completion.SetStatus(exp.Status);
+            completion.SetActionId(null);
             var logEntry = new LogEntry(
                 "Status exception occurred while executing abort action",
                 new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -1343,11 +1347,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         }
         catch (Exception exp)
         {
-            completion = new ActionCompletion
-            {
-                Status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false),
-                ActionId = null
-            };
+            completion = new ActionStatusHolder();
+            completion.SetStatus(new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false));
+            completion.SetActionId(null);
             var logEntry = new LogEntry(
                 "Unhandled exception occurred while executing abort action",
                 new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -1411,16 +1413,14 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         pending.Context,
                         ActionTypeEnum.DeviceAction,
                         pending,
-                        ActionStateEnum.Removed,
+                        ActionStateEnum.CancelledNotInvoked,
                         pending.TargetReference,
                         ((ActionNode)pending.Owner).WorkspaceHandle,
                         0u,
                         0u);
-                    ActionOutcome outcome = new ActionOutcome
-                    {
-                        ActionId = pending.Action,
-                        Status = new Status(StatusCodes.InformationModelStatus.ActionAborted, default(StatusType), false)
-                    };
+                    ActionStatusSnapshot outcome = new ActionStatusSnapshot();
+                    outcome.SetActionId(pending.Action);
+                    outcome.SetStatus(new Status(StatusCodes.InformationModelStatus.ActionAborted, default(StatusType), false));
                     request.GetResult().SetAsCompleted(outcome, null, false);
                 }
 
@@ -1435,7 +1435,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <param name="actionId">Defines the action Id.</param>
     /// <param name="action">Defines the action queuing the request.</param>
     /// <returns>Returns the completion of the abort.</returns>
-    private ActionCompletion RemovePendingRequest(ActionId actionId, ActionBase action)
+    private ActionStatusHolder RemovePendingRequest(ActionId actionId, ActionBase action)
     {
         // Rebuilds the queue without the matching request while keeping the order of the others;
         // if several share the id only the last is reported.
@@ -1463,17 +1463,17 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             pending.Context,
             ActionTypeEnum.DeviceAction,
             pending,
-            ActionStateEnum.Removed,
+            ActionStateEnum.CancelledNotInvoked,
             pending.TargetReference,
             ((ActionNode)pending.Owner).WorkspaceHandle,
             0u,
             0u);
-        ActionCompletion completion = new ActionCompletion { Status = new Status(null, default(StatusType), true), ActionId = actionId };
-        ActionOutcome outcome = new ActionOutcome
-        {
-            ActionId = actionId,
-            Status = new Status(StatusCodes.InformationModelStatus.ActionAborted, default(StatusType), false)
-        };
+        ActionStatusHolder completion = new ActionStatusHolder();
+        completion.SetStatus(new Status(null, default(StatusType), true));
+        completion.SetActionId(actionId);
+        ActionStatusSnapshot outcome = new ActionStatusSnapshot();
+        outcome.SetActionId(actionId);
+        outcome.SetStatus(new Status(StatusCodes.InformationModelStatus.ActionAborted, default(StatusType), false));
         removedRequest.GetResult().SetAsCompleted(outcome, null, false);
         return completion;
     }
@@ -1510,19 +1510,23 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         {
             ActivityContext activityContext = (ActivityContext)result.AsyncState;
             ActionCallResult abortResult = activityContext.Owner.EndAbortAction(result);
-            ActionCompletion completion;
+            ActionStatusHolder completion;
 
             if (abortResult.Status.IsSuccessful)
             {
                 // Only a successful abort returns the action id; a failed one reports a null id.
-                completion = new ActionCompletion { Status = abortResult.Status, ActionId = activityContext.PrimaryActionId };
+                completion = new ActionStatusHolder();
+                completion.SetStatus(abortResult.Status);
+                completion.SetActionId(activityContext.PrimaryActionId);
             }
             else
             {
-                completion = new ActionCompletion { Status = abortResult.Status, ActionId = null };
+                completion = new ActionStatusHolder();
+                completion.SetStatus(abortResult.Status);
+                completion.SetActionId(null);
             }
 
-            foreach (AsyncResult<ActionCompletion> asyncResult in activityContext.AsyncResults)
+            foreach (AsyncResult<ActionStatusHolder> asyncResult in activityContext.AsyncResults)
             {
                 try
                 {
@@ -1554,10 +1558,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// IActionManager.EndInvokeAction method implementation.
     /// </summary>
     /// <param name="result">Defines IAsyncResult instance.</param>
-    /// <returns>Returns the ActionCompletion instance.</returns>
-    public ActionCompletion EndInvokeAction(IAsyncResult result)
+    /// <returns>Returns the ActionStatusHolder instance.</returns>
+    public ActionStatusHolder EndInvokeAction(IAsyncResult result)
     {
-        return ((AsyncResult<ActionCompletion>)result).EndInvoke();
+        return ((AsyncResult<ActionStatusHolder>)result).EndInvoke();
     }
 
     /// <summary>
@@ -1592,8 +1596,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
 
                 if (this.editModeController != null)
                 {
-                    this.editModeController.SetActionInProgress(nodeId, false);
-                    this.editModeController.UpdateEditMode(nodeId);
+                    this.editModeController.SetRunningState(nodeId, false);
+                    this.editModeController.RemoveObsoleteNode(nodeId);
                 }
 
                 // After an inner action ends, a user response that waited for it may now be
@@ -1632,7 +1636,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     ActionCompletion2 request = action.PendingRequests.Dequeue();
                     // StartAction is called inside the lock here, unlike BeginInvokeNodeAction,
                     // which calls it after releasing the lock.
-                    action.Execution = new ActionExecution(request.GetPending(), RunningActionState.PendingInvoked, new List<AsyncResult<ActionCompletion>>());
+                    action.Execution = new ActionExecution(request.GetPending(), RunningActionState.PendingInvoked, new List<AsyncResult<ActionStatusHolder>>());
                     this.StartAction(request);
                 }
             }
@@ -1713,7 +1717,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 // that workspace queue under it.
                 ActionBase userInputAction = new ActionBase();
                 userInputAction.WorkspaceHandle = specifier.WorkspaceHandle;
-                userInputAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionCompletion>>());
+                userInputAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionStatusHolder>>());
                 bool isAborting;
 
                 lock (this.syncRoot)
@@ -1781,7 +1785,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             {
                 ActionBase userInputAction = new ActionBase();
                 userInputAction.WorkspaceHandle = specifier.WorkspaceHandle;
-                userInputAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionCompletion>>());
+                userInputAction.Execution = new ActionExecution(null, RunningActionState.Completed, new List<AsyncResult<ActionStatusHolder>>());
                 bool isAborting;
 
                 lock (this.syncRoot)
@@ -1961,16 +1965,14 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         pending.Context,
                         ActionTypeEnum.DeviceAction,
                         pending,
-                        ActionStateEnum.Removed,
+                        ActionStateEnum.CancelledNotInvoked,
                         pending.TargetReference,
                         ((ActionNode)pending.Owner).WorkspaceHandle,
                         0u,
                         0u);
-                    ActionOutcome outcome = new ActionOutcome
-                    {
-                        ActionId = actionId,
-                        Status = new Status(StatusCodes.InformationModelStatus.ActionRejected, default(StatusType), false)
-                    };
+                    ActionStatusSnapshot outcome = new ActionStatusSnapshot();
+                    outcome.SetActionId(actionId);
+                    outcome.SetStatus(new Status(StatusCodes.InformationModelStatus.ActionRejected, default(StatusType), false));
                     request.GetResult().SetAsCompleted(outcome, null, false);
                 }
 
@@ -2025,7 +2027,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         if (action.Execution.Sink is SelectionActionContext)
         {
             SelectionActionContext selectionContext = (SelectionActionContext)action.Execution.Sink;
-            this.nodeContainer.ReleaseReference(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
+            this.nodeContainer.RemoveReferenceByName(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
             ((ActionContextBase)selectionContext).Node.RemoveReference(((ActionContextBase)selectionContext).ActionName);
             selectionContext.ActionName.BeginRespondAction(
                 new SelectionConfigureResponse(selectionContext.Node.Abort, selectionContext.Node.Index),
@@ -2035,7 +2037,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         else if (action.Execution.Sink is ParameterInputActionContext)
         {
             ParameterInputActionContext parameterInputContext = (ParameterInputActionContext)action.Execution.Sink;
-            this.nodeContainer.ReleaseReference(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
+            this.nodeContainer.RemoveReferenceByName(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
             ((ActionContextBase)parameterInputContext).Node.RemoveReference(((ActionContextBase)parameterInputContext).ActionName);
             parameterInputContext.ActionName.BeginRespondAction(
                 new ParameterInputActionConfigureResponse(parameterInputContext.Node.ReponseCode),

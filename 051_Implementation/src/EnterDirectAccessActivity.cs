@@ -12,6 +12,8 @@ using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using PausePollingSpecifier = Velledex.CCS.Configuration.Interfaces.Specifiers.PausePollingSpecifier;
+using ResumePollingSpecifier = Velledex.CCS.Configuration.Interfaces.Specifiers.ResumePollingSpecifier;
 
 /// <summary>
 /// Provides enter direct access functionality for device nodes
@@ -63,8 +65,8 @@ public class EnterDirectAccessActivity : NodeActivityBase
 
 			// Each Begin call is followed at once by its End call, so the steps run one after
 			// another and the callback passed in is empty.
-			var asyncResult = deviceNode.Session.BeginEnterDirectAccess(ar => { }, null);
-			var status = deviceNode.Session.EndEnterDirectAccess(asyncResult);
+			var asyncResult = deviceNode.Session.BeginStart(ar => { }, null);
+			var status = deviceNode.Session.EndStart(asyncResult);
 			if (!status.IsSuccessful)
 			{
 				deviceNode.Unlock(Specifier.CallContext.UserContext);
@@ -74,14 +76,14 @@ public class EnterDirectAccessActivity : NodeActivityBase
 			var onlineReference = ((INode)deviceNode).GetReference("Online", Specifier.CallContext);
 			var viewNode = (IViewNode)_addressSpace.GetNode(onlineReference.Target.NodeId);
 			var pausePollingSpecifier = new PausePollingSpecifier(Specifier.CallContext);
-			asyncResult = viewNode.PollingService.BeginPausePolling(pausePollingSpecifier, ar => { }, null);
-			var pausePollingResult = viewNode.PollingService.EndPausePolling(asyncResult);
+			asyncResult = viewNode.ConfigurationManager.BeginPausePolling(pausePollingSpecifier, ar => { }, null);
+			var pausePollingResult = viewNode.ConfigurationManager.EndPausePolling(asyncResult);
 			// Polling did not pause, so direct access on the session is exited before the device
 			// lock is released, the reverse of the order they were taken in.
 			if (!pausePollingResult.Status.IsSuccessful)
 			{
-				asyncResult = deviceNode.Session.BeginExitDirectAccess(ar => { }, null);
-				status = deviceNode.Session.EndExitDirectAccess(asyncResult);
+				asyncResult = deviceNode.Session.BeginStop(ar => { }, null);
+				status = deviceNode.Session.EndStop(asyncResult);
 				// A failed exit is only logged, so the pause-polling status stays the one reported
 				// to the caller.
 				if (!status.IsSuccessful)
@@ -115,8 +117,8 @@ public class EnterDirectAccessActivity : NodeActivityBase
 				// Rollback runs in reverse order: resume polling, exit direct access, then unlock;
 				// a failure in any step is logged and the remaining steps still run.
 				var resumePollingSpecifier = new ResumePollingSpecifier(Specifier.CallContext);
-				asyncResult = viewNode.PollingService.BeginResumePolling(resumePollingSpecifier, ar => { }, null);
-				var resumePollingResult = viewNode.PollingService.EndResumePolling(asyncResult);
+				asyncResult = viewNode.ConfigurationManager.BeginResumePolling(resumePollingSpecifier, ar => { }, null);
+				var resumePollingResult = viewNode.ConfigurationManager.EndResumePolling(asyncResult);
 				if (!resumePollingResult.Status.IsSuccessful)
 				{
 					var pollingEntry = new LogEntry("Error resuming Polling",
@@ -127,8 +129,8 @@ public class EnterDirectAccessActivity : NodeActivityBase
 					_logger.Log(pollingEntry);
 				}
 
-				asyncResult = deviceNode.Session.BeginExitDirectAccess(ar => { }, null);
-				status = deviceNode.Session.EndExitDirectAccess(asyncResult);
+				asyncResult = deviceNode.Session.BeginStop(ar => { }, null);
+				status = deviceNode.Session.EndStop(asyncResult);
 				if (!status.IsSuccessful)
 				{
 					var activitiesEntry = new LogEntry("Error resuming Activities",
@@ -144,7 +146,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 
 			// A failed communication lock only logs a warning; direct access stays entered and the
 			// activity still reports success.
-			if (!_communicationLockingManager.Lock(new LockingManagerSpecifier(((IAccessControlNode)deviceNode).GetNodeId(), Specifier.CallContext)).Status.IsSuccessful)
+			if (!_communicationLockingManager.Lock(new LockingManagerSpecifier(((IAccessControlNode)deviceNode).SystemId, Specifier.CallContext)).Status.IsSuccessful)
 			{
 				var lockEntry = new LogEntry("Warning.  Unable to lock communiction while entering direct access.",
 					new List<string> { "General", "Information Model" },
@@ -155,7 +157,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 			}
 
 			// The notification is sent only once every step that can roll back has succeeded.
-			_notificationService.ReportNotification(new EnterDirectAccessEvent(((IAccessControlNode)deviceNode).GetNodeId(), Specifier.CallContext));
+			_notificationService.ReportNotification(new EnterDirectAccessEvent(((IAccessControlNode)deviceNode).SystemId, Specifier.CallContext));
 
 			Result = new DirectAccessResult(Target, new Status(null, default(StatusType), true), new Node() { NodeId = node.NodeId, BrowseName = node.BrowseName, BrowsePath = node.BrowsePath, TypeDefinition = node.TypeDefinition });
 		}

@@ -14,6 +14,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Data;
 using Node = Velledex.CCS.InformationModel.Data.Node;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
+using InvalidateParameterCacheSpecifier = Velledex.CCS.Configuration.Interfaces.Specifiers.InvalidateParameterCacheSpecifier;
+using ResumePollingSpecifier = Velledex.CCS.Configuration.Interfaces.Specifiers.ResumePollingSpecifier;
+using ResumePollingResult = Velledex.CCS.Configuration.Interfaces.Results.ResumePollingResult;
 
 /// <summary>
 /// This Activity allows a client to exit Direct Access mode for the node.
@@ -147,7 +150,7 @@ public class ExitDirectAccessActivity : NodeActivityBase
         // Both locks are released: the caller's lock on the node and the remote communication lock
         // on the device.
         deviceNode.Unlock(specifier.CallContext.UserContext);
-        var unLockResult = communicationLockingManager.UnLock(new LockingManagerSpecifier(deviceNode.NodeId, specifier.CallContext));
+        var unLockResult = communicationLockingManager.UnLock(new LockingManagerSpecifier(((IAccessControlNode)deviceNode).SystemId, specifier.CallContext));
         if (!unLockResult.Status.IsSuccessful)
         {
             LogEntry logEntry = new LogEntry("Exit Direct Access error unlocking communication", new List<string> { "General", "Information Model" }, null, TraceEventType.Warning);
@@ -182,14 +185,14 @@ public class ExitDirectAccessActivity : NodeActivityBase
         if (specifier.InvalidateCache)
         {
             var invalidateParameterCacheSpecifier = new InvalidateParameterCacheSpecifier(specifier.CallContext);
-            var invalidateParameterCacheAsyncResult = onlineViewNode.AdiValueCommand.BeginInvalidateParameterCache(invalidateParameterCacheSpecifier, asyncResult => { }, null);
-            onlineViewNode.AdiValueCommand.EndInvalidateParameterCache(invalidateParameterCacheAsyncResult);
+            var invalidateParameterCacheAsyncResult = onlineViewNode.ConfigurationManager.BeginInvalidateParameterCache(invalidateParameterCacheSpecifier, asyncResult => { }, null);
+            onlineViewNode.ConfigurationManager.EndInvalidateParameterCache(invalidateParameterCacheAsyncResult);
         }
 
         var exitDirectAccessSpecifier = new ResumePollingSpecifier(specifier.CallContext);
 
-        var startRequestAsyncResult = onlineViewNode.AdiValueCommand.BeginResumePolling(exitDirectAccessSpecifier, asyncResult => { }, null);
-        ResumePollingResult exitDirectAccessResult = onlineViewNode.AdiValueCommand.EndResumePolling(startRequestAsyncResult);
+        var startRequestAsyncResult = onlineViewNode.ConfigurationManager.BeginResumePolling(exitDirectAccessSpecifier, asyncResult => { }, null);
+        ResumePollingResult exitDirectAccessResult = onlineViewNode.ConfigurationManager.EndResumePolling(startRequestAsyncResult);
         if (!exitDirectAccessResult.Status.IsSuccessful)
         {
             LogEntry logEntry = new LogEntry("Exit Direct Access error resuming Polling", new List<string>() { "General", "Information Model" }, null, TraceEventType.Warning);
@@ -199,8 +202,8 @@ public class ExitDirectAccessActivity : NodeActivityBase
 
         // Activities of the session are resumed only after polling, as the last device step before
         // the notification.
-        var resumeActivitiesAsyncResult = deviceNode.Session.BeginResumeActivities(asyncResult => { }, null);
-        result = deviceNode.Session.EndResumeActivities(resumeActivitiesAsyncResult);
+        var resumeActivitiesAsyncResult = deviceNode.Session.BeginStop(asyncResult => { }, null);
+        result = deviceNode.Session.EndStop(resumeActivitiesAsyncResult);
 
         if (!result.IsSuccessful)
         {
@@ -211,7 +214,7 @@ public class ExitDirectAccessActivity : NodeActivityBase
 
         // The notification is sent even if earlier resume steps reported failure. It tells clients
         // whether the cache was invalidated.
-        notificationService.ReportNotification(new ExitDirectAccessEvent(deviceNode.NodeId, specifier.InvalidateCache, specifier.CallContext));
+        notificationService.ReportNotification(new ExitDirectAccessEvent(((IAccessControlNode)deviceNode).SystemId, specifier.InvalidateCache, specifier.CallContext));
         return new DirectAccessResult(specifier.Id, new Status() { IsSuccessful = true }, new Node { NodeId = node.NodeId, BrowseName = node.BrowseName, BrowsePath = node.BrowsePath, TypeDefinition = node.TypeDefinition });
     }
     #endregion

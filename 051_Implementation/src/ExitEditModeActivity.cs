@@ -134,14 +134,14 @@ public class ExitEditModeActivity : NodeActivityBase
         });
         try
         {
-            AccessControlResult result_viewCmm = actionManagerResolver.ResolveForNode(editableNode).EndTransferConfig(asyncResult);
+            CommitViewState result_viewCmm = actionManagerResolver.ResolveForNode(editableNode).EndTransferConfig(asyncResult);
 
             result.Status = result_viewCmm.Status;
-            result.ViewCommitResults = result_viewCmm.ViewCommitResults;
+            result.ViewCommitResults = result_viewCmm.Results;
 
             // The bulk-transfer mark is removed only after a successful commit. If removal fails,
             // a successful commit is turned into a failure.
-            if (result_viewCmm.Status.IsSuccessful == true && !this.bulkTransferTracker.Remove(editableNode.NodeId))
+            if (result_viewCmm.Status.IsSuccessful == true && !this.bulkTransferTracker.Remove(editableNode.SystemId))
             {
                 //Added verbose error message that is saved into Status.StatusData if we fail to write the entries into the database
                 Status failedToEditDatabase = new Status

@@ -21,7 +21,7 @@ public class GetBookmarkActivity : NodeActivityBase
     private readonly IAddressSpace m_addressSpace;
     private readonly ILogger m_logger;
     private readonly IConversionSupport m_conversionSupport;
-    private readonly INodeContainer m_InformationModelSubscriptionMgr;
+    private readonly IReferenceStore m_InformationModelSubscriptionMgr;
 
     private GetBookmarkSpecifier Specifier
     {
@@ -29,7 +29,7 @@ public class GetBookmarkActivity : NodeActivityBase
         set { SetNodeSpecifier(value); }
     }
 
-    public GetBookmarkActivity(IAddressSpace addressSpace, GetBookmarkSpecifier specifier, IAsyncResult invokeResult, ILogger logger, IConversionSupport conversionSupport, INodeContainer informationModelSubscriptionManager)
+    public GetBookmarkActivity(IAddressSpace addressSpace, GetBookmarkSpecifier specifier, IAsyncResult invokeResult, ILogger logger, IConversionSupport conversionSupport, IReferenceStore informationModelSubscriptionManager)
         : base(invokeResult, specifier.Id, specifier.CallContext)
     {
         m_addressSpace = addressSpace;
@@ -55,13 +55,13 @@ public class GetBookmarkActivity : NodeActivityBase
             // For a key "abc" the relative path is "/abc", resolved against the method node's id.
             var bookmarkNodeRelativePath = new NodeRelativePath
             {
-                NodeId = methodObject.Id,
+                NodeId = methodObject.NodeId,
                 RelativePath = "/" + key
             };
 
             // The bookmark data is registered with the subscription manager before the device data
             // object is resolved, so it is already recorded if that lookup fails.
-            m_InformationModelSubscriptionMgr.AddPersistentDataStatus(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.GetReference(Specifier.BookmarkData)));
+            m_InformationModelSubscriptionMgr.AddReference(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.GetReference(Specifier.BookmarkData)));
 
             // Kept in a field because the callback reads its id, name, path and type to build the
             // result node.
@@ -117,7 +117,7 @@ public class GetBookmarkActivity : NodeActivityBase
         Result = new GetBookmarkResult(Target, status,
                 new Node
                 {
-                    NodeId = m_DDObject.Id,
+                    NodeId = m_DDObject.NodeId,
                     BrowseName = m_DDObject.BrowseName,
                     BrowsePath = m_DDObject.BrowsePath,
                     TypeDefinition = m_DDObject.TypeDefinition

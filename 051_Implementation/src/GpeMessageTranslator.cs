@@ -112,19 +112,19 @@ public class GpeMessageTranslator : IRequestBuilder
             case "INTEGER":
                 return VariableTypeEnum.Integer;
             case "UNSIGNED_INTEGER":
-                return VariableTypeEnum.Unsigned_Integer;
+                return VariableTypeEnum.UnsignedInteger;
             case "BITSTRING":
-                return VariableTypeEnum.Bitstring;
+                return VariableTypeEnum.BitString;
             case "OCTET":
                 return VariableTypeEnum.Octet;
             case "ENUMERATED":
                 return VariableTypeEnum.Enumerated;
             case "BIT_ENUMERATED":
-                return VariableTypeEnum.Bit_Enumerated;
+                return VariableTypeEnum.BitEnumerated;
             case "ASCII":
                 return VariableTypeEnum.Ascii;
             case "PACKED_ASCII":
-                return VariableTypeEnum.Packed_Ascii;
+                return VariableTypeEnum.PackedAscii;
             case "PASSWORD":
                 return VariableTypeEnum.Password;
             case "EUC":
@@ -136,9 +136,9 @@ public class GpeMessageTranslator : IRequestBuilder
             case "DURATION":
                 return VariableTypeEnum.Duration;
             case "TIME_VALUE":
-                return VariableTypeEnum.Time_value;
+                return VariableTypeEnum.TimeValue;
             case "DATE_AND_TIME":
-                return VariableTypeEnum.Date_and_Time;
+                return VariableTypeEnum.DateTime;
             case "BOOLEAN":
                 return VariableTypeEnum.Boolean;
             case "VISIBLE":

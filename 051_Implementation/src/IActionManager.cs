@@ -19,14 +19,14 @@ public interface IActionManager : IActionResponseHandler
     /// </summary>
     IAsyncResult BeginInvokeNodeAction(INode node, ActionRequest4 request, AsyncCallback callback, object state);
 
-    ActionOutcome EndInvokeNodeAction(IAsyncResult asyncResult);
+    ActionStatusSnapshot EndInvokeNodeAction(IAsyncResult asyncResult);
 
     /// <summary>
     /// Invokes an action by id; finish with EndInvokeAction.
     /// </summary>
     IAsyncResult BeginInvokeAction(ActionId actionId, CallContext context, AsyncCallback callback, object state);
 
-    ActionCompletion EndInvokeAction(IAsyncResult asyncResult);
+    ActionStatusHolder EndInvokeAction(IAsyncResult asyncResult);
 
     /// <summary>
     /// True while the action with this id is running.
@@ -64,12 +64,12 @@ public interface IActionManager : IActionResponseHandler
     /// </summary>
     IAsyncResult BeginTransferConfig(IAccessControlNode node, string systemId, CallContext context, AsyncCallback callback, object state);
 
-    AccessControlResult EndTransferConfig(IAsyncResult asyncResult);
+    CommitViewState EndTransferConfig(IAsyncResult asyncResult);
 
     /// <summary>
     /// Transfers configuration using a specifier; finish with EndTransferConfigSpecified.
     /// </summary>
-    IAsyncResult BeginTransferConfigSpecified(ITransferConfigNode node, Velledex.CCS.InformationModel.Interfaces.Specifiers.TransferConfigSpecifier specifier, AsyncCallback callback, object state);
+    IAsyncResult BeginTransferConfigSpecified(IConfigTransfer node, Velledex.CCS.InformationModel.Interfaces.Specifiers.TransferConfigSpecifier specifier, AsyncCallback callback, object state);
 
     Velledex.CCS.InformationModel.Interfaces.Results.TransferConfigResult EndTransferConfigSpecified(IAsyncResult asyncResult);
 }

@@ -7,7 +7,7 @@ using Velledex.CCS.InformationModel.Implementation;
 /// <summary>
 /// Represents a device node that can be locked and reports its state.
 /// </summary>
-public interface IDeviceNode : IAccessControlNode, EditModeContext, ViewNodeAccessor, INode
+public interface IDeviceNode : IAccessControlNode, IEditableNode, ILockable, INode
 {
     /// <summary>
     /// The controller of the node's session.

@@ -18,7 +18,7 @@ public interface IRunningAction
     /// <summary>
     /// Raised when the action finishes, carrying the action itself.
     /// </summary>
-    event EventHandler<ActivityEventArgs<IRunningAction>> Finished;
+    event EventHandler<ValueEventArgs<IRunningAction>> Finished;
 
     IResult Result { get; set; }
 

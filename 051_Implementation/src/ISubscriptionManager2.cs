@@ -10,41 +10,41 @@ public interface ISubscriptionManager2
     /// <summary>
     /// Registers a listener for a data target.
     /// </summary>
-    void AddListener(DataTarget target, ISubscriptionListener listener);
+    void AddListener(NodeKey target, ISubscriptionListener listener);
 
     void RemoveSubscription(SubscriptionId subscriptionId);
 
     /// <summary>
     /// Adds an event item to a data target.
     /// </summary>
-    void AddItem(DataTarget target, EventItem item);
+    void AddItem(NodeKey target, EventItem item);
 
-    IEnumerable<EventItem> GetItems(DataTarget target);
+    IEnumerable<EventItem> GetItems(NodeKey target);
 
-    bool HasItems(DataTarget target);
+    bool HasItems(NodeKey target);
 
     /// <summary>
     /// Records the outbound subscription for a target; read back with GetState.
     /// </summary>
-    void SetState(DataTarget target, OutboundSubscription subscription);
+    void SetState(NodeKey target, ISubscriptionSource subscription);
 
-    OutboundSubscription GetState(DataTarget target);
+    ISubscriptionSource GetState(NodeKey target);
 
     /// <summary>
     /// Like GetSubscription, but reports a missing id through the return value.
     /// </summary>
-    bool TryGetSubscription(SubscriptionId subscriptionId, out DataTarget target);
+    bool TryGetSubscription(SubscriptionId subscriptionId, out NodeKey target);
 
-    DataTarget GetSubscription(SubscriptionId subscriptionId);
+    NodeKey GetSubscription(SubscriptionId subscriptionId);
 
-    bool HasListeners(DataTarget target);
+    bool HasListeners(NodeKey target);
 
-    IEnumerable<ISubscriptionListener> GetListeners(DataTarget target);
+    IEnumerable<ISubscriptionListener> GetListeners(NodeKey target);
 
     /// <summary>
     /// Listeners for all subscriptions of a node.
     /// </summary>
     IEnumerable<ISubscriptionListener> GetListenersForNode(NodeId nodeId);
 
-    OutboundSubscription GetSubscriptionState(DataTarget target);
+    ISubscriptionSource GetSubscriptionState(NodeKey target);
 }

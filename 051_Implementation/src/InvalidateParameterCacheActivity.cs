@@ -72,8 +72,8 @@ public class InvalidateParameterCacheActivity : NodeActivityBase
             var specifier2 = new Velledex.CCS.Configuration.Interfaces.Specifiers.InvalidateParameterCacheSpecifier(specifier.CallContext);
             // The callback does nothing; End is called straight after Begin and blocks until the
             // invalidation finishes.
-            var result = viewNode.ViewNodeObject.BeginInvalidateParameterCache(specifier2, state => { }, null);
-            viewNode.ViewNodeObject.EndInvalidateParameterCache(result);
+            var result = viewNode.ConfigurationManager.BeginInvalidateParameterCache(specifier2, state => { }, null);
+            viewNode.ConfigurationManager.EndInvalidateParameterCache(result);
 
             // Success carries no status code.
             status = new Status(null, default(StatusType), true);

@@ -78,14 +78,14 @@ public class InvokeActionActivity : NodeActivityBase
     {
         // Starts with an empty outcome so that a failing End still leaves an ActionId, the default
         // one, for the result.
-        ActionOutcome invokeActionData = new ActionOutcome();
+        ActionStatusSnapshot invokeActionData = new ActionStatusSnapshot();
         Status status;
         try
         {
             // This cast only holds because Invoke passes the action manager as the async state.
             var actionManager = (IActionManager) asyncResult.AsyncState;
             invokeActionData = actionManager.EndInvokeNodeAction(asyncResult);
-            status = invokeActionData.Status;
+            status = invokeActionData.GetStatus();
         }
         catch (StatusException ex)
         {
@@ -102,13 +102,13 @@ public class InvokeActionActivity : NodeActivityBase
         // callback path.
         var node = new Node
         {
-            NodeId = m_actionObject.Id,
+            NodeId = m_actionObject.NodeId,
             BrowseName = m_actionObject.BrowseName,
             BrowsePath = m_actionObject.BrowsePath,
             TypeDefinition = m_actionObject.TypeDefinition
         };
 
-        Result = new InvokeActionResult(Target, status, node, invokeActionData.ActionId);
+        Result = new InvokeActionResult(Target, status, node, invokeActionData.GetActionId());
         RaiseCompleted();
     }
 }

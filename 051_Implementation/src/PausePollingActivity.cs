@@ -74,7 +74,7 @@ public class PausePollingActivity : NodeActivityBase
             }
            // Completion is signalled from PausePollingCallback on success; the catch blocks raise
            // it only if the pause could not be started.
-           _deviceOnlineViewNode.BeginPause(PausePollingSpecifier.CallContext, PausePollingCallback, this);
+           _deviceOnlineViewNode.BeginPausePolling(PausePollingSpecifier.CallContext, PausePollingCallback, this);
         }
         catch (StatusException ex)
         {
@@ -112,7 +112,7 @@ public class PausePollingActivity : NodeActivityBase
         try
         {
             // EndPause returns an object carrying a status; only that status is kept.
-            status = _deviceOnlineViewNode.EndPause(asyncResult).Status;
+            status = _deviceOnlineViewNode.EndPausePolling(asyncResult).Status;
         }
         catch (StatusException ex)
         {

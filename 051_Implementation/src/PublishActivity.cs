@@ -9,7 +9,7 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
-public class PublishActivity : PublishActivityBase
+public class PublishActivity : IAttributeUpdater
 {
 	public PublishActivity(IActionInvoker actionInvoker, ISubscriptionManager subscriptionManager, ILogger logger, IAddressSpace addressSpace, CallContext callContext)
 	{
@@ -24,7 +24,7 @@ public class PublishActivity : PublishActivityBase
 	/// Starts at most one read per language; a request arriving during a read sets one pending
 	/// flag, so any number of such requests collapse into one repeat.
 	/// </summary>
-	public void PublishNodes(DataTarget target, IEnumerable<string> languages)
+	public void UpdateAttributes(NodeKey target, IEnumerable<string> languages)
 	{
 		foreach (string text in languages.ToList<string>())
 		{
@@ -51,12 +51,12 @@ public class PublishActivity : PublishActivityBase
 		}
 	}
 
-	private void Read(DataTarget target, string language)
+	private void Read(NodeKey target, string language)
 	{
-		ReadSpecifier readSpecifier = new ReadSpecifier(target.Node.NodeId, "/", new string[]
+		ReadSpecifier readSpecifier = new ReadSpecifier(target.GetNode().NodeId, "/", new string[]
 		{
-			target.AttributeName
-		}, this.callContext, target.ReadOptions);
+			target.GetKey()
+		}, this.callContext, target.GetSystemId());
 		ReadCallbackContext context = new ReadCallbackContext(target, language);
 		this.actionInvoker.BeginInvokeAction<ReadSpecifier, SynchronousReadActivity, ReadResult>(readSpecifier.Id, readSpecifier.CallContext, readSpecifier, new AsyncCallback(this.ReadCallback), context);
 	}
@@ -88,7 +88,7 @@ public class PublishActivity : PublishActivityBase
 		try
 		{
 			ReadCallbackContext context = (ReadCallbackContext)asyncResult.AsyncState;
-			DataTarget t = context.Target;
+			NodeKey t = context.Target;
 			// A failed read or publish is only logged, so the state below is still advanced and
 			// the language is not left marked as reading.
 			try
@@ -98,13 +98,13 @@ public class PublishActivity : PublishActivityBase
 			}
 			catch (Exception ex2)
 			{
-				LogEntry logEntry2 = new LogEntry(string.Format("An External unhandled exception occurred while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.Node.NodeId, t.AttributeName), new List<string>
+				LogEntry logEntry2 = new LogEntry(string.Format("An External unhandled exception occurred while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.GetNode().NodeId, t.GetKey()), new List<string>
 				{
 					"General",
 					"Information Model"
 				}, null, TraceEventType.Error);
-				logEntry2.ExtendedProperties.Add("NodeId", t.Node.NodeId);
-				logEntry2.ExtendedProperties.Add("AttributeName", t.AttributeName);
+				logEntry2.ExtendedProperties.Add("NodeId", t.GetNode().NodeId);
+				logEntry2.ExtendedProperties.Add("AttributeName", t.GetKey());
 				logEntry2.ExtendedProperties.Add("Language", context.Language);
 				logEntry2.ExtendedProperties.Add("Exception", ex2);
 				this.logger.Log(logEntry2);
@@ -128,13 +128,13 @@ public class PublishActivity : PublishActivityBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry logEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.Node.NodeId, t.AttributeName), new List<string>
+					LogEntry logEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.GetNode().NodeId, t.GetKey()), new List<string>
 					{
 						"General",
 						"Information Model"
 					}, null, TraceEventType.Error);
-					logEntry.ExtendedProperties.Add("NodeId", t.Node.NodeId);
-					logEntry.ExtendedProperties.Add("AttributeName", t.AttributeName);
+					logEntry.ExtendedProperties.Add("NodeId", t.GetNode().NodeId);
+					logEntry.ExtendedProperties.Add("AttributeName", t.GetKey());
 					logEntry.ExtendedProperties.Add("Exception", ex);
 					this.logger.Log(logEntry);
 				}

@@ -61,13 +61,13 @@ public class ReadAllActivity : NodeActivityBase
         {
             // If the node lookup or BeginReadAll throws, the callback never runs, so this catch
             // has to set Result and raise completion itself.
-            Result = new ReadResult(m_Specifier.Id, statusException.Status, null);
+            Result = new ReadResult(m_Specifier.Id, statusException.Status, null, null);
 
             RaiseCompleted();
         }
         catch (Exception exception)
         {
-            Result = new ReadResult(m_Specifier.Id, new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Root, false), null);
+            Result = new ReadResult(m_Specifier.Id, new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Root, false), null, null);
 
             // Completion is raised before the failure is logged, so listeners may see the result
             // before the log entry exists.
@@ -118,7 +118,7 @@ public class ReadAllActivity : NodeActivityBase
 
         // The node summary is built even when the read failed, so m_Node must be set; it was,
         // because BeginReadAll was only reached after GetNode succeeded.
-        Result = new ReadResult(m_Specifier.Id, status, new Node { NodeId = m_Node.Nodeid, BrowseName = m_Node.BrowseName, BrowsePath = m_Node.BrowsePath, TypeDefinition = m_Node.TypeDefinition}, attrResults);
+        Result = new ReadResult(m_Specifier.Id, status, new Node { NodeId = m_Node.NodeId, BrowseName = m_Node.BrowseName, BrowsePath = m_Node.BrowsePath, TypeDefinition = m_Node.TypeDefinition}, attrResults);
 
         RaiseCompleted();
     }

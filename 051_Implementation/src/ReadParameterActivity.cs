@@ -67,9 +67,9 @@ public class ReadParameterActivity : NodeActivityBase
             if (m_Node is ITopologyElementNode)
             {
                 ITopologyElementNode node = m_Node as ITopologyElementNode;
-                IViewNode viewNode = node.DeviceViewNode;
+                IViewNode viewNode = node.View;
                 IConfigurationManager configurationManager = viewNode.ConfigurationManager;
-                WorkspaceHandle workspaceHandle = configurationManager.GetWorkspaceHandle(WorkspaceId.Default);
+                WorkspaceHandle workspaceHandle = configurationManager.GetWorkspaceHandle(WorkspaceId.Device);
 
                 // The cast assumes the reference identifier is a DdItemReferenceIdentifier; any
                 // other kind throws InvalidCastException and ends in the general catch with a Bad
@@ -118,7 +118,7 @@ public class ReadParameterActivity : NodeActivityBase
         {
             // BeginRead is never reached on these failures, so this catch has to set Result and
             // raise completion for the caller.
-            Result = new ReadResult(m_Specifier.Id, statusException.Status, null);
+            Result = new ReadResult(m_Specifier.Id, statusException.Status, null, null);
 
             var newEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
             newEntry.ExtendedProperties["Activity"] = this;
@@ -129,7 +129,7 @@ public class ReadParameterActivity : NodeActivityBase
         }
         catch (Exception exception)
         {
-            Result = new ReadResult(m_Specifier.Id, new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Root, false), null);
+            Result = new ReadResult(m_Specifier.Id, new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Root, false), null, null);
 
             var newEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for read activity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
             newEntry.ExtendedProperties["Activity"] = this;
@@ -179,7 +179,7 @@ public class ReadParameterActivity : NodeActivityBase
             break;
         }
         
-        Result = new ReadResult(m_Specifier.Id, status, new Node { NodeId = m_Node.Nodeid, BrowseName = m_Node.BrowseName, BrowsePath = m_Node.BrowsePath, TypeDefinition = m_Node.TypeDefinition }, attrResults);
+        Result = new ReadResult(m_Specifier.Id, status, new Node { NodeId = m_Node.NodeId, BrowseName = m_Node.BrowseName, BrowsePath = m_Node.BrowsePath, TypeDefinition = m_Node.TypeDefinition }, attrResults);
 
         RaiseCompleted();
     }

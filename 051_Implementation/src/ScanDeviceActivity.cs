@@ -33,7 +33,7 @@ public class ScanDeviceActivity : NodeActivityBase
     /// </summary>
     private ScanDeviceSpecifier ScanSpecifier
     {
-        get => Specifier() as ScanDeviceSpecifier;
+        get => Specifier as ScanDeviceSpecifier;
         set => SetNodeSpecifier(value);
     }
 
@@ -57,7 +57,7 @@ public class ScanDeviceActivity : NodeActivityBase
         ScanSpecifier = specifier;
 
         // The completion flag is set here at construction, before Invoke has run.
-        IsCompleted(true);
+        IsCompleted = true;
 
         _actionManagerResolver = actionManagerResolver;
     }
@@ -71,7 +71,7 @@ public class ScanDeviceActivity : NodeActivityBase
         {
             // The node is looked up under the specifier's own call context, so the lookup runs
             // with the caller's context.
-            INode node = _addressSpace.GetNode(Specifier().NodeRelativePath, Specifier().CallContext);
+            INode node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
 
             // The node must be both a view node and an ActionDispatcher. The view supplies the
             // access-control node and the identity fields for the result, and the dispatcher is
@@ -89,7 +89,7 @@ public class ScanDeviceActivity : NodeActivityBase
 
             // The action manager is chosen from the node's access-control node, not from the view
             // node itself.
-            IActionManager actionManager = _actionManagerResolver.ResolveForNode(_deviceConfigurationView.GetAccessControlNode());
+            IActionManager actionManager = _actionManagerResolver.ResolveForNode(_deviceConfigurationView.AccessControlNode);
 
             // Only the Id and call context are carried into the configuration-layer specifier.
             ConfigurationScanDeviceSpecifier scanDeviceSpecifier = new ConfigurationScanDeviceSpecifier(ScanSpecifier.Id, ScanSpecifier.CallContext);
@@ -109,7 +109,7 @@ public class ScanDeviceActivity : NodeActivityBase
                 errorStatus = statusException.Status;
             }
 
-            Result(new SendRequestResult(Target(), errorStatus, null));
+            Result = new ScanDeviceResult(Target, errorStatus, null);
             var entry = new LogEntry("Unhandled exception occurred while executing ScanDevice Activity",
                                      new List<string> {"General", "Information Model"},
                                      null,
@@ -132,7 +132,7 @@ public class ScanDeviceActivity : NodeActivityBase
         {
             // The manager is resolved again from the same access-control node that was used to
             // begin the scan.
-            IActionManager actionManager = _actionManagerResolver.ResolveForNode(_deviceConfigurationView.GetAccessControlNode());
+            IActionManager actionManager = _actionManagerResolver.ResolveForNode(_deviceConfigurationView.AccessControlNode);
 
             var response = actionManager.EndScan(ar);
 
@@ -163,13 +163,13 @@ public class ScanDeviceActivity : NodeActivityBase
 
         // The node identity is filled in even when the scan failed. Reaching this callback means
         // the cast in Invoke succeeded, so the view node is set.
-        Result(new ScanDeviceResult(Target(), status, new Node
+        Result = new ScanDeviceResult(Target, status, new Node
                                                       {
-                                                          NodeId = _deviceConfigurationView.GetId(),
-                                                          BrowseName = _deviceConfigurationView.GetBrowseName(),
-                                                          BrowsePath = _deviceConfigurationView.GetBrowsePath(),
-                                                          TypeDefinition = _deviceConfigurationView.GetTypeDefinition()
-                                                      }));
+                                                          NodeId = _deviceConfigurationView.NodeId,
+                                                          BrowseName = _deviceConfigurationView.BrowseName,
+                                                          BrowsePath = _deviceConfigurationView.BrowsePath,
+                                                          TypeDefinition = _deviceConfigurationView.TypeDefinition
+                                                      });
         RaiseCompleted();
     }
 }

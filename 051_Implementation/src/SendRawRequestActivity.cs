@@ -32,7 +32,7 @@ public class SendRawRequestActivity : NodeActivityBase
 
     private SendRawRequestSpecifier RawRequestSpecifier
     {
-        get => Specifier() as SendRawRequestSpecifier;
+        get => Specifier as SendRawRequestSpecifier;
         set => SetNodeSpecifier(value);
     }
 
@@ -53,7 +53,7 @@ public class SendRawRequestActivity : NodeActivityBase
         _logger = logger;
         RawRequestSpecifier = specifier;
 
-        IsCompleted(true);
+        IsCompleted = true;
     }
 
     /// <summary>
@@ -63,7 +63,7 @@ public class SendRawRequestActivity : NodeActivityBase
     {
         try
         {
-            INode node = _addressSpace.GetNode(Specifier().NodeRelativePath, Specifier().CallContext);
+            INode node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
             // Only a DeviceOnlineViewNode can send raw requests. Any other node type is reported
             // as OperationNotSupported.
             _viewNode = node as DeviceOnlineViewNode;
@@ -75,16 +75,16 @@ public class SendRawRequestActivity : NodeActivityBase
                     $"Fail to retrieve Send Request View node from address space with node relative path: {RawRequestSpecifier.NodeRelativePath}.  This might not be supported on this node.");
             }
 
-            // GetFieldDevice is reached through IViewNode. The request runs against the field
-            // device's internal workspace.
-            WorkspaceHandle workspaceHandle = ((IViewNode)_viewNode).GetFieldDevice().GetWorkspaceHandle(WorkspaceId.Internal);
+            // The configuration manager is reached through IViewNode. The request runs against the
+            // device workspace.
+            WorkspaceHandle workspaceHandle = ((IViewNode)_viewNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
             // The request bytes from the caller are passed on unchanged, together with the
             // caller's call context.
             SendRawCommRequestSpecifier sendRawRequestSpecifier = new SendRawCommRequestSpecifier(RawRequestSpecifier.Request, workspaceHandle, RawRequestSpecifier.CallContext);
 
             // This returns without waiting. The result and completion come from
             // SendRequestCallback.
-            _viewNode.SendRawRequest(sendRawRequestSpecifier, SendRequestCallback, null);
+            _viewNode.BeginSendRawRequest(sendRawRequestSpecifier, SendRequestCallback, null);
         }
         catch (Exception e)
         {
@@ -97,7 +97,7 @@ public class SendRawRequestActivity : NodeActivityBase
                 errorStatus = statusException.Status;
             }
 
-            Result(new SendRawRequestResult(Target(), errorStatus, null, null));
+            Result = new SendRawRequestResult(Target, errorStatus, null, null);
             var entry = new LogEntry("Unhandled exception occurred while executing SendRawRequest Activity",
                                      new List<string> {"General", "Information Model"},
                                      null,
@@ -113,13 +113,13 @@ public class SendRawRequestActivity : NodeActivityBase
     {
         // The result is built up front with a successful status and the node identity. Its status
         // is overwritten below on every path, whether the request succeeds or throws.
-        SendRawRequestResult sendRawRequestResult = new SendRawRequestResult(Target(), new Status(null, 0, true),
+        SendRawRequestResult sendRawRequestResult = new SendRawRequestResult(Target, new Status(null, 0, true),
                                                                              new Node
                                                                              {
-                                                                                 NodeId = ((INode)_viewNode).GetId(),
-                                                                                 BrowseName = ((INode)_viewNode).GetBrowseName(),
-                                                                                 BrowsePath = ((INode)_viewNode).GetBrowsePath(),
-                                                                                 TypeDefinition = ((INode)_viewNode).GetTypeDefinition()
+                                                                                 NodeId = ((INode)_viewNode).NodeId,
+                                                                                 BrowseName = ((INode)_viewNode).BrowseName,
+                                                                                 BrowsePath = ((INode)_viewNode).BrowsePath,
+                                                                                 TypeDefinition = ((INode)_viewNode).TypeDefinition
                                                                              }, null);
         try
         {
@@ -157,7 +157,7 @@ public class SendRawRequestActivity : NodeActivityBase
         }
 
         // The result is set before RaiseCompleted, and this runs exactly once per callback.
-        Result(sendRawRequestResult);
+        Result = sendRawRequestResult;
         RaiseCompleted();
     }
 }

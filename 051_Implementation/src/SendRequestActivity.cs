@@ -62,8 +62,8 @@ public class SendRequestActivity : NodeActivityBase
                 throw new StatusException(new Status(InformationModelStatus.NodeNotFound, StatusType.Bad, false), String.Format("Fail to retrieve Send Request View node from address space with node relative path: {0}.  This might not be supported on this node.", this.Specifier.NodeRelativePath));
             }
 
-            // The request always runs against the Configuration workspace of the view's top node.
-            WorkspaceHandle workspaceHandle = ((IViewNode)_node).TopNode.GetWorkspaceHandle(WorkspaceId.Configuration);
+            // The request always runs against the device workspace of the view's configuration manager.
+            WorkspaceHandle workspaceHandle = ((IViewNode)_node).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
             var sendSpecifier = new SendCommRequestSpecifier(this.Specifier.Payload, workspaceHandle, this.Specifier.CallContext);
             // No state is passed; the callback reads _node and Specifier from the fields.
             _node.BeginSendRequest(sendSpecifier, new AsyncCallback(this.SendRequestCallback), null);
@@ -89,7 +89,7 @@ public class SendRequestActivity : NodeActivityBase
         // snapshot is taken before the request result is read.
         var results = new SendRequestResult(this.Target, new Status(null, StatusType.Bad, true), new Node
         {
-            NodeId = ((INode)_node).Id,
+            NodeId = ((INode)_node).NodeId,
             BrowseName = ((INode)_node).BrowseName,
             BrowsePath = ((INode)_node).BrowsePath,
             TypeDefinition = ((INode)_node).TypeDefinition
@@ -115,7 +115,7 @@ public class SendRequestActivity : NodeActivityBase
                 }
                 // Both results travel as async state so the path callback can fill in the same
                 // result object.
-                _pathBuilder.BeginGetBrowsePathsForOverlappedParameters(_node, ((IViewNode)_node).TopNode, this.Specifier.CallContext, list, new AsyncCallback(this.ResolveOverlappedPathCallBack), new Tuple<SendRequestResult, SendCommRequestResult>(results, commResult));
+                _pathBuilder.BeginGetEditBrowsePaths(_node, ((IViewNode)_node).ConfigurationManager, this.Specifier.CallContext, list, new AsyncCallback(this.ResolveOverlappedPathCallBack), new Tuple<SendRequestResult, SendCommRequestResult>(results, commResult));
                 // Completion is left to ResolveOverlappedPathCallBack, so this callback must not
                 // raise it as well.
                 return;
@@ -143,7 +143,7 @@ public class SendRequestActivity : NodeActivityBase
         var result = operation.Item1;
         var sendCommResult = operation.Item2;
         var varresults = new List<SendRequestVariableResult>();
-        var browsePaths = _pathBuilder.EndGetBrowsePathsForOverlappedParameters(ar);
+        var browsePaths = _pathBuilder.EndGetEditBrowsePaths(ar);
         int i = 0;
         // Browse paths are matched to reply values by position: the third reply value takes
         // browsePaths[2]. The list built in SendRequestCallback keeps the same order.

@@ -70,11 +70,11 @@ public class SubscribeActivity : NodeActivityBase, INamed
         Status result;
         // A default instance, so si.SubscriptionId can still be read below if
         // EndCreateSubscription throws.
-        SubscriptionCreateResult si = new SubscriptionCreateResult();
+        StatusSubscription si = new StatusSubscription();
         try
         {
             si = _subscriptionManager.EndCreateSubscription(ar);
-            result = si.Status;
+            result = si.GetStatus();
         }
         catch (StatusException statusException)
         {
@@ -91,12 +91,12 @@ public class SubscribeActivity : NodeActivityBase, INamed
         // this callback only runs once BeginCreateSubscription has been reached.
         this.Result = new SubscribeResult(Target, result, new Node
         {
-            NodeId = _node.Id,
+            NodeId = _node.NodeId,
             BrowseName = _node.BrowseName,
             BrowsePath = _node.BrowsePath,
             TypeDefinition = _node.TypeDefinition
         },
-        si.SubscriptionId);
+        si.GetSubscriptionId());
 
         this.RaiseCompleted();
     }

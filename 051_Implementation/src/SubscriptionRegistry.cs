@@ -6,26 +6,26 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 
 public class SubscriptionRegistry : ISubscriptionManager2
 {
-    private readonly IDictionary<DataTarget, IList<ISubscriptionListener>> _monitoredItems;
-    private readonly IDictionary<SubscriptionId, DataTarget> _monitoredItemsLookup;
-    private readonly IDictionary<DataTarget, IList<EventItem>> _notifiers;
-    private readonly IDictionary<DataTarget, OutboundSubscription> _outboundSubscriptions;
+    private readonly IDictionary<NodeKey, IList<ISubscriptionListener>> _monitoredItems;
+    private readonly IDictionary<SubscriptionId, NodeKey> _monitoredItemsLookup;
+    private readonly IDictionary<NodeKey, IList<EventItem>> _notifiers;
+    private readonly IDictionary<NodeKey, ISubscriptionSource> _outboundSubscriptions;
 
     public SubscriptionRegistry()
     {
-        _monitoredItems = new Dictionary<DataTarget, IList<ISubscriptionListener>>();
-        _monitoredItemsLookup = new Dictionary<SubscriptionId, DataTarget>();
-        _outboundSubscriptions = new Dictionary<DataTarget, OutboundSubscription>();
-        _notifiers = new Dictionary<DataTarget, IList<EventItem>>();
+        _monitoredItems = new Dictionary<NodeKey, IList<ISubscriptionListener>>();
+        _monitoredItemsLookup = new Dictionary<SubscriptionId, NodeKey>();
+        _outboundSubscriptions = new Dictionary<NodeKey, ISubscriptionSource>();
+        _notifiers = new Dictionary<NodeKey, IList<EventItem>>();
     }
 
-    public void AddListener(DataTarget register, ISubscriptionListener item)
+    public void AddListener(NodeKey register, ISubscriptionListener item)
     {
         if (!_monitoredItems.ContainsKey(register)) _monitoredItems.Add(register, new List<ISubscriptionListener>());
         _monitoredItems[register].Add(item);
         // Dictionary.Add throws on a duplicate subscription id, so each subscription can be
         // registered under only one target.
-        _monitoredItemsLookup.Add(item.Subscription().Id(), register);
+        _monitoredItemsLookup.Add(item.Subscription.Id, register);
     }
 
     public void RemoveSubscription(SubscriptionId id)
@@ -35,7 +35,7 @@ public class SubscriptionRegistry : ISubscriptionManager2
         var context = _monitoredItemsLookup[entry.Id];
         // The index is found before anything is removed, so the lookup entry and the listener
         // entry leave together.
-        var index = _monitoredItems[context].ToList().FindIndex(i => i.Subscription().Id() == entry.Id);
+        var index = _monitoredItems[context].ToList().FindIndex(i => i.Subscription.Id == entry.Id);
         _monitoredItemsLookup.Remove(entry.Id);
         _monitoredItems[context].RemoveAt(index);
         // Empty lists are dropped so the target stops appearing in GetListenersForNode and
@@ -43,38 +43,38 @@ public class SubscriptionRegistry : ISubscriptionManager2
         if (_monitoredItems[context].Count == 0) _monitoredItems.Remove(context);
     }
 
-    public void SetState(DataTarget context, OutboundSubscription value)
+    public void SetState(NodeKey context, ISubscriptionSource value)
     {
-        if (!_outboundSubscriptions.ContainsKey(context)) _outboundSubscriptions.Add(context, new OutboundSubscription());
+        if (!_outboundSubscriptions.ContainsKey(context)) _outboundSubscriptions.Add(context, new SubscriptionSet());
         _outboundSubscriptions[context] = value;
     }
 
     /// <summary>
     /// Reading takes the state away. A second call for the same target throws KeyNotFoundException.
     /// </summary>
-    public OutboundSubscription GetState(DataTarget context)
+    public ISubscriptionSource GetState(NodeKey context)
     {
         var downLoad = _outboundSubscriptions[context];
         _outboundSubscriptions.Remove(context);
         return downLoad;
     }
 
-    public bool TryGetSubscription(SubscriptionId id, out DataTarget context)
+    public bool TryGetSubscription(SubscriptionId id, out NodeKey context)
     {
         return _monitoredItemsLookup.TryGetValue(id, out context);
     }
 
     /// <summary>
-    /// Returns default(DataTarget) when the id is unknown instead of throwing.
+    /// Returns default(NodeKey) when the id is unknown instead of throwing.
     /// </summary>
-    public DataTarget GetSubscription(SubscriptionId id)
+    public NodeKey GetSubscription(SubscriptionId id)
     {
-        DataTarget context;
+        NodeKey context;
         TryGetSubscription(id, out context);
         return context;
     }
 
-    public void AddItem(DataTarget register, EventItem item)
+    public void AddItem(NodeKey register, EventItem item)
     {
         if (!_notifiers.ContainsKey(register)) _notifiers.Add(register, new List<EventItem>());
         _notifiers[register].Add(item);
@@ -84,7 +84,7 @@ public class SubscriptionRegistry : ISubscriptionManager2
     /// Items are handed out once because the stored list is removed. An unknown target yields a new
     /// empty list.
     /// </summary>
-    public IEnumerable<EventItem> GetItems(DataTarget context)
+    public IEnumerable<EventItem> GetItems(NodeKey context)
     {
         IEnumerable<EventItem> notifiers = new List<EventItem>();
         if (_notifiers.ContainsKey(context)) notifiers = _notifiers[context];
@@ -92,17 +92,17 @@ public class SubscriptionRegistry : ISubscriptionManager2
         return notifiers;
     }
 
-    public bool HasItems(DataTarget context)
+    public bool HasItems(NodeKey context)
     {
-        bool Predicate(KeyValuePair<DataTarget, IList<EventItem>> item)
+        bool Predicate(KeyValuePair<NodeKey, IList<EventItem>> item)
         {
-            return item.Key == context;
+            return NodeKey.AreEqual(item.Key, context);
         }
 
         return _notifiers.Any(Predicate);
     }
 
-    public bool HasListeners(DataTarget context)
+    public bool HasListeners(NodeKey context)
     {
         return _outboundSubscriptions.ContainsKey(context);
     }
@@ -110,7 +110,7 @@ public class SubscriptionRegistry : ISubscriptionManager2
     /// <summary>
     /// Throws KeyNotFoundException for a target that has no listeners left.
     /// </summary>
-    public IEnumerable<ISubscriptionListener> GetListeners(DataTarget context)
+    public IEnumerable<ISubscriptionListener> GetListeners(NodeKey context)
     {
         return _monitoredItems[context];
     }
@@ -123,7 +123,7 @@ public class SubscriptionRegistry : ISubscriptionManager2
     {
         var list = new List<ISubscriptionListener>();
         foreach (var item in _monitoredItems)
-            if (item.Key.ServerHandle().NodeId() == nodeId)
+            if (item.Key.GetNode().NodeId == nodeId)
             {
                 list.AddRange(item.Value);
             }
@@ -135,10 +135,10 @@ public class SubscriptionRegistry : ISubscriptionManager2
     /// Unlike GetState, this leaves the state in place and reports a missing target as a
     /// StatusException.
     /// </summary>
-    public OutboundSubscription GetSubscriptionState(DataTarget context)
+    public ISubscriptionSource GetSubscriptionState(NodeKey context)
     {
         if (!_outboundSubscriptions.ContainsKey(context))
-            throw new StatusException(new Status(StatusCodes.InformationModelStatus.OutboundSubscriptionNotFound, StatusType.Error, false), "OutboundSubscription not found.");
+            throw new StatusException(new Status(StatusCodes.InformationModelStatus.OutboundSubscriptionNotFound, StatusType.Error, false), "ISubscriptionSource not found.");
         return _outboundSubscriptions[context];
     }
 }

@@ -31,7 +31,7 @@ public class SystemLocator : IActionManagerResolver
 
         if(node != null)
         {
-            var systemId = node.aq();
+            var systemId = node.SystemId;
             var lockObject = this.syncRoot;
             var lockTaken = false;
             try
@@ -39,7 +39,7 @@ public class SystemLocator : IActionManagerResolver
                 // The check and the add are under one lock, so two threads can't both create a
                 // manager for the same system.
                 Monitor.Enter(lockObject, ref lockTaken);
-                if(this.actionManagers.ContainsKey(node.aq()))
+                if(this.actionManagers.ContainsKey(node.SystemId))
                 {
                     manager = this.actionManagers[systemId];
                 }
@@ -71,7 +71,7 @@ public class SystemLocator : IActionManagerResolver
     /// </summary>
     public IActionManager ResolveForINode(INode node)
     {
-        IAccessControlNode accessControlNode = ((ModelNode)node).al();
+        IAccessControlNode accessControlNode = ((IConfigurationNode)node).AccessControlNode;
 
         return this.ResolveForNode(accessControlNode);
     }

@@ -12,6 +12,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+using SendRequestSpecifier = Velledex.CCS.Communication.Interfaces.SendRequestSpecifier;
 
 /// <summary>
 /// This class represents an activity to be performed with Transfer method.
@@ -31,7 +32,7 @@ public class TransferActivity : NodeActivityBase
 	{
 		// Yields null when the specifier passed to the base is not a TransferSpecifier, so callers
 		// that use TransferData rely on the constructor having set a TransferSpecifier.
-		get { return Specifier() as TransferSpecifier; }
+		get { return Specifier as TransferSpecifier; }
 		set { SetNodeSpecifier(value); }
 	}
 
@@ -62,19 +63,19 @@ public class TransferActivity : NodeActivityBase
 	{
 		try
 		{
-			// Specifier() here is the node specifier stored by the setter above; its
+			// Specifier here is the node specifier stored by the setter above; its
 			// NodeRelativePath and CallContext pick the node and the caller's identity.
-			var node = _addressSpace.GetNode(Specifier().NodeRelativePath, Specifier().CallContext);
+			var node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
 
 			var deviceNode = node as IDeviceNode;
 			if (deviceNode == null)
 			{
-				throw new StatusException(new Status(StatusCodes.InformationModelStatus.NotImplemented), $@"Node is not a Device Node, node relative path : {node.GetPath()}");
+				throw new StatusException(new Status(StatusCodes.InformationModelStatus.NotImplemented), $@"Node is not a Device Node, node relative path : {node.BrowsePath}");
 			}
 
 			// A failed status means either the device does not support transfer or the calling
 			// user does not hold the device lock, so nothing is sent.
-			var lockStatus = deviceNode.GetStatus(Specifier().CallContext.UserContext);
+			var lockStatus = deviceNode.GetStatus(Specifier.CallContext.UserContext);
 			if (!lockStatus.IsSuccessful)
 			{
 				throw new StatusException(lockStatus, $@"Transfer activity failed.  Device does not support transfer or this user does not have the lock.");
@@ -84,7 +85,7 @@ public class TransferActivity : NodeActivityBase
 			// callback so the reply is read with the protocol that built the request.
 			var requestBuilder = _protocolProvider.GetRequestBuilder(((IAccessControlNode)deviceNode).SystemId);
 			var request = requestBuilder.CreateRequest(ActivitySpecifier.TransferData, _configurationSettings.DirectAccessCommPriority);
-			var sendRequest = new SendRequestSpecifier(((IAccessControlNode)deviceNode).SystemId, request, Specifier().CallContext);
+			var sendRequest = new SendRequestSpecifier(((IAccessControlNode)deviceNode).SystemId, request, Specifier.CallContext);
 			// Completion is not raised here on success; TransferCallback raises it once the reply
 			// arrives, so every path raises completion exactly once.
 			_communicationManager.BeginSendRequest(sendRequest, TransferCallback, new Tuple<IRequestBuilder, IDeviceNode>(requestBuilder, deviceNode));
@@ -93,7 +94,7 @@ public class TransferActivity : NodeActivityBase
 		{
 			// A failed transfer reports no node and an empty tag rather than null, so consumers
 			// can read the tag without a null check.
-			Result(new TransferResult(Target(), ex.Status, null, ""));
+			Result = new TransferResult(Target, ex.Status, null, "");
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("Transfer Activity RunAsync() ended unsuccessfully with StatusException.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
@@ -106,7 +107,7 @@ public class TransferActivity : NodeActivityBase
 		}
 		catch (Exception ex)
 		{
-			Result(new TransferResult(Target(), new Status(StatusCodes.InformationModelStatus.UnexpectedError), null, ""));
+			Result = new TransferResult(Target, new Status(StatusCodes.InformationModelStatus.UnexpectedError), null, "");
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for Transfer activity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
@@ -132,7 +133,7 @@ public class TransferActivity : NodeActivityBase
 			var sendResult = _communicationManager.EndSendRequest(async);
 			if (!sendResult.Status.IsSuccessful)
 			{
-				Result(new TransferResult(Target(), sendResult.Status, null, ""));
+				Result = new TransferResult(Target, sendResult.Status, null, "");
 			}
 			else
 			{
@@ -147,18 +148,18 @@ public class TransferActivity : NodeActivityBase
 				string deviceNodeTag = callbackState.Item1.ReadResponse(sendResult.Response);
 
 				//Create result
-				Result(new TransferResult(Target(), sendResult.Status, new Node {
+				Result = new TransferResult(Target, sendResult.Status, new Node {
 					NodeId = deviceNode.NodeId,
 					BrowseName = deviceNode.BrowseName,
-					BrowsePath = deviceNode.GetPath(),
+					BrowsePath = deviceNode.BrowsePath,
 					TypeDefinition = deviceNode.TypeDefinition
 				}, 
-				deviceNodeTag));
+				deviceNodeTag);
 			}
 		}
 		catch (StatusException ex)
 		{
-			Result( new TransferResult(Target(), ex.Status, null, ""));
+			Result =  new TransferResult(Target, ex.Status, null, "");
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("Transfer Activity RunAsync() ended unsuccessfully with StatusException.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
@@ -169,7 +170,7 @@ public class TransferActivity : NodeActivityBase
 		}
 		catch (Exception ex)
 		{
-			Result(new TransferResult(Target(), new Status(StatusCodes.InformationModelStatus.UnexpectedError), null, ""));
+			Result = new TransferResult(Target, new Status(StatusCodes.InformationModelStatus.UnexpectedError), null, "");
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for Transfer activity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);

@@ -38,7 +38,7 @@ public class TransferConfigActivity : NodeActivityBase
 	{
 		// Yields null if the stored specifier is not a TransferConfigSpecifier, which would make
 		// the Id and Source reads below throw.
-		get { return Specifier() as TransferConfigSpecifier; }
+		get { return Specifier as TransferConfigSpecifier; }
 		set { SetNodeSpecifier(value); }
 	}
 
@@ -58,7 +58,7 @@ public class TransferConfigActivity : NodeActivityBase
 		ActivitySpecifier = specifier;
 		// The activity is flagged complete at construction; callers observing IsCompleted should
 		// not treat it as a progress signal.
-		IsCompleted(true);
+		IsCompleted = true;
 		_actionManagerResolver = actionManagerResolver;
 	}
 
@@ -69,16 +69,16 @@ public class TransferConfigActivity : NodeActivityBase
 	{
 		try
 		{
-			var node = _addressSpace.GetNode(Specifier().NodeRelativePath, Specifier().CallContext);
+			var node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
 			// The node must be both a view node and a transfer config node; either cast failing
 			// stops the activity with NotImplemented.
 			deviceViewNode = node as IViewNode;
-			var transferConfigNode = node as ITransferConfigNode;
+			var transferConfigNode = node as IConfigTransfer;
 
 			if (deviceViewNode == null || transferConfigNode == null)
 			{
 				throw new StatusException(new Status(StatusCodes.InformationModelStatus.NotImplemented),
-						$"Fail to retrieve Scan Device View node from address space with node relative path: {Specifier().NodeRelativePath}.  This might not be supported on this node.");
+						$"Fail to retrieve Scan Device View node from address space with node relative path: {Specifier.NodeRelativePath}.  This might not be supported on this node.");
 			}
 
 			// The action manager is resolved from the view node's access control node; the
@@ -87,7 +87,7 @@ public class TransferConfigActivity : NodeActivityBase
 			// A fresh specifier is built so the action manager gets the node id and relative path
 			// from the request path together with the original source, destination, context and
 			// pre-check flag.
-			var transferSpecifier = new TransferConfigSpecifier(Specifier().NodeRelativePath.NodeId, Specifier().NodeRelativePath.RelativePath, ActivitySpecifier.Source, ActivitySpecifier.Destination, ActivitySpecifier.CallContext, ActivitySpecifier.IgnorePreChecks);
+			var transferSpecifier = new TransferConfigSpecifier(Specifier.NodeRelativePath.NodeId, Specifier.NodeRelativePath.RelativePath, ActivitySpecifier.Source, ActivitySpecifier.Destination, ActivitySpecifier.CallContext, ActivitySpecifier.IgnorePreChecks);
 			actionManager.BeginTransferConfigSpecified(transferConfigNode, transferSpecifier, TransferConfigCallback, null);
 		}
 		catch (Exception ex)
@@ -99,7 +99,7 @@ public class TransferConfigActivity : NodeActivityBase
 			if (statusException != null)
 				status = statusException.Status;
 
-			this.Result(new TransferConfigResult(ActivitySpecifier.Id, status, null));
+			this.Result = new TransferConfigResult(ActivitySpecifier.Id, status, null);
 			//Log the error.
 			var logEntry = new LogEntry("Unhandled exception occurred while executing TransferConfig Activity", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
 			logEntry.ExtendedProperties.Add("Activity", this);
@@ -145,7 +145,7 @@ public class TransferConfigActivity : NodeActivityBase
 		}
 
 		// Reached on every path, so exactly one result and one completion are raised per callback.
-		Result(new TransferConfigResult(ActivitySpecifier.Id, transferStatus, parameterErrors));
+		Result = new TransferConfigResult(ActivitySpecifier.Id, transferStatus, parameterErrors);
 		RaiseCompleted();
 	}
 }

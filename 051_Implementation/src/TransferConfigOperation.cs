@@ -9,11 +9,11 @@ public class TransferConfigOperation
 {
 	public TransferConfigSpecifier Specifier { get; private set; }
 
-	public ITransferConfigNode TransferContext { get; private set; }
+	public IConfigTransfer TransferContext { get; private set; }
 
 	public AsyncResult<TransferConfigResult> AsyncResult { get; private set; }
 
-	public TransferConfigOperation(TransferConfigSpecifier specifier, ITransferConfigNode transferContext, AsyncResult<TransferConfigResult> asyncResult)
+	public TransferConfigOperation(TransferConfigSpecifier specifier, IConfigTransfer transferContext, AsyncResult<TransferConfigResult> asyncResult)
 	{
 		Specifier = specifier;
 		TransferContext = transferContext;

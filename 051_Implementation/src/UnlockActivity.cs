@@ -37,7 +37,7 @@ public class UnlockActivity : NodeActivityBase
 	{
 		// Yields null if the stored specifier is not an UnlockSpecifier, which would make the
 		// CallContext read in Invoke throw.
-		get { return Specifier() as UnlockSpecifier; }
+		get { return Specifier as UnlockSpecifier; }
 		set { SetNodeSpecifier(value); }
 	}
 
@@ -63,7 +63,7 @@ public class UnlockActivity : NodeActivityBase
 	{
 		try
 		{
-			var node = _addressSpace.GetNode(Specifier().NodeRelativePath, Specifier().CallContext);
+			var node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
 
 			// Retrieve Device Node from search result
 			deviceNode = node as IAccessControlNode;
@@ -73,7 +73,7 @@ public class UnlockActivity : NodeActivityBase
 				// Only access control nodes can be unlocked; any other node type ends the activity
 				// with AccessControlNodeIsNotDevice.
 				throw new StatusException(new Status(StatusCodes.InformationModelStatus.AccessControlNodeIsNotDevice),
-					$"Node is not a AccessControlNode, node relative path : {node.GetPath()}");
+					$"Node is not a AccessControlNode, node relative path : {node.BrowsePath}");
 			}
 
 			// Completion is raised by UnlockCallback on success; Invoke raises it only when the
@@ -82,7 +82,7 @@ public class UnlockActivity : NodeActivityBase
 		}
 		catch (StatusException ex)
 		{
-			Result(new UnlockResult(Target(), ex.Status, null));
+			Result = new UnlockResult(Target, ex.Status, null);
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("RunAsync() ended unsuccessfully with StatusException.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
@@ -95,7 +95,7 @@ public class UnlockActivity : NodeActivityBase
 		}
 		catch (Exception ex)
 		{
-			Result(new UnlockResult(Target(), new Status(StatusCodes.InformationModelStatus.UnexpectedError), null));
+			Result = new UnlockResult(Target, new Status(StatusCodes.InformationModelStatus.UnexpectedError), null);
 
 			// Log Unhandled Exception
 			var logEntry = new LogEntry("Unhandled exception occurred while executing RunAsync() for unlock activity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
@@ -147,13 +147,13 @@ public class UnlockActivity : NodeActivityBase
 		}
 
 		// Create result
-		Result( new UnlockResult(Target(), unlockStatus, new Node
+		Result =  new UnlockResult(Target, unlockStatus, new Node
 		{
 			NodeId = deviceNode.NodeId,
 			BrowseName = deviceNode.BrowseName,
-			BrowsePath = deviceNode.GetPath(),
+			BrowsePath = deviceNode.BrowsePath,
 			TypeDefinition = deviceNode.TypeDefinition
-		}));
+		});
 
 		RaiseCompleted();
 	}

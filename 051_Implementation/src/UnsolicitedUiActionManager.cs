@@ -29,16 +29,16 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 {
     private readonly object _lock = new object();
     private readonly ILogger _logger;
-    private readonly INodeContainer _infoModelManagerService;
+    private readonly IReferenceStore _infoModelManagerService;
     private readonly IConfigurationFactory _configurationFactory;
-    private readonly EditModeController _infoModelService;
+    private readonly INodeRegistry _infoModelService;
     private readonly IDictionary<DeviceViewIdentifier, ActionRequestContext3> _uiActionCallbackDict;
     private readonly Dictionary<DeviceViewIdentifier, IConfigurationManager> _configurationManagerDict;
     private readonly IActionRequestCallbackFactory _actionRequestCallbackFactory;
     private readonly IUserContextFactory _userContextFactory;
 
     public UnsolicitedUiActionManager(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, 
-        INodeContainer nodeManager, INotificationService notifier, IConfigurationFactory configurationFactory, EditModeController infoModelService, IActionRequestCallbackFactory actionRequestCallbackFactory, 
+        IReferenceStore nodeManager, INotificationService notifier, IConfigurationFactory configurationFactory, INodeRegistry infoModelService, IActionRequestCallbackFactory actionRequestCallbackFactory, 
         IUserContextFactory userContextFactory)
         : base(logger, privateThreadPool, responseCallbackFactory, nodeManager, notifier)
     {
@@ -238,10 +238,10 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
         base.ProcessUpdateState(specifier, criteria);
 
         // Completion is signalled after ProcessUpdateState has seen the entry.
-        if ((specifier.ActionState == ActionStateEnum.Answered)
-        || (specifier.ActionState == ActionStateEnum.AnsweredError))
+        if ((specifier.ActionState == ActionStateEnum.Completed)
+        || (specifier.ActionState == ActionStateEnum.Aborted))
         {
-            ((INode)baseAssyncOperation).OnCompletion(asyncOperateResult.Context);
+            baseAssyncOperation.OnCompletion(asyncOperateResult.Context);
         }
     }
 
@@ -313,10 +313,10 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     /// Adds a fresh action node below the device view's root node and returns it. Each call adds a
     /// node named by actionIdString.
     /// </summary>
-    private ModelNode GetNode(ActionRequestInfo requestInfo, string actionIdString, ActionTypeEnum actionType, CallContext context)
+    private ActionNode GetNode(ActionRequestInfo requestInfo, string actionIdString, ActionTypeEnum actionType, CallContext context)
     {
         //First, get the node located at the deviceIdentifier
-        var reference = _infoModelService.GetInfoModelManager(requestInfo.DeviceView.SystemId).GetReference(requestInfo.DeviceView.ViewBrowseName, context);
+        var reference = _infoModelService.GetNodeBySystemId(requestInfo.DeviceView.SystemId).GetReference(requestInfo.DeviceView.ViewBrowseName, context);
         // The device view is resolved through its browse name for the given SystemId, then turned
         // into the root node by NodeId.
         var deviceRootNode = _infoModelService.GetNode(reference.Target.NodeId);
@@ -324,15 +324,15 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
         var metaData = new ActionNodeDescriptor(actionIdString, actionType);
         // The node is added first and then looked up again by its browse name, so actionIdString
         // must name exactly the node just added.
-        _infoModelManagerService.AddNode(deviceRootNode, metaData);
+        _infoModelManagerService.AddReference(deviceRootNode, metaData);
 
         //Finally, Get the reference of the Action Node, and get the node from the node manager
         var actionReference = deviceRootNode.GetReference(actionIdString, context);
-        var actionNode = (ModelNode)_infoModelService.GetNode(actionReference.Target.NodeId);
+        var actionNode = (ActionNode)_infoModelService.GetNode(actionReference.Target.NodeId);
 
-        ((INode)actionNode).Completed += (sender, args) =>
+        actionNode.Completed += (sender, args) =>
         {
-            _infoModelManagerService.RemoveNode(deviceRootNode.NodeId, ((INode)actionNode).BrowseName);
+            _infoModelManagerService.RemoveReferenceByName(deviceRootNode.NodeId, ((INode)actionNode).BrowseName);
         };
 
         return actionNode;

@@ -48,10 +48,10 @@ namespace Velledex.DeviceScreens.Common
             // GetPermissionString reports an error and throws while an earlier failure is still
             // being handled.
             _permissionReasonCache.Add(DevicePermissionReason.FailedToGetPermission, DeviceScreenResource.FailedToGetPermission);
-            _permissionReasonCache.Add(DevicePermissionReason.NoWritePermission, DeviceScreenResource.UserHasNoWritePermission);
-            _permissionReasonCache.Add(DevicePermissionReason.NoReadPermission, DeviceScreenResource.UserHasNoReadPermission);
+            _permissionReasonCache.Add(DevicePermissionReason.UserHasNoWritePermission, DeviceScreenResource.UserHasNoWritePermission);
+            _permissionReasonCache.Add(DevicePermissionReason.UserHasNoReadPermission, DeviceScreenResource.UserHasNoReadPermission);
             _permissionReasonCache.Add(DevicePermissionReason.SisDeviceLock, DeviceScreenResource.SisDeviceLock);
-            _permissionReasonCache.Add(DevicePermissionReason.NoIssue, DeviceScreenResource.UserHasPermission);
+            _permissionReasonCache.Add(DevicePermissionReason.UserHasPermission, DeviceScreenResource.UserHasPermission);
         }
 
         #region IDeviceAccessServices Members
@@ -82,7 +82,7 @@ namespace Velledex.DeviceScreens.Common
             {
                 result = new DevicePermissionResult
                              {
-                                 Permission = DevicePermission.No,
+                                 Permission = DevicePermission.HasNoPermission,
                                  Reason = DevicePermissionReason.FailedToGetPermission
                              };
                 var message = GetPermissionString(result.Reason);
@@ -122,7 +122,7 @@ namespace Velledex.DeviceScreens.Common
             {
                 result = new DevicePermissionResult
                              {
-                                 Permission = DevicePermission.No,
+                                 Permission = DevicePermission.HasNoPermission,
                                  Reason = DevicePermissionReason.FailedToGetPermission
                              };
                 var message = GetPermissionString(result.Reason);

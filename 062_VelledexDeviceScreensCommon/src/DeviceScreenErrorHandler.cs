@@ -204,7 +204,7 @@ namespace Velledex.DeviceScreens.Common
                     }
 
                     break;
-                case ErrorDisposition.ClearError:
+                case ErrorDisposition.Clear:
                     // This follows the same sub-window rule as ReThrow, but the host branch has no
                     // null check on Messenger.
                     if (deviceScreenError.ParentViewModel is ISubWindowContent
@@ -246,7 +246,7 @@ namespace Velledex.DeviceScreens.Common
             string className,
             string methodName,
             string errorDescription,
-            ErrorDisposition disposition,
+            ErrorDisposition disposition = ErrorDisposition.Critical,
             IContent deviceScreenContent = null,
             ErrorDisplayType errorDisplayType = ErrorDisplayType.Popup)
         {
@@ -271,7 +271,7 @@ namespace Velledex.DeviceScreens.Common
             string methodName,
             string errorDescription,
             Exception exception,
-            ErrorDisposition disposition,
+            ErrorDisposition disposition = ErrorDisposition.Critical,
             IContent deviceScreenContent = null,
             ErrorDisplayType errorDisplayType = ErrorDisplayType.Popup)
         {

@@ -70,14 +70,14 @@ namespace Velledex.DeviceScreens.Common
             diplayedValue.Append(" " + NodeDetails.DeviceTag);
 
             var dataString = string.Empty;
-            // Only Offline and Polled add a label; any other source leaves empty parentheses, for
+            // Only Offline and Online add a label; any other source leaves empty parentheses, for
             // example "Tag T1 ()".
             switch(NodeDetails.NodeViewDataSource)
             {
                 case ViewDataSource.Offline:
                     dataString = DeviceScreenResource.OfflineTime;
                     break;
-                case ViewDataSource.Polled:
+                case ViewDataSource.Online:
                     dataString = DeviceScreenResource.CurrentTime;
                     break;            
             }

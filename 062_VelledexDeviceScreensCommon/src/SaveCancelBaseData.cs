@@ -26,5 +26,11 @@ namespace Velledex.DeviceScreens.Common
         /// Only settable member, so callers can attach a reason after construction.
         /// </summary>
         public string ServiceReason { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the selection change the request belongs to
+        /// moves to a device with another tag; false unless the caller sets it.
+        /// </summary>
+        public bool IsTagChanged { get; set; }
     }
 }

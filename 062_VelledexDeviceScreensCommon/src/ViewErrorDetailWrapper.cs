@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.DeviceScreens.Common.Logging;
-using Velledex.DeviceScreens.Common.SubManagerMessages;
 using Velledex.Utilities.Common.ViewModels;
 
 namespace Velledex.DeviceScreens.Common

@@ -5,11 +5,11 @@ using Velledex.CCS.Common.Status;
 /// Converts DateTime values to and from a 7-byte layout: milliseconds-within-minute (2 bytes, high
 /// byte first), minute, DST flag plus hour, weekday plus day, month, two-digit year.
 /// </summary>
-public class DateTimeCodec : IEventNotifier, IValueCodec
+public class DateTimeCodec : IEventNotifier, IIndexedValueAccessor
 {
     private const int BitsPerByte = 8;
 
-    public void WriteDateTime(object value, uint bitLength, ByteBuffer buffer)
+    public void SetIndexedValue(object value, uint bitLength, ByteBuffer buffer)
     {
         DateTime dateTime = default(DateTime);
         int year = default(int);
@@ -24,13 +24,13 @@ public class DateTimeCodec : IEventNotifier, IValueCodec
         int weekday = default(int);
         int position;
 
-        buffer.d();
+        buffer.Advance();
         uint byteCount = bitLength / BitsPerByte;
         if(value.GetType() != typeof(DateTime))
         {
             throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidDataType), "Expected data type integer.");
         }
-        if(buffer.f() + byteCount > buffer.g().Length)
+        if(buffer.Offset + byteCount > buffer.Buffer.Length)
         {
             throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength));
         }
@@ -84,45 +84,45 @@ public class DateTimeCodec : IEventNotifier, IValueCodec
                     throw new ArgumentOutOfRangeException();
             }
             byte[] millisecondBytes = BitConverter.GetBytes(milliseconds);
-            position = buffer.f();
-            buffer.e(position + 1);
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
             // BitConverter returns host byte order, so on a little-endian host index 1 is the high
             // byte; e.g. 12345 (0x3039) is written as 0x30 then 0x39.
-            buffer.g()[position] = millisecondBytes[1];
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] = millisecondBytes[0];
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] = Convert.ToByte(minute & 63);
+            buffer.Buffer[position] = millisecondBytes[1];
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] = millisecondBytes[0];
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] = Convert.ToByte(minute & 63);
             // This byte is assigned without advancing the position, so the next step ORs the hour
             // into the same byte: bit 7 holds the DST flag and bits 0..4 hold the hour.
-            buffer.g()[buffer.f()] = Convert.ToByte(daylightSaving);
-            buffer.g()[buffer.f()] <<= 7;
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] |= Convert.ToByte(hour & 31);
+            buffer.Buffer[buffer.Offset] = Convert.ToByte(daylightSaving);
+            buffer.Buffer[buffer.Offset] <<= 7;
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] |= Convert.ToByte(hour & 31);
             // As with the hour byte, the weekday goes into bits 5..7 and the day is ORed into bits
             // 0..4 before the position advances; Monday=1 through Sunday=7, e.g. Sunday the 15th
             // gives 0xEF.
-            buffer.g()[buffer.f()] = Convert.ToByte(weekday);
-            buffer.g()[buffer.f()] <<= 5;
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] |= Convert.ToByte(day & 31);
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] = Convert.ToByte(month & 15);
-            position = buffer.f();
-            buffer.e(position + 1);
-            buffer.g()[position] = Convert.ToByte(year & 255);
+            buffer.Buffer[buffer.Offset] = Convert.ToByte(weekday);
+            buffer.Buffer[buffer.Offset] <<= 5;
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] |= Convert.ToByte(day & 31);
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] = Convert.ToByte(month & 15);
+            position = buffer.Offset;
+            buffer.Offset = position + 1;
+            buffer.Buffer[position] = Convert.ToByte(year & 255);
         }
     }
 
     /// <summary>
     /// Returns a DateTime, or null when the decoded fields do not form a valid date and time.
     /// </summary>
-    public object ReadDateTime(uint bitLength, ByteBuffer buffer, ushort length)
+    public object GetIndexedValue(uint bitLength, ByteBuffer buffer, ushort length)
     {
         int hour = default(int);
         int millisecond = default(int);
@@ -134,52 +134,52 @@ public class DateTimeCodec : IEventNotifier, IValueCodec
         int year = default(int);
         int position;
 
-        buffer.d();
+        buffer.Advance();
         uint byteCount = bitLength / BitsPerByte;
-        if(buffer.f() + byteCount > buffer.g().Length)
+        if(buffer.Offset + byteCount > buffer.Buffer.Length)
         {
             throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength));
         }
         byte[] value = new byte[4];
-        position = buffer.f();
-        buffer.e(position + 1);
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
         // The first byte read is the high byte, so it goes to index 1 for a little-endian
         // ToUInt16; e.g. 0x30, 0x39 yields 12345, which splits into second 12 and millisecond 345.
-        value[1] = buffer.g()[position];
-        position = buffer.f();
-        buffer.e(position + 1);
-        value[0] = buffer.g()[position];
+        value[1] = buffer.Buffer[position];
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
+        value[0] = buffer.Buffer[position];
 
         int ms = Convert.ToInt32(BitConverter.ToUInt16(value, 0));
         millisecond = Convert.ToInt32(ms % 1000);
         second = Convert.ToInt32((ms - millisecond) / 1000);
 
-        position = buffer.f();
-        buffer.e(position + 1);
-        minute = Convert.ToInt32(buffer.g()[position]) & 63;
-        position = buffer.f();
-        buffer.e(position + 1);
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
+        minute = Convert.ToInt32(buffer.Buffer[position]) & 63;
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
         // Masking with 31 discards the DST flag in bit 7; the flag is not restored into the
         // result.
-        hour = Convert.ToInt32(buffer.g()[position]) & 31;
-        position = buffer.f();
-        buffer.e(position + 1);
+        hour = Convert.ToInt32(buffer.Buffer[position]) & 31;
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
         // Masking with 31 discards the weekday in bits 5..7, and a day or month of 0 is read as 1.
-        day = Convert.ToInt32(buffer.g()[position]) & 31;
+        day = Convert.ToInt32(buffer.Buffer[position]) & 31;
         if(day == 0)
         {
             day = 1;
         }
-        position = buffer.f();
-        buffer.e(position + 1);
-        month = Convert.ToInt32(buffer.g()[position]) & 15;
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
+        month = Convert.ToInt32(buffer.Buffer[position]) & 15;
         if(month == 0)
         {
             month = 1;
         }
-        position = buffer.f();
-        buffer.e(position + 1);
-        twoDigitYear = Convert.ToInt32(buffer.g()[position]) & 255;
+        position = buffer.Offset;
+        buffer.Offset = position + 1;
+        twoDigitYear = Convert.ToInt32(buffer.Buffer[position]) & 255;
 
         if(twoDigitYear < 0)
         {

@@ -69,7 +69,7 @@ public class DefaultHandlingResolver : HandlingResolver
             // type stays read/write even on a read-only device.
             if ((m_readOnly) && (attributesSpecifier.DdItemReferenceIdentifier.ResolvedItemType == ItemTypeEnum.Block))
             {
-                resultOfHandling = new AttributeResult(statusOfResolveHandlingAttribute, AttributeHandlingEnum.ReadOnly, resultOfHandling.AttributeName);
+                resultOfHandling = new AttributeResult(statusOfResolveHandlingAttribute, AttributeHandlingEnum.Read, resultOfHandling.AttributeName);
             }
             else
             {

@@ -8,7 +8,7 @@ using Velledex.CCS.Fdi.Core;
 /// <summary>
 /// Device Icon builder class for VFD
 /// </summary>
-public class DeviceIconBuilder : EddItemBase
+public class DeviceIconBuilder : DeviceIconBuilderBase
 {
 	private readonly IBlockHandleResolver _blockHandleResolver;
 
@@ -20,7 +20,7 @@ public class DeviceIconBuilder : EddItemBase
 	public DeviceIconBuilder(IEddService eddService, IBlockHandleResolver blockHandleResolver)
 		: base(eddService)
 	{
-		SetProtocol(typeof(FieldbusProtocol));
+		SetBuilderType(typeof(FieldbusProtocol));
 		_blockHandleResolver = blockHandleResolver;
 	}
 
@@ -42,10 +42,10 @@ public class DeviceIconBuilder : EddItemBase
 
 		// The symbol name is resolved against the call context, so the item id can differ from one
 		// device description to another.
-		ItemId deviceIconItemId = EddService.GetItemIdFromSymbolName(ConfigConstants.l, context);
+		ItemId deviceIconItemId = GetEddService().GetItemIdFromSymbolName(ConfigConstants.DeviceIcon, context);
 
 		// When the symbol is not defined, null is returned, and callers must handle a device with
 		// no icon.
-		return deviceIconItemId.IsDefined ? EddService.GetItemById(resourceRefId, deviceIconItemId.Id, context) : null;
+		return deviceIconItemId.IsDefined ? GetEddService().GetItemById(resourceRefId, deviceIconItemId.Id, context) : null;
 	}
 }

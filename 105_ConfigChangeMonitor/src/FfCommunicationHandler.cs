@@ -18,7 +18,7 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 using ConfigurationStatusCode = Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode;
 
-public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IParserProvider
+public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
 {
     #region Member Variables
 
@@ -29,7 +29,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
     private readonly IConfigurationSettings mConfigurationSettings;
     private readonly Type mProtocolType;
     private readonly IWriteProtocolCodec mFFItemsParser;
-    public Type ProtocolType => mProtocolType;
+    public Type ValueType => mProtocolType;
     public IWriteProtocolCodec FfItemsParser => mFFItemsParser;
     #endregion
 
@@ -56,8 +56,8 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
 
     #region IFfCommunicator Methods
 
-    public FfRequestResult CreateRequest(SystemId systemId, IdedValueItemReferenceIdentifier id, WriteValueInfo valueInfo, CallHandleContext callHandleContext,
-                                         RequestOperation requestOperation, ref IFfRequestState requestState, AsyncResult<GetSourceValueResult> asyncResultSourceValue, uint rPWriteTimeout)
+    public AsyncRefIdPair CreateWriteRequest(SystemId systemId, IdedValueItemReferenceIdentifier id, WriteValueInfo valueInfo, CallHandleContext callHandleContext,
+                                         RequestOperation requestOperation, ref IItemValueProvider requestState, AsyncResult<GetSourceValueResult> asyncResultSourceValue, uint rPWriteTimeout)
     {
         FfParamRequest request = null;
 
@@ -112,7 +112,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         RequestOperationHandler requestHandler = new RequestOperationHandler(paramInfo, request, requestOperation, callHandleContext);
         // When the request state takes over the request, null is returned and no request is sent
         // here.
-        if (requestState.IsHandled(id, asyncResultSourceValue, requestHandler, callHandleContext))
+        if (requestState.TryHandleCall(id, asyncResultSourceValue, requestHandler, callHandleContext))
         {
             return null;
         }
@@ -127,7 +127,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         return false;
     }
 
-    public Status GetResponseStatus(FfRequestResult deviceRequest, ResponseBase responseBase, out CommunicationResponse communicationResponse)
+    public Status InterpretCommunicationResult(AsyncRefIdPair deviceRequest, ResponseBase responseBase, out CommunicationResponse communicationResponse)
     {
         FfResponseData response = responseBase as FfResponseData;
         if (response == null)
@@ -147,7 +147,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         return new ConfigurationStatus();
     }
 
-    public DataQuality GetResponseQuality(FfRequestResult deviceRequest, ResponseBase responseBase, out List<FfStatusItemBase> outSourceValues, out long updateTime)
+    public DataQuality ParseResponseQuality(AsyncRefIdPair deviceRequest, ResponseBase responseBase, out List<ParsedResponseEntry> outSourceValues, out long updateTime)
     {
         if (deviceRequest == null) throw new ArgumentNullException(nameof(deviceRequest));
 
@@ -180,17 +180,17 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
             }
 
             // A non-zero ErrorClass means the device rejected the request. Every reply item gets
-            // the same Bad quality carrying the device's error codes.
+            // the same StatusError quality carrying the device's error codes.
             if (response.ErrorClass != 0)
             {
                 FieldbusCommunicationStatus valueQualityStatus = new FieldbusCommunicationStatus(response.AddCode, response.ErrorClass, response.ErrorCode);
 
-                outSourceValues = deviceRequest.GetReplyItems()
-                                               .Select(x => new FfStatusItem(x, null, new DataQuality(QualityEnum.Bad, valueQualityStatus, QualityEnum.Ok)))
-                                               .Cast<FfStatusItemBase>()
+                outSourceValues = deviceRequest.GetReferences()
+                                               .Select(x => new DdValueItem(x, null, new DataQuality(QualityEnum.StatusError, valueQualityStatus, QualityEnum.Good)))
+                                               .Cast<ParsedResponseEntry>()
                                                .ToList();
 
-                return new DataQuality(QualityEnum.Bad, valueQualityStatus, QualityEnum.Ok);
+                return new DataQuality(QualityEnum.StatusError, valueQualityStatus, QualityEnum.Good);
             }
 
             responseData = response.ResponseData;
@@ -199,27 +199,27 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
             // The parser then reports the written value.
             if (requestOperation == RequestOperation.Write)
             {
-                responseData = ffCallHandle.GetRequest().RequestData;
+                responseData = ffCallHandle.Request.RequestData;
             }
 
             outSourceValues = FfItemsParser.ParseWriteResponse(paramInfo, requestOperation, responseData, WorkspaceDirector, fdiOperation);
-            return new DataQuality(QualityEnum.Ok, null, QualityEnum.Ok);
+            return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         }
 
         FfMultiResponsesData multipleResponsesData = (FfMultiResponsesData)responseBase;
 
-        // Any failed transport status fails the whole multi-read with BadCommunication, and no
+        // Any failed transport status fails the whole multi-read with DeviceCommunicationError, and no
         // values are produced.
         foreach (Status status in multipleResponsesData.Statuses)
         {
             if (!status.IsSuccessful)
             {
                 outSourceValues = null;
-                return new DataQuality(QualityEnum.BadCommunication, status, QualityEnum.Ok);
+                return new DataQuality(QualityEnum.DeviceCommunicationError, status, QualityEnum.Good);
             }
         }
 
-        // If one device error occurs in any part, every reply item is marked Bad with that error.
+        // If one device error occurs in any part, every reply item is marked StatusError with that error.
         // Otherwise the parts are joined in response order, and the parser expects that order to
         // match the index order of the requests.
         foreach (FfResponseData response in multipleResponsesData.Responses)
@@ -228,12 +228,12 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
             {
                 FieldbusCommunicationStatus valueQualityStatus = new FieldbusCommunicationStatus(response.AddCode, response.ErrorClass, response.ErrorCode);
 
-                outSourceValues = deviceRequest.GetReplyItems()
-                                               .Select(x => new FfStatusItem(x, null, new DataQuality(QualityEnum.Bad, valueQualityStatus, QualityEnum.Ok)))
-                                               .Cast<FfStatusItemBase>()
+                outSourceValues = deviceRequest.GetReferences()
+                                               .Select(x => new DdValueItem(x, null, new DataQuality(QualityEnum.StatusError, valueQualityStatus, QualityEnum.Good)))
+                                               .Cast<ParsedResponseEntry>()
                                                .ToList();
 
-                return new DataQuality(QualityEnum.Bad, valueQualityStatus, QualityEnum.Ok);
+                return new DataQuality(QualityEnum.StatusError, valueQualityStatus, QualityEnum.Good);
             }
             else
             {
@@ -242,16 +242,16 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         }
 
         outSourceValues = FfItemsParser.ParseWriteResponse(paramInfo, requestOperation, responseData, WorkspaceDirector, fdiOperation);
-        return new DataQuality(QualityEnum.Ok, null, QualityEnum.Ok);
+        return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
     }
 
-    public FfSendResult GetCommandResult(CallHandleContext fdiOperation, uint commandNumber)
+    public OperationRequest CreateReadRequest(CallHandleContext fdiOperation, uint commandNumber)
     {
         // This protocol has no command numbers, so this method always throws.
         throw new InvalidOperationException("FF does not support commands");
     }
 
-    public FfSendResult CreateSendRequest(CallHandleContext callHandleContext, SendRequestPayload sendRequestPayload)
+    public OperationRequest CreateSendRequest(CallHandleContext callHandleContext, SendRequestPayload sendRequestPayload)
     {
         FfParamRequest ffRequest = null;
 
@@ -264,7 +264,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         IdedItemReferenceIdentifier referenceIdentifier = payLoad.ReferenceIdentifier;
         RequestOperation requestOperation = payLoad.RequestOperation;
 
-        FfSendResult localValueResult;
+        OperationRequest localValueResult;
         // Writes to local variables never reach the device. The current workspace value is
         // returned as an already completed result.
         if (TryGetLocalVariableValue(callHandleContext, payLoad, out localValueResult))
@@ -316,7 +316,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         return new RequestOperationHandler(paramInfo, ffRequest, requestOperation, callHandleContext);
     }
 
-    private bool TryGetLocalVariableValue(CallHandleContext callHandleContext, FfSendRequestPayload sendRequestPayload, out FfSendResult deviceRequest)
+    private bool TryGetLocalVariableValue(CallHandleContext callHandleContext, FfSendRequestPayload sendRequestPayload, out OperationRequest deviceRequest)
     {
         deviceRequest = null;
 
@@ -341,7 +341,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         return false;
     }
 
-    public bool TryGetNextPayload(out SendRequestPayload commandObject)
+    public bool TryGetPayload(out SendRequestPayload commandObject)
     {
         commandObject = null;
         return false;
@@ -352,7 +352,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
         return rawValueInfo;
     }
 
-    public IdedValueItemReferenceIdentifier BuildArrayElementReference(IdedValueItemReferenceIdentifier id, CallHandleContext callHandleContext)
+    public IdedValueItemReferenceIdentifier ResolveReference(IdedValueItemReferenceIdentifier id, CallHandleContext callHandleContext)
     {
         // This keeps the first two key elements, which are the block level, and appends the
         // general enum member. It returns null when the device description has no such item.
@@ -486,7 +486,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
             IdedItemReferenceIdentifier wholeParameterRfid = null;
             // When no whole-parameter form can be built, the reference itself is used as the
             // lookup key.
-            if (!referenceIdentifierBuilder.TryMakeWholeParameterRfId(id, ref wholeParameterRfid))
+            if (!referenceIdentifierBuilder.TryMakeWholeParameterRfId(id, out wholeParameterRfid))
             {
                 wholeParameterRfid = id;
             }
@@ -806,7 +806,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
     /// <summary>
     /// A reference is whole when its last element is the general enum member variable.
     /// </summary>
-    public bool IsWholeParameterReference(IdedValueItemReferenceIdentifier id)
+    public bool IsReferenceSupported(IdedValueItemReferenceIdentifier id)
     {
         ReferenceIdentifierElement lastElement = ((IdedItemReferenceIdentifier)id).AttributeAccessKey.KeyElements.Last();
         if (lastElement.ItemType == ItemTypeEnum.Variable && lastElement.ItemId == ConfigConstants.ItemId_Attr_Generalenum_member)
@@ -817,11 +817,11 @@ public class FfCommunicationHandler : FfCommunicatorBase, IFfCommunicator, IPars
     }
 
     /// <summary>
-    /// LCD is reported from InDbmount, which the constructor sets to false.
+    /// Readiness is reported from InDbmount, which the constructor sets to false.
     /// </summary>
-    bool IParserProvider.IsLCD()
+    bool IWriteHandler.IsReady
     {
-        return InDbmount;
+        get { return InDbmount; }
     }
 
     #endregion

@@ -11,7 +11,6 @@ using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
-using Velledex.CCS.Configuration.Common.Sync.UnsolicitedUI;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 using System.Collections.Generic;
@@ -25,7 +24,7 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 {
 	public FieldbusLegacyRule()
 	{
-		SetProtocol(new FieldbusProtocol());
+		Protocol = new FieldbusProtocol();
 	}
 
 	public override List<IAttributeResolver> GetAttributeResolvers(
@@ -35,7 +34,7 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 		IWorkspaceDirector workspaceDirector,
 		ICallContextManager callContextManager,
 		IDefaultValueResolver defaultValueResolver,
-		ScalingValueResolver scalingValueResolver,
+		IScalingValueResolver scalingValueResolver,
 		IAxisMinMaxResolver axisMinMaxResolver,
 		bool isFdiCompliant)
 	{
@@ -62,7 +61,7 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 		return resolver;
 	}
 
-	public override IActionHandler CreateActionHandler(
+	public override IActionHandler GetActionHandler(
 		ICircularDependencyChecker circularDependencyChecker,
 		IEddService eddService,
 		Velledex.CCS.Common.Data.View.IView view,
@@ -117,10 +116,10 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 	public override IReferenceListBuilder GetReferenceListBuilder(
 		IEddService eddService,
 		ITopLevelMenuBuilder topLevelMenuBuilder,
-		EddWrapperItemTypeResolver eddWrapperItemTypeResolver,
+		IVariableItemTypeResolver eddWrapperItemTypeResolver,
 		IWorkspaceDirector workspaceDirector,
 		IReferenceBuilderLocator referenceBuilderLocator,
-		ParameterTypeResolver parameterTypeResolver,
+		IParameterTypeResolver parameterTypeResolver,
 		IBlockHandleResolver blockHandleResolver,
 		IDeviceIconBuilder deviceIconBuilder,
 		ILogger logger)
@@ -141,15 +140,14 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 														configurationSpecifierUnsolicitedUICallbackState)
 	{
 		// All the arguments are ignored and a new CommitActions is returned each time.
-		return new CommitActions();
+		return new EmptyCommitActions();
 	}
 
 	/// <summary>
-	/// The EDD service is queried with the Local protocol regardless of the fieldbus protocol set
-	/// above.
+	/// The EDD service is queried with the FF protocol.
 	/// </summary>
 	public override CommProtocolEnum GetProtocolForEddService()
 	{
-		return CommProtocolEnum.Local;
+		return CommProtocolEnum.FF;
 	}
 }

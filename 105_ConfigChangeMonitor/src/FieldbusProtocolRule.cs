@@ -12,7 +12,6 @@ using Velledex.CCS.Configuration.Common.Interfaces.Blocks;
 using Velledex.CCS.Configuration.Common.Interfaces.CircularDependencyChecker;
 using Velledex.CCS.Configuration.Common.Interfaces.ReferenceBuilder;
 using Velledex.CCS.Configuration.Common.ReferenceBuilder;
-using Velledex.CCS.Configuration.Common.Sync.UnsolicitedUI;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 
@@ -25,7 +24,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 {
 	public FieldbusProtocolRule()
 	{
-		SetProtocol(new FieldbusProtocol());
+		Protocol = new FieldbusProtocol();
 	}
 
 	public override List<IAttributeResolver> GetAttributeResolvers(
@@ -35,7 +34,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 		IWorkspaceDirector workspaceDirector,
 		ICallContextManager callContextManager,
 		IDefaultValueResolver defaultValueResolver,
-		ScalingValueResolver scalingValueResolver,
+		IScalingValueResolver scalingValueResolver,
 		IAxisMinMaxResolver axisMinMaxResolver,
 		bool isFdiCompliant)
 	{
@@ -66,7 +65,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 		return resolver;
 	}
 
-	public override IActionHandler CreateActionHandler(
+	public override IActionHandler GetActionHandler(
 		ICircularDependencyChecker circularDependencyChecker,
 		IEddService eddService,
 		Velledex.CCS.Common.Data.View.IView view,
@@ -121,10 +120,10 @@ public class FieldbusProtocolRule : CommonProtocolRule
 	public override IReferenceListBuilder GetReferenceListBuilder(
 		IEddService eddService,
 		ITopLevelMenuBuilder topLevelMenuBuilder,
-		EddWrapperItemTypeResolver eddWrapperItemTypeResolver,
+		IVariableItemTypeResolver eddWrapperItemTypeResolver,
 		IWorkspaceDirector workspaceDirector,
 		IReferenceBuilderLocator referenceBuilderLocator,
-		ParameterTypeResolver parameterTypeResolver,
+		IParameterTypeResolver parameterTypeResolver,
 		IBlockHandleResolver blockHandleResolver,
 		IDeviceIconBuilder deviceIconBuilder,
 		ILogger logger)
@@ -147,15 +146,14 @@ public class FieldbusProtocolRule : CommonProtocolRule
 	{
 		// The workspace, service, handler and callback arguments are not used; a new CommitActions
 		// is returned each time.
-		return new CommitActions();
+		return new EmptyCommitActions();
 	}
 
 	/// <summary>
-	/// The EDD service is always asked for the Local protocol, not the fieldbus protocol set in the
-	/// constructor.
+	/// The EDD service is asked for the FF protocol.
 	/// </summary>
 	public override CommProtocolEnum GetProtocolForEddService()
 	{
-		return CommProtocolEnum.Local;
+		return CommProtocolEnum.FF;
 	}
 }

@@ -12,7 +12,7 @@ using System.Linq;
 /// <summary>
 /// This class provides the top level menus of a Foundation Fieldbus device
 /// </summary>
-public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
+public class FieldbusTopLevelMenuService : TopLevelMenuBuilderBase
 {
     private static readonly List<string> InternalTopMenus = new List<string>()
     {
@@ -37,7 +37,7 @@ public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
                                        ILogger logger)
         : base(eddService, packageService, systemId, logger)
     {
-        AddSupportedFeatures(typeof(FieldbusProtocol));
+        SetBuilderType(typeof(FieldbusProtocol));
     }
 
     private Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference CreateMenuItemReference(ReferenceIdentifier referenceIdentifier, MenuInfo menu)
@@ -73,9 +73,9 @@ public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
         {
             // Union drops names that appear both in the device-defined list and in
             // InternalTopMenus, so each symbol is resolved and listed once.
-            foreach (var eachInternalMenu in GetTopLevelMenuNames().Union(InternalTopMenus))
+            foreach (var eachInternalMenu in GetNonDdSpecMenuNames().Union(InternalTopMenus))
             {
-                ItemId symbolId = Core.GetItemIdFromSymbolName(eachInternalMenu, context);
+                ItemId symbolId = GetEddService().GetItemIdFromSymbolName(eachInternalMenu, context);
                 // Symbols the device description does not define are skipped, so only menus that
                 // exist in this device are returned.
                 if (symbolId.IsDefined)
@@ -94,9 +94,9 @@ public class FieldbusTopLevelMenuService : EddConfigurationServiceBase
         else if (getTopLevelMenuSpecifier.ParentReferenceIdentifier is IdedNonValueItemReferenceIdentifier)
         {
             //This is primarily done to get FF device specific menus.
-            foreach (var ffBlockTopLevelTopMenu in Core.GetFfBlockTopLevelMenus(getTopLevelMenuSpecifier.ParentReferenceIdentifier, context))
+            foreach (var ffBlockTopLevelTopMenu in GetEddService().GetFfBlockTopLevelMenus(getTopLevelMenuSpecifier.ParentReferenceIdentifier, context))
             {
-                string symbolName = ffBlockTopLevelTopMenu.LookUpFeature(FeatureType.AttributeSymbolNameString).Value.ToString();
+                string symbolName = ffBlockTopLevelTopMenu.LookUpFeature(FeatureType.SymbolName).Value.ToString();
                 // The menu's item id comes from the first key element of its attribute access key;
                 // an empty key sequence would throw here.
                 ItemId itemId = new ItemId(ffBlockTopLevelTopMenu.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.First().ItemId, true);

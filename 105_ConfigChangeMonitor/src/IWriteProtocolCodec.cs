@@ -14,5 +14,5 @@ public interface IWriteProtocolCodec
     /// Returns status items for the item that was written, using the same operation that built the
     /// request.
     /// </summary>
-    List<FfStatusItemBase> ParseWriteResponse(ItemIdentifierBase item, RequestOperation operation, byte[] response, IWorkspaceDirector workspaceDirector, CallHandleContext context);
+    List<ParsedResponseEntry> ParseWriteResponse(ItemIdentifierBase item, RequestOperation operation, byte[] response, IWorkspaceDirector workspaceDirector, CallHandleContext context);
 }

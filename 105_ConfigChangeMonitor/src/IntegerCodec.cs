@@ -1,7 +1,7 @@
 using System;
 using Velledex.CCS.Common.Status;
 
-public class IntegerCodec : BaseCodec, IIntegerCodec, IValueCodec
+public class IntegerCodec : BaseCodec, IIntegerCodec, IIndexedValueAccessor
 {
     private const int BitsPerByte = 8;
 
@@ -10,10 +10,10 @@ public class IntegerCodec : BaseCodec, IIntegerCodec, IValueCodec
     /// mirrored. Bits beyond the low 32 are not written, and a bitLength that is not a multiple of
     /// 8 is rounded down.
     /// </summary>
-    public void WriteInteger(object value, uint bitLength, ByteBuffer buffer)
+    public void SetIndexedValue(object value, uint bitLength, ByteBuffer buffer)
     {
         uint byteCount = bitLength / BitsPerByte;
-        if(buffer.f() + byteCount > buffer.g().Length)
+        if(buffer.Offset + byteCount > buffer.Buffer.Length)
         {
             throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength));
         }
@@ -32,30 +32,30 @@ public class IntegerCodec : BaseCodec, IIntegerCodec, IValueCodec
                 }
                 reversed |= (byte)(0x80 >> bit);
             }
-            buffer.g()[buffer.f()] = reversed;
-            int position = buffer.f();
-            buffer.e(position + 1);
+            buffer.Buffer[buffer.Offset] = reversed;
+            int position = buffer.Offset;
+            buffer.Offset = position + 1;
         }
     }
 
     /// <summary>
-    /// Reads length bytes using the reverse of WriteInteger: bytes are taken from the last to the
+    /// Reads length bytes using the reverse of SetIndexedValue: bytes are taken from the last to the
     /// first, each bit-mirrored, and shifted into a uint, so the first buffer byte ends up least
     /// significant. bitLength is not used.
     /// </summary>
-    public object ReadInteger(uint bitLength, ByteBuffer buffer, ushort length)
+    public object GetIndexedValue(uint bitLength, ByteBuffer buffer, ushort length)
     {
-        if(buffer.f() + length <= buffer.g().Length)
+        if(buffer.Offset + length <= buffer.Buffer.Length)
         {
             uint result = 0;
-            int start = buffer.f();
+            int start = buffer.Offset;
             int remaining = length;
 
             while(remaining > 0)
             {
                 // The byte is indexed from the fixed start, so advancing the buffer position
                 // inside the loop does not change which byte is read.
-                byte source = buffer.g()[start + remaining - 1];
+                byte source = buffer.Buffer[start + remaining - 1];
                 byte reversed = 0;
                 for(int bit = 0; bit < BitsPerByte; bit++)
                 {
@@ -67,15 +67,15 @@ public class IntegerCodec : BaseCodec, IIntegerCodec, IValueCodec
                 }
                 result <<= 8;
                 result |= reversed;
-                int position = buffer.f();
-                buffer.e(position + 1);
+                int position = buffer.Offset;
+                buffer.Offset = position + 1;
                 remaining--;
             }
             return result;
         }
         else
         {
-            throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength), string.Format("{0}", buffer.g()));
+            throw new StatusException(new Velledex.CCS.Fdi.Core.ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidMessageLength), string.Format("{0}", buffer.Buffer));
         }
     }
 }

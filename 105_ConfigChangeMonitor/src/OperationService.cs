@@ -1,3 +1,4 @@
+extern alias Hart;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.SendRequest;
@@ -15,7 +16,7 @@ using System.Linq;
 
 public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
 {
-    public OperationService(IEddService eddService, IActionHandler actionHandler, ILogger logger) : base(eddService, new ValueReader(), new ValueWriter(), new IntegerCodec(), new ByteBufferProvider(0xff), new StatusMapper(), new DateTimeCodec(), new UnitConverter(), new SubstitutionHandler(), new RangeChecker(), new EnumerationResolver(), new ScalingProvider(), new DefaultValueProvider(), new AttributeResolver2(), new ExpressionEvaluator(), new StatusMapper(), new WriteChecker(' ', false), new DisplayFormatter(), new HighlightProvider(), new CommandHandler(), new PostProcessor(), new ItemCollector(), actionHandler, logger)
+    public OperationService(IEddService eddService, IActionHandler actionHandler, ILogger logger) : base(eddService, new Hart::FloatCodec(), new Hart::DoubleCodec(), new IntegerCodec(), new ConstantByteCodec(0xff), new BitFieldCodec(), new DateTimeCodec(), new ByteArrayCodec(), new BitFieldCodec(), new PaddedStringCodec(), new BitFieldCodec(), new BitFieldCodec(), new DateTimeCodec2(), new DateTimeCodec(), new DefaultCodec(), new BitFieldCodec(), new Base64Variant(' ', false), new Base64Codec(), new ZeroPaddedStringCodec(), new ByteArrayCodec(), new BitFieldCodec(), new ByteCodec(), actionHandler, logger)
     {
     }
 
@@ -39,10 +40,10 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         if (operation == RequestOperation.Read)
         {
             List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> list = null;
-            foreach (IdedValueItemReferenceIdentifier readIdentifier in requestDefinition.ReplyObjectListItems)
+            foreach (IdedValueItemReferenceIdentifier readIdentifier in requestDefinition.GetAllValueItems)
             {
                 object obj3 = null;
-                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Active), readIdentifier, ref obj3, ref list))
+                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), readIdentifier, ref obj3, out list))
                 {
                     throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.PreReadActionAborted), $"The pre read action(s) aborted for ItemReference [{readIdentifier.ToFullString()}]");
                 }
@@ -51,10 +52,10 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         }
         // Write items are packed in list order, which must match the order the device expects.
         List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> writeActionResults = null;
-        foreach (IdedValueItemReferenceIdentifier identifier in requestDefinition.WriteObjectListItems)
+        foreach (IdedValueItemReferenceIdentifier identifier in requestDefinition.GetValueItems)
         {
             ParameterTypeAndSize size = base.ParameterTypeSizeMapService.GetParameterTypeAndSize(identifier, callContext);
-            IValueCodec marshaller = base.FieldMarshaller[size.Type];
+            IIndexedValueAccessor marshaller = base.FieldMarshaller[size.Type];
             ICallContext context = workspaceDirector.CallContextManager.GetCallContext(callContext.CallHandle);
             object argumentValue = null;
             if ((valueWritten != null) && valueWritten.ValueIdentifier.Equals(identifier))
@@ -90,10 +91,10 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                         if (dataQuality != null)
                         {
                             DataQuality quality = dataQuality;
-                            // A default value whose quality is UsableOutOfBounds with an
+                            // A default value whose quality is ValueOutOfRange with an
                             // OutOfRange configuration status is still packed, so a stored
                             // out-of-range value can be sent back unchanged.
-                            if (quality.Quality == QualityEnum.UsableOutOfBounds)
+                            if (quality.Quality == QualityEnum.ValueOutOfRange)
                             {
                                 status = quality.AdditionalInformation as Status;
                                 Status info = quality.AdditionalInformation as Status;
@@ -118,18 +119,18 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
             }
             // Pre-write actions run only for Write, after the value is chosen, and may replace
             // argumentValue before it is packed.
-            if ((operation == RequestOperation.Write) && !this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreWrite, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Active), identifier, ref argumentValue, ref writeActionResults))
+            if ((operation == RequestOperation.Write) && !this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreWriteVariableAction, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), identifier, ref argumentValue, out writeActionResults))
             {
                 throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.PreWriteActionAborted), $"The pre write action(s) aborted for ItemReference [{identifier.ToFullString()}]");
             }
             // Sizes of non-string types are in bytes and become bits here (a 4-byte value gives
             // 32); string sizes are passed through unchanged as bits.
             uint num = size.Size;
-            if (size.Type != VariableTypeEnum.VTString)
+            if (size.Type != VariableTypeEnum.ByteString)
             {
                 num = size.Size * 8u;
             }
-            marshaller.AddToRequestBuffer(argumentValue, num, requestBuffer);
+            marshaller.SetIndexedValue(argumentValue, num, requestBuffer);
         }
         // Only the filled length of the buffer is copied, so the result holds exactly the packed
         // bytes.
@@ -141,7 +142,7 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
     /// <summary>
     /// Decodes reply bytes into one status item per reply item, each with its value and a quality.
     /// </summary>
-    public List<FfStatusItemBase> ParseWriteResponse(ItemIdentifierBase requestDefinition, RequestOperation operation, byte[] responseData, IWorkspaceDirector workspaceDirector, CallHandleContext callContext)
+    public List<ParsedResponseEntry> ParseWriteResponse(ItemIdentifierBase requestDefinition, RequestOperation operation, byte[] responseData, IWorkspaceDirector workspaceDirector, CallHandleContext callContext)
     {
         if (requestDefinition == null)
         {
@@ -155,9 +156,9 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         {
             throw new ArgumentNullException("workspaceDirector");
         }
-        List<FfStatusItemBase> results = new List<FfStatusItemBase>();
+        List<ParsedResponseEntry> results = new List<ParsedResponseEntry>();
         ByteBuffer responseBuffer = new ByteBuffer(responseData);
-        List<IdedValueItemReferenceIdentifier> replyItems = requestDefinition.ReplyObjectListItems.ToList<IdedValueItemReferenceIdentifier>();
+        List<IdedValueItemReferenceIdentifier> replyItems = requestDefinition.GetAllValueItems.ToList<IdedValueItemReferenceIdentifier>();
         if (replyItems == null)
         {
             throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.InvalidRequestDefinition));
@@ -166,30 +167,30 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         foreach (IdedValueItemReferenceIdentifier identifier in replyItems)
         {
             ParameterTypeAndSize size = base.ParameterTypeSizeMapService.GetParameterTypeAndSize(identifier, callContext);
-            IValueCodec marshaller = base.FieldMarshaller[size.Type];
+            IIndexedValueAccessor marshaller = base.FieldMarshaller[size.Type];
             // Non-string sizes are bytes, so a 2-byte value reads 16 bits over 2 bytes; string
             // sizes are bits, so 64 bits read 8 bytes.
             uint bitSize = size.Size * 8u;
             ushort byteCount = size.Size;
-            if (size.Type == VariableTypeEnum.VTString)
+            if (size.Type == VariableTypeEnum.ByteString)
             {
                 bitSize = size.Size;
                 byteCount = (ushort) (size.Size / 8);
             }
             // Each reply item reads from the same buffer in list order, so the definition's order
             // must match the reply layout.
-            object value = marshaller.GetMarshalledValue(bitSize, responseBuffer, byteCount);
+            object value = marshaller.GetIndexedValue(bitSize, responseBuffer, byteCount);
             ConfigurationStatus actionStatus = null;
             if (operation == RequestOperation.Read)
             {
-                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PostRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Active), identifier, ref value, ref actionResults))
+                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PostRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), identifier, ref value, out actionResults))
                 {
                     actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostReadActionAborted);
                 }
             }
             else if (operation == RequestOperation.Write)
             {
-                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PostWrite, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Active), identifier, ref value, ref actionResults))
+                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PostWriteVariableAction, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), identifier, ref value, out actionResults))
                 {
                     actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostWriteActionAborted);
                 }
@@ -202,17 +203,17 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                 LogEntry entry = new LogEntry(string.Format("The Post {0} Action(s) aborted for ItemReference [{1}]. Setting DataQuality to {2}", operation, identifier.ToFullString(), actionStatus.StatusData), new List<string> { "General", "BuiltinSupport" }, TraceEventType.Warning);
                 entry.ExtendedProperties.Add("Status", actionStatus);
                 base.Logger.Log(entry);
-                // An aborted post-action drops the value and marks it UsableOutOfBounds carrying
+                // An aborted post-action drops the value and marks it ValueOutOfRange carrying
                 // the abort status, after logging a warning; it does not throw.
                 value = null;
-                quality = new DataQuality(QualityEnum.UsableOutOfBounds, actionStatus, QualityEnum.Good);
+                quality = new DataQuality(QualityEnum.ValueOutOfRange, actionStatus, QualityEnum.Good);
             }
             else if (value == null)
             {
                 // A null decoded value with no abort is reported as NotAvailable.
                 quality = new DataQuality(QualityEnum.NotAvailable, null, QualityEnum.Good);
             }
-            results.Add(new FfStatusItem(identifier, value, quality));
+            results.Add(new DdValueItem(identifier, value, quality));
         }
         return results;
     }

@@ -26,7 +26,7 @@ public class ParameterLabelResolver : LabelResolver
 		ReferenceIdentifierElement firstReferenceIdentifierElement = referenceIdentifierElements.First(
 			(ReferenceIdentifierElement refElement) =>
 				refElement.ItemType == ItemTypeEnum.BlockCharacteristicArray ||
-				refElement.ItemType == ItemTypeEnum.ParameterArray);
+				refElement.ItemType == ItemTypeEnum.ArrayParameter);
 
 		// The label shows a one-based index while ItemId is zero-based, so element 0 reads "[1]"
 		// and element 4 reads "[5]".

@@ -9,7 +9,7 @@ using System.Linq;
 /// </summary>
 public abstract class ItemIdentifierBase : ValueItemProviderBase
 {
-    private readonly IdedItemReferenceIdentifier identifier;
+    private IdedItemReferenceIdentifier identifier;
 
     private ushort sequence;
 

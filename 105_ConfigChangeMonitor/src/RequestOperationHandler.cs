@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-public class RequestOperationHandler : RequestHandlerBase
+public class RequestOperationHandler : HandledRequest
 {
     private ItemIdentifierBase _requestDef;
     private RequestOperation _requestOperation;
@@ -25,24 +25,24 @@ public class RequestOperationHandler : RequestHandlerBase
         this._requestOperation = reqOperation;
     }
 
-    public override bool ContainsReference(IdedValueItemReferenceIdentifier itemReference)
+    public override bool CanHandle(IdedValueItemReferenceIdentifier itemReference)
     {
         // Match is by value access key on the full reference, so a short reference matches its
         // reply item.
-        return this.GetRequestDefinition().ReplyObjectListItems.Any<IdedValueItemReferenceIdentifier>(listItem => ((DdItemReferenceIdentifier) listItem).ValueAccessKeyEquals((DdItemReferenceIdentifier) itemReference.ToFullReferenceIdentifier()));
+        return this.GetRequestDefinition().GetAllValueItems.Any<IdedValueItemReferenceIdentifier>(listItem => ((DdItemReferenceIdentifier) listItem).ValueAccessKeyEquals((DdItemReferenceIdentifier) itemReference.ToFullReferenceIdentifier()));
     }
 
     /// <summary>
     /// Describes the operation with the definition's sequence and its reply and write item lists.
     /// </summary>
-    public override string Describe() => 
-        ((this.GetRequestDefinition() == null) ? string.Format("Operation [{0}], RequestDefinition not defined yet (FF)", base.RequestOperation) : string.Format("Operation [{0}], ObjectIndex [{1}], Reply [{2}], Write [{3}]", new object[] { base.RequestOperation, this.GetRequestDefinition().Sequence, string.Join<IdedValueItemReferenceIdentifier>(",", this.GetRequestDefinition().ReplyObjectListItems), string.Join<IdedValueItemReferenceIdentifier>(",", this.GetRequestDefinition().WriteObjectListItems) }));
+    public override string GetDescription() => 
+        ((this.GetRequestDefinition() == null) ? string.Format("Operation [{0}], RequestDefinition not defined yet (FF)", base.Operation) : string.Format("Operation [{0}], ObjectIndex [{1}], Reply [{2}], Write [{3}]", new object[] { base.Operation, this.GetRequestDefinition().Sequence, string.Join<IdedValueItemReferenceIdentifier>(",", this.GetRequestDefinition().GetAllValueItems), string.Join<IdedValueItemReferenceIdentifier>(",", this.GetRequestDefinition().GetValueItems) }));
 
-    public override IEnumerable<IdedValueItemReferenceIdentifier> GetWriteItems() =>
-        this.GetRequestDefinition().WriteObjectListItems;
+    public override IEnumerable<IdedValueItemReferenceIdentifier> GetDependentReferences() =>
+        this.GetRequestDefinition().GetValueItems;
 
-    public override IEnumerable<IdedValueItemReferenceIdentifier> GetReplyItems() =>
-        this.GetRequestDefinition().ReplyObjectListItems;
+    public override IEnumerable<IdedValueItemReferenceIdentifier> GetReferences() =>
+        this.GetRequestDefinition().GetAllValueItems;
 
     public ItemIdentifierBase GetRequestDefinition() => 
         this._requestDef;

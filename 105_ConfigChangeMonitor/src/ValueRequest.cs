@@ -3,7 +3,7 @@ using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Fdi.Core;
 using System;
 
-public class ValueRequest : RequestBase2, FfSendResult
+public class ValueRequest : RequestBase2, DdRequest
 {
     private RequestOperation requestOperation;
     private CallHandleContext readCallHandleContext;
@@ -13,33 +13,33 @@ public class ValueRequest : RequestBase2, FfSendResult
     /// <summary>
     /// The request operation of the read.
     /// </summary>
-    public RequestOperation GetOperation()
+    public RequestOperation Operation
     {
-        return requestOperation;
+        get { return requestOperation; }
     }
 
     /// <summary>
     /// The context of the call handle which the data is read.
     /// </summary>
-    public CallHandleContext CallContext()
+    public CallHandleContext CallContext
     {
-        return readCallHandleContext;
+        get { return readCallHandleContext; }
     }
 
     /// <summary>
     /// Never returns null, since the constructor rejects a missing identifier.
     /// </summary>
-    public IdedValueItemReferenceIdentifier GetReferenceIdentifier()
+    public IdedValueItemReferenceIdentifier ValueReference
     {
-        return referenceIdentifier;
+        get { return referenceIdentifier; }
     }
 
     /// <summary>
     /// The typed value for the ReferenceId item.
     /// </summary>
-    public SourceValue GetSource()
+    public SourceValue SourceValue
     {
-        return sourceValue;
+        get { return sourceValue; }
     }
 
     public ValueRequest(RequestOperation requestOperation, CallHandleContext callHandle,

@@ -92,7 +92,7 @@ namespace Velledex.DeviceScreens.Common.Async
             get
             {
                 if (Task == null)
-                    return AsyncOperationTaskStatus.None;
+                    return AsyncOperationTaskStatus.TaskNotFound;
 
                 var taskStatus = Task.Status;
 
@@ -106,9 +106,9 @@ namespace Velledex.DeviceScreens.Common.Async
                     case TaskStatus.Canceled:
                         return AsyncOperationTaskStatus.Faulted;
                     default:
-                        // Created, WaitingToRun and similar pending states all report Running,
+                        // Created, WaitingToRun and similar pending states all report CanBeAwaited,
                         // which is also what CanBeAwaited checks.
-                        return AsyncOperationTaskStatus.Running;
+                        return AsyncOperationTaskStatus.CanBeAwaited;
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace Velledex.DeviceScreens.Common.Async
 
         public bool CanBeAwaited
         {
-            get { return this.Status == AsyncOperationTaskStatus.Running; }
+            get { return this.Status == AsyncOperationTaskStatus.CanBeAwaited; }
         }
 
         public AggregateException Exception

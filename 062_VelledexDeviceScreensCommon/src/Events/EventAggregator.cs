@@ -1,5 +1,7 @@
-using Velledex.DeviceScreens.Interfaces.Events;
+using Velledex.Utilities.Common.Events;
+using Velledex.Utilities.Common.Interfaces;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Velledex.DeviceScreens.Common.Events
 {
@@ -32,5 +34,23 @@ namespace Velledex.DeviceScreens.Common.Events
         }
 
         private readonly List<EventBase> _events = new List<EventBase>();
+
+        /// <summary>
+        /// Gets the one instance of the event type, created on its first request.
+        /// </summary>
+        public TEventType GetEvent<TEventType>() where TEventType : EventBase
+        {
+            lock (_events)
+            {
+                TEventType eventInstance = _events.FirstOrDefault(e => e.GetType() == typeof(TEventType)) as TEventType;
+                if (eventInstance == null)
+                {
+                    eventInstance = System.Activator.CreateInstance<TEventType>();
+                    _events.Add(eventInstance);
+                }
+
+                return eventInstance;
+            }
+        }
     }
 }

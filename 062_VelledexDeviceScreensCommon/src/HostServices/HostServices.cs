@@ -14,7 +14,6 @@ namespace Velledex.DeviceScreens.Common.HostServices
     using Velledex.DeviceScreens.Common.Messages;
     using Velledex.DeviceScreens.Common.ViewModels;
     using Velledex.DeviceScreens.Interfaces;
-    using Velledex.DeviceUI.BulkEdit.Interfaces;
     using Velledex.DeviceUI.Compare.Interfaces;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
 
@@ -159,7 +158,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception exception)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Ignore, null);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Log, null);
             }
         }
 
@@ -184,7 +183,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 SubWindowMessage message = new SubWindowMessage()
                 {
                     LaunchItemType = LaunchItemType.EditDisplay,
-                    LayoutFormat = LayoutFormat.ParameterLayout,
+                    LayoutFormat = LayoutFormat.Default,
                     UidEditDisplay = uidEditDisplay,
                     RendererBootstrapper = this.RendererBootstrapper,
                     IsEditDisplayReadOnly = isReadOnly,
@@ -198,7 +197,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception ex)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, ex, ErrorDisposition.Reset, null);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, ex, ErrorDisposition.Log, null);
                 // The original exception is replaced by one carrying only the handler's rethrow
                 // message.
                 throw new Exception(this.ErrorHandler.ExceptionMessageReThrow);
@@ -219,7 +218,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception exception)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Ignore, null);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Log, null);
             }
         }
 
@@ -246,8 +245,8 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 // If queuing fails, the result is completed right away with an Unknown status, so
                 // the caller's callback still fires and EndInvokeWriteAsOneWindow has a finished
                 // result to read.
-                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null);
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Ignore, null);
+                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Log, null);
             }
 
             return enableResult;
@@ -281,7 +280,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 SubWindowMessage message = new SubWindowMessage()
                 {
                     LaunchItemType = LaunchItemType.WriteAsOne,
-                    LayoutFormat = LayoutFormat.WriteAsOneLayout,
+                    LayoutFormat = LayoutFormat.WriteAsOne,
                     Uid = null,
                     UidBase = null,
                     ParameterBase = writeAsOne.UidNode,
@@ -297,7 +296,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception exception)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.InvokeWriteAsOneWindow), "Failed to launch Write As One window!", exception, ErrorDisposition.Ignore);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.InvokeWriteAsOneWindow), "Failed to launch Write As One window!", exception, ErrorDisposition.Log);
             }
         }
 
@@ -378,11 +377,11 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception exception)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.BeginInvokeActions), "Error encountered while executing method", exception, ErrorDisposition.Reset);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.BeginInvokeActions), "Error encountered while executing method", exception, ErrorDisposition.Log);
                 // On failure a new result is created and completed with Unknown status, so the
                 // caller still gets a finished IAsyncResult whose callback has run.
                 AsyncResult<Status> enableResult = new AsyncResult<Status>(callback, state);
-                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null);
+                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
                 return enableResult;
             }
         }
@@ -407,7 +406,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception e)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.EndInvokeActions), "Error encountered while executing method", e, ErrorDisposition.Reset);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.EndInvokeActions), "Error encountered while executing method", e, ErrorDisposition.Log);
             }
 
             // Reached only after the catch, so an Unknown status always means the end call failed
@@ -440,7 +439,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
             catch (Exception e)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.TriggerUserActions), "Error encountered while executing method", e, ErrorDisposition.Reset);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.TriggerUserActions), "Error encountered while executing method", e, ErrorDisposition.Log);
             }
         }
 
@@ -455,7 +454,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             // passed on unchecked and may be null.
             if (Guid.Empty == uipId)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.InvokeUip), "UipId is null or empty", ErrorDisposition.Reset);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.InvokeUip), "UipId is null or empty", ErrorDisposition.Log);
                 return;
             }
 
@@ -481,12 +480,12 @@ namespace Velledex.DeviceScreens.Common.HostServices
 
             try
             {
-                // Navigate is kept only when neither object matches any of the interfaces tested
+                // Other is kept only when neither object matches any of the interfaces tested
                 // below.
-                LaunchItemType launchItemType = LaunchItemType.Navigate;
-                // The layout is always ParameterLayout here; other layouts are chosen only by the
+                LaunchItemType launchItemType = LaunchItemType.Other;
+                // The layout is always Default here; other layouts are chosen only by the
                 // dedicated launch methods.
-                LayoutFormat layoutFormat = LayoutFormat.ParameterLayout;
+                LayoutFormat layoutFormat = LayoutFormat.Default;
                 // The checks are not exclusive: an object that implements several interfaces takes
                 // the type of the last matching check, so reordering them changes the result.
                 if (null != uid)
@@ -602,7 +601,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             {
                 // Logged with Reset and then rethrown with the handler's generic message, so the
                 // original exception reaches the caller only through the handler's log.
-                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.HandleInvokeCallBack), DeviceScreenResource.ErrorOnInvoke, e, ErrorDisposition.Reset);
+                this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.HandleInvokeCallBack), DeviceScreenResource.ErrorOnInvoke, e, ErrorDisposition.Log);
                 throw new Exception(this.ErrorHandler.ExceptionMessageReThrow);
             }
         }

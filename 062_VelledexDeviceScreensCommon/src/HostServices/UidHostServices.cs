@@ -118,8 +118,8 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 {
                     launchDisplayMessage = new SubWindowMessage
                     {
-                        LaunchItemType = LaunchItemType.UidEditDisplay,
-                        LayoutFormat = LayoutFormat.TwoColumn,
+                        LaunchItemType = LaunchItemType.EditDisplay,
+                        LayoutFormat = LayoutFormat.Default,
                         UidEditDisplay = uidEditDisplay,
                         RendererBootstrapper = RendererBootstrapper,
                         IsEditDisplayReadOnly = isReadOnly,
@@ -135,8 +135,8 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 {
                     launchDisplayMessage = new SubWindowMessage
                     {
-                        LaunchItemType = LaunchItemType.UidEditDisplay,
-                        LayoutFormat = LayoutFormat.TwoColumn,
+                        LaunchItemType = LaunchItemType.EditDisplay,
+                        LayoutFormat = LayoutFormat.Default,
                         UidEditDisplay = uidEditDisplay,
                         RendererBootstrapper = RendererBootstrapper,
                         IsEditDisplayReadOnly = isReadOnly,
@@ -178,11 +178,11 @@ namespace Velledex.DeviceScreens.Common.HostServices
             }
 
             // The plug-in context is chosen from the device view type. An offline view gives
-            // DeviceOffline, and any other view, including none, gives DeviceOnline.
+            // Offline, and any other view, including none, gives Online.
             LaunchUipMessage launchUipDisplayMessage = new LaunchUipMessage(uipId, uipLabel, ParentContent,
                 nodeModelHandler.DeviceView is Velledex.CCS.Common.Data.View.IDeviceOfflineView
-                    ? Velledex.CCS.UipHosting.Interfaces.UipContext.DeviceOffline
-                    : Velledex.CCS.UipHosting.Interfaces.UipContext.DeviceOnline);
+                    ? Velledex.CCS.UipHosting.Interfaces.UipContext.Offline
+                    : Velledex.CCS.UipHosting.Interfaces.UipContext.Online);
 
             Messenger.Send(MessengerName.DeviceScreenHost, MessageType.LaunchUipWindow, launchUipDisplayMessage);
         }
@@ -212,10 +212,10 @@ namespace Velledex.DeviceScreens.Common.HostServices
 
             try
             {
-                // This stays Unknown when neither argument implements any of the checked
+                // This stays Other when neither argument implements any of the checked
                 // interfaces. The message is still sent with that type.
-                launchWindowType = LaunchItemType.Unknown;
-                layoutFormat = LayoutFormat.TwoColumn;
+                launchWindowType = LaunchItemType.Other;
+                layoutFormat = LayoutFormat.Default;
 
                 // The checks below run in order and do not stop at the first match. When an object
                 // implements several of these interfaces, the last matching check decides the
@@ -225,27 +225,27 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 {
                     if (uid is IUidDialog)
                     {
-                        launchWindowType = LaunchItemType.UidDialog;
+                        launchWindowType = LaunchItemType.Dialog;
                     }
 
                     if (uid is IUidEditDisplay)
                     {
-                        launchWindowType = LaunchItemType.UidEditDisplay;
+                        launchWindowType = LaunchItemType.EditDisplay;
                     }
 
                     if (uid is IUidWindow)
                     {
-                        launchWindowType = LaunchItemType.UidMenu;
+                        launchWindowType = LaunchItemType.Window;
                     }
 
                     if (uid is IUidMenu)
                     {
-                        launchWindowType = LaunchItemType.UidMenu;
+                        launchWindowType = LaunchItemType.Window;
                     }
 
                     if (uid is IUidAction)
                     {
-                        launchWindowType = LaunchItemType.UidAction;
+                        launchWindowType = LaunchItemType.Action;
                     }
                 }
 
@@ -253,62 +253,62 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 {
                     if (uidBase is IUidDialog)
                     {
-                        launchWindowType = LaunchItemType.UidDialog;
+                        launchWindowType = LaunchItemType.Dialog;
                     }
 
                     if (uidBase is IUidEditDisplay)
                     {
-                        launchWindowType = LaunchItemType.UidEditDisplay;
+                        launchWindowType = LaunchItemType.EditDisplay;
                     }
 
                     if (uidBase is IUidWindow)
                     {
-                        launchWindowType = LaunchItemType.UidMenu;
+                        launchWindowType = LaunchItemType.Window;
                     }
 
                     if (uidBase is IUidMenu)
                     {
-                        launchWindowType = LaunchItemType.UidMenu;
+                        launchWindowType = LaunchItemType.Window;
                     }
 
                     if (uidBase is IUidAction)
                     {
-                        launchWindowType = LaunchItemType.UidAction;
+                        launchWindowType = LaunchItemType.Action;
                     }
 
                     if (uidBase is IUidChart)
                     {
-                        launchWindowType = LaunchItemType.UidImage;
+                        launchWindowType = LaunchItemType.Graph;
                     }
 
                     if (uidBase is IUidGraph)
                     {
-                        launchWindowType = LaunchItemType.UidImage;
+                        launchWindowType = LaunchItemType.Graph;
                     }
 
                     if (uidBase is IUidGrid)
                     {
-                        launchWindowType = LaunchItemType.UidImage;
+                        launchWindowType = LaunchItemType.Graph;
                     }
 
                     if (uidBase is IUidImage)
                     {
-                        launchWindowType = LaunchItemType.UidImage;
+                        launchWindowType = LaunchItemType.Graph;
                     }
 
                     // Tables are shown as menus. This is the only case that changes the layout
-                    // away from the two-column default.
+                    // away from the default.
                     if (uidBase is IUidTable)
                     {
-                        launchWindowType = LaunchItemType.UidMenu;
-                        layoutFormat = LayoutFormat.SingleLevelTable;
+                        launchWindowType = LaunchItemType.Window;
+                        layoutFormat = LayoutFormat.Table;
                     }
 
                     // This check comes last, so a parameter opens as a dialog even if it also
                     // matches an earlier interface.
                     if (uidBase is IUidParameter)
                     {
-                        launchWindowType = LaunchItemType.UidDialog;
+                        launchWindowType = LaunchItemType.Dialog;
                     }
                 }
 
@@ -407,8 +407,8 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 // the specifier, not from this host. No save/cancel services are attached to it.
                 launchDisplayMessage = new SubWindowMessage
                 {
-                    LaunchItemType = LaunchItemType.WriteAsOneWindow,
-                    LayoutFormat = LayoutFormat.WriteAsOneWindow,
+                    LaunchItemType = LaunchItemType.WriteAsOne,
+                    LayoutFormat = LayoutFormat.WriteAsOne,
                     Uid = null,
                     UidBase = null,
                     ParameterBase = writeAllSpecifier.UidNode,
@@ -427,7 +427,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             catch (Exception exc)
             {
                 ErrorHandler.HandleError(GetType().Name, "InvokeWriteAsOneWindow",
-                    @"Failed to launch Write As One window!", exc, ErrorDisposition.Handled, null,
+                    @"Failed to launch Write As One window!", exc, ErrorDisposition.Log, null,
                     ErrorDisplayType.Popup);
             }
         }

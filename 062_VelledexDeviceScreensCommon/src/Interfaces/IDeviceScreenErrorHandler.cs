@@ -48,27 +48,27 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         /// Handle error and show message to user and log details to device screen error logger.
         /// </summary>
         void HandleError(string className, string methodName, string errorDescription,
-            DeviceScreens.Interfaces.ErrorDisposition disposition, DeviceScreens.Interfaces.IContent deviceScreenContent = null, 
-            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Message);
+            DeviceScreens.Interfaces.ErrorDisposition disposition = DeviceScreens.Interfaces.ErrorDisposition.Critical, DeviceScreens.Interfaces.IContent deviceScreenContent = null, 
+            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Popup);
 
         /// <summary>
         /// Handle error and show message to user and log details to device screen error logger.
         /// </summary>
-        void HandleError(string className, string methodName, string errorDescription, Exception exception, DeviceScreens.Interfaces.ErrorDisposition disposition, 
-            DeviceScreens.Interfaces.IContent deviceScreenContent = null, DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Message);
+        void HandleError(string className, string methodName, string errorDescription, Exception exception, DeviceScreens.Interfaces.ErrorDisposition disposition = DeviceScreens.Interfaces.ErrorDisposition.Critical, 
+            DeviceScreens.Interfaces.IContent deviceScreenContent = null, DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Popup);
 
         /// <summary>
         /// Creates the error details object.
         /// </summary>
         DeviceScreens.Interfaces.IDeviceScreenError CreateErrorDetails(string className, string methodName, string errorDescription, Exception exception, 
             DeviceScreens.Interfaces.ErrorDisposition disposition, DeviceScreens.Interfaces.IContent deviceScreenContent = null, 
-            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Message);
+            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Popup);
 
         /// <summary>
         /// Creates the error details object.
         /// </summary>
         DeviceScreens.Interfaces.IDeviceScreenError CreateErrorDetails(string className, string methodName, string errorDescription, 
             DeviceScreens.Interfaces.ErrorDisposition disposition, DeviceScreens.Interfaces.IContent deviceScreenContent = null, 
-            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Message);
+            DeviceScreens.Interfaces.ErrorDisplayType errorDisplayType = DeviceScreens.Interfaces.ErrorDisplayType.Popup);
     }
 }

@@ -15,5 +15,11 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         IEditableNodeModelHandler EditableNodeModelHandler { get; }
 
         string ServiceReason { get; set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the selection change the request belongs to
+        /// moves to a device with another tag.
+        /// </summary>
+        bool IsTagChanged { get; set; }
     }
 }

@@ -1,4 +1,3 @@
-using Velledex.CCS.Common.Actions.Interfaces;
 using Velledex.CCS.Common.Data.ScanDeviceProgress;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;

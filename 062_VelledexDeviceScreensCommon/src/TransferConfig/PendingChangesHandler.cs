@@ -1,4 +1,3 @@
-using Velledex.DeviceScreens.Common.Constants;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Interfaces;
 

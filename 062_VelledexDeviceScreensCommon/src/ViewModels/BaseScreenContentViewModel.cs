@@ -742,7 +742,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
             // briefly with the previous message.
             UpdateIsBusyFlag(true);
             BusyMessage = statusMessage;
-            UpdateDeviceStatus(DeviceScreenStatus.InProgress);
+            UpdateDeviceStatus(DeviceScreenStatus.Busy);
         }
 
         /// <summary>

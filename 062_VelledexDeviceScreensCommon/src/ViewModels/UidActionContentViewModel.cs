@@ -4,6 +4,7 @@ using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceUI.Actions.Interfaces;
+using IActionViewModel = Velledex.DeviceUI.Actions.Interfaces.IActionViewModel;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common.ViewModels;
 using System;

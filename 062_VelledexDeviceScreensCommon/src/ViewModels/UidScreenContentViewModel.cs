@@ -7,8 +7,6 @@ using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Interfaces;
-using Velledex.DeviceUI.BulkEdit.Interfaces.Messages;
-using Velledex.DeviceUI.BulkEdit.Interfaces.PopOutData;
 using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 

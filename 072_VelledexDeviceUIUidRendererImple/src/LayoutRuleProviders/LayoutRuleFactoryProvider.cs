@@ -18,12 +18,12 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.LayoutRuleProviders
         public LayoutRuleFactoryProvider()
         {
             _layoutRuleFactories.Add(LayoutFormat.Cyvovan, new CyvovanLayoutRuleFactory());
-            _layoutRuleFactories.Add(LayoutFormat.Legacy, new LegacyLayoutRuleFactory());
+            _layoutRuleFactories.Add(LayoutFormat.CyvovanWithNoRowbreaksAfterNonInlineImage, new LegacyLayoutRuleFactory());
             _layoutRuleFactories.Add(LayoutFormat.Table, new TableLayoutRuleFactory());
             _layoutRuleFactories.Add(LayoutFormat.NonEddl, new NonEddlLayoutRuleFactory());
             _layoutRuleFactories.Add(LayoutFormat.WriteAsOne, new WriteAsOneLayoutRuleFactory());
             _layoutRuleFactories.Add(LayoutFormat.Default, new DefaultLayoutRuleFactory());
-            _layoutRuleFactories.Add(LayoutFormat.Critical, new CriticalParametersLayoutRuleFactory());
+            _layoutRuleFactories.Add(LayoutFormat.CriticalParameters, new CriticalParametersLayoutRuleFactory());
         }
 
         public ILayoutRuleFactory GetLayoutRuleFactory(LayoutFormat layoutFormat)

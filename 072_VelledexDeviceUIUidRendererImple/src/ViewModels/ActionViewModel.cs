@@ -94,15 +94,15 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
          // or disposal, which take the same lock.
          lock ((privateToken = stateLock))
          {
-            State = ItemState.Loading;
+            State = ItemState.Initializing;
          }
 
          // Blocks the constructing thread until each attribute has loaded, so Label, Help and
          // Visibility hold data before the state becomes Loaded. Calling this on a UI thread whose
          // context those tasks need could deadlock.
-         Label.GetDataAsync(attemptDatabaseLookup: false).Wait();
-         Help.GetDataAsync(attemptDatabaseLookup: false).Wait();
-         VisibilityFacade.GetDataAsync(attemptDatabaseLookup: false).Wait();
+         Label.GetDataAsync(false).Wait();
+         Help.GetDataAsync(false).Wait();
+         VisibilityFacade.GetDataAsync(false).Wait();
 
          // The enable check runs as queued work rather than inline. IsEnabled can therefore still
          // be false for a moment after construction returns.
@@ -110,7 +110,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
 
          lock ((privateToken = stateLock))
          {
-            State = ItemState.Loaded;
+            State = ItemState.ReadyForSubscription;
          }
 
          // The command is created last, so a launch cannot be requested before the attributes and
@@ -203,7 +203,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
                   target = "Parameter";
                else target = Label.Data.ToString();
                var specifier = new UserInvokeActionSpecifier(target, new List<IUidAction>() { this.uidAction },
-                                                               notification: this, behavior: this.RendererBehavior);
+                                                               this, this.RendererBehavior);
 
                // The invoke runs on queued work. Launch returns before the service call completes,
                // and failures are only logged inside launch.
@@ -229,7 +229,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
 
             // EndInvokeActions blocks this worker until the invocation finishes. It does not block
             // the caller of Launch.
-            hostActionNotificationService.EndInvokeActions(hostActionNotificationService.BeginInvokeActions(specifier: clientSpecifier, callback: afterInvokingAction, state: null));
+            hostActionNotificationService.EndInvokeActions(hostActionNotificationService.BeginInvokeActions(clientSpecifier, afterInvokingAction, null));
          }
          catch (Exception ex)
          {
@@ -263,20 +263,20 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             // A Loaded item outside the database view passes through Subscribing to Active. A
             // database-view item goes straight to Active from any state. Other states are left
             // unchanged.
-            if (State == ItemState.Loaded && View != ViewDataSource.Database)
+            if (State == ItemState.ReadyForSubscription && View != ViewDataSource.Database)
             {
                State = ItemState.Subscribing;
-               State = ItemState.Active;
+               State = ItemState.Ready;
             }
             else if (View == ViewDataSource.Database)
             {
-               State = ItemState.Active;
+               State = ItemState.Ready;
             }
          }
 
          // No real subscription happens here; the result always completes synchronously with a
          // good status.
-         asyncResult.SetAsCompleted(new Status(null, StatusType.Good, bSynchronous: true), innerException: null, completedSynchronously: true);
+         asyncResult.SetAsCompleted(new Status(null, StatusType.Good, true), exception: null, completedSynchronously: true);
          return asyncResult;
       }
 
@@ -546,7 +546,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             }
             lock ((privateToken = stateLock))
             {
-               this.State = ItemState.Active;
+               this.State = ItemState.Ready;
             }
          }
          catch (Exception e0)
@@ -569,7 +569,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             {
                // Unsubscribing only sets the state back to Loaded. It does not ask the attribute
                // facades to drop their subscriptions.
-               this.State = ItemState.Loaded;
+               this.State = ItemState.ReadyForSubscription;
             }
          }
          catch (Exception e0)

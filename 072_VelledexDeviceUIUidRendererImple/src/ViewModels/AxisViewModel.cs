@@ -194,10 +194,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             // calling thread until each one finishes. The min/max change callbacks are already
             // attached by then, so these loads may reach NotifyValueChange while the object is
             // still being built.
-            ViewMax.GetDataAsync().Wait();
-            ViewMin.GetDataAsync().Wait();
-            MaximumValue.GetDataAsync().Wait();
-            MinimumValue.GetDataAsync().Wait();
+            ViewMax.GetDataAsync(false).Wait();
+            ViewMin.GetDataAsync(false).Wait();
+            MaximumValue.GetDataAsync(false).Wait();
+            MinimumValue.GetDataAsync(false).Wait();
         }
 
         #region IAxisViewModel Implementation
@@ -213,17 +213,17 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             bool subscribe = false;
             lock (_lockObject)
             {
-                // Only an Initialized item with a live source subscribes. An offline view is
-                // marked Subscribed without subscribing anything. Any other state skips both
-                // branches, yet still ends as Subscribed below.
-                if (State == ItemState.Initialized && View != ViewDataSource.Offline)
+                // Only a ReadyForSubscription item with a live source subscribes. An offline view
+                // is marked Ready without subscribing anything. Any other state skips both
+                // branches, yet still ends as Ready below.
+                if (State == ItemState.ReadyForSubscription && View != ViewDataSource.Offline)
                 {
                     State = ItemState.Subscribing;
                     subscribe = true;
                 }
                 else if (View == ViewDataSource.Offline)
                 {
-                    State = ItemState.Subscribed;
+                    State = ItemState.Ready;
                 }
             }
 
@@ -247,7 +247,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
 
             lock (_lockObject)
             {
-                State = ItemState.Subscribed;
+                State = ItemState.Ready;
             }
 
             return new Status(null, StatusType.Success, true);
@@ -278,11 +278,11 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
 
         public async Task<Status> InitializeDataAsync()
         {
-            // The state moves to Initializing only from Created. It is set to Initialized after
-            // the load whatever it was before.
-            UpdateStateIf(ItemState.Created, ItemState.Initializing);
-            await AxisAggregateAttributeViewModel.GetAllDataAsync();
-            UpdateState(ItemState.Initialized);
+            // The state moves to Initializing only from Uninitialized. It is set to
+            // ReadyForSubscription after the load whatever it was before.
+            UpdateStateIf(ItemState.Uninitialized, ItemState.Initializing);
+            await AxisAggregateAttributeViewModel.GetAllDataAsync(false);
+            UpdateState(ItemState.ReadyForSubscription);
             // This must follow GetAllDataAsync, since the interval is worked out from the loaded
             // MaximumValue and MinimumValue data.
             AddTickMarks();
@@ -331,12 +331,12 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             object UViewMax = DataTypeConverterPlugin.GetDefaultInstance().Convert(viewMax, dataTypeIdentifier);
 
             // Create the AttributeValue objects with the converted values
-            var attrValViewMin = new Velledex.CCS.Client.Interfaces.Data.AttributeValue(UViewMin);
-            var attrValViewMax = new Velledex.CCS.Client.Interfaces.Data.AttributeValue(UViewMax);
+            var attrValViewMin = new Velledex.CCS.Client.Interfaces.Data.AttributeValue(MinimumValue.Name, UViewMin);
+            var attrValViewMax = new Velledex.CCS.Client.Interfaces.Data.AttributeValue(MaximumValue.Name, UViewMax);
 
             // Update the values asynchronously
-            await MinimumValue.UpdateValueAsync(attrValViewMin);
-            await MaximumValue.UpdateValueAsync(attrValViewMax);
+            await AxisAggregateAttributeViewModel.SetDataAsync(attrValViewMin);
+            await AxisAggregateAttributeViewModel.SetDataAsync(attrValViewMax);
         }
 
         #endregion
@@ -497,6 +497,19 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
         #endregion
 
         #region Calcuate Tick Marks
+
+        /// <summary>
+        /// Reads the limits (minimum and maximum) of the axis again from the device in the
+        /// background; the tick interval follows the new limits.
+        /// </summary>
+        public void UpdateLimitData()
+        {
+            Task.Run(async () =>
+            {
+                await Task.WhenAll(MinimumValue.GetDataAsync(true), MaximumValue.GetDataAsync(true));
+                AddTickMarks();
+            });
+        }
 
         protected void AddTickMarks()
         {

@@ -1,4 +1,3 @@
-using Velledex.DeviceUI.UidRenderer.Implementations.Common;
 using Velledex.Utilities.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.CCS.Common.Status;

@@ -46,7 +46,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
                 // for it.
                 throw new ArgumentException("uid not of type IUidText");
             }
-            this.State = ItemState.Resolved;
+            this.State = ItemState.Ready;
         }
         #endregion
 

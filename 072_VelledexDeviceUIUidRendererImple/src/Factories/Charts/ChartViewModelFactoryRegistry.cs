@@ -83,11 +83,11 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.Factories.Charts
             var uidChartContent = uidChartModel.GetContent();
             var chartTypeEnum = uidChartContent.Data.GetChartType();
             // A chart kind that cannot be read is shown as a sweep trend rather than failing. This
-            // path still needs a Sweeptrending creator to be registered, or the lookup throws
+            // path still needs a Sweep creator to be registered, or the lookup throws
             // KeyNotFoundException.
             if (chartTypeEnum.Status.IsSuccessful == false)
             {
-                return itemViewModelfactories[ChartTypeEnum.Sweeptrending].CreateItemViewModel(uidChartModel, uidChartContent.Data);
+                return itemViewModelfactories[ChartTypeEnum.Sweep].CreateItemViewModel(uidChartModel, uidChartContent.Data);
             }
             // A kind that is read successfully but has no registered creator throws
             // KeyNotFoundException instead of falling back to sweep trending.

@@ -17,7 +17,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Attributes
             // A null unit flags an error but leaves the previous text in Data.
             if (unitData != null)
             {
-                Data = unitData.CcsUnitsToStringConverter();
+                Data = CommonConverter.CcsUnitsToStringConverter(unitData);
                 SetIsError(false);
             }
             else

@@ -197,6 +197,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
         #region IAxisViewModel implementation
 
         /// <summary>
+        /// A default axis has no node to read its limits from: they stay as set.
+        /// </summary>
+        public void UpdateLimitData()
+        {
+        }
+
+        /// <summary>
         /// The requested view range is ignored; ViewMin and ViewMax are not updated here.
         /// </summary>
         public Task UpdateViewRangeAsync(double viewMin, double viewMax)

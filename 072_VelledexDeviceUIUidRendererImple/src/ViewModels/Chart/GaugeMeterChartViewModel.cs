@@ -2,7 +2,6 @@ using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
-using Velledex.DeviceUI.UidRenderer.Common.Enums;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -16,7 +15,7 @@ using System.Timers;
 
 namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 {
-    public class GaugeMeterChartViewModel : MeterChartViewModel, IGaugeChartViewModel
+    public partial class GaugeMeterChartViewModel : MeterChartViewModel, IGaugeChartViewModel
     {
         #region Member Fields
         private readonly object _disposeLock = new object();

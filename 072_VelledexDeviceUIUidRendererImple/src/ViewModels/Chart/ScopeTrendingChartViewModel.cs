@@ -17,7 +17,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
     /// Oscilloscope-style trend chart: each tick appends one point per parameter, and the time axis
     /// jumps forward a whole window rather than scrolling.
     /// </summary>
-    public class ScopeTrendingChartViewModel : TrendingChartViewModel
+    public partial class ScopeTrendingChartViewModel : TrendingChartViewModel
     {
         private bool _isDisposed;
         public ScopeTrendingChartViewModel(IActionNotificationService hostActionNotificationService, IUidBase uid, ILogger logger, IEventAggregator eventAggregator,
@@ -46,7 +46,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             {
                 switch (State)
                 {
-                    case ItemState.Initiating:
+                    case ItemState.Initializing:
                         break;
                     case ItemState.Refreshing:
                         // A refresh only draws points when it was explicitly requested; it then

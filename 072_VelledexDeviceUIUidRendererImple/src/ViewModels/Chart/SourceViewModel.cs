@@ -24,7 +24,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
     using System.Runtime.CompilerServices;
     using System.Threading.Tasks;
 
-    public class SourceViewModel : ItemViewModel, ISourceViewModel, IEquatable<SourceViewModel>, IActionStateNotification
+    public partial class SourceViewModel : ItemViewModel, ISourceViewModel, IEquatable<SourceViewModel>, IActionStateNotification
     {
         #region Private Fields
 
@@ -342,7 +342,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 foreach (SingleResult<IUidMemberParameter> uidMemberParameter in memberParameterListResult.ItemsList)
                 {
                     IItemViewModel parameterViewModel = UidRendererServiceLocator.Instance.
-                    MainItemViewModelFactory.CreateItemViewModel(uidMemberParameter.Data);
+                    MainItemViewModelFactory.CreateItemViewModel((IUidBase)uidMemberParameter.Data);
 
                     // Members the factory cannot map are skipped rather than stopping the whole
                     // list.
@@ -569,7 +569,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
         }
 
         /// <summary>
-        /// Offline views are marked Subscribed at once without contacting any parameter.
+        /// Offline views are marked Ready at once without contacting any parameter.
         /// </summary>
         public virtual async Task<Status> InitiateSubscriptionAsync()
         {
@@ -581,9 +581,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             {
                 if (View == ViewDataSource.Offline)
                 {
-                    State = ItemState.Subscribed;
+                    State = ItemState.Ready;
                 }
-                else if (State == ItemState.Unsubscribed)
+                else if (State == ItemState.Uninitialized)
                 {
                     State = ItemState.Subscribing;
                     isSubscriptionRequired = true;
@@ -611,7 +611,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                         // does not stop the loop.
                         if (!((IAttributeStatus)param.Value).IsSubscriptionActive)
                         {
-                            SetErrorState(ErrorState.SubscriptionError, true);
+                            SetErrorState(ErrorState.ErrorSubscribing, true);
                         }
                     }
                 }
@@ -623,7 +623,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 
                 lock (updateLockObj)
                 {
-                    State = ItemState.Subscribed;
+                    State = ItemState.Ready;
                 }
             }
 

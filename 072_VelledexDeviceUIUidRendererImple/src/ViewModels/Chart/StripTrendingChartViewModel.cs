@@ -3,7 +3,6 @@ using System.Linq;
 using System.Timers;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Enumerations;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -57,9 +56,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
         {
             try
             {
-                // Points are only added once the chart is initialized or refreshed, or for an
-                // explicit refresh request; in every other state the tick is ignored.
-                if (State == ItemState.Initialized || State == ItemState.Refreshed || IsRefreshAction)
+                // Points are only added once the chart is initialized (ready for subscription) or
+                // refreshed, or for an explicit refresh request; in every other state the tick is ignored.
+                if (State == ItemState.ReadyForSubscription || State == ItemState.Refreshed || IsRefreshAction)
                 {
                     // Zoom and pan, switched off in the constructor, are turned on once data
                     // starts arriving.

@@ -11,8 +11,6 @@ using DateTime = System.DateTime;
 
 namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 {
-    using Common.Charts;
-    using Common.Enums;
     using Common.ViewModels;
     using Utilities.Common.Interfaces;
     using Interfaces;

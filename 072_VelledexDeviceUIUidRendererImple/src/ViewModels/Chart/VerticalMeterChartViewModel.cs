@@ -89,7 +89,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                     continue;
 
                 // Only linear axes get tick spacing; an unset scaling counts as linear.
-                if (lineSeriesVerticalAxis is IAxisViewModel scaleVerticalAxis && (lineSeriesVerticalAxis.Scaling.Data ?? ScalingEnum.Linear) == ScalingEnum.Linear)
+                if (lineSeriesVerticalAxis is IAxisViewModel scaleVerticalAxis && (ScalingEnum)(lineSeriesVerticalAxis.Scaling.Data ?? ScalingEnum.Linear) == ScalingEnum.Linear)
                 {
                     try
                     {
@@ -98,7 +98,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                         switch (ChartHeightEnum)
                         {
                             case HeightAndWidthEnum.Auto:
-                            case HeightAndWidthEnum.ExtraSmall:
+                            case HeightAndWidthEnum.XSmall:
                                 lineSeriesVerticalAxis.TickMarks = 2;
                                 break;
                             case HeightAndWidthEnum.Small:

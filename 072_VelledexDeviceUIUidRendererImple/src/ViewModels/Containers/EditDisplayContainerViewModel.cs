@@ -17,7 +17,7 @@ using Velledex.Utilities.Common.Interfaces;
 
 namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 {
-    public class EditDisplayContainerViewModel : ContainerViewModel, IEditDisplayContainerViewModel
+    public class EditDisplayContainerViewModel : ContainerViewModel, IEditDisplayContainerViewModel, IActionStateNotification
     {
         public EditDisplayContainerViewModel(IUidBase uidItem, ILogger logger, IActionNotificationService hostActionNotificationService, ILayoutManagerFactory layoutManagerFactory, IEventAggregator eventAggregator)
             : base(uidItem, logger, hostActionNotificationService, layoutManagerFactory, eventAggregator, false)

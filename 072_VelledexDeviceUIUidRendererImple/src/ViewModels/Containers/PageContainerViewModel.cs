@@ -67,7 +67,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 			set => RaiseAndSetIfChanged(ref _isPageScrollEnabled, value);
 		}
 
-		public PageContainerViewModel(IUidBase uidItem, ILogger logger, IActionNotificationService hostActionNotificationService, IContainerDefaultLabelProvider containerDefaultLabelProvider, ILayoutManagerFactory layoutManagerFactory, IEventAggregator eventAggregator) : base(uidItem, logger, hostActionNotificationService, layoutManagerFactory, eventAggregator, useBinding:false)
+		public PageContainerViewModel(IUidBase uidItem, ILogger logger, IActionNotificationService hostActionNotificationService, IContainerDefaultLabelProvider containerDefaultLabelProvider, ILayoutManagerFactory layoutManagerFactory, IEventAggregator eventAggregator) : base(uidItem, logger, hostActionNotificationService, layoutManagerFactory, eventAggregator)
 		{
 			State = ItemState.Broken;
 

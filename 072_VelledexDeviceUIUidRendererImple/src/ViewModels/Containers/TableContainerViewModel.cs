@@ -4,11 +4,8 @@ using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceUI.UidRenderer.Common.Enums;
-using Velledex.DeviceUI.UidRenderer.Common.Notification;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Interfaces.Layout.Properties;
 using Velledex.Utilities.Common.Interfaces;
 
 namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers

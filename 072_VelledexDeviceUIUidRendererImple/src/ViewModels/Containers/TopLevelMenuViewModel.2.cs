@@ -36,13 +36,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             if (!resultList.Status.IsSuccessful)
             {
                 State = ItemState.Error;
-                SetErrorState(ErrorState.Failure, true);
+                SetErrorState(ErrorState.ErrorLoading, true);
             }
 
             if (!resultList.ItemsList.Any())
             {
                 State = ItemState.Error;
-                SetErrorState(ErrorState.Failure, true);
+                SetErrorState(ErrorState.ErrorLoading, true);
             }
 
             // Only the first item holding either layout kind is used; any further layout items in
@@ -66,13 +66,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 if (layoutContent == null || !layoutContent.Status.IsSuccessful)
                 {
                     State = ItemState.Error;
-                    SetErrorState(ErrorState.Failure, true);
+                    SetErrorState(ErrorState.ErrorLoading, true);
                     return Task.CompletedTask;
                 }
 
-                qx = layoutContent.Data;
-                Label = ExtractData(((IUidLayoutContent)qx).GetLabel(), string.Empty);
-                Help = ExtractData(((IUidLayoutContent)qx).GetHelp(), string.Empty);
+                Content = layoutContent.Data;
+                Label = ExtractData(((IUidLayoutContent)Content).GetLabel(), string.Empty);
+                Help = ExtractData(((IUidLayoutContent)Content).GetHelp(), string.Empty);
             }
 
             // Both casts run against the same data, so an object implementing both layout kinds is
@@ -85,18 +85,18 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 if (editDisplayContent == null || !editDisplayContent.Status.IsSuccessful)
                 {
                     State = ItemState.Error;
-                    SetErrorState(ErrorState.Failure, true);
+                    SetErrorState(ErrorState.ErrorLoading, true);
                     return Task.CompletedTask;
                 }
 
-                qx = editDisplayContent.Data;
-                Label = ExtractData(((IUidEditDisplayContent)qx).GetLabel(), string.Empty);
-                Help = ExtractData(((IUidEditDisplayContent)qx).GetHelp(), string.Empty);
+                Content = editDisplayContent.Data;
+                Label = ExtractData(((IUidEditDisplayContent)Content).GetLabel(), string.Empty);
+                Help = ExtractData(((IUidEditDisplayContent)Content).GetHelp(), string.Empty);
             }
             else if (layout == null)
             {
                 State = ItemState.Error;
-                SetErrorState(ErrorState.Failure, true);
+                SetErrorState(ErrorState.ErrorLoading, true);
                 Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry("Error on TopLevelMenuViewModel:LoadData()- UID Layout is null", TraceEventType.Error));
             }
 
@@ -115,14 +115,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 {
                     Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry($"[{GetType().Name}] Error on LoadBaseData(): Null Content", new List<string>() { nameof(LoadBaseDataAsync) }, TraceEventType.Error));
                     State = ItemState.Error;
-                    SetErrorState(ErrorState.Failure, true);
+                    SetErrorState(ErrorState.ErrorLoading, true);
                     return Task.CompletedTask;
                 }
 
-                qx = LayoutContentResult.Data;
-                SingleResult<string> label = ((IUidLayoutContent)qx).GetLabel();
+                Content = LayoutContentResult.Data;
+                SingleResult<string> label = ((IUidLayoutContent)Content).GetLabel();
                 Label = ExtractData(label, string.Empty);
-                SingleResult<string> help = ((IUidLayoutContent)qx).GetHelp();
+                SingleResult<string> help = ((IUidLayoutContent)Content).GetHelp();
                 Help = ExtractData(help, string.Empty);
             }
             else if (UidBaseNode is IUidLayout<IUidEditDisplayContent>)
@@ -133,19 +133,19 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 {
                     Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry($"[{GetType().Name}] Error on LoadBaseData(): Null Content", new List<string>() { nameof(LoadBaseDataAsync) }, TraceEventType.Information));
                     State = ItemState.Error;
-                    SetErrorState(ErrorState.Failure, true);
+                    SetErrorState(ErrorState.ErrorLoading, true);
                     return Task.CompletedTask;
                 }
 
-                qx = DisplayContentResult.Data;
-                SingleResult<string> label = ((IUidEditDisplayContent)qx).GetLabel();
+                Content = DisplayContentResult.Data;
+                SingleResult<string> label = ((IUidEditDisplayContent)Content).GetLabel();
                 Label = ExtractData(label, string.Empty);
-                SingleResult<string> help = ((IUidEditDisplayContent)qx).GetHelp();
+                SingleResult<string> help = ((IUidEditDisplayContent)Content).GetHelp();
                 Help = ExtractData(help, string.Empty);
             }
             else
             {
-                SetErrorState(ErrorState.Failure, true);
+                SetErrorState(ErrorState.ErrorLoading, true);
                 Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry("Error on LoadData(): UID Layout is null", new List<string>() { nameof(LoadBaseDataAsync) }, TraceEventType.Error));
             }
 
@@ -202,10 +202,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
             // Publishes the unsubscribe before the status and error state change, so the
             // unsubscribe goes out even if a state-change handler throws.
-            rt.GetEvent<UnsubscribeEvent>().Publish(ra);
+            _eventAggregator.GetEvent<UnsubscribeEvent>().Publish(_subscriptionId);
             Status = subGoneResult.Status;
             State = ItemState.Error;
-            SetErrorState(ErrorState.ModelGone, true);
+            SetErrorState(ErrorState.ErrorSubscribing, true);
         }
         #endregion
     }

@@ -25,8 +25,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
         public IRendererErrorNotificationCallback RendererErrorNotificationCallback
         {
-            get { return rq; }
-            private set { rq = value; }
+            get { return _rendererErrorNotificationCallback; }
+            private set { _rendererErrorNotificationCallback = value; }
         }
 
         #endregion Public Properties
@@ -52,35 +52,35 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             receiveLogEntry.ExtendedProperties.Add("PublishStatus", publishResult.Status);
             Logger.Log(receiveLogEntry);
 
-            // Only successful results for the subscription id stored in ra are buffered; with ra
+            // Only successful results for the subscription id stored in _subscriptionId are buffered; with _subscriptionId
             // still null, results for any other id are logged as disregarded.
             if (publishResult.Status.IsSuccessful &&
-                publishResult.SubscriptionId == ra)
+                publishResult.SubscriptionId == _subscriptionId)
             {
-                rb.Push(publishResult);
+                _uipStack.Push(publishResult);
                 // Set only inside the lock, so at most one publish sees the first-load transition
-                // even when publishes arrive concurrently; later publishes are only pushed to rb.
+                // even when publishes arrive concurrently; later publishes are only pushed to _uipStack.
                 bool isFirstLoad = false;
-                lock (rd)
+                lock (_uipStackLockObj)
                 {
-                    if (!rc)
+                    if (!_initialized)
                     {
                         Logger.Log(new TopLevelContainerLogEntry(
                             "TopLevelMenu process published data.\nLabel: " + this.Label +
                             string.Format("\nSubscription Id: {0}", publishResult.SubscriptionId),
                             new List<string> { "Publish" },
                             TraceEventType.Information));
-                        rc = true;
+                        _initialized = true;
                         // Captured locally so the background start below runs outside the lock and
                         // is not repeated for the same instance.
-                        isFirstLoad = rc;
+                        isFirstLoad = _initialized;
                     }
                 }
 
                 if (isFirstLoad)
                 {
                     // Using the new task factory for persuading this publish using the TaskCreationOptions.LongRunning option.
-                    Task.Factory.StartNew<Task>(c, TaskCreationOptions.LongRunning);
+                    Task.Factory.StartNew<Task>(ProcessPublishedContentAsync, TaskCreationOptions.LongRunning);
                 }
             }
             else
@@ -130,13 +130,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         {
             try
             {
-                // Subscribes only while no subscription id is held; once ra is set, later calls
-                // return without touching rb.
-                if (ra == null)
+                // Subscribes only while no subscription id is held; once _subscriptionId is set, later calls
+                // return without touching _uipStack.
+                if (_subscriptionId == null)
                 {
-                    // Buffered results from before this subscription are dropped so rb only holds
+                    // Buffered results from before this subscription are dropped so _uipStack only holds
                     // content for the id about to be stored.
-                    rb.Clear();
+                    _uipStack.Clear();
                     Logger.Log(new TopLevelContainerLogEntry("[" + this.GetType().Name + "] Item : " + this.Label + " -- Subscription to Content Started", TraceEventType.Information));
 
                     SingleResult<SubscriptionId> subResult = null;
@@ -163,17 +163,17 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                     {
                         // The id is stored before the tracking event is published, so publishes
                         // matching it are accepted from here on.
-                        ra = subResult.Data;
+                        _subscriptionId = subResult.Data;
 
                         Logger.Log(new TopLevelContainerLogEntry("[" + this.GetType().Name + "] Item : " + this.Label + " -- Active Subscription to Content", TraceEventType.Information));
                         var typeName = this.GetType().Name;
 
                         var trackSubscriptionEvent =
-                            new TrackedSubscriptionItem(ra,
+                            new TrackedSubscriptionItem(_subscriptionId,
                                new List<string> { "TopLevelMenuLabel:" + this.Label,
                                              "TopLevelMenuTypeName:" + typeName });
 
-                        rt.GetEvent<SubscribeEvent>().Publish(trackSubscriptionEvent);
+                        _eventAggregator.GetEvent<SubscribeEvent>().Publish(trackSubscriptionEvent);
                     }
                     else
                     {
@@ -231,14 +231,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         {
             // Only in the Unknown state does closing depend on pending work; any other state
             // allows closing at once.
-            if (rk == ExitAndPostEditActionExecutionStatus.Unknown)
+            if (_exitAndPostEditActionStatus == ExitAndPostEditActionExecutionStatus.Unknown)
             {
-                i();
+                PopulateTagActionsMap();
                 // Blocks the calling thread until SubmitChanges completes on the thread pool.
                 var submitted = Task.Run<bool>(SubmitChanges).Result;
-                // The non-short-circuit & means both rm.Count and the submit result are always
-                // evaluated; closing is allowed only with rm empty and a successful submit.
-                return rm.Count == 0 & submitted;
+                // The non-short-circuit & means both _tagToPresPreEditActionListMap.Count and the submit result are always
+                // evaluated; closing is allowed only with _tagToPresPreEditActionListMap empty and a successful submit.
+                return _tagToPresPreEditActionListMap.Count == 0 & submitted;
             }
             else
             {

@@ -11,7 +11,6 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
-using Velledex.CCS.InformationModel.Data.ClientState;
 using Velledex.DeviceUI.UidRenderer.Common.Data;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
@@ -52,7 +51,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         {
             // Marks the post-edit actions as pending, which BgExecuteActions requires before it
             // invokes them.
-            rk = ExitAndPostEditActionExecutionStatus.Pending;
+            _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.Pending;
             if (UidBaseNode is IUidEditDisplay)
             {
                 await ExecutePostEditActions();
@@ -68,27 +67,27 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             var asyncResult = e.Argument as AsyncResult<Status>;
             try
             {
-                // Holding qv keeps the action fetch and the status check together, so two runs
+                // Holding _executePostEditLockObj keeps the action fetch and the status check together, so two runs
                 // cannot both see Pending and invoke twice.
-                lock (qv)
+                lock (_executePostEditLockObj)
                 {
                     var postactions = ((IUidEditDisplayContent)Content).GetPostEditActionList();
                     if (postactions.Status.IsSuccessful)
                     {
-                        var actionList = postactions.ItemsList.Select(r => r.Value).ToList();
+                        var actionList = postactions.ItemsList.Select(r => r.Data).ToList();
                         var specifier = new ClientInvokeActionSpecifier((!string.IsNullOrEmpty(Label) ? Label : GetType().Name),
                             actionList.AsEnumerable(), this, RendererBehavior, true);
                         // Invokes only when there is at least one action and none has run yet.
                         // Otherwise the result completes at once with a Failure status built with
                         // true, which differs from the false used on a real failure.
-                        if (actionList.Count > 0 && rk == ExitAndPostEditActionExecutionStatus.Pending)
+                        if (actionList.Count > 0 && _exitAndPostEditActionStatus == ExitAndPostEditActionExecutionStatus.Pending)
                         {
-                            rr.BeginInvokeActions(specifier, OnPostEditActionsInvoked, asyncResult);
+                            _cpHostServices.BeginInvokeActions(specifier, OnPostEditActionsInvoked, asyncResult);
                         }
                         else if (asyncResult != null)
                         {
-                            rk = ExitAndPostEditActionExecutionStatus.Completed;
-                            asyncResult.SetAsCompleted(new Status(null, StatusType.Failure, true));
+                            _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.ExecuteFinished;
+                            asyncResult.SetAsCompleted(new Status(null, StatusType.Failure, true), null, false);
                         }
                     }
                 }
@@ -99,9 +98,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 // still completed and does not wait forever.
                 if (asyncResult != null)
                 {
-                    rk = ExitAndPostEditActionExecutionStatus.Failed;
+                    _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.ExecutedFinishedWithError;
                     // process failed
-                    asyncResult.SetAsCompleted(new Status(null, StatusType.Failure, false));
+                    asyncResult.SetAsCompleted(new Status(null, StatusType.Failure, false), null, false);
                 }
             }
         }
@@ -115,14 +114,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             try
             {
                 // Get the true return value
-                var status = rr.EndInvokeActions(ar);
+                var status = _cpHostServices.EndInvokeActions(ar);
                 if (status.IsSuccessful)
                 {
-                    rk = ExitAndPostEditActionExecutionStatus.Completed;
+                    _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.ExecuteFinished;
                 }
                 else
                 {
-                    rk = ExitAndPostEditActionExecutionStatus.Failed;
+                    _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.ExecutedFinishedWithError;
                     Logger.Log(new TopLevelContainerLogEntry("PreEdit Actions did not end as Completed.",
                         TraceEventType.Information));
                 }
@@ -131,16 +130,16 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 // already done.
                 if (asyncResult != null && !asyncResult.IsCompleted)
                 {
-                    asyncResult.SetAsCompleted(status);
+                    asyncResult.SetAsCompleted(status, null, false);
                 }
             }
             catch (Exception)
             {
-                rk = ExitAndPostEditActionExecutionStatus.Failed;
+                _exitAndPostEditActionStatus = ExitAndPostEditActionExecutionStatus.ExecutedFinishedWithError;
                 if (asyncResult != null && !asyncResult.IsCompleted)
                 {
                     var status = new Status(null, StatusType.Failure, false);
-                    asyncResult.SetAsCompleted(status);
+                    asyncResult.SetAsCompleted(status, null, false);
                 }
             }
         }
@@ -209,13 +208,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !rs)
+            if (disposing && !_disposed)
             {
-                // Dispose actions run on a thread-pool task that is not awaited, and rs is set
+                // Dispose actions run on a thread-pool task that is not awaited, and _disposed is set
                 // right after, so a second Dispose call does nothing while they may still be
                 // running.
                 Task.Run(() => BestEffortExecuteDisposeActions()).ConfigureAwait(false);
-                rs = true;
+                _disposed = true;
                 base.Dispose(disposing);
             }
         }
@@ -224,17 +223,17 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         {
             List<ErrorState> tempErrorStates;
             base.ErrorState = errorState;
-            if (base.ErrorState == ErrorState.None)
+            if (base.ErrorState == ErrorState.NoError)
             {
                 // Clearing the error state drops every stored error state before the level is
-                // recomputed; otherwise the stored states in ri are used.
+                // recomputed; otherwise the stored states in _rootErrors are used.
                 tempErrorStates = new List<ErrorState>();
             }
             else
             {
-                tempErrorStates = ri.ToList();
+                tempErrorStates = _rootErrors.ToList();
             }
-            ComputeErrorLevel(tempErrorStates);
+            HandleRemovePublishedAsync(tempErrorStates);
         }
     }
 }

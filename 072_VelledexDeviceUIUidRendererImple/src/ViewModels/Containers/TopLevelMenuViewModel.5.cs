@@ -40,7 +40,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
             var msg = new StringBuilder();
             msg.Append("\"" + Label + "\" Top Level Container was notified with an error.");
-            // A null errorStates is only skipped here; past the rc check, errorStates.ToList()
+            // A null errorStates is only skipped here; past the _initialized check, errorStates.ToList()
             // below throws on null.
             if (errorStates != null)
             {
@@ -51,9 +51,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 }
             }
 
-            // The error is logged and dropped while rc is set, so rh, ri and UniqueError keep
+            // The error is logged and dropped while _initialized is set, so _errorsByItem, _rootErrors and UniqueError keep
             // their earlier contents.
-            if (rc)
+            if (_initialized)
             {
                 // If the top level container is still processing a publish while an error is received, then ignore the error!
                 var logEntry = new RendererLogEntry.TopLevelContainerLogEntry("[TopLevelMenuViewModel] is still processing a publish while an error was received. The error will be ignored." + string.Format("\nError: {0}", msg),
@@ -65,40 +65,40 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
             Logger.Log(new RendererLogEntry.TopLevelContainerLogEntry(msg.ToString(), new List<string> { "OnErrorNotify" }, TraceEventType.Information) { ExtendedProperties = { { "SourceStatus", sourceVM.Status } } });
 
-            // Every caller reaches this block only under lock rj, so updating rh and rebuilding
+            // Every caller reaches this block only under lock _contentLockObj, so updating _errorsByItem and rebuilding
             // the combined list happen as one step per notification.
-            lock (rj)
+            lock (_contentLockObj)
             {
                 // Create a copy of all the top level container associated errors
                 // NOT the child ErrorStates
                 var errors = errorStates.ToList();
 
-                // rh keeps one list per child view model that currently reports errors; an empty
+                // _errorsByItem keeps one list per child view model that currently reports errors; an empty
                 // report removes the child, so a recovered child stops adding errors.
-                if (rh.ContainsKey(sourceVM))
+                if (_errorsByItem.ContainsKey(sourceVM))
                 {
                     // Update the ViewModel reference if it is saved in the dictionary
                     if (errors.Count > 0)
                     {
-                        rh[sourceVM].Clear();
-                        rh[sourceVM].AddRange(errors);
+                        _errorsByItem[sourceVM].Clear();
+                        _errorsByItem[sourceVM].AddRange(errors);
                     }
                     else
                     {
-                        rh.Remove(sourceVM);
+                        _errorsByItem.Remove(sourceVM);
                     }
                 }
                 else if (errors.Count > 0)
                 {
                     // Lazy-spawn error list.
-                    rh.Add(sourceVM, errors);
+                    _errorsByItem.Add(sourceVM, errors);
                 }
 
                 // Push to primary error list
                 List<ErrorState> badItems = new List<ErrorState>();
                 // The combined list can repeat a state reported by several children; duplicates
-                // are removed when ri is rebuilt.
-                foreach (var error in rh.Values)
+                // are removed when _rootErrors is rebuilt.
+                foreach (var error in _errorsByItem.Values)
                 {
                     badItems.AddRange(error);
                 }
@@ -126,29 +126,29 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         }
         /// <summary>
         /// Adds this container's own ErrorState unless it is None, then stores the distinct states
-        /// in ri. For example, child lists {A, B} and {B} plus own state A give ri = {A, B}.
+        /// in _rootErrors. For example, child lists {A, B} and {B} plus own state A give _rootErrors = {A, B}.
         /// </summary>
         private void HandleRemovePublishedAsync(List<ErrorState> m_TempErrors)
         {
-            if (base.ErrorState != ErrorState.None)
+            if (base.ErrorState != ErrorState.NoError)
                 m_TempErrors.Add(base.ErrorState);
 
-            ri.Clear();
-            ri = m_TempErrors.Distinct().ToList();
+            _rootErrors.Clear();
+            _rootErrors = m_TempErrors.Distinct().ToList();
 
             // Only SubscribeToItemReturnedNull and SubscribeToItemFailed produce a user-facing
-            // message; every other state stays in ri but adds nothing to UniqueError.
+            // message; every other state stays in _rootErrors but adds nothing to UniqueError.
             if (base.UniqueError != null)
             {
                 base.UniqueError.Clear();
-                foreach (var nextState in ri)
+                foreach (var nextState in _rootErrors)
                 {
                     var str = string.Empty;
-                    if (nextState == ErrorState.SubscribeToItemReturnedNull)
+                    if (nextState == ErrorState.ErrorSubscribing)
                     {
                         str = base.GetErrorMessage(nextState);
                     }
-                    else if (nextState == ErrorState.SubscribeToItemFailed)
+                    else if (nextState == ErrorState.ErrorSubscribing)
                     {
                         str = base.GetErrorMessage(nextState);
                     }
@@ -181,7 +181,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
         private async Task<bool> CheckForUpdateAsync()
         {
-            return await e();
+            return await HasPendingPublishedContentAsync();
         }
     }
 }

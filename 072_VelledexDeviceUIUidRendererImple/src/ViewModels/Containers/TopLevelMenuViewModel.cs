@@ -9,13 +9,11 @@ using Velledex.CCS.Client;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.CCS.Common.Actions;
-using Velledex.CCS.Common.Data.Subscription;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Subscription;
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.Data;
-using Velledex.DeviceUI.UidRenderer.Common.Data.Events;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
@@ -143,7 +141,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             _eventAggregator = eventAggregator;
             
             // The item reports LoadingChildItems until its children have been loaded and laid out.
-            this.State = ItemState.LoadingChildItems;
+            this.State = ItemState.BusyOperation;
             AllItemsPage = true;
             HasPage = false;
 
@@ -214,7 +212,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
             _eventAggregator = eventAggregator;
 
-            this.State = ItemState.LoadingChildItems;
+            this.State = ItemState.BusyOperation;
             AllItemsPage = true;
             HasPage = false;
 
@@ -286,7 +284,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
             _eventAggregator = eventAggregator;
             
-            this.State = ItemState.LoadingChildItems;
+            this.State = ItemState.BusyOperation;
             AllItemsPage = true;
             HasPage = false;
 
@@ -412,17 +410,17 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             await ProcessUidItemAsync();
 
             //Identify if model is online
-            if ((UidNode ?? UidBaseNode) == null)
+            if (((object)UidNode ?? UidBaseNode) == null)
             {
-                return new Status(StatusCode.Good);
+                return new Status(StatusType.Good);
             }
 
             //Subscribe to model value change
-            var subscriptionResult = await Client.SubscribeToModelGoneAsync(this);
+            var subscriptionResult = await InitiateSubscriptionAsync();
 
             // The subscription outcome becomes the initialization status, so a failed subscription
             // surfaces to the caller here.
-            return (Status)subscriptionResult.Status;
+            return subscriptionResult;
         }
 
         /// <summary>
@@ -437,13 +435,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             UidBaseNode = null;
             if (Content != null)
             {
-                // Only publishing content needs stopping and its handler removed; other content is
-                // simply dropped.
-                if (Content is IPublishing<PublishContentResult, PublishContentResult> publishedContent)
-                {
-                    await publishedContent.StopPublishingAsync();
-                    publishedContent.OnPublish -= OnPublish;
-                }
+                // The subscription to the content is ended before the content is dropped.
+                await UnsubscribeAsync();
             }
             // Content and the processor are cleared even when the content was not publishing, so
             // nothing from the released screen is reused.
@@ -454,58 +447,34 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         protected async Task ProcessUidItemAsync()
         {
             // Detach from the previous content before loading new content. Otherwise the old
-            // content would keep publishing and its OnPublish events would reach this view model
-            // alongside the new ones.
+            // content would keep publishing to this view model alongside the new one.
             if (Content != null)
             {
-                if (Content is IPublishing<PublishContentResult, PublishContentResult> publishedContent)
-                {
-                    await publishedContent.StopPublishingAsync();
-                    publishedContent.OnPublish -= OnPublish;
-                }
+                await UnsubscribeAsync();
             }
 
             if (UidNode != null)
             {                
-                Content = await UidNode.GetContentAsync(Client) as IUidContent;
+                await LoadDataAsync();
 
                 if (Content != null)
                 {
-                    if (Content is IPublishing<PublishContentResult, PublishContentResult> publishedContent)
-                    {
-                        // Publishing is started and awaited before the handler is attached. Any
-                        // publish raised during PublishAsync itself is therefore not delivered to
-                        // OnPublish.
-                        await publishedContent.PublishAsync();
-                        publishedContent.OnPublish += OnPublish;
-                    }
-
-                    // The node may not implement IUserInputPropertyBindings. In that case null is
-                    // passed to PreProcessLayout.
-                    var uipbinansResult = UidNode as IUserInputPropertyBindings;
-                    // A new processor is created for every load, so preprocessing always runs
-                    // against the content just fetched.
+                    // A new processor is created for every load, so the items are always made
+                    // from the content just fetched.
                     LayoutContentProcessor = CreateLayoutContentProcessor();
-                    LayoutContentProcessor.PreProcessLayout(Content, uipbinansResult);
+                    await ExtractAndLayoutItemsAsync(null);
                 }
             }
             // When both nodes are set, this block runs second and its content is the one left in
             // Content.
             if (UidBaseNode != null)
             {
-                Content = await UidBaseNode.GetContentAsync(Client) as IUidContent;
+                await LoadBaseDataAsync();
 
                 if (Content != null)
                 {
-                    if (Content is IPublishing<PublishContentResult, PublishContentResult> publishedContent)
-                    {
-                        await publishedContent.PublishAsync();
-                        publishedContent.OnPublish += OnPublish;
-                    }
-
-                    var uipbinansResult = UidBaseNode as IUserInputPropertyBindings;
                     LayoutContentProcessor = CreateLayoutContentProcessor();
-                    LayoutContentProcessor.PreProcessLayout(Content, uipbinansResult);
+                    await ExtractAndLayoutItemsAsync(UidBaseNode);
                 }
             }
         }
@@ -515,14 +484,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             // or post-edit execution has begun (status None). The cast below assumes the content
             // of such a node implements IUidEditDisplayContent.
             if (UidBaseNode is IUidEditDisplay &&
-                _exitAndPostEditActionStatus == ExitAndPostEditActionExecutionStatus.None)
+                _exitAndPostEditActionStatus == ExitAndPostEditActionExecutionStatus.Initialized)
             {
                 var postEditList = ((IUidEditDisplayContent)Content).GetPostEditActionList();
                 if (((StatusResult)postEditList).Status.IsSuccessful)
                 {
                     // The list is materialised with ToList so the stored value is a fixed snapshot
                     // and is not re-enumerated later.
-                    var postEditResultList = postEditList.ItemsList.Select(o => o.Item).Cast<IActionBase>().ToList();
+                    var postEditResultList = postEditList.ItemsList.Select(o => o.Data).Cast<IActionBase>().ToList();
                     if (postEditResultList.Any())
                     {
                         // The map is keyed by Label. TryAdd keeps the first list stored for a
@@ -557,16 +526,19 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             {
                 // No parent is passed for the layout (null), because this container sits at the
                 // root of the tree.
-                result = await LayoutManager.LayoutItems(itemCollection, null);
+                var layoutHeirarchy = await LayoutManager.ProcessItemsAsync(itemCollection.OfType<ILayoutItem>().ToList());
 
-                if (result.IsSuccess)
+                if (layoutHeirarchy != null)
                 {
-                    this.ItemList = result.ItemCollection;
-                    // The layout hierarchy is read from the first laid-out item, so a successful
-                    // result must hold at least one item and that item must be a
-                    // TopLevelMenuViewModel. Otherwise First() or the cast throws, and the catch
-                    // below logs the exception and wraps it.
-                    ContainerLayoutHeirarchy = ((TopLevelMenuViewModel)result.ItemCollection.First()).ContainerLayoutHeirarchy;
+                    var laidOutItems = new ItemCollection<IItemViewModel>();
+                    foreach (var item in itemCollection)
+                    {
+                        laidOutItems.Add(item);
+                    }
+
+                    this.ItemList = laidOutItems;
+                    ContainerLayoutHeirarchy = layoutHeirarchy;
+                    result = new ProcessLayoutResult(new Status(null, StatusType.Success, true));
                 }
                 else
                 {
@@ -574,6 +546,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                     // On failure the current list is emptied in place rather than replaced, so
                     // bindings to the existing collection see the items disappear.
                     this.ItemList.Clear();
+                    result = new ProcessLayoutResult(new Status(null, StatusType.Failure, false));
                 }
 
                 return result;
@@ -584,7 +557,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 // The message carries both the text and the stack trace because only this string
                 // is logged. The original exception is kept as the inner exception of the rethrow.
                 var msg = $"Exception occurred while processing UI Layout {exp.Message} Stack trace : {exp.StackTrace}";
-                _logger.LogCritical(msg);
+                Logger.Log(new LogEntry(msg, System.Diagnostics.TraceEventType.Critical));
                 throw new Exception(msg, exp);
 
             }

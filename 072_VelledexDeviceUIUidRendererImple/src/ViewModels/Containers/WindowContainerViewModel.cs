@@ -6,7 +6,6 @@ using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceUI.UidRenderer.Common.Notification;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common.Command;

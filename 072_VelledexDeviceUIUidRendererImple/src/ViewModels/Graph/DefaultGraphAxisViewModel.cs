@@ -275,6 +275,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Graph
         }
 
         /// <summary>
+        /// A default axis has no node to read its limits from: they stay as set.
+        /// </summary>
+        public void UpdateLimitData()
+        {
+        }
+
+        /// <summary>
         /// Updates the view range asynchronous.
         /// </summary>
         public Task UpdateViewRangeAsync(double viewMin, double viewMax)

@@ -1,6 +1,5 @@
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Results;
-using Velledex.CCS.Common.Data.AttributeData;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status.StatusCodes;

@@ -54,7 +54,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
             }
 
             // The Read state is what lets InitializeDataAsync run once later.
-            State = ItemState.Read;
+            State = ItemState.Uninitialized;
             mUidVector = (IUidVector)uid;
             ContainedInOrientation = gridOrientation;
             this.Heading = this.ExtractData<string>(mUidVector.GetHeading());
@@ -235,7 +235,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
             bool isInitializationRequired = false;
             lock (_lockObject)
             {
-                if (this.State == ItemState.Read)
+                if (this.State == ItemState.Uninitialized)
                 {
                     this.State = ItemState.Initializing;
                     isInitializationRequired = true;
@@ -248,7 +248,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
                 // task throws. A child exception propagates out of WhenAll and leaves State at
                 // Initializing, so a retry does nothing.
                 Status[] results = await Task.WhenAll(GetDataInitializeTasks());
-                this.State = ItemState.Initialized;
+                this.State = ItemState.ReadyForSubscription;
             }
 
             return new Status(null, StatusType.Success, true);
@@ -298,7 +298,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
 
             // Subscription marks the in-between state while child subscriptions run;
             // UnsubscribeAsync sets it too but never moves on from it.
-            this.State = ItemState.Subscription;
+            this.State = ItemState.Subscribing;
 
             foreach (IItemViewModel item in this.ValueList.ToList())
             {
@@ -314,7 +314,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
         public async Task<Status> InitiateSubscriptionAsync()
         {
             var results = await Task.WhenAll(GetSubscriptionTasks());
-            this.State = ItemState.Subscribed;
+            this.State = ItemState.Ready;
             return new Status(null, StatusType.Success, true);
         }
 
@@ -331,7 +331,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
                 return new Status(null, StatusType.Success, true);
             }
 
-            this.State = ItemState.Subscription;
+            this.State = ItemState.Subscribing;
 
             foreach (IItemViewModel item in this.ValueList.ToList())
             {

@@ -43,7 +43,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                     // The command is created only after a successful load, so a failed entry has
                     // nothing to launch.
                     LaunchCommand = new CommonAsyncCommand(LaunchSubMenu);
-                    State = ItemState.GetContent_Successful;
+                    State = ItemState.Ready;
                 }
             }
             catch (Exception e)
@@ -83,7 +83,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                 }
                 else
                 {
-                    State = ItemState.GetContent_UnSuccessful;
+                    State = ItemState.Error;
                     List<Status> statuses = new List<Status>();
                     // On a null result this adds a null entry, so consumers of the inner status
                     // list must allow null.

@@ -116,7 +116,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                 // otherwise leave Label and TooltipHelp unset.
                 if (result == null || !result.Status.IsSuccessful || result.Data == null)
                 {
-                    State = ItemState.Faulted;
+                    State = ItemState.Error;
 
                     var errorMessage = "Unsuccessful GetContent(...) result.";
                     var errorStatusType = StatusType.Bad;
@@ -125,7 +125,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                     // always carries exactly one child entry.
                     children.Add(result != null ? result.Status : null);
 
-                    retVal = new Status(errorMessage, errorStatusType, children);
+                    retVal = new Status(errorMessage, errorStatusType, children, false);
                 }
                 else
                 {

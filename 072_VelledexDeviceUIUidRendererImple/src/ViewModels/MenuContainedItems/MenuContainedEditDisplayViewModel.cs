@@ -76,7 +76,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                 if (status.IsSuccessful)
                 {
                     LaunchCommand = new CommonAsyncCommand(OnLaunchCommandExecute);
-                    State = ItemState.Initialized;
+                    State = ItemState.ReadyForSubscription;
                 }
 
                 return status;
@@ -127,7 +127,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
 
                     // Wraps the inner status as a child; a null result adds a null child rather
                     // than skipping it.
-                    status = new Status("Unsuccessful GetContent(...) result.", StatusType.Error, new List<Status>() { getContentResult == null ? null : getContentResult.Status });
+                    status = new Status("Unsuccessful GetContent(...) result.", StatusType.Error, new List<Status>() { getContentResult == null ? null : getContentResult.Status }, false);
                 }
             }
 
@@ -147,7 +147,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
 
                 if (_subWindowLaunchNotificationCallback != null)
                 {
-                    _subWindowLaunchNotificationCallback(UidNode);
+                    _subWindowLaunchNotificationCallback.Invoke(UidNode);
                 }
             }
             catch (Exception ex)

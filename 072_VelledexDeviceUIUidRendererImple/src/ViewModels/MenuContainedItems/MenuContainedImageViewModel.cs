@@ -1,5 +1,4 @@
 using Velledex.CCS.Client.Interfaces;
-using Velledex.CCS.Client.Interfaces.Actions.InvocationItems;
 using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
@@ -86,7 +85,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                         content?.Status
                     };
 
-                    result = new Velledex.CCS.Common.Status.Status("Unsuccessful GetContent(...) result.", Velledex.CCS.Common.Status.StatusType.Failed, childStatusItems);
+                    result = new Velledex.CCS.Common.Status.Status("Unsuccessful GetContent(...) result.", Velledex.CCS.Common.Status.StatusType.Failed, childStatusItems, false);
                 }
                 else
                 {

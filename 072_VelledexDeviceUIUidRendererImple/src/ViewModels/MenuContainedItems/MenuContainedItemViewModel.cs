@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Velledex.CCS.Client.Interfaces;
-using Velledex.CCS.Client.Interfaces.Ccs;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;

@@ -96,9 +96,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                     {
                     status == null ? null : ((StatusResult)status).Status
                    };
-                    result = new Status(message: "Unsuccessful GetContent(...) result.",
-                                           status: StatusType.Error,
-                                           innerStatuses: innerStatuses);
+                    result = new Status("Unsuccessful GetContent(...) result.", StatusType.Error, innerStatuses, false);
                 }
             }
             return result;

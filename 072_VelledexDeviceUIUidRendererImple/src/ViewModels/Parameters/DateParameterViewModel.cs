@@ -2,7 +2,6 @@ using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceUI.UidRenderer.Common.Utilities;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;

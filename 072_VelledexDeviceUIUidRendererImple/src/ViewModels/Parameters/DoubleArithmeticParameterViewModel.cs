@@ -1,7 +1,6 @@
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Utilities;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common.Interfaces;
 

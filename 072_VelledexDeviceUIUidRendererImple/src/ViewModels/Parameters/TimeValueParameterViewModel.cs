@@ -40,7 +40,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
             // TimeValueType must be set before the masks are built, because GetMaskFormat only
             // rewrites masks when it is TimeFormat.
             TimeValueType = CheckTimeValueType();
-            if (TimeValueType == TimeValueType.TimeFormat)
+            if (TimeValueType == TimeValueType.Time)
             {
                 DisplayMaskFormat = GetMaskFormat(DisplayFormat);
                 EditMaskFormat = GetMaskFormat(EditFormat);
@@ -89,7 +89,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
 
                 // The mask is compared after ConvertFormat has run. Only a mask made of exactly
                 // one of these tokens is rewritten; longer masks pass through unchanged.
-                if (TimeValueType == TimeValueType.TimeFormat && formatAttribute.Name == EditFormat.Name)
+                if (TimeValueType == TimeValueType.Time && formatAttribute.Name == EditFormat.Name)
                 {
                     switch (mask)
                     {
@@ -117,7 +117,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                     }
                 }
 
-                else if (TimeValueType == TimeValueType.TimeFormat && formatAttribute.Name == DisplayFormat.Name)
+                else if (TimeValueType == TimeValueType.Time && formatAttribute.Name == DisplayFormat.Name)
                 {
                     switch (mask)
                     {
@@ -401,7 +401,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
 
             // The default format "U" contains no separator letter and no qualifier letter, so a
             // parameter without an edit format is classed as DurationTime.
-            currentValueType = TimeValueType.DurationTime;
+            currentValueType = TimeValueType.UInt;
             timeFormat = "U";
 
             if (EditFormat != null && EditFormat.Data != null)
@@ -424,14 +424,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
             // letters. For example, "%F" is TimeFormat.
             if (timeQulifierField >= 0 && !timeFormat.Contains("%"))
             {
-                currentValueType = TimeValueType.Arithmetic;
+                currentValueType = TimeValueType.Double;
                 // Side effect: the precision is refreshed only on the Arithmetic path and keeps
                 // its old value otherwise.
                 TimeDoublePrecision = GetDoublePrecision();
             }
             else if (timeSeperatorchar >= 0)
             {
-                currentValueType = TimeValueType.TimeFormat;
+                currentValueType = TimeValueType.Time;
             }
 
             return currentValueType;
@@ -444,7 +444,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
             // The same order as in the constructor applies: classify first, then build the masks.
             // ApplyingEdit is set only after both masks are assigned.
             TimeValueType = CheckTimeValueType();
-            if (TimeValueType == TimeValueType.TimeFormat)
+            if (TimeValueType == TimeValueType.Time)
             {
                 DisplayMaskFormat = GetMaskFormat(DisplayFormat);
                 EditMaskFormat = GetMaskFormat(EditFormat);

@@ -18,9 +18,7 @@ using Velledex.CCS.Configuration.Common.Interfaces.DefaultValueRule;
 using Velledex.CCS.Configuration.Common.Interfaces.PublishSubscribe;
 using Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper;
 using Velledex.CCS.Configuration.Implementation;
-#if FF_GPE_PROTOCOLS
 using Velledex.CCS.Configuration.Protocol.Gpe;
-#endif
 using Velledex.CCS.Configuration.Protocol.Hart;
 using Velledex.CCS.Configuration.Bootstrapper.DefaultValueRules;
 using Velledex.CCS.Configuration.Bootstrapper.Events;
@@ -81,10 +79,8 @@ namespace Velledex.CCS.Configuration.Bootstrapper
             var protocolRuleLocator = new ProtocolRuleRegistry();
 
             protocolRuleLocator.AddProtocolRule(new HartProtocolRule());
-#if FF_GPE_PROTOCOLS // the GPE (040) and FF (105) rules: not yet in the build
-            protocolRuleLocator.AddProtocolRule(new AdditionalProtocolRule());
-            protocolRuleLocator.AddProtocolRule(new FurtherProtocolRule());
-#endif
+            protocolRuleLocator.AddProtocolRule(new GpeRule());
+            protocolRuleLocator.AddProtocolRule(new FieldbusProtocolRule());
             
             // create configuration factory 
             var configurationFactory = new ConfigurationFactory(logger, deviceInformationService, packageService, notificationService, syncServiceFactory, configurationSettings, blockManagement, dataSourceProviders, externalDefaultValueResolver, configChangeMonitorFactory, defaultValueRuleLocator, bitEnumValueModificationRuleLocator, protocolRuleLocator, factory, userContextFactory, ThreadPool, actionModifierFactory, changeCounterServiceFactory, eventFacilitator);

@@ -50,10 +50,8 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
-#if FF_GPE_PROTOCOLS
 using Velledex.CCS.Configuration.Protocol.FF;
 using Velledex.CCS.Configuration.Protocol.Gpe;
-#endif
 using Velledex.CCS.Configuration.Protocol.Hart;
 using Velledex.CCS.Diagnostics;
 using Velledex.CCS.Fdi.Core;
@@ -738,10 +736,8 @@ public class ConfigurationFactory : IConfigurationFactory
         var configurationProtocolLocator = new ProtocolRuleRegistry();
 
         configurationProtocolLocator.AddProtocolRule(new HartProtocolRule());
-#if FF_GPE_PROTOCOLS // the GPE (040) and FF (105) rules: not yet in the build
         configurationProtocolLocator.AddProtocolRule(new GpeRule());
-        configurationProtocolLocator.AddProtocolRule(new FFRule());
-#endif
+        configurationProtocolLocator.AddProtocolRule(new FieldbusProtocolRule());
 
         IProtocolRule rule;
 

@@ -75,25 +75,19 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
             }
             var dataSourceOperations = new List<IWriteHandler>();
             var eddCommitActions = new HartCommandHandler(eddService, actionHandler, _logger);
-#if FF_GPE_PROTOCOLS // the FF (105) and GPE (040) handlers: not yet in the build
-            var defaultValueCommitter = new EddDefaultValueCommitter(eddService, actionHandler, _logger);
-            var listActions = new EddListActions(eddService, actionHandler, _logger);
-#endif
+            var defaultValueCommitter = new WriteCommandHandler(eddService, actionHandler, _logger);
+            var listActions = new OperationService(eddService, actionHandler, _logger);
 
             // Commit operations draw items from the device information service first and then from
             // an empty source, in list order.
             var itemSourcesForCommit = new List<ICommandListBuilder>{new HartRequestFilter(deviceInformationService), new PriorityCommandSelector()};
-#if FF_GPE_PROTOCOLS
-            var itemSourcesForDefaultValue = new List<IDeviceItemSource>{new ValueItemSource()};
-#endif
+            var itemSourcesForDefaultValue = new List<ICommandListBuilder>{new PriorityCommandSelector()};
 
             // The order of adds is the order handed to OperationRouter; reordering may change
             // which operation a request reaches.
             dataSourceOperations.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, eddCommitActions, _logger, _settings, _circularDependencyChecker));
-#if FF_GPE_PROTOCOLS
-            dataSourceOperations.Add(new ListItemOperation(workspaceDirector, eddService, listActions, _logger, _settings));
-            dataSourceOperations.Add(new DefaultValueOperation(new ItemSourceWrapper(itemSourcesForDefaultValue), workspaceDirector, eddService, defaultValueCommitter, _logger, _settings, _circularDependencyChecker));
-#endif
+            dataSourceOperations.Add(new FfCommunicationHandler(workspaceDirector, eddService, listActions, _logger, _settings));
+            dataSourceOperations.Add(new GpeRequestHandler(new CompositeCommandSelector(itemSourcesForDefaultValue), workspaceDirector, eddService, defaultValueCommitter, _logger, _settings, _circularDependencyChecker));
 
             var requestContextProvider = new RequestManager(new RequestContextFactory(), _logger);
             var onlineDataSourceInitializer = new ParameterScanner(workspaceDirector, _logger, _settings, _threadPool);

@@ -12,7 +12,6 @@ using Velledex.CCS.Configuration.Constants;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 
-using Velledex.CCS.Common.Async.Extensions;
 using System.Threading;
 using Velledex.CCS.Common.Async;
 
@@ -108,7 +107,7 @@ namespace Velledex.CCS.Configuration.Protocol.FF.ConfigChangeMonitor
 
                 // The counter reference is built by appending the counter item id, so parameters
                 // sharing the same key map to one counter.
-                var newRI = appendIDReferenceIdentifierBuilder.CreateValueAppendedReferenceIdentifier(ri, ItemTypeEnum.IDEDVALUEITEM, ConfigConstants.CONFIG_CHANGE_COUNTER_ITEM_ID);
+                var newRI = appendIDReferenceIdentifierBuilder.CreateValueAppendedReferenceIdentifier(ri, ItemTypeEnum.Variable, ConfigConstants.CONFIG_CHANGE_COUNTER_ITEM_ID);
 
                 // The lock is held on the list itself, so concurrent handlers serialize the
                 // check-then-add below.
@@ -143,19 +142,19 @@ namespace Velledex.CCS.Configuration.Protocol.FF.ConfigChangeMonitor
             return polledParameters;
         }
 
-        public event Action<ValueChangedEventArgs> ValueChanged;
-        public event Action<ValueChangedEventArgs> ConfigValueChanged;
+        public event Action<ValueChangedEventArgs> NotifyValueChanged;
+        public event Action<ValueChangedEventArgs> NotifyValueWritten;
 
         protected virtual void OnValueChanged(ValueChangedEventArgs e)
         {
-            var handler = ValueChanged;
+            var handler = NotifyValueChanged;
 
             handler?.Invoke(e);
         }
 
         protected virtual void OnConfigValueChanged(ValueChangedEventArgs e)
         {
-            var handler = ConfigValueChanged;
+            var handler = NotifyValueWritten;
 
             handler?.Invoke(e);
         }

@@ -1,0 +1,9 @@
+namespace Velledex.DeviceUI.UidRenderer.Interfaces
+{
+    /// <summary>
+    /// A parameter view model whose value indexes an array or list.
+    /// </summary>
+    public interface IIndexParameterViewModel
+    {
+    }
+}
