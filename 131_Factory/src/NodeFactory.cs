@@ -93,7 +93,7 @@ public class NodeFactory : INodeFactory {
 
         RegisterHandler(typeof(ReferenceArrayNode), (data, builder, addressSpace) => new ReferenceArrayNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
-        RegisterHandler(typeof(CustomNode), (data, builder, addressSpace) => new CustomNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
+        RegisterHandler(typeof(RootNode), (data, builder, addressSpace) => new RootNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
         RegisterHandler(typeof(StringVariableNode), (data, builder, addressSpace) => new StringVariableNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 

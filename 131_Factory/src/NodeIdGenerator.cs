@@ -3,7 +3,7 @@ using Velledex.CCS.InformationModel.Data;
 /// <summary>
 /// Represents the class that generates node id.
 /// </summary>
-public class NodeIdGenerator : IdGeneratorBase
+public class NodeIdGenerator : IRootNodeIdProvider
 {
 	/// <summary>
 	/// Holds initial node id.
@@ -31,7 +31,7 @@ public class NodeIdGenerator : IdGeneratorBase
 	/// Generates unique node id.
 	/// </summary>
 	/// <returns>Node id.</returns>
-	public NodeId NextNodeId()
+	public NodeId GetRootNodeId()
 	{
 		NodeId id;
 		lock (this.LockObject)

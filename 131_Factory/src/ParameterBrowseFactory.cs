@@ -12,11 +12,11 @@ public class ParameterBrowseFactory : BrowseFactoryBase
     private readonly ILogger logger;
     private readonly IPrivateThreadPool2 threadPool;
     private readonly BrowseSettings browseSettings;
-    private readonly DataSource dataSource;
+    private readonly IReferenceStore dataSource;
     private readonly INotificationService notificationService;
     private readonly IParameterBrowsePathBuilder browsePathBuilder;
 
-    public ParameterBrowseFactory(ILogger logger, IPrivateThreadPool2 threadPool, BrowseSettings browseSettings, DataSource dataSource, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder)
+    public ParameterBrowseFactory(ILogger logger, IPrivateThreadPool2 threadPool, BrowseSettings browseSettings, IReferenceStore dataSource, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder)
     {
         this.logger = logger;
         this.threadPool = threadPool;

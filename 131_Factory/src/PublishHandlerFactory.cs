@@ -14,7 +14,7 @@ public class PublishHandlerFactory : IPublishHandlerFactory
 	/// <summary>
 	/// Holds the creator lambda for each publish handler type.
 	/// </summary>
-	private readonly Dictionary<Type, Func<PublishContext, ISubscriptionManager, IAddressSpace, CallContext, IPublishHandler>> publishHandlersCreator;
+	private readonly Dictionary<Type, Func<IActionInvoker, ISubscriptionManager, IAddressSpace, CallContext, IAttributeUpdater>> publishHandlersCreator;
         
 	#region Constructors
 
@@ -24,20 +24,15 @@ public class PublishHandlerFactory : IPublishHandlerFactory
 	/// <param name="logger">Logger instance.</param>
 	public PublishHandlerFactory(ILogger logger)
 	{
-		// Only the two handler types registered below can be created; adding a handler type means
+		// Only the handler type registered below can be created; adding a handler type means
 		// adding another entry here with the same argument order.
-		this.publishHandlersCreator = new Dictionary<Type, Func<PublishContext, ISubscriptionManager, IAddressSpace, CallContext, IPublishHandler>>();
+		this.publishHandlersCreator = new Dictionary<Type, Func<IActionInvoker, ISubscriptionManager, IAddressSpace, CallContext, IAttributeUpdater>>();
 
-		// The logger passed to the constructor is captured by each creator, so every handler built
+		// The logger passed to the constructor is captured by the creator, so every handler built
 		// by this factory shares that one logger.
-		this.publishHandlersCreator.Add(typeof(SubscriptionPublishHandler), (context, subscriptionManager, addressSpace, callContext) => 
+		this.publishHandlersCreator.Add(typeof(PublishActivity), (context, subscriptionManager, addressSpace, callContext) => 
 		{ 
-			return new SubscriptionPublishHandler(context, subscriptionManager, logger, addressSpace, callContext); 
-		});
-
-		this.publishHandlersCreator.Add(typeof(PublishAcknowledgeHandler), (context, subscriptionManager, addressSpace, callContext) =>
-		{
-			return new PublishAcknowledgeHandler(context, subscriptionManager, logger, addressSpace, callContext);
+			return new PublishActivity(context, subscriptionManager, logger, addressSpace, callContext); 
 		});
 	}
 	#endregion
@@ -50,7 +45,7 @@ public class PublishHandlerFactory : IPublishHandlerFactory
 	/// <value>
 	/// The publish context.
 	/// </value>
-	public PublishContext Context { get; set; }
+	public IActionInvoker Context { get; set; }
 
 	/// <summary>
 	/// Gets or sets the address space.
@@ -81,7 +76,7 @@ public class PublishHandlerFactory : IPublishHandlerFactory
 	/// <returns>
 	/// Instance of the publish handler corresponding to the given type.
 	/// </returns>
-	public IPublishHandler CreateHandler(Type typeToCreate, CallContext callContext)
+	public IAttributeUpdater CreatePublishHandler(Type typeToCreate, CallContext callContext)
 	{
 		// Context, SubscriptionManager and AddressSpace are read at call time, so a handler
 		// receives whatever the properties hold then, including null if they were never set; an

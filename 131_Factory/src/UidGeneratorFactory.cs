@@ -13,7 +13,7 @@ using System.Collections.Generic;
 /// </summary>
 public class UidGeneratorFactory : LookupConfig
 {
-    private readonly DataSource m_dataSource;
+    private readonly IReferenceStore m_dataSource;
     private readonly IValidityRule m_validityRule;
     private readonly ProjectCache m_projectCache;
     private readonly ModelRepository m_modelRepository;
@@ -46,7 +46,7 @@ public class UidGeneratorFactory : LookupConfig
     private ProviderConfig _uidContext;
 
     public UidGeneratorFactory(
-        DataSource dataSource,
+        IReferenceStore dataSource,
         IValidityRule validityRule,
         ProjectCache projectCache,
         ModelRepository modelRepository,
@@ -62,7 +62,7 @@ public class UidGeneratorFactory : LookupConfig
         NodeResolver nodeResolver,
         Localizer localizer,
         IDotNetWrapper dotNetWrapper,
-        DeviceRegistry deviceRegistry)
+        IConversionSupport deviceRegistry)
     {
         // Dictionary.Add throws ArgumentException on a duplicate key, so registering the same
         // generator type twice makes the constructor fail rather than overwrite the first entry.

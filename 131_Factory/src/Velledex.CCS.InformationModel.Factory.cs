@@ -5,35 +5,35 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
 /// Creates each response callback with the logger given at construction, so every callback logs
-/// through the same instance. Inherits from BrowseSettings, whose members are not used here.
+/// through the same instance. Serves IResponseCallbackFactory for the action managers.
 /// </summary>
-public class ResponseCallbackFactory : BrowseSettings {
+public class ResponseCallbackFactory : IResponseCallbackFactory {
     private readonly ILogger log;
     public ResponseCallbackFactory(ILogger logger) {
         // The logger is stored as given, with no null check; callbacks receive whatever was
         // passed.
         log = logger;
     }
-    public ISelectionResponseCallback CreateSelectionResponseCallback(ISelectionResponseConfigureCallback configureCallback) {
+    public ISelectionResponseCallback CreateSelectionCallback(ISelectionResponseConfigureCallback configureCallback) {
         return new SelectionResponseCallback(configureCallback, log);
     }
     /// <summary>
     /// Node-bound variant: context, node, name and actionId pass through unchanged with the
     /// configure callback.
     /// </summary>
-    public ISelectionResponseCallback CreateSelectionNodeResponseCallback(ISelectionResponseConfigureCallback configureCallback, ActionContext context, INode node, string name, ActionId actionId) {
+    public ISelectionResponseCallback CreateSelectionCallbackForAction(ISelectionResponseConfigureCallback configureCallback, IActionResponseHandler context, INode node, string name, ActionId actionId) {
         return new SelectionNodeResponseCallback(configureCallback, context, node, name, actionId, log);
     }
-    public ISimpleActionResponseCallback CreateSimpleActionResponseCallback(ISimpleActionResponseConfigureCallback configureCallback) {
+    public ISimpleActionResponseCallback CreateSimpleCallback(ISimpleActionResponseConfigureCallback configureCallback) {
         return new SimpleActionResponseCallback(configureCallback, log);
     }
     /// <summary>
     /// Same node-bound inputs as the selection variant, for parameter input.
     /// </summary>
-    public IParameterInputActionResponseCallback CreateParameterInputActionResponseCallback(IParameterInputActionResponseConfigureCallback configureCallback, ActionContext context, INode node, string name, ActionId actionId) {
+    public IParameterInputActionResponseCallback CreateParameterInputCallback(IParameterInputActionResponseConfigureCallback configureCallback, IActionResponseHandler context, INode node, string name, ActionId actionId) {
         return new ParameterInputActionResponseCallback(configureCallback, context, node, name, actionId, log);
     }
-    public IInputLocalResponseCallback CreateInputLocalResponseCallback(IInputResponseConfigureCallback configureCallback) {
+    public IInputLocalResponseCallback CreateInputLocalCallback(IInputResponseConfigureCallback configureCallback) {
         return new InputLocalResponseCallback(configureCallback, log);
     }
 }

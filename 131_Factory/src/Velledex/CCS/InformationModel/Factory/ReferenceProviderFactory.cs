@@ -23,7 +23,7 @@ namespace Velledex.CCS.InformationModel.Factory
         private readonly IDotNetWrapper dotNetWrapper;
         private readonly Dictionary<Type, System.Func<IReferenceProvider>> providerFactories;
 
-        public ReferenceProviderFactory(DataSource dataSource, IDeviceCollectionService deviceCollectionService,
+        public ReferenceProviderFactory(IReferenceStore dataSource, IDeviceCollectionService deviceCollectionService,
             ITemplateCollectionService templateCollectionService, 
             IUnsolicitedUiDeviceActionManager unsolicitedUiDeviceActionManager,
             IMenuMappingResolver menuMappingResolver, IParameterBrowsePathBuilder parameterBrowsePathBuilder,
