@@ -13,7 +13,6 @@ namespace Velledex.DeviceScreens.ViewModel
     using Velledex.CCS.Common.Data;
     using Velledex.CCS.Common.Logging.Interfaces;
     using Velledex.CCS.InformationModel.Data;
-    using Velledex.DeviceModel.Core.Navigations;
     using Velledex.DeviceScreens.Common;
     using Velledex.DeviceScreens.Common.Interfaces;
     using Velledex.DeviceScreens.Common.ViewModels;
@@ -42,12 +41,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.ji;
+                return this.copyAllToRightButtonTooltip;
             }
 
             private set
             {
-                this.ji = value;
+                this.copyAllToRightButtonTooltip = value;
                 this.OnPropertyChanged("CopyAllToRightButtonTooltip");
             }
         }
@@ -59,12 +58,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.iu;
+                return this.deviceScreenUiViewModel;
             }
 
             set
             {
-                this.iu = value;
+                this.deviceScreenUiViewModel = value;
                 OnPropertyChanged("DeviceScreenViewModel");
             }
         }
@@ -76,12 +75,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.an;
+                return this.offlineDeviceScreenViewModel;
             }
 
             set
             {
-                this.an = value;
+                this.offlineDeviceScreenViewModel = value;
                 OnPropertyChanged("OfflineDeviceScreenViewModel");
             }
         }
@@ -93,12 +92,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.ao;
+                return this.onlineDeviceScreenViewModel;
             }
 
             set
             {
-                this.ao = value;
+                this.onlineDeviceScreenViewModel = value;
                 OnPropertyChanged("OnlineDeviceScreenViewModel");
             }
         }
@@ -110,12 +109,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.iw;
+                return this.deviceScreenToolBarViewModel;
             }
 
             set
             {
-                this.iw = value;
+                this.deviceScreenToolBarViewModel = value;
                 OnPropertyChanged("DeviceScreenToolBarViewModel");
             }
         }
@@ -127,12 +126,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return this.p;
+                return this.windowLabel;
             }
 
             set
             {
-                this.p = value;
+                this.windowLabel = value;
                 OnPropertyChanged("WindowLabel");
             }
         }
@@ -144,12 +143,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return q;
+                return this.topLevelMenuSelected;
             }
 
             set
             {
-                q = value;
+                this.topLevelMenuSelected = value;
                 OnPropertyChanged("TopLevelMenuSelected");
             }
         }
@@ -161,12 +160,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return iv;
+                return this.deviceScreenMenuViewModel;
             }
 
             set
             {
-                iv = value;
+                this.deviceScreenMenuViewModel = value;
                 OnPropertyChanged("DeviceMenuSelected");
             }
         }
@@ -178,12 +177,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return t;
+                return this.isInitializingView;
             }
 
             set
             {
-                t = value;
+                this.isInitializingView = value;
                 OnPropertyChanged("IsInitializingView");
             }
         }
@@ -195,12 +194,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return u;
+                return this.deviceScreenMessage;
             }
 
             set
             {
-                u = value;
+                this.deviceScreenMessage = value;
                 OnPropertyChanged("DeviceScreenMessage");
             }
         }
@@ -212,12 +211,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return ap;
+                return this.messenger;
             }
 
             set
             {
-                ap = value;
+                this.messenger = value;
             }
         }
 
@@ -240,12 +239,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return aq;
+                return this.errorsList;
             }
 
             set
             {
-                aq = value;
+                this.errorsList = value;
             }
         }
 
@@ -256,12 +255,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return w;
+                return this.deviceStatus;
             }
 
             set
             {
-                w = value;
+                this.deviceStatus = value;
                 OnPropertyChanged("DeviceStatus");
             }
         }
@@ -273,12 +272,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return ar;
+                return this.scanDeviceProgressTracker;
             }
 
             set
             {
-                ar = value;
+                this.scanDeviceProgressTracker = value;
             }
         }
 
@@ -289,12 +288,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return @as;
+                return this.copyAllToLeftCommand;
             }
 
             set
             {
-                @as = value;
+                this.copyAllToLeftCommand = value;
             }
         }
 
@@ -305,12 +304,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return at;
+                return this.copyAllToRightCommand;
             }
 
             set
             {
-                at = value;
+                this.copyAllToRightCommand = value;
             }
         }
 
@@ -321,12 +320,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return au;
+                return this.saveCommand;
             }
 
             private set
             {
-                au = value;
+                this.saveCommand = value;
             }
         }
 
@@ -337,12 +336,12 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return av;
+                return this.cancelCommand;
             }
 
             set
             {
-                av = value;
+                this.cancelCommand = value;
             }
         }
 
@@ -372,7 +371,7 @@ namespace Velledex.DeviceScreens.ViewModel
             {
                 // TryAdd fails when the id is already present; the existing entry is kept and only
                 // the log records that nothing was added.
-                if (!ad.TryAdd(paramRefIdExpr, parameterData.Parameter))
+                if (!this.parameterViewModelDictionary.TryAdd(paramRefIdExpr, parameterData.Parameter))
                 {
                     statusSb.Append("Parameter is NOT added to the list");
                 }
@@ -381,7 +380,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     statusSb.Append("Parameter is added to the list");
                 }
             }
-            else if (!this.ad.TryRemove(paramRefIdExpr, out paramRemoved))
+            else if (!this.parameterViewModelDictionary.TryRemove(paramRefIdExpr, out paramRemoved))
             {
                 statusSb.Append("Parameter is NOT removed to the list");
             }
@@ -416,22 +415,22 @@ namespace Velledex.DeviceScreens.ViewModel
             // Each screen is disposed once and its field nulled, so calling this again skips
             // already released screens. The fields are cleared directly, so no property change
             // notification is raised.
-            if (iu != null)
+            if (this.deviceScreenUiViewModel != null)
             {
-                iu.Dispose();
-                iu = null;
+                this.deviceScreenUiViewModel.Dispose();
+                this.deviceScreenUiViewModel = null;
             }
 
-            if (ao != null)
+            if (this.onlineDeviceScreenViewModel != null)
             {
-                ao.Dispose();
-                ao = null;
+                this.onlineDeviceScreenViewModel.Dispose();
+                this.onlineDeviceScreenViewModel = null;
             }
 
-            if (an != null)
+            if (this.offlineDeviceScreenViewModel != null)
             {
-                an.Dispose();
-                an = null;
+                this.offlineDeviceScreenViewModel.Dispose();
+                this.offlineDeviceScreenViewModel = null;
             }
         }
 

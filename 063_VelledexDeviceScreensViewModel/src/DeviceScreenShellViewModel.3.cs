@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Threading.Tasks;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.DeviceScreens.Common.ApplicationResource;
 using Velledex.DeviceScreens.Common;
 using Velledex.Utilities.Common;
 using Velledex.DeviceScreens.Common.LanguageResource;
@@ -11,18 +10,11 @@ using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
-using Velledex.DeviceScreens.ViewModel.Helpers;
 using Velledex.DeviceScreens.ViewModel.Events;
 using NodeSelectionChangedEvent = Velledex.DeviceScreens.ViewModel.Events.NodeSelectionChangedEvent;
-using ResumeCommunicationEvent = Velledex.DeviceScreens.ViewModel.Events.ResumeCommunicationEvent;
-using SuspendCommunicationEvent = Velledex.DeviceScreens.ViewModel.Events.SuspendCommunicationEvent;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.DeviceScreens.ViewModel.DeviceScreenTypes;
 using Velledex.CCS.Common.Data;
-using Velledex.DeviceScreens.ViewModel.Contracts;
-using ReadingSource = Velledex.DeviceScreens.Interfaces.Common.ReadingSource;
-using Velledex.DeviceScreens.ViewModel.ViewDataSourcePolicy;
-using Velledex.DeviceScreens.Common.Interaction;
 
 namespace Velledex.DeviceScreens.ViewModel
 {
@@ -179,15 +171,15 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             // Both the layout selection and the forwarded HandleSwitchView call run under this
             // lock, so concurrent switches are handled one at a time.
-            lock (iy)
+            lock (this.asyncLock)
             {
                 DeviceScreenViewModel viewModel;
 
                 // TemplateOffline picks the offline screen; EtherNetIp and every other value fall
                 // through to the online screen.
-                switch (ix)
+                switch (this.deviceScreenDataSource)
                 {
-                    case ViewDataSource.TemplateOffline:
+                    case ViewDataSource.OfflineTemplate:
                         // When no dedicated offline or online screen exists, the shared
                         // DeviceScreenViewModel is used instead.
                         if (OfflineDeviceScreenViewModel is null)

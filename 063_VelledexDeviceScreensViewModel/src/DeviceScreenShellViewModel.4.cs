@@ -27,7 +27,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 // The active screen is the offline or online view model when one exists, otherwise
                 // the shared DeviceScreenViewModel; it can still be null if none are set.
                 DeviceScreenTypes.DeviceScreenViewModel activeDeviceScreenViewModel;
-                if (ix == ViewDataSource.Offline)
+                if (this.deviceScreenDataSource == ViewDataSource.Offline)
                 {
                     activeDeviceScreenViewModel = OfflineDeviceScreenViewModel != null
                         ? OfflineDeviceScreenViewModel as DeviceScreenTypes.DeviceScreenViewModel
@@ -66,7 +66,7 @@ namespace Velledex.DeviceScreens.ViewModel
                         {
                             started = true;
 
-                            bool isOnline = x != DeviceScreenStatus.Offline;
+                            bool isOnline = this.mCurrentStatus != DeviceScreenStatus.Offline;
                             // The task is null when there is no active screen; the null check on
                             // the next condition runs first, so Result is never read on a null
                             // task.
@@ -156,7 +156,7 @@ namespace Velledex.DeviceScreens.ViewModel
                                 // A layout whose root is the opposite data source (Online while
                                 // offline, Offline while online) is skipped, so the current screen
                                 // is not switched to the other view's menu.
-                                bool belongsToOtherView = ix == ViewDataSource.Offline
+                                bool belongsToOtherView = this.deviceScreenDataSource == ViewDataSource.Offline
                                     ? layout.RootMenuType == DeviceMenu.Online
                                     : layout.RootMenuType == DeviceMenu.Offline;
 
@@ -202,14 +202,14 @@ namespace Velledex.DeviceScreens.ViewModel
         }
 
         /// <summary>
-        /// Switches the active offline or online screen to an empty view under the iy lock, using
+        /// Switches the active offline or online screen to an empty view under asyncLock, using
         /// the same fallback rule as Receive; the DeviceMenu passed matches the data source.
         /// </summary>
         private void HandleSwitchToEmptyView(INavigationItemViewModel view)
         {
-            lock (iy)
+            lock (this.asyncLock)
             {
-                if (ix == ViewDataSource.Offline)
+                if (this.deviceScreenDataSource == ViewDataSource.Offline)
                 {
                     // The direct cast throws if DeviceScreenViewModel is not a
                     // DeviceScreenViewModel, whereas Receive uses 'as' and gets null instead.

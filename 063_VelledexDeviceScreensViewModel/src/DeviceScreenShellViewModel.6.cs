@@ -22,7 +22,7 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             // Guards against a second run; a repeat call returns before touching any member or the
             // base class.
-            if (this.aw)
+            if (this.disposed)
             {
                 return;
             }
@@ -40,23 +40,23 @@ namespace Velledex.DeviceScreens.ViewModel
                 // it sees no stale errors.
                 this.ErrorsList = null;
 
-                if (this.s != null)
+                if (this.errors != null)
                 {
-                    this.s.Clear();
+                    this.errors.Clear();
                 }
 
-                this.s = null;
+                this.errors = null;
 
                 // Only the toolbar view model type is disposed here; any other kind of object in
                 // this field is left as is.
-                if (this.iw != null && this.iw is DeviceScreenToolBarViewModel)
+                if (this.deviceScreenToolBarViewModel != null && this.deviceScreenToolBarViewModel is DeviceScreenToolBarViewModel)
                 {
-                    ((DeviceScreenToolBarViewModel)this.iw).Dispose();
+                    ((DeviceScreenToolBarViewModel)this.deviceScreenToolBarViewModel).Dispose();
                 }
 
                 // Edit mode takes its own path: the error handler is disposed and resource release
                 // is queued as background work.
-                if (this.v == DeviceScreenMode.Edit)
+                if (this.mUiMode == DeviceScreenMode.Edit)
                 {
                     if (this.ErrorHandler != null)
                     {
@@ -83,7 +83,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
             // The flag is set before the base call, so a call back into this method from the base
             // returns at once.
-            this.aw = true;
+            this.disposed = true;
             base.Dispose(disposing);
         }
 

@@ -25,7 +25,7 @@ namespace Velledex.DeviceScreens.ViewModel
         /// </summary>
         /// <param name="sender">Window object.</param>
         /// <param name="e">Cancel Event Object.</param>
-        private async void OnWindowClosing(object sender, CancelEventArgs e)
+        public async void OnWindowClosing(object sender, CancelEventArgs e)
         {
             DeviceScreenViewModel onlineviewmodel = this.OnlineDeviceScreenViewModel as DeviceScreenViewModel;
             DeviceScreenViewModel offlineviewmodel = this.OfflineDeviceScreenViewModel as DeviceScreenViewModel;

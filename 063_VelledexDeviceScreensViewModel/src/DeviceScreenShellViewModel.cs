@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceModel.Core.Helpers.TreeViewHelpers;
 
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Interfaces;
@@ -15,7 +14,6 @@ using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel.Events;
-using Velledex.DeviceUI.BulkEdit.Interfaces;
 using Velledex.DeviceUI.Compare.Common;
 using Velledex.DeviceUI.Compare.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.Events;
@@ -35,6 +33,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
         private readonly object asyncLock = new object();
         private readonly object navigationSelectionChangedLockObject = new object();
+        private readonly object statusLock = new object();
 
         private IDeviceScreenUiViewModel deviceScreenUiViewModel;
         private DeviceMenu deviceScreenMenuViewModel;
@@ -83,46 +82,26 @@ namespace Velledex.DeviceScreens.ViewModel
 
         private bool _isScanProgressDisplayed;
 
+        IDeviceScreenUiViewModel onlineDeviceScreenViewModel;
+        IDeviceScreenUiViewModel offlineDeviceScreenViewModel;
+        string topLevelMenuSelected;
+        bool isInitializingView;
+        IDeviceMessenger messenger;
+        FastThreadSafeCollection<DeviceScreenError> errorsList;
+        string deviceStatus;
+        IScanDeviceProgressTracker scanDeviceProgressTracker;
+        ICommand copyAllToLeftCommand;
+        ICommand copyAllToRightCommand;
+        ICommand saveCommand;
+        DelegateCommand cancelCommand;
+        string windowLabelBase;
+        bool disposed;
+
         public string HostName;
 
         #endregion
 
         #region ViewModel Properties
-
-       /// <summary>
-       /// Overall view label
-       /// </summary>
-        public string WindowLabel { get; set; }
-
-        /// <summary>
-        /// Usually a busy indicator is displayed during view initialization
-        /// </summary>
-        public bool IsInitializingView { get; set; }
-
-        /// <summary>
-        /// Message that is displayed in the busy indicator during view initialization
-        /// </summary>
-        public string DeviceScreenMessage { get; set; }
-
-        /// <summary>
-        /// Messenger to talk to the overall Navigation window
-        /// </summary>
-        public IDeviceMessenger Messenger { get; set; }
-
-        /// <summary>
-        /// A collection of errors associated with the device that is being actively read/written
-        /// </summary>
-        public FastThreadSafeCollection<DeviceScreenError> ErrorsList { get; set; }
-        /// <summary>
-        /// Exposing IScanDeviceProgressTracker to display the scan device progress.
-        /// </summary>
-        public IScanDeviceProgressTracker ScanDeviceProgressTracker { get; set; }
-
-        public ICommand CopyAllToLeftCommand { get; set; }
-        public ICommand CopyAllToRightCommand { get; set; }
-
-
-        public DelegateCommand CancelCommand { get; set; }
 
         /// <summary>
         /// Indicates whether the Copy All to Left should be enabled or not
@@ -396,9 +375,7 @@ namespace Velledex.DeviceScreens.ViewModel
             this.eventAggregator.GetEvent<CompareNodeSelectionChangedEvent>().Subscribe(OnCompareNodeSelectionChanged);
             this.eventAggregator.GetEvent<NavigationSelectionChangedEvent>().Subscribe(ProcessNavigationSelectionChangedEvent);
             this.eventAggregator.GetEvent<UnsuccessfulInitializationEvent>().Subscribe(OnPropertiesFetchFailed);
-            // The busy indicator is cleared when initialization completes. IsInitializingView
-            // raises no change notification, so a bound view only sees the new value when it reads
-            // it again.
+            // The busy indicator is cleared when initialization completes.
             this.eventAggregator.GetEvent<DeviceScreenInitializationCompletedEvent>().Subscribe((s) => IsInitializingView = false);
             this.eventAggregator.GetEvent<ParameteWithPendingWriteNotificationEvent>().Subscribe(OnParameterWithPendingToggled);
         }

@@ -26,7 +26,7 @@ namespace Velledex.DeviceUI.BulkEdit.Bootstrapping
 
         public BulkEditRendererBootstrapper(ILogger logger, IContainerDefaultLabelProvider containerDefaultLabelProvider,
             IDeviceTypeInfoProvider deviceTypeInfoProvider, ITickMarksCountOverrideService tickMarksCountOverrideService,
-            IEventAggregator eventAggregator, Protocol deviceProtocol, ViewDataSource view = ViewDataSource.NONE,
+            IEventAggregator eventAggregator, Protocol deviceProtocol, ViewDataSource view = ViewDataSource.None,
             bool isReadOnly = true, bool isWriteAsOnePopupAllowed = true)
             : base(logger, containerDefaultLabelProvider, deviceTypeInfoProvider, tickMarksCountOverrideService, eventAggregator, deviceProtocol, view, isReadOnly, isWriteAsOnePopupAllowed)
         {

@@ -162,7 +162,7 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
         _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.Compare, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
 
         //Register model access controls and views
-        _nodeModelFactory.RegisterAccessControl(ViewDataSource.Device, (systemId, modelContext) => modelFactory.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
+        _nodeModelFactory.RegisterAccessControl(ViewDataSource.Online, (systemId, modelContext) => modelFactory.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
         // Historic and Template access controls use their own specifiers. Other sources share
         // them: OfflineTemplate reuses the template specifier and OfflineDevice reuses the device
         // specifier.
@@ -173,19 +173,19 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
         _nodeModelFactory.RegisterAccessControl(ViewDataSource.OfflineTemplate, (systemId, modelContext) => modelFactory.Create<IAccessControl, TemplateSpecifier>(new TemplateSpecifier(systemId), modelContext));
         // Same specifier as the online Device source. The online/offline difference only shows in
         // the view types registered below.
-        _nodeModelFactory.RegisterAccessControl(ViewDataSource.OfflineDevice, (systemId, modelContext) => modelFactory.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
+        _nodeModelFactory.RegisterAccessControl(ViewDataSource.Offline, (systemId, modelContext) => modelFactory.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
         _nodeModelFactory.RegisterAccessControl(ViewDataSource.ConventionalDevice, (systemId, modelContext) => modelFactory.Create<IAccessControl, ConventionalDeviceSpecifier>(new ConventionalDeviceSpecifier(systemId), modelContext));
 
         // Only EditModeState.Editing yields an edit view. Every other state falls back to the
         // read-only view of the same source.
-        _nodeModelFactory.RegisterView(ViewDataSource.Device, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext) : modelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
+        _nodeModelFactory.RegisterView(ViewDataSource.Online, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext) : modelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
         _nodeModelFactory.RegisterView(ViewDataSource.Historic, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IHistoricEditView, HistoricSpecifier>(new HistoricSpecifier(systemId), modelContext) : modelFactory.Create<IHistoricView, HistoricSpecifier>(new HistoricSpecifier(systemId), modelContext));
         _nodeModelFactory.RegisterView(ViewDataSource.Template, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<ITemplateEditView, TemplateSpecifier>(new TemplateSpecifier(systemId), modelContext) : modelFactory.Create<ITemplateView, TemplateSpecifier>(new TemplateSpecifier(systemId), modelContext));
         // OfflineTemplate maps to the same view interfaces as Template.
         _nodeModelFactory.RegisterView(ViewDataSource.OfflineTemplate, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<ITemplateEditView, TemplateSpecifier>(new TemplateSpecifier(systemId), modelContext) : modelFactory.Create<ITemplateView, TemplateSpecifier>(new TemplateSpecifier(systemId), modelContext));
         // Offline devices get their own view interfaces, even though they share the device
         // specifier with online devices.
-        _nodeModelFactory.RegisterView(ViewDataSource.OfflineDevice, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IOfflineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext) : modelFactory.Create<IOfflineDeviceView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
+        _nodeModelFactory.RegisterView(ViewDataSource.Offline, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IOfflineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext) : modelFactory.Create<IOfflineDeviceView, DeviceSpecifier>(new DeviceSpecifier(systemId), modelContext));
         _nodeModelFactory.RegisterView(ViewDataSource.ConventionalDevice, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IConventionalDeviceEditView, ConventionalDeviceSpecifier>(new ConventionalDeviceSpecifier(systemId), modelContext) : modelFactory.Create<IConventionalDeviceView, ConventionalDeviceSpecifier>(new ConventionalDeviceSpecifier(systemId), modelContext));
 
         // Both screen kinds on lines 162 and 164 share this one view model factory. It is created

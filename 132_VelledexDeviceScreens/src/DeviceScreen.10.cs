@@ -91,7 +91,7 @@ namespace Velledex.DeviceScreens
 
                     // Only nodes whose data comes from the device are probed; other sources are
                     // not checked and never add to the warning.
-                    if (primaryNode?.NodeViewDataSource == ViewDataSource.Device)
+                    if (primaryNode?.NodeViewDataSource == ViewDataSource.Online)
                     {
                         var primaryNodeConnectionStatus = await this.deviceScreenDiagnosticsService.GetDeviceConnectionStatus(primaryNode.NodeSystemId, true);
                         if (primaryNodeConnectionStatus != AmsDeviceConnectionStatus.Connected)
@@ -111,7 +111,7 @@ namespace Velledex.DeviceScreens
                         }
                     }
 
-                    if (secondaryNode?.NodeViewDataSource == ViewDataSource.Device)
+                    if (secondaryNode?.NodeViewDataSource == ViewDataSource.Online)
                     {
                         var secondaryNodeConnectionStatus = await this.deviceScreenDiagnosticsService.GetDeviceConnectionStatus(secondaryNode.NodeSystemId, true);
                         if (secondaryNodeConnectionStatus != AmsDeviceConnectionStatus.Connected)

@@ -77,7 +77,7 @@ namespace Velledex.DeviceScreens
             ViewDataSource viewDataSource = nodeDetails.NodeViewDataSource;
 
             // A Device data source returns true without querying the connection.
-            if (viewDataSource == ViewDataSource.Device)
+            if (viewDataSource == ViewDataSource.Online)
             {
                 return true;
             }

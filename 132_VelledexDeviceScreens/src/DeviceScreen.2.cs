@@ -60,7 +60,7 @@ namespace Velledex.DeviceScreens
 
                 PendingChangesHandler pendingChangeHandler = new PendingChangesHandler(editDownloadSaveCancelService);
 
-                TransferConfigService transferConfigurationDownloadService = new TransferConfigService(this.Logger, this.ErrorHandler, this.Messenger, this.ElectronicSignatureService, this.ct, nodeModelHandler, pendingChangeHandler);
+                TransferConfigService transferConfigurationDownloadService = new TransferConfigService(this.Logger, this.ErrorHandler, this.Messenger, this.ElectronicSignatureService, this._deviceScreenAccessServices, nodeModelHandler, pendingChangeHandler);
 
                 // When the service reports the transfer type cannot run, the window is not opened
                 // and nothing is logged.
@@ -168,7 +168,7 @@ namespace Velledex.DeviceScreens
 
             // Only standalone mode can close the screen; every other mode returns false and leaves
             // the screen open.
-            if (this.cm != DeviceScreenMode.Standalone)
+            if (this._deviceScreenMode != DeviceScreenMode.Standalone)
             {
                 return result;
             }
@@ -250,9 +250,9 @@ namespace Velledex.DeviceScreens
 
             // The model context is stored before the mode check, so it is kept even when the call
             // is rejected for a non-standalone mode.
-            this.di = modelContext;
+            this._modelContext = modelContext;
 
-            if (this.cm != DeviceScreenMode.Standalone)
+            if (this._deviceScreenMode != DeviceScreenMode.Standalone)
             {
                 throw new InvalidOperationException("Only Standalone mode can call this function");
             }
@@ -264,30 +264,31 @@ namespace Velledex.DeviceScreens
             this.DeviceScreenEventAggregator = eventAggregator;
             // The subscription tracker needs the aggregator, so the aggregator must be assigned
             // first.
-            this.ci = new DeviceScreensSubscriptionTracker(this.DeviceScreenEventAggregator, this.Logger);
+            this._uidSubscriptionsTracker = new DeviceScreensSubscriptionTracker(this.DeviceScreenEventAggregator, this.Logger);
 
             try
             {
-                // Whichever provider is on the primary page is stored in df and the other in de;
-                // dd always refers to the primary page provider.
+                // Whichever provider is on the primary page is stored in _deviceModelProviderLeft
+                // and the other in _deviceModelProviderRight; _deviceModelProvider always refers
+                // to the primary page provider.
                 if (modelProvider.SelectedPage == Page.Primary)
                 {
-                    this.de = secondaryModelProvider;
-                    this.df = modelProvider;
-                    this.dd = this.df;
+                    this._deviceModelProviderRight = secondaryModelProvider;
+                    this._deviceModelProviderLeft = modelProvider;
+                    this._deviceModelProvider = this._deviceModelProviderLeft;
                 }
                 else
                 {
-                    this.de = modelProvider;
-                    this.df = secondaryModelProvider;
-                    this.dd = this.de;
+                    this._deviceModelProviderRight = modelProvider;
+                    this._deviceModelProviderLeft = secondaryModelProvider;
+                    this._deviceModelProvider = this._deviceModelProviderRight;
                 }
                 // nodeDetailsList has already been checked for null and emptiness, so only the
                 // first entry's details can be null here.
                 ErrorHandler.DeviceTag = nodeDetailsList?.FirstOrDefault()?.DeviceTag;
-                this.cx = deviceScreenNotifier;
-                this.cj = nodeDetailsList?.FirstOrDefault()?.NodeSystemId;
-                this.ck = callContext;
+                this._deviceScreenErrorCallback = deviceScreenNotifier;
+                this._systemId = nodeDetailsList?.FirstOrDefault()?.NodeSystemId;
+                this._callContext = callContext;
                 // Only the first node in the list is used for the scan progress tracker; further
                 // entries reach only the toolbar.
                 this.CreateScanDeviceProgressTracker(eventAggregator, nodeDetailsList.FirstOrDefault(), modelContext, modelFactory);
@@ -297,7 +298,7 @@ namespace Velledex.DeviceScreens
 
                 // The view is started before the window-event subscriptions below, so events
                 // published during that start are not received.
-                this.ch.Execute(async () => await this.View());
+                this._asyncOperation.Execute(async () => await this.View());
 
                 this.DeviceScreenEventAggregator.GetEvent<ShowModifyCriticalParameterWindowEvent>().Subscribe(this.HandleLaunchModifyCriticalParameterWindow);
                 this.DeviceScreenEventAggregator.GetEvent<ShowTransferConfigWindowEvent>().Subscribe(this.HandleLaunchTransferConfigWindow);
@@ -375,12 +376,12 @@ namespace Velledex.DeviceScreens
         {
             get
             {
-                return this.dj;
+                return this._eventAggregator;
             }
 
             set
             {
-                this.dj = value;
+                this._eventAggregator = value;
             }
         }
 
@@ -400,7 +401,7 @@ namespace Velledex.DeviceScreens
                 // The handler is looked up by message type; a type with no entry throws
                 // KeyNotFoundException, which the catch reports as catastrophic, as it does for
                 // errors thrown by a handler itself.
-                this.cq[type](message);
+                this._messageDispatcher[type](message);
             }
             catch (Exception ex)
             {

@@ -68,7 +68,7 @@ namespace Velledex.DeviceScreens
                 return null;
             }
             // default device screen Type 
-            DeviceScreenMode DeviceScreenMode = DeviceScreenMode.Compare;
+            DeviceScreenMode DeviceScreenMode = DeviceScreenMode.FullScreen;
 
             try
             {
@@ -83,7 +83,7 @@ namespace Velledex.DeviceScreens
                     throw new InvalidDataException("Device Information List cannot be empty!");
                 }
 
-                // The mode is always Compare here, whatever DeviceScreenType the request carries;
+                // The mode is always FullScreen here, whatever DeviceScreenType the request carries;
                 // the factory throws KeyNotFoundException if no activator was registered for it,
                 // and that lands in the catch below.
                 DeviceScreen deviceScreen = (DeviceScreen)this.deviceScreenFactory.CreateDeviceScreen(DeviceScreenMode);

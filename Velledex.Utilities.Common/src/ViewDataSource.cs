@@ -38,23 +38,5 @@ namespace Velledex.Utilities.Common
         Source,
         UnconfiguredDevice,
         Wireless,
-
-        // Other spellings of the members above.
-        NONE = None,
-        Unknown = None,
-        ONLINE = Online,
-        Device = Online,
-        Current = Online,
-        Polled = Online,
-        OFFLINE = Offline,
-        OfflineDevice = Offline,
-        OfflineData = Offline,
-        PersistedOfflineData = Offline,
-        HISTORIC = Historic,
-        HistoricalView = Historic,
-        TEMPLATE_ONLINE = Template,
-        TemplateOffline = OfflineTemplate,
-        TEMPLATE_OFFLINE = OfflineTemplate,
-        CONVENTIONAL_DEVICE = ConventionalDevice,
     }
 }

@@ -58,7 +58,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 // wins.
                 foreach (INodeInformation nodeInfo in selectedNodeInformations)
                 {
-                    if (nodeInfo.ViewDataSource == ViewDataSource.OfflineData)
+                    if (nodeInfo.ViewDataSource == ViewDataSource.Offline)
                     {
                         SelectedNodeInformation = nodeInfo;
                     }
@@ -68,7 +68,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
             {
                 // Persisted offline data is preferred over plain offline data when there is no
                 // current view.
-                INodeInformation nodeInformation = selectedNodeInformations.FirstOrDefault(x => x.ViewDataSource == ViewDataSource.PersistedOfflineData);
+                INodeInformation nodeInformation = selectedNodeInformations.FirstOrDefault(x => x.ViewDataSource == ViewDataSource.Offline);
                 if (nodeInformation != null)
                 {
                     SelectedNodeInformation = nodeInformation;
@@ -77,7 +77,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 {
                     // First throws InvalidOperationException when no OfflineData entry exists, so
                     // the constructor fails instead of falling through to the null check below.
-                    SelectedNodeInformation = selectedNodeInformations.First(x => x.ViewDataSource == ViewDataSource.OfflineData);
+                    SelectedNodeInformation = selectedNodeInformations.First(x => x.ViewDataSource == ViewDataSource.Offline);
                 }
             }
             else

@@ -8,7 +8,7 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     /// <summary>
     /// Interface for the main window view model of a device screen
     /// </summary>
-    public interface IDeviceScreenShellViewModel : IMessengerMember, IDeviceScreenMainWindowCallback
+    public interface IDeviceScreenShellViewModel : IMessengerMember, IDeviceScreenMainWindowCallback, IDisposable
     {
         /// <summary>
         /// Gets or sets the Device Tag

@@ -2,7 +2,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
-using Velledex.DeviceScreens.ViewModel.Implementation;
 using Velledex.DeviceUI.BulkEdit.Implementation.ViewModels;
 using Velledex.DeviceUI.BulkEdit.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;

@@ -5,7 +5,6 @@ using Velledex.CCS.Common.Data.DeviceViewIdentifier;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.DeviceScreens.Common;
-using Velledex.DeviceScreens.Common.Base;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Interfaces;

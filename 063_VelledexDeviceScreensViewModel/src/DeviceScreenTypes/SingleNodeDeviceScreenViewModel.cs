@@ -7,7 +7,6 @@ using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel.NodeSelection;
 using Velledex.DeviceScreens.ViewModel.UtilityViewModel;
-using Velledex.DeviceScreens.ViewModel.Utils;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common;
 using Velledex.Utilities.Common.Interfaces;

@@ -193,7 +193,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 if (_prevSelectedDeviceModel != _selectedDeviceModel)
                 {
                     //Checking if DeviceInformation with Sis Lock
-                    if (_selectedDeviceModel.ViewDataSource == ViewDataSource.Device &&
+                    if (_selectedDeviceModel.ViewDataSource == ViewDataSource.Online &&
                         DeviceNodeModelHandler.NodeDetails.IsSisLocked == true)
                     {
                         PopUpMessage sisMessage = new PopUpMessage

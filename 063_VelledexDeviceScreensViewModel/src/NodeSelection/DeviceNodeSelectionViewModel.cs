@@ -3,7 +3,6 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceScreens.Common.Command;
 using Velledex.DeviceScreens.Common.Events;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.Logging;
@@ -315,7 +314,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 // This flag is true only when the device view's data source is ONLINE. It later
                 // makes SetDeviceOnlineAsDefaultSelectedNodeInfoAsync fall back to stored data if
                 // the connection is not OPEN.
-                this._isHighLatencyConnection = this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.ONLINE;
+                this._isHighLatencyConnection = this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.Online;
 
                 if (this._isHighLatencyConnection)
                 {
@@ -524,11 +523,11 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             }
             else if (DateTime.TryParse(selectedLabel, out _))
             {
-                this.SelectedDeviceModel = this.NodeInformationList?.Where(n => n.SystemId == sysId && n.ViewDataSource == ViewDataSource.HISTORIC && n.Label == selectedLabel).FirstOrDefault();
+                this.SelectedDeviceModel = this.NodeInformationList?.Where(n => n.SystemId == sysId && n.ViewDataSource == ViewDataSource.Historic && n.Label == selectedLabel).FirstOrDefault();
             }
             else
             {
-                this.SelectedDeviceModel = this.NodeInformationList?.Where(n => n.ViewDataSource == ViewDataSource.HISTORIC && n.SystemId == sysId).FirstOrDefault();
+                this.SelectedDeviceModel = this.NodeInformationList?.Where(n => n.ViewDataSource == ViewDataSource.Historic && n.SystemId == sysId).FirstOrDefault();
             }
 
             // If no match was found, the setter kept the old selection, so that node's handler is
@@ -598,21 +597,21 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             // Offline, online and historic devices share one list provider, and both template
             // kinds share another.
-            NodeInformationListProviders.Add(ViewDataSource.OFFLINE, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
-            NodeInformationListProviders.Add(ViewDataSource.ONLINE, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
-            NodeInformationListProviders.Add(ViewDataSource.HISTORIC, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
-            NodeInformationListProviders.Add(ViewDataSource.TEMPLATE_OFFLINE, NodeSelectionProvider.GetTemplateSelectionNodeInformationList);
-            NodeInformationListProviders.Add(ViewDataSource.TEMPLATE_ONLINE, NodeSelectionProvider.GetTemplateSelectionNodeInformationList);
-            NodeInformationListProviders.Add(ViewDataSource.CONVENTIONAL_DEVICE, NodeSelectionProvider.GetConventionalDeviceSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.Offline, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.Online, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.Historic, NodeSelectionProvider.GetDeviceSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.OfflineTemplate, NodeSelectionProvider.GetTemplateSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.Template, NodeSelectionProvider.GetTemplateSelectionNodeInformationList);
+            NodeInformationListProviders.Add(ViewDataSource.ConventionalDevice, NodeSelectionProvider.GetConventionalDeviceSelectionNodeInformationList);
 
             // Each data source that InitializeDataAsync indexes needs an entry here, otherwise
             // initialization fails.
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.ONLINE, SetDeviceOnlineAsDefaultSelectedNodeInfoAsync);
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.OFFLINE, SetOfflineDefaultSelectedNodeInfoAsync);
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.HISTORIC, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.TEMPLATE_ONLINE, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.TEMPLATE_OFFLINE, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
-            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.CONVENTIONAL_DEVICE, SetConventionalDeviceDefaultSelectedNodeInfo);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.Online, SetDeviceOnlineAsDefaultSelectedNodeInfoAsync);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.Offline, SetOfflineDefaultSelectedNodeInfoAsync);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.Historic, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.Template, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.OfflineTemplate, SetOnlineOrOfflineDefaultSelectedNodeInfoAsync);
+            DefaultSelectedNodeInformationProviders.Add(ViewDataSource.ConventionalDevice, SetConventionalDeviceDefaultSelectedNodeInfo);
 
         }
 
@@ -670,7 +669,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         {
             // A locked online device with historic data shows stored data. Any other case uses the
             // data source's normal default.
-            if (this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.ONLINE && this._isHistoricDataAvailable)
+            if (this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.Online && this._isHistoricDataAvailable)
             {
                 this.SelectHistoricOrOfflineNode();
             }
@@ -693,7 +692,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             // to high latency.
             if (this._deviceNodeModelHandler?.NodeDetails != null
                 && this._deviceNodeModelHandler.NodeDetails.IsHighLatency
-                && this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.ONLINE
+                && this._deviceNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.Online
                 && this._isHistoricDataAvailable)
             {
                 this.SelectHistoricOrOfflineNode();
@@ -724,7 +723,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             RefreshSelectionList(false);
 
             // Historic data takes priority over the offline entry.
-            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.HISTORIC);
+            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Historic);
             if (SelectedDeviceModel != null)
             {
                 ISelectedNodeInformation nodeInformation = new SelectedNodeInformation();
@@ -745,7 +744,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             // If the lookup returns null, the setter keeps the old selection, so this test sees
             // that old node. It reads null only if nothing was ever selected.
-            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.OFFLINE);
+            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
             if (SelectedDeviceModel != null)
             {
                 return;
@@ -772,7 +771,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             // Historic availability is based on the provider's list, not on entries already in
             // NodeInformationList.
             var historySelectionList = this.NodeSelectionProvider.GetHistoricSelectionNodeInformationList(this._deviceNodeModelHandler.NodeDetails, this._deviceNodeModelhandlerFactory);
-            var offlineNode = this.NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.OFFLINE);
+            var offlineNode = this.NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
             var currentTimeNode = this.NodeInformationList.FirstOrDefault(n => n.Label == DeviceScreenResource.CurrentTime);
             // This property assignment is ignored when no current-time node exists.
             this.SelectedDeviceModel = currentTimeNode;

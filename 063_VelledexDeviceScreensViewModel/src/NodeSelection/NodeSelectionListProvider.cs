@@ -69,7 +69,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             INodeDetails node = deviceNodeModelHandler.NodeDetails;
             // Get current node information
-            INodeInformation currentNode = this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.Current);
+            INodeInformation currentNode = this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.Online);
             // The current entry is always first, so callers that preselect the first item get the
             // live device.
             nodeInformationList.Add(currentNode);
@@ -147,7 +147,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             else
             {
                 // Unlike the offline branch, a failure here is not caught and reaches the caller.
-                nodeInformationList.Add(this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.Current));
+                nodeInformationList.Add(this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.Online));
             }
             return nodeInformationList;
         }
@@ -196,7 +196,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                         IsHighLatency = mainNodeDetails.IsHighLatency,
                         NodeSystemId = historic.SystemId,
                         DeviceProtocol = mainNodeDetails.DeviceProtocol,
-                        NodeViewDataSource = ViewDataSource.HistoricalView,
+                        NodeViewDataSource = ViewDataSource.Historic,
                         DeviceConnectionStatus = mainNodeDetails.DeviceConnectionStatus
                     };
 
@@ -206,7 +206,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                     // picks the INodeModelHandler overload and builds a HistoricNodeInformation
                     // rather than a DeviceNodeInformation; it is keyed by the historic SystemId
                     // and labelled with the historic label.
-                    INodeInformation historicNodeInformation = this.CreateNodeInformation(historic.SystemId, historic.HistoricLabel, deviceModelHandler, ViewDataSource.HistoricalView);
+                    INodeInformation historicNodeInformation = this.CreateNodeInformation(historic.SystemId, historic.HistoricLabel, deviceModelHandler, ViewDataSource.Historic);
                     nodeInformationList.Add(historicNodeInformation);
                 }
             }

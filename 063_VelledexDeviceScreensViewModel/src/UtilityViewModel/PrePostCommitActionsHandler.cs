@@ -59,7 +59,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         {
             // Data not sourced from the device has no commit actions to run, so an already
             // completed source with true is returned, and nothing is fetched or sent.
-            if (editableNodeModelHandler.NodeDetails.NodeViewDataSource != ViewDataSource.Device)
+            if (editableNodeModelHandler.NodeDetails.NodeViewDataSource != ViewDataSource.Online)
             {
                 var tcs = new TaskCompletionSource<bool>();
                 tcs.SetResult(true);
@@ -119,7 +119,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         {
             // Data not sourced from the device has no commit actions to run, so an already
             // completed source with true is returned, and nothing is fetched or sent.
-            if (editableNodeModelHandler.NodeDetails.NodeViewDataSource != ViewDataSource.Device)
+            if (editableNodeModelHandler.NodeDetails.NodeViewDataSource != ViewDataSource.Online)
             {
                 var tcs = new TaskCompletionSource<bool>();
                 tcs.SetResult(true);

@@ -1,5 +1,4 @@
 using Velledex.CCS.Client.Interfaces;
-using Velledex.CCS.Client.Interfaces.DataObjects.Types;
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
@@ -10,19 +9,8 @@ using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Common.ViewModels;
-using Velledex.DeviceScreens.CustomerScreen.Common;
-using Velledex.DeviceScreens.CustomerScreen.ViewModel.Common;
 using Velledex.DeviceScreens.Interfaces;
-using Velledex.DeviceScreens.ViewModel.Common;
 using Velledex.DeviceUI.UidRenderer.Bootstrapping;
-using Velledex.DeviceUI.UidRenderer.Bootstrapping.Factories;
-using Velledex.DeviceUI.UidRenderer.Bootstrapping.Factories.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Factories.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Layouts;
-using Velledex.DeviceUI.UidRenderer.Common.Menu;
-using Velledex.DeviceUI.UidRenderer.Common.Menu.Interfaces;
-using Velledex.DeviceUI.UidRenderer.Common.Services;
-using Velledex.DeviceUI.UidRenderer.Common.Services.Menu;
 using Velledex.DeviceUI.UidRenderer.Implementations;
 using System;
 using System.Collections.Generic;
@@ -36,13 +24,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
         public IDeviceMessenger Messenger
         {
-            get => this.ln;
-            set => this.ln = value;
+            get => this.deviceMessenger;
+            set => this.deviceMessenger = value;
         }
 
-        public bool IsEditInProgress => lj;
+        public bool IsEditInProgress => this.isEditInProgress;
 
-        public bool HasAnySaveBeenMade => this.lk;
+        public bool HasAnySaveBeenMade => this.hasAnySaveBeenMade;
 
         #region Private Methods
 
@@ -96,13 +84,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 TraceEventType.Information));
             // The process status is set to Ready first and the general screen status last, with
             // the main view model notified in between. All four handlers follow this order.
-            lh.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
 
             if (Messenger != null)
             {
                 Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
             }
-            this.lh.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 
         /// <summary>
@@ -149,7 +137,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 this.Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
             }
-            lh.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 
         /// <summary>
@@ -209,9 +197,9 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 UpdateEditStatus(true);
             }
 
-            lh.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
             Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
-            lh.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 
         /// <summary>
@@ -246,9 +234,9 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 this.UpdateEditStatus(true);
             }
 
-            lh.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
             Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
-            lh.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 
         /// <summary>
@@ -258,13 +246,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         /// </summary>
         private void UpdateEditStatus(bool isEditInProgress)
         {
-            lock (lf)
+            lock (this.objectLock)
             {
-                this.lj = isEditInProgress;
+                this.isEditInProgress = isEditInProgress;
             }
 
             Logger.Log(new LogEntry($"UpdateSaveAndCancelButton - {isEditInProgress.ToString()}"));
-            lh.UpdateSaveAndCancelButton(isEditInProgress);
+            this.saveCancel.UpdateSaveAndCancelButton(isEditInProgress);
         }
         #endregion
         #region Implementation of IObserver
@@ -310,13 +298,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (this.lo)
+            if (this.disposed)
             {
                 return;
             }
             if (disposing)
             {
-                this.lg.Clear();
+                this.registeredOperations.Clear();
 
                 // The handler unregisters from the messenger so it no longer receives ChangeStatus
                 // or SaveCancelInvocation messages after disposal.
@@ -327,7 +315,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             }
             // The flag is set even when disposing is false, so a later managed dispose call does
             // nothing.
-            this.lo = true;
+            this.disposed = true;
             base.Dispose(disposing);
         }
         #endregion

@@ -14,7 +14,6 @@ using Velledex.CCS.Common.Actions;
 using System.Runtime.CompilerServices;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.CCS.Client.Interfaces;
-using Velledex.DeviceScreens.Common.BusyWindow;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Subscription.Interfaces;
 

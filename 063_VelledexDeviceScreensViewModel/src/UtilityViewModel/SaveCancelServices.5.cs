@@ -1,16 +1,12 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Velledex.DeviceModel.Core.Modules;
 using Velledex.DeviceScreens.Common;
-using Velledex.DeviceScreens.Common.Bootstrapping;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.ViewModels;
-using Velledex.DeviceScreens.Common.Protocol;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.DeviceModel.Core.Parameters;
 using Velledex.DeviceUI.Actions.Interfaces;
 
 namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel

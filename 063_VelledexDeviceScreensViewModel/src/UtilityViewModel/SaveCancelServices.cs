@@ -40,6 +40,9 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         private readonly PrePostCommitActionsHandler prePostCommitActionsHandler;
         private IDeviceMessenger deviceMessenger;
         private bool deviceSelectionNotificationPopUpDisplayed;
+        private bool isEditInProgress;
+        private bool hasAnySaveBeenMade;
+        private bool disposed;
         #endregion
 
         #region Constructor
@@ -72,6 +75,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             this.deviceSelectionNotificationPopUpDisplayed = false;
             // Registration with the messenger happens before the remaining fields are assigned.
             messenger.Register(this);
+            this.deviceMessenger = messenger;
 
             /*
              * saving calls are available in all co-ordinators. 
@@ -194,7 +198,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             // The stronger warning with details is shown only for nodes whose view data comes from
             // the device. Other sources always get the plain confirmation.
             if (editableNodeModelHandler != null && editableNodeModelHandler.NodeDetails != null &&
-                editableNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.Device && anyModifiedCriticalOrLoopWarning)
+                editableNodeModelHandler.NodeDetails.NodeViewDataSource == ViewDataSource.Online && anyModifiedCriticalOrLoopWarning)
             {
                 resultData = new SaveConfirmationPopUpMessage
                 {

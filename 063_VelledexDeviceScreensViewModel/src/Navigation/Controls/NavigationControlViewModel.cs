@@ -5,7 +5,6 @@ using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
-using Velledex.DeviceScreens.ViewModel.Compare;
 using Velledex.DeviceScreens.ViewModel.DeviceScreensLogEntry;
 using System;
 using System.Collections.Concurrent;

@@ -1,6 +1,4 @@
 using Velledex.DeviceScreens.Common;
-using Velledex.DeviceScreens.Common.Actions;
-using Velledex.DeviceScreens.Common.Helpers;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
@@ -8,7 +6,6 @@ using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel.DeviceScreensLogEntry;
 using Velledex.CCS.Client.Interfaces;
-using Velledex.CCS.Client.Interfaces.Definitions;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.CCS.Common.Logging;
 using Velledex.CCS.Common.Logging.Interfaces;

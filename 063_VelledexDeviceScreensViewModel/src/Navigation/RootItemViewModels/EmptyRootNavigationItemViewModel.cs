@@ -10,7 +10,6 @@ using Velledex.CCS.Client.Interfaces;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceUI.Actions.Interfaces;
 using Velledex.DeviceUI.Compare.Interfaces;
-using View = Velledex.CCS.Client.Interfaces.View;
 using Velledex.CCS.InformationModel.Data;
 
 namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels

@@ -195,7 +195,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                     var heirarchy = await this.LayoutManager.ProcessItemsAsync(result);
                     foreach (var itemViewModel in heirarchy.ItemViewModels)
                     {
-                        if (this.ViewModelDataSource == ViewDataSource.Unknown)
+                        if (this.ViewModelDataSource == ViewDataSource.None)
                         {
                             this.ViewModelDataSource = itemViewModel.ViewModelDataSource;
                         }

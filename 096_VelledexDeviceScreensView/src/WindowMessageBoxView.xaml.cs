@@ -1,0 +1,17 @@
+using System.Windows;
+
+namespace Velledex.DeviceScreens.View
+{
+    /// <summary>
+    /// Message box of a device screen; shows its pop-up view model.
+    /// </summary>
+    public partial class WindowMessageBoxView : Window
+    {
+        /// <summary>Initializes the message box for the given pop-up view model.</summary>
+        public WindowMessageBoxView(object popUpWindowViewModel)
+        {
+            this.DataContext = popUpWindowViewModel;
+            this.InitializeComponent();
+        }
+    }
+}
