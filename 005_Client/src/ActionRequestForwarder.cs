@@ -131,7 +131,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
             // The response is sent by calling Begin and then End straight away, so this method
             // blocks until the host has taken the abort; an exception from this call is not caught
             // here.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SimpleActionResponse(AbortTypeEnum.SystemAbort), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SimpleActionResponse(AbortTypeEnum.NonUserAbort), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }
@@ -161,7 +161,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
 
             // A delay request that could not be forwarded is answered with a system abort, the
             // same as an acknowledgement.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SimpleActionResponse(AbortTypeEnum.SystemAbort), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SimpleActionResponse(AbortTypeEnum.NonUserAbort), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }
@@ -212,7 +212,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
                 System.Diagnostics.TraceEventType.Error);
             _logger.Log(logEntry);
             // The input-local abort carries a null value because no input was collected.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new InputLocalResponse(AbortTypeEnum.SystemAbort, null), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new InputLocalResponse(AbortTypeEnum.NonUserAbort, null), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }
@@ -244,7 +244,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
             _logger.Log(logEntry);
             // Parameter input uses its own response type and reports a failure code rather than an
             // abort type.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new ParameterInputActionResponse(ParameterInputActionResponseCode.Failed), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new ParameterInputActionResponse(ParameterInputActionResponseCode.VariableActionFailed), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }
@@ -272,7 +272,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
             _logger.Log(logEntry);
 
             // The index 0 goes with the abort and does not stand for a choice made by the client.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SelectionResponse(AbortTypeEnum.SystemAbort,0), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SelectionResponse(AbortTypeEnum.NonUserAbort,0), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }
@@ -305,7 +305,7 @@ public class ActionRequestForwarder : Velledex.CCS.InformationModel.Interfaces.S
 
             // A failed UID request is answered with a selection-type abort response, the same type
             // SelectionRequest uses.
-            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SelectionResponse(AbortTypeEnum.SystemAbort,0), (t) => { }, null);
+            IAsyncResult result = imsSpecifier.ResponseCallback.BeginRespondAction(new SelectionResponse(AbortTypeEnum.NonUserAbort,0), (t) => { }, null);
             imsSpecifier.ResponseCallback.EndRespondAction(result);
         }
     }

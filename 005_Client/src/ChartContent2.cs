@@ -33,18 +33,18 @@ public class ChartContent2 : UidContentBase, IUidChartContent
         // The lambdas capture chartT, so the converter calls the chart accessors rather than the
         // constructor doing so; label, help and the rest are therefore read on the converter's
         // terms.
-        m_LabelDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetLabel(), modelContext, clientId);
-        m_HelpDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetHelp(), modelContext, clientId);
-        m_LengthDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetLength(), modelContext, clientId);
-        m_CycleTimeDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetCycleTime(), modelContext, clientId);
-        m_ChartTypeDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetChartType(), modelContext, clientId);
+        m_LabelDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetLabel(), modelContext, clientId);
+        m_HelpDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetHelp(), modelContext, clientId);
+        m_LengthDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetLength(), modelContext, clientId);
+        m_CycleTimeDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetCycleTime(), modelContext, clientId);
+        m_ChartTypeDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetChartType(), modelContext, clientId);
         // The source list goes through the same converter but its getter turns it into a
         // ResultList rather than a SingleResult.
-        m_SourceListDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetSourceList(), modelContext, clientId);
-        m_HeightDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetHeight(), modelContext, clientId);
-        m_WidthDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetWidth(), modelContext, clientId);
-        m_ValidityDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetValidity(), modelContext, clientId);
-        m_VisibilityDeferred = ResultConverter.ConvertFromFunc(() => chartT.GetVisibility(), modelContext, clientId);
+        m_SourceListDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetSourceList(), modelContext, clientId);
+        m_HeightDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetHeight(), modelContext, clientId);
+        m_WidthDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetWidth(), modelContext, clientId);
+        m_ValidityDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetValidity(), modelContext, clientId);
+        m_VisibilityDeferred = GetResultConverter().ConvertFromFunc(() => chartT.GetVisibility(), modelContext, clientId);
     }
 
     /// <summary>
@@ -54,32 +54,32 @@ public class ChartContent2 : UidContentBase, IUidChartContent
     /// </summary>
     public SingleResult<string> GetLabel()
     {
-        return ResultConverter.ConvertToSingleResult<string>(m_LabelDeferred);
+        return GetResultConverter().ConvertToSingleResult<string>(m_LabelDeferred);
     }
 
     public SingleResult<string> GetHelp()
     {
-        return ResultConverter.ConvertToSingleResult<string>(m_HelpDeferred);
+        return GetResultConverter().ConvertToSingleResult<string>(m_HelpDeferred);
     }
 
     public SingleResult<int> GetLength()
     {
-        return ResultConverter.ConvertToSingleResult<int>(m_LengthDeferred);
+        return GetResultConverter().ConvertToSingleResult<int>(m_LengthDeferred);
     }
 
     public SingleResult<uint> GetCycleTime()
     {
-        return ResultConverter.ConvertToSingleResult<uint>(m_CycleTimeDeferred);
+        return GetResultConverter().ConvertToSingleResult<uint>(m_CycleTimeDeferred);
     }
 
     public SingleResult<ChartTypeEnum> GetChartType()
     {
-        return ResultConverter.ConvertToSingleResult<ChartTypeEnum>(m_ChartTypeDeferred);
+        return GetResultConverter().ConvertToSingleResult<ChartTypeEnum>(m_ChartTypeDeferred);
     }
 
     public ResultList<IUidSource> GetSourceList()
     {
-        return ResultConverter.ConvertToResultList<IUidSource>(m_SourceListDeferred);
+        return GetResultConverter().ConvertToResultList<IUidSource>(m_SourceListDeferred);
     }
 
     /// <summary>
@@ -87,21 +87,21 @@ public class ChartContent2 : UidContentBase, IUidChartContent
     /// </summary>
     public SingleResult<HeightAndWidthEnum> GetHeight()
     {
-        return ResultConverter.ConvertToSingleResult<HeightAndWidthEnum>(m_HeightDeferred);
+        return GetResultConverter().ConvertToSingleResult<HeightAndWidthEnum>(m_HeightDeferred);
     }
 
     public SingleResult<HeightAndWidthEnum> GetWidth()
     {
-        return ResultConverter.ConvertToSingleResult<HeightAndWidthEnum>(m_WidthDeferred);
+        return GetResultConverter().ConvertToSingleResult<HeightAndWidthEnum>(m_WidthDeferred);
     }
 
     public SingleResult<bool> GetValidity()
     {
-        return ResultConverter.ConvertToSingleResult<bool>(m_ValidityDeferred);
+        return GetResultConverter().ConvertToSingleResult<bool>(m_ValidityDeferred);
     }
 
     public SingleResult<bool> GetVisibility()
     {
-        return ResultConverter.ConvertToSingleResult<bool>(m_VisibilityDeferred);
+        return GetResultConverter().ConvertToSingleResult<bool>(m_VisibilityDeferred);
     }
 }

@@ -135,7 +135,7 @@ public class ClientModelBrowser
     else
     {
       resultList = new ResultList<IParameter>();
-      resultList.SetStatusFailure(refToNodeParameterSet.Status, ClientStatus.UnknownFail);
+      resultList.SetStatusFailure(refToNodeParameterSet.Status, ClientStatus.Unknown);
     }
     return resultList;
   }
@@ -178,11 +178,11 @@ public class ClientModelBrowser
             // list. This way, parameters from its siblings are still returned.
             if (!siblingResultOfDepth.Status.IsSuccessful)
             {
-              resultList.AddSingleResult(new SingleResult<IParameter>(siblingResultOfDepth.Status, ClientStatus.UnknownFail));
+              resultList.AddSingleResult(new SingleResult<IParameter>(siblingResultOfDepth.Status, ClientStatus.Unknown));
             }
             else if (!siblingResultOfDepth.Data.Status.IsSuccessful)
             {
-              resultList.AddSingleResult(new SingleResult<IParameter>(siblingResultOfDepth.Data.Status, ClientStatus.UnknownFail));
+              resultList.AddSingleResult(new SingleResult<IParameter>(siblingResultOfDepth.Data.Status, ClientStatus.Unknown));
             }
             else
             {
@@ -201,7 +201,7 @@ public class ClientModelBrowser
           this.logger.Log(logEntry);
           // When the children of this node cannot be listed, the whole result for this level is
           // marked failed and holds no items.
-          resultList.SetStatusFailure(childParameters.Status, ClientStatus.UnknownFail);
+          resultList.SetStatusFailure(childParameters.Status, ClientStatus.Unknown);
         }
         break;
     }
@@ -232,7 +232,7 @@ public class ClientModelBrowser
   /// </summary>
   /// <param name="subPath">The reference identifier of the parameter.</param>
   /// <returns>The parameter, or a failure result.</returns>
-  public SingleResult<IParameter> GetParameter(ReferenceIdentifier.IdedValueItemReferenceIdentifier subPath)
+  public SingleResult<IParameter> GetParameter(Velledex.CCS.Common.Data.ReferenceIdentifier.IdedValueItemReferenceIdentifier subPath)
   {
     SingleResult<IParameter> result = null;
     SingleResult<Node> subPathParameterResult = null;

@@ -63,8 +63,8 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
     {
         return new Velledex.CCS.Common.Contexts.CallContext(
             userContext: ModelContext.UserContext,
-            languageCodeName: ModelContext.LanguageName,
-            maximumAge: ModelContext.MaxAgeResolver.GetMaxAge(),
+            languageName: ModelContext.LanguageName,
+            maxAge: ModelContext.MaxAgeResolver.GetMaxAge(),
             traceIds: ModelContext.GetTraceIds());
     }
 
@@ -99,7 +99,7 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
         SetBaseTFactory(baseTFactory);
         SetLogger(logger);
         SetSystemId(systemId);
-        string bookmark = layoutT.GetBookmarkUri();
+        string bookmark = layoutT.GetNodeIdString();
 
         // A null or empty bookmark means fixed content: the record is converted now and _uidNodeId
         // stays null, so content reads return this stored value and subscribe, browse-path and
@@ -107,7 +107,7 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
         if (string.IsNullOrEmpty(bookmark))
         {
             _uidNodeId = null;
-            UidContent = base.ResultConverter.ConvertToUidContent(layoutT, modelContext, systemId);
+            UidContent = base.GetResultConverter().ConvertToUidContent(layoutT, modelContext, systemId);
         }
         else
         {
@@ -213,7 +213,7 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
             {
                 // A failed read is not thrown. It becomes a Bad status that wraps the read status,
                 // and ConvertToSingleResult then receives that status in place of content.
-                uidContent = new Status(ClientStatus.DataInterpretationFailed, StatusType.Bad, valueResult.Status);
+                uidContent = new Status(ClientStatus.DataInterpretationFailed, StatusType.Bad, valueResult.Status, false);
             }
             else
             {
@@ -223,7 +223,7 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
             }
         }
 
-        return base.ResultConverter.ConvertToSingleResult<T>(uidContent);
+        return base.GetResultConverter().ConvertToSingleResult<T>(uidContent);
     }
     /// <summary>
     /// Never throws for a bad record. Any exception from building or converting it is logged and
@@ -237,27 +237,27 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
         {
             BaseRecord baseRecord = GetBaseTFactory().CreateBaseT(attributeValue);
 
-            uidContent = base.ResultConverter.ConvertToUidContent(baseRecord, ModelContext, GetSystemId());
+            uidContent = base.GetResultConverter().ConvertToUidContent(baseRecord, ModelContext, GetSystemId());
         }
         catch (StatusException se)
         {
             var logEntry = new LogEntry(
                 message: "A StatusException occurred when attempting to create a BaseT item.",
-                categories: new List<string> { "General", "Client" },
-                additionalData: new Dictionary<string, object> { { "StatusException", se } },
-                traceEventType: TraceEventType.Error);
+                categoriesToLog: new List<string> { "General", "Client" },
+                properties: new Dictionary<string, object> { { "StatusException", se } },
+                severity: TraceEventType.Error);
 
             GetLogger().Log(logEntry);
-            uidContent = new FailedUidContent(new Status(ClientStatus.DataInterpretationFailed, StatusType.Bad, se.Status));
+            uidContent = new FailedUidContent(new Status(ClientStatus.DataInterpretationFailed, StatusType.Bad, se.Status, false));
 
         }
         catch (Exception e)
         {
             var logEntry = new LogEntry(
                 message: string.Format("An {0} exception occurred when attempting to create a BaseT item", e.Message),
-                categories: new List<string> { "General", "Client" },
-                additionalData: new Dictionary<string, object> { { "Exception", e } },
-                traceEventType: TraceEventType.Error);
+                categoriesToLog: new List<string> { "General", "Client" },
+                properties: new Dictionary<string, object> { { "Exception", e } },
+                severity: TraceEventType.Error);
 
             GetLogger().Log(logEntry);
             uidContent = new FailedUidContent(new Status(ClientStatus.DataInterpretationFailed, StatusType.Bad));
@@ -283,13 +283,13 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
         {
             subPublishResult.ContentValue = null;
             subPublishResult.Status = new Status(
-                clientStatusCodes: ClientStatus.MissingValueResult,
+                data: ClientStatus.MissingValueResult,
                 type: StatusType.Bad);
         }
         else
         {
             var uidContent = ConvertToUidContent(resultValue);
-            var uidContentResult = base.ResultConverter.ConvertToSingleResult<T>(uidContent);
+            var uidContentResult = base.GetResultConverter().ConvertToSingleResult<T>(uidContent);
 
             // Data and status both come from the converted result, so a failed conversion still
             // publishes its failure status.

@@ -16,6 +16,8 @@ using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+using SendRequestSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.SendRequestSpecifier;
+using SendRequestResult = Velledex.CCS.InformationModel.Interfaces.Results.SendRequestResult;
 
 /// <summary>
 ///     Controller node supporting requests, direct access, transfers and polling control.
@@ -90,10 +92,8 @@ public class ControllerNode : ScanDeviceView
         AsyncResult<ResultList<ParameterValuePair>> asyncResult = new AsyncResult<ResultList<ParameterValuePair>>(callback, state);
         var resultList = new ResultList<ParameterValuePair>();
 
-        string path = this.CreateCallContext();
-        // CreateCallContext is called twice. The node's own result becomes the path, and the Model
-        // result becomes the call context argument.
-        SendRequestSpecifier sendRequestSpecifier = new SendRequestSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), sendRequestPayload, this.Id);
+        string path = this.CreateBookmarkPath();
+        SendRequestSpecifier sendRequestSpecifier = new SendRequestSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), sendRequestPayload, this.Id);
 
         this.activityManager.BeginSendRequest(
             sendRequestSpecifier,
@@ -108,7 +108,7 @@ public class ControllerNode : ScanDeviceView
                 {
                     // On failure the caller gets an empty list carrying the server status and
                     // SendRequestFailure, and no parameter searches run.
-                    resultList.SetStatusFailure(response.Status, ClientStatus.SendRequestFailure);
+                    resultList.SetStatusFailure(response.Status, ClientStatus.ErrorSendingRequest);
                     currentAsyncResult.SetAsCompleted(resultList, null, false);
                     return;
                 }
@@ -145,8 +145,8 @@ public class ControllerNode : ScanDeviceView
     {
         SendRawRequestResult result;
 
-        string path = this.CreateCallContext();
-        SendRawRequestSpecifier sendRawRequestSpecifier = new SendRawRequestSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), request, this.Id);
+        string path = this.CreateBookmarkPath();
+        SendRawRequestSpecifier sendRawRequestSpecifier = new SendRawRequestSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), request, this.Id);
 
         // The empty callback does nothing. The End call blocks until the raw response arrives.
         result = this.activityManager.EndSendRawRequest(this.activityManager.BeginSendRawRequest(sendRawRequestSpecifier, asyncResult => { }, null));
@@ -155,7 +155,7 @@ public class ControllerNode : ScanDeviceView
         {
             // On failure the server status is kept and SendRawRequestFailure is added. No response
             // object is returned.
-            return new SingleResult<ResponseBase>(result.Status, ClientStatus.SendRawRequestFailure);
+            return new SingleResult<ResponseBase>(result.Status, ClientStatus.ErrorSendingRawRequest);
         }
 
         SingleResult<ResponseBase> client = new SingleResult<ResponseBase>(result.Response);
@@ -172,16 +172,16 @@ public class ControllerNode : ScanDeviceView
 
         string path = this.GetNodeBrowsePath();
         // Enter, exit and transfer send the browse path with the root prefix removed. Sending
-        // requests and polling control send CreateCallContext as the path instead.
-        path = ((BaseNode)this).StripRootPrefix(path);
-        DirectAccessSpecifier directAccessSpecifier = new DirectAccessSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), this.Id);
+        // requests and polling control send the bookmark path instead.
+        path = this.StripRootPrefix(path);
+        DirectAccessSpecifier directAccessSpecifier = new DirectAccessSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), this.Id);
 
         // Blocks until the server confirms or rejects entry into direct access.
         DirectAccessResult result = this.activityManager.EndEnterDirectAccess(this.activityManager.BeginEnterDirectAccess(directAccessSpecifier, asyncResult => { }, null));
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.DirectAccessEntryFailure);
+            client = new SingleResult<string>(result.Status, ClientStatus.EnterDirectAccessFailed);
         }
         else
         {
@@ -210,16 +210,16 @@ public class ControllerNode : ScanDeviceView
         }
 
         string path = this.GetNodeBrowsePath();
-        path = ((BaseNode)this).StripRootPrefix(path);
+        path = this.StripRootPrefix(path);
         // Only ShouldInvalidateCache is taken from the caller's specifier. Root node, path,
         // context and Id come from this node.
-        ExitDirectAccessSpecifier exitDirectAccessSpecifierInternal = new ExitDirectAccessSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), exitDirectAccessSpecifier.ShouldInvalidateCache, this.Id);
+        ExitDirectAccessSpecifier exitDirectAccessSpecifierInternal = new ExitDirectAccessSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), exitDirectAccessSpecifier.ShouldInvalidateCache, this.Id);
 
         DirectAccessResult result = this.activityManager.EndExitDirectAccess(this.activityManager.BeginExitDirectAccess(exitDirectAccessSpecifierInternal, asyncResult => { }, null));
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.DirectAccessExitFailure);
+            client = new SingleResult<string>(result.Status, ClientStatus.ExitDirectAccessFailed);
         }
         else
         {
@@ -245,15 +245,15 @@ public class ControllerNode : ScanDeviceView
         }
 
         string path = this.GetNodeBrowsePath();
-        path = ((BaseNode)this).StripRootPrefix(path);
-        TransferSpecifier transferSpecifier = new TransferSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), transferData, this.Id);
+        path = this.StripRootPrefix(path);
+        TransferSpecifier transferSpecifier = new TransferSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), transferData, this.Id);
 
         TransferResult result = this.activityManager.EndTransfer(this.activityManager.BeginTransfer(transferSpecifier, asyncResult => { }, null));
 
         if (!result.Status.IsSuccessful)
         {
             // Transfer failures are reported as DirectAccessTransferFailure.
-            client = new SingleResult<string>(result.Status, ClientStatus.DirectAccessTransferFailure);
+            client = new SingleResult<string>(result.Status, ClientStatus.TransferDirectAccessFailed);
         }
         else
         {
@@ -273,15 +273,15 @@ public class ControllerNode : ScanDeviceView
         SingleResult<string> client;
         PausePollingResult result;
 
-        string path = this.CreateCallContext();
-        PausePollingSpecifier pausePollingSpecifier = new PausePollingSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), this.Id);
+        string path = this.CreateBookmarkPath();
+        PausePollingSpecifier pausePollingSpecifier = new PausePollingSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), this.Id);
 
         // Blocks until the server answers the pause request.
         result = this.activityManager.EndPausePolling(this.activityManager.BeginPausePolling(pausePollingSpecifier, asyncResult => { }, null));
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.ServerPollingPausedFailure);
+            client = new SingleResult<string>(result.Status, ClientStatus.PausePollingFailed);
             return client;
         }
 
@@ -299,15 +299,15 @@ public class ControllerNode : ScanDeviceView
         SingleResult<string> client;
         ResumePollingResult result;
 
-        string path = this.CreateCallContext();
-        ResumePollingSpecifier resumePollingSpecifier = new ResumePollingSpecifier(this.activityManager.RootNodeId, path, ((Model)this).CreateCallContext(), this.Id);
+        string path = this.CreateBookmarkPath();
+        ResumePollingSpecifier resumePollingSpecifier = new ResumePollingSpecifier(this.activityManager.RootNodeId, path, this.CreateCallContext(), this.Id);
 
         // Blocks until the server answers the resume request.
         result = this.activityManager.EndResumePolling(this.activityManager.BeginResumePolling(resumePollingSpecifier, asyncResult => { }, null));
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.ServerPollingResumeFailure);
+            client = new SingleResult<string>(result.Status, ClientStatus.ResumePollingFailed);
             return client;
         }
 
@@ -328,7 +328,7 @@ public class ControllerNode : ScanDeviceView
     /// </summary>
     private void FindSendRequestResults(ParameterValueBatch parameterValueBatch)
     {
-        this.BeginParameterSearch<IParameter, VariableType>(
+        this.BeginReadNodeAs<IParameter, VariableType>(
             this.ParameterFactory.CreateParameter,
             this.activityManager.RootNodeId,
             parameterValueBatch.GetCurrentResult().BrowsePath,
@@ -343,13 +343,13 @@ public class ControllerNode : ScanDeviceView
     private void OnParameterSearchCompleted(IAsyncResult asyncResult)
     {
         ParameterValueBatch parameterValueBatch = (ParameterValueBatch)asyncResult.AsyncState;
-        SingleResult<IParameter> parameter = this.EndParameterSearch<IParameter>(asyncResult);
+        SingleResult<IParameter> parameter = this.EndBrowse<IParameter>(asyncResult);
         parameterValueBatch.AddParameter(parameter);
         // Advance must follow AddParameter so the found parameter is stored before the batch moves
         // to the next variable result.
         parameterValueBatch.Advance();
 
-        if (!parameterValueBatch.IsExhausted())
+        if (!parameterValueBatch.IsExhausted)
         {
             // The next search is started from inside this callback, so this method also runs for
             // every later search.

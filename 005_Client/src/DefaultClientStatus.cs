@@ -11,6 +11,6 @@ public class DefaultClientStatus : Status
     /// Initializes a new instance of the <see cref="DefaultClientStatus"/> class.
     /// </summary>
     public DefaultClientStatus()
-        : base(ClientStatus.Successful, StatusType.Information, true)
+        : base(ClientStatus.Success, StatusType.Information, true)
     { }
 }

@@ -43,25 +43,25 @@ public class EditDisplayContent : UidContentBase, IUidEditDisplayContent
     }
 
     /// <inheritdoc />
-    public SingleResult<string> GetLabel() { return GetConverter().ConvertToSingleResult<string>(_labelSource); }
+    public SingleResult<string> GetLabel() { return GetResultConverter().ConvertToSingleResult<string>(_labelSource); }
 
     /// <inheritdoc />
-    public SingleResult<string> GetHelp() { return GetConverter().ConvertToSingleResult<string>(_helpSource); }
+    public SingleResult<string> GetHelp() { return GetResultConverter().ConvertToSingleResult<string>(_helpSource); }
 
     /// <inheritdoc />
-    public SingleResult<bool> GetValidity() { return GetConverter().ConvertToSingleResult<bool>(_validitySource); }
+    public SingleResult<bool> GetValidity() { return GetResultConverter().ConvertToSingleResult<bool>(_validitySource); }
 
     /// <inheritdoc />
-    public ResultList<IUidParameter> GetDisplayParameterList() { return GetConverter().ConvertToResultList<IUidParameter>(_displayParameterListSource); }
+    public ResultList<IUidParameter> GetDisplayParameterList() { return GetResultConverter().ConvertToResultList<IUidParameter>(_displayParameterListSource); }
 
     /// <inheritdoc />
-    public ResultList<IUidParameter> GetEditParameterList() { return GetConverter().ConvertToResultList<IUidParameter>(_editParameterListSource); }
+    public ResultList<IUidParameter> GetEditParameterList() { return GetResultConverter().ConvertToResultList<IUidParameter>(_editParameterListSource); }
 
     /// <inheritdoc />
-    public ResultList<IUidAction> GetPreEditActionList() { return GetConverter().ConvertToResultList<IUidAction>(_preEditActionListSource); }
+    public ResultList<IUidAction> GetPreEditActionList() { return GetResultConverter().ConvertToResultList<IUidAction>(_preEditActionListSource); }
 
     /// <inheritdoc />
-    public ResultList<IUidAction> GetPostEditActionList() { return GetConverter().ConvertToResultList<IUidAction>(_postEditActionListSource); }
+    public ResultList<IUidAction> GetPostEditActionList() { return GetResultConverter().ConvertToResultList<IUidAction>(_postEditActionListSource); }
 
     /// <summary>
     /// Flattens write-as-one groups into their parameters and keeps the order. For example, [p1,
@@ -96,7 +96,7 @@ public class EditDisplayContent : UidContentBase, IUidEditDisplayContent
                 if (!writeContent.Status.IsSuccessful)
                 {
                     newList.Add(
-                        new Status(ClientStatus.WriteAsOneInvalid, StatusType.Client, writeContent.Status));
+                        new Status(ClientStatus.WriteAsOneInvalid, StatusType.Client, writeContent.Status, false));
                     continue;
                 }
 
@@ -104,7 +104,7 @@ public class EditDisplayContent : UidContentBase, IUidEditDisplayContent
                 if (!displayParamList.Status.IsSuccessful)
                 {
                     newList.Add(new Status(ClientStatus.WriteAsOneInvalid, StatusType.Client,
-                        displayParamList.Status));
+                        displayParamList.Status, false));
                     continue;
                 }
 
@@ -115,7 +115,7 @@ public class EditDisplayContent : UidContentBase, IUidEditDisplayContent
                     if (!loopItem.Status.IsSuccessful)
                     {
                         newList.Add(new Status(ClientStatus.WriteAsOneParameterInvalid, StatusType.Client,
-                            loopItem.Status));
+                            loopItem.Status, false));
                         continue;
                     }
 
@@ -129,5 +129,5 @@ public class EditDisplayContent : UidContentBase, IUidEditDisplayContent
     }
 
     /// <inheritdoc />
-    public SingleResult<bool> GetVisibility() { return GetConverter().ConvertToSingleResult<bool>(_visibilitySource); }
+    public SingleResult<bool> GetVisibility() { return GetResultConverter().ConvertToSingleResult<bool>(_visibilitySource); }
 }

@@ -61,7 +61,7 @@ public class EditModeNode : BaseNode, IAccessControl
 
         // The "/" path addresses this node itself, and this node's id is passed along with a fresh
         // call context for the request.
-        var specifier = new EnterEditModeSpecifier(this.NodeId, "/", ((Model)this).CreateCallContext(), this.Id);
+        var specifier = new EnterEditModeSpecifier(this.NodeId, "/", this.CreateCallContext(), this.Id);
 
         // End blocks until the operation completes, which makes this call synchronous; the
         // completion callback therefore has nothing to do.
@@ -77,7 +77,7 @@ public class EditModeNode : BaseNode, IAccessControl
         }
         else
         {
-            result = new SingleResult<string>(enterEditModeResult.Status, ClientStatus.EnterEditMode);
+            result = new SingleResult<string>(enterEditModeResult.Status, ClientStatus.EnterEditModeFailed);
         }
 
         return result;
@@ -92,7 +92,7 @@ public class EditModeNode : BaseNode, IAccessControl
         ExitEditModeResult result;
 
         // The reason is forwarded to the server together with the commit request.
-        var exitEditModeSpecifier = new ExitEditModeSpecifier(this.NodeId, "/", ((Model)this).CreateCallContext(), reason, this.Id);
+        var exitEditModeSpecifier = new ExitEditModeSpecifier(this.NodeId, "/", this.CreateCallContext(), reason, this.Id);
 
         var asyncResult = this.activityManager.BeginExitEditMode(exitEditModeSpecifier, completed => { }, null);
 
@@ -147,7 +147,7 @@ public class EditModeNode : BaseNode, IAccessControl
             result =
                 new ExitEditModeResult(
                     new Status(
-                        ClientStatus.ExitEditMode,
+                        ClientStatus.ExitEditModeFailed,
                         StatusType.ClientEditModeFailed,
                         exitEditModeResult.Status,
                         false),
@@ -167,7 +167,7 @@ public class EditModeNode : BaseNode, IAccessControl
 
         // Aborting discards pending edits; no per-view or per-parameter details are returned, only
         // the overall status.
-        var abortEditModeSpecifier = new AbortEditModeSpecifier(this.NodeId, "/", ((Model)this).CreateCallContext(), this.Id);
+        var abortEditModeSpecifier = new AbortEditModeSpecifier(this.NodeId, "/", this.CreateCallContext(), this.Id);
 
         var asyncResult = this.activityManager.BeginAbortEditMode(abortEditModeSpecifier, completed => { }, null);
 
@@ -179,7 +179,7 @@ public class EditModeNode : BaseNode, IAccessControl
         }
         else
         {
-            result = new SingleResult<string>(abortEditModeResult.Status, ClientStatus.AbortEditMode);
+            result = new SingleResult<string>(abortEditModeResult.Status, ClientStatus.AbortEditModeFailed);
         }
 
         return result;
@@ -194,7 +194,7 @@ public class EditModeNode : BaseNode, IAccessControl
 
         // The lock is requested for this node as the "/" path, using the same request shape as the
         // edit mode calls.
-        var lockSpecifier = new LockSpecifier(this.NodeId, "/", ((Model)this).CreateCallContext(), this.Id);
+        var lockSpecifier = new LockSpecifier(this.NodeId, "/", this.CreateCallContext(), this.Id);
 
         var asyncResult = this.activityManager.BeginLock(lockSpecifier, completed => { }, null);
 
@@ -206,7 +206,7 @@ public class EditModeNode : BaseNode, IAccessControl
         }
         else
         {
-            result = new SingleResult<string>(lockResult.Status, ClientStatus.InitLock);
+            result = new SingleResult<string>(lockResult.Status, ClientStatus.InitLockFailed);
         }
 
         return result;
@@ -220,7 +220,7 @@ public class EditModeNode : BaseNode, IAccessControl
         SingleResult<string> result;
 
         // Releasing mirrors InitLock and reports failure only through the returned status.
-        var unlockSpecifier = new UnlockSpecifier(this.NodeId, "/", ((Model)this).CreateCallContext(), this.Id);
+        var unlockSpecifier = new UnlockSpecifier(this.NodeId, "/", this.CreateCallContext(), this.Id);
 
         var asyncResult = this.activityManager.BeginUnlock(unlockSpecifier, completed => { }, null);
 
@@ -232,7 +232,7 @@ public class EditModeNode : BaseNode, IAccessControl
         }
         else
         {
-            result = new SingleResult<string>(unlockResult.Status, ClientStatus.ExitLock);
+            result = new SingleResult<string>(unlockResult.Status, ClientStatus.ExitLockFailed);
         }
 
         return result;

@@ -39,21 +39,21 @@ public class ElementSource : ResultUidBase, IUidSource
         }
         // The getter is wrapped in a lambda so the converter decides when and whether to call it;
         // what it stores for a failed read is its own business.
-        uidEmphasis = GetConverter().ConvertFromFunc(() => source.GetEmphasisObject(), context, systemId);
-        uidColor = GetConverter().ConvertFromFunc(() => source.GetLineColorObject(), context, systemId);
-        uidLineType = GetConverter().ConvertFromFunc(() => source.GetLineTypeObject(), context, systemId);
-        uidVerticalAxis = GetConverter().ConvertFromFunc(() => source.GetVerticalAxisObject(), context, systemId);
-        uidInitActions = GetConverter().ConvertFromFunc(() => source.GetInitActionsObject(), context, systemId);
-        uidRefreshActions = GetConverter().ConvertFromFunc(() => source.GetRefreshActionsObject(), context, systemId);
-        uidExitActions = GetConverter().ConvertFromFunc(() => source.GetExitActionsObject(), context, systemId);
-        uidMemberParameters = GetConverter().ConvertFromFunc(() => source.GetMemberParametersObject(), context, systemId);
-        uidValidity = GetConverter().ConvertFromFunc(() => source.GetValidityObject(), context, systemId);
-        uidLabel = GetConverter().ConvertFromFunc(() => source.GetLabelObject(), context, systemId);
-        uidHelp = GetConverter().ConvertFromFunc(() => source.GetHelpObject(), context, systemId);
-        uidMemberHelp = GetConverter().ConvertFromFunc(() => source.GetMemberHelpObject(), context, systemId);
-        uidMemberDescription = GetConverter().ConvertFromFunc(() => source.GetMemberDescriptionObject(), context, systemId);
-        uidName = GetConverter().ConvertFromFunc(() => source.GetNameObject(), context, systemId);
-        uidVisibility = GetConverter().ConvertFromFunc(() => source.GetVisibilityObject(), context, systemId);
+        uidEmphasis = GetResultConverter().ConvertFromFunc(() => source.GetEmphasisObject(), context, systemId);
+        uidColor = GetResultConverter().ConvertFromFunc(() => source.GetLineColorObject(), context, systemId);
+        uidLineType = GetResultConverter().ConvertFromFunc(() => source.GetLineTypeObject(), context, systemId);
+        uidVerticalAxis = GetResultConverter().ConvertFromFunc(() => source.GetVerticalAxisObject(), context, systemId);
+        uidInitActions = GetResultConverter().ConvertFromFunc(() => source.GetInitActionsObject(), context, systemId);
+        uidRefreshActions = GetResultConverter().ConvertFromFunc(() => source.GetRefreshActionsObject(), context, systemId);
+        uidExitActions = GetResultConverter().ConvertFromFunc(() => source.GetExitActionsObject(), context, systemId);
+        uidMemberParameters = GetResultConverter().ConvertFromFunc(() => source.GetMemberParametersObject(), context, systemId);
+        uidValidity = GetResultConverter().ConvertFromFunc(() => source.GetValidity(), context, systemId);
+        uidLabel = GetResultConverter().ConvertFromFunc(() => source.GetLabel(), context, systemId);
+        uidHelp = GetResultConverter().ConvertFromFunc(() => source.GetHelp(), context, systemId);
+        uidMemberHelp = GetResultConverter().ConvertFromFunc(() => source.GetMemberHelpObject(), context, systemId);
+        uidMemberDescription = GetResultConverter().ConvertFromFunc(() => source.GetMemberDescriptionObject(), context, systemId);
+        uidName = GetResultConverter().ConvertFromFunc(() => source.GetNameObject(), context, systemId);
+        uidVisibility = GetResultConverter().ConvertFromFunc(() => source.GetVisibility(), context, systemId);
     }
 
     /// <summary>
@@ -62,7 +62,7 @@ public class ElementSource : ResultUidBase, IUidSource
     /// </summary>
     public SingleResult<bool> GetEmphasis()
     {
-        return GetConverter().ConvertToSingleResult<bool>(uidEmphasis);
+        return GetResultConverter().ConvertToSingleResult<bool>(uidEmphasis);
     }
 
     /// <summary>
@@ -70,47 +70,47 @@ public class ElementSource : ResultUidBase, IUidSource
     /// </summary>
     public SingleResult<uint> GetLineColor()
     {
-        return GetConverter().ConvertToSingleResult<uint>(uidColor);
+        return GetResultConverter().ConvertToSingleResult<uint>(uidColor);
     }
 
     public SingleResult<LineTypeEnum> GetLineType()
     {
-        return GetConverter().ConvertToSingleResult<LineTypeEnum>(uidLineType);
+        return GetResultConverter().ConvertToSingleResult<LineTypeEnum>(uidLineType);
     }
 
     public SingleResult<bool> GetValidity()
     {
-        return GetConverter().ConvertToSingleResult<bool>(uidValidity);
+        return GetResultConverter().ConvertToSingleResult<bool>(uidValidity);
     }
 
     public SingleResult<string> GetLabel()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidLabel);
+        return GetResultConverter().ConvertToSingleResult<string>(uidLabel);
     }
 
     public SingleResult<string> GetHelp()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidHelp);
+        return GetResultConverter().ConvertToSingleResult<string>(uidHelp);
     }
 
     public SingleResult<string> GetMemberHelp()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidMemberHelp);
+        return GetResultConverter().ConvertToSingleResult<string>(uidMemberHelp);
     }
 
     public SingleResult<string> GetMemberDescription()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidMemberDescription);
+        return GetResultConverter().ConvertToSingleResult<string>(uidMemberDescription);
     }
 
     public SingleResult<string> GetName()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidName);
+        return GetResultConverter().ConvertToSingleResult<string>(uidName);
     }
 
     public SingleResult<bool> GetVisibility()
     {
-        return GetConverter().ConvertToSingleResult<bool>(uidVisibility);
+        return GetResultConverter().ConvertToSingleResult<bool>(uidVisibility);
     }
     #region IUidSource Members
 
@@ -120,7 +120,7 @@ public class ElementSource : ResultUidBase, IUidSource
     /// </summary>
     public SingleResult<IUidAxis> GetVerticalAxis()
     {
-        return GetConverter().ConvertToSingleResult<IUidAxis>(uidVerticalAxis);
+        return GetResultConverter().ConvertToSingleResult<IUidAxis>(uidVerticalAxis);
     }
 
     /// <summary>
@@ -129,22 +129,22 @@ public class ElementSource : ResultUidBase, IUidSource
     /// </summary>
     public ResultList<IUidAction> GetInitActionList()
     {
-        return GetConverter().ConvertToResultList<IUidAction>(uidInitActions);
+        return GetResultConverter().ConvertToResultList<IUidAction>(uidInitActions);
     }
 
     public ResultList<IUidAction> GetRefreshActionList()
     {
-        return GetConverter().ConvertToResultList<IUidAction>(uidRefreshActions);
+        return GetResultConverter().ConvertToResultList<IUidAction>(uidRefreshActions);
     }
 
     public ResultList<IUidAction> GetExitActionList()
     {
-        return GetConverter().ConvertToResultList<IUidAction>(uidExitActions);
+        return GetResultConverter().ConvertToResultList<IUidAction>(uidExitActions);
     }
 
     public ResultList<IUidMemberParameter> GetMemberParameterList()
     {
-        return GetConverter().ConvertToResultList<IUidMemberParameter>(uidMemberParameters);
+        return GetResultConverter().ConvertToResultList<IUidMemberParameter>(uidMemberParameters);
     }
     #endregion
 }

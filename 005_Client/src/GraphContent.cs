@@ -15,7 +15,6 @@ using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Common.Subscription.Interfaces;
 
 using Velledex.CCS.Client.Interfaces.Results;
-using Velledex.CCS.Client.Interfaces.Data.Contexts;
 
     /// <summary>
     /// An object model node for a GraphT uid model element.
@@ -38,7 +37,7 @@ using Velledex.CCS.Client.Interfaces.Data.Contexts;
         private readonly IUidResultConverter _converter;
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        public GraphContent(GraphT graph, IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IModelContext modelContext, ILogger logger, IUidContentFactory contentFactory, IUidResultConverter converter, SystemId systemId) : base(new NodeId(graph.GetBaseUidId()), activityManager, subscriptionActivityManager, logger, modelContext, systemId)
+        public GraphContent(GraphT graph, IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IModelContext modelContext, ILogger logger, IUidContentFactory contentFactory, IUidResultConverter converter, SystemId systemId) : base(new NodeId(graph.GetNodeIdString()), activityManager, subscriptionActivityManager, logger, modelContext, systemId)
         {
             _contentConverter = contentFactory;
             _converter = converter;

@@ -23,8 +23,8 @@ using Velledex.CCS.Common.Data.TransferConfig;
 		/// </summary>
 		protected override TransferConfigEndPoint GetSourceTransferConfigEndPoint()
 		{
-			// The endpoint pairs this view's Id with ViewEnum.RustyView. Changing the enum changes
+			// The endpoint pairs this view's Id with ViewEnum.Historic. Changing the enum changes
 			// which view kind the transfer reports as its source.
-			return new TransferConfigEndPoint(Id, Velledex.CCS.Common.Data.View.ViewEnum.RustyView);
+			return new TransferConfigEndPoint(Id, Velledex.CCS.Common.Data.View.ViewEnum.Historic);
 		}
 	}

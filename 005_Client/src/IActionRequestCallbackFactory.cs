@@ -7,5 +7,5 @@ using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 /// </summary>
 public interface IActionRequestCallbackFactory
 {
-    IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, SystemId systemId);
+    Velledex.CCS.InformationModel.Interfaces.Specifiers.IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, SystemId systemId);
 }

@@ -1,3 +1,5 @@
+using Velledex.CCS.Client.Implementation;
+
 /// <summary>
 /// Supplies the layout information used as a data source.
 /// </summary>

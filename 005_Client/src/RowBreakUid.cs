@@ -1,3 +1,4 @@
+using Velledex.CCS.Client.Implementation;
 using Velledex.CCS.Client.Interfaces;
 
 /// <summary>

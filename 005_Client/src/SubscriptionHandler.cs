@@ -131,7 +131,7 @@ public class SubscriptionHandler
 			if (subscriptionGoneResult.Status.IsSuccessful)
 				hostSubscriptionGoneResult.Status = subscriptionGoneResult.Status;
 			else
-				hostSubscriptionGoneResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, subscriptionGoneResult.Status, false);
+				hostSubscriptionGoneResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, subscriptionGoneResult.Status, false);
 		}
 		catch (StatusException se )
 		{
@@ -139,13 +139,13 @@ public class SubscriptionHandler
 			// instead.
 			LogEntry logEntry = new LogEntry("Status Exception caught while interpreting a NotifySubscriptoinGone publish status.", new List<string>() { "General", "Client" }, new Dictionary<string, object>() { { "BrowsePath", _browseName }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", se } }, System.Diagnostics.TraceEventType.Error);
 			_logger.Log(logEntry);
-			hostSubscriptionGoneResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, se.Status, false);
+			hostSubscriptionGoneResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, se.Status, false);
 		}
 		catch (Exception ex)
 		{
 			LogEntry logEntry = new LogEntry("Exception caught while interpreting a NotifySubscriptoinGone publish status.", new List<string>() { "General", "Client" }, new Dictionary<string, object>() { { "BrowsePath", _browseName }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", ex } }, System.Diagnostics.TraceEventType.Error);
 			_logger.Log(logEntry);
-			hostSubscriptionGoneResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, false);
+			hostSubscriptionGoneResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, false);
 		}
 
 		// Notify the Client Host App (or Unit Test) that the subscription is gone
@@ -227,14 +227,14 @@ public class SubscriptionHandler
 				// A null status is filled in with ClientSuccess, while a status already set by
 				// PublishMethod is kept as it is.
 				if (hostPublishResult.Status == null)
-					hostPublishResult.Status = new Status(ClientStatus.ClientSuccess, StatusType.Operational, true);
+					hostPublishResult.Status = new Status(ClientStatus.Success, StatusType.Operational, true);
 			}
 			else
 			{
 				// On a failed update the value is not converted; an empty T carries only the
 				// wrapped failure status.
 				hostPublishResult = new T();
-				hostPublishResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, subscriptionUpdate.Status, false);
+				hostPublishResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, subscriptionUpdate.Status, false);
 			}
 		}
 		catch (StatusException se )
@@ -244,14 +244,14 @@ public class SubscriptionHandler
 			// A conversion failure still produces a result for the host, carrying a failure
 			// status, and does not abort the publish.
 			hostPublishResult = new T();
-			hostPublishResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, se.Status, false);
+			hostPublishResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, se.Status, false);
 		}
 		catch (Exception e)
 		{
 			LogEntry logEntry = new LogEntry("Exception caught while interpreting the value to publish to the Client Host App.", new List<string>() { "General", "Client" }, new Dictionary<string, object>() { { "BrowsePath", _browseName }, { "exception", e }, { "PublishResultStatus", subscriptionUpdate.Status } }, System.Diagnostics.TraceEventType.Error);
 			_logger.Log(logEntry);
 			hostPublishResult = new T();
-			hostPublishResult.Status = new Status(ClientStatus.ClientPublishFailure, StatusType.Operational, false);
+			hostPublishResult.Status = new Status(ClientStatus.PublishFailed, StatusType.Operational, false);
 		}
 
 		// These are assigned after every branch so that even failure results reach the host with

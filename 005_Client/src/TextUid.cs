@@ -21,11 +21,11 @@ public class TextUid : ResultUidBase, IUidText
         {
             throw new ArgumentNullException("textT", "the textT cannot be null.");
         }
-        uidText = GetConverter().ConvertFromFunc(() => source.GetTextObject(), context, systemId);
+        uidText = GetResultConverter().ConvertFromFunc(() => source.GetTextObject(), context, systemId);
     }
 
     public SingleResult<object> GetText()
     {
-        return GetConverter().ConvertToSingleResult<object>(uidText);
+        return GetResultConverter().ConvertToSingleResult<object>(uidText);
     }
 }

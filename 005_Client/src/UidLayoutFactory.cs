@@ -33,7 +33,7 @@ public class UidLayoutFactory : IBaseTFactory
         this.uidLayoutInformationFactory = uidLayoutInformationFactory;
     }
 
-    public BaseRecord CreateBaseT(string fileText)
+    public ParameterItem CreateBaseT(string fileText)
     {
         LayoutInformationBase result;
         try

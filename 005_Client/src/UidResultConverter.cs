@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
+using Velledex.CCS.Client.Implementation;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Client.Interfaces.Results;
@@ -72,7 +73,7 @@ public class UidResultConverter : IUidResultConverter
     }
 
     /// <summary>
-    /// Case order matters: List&lt;BaseRecord&gt; must be tested before List&lt;object&gt;, since
+    /// Case order matters: IEnumerable&lt;BaseRecord&gt; must be tested before List&lt;object&gt;, since
     /// each maps records differently. Unknown types pass through unchanged, so a Status already
     /// returned upstream reaches the caller as is.
     /// </summary>
@@ -84,7 +85,7 @@ public class UidResultConverter : IUidResultConverter
             case BaseRecord record:
                 retVal = ConvertToUidBase(record, modelContext, systemId);
                 break;
-            case List<BaseRecord> records:
+            case IEnumerable<BaseRecord> records:
                 List<object> uidBaseList = new List<object>();
                 foreach (BaseRecord r in records)
                     uidBaseList.Add(ConvertToUidBase(r, modelContext, systemId));

@@ -22,17 +22,17 @@ public class VectorUid : ResultUidBase, IUidVector
         {
             throw new ArgumentNullException("vectorT", "the vectorT cannot be null.");
         }
-        uidHeading = GetConverter().ConvertFromFunc(() => source.GetDescriptionObject(), context, systemId);
-        uidValues = GetConverter().ConvertFromFunc(() => source.GetItemsObject(), context, systemId);
+        uidHeading = GetResultConverter().ConvertFromFunc(() => source.GetDescriptionObject(), context, systemId);
+        uidValues = GetResultConverter().ConvertFromFunc(() => source.GetItemsObject(), context, systemId);
     }
 
     public SingleResult<string> GetHeading()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidHeading);
+        return GetResultConverter().ConvertToSingleResult<string>(uidHeading);
     }
 
     public ResultList<object> GetValueList()
     {
-        return GetConverter().ConvertToResultList<object>(uidValues);
+        return GetResultConverter().ConvertToResultList<object>(uidValues);
     }
 }

@@ -25,7 +25,7 @@ public class VerticalWaveformUid : WaveformBase, IUidVerticalWaveform
         // check the status, since an empty list alone does not mean failure.
         if (baseUidModel.DataPointsXValues.Status.IsSuccessful)
         {
-            uidDataPointXValues = ConvertToObjectList(baseUidModel.DataPointsXValues.AttributeValue);
+            uidDataPointXValues = CreateValueList(baseUidModel.DataPointsXValues.AttributeValue);
         }
         else
         {

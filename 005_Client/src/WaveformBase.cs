@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
-using Velledex.CCS.Common.Status.Extentions;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Client.Interfaces.Results;

@@ -20,11 +20,11 @@ public class WriteAsOneContentUid : UidContentBase, IUidWriteAsOneContent
     {
         // source is not null-checked here, so a null model fails wherever the base or the
         // converter first touches it.
-        uidParameters = GetConverter().ConvertFromFunc(() => source.GetItemsObject(), context, systemId);
+        uidParameters = GetResultConverter().ConvertFromFunc(() => source.GetItemsObject(), context, systemId);
     }
 
     public ResultList<IUidParameter> GetParameterList()
     {
-        return GetConverter().ConvertToResultList<IUidParameter>(uidParameters);
+        return GetResultConverter().ConvertToResultList<IUidParameter>(uidParameters);
     }
 }

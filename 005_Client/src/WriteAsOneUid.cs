@@ -28,11 +28,11 @@ public class WriteAsOneUid : ContentUidLayout<IUidWriteAsOneContent>, IUidWriteA
     {
         // Runs after the base constructor, so the base must not call GetBookmark during its own
         // construction, since uidBookmark is still null then.
-        uidBookmark = GetConverter().ConvertFromFunc(() => source.GetBookmarkObject(), context, systemId);
+        uidBookmark = GetResultConverter().ConvertFromFunc(() => source.GetBookmarkObject(), context, systemId);
     }
 
     public override SingleResult<string> GetBookmark()
     {
-        return GetConverter().ConvertToSingleResult<string>(uidBookmark);
+        return GetResultConverter().ConvertToSingleResult<string>(uidBookmark);
     }
 }

@@ -30,7 +30,7 @@ public class XyWaveformUid : WaveformBase, IUidXyWaveform
         // count.
         if (baseUidModel.DataPointsXValues.Status.IsSuccessful)
         {
-            uidDataPointXValueList = ConvertToObjectList(baseUidModel.DataPointsXValues.AttributeValue);
+            uidDataPointXValueList = CreateValueList(baseUidModel.DataPointsXValues.AttributeValue);
         }
         else
         {
@@ -40,7 +40,7 @@ public class XyWaveformUid : WaveformBase, IUidXyWaveform
 
         if (baseUidModel.DataPointsYValues.Status.IsSuccessful)
         {
-            uidDataPointYValueList = ConvertToObjectList(baseUidModel.DataPointsYValues.AttributeValue);
+            uidDataPointYValueList = CreateValueList(baseUidModel.DataPointsYValues.AttributeValue);
         }
         else
         {

@@ -161,6 +161,11 @@ namespace Velledex.CCS.Common.Actions
         PostUploadActions,
         DeviceAction,
         CancelAction,
+        ParameterSelect,
+        ParameterInput,
+        InputByParameter,
+        CommandByParameter,
+        SelectByParameter,
 
         // Other spellings of the members above.
         Unknown = UnknownActions,

@@ -13,6 +13,7 @@ namespace Velledex.CCS.Common.Data
         Read = 1 << 0,
         Write = 1 << 1,
         RevertBy = 1 << 2,
+        Show = 1 << 3,
 
         // Other spellings of the members above.
         ReadWrite = Read | Write,

@@ -25,6 +25,14 @@ namespace Velledex.CCS.Common.Data
         Infinite,
         WIDTH,
         Auto,
+        Percentage25,
+        Percentage33,
+        Percentage50,
+        Percentage66,
+        Percentage75,
+        Percentage100,
+        Percentage150,
+        Percentage200,
 
         // Other spellings of the members above.
         UNDEFINED = EddDisplaySizeDefault,

@@ -48,5 +48,9 @@ namespace Velledex.CCS.Common.Data
         Backus1_0,
         Edd3_0,
         UserDefinedType,
+        HartDate,
+        TimeValueFormat,
+        Decimal,
+        UnsignedLong,
     }
 }

@@ -9,7 +9,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 /// Creates access control nodes and completes only after the node's asynchronous initialization
 /// finishes.
 /// </summary>
-public class AccessControlProvider : AccessControlFactoryBase
+public class AccessControlProvider : IAccessControlProvider
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
@@ -29,19 +29,19 @@ public class AccessControlProvider : AccessControlFactoryBase
     /// Synchronous wrapper. EndCreateAccessControl blocks until initialization completes, and the
     /// callback passed in does nothing.
     /// </summary>
-    public IAccessControl CreateAccessControl(string path, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    public IAccessControl GetAccessControl(string path, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        IAsyncResult ar = BeginCreateAccessControl(path, modelContext, modelContextSystemId, (result) => { }, null);
-        return EndCreateAccessControl(ar);
+        IAsyncResult ar = BeginGetAccessControl(path, modelContext, modelContextSystemId, (result) => { }, null);
+        return EndGetAccessControl(ar);
     }
 
-    public IAsyncResult BeginCreateAccessControl(string path, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId, AsyncCallback callback, object state)
+    public IAsyncResult BeginGetAccessControl(string path, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId, AsyncCallback callback, object state)
     {
         var asyncResult = new Velledex.CCS.Common.Async.AsyncResult<IAccessControl>(callback, state);
 
         // The path and context are passed straight through to the node, so this provider does no
         // validation of its own.
-        var accessControl = new AccessControlNode(path, this._activityManager, this._subscriptionActivityManager, this._logger, modelContext, this._deviceParameterFactory, modelContextSystemId);
+        var accessControl = new EditModeNode(path, this._activityManager, this._subscriptionActivityManager, this._logger, modelContext, this._deviceParameterFactory, modelContextSystemId);
 
         ((IBaseNode)accessControl).BeginInitialize(CreateCallback, new System.Tuple<IAccessControl, Velledex.CCS.Common.Async.AsyncResult<IAccessControl>>(accessControl, asyncResult));
 
@@ -66,7 +66,7 @@ public class AccessControlProvider : AccessControlFactoryBase
         }
     }
 
-    public IAccessControl EndCreateAccessControl(IAsyncResult ar)
+    public IAccessControl EndGetAccessControl(IAsyncResult ar)
     {
         var asyncResult = (Velledex.CCS.Common.Async.AsyncResult<IAccessControl>)ar;
         return asyncResult.EndInvoke();

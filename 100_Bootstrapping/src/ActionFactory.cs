@@ -15,9 +15,9 @@ public class ActionFactory : IActionFactory
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
     private readonly ILogger _logger;
 
-    private readonly IActionBuilder _actionBuilder;
+    private readonly IActionRequestCallbackFactory _actionBuilder;
 
-    public ActionFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionBuilder actionBuilder, ILogger logger)
+    public ActionFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionBuilder, ILogger logger)
     {
         this._activityManager = activityManager;
         this._subscriptionActivityManager = subscriptionActivityManager;
@@ -25,9 +25,9 @@ public class ActionFactory : IActionFactory
         this._logger = logger;
     }
 
-    public IAction CreateActionFromNodeId(Velledex.CCS.InformationModel.Data.NodeId nodeId, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    public IAction CreateAction(Velledex.CCS.InformationModel.Data.NodeId nodeId, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new BlockSpecifierBase(nodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+        return new ActionNode(nodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ public class ActionFactory : IActionFactory
     /// </summary>
     public IAction CreateActionFromNode(Node node, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new BlockSpecifierBase(node.NodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+        return new ActionNode(node.NodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
     }
 }
 
@@ -45,15 +45,15 @@ public class ActionFactory : IActionFactory
 /// after this object. Callers must assign both properties before calling
 /// CreateActionRequestCallback.
 /// </summary>
-public class ActionRequestCallbackFactory : IActionBuilder
+public class ActionRequestCallbackFactory : IActionRequestCallbackFactory
 {
-    private readonly FunctionalGroupContext _functionalGroupContext;
+    private readonly IUidProvider _functionalGroupContext;
     private readonly ILogger _logger;
 
     private IParameterFactory _parameterFactory;
-    private ActionCallbackBase _actionCallbackFactory;
+    private IAdditionalActionInformationFactory _actionCallbackFactory;
 
-    public ActionRequestCallbackFactory(FunctionalGroupContext functionalGroupContext, ILogger logger)
+    public ActionRequestCallbackFactory(IUidProvider functionalGroupContext, ILogger logger)
     {
         this._functionalGroupContext = functionalGroupContext;
         this._logger = logger;
@@ -68,7 +68,7 @@ public class ActionRequestCallbackFactory : IActionBuilder
         set { _parameterFactory = value; }
     }
 
-    public ActionCallbackBase ActionCallbackFactory
+    public IAdditionalActionInformationFactory ActionCallbackFactory
     {
         get
         {
@@ -81,8 +81,8 @@ public class ActionRequestCallbackFactory : IActionBuilder
     /// Reads the properties at call time, so later assignments affect callbacks created afterwards
     /// but not earlier ones.
     /// </summary>
-    public IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
+    public Velledex.CCS.InformationModel.Interfaces.Specifiers.IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new InstanceSpecifier(modelContext, this._functionalGroupContext, this.ParameterFactory, this.ActionCallbackFactory, this._logger, modelContextSystemId);
+        return new ActionRequestForwarder(modelContext, this._functionalGroupContext, this.ParameterFactory, this.ActionCallbackFactory, this._logger, modelContextSystemId);
     }
 }

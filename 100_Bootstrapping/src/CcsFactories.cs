@@ -9,7 +9,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Interfaces;
 
-	public class ActionInformationFactory : ActionCallbackBase
+	public class ActionInformationFactory : IAdditionalActionInformationFactory
 	{
         private readonly IParameterFactory paramFactory;
         private readonly ILogger logger;
@@ -24,7 +24,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Each call returns a new object that shares this factory's parameter factory and
 			// logger.
-			return new AdditionalActionInformation(this.paramFactory, actionId, actionType, actionNumber, context, this.logger, systemId);
+			return new ParameterActionInformation(this.paramFactory, actionId, actionType, actionNumber, context, this.logger, systemId);
 		}
 	}
 
@@ -86,11 +86,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		public IDdTemplate CreateDdTemplate(Node node, IModelContext context, SystemId systemId)
 		{
-			return new DdTemplate(node, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			return new DdTemplateNode(node, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
 		}
 	}
 
-    public class FunctionalGroupFactory : ModelBase   
+    public class FunctionalGroupFactory : IFunctionalGroupFactory   
     {
 		private readonly IActivityManager modelManager1;
 
@@ -122,11 +122,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
            // The factory passes itself in, so the created group can use this instance to build
            // further functional groups.
-           return new FunctionalGroup(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);			
+           return new FunctionalGroupNode(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);			
 		}	    
     }
 
-	public class GenericNodeFactory : GenericNodeFactoryBase
+	public class GenericNodeFactory : IGenericNodeProvider
 	{
 		private readonly IActivityManager modelManager1;
 
@@ -155,11 +155,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <param name="context">model context</param>
 		/// <param name="systemId">system id</param>
 		/// <returns>Instance of IGenericNode interface</returns>
-		public IGenericNode CreateGenericNode(Node node, IModelContext context, SystemId systemId)
+		public IGenericNode GetGenericNode(Node node, IModelContext context, SystemId systemId)
 		{
 			// The factory passes itself in, so the created node can use this instance to create
 			// further generic nodes.
-			return new GenericNode(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			return new GenericNodeModel(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <param name="context">model context</param>
 		/// <param name="systemId">system id</param>
 		/// <returns>Instance of IGenericNode interface</returns>
-		public IGenericNode GetGenericNode(string rootBlockUid, IModelContext context, SystemId systemId)
+		public IGenericNode GetGenericNodeByPath(string rootBlockUid, IModelContext context, SystemId systemId)
 		{ 		   
 		   // Blocking wrapper: the empty callback is passed only to satisfy the Begin signature,
 		   // and EndGetGenericNode waits on the handle until initialization completes, so the
@@ -193,7 +193,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 			// The node is built from the root block uid alone and is not usable until
 			// BeginInitialize completes; callers get it only through EndGetGenericNode.
-			IGenericNode node = new GenericNode(rootBlockUid, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			IGenericNode node = new GenericNodeModel(rootBlockUid, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
 			// The node and the outer async result travel together as the async state, because
 			// CreateGenericNodeCompleted is an instance method shared by every call and has no
 			// other way to find which result to complete.
@@ -236,7 +236,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		}
 	}
 
-	public class HistoricEditViewFactory : HistoricEditViewFactoryBase
+	public class HistoricEditViewFactory : IHistoricEditViewProvider
 	{
         private readonly IActivityManager modelManager1;
 		
@@ -325,7 +325,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	}
 
-	public class HistoricViewFactory : HistoricViewFactoryBase
+	public class HistoricViewFactory : IHistoricViewProvider
 	{
 		private readonly IActivityManager modelManager1;
 
@@ -381,7 +381,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricView>(callback, state);
 
-			IHistoricView historicView = new HistoricView(uid, this.modelManager1, this.topLevelFunctionalGroupFactory1, this.parameterFactory, this.blockFactory, this.logger1, this.subscriptionActivityManager1, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			IHistoricView historicView = new HistoricTransferView(uid, this.modelManager1, this.topLevelFunctionalGroupFactory1, this.parameterFactory, this.blockFactory, this.logger1, this.subscriptionActivityManager1, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view is paired with the outer async result in the state so
 			// CreateHistoricViewCompleted can complete that result when initialization ends.
 			historicView.BeginInitialize(this.CreateHistoricViewCompleted, new Tuple<IHistoricView, AsyncResult<IHistoricView>>(historicView, asyncResult));
@@ -436,6 +436,6 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Only the node's NodeId is handed on; the rest of the node is not used to build the
 			// image.
-			return new Image(node.NodeId, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, this.uidResultConverter, this.tFactory, systemId);
+			return new ImageLinkNode(node.NodeId, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, this.uidResultConverter, this.tFactory, systemId);
 		}
 	}

@@ -1,4 +1,4 @@
-using Velledex.CCS.Client.Data;
+using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Client.Implementation;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Async;
@@ -18,9 +18,9 @@ public class ParameterFactory : IParameterFactory
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
     private readonly IActionFactory _actionFactory;
-    private readonly IParameterFactory2 converter;
+    private readonly IWriteAsOneParameterFactory converter;
 
-    public ParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IParameterFactory2 converter)
+    public ParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory converter)
     {
         this._activityManager = activityManager;
         this._subActivityManager = subActivityManager;
@@ -33,16 +33,16 @@ public class ParameterFactory : IParameterFactory
     /// </summary>
     public IParameter CreateParameter(Node node, IModelContext modelContext, SystemId systemId)
     {
-        return new NodeParameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
+        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
     }
 
     /// <summary>
     /// Builds the parameter from a NodeId only, so the node is identified by its id rather than by
     /// a resolved Node.
     /// </summary>
-    public IParameter CreateParameter(NodeId node, IModelContext modelContext, SystemId systemId)
+    public IParameter CreateParameterFromNodeId(NodeId node, IModelContext modelContext, SystemId systemId)
     {
-        return new NodeParameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
+        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
     }
 }
 
@@ -55,9 +55,9 @@ public class RefreshRelationFactory : IRefreshRelationFactory
     private readonly IActivityManager _activityManager;
     private readonly ILogger _logger;
     private readonly ISubscriptionActivityManager _subActivityManager;
-    private readonly RelationFactoryBase _relationsTFactory;
+    private readonly IRelationsParameterFactory _relationsTFactory;
 
-    public RefreshRelationFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, RelationFactoryBase relationsTFactory, ILogger logger)
+    public RefreshRelationFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, IRelationsParameterFactory relationsTFactory, ILogger logger)
     {
         this._activityManager = activityManager;
         this._logger = logger;
@@ -67,22 +67,22 @@ public class RefreshRelationFactory : IRefreshRelationFactory
 
     public IRefreshRelation CreateRefreshRelation(Node node, IModelContext modelContext, SystemId systemId)
     {
-        return new RefreshRelation(node, _activityManager, _subActivityManager, _relationsTFactory, _logger, modelContext, systemId);
+        return new LeftRelation(node, _activityManager, _subActivityManager, _relationsTFactory, _logger, modelContext, systemId);
     }
 }
 
 /// <summary>
-/// Relations factory handed to RefreshRelationFactory through its RelationFactoryBase parameter.
+/// Relations factory handed to RefreshRelationFactory through its IRelationsParameterFactory parameter.
 /// </summary>
-public class RelationsParameterFactory : RelationFactoryBase
+public class RelationsParameterFactory : IRelationsParameterFactory
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
     private readonly IActionFactory _actionFactory;
-    private readonly IParameterFactory2 converter;
+    private readonly IWriteAsOneParameterFactory converter;
 
-    public RelationsParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IParameterFactory2 converter)
+    public RelationsParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory converter)
     {
         this._activityManager = activityManager;
         this._subActivityManager = subActivityManager;
@@ -101,7 +101,7 @@ public class RelationsParameterFactory : RelationFactoryBase
 /// Creates editable template views; both the synchronous and asynchronous paths hand back a view
 /// only after its initialization has finished.
 /// </summary>
-public class TemplateEditViewFactory : TemplateEditFactoryBase
+public class TemplateEditViewFactory : ITemplateEditViewProvider
 {
     private readonly IActivityManager _activityManager;
     private readonly ITopLevelFunctionalGroupFactory _functionalFactory;
@@ -147,14 +147,14 @@ public class TemplateEditViewFactory : TemplateEditFactoryBase
         this._ddTemplateFactory = ddTemplateFactory;
     }
 
-    public ITemplateEditView CreateTemplateEditView(string name, IModelContext modelContext, SystemId systemId)
+    public ITemplateEditView GetTemplateEditView(string name, IModelContext modelContext, SystemId systemId)
     {
         // Synchronous form: starts the asynchronous creation with a no-op callback and then blocks
         // in EndCreateTemplateEditView until initialization has completed.
-        IAsyncResult ar = BeginCreateTemplateEditView(name, modelContext, systemId, (result) => { }, null);
-        return EndCreateTemplateEditView(ar);
+        IAsyncResult ar = BeginGetTemplateEditView(name, modelContext, systemId, (result) => { }, null);
+        return EndGetTemplateEditView(ar);
     }
-    public IAsyncResult BeginCreateTemplateEditView(string name, IModelContext modelContext, SystemId systemId, AsyncCallback callback, Object asyncState)
+    public IAsyncResult BeginGetTemplateEditView(string name, IModelContext modelContext, SystemId systemId, AsyncCallback callback, Object asyncState)
     {
 
         // The caller's callback and state are attached to this result, so they are raised once the
@@ -191,7 +191,7 @@ public class TemplateEditViewFactory : TemplateEditFactoryBase
         // the callback passed in or by calling EndCreateTemplateEditView.
         return result;
     }
-    public ITemplateEditView EndCreateTemplateEditView(IAsyncResult ar)
+    public ITemplateEditView EndGetTemplateEditView(IAsyncResult ar)
     {
         // The IAsyncResult must be the one returned by BeginCreateTemplateEditView; any other
         // implementation fails this cast.
@@ -203,7 +203,7 @@ public class TemplateEditViewFactory : TemplateEditFactoryBase
 /// Creates read-only template views; both the synchronous and asynchronous paths hand back a view
 /// only after its initialization has finished.
 /// </summary>
-public class TemplateViewFactory : TemplateViewFactoryBase
+public class TemplateViewFactory : ITemplateViewProvider
 {
     private readonly IActivityManager _activityManager;
     private readonly ITopLevelFunctionalGroupFactory _functionalFactory;
@@ -249,14 +249,14 @@ public class TemplateViewFactory : TemplateViewFactoryBase
         this._ddTemplateFactory = ddTemplateFactory;
     }
 
-    public ITemplateView CreateTemplateView(string name, IModelContext modelContext, SystemId systemId)
+    public ITemplateView GetTemplateView(string name, IModelContext modelContext, SystemId systemId)
     {
         // Synchronous form: starts the asynchronous creation with a no-op callback and then blocks
         // in EndCreateTemplateView until initialization has completed.
-        IAsyncResult ar = BeginCreateTemplateView(name, modelContext, systemId, (result) => { }, null);
-        return EndCreateTemplateView(ar);
+        IAsyncResult ar = BeginGetTemplateView(name, modelContext, systemId, (result) => { }, null);
+        return EndGetTemplateView(ar);
     }
-    public IAsyncResult BeginCreateTemplateView(string name, IModelContext modelContext, SystemId systemId, AsyncCallback callback, Object asyncState)
+    public IAsyncResult BeginGetTemplateView(string name, IModelContext modelContext, SystemId systemId, AsyncCallback callback, Object asyncState)
     {
 
         AsyncResult<ITemplateView> result = new AsyncResult<ITemplateView>(callback, asyncState);
@@ -288,7 +288,7 @@ public class TemplateViewFactory : TemplateViewFactoryBase
         // the callback passed in or by calling EndCreateTemplateView.
         return result;
     }
-    public ITemplateView EndCreateTemplateView(IAsyncResult ar)
+    public ITemplateView EndGetTemplateView(IAsyncResult ar)
     {
         // The IAsyncResult must be the one returned by BeginCreateTemplateView; any other
         // implementation fails this cast.
@@ -301,14 +301,14 @@ public class TemplateViewFactory : TemplateViewFactoryBase
 /// </summary>
 public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
 {
-    private readonly FunctionalGroupContext _functionalGroupContext;
-    private readonly ModelBase _modelBase;
+    private readonly IUidProvider _functionalGroupContext;
+    private readonly IFunctionalGroupFactory _modelBase;
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
 
-    public TopLevelFunctionalGroupFactory(FunctionalGroupContext functionalGroupContext,
-        ModelBase modelBase,
+    public TopLevelFunctionalGroupFactory(IUidProvider functionalGroupContext,
+        IFunctionalGroupFactory modelBase,
         IActivityManager activityManager,
         ISubscriptionActivityManager subActivityManager,
         ILogger logger)
@@ -331,7 +331,7 @@ public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
     /// <summary>
     /// Builds the group from its name only, without a resolved Node.
     /// </summary>
-    public ITopLevelFunctionalGroup CreateTopLevelFunctionalGroup(string name, IModelContext modelContext, SystemId systemId)
+    public ITopLevelFunctionalGroup CreateTopLevelFunctionalGroupByPath(string name, IModelContext modelContext, SystemId systemId)
     {
         return new TopLevelFunctionalGroup(name, _functionalGroupContext, _modelBase, _activityManager, _subActivityManager, _logger, modelContext, systemId);
     }
@@ -340,7 +340,7 @@ public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
 /// <summary>
 /// Creates axes; each call returns a new AxisUid built with the dependencies injected here.
 /// </summary>
-public class UidAxisFactory : IContentFactory
+public class UidAxisFactory : IUidAxisFactory
 {
     private readonly IActivityManager activityManager;
     private readonly ISubscriptionActivityManager subActivityManager;
@@ -355,6 +355,6 @@ public class UidAxisFactory : IContentFactory
 
     public IUidAxis CreateUidAxis(NodeId nodeId, IModelContext modelContext, SystemId systemId)
     {
-        return new AxisUid(nodeId, activityManager, subActivityManager, modelContext, logger, systemId);
+        return new AxisNode(nodeId, activityManager, subActivityManager, modelContext, logger, systemId);
     }
 }

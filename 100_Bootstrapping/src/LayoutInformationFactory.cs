@@ -3,9 +3,9 @@ using Velledex.CCS.Client.Implementation;
 /// <summary>
 /// Each call returns a new, independent layout information object.
 /// </summary>
-public class LayoutInformationFactory : IProtocolHandler
+public class LayoutInformationFactory : IDataSourceProvider
 {
-    public LayoutInformation CreateLayoutInformation()
+    public LayoutInformationBase GetDataSource()
     {
         return new UidLayoutInformation();
     }

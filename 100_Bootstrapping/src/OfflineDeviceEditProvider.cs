@@ -13,7 +13,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 /// <summary>
 /// Creates and initializes offline device edit views.
 /// </summary>
-public class OfflineDeviceEditProvider : DataProviderBase
+public class OfflineDeviceEditProvider : IOfflineDeviceEditViewProvider
 {
     private readonly IActivityManager activityManager;
     private readonly ISubscriptionActivityManager subscriptionActivityManager;
@@ -77,23 +77,23 @@ public class OfflineDeviceEditProvider : DataProviderBase
     /// Blocking form of BeginCreateOfflineDeviceEditView. The callback does nothing, so the wait
     /// happens in EndCreateOfflineDeviceEditView, which returns null when initialization fails.
     /// </summary>
-    public IOfflineDeviceEditView CreateOfflineDeviceEditView(
+    public IOfflineDeviceEditView GetOfflineDeviceEditView(
         string uniqueId,
         IModelContext modelContext,
         SystemId systemUid)
     {
         // An empty lambda is passed instead of null so the async result always holds a callback to
         // invoke when it completes.
-        IAsyncResult asyncResult = this.BeginCreateOfflineDeviceEditView(uniqueId, modelContext,
+        IAsyncResult asyncResult = this.BeginGetOfflineDeviceEditView(uniqueId, modelContext,
         systemUid, completed => { }, null);
-        return this.EndCreateOfflineDeviceEditView(asyncResult);
+        return this.EndGetOfflineDeviceEditView(asyncResult);
     }
 
     /// <summary>
     /// Starts creating an offline edit view and returns at once. The returned result completes only
     /// after the node's own initialization finishes, and its value is the view or null.
     /// </summary>
-    public IAsyncResult BeginCreateOfflineDeviceEditView(
+    public IAsyncResult BeginGetOfflineDeviceEditView(
         string uniqueId,
         IModelContext modelContext,
         SystemId systemUid,
@@ -108,7 +108,7 @@ public class OfflineDeviceEditProvider : DataProviderBase
         // Every call builds a new node; views are never cached or shared between calls. The
         // constructor argument order differs from this class's own constructor, so keep it in step
         // with the node type when adding a factory.
-        IOfflineDeviceEditView offlineDeviceEditView = new OfflineDeviceEditNode (uniqueId, activityManager,
+        IOfflineDeviceEditView offlineDeviceEditView = new OfflineDeviceEditView(uniqueId, activityManager,
             _topLevelFunctionalGroupFactory, _parameterFactory, _blockFactory, logger,
             subscriptionActivityManager, modelContext, _baseTFactory, _uidResultConverter, _imageFactory, _actionFactory,
             _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory, systemUid);
@@ -151,7 +151,7 @@ public class OfflineDeviceEditProvider : DataProviderBase
     /// Only accepts the result from BeginCreateOfflineDeviceEditView; any other IAsyncResult fails
     /// the cast. Blocks until initialization ends and yields null if it failed.
     /// </summary>
-    public IOfflineDeviceEditView EndCreateOfflineDeviceEditView(IAsyncResult asyncResult)
+    public IOfflineDeviceEditView EndGetOfflineDeviceEditView(IAsyncResult asyncResult)
     {
         return ((AsyncResult<IOfflineDeviceEditView>)asyncResult).EndInvoke();
     }

@@ -13,7 +13,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 /// <summary>
 /// Creates and initializes offline device views.
 /// </summary>
-public class OfflineDeviceViewProvider : DeviceViewProviderBase
+public class OfflineDeviceViewProvider : IOfflineDeviceViewProvider
 {
     private readonly IActivityManager activityManager;
     private readonly ISubscriptionActivityManager subscriptionActivityManager;
@@ -80,19 +80,19 @@ public class OfflineDeviceViewProvider : DeviceViewProviderBase
     /// Blocking form. It waits inside EndCreateOfflineDeviceView and returns null when the view
     /// fails to initialize.
     /// </summary>
-    public IOfflineDeviceView CreateOfflineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid)
+    public IOfflineDeviceView GetOfflineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid)
     {
         // A no-op callback is passed so completion has a callback to run; the result is read
         // through End, not through this callback.
-        IAsyncResult askResult = this.BeginCreateOfflineDeviceView(uniqueId, modelContext, systemUid, completed => { }, null);
-        return this.EndCreateOfflineDeviceView(askResult);
+        IAsyncResult askResult = this.BeginGetOfflineDeviceView(uniqueId, modelContext, systemUid, completed => { }, null);
+        return this.EndGetOfflineDeviceView(askResult);
     }
 
     /// <summary>
     /// Begins asynchronous creation. The returned result completes only after the new node has
     /// initialized, with the view or null.
     /// </summary>
-    public IAsyncResult BeginCreateOfflineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
+    public IAsyncResult BeginGetOfflineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
     {
         // Completed later in initializeEnd, so the caller's callback runs on the thread that ends
         // initialization.
@@ -101,7 +101,7 @@ public class OfflineDeviceViewProvider : DeviceViewProviderBase
 
         // A fresh node is made per call. Argument order follows the node's constructor, not this
         // class's constructor.
-        IOfflineDeviceView offlineDeviceView = new OfflineDeviceViewNode (uniqueId, activityManager,
+        IOfflineDeviceView offlineDeviceView = new OfflineDeviceView(uniqueId, activityManager,
             _topLevelFunctionalGroupFactory, _parameterFactory, _blockFactory, logger,
             subscriptionActivityManager, modelContext, _baseTFactory, _uidResultConverter, _imageFactory, _actionFactory,
             _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory ,systemUid);
@@ -141,7 +141,7 @@ public class OfflineDeviceViewProvider : DeviceViewProviderBase
     /// The cast requires a result produced by BeginCreateOfflineDeviceView. Blocks until done; null
     /// means initialization failed.
     /// </summary>
-    public IOfflineDeviceView EndCreateOfflineDeviceView(IAsyncResult asyncResult)
+    public IOfflineDeviceView EndGetOfflineDeviceView(IAsyncResult asyncResult)
     {
         return ((AsyncResult<IOfflineDeviceView>)asyncResult).EndInvoke();
     }

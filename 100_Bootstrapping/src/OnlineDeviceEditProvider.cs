@@ -13,7 +13,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 /// <summary>
 /// Creates and initializes online device edit views.
 /// </summary>
-public class OnlineDeviceEditProvider : OnlineEditProviderBase
+public class OnlineDeviceEditProvider : IOnlineDeviceEditViewProvider
 {
     private readonly IActivityManager activityManager;
     private readonly ISubscriptionActivityManager subscriptionActivityManager;
@@ -77,18 +77,18 @@ public class OnlineDeviceEditProvider : OnlineEditProviderBase
     /// Synchronous wrapper. It blocks in EndCreateOnlineDeviceEditView and returns null if
     /// initialization fails.
     /// </summary>
-    public IOnlineDeviceEditView CreateOnlineDeviceEditView(string uniqueId, IModelContext modelContext, SystemId systemUid)
+    public IOnlineDeviceEditView GetOnlineDeviceEditView(string uniqueId, IModelContext modelContext, SystemId systemUid)
     {
         // The empty callback only satisfies the parameter; the value is collected by End.
-        IAsyncResult asyncResult = this.BeginCreateOnlineDeviceEditView(uniqueId, modelContext, systemUid, completed => { }, null);
-        return this.EndCreateOnlineDeviceEditView(asyncResult);
+        IAsyncResult asyncResult = this.BeginGetOnlineDeviceEditView(uniqueId, modelContext, systemUid, completed => { }, null);
+        return this.EndGetOnlineDeviceEditView(asyncResult);
     }
 
     /// <summary>
     /// Starts building an online edit view. The returned result completes after the node's
     /// initialization, carrying the view or null.
     /// </summary>
-    public IAsyncResult BeginCreateOnlineDeviceEditView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
+    public IAsyncResult BeginGetOnlineDeviceEditView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
     {
         // Completed from initializeEnd, never in this method, so the caller's callback may run on
         // another thread.
@@ -97,7 +97,7 @@ public class OnlineDeviceEditProvider : OnlineEditProviderBase
 
         // Each call creates a separate node. Its argument order differs from this constructor's,
         // so check both when changing dependencies.
-        IOnlineDeviceEditView onlineDeviceEditView = new OnlineDeviceEditNode (uniqueId, activityManager,
+        IOnlineDeviceEditView onlineDeviceEditView = new OnlineDeviceEditView(uniqueId, activityManager,
             _topLevelFunctionalGroupFactory, _parameterFactory, _blockFactory, logger,
             subscriptionActivityManager, modelContext, _baseTFactory, _uidResultConverter, _imageFactory, _actionFactory,
             _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory, systemUid);
@@ -135,7 +135,7 @@ public class OnlineDeviceEditProvider : OnlineEditProviderBase
     /// Only valid for results from BeginCreateOnlineDeviceEditView. Waits for completion; null
     /// signals failed initialization.
     /// </summary>
-    public IOnlineDeviceEditView EndCreateOnlineDeviceEditView(IAsyncResult asyncResult)
+    public IOnlineDeviceEditView EndGetOnlineDeviceEditView(IAsyncResult asyncResult)
     {
         return ((AsyncResult<IOnlineDeviceEditView>)asyncResult).EndInvoke();
     }

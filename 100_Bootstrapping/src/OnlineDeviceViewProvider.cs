@@ -13,7 +13,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 /// <summary>
 /// Creates and initializes online device views.
 /// </summary>
-public class OnlineDeviceViewProvider : OnlineViewProviderBase
+public class OnlineDeviceViewProvider : IOnlineDeviceViewProvider
 {
     private readonly IActivityManager activityManager;
     private readonly ISubscriptionActivityManager subscriptionActivityManager;
@@ -77,18 +77,18 @@ public class OnlineDeviceViewProvider : OnlineViewProviderBase
     /// Blocking call built on Begin/End. It returns null when the online view cannot be
     /// initialized.
     /// </summary>
-    public IOnlineDeviceView CreateOnlineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid)
+    public IOnlineDeviceView GetOnlineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid)
     {
         // The callback is empty; EndCreateOnlineDeviceView does the waiting and returns the value.
-        IAsyncResult asyncResult = this.BeginCreateOnlineDeviceView(uniqueId, modelContext, systemUid, completed => { }, null);
-        return this.EndCreateOnlineDeviceView(asyncResult);
+        IAsyncResult asyncResult = this.BeginGetOnlineDeviceView(uniqueId, modelContext, systemUid, completed => { }, null);
+        return this.EndGetOnlineDeviceView(asyncResult);
     }
 
     /// <summary>
     /// Begins asynchronous creation of an online view. The result completes once initialization
     /// ends, holding the view or null.
     /// </summary>
-    public IAsyncResult BeginCreateOnlineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
+    public IAsyncResult BeginGetOnlineDeviceView(string uniqueId, IModelContext modelContext, SystemId systemUid, AsyncCallback askCallback, object state)
     {
         // Completed later in initializeEnd, so the caller's callback runs on the initializing
         // thread.
@@ -97,7 +97,7 @@ public class OnlineDeviceViewProvider : OnlineViewProviderBase
 
         // A new node is built each call. Argument order must follow the node constructor rather
         // than this class's constructor.
-        IOnlineDeviceView onlineDeviceView = new OnlineDeviceViewNode (uniqueId, activityManager,
+        IOnlineDeviceView onlineDeviceView = new OnlineDevice(uniqueId, activityManager,
             _topLevelFunctionalGroupFactory, _parameterFactory, _blockFactory, logger,
             subscriptionActivityManager, modelContext, _baseTFactory, _uidResultConverter, _imageFactory, _actionFactory,
             _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory ,systemUid);
@@ -135,7 +135,7 @@ public class OnlineDeviceViewProvider : OnlineViewProviderBase
     /// The cast fails for results from other sources. Blocks until the view is ready; null means
     /// failure.
     /// </summary>
-    public IOnlineDeviceView EndCreateOnlineDeviceView(IAsyncResult asyncResult)
+    public IOnlineDeviceView EndGetOnlineDeviceView(IAsyncResult asyncResult)
     {
         return ((AsyncResult<IOnlineDeviceView>)asyncResult).EndInvoke();
     }

@@ -6,7 +6,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 /// <summary>
 /// Each call builds a new mediator that shares the settings and logger given at construction.
 /// </summary>
-public class PublishMediatorFactory : ISettingsProvider
+public class PublishMediatorFactory : IUidContentPublishMediatorProvider
 {
     private readonly IClientSubsystemSettings _settings;
     private readonly ILogger _logger;
@@ -17,8 +17,8 @@ public class PublishMediatorFactory : ISettingsProvider
         _logger = logger;
     }
 
-    public IUidContentPublishMediator CreatePublishMediator()
+    public IUidContentPublishMediator GetPublishMediator()
     {
-        return new UidContentPublishMediator(_settings, _logger);
+        return new UidContentPublisher(_settings, _logger);
     }
 }

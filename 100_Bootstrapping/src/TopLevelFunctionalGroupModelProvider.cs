@@ -66,7 +66,7 @@ public class TopLevelFunctionalGroupModelProvider : IModelProvider
             // model contexts.
             if (!modelContext.Equals(viewSpecifier.View.ModelContext)) throw new ModelContextMismatchException("The model context given to the model factory " + modelContext + "does not match the one in the device view " + viewSpecifier.View.ModelContext);
 
-            var topLevelFunctionalGroupsAlias = new ModelProviderInstance(viewSpecifier.View, this._topLevelFunctionalGroupsAliasFactory, this._activityManager, this._logger, modelContext, viewSpecifier.View.Id);
+            var topLevelFunctionalGroupsAlias = new TopLevelFunctionalGroupProvider(viewSpecifier.View, this._topLevelFunctionalGroupsAliasFactory, this._activityManager, this._logger, modelContext, viewSpecifier.View.Id);
 
             // Completes synchronously, so the callback runs on the calling thread before
             // BeginCreate returns.
@@ -79,7 +79,7 @@ public class TopLevelFunctionalGroupModelProvider : IModelProvider
         {
             if (!modelContext.Equals(blockSpecifier.Block.ModelContext)) throw new ModelContextMismatchException("The model context given to the model factory " + modelContext + "does not match the one in the block " + blockSpecifier.Block.ModelContext);
 
-            var topLevelFunctionalGroupsAlias = new ModelProviderInstance(blockSpecifier.Block, this._topLevelFunctionalGroupsAliasFactory, this._activityManager, this._logger, modelContext, blockSpecifier.Block.Id);
+            var topLevelFunctionalGroupsAlias = new TopLevelFunctionalGroupProvider(blockSpecifier.Block, this._topLevelFunctionalGroupsAliasFactory, this._activityManager, this._logger, modelContext, blockSpecifier.Block.Id);
 
             asyncResult.SetAsCompleted(topLevelFunctionalGroupsAlias, null, true);
         }

@@ -9,14 +9,14 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// Builds uid actions for node ids, each sharing this factory's managers, action builder and
 /// logger.
 /// </summary>
-public class UidActionFactory : UidActionFactoryBase
+public class UidActionFactory : IUidActionFactory
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
-    private readonly IActionBuilder _actionBuilder;
+    private readonly IActionRequestCallbackFactory _actionBuilder;
     private readonly ILogger _logger;
 
-    public UidActionFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionBuilder actionBuilder, ILogger logger)
+    public UidActionFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionBuilder, ILogger logger)
     {
         _activityManager = activityManager;
         _subscriptionActivityManager = subscriptionActivityManager; 
@@ -30,6 +30,6 @@ public class UidActionFactory : UidActionFactoryBase
     /// </summary>
     public IUidAction CreateUidAction( NodeId nodeId, IModelContext context, SystemId readerSystemId )
     {
-        return new UidAction( nodeId, _activityManager, _subscriptionActivityManager, context, _actionBuilder, _logger, readerSystemId );
+        return new ActionNode2( nodeId, _activityManager, _subscriptionActivityManager, context, _actionBuilder, _logger, readerSystemId );
     }
 }

@@ -13,7 +13,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// Builds view-model content for model items by looking up a decoder keyed on the item's exact
 /// runtime type.
 /// </summary>
-public class UidContentFactory : GraphContext
+public class UidContentFactory : IUidContentFactory
 {
     /// <summary>
     /// Set after construction; every decoder except the two status decoders passes this to the
@@ -21,22 +21,22 @@ public class UidContentFactory : GraphContext
     /// </summary>
     public IUidResultConverter ResultConverter { get; set; }
     private readonly IStatusSerializer _statusSerializer;
-    private readonly IWaveformFactory _waveformFactory;
-    private readonly IContentFactory _contentFactory;
+    private readonly IUidWaveformFactory _waveformFactory;
+    private readonly IUidAxisFactory _contentFactory;
     /// <summary>
     /// Maps an exact runtime type to its decoder; a subtype of a listed type gets no entry of its
     /// own.
     /// </summary>
-    private readonly Dictionary<Type,Func<ModelItem,IModelContext,SystemId,IUidContent>> _decodingFactories;
+    private readonly Dictionary<Type,Func<BaseRecord,IModelContext,SystemId,IUidContent>> _decodingFactories;
 
-    public UidContentFactory(IStatusSerializer statusSerializer, IWaveformFactory waveformFactory, IContentFactory contentFactory)
+    public UidContentFactory(IStatusSerializer statusSerializer, IUidWaveformFactory waveformFactory, IUidAxisFactory contentFactory)
     {
         _statusSerializer = statusSerializer;
         _waveformFactory = waveformFactory;
         _contentFactory = contentFactory;
         // Menu, window, page, group, dialog and table all become LayoutContent, and each decoder
         // casts to LayoutT, so those item types must derive from LayoutT or the cast throws.
-        _decodingFactories = new Dictionary<Type, Func<ModelItem, IModelContext, SystemId, IUidContent>>
+        _decodingFactories = new Dictionary<Type, Func<BaseRecord, IModelContext, SystemId, IUidContent>>
                             {
                                 { typeof(MenuT), CreateMenuDecoder },
                                 { typeof(WindowT), CreateWindowDecoder },
@@ -57,78 +57,78 @@ public class UidContentFactory : GraphContext
     /// Throws KeyNotFoundException for a token whose type is not registered, and
     /// NullReferenceException when the token is null.
     /// </summary>
-    public IUidContent CreateContent(ModelItem token, IModelContext context, SystemId readerSystemId)
+    public IUidContent CreateUidContent(BaseRecord token, IModelContext context, SystemId readerSystemId)
     {
         // Uses GetType rather than a type test, so derived types are not matched to a base entry.
         return _decodingFactories[token.GetType()]( token, context, readerSystemId );
     }
 
-    public IUidGraphContent CreateGraphContent(Graph token, IModelContext context, SystemId readerSystemId)
+    public IUidGraphContent CreateUidGraphContent(Graph token, IModelContext context, SystemId readerSystemId)
     {
 		// Graphs go through their own method rather than the type table, and get the waveform and
 		// content factories instead of the result converter.
-		return new GraphContent( token, context, _waveformFactory, _contentFactory, readerSystemId);
+		return new GraphContent2( token, context, _waveformFactory, _contentFactory, readerSystemId);
 	}
 
-	private IUidContent CreateMenuDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+	private IUidContent CreateMenuDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateWindowDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateWindowDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreatePageDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreatePageDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateGroupDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateGroupDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateDialogDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateDialogDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateTableDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateTableDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new LayoutContent((LayoutT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateEditDisplayDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateEditDisplayDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new EditDisplayContent((EditDisplayT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateChartDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateChartDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
-        return new ChartContent((ChartT) token, ResultConverter, context, readerSystemId);
+        return new ChartContent2((ChartT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateGridDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateGridDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new GridContent((GridT) token, ResultConverter, context, readerSystemId);
     }
 
-    private IUidContent CreateElementStatusDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateElementStatusDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         // Status content is built from the status serializer only; the reader system id is
         // accepted to fit the table's delegate shape but not passed on.
-        return new ElementStatusContent((ElementStatusT) token, _statusSerializer, context);
+        return new ElementStatus((ElementStatusT) token, _statusSerializer, context);
     }
 
-    private IUidContent CreateAttributeStatusDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+    private IUidContent CreateAttributeStatusDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
     {
         return new AttributeStatusContent((AttributeStatusT) token, _statusSerializer, context);
     }
 
-	private IUidContent CreateWriteAsOneDecoder( ModelItem token, IModelContext context, SystemId readerSystemId )
+	private IUidContent CreateWriteAsOneDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )
 	{
-		return new WriteAsOneContent( (WriteAsOneT)token, ResultConverter, context, readerSystemId );
+		return new WriteAsOneContentUid( (WriteAsOneT)token, ResultConverter, context, readerSystemId );
 	}
 }

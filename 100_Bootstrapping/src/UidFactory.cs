@@ -8,7 +8,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// <summary>
 /// Builds node uids that share one set of activity managers, logger and base factory.
 /// </summary>
-public class UidFactory : FunctionalGroupContext
+public class UidFactory : IUidProvider
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
@@ -34,14 +34,14 @@ public class UidFactory : FunctionalGroupContext
     /// </summary>
     public IUid CreateUid( Node node, IModelContext context, SystemId readerSystemId )
     {
-		return new NodeUid( node, _activityManager, _subscriptionActivityManager, _logger, context, _baseTFactory, ResultConverter, readerSystemId );
+		return new UidNode( node, _activityManager, _subscriptionActivityManager, _logger, context, _baseTFactory, ResultConverter, readerSystemId );
 	}
 
     /// <summary>
     /// Builds from a node id alone; both overloads pass the same dependencies in the same order.
     /// </summary>
-    public IUid CreateUid( NodeId nodeId, IModelContext context, SystemId readerSystemId )
+    public IUid CreateUidFromNodeId( NodeId nodeId, IModelContext context, SystemId readerSystemId )
     {
-		return new NodeUid( nodeId, _activityManager, _subscriptionActivityManager, _logger, context, _baseTFactory, ResultConverter, readerSystemId );
+		return new UidNode( nodeId, _activityManager, _subscriptionActivityManager, _logger, context, _baseTFactory, ResultConverter, readerSystemId );
 	}
 }

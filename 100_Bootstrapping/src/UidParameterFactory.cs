@@ -9,15 +9,15 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// Builds uid parameters and hands each one the write-as-one parameter factory so it can create
 /// grouped write parameters.
 /// </summary>
-public class UidParameterFactory : UidParameterFactoryBase
+public class UidParameterFactory : IUidParameterFactory
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
     private readonly ILogger _logger;
     private readonly IActionFactory _actionFactory;
-    private readonly IParameterFactory2 _writeAsOneParameterFactory;
+    private readonly IWriteAsOneParameterFactory _writeAsOneParameterFactory;
 
-    public UidParameterFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IActionFactory actionFactory, IParameterFactory2 writeAsOneParameterFactory)
+    public UidParameterFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory writeAsOneParameterFactory)
     {
         _activityManager = activityManager;
         _subscriptionActivityManager = subscriptionActivityManager;
@@ -32,6 +32,6 @@ public class UidParameterFactory : UidParameterFactoryBase
     /// </summary>
     public IUidParameter CreateUidParameter( NodeId nodeId, VariableTypeEnum nodeClass, IModelContext context, SystemId readersSystemId )
     {
-        return new UidParameter( nodeId, nodeClass, _activityManager, _subscriptionActivityManager, context, _actionFactory, _logger, _writeAsOneParameterFactory, readersSystemId );
+        return new ParameterUid( nodeId, nodeClass, _activityManager, _subscriptionActivityManager, context, _actionFactory, _logger, _writeAsOneParameterFactory, readersSystemId );
     }
 }

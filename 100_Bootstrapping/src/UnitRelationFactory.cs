@@ -17,12 +17,12 @@ public class UnitRelationFactory : IUnitRelationFactory
     /// <summary>
     /// Passed to each relation so it can resolve location uids.
     /// </summary>
-    private readonly RelationFactoryBase _locationUidFactory;
+    private readonly IRelationsParameterFactory _locationUidFactory;
 
     /// <summary>
     /// Parameter order differs from field order; the logger comes last here.
     /// </summary>
-    public UnitRelationFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, RelationFactoryBase locationUidFactory, ILogger logger )
+    public UnitRelationFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IRelationsParameterFactory locationUidFactory, ILogger logger )
     {
         _activityManager = activityManager;
         _logger = logger;
@@ -32,6 +32,6 @@ public class UnitRelationFactory : IUnitRelationFactory
 
     public IUnitRelation CreateUnitRelation( Node node, IModelContext context, SystemId readerSystemId )
     {
-        return new UnitRelation( node, _activityManager, _subscriptionActivityManager, _locationUidFactory, _logger, context, readerSystemId );
+        return new RelationModel( node, _activityManager, _subscriptionActivityManager, _locationUidFactory, _logger, context, readerSystemId );
     }
 }

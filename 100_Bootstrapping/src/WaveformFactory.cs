@@ -7,17 +7,17 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// <summary>
 /// Creates the four waveform kinds; all share the same content, action and parameter factories.
 /// </summary>
-public class WaveformFactory : IWaveformFactory
+public class WaveformFactory : IUidWaveformFactory
 {
-    private readonly IContentFactory _contentFactory;
+    private readonly IUidAxisFactory _contentFactory;
     /// <summary>
     /// Typed on the base classes, so any action or parameter factory deriving from them can be
     /// supplied.
     /// </summary>
-    private readonly UidActionFactoryBase _actionFactory;
-    private readonly UidParameterFactoryBase _parameterFactory;
+    private readonly IUidActionFactory _actionFactory;
+    private readonly IUidParameterFactory _parameterFactory;
 
-    public WaveformFactory( IContentFactory contentFactory, UidActionFactoryBase actionFactory, UidParameterFactoryBase parameterFactory)
+    public WaveformFactory( IUidAxisFactory contentFactory, IUidActionFactory actionFactory, IUidParameterFactory parameterFactory)
     {
         _contentFactory = contentFactory;
         _actionFactory = actionFactory;
@@ -25,26 +25,25 @@ public class WaveformFactory : IWaveformFactory
     }
 
     /// <summary>
-    /// The four create methods differ only in the concrete waveform class they build from the same
-    /// token.
+    /// Each create method builds the waveform object that matches the token's waveform type.
     /// </summary>
-    public IUidBaseWaveform CreateDataWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
+    public IUidBaseWaveform CreateUidBaseWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return new DataWaveform( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
     }
 
-    public IUidBaseWaveform CreateSampledWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
+    public IUidBaseWaveform CreateUidBaseWaveformView( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return new SampledWaveform( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
     }
 
-    public IUidBaseWaveform CreateMeasuredWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
+    public IUidBaseWaveform CreateUidBaseWaveformEdit( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return new MeasuredWaveform( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
     }
 
-    public IUidBaseWaveform CreateStoredWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
+    public IUidBaseWaveform CreateUidBaseWaveformEditView( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return new StoredWaveform( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
     }
 }

@@ -8,7 +8,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// <summary>
 /// Builds write-as-one parameters; each created parameter receives this factory as well.
 /// </summary>
-public class WriteAsOneParameterFactory : IParameterFactory2
+public class WriteAsOneParameterFactory : IWriteAsOneParameterFactory
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
@@ -27,6 +27,6 @@ public class WriteAsOneParameterFactory : IParameterFactory2
     {
         // Passing this lets a parameter create further write-as-one parameters through the same
         // factory and dependencies.
-        return new WriteAsOneParameter( nodeId, _activityManager, _subscriptionActivityManager, context, _actionFactory, _logger, this, readerSystemId );
+        return new WriteAsOneParameterModel( nodeId, _activityManager, _subscriptionActivityManager, context, _actionFactory, _logger, this, readerSystemId );
     }
 }

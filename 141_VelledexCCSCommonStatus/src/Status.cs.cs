@@ -125,6 +125,7 @@ namespace Velledex.CCS.Common.Status
         Warning,
         error,
         Uninitialized,
+        User,
     }
 
     /// <summary>

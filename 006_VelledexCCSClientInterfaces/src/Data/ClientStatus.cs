@@ -422,5 +422,256 @@ namespace Velledex.CCS.Client.Interfaces.Data
         /// Error sending a raw request to the server
         /// </summary>
         ErrorSendingRawRequest,
+
+        /// <summary>
+        /// Aborting an action failed
+        /// </summary>
+        AbortActionError,
+
+        /// <summary>
+        /// Invoking an action or relaying its requests failed
+        /// </summary>
+        ActionError,
+
+        /// <summary>
+        /// The value shown instead of a value that could not be read
+        /// </summary>
+        AlternateErrorUserInterfaceValue,
+
+        /// <summary>
+        /// A list attribute of a UID element could not be read
+        /// </summary>
+        AttributeListNotAccessible,
+
+        /// <summary>
+        /// A single attribute of a waveform could not be read
+        /// </summary>
+        AttributeNotAccessed,
+
+        /// <summary>
+        /// An attribute of a UID element could not be read
+        /// </summary>
+        AttributeNotAccessible,
+
+        /// <summary>
+        /// A browse path names no node of the data model
+        /// </summary>
+        BrowsePathNotInDataModel,
+
+        /// <summary>
+        /// An input value handed to the client is not valid
+        /// </summary>
+        ClientInvalidInputParameterValue,
+
+        /// <summary>
+        /// A value expected as a list could not be converted
+        /// </summary>
+        DataCouldNotBeConvertedToSingleResult,
+
+        /// <summary>
+        /// Data read from the server could not be interpreted
+        /// </summary>
+        DataInterpretationFailed,
+
+        /// <summary>
+        /// Getting an element from a UID record failed
+        /// </summary>
+        DependencyFailed,
+
+        /// <summary>
+        /// The data serialization service returned no value
+        /// </summary>
+        DeserializeNull,
+
+        /// <summary>
+        /// A subscription could not be found or read
+        /// </summary>
+        ErrorGettingSubscription,
+
+        /// <summary>
+        /// A relation of the model is not consistent
+        /// </summary>
+        ErrorInModel,
+
+        /// <summary>
+        /// A relations parameter could not be read
+        /// </summary>
+        ErrorInRelationsParameter,
+
+        /// <summary>
+        /// Setting a value failed
+        /// </summary>
+        ErrorTryingToSet,
+
+        /// <summary>
+        /// No device answers for the view
+        /// </summary>
+        FailNoDevice,
+
+        /// <summary>
+        /// The post-edit action list could not be read
+        /// </summary>
+        FailedGetPostEditActionList,
+
+        /// <summary>
+        /// A write-as-one parameter could not be read
+        /// </summary>
+        FailedGetWriteAsOneParameter,
+
+        /// <summary>
+        /// UID XML could not be turned into a record
+        /// </summary>
+        FailedToCreateBaseTItem,
+
+        /// <summary>
+        /// A result could not be created from a failed conversion
+        /// </summary>
+        FailedToCreateResultClassInstance,
+
+        /// <summary>
+        /// A model could not be created
+        /// </summary>
+        FailedToGetModel,
+
+        /// <summary>
+        /// The relative browse path of a node could not be read
+        /// </summary>
+        FailedToGetRelativeBrowsePath,
+
+        /// <summary>
+        /// A parameter could not be read by its reference identifier
+        /// </summary>
+        FailedToReadParameterFromRefId,
+
+        /// <summary>
+        /// A bookmark could not be resolved to a model
+        /// </summary>
+        FailedToResolveBookmark,
+
+        /// <summary>
+        /// A read or browse answered with a failure status
+        /// </summary>
+        Failure,
+
+        /// <summary>
+        /// A reference could not be converted to a model object
+        /// </summary>
+        FailureToConvertReferenceToObject,
+
+        /// <summary>
+        /// The model does not support the requested interface
+        /// </summary>
+        InterfaceNotSupported,
+
+        /// <summary>
+        /// The server sent data of an unexpected kind
+        /// </summary>
+        InvalidDataReceivedFromServer,
+
+        /// <summary>
+        /// The parameters of a call are not valid
+        /// </summary>
+        InvalidParameters,
+
+        /// <summary>
+        /// A publish carried an object of an unexpected type
+        /// </summary>
+        InvalidPublishObjectType,
+
+        /// <summary>
+        /// A single value of a UID element is not available
+        /// </summary>
+        ItemIsNotAvailable,
+
+        /// <summary>
+        /// A list of a UID element is not available
+        /// </summary>
+        ListIsNotAvailable,
+
+        /// <summary>
+        /// A read returned no value
+        /// </summary>
+        MissingValueResult,
+
+        /// <summary>
+        /// No data was received for a waveform list
+        /// </summary>
+        NoDataReceived,
+
+        /// <summary>
+        /// The action is not bound to a parameter
+        /// </summary>
+        NotParameterAction,
+
+        /// <summary>
+        /// A parameter model could not be created
+        /// </summary>
+        ParameterCreationFailed,
+
+        /// <summary>
+        /// The UID XML could not be parsed
+        /// </summary>
+        ParseFailed,
+
+        /// <summary>
+        /// The value at a browse path could not be read
+        /// </summary>
+        ReadBrowsePathValueFailed,
+
+        /// <summary>
+        /// The referenced item does not support this view
+        /// </summary>
+        ReferencedConfigurableItemDoesNotSupportView,
+
+        /// <summary>
+        /// A converted value is not of the requested type
+        /// </summary>
+        ResultTypeInvalid,
+
+        /// <summary>
+        /// An attribute of a UID could not be accessed
+        /// </summary>
+        UidAttributeAccessError,
+
+        /// <summary>
+        /// A UID object could not be created from its record
+        /// </summary>
+        UidBaseInstantiationFailed,
+
+        /// <summary>
+        /// A top-level functional group could not be created
+        /// </summary>
+        UnableToCreateTopLevelFunctionalGroup,
+
+        /// <summary>
+        /// An item of an XML collection could not be parsed
+        /// </summary>
+        UnableToParseXmlCollectionItem,
+
+        /// <summary>
+        /// A published value could not be read
+        /// </summary>
+        UnableToReadPublishedValue,
+
+        /// <summary>
+        /// A value could not be read from XML
+        /// </summary>
+        UnableToReadXmlValue,
+
+        /// <summary>
+        /// The model has not been initialized
+        /// </summary>
+        Uninitialized,
+
+        /// <summary>
+        /// A write-as-one group is not valid
+        /// </summary>
+        WriteAsOneInvalid,
+
+        /// <summary>
+        /// A parameter of a write-as-one group is not valid
+        /// </summary>
+        WriteAsOneParameterInvalid,
+
     }
 }

@@ -41,6 +41,12 @@ namespace Velledex.CCS.Common.Data.ValueData
         NotAvailable,
         ValueNotInitialized,
         ConstantFtPos,
+        GoodCascade,
+        BadConfigError,
+        BadSensorFailure,
+        UncertainLastUsableValue,
+        UncertainSensorNotAccurate,
+        GoodLocalOverride,
 
         // Other spellings of the members above.
         Uncertain_NoSpecificReason = Uncertain,

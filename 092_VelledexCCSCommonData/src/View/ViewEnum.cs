@@ -15,6 +15,8 @@ namespace Velledex.CCS.Common.Data.View
 
         Conventional,
 
+        EDIT,
+
         // Other spellings of the members above.
         RuntimeView = Online,
         ConfigurationView = Offline,

@@ -66,6 +66,7 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         Success,
         UnknowError,
         Unknown,
+        ConfigError,
 
         // Other spellings of the members above.
         Aborted = Cancelled,
@@ -140,6 +141,9 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         BadCommunicationManagerUnavailable,
         ProtocolNotSupported,
         EMPTY_RESULT,
+        ControllerFailure,
+        ChannelFailure,
+        UnableToOpenSIF,
 
         // Other spellings of the members above.
         HSI_NOT_FOUND = HsiNotFound,
@@ -524,6 +528,13 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidParameterForQuery,
         CanNoReturnHeaderInformation,
         EnumeratedItemSetNotFound,
+        ConfigurationInvalidProperty,
+        ConfigurationInvalidResult,
+        ResponseCodeOverflow,
+        ConfigurationAccessRestricted,
+        ModeIsReadOnly,
+        ResourceUnavailable,
+        ConfigurationResultsError,
 
         // Other spellings of the members above.
         AttributeUnsupported = UnsupportedAttribute,
@@ -790,6 +801,13 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         UnusedStatusCode,
         UserAlreadyInEditMode,
         UserInterfaceDefinitionInternalError,
-        Warn
+        Warn,
+        ConnectionNotAvailable,
+        NotInitialized,
+        OperationNotSucceed,
+        FunctionInvokeNotPermit,
+        ExceptionThrown,
+        UnknowVariable,
+        InsufficientVariables,
     }
 }

@@ -12,7 +12,7 @@ namespace Velledex.CCS.Conventional.Core.Data.View
         /// <summary>
         /// Fixed for every instance, independent of SystemId.
         /// </summary>
-        public ViewEnum ViewEnum => ViewEnum.ConventionalViewModel;
+        public ViewEnum ViewEnum => ViewEnum.Conventional;
         public ConventionalDeviceView(SystemId systemId)
         {
             SystemId = systemId;

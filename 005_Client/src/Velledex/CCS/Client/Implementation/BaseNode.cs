@@ -389,7 +389,7 @@ namespace Velledex.CCS.Client.Implementation
             // completes that result as the ar passed here.
             SingleResult<Node> browseResult = EndReadNode(ar);
 
-            if (browseResult.IsSuccessful)
+            if (browseResult.Status.IsSuccessful)
             {
                 // The four identity fields are written only on success, so a failed read leaves
                 // any earlier values in place. They are assigned without taking syncLock.
@@ -798,13 +798,13 @@ namespace Velledex.CCS.Client.Implementation
                 else
                 {
                     // The outer read succeeded but this attribute failed, so the attribute status
-                    // is returned with ClientStatus.Failure instead of ErrorGettingAttribute.
+                    // is returned with ClientStatus.Failure instead of AttributeReadFailed.
                     returnValue = new SingleResult<AttributeValue>(results.AttributeReadResults.ElementAt(0).Status, ClientStatus.Failure);
                 }
             }
             else
             {
-                returnValue = new SingleResult<AttributeValue>(readStatus, ClientStatus.ErrorGettingAttribute);
+                returnValue = new SingleResult<AttributeValue>(readStatus, ClientStatus.AttributeReadFailed);
             }
 
             return returnValue;
@@ -851,7 +851,7 @@ namespace Velledex.CCS.Client.Implementation
             else
             {
                 // Set the status to be a failure at the result list level.
-                resultList.SetStatusFailure(readStatus, ClientStatus.ErrorGettingAttribute);            
+                resultList.SetStatusFailure(readStatus, ClientStatus.AttributeReadFailed);            
             }
 
             return resultList;
@@ -949,7 +949,7 @@ namespace Velledex.CCS.Client.Implementation
             }
             else
             {
-                retVal.SetStatusFailure(mystatus, ClientStatus.FailureBrowsing);
+                retVal.SetStatusFailure(mystatus, ClientStatus.BrowseChildrenFailed);
             }
 
             return retVal;
@@ -1070,7 +1070,7 @@ namespace Velledex.CCS.Client.Implementation
             }
             else
             {
-                retVal = new Status(ClientStatus.ErrorBrowsing, StatusType.ClientStatus, results.Status, false);
+                retVal = new Status(ClientStatus.BrowseChildrenFailed, StatusType.ClientStatus, results.Status, false);
             }
 
             return retVal;
@@ -1103,7 +1103,7 @@ namespace Velledex.CCS.Client.Implementation
                 // here even though the read itself succeeded.
                 if (results.AttributeReadResults.Count() != attributeCount)
                 {
-                    retVal = new Status(ClientStatus.FailureToReadAllAttributes, StatusType.ClientStatus, results.Status, false);
+                    retVal = new Status(ClientStatus.AttributeReadFailed, StatusType.ClientStatus, results.Status, false);
                 }
                 else
                 {
@@ -1253,7 +1253,7 @@ namespace Velledex.CCS.Client.Implementation
             }
             else
             {
-                ret = new SingleResult<SubscriptionId>(result.Status, ClientStatus.ErrorWhenSubscribing);
+                ret = new SingleResult<SubscriptionId>(result.Status, ClientStatus.SubscribeFailed);
             }
 
             return ret;
@@ -1361,11 +1361,8 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>
         /// The <see cref="SingleResult{String}"/>.
         /// </returns>
-        protected new SingleResult<string> CreateCallContext()
+        protected SingleResult<string> GetBaseBookmark()
         {
-            // This method hides the base CreateCallContext only for calls typed as BaseNode. Other
-            // methods here call base.CreateCallContext() explicitly to get a real call context,
-            // not this bookmark read.
             SingleResult<string> returnValue;
 
             // Reading the bookmark is a blocking network call each time.

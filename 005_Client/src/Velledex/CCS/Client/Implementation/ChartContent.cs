@@ -38,13 +38,13 @@ namespace Velledex.CCS.Client.Implementation
             // read is bound once at construction, and the getters only convert the stored object.
             // The chart is cast to SubUidElementT for the shared element reads, so a chart that is
             // not a SubUidElementT fails here.
-            this.bookmark = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).ReadBookmark, modelContext, systemId);
-            this.label = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).ReadLabel, modelContext, systemId);
-            this.help = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).ReadHelp, modelContext, systemId);
-            this.validity = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).ReadValidity, modelContext, systemId);
+            this.bookmark = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).GetBookmark, modelContext, systemId);
+            this.label = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).GetLabel, modelContext, systemId);
+            this.help = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).GetHelp, modelContext, systemId);
+            this.validity = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).GetValidity, modelContext, systemId);
             // The chart type is read through ChartT itself, not through the SubUidElementT cast.
-            this.chartType = this.GetResultConverter().ConvertFromFunc(chart.ReadChartType, modelContext, systemId);
-            this.visibility = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).ReadVisibility, modelContext, systemId);
+            this.chartType = this.GetResultConverter().ConvertFromFunc(chart.GetChartType, modelContext, systemId);
+            this.visibility = this.GetResultConverter().ConvertFromFunc(((SubUidElementT)chart).GetVisibility, modelContext, systemId);
         }
 
         public override SingleResult<string> GetBookmark()

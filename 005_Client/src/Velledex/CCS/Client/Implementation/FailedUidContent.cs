@@ -9,7 +9,7 @@ namespace Velledex.CCS.Client.Implementation
     /// <summary>
     /// UID content that carries a Status and, when built from a StatusT, the model context.
     /// </summary>
-    public class FailedUidContent : IUidContent
+    public class FailedUidContent : IUidContent, IUidBase
     {
         /// <summary>
         /// Set only by the constructors; it can be null through the Status-only constructor, which
@@ -52,7 +52,7 @@ namespace Velledex.CCS.Client.Implementation
             // argument.
             if (statusT.Status == null)
             {
-                throw new StatusException(new Status(ClientStatus.StatusT_IsMissingStatus, StatusType.Error, false),
+                throw new StatusException(new Status(ClientStatus.InvalidUidXmlStatusInformation, StatusType.Error, false),
                     "The StatusT does not contain a XElement");
             }
 
@@ -66,7 +66,7 @@ namespace Velledex.CCS.Client.Implementation
             // constructor always carry a status.
             if (GetStatus() == null)
             {
-                throw new StatusException(new Status(ClientStatus.StatusSerializer_DeserializeReturnsNullStatus, StatusType.Error, false),
+                throw new StatusException(new Status(ClientStatus.StatusDeserializerFailed, StatusType.Error, false),
                     "The Status returned from the statusSerializer is not valid.");
             }
         }

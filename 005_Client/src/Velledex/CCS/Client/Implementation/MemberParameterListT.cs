@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.Client.Implementation.BaseTypes;
-using Velledex.CCS.Common.Data.Wrappers;
-using Velledex.CCS.Common.Data.Wrappers.Status;
 
 namespace Velledex.CCS.Client.Implementation
 {
@@ -32,7 +29,7 @@ namespace Velledex.CCS.Client.Implementation
 
 		public object CollectParameters(StringOrStatusT productInformationStr, StringOrStatusT versionStr, StringOrStatusT protocolVersionStr,StringOrStatusT detailsLevelStr)
 		{
-			object returnObj = GetList();
+			object returnObj = FlattenItems();
 			var memberParameterList = returnObj as List<ParameterItem>;
 
 			// When GetList does not yield a List<ParameterItem>, its result is returned untouched,
@@ -55,7 +52,7 @@ namespace Velledex.CCS.Client.Implementation
 					continue;
 				}
 
-				outListStatus.Add(new StatusItem(memberParameter, productInformationStr, versionStr, protocolVersionStr,detailsLevelStr, hasMultiple));
+				outListStatus.Add(new ParameterDescriptor(memberParameter, productInformationStr, versionStr, protocolVersionStr,detailsLevelStr, hasMultiple));
 			}
 
 			return outListStatus;

@@ -31,11 +31,11 @@ namespace Velledex.CCS.Client.Implementation
 
         /// <summary>
         /// Marks this view as the source end of a transfer, identified by this view's Id and the
-        /// OfflineDeviceEdit view kind.
+        /// Offline view kind.
         /// </summary>
         protected override TransferConfigEndPoint GetSourceTransferConfigEndPoint()
         {
-            return new TransferConfigEndPoint(this.Id, ViewEnum.OfflineDeviceEdit);
+            return new TransferConfigEndPoint(this.Id, ViewEnum.Offline);
         }
 
         #endregion

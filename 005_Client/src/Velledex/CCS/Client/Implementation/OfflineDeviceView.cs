@@ -23,14 +23,14 @@ namespace Velledex.CCS.Client.Implementation
         
         /// <summary>
         /// Supplies the source endpoint when configuration data is transferred from this view. It
-        /// pairs this view's Id with the Base view, so a transfer taken from the offline view reads
-        /// the device's base view.
+        /// pairs this view's Id with the Offline view, so a transfer taken from the offline view reads
+        /// the device's offline configuration.
         /// </summary>
         protected override Velledex.CCS.Common.Data.TransferConfig.TransferConfigEndPoint GetSourceTransferConfigEndPoint()
         {
             // A new endpoint is built on each call, so a change to Id is reflected the next time a
             // transfer source is requested.
-            return new Velledex.CCS.Common.Data.TransferConfig.TransferConfigEndPoint(this.Id, Velledex.CCS.Common.Data.View.ViewEnum.Base);
+            return new Velledex.CCS.Common.Data.TransferConfig.TransferConfigEndPoint(this.Id, Velledex.CCS.Common.Data.View.ViewEnum.Offline);
         }
     }
 }

@@ -57,16 +57,16 @@ namespace Velledex.CCS.Client.Implementation
 			if (attribute.Status.IsSuccessful)
 			{
 				if (attribute.Data == null)
-					return new SingleResult<object>(attribute.Status, ClientStatus.FailedGetValue);
+					return new SingleResult<object>(attribute.Status, ClientStatus.ErrorGettingParameterValue);
 
 				object value = attribute.Data.Value;
 
 				if (value == null)
-					return new SingleResult<object>(ClientStatus.FailedGetValue);
+					return new SingleResult<object>(ClientStatus.ErrorGettingParameterValue);
 
 				return new SingleResult<object>(value);
 			}
-			return new SingleResult<object>(attribute.Status, ClientStatus.FailedGetValue);
+			return new SingleResult<object>(attribute.Status, ClientStatus.ErrorGettingParameterValue);
 		}
 
 		/// <summary>
@@ -80,16 +80,16 @@ namespace Velledex.CCS.Client.Implementation
 			if (attribute.Status.IsSuccessful)
 			{
 				if (attribute.Data == null)
-					return new SingleResult<object>(attribute.Status, ClientStatus.FailedGetValue);
+					return new SingleResult<object>(attribute.Status, ClientStatus.ErrorGettingParameterValue);
 
 				object value = attribute.Data.Value;
 
 				if (value == null)
-					return new SingleResult<object>(ClientStatus.FailedGetValue);
+					return new SingleResult<object>(ClientStatus.ErrorGettingParameterValue);
 
 				return new SingleResult<object>(value);
 			}
-			return new SingleResult<object>(attribute.Status, ClientStatus.FailedGetValue);
+			return new SingleResult<object>(attribute.Status, ClientStatus.ErrorGettingParameterValue);
 		}
 
 		public SingleResult<string> SetValue(object value)
@@ -115,7 +115,7 @@ namespace Velledex.CCS.Client.Implementation
 				var writeAsOneRelations = writeAsOneRelationsResult.Data.Value as IEnumerable<WriteAsOneRelation>;
 				if (writeAsOneRelations == null)
 				{
-					resultList.SetStatusFailure(ClientStatus.FailedGetWriteAsOneParameter);
+					resultList.SetStatusFailure(null, ClientStatus.FailedGetWriteAsOneParameter);
                     return resultList;
 				}
 
@@ -148,7 +148,7 @@ namespace Velledex.CCS.Client.Implementation
 												        new Dictionary<string, object> { { "Exception", ex } },
 												        TraceEventType.Error);
                             Logger.Log(logEntry);
-                            resultList.AddSingleResult(new SingleResult<IWriteAsOneParameter>(ClientStatus.FailedGetWriteAsOneParameter));
+                            resultList.AddSingleResult(new SingleResult<IWriteAsOneParameter>((Status)null, ClientStatus.FailedGetWriteAsOneParameter));
                         }
 					}
 				}
@@ -220,11 +220,11 @@ namespace Velledex.CCS.Client.Implementation
                                                 new Dictionary<string, object> { { "Exception", ex } },
                                                 TraceEventType.Error);
                     Logger.Log(logEntry);
-                    resultList.AddSingleResult(new SingleResult<IAction>(ClientStatus.FailedGetPostEditActionList));
+                    resultList.AddSingleResult(new SingleResult<IAction>((Status)null, ClientStatus.FailedGetPostEditActionList));
                 }
             }
 		    else
-		        resultList.SetStatusFailure(attribute.Status, ClientStatus.FailedGetActionList);
+		        resultList.SetStatusFailure(attribute.Status, ClientStatus.GetActionListFailed);
 
 			return resultList;
 	    }

@@ -38,7 +38,7 @@ namespace Velledex.CCS.Client.Implementation {
         [System.Xml.Serialization.XmlElementAttribute("Link", typeof(LinkT))]
         [System.Xml.Serialization.XmlElementAttribute("WriteAsOne", typeof(WriteAsOneT))]
         [System.Xml.Serialization.XmlElementAttribute("EditDisplay", typeof(EditDisplayT))]
-        public ParameterItem Item {
+        public override ParameterItem Item {
             get {
 
                 return this.itemField;

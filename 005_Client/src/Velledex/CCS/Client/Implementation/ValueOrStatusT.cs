@@ -62,7 +62,7 @@ namespace Velledex.CCS.Client.Implementation {
                                 return System.Convert.ToUInt32(Text[0]);
                             }
                             catch (Exception ) {
-                                return new Status(ClientStatus.INVALIDUINTCONVERSION, StatusType.Error, false);
+                                return new Status(ClientStatus.InvalidUidXmlUnsignedIntegerInformation, StatusType.Error, false);
                             }
                         }
                         else {
@@ -73,7 +73,7 @@ namespace Velledex.CCS.Client.Implementation {
                                     return System.Convert.ToBoolean(Text[0]);
                                 }
                                 catch (Exception ) {
-                                    return new Status(ClientStatus.INVALIDBOOLCONVERSION, StatusType.Error, false);
+                                    return new Status(ClientStatus.InvalidUidXmlBooleanInformation, StatusType.Error, false);
                                 }
                             }
                             else {
@@ -82,20 +82,20 @@ namespace Velledex.CCS.Client.Implementation {
                                         return System.Convert.ToInt32(Text[0]);
                                     }
                                     catch (Exception ) {
-                                        return new Status(ClientStatus.INVALIDINTCONVERSION, StatusType.Error, false);
+                                        return new Status(ClientStatus.InvalidUidXmlIntegerInformation, StatusType.Error, false);
                                     }
                                 }
                                 else {
                                     // Types other than string, uint, bool and int are unsupported
                                     // here.
-                                    return new Status(ClientStatus.INVALIDTEXTDATA, StatusType.Error, false);
+                                    return new Status(ClientStatus.InvalidUidXmlElementValueInformation, StatusType.Error, false);
                                 }
                             }
                         }
                     }
                 }
                 else {
-                    return new Status(ClientStatus.INVALIDTEXTDATA, StatusType.Error, false);
+                    return new Status(ClientStatus.InvalidUidXmlElementValueInformation, StatusType.Error, false);
                 }
             }
             else {
@@ -105,7 +105,7 @@ namespace Velledex.CCS.Client.Implementation {
                     return string.Empty;
                 }
                 else {
-                    return new Status(ClientStatus.INVALIDTEXTDATA, StatusType.Error, false);
+                    return new Status(ClientStatus.InvalidUidXmlElementValueInformation, StatusType.Error, false);
                 }
             }
         }
@@ -124,15 +124,15 @@ namespace Velledex.CCS.Client.Implementation {
                         return System.Enum.Parse(typeof(T), Text[0], false);
                     }
                     catch (Exception ) {
-                        return new Status(ClientStatus.ENUMPARSEERROR, StatusType.Error, false);
+                        return new Status(ClientStatus.InvalidUidXmlEnumeratedInformation, StatusType.Error, false);
                     }
                 }
                 else {
-                    return new Status(ClientStatus.INVALIDTEXTDATA, StatusType.Error, false);
+                    return new Status(ClientStatus.InvalidUidXmlElementValueInformation, StatusType.Error, false);
                 }
             }
             else {
-                return new Status(ClientStatus.INVALIDTEXTDATA, StatusType.Error, false);
+                return new Status(ClientStatus.InvalidUidXmlElementValueInformation, StatusType.Error, false);
             }
         }
     }

@@ -50,7 +50,7 @@ namespace Velledex.CCS.Client.Implementation
         /// </summary>
         public object GetDescriptionObject()
         {
-            return this.Description.a();
+            return this.Description.GetValue();
         }
 
         /// <summary>

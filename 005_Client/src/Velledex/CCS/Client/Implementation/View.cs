@@ -6,7 +6,6 @@ using Velledex.CCS.Client.Interfaces.Data;
 using Velledex.CCS.Client.Interfaces.Models;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.CCS.Common.Data;
-using Velledex.CCS.Common.Data.Imaging;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.TransferConfig;
 using Velledex.CCS.Common.Data.View;
@@ -28,11 +27,11 @@ namespace Velledex.CCS.Client.Implementation
     /// <summary>
     /// Base View class
     /// </summary>
-    public abstract class View : BaseNode, IView, IPublishing<PublishResult, SubscriptionGoneResult>, ITransferableView
+    public abstract class View : BaseNode, Velledex.CCS.Client.Interfaces.IView, IPublishing<PublishResult, SubscriptionGoneResult>, ITransferableView
     {
         protected readonly IParameterFactory ParameterFactory;
         private readonly IBlockFactory mBlockFactory;
-        private readonly ModelDataProvider mGetAllChildrenWorker;
+        private readonly ClientModelBrowser mGetAllChildrenWorker;
         private readonly IUidResultConverter mUidResultConverter;
         private readonly IBaseTFactory mBaseTFactory;
         private readonly IImageFactory mImageFactory;
@@ -86,7 +85,7 @@ namespace Velledex.CCS.Client.Implementation
         {
 
             // Only these factories are checked here. actionFactory, ddTemplateFactory,
-            // unitRelationFactory and refreshRelationFactory are passed on to ModelDataProvider
+            // unitRelationFactory and refreshRelationFactory are passed on to ClientModelBrowser
             // without a check in this constructor.
             if (topLevelFunctionalGroupFactory == null)
             {
@@ -120,7 +119,7 @@ namespace Velledex.CCS.Client.Implementation
             this.ParameterFactory = parameterFactory;
             this.mBlockFactory = blockFactory;
             this.mImageFactory = imageFactory;
-            this.mGetAllChildrenWorker = new ModelDataProvider(topLevelFunctionalGroupFactory, parameterFactory, logger, modelContext, this, actionFactory, ddTemplateFactory, unitRelationFactory, refreshRelationFactory, systemId);
+            this.mGetAllChildrenWorker = new ClientModelBrowser(topLevelFunctionalGroupFactory, parameterFactory, logger, modelContext, this, actionFactory, ddTemplateFactory, unitRelationFactory, refreshRelationFactory, systemId);
         }
 
         #endregion Constructors
@@ -158,17 +157,17 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of Parameter objects</returns>
         public ResultList<IParameter> GetAllParameters()
         {
-            return mGetAllChildrenWorker.GetAllParameters();
+            return mGetAllChildrenWorker.GetParameters();
         }
 
         public ResultList<IParameter> GetParameters(IEnumerable<string> pathList)
         {
-            return mGetAllChildrenWorker.GetParameters(pathList);
+            return mGetAllChildrenWorker.GetParametersByPaths(pathList);
         }
 
         public SingleResult<IParameter> GetParameter(string path)
         {
-            return mGetAllChildrenWorker.GetParameter(path);
+            return mGetAllChildrenWorker.GetParameterByPath(path);
         }
 
         /// <summary>
@@ -178,7 +177,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns></returns>
         public SingleResult<IParameter> GetParameterByRefId(IdedValueItemReferenceIdentifier referenceIdentifier)
         {
-            return mGetAllChildrenWorker.GetParameterByRefId(referenceIdentifier);
+            return mGetAllChildrenWorker.GetParameter(referenceIdentifier);
         }
 
         /// <summary>
@@ -195,7 +194,7 @@ namespace Velledex.CCS.Client.Implementation
             //Create the specifier
             List<string> returnPropertyNames = new List<string>() { "NodeId" };
             // Only the NodeId property is requested, which keeps the returned Node minimal.
-            ReadParameterByRefIdSpecifier specifier = new ReadParameterByRefIdSpecifier(blockNodeId, refId, returnPropertyNames, ((Model)this).CreateCallContext(), Id);
+            ReadParameterByRefIdSpecifier specifier = new ReadParameterByRefIdSpecifier(blockNodeId, refId, returnPropertyNames, this.CreateCallContext(), Id);
 
             SingleResult<Node> result;
 
@@ -292,7 +291,7 @@ namespace Velledex.CCS.Client.Implementation
             else
             {
                 ResultList<IParameter> result = new ResultList<IParameter>();
-                result.SetStatusFailure(attributeResult.Status, ClientStatus.FailedToGetModifiedVariableList);
+                result.SetStatusFailure(attributeResult.Status, ClientStatus.ModifiedVariableListFailed);
                 return result;
             }
         }
@@ -412,7 +411,7 @@ namespace Velledex.CCS.Client.Implementation
             // The browsepath ends with a '/' so we place 'BookmarkSet' at the end to make it a complete browsepath.
             browsePath += "BookmarkSet";
 
-            getBookmarkSpecifier = new GetBookmarkSpecifier(activityManager.RootNodeId, browsePath, bookmark, ((Model)this).CreateCallContext(), Id);
+            getBookmarkSpecifier = new GetBookmarkSpecifier(activityManager.RootNodeId, browsePath, bookmark, this.CreateCallContext(), Id);
             // This flag is set before the call and cleared only in the catch blocks. When it is
             // false, result already holds the failure built there and is returned without touching
             // bookMarkResult.
@@ -547,7 +546,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of Action objects</returns>
         public ResultList<IAction> GetAllActions()
         {
-            return mGetAllChildrenWorker.GetAllActions();
+            return mGetAllChildrenWorker.GetActions();
         }
 
         /// <summary>
@@ -557,7 +556,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns></returns>
         public ResultList<IAction> GetActions(IEnumerable<string> pathList)
         {
-            return mGetAllChildrenWorker.GetActions(pathList);
+            return mGetAllChildrenWorker.GetActionsByPaths(pathList);
         }
 
         /// <summary>
@@ -567,7 +566,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns></returns>
         public SingleResult<IAction> GetAction(string path)
         {
-            return mGetAllChildrenWorker.GetAction(path);
+            return mGetAllChildrenWorker.GetActionByPath(path);
         }
 
         /// <summary>
@@ -639,7 +638,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of DD template objects</returns>
         public ResultList<IDdTemplate> GetAllTemplates()
         {
-            return mGetAllChildrenWorker.GetAllTemplates();
+            return mGetAllChildrenWorker.GetDdTemplates();
         }
 
         /// <summary>
@@ -649,7 +648,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of DD template objects</returns>
         public ResultList<IDdTemplate> GetTemplates(IEnumerable<string> nameList)
         {
-            return mGetAllChildrenWorker.GetTemplates(nameList);
+            return mGetAllChildrenWorker.GetDdTemplatesByPaths(nameList);
         }
 
         /// <summary>
@@ -659,7 +658,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>The DD template object</returns>
         public SingleResult<IDdTemplate> GetTemplate(string name)
         {
-            return mGetAllChildrenWorker.GetTemplate(name);
+            return mGetAllChildrenWorker.GetDdTemplateByPath(name);
         }
 
         /// <summary>
@@ -679,14 +678,13 @@ namespace Velledex.CCS.Client.Implementation
             }
 
 
-            // The browse path handed to the Activity Manager is the parent path from this class's
-            // CreateCallContext, not the context object built from the Model cast on the next
-            // statement.
-            ddTemplatebrowsepath = CreateCallContext();
+            // The browse path handed to the Activity Manager is the parent path from
+            // CreateBookmarkPath.
+            ddTemplatebrowsepath = CreateBookmarkPath();
 
 
             ApplyDdTemplateSpecifier applyTemplateSpecifier = new ApplyDdTemplateSpecifier(
-                activityManager.RootNodeId, ddTemplatebrowsepath, name, ((Model)this).CreateCallContext(), Id);
+                activityManager.RootNodeId, ddTemplatebrowsepath, name, this.CreateCallContext(), Id);
 
             System.IAsyncResult ar = activityManager.BeginApplyDdTemplate(
                 applyTemplateSpecifier, delegate { }, null);
@@ -700,7 +698,7 @@ namespace Velledex.CCS.Client.Implementation
             }
             else
             {
-                outputResult = new SingleResult<string>(applyTemplateResult.Status, ClientStatus.ApplyDDTemplateWarning);
+                outputResult = new SingleResult<string>(applyTemplateResult.Status, ClientStatus.ApplyDdTemplateFailed);
             }
 
             return outputResult;
@@ -723,7 +721,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of unit relations</returns>
         public ResultList<IUnitRelation> GetAllUnitRelations()
         {
-            return mGetAllChildrenWorker.GetAllUnitRelations();
+            return mGetAllChildrenWorker.GetUnitRelations();
         }
 
         /// <summary>
@@ -732,14 +730,14 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns>a list of refresh relations</returns>
         public ResultList<IRefreshRelation> GetAllRefreshRelations()
         {
-            return mGetAllChildrenWorker.GetAllRefreshRelations();
+            return mGetAllChildrenWorker.GetRefreshRelations();
         }
 
         /// <summary>
         /// Create a bookmark path from the browsepath of this object.
         /// </summary>
         /// <returns>The created Path.</returns>
-        protected new string CreateCallContext()
+        protected string CreateBookmarkPath()
         {
             // Cuts BrowsePath just before the last occurrence of BrowseName, ignoring case, so the
             // result names the parent path with its trailing separator. Example: "/Root/Dev/View1"
@@ -759,10 +757,10 @@ namespace Velledex.CCS.Client.Implementation
             TransferConfigEndPoint sourceEndpoint = GetSourceTransferConfigEndPoint();
             TransferConfigEndPoint targetEndpoint = new TransferConfigEndPoint(targetSystemId, targetViewEnum);
 
-            string browsePath = CreateCallContext();
+            string browsePath = CreateBookmarkPath();
 
             TransferConfigSpecifier transferConfigSpecifier = new TransferConfigSpecifier(
-                activityManager.RootNodeId, browsePath, sourceEndpoint, targetEndpoint, ((Model)this).CreateCallContext(), overWrite);
+                activityManager.RootNodeId, browsePath, sourceEndpoint, targetEndpoint, this.CreateCallContext(), overWrite);
 
             Velledex.CCS.InformationModel.Interfaces.Results.TransferConfigResult result = null;
         
@@ -804,7 +802,7 @@ namespace Velledex.CCS.Client.Implementation
         /// <param name="ar">Async result from the device icon read.</param>
         private void _GetDeviceIconCallback(IAsyncResult ar)
         {
-            SingleResult<IImage> result = EndReadNodeAs<IImage>(ar);
+            SingleResult<IImage> result = EndBrowse<IImage>(ar);
             AsyncResult<SingleResult<IImage>> asyncResult = (AsyncResult<SingleResult<IImage>>)ar.AsyncState;
             // The read result is always passed on as it is, whether it succeeded or failed. The
             // "false" argument marks the completion as not synchronous.

@@ -39,7 +39,7 @@ namespace Velledex.CCS.Client.Implementation
             // The Y values are read once here, and GetDataPointYValueList never rereads the model.
             if (uidModel.DataPointsYValues.Status.IsSuccessful)
             {
-                _dataPointYValueList = GetMeasurementYValueList(uidModel.DataPointsYValues.AttributeValue);
+                _dataPointYValueList = CreateValueList(uidModel.DataPointsYValues.AttributeValue);
             }
             else
             {

@@ -50,7 +50,7 @@ namespace Velledex.CCS.Client.Implementation
         /// </summary>
         public object GetItemsObject()
         {
-            return this.Items.bl();
+            return this.Items.FlattenItems();
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Velledex.CCS.Client.Implementation
         /// </summary>
         public object GetBookmarkObject()
         {
-            return this.Bookmark.c();
+            return this.Bookmark.GetValue();
         }
     }
 

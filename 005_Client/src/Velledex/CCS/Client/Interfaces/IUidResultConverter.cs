@@ -10,9 +10,9 @@ namespace Velledex.CCS.Client.Interfaces
     /// </summary>
     public interface IUidResultConverter
     {
-        IUidBase ConvertToUidBase(global::BaseRecord record, IModelContext modelContext, SystemId systemId);
+        IUidBase ConvertToUidBase(Velledex.CCS.Client.Implementation.BaseRecord record, IModelContext modelContext, SystemId systemId);
 
-        IUidContent ConvertToUidContent(global::BaseRecord record, IModelContext modelContext, SystemId systemId);
+        IUidContent ConvertToUidContent(Velledex.CCS.Client.Implementation.BaseRecord record, IModelContext modelContext, SystemId systemId);
 
         object ConvertObject(object result, IModelContext modelContext, SystemId systemId);
 

@@ -23,7 +23,7 @@ namespace Velledex.CCS.Client.Bootstrapping
         /// </summary>
         public void CreateWithoutContainer(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IStatusSerializer statusSerializer, IDataSerializationService dataSerializer, IUnsolicitedUiActionManager unsolicitedUiActionManager, IClientSubsystemSettings clientSubsystemSettings)
         {
-            var baseFactory = new BaseFactory(new LayoutInformationFactory(), logger);
+            var baseFactory = new UidLayoutFactory(new LayoutInformationFactory(), logger);
             var uidFactory = new UidFactory(activityManager, subscriptionActivityManager, logger, baseFactory);
 
             var actionRequestCallbackFactory = new ActionRequestCallbackFactory(uidFactory, logger);
@@ -53,9 +53,9 @@ namespace Velledex.CCS.Client.Bootstrapping
             // The resolver, the uid factory and the content factory all need the converter, and
             // the converter needs the resolver and the content factory. These setters close that
             // cycle, so they must run before any of the three is used.
-            uidResolver.SetUidResultConverter(uidResultConverter);
-            uidFactory.SetUidResultConverter(uidResultConverter);
-            uidContentFactory.SetUidResultConverter(uidResultConverter);
+            uidResolver.UidResultConverter = uidResultConverter;
+            uidFactory.ResultConverter = uidResultConverter;
+            uidContentFactory.ResultConverter = uidResultConverter;
 
             var ddTemplateFactory = new DdTemplateFactory(activityManager, subscriptionActivityManager, logger);
 
@@ -168,33 +168,33 @@ namespace Velledex.CCS.Client.Bootstrapping
 
             // The registry only accepts the specifier types registered below, each tied to its
             // path prefix. The access control provider is handed to it for the models it creates.
-            var specifierBasedModelProviders = new ModelSpecifierRegistry(accessControlFactory);
+            var specifierBasedModelProviders = new AccessControlModelProvider(accessControlFactory);
             specifierBasedModelProviders.RegisterAllowedSpecifierType<DeviceSpecifier>("/Objects/DeviceSet/");
             specifierBasedModelProviders.RegisterAllowedSpecifierType<TemplateSpecifier>("/Objects/TemplateSet/");
             specifierBasedModelProviders.RegisterAllowedSpecifierType<HistoricSpecifier>("/Objects/HistoricSet/");
 
-            // ModelProviderCollection gets the providers in list order. The specifier registry
+            // ModelFactory gets the providers in list order. The specifier registry
             // comes first.
             var modelProviders = new List<IModelProvider>
             {
                 specifierBasedModelProviders,
-                new BlockModelProvider(genericNodeFactory),
-                new ActionModelProvider(offlineDeviceEditProvider),
-                new AlarmModelProvider(offlineDeviceViewProvider),
-                new EventModelProvider(onlineDeviceEditProvider),
-                new TrendModelProvider(onlineDeviceViewProvider),
+                new GenericNodeModelProvider(genericNodeFactory),
+                new OfflineDeviceEditModelProvider(offlineDeviceEditProvider),
+                new OfflineDeviceViewModelProvider(offlineDeviceViewProvider),
+                new OnlineDeviceEditModelProvider(onlineDeviceEditProvider),
+                new OnlineDeviceViewModelProvider(onlineDeviceViewProvider),
                 new TopLevelFunctionalGroupModelProvider(topLevelFunctionalGroupsAliasFactory, activityManager, logger),
-                new ReportModelProvider(templateViewFactory),
-                new LogModelProvider(templateEditViewFactory),
-                new ProfileModelProvider(historicViewFactory),
-                new DiagnosticModelProvider(historicEditViewFactory)
+                new TemplateModelProvider(templateViewFactory),
+                new TemplateEditModelProvider(templateEditViewFactory),
+                new HistoricModelProvider(historicViewFactory),
+                new HistoricEditModelProvider(historicEditViewFactory)
             };
 
-            var modelFactory = new ModelProviderCollection(modelProviders);
+            var modelFactory = new ModelFactory(modelProviders);
 
             // The unsolicited UI host reuses the same callback factory, so it relies on the
             // property injection above having happened already.
-            UnsolicitedUiService = new UnsolicitedUiHost(actionRequestCallbackFactory, unsolicitedUiActionManager, logger);
+            UnsolicitedUiService = new UnsolicitedUiService(actionRequestCallbackFactory, unsolicitedUiActionManager, logger);
 
             ModelFactory = modelFactory;
 

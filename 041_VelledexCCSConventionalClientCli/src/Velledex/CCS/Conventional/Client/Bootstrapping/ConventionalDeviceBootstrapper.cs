@@ -43,7 +43,7 @@ namespace Velledex.CCS.Conventional.Client.Bootstrapping
                 new ConventionalDeviceViewProvider(
                     new ConventionalDeviceViewFactory(
                         activityManager,
-                        collection.FunctionalGroupFactory,
+                        collection.TopLevelFunctionalGroupFactory,
                         collection.ParameterFactory,
                         collection.BlockFactory,
                         logger,
@@ -60,7 +60,7 @@ namespace Velledex.CCS.Conventional.Client.Bootstrapping
                 new ConventionalDeviceEditViewProvider(
                     new ConventionalDeviceEditViewFactory(
                         activityManager,
-                        collection.FunctionalGroupFactory,
+                        collection.TopLevelFunctionalGroupFactory,
                         collection.ParameterFactory,
                         collection.BlockFactory,
                         logger,
