@@ -9,5 +9,7 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         Int,
         Unsigned,
         Undefined,
+        Float,
+        String,
     }
 }

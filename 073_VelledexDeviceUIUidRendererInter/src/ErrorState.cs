@@ -19,5 +19,9 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         ErrorWaveformHasNoValidAxes,
         RenderingError,
         Warning,
+        REQUEST_TOO_LARGE,
+        STANDBY_ERROR,
+        LifeCycleError,
+        Commfail,
     }   
 }

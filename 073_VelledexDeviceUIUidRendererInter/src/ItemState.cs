@@ -94,5 +94,11 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         Static,
         Removed,
         Stopped,
+        New,
+        OverwriteCancellation,
+        Invalid,
+        ReadOnly,
+        Equal,
+        Unequal,
     }
 }

@@ -11,6 +11,7 @@ using System.Diagnostics;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.CCS.Common.Data;
 using Velledex.Utilities.Common.Interfaces;
+using ParameterViewModelFactory = Velledex.DeviceUI.UidRenderer.Common.ParameterViewModelFactory;
 
 
 namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
@@ -142,7 +143,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                 // Each critical factory gets the same host object in both host roles, so
                 // hostServices must serve both roles.
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.AsciiString, new AsciiStringParameterViewModelFactory(
+                    VariableTypeEnum.Ascii, new AsciiStringParameterViewModelFactory(
                         attributeViewModelFactoryRegistry,
                         hostServices,
                         hostServices,
@@ -229,7 +230,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                     shouldSupportManualWrite));
 
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.DoubleArthmetic, new DoubleArithmeticParameterViewModelFactory(
+                    VariableTypeEnum.Double, new DoubleArithmeticParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -251,7 +252,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                     shouldSupportManualWrite));
 
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.FloatArthmetic, new FloatArithmeticParameterViewModelFactory(
+                    VariableTypeEnum.Float, new FloatArithmeticParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -273,7 +274,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                     shouldSupportManualWrite));
 
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.IntegerArthmetic, new IntegerArithmeticParameterViewModelFactory(
+                    VariableTypeEnum.Integer, new IntegerArithmeticParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -297,7 +298,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                     shouldSupportManualWrite));
 
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.PackedAsciiString, new PackedAsciiStringParameterViewModelFactory(
+                    VariableTypeEnum.PackedAscii, new PackedAsciiStringParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -345,7 +346,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                     shouldSupportManualWrite));
 
                 itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                    VariableTypeEnum.UintArthmetic, new UintArithmeticParameterViewModelFactory(
+                    VariableTypeEnum.UnsignedInteger, new UintArithmeticParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -425,7 +426,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
             // hostServices is passed twice because the factory takes it in two roles; the single
             // host object has to serve both.
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.AsciiString, new AsciiStringParameterViewModelFactory(
+                VariableTypeEnum.Ascii, new AsciiStringParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
                     hostServices,
@@ -513,7 +514,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                         shouldSupportManualWrite));
 
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.DoubleArthmetic, new DoubleArithmeticParameterViewModelFactory(
+                VariableTypeEnum.Double, new DoubleArithmeticParameterViewModelFactory(
                         attributeViewModelFactoryRegistry,
                         hostServices,
                         hostServices,
@@ -534,7 +535,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                         shouldSupportManualWrite));
 
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.FloatArthmetic, new FloatArithmeticParameterViewModelFactory(
+                VariableTypeEnum.Float, new FloatArithmeticParameterViewModelFactory(
                         attributeViewModelFactoryRegistry,
                         hostServices,
                         hostServices,
@@ -554,7 +555,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                         shouldSupportManualWrite));
 
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.IntegerArthmetic, new IntegerArithmeticParameterViewModelFactory(
+                VariableTypeEnum.Integer, new IntegerArithmeticParameterViewModelFactory(
                         attributeViewModelFactoryRegistry,
                         hostServices,
                         hostServices,
@@ -578,7 +579,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                         shouldSupportManualWrite));
 
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.PackedAsciiString,
+                VariableTypeEnum.PackedAscii,
                 new PackedAsciiStringParameterViewModelFactory(
                     attributeViewModelFactoryRegistry,
                     hostServices,
@@ -628,7 +629,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
                         shouldSupportManualWrite));
 
             itemViewModelFactoryRegistry.RegisterItemViewModelFactory(
-                VariableTypeEnum.UintArthmetic, new UintArithmeticParameterViewModelFactory(
+                VariableTypeEnum.UnsignedInteger, new UintArithmeticParameterViewModelFactory(
                         attributeViewModelFactoryRegistry,
                         hostServices,
                         hostServices,

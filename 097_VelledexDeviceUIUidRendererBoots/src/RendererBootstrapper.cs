@@ -234,17 +234,17 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
             // every chart type.
             var chartLimitsResolver = new ChartLimitsResolver(_logger);
             var chartUiPropertiesProvider = new ChartUiPropertiesProvider(_logger);
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.GaugeMeter,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.Gauge,
                 new GaugeMeterChartViewModelFactory(hostServices, _logger, tickMarksViewModelFactory, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.HorizontalMeter,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.HorizontalBar,
                 new HorizontalMeterChartViewModelFactory(hostServices, _logger, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.ScopeTrending,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.Scope,
                 new ScopeTrendingChartViewModelFactory(hostServices, _logger, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.StripTrending,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.Strip,
                 new StripTrendingChartViewModelFactory(hostServices, _logger, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.SweepTrending,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.Sweep,
                 new SweepTrendingChartViewModelFactory(hostServices, _logger, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
-            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.VerticalMeter,
+            chartVmFactoryRegistry.RegisterItemViewModelFactory(ChartTypeEnum.VerticalBar,
                 new VerticalMeterChartViewModelFactory(hostServices, _logger, EventAggregator, chartLimitsResolver, chartUiPropertiesProvider));
             // One attribute registry is shared by the plugin, image and axis factories.
             var attributeViewModelFactoryRegistry = BootstrapAttributeViewModelFactoryRegistry();

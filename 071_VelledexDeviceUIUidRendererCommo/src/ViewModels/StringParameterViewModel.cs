@@ -15,7 +15,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     /// Base for text-type parameters. Derived types supply the mask logic, and this class keeps the
     /// mask in step with the Size attribute.
     /// </summary>
-    public abstract class StringParameterViewModel : ParameterViewModel, IStringParameterViewModel
+    public abstract class StringParameterViewModel : ParameterViewModel, IStringParameterViewModel, INotifyValueChangeCallback
     {
         private string maskFormat;
         private bool disposed;

@@ -29,8 +29,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         public override object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             AxisCollection axisCollection = null;
-            HeightAndWidthEnum width = HeightAndWidthEnum.Unset;
-            HeightAndWidthEnum height = HeightAndWidthEnum.Unset;
+            HeightAndWidthEnum width = HeightAndWidthEnum.UNDEFINED;
+            HeightAndWidthEnum height = HeightAndWidthEnum.UNDEFINED;
 
             // Get the collection of axis view models.
             ObservableCollection<AxisScalingInfo> axisList = values[0] as ObservableCollection<AxisScalingInfo>;

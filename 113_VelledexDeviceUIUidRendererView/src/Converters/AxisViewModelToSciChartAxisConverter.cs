@@ -26,8 +26,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             IAxisViewModel axisViewModel = values[1] as IAxisViewModel;
 
             // Get the width and height enum.
-            HeightAndWidthEnum width = HeightAndWidthEnum.Unset;
-            HeightAndWidthEnum height = HeightAndWidthEnum.Unset;
+            HeightAndWidthEnum width = HeightAndWidthEnum.UNDEFINED;
+            HeightAndWidthEnum height = HeightAndWidthEnum.UNDEFINED;
             if (values[2] != DependencyProperty.UnsetValue && axisViewModel != null)
             {
                 width = (HeightAndWidthEnum)values[2];

@@ -38,7 +38,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                 // Either flag is enough; a class value that is not a ClassEnum leaves the result
                 // false.
-                result = (((ClassEnum)values[1]) & ClassEnum.local) != 0 || (((ClassEnum)values[1]) & ClassEnum.dynamic) != 0;
+                result = (((ClassEnum)values[1]) & ClassEnum.eddwrapperAttributeClassLocal) != 0 || (((ClassEnum)values[1]) & ClassEnum.Dynamic) != 0;
             }
             catch(Exception)
             {

@@ -1,6 +1,5 @@
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Common.MarkupExtensions;
 using System;
 using System.Globalization;
 using System.Linq;

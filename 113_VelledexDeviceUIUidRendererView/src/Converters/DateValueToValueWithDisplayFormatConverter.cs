@@ -1,7 +1,6 @@
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Common.MarkupExtensions;
 using System;
 using System.Diagnostics;
 using System.Globalization;

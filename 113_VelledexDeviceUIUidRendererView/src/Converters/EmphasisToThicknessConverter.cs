@@ -1,4 +1,3 @@
-using Velledex.Utilities.Common.MarkupExtensions;
 using System;
 using System.Globalization;
 

@@ -3,7 +3,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;
-using Velledex.Utilities.Common.MarkupExtensions;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -1,4 +1,3 @@
-using Velledex.Utilities.Common.MarkupExtensions;
 using SciChart.Data.Model;
 using System;
 using System.Globalization;

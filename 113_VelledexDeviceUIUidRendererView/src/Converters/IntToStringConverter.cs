@@ -1,11 +1,9 @@
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
-using Velledex.DeviceUI.UidRenderer.Common.Constants;
 using Velledex.DeviceUI.UidRenderer.Common.Helpers;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Common.Extensions;
 using System;
 using System.Diagnostics;
 using System.Globalization;
@@ -248,7 +246,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             object result;
             switch (DataType)
             {
-                case VariableTypeEnum.Int:
+                case VariableTypeEnum.Integer:
                     if (Val == null)
                     {
                         if (Size <= 4)
@@ -324,7 +322,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                     break;
 
-                case VariableTypeEnum.ASCII:
+                case VariableTypeEnum.Ascii:
                     result = typeof(double);
                     break;
                 default: result = null; break;

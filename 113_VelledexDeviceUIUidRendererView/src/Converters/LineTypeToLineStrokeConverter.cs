@@ -53,7 +53,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         break;
                     // An invisible line still gets a sparse 2-on, 20-off pattern; the colour
                     // converter also draws it transparent.
-                    case LineTypeEnum.Invisible:
+                    case LineTypeEnum.Transparent:
                         strokeDashArray = new double[] { 2, 20 };
                         break;
                     case LineTypeEnum.OneEight:

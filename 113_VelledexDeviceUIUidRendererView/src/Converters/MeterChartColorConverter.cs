@@ -47,7 +47,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
 
             // An invisible line is drawn transparent
-            if (((SourceViewModel)values[1]).LineType == LineTypeEnum.Invisible)
+            if (((SourceViewModel)values[1]).LineType == LineTypeEnum.Transparent)
             {
                 return Brushes.Transparent;
             }

@@ -23,7 +23,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
         public abstract object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture);
 
-        public abstract object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture);
+        public virtual object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture) => throw new NotSupportedException();
     }
 
 }

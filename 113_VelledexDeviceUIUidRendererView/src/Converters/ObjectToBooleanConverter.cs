@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Windows.Data;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.DeviceUI.UidRenderer.Common;
-using Velledex.DeviceUI.UidRenderer.Implementations.Helpers;
 
 namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
 
-using Velledex.DeviceUI.UidRenderer.Implementations.Attribute.Component;
-using Velledex.DeviceUI.UidRenderer.Implementations.Parameter.Component;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 
 using SciChart.Charting.Model.DataSeries;

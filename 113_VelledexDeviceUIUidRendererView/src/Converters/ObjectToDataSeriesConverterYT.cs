@@ -1,5 +1,4 @@
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Converters;
 using SciChart.Charting.Model.DataSeries;
 using System;
 using System.Globalization;

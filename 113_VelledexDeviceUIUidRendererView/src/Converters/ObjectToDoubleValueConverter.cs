@@ -2,7 +2,6 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {
     using System;
     using System.Globalization;
-    using Velledex.Utilities.Converters;
 
     /// <summary>
     /// Turns any bound value into a double, falling back to 0.0 so the target never receives null.

@@ -1,4 +1,3 @@
-using Velledex.Utilities.Converters;
 using System;
 using System.Globalization;
 using System.Text;

@@ -2,7 +2,6 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {
     using System;
     using Velledex.CCS.Common.Data;
-    using Velledex.Utilities.Converters;
 
     /// <summary>
     /// Both directions throw NotImplementedException, so any binding that uses this converter fails

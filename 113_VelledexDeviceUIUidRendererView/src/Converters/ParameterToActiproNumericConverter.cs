@@ -2,7 +2,6 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {
     using System;
     using System.Windows;
-    using Velledex.Utilities.Converters;
 
     public class ParameterToActiproNumericConverter : NonSingletonConverterMarkupExtension<ParameterToActiproNumericConverter>
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Converters;
 
 namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {

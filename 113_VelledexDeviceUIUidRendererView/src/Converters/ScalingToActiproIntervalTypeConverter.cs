@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using ActiproSoftware.Windows.Controls.Gauge;
 using Velledex.CCS.Common.Data;
-using Velledex.Utilities.Converters;
 
 namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {

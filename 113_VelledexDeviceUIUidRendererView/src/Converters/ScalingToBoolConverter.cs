@@ -1,5 +1,4 @@
 using Velledex.CCS.Common.Data;
-using Velledex.Utilities.Converters;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -4,8 +4,6 @@ using System.Globalization;
 using System.Windows.Markup;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
-using Velledex.DeviceUI.UidRenderer.Common.Attributes;
-using Velledex.DeviceUI.UidRenderer.Common.Constants;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart;
 using Velledex.DeviceUI.UidRenderer.Interfaces;

@@ -10,7 +10,6 @@ using Velledex.DeviceUI.UidRenderer.Common;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.Utilities.Common.MarkupExtensions;
 
 namespace Velledex.DeviceUI.UidRenderer.View.Converters
 {

@@ -272,7 +272,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             object returnValue = default;
 
             // Only UNSIGNED variables get a target type; any other type makes ConvertBack a no-op.
-            if (!dataType.HasValue || dataType.GetValueOrDefault() != VariableTypeEnum.UNSIGNED)
+            if (!dataType.HasValue || dataType.GetValueOrDefault() != VariableTypeEnum.UnsignedInteger)
             {
                 return null;
             }

@@ -154,7 +154,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                                 }
                                 paraBinding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                                 paraBinding.Converter = new UintToBrushConverter();
-                                paraView.SetBinding(MideTix.BackgroundProperty, paraBinding);
+                                paraView.SetBinding(GaugePointerView.BackgroundProperty, paraBinding);
 
                                 // Pointer Needle Type binding
                                 Binding needleTypeBinding = CreateBinding(plot, "LineType", new LineTypeToNeedleTypeConverter());
@@ -176,7 +176,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                                     Source = plot.Emphasis,
                                     Converter = new EmphasisToThicknessConverter(GaugeBorderWidth),
                                 };
-                                paraView.SetBinding(MideTix.BorderWidthProperty, strokeThicknessBinding);
+                                paraView.SetBinding(GaugePointerView.BorderWidthProperty, strokeThicknessBinding);
 
                                 // Get the first tickset and add
                                 gauge.Scales.FirstOrDefault().TickSets.FirstOrDefault().Pointers.Add(paraView);

@@ -23,7 +23,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                typeof(ISourceViewModel), typeof(ActiproLinearGaugeHelper), new PropertyMetadata(OnAxisChanged));
         public static readonly DependencyProperty LimitsProperty = DependencyProperty.RegisterAttached("Limits",
              typeof(ISourceViewModel), typeof(ActiproLinearGaugeHelper), new PropertyMetadata(OnLimitsChanged));
-        private static HighLimitLineTypeToBrushConverter limitConverter = new HighLimitLineTypeToBrushConverter();
+        private static Converters.LimitToRangeConverter limitConverter = new Converters.LimitToRangeConverter();
         #endregion
 
         #region Methods 

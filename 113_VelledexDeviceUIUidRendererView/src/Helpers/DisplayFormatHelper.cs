@@ -179,6 +179,29 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
         /// Only Float, Double and TimeValue are translated; any other type leaves DisplayFormat
         /// exactly as given.
         /// </summary>
+        /// <summary>
+        /// Takes the variable type from the type of <see cref="ObjectValue"/> (float, double or a
+        /// time) and translates the format as for that type.
+        /// </summary>
+        public void translateFormatviaObjectValue()
+        {
+            switch (ObjectValue)
+            {
+                case float _:
+                    TypeValue = VariableTypeEnum.Float;
+                    break;
+                case double _:
+                    TypeValue = VariableTypeEnum.Double;
+                    break;
+                case DateTime _:
+                case TimeSpan _:
+                    TypeValue = VariableTypeEnum.TimeValue;
+                    break;
+            }
+
+            translateFormatviaType();
+        }
+
         public void translateFormatviaType()
         {
             //for all numeric types => continue as if you are using a StringFormatter

@@ -60,7 +60,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                                 // Elements in Invalid, Unavailable or ReadOnly state are never
                                 // asked to reassess their edit behaviour.
                                 if (ParameterViewModel.State != ItemState.Invalid
-                                    && ParameterViewModel.State != ItemState.Unavailable
+                                    && ParameterViewModel.State != ItemState.DataUnavailable
                                     && ParameterViewModel.State != ItemState.ReadOnly)
                                 {
                                     // The command is only checked for null; AssessEditBehavior is

@@ -362,7 +362,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
 
                      LineTypeEnum lineType = source.LineType;
 
-                     if (lineType != LineTypeEnum.LineTypeNone)
+                     if (lineType != LineTypeEnum.None)
                      {
                         var primarySeries = new TrendingChartSeriesView();
                         primarySeries.YAxisId = GetSeriesName(source);
@@ -486,7 +486,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                            }
                         }
 
-                        if (lineType != LineTypeEnum.LineTypeNone)
+                        if (lineType != LineTypeEnum.None)
                         {
                            var sweepSeries = new TrendingChartSeriesView();
                            sweepSeries.YAxisId = GetSeriesName(source);

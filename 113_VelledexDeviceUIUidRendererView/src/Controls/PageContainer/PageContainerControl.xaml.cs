@@ -1,6 +1,5 @@
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
-using Velledex.DeviceUI.UidRenderer.View.Common;
 using System;
 using System.Linq;
 using System.ComponentModel;

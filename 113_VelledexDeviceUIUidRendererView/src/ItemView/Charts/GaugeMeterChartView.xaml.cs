@@ -40,7 +40,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                 // The needle's second Grid ancestor is expected to carry the source list; if it or
                 // the Canvas is missing, nothing is reported.
                 var limitslist =
-                        (VisualTree.FindVisualParent<Grid>(VisualTree.FindVisualParent<Grid>(pointer)).DataContext as
+                        (VisualTree.FindVisualParent<System.Windows.Controls.Grid>(VisualTree.FindVisualParent<System.Windows.Controls.Grid>(pointer)).DataContext as
                              ObservableCollection<ISourceViewModel>);
                 if (limitslist != null && canvas != null)
                 {

@@ -26,7 +26,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
             {
                 // The needle sits inside the CircularGauge template, so the chart view model is
                 // taken from that ancestor's DataContext.
-                var gauge = gp.FindVisualParent<CircularGauge>();
+                var gauge = VisualTree.FindVisualParent<CircularGauge>(gp);
                 if (gauge?.DataContext is IChartViewModel c)
                 {
                     if (c.SourceList != null && c.SourceList.Any())

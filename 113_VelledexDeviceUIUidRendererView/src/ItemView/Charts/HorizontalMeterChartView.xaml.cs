@@ -21,11 +21,11 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
         {
             if (sender is LinearPointerBar pb)
             {
-                var gb = pb.FindVisualParent<GroupBox>();
+                var gb = VisualTree.FindVisualParent<GroupBox>(pb);
                 // The bar's template root Grid lives inside the items panel Grid, whose
                 // DataContext is the source collection; the second parent walk depends on that
                 // nesting.
-                var sourcevm = pb.FindVisualParent<Grid>().FindVisualParent<Grid>().DataContext as ObservableCollection<ISourceViewModel>;
+                var sourcevm = VisualTree.FindVisualParent<System.Windows.Controls.Grid>(VisualTree.FindVisualParent<System.Windows.Controls.Grid>(pb)).DataContext as ObservableCollection<ISourceViewModel>;
                 // The chart view model comes from the enclosing GroupBox, not from the bar itself.
                 if (gb?.DataContext is IChartViewModel c)
                 {

@@ -36,7 +36,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
             if (bar != null)
             {
                 GroupBox groupBox = VisualTree.FindVisualParent<GroupBox>(bar);
-                Grid grid = VisualTree.FindVisualParent<Grid>(VisualTree.FindVisualParent<Grid>(bar));
+                System.Windows.Controls.Grid grid = VisualTree.FindVisualParent<System.Windows.Controls.Grid>(VisualTree.FindVisualParent<System.Windows.Controls.Grid>(bar));
                 // Outer Grid of the two found upward from the bar; in the XAML this is the one
                 // holding the ItemsControl, whose DataContext is the source collection. Only the
                 // first source's axis is checked.

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ActiproSoftware.Windows.Controls.Editors;
+using ActiproSoftware.Windows.Controls.Editors.Primitives;
 using ActiproSoftware.Windows.Controls.Primitives;
 using SciChart.Charting.Common.Extensions;
 

@@ -18,6 +18,17 @@ namespace ActiproSoftware.Windows.Controls.Editors.Primitives
     {
     }
 
+    /// <summary>A part of an edit box and its text.</summary>
+    public class EditBoxPart
+    {
+        public EditBoxPart(string stringValue)
+        {
+            StringValue = stringValue;
+        }
+
+        public string StringValue { get; }
+    }
+
     /// <summary>
     /// An edit box of a value of type T: the committed Value, the value being typed
     /// (IntermediateValue), and the format the value is shown with.
@@ -41,6 +52,9 @@ namespace ActiproSoftware.Windows.Controls.Editors.Primitives
 
         /// <summary>The value as typed so far (the committed value until something is typed).</summary>
         public T IntermediateValue { get; set; }
+
+        /// <summary>The parts of the box: here one, the value as typed so far.</summary>
+        public EditBoxPart[] Parts => new[] { new EditBoxPart(Convert.ToString(IntermediateValue, CultureInfo.CurrentCulture) ?? string.Empty) };
 
         private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {

@@ -61,6 +61,8 @@ namespace ActiproSoftware.Windows.Controls.Gauge
 
         public static explicit operator Unit(double value) => new Unit(value);
 
+        public static implicit operator double(Unit unit) => unit.Value;
+
         public bool Equals(Unit other) => Value.Equals(other.Value);
 
         public override bool Equals(object obj) => obj is Unit other && Equals(other);

@@ -72,7 +72,7 @@ namespace ActiproSoftware.Windows.Controls.Gauge.Primitives
 
         public ObservableCollection<RangeBase> Ranges { get; } = new ObservableCollection<RangeBase>();
 
-        public ObservableCollection<FrameworkElement> TickMarks { get; } = new ObservableCollection<FrameworkElement>();
+        public ObservableCollection<FrameworkElement> Ticks { get; } = new ObservableCollection<FrameworkElement>();
     }
 
     /// <summary>
@@ -88,6 +88,15 @@ namespace ActiproSoftware.Windows.Controls.Gauge.Primitives
 
         /// <summary>The tick set the marks belong to (set by the tick set's owner).</summary>
         public TickSetBase TickSet { get; set; }
+
+        /// <summary>The tick set's minimum.</summary>
+        public double Minimum => TickSet?.Minimum ?? 0.0;
+
+        /// <summary>The tick set's maximum.</summary>
+        public double Maximum => TickSet?.Maximum ?? 100.0;
+
+        /// <summary>Whether the tick set is logarithmic.</summary>
+        public bool IsLogarithmic => TickSet?.IsLogarithmic ?? false;
 
         /// <summary>The values the marks stand at.</summary>
         public DoubleCollection Values => GetValues();

@@ -16,6 +16,9 @@ namespace SciChart.Data.Model
 
         /// <summary>The smallest range holding both ranges.</summary>
         IRange Union(IRange other);
+
+        /// <summary>The range widened below and above by the given fractions of its length.</summary>
+        IRange GrowBy(double minFraction, double maxFraction);
     }
 
     /// <summary>A range of values of one type.</summary>
@@ -76,6 +79,14 @@ namespace SciChart.Data.Model
             }
 
             return union;
+        }
+
+        public IRange GrowBy(double minFraction, double maxFraction)
+        {
+            double min = Convert.ToDouble(Min, System.Globalization.CultureInfo.InvariantCulture);
+            double max = Convert.ToDouble(Max, System.Globalization.CultureInfo.InvariantCulture);
+            double length = max - min;
+            return ((IRange)Clone()).SetMinMax(min - (length * minFraction), max + (length * maxFraction));
         }
 
         public bool Equals(Range<T> other) => other != null && other.GetType() == GetType() && Equals(Min, other.Min) && Equals(Max, other.Max);

@@ -76,6 +76,12 @@ namespace SciChart.Charting.Visuals.Annotations
 
         /// <summary>The labels shown on the line.</summary>
         public ObservableCollection<AnnotationLabel> AnnotationLabels { get; } = new ObservableCollection<AnnotationLabel>();
+
+        /// <summary>Shows the label on the line.</summary>
+        public void AddLabelToLabelContainer(AnnotationLabel label)
+        {
+            AnnotationLabels.Add(label);
+        }
     }
 
     /// <summary>A horizontal line at Y1.</summary>

@@ -39,6 +39,9 @@ namespace SciChart.Charting.Visuals.Axes
     /// <summary>An axis of a chart.</summary>
     public interface IAxis : IAxisParams
     {
+        /// <summary>Asks for the axis to be measured and drawn again.</summary>
+        void InvalidateElement();
+
         string Id { get; set; }
         AutoRange AutoRange { get; set; }
         IRange GrowBy { get; set; }
@@ -51,6 +54,19 @@ namespace SciChart.Charting.Visuals.Axes
 
         /// <summary>The range of the data the axis shows (null when it knows none).</summary>
         IRange GetMaximumRange();
+    }
+
+    /// <summary>The properties the axes share, by their owning part.</summary>
+    public static class AxisCore
+    {
+        public static readonly DependencyProperty VisibleRangeProperty = AxisBase.VisibleRangeProperty;
+
+        public static readonly DependencyProperty AxisTitleProperty = AxisBase.AxisTitleProperty;
+    }
+
+    /// <summary>The title of an axis.</summary>
+    public class AxisTitle : ContentControl
+    {
     }
 
     /// <summary>
@@ -103,6 +119,19 @@ namespace SciChart.Charting.Visuals.Axes
 
         public static readonly DependencyProperty AutoTicksProperty = DependencyProperty.Register(
             nameof(AutoTicks), typeof(bool), typeof(AxisBase), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty TitleStyleProperty = DependencyProperty.Register(
+            nameof(TitleStyle), typeof(Style), typeof(AxisBase), new PropertyMetadata(null));
+
+        /// <summary>The style of the axis title (an <see cref="AxisTitle"/>).</summary>
+        public Style TitleStyle { get => (Style)GetValue(TitleStyleProperty); set => SetValue(TitleStyleProperty, value); }
+
+        /// <summary>Asks for the axis to be measured and drawn again.</summary>
+        public void InvalidateElement()
+        {
+            InvalidateMeasure();
+            InvalidateVisual();
+        }
 
         public IRange VisibleRange { get => (IRange)GetValue(VisibleRangeProperty); set => SetValue(VisibleRangeProperty, value); }
 

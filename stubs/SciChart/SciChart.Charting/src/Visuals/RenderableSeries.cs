@@ -8,6 +8,14 @@ using SciChart.Charting.Visuals.PointMarkers;
 
 namespace SciChart.Charting.Visuals.RenderableSeries
 {
+    /// <summary>How a line is drawn across NaN values: broken, closed over them, or as one fast line.</summary>
+    public enum LineDrawMode
+    {
+        Gaps,
+        ClosedLines,
+        FastLine,
+    }
+
     /// <summary>A series as drawn on a surface.</summary>
     public interface IRenderableSeries
     {
@@ -47,6 +55,12 @@ namespace SciChart.Charting.Visuals.RenderableSeries
         /// <summary>Whether the series is shown (settable, unlike the element's own IsVisible).</summary>
         public static readonly new DependencyProperty IsVisibleProperty = DependencyProperty.Register(
             nameof(IsVisible), typeof(bool), typeof(BaseRenderableSeries), new PropertyMetadata(true));
+
+        public static readonly DependencyProperty DrawNaNAsProperty = DependencyProperty.Register(
+            nameof(DrawNaNAs), typeof(LineDrawMode), typeof(BaseRenderableSeries), new PropertyMetadata(LineDrawMode.Gaps));
+
+        /// <summary>How the line is drawn across NaN values.</summary>
+        public LineDrawMode DrawNaNAs { get => (LineDrawMode)GetValue(DrawNaNAsProperty); set => SetValue(DrawNaNAsProperty, value); }
 
         public IDataSeries DataSeries { get => (IDataSeries)GetValue(DataSeriesProperty); set => SetValue(DataSeriesProperty, value); }
 
@@ -104,5 +118,9 @@ namespace SciChart.Charting.Visuals.PointMarkers
     /// <summary>A round point marker.</summary>
     public class EllipsePointMarker : BasePointMarker
     {
+        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register(
+            nameof(StrokeThickness), typeof(double), typeof(EllipsePointMarker), new PropertyMetadata(1.0));
+
+        public double StrokeThickness { get => (double)GetValue(StrokeThicknessProperty); set => SetValue(StrokeThicknessProperty, value); }
     }
 }

@@ -127,6 +127,15 @@ namespace SciChart.Charting.Visuals
             }
         }
 
+        /// <summary>Asks every axis to be measured and drawn again.</summary>
+        public void NotifyAxes()
+        {
+            foreach (var axis in XAxes.Concat(YAxes))
+            {
+                axis.InvalidateElement();
+            }
+        }
+
         /// <summary>Asks for the surface to be drawn again.</summary>
         public void InvalidateElement()
         {
