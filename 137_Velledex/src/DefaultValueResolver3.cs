@@ -58,7 +58,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
         try
         {
             var query = new List<AttributeSpecifier>();
-            var typeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.Type);
+            var typeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.VariableType);
             var sizeAttributeSpecifier = new AttributeSpecifier(AttributeNameEnum.VariableSize);
             query.Add(typeAttributeSpecifier);
             query.Add(sizeAttributeSpecifier);
@@ -68,7 +68,7 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
 
             List<AttributeResult> attributeList = attributeResults.ToList();
 
-            AttributeResult typeResult = attributeList.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.Type);
+            AttributeResult typeResult = attributeList.FirstOrDefault(a => a.AttributeName == AttributeNameEnum.VariableType);
 
             if (typeResult == null)
             {

@@ -27,7 +27,7 @@ public class ItemReferenceBuilder : ReferenceBuilderBase
 
         List<ItemTypeEnum> sourceReferenceItemTypeCollection = new List<ItemTypeEnum>()
          {
-            ItemTypeEnum.CommandV4
+            ItemTypeEnum.Items
         };
 
         SetContainerItemTypes(sourceReferenceItemTypeCollection);

@@ -17,7 +17,7 @@ public class ParameterReferenceBuilder : ReferenceBuilderBase
     {
         List<ItemTypeEnum> sourceReferenceItemTypeCollection = new List<ItemTypeEnum>()
         {
-            ItemTypeEnum.ParameterV4
+            ItemTypeEnum.Parameter
         };
 
         SetContainerItemTypes(sourceReferenceItemTypeCollection);

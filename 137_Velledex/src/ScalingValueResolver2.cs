@@ -122,7 +122,7 @@ public class ScalingValueResolver2 : IScalingValueResolver
         {
             List<AttributeSpecifier> attributeSpecifierList = new List<AttributeSpecifier>();
 
-            AttributeSpecifier labelSpecifier = new AttributeSpecifier(AttributeNameEnum.Type);
+            AttributeSpecifier labelSpecifier = new AttributeSpecifier(AttributeNameEnum.VariableType);
             attributeSpecifierList.Add(labelSpecifier);
 
             variableTypeGetAttributeValueSpecifier = new EddAttributesSpecifier(
@@ -130,7 +130,7 @@ public class ScalingValueResolver2 : IScalingValueResolver
                 attributeSpecifierList, callHandleContext);
 
             // First throws InvalidOperationException if the service returns no Type attribute.
-            AttributeResult variableTypeAttributeResult = m_eddService.GetAttributes(variableTypeGetAttributeValueSpecifier).ToList().First(x => x.AttributeName == AttributeNameEnum.Type);
+            AttributeResult variableTypeAttributeResult = m_eddService.GetAttributes(variableTypeGetAttributeValueSpecifier).ToList().First(x => x.AttributeName == AttributeNameEnum.VariableType);
             // Both failure paths need an IdedValueItemReferenceIdentifier just to build the
             // message. Any other identifier type turns the failure into an ArgumentException
             // instead.

@@ -1210,7 +1210,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         }
 
         var requestedAttributes = new List<AttributeSpecifier>();
-        AttributeSpecifier requestedAttribute = new AttributeSpecifier(AttributeNameEnum.Type);
+        AttributeSpecifier requestedAttribute = new AttributeSpecifier(AttributeNameEnum.VariableType);
         requestedAttributes.Add(requestedAttribute);
         EddAttributesSpecifier eddAttributesSpecifier = new EddAttributesSpecifier((DdItemReferenceIdentifier)referenceIdentifier, requestedAttributes, context);
         AttributeResolverContainer attributeResolverContainer = GetAttributeResolverLocator().GetAttributeResolvers(eddAttributesSpecifier).FirstOrDefault();
@@ -1237,7 +1237,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                 continue;
             }
 
-            if (r.AttributeName == AttributeNameEnum.Type)
+            if (r.AttributeName == AttributeNameEnum.VariableType)
             {
                 varType = (VariableTypeEnum)r.Value;
             }

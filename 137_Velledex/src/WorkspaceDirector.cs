@@ -16,7 +16,7 @@ using Configuration = Velledex.CCS.Configuration;
 /// be more long lived objects representing 'other' ... things ... but these may or may not be presentation components specific. These objects correspond to the user
 /// context object of the FDI COM FieldClientContext object.
 /// </summary>
-public class WorkspaceDirector : ITransferConfigWorkspaceDirector
+public partial class WorkspaceDirector : ITransferConfigWorkspaceDirector
 {
     private readonly ILogger logger;
     private readonly IView view;

@@ -20,6 +20,7 @@ using Velledex.CCS.Configuration.Bootstrapper.Factories;
 using Velledex.CCS.Configuration.Common.ConfigChangeMonitor;
 using Velledex.CCS.Configuration.Common.Interfaces.ConfigChangeMonitor;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Protocol.FF.ConfigChangeMonitor;
 using Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor;
 using Velledex.CCS.Fdi.Core;
 
@@ -34,7 +35,7 @@ namespace DeviceHost
     }
 
     /// <summary>
-    /// The host's device information: each device's protocol (HART or FF) and manufacturer id, from the settings'
+    /// The host's device information: each device's protocol (HART, FF or GPE) and manufacturer id, from the settings'
     /// Device elements.
     /// </summary>
     public class DeviceInformationService : IDeviceInformationService
@@ -54,6 +55,8 @@ namespace DeviceHost
                     return new GetProtocolResult(HostStatus.Ok, new HartProtocol(7));
                 case "FF":
                     return new GetProtocolResult(HostStatus.Ok, new FieldbusProtocol());
+                case "GPE":
+                    return new GetProtocolResult(HostStatus.Ok, new GpeProtocol());
                 default:
                     return new GetProtocolResult(HostStatus.NotFound, null);
             }
@@ -99,10 +102,17 @@ namespace DeviceHost
         public GetIsFdiCompliantResult GetIsFdiCompliant(SystemId systemId) => new GetIsFdiCompliantResult(HostStatus.Ok, false);
     }
 
-    /// <summary>The host has no block list of its own (HART devices have none; FF blocks come from the engine).</summary>
+    /// <summary>The host's block list of each device: an FF device's Block elements of the settings (HART and GPE devices have none).</summary>
     public class BlockManagement : IBlockManagement
     {
-        public IEnumerable<BlockInfo> GetBlocks(SystemId systemId) => new BlockInfo[0];
+        private readonly DeviceHostSettings _settings;
+
+        public BlockManagement(DeviceHostSettings settings)
+        {
+            _settings = settings;
+        }
+
+        public IEnumerable<BlockInfo> GetBlocks(SystemId systemId) => DeviceInformationService.Device(_settings, systemId)?.Blocks ?? new List<BlockInfo>();
 
         public Menu GetDefaultMenu(BlockTypeEnum blockType, uint profileNumber, CallContext context, IDefaultMenuSupport defaultMenuSupport) => null;
     }
@@ -148,7 +158,7 @@ namespace DeviceHost
         public DefaultValue GetDefaultValue(SystemId systemId, IdedValueItemReferenceIdentifier paramRid, string memberName, uint index, ParameterTypeAndSize paramTypeSize) => null;
     }
 
-    /// <summary>The configuration-change monitor of the device's protocol: 091's for HART, none otherwise.</summary>
+    /// <summary>The configuration-change monitor of the device's protocol: 091's for HART, 105's for FF, none otherwise.</summary>
     public class ConfigChangeMonitorFactory : IConfigChangeMonitorFactory
     {
         private readonly ILogger _logger;
@@ -162,10 +172,18 @@ namespace DeviceHost
             _deviceInformation = deviceInformation;
         }
 
-        public IConfigChangeMonitor Create(IView view, IWorkspaceDirector workspaceDirector) =>
-            _deviceInformation.GetProtocol(view.SystemId).Protocol is HartProtocol
-                ? new HartConfigChangeMonitor(_logger, _configurationSettings)
-                : (IConfigChangeMonitor)new NoOpConfigChangeMonitor();
+        public IConfigChangeMonitor Create(IView view, IWorkspaceDirector workspaceDirector)
+        {
+            switch (_deviceInformation.GetProtocol(view.SystemId).Protocol)
+            {
+                case HartProtocol _:
+                    return new HartConfigChangeMonitor(_logger, _configurationSettings);
+                case FieldbusProtocol _:
+                    return new FfConfigChangeMonitor(_configurationSettings);
+                default:
+                    return new NoOpConfigChangeMonitor();
+            }
+        }
     }
 
     /// <summary>Every call context of the configuration engine runs as the host's user.</summary>

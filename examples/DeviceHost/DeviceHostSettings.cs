@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Velledex.CCS.Common.Data.BlockInfoManager;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.HsiServices.Interfaces;
 
@@ -54,13 +55,28 @@ namespace DeviceHost
                     Id = (string)d.Attribute("Id"), HsiSid = settings.Sid, Settings = new CommSettingsResult(),
                     Protocol = (string)d.Attribute("Protocol"),
                     ManufacturerId = d.Attribute("ManufacturerId") == null ? 0u : Convert.ToUInt32((string)d.Attribute("ManufacturerId"), 16),
-                    Description = d.Attribute("Description") == null ? null : Path.Combine(folder, (string)d.Attribute("Description"))
+                    Description = d.Attribute("Description") == null ? null : Path.Combine(folder, (string)d.Attribute("Description")),
+                    Blocks = d.Elements("Block").Select(ReadBlock).ToList()
                 };
                 ReadValues(d, device.Settings);
                 return device;
             }).ToList();
             return settings;
         }
+
+        /// <summary>
+        /// A block of an FF device: &lt;Block Index="1000" Type="Resource" Profile="0133" ItemId="80010001" Tag="RESOURCE"/&gt;
+        /// (Index the block's object-dictionary index, Type a BlockTypeEnum name, Profile and ItemId, the block's item id
+        /// in the description, in hex).
+        /// </summary>
+        private static BlockInfo ReadBlock(XElement block) =>
+            new BlockInfo(Convert.ToUInt32((string)block.Attribute("Index")), (BlockTypeEnum)Enum.Parse(typeof(BlockTypeEnum), (string)block.Attribute("Type")),
+                Convert.ToUInt32((string)block.Attribute("Profile"), 16),
+                new CharacteristicsRecord
+                {
+                    Tag = (string)block.Attribute("Tag"), DDItemId = Convert.ToUInt32((string)block.Attribute("ItemId"), 16),
+                    Profile = Convert.ToUInt16((string)block.Attribute("Profile"), 16)
+                });
 
         private static void ReadValues(XElement element, IDictionary<string, object> values)
         {
@@ -88,8 +104,8 @@ namespace DeviceHost
 
     /// <summary>
     /// One device: its system id, the sid of the HSI serving it and its communication settings; for the configuration
-    /// engine its protocol (HART or FF), manufacturer id (hex) and the path of its device description (relative to the
-    /// settings file), each an attribute of the Device element.
+    /// engine its protocol (HART, FF or GPE), manufacturer id (hex) and the path of its device description (relative to the
+    /// settings file), each an attribute of the Device element, and an FF device's blocks (Block elements).
     /// </summary>
     public class DeviceSettings
     {
@@ -104,5 +120,7 @@ namespace DeviceHost
         public uint ManufacturerId { get; set; }
 
         public string Description { get; set; }
+
+        public IList<BlockInfo> Blocks { get; set; } = new List<BlockInfo>();
     }
 }

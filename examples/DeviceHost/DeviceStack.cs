@@ -19,6 +19,7 @@ using Velledex.CCS.Communication.Hsi.UsbFfInterface;
 using Velledex.CCS.Configuration.Bootstrapper;
 using Velledex.CCS.Configuration.Bootstrapper.Factories;
 using Velledex.CCS.Configuration.Bootstrapper.Providers;
+using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.HsiServices.Interfaces;
 using Velledex.Communication.CommonImplementationXP;
 using Velledex.Communication.Ff.Implementation;
@@ -30,7 +31,8 @@ namespace DeviceHost
     /// The host's part for the device stack: creates the host services from the settings and the layers'
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
     /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings, then the
-    /// configuration engine (ConfigurationBootStrapper, with the host's services and the online data source provider); Shutdown stops the
+    /// configuration engine (ConfigurationBootStrapper, with the host's services, the online data source provider and the host's
+    /// device repository for the offline view); Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
     public class DeviceStack
@@ -52,6 +54,9 @@ namespace DeviceHost
         public ConfigurationBootStrapper ConfigurationBootstrapper { get; private set; }
         public DeviceInformationService DeviceInformation { get; private set; }
         public PackageService Packages { get; private set; }
+
+        /// <summary>The host's device repository, the configuration engine's offline view.</summary>
+        public OfflineDataSourceProvider OfflineDevices { get; private set; }
 
         /// <summary>The configuration engine's factory (ConfigurationBootStrapper's), which creates a device's configuration.</summary>
         public Velledex.CCS.Configuration.Interfaces.IConfigurationFactory ConfigurationFactory => ConfigurationBootstrapper.ConfigurationFactory;
@@ -107,9 +112,10 @@ namespace DeviceHost
             var userContexts = new UserContextFactory();
             var onlineDataSources = new OnlineDataSourceProvider(Logger, ConfigurationSettings, CommunicationBootstrapper.CommunicationManager,
                 CommunicationBootstrapper.CommunicationLockManager, new DdParamValueProvider(), new ClearConfigChangeFlagService(), new WorkspaceStorageFactory(), userContexts);
+            OfflineDevices = new OfflineDataSourceProvider();
             ConfigurationBootstrapper = new ConfigurationBootStrapper();
             ConfigurationBootstrapper.CreateWithoutContainer(Logger, DeviceInformation, Packages, Notifications, new SyncServiceFactory(), ConfigurationSettings,
-                new BlockManagement(), new[] { onlineDataSources }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
+                new BlockManagement(Settings), new IDataSourceProvider[] { onlineDataSources, OfflineDevices }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
                 userContexts, new ActionModifierFactory(), new ConfigChangeCounterServiceFactory());
             onlineDataSources.SetThreadPool(ConfigurationBootstrapper.ThreadPool);
         }

@@ -4,6 +4,10 @@ using System.Linq;
 using DeviceHost;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Xunit;
@@ -16,7 +20,7 @@ namespace ConfigurationEngine.Tests
     /// </summary>
     public class ConfigurationJobTests : IClassFixture<EngineFixture>
     {
-        private const uint Pressure = 0x4014;
+        private const uint Pressure = 0x4014, PvUnit = 0x4013, LoopCurrent = 0x4015, ProcessVariablesMenu = 0x3004;
 
         private readonly EngineFixture _engine;
 
@@ -32,6 +36,33 @@ namespace ConfigurationEngine.Tests
         }
 
         private WorkspaceHandle Device => _engine.Manager.GetWorkspaceHandle(WorkspaceId.Device);
+
+        /// <summary>The device's parameter set by symbol, as the configuration manager lists it.</summary>
+        private Dictionary<string, ParameterReference> Parameters()
+        {
+            var manager = _engine.Manager;
+            var set = EngineFixture.Call(
+                (cb, s) => manager.BeginGetParameterSet(new GetParameterSetSpecifier(new ConfigurationReferenceIdentifier(), EngineFixture.NewContext()), cb, s),
+                manager.EndGetParameterSet);
+            Assert.True(set.Status.IsSuccessful, set.Status.ToString());
+            return set.Parameters.Cast<ParameterReference>().ToDictionary(p => p.ParameterName);
+        }
+
+        private GetValueResult Read(DdItemReferenceIdentifier item)
+        {
+            var manager = _engine.Manager;
+            return EngineFixture.Call((cb, s) => manager.BeginGetValue(new GetValueSpecifier(item, Device, EngineFixture.NewContext()), cb, s), manager.EndGetValue);
+        }
+
+        private List<AttributeResult> Attributes(DdItemReferenceIdentifier item, params AttributeNameEnum[] names)
+        {
+            var manager = _engine.Manager;
+            var result = EngineFixture.Call(
+                (cb, s) => manager.BeginGetAttributes(new GetAttributesSpecifier(item, Device, names.Select(n => new AttributeSpecifier(n)), EngineFixture.NewContext()), cb, s),
+                manager.EndGetAttributes);
+            Assert.True(result.Status.IsSuccessful, result.Status.ToString());
+            return result.AttributeResults.ToList();
+        }
 
         [Fact]
         public void CreateConfiguration_ForTheHartDevice_GivesItsConfigurationManager()
@@ -64,6 +95,177 @@ namespace ConfigurationEngine.Tests
                 manager.EndGetTopLevelMenus);
             Assert.True(menus.Status.IsSuccessful, menus.Status.ToString());
             Assert.NotEmpty(menus.Menus);
+        }
+    
+        [Fact]
+        public void Browse_AMenusChildren_AreItsItems()
+        {
+            // the items of a menu are the children of its Items keyword, asked as the engine's transfer walks a menu
+            var items = new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Items, new CompoundKey(new List<ReferenceIdentifierElement>
+            {
+                new ReferenceIdentifierElement(ItemTypeEnum.Menu, ProcessVariablesMenu), new ReferenceIdentifierElement(ItemTypeEnum.Items, 0u)
+            }));
+            var manager = _engine.Manager;
+            var children = EngineFixture.Call(
+                (cb, s) => manager.BeginGetChildren(new GetChildrenSpecifier(items, Device, EngineFixture.NewContext()), cb, s), manager.EndGetChildren);
+
+            Assert.True(children.Status.IsSuccessful, children.Status.ToString());
+            var entries = children.Children.Cast<Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference>().ToList();
+            Assert.Equal(new[] { Pressure, PvUnit, LoopCurrent },
+                entries.Select(e => ((IdedItemReferenceIdentifier)e.Identifier).AttributeAccessKey.KeyElements.Last().ItemId));
+            Assert.All(entries, e => Assert.IsType<Variable>(e.DdItem));
+            Assert.True(entries[0].Qualifier.HasFlag(ItemQualifierEnum.ReadOnlyItem) && entries[0].Qualifier.HasFlag(ItemQualifierEnum.DisplayValueItem));
+        }
+
+        [Fact]
+        public void Browse_TheParameterSet_ListsTheDevicesVariables()
+        {
+            var parameters = Parameters();
+
+            Assert.Contains("pressure", parameters.Keys);
+            Assert.Contains("tag", parameters.Keys);
+            Assert.Equal(Pressure, ((IdedItemReferenceIdentifier)parameters["pressure"].Identifier).AttributeAccessKey.KeyElements.Last().ItemId);
+            Assert.All(parameters.Values, p => Assert.IsType<Variable>(p.DdItem));
+        }
+
+        [Fact]
+        public void Attributes_OfThePv_GiveItsLabelAndRange()
+        {
+            var results = Attributes(Parameters()["pressure"].Identifier, AttributeNameEnum.Label, AttributeNameEnum.MinMaxValues);
+
+            var label = results.Single(r => r.AttributeName == AttributeNameEnum.Label);
+            Assert.True(label.Status.IsSuccessful, label.Status.ToString());
+            Assert.Equal("Pressure", label.Value);
+            var range = results.Single(r => r.AttributeName == AttributeNameEnum.MinMaxValues);
+            Assert.True(range.Status.IsSuccessful, range.Status.ToString());
+            var pair = Assert.Single((IEnumerable<MinMaxPair>)range.Value);
+            Assert.Equal(-100.0, Convert.ToDouble(pair.MinValue));
+            Assert.Equal(400.0, Convert.ToDouble(pair.MaxValue));
+        }
+
+        [Fact]
+        public void Attributes_VariableTypes_OfTheDescriptionsTypes()
+        {
+            var parameters = Parameters();
+            VariableTypeEnum TypeOf(string symbol) => (VariableTypeEnum)Attributes(parameters[symbol].Identifier, AttributeNameEnum.VariableType)
+                .Single(r => r.AttributeName == AttributeNameEnum.VariableType).Value;
+
+            Assert.Equal(VariableTypeEnum.Float, TypeOf("pressure"));
+            Assert.Equal(VariableTypeEnum.PackedAscii, TypeOf("tag"));
+            Assert.Equal(VariableTypeEnum.Date, TypeOf("date"));
+            Assert.Equal(VariableTypeEnum.BitEnumerated, TypeOf("device_status"));
+            Assert.Equal(VariableTypeEnum.Enumerated, TypeOf("pv_unit"));
+        }
+
+        [Fact]
+        public void ReadOnline_ThePvTagAndDate_AsTheSimulatedDeviceHoldsThem()
+        {
+            var parameters = Parameters();
+
+            var pv = Read(parameters["pressure"].Identifier);
+            Assert.True(pv.Status.IsSuccessful, pv.Status.ToString());
+            Assert.Equal(QualityEnum.Good, pv.Value.Quality.Quality);
+            Assert.InRange(Convert.ToDouble(pv.Value.Data), 45.0, 55.0);   // the simulated device's triangle wave
+
+            var tag = Read(parameters["tag"].Identifier);
+            Assert.True(tag.Status.IsSuccessful, tag.Status.ToString());
+            Assert.Equal("PT-301", Convert.ToString(tag.Value.Data).TrimEnd());
+
+            var date = Read(parameters["date"].Identifier);
+            Assert.True(date.Status.IsSuccessful, date.Status.ToString());
+            Assert.Equal(new DateTime(2024, 3, 15), date.Value.Data);
+        }
+    
+        [Fact]
+        public void Write_TheTag_IsCommittedToTheDeviceWithCommand18()
+        {
+            var parameters = Parameters();
+            var tag = parameters["tag"].Identifier;
+            try
+            {
+                Assert.True(Set(tag, "PT-3X1").Status.IsSuccessful);
+                var commit = Commit();
+                Assert.True(commit.Status.IsSuccessful, commit.Status.ToString());
+
+                // a configuration made afresh reads the device itself, not this one's cache
+                Assert.Equal("PT-3X1", Convert.ToString(ReadFresh(tag).Value.Data).TrimEnd());
+            }
+            finally
+            {
+                Set(tag, "PT-301");
+                Commit();
+            }
+        }
+
+        [Fact]
+        public void Write_DiscardChanges_DropsAnEdit()
+        {
+            var descriptor = Parameters()["descriptor"].Identifier;
+            var before = Convert.ToString(Read(descriptor).Value.Data);
+
+            Assert.True(Set(descriptor, "EDITED").Status.IsSuccessful);
+            Assert.Equal("EDITED", Convert.ToString(Read(descriptor, WorkspaceId.Edit).Value.Data).TrimEnd());
+            var manager = _engine.Manager;
+            var discard = EngineFixture.Call((cb, s) => manager.BeginDiscardChanges(new DiscardChangesSpecifier(EngineFixture.NewContext()), cb, s), manager.EndDiscardChanges);
+
+            Assert.True(discard.Status.IsSuccessful, discard.Status.ToString());
+            Assert.Equal(before, Convert.ToString(Read(descriptor, WorkspaceId.Edit).Value.Data));
+            Assert.Equal("SIM PRESSURE", before.TrimEnd());
+        }
+
+        [Fact]
+        public void Scan_TheDevice_ReadsItsParametersWithProgress()
+        {
+            var manager = _engine.Manager;
+            var scan = EngineFixture.Call(
+                (cb, s) => manager.BeginScanDevice(new ScanDeviceSpecifier(new SystemId(EngineFixture.Device), EngineFixture.NewContext()), cb, s), manager.EndScanDevice);
+            Assert.True(scan.Status.IsSuccessful, scan.Status.ToString());
+
+            var progress = EngineFixture.Call(
+                (cb, s) => manager.BeginGetScanDeviceProgress(new GetScanDeviceProgressSpecifier(EngineFixture.NewContext()), cb, s), manager.EndGetScanDeviceProgress);
+            Assert.True(progress.Status.IsSuccessful, progress.Status.ToString());
+            Assert.False(progress.ScanDeviceProgress.IsInProgress);
+            Assert.True(progress.ScanDeviceProgress.ScannableParametersCount > 0);
+            Assert.Equal(progress.ScanDeviceProgress.ScannableParametersCount, progress.ScanDeviceProgress.ScannedParametersCount);
+        }
+
+        private SetValueResult Set(DdItemReferenceIdentifier item, object value)
+        {
+            var manager = _engine.Manager;
+            return EngineFixture.Call(
+                (cb, s) => manager.BeginSetValue(new SetValueSpecifier(item, value, manager.GetWorkspaceHandle(WorkspaceId.Edit), EngineFixture.NewContext()), cb, s),
+                manager.EndSetValue);
+        }
+
+        private CommitChangesResult Commit()
+        {
+            var manager = _engine.Manager;
+            return EngineFixture.Call((cb, s) => manager.BeginCommitChanges(new CommitChangesSpecifier(EngineFixture.NewContext()), cb, s), manager.EndCommitChanges);
+        }
+
+        private GetValueResult Read(DdItemReferenceIdentifier item, WorkspaceId workspace)
+        {
+            var manager = _engine.Manager;
+            return EngineFixture.Call(
+                (cb, s) => manager.BeginGetValue(new GetValueSpecifier(item, manager.GetWorkspaceHandle(workspace), EngineFixture.NewContext()), cb, s), manager.EndGetValue);
+        }
+
+        private GetValueResult ReadFresh(DdItemReferenceIdentifier item)
+        {
+            var created = _engine.Stack.ConfigurationFactory.CreateConfiguration(new CreateConfigurationSpecifier(
+                new Velledex.CCS.Common.Data.View.DeviceOnlineView(new SystemId(EngineFixture.Device)), EngineFixture.NewContext(), _engine.Prompts, null));
+            Assert.True(created.Status.IsSuccessful, created.Status.ToString());
+            var manager = created.ConfigurationManager;
+            try
+            {
+                return EngineFixture.Call(
+                    (cb, s) => manager.BeginGetValue(new GetValueSpecifier(item, manager.GetWorkspaceHandle(WorkspaceId.Device), EngineFixture.NewContext()), cb, s),
+                    manager.EndGetValue);
+            }
+            finally
+            {
+                (manager as IDisposable)?.Dispose();
+            }
         }
     }
 }

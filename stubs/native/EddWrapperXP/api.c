@@ -450,7 +450,7 @@ static void add_enumerations(Arena *a, RefList *l, const Item *var, const char *
 }
 
 enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
-       A_SIZE = 10, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
+       A_SCALING_FACTOR = 9, A_SIZE = 10, A_TIME_SCALE = 19, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
        A_DEFINITION = 23, A_KEYWORDS = 200, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
        A_VISIBILITY = 255 };
 
@@ -473,7 +473,8 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
     if (kind == A_MENU_ITEMS) {
         for (int i = 0; i < it->nentries; i++) {
             RefMember *r = item_ref(&a, it->entries[i].item);
-            ref_feature_add(&a, r, F_MENU_QUAL, v_u32(&a, it->entries[i].qualifiers), 1);
+            ref_feature_add(&a, r, F_MENU_QUAL, v_i32(&a, (int32_t)it->entries[i].qualifiers), 1);
+            ref_feature_add(&a, r, F_INDEX, v_u32(&a, (uint32_t)i), 1);
             list_add(l, r);
         }
     } else if (kind == A_MEMBERS) {
@@ -509,6 +510,9 @@ static int attribute(Arena *a, Engine *e, const Item *it, int attr, const char *
     /* enumerated attributes (type, handling) are the engine's int enums */
     case A_TYPE: if (!isVar) break; *out = v_i32(a, it->ptype); return 0;
     case A_SIZE: if (!isVar) break; *out = v_u32(a, (uint32_t)it->size); return 0;
+    /* the description gives neither: the defaults, a factor of 1 and no time scale */
+    case A_SCALING_FACTOR: if (!isVar) break; *out = v_dbl(a, 1.0); return 0;
+    case A_TIME_SCALE: if (!isVar) break; *out = v_i32(a, 0); return 0;
     case A_HANDLING: if (!isVar) break; *out = v_i32(a, (int32_t)it->handling); return 0;
     case A_UNITS: if (!it->unit) break; *out = v_str(a, translate(it->unit, lang)); return 0;
     case A_DISPLAY_FORMAT: case A_EDIT_FORMAT: if (!it->format) break; *out = v_str(a, strdup(it->format)); return 0;

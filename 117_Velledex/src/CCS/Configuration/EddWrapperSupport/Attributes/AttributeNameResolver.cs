@@ -164,7 +164,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUM_VALUE, AttributeNameEnum.EnumValue },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RESP_CODES, AttributeNameEnum.ResponseCodes },
             {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_READ_HANDLING, AttributeNameEnum.ReadHandling },
-            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_WRITE_HANDLING, AttributeNameEnum.WriteHandling }
+            {WrapperAttributeEnum.WRAPPER_ATTRIBUTE_WRITE_HANDLING, AttributeNameEnum.WriteHandling },
+            {WrapperAttributeEnum.ClassAttr, AttributeNameEnum.Class },
+            {WrapperAttributeEnum.VariableType, AttributeNameEnum.VariableType },
+            {WrapperAttributeEnum.VariableSize, AttributeNameEnum.VariableSize },
+            {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale }
         };
 
         /// <summary>
@@ -221,7 +225,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.EnumValue, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_ENUM_VALUE },
             {AttributeNameEnum.ResponseCodes, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_RESP_CODES },
             {AttributeNameEnum.WriteHandling, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_WRITE_HANDLING },
-            {AttributeNameEnum.ReadHandling, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_READ_HANDLING }
+            {AttributeNameEnum.ReadHandling, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_READ_HANDLING },
+            {AttributeNameEnum.ShortLabel, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_LABEL },
+            {AttributeNameEnum.Class, WrapperAttributeEnum.ClassAttr },
+            {AttributeNameEnum.VariableType, WrapperAttributeEnum.VariableType },
+            {AttributeNameEnum.VariableSize, WrapperAttributeEnum.VariableSize },
+            {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale }
         };
 
         /// <summary>

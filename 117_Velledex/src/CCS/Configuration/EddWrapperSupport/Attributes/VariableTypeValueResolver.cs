@@ -38,6 +38,16 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 { EddWrapper.ParamType.MAX_TYPE, VariableTypeEnum.Max_type },
                 { EddWrapper.ParamType.LAST_TYPE, VariableTypeEnum.Last_type },
                 { EddWrapper.ParamType.OBJECT, VariableTypeEnum.Object },
+                { EddWrapper.ParamType.vtBitEnumerated, VariableTypeEnum.BitEnumerated },
+                { EddWrapper.ParamType.vtIndex, VariableTypeEnum.Index },
+                { EddWrapper.ParamType.vtHartDateFormat, VariableTypeEnum.Date },
+                { EddWrapper.ParamType.vtTime, VariableTypeEnum.Time },
+                { EddWrapper.ParamType.vtDateAndTime, VariableTypeEnum.DateTime },
+                { EddWrapper.ParamType.vtDuration, VariableTypeEnum.Duration },
+                { EddWrapper.ParamType.vtEUC, VariableTypeEnum.Euc },
+                { EddWrapper.ParamType.vtOctetString, VariableTypeEnum.Octet },
+                { EddWrapper.ParamType.vtVisibleString, VariableTypeEnum.Visible },
+                { EddWrapper.ParamType.vtTimeValue, VariableTypeEnum.TimeValue },
             };
 
         public IEnumerable<AttributeNameEnum> AttributeNames { get; private set; }

@@ -79,8 +79,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Blocks
 
         private EddServiceReference MakeReferenceIdentifierForBlock(uint blockItemId, uint blockIndex, string blockName, BlockTypeEnum blockType, uint profileNumber)
         {
-            var idElement = new ReferenceIdentifierElement(ItemTypeEnum.BLOCK_ITEM_ID, blockItemId);
-            var indexElement = new ReferenceIdentifierElement(ItemTypeEnum.Index, blockIndex);
+            var idElement = new ReferenceIdentifierElement(ItemTypeEnum.BlockIndex, blockItemId);
+            var indexElement = new ReferenceIdentifierElement(ItemTypeEnum.Block, blockIndex);
             // The compound key orders the item id before the index.
             var blockKey = new CompoundKey(new List<ReferenceIdentifierElement>() { idElement, indexElement });
 
@@ -91,7 +91,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Blocks
             blockRefFeatureList.Add(FeatureType.BlockType, new Feature(FeatureType.BlockType, blockType, true));
             blockRefFeatureList.Add(FeatureType.ProfileNumber, new Feature(FeatureType.ProfileNumber, profileNumber, true));
             // Each feature is stored under the same FeatureType it carries.
-            return new EddServiceReference(new EddServiceReferenceIdentifier(ItemTypeEnum.Index, blockKey), blockRefFeatureList);
+            return new EddServiceReference(new EddServiceReferenceIdentifier(ItemTypeEnum.Block, blockKey), blockRefFeatureList);
         }
 
         /// <summary>

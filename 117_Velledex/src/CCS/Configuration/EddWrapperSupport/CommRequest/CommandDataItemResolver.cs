@@ -79,9 +79,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
         {
             CommandDataItem retVal;
 
-            // For constants, the Type feature holds the constant value itself, and its boxed
+            // For constants, the Value feature holds the constant value itself, and its boxed
             // runtime type decides which item kind is built.
-            object value = reference.LookUpFeature(FeatureType.Type).Value;
+            object value = reference.LookUpFeature(FeatureType.Value).Value;
 
             if (value is int)
             {

@@ -45,12 +45,15 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference
                 throw new ArgumentException(
                     "ddItemReferenceIdentifier is not IdedValueItemReferenceIdentifier or IDdAttributeAccessIdentifier.");
             }
-            // Aggregate and AttributeAccess elements are dropped from the path sent to the
+            // Aggregate and AttributeAccess elements, and an FF parameter's block elements (the
+            // engine is given the block as its instance), are dropped from the path sent to the
             // interpreter.
             for (i = 0; i < KeyElements.Count; i++)
             {
                 if (KeyElements[i].ItemType==ItemTypeEnum.Aggregate ||
-                    KeyElements[i].ItemType==ItemTypeEnum.AttributeAccess)
+                    KeyElements[i].ItemType==ItemTypeEnum.AttributeAccess ||
+                    KeyElements[i].ItemType==ItemTypeEnum.Block ||
+                    KeyElements[i].ItemType==ItemTypeEnum.BlockIndex)
                 {
                     KeyElements.RemoveAt(i);
                     // Setting i to -1 makes the loop's i++ restart the scan at 0 after each

@@ -62,6 +62,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.RefreshRelationCount,
                 AttributeNameEnum.RelationRefreshlist,
                 AttributeNameEnum.ScalingFactor,
+                AttributeNameEnum.VariableSize,
+                AttributeNameEnum.Validity,
                 AttributeNameEnum.TypeDefinition,
                 AttributeNameEnum.Value,
                 AttributeNameEnum.HandlingActions,

@@ -37,14 +37,15 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 {WrapperTimeScaleEnumerations.WrapperTimeScale_Milliseconds, TimeScaleEnum.WrapperTimeScale_Milliseconds},
                 {WrapperTimeScaleEnumerations.WrapperTimeScale_Seconds, TimeScaleEnum.WrapperTimeScale_Seconds},
                 {WrapperTimeScaleEnumerations.WrapperTimeScale_Minutes, TimeScaleEnum.WrapperTimeScale_Minutes},
-                {WrapperTimeScaleEnumerations.WrapperTimeScale_Hours, TimeScaleEnum.WrapperTimeScale_Hours }
+                {WrapperTimeScaleEnumerations.WrapperTimeScale_Hours, TimeScaleEnum.WrapperTimeScale_Hours },
+                {WrapperTimeScaleEnumerations.None, TimeScaleEnum.None }
             };
 
         public TimeScaleAttributeValueResolver()
         {
             AttributeNames = new List<AttributeNameEnum>
             {
-                AttributeNameEnum.TimeFormat
+                AttributeNameEnum.TimeScale
             };
         }
 

@@ -289,9 +289,7 @@ public class ConfigurationFactory : IConfigurationFactory
 #endif
             new ParameterReferenceBuilder(ddItemProviderLocator),
             new IndexedReferenceBuilder(ddItemProviderLocator),
-#if OVERLAPPING_REFERENCE_BUILDERS
             new ItemReferenceBuilder(ddItemProviderLocator, itemQualifierValueResolver),
-#endif
             new MemberReferenceBuilder(ddItemProviderLocator, _eddWrapperItemTypeResolver, (IVariableItemTypeResolver)_eddWrapperItemTypeResolver),
 #if OVERLAPPING_REFERENCE_BUILDERS
             new GenericReferenceBuilder(ddItemProviderLocator),

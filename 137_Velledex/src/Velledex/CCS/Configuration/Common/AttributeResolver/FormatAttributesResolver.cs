@@ -58,7 +58,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             try
             {
-                typeResult = FetchAttribute(allResults, AttributeNameEnum.Type, false);
+                typeResult = FetchAttribute(allResults, AttributeNameEnum.VariableType, false);
                 formatResult = FetchAttribute(allResults, _attributeName, true);
             }
             catch (Exception e)
@@ -249,7 +249,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             var attributeSpecifiers =
                 new List<AttributeSpecifier>
                 {
-                    new AttributeSpecifier(AttributeNameEnum.Type),
+                    new AttributeSpecifier(AttributeNameEnum.VariableType),
                     new AttributeSpecifier(AttributeNameEnum.VariableSize),
                     new AttributeSpecifier(_attributeName),
                     new AttributeSpecifier(AttributeNameEnum.TimeFormat),
@@ -269,7 +269,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 // A disposed service is turned into a single failed Type result so the caller
                 // reaches its missing-type path instead of seeing the exception.
                 var errorResult =
-                    new AttributeResult(new ConfigurationStatus(CommonStatus.ObjectDisposed), null, AttributeNameEnum.Type);
+                    new AttributeResult(new ConfigurationStatus(CommonStatus.ObjectDisposed), null, AttributeNameEnum.VariableType);
                 attrResults = new List<AttributeResult>
                 {
                     errorResult

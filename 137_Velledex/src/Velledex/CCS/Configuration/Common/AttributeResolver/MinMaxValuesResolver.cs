@@ -57,13 +57,13 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 var keyElementList = new List<ReferenceIdentifierElement>();
                 // Appending component 0 to the item's own key elements gives the key of subindex
                 // 0; for a key of two elements the new key has three.
-                var relativeSubindexKeyElement = new ReferenceIdentifierElement(ItemTypeEnum.Component, 0);
+                var relativeSubindexKeyElement = new ReferenceIdentifierElement(ItemTypeEnum.MinMaxValues, 0);
                 keyElementList.AddRange(ddItemIdentifier.AttributeAccessKey.KeyElements);
                 keyElementList.Add(relativeSubindexKeyElement);
 
                 var compoundKey = new CompoundKey(keyElementList);
 
-                var relativeItemIdentifier = new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Component, compoundKey);
+                var relativeItemIdentifier = new AttributeKeywordReferenceIdentifier(ItemTypeEnum.MinMaxValues, compoundKey);
 
                 var childrenSpecifier = new EddChildrenSpecifier(relativeItemIdentifier, context);
 

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Threading;
+using DeviceHost;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.View;
+using Velledex.CCS.Configuration.Interfaces.Results;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Xunit;
+
+namespace FfGpeConfiguration.Tests
+{
+    /// <summary>
+    /// DeviceHost's stack as it ships (DeviceHost.settings.xml): the handheld's FF channel (101) on the simulated segment
+    /// of stubs/native/FfLib and its HART master (060) on the simulated HART device, then the configuration engine (114's
+    /// ConfigurationBootStrapper) with DeviceHost's host services.
+    /// </summary>
+    public sealed class StackFixture : IDisposable
+    {
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
+
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "FfGpeConfiguration.Tests-" + Guid.NewGuid().ToString("N"));
+
+        public StackFixture()
+        {
+            Directory.CreateDirectory(_dir);
+            Settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
+            Settings.LogFolder = _dir;
+            Stack = new DeviceStack(Settings);
+            Stack.Start();
+        }
+
+        public DeviceHostSettings Settings { get; }
+
+        public DeviceStack Stack { get; }
+
+        public ActionConfigureCallback Prompts { get; } = new ActionConfigureCallback();
+
+        public static CallContext NewContext() => new CallContext(new UserContext("operator"), "en", 0, "operator");
+
+        /// <summary>Creates the online configuration of a device of the settings, as a host does.</summary>
+        public CreateConfigurationResult CreateOnline(string device) =>
+            Stack.ConfigurationFactory.CreateConfiguration(new CreateConfigurationSpecifier(new DeviceOnlineView(new SystemId(device)), NewContext(), Prompts, null));
+
+        /// <summary>Runs one Begin/End pair and waits for its end.</summary>
+        public static T Call<T>(Func<AsyncCallback, object, IAsyncResult> begin, Func<IAsyncResult, T> end)
+        {
+            var done = new ManualResetEventSlim();
+            var pending = begin(_ => done.Set(), null);
+            Assert.True(done.Wait(Timeout) || pending.IsCompleted, "the call did not complete");
+            return end(pending);
+        }
+
+        public void Dispose()
+        {
+            Stack.Shutdown();
+            try
+            {
+                Directory.Delete(_dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
