@@ -183,6 +183,7 @@ namespace Velledex.CCS.Common.Actions
         /// </summary>
         VariableActionFailed,
         Timeout,
+        InvalidReponse,
 
         // Other spellings of the members above.
         Cancel = UserAborted,

@@ -59,6 +59,16 @@ namespace Velledex.CCS.Common.Actions
         /// Action has been queued and cancelled.
         /// </summary>
         CancelledNotInvoked,
+        Confirm,
+        InvokeActionInvoked,
+        Interrupted,
+        Paused,
+        UserAborted,
+        Responding,
+        Failed,
+        Closed,
+        PendingComplete,
+        Error,
 
         // Other spellings of the members above.
         AlreadyActive = Running,

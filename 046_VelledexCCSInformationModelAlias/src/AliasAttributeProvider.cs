@@ -34,10 +34,10 @@ namespace Velledex.CCS.InformationModel.Aliasing
             var attributeReadResult = default(AttributeReadResult);
             var status = default(Status);
             var value = default(object);
-            var aliasNode = (IAliasNode)internalReadSpecifier.TargetNode;
+            var aliasNode = (IAliasNode)internalReadSpecifier.Node;
             var results = new List<AttributeReadResult>();
 
-            foreach (var attributeToRead in internalReadSpecifier.AttributesToRead)
+            foreach (var attributeToRead in internalReadSpecifier.AttributeNames)
             {
                 if (string.IsNullOrEmpty(attributeToRead))
                 {
@@ -55,7 +55,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
                         value = aliasNode.RelativeBrowsePath;
                         break;
                     default:
-                        throw new ArgumentException(String.Format("Attribute {0} does exists for this node {1}", attributeToRead, internalReadSpecifier.TargetNode.InternalName));
+                        throw new ArgumentException(String.Format("Attribute {0} does exists for this node {1}", attributeToRead, internalReadSpecifier.Node.BrowseName));
                 }
 
                 attributeReadResult.AttributeName = attribute;

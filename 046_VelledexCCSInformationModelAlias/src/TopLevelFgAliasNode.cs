@@ -19,13 +19,13 @@ namespace Velledex.CCS.InformationModel.Aliasing
 
         public TopLevelFgAliasNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager, IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
-            if (!nodeData.AdditionalData.ContainsKey("RelativeBrowsePathKey"))
+            if (!nodeData.Data.ContainsKey("RelativeBrowsePathKey"))
             {
                 throw new ArgumentException(String.Format("Menu Name not found in NodeData"), "nodeData");
             }
 
             // The cast throws if the stored value is not a string.
-            RelativeBrowsePath = (string)nodeData.AdditionalData["RelativeBrowsePathKey"];
+            RelativeBrowsePath = (string)nodeData.Data["RelativeBrowsePathKey"];
 
             // A null or empty path is rejected, so every constructed node has a non-empty
             // RelativeBrowsePath.

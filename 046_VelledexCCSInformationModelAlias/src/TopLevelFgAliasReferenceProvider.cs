@@ -37,7 +37,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
             {
                 // A failed fetch surfaces as a StatusException instead of an empty list, so
                 // browsing this node fails outright.
-                throw new StatusException(getTopLevelMenusResult.Status, String.Format("Bad status attempting to GetTopLevelMenus: Node {0}, with status {1}", sourceNode.InternalName, getTopLevelMenusResult.Status));
+                throw new StatusException(getTopLevelMenusResult.Status, String.Format("Bad status attempting to GetTopLevelMenus: Node {0}, with status {1}", sourceNode.BrowseName, getTopLevelMenusResult.Status));
             }
 
             foreach (var menu in getTopLevelMenusResult.Menus)
@@ -64,7 +64,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
                     // The menus are fetched on every lookup; nothing is cached.
                     var menuNames = GetMenuNames(sourceNode, callContext);
                     var sourceNodeAsTopologyElementNode = (ITopologyElementNode)sourceNode;
-                    var referenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.GetConfigInterface().TheSystem.SystemId(), sourceNodeAsTopologyElementNode.ReferenceIdentifier, targetBrowseName, menuNames);
+                    var referenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.View.AccessControlNode.SystemId, sourceNodeAsTopologyElementNode.Identifier, targetBrowseName, menuNames);
                     referenceInfo = CreateReferenceInfo(referenceMenuPath, targetBrowseName);
                     status = new Status(null, StatusType.Good, true);
                     break;
@@ -84,13 +84,13 @@ namespace Velledex.CCS.InformationModel.Aliasing
             var references = new List<ReferenceInfo>();
 
             var sourceNodeAsTopologyElementNode = (ITopologyElementNode)sourceNode;
-            var configureReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.GetConfigInterface().TheSystem.SystemId(), sourceNodeAsTopologyElementNode.ReferenceIdentifier, "Configure", menusNames);
+            var configureReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.View.AccessControlNode.SystemId, sourceNodeAsTopologyElementNode.Identifier, "Configure", menusNames);
             var configureReferenceInfo = CreateReferenceInfo(configureReferenceMenuPath, "Configure");
 
-            var processVariablesReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.GetConfigInterface().TheSystem.SystemId(), sourceNodeAsTopologyElementNode.ReferenceIdentifier, "ProcessVariables", menusNames);
+            var processVariablesReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.View.AccessControlNode.SystemId, sourceNodeAsTopologyElementNode.Identifier, "ProcessVariables", menusNames);
             var processVariablesReferenceInfo = CreateReferenceInfo(processVariablesReferenceMenuPath, "ProcessVariables");
 
-            var diagnosticsReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.GetConfigInterface().TheSystem.SystemId(), sourceNodeAsTopologyElementNode.ReferenceIdentifier, "Diagnostics", menusNames);
+            var diagnosticsReferenceMenuPath = _menuMappingResolver.GetOverridingMenu(sourceNodeAsTopologyElementNode.View.AccessControlNode.SystemId, sourceNodeAsTopologyElementNode.Identifier, "Diagnostics", menusNames);
             var diagnosticsReferenceInfo = CreateReferenceInfo(diagnosticsReferenceMenuPath, "Diagnostics");
             // Output order stays fixed as Configure, ProcessVariables, Diagnostics, which differs
             // from the case order in TryGetReferenceInfo.

@@ -19,13 +19,13 @@ namespace Velledex.CCS.InformationModel.Aliasing
 
         public VariableAliasNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager, IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
-            if (!nodeData.AdditionalData.ContainsKey("RelativeBrowsePathKey"))
+            if (!nodeData.Data.ContainsKey("RelativeBrowsePathKey"))
             {
                 throw new ArgumentException("Relative browse path not found in NodeData", "nodeData");
             }
 
             // The cast throws if the stored value is not a string.
-            RelativeBrowsePath = (string)nodeData.AdditionalData["RelativeBrowsePathKey"];
+            RelativeBrowsePath = (string)nodeData.Data["RelativeBrowsePathKey"];
 
             // Rejects a key that is present but null or empty, so RelativeBrowsePath is never
             // empty once the node is built.

@@ -128,7 +128,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
 
             // The index was range-checked against the same sequence, so the cast to int and the
             // list lookup cannot go out of bounds.
-            Reference reference = criticalParametersResult.CriticalParameterReferences.ToList()[(int)index];
+            var reference = criticalParametersResult.CriticalParameterReferences.ToList()[(int)index];
 
             // Only DD item types listed in SupportedDdItemToNodeTypeMap can be aliased. Any other
             // item type gives InvalidArgument, and validRefInfo stays null.
@@ -141,10 +141,10 @@ namespace Velledex.CCS.InformationModel.Aliasing
 
             GetParameterAncestorResult getAncestorResult =
                 ConfigurationSynchronousWrapper.GetParameterAncestors(
-                    setNode.RootObject.ConfigurationManager,
+                    setNode.TopologyElementNode.View.ConfigurationManager,
                     reference.Identifier,
                     callContext,
-                    setNode.RootObject.SystemId
+                    setNode.TopologyElementNode.WorkspaceHandle
                 );
 
             if (!getAncestorResult.Status.IsSuccessful)
@@ -157,7 +157,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
             string relativeBrowsePath = this.browsePathBuilder.BuildRelativeBrowsePath(getAncestorResult.References);
 
             validRefInfo = this.GetAliasReferenceInfo(
-                setNode.RootObject.ConfigurationManager,
+                setNode.TopologyElementNode.View.ConfigurationManager,
                 index.ToString(CultureInfo.InvariantCulture),
                 relativeBrowsePath,
                 requestedMenuObjtype
@@ -194,7 +194,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
             {
                 throw new StatusException(
                     getResult.Status,
-                    $"Bad status attempting to {nameof(ConfigurationSynchronousWrapper.GetCriticalParameters)}: for Node {sourceNode.Name}, with status {getResult.Status}"
+                    $"Bad status attempting to {nameof(ConfigurationSynchronousWrapper.GetCriticalParameters)}: for Node {sourceNode.BrowseName}, with status {getResult.Status}"
                 );
             }
 
@@ -209,17 +209,17 @@ namespace Velledex.CCS.InformationModel.Aliasing
                 // ancestor lookup is made per parameter. A single failure aborts the whole browse.
                 GetParameterAncestorResult getAncestorResult =
                     ConfigurationSynchronousWrapper.GetParameterAncestors(
-                        setNode.RootObject.ConfigurationManager,
+                        setNode.TopologyElementNode.View.ConfigurationManager,
                         getResult.CriticalParameterReferences.ToList()[index].Identifier,
                         callContext,
-                        setNode.RootObject.SystemId
+                        setNode.TopologyElementNode.WorkspaceHandle
                     );
 
                 if (!getAncestorResult.Status.IsSuccessful)
                 {
                     throw new StatusException(
                         getAncestorResult.Status,
-                        $"Bad status attempting to {nameof(ConfigurationSynchronousWrapper.GetParameterAncestors)}: for Node {sourceNode.Name}, with status {getAncestorResult.Status}"
+                        $"Bad status attempting to {nameof(ConfigurationSynchronousWrapper.GetParameterAncestors)}: for Node {sourceNode.BrowseName}, with status {getAncestorResult.Status}"
                     );
                 }
 
@@ -229,7 +229,7 @@ namespace Velledex.CCS.InformationModel.Aliasing
                 // SupportedDdItemToNodeTypeMap. Items of any DD type are listed, even though
                 // TryGetReferenceInfo would reject unsupported types for the same index.
                 ReferenceInfo referenceInfo = this.GetAliasReferenceInfo(
-                    setNode.RootObject.ConfigurationManager,
+                    setNode.TopologyElementNode.View.ConfigurationManager,
                     index.ToString(CultureInfo.InvariantCulture),
                     relativeBrowsePath,
                     new NodeType(
@@ -280,12 +280,12 @@ namespace Velledex.CCS.InformationModel.Aliasing
 
             return new ReferenceInfo
             (
-                (BaseReferenceType)Activator.CreateInstance(requestedMenuObjtype.ReferenceType),
+                (BaseReferenceType)Activator.CreateInstance(requestedMenuObjtype.BaseReferenceType),
                 new NodeInfo
                 (
-                    requestedMenuObjtype.ReferenceTypeBrowseName,
+                    requestedMenuObjtype.ParamNodeType,
                     name,
-                    (BaseObjectType)Activator.CreateInstance(requestedMenuObjtype.TypeDefinition),
+                    (BaseObjectType)Activator.CreateInstance(requestedMenuObjtype.ParamTypeDifinitionType),
                     map
                 )
             );

@@ -13,11 +13,11 @@ using Velledex.CCS.Common.Data;
 /// </summary>
 public class ProviderTypeRegistrar : IAddressSpaceRegistration
 {
-    private readonly IActivityRoot m_activityRoot;
-    private readonly IAttributeProviderHolder m_attributeProviderHolder;
+    private readonly ITypeLookup m_activityRoot;
+    private readonly ITypeMapper m_attributeProviderHolder;
 
 
-    public ProviderTypeRegistrar(IActivityRoot activityRoot, IAttributeProviderHolder attributeProviderHolder)
+    public ProviderTypeRegistrar(ITypeLookup activityRoot, ITypeMapper attributeProviderHolder)
     {
         m_activityRoot = activityRoot;
         m_attributeProviderHolder = attributeProviderHolder;
@@ -39,7 +39,7 @@ public class ProviderTypeRegistrar : IAddressSpaceRegistration
             if (!nodeType.IsSubclassOf(typeof(BaseNode)))
                 throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
 
-            m_activityRoot.AddReferenceProvider(nodeType, providerTypePackage.ProviderType);
+            m_activityRoot.RegisterMapping(nodeType, providerTypePackage.ProviderType);
         }
     }
 
@@ -61,7 +61,7 @@ public class ProviderTypeRegistrar : IAddressSpaceRegistration
                     throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
             }
 
-            m_attributeProviderHolder.AddNodeAttributeProvider(nodeType, attributeProviderTypePackage.ProviderType);
+            m_attributeProviderHolder.AddMapping(nodeType, attributeProviderTypePackage.ProviderType);
         }
     }
 }

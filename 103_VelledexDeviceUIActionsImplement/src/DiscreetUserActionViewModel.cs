@@ -62,7 +62,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                     // The lock is released in finally even if the ProcessState setter throws, so
                     // the error paths below can take it again.
                     ProcessStateLockObject.Enter();
-                    ProcessState = ActionProcessStateEnum.Processing;
+                    ProcessState = ActionProcessStateEnum.Ongoing;
                 }
                 finally
                 {
@@ -124,7 +124,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                                     try
                                     {
                                         ProcessStateLockObject.Enter();
-                                        ProcessState = ActionProcessStateEnum.Idle;
+                                        ProcessState = ActionProcessStateEnum.Created;
                                     }
                                     finally
                                     {
@@ -146,7 +146,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                                 try
                                 {
                                     ProcessStateLockObject.Enter();
-                                    ProcessState = ActionProcessStateEnum.Idle;
+                                    ProcessState = ActionProcessStateEnum.Created;
                                 }
                                 finally
                                 {
@@ -314,8 +314,8 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                 // States not listed here change nothing in the window beyond the base update.
                 switch (updateStateSpecifier.ActionState)
                 {
-                    case ActionStateEnum.Open:
-                    case ActionStateEnum.Executing:
+                    case ActionStateEnum.Created:
+                    case ActionStateEnum.Running:
                     case ActionStateEnum.Paused:
                         // Hides only between queued actions, and only if no prompt has been
                         // raised. A window shown for user input stays visible.
@@ -325,7 +325,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                         }
                         break;
 
-                    case ActionStateEnum.AwaitingResponse:
+                    case ActionStateEnum.WaitingForFeedback:
                     case ActionStateEnum.Responding:
                         // Waiting on or taking a response always shows the window, whatever the
                         // queue holds.
@@ -420,12 +420,12 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                 case ActionStateEnum.Completed:
                     if (IsItemsToProcessCollectionEmpty())
                     {
-                        ProcessState = ActionProcessStateEnum.Idle;
+                        ProcessState = ActionProcessStateEnum.Created;
                         IsBusy = false;
                     }
                     else
                     {
-                        ProcessState = ActionProcessStateEnum.Processing;
+                        ProcessState = ActionProcessStateEnum.Ongoing;
                     }
 
                     // A completion after a user abort is reported as Aborted.
@@ -442,7 +442,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                 // An abort the user did not request is reported as Completed. Only a user abort
                 // keeps the Aborted state.
                 case ActionStateEnum.Aborted:
-                    ProcessState = ActionProcessStateEnum.Idle;
+                    ProcessState = ActionProcessStateEnum.Created;
                     IsBusy = false;
                     if (IsActionUserAborted)
                     {

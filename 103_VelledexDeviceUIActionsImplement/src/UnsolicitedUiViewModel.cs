@@ -150,9 +150,9 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                             _actionUiRequestHandler.CloseWindow(updateStateSpecifier.ActionId);
                         }
                         break;
-                    case ActionStateEnum.InProgress:
-                    case ActionStateEnum.Requested:
-                    case ActionStateEnum.ReadyToComplete:
+                    case ActionStateEnum.Running:
+                    case ActionStateEnum.Queued:
+                    case ActionStateEnum.PendingComplete:
                         if (UiRequestedToUser)
                         {
                             _actionUiRequestHandler.ShowWindow(updateStateSpecifier.ActionId);
@@ -165,8 +165,8 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                             _actionUiRequestHandler.HideWindow(ActionClosingNotificationInfo.State);
                         }
                         break;
-                    case ActionStateEnum.Suspended:
-                    case ActionStateEnum.Held:
+                    case ActionStateEnum.Paused:
+                    case ActionStateEnum.WaitingForFeedback:
                         // Suspended and Held always show the window, whether or not the user was
                         // asked.
                         _actionUiRequestHandler.ShowWindow(updateStateSpecifier.ActionId);

@@ -107,7 +107,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
 
                     if (this.State != ActionStateEnum.PendingComplete &&
                         this.State != ActionStateEnum.Aborted &&
-                        this.State != ActionStateEnum.Idle &&
+                        this.State != ActionStateEnum.Created &&
                         this.State != ActionStateEnum.Error)
                     {
                         SendResponse(this.IsActionUserAborted, false);
@@ -164,7 +164,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
             try
             {
                 this.ProcessStateLockObject.Enter();
-                this.ProcessState = ActionProcessStateEnum.Free;
+                this.ProcessState = ActionProcessStateEnum.Ongoing;
             }
             finally
             {
@@ -288,7 +288,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                                 try
                                 {
                                     this.ProcessStateLockObject.Enter();
-                                    this.ProcessState = ActionProcessStateEnum.Free;
+                                    this.ProcessState = ActionProcessStateEnum.Ongoing;
                                 }
                                 finally
                                 {
@@ -340,7 +340,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
             // The handler unsubscribes before calling InvokeAction again. If a new scan is still
             // running, InvokeAction subscribes again with a fresh token, so each wait has one live
             // subscription.
-            this.ProcessState = ActionProcessStateEnum.Inactive;
+            this.ProcessState = ActionProcessStateEnum.Created;
             this.IsCancelAllowed = false;
             this.eventAggregator.GetEvent<ScanDeviceCompletedEvent>().Unsubscribe(this.scanDeviceCompletedEventSubscriptionToken);
             InvokeAction();

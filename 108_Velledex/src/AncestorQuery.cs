@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
-using Velledex.CCS.Communication.Interfaces.CommInterface;
 using Velledex.CCS.Common.Logging.Interfaces;
 using System.Diagnostics;
 using Velledex.CCS.Common.Status;
@@ -61,7 +60,7 @@ public class AncestorQuery
     /// <param name="index">Index of the next editPath to process.</param>
     private void StartGetParameterAncestorAsync(DdItemReferenceIdentifier editPath, int index)
     {
-        var request = new GetParameterAncestorSpecifier(connectionManager.Identifier, editPath, connectionManager.GetWorkspaceHandle(WorkspaceId.Active), callContext);
+        var request = new GetParameterAncestorSpecifier(connectionManager.Identifier, editPath, connectionManager.GetWorkspaceHandle(WorkspaceId.Edit), callContext);
         this.connectionManager.BeginGetParameterAncestor(request, this.ReadGetParameterAncestor, index);
     }
 

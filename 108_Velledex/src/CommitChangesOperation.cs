@@ -8,7 +8,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 
 /// <summary>
 /// Commits all pending changes of a view and turns the result into one ViewCommitChangesResult with
@@ -36,18 +35,18 @@ public class CommitChangesOperation : ResultOperationBase<ViewCommitChangesResul
     /// The passed context is ignored; the commit always runs with the context given at
     /// construction.
     /// </summary>
-    public IAsyncResult BeginCommitChanges(CallContext unusedCallContext, AsyncCallback callback, object asyncState)
+    public override IAsyncResult BeginEndRun(CallContext unusedCallContext, AsyncCallback callback, object asyncState)
     {
-        return view.BeginCommitAllChanges(context, callback, asyncState);
+        return view.BeginCommitChanges(context, callback, asyncState);
     }
 
-    public IEnumerable<ViewCommitChangesResult> EndCommitChanges(IAsyncResult asyncResult)
+    public override IEnumerable<ViewCommitChangesResult> CompleteEndRun(IAsyncResult asyncResult)
     {
         // Always holds exactly one entry, whether the commit succeeded or threw.
         List<ViewCommitChangesResult> results = new List<ViewCommitChangesResult>();
         try
         {
-            CommitChangesResult viewResult = view.EndCommitAllChanges(asyncResult);
+            CommitChangesResult viewResult = view.EndCommitChanges(asyncResult);
             List<VariableCommitResult> variableCommitResults = new List<VariableCommitResult>();
             foreach (var variableCommitResult in viewResult.CommitVariableResults)
             {
@@ -63,7 +62,7 @@ public class CommitChangesOperation : ResultOperationBase<ViewCommitChangesResul
                 {
                     // Single() throws unless exactly one path comes back for the one identifier;
                     // that exception is caught below like any lookup failure.
-                    fdiOnlineViewCommitChangesResult.VariableBrowsePath = parameterBrowsePathBuilder.GetEditBrowsePaths(view, view.ViewReferenceIdentifier, context,
+                    fdiOnlineViewCommitChangesResult.VariableBrowsePath = parameterBrowsePathBuilder.GetEditBrowsePaths((IViewNode)view, ((IViewNode)view).ConfigurationManager, context,
                         new List<Velledex.CCS.Common.Data.ReferenceIdentifier.DdItemReferenceIdentifier>() { variableCommitResult.ReferenceIdentifier }).Single();
                 }
                 catch (System.Exception failedVariableCommitResultException)
@@ -86,7 +85,7 @@ public class CommitChangesOperation : ResultOperationBase<ViewCommitChangesResul
             // path failures logged above.
             ViewCommitChangesResult viewCommitChangesResult = new ViewCommitChangesResult
             {
-                ViewName = view.ViewName
+                ViewName = ((IViewNode)view).BrowseName
             };
             viewCommitChangesResult.Status = viewResult.Status;
             viewCommitChangesResult.VariableCommitResults = variableCommitResults;

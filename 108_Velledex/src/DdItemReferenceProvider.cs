@@ -5,6 +5,7 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
@@ -73,18 +74,18 @@ public class DdItemReferenceProvider : IReferenceProvider
 					if (((Reference)parameterReference).DdItem is Variable)
 					{
 						VariableTypeEnum variableType;
-						status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext(), parameterReference, callContext, out variableType);
+						status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.WorkspaceHandle, parameterReference, callContext, out variableType);
 						if (!status.IsSuccessful)
 						{
 							return status;
 						}
-						return VariableReferenceProviderUtility.TryBuildVariableReference(parameterReference, setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetConstantNodeIdFactory(), setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext(), parameterReference.ParameterName, false, false, false, typeof(HasComponent), variableType, out validRefInfo);
+						return VariableReferenceProviderUtility.TryBuildVariableReference(parameterReference, setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.View.AccessControlNode, setNode.TopologyElementNode.WorkspaceHandle, parameterReference.ParameterName, false, false, false, typeof(HasComponent), variableType, out validRefInfo);
 					}
 
 					NodeType nodeType;
 					if (this.nodeTypesByDdItemType.TryGetValue(((Reference)parameterReference).DdItem.GetType(), out nodeType))
 					{
-						validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo((Reference)parameterReference, setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetConstantNodeIdFactory(), parameterReference.ParameterName, nodeType, setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext());
+						validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo((Reference)parameterReference, setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.View.AccessControlNode, parameterReference.ParameterName, nodeType, setNode.TopologyElementNode.WorkspaceHandle);
 						// The status here is the successful lookup status; the map lookup adds no
 						// status of its own.
 						return status;
@@ -121,19 +122,19 @@ public class DdItemReferenceProvider : IReferenceProvider
 			NodeType nodeType;
 			if (((Reference)parameterReference).DdItem is Variable)
 			{
-				Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext(), parameterReference, callContext, out variableType);
+				Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.WorkspaceHandle, parameterReference, callContext, out variableType);
 				if (!status.IsSuccessful)
 					throw new StatusException(status, "Unable to read VariableType Attribute");
 				// Because of the short-circuit, the filter only sees entries that were built
 				// successfully.
-				if (VariableReferenceProviderUtility.TryBuildVariableReference(parameterReference, setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetConstantNodeIdFactory(), setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext(), parameterReference.ParameterName, false, false, false, typeof(HasComponent), variableType, out id).IsSuccessful && filter.Validate(id))
+				if (VariableReferenceProviderUtility.TryBuildVariableReference(parameterReference, setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.View.AccessControlNode, setNode.TopologyElementNode.WorkspaceHandle, parameterReference.ParameterName, false, false, false, typeof(HasComponent), variableType, out id).IsSuccessful && filter.Validate(id))
 					referenceInfoList.Add(id);
 			}
 			else
 			{
 				if (this.nodeTypesByDdItemType.TryGetValue(((Reference)parameterReference).DdItem.GetType(), out nodeType))
 				{
-					ReferenceInfo referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetDeviceTypeNodeId(), setNode.GetMethodNodeManagerParameters().GetDeviceTypeParameters().GetConstantNodeIdFactory(), parameterReference.ParameterName, nodeType, setNode.GetMethodNodeManagerParameters().GetMethodInvocationContext());
+					ReferenceInfo referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, setNode.TopologyElementNode.View.ConfigurationManager, setNode.TopologyElementNode.View.AccessControlNode, parameterReference.ParameterName, nodeType, setNode.TopologyElementNode.WorkspaceHandle);
 					if (filter.Validate(referenceInfo))
 						referenceInfoList.Add(referenceInfo);
 				}
@@ -150,7 +151,7 @@ public class DdItemReferenceProvider : IReferenceProvider
 	{
 		GetParameterSetResult referencesResult = ConfigurationSynchronousWrapper.GetParameterSet(setNode, callContext);
 		if (!referencesResult.Status.IsSuccessful)
-			throw new StatusException(referencesResult.Status, string.Format("Bad status attempting to BeginGetParameterSet: Items reference for Node {0}, with status {1}", setNode.GetBrowseName(), referencesResult.Status));
+			throw new StatusException(referencesResult.Status, string.Format("Bad status attempting to BeginGetParameterSet: Items reference for Node {0}, with status {1}", ((INode)setNode).BrowseName, referencesResult.Status));
 		IEnumerable<Reference> references = referencesResult.Parameters;
 
 		return references;

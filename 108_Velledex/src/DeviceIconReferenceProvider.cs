@@ -3,7 +3,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;

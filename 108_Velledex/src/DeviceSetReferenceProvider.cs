@@ -1,4 +1,3 @@
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.InformationModel.Fdi.Nodes;

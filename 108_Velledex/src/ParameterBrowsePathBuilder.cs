@@ -3,8 +3,6 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
-using Velledex.CCS.Configuration.Interfaces.Queries;
-using Velledex.CCS.Configuration.Interfaces.Queries.Parameter;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using System;
@@ -77,7 +75,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
                 else
                 {
                     exception = new Velledex.CCS.Common.Status.StatusException(parameterAncestorResult.Status,
-                        $"Bad status attempting to GetParameterAncestors: for Node {viewNode.GetNodePath()}, with status {parameterAncestorResult.Status}");
+                        $"Bad status attempting to GetParameterAncestors: for Node {viewNode.BrowsePath}, with status {parameterAncestorResult.Status}");
                     paths.Clear();
                     break;
                 }
@@ -142,8 +140,8 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
     private string ProcessBrowsePath(IViewNode node, string action, string browsePath)
     {
         var set = GetSetForNode(node);
-        var containerName = node.GetContainer().GetName();
-        var nodeName = node.GetName();
+        var containerName = node.AccessControlNode.BrowseName;
+        var nodeName = node.BrowseName;
 
         var path = "/Objects";
         path = $"{path}/{set}";
@@ -174,7 +172,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
 
     private string GetSetForNode(INode node)
     {
-        var path = node.GetNodePath();
+        var path = node.BrowsePath;
         string foundSetName;
         bool deviceSetFound;
 

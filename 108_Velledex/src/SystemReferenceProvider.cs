@@ -6,7 +6,6 @@ using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.InformationModel.Framework.Common;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 

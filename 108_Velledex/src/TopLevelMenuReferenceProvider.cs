@@ -45,7 +45,7 @@ public class TopLevelMenuReferenceProvider : IReferenceProvider
         var menuReference = getTopLevelMenuByNameResult.Menu;
         var menu = (Menu)menuReference.DdItem;
         var menuNodeType = _TopLevelMenuMapping[typeof(Menu)];
-        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(menuReference, topologyElementNode.GetDeviceInfo().GetNodeTypeName(), topologyElementNode.GetDeviceInfo().GetDeviceType() ,menu.Name, menuNodeType, topologyElementNode.GetDdDeviceIdentity());
+        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(menuReference, topologyElementNode.View.ConfigurationManager, topologyElementNode.View.AccessControlNode ,menu.Name, menuNodeType, topologyElementNode.WorkspaceHandle);
         // Returns the lookup's own successful status, not a new one.
         return status;
     }
@@ -59,14 +59,14 @@ public class TopLevelMenuReferenceProvider : IReferenceProvider
         // StatusException, because this method has no status to return.
         if (!getTopLevelMenusResult.Status.IsSuccessful)
         {
-            throw new StatusException(getTopLevelMenusResult.Status, $"Bad status attempting to GetTopLevelMenus: for Node {sourceNode.GetName()}, with status {getTopLevelMenusResult.Status}");
+            throw new StatusException(getTopLevelMenusResult.Status, $"Bad status attempting to GetTopLevelMenus: for Node {sourceNode.BrowseName}, with status {getTopLevelMenusResult.Status}");
         }
 
         foreach (var menuReference in getTopLevelMenusResult.Menus)
         {
             var menu = (Menu)menuReference.DdItem;
             var menuNodeType = _TopLevelMenuMapping[typeof(Menu)];
-            var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(menuReference, topologyElementNode.GetDeviceInfo().GetNodeTypeName(), topologyElementNode.GetDeviceInfo().GetDeviceType(), menu.Name, menuNodeType, topologyElementNode.GetDdDeviceIdentity());
+            var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(menuReference, topologyElementNode.View.ConfigurationManager, topologyElementNode.View.AccessControlNode, menu.Name, menuNodeType, topologyElementNode.WorkspaceHandle);
             // The filter runs after each reference is built, so every menu is built even when it
             // is rejected.
             if (filter.Validate(refInfo))

@@ -16,18 +16,18 @@ public class AbortEditSubOperation : ResultOperationBase<Status>
         this.logger = logger;
     }
 
-    public IAsyncResult BeginEndRun(CallContext context, AsyncCallback callback, object state)
+    public override IAsyncResult BeginEndRun(CallContext context, AsyncCallback callback, object state)
     {
-        // The end-of-run step starts an evaluate call on the configuration service; CompleteEndRun
+        // The end-of-run step starts discarding the view's pending changes; CompleteEndRun
         // must receive the IAsyncResult returned here.
-        return configurationOperations.BeginEvaluate(context, callback, state);
+        return configurationOperations.BeginDiscardChanges(context, callback, state);
     }
 
-    public IEnumerable<Status> CompleteEndRun(IAsyncResult asyncResult)
+    public override IEnumerable<Status> CompleteEndRun(IAsyncResult asyncResult)
     {
         try
         {
-            return new Status[] { configurationOperations.EndEvaluate(asyncResult) };
+            return new Status[] { configurationOperations.EndDiscardChanges(asyncResult) };
         }
         catch (StatusException e)
         {

@@ -8,6 +8,11 @@ namespace Velledex.DeviceUI.Actions.Interfaces
         Created,
         Ongoing,
         Finish,
-        Closing
+        Closing,
+        Blocked,
+        WaitingForResponse,
+        ActionRequested,
+        ActionSubmissionAcknowledged,
+        ActionUiRequestUnfulfilled
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Velledex.DeviceUI.Actions.Common;
-using Velledex.DeviceUI.Actions.Events;
 
 
 namespace Velledex.DeviceUI.Actions.View

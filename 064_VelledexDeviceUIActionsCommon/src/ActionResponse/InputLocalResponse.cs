@@ -66,14 +66,14 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
             try
             {
                 object result = null;
-                AbortTypeEnum response = AbortTypeEnum.NotAborted;
+                AbortTypeEnum response = AbortTypeEnum.None;
 
                 // Any other value type, including null, is rejected even when the prompt was
                 // aborted.
                 if (actionResponseInfo.Value is IInputLocalVariable)
                 {
                     result = ((IInputLocalVariable)actionResponseInfo.Value).Value;
-                    response = AbortTypeEnum.NotAborted;
+                    response = AbortTypeEnum.None;
                 }
                 else
                 {

@@ -70,7 +70,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 // the value or IsAborted hold.
                 if (actionResponseInfo.IsVariableActionAborted)
                 {
-                    response = ParameterInputActionResponseCode.UserReject;
+                    response = ParameterInputActionResponseCode.UserAborted;
                 }
                 else if (!actionResponseInfo.IsAborted && actionResponseInfo.Value != null)
                 {
@@ -78,7 +78,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                     // response carries just the code.
                     if (actionResponseInfo.Value is IParameterViewModel)
                     {
-                        response = ParameterInputActionResponseCode.UserRespond;
+                        response = ParameterInputActionResponseCode.Success;
                     }
                     else
                     {

@@ -77,11 +77,11 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
 
                 // An aborted response is reported as user generated; the selection index is sent
                 // either way.
-                AbortTypeEnum abortType = AbortTypeEnum.Complete;
+                AbortTypeEnum abortType = AbortTypeEnum.None;
 
                 if (actionResponseInfo.IsAborted)
                 {
-                    abortType = AbortTypeEnum.UserGenerated;
+                    abortType = AbortTypeEnum.UserAbort;
                 }
 
                 //

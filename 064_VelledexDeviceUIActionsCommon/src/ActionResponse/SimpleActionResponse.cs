@@ -49,7 +49,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 // the DeviceUI. Respond with complete, or with user generated when aborted.
                 //
 
-                AbortTypeEnum abortType = AbortTypeEnum.Complete;
+                AbortTypeEnum abortType = AbortTypeEnum.None;
 
                 // On cancel, a pending delay timer is stopped before the response goes out, so it
                 // cannot fire after the user has cancelled.
@@ -60,7 +60,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                         ((IDelayRequest)actionResponseInfo.Value).StopTimer();
                     }
 
-                    abortType = AbortTypeEnum.UserGenerated;
+                    abortType = AbortTypeEnum.UserAbort;
                 }
 
                 //

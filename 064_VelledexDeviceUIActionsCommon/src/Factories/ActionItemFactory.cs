@@ -413,7 +413,7 @@ namespace Velledex.DeviceUI.Actions.Common.Factories
                         // services and renderer behavior passed down to the renderer.
                         uidRenderer = this._rendererBootstrapper.Bootstrap(
                             uid,
-                            LayoutFormat.Compact,
+                            LayoutFormat.Default,
                             this._logger,
                             this._hostServices,
                             this._rendererBehavior);

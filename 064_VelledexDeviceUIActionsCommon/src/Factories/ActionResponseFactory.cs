@@ -6,6 +6,8 @@ namespace Velledex.DeviceUI.Actions.Common.Factories
     using Velledex.CCS.Common.Logging.Interfaces;
     using Velledex.DeviceUI.Actions.Common.ActionResponse;
     using Velledex.DeviceUI.Actions.Interfaces;
+    using InputLocalResponse = Velledex.DeviceUI.Actions.Common.ActionResponse.InputLocalResponse;
+    using SimpleActionResponse = Velledex.DeviceUI.Actions.Common.ActionResponse.SimpleActionResponse;
 
     /// <Summary>
     /// The ActionResponseFactory

@@ -23,7 +23,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
     /// <summary>
     /// Represent the ActionViewModel and controls all the setting 
     /// </summary>
-    public abstract class ActionViewModel : BaseViewModel, IActionViewModel, IDisposable, IActionRequestCallback,
+    public abstract class ActionViewModel : BaseViewModel, Interfaces.IActionViewModel, IDisposable, IActionRequestCallback,
                                             IActionResponseSpecifier, IActionResponseObjectCallBack, IContainDynamicButtons,
                                             IPreEditActionsCompleteCallback, IRefreshActionsCompleteCallback,
                                             IPostEditActionsCompleteCallback
@@ -105,7 +105,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
             MenuLabel = "";
             Information = new ActionAdditionalInformationViewModel();
             ScanDeviceProgressTracker = scanDeviceProgressTracker;
-            ProcessState = ActionProcessStateEnum.Idle;
+            ProcessState = ActionProcessStateEnum.Created;
             // Busy with no Cancel until the server first reports a state.
             IsBusy = true;
             IsCancelAllowed = false;
@@ -148,7 +148,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
             Label = label;
             MenuLabel = "";
             Information = new ActionAdditionalInformationViewModel();
-            ProcessState = ActionProcessStateEnum.Idle;
+            ProcessState = ActionProcessStateEnum.Created;
             IsBusy = true;
             IsCancelAllowed = false;
             IsActionUserAborted = false;
@@ -516,8 +516,8 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                     GetType().Name),
             new List<string> { LOG_CATEGORY_ID }, TraceEventType.Information));
 
-            SendResponse((ProcessState != ActionProcessStateEnum.Finished) &&
-                         (ProcessState != ActionProcessStateEnum.Completed));
+            SendResponse((ProcessState != ActionProcessStateEnum.Finish) &&
+                         (ProcessState != ActionProcessStateEnum.Closing));
         }
 
         /// <summary>
@@ -583,7 +583,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                     if (abort)
                     {
                         if (State == ActionStateEnum.UserAborted &&
-                            ProcessState == ActionProcessStateEnum.Finished)
+                            ProcessState == ActionProcessStateEnum.Finish)
                         {
                             FinishAction();
                         }
@@ -594,12 +594,12 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                     }
                     else if (IsItemsToProcessCollectionEmpty())
                     {
-                        if (State == ActionStateEnum.Init)
+                        if (State == ActionStateEnum.Created)
                         {
                             InvokeAction();
                         }
-                        else if (ProcessState == ActionProcessStateEnum.Completed ||
-                                 ProcessState == ActionProcessStateEnum.Finished)
+                        else if (ProcessState == ActionProcessStateEnum.Closing ||
+                                 ProcessState == ActionProcessStateEnum.Finish)
                         {
                             FinishAction();
                         }
@@ -653,7 +653,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                         try
                         {
                             ProcessStateLockObject.Enter();
-                            ProcessState = ActionProcessStateEnum.InProgress;
+                            ProcessState = ActionProcessStateEnum.Ongoing;
                         }
                         finally
                         {
@@ -672,7 +672,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                     if (isVariableActionAborted)
                     {
                         State = ActionStateEnum.Aborted;
-                        ProcessState = ActionProcessStateEnum.Finished;
+                        ProcessState = ActionProcessStateEnum.Finish;
                         FinishAction();
                     }
                 }
@@ -708,14 +708,14 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 //checks the incoming action state and sets its next state accordingly
                 switch (state)
                 {
-                    case ActionStateEnum.Finished:
+                    case ActionStateEnum.Completed:
                         if (IsItemsToProcessCollectionEmpty() == false)
                         {
-                            ProcessState = ActionProcessStateEnum.InProgress;
+                            ProcessState = ActionProcessStateEnum.Ongoing;
                         }
                         else
                         {
-                            ProcessState = ActionProcessStateEnum.Finished;
+                            ProcessState = ActionProcessStateEnum.Finish;
                         }
 
                         if (IsActionUserAborted)
@@ -730,7 +730,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                         break;
 
                     case ActionStateEnum.Aborted:
-                        ProcessState = ActionProcessStateEnum.Finished;
+                        ProcessState = ActionProcessStateEnum.Finish;
 
                         if (IsActionUserAborted)
                         {
@@ -738,13 +738,13 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                         }
                         else
                         {
-                            State = ActionStateEnum.Finished;
+                            State = ActionStateEnum.Completed;
                         }
 
                         break;
 
                     default:
-                        ProcessState = ActionProcessStateEnum.InProgress;
+                        ProcessState = ActionProcessStateEnum.Ongoing;
                         State = state;
                         break;
                 }
@@ -779,7 +779,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
             if ((State == ActionStateEnum.Paused) ||
                 (State == ActionStateEnum.Confirm) ||
                 (State == ActionStateEnum.Aborted) ||
-                (State == ActionStateEnum.Finished))
+                (State == ActionStateEnum.Completed))
             {
                 IsBusy = false;
             }
@@ -788,7 +788,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 IsBusy = true;
             }
 
-            IsCancelAllowed = !IsBusy && (ProcessState == ActionProcessStateEnum.InProgress);
+            IsCancelAllowed = !IsBusy && (ProcessState == ActionProcessStateEnum.Ongoing);
         }
         #endregion
 
@@ -1376,7 +1376,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 switch (specifier.ActionState)
                 {
                     case ActionStateEnum.Aborted:
-                    case ActionStateEnum.Finished:
+                    case ActionStateEnum.Completed:
                     case ActionStateEnum.Interrupted:
                     {
                         // The prompt from a preceding InfoRequest stays visible through one state
@@ -1393,7 +1393,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
 
                         UpdateStatusFlags(specifier.ActionState);
 
-                        ProcessState = ActionProcessStateEnum.Completed;
+                        ProcessState = ActionProcessStateEnum.Closing;
 
                         lock (_responseObjectLockObject)
                         {

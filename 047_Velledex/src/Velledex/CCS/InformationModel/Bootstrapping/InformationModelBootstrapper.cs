@@ -29,6 +29,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
     using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     using Velledex.CCS.InformationModel.Implementation.Actions;
     using Velledex.CCS.InformationModel.Interfaces;
+    using ISubscriptionManager = Velledex.CCS.InformationModel.Framework.Core.Subscription.ISubscriptionManager;
 
     /// <summary>
     /// Controls the wiring of the Information Model
@@ -106,12 +107,12 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             IStatusSerializerAdapterWrapper statusSerializerWrapper = new StatusSerializerWrapper(statusSerializerAdapter);
             IDataSerializationAdapter dataSerializationAdapter = new DataSerializationBinding();
             DeviceActivityState deviceActivityState = new ReferenceProviderTypeRegistry();
-            ActivityContext activityContext = new DeviceCollectionAdapter();
-            INodeFactoryStorage nodeFactoryStorage = new UnsolicitedActionRegistry();
+            IReferenceStore activityContext = new SubscriptionRegistry();
+            IRootNodeIdProvider nodeFactoryStorage = new NodeIdGenerator();
             // A single nodeRegistry is created here and shared by nodeStore,
             // unsolicitedActionHandler, notificationHub, nodeBuilder and addressSpace, and it is
             // published as NodeRegistry.
-            INodeRegistry nodeRegistry = new NodeRegistryImpl(logger);
+            INodeRegistry nodeRegistry = new NodeRegistry(logger);
             INodeStore nodeStore = new NodeStoreImpl(nodeRegistry);
             IDeviceCommunicator deviceCommunicator = new DeviceMenuProvider(logger);
             // The pool is created with the value 100 and with settings.UsePrivateThreadPool.
@@ -119,11 +120,11 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // happens. The one pool is shared by unsolicitedActionHandler, notificationHub and
             // addressSpaceMonitor.
             InformationModelThreadPool threadPool = new InformationModelThreadPool(logger, 100, settings.UsePrivateThreadPool);
-            IActivityRoot activityRoot = new NodeCacheImpl();
-            IDeviceSubscriptionHandler deviceSubscriptionHandler = new SubscriptionRegistry();
+            ITypeLookup activityRoot = new TypeRelationCache();
+            ISubscriptionManager2 deviceSubscriptionHandler = new SubscriptionRegistry();
             // These four providers are used only by parameterBrowsePathBuilder. Only
             // DotNetReferenceProvider needs dotNetWrapper.
-            var menuMappingProviders = new List<IMenuMappingProvider>()
+            var menuMappingProviders = new List<IReferenceNodeTypes>()
             {
                 new ArrayReferenceProvider(),
                 new CollectionReferenceProvider(),
@@ -245,13 +246,13 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // parameterBrowsePathBuilder uses the four menuMappingProviders and is shared by
             // contentNotifier, referenceProviderFactory, notificationHub, actionRequestHub and
             // informationModelFactory.
-            IParameterBrowsePathBuilder parameterBrowsePathBuilder = new ParameterBrowsePathBuilderImpl(menuMappingProviders, logger);
+            IParameterBrowsePathBuilder parameterBrowsePathBuilder = new ParameterBrowsePathBuilder(menuMappingProviders, logger);
             IMenuNodeSource menuNodeSource = new ResourceProviderBinding(activityContext);
             IMenuEntryProvider menuEntryProvider = new WorkspaceReferenceRouter(workspaceNodeProviders);
             IMenuPresenter menuPresenter = new MenuStateProvider(logger);
             IResourceAccessor resourceAccessor = new NodeAttributeRouter(menuMappingStrategyBindings);
             IAliasResolver aliasResolver = new ReferenceRouter(referenceProviderRegistrations);
-            IDeviceInfoProvider deviceInfoProvider = new DeviceInfoStore(logger);
+            ILoggingFactory deviceInfoProvider = new LoggingFactory(logger);
             // menuMappingStrategies comes from the caller and is passed through unchanged. The
             // bindings built locally in menuMappingStrategyBindings go to resourceAccessor
             // instead.
@@ -259,12 +260,12 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // contentNotifier receives parameterBrowsePathBuilder and deviceInfoProvider, the same
             // instances used by subscriptionDispatcher and published as
             // ParameterBrowsePathBuilder.
-            IContentNotifier contentNotifier = new IContentNotifier(logger, notificationService, parameterBrowsePathBuilder, deviceInfoProvider, deviceInformationService);
-            INodeBuilderHelper nodeBuilderHelper = new ContentNotifierImpl(logger);
+            NodeFactory contentNotifier = new NodeFactory(logger, notificationService, parameterBrowsePathBuilder, deviceInfoProvider, deviceInformationService);
+            IResponseCallbackFactory nodeBuilderHelper = new ResponseCallbackFactory(logger);
             // unsolicitedActionHandler receives the shared threadPool and nodeRegistry. It is also
             // given to referenceProviderFactory and actionRequestHub, and published twice as a
             // manager.
-            IUnsolicitedActionHandler unsolicitedActionHandler = new IUnsolicitedActionHandler(
+            UnsolicitedUiActionManager unsolicitedActionHandler = new UnsolicitedUiActionManager(
                 logger,
                 threadPool,
                 nodeBuilderHelper,
@@ -278,7 +279,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // referenceProviderFactory is built before the provider registrations in
             // RegisterProviders, and it is published as ReferenceProviderFactory. It takes the
             // unsolicitedActionHandler built just above, so that order must stay.
-            IReferenceProviderFactory referenceProviderFactory = new ReferenceProviderFactoryImpl(
+            IReferenceProviderFactory referenceProviderFactory = new ReferenceProviderFactory(
                 activityContext,
                 deviceCollectionService,
                 templateCollectionService,
@@ -292,7 +293,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // notificationHub shares threadPool, nodeBuilderHelper, activityContext and
             // nodeRegistry with unsolicitedActionHandler, so work queued by either runs on the
             // same pool.
-            NotificationHub notificationHub = new NotificationHub(
+            DeviceActionManagerProvider notificationHub = new DeviceActionManagerProvider(
                 logger,
                 threadPool,
                 nodeBuilderHelper,
@@ -305,24 +306,24 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // two activity handlers and informationModelFactory, so writes from all of them go
             // through the same object.
             IConfigurationWriter configurationWriter = new DataSerializationService(statusSerializerAdapter, logger, dataSerializationService);
-            // The three node resource providers are passed in this order:
-            // DotNetNodeResourceProvider, NodeResourceProvider, DotNetResourceProvider.
+            // The three protocol request builders are passed in this order:
+            // HartProtocolHandler, FfTransferMessageConverter, GpeMessageTranslator.
             // dotNetWrapper is shared by the first and last.
-            IActionRequestBinder actionRequestBinder = new ResourceProviderCollection(
-                new List<INodeResourceProvider>()
+            IProtocolProvider actionRequestBinder = new ProtocolResolver(
+                new List<IRequestBuilder>()
                 {
-                    new DotNetNodeResourceProvider(dotNetWrapper),
-                    new NodeResourceProvider(),
-                    new DotNetResourceProvider(dotNetWrapper)
+                    new HartProtocolHandler(dotNetWrapper),
+                    new FfTransferMessageConverter(),
+                    new GpeMessageTranslator(dotNetWrapper)
                 },
                 deviceInformationService);
             // The adapter wraps notificationHub, and notificationHub is reached only through this
             // adapter, which actionRequestHub receives.
-            DeviceActionAdapter deviceActionAdapter = new DeviceActionAdapter(notificationHub);
+            IActionManagerResolver deviceActionAdapter = new SystemLocator(notificationHub);
             IBulkEditAccessor bulkEditAccessor = new BulkEditDataSourceAdapter(bulkEditDataSourceAccess, logger);
             // actionRequestHub is built without subscriptionManager or addressSpace. Both reach it
             // later through Attach, after they exist.
-            ActionRequestHub actionRequestHub = new ActionRequestHub(
+            RequestDispatcher actionRequestHub = new RequestDispatcher(
                 deviceActionAdapter,
                 logger,
                 configurationSettings,
@@ -336,12 +337,12 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 actionRequestBinder,
                 bulkEditAccessor);
 
-            IPublishHandlerFactoryImpl publishHandlerFactory = new IPublishHandlerFactoryImpl(logger);
+            PublishHandlerFactory publishHandlerFactory = new PublishHandlerFactory(logger);
             IDeviceRegistrationBinder deviceRegistrationBinder = new AddressSpaceRegistrationImpl(activityContext, statusSerializerAdapter);
             // registrationEngine takes seventeen collaborators. The same statusSerializerAdapter
             // also appears inside statusSerializerWrapper, so the engine reaches that adapter both
             // directly and through the wrapper.
-            IRegistrationEngine registrationEngine = new IRegistrationEngine(
+            UidGeneratorFactory registrationEngine = new UidGeneratorFactory(
                 activityContext,
                 validityRule,
                 deviceCommunicator,
@@ -397,7 +398,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // built after registrationTracker, blockManagementProvider, activityObserver,
             // validityChecker and deviceCollectionObserver, all of which it takes directly.
             // subscriptionManager and addressSpace are supplied later through Attach.
-            InformationModelFactoryCore informationModelFactory = new InformationModelFactoryCore(
+            AttributeProviderFactory informationModelFactory = new AttributeProviderFactory(
                 registrationTracker,
                 publishHandlerFactory,
                 blockManagementProvider,
@@ -422,8 +423,8 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 deviceInformationService);
             // The holder is built around informationModelFactory, so informationModelFactory must
             // exist before nodeBuilder, which needs the holder.
-            IAttributeProviderHolder attributeProviderHolder = new AttributeProviderFactoryImpl(informationModelFactory);
-            INodeBuilder nodeBuilder = new NodeFactoryImpl(
+            ITypeMapper attributeProviderHolder = new AttributeRegistry(informationModelFactory);
+            INodeBuilder nodeBuilder = new ProviderNodeBuilder(
                 nodeFactoryStorage,
                 contentNotifier,
                 referenceProviderFactory,
@@ -431,7 +432,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 activityRoot,
                 attributeProviderHolder,
                 informationModelFactory);
-            ISubscriptionPolicy subscriptionPolicy = new AddressSpaceRegistrationHub();
+            ISubscriptionListenerFactory subscriptionPolicy = new PublishingListenerFactory();
             // The registration object takes activityRoot and attributeProviderHolder, the same
             // instances given to nodeBuilder. Providers registered through it are visible to
             // nodeBuilder by sharing these objects, not by copying.
@@ -444,7 +445,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // nodeBuilder is attached here, but addressSpace is attached to the same
             // contentNotifier only at the end of the wiring. Until then contentNotifier holds only
             // nodeBuilder.
-            contentNotifier.Attach(nodeBuilder);
+            contentNotifier.NodeBuilder = nodeBuilder;
             // registrationEngine was built before registrationTracker, deviceMenuHandler and
             // menuTreeBuilder, which themselves take registrationEngine in their constructors.
             // This two-step pattern (construct with the engine, then Register back into it) closes
@@ -457,40 +458,40 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // addressSpace takes nodeBuilder and the same nodeRegistry that is published as
             // NodeRegistry. Nodes reached through AddressSpace and through NodeRegistry therefore
             // come from one registry.
-            IAddressSpace addressSpace = new AddressSpaceImpl(nodeBuilder, nodeRegistry, logger);
+            IAddressSpace addressSpace = new AddressSpace(nodeBuilder, nodeRegistry, logger);
             // subscriptionPolicy and deviceSubscriptionHandler are created only to be passed here.
             // This manager is their only holder in the shown wiring.
-            ISubscriptionManager subscriptionManager = new SubscriptionManagerImpl(deviceSubscriptionHandler, subscriptionPolicy, logger, userContextFactory, deviceInformationService);
+            ISubscriptionManager subscriptionManager = new InformationModelSubscriptionManager(deviceSubscriptionHandler, subscriptionPolicy, logger, deviceInformationService);
             // subscriptionDispatcher reads from addressSpace, so it can only be built after
             // addressSpace. deviceInfoProvider is the same instance that contentNotifier received.
-            ISubscriptionDispatcher subscriptionDispatcher = new SubscriptionDispatcherImpl(addressSpace, deviceInfoProvider);
+            IActionStarter subscriptionDispatcher = new DeviceActivityStarter(addressSpace);
             // The monitor takes actionRequestHub, the dispatcher and the shared threadPool. It is
             // built before activityManager because activityManager takes it as a constructor
             // argument.
-            IAddressSpaceMonitor addressSpaceMonitor = new SubscriptionMonitorImpl(actionRequestHub, subscriptionDispatcher, threadPool, logger);
+            IActionInvoker addressSpaceMonitor = new ActivityExecutor(actionRequestHub, subscriptionDispatcher, threadPool, logger);
             // publishHandlerFactory receives three sources in this order: addressSpaceMonitor,
             // subscriptionManager, addressSpace. publishHandlerFactory was handed to
             // informationModelFactory earlier, so it is already shared when sources are added.
-            publishHandlerFactory.AddSource(addressSpaceMonitor);
+            publishHandlerFactory.Context = addressSpaceMonitor;
             // subscriptionManager is attached to informationModelFactory and actionRequestHub
             // after both were constructed, because subscriptionManager is created after them.
             // Every object that needs it gets it through Attach rather than through its
             // constructor.
-            informationModelFactory.Attach(subscriptionManager);
-            publishHandlerFactory.AddSource(subscriptionManager);
-            actionRequestHub.Attach(subscriptionManager);
+            informationModelFactory.SubscriptionManager = subscriptionManager;
+            publishHandlerFactory.SubscriptionManager = subscriptionManager;
+            actionRequestHub.SetSubscriptionManager(subscriptionManager);
             // addressSpace can only be registered and attached once it exists, and it needs
             // nodeBuilder first. This is why all of its Register, Attach and AddSource calls are
             // grouped after its construction rather than with the other registrations.
-            registrationEngine.Register(addressSpace);
-            informationModelFactory.Attach(addressSpace);
-            publishHandlerFactory.AddSource(addressSpace);
-            actionRequestHub.Attach(addressSpace);
-            contentNotifier.Attach(addressSpace);
+            registrationEngine.AddressSpace = addressSpace;
+            informationModelFactory.AddressSpace = addressSpace;
+            publishHandlerFactory.AddressSpace = addressSpace;
+            actionRequestHub.SetAddressSpace(addressSpace);
+            contentNotifier.AddressSpace = addressSpace;
 
-            ActivityManagerImpl activityManager = new ActivityManagerImpl(addressSpace, addressSpaceMonitor, logger);
+            ActivityManager activityManager = new ActivityManager(addressSpace, addressSpaceMonitor, logger);
 
-            // One ActivityManagerImpl instance backs all three activity-manager properties, so
+            // One ActivityManager instance backs all three activity-manager properties, so
             // IActivityManager, ISubscriptionActivityManager and IAdministrationActivityManager
             // callers share its state. Replacing one property later does not replace the other
             // two.

@@ -145,90 +145,88 @@ namespace Velledex.CCS.InformationModel.Fdi
         public static GetTopLevelMenusResult GetTopLevelMenus(ITopologyElementNode topologyElementNode, CallContext context)
         {
             GetTopLevelMenuSpecifier specifier = new GetTopLevelMenuSpecifier(
-                topologyElementNode.ConfigurationReference,
+                topologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getTopLevelMenusAsyncResult = topologyElementNode.DdDevice.Connection.BeginGetTopLevelMenus(specifier, asyncResult => { }, null);
+            IAsyncResult getTopLevelMenusAsyncResult = topologyElementNode.View.ConfigurationManager.BeginGetTopLevelMenus(specifier, asyncResult => { }, null);
 
-            return topologyElementNode.DdDevice.Connection.EndGetTopLevelMenus(getTopLevelMenusAsyncResult);
+            return topologyElementNode.View.ConfigurationManager.EndGetTopLevelMenus(getTopLevelMenusAsyncResult);
         }
 
         /// <summary>
-        /// The lookup is keyed by the device connection's identifier plus the node's workspace
-        /// handle. The cast to ReferenceIdentifier throws InvalidCastException if the connection
-        /// identifier is of another type.
+        /// The lookup is keyed by the workspace node's identifier plus its workspace handle.
         /// </summary>
         public static GetTopLevelMenuByNameResult GetTopLevelMenuByName(ITopologyElementNode workspaceNode, string topLevelMenuName, CallContext context)
         {
             GetTopLevelMenuByNameSpecifier specifier = new GetTopLevelMenuByNameSpecifier(
-                (ReferenceIdentifier)workspaceNode.DdDevice.Connection.Identifier,
+                workspaceNode.Identifier,
                 workspaceNode.WorkspaceHandle,
                 topLevelMenuName,
                 context);
 
-            IAsyncResult getTopLevelMenuByNameAsyncResult = workspaceNode.DdDevice.Connection.BeginGetTopLevelMenuByName(specifier, asyncResult => { }, null);
+            IAsyncResult getTopLevelMenuByNameAsyncResult = workspaceNode.View.ConfigurationManager.BeginGetTopLevelMenuByName(specifier, asyncResult => { }, null);
 
-            return workspaceNode.DdDevice.Connection.EndGetTopLevelMenuByName(getTopLevelMenuByNameAsyncResult);
+            return workspaceNode.View.ConfigurationManager.EndGetTopLevelMenuByName(getTopLevelMenuByNameAsyncResult);
         }
 
         /// <summary>
         /// The parameter, reference-array, collection, unit-relation and refresh-relation set
         /// getters below share one shape. Each builds its specifier from the set node's
-        /// configuration reference and then waits on the device connection.
+        /// configuration reference and then waits on the view's configuration manager.
         /// </summary>
         public static GetParameterSetResult GetParameterSet(ISetNode parameterSetNode, CallContext context)
         {
             GetParameterSetSpecifier specifier = new GetParameterSetSpecifier(
-                parameterSetNode.ConfigurationReference.ConfigurationReference,
+                parameterSetNode.TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getParameterSetAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetParameterSet(specifier, asyncResult => { }, null);
+            IAsyncResult getParameterSetAsyncResult = parameterSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetParameterSet(specifier, asyncResult => { }, null);
 
-            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetParameterSet(getParameterSetAsyncResult);
+            return parameterSetNode.TopologyElementNode.View.ConfigurationManager.EndGetParameterSet(getParameterSetAsyncResult);
         }
 
         public static GetReferenceArraySetResult GetReferenceArraySet(ISetNode referenceArraySetNode, CallContext context)
         {
             GetReferenceArraySetSpecifier specifier = new GetReferenceArraySetSpecifier(
-                referenceArraySetNode.ConfigurationReference.ConfigurationReference,
+                referenceArraySetNode.TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getReferenceArraySetAsyncResult = referenceArraySetNode.ConfigurationReference.DdDevice.Connection.BeginGetReferenceArraySet(specifier, asyncResult => { }, null);
+            IAsyncResult getReferenceArraySetAsyncResult = referenceArraySetNode.TopologyElementNode.View.ConfigurationManager.BeginGetReferenceArraySet(specifier, asyncResult => { }, null);
 
-            return referenceArraySetNode.ConfigurationReference.DdDevice.Connection.EndGetReferenceArraySet(getReferenceArraySetAsyncResult);
+            return referenceArraySetNode.TopologyElementNode.View.ConfigurationManager.EndGetReferenceArraySet(getReferenceArraySetAsyncResult);
         }
 
         public static GetCollectionSetResult GetCollectionSet(ISetNode collectionSetNode, CallContext context)
         {
             GetCollectionSetSpecifier specifier = new GetCollectionSetSpecifier(
-                collectionSetNode.ConfigurationReference.ConfigurationReference,
+                collectionSetNode.TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getCollectionAsyncResult = collectionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetCollectionSet(specifier, asyncResult => { }, null);
+            IAsyncResult getCollectionAsyncResult = collectionSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetCollectionSet(specifier, asyncResult => { }, null);
 
-            return collectionSetNode.ConfigurationReference.DdDevice.Connection.EndGetCollectionSet(getCollectionAsyncResult);
+            return collectionSetNode.TopologyElementNode.View.ConfigurationManager.EndGetCollectionSet(getCollectionAsyncResult);
         }
 
         public static GetUnitRelationSetResult GetUnitRelationSet(ISetNode unitRelationSetNode, CallContext context)
         {
             GetUnitRelationSetSpecifier specifier = new GetUnitRelationSetSpecifier(
-                unitRelationSetNode.ConfigurationReference.ConfigurationReference,
+                unitRelationSetNode.TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getUnitRelationSetAsyncResult = unitRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetUnitRelationSet(specifier, asyncResult => { }, null);
+            IAsyncResult getUnitRelationSetAsyncResult = unitRelationSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetUnitRelationSet(specifier, asyncResult => { }, null);
 
-            return unitRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetUnitRelationSet(getUnitRelationSetAsyncResult);
+            return unitRelationSetNode.TopologyElementNode.View.ConfigurationManager.EndGetUnitRelationSet(getUnitRelationSetAsyncResult);
         }
 
         public static GetRefreshRelationSetResult GetRefreshRelationSet(ISetNode refreshRelationSetNode, CallContext context)
         {
             GetRefreshRelationSetSpecifier specifier = new GetRefreshRelationSetSpecifier(
-                refreshRelationSetNode.ConfigurationReference.ConfigurationReference,
+                refreshRelationSetNode.TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getRefreshRelationSetAsyncResult = refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetRefreshRelationSet(specifier, asyncResult => { }, null);
+            IAsyncResult getRefreshRelationSetAsyncResult = refreshRelationSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetRefreshRelationSet(specifier, asyncResult => { }, null);
 
-            return refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetRefreshRelationSet(getRefreshRelationSetAsyncResult);
+            return refreshRelationSetNode.TopologyElementNode.View.ConfigurationManager.EndGetRefreshRelationSet(getRefreshRelationSetAsyncResult);
         }
 
         /// <summary>
@@ -238,27 +236,27 @@ namespace Velledex.CCS.InformationModel.Fdi
         public static GetItemByNameResult GetUnitRelationByName(ISetNode unitRelationSetNode, string unitRelationName, CallContext context)
         {
             GetItemByNameSpecifier specifier = new GetItemByNameSpecifier(
-                unitRelationSetNode.ConfigurationReference.ConfigurationReference,
-                unitRelationSetNode.ConfigurationReference.WorkspaceHandle,
+                unitRelationSetNode.TopologyElementNode.Identifier,
+                unitRelationSetNode.TopologyElementNode.WorkspaceHandle,
                 unitRelationName,
                 context);
 
-            IAsyncResult getUnitRelationByNameAsyncResult = unitRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetUnitRelationByName(specifier, asyncResult => { }, null);
+            IAsyncResult getUnitRelationByNameAsyncResult = unitRelationSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetUnitRelationByName(specifier, asyncResult => { }, null);
 
-            return unitRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetUnitRelationByName(getUnitRelationByNameAsyncResult);
+            return unitRelationSetNode.TopologyElementNode.View.ConfigurationManager.EndGetUnitRelationByName(getUnitRelationByNameAsyncResult);
         }
 
         public static GetItemByNameResult GetRefreshRelationByName(ISetNode refreshRelationSetNode, string refreshRelationName, CallContext context)
         {
             GetItemByNameSpecifier specifier = new GetItemByNameSpecifier(
-                refreshRelationSetNode.ConfigurationReference.ConfigurationReference,
-                refreshRelationSetNode.ConfigurationReference.WorkspaceHandle,
+                refreshRelationSetNode.TopologyElementNode.Identifier,
+                refreshRelationSetNode.TopologyElementNode.WorkspaceHandle,
                 refreshRelationName,
                 context);
 
-            IAsyncResult getRefreshRelationByNameAsyncResult = refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.BeginGetRefreshRelationByName(specifier, asyncResult => { }, null);
+            IAsyncResult getRefreshRelationByNameAsyncResult = refreshRelationSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetRefreshRelationByName(specifier, asyncResult => { }, null);
 
-            return refreshRelationSetNode.ConfigurationReference.DdDevice.Connection.EndGetRefreshRelationByName(getRefreshRelationByNameAsyncResult);
+            return refreshRelationSetNode.TopologyElementNode.View.ConfigurationManager.EndGetRefreshRelationByName(getRefreshRelationByNameAsyncResult);
         }
 
         /// <summary>
@@ -268,46 +266,46 @@ namespace Velledex.CCS.InformationModel.Fdi
         public static GetParameterByNameResult GetParameterByName(ISetNode parameterSetNode, string parameterName, CallContext context)
         {
             GetParameterByNameSpecifier specifier = new GetParameterByNameSpecifier(
-                parameterSetNode.ConfigurationReference.ConfigurationReference,
-                parameterSetNode.ConfigurationReference.WorkspaceHandle,
+                parameterSetNode.TopologyElementNode.Identifier,
+                parameterSetNode.TopologyElementNode.WorkspaceHandle,
                 parameterName,
                 context);
 
-            IAsyncResult getParameterByNameAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetParameterByName(specifier, asyncResult => { }, null);
+            IAsyncResult getParameterByNameAsyncResult = parameterSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetParameterByName(specifier, asyncResult => { }, null);
 
-            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetParameterByName(getParameterByNameAsyncResult);
+            return parameterSetNode.TopologyElementNode.View.ConfigurationManager.EndGetParameterByName(getParameterByNameAsyncResult);
         }
 
         /// <summary>
         /// Action lookups go through IActionSetHolder rather than ISetNode, but they reach the
-        /// device connection the same way.
+        /// view's configuration manager the same way.
         /// </summary>
         public static GetActionSetResult GetActionSet(IActionSetHolder actionSetNode, CallContext context)
         {
             GetActionSetSpecifier specifier = new GetActionSetSpecifier(
-                actionSetNode.ConfigurationReference.ConfigurationReference,
+                actionSetNode.TopologyElementNode.Identifier,
                 context);
-            IAsyncResult getActionSetAsyncResult = actionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetActionSet(specifier, asyncResult => { }, null);
+            IAsyncResult getActionSetAsyncResult = actionSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetActionSet(specifier, asyncResult => { }, null);
 
-            return actionSetNode.ConfigurationReference.DdDevice.Connection.EndGetActionSet(getActionSetAsyncResult);
+            return actionSetNode.TopologyElementNode.View.ConfigurationManager.EndGetActionSet(getActionSetAsyncResult);
         }
 
         public static GetActionByNameResult GetActionByName(IActionSetHolder actionSetNode, string actionName, CallContext context)
         {
             GetActionByNameSpecifier specifier = new GetActionByNameSpecifier(
-                actionSetNode.ConfigurationReference.ConfigurationReference,
-                actionSetNode.ConfigurationReference.WorkspaceHandle,
+                actionSetNode.TopologyElementNode.Identifier,
+                actionSetNode.TopologyElementNode.WorkspaceHandle,
                 actionName,
                 context);
 
-            IAsyncResult getActionByNameAsyncResult = actionSetNode.ConfigurationReference.DdDevice.Connection.BeginGetActionByName(specifier, asyncResult => { }, null);
+            IAsyncResult getActionByNameAsyncResult = actionSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetActionByName(specifier, asyncResult => { }, null);
 
-            return actionSetNode.ConfigurationReference.DdDevice.Connection.EndGetActionByName(getActionByNameAsyncResult);
+            return actionSetNode.TopologyElementNode.View.ConfigurationManager.EndGetActionByName(getActionByNameAsyncResult);
         }
 
         /// <summary>
         /// Like GetChildren, this goes through the node's configuration manager rather than the
-        /// device connection.
+        /// workspace view's configuration manager.
         /// </summary>
         public static GetChildResult GetChildByName(IConfigurationNode configurationNode, Reference reference, string browseName, CallContext callContext)
         {
@@ -323,20 +321,20 @@ namespace Velledex.CCS.InformationModel.Fdi
         }
 
         /// <summary>
-        /// The specifier is keyed by the device connection's identifier, not by the set's own
-        /// reference. The result therefore covers the whole connection in the node's workspace,
+        /// The specifier is keyed by the configuration manager's identifier, not by the set's own
+        /// reference. The result therefore covers the whole configuration in the node's workspace,
         /// whichever set node is passed.
         /// </summary>
         public static GetCriticalParametersResult GetCriticalParameters(ISetNode parameterSetNode, CallContext context)
         {
             GetCriticalParametersSpecifier specifier = new GetCriticalParametersSpecifier(
-                parameterSetNode.ConfigurationReference.DdDevice.Connection.Identifier,
-                parameterSetNode.ConfigurationReference.WorkspaceHandle,
+                parameterSetNode.TopologyElementNode.View.ConfigurationManager.Identifier,
+                parameterSetNode.TopologyElementNode.WorkspaceHandle,
                 context);
 
-            IAsyncResult getCriticalParametersAsyncResult = parameterSetNode.ConfigurationReference.DdDevice.Connection.BeginGetCriticalParameters(specifier, asyncResult => { }, null);
+            IAsyncResult getCriticalParametersAsyncResult = parameterSetNode.TopologyElementNode.View.ConfigurationManager.BeginGetCriticalParameters(specifier, asyncResult => { }, null);
 
-            return parameterSetNode.ConfigurationReference.DdDevice.Connection.EndGetCriticalParameters(getCriticalParametersAsyncResult);
+            return parameterSetNode.TopologyElementNode.View.ConfigurationManager.EndGetCriticalParameters(getCriticalParametersAsyncResult);
         }
 
         /// <summary>
@@ -429,13 +427,13 @@ namespace Velledex.CCS.InformationModel.Fdi
         public static GetBlockByNameResult GetBlockByName(IBlockSetHolder blockSetNode, string blockName, CallContext context)
         {
             GetBlockByNameSpecifier specifier = new GetBlockByNameSpecifier(
-                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).ConfigurationReference.ConfigurationReference,
+                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).TopologyElementNode.Identifier,
                 blockName,
                 context);
 
-            IAsyncResult getBlockByNameAsyncResult = ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.BeginGetBlockByName(specifier, asyncResult => { }, null);
+            IAsyncResult getBlockByNameAsyncResult = ((ISetNode)blockSetNode).TopologyElementNode.View.ConfigurationManager.BeginGetBlockByName(specifier, asyncResult => { }, null);
 
-            return ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.EndGetBlockByName(getBlockByNameAsyncResult);
+            return ((ISetNode)blockSetNode).TopologyElementNode.View.ConfigurationManager.EndGetBlockByName(getBlockByNameAsyncResult);
         }
 
         /// <summary>
@@ -445,12 +443,12 @@ namespace Velledex.CCS.InformationModel.Fdi
         public static GetBlockSetResult GetBlockSet(IBlockSetHolder blockSetNode, CallContext context)
         {
             GetBlockSetSpecifier specifier = new GetBlockSetSpecifier(
-                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).ConfigurationReference.ConfigurationReference,
+                (ConfigurationReferenceIdentifier)((ISetNode)blockSetNode).TopologyElementNode.Identifier,
                 context);
 
-            IAsyncResult getBlockSetAsyncResult = ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.BeginGetBlockSet(specifier, asyncResult => { }, null);
+            IAsyncResult getBlockSetAsyncResult = ((ISetNode)blockSetNode).TopologyElementNode.View.ConfigurationManager.BeginGetBlockSet(specifier, asyncResult => { }, null);
 
-            return ((ISetNode)blockSetNode).ConfigurationReference.DdDevice.Connection.EndGetBlockSet(getBlockSetAsyncResult);
+            return ((ISetNode)blockSetNode).TopologyElementNode.View.ConfigurationManager.EndGetBlockSet(getBlockSetAsyncResult);
         }
 
         /// <summary>

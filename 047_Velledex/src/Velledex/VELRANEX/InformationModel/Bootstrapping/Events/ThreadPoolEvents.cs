@@ -57,7 +57,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping.Events {
         /// Emits a time span event named after the operation, using the trace ids from the call
         /// context and an empty fourth text argument; Context must not be null.
         /// </summary>
-        public override JSON.RootObject MakeRootObject()
+        public override Velledex.CCS.Diagnostics.JSON.RootObject MakeRootObject()
         {
             return base.MakeTimeSpanEvent(this.GetId(),
                 $"Thread Pool Queue [{Operation}]",

@@ -23,7 +23,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// device. Both are guarded by m_lock. Every successful change is reported to the notification
     /// service and then raised as a local event, both after the lock is released.
     /// </summary>
-    public abstract class AccessControlNode : BaseNode, IAccessControlNode, ConfigurationNode2, LockableNode
+    public abstract class AccessControlNode : BaseNode, IAccessControlNode, IEditableNode, ILockable
     {
         private readonly IAddressSpace m_addressSpace;
         private readonly ILogger m_logger;
@@ -39,8 +39,20 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             private set => m_systemId = value;
         }
 
-        public event EventHandler<ChangeEventArgs<ConfigurationNode2>> EditModeStateChanged;
-        public event EventHandler<ChangeEventArgs<LockableNode>> LockStatusChanged;
+        public event EventHandler<ValueEventArgs<IEditableNode>> EditModeStateChanged;
+        public event EventHandler<ValueEventArgs<ILockable>> LockStatusChanged;
+
+        /// <summary>Subscribes to EditModeStateChanged.</summary>
+        public void AddEditModeChanged(EventHandler<ValueEventArgs<IEditableNode>> handler) => EditModeStateChanged += handler;
+
+        /// <summary>Unsubscribes from EditModeStateChanged.</summary>
+        public void RemoveEditModeChanged(EventHandler<ValueEventArgs<IEditableNode>> handler) => EditModeStateChanged -= handler;
+
+        /// <summary>Subscribes to LockStatusChanged.</summary>
+        public void AddLockChanged(EventHandler<ValueEventArgs<ILockable>> handler) => LockStatusChanged += handler;
+
+        /// <summary>Unsubscribes from LockStatusChanged.</summary>
+        public void RemoveLockChanged(EventHandler<ValueEventArgs<ILockable>> handler) => LockStatusChanged -= handler;
 
         /// <summary>
         /// Guards m_editModeState and m_lockStatus. Notifications and event handlers always run
@@ -72,13 +84,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             // A node without a "SystemId" property can't be built. The cast below throws
             // InvalidCastException if the value has another type.
-            if (!nodeData.Properties.ContainsKey("SystemId"))
+            if (!nodeData.Data.ContainsKey("SystemId"))
             {
                 throw new ArgumentException("Sid not found in Node Data", nameof(nodeData));
             }
 
-            SystemId = (SystemId) nodeData.Properties["SystemId"];
-            m_editModeState = FdiEditModeState.Idle;
+            SystemId = (SystemId) nodeData.Data["SystemId"];
+            m_editModeState = FdiEditModeState.None;
             m_lockStatus = new LockStatus
             {
                 IsLocked = false,
@@ -91,16 +103,16 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// Idle. ChangeEditModeState takes m_lock again on this thread. Monitor locks are
         /// reentrant, so this doesn't deadlock.
         /// </summary>
-        public override void ReleaseLock(CallContext callContext)
+        public override void Unlock(CallContext callContext)
         {
             lock(m_lock)
             {
-                if(m_editModeState == FdiEditModeState.InEdit)
+                if(m_editModeState == FdiEditModeState.Editing)
                 {
                     BeginAbortEditMode(callContext, OnAbortEditModeCompleted, null);
                 }
 
-                base.ReleaseLock(callContext);
+                base.Unlock(callContext);
 
                 if(m_lockStatus.IsLocked)
                 {
@@ -140,18 +152,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 // their status is returned.
                 switch(currentEditModeState)
                 {
-                case FdiEditModeState.Idle:
+                case FdiEditModeState.None:
                     break;
-                case FdiEditModeState.InEdit:
+                case FdiEditModeState.Editing:
                     // EndAbortEditMode is called right after Begin, so the abort's outcome is
                     // known before unlocking. BeginAbortEditMode throws StatusException, rather
                     // than returning a status, when the transition is refused.
                     status = EndAbortEditMode(BeginAbortEditMode(callContext, ar => { }, null));
                     break;
-                case FdiEditModeState.Writing:
+                case FdiEditModeState.Exiting:
                     status = new Status(InformationModelStatus.FdiWaitForDeviceToCompleteCommunication, default(StatusType), false);
                     break;
-                case FdiEditModeState.InPendingAbort:
+                case FdiEditModeState.Aborting:
                     status = new Status(InformationModelStatus.FdiAbortInProgress, default(StatusType), false);
                     break;
                 default:
@@ -218,7 +230,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             AsyncCallback callback,
             object state)
         {
-            var result = ChangeEditModeState(FdiEditModeState.InEdit, callContext, string.Empty);
+            var result = ChangeEditModeState(FdiEditModeState.Editing, callContext, string.Empty);
 
             var asyncResult = new AsyncResult<Status>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
@@ -240,9 +252,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             AsyncCallback callback,
             object state)
         {
-            var asyncResult = new AsyncResult<ExitEditModeResult>(callback, state);
+            var asyncResult = new AsyncResult<CommitViewState>(callback, state);
 
-            var status = ChangeEditModeState(FdiEditModeState.Writing, callContext, reason);
+            var status = ChangeEditModeState(FdiEditModeState.Exiting, callContext, reason);
 
             if(!status.IsSuccessful)
             {
@@ -259,9 +271,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             // to Idle and success is reported.
             if(!configurationReferences.Any())
             {
-                SetEditModeState(FdiEditModeState.Idle, callContext, reason);
-                var exitEditModeResult = new ExitEditModeResult();
-                exitEditModeResult.SetStatus(new Status(null, default(StatusType), true));
+                SetEditModeState(FdiEditModeState.None, callContext, reason);
+                var exitEditModeResult = new CommitViewState();
+                exitEditModeResult.Status = new Status(null, default(StatusType), true);
                 asyncResult.SetAsCompleted(exitEditModeResult, null, false);
                 return asyncResult;
             }
@@ -289,24 +301,24 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                     // ChangeEditModeState would refuse. The state is set before the async result
                     // completes, so callers see the final state on completion.
                     SetEditModeState(
-                        allCommitted ? FdiEditModeState.Idle : FdiEditModeState.InEdit,
+                        allCommitted ? FdiEditModeState.None : FdiEditModeState.Editing,
                         callContext,
                         reason);
 
-                    var exitEditModeResult = new ExitEditModeResult();
+                    var exitEditModeResult = new CommitViewState();
                     // The result is successful unless a commit failed. Per-node commit results are
                     // attached only on failure.
-                    exitEditModeResult.SetStatus(new Status(null, default(StatusType), true));
+                    exitEditModeResult.Status = new Status(null, default(StatusType), true);
 
                     if(!allCommitted)
                     {
-                        exitEditModeResult.SetStatus(
+                        exitEditModeResult.Status = (
                             new Status(
                                 null,
                                 default(StatusType),
                                 commitResults.Select(commitResult => commitResult.Status),
                                 false));
-                        exitEditModeResult.SetCommitResults(commitResults);
+                        exitEditModeResult.Results = commitResults;
                     }
 
                     asyncResult.SetAsCompleted(exitEditModeResult, null, false);
@@ -316,7 +328,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             return asyncResult;
         }
 
-        public ExitEditModeResult EndExitEditMode(IAsyncResult ar) => ((AsyncResult<ExitEditModeResult>) ar).EndInvoke();
+        public CommitViewState EndExitEditMode(IAsyncResult ar) => ((AsyncResult<CommitViewState>) ar).EndInvoke();
 
         /// <summary>
         /// Moves InEdit to InPendingAbort and aborts every child configuration node. It ends in
@@ -327,7 +339,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             var asyncResult = new AsyncResult<Status>(callback, state);
 
-            var status = ChangeEditModeState(FdiEditModeState.InPendingAbort, callContext, string.Empty);
+            var status = ChangeEditModeState(FdiEditModeState.Aborting, callContext, string.Empty);
 
             if(!status.IsSuccessful)
             {
@@ -342,7 +354,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             // with success.
             if(!configurationReferences.Any())
             {
-                SetEditModeState(FdiEditModeState.Idle, callContext, string.Empty);
+                SetEditModeState(FdiEditModeState.None, callContext, string.Empty);
                 asyncResult.SetAsCompleted(
                     new Status(null, default(StatusType), true),
                     null,
@@ -370,7 +382,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                     // InPendingAbort can't go back to InEdit through ChangeEditModeState, so the
                     // state is set directly.
                     SetEditModeState(
-                        allAborted ? FdiEditModeState.Idle : FdiEditModeState.InEdit,
+                        allAborted ? FdiEditModeState.None : FdiEditModeState.Editing,
                         callContext,
                         string.Empty);
 
@@ -468,7 +480,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 {
                     result = new Status(InformationModelStatus.FdiLockAlreadyTaken, default(StatusType), false);
                 }
-                else if(m_editModeState != FdiEditModeState.Idle)
+                else if(m_editModeState != FdiEditModeState.None)
                 {
                     result = new Status(InformationModelStatus.FdiWrongEditModeState, default(StatusType), false);
                 }
@@ -499,7 +511,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
         public virtual Status EndUnlock(IAsyncResult ar) => ((AsyncResult<Status>) ar).EndInvoke();
 
-        public FdiEditModeState GetEditModeState()
+        public FdiEditModeState GetEditMode()
         {
             FdiEditModeState editModeState;
             lock(m_lock)
@@ -532,7 +544,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             var propertyChanged = LockStatusChanged;
             if(propertyChanged != null)
             {
-                propertyChanged(this, new ChangeEventArgs<LockableNode>(this));
+                propertyChanged(this, new ValueEventArgs<ILockable>(this));
             }
         }
 
@@ -541,7 +553,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             var propertyChanged = EditModeStateChanged;
             if(propertyChanged != null)
             {
-                propertyChanged(this, new ChangeEventArgs<ConfigurationNode2>(this));
+                propertyChanged(this, new ValueEventArgs<IEditableNode>(this));
             }
         }
 
@@ -584,59 +596,59 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 {
                     switch(m_editModeState)
                     {
-                    case FdiEditModeState.Idle:
-                        if(commandEditMode == FdiEditModeState.InEdit)
+                    case FdiEditModeState.None:
+                        if(commandEditMode == FdiEditModeState.Editing)
                         {
-                            m_editModeState = FdiEditModeState.InEdit;
+                            m_editModeState = FdiEditModeState.Editing;
                             result = new Status(null, default(StatusType), true);
                         }
-                        else if(commandEditMode == FdiEditModeState.Writing ||
-                                commandEditMode == FdiEditModeState.InPendingAbort)
+                        else if(commandEditMode == FdiEditModeState.Exiting ||
+                                commandEditMode == FdiEditModeState.Aborting)
                         {
                             throw CreateEditModeChangeException(InformationModelStatus.FdiNotInEditMode);
                         }
 
                         break;
 
-                    case FdiEditModeState.InEdit:
+                    case FdiEditModeState.Editing:
                         switch(commandEditMode)
                         {
-                        case FdiEditModeState.Idle:
-                        case FdiEditModeState.Writing:
-                        case FdiEditModeState.InPendingAbort:
+                        case FdiEditModeState.None:
+                        case FdiEditModeState.Exiting:
+                        case FdiEditModeState.Aborting:
                             m_editModeState = commandEditMode;
                             result = new Status(null, default(StatusType), true);
                             break;
-                        case FdiEditModeState.InEdit:
+                        case FdiEditModeState.Editing:
                             result = new Status(InformationModelStatus.FdiEditModeAlreadyInEdit, default(StatusType), false);
                             break;
                         }
 
                         break;
 
-                    case FdiEditModeState.Writing:
+                    case FdiEditModeState.Exiting:
                         switch(commandEditMode)
                         {
-                        case FdiEditModeState.Idle:
+                        case FdiEditModeState.None:
                             m_editModeState = commandEditMode;
                             result = new Status(null, default(StatusType), true);
                             break;
-                        case FdiEditModeState.InEdit:
-                        case FdiEditModeState.InPendingAbort:
+                        case FdiEditModeState.Editing:
+                        case FdiEditModeState.Aborting:
                             throw CreateEditModeChangeException(InformationModelStatus.FdiWaitForDeviceToCompleteCommunication);
                         }
 
                         break;
 
-                    case FdiEditModeState.InPendingAbort:
+                    case FdiEditModeState.Aborting:
                         switch(commandEditMode)
                         {
-                        case FdiEditModeState.Idle:
+                        case FdiEditModeState.None:
                             m_editModeState = commandEditMode;
                             result = new Status(null, default(StatusType), true);
                             break;
-                        case FdiEditModeState.InEdit:
-                        case FdiEditModeState.Writing:
+                        case FdiEditModeState.Editing:
+                        case FdiEditModeState.Exiting:
                             throw CreateEditModeChangeException(InformationModelStatus.FdiAbortInProgress);
                         }
 

@@ -19,13 +19,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		{
 			// The node cannot exist without its owning topology element, which is passed through
 			// the extra values built by the set reference provider.
-			if (!((IDictionary<string, object>)instanceInfo.ExtraValues).ContainsKey("TopologyElement"))
+			if (!instanceInfo.Data.ContainsKey("TopologyElement"))
 			{
 				throw new ArgumentException(string.Format(
 					"TopologyElementNode node key not found in NodeData",
 					new object[] { }), "nodeData");
 			}
-			TopologyElementNode = (ITopologyElementNode)((IDictionary<string, object>)instanceInfo.ExtraValues)["TopologyElement"];
+			TopologyElementNode = (ITopologyElementNode)instanceInfo.Data["TopologyElement"];
 		}
 		#endregion
 		#region Properties

@@ -16,7 +16,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// Base for view nodes. Commit, discard, transfer and template application all go through the
     /// configuration manager taken from node data at construction.
     /// </summary>
-    public abstract class BaseViewNode : BaseNode, IConfigurationOperations, IViewNode, ITransferConfig
+    public abstract class BaseViewNode : BaseNode, IConfigurationOperations, IViewNode, IConfigTransfer
     {
         public IConfigurationManager ConfigurationManager { get; private set; }
 
@@ -114,12 +114,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             return ((AsyncResult<Status>)asyncResult).EndInvoke();
         }
 
-        IAsyncResult ITransferConfig.BeginTransferConfiguration(TransferConfigSpecifier input, AsyncCallback callback, object state)
+        IAsyncResult IConfigTransfer.BeginTransferConfig(TransferConfigSpecifier input, AsyncCallback callback, object state)
         {
             return ConfigurationManager.BeginTransferConfig(input, callback, state);
         }
 
-        Configuration.Interfaces.Results.TransferConfigResult ITransferConfig.EndTransferConfiguration(IAsyncResult asyncResult)
+        Configuration.Interfaces.Results.TransferConfigResult IConfigTransfer.EndTransferConfig(IAsyncResult asyncResult)
         {
             return ConfigurationManager.EndTransferConfig(asyncResult);
         }

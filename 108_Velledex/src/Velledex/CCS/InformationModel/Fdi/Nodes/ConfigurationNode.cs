@@ -1,7 +1,6 @@
 using System;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
-using UAHelper;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
@@ -89,13 +88,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
            : base(nodeData, nodeBuilder, referenceManager, attributeProviderManager)
         {
             // Check if the configuration reference is not found in the nodeData
-            if (nodeData.Payload().ContainsKey("ConfigurationReference"))
+            if (nodeData.Data.ContainsKey("ConfigurationReference"))
             {
                 // Entries are checked in this order and the first missing one throws. The
                 // exception names only that entry, even if later ones are missing too. Only the
                 // presence of each key is checked; a value of another type makes its cast throw
                 // InvalidCastException.
-                this.ConfigurationReference = (Reference)nodeData.Payload()["ConfigurationReference"];
+                this.ConfigurationReference = (Reference)nodeData.Data["ConfigurationReference"];
             }
             else
             {
@@ -104,10 +103,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }
 
             // Check if the configuration manager is not found in the nodeData
-            if (nodeData.Payload().ContainsKey("ConfigurationManager"))
+            if (nodeData.Data.ContainsKey("ConfigurationManager"))
             {
                 // Set the configuration manager
-                this.ConfigurationManager = (IConfigurationManager)nodeData.Payload()["ConfigurationManager"];
+                this.ConfigurationManager = (IConfigurationManager)nodeData.Data["ConfigurationManager"];
             }
             else
             {
@@ -116,10 +115,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }
 
             // Check if workspace reference is not found in the nodeData
-            if (nodeData.Payload().ContainsKey("WorkspaceId"))
+            if (nodeData.Data.ContainsKey("WorkspaceId"))
             {
                 // Set the workspace handle
-                this.WorkspaceHandle = (WorkspaceHandle)nodeData.Payload()["WorkspaceId"];
+                this.WorkspaceHandle = (WorkspaceHandle)nodeData.Data["WorkspaceId"];
             }
             else
             {
@@ -128,12 +127,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }         
 
             // Check if the access control node is present            
-            if (nodeData.Payload().ContainsKey("AccessControlNode"))
+            if (nodeData.Data.ContainsKey("AccessControlNode"))
             {
                 // A cast to an interface lets a null value through. AccessControlNode can
                 // therefore be null when the key exists with a null value, so callers cannot rely
                 // on it being set.
-                this.AccessControlNode = (IAccessControlNode)nodeData.Payload()["AccessControlNode"];
+                this.AccessControlNode = (IAccessControlNode)nodeData.Data["AccessControlNode"];
             }
             else
             {

@@ -13,13 +13,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 			// The topology element must be supplied at construction; without the "TopologyElement"
 			// entry the node cannot be built, so this fails with an ArgumentException naming
 			// nodeData.
-			if (!nodeData.b().ContainsKey("TopologyElement"))
+			if (!nodeData.Data.ContainsKey("TopologyElement"))
             {
                 throw new ArgumentException($"TopologyElementNode node key not found in NodeData", nameof (nodeData));
             }
             // The entry must hold an ITopologyElementNode; any other type makes this cast throw
             // InvalidCastException.
-            TopologyElementNode = (ITopologyElementNode) nodeData.b()["TopologyElement"];
+            TopologyElementNode = (ITopologyElementNode) nodeData.Data["TopologyElement"];
 		}
 		public ITopologyElementNode TopologyElementNode { get => topologyElementNode; private set => topologyElementNode = value; }
 	}

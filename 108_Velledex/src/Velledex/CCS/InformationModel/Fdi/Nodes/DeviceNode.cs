@@ -14,7 +14,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// <summary>
     /// A node containing the parameters of a device along with the descriptive knowledge about device parameters.
     /// </summary>
-    public class DeviceNode : AccessControlNode, IDirectAccessNode
+    public class DeviceNode : AccessControlNode, IDeviceNode
     {
         /// <summary>
         /// The object used to synchronize access to all of the instance data in this object.
@@ -24,12 +24,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// <summary>
         /// DeviceActivityTracker.
         /// </summary>
-        private ActivityTracker deviceActivityTracker;
+        private ActivityDispatcher2 deviceActivityTracker;
 
         /// <summary>
         /// A component used to track device activity.
         /// </summary>
-        public ActivityTracker DeviceActivityTracker
+        public ActivityDispatcher2 DeviceActivityTracker
         {
             get { return deviceActivityTracker; }
             private set { deviceActivityTracker = value; }
@@ -83,7 +83,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             lock (this.syncRoot)
             {
-                // Entry is allowed only from Normal, so a node in DeviceDiagnostics or already in
+                // Entry is allowed only from Normal, so a node in DeletingDevice or already in
                 // DirectAccess is refused with InvalidState. The state is checked before the lock
                 // owner, so a wrong-state call reports InvalidState even when the caller does not
                 // hold the lock.
@@ -120,7 +120,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             lock (this.syncRoot)
             {
-                // Only DirectAccess can be left here, so a node in DeviceDiagnostics is refused
+                // Only DirectAccess can be left here, so a node in DeletingDevice is refused
                 // with InvalidState. On any refusal the state stays as it was.
                 if (this.diagnosticsState != DeviceNodeState.DirectAccess)
                 {
@@ -182,7 +182,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
                 if (diagState == DeviceNodeState.Normal)
                 {
-                    diagnosticsState = DeviceNodeState.DeviceDiagnostics;
+                    diagnosticsState = DeviceNodeState.DeletingDevice;
                     status = new Status(null, StatusType.Default, true);
                 }
                 else if (diagState == DeviceNodeState.DirectAccess)
@@ -191,7 +191,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 }
                 else
                 {
-                    // A repeat call while already in DeviceDiagnostics is reported as
+                    // A repeat call while already in DeletingDevice is reported as
                     // AlreadyActive. It carries the same final flag as the success status, not the
                     // false flag used for DirectAccess.
                     status = new Status(StatusCodes.InformationModelStatus.AlreadyActive, StatusType.Default, true);
@@ -223,7 +223,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public override IAsyncResult BeginUnlock(CallContext callContext, AsyncCallback callback, object state)
         {
             Status lastStatus = null;
-            // Only DirectAccess blocks unlocking, so Normal and DeviceDiagnostics go on to the
+            // Only DirectAccess blocks unlocking, so Normal and DeletingDevice go on to the
             // base unlock.
             lock (this.syncRoot)
             {
@@ -248,5 +248,23 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             return base.BeginUnlock(callContext, callback, state);
 
         }
+
+        /// <summary>The device's activity tracker.</summary>
+        IActionController IDeviceNode.Session => DeviceActivityTracker;
+
+        /// <summary>Enters Direct Access mode (EnterDirectAccess).</summary>
+        void IDeviceNode.Lock(IUserContext userContext) => EnterDirectAccess(userContext);
+
+        /// <summary>Leaves Direct Access mode (ExitDirectAccess).</summary>
+        void IDeviceNode.Unlock(IUserContext userContext) => ExitDirectAccess(userContext);
+
+        /// <summary>Moves the device out of Normal mode (StartDirectAccess).</summary>
+        Status IDeviceNode.Status() => StartDirectAccess();
+
+        /// <summary>The device's mode (GetNodeState).</summary>
+        DeviceNodeState IDeviceNode.NodeState() => GetNodeState();
+
+        /// <summary>Whether the user may use Direct Access (ValidateEnterDirectAccess).</summary>
+        Status IDeviceNode.GetStatus(IUserContext userContext) => ValidateEnterDirectAccess(userContext);
     }
 }

@@ -12,7 +12,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
   /// while in the directory panel with an offline device (new or existing) selected.
   /// It extends the base view node implementation.
   /// </summary>
-  public class OfflineViewNode : BaseViewNode, IScanDeviceNode
+  public class OfflineViewNode : BaseViewNode, ActionDispatcher
   {
     #region Constructors
 

@@ -15,7 +15,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
   /// while in the directory panel with an online device (new or existing) selected.
   /// It extends the base view node implementation.
   /// </summary>
-  public class OnlineViewNode : BaseViewNode, ICommRequestNode, IConfigurationOperations, IViewNode, INode, IScanDeviceNode
+  public class OnlineViewNode : BaseViewNode, DeviceOnlineViewNode, IConfigurationOperations, IViewNode, INode, ActionDispatcher
   {
     #region Constructors
 

@@ -14,7 +14,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// <summary>
         /// The workspace handle that was given to us when we were created and contain no null in its contents.
         /// </summary>
-        private WorkspaceIdentifier.WorkspaceHandle workspacehandle;
+        private Configuration.Interfaces.WorkspaceIdentifier.WorkspaceHandle workspacehandle;
 
         /// <summary>
         /// The View that was given to us when we were created and contain no null in its contents.
@@ -29,7 +29,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// <summary>
         /// The workspace handle that was given to us when we were created and contain no null in its contents.
         /// </summary>
-        public WorkspaceIdentifier.WorkspaceHandle WorkspaceHandle
+        public Configuration.Interfaces.WorkspaceIdentifier.WorkspaceHandle WorkspaceHandle
         {
             get { return workspacehandle; }
             private set { workspacehandle = value; }
@@ -69,28 +69,28 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             // Keys are checked in this order: ViewNodeKey, WorkspaceId, ReferenceIdentifierKey.
             // The first missing one throws ArgumentException naming nodeData, after the base
             // constructor has already run.
-            if (!nodeData.Contents.ContainsKey("ViewNodeKey"))
+            if (!nodeData.Data.ContainsKey("ViewNodeKey"))
             {
                 throw new ArgumentException("ViewNode not found in Node Data", "nodeData");
             }
 
             // If a key is present but holds a value of another type, this cast fails with
             // InvalidCastException. The same holds for the two casts below.
-            this.View = (IViewNode)nodeData.Contents["ViewNodeKey"];
+            this.View = (IViewNode)nodeData.Data["ViewNodeKey"];
 
-            if (!nodeData.Contents.ContainsKey("WorkspaceId"))
+            if (!nodeData.Data.ContainsKey("WorkspaceId"))
             {
                 throw new ArgumentException("WorkspaceHandle not found in Node Data", "nodeData");
             }
 
-            this.WorkspaceHandle = (WorkspaceIdentifier.WorkspaceHandle)nodeData.Contents["WorkspaceId"];
+            this.WorkspaceHandle = (Configuration.Interfaces.WorkspaceIdentifier.WorkspaceHandle)nodeData.Data["WorkspaceId"];
 
-            if (!nodeData.Contents.ContainsKey("ReferenceIdentifierKey"))
+            if (!nodeData.Data.ContainsKey("ReferenceIdentifierKey"))
             {
                 throw new ArgumentException("ReferenceIdentifierKey not found in Node Data", "nodeData");
             }
 
-            this.Identifier = (ReferenceIdentifier)nodeData.Contents["ReferenceIdentifierKey"];
+            this.Identifier = (ReferenceIdentifier)nodeData.Data["ReferenceIdentifierKey"];
         }
 
         /// <summary>

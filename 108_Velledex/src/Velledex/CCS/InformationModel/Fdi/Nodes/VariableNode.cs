@@ -1,6 +1,5 @@
 using System;
 using Velledex.CCS.InformationModel.Framework.Common;
-using UAHelper;
 using Velledex.CCS.InformationModel.Fdi.Uid;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
@@ -75,13 +74,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             : base(nodeData, nodeBuilder, referenceManager, attributeProviderManager)
         {
             // Check if the variable is under review
-            if (nodeData.Payload().ContainsKey("IsUnderReview"))
+            if (nodeData.Data.ContainsKey("IsUnderReview"))
             {
                 // The base constructor has already read the configuration entries, so a missing
                 // configuration entry is reported before any missing flag. Unboxing throws
                 // InvalidCastException if the stored value is not a bool, and
                 // NullReferenceException if it is null.
-                this.IsUnderReview = (bool)nodeData.Payload()["IsUnderReview"];
+                this.IsUnderReview = (bool)nodeData.Data["IsUnderReview"];
             }
             else
             {
@@ -90,11 +89,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }
 
             // Check if the variable allows method to be active while under review
-            if (nodeData.Payload().ContainsKey("ParamNoMethodsKey"))
+            if (nodeData.Data.ContainsKey("ParamNoMethodsKey"))
             {
                 // The same unboxing rule applies here. The key is looked up exactly as written,
                 // and its naming style differs from "IsUnderReview".
-                this.NoMethods = (bool)nodeData.Payload()["ParamNoMethodsKey"];
+                this.NoMethods = (bool)nodeData.Data["ParamNoMethodsKey"];
             }
             else
             {
@@ -103,9 +102,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }
 
             // Check if the variable is visiable based on the validity
-            if (nodeData.Payload().ContainsKey("ParamUseValidtyForVisibilityKey"))
+            if (nodeData.Data.ContainsKey("ParamUseValidtyForVisibilityKey"))
             {
-                this.UseValidityForVisibility = (bool)nodeData.Payload()["ParamUseValidtyForVisibilityKey"];
+                this.UseValidityForVisibility = (bool)nodeData.Data["ParamUseValidtyForVisibilityKey"];
             }
             else
             {

@@ -8,6 +8,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
     using Velledex.CCS.Common.Status;
     using Velledex.CCS.Configuration.Interfaces;
     using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+    using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
     using Velledex.CCS.Configuration.Interfaces.Results;
     using Velledex.CCS.Configuration.Interfaces.Specifiers;
     using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
@@ -65,11 +66,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // BaseReferenceType or BaseObjectType, otherwise the cast throws. A fresh instance is
             // made on every call, so no node object is shared between references.
             return new ReferenceInfo(
-                                    (BaseReferenceType)System.Activator.CreateInstance(nodeType.ReferenceType),
+                                    (BaseReferenceType)System.Activator.CreateInstance(nodeType.BaseReferenceType),
                                     new NodeInfo(
-                                                nodeType.NodeClass,
+                                                nodeType.ParamNodeType,
                                                 browseName,
-                                                (BaseObjectType)System.Activator.CreateInstance(nodeType.NodeType),
+                                                (BaseObjectType)System.Activator.CreateInstance(nodeType.ParamTypeDifinitionType),
                                                 properties),
                                                 id);
         }
@@ -108,11 +109,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // No id is passed here, unlike the plain builder, so the ReferenceInfo constructor's
             // own default for the id applies.
             return new ReferenceInfo(
-                (BaseReferenceType)System.Activator.CreateInstance(nodeType.ReferenceType),
+                (BaseReferenceType)System.Activator.CreateInstance(nodeType.BaseReferenceType),
                 new NodeInfo(
-                    nodeType.NodeClass,
+                    nodeType.ParamNodeType,
                     browseName,
-                    (BaseObjectType)System.Activator.CreateInstance(nodeType.NodeType),
+                    (BaseObjectType)System.Activator.CreateInstance(nodeType.ParamTypeDifinitionType),
                     properties));
         }
 
@@ -150,11 +151,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // No id is passed, so the id is left to the ReferenceInfo constructor as in the
             // image-link builder.
             return new ReferenceInfo(
-                (BaseReferenceType)System.Activator.CreateInstance(nodeType.ReferenceType),
+                (BaseReferenceType)System.Activator.CreateInstance(nodeType.BaseReferenceType),
                 new NodeInfo(
-                    nodeType.NodeClass,
+                    nodeType.ParamNodeType,
                     browseName,
-                    (BaseObjectType)System.Activator.CreateInstance(nodeType.NodeType),
+                    (BaseObjectType)System.Activator.CreateInstance(nodeType.ParamTypeDifinitionType),
                     properties));
         }
 
@@ -183,14 +184,14 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                                      { "ActionType", actionType }
                                  };
 
-            // The same reflection rules as the plain builder apply to nodeType.ReferenceType and
-            // nodeType.NodeType.
+            // The same reflection rules as the plain builder apply to nodeType.BaseReferenceType and
+            // nodeType.ParamTypeDifinitionType.
             return new ReferenceInfo(
-                (BaseReferenceType)System.Activator.CreateInstance(nodeType.ReferenceType),
+                (BaseReferenceType)System.Activator.CreateInstance(nodeType.BaseReferenceType),
                 new NodeInfo(
-                    nodeType.NodeClass,
+                    nodeType.ParamNodeType,
                     browseName,
-                    (BaseObjectType)System.Activator.CreateInstance(nodeType.NodeType),
+                    (BaseObjectType)System.Activator.CreateInstance(nodeType.ParamTypeDifinitionType),
                     properties));
         }
         
@@ -217,7 +218,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // StatusException.
             if (!childResult.Status.IsSuccessful)
             {
-                throw new StatusException(childResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: {attributeKeyword} for Node {configurationNode.RelativePath}, with status {childResult.Status}");
+                throw new StatusException(childResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: {attributeKeyword} for Node {configurationNode.BrowsePath}, with status {childResult.Status}");
             }
 
             var childResource = childResult.Child;
@@ -232,7 +233,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             {
                 // This message does not include the attribute keyword, only the node path and the
                 // status.
-                throw new StatusException(childrenResult.Status, $"Bad status attempting to GetChildren: for Node {configurationNode.RelativePath}, with status {childrenResult.Status}");
+                throw new StatusException(childrenResult.Status, $"Bad status attempting to GetChildren: for Node {configurationNode.BrowsePath}, with status {childrenResult.Status}");
             }
 
             // The children are returned exactly as the configuration layer gives them. No copy or
@@ -267,7 +268,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // below is returned as a status. Callers have to handle both paths.
             if (!childResult.Status.IsSuccessful)
             {
-                throw new StatusException(childResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: Elements for Node {configurationNode.RelativePath}, with status {childResult.Status}");
+                throw new StatusException(childResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: Elements for Node {configurationNode.BrowsePath}, with status {childResult.Status}");
             }
 
             // Next fetch the ElementReference (index API)

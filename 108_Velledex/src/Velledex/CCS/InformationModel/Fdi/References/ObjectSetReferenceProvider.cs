@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
-using StatusCodes = Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 

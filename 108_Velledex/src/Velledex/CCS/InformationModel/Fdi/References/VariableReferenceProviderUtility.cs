@@ -2,25 +2,14 @@ using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces;
-using Velledex.CCS.Configuration.Interfaces.EDDIdentifier;
-using Velledex.CCS.Configuration.Interfaces.Items.Flags;
-using Velledex.CCS.Configuration.Interfaces.IteratorAccessors;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
-using Velledex.CCS.Configuration.Interfaces.NativeTypes;
-using Velledex.CCS.Configuration.Interfaces.ParameterIDS;
-using Velledex.CCS.Configuration.Interfaces.ParameterSetNamespace;
-using Velledex.CCS.Configuration.Interfaces.QualifiedTypes;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
-using Velledex.CCS.Configuration.Interfaces.Results.Configuration;
-using Velledex.CCS.Configuration.Interfaces.Results.Parameters;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
-using Velledex.CCS.Configuration.Interfaces.StringValues;
-using Velledex.CCS.Configuration.Interfaces.Util;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
-using Velledex.CCS.InformationModel.Implementation.References;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,11 +43,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             {VariableTypeEnum.Enumerated, new NodeType(typeof(VariableType), typeof(EnumeratedVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.BitEnumerated, new NodeType(typeof(VariableType), typeof(BitEnumeratedVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Index, new NodeType(typeof(VariableType), typeof(IndexVariableNode), typeof(HasComponent)) },
-            {VariableTypeEnum.DateFormat, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
+            {VariableTypeEnum.Date, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.TimeValue, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.TimeValueFormat, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
-            {VariableTypeEnum.DateAndTimeFormat, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
-            {VariableTypeEnum.TimeTValue, new NodeType(typeof(VariableType), typeof(TimeVariableNode), typeof(HasComponent)) },
+            {VariableTypeEnum.DateTime, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
+            {VariableTypeEnum.Time, new NodeType(typeof(VariableType), typeof(TimeVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.ByteString, new NodeType(typeof(VariableType), typeof(ByteArrayVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.BitString, new NodeType(typeof(VariableType), typeof(ByteArrayVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Boolean, new NodeType(typeof(VariableType), typeof(BooleanVariableNode), typeof(HasComponent)) },
@@ -70,16 +59,16 @@ namespace Velledex.CCS.InformationModel.Fdi.References
         /// NoValue whenever the returned status is not successful, whether the whole call failed or
         /// only the attribute failed.
         /// </summary>
-        public static Status.Status TryGetVariableTypeAttribute(IConfigurationManager configurationManager, WorkspaceHandle workspaceHandle, Reference reference, CallContext callContext, out VariableTypeEnum attributeValue)
+        public static Status TryGetVariableTypeAttribute(IConfigurationManager configurationManager, WorkspaceHandle workspaceHandle, Reference reference, CallContext callContext, out VariableTypeEnum attributeValue)
         {
-            Status.Status returnStatus;
+            Status returnStatus;
             
             // Exactly one specifier is requested, so exactly one result is expected back.
-            var specifiers = new List<AttributeSpecifier>() { new AttributeSpecifier((AttributeNameEnum)AttributeNameEnum.VarType) };
+            var specifiers = new List<AttributeSpecifier>() { new AttributeSpecifier((AttributeNameEnum)AttributeNameEnum.VariableType) };
             var attributeResults = ConfigurationSynchronousWrapper.GetAttributes(configurationManager, reference, workspaceHandle, specifiers, callContext);
             
             // Set before any status check so the out value is defined on every path.
-            attributeValue = VariableTypeEnum.NoValue;
+            attributeValue = VariableTypeEnum.Undefined;
 
             if (attributeResults.Status.IsSuccessful)
             {
@@ -91,7 +80,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                     // The raw attribute value is cast straight to the enum; any value that cannot
                     // be unboxed as VariableTypeEnum throws here.
                     attributeValue = (VariableTypeEnum)attributeResult.Value;
-                    returnStatus = new Status.Status(null, StatusType.Warning, true);
+                    returnStatus = new Status(null, StatusType.Warning, true);
                 }
                 else
                 {
@@ -111,9 +100,9 @@ namespace Velledex.CCS.InformationModel.Fdi.References
         /// type is baseReferenceType, then stores the three flags in the node data. It returns
         /// Bad_InvalidArgument with validRefInfo null for any type not in the map, such as NoValue.
         /// </summary>
-        public static Status.Status TryBuildVariableReference(Reference reference, IConfigurationManager configurationManager, IAccessControlNode deviceNode, WorkspaceHandle workspaceHandle, string browseName, bool isUnderReview, bool noMethods, bool useValidityForVisibility, Type baseReferenceType, VariableTypeEnum variableType, out ReferenceInfo validRefInfo)
+        public static Status TryBuildVariableReference(Reference reference, IConfigurationManager configurationManager, IAccessControlNode deviceNode, WorkspaceHandle workspaceHandle, string browseName, bool isUnderReview, bool noMethods, bool useValidityForVisibility, Type baseReferenceType, VariableTypeEnum variableType, out ReferenceInfo validRefInfo)
         {
-            Status.Status returnStatus;
+            Status returnStatus;
             validRefInfo = null;
 
             NodeType nodeType;
@@ -121,12 +110,12 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // the model type and the default node class taken from the entry matter.
             if (!_variableTypeEnumToNodeTypeMap.TryGetValue(variableType, out nodeType))
             {     
-                returnStatus = new Status.Status(StatusCodes.InformationModelStatus.Bad_InvalidArgument, StatusType.Warning);
+                returnStatus = new Status(StatusCodes.InformationModelStatus.Bad_InvalidArgument, StatusType.Warning);
             }
             else
             {
                 // Create a new nodeType using the specified baseReferenceType.
-                nodeType = new NodeType(nodeType.Type, nodeType.DefaultNodeClass, baseReferenceType);
+                nodeType = new NodeType(nodeType.ParamTypeDifinitionType, nodeType.ParamNodeType, baseReferenceType);
 
                 // The Add calls below require NodeInfo.Data to be a string-keyed dictionary. Add
                 // throws if any of these keys is already present in the data.
@@ -137,7 +126,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                 ((IDictionary<string, object>)validRefInfo.NodeInfo.Data).Add("ParamNoMethodsKey", noMethods);
                 ((IDictionary<string, object>)validRefInfo.NodeInfo.Data).Add("ParamUseValidtyForVisibilityKey", useValidityForVisibility);
 
-                returnStatus = new Status.Status(null, StatusType.Warning, true);
+                returnStatus = new Status(null, StatusType.Warning, true);
             }
             return returnStatus;
         }

@@ -100,7 +100,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                                                       CallContext callContext )
       {
          // Every call opens the view again; no configuration manager is cached between calls.
-         var configurationManager = m_UnsolicitedUiDeviceActionManager.OpenView( view, m_BrowseName, callContext );
+         var configurationManager = m_UnsolicitedUiDeviceActionManager.GetConfigurationManager( view, m_BrowseName, callContext );
 
          // Consumers read these entries by key string, so renaming a key breaks them.
          var additionalData = new Dictionary<string, object>()
@@ -111,7 +111,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
          return new ReferenceInfo( new HasComponent(), new NodeInfo( typeof( T ),
                                                                     m_BrowseName,
                                                                     new ViewType(),
-                                                                    additionalData: additionalData ) );
+                                                                    data: additionalData ) );
       }
    }
 }

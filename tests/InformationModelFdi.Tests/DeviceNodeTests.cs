@@ -1,0 +1,137 @@
+using System;
+using System.Linq;
+using System.Threading;
+using DeviceHost;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Nodes;
+using Velledex.CCS.InformationModel.Framework.Core;
+using Velledex.CCS.InformationModel.Implementation;
+using Xunit;
+
+namespace InformationModelFdi.Tests
+{
+    /// <summary>
+    /// The device set and a device's node (108's DeviceNode over AccessControlNode): the host's devices listed by
+    /// SystemReferenceProvider, the device's lock and edit mode, and Direct Access as 051's activities drive it through
+    /// IDeviceNode.
+    /// </summary>
+    public class DeviceNodeTests : IClassFixture<DeviceFixture>
+    {
+        private readonly DeviceFixture _device;
+
+        public DeviceNodeTests(DeviceFixture device)
+        {
+            _device = device;
+        }
+
+        private static CallContext As(string user) => new CallContext(new UserContext(user), "en", 0, user);
+
+        private static T End<T>(Func<AsyncCallback, object, IAsyncResult> begin, Func<IAsyncResult, T> end)
+        {
+            var done = new ManualResetEventSlim();
+            var pending = begin(_ => done.Set(), null);
+            Assert.True(done.Wait(DeviceFixture.Timeout) || pending.IsCompleted, "the call did not complete");
+            return end(pending);
+        }
+
+        /// <summary>The device node the device set's reference names, made from the reference's node data as the node factory makes it.</summary>
+        private DeviceNode NewDevice()
+        {
+            var reference = new SystemReferenceProvider(new DeviceCollectionService(_device.Settings))
+                .GetAllReferenceInfos(null, DeviceFixture.NewContext(), new NullFilter())
+                .Single(r => r.NodeInfo.BrowseName == DeviceFixture.DeviceName);
+            Assert.Equal(typeof(DeviceNode), reference.NodeInfo.NodeType);
+            return new DeviceNode(DeviceFixture.Data(reference.NodeInfo.BrowseName, reference.NodeInfo.Data), null, new ReferenceProviderManager(), null, null,
+                _device.Stack.Logger, _device.Stack.Notifications, null, new ActivityTrackerProvider(_device.Stack.Logger));
+        }
+
+        [Fact]
+        public void DeviceSet_ListsTheHostsDevicesAsDeviceNodes()
+        {
+            var device = NewDevice();
+
+            Assert.Equal(new SystemId(DeviceFixture.DeviceName), device.SystemId);
+            Assert.Equal(DeviceNodeState.Normal, ((IDeviceNode)device).NodeState());
+            Assert.Same(device.DeviceActivityTracker, ((IDeviceNode)device).Session);
+        }
+
+        [Fact]
+        public void LockAndEditMode_ForTheLockOwner()
+        {
+            var device = NewDevice();
+            var owner = As("operator");
+
+            Assert.True(End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock).IsSuccessful);
+            Assert.True(device.GetLockStatus().IsLocked);
+            Assert.True(End((cb, s) => device.BeginEnterEditMode(owner, cb, s), device.EndEnterEditMode).IsSuccessful);
+            Assert.Equal(EditModeState.Editing, device.GetEditMode());
+
+            var exit = End((cb, s) => device.BeginExitEditMode("done", owner, cb, s), device.EndExitEditMode);
+
+            Assert.True(exit.Status.IsSuccessful, exit.Status.ToString());
+            Assert.Equal(EditModeState.None, device.GetEditMode());
+            Assert.True(End((cb, s) => device.BeginUnlock(owner, cb, s), device.EndUnlock).IsSuccessful);
+            Assert.False(device.GetLockStatus().IsLocked);
+        }
+
+        [Fact]
+        public void DirectAccess_IsEnteredAndLeftByTheLockOwner_AndHoldsTheLock()
+        {
+            var device = NewDevice();
+            var owner = As("operator");
+            End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock);
+
+            ((IDeviceNode)device).Lock(owner.UserContext);
+
+            Assert.Equal(DeviceNodeState.DirectAccess, ((IDeviceNode)device).NodeState());
+            Assert.True(((IDeviceNode)device).GetStatus(owner.UserContext).IsSuccessful);
+            var unlock = End((cb, s) => device.BeginUnlock(owner, cb, s), device.EndUnlock);
+            Assert.Equal(StatusCodes.InformationModelStatus.DeviceInDirectAccess, unlock.StatusData);
+            Assert.True(device.GetLockStatus().IsLocked);
+
+            ((IDeviceNode)device).Unlock(owner.UserContext);
+
+            Assert.Equal(DeviceNodeState.Normal, ((IDeviceNode)device).NodeState());
+            Assert.True(End((cb, s) => device.BeginUnlock(owner, cb, s), device.EndUnlock).IsSuccessful);
+        }
+
+        [Fact]
+        public void OtherUsers_AreRefusedTheLockEditModeAndDirectAccess()
+        {
+            var device = NewDevice();
+            var owner = As("operator");
+            var other = As("maintenance");
+            End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock);
+
+            Assert.Equal(StatusCodes.InformationModelStatus.FdiLockAlreadyTaken, End((cb, s) => device.BeginLock(other, cb, s), device.EndLock).StatusData);
+            Assert.Equal(StatusCodes.InformationModelStatus.FdiLockAlreadyOwned, End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock).StatusData);
+            Assert.Equal(StatusCodes.InformationModelStatus.FdiLockAlreadyTaken, End((cb, s) => device.BeginEnterEditMode(other, cb, s), device.EndEnterEditMode).StatusData);
+            Assert.Equal(StatusCodes.InformationModelStatus.FdiLockAlreadyTaken, End((cb, s) => device.BeginUnlock(other, cb, s), device.EndUnlock).StatusData);
+
+            var refused = Assert.Throws<StatusException>(() => ((IDeviceNode)device).Lock(other.UserContext));
+            Assert.Equal(StatusCodes.InformationModelStatus.NotLockOwner, refused.Status.StatusData);
+            Assert.Equal(StatusCodes.InformationModelStatus.NotLockOwner, ((IDeviceNode)device).GetStatus(other.UserContext).StatusData);
+            Assert.Equal(DeviceNodeState.Normal, ((IDeviceNode)device).NodeState());
+        }
+
+        [Fact]
+        public void DirectAccess_IsRefusedOutsideNormalMode()
+        {
+            var device = NewDevice();
+            var owner = As("operator");
+            End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock);
+
+            Assert.True(((IDeviceNode)device).Status().IsSuccessful);
+            Assert.Equal(DeviceNodeState.DeletingDevice, ((IDeviceNode)device).NodeState());
+            Assert.Equal(StatusCodes.InformationModelStatus.AlreadyActive, ((IDeviceNode)device).Status().StatusData);
+
+            var refused = Assert.Throws<StatusException>(() => ((IDeviceNode)device).Lock(owner.UserContext));
+            Assert.Equal(StatusCodes.InformationModelStatus.InvalidState, refused.Status.StatusData);
+            Assert.Throws<StatusException>(() => ((IDeviceNode)device).Unlock(owner.UserContext));
+            Assert.Equal(DeviceNodeState.DeletingDevice, ((IDeviceNode)device).NodeState());
+        }
+    }
+}
