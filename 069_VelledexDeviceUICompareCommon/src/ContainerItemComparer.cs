@@ -91,7 +91,7 @@ namespace Velledex.DeviceUI.Compare.Common
 							var status1 = new Status(null, StatusType.Successful, true);
 							// Equal means no item, plain or container, was found differing.
 							bool isEqual = this.comparisonResultList.Count == 0;
-							result = new CompareSingleResult<ICompareEqualityResult>(status: status1, data: new CompareEqualityResult(isEqual: isEqual, compareListViewModels: this.comparisonResultList.ToList()));
+							result = new CompareSingleResult<ICompareEqualityResult>(status: status1, data: new CompareEqualityResult(isLeftEqualToRight: isEqual, itemsWithDifferentValues: this.comparisonResultList.ToList()));
 						}
 					}
 				}
@@ -157,7 +157,7 @@ namespace Velledex.DeviceUI.Compare.Common
 
 							var status = new Status(null, StatusType.Successful, true);
 							bool isEqual = this.comparisonResultList.Count == 0;
-							result = new CompareSingleResult<ICompareEqualityResult>(status: status, data: new CompareEqualityResult(isEqual: isEqual, compareListViewModels: this.comparisonResultList.ToList()));
+							result = new CompareSingleResult<ICompareEqualityResult>(status: status, data: new CompareEqualityResult(isLeftEqualToRight: isEqual, itemsWithDifferentValues: this.comparisonResultList.ToList()));
 						}
 					}
 				}

@@ -55,8 +55,8 @@ namespace Velledex.UIPHosting
                 id);
 
                                     
-            // No callback or state object is needed because the result is collected straight away.
-            var asyncResult = activityManager.BeginRead(readSpecifier, null, null);
+            // The activity manager requires a callback; it does nothing, since the result is collected straight away.
+            var asyncResult = activityManager.BeginRead(readSpecifier, ar => { }, null);
             // EndRead blocks until the read completes, so this method is synchronous despite the
             // Begin/End pattern.
             var readResult = activityManager.EndRead(asyncResult);
@@ -105,7 +105,7 @@ namespace Velledex.UIPHosting
                 id);
 
             // Read the Template Size value
-            var asyncResult = activityManager.BeginRead(readSpecifier, null, null);
+            var asyncResult = activityManager.BeginRead(readSpecifier, ar => { }, null);
             var readResult = activityManager.EndRead(asyncResult);
 
             if (readResult.Status.IsSuccessful)
@@ -191,7 +191,7 @@ namespace Velledex.UIPHosting
                 case VariableTypeEnum.TimeValue:
                     result = UIPDataTypeEnum.TimeValue;
                     break;
-                case VariableTypeEnum.DateAndTime:
+                case VariableTypeEnum.DateTime:
                     result = UIPDataTypeEnum.DateAndTime;
                     break;
                 case VariableTypeEnum.Duration:

@@ -62,7 +62,7 @@ namespace Velledex.UIPHosting
             }
             catch (Exception ex)
             {
-                this.n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginRead", "Issue in Begin Read" + ex.Message);
+                this.trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginRead", "Issue in Begin Read" + ex.Message);
 
                 // A start failure completes the result at once and marks it synchronous; the
                 // caller gets the OperationFailed exception when it ends the read.
@@ -78,7 +78,7 @@ namespace Velledex.UIPHosting
         /// <param name="asyncResult">The async result.</param>
         public void CancelRead(IAsyncResult asyncResult)
         {
-            this.n.TraceEvent(TraceEventTypes.Method, "UIP Hosting -  DoCancelRead", "Initiating CancelRead operation.");
+            this.trace.TraceEvent(TraceEventTypes.Method, "UIP Hosting -  DoCancelRead", "Initiating CancelRead operation.");
 
             // Only results made by BeginRead are accepted; any other IAsyncResult is traced and
             // rejected with an exception.
@@ -100,7 +100,7 @@ namespace Velledex.UIPHosting
             }
             else
             {
-                this.n.TraceEvent(TraceEventTypes.Method, "UIP Hosting -  DoCancelRead", "Error: AsyncResult is unknown");
+                this.trace.TraceEvent(TraceEventTypes.Method, "UIP Hosting -  DoCancelRead", "Error: AsyncResult is unknown");
                 throw new Fdi.FdiUnexpectedErrorException("asyncresult is unknown");
             }
         }
@@ -146,7 +146,7 @@ namespace Velledex.UIPHosting
             }
             catch (Exception ex)
             {
-                this.n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginWrite", "Issue in Begin Write" + ex.Message);
+                this.trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginWrite", "Issue in Begin Write" + ex.Message);
 
                 // The failure path matches BeginRead: completed synchronously with
                 // OperationFailed.
@@ -163,21 +163,21 @@ namespace Velledex.UIPHosting
         /// <returns>Returns the OOP write specifier</returns>
         private EmrSpecWrite CaToEs(WriteSpecifier sourceWriteSpecfier)
         {
-            // The default attribute is the unscaled value; only paths containing h or e pick
+            // The default attribute is the unscaled value; only paths containing ViewMax or ViewMin pick
             // another attribute.
             string emrWriteValue = "UnscaledValue";
             object objWrite = sourceWriteSpecfier.Value.Value;
-            if (sourceWriteSpecfier.Node.NodePath.Contains(h))
+            if (sourceWriteSpecfier.Node.NodePath.Contains(_ViewMax))
             {
                 // Values for these paths are sent as single precision, whatever numeric type
                 // arrived.
                 objWrite = Convert.ToSingle(objWrite);
-                emrWriteValue = h;
+                emrWriteValue = _ViewMax;
             }
-            else if (sourceWriteSpecfier.Node.NodePath.Contains(e))
+            else if (sourceWriteSpecfier.Node.NodePath.Contains(_ViewMin))
             {
                 objWrite = Convert.ToSingle(objWrite);
-                emrWriteValue = e;
+                emrWriteValue = _ViewMin;
             }
             else if (objWrite is bool && sourceWriteSpecfier.Node.NodePath.EndsWith("|Bit"))
             {
@@ -190,12 +190,12 @@ namespace Velledex.UIPHosting
             string EmrDevicePath = @"/Objects/DeviceSet/" + ConnectedDeviceSystemId?.ToString();
 
             // The view segment picks the online or offline copy of the node, e.g. id 7 with
-            // UseOnline true gives "/Objects/DeviceSet/7/Online", then g, then the node path.
+            // UseOnline true gives "/Objects/DeviceSet/7/Online", then "/NonEdit", then the node path.
             string opPath =
                 EmrDevicePath + "/"
-                + (sourceWriteSpecfier.Node.UseOnline ? "Online" : "Offline") + g + sourceWriteSpecfier.Node.NodePath;
+                + (sourceWriteSpecfier.Node.UseOnline ? "Online" : "Offline") + _NonEditPath + sourceWriteSpecfier.Node.NodePath;
 
-            return new EmrSpecWrite(o.RootNodeId, opPath, emrWriteValue, objWrite, p, ConnectedDeviceSystemId);
+            return new EmrSpecWrite(activityManager.RootNodeId, opPath, emrWriteValue, objWrite, callContext, ConnectedDeviceSystemId);
         }
     }
 }

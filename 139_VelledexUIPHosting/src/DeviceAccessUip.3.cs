@@ -5,14 +5,8 @@ namespace Velledex.UIPHosting
     using Velledex.CCS.Common.Logging.Interfaces;
     using Velledex.CCS.Common.Status;
     using Velledex.CCS.InformationModel.Data;
-    using Velledex.CCS.InformationModel.Interfaces.Definition.Properties;
-    using Velledex.CCS.InformationModel.Interfaces.InstanceElements;
     using Velledex.CCS.InformationModel.Interfaces.Results;
-    using Velledex.CCS.UipHosting.Interfaces.Results;
-    using Velledex.CCS.UipHosting.Interfaces.UipHost;
     using Fdi.DeviceAccess;
-    using Fdi.DeviceAccess.DeviceDirectory;
-    using Fdi.DeviceAccess.DeviceModel;
     using CommunicationManagerStatus = Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus;
     using ConfigurationStatusCode = Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode;
     using InformationModelStatus = Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus;
@@ -123,7 +117,7 @@ namespace Velledex.UIPHosting
                 // EddWrapperErrorType has only two outcomes here: Success becomes Good and every
                 // other value becomes Bad.
                 case EddWrapperErrorType x:
-                    if (x == EddWrapperErrorType.Success)
+                    if (x == EddWrapperErrorType.None)
                     {
                         return StatusCode.Good;
                     }

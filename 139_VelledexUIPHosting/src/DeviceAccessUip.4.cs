@@ -75,19 +75,19 @@ namespace Velledex.UIPHosting
 
                                     break;
                                 }
-                            case StatusCodes.ConfigurationStatusCode.GenericDeviceError:
+                            case StatusCodes.ConfigurationStatusCode.DeviceError:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80360000 ) );
 
                                     break;
                                 }
-                            case StatusCodes.ConfigurationStatusCode.ConfigurationBusy:
+                            case StatusCodes.ConfigurationStatusCode.ConfigurationInProgress:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80100000 ) );
 
                                     break;
                                 }
-                            case StatusCodes.ConfigurationStatusCode.StatusBadOutOfRange: //Status is Out of Range
+                            case StatusCodes.ConfigurationStatusCode.OutOfRange: //Status is Out of Range
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803C0000 ) );
 
@@ -127,7 +127,7 @@ namespace Velledex.UIPHosting
 
                                     break;
                                 }
-                            case StatusCodes.CommonStatus.NotYetImplemented:
+                            case StatusCodes.CommonStatus.NotImplemented:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80850000 ) );
 
@@ -188,26 +188,26 @@ namespace Velledex.UIPHosting
                     {
                         switch (communicationManagerStatus)
                         {
-                            case StatusCodes.CommunicationManagerStatus.GENERAL_ERROR:
+                            case StatusCodes.CommunicationManagerStatus.GeneralError:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80010000 ) );
 
                                     break;
                                 }
-                            case StatusCodes.CommunicationManagerStatus.SUCCESS:
+                            case StatusCodes.CommunicationManagerStatus.Success:
                                 {
                                     statusCode = Fdi.DeviceAccess.StatusCode.Success;
 
                                     break;
                                 }
                             case StatusCodes.CommunicationManagerStatus.ControllerFailure:
-                            case StatusCodes.CommunicationManagerStatus.C_BADRESP:
+                            case StatusCodes.CommunicationManagerStatus.InvalidResponseError:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80290000 ) );
 
                                     break;
                                 }
-                            case StatusCodes.CommunicationManagerStatus.BAD_NODE_ADDRESS:
+                            case StatusCodes.CommunicationManagerStatus.InvalidDeviceAddress:
                                 {
                                     statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80890000 ) );
 
@@ -233,7 +233,7 @@ namespace Velledex.UIPHosting
                     {
                         // Only SUCCESS is mapped here. Every other description-library error keeps
                         // the default code.
-                        if (eddWrapperError == EddWrapperErrorType.SUCCESS)
+                        if (eddWrapperError == EddWrapperErrorType.None)
                         {
                             statusCode = Fdi.DeviceAccess.StatusCode.Success;
                         }

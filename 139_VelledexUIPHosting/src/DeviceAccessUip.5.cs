@@ -1,5 +1,4 @@
 using System;
-using Velledex.CCS.Common.Data.EndpointConfigurationDataTypes;
 using Fdi;
 using Fdi.DeviceAccess;
 using Fdi.Frame;
@@ -10,9 +9,8 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Interfaces.Specifiers.TimerService;
-using Velledex.CCS.Common.Data.DataTypes;
 using Velledex.CCS.Common.Subscription.Interfaces;
+using SubscriptionId = Fdi.DeviceAccess.SubscriptionId;
 
 namespace Velledex.UIPHosting
 {
@@ -28,7 +26,7 @@ namespace Velledex.UIPHosting
                 // An unknown subscription id is not forwarded; the caller gets an
                 // already-completed result whose End call raises
                 // FdiInvalidSubscriptionIdException.
-                if (!q.IsValidSubscriptionId(subscriptionId))
+                if (!subscriptionManager.IsValidSubscriptionId(subscriptionId))
                 {
                     AsyncResult<FdiList<SubscribeResult>> result = new AsyncResult<FdiList<SubscribeResult>>(callback,
                         asyncState);
@@ -73,13 +71,13 @@ namespace Velledex.UIPHosting
                         }
                     }
 
-                    asyncResult = q.BeginSubscribe(subscriptionId, monitoredItemsSpecifier,
+                    asyncResult = subscriptionManager.BeginSubscribe(subscriptionId, monitoredItemsSpecifier,
                         returnInnerErrorInfo, callback, asyncState);
                 }
             }
             catch (Exception)
             {
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginSubscribe", "Issue in BeginSubscribe");
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginSubscribe", "Issue in BeginSubscribe");
                 asyncResult = null;
             }
             return asyncResult;
@@ -87,7 +85,7 @@ namespace Velledex.UIPHosting
 
         public FdiList<SubscribeResult> EndSubscribe(IAsyncResult asyncResult)
         {
-            return q.EndSubscribe(asyncResult);
+            return subscriptionManager.EndSubscribe(asyncResult);
         }
 
         public IAsyncResult BeginUnsubscribe(SubscriptionId subscriptionId, FdiList<MonitoredItemId> monitoredItemIds,
@@ -96,7 +94,7 @@ namespace Velledex.UIPHosting
             IAsyncResult asyncResult = null;
             try
             {
-                if (!q.IsValidSubscriptionId(subscriptionId))
+                if (!subscriptionManager.IsValidSubscriptionId(subscriptionId))
                 {
                     AsyncResult<FdiList<UnsubscribeResult>> result = new AsyncResult<FdiList<UnsubscribeResult>>(callback,
                         asyncState);
@@ -105,13 +103,13 @@ namespace Velledex.UIPHosting
                 }
                 else
                 {
-                    asyncResult = q.BeginUnsubscribe(subscriptionId, monitoredItemIds, callback,
+                    asyncResult = subscriptionManager.BeginUnsubscribe(subscriptionId, monitoredItemIds, callback,
                         asyncState);
                 }
             }
             catch (Exception)
             {
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginUnsubscibe", "Issue in Begin Unsubscribe");
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginUnsubscibe", "Issue in Begin Unsubscribe");
                 asyncResult = null;
             }
             return asyncResult;
@@ -119,7 +117,7 @@ namespace Velledex.UIPHosting
 
         public FdiList<UnsubscribeResult> EndUnsubscribe(IAsyncResult asyncResult)
         {
-            return q.EndUnsubscribe(asyncResult);
+            return subscriptionManager.EndUnsubscribe(asyncResult);
         }
 
         public IAsyncResult BeginDeleteSubscription(SubscriptionId subscriptionId, AsyncCallback callback,
@@ -128,7 +126,7 @@ namespace Velledex.UIPHosting
             IAsyncResult asyncResult = null;
             try
             {
-                if (!q.IsValidSubscriptionId(subscriptionId))
+                if (!subscriptionManager.IsValidSubscriptionId(subscriptionId))
                 {
                     // The invalid-id result uses the same result type as subscribe, although
                     // deleting a subscription returns no data.
@@ -139,12 +137,12 @@ namespace Velledex.UIPHosting
                 }
                 else
                 {
-                    asyncResult = q.BeginDeleteSubscription(subscriptionId, callback, asyncState);
+                    asyncResult = subscriptionManager.BeginDeleteSubscription(subscriptionId, callback, asyncState);
                 }
             }
             catch (Exception)
             {
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginDeleteSubscription",
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginDeleteSubscription",
                     "Issue in BeginDeleteSubscription");
                 asyncResult = null;
             }
@@ -153,7 +151,7 @@ namespace Velledex.UIPHosting
 
         public void EndDeleteSubscription(IAsyncResult asyncResult)
         {
-            q.EndDeleteSubscription(asyncResult);
+            subscriptionManager.EndDeleteSubscription(asyncResult);
         }
 
         public IAsyncResult BeginInitDirectAccess(string context, AsyncCallback callback, object asyncState)
@@ -161,7 +159,7 @@ namespace Velledex.UIPHosting
             // The device path is built from ConnectedDeviceSystemId; when that is null the
             // null-conditional yields no segment, so the path ends at "/Objects/DeviceSet/".
             string attributeId = "/Objects/DeviceSet/" + ConnectedDeviceSystemId?.ToString();
-            n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess",
+            trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess",
                 $"BeginInitDirectAccess - context[{context}]");
 
             AsyncResult<bool> asyncResult = new AsyncResult<bool>(callback, asyncState);
@@ -172,20 +170,20 @@ namespace Velledex.UIPHosting
                 // The Begin call is followed at once by the matching End call, so this method
                 // blocks until the direct-access request finishes and the returned result is
                 // already complete.
-                IAsyncResult ccsAsyncResult = o.BeginEnterDirectAccess(
-                    new DirectAccessSpecifier(o.RootNodeId, attributeId, p,
-                        ConnectedDeviceSystemId), callback, null);
-                ccsDirectAccessResult = o.EndEnterDirectAccess(ccsAsyncResult);
+                IAsyncResult ccsAsyncResult = activityManager.BeginEnterDirectAccess(
+                    new DirectAccessSpecifier(activityManager.RootNodeId, attributeId, callContext,
+                        ConnectedDeviceSystemId), _ => { }, null);
+                ccsDirectAccessResult = activityManager.EndEnterDirectAccess(ccsAsyncResult);
 
                 if (!ReferenceEquals(ccsDirectAccessResult, null) && ccsDirectAccessResult.Status.IsSuccessful)
                 {
                     // This flag is set only after the device has entered direct access.
-                    i = true;
+                    _directAccessEntered = true;
                 }
             }
             catch (Exception ex)
             {
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginInitDirectAccess",
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginInitDirectAccess",
                     "Issue in BeginInitDirectAccess: " + ex.StackTrace);
                 asyncResult.SetAsCompleted(false, new FdiUnexpectedErrorException(), true);
             }
@@ -195,20 +193,20 @@ namespace Velledex.UIPHosting
             // it from being completed a second time.
             if (ReferenceEquals(ccsDirectAccessResult, null))
             {
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginInitDirectAccess",
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginInitDirectAccess",
                     "BeginInitDirectAccess failed due to null result from CCS");
                 return asyncResult;
             }
 
             if (ccsDirectAccessResult.Status.IsSuccessful)
             {
-                n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitDirectAccess",
+                trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitDirectAccess",
                     "Successful BeginInitDirectAccess operation");
             }
             else
             {
                 InformationModelStatus status = (InformationModelStatus)ccsDirectAccessResult.Status.StatusData;
-                n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitDirectAccess",
+                trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitDirectAccess",
                     "Unsuccessful BeginInitDirectAccess operation. Status : " + status.ToString());
 
                 // Status codes not listed below leave fdiException null, so the result completes

@@ -4,16 +4,13 @@ using System.Linq;
 using System.Xml.Linq;
 using System.Diagnostics;
 using Fdi.DeviceAccess;
-using Fdi.Services.Rei;
+using Fdi;
 using Fdi.Frame;
-using Fdi.ST.Contracts.UIP;
 using Velledex.CCS.Common.Contexts;
 using Velledex.UipHosting.Logging;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.Common.Status.StatusCodes;
-using Dictionary = Fdi.Services.Rei.Dictionary;
-using NamedValue = Fdi.Services.Rei.NamedValue;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces;
@@ -50,7 +47,7 @@ namespace Velledex.UIPHosting
             // caller's context.
             var fianlPath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
 
-            n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginTransfer - context[{0}]", p));
+            trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginTransfer - context[{0}]", callContext));
 
             // set up the async result object
             var asyncResult = new AsyncResult<string>(callback, asyncState);
@@ -61,15 +58,15 @@ namespace Velledex.UIPHosting
 
             try
             {
-               var transferSpecifier = new TransferSpecifier(o.RootNodeId, fianlPath, p, sendData, ConnectedDeviceSystemId);
+               var transferSpecifier = new TransferSpecifier(activityManager.RootNodeId, fianlPath, callContext, sendData, ConnectedDeviceSystemId);
 
-               var resultOfIAsyncResult = o.BeginTransfer(transferSpecifier, callback, (object)null);
+               var resultOfIAsyncResult = activityManager.BeginTransfer(transferSpecifier, _ => { }, (object)null);
 
-               result = o.EndTransfer(resultOfIAsyncResult);
+               result = activityManager.EndTransfer(resultOfIAsyncResult);
             }
             catch (Exception  e)
             {
-               n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Issue in BeginTransfer operation: " + e.StackTrace);
+               trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Issue in BeginTransfer operation: " + e.StackTrace);
 
                asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException(), true);
             }
@@ -78,7 +75,7 @@ namespace Velledex.UIPHosting
 
             if (result == null)
             {
-               n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "BeginTransfer operation failed due to null result from CCS.");
+               trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "BeginTransfer operation failed due to null result from CCS.");
             }
 
             else if (!result.Status.IsSuccessful)
@@ -87,7 +84,7 @@ namespace Velledex.UIPHosting
                {
                   var infoMStatus = (InformationModelStatus)result.Status.StatusData;
 
-                  n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + infoMStatus.ToString());
+                  trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + infoMStatus.ToString());
 
                   // Maps information-model statuses to the standard device errors. Both
                   // direct-access states report an invalid state.
@@ -121,7 +118,7 @@ namespace Velledex.UIPHosting
                {
                   var statusCode = (CommunicationManagerStatus)result.Status.StatusData;
 
-                  n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + statusCode.ToString());
+                  trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + statusCode.ToString());
 
                   // A pending transfer sets no exception. If the COMMAND is the signal-comms start
                   // value, listeners are still told about the command, and the caller gets
@@ -139,13 +136,13 @@ namespace Velledex.UIPHosting
                      // attribute never reaches the conversion.
                      if ((commandAttribute != null) && (requestAttribute != null) && (Convert.ToInt32(commandAttribute.Value) == SignalCommsStartCommand))
                      {
-                        r?.NotifyTransferCommand(new TransferData(commandAttribute.Value, requestAttribute.Value));
+                        commandObserver?.NotifyTransferCommand(new TransferData(commandAttribute.Value, requestAttribute.Value));
                      }
                   }
                }
                else
                {
-                  n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + result.Status.StatusData.ToString());
+                  trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginTransfer", "Unsuccessful BeginTransfer operation. Status: " + result.Status.StatusData.ToString());
 
                   // Any status type other than information-model or communication-manager is
                   // reported with the configuration error code.
@@ -154,7 +151,7 @@ namespace Velledex.UIPHosting
             }
             else
             {
-               n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginTransfer", "Successful BeginTransfer operation.");
+               trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginTransfer", "Successful BeginTransfer operation.");
 
                // On success, listeners are notified only when both COMMAND and REQUEST are
                // present. Send data without them completes silently.
@@ -164,7 +161,7 @@ namespace Velledex.UIPHosting
 
                if ((commandAttribute != null) && (requestAttribute != null))
                {
-                  r?.NotifyTransferCommand(new TransferData(commandAttribute.Value, requestAttribute.Value));
+                  commandObserver?.NotifyTransferCommand(new TransferData(commandAttribute.Value, requestAttribute.Value));
                }
             }
 
@@ -197,7 +194,7 @@ namespace Velledex.UIPHosting
 
          public IAsyncResult BeginExitDirectAccess(Boolean invalidateCache, AsyncCallback callback, Object asyncState)
          {
-            n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginExitDirectAccess - invalidateCache[{0}]", invalidateCache));
+            trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginExitDirectAccess - invalidateCache[{0}]", invalidateCache));
 
             var fianlPath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
 
@@ -211,13 +208,13 @@ namespace Velledex.UIPHosting
 
             try
             {
-               var resultOfIAsyncResult = o.BeginExitDirectAccess(new ExitDirectAccessSpecifier(o.RootNodeId, fianlPath, p, invalidateCache, ConnectedDeviceSystemId), callback, null);
+               var resultOfIAsyncResult = activityManager.BeginExitDirectAccess(new ExitDirectAccessSpecifier(activityManager.RootNodeId, fianlPath, callContext, invalidateCache, ConnectedDeviceSystemId), _ => { }, null);
 
-               result = o.EndExitDirectAccess(resultOfIAsyncResult);
+               result = activityManager.EndExitDirectAccess(resultOfIAsyncResult);
             }
             catch (Exception e)
             {
-               n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Issue in BeginExitDirectAccess operation: " + e.StackTrace);
+               trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Issue in BeginExitDirectAccess operation: " + e.StackTrace);
 
                asyncResult.SetAsCompleted(false, new FdiUnexpectedErrorException(), true);
             }
@@ -226,17 +223,17 @@ namespace Velledex.UIPHosting
 
             if (result == null)
             {
-               n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Unsuccessful BeginExitDirectAccess operation");
+               trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Unsuccessful BeginExitDirectAccess operation");
             }
             else if (result.Status.IsSuccessful == true)
             {
-               n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginExitDirectAccess", "Successful BeginExitDirectAccess operation");
+               trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginExitDirectAccess", "Successful BeginExitDirectAccess operation");
             }
             else if (result.Status.StatusData is InformationModelStatus)
             {
                var infoMStatus = (InformationModelStatus)result.Status.StatusData;
 
-               n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Unsuccessful BeginExitDirectAccess operation. Status: " + infoMStatus.ToString());
+               trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginExitDirectAccess", "Unsuccessful BeginExitDirectAccess operation. Status: " + infoMStatus.ToString());
                switch (infoMStatus)
                {
                   case InformationModelStatus.InvalidState:
@@ -302,7 +299,7 @@ namespace Velledex.UIPHosting
 
             var nodeS = new NodeSpecifier(fianlPath, node.UseOnline);
 
-            n.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitLock", String.Format("BeginBrowse - NodePath[{0}], UseOnline[{1}]", node.NodePath, node.UseOnline));
+            trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitLock", String.Format("BeginBrowse - NodePath[{0}], UseOnline[{1}]", node.NodePath, node.UseOnline));
 
             var asyncResult = new AsyncResult<LockResult>(callback, asyncState);
 
@@ -318,7 +315,7 @@ namespace Velledex.UIPHosting
             var nodeS = parameters.Item1;
             var asyncResult = parameters.Item2;
 
-            LockSpecifier lockSpecifier = new LockSpecifier(o.RootNodeId, nodeS.NodePath, p, this.ConnectedDeviceSystemId);
+            LockSpecifier lockSpecifier = new LockSpecifier(activityManager.RootNodeId, nodeS.NodePath, callContext, this.ConnectedDeviceSystemId);
 
             LockResult result = null;
 
@@ -341,7 +338,7 @@ namespace Velledex.UIPHosting
             {
                var info = new UipHostLogEntry("UIP Hosting DoInitLock - lock Is On ".ToString(), TraceEventType.Information);
 
-               l.Log(info);
+               logger.Log(info);
             }
             else
             {
@@ -349,7 +346,7 @@ namespace Velledex.UIPHosting
 
                infoResult.ExtendedProperties.Add("Status", result.Status);
 
-               l.Log(infoResult);
+               logger.Log(infoResult);
             }
 
             // A lock already held by this same context counts as success, and the caller receives
@@ -400,13 +397,13 @@ namespace Velledex.UIPHosting
 
             // Failures are both traced and logged, and the log entry keeps the mapped exception
             // for diagnosis.
-            n.TraceData(TraceEventTypes.Error, "UIP Hosting - DoInitLock", "Failed InitLock operation");
+            trace.TraceData(TraceEventTypes.Error, "UIP Hosting - DoInitLock", "Failed InitLock operation");
 
             var log = new UipHostLogEntry("UIP Hosting - DoInitLock failed", TraceEventType.Error);
 
             log.ExtendedProperties.Add("Exception", exception);
 
-            l.Log(log);
+            logger.Log(log);
 
             asyncResult.SetAsCompleted(result, exception, true);
          }

@@ -40,7 +40,7 @@ namespace Velledex.UIPHosting
             // The unlock always targets this host's connected device under the device set,
             // whatever path the caller passed.
             NodeSpecifier param = new NodeSpecifier("/Objects/DeviceSet/" + ConnectedDeviceSystemId, node.UseOnline);
-            n.TraceEvent(TraceEventTypes.Information, "UIP Hosting - BeginExitLock", $"BeginExitLock - NodePath[{node.NodePath}], UseOnline[{node.UseOnline}]");
+            trace.TraceEvent(TraceEventTypes.Information, "UIP Hosting - BeginExitLock", $"BeginExitLock - NodePath[{node.NodePath}], UseOnline[{node.UseOnline}]");
             // The unlock runs on a pool thread, so the caller gets the pending result back at once
             // and learns the outcome through the callback or EndExitLock.
             ThreadPool.QueueUserWorkItem(DoExitLock, new Tuple<NodeSpecifier, AsyncResult<UnlockResult>>(param, asyncResult));
@@ -56,7 +56,7 @@ namespace Velledex.UIPHosting
             {
                 Tuple<NodeSpecifier, AsyncResult<UnlockResult>> tuple = (Tuple<NodeSpecifier, AsyncResult<UnlockResult>>)state;
                 NodeSpecifier item = tuple.Item1;
-                UnlockSpecifier specifier = new UnlockSpecifier(o.RootNodeId, item.NodePath, p, ConnectedDeviceSystemId);
+                UnlockSpecifier specifier = new UnlockSpecifier(activityManager.RootNodeId, item.NodePath, callContext, ConnectedDeviceSystemId);
                 UnlockResult unlockResult = null;
                 try
                 {
@@ -66,7 +66,7 @@ namespace Velledex.UIPHosting
                 {
                     UipHostLogEntry uipHostLogEntry = new UipHostLogEntry("UIP Hosting - DoExitLock failed", TraceEventType.Error);
                     uipHostLogEntry.ExtendedProperties.Add("Exception", exception);
-                    l.Log(uipHostLogEntry);
+                    logger.Log(uipHostLogEntry);
                     // A thrown exception from the lock manager completes the request with a
                     // generic unexpected error, leaving the result null.
                     tuple.Item2.SetAsCompleted(unlockResult, new FdiUnexpectedErrorException(), true);
@@ -75,7 +75,7 @@ namespace Velledex.UIPHosting
                 if (unlockResult.Status.IsSuccessful)
                 {
                     UipHostLogEntry uipHostLogEntry = new UipHostLogEntry("UIP Hosting DoExitLock - lock Is off ".ToString(), TraceEventType.Information);
-                    l.Log(uipHostLogEntry);
+                    logger.Log(uipHostLogEntry);
                 }
                 else
                 {
@@ -85,7 +85,7 @@ namespace Velledex.UIPHosting
                     {
                         extendedProperties.Add("Status", unlockResult.Status);
                     }
-                    l.Log(uipHostLogEntry2);
+                    logger.Log(uipHostLogEntry2);
                 }
                 // An unlock of a node that is not locked is treated as success, so releasing twice
                 // completes without an error.
@@ -127,7 +127,7 @@ namespace Velledex.UIPHosting
             {
                 // Errors at this level are only traced, so the pending result may never be
                 // completed.
-                n.TraceEvent(TraceEventTypes.Error, "UIP Hosting - DoExitLock", "Issue in DoExitLock");
+                trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - DoExitLock", "Issue in DoExitLock");
             }
         }
 

@@ -11,6 +11,9 @@ using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using Velledex.CCS.UipHosting.Interfaces;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
+using ReadSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.ReadSpecifier;
+using ReadResult = Velledex.CCS.InformationModel.Interfaces.Results.ReadResult;
+using ValueData = Velledex.CCS.Common.Data.ValueData;
 
 namespace Velledex.UIPHosting
 {
@@ -80,7 +83,7 @@ namespace Velledex.UIPHosting
                 // Narrowing depends on the device variable: unless IsTemplateLarge reports a large
                 // template, the long is cast to int without a checked context, so values outside
                 // the int range wrap silently rather than throw.
-                if (s.IsTemplateLarge(ConnectedDeviceSystemId, browseName, context, activityManager))
+                if (daSupport.IsTemplateLarge(ConnectedDeviceSystemId, browseName, context, activityManager))
                 {
                     result = new LongValue(longValue);
                 }
@@ -102,7 +105,7 @@ namespace Velledex.UIPHosting
                 ulong ulongValue = (ulong)value;
                 // Same rule as for long: a ulong beyond uint range wraps when cast for a variable
                 // that is not large.
-                if (s.IsTemplateLarge(ConnectedDeviceSystemId, browseName, context, activityManager))
+                if (daSupport.IsTemplateLarge(ConnectedDeviceSystemId, browseName, context, activityManager))
                 {
                     result = new ULongValue(ulongValue);
                 }
@@ -117,7 +120,7 @@ namespace Velledex.UIPHosting
                 // Each check below issues its own variable-type lookup, so an unsigned value may
                 // cost up to four lookups before falling back to UIntValue. Enumeration,
                 // UnsignedLong and BitEnumeration all widen to ULongValue.
-                if (ConvertReadResultToBool(browseName, context, activityManager, VariableTypeEnum.Enumeration))
+                if (ConvertReadResultToBool(browseName, context, activityManager, VariableTypeEnum.Enumerated))
                 {
                     result = new ULongValue((ulong)uintValue);
                 }
@@ -130,7 +133,7 @@ namespace Velledex.UIPHosting
                     // Only exactly 1 maps to true; 0 and any other value, such as 2, give false.
                     result = new BooleanValue(uintValue == 1);
                 }
-                else if (ConvertReadResultToBool(browseName, context, activityManager, VariableTypeEnum.BitEnumeration))
+                else if (ConvertReadResultToBool(browseName, context, activityManager, VariableTypeEnum.BitEnumerated))
                 {
                     result = new ULongValue((ulong)uintValue);
                 }
@@ -234,7 +237,7 @@ namespace Velledex.UIPHosting
         {
             VariableTypeEnum variableType;
             bool result = false;
-            if (s.GetVariableType(ConnectedDeviceSystemId, browseName, context, activityManager, out variableType) && variableType == targetType)
+            if (daSupport.GetVariableType(ConnectedDeviceSystemId, browseName, context, activityManager, out variableType) && variableType == targetType)
             {
                 result = true;
             }

@@ -17,6 +17,7 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+using ReadSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.ReadSpecifier;
 using Velledex.CCS.UipHosting.Interfaces;
 
 
@@ -261,10 +262,10 @@ namespace Velledex.UIPHosting
 
         private void OnBrowseCompleted(IAsyncResult result)
         {
-            // The Task's AsyncState must be the AsyncResult created in BeginBrowse. These casts
-            // sit outside the try block, so a mismatch throws out of the callback and never
+            // The browse's AsyncState must be the AsyncResult created in BeginBrowse. This cast
+            // sits outside the try block, so a mismatch throws out of the callback and never
             // completes the AsyncResult.
-            var browseTask = (Task<Velledex.CCS.InformationModel.Interfaces.Results.BrowseResult>)result;
+            var browseTask = result;
             var asyncResult = (AsyncResult<FdiList<BrowseResult>>)browseTask.AsyncState;
 
             try

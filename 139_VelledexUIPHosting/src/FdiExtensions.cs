@@ -2,12 +2,10 @@ namespace Velledex.UIPHosting
 {
     using System;
     using System.Reflection;
-    using Velledex.CCS.InformationModel.Data.BrowseFiltering;
     using Velledex.CCS.InformationModel.Interfaces;
     using Velledex.CCS.InformationModel.Interfaces.Specifiers;
     using Fdi.DataTypes;
     using Fdi.DeviceAccess;
-    using Fdi.DeviceAccess.Types;
     using Fdi.Frame;
 
     /// <summary>

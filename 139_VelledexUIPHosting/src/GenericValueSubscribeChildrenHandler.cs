@@ -15,11 +15,13 @@ using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
+using ReadSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.ReadSpecifier;
 using Velledex.CCS.UipHosting.Interfaces;
 using Status = Velledex.CCS.Common.Status.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Common.Data.BitEnumeration;
 using Velledex.CCS.InformationModel.Interfaces.Results;
+using ReadResult = Velledex.CCS.InformationModel.Interfaces.Results.ReadResult;
 
 namespace Velledex.UIPHosting
 {
@@ -342,10 +344,10 @@ namespace Velledex.UIPHosting
                     retCode = StatusCode.Bad;
                     break;
 
-                case QualityEnum.UncertainNoSpecific:
+                case QualityEnum.Uncertain:
                 case QualityEnum.UncertainLastUsableValue:
                 case QualityEnum.UncertainSensorNotAccurate:
-                case QualityEnum.UncertainSubstitutedValue:
+                case QualityEnum.Substitute:
                     {
                         // Uncertain qualities start from this fixed uncertain code; a nested
                         // quality in AdditionalInformation can replace it, but only with one of
@@ -380,7 +382,7 @@ namespace Velledex.UIPHosting
                     retCode = (StatusCode)0x00DC0000;
                     break;
 
-                case QualityEnum.BadDeviceFailure:
+                case QualityEnum.DeviceError:
                     retCode = unchecked((StatusCode)0x808B0000);
                     break;
 
@@ -502,21 +504,21 @@ namespace Velledex.UIPHosting
                 case uint uintValue:
                     // Each check reads the variable type again, so a plain integer costs up to
                     // four reads before falling to UIntValue.
-                    if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.VariableTypeBitEnumeration))
+                    if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.BitEnumerated))
                     {
                         dataValue = new ULongValue(uintValue);
                     }
-                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.VariableTypeEnumeration))
+                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.Enumerated))
                     {
                         dataValue = new ULongValue(uintValue);
                     }
-                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.VariableTypeBoolean))
+                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.Boolean))
                     {
                         // Only exactly 1 maps to true; 2 or any other non-zero value maps to
                         // false.
                         dataValue = new BooleanValue(uintValue == 1u);
                     }
-                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.VariableTypeIndex))
+                    else if (this.GetVariableType(systemId, path, callContext, activityManager, VariableTypeEnum.Index))
                     {
                         dataValue = new ULongValue(uintValue);
                     }

@@ -1,6 +1,7 @@
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
+using SubscriptionId = Velledex.CCS.Common.Subscription.Interfaces.SubscriptionId;
 using System.Collections.Generic;
 
 namespace Velledex.UIPHosting

@@ -53,8 +53,8 @@ namespace UsbFf.Tests
                 Assert.Equal(0x0007u, stack.Identify(joined.DeviceId).DeviceInformation.DeviceTypeCode);
 
                 server.Server.Detach(SimServer.Lt301);
-                Assert.True(SimServer.Eventually(() => !stack.Identify(SimServer.Lt301).Status.IsSuccessful), "the device that left was still served");
-                Assert.Equal(StatusCodes.CommunicationManagerStatus.FimsRequestHandler_NoHost, stack.Identify(SimServer.Lt301).Status.StatusData);
+                Assert.True(SimServer.Eventually(() => Equals(StatusCodes.CommunicationManagerStatus.FimsRequestHandler_NoHost, stack.Identify(SimServer.Lt301).Status.StatusData)),
+                    "the device that left was still served");
             }
         }
 

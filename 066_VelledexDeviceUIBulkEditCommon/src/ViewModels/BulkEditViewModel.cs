@@ -2,7 +2,6 @@ namespace Velledex.DeviceUI.BulkEdit.Common.ViewModels
 {
     using Velledex.DeviceScreens.Interfaces;
     using Velledex.DeviceUI.BulkEdit.Common.Behavior;
-    using Velledex.DeviceUI.BulkEdit.Interfaces.ViewModels;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
     using Velledex.Utilities.Common;
 

@@ -14,7 +14,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.BulkEditLogEntry
         /// <param name="message">The log message.</param>
         /// <param name="categoriesToLog">The categories to log.</param>
         /// <param name="severity">Severity type.</param>
-        public BulkEditOtherParametersLogEntry(object message, IEnumerable<string> categoriesToLog, TraceEventType severity)
+        public BulkEditOtherParametersLogEntry(object message, List<string> categoriesToLog, TraceEventType severity)
             : base(message, categoriesToLog, severity)
         {
             // Added after the base adds "BulkEditUidRenderer", so these entries match both the

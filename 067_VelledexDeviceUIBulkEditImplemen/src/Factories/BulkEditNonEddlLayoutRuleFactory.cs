@@ -15,9 +15,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.Factories
         /// <returns>ILayoutRule</returns>
         public ILayoutRule CreateLayoutRule()
         {
-            // This builds NonEddlLayoutRule itself rather than BulkEditNonEddlLayoutRule, so it
-            // uses the base class settings.
-            return new NonEddlLayoutRule();
+            return new Layout.BulkEditNonEddlLayoutRule();
         }
     }
 }

@@ -15,9 +15,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.Factories
         /// <returns>ILayoutRule.</returns>
         public ILayoutRule CreateLayoutRule()
         {
-            // The write-as-one layout reuses the same table rule as the bulk edit table, so both
-            // show parameters in one identical layout.
-            return new BulkEditTableLayoutRule();
+            return new BulkEditWriteAsOneLayoutRule();
         }
     }
 }

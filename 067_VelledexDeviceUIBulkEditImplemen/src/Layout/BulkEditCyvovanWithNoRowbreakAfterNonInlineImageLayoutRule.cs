@@ -13,7 +13,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.Layout
         public BulkEditCyvovanWithNoRowbreakAfterNonInlineImageLayoutRule()
         {
             // Set the legacy format on the layout rule.
-            LayoutFormatRule = LayoutFormat.Legacy;
+            LayoutFormatRule = LayoutFormat.CyvovanWithNoRowbreaksAfterNonInlineImage;
 
             // Legacy rendering did not performed rowbreak after non-inline images resulting in missmatching columns
             RowbreakOnNonInlineImages = false;

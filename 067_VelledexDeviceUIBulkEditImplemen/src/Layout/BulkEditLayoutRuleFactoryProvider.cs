@@ -31,7 +31,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.Layout
             _layouts.Add(LayoutFormat.Cyvovan, new BulkEditCyvovanLayoutRuleFactory());
             // Each format maps to one factory, and Add throws if a key is added twice. Legacy gets
             // its own factory so its row-break behaviour differs from plain CYVOVAN.
-            _layouts.Add(LayoutFormat.Legacy, new BulkEditLegacyLayoutRuleFactory());
+            _layouts.Add(LayoutFormat.CyvovanWithNoRowbreaksAfterNonInlineImage, new BulkEditLegacyLayoutRuleFactory());
             _layouts.Add(LayoutFormat.Table, new BulkEditTableLayoutRuleFactory());
             _layouts.Add(LayoutFormat.NonEddl, new BulkEditNonEddlLayoutRuleFactory());
             _layouts.Add(LayoutFormat.WriteAsOne, new BulkEditWriteAsOneLayoutRuleFactory());

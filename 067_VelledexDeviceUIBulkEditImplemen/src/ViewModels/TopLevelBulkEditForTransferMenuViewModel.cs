@@ -69,8 +69,8 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                         new List<string> {"Initialize"}, TraceEventType.Information));
                 }
 
-                // A plain Status is returned on success, including when no parameters were found.
-                return new CCS.Common.Status.Status();
+                // A successful Status is returned, including when no parameters were found.
+                return new CCS.Common.Status.Status(null, CCS.Common.Status.StatusType.Success, true);
             }
             catch (Exception e)
             {

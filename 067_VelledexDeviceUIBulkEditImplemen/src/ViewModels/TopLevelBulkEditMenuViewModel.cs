@@ -13,7 +13,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.DeviceUI.BulkEdit.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;
-using Velledex.Utilities.Common.Extensions;
 using Velledex.Utilities.Common.ViewModels;
 
 namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
@@ -586,6 +585,22 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
             }
 
             return status;
+        }
+        /// <summary>
+        /// Initializes the data of the listed parameters, then subscribes them (the state goes to Running).
+        /// </summary>
+        /// <returns>
+        /// <see cref="Status" /> of the subscription.
+        /// </returns>
+        protected async Task<Status> InitializeParametersAsync()
+        {
+            var results = await Task.WhenAll(BulkEditParameterListToView.Select(param => param.InitializeDataAsync())).ConfigureAwait(false);
+            if (results.Any(result => !result.IsSuccessful))
+            {
+                Logger.Log(new BulkEditLogEntry.BulkEditMenuLogEntry($"\"{Label}\" initialized parameters with errors.", [nameof(InitializeParametersAsync)], TraceEventType.Error));
+            }
+
+            return await SubscribeParametersAsync().ConfigureAwait(false);
         }
         #endregion
 

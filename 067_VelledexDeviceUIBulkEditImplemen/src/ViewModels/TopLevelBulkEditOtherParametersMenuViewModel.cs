@@ -43,7 +43,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                 Logger.Log(new BulkEditOtherParametersLogEntry("Started initializing for other parameters.", new() { "Initialize" }, TraceEventType.Information));
 
                 // Update state to Busy
-                UpdateState(ItemState.Busy);
+                UpdateState(ItemState.BusyOperation);
 
                 // Get the list of parameters for the off-line device and are to be shown in the Other Parameters tab
                 var otherParameters = BulkEditParameterViewModelListProvider.GetOtherParameters();

@@ -56,11 +56,11 @@ namespace Velledex.DeviceUI.Compare.Common.ViewModels
             resources = new ErrorMessage();
             allErrorStates = new Dictionary<IItemViewModel, ErrorState>();
             UniqueError = new List<string>();
-            // The item starts Faulted until a derived class moves it to another state, such as
+            // The item starts in Error until a derived class moves it to another state, such as
             // after data initialization.
             lock (StateLockObject)
             {
-                State = ItemState.Faulted;
+                State = ItemState.Error;
             }
         }
 

@@ -28,7 +28,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.Layout
             PercentagePerColumnGridLayout = 20;
 
             // Compare view is using only half of the display resolution
-            LayoutFormatRule = LayoutFormat.HalfOfDisplay;
+            LayoutFormatRule = LayoutFormat.Compare;
         }
     }
 }

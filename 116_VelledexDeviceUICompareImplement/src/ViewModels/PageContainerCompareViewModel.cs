@@ -24,10 +24,10 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
             set
             {
                 _isSelected = value;
-                // Loading starts only when the page becomes selected while still in the Default
+                // Loading starts only when the page becomes selected while still in the Uninitialized
                 // state. It runs on a dedicated long-running thread, and the returned task is not
                 // kept or awaited here.
-                if (_isSelected && ItemState.Default == State)
+                if (_isSelected && ItemState.Uninitialized == State)
                     Task.Factory.StartNew<Task>(LoadPageAsync, TaskCreationOptions.LongRunning);
             }
         }
@@ -69,7 +69,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
             IsSelected = false;
             // State is set after IsSelected. Even so, a false selection never triggers loading, so
             // this order does not start a load.
-            State = ItemState.Default;
+            State = ItemState.Uninitialized;
             IsPageScrollEnabled = true;
         }
 

@@ -4,8 +4,6 @@ using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
-using Velledex.DeviceScreens.Common.Constants;
-using Velledex.DeviceScreens.Common.Extensions;
 using Velledex.DeviceUI.Compare.Common.Data;
 using Velledex.DeviceUI.Compare.Common.LogEntry;
 using Velledex.DeviceUI.Compare.Common.ViewModels;
@@ -847,12 +845,12 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
                     ((IParameterViewModel)LeftParameter).ParameterChangeNotificationCallback = this;
                     // The status returned is the last one awaited, so a right-side result replaces
                     // the left-side one.
-                    success = await LeftParameter.InitiateSubscriptionAsync().ConfigureAwait(false);
+                    success = await ((ISubscribable)LeftParameter).InitiateSubscriptionAsync().ConfigureAwait(false);
                 }
 
                 if (RightParameter != null)
                 {
-                    success = await RightParameter.InitiateSubscriptionAsync().ConfigureAwait(false);
+                    success = await ((ISubscribable)RightParameter).InitiateSubscriptionAsync().ConfigureAwait(false);
                 }
 
                 OnPropertyChanged(nameof(rightParameter));
@@ -878,12 +876,12 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
             {
                 if (LeftParameter != null)
                 {
-                    success = await LeftParameter.UnsubscribeAsync().ConfigureAwait(false);
+                    success = await ((ISubscribable)LeftParameter).UnsubscribeAsync().ConfigureAwait(false);
                 }
 
                 if (RightParameter != null)
                 {
-                    success = await RightParameter.UnsubscribeAsync().ConfigureAwait(false);
+                    success = await ((ISubscribable)RightParameter).UnsubscribeAsync().ConfigureAwait(false);
                 }
             }
             catch (Exception e)

@@ -213,13 +213,13 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
         {
             // Tab control items are not compared themselves, so an empty result is always
             // returned.
-            return new CompareSingleResult<ICompareEqualityResult>(new List<ICompareEqualityResult>());
+            return new CompareSingleResult<ICompareEqualityResult>(new Status(StatusType.OK), new Velledex.DeviceUI.Compare.Common.Data.CompareEqualityResult(true, new List<ICompareViewModel>()));
         }
 
         public override async Task<Status> InitializeDataAsync()
         {
 
-            return Status.OK;
+            return new Status(StatusType.OK);
         }
 
         public override void RefreshState()

@@ -251,7 +251,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
         {
             // This container's own error state is folded in alongside its items' errors, unless it
             // is NONE.
-            if (ErrorState != ErrorState.NONE)
+            if (ErrorState != ErrorState.NoError)
             {
                 errorStates.Add(ErrorState);
             }
