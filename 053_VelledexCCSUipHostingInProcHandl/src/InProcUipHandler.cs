@@ -30,7 +30,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
         private readonly IUipWindowViewModelFactory m_UipWindowViewModelFactory;
         private readonly IUipLauncherFactory m_InProcUipLauncherFactory;
 
-        private readonly Fdi.Dtm.Ui.Context m_Context;
+        private readonly global::Fdi.Dtm.Ui.Context m_Context;
 
         private readonly CallContext m_CallContext;
 
@@ -157,8 +157,8 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
             m_InProcUipLauncherFactory = uipLauncherFactory;
             // Any UipContext other than None maps to Specific.
             m_Context = uipContext == UipContext.None
-? Fdi.Dtm.Ui.Context.None
-: Fdi.Dtm.Ui.Context.Specific;
+? global::Fdi.Dtm.Ui.Context.None
+: global::Fdi.Dtm.Ui.Context.Specific;
 
             m_Label = label;
             m_LaunchSource = launchSource;
@@ -237,7 +237,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
 
                 // The success result is set before the window close is queued. A failure inside
                 // the dispatcher action is only logged and does not change the result.
-                response = new CloseUipResult(new Status(UipErrorCodes.NONE, StatusType.Completed, true));
+                response = new CloseUipResult(new Status(UipErrorCodes.Success, StatusType.Completed, true));
 
                 // call UipWindowShellView.Close()
                 await m_Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
@@ -263,7 +263,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                 logEntry.ExtendedProperties.Add("Exception", e);
                 m_Logger.Log(logEntry);
 
-                response = new CloseUipResult(new Status(UipErrorCodes.CANNOT_CLOSE, StatusType.Completed, false));
+                response = new CloseUipResult(new Status(UipErrorCodes.FailedToCloseDtmUi, StatusType.Completed, false));
             }
             return response;
         }
@@ -317,7 +317,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
 
             // The status is always success, even when the close attempt above was logged as
             // failed.
-            return Task.FromResult(new Status(UipErrorCodes.NONE, StatusType.Completed, true));
+            return Task.FromResult(new Status(UipErrorCodes.Success, StatusType.Completed, true));
         }
 
         private void ReportCloseUipEvent()

@@ -55,7 +55,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                 // existing handler back.
                 if (_uipWindows.TryGetValue(launchUipSpecifier.DeviceId, out uipWindow))
                 {
-                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.None, StatusType.Success, true), state);
+                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.Success, StatusType.Success, true), state);
                     uipWindow.SetFocus();
                 }
                 else
@@ -69,7 +69,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                         launchUipSpecifier.Label,
                         launchUipSpecifier.LaunchSource, lockManager, this);
 
-                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.None, StatusType.Success, true), state);
+                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.Success, StatusType.Success, true), state);
 
                     // The status above is always built as successful, so the else branch does not
                     // run with the shown code.
@@ -92,7 +92,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                 _logger.Log(entry);
                 // Exceptions are logged and turned into a failed result with a null handler rather
                 // than rethrown, so the returned task never faults.
-                result = new LaunchUipResult(null, new Status(UipErrorCodes.GeneralError, StatusType.Success, false), state);
+                result = new LaunchUipResult(null, new Status(UipErrorCodes.UnknownError, StatusType.Success, false), state);
             }
 
             // All work runs synchronously; the task is already completed when returned.
@@ -112,7 +112,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
             {
                 if (_uipWindows.TryGetValue(launchUipSpecifier.DeviceId, out uipWindow))
                 {
-                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.None, StatusType.Success, true), state);
+                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.Success, StatusType.Success, true), state);
                     uipWindow.SetFocus();
                 }
                 else
@@ -122,7 +122,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                         launchUipSpecifier.Label,
                         launchUipSpecifier.LaunchSource, internalLockManager, this);
 
-                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.None, StatusType.Success, true), state);
+                    result = new LaunchUipResult(uipWindow, new Status(UipErrorCodes.Success, StatusType.Success, true), state);
 
                     if (result.Status.IsSuccessful)
                     {
@@ -139,7 +139,7 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
                 InProcUipHostingLogEntry entry = new InProcUipHostingLogEntry("An exception occurred while processing the Launch method!", TraceEventType.Error);
                 entry.ExtendedProperties.Add("Exception", e);
                 _logger.Log(entry);
-                result = new LaunchUipResult(null, new Status(UipErrorCodes.GeneralError, StatusType.Success, false), state);
+                result = new LaunchUipResult(null, new Status(UipErrorCodes.UnknownError, StatusType.Success, false), state);
             }
 
             return System.Threading.Tasks.Task.FromResult<LaunchUipResult>(result);

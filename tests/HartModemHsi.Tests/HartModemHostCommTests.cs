@@ -78,7 +78,7 @@ namespace HartModemHsi.Tests
                 var watch = Stopwatch.StartNew();
                 hostComm.Send(request);
 
-                Assert.True(watch.ElapsedMilliseconds >= 2000, $"ended after {watch.Elapsed}");
+                Assert.True(watch.ElapsedMilliseconds >= 1950, $"ended after {watch.Elapsed}"); // the wait may end a timer tick early
                 Assert.Equal(HartCompletion.InternalError, request.HartCompletionState);
                 Assert.Null(request.HartMessageFromDevice);
             }

@@ -1,0 +1,11 @@
+// Stand-in for Fdi.Dtm.Ui.UIPActivationClassAttribute (FDI host libraries): marks the class in a UIP
+// plug-in assembly that the host creates as the UIP's entry (the host looks the type up by this attribute).
+using System;
+
+namespace Fdi.Dtm.Ui
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class UIPActivationClassAttribute : Attribute
+    {
+    }
+}
