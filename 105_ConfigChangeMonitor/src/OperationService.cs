@@ -134,8 +134,8 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         }
         // Only the filled length of the buffer is copied, so the result holds exactly the packed
         // bytes.
-        byte[] sourceArray = new byte[requestBuffer.Length];
-        Buffer.BlockCopy(requestBuffer.Buffer, 0, sourceArray, 0, requestBuffer.Length);
+        byte[] sourceArray = new byte[requestBuffer.Offset];
+        Buffer.BlockCopy(requestBuffer.Buffer, 0, sourceArray, 0, requestBuffer.Offset);
         return sourceArray;
     }
 

@@ -41,7 +41,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 	}
 
 	public WorkspaceBlock(IDataItemFactory dataItemFactory, uint logicalSubindex, List<ReferenceIdentifierElement> parentKeyElements)
-		: base(logicalSubindex, ItemTypeEnum.Block, parentKeyElements)
+		: base(logicalSubindex, ItemTypeEnum.BlockIndex, parentKeyElements)
 	{
 		if (dataItemFactory == null)
 		{
@@ -86,7 +86,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 
 		ReferenceIdentifierElement referenceIdentifierElement = startingKeyElements[0];
 		ValidateItemId(ItemId, referenceIdentifierElement.ItemId); //logicalSubindex
-		ValidateItemType(ItemTypeEnum.Block, referenceIdentifierElement.ItemType);
+		ValidateItemType(ItemTypeEnum.BlockIndex, referenceIdentifierElement.ItemType);
 
 		// A single key element names only this block, so the block itself is the result and no
 		// child item is created.
@@ -94,9 +94,9 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 		{
 			return this;
 		}
-		if (startingKeyElements[1].ItemType != ItemTypeEnum.BlockIndex)
+		if (startingKeyElements[1].ItemType != ItemTypeEnum.Block)
 		{
-			throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.MoreKeyElementsNeeded), "The second element of keyElementList must be a BlockIndex.");
+			throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.MoreKeyElementsNeeded), "The second element of keyElementList must be a Block.");
 		}
 
 		Dictionary<uint, IDataItem> dictionary = dataItems;
@@ -155,7 +155,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 			{
 				ReferenceIdentifierElement referenceIdentifierElement = keyElements[0];
 				ValidateItemId(ItemId, referenceIdentifierElement.ItemId); //logicalSubindex
-				ValidateItemType(ItemTypeEnum.Block, referenceIdentifierElement.ItemType);
+				ValidateItemType(ItemTypeEnum.BlockIndex, referenceIdentifierElement.ItemType);
 
 				uint itemId = keyElements[1].ItemId;
 				bool result;
@@ -200,10 +200,10 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 			}
 			foreach (KeyedValue item3 in modifiedKeyedValues)
 			{
-				// Each child key is prefixed with this block's element, so a child key [BlockIndex
-				// 3, x] becomes [Block n, BlockIndex 3, x].
+				// Each child key is prefixed with this block's element, so a child key [Block
+				// 3, x] becomes [BlockIndex n, Block 3, x].
 				List<ReferenceIdentifierElement> list2 = new List<ReferenceIdentifierElement>();
-				list2.Add(new ReferenceIdentifierElement(ItemTypeEnum.Block, ItemId));
+				list2.Add(new ReferenceIdentifierElement(ItemTypeEnum.BlockIndex, ItemId));
 				list2.AddRange(item3.Key.KeyElements);
 
 				list.Add(new KeyedValue(new CompoundKey(list2), item3.Parameter));
@@ -255,7 +255,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 		// No count check here: an empty list throws when element 0 is read.
 		ReferenceIdentifierElement referenceIdentifierElement = keyElementList[0];
 		ValidateItemId(ItemId, referenceIdentifierElement.ItemId); //logicalSubindex
-		ValidateItemType(ItemTypeEnum.Block, referenceIdentifierElement.ItemType);
+		ValidateItemType(ItemTypeEnum.BlockIndex, referenceIdentifierElement.ItemType);
 
 		if (keyElementList.Count == 1)
 		{

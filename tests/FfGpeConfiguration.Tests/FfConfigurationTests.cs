@@ -1,8 +1,10 @@
 using System.Linq;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Xunit;
 
 namespace FfGpeConfiguration.Tests
@@ -69,5 +71,44 @@ namespace FfGpeConfiguration.Tests
             Assert.All(keys, k => Assert.Equal(new[] { ItemTypeEnum.BlockIndex, ItemTypeEnum.Block, ItemTypeEnum.Variable }, k.Select(e => e.ItemType).ToArray()));
             Assert.Contains(keys, k => k.Last().ItemId == 0x80020002);
         }
+
+        [Fact]
+        public void ReadWrite_ABlockParameterOnline_WritesThroughTheFfChannel_ARefusedWriteGivesTheFmsError()
+        {
+            var blocks = StackFixture.Call((cb, s) => Manager.BeginGetBlockSet(new GetBlockSetSpecifier(new ConfigurationReferenceIdentifier(), StackFixture.NewContext()), cb, s), Manager.EndGetBlockSet);
+            var resource = blocks.Blocks.Single(b => ((IdedNonValueItemReferenceIdentifier)b.Identifier).AttributeAccessKey.KeyElements.Any(e => e.ItemType == ItemTypeEnum.Block && e.ItemId == 1000));
+            var parameters = StackFixture.Call((cb, s) => Manager.BeginGetParameterSet(new GetParameterSetSpecifier(resource.Identifier, StackFixture.NewContext()), cb, s), Manager.EndGetParameterSet).Parameters;
+            DdItemReferenceIdentifier Param(uint id) => parameters.Single(p => ((IdedValueItemReferenceIdentifier)p.Identifier).ValueAccessKey.KeyElements.Last().ItemId == id).Identifier;
+            var strategy = Param(0x80020003);
+            var mode = Param(0x80020005);
+
+            var read = Get(strategy, WorkspaceId.Device);
+            Assert.True(read.Status.IsSuccessful, read.Status.ToString());
+            Assert.Equal(0u, System.Convert.ToUInt32(read.Value.Data));
+
+            // the edit is kept under the block's key, and the write sends STRATEGY's two bytes to OD index 1000 + 3
+            Assert.True(Set(strategy, 7u).Status.IsSuccessful);
+            var commit = Commit();
+            Assert.True(commit.Status.IsSuccessful, commit.Status.ToString());
+            Assert.Equal(7u, System.Convert.ToUInt32(Get(strategy, WorkspaceId.Device).Value.Data));
+
+            // the resource block permits out-of-service and auto only: manual as target mode is refused by the device
+            Assert.True(Set(mode, new byte[] { 0x10, 0x08, 0x88, 0x08 }).Status.IsSuccessful);
+            var refused = Commit().CommitVariableResults.Single();
+            StackFixture.Call((cb, s) => Manager.BeginDiscardChanges(new DiscardChangesSpecifier(StackFixture.NewContext()), cb, s), Manager.EndDiscardChanges);
+
+            Assert.Equal(Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode.DeviceResponseError, refused.Status.StatusData);
+            var fms = Assert.IsType<FieldbusCommunicationStatus>(refused.CommunicationResponse);
+            Assert.Equal(new byte[] { 8, 2 }, new[] { fms.ErrorClass, fms.AddCode }); // other: exceeds parameter limits
+        }
+
+        private GetValueResult Get(DdItemReferenceIdentifier item, WorkspaceId workspace) =>
+            StackFixture.Call((cb, s) => Manager.BeginGetValue(new GetValueSpecifier(item, Manager.GetWorkspaceHandle(workspace), StackFixture.NewContext()), cb, s), Manager.EndGetValue);
+
+        private SetValueResult Set(DdItemReferenceIdentifier item, object value) =>
+            StackFixture.Call((cb, s) => Manager.BeginSetValue(new SetValueSpecifier(item, value, Manager.GetWorkspaceHandle(WorkspaceId.Edit), StackFixture.NewContext()), cb, s), Manager.EndSetValue);
+
+        private CommitChangesResult Commit() =>
+            StackFixture.Call((cb, s) => Manager.BeginCommitChanges(new CommitChangesSpecifier(StackFixture.NewContext()), cb, s), Manager.EndCommitChanges);
     }
 }

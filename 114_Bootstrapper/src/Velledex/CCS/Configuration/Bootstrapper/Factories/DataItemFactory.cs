@@ -55,7 +55,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
           dataItem = this.CreateVariable(eddService, itemId, context, parentKeyElements);
           break;
         case ItemTypeEnum.Block:
-          dataItem = new WorkspaceBlock(this, itemId, parentKeyElements);
+          dataItem = new BlockIndexItem(this, itemId, parentKeyElements);
           break;
         case ItemTypeEnum.Collection:
           dataItem = new DataItemCollection(this, itemId, parentKeyElements);
@@ -74,7 +74,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
           dataItem = new ReferenceArrayItem(this, itemId, parentKeyElements);
           break;
         case ItemTypeEnum.BlockIndex:
-          dataItem = new BlockIndexItem(this, itemId, parentKeyElements);
+          dataItem = new WorkspaceBlock(this, itemId, parentKeyElements);
           break;
         // Menu, Method, Command and VariableMember are named explicitly only to show they are
         // deliberately rejected; they share the default branch and raise INTERNAL.
