@@ -136,7 +136,7 @@ namespace UipHosting.Tests
                         Monitor.Wait(changes, TimeSpan.FromSeconds(1));
                     }
                     var change = changes.Find(c => c.Value is FloatValue f && f.Value == 12.5f);
-                    Assert.True(change != null, "no change reached the UIP: " + string.Join(Environment.NewLine, trace.Lines));
+                    Assert.True(change != null, change == null ? "no change reached the UIP: " + string.Join(Environment.NewLine, trace.Lines.ToArray()) : null);
                     Assert.Equal(StatusCode.Good, change.StatusCode);
                     Assert.Equal(7u, change.ClientHandle);
                 }
