@@ -118,6 +118,16 @@ namespace Velledex.CCS.UipHosting.Interfaces
         /// <summary>
         /// Failes to enter direct access send command failed.
         /// </summary>
-        FailedToEnterDirectAccess
+        FailedToEnterDirectAccess,
+
+        /// <summary>
+        /// The information (metadata) of the UIP could not be retrieved.
+        /// </summary>
+        CannotGetUipMetadata,
+
+        /// <summary>
+        /// An argument passed to the UIP host was not valid.
+        /// </summary>
+        InvalidArgument
     }
 }

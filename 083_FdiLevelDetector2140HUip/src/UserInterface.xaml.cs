@@ -12,12 +12,12 @@ using System.Windows.Media;
 using System.IO;
 using System.Text;
 using System.Windows.Threading;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Pdf.IO;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Pdf.IO;
 
 namespace Fdi.LevelDetector2140HUip
 {
@@ -37,7 +37,7 @@ namespace Fdi.LevelDetector2140HUip
             // sit on one line at y = 30, with the title and date/time below at y = 45.
             XFont xThirdFont = new XFont("Arial", 11, XFontStyle.Bold);
             XFont xSecondFont = new XFont("Arial", 9, XFontStyle.Regular);
-            XPen xBluePen = new XPen(PdfSharp.Drawing.XColor.FromArgb(System.Windows.Media.Color.FromArgb(255, 27, 60, 121)), 2);
+            XPen xBluePen = new XPen(PdfSharpCore.Drawing.XColor.FromArgb(255, 27, 60, 121), 2);
             pdfGraphics.DrawString(tag.Text, xThirdFont, XBrushes.Black, 50, 30);
             pdfGraphics.DrawString(lblProofTestReport.Content.ToString(), xThirdFont, XBrushes.Black,
                                    465, 30);

@@ -6,20 +6,13 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using Fdi.Dtm.Ui;
 using Fdi.Dtm;
-using Fdi.PS.ConfigurationService;
-using Fdi.PS.Diagnostic;
-using Fdi.PS.DDService;
-using Fdi.PS.DeviceModel;
-using Fdi.Resource.Messages;
-using Fdi.PS.LogService;
-using Fdi.PS.ESManager;
 
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Drawing;
 using System.Windows.Media;
 using System.Linq;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using Microsoft.Win32;
 using Exception = System.Exception;
 
@@ -60,8 +53,8 @@ namespace Fdi.LevelDetector2140HUip
                 page_gfx[i] = XGraphics.FromPdfPage(Page_Nb[i]);
             }
             //Brush colors for index page.
-            XBrush brushTitle = new XSolidBrush(XColor.FromArgb((System.Windows.Media.Color.FromArgb(255, 27, 60, 121))));
-            XBrush brushSubTitle = new XSolidBrush(XColor.FromArgb((System.Windows.Media.Color.FromArgb(255, 196, 192, 188))));
+            XBrush brushTitle = new XSolidBrush(XColor.FromArgb(255, 27, 60, 121));
+            XBrush brushSubTitle = new XSolidBrush(XColor.FromArgb(255, 196, 192, 188));
             //Fonts
             XFont ArialTitle = new XFont("Arial", 15, XFontStyle.Bold);
             XFont Arial_subTitle = new XFont("Arial", 13, XFontStyle.Bold);
@@ -93,9 +86,9 @@ namespace Fdi.LevelDetector2140HUip
                 TestSeqImg = assembly.GetManifestResourceStream("Fdi.LevelDetector2140HUip.Proof_Test_Curve_Non_Output_State_PTR.png");
             
             //Making the documents image
-            XImage logoVelledex = XImage.FromStream(resourceStream);
-            XImage deviceImg = XImage.FromStream(VelledexImg);
-            XImage TestSeqImage = XImage.FromStream(TestSeqImg);
+            XImage logoVelledex = XImage.FromStream(() => resourceStream);
+            XImage deviceImg = XImage.FromStream(() => VelledexImg);
+            XImage TestSeqImage = XImage.FromStream(() => TestSeqImg);
 
             //set header and footer using the appropriate XGraphic
             setPageHeader(page_gfx[0]);
@@ -200,10 +193,10 @@ namespace Fdi.LevelDetector2140HUip
                 Document MigraDocNote = new Document();
                 Section section_MigraDocNote = MigraDocNote.AddSection();
                 Paragraph paragraph_MigraDocNote = section_MigraDocNote.AddParagraph();
-                paragraph_MigraDocNote.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Justify;
+                paragraph_MigraDocNote.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Justify;
                 paragraph_MigraDocNote.Format.Font.Name = "Arial";
                 paragraph_MigraDocNote.Format.Font.Size = 11;
-                paragraph_MigraDocNote.Format.Font.Color = MigraDoc.DocumentObjectModel.Colors.Black;
+                paragraph_MigraDocNote.Format.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Black;
                 paragraph_MigraDocNote.AddText(txtParameterValue_note_PTR.Text);
                 DocumentRenderer docRendererMigraDocNote = new DocumentRenderer(MigraDocNote);
                 // PrepareDocument must run before RenderObject, because the renderer needs the
@@ -255,10 +248,10 @@ namespace Fdi.LevelDetector2140HUip
                 Document MigraDocNote = new Document();
                 Section section_MigraDocNote = MigraDocNote.AddSection();
                 Paragraph paragraph_MigraDocNote = section_MigraDocNote.AddParagraph();
-                paragraph_MigraDocNote.Format.Alignment = MigraDoc.DocumentObjectModel.ParagraphAlignment.Justify;
+                paragraph_MigraDocNote.Format.Alignment = MigraDocCore.DocumentObjectModel.ParagraphAlignment.Justify;
                 paragraph_MigraDocNote.Format.Font.Name = "Arial";
                 paragraph_MigraDocNote.Format.Font.Size = 11;
-                paragraph_MigraDocNote.Format.Font.Color = MigraDoc.DocumentObjectModel.Colors.Black;
+                paragraph_MigraDocNote.Format.Font.Color = MigraDocCore.DocumentObjectModel.Colors.Black;
                 paragraph_MigraDocNote.AddText(txtParameterValue_note_PTR.Text);
                 DocumentRenderer docRendererMigraDocNote = new DocumentRenderer(MigraDocNote);
                 docRendererMigraDocNote.PrepareDocument();

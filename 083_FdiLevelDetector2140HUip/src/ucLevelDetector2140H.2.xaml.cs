@@ -8,14 +8,14 @@ using Fdi.Dtm.Ui;
 using Fdi.Frame;
 using Fdi.DeviceAccess;
 
-using PdfSharp.Pdf;
-using PdfSharp.Drawing;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Drawing;
 
 
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 
 using Microsoft.Win32;
 #endregion
@@ -415,7 +415,7 @@ namespace Fdi.LevelDetector2140HUip
         private static void DefineStyles(Document document)
         {
             // Get the predefined style Normal.
-            MigraDoc.DocumentObjectModel.Style style = document.Styles["Normal"];
+            MigraDocCore.DocumentObjectModel.Style style = document.Styles["Normal"];
             // Only the Normal style is changed. The other styles inherit Arial from it unless they
             // set their own font.
             style.Font.Name = "Arial";

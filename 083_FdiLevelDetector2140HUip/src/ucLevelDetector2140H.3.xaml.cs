@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Fdi.Dtm.Ui;
-using PdfSharp.Fonts;
+using PdfSharpCore.Fonts;
 
 namespace Fdi.LevelDetector2140HUip
 {

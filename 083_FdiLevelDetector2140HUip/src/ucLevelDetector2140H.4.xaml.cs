@@ -8,13 +8,12 @@ namespace Fdi.LevelDetector2140HUip
     using System.Windows.Shapes;
     using Fdi.DeviceAccess;
     using Fdi.Dtm.Ui;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Shapes;
-    using MigraDoc.DocumentObjectModel.Tables;
-    using MigraDoc.Rendering;
-    using PdfSharp.Fonts;
-    using PdfSharp.Pdf;
-    using PdfSharp.Pdf.Printing;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Shapes;
+    using MigraDocCore.DocumentObjectModel.Tables;
+    using MigraDocCore.Rendering;
+    using PdfSharpCore.Fonts;
+    using PdfSharpCore.Pdf;
     /// <summary>
     /// Interaktionslogik für ucLevelDetector2140H.xaml
     /// </summary>
@@ -258,7 +257,7 @@ namespace Fdi.LevelDetector2140HUip
             // caller.
             try
             {
-                this._deviceAccess.DeviceModel.CancelRead(writeCancelResult);
+                this._deviceAccess.DeviceModel.CancelWrite(writeCancelResult);
             }
             catch
             {

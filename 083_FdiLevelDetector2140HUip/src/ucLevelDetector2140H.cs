@@ -11,8 +11,8 @@ using Fdi.DeviceAccess;
 using Fdi.Frame;
 using Fdi.Frame.Ui;
 using System.Resources;
-using MigraDoc.Rendering;
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.Rendering;
+using MigraDocCore.DocumentObjectModel;
 
 namespace Fdi.LevelDetector2140HUip
 {

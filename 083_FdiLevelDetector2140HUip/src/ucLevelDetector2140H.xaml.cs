@@ -11,9 +11,6 @@ namespace Fdi.LevelDetector2140HUip
 
     using Fdi.Dtm.Ui;
     using Fdi.DeviceAccess;
-    using Fdi.Uip;
-    using Fdi.Uip.Ui.Common.Basic;
-    using Fdi.Uip.Ui.FDI;
 
     public partial class ucLevelDetector2140H : UserControl, IDtmUiFunction
     {
@@ -431,10 +428,10 @@ namespace Fdi.LevelDetector2140HUip
                 // that change. Only revision 7 reads longTag.
                 if (System.Convert.ToInt16(universal_revision.Text).Equals(7))
                 {
-                    Read(longTag, longTag);
+                    Read(longTag, longTag, AttributeType.INPUT);
                 }
 
-                Read(deviceTestDuration, txtParameterValue_deviceTestDuration_proofTest);
+                Read(deviceTestDuration, txtParameterValue_deviceTestDuration_proofTest, AttributeType.INPUT);
                 Read(high_alarm_level, lblParameterValue_high_alarm_level_proofTest, AttributeType.FDI_ATTRIBUTE_AS_CONTROL, String.Empty, "mA");
                 Read(low_alarm_level, lblParameterValue_low_alarm_level_proofTest, AttributeType.FDI_ATTRIBUTE_AS_CONTROL, String.Empty, "mA");
 

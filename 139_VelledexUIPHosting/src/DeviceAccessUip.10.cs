@@ -30,6 +30,30 @@ namespace Velledex.UIPHosting
         private bool _directAccessEntered;
 
         /// <summary>
+        /// Ends the UIP's use of the device when its window closes: leaves direct access if the UIP entered it and marks
+        /// this device access disposed. True when this call disposed it; a second call does nothing and gives false.
+        /// </summary>
+        public async Task<bool> DisposeAsync()
+        {
+            lock (_disposedLock)
+            {
+                if (_disposed)
+                {
+                    return false;
+                }
+
+                _disposed = true;
+            }
+
+            if (_directAccessEntered)
+            {
+                await Task.Factory.FromAsync(BeginExitDirectAccess, EndExitDirectAccess, false, null).ConfigureAwait(false);
+            }
+
+            return true;
+        }
+
+        /// <summary>
         /// Reads each requested attribute of a node from the device's non-edit workspace, one result per request in
         /// order: the converted value with Good, or a null value with the status the model gave. An attribute the
         /// host cannot map is BadAttributeIdInvalid.

@@ -66,7 +66,7 @@ namespace UipHosting.Tests
     {
         public readonly List<string> Lines = new List<string>();
         public void TraceEvent(TraceEventTypes eventType, string source, string message) { lock (Lines) Lines.Add(eventType + " " + source + ": " + message); }
-        public void TraceData(TraceEventTypes eventType, string source, params object[] data) { lock (Lines) Lines.Add(eventType + " " + source + ": " + string.Join(" ", data)); }
+        public void TraceData(TraceEventTypes eventType, string source, string message, params object[] data) { lock (Lines) Lines.Add(eventType + " " + source + ": " + message + " " + string.Join(" ", data)); }
     }
 
     internal static class Done

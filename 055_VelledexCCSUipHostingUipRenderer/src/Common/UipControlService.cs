@@ -113,9 +113,9 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                     }
 
                     // Type-loading failures get their own code, separate from
-                    // UipAssemblyLoadingFailed, so callers can tell a broken dependency from an
+                    // FailedToLoadUipFileAssembly, so callers can tell a broken dependency from an
                     // unreadable file.
-                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipAssemblyReflectionError, StatusType.Failed, false));
+                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipReflectionError, StatusType.Failed, false));
                     return result;
                 }
                 catch (Exception ex)
@@ -127,7 +127,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
 
                     this.logger.Log(logEntry);
 
-                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipAssemblyLoadingFailed, StatusType.Failed, false));
+                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.FailedToLoadUipFileAssembly, StatusType.Failed, false));
                     return result;
                 }
 
@@ -136,10 +136,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                 safeType = await this.LoadAssemblyAttributesAsync(assemblyTypes);
 
                 // An assembly that loads but has no marked entry type is reported as
-                // InvalidUipControl.
+                // UipControlIsNotValid.
                 if (safeType == null)
                 {
-                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.InvalidUipControl, StatusType.Failed, false));
+                    result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipControlIsNotValid, StatusType.Failed, false));
                     return result;
                 }
 
@@ -150,7 +150,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                 {
                     // Needs a public parameterless constructor; any exception it throws comes back
                     // through the awaited InvokeAsync and is handled by the outer catch as
-                    // UipAssemblyLoadingFailed.
+                    // FailedToLoadUipFileAssembly.
                     object uiControl = Activator.CreateInstance(safeType);
                     FrameworkElement element = null;
                     // If the instance is neither a WPF nor a Windows Forms user control, element
@@ -173,7 +173,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
 
                     // The "as" cast yields null when the control does not implement
                     // IDtmUiFunction, so callers must allow a null function interface.
-                    result = new GetUipControlInstanceResult(element, uiControl as IDtmUiFunction, new Status(UipErrorCodes.None, StatusType.Failed, true));
+                    result = new GetUipControlInstanceResult(element, uiControl as IDtmUiFunction, new Status(UipErrorCodes.Success, StatusType.Failed, true));
                 });
             }
             catch (Exception exception)
@@ -184,7 +184,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                 logEntry.ExtendedProperties.Add("Exception", exception);
 
                 logger.Log(logEntry);
-                result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipAssemblyLoadingFailed, StatusType.Failed, false));
+                result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.FailedToLoadUipFileAssembly, StatusType.Failed, false));
             }
 
             return result;

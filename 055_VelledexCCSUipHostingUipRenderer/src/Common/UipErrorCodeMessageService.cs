@@ -42,26 +42,26 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
             this.logger = logger;
 
             // This will make the error message string from resources file and register
-            this.RegisterMessage(UipErrorCodes.FailedToOpenUipWindow, UipHostingResource.FailedToOpenUipWindow);
+            this.RegisterMessage(UipErrorCodes.FailedToOpenDtmUi, UipHostingResource.FailedToOpenUipWindow);
             // The order of registration does not matter; each code maps to one resource string.
-            this.RegisterMessage(UipErrorCodes.FailedToOpenUipDialog, UipHostingResource.FailedToOpenUipDialog);
+            this.RegisterMessage(UipErrorCodes.FailedToOpenDtmUiModal, UipHostingResource.FailedToOpenUipDialog);
 
             // Loading errors
             this.RegisterMessage(UipErrorCodes.InvalidUipPath, UipHostingResource.LoadingError_InvalidUipPath);
             this.RegisterMessage(UipErrorCodes.UipFileDoesNotExist, UipHostingResource.LoadingError_UipFileDoesNotExist);
-            this.RegisterMessage(UipErrorCodes.UipControlIntializationFailed, UipHostingResource.LoadingError_FailedToInitializeUip);
-            this.RegisterMessage(UipErrorCodes.InvalidUipControl, UipHostingResource.LoadingError_UipControlIsNotValid);
-            this.RegisterMessage(UipErrorCodes.UipAssemblyLoadingFailed, UipHostingResource.LoadingError_UipAssemblyLoadingFailed);
-            this.RegisterMessage(UipErrorCodes.UipAssemblyReflectionError, UipHostingResource.LoadingError_ReflectionError);
+            this.RegisterMessage(UipErrorCodes.FailedToInitializeUip, UipHostingResource.LoadingError_FailedToInitializeUip);
+            this.RegisterMessage(UipErrorCodes.UipControlIsNotValid, UipHostingResource.LoadingError_UipControlIsNotValid);
+            this.RegisterMessage(UipErrorCodes.FailedToLoadUipFileAssembly, UipHostingResource.LoadingError_UipAssemblyLoadingFailed);
+            this.RegisterMessage(UipErrorCodes.UipReflectionError, UipHostingResource.LoadingError_ReflectionError);
 
             // UIP Actions
-            this.RegisterMessage(UipErrorCodes.FailedToCloseUipWindow, UipHostingResource.FailedToCloseUipWindow);
-            this.RegisterMessage(UipErrorCodes.UipActionApply_FailedToExecute, UipHostingResource.UipActionApply_FailedToExecute);
+            this.RegisterMessage(UipErrorCodes.FailedToCloseDtmUi, UipHostingResource.FailedToCloseUipWindow);
+            this.RegisterMessage(UipErrorCodes.ErrorExecutingApplyAction, UipHostingResource.UipActionApply_FailedToExecute);
             // A Dispose failure uses the same text as a failure to close the window.
-            this.RegisterMessage(UipErrorCodes.UipActionDispose_FailedToExecute, UipHostingResource.FailedToCloseUipWindow);
-            this.RegisterMessage(UipErrorCodes.UipActionOk_FailedToExecute, UipHostingResource.UipActionOk_FailedToExecute);
-            this.RegisterMessage(UipErrorCodes.UipActionHelp_FailedToExecute, UipHostingResource.UipActionHelp_FailedToExecute);
-            this.RegisterMessage(UipErrorCodes.UipActionCustom_FailedToExecute, UipHostingResource.UipActionCustom_FailedToExecute);
+            this.RegisterMessage(UipErrorCodes.ErrorExecutingCloseAction, UipHostingResource.FailedToCloseUipWindow);
+            this.RegisterMessage(UipErrorCodes.ErrorExecutingOkAction, UipHostingResource.UipActionOk_FailedToExecute);
+            this.RegisterMessage(UipErrorCodes.ErrorExecutingHelpAction, UipHostingResource.UipActionHelp_FailedToExecute);
+            this.RegisterMessage(UipErrorCodes.ErrorExecutingUipCustomAction, UipHostingResource.UipActionCustom_FailedToExecute);
         }
 
         #endregion

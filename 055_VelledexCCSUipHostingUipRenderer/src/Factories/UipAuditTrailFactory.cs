@@ -4,6 +4,7 @@ using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.UipHosting.Interfaces;
 using Velledex.CCS.UipHosting.UipRenderer.FdiClientServices;
+using Velledex.CCS.UipHosting.UipRenderer.Interfaces;
 using Fdi.Frame;
 
 namespace Velledex.CCS.UipHosting.UipRenderer.Factories
@@ -32,7 +33,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Factories
             _logger = logger;
         }
 
-        public IAuditTrail Create(SystemId systemId, string uipId, Common.Contexts.CallContext callContext, IUipErrorCallback errorHandler)
+        public IAuditTrail Create(SystemId systemId, string uipId, global::Velledex.CCS.Common.Contexts.CallContext callContext, IUipErrorCallback errorHandler)
         {
             // Errors raised by the audit trail are reported to the given handler, which is not
             // checked for null.

@@ -3,6 +3,7 @@ using System.Windows;
 using Fdi.Dtm.Ui;
 
 using Velledex.CCS.Common.Logging.Interfaces;
+using IFormattable = Velledex.CCS.Common.Logging.Interfaces.IFormattable;
 using Velledex.CCS.Common.Status;
 
 namespace Velledex.CCS.UipHosting.UipRenderer.Interfaces

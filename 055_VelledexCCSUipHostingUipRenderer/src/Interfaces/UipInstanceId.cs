@@ -4,6 +4,7 @@ using System.Text;
 using Fdi;
 
 using Velledex.CCS.Common.Logging.Interfaces;
+using IFormattable = Velledex.CCS.Common.Logging.Interfaces.IFormattable;
 
 namespace Velledex.CCS.UipHosting.UipRenderer.Interfaces
 {

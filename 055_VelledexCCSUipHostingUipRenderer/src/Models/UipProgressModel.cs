@@ -1,4 +1,5 @@
 using System;
+using Fdi;
 using Fdi.Frame.Ui;
 using Fdi.Frame;
 using Velledex.CCS.UipHosting.UipRenderer.FdiClientServices;

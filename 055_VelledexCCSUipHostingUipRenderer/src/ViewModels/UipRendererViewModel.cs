@@ -479,7 +479,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
 
                     // An error code is translated only when StatusData carries a UipErrorCodes
                     // value. Any other status leaves ErrorMessage empty, so the catch below fills
-                    // in GenericError.
+                    // in UnknownError.
                     if (result.Status.StatusData is UipErrorCodes)
                     {
                         this.ErrorMessage = this.uipErrorCodeMessageService.GetErrorMessage((UipErrorCodes)result.Status.StatusData);
@@ -507,7 +507,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 //E.g. UIP Control is not Loaded... 
                 if (string.IsNullOrEmpty(this.ErrorMessage))
                 {
-                    this.ErrorMessage = this.uipErrorCodeMessageService.GetErrorMessage(UipErrorCodes.GenericError);
+                    this.ErrorMessage = this.uipErrorCodeMessageService.GetErrorMessage(UipErrorCodes.UnknownError);
                 }
 
                 throw new Exception("Failed to initialize the UipRendererViewModel... ", ex);
@@ -551,9 +551,9 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
             {
                 this.State = UipRendererState.LoadingError;
                 // Any start-up failure, including a culture name error, is reported with the
-                // UipIntialisationTimedOut text. InitializeAsync keeps that text because it is not
+                // FailedToInitializeUip text. InitializeAsync keeps that text because it is not
                 // empty.
-                this.ErrorMessage = this.uipErrorCodeMessageService.GetErrorMessage(UipErrorCodes.UipIntialisationTimedOut);
+                this.ErrorMessage = this.uipErrorCodeMessageService.GetErrorMessage(UipErrorCodes.FailedToInitializeUip);
 
                 //Log History Log Entry to Log the exception encountered
                 var log =
@@ -834,7 +834,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         }
 
         /// <summary>
-        /// Never throws. It returns null on failure after logging and reporting LoadDtmUiFailed
+        /// Never throws. It returns null on failure after logging and reporting FailedToOpenDtmUi
         /// through the error callback, and Begin treats that null as failure.
         /// </summary>
         private async Task<UipInstanceId> OpenDtmUiAsync(Guid functionId)
@@ -862,7 +862,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 var errorInformation = new UipErrorInformationWithException(
                     this.deviceId,
                     ipInstanceId,
-                    UipErrorCodes.LoadDtmUiFailed,
+                    UipErrorCodes.FailedToOpenDtmUi,
                     this.uipErrorCodeMessageService,
                     ex);
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
@@ -976,7 +976,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         }
 
         /// <summary>
-        /// Like OpenDtmUiAsync, it returns null on failure and reports LoadDtmUiModalFailed through
+        /// Like OpenDtmUiAsync, it returns null on failure and reports FailedToOpenDtmUiModal through
         /// the error callback.
         /// </summary>
         private async Task<UipInstanceId> OpenDtmUiModalAsync(Guid functionId)
@@ -1002,7 +1002,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 var errorInformation = new UipErrorInformationWithException(
                     this.deviceId,
                     ipInstanceId,
-                    UipErrorCodes.LoadDtmUiModalFailed, 
+                    UipErrorCodes.FailedToOpenDtmUiModal, 
                     this.uipErrorCodeMessageService,
                     ex);
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
@@ -1119,7 +1119,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         }
 
         /// <summary>
-        /// Returns false instead of throwing, after logging and reporting NotAbleToCloseDtmUi
+        /// Returns false instead of throwing, after logging and reporting FailedToCloseDtmUi
         /// through the error callback. The error information is built before logging so both use
         /// the same cast id.
         /// </summary>
@@ -1137,7 +1137,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 var errorInformation = new UipErrorInformationWithException(
                     this.deviceId,
                     (UipInstanceId)invokeId,
-                    UipErrorCodes.NotAbleToCloseDtmUi, 
+                    UipErrorCodes.FailedToCloseDtmUi, 
                     this.uipErrorCodeMessageService,
                     ex);
 

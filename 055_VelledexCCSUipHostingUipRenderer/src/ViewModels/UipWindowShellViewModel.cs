@@ -16,11 +16,9 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
     using Velledex.CCS.UipHosting.UipRenderer.Views;
     using Velledex.UIPHosting;
     using Fdi;
-    using Fdi.Contracts.ServiceModel;
     using Fdi.Dtm.Ui;
     using Fdi.Frame;
     using Fdi.Frame.Ui;
-    using FdiStandard;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;
@@ -338,7 +336,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
 
                 if (uipInfo != null)
                 {
-                    this.IsModal = uipInfo.Style == UipStyle.Modal;
+                    this.IsModal = uipInfo.Style == UipStyle.DIALOG;
                     this.UipControlLabel = uipInfo.Name;
 
                     // The subscription manager is handed straight to the device access, which is
@@ -478,12 +476,12 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                         Logger.Log(new UipWindowShellLogEntry("OnUipClose callback invoked for UipWindowShellViewModel...", new List<string> { _localSystemId.ToString(), _localUipId.ToString() }, TraceEventType.Information));
                 }
 
-                status = new Status(UipErrorCodes.UipNone, StatusType.UipService, true);
+                status = new Status(UipErrorCodes.Success, StatusType.UipService, true);
             }
             catch (Exception exception)
             {
                 Logger.Log(new UipWindowShellLogEntry("An exception occurred while processing the OnUipClosingAsync callback.", new List<string> { _localSystemId.ToString(), _localUipId.ToString() }, TraceEventType.Error) { ExtendedProperties = { { "Exception", exception } } });
-                status = new Status(UipErrorCodes.Failed, StatusType.UipService, false);
+                status = new Status(UipErrorCodes.UnknownError, StatusType.UipService, false);
             }
             return Task.FromResult(status);
         }
@@ -594,7 +592,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                     // shows the progress state without a model.
                     this.ShellState = UipWindowShellState.ShowingProgressBar;
 
-                    status = new Status(UipErrorCodes.UipNone, StatusType.UipService, true);
+                    status = new Status(UipErrorCodes.Success, StatusType.UipService, true);
                 }
                 else
                 {
@@ -630,7 +628,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
             {
                 // Any result that is not an InvokeId becomes null, so callers must check for null
                 // as well as catching exceptions.
-                var result = await OpenDtmUiAsync(functionId, UipStyle.Normal).ConfigureAwait(true);
+                var result = await OpenDtmUiAsync(functionId, UipStyle.WINDOW).ConfigureAwait(true);
                 switch (result)
                 {
                     case InvokeId invokeId:
@@ -657,7 +655,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         {
             try
             {
-                var result = await OpenDtmUiAsync(functionId, UipStyle.Modal).ConfigureAwait(true);
+                var result = await OpenDtmUiAsync(functionId, UipStyle.DIALOG).ConfigureAwait(true);
 
                 switch (result)
                 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
+using System.Windows.Threading;
 using Velledex.CCS.Common.Logging.Interfaces;
 
 namespace Velledex.Utilities.Common.ViewModels
@@ -22,12 +23,26 @@ namespace Velledex.Utilities.Common.ViewModels
             Logger = logger;
         }
 
+        /// <summary>
+        /// For a view model that works on the given dispatcher's thread.
+        /// </summary>
+        protected BaseViewModel(Dispatcher dispatcher, ILogger logger)
+        {
+            Dispatcher = dispatcher;
+            Logger = logger;
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
         /// The logger given at construction (null when none was given).
         /// </summary>
         protected ILogger Logger { get; set; }
+
+        /// <summary>
+        /// The dispatcher given at construction (null when none was given).
+        /// </summary>
+        protected Dispatcher Dispatcher { get; }
 
         /// <summary>
         /// Raises PropertyChanged for the property; called from a property setter it takes the

@@ -4,7 +4,8 @@ using System;
 
 namespace Fdi.Dtm.Ui
 {
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    // AllowMultiple: a UIP whose entry class is split over partial files may carry the attribute on more than one piece.
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
     public sealed class UIPActivationClassAttribute : Attribute
     {
     }

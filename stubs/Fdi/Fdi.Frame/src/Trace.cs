@@ -16,8 +16,8 @@ namespace Fdi.Frame
 
     public interface ITrace
     {
-        void TraceEvent(TraceEventTypes eventType, string source, string message);
+        void TraceEvent(TraceEventTypes eventType, string classification, string message);
 
-        void TraceData(TraceEventTypes eventType, string source, params object[] data);
+        void TraceData(TraceEventTypes eventType, string classification, string message, params object[] data);
     }
 }
