@@ -11,7 +11,9 @@ namespace Velledex.DeviceScreens.Common
         /// <summary>Developed to host Renderers (Device Editor HostServices and Renderers) without the need of Save, Cancel, or Locking the device.</summary>
         PartiallyHosted = 1,
         /// <summary>Developed to host Renderers (Device Editor HostServices and Renderers).</summary>
-        FullHosted = 2
+        FullHosted = 2,
+        Edit,
+        NodeDetail,
     }
 
     /// <summary>
@@ -32,7 +34,21 @@ namespace Velledex.DeviceScreens.Common
         /// <summary>The cancel or close operation is in progress.</summary>
         Canceling = 5,
         /// <summary>Device Screen is closing</summary>
-        Closing = 6
+        Closing = 6,
+        Block,
+        DeviceScreenCancelComplete,
+        DeviceScreenSaveComplete,
+        InProgress,
+        IsBusy,
+        IsClearing,
+        IsWaitingOnSave,
+        IsWaitingOnSaveAndClose,
+        None,
+        Processing,
+        RevertingParameters,
+        ValidationFailed,
+        WaitingToRevert,
+        WaitingToSave,
     }
 
     /// <summary>
@@ -51,6 +67,9 @@ namespace Velledex.DeviceScreens.Common
         /// <summary>We do not have permission to lock and edit the device</summary>
         NoPermissionToLock = 4,
         /// <summary>Unknown</summary>
-        Unknown = 5
+        Unknown = 5,
+        Enabled,
+        HardwareLockOff,
+        UnAvailable,
     }
 }

@@ -115,7 +115,7 @@ namespace Velledex.DeviceScreens.ViewModel
             {
                 ErrorHandler.HandleError("DeviceScreenActionViewModel",
                 "UpdateAction", "Failed to update action content", ex,
-                ErrorDisposition.NOTIFY_USER_ONLY, null, ErrorDisplayType.MessageBox);
+                ErrorDisposition.NOTIFY_USER_ONLY, null, ErrorDisplayType.Popup);
             }
         }
 
@@ -148,7 +148,7 @@ namespace Velledex.DeviceScreens.ViewModel
             {
                 ErrorHandler.HandleError("DeviceScreenActionViewModel",
                     "Execute", "Failed to execute action", ex,
-                    ErrorDisposition.NOTIFY_USER_ONLY, null, ErrorDisplayType.MessageBox);
+                    ErrorDisposition.NOTIFY_USER_ONLY, null, ErrorDisplayType.Popup);
             }
         }
 

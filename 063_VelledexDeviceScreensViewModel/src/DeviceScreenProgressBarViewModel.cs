@@ -70,7 +70,7 @@ namespace Velledex.DeviceScreens.ViewModel
 			{
 				string errorMessage = string.Format(DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
 
-				this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, exception, ErrorDisposition.ERROR_FATAL, null, ErrorDisplayType.MessageWithDetails);
+				this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, exception, ErrorDisposition.Critical, null, ErrorDisplayType.MessageWithDetails);
 				// Any failure during construction is reported as fatal and rethrown, so no
 				// half-built view model is returned.
 				throw new Exception(this.ErrorHandler.ExceptionMessageReThrow, exception);

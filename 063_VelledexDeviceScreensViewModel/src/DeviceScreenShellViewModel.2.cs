@@ -227,7 +227,7 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             get
             {
-                return MessengerName.DeviceScreenShellVM;
+                return MessengerName.DeviceScreenMainViewModel;
             }
         }
 
@@ -556,7 +556,7 @@ namespace Velledex.DeviceScreens.ViewModel
             // other menu disables it.
             switch (deviceMenu)
             {
-                case DeviceMenu.None:
+                case DeviceMenu.NotDefined:
                 case DeviceMenu.ShowCopyView:
                 case DeviceMenu.ShowCompareView:
                     EvaluateShowViewMenu(true);

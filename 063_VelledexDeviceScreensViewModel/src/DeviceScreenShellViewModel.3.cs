@@ -63,7 +63,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 Button = PopUpMessageButton.OK,
                 MessageContent = DeviceScreenResource.SisDeviceLock,
                 MessageTitle = DeviceScreenResource.DeviceAccessTitle,
-                Severity = PopoUpMessageSeverity.Information,
+                Severity = PopoUpMessageSeverity.Info,
                 DeviceScreenViewModel = null
             };
             callback.DisplayMessage(lockDeviceMessage);
@@ -156,7 +156,7 @@ namespace Velledex.DeviceScreens.ViewModel
             }
             catch (Exception ex)
             {
-                ErrorHandler.HandleError(GetType().Name, nameof(OnUnsuccessfulInitialization), DeviceScreenResource.ErrorOnHandlingView, ex, ErrorDisposition.Fatal);
+                ErrorHandler.HandleError(GetType().Name, nameof(OnUnsuccessfulInitialization), DeviceScreenResource.ErrorOnHandlingView, ex, ErrorDisposition.Critical);
                 // In order to not interfere with the re-initialization happening after this initialization fails the boolean must be set to false
                 IsInitializingView = false;
             }

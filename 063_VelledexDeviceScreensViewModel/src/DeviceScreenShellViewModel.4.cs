@@ -61,7 +61,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
                         if (layout != null &&
                                 (layout.RootMenuType == DeviceMenu.Overview ||
-                                layout.RootMenuType == DeviceMenu.Diagnostics ||
+                                layout.RootMenuType == DeviceMenu.DeviceDiagnostics ||
                                 layout.RootMenuType == DeviceMenu.Maintenance))
                         {
                             started = true;

@@ -185,10 +185,10 @@ namespace Velledex.DeviceScreens.ViewModel
                 case DeviceScreenStatus.Loading:
                     DeviceStatus = DeviceScreenResource.StatusLoading;
                     break;
-                case DeviceScreenStatus.MethodInProgress:
+                case DeviceScreenStatus.MethodRunning:
                     DeviceStatus = DeviceScreenResource.StatusMethodRunning;
                     break;
-                case DeviceScreenStatus.MethodFini:
+                case DeviceScreenStatus.MethodFinished:
                     DeviceStatus = DeviceScreenResource.StatusMethodFinished;
                     break;
                 case DeviceScreenStatus.MethodAborted:

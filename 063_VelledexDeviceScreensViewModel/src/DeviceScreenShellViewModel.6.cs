@@ -208,7 +208,7 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             // Runs as queued background work started from Dispose in edit mode, not on the calling
             // thread.
-            this.ReleaseScreenResources();
+            this.ReleaseMemory();
         }
 
         #endregion

@@ -72,7 +72,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
             PopUpMessage popUp = new PopUpMessage()
             {
-                Button = PopUpMessageButton.Ok,
+                Button = PopUpMessageButton.OK,
                 MessageContent = DeviceScreenResource.DeviceInformationUnavailable,
                 MessageTitle = DeviceScreenResource.DeviceScreen,
                 Severity = PopoUpMessageSeverity.Error

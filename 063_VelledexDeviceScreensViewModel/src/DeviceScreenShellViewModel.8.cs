@@ -59,7 +59,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     parentWindow.Closing -= this.OnWindowClosing;
 
                     // Close current device screen Window 
-                    await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseWindow);
+                    await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseMainWindow);
                 }
 
                 // When an online view exists, the offline view and the initializing check are
@@ -85,7 +85,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     parentWindow.Closing -= this.OnWindowClosing;
 
                     // Close current device screen Window 
-                    await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseWindow);
+                    await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseMainWindow);
                 }
 
                 return;
@@ -97,7 +97,7 @@ namespace Velledex.DeviceScreens.ViewModel
             {
                 var criticalerrormessage = new PopUpMessage()
                 {
-                    Button = PopUpMessageButton.Ok,
+                    Button = PopUpMessageButton.OK,
                     MessageContent = DeviceScreenResource.DeviceScreenCannotBeClosed,
                     MessageTitle = DeviceScreenResource.DeviceScreen,
                     Severity = PopoUpMessageSeverity.Critical,
@@ -112,7 +112,7 @@ namespace Velledex.DeviceScreens.ViewModel
             parentWindow.Closing -= this.OnWindowClosing;
 
             // Raise message to close device screen window
-            await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseWindow);
+            await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseMainWindow);
         }
 
         /// <summary>

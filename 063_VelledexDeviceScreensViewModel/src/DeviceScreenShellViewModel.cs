@@ -344,12 +344,12 @@ namespace Velledex.DeviceScreens.ViewModel
             CopyAllToRightButtonTooltip = DeviceScreenResource.CopyAllToRightButtonTooltip;
 
             // initialize the commands
-            this.CopyAllToLeftCommand = new CommonAsyncCommand(OnCopyAllToLeftButtonTriggered);
-            this.CopyAllToRightCommand = new CommonAsyncCommand(OnCopyAllToRightButtonTriggered);
-            SaveCommand = new CommonAsyncCommand(OnSaveButtonTriggered);
+            this.CopyAllToLeftCommand = new CommonAsyncCommand(o => CopyAllToLeft());
+            this.CopyAllToRightCommand = new CommonAsyncCommand(o => CopyAllToRight());
+            SaveCommand = new CommonAsyncCommand(o => ProcessSaveCommandAsync());
             // Cancel uses a DelegateCommand with a can-execute check. Copy and save use
             // CommonAsyncCommand, which is built here without one.
-            CancelCommand = new DelegateCommand(OnCancelButtonTriggered, OnCancelButtonCanTrigger);
+            CancelCommand = new DelegateCommand(ExecuteCancelCommand, CanExecuteCancelCommand);
             
             // disable buttons until we become active
             EnableCopyAllToLeftButton = false;
@@ -365,19 +365,19 @@ namespace Velledex.DeviceScreens.ViewModel
             messenger.Register(this);
             Messenger = messenger;
 
-            KeyUnpressedCommand = new DelegateCommand<Key?>(o => { KeyUnpressedCommandClick(o); });
-            KeyPressedCommand = new DelegateCommand<Key?>(o => { KeyPressedCommandClick(o); });
+            KeyUnpressedCommand = new DelegateCommand<Key?>(o => { KeyUnpressed(o); });
+            KeyPressedCommand = new DelegateCommand<Key?>(o => { KeyPressed(o); });
             ScanDeviceProgressTracker = scanDeviceProgressTracker;
 
             // These subscriptions come last, after the commands, collections and messenger are in
             // place, so a handler that runs straight away finds them set.
-            this.eventAggregator.GetEvent<NodeSelectionChangedEvent>().Subscribe(OnNodeSelectionChanged);
-            this.eventAggregator.GetEvent<CompareNodeSelectionChangedEvent>().Subscribe(OnCompareNodeSelectionChanged);
-            this.eventAggregator.GetEvent<NavigationSelectionChangedEvent>().Subscribe(ProcessNavigationSelectionChangedEvent);
-            this.eventAggregator.GetEvent<UnsuccessfulInitializationEvent>().Subscribe(OnPropertiesFetchFailed);
+            this.eventAggregator.GetEvent<NodeSelectionChangedEvent>().Subscribe(OnNodeSelectionChangedAsync);
+            this.eventAggregator.GetEvent<CompareNodeSelectionChangedEvent>().Subscribe(OnCompare);
+            this.eventAggregator.GetEvent<NavigationSelectionChangedEvent>().Subscribe(ProcessDeviceMenuSelected);
+            this.eventAggregator.GetEvent<UnsuccessfulInitializationEvent>().Subscribe(OnUnsuccessfulInitialization);
             // The busy indicator is cleared when initialization completes.
             this.eventAggregator.GetEvent<DeviceScreenInitializationCompletedEvent>().Subscribe((s) => IsInitializingView = false);
-            this.eventAggregator.GetEvent<ParameteWithPendingWriteNotificationEvent>().Subscribe(OnParameterWithPendingToggled);
+            this.eventAggregator.GetEvent<ParameteWithPendingWriteNotificationEvent>().Subscribe(ParameterNotificationEvent);
         }
 
         #endregion

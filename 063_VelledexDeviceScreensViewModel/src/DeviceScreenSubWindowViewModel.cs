@@ -223,7 +223,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 // A constructor failure is logged as fatal and rethrown wrapped, so the caller
                 // never receives a half-built instance.
                 var errorDescription = string.Format(DeviceScreenResource.ErrorOnConstructor, GetType().Name);
-                ErrorHandler.HandleError(GetType().Name, GetType().Name, errorDescription, ex, ErrorDisposition.FatalError, null, ErrorDisplayType.EventLogAndLogger);
+                ErrorHandler.HandleError(GetType().Name, GetType().Name, errorDescription, ex, ErrorDisposition.Critical, null, ErrorDisplayType.EventLogAndLogger);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow, ex);
             }
         }
@@ -248,7 +248,7 @@ namespace Velledex.DeviceScreens.ViewModel
             }
             catch (Exception ex)
             {
-                ErrorHandler.HandleError(nameof(DeviceScreenSubWindowViewModel), nameof(GenerateDeviceScreenActions), "Failed to generate actions view model", ex, ErrorDisposition.FatalError, null, ErrorDisplayType.EventLogAndLogger);
+                ErrorHandler.HandleError(nameof(DeviceScreenSubWindowViewModel), nameof(GenerateDeviceScreenActions), "Failed to generate actions view model", ex, ErrorDisposition.Critical, null, ErrorDisplayType.EventLogAndLogger);
             }
         }
 

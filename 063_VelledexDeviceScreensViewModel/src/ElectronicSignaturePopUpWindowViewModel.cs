@@ -106,9 +106,9 @@ namespace Velledex.DeviceScreens.ViewModel
             {
                 case PopUpMessageButton.None:
                     break;
-                case PopUpMessageButton.Ok:
+                case PopUpMessageButton.OK:
                     break;
-                case PopUpMessageButton.OkCancel:
+                case PopUpMessageButton.OKCancel:
                     ButtonOkEnabled = true;
                     ButtonOkLabel = DeviceScreenResource.IAgree;
                     ButtonOkResult = UserInteractionResult.No;

@@ -195,7 +195,7 @@ namespace Velledex.DeviceScreens.ViewModel
                         this.ButtonHelpResult = UserInteractionResult.No;
                         break;
                     }
-                case PopUpMessageButton.OkCancel:
+                case PopUpMessageButton.OKCancel:
                     {
                         this.ButtonOkEnabled = false;
                         this.ButtonCancelEnabled = true;
@@ -206,7 +206,7 @@ namespace Velledex.DeviceScreens.ViewModel
                         this.ButtonHelpResult = UserInteractionResult.Cancel;
                         break;
                     }
-                case PopUpMessageButton.Ok:
+                case PopUpMessageButton.OK:
                     {
                         this.ButtonOkEnabled = false;
                         this.ButtonCancelEnabled = false;
@@ -273,9 +273,9 @@ namespace Velledex.DeviceScreens.ViewModel
                         this.HasSeverityIcon = true;
                         break;
                     }
-                case PopoUpMessageSeverity.Information:
+                case PopoUpMessageSeverity.Info:
                     {
-                        this.MessageSeverity = PopoUpMessageSeverity.Information;
+                        this.MessageSeverity = PopoUpMessageSeverity.Info;
                         this.HasSeverityIcon = true;
                         break;
                     }

@@ -209,7 +209,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
             // Only Ok and YesNo set labels and results; any other value leaves both commands
             // created but with the base class defaults for labels and enabled states.
-            if (button == PopUpMessageButton.Ok)
+            if (button == PopUpMessageButton.OK)
             {
                 this.ButtonOkLabel = DeviceScreenResource.Ok;
                 this.ButtonOkEnabled = true;
@@ -250,8 +250,8 @@ namespace Velledex.DeviceScreens.ViewModel
                     this.MessageSeverity = PopoUpMessageSeverity.Error;
                     this.HasSeverityIcon = true;
                     break;
-                case PopoUpMessageSeverity.Information:
-                    this.MessageSeverity = PopoUpMessageSeverity.Information;
+                case PopoUpMessageSeverity.Info:
+                    this.MessageSeverity = PopoUpMessageSeverity.Info;
                     this.HasSeverityIcon = true;
                     break;
                 case PopoUpMessageSeverity.Normal:

@@ -238,7 +238,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     ITransferableView iTransferableView = pTransferConfigViewSpecifier.View as ITransferableView;
                     if (iTransferableView != null)
                     {
-                        TransferStatus = TransferState.Processing;
+                        TransferStatus = TransferState.InProgress;
                         StatusMessage = DeviceScreenResource.TransferOfflineToDeviceInProgress;
                         // The third argument is true only on this reattempt path; the first
                         // download and the upload pass false.
@@ -246,7 +246,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
                         if (transferConfigResult.Status.IsSuccessful)
                         {
-                            TransferStatus = TransferState.Success;
+                            TransferStatus = TransferState.Complete;
                             StatusMessage = DeviceScreenResource.TransferOfflineToDeviceComplete;
                             this.logger.Log(new TransferConfigLogEntry(this.GetType().Name + ": Download reattempt transfer completed",
                                 TraceEventType.Information));
@@ -331,12 +331,12 @@ namespace Velledex.DeviceScreens.ViewModel
                 return;
             }
 
-            TransferStatus = TransferState.Processing;
+            TransferStatus = TransferState.InProgress;
             StatusMessage = DeviceScreenResource.TransferOfflineToDeviceInProgress;
             TransferConfigResult transferConfigResult = iTransferableView.TransferConfig(pTransferConfigViewSpecifier.View.Id, ViewEnum.Offline, false);
             if (transferConfigResult.Status.IsSuccessful)
             {
-                TransferStatus = TransferState.Success;
+                TransferStatus = TransferState.Complete;
                 ButtonHelpEnabled = true;
                 StatusMessage = DeviceScreenResource.TransferOfflineToDeviceComplete;
                 logger.Log(new TransferConfigLogEntry(this.GetType().Name + ": Download transfer completed", 
@@ -502,12 +502,12 @@ namespace Velledex.DeviceScreens.ViewModel
                 return;
             }
 
-            TransferStatus = TransferState.Processing;
+            TransferStatus = TransferState.InProgress;
             StatusMessage = DeviceScreenResource.TransferDeviceToOfflineInProgress;
-            TransferConfigResult transferConfigResult = iTransferableView.TransferConfig(pTransferConfigViewSpecifier.View.Id, ViewEnum.Device, false);
+            TransferConfigResult transferConfigResult = iTransferableView.TransferConfig(pTransferConfigViewSpecifier.View.Id, ViewEnum.Online, false);
             if (transferConfigResult.Status.IsSuccessful)
             {
-                TransferStatus = TransferState.Success;
+                TransferStatus = TransferState.Complete;
                 ButtonHelpEnabled = true;
                 StatusMessage = DeviceScreenResource.TransferDeviceToOfflineComplete;
 

@@ -13,6 +13,8 @@ namespace Velledex.DeviceUI.Actions.Interfaces
         WaitingForResponse,
         ActionRequested,
         ActionSubmissionAcknowledged,
-        ActionUiRequestUnfulfilled
+        ActionUiRequestUnfulfilled,
+        Canceled,
+        Valid,
     }
 }

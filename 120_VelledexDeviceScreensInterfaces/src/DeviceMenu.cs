@@ -53,5 +53,8 @@ namespace Velledex.DeviceScreens.Interfaces
 		ShowOnlineView = 45,
 		Tag = 46,
 		EditDevice = 47,
+		BulkEdit,
+		BulkParameterEdit,
+		Overview,
 	}
 }

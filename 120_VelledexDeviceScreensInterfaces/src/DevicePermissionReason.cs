@@ -13,6 +13,7 @@ namespace Velledex.DeviceScreens.Interfaces
 		UserHasNoWritePermission,
 		UserHasNoReadPermission,
 		SisDeviceLock,
-		UserHasPermission
+		UserHasPermission,
+		IsLocked,
 	}
 }

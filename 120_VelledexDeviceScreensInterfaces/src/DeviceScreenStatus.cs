@@ -18,5 +18,15 @@ namespace Velledex.DeviceScreens.Interfaces
 		RendererFailed,
 		Disabled,
 		Offline,
+		Aborted,
+		ConfigurationError,
+		Default,
+		Failed,
+		Finished,
+		NotInitialized,
+		Reset,
+		Running,
+		Saving,
+		UidRendererNotCreated,
 	}
 }

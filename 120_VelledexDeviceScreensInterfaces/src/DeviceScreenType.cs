@@ -34,5 +34,6 @@ namespace Velledex.DeviceScreens.Interfaces
         Wireless,
         SensorDiagnostics,
         SingleSpecifierImage,
+        UidDeviceHistory,
 	}
 }

@@ -15,5 +15,7 @@ namespace Velledex.DeviceScreens.Interfaces
 		ErrorBar = 3,
 		EventLogAndLogger = 4,
 		ShowBoth = 5,
+		MessageWithDetails,
+		UserVisible,
 	}
 }

@@ -18,5 +18,16 @@ namespace Velledex.DeviceScreens.Interfaces
 		ReloadScreen = 7,
 		Warning = 8,
 		Block = 9,
+		CanReThrow,
+		CanRetry,
+		CloseSafely,
+		Continue,
+		Halt,
+		LogAndPopUp,
+		NOTIFY_USER_ONLY,
+		Notify,
+		OperationNoLongerAvailable,
+		Retry,
+		ReturnToDeviceScreen,
 	}
 }

@@ -30,5 +30,6 @@ namespace Velledex.DeviceScreens.Interfaces
         UidScreen,
         DeviceScreen,
         BlockInstance,
+        Parameter,
     }
 }

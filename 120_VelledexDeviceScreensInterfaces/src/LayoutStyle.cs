@@ -30,5 +30,7 @@ namespace Velledex.DeviceScreens.Interfaces
         Scroll,
         WizardStyle,
         Classic_Stretch,
+        Automatic,
+        Menu,
     }
 }

@@ -18,5 +18,7 @@ namespace Velledex.DeviceScreens.Interfaces
         UnsavedChangesCancel,
         UnsavedChangesSave,
         UnsavedChangesDiscard,
+        ClosedNo,
+        ClosedYes,
     }
 }

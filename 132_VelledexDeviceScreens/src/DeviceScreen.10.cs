@@ -134,7 +134,7 @@ namespace Velledex.DeviceScreens
                     // created with the same nodes.
                     if (notAvailableTagList.ToString().Length > 0)
                     {
-                        this.ShowPopUpMessage(notAvailableTagList.ToString(), DeviceScreenResource.DeviceAccessTitle, PopUpMessageButton.Ok, PopoUpMessageSeverity.Information, null, null, false);
+                        this.ShowPopUpMessage(notAvailableTagList.ToString(), DeviceScreenResource.DeviceAccessTitle, PopUpMessageButton.OK, PopoUpMessageSeverity.Info, null, null, false);
                     }
 
                     deviceScreenViewModel = this.uidService.CreateDeviceScreenViewModel(

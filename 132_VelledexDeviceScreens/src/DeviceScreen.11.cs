@@ -107,7 +107,7 @@ namespace Velledex.DeviceScreens
                         DeviceScreenResource.ErrorOnOpenningNewWindow,
                         ErrorDisposition.CONTINUE,
                         null,
-                        ErrorDisplayType.PopUp);
+                        ErrorDisplayType.Popup);
                 }
                 else
                 {
@@ -141,7 +141,7 @@ namespace Velledex.DeviceScreens
                     exception,
                     ErrorDisposition.CONTINUE,
                     null,
-                    ErrorDisplayType.PopUp);
+                    ErrorDisplayType.Popup);
             }
         }
 
@@ -259,7 +259,7 @@ namespace Velledex.DeviceScreens
                     exception,
                     ErrorDisposition.CONTINUE,
                     null,
-                    ErrorDisplayType.PopUp);
+                    ErrorDisplayType.Popup);
             }
         }
     }

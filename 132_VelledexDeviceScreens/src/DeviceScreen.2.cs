@@ -103,7 +103,7 @@ namespace Velledex.DeviceScreens
             {
                 TransferConfigPopUpWindowViewModel transferConfigPopUpWindowViewModel = new TransferConfigPopUpWindowViewModel(windowTitle,
                     DeviceScreenResource.TransferConfiguration,
-                    PopUpMessageButton.Ok,
+                    PopUpMessageButton.OK,
                     null,
                     false,
                     transferConfigSpecifier,

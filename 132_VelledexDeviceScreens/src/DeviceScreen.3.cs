@@ -184,7 +184,7 @@ namespace Velledex.DeviceScreens
                     ex,
                     ErrorDisposition.ContinueOperation,
                     null,
-                    ErrorDisplayType.MessageBox);
+                    ErrorDisplayType.Popup);
             }
         }
         #endregion
@@ -234,7 +234,7 @@ namespace Velledex.DeviceScreens
                         message = _deviceScreenAccessServices.GetPermissionString(DevicePermissionReason.SisDeviceLock);
                         ShowPopUpMessage(message,
                                          DeviceScreenResource.DeviceAccessTitle,
-                                         PopUpMessageButton.Ok,
+                                         PopUpMessageButton.OK,
                                          PopoUpMessageSeverity.Warning,
                                          null,
                                          null,
@@ -260,7 +260,7 @@ namespace Velledex.DeviceScreens
 
                         ShowPopUpMessage(message,
                                          DeviceScreenResource.DeviceAccessTitle,
-                                         PopUpMessageButton.Ok,
+                                         PopUpMessageButton.OK,
                                          PopoUpMessageSeverity.Error,
                                          null,
                                          null,
@@ -286,7 +286,7 @@ namespace Velledex.DeviceScreens
                      ex,
                      ErrorDisposition.LaunchUnavailable,
                      null,
-                     ErrorDisplayType.MessageBox);
+                     ErrorDisplayType.Popup);
             }
 
             logEntry = new DeviceScreenLogEntry("CheckSisLock End.", TraceEventType.Information);
@@ -388,7 +388,7 @@ namespace Velledex.DeviceScreens
                     ex,
                     ErrorDisposition.ContinueOperation,
                     null,
-                    ErrorDisplayType.MessageBox);
+                    ErrorDisplayType.Popup);
 
                 // Raise the indexchanged event to change the icons of the toolbar                    
                 DeviceScreenEventAggregator.GetEvent<SnackBarVisibilityEvent>().Publish(false);
@@ -427,7 +427,7 @@ namespace Velledex.DeviceScreens
             {
                 var popUpResult = DisplayPopUpMessage(DeviceScreenResource.HighLatencyInfo,
                                                       DeviceScreenResource.HighLatencyTitle,
-                                                      PopUpMessageButton.OkCancel,
+                                                      PopUpMessageButton.OKCancel,
                                                       PopoUpMessageSeverity.Warning, showDialogCheckBox: true);
 
                 // The "don't show again" choice is saved whether the user pressed OK or Cancel.
@@ -498,7 +498,7 @@ namespace Velledex.DeviceScreens
                     ex,
                     ErrorDisposition.ContinueOperation,
                     null,
-                    ErrorDisplayType.MessageBox);
+                    ErrorDisplayType.Popup);
             }
         }
         #endregion

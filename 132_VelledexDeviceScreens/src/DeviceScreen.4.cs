@@ -91,7 +91,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreen", "OnUidActionCompleted", "Method Complete Error", ex, ErrorDisposition.Log, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreen", "OnUidActionCompleted", "Method Complete Error", ex, ErrorDisposition.Log, null, ErrorDisplayType.Popup);
 			}
 		}
 
@@ -162,7 +162,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
 			}
 		}
 
@@ -210,7 +210,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}
@@ -233,7 +233,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}
@@ -256,7 +256,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}
@@ -276,7 +276,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreen", "OpenDeviceSubWindow", DeviceScreenResource.ErrorOnOpenningNewWindow, ex, ErrorDisposition.Log, null, ErrorDisplayType.MessageBox);
+				ErrorHandler.HandleError("DeviceScreen", "OpenDeviceSubWindow", DeviceScreenResource.ErrorOnOpenningNewWindow, ex, ErrorDisposition.Log, null, ErrorDisplayType.Popup);
 			}
 		}
 	}

@@ -71,7 +71,7 @@ namespace Velledex.DeviceScreens
             {
                 base.PopUpMessageHandler(DeviceScreenResource.ActionInProgress, 
                                          DeviceScreenResource.DeviceAccessTitle, 
-                                         PopUpMessageButton.Ok, 
+                                         PopUpMessageButton.OK, 
                                          PopoUpMessageSeverity.Warning);
             }
         }
@@ -86,7 +86,7 @@ namespace Velledex.DeviceScreens
         public override void DisplayErrorMessage(string titleHeader, string header, string errorMessage, Exception ex)
         {
             // Only the message and header reach the user. The title and exception are not shown.
-            base.PopUpMessageHandler(errorMessage, header, PopUpMessageButton.Ok, PopoUpMessageSeverity.Error);
+            base.PopUpMessageHandler(errorMessage, header, PopUpMessageButton.OK, PopoUpMessageSeverity.Error);
         }
 
         /// <summary>

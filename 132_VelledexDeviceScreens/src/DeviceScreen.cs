@@ -85,7 +85,7 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// This property used for identifying the messages on ccs global event bus
         /// </summary>
-        public override MessengerName MemberName { get; } = MessengerName.DeviceScreen;
+        public override MessengerName MemberName { get; } = MessengerName.DeviceScreenHost;
         #endregion 
 
         #region Constructor
@@ -387,7 +387,7 @@ namespace Velledex.DeviceScreens
             {
                 // Reported as an application error in a message box rather than ignored, unlike
                 // most handlers here, which return silently on a payload of the wrong type.
-                ErrorHandler.HandleError(GetType().Name, "HandleLaunchUipWindow", "Unrecognized Windows Message", ErrorDisposition.ApplicationException, null, ErrorDisplayType.MessageBox);
+                ErrorHandler.HandleError(GetType().Name, "HandleLaunchUipWindow", "Unrecognized Windows Message", ErrorDisposition.ApplicationException, null, ErrorDisplayType.Popup);
             }
         }
 

@@ -176,7 +176,7 @@ namespace Velledex.DeviceScreens {
                 // payload used on the setup failure paths.
                 DeviceScreenEventAggregator.GetEvent<DeviceScreenInitializationCompletedEvent>().Publish(null);
                 ErrorHandler.HandleError("DeviceScreen", "InitializeDeviceScreenViewModel", DeviceScreenResource.ErrorInitializingDeviceScreen,
-                                         exception, ErrorDisposition.None, null, ErrorDisplayType.Dialog);
+                                         exception, ErrorDisposition.None, null, ErrorDisplayType.Popup);
             }
         }
     }

@@ -81,9 +81,9 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             {
                 // Failures here always return to the device screen with this view model as the
                 // context, whether or not this is a sub-window.
-                ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", LanguageResource.DeviceScreenResource.ErrorOnRefreshRenderer
-                                                                , e, ErrorDisposition.ReturnToDeviceScreen, this, ErrorDisplayType.Dialog);
-                this.UpdateDeviceStatus(DeviceScreenStatus.UidRendererFailed);
+                ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", Common.LanguageResource.DeviceScreenResource.ErrorOnRefreshRenderer
+                                                                , e, ErrorDisposition.ReturnToDeviceScreen, this, ErrorDisplayType.Popup);
+                this.UpdateDeviceStatus(DeviceScreenStatus.RendererFailed);
             }
         }
     }

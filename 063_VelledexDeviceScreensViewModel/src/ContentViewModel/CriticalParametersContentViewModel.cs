@@ -14,6 +14,7 @@ using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
+using AsyncOperation = Velledex.DeviceScreens.Common.Async.AsyncOperation;
 
 namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
 {
@@ -72,7 +73,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             // Registration lets this instance receive messenger traffic for the rest of its
             // lifetime.
             this.Messenger.Register(this);
-            this.DisplayType = DisplayTypeEnum.CriticalParamPage;
+            this.DisplayType = DisplayTypeEnum.CriticalParameters;
 
             // Loading starts from the constructor without being awaited, so the screen can be
             // built before the renderer is ready.
@@ -250,9 +251,9 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                     {
                         Button = PopUpMessageButton.OK,
                         MessageContent = LanguageResource.GetResourceString("KEY_SAVE_CHANGES_COMPLETED"),
-                        Severity = PopoUpMessageSeverity.Information
+                        Severity = PopoUpMessageSeverity.Info
                     };
-                    this.Messenger.Send(MessengerName.UserNotification, MessageType.DisplayPopup, savingMessage);
+                    this.Messenger.Send(MessengerName.UserNotification, MessageType.PopUpMessage, savingMessage);
                     break;
                 case UserInteractionResult.UnsavedChangesDiscard:
                     // Changes are discarded and the window is allowed to close.
@@ -261,7 +262,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 case UserInteractionResult.Cancel:
                     e.Cancel = true;
                     break;
-                case UserInteractionResult.OK:
+                case UserInteractionResult.Ok:
                     // With a renderer view model present, this close is cancelled and finished
                     // asynchronously through BeginClose and OnCloseCompleted; the confirmation
                     // below is still shown.
@@ -281,10 +282,10 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
 
                     // Result is read right after Send, so the popup's answer must already be set
                     // when Send returns.
-                    this.Messenger.Send(MessengerName.UserNotification, MessageType.DisplayPopup, clearDynamicAlertMessage);
+                    this.Messenger.Send(MessengerName.UserNotification, MessageType.PopUpMessage, clearDynamicAlertMessage);
 
                     // check if the user has selected OK
-                    if (clearDynamicAlertMessage.Result == UserInteractionResult.OK)
+                    if (clearDynamicAlertMessage.Result == UserInteractionResult.Ok)
                     {
                         break;
                     }

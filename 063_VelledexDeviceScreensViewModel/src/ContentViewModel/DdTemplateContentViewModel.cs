@@ -319,7 +319,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 deviceScreenLogEntry.ExtendedProperties.Add("Error", $"{allDdTemplates.Status.InnerStatuses}");
                 this.Logger.Log(deviceScreenLogEntry);
 
-                this.RetrieveStatus = RetrieveDdTemplatesState.Completed;
+                this.RetrieveStatus = RetrieveDdTemplatesState.Complete;
                 return;
             }
 
@@ -368,7 +368,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
 
             // Completed is set even when no template survived the filters, so the view can tell
             // "none available" apart from "still loading".
-            this.RetrieveStatus = RetrieveDdTemplatesState.Completed;
+            this.RetrieveStatus = RetrieveDdTemplatesState.Complete;
 
             // With no valid templates, IsDdTemplateDefined stays false and the initial empty
             // collection is kept.

@@ -108,7 +108,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 // so the caller still sees the construction fail rather than getting a half-built
                 // view model.
                 string message = string.Format(DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
-                this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, message, ex, ErrorDisposition.CanReThrow, null, ErrorDisplayType.OnScreen);
+                this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, message, ex, ErrorDisposition.CanReThrow, null, ErrorDisplayType.ErrorBar);
                 throw new Exception(this.ErrorHandler.ExceptionMessageReThrow, ex);
             }
         }
@@ -139,7 +139,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             }
             catch (Exception ex)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, ex, ErrorDisposition.CanRetry, this, ErrorDisplayType.OnScreen);
+                this.ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, ex, ErrorDisposition.CanRetry, this, ErrorDisplayType.ErrorBar);
                 // A failed build leaves the screen in the configuration error state until a retry
                 // succeeds.
                 this.UpdateDeviceStatus(DeviceScreenStatus.ConfigurationError);

@@ -36,8 +36,8 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             {
                 // Constructor failures are reported as fatal to the application and then rethrown,
                 // so the caller never receives a half-built view model.
-                string errorMessage = string.Format(LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
-                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.CloseApplication, null, ErrorDisplayType.Dialog);
+                string errorMessage = string.Format(Common.LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
+                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.Terminate, null, ErrorDisplayType.Popup);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow, e);
             }
         }
@@ -73,8 +73,8 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             }
             catch (Exception e)
             {
-                string errorMessage = string.Format(LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
-                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.CloseApplication, null, ErrorDisplayType.Dialog);
+                string errorMessage = string.Format(Common.LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
+                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.Terminate, null, ErrorDisplayType.Popup);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow, e);
             }
         }
@@ -106,8 +106,8 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             }
             catch (Exception e)
             {
-                string errorMessage = string.Format(LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
-                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.CloseApplication, null, ErrorDisplayType.Dialog);
+                string errorMessage = string.Format(Common.LanguageResource.DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
+                ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, errorMessage, e, ErrorDisposition.Terminate, null, ErrorDisplayType.Popup);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow, e);
             }
         }
@@ -138,10 +138,10 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             {
                 // A sub-window failure returns to the device screen and passes this view model as
                 // the context. A main-screen failure closes the application.
-                ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", LanguageResource.DeviceScreenResource.ErrorOnRefreshRenderer
-                                                                , e, IsSubWindow ? ErrorDisposition.ReturnToDeviceScreen : ErrorDisposition.CloseApplication,
-                                                                    IsSubWindow ? this : null, ErrorDisplayType.Dialog);
-                this.UpdateDeviceStatus(DeviceScreenStatus.UidRendererFailed);
+                ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", Common.LanguageResource.DeviceScreenResource.ErrorOnRefreshRenderer
+                                                                , e, IsSubWindow ? ErrorDisposition.ReturnToDeviceScreen : ErrorDisposition.Terminate,
+                                                                    IsSubWindow ? this : null, ErrorDisplayType.Popup);
+                this.UpdateDeviceStatus(DeviceScreenStatus.RendererFailed);
             }
         }
 
@@ -157,7 +157,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 return;
             }
 
-            if (this.Status != DeviceScreenStatus.UidRendererFailed)
+            if (this.Status != DeviceScreenStatus.RendererFailed)
             {
                 base.CancelBusyStatus();
             }

@@ -93,7 +93,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 string message = string.Format(DeviceScreenResource.ErrorOnConstructor, this.GetType().Name);
                 // The error is shown on screen and then rethrown wrapped, so construction still
                 // fails for the caller.
-                this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, message, ex, ErrorDisposition.CanReThrow, null, ErrorDisplayType.OnScreen);
+                this.ErrorHandler.HandleError(this.GetType().Name, this.GetType().Name, message, ex, ErrorDisposition.CanReThrow, null, ErrorDisplayType.ErrorBar);
                 throw new Exception(this.ErrorHandler.ExceptionMessageReThrow, ex);
             }
         }
@@ -120,7 +120,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             {
                 // Failures on the worker are reported as retryable with this view model as
                 // context, and the status is switched to configuration error.
-                this.ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, ex, ErrorDisposition.CanRetry, this, ErrorDisplayType.OnScreen);
+                this.ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, ex, ErrorDisposition.CanRetry, this, ErrorDisplayType.ErrorBar);
                 this.UpdateDeviceStatus(DeviceScreenStatus.ConfigurationError);
             }
         }

@@ -113,7 +113,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             // goes ahead unchanged.
             if (this.DeviceScreenActionViewModel.ProcessState == ActionProcessStateEnum.Canceled ||
                 this.DeviceScreenActionViewModel.ProcessState == ActionProcessStateEnum.Valid ||
-                this.DeviceScreenActionViewModel.ProcessState == ActionProcessStateEnum.Completed)
+                this.DeviceScreenActionViewModel.ProcessState == ActionProcessStateEnum.Finish)
             {
                 return true;
             }

@@ -74,7 +74,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 // Any failure while wiring up the screen is shown as a pop-up and then rethrown
                 // wrapped, so a half-built screen is never returned to the caller.
                 var message = string.Format(DeviceScreenResource.ErrorOnConstructor, GetType().Name);
-                ErrorHandler.HandleError(GetType().Name, GetType().Name, message, e, ErrorDisposition.ReThrow, null, ErrorDisplayType.PopUp);
+                ErrorHandler.HandleError(GetType().Name, GetType().Name, message, e, ErrorDisposition.ReThrow, null, ErrorDisplayType.Popup);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow, e);
             }
         }
@@ -104,7 +104,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 // Renderer creation failures are reported and the status is set to Failed instead
                 // of throwing, because this runs on background work, where an exception would not
                 // reach the screen.
-                ErrorHandler.HandleError(GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, e, ErrorDisposition.Continue, this, ErrorDisplayType.PopUp);
+                ErrorHandler.HandleError(GetType().Name, "CreateDeviceRenderer", DeviceScreenResource.ErrorOnRefreshRenderer, e, ErrorDisposition.Continue, this, ErrorDisplayType.Popup);
                 UpdateDeviceStatus(DeviceScreenStatus.Failed);
                 // no throw in this case
             }
@@ -125,7 +125,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 DeviceScreenActionsList =
                     new System.Collections.Generic.List<IDeviceScreenAction>()
                     {
-                        new DeviceScreenAction(DeviceScreenResource.Close, true, DeviceScreenActionKey.CloseContentActionKey, CloseContent)
+                        new DeviceScreenAction(DeviceScreenResource.Close, true, DeviceScreenActionKey.Close, CloseContent)
                     };
             }
         }
@@ -183,7 +183,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
         {
             // Edit state is forwarded to the shell messenger unchanged, so the shell can track
             // whether an edit is still open.
-            Messenger.Send(MessengerName.ShellMessenger, MessageType.UpdateEditInProgress, isEditInProgress);
+            Messenger.Send(MessengerName.ShellMessenger, MessageType.RaiseEditInProgress, isEditInProgress);
         }
         #endregion METHOD_UPDATEEDITINPROGRESSS
 

@@ -277,7 +277,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
                 // Renderer errors are always reported as a halting dialogue with a fixed message;
                 // the notification's own content is not used.
                 _screenErrorHandler.HandleError("DeviceScreenMethodMethodMenuItemViewModel", "OnRendererError", "Not Implemented",
-                                                DeviceScreens.Interfaces.ErrorDisposition.Halt, null, ErrorDisplayType.Dialogue);
+                                                DeviceScreens.Interfaces.ErrorDisposition.Halt, null, ErrorDisplayType.Popup);
             }
             catch (Exception exception)
             {
@@ -285,7 +285,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
                 // attached; an exception from this call is not caught.
                 _screenErrorHandler.HandleError("DeviceScreenMethodMethodMenuItemViewModel", "OnRendererError",
                                                 DeviceScreenResource.ErrorOnHandlerErrorCallBack,
-                                                exception, DeviceScreens.Interfaces.ErrorDisposition.Halt, null, ErrorDisplayType.Dialogue);
+                                                exception, DeviceScreens.Interfaces.ErrorDisposition.Halt, null, ErrorDisplayType.Popup);
 
             }
         }

@@ -352,7 +352,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 else
                 {
                     this.DeviceScreenCompareNodeSelectionViewModel =
-                        this.NodeSelectionViewModelFactory.CreateCompareDeviceSelectionViewModel(this.Messenger, this.nodeModelHandler, DeviceScreenType.NodeCompare, selectedDeviceInformation, this, this.NodeModelHandlerFactory, this, this.CurrentNodeInformation.AuditTrailSelecteDateTime);
+                        this.NodeSelectionViewModelFactory.CreateCompareDeviceSelectionViewModel(this.Messenger, this.nodeModelHandler, DeviceScreenType.Compare, selectedDeviceInformation, this, this.NodeModelHandlerFactory, this, this.CurrentNodeInformation.AuditTrailSelecteDateTime);
                 }
 
                 if (this.DeviceScreenCompareNodeSelectionViewModel != null)
@@ -557,7 +557,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             {
                 this.Messenger.Send(
                     MessengerName.DeviceMessenger,
-                    MessageType.UpdateDeviceIcon,
+                    MessageType.UpdateDeviceScreenIcon,
                     this.deviceNodeModelHandler.DeviceIcon);
             }
         }
@@ -569,7 +569,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         {
             this.Messenger.Send(
                 MessengerName.DeviceMessenger,
-                MessageType.CloseDeviceScreen,
+                MessageType.CloseMainWindow,
                 null);
         }
 

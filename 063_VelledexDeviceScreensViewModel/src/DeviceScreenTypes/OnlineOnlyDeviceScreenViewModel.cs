@@ -113,7 +113,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             // from that handler.
             if (DeviceScreenDeviceNodeModelHandler != null)
             {
-                Messenger.Send(MessengerName.DeviceViewModel, MessageType.UpdateDeviceIcon, DeviceScreenDeviceNodeModelHandler.DeviceIcon);
+                Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.UpdateDeviceScreenIcon, DeviceScreenDeviceNodeModelHandler.DeviceIcon);
             }
         }
 
@@ -324,8 +324,8 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             // in edit state keeps them open while the cancel is handled.
             if (!result && Messenger != null)
             {
-                Messenger.Send(MessengerName.DeviceViewModel, MessageType.ClosePendingViews);
-                Messenger.Send(MessengerName.DeviceViewModel, MessageType.CloseEddFile);
+                Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.ClosePendingViews);
+                Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.CloseEddFile);
             }
 
             return result;

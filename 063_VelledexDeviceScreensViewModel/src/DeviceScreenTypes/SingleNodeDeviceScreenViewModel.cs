@@ -214,7 +214,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         {
             if (this.DeviceScreenDeviceNodeModelHandler != null)
             {
-                this.Messenger.Send(MessengerName.Device, MessageType.DeviceIcon, this.DeviceScreenDeviceNodeModelHandler.DeviceIcon);
+                this.Messenger.Send(MessengerName.Device, MessageType.UpdateDeviceScreenIcon, this.DeviceScreenDeviceNodeModelHandler.DeviceIcon);
             }
         }
 
@@ -244,7 +244,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 this.ErrorHandler.HandleError(
                     this.GetType().Name,
                     "CreateView",
-                    LanguageResource.DeviceScreenResource.ErrorOnCreateView,
+                    Common.LanguageResource.DeviceScreenResource.ErrorOnCreateView,
                     ex,
                     ErrorDisposition.Continue,
                     null,
@@ -477,7 +477,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             // path, even when the handler still reports an edit state.
             bool isInEdit = this.DeviceScreenDeviceNodeModelHandler != null
                 && this.ProcessStatus != DeviceScreenProcessStatusEnum.InProgress
-                && this.ProcessStatus != DeviceScreenProcessStatusEnum.Cancelling
+                && this.ProcessStatus != DeviceScreenProcessStatusEnum.Canceling
                 && this.DeviceScreenDeviceNodeModelHandler.IsInEditState();
 
             // When there are unsaved edits, the edit is cancelled and the tree selection reverted
@@ -508,11 +508,11 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             // instance. A second call, for example after a reload, would throw ArgumentException
             // on the first menu. Every menu except Compare shares the single device handler.
             this.deviceNodeModelHandlers.Add(DeviceMenu.Configure, this.DeviceScreenDeviceNodeModelHandler);
-            this.deviceNodeModelHandlers.Add(DeviceMenu.OfflineConfigure, this.DeviceScreenDeviceNodeModelHandler);
+            this.deviceNodeModelHandlers.Add(DeviceMenu.ConfigureOffline, this.DeviceScreenDeviceNodeModelHandler);
             this.deviceNodeModelHandlers.Add(DeviceMenu.Favorites, this.DeviceScreenDeviceNodeModelHandler);
             this.deviceNodeModelHandlers.Add(DeviceMenu.BulkParameterEdit, this.DeviceScreenDeviceNodeModelHandler);
             this.deviceNodeModelHandlers.Add(DeviceMenu.ProcessVariables, this.DeviceScreenDeviceNodeModelHandler);
-            this.deviceNodeModelHandlers.Add(DeviceMenu.Diagnostics, this.DeviceScreenDeviceNodeModelHandler);
+            this.deviceNodeModelHandlers.Add(DeviceMenu.DeviceDiagnostics, this.DeviceScreenDeviceNodeModelHandler);
             this.deviceNodeModelHandlers.Add(DeviceMenu.Compare, this.DeviceScreenCompareNodeModelHandler);
         }
 
@@ -634,7 +634,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         /// </summary>
         public void CloseDeviceScreen()
         {
-            this.Messenger.Send(MessengerName.Device, MessageType.CloseDeviceScreen);
+            this.Messenger.Send(MessengerName.Device, MessageType.CloseMainWindow);
         }
 
         /// <summary>

@@ -321,12 +321,12 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
             {
                 MessageContent = DeviceScreenResource.FactoryProtectedVariablesWarning,
                 MessageTitle = DeviceScreenResource.FactoryProtectedVariablesWindowTitle,
-                Button = PopUpMessageButton.Ok,
+                Button = PopUpMessageButton.OK,
                 Severity = PopoUpMessageSeverity.Warning
             };
             // The warning goes to the main window as a parameter popup, so it appears once per
             // copy, no matter how many protected values were skipped.
-            Messenger.Send(MessengerName.MainWindow, MessageType.ParameterPopUp, popUpMessage);
+            Messenger.Send(MessengerName.MainWindow, MessageType.PopUpMessage, popUpMessage);
         }
 
         #endregion

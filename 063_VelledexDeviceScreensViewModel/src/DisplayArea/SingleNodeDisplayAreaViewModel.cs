@@ -145,7 +145,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 // shows it as soon as it appears.
                 if (rendererLayout.IsUnimplementedView)
                 {
-                    ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(Interfaces.DeviceScreenStatus.Unimplemented);
+                    ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(Interfaces.DeviceScreenStatus.UnImplemented);
 
                     await AssignDeviceRenderer(this.DefaultScreenView).ConfigureAwait(false);
                 }

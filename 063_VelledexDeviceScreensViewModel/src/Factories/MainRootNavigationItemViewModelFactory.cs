@@ -416,7 +416,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
                     layoutFormat = LayoutFormat.Scroll;
                     break;
 
-                case LayoutStyle.Tabs:
+                case LayoutStyle.TabStyle:
                     layoutFormat = LayoutFormat.Tabs;
                     break;
 
@@ -434,7 +434,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
                     break;
 
                 // The names differ on the two enums: BulkEditStyle maps to BulkEdit.
-                case LayoutStyle.BulkEditStyle:
+                case LayoutStyle.BulkEdit:
                     layoutFormat = LayoutFormat.BulkEdit;
                     break;
 

@@ -79,9 +79,9 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 
             var result = DeviceScreenAccessServices.CanWriteOnDevice(NodeDetails.NodeSystemId, NodeDetails.NodeViewDataSource);
 
-            // Only DevicePermission.Allowed grants saving; every other permission value returns
+            // Only DevicePermission.HasPermission grants saving; every other permission value returns
             // false.
-            bool permission = (DevicePermission.Allowed == result.Permission);
+            bool permission = (DevicePermission.HasPermission == result.Permission);
             reason = DeviceScreenAccessServices.GetPermissionString(result.Reason);
             return permission;
         }

@@ -84,9 +84,9 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                     "BeginInitializeComponents",
                     message,
                     ex,
-                    ErrorDisposition.MustShutdown,
+                    ErrorDisposition.Terminate,
                     null,
-                    ErrorDisplayType.Modal);
+                    ErrorDisplayType.Popup);
             }
 
             return result;

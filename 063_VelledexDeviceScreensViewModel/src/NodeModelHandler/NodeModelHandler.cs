@@ -184,7 +184,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 			// A new handler starts in an undefined lock state and with no edit mode. Derived
 			// classes must load the real state before IsUnLocked or IsInEditState can report
 			// anything meaningful.
-			LockState = DeviceLockState.Undefined;
+			LockState = DeviceLockState.Unknown;
 			EditModeState = EditModeState.None;
         }
         #endregion

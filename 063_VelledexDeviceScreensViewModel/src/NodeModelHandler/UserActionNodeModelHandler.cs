@@ -71,7 +71,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                 {
                     // Get Device Status
                     AmsDeviceConnectionStatus deviceStatus = await DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(NodeDetails.NodeSystemId, false);
-                    if (deviceStatus != AmsDeviceConnectionStatus.ONLINE)
+                    if (deviceStatus != AmsDeviceConnectionStatus.Connected)
                     {
                         // device is not reachable, report its connection status
                         return new Status(deviceStatus, StatusType.Failed, false);
@@ -85,7 +85,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                 {
                     LockState = DeviceLockState.UnAvailable;
                 }
-                else if (this.DeviceScreenAccessServices.CanWriteOnDevice(NodeDetails.NodeSystemId, NodeDetails.NodeViewDataSource).Permission != DevicePermission.ReadWrite)
+                else if (this.DeviceScreenAccessServices.CanWriteOnDevice(NodeDetails.NodeSystemId, NodeDetails.NodeViewDataSource).Permission != DevicePermission.HasPermission)
                 {
                     // Without ReadWrite permission no lock is requested, and DeviceView is left
                     // unset.
@@ -105,7 +105,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                     // throwing.
                     if (deviceLockStatusResult != null && (deviceLockStatusResult.IsSuccessful || IsNodeAlreadyLockedBySameUser(deviceLockStatusResult.InnerStatuses.ToList())))
                     {
-                        LockState = DeviceLockState.ReadyforEdit;
+                        LockState = DeviceLockState.LockedAndReadyForEdit;
                     }
                     else
                     {
@@ -141,10 +141,10 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         public override bool IsInEditState() => true;
 
         /// <inheritdoc />
-        public override bool IsUnLocked() => LockState == DeviceLockState.Available;
+        public override bool IsUnLocked() => LockState == DeviceLockState.Unlocked;
 
         /// <inheritdoc />
-        public bool IsLockedAndReadyForEdit() => LockState == DeviceLockState.ReadyforEdit;
+        public bool IsLockedAndReadyForEdit() => LockState == DeviceLockState.LockedAndReadyForEdit;
 
         #endregion Public Methods
 

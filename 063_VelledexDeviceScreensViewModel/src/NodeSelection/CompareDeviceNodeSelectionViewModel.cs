@@ -73,7 +73,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         protected override async Task SetDeviceOnlineAsDefaultSelectedNodeInfoAsync()
         {
             AmsDeviceConnectionStatus connectionStatus = await DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(DeviceNodeModelHandler.NodeDetails.NodeSystemId, false);
-            bool isOnline = connectionStatus == AmsDeviceConnectionStatus.Online;
+            bool isOnline = connectionStatus == AmsDeviceConnectionStatus.Connected;
             // The list is rebuilt before any selection is made, so every lookup below runs against
             // the compare-from list when that option is set.
             NodeInformationList = SetNodeInformationList(DeviceNodeModelHandler);
@@ -198,7 +198,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                     {
                         PopUpMessage sisMessage = new PopUpMessage
                         {
-                            Button = PopUpMessageButton.Ok,
+                            Button = PopUpMessageButton.OK,
                             MessageContent = DeviceScreenResource.SisDeviceLock,
                             MessageTitle = DeviceScreenResource.DeviceAccessTitle,
                             Severity = PopoUpMessageSeverity.Warning,

@@ -149,9 +149,9 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 {
                     PopUpMessage message = new PopUpMessage
                     {
-                        Button = PopUpMessageButton.Ok,
-                        MessageContent = LanguageResource.DeviceScreenResource.DeviceInformationUnavailable,
-                        MessageTitle = LanguageResource.DeviceScreenResource.DeviceScreen,
+                        Button = PopUpMessageButton.OK,
+                        MessageContent = Common.LanguageResource.DeviceScreenResource.DeviceInformationUnavailable,
+                        MessageTitle = Common.LanguageResource.DeviceScreenResource.DeviceScreen,
                         Severity = PopoUpMessageSeverity.Error
                     };
 
@@ -212,7 +212,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 // This lets the status service tell the first check apart from later selection
                 // changes.
                 var deviceConnectionStatus = await DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(deviceDetails.NodeSystemId, IsInitialized);
-                return deviceConnectionStatus == AmsDeviceConnectionStatus.Online;
+                return deviceConnectionStatus == AmsDeviceConnectionStatus.Connected;
             }
             catch (Exception ex)
             {

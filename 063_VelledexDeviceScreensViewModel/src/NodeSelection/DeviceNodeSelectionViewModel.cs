@@ -330,7 +330,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                             Button = PopUpMessageButton.OK,
                             MessageContent = DeviceScreenResource.NoDeviceInformationToDisplay,
                             MessageTitle = DeviceScreenResource.DeviceScreen,
-                            Severity = PopoUpMessageSeverity.Information
+                            Severity = PopoUpMessageSeverity.Info
                         };
 
                         if (_deviceNodeSelectionCallback != null)
@@ -487,8 +487,8 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 var res = this.DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(_deviceNodeModelHandler.NodeDetails.NodeSystemId, false).Result;
                 // A previous online view is not restored while the connection is in use by others
                 // or closed. Stored data is selected instead.
-                if (res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.INUSE
-                    || res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.CLOSED)
+                if (res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.InUse
+                    || res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.NotConnected)
                 {
                     SelectHistoricOrOfflineNode();
                     return;
@@ -549,7 +549,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             }
 
             // Bulk setting editor and overview screens never receive historic entries.
-            if (_deviceScreenType == DeviceScreenType.BulkSettingEditor || _deviceScreenType == DeviceScreenType.Overview)
+            if (_deviceScreenType == DeviceScreenType.BulkEdit || _deviceScreenType == DeviceScreenType.Overview)
             {
                 return;
             }
@@ -579,7 +579,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
         private void InitializeDefaultDeviceSelectionLabels()
         {
-            _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.BulkSettingEditor, DeviceScreenResource.CurrentTime);
+            _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.BulkEdit, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Compare, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Configure, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Alerts, DeviceScreenResource.OfflineTime);
@@ -625,7 +625,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             // Stored data is used only when the device view source is ONLINE and the connection is
             // not OPEN. Otherwise the current-time node is chosen.
-            if (this._isHighLatencyConnection && connectionStatus != DeviceScreens.Interfaces.AmsDeviceConnectionStatus.OPEN)
+            if (this._isHighLatencyConnection && connectionStatus != DeviceScreens.Interfaces.AmsDeviceConnectionStatus.Connected)
             {
                 this.SelectHistoricOrOfflineNode();
             }
@@ -757,7 +757,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 Button = PopUpMessageButton.OK,
                 MessageContent = DeviceScreenResource.DeviceInformationUnavailable,
                 MessageTitle = DeviceScreenResource.DeviceScreen,
-                Severity = PopoUpMessageSeverity.Information
+                Severity = PopoUpMessageSeverity.Info
             };
             _deviceNodeSelectionCallback?.DisplayMessage(popupMessage);
             _deviceNodeSelectionCallback?.CloseDeviceScreen();
@@ -778,7 +778,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             this._isHistoricDataAvailable = historySelectionList.Count > 0;
 
-            var connectionStatus = DeviceScreens.Interfaces.AmsDeviceConnectionStatus.CLOSED;
+            var connectionStatus = DeviceScreens.Interfaces.AmsDeviceConnectionStatus.NotConnected;
             // Without a current-time node, the device is treated as CLOSED and no status query is
             // made.
             if (currentTimeNode != null)
@@ -787,7 +787,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             }
 
             this._isOfflineDataAvailable = offlineNode != null;
-            this._isDeviceOnline = currentTimeNode != null && connectionStatus == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.OPEN;
+            this._isDeviceOnline = currentTimeNode != null && connectionStatus == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.Connected;
         }
 
 

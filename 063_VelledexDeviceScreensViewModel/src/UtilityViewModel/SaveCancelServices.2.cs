@@ -20,7 +20,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 {
     public partial class SaveCancelServices : DeviceScreenBaseViewModel, ISaveCancelServices
     {
-        public MessengerName MemberName => MessengerName.SaveCancelServices;
+        public MessengerName MemberName => MessengerName.SaveCancelService;
 
         public IDeviceMessenger Messenger
         {
@@ -59,7 +59,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 SaveResultPopUpMessage popUpMessage = new SaveResultPopUpMessage(exitEditModeResults)
                 {
-                    Button = PopUpMessageButton.Ok,
+                    Button = PopUpMessageButton.OK,
                     MessageContent =
                         saveCancelData.ErrorMessage,
                     MessageTitle = DeviceScreenResource.DeviceScreen,
@@ -67,7 +67,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = saveCancelData.SubWindowContent
                 };
-                Messenger.Send(MessengerName.MainViewModel, MessageType.ConfirmationPopUp, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
 
                 // The pop-up is shown for every failure, but the error handler only gets a record
                 // when an exception object is attached.
@@ -88,7 +88,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             if (Messenger != null)
             {
-                Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.DeviceScreenNotReady, null);
             }
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
@@ -112,14 +112,14 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 PopUpMessage popUpMessage = new PopUpMessage()
                 {
-                    Button = PopUpMessageButton.Ok,
+                    Button = PopUpMessageButton.OK,
                     MessageContent = saveCancelData.ErrorMessage,
                     MessageTitle = DeviceScreenResource.DeviceScreen,
                     MessageDetails = saveCancelData.Exception?.ErrorDetails,
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = null
                 };
-                Messenger.Send(MessengerName.MainViewModel, MessageType.ConfirmationPopUp, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -135,7 +135,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             if (this.Messenger != null)
             {
-                this.Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
+                this.Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.DeviceScreenNotReady, null);
             }
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
@@ -157,18 +157,18 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 // On success the sub-window content goes back to the main view model, and the edit
                 // flag stays unchanged.
-                Messenger.Send(MessengerName.MainViewModel, MessageType.SubWindowOperationCompleted, saveCancelData.SubWindowContent);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.SubWindowOperationCompleted, saveCancelData.SubWindowContent);
             }
             else
             {
                 PopUpMessage popUpMessage;
                 // Only a failed save carries per-item exit-edit-mode results, so it gets the
                 // SaveResultPopUpMessage. Any other failed operation gets a plain pop-up.
-                if (saveCancelData.Operation == SaveCancelOperation.Save)
+                if (saveCancelData.Operation == SaveCancelOperation.SaveChanges)
                 {
                     popUpMessage = new SaveResultPopUpMessage(saveCancelData.OperationStatus.StatusData as List<ExitEditModeResultWrapper>)
                     {
-                        Button = PopUpMessageButton.Ok,
+                        Button = PopUpMessageButton.OK,
                         MessageContent = saveCancelData.ErrorMessage,
                         MessageTitle = DeviceScreenResource.DeviceScreen,
                         MessageDetails = saveCancelData.Exception?.ErrorDetails,
@@ -180,7 +180,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 {
                     popUpMessage = new PopUpMessage()
                     {
-                        Button = PopUpMessageButton.Ok,
+                        Button = PopUpMessageButton.OK,
                         MessageContent = saveCancelData.ErrorMessage,
                         MessageTitle = DeviceScreenResource.DeviceScreen,
                         MessageDetails = saveCancelData.Exception?.ErrorDetails,
@@ -188,7 +188,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                         DeviceScreenViewModel = saveCancelData.SubWindowContent
                     };
                 }
-                Messenger.Send(MessengerName.MainViewModel, MessageType.ConfirmationPopUp, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -198,7 +198,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             }
 
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
-            Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
+            Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.DeviceScreenNotReady, null);
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 
@@ -216,14 +216,14 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 PopUpMessage popUpMessage = new PopUpMessage()
                 {
-                    Button = PopUpMessageButton.Ok,
+                    Button = PopUpMessageButton.OK,
                     MessageContent = saveCancelData.ErrorMessage,
                     MessageTitle = DeviceScreenResource.DeviceScreen,
                     MessageDetails = saveCancelData.Exception?.ErrorDetails,
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = null
                 };
-                Messenger.Send(MessengerName.MainViewModel, MessageType.ConfirmationPopUp, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -235,7 +235,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             }
 
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
-            Messenger.Send(MessengerName.MainViewModel, MessageType.DeviceScreenNotReady, null);
+            Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.DeviceScreenNotReady, null);
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Ready);
         }
 

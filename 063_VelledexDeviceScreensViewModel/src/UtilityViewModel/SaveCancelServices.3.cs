@@ -18,7 +18,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 		/// </summary>
 		public async Task<bool> OpenService(ISaveCancelData saveCancelData)
 		{
-			if (saveCancelData.Operation != SaveCancelOperation.Save)
+			if (saveCancelData.Operation != SaveCancelOperation.SaveChanges)
 			{
 				throw new InvalidDataException("saveCancelData is not of expected type!");
 			}
@@ -42,7 +42,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 				_screenStatusHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
 				_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
 				// The busy message is sent and awaited before the background save starts.
-				await Messenger.Send(MessengerName.DeviceScreen, MessageType.BusyMessage, DeviceScreenResource.Saving);
+				await Messenger.Send(MessengerName.DeviceScreenHost, MessageType.BusyMessage, DeviceScreenResource.Saving);
 				// SaveChanges runs on a thread-pool thread so the UI stays responsive while
 				// saving.
 				status = await Task.Run(() => SaveChanges(saveCancelData));
@@ -62,7 +62,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 			_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Closing);
 			_screenStatusHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Closing);
 			_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
-			await Messenger.Send(MessengerName.DeviceScreen, MessageType.BusyMessage, DeviceScreenResource.Closing);
+			await Messenger.Send(MessengerName.DeviceScreenHost, MessageType.BusyMessage, DeviceScreenResource.Closing);
 			return await Task.Run(() => CloseChanges(saveCancelData));
 		}
 	}

@@ -36,7 +36,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             Status finalStatus = null;
             switch (saveCancelData.Operation)
             {
-                case SaveCancelOperation.Save:
+                case SaveCancelOperation.SaveChanges:
                     {
                         // A non-Ok result here stops the request before the busy state, the screen
                         // status or the busy window are touched.
@@ -86,7 +86,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     }
                     break;
 
-                case SaveCancelOperation.Cancel:
+                case SaveCancelOperation.CancelChanges:
                     {
                         // Cancel is the only request that marks the view model busy before its
                         // command runs.
@@ -102,7 +102,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 case SaveCancelOperation.Close:
                     {
                         this.SetBusy(false);
-                        this.logicalHost.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.IsClosing);
+                        this.logicalHost.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Closing);
                         this.logicalHost.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Closing);
                         this.logicalHost.UpdateDeviceScreenStatus(DeviceScreenStatus.Running);
                         await this.Messenger.Send(MessengerName.All, MessageType.OpenBusyWindow, DeviceScreenResource.Closing);

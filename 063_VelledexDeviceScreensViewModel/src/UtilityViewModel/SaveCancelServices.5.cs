@@ -29,7 +29,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 lifecycleControlHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.PopUp);
                 // Awaited first, so the busy popup is requested before the device operation
                 // starts.
-                await Messenger.Send(MessengerName.MainViewModel,MessageType.ShowBusyPopup,DeviceScreenResource.RevertingParameters);
+                await Messenger.Send(MessengerName.DeviceScreenMainViewModel,MessageType.ShowBusyPopup,DeviceScreenResource.RevertingParameters);
 
                 // Task.Run unwraps the returned task, so result is the device's Status and not a
                 // nested task. The device call starts off the UI thread. The cast throws
@@ -75,7 +75,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
                 lifecycleControlHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
                 lifecycleControlHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.PopUp);
-                await Messenger.Send(MessengerName.MainViewModel,MessageType.ShowBusyPopup,DeviceScreenResource.Saving);
+                await Messenger.Send(MessengerName.DeviceScreenMainViewModel,MessageType.ShowBusyPopup,DeviceScreenResource.Saving);
 
                 status = await Task.Run(() => ((IEditableNodeInfo)saveCancelData).WriteOnDeviceAsync());
 
@@ -119,7 +119,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
                 lifecycleControlHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
                 lifecycleControlHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.PopUp);
-                await Messenger.Send(MessengerName.MainViewModel, MessageType.ShowBusyPopup, DeviceScreenResource.Saving);
+                await Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.ShowBusyPopup, DeviceScreenResource.Saving);
 
                 status = await Task.Run(() =>
                 {

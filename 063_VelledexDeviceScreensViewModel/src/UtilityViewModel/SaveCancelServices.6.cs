@@ -35,7 +35,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         {
             // Each handler checks its own operation again. A mismatched registration throws here
             // instead of running the wrong action.
-            if (saveCancelData.Operation == SaveCancelOperation.Save)
+            if (saveCancelData.Operation == SaveCancelOperation.SaveChanges)
             {
                 Status status;
                 // This starts out as the error result. It is returned unchanged when the
@@ -57,7 +57,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 // validation runs.
                 BusyGroupBox(false);
                 this.deviceScreensHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Saving);
-                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(LanguageResource.DeviceScreenResource.StatusBusy);
+                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(Common.LanguageResource.DeviceScreenResource.StatusBusy);
 
                 if (!this.IsSaveCancelDataValid(saveCancelData))
                 {
@@ -92,12 +92,12 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
         public async Task<Status> DeviceScreenProcessCancelAsync(ISaveCancelData saveCancelData)
         {
-            if (saveCancelData.Operation == SaveCancelOperation.Cancel)
+            if (saveCancelData.Operation == SaveCancelOperation.CancelChanges)
             {
                 this.BusyGroupBox(false);
 
                 this.deviceScreensHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.RevertingParameters);
-                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(LanguageResource.DeviceScreenResource.RevertingParameters);
+                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(Common.LanguageResource.DeviceScreenResource.RevertingParameters);
                 this.deviceScreensHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
 
                 await this.Messenger.Send(Common.MessengerName.BusyOverlayView, Common.MessageType.UpdateBusyOverlayViewMessage, Common.LanguageResource.DeviceScreenResource.RevertingParameters);
@@ -134,7 +134,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
                 BusyGroupBox(false);
                 this.deviceScreensHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Saving);
-                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(LanguageResource.DeviceScreenResource.StatusBusy);
+                this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(Common.LanguageResource.DeviceScreenResource.StatusBusy);
 
                 this.deviceScreensHandler.UpdateBusyDeviceScreenMessage(Common.LanguageResource.DeviceScreenResource.Saving);
                 this.deviceScreensHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);

@@ -27,7 +27,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         {
             // Only the Cancel operation is accepted here; any other value throws
             // InvalidDataException before any screen state is touched.
-            if (saveCancelData.Operation != SaveCancelOperation.Cancel) throw new InvalidDataException("saveCancelData is not of expected type!");
+            if (saveCancelData.Operation != SaveCancelOperation.CancelChanges) throw new InvalidDataException("saveCancelData is not of expected type!");
             this.SetIsBusy(false);
             DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenCancelComplete);
             DeviceScreenHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);

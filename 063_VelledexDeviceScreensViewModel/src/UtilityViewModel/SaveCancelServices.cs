@@ -180,7 +180,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 // Result is read right after Send, so the reply must be written into this same
                 // message object before Send returns. Otherwise the check sees no answer and the
                 // save goes ahead.
-                Messenger.Send(MessengerName.DeviceScreen, MessageType.ShowPopUp, popUpResult);
+                Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, popUpResult);
                 // Only an explicit No stops the save. Any other result, including Close, continues
                 // to the confirmation step.
                 if (popUpResult.Result == UserInteractionResult.No)
@@ -223,7 +223,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 };
             }
 
-            this.Messenger.Send(MessengerName.DeviceScreen, MessageType.ShowPopUp, resultData);
+            this.Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, resultData);
 
             // As with the signature pop-up, only No refuses the save.
             if (resultData.Result == UserInteractionResult.No)
@@ -272,13 +272,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             // the only button.
             IPopUpMessage errorPopupMessage = new PopUpMessage
             {
-                Button = PopUpMessageButton.Ok,
+                Button = PopUpMessageButton.OK,
                 MessageContent = message,
                 MessageTitle = DeviceScreenResource.DeviceAccessTitle,
                 Severity = PopoUpMessageSeverity.Error
             };
 
-            this.Messenger.Send(MessengerName.DeviceScreen, MessageType.ShowPopUp, errorPopupMessage);
+            this.Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, errorPopupMessage);
         }
         #endregion
     }

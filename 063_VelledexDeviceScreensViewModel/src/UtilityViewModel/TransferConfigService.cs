@@ -59,7 +59,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
                         // A locked device stops the transfer before the user is asked anything
                         // about unsaved edits.
-                        if (permission.Permission == DevicePermission.None && permission.Reason == DevicePermissionReason.IsLocked)
+                        if (permission.Permission == DevicePermission.HasNoPermission && permission.Reason == DevicePermissionReason.IsLocked)
                         {
                             DeviceAccessDeniedMessage();
                             return false;
@@ -74,7 +74,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                         }
 
                         // Anything short of Write, not just a locked device, refuses the transfer.
-                        if (permission.Permission != DevicePermission.Write)
+                        if (permission.Permission != DevicePermission.HasPermission)
                         {
                             PermissionDeniedMessage();
                             return false;
@@ -97,7 +97,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     {
                         IDevicePermissionResult permission = _deviceAccessServices.CanWriteOnDevice(_nodeModelHandler.NodeDetails.NodeSystemId, ViewDataSource.BuiltIn);
 
-                        if (permission.Permission == DevicePermission.None && permission.Reason == DevicePermissionReason.IsLocked)
+                        if (permission.Permission == DevicePermission.HasNoPermission && permission.Reason == DevicePermissionReason.IsLocked)
                         {
                             DeviceAccessDeniedMessage();
                             return false;
@@ -108,7 +108,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                             success = CheckPendingChanges();
                         }
 
-                        if (permission.Permission != DevicePermission.Write)
+                        if (permission.Permission != DevicePermission.HasPermission)
                         {
                             PermissionDeniedMessage();
                             return false;

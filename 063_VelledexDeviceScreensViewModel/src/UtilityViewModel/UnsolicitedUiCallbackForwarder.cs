@@ -265,7 +265,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
                 // Done, Error and Aborted are the only states treated as the end of an action; any
                 // other state keeps or opens a screen.
-                bool isActionFinished = updateStateSpecifer.ActionState == ActionStateEnum.Done ||
+                bool isActionFinished = updateStateSpecifer.ActionState == ActionStateEnum.Completed ||
                                         updateStateSpecifer.ActionState == ActionStateEnum.Error ||
                                         updateStateSpecifer.ActionState == ActionStateEnum.Aborted;
 
@@ -362,7 +362,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         /// <summary>
         /// IMessengerMember.MemberName implementation
         /// </summary>
-        public MessengerName MemberName { get { return MessengerName.UnSolicitedResponseForWorkingScreen; } }
+        public MessengerName MemberName { get { return MessengerName.UnsolicitedUiCallbackForwarder; } }
 
         /// <summary> 
         /// IMessengerMember.Messenger implementation

@@ -16,6 +16,8 @@ namespace Velledex.CCS.Common.Data.BlockInfoManager
         Tertiary1,
         Tertiary2,
         AGGREGATE_BLOCK,
+        Diagnostic,
+        Display,
         // Names the callers use for the same block kinds: BlockInfo and 063 (Undefined), the CFF reader 010 (FB, TB).
         Undefined = TypeNone,
         FB = Function,

@@ -229,7 +229,7 @@ namespace Velledex.DeviceScreens.Factory
                                 MessageContent = DeviceScreenResource.NotSupported,
                                 MessageTitle = DeviceScreenResource.Error,
                                 Button = PopUpMessageButton.OK,
-                                Severity = PopoUpMessageSeverity.Information,
+                                Severity = PopoUpMessageSeverity.Info,
                                 DeviceScreenViewModel = subWindowMessage.DeviceScreenViewModel
                             });
                         break;

@@ -84,7 +84,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             }
         }
 
-        public MessengerName MemberName => MessengerName.NavigationControlViewModel;
+        public MessengerName MemberName => MessengerName.DeviceScreenNavigationViewModel;
 
         private IDeviceMessenger _messenger;
         public IDeviceMessenger Messenger
@@ -160,7 +160,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             catch(Exception ex)
             {
                 ErrorHandler.HandleError(nameof(DeviceScreenNavigationViewModel), nameof(Receive), 
-                                         DeviceScreenResource.ErrorOnReceive, ex, ErrorDisposition.Continue, null, ErrorDisplayType.Dialog);
+                                         DeviceScreenResource.ErrorOnReceive, ex, ErrorDisposition.Continue, null, ErrorDisplayType.Popup);
             }
         }
 
@@ -352,7 +352,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
         {
             var logEntry = new NavigationControlLogEntry(Logger, "RefreshDiagnosticsNavigationTreeAsync");
 
-            var t = RootMenus[DeviceMenu.Diagnostics].LoadTreeChildren(nodeInformation);
+            var t = RootMenus[DeviceMenu.DeviceDiagnostics].LoadTreeChildren(nodeInformation);
 
             logEntry.WriteTraceLogEntry("Wait");
 
@@ -410,7 +410,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
 
         public void CloseDeviceScreen()
         {
-            Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.CloseDeviceScreen, null);
+            Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.CloseMainWindow, null);
         }
 
         public async Task RefreshCompareNavigationTreeAsync(List<ISelectedNodeInformation> nodeInformations)

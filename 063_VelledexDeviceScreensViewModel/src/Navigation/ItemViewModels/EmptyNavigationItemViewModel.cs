@@ -19,7 +19,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
         { }
 
 
-        protected override MessengerName GetMessengerMemberName() => MessengerName.EmptyControl;
+        protected override MessengerName GetMessengerMemberName() => MessengerName.EmptyTreeViewModel;
 
         public override Task<Status> InitializeItemsAsync()
         {

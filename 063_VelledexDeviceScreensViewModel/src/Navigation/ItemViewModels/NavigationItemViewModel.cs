@@ -142,7 +142,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                     // Now we need to know if the user can transition views.
                     PromptMessage message = new PromptMessage
                                                 {
-                                                    Button = PopUpMessageButton.Yes_No_Cancel,
+                                                    Button = PopUpMessageButton.YesNoCancel,
                                                     MessageContent = DeviceScreenResource.ConfirmMessage,
                                                     MessageTitle = DeviceScreenResource.DeviceScreen,
                                                     Severity = PopoUpMessageSeverity.Warning
@@ -151,7 +151,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                     // Result is read straight after Send, so this relies on the error messenger
                     // filling in the user's answer before Send returns. Any answer other than Yes,
                     // No or Cancel leaves the edits untouched and still allows the switch.
-                    Messenger.Send(MessengerName.Error, MessageType.Warning, message);
+                    Messenger.Send(MessengerName.DeviceScreenErrorHandler, MessageType.Warning, message);
                     switch (message.Result)
                     {
                         case UserInteractionResult.No:

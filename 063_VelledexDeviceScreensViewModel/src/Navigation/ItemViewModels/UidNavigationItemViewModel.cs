@@ -377,12 +377,12 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
 
                 if (this.Messenger != null)
                 {
-                    Messenger.Send(MessengerName.AppWindow, MessageType.CreateSubWindow, subWindowMessage);
+                    Messenger.Send(MessengerName.AppWindow, MessageType.LaunchWindow, subWindowMessage);
                 }
             }
             catch (Exception e)
             {
-                this.ErrorHandler.HandleError(this.GetType().Name, "OpenSubWindowFromNavigation", LanguageResource.DeviceScreenResource.ErrorOnInvoke, e, ErrorDisposition.CloseSafely, null, ErrorDisplayType.DialogBox);
+                this.ErrorHandler.HandleError(this.GetType().Name, "OpenSubWindowFromNavigation", Common.LanguageResource.DeviceScreenResource.ErrorOnInvoke, e, ErrorDisposition.CloseSafely, null, ErrorDisplayType.Popup);
                 throw new Exception(ErrorHandler.ExceptionMessageReThrow);
             }
         }

@@ -138,7 +138,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
             // the outer await, so execution resumes on the captured context when there is one.
             // Because the method is async void, an exception from Send is raised on that context
             // instead of reaching the caller.
-            await Task.Run(() => Messenger.Send(MessengerName.MainMenuMessenger, MessageType.RefreshRendererRequested, this).ConfigureAwait(false));
+            await Task.Run(() => Messenger.Send(MessengerName.MainMenuMessenger, MessageType.RefreshRenderer, this).ConfigureAwait(false));
             // DoneLoading is set only after the refresh message has been sent, so anything
             // watching it sees loading end after the redraw was requested.
             DoneLoading = true;
@@ -178,7 +178,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         /// </summary>
         public override async  Task RefreshChildrenAsync( IView view, string previouslySelectedNavigationItem)
         {
-            await Task.Run(() => Messenger.Send(MessengerName.MainMenuMessenger, MessageType.RefreshRendererRequested, this).ConfigureAwait(false));
+            await Task.Run(() => Messenger.Send(MessengerName.MainMenuMessenger, MessageType.RefreshRenderer, this).ConfigureAwait(false));
 
             return;
         }
