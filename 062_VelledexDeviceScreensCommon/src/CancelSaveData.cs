@@ -1,4 +1,5 @@
 using Velledex.CCS.Common.Status;
+using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Interfaces;
 
 namespace Velledex.DeviceScreens.Common
@@ -9,6 +10,16 @@ namespace Velledex.DeviceScreens.Common
     /// </summary>
     public class CancelSaveData : SaveCancelBaseData
     {
+        /// <summary>Initializes the outcome of the given save/cancel request (its operation, sub-window and node handler).</summary>
+        public CancelSaveData(ISaveCancelData request)
+        {
+            Operation = request.Operation;
+            SubWindowContent = request.SubWindowContent;
+            EditableNodeModelHandler = request.EditableNodeModelHandler;
+            ServiceReason = request.ServiceReason;
+            IsTagChanged = request.IsTagChanged;
+        }
+
         /// <summary>Gets or sets the status the operation returned (its data: the exit-edit-mode results).</summary>
         public Status OperationStatus { get; set; }
 

@@ -176,24 +176,12 @@ namespace Velledex.DeviceScreens.Common
         /// ccs_hConfigureForBulkTransfer (FromDevice= false) (To mark the Device as dirty), also device health tracks config changes through this service.  
         /// </summary>
         SaveTransferConfig,
-        AbortScanToolCommunication,
-        ApprovalRequestAndWrite,
         ClearAlarm,
         Close,
         Download,
-        NoSave,
-        RefreshTabData,
         Revert,
-        SaveAndCommit,
         SaveAndExit,
-        SaveAndSaveToDistibutedSystem,
-        SaveAndWrite,
-        SaveAndWriteToLocalCpm,
-        SaveElectronicSignature,
-        SaveOverlay,
-        SaveVariablesOnly,
         SingleHandleSave,
-        TopologyRead,
         Write,
     }
 

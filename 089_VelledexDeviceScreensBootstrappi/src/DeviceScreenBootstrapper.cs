@@ -189,9 +189,9 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
         _nodeModelFactory.RegisterView(ViewDataSource.ConventionalDevice, (editState, systemId, context) => editState == EditModeState.Editing ? modelFactory.Create<IConventionalDeviceEditView, ConventionalDeviceSpecifier>(new ConventionalDeviceSpecifier(systemId), modelContext) : modelFactory.Create<IConventionalDeviceView, ConventionalDeviceSpecifier>(new ConventionalDeviceSpecifier(systemId), modelContext));
 
         // Both screen kinds on lines 162 and 164 share this one view model factory. It is created
-        // with DeviceScreenMode.None and not with either screen mode.
+        // with DeviceScreenMode.Standalone and not with either screen mode.
         _deviceScreenViewModelFactory = new DeviceScreenViewModelFactory(logger, modelFactory, modelContext, _deviceScreenErrorHandler, _deviceMessenger, _deviceScreenAccessServices,
-            _nodeModelHandlerFactory, DeviceScreenMode.None, unsolicitedUiService, _navigationControlViewModelFactory,
+            _nodeModelHandlerFactory, DeviceScreenMode.Standalone, unsolicitedUiService, _navigationControlViewModelFactory,
             _navigationControlMenuBuilderFactory, _nodeSelectionViewModelFactory, uipInformationProvider, deviceConnectionStatusAdministrator,
             _eSignatureService, eventAggregator, _deviceScreenHostOptions);
 
@@ -203,9 +203,9 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
         // Each registration takes a delegate, so a new screen instance is built on every request.
         // All screens still share the services captured from the fields above.
         _deviceScreenFactory = new DeviceScreenFactory();
-        _deviceScreenFactory.RegisterDeviceScreen(DeviceScreenMode.FullScreen, () => new FullDeviceScreen(logger, _deviceMessenger, _deviceScreenErrorHandler, _deviceScreenAccessServices, _nodeSelectionListProvider,
+        _deviceScreenFactory.RegisterDeviceScreen(DeviceScreenMode.FullHosted, () => new FullDeviceScreen(logger, _deviceMessenger, _deviceScreenErrorHandler, _deviceScreenAccessServices, _nodeSelectionListProvider,
             _deviceScreenViewModelFactory, _nodeModelHandlerFactory, _subWindowContentFactory, uipLauncherFactory, uipInformationProvider, deviceConnectionStatusAdministrator, deviceTypeInfoProvider, _eSignatureService, eventAggregator, _deviceScreenHostOptions));
-        _deviceScreenFactory.RegisterDeviceScreen(DeviceScreenMode.PartialScreen, () => new PartialDeviceScreen(logger, _deviceMessenger, _deviceScreenErrorHandler, _deviceScreenAccessServices, _nodeSelectionListProvider,
+        _deviceScreenFactory.RegisterDeviceScreen(DeviceScreenMode.PartiallyHosted, () => new PartialDeviceScreen(logger, _deviceMessenger, _deviceScreenErrorHandler, _deviceScreenAccessServices, _nodeSelectionListProvider,
             _deviceScreenViewModelFactory, _nodeModelHandlerFactory, _subWindowContentFactory, uipLauncherFactory, uipInformationProvider, deviceConnectionStatusAdministrator, deviceTypeInfoProvider, _eSignatureService, eventAggregator, _deviceScreenHostOptions));
         // The returned creator works through the screen factory this class owns. Disposing this
         // bootstrapper also disposes that factory.

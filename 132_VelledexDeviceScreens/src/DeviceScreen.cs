@@ -274,14 +274,14 @@ namespace Velledex.DeviceScreens
             bool isEnable = (bool)obj;
             // Mode and callback are both checked, so a full-mode screen with no full callback
             // drops to the partial check and then to the main window path.
-            if (_deviceScreenMode == DeviceScreenMode.Full && _deviceScreenFullCallBack != null)
+            if (_deviceScreenMode == DeviceScreenMode.FullHosted && _deviceScreenFullCallBack != null)
             {
                 _deviceScreenFullCallBack.EnableCopyAllToLeftAndCopyAllToRight(isEnable);
                 // Returns at once so that full mode enables only the full callback's copy buttons
                 // and never falls through to the main window view model.
                 return;
             }
-            if (_deviceScreenMode == DeviceScreenMode.Partial && _deviceScreenCallback != null)
+            if (_deviceScreenMode == DeviceScreenMode.PartiallyHosted && _deviceScreenCallback != null)
             {
                 _deviceScreenCallback.EnableCopyAllToLeftAndCopyAllToRight(isEnable);
                 return;
@@ -302,12 +302,12 @@ namespace Velledex.DeviceScreens
                 return;
             }
             bool isEnable = (bool)obj;
-            if (_deviceScreenMode == DeviceScreenMode.Full && _deviceScreenFullCallBack != null)
+            if (_deviceScreenMode == DeviceScreenMode.FullHosted && _deviceScreenFullCallBack != null)
             {
                 _deviceScreenFullCallBack.EnableSaveAndCancel(isEnable);
                 return;
             }
-            if (_deviceScreenMode == DeviceScreenMode.Partial && _deviceScreenCallback != null)
+            if (_deviceScreenMode == DeviceScreenMode.PartiallyHosted && _deviceScreenCallback != null)
             {
                 _deviceScreenCallback.EnableSaveAndCancel(isEnable);
             }

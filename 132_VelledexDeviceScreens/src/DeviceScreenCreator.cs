@@ -68,7 +68,7 @@ namespace Velledex.DeviceScreens
                 return null;
             }
             // default device screen Type 
-            DeviceScreenMode DeviceScreenMode = DeviceScreenMode.FullScreen;
+            DeviceScreenMode DeviceScreenMode = DeviceScreenMode.FullHosted;
 
             try
             {

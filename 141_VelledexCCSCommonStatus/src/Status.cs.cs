@@ -308,6 +308,27 @@ namespace Velledex.CCS.Common.Status
         }
 
         /// <summary>
+        /// Creates a successful status without data.
+        /// </summary>
+        /// <returns>A new successful status</returns>
+        public static Status CreateSuccessStatus()
+        {
+            return new Status(null, StatusType.Successful, true);
+        }
+        /// <summary>
+        /// Combines two statuses: the result holds both as inner statuses and is successful only when both are;
+        /// its type is that of the first failed one.
+        /// </summary>
+        /// <param name="first">First status</param>
+        /// <param name="second">Second status</param>
+        /// <returns>A new status containing both</returns>
+        public static Status CombineStatuses(Status first, Status second)
+        {
+            bool isSuccessful = first.IsSuccessful && second.IsSuccessful;
+            StatusType type = isSuccessful ? StatusType.Successful : (first.IsSuccessful ? second.StatusType : first.StatusType);
+            return new Status(null, type, new List<Status> { first, second }, isSuccessful);
+        }
+        /// <summary>
         /// Compare to an object for equivalence.
         /// </summary>
         /// <param name="obj">The object to compare with.</param>

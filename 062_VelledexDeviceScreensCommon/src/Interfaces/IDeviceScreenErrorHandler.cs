@@ -5,7 +5,7 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     /// <summary>
     /// Interface used to hande errors in the Device Screens.
     /// </summary>
-    public interface IDeviceScreenErrorHandler : IMessengerMember
+    public interface IDeviceScreenErrorHandler : IMessengerMember, System.IDisposable
     {
         /// <summary>
         /// Device Tag for the Device

@@ -11,7 +11,7 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     /// <summary>
     /// This interface is used for managing the compare screen view.
     /// </summary>
-    public interface IDeviceScreenUiViewModel : IDeviceScreenViewModel, IMessengerMember, IEditInProgressNotificationCallback
+    public interface IDeviceScreenUiViewModel : IDeviceScreenViewModel, IMessengerMember, IEditInProgressNotificationCallback, System.IDisposable
     {
         /// <summary>
         /// This property is used to get the rendered errors.

@@ -27,7 +27,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
         public CompareUidScreenContentViewModel(object leftNode, string label, bool isResourceDevice, Protocol deviceProtocol, IRendererBootstrapper bootstrapper
                                                 , ICompareNodeModelHandler compareNodeHandler, ILogger logger, IDeviceScreenErrorHandler errorHandler, IDeviceMessenger messenger, ISaveCancelServices saveCancelServices
                                                 , ICompareRendererBehavior compareRendererBehavior, bool isSubWindow, string subWindowLabel, IEventAggregator eventAggregator)
-           : base(LayoutFormat.DeviceCompare, bootstrapper, logger, errorHandler, messenger, saveCancelServices, compareNodeHandler
+           : base(LayoutFormat.Compare, bootstrapper, logger, errorHandler, messenger, saveCancelServices, compareNodeHandler
                     , compareRendererBehavior, isSubWindow, subWindowLabel)
         {
             // Only leftNode and compareNodeHandler are validated. The label, protocol and event

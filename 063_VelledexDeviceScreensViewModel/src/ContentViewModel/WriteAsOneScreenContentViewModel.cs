@@ -201,7 +201,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
             // left as it is.
             if (_paramBaseNode != null && _asyncResult is AsyncResult<Status>)
             {
-                ((AsyncResult<Status>)_asyncResult).SetAsCompleted(Status.StatusSuccess, null, false);
+                ((AsyncResult<Status>)_asyncResult).SetAsCompleted(CCS.Common.Status.Status.CreateSuccessStatus(), null, false);
             }
             if (UidRendererViewModel != null && !UidRendererViewModel.CanClose())
             {

@@ -127,9 +127,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 
                 string message = $"[{GetType().Name}] Error Initializing Node Models: {exp.Message}";
 
-                // The error is reported under the name BeginInitializeComponents, not under this
-                // method's name.
-                ErrorHandler.HandleError(GetType().Name, nameof(BeginInitializeComponents), message, exp);
+                ErrorHandler.HandleError(GetType().Name, nameof(InitializeDataAsync), message, exp);
             }
 
             return result;
@@ -155,7 +153,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         /// </summary>
         /// <param name="nodeViewDataSource">Data source view</param>
         /// <returns>View model</returns>
-        private IView CreateDeviceView(ViewDataSource nodeViewDataSource) => NodeModelFactory.CreateDeviceViewModel(EditModeState.Online, nodeViewDataSource, NodeDetails.NodeSystemId, ModelContext);
+        private IView CreateDeviceView(ViewDataSource nodeViewDataSource) => NodeModelFactory.CreateDeviceViewModel(EditModeState.None, nodeViewDataSource, NodeDetails.NodeSystemId, ModelContext);
 
         #endregion Private Methods
     }

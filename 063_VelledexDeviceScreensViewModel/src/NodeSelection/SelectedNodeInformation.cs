@@ -43,10 +43,8 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         /// Gets or sets the selected node Information.
         /// </summary>
         /// <value>The selected node information.</value>
-        INodeInformation ISelectedNodeInformation.SelectedNode
+        public INodeInformation SelectedNode
         {
-            // Implemented explicitly, so the selection is reachable only through an
-            // ISelectedNodeInformation reference and not through the class type.
             get
             {
                 return this.selectedNode;

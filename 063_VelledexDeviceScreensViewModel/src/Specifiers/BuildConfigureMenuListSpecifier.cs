@@ -34,10 +34,10 @@ namespace Velledex.DeviceScreens.ViewModel.Specifiers
 
             // All values are stored in readonly fields, so the specifier cannot change after
             // construction.
-            DeviceView = deviceView;
-            MenuSourceType = menuSourceType;
-            Messenger = messenger;
-            DeviceNodeModelHandler = deviceNodeModelHandler;
+            _deviceView = deviceView;
+            _menuSourceType = menuSourceType;
+            _messenger = messenger;
+            _deviceNodeModelHandler = deviceNodeModelHandler;
         }
 
         #endregion

@@ -22,11 +22,11 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 			{
 				throw new InvalidDataException("saveCancelData is not of expected type!");
 			}
-			SetEditingEnabled(false);
-			_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Saving);
-			_screenStatusHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
+			UpdateEditStatus(false);
+			this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Saving);
+			this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
 			bool proceed = CanProceedWithSave(saveCancelData);
-			_saveNotifier.SaveWillProceed(proceed);
+			this.deviceSelectionNotificationCallback?.SaveWillProceed(proceed);
 			// Default result for the declined path, so a refused save reports failure rather than
 			// success.
 			Status status = new Status(null, StatusType.Error, false);
@@ -34,13 +34,13 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 			{
 				// A declined save must hand the screen back: editing is re-enabled and status
 				// returns to Ready.
-				SetEditingEnabled(true);
-				_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
+				UpdateEditStatus(true);
+				this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
 			}
 			else
 			{
-				_screenStatusHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
-				_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
+				this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
+				this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
 				// The busy message is sent and awaited before the background save starts.
 				await Messenger.Send(MessengerName.DeviceScreenHost, MessageType.BusyMessage, DeviceScreenResource.Saving);
 				// SaveChanges runs on a thread-pool thread so the UI stays responsive while
@@ -59,9 +59,9 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 			{
 				throw new InvalidDataException("saveCancelData is not of expected type!");
 			}
-			_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Closing);
-			_screenStatusHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Closing);
-			_screenStatusHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
+			this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Closing);
+			this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Closing);
+			this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Busy);
 			await Messenger.Send(MessengerName.DeviceScreenHost, MessageType.BusyMessage, DeviceScreenResource.Closing);
 			return await Task.Run(() => CloseChanges(saveCancelData));
 		}

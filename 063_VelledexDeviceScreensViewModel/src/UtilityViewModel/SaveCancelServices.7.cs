@@ -28,32 +28,32 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             // Only the Cancel operation is accepted here; any other value throws
             // InvalidDataException before any screen state is touched.
             if (saveCancelData.Operation != SaveCancelOperation.CancelChanges) throw new InvalidDataException("saveCancelData is not of expected type!");
-            this.SetIsBusy(false);
-            DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenCancelComplete);
-            DeviceScreenHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
+            this.UpdateEditStatus(false);
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenCancelComplete);
+            this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
 
-            var isValidate = this.Validate(saveCancelData);
+            var isValidate = this.CanProceedWithSave(saveCancelData);
             // A neutral status (no payload, Server type, false) is the result returned when
             // validation fails.
             var status = new Status(null, StatusType.Server, false);
             if (isValidate)
             {
-                DeviceScreenHandler.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
-                DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenStatus.Saving);
+                this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.Saving);
+                this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenStatus.Saving);
                 // The busy indicator message is awaited before the save starts, so the Saving
                 // indicator is sent before the handler runs.
                 await this.Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.BusyIndicator, DeviceScreenResource.Saving);
                 // The handler runs on a thread-pool thread so the WPF dispatcher thread stays
                 // responsive during the save; its status replaces the neutral default.
-                var saveCancelResult = await Task.Run(async () => await this.saveCancelDataHandler(saveCancelData));
+                var saveCancelResult = await Task.Run(async () => await this.CancelChanges(saveCancelData));
                 status = saveCancelResult;
             }
             else
             {
                 // On failed validation the busy flag is set back to true and the screen status
                 // moves to save-complete.
-                this.SetIsBusy(true);
-                DeviceScreenHandler.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenSaveComplete);
+                this.UpdateEditStatus(true);
+                this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenSaveComplete);
             }
             return status;
         }

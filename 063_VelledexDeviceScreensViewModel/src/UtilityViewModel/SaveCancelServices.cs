@@ -106,7 +106,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             /*
              * save cancel data is used by operating methods to process as needed
              */
-            return await registeredOperations[saveCancelData.SaveCancelOperation](saveCancelData);
+            return await registeredOperations[saveCancelData.Operation](saveCancelData);
         }
         /// <summary>
         /// Returns false only when the device selection notification pop-up is shown, the tag has
@@ -251,18 +251,18 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             // Each operation maps to exactly one handler. An operation missing from this list
             // makes HandleServiceOperation throw KeyNotFoundException from the dictionary indexer.
-            this.registeredOperations.Add(SaveCancelOperation.NoSave, this.SaveCancelHandlerNoSave);
-            this.registeredOperations.Add(SaveCancelOperation.SaveVariablesOnly, this.SaveCancelHandlerSaveVariables);
-            this.registeredOperations.Add(SaveCancelOperation.SaveAndWriteToLocalCpm, this.SaveCancelHandlerSaveAndWriteToLocalCpm);
-            this.registeredOperations.Add(SaveCancelOperation.SaveAndWrite, this.SaveCancelHandlerSaveAndWrite);
-            this.registeredOperations.Add(SaveCancelOperation.SaveAndCommit, this.SaveCancelHandlerSaveAndCommit);
-            this.registeredOperations.Add(SaveCancelOperation.SaveElectronicSignature, this.SaveCancelHandlerElectronicSignature);
-            this.registeredOperations.Add(SaveCancelOperation.RefreshTabData, this.SaveCancelHandlerRefreshTabData);
-            this.registeredOperations.Add(SaveCancelOperation.ApprovalRequestAndWrite, this.ApprovalRequestAndWrite);
-            this.registeredOperations.Add(SaveCancelOperation.SaveAndSaveToDistibutedSystem, this.SaveAndSaveToDistibutedSystem);
-            this.registeredOperations.Add(SaveCancelOperation.AbortScanToolCommunication, this.SaveCancelHandlerAbortScanToolComm);
-            this.registeredOperations.Add(SaveCancelOperation.SaveOverlay, this.SaveCancelHandlerForOverlay);
-            this.registeredOperations.Add(SaveCancelOperation.TopologyRead, this.SaveCancelHandlerTopologyRead);
+            this.registeredOperations.Add(SaveCancelOperation.SaveChanges, this.SaveChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.CancelChanges, this.CancelChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.SubWindowClosingSaveChanges, this.SaveChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.SubWindowClosingCancelChanges, this.CancelChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.DeviceScreenClosingSaveChanges, this.SaveChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.DeviceScreenClosingCancelChanges, this.CancelChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.AbortAndUnlock, this.AbortAndUnlockHandler);
+            this.registeredOperations.Add(SaveCancelOperation.AbortUnlockAndClose, this.AbortAndUnlockHandler);
+            this.registeredOperations.Add(SaveCancelOperation.OnSelectionSaveChange, this.SaveChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.OnSelectionCancelChange, this.CancelChangesHandler);
+            this.registeredOperations.Add(SaveCancelOperation.SaveAndUnlock, this.SaveAndUnlockHandler);
+            this.registeredOperations.Add(SaveCancelOperation.SaveTransferConfig, this.SaveChangesHandler);
         }
         #endregion
         #region Error Popups

@@ -159,7 +159,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             }
             catch(Exception ex)
             {
-                ErrorHandler.HandleError(nameof(DeviceScreenNavigationViewModel), nameof(Receive), 
+                ErrorHandler.HandleError(nameof(NavigationControlViewModel), nameof(Receive), 
                                          DeviceScreenResource.ErrorOnReceive, ex, ErrorDisposition.Continue, null, ErrorDisplayType.Popup);
             }
         }
@@ -216,7 +216,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
 
             // This reports that no top-level menu holds valid data. It runs only when
             // AllTopLevelAreLoaded is set to true.
-            ErrorHandler?.HandleError(nameof(DeviceScreenNavigationViewModel), "CheckLoadedTopLevelMenu", 
+            ErrorHandler?.HandleError(nameof(NavigationControlViewModel), "CheckLoadedTopLevelMenu", 
                                       DeviceScreenResource.ErrorNoValidTopLevel);
         }
 
@@ -339,7 +339,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
 
             // The indexer throws KeyNotFoundException if the ProcessVariables menu has not been
             // added to RootMenus. The same applies to the other fixed-menu refresh methods.
-            var t = RootMenus[DeviceMenu.ProcessVariables].LoadTreeChildren(nodeInformation);
+            var t = ((ISingleNodeRootNavigationItemTopLevelUpdater)RootMenus[DeviceMenu.ProcessVariables]).RefreshChildrenAsync(nodeInformation, _navigationItemPath);
 
             logEntry.WriteTraceLogEntry("Wait");
 
@@ -352,7 +352,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
         {
             var logEntry = new NavigationControlLogEntry(Logger, "RefreshDiagnosticsNavigationTreeAsync");
 
-            var t = RootMenus[DeviceMenu.DeviceDiagnostics].LoadTreeChildren(nodeInformation);
+            var t = ((ISingleNodeRootNavigationItemTopLevelUpdater)RootMenus[DeviceMenu.DeviceDiagnostics]).RefreshChildrenAsync(nodeInformation, _navigationItemPath);
 
             logEntry.WriteTraceLogEntry("Wait");
 
@@ -365,7 +365,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
         {
             var logEntry = new NavigationControlLogEntry(Logger, "RefreshMaintenanceNavigationTreeAsync");
 
-            var t = RootMenus[DeviceMenu.Maintenance].LoadTreeChildren(nodeInformation);
+            var t = ((ISingleNodeRootNavigationItemTopLevelUpdater)RootMenus[DeviceMenu.Maintenance]).RefreshChildrenAsync(nodeInformation, _navigationItemPath);
 
             logEntry.WriteTraceLogEntry("Wait");
 
@@ -378,7 +378,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
         {
             var logEntry = new NavigationControlLogEntry(Logger, "RefreshConfigureNavigationTreeAsync");
 
-            var t = RootMenus[DeviceMenu.Configure].LoadTreeChildren(nodeInformation);
+            var t = ((ISingleNodeRootNavigationItemTopLevelUpdater)RootMenus[DeviceMenu.Configure]).RefreshChildrenAsync(nodeInformation, _navigationItemPath);
 
             logEntry.WriteTraceLogEntry("Wait");
 
@@ -394,7 +394,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
         {
             var logEntry = new NavigationControlLogEntry(Logger, "RefreshOfflineConfigureNavigationTreeAsync");
 
-            var t = RootMenus[DeviceMenu.Configure].LoadTreeChildren(nodeInformation);
+            var t = ((ISingleNodeRootNavigationItemTopLevelUpdater)RootMenus[DeviceMenu.Configure]).RefreshChildrenAsync(nodeInformation, _navigationItemPath);
 
             logEntry.WriteTraceLogEntry("Wait");
 

@@ -96,12 +96,11 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                     }
                 }
 
-                result = new Status(child: null, StatusType.Fail, "No uids.");
+                result = new Status("No uids.", StatusType.Fail, false);
             }
             else
             {
-                result = new Status();
-                result.AddException(new System.InvalidOperationException($"{nameof(Children)} == null."));
+                result = new Status(new System.InvalidOperationException($"{nameof(Children)} == null."), StatusType.Exception, false);
             }
             return result;
         }
@@ -199,7 +198,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
 
         public LayoutFormat GetMenuLayoutFormat()
         {
-            return LayoutFormat.DisplayUid;
+            return LayoutFormat.Compare;
         }
 
         public IUidBase GetUidNode()

@@ -14,6 +14,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
     using Velledex.DeviceScreens.Interfaces;
     using Velledex.DeviceScreens.ViewModel.Events;
     using Velledex.DeviceUI.UidRenderer.Common;
+    using RendererLogEntry = Velledex.DeviceUI.UidRenderer.Common.RendererLogEntry;
     using Velledex.DeviceUI.UidRenderer.Common.Events;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
     using Velledex.Utilities.Common.Interfaces;
@@ -31,7 +32,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
     /// them on a background task. Two items count as equal when they are the same reference, or
     /// when both have a non-null NodeId and those NodeIds are equal.
     /// </summary>
-    public class UidNavigationItemViewModel : NavigationItemViewModel, IUidRendererLayout, IEquatable<UidNavigationItemViewModel>, ISubscribable
+    public class UidNavigationItemViewModel : NavigationItemViewModel, IUidRendererLayout, IEquatable<UidNavigationItemViewModel>, ISubscribable, IPublishing<PublishContentResult, SubscribeToModelGoneResult>
     #region Declaration
     {
         /// <summary>
@@ -177,7 +178,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
 
             // subscribe to event for launching unsellectable menu items
             eventAggregator.GetEvent<CtrlShiftEvent>().Subscribe(ToggleDisplayOfSubWindowItem);
-            LaunchSubWindowCommand = new DelegateCommand(ExecuteLaunchSubWindowsItemCommand);
+            LaunchSubWindowCommand = new DelegateCommand(ExecuteLaunchSubWindowsItemCommand, null);
         }
         #endregion
 
@@ -412,7 +413,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             // The renderer is refreshed only when every combined status succeeded.
             if (itemInitializerStatus.IsSuccessful == true)
             {
-                await this.RefreshRendererAsync();
+                await this.SendRefreshRendererAsync();
             }
 
             return itemInitializerStatus;
@@ -631,7 +632,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 }
                 // Add new children 
                 var childrenToInserFlt =
-                    new FastThreadSafeCollection<INavigationItemViewModel>(Children);
+                    new FastThreadSafeCollection<INavigationItemViewModel>(Children.ToList());
                 // New children are found against a snapshot of the pruned list. A published item
                 // that equals an existing child is therefore skipped, and the existing instance
                 // stays in the list.

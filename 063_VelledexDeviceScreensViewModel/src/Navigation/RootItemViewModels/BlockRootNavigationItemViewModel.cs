@@ -211,7 +211,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         {
             await this.InitializeBasicChildren();
 
-            return CCS.Common.Status.Status.StatusGood;
+            return CCS.Common.Status.Status.CreateSuccessStatus();
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
 
             IBuildConfigureMenuSpecifier buildConfigureMenuListSpecifier = new BuildConfigureMenuListSpecifier(nodeView, MenuSourceType, Messenger, selectedNodeInformation.DeviceNodeModelHandler);
 
-            deviceParametersRootTree = _nodeViewConfigureRootMenuListBuilder.GetConfigureMenuList(buildConfigureMenuListSpecifier);
+            deviceParametersRootTree = NodeViewConfigureRootMenuBuilder.GetConfigureMenuList(buildConfigureMenuListSpecifier);
 
             // The root tree is initialized first so its Children exist; each child is then
             // initialized one at a time, in order, before the tree is cached or shown.

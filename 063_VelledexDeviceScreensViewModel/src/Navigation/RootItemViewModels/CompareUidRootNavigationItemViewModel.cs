@@ -552,7 +552,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
 
             // Reports success even when building the list threw, because
             // InitializeNavigationMenuListAsync logs the exception and does not pass it on.
-            return Status.Successful;
+            return Status.CreateSuccessStatus();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
     /// list): keeps the display area of the node shown and, per node view (browse path), the
     /// display area and child tree built for it, so a node selected again is not built again.
     /// </summary>
-    public abstract class RootNavigationItemViewModel : NavigationItemViewModel, IRootNavigationItemViewModel
+    public abstract class RootNavigationItemViewModel : NavigationItemViewModel, IRootNavigationItemViewModel, ISingleNodeRootNavigationItemTopLevelUpdater
     {
         /// <summary>Makes the display area of each node the root shows.</summary>
         protected readonly IDisplayAreaViewModelFactory DisplayAreaViewModelFactory;
