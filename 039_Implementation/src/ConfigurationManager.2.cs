@@ -164,9 +164,9 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	/// </summary>
 	public IAsyncResult BeginCancelAction(CancelActionSpecifier cancelActionSpecifier, AsyncCallback callback, object state)
 	{
-		// Cancellation resolves the RunningActions workspace rather than the workspace where the
-		// action was invoked, so the running action is found only by its RunningActionId.
-		return BeginExecuteWithHandle<CancelActionSpecifier, CancelActionResult>(cancelActionSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Method), 
+		// Cancellation runs against the Device workspace, which always exists (a user action runs
+		// in its caller's workspace); the running action is found only by its RunningActionId.
+		return BeginExecuteWithHandle<CancelActionSpecifier, CancelActionResult>(cancelActionSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), 
 		                                                              callback, state, callbackCache.BuildCancelActionResult, CancelAction,
 		                                                              "CancelAction", 
 		                                                              String.Format("{0}",

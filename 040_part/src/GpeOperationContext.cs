@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.SendRequest;
@@ -73,7 +74,8 @@ public class GpeOperationContext : HandledRequest
     }
 
     /// <summary>
-    /// The variables the command's reply carries.
+    /// The variables the command's reply carries; for a write command without reply items, the variables it wrote (the
+    /// command handler reports those as the write's results).
     /// </summary>
     public override IEnumerable<IdedValueItemReferenceIdentifier> GetReferences()
     {
@@ -82,7 +84,8 @@ public class GpeOperationContext : HandledRequest
             throw new InvalidOperationException(string.Format("GPE request {0} has no command yet", Name));
         }
 
-        return RequestSide.GetOutputIdentifiers();
+        var replied = RequestSide.GetOutputIdentifiers().ToList();
+        return replied.Count == 0 && RequestSide.GetOperation() == RequestOperation.Write ? RequestSide.GetInputIdentifiers() : replied;
     }
 
     public override string GetDescription()

@@ -154,11 +154,11 @@ public class HartCommitActions : ICommitActions
     if (methodExistsVals.ElementAt<bool>(0))
     {
       var sourceId =
-        new ReferenceIdentifierBuilder().MakeFullNonValueReferenceIdentifier(ItemTypeEnum.Method,
+        new ReferenceIdentifierBuilder().MakeFullNonValueReferenceIdentifier(ItemTypeEnum.Action,
           new CompoundKey((IEnumerable<ReferenceIdentifierElement>)
             new List<ReferenceIdentifierElement>()
             {
-              new ReferenceIdentifierElement(ItemTypeEnum.Method, 4108U)
+              new ReferenceIdentifierElement(ItemTypeEnum.Action, 4108U)
             }));
       var specifier = new InvokeActionSpecifier((DdItemReferenceIdentifier) sourceId,
         this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), this._callback, this._callbackContext,

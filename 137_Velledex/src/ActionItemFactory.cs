@@ -12,9 +12,9 @@ public class ActionItemFactory : DdItemProvider
     /// </summary>
     public ActionItemFactory()
     {
-        // This registers the factory under ItemTypeEnum.Method, the key DdItemProviderLocator uses
+        // This registers the factory under ItemTypeEnum.Action, the key DdItemProviderLocator uses
         // to find it.
-        this.SetItemType(ItemTypeEnum.Method);
+        this.SetItemType(ItemTypeEnum.Action);
     }
 
     /// <summary>

@@ -32,7 +32,7 @@ public class AttributeKeywordReferenceBuilder : ReferenceBuilderBase
             ItemTypeEnum.WaveForm,
             ItemTypeEnum.ITYPE_REFRESH,
             ItemTypeEnum.Menu,
-            ItemTypeEnum.ITYPE_METHOD,
+            ItemTypeEnum.Action,
             ItemTypeEnum.ITYPE_DOMAIN,
             ItemTypeEnum.ITYPE_ITEM_ARRAY,
             ItemTypeEnum.ITYPE_ARRAY,

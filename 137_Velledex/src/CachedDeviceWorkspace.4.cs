@@ -113,8 +113,8 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 
         if (attributeResult.Status.IsSuccessful)
         {
-            // The item class is a flag set, so any class that contains the Attribute bit matches.
-            if (((long)(ClassEnum)attributeResult.Value & (long)ClassEnum.Attribute) == (long)ClassEnum.Attribute)
+            // The item class is a flag set, so any class that contains the Dynamic bit matches.
+            if (((long)(ClassEnum)attributeResult.Value & (long)ClassEnum.Dynamic) == (long)ClassEnum.Dynamic)
             {
                 b = true;
             }
@@ -155,7 +155,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         {
             DateTime now = DateTime.UtcNow;
             maxage = context.Context.MaxAge;
-            // The caller's MaxAge applies only to items whose class includes the Attribute flag.
+            // The caller's MaxAge applies only to items whose class includes the Dynamic flag.
             // Every other item falls back to the fixed default.
             if (!HasMatchingAttribute(idedValueItemReferenceIdentifier, context))
             {

@@ -51,9 +51,9 @@ public class ItemReferenceBuilder : ReferenceBuilderBase
 
         // Feature - FDIFeatureObjectIndex.
         uint itemIndex = Convert.ToUInt32(eddServiceReference.LookUpFeature(FeatureType.Index).Value);
-        // Same key shape as the indexed builder, so an item keeps one access key whether or not it
-        // is qualified.
-        CompoundKey variableAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Variable, itemIndex);
+        // A menu's item is keyed by its position under the menu's Items keyword (Menu, Items, Index, item), so its value
+        // access key starts at the item itself.
+        CompoundKey variableAccessKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.Index, itemIndex);
 
         DdItemReferenceIdentifier ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(variableAccessKey, parentReferenceIdentifier);
         // A direct cast, not Convert: the feature value must already box as the qualifier type or

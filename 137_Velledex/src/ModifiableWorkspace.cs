@@ -356,6 +356,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             throw new ArgumentNullException(nameof(value));
         }
 
+        GetWorkspaceStorage().ValidateVariableValue(idedValueItemReferenceIdentifier, value, GetEddService(), context);
         Status status = WriteVariableValue(idedValueItemReferenceIdentifier, context, value, true, false);
         if (!status.IsSuccessful)
         {
@@ -385,6 +386,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
             }
         }
 
+        GetWorkspaceStorage().ValidateVariableValue(idedValueItemReferenceIdentifier, value, GetEddService(), context);
         Status status = WriteVariableValue(idedValueItemReferenceIdentifier, context, value, false, true);
         if (!status.IsSuccessful)
         {

@@ -51,7 +51,7 @@ public class ReferenceListDependencyResolver : IActionSource
             { AttributeKeyword.Collection_Type, ItemTypeEnum.Collection },
             { AttributeKeyword.Command_Type, ItemTypeEnum.Command },
             { AttributeKeyword.Block_Type, ItemTypeEnum.Block },
-            { AttributeKeyword.Method_Type, ItemTypeEnum.Method },
+            { AttributeKeyword.Method_Type, ItemTypeEnum.Action },
             { AttributeKeyword.Record_Type, ItemTypeEnum.Record },
             { AttributeKeyword.Array_Type, ItemTypeEnum.Array },
             { AttributeKeyword.Edit_Display_Type, ItemTypeEnum.EditDisplay },

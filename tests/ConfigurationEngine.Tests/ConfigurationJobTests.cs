@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DeviceHost;
+using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
+using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
@@ -176,6 +179,150 @@ namespace ConfigurationEngine.Tests
             Assert.Equal(new DateTime(2024, 3, 15), date.Value.Data);
         }
     
+        private sealed class Publications : IConfigurationPublishing
+        {
+            public readonly System.Collections.Concurrent.BlockingCollection<PublishResult> Received = new System.Collections.Concurrent.BlockingCollection<PublishResult>();
+
+            public void Publish(PublishResult publishResult) => Received.Add(publishResult);
+        }
+
+        [Fact]
+        public void Subscribe_ThePv_PublishesItsChangesAsTheSchedulerPollsIt()
+        {
+            var manager = _engine.Manager;
+            var pv = Parameters()["pressure"].Identifier;
+            var publications = new Publications();
+            var subscribed = EngineFixture.Call(
+                (cb, s) => manager.BeginSubscribeValue(new SubscribeValueSpecifier(new SystemId(EngineFixture.Device), pv, Device, 1000, publications, "pv", EngineFixture.NewContext()), cb, s),
+                manager.EndSubscribeValue);
+            Assert.True(subscribed.Status.IsSuccessful, subscribed.Status.StatusData + "");
+
+            // the simulated device's PV is a triangle wave: each poll finds a new value and publishes it
+            var values = new HashSet<double>();
+            var until = DateTime.UtcNow + EngineFixture.Timeout;
+            while (values.Count < 2 && publications.Received.TryTake(out var published, until - DateTime.UtcNow < TimeSpan.Zero ? TimeSpan.Zero : until - DateTime.UtcNow))
+            {
+                Assert.Equal(subscribed.SubscriptionId, published.SubscriptionId);
+                // the value the poll left in the cache (a read with no age limit goes to no device)
+                var value = EngineFixture.Call((cb, s) => manager.BeginGetValue(new GetValueSpecifier(pv, Device, new Velledex.CCS.Common.Contexts.CallContext(new UserContext("operator"), "en", uint.MaxValue, "operator")), cb, s), manager.EndGetValue);
+                Assert.True(value.Status.IsSuccessful, value.Status.StatusData + "");
+                values.Add(Convert.ToDouble(value.Value.Data));
+            }
+
+            Assert.True(values.Count >= 2, "the subscription published " + values.Count + " value(s) of the PV");
+        }
+
+        /// <summary>Runs the description's method write_message_method with the given prompt answers; gives the state it ended in.</summary>
+        private ActionStateEnum RunMethod(ActionConfigureCallback prompts)
+        {
+            var manager = _engine.Manager;
+            var method = EngineFixture.Call(
+                (cb, s) => manager.BeginGetActionByName(new GetActionByNameSpecifier(new ConfigurationReferenceIdentifier(), Device, "write_message_method", EngineFixture.NewContext()), cb, s),
+                manager.EndGetActionByName);
+            Assert.True(method.Status.IsSuccessful, method.Status.StatusData + "");
+
+            // the method's end reaches the host as its last state
+            var ended = new System.Collections.Concurrent.BlockingCollection<ActionStateEnum>();
+            prompts.Prompted += p =>
+            {
+                if (p is UpdateStateConfigureSpecifer && p.ActionState != ActionStateEnum.Running)
+                {
+                    ended.Add(p.ActionState);
+                }
+            };
+            var invoked = EngineFixture.Call(
+                (cb, s) => manager.BeginInvokeAction(new InvokeActionSpecifier((DdItemReferenceIdentifier)method.Action.Identifier, Device, prompts, null, EngineFixture.NewContext()), cb, s),
+                manager.EndInvokeAction);
+            Assert.True(invoked.Status.IsSuccessful, invoked.Status.StatusData + "");
+            Assert.True(ended.TryTake(out var state, EngineFixture.Timeout), "the method did not end");
+            return state;
+        }
+
+        [Fact]
+        public void Method_RunsItsStepsThroughTheHostsPromptsAndSendsItsCommand()
+        {
+            var counter = Parameters()["config_change_counter"].Identifier;
+            var before = Convert.ToUInt64(ReadFresh(counter).Value.Data);
+            var prompts = new ActionConfigureCallback();
+
+            Assert.Equal(ActionStateEnum.Completed, RunMethod(prompts));
+
+            var acknowledge = Assert.IsType<AcknowledgementRequestConfigureSpecifier>(prompts.Prompts.First(p => !(p is UpdateStateConfigureSpecifer)));
+            Assert.Contains("SIMULATED", acknowledge.Prompt);          // %{message}: the device's message, asked of the host
+            Assert.Single(prompts.Prompts.OfType<ParameterInputRequestConfigureSpecifier>());
+            // command 17 reached the device, which counts each write as a configuration change
+            Assert.True(Convert.ToUInt64(ReadFresh(counter).Value.Data) > before);
+        }
+
+        [Fact]
+        public void Method_CancelledAtItsFirstPrompt_EndsWithoutItsCommand()
+        {
+            var manager = _engine.Manager;
+            var counter = Parameters()["config_change_counter"].Identifier;
+            var before = Convert.ToUInt64(ReadFresh(counter).Value.Data);
+            var prompts = new ActionConfigureCallback();
+            var cancelled = new System.Collections.Concurrent.BlockingCollection<CancelActionResult>();
+            prompts.Prompted += p =>
+            {
+                if (p is AcknowledgementRequestConfigureSpecifier)
+                {
+                    cancelled.Add(EngineFixture.Call((cb, s) => manager.BeginCancelAction(new CancelActionSpecifier(p.ActionId, EngineFixture.NewContext()), cb, s), manager.EndCancelAction));
+                }
+            };
+
+            Assert.Equal(ActionStateEnum.Aborted, RunMethod(prompts));
+
+            Assert.True(cancelled.TryTake(out var cancel, EngineFixture.Timeout), "the cancel did not end");
+            Assert.True(cancel.Status.IsSuccessful, cancel.Status.StatusData + "");
+            Assert.Empty(prompts.Prompts.OfType<ParameterInputRequestConfigureSpecifier>());
+            Assert.Equal(before, Convert.ToUInt64(ReadFresh(counter).Value.Data));
+        }
+
+        [Fact]
+        public void ConfigChange_AfterACommit_IsReportedAndTheDevicesFlagReset()
+        {
+            var parameters = Parameters();
+            var counter = parameters["config_change_counter"].Identifier;
+            var message = parameters["message"].Identifier;
+            var before = Convert.ToUInt64(ReadFresh(counter).Value.Data);
+            var original = Read(message).Value.Data;
+            try
+            {
+                Assert.True(Set(message, "CONFIGURATION CHANGED").Status.IsSuccessful);
+                var commit = Commit();
+                Assert.True(commit.Status.IsSuccessful, commit.Status.StatusData + "");
+
+                // the monitor saw the device's new counter; command 38 reset the device's configuration-changed flag
+                Assert.Contains(_engine.Stack.Notifications.GetReported().OfType<ConfigChangeCounterChangedEvent>(), e => Convert.ToUInt64(e.ParameterValue.Value) > before);
+                var status = ReadFresh(parameters["device_status"].Identifier);
+                Assert.True(status.Status.IsSuccessful, status.Status.StatusData + "");
+                Assert.Equal(0UL, Convert.ToUInt64(status.Value.Data) & 0x40);
+            }
+            finally
+            {
+                Set(message, original);
+                Commit();
+            }
+        }
+
+        [Fact]
+        public void Write_AValueOutsideTheRange_IsRefusedByTheValidator()
+        {
+            var upper = Parameters()["upper_range_value"].Identifier;
+            try
+            {
+                var set = Set(upper, 1000.0f);
+
+                Assert.False(set.Status.IsSuccessful);
+                Assert.Equal(StatusCodes.ConfigurationStatusCode.WriteVariableFailure, set.Status.StatusData);
+            }
+            finally
+            {
+                var manager = _engine.Manager;
+                EngineFixture.Call((cb, s) => manager.BeginDiscardChanges(new DiscardChangesSpecifier(EngineFixture.NewContext()), cb, s), manager.EndDiscardChanges);
+            }
+        }
+
         [Fact]
         public void Write_TheTag_IsCommittedToTheDeviceWithCommand18()
         {
@@ -185,7 +332,7 @@ namespace ConfigurationEngine.Tests
             {
                 Assert.True(Set(tag, "PT-3X1").Status.IsSuccessful);
                 var commit = Commit();
-                Assert.True(commit.Status.IsSuccessful, commit.Status.ToString());
+                Assert.True(commit.Status.IsSuccessful, commit.Status.StatusData + "");
 
                 // a configuration made afresh reads the device itself, not this one's cache
                 Assert.Equal("PT-3X1", Convert.ToString(ReadFresh(tag).Value.Data).TrimEnd());

@@ -24,8 +24,8 @@ namespace EddService.Tests
 
         private static IdedValueItemReferenceIdentifier Variable(uint id) => new IdedValueItemReferenceIdentifier(id, ItemTypeEnum.Variable);
 
-        private static readonly EddServiceReferenceIdentifier Method = new EddServiceReferenceIdentifier(ItemTypeEnum.Method,
-            new CompoundKey(new List<ReferenceIdentifierElement> { new ReferenceIdentifierElement(ItemTypeEnum.Method, 0x5001u) }));
+        private static readonly EddServiceReferenceIdentifier Method = new EddServiceReferenceIdentifier(ItemTypeEnum.Action,
+            new CompoundKey(new List<ReferenceIdentifierElement> { new ReferenceIdentifierElement(ItemTypeEnum.Action, 0x5001u) }));
 
         [Fact]
         public void Create_starts_the_engine_and_a_missing_description_is_an_EddWrapperStatus()
@@ -109,7 +109,7 @@ namespace EddService.Tests
             Assert.Equal(new uint[] { 1, 3 }, commands.Select(c => c.CommandNumber).OrderBy(n => n));
 
             var transaction = service.GetCommandTransactionDefinitionByCommandNumber(ctx, 3, 0).Transaction;
-            Assert.Equal(new uint[] { 0x4001, 0x4002, 0x4015, 0x4013, 0x4014 },
+            Assert.Equal(new uint[] { 150, 151, 0x4015, 0x4013, 0x4014 },
                 transaction.ReplyItems.Cast<ReferenceItem>().Select(i => i.ReferenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemId));
             Assert.Equal(new[] { ReferenceFlag.Info, ReferenceFlag.Info, ReferenceFlag.NotDefined, ReferenceFlag.NotDefined, ReferenceFlag.NotDefined },
                 transaction.ReplyItems.Cast<ReferenceItem>().Select(i => i.Flag).ToArray());
@@ -133,7 +133,7 @@ namespace EddService.Tests
             service.StartAction(Method, definition, ctx, _engine.ActionHandler, out var asyncResult);
             Assert.True(_engine.Completed.Wait(TimeSpan.FromSeconds(30)));
             Assert.False(service.EndAction(asyncResult, ctx).Aborted);
-            Assert.Equal(17u, _engine.SentCommand);
+            Assert.Equal(0x2011u, _engine.SentCommand);   // command 17's item id, as the data source takes it
 
             _engine.Answer = false;
             _engine.Completed.Reset();

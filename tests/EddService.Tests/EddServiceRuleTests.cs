@@ -49,7 +49,7 @@ namespace EddService.Tests
         public void An_attribute_the_item_lacks_is_an_error_row_beside_the_others()
         {
             _engine.CreateHart();
-            var results = _engine.Service.GetAttributes(new EddAttributesSpecifier(new IdedValueItemReferenceIdentifier(0x4002, ItemTypeEnum.Variable),
+            var results = _engine.Service.GetAttributes(new EddAttributesSpecifier(new IdedValueItemReferenceIdentifier(151, ItemTypeEnum.Variable),
                 new[] { new AttributeSpecifier(AttributeNameEnum.ConstantUnits), new AttributeSpecifier(AttributeNameEnum.Label) }, _engine.Context)).ToList();
             Assert.False(results[0].Status.IsSuccessful);
             Assert.True(results[1].Status.IsSuccessful);

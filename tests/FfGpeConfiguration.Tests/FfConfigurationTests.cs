@@ -13,6 +13,7 @@ namespace FfGpeConfiguration.Tests
     /// The FF device PT-101 on the handheld's simulated segment (stubs/native/FfLib), configured through DeviceHost's stack:
     /// ConfigurationFactory.CreateConfiguration with 105's FieldbusProtocolRule and the host's block list (AddBlocks).
     /// </summary>
+    [Collection("Device stack")]
     public class FfConfigurationTests : IClassFixture<FfConfigurationTests.FfDevice>
     {
         public sealed class FfDevice : System.IDisposable

@@ -12,6 +12,15 @@ using Xunit;
 namespace FfGpeConfiguration.Tests
 {
     /// <summary>
+    /// The tests that start DeviceHost's stack: one at a time, since the simulated FF segment and HART device are one per
+    /// process (a second stack's shutdown closes the segment under the first).
+    /// </summary>
+    [CollectionDefinition("Device stack", DisableParallelization = true)]
+    public class DeviceStackCollection
+    {
+    }
+
+    /// <summary>
     /// DeviceHost's stack as it ships (DeviceHost.settings.xml): the handheld's FF channel (101) on the simulated segment
     /// of stubs/native/FfLib and its HART master (060) on the simulated HART device, then the configuration engine (114's
     /// ConfigurationBootStrapper) with DeviceHost's host services.

@@ -45,7 +45,7 @@ namespace HartRule.Tests
             Assert.Empty(data.RequestData);
             Assert.Equal(7u, data.Priority);
             Assert.Equal(5UL, reply[Counter].Value);
-            Assert.Equal(0x40u, reply[0x4002].Value);
+            Assert.Equal(0x40u, reply[151].Value);
 
             // The counter is the reference the data source reads before and after a write.
             Assert.True(_rig.Commands.TryGetPendingReferences(_rig.Context, new List<Velledex.CCS.Common.Data.ReferenceIdentifier.IdedValueItemReferenceIdentifier>(), out var counters));

@@ -17,7 +17,7 @@ namespace HartRule.Tests
     /// </summary>
     public class HartCommandTests : IDisposable
     {
-        private const uint ResponseCode = 0x4001, DeviceStatus = 0x4002, PvUnit = 0x4013, Pressure = 0x4014,
+        private const uint ResponseCode = 150, DeviceStatus = 151, PvUnit = 0x4013, Pressure = 0x4014,
             Tag = 0x4016, Descriptor = 0x4017, Date = 0x4018;
 
         private readonly HartRig _rig = new HartRig();

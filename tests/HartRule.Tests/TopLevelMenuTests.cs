@@ -25,9 +25,9 @@ namespace HartRule.Tests
             var result = provider.GetTopLevelMenus(null, _rig.Context);
 
             Assert.True(result.Status.IsSuccessful);
-            Assert.Equal(new[] { "diagnostic_root_menu", "range_menu", "device_root_menu", "process_variables_root_menu" },
+            Assert.Equal(new[] { "diagnostic_root_menu", "range_menu", "device_root_menu", "process_variables_root_menu", "download_to_device_root_menu", "upload_from_device_root_menu" },
                 result.Menus.Select(m => ((Menu)m.DdItem).Name));
-            Assert.Equal(new[] { 0x3005u, 0x3003u, 0x3001u, 0x3004u },
+            Assert.Equal(new[] { 0x3005u, 0x3003u, 0x3001u, 0x3004u, 0x3007u, 0x3006u },
                 result.Menus.Select(m => ((IdedNonValueItemReferenceIdentifier)m.Identifier).AttributeAccessKey.KeyElements.Single().ItemId));
             Assert.All(result.Menus, m => Assert.Equal(ItemTypeEnum.Menu, m.Identifier.ResolvedItemType));
         }

@@ -3,6 +3,7 @@
    description (desc.c) and encodes the protobuf response, which the caller frees with
    EddWrapperXP_Free (or the deleter in the response). */
 #define _GNU_SOURCE
+#include <float.h>
 #include <stdarg.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -248,7 +249,7 @@ static void ref_feature_add(Arena *a, RefMember *r, int type, Variant *v, int de
 }
 
 enum { F_SYMBOL = 1, F_DESCRIPTION = 2, F_HELP = 3, F_INDEX = 4, F_VALUE = 5, F_MENU_QUAL = 6,
-       F_MEMBER_NAME = 7, F_MIN = 10, F_MAX = 11, F_MASK = 12, F_FLAG = 14 };
+       F_MEMBER_NAME = 7, F_MIN = 10, F_MAX = 11, F_MASK = 12, F_WIDTH = 13, F_FLAG = 14 };
 
 static RefMember *item_ref(Arena *a, const Item *it)
 {
@@ -423,15 +424,28 @@ static int eval_bound(Engine *e, const Bound *b, const WsInfo *ws, double *out)
     return rc;
 }
 
+/* A bound a numeric variable has without MIN/MAX: that of its type and size (1 when it has one). */
+static int type_bound(const Item *var, int upper, double *v)
+{
+    double span = var->size >= 8 ? 18446744073709549568.0 : (double)(UINT64_C(1) << (var->size * 8));   /* 2^bits, below 2^64 */
+    switch (var->ptype) {
+    case 2: *v = upper ? span / 2 - 1 : -span / 2; return 1;    /* integer */
+    case 3: *v = upper ? span - 1 : 0; return 1;                /* unsigned */
+    case 4: *v = upper ? FLT_MAX : -FLT_MAX; return 1;          /* float */
+    case 5: *v = upper ? DBL_MAX : -DBL_MAX; return 1;          /* double */
+    }
+    return 0;
+}
+
 static RefMember *minmax_ref(Arena *a, Engine *e, const Item *var, const WsInfo *ws)
 {
     RefMember *r = ref_new(a, IT_MINMAX, 2, 2);
     ref_key(a, r, var->id, IT_VARIABLE);
     ref_key(a, r, 0, IT_MINMAX);
     double v;
-    int ok = var->hasMin && eval_bound(e, &var->min, ws, &v) == 0;
+    int ok = var->hasMin ? eval_bound(e, &var->min, ws, &v) == 0 : type_bound(var, 0, &v);
     ref_feature_add(a, r, F_MIN, ok ? v_dbl(a, v) : v_none(a), ok);
-    ok = var->hasMax && eval_bound(e, &var->max, ws, &v) == 0;
+    ok = var->hasMax ? eval_bound(e, &var->max, ws, &v) == 0 : type_bound(var, 1, &v);
     ref_feature_add(a, r, F_MAX, ok ? v_dbl(a, v) : v_none(a), ok);
     return r;
 }
@@ -487,7 +501,7 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
         for (int i = 0; i < it->ndeps; i++) list_add(l, item_ref(&a, it->deps[i]));
     } else if (kind == A_ENUMERATIONS) {
         add_enumerations(&a, l, it, req->languagename);
-    } else if (kind == A_MIN_MAX && (it->hasMin || it->hasMax)) {
+    } else if (kind == A_MIN_MAX && (it->hasMin || it->hasMax || (it->itemType == IT_VARIABLE && type_bound(it, 0, &(double){0})))) {
         list_add(l, minmax_ref(&a, e, it, &ws));
     }
     respond_list(response, l);
@@ -821,8 +835,10 @@ static RefList *data_item_list(Arena *a, const DataItem *items, int n)
         } else {
             r = ref_new(a, IT_VARIABLE, 1, 2);
             ref_key(a, r, items[i].var->id, IT_VARIABLE);
-            ref_feature_add(a, r, F_FLAG, v_u32(a, items[i].flags), 1);
+            /* a masked item takes as many bits of the reply as its mask has (width present, 0x8000) */
+            ref_feature_add(a, r, F_FLAG, v_u32(a, items[i].flags | (items[i].mask ? 0x8000u : 0)), 1);
             if (items[i].mask) ref_feature_add(a, r, F_MASK, v_u32(a, items[i].mask), 1);
+            if (items[i].mask) ref_feature_add(a, r, F_WIDTH, v_u32(a, (uint32_t)__builtin_popcount(items[i].mask)), 1);
         }
         list_add(l, r);
     }
@@ -845,7 +861,11 @@ void EddWrapperXP_GetCommandTransactionEx(void *self, ProtoArg *request, ProtoAr
         Arena a = {0};
         EddWrapperXProto__GetCommandTransactionExResponse m = EDD_WRAPPER_XPROTO__GET_COMMAND_TRANSACTION_EX_RESPONSE__INIT;
         EddWrapperXProto__WrapperCommandTransaction *t = m.wrappercommandtransaction = NEW(&a, WrapperCommandTransaction, wrapper_command_transaction);
-        t->commandtype = EDD_WRAPPER_XPROTO__WRAPPER_COMMAND_TRANSACTION_TYPE__HART_COMMAND;
+        if (e->desc->protocol == EDD_WRAPPER_XPROTO__COMM_PROTOCOL__GPE) {
+            t->commandtype = EDD_WRAPPER_XPROTO__WRAPPER_COMMAND_TRANSACTION_TYPE__GPE_COMMAND;
+            if (c->header) t->commandheader = c->header;
+        } else
+            t->commandtype = EDD_WRAPPER_XPROTO__WRAPPER_COMMAND_TRANSACTION_TYPE__HART_COMMAND;
         t->commandidentifier = c->number;
         t->commandoperation = c->operation;
         t->requestdatareferences = data_item_list(&a, c->req, c->nreq);
@@ -983,7 +1003,9 @@ void EddWrapperXP_GetHeaderInformationEx(void *self, ProtoArg *request, ProtoArg
     EddWrapperXProto__WrapperHeaderInfo h = EDD_WRAPPER_XPROTO__WRAPPER_HEADER_INFO__INIT;
     h.mfrid = d->mfr; h.devicetype = d->devType; h.devicerev = d->devRev; h.ddrev = d->ddRev;
     h.majorrev = d->major; h.minorrev = d->minor; h.toolrelease = d->release;
-    h.eddprofile = d->protocol == 1 ? EDD_WRAPPER_XPROTO__WRAPPER_EDD_PROFILE__ProfileHart : EDD_WRAPPER_XPROTO__WRAPPER_EDD_PROFILE__ProfileFoundationFieldbus;
+    h.eddprofile = d->protocol == 1 ? EDD_WRAPPER_XPROTO__WRAPPER_EDD_PROFILE__ProfileHart
+                 : d->protocol == EDD_WRAPPER_XPROTO__COMM_PROTOCOL__GPE ? EDD_WRAPPER_XPROTO__WRAPPER_EDD_PROFILE__ProfileGenericProtocolExtension
+                 : EDD_WRAPPER_XPROTO__WRAPPER_EDD_PROFILE__ProfileFoundationFieldbus;
     EddWrapperXProto__GetHeaderInformationExResponse m = EDD_WRAPPER_XPROTO__GET_HEADER_INFORMATION_EX_RESPONSE__INIT;
     m._wrapperheaderinfo = &h;
     pack_to(response, &m.base);

@@ -183,8 +183,9 @@ static void parse_line(Ctx *c, Desc *d, Item **lastCmd, Item **lastMethod, Item 
     const char *kind = npos ? pos[0] : "";
     Item *it = NULL;
     if (strcmp(kind, "device") == 0) {
-        if (npos < 2) fail(c, "device needs HART or FF");
-        else d->protocol = strcmp(pos[1], "HART") == 0 ? 1 : strcmp(pos[1], "FF") == 0 ? 0 : (fail(c, "unknown protocol %s", pos[1]), -1);
+        if (npos < 2) fail(c, "device needs HART, FF or GPE");
+        else d->protocol = strcmp(pos[1], "HART") == 0 ? 1 : strcmp(pos[1], "FF") == 0 ? 0 : strcmp(pos[1], "GPE") == 0 ? 5
+                         : (fail(c, "unknown protocol %s", pos[1]), -1);
         const char *keys[] = {"mfr", "type", "rev", "ddrev", "major", "minor", "release"};
         uint32_t *dst[] = {&d->mfr, &d->devType, &d->devRev, &d->ddRev, &d->major, &d->minor, &d->release};
         for (int i = 0; i < 7; i++) { char *v = KV(keys[i]); if (v) *dst[i] = num(c, v); }
@@ -229,6 +230,14 @@ static void parse_line(Ctx *c, Desc *d, Item **lastCmd, Item **lastMethod, Item 
         if (!*lastCmd) fail(c, "%s before any command", kind);
         else if (kind[2] == 'q') data_items(c, pos, npos, &(*lastCmd)->req, &(*lastCmd)->nreq);
         else data_items(c, pos, npos, &(*lastCmd)->rep, &(*lastCmd)->nrep);
+    } else if (strcmp(kind, "header") == 0) {
+        const char *body = strstr(c->line, "header") + 6;   /* the rest of the line, quotes kept */
+        while (isspace((unsigned char)*body)) body++;
+        if (!*lastCmd || !*body) fail(c, "header needs a command above and a text");
+        else {
+            free((*lastCmd)->header);
+            (*lastCmd)->header = strdup(body);
+        }
     } else if (strcmp(kind, "code") == 0) {
         if (!*lastCmd || npos < 4) fail(c, "code needs a command above, a number, a type and a text");
         else {
@@ -373,7 +382,7 @@ void desc_free(Desc *d)
         for (int j = 0; j < it->ncodes; j++) free(it->codes[j].text);
         free(it->codes);
         for (int j = 0; j < it->nentries; j++) free(it->entries[j].sym);
-        free(it->entries); free(it->blockSym); free(it->definition);
+        free(it->entries); free(it->blockSym); free(it->definition); free(it->header);
         for (int j = 0; j < it->nparams; j++) { free(it->params[j].member); free(it->params[j].varSym); }
         free(it->params); free(it->unitSym);
         for (int j = 0; j < it->ndeps; j++) free(it->depSyms[j]);

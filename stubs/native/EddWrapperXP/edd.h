@@ -67,6 +67,7 @@ struct Item {
     EnumValue *values; int nvalues;
     /* command */
     uint32_t number; int operation;  /* WrapperCommandOperation */
+    char *header;                 /* GPE: the request header the channel reads (FUNCTION="3" ...) */
     DataItem *req, *rep; int nreq, nrep;
     RespCode *codes; int ncodes;
     /* menu */
@@ -83,7 +84,7 @@ struct Item {
 };
 
 typedef struct {
-    int protocol;                 /* CommProtocol: FF 0, HART 1 */
+    int protocol;                 /* CommProtocol: FF 0, HART 1, GPE 5 */
     uint32_t mfr, devType, devRev, ddRev, major, minor, release;
     Item **items; int nitems;
 } Desc;

@@ -2,7 +2,7 @@
    own. The method's definition is its step lines (see hart_device.desc):
      acknowledge <text>          builtin AcknowledgementRequest, waits for the host's answer
      input <variable> <text>     builtin ParameterInputRequest, waits for the host's answer
-     send <command number>       builtin SendCommand; an error response code of that command ends it
+     send <command number>       builtin SendCommand (given the command's item id); an error response code of that command ends it
    Each builtin goes to the managed builtin callback with the method's callHandle; the completion
    callback gets the action's result table at the end (aborted when a builtin fails, the host
    aborts or the action is cancelled). */
@@ -163,7 +163,7 @@ static int run_step(Action *a, Step *s)
         ok = call_builtin(a, B_PARAMETER_INPUT, &l) == 0 && wait_answer(a);
         free(text);
     } else {   /* send */
-        variant(&v1, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT32)->vt_uint32 = s->number;
+        variant(&v1, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT32)->vt_uint32 = s->var->id;   /* the command's item id */
         arg_variant(&l, &v1);
         variant(&v2, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_INT32)->vt_int32 = 0;
         arg_variant(&l, &v2);

@@ -168,7 +168,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.ClassAttr, AttributeNameEnum.Class },
             {WrapperAttributeEnum.VariableType, AttributeNameEnum.VariableType },
             {WrapperAttributeEnum.VariableSize, AttributeNameEnum.VariableSize },
-            {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale }
+            {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale },
+            {WrapperAttributeEnum.Definition, AttributeNameEnum.Definition }
         };
 
         /// <summary>
@@ -230,7 +231,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.Class, WrapperAttributeEnum.ClassAttr },
             {AttributeNameEnum.VariableType, WrapperAttributeEnum.VariableType },
             {AttributeNameEnum.VariableSize, WrapperAttributeEnum.VariableSize },
-            {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale }
+            {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale },
+            {AttributeNameEnum.Definition, WrapperAttributeEnum.Definition }
         };
 
         /// <summary>
@@ -255,7 +257,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {ItemTypeEnum.Image, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_IMAGE},
             {ItemTypeEnum.List, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_LIST},
             {ItemTypeEnum.Menu, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MENU},
-            {ItemTypeEnum.Method, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_METHOD},
+            {ItemTypeEnum.Action, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_METHOD},
             {ItemTypeEnum.Package, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_PACKAGE},
             {ItemTypeEnum.Relation, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_RELATION},
             {ItemTypeEnum.ResponseCode, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_RESPONSE_CODE},

@@ -125,8 +125,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.CommRequest
 
             // Convert.ToUInt32 and Convert.ToUInt16 throw OverflowException for values outside
             // their range, for example a maximum length of 70000; a null value converts to 0.
-            var resultValue = Convert.ToUInt32(reference.LookUpFeature(FeatureType.Result).Value);
-            var maxResultLengthValue = Convert.ToUInt16(reference.LookUpFeature(FeatureType.MaxResultLength).Value);
+            var resultValue = Convert.ToUInt32(reference.LookUpFeature(FeatureType.CmdDataItemMask).Value);
+            var maxResultLengthValue = Convert.ToUInt16(reference.LookUpFeature(FeatureType.CmdDataItemWidth).Value);
 
             return new ReferenceItem(this.BuildCommandDataItemRefId(reference.EddServiceReferenceIdentifier),
                                      fdiDataItemFlags,

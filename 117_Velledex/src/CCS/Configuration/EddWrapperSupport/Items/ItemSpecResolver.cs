@@ -69,28 +69,24 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             // If the last element's type has a get-children attribute, that element stands for the
             // attribute being read, and its parent is the item. This throws
             // InvalidOperationException from Last() when the key has no elements.
-            if ((int)_attributeNameResolver.ResolveEddWrapperGetChildrenAttributeName(keyElements.Last().ItemType) != NoGetChildrenAttributeName)
+            if (keyElements.Last().ItemType != ItemTypeEnum.Action && (int)_attributeNameResolver.ResolveEddWrapperGetChildrenAttributeName(keyElements.Last().ItemType) != NoGetChildrenAttributeName)
             {
-                // There must be an element before the last one to serve as the owning item.
-                if (count < 2)
+                // There must be an element before the last one to serve as the owning item; a menu's
+                // own key, [Menu], is the menu.
+                if (count < 2 && keyElements.Last().ItemType != ItemTypeEnum.Menu)
                 {
                     throw new ArgumentException("Invalid attribute access key");
                 }
 
-                referenceElement = keyElements.ElementAt(count - 2);
+                referenceElement = keyElements.ElementAt(count < 2 ? 0 : count - 2);
             }
             else
             {
                 referenceElement = keyElements.Last();
-                // A trailing Method element is likewise resolved to the element before it, not to
-                // the method itself.
-                if (referenceElement.ItemType == ItemTypeEnum.Method)
+                // A trailing method (Action) element after an owner, a variable's action, is
+                // resolved to the element before it; a method's own key, [Action], is the method.
+                if (referenceElement.ItemType == ItemTypeEnum.Action && count > 1)
                 {
-                    if (count < 2)
-                    {
-                        throw new ArgumentException("Invalid attribute access key");
-                    }
-
                     referenceElement = keyElements.ElementAt(count - 2);
                 }
             }

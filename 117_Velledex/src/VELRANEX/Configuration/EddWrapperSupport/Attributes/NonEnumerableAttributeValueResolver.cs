@@ -67,7 +67,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.TypeDefinition,
                 AttributeNameEnum.Value,
                 AttributeNameEnum.HandlingActions,
-                AttributeNameEnum.ConstantUnits
+                AttributeNameEnum.ConstantUnits,
+                AttributeNameEnum.Definition
             };
 
         }

@@ -48,10 +48,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                     switch (paramInputReturnStatus)
                     {
                         case ParameterInputActionResponseCode.Cancel:
-                            state = WrapperBuiltinCompletionState.EddStateNormal;
+                            state = WrapperBuiltinCompletionState.EddStateAbort;
                             break;
                         case ParameterInputActionResponseCode.Complete:
-                            state = WrapperBuiltinCompletionState.EddStateAbort;
+                            state = WrapperBuiltinCompletionState.EddStateNormal;
                             break;
                         case ParameterInputActionResponseCode.Timeout:
                             state = WrapperBuiltinCompletionState.EddStateTimeout;

@@ -79,7 +79,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
         // Menu, Method, Command and VariableMember are named explicitly only to show they are
         // deliberately rejected; they share the default branch and raise INTERNAL.
         case ItemTypeEnum.Menu:
-        case ItemTypeEnum.Method:
+        case ItemTypeEnum.Action:
         case ItemTypeEnum.Command:
         case ItemTypeEnum.Member:
         default:

@@ -65,7 +65,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             {
                 switch (element.ItemType)
                 {
-                    case ItemTypeEnum.MethodItemType:
+                    case ItemTypeEnum.Action:
                         actionType = ActionTypeEnum.Method;
                         result = true;
                         return result;

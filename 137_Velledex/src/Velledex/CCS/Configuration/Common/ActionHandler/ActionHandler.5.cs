@@ -131,7 +131,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             try
             {
                 AttributeResult[] attributeResults;
-                if (eddMethodReference.EddServiceReferenceIdentifier.ResolvedItemType == ItemTypeEnum.Method)
+                if (eddMethodReference.EddServiceReferenceIdentifier.ResolvedItemType == ItemTypeEnum.Action)
                 {
                     ReferenceIdentifierBuilder referenceIdentifierBuilder = new ReferenceIdentifierBuilder();                   
                     // The method's reference identifier is the parent's identifier with the

@@ -14,7 +14,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
         private static readonly IDictionary<ActionTypeEnum, ItemTypeEnum>
             ActionTypes = new Dictionary<ActionTypeEnum, ItemTypeEnum>
             {
-                { ActionTypeEnum.Method, ItemTypeEnum.Method },
+                { ActionTypeEnum.Method, ItemTypeEnum.Action },
                 { ActionTypeEnum.NotLocal, ItemTypeEnum.NotLocal },
                 { ActionTypeEnum.Reference, ItemTypeEnum.Reference },
                 { ActionTypeEnum.Shallow, ItemTypeEnum.Shallow },
@@ -22,7 +22,12 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 { ActionTypeEnum.VariableActivate, ItemTypeEnum.VariableActivate },
                 { ActionTypeEnum.VariableAdd ,ItemTypeEnum.VariableAdd },
                 { ActionTypeEnum.VariableDelete, ItemTypeEnum.VariableDelete },
-                { ActionTypeEnum.VariableRemove, ItemTypeEnum.VariableRemove } 
+                { ActionTypeEnum.VariableRemove, ItemTypeEnum.VariableRemove },
+                // A transfer menu's upload actions are its read actions, its download actions its write actions.
+                { ActionTypeEnum.PreUploadActions, ItemTypeEnum.PreReadActions },
+                { ActionTypeEnum.PostUploadActions, ItemTypeEnum.PostReadActions },
+                { ActionTypeEnum.PreDownloadActions, ItemTypeEnum.PreWriteActions },
+                { ActionTypeEnum.PostDownloadActions, ItemTypeEnum.PostWriteActions }
             };
                   
         /// <summary>

@@ -30,9 +30,9 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
           object state)
         {
             _actionHandler.LeaveInputRequest(_context);
-            // The first argument is true only when the code equals ActionPerformed; every other
+            // The first argument is true only when the code is the user's abort; every other
             // code passes false, and the raw code goes along as the second argument.
-            _acknowledgeCallback.UserResponse(actionResponse.ResponseCode == Velledex.CCS.Common.Actions.ParameterInputActionResponseCode.ActionPerformed, actionResponse.ResponseCode);
+            _acknowledgeCallback.UserResponse(actionResponse.ResponseCode == Velledex.CCS.Common.Actions.ParameterInputActionResponseCode.UserAborted, actionResponse.ResponseCode);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously before being returned, so a callback passed in
             // runs on this thread.

@@ -44,7 +44,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             switch (lastItemType)
             {
                 case ItemTypeEnum.Unknown:
-                case ItemTypeEnum.Method:
+                case ItemTypeEnum.Action:
                 case ItemTypeEnum.Variable:
                 case ItemTypeEnum.FileDir:
                 case ItemTypeEnum.CommandVariable:

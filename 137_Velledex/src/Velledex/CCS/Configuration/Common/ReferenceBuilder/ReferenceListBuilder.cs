@@ -1611,7 +1611,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 		public GetActionSetResult GetActionSet(GetActionSetSpecifier actionSetSpecifier, CallHandleContext context)
 		{
 			var eddReferences = this._eddService.GetMethodSet(actionSetSpecifier.ParentReferenceIdentifier, context);
-			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.Method), eddReferences, actionSetSpecifier.ParentReferenceIdentifier);
+			var references = BuildReferences(this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.Action), eddReferences, actionSetSpecifier.ParentReferenceIdentifier);
 
 			return new GetActionSetResult(new ConfigurationStatus(), references);
 		}
@@ -1642,7 +1642,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			}
 			else
 			{
-				reference = this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.Method).Build(eddServiceReference, actionByNameSpecifier.ParentReferenceIdentifier);
+				reference = this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.Action).Build(eddServiceReference, actionByNameSpecifier.ParentReferenceIdentifier);
 				status = new ConfigurationStatus();
 			}
 

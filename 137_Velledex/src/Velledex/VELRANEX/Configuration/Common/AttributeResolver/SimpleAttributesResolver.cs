@@ -42,7 +42,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             AttributeNameEnum.RESPONSE_CODES,
             AttributeNameEnum.MASK,
             AttributeNameEnum.STRING_ENCODING_FORMAT,
-            AttributeNameEnum.EDIT_DISPLAY
+            AttributeNameEnum.EDIT_DISPLAY,
+            AttributeNameEnum.Class
         };
 
         /// <summary>
