@@ -51,7 +51,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 // Every exception from creating or initializing the screen is reported to the user
                 // and not rethrown, because no caller awaits this task.
                 ErrorHandler.HandleError(GetType().Name, MethodInfo.GetCurrentMethod().Name,
-                            DeviceScreenResource.ErrorOnSubscriptionTypeBasicAddFiltersAsync, ex,
+                            DeviceScreenResource.ErrorInitializingDeviceScreen, ex,
                             ErrorDisposition.Notify);
             }
         }

@@ -46,7 +46,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     case MessageType.BulkEditSubMenu:
                         if (message is IBulkEditRendererLayout)
                         {
-                            HandleSwitchToEmptyView(message as IBulkEditRendererLayout, DeviceMenu.BulkEdit);
+                            HandleSwitchView(message as IBulkEditRendererLayout, DeviceMenu.BulkEdit);
                         }
                         break;
 
@@ -85,7 +85,7 @@ namespace Velledex.DeviceScreens.ViewModel
                                 // confirmed connected.
                                 if (activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails.IsSisLocked)
                                 {
-                                    HandleSisLockedDevice(activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback);
+                                    ShowLockDeviceMessage(activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback);
                                 }
                             }
                             else
@@ -162,7 +162,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
                                 if (!belongsToOtherView)
                                 {
-                                    HandleSwitchToEmptyView(layout, layout.RootMenuType);
+                                    HandleSwitchView(layout, layout.RootMenuType);
                                 }
                             }
                         }
@@ -187,7 +187,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
                         if (message is ICompareRendererLayout)
                         {
-                            HandleSwitchToEmptyView(message as ICompareRendererLayout, DeviceMenu.Compare);
+                            HandleSwitchView(message as ICompareRendererLayout, DeviceMenu.Compare);
                         }
                         break;
                     #endregion

@@ -129,7 +129,7 @@ namespace Velledex.DeviceScreens.ViewModel
         {
             if (this.errors != null)
             {
-                var rendererErrorCollection = this.errors.Where(de => de.Source == "Renderer").ToList();
+                var rendererErrorCollection = this.errors.Where(de => de.MethodName == "OnRendererError").ToList();
                 this.errors = this.errors.Except(rendererErrorCollection).ToList();
                 var errors = DeviceScreenViewModel.RendererErrorList.OfType<DeviceScreenError>().ToList();
                 this.errors.AddRange(errors);

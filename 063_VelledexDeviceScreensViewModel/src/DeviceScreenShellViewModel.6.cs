@@ -100,7 +100,7 @@ namespace Velledex.DeviceScreens.ViewModel
         /// <returns> A Task. </returns>
         private async Task WaitAndCloseViewModel()
         {
-            await this.CloseScreen().ConfigureAwait(false);
+            await this.Messenger.Send(MessengerName.DeviceScreenShellWindow, MessageType.CloseMainWindow).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace Velledex.DeviceScreens.ViewModel
         /// <returns> A Task. </returns>
         private async Task WaitAndRecusiveCloseViewModel()
         {
-            await this.CloseViewModel().ConfigureAwait(false);
+            await this.WaitAndCloseViewModel().ConfigureAwait(false);
         }
 
         /// <summary>

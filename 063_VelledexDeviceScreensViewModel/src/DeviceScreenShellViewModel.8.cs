@@ -136,8 +136,8 @@ namespace Velledex.DeviceScreens.ViewModel
         /// </summary>
         public async Task Save()
         {
-            // Preparation is awaited before saving so Save works on the prepared values.
-            await this.PrepareForSaveAsync();
+            // The renderers are prepared before saving so Save works on the prepared values.
+            (this.DeviceScreenViewModel as ISaveCancelCallback)?.PreprocessUidRenderers();
             // Save is not awaited, so this task can complete before the device write finishes.
             this.DeviceScreenViewModel.Save();
         }

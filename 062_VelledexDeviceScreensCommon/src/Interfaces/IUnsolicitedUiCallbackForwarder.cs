@@ -6,7 +6,7 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     /// Forwards a device's unsolicited UI requests to the screen; holds the renderer the requests
     /// are rendered with.
     /// </summary>
-    public interface IUnsolicitedUiCallbackForwarder
+    public interface IUnsolicitedUiCallbackForwarder : Velledex.CCS.Client.Interfaces.IActionRequestCallback
     {
         /// <summary>Gets the renderer bootstrapper the requests are rendered with.</summary>
         IRendererBootstrapper RendererBootstrapper { get; }

@@ -6,6 +6,7 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.DeviceScreens.Common;
+using Velledex.DeviceScreens.Common.Async;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
@@ -34,6 +35,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         protected DeviceScreenViewModel(ILogger logger, IDeviceScreenErrorHandler errorHandler)
             : base(logger, errorHandler)
         {
+            this.AsyncInitOperation = new AsyncOperation<Status>(logger);
         }
 
         /// <summary>
@@ -58,6 +60,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             IDeviceScreenHostOptions deviceScreenHostOptions)
             : base(logger, errorHandler)
         {
+            this.AsyncInitOperation = new AsyncOperation<Status>(logger);
             if (modelProvider == null)
             {
                 throw new ArgumentNullException("modelProvider");
@@ -86,6 +89,9 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
             this.SaveCancelServices = new SaveCancelServices(logger, errorHandler, messenger, this, this as IDeviceSelectionNotificationCallback, electronicSignatureService);
         }
+
+        /// <summary>Gets the operation that runs the screen's initialization started by its constructor.</summary>
+        public AsyncOperation<Status> AsyncInitOperation { get; }
 
         /// <summary>Gets the screen's rules and menus.</summary>
         public IDeviceModelProvider DeviceModelProvider { get; }
@@ -361,6 +367,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 this.Messenger?.Unregister(this);
                 (this.SaveCancelServices as IDisposable)?.Dispose();
                 this.rendererErrorList.Clear();
+                this.AsyncInitOperation?.Dispose();
             }
 
             this.disposed = true;

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using DeviceViewIdentifier = Velledex.CCS.Common.Data.DeviceViewIdentifier;
 
 namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 {

@@ -142,6 +142,31 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             return TryMajorRebuild();
         }
 
+        /// <summary>
+        /// Builds the root menus with the menu builder and keeps each under its menu type.
+        /// </summary>
+        /// <returns>The builder's status; a success status when there is no builder.</returns>
+        private Status TryMajorRebuild()
+        {
+            if (_menuBuilder == null)
+            {
+                return Status.CreateSuccessStatus();
+            }
+
+            BuildMenuResult result = _menuBuilder.BuildMenuList();
+            if (result.Status.IsSuccessful && result.RootNavigationMenuList != null)
+            {
+                foreach (IRootNavigationItemViewModel root in result.RootNavigationMenuList)
+                {
+                    RootMenus[root.RootMenuType] = root;
+                }
+
+                OnPropertyChanged(nameof(RootMenus));
+            }
+
+            return result.Status;
+        }
+
         public void Receive(MessageType type, object message)
         {
             try
