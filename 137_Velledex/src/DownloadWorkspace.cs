@@ -102,7 +102,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
                 }
 
                 if (value != null
-                    && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Variable)
+                    && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
                 {
                     //Treat the Value filedId match and update the value accordingly. 
                     //Filed Match in Value Access Key.
@@ -177,7 +177,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
             }
 
             if (value != null
-                && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Variable)
+                && ((DdItemReferenceIdentifier)referenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
             {
                 //Filed Match in Value Access Key.
                 var fieldMatch = referenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId & Convert.ToUInt64(value);
@@ -337,7 +337,7 @@ public class DownloadWorkspace : TransferConfigWorkspace, IDownloadWorkspace, IT
             }
 
             if (value != null
-                && ((DdItemReferenceIdentifier)tuple.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.Variable)
+                && ((DdItemReferenceIdentifier)tuple.Item1.ReferenceIdentifier).ResolvedItemType == ItemTypeEnum.Bit)
             {
                 //Filed Match in Value Access Key.
                 var fieldMatch = tuple.Item1.ReferenceIdentifier.ValueAccessKey.KeyElements.Last().ItemId & Convert.ToUInt64(value);

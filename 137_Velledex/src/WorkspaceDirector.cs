@@ -189,13 +189,13 @@ public partial class WorkspaceDirector : ITransferConfigWorkspaceDirector
             switch (workspaceId)
             {
                 // Both the Device and Offline requests resolve to the first entry registered as
-                // Camera or CameraSVN, not to an entry stored under Device or Offline. If several
+                // Upload or Download (the transfer workspace), not to an entry stored under Device or Offline. If several
                 // such entries exist, the one returned depends on the dictionary's enumeration
                 // order. If none exists, the method returns null.
                 case var _ when workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device || workspaceId == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device:
                     foreach (KeyValuePair<Configuration.Interfaces.WorkspaceIdentifier.WorkspaceHandle, Tuple<Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId, IWorkspace>> workspaceIdAndHandle in this.WorkspaceTupleDictionary)
                     {
-                        if (workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device || workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Device)
+                        if (workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Upload || workspaceIdAndHandle.Value.Item1 == Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Download)
                         {
                             retWorkspaceHandle = workspaceIdAndHandle.Key;
                             break;

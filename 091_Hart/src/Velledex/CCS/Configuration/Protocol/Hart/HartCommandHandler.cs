@@ -100,7 +100,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                 object readValue = null;
                 if (!actionExecutor.ExecuteVariableActions(context, ((IdentifiedValueProvider)request).GetOutputIdentifiers(),
                         VariableActionType.PreRead,
-                        workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                        workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                         readItem.ReferenceIdentifier,
                         ref readValue, out preReadChanges))
                 {
@@ -201,7 +201,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     // is encoded. An abort stops the command before anything is sent.
                     if (request.GetOperation() == RequestOperation.Write &&
                         !actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PreWriteVariableAction,
-                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                             item.ReferenceIdentifier,
                             ref unscaledValue, out preWriteChanges))
                     {
@@ -455,7 +455,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     object writtenValue = workspaceDirector.CallContextManager.GetCallContext(context.CallHandle)
                         .GetValue(writtenItem.ReferenceIdentifier);
                     if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWriteVariableAction,
-                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                            workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                             writtenItem.ReferenceIdentifier, ref writtenValue, out writtenItemChanges))
                     {
                         var status = new ConfigurationStatus(ConfigurationStatusCode.PostWriteActionAborted);
@@ -491,7 +491,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     {
                         if (!actionExecutor.ExecuteVariableActions(context, ((IdentifiedValueProvider)request).GetOutputIdentifiers(),
                                 VariableActionType.PostRead,
-                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                                 itemObject.ReferenceIdentifier, ref value, out postReadChanges))
                         {
                             actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostReadActionAborted);
@@ -500,7 +500,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
                     else if (request.GetOperation() == RequestOperation.Write)
                     {
                         if (!actionExecutor.ExecuteVariableActions(context, null, VariableActionType.PostWriteVariableAction,
-                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit),
+                                workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                                 itemObject.ReferenceIdentifier, ref value, out postWriteChanges))
                         {
                             actionStatus = new ConfigurationStatus(ConfigurationStatusCode.PostWriteActionAborted);
