@@ -103,12 +103,18 @@ namespace ConfigurationEngine.Tests
         [Fact]
         public void Browse_AMenusChildren_AreItsItems()
         {
-            // the items of a menu are the children of its Items keyword, asked as the engine's transfer walks a menu
-            var items = new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Items, new CompoundKey(new List<ReferenceIdentifierElement>
+            // the items of a menu are the children of its Items keyword child, asked as the information model's menu nodes ask
+            var menu = new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Menu, new CompoundKey(new List<ReferenceIdentifierElement>
             {
-                new ReferenceIdentifierElement(ItemTypeEnum.Menu, ProcessVariablesMenu), new ReferenceIdentifierElement(ItemTypeEnum.Items, 0u)
+                new ReferenceIdentifierElement(ItemTypeEnum.Menu, ProcessVariablesMenu)
             }));
             var manager = _engine.Manager;
+            var keyword = EngineFixture.Call(
+                (cb, s) => manager.BeginGetChildByAttributeKeyword(new GetChildByAttributeKeywordSpecifier(menu, Device, AttributeKeyword.Items, EngineFixture.NewContext()), cb, s),
+                manager.EndGetChildByAttributeKeyword);
+            Assert.True(keyword.Status.IsSuccessful, keyword.Status.ToString());
+            var items = keyword.Child.Identifier;
+            Assert.Equal(new[] { ItemTypeEnum.Menu, ItemTypeEnum.Items }, ((IDdAttributeAccessIdentifier)items).AttributeAccessKey.KeyElements.Select(e => e.ItemType).ToArray());
             var children = EngineFixture.Call(
                 (cb, s) => manager.BeginGetChildren(new GetChildrenSpecifier(items, Device, EngineFixture.NewContext()), cb, s), manager.EndGetChildren);
 

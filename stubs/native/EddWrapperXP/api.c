@@ -480,11 +480,16 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
     int kind = req->attrenum;
     if ((int)req->item->_itemtype == IT_MINMAX) kind = A_MIN_MAX;
     else if ((int)req->item->_itemtype == IT_ENUMERATION) kind = A_ENUMERATIONS;
-    else if (kind <= A_KEYWORDS)   /* no keyword named: the item's own list; other keywords the description holds nothing for give none */
-        kind = it->itemType == IT_MENU ? A_MENU_ITEMS : it->itemType == IT_BLOCK || it->itemType == IT_UNIT ? A_MEMBERS
+    else if (kind <= A_KEYWORDS)   /* no keyword named: the item's own list (a menu's: its keywords); other keywords the description holds nothing for give none */
+        kind = it->itemType == IT_MENU ? A_KEYWORDS : it->itemType == IT_BLOCK || it->itemType == IT_UNIT ? A_MEMBERS
              : it->nvalues ? A_ENUMERATIONS : (it->hasMin || it->hasMax) ? A_MIN_MAX : 0;
     RefList *l = list_new(&a, it->nentries + it->nparams + it->nvalues + it->ndeps + 1);
-    if (kind == A_MENU_ITEMS) {
+    if (kind == A_KEYWORDS) {
+        /* a menu's keyword child ITEMS (keyword element 0); its children, asked for with the menu-items keyword, are the menu's items */
+        RefMember *r = ref_new(&a, IT_ITEMS, 1, 0);
+        ref_key(&a, r, 0, IT_ITEMS);
+        list_add(l, r);
+    } else if (kind == A_MENU_ITEMS) {
         for (int i = 0; i < it->nentries; i++) {
             RefMember *r = item_ref(&a, it->entries[i].item);
             ref_feature_add(&a, r, F_MENU_QUAL, v_i32(&a, (int32_t)it->entries[i].qualifiers), 1);

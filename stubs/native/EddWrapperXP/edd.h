@@ -40,7 +40,7 @@ enum { LOG_ERROR = 1, LOG_INFO = 2 };                                     /* Wra
 
 /* ItemType numbers used here */
 enum { IT_VARIABLE = 1, IT_COMMAND = 2, IT_MENU = 3, IT_METHOD = 5, IT_UNIT = 7, IT_BLOCK = 13,
-       IT_CONST = 47, IT_ENUMERATION = 154, IT_MINMAX = 155 };
+       IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155 };
 
 /* ---- the device description ---- */
 typedef struct Item Item;

@@ -256,7 +256,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {ItemTypeEnum.GridCell, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_GRID_CELL},
             {ItemTypeEnum.Image, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_IMAGE},
             {ItemTypeEnum.List, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_LIST},
-            {ItemTypeEnum.Menu, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_MENU},
+            {ItemTypeEnum.Menu, WrapperAttributeEnum.Keywords},
             {ItemTypeEnum.Action, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_METHOD},
             {ItemTypeEnum.Package, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_PACKAGE},
             {ItemTypeEnum.Relation, WrapperAttributeEnum.WRAPPER_ATTRIBUTE_CHILDREN_RELATION},

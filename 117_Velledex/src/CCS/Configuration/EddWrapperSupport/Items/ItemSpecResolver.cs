@@ -49,12 +49,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             var keyElements = attributeAccessIdentifier.AttributeAccessKey.KeyElements.ToList();
 
             var index = 0;
-            // Removes every Menu element except one at position 0, then rescans. After the reset,
-            // ++index resumes at 1, so position 0 is never removed. For example, [Menu, Var, Menu,
-            // Var] becomes [Menu, Var, Var].
+            // Removes every Menu element except one at position 0 and the last one (the menu the key
+            // names, or whose keyword it names), then rescans. After the reset, ++index resumes at 1,
+            // so position 0 is never removed. For example, [Menu, Var, Menu, Var, Menu, Var] becomes
+            // [Menu, Var, Var, Menu, Var], and a sub-menu's [Menu, Items, Index, Menu] stays whole.
             while (index < keyElements.Count())
             {
-                if (keyElements[index].ItemType == ItemTypeEnum.Menu && index > 0)
+                if (keyElements[index].ItemType == ItemTypeEnum.Menu && index > 0 && index != keyElements.FindLastIndex(e => e.ItemType == ItemTypeEnum.Menu))
                 {
                     keyElements.RemoveAt(index);
                     index = 0;
