@@ -50,8 +50,8 @@ public class GetBookmarkActivity : NodeActivityBase
             var methodObject = (MethodObject)m_addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
             // The attribute access key becomes both the relative path segment under the method
             // node and the key stored in the bookmark data.
-            var key = ((IDdAttributeAccessIdentifier)m_conversionSupport.AsBookmarkData(Specifier.BookmarkData)).GetAttributeAccessKeyAsString();
-            var valueType = m_conversionSupport.GetType(Specifier.BookmarkData);
+            var key = ((IDdAttributeAccessIdentifier)m_conversionSupport.ParseReferenceId(Specifier.BookmarkData)).GetAttributeAccessKeyAsString();
+            var valueType = m_conversionSupport.ResolveUidGeneratorType(Specifier.BookmarkData);
             // For a key "abc" the relative path is "/abc", resolved against the method node's id.
             var bookmarkNodeRelativePath = new NodeRelativePath
             {
@@ -61,7 +61,7 @@ public class GetBookmarkActivity : NodeActivityBase
 
             // The bookmark data is registered with the subscription manager before the device data
             // object is resolved, so it is already recorded if that lookup fails.
-            m_InformationModelSubscriptionMgr.AddReference(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.GetReference(Specifier.BookmarkData)));
+            m_InformationModelSubscriptionMgr.AddReference(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.ParseBookmark(Specifier.BookmarkData)));
 
             // Kept in a field because the callback reads its id, name, path and type to build the
             // result node.

@@ -94,11 +94,11 @@ public class BookmarkData : NamedItem
 /// </summary>
 public interface IConversionSupport
 {
-    ReferenceIdentifier AsBookmarkData(string bookmarkData);
+    DdItemReferenceIdentifier ParseReferenceId(string bookmarkData);
 
-    Type GetType(string bookmarkData);
+    Type ResolveUidGeneratorType(string bookmarkData);
 
-    Reference GetReference(string bookmarkData);
+    Reference ParseBookmark(string bookmarkData);
 }
 
 /// <summary>

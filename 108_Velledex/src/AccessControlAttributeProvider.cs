@@ -11,11 +11,12 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using PublishResult = Velledex.CCS.Configuration.Interfaces.Results.PublishResult;
 
 /// <summary>
 /// This is the attribute provider for access control nodes
 /// </summary>
-public class AccessControlAttributeProvider : IAttributeProvider, IAttributeReader
+public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionProvider
 {
     #region - fields -
     private readonly IPublishHandlerFactory publishHandlerFactory;
@@ -76,7 +77,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
         var accessControlNode = (IAccessControlNode)internalReadSpecifier.Node;
         var results = new List<AttributeReadResult>();
 
-        foreach (var attribute in internalReadSpecifier.AttributeIdentifiers)
+        foreach (var attribute in internalReadSpecifier.AttributeNames)
         {
             // A null or empty name aborts the whole read with an exception instead of returning a
             // per-attribute error status.
@@ -91,14 +92,14 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
                 case "SystemId":
                     currentResult.AttributeName = attribute;
                     currentResult.Status = new Status();
-                    currentResult.AttributeValue = accessControlNode.GetSystemId();
+                    currentResult.AttributeValue = accessControlNode.SystemId;
                     results.Add(currentResult);
                     // continue moves to the next attribute; results keep the order the attributes
                     // were requested in.
                     continue;
 
                 case "EditModeState":
-                    value = ((ConfigurationNode2)accessControlNode).GetEditModeState();
+                    value = ((IEditableNode)accessControlNode).GetEditMode();
                     currentResult.AttributeName = attribute;
                     currentResult.Status = new Status();
                     currentResult.AttributeValue = value;
@@ -108,7 +109,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
                 default:
                     // An unknown name throws, so results already gathered for earlier attributes
                     // are discarded.
-                    throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attribute, internalReadSpecifier.Node.GetId()));
+                    throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attribute, internalReadSpecifier.Node.NodeId));
             }
         }
         // The read is synchronous: the result is completed before returning, with
@@ -136,7 +137,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// Gets the attributes of the enclosing type, that can be subscribed to
     /// </summary>
     /// <returns>The Names of the attributes that can be monitored</returns>
-    public IEnumerable<string> GetReadableAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         // Lists both names, but CheckInternalData lets only EditModeState be subscribed, so
         // subscribing to SystemId throws.
@@ -155,46 +156,44 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// <param name="callback">callback to consume states</param>
     /// <param name="state">async state</param>
     /// <returns>IAsyncResult</returns>
-    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest context, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration context, AsyncCallback callback, object state)
     {
         // Validation runs before the event handler is attached, so a rejected attribute leaves the
         // node unchanged.
-        CheckInternalData(context.AttributeIdentifier, node);
+        CheckInternalData(context.GetNodeAttribute(), node);
 
-        ((ConfigurationNode2)node).PropertyChanged += this.AccessControlNodePropertyChanged;
+        ((IEditableNode)node).AddEditModeChanged(this.AccessControlNodePropertyChanged);
 
         // The entry keeps the publisher, node id and publish state so the change handler can
         // publish without the original request.
-        var publishingSubscription = new SubscriptionId(context.OutBoundSubscriptionId);
+        var publishingSubscription = new SubscriptionId(context.GetSystemId());
 
         SubscriptionEntry newHandler = new SubscriptionEntry
         {
             Subscription = publishingSubscription,
-            Tag = context.Publisher,
-            Node = node.Id,
-            Value = context.PublishState,
+            Tag = context.GetPublishing(),
+            Node = node.NodeId,
+            Value = context.GetTag(),
         };
 
         // Entries are never de-duplicated; two subscriptions for the same node make the change
         // handler's Single call throw.
         this.publishingSubscriptions.Add(newHandler);
 
-        IResultItem subscriptionResult = new SubscriptionIdList { Subscriptions = new List<SubscriptionId> { publishingSubscription } };
+        var subscriptionResult = new SubscriptionSet();
+        subscriptionResult.SetSubscriptionIds(new List<SubscriptionId> { publishingSubscription });
 
         // create the publish handler according to the requested transport
-        IPublishHandler handler = this.publishHandlerFactory.CreateHandler(typeof(PublishHandler), context.Transport);
+        IAttributeUpdater handler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context.GetCallContext());
 
-        var multipleMonitoringResults = new SubscribeResult2
-        {
-            Status = new Status(),
-            Request = new WriteRequest
-            {
-                SubscribeResult = subscriptionResult,
-                Handler = handler,
-            },
-        };
+        var request = new OperationState();
+        request.SetResponse(subscriptionResult);
+        request.SetRequest(handler);
+        var multipleMonitoringResults = new StatusEntry();
+        multipleMonitoringResults.SetStatus(new Status());
+        multipleMonitoringResults.SetState(request);
 
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
         asyncResult.SetAsCompleted(multipleMonitoringResults, null, true);
         return asyncResult;
     }
@@ -203,10 +202,10 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// ends asynchronous subscribe call.
     /// <param name="asyncResult"></param>
     /// </summary>
-    /// <returns>SubscribeResult2</returns>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    /// <returns>StatusEntry</returns>
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
@@ -219,11 +218,11 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// <param name="callback">callback to be called after operation is completed</param>
     /// <param name="state">state object</param>
     /// <returns>IAsyncResult</returns>
-    public IAsyncResult BeginUnsubscribe(INode node, string attributeIdentifier, WriteRequest subscription, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeIdentifier, OperationState subscription, CallContext context, AsyncCallback callback, object state)
     {
         // Read before validation, so a null subscription or result fails here even for an invalid
         // attribute.
-        var subscriptions = subscription.SubscribeResult.SubscriptionId.ToList();
+        var subscriptions = subscription.GetResponse().GetSubscriptionIds().ToList();
 
         CheckInternalData(attributeIdentifier, node);
 
@@ -246,11 +245,13 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
             // A match clears every subscription entry, not only the matched one, and detaches the
             // handler only from this node.
             this.publishingSubscriptions.Clear();
-            ((ConfigurationNode2)accessControlNode).PropertyChanged -= this.AccessControlNodePropertyChanged;
+            ((IEditableNode)accessControlNode).RemoveEditModeChanged(this.AccessControlNodePropertyChanged);
 
             var status = new Status();
-            var asyncResult = new AsyncResult<WriteResult>(callback, state);
-            asyncResult.SetAsCompleted(new WriteResult { Status = status }, null, true);
+            var asyncResult = new AsyncResult<StatusHolder>(callback, state);
+            var unsubscribed = new StatusHolder();
+            unsubscribed.SetStatus(status);
+            asyncResult.SetAsCompleted(unsubscribed, null, true);
             return asyncResult;
         }
 
@@ -258,8 +259,10 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
         // WriteResult.
         var notFoundStatus = new Status(StatusCodes.InformationModelStatus.FdiMonitorMultipleProviderSubscriptionNotFound, default(StatusType), false);
 
-        var notFoundAsyncResult = new AsyncResult<WriteResult>(callback, state);
-        notFoundAsyncResult.SetAsCompleted(new WriteResult { Status = notFoundStatus }, null, true);
+        var notFoundAsyncResult = new AsyncResult<StatusHolder>(callback, state);
+        var notFound = new StatusHolder();
+        notFound.SetStatus(notFoundStatus);
+        notFoundAsyncResult.SetAsCompleted(notFound, null, true);
 
         return notFoundAsyncResult;
     }
@@ -269,9 +272,9 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// </summary>
     /// <param name="asyncResult">The Status</param>
     /// <returns>WriteResult</returns>
-    public WriteResult EndUnsubscribe(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     #endregion - IAttributeReader Implementation -
@@ -293,7 +296,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
             default:
                 if (!string.IsNullOrEmpty(monitorAttribute))
                 {
-                    throw new ArgumentException(string.Format("Attribute {0} does not exists for the AccessControlAttributeProvider for node {1}", monitorAttribute, node.GetId()));
+                    throw new ArgumentException(string.Format("Attribute {0} does not exists for the AccessControlAttributeProvider for node {1}", monitorAttribute, node.NodeId));
                 }
 
                 throw new ArgumentException(string.Format("Attribute can not be null or empty"));
@@ -305,14 +308,14 @@ public class AccessControlAttributeProvider : IAttributeProvider, IAttributeRead
     /// </summary>
     /// <param name="sender">sender of the event</param>
     /// <param name="input">change arguments</param>
-    private void AccessControlNodePropertyChanged(object sender, ChangeEventArgs<ConfigurationNode2> input)
+    private void AccessControlNodePropertyChanged(object sender, ValueEventArgs<IEditableNode> input)
     {
         // The sender must be an INode, since its Id is used to find the matching subscription.
         var senderNode = (INode)sender;
 
         // Single throws when there is no entry for this node or more than one, so the null check
         // below never sees null.
-        var current = this.publishingSubscriptions.Single(s => s.Node == senderNode.Id);
+        var current = this.publishingSubscriptions.Single(s => s.Node == senderNode.NodeId);
 
         if (current != null)
         {

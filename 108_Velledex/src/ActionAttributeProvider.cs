@@ -22,13 +22,13 @@ using ConfigurationReference = Velledex.CCS.Configuration.Interfaces.Items.Refer
 /// <summary>
 /// Abstract base class for FDI Action attribute providers.
 /// </summary>
-public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttributeProvider, IAttributeReader
+public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttributeProvider, ISubscriptionProvider
 {
     /// <summary>
     /// Receives an access key entry for each action found during a read, keyed by the node that was
     /// read.
     /// </summary>
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
 
     /// <summary>
     /// Holds exactly one name, set in the constructor, so readable and writable lists are the same
@@ -57,7 +57,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// <param name="attribute"></param>
     /// <param name="knownAttributes"></param>
     /// <param name="actionType"></param>
-    protected ActionAttributeProvider(IUidContext uidContext, IPublishHandlerFactory publishFactory, ILogger logger, String attribute, AttributeKeyword knownAttributes, ActionTypeEnum actionType)
+    protected ActionAttributeProvider(IReferenceStore uidContext, IPublishHandlerFactory publishFactory, ILogger logger, String attribute, AttributeKeyword knownAttributes, ActionTypeEnum actionType)
         : base(logger)
     {
         this.uidContext = uidContext;
@@ -198,7 +198,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// <param name="callback"></param>
     /// <param name="state"></param>
     /// <returns></returns>
-    public IAsyncResult BeginSubscribeAttribute(INode node, SubscribeRequest subscribeRequest, AsyncCallback callback, Object state)
+    public IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, Object state)
     {
         // Throws for any attribute other than this provider's before a subscription is started.
         this.PrepareUnsubscribe(subscribeRequest.GetAttributeName(), node);
@@ -209,8 +209,8 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
         if (nodeHandle != null && nodeHandle.IsInHiveRootOrRegion())
         {
             // FDI specification: This AttributeProvider cannot handle hive nodes (and hivesub nodes)
-            AsyncResult<SubscribeResult2> result = new AsyncResult<SubscribeResult2>(callback, state);
-            var notSupportedResult = new SubscribeResult2();
+            AsyncResult<StatusEntry> result = new AsyncResult<StatusEntry>(callback, state);
+            var notSupportedResult = new StatusEntry();
             notSupportedResult.SetStatus(new Status(StatusCodes.CommonStatus.CommonBadNotSupported, StatusType.Success, false));
             notSupportedResult.SetWriteRequest(null);
             result.SetAsCompleted(notSupportedResult, null, true);
@@ -228,10 +228,10 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
                                 subscribeRequest.GetCallerToken(),
                                 subscribeRequest.GetNotificationsCallback());
 
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
         // The state carries the outer result, the node and the specifier so the callback can
         // finish the subscription and find the publish context.
-        var myState = new Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier>(asyncResult, configurationReferenceNode, sSpecifier);
+        var myState = new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier>(asyncResult, configurationReferenceNode, sSpecifier);
         ((IConfigurationNode)configurationReferenceNode).GetSubscriber().BeginSubscribeCollectionChange(sSpecifier, this.SubscribeCallback, myState);
 
         return asyncResult;
@@ -248,11 +248,11 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
         {
             // Any failure here, including a bad state cast, is only logged by the outer catch, and
             // then the outer result is never completed.
-            var state = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
+            var state = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
             var parentAsyncResult = state.Item1;
             var configurationReferenceNode = state.Item2;
 
-            SubscribeResult2 finalResult;
+            StatusEntry finalResult;
             try
             {
                 var subscribeResult = ((IConfigurationNode)configurationReferenceNode).GetSubscriber().EndSubscribeAttribute(asyncResult);
@@ -260,27 +260,27 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
                 // publish handler; otherwise the inner status is passed on unchanged.
                 if (subscribeResult.Status.IsSuccessful)
                 {
-                    var subscriptionIds = new SubscriptionIdList();
+                    var subscriptionIds = new SubscriptionSet();
                     subscriptionIds.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
                     var temp = this.publishFactory.GetPublishHandler(typeof(PublishHandler), state.Item3.Context);
 
-                    finalResult = new SubscribeResult2();
+                    finalResult = new StatusEntry();
                     finalResult.SetStatus(new Status(null, StatusType.Success, subscribeResult.Status, true));
-                    var request = new WriteRequest();
+                    var request = new OperationState();
                     request.SetResultItem(subscriptionIds);
                     request.SetPublishHandler(temp);
                     finalResult.SetWriteRequest(request);
                 }
                 else
                 {
-                    finalResult = new SubscribeResult2();
+                    finalResult = new StatusEntry();
                     finalResult.SetStatus(subscribeResult.Status);
                     finalResult.SetWriteRequest(null);
                 }
             }
             catch (Exception ex)
             {
-                finalResult = new SubscribeResult2();
+                finalResult = new StatusEntry();
                 // An exception from the subscriber is turned into a failed status so the caller
                 // still sees completion rather than waiting.
                 finalResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnheldException, StatusType.Success, false));
@@ -310,9 +310,9 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// </summary>
     /// <param name="asyncResult"></param>
     /// <returns></returns>
-    public SubscribeResult2 EndSubscribeAttribute2(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribeAttribute2(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     #region Helpers

@@ -14,9 +14,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class ActionReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext _packageCollectionService;
+    private readonly IReferenceStore _packageCollectionService;
 
-    public ActionReferenceProvider(IUidContext packageCollectionService)
+    public ActionReferenceProvider(IReferenceStore packageCollectionService)
     {
         _packageCollectionService = packageCollectionService;
     }
@@ -31,19 +31,19 @@ public class ActionReferenceProvider : IReferenceProvider
         var topologyElementNode = (IConfigurationReferenceNode) sourceNode;
         validRefInfo = null;
 
-        if (_packageCollectionService.GetActionReference(sourceNode.GetSystemId(), targetBrowseName, out var reference))
+        if (_packageCollectionService.TryGetReference(sourceNode.NodeId, targetBrowseName, out var reference))
         {
             var action = reference as AccessKeyItem;
             if (action != null)
             {
                 validRefInfo = ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(
-                    action.GetActionId(),
-                    topologyElementNode.GetFdiCommNodeTypeName(),
-                    topologyElementNode.GetDeviceType(),
+                    action.Item,
+                    topologyElementNode.ConfigurationManager,
+                    topologyElementNode.AccessControlNode,
                     action.GetName(),
                     new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
-                    topologyElementNode.GetDdDeviceIdentity(),
-                    action.GetPackageId());
+                    topologyElementNode.WorkspaceHandle,
+                    action.ActionType);
                 status = new Status(null, StatusType.Good, true);
             }
         }
@@ -55,20 +55,20 @@ public class ActionReferenceProvider : IReferenceProvider
     {
         var topologyElementNode = (IConfigurationReferenceNode)sourceNode;
         var refInfos = new List<ReferenceInfo>();
-        foreach (var action in _packageCollectionService.GetActionReferences(sourceNode.GetSystemId()))
+        foreach (var action in _packageCollectionService.GetReferencesById(sourceNode.NodeId))
         {
             // Items that are not AccessKeyItem are skipped without notice, as in the single
             // lookup.
             if (action is AccessKeyItem actionReference)
             {
                 var refInfo = ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(
-                    actionReference.GetActionId(),
-                    topologyElementNode.GetFdiCommNodeTypeName(),
-                    topologyElementNode.GetDeviceType(),
+                    actionReference.Item,
+                    topologyElementNode.ConfigurationManager,
+                    topologyElementNode.AccessControlNode,
                     actionReference.GetName(),
                     new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
-                    topologyElementNode.GetDdDeviceIdentity(),
-                    actionReference.GetPackageId());
+                    topologyElementNode.WorkspaceHandle,
+                    actionReference.ActionType);
                 if (filter.Validate(refInfo))
                     refInfos.Add(refInfo);
             }

@@ -41,9 +41,9 @@ public class ActionTypeAttributeProvider : IAttributeProvider
 
         try
         {
-            // Assumes the read specifier implements IActionTypeProvider. A failed cast is caught
+            // Assumes the node implements IActionTypeProvider. A failed cast is caught
             // by the general handler and reported as a Bad status.
-            var actionTypeProvider = (IActionTypeProvider) internalReadSpecifier.GetReadSpecifier();
+            var actionTypeProvider = (IActionTypeProvider) internalReadSpecifier.Node;
 
             attributeReadResults.Add(new AttributeReadResult()
             {

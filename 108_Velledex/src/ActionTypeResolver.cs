@@ -19,13 +19,13 @@ public class ActionTypeResolver : IActionTypeReader
         _parentNames = new List<string> { "Menu", "Window", "Group", "Page", "Dialog", "Table", "Link" };
         _actionTypes = new Dictionary<string, ActionTypeEnum>
         {
-            { "PreReadActions", ActionTypeEnum.PreRead },
-            { "PostReadActions", ActionTypeEnum.PostRead },
+            { "PreReadActions", ActionTypeEnum.PreReadActions },
+            { "PostReadActions", ActionTypeEnum.PostReadActions },
             { "PreEditActions", ActionTypeEnum.PreEdit },
             { "PostEditActions", ActionTypeEnum.PostEdit },
-            { "RefreshActions", ActionTypeEnum.Refresh },
-            { "InitActions", ActionTypeEnum.Init },
-            { "ExitActions", ActionTypeEnum.Exit }
+            { "RefreshActions", ActionTypeEnum.RefreshActions },
+            { "InitActions", ActionTypeEnum.InitActions },
+            { "ExitActions", ActionTypeEnum.ExitActions }
         };
         _logger = logger;
     }

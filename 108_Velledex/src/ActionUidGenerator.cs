@@ -71,7 +71,7 @@ public class ActionUidGenerator : IKeywordApplier
                 
             // Recorded before the children are walked, so the dependency is kept even if a child
             // writer later throws.
-            a_Layout.AddMember(new AttributeRequest(keyword, a_Reference.Identifier));
+            a_Layout.Add(new AttributeRequest(keyword, a_Reference.Identifier));
 
             propertyEnumerator = properties.GetEnumerator();
             try
@@ -84,7 +84,7 @@ public class ActionUidGenerator : IKeywordApplier
                     if (!(property.DdItem is DdAction))
                         continue;
 
-                    _ddElementWriterFactory.GetDdElementWriter(property.DdItem).RetrieveUidLayout(a_ParentLayout, actionsElement, property, a_Context, ref a_Layout);
+                    _ddElementWriterFactory.GetDdElementWriter(property.DdItem).WriteElement(a_ParentLayout, actionsElement, property, a_Context, ref a_Layout);
                 }
             }
             finally
@@ -104,7 +104,7 @@ public class ActionUidGenerator : IKeywordApplier
         }
         catch (Exception ex)
         {
-            var status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.GENERAL_EXCEPTION, StatusType.COR, false);
+            var status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.ExceptionThrown, StatusType.COR, false);
             _statusXmlFactory.AddStatus(actionsElement, "AttributeStatus", status);
             var logEntry = new LogEntry("Unhandled exception occurred while generating UID for Actions", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("GeneratorService", this);

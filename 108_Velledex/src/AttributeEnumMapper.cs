@@ -13,14 +13,14 @@ public class AttributeEnumMapper : AttributeMapperBase
 	{
 		// Each name must appear once in each table; the two tables are kept as exact inverses, so
 		// adding a name means adding it to both.
-		this.StringToEnumAttributeMapping.Add("ListOfRanges", AttributeNameEnum.ListOfRanges);
+		this.StringToEnumAttributeMapping.Add("ListOfRanges", AttributeNameEnum.MinMaxValues);
 		this.StringToEnumAttributeMapping.Add("DisplayFormat", AttributeNameEnum.DisplayFormat);
 		this.StringToEnumAttributeMapping.Add("EditFormat", AttributeNameEnum.EditFormat);
-		this.StringToEnumAttributeMapping.Add("UnscaledListOfRanges", AttributeNameEnum.UnscaledListOfRanges);
+		this.StringToEnumAttributeMapping.Add("UnscaledListOfRanges", AttributeNameEnum.UnscaledMinMaxValues);
 
-		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.ListOfRanges, "ListOfRanges");
+		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.MinMaxValues, "ListOfRanges");
 		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.DisplayFormat, "DisplayFormat");
 		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.EditFormat, "EditFormat");
-		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledListOfRanges, "UnscaledListOfRanges");
+		this.EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledMinMaxValues, "UnscaledListOfRanges");
 	}
 }

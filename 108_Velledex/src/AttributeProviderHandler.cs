@@ -46,7 +46,7 @@ public class AttributeProviderHandler
 		}
 		if (!availableAttributes.Contains(attribute))
 		{
-			throw new ArgumentException($"Attribute {attribute} doesn't exist for the IMS attribute provider for node {node.v()}");
+			throw new ArgumentException($"Attribute {attribute} doesn't exist for the IMS attribute provider for node {node.BrowsePath}");
 		}
 	}
 
@@ -63,74 +63,74 @@ public class AttributeProviderHandler
 		}
 	}
 
-	public static Reference ResolveAttributeReference(IConfigurationNode node, IUidContext uidContext, ConfigurationReference reference, CallContext context)
+	public static Reference ResolveAttributeReference(IConfigurationNode node, IReferenceStore uidContext, ConfigurationReference reference, CallContext context)
 	{
 		// The identifier is cast without a check; a reference whose identifier is not an attribute
 		// access identifier throws InvalidCastException here.
 		string text = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
-		MemberReferenceItem actionHandler = new MemberReferenceItem(text, reference, node.ai());
+		MemberReferenceItem actionHandler = new MemberReferenceItem(text, reference, node.WorkspaceHandle);
 		// The member reference is registered with the uid context before the reference is looked
 		// up by the same key string.
-		uidContext.ew(node, actionHandler);
+		uidContext.AddReference(node, actionHandler);
 		return node.GetReference(text, context);
 	}
 
-	public static AsyncResult<SubscribeResult2> BeginReadAttribute(SubscribeRequest request, AttributeReadInfo readInfo, WorkspaceHandle workspace, IConfigurationManager configurationManager, IPublishHandlerFactory publishHandlerFactory, AsyncCallback callback, object state)
+	public static AsyncResult<StatusEntry> BeginReadAttribute(NodeConfiguration request, AttributeReadInfo readInfo, WorkspaceHandle workspace, IConfigurationManager configurationManager, IPublishHandlerFactory publishHandlerFactory, AsyncCallback callback, object state)
 	{
-		SubscribeResult2 result;
+		StatusEntry result;
 		SubscriptionRegistry registry = new SubscriptionRegistry();
-		Status attributeStatus = SubscribeAttributes(workspace, configurationManager, request, readInfo.h(), ref registry);
+		Status attributeStatus = SubscribeAttributes(workspace, configurationManager, request, readInfo.GetAttributes(), ref registry);
 		if (!attributeStatus.IsSuccessful)
 		{
 			// A failure rolls back every subscription recorded so far before reporting; items kept
 			// only as read-only keys hold no subscription id and need no undo.
-			result = CreateReadResult(CombineFailure(attributeStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+			result = CreateReadResult(CombineFailure(attributeStatus, UnsubscribeAll(configurationManager, registry.GetSubscriptionIds(), request.GetCallContext())));
 		}
 		else
 		{
-			Status collectionStatus = SubscribeCollections(workspace, configurationManager, request, readInfo.g(), ref registry);
+			Status collectionStatus = SubscribeCollections(workspace, configurationManager, request, readInfo.GetCollections(), ref registry);
 			if (!collectionStatus.IsSuccessful)
 			{
-				result = CreateReadResult(CombineFailure(collectionStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+				result = CreateReadResult(CombineFailure(collectionStatus, UnsubscribeAll(configurationManager, registry.GetSubscriptionIds(), request.GetCallContext())));
 			}
 			else
 			{
 				// The moniker and value steps run only after attribute and collection
 				// subscriptions succeeded; on failure here the registry already holds their ids,
 				// so UnsubscribeAll rolls back every stage done so far, not just this one.
-				Status thirdStatus = Subscribe(workspace, configurationManager, request, readInfo.f(), ref registry);
+				Status thirdStatus = Subscribe(workspace, configurationManager, request, readInfo.GetMonikers(), ref registry);
 				if (!thirdStatus.IsSuccessful)
 				{
-					result = CreateReadResult(CombineFailure(thirdStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+					result = CreateReadResult(CombineFailure(thirdStatus, UnsubscribeAll(configurationManager, registry.GetSubscriptionIds(), request.GetCallContext())));
 				}
 				else
 				{
-					Status fourthStatus = Subscribe(workspace, configurationManager, request, readInfo.e(), ref registry);
+					Status fourthStatus = Subscribe(workspace, configurationManager, request, readInfo.GetValues(), ref registry);
 					if (!fourthStatus.IsSuccessful)
 					{
-						result = CreateReadResult(CombineFailure(fourthStatus, UnsubscribeAll(configurationManager, registry.SubscriptionIds(), request.k())));
+						result = CreateReadResult(CombineFailure(fourthStatus, UnsubscribeAll(configurationManager, registry.GetSubscriptionIds(), request.GetCallContext())));
 					}
 					else
 					{
-						result = CreatePublishResult(publishHandlerFactory, registry, request.k());
+						result = CreatePublishResult(publishHandlerFactory, registry, request.GetCallContext());
 					}
 				}
 			}
 		}
 		// All work is done synchronously above, so the async result is completed at once with
 		// completedSynchronously set to true before the caller sees it.
-		AsyncResult<SubscribeResult2> asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+		AsyncResult<StatusEntry> asyncResult = new AsyncResult<StatusEntry>(callback, state);
 		asyncResult.SetAsCompleted(result, null, true);
 		return asyncResult;
 	}
 
-	public static SubscribeResult2 CreateReadResult(Status status)
+	public static StatusEntry CreateReadResult(Status status)
 	{
-		SubscribeResult2 result = new SubscribeResult2();
-		result.c(status);
+		StatusEntry result = new StatusEntry();
+		result.SetStatus(status);
 		// A failed read carries no write request, so callers must check the status before using
 		// it.
-		result.c((WriteRequest)null);
+		result.SetState((OperationState)null);
 		return result;
 	}
 
@@ -155,12 +155,12 @@ public class AttributeProviderHandler
 		return new Status(null, StatusType.Global, true);
 	}
 
-	private static Status SubscribeAttributes(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, IEnumerable<AttributeFailure> attributes, ref SubscriptionRegistry registry)
+	private static Status SubscribeAttributes(WorkspaceHandle workspace, IConfigurationManager configurationManager, NodeConfiguration request, IEnumerable<AttributeFailure> attributes, ref SubscriptionRegistry registry)
 	{
 		Status result = new Status(null, StatusType.Global, true);
 		foreach (AttributeFailure current in attributes)
 		{
-			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeAttribute(new SubscribeAttributeSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k()), configurationManager);
+			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeAttribute(new SubscribeAttributeSpecifier(request.GetSystemId(), current.GetMonikerData(), workspace, current.GetQualifier(), request.GetIndex(), request.GetPublishing(), request.GetTag(), request.GetCallContext()), configurationManager);
 			if (subscribeResult.Status.IsSuccessful)
 			{
 				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
@@ -180,12 +180,12 @@ public class AttributeProviderHandler
 		return result;
 	}
 
-	private static Status SubscribeCollections(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, IEnumerable<AttributeRequest> collections, ref SubscriptionRegistry registry)
+	private static Status SubscribeCollections(WorkspaceHandle workspace, IConfigurationManager configurationManager, NodeConfiguration request, IEnumerable<AttributeRequest> collections, ref SubscriptionRegistry registry)
 	{
 		Status result = new Status(null, StatusType.Global, true);
 		foreach (AttributeRequest current in collections)
 		{
-			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeCollectionChange(new SubscribeCollectionChangeSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k()), configurationManager);
+			SubscribeResult subscribeResult = ConfigurationSynchronousWrapper.SubscribeCollectionChange(new SubscribeCollectionChangeSpecifier(request.GetSystemId(), current.GetMonikerData(), workspace, current.GetQualifier(), request.GetIndex(), request.GetPublishing(), request.GetTag(), request.GetCallContext()), configurationManager);
 			if (subscribeResult.Status.IsSuccessful)
 			{
 				registry.Subscriptions.Add(current, subscribeResult.SubscriptionId);
@@ -203,15 +203,15 @@ public class AttributeProviderHandler
 		return result;
 	}
 
-	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, List<IMonikerSubscription> monikers, ref SubscriptionRegistry registry)
+	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, NodeConfiguration request, List<IMonikerSubscription> monikers, ref SubscriptionRegistry registry)
 	{
 		Status result = new Status(null, StatusType.Global, true);
 		foreach (IMonikerSubscription current in monikers)
 		{
-			SubscribeTranslateMonikerSpecifier specifier = new SubscribeTranslateMonikerSpecifier(request.n(), current.c(), workspace, current.d(), request.l(), request.j(), request.i(), request.k());
+			SubscribeTranslateMonikerSpecifier specifier = new SubscribeTranslateMonikerSpecifier(request.GetSystemId(), current.GetMonikerData(), workspace, current.GetQualifier(), request.GetIndex(), request.GetPublishing(), request.GetTag(), request.GetCallContext());
 			// The begin call gets an empty callback and the end call blocks until the result is
 			// ready, so this step runs synchronously like the wrapper calls above.
-			SubscribeResult subscribeResult = configurationManager.EndSubscribeModifiedVarList(configurationManager.BeginSubscribeTranslateMoniker(specifier, delegate
+			SubscribeResult subscribeResult = configurationManager.EndSubscribeTranslateMoniker(configurationManager.BeginSubscribeTranslateMoniker(specifier, delegate
 			{
 			}, null));
 			if (subscribeResult.Status.IsSuccessful)
@@ -231,12 +231,12 @@ public class AttributeProviderHandler
 		return result;
 	}
 
-	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, SubscribeRequest request, List<IValueSubscription> values, ref SubscriptionRegistry registry)
+	private static Status Subscribe(WorkspaceHandle workspace, IConfigurationManager configurationManager, NodeConfiguration request, List<IValueSubscription> values, ref SubscriptionRegistry registry)
 	{
 		Status result = new Status(null, StatusType.Global, true);
 		foreach (IValueSubscription current in values)
 		{
-			SubscribeValueSpecifier specifier = new SubscribeValueSpecifier(request.n(), current.b(), workspace, request.l(), request.j(), request.i(), request.k());
+			SubscribeValueSpecifier specifier = new SubscribeValueSpecifier(request.GetSystemId(), current.GetMonikerData(), workspace, request.GetIndex(), request.GetPublishing(), request.GetTag(), request.GetCallContext());
 			// Same synchronous begin/end pairing as for monikers.
 			SubscribeResult subscribeResult = configurationManager.EndSubscribeValue(configurationManager.BeginSubscribeValue(specifier, delegate
 			{
@@ -258,17 +258,17 @@ public class AttributeProviderHandler
 		return result;
 	}
 
-	private static SubscribeResult2 CreatePublishResult(IPublishHandlerFactory publishHandlerFactory, SubscriptionRegistry registry, CallContext context)
+	private static StatusEntry CreatePublishResult(IPublishHandlerFactory publishHandlerFactory, SubscriptionRegistry registry, CallContext context)
 	{
-		IPublishHandler item = publishHandlerFactory.ki(typeof(PublishActivity), context);
-		SubscribeResult2 result = new SubscribeResult2();
-		result.c(new Status(null, StatusType.Global, true));
-		WriteRequest writeRequest = new WriteRequest();
+		IAttributeUpdater item = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context);
+		StatusEntry result = new StatusEntry();
+		result.SetStatus(new Status(null, StatusType.Global, true));
+		OperationState writeRequest = new OperationState();
 		// The publish result carries the registry of both live subscriptions and read-only keys,
 		// together with the publish handler.
-		writeRequest.d(registry);
-		writeRequest.d(item);
-		result.c(writeRequest);
+		writeRequest.SetResponse(registry);
+		writeRequest.SetRequest(item);
+		result.SetState(writeRequest);
 		return result;
 	}
 

@@ -12,10 +12,10 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public class AxisReferenceWriter : IElementUpdater
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IStatusXmlFactory _statusXmlFactory;
 
-    public AxisReferenceWriter(IUidContext uidContext, IStatusXmlFactory statusXmlFactory)
+    public AxisReferenceWriter(IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory)
     {
         _uidContext = uidContext;
         _statusXmlFactory = statusXmlFactory;
@@ -37,11 +37,11 @@ public class AxisReferenceWriter : IElementUpdater
             // The index is dropped, so indexed identifiers map to the same axis name.
             axisName = ((IFilterableDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyWithoutIndexAsString();
 
-            accessEntry = new AttributeAccessEntry(reference, ((IConfigurationNode)nodeContext.UidNode()).DeviceTypeInstanceGuid(), axisName);
+            accessEntry = new AttributeAccessEntry(reference, ((IConfigurationNode)nodeContext.UidNode).WorkspaceHandle, axisName);
             // Must happen before GetReference, which resolves the reference by the same axisName.
-            _uidContext.AddEntry((INode)nodeContext.UidNode(), accessEntry);
+            _uidContext.AddReference((INode)nodeContext.UidNode, accessEntry);
 
-            referenceNodeId = ((INode)nodeContext.UidNode()).GetReference(axisName, nodeContext.CallContext()).Target.NodeId;
+            referenceNodeId = ((INode)nodeContext.UidNode).GetReference(axisName, nodeContext.CallContext).Target.NodeId;
 
             xItem.Add(new XAttribute("NodeId", referenceNodeId));
 

@@ -46,7 +46,7 @@ public class BlockAttributeProvider : IAttributeProvider
 		var attributeResults = new List<AttributeReadResult>();
 
 		// An empty attribute list gives a completed result holding no entries.
-		foreach (var attribute in internalReadSpecifier.Attributes)
+		foreach (var attribute in internalReadSpecifier.AttributeNames)
 		{
 			// One bad name aborts the whole read by throwing, so no partial results are returned
 			// for the other names.
@@ -71,7 +71,7 @@ public class BlockAttributeProvider : IAttributeProvider
 					value = blockNode.BlockReference.BlockType;
 					break;
 				default:
-					throw new System.ArgumentException(string.Format("Attribute {0} does exists for the Block attribute provider for node {1}", attribute, internalReadSpecifier.Node.NodeId()));
+					throw new System.ArgumentException(string.Format("Attribute {0} does exists for the Block attribute provider for node {1}", attribute, internalReadSpecifier.Node.NodeId));
 			}
 
 			result.AttributeName = attribute;

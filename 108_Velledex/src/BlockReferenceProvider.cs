@@ -66,7 +66,7 @@ public class BlockReferenceProvider : IReferenceProvider
         {
             // A failed block-set read is thrown with its original status, so no partial list is
             // ever returned.
-            throw new StatusException(getBlockSetResult.Status, $"Bad status attempting to BeginGetBlockSet for Node {sourceNode.GetBrowseName()}, with status {getBlockSetResult.Status}");
+            throw new StatusException(getBlockSetResult.Status, $"Bad status attempting to BeginGetBlockSet for Node {sourceNode.BrowseName}, with status {getBlockSetResult.Status}");
         }
 
         referenceInfos = new List<ReferenceInfo>();
@@ -105,11 +105,11 @@ public class BlockReferenceProvider : IReferenceProvider
         // reference itself travels under "ConfigurationReference".
         var childData = new Dictionary<string, object>
         {
-            { "ViewNodeKey", setNode.GetNodeContext().GetViewNodeKey() },
-            { "WorkspaceId", setNode.GetNodeContext().GetWorkspaceId() },
+            { "ViewNodeKey", setNode.TopologyElementNode.View },
+            { "WorkspaceId", setNode.TopologyElementNode.WorkspaceHandle },
             { "ConfigurationReference", blockReference },
-            { "ConfigurationManager", setNode.GetNodeContext().GetViewNodeKey().GetConfigurationManager() },
-            { "AccessControlNode", setNode.GetNodeContext().GetViewNodeKey().GetAccessControlNode() }};
+            { "ConfigurationManager", setNode.TopologyElementNode.View.ConfigurationManager },
+            { "AccessControlNode", setNode.TopologyElementNode.View.AccessControlNode }};
 
         var childRefInfo = new ReferenceInfo(referenceType,
             new NodeInfo(type, blockBrowseName, new BlockType(), childData));

@@ -36,7 +36,7 @@ public class BookmarkAttributeProvider : IAttributeProvider
 		IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)bookmarkable;
 		string text;
 		// A failing lookup is reported through the result status, not thrown.
-		Status status = this._uidAttributeWriter.GetBookmark(bookmarkable.Uid, referenceNode.Reference.DdItem.GetType(), referenceNode.Reference.Identifier, out text);
+		Status status = this._uidAttributeWriter.BuildBookmarkXml(bookmarkable.BookmarkGeneratorType, referenceNode.ConfigurationReference.DdItem.GetType(), referenceNode.ConfigurationReference.Identifier, out text);
 		AttributeReadResult attributeReadResult = new AttributeReadResult
 		{
 			AttributeName = "Bookmark",

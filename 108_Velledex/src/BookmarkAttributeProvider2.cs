@@ -1,3 +1,4 @@
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -26,13 +27,13 @@ public class BookmarkAttributeProvider2 : IAttributeProvider
    {
       var results = new List<AttributeReadResult>();
       AttributeProviderHandler.VisitAttributeNames(
-         internalReadSpecifier.d(),
-         internalReadSpecifier.e(),
+         internalReadSpecifier.AttributeNames,
+         internalReadSpecifier.Node,
          supportedAttributes);
       // The cast assumes the read specifier's node is an IUidSourceNode; any other node type
       // throws here, outside the try, so no error result is produced.
-      var node = (IUidSourceNode)internalReadSpecifier.e();
-      var context = new NodeContext(node, internalReadSpecifier.c(), internalReadSpecifier.a());
+      var node = (IUidSourceNode)internalReadSpecifier.Node;
+      var context = new NodeContext((ConfigNodeAdapter)node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
       try
       {
          results.Add(
@@ -40,7 +41,7 @@ public class BookmarkAttributeProvider2 : IAttributeProvider
             {
                AttributeName = "GetBookmark",
                AttributeValue = CreateBookmark(node, context),
-               Status = new Velledex.CCS.Common.Status.Status(null, StatusType.Good, skipProcessingOutOfProcessException: true)
+               Status = new Velledex.CCS.Common.Status.Status(null, StatusType.Good, isSuccessful: true)
             });
       }
       catch (StatusException exception)
@@ -56,7 +57,7 @@ public class BookmarkAttributeProvider2 : IAttributeProvider
                               StatusCodes.InformationModelStatus.UserInterfaceDefinitionInternalError,
                               StatusType.Good,
                               exception.Status,
-                              skipProcessingOutOfProcessException: false)
+                              isSuccessful: false)
             });
          var entry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry("Status Exception generating User Interface Definition.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
          ((IDictionary<string, object>)entry.ExtendedProperties).Add("Exception", exception);
@@ -74,7 +75,7 @@ public class BookmarkAttributeProvider2 : IAttributeProvider
                Status = new Velledex.CCS.Common.Status.Status(
                               StatusCodes.InformationModelStatus.UserInterfaceDefinitionInternalError,
                               StatusType.Good,
-                              skipProcessingOutOfProcessException: false)
+                              isSuccessful: false)
             });
          var entry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry("Exception generating User Interface Definition.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
          ((IDictionary<string, object>)entry.ExtendedProperties).Add("Exception", exception);
@@ -111,10 +112,10 @@ public class BookmarkAttributeProvider2 : IAttributeProvider
    {
       // The writer is looked up from the node and must implement IElementRefUpdater, or the cast
       // throws and the read ends with the internal-error result.
-      var updater = (IElementRefUpdater)elementWriterProvider.GetElementWriter(node.h7());
+      var updater = (IElementRefUpdater)elementWriterProvider.GetElementWriter(node.GeneratorType);
       var root = UidLayoutFactory.CreateRoot();
       var readInfo = new AttributeReadInfo();
-      updater.UpdateElementReference(node, root, node.af(), context, ref readInfo);
+      updater.UpdateElementReference(node, root, ((IConfigurationReferenceNode)node).ConfigurationReference, context, ref readInfo);
       // Serializing the root after the update captures whatever reference the updater wrote into
       // it.
       return root.ToString();

@@ -62,12 +62,12 @@ public class BookmarkSetReferenceProvider : IReferenceProvider
         // The cast throws if the node is not an ITopologyElementNode.
         var topoNode = (ITopologyElementNode)aNode;
 
-        // The element's CollectionName is passed on under the key "WorkspaceId", and its
-        // WorkspaceNodeKey under "ViewNodeKey"; BookmarkSetNode reads these keys.
+        // The element's WorkspaceHandle is passed on under the key "WorkspaceId", and its
+        // View under "ViewNodeKey"; BookmarkSetNode reads these keys.
         var refInfoData = new Dictionary<string, object>
                           {
-                              { "ViewNodeKey",     topoNode.WorkspaceNodeKey },
-                              { "WorkspaceId",     topoNode.CollectionName }
+                              { "ViewNodeKey",     topoNode.View },
+                              { "WorkspaceId",     topoNode.WorkspaceHandle }
                           };
 
         return new Data.ReferenceInfo(new BrowseFiltering.HasComponentPrivate(),

@@ -1,12 +1,12 @@
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
-using Velledex.CCS.Fdi.Core.NamedValueMap.IdentityEntities;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using NamedValueMap = Velledex.CCS.Fdi.Core.NamedValueMap.INamedValueMap;
+using JetBrains.Annotations;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Action = Velledex.CCS.Configuration.Interfaces.Items.DDItem.Action;
 
 using Velledex.CCS.Common.Data;
@@ -21,7 +21,7 @@ using System.Diagnostics.CodeAnalysis;
 /// <summary>
 /// Converts bookmarks of DD items to and from their xml representation.
 /// </summary>
-public class BookmarkXmlConverter : IUidAttributeWriter
+public class BookmarkXmlConverter : IUidAttributeWriter, IConversionSupport
 {
     /// <summary>
     /// These names are written into bookmark XML and looked up again when bookmarks are read.
@@ -177,7 +177,7 @@ public class BookmarkXmlConverter : IUidAttributeWriter
         // Callers must check the status before they use the element, because it is null on every
         // failure path.
         bookmarkData = null;
-        Status status = new Status( StatusCodes.Success, StatusType.Information, true );
+        Status status = new Status( StatusCodes.CommonStatus.Success, StatusType.Information, true );
         try
         {
             // The element has this shape: BookmarkData containing BookmarkVersion "1.0",
@@ -284,11 +284,11 @@ public class BookmarkXmlConverter : IUidAttributeWriter
     /// <param name="bookmark">The bookmark.</param>
     /// <returns>The bookmark information.</returns>
     [NotNull]
-    public BookmarkInfo ParseBookmark( [NotNull] string bookmark )
+    public Reference ParseBookmark( [NotNull] string bookmark )
     {
         // The reference identifier is parsed before the item is created, so failures in the
         // identifier surface first. Each part parses the string again on its own.
-        return new BookmarkInfo( ParseReferenceId( bookmark ), Create( bookmark ) );
+        return new Reference( ParseReferenceId( bookmark ), Create( bookmark ) );
     }
 
     /// <summary>

@@ -8,7 +8,6 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
-using Velledex.CCS.Configuration.Interfaces.Specifiers.DDS;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
@@ -18,18 +17,14 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Velledex.CCS.Common.Status.Attributes;
 using Velledex.CCS.Configuration.Interfaces.Items;
 using Velledex.CCS.Configuration.Interfaces.Results;
-using Velledex.CCS.Configuration.Interfaces.Specifiers.Common;
-using Velledex.CCS.Configuration.Interfaces.Specifiers.Items;
-using Velledex.CCS.Configuration.Interfaces.Specifiers.ReferenceTable;
-using Velledex.CCS.Configuration.Interfaces.Specifiers.UIM;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 /// <summary>
 /// Provider for CanDownload Attribute
 /// </summary>
-public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
+public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionProvider
 {
     /// <summary>
     /// Constant representing name of no_downlod prefix
@@ -80,7 +75,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// This method will return the list of attributes this provider has built in knowledge of how to handle
     /// </summary>
     /// <returns>Attributes which this attribute provider supports</returns>
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         // This advertises CanDownload as writable, but this class has no write method of its own.
         return new List<string>
@@ -299,9 +294,9 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// <param name="callback">callback method to be called after publish is complete</param>
     /// <param name="state">state to be passed to the callback method as state</param>
     /// <returns>async result</returns>
-    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest readSpecifier, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration readSpecifier, AsyncCallback callback, object state)
     {
-        AsyncResult<SubscribeResult2> subscribeCompleteAsyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        AsyncResult<StatusEntry> subscribeCompleteAsyncResult = new AsyncResult<StatusEntry>(callback, state);
 
         ValidateAttributeName(readSpecifier.AttributeName, node);
         IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)node;
@@ -327,7 +322,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
         // once with NoData and an unsuccessful flag, and no publish handler is created.
         if (noDownloadReference == default(Reference))
         {
-            SubscribeResult2 noDownloadCollectionNotFoundResult = new SubscribeResult2();
+            StatusEntry noDownloadCollectionNotFoundResult = new StatusEntry();
             noDownloadCollectionNotFoundResult.Status = new Status(StatusCodes.CommonStatus.NoData, StatusType.Good, false);
             subscribeCompleteAsyncResult.SetAsCompleted(noDownloadCollectionNotFoundResult);
         }
@@ -345,7 +340,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
             referenceNode.ConfigurationManager.BeginSubscribeCollectionChange(
                 specifier,
                 SubscribeCallback,
-                new Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>(
+                new Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>(
                     referenceNode,
                     subscribeCompleteAsyncResult,
                     specifier));
@@ -368,18 +363,18 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// <param name="asyncResult"></param>
     private void SubscribeCallback(IAsyncResult asyncResult)
     {
-        SubscribeResult2 subscribeResult = new SubscribeResult2();
-        Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier> state =
-            (Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
+        StatusEntry subscribeResult = new StatusEntry();
+        Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier> state =
+            (Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
         IConfigurationReferenceNode node = state.Item1;
-        AsyncResult<SubscribeResult2> subscribeCompleteAsyncResult = state.Item2;
+        AsyncResult<StatusEntry> subscribeCompleteAsyncResult = state.Item2;
 
         try
         {
             var noDownloadSubscribeCollectionResult = node.ConfigurationManager.EndSubscribeCollectionChange(asyncResult);
             if (noDownloadSubscribeCollectionResult.Status.IsSuccessful)
             {
-                IResultItem canDownloadSubscription = new SubscriptionIdList()
+                IResultItem canDownloadSubscription = new SubscriptionSet()
                 {
                     SubscriptionIds = new List<SubscriptionId>() { noDownloadSubscribeCollectionResult.SubscriptionId }
                 };
@@ -388,15 +383,15 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
                 // Context can be used here. The cast to SubscribeSpecifier assumes that
                 // SubscribeCollectionChangeSpecifier derives from it.
                 IPublishHandler publishHandler = _publishHandlerFactory.Create(typeof(PublishHandler), ((SubscribeSpecifier)state.Item3).Context);
-                SubscribeResult2 result = new SubscribeResult2();
+                StatusEntry result = new StatusEntry();
                 // The inner collection-change status is wrapped inside a Good status, so that
                 // status stays available to the caller.
                 result.Status = new Status(null, StatusType.Good, noDownloadSubscribeCollectionResult.Status, true);
-                WriteRequest subscribeDetail = new WriteRequest();
+                OperationState subscribeDetail = new OperationState();
                 subscribeDetail.Subscription = canDownloadSubscription;
                 subscribeDetail.PublishHandler = publishHandler;
                 // The publish handler and the single collection-change subscription id travel back
-                // in SubscribeDetail. BeginUnsubscribe3 later expects exactly this one id.
+                // in SubscribeDetail. BeginUnsubscribe later expects exactly this one id.
                 subscribeDetail.ParticipateInBulkSubscribe = false;
                 result.SubscribeDetail = subscribeDetail;
                 subscribeResult = result;
@@ -436,10 +431,10 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// End the Subscribe property for this provider
     /// </summary>
     /// <param name="asyncResult">Async result</param>
-    /// <returns>SubscribeResult2</returns>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    /// <returns>StatusEntry</returns>
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
 
@@ -453,9 +448,9 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// <param name="callback">callback method to be called after publish is complete</param>
     /// <param name="state">state to be passed to the callback method as state</param>
     /// <returns>async result</returns>
-    public IAsyncResult BeginUnsubscribe3(INode node, string attributeName, WriteRequest internalSubscribeProperty, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState internalSubscribeProperty, CallContext context, AsyncCallback callback, object state)
     {
-        AsyncResult<WriteResult> unsubscribeCompleteAsyncResult = new AsyncResult<WriteResult>(callback, state);
+        AsyncResult<StatusHolder> unsubscribeCompleteAsyncResult = new AsyncResult<StatusHolder>(callback, state);
         
         ValidateAttributeName(attributeName, node);
         List<SubscriptionId> canDownloadSubscribedPropertyIds = internalSubscribeProperty.Subscription.SubscriptionIds.ToList();
@@ -474,7 +469,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
         referenceNode.ConfigurationManager.BeginUnsubscribe(
             unsubscribeSpecifier,
             UnsubscribeCallback,
-            new Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>(
+            new Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>(
                 referenceNode,
                 unsubscribeCompleteAsyncResult));
         return unsubscribeCompleteAsyncResult;
@@ -486,11 +481,11 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// <param name="asyncResult"></param>
     private void UnsubscribeCallback(IAsyncResult asyncResult)
     {
-        WriteResult unsubscribeResult = new WriteResult();
-        Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>> state =
-                (Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>)asyncResult.AsyncState;
+        StatusHolder unsubscribeResult = new StatusHolder();
+        Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>> state =
+                (Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
         IConfigurationReferenceNode node = state.Item1;
-        AsyncResult<WriteResult> unsubscribeCompleteAsyncResult = state.Item2;
+        AsyncResult<StatusHolder> unsubscribeCompleteAsyncResult = state.Item2;
 
         try
         {
@@ -534,10 +529,10 @@ public class CanDownloadAttributeProvider : IAttributeProvider, IAttributeReader
     /// End the Unsubscribe for this provider
     /// </summary>
     /// <param name="asyncResult">Async result</param>
-    /// <returns>WriteResult</returns>
-    public WriteResult EndUnsubscribe3(IAsyncResult asyncResult)
+    /// <returns>StatusHolder</returns>
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.CCS.InformationModel.Data.Constants;
+using static Velledex.CCS.InformationModel.Data.Constants;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 
@@ -15,7 +15,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class ChartResourceWriter : IStateWriter, IXmlTransformer
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IStatusXmlFactory translator;
     private readonly ISubUidRules _subUidRules;
     private readonly IUidAttributeWriter _attributeWriter;
@@ -29,7 +29,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
     /// <param name="subUidRules">The sub uid rules.</param>
     /// <param name="attributeWriter">The uid attribute writer.</param>
     /// <param name="logger">The logger.</param>
-    public ChartResourceWriter(IUidContext uidContext, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IUidAttributeWriter attributeWriter, ILogger logger)
+    public ChartResourceWriter(IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IUidAttributeWriter attributeWriter, ILogger logger)
     {
         _uidContext = uidContext;
         translator = statusXmlFactory;
@@ -72,10 +72,10 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         } catch (Exception exception) {
             // Any failure in either build path is replaced by a Bad ElementStatus, so the value
             // element still gets exactly one child.
-            element = translator.CreateStatusElement("ElementStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.InformationModelException, StatusType.Bad, false));
+            element = translator.CreateStatusElement("ElementStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.ResourceFileGenerationFailed, StatusType.Bad, false));
             // The log message reads the system id from the node again, so this line assumes the
             // node is an IConfigurationNode with a device.
-            LogEntry logEntry = new LogEntry(string.Format("Error building XML for Resource File Chart.  SystemId: {0}", ((IConfigurationNode)arguments.GetNode()).GetDevice().GetSystemId()), new List<string> { "Information Model", "ResourceFiles" }, System.Diagnostics.TraceEventType.Error);
+            LogEntry logEntry = new LogEntry(string.Format("Error building XML for Resource File Chart.  SystemId: {0}", ((IConfigurationNode)arguments.GetNode()).AccessControlNode.SystemId), new List<string> { "Information Model", "ResourceFiles" }, System.Diagnostics.TraceEventType.Error);
             logEntry.ExtendedProperties.Add("Exception", exception);
             _logger.Log(logEntry);
         }
@@ -119,7 +119,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         var chartItem = new ChartDataItem(uid, source.ToString());
         // The bookmark entry is registered before GetReference so that the reference for this uid
         // can be resolved on the node.
-        _uidContext.AddBookmarkEntry((INode)context.GetNode(), chartItem);
+        _uidContext.AddReference((INode)context.GetNode(), chartItem);
         var reference = ((INode)context.GetNode()).GetReference(uid, context.GetCallContext());
         // A missing ChartType becomes an empty placeholder element rather than being left out.
         var xElement1 = source.Element("ChartType") ?? new XElement("ChartType", translator.CreateEmptyElement());
@@ -131,7 +131,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             new XElement("Help", translator.CreateEmptyElement()),
             xElement1,
             new XElement("Visibility", UidXml.BoolTrue),
-            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.Unimplemented, StatusType.Bad, false)))
+            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
         });
         return chartUid;
     }
@@ -159,7 +159,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             cycleTime,
             new XElement("Visibility", UidXml.BoolTrue),
             sources,
-            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.Unimplemented, StatusType.Bad, false)))
+            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
         });
 
         // Descendants matches Source elements at any depth under the chart, not only its direct
@@ -205,12 +205,12 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         // The cast assumes the translated reference carries an IDdAttributeAccessIdentifier; its
         // key string becomes the bookmark name and the lookup name.
         var strAttributeName = ((IDdAttributeAccessIdentifier)reference1.Identifier).GetAttributeAccessKeyAsString();
-        var parameter = new MemberReferenceItem(strAttributeName, reference1, ((IConfigurationNode)context.GetNode()).GetBlockName());
+        var parameter = new MemberReferenceItem(strAttributeName, reference1, ((IConfigurationNode)context.GetNode()).WorkspaceHandle);
         // The parameter is marked as foreign and is registered under this chart's node along with
         // its block name.
         parameter.SetIsForeign(true);
         var obj = parameter;
-        _uidContext.AddBookmarkEntry((INode)context.GetNode(), obj);
+        _uidContext.AddReference((INode)context.GetNode(), obj);
 
         var reference = ((INode)context.GetNode()).GetReference(strAttributeName, context.GetCallContext());
         // The variable type is built from the translated reference, not from the node reference
@@ -228,7 +228,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             new XElement("DisplayUnits", translator.CreateEmptyElement()));
         // The uid details are attributed to ParameterUidGenerator so that member parameters carry
         // the same details as ordinary parameters.
-        _attributeWriter.AddParameterUidDetails(xelement, typeof(Velledex.CCS.InformationModel.Fdi.Uid.ParameterUidGenerator), reference1.DdItem.GetType(), reference1.Identifier);
+        _attributeWriter.AddBookmarkElement(xelement, typeof(Velledex.CCS.InformationModel.Fdi.Uid.ParameterUidGenerator), reference1.DdItem.GetType(), reference1.Identifier);
         return xelement;
     }
 
@@ -263,7 +263,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         // The AxisDataItem arguments are in the order content, then id, which is the reverse of
         // ChartDataItem.
         var nodeForRequest = new AxisDataItem(item.ToString(), str);
-        _uidContext.AddBookmarkEntry((INode)context.GetNode(), nodeForRequest);
+        _uidContext.AddReference((INode)context.GetNode(), nodeForRequest);
         var reference = ((INode)context.GetNode()).GetReference(str, context.GetCallContext());
         return new XElement("Axis", new XAttribute("NodeId", reference.Target.NodeId));
     }

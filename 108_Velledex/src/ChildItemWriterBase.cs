@@ -9,6 +9,7 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Fdi;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
+using ReferenceIdentifier = Velledex.CCS.Common.Data.ReferenceIdentifier;
 
 /// <summary>
 /// Base for writers that emit an "Items" list of child references, filtering out variables grouped
@@ -22,7 +23,7 @@ public abstract class ChildItemWriterBase : ReferenceWriterBase
     protected ChildItemWriterBase(
         IDdElementWriterFactory writerFactory,
         IStatusXmlFactory statusReporter,
-        IUidContext uidContext,
+        IReferenceStore uidContext,
         IProviderLookup providerLookup,
         IValidityRule validityRule,
         IDdItemTypeFilter childTypeChecker,

@@ -7,14 +7,14 @@ using Data = Velledex.CCS.InformationModel.Data;
 using Nodes = Velledex.CCS.InformationModel.Fdi.Nodes;
 
 /// <summary>
-/// Supplies one bookmark child per stored WorkspaceConfigurationItem under the source node, looked
+/// Supplies one bookmark child per stored BookmarkData under the source node, looked
 /// up by node id in the root context.
 /// </summary>
 public class ConfigurationReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext _root;
+    private readonly IReferenceStore _root;
 
-    public ConfigurationReferenceProvider(IUidContext aRoot)
+    public ConfigurationReferenceProvider(IReferenceStore aRoot)
     {
         _root = aRoot;
     }
@@ -27,11 +27,11 @@ public class ConfigurationReferenceProvider : IReferenceProvider
 
         validRefInfo = null;
 
-        if (_root.TryGetBookmark(sourceNode.NodeId, targetBrowseName, out BookmarkEntry aBookmark))
+        if (_root.TryGetReference(sourceNode.NodeId, targetBrowseName, out NamedItem aBookmark))
         {
             // Bookmarks of other kinds are ignored here, so a name can exist in the store and
             // still not resolve through this provider.
-            var item = aBookmark as WorkspaceConfigurationItem;
+            var item = aBookmark as BookmarkData;
 
             if (item != null)
             {
@@ -49,9 +49,9 @@ public class ConfigurationReferenceProvider : IReferenceProvider
 
         // Entry order follows the store; non-configuration bookmarks are skipped and filtered-out
         // items are dropped.
-        foreach (BookmarkEntry entry in _root.GetAllBookmarks(sourceNode.NodeId))
+        foreach (NamedItem entry in _root.GetReferencesById(sourceNode.NodeId))
         {
-            var item = entry as WorkspaceConfigurationItem;
+            var item = entry as BookmarkData;
 
             if (item == null)
             {
@@ -69,24 +69,24 @@ public class ConfigurationReferenceProvider : IReferenceProvider
         return targetRefInfo;
     }
 
-    private Data.ReferenceInfo GetReferenceInfo(INode sourceNode, WorkspaceConfigurationItem item)
+    private Data.ReferenceInfo GetReferenceInfo(INode sourceNode, BookmarkData item)
     {
         // The cast throws unless the source node is a ConfigurationAwareNode.
         var configurationNode = (ConfigurationAwareNode)sourceNode;
 
-        // BookmarkNode loads from these five keys; the manager and access control node come from
-        // the parent, the rest from the stored item.
+        // BookmarkNode loads from these five keys; the manager, access control node and workspace
+        // come from the parent, the rest from the stored item.
         var bookmarkInfoData = new Dictionary<string, object>
                                {
-                                   { "ConfigurationManager",   configurationNode.Configuration.ConfigurationManager },
-                                   { "ConfigurationReference", item.ConfigurationReference },
-                                   { "WorkspaceId",            item.WorkspaceId },
-                                   { "AccessControlNode",      configurationNode.Configuration.CurrentAccessControlNode },
-                                   { "GeneratorType",          item.GeneratorType }
+                                   { "ConfigurationManager",   configurationNode.View.ConfigurationManager },
+                                   { "ConfigurationReference", item.Reference },
+                                   { "WorkspaceId",            configurationNode.WorkspaceHandle },
+                                   { "AccessControlNode",      configurationNode.View.AccessControlNode },
+                                   { "GeneratorType",          item.ValueType }
                                };
 
         return new Data.ReferenceInfo(new BrowseFiltering.HasComponentPrivate(),
-                                      new Data.NodeInfo(typeof(Nodes.BookmarkNode), item.Name,
+                                      new Data.NodeInfo(typeof(Nodes.BookmarkNode), item.GetName(),
                                                         new BrowseFiltering.BookmarkType(), bookmarkInfoData));
     }
 }

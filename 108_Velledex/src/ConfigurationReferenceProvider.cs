@@ -13,13 +13,13 @@ using Velledex.CCS.InformationModel.Fdi.References;
 
 /// <summary>
 /// Serves one owner context's configuration entries as references of a source node, looked up by
-/// the source node's browse name.
+/// the source node's node id.
 /// </summary>
 public class ConfigurationReferenceProvider3 : IReferenceProvider
 {
-    private readonly IUidContext _ownerNode;
+    private readonly IReferenceStore _ownerNode;
 
-    public ConfigurationReferenceProvider3(IUidContext ownerNode)
+    public ConfigurationReferenceProvider3(IReferenceStore ownerNode)
     {
         _ownerNode = ownerNode;
     }
@@ -28,20 +28,20 @@ public class ConfigurationReferenceProvider3 : IReferenceProvider
         out ReferenceInfo validRefInfo)
     {
         // This failure status is returned, with validRefInfo left null, when the name is not found
-        // or the entry is not a ConfigurationReference2.
+        // or the entry is not a MemberReferenceItem.
         Status valid = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
         // The cast throws InvalidCastException when the source node does not implement
-        // IActionTypeProvider, before any lookup is tried.
-        var viewNode = (IActionTypeProvider)sourceNode;
+        // IConfigurationNode, before any lookup is tried.
+        var viewNode = (IConfigurationNode)sourceNode;
         validRefInfo = null;
-        BookmarkEntry configurationUidNode = null;
-        if (!_ownerNode.TryGetNode(sourceNode.BrowseName, targetBrowseName,
-            ref configurationUidNode))
+        NamedItem configurationUidNode = null;
+        if (!_ownerNode.TryGetReference(sourceNode.NodeId, targetBrowseName,
+            out configurationUidNode))
         {
             return valid;
         }
 
-        var ur = configurationUidNode as ConfigurationReference2;
+        var ur = configurationUidNode as MemberReferenceItem;
         if (ur == null)
         {
             return valid;
@@ -49,31 +49,31 @@ public class ConfigurationReferenceProvider3 : IReferenceProvider
 
         // A single lookup builds the target as UidRequestNode, while enumeration builds UidNode,
         // so the two paths yield different node types for the same entry.
-        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ur.Uid, viewNode.WorkspaceId,
-            viewNode.ReferenceIdentifier, ((BookmarkEntry)ur).WsType,
+        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ur.Item, viewNode.ConfigurationManager,
+            viewNode.AccessControlNode, ((BookmarkEntry)ur).BrowseName,
             new NodeType(typeof(UidType), typeof(UidRequestNode), typeof(HasComponentPrivate)),
-            ur.BrowseName);
+            ur.WorkspaceHandle);
         valid = new Status(null, default(StatusType), true);
         return valid;
     }
 
     public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
     {
-        var viewNode = (IActionTypeProvider)sourceNode;
+        var viewNode = (IConfigurationNode)sourceNode;
         List<ReferenceInfo> referenceList = new List<ReferenceInfo>();
-        foreach (var enumeratedConfigurationUidNode in _ownerNode.GetAllNodes(sourceNode.BrowseName))
+        foreach (var enumeratedConfigurationUidNode in _ownerNode.GetReferencesById(sourceNode.NodeId))
         {
             // Entries of any other type are skipped without error, so the result may be shorter
             // than the owner's list.
-            var u = enumeratedConfigurationUidNode as ConfigurationReference2;
+            var u = enumeratedConfigurationUidNode as MemberReferenceItem;
             if (u == null)
             {
                 continue;
             }
-            ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(u.Uid, viewNode.WorkspaceId,
-                viewNode.ReferenceIdentifier, ((BookmarkEntry)u).WsType,
+            ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(u.Item, viewNode.ConfigurationManager,
+                viewNode.AccessControlNode, ((BookmarkEntry)u).BrowseName,
                 new NodeType(typeof(UidType), typeof(UidNode), typeof(HasComponentPrivate)),
-                u.BrowseName);
+                u.WorkspaceHandle);
             // Only references the filter accepts are kept; a null filter throws here.
             if (filter.Validate(refInfo))
             {

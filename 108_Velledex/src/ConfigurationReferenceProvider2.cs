@@ -4,6 +4,7 @@ using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
@@ -73,7 +74,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
             // the variable type read from the device, not on a fixed node type.
             if (memberReference.DdItem is Configuration.Interfaces.Items.DDItem.Variable)
             {
-                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(node.NodeLifetimeManagement, node.ServiceLibraries, memberReference, callContext, out VariableTypeEnum variableTypeEnum);
+                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(node.ConfigurationManager, node.WorkspaceHandle, memberReference, callContext, out VariableTypeEnum variableTypeEnum);
                 if (status.IsSuccessful)
                 {
                     // The member found by name must carry exactly the requested browse name; any
@@ -81,7 +82,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
                     // different name.
                     if (memberReference.MemberName == targetBrowseName)
                     {
-                        status = VariableReferenceProviderUtility.TryBuildVariableReference(memberReference, node.NodeLifetimeManagement, node.ConfigurationManager, node.ServiceLibraries, targetBrowseName, false, false, false, typeof(HasComponent), variableTypeEnum, out validRefInfo);
+                        status = VariableReferenceProviderUtility.TryBuildVariableReference(memberReference, node.ConfigurationManager, node.AccessControlNode, node.WorkspaceHandle, targetBrowseName, false, false, false, typeof(HasComponent), variableTypeEnum, out validRefInfo);
                     }
                     else
                     {
@@ -95,7 +96,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
                 {
                     // This path leaves status at the successful result of FindMemberReference, so
                     // success is reported with the built reference.
-                    validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference, node.NodeLifetimeManagement, node.ConfigurationManager, targetBrowseName, nodeType, node.ServiceLibraries);
+                    validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference, node.ConfigurationManager, node.AccessControlNode, targetBrowseName, nodeType, node.WorkspaceHandle);
                 }
                 else
                 {
@@ -133,7 +134,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
             // classify a member the same way.
             if (memberReference.DdItem is Configuration.Interfaces.Items.DDItem.Variable)
             {
-                Status.Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(configReferenceNode.NodeLifetimeManagement, configReferenceNode.ServiceLibraries, memberReference, callContext, out VariableTypeEnum variableType);
+                Status.Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(configReferenceNode.ConfigurationManager, configReferenceNode.WorkspaceHandle, memberReference, callContext, out VariableTypeEnum variableType);
 
                 // An unreadable variable type aborts the whole enumeration, while a failed build
                 // below only skips that one member.
@@ -142,7 +143,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
                     throw new StatusException(status, "Unable to read VariableType Attribute");
                 }
 
-                status = VariableReferenceProviderUtility.TryBuildVariableReference(memberReference, configReferenceNode.NodeLifetimeManagement, configReferenceNode.ConfigurationManager, configReferenceNode.ServiceLibraries, GetMemberName(memberReference), false, false, false, typeof(HasComponent), variableType, out ReferenceInfo variableReferenceInfo);
+                status = VariableReferenceProviderUtility.TryBuildVariableReference(memberReference, configReferenceNode.ConfigurationManager, configReferenceNode.AccessControlNode, configReferenceNode.WorkspaceHandle, BuildBrowsePathFragment(memberReference), false, false, false, typeof(HasComponent), variableType, out ReferenceInfo variableReferenceInfo);
                 // A member whose reference cannot be built is silently omitted, so the returned
                 // list can be shorter than the member count.
                 if (status.IsSuccessful)
@@ -155,10 +156,10 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
             }
             else if (NodeTypes.TryGetValue(memberReference.DdItem.GetType(), out NodeType memberNodeType))
             {
-                // GetMemberName casts to MemberReference, so every child reference of Members is
+                // BuildBrowsePathFragment casts to MemberReference, so every child reference of Members is
                 // expected to be one.
-                string browseName = GetMemberName(memberReference);
-                ReferenceInfo childReferenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference, configReferenceNode.NodeLifetimeManagement, configReferenceNode.ConfigurationManager, browseName, memberNodeType, configReferenceNode.ServiceLibraries);
+                string browseName = BuildBrowsePathFragment(memberReference);
+                ReferenceInfo childReferenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference, configReferenceNode.ConfigurationManager, configReferenceNode.AccessControlNode, browseName, memberNodeType, configReferenceNode.WorkspaceHandle);
 
                 // The filter is applied after the reference is built, so each member costs a build
                 // even when it is filtered out.
@@ -205,7 +206,7 @@ public class ConfigurationReferenceProvider2 : IReferenceProvider, IReferenceNod
     /// </summary>
     /// <param name="reference">The reference.</param>
     /// <returns>The member name.</returns>
-    public string GetMemberName (Reference reference)
+    public string BuildBrowsePathFragment (Reference reference)
     {
         // Throws InvalidCastException for any reference that is not a MemberReference.
         return ((MemberReference)reference).MemberName;

@@ -5,6 +5,7 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
@@ -45,17 +46,9 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
     /// <summary>
     /// Gets the configuration item types supported by this provider.
     /// </summary>
-    public IEnumerable<Type> SupportedTypes
+    public IEnumerable<Type> GetSupportedTypes()
     {
-        get
-        {
-            return this.neverAgainChecker;
-        }
-
-        private set
-        {
-            this.neverAgainChecker = value;
-        }
+        return this.neverAgainChecker;
     }
 
     /// <summary>
@@ -80,7 +73,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
         // Only value arrays and lists are reported as supported, although the map also covers
         // records, collections and reference arrays as element types.
-        this.SupportedTypes = new List<Type>
+        this.neverAgainChecker = new List<Type>
         {
             typeof(ValueArray),
             typeof(List)
@@ -123,7 +116,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
         // The key is built before the status check, so it relies on elementReference being usable
         // even when the lookup failed.
-        var elementReferenceName = this.BuildElementKey(elementReference);
+        var elementReferenceName = this.BuildBrowsePathFragment(elementReference);
 
         if (!potential1.IsSuccessful)
         {
@@ -134,7 +127,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
         // attribute; other items go through the type map.
         if (((Reference)elementReference).DdItem is Variable)
         {
-            potential1 = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.NodeId, thisNode.ConfigurationContext, elementReference, callContext, out VariableTypeEnum variableType);
+            potential1 = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.ConfigurationManager, thisNode.WorkspaceHandle, elementReference, callContext, out VariableTypeEnum variableType);
 
             if (!potential1.IsSuccessful)
             {
@@ -151,9 +144,9 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
             return VariableReferenceProviderUtility.TryBuildVariableReference(
                 elementReference,
-                thisNode.NodeId,
-                thisNode.BrowseName,
-                thisNode.ConfigurationContext,
+                thisNode.ConfigurationManager,
+                thisNode.AccessControlNode,
+                thisNode.WorkspaceHandle,
                 targetBrowseName,
                 false,
                 false,
@@ -181,11 +174,11 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
         validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(
             (Reference)elementReference,
-            thisNode.NodeId,
-            thisNode.BrowseName,
+            thisNode.ConfigurationManager,
+            thisNode.AccessControlNode,
             targetBrowseName,
             targetNodeType,
-            thisNode.ConfigurationContext);
+            thisNode.WorkspaceHandle);
 
         // potential1 here is still the successful status from the element lookup, as the failure
         // branch has already returned.
@@ -218,7 +211,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
             {
                 case Variable _:
                     // Determine the variable's type before building its reference.
-                    var variableAttrStatus = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.NodeId, thisNode.ConfigurationContext, reference, callContext, out VariableTypeEnum variableType);
+                    var variableAttrStatus = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.ConfigurationManager, thisNode.WorkspaceHandle, reference, callContext, out VariableTypeEnum variableType);
 
                     if (!variableAttrStatus.IsSuccessful)
                     {
@@ -229,9 +222,9 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
                     var variableResult = VariableReferenceProviderUtility.TryBuildVariableReference(
                         reference,
-                        thisNode.NodeId, thisNode.BrowseName,
-                        thisNode.ConfigurationContext,
-                        this.BuildElementKey(reference),
+                        thisNode.ConfigurationManager, thisNode.AccessControlNode,
+                        thisNode.WorkspaceHandle,
+                        this.BuildBrowsePathFragment(reference),
                         false,
                         false,
                         false,
@@ -259,11 +252,11 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
                     refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(
                         reference,
-                        thisNode.NodeId,
-                        thisNode.BrowseName,
-                        this.BuildElementKey(reference),
+                        thisNode.ConfigurationManager,
+                        thisNode.AccessControlNode,
+                        this.BuildBrowsePathFragment(reference),
                         targetNodeType,
-                        thisNode.ConfigurationContext);
+                        thisNode.WorkspaceHandle);
                     break;
             }
 
@@ -285,7 +278,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
     /// </summary>
     /// <param name="elementReference">The element reference whose browse name is built.</param>
     /// <returns>The element's browse name.</returns>
-    public string BuildElementKey(
+    public string BuildBrowsePathFragment(
         Reference elementReference)
     {
         // The reference must be an ElementReference and its item an IdedItem, or the casts throw;

@@ -10,9 +10,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 public class ConfigurationReferenceProvider5 : IReferenceProvider
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
 
-    public ConfigurationReferenceProvider5(IUidContext uidContext)
+    public ConfigurationReferenceProvider5(IReferenceStore uidContext)
     {
         _uidContext = uidContext;
     }
@@ -25,12 +25,12 @@ public class ConfigurationReferenceProvider5 : IReferenceProvider
         // Throws InvalidCastException unless sourceNode implements IConfigurationReferenceNode.
         var referenceNode = (IConfigurationReferenceNode)sourceNode;
         validRefInfo = null;
-        if (_uidContext.TryFind(sourceNode.Id, targetBrowseName, out var entry))
+        if (_uidContext.TryGetReference(sourceNode.NodeId, targetBrowseName, out var entry))
         {
             if (entry is AttributeAccessEntry attributeEntry)
             {
                 // Every target is typed as an axis node reached through HasComponentPrivate.
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(attributeEntry.Node, referenceNode.ReferenceType, referenceNode.ServiceType, attributeEntry.ExpandPolicy, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)), referenceNode.IsForward);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(attributeEntry.Item, referenceNode.ConfigurationManager, referenceNode.AccessControlNode, attributeEntry.BrowseName, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)), referenceNode.WorkspaceHandle);
 
                 status = new Status(null, StatusType.General, true);
             }
@@ -44,12 +44,12 @@ public class ConfigurationReferenceProvider5 : IReferenceProvider
         var referenceNode = (IConfigurationReferenceNode)sourceNode;
         var result = new List<ReferenceInfo>();
 
-        foreach (var entry in _uidContext.GetAllEntries(sourceNode.Id))
+        foreach (var entry in _uidContext.GetReferencesById(sourceNode.NodeId))
         {
             // Other entry kinds are skipped, so the result may be empty.
             if (entry is AttributeAccessEntry attributeEntry)
             {
-                var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(attributeEntry.Node, referenceNode.ReferenceType, referenceNode.ServiceType, attributeEntry.ExpandPolicy, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)), referenceNode.IsForward);
+                var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(attributeEntry.Item, referenceNode.ConfigurationManager, referenceNode.AccessControlNode, attributeEntry.BrowseName, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)), referenceNode.WorkspaceHandle);
                 // The filter applies only to this listing; the single lookup returns its match
                 // unfiltered.
                 if (filter.Validate(refInfo))

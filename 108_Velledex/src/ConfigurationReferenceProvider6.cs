@@ -7,6 +7,7 @@ using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.BrowseFiltering;
@@ -100,7 +101,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
             {
                 // The variable type is read before the name check. If the read fails, that status
                 // is returned in place of NoSuchReference.
-                retStatus = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(currentNode.ConfigurationSession, currentNode.DdService, member, callContext, out VariableTypeEnum variableType);
+                retStatus = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(currentNode.ConfigurationManager, currentNode.WorkspaceHandle, member, callContext, out VariableTypeEnum variableType);
                 if (retStatus.IsSuccessful)
                 {
                     // The lookup result is checked again with an exact, case-sensitive comparison.
@@ -112,7 +113,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
                     }
                     else
                     {
-                        retStatus = VariableReferenceProviderUtility.TryBuildVariableReference(member, currentNode.ConfigurationSession, currentNode.ConfigurationDeviceIdentity, currentNode.DdService, targetBrowseName, false, false, false, typeof(Velledex.CCS.InformationModel.BrowseFiltering.HasComponent), variableType, out validRefInfo);
+                        retStatus = VariableReferenceProviderUtility.TryBuildVariableReference(member, currentNode.ConfigurationManager, currentNode.AccessControlNode, currentNode.WorkspaceHandle, targetBrowseName, false, false, false, typeof(Velledex.CCS.InformationModel.BrowseFiltering.HasComponent), variableType, out validRefInfo);
                     }
                 }
             }
@@ -130,7 +131,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
             else
             {
                 // We have an ID now and can return the valid ref Info                
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(member, currentNode.ConfigurationSession, currentNode.ConfigurationDeviceIdentity, targetBrowseName, nodeType, currentNode.DdService);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(member, currentNode.ConfigurationManager, currentNode.AccessControlNode, targetBrowseName, nodeType, currentNode.WorkspaceHandle);
             }
         }
 
@@ -158,7 +159,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
 
             if (member.DdItem is Variable)
             {
-                Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(currentNode.ConfigurationSession, currentNode.DdService, member, callContext, out VariableTypeEnum variableType);
+                Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(currentNode.ConfigurationManager, currentNode.WorkspaceHandle, member, callContext, out VariableTypeEnum variableType);
                 // A variable whose type cannot be read aborts the whole listing with an exception.
                 // A failed reference build or a filter rejection only skips that member.
                 if (!status.IsSuccessful)
@@ -166,7 +167,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
                     throw new StatusException(status, "Unable to read VariableType Attribute");
                 }
 
-                if (VariableReferenceProviderUtility.TryBuildVariableReference(member, currentNode.ConfigurationSession, currentNode.ConfigurationDeviceIdentity, currentNode.DdService, this.GetMemberName(member), false, false, false, typeof(Velledex.CCS.InformationModel.BrowseFiltering.HasComponent), variableType, out validRefInfo).IsSuccessful
+                if (VariableReferenceProviderUtility.TryBuildVariableReference(member, currentNode.ConfigurationManager, currentNode.AccessControlNode, currentNode.WorkspaceHandle, this.BuildBrowsePathFragment(member), false, false, false, typeof(Velledex.CCS.InformationModel.BrowseFiltering.HasComponent), variableType, out validRefInfo).IsSuccessful
                     && filter.Validate(validRefInfo))
                 {
                     refs.Add(validRefInfo);
@@ -175,9 +176,9 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
             // Get Node Type
             else if (this.nodeTypeMap.TryGetValue(member.DdItem.GetType(), out NodeType nodeType))
             {
-                string memberName = this.GetMemberName(member);
+                string memberName = this.BuildBrowsePathFragment(member);
 
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(member, currentNode.ConfigurationSession, currentNode.ConfigurationDeviceIdentity, memberName, nodeType, currentNode.DdService);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(member, currentNode.ConfigurationManager, currentNode.AccessControlNode, memberName, nodeType, currentNode.WorkspaceHandle);
 
                 if (filter.Validate(validRefInfo))
                 {
@@ -197,7 +198,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
     /// </summary>
     /// <param name="member">The member.</param>
     /// <returns>The member name</returns>
-    public string GetMemberName(Reference member)
+    public string BuildBrowsePathFragment(Reference member)
     {
         // Assumes every Reference here is a MemberReference. Any other kind throws
         // InvalidCastException.
@@ -225,7 +226,7 @@ public class ConfigurationReferenceProvider6 : IReferenceProvider, IReferenceNod
         {
             // A failure here throws rather than returning a status, so callers of the Try method
             // must expect exceptions.
-            throw new StatusException(getChildResult.Status, string.Format("Bad status attempting to GetChildByAttributeKeyword: Members for Node {0}, with status {1}", sourceNode.Name, getChildResult.Status.IsSuccessful));
+            throw new StatusException(getChildResult.Status, string.Format("Bad status attempting to GetChildByAttributeKeyword: Members for Node {0}, with status {1}", sourceNode.BrowseName, getChildResult.Status.IsSuccessful));
         }
 
         // Now Get Child given we have a single Children entry

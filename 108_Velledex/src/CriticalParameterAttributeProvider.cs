@@ -6,6 +6,7 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
@@ -45,15 +46,15 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
     public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
     {
         //Cast to the proper Node Type
-        var node = (IConfigurationReferenceNode)internalReadSpecifier.ParentNode;
+        var node = (IConfigurationReferenceNode)internalReadSpecifier.Node;
         // Only enumerates the attributes once when they are not already a list, so the count and
         // first-item checks below see the same items.
-        var requestedAttributes = internalReadSpecifier.Attributes as IList<string> ?? internalReadSpecifier.Attributes.ToList();
+        var requestedAttributes = internalReadSpecifier.AttributeNames as IList<string> ?? internalReadSpecifier.AttributeNames.ToList();
         // Validation runs before any service call, so a bad request throws synchronously from
         // Begin and no callback is ever raised.
         CheckAttribute(node, requestedAttributes);
 
-        var readSpecifier = new GetCriticalParametersSpecifier(node.GetConfigurationService().Identifier, node.GetIdentifier(), internalReadSpecifier.CallContext);
+        var readSpecifier = new GetCriticalParametersSpecifier(node.ConfigurationManager.Identifier, node.WorkspaceHandle, internalReadSpecifier.CallContext);
 
         var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
         // The pending result and the node travel together as the async state, because the callback
@@ -61,7 +62,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
         var workSpecifier = new Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>(asyncResult, node);
 
         //Call Get Critical Parameters
-        node.GetConfigurationService().BeginGetCriticalParameters(readSpecifier, ReadCallback, workSpecifier);
+        node.ConfigurationManager.BeginGetCriticalParameters(readSpecifier, ReadCallback, workSpecifier);
 
         return asyncResult;
     }
@@ -85,7 +86,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
             {
                 // A failed status and a thrown exception are both turned into a single IsCritical
                 // entry with a bad status, so the caller always receives exactly one result.
-                var response = refNode.GetConfigurationService().EndGetCriticalParameters(asyncResult);
+                var response = refNode.ConfigurationManager.EndGetCriticalParameters(asyncResult);
                 if (response.Status.IsSuccessful == false)
                 {
                     //Failure
@@ -109,7 +110,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
                 readResult.Add(new AttributeReadResult()
                 {
                     AttributeName = "IsCritical",
-                    Status = new Velledex.CCS.Common.Status.Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotAvailable)
+                    Status = new Velledex.CCS.Common.Status.Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.DataUnavailable)
                 });
                 var exceptionEntry = new LogEntry("Exception reading IsCritical attribute", AttributeProviderHandler.ReadPath, null, System.Diagnostics.TraceEventType.Error);
                 exceptionEntry.ExtendedProperties.Add("Exception", ex);
@@ -159,7 +160,7 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
         }
         if (attribute != "IsCritical")
         {
-            throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attribute, node.GetName()));
+            throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attribute, node.BrowseName));
         }
     }
 
@@ -180,6 +181,6 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
     {
         // True when any returned reference has the same value access key as this node's child
         // identifier; an empty reference list gives false.
-        return getCriticalParametersResult.Any(reference => reference.Identifier.ValueAccessKeyEquals(refNode.GetChildIdentifier().Identifier));
+        return getCriticalParametersResult.Any(reference => reference.Identifier.ValueAccessKeyEquals(refNode.ConfigurationReference.Identifier));
     }
 }

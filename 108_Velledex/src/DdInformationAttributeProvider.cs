@@ -5,7 +5,6 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
-using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces.Specifiers;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Results;

@@ -6,12 +6,10 @@ using Velledex.CCS.InformationModel.Fdi;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.Common.Logging.Interfaces.Extensions;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
-using Velledex.CCS.Configuration.Interfaces.Items.Reference.Modifiers;
 using Velledex.CCS.Common.Contexts;
 
 /// <summary>
@@ -24,10 +22,10 @@ public class DdItemReferenceCollector : IReferenceFilter
 
     private readonly ILogger logger;
     /// <summary>
-    /// Picks the child keyword per container type: arrays and lists are walked by SubIndex,
-    /// collections and records by Member.
+    /// Picks the child keyword per container type: arrays and lists are walked by Elements,
+    /// collections and records by Members.
     /// </summary>
-    private readonly IDictionary<AttributeKeyword, List<Type>> AttributeKeywordToAllowedTypeMapping = new Dictionary<AttributeKeyword, List<Type>> { { AttributeKeyword.SubIndex, new List<Type> { typeof(ValueArray), typeof(List), typeof(ReferenceArray) } }, { AttributeKeyword.Member, new List<Type> { typeof(Collection), typeof(Record) } } };
+    private readonly IDictionary<AttributeKeyword, List<Type>> AttributeKeywordToAllowedTypeMapping = new Dictionary<AttributeKeyword, List<Type>> { { AttributeKeyword.Elements, new List<Type> { typeof(ValueArray), typeof(List), typeof(ReferenceArray) } }, { AttributeKeyword.Members, new List<Type> { typeof(Collection), typeof(Record) } } };
     /// <summary>
     /// Must stay in step with the keyword mapping above; a type listed here but not mapped would be
     /// walked with the default keyword.

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Fdi;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Fdi.References;
 using Velledex.CCS.InformationModel.Framework.Common;
-using Velledex.CCS.InformationModel.Fdi.Constants.References;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
@@ -24,14 +24,9 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
     private IEnumerable<Type> _supportedTypes;
     private readonly IDictionary<Type, NodeType> _typeMap;
 
-    public IEnumerable<Type> SupportedTypes
+    public IEnumerable<Type> GetSupportedTypes()
     {
-        get => _supportedTypes;
-
-        private set
-        {
-            _supportedTypes = value;
-        }
+        return _supportedTypes;
     }
 
     public DdItemReferenceProvider2()
@@ -47,7 +42,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
             { typeof(Velledex.CCS.Configuration.Interfaces.Items.DDItem.ReferenceArray), new NodeType(typeof(ReferenceArrayType), typeof(ReferenceArrayNode), typeof(HasComponent)) }
         };
 
-        SupportedTypes = new List<Type>()
+        _supportedTypes = new List<Type>()
         {
             typeof(Velledex.CCS.Configuration.Interfaces.Items.DDItem.ReferenceArray)
         };
@@ -65,7 +60,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
     {
         validRefInfo = null;
         IConfigurationReferenceNode source = (IConfigurationReferenceNode)sourceNode;
-        ConfigurationSynchronousWrapper.GetChildren(source, source.NodeContext, callContext);
+        ConfigurationSynchronousWrapper.GetChildren(source, source.ConfigurationReference, callContext);
 
         //Function to search only index
         uint index = Convert.ToUInt32(targetBrowseName);
@@ -81,14 +76,14 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
         {
             // The browse name must equal the canonical decimal index. "07" parses to element 7,
             // but it fails here against "7" and returns NodeNotFound.
-            string indexString = ToReferenceIndexString(reference);
+            string indexString = BuildBrowsePathFragment(reference);
 
             // Variables are not in _typeMap. They need their type attribute read before a
             // reference can be built.
             if (reference.DdItem is Velledex.CCS.Configuration.Interfaces.Items.DDItem.Variable)
             {
                 VariableTypeEnum variableType;
-                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(source.ThisNodeBuilder, source.ThisInfoBuilder, reference, callContext, out variableType);
+                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(source.ConfigurationManager, source.WorkspaceHandle, reference, callContext, out variableType);
 
                 // If the variable type cannot be read, that status is returned and validRefInfo
                 // stays null.
@@ -96,7 +91,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
                 {
                     if (targetBrowseName == indexString)
                     {
-                        status = VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ThisNodeBuilder, source.ThisReferenceProviderManager, source.ThisInfoBuilder, targetBrowseName, false, false, false, typeof(HasComponent), variableType, out validRefInfo);
+                        status = VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ConfigurationManager, source.AccessControlNode, source.WorkspaceHandle, targetBrowseName, false, false, false, typeof(HasComponent), variableType, out validRefInfo);
                     }
                     else
                     {
@@ -108,7 +103,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
             {
                 if (targetBrowseName == indexString)
                 {
-                    validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, source.ThisNodeBuilder, source.ThisReferenceProviderManager, targetBrowseName, nodeType, source.ThisInfoBuilder);
+                    validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, source.ConfigurationManager, source.AccessControlNode, targetBrowseName, nodeType, source.WorkspaceHandle);
                 }
                 else
                 {
@@ -149,7 +144,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
                 // such elements are skipped.
                 if (_typeMap.TryGetValue(reference.DdItem.GetType(), out NodeType nodeType))
                 {
-                    ReferenceInfo validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, source.ThisNodeBuilder, source.ThisReferenceProviderManager, ToReferenceIndexString(reference), nodeType, source.ThisInfoBuilder);
+                    ReferenceInfo validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, source.ConfigurationManager, source.AccessControlNode, BuildBrowsePathFragment(reference), nodeType, source.WorkspaceHandle);
 
                     if (filter.Validate(validRefInfo))
                     {
@@ -161,10 +156,10 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
             {
                 VariableTypeEnum variableType;
                 // A variable whose type attribute cannot be read is left out without an error.
-                if (VariableReferenceProviderUtility.TryGetVariableTypeAttribute(source.ThisNodeBuilder, source.ThisInfoBuilder, reference, callContext, out variableType).IsSuccessful)
+                if (VariableReferenceProviderUtility.TryGetVariableTypeAttribute(source.ConfigurationManager, source.WorkspaceHandle, reference, callContext, out variableType).IsSuccessful)
                 {
                     ReferenceInfo variableRefInfo;
-                    VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ThisNodeBuilder, source.ThisReferenceProviderManager, source.ThisInfoBuilder, ToReferenceIndexString(reference), false, false, false, typeof(HasComponent), variableType, out variableRefInfo);
+                    VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ConfigurationManager, source.AccessControlNode, source.WorkspaceHandle, BuildBrowsePathFragment(reference), false, false, false, typeof(HasComponent), variableType, out variableRefInfo);
                     references.Add(variableRefInfo);
                 }
             }
@@ -176,7 +171,7 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
     /// <summary>
     /// Turns an element's index into its browse name, for example index 3 gives "3".
     /// </summary>
-    public string ToReferenceIndexString(Reference reference)
+    public string BuildBrowsePathFragment(Reference reference)
     {
         // The reference must be an ElementReference, or the cast throws InvalidCastException.
         uint index = ((ElementReference)reference).Index;

@@ -22,7 +22,7 @@ public partial class DdTemplateReferenceProvider : IReferenceProvider
 
    /// <summary>
    /// Any browse name is treated as a template name and looked up in the configuration manager of
-   /// the set's tag collection.
+   /// the set's topology element.
    /// </summary>
    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo referenceInfo)
    {
@@ -31,10 +31,10 @@ public partial class DdTemplateReferenceProvider : IReferenceProvider
       referenceInfo = null;
       // sourceNode must implement ISetNode, otherwise the cast throws.
       var casted = (ISetNode)sourceNode;
-      var configurationManager = casted.TopologyElement.TagCollection.ConfigurationManager;
+      var configurationManager = casted.TopologyElementNode.View.ConfigurationManager;
 
       var specifier = new GetDdTemplateByNameSpecifier(configurationManager.Identifier, 
-                                                       configurationManager.GetWorkspaceHandle(),
+                                                       casted.TopologyElementNode.WorkspaceHandle,
                                                        targetBrowseName,
                                                        callContext);
 
@@ -47,10 +47,10 @@ public partial class DdTemplateReferenceProvider : IReferenceProvider
       {
          referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(result.Template, 
                                                                                   configurationManager,
-                                                                                  casted.TopologyElement.TagCollection.AccessControlNode,
+                                                                                  casted.TopologyElementNode.View.AccessControlNode,
                                                                                   targetBrowseName,
                                                                                   _nodeType,
-                                                                                  casted.TopologyElement.WorkspaceId);
+                                                                                  casted.TopologyElementNode.WorkspaceHandle);
 
          retVal = new Status(null, StatusType.Local, true);
       }

@@ -20,7 +20,7 @@ using Velledex.CCS.Common.Status;
 /// Serves the single attribute "Value", handed to the base handler as its subscribed names, so
 /// reads, subscriptions and writes all check against that one-item list.
 /// </summary>
-public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
    private readonly IProtocolResolver manager;
    private readonly IPublishHandlerFactory publishHandlerFactory;
@@ -42,15 +42,15 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
    {
       // Single() throws unless exactly one attribute is requested, so a batch read or an empty
       // request fails before any resolution is tried.
-      var name = internalReadSpecifier.Attribute.Single();
-      AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.Attribute, internalReadSpecifier.Node, SubscribedNames);
+      var name = internalReadSpecifier.AttributeNames.Single();
+      AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, SubscribedNames);
       var results = new List<AttributeReadResult>();
       AttributeReadResult attributeReadResult;
       try
       {
          // Resolution failures are turned into a failed read result and logged rather than thrown,
          // so the caller always gets exactly one result.
-         var value = this.manager.ResolveProtocol((ConfigNode)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
+         var value = this.manager.ResolveProtocol((ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
          attributeReadResult = new AttributeReadResult
          {
             AttributeName = name,
@@ -94,7 +94,7 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
    }
 
-   public IEnumerable<string> GetWritableAttributes()
+   public IEnumerable<string> GetSubscribableAttributes()
    {
       return SubscribedNames;
    }
@@ -103,22 +103,22 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
    /// On success the read is delegated with the resolved value and the node's workspace and
    /// configuration manager; on failure it completes at once with an error status.
    /// </summary>
-   public IAsyncResult BeginReadBlockMenu(INode internalNode, SubscribeRequest request, AsyncCallback callback, object state)
+   public IAsyncResult BeginSubscribe(INode internalNode, NodeConfiguration request, AsyncCallback callback, object state)
    {
-      AttributeProviderHandler.VisitAttributeNames(request.Attributes, internalNode, SubscribedNames);
-      var configNode = (ConfigNode)internalNode;
-      AsyncResult<SubscribeResult2> asyncResult;
+      AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), internalNode, SubscribedNames);
+      var configNode = (ConfigNodeAdapter)internalNode;
+      AsyncResult<StatusEntry> asyncResult;
       try
       {
-         var value = this.manager.ResolveProtocol(configNode, request.CallContext, request.Protocol);
-         asyncResult = AttributeProviderHandler.BeginReadAttribute(request, value.Value, ((IConfigurationNode)configNode).WorkspaceHandle, ((IConfigurationNode)configNode).ConfigurationManager, this.publishHandlerFactory, callback, state);
+         var value = this.manager.ResolveProtocol(configNode, request.GetCallContext(), request.GetProtocol());
+         asyncResult = AttributeProviderHandler.BeginReadAttribute(request, value.ReadInfo, ((IConfigurationNode)configNode).WorkspaceHandle, ((IConfigurationNode)configNode).ConfigurationManager, this.publishHandlerFactory, callback, state);
       }
       catch (StatusException ex)
       {
          // Unlike the plain read, which reports a warning, a subscribe failure reports an error
          // status.
          var readResult = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.InformationModelError, StatusType.Standard, ex.Status, false));
-         asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+         asyncResult = new AsyncResult<StatusEntry>(callback, state);
          asyncResult.SetAsCompleted(readResult, null, true);
          var logEntry = new LogEntry("Status Exception generating Default Block Menu UID.", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
          logEntry.ExtendedProperties.Add("Exception", ex);
@@ -127,7 +127,7 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       catch (Exception ex)
       {
          var readResult = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.InformationModelError, StatusType.Standard, false));
-         asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+         asyncResult = new AsyncResult<StatusEntry>(callback, state);
          asyncResult.SetAsCompleted(readResult, null, true);
          var logEntry = new LogEntry("Exception generating Default Block Menu UID.", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
          logEntry.ExtendedProperties.Add("Exception", ex);
@@ -137,29 +137,30 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       return asyncResult;
    }
 
-   public SubscribeResult2 EndReadBlockMenu(IAsyncResult asyncResult)
+   public StatusEntry EndSubscribe(IAsyncResult asyncResult)
    {
-      return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+      return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
    }
 
    /// <summary>
    /// Writing does not store the value; it cancels the subscriptions for the written items and
    /// reports the status of that cancellation.
    /// </summary>
-   public IAsyncResult BeginWriteAttribute(INode internalNode, string attribute, WriteRequest request, CallContext callContext, AsyncCallback callback, object state)
+   public IAsyncResult BeginUnsubscribe(INode internalNode, string attribute, OperationState request, CallContext callContext, AsyncCallback callback, object state)
    {
       // Rejects any attribute other than "Value" before the node cast and unsubscribe happen.
       AttributeProviderHandler.CheckAttributeExists(attribute, internalNode, SubscribedNames);
-      var configNode = (ConfigNode)internalNode;
-      var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, request.Value.Items, callContext);
-      var writeResult = new WriteResult { Status = status };
-      var asyncResult = new AsyncResult<WriteResult>(callback, state);
+      var configNode = (ConfigNodeAdapter)internalNode;
+      var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), callContext);
+      var writeResult = new StatusHolder();
+      writeResult.SetStatus(status);
+      var asyncResult = new AsyncResult<StatusHolder>(callback, state);
       asyncResult.SetAsCompleted(writeResult, null, true);
       return asyncResult;
    }
 
-   public WriteResult EndWriteAttribute(IAsyncResult asyncResult)
+   public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
    {
-      return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+      return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
    }
 }

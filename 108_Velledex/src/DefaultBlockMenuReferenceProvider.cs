@@ -56,19 +56,19 @@ public class DefaultBlockMenuReferenceProvider : IReferenceProvider
       // sourceNode must implement IBlockNode. Both lookup and listing throw InvalidCastException
       // for other nodes.
       var casted = (IBlockNode)sourceNode;
-      // The manager and access node come from the block's tag collection. Consumers read these
+      // The manager and access node come from the block node. Consumers read these
       // entries by key string.
       var additionalData = new Dictionary<string, object>()
                            {
-                              { "ConfigurationManager", casted.TagCollection.ConfigurationManager },
+                              { "ConfigurationManager", casted.ConfigurationManager },
                               { "ConfigurationReference", casted.ConfigurationReference },
-                              { "WorkspaceId", casted.WorkspaceId },
-                              { "AccessControlNode", casted.TagCollection.AccessControlNode }
+                              { "WorkspaceId", casted.WorkspaceHandle },
+                              { "AccessControlNode", casted.AccessControlNode }
                            };
 
       return new ReferenceInfo( new HasComponent(), new NodeInfo( typeof( DefaultBlockMenuNode ),
                                                                  "DefaultBlockMenu",
                                                                  new TopLevelFunctionalGroupType(),
-                                                                 additionalData: additionalData) );
+                                                                 data: additionalData) );
    }
 }

@@ -63,7 +63,7 @@ public class DefaultBlockMenuUidReferenceProvider : IReferenceProvider
                            {
                               { "ConfigurationManager", casted.ConfigurationManager },
                               { "ConfigurationReference", casted.ConfigurationReference },
-                              { "WorkspaceId", casted.WorkspaceId },
+                              { "WorkspaceId", casted.WorkspaceHandle },
                               { "AccessControlNode", casted.AccessControlNode }
                            };
 
@@ -71,6 +71,6 @@ public class DefaultBlockMenuUidReferenceProvider : IReferenceProvider
       return new ReferenceInfo( new HasComponent(), new NodeInfo( typeof( DefaultBlockMenuUidNode ),
                                                                  "UID",
                                                                  new UidType(),
-                                                                 additionalData: additionalData ) );
+                                                                 data: additionalData ) );
    }
 }

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 /// Attribute provider for ResourceAxisNode. Reads and writes of the listed attributes complete
 /// synchronously with Success but carry no value and store nothing.
 /// </summary>
-public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttributeReader2, IAttributeReader
+public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttributeWriter, ISubscriptionProvider
 {
     private const string NotResourceAxisNodeMessage = "Resource Axis Default Attribute provider must be attached to a ResourceAxisNode.";
 
@@ -34,7 +34,7 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
     {
         // The attribute-name check runs before the node-type check, so an unknown name is rejected
         // by the handler even when the node is also the wrong kind.
-        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeRequests, internalReadSpecifier.Node, this.readableAttributes);
+        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, this.readableAttributes);
         // Every entry point accepts only ResourceAxisNode and throws InvalidNode otherwise, rather
         // than returning a failed result.
         if (!(internalReadSpecifier.Node is ResourceAxisNode))
@@ -45,7 +45,7 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
         var attributeReadResults = new List<AttributeReadResult>();
         // One result per requested name, in request order; an empty request yields an empty result
         // list.
-        foreach (string attributeName in internalReadSpecifier.AttributeRequests)
+        foreach (string attributeName in internalReadSpecifier.AttributeNames)
         {
             attributeReadResults.Add(new AttributeReadResult
             {
@@ -69,11 +69,11 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
 
     public IEnumerable<string> GetWritableAttributes() => this.writableAttributes;
 
-    public IAsyncResult BeginWriteAttribute(IAttributeWriteSpecifier attributeWriteSpecifier, AsyncCallback callback, object state)
+    public IAsyncResult BeginWriteAttribute(NodeRequest attributeWriteSpecifier, AsyncCallback callback, object state)
     {
         // Only ViewMax and ViewMin are writable; Label, Help and Scaling are read-only here.
-        AttributeProviderHandler.CheckAttributeExists(attributeWriteSpecifier.AttributeName, attributeWriteSpecifier.Node, this.writableAttributes);
-        if (!(attributeWriteSpecifier.Node is ResourceAxisNode))
+        AttributeProviderHandler.CheckAttributeExists(attributeWriteSpecifier.GetName(), attributeWriteSpecifier.GetNode(), this.writableAttributes);
+        if (!(attributeWriteSpecifier.GetNode() is ResourceAxisNode))
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidNode), NotResourceAxisNodeMessage);
         }
@@ -81,7 +81,7 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
         // The written value is discarded, yet Success is reported.
         result.SetAsCompleted(new AttributeWriteResult
         {
-            AttributeName = attributeWriteSpecifier.AttributeName,
+            AttributeName = attributeWriteSpecifier.GetName(),
             Status = new Status(StatusCodes.CommonStatus.Success)
         }, null, true);
 
@@ -90,31 +90,30 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
 
     public AttributeWriteResult EndWriteAttribute(IAsyncResult asyncResult) => ((AsyncResult<AttributeWriteResult>)asyncResult).EndInvoke();
 
-    public IEnumerable<string> GetAttributeNames() => this.readableAttributes;
+    public IEnumerable<string> GetSubscribableAttributes() => this.readableAttributes;
 
-    public IAsyncResult BeginInvokeOnNode(INode node, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
         // Names are validated even though the subscription always completes with NotSupported.
-        AttributeProviderHandler.VisitAttributeNames(subscribeRequest.AttributeNames, node, this.readableAttributes);
+        AttributeProviderHandler.CheckAttributeExists(subscribeRequest.GetNodeAttribute(), node, this.readableAttributes);
         if (!(node is ResourceAxisNode))
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidNode), NotResourceAxisNodeMessage);
         }
-        AsyncResult<SubscribeResult2> result = new AsyncResult<SubscribeResult2>(callback, state);
-        result.SetAsCompleted(new SubscribeResult2
-        {
-            Status = new Status(StatusCodes.CommonStatus.NotSupported)
-        }, null, true);
+        AsyncResult<StatusEntry> result = new AsyncResult<StatusEntry>(callback, state);
+        var subscribeResult = new StatusEntry();
+        subscribeResult.SetStatus(new Status(StatusCodes.CommonStatus.NotSupported));
+        result.SetAsCompleted(subscribeResult, null, true);
 
         return result;
     }
 
-    public SubscribeResult2 EndInvokeOnNode(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginInvokeMethod(INode node, string methodName, WriteRequest writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string methodName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
     {
         // The method name is checked against the readable attributes, not against any method list.
         AttributeProviderHandler.CheckAttributeExists(methodName, node, this.readableAttributes);
@@ -122,14 +121,16 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidNode), NotResourceAxisNodeMessage);
         }
-        AsyncResult<WriteResult> result = new AsyncResult<WriteResult>(callback, state);
+        AsyncResult<StatusHolder> result = new AsyncResult<StatusHolder>(callback, state);
         // Reports NotImplemented, unlike subscriptions, which report NotSupported.
-        result.SetAsCompleted(new WriteResult() { Status = new Status(StatusCodes.CommonStatus.NotImplemented) }, null, true);
+        var unsubscribeResult = new StatusHolder();
+        unsubscribeResult.SetStatus(new Status(StatusCodes.CommonStatus.NotImplemented));
+        result.SetAsCompleted(unsubscribeResult, null, true);
         return result;
     }
 
-    public WriteResult EndInvokeMethod(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 }

@@ -17,7 +17,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Offers only the "DeviceIcon" reference, built from the icon the configuration returns for the
-/// node's h4().a0().
+/// node's configuration manager.
 /// </summary>
 public class DeviceIconReferenceProvider : IReferenceProvider
 {
@@ -36,14 +36,14 @@ public class DeviceIconReferenceProvider : IReferenceProvider
       {
          case "DeviceIcon":
          {
-            GetDeviceIconResult iconResult = ConfigurationSynchronousWrapper.GetDeviceIcon(callContext, topologyNode.h4().a0());
+            GetDeviceIconResult iconResult = ConfigurationSynchronousWrapper.GetDeviceIcon(callContext, topologyNode.View.ConfigurationManager);
 
             // On failure the icon call's own status is returned and validRefInfo stays null.
             if (iconResult.Status.IsSuccessful)
             {
-               ImsMenuStyle defaultStyle = ImsMenuStyle.All;
-               validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(iconResult.Icon, topologyNode.h4().a0(), topologyNode.h4().a1(), "DeviceIcon",
-                  new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)), topologyNode.ai(), defaultStyle);
+               ImsMenuStyle defaultStyle = ImsMenuStyle.NotDefined;
+               validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(iconResult.Icon, topologyNode.View.ConfigurationManager, topologyNode.View.AccessControlNode, "DeviceIcon",
+                  new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)), topologyNode.WorkspaceHandle, defaultStyle);
 
                status = new Status(null, default(StatusType), true);
             }
@@ -69,11 +69,11 @@ public class DeviceIconReferenceProvider : IReferenceProvider
    {
       List<ReferenceInfo> refInfos = new List<ReferenceInfo>();
       ITopologyElementNode topologyNode = (ITopologyElementNode)sourceNode;
-      GetDeviceIconResult iconResult = ConfigurationSynchronousWrapper.GetDeviceIcon(callContext, topologyNode.h4().a0());
+      GetDeviceIconResult iconResult = ConfigurationSynchronousWrapper.GetDeviceIcon(callContext, topologyNode.View.ConfigurationManager);
       if (iconResult.Status.IsSuccessful)
       {
-         ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(iconResult.Icon, topologyNode.h4().a0(), topologyNode.h4().a1(), "DeviceIcon",
-       new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)), topologyNode.ai(), ImsMenuStyle.All);
+         ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(iconResult.Icon, topologyNode.View.ConfigurationManager, topologyNode.View.AccessControlNode, "DeviceIcon",
+       new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)), topologyNode.WorkspaceHandle, ImsMenuStyle.NotDefined);
 
          if (filter.Validate(refInfo))
          {

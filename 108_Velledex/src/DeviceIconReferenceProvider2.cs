@@ -36,18 +36,18 @@ public class DeviceIconReferenceProvider2 : IReferenceProvider
         {
             case "ResourceDeviceIcon":
                 // If no icon path is found, the result is an OK status with a null reference.
-                if (!this.resourceFileService.TryGetDeviceIconImagePath(resourceNode.Placard.UId, out var resourceImagePath))
+                if (!this.resourceFileService.TryGetDeviceIconImagePath(resourceNode.View.AccessControlNode.SystemId, out var resourceImagePath))
                 {
                     status = new Status(StatusCodes.CommonStatus.OK);
                 }
                 else
                 {
-                    // "SystemId" is taken from the placard UId, the same value used to look up the
+                    // "SystemId" is the access control node's SystemId, the same value used to look up the
                     // path.
                     var additionalParameters = new Dictionary<string, object>
                     {
                         { "ResourceImagePathKey", resourceImagePath },
-                        { "SystemId", resourceNode.Placard.UId },
+                        { "SystemId", resourceNode.View.AccessControlNode.SystemId },
                     };
                     var targetNodeInfo = new NodeInfo(typeof(Velledex.CCS.InformationModel.Fdi.Nodes.ResourceImageNode), "ResourceDeviceIcon", new ImageType(), additionalParameters);
                     validRefInfo = new ReferenceInfo(new HasComponentPrivate(), targetNodeInfo);
@@ -71,12 +71,12 @@ public class DeviceIconReferenceProvider2 : IReferenceProvider
                                          "ResourceDeviceIcon",
                                          new ImageType()));
 
-        if (this.resourceFileService.TryGetDeviceIconImagePath(resourceNode.Placard.UId, out var resourceImagePath))
+        if (this.resourceFileService.TryGetDeviceIconImagePath(resourceNode.View.AccessControlNode.SystemId, out var resourceImagePath))
         {
             var additionalParameters = new Dictionary<string, object>
                 {
                     { "ResourceImagePathKey", resourceImagePath },
-                    { "SystemId", resourceNode.Placard.UId },
+                    { "SystemId", resourceNode.View.AccessControlNode.SystemId },
                 };
             var targetNodeInfo = new NodeInfo(typeof(Velledex.CCS.InformationModel.Fdi.Nodes.ResourceImageNode), "ResourceDeviceIcon", new ImageType(), additionalParameters);
             deviceIconReferenceInfo = new ReferenceInfo(new HasComponentPrivate(), targetNodeInfo);

@@ -30,7 +30,7 @@ public class OfflineLinkReferenceProvider : IReferenceProvider
         switch (targetBrowseName)
         {
             case "Link":
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.Fdi, node.ConfigurationFileName, node.NodeId, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.ParentGuid, node2.ParentMenuStyle);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, node2.ParentMenuStyle);
                 return new Status(null, default(StatusType), true);
             default:
                 return new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
@@ -46,7 +46,7 @@ public class OfflineLinkReferenceProvider : IReferenceProvider
         var node = (IConfigurationReferenceNode)sourceNode;
         var node2 = (IImageNode)sourceNode;
         var list = new List<ReferenceInfo>();
-        var refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.Fdi, node.ConfigurationFileName, node.NodeId, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.ParentGuid, node2.ParentMenuStyle);
+        var refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, node2.ParentMenuStyle);
         if (filter.Validate(refInfo))
         {
             list.Add(refInfo);

@@ -19,7 +19,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 /// Serves the single attribute IsFactoryProtectedVariable, worked out from the node's
 /// factory_protection_array reference array in configuration.
 /// </summary>
-public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttributeReader
+public class FactoryProtectionAttributeProvider : IAttributeProvider, ISubscriptionProvider
 {
     private readonly IPublishHandlerFactory publishHandlerFactory;
 
@@ -37,7 +37,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
         // Attributes is copied only when it is not already a list, so it is enumerated once for
         // the count and the first item.
-        var attributes = internalReadSpecifier.Attributes as IList<string> ?? internalReadSpecifier.Attributes.ToList();
+        var attributes = internalReadSpecifier.AttributeNames as IList<string> ?? internalReadSpecifier.AttributeNames.ToList();
         // Exactly one attribute may be requested; zero or several are rejected before any
         // configuration call is made.
         if (attributes.Count() != 1) {
@@ -47,17 +47,17 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
         // Validation runs before the cast, so an unknown attribute name fails with
         // ArgumentException rather than InvalidCastException. The node must still implement
         // IConfigurationReferenceNode or the cast throws.
-        ValidateSpecifier(attributes.First(), internalReadSpecifier.ReferenceNode);
+        ValidateSpecifier(attributes.First(), internalReadSpecifier.Node);
 
-        var referenceNode = (IConfigurationReferenceNode)internalReadSpecifier.ReferenceNode;
+        var referenceNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
 
-        var context = internalReadSpecifier.Context;
+        var context = internalReadSpecifier.CallContext;
 
         var specifier = new GetReferenceArrayByNameSpecifier(
             referenceNode.ConfigurationManager.Identifier,
-            referenceNode.GetNodeIdentifier(),
+            referenceNode.WorkspaceHandle,
             "factory_protection_array",
-            internalReadSpecifier.Context);
+            internalReadSpecifier.CallContext);
 
         // The node, the call context and the pending result travel as the state tuple;
         // OnGetReferenceArray casts it back with the same type arguments, so the two must be kept
@@ -66,19 +66,19 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
         return asyncResult;
     }
 
-    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest subscribeRequest, AsyncCallback asyncCallback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback asyncCallback, object state)
     {
-        var asyncResult = new AsyncResult<SubscribeResult2>(asyncCallback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(asyncCallback, state);
 
-        ValidateSpecifier(subscribeRequest.AttributeName, node);
+        ValidateSpecifier(subscribeRequest.GetNodeAttribute(), node);
 
         var referenceNode = (IConfigurationReferenceNode)node;
 
         var specifier = new GetReferenceArrayByNameSpecifier(
             referenceNode.ConfigurationManager.Identifier,
-            referenceNode.GetNodeIdentifier(),
+            referenceNode.WorkspaceHandle,
             "factory_protection_array",
-            subscribeRequest.Context);
+            subscribeRequest.GetCallContext());
 
         // The array lookup is ended straight away on the calling thread, so BeginSubscribe blocks
         // until the configuration manager answers; the callback passed here is deliberately empty.
@@ -91,23 +91,23 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
             // The subscription watches the array's Enable child collection, the same child the
             // read path inspects, so list changes can alter the protected flag.
             var subscribeSpecifier = new SubscribeCollectionChangeSpecifier(
-                subscribeRequest.Subscriber,
+                subscribeRequest.GetSystemId(),
                 getReferenceArrayResult.ReferenceArray.Identifier,
-                referenceNode.GetNodeIdentifier(),
-                AttributeKeyword.Enable,
-                subscribeRequest.PublishingInterval,
-                subscribeRequest.ChangeCallback,
-                subscribeRequest.ClientState,
-                subscribeRequest.Context);
+                referenceNode.WorkspaceHandle,
+                AttributeKeyword.Elements,
+                subscribeRequest.GetIndex(),
+                subscribeRequest.GetPublishing(),
+                subscribeRequest.GetTag(),
+                subscribeRequest.GetCallContext());
 
             referenceNode.ConfigurationManager.BeginSubscribeCollectionChange(
                 subscribeSpecifier,
                 this.OnSubscribe,
-                new Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>(referenceNode, asyncResult, subscribeSpecifier));
+                new Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>(referenceNode, asyncResult, subscribeSpecifier));
         }
         else if (status.StatusData is CommonStatus && (CommonStatus)status.StatusData == CommonStatus.ConfigurationReferenceArrayNotFound)
         {
-            var subscribeResult = new SubscribeResult2();
+            var subscribeResult = new StatusEntry();
             subscribeResult.SetStatus(new Status(CommonStatus.NotApplicable));
             asyncResult.SetAsCompleted(subscribeResult, null, true);
         }
@@ -115,17 +115,17 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
         {
             // Failure statuses other than a missing array are thrown to the caller of
             // BeginSubscribe rather than delivered through the async result.
-            throw new StatusException(getReferenceArrayResult.Status, String.Format("Fail to read IsFactoryProtectedVariable of Attribute {0} from configuration manager for node {1}, having browse path{2}", "IsFactoryProtectedVariable", referenceNode.Name, referenceNode.BrowsePath));
+            throw new StatusException(getReferenceArrayResult.Status, String.Format("Fail to read IsFactoryProtectedVariable of Attribute {0} from configuration manager for node {1}, having browse path{2}", "IsFactoryProtectedVariable", referenceNode.BrowseName, referenceNode.BrowsePath));
         }
 
         return asyncResult;
     }
 
-    public IAsyncResult BeginUnsubscribe5(INode node, string attributeName, WriteRequest outboundSubscription, CallContext context, AsyncCallback asyncCallback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outboundSubscription, CallContext context, AsyncCallback asyncCallback, object state)
     {
-        var asyncResult = new AsyncResult<WriteResult>(asyncCallback, state);
+        var asyncResult = new AsyncResult<StatusHolder>(asyncCallback, state);
 
-        var subscriptions = outboundSubscription.ConditionHandle.Subscriptions.ToList();
+        var subscriptions = outboundSubscription.GetResponse().GetSubscriptionIds().ToList();
 
         ValidateSpecifier(attributeName, node);
 
@@ -140,7 +140,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
         var specifier = new UnsubscribeSpecifier(subscriptions.First(), context);
 
-        referenceNode.ConfigurationManager.BeginUnsubscribe(specifier, this.OnUnsubscribe, new Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>(referenceNode, asyncResult));
+        referenceNode.ConfigurationManager.BeginUnsubscribe(specifier, this.OnUnsubscribe, new Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>(referenceNode, asyncResult));
         return asyncResult;
     }
 
@@ -149,14 +149,14 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
         return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
     }
 
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    public WriteResult EndUnsubscribe5(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     public IEnumerable<string> GetReadableAttributes()
@@ -164,7 +164,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
         return this.readableAttributes;
     }
 
-    public IEnumerable<string> GetAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return new List<string>() { "IsFactoryProtectedVariable" };
     }
@@ -189,11 +189,11 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
                 var getChildResult = Velledex.CCS.InformationModel.Fdi.ConfigurationSynchronousWrapper.GetChildByAttributeKeyword(
                         referenceNode,
                         getReferenceArrayResult.ReferenceArray.Identifier,
-                        AttributeKeyword.Enable,
+                        AttributeKeyword.Elements,
                         context);
 
                 if (!getChildResult.Status.IsSuccessful) {
-                    throw new StatusException(getChildResult.Status, String.Format("Bad status attempting to GetChildByAttributeKeyword: {0} for Node {1}, with status {2}", AttributeKeyword.Enable, referenceNode.BrowsePath, getChildResult.Status));
+                    throw new StatusException(getChildResult.Status, String.Format("Bad status attempting to GetChildByAttributeKeyword: {0} for Node {1}, with status {2}", AttributeKeyword.Elements, referenceNode.BrowsePath, getChildResult.Status));
                 }
 
                 var getChildrenReponse = Velledex.CCS.InformationModel.Fdi.ConfigurationSynchronousWrapper.GetChildren(referenceNode, getChildResult.Child, context);
@@ -203,7 +203,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
                 // The variable counts as factory protected only when one of the protection list's
                 // children has the same value-access key as this node; an empty list yields false.
-                var isFactoryProtected = getChildrenReponse.Children.Any(child => child.Identifier.ValueAccessKeyEquals(referenceNode.GetNodeIdentifier().Identifier));
+                var isFactoryProtected = getChildrenReponse.Children.Any(child => child.Identifier.ValueAccessKeyEquals(referenceNode.ConfigurationReference.Identifier));
                 attributeResult.Status = new Status(null, default(StatusType), true);
                 attributeResult.AttributeValue = isFactoryProtected;
             }
@@ -251,11 +251,11 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
     private void OnSubscribe(IAsyncResult asyncResult)
     {
-        var asyncState = (Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
+        var asyncState = (Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
         var referenceNode = asyncState.Item1;
         var attAsyncResult = asyncState.Item2;
         var specifier = asyncState.Item3;
-        var colChangeResult = new SubscribeResult2();
+        var colChangeResult = new StatusEntry();
         try
         {
             var subscribeResult = referenceNode.ConfigurationManager.EndSubscribeCollectionChange(asyncResult);
@@ -263,20 +263,20 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
             {
                 // The single configuration subscription id is wrapped in a list so the returned
                 // handle can be passed back to BeginUnsubscribe5 later.
-                var aggregateSubscription = new SubscriptionIdList();
-                aggregateSubscription.SetSubscriptions(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
+                var aggregateSubscription = new SubscriptionSet();
+                aggregateSubscription.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
 
-                var publishHandler = this.publishHandlerFactory.GetPublishHandler(typeof(PublishHandler), specifier.Context);
+                var publishHandler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), specifier.Context);
 
-                var successResult = new SubscribeResult2();
+                var successResult = new StatusEntry();
                 successResult.SetStatus(new Status(null, default(StatusType), subscribeResult.Status, true));
 
-                var handle = new WriteRequest();
-                handle.SetConditionHandle(aggregateSubscription);
-                handle.SetPublishHandle(publishHandler);
+                var handle = new OperationState();
+                handle.SetResponse(aggregateSubscription);
+                handle.SetRequest(publishHandler);
                 // The handle is marked as not a single-channel subscription.
-                handle.SetIsSingleChannelSubscription(false);
-                successResult.SetOutboundSubscriptionHandle(handle);
+                handle.SetIsComplete(false);
+                successResult.SetState(handle);
 
                 colChangeResult = successResult;
             }
@@ -285,7 +285,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
                 // On a failed subscribe no outbound handle is returned, so the caller has nothing
                 // to unsubscribe.
                 colChangeResult.SetStatus(subscribeResult.Status);
-                colChangeResult.SetOutboundSubscriptionHandle(null);
+                colChangeResult.SetState(null);
             }
         }
         catch (StatusException ex)
@@ -322,11 +322,11 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
     private void OnUnsubscribe(IAsyncResult asyncResult)
     {
-        var asyncState = (Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>)asyncResult.AsyncState;
+        var asyncState = (Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
         var referenceNode = asyncState.Item1;
         var attAsyncResult = asyncState.Item2;
 
-        var colChangeResult = new WriteResult();
+        var colChangeResult = new StatusHolder();
         try
         {
             var unSubscribeResult = referenceNode.ConfigurationManager.EndUnsubscribe(asyncResult);
@@ -388,7 +388,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
                 result.AttributeValue = true;
                 return result;
             default:
-                throw new StatusException(status, String.Format("Fail to read value of Attribute {0} from configuration manager for node {1}, having browse path{2}", "IsFactoryProtectedVariable", referenceNode.Name, referenceNode.BrowsePath));
+                throw new StatusException(status, String.Format("Fail to read value of Attribute {0} from configuration manager for node {1}, having browse path{2}", "IsFactoryProtectedVariable", referenceNode.BrowseName, referenceNode.BrowsePath));
         }
     }
 
@@ -405,7 +405,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, IAttribute
 
         if (attribute != "IsFactoryProtectedVariable")
         {
-            throw new ArgumentException(string.Format("Attribute {0} does not exists for the IsFactoryProtected attribute provider for node {1}", attribute, referenceNode.Name));
+            throw new ArgumentException(string.Format("Attribute {0} does not exists for the IsFactoryProtected attribute provider for node {1}", attribute, referenceNode.BrowseName));
         }
     }
 }

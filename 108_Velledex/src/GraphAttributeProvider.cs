@@ -28,10 +28,10 @@ using InformationModelStatus = Velledex.CCS.Common.Status.StatusCodes.Informatio
 using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Variable = Velledex.CCS.Configuration.Interfaces.Items.DDItem.Variable;
 
-public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     private readonly IReferenceFilter referenceFilter;
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
     private readonly IValidityRule validityRule;
     private readonly ILogger logger;
     private readonly IPublishHandlerFactory publishHandlerFactory;
@@ -39,7 +39,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     /// <summary>
     ///     Provides the value attribute of graph nodes
     /// </summary>
-    public GraphAttributeProvider(IReferenceFilter referenceFilter, IUidContext uidContext, IValidityRule validityRule, ILogger logger, ISubscriptionManager subscriptionManager,
+    public GraphAttributeProvider(IReferenceFilter referenceFilter, IReferenceStore uidContext, IValidityRule validityRule, ILogger logger, ISubscriptionManager subscriptionManager,
         IPublishHandlerFactory publishHandlerFactory)
         : base(logger, subscriptionManager, new List<string> {"Value"})
     {
@@ -415,7 +415,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
 
     /// <summary>
     /// Unlike most reads here, a failed validity request throws rather than returning a status.
-    /// This aborts the whole graph read, or in BeginWriteAttributes it is turned into a CheckLogs
+    /// This aborts the whole graph read, or in BeginSubscribe it is turned into a CheckLogs
     /// result.
     /// </summary>
     private AttributeResult<bool> ReadValidity(IConfigurationNode node, Reference validityReference, CallContext context)
@@ -529,7 +529,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     {
         var response = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, waveformReference, node.WorkspaceHandle,
             new List<AttributeSpecifier> {new AttributeSpecifier(AttributeNameEnum.WaveformType)}, context);
-        // Here a failed type read throws, and BeginWriteAttributes turns this into a completed
+        // Here a failed type read throws, and BeginSubscribe turns this into a completed
         // CheckLogs result.
         if (!response.Status.IsSuccessful)
         {
@@ -556,7 +556,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     /// <summary>
     /// Writable attributes are the same list as readable ones, namely Value only.
     /// </summary>
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return readableAttributes;
     }
@@ -565,10 +565,10 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     /// Subscribes the Value attribute. It collects the same filter specifiers as ReadValue, without
     /// building the graph, and hands them to the subscription read.
     /// </summary>
-    public IAsyncResult BeginWriteAttributes(INode instance, SubscribeRequest request,
+    public IAsyncResult BeginSubscribe(INode instance, NodeConfiguration request,
         AsyncCallback callback, object state)
     {
-        AsyncResult<SubscribeResult2> asyncResult;
+        AsyncResult<StatusEntry> asyncResult;
         try
         {
             AttributeProviderHandler.CheckAttributeExists(request.AttributeName, instance, readableAttributes);
@@ -598,35 +598,35 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
                 : AttributeProviderHandler.CreateReadResult(
                     new Status(InformationModelStatus.CheckLogs, StatusType.Success, statusException.Status, false));
 
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
         }
         return asyncResult;
     }
 
-    public SubscribeResult2 EndWriteAttributes(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>) asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>) asyncResult).EndInvoke();
     }
 
     /// <summary>
     /// Unsubscribes every handle in the request's subscription in one call and completes
     /// synchronously with the resulting status.
     /// </summary>
-    public IAsyncResult BeginReadStatus(INode node, string attributeName, WriteRequest request, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState request, CallContext context, AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, readableAttributes);
         var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) node).ConfigurationManager, request.Subscription.Handles, context);
-        var writeResult = new WriteResult();
+        var writeResult = new StatusHolder();
         writeResult.SetStatus(status);
-        var asyncResult = new AsyncResult<WriteResult>(callback, state);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, state);
         asyncResult.SetAsCompleted(writeResult, null, true);
         return asyncResult;
     }
 
-    public WriteResult EndReadStatus(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>) asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>) asyncResult).EndInvoke();
     }
 
     /// <summary>

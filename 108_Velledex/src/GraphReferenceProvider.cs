@@ -15,9 +15,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class GraphReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext m_configurationStore;
+    private readonly IReferenceStore m_configurationStore;
 
-    public GraphReferenceProvider(IUidContext uidContext)
+    public GraphReferenceProvider(IReferenceStore uidContext)
     {
         m_configurationStore = uidContext;
     }
@@ -31,18 +31,18 @@ public class GraphReferenceProvider : IReferenceProvider
         // The default is StatusType.OK with a false flag, so a missing or non-graph entry is
         // reported as "not found", not as an error.
         var status = new Status(StatusCodes.InformationModelStatus.InvalidParentNode, StatusType.OK, false);
-        if (m_configurationStore.TryGetRootNodeByBrowseName(sourceNode.SourceId, targetBrowseName, out var root))
+        if (m_configurationStore.TryGetReference(sourceNode.NodeId, targetBrowseName, out var root))
         {
             // A candidate whose item is not a Graph is skipped, so a matching browse name alone
             // does not produce a reference.
             if (root is GraphReferenceCandidate graph && graph.Item.DdItem is Graph)
             {
                 validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(graph.Item,
-                    configNode.StoreId,
-                    configNode.SourceId,
-                    ((BookmarkEntry)graph).NodeId,
+                    configNode.ConfigurationManager,
+                    configNode.AccessControlNode,
+                    ((BookmarkEntry)graph).BrowseName,
                     new NodeType(typeof(GraphType), typeof(GraphNode), typeof(HasComponentPrivate)),
-                    graph.ConfigurationContainerNodeId);
+                    graph.WorkspaceHandle);
 
                 // A null code with true marks success; validRefInfo stays null on every other
                 // path.
@@ -60,16 +60,16 @@ public class GraphReferenceProvider : IReferenceProvider
 
         // Each matching root is built before filtering, so the filter sees the finished
         // ReferenceInfo; an empty store yields an empty list, never null.
-        foreach (var root in m_configurationStore.GetRootNodesByParentId(sourceNode.SourceId))
+        foreach (var root in m_configurationStore.GetReferencesById(sourceNode.NodeId))
         {
             if (root is GraphReferenceCandidate graph && graph.Item.DdItem is Graph)
             {
                 var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(graph.Item,
-                    configNode.StoreId,
-                    configNode.SourceId,
-                    ((BookmarkEntry)graph).NodeId,
+                    configNode.ConfigurationManager,
+                    configNode.AccessControlNode,
+                    ((BookmarkEntry)graph).BrowseName,
                     new NodeType(typeof(GraphType), typeof(GraphNode), typeof(HasComponentPrivate)),
-                    graph.ConfigurationContainerNodeId);
+                    graph.WorkspaceHandle);
 
                 if (filter.Validate(refInfo))
                 {

@@ -10,7 +10,7 @@ public class GroupResourceWriter : ResourceFileBuilder, IStateWriter, IXmlTransf
     /// All group building is done by the base class, which is configured here with the Group uid
     /// type and the "Group" element name.
     /// </summary>
-    public GroupResourceWriter(IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IUidContext uidContext, ISubUidRules subUidRules, ILogger logger)
+    public GroupResourceWriter(IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IReferenceStore uidContext, ISubUidRules subUidRules, ILogger logger)
         : base(UidType.Group, "Group", statusXmlFactory, stateWriterLookup, uidContext, subUidRules, logger)
     {
     }

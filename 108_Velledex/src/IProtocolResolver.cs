@@ -6,5 +6,5 @@ using Velledex.CCS.Common.Data;
 /// </summary>
 public interface IProtocolResolver
 {
-    AttributeValueBox ResolveProtocol(ConfigNode node, CallContext context, IProtocol protocol);
+    AttributeValueBox ResolveProtocol(ConfigNodeAdapter node, CallContext context, IProtocol protocol);
 }

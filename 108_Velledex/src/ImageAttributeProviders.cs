@@ -17,6 +17,7 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.InformationModel.Data;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 public class HandlingAttributeProvider : ConfigurationAttributeProvider
 {
@@ -129,7 +130,7 @@ public class ImageAttributeProvider : ConfigurationAttributeProvider
 /// Serves the single attribute HasLink for image nodes, which may be read, subscribed to, or
 /// written; a write clears the subscriptions on the given items.
 /// </summary>
-public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     private readonly IPublishHandlerFactory _publishHandlerFactory;
 
@@ -190,7 +191,7 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     /// unreadable. ReadInfo lists the lookups the value depends on, so a subscription can watch
     /// them.
     /// </summary>
-    private static LinkLookupResult GetHasLinkValue(CallContext context, IConfigurationReferenceNode node)
+    private static AttributeValueBox GetHasLinkValue(CallContext context, IConfigurationReferenceNode node)
     {
         var checkStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)node, context, node.Name, AttributeKeyword.LinkAttribute, out IEnumerable<Reference> links);
         bool hasLink = false;
@@ -231,15 +232,15 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
                 hasLink = linkValue;
             }
         }
-        return new LinkLookupResult(hasLink, readInfo);
+        return new AttributeValueBox(hasLink, readInfo);
     }
 
     /// <summary>
     /// Begins reading the link of an Image with Link Attribute Type
     /// </summary>
-    public IAsyncResult BeginGetLinkedImage(INode coreNode, SubscribeRequest request, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode coreNode, NodeConfiguration request, AsyncCallback callback, object state)
     {
-        AsyncResult<SubscribeResult2> result;
+        AsyncResult<StatusEntry> result;
         AttributeProviderHandler.VisitAttributeNames(request.AttributeNames, coreNode, SubscribedNames);
         var node = (IImageNode)coreNode;
         try
@@ -259,14 +260,14 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
             if (e is StatusException statusException)
             {
                 Status status = statusException.Status;
-                SubscribeResult2 subscribeResult = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, status, false));
-                result = new AsyncResult<SubscribeResult2>(callback, state);
+                StatusEntry subscribeResult = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, status, false));
+                result = new AsyncResult<StatusEntry>(callback, state);
                 result.SetAsCompleted(subscribeResult, null, true);
             }
             else
             {
-                SubscribeResult2 subscribeResult2 = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, false));
-                result = new AsyncResult<SubscribeResult2>(callback, state);
+                StatusEntry subscribeResult2 = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, false));
+                result = new AsyncResult<StatusEntry>(callback, state);
                 result.SetAsCompleted(subscribeResult2, null, true);
             }
         }
@@ -274,17 +275,17 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     }
 
     /// <summary>
-    /// EndGetLinkedImage
+    /// EndSubscribe
     /// </summary>
-    public SubscribeResult2 EndGetLinkedImage(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
     /// Write Image Has Link
     /// </summary>
-    public IAsyncResult BeginWriteAttribute(INode coreNode, string attributeName, WriteRequest value, CallContext context,
+    public IAsyncResult BeginUnsubscribe(INode coreNode, string attributeName, OperationState value, CallContext context,
                                             AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, coreNode, SubscribedNames);
@@ -293,18 +294,18 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
         // value.
         var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, value.Value.Items, context);
 
-        WriteResult mimResults = new WriteResult();
+        StatusHolder mimResults = new StatusHolder();
         mimResults.Set(status);
-        var completedResult = new AsyncResult<WriteResult>(callback, state);
+        var completedResult = new AsyncResult<StatusHolder>(callback, state);
         completedResult.SetAsCompleted(mimResults, null, true);
         return completedResult;
     }
 
     /// <summary>
-    /// EndWriteAttribute
+    /// EndUnsubscribe
     /// </summary>
-    public WriteResult EndWriteAttribute(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 }

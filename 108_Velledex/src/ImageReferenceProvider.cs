@@ -14,9 +14,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class ImageReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext m_configurationStore;
+    private readonly IReferenceStore m_configurationStore;
 
-    public ImageReferenceProvider(IUidContext uidContext)
+    public ImageReferenceProvider(IReferenceStore uidContext)
     {
         m_configurationStore = uidContext;
     }
@@ -31,19 +31,19 @@ public class ImageReferenceProvider : IReferenceProvider
         // Unlike the graph provider, a miss carries the Generic code, still with StatusType.OK and
         // a false flag.
         var status = new Status(StatusCodes.InformationModelStatus.Generic, StatusType.OK, false);
-        if (m_configurationStore.TryGetRootNodeByBrowseName(sourceNode.SourceId, targetBrowseName, out var root))
+        if (m_configurationStore.TryGetReference(sourceNode.NodeId, targetBrowseName, out var root))
         {
             if (root is ImageReferenceCandidate image)
             {
-                // Image links also carry the parent's display name, which the graph builder does
+                // Image links also carry the parent menu style, which the graph builder does
                 // not take.
                 validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(image.Item,
-                    ((IConfigurationNode)configNode).StoreId,
-                    ((IConfigurationNode)configNode).SourceId,
-                    ((BookmarkEntry)image).NodeId,
+                    ((IConfigurationNode)configNode).ConfigurationManager,
+                    ((IConfigurationNode)configNode).AccessControlNode,
+                    ((BookmarkEntry)image).BrowseName,
                     new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)),
-                    ((IConfigurationNode)configNode).DisplayName,
-                    image.ConfigurationContainerNodeId);
+                    ((IConfigurationNode)configNode).WorkspaceHandle,
+                    image.ParentMenuStyle);
 
                 status = new Status(null, StatusType.OK, true);
             }
@@ -57,18 +57,18 @@ public class ImageReferenceProvider : IReferenceProvider
         List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
         var configNode = (ConfigNodeAdapter)sourceNode;
 
-        foreach (var root in m_configurationStore.GetRootNodesByParentId(sourceNode.SourceId))
+        foreach (var root in m_configurationStore.GetReferencesById(sourceNode.NodeId))
         {
             // Non-image roots under the same parent are skipped silently.
             if (root is ImageReferenceCandidate image)
             {
                 var refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(image.Item,
-                    ((IConfigurationNode)configNode).StoreId,
-                    ((IConfigurationNode)configNode).SourceId,
-                    ((BookmarkEntry)image).NodeId,
+                    ((IConfigurationNode)configNode).ConfigurationManager,
+                    ((IConfigurationNode)configNode).AccessControlNode,
+                    ((BookmarkEntry)image).BrowseName,
                     new NodeType(typeof(ImageType), typeof(ImageNode), typeof(HasComponentPrivate)),
-                    ((IConfigurationNode)configNode).DisplayName,
-                    image.ConfigurationContainerNodeId);
+                    ((IConfigurationNode)configNode).WorkspaceHandle,
+                    image.ParentMenuStyle);
 
                 if (filter.Validate(refInfo))
                 {

@@ -4,7 +4,7 @@ using System.Xml.Linq;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Data.Constants;
+using static Velledex.CCS.InformationModel.Data.Constants;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 
@@ -14,11 +14,11 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class ImageResourceBuilder : IStateWriter
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IStatusXmlFactory _statusXmlFactory;
     private readonly ILogger logger;
 
-    public ImageResourceBuilder(IUidContext uidContext, IStatusXmlFactory statusXmlFactory, ILogger logger)
+    public ImageResourceBuilder(IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory, ILogger logger)
     {
         _uidContext = uidContext;
         _statusXmlFactory = statusXmlFactory;
@@ -45,7 +45,7 @@ public class ImageResourceBuilder : IStateWriter
                 // "a_b.png"; two paths that differ only in '/' versus '_' share one key.
                 string label = aAjvValue.Replace('/', '_');
                 PathEntry content = new PathEntry(aAjvValue, label);
-                _uidContext.CreateTarget((INode)data.GetNode(), content);
+                _uidContext.AddReference((INode)data.GetNode(), content);
                 // Looks up by the label, the key the target was just created under.
                 Reference reference = ((INode)data.GetNode()).GetReference(label, data.GetCallContext());
                 XElement aFuBookmarkXe = new XElement("Bookmark");
@@ -61,14 +61,14 @@ public class ImageResourceBuilder : IStateWriter
                 // The status is added to the parent value element, so no Image element is produced
                 // for this item.
                 _statusXmlFactory.AddStatus(data.GetValueElement(), "ElementStatus", new Status(StatusCodes.InformationModelStatus.ResourceFilesElementFormatError, StatusType.Good, false));
-                LogEntry log = new LogEntry(string.Format("Invalid XML (EmptyPath) building Image from Resource File for device: {0}", ((IConfigurationNode)data.GetNode()).GetDevice().GetDeviceId()), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
+                LogEntry log = new LogEntry(string.Format("Invalid XML (EmptyPath) building Image from Resource File for device: {0}", ((IConfigurationNode)data.GetNode()).AccessControlNode.SystemId), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
                 logger.Log(log);
             }
         }
         else
         {
             _statusXmlFactory.AddStatus(data.GetValueElement(), "ElementStatus", new Status(StatusCodes.InformationModelStatus.ResourceFilesElementFormatError, StatusType.Good, false));
-            LogEntry log = new LogEntry(string.Format("Invalid XML (Missing Path) building Image from Resource File for device: {0}", ((IConfigurationNode)data.GetNode()).GetDevice().GetDeviceId()), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
+            LogEntry log = new LogEntry(string.Format("Invalid XML (Missing Path) building Image from Resource File for device: {0}", ((IConfigurationNode)data.GetNode()).AccessControlNode.SystemId), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
             logger.Log(log);
         }
     }

@@ -13,22 +13,22 @@ public class IndexedListAttributeProvider : AttributeMapperBase
         : base(fdiAttributePublishHandlerFactory, logger)
     {
         // Each registration must appear in both maps; a name added twice throws from Add.
-        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.IndexedReferenceArrayDescriptions), 
-            AttributeNameEnum.IndexedReferenceArrayDescriptions);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.IndexedReferenceArrayDescriptionSet), 
+            AttributeNameEnum.IndexedReferenceArrayDescriptionSet);
         StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.IndexedItemType),
             AttributeNameEnum.IndexedItemType);
-        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.ListOfRanges),
-            AttributeNameEnum.ListOfRanges);
-        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.UnscaledListOfRanges),
-            AttributeNameEnum.UnscaledListOfRanges);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.MinMaxValues),
+            AttributeNameEnum.MinMaxValues);
+        StringToEnumAttributeMapping.Add(nameof(AttributeNameEnum.UnscaledMinMaxValues),
+            AttributeNameEnum.UnscaledMinMaxValues);
 
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.IndexedReferenceArrayDescriptions, 
-            nameof(AttributeNameEnum.IndexedReferenceArrayDescriptions));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.IndexedReferenceArrayDescriptionSet, 
+            nameof(AttributeNameEnum.IndexedReferenceArrayDescriptionSet));
         EnumToStringAttributeMapping.Add(AttributeNameEnum.IndexedItemType, 
             nameof(AttributeNameEnum.IndexedItemType));
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.ListOfRanges, 
-            nameof(AttributeNameEnum.ListOfRanges));
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledListOfRanges, 
-            nameof(AttributeNameEnum.UnscaledListOfRanges));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.MinMaxValues, 
+            nameof(AttributeNameEnum.MinMaxValues));
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledMinMaxValues, 
+            nameof(AttributeNameEnum.UnscaledMinMaxValues));
     }
 }

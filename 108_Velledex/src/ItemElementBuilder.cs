@@ -67,11 +67,11 @@ public class ItemElementBuilder : IXmlReferenceWriter
 
         // Each qualifier only changes its own element; with no flags set the defaults stay as
         // built above.
-        bool noLabel = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NO_LABEL);
+        bool noLabel = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NoLabelItem);
 
-        bQual = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.DISPLAY_VALUE);
+        bQual = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.DisplayValueItem);
 
-        bQual1 = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NO_UNIT);
+        bQual1 = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NoUnitItem);
 
         if (noLabel)
         {
@@ -112,7 +112,7 @@ public class ItemElementBuilder : IXmlReferenceWriter
 
         // The review flag is inherited: it is true if the reference asks for review or if this
         // element or any ancestor has a Review child equal to true, compared without case.
-        bool reviewQual = reqRefEx == null ? false : reqRefEx.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.REVIEW);
+        bool reviewQual = reqRefEx == null ? false : reqRefEx.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.ReviewItem);
 
         bQual1 = reviewQual || element.AncestorsAndSelf().Elements("Review").Any(dly => dly.Value.ToUpper() == Constants.UidXml.BoolTrue.ToUpper());
 
@@ -143,7 +143,7 @@ public class ItemElementBuilder : IXmlReferenceWriter
         if (item != null)
         {
 
-            if (item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.INLINE))
+            if (item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.InlineItem))
             {
                 xEle2.Value = Constants.UidXml.BoolTrue;
             }

@@ -20,11 +20,11 @@ public class ItemIdAttributeProvider : ConfigurationAttributeProvider
     {
         // Both maps are filled with the same pairs so a name read in and an enum written back
         // round-trip; adding a name to one map without the other breaks that.
-        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.ValidityAttributeName);
+        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.Validity);
         StringToEnumAttributeMapping.Add("ItemId", AttributeNameEnum.ItemId);
 
         // The reverse map must hold exactly the inverse of the pairs above.
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.ValidityAttributeName, "Validity");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Validity, "Validity");
         EnumToStringAttributeMapping.Add(AttributeNameEnum.ItemId, "ItemId");
     }
 }

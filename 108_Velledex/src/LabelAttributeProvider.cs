@@ -21,7 +21,7 @@ public class LabelAttributeProvider : IAttributeProvider
       var results = new List<AttributeReadResult>();
       // Single() throws unless exactly one attribute is requested; the null or empty check then
       // runs on that single name.
-      var name = internalReadSpecifier.Attribute.Single();
+      var name = internalReadSpecifier.AttributeNames.Single();
       if (string.IsNullOrEmpty(name))
       {
          throw new ArgumentException("Attribute can not be null or empty");

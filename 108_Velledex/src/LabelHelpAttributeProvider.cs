@@ -17,14 +17,14 @@ public class LabelHelpAttributeProvider : ConfigurationAttributeProvider
     {
         // Each name added here must also be added to the reverse map below, so that lookups in
         // both directions stay consistent.
-        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.ValidityAttributeName);
-        StringToEnumAttributeMapping.Add("Label", AttributeNameEnum.LabelAttributeName);
-        StringToEnumAttributeMapping.Add("Help", AttributeNameEnum.HelpAttributeName);
+        StringToEnumAttributeMapping.Add("Validity", AttributeNameEnum.Validity);
+        StringToEnumAttributeMapping.Add("Label", AttributeNameEnum.Label);
+        StringToEnumAttributeMapping.Add("Help", AttributeNameEnum.Help);
 
         // These are the exact inverses of the three entries above; Validity is mapped here as well
         // as in the item id provider.
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.ValidityAttributeName, "Validity");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.LabelAttributeName, "Label");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.HelpAttributeName, "Help");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Validity, "Validity");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Label, "Label");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Help, "Help");
     }
 }

@@ -1,3 +1,4 @@
+using System.Xml.Linq;
 using Velledex.CCS.Common.Logging.Interfaces;
 using System;
 using System.Collections.Generic;
@@ -20,14 +21,14 @@ using Velledex.CCS.InformationModel.Data;
 /// serves the interface definition through subscriptions. The base class is given "Value" as its
 /// only subscribed name, so SubscribedNames holds just that entry.
 /// </summary>
-public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
-	private readonly ConfigurationStore _linkingAdapter;
+	private readonly IElementWriter _linkingAdapter;
 	private readonly ILogger _logger;
 	private readonly IUiElementBuilder _renderingService;
 	private readonly IPublishHandlerFactory _publishHandlerFactory;
 
-	public LinkAttributeProvider(ConfigurationStore linkingAdapter, IPublishHandlerFactory publishHandlerFactory,
+	public LinkAttributeProvider(IElementWriter linkingAdapter, IPublishHandlerFactory publishHandlerFactory,
 						IUiElementBuilder renderingService, ISubscriptionManager subscriptionManager, ILogger logger)
 		: base(logger, subscriptionManager, new List<string> { "Value" })
 	{
@@ -42,7 +43,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 		return SubscribedNames;
 	}
 
-	public IEnumerable<string> GetWritableAttributes()
+	public IEnumerable<string> GetSubscribableAttributes()
 	{
 		return SubscribedNames;
 	}
@@ -55,7 +56,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 
 		// The names are checked against SubscribedNames before any work is done. The result below
 		// is always named "Value", whatever names were requested.
-		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.GetAttributeNames(), internalReadSpecifier.GetNode(), SubscribedNames);
+		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, SubscribedNames);
 
 		try
 		{
@@ -64,9 +65,9 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 			// The same root is passed as both layout arguments, so the link definition is
 			// generated into a single tree.
 			var links = UidLayoutFactory.CreateRoot();
-			this._linkingAdapter.GenerateLinkDefinition(links, links,
-														((IConfigurationReferenceNode)internalReadSpecifier.GetNode()).GetDevice(), 
-														new NodeContext((ConfigNodeAdapter)internalReadSpecifier.GetNode(), internalReadSpecifier.GetUserContext(), internalReadSpecifier.GetLocale()),
+			this._linkingAdapter.WriteElement(links, links,
+														((IConfigurationReferenceNode)internalReadSpecifier.Node).ConfigurationReference, 
+														new NodeContext((ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol),
 														ref blockDefinitionContext);
 
 			// The layout and the read info filled in through the ref argument are boxed together,
@@ -75,7 +76,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 
 			// The UI element is built before the value is assigned. If it throws, the catch blocks
 			// leave AttributeValue null and the read reports failure.
-			this._renderingService.BuildUiElement(internalReadSpecifier.GetNode(), linkDefinition.GetLinkDefinition(), internalReadSpecifier.GetUserContext());
+			this._renderingService.BuildUiElement(internalReadSpecifier.Node, (XElement)linkDefinition.Value, internalReadSpecifier.CallContext);
 
 			linkResult.AttributeValue = linkDefinition;
 			linkResult.Status = new Status(null, StatusType.Normal, true);
@@ -122,13 +123,13 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 		return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
 	}
 
-	public IAsyncResult BeginGetUserInterfaceDefinition(INode node, SubscribeRequest specifier, AsyncCallback callback, object state)
+	public IAsyncResult BeginSubscribe(INode node, NodeConfiguration specifier, AsyncCallback callback, object state)
 	{
-		AsyncResult<SubscribeResult2> asyncResult;
+		AsyncResult<StatusEntry> asyncResult;
 
 		// A bad attribute name throws here, outside the try, so it reaches the caller instead of
 		// becoming a failed result.
-		AttributeProviderHandler.CheckAttributeExists(specifier.GetData(), node, SubscribedNames);
+		AttributeProviderHandler.CheckAttributeExists(specifier.GetNodeAttribute(), node, SubscribedNames);
 
 		var configNode = (ConfigNodeAdapter)node;
 		var blockDefinitionContext = new AttributeReadInfo();
@@ -138,14 +139,14 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 			IConfigurationReferenceNode cfgRefNode = configNode;
 
 			var links = UidLayoutFactory.CreateRoot();
-			this._linkingAdapter.GenerateLinkDefinition(links, links,
-														cfgRefNode.GetDevice(), new NodeContext(configNode, specifier.GetUserContext(), specifier.GetLocale()),
+			this._linkingAdapter.WriteElement(links, links,
+														cfgRefNode.ConfigurationReference, new NodeContext(configNode, specifier.GetCallContext(), specifier.GetProtocol()),
 														ref blockDefinitionContext);
 
 			// Only the read info from link generation is passed on. The layout itself is not part
 			// of the subscribe request.
 			asyncResult = AttributeProviderHandler.BeginReadAttribute(specifier, blockDefinitionContext,
-				((IConfigurationNode)configNode).GetWorkspaceHandle(), ((IConfigurationNode)configNode).GetConfigurationManager(),
+				((IConfigurationNode)configNode).WorkspaceHandle, ((IConfigurationNode)configNode).ConfigurationManager,
 				_publishHandlerFactory, callback, state);
 		}
 		catch (StatusException sEx)
@@ -154,7 +155,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 			// status, so End always has something to unwrap.
 			var result = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.BadNodeInformationModel, StatusType.Normal, sEx.Status, false));
 
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(result, null, true);
 
 			var logEntry = new LogEntry("Status Exception generating User Interface Definition.",
@@ -167,7 +168,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 		{
 			var result = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.BadNodeInformationModel, StatusType.Normal, false));
 
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(result, null, true);
 
 			var logEntry = new LogEntry("Exception generating User Interface Definition.",
@@ -179,31 +180,31 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 		return asyncResult;
 	}
 
-	public SubscribeResult2 EndGetUserInterfaceDefinition(IAsyncResult result)
+	public StatusEntry EndSubscribe(IAsyncResult result)
 	{
-		return ((AsyncResult<SubscribeResult2>)result).EndInvoke();
+		return ((AsyncResult<StatusEntry>)result).EndInvoke();
 	}
 
-	public IAsyncResult BeginMethodCall(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext,
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext,
 										AsyncCallback callback, object state)
 	{
 		AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
 		// Acts as the unsubscribe entry point. Every subscription id in the request is released
 		// through the node's configuration manager, and the combined status is returned.
-		var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).GetConfigurationManager(),
-			writeRequest.GetResultItem().GetSubscriptionIds(), callContext);
-		var results = new WriteResult();
+		var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager,
+			writeRequest.GetResponse().GetSubscriptionIds(), callContext);
+		var results = new StatusHolder();
 		results.SetStatus(status);
 
-		var asyncResult = new AsyncResult<WriteResult>(callback, state);
+		var asyncResult = new AsyncResult<StatusHolder>(callback, state);
 		asyncResult.SetAsCompleted(results, null, true);
 
 		return asyncResult;
 	}
 
-	public WriteResult EndMethodCall(IAsyncResult result)
+	public StatusHolder EndUnsubscribe(IAsyncResult result)
 	{
-		var results = ((AsyncResult<WriteResult>)result).EndInvoke();
+		var results = ((AsyncResult<StatusHolder>)result).EndInvoke();
 		return results;
 	}
 }

@@ -16,7 +16,7 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 /// <summary>
 /// Class that implements generating the UID when the link node is read.
 /// </summary>
-public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     #region Fields
 
@@ -60,8 +60,8 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         return this.SubscribedNames;
     }
 
-    /// <see cref="IAttributeReader.GetWritableAttributes"/>
-    public IEnumerable<string> GetWritableAttributes()
+    /// <see cref="ISubscriptionProvider.GetSubscribableAttributes"/>
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return this.SubscribedNames;
     }
@@ -135,16 +135,16 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
 
     #endregion
 
-    #region IAttributeReader Members
+    #region ISubscriptionProvider Members
 
-    /// <see cref="IAttributeReader.BeginGenerateUserInterface"/>
-    public IAsyncResult BeginGenerateUserInterface(
+    /// <see cref="ISubscriptionProvider.BeginSubscribe"/>
+    public IAsyncResult BeginSubscribe(
         INode node,
-        SubscribeRequest request,
+        NodeConfiguration request,
         AsyncCallback callback,
         object state)
     {
-        AsyncResult<SubscribeResult2> asyncResult;
+        AsyncResult<StatusEntry> asyncResult;
 
         AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, this.SubscribedNames);
 
@@ -169,9 +169,9 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         }
         catch (StatusException sex)
         {
-            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
+            StatusEntry result = AttributeProviderHandler.CreateReadResult(
                 new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status));
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
 
             LogEntry le = new LogEntry("Status Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -180,9 +180,9 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         }
         catch (Exception ex)
         {
-            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
+            StatusEntry result = AttributeProviderHandler.CreateReadResult(
                 new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, false));
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
 
             LogEntry le = new LogEntry("Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -193,14 +193,14 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         return asyncResult;
     }
 
-    /// <see cref="IAttributeReader.EndGenerateUserInterface"/>
-    public SubscribeResult2 EndGenerateUserInterface(IAsyncResult asyncResult)
+    /// <see cref="ISubscriptionProvider.EndSubscribe"/>
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    /// <see cref="IAttributeReader.BeginExecuteOperation"/>
-    public IAsyncResult BeginExecuteOperation(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    /// <see cref="ISubscriptionProvider.BeginUnsubscribe"/>
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
 
@@ -208,20 +208,20 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         // A write does not set a value. It unsubscribes every ID carried in the written value.
         Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.Value.SubscriptionIds, callContext);
 
-        WriteResult writeResult = new WriteResult
+        StatusHolder writeResult = new StatusHolder
         {
             Status = status
         };
 
-        AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
+        AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
         asyncResult.SetAsCompleted(writeResult, null, true);
         return asyncResult;
     }
 
-    /// <see cref="IAttributeReader.EndExecuteOperation"/>
-    public WriteResult EndExecuteOperation(IAsyncResult asyncResult)
+    /// <see cref="ISubscriptionProvider.EndUnsubscribe"/>
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     #endregion

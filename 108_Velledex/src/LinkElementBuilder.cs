@@ -16,7 +16,7 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// Writes a "Link" element whose "Items" child holds the output of the single linked item's writer,
 /// or a status explaining why there is none.
 /// </summary>
-public class LinkElementBuilder : ConfigurationStore, IElementWriter
+public class LinkElementBuilder : IElementWriter
 {
     private readonly IDdElementWriterFactory m_ElementWriterFactory;
     private readonly IStatusXmlFactory m_StatusXmlFactory;
@@ -45,10 +45,10 @@ public class LinkElementBuilder : ConfigurationStore, IElementWriter
         var xElementItems = new XElement("Items");
         linkElement.Add(xElementItems);
 
-        // The Value request is recorded before the read, so it is listed even when fetching the
+        // The Link request is recorded before the read, so it is listed even when fetching the
         // children fails.
-        readInfo.Add(new AttributeRequest(AttributeKeyword.Value, item.Identifier));
-        var childrenStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, item, AttributeKeyword.Value, out IEnumerable<Reference> childResults);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.Link, item.Identifier));
+        var childrenStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, item, AttributeKeyword.Link, out IEnumerable<Reference> childResults);
 
         if (childrenStatus.IsSuccessful)
         {

@@ -12,12 +12,13 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using PublishResult = Velledex.CCS.Configuration.Interfaces.Results.PublishResult;
 
 /// <summary>
 /// Provider for the "LockStatus" attribute. It reads a node's lock state and pushes each lock
 /// change to the registered subscribers until they unsubscribe.
 /// </summary>
-public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
+public class LockStatusAttributeProvider : IAttributeProvider, ISubscriptionProvider
 {
 	private readonly IPublishHandlerFactory _publishHandlerFactory;
 
@@ -35,7 +36,7 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 		return new List<string> { "LockStatus" };
 	}
 
-	public IEnumerable<string> GetWritableAttributes()
+	public IEnumerable<string> GetSubscribableAttributes()
 	{
 		return new List<string> { "LockStatus" };
 	}
@@ -47,13 +48,13 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 		IList<string> attributeNames;
 		// An existing list is reused as it is. Any other sequence is copied once, so Count and
 		// First do not enumerate it again.
-		if (internalReadSpecifier.GetAttributeNames() is IList<string>)
+		if (internalReadSpecifier.AttributeNames is IList<string>)
 		{
-			attributeNames = internalReadSpecifier.GetAttributeNames() as IList<string>;
+			attributeNames = internalReadSpecifier.AttributeNames as IList<string>;
 		}
 		else
 		{
-			attributeNames = internalReadSpecifier.GetAttributeNames().ToList();
+			attributeNames = internalReadSpecifier.AttributeNames.ToList();
 		}
 		// Exactly one name is accepted. An empty request or several names throws instead of
 		// returning partial results.
@@ -61,14 +62,14 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 		{
 			throw new ArgumentException("Invalid attribute count requested.  This provider only supports one attribute Value.");
 		}
-		ValidateReadAttributeData(attributeNames.First(), internalReadSpecifier.GetNode());
-		var accessControlNode = (IAccessControlNode)internalReadSpecifier.GetNode();
+		ValidateReadAttributeData(attributeNames.First(), internalReadSpecifier.Node);
+		var accessControlNode = (IAccessControlNode)internalReadSpecifier.Node;
 		var readResults = new List<AttributeReadResult>();
 		var result = new AttributeReadResult();
 		var status = new Status(null, StatusType.Normal, true);
 		result.AttributeName = attributeNames.First();
 		result.Status = status;
-		var lockStatus = ((LockableNode)accessControlNode).GetLockStatus();
+		var lockStatus = ((ILockable)accessControlNode).GetLockStatus();
 		// A new LockStatus is built from the node's values, so the returned value is a separate
 		// object from the one the node returned.
 		result.AttributeValue = new LockStatus { IsLocked = lockStatus.IsLocked, UserContext = lockStatus.UserContext };
@@ -84,58 +85,58 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 	}
 
 	public IAsyncResult BeginSubscribe(INode node,
-									   SubscribeRequest specifier, AsyncCallback callback,
+									   NodeConfiguration specifier, AsyncCallback callback,
 									   object state)
 	{
-		ValidateReadAttributeData(specifier.GetData(), node);
-		var lockStatusNode = (LockableNode)(IAccessControlNode)node;
-		var subscriptionId = new SubscriptionId(specifier.GetSubscriptionName());
+		ValidateReadAttributeData(specifier.GetNodeAttribute(), node);
+		var lockStatusNode = (ILockable)(IAccessControlNode)node;
+		var subscriptionId = new SubscriptionId(specifier.GetSystemId());
 		var publishInfo = new SubscriptionBinding();
 		publishInfo.SubscriptionId = subscriptionId;
-		publishInfo.State = specifier.GetPublishHandler();
-		publishInfo.NodeId = node.GetId();
-		publishInfo.Payload = specifier.GetPublishState();
+		publishInfo.State = specifier.GetPublishing();
+		publishInfo.NodeId = node.NodeId;
+		publishInfo.Payload = specifier.GetTag();
 
 		// The binding is stored before the change handler is attached, so the first event can
 		// already find it.
 		_publishInfoList.Add(publishInfo);
 
 		// The handler is attached once per subscribe call on the node.
-		lockStatusNode.AddLockStatusChangedEventHandler(LockStatusChangedEventHandler);
+		lockStatusNode.AddLockChanged(LockStatusChangedEventHandler);
 
-		var subscriptionInfo = new SubscriptionIdList();
+		var subscriptionInfo = new SubscriptionSet();
 		subscriptionInfo.SetSubscriptionIds(new List<SubscriptionId> { subscriptionId });
 
 		// The publish handler returned to the client is created for the current connection. It is
 		// separate from the handler stored in the binding above, which comes from the request.
 		var publishHandler = _publishHandlerFactory.
-			CreatePublishHandlerForCurrentConnection(typeof(PublishHandler), specifier.GetUserContext());
+			CreatePublishHandler(typeof(PublishActivity), specifier.GetCallContext());
 
-		var result = new SubscribeResult2();
+		var result = new StatusEntry();
 		result.SetStatus(new Status(null, StatusType.Normal, true));
 
-		var writeRequest = new WriteRequest();
-		writeRequest.SetResultItem(subscriptionInfo);
-		writeRequest.SetPublishHandler(publishHandler);
-		result.SetRequest(writeRequest);
+		var writeRequest = new OperationState();
+		writeRequest.SetResponse(subscriptionInfo);
+		writeRequest.SetRequest(publishHandler);
+		result.SetState(writeRequest);
 
-		var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+		var asyncResult = new AsyncResult<StatusEntry>(callback, state);
 		asyncResult.SetAsCompleted(result, null, true);
 
 		return asyncResult;
 	}
 
-	public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+	public StatusEntry EndSubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
 	}
 
 	public IAsyncResult BeginUnsubscribe(INode node, string attributeName,
-										 WriteRequest writeRequest, CallContext callContext,
+										 OperationState writeRequest, CallContext callContext,
 										 AsyncCallback callback, object state)
 	{
-		WriteResult result;
-		var subscriptionIds = writeRequest.GetResultItem().GetSubscriptionIds().ToList();
+		StatusHolder result;
+		var subscriptionIds = writeRequest.GetResponse().GetSubscriptionIds().ToList();
 		ValidateReadAttributeData(attributeName, node);
 
 		if (subscriptionIds.Count != 1)
@@ -152,36 +153,36 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 		{
 			// A match on one id clears every stored binding, not only the matching one.
 			_publishInfoList.Clear();
-			((LockableNode)writableNode).RemoveLockStatusChangedEventHandler(LockStatusChangedEventHandler);
-			result = new WriteResult();
+			((ILockable)writableNode).RemoveLockChanged(LockStatusChangedEventHandler);
+			result = new StatusHolder();
 			result.SetStatus(new Status(null, StatusType.Normal, true));
 		}
 		else
 		{
-			result = new WriteResult();
+			result = new StatusHolder();
 			// An unknown id is reported as SubscriptionNotFound in the result instead of being
 			// thrown.
 			result.SetStatus(new Status(StatusCodes.InformationModelStatus.SubscriptionNotFound, StatusType.Normal, false));
 		}
 
-		var asyncResult = new AsyncResult<WriteResult>(callback, state);
+		var asyncResult = new AsyncResult<StatusHolder>(callback, state);
 		asyncResult.SetAsCompleted(result, null, true);
 		return asyncResult;
 	}
 
 
-	public WriteResult EndUnsubscribe(IAsyncResult asyncResult)
+	public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
 	{
-		var result = ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+		var result = ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
 		return result;
 	}
 
-	private void LockStatusChangedEventHandler(object sender, ChangeEventArgs<LockableNode> lockStatusChangedEventInfo)
+	private void LockStatusChangedEventHandler(object sender, ValueEventArgs<ILockable> lockStatusChangedEventInfo)
 	{
 		var node = (INode)sender;
 		// Single throws when no binding has this node id or when more than one does. It never
 		// returns null, so the following check never skips a publish.
-		var publishInfo = _publishInfoList.Single(item => item.NodeId == node.GetId());
+		var publishInfo = _publishInfoList.Single(item => item.NodeId == node.NodeId);
 		if (publishInfo != null)
 		{
 			var publishHandler = (IConfigurationPublishing)publishInfo.State;
@@ -204,6 +205,6 @@ public class LockStatusAttributeProvider : IAttributeProvider, IAttributeReader
 		if (string.IsNullOrEmpty(attributeName))
 			throw new ArgumentException("Attribute can not be null or empty");
 		if (attributeName != "LockStatus")
-			throw new ArgumentException(string.Format("Attribute {0} does not exists for the LockStatusAttributeProvider for node {1}", attributeName, node.GetName()));
+			throw new ArgumentException(string.Format("Attribute {0} does not exists for the LockStatusAttributeProvider for node {1}", attributeName, node.BrowseName));
 	}
 }

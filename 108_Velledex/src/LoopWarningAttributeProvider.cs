@@ -21,7 +21,7 @@ using System.Linq;
 /// <summary>
 /// Class LoopWarningAttributeProvider
 /// </summary>
-public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
+public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionProvider
 {
     private readonly IPublishHandlerFactory publishHandlerFactory;
     private readonly List<string> readableAttributes = new List<string>();
@@ -54,7 +54,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     }
 
     /// <inheritdoc/>
-    public IEnumerable<string> GetDefaultAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         // A new list is built on each call, so callers cannot alter the provider's state through
         // it.
@@ -279,11 +279,11 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     /// <inheritdoc/>
     public IAsyncResult BeginSubscribe(
         INode node,
-        SubscribeRequest subscribeRequest,
+        NodeConfiguration subscribeRequest,
         AsyncCallback callback,
         object state)
     {
-        var retVal = new AsyncResult<SubscribeResult2>(callback, state);
+        var retVal = new AsyncResult<StatusEntry>(callback, state);
 
         ValidateAttribute(subscribeRequest.AttributeName, node);
 
@@ -314,7 +314,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
                 throw new StatusException(refArrayResult.Status, $"Fail to read IsLoopWarningVariable of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {referenceNode.Name}, having browse path{referenceNode.BrowsePath}");
             }
 
-            var notFoundResult = new SubscribeResult2
+            var notFoundResult = new StatusEntry
             {
                 Status = new Status(CommonStatus.NotFound, StatusType.Good, false)
             };
@@ -335,7 +335,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
         referenceNode.FullIdentifier.BeginSubscribeCollectionChange(
             subscribeSpecifier,
             new AsyncCallback(this.SubscribeCallback),
-            new Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>(
+            new Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>(
                 referenceNode,
                 retVal,
                 subscribeSpecifier));
@@ -346,12 +346,12 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     private void SubscribeCallback(IAsyncResult asyncResult)
     {
         var internalCallbackState =
-            (Tuple<IConfigurationReferenceNode, AsyncResult<SubscribeResult2>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
+            (Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>)asyncResult.AsyncState;
 
         var configurationReferenceNode = internalCallbackState.Item1;
         var callerCallback = internalCallbackState.Item2;
 
-        var retVal = new SubscribeResult2();
+        var retVal = new StatusEntry();
 
         try
         {
@@ -359,9 +359,9 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
 
             if (subscribeResult.Status.IsSuccessful)
             {
-                // The single subscription id is wrapped in a list. BeginUnsubscribe6 expects
+                // The single subscription id is wrapped in a list. BeginUnsubscribe expects
                 // exactly one id in this list when the subscription is later removed.
-                IResultItem subscriptionIds = new SubscriptionIdList
+                IResultItem subscriptionIds = new SubscriptionSet
                 {
                     SubscriptionIds = new List<SubscriptionId>() { subscribeResult.SubscriptionId }
                 };
@@ -369,10 +369,10 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
                 // from the carried specifier.
                 var publishHandler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishHandler), internalCallbackState.Item3.Context);
 
-                retVal = new SubscribeResult2
+                retVal = new StatusEntry
                 {
                     Status = new Status(null, StatusType.Good, subscribeResult.Status, true),
-                    WriteRequest = new WriteRequest
+                    OperationState = new OperationState
                     {
                         ResultItem = subscriptionIds,
                         PublishHandler = publishHandler,
@@ -385,7 +385,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
                 retVal.Status = subscribeResult.Status;
                 // No write request is returned on failure, so there is nothing for the caller to
                 // unsubscribe.
-                retVal.WriteRequest = null;
+                retVal.OperationState = null;
             }
         }
         catch (StatusException sEx)
@@ -419,23 +419,23 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     }
 
     /// <inheritdoc/>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         // This accepts only the result returned by BeginSubscribe, including the synchronously
         // completed NotFound case.
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <inheritdoc/>
-    public IAsyncResult BeginUnsubscribe6(
+    public IAsyncResult BeginUnsubscribe(
         INode node,
         string attributeName,
-        WriteRequest outBoundSubscription,
+        OperationState outBoundSubscription,
         CallContext context,
         AsyncCallback callback,
         object state)
     {
-        var retVal = new AsyncResult<WriteResult>(callback, state);
+        var retVal = new AsyncResult<StatusHolder>(callback, state);
         // The ids are listed before the attribute is validated. A null ResultItem therefore fails
         // here before the validation error could be raised.
         var subscriptionIds = outBoundSubscription.ResultItem.SubscriptionIds.ToList();
@@ -456,7 +456,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
         referenceNode.FullIdentifier.BeginUnsubscribe(
             unsubscribeSpecifier,
             new AsyncCallback(this.UnsubscribeCallback),
-            new Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>(referenceNode, retVal));
+            new Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>(referenceNode, retVal));
 
         return retVal;
     }
@@ -464,12 +464,12 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     private void UnsubscribeCallback(IAsyncResult asyncResult)
     {
         var internalCallbackState =
-            (Tuple<IConfigurationReferenceNode, AsyncResult<WriteResult>>)asyncResult.AsyncState;
+            (Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
 
         var configurationReferenceNode = internalCallbackState.Item1;
         var callerCallback = internalCallbackState.Item2;
 
-        var retVal = new WriteResult();
+        var retVal = new StatusHolder();
 
         try
         {
@@ -512,8 +512,8 @@ public class LoopWarningAttributeProvider : IAttributeProvider, IAttributeReader
     }
 
     /// <inheritdoc/>
-    public WriteResult EndUnsubscribe6(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 }

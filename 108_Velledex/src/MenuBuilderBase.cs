@@ -20,6 +20,8 @@ using BlockArray = Velledex.CCS.Common.ExternalServices.BlockManagement.Interfac
 using BlockList = Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces.List;
 using BlockMenu = Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces.Menu;
 using DdMenu = Velledex.CCS.Configuration.Interfaces.Items.DDItem.Menu;
+using Constants = Velledex.CCS.InformationModel.Data.Constants;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 
 public class MenuBuilderBase : IProtocolResolver
@@ -44,12 +46,12 @@ public class MenuBuilderBase : IProtocolResolver
 			                   [MenuStyleEnum.Page]        = "Page",
 			                   [MenuStyleEnum.Group]       = "Group",
 			                   [MenuStyleEnum.Table]       = "Table",
-			                   [MenuStyleEnum.ConcatList]  = "Menu",
-			                   [MenuStyleEnum.ComplexMenu] = "Menu"
+			                   [MenuStyleEnum.Menu]        = "Menu",
+			                   [MenuStyleEnum.NotDefined]  = "Menu"
 		                   };
 	}
 
-	public AttributeValueBox ResolveProtocol( ConfigNode  configNode
+	public AttributeValueBox ResolveProtocol( ConfigNodeAdapter  configNode
 											, CallContext callContext
 											, IProtocol   protocol
 											)
@@ -59,15 +61,15 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// The provider is built from the same node and block reference that are then cast below.
 		// The configNode given to this method must implement both node interfaces.
-		var menuProvider = new DefaultMenuProvider( node.ag()
-												  , node.ai()
-												  , referenceNode.af().Identifier
+		var menuProvider = new DefaultMenuProvider( node.ConfigurationManager
+												  , node.WorkspaceHandle
+												  , referenceNode.ConfigurationReference.Identifier
 												  , logger_
 												  );
 
 		// The reference must be a BlockReference; any other reference type throws here, before the
 		// try block, so that failure is not logged by the handler below.
-		var blockRef = (BlockReference)referenceNode.af();
+		var blockRef = (BlockReference)referenceNode.ConfigurationReference;
 		var blockType = blockRef.BlockType;
 		var profile = blockRef.ProfileNumber;
 
@@ -176,7 +178,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private void CreateBlockMenus( XElement              menuRootElement
 								 , BlockMenu             menu
 								 , CallContext           callContext
-								 , ConfigNode            configNode
+								 , ConfigNodeAdapter            configNode
 								 , IProtocol             protocol
 								 , ref AttributeReadInfo status
 								 )
@@ -232,7 +234,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private void GenerateBlockMenu( XElement              parent
 								  , VariableContainer     block
 								  , CallContext           callContext
-								  , ConfigNode            configNode
+								  , ConfigNodeAdapter            configNode
 								  , IProtocol             protocol
 								  , ref AttributeReadInfo status
 								  )
@@ -250,7 +252,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private void GenerateBlockArray( XElement              parent
 								   , VariableContainer     block
 								   , CallContext           callContext
-								   , ConfigNode            configNode
+								   , ConfigNodeAdapter            configNode
 								   , IProtocol             protocol
 								   , ref AttributeReadInfo status
 								   )
@@ -271,7 +273,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private void GenerateBlockContainer( XElement              parent
 									   , VariableContainer     block
 									   , CallContext           callContext
-									   , ConfigNode            configNode
+									   , ConfigNodeAdapter            configNode
 									   , ref AttributeReadInfo status
 									   )
 	{
@@ -286,7 +288,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// A validity failure is recorded for every included container before anything is read.
 		// Label and help failures are added further down, and only for containers that are shown.
-		status.AddAttribute( new AttributeFailure( AttributeNameEnum.Validity, reference.Identifier ) );
+		status.Add( new AttributeFailure( AttributeNameEnum.Validity, reference.Identifier ) );
 
 		var attributeSpecifiers = new List<AttributeSpecifier>
 		                          {
@@ -297,9 +299,9 @@ public class MenuBuilderBase : IProtocolResolver
 
 		var node = (IConfigurationNode)configNode;
 
-		var blockAttributes = ConfigurationSynchronousWrapper.GetAttributes( node.ag()
+		var blockAttributes = ConfigurationSynchronousWrapper.GetAttributes( node.ConfigurationManager
 																		   , reference
-																		   , node.ai()
+																		   , node.WorkspaceHandle
 																		   , attributeSpecifiers
 																		   , callContext
 																		   );
@@ -351,8 +353,8 @@ public class MenuBuilderBase : IProtocolResolver
 			return;
 		}
 
-		status.AddAttribute( new AttributeFailure( AttributeNameEnum.Label, reference.Identifier ) );
-		status.AddAttribute( new AttributeFailure( AttributeNameEnum.Help,  reference.Identifier ) );
+		status.Add( new AttributeFailure( AttributeNameEnum.Label, reference.Identifier ) );
+		status.Add( new AttributeFailure( AttributeNameEnum.Help,  reference.Identifier ) );
 
 		var menuContainer = CreateMenuElement( MenuStyleEnum.Group, "", true );
 		ApplyContainerAttributes( menuContainer, validity, label, help );
@@ -414,7 +416,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private bool GenerateDataItems( XElement              parent
 								  , Variable              variable
 								  , CallContext           callContext
-								  , ConfigNode            configNode
+								  , ConfigNodeAdapter            configNode
 								  , IProtocol             protocol
 								  , ref AttributeReadInfo status
 								  )
@@ -426,9 +428,9 @@ public class MenuBuilderBase : IProtocolResolver
 		var node = (IConfigurationNode)configNode;
 		var reference = (Reference)variable.State;
 
-		var attributeResults = ConfigurationSynchronousWrapper.GetAttributes( node.ag()
+		var attributeResults = ConfigurationSynchronousWrapper.GetAttributes( node.ConfigurationManager
 																			, reference
-																			, node.ai()
+																			, node.WorkspaceHandle
 																			, attributeSpecifiers
 																			, callContext
 																			).AttributeResults;
@@ -444,7 +446,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// The same parent is passed as both target arguments, so the writer adds its elements
 		// directly beside the other items.
-		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).AddUidElements( parent, parent, reference, nodeContext, ref status );
+		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref status );
 
 		return true;
 	}
@@ -452,7 +454,7 @@ public class MenuBuilderBase : IProtocolResolver
 	private void GenerateBlockAction( XElement              parent
 									, BlockAction           action
 									, CallContext           callContext
-									, ConfigNode            configNode
+									, ConfigNodeAdapter            configNode
 									, IProtocol             protocol
 									, ref AttributeReadInfo status
 									)
@@ -463,7 +465,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// Actions are written through the same element-writer lookup as variables, with no class
 		// or validity check.
-		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).AddUidElements( parent, parent, reference, nodeContext, ref status );
+		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref status );
 	}
 
 	private readonly IStatusXmlFactory                 statusXmlFactory_;

@@ -31,7 +31,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
     /// </summary>
     private readonly IDictionary<Type, string> _UidGeneratorNames = (new Dictionary<Type, string>());
 
-    public MenuConverter(IDdElementWriterFactory ddElementWriterFactory, ISubUidRules subUidRules, IUidContext uidContext, IXmlReferenceWriter xmlReferenceWriter, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IMenuStyleResolverFactory menuStyleResolverFactory, IDdItemTypeFilter ddItemTypeFilter, IMenuStyleWriterFactory menuStyleWriterFactory, IReferenceValidator referenceValidator, IUidAttributeWriter uidAttributeWriter) : base(ddElementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, ddItemTypeFilter, referenceValidator, logger)
+    public MenuConverter(IDdElementWriterFactory ddElementWriterFactory, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter xmlReferenceWriter, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IMenuStyleResolverFactory menuStyleResolverFactory, IDdItemTypeFilter ddItemTypeFilter, IMenuStyleWriterFactory menuStyleWriterFactory, IReferenceValidator referenceValidator, IUidAttributeWriter uidAttributeWriter) : base(ddElementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, ddItemTypeFilter, referenceValidator, logger)
     {
         _SubUidRules = subUidRules;
         _XmlReferenceWriter = xmlReferenceWriter;
@@ -65,7 +65,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
     {
         XElement supportedElement;
         bool attributeSupported;
-        ImsMenuStyle imsMenuStyle = ImsMenuStyle.None;
+        ImsMenuStyle imsMenuStyle = ImsMenuStyle.NotDefined;
         bool isResolved = false, isHartMenu = false, isRequestNode;
         // Only a StatusException from style resolution is turned into an ElementStatus entry on
         // the parent; the method then returns without adding any element.
@@ -82,7 +82,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         if (!isResolved)
             return;
 
-        // The indexer throws KeyNotFoundException for ImsMenuStyle.None or any style outside the
+        // The indexer throws KeyNotFoundException for ImsMenuStyle.NotDefined or any style outside the
         // six mapped in the constructor, and that is not caught as a StatusException.
         supportedElement = new XElement(_ImsMenuStyleNames[imsMenuStyle]);
         attributeSupported = _XmlReferenceWriter.TryGetReference(rootItem, reference, ref supportedElement);
@@ -98,11 +98,11 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         // id instead.
         if (!_SubUidRules.IsSubUid(_ImsMenuStyleUidTypes[imsMenuStyle]))
         {
-            isRequestNode = nodeContext.UidNode() is UidRequestNode;
+            isRequestNode = nodeContext.UidNode is UidRequestNode;
             // Attached before child items are written, so WriteChildItems works on an element that
             // already sits in the tree.
             parentElement.Add(supportedElement);
-            WriteChildItems(reference, nodeContext, _MenuNodeAttributeNames, AttributeKeyword.Reference, attributeSupported, isRequestNode, ref supportedElement, ref readInfo);
+            WriteChildItems(reference, nodeContext, _MenuNodeAttributeNames, AttributeKeyword.Members, attributeSupported, isRequestNode, ref supportedElement, ref readInfo);
         }
         else
         {
@@ -129,10 +129,10 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         // receives it.
         parentElement.Add(supportedElement);
         bool attributeSupported = _XmlReferenceWriter.TryGetReference(rootItem, reference, ref supportedElement);
-        bool isRequestNode = nodeContext.UidNode() is UidRequestNode;
+        bool isRequestNode = nodeContext.UidNode is UidRequestNode;
 
         AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
-        WriteChildItems(reference, nodeContext, _MenuNodeAttributeNames, AttributeKeyword.Reference, attributeSupported, isRequestNode, ref supportedElement, ref readInfo);
+        WriteChildItems(reference, nodeContext, _MenuNodeAttributeNames, AttributeKeyword.Members, attributeSupported, isRequestNode, ref supportedElement, ref readInfo);
         GenerateMenuElement(GetMenuElementType(imsMenuStyle).GetType(), reference, ref supportedElement);
 
         return supportedElement;
@@ -144,14 +144,14 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
     /// </summary>
     public void UpdateElementReference(IUidSourceNode sourceNode, XElement parentElement, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
     {
-        XElement supportedElement = new XElement(_UidGeneratorNames[sourceNode.GetMenuType()]);
+        XElement supportedElement = new XElement(_UidGeneratorNames[sourceNode.GeneratorType]);
         // Elements built here always start with Review set to false.
         supportedElement.Add(new XElement("Review", false));
         AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref supportedElement, ref readInfo);
         bool isHartMenu = false;
         // Only a Menu element under the HART protocol counts as a HART menu; other protocols write
         // it fully.
-        if (nodeContext.Protocol() is HartProtocol && supportedElement.Name == "Menu")
+        if (nodeContext.Protocol is HartProtocol && supportedElement.Name == "Menu")
             isHartMenu = true;
 
         if (!IsValidityEnabled(supportedElement, reference.DdItem) || isHartMenu)
@@ -162,8 +162,8 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         AddAttributeElements(_MenuNodeAttributeNames, nodeContext, reference, ref supportedElement, ref readInfo);
         // The node id is taken from the source node, which must also implement INode or the cast
         // throws InvalidCastException.
-        supportedElement.SetAttributeValue("NodeId", ((INode)sourceNode).GetId().ToString());
-        GenerateMenuElement(sourceNode.GetMenuType(), reference, ref supportedElement);
+        supportedElement.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
+        GenerateMenuElement(sourceNode.GeneratorType, reference, ref supportedElement);
 
         // Attached last, so the parent only ever receives a fully built element.
         parentElement.Add(supportedElement);
@@ -195,8 +195,8 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         ImsMenuStyle imsMenuStyle;
         isHartMenu = false;
         // The resolver is chosen by the root item's element name and seeded with
-        // ImsMenuStyle.None; its result stands only for root names not matched below.
-        imsMenuStyle = _MenuStyleResolverFactory.GetResolver(rootItem.Name.LocalName).GetImsMenuStyle(rootItem, ImsMenuStyle.None, reference, nodeContext);
+        // ImsMenuStyle.NotDefined; its result stands only for root names not matched below.
+        imsMenuStyle = _MenuStyleResolverFactory.GetResolver(rootItem.Name.LocalName).ResolveMenuStyle(rootItem, ImsMenuStyle.NotDefined, reference, nodeContext);
         // Page, Window, Dialog, Group and Table roots are always written as Group, whatever the
         // resolver returned.
         if (rootItem.Name == "Page" || rootItem.Name == "Window" || rootItem.Name == "Dialog" || rootItem.Name == "Group" || rootItem.Name == "Table")
@@ -207,7 +207,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
         {
             // A HART Menu keeps the resolver's style and only raises the flag; callers use the
             // flag to stop before child items and uid attributes are written.
-            if (nodeContext.Protocol() is HartProtocol)
+            if (nodeContext.Protocol is HartProtocol)
                 isHartMenu = true;
             else
                 imsMenuStyle = ImsMenuStyle.Dialog;
@@ -217,7 +217,7 @@ public class MenuConverter : ReferenceWriterBase, IElementWriter, IUiElementUpda
 
     private void GenerateMenuElement(Type type, Reference reference, ref XElement element)
     {
-        _UidAttributeWriter.WriteUidAttributes(element, type, reference.DdItem.GetType(), reference.Identifier);
+        _UidAttributeWriter.AddBookmarkElement(element, type, reference.DdItem.GetType(), reference.Identifier);
     }
 
     private IElementWriter GetMenuElementType(ImsMenuStyle imsMenuStyle)

@@ -11,6 +11,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 
 /// <summary>
@@ -36,7 +37,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
     public MenuDefinitionWriter(
         IDdElementWriterFactory elementWriterFactory,
         ISubUidRules subUidRules,
-        IUidContext uidContext,
+        IReferenceStore uidContext,
         IXmlReferenceWriter referenceWriter,
         IProviderLookup providerLookup,
         IStatusXmlFactory statusFactory,
@@ -72,12 +73,12 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
 
         menuStyleNames.Add(ImsMenuStyle.Window, "Window");
 
-        menuStyleUidTypes.Add(ImsMenuStyle.Dialog, UidType.DialogUID);
-        menuStyleUidTypes.Add(ImsMenuStyle.Group, UidType.GroupUid);
-        menuStyleUidTypes.Add(ImsMenuStyle.Menu, UidType.MenuUID);
-        menuStyleUidTypes.Add(ImsMenuStyle.Page, UidType.PageUid);
-        menuStyleUidTypes.Add(ImsMenuStyle.Table, UidType.TableUid);
-        menuStyleUidTypes.Add(ImsMenuStyle.Window, UidType.WindowUid);
+        menuStyleUidTypes.Add(ImsMenuStyle.Dialog, UidType.Dialog);
+        menuStyleUidTypes.Add(ImsMenuStyle.Group, UidType.Group);
+        menuStyleUidTypes.Add(ImsMenuStyle.Menu, UidType.Menu);
+        menuStyleUidTypes.Add(ImsMenuStyle.Page, UidType.Page);
+        menuStyleUidTypes.Add(ImsMenuStyle.Table, UidType.Table);
+        menuStyleUidTypes.Add(ImsMenuStyle.Window, UidType.Window);
 
         // Keys are generator types returned by h7(); a type not listed here makes
         // UpdateElementReference throw.
@@ -134,7 +135,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
         switch (source.Name.ToString())
         {
             case "Menu":
-                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.None, reference, context);
+                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.NotDefined, reference, context);
                 break;
 
             case "Page":
@@ -149,7 +150,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
                 break;
 
             default:
-                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.None, reference, context);
+                ims = resolver.ResolveMenuStyle(source, ImsMenuStyle.NotDefined, reference, context);
                 break;
         }
 
@@ -161,7 +162,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
 
     private void WriteUidAttribute(Type generatorType, Reference reference, ref XElement element)
     {
-        uidAttributeWriter.gl(element, generatorType, reference.DdItem.GetType(), reference.Identifier);
+        uidAttributeWriter.AddBookmarkElement(element, generatorType, reference.DdItem.GetType(), reference.Identifier);
     }
 
 
@@ -176,7 +177,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
     {
         bool bFetched = false;
         XElement xGenElement1;
-        ImsMenuStyle ims3 = ImsMenuStyle.None;
+        ImsMenuStyle ims3 = ImsMenuStyle.NotDefined;
 
         try
         {
@@ -224,7 +225,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
         {
             // Whether the current identifier node is a request node is passed down so child items
             // can be written for an identifier request.
-            bool bHasUidReq = context.UidNode() is UidRequestNode;
+            bool bHasUidReq = context.UidNode is UidRequestNode;
 
             parent.Add(xGenElement1);
 
@@ -253,7 +254,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
 
         //Render Review element
         bool bReview = referenceWriter.TryGetReference(source, reference, ref xGenElement1);
-        bool bHasUidReq = context.UidNode() is UidRequestNode;
+        bool bHasUidReq = context.UidNode is UidRequestNode;
 
         AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xGenElement1, ref readInfo);
 
@@ -272,7 +273,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
     {
         // The element name comes from the generator type of the source node, not from a resolved
         // menu style.
-        XElement kss = new XElement(generatorNames[sourceNode.h7()]);
+        XElement kss = new XElement(generatorNames[sourceNode.GeneratorType]);
 
         //Render Review element
         kss.Add(new XElement("Review", false));
@@ -288,9 +289,9 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
 
         AddAttributeElements(attributeNames, context, reference, ref kss, ref readInfo);
 
-        kss.SetAttributeValue("NodeId", ((INode)sourceNode).u().ToString());
+        kss.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
 
-        WriteUidAttribute(sourceNode.h7(), reference, ref kss);
+        WriteUidAttribute(sourceNode.GeneratorType, reference, ref kss);
         // The element is attached only at the end, after its node id and identifier attribute are
         // set.
         parent.Add(kss);

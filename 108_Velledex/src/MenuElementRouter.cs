@@ -55,7 +55,7 @@ public class MenuElementRouter : IElementWriter, IUiElementUpdater
 		// The resolver is chosen by the element's local name, so the menu generator serves only
 		// elements named "Menu".
 		IMenuStyleResolver resolver = this.resolverFactory.GetResolver(element.Name.LocalName);
-		ImsMenuStyle menuStyle = this.menuStyleProvider.GetMenuStyle(context.UidNode(), reference, context.CallContext());
+		ImsMenuStyle menuStyle = this.menuStyleProvider.GetMenuStyle(context.UidNode, reference, context.CallContext);
 		// The stored style is only a request; the resolver may change it based on the element's
 		// ancestors and the menu's children.
 		ImsMenuStyle imsMenuStyle = resolver.ResolveMenuStyle(element, menuStyle, reference, context);

@@ -57,7 +57,7 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 		// menus.
 		if (!this.GetMenuStyles().Contains(menuStyle))
 		{
-			if (!(context.Protocol() is HartProtocol))
+			if (!(context.Protocol is HartProtocol))
 			{
 				hasNonMenuItems = this.HasNonMenuItems(reference, context);
 			}
@@ -79,7 +79,7 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 		}
 		else if (menuStyle == ImsMenuStyle.Flat)
 		{
-			if (!(context.Protocol() is HartProtocol))
+			if (!(context.Protocol is HartProtocol))
 			{
 				hasNonMenuItems = this.HasNonMenuItems(reference, context);
 			}
@@ -105,7 +105,7 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 	{
 		IEnumerable<Reference> children;
 		// A failed child lookup counts as having no non-menu items, which leaves the style Flat.
-		if (!ConfigurationSynchronousWrapper.TryGetChildren(context.UidNode(), context.CallContext(), reference, AttributeKeyword.Items, out children).IsSuccessful)
+		if (!ConfigurationSynchronousWrapper.TryGetChildren(context.UidNode, context.CallContext, reference, AttributeKeyword.Items, out children).IsSuccessful)
 		{
 			return false;
 		}

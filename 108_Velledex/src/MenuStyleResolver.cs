@@ -25,15 +25,14 @@ public class MenuStyleResolver : IMenuStyleProvider
     public MenuStyleResolver()
     {
         // Only these six styles are mapped; a configured value outside them makes the lookup in
-        // GetMenuStyle throw KeyNotFoundException. MenuStyleEnum.Standard maps to
-        // ImsMenuStyle.Normal, the only entry whose names differ.
+        // GetMenuStyle throw KeyNotFoundException. Each style maps to the style of the same name.
         this.menuStyleMap = new Dictionary<MenuStyleEnum, ImsMenuStyle>
         {
-            { MenuStyleEnum.Classic, ImsMenuStyle.Classic },
-            { MenuStyleEnum.Standard, ImsMenuStyle.Normal },
-            { MenuStyleEnum.DetailedVertical, ImsMenuStyle.DetailedVertical },
+            { MenuStyleEnum.Window, ImsMenuStyle.Window },
+            { MenuStyleEnum.Page, ImsMenuStyle.Page },
+            { MenuStyleEnum.Group, ImsMenuStyle.Group },
             { MenuStyleEnum.Menu, ImsMenuStyle.Menu },
-            { MenuStyleEnum.DetailedHorizontal, ImsMenuStyle.DetailedHorizontal },
+            { MenuStyleEnum.Table, ImsMenuStyle.Table },
             { MenuStyleEnum.Dialog, ImsMenuStyle.Dialog }
         };
     }
@@ -43,7 +42,7 @@ public class MenuStyleResolver : IMenuStyleProvider
     {
         IConfigurationNode configurationNode = node;
         var attributeSpecifier = new List<AttributeSpecifier>();
-        attributeSpecifier.Add(new AttributeSpecifier(AttributeNameEnum.StyleAttribute));
+        attributeSpecifier.Add(new AttributeSpecifier(AttributeNameEnum.MenuStyle));
         // Exactly one attribute is requested, so Single expects exactly one result and throws if
         // the call returns none or several.
         var result = GetAttributes(configurationNode.ConfigurationManager, itemNode, configurationNode.WorkspaceHandle, attributeSpecifier, callContext).AttributeResults.Single();
@@ -56,7 +55,7 @@ public class MenuStyleResolver : IMenuStyleProvider
         // style being absent, so the default style is used instead of failing.
         if (result.Status.StatusData is CommonStatus commonStatus && commonStatus == CommonStatus.Success)
         {
-            return ImsMenuStyle.Default;
+            return ImsMenuStyle.NotDefined;
         }
 
         // Any other failed attribute status is raised to the caller rather than hidden behind a

@@ -22,7 +22,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 	#region Constructors and Destructors
 
     public MenuXmlBuilder(IDdElementWriterFactory ddElementWriterFactory, ISubUidRules subUidRules,
-                          IUidContext uidContext, IXmlReferenceWriter nodeTreeAppender,
+                          IReferenceStore uidContext, IXmlReferenceWriter nodeTreeAppender,
                           IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory,
                           IValidityRule validityRule, ILogger logger,
                           IMenuStyleResolverFactory imsMenuStyle, IDdItemTypeFilter ddItemTypeFilter,
@@ -38,7 +38,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         this.imsUidRegistry = imsUidRegistry;
         // The three tables are keyed by the same six styles, so a style missing from any of them
         // makes the lookups in WriteElement and UpdateUiElement throw KeyNotFoundException,
-        // including ImsMenuStyle.None when the resolver returns it unchanged.
+        // including ImsMenuStyle.NotDefined when the resolver returns it unchanged.
         imsMenuStyles.Add(ImsMenuStyle.Dialog, "Dialog");
         imsMenuStyles.Add(ImsMenuStyle.Group, "Group");
         imsMenuStyles.Add(ImsMenuStyle.Menu, "Menu");
@@ -80,7 +80,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
     /// <param name="readInfo">The attribute read information of the node tree construction process.</param>
     public void WriteElement(XElement fullConfiguration, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
     {
-        ImsMenuStyle uiType = ImsMenuStyle.None;
+        ImsMenuStyle uiType = ImsMenuStyle.NotDefined;
         bool menuTypeResolved = false;
         bool isElementType = false;
 
@@ -135,11 +135,11 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         }
         else
         {
-            var isCollection = context.UidNode() is UidRequestNode;
+            var isCollection = context.UidNode is UidRequestNode;
             // Attached before the children are written, so the children can see their parent in
             // the tree.
             parent.Add(element);
-            WriteChildItems(reference, context, standardMenuAttributes, AttributeKeyword.None, isEditDisplay, isCollection, ref element, ref readInfo);
+            WriteChildItems(reference, context, standardMenuAttributes, AttributeKeyword.Elements, isEditDisplay, isCollection, ref element, ref readInfo);
         }
 
         // Registration uses the writer's type for the style, which ties the element to the style
@@ -158,10 +158,10 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         var element = new XElement(imsMenuStyles[uiType]);
         parent.Add(element);
         var isEditDisplay = nodeTreeAppender.TryGetReference(fullConfiguration, reference, ref element);
-        var isCollection = context.UidNode() is UidRequestNode;
+        var isCollection = context.UidNode is UidRequestNode;
         AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } },                                       
                              context, reference, ref element, ref readInfo);
-        WriteChildItems(reference, context, standardMenuAttributes, AttributeKeyword.None, isEditDisplay, isCollection, ref element, ref readInfo);
+        WriteChildItems(reference, context, standardMenuAttributes, AttributeKeyword.Elements, isEditDisplay, isCollection, ref element, ref readInfo);
         SetImsStyleType(GetMenuFromUiType(uiType).GetType(), reference, ref element);
 
         return element;
@@ -172,7 +172,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
     {
         // Throws KeyNotFoundException for a generator type other than the six mapped in the
         // constructor.
-        var appended = new XElement(imsMenuNodeNameFromDdItemType[uidNode.GetGeneratorType()]);
+        var appended = new XElement(imsMenuNodeNameFromDdItemType[uidNode.GeneratorType]);
 
         // Review is always false here because this path writes a reference to an existing node,
         // not a reviewable sub-UID element.
@@ -185,7 +185,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         var isElementType = false;
         // Matches the HART menu rule in GetMenuType, which reads the element name here because no
         // configuration is available to resolve the style.
-        if (context.Protocol() is HartProtocol && appended.Name == "Menu")
+        if (context.Protocol is HartProtocol && appended.Name == "Menu")
         {
             isElementType = true;
         }
@@ -199,8 +199,8 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 
         // NodeId points the reference at the existing node's descriptive UID instead of repeating
         // its content.
-        appended.SetAttributeValue("NodeId", ((INode)uidNode).DescriptiveUid().ToString());
-        SetImsStyleType(uidNode.GetGeneratorType(), reference, ref appended);
+        appended.SetAttributeValue("NodeId", ((INode)uidNode).NodeId.ToString());
+        SetImsStyleType(uidNode.GeneratorType, reference, ref appended);
 
         parent.Add(appended);
     }
@@ -242,7 +242,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         // Reset first so that a caller reusing the flag never keeps a stale true.
         isElementType = false;
         ImsMenuStyle uiType = imsMenuStyle.GetResolver(fullConfiguration.Name.LocalName)
-                                          .GetImsMenuStyle(fullConfiguration, ImsMenuStyle.None, reference, context);
+                                          .ResolveMenuStyle(fullConfiguration, ImsMenuStyle.NotDefined, reference, context);
 
         // Any resolver result is overridden by the configuration root name: the page, window,
         // dialog, group and table roots force Group, and a non-HART Menu root forces Dialog.
@@ -256,7 +256,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         {
             // On HART a Menu root keeps the resolver's style and is flagged so that the caller
             // writes no output for it.
-            if (context.Protocol() is HartProtocol)
+            if (context.Protocol is HartProtocol)
             {
                 isElementType = true;
             }
@@ -271,7 +271,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 
     private void SetImsStyleType(Type uiType, Reference reference, ref XElement element)
     {
-        imsUidRegistry.Register(element, uiType, reference.DdItem.GetType(), reference.Identifier);
+        imsUidRegistry.AddBookmarkElement(element, uiType, reference.DdItem.GetType(), reference.Identifier);
     }
 
     private IElementWriter GetMenuFromUiType(ImsMenuStyle uiType)

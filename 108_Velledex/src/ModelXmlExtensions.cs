@@ -56,13 +56,13 @@ public static class ModelXmlExtensions
 	public static XElement FindBlockElement(ConfigurationNode3 node, XDocument sourceXml)
 	{
 		XElement element = sourceXml.Element("DeviceDescription");
-		BlockInfo blockInfo = node.BlockInfo;
+		BlockInfo blockInfo = node.BlockInformation;
 		if (blockInfo.IsReference)
 		{
 			element = element.Descendants("Block").Where(block =>
 			{
 				uint blockIndex = uint.Parse(block.Attribute("Index").Value);
-				return node.BlockInfo.Item.BlockIndex == blockIndex;
+				return node.BlockInformation.Item.BlockIndex == blockIndex;
 			}).Single();
 		}
 		return element;
@@ -79,10 +79,10 @@ public static class ModelXmlExtensions
 	{
 		ReferenceIdentifier referenceIdentifier;
 		string symbolName = sourceXml.Attribute("SymbolName").Value;
-		BlockInfo blockInfo = node.BlockInfo;
+		BlockInfo blockInfo = node.BlockInformation;
 		if (blockInfo.IsReference)
 		{
-			blockInfo = node.BlockInfo;
+			blockInfo = node.BlockInformation;
 			referenceIdentifier = ((Reference)blockInfo.Item).Identifier;
 		}
 		else
@@ -91,12 +91,12 @@ public static class ModelXmlExtensions
 		}
 
 		IConfigurationManager configurationManager = ((IConfigurationNode)node).ConfigurationManager;
-		TranslateMonikerSpecifier specifier = new TranslateMonikerSpecifier(referenceIdentifier, ((IConfigurationNode)node).CallContext, symbolName, callContext);
+		TranslateMonikerSpecifier specifier = new TranslateMonikerSpecifier(referenceIdentifier, ((IConfigurationNode)node).WorkspaceHandle, symbolName, callContext);
 		IAsyncResult asyncResult = configurationManager.BeginTranslateMoniker(specifier, result => { }, null);
 		// EndTranslateMoniker blocks until the begin call completes, so the empty callback is
 		// never needed and the call behaves synchronously.
 		TranslateMonikerResult translateResult = ((IConfigurationNode)node).ConfigurationManager.EndTranslateMoniker(asyncResult);
-		xmlDoc.AddTranslationMON(new IMonikerSubscription(symbolName, referenceIdentifier));
+		xmlDoc.Add(new IMonikerSubscription(symbolName, referenceIdentifier));
 		return translateResult;
 	}
 	#endregion

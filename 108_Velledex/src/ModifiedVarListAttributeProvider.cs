@@ -20,7 +20,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 /// <summary>
 /// Attribute holding the modified variable list
 /// </summary>
-public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeReader, IConfigurationPublishing
+public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptionProvider, IConfigurationPublishing
 {
     /// <summary>
     /// The name of the attribute served by this provider
@@ -268,9 +268,9 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
     /// <summary>
     /// Begins the subscription to the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginSubscribeAttribute(INode node, SubscribeRequest outBoundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration outBoundSubscription, AsyncCallback callback, object state)
     {
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
         ValidateAttribute(outBoundSubscription.AttributeName, node);
         var topologyElementNode = (ITopologyElementNode)node;
         // The publish callback, the client state and the context are packed into one tuple.
@@ -278,7 +278,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
         var element = new SubscribeModifiedVarListSpecifier(outBoundSubscription.RootElementSpecifier, outBoundSubscription.SubscriptionOptions, this, new Tuple<IConfigurationPublishing, object, CallContext>(outBoundSubscription.PublishCallback, outBoundSubscription.PublishState, outBoundSubscription.Context), outBoundSubscription.Context);
 
         topologyElementNode.Device.ModifiedVariableScriptService.BeginSubscribeModifiedVarList(element, SubscribeCallback,
-            new Tuple<ITopologyElementNode, AsyncResult<SubscribeResult2>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, element));
+            new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, element));
 
         // These fields are overwritten by every subscription, so change detection always uses the
         // device of the most recently subscribed node.
@@ -294,11 +294,11 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
     /// <param name="ar"> Contains the async callback</param>
     private void SubscribeCallback(IAsyncResult ar)
     {
-        var tuple = (Tuple<ITopologyElementNode, AsyncResult<SubscribeResult2>, SubscribeModifiedVarListSpecifier>)ar.AsyncState;
+        var tuple = (Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>)ar.AsyncState;
         var elementNode = tuple.Item1;
         var asyncResult = tuple.Item2;
-        WriteRequest businessRuleInfo = null;
-        SubscriptionIdList variableSubscribeResult = null;
+        OperationState businessRuleInfo = null;
+        SubscriptionSet variableSubscribeResult = null;
         var element = tuple.Item3;
         Status status = null;
 
@@ -316,15 +316,15 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
                 // the status is DeviceConnectionFailure.
                 if (((IBulkEditCache)_bulkEditDataSourceAccess).TryRegisterNode(registeredNode, ModifiedVarListPublishCallback))
                 {
-                    variableSubscribeResult = new SubscriptionIdList();
+                    variableSubscribeResult = new SubscriptionSet();
                     variableSubscribeResult.SubscriptionIds = new List<SubscriptionId> { result.SubscriptionId };
                     status = new Status(null, default(StatusType), result.Status, true);
 
                     var eventPublisherInfo = _publishHandlerFactory.GetPublishHandlerInfo(typeof(PublishHandler), element.Context);
-                    businessRuleInfo = new WriteRequest();
+                    businessRuleInfo = new OperationState();
                     businessRuleInfo.ResultItem = variableSubscribeResult;
                     businessRuleInfo.PublishHandler = eventPublisherInfo;
-                    // The resulting WriteRequest carries the single subscription id, which
+                    // The resulting OperationState carries the single subscription id, which
                     // BeginUnsubscribeAttribute later requires.
                     businessRuleInfo.NotifyForEveryProperty = false;
                 }
@@ -358,7 +358,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
             Logger.Log(logEntry);
         }
 
-        var result1 = new SubscribeResult2();
+        var result1 = new StatusEntry();
         result1.BusinessRuleInfo = businessRuleInfo;
         result1.Status = status;
         asyncResult.SetAsCompleted(result1, null, true);
@@ -367,17 +367,17 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
     /// <summary>
     /// Ends the subscription to the modified variable list attribute.
     /// </summary>
-    public SubscribeResult2 EndSubscribeAttribute(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribeAttribute(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
     /// Begins the unsubscription from the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginUnsubscribeAttribute(INode node, string attributeName, WriteRequest businessRuleInfo, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribeAttribute(INode node, string attributeName, OperationState businessRuleInfo, CallContext context, AsyncCallback callback, object state)
     {
-        var asyncResult = new AsyncResult<WriteResult>(callback, state);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, state);
         var outBoundSubscriptionValues = businessRuleInfo.ResultItem.SubscriptionIds.ToList();
         ValidateAttribute(attributeName, node);
 
@@ -390,14 +390,14 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
 
         var topologyElementNode = (ITopologyElementNode)node;
         var element = new UnsubscribeSpecifier(outBoundSubscriptionValues.First(), context);
-        topologyElementNode.Device.ModifiedVariableScriptService.BeginUnsubscribe(element, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<WriteResult>>(topologyElementNode, asyncResult));
+        topologyElementNode.Device.ModifiedVariableScriptService.BeginUnsubscribe(element, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>(topologyElementNode, asyncResult));
 
         return asyncResult;
     }
 
     private void UnsubscribeCallback(IAsyncResult ar)
     {
-        var tuple = (Tuple<ITopologyElementNode, AsyncResult<WriteResult>>)ar.AsyncState;
+        var tuple = (Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>)ar.AsyncState;
         var elementNode = tuple.Item1;
         var asyncResult = tuple.Item2;
         Status status = null;
@@ -440,7 +440,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
             Logger.Log(logEntry);
         }
 
-        var result1 = new WriteResult();
+        var result1 = new StatusHolder();
         result1.Status = status;
         asyncResult.SetAsCompleted(result1, null, true);
     }
@@ -448,9 +448,9 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, IAttributeRe
     /// <summary>
     /// Ends the unsubscription from the modified variable list attribute.
     /// </summary>
-    public WriteResult EndUnsubscribeAttribute(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribeAttribute(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     /// <summary>

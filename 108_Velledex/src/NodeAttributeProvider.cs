@@ -16,7 +16,7 @@ public class NodeAttributeProvider : IAttributeProvider
     public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
     {
         var results = new List<AttributeReadResult>();
-        foreach (var attributeName in internalReadSpecifier.ReadIdentifiers)
+        foreach (var attributeName in internalReadSpecifier.AttributeNames)
         {
             // A null or empty name throws instead of producing a failed result, aborting the whole
             // batch.
@@ -32,19 +32,19 @@ public class NodeAttributeProvider : IAttributeProvider
             switch (attributeName)
             {
                 case "NodeId":
-                    value = internalReadSpecifier.TargetNode.NodeId;
+                    value = internalReadSpecifier.Node.NodeId;
                     break;
                 case "BrowseName":
-                    value = internalReadSpecifier.TargetNode.BrowseName;
+                    value = internalReadSpecifier.Node.BrowseName;
                     break;
                 case "BrowsePath":
-                    value = internalReadSpecifier.TargetNode.BrowsePath;
+                    value = internalReadSpecifier.Node.BrowsePath;
                     break;
                 case "TypeDefinition":
-                    value = internalReadSpecifier.TargetNode.TypeDefinition;
+                    value = internalReadSpecifier.Node.TypeDefinition;
                     break;
                 default:
-                    throw new ArgumentException($"Attribute {attributeName} does exists for the IMS attribute provider for node {internalReadSpecifier.TargetNode.BrowseName}");
+                    throw new ArgumentException($"Attribute {attributeName} does exists for the IMS attribute provider for node {internalReadSpecifier.Node.BrowseName}");
             }
             attributeResult.AttributeName = attributeName;
             attributeResult.Status = status;

@@ -16,10 +16,10 @@ public class NodeReferenceProvider : IReferenceProvider
     #region Data
 
     /// <summary>
-    /// Bookmark lookup keyed by source node Guid; only AttributeAccessInfo entries are turned into
+    /// Bookmark lookup keyed by source node id; only AttributeAccessEntry entries are turned into
     /// references here.
     /// </summary>
-    readonly IUidContext cache;
+    readonly IReferenceStore cache;
 
     #endregion
 
@@ -27,7 +27,7 @@ public class NodeReferenceProvider : IReferenceProvider
     /// Constructs the node reference provider
     /// </summary>
     /// <param name="cache">the context that knows of all valid references available</param>
-    public NodeReferenceProvider(IUidContext cache)
+    public NodeReferenceProvider(IReferenceStore cache)
     {
         this.cache = cache;
     }
@@ -41,20 +41,20 @@ public class NodeReferenceProvider : IReferenceProvider
         IConfigurationReferenceNode source = (IConfigurationReferenceNode)sourceNode;
 
         validRefInfo = null;
-        BookmarkEntry bookmark = null;
-        if (cache.TryGetReferenceWithBrowseName(sourceNode.Guid, targetBrowseName, ref bookmark))
+        NamedItem bookmark = null;
+        if (cache.TryGetReference(sourceNode.NodeId, targetBrowseName, out bookmark))
         {
             // A found bookmark of another kind falls through to BrowseNameInvalid, the same as a
             // missing name.
-            if (bookmark is AttributeAccessInfo accessInfo)
+            if (bookmark is AttributeAccessEntry accessInfo)
             {
                 // Single lookup builds the reference as a plugin (PluginType/PluginNode), while
                 // the full listing below builds axis nodes for the same bookmarks.
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Node,
-                                                                                        source.FdiId,
-                                                                                        source.PackageModule,
-                                                                                        accessInfo.Guid, new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)),
-                                                                                        source.ApplicationSideSharedState);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Item,
+                                                                                        source.ConfigurationManager,
+                                                                                        source.AccessControlNode,
+                                                                                        accessInfo.BrowseName, new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)),
+                                                                                        source.WorkspaceHandle);
                 return referenceSuccess;
 
             }
@@ -68,17 +68,17 @@ public class NodeReferenceProvider : IReferenceProvider
     {
         IConfigurationReferenceNode source = (IConfigurationReferenceNode)sourceNode;
         List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
-        foreach (var bookmark in cache.GetAllReferences(sourceNode.Guid))
+        foreach (var bookmark in cache.GetReferencesById(sourceNode.NodeId))
         {
-            if (bookmark is AttributeAccessInfo accessInfo)
+            if (bookmark is AttributeAccessEntry accessInfo)
             {
-                // Every AttributeAccessInfo is built as an axis reference here; the filter then
+                // Every AttributeAccessEntry is built as an axis reference here; the filter then
                 // decides which ones are kept.
-                var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Node,
-                                                                                       source.FdiId,
-                                                                                       source.PackageModule,
-                                                                                       accessInfo.Guid, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
-                                                                                       source.ApplicationSideSharedState);
+                var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Item,
+                                                                                       source.ConfigurationManager,
+                                                                                       source.AccessControlNode,
+                                                                                       accessInfo.BrowseName, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
+                                                                                       source.WorkspaceHandle);
                 if (filter.Validate(refInfo))
                 {
                     referenceInfos.Add(refInfo);
@@ -86,7 +86,7 @@ public class NodeReferenceProvider : IReferenceProvider
             }
         }
 
-        // Empty list when no bookmark is an AttributeAccessInfo or the filter rejects all of them.
+        // Empty list when no bookmark is an AttributeAccessEntry or the filter rejects all of them.
         return referenceInfos;
 
     }

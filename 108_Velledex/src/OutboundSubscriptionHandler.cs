@@ -21,7 +21,7 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 /// <summary>
 /// Base class that keeps the outbound configuration subscriptions of a node in line with the requested items.
 /// </summary>
-public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
+public abstract class OutboundSubscriptionHandler : IMethodInvoker
 {
     #region Protected Members
 
@@ -62,7 +62,7 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
     /// Returns the list of topics the service shall subscribe.
     /// </summary>
     /// <returns>List of topics.</returns>
-    public IEnumerable<string> GetSubscribedNames()
+    public IEnumerable<string> GetMethodNames()
     {
         // Returns the list passed to the constructor as it is, so changes made by the caller to
         // that list show up here.
@@ -78,10 +78,10 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
     /// <param name="data">Data received with the topic being reconciled.</param>
     /// <param name="context">Context of the call.</param>
     /// <returns>Status of the reconcile.</returns>
-    public Status ReconcileOutbound(SystemId systemId, INode node, string name, object data,
+    public Status InvokeMethod(SystemId systemId, INode node, string name, object data,
         CallContext context)
     {
-        var dataItem = new DataItem(systemId, node, name);
+        var dataItem = new NodeKey(systemId, node, name);
 
         // The cast assumes the manager stores a SubscriptionRegistry for outbound reconcile data.
         // Any other type throws InvalidCastException.
@@ -95,7 +95,7 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
         // Stale subscriptions are dropped before new ones are added, so
         // SubscribeInConfigForChanges sees only the subscriptions that are still requested.
         SubscriptionRegistry newReconcileData =
-            RetainRequestedSubscriptions(reconcileData, (AttributeReadInfo)data, configNode.GetConfigurationManager(), context);
+            RetainRequestedSubscriptions(reconcileData, (AttributeReadInfo)data, configNode.ConfigurationManager, context);
 
         Status retStatus = SubscribeInConfigForChanges(subscriptionManager, configNode,
             (AttributeReadInfo)data,
@@ -106,16 +106,16 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
         // previous reconcile and not only the ones added in this call.
         if (!retStatus.IsSuccessful)
         {
-            foreach (SubscriptionId subscription in newReconcileData.SubscriptionIds())
+            foreach (SubscriptionId subscription in newReconcileData.GetSubscriptionIds())
             {
-                Unsubscribe(configNode.GetConfigurationManager(), subscription, context);
+                Unsubscribe(configNode.ConfigurationManager, subscription, context);
             }
         }
 
         // This runs on success and on failure alike, passing the final status together with the
         // registry as it stands after the rollback.
         subscriptionManager.FinishOutboundSubDataReconcile(retStatus, dataItem,
-            (IResultItem)newReconcileData);
+            (ISubscriptionSource)newReconcileData);
 
         return retStatus;
     }
@@ -129,7 +129,7 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
     private Status SubscribeInConfigForChanges(ISubscriptionManager manager,
         IConfigurationNode configNode,
         AttributeReadInfo readInfo,
-        DataItem dataItem,
+        NodeKey dataItem,
         CallContext context,
         ref SubscriptionRegistry registry)
     {
@@ -156,12 +156,12 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
             var result = ConfigurationSynchronousWrapper.SubscribeAttribute(
                 new SubscribeAttributeSpecifier(dataItem.GetSystemId(),
                     attribute.GetMonikerData(),
-                    configNode.GetMonikerResolution(),
+                    configNode.WorkspaceHandle,
                     attribute.GetQualifier(),
                     0,
                     manager.GetConfigurationPublishing(),
                     dataItem, context),
-                configNode.GetConfigurationManager());
+                configNode.ConfigurationManager);
 
             if (result.Status.IsSuccessful)
             {
@@ -207,12 +207,12 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
             var result = ConfigurationSynchronousWrapper.SubscribeCollectionChange(
                 new SubscribeCollectionChangeSpecifier(dataItem.GetSystemId(),
                     collection.GetMonikerData(),
-                    configNode.GetMonikerResolution(),
+                    configNode.WorkspaceHandle,
                     collection.GetQualifier(),
                     0,
                     manager.GetConfigurationPublishing(),
                     dataItem, context),
-                configNode.GetConfigurationManager());
+                configNode.ConfigurationManager);
 
             if (result.Status.IsSuccessful)
             {
@@ -250,7 +250,7 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
 
             var specifier = new SubscribeTranslateMonikerSpecifier(dataItem.GetSystemId(),
                 moniker.GetMonikerData(),
-                configNode.GetMonikerResolution(),
+                configNode.WorkspaceHandle,
                 moniker.GetQualifier(),
                 0,
                 manager.GetConfigurationPublishing(),
@@ -258,9 +258,9 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
 
             // The callback does nothing because the End call that follows blocks until the result
             // is ready, which makes this call synchronous like the wrapper calls above.
-            IAsyncResult asyncResult = configNode.GetConfigurationManager()
+            IAsyncResult asyncResult = configNode.ConfigurationManager
                 .BeginSubscribeTranslateMoniker(specifier, ar => { }, null);
-            SubscribeResult result = configNode.GetConfigurationManager().EndSubscribeTranslateMoniker(asyncResult);
+            SubscribeResult result = configNode.ConfigurationManager.EndSubscribeTranslateMoniker(asyncResult);
 
             if (result.Status.IsSuccessful)
             {
@@ -299,16 +299,16 @@ public abstract class OutboundSubscriptionHandler : SubscriptionHandlerBase
             // Unlike the other specifiers, the value specifier takes no qualifier.
             var specifier = new SubscribeValueSpecifier(dataItem.GetSystemId(),
                 value.GetMonikerData(),
-                configNode.GetMonikerResolution(),
+                configNode.WorkspaceHandle,
                 0,
                 manager.GetConfigurationPublishing(),
                 dataItem, context);
 
             // This call is made synchronous in the same way as the moniker subscription: an empty
             // callback, then a blocking End call.
-            IAsyncResult asyncResult = configNode.GetConfigurationManager()
+            IAsyncResult asyncResult = configNode.ConfigurationManager
                 .BeginSubscribeValue(specifier, ar => { }, null);
-            SubscribeResult result = configNode.GetConfigurationManager().EndSubscribeValue(asyncResult);
+            SubscribeResult result = configNode.ConfigurationManager.EndSubscribeValue(asyncResult);
 
             if (result.Status.IsSuccessful)
             {

@@ -55,7 +55,7 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
                 case ImsMenuStyle.Window:
                     bool hasNonMenuMember = false;
                     // For HART the member check is skipped, so a Window request stays a Window.
-                    if (!(context.Protocol() is HartProtocol))
+                    if (!(context.Protocol is HartProtocol))
                     {
                         hasNonMenuMember = containsNonMenuMember(child, context);
                     }
@@ -80,7 +80,7 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
     bool containsNonMenuMember(Reference child, NodeContext context)
     {
         // If the members cannot be read, the item is treated as having only menu members.
-        if (!ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode(), context.CallContext(), child, AttributeKeyword.Members, out IEnumerable<Reference> uds).IsSuccessful)
+        if (!ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, child, AttributeKeyword.Members, out IEnumerable<Reference> uds).IsSuccessful)
         {
             return false;
         }

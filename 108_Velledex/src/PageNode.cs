@@ -12,7 +12,7 @@ public class PageNode : ResourceFileBuilder, IStateWriter, IXmlTransformer
         return "Display";
     }
 
-    public PageNode(IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IUidContext uidContext,
+    public PageNode(IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IReferenceStore uidContext,
                     ISubUidRules subUidRules, ILogger logger)
         : base(UidType.Page, "Page",
                statusXmlFactory, stateWriterLookup, uidContext, subUidRules, logger)

@@ -20,12 +20,12 @@ using UidXml = Velledex.CCS.InformationModel.Data.Constants.UidXml;
 /// </summary>
 public class ParameterXmlBuilder : IStateWriter
 {
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
     private readonly IStatusXmlFactory statusXmlFactory;
     private readonly IUidAttributeWriter uidAttributeWriter;
     private readonly ILogger logger;
 
-    public ParameterXmlBuilder(IUidContext uidContext, IStatusXmlFactory statusXmlFactory,
+    public ParameterXmlBuilder(IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory,
                                IUidAttributeWriter uidAttributeWriter, ILogger logger)
     {
         this.uidContext = uidContext;
@@ -62,7 +62,7 @@ public class ParameterXmlBuilder : IStateWriter
                                           string.Format(
                                               "Error translating moniker for parameter. {0}, systemId {1}",
                                               singleParameterElement.Attribute("SymbolName").Value,
-                                              ((IConfigurationNode)arguments.GetNode()).GetDescriptor().GetSystemId()));
+                                              ((IConfigurationNode)arguments.GetNode()).AccessControlNode.SystemId));
             }
 
             Reference parameterReference = result.Reference;
@@ -94,14 +94,14 @@ public class ParameterXmlBuilder : IStateWriter
             // the cast throws and the catch handles it.
             string attributeAccessKey = ((IDdAttributeAccessIdentifier)parameterReference.Identifier).GetAttributeAccessKeyAsString();
 
-            MemberReferenceItem referenceItem = new MemberReferenceItem(attributeAccessKey, parameterReference, ((IConfigurationNode)arguments.GetNode()).GetDeviceReference());
+            MemberReferenceItem referenceItem = new MemberReferenceItem(attributeAccessKey, parameterReference, ((IConfigurationNode)arguments.GetNode()).WorkspaceHandle);
             referenceItem.SetViewable(hasReadAccess);
             referenceItem.SetEditable(hasWriteAccess);
             referenceItem.SetExpandedRecursively(true);
 
             // Store must run before GetReference, because the lookup on the next line uses the
             // same access key.
-            uidContext.Store((INode)arguments.GetNode(), referenceItem);
+            uidContext.AddReference((INode)arguments.GetNode(), referenceItem);
             var parameterReferenceData = ((INode)arguments.GetNode()).GetReference(attributeAccessKey, arguments.GetCallContext());
 
             XElement variableType = BuildVariableType(parameterReference, new ParameterContext(arguments), statusXmlFactory, ref readInfo);
@@ -142,7 +142,7 @@ public class ParameterXmlBuilder : IStateWriter
 
             // The UID is derived from the DD item's runtime type and the identifier. Two
             // parameters with the same item type and identifier get the same UID.
-            uidAttributeWriter.AddUidAttribute(returnedParameter, typeof(ParameterUidGenerator), parameterReference.DdItem.GetType(), parameterReference.Identifier);
+            uidAttributeWriter.AddBookmarkElement(returnedParameter, typeof(ParameterUidGenerator), parameterReference.DdItem.GetType(), parameterReference.Identifier);
 
             arguments.GetValueElement().Add(returnedParameter);
         }
@@ -152,7 +152,7 @@ public class ParameterXmlBuilder : IStateWriter
                                             new Status(StatusCodes.InformationModelStatus.ItemNotAccessible, StatusType.Error, false));
 
             LogEntry logEntry = new LogEntry(string.Format("Error building XML for Resource File Parameter.  SystemId: {0}",
-                                                           ((IConfigurationNode)arguments.GetNode()).GetDescriptor().GetSystemId()),
+                                                           ((IConfigurationNode)arguments.GetNode()).AccessControlNode.SystemId),
                                              new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
 
             logEntry.ExtendedProperties.Add("Exception", e);
@@ -162,15 +162,15 @@ public class ParameterXmlBuilder : IStateWriter
     }
 
     /// <summary>
-    /// Reads the FdiIdentifier attribute into a "VariableType" element. On success the element's
+    /// Reads the VariableType attribute into a "VariableType" element. On success the element's
     /// text is the value's ToString(). On a failed read it carries an "AttributeStatus" child
     /// instead. Either way the element is returned and never null.
     /// </summary>
     public static XElement BuildVariableType(Reference reference, ParameterContext context, IStatusXmlFactory statusXmlFactory, ref AttributeReadInfo readInfo)
     {
-        var attributeResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)context.GetNode()).GetConfiguration(), reference,
-                                                                            ((IConfigurationNode)context.GetNode()).GetDeviceReference(),
-                                                                            new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.FdiIdentifier) },
+        var attributeResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)context.GetNode()).ConfigurationManager, reference,
+                                                                            ((IConfigurationNode)context.GetNode()).WorkspaceHandle,
+                                                                            new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.VariableType) },
                                                                             context.GetCallContext());
 
         var varType = new XElement("VariableType");
@@ -195,22 +195,22 @@ public class ParameterXmlBuilder : IStateWriter
             }
         }
 
-        readInfo.Add(new AttributeFailure(AttributeNameEnum.FdiIdentifier, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.VariableType, reference.Identifier));
 
         return varType;
     }
 
     /// <summary>
-    /// Returns true only when the "Invalid" attribute is read successfully and is false. Any read
+    /// Returns true only when the Validity attribute is read successfully and is true. Any read
     /// failure counts as not valid, and no status is written.
     /// </summary>
     public static bool GetValidityFlag(Reference reference, ParameterContext context, IStatusXmlFactory statusXmlFactory, ref AttributeReadInfo readInfo)
     {
         bool isValid = false;
 
-        var attributeResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)context.GetNode()).GetConfiguration(), reference,
-                                                                            ((IConfigurationNode)context.GetNode()).GetDeviceReference(),
-                                                                            new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Invalid) },
+        var attributeResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)context.GetNode()).ConfigurationManager, reference,
+                                                                            ((IConfigurationNode)context.GetNode()).WorkspaceHandle,
+                                                                            new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) },
                                                                             context.GetCallContext());
 
         if (attributeResult.Status.IsSuccessful)
@@ -219,7 +219,7 @@ public class ParameterXmlBuilder : IStateWriter
 
             // The cast assumes the attribute value is a boxed bool. Any other type throws
             // InvalidCastException.
-            if (oneElement.Status.IsSuccessful && !(bool)oneElement.Value)
+            if (oneElement.Status.IsSuccessful && (bool)oneElement.Value)
             {
                 isValid = true;
             }

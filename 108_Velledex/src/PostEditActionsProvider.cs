@@ -20,7 +20,7 @@ public class PostEditActionsProvider : ActionAttributeProvider
     /// <param name="logger">
     /// The logger.
     /// </param>
-    public PostEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IUidContext uidContext, ILogger logger)
+    public PostEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IReferenceStore uidContext, ILogger logger)
         : base(uidContext, publishHandlerFactory, logger, "PostEditActions", AttributeKeyword.PostEditActions, ActionTypeEnum.PostEditAction)
     {
     }

@@ -20,7 +20,7 @@ public class PreEditActionsProvider : ActionAttributeProvider
     /// <param name="logger">
     /// The logger.
     /// </param>
-    public PreEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IUidContext uidContext, ILogger logger)
+    public PreEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IReferenceStore uidContext, ILogger logger)
         : base(uidContext, publishHandlerFactory, logger, "PreEditActions", AttributeKeyword.PreEditActions, ActionTypeEnum.PreEditAction)
     {
     }

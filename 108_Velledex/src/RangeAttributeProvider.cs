@@ -17,15 +17,15 @@ public class RangeAttributeProvider : AttributeMapperBase
     {
         // The AttributeMapperBase constructor runs first and has already added the general
         // variable names. These four add the range and format names on top.
-        StringToEnumAttributeMapping.Add("ListOfRanges", AttributeNameEnum.Vlv);
-        StringToEnumAttributeMapping.Add("DisplayFormat", AttributeNameEnum.VDispFM);
-        StringToEnumAttributeMapping.Add("EditFormat", AttributeNameEnum.VEditFM);
-        StringToEnumAttributeMapping.Add("UnscaledListOfRanges", AttributeNameEnum.RawVlv);
+        StringToEnumAttributeMapping.Add("ListOfRanges", AttributeNameEnum.MinMaxValues);
+        StringToEnumAttributeMapping.Add("DisplayFormat", AttributeNameEnum.DisplayFormat);
+        StringToEnumAttributeMapping.Add("EditFormat", AttributeNameEnum.EditFormat);
+        StringToEnumAttributeMapping.Add("UnscaledListOfRanges", AttributeNameEnum.UnscaledMinMaxValues);
 
         // Each reverse entry mirrors a forward entry above. The two maps must stay paired.
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vlv, "ListOfRanges");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.VDispFM, "DisplayFormat");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.VEditFM, "EditFormat");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.RawVlv, "UnscaledListOfRanges");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.MinMaxValues, "ListOfRanges");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.DisplayFormat, "DisplayFormat");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.EditFormat, "EditFormat");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.UnscaledMinMaxValues, "UnscaledListOfRanges");
     }
 }

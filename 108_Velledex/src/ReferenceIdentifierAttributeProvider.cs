@@ -36,7 +36,7 @@ public class ReferenceIdentifierAttributeProvider : IAttributeProvider
             new AttributeReadResult
             {
                 AttributeName = "ReferenceIdentifier",
-                AttributeValue = referenceNode.ReferenceTarget.Identifier,
+                AttributeValue = referenceNode.ConfigurationReference.Identifier,
                 Status = new Status(null, StatusType.Good, true)
             }
         };

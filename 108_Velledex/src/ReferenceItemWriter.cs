@@ -22,7 +22,7 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IAddressSpace _addressSpace;
     private readonly IValidityRule _validityRule;
     private readonly IActionTypeReader _actionTypeReader;
@@ -30,7 +30,7 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
     private readonly IUidAttributeWriter _uidAttributeWriter;
     private readonly ILogger _logger;
 
-    public ReferenceItemWriter(IUidContext uidContext, IAddressSpace addressSpace, IValidityRule validityRule, IActionTypeReader actionTypeReader, IStatusXmlFactory statusXmlFactory, ILogger logger, IUidAttributeWriter uidAttributeWriter)
+    public ReferenceItemWriter(IReferenceStore uidContext, IAddressSpace addressSpace, IValidityRule validityRule, IActionTypeReader actionTypeReader, IStatusXmlFactory statusXmlFactory, ILogger logger, IUidAttributeWriter uidAttributeWriter)
     {
         _uidContext = uidContext;
         _addressSpace = addressSpace;
@@ -66,7 +66,7 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
             // item is always added.
             if (_validityRule.ShouldAddInvalidItems(reference.DdItem) == false)
             {
-                getValidityResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)nodeContext.UidNode()).ConfigurationService(), reference, ((IConfigurationNode)nodeContext.UidNode()).DeviceTypeInstanceGuid(), new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Validity) }, nodeContext.CallContext());
+                getValidityResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)nodeContext.UidNode).ConfigurationManager, reference, ((IConfigurationNode)nodeContext.UidNode).WorkspaceHandle, new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Validity) }, nodeContext.CallContext);
                 if (getValidityResult.Status.IsSuccessful == true)
                 {
                     // Single() throws if the result holds anything but exactly one entry. One
@@ -104,14 +104,14 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
                 AccessKeyItem actionItem = new AccessKeyItem(actionName, reference, _actionTypeReader.ReadActionType(container));
                 // The uid entry must be registered before GetReference below, which looks the
                 // reference up under the same actionName.
-                _uidContext.AddEntry((INode)nodeContext.UidNode(), actionItem);
+                _uidContext.AddReference((INode)nodeContext.UidNode, actionItem);
 
-                var actionReference = ((INode)nodeContext.UidNode()).GetReference(actionName, nodeContext.CallContext());
+                var actionReference = ((INode)nodeContext.UidNode).GetReference(actionName, nodeContext.CallContext);
                 // The cast throws InvalidCastException if the node is not a ConfigurationNode4.
                 // Only StatusException is caught below, so that exception propagates.
                 ConfigurationNode4 referenceNode = (ConfigurationNode4)_addressSpace.GetNode(actionReference.Target.NodeId);
 
-                xAction.Add(new XAttribute("NodeId", ((INode)referenceNode).GetNodeId()));
+                xAction.Add(new XAttribute("NodeId", ((INode)referenceNode).NodeId));
 
                 AddUidAttributes(reference, ref xAction);
 
@@ -138,7 +138,7 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
         if ((parentItem.Name == "Menu") ||
             (parentItem.Name == "Table"))
         {
-            getVisibility = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)nodeContext.UidNode()).ConfigurationService(), reference, ((IConfigurationNode)nodeContext.UidNode()).DeviceTypeInstanceGuid(), new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Visibility) }, nodeContext.CallContext());
+            getVisibility = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)nodeContext.UidNode).ConfigurationManager, reference, ((IConfigurationNode)nodeContext.UidNode).WorkspaceHandle, new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Visibility) }, nodeContext.CallContext);
             if (getVisibility.Status.IsSuccessful == true)
             {
                 visibility = getVisibility.AttributeResults.Single();
@@ -174,6 +174,6 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
 
     private void AddUidAttributes(Reference reference, ref XElement xItem)
     {
-        _uidAttributeWriter.WriteAttributes(xItem, GetType(), reference.DdItem.GetType(), reference.Identifier);
+        _uidAttributeWriter.AddBookmarkElement(xItem, GetType(), reference.DdItem.GetType(), reference.Identifier);
     }
 }

@@ -17,6 +17,7 @@ using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.InformationModel.Fdi.References;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Items = Velledex.CCS.Configuration.Interfaces.Items;
+using ReferenceIdentifier = Velledex.CCS.Common.Data.ReferenceIdentifier;
 
 /// <summary>
 /// Contains the methods how a reference is retrieved for the Dd Configuration
@@ -74,16 +75,16 @@ public class ReferenceProvider : IReferenceProvider
         var referenceInfos = new List<ReferenceInfo>();
         var sourceIded = (IConfigurationReferenceNode) sourceNode;
         // Nodes that are not functional groups, and group item types not listed below, browse
-        // their local parameters. This choice must match the one in FindReference, so that lookup
+        // their items. This choice must match the one in FindReference, so that lookup
         // by name and listing see the same children.
-        var attributeKeyword = AttributeKeyword.Local_Parameters;
+        var attributeKeyword = AttributeKeyword.Items;
         var fGN = sourceNode as FunctionalGroupNode;
 
         if (fGN != null)
         {
             switch (fGN.ConfigurationReference.Identifier.ResolvedItemType)
             {
-                case ReferenceIdentifier.ItemTypeEnum.ParameterArray:
+                case ReferenceIdentifier.ItemTypeEnum.ValueArray:
                 case ReferenceIdentifier.ItemTypeEnum.ItemArray:
                 case ReferenceIdentifier.ItemTypeEnum.ReferenceArray:
                 case ReferenceIdentifier.ItemTypeEnum.List:
@@ -158,7 +159,7 @@ public class ReferenceProvider : IReferenceProvider
     {
         reference = null;
 
-        var attributeKeyword = AttributeKeyword.Local_Parameters;
+        var attributeKeyword = AttributeKeyword.Items;
 
         var fGN = parent as FunctionalGroupNode;
 
@@ -168,7 +169,7 @@ public class ReferenceProvider : IReferenceProvider
             // and file item types browse their Members.
             switch (fGN.ConfigurationReference.Identifier.ResolvedItemType)
             {
-                case ReferenceIdentifier.ItemTypeEnum.ParameterArray:
+                case ReferenceIdentifier.ItemTypeEnum.ValueArray:
                 case ReferenceIdentifier.ItemTypeEnum.ItemArray:
                 case ReferenceIdentifier.ItemTypeEnum.ReferenceArray:
                 case ReferenceIdentifier.ItemTypeEnum.List:
@@ -243,13 +244,13 @@ public class ReferenceProvider : IReferenceProvider
             case Type funcGroup13 when funcGroup13 == typeof(Items.DDItem.List):
                 // Only the function-group kinds use the node type passed in. The variable and
                 // action cases fix their own reference types.
-                referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(retrievedRef, parentNode.Namespace, parentNode.ConfigurationId, targetBrowseName, retrievedNodeType, parentNode.ProviderID, ((ReferenceIdentifier.IDdAttributeAccessIdentifier) retrievedRef.Identifier).GetAttributeAccessKeyAsString());
+                referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(retrievedRef, parentNode.ConfigurationManager, parentNode.AccessControlNode, targetBrowseName, retrievedNodeType, parentNode.WorkspaceHandle, ((ReferenceIdentifier.IDdAttributeAccessIdentifier) retrievedRef.Identifier).GetAttributeAccessKeyAsString());
 
                 break;
 
             case Type variable when variable == typeof(Variable):
                 // Get the variable type attribute value.
-                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(parentNode.Namespace, parentNode.ProviderID, retrievedRef, callContext, out outVariableTypeEnum);
+                status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(parentNode.ConfigurationManager, parentNode.WorkspaceHandle, retrievedRef, callContext, out outVariableTypeEnum);
                 // A failed read is raised as an exception instead of returned as null, so one bad
                 // variable ends the whole browse.
                 if (!status.IsSuccessful)
@@ -257,9 +258,9 @@ public class ReferenceProvider : IReferenceProvider
 
                 VariableReferenceProviderUtility.TryBuildVariableReference(
                     retrievedRef,
-                    parentNode.Namespace,
-                    parentNode.ConfigurationId,
-                    parentNode.ProviderID,
+                    parentNode.ConfigurationManager,
+                    parentNode.AccessControlNode,
+                    parentNode.WorkspaceHandle,
                     targetBrowseName,
                     false, false, false, typeof(HasComponent),
                     outVariableTypeEnum,
@@ -269,12 +270,12 @@ public class ReferenceProvider : IReferenceProvider
             case Type action when action == typeof(Items.DDItem.Action):
                 referenceInfo = ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(
                     retrievedRef,
-                    parentNode.Namespace,
-                    parentNode.ConfigurationId,
+                    parentNode.ConfigurationManager,
+                    parentNode.AccessControlNode,
                     targetBrowseName,
                     new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
-                    parentNode.ProviderID,
-                    ActionTypeEnum.UserAction
+                    parentNode.WorkspaceHandle,
+                    ActionTypeEnum.UserActions
                     );
                 break;
 

@@ -21,14 +21,14 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IReferenceValidator _referenceValidator;
     protected readonly IDdElementWriterFactory writerFactory;
     protected readonly IStatusXmlFactory statusReporter;
     protected readonly IDdItemTypeFilter childTypeChecker;
     protected readonly ILogger logger;
 
-    protected ReferenceWriterBase(IDdElementWriterFactory writerFactory, IStatusXmlFactory statusReporter, IUidContext uidContext, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter childTypeChecker, IReferenceValidator referenceValidator, ILogger logger) : base(statusReporter, providerLookup, validityRule, logger, uidContext)
+    protected ReferenceWriterBase(IDdElementWriterFactory writerFactory, IStatusXmlFactory statusReporter, IReferenceStore uidContext, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter childTypeChecker, IReferenceValidator referenceValidator, ILogger logger) : base(statusReporter, providerLookup, validityRule, logger, uidContext)
     {
         _uidContext = uidContext;
         _referenceValidator = referenceValidator;
@@ -65,9 +65,9 @@ public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
 
         accessKeyReference = new AccessKeyReference(sb.ToString(), reference);
         // Registered before GetReference, which resolves the same suffixed key.
-        _uidContext.AddEntry((INode)nodeContext.UidNode(), accessKeyReference);
+        _uidContext.AddReference((INode)nodeContext.UidNode, accessKeyReference);
 
-        referenceNodeId = ((INode)nodeContext.UidNode()).GetReference(sb.ToString(), nodeContext.CallContext()).Target.NodeId;
+        referenceNodeId = ((INode)nodeContext.UidNode).GetReference(sb.ToString(), nodeContext.CallContext).Target.NodeId;
 
         // SetAttributeValue replaces any NodeId already on xItem instead of adding a second one.
         xItem.SetAttributeValue("NodeId", referenceNodeId.ToString());
@@ -84,9 +84,9 @@ public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
         attributeAccessKey = ((IFilterableDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyWithoutIndexAsString();
 
         accessKeyReference = new AccessKeyReference(attributeAccessKey, reference);
-        _uidContext.AddEntry((INode)nodeContext.UidNode(), accessKeyReference);
+        _uidContext.AddReference((INode)nodeContext.UidNode, accessKeyReference);
 
-        referenceNodeId = ((INode)nodeContext.UidNode()).GetReference(attributeAccessKey, nodeContext.CallContext()).Target.NodeId;
+        referenceNodeId = ((INode)nodeContext.UidNode).GetReference(attributeAccessKey, nodeContext.CallContext).Target.NodeId;
 
         xItem.SetAttributeValue("NodeId", referenceNodeId.ToString());
     }
@@ -106,7 +106,7 @@ public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
 
         // A failed status means references must not be used. Only the success branch enumerates
         // it.
-        status = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode(), nodeContext.CallContext(), parentReference, relation, out references);
+        status = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode, nodeContext.CallContext, parentReference, relation, out references);
 
         // Created even if there are no children, so the Items element is always present
         xItems = new XElement("Items");
@@ -145,7 +145,7 @@ public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
                         statusReporter.AddStatus(xItems, "ElementStatus", unsupportedStatus);
 
                         LogEntry logEntry = new LogEntry(string.Format("Unsupported child DdItem {0} found for DdItem {1} ", childReference.DdItem.GetType(), parentReference.DdItem.GetType()), new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode());
+                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode);
                         logEntry.ExtendedProperties.Add("Status", unsupportedStatus);
                         logger.Log(logEntry);
                     }
@@ -181,7 +181,7 @@ public abstract class ReferenceWriterBase : XmlNodeGeneratorBase
     {
         if ((hideActions == true) && (reference.DdItem is Action))
         {
-            if ((nodeContext.Protocol() is HartProtocol) || (nodeContext.Protocol() is FieldbusProtocol))
+            if ((nodeContext.Protocol is HartProtocol) || (nodeContext.Protocol is FieldbusProtocol))
             {
                 return false;
             }

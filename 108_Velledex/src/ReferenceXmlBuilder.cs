@@ -59,7 +59,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
         IDdItemTypeFilter ddItemTypeFilter,
         IKeywordApplier keywordApplier,
         ILogger logger,
-        IUidContext uidContext) : base(
+        IReferenceStore uidContext) : base(
         statusXmlFactory,
         providerLookup,
         validityRuleForAttributeService,
@@ -119,7 +119,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
     {
         // A failed child read still leaves an empty MemberParameters element carrying an
         // AttributeStatus, so the output keeps its shape whether or not the read succeeds.
-        Status childIdentifiersStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode(), context.CallContext(), reference, AttributeKeyword.TransactionChildIdentifiersAttribute, out IEnumerable<Reference> childReferences);
+        Status childIdentifiersStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, reference, AttributeKeyword.Members, out IEnumerable<Reference> childReferences);
         XElement memberParametersItem = new XElement("MemberParameters");
         destinationElement.Add(memberParametersItem);
 
@@ -127,7 +127,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
         {
             // The child identifiers request is recorded in the read info only when the read
             // succeeded.
-            status.e(new AttributeRequest(AttributeKeyword.TransactionChildIdentifiersAttribute, reference.Identifier));
+            status.Add(new AttributeRequest(AttributeKeyword.Members, reference.Identifier));
 
             foreach (Reference childReference in childReferences)
             {
@@ -149,7 +149,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
                         new List<string>() { "General", "Information Model" },
                         null,
                         TraceEventType.Error);
-                    logEntry.ExtendedProperties.Add("Node", context.UidNode());
+                    logEntry.ExtendedProperties.Add("Node", context.UidNode);
                     logEntry.ExtendedProperties.Add("Status", unsupportedStatus);
                     myLogger.Log(logEntry);
                 }
@@ -177,7 +177,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
     /// <param name="status">The attribute read information.</param>
     private void SerializeVerticalAxis(Reference reference, NodeContext context, XElement destinationElement, ref AttributeReadInfo status)
     {
-        Status axisStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode(), context.CallContext(), reference, AttributeKeyword.YAxis, out IEnumerable<Reference> axisReferences);
+        Status axisStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, reference, AttributeKeyword.YAxis, out IEnumerable<Reference> axisReferences);
         XElement verticalAxisItem = new XElement("VerticalAxis");
         destinationElement.Add(verticalAxisItem);
 
@@ -189,7 +189,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
             return;
         }
 
-        status.e(new AttributeRequest(AttributeKeyword.YAxis, reference.Identifier));
+        status.Add(new AttributeRequest(AttributeKeyword.YAxis, reference.Identifier));
         List<Reference> axisReferenceList = axisReferences.ToList();
 
         // Having no axis is not an error: the empty VerticalAxis gets an explicit success status

@@ -9,7 +9,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 /// </summary>
 public class RefreshActionsAttributeProvider : ActionAttributeProvider
 {
-    public RefreshActionsAttributeProvider(IPublishHandlerFactory publishCallbackService, IUidContext uidContext, ILogger logger)
+    public RefreshActionsAttributeProvider(IPublishHandlerFactory publishCallbackService, IReferenceStore uidContext, ILogger logger)
       : base(uidContext, publishCallbackService, logger, "RefreshActions", AttributeKeyword.RefreshActions, ActionTypeEnum.Refresh)
     {
     }

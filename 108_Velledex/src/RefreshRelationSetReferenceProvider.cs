@@ -7,7 +7,6 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.InformationModel.Fdi.Constants.Attributes;
 using Velledex.CCS.Common.Data;
 
 /// <summary>

@@ -19,16 +19,16 @@ using ConfigurationReference = Velledex.CCS.Configuration.Interfaces.Items.Refer
 /// Reads resolve the relation's children to node ids, and subscriptions track changes to the
 /// children of the relation's target.
 /// </summary>
-public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttributeReader
+public abstract class RelationAttributeProviderBase : IAttributeProvider, ISubscriptionProvider
 {
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly IPublishHandlerFactory _publishCallbackService;
     private readonly IReferenceFilter _referenceFilter;
     private readonly string _relationAttributeName;
     private readonly AttributeKeyword _attributeKeyword;
     private readonly List<string> _supportedAttributes;
 
-    protected RelationAttributeProviderBase(string relationAttributeName, AttributeKeyword attributeKeyword, IUidContext uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
+    protected RelationAttributeProviderBase(string relationAttributeName, AttributeKeyword attributeKeyword, IReferenceStore uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
     {
         _uidContext = uidContext;
         _publishCallbackService = publishCallbackService;
@@ -53,13 +53,13 @@ public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttri
         // Looks up the keyword child synchronously first. A failed lookup throws StatusException
         // from here rather than completing the async result.
         var getChildrenSpecifier = new GetChildrenSpecifier(
-            GetRelationAttributeKeyword(relationReference, internalReadSpecifier.Context).Identifier,
-            ((IConfigurationNode)relationReference).ClientHandle,
-            internalReadSpecifier.Context);
+            GetRelationAttributeKeyword(relationReference, internalReadSpecifier.CallContext).Identifier,
+            ((IConfigurationNode)relationReference).WorkspaceHandle,
+            internalReadSpecifier.CallContext);
 
         var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
 
-        ((IConfigurationNode)relationReference).ConfigurationService.BeginGetChildren(
+        ((IConfigurationNode)relationReference).ConfigurationManager.BeginGetChildren(
             getChildrenSpecifier,
             OnGetChildrenCompleted,
             new Tuple<InternalReadSpecifier, AsyncResult<IEnumerable<AttributeReadResult>>>(internalReadSpecifier, asyncResult));
@@ -74,7 +74,7 @@ public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttri
         var asyncResult = tuple.Item2;
         var relationReference = (IConfigurationReferenceNode)internalReadSpecifier.Node;
 
-        var getChildrenResult = ((IConfigurationNode)relationReference).ConfigurationService.EndGetChildren(ar);
+        var getChildrenResult = ((IConfigurationNode)relationReference).ConfigurationManager.EndGetChildren(ar);
 
         var result = new AttributeReadResult
         {
@@ -97,14 +97,14 @@ public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttri
             // so an empty child list yields an empty, successful list.
             if (child.DdItem is Variable)
             {
-                var reference = AttributeProviderHandler.ResolveAttributeReference((IConfigurationNode)relationReference, _uidContext, child, internalReadSpecifier.Context);
+                var reference = AttributeProviderHandler.ResolveAttributeReference((IConfigurationNode)relationReference, _uidContext, child, internalReadSpecifier.CallContext);
                 nodeIds.Add(reference.Target.NodeId);
             }
             else if (_referenceFilter.IsSupportedType(child.DdItem.GetType()))
             {
-                foreach (var filteredReference in _referenceFilter.FilterReferences(new List<ConfigurationReference> { child }, relationReference, internalReadSpecifier.Context))
+                foreach (var filteredReference in _referenceFilter.FilterReferences(new List<ConfigurationReference> { child }, relationReference, internalReadSpecifier.CallContext))
                 {
-                    var reference = AttributeProviderHandler.ResolveAttributeReference((IConfigurationNode)relationReference, _uidContext, filteredReference, internalReadSpecifier.Context);
+                    var reference = AttributeProviderHandler.ResolveAttributeReference((IConfigurationNode)relationReference, _uidContext, filteredReference, internalReadSpecifier.CallContext);
                     nodeIds.Add(reference.Target.NodeId);
                 }
             }
@@ -121,89 +121,83 @@ public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttri
         return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
     }
 
-    public IEnumerable<string> GetAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return this._supportedAttributes;
     }
 
-    public IAsyncResult BeginSubscribeCollectionChange2(INode node, SubscribeRequest request, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
         // Subscribes on the reference target's identifier under this provider's keyword, not on
         // the keyword child used for reads.
-        AttributeProviderHandler.VisitAttributeNames(request.AttributeNames, node, this._supportedAttributes);
+        AttributeProviderHandler.VisitAttributeNames(new[] { request.GetNodeAttribute() }, node, this._supportedAttributes);
 
         var relationReference = (IConfigurationReferenceNode)node;
 
         var subscribeSpecifier = new SubscribeCollectionChangeSpecifier(
-            request.ClientId,
-            relationReference.ReferenceTarget.Identifier,
-            ((IConfigurationNode)relationReference).ClientHandle,
+            request.GetSystemId(),
+            relationReference.ConfigurationReference.Identifier,
+            ((IConfigurationNode)relationReference).WorkspaceHandle,
             _attributeKeyword,
-            request.PublishingInterval,
-            request.Lifetime,
-            request.PublishCallback,
-            request.Context);
+            request.GetIndex(),
+            request.GetPublishing(),
+            request.GetTag(),
+            request.GetCallContext());
 
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
 
-        ((IConfigurationNode)relationReference).ConfigurationService.BeginSubscribeCollectionChange(
+        ((IConfigurationNode)relationReference).ConfigurationManager.BeginSubscribeCollectionChange(
             subscribeSpecifier,
             OnSubscribeCollectionChangeCompleted,
-            new Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeCollectionChangeSpecifier>(asyncResult, relationReference, subscribeSpecifier));
+            new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeCollectionChangeSpecifier>(asyncResult, relationReference, subscribeSpecifier));
 
         return asyncResult;
     }
 
     private void OnSubscribeCollectionChangeCompleted(IAsyncResult ar)
     {
-        var tuple = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeCollectionChangeSpecifier>)ar.AsyncState;
+        var tuple = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeCollectionChangeSpecifier>)ar.AsyncState;
         var asyncResult = tuple.Item1;
 
-        var subscribeResult = ((IConfigurationNode)tuple.Item2).ConfigurationService.EndSubscribeCollectionChange(ar);
+        var subscribeResult = ((IConfigurationNode)tuple.Item2).ConfigurationManager.EndSubscribeCollectionChange(ar);
 
-        SubscribeResult2 result;
+        StatusEntry result;
         if (subscribeResult.Status.IsSuccessful)
         {
-            var subscriptionIds = new SubscriptionIdList();
+            var subscriptionIds = new SubscriptionSet();
             // The list holds exactly one id; unsubscribe relies on that count.
-            subscriptionIds.AddRange(new List<SubscriptionId> { subscribeResult.SubscriptionId });
-            IResultItem resultItem = subscriptionIds;
+            subscriptionIds.SetSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
             // The publish handler is created with the context of the original subscribe request.
-            IPublishHandler publishHandler = _publishCallbackService.Create(typeof(PublishHandler), ((SubscribeSpecifier)tuple.Item3).Context);
+            IAttributeUpdater publishHandler = _publishCallbackService.CreatePublishHandler(typeof(PublishActivity), ((SubscribeSpecifier)tuple.Item3).Context);
 
-            result = new SubscribeResult2
-            {
-                Status = new Status(null, StatusType.Good, subscribeResult.Status, true),
-                Request = new WriteRequest
-                {
-                    ResultItem = resultItem,
-                    PublishHandler = publishHandler
-                }
-            };
+            var request = new OperationState();
+            request.SetResponse(subscriptionIds);
+            request.SetRequest(publishHandler);
+            result = new StatusEntry();
+            result.SetStatus(new Status(null, StatusType.Good, subscribeResult.Status, true));
+            result.SetState(request);
         }
         else
         {
             // On failure no request is returned, so callers have nothing to unsubscribe later.
-            result = new SubscribeResult2
-            {
-                Status = subscribeResult.Status,
-                Request = null
-            };
+            result = new StatusEntry();
+            result.SetStatus(subscribeResult.Status);
+            result.SetState(null);
         }
 
         asyncResult.SetAsCompleted(result, null, false);
     }
 
-    public SubscribeResult2 EndSubscribeCollectionChange2(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginUnsubscribe4(INode node, string attributeName, WriteRequest outBoundSubscription, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
     {
         // Only a subscription list with exactly one id is accepted; any other count throws
         // ArgumentException before the service is called.
-        var subscriptionIds = outBoundSubscription.ResultItem.SubscriptionIds.ToList();
+        var subscriptionIds = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, this._supportedAttributes);
 
         if (subscriptionIds.Count() != 1)
@@ -213,34 +207,36 @@ public abstract class RelationAttributeProviderBase : IAttributeProvider, IAttri
 
         var relationReference = (IConfigurationReferenceNode)node;
         var unsubscribeSpecifier = new UnsubscribeSpecifier(subscriptionIds.First(), context);
-        var asyncResult = new AsyncResult<WriteResult>(callback, state);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, state);
 
-        ((IConfigurationNode)relationReference).ConfigurationService.BeginUnsubscribe(
+        ((IConfigurationNode)relationReference).ConfigurationManager.BeginUnsubscribe(
             unsubscribeSpecifier,
             OnUnsubscribeCompleted,
-            new Tuple<AsyncResult<WriteResult>, IConfigurationReferenceNode>(asyncResult, relationReference));
+            new Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>(asyncResult, relationReference));
 
         return asyncResult;
     }
 
     private void OnUnsubscribeCompleted(IAsyncResult ar)
     {
-        var tuple = (Tuple<AsyncResult<WriteResult>, IConfigurationReferenceNode>)ar.AsyncState;
+        var tuple = (Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>)ar.AsyncState;
         var asyncResult = tuple.Item1;
 
-        var unsubscribeResult = ((IConfigurationNode)tuple.Item2).ConfigurationService.EndUnsubscribe(ar);
+        var unsubscribeResult = ((IConfigurationNode)tuple.Item2).ConfigurationManager.EndUnsubscribe(ar);
 
         // Wraps a successful service status in a Good status and passes a failing one through.
         var status = unsubscribeResult.Status.IsSuccessful
             ? new Status(null, StatusType.Good, unsubscribeResult.Status, true)
             : unsubscribeResult.Status;
 
-        asyncResult.SetAsCompleted(new WriteResult { Status = status }, null, false);
+        var unsubscribed = new StatusHolder();
+        unsubscribed.SetStatus(status);
+        asyncResult.SetAsCompleted(unsubscribed, null, false);
     }
 
-    public WriteResult EndUnsubscribe4(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     /// <summary>

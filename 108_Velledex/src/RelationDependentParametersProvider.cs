@@ -6,7 +6,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 /// </summary>
 public class RelationDependentParametersProvider : RelationAttributeProviderBase
 {
-    public RelationDependentParametersProvider(IUidContext uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
+    public RelationDependentParametersProvider(IReferenceStore uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
       : base("RelationDependentParameters", AttributeKeyword.RelationDependentParameters, uidContext, publishCallbackService, referenceFilter)
     {
     }

@@ -6,7 +6,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 /// </summary>
 public class RelationDominantParametersProvider : RelationAttributeProviderBase
 {
-    public RelationDominantParametersProvider(IUidContext uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
+    public RelationDominantParametersProvider(IReferenceStore uidContext, IPublishHandlerFactory publishCallbackService, IReferenceFilter referenceFilter)
       : base("RelationDominantParameters", AttributeKeyword.RelationDominantParameters, uidContext, publishCallbackService, referenceFilter)
     {
     }

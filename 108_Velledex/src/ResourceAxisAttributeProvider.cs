@@ -23,7 +23,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 /// <summary>
 /// Provides the Subscription for the Axis Attributes
 /// </summary>
-public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     /// <summary>
     /// Logger for the ResourceAxisAttributeProvider.
@@ -105,7 +105,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
         var results = new List<AttributeReadResult>();
         var result = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
         // get the parameter xml node out of the node.
-        var parameterNode = XElement.Parse(node.ConfigurationXml).Element(this.ElementName);
+        var parameterNode = XElement.Parse(node.AxisXml).Element(this.ElementName);
         var parameter = parameterNode.Element("Parameter");
         if (null != parameter)
         {
@@ -117,13 +117,13 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
             if (translateMonikerResult.Status.IsSuccessful)
             {
                 var reference = translateMonikerResult.Reference;
-                var getValueSpecifier = new GetValueSpecifier(reference.Identifier, ((IConfigurationNode)node).DeviceHandle, internalReadSpecifier.CallContext);
+                var getValueSpecifier = new GetValueSpecifier(reference.Identifier, ((IConfigurationNode)node).WorkspaceHandle, internalReadSpecifier.CallContext);
                 // Attaching the value subscription to the moniker lets a client holding the
-                // LinkLookupResult subscribe to changes of the linked device parameter.
-                moniker.AddSubscription(new IValueSubscription(reference.Identifier));
+                // AttributeValueBox subscribe to changes of the linked device parameter.
+                moniker.Add(new IValueSubscription(reference.Identifier));
 
                 // Get the parameter value from the device.
-                ((IConfigurationNode)node).DeviceAccess.BeginGetValue(getValueSpecifier, new AsyncCallback(ReadCallback), Tuple.Create(node, result, moniker));
+                ((IConfigurationNode)node).ConfigurationManager.BeginGetValue(getValueSpecifier, new AsyncCallback(ReadCallback), Tuple.Create(node, result, moniker));
             }
             else
             {
@@ -137,7 +137,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
         else if (!String.IsNullOrEmpty(parameterNode.Value))
         {
             // Return the value held in the configuration.
-            var value = new LinkLookupResult(double.Parse(parameterNode.Value), new AttributeReadInfo());
+            var value = new AttributeValueBox(double.Parse(parameterNode.Value), new AttributeReadInfo());
             // A configured constant carries an empty AttributeReadInfo, so there is nothing to
             // subscribe to; the result is completed synchronously.
             results.Add(new AttributeReadResult { AttributeName = attributeName, Status = new Status(null, StatusType.None, true), AttributeValue = value });
@@ -171,7 +171,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
 
             // Get the Actual Read Value.
             var attributeValue = new List<AttributeReadResult>();
-            var value = ((IConfigurationNode)node).DeviceAccess.EndGetValue(asyncResult);
+            var value = ((IConfigurationNode)node).ConfigurationManager.EndGetValue(asyncResult);
             if (value.Status.IsSuccessful)
             {
                 // A device value is returned only when its quality is usable and not default; a
@@ -185,14 +185,14 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
                             {
                                 AttributeName = this.attributes.First(), 
                                 Status = new Status(null, StatusType.None, true), 
-                                AttributeValue = new LinkLookupResult(value.Value.Data, moniker)
+                                AttributeValue = new AttributeValueBox(value.Value.Data, moniker)
                             });
                 }
                 else
                 {
                     // Function failed internally so device value is not available.
                     var logEntry = new LogEntry(
-                        $"Error reading device variable value: Axis Value attribute {this.ElementName}.  Device: {((IConfigurationNode)node).DeviceService.GetDevicePath()}",
+                        $"Error reading device variable value: Axis Value attribute {this.ElementName}.  Device: {node.BrowsePath}",
                         AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                     // The failure is logged with the device path, and the caller gets
                     // InternalError with no value.
@@ -245,7 +245,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// Gets the writable attributes.
     /// </summary>
     /// <returns>Attribute Names</returns>
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return this.attributes;
     }
@@ -262,11 +262,11 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// </returns>
     public IAsyncResult BeginSubscribe(
         INode node, 
-        SubscribeRequest internalSubscribeSpecifier, 
+        NodeConfiguration internalSubscribeSpecifier, 
         AsyncCallback asyncCallback,
         object asyncState)
     {
-        AttributeProviderHandler.VisitAttributeNames(internalSubscribeSpecifier.SubscribedAttributes, node, this.attributes);
+        AttributeProviderHandler.VisitAttributeNames(new[] { internalSubscribeSpecifier.GetNodeAttribute() }, node, this.attributes);
 
         var configurationNode = node as ResourceAxisNode;
         if (configurationNode == null)
@@ -274,10 +274,10 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InternalError, StatusType.None, false), "Resource Axis Attribute provider must be attached to a ResourceAxisNode.");
         }
 
-        var result = new AsyncResult<SubscribeResult2>(asyncCallback, asyncState);
+        var result = new AsyncResult<StatusEntry>(asyncCallback, asyncState);
         // Unlike a read, a subscribe needs the Parameter link; a constant stored as text has
         // nothing to subscribe to.
-        var parameterNode = XElement.Parse(configurationNode.ConfigurationXml).Element(this.ElementName).Element("Parameter");
+        var parameterNode = XElement.Parse(configurationNode.AxisXml).Element(this.ElementName).Element("Parameter");
         if (null != parameterNode)
         {
             var moniker = new AttributeReadInfo();
@@ -285,20 +285,20 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
                 (ConfigurationNode3)configurationNode, 
                 parameterNode, 
                 ref moniker, 
-                internalSubscribeSpecifier.CallContext);
+                internalSubscribeSpecifier.GetCallContext());
             if (translateMonikerResult.Status.IsSuccessful)
             {
                 try
                 {
                     var reference = translateMonikerResult.Reference;
-                    moniker.AddSubscription(new IValueSubscription(reference.Identifier));
+                    moniker.Add(new IValueSubscription(reference.Identifier));
                     // The handler's async result replaces the one created above, so on success the
                     // caller waits on the handler's completion.
                     result = AttributeProviderHandler.BeginReadAttribute(
                             internalSubscribeSpecifier, 
                             moniker, 
-                            ((IConfigurationNode)configurationNode).DeviceHandle,
-                            ((IConfigurationNode)configurationNode).DeviceAccess,
+                            ((IConfigurationNode)configurationNode).WorkspaceHandle,
+                            ((IConfigurationNode)configurationNode).ConfigurationManager,
                             this.publishHandlerFactory, 
                             asyncCallback, 
                             asyncState);
@@ -316,7 +316,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
                     var subscriptionResults = AttributeProviderHandler.CreateReadResult(status);
                     // A fresh result is built so the failure is completed on an instance the
                     // failed call never touched.
-                    result = new AsyncResult<SubscribeResult2>(asyncCallback, asyncState);
+                    result = new AsyncResult<StatusEntry>(asyncCallback, asyncState);
                     result.SetAsCompleted(subscriptionResults, null, true);
                     var logEntry = new LogEntry(
                         "Status Exception Subscribing to Resource File Axis Attribute" + this.attributes.First(),
@@ -324,9 +324,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
                         null,
                         TraceEventType.Error);
                     logEntry.ExtendedProperties.Add("Exception", exception);
-                    // This logs through AppLog and not the instance logger, under the Information
-                    // Model and ResourceFiles categories.
-                    AppLog.Log(logEntry);
+                    this.logger.Log(logEntry);
                 }
             }
             else
@@ -357,11 +355,11 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// Async Result
     /// </returns>
     /// <exception cref="StatusException"><c>StatusException</c>.</exception>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         // The cast requires the result returned by BeginSubscribe, including the handler's result
         // when that replaced the local one.
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
@@ -376,10 +374,10 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// <returns>
     /// Async Result
     /// </returns>
-    public IAsyncResult BeginWriteAttributes(
+    public IAsyncResult BeginUnsubscribe(
         INode node, 
         string attributeName, 
-        WriteRequest writeRequest,
+        OperationState writeRequest,
         CallContext context, 
         AsyncCallback callback, 
         object asyncState)
@@ -390,13 +388,14 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
         // A write stores no value. It releases the device subscriptions for the identifiers
         // carried in the request, and the status of that release becomes the write status.
         var status = AttributeProviderHandler.UnsubscribeAll(
-            ((IConfigurationNode)(ResourceAxisNode)node).DeviceAccess,
-            writeRequest.Value.Identifiers,
+            ((IConfigurationNode)(ResourceAxisNode)node).ConfigurationManager,
+            writeRequest.GetResponse().GetSubscriptionIds(),
             context);
 
-        var result = new WriteResult { Status = status };
+        var result = new StatusHolder();
+        result.SetStatus(status);
 
-        var asyncResult = new AsyncResult<WriteResult>(callback, asyncState);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, asyncState);
         // The write is always completed synchronously, before the method returns.
         asyncResult.SetAsCompleted(result, null, true);
         return asyncResult;
@@ -410,9 +409,9 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// Write Result
     /// </returns>
     /// <exception cref="StatusException"><c>StatusException</c>.</exception>
-    public WriteResult EndWriteAttributes(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        // The cast requires the result returned by BeginWriteAttributes.
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        // The cast requires the result returned by BeginUnsubscribe.
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 }

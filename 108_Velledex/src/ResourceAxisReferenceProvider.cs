@@ -10,7 +10,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 public class ResourceAxisReferenceProvider : ResourceReferenceProviderBase<AxisDataItem>, IReferenceProvider
 {
     #region Constructor
-    public ResourceAxisReferenceProvider(IUidContext uidContext) : base(uidContext)
+    public ResourceAxisReferenceProvider(IReferenceStore uidContext) : base(uidContext)
     {
     }
     #endregion
@@ -23,11 +23,11 @@ public class ResourceAxisReferenceProvider : ResourceReferenceProviderBase<AxisD
         var additionalParameters = new Dictionary<string, object>
         {
             { "ConfigurationManager", sourceNode.ConfigurationManager },
-            { "ResourceAxisXmlKey", collection.FilePath },
-            { "ResourceMenuTypeKey", sourceNode.MenuType },
-            { "WorkspaceId", sourceNode.WorkspaceId },
-            { "AccessControlNode", sourceNode.AccessControl },
-            { "ResourceBlockInformationKey", sourceNode.ResourceBlockInformation }
+            { "ResourceAxisXmlKey", collection.Definition },
+            { "ResourceMenuTypeKey", sourceNode.ResourceMenuType },
+            { "WorkspaceId", sourceNode.WorkspaceHandle },
+            { "AccessControlNode", sourceNode.AccessControlNode },
+            { "ResourceBlockInformationKey", sourceNode.BlockInformation }
         };
 
         return new ReferenceInfo(new HasComponentPrivate(),

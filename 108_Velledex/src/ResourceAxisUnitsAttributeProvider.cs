@@ -20,12 +20,12 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 /// Serves the single "Units" attribute of a ResourceAxisNode. The value is either literal text in
 /// the node's resource XML or the engineering units of a parameter that the XML references.
 /// </summary>
-public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     private readonly IPublishHandlerFactory _publishHandlerFactory;
     private readonly ILogger _logger;
     /// <summary>
-    /// The same list is returned by both GetReadableAttributes and GetAttributeNames. It also
+    /// The same list is returned by both GetReadableAttributes and GetSubscribableAttributes. It also
     /// supplies the attribute name in ReadCallback results.
     /// </summary>
     private readonly List<string> _readableAttributes = new List<string>() {"Units"};
@@ -45,7 +45,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
     /// <inheritdoc />
     public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
     {
-        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributesToRead, internalReadSpecifier.Node, _readableAttributes);
+        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, _readableAttributes);
         var node = internalReadSpecifier.Node as ResourceAxisNode;
 
         if (node == null)
@@ -56,13 +56,13 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         }
 
         // Single throws unless exactly one attribute name was requested.
-        var attributeName = internalReadSpecifier.AttributesToRead.Single();
+        var attributeName = internalReadSpecifier.AttributeNames.Single();
         var readResults = new List<AttributeReadResult>();
         var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
 
         // Expects the resource XML root to hold a Units element. A Parameter child means the units
         // come from a referenced parameter; otherwise the element text is the unit itself.
-        var unitsElement = XElement.Parse(node.ResourceDataXml).Element("Units");
+        var unitsElement = XElement.Parse(node.AxisXml).Element("Units");
         var groupElement = unitsElement.Element("Parameter");
 
         if (groupElement == null)
@@ -85,7 +85,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
 
             readResults.Add(new AttributeReadResult()
             {
-                AttributeName = attributeName, Status = new Status(), AttributeValue = new LinkLookupResult(units, new AttributeReadInfo())
+                AttributeName = attributeName, Status = new Status(), AttributeValue = new AttributeValueBox(units, new AttributeReadInfo())
             });
             asyncResult.SetAsCompleted(readResults, null, true);
             return asyncResult;
@@ -94,7 +94,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         var readInfo = new AttributeReadInfo();
         // Resolves the Parameter moniker relative to this node. Failures are returned as the
         // attribute status rather than thrown.
-        var translateResult = ModelXmlExtensions.TranslateMoniker((ConfigurationNode3) node, groupElement, ref readInfo, internalReadSpecifier.ReadContext);
+        var translateResult = ModelXmlExtensions.TranslateMoniker((ConfigurationNode3) node, groupElement, ref readInfo, internalReadSpecifier.CallContext);
 
         if (!translateResult.Status.IsSuccessful)
         {
@@ -108,11 +108,11 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
 
         var reference = translateResult.Reference;
         var specifier = new GetAttributesSpecifier(reference.Identifier, ((IConfigurationNode) node).WorkspaceHandle,
-            new List<AttributeSpecifier>() {new AttributeSpecifier(AttributeNameEnum.Units)}, internalReadSpecifier.ReadContext);
+            new List<AttributeSpecifier>() {new AttributeSpecifier(AttributeNameEnum.Units)}, internalReadSpecifier.CallContext);
         // Records an EngineeringUnits failure entry against the referenced identifier before the
-        // fetch starts. The entry travels with readInfo into the LinkLookupResult built in
+        // fetch starts. The entry travels with readInfo into the AttributeValueBox built in
         // ReadCallback.
-        readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
         // The element order here must match the tuple cast in ReadCallback, or that cast throws.
         var readState = Tuple.Create(node, asyncResult, readInfo);
         ((IConfigurationNode) node).ConfigurationManager.BeginGetAttributes(specifier, ReadCallback, readState);
@@ -152,7 +152,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
                 {
                     AttributeName = _readableAttributes.First(),
                     Status = new Status(),
-                    AttributeValue = new LinkLookupResult(goGetAttributesResult.AttributeResults.First().Value, readInfo)
+                    AttributeValue = new AttributeValueBox(goGetAttributesResult.AttributeResults.First().Value, readInfo)
                 });
             }
             else
@@ -184,15 +184,15 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
     }
 
     /// <inheritdoc />
-    public IEnumerable<string> GetAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return _readableAttributes;
     }
 
     /// <inheritdoc />
-    public IAsyncResult BeginSubscribeAttributes(INode node, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
-        AttributeProviderHandler.VisitAttributeNames(subscribeRequest.AttributeNames, node, _readableAttributes);
+        AttributeProviderHandler.VisitAttributeNames(new[] { subscribeRequest.GetNodeAttribute() }, node, _readableAttributes);
         var frameworkNode = node as ResourceAxisNode;
 
         if (frameworkNode == null)
@@ -202,8 +202,8 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
                 "Resource Axis Units Attribute provider must be attached to a ResourceAxisNode.");
         }
 
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
-        var groupElement = XElement.Parse(frameworkNode.ResourceDataXml).Element("Units").Element("Parameter");
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
+        var groupElement = XElement.Parse(frameworkNode.AxisXml).Element("Units").Element("Parameter");
 
         // Literal units have nothing to watch, so subscribing to them completes at once with Bad.
         // Only parameter-referenced units are subscribable.
@@ -215,7 +215,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         }
 
         var readInfo = new AttributeReadInfo();
-        var translateResult = ModelXmlExtensions.TranslateMoniker((ConfigurationNode3) frameworkNode, groupElement, ref readInfo, subscribeRequest.CallContext);
+        var translateResult = ModelXmlExtensions.TranslateMoniker((ConfigurationNode3) frameworkNode, groupElement, ref readInfo, subscribeRequest.GetCallContext());
 
         if (!translateResult.Status.IsSuccessful)
         {
@@ -227,7 +227,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         try
         {
             var reference = translateResult.Reference;
-            readInfo.AddFailure(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
+            readInfo.Add(new AttributeFailure(AttributeNameEnum.Units, reference.Identifier));
             // On success, this replaces the local pending result with the one from the shared
             // read-and-subscribe helper.
             asyncResult = AttributeProviderHandler.BeginReadAttribute(subscribeRequest, readInfo, ((IConfigurationNode) frameworkNode).WorkspaceHandle,
@@ -246,7 +246,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
             var subscribeResult = AttributeProviderHandler.CreateReadResult(status);
             // The assignment above never happened, so a new result is built that is already
             // completed with the failure status.
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(subscribeResult, null, true);
 
             var logEntry = new LogEntry("Status Exception Subscribing to Resource File Axis Attribute" + _readableAttributes.First(),
@@ -259,30 +259,31 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
     }
 
     /// <inheritdoc />
-    public SubscribeResult2 EndSubscribeAttributes(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>) asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>) asyncResult).EndInvoke();
     }
 
     /// <inheritdoc />
-    public IAsyncResult BeginWriteAttributes(INode node, string attributeName, WriteRequest writeRequest, CallContext writeContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext writeContext, AsyncCallback callback, object state)
     {
         // Checks the name against the names given to the base subscription handler, which is also
         // just "Units".
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
         // A write stores no units value. The handles carried in the written value name the
         // subscriptions to release, and the unsubscribe status becomes the write status.
-        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) (ResourceAxisNode) node).ConfigurationManager, writeRequest.Value.Handles, writeContext);
-        var writeResult = new WriteResult() {Status = status};
-        var asyncResult = new AsyncResult<WriteResult>(callback, state);
-        // Completes before returning, so EndWriteAttributes never blocks.
+        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) (ResourceAxisNode) node).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), writeContext);
+        var writeResult = new StatusHolder();
+        writeResult.SetStatus(status);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, state);
+        // Completes before returning, so EndUnsubscribe never blocks.
         asyncResult.SetAsCompleted(writeResult, null, true);
         return asyncResult;
     }
 
     /// <inheritdoc />
-    public WriteResult EndWriteAttributes(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>) asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>) asyncResult).EndInvoke();
     }
 }

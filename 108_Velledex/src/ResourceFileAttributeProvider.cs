@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using Velledex.CCS.Common.Async;
@@ -11,14 +12,14 @@ using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 
-public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     private readonly ValueResolver valueResolver;
     private readonly IUiElementBuilder uiElementBuilder;
     private readonly IPublishHandlerFactory publishHandlerFactory;
     /// <summary>
     /// This provider offers exactly one attribute, "Value". The list is returned as is from both
-    /// GetReadableAttributes and GetWritableAttributes and is used for the read-time check, so it
+    /// GetReadableAttributes and GetSubscribableAttributes and is used for the read-time check, so it
     /// must match the names passed to the base constructor.
     /// </summary>
     private readonly List<string> attributeNames = new List<string>() {
@@ -82,7 +83,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
         catch (Exception e)
         {
             // Following call should not really throw.
-            Status status = new Status(StatusCodes.InformationModelStatus, StatusType.Bad);
+            Status status = new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Bad);
             // A StatusException keeps its own status; any other exception is reported as the
             // generic Bad information-model status.
             if (e is StatusException)
@@ -107,7 +108,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
                   , new List<String>() { "Information Model", "ResourceFiles" }, null
                   , System.Diagnostics.TraceEventType.Error);
             logEntry.ExtendedProperties.Add("Exception", e);
-            AppLog.Log(logEntry);
+            Logger.Log(logEntry);
         }
         return result;
     }
@@ -126,7 +127,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
 
 
     #region ISubscribableAttributeProviderMethods
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return attributeNames;
     }
@@ -140,21 +141,21 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
     /// <param name="state"></param>
     /// <returns></returns>
     public IAsyncResult BeginSubscribe(INode inode
-        , SubscribeRequest subscriptionSpecifier, AsyncCallback callback, object state)
+        , NodeConfiguration subscriptionSpecifier, AsyncCallback callback, object state)
     {
-        AsyncResult<SubscribeResult2> result;
+        AsyncResult<StatusEntry> result;
         // Unlike the read path, the existence check and the node cast both run outside the try
         // block, so their exceptions reach the caller directly.
-        AttributeProviderHandler.CheckAttributeExists(subscriptionSpecifier.AttributeName, inode, SubscribedNames);
+        AttributeProviderHandler.CheckAttributeExists(subscriptionSpecifier.GetNodeAttribute(), inode, SubscribedNames);
         ConfigurationNode3 resourceFilesNode = (ConfigurationNode3)inode;
         try
         {
-            AttributeValueBox resourceFileConfigState = GetResourceFileConfigState(resourceFilesNode, subscriptionSpecifier.CallContext);
+            AttributeValueBox resourceFileConfigState = GetResourceFileConfigState(resourceFilesNode, subscriptionSpecifier.GetCallContext());
             // The subscription is set up from the Enabled flag of the freshly built value, so
             // building the user-interface definition must succeed first; if it fails, no
             // subscription is made.
             result = AttributeProviderHandler.BeginReadAttribute(subscriptionSpecifier
-                , resourceFileConfigState.Enabled
+                , resourceFileConfigState.ReadInfo
                 , ((IConfigurationNode)resourceFilesNode).WorkspaceHandle
                 , ((IConfigurationNode)resourceFilesNode).ConfigurationManager
                 , publishHandlerFactory, callback, state);
@@ -162,14 +163,14 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
         catch (Exception e)
         {
             // Following call should not really throw.
-            Status status = new Status(StatusCodes.InformationModelStatus, StatusType.Bad);
+            Status status = new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Bad);
             if (e is StatusException)
             {
                 status = ((StatusException)e).Status;
             }
-            SubscribeResult2 externalSubscriptionResult = AttributeProviderHandler.CreateReadResult(status);
+            StatusEntry externalSubscriptionResult = AttributeProviderHandler.CreateReadResult(status);
             // report error via result.
-            result = new AsyncResult<SubscribeResult2>(callback, state);
+            result = new AsyncResult<StatusEntry>(callback, state);
             result.SetAsCompleted(externalSubscriptionResult,
             exception: null,
             completedSynchronously: true);
@@ -177,7 +178,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
                 , new List<String>() { "Information Model", "ResourceFiles" }, null
                 , System.Diagnostics.TraceEventType.Error);
             logEntry.ExtendedProperties.Add("Exception", e);
-            AppLog.Log(logEntry);
+            Logger.Log(logEntry);
         }
         return result;
     }
@@ -187,10 +188,10 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
     /// </summary>
     /// <param name="asyncResult"></param>
     /// <returns></returns>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         // Do not expect exceptions here.
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
     #endregion
 
@@ -205,24 +206,24 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
     /// <param name="asyncCallback"></param>
     /// <param name="asyncState"></param>
     /// <returns></returns>
-    public IAsyncResult BeginWriteAttribute(INode inode
+    public IAsyncResult BeginUnsubscribe(INode inode
         , string attributeName
-        , WriteRequest writeSpecifier
+        , OperationState writeSpecifier
         , CallContext callContext
         , AsyncCallback asyncCallback, object asyncState)
     {
         Status status;
-        WriteResult result;
+        StatusHolder result;
         AttributeProviderHandler.CheckAttributeExists(attributeName, inode, SubscribedNames);
         ConfigurationNode3 resourceFilesNode = (ConfigurationNode3)inode;
         // Whatever status UnsubscribeAll returns becomes the write result, and no exception is
         // caught here, so any failure in the call throws to the caller.
         status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)resourceFilesNode).ConfigurationManager
-            , writeSpecifier.AttributeValue.GetObject(), callContext);
-        result = new WriteResult();
-        result.Initialize(status);
-        AsyncResult<WriteResult> asyncResult =
-            new AsyncResult<WriteResult>(asyncCallback, asyncState);
+            , writeSpecifier.GetResponse().GetSubscriptionIds(), callContext);
+        result = new StatusHolder();
+        result.SetStatus(status);
+        AsyncResult<StatusHolder> asyncResult =
+            new AsyncResult<StatusHolder>(asyncCallback, asyncState);
         // Writes always finish synchronously; the callback sees a result that is already
         // completed.
         asyncResult.SetAsCompleted(result, exception: null, completedSynchronously: true);
@@ -233,23 +234,23 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
     /// End modification of an attribute of a node
     /// </summary>
     /// <param name="asyncResult"></param>
-    public WriteResult EndWriteAttribute(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     #endregion
 
     /// <summary>
     /// Reads the node's value first and then builds the user-interface element from
-    /// configState.Element, so the element must exist before it is built. Exceptions are not
+    /// (XElement)configState.Value, so the element must exist before it is built. Exceptions are not
     /// handled here, so read and subscribe both report them through their own catch blocks.
     /// </summary>
     AttributeValueBox GetResourceFileConfigState(ConfigurationNode3 resourceFilesNode, CallContext callcontext)
     {
         AttributeValueBox configState;
-        configState = valueResolver.GetReadOnlyData(resourceFilesNode, callcontext);
-        this.uiElementBuilder.BuildUiElement(resourceFilesNode, configState.Element, callcontext);
+        configState = valueResolver.GetResourceMenu(resourceFilesNode, callcontext);
+        this.uiElementBuilder.BuildUiElement(resourceFilesNode, (XElement)configState.Value, callcontext);
         return configState;
     }
 }

@@ -6,7 +6,7 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Data.Constants;
+using static Velledex.CCS.InformationModel.Data.Constants;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 
@@ -18,13 +18,13 @@ public abstract class ResourceFileBuilder
 {
     private readonly IStatusXmlFactory _statusXmlFactory;
     private readonly IStateWriterLookup _stateWriterLookup;
-    private readonly IUidContext _uidContext;
+    private readonly IReferenceStore _uidContext;
     private readonly ISubUidRules _subUidRules;
     private readonly ILogger _logger;
     private readonly UidType refType;
     protected string ResourceElementName;
 
-    protected ResourceFileBuilder(UidType aType, string aAttr, IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IUidContext uidContext, ISubUidRules subUidRules, ILogger logger)
+    protected ResourceFileBuilder(UidType aType, string aAttr, IStatusXmlFactory statusXmlFactory, IStateWriterLookup stateWriterLookup, IReferenceStore uidContext, ISubUidRules subUidRules, ILogger logger)
     {
         _subUidRules = subUidRules;
         _logger = logger;
@@ -57,7 +57,7 @@ public abstract class ResourceFileBuilder
         {
             // The device id is read again inside the handler, so a node that is not an
             // IConfigurationNode or has no device throws from here and escapes.
-            LogEntry log = new LogEntry(string.Format("Exception generating Resource File layout {0},  for device: {1}", ResourceElementName, ((IConfigurationNode)data.GetNode()).GetDevice().GetDeviceId()), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
+            LogEntry log = new LogEntry(string.Format("Exception generating Resource File layout {0},  for device: {1}", ResourceElementName, ((IConfigurationNode)data.GetNode()).AccessControlNode.SystemId), new List<string> { "Information Model", "ResourceFiles" }, TraceEventType.Error);
             log.ExtendedProperties.Add("Exception", e);
             _logger.Log(log);
             element = _statusXmlFactory.CreateStatusElement("ElementStatus", new Status(StatusCodes.InformationModelStatus.ResourceFilesElementFormatError, StatusType.Good, false));
@@ -86,7 +86,7 @@ public abstract class ResourceFileBuilder
         }
         ChartDataItem targetValue = new ChartDataItem(targetUidString, aDef.ToString());
         // The target must exist before GetReference looks it up by the same key string.
-        _uidContext.CreateTarget((INode)item.GetNode(), targetValue);
+        _uidContext.AddReference((INode)item.GetNode(), targetValue);
         Reference reference = ((INode)item.GetNode()).GetReference(targetUidString, item.GetCallContext());
         return new XElement(ResourceElementName,
             new XAttribute("NodeId", reference.Target.NodeId),

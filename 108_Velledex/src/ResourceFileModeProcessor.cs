@@ -43,8 +43,8 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
 
         if (protocol.ToUpper() == "FF")
         {
-            BlockInfo blockInfo = blockNode.GetBlockInfo();
-            if (blockInfo.HasBlockReference())
+            BlockInfo blockInfo = blockNode.BlockInformation;
+            if (blockInfo.IsReference)
             {
                 // FF descriptions nest the string table per block, so the search narrows to the
                 // Block whose Index matches this node. First throws if no block matches.
@@ -91,7 +91,7 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
             default:
                 // Unknown protocols are logged as a warning rather than thrown, and the result
                 // stays 0.
-                _logger.Log(new LogEntry($"Unknown protocol for Resource File Mode support {protocol}, for device: {((IConfigurationNode)blockNode).Parent.Identifier}", new List<string>(){"Information Model","ResourceFiles"}, null, TraceEventType.Warning));
+                _logger.Log(new LogEntry($"Unknown protocol for Resource File Mode support {protocol}, for device: {((IConfigurationNode)blockNode).AccessControlNode.SystemId}", new List<string>(){"Information Model","ResourceFiles"}, null, TraceEventType.Warning));
                 break;
         }
 
@@ -107,12 +107,12 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
         {
             // Begin and End are called back to back, so each call blocks until the service
             // answers. The callback does nothing.
-            IAsyncResult ar1 = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(blockNode.ConfigurationManager.Identifier, blockNode.Context, stringInfo.GetLabel(), callContext), r => { },
+            IAsyncResult ar1 = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(blockNode.ConfigurationManager.Identifier, blockNode.WorkspaceHandle, stringInfo.GetLabel(), callContext), r => { },
                 null);
             var transMonikerResult = blockNode.ConfigurationManager.EndTranslateMoniker(ar1);
             if (!transMonikerResult.Status.IsSuccessful)
             {
-                throw new StatusException(transMonikerResult.Status, $"Error translating moniker: {stringInfo.GetLabel()}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(transMonikerResult.Status, $"Error translating moniker: {stringInfo.GetLabel()}, Device: {blockNode.AccessControlNode.SystemId}");
             }
 
             ReferenceRecord record = new ReferenceRecord();
@@ -121,19 +121,19 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
             record.SetIdentifier(transMonikerResult.Reference.Identifier);
 
             GetAttributesSpecifier getAttributesSpecifier =
-                new GetAttributesSpecifier((DdItemReferenceIdentifier)record.GetIdentifier(), blockNode.Context, attribs, callContext);
+                new GetAttributesSpecifier((DdItemReferenceIdentifier)record.GetIdentifier(), blockNode.WorkspaceHandle, attribs, callContext);
             IAsyncResult ar2 = blockNode.ConfigurationManager.BeginGetAttributes(getAttributesSpecifier, r => { },null);
             var getAttribsResult = blockNode.ConfigurationManager.EndGetAttributes(ar2);
             if (!getAttribsResult.Status.IsSuccessful)
             {
-                throw new StatusException(getAttribsResult.Status, $"Error Fetching validity attribute for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(getAttribsResult.Status, $"Error Fetching validity attribute for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.AccessControlNode.SystemId}");
             }
             // GetAttributes is given exactly one specifier, Validity, so the first result is the
             // one asked for. The value must be a bool or the mode cannot be classed.
             var attribRes = getAttribsResult.AttributeResults.First();
             if (!attribRes.Status.IsSuccessful || !(attribRes.Value is bool))
             {
-                throw new StatusException(attribRes.Status, $"Error Fetching validity attribute or invalid return for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(attribRes.Status, $"Error Fetching validity attribute or invalid return for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.AccessControlNode.SystemId}");
             }
 
             // The subscription and validity read are recorded only after both service calls
@@ -173,24 +173,24 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
         foreach (var stringInfo in modeParams)
         {
             ReferenceIdentifier modesParams;
-            BlockInfo blockInfo = block.GetBlockInfo();
+            BlockInfo blockInfo = block.BlockInformation;
             // The moniker is resolved against the referenced block when there is one, otherwise
             // against the configuration manager itself.
-            if (blockInfo.HasBlockReference())
+            if (blockInfo.IsReference)
             {
-                blockInfo = block.GetBlockInfo();
-                modesParams = ((Reference)blockInfo.GetBlockReference()).Identifier;
+                blockInfo = block.BlockInformation;
+                modesParams = ((Reference)blockInfo.Item).Identifier;
             }
             else
             {
                 modesParams = blockNode.ConfigurationManager.Identifier;
             }
 
-            IAsyncResult asyncResult = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(modesParams, blockNode.Context, stringInfo.GetLabel(), callContext), r => { }, null);
+            IAsyncResult asyncResult = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(modesParams, blockNode.WorkspaceHandle, stringInfo.GetLabel(), callContext), r => { }, null);
             var transMonikerResult = blockNode.ConfigurationManager.EndTranslateMoniker(asyncResult);
             if (!transMonikerResult.Status.IsSuccessful)
             {
-                throw new StatusException(transMonikerResult.Status, $"Error translating moniker: {stringInfo.GetLabel()}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(transMonikerResult.Status, $"Error translating moniker: {stringInfo.GetLabel()}, Device: {blockNode.AccessControlNode.SystemId}");
             }
 
             ReferenceRecord record = new ReferenceRecord();
@@ -198,24 +198,24 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
             record.SetVersion(stringInfo.GetRevision());
             record.SetIdentifier(transMonikerResult.Reference.Identifier);
 
-            GetAttributesSpecifier getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)record.GetIdentifier(), blockNode.Context, attribs, callContext);
+            GetAttributesSpecifier getAttributesSpecifier = new GetAttributesSpecifier((DdItemReferenceIdentifier)record.GetIdentifier(), blockNode.WorkspaceHandle, attribs, callContext);
             asyncResult = blockNode.ConfigurationManager.BeginGetAttributes(getAttributesSpecifier, r => { }, null);
             var getAttribsResult = blockNode.ConfigurationManager.EndGetAttributes(asyncResult);
             
             if (!getAttribsResult.Status.IsSuccessful)
             {
-                throw new StatusException(getAttribsResult.Status, $"Error Fetching validity attribute for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(getAttribsResult.Status, $"Error Fetching validity attribute for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.AccessControlNode.SystemId}");
             }
             var attribRes = getAttribsResult.AttributeResults.First();
             if (!attribRes.Status.IsSuccessful || !(attribRes.Value is bool))
             {
-                throw new StatusException(attribRes.Status, $"Error Fetching validity attribute or invalid return for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.Parent.Identifier}");
+                throw new StatusException(attribRes.Status, $"Error Fetching validity attribute or invalid return for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.AccessControlNode.SystemId}");
             }
 
-            blockInfo = block.GetBlockInfo();
+            blockInfo = block.BlockInformation;
             // This casts the block reference without a HasBlockReference check, unlike the moniker
             // translation earlier in the loop.
-            readInfo.Add(new IMonikerSubscription(stringInfo.GetLabel(), ((Reference)blockInfo.GetBlockReference()).Identifier));
+            readInfo.Add(new IMonikerSubscription(stringInfo.GetLabel(), ((Reference)blockInfo.Item).Identifier));
             readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, (DdItemReferenceIdentifier)record.GetIdentifier()));
 
             if ((bool)attribRes.Value)
@@ -238,8 +238,8 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
             return false;
         }
         uint index = uint.Parse(element.Attribute("Index").Value);
-        BlockInfo blockInfo = block.GetBlockInfo();
-        return index == blockInfo.GetBlockReference().BlockIndex;
+        BlockInfo blockInfo = block.BlockInformation;
+        return index == blockInfo.Item.BlockIndex;
     }
 
     private static bool IsValueInRange(XElement p)

@@ -18,7 +18,7 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
   /// Information Model attribute provider of resource file contents with subscription support
   /// </summary>
   /// <seealso cref="IAttributeProvider" />
-  public class ResourceFileSubscriptionAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+  public class ResourceFileSubscriptionAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
   {
     /// <summary>
     /// The UI element builder
@@ -107,9 +107,9 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     /// <returns>
     /// List of attribute Names
     /// </returns>
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
-      // Writable attributes are the readable list, but BeginWrite checks against SubscribedNames
+      // Writable attributes are the readable list, but BeginUnsubscribe checks against SubscribedNames
       // instead.
       return _readableAttributes;
     }
@@ -121,19 +121,19 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     /// <param name="request">The subscribe request.</param>
     /// <param name="callback">The call back.</param>
     /// <param name="state">The state.</param>
-    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest request, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
-      AsyncResult<SubscribeResult2> retVal;
+      AsyncResult<StatusEntry> retVal;
       // Only names registered with the subscription base class are accepted here.
-      AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, SubscribedNames);
+      AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), node, SubscribedNames);
       var resourceFileNode = (ResourceFileNode)node;
 
       try
       {
-        var resourceFileContents = PopulateResourceFile(resourceFileNode, request.CallContext);
+        var resourceFileContents = PopulateResourceFile(resourceFileNode, request.GetCallContext());
         // The read info collected while transforming the XML determines which underlying values
         // the subscription follows.
-        retVal = AttributeProviderHandler.BeginReadAttribute(request, resourceFileContents.ReadInfo, ((IConfigurationNode)resourceFileNode).Workspace, ((IConfigurationNode)resourceFileNode).ConfigurationManager, _publishHandlerFactory, callback, state);
+        retVal = AttributeProviderHandler.BeginReadAttribute(request, resourceFileContents.ReadInfo, ((IConfigurationNode)resourceFileNode).WorkspaceHandle, ((IConfigurationNode)resourceFileNode).ConfigurationManager, _publishHandlerFactory, callback, state);
       }
       catch (Exception ex)
       {
@@ -145,8 +145,8 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
         {
           status = statusException.Status;
         }
-        SubscribeResult2 subscribeResult = AttributeProviderHandler.CreateReadResult(status);
-        retVal = new AsyncResult<SubscribeResult2>(callback, state);
+        StatusEntry subscribeResult = AttributeProviderHandler.CreateReadResult(status);
+        retVal = new AsyncResult<StatusEntry>(callback, state);
         // Failures complete the operation synchronously with an error result instead of throwing,
         // so callers always get an IAsyncResult back.
         retVal.SetAsCompleted(subscribeResult, null, true);
@@ -163,9 +163,9 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     /// </summary>
     /// <param name="asyncResult">The result.</param>
     /// <returns>The subscribe result.</returns>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-      return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+      return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
@@ -177,15 +177,15 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     /// <param name="callContext">The call context.</param>
     /// <param name="callback">The call back.</param>
     /// <param name="state">The state.</param>
-    public IAsyncResult BeginWrite(INode node, string attributeName, WriteRequest request, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState request, CallContext callContext, AsyncCallback callback, object state)
     {
       AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
       // The write carries no value. Its payload items name the subscriptions to end through the
       // node's configuration manager, and the resulting status becomes the write result.
-      Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ResourceFileNode)node).ConfigurationManager, request.Payload.Items, callContext);
-      WriteResult writeResult = new WriteResult();
-      writeResult.Status = status;
-      AsyncResult<WriteResult> retVal = new AsyncResult<WriteResult>(callback, state);
+      Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ResourceFileNode)node).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), callContext);
+      StatusHolder writeResult = new StatusHolder();
+      writeResult.SetStatus(status);
+      AsyncResult<StatusHolder> retVal = new AsyncResult<StatusHolder>(callback, state);
       retVal.SetAsCompleted(writeResult, null, true);
       return retVal;
     }
@@ -197,9 +197,9 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     /// <returns>
     /// The write result.
     /// </returns>
-    public WriteResult EndWrite(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     /// <summary>
@@ -212,7 +212,7 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
     {
       // XElement.Parse throws XmlException for malformed or empty XML, and ArgumentNullException
       // for null.
-      XElement resourceElement = XElement.Parse(resourceFileNode.ElementXml);
+      XElement resourceElement = XElement.Parse(resourceFileNode.ResourceXml);
       // The state writer is looked up by the root element's local name, so namespaces are ignored.
       // The cast requires that writer to be an IXmlTransformer.
       IXmlTransformer transformer = (IXmlTransformer)_stateWriterLookup.GetStateWriter(resourceElement.Name.LocalName);

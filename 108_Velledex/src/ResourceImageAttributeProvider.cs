@@ -12,7 +12,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
   /// Attribute provider of resource image nodes
   /// </summary>
   /// <seealso cref="IAttributeProvider" />
-  public class ResourceImageAttributeProvider : IAttributeProvider, IAttributeReader
+  public class ResourceImageAttributeProvider : IAttributeProvider, ISubscriptionProvider
   {
     /// <summary>
     /// The resource file service
@@ -76,7 +76,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
           {
               case "ImagePath":
               {
-                          readData.Add(new AttributeReadResult { AttributeName = attributeName, AttributeValue = imageNode.ImagePath, Status = new Status(null, StatusType.None, true) });
+                          readData.Add(new AttributeReadResult { AttributeName = attributeName, AttributeValue = imageNode.ResourceImagePath, Status = new Status(null, StatusType.None, true) });
                   break;
               }
               case "ImageData":
@@ -122,7 +122,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
     private AttributeReadResult GetImageData(ResourceImageNode imageNode)
     {
         AttributeReadResult attributeReadResult = new AttributeReadResult { AttributeName = "ImageData" };
-        GetResourceImageResult resourceImageResult = _resourceFileService.GetResourceImageData(imageNode.BlockItemPath, imageNode.ImagePath);
+        GetResourceImageResult resourceImageResult = _resourceFileService.GetResourceImageData(imageNode.SystemId, imageNode.ResourceImagePath);
         // The service status is passed through unchanged, even on failure; the value is set only
         // on success and is otherwise left unset.
         attributeReadResult.Status = resourceImageResult.Status;
@@ -148,10 +148,10 @@ using Velledex.CCS.InformationModel.Framework.Common;
     /// <returns>
     /// List of attribute Names
     /// </returns>
-    public IEnumerable<string> GetWritableAttributes()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
-      // The writable list is the same list object as the readable one, so every readable attribute
-      // passes the existence check in BeginWrite, even though the write is then denied.
+      // The subscribable list is the same list object as the readable one, so every readable attribute
+      // passes the existence check in BeginUnsubscribe, even though the request is then denied.
       return _readableAttributes;
     }
 
@@ -163,20 +163,20 @@ using Velledex.CCS.InformationModel.Framework.Common;
     /// <param name="callback">The callback.</param>
     /// <param name="state">The state.</param>
     /// <exception cref="StatusException">Resource Image Attribute provider must be attached to a ResourceImageNode.</exception>
-    public IAsyncResult BeginSubscribe(INode node, SubscribeRequest request, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
       // The attribute check runs before the node type check, so an unknown attribute is reported
       // even when the node is of the wrong type.
-      AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, _readableAttributes);
+      AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), node, _readableAttributes);
       if (!(node is ResourceImageNode))
       {
         throw new StatusException(new Status(InformationModelStatus.Failure), "Resource Image Attribute provider must be attached to a ResourceImageNode.");
       }
-      AsyncResult<SubscribeResult2> retVal = new AsyncResult<SubscribeResult2>(callback, state);
-      SubscribeResult2 subscribeResult = new SubscribeResult2();
+      AsyncResult<StatusEntry> retVal = new AsyncResult<StatusEntry>(callback, state);
+      StatusEntry subscribeResult = new StatusEntry();
       // A supported node with a known attribute still completes with NotSupported rather than an
       // exception.
-      subscribeResult.Status = new Status(CommonStatus.NotSupported);
+      subscribeResult.SetStatus(new Status(CommonStatus.NotSupported));
       retVal.SetAsCompleted(subscribeResult, null, true);
       return retVal;
     }
@@ -186,46 +186,46 @@ using Velledex.CCS.InformationModel.Framework.Common;
     /// </summary>
     /// <param name="asyncResult">The result.</param>
     /// <returns>The subscribe result.</returns>
-    public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>
-    /// Begin write as an asynchronous operation; writing resource images is denied.
+    /// Begin unsubscribe as an asynchronous operation; resource images have no subscriptions, so it is denied.
     /// </summary>
     /// <param name="node">The node.</param>
     /// <param name="attributeName">The attribute name.</param>
-    /// <param name="request">The write request.</param>
+    /// <param name="request">The subscription state.</param>
     /// <param name="callContext">The call context.</param>
     /// <param name="callback">The callback.</param>
     /// <param name="state">The state.</param>
     /// <exception cref="StatusException">Resource Image Attribute provider must be attached to a ResourceImageNode.</exception>
-    public IAsyncResult BeginWrite(INode node, string attributeName, WriteRequest request, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState request, CallContext callContext, AsyncCallback callback, object state)
     {
       AttributeProviderHandler.CheckAttributeExists(attributeName, node, _readableAttributes);
       if (!(node is ResourceImageNode))
       {
         throw new StatusException(new Status(InformationModelStatus.Failure), "Resource Image Attribute provider must be attached to a ResourceImageNode.");
       }
-      AsyncResult<WriteResult> retVal = new AsyncResult<WriteResult>(callback, state);
-      WriteResult writeResult = new WriteResult();
-      // Every write that passes the checks is completed with AccessDenied; the payload is never
+      AsyncResult<StatusHolder> retVal = new AsyncResult<StatusHolder>(callback, state);
+      StatusHolder writeResult = new StatusHolder();
+      // Every request that passes the checks is completed with AccessDenied; the payload is never
       // read.
-      writeResult.Status = new Status(CommonStatus.AccessDenied);
+      writeResult.SetStatus(new Status(CommonStatus.AccessDenied));
       retVal.SetAsCompleted(writeResult, null, true);
       return retVal;
     }
 
         /// <summary>
-        /// End write as an asynchronous operation.
+        /// End unsubscribe as an asynchronous operation.
         /// </summary>
         /// <param name="asyncResult">The result.</param>
         /// <returns>
-        /// The write result.
+        /// The unsubscribe result.
         /// </returns>
-        public WriteResult EndWrite(IAsyncResult asyncResult)
+        public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
   }

@@ -9,7 +9,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 public class ResourceImageReferenceProvider : ResourceReferenceProviderBase<PathEntry>, IReferenceProvider
 {
-    public ResourceImageReferenceProvider(IUidContext uidContext) : base(uidContext)
+    public ResourceImageReferenceProvider(IReferenceStore uidContext) : base(uidContext)
     {
     }
 
@@ -21,8 +21,8 @@ public class ResourceImageReferenceProvider : ResourceReferenceProviderBase<Path
     {
         var additionalParameters = new Dictionary<string, object>
         {
-            { "ResourceImagePathKey", collection.FilePath },
-            { "SystemId", sourceNode.AccessControl.SystemId },
+            { "ResourceImagePathKey", collection.Path },
+            { "SystemId", sourceNode.AccessControlNode.SystemId },
         };
 
         return new ReferenceInfo(new HasComponentPrivate(),

@@ -59,13 +59,13 @@ public class ResourceMenuBuilder : ValueResolver
         var uids = UidLayoutFactory.CreateRoot();
         var readInfo = new AttributeReadInfo();
 
-        var resourceFile = this.resourceFileService.GetResourceFile(((IConfigurationNode)node).GetParent().GetIdString());
+        var resourceFile = this.resourceFileService.GetResourceFile(((IConfigurationNode)node).AccessControlNode.SystemId);
 
         // This check sits outside the try, so a missing resource file reaches the caller as a
         // StatusException instead of a status on the returned box.
         if (!resourceFile.Status.IsSuccessful)
         {
-            string message = $"No ResourceFiles found for Deivce {((IConfigurationNode)node).GetParent().GetIdString()}.";
+            string message = $"No ResourceFiles found for Deivce {((IConfigurationNode)node).AccessControlNode.SystemId}.";
 
             LogEntry logEntry = new LogEntry(
                 message,
@@ -88,9 +88,9 @@ public class ResourceMenuBuilder : ValueResolver
             var uid = this.documentVersionWriter.WriteDocumentVersion(node, menu, callContext, ref readInfo);
             var context = new MenuItemContext(items, node, callContext, menu, uid);
 
-            switch (node.GetMenuType())
+            switch (node.ResourceMenuType)
             {
-                case ResourceMenuType.Config:
+                case ResourceMenuType.Configure:
                     this.AddDisplays(context, "CONFIG", ref readInfo);
                     break;
 
@@ -104,7 +104,7 @@ public class ResourceMenuBuilder : ValueResolver
 
                 // The three groups are appended to the same Items element in this order: ADVISORY,
                 // then FAIL, then MAINT.
-                case ResourceMenuType.Advisory:
+                case ResourceMenuType.PlantWebDiagnostics:
                     this.AddDisplays(context, "ADVISORY", ref readInfo);
                     this.AddDisplays(context, "FAIL", ref readInfo);
                     this.AddDisplays(context, "MAINT", ref readInfo);
@@ -112,7 +112,7 @@ public class ResourceMenuBuilder : ValueResolver
 
                 default:
                     var logEntry2 = new LogEntry(
-                        $"Unknown Menu Type found: {node.GetMenuType()}, for device: {((IConfigurationNode)node).GetParent().GetIdString()}",
+                        $"Unknown Menu Type found: {node.ResourceMenuType}, for device: {((IConfigurationNode)node).AccessControlNode.SystemId}",
                         new List<string> { "Information Model", "ResourceFiles" },
                         null,
                         TraceEventType.Error);
@@ -134,7 +134,7 @@ public class ResourceMenuBuilder : ValueResolver
             this.statusXmlFactory.AddStatus(uids, "ElementStatus", statusException.Status);
 
             var logEntry = new LogEntry(
-                $"Status exception generating ResourceFile UID, MenuType: {node.GetMenuType()} device: {((IConfigurationNode)node).GetParent().GetIdString()}",
+                $"Status exception generating ResourceFile UID, MenuType: {node.ResourceMenuType} device: {((IConfigurationNode)node).AccessControlNode.SystemId}",
                 new List<string> { "Information Model", "ResourceFiles" },
                 null,
                 TraceEventType.Error);
@@ -149,7 +149,7 @@ public class ResourceMenuBuilder : ValueResolver
             this.statusXmlFactory.AddStatus(uids, "ElementStatus", new Status(StatusCodes.InformationModelStatus.ResourceFileGenerationFailed, StatusType.Bad));
 
             var logEntry = new LogEntry(
-                $"Unhandled exception caught generating ResourceFile UID, MenuType: {node.GetMenuType()}, for device: {((IConfigurationNode)node).GetParent().GetIdString()}",
+                $"Unhandled exception caught generating ResourceFile UID, MenuType: {node.ResourceMenuType}, for device: {((IConfigurationNode)node).AccessControlNode.SystemId}",
                 new List<string> { "Information Model", "ResourceFiles" },
                 null,
                 TraceEventType.Error);

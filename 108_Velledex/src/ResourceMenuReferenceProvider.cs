@@ -49,7 +49,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                 // diagnostics case can fetch it up to four times.
                 if (IsResourceDisplaysMenuStatusCategory(deviceNode, "CONFIG"))
                 {
-                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceConfigureMenu", ResourceMenuType.Configuration);
+                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceConfigureMenu", ResourceMenuType.Configure);
                     status = new Velledex.CCS.Common.Status.Status(null, StatusType.Success, true);
                 }
                 break;
@@ -58,21 +58,21 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                 // browse name only when no STATUS display exists.
                 if (IsResourceDisplaysMenuStatusCategory(deviceNode, "STATUS"))
                 {
-                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.DiagnosticsDisplays);
+                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.Status);
                     status = new Velledex.CCS.Common.Status.Status(null, StatusType.Success, true);
                 }
                 else if (IsResourceDisplaysMenuStatusCategory(deviceNode, "FAIL")
                     || IsResourceDisplaysMenuStatusCategory(deviceNode, "MAINT")
                     || IsResourceDisplaysMenuStatusCategory(deviceNode, "ADVISORY"))
                 {
-                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.AlertDisplays);
+                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.PlantWebDiagnostics);
                     status = new Velledex.CCS.Common.Status.Status(null, StatusType.Success, true);
                 }
                 break;
             case "ResourceProcessVariablesMenu":
                 if (IsResourceDisplaysMenuStatusCategory(deviceNode, "FACEPLATE"))
                 {
-                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceProcessVariablesMenu", ResourceMenuType.ProcessVariablesDisplays);
+                    validRefInfo = RequestReferencesForMenu(deviceNode, "ResourceProcessVariablesMenu", ResourceMenuType.Faceplate);
                     status = new Velledex.CCS.Common.Status.Status(null, StatusType.Success, true);
                 }
                 break;
@@ -110,7 +110,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
         // matching display, so every failure hides the menu.
         bool isResourceDiagnosticsMenuStatusCategory = false;
         //Grab the resource menu for this resource node
-        SystemId systemId = deviceNode.AccessControlNode.DeviceIdentity.SystemId;
+        SystemId systemId = deviceNode.View.AccessControlNode.SystemId;
         // Only the attempt to read the file is guarded by IsSuccessful.
         GetResourceFileResult resourceFileResult = resourceFileService.GetResourceFile(systemId);
         if (resourceFileResult.Status.IsSuccessful)
@@ -165,7 +165,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
         // Stays empty on any fetch or parse failure, so the device shows no resource menus.
         List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
         var deviceNode = (ITopologyElementNode)sourceNode;
-        SystemId systemId = deviceNode.AccessControlNode.DeviceIdentity.SystemId;
+        SystemId systemId = deviceNode.View.AccessControlNode.SystemId;
         //Grab the resource menu for this resource node
         GetResourceFileResult resourceFileResult = resourceFileService.GetResourceFile(systemId);
         if (resourceFileResult.Status.IsSuccessful)
@@ -223,7 +223,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                     // process variables. Each one is added only if the filter accepts it.
                     if (ConfigExist)
                     {
-                        ReferenceInfo configureRef = RequestReferencesForMenu(deviceNode, "ResourceConfigureMenu", ResourceMenuType.Configuration);
+                        ReferenceInfo configureRef = RequestReferencesForMenu(deviceNode, "ResourceConfigureMenu", ResourceMenuType.Configure);
                         if (filter.Validate(configureRef))
                         {
                             referenceInfos.Add(configureRef);
@@ -234,7 +234,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                         // The diagnostics and alert references share the browse name
                         // "ResourceDiagnosticsMenu" and differ only in ResourceMenuType. When both
                         // categories exist, both can be returned.
-                        ReferenceInfo diagnosticsRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.DiagnosticsDisplays);
+                        ReferenceInfo diagnosticsRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.Status);
                         if (filter.Validate(diagnosticsRef))
                         {
                             referenceInfos.Add(diagnosticsRef);
@@ -242,7 +242,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                     }
                     if (AlertExist)
                     {
-                        ReferenceInfo alertRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.AlertDisplays);
+                        ReferenceInfo alertRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.PlantWebDiagnostics);
                         if (filter.Validate(alertRef))
                         {
                             referenceInfos.Add(alertRef);
@@ -250,7 +250,7 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                     }
                     if (FaceplateExist)
                     {
-                        ReferenceInfo processVariablesRef = RequestReferencesForMenu(deviceNode, "ResourceProcessVariablesMenu", ResourceMenuType.ProcessVariablesDisplays);
+                        ReferenceInfo processVariablesRef = RequestReferencesForMenu(deviceNode, "ResourceProcessVariablesMenu", ResourceMenuType.Faceplate);
                         if (filter.Validate(processVariablesRef))
                         {
                             referenceInfos.Add(processVariablesRef);
@@ -288,10 +288,10 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
         // breaks the lookup on the node side.
         Dictionary<string, object> arguments = new Dictionary<string, object>()
         {
-            { "WorkspaceId", deviceNode.WorkspaceId },
-            { "AccessControlNode", deviceNode.AccessControlNode },
+            { "WorkspaceId", deviceNode.WorkspaceHandle },
+            { "AccessControlNode", deviceNode.View.AccessControlNode },
             { "ResourceMenuTypeKey", resourceMenuType },
-            { "ConfigurationManager", deviceNode.AccessControlNode.ConfigurationManager },
+            { "ConfigurationManager", deviceNode.View.ConfigurationManager },
             { "ResourceBlockInformationKey", new BlockInfo( false, null ) }                
         };
         // The reference type is always HasComponentPrivate, and the target is always a

@@ -2,10 +2,10 @@ using Velledex.CCS.InformationModel.Data;
 
 public abstract partial class ResourceReferenceProviderBase<TEntry> where TEntry : BookmarkEntry
 {
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
 
     #region Constructor
-    protected ResourceReferenceProviderBase(IUidContext uidContext)
+    protected ResourceReferenceProviderBase(IReferenceStore uidContext)
     {
         this.uidContext = uidContext;
     }

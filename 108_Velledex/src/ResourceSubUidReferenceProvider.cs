@@ -9,7 +9,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 public class ResourceSubUidReferenceProvider : ResourceReferenceProviderBase<ChartDataItem>, IReferenceProvider
 {
-    public ResourceSubUidReferenceProvider(IUidContext uidContext) : base(uidContext)
+    public ResourceSubUidReferenceProvider(IReferenceStore uidContext) : base(uidContext)
     {
     }
 
@@ -24,11 +24,11 @@ public class ResourceSubUidReferenceProvider : ResourceReferenceProviderBase<Cha
         var additionalParameters = new Dictionary<string, object>
         {
             { "ConfigurationManager", sourceNode.ConfigurationManager },
-            { "ResourceXmlKey", collection.FilePath },
-            { "ResourceMenuTypeKey", sourceNode.MenuType },
-            { "WorkspaceId", sourceNode.WorkspaceId },
-            { "AccessControlNode", sourceNode.AccessControl },
-            { "ResourceBlockInformationKey", sourceNode.ResourceBlockInformation }
+            { "ResourceXmlKey", collection.Definition },
+            { "ResourceMenuTypeKey", sourceNode.ResourceMenuType },
+            { "WorkspaceId", sourceNode.WorkspaceHandle },
+            { "AccessControlNode", sourceNode.AccessControlNode },
+            { "ResourceBlockInformationKey", sourceNode.BlockInformation }
         };
 
         return new ReferenceInfo(new HasComponentPrivate(),

@@ -31,7 +31,7 @@ public class ResourceTopologyProcessor : ResourceMenuReferenceProvider
             FirstOrDefault(_ =>
             {
                 var index = _.Attribute("Index");
-                return index != null && (uint)index == blockNode.GetBlockData().BlockIndex;
+                return index != null && (uint)index == blockNode.BlockReference.BlockIndex;
             });
 
         // With no matching block the result is empty, and the base method never sees the whole
@@ -58,7 +58,7 @@ public class ResourceTopologyProcessor : ResourceMenuReferenceProvider
     {
         var referenceInfo = base.CreateMenuReferenceInfo(sourceNode, targetBrowseName, 
             newMenuType);
-        var blockInfo = new BlockInfo(true, ((IBlockNode)sourceNode).GetBlockData());
+        var blockInfo = new BlockInfo(true, ((IBlockNode)sourceNode).BlockReference);
         // The node data must be a string-keyed dictionary, or this cast throws.
         var data = (IDictionary<string, object>)referenceInfo.NodeInfo.Data;
 

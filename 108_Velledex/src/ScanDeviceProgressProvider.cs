@@ -20,11 +20,12 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Implementation;
 using Velledex.CCS.Configuration.Interfaces;
+using PublishResult = Velledex.CCS.Configuration.Interfaces.Results.PublishResult;
 
 /// <summary>
 /// This class provides the ScanDeviceProgress attribute for an Fdi Server.
 /// </summary>
-public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, IConfigurationPublishing
+public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvider, IConfigurationPublishing
 {
     private const string ScanDeviceProgressAttributeName = "ScanDeviceProgress";
 
@@ -100,7 +101,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
         if (attribute != ScanDeviceProgressAttributeName)
         {
             throw new ArgumentException(string.Format(
-                "Attribute {0} does not exists for the ScanDeviceProgress attribute provider for node {1}", attribute, node.RelativeNodePath));
+                "Attribute {0} does not exists for the ScanDeviceProgress attribute provider for node {1}", attribute, node.BrowsePath));
         }
     }
 
@@ -121,7 +122,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
 
         // Reuses the sequence when it is already a list, so it is enumerated only once, then
         // counts it. Both an empty request and a multi-attribute request are rejected.
-        var attributes = internalReadSpecifier.Attributes as IList<string> ?? internalReadSpecifier.Attributes.ToList();
+        var attributes = internalReadSpecifier.AttributeNames as IList<string> ?? internalReadSpecifier.AttributeNames.ToList();
         // This provider serves exactly one attribute per request, so any other count is invalid.
         if (attributes.Count != 1)
         {
@@ -139,7 +140,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
         var context = internalReadSpecifier.CallContext;
         var getScanDeviceProgressSpecifier = new GetScanDeviceProgressSpecifier(internalReadSpecifier.CallContext);
         
-        ((IViewNode)internalNode).View.BeginGetScanDeviceProgress(getScanDeviceProgressSpecifier, ReadCallback, Tuple.Create(internalNode, context, asyncResult));
+        ((IViewNode)internalNode).ConfigurationManager.BeginGetScanDeviceProgress(getScanDeviceProgressSpecifier, ReadCallback, Tuple.Create(internalNode, context, asyncResult));
 
         return asyncResult;
     }
@@ -165,7 +166,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
         // always completes, with either a value or a failure status.
         try
         {
-            var result = ((IViewNode)internalNode).View.EndGetScanDeviceProgress(asyncResult);
+            var result = ((IViewNode)internalNode).ConfigurationManager.EndGetScanDeviceProgress(asyncResult);
             status = result.Status;
 
             if (result.Status.IsSuccessful)
@@ -219,23 +220,23 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// <param name="callback">Optional <see cref="AsyncCallback"/> to invoke the completion of subscription.</param>
     /// <param name="state">Optional client-defined state.</param>
     /// <returns>An <see cref="IAsyncResult" /> that references the asynchronous operation</returns>
-    public IAsyncResult BeginSubscribeAttribute(INode parentNode, SubscribeRequest inboundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode parentNode, NodeConfiguration inboundSubscription, AsyncCallback callback, object state)
     {
-        var asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        var asyncResult = new AsyncResult<StatusEntry>(callback, state);
 
         // The attribute is checked before anything is sent to the view, so an invalid name throws
         // synchronously and SubscribeCallback never runs.
-        VerifyAttributeIsReadable(inboundSubscription.AttributeName, parentNode);
+        VerifyAttributeIsReadable(inboundSubscription.GetNodeAttribute(), parentNode);
 
         var internalNode = (IConfigurationOperations)parentNode;
 
         var internalReadSpecifier = new SubscribeScanDeviceProgressSpecifier(
-            inboundSubscription.CallContext,
-            inboundSubscription.PublishInterval,
-            inboundSubscription.SamplingInterval,
-            inboundSubscription.OutputFilter,
-            inboundSubscription.DefaultObject);
-        ((IViewNode)internalNode).View.BeginSubscribeScanDeviceProgress(internalReadSpecifier, SubscribeCallback, Tuple.Create(internalNode, asyncResult, internalReadSpecifier));
+            inboundSubscription.GetSystemId(),
+            inboundSubscription.GetIndex(),
+            inboundSubscription.GetPublishing(),
+            inboundSubscription.GetTag(),
+            inboundSubscription.GetCallContext());
+        ((IViewNode)internalNode).ConfigurationManager.BeginSubscribeScanDeviceProgress(internalReadSpecifier, SubscribeCallback, Tuple.Create(internalNode, asyncResult, internalReadSpecifier));
 
         return asyncResult;
     }
@@ -246,33 +247,36 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// <param name="asyncResult">Asynchronous result object</param>
     private void SubscribeCallback(IAsyncResult asyncResult)
     {
-        // The tuple shape must match the one built in BeginSubscribeAttribute, or this cast throws
+        // The tuple shape must match the one built in BeginSubscribe, or this cast throws
         // before the try block and the request never completes.
-        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<SubscribeResult2>, SubscribeScanDeviceProgressSpecifier>)asyncResult.AsyncState;
+        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<StatusEntry>, SubscribeScanDeviceProgressSpecifier>)asyncResult.AsyncState;
         var appRequestAsyncResult = internalNode.Item2;
-        WriteRequest outBoundSubscription = null;
+        OperationState outBoundSubscription = null;
         Status status;
 
         try
         {
-            var subscriptionResult = ((IViewNode)internalNode.Item1).View.EndSubscribeScanDeviceProgress(asyncResult);
+            var subscriptionResult = ((IViewNode)internalNode.Item1).ConfigurationManager.EndSubscribeScanDeviceProgress(asyncResult);
 
             if (subscriptionResult.Status.IsSuccessful)
             {
-                // The view returns exactly one subscription id, and BeginUnsubscribeAttribute
+                // The view returns exactly one subscription id, and BeginUnsubscribe
                 // later requires the list built here to hold exactly one entry.
                 var subIDs = new List<SubscriptionId> { subscriptionResult.SubscriptionId };
-                var inSub = new SubscriptionIdList { SubscriptionIds = subIDs };
+                var inSub = new SubscriptionSet();
+                inSub.SetSubscriptionIds(subIDs);
                 // The publish handler is registered with the call context taken from the subscribe
                 // specifier passed through the state tuple, so notifications for this subscription
                 // are tied to the original subscribe call.
-                var subInfo = publishHandlerFactory.CreatePublishHandlerInformation(typeof(PublishHandler), internalNode.Item3.Context);
+                var subInfo = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), internalNode.Item3.Context);
                 // The view's successful status is wrapped as the inner status of a
                 // ConfigurationService status instead of being passed through as is. The failure
                 // branch below returns the view's status unwrapped.
                 status = new Status(null, StatusType.ConfigurationService, subscriptionResult.Status, true);
 
-                outBoundSubscription = new WriteRequest { InboundSubscription = inSub, PublishHandlerInformation = subInfo, PublishSuspended = false };
+                outBoundSubscription = new OperationState();
+                outBoundSubscription.SetResponse(inSub);
+                outBoundSubscription.SetRequest(subInfo);
             }
             else
             {
@@ -298,7 +302,9 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
             GetLogger().Log(logEntry);
         }
 
-        var subscribeAttributeResult = new SubscribeResult2 { Status = status, OutBoundSubscription = outBoundSubscription };
+        var subscribeAttributeResult = new StatusEntry();
+        subscribeAttributeResult.SetStatus(status);
+        subscribeAttributeResult.SetState(outBoundSubscription);
         appRequestAsyncResult.SetAsCompleted(subscribeAttributeResult, null, true);
     }
     
@@ -307,9 +313,9 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// </summary>
     /// <param name="asyncResult">Asynchronous result object</param>
     /// <returns>Subscribe result object</returns>
-    public SubscribeResult2 EndSubscribeAttribute(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
     
     /// <summary>
@@ -322,12 +328,12 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// <param name="callback">Optional <see cref="AsyncCallback"/> to invoke the completion of subscription.</param>
     /// <param name="state">Optional client-defined state.</param>
     /// <returns>An <see cref="IAsyncResult" /> that references the asynchronous operation</returns>
-    public IAsyncResult BeginUnsubscribeAttribute(INode parentNode, string attribute, WriteRequest outBoundSubscription, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode parentNode, string attribute, OperationState outBoundSubscription, CallContext callContext, AsyncCallback callback, object state)
     {
-        var asyncResult = new AsyncResult<WriteResult>(callback, state);
+        var asyncResult = new AsyncResult<StatusHolder>(callback, state);
         // The id list is enumerated before the attribute is checked, so a null InboundSubscription
         // or id list throws here rather than producing the attribute error.
-        var subs = outBoundSubscription.InboundSubscription.SubscriptionIdList.ToList();
+        var subs = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
 
         VerifyAttributeIsReadable(attribute, parentNode);
 
@@ -341,7 +347,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
         var internalNode = (IConfigurationOperations)parentNode;
 
         var unsubscribeResult = new UnsubscribeSpecifier(subs.First(), callContext);
-        ((IViewNode)internalNode).View.BeginUnsubscribe(unsubscribeResult, UnsubscribeCallback, Tuple.Create(internalNode, asyncResult));
+        ((IViewNode)internalNode).ConfigurationManager.BeginUnsubscribe(unsubscribeResult, UnsubscribeCallback, Tuple.Create(internalNode, asyncResult));
 
         return asyncResult;
     }
@@ -352,15 +358,15 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// <param name="asyncResult">Asynchronous result object</param>
     private void UnsubscribeCallback(IAsyncResult asyncResult)
     {
-        // The tuple shape must match the one built in BeginUnsubscribeAttribute, or this cast
+        // The tuple shape must match the one built in BeginUnsubscribe, or this cast
         // throws before the try block and the request never completes.
-        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<WriteResult>>)asyncResult.AsyncState;
+        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
         var appRequestAsyncResult = internalNode.Item2;
         Status status;
 
         try
         {
-            var result = ((IViewNode)internalNode.Item1).View.EndUnsubscribe(asyncResult);
+            var result = ((IViewNode)internalNode.Item1).ConfigurationManager.EndUnsubscribe(asyncResult);
 
             if (result.Status.IsSuccessful)
             {
@@ -392,7 +398,8 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
             GetLogger().Log(logEntry);
         }
 
-        var unsubscribeAttributeResult = new WriteResult { Status = status };
+        var unsubscribeAttributeResult = new StatusHolder();
+        unsubscribeAttributeResult.SetStatus(status);
         appRequestAsyncResult.SetAsCompleted(unsubscribeAttributeResult, null, true);
     }
 
@@ -401,9 +408,9 @@ public class ScanDeviceProgressProvider : IAttributeProvider, IAttributeReader, 
     /// </summary>
     /// <param name="asyncResult">Asynchronous result object</param>
     /// <returns>Unsubscribe result object</returns>
-    public WriteResult EndUnsubscribeAttribute(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
     
     /// <summary>

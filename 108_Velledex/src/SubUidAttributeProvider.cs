@@ -18,6 +18,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 using ConfigurationStatusCode = Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode;
 using InformationModelStatus = Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus;
+using ISubscriptionManager = Velledex.CCS.InformationModel.Framework.Core.Subscription.ISubscriptionManager;
 
 /// <summary>
 /// Serves the partial UI layout of one configuration item as the single attribute "Value", for both
@@ -26,7 +27,7 @@ using InformationModelStatus = Velledex.CCS.Common.Status.StatusCodes.Informatio
 public class SubUidAttributeProvider : 
 	OutboundSubscriptionHandler,
 	IAttributeProvider, 
-	IAttributeReader
+	ISubscriptionProvider
 {
 
 	#region Private Fields
@@ -82,7 +83,7 @@ public class SubUidAttributeProvider :
 		return SubscribedNames;
 	}
 
-	public IEnumerable<string> GetWritableAttributes()
+	public IEnumerable<string> GetSubscribableAttributes()
 	{
 		return SubscribedNames;
 	}
@@ -144,7 +145,7 @@ public class SubUidAttributeProvider :
 		var uidRootParent = uidRoot.Parent;
 		var protocol = this.GetProtocol(systemId);
 		uidRoot.Remove();
-		var uimc = this.ddElementWriterFactory.GetDdElementWriter(((IConfigurationReferenceNode)nodeConfig).Reference.DdItem);
+		var uimc = this.ddElementWriterFactory.GetDdElementWriter(((IConfigurationReferenceNode)nodeConfig).ConfigurationReference.DdItem);
 		var subUidlatencyItem = new LatencyItem();
 		subUidlatencyItem.Start();
 		List<string> traceIds = new List<string>(context.GetTraceIds());
@@ -153,7 +154,7 @@ public class SubUidAttributeProvider :
 		traceIds.Add($"FDI:SubUid:{Guid.NewGuid()}");
 		CallContext subUidContext = new CallContext(context.UserContext, context.LanguageName, context.MaxAge, traceIds);
 		NodeContext uidContext = new NodeContext(nodeConfig, subUidContext, protocol);
-		var subUid = ((IUiElementUpdater)uimc).UpdateUiElement(subUidsParent, uidRootParent, ((IConfigurationReferenceNode)nodeConfig).Reference, uidContext, ref availableDeviceVariables);
+		var subUid = ((IUiElementUpdater)uimc).UpdateUiElement(subUidsParent, uidRootParent, ((IConfigurationReferenceNode)nodeConfig).ConfigurationReference, uidContext, ref availableDeviceVariables);
 		// The timing covers only the writer's rebuild, not the initial tree build or protocol
 		// lookup.
 		subUidlatencyItem.Stop();
@@ -192,12 +193,12 @@ public class SubUidAttributeProvider :
 
 		// Runs outside the try, so an unknown attribute name reaches the caller directly instead
 		// of becoming a failed result.
-		AttributeProviderHandler.CheckAttributeExists(internalReadSpecifier.AttributeName, internalReadSpecifier.NodeId, SubscribedNames);
+		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, SubscribedNames);
 
 		try
 		{
 			var availableDeviceVariables = new AttributeReadInfo();
-			var subUid = this.GenerateSubUid(internalReadSpecifier.SystemId, (ConfigNodeAdapter)internalReadSpecifier.NodeId, internalReadSpecifier.CallContext, ref availableDeviceVariables);
+			var subUid = this.GenerateSubUid(internalReadSpecifier.Id, (ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, ref availableDeviceVariables);
 			// The sub layout is wrapped in a new layout root so readers always receive a complete
 			// document.
 			XElement uidResult = UidLayoutFactory.CreateRoot();
@@ -269,33 +270,33 @@ public class SubUidAttributeProvider :
 
 	#endregion
 
-	#region IAttributeReader
+	#region ISubscriptionProvider
 
 	/// <summary>
 	/// Generates the sub layout only to learn which device variables it needs, then subscribes to
 	/// those; the generated element itself is discarded.
 	/// </summary>
-	public IAsyncResult BeginGenerateSubUidDefinition(INode node, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+	public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
 	{
-		AsyncResult<SubscribeResult2> asyncResult = null;
+		AsyncResult<StatusEntry> asyncResult = null;
 		var nodeConfigNode = (ConfigNodeAdapter)node;
 
-		AttributeProviderHandler.CheckAttributeExists(subscribeRequest.AttributeName, node, this.SubscribedNames);
+		AttributeProviderHandler.CheckAttributeExists(subscribeRequest.GetNodeAttribute(), node, this.SubscribedNames);
 
 		try
 		{
 			var availableDeviceVariables = new AttributeReadInfo();
-			this.GenerateSubUid(subscribeRequest.SystemId, nodeConfigNode, subscribeRequest.CallContext, ref availableDeviceVariables);
+			this.GenerateSubUid(subscribeRequest.GetSystemId(), nodeConfigNode, subscribeRequest.GetCallContext(), ref availableDeviceVariables);
 			asyncResult = AttributeProviderHandler.BeginReadAttribute(subscribeRequest, availableDeviceVariables, ((IConfigurationNode)nodeConfigNode).WorkspaceHandle, ((IConfigurationNode)nodeConfigNode).ConfigurationManager, this.publishHandlerFactory, callback, state);
 		}
 		catch (StatusException e)
 		{
-			SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(new Status(
+			StatusEntry result = AttributeProviderHandler.CreateReadResult(new Status(
 				InformationModelStatus.Unknown,
 				StatusType.InformationModel,
 				e.Status,
 				false));
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(result, null, true);
 
 			LogEntry logEntry = new LogEntry(
@@ -308,11 +309,11 @@ public class SubUidAttributeProvider :
 		}
 		catch (Exception e)
 		{
-			SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(new Status(
+			StatusEntry result = AttributeProviderHandler.CreateReadResult(new Status(
 				InformationModelStatus.Unknown,
 				StatusType.InformationModel,
 				false));
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(result, null, true);
 
 			LogEntry logEntry = new LogEntry(
@@ -327,35 +328,35 @@ public class SubUidAttributeProvider :
 		return asyncResult;
 	}
 
-	public SubscribeResult2 EndGenerateSubUidDefinition(IAsyncResult asyncResult)
+	public StatusEntry EndSubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
 	}
 
 	/// <summary>
 	/// Accepting a write for this item only drops all subscriptions under the edited path; no value
 	/// is checked here, and the resulting status becomes the write result.
 	/// </summary>
-	public IAsyncResult BeginValidateConfiguration(INode node, string attributeName, WriteRequest writeRequest, CallContext context, AsyncCallback callback, object state)
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext context, AsyncCallback callback, object state)
 	{
 		Status status;
-		WriteResult result;
+		StatusHolder result;
 
 		AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
 
-		status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager, writeRequest.ReferenceWriteState.EditItemPath, context);
+		status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), context);
 
-		result = new WriteResult();
+		result = new StatusHolder();
 		result.SetStatus(status);
 
-		AsyncResult<WriteResult> returnResult = new AsyncResult<WriteResult>(callback, state);
+		AsyncResult<StatusHolder> returnResult = new AsyncResult<StatusHolder>(callback, state);
 		returnResult.SetAsCompleted(result, null, true);
 		return returnResult;
 	}
 
-	public WriteResult EndValidateConfiguration(IAsyncResult asyncResult)
+	public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
 	}
 
 	#endregion

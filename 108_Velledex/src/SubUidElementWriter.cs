@@ -26,7 +26,7 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
         IDdElementWriterFactory writerFactory,
         IStatusXmlFactory statusReporter,
         ISubUidRules subUidRules,
-        IUidContext uidContext,
+        IReferenceStore uidContext,
         IXmlReferenceWriter referenceWriter,
         IProviderLookup providerLookup,
         IValidityRule validityRule,
@@ -57,13 +57,13 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
         }
         else
         {
-            // Children are read through the REQUEST keyword. Whether the metadata node already
+            // Children are read through the WriteAsOneItems keyword. Whether the metadata node already
             // references this item is passed in as the discreteSubIndex flag.
             bool isUidRequestFactory = resolutionContext.UidNode is UidRequestNode;
             // The element is attached before it is filled, so statuses written during child
             // expansion already land in the tree.
             insertNode.Add(writeAsOneNode);
-            WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.REQUEST,
+            WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.WriteAsOneItems,
                 referenceWriter.HasReference(variableMetadataNode, referenceToItem),
                 isUidRequestFactory, ref writeAsOneNode, ref status);
         }
@@ -77,7 +77,7 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
         XElement writeAsOneNode = new XElement("WriteAsOne");
         insertNode.Add(writeAsOneNode);
         bool isUidRequestFactory = resolutionContext.UidNode is UidRequestNode;
-        WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.REQUEST,
+        WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.WriteAsOneItems,
             referenceWriter.HasReference(variableMetadataNode, referenceToItem),
             isUidRequestFactory, ref writeAsOneNode, ref status);
         SetStatus(referenceToItem, ref writeAsOneNode);
@@ -118,7 +118,7 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
     private void SetStatus(Reference referenceToItem,
         ref XElement writeAsOneNode)
     {
-        attributeWriter.SetValue(writeAsOneNode, GetType(), referenceToItem.DdItem.GetType(),
+        attributeWriter.AddBookmarkElement(writeAsOneNode, GetType(), referenceToItem.DdItem.GetType(),
                                     referenceToItem.Identifier);
     }
 }

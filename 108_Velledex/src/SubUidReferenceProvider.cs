@@ -10,10 +10,10 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 public class SubUidReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
 
     #region Constructor
-    public SubUidReferenceProvider(IUidContext uidContext)
+    public SubUidReferenceProvider(IReferenceStore uidContext)
     {
         this.uidContext = uidContext;
     }
@@ -30,7 +30,7 @@ public class SubUidReferenceProvider : IReferenceProvider
         validRefInfo = null;
 
         // Entries are keyed by the source node's id together with the requested browse name.
-        if (!this.uidContext.TryGetEntry(sourceNode.NodeId, targetBrowseName, out BookmarkEntry entry))
+        if (!this.uidContext.TryGetReference(sourceNode.NodeId, targetBrowseName, out NamedItem entry))
         {
             return status;
         }
@@ -56,7 +56,7 @@ public class SubUidReferenceProvider : IReferenceProvider
 
         // Only AccessKeyReference entries become children. Other entries are skipped, so an empty
         // or all-foreign entry set yields an empty list.
-        foreach (var entry in this.uidContext.GetEntries(sourceNode.NodeId))
+        foreach (var entry in this.uidContext.GetReferencesById(sourceNode.NodeId))
         {
             var accessKeyReference = entry as AccessKeyReference;
             if (accessKeyReference == null)
@@ -84,12 +84,12 @@ public class SubUidReferenceProvider : IReferenceProvider
     private ReferenceInfo BuildReferenceInfo(AccessKeyReference accessKeyReference, ConfigNodeAdapter configurationNode)
     {
         return ConfigurationReferenceProviderUtility.BuildReferenceInfo(
-            accessKeyReference.FilePath,
+            accessKeyReference.Item,
             configurationNode.ConfigurationManager,
-            configurationNode.AccessControl,
+            configurationNode.AccessControlNode,
             ((BookmarkEntry)accessKeyReference).BrowseName,
             new NodeType(typeof(SubUidType), typeof(SubUidNode), typeof(HasComponentPrivate)),
-            configurationNode.WorkspaceId);
+            configurationNode.WorkspaceHandle);
     }
 
     #endregion Private Method

@@ -23,9 +23,9 @@ public abstract class SubscriptionProviderBase
 		this._logger = logger;
 	}
 
-	public virtual IAsyncResult BeginUnsubscribe2(INode node, string attributeName, WriteRequest outBoundSubscription, CallContext context, AsyncCallback callback, object state)
+	public virtual IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
 	{
-		List<SubscriptionId> list = outBoundSubscription.Subscription.Ids.ToList<SubscriptionId>();
+		List<SubscriptionId> list = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList<SubscriptionId>();
 		// PrepareUnsubscribe runs before the count check, so it is called even when the request is
 		// then rejected with an ArgumentException.
 		this.PrepareUnsubscribe(attributeName, node);
@@ -37,11 +37,11 @@ public abstract class SubscriptionProviderBase
 		}
 		IConfigurationNode configuration = (IConfigurationNode)node;
 		UnsubscribeSpecifier specifier = new UnsubscribeSpecifier(list.First<SubscriptionId>(), context);
-		AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
-		Tuple<AsyncResult<WriteResult>, IConfigurationNode> state2 = new Tuple<AsyncResult<WriteResult>, IConfigurationNode>(asyncResult, configuration);
+		AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
+		Tuple<AsyncResult<StatusHolder>, IConfigurationNode> state2 = new Tuple<AsyncResult<StatusHolder>, IConfigurationNode>(asyncResult, configuration);
 		// The tuple carries the caller's result and the node so the callback can reach the same
 		// Manager for EndUnsubscribe.
-		configuration.Manager.BeginUnsubscribe(specifier, new AsyncCallback(this.UnSubscribeCallback), state2);
+		configuration.ConfigurationManager.BeginUnsubscribe(specifier, new AsyncCallback(this.UnSubscribeCallback), state2);
 		return asyncResult;
 	}
 
@@ -49,16 +49,16 @@ public abstract class SubscriptionProviderBase
 	{
 		try
 		{
-			Tuple<AsyncResult<WriteResult>, IConfigurationNode> tuple = (Tuple<AsyncResult<WriteResult>, IConfigurationNode>)asyncResult.AsyncState;
-			AsyncResult<WriteResult> item = tuple.Item1;
+			Tuple<AsyncResult<StatusHolder>, IConfigurationNode> tuple = (Tuple<AsyncResult<StatusHolder>, IConfigurationNode>)asyncResult.AsyncState;
+			AsyncResult<StatusHolder> item = tuple.Item1;
 			IConfigurationNode item2 = tuple.Item2;
-			WriteResult writeResult = new WriteResult();
+			StatusHolder writeResult = new StatusHolder();
 			// Starts as UnknownError so a throwing EndUnsubscribe still completes the caller with
 			// a failure status instead of leaving it waiting.
 			writeResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnknownError, StatusType.None, false));
 			try
 			{
-				UnsubscribeResult unsubscribeResult = item2.Manager.EndUnsubscribe(asyncResult);
+				UnsubscribeResult unsubscribeResult = item2.ConfigurationManager.EndUnsubscribe(asyncResult);
 				// A successful status is wrapped as an inner status of a new one; a failed status
 				// is passed on unchanged.
 				Status status = unsubscribeResult.Status.IsSuccessful ? new Status(null, StatusType.None, unsubscribeResult.Status, true) : unsubscribeResult.Status;
@@ -96,8 +96,8 @@ public abstract class SubscriptionProviderBase
 		}
 	}
 
-	public WriteResult EndUnsubscribe2(IAsyncResult asyncResult)
+	public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
 	}
 }

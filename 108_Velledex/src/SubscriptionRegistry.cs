@@ -5,20 +5,16 @@ using Velledex.CCS.Common.Subscription.Interfaces;
 /// Holds the subscription id for each item key, the item keys and whether the registry is enabled;
 /// it starts empty and disabled.
 /// </summary>
-public class SubscriptionRegistry : IResultItem
+public class SubscriptionRegistry : ISubscriptionSource
 {
     public IDictionary<ItemKey, SubscriptionId> Subscriptions;
 
     /// <summary>
     /// A live view of the dictionary values, so it follows later changes to Subscriptions.
     /// </summary>
-    public IEnumerable<SubscriptionId> SubscriptionIds
+    public IEnumerable<SubscriptionId> GetSubscriptionIds()
     {
-        get
-        {
-            return this.Subscriptions.Values;
-        }
-
+        return this.Subscriptions.Values;
     }
 
     public IList<ItemKey> ItemKeys;

@@ -15,7 +15,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 /// <summary>
 /// Handles reading, subscribing and writing of the user interface definition attribute.
 /// </summary>
-public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
 
 	#region Variable declarations 
@@ -65,7 +65,7 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// Gets a list of the configuration attributes that can be written by this handler.
 	/// </summary>
 	/// <returns>A list of attribute names.</returns>
-	public IEnumerable<string> GetWritableAttributes()
+	public IEnumerable<string> GetSubscribableAttributes()
 	{
 		return SubscribedNames;
 	}
@@ -83,11 +83,11 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 
 		// Requested names are checked against SubscribedNames before any work is done, so an
 		// unknown name fails before the definition is built.
-		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.Attributes, internalReadSpecifier.Node, SubscribedNames);
+		AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, SubscribedNames);
 
 		// Only one "Value" result is ever produced, however many names were requested.
 		var uidNode = (IUidSourceNode)internalReadSpecifier.Node;
-		var nodeContext = new NodeContext(uidNode, internalReadSpecifier.Protocol, internalReadSpecifier.CallContext);
+		var nodeContext = new NodeContext((ConfigNodeAdapter)uidNode, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
 
 		AttributeReadResult attributeReadResult;
 		// Failures while building the definition are turned into a result carrying
@@ -114,7 +114,7 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 					StatusCodes.InformationModelStatus.FailedToSerializeValue,
 					StatusType.Good,
 					statusException.Status,
-					generateFdiStatusAtReceiver: false)
+					isSuccessful: false)
 			};
 
 			LogError("Status Exception generating User Interface Definition.", statusException);
@@ -130,7 +130,7 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 				Status = new Status(
 					StatusCodes.InformationModelStatus.FailedToSerializeValue,
 					StatusType.Good,
-					generateFdiStatusAtReceiver: false)
+					isSuccessful: false)
 			};
 
 			LogError("Exception generating User Interface Definition.", exception);
@@ -162,16 +162,16 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// <param name="callback">Callback to call when the operation completes asynchronously.</param>
 	/// <param name="state">The object state.</param>
 	/// <returns>The IAsyncResult, contains the result of the read.</returns>
-	public IAsyncResult BeginReadUiDefinition(INode node, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+	public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
 	{
 		// Mirrors BeginReadAttributes, but hands the read info to the shared handler so the
 		// subscription can track what was read.
-		AttributeProviderHandler.VisitAttributeNames(subscribeRequest.Attributes, node, SubscribedNames);
+		AttributeProviderHandler.CheckAttributeExists(subscribeRequest.GetNodeAttribute(), node, SubscribedNames);
 
 		var uidNode = (IUidSourceNode)node;
-		var nodeContext = new NodeContext(uidNode, subscribeRequest.Protocol, subscribeRequest.CallContext);
+		var nodeContext = new NodeContext((ConfigNodeAdapter)uidNode, subscribeRequest.GetCallContext(), subscribeRequest.GetProtocol());
 
-		AsyncResult<SubscribeResult2> asyncResult;
+		AsyncResult<StatusEntry> asyncResult;
 		try
 		{
 			var valueBox = CreateUiDefinition(uidNode, nodeContext);
@@ -193,10 +193,10 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 				default(StatusCodes.InformationModelStatus),
 				StatusType.Good,
 				statusException.Status,
-				generateFdiStatusAtReceiver: false));
+				isSuccessful: false));
 			// The failure result is completed at once, so callers see the same async pattern as a
 			// normal read.
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(readResult, null, true);
 
 			LogError("Status Exception generating User Interface Definition.", statusException);
@@ -206,8 +206,8 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 			var readResult = AttributeProviderHandler.CreateReadResult(new Status(
 				default(StatusCodes.InformationModelStatus),
 				StatusType.Good,
-				generateFdiStatusAtReceiver: false));
-			asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+				isSuccessful: false));
+			asyncResult = new AsyncResult<StatusEntry>(callback, state);
 			asyncResult.SetAsCompleted(readResult, null, true);
 
 			LogError("Exception generating User Interface Definition.", exception);
@@ -222,9 +222,9 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// <param name="asyncResult">The result of the operation.</param>
 	/// <returns>The result of the read.</returns>
 	/// <exception cref="StatusException">Thrown if an error occurs while handling the attribute processing.</exception>
-	public SubscribeResult2 EndReadUiDefinition(IAsyncResult asyncResult)
+	public StatusEntry EndSubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
 	}
 
 	/// <summary>
@@ -237,7 +237,7 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// <param name="callback">Callback to call when the write operation completes asynchronously.</param>
 	/// <param name="state">The object state.</param>
 	/// <exception cref="StatusException">Thrown if an error occurs while handling the attribute processing.</exception>
-	public IAsyncResult BeginWriteAttribute(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext, AsyncCallback callback, object state)
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
 	{
 		// Writing "Value" does not change the definition; it removes every subscription for the
 		// written items.
@@ -246,12 +246,13 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 		// The cast through ConfigNodeAdapter throws if the node is of another type.
 		Status status = AttributeProviderHandler.UnsubscribeAll(
 			((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager,
-			writeRequest.Data.Items,
+			writeRequest.GetResponse().GetSubscriptionIds(),
 			callContext);
 
-		var writeResult = new WriteResult { Status = status };
+		var writeResult = new StatusHolder();
+		writeResult.SetStatus(status);
 
-		var asyncResult = new AsyncResult<WriteResult>(callback, state);
+		var asyncResult = new AsyncResult<StatusHolder>(callback, state);
 		asyncResult.SetAsCompleted(writeResult, null, true);
 		return asyncResult;
 	}
@@ -262,9 +263,9 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// <param name="asyncResult">The result of the operation.</param>
 	/// <returns>The result of the write.</returns>
 	/// <exception cref="StatusException">Thrown if an error occurs while handling the attribute processing.</exception>
-	public WriteResult EndWriteAttribute(IAsyncResult asyncResult)
+	public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
 	{
-		return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+		return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
 	}
 
 	/// <summary>
@@ -277,24 +278,24 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 		var readInfo = new AttributeReadInfo();
 
 		// The cast throws if the writer for this element type is not an IElementRefUpdater.
-		var referenceUpdater = (IElementRefUpdater)elementWriterProvider.GetElementWriter(uidNode.ElementType);
+		var referenceUpdater = (IElementRefUpdater)elementWriterProvider.GetElementWriter(uidNode.GeneratorType);
 		var uiElementUpdater = referenceUpdater as IUiElementUpdater;
 
 		// Writers that can also build user interface elements take precedence; the others only
 		// update the element reference.
 		if (uiElementUpdater == null)
 		{
-			referenceUpdater.UpdateElementReference(uidNode, root, ((IConfigurationReferenceNode)uidNode).Reference, nodeContext, ref readInfo);
+			referenceUpdater.UpdateElementReference(uidNode, root, ((IConfigurationReferenceNode)uidNode).ConfigurationReference, nodeContext, ref readInfo);
 		}
 		else
 		{
 			// The root is passed as both the parent and the target element.
-			uiElementUpdater.UpdateUiElement(root, root, ((IConfigurationReferenceNode)uidNode).Reference, nodeContext, ref readInfo);
+			uiElementUpdater.UpdateUiElement(root, root, ((IConfigurationReferenceNode)uidNode).ConfigurationReference, nodeContext, ref readInfo);
 		}
 
 		var valueBox = new AttributeValueBox(root, readInfo);
 		// Building runs after the writer has filled in the root, so it sees the populated element.
-		uiElementBuilder.BuildUiElement(uidNode, valueBox.Element, nodeContext.CallContext);
+		uiElementBuilder.BuildUiElement((INode)uidNode, (XElement)valueBox.Value, nodeContext.CallContext);
 		return valueBox;
 	}
 

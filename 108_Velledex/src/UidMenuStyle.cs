@@ -28,7 +28,7 @@ public class UidMenuStyle : IMenuStyleResolver, IMenuStyleNamed
     public ImsMenuStyle ResolveMenuStyle(XElement xElement, ImsMenuStyle value, Reference reference,
                                          NodeContext dependencyContext)
     {
-       if (value == ImsMenuStyle.Default)
+       if (value == ImsMenuStyle.NotDefined)
        {
           value = GetMenuStyle();
        }

@@ -61,11 +61,11 @@ public class UidReferenceProvider : IReferenceProvider
     {
         var additionalParameters = new Dictionary<string, object>
         {
-            { "WorkspaceId", accessor.WorkspaceId },
-            { "AccessControlNode", accessor.AccessControl },
-            { "ResourceMenuTypeKey", accessor.MenuType },
+            { "WorkspaceId", accessor.WorkspaceHandle },
+            { "AccessControlNode", accessor.AccessControlNode },
+            { "ResourceMenuTypeKey", accessor.ResourceMenuType },
             { "ConfigurationManager", accessor.ConfigurationManager },
-            { "ResourceBlockInformationKey", accessor.ResourceBlockInformation }
+            { "ResourceBlockInformationKey", accessor.BlockInformation }
         };
 
         return new ReferenceInfo(new HasComponentPrivate(),

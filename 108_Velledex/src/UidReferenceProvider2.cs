@@ -60,7 +60,7 @@ public class UidReferenceProvider2 : IReferenceProvider
         {
             { "ConfigurationManager", configRefNode.ConfigurationManager },
             { "ConfigurationReference", configRefNode.ConfigurationReference },
-            { "WorkspaceId", configRefNode.WorkspaceId },
+            { "WorkspaceId", configRefNode.WorkspaceHandle },
             { "AccessControlNode", configRefNode.AccessControlNode },
         };
         return new ReferenceInfo(new UaReference(), new NodeInfo(typeof(UidNode), "UID", new UaType(), dic));

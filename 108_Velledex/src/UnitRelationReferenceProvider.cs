@@ -1,6 +1,7 @@
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi;

@@ -1,4 +1,5 @@
 using System;
+using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Velledex.CCS.Common.Async;
@@ -16,7 +17,7 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
 /// return the menu built from the node's reference. Writes cancel subscriptions instead of storing
 /// anything.
 /// </summary>
-public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, IAttributeReader
+public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
     #region Fields
 
@@ -52,8 +53,8 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
         return this.SubscribedNames;
     }
 
-    /// <see cref="IAttributeReader.GetWritableAttributes"/>
-    public IEnumerable<string> GetWritableAttributes()
+    /// <see cref="ISubscriptionProvider.GetSubscribableAttributes"/>
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return this.SubscribedNames;
     }
@@ -95,7 +96,7 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
                 {
                     AttributeName = "Value",
                     AttributeValue = null,
-                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, sex.Status),
+                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, sex.Status, false),
                 });
 
             LogEntry le = new LogEntry("Status Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -134,22 +135,22 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
 
     #endregion
 
-    #region IAttributeReader Members
+    #region ISubscriptionProvider Members
 
-    /// <see cref="IAttributeReader.BeginGenerateUserInterface"/>
-    public IAsyncResult BeginGenerateUserInterface(
+    /// <see cref="ISubscriptionProvider.BeginSubscribe"/>
+    public IAsyncResult BeginSubscribe(
         INode node,
-        SubscribeRequest request,
+        NodeConfiguration request,
         AsyncCallback callback,
         object state)
     {
-        AsyncResult<SubscribeResult2> asyncResult;
+        AsyncResult<StatusEntry> asyncResult;
 
         // Runs outside the try, so an unknown attribute name reaches the caller as an exception.
-        AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, this.SubscribedNames);
+        AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), node, this.SubscribedNames);
 
         ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
-        NodeContext nodeContext = new NodeContext(configNode, request.CallContext, request.Protocol);
+        NodeContext nodeContext = new NodeContext(configNode, request.GetCallContext(), request.GetProtocol());
 
         try
         {
@@ -167,9 +168,9 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
         }
         catch (StatusException sex)
         {
-            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
-                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status));
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            StatusEntry result = AttributeProviderHandler.CreateReadResult(
+                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status, false));
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
 
             LogEntry le = new LogEntry("Status Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -178,9 +179,9 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
         }
         catch (Exception ex)
         {
-            SubscribeResult2 result = AttributeProviderHandler.CreateReadResult(
+            StatusEntry result = AttributeProviderHandler.CreateReadResult(
                 new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, false));
-            asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+            asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
 
             LogEntry le = new LogEntry("Exception generating User Interface Definition.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -191,35 +192,33 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
         return asyncResult;
     }
 
-    /// <see cref="IAttributeReader.EndGenerateUserInterface"/>
-    public SubscribeResult2 EndGenerateUserInterface(IAsyncResult asyncResult)
+    /// <see cref="ISubscriptionProvider.EndSubscribe"/>
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    /// <see cref="IAttributeReader.BeginExecuteOperation"/>
-    public IAsyncResult BeginExecuteOperation(INode node, string attributeName, WriteRequest writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    /// <see cref="ISubscriptionProvider.BeginUnsubscribe"/>
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
 
         ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
         // A write does not set a value. It unsubscribes every ID carried in the written value.
-        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.Value.SubscriptionIds, callContext);
+        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), callContext);
 
-        WriteResult writeResult = new WriteResult
-        {
-            Status = status
-        };
+        StatusHolder writeResult = new StatusHolder();
+        writeResult.SetStatus(status);
 
-        AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
+        AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
         asyncResult.SetAsCompleted(writeResult, null, true);
         return asyncResult;
     }
 
-    /// <see cref="IAttributeReader.EndExecuteOperation"/>
-    public WriteResult EndExecuteOperation(IAsyncResult asyncResult)
+    /// <see cref="ISubscriptionProvider.EndUnsubscribe"/>
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
     #endregion
@@ -233,11 +232,11 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
     /// </summary>
     private AttributeValueBox GenerateMenu(ConfigNodeAdapter container, NodeContext nodeContext)
     {
-        AttributeValueBox menuElement = this.ReferenceResolver.ResolveReference(((IConfigurationReferenceNode)container).Reference, nodeContext);
+        AttributeValueBox menuElement = this.ReferenceResolver.ResolveReference(((IConfigurationReferenceNode)container).ConfigurationReference, nodeContext);
 
         // The menu returned is the resolved element, so the builder's changes must land on that
         // element; anything the builder returns is not used.
-        this.UiElementBuilder.BuildUiElement(container, menuElement.Element, nodeContext.CallContext());
+        this.UiElementBuilder.BuildUiElement(container, (XElement)menuElement.Value, nodeContext.CallContext);
 
         return menuElement;
     }

@@ -26,11 +26,11 @@ public class ValidityAttributeParser : IElementWriter, IElementRefUpdater
 
     readonly ILogger m_logger;
 
-    readonly IUidContext m_uidContext;
+    readonly IReferenceStore m_uidContext;
 
     readonly IUidAttributeWriter m_uidAttributeWriter;
 
-    public ValidityAttributeParser(IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IUidContext uidContext, IUidAttributeWriter uidAttributeWriter)
+    public ValidityAttributeParser(IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IReferenceStore uidContext, IUidAttributeWriter uidAttributeWriter)
     {
         m_statusXmlFactory = statusXmlFactory;
         m_validityRule = validityRule;
@@ -47,11 +47,11 @@ public class ValidityAttributeParser : IElementWriter, IElementRefUpdater
             bool shouldAdd = true;
             if (!m_validityRule.ShouldAddInvalidItems(idRef.DdItem))
             {
-                var configurationNode = (IConfigurationNode)context.UidNode();
-                GetAttributesResult attributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.GetDataAccess(), idRef, configurationNode.GetInformationProvider(), new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Valid) }, context.CallContext());
+                var configurationNode = (IConfigurationNode)context.UidNode;
+                GetAttributesResult attributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.ConfigurationManager, idRef, configurationNode.WorkspaceHandle, new List<AttributeSpecifier>() { new AttributeSpecifier(AttributeNameEnum.Validity) }, context.CallContext);
                 if (attributesResult.Status.IsSuccessful)
                 {
-                    // Single throws unless exactly one result comes back for the one Valid
+                    // Single throws unless exactly one result comes back for the one Validity
                     // attribute requested.
                     AttributeResult validResult = attributesResult.AttributeResults.Single();
                     if (validResult.Status.IsSuccessful)
@@ -74,21 +74,21 @@ public class ValidityAttributeParser : IElementWriter, IElementRefUpdater
                     }
                 }
                 // Recorded whenever validity was looked up, whatever the outcome.
-                readInfo.Add(new AttributeFailure(AttributeNameEnum.Valid, idRef.Identifier));
+                readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, idRef.Identifier));
             }
 
             if (shouldAdd)
             {
                 // The key drops any index, so indexed items share one bookmark and reference.
                 var accessKey = ((IFilterableDdAttributeAccessIdentifier)idRef.Identifier).GetAttributeAccessKeyWithoutIndexAsString();
-                var accessInfo = new AttributeAccessInfo(idRef, accessKey);
+                var accessInfo = new AttributeAccessEntry(idRef, ((IConfigurationNode)context.UidNode).WorkspaceHandle, accessKey);
                 // The bookmark is added before the reference lookup that follows uses the same
                 // key.
-                m_uidContext.AddBookmark((INode)context.UidNode(), accessInfo);
-                var accessReference = ((INode)context.UidNode()).GetReference(accessKey, context.CallContext());
+                m_uidContext.AddReference((INode)context.UidNode, accessInfo);
+                var accessReference = ((INode)context.UidNode).GetReference(accessKey, context.CallContext);
                 var pluginNode = new XElement("Plugin");
                 pluginNode.Add(new XAttribute("NodeId", accessReference.Target.NodeId));
-                m_uidAttributeWriter.AddFdi(pluginNode, GetType(), idRef.DdItem.GetType(), idRef.Identifier);
+                m_uidAttributeWriter.AddBookmarkElement(pluginNode, GetType(), idRef.DdItem.GetType(), idRef.Identifier);
                 node.Add(pluginNode);
             }
         }

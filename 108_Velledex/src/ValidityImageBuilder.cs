@@ -20,7 +20,7 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
 {
-    private readonly IUidContext m_UidContext;
+    private readonly IReferenceStore m_UidContext;
     private readonly IXmlReferenceWriter m_ReferenceWriter;
     private readonly IStatusXmlFactory m_StatusXmlFactory;
     private readonly IValidityRule m_ValidityRule;
@@ -28,7 +28,7 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
     private readonly IDotNetWrapper m_wrapper;
     private readonly IUidAttributeWriter m_UidAttributeWriter;
 
-    public ValidityImageBuilder(IUidContext uidContext, IXmlReferenceWriter referenceWriter, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IDotNetWrapper wrapper, IUidAttributeWriter uidAttributeWriter)
+    public ValidityImageBuilder(IReferenceStore uidContext, IXmlReferenceWriter referenceWriter, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IDotNetWrapper wrapper, IUidAttributeWriter uidAttributeWriter)
     {
         m_UidContext = uidContext;
         m_ReferenceWriter = referenceWriter;
@@ -55,7 +55,7 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
             if (!m_ValidityRule.ShouldAddInvalidItems(item.DdItem))
             {
                 var configurationNode = (IConfigurationNode)context.UidNode;
-                var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.ConfigurationInterface, item, configurationNode.CallContext, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) }, context.CallContext);
+                var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.ConfigurationManager, item, configurationNode.WorkspaceHandle, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) }, context.CallContext);
                 if (getAttributesResult.Status.IsSuccessful)
                 {
                     // Single throws if the result does not hold exactly one entry; that exception
@@ -92,16 +92,16 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
             var associatedFileClass = ((IFilterableDdAttributeAccessIdentifier)item.Identifier).GetAttributeAccessKeyWithoutIndexAsString();
             var imsMenuStyle = default(ImsMenuStyle);
             // Case-insensitive parse of the source element name; any name that is not a menu style
-            // falls back to Image.
-            if (!m_wrapper.EnumTryParse(element.Name.LocalName, true, ref imsMenuStyle))
+            // falls back to NotDefined.
+            if (!m_wrapper.EnumTryParse(element.Name.LocalName, true, out imsMenuStyle))
             {
-                imsMenuStyle = ImsMenuStyle.Image;
+                imsMenuStyle = ImsMenuStyle.NotDefined;
             }
 
-            var reference = new ImageReferenceCandidate(item, imsMenuStyle, associatedFileClass);
+            var reference = new ImageReferenceCandidate(associatedFileClass, item, imsMenuStyle);
             // The bookmark must be added before GetReference, which looks up the reference by the
             // same access key.
-            m_UidContext.AddBookmark((INode)context.UidNode, reference);
+            m_UidContext.AddReference((INode)context.UidNode, reference);
             var reference2 = ((INode)context.UidNode).GetReference(associatedFileClass, context.CallContext);
             xElement.Add(new XAttribute("NodeId", reference2.Target.NodeId));
             m_ReferenceWriter.ReplaceReference(element, item, xElement);
@@ -125,7 +125,7 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
         if (element.Name == "Menu" || element.Name == "Table")
         {
             var configurationNode = (IConfigurationNode)context.UidNode;
-            var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.ConfigurationInterface, item, configurationNode.CallContext, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Visibility) }, context.CallContext);
+            var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(configurationNode.ConfigurationManager, item, configurationNode.WorkspaceHandle, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Visibility) }, context.CallContext);
             if (getAttributesResult.Status.IsSuccessful)
             {
                 var attributeResult = getAttributesResult.AttributeResults.Single();
@@ -154,6 +154,6 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
 
     private void AddUidAttribute(Reference item, ref XElement xElement)
     {
-        m_UidAttributeWriter.WriteUidAttribute(xElement, GetType(), item.DdItem.GetType(), item.Identifier);
+        m_UidAttributeWriter.AddBookmarkElement(xElement, GetType(), item.DdItem.GetType(), item.Identifier);
     }
 }

@@ -11,7 +11,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 
-public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttributeProvider, IAttributeReader
+public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttributeProvider, ISubscriptionProvider
 {
     protected readonly IPublishHandlerFactory publishHandlerFactory;
     protected readonly ILogger logger;
@@ -215,7 +215,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         return GetNameToEnumMap().Keys;
     }
 
-    public virtual IAsyncResult BeginSubscribeAttribute(INode node, SubscribeRequest attribute, AsyncCallback callback, object state)
+    public virtual IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration attribute, AsyncCallback callback, object state)
     {
         // This validates the attribute name before the map lookup below, which would otherwise
         // throw KeyNotFoundException.
@@ -224,10 +224,10 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)node;
         var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(attribute.PropertyName, parentNode.NodeManagementData.Identifier, parentNode.ConfigurationSystemIdentifier, GetNameToEnumMap()[attribute.PropertyAttributeName], attribute.SubscriptionRate, attribute.DeviceStatusMask, attribute.ValueToCompare, attribute.DatumChange);
 
-        var result = new AsyncResult<SubscribeResult2>(callback, state);
+        var result = new AsyncResult<StatusEntry>(callback, state);
 
         // The element types must match the cast in SubscribeCallback.
-        var inputData = new Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>(result, parentNode, readValueAttributeSpecifier);
+        var inputData = new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>(result, parentNode, readValueAttributeSpecifier);
 
         parentNode.ConfigurationManager.BeginSubscribeValueAttribute(readValueAttributeSpecifier, SubscribeCallback, inputData);
 
@@ -236,11 +236,11 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
 
     private void SubscribeCallback(IAsyncResult asyncResult)
     {
-        SubscribeResult2 success = null;
+        StatusEntry success = null;
 
         try
         {
-            var inputData = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>)asyncResult.AsyncState;
+            var inputData = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>)asyncResult.AsyncState;
             var callback = inputData.Item1;
             var node = inputData.Item2;
 
@@ -250,7 +250,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
 
                 if(result.Status.IsSuccessful)
                 {
-                    SubscriptionIdList ids = new SubscriptionIdList();
+                    SubscriptionSet ids = new SubscriptionSet();
                     ids.AddRange(new List<SubscriptionId> { result.SubscriptionId });
 
                     IPublishHandler type = publishHandlerFactory.GetHandler(typeof(PublishHandler), inputData.Item3.Context);
@@ -258,18 +258,18 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
                     // The configuration status is kept as the inner status of a new successful
                     // one. The publish handler is picked for the request context, so later updates
                     // for this subscription can be routed.
-                    success = new SubscribeResult2 { SubscribeStatus = new Status(null, StatusType.None, result.Status, true), WriteRequest = new WriteRequest { SubscriptionId = ids, PublishHandlerType = type } };
+                    success = new StatusEntry { SubscribeStatus = new Status(null, StatusType.None, result.Status, true), OperationState = new OperationState { SubscriptionId = ids, PublishHandlerType = type } };
                 }
                 else
                 {
                     // On failure no write request is returned, so the caller gets no subscription
                     // id to track.
-                    success = new SubscribeResult2 { SubscribeStatus = result.Status, WriteRequest = null };
+                    success = new StatusEntry { SubscribeStatus = result.Status, OperationState = null };
                 }
             }
             catch (Exception exception)
             {
-                success = new SubscribeResult2 { SubscribeStatus = new Status(StatusCodes.InformationModelStatus.GeneralFailure, StatusType.None, false), WriteRequest = null };
+                success = new StatusEntry { SubscribeStatus = new Status(StatusCodes.InformationModelStatus.GeneralFailure, StatusType.None, false), OperationState = null };
                 var logEntry = new LogEntry("Exception subscribing Configuration value attribute", AttributeProviderHandler.SubscribePath, null, System.Diagnostics.TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", exception);
                 logger.Log(logEntry);
@@ -285,10 +285,10 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         }
     }
 
-    public SubscribeResult2 EndSubscribeAttribute(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribeAttribute(IAsyncResult asyncResult)
     {
         // The argument must come from BeginSubscribeAttribute, or the cast throws.
-        return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
     /// <summary>

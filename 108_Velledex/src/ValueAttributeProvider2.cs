@@ -232,7 +232,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// <param name="callback">Async Callback</param>
     /// <param name="state">Async state</param>
     /// <returns>continuation</returns>
-    public override IAsyncResult BeginSubscribeAttribute(INode node, SubscribeRequest request, AsyncCallback callback, object state)
+    public override IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
         IConfigurationReferenceNode refNode = node as IConfigurationReferenceNode;
         PrepareUnsubscribe(request.AttributeName, node);
@@ -247,7 +247,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
             new Tuple<IConfigurationPublishing, object>(request.PublishCallback, request.PublishState),
             request.KeepAliveIntervalSeconds);
 
-        AsyncResult<SubscribeResult2> asyncResult = new AsyncResult<SubscribeResult2>(callback, state);
+        AsyncResult<StatusEntry> asyncResult = new AsyncResult<StatusEntry>(callback, state);
         var info = Tuple.Create(asyncResult, refNode, valueAttributeSpecifier);
 
 
@@ -268,12 +268,12 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
         {
             // As in the read path, a malformed state is handled only by the outer catch, and the
             // completion is then never signalled.
-            var info = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>)asyncResult.AsyncState;
+            var info = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueAttributeSpecifier>)asyncResult.AsyncState;
             var completionEvent = info.Item1;
             var refNode = info.Item2;
             var subscribeValueAttributeSpecifier = info.Item3;
 
-            var theResult = new SubscribeResult2();
+            var theResult = new StatusEntry();
             try
             {
                 var result = ((IConfigurationNode)refNode).ConfigurationManager.EndSubscribeValueAttribute(asyncResult);
@@ -295,7 +295,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                     // Add to our subscription list
                     if (((ConfigurationSubscriptions)mCache).TryAddSubscription(subscription, new Action<ISubscribedNode>(Publish)))
                     {
-                        var subscriptionIds = new SubscriptionIdList()
+                        var subscriptionIds = new SubscriptionSet()
                         {
                             SubscriptionIds = new List<SubscriptionId> { result.SubscriptionId }
                         };
@@ -303,7 +303,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
 
                         theResult.Status = new Status(null, default(StatusType), result.Status, true);
 
-                        theResult.OutBoundSubscription = new WriteRequest()
+                        theResult.OutBoundSubscription = new OperationState()
                         {
                             ResultItem = subscriptionIds,
                             PublishHandler = publishHandler
@@ -320,7 +320,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
             {
                 // Any exception discards a partially filled result, so the caller receives no
                 // outbound subscription and an Unknown status.
-                theResult = new SubscribeResult2();
+                theResult = new StatusEntry();
                 theResult.Status = new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false);
                 theResult.OutBoundSubscription = null;
 
@@ -357,7 +357,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// <param name="callback">Async Callback</param>
     /// <param name="state">Publish state</param>
     /// <returns>continuation</returns>
-    public override IAsyncResult BeginUnsubscribe2(INode node, string attributeName, WriteRequest outBoundSubscription, CallContext context, AsyncCallback callback, object state)
+    public override IAsyncResult BeginUnsubscribe2(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
     {
         // An outbound subscription from this provider always carries exactly one subscription id,
         // as built in SubscribeCallback. Any other count is rejected synchronously before
@@ -379,7 +379,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
 
         UnsubscribeSpecifier unsubscribeSpecifier = new UnsubscribeSpecifier(subs.First(), context);
 
-        AsyncResult<WriteResult> asyncResult = new AsyncResult<WriteResult>(callback, state);
+        AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
         var info = Tuple.Create(asyncResult, theNode, theRefNode);
         theNode.ConfigurationManager.BeginUnsubscribe(unsubscribeSpecifier, UnsubscribeCallback, info);
 
@@ -397,12 +397,12 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
         try
         {
 
-            var info = (Tuple<AsyncResult<WriteResult>, IConfigurationNode, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var info = (Tuple<AsyncResult<StatusHolder>, IConfigurationNode, IConfigurationReferenceNode>)asyncResult.AsyncState;
             var completionEvent = info.Item1;
             var theNode = info.Item2; 
             var refNode = info.Item3;
 
-            var theSubscriptionResult = new WriteResult();
+            var theSubscriptionResult = new StatusHolder();
             // The status defaults to Unknown, so if EndUnsubscribe throws, the caller still gets a
             // completed result showing failure.
             theSubscriptionResult.Status = new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false);

@@ -19,7 +19,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 /// written, subscribed to and unsubscribed from asynchronously, in scaled or unscaled form
 /// depending on IsUnscaled. Device failures are logged and returned as statuses.
 /// </summary>
-public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IAttributeReader
+public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISubscriptionProvider
 {
     private readonly IPublishHandlerFactory publishHandlerFactory;
     private readonly ILogger logger;
@@ -62,29 +62,29 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
     {
         // A list passed in is used as is. Any other sequence is enumerated once into a list, so
         // the count and the first element read the same items.
-        var attributesToRead = internalReadSpecifier.AttributesToRead as IList<string> ?? internalReadSpecifier.AttributesToRead.ToList();
+        var attributesToRead = internalReadSpecifier.AttributeNames as IList<string> ?? internalReadSpecifier.AttributeNames.ToList();
         // Exactly one attribute is allowed. An empty request throws here, and so does a request
         // that names "Value" twice.
         if (attributesToRead.Count() != 1)
         {
             throw new ArgumentException("Invalid attribute count requested.  This provider only supports one attribute Value.");
         }
-        ValidateAttributeName(attributesToRead.First(), internalReadSpecifier.SourceNode);
+        ValidateAttributeName(attributesToRead.First(), internalReadSpecifier.Node);
         // A source node that does not implement IConfigurationReferenceNode throws
         // InvalidCastException here, before any device call is made.
-        var nodeReferenceValueVariable = (IConfigurationReferenceNode) internalReadSpecifier.SourceNode;
+        var nodeReferenceValueVariable = (IConfigurationReferenceNode) internalReadSpecifier.Node;
         var result = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
         // The result and the node travel through AsyncState, because ReadCallback is shared and
         // has no other way to find them.
         var resultTuple = new Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>(result, nodeReferenceValueVariable);
-        var getValueSpec = new GetValueSpecifier(nodeReferenceValueVariable.ConfigurationReference.Identifier, nodeReferenceValueVariable.Context, internalReadSpecifier.ContextId);
+        var getValueSpec = new GetValueSpecifier(nodeReferenceValueVariable.ConfigurationReference.Identifier, nodeReferenceValueVariable.WorkspaceHandle, internalReadSpecifier.CallContext);
 
         if (IsUnscaled)
         {
-            nodeReferenceValueVariable.Device.BeginGetUnscaledValue(getValueSpec, ReadCallback, resultTuple);
+            nodeReferenceValueVariable.ConfigurationManager.BeginGetUnscaledValue(getValueSpec, ReadCallback, resultTuple);
             return result;
         }
-        nodeReferenceValueVariable.Device.BeginGetValue(getValueSpec, ReadCallback, resultTuple);
+        nodeReferenceValueVariable.ConfigurationManager.BeginGetValue(getValueSpec, ReadCallback, resultTuple);
         return result;
     }
 
@@ -100,7 +100,7 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
 
             try
             {
-                var getValueResult = nodeReferenceValueVariable.Device.EndGetValue(asyncResult);
+                var getValueResult = nodeReferenceValueVariable.ConfigurationManager.EndGetValue(asyncResult);
                 if (getValueResult.Status.IsSuccessful)
                 {
                     attributeReadResults.Add(new AttributeReadResult
@@ -155,39 +155,39 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
         return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginWriteAttributes(IAttributeWriteSpecifier dataAccessValueRecord, AsyncCallback callback, object state)
+    public IAsyncResult BeginWriteAttribute(NodeRequest dataAccessValueRecord, AsyncCallback callback, object state)
     {
-        ValidateAttributeName(dataAccessValueRecord.AttributeName, dataAccessValueRecord.SourceNode);
+        ValidateAttributeName(dataAccessValueRecord.GetName(), dataAccessValueRecord.GetNode());
         // A source node that does not implement IConfigurationReferenceNode throws
         // InvalidCastException here, before any device call is made.
-        var nodeReferenceValueVariable = (IConfigurationReferenceNode)dataAccessValueRecord.SourceNode;
-        // Outside the session workspace, a write is accepted only while the node's device is
+        var nodeReferenceValueVariable = (IConfigurationReferenceNode)dataAccessValueRecord.GetNode();
+        // Outside the edit workspace, a write is accepted only while the node's device is
         // locked. The lock check comes before the user check, so an unlocked device is reported as
         // "not locked" rather than as a user mismatch. Both checks throw synchronously from Begin,
         // so no asynchronous result is created and the callback never runs.
-        if (nodeReferenceValueVariable.Context.WorkspaceId != WorkspaceIdentifier.WorkspaceId.SessionWorkspace && !((LockableNode)nodeReferenceValueVariable.NodeDataAccess).LockStatus.IsLocked)
+        if (nodeReferenceValueVariable.WorkspaceHandle.WorkspaceId != Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit && !nodeReferenceValueVariable.AccessControlNode.GetLockStatus().IsLocked)
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidOperation, StatusType.Bad, false),
-                $"Cannot edit Attribute {dataAccessValueRecord.AttributeName} , device is not locked ");
+                $"Cannot edit Attribute {dataAccessValueRecord.GetName()} , device is not locked ");
         }
         // The caller's user context must equal the context that holds the lock. Writes inside the
-        // session workspace skip both checks.
-        if (nodeReferenceValueVariable.Context.WorkspaceId != WorkspaceIdentifier.WorkspaceId.SessionWorkspace && !dataAccessValueRecord.CallContext.UserContext.IsEqual(((LockableNode)nodeReferenceValueVariable.NodeDataAccess).LockStatus.UserContext))
+        // edit workspace skip both checks.
+        if (nodeReferenceValueVariable.WorkspaceHandle.WorkspaceId != Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit && !dataAccessValueRecord.GetCallContext().UserContext.IsEqual(nodeReferenceValueVariable.AccessControlNode.GetLockStatus().UserContext))
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidOperation, StatusType.Bad, false),
-                $"Cannot edit Attribute {dataAccessValueRecord.AttributeName} , UserContext is invalid");
+                $"Cannot edit Attribute {dataAccessValueRecord.GetName()} , UserContext is invalid");
         }
         var setValueSpec = new SetValueSpecifier(nodeReferenceValueVariable.ConfigurationReference.Identifier,
-            dataAccessValueRecord.Value, nodeReferenceValueVariable.Context, dataAccessValueRecord.CallContext);
+            dataAccessValueRecord.GetPayload(), nodeReferenceValueVariable.WorkspaceHandle, dataAccessValueRecord.GetCallContext());
         var result = new AsyncResult<AttributeWriteResult>(callback, state);
         var resultTuple = new Tuple<AsyncResult<AttributeWriteResult>, IConfigurationReferenceNode>(result, nodeReferenceValueVariable);
 
         if (IsUnscaled)
         {
-            nodeReferenceValueVariable.Device.BeginSetUnscaledValue(setValueSpec, WriteCallback, resultTuple);
+            nodeReferenceValueVariable.ConfigurationManager.BeginSetUnscaledValue(setValueSpec, WriteCallback, resultTuple);
             return result;
         }
-        nodeReferenceValueVariable.Device.BeginSetValue(setValueSpec, WriteCallback, resultTuple);
+        nodeReferenceValueVariable.ConfigurationManager.BeginSetValue(setValueSpec, WriteCallback, resultTuple);
         return result;
     }
 
@@ -205,17 +205,18 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
             try
             {
                 // The End call must match the Begin call that was chosen by IsUnscaled.
-                var setValueResult = IsUnscaled ? nodeReferenceValueVariable.Device.EndSetUnscaledValue(asyncResult) : nodeReferenceValueVariable.Device.EndSetValue(asyncResult);
+                var setValueResult = IsUnscaled ? nodeReferenceValueVariable.ConfigurationManager.EndSetUnscaledValue(asyncResult) : nodeReferenceValueVariable.ConfigurationManager.EndSetValue(asyncResult);
 
 
-                // Only a successful status is copied into the result. The exception path below
-                // sets Bad explicitly.
+                // The device status is copied into the result, and a failure is logged. The
+                // exception path below sets Bad explicitly.
                 if (setValueResult.Status.IsSuccessful)
                 {
                     attributeWriteResult.Status = setValueResult.Status;
                 }
                 else
                 {
+                    attributeWriteResult.Status = setValueResult.Status;
                     var logEntry = new LogEntry("Failed to Write Value.",
                         AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                     logEntry.ExtendedProperties.Add("Status", setValueResult.Status);
@@ -249,33 +250,33 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
         }
     }
 
-    public AttributeWriteResult EndWriteAttributes(IAsyncResult asyncResult)
+    public AttributeWriteResult EndWriteAttribute(IAsyncResult asyncResult)
     {
         return ((AsyncResult<AttributeWriteResult>) asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginSubscribeValue(INode sourceNode, SubscribeRequest valueChangedInboundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode sourceNode, NodeConfiguration valueChangedInboundSubscription, AsyncCallback callback, object state)
     {
-        ValidateAttributeName(valueChangedInboundSubscription.AttributeName, sourceNode);
+        ValidateAttributeName(valueChangedInboundSubscription.GetNodeAttribute(), sourceNode);
         // A source node that does not implement IConfigurationReferenceNode throws
         // InvalidCastException here, before any device call is made.
         IConfigurationReferenceNode nodeReferenceValueVariable = (IConfigurationReferenceNode) sourceNode;
-        var subscriptionSpec = new SubscribeValueSpecifier(valueChangedInboundSubscription.SubscriptionType, nodeReferenceValueVariable.ConfigurationReference.Identifier,
-            nodeReferenceValueVariable.Context, valueChangedInboundSubscription.RateExpected,
- valueChangedInboundSubscription.ReportingThreshold, valueChangedInboundSubscription.Value, valueChangedInboundSubscription.Deadband);
+        var subscriptionSpec = new SubscribeValueSpecifier(valueChangedInboundSubscription.GetSystemId(), nodeReferenceValueVariable.ConfigurationReference.Identifier,
+            nodeReferenceValueVariable.WorkspaceHandle, valueChangedInboundSubscription.GetIndex(),
+ valueChangedInboundSubscription.GetPublishing(), valueChangedInboundSubscription.GetTag(), valueChangedInboundSubscription.GetCallContext());
 
-        var result = new AsyncResult<SubscribeResult2>(callback, state);
+        var result = new AsyncResult<StatusEntry>(callback, state);
         // The specifier is carried along so that the callback can reach its Context when it
         // creates the publish handler.
-        var resultTuple = new Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeValueSpecifier>(result, nodeReferenceValueVariable, subscriptionSpec);
+        var resultTuple = new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueSpecifier>(result, nodeReferenceValueVariable, subscriptionSpec);
 
 
         if (IsUnscaled)
         {
-            nodeReferenceValueVariable.Device.BeginSubscribeUnscaledValue(subscriptionSpec, SubscribeCallback, resultTuple);
+            nodeReferenceValueVariable.ConfigurationManager.BeginSubscribeUnscaledValue(subscriptionSpec, SubscribeCallback, resultTuple);
             return result;
         }
-        nodeReferenceValueVariable.Device.BeginSubscribeValue(subscriptionSpec, SubscribeCallback, resultTuple);
+        nodeReferenceValueVariable.ConfigurationManager.BeginSubscribeValue(subscriptionSpec, SubscribeCallback, resultTuple);
         return result;
 
     }
@@ -284,46 +285,46 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeValueSpecifier>)asyncResult.AsyncState;
+            var attributeValueResult = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueSpecifier>)asyncResult.AsyncState;
             var result = attributeValueResult.Item1;
             var nodeReferenceValueVariable = attributeValueResult.Item2;
-            SubscribeResult2 subscribeValueResult;
+            StatusEntry subscribeValueResult;
 
             try
             {
                 // The End call must match the Begin call that was chosen by IsUnscaled in
                 // BeginSubscribeValue.
-                var subscribeResult = IsUnscaled ? nodeReferenceValueVariable.Device.EndSubscribeUnscaledValue(asyncResult) : nodeReferenceValueVariable.Device.EndSubscribeValue(asyncResult);
+                var subscribeResult = IsUnscaled ? nodeReferenceValueVariable.ConfigurationManager.EndSubscribeUnscaledValue(asyncResult) : nodeReferenceValueVariable.ConfigurationManager.EndSubscribeValue(asyncResult);
 
 
                 if (subscribeResult.Status.IsSuccessful)
                 {
                     // The single subscription id from the device is returned to the caller inside
-                    // the additions. BeginSubscribeNotification later reads it back from
-                    // additions.Read to unsubscribe.
-                    var read = new SubscriptionIdList();
-                    read.AddSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
+                    // the additions. BeginUnsubscribe later reads it back from
+                    // additions.GetResponse() to unsubscribe.
+                    var read = new SubscriptionSet();
+                    read.SetSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
                     // The handler is created for the context captured in the subscribe specifier,
                     // which is why the specifier travels in the tuple as Item3.
                     var handler =
-                        publishHandlerFactory.Create(typeof(PublishHandler), attributeValueResult.Item3.Context);
-                    var value = new SubscribeResult2();
+                        publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), attributeValueResult.Item3.Context);
+                    var value = new StatusEntry();
                     // As in UnSubscribeCallback, a successful device status is wrapped rather than
                     // copied.
                     value.SetStatus(new Status(null, StatusType.Bad, subscribeResult.Status, true));
-                    var additions = new WriteRequest();
-                    additions.SetRead(read);
-                    additions.SetPublishHandler(handler);
-                    value.SetAdditions(additions);
+                    var additions = new OperationState();
+                    additions.SetResponse(read);
+                    additions.SetRequest(handler);
+                    value.SetState(additions);
                     subscribeValueResult = value;
                 }
                 else
                 {
-                    var operationResult2 = new SubscribeResult2();
+                    var operationResult2 = new StatusEntry();
                     operationResult2.SetStatus(subscribeResult.Status);
                     // On failure no additions are returned, so the caller has no subscription id
                     // to unsubscribe.
-                    operationResult2.SetAdditions(null);
+                    operationResult2.SetState(null);
                     subscribeValueResult = operationResult2;
                     var logEntry = new LogEntry("Failed to Subscribe Value.",
                         AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
@@ -337,9 +338,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
             {
                 // An exception is turned into a Bad status with no additions, so EndSubscribeValue
                 // returns that status instead of rethrowing.
-                var operationResult = new SubscribeResult2();
+                var operationResult = new StatusEntry();
                 operationResult.SetStatus(new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Bad, false));
-                operationResult.SetAdditions(null);
+                operationResult.SetState(null);
                 subscribeValueResult = operationResult;
                 var logEntry = new LogEntry("Exception subscribing to Value",
                     AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
@@ -361,16 +362,16 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
         }
     }
 
-    public SubscribeResult2 EndSubscribeValue(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<SubscribeResult2>) asyncResult).EndInvoke();
+        return ((AsyncResult<StatusEntry>) asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginSubscribeNotification(INode sourceNode, string propertyName, WriteRequest additions, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode sourceNode, string propertyName, OperationState additions, CallContext callContext, AsyncCallback callback, object state)
     {
         // The ids are enumerated into a list before the attribute name is validated, so a null
         // Read in additions fails here first.
-        var outBoundSubscription = additions.Read.SubscriptionIds.ToList();
+        var outBoundSubscription = additions.GetResponse().GetSubscriptionIds().ToList();
         ValidateAttributeName(propertyName, sourceNode);
 
         // Unsubscribe handles exactly one subscription id, matching the single id that
@@ -382,10 +383,10 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
         }
         IConfigurationReferenceNode nodeReferenceValueVariable = (IConfigurationReferenceNode)sourceNode;
         var unSubscribeSpec = new UnsubscribeSpecifier(outBoundSubscription.First(), callContext);
-        var result = new AsyncResult<WriteResult>(callback, state);
-        var resultTuple = new Tuple<AsyncResult<WriteResult>, IConfigurationReferenceNode>(result, nodeReferenceValueVariable);
+        var result = new AsyncResult<StatusHolder>(callback, state);
+        var resultTuple = new Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>(result, nodeReferenceValueVariable);
 
-        nodeReferenceValueVariable.Device.BeginUnsubscribe(unSubscribeSpec, UnSubscribeCallback, resultTuple);
+        nodeReferenceValueVariable.ConfigurationManager.BeginUnsubscribe(unSubscribeSpec, UnSubscribeCallback, resultTuple);
 
         return result;
     }
@@ -394,16 +395,16 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<WriteResult>, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var attributeValueResult = (Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>)asyncResult.AsyncState;
             var result = attributeValueResult.Item1;
             var nodeReferenceValueVariable = attributeValueResult.Item2;
-            var operationResult = new WriteResult();
+            var operationResult = new StatusHolder();
             // Starts as Bad so that if EndUnsubscribe throws, the completed result still reports a
             // failure. The catch below therefore sets no status of its own.
             operationResult.SetStatus(new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Bad, false));
             try
             {
-                var unsubscribeResult = nodeReferenceValueVariable.Device.EndUnsubscribe(asyncResult);
+                var unsubscribeResult = nodeReferenceValueVariable.ConfigurationManager.EndUnsubscribe(asyncResult);
 
 
                 if (unsubscribeResult.Status.IsSuccessful)
@@ -439,9 +440,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeReader2, IA
         }
     }
 
-    public WriteResult EndSubscribeNotification(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
-        return ((AsyncResult<WriteResult>)asyncResult).EndInvoke();
+        return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
 
 

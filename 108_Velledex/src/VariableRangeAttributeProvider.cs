@@ -22,19 +22,19 @@ public class VariableRangeAttributeProvider : ConfigurationAttributeProvider
         StringToEnumAttributeMapping.Add("Label", AttributeNameEnum.Label);
         StringToEnumAttributeMapping.Add("Help", AttributeNameEnum.Help);
         // MaxValue and MinValue map to Vmax and Vmin.
-        StringToEnumAttributeMapping.Add("MaxValue", AttributeNameEnum.Vmax);
-        StringToEnumAttributeMapping.Add("MinValue", AttributeNameEnum.Vmin);
+        StringToEnumAttributeMapping.Add("MaxValue", AttributeNameEnum.MaxValue);
+        StringToEnumAttributeMapping.Add("MinValue", AttributeNameEnum.MinValue);
         StringToEnumAttributeMapping.Add("Units", AttributeNameEnum.Units);
-        StringToEnumAttributeMapping.Add("Scaling", AttributeNameEnum.Vscal);
+        StringToEnumAttributeMapping.Add("Scaling", AttributeNameEnum.Scaling);
         StringToEnumAttributeMapping.Add("ItemId", AttributeNameEnum.ItemId);
 
         // Reverse of the seven forward pairs. The two maps must list the same pairs.
         EnumToStringAttributeMapping.Add(AttributeNameEnum.Label, "Label");
         EnumToStringAttributeMapping.Add(AttributeNameEnum.Help, "Help");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vmax, "MaxValue");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vmin, "MinValue");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.MaxValue, "MaxValue");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.MinValue, "MinValue");
         EnumToStringAttributeMapping.Add(AttributeNameEnum.Units, "Units");
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.Vscal, "Scaling");
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.Scaling, "Scaling");
         EnumToStringAttributeMapping.Add(AttributeNameEnum.ItemId, "ItemId");
     }
 }

@@ -6,14 +6,15 @@ using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.References;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 
 public class VariableReferenceProvider : IReferenceProvider
 {
 	#region Method Implement from IReferenceProviderManager
-	private readonly IUidContext IndexNode;
+	private readonly IReferenceStore IndexNode;
 
-	public VariableReferenceProvider(IUidContext indexNode)
+	public VariableReferenceProvider(IReferenceStore indexNode)
 	{
 		IndexNode = indexNode;
 	}
@@ -21,24 +22,24 @@ public class VariableReferenceProvider : IReferenceProvider
 	/// <summary>
 	/// Resolves a single browse name to a variable reference. The default status is a successful
 	/// "not found" result, so a missing member or a non-variable item is not treated as an error.
-	/// The cast requires the source node to be an IActionTypeProvider.
+	/// The cast requires the source node to be an IConfigurationNode.
 	/// </summary>
 	public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
 	{
 		validRefInfo = null;
-		IActionTypeProvider provider = (IActionTypeProvider)sourceNode;
+		IConfigurationNode provider = (IConfigurationNode)sourceNode;
 		Status status = new Status(StatusCodes.InformationModelStatus.ReferenceNotFound, StatusType.Success, false);
-		BookmarkEntry entry = default(BookmarkEntry);
-		if (IndexNode.TryGetBlockMemberNode(sourceNode.Identifier, targetBrowseName, ref entry))
+		NamedItem entry = default(NamedItem);
+		if (IndexNode.TryGetReference(sourceNode.NodeId, targetBrowseName, out entry))
 		{
 			MemberReferenceItem memberItem = entry as MemberReferenceItem;
-			if (memberItem != null && memberItem.Values.DdItem is Variable)
+			if (memberItem != null && memberItem.Item.DdItem is Variable)
 			{
 				VariableTypeEnum variableType;
-				status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationNode, memberItem.ID, memberItem.Values, callContext, out variableType);
+				status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationManager, memberItem.WorkspaceHandle, memberItem.Item, callContext, out variableType);
 				if (status.IsSuccessful)
 				{
-					status = VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Values, provider.ConfigurationNode, provider.ID, memberItem.ID, ((BookmarkEntry)memberItem).BlockInstance, memberItem.BlockID, memberItem.BlockItemName, memberItem.ItemName, typeof(HasComponentPrivate), variableType, out validRefInfo);
+					status = VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Item, provider.ConfigurationManager, provider.AccessControlNode, memberItem.WorkspaceHandle, ((BookmarkEntry)memberItem).BrowseName, memberItem.Viewable, memberItem.Editable, memberItem.ExpandedRecursively, typeof(HasComponentPrivate), variableType, out validRefInfo);
 				}
 			}
 		}
@@ -52,25 +53,25 @@ public class VariableReferenceProvider : IReferenceProvider
 	/// </summary>
 	public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
 	{
-		IActionTypeProvider provider = (IActionTypeProvider)sourceNode;
+		IConfigurationNode provider = (IConfigurationNode)sourceNode;
 		List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
-		foreach (BookmarkEntry entry in IndexNode.GetBlockMemberNodes(sourceNode.Identifier))
+		foreach (NamedItem entry in IndexNode.GetReferencesById(sourceNode.NodeId))
 		{
 			MemberReferenceItem memberItem = entry as MemberReferenceItem;
-			if (memberItem == null || !(memberItem.Values.DdItem is Variable))
+			if (memberItem == null || !(memberItem.Item.DdItem is Variable))
 			{
 				continue;
 			}
 
 			VariableTypeEnum variableType;
-			Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationNode, memberItem.ID, memberItem.Values, callContext, out variableType);
+			Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(provider.ConfigurationManager, memberItem.WorkspaceHandle, memberItem.Item, callContext, out variableType);
 			if (!status.IsSuccessful)
 			{
 				throw new StatusException(status, "Unable to read VariableType Attribute");
 			}
 
 			ReferenceInfo referenceInfo;
-			if (!VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Values, provider.ConfigurationNode, provider.ID, memberItem.ID, ((BookmarkEntry)memberItem).BlockInstance, memberItem.BlockID, memberItem.BlockItemName, memberItem.ItemName, typeof(HasComponentPrivate), variableType, out referenceInfo).IsSuccessful)
+			if (!VariableReferenceProviderUtility.TryBuildVariableReference(memberItem.Item, provider.ConfigurationManager, provider.AccessControlNode, memberItem.WorkspaceHandle, ((BookmarkEntry)memberItem).BrowseName, memberItem.Viewable, memberItem.Editable, memberItem.ExpandedRecursively, typeof(HasComponentPrivate), variableType, out referenceInfo).IsSuccessful)
 			{
 				continue;
 			}

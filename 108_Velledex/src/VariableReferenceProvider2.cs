@@ -17,10 +17,10 @@ public class VariableReferenceProvider2 : IReferenceProvider
     #region Data
 
     /// <summary>
-    /// Lookup of reference bookmarks by source node Guid; shared by single-name and full browse
+    /// Lookup of reference bookmarks by source node id; shared by single-name and full browse
     /// paths.
     /// </summary>
-    private readonly IUidContext cache;
+    private readonly IReferenceStore cache;
 
     #endregion
 
@@ -28,7 +28,7 @@ public class VariableReferenceProvider2 : IReferenceProvider
     /// Construct the variable reference provider
     /// </summary>
     /// <param name="cache">the context that knows of all valid references available</param>
-    public VariableReferenceProvider2(IUidContext cache)
+    public VariableReferenceProvider2(IReferenceStore cache)
     {
         this.cache = cache;
     }
@@ -41,9 +41,9 @@ public class VariableReferenceProvider2 : IReferenceProvider
         // Starts as BrowseNameInvalid so every early return below reports an unknown or non-member
         // browse name.
         Status status = new Status(StatusCodes.InformationModelStatus.BrowseNameInvalid);
-        BookmarkEntry bookmark = null;
+        NamedItem bookmark = null;
 
-        if (!cache.TryGetReferenceWithBrowseName(sourceNode.Guid, targetBrowseName, ref bookmark))
+        if (!cache.TryGetReference(sourceNode.NodeId, targetBrowseName, out bookmark))
         {
             return status;
         }
@@ -67,8 +67,8 @@ public class VariableReferenceProvider2 : IReferenceProvider
         {
             // For Variable items the type comes from the device's VariableType attribute, and a
             // failed read replaces the status.
-            status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(sourceConfigurationNode.FdiId,
-                                                                                  sourceConfigurationNode.ApplicationSideSharedState,
+            status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(sourceConfigurationNode.ConfigurationManager,
+                                                                                  sourceConfigurationNode.WorkspaceHandle,
                                                                                   memberItem.Item,
                                                                                   callContext,
                                                                                   out variableType);
@@ -79,17 +79,17 @@ public class VariableReferenceProvider2 : IReferenceProvider
             return status;
         }
 
-        // This path passes the member's DefaultValue, where the full listing passes the node's
-        // shared state in the same position.
+        // This path passes the member's workspace handle, where the full listing passes the node's
+        // workspace handle in the same position.
         return VariableReferenceProviderUtility.TryBuildVariableReference(
             memberItem.Item,
-            sourceConfigurationNode.FdiId,
-            sourceConfigurationNode.PackageModule,
-            memberItem.DefaultValue,
-            memberItem.Guid,
-            memberItem.OptionalData,
+            sourceConfigurationNode.ConfigurationManager,
+            sourceConfigurationNode.AccessControlNode,
+            memberItem.WorkspaceHandle,
             memberItem.BrowseName,
-            memberItem.DisplayName,
+            memberItem.Viewable,
+            memberItem.Editable,
+            memberItem.ExpandedRecursively,
             typeof(HasComponentPrivate),
             variableType,
             out validRefInfo);
@@ -102,7 +102,7 @@ public class VariableReferenceProvider2 : IReferenceProvider
         IConfigurationNode sourceConfigurationNode = (IConfigurationNode)sourceNode;
         List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
 
-        foreach (var bookmark in cache.GetAllReferences(sourceNode.Guid))
+        foreach (var bookmark in cache.GetReferencesById(sourceNode.NodeId))
         {
             // Bookmarks of other kinds are skipped silently rather than failing the whole listing.
             if (bookmark is MemberReferenceItem memberItem)
@@ -118,8 +118,8 @@ public class VariableReferenceProvider2 : IReferenceProvider
                 }
                 else if (memberItem.Item.DdItem is Variable)
                 {
-                    Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(sourceConfigurationNode.FdiId,
-                                                                                                 sourceConfigurationNode.ApplicationSideSharedState,
+                    Status status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(sourceConfigurationNode.ConfigurationManager,
+                                                                                                 sourceConfigurationNode.WorkspaceHandle,
                                                                                                  memberItem.Item,
                                                                                                  callContext,
                                                                                                  out variableType);
@@ -137,13 +137,13 @@ public class VariableReferenceProvider2 : IReferenceProvider
                 {
                     Status buildStatus = VariableReferenceProviderUtility.TryBuildVariableReference(
                         memberItem.Item,
-                        sourceConfigurationNode.FdiId,
-                        sourceConfigurationNode.PackageModule,
-                        sourceConfigurationNode.ApplicationSideSharedState,
-                        memberItem.Guid,
-                        memberItem.OptionalData,
+                        sourceConfigurationNode.ConfigurationManager,
+                        sourceConfigurationNode.AccessControlNode,
+                        sourceConfigurationNode.WorkspaceHandle,
                         memberItem.BrowseName,
-                        memberItem.DisplayName,
+                        memberItem.Viewable,
+                        memberItem.Editable,
+                        memberItem.ExpandedRecursively,
                         typeof(HasComponentPrivate),
                         variableType,
                         out ReferenceInfo referenceInfo);

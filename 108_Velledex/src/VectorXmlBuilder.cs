@@ -77,8 +77,8 @@ public class VectorXmlBuilder: IElementWriter
         vector.Add(valuesElement);
 
         // create nodes for the iterated references
-        using (var iteratedReferences = nodeFactory.FilterReferences(vectorReference.VectorItems, context.UidNode(),
-                                                                     context.CallContext()).GetEnumerator())
+        using (var iteratedReferences = nodeFactory.FilterReferences(vectorReference.VectorItems, context.UidNode,
+                                                                     context.CallContext).GetEnumerator())
         {
             while(iteratedReferences.MoveNext())
             {
@@ -100,7 +100,7 @@ public class VectorXmlBuilder: IElementWriter
                                         iteratedItem.DdItem.GetType(), reference.DdItem.GetType()),
                                          new List<string> { "General", "Information Model" }, null,
                                          System.Diagnostics.TraceEventType.Error);
-                    logEntry.ExtendedProperties.Add("Node", context.UidNode());
+                    logEntry.ExtendedProperties.Add("Node", context.UidNode);
                     logEntry.ExtendedProperties.Add("Status", vectorStatus);
                     logger.Log(logEntry);
 

@@ -17,7 +17,7 @@ public class ViewMaxAttributeProvider : WritableAttributeProvider
     {
         // GetWritableAttributes returns the forward map's keys, so this entry makes "ViewMax" the
         // one writable name.
-        StringToEnumAttributeMapping.Add("ViewMax", AttributeNameEnum.VviewMax);
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.VviewMax, "ViewMax");
+        StringToEnumAttributeMapping.Add("ViewMax", AttributeNameEnum.ViewMax);
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ViewMax, "ViewMax");
     }
 }

@@ -17,7 +17,7 @@ public class ViewMinAttributeProvider : WritableAttributeProvider
     {
         // GetWritableAttributes returns the forward map's keys, so this entry makes "ViewMin" the
         // one writable name.
-        StringToEnumAttributeMapping.Add("ViewMin", AttributeNameEnum.VviewMin);
-        EnumToStringAttributeMapping.Add(AttributeNameEnum.VviewMin, "ViewMin");
+        StringToEnumAttributeMapping.Add("ViewMin", AttributeNameEnum.ViewMin);
+        EnumToStringAttributeMapping.Add(AttributeNameEnum.ViewMin, "ViewMin");
     }
 }

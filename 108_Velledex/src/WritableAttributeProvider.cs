@@ -12,7 +12,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Business logic for attributes that can be written back to the configuration
 /// </summary>
-public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttributeReader2
+public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttributeWriter
 {
     /// <summary>
     /// Constructor
@@ -35,38 +35,38 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
         return StringToEnumAttributeMapping.Keys;
     }
 
-    public IAsyncResult BeginWriteAttribute(IAttributeWriteSpecifier internalWriteSpecifier, AsyncCallback callback, object state)
+    public IAsyncResult BeginWriteAttribute(NodeRequest internalWriteSpecifier, AsyncCallback callback, object state)
     {
         // Assumes the node is an IConfigurationReferenceNode. A different node type fails here,
         // before any write is started.
         var configurationReferenceNode = (IConfigurationReferenceNode) internalWriteSpecifier.GetNode();
         var result = new AsyncResult<AttributeWriteResult>(callback, state);
-        var attributeName = internalWriteSpecifier.GetAttributeName();
+        var attributeName = internalWriteSpecifier.GetName();
         // Validation runs before the name is looked up in the forward map below.
-        this.ValidateAttributeName(attributeName, configurationReferenceNode);
+        this.PrepareUnsubscribe(attributeName, configurationReferenceNode);
         var setAttributeSpecifier = new SetAttributeSpecifier(
-            configurationReferenceNode.GetNodeIdentification().Identifier,
-            configurationReferenceNode.GetRootToNodeName(),
+            configurationReferenceNode.ConfigurationReference.Identifier,
+            configurationReferenceNode.WorkspaceHandle,
             new AttributeSpecifier(StringToEnumAttributeMapping[attributeName]),
-            internalWriteSpecifier.GetValue(),
-            internalWriteSpecifier.GetServiceContext());
+            internalWriteSpecifier.GetPayload(),
+            internalWriteSpecifier.GetCallContext());
         // The callback takes the pending result and the write specifier back out of this state
         // object.
-        var state1 = new WriteOperationState();
-        state1.SetResult((object)result);
-        state1.SetCustomStateObject((object)internalWriteSpecifier);
-        configurationReferenceNode.GetConfigurationProvider().BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
+        var state1 = new ObjectPair();
+        state1.SetPrimary((object)result);
+        state1.SetSecondary((object)internalWriteSpecifier);
+        configurationReferenceNode.ConfigurationManager.BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
         {
-            var state2 = (WriteOperationState) asyncResult.AsyncState;
-            var internalWriteSpecifier1 = (IAttributeWriteSpecifier) state2.GetCustomStateObject();
+            var state2 = (ObjectPair) asyncResult.AsyncState;
+            var internalWriteSpecifier1 = (NodeRequest) state2.GetSecondary();
             var configurationReferenceNode1 =
                 (IConfigurationReferenceNode)internalWriteSpecifier1.GetNode();
             // The configuration status is passed through unchanged as the write result's status.
-            var setAttributeResult = configurationReferenceNode1.GetConfigurationProvider().EndSetAttribute(asyncResult);
+            var setAttributeResult = configurationReferenceNode1.ConfigurationManager.EndSetAttribute(asyncResult);
             var attributeWriteResult = new AttributeWriteResult();
-            attributeWriteResult.AttributeName = internalWriteSpecifier1.GetAttributeName();
+            attributeWriteResult.AttributeName = internalWriteSpecifier1.GetName();
             attributeWriteResult.Status = setAttributeResult.Status;
-            ((AsyncResult<AttributeWriteResult>) state2.GetResult()).SetAsCompleted(attributeWriteResult,
+            ((AsyncResult<AttributeWriteResult>) state2.GetPrimary()).SetAsCompleted(attributeWriteResult,
                 null, false);
         }), state1);
         // May be returned while the configuration write is still pending. The callback completes

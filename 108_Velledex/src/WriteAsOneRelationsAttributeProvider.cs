@@ -32,7 +32,7 @@ public class WriteAsOneRelationsAttributeProvider : IAttributeProvider
 	public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
 	{
 		// Throws ArgumentException unless exactly the one name WriteAsOneRelations is requested.
-		ValidateAttributeName(internalReadSpecifier.AttributeName, internalReadSpecifier.Node);
+		ValidateAttributeName(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node);
 
 		IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
 

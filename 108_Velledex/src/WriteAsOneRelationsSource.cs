@@ -13,9 +13,9 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public class WriteAsOneRelationsSource : IWriteRelationProvider
 {
-	private readonly IUidContext _uidContext;
+	private readonly IReferenceStore _uidContext;
 
-	public WriteAsOneRelationsSource(IUidContext uidContext)
+	public WriteAsOneRelationsSource(IReferenceStore uidContext)
 	{
 		_uidContext = uidContext;
 	}
@@ -27,13 +27,13 @@ public class WriteAsOneRelationsSource : IWriteRelationProvider
 		// Each child is one write-as-one group; its own children are the members of that group.
 		foreach (var child in children)
 		{
-			var status = ConfigurationSynchronousWrapper.TryGetChildren(referenceNode, callContext, child, AttributeKeyword.WriteAsOne, out var childrenReferences);
+			var status = ConfigurationSynchronousWrapper.TryGetChildren(referenceNode, callContext, child, AttributeKeyword.WriteAsOneItems, out var childrenReferences);
 			if (!status.IsSuccessful)
 			{
 				// One failed lookup aborts the whole read; relations already collected are
 				// dropped.
 				throw new StatusException(status,
-					$"Bad status attempting to GetChildren: for Node {referenceNode.FullName}, with status {status}");
+					$"Bad status attempting to GetChildren: for Node {referenceNode.BrowsePath}, with status {status}");
 			}
 
 			var nodeIds = new List<NodeId>();
@@ -41,7 +41,7 @@ public class WriteAsOneRelationsSource : IWriteRelationProvider
 
 			// Only groups that include the requested node's own item count. For example, with
 			// groups {A,B} and {C,D}, a read on B yields only the relation for {A,B}.
-			if (childrenReferenceList.Any(c => c.Identifier.ValueAccessKeyEquals(referenceNode.ConfigurationNode.Identifier)))
+			if (childrenReferenceList.Any(c => c.Identifier.ValueAccessKeyEquals(referenceNode.ConfigurationReference.Identifier)))
 			{
 				foreach (var reference in childrenReferenceList)
 				{

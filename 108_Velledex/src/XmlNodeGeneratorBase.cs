@@ -15,6 +15,7 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 /// <summary>
 /// Base for item XML writers: reads attributes, applies validity and visibility rules and stamps
@@ -25,14 +26,14 @@ public abstract class XmlNodeGeneratorBase
   private readonly IStatusXmlFactory _fdiNodeGenerationHelper;
   private readonly IProviderLookup _attributeUidGeneratorFinder;
   private readonly ILogger _logger;
-  private readonly IUidContext _generateNodeCommand;
+  private readonly IReferenceStore _generateNodeCommand;
   private readonly IValidityRule _validityRule;
 
   protected XmlNodeGeneratorBase(IStatusXmlFactory fdiNodeGenerationHelper,
                                  IProviderLookup attributeUidGeneratorFinder,
                                  IValidityRule validityRule,
                                  ILogger logger,
-                                 IUidContext generateNodeCommand)
+                                 IReferenceStore generateNodeCommand)
   {
     _fdiNodeGenerationHelper = fdiNodeGenerationHelper;
     _attributeUidGeneratorFinder = attributeUidGeneratorFinder;
@@ -64,12 +65,12 @@ public abstract class XmlNodeGeneratorBase
     // throws InvalidCastException.
     GetAttributesResult getAttributesResult =
       ConfigurationSynchronousWrapper.GetAttributes(
-        ((IConfigurationNode)nodeContext.UidNode())
-          .BlockReference,
+        ((IConfigurationNode)nodeContext.UidNode)
+          .ConfigurationManager,
         reference,
-        ((IConfigurationNode)nodeContext.UidNode())
-          .FdiModelConfigurationInfo, attributeSpecifiers,
-        nodeContext.CallContext());
+        ((IConfigurationNode)nodeContext.UidNode)
+          .WorkspaceHandle, attributeSpecifiers,
+        nodeContext.CallContext);
 
     // When the batch status fails, only failed results get an element; successful values are
     // dropped and no converter runs.
@@ -97,7 +98,7 @@ public abstract class XmlNodeGeneratorBase
             LogEntry log =
               new LogEntry($"Attribute UID generator not found for {attributeResult.AttributeName} attribute", new List < String > {"General", "Information Model"}, null, TraceEventType.Error);
 
-            log.ExtendedProperties.Add("Node", nodeContext.UidNode());
+            log.ExtendedProperties.Add("Node", nodeContext.UidNode);
             log.ExtendedProperties.Add("AttributeName", attributeResult.AttributeName);
             log.ExtendedProperties.Add("AttributeValue", attributeResult.Value);
             log.ExtendedProperties.Add("Status", status);
@@ -114,7 +115,7 @@ public abstract class XmlNodeGeneratorBase
           _fdiNodeGenerationHelper.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
         }
 
-        attributeReadInfo.Error(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
+        attributeReadInfo.Add(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
       }
     }
     else
@@ -128,7 +129,7 @@ public abstract class XmlNodeGeneratorBase
           _fdiNodeGenerationHelper.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
         }
 
-        attributeReadInfo.Error(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
+        attributeReadInfo.Add(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
       }
     }
   }
@@ -257,9 +258,9 @@ public abstract class XmlNodeGeneratorBase
     AccessKeyReference command = new AccessKeyReference(attributeAccessKey, reference);
     // Validation runs before the lookup so the reference resolved by GetReference uses the same
     // index-free key.
-    _generateNodeCommand.ValidateAttributeAccess((INode)nodeContext.UidNode(), command);
+    _generateNodeCommand.AddReference((INode)nodeContext.UidNode, command);
 
-    NodeId nodeId = ((INode)nodeContext.UidNode()).GetReference(attributeAccessKey, nodeContext.CallContext()).Target.NodeId;
+    NodeId nodeId = ((INode)nodeContext.UidNode).GetReference(attributeAccessKey, nodeContext.CallContext).Target.NodeId;
     appSpecificItem.SetAttributeValue("NodeId", nodeId.ToString());
   }
 }

@@ -4,6 +4,7 @@ using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi;
@@ -17,9 +18,9 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class UnsolicitedUiActionReferenceProvider : IReferenceProvider
 {
-    private readonly IUidContext uidContext;
+    private readonly IReferenceStore uidContext;
 
-    public UnsolicitedUiActionReferenceProvider(IUidContext uidContext)
+    public UnsolicitedUiActionReferenceProvider(IReferenceStore uidContext)
     {
         this.uidContext = uidContext;
     }
@@ -32,27 +33,27 @@ public class UnsolicitedUiActionReferenceProvider : IReferenceProvider
         out ReferenceInfo validRefInfo)
     {
         // Starts as a failure with default code and type, so a missing bookmark or a bookmark that
-        // is not a ReferenceHandle returns unsuccessful with no specific code.
+        // is not an ActionNodeDescriptor returns unsuccessful with no specific code.
         // ActionReferenceProvider2 reports UndefinedBrowseName instead.
         var status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
         // The source node must be an IViewNode. The cast comes before the lookup, so any other
         // node type throws even when no bookmark exists.
         var viewNode = (IViewNode) sourceNode;
         validRefInfo = null;
-        BookmarkEntry entry = null;
-        if (uidContext.TryGetBookmark(sourceNode.NodeId, targetBrowseName, ref entry))
+        NamedItem entry = null;
+        if (uidContext.TryGetReference(sourceNode.NodeId, targetBrowseName, out entry))
         {
-            // Only ReferenceHandle bookmarks describe actions. Other bookmark kinds are treated as
+            // Only ActionNodeDescriptor bookmarks describe actions. Other bookmark kinds are treated as
             // not found here and skipped in GetAllReferenceInfos.
-            var handle = entry as ReferenceHandle;
+            var handle = entry as ActionNodeDescriptor;
             if (handle != null)
             {
                 validRefInfo = ConfigurationReferenceProviderUtility.BuildUnsolicitedUiActionReferenceInfo(
-                    viewNode.ParentDeviceNodeId,
-                    viewNode.ParentDeviceRevisionIndicator,
-                    handle.BlockInstanceNodeId, new NodeType(typeof(ActionType),
+                    viewNode.ConfigurationManager,
+                    viewNode.AccessControlNode,
+                    handle.GetName(), new NodeType(typeof(ActionType),
                         typeof(UnsolicitedUiActionNode),
-                        typeof(HasComponentPrivate)), handle.ActionKey);
+                        typeof(HasComponentPrivate)), handle.ActionType);
                 status = new Status(null, default(StatusType), true);
             }
         }
@@ -74,9 +75,9 @@ public class UnsolicitedUiActionReferenceProvider : IReferenceProvider
         // every built entry is validated.
         var viewNode = (IViewNode) sourceNode;
         var referenceInfos = new List<ReferenceInfo>();
-        foreach (var entry in uidContext.GetBookmarks(sourceNode.NodeId))
+        foreach (var entry in uidContext.GetReferencesById(sourceNode.NodeId))
         {
-            var handle = entry as ReferenceHandle;
+            var handle = entry as ActionNodeDescriptor;
             if (handle == null)
             {
                 continue;
@@ -84,11 +85,11 @@ public class UnsolicitedUiActionReferenceProvider : IReferenceProvider
 
             var referenceInfo =
                 ConfigurationReferenceProviderUtility.BuildUnsolicitedUiActionReferenceInfo(
-                    viewNode.ParentDeviceNodeId,
-                    viewNode.ParentDeviceRevisionIndicator,
-                    handle.BlockInstanceNodeId,
+                    viewNode.ConfigurationManager,
+                    viewNode.AccessControlNode,
+                    handle.GetName(),
                     new NodeType(typeof(ActionType), typeof(UnsolicitedUiActionNode),
-                        typeof(HasComponentPrivate)), handle.ActionKey);
+                        typeof(HasComponentPrivate)), handle.ActionType);
             // Entries are built before filtering, because the filter judges the complete reference
             // info.
             if (filter.Validate(referenceInfo))
@@ -192,15 +193,15 @@ public class ActionReferenceProvider2 : IReferenceProvider
 
     private ReferenceInfo BuildReferenceInfo(INode sourceNode, Reference action)
     {
-        // The source node must implement IActionSetHolder. Its ActionContext supplies the device,
-        // revision and block instance for every entry.
+        // The source node must implement IActionSetHolder. Its topology element supplies the
+        // configuration manager, access control node and workspace for every entry.
         var holder = (IActionSetHolder) sourceNode;
         return ConfigurationReferenceProviderUtility.BuildActionReferenceInfo(action,
-            holder.ActionContext.ViewNode.ParentDeviceNodeId,
-            holder.ActionContext.ViewNode.ParentDeviceRevisionIndicator,
+            holder.TopologyElementNode.View.ConfigurationManager,
+            holder.TopologyElementNode.View.AccessControlNode,
             ((Action) action.DdItem).Name,
             new NodeType(typeof(ActionType), typeof(UserActionNode), typeof(HasComponentPrivate)),
-            holder.ActionContext.BlockInstanceNodeId, ActionTypeEnum.UserAction);
+            holder.TopologyElementNode.WorkspaceHandle, ActionTypeEnum.UserActions);
     }
 
     #endregion

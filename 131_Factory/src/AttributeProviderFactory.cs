@@ -40,24 +40,24 @@ public class AttributeProviderFactory : IAttributeProviderFactory
     /// once: a second Add with the same key throws ArgumentException and construction fails.
     /// </summary>
     public AttributeProviderFactory(
-        ProviderConfig providerConfig,
+        IMenuStyleWriterFactory providerConfig,
         IPublishHandlerFactory handlerFactory,
-        PublishConfig publishConfig,
-        ParameterPathConfig parameterPathConfig,
+        IReferenceResolver publishConfig,
+        IWriteRelationProvider parameterPathConfig,
         IParameterBrowsePathBuilder fullyQualifiedNameExtractor,
         ILogger factoryLogger,
-        AliasConfig aliasConfig,
-        ContextConfig contextConfig,
-        DeviceConfig deviceConfig,
+        IElementWriter aliasConfig,
+        IDdElementWriterFactory contextConfig,
+        IUiElementBuilder deviceConfig,
         IReferenceStore dataSource,
-        LookupConfig lookupConfig,
-        ServiceConfig serviceConfig,
+        IElementWriterProvider lookupConfig,
+        IProtocolResolver serviceConfig,
         IValidityRule validityRule,
         IConversionSupport deviceRegistry,
-        AddressConfig addressConfig,
+        IReferenceFilter addressConfig,
         IResourceFileService resourceFileService,
-        ResourceConfig resourceConfig,
-        SchemaConfig schemaConfig,
+        ValueResolver resourceConfig,
+        IStateWriterLookup schemaConfig,
         BulkTransferTracker editSession,
         IBulkEditDataSourceAccess bulkEditDataSourceAccess,
         IPackageService packageService,
@@ -74,14 +74,14 @@ public class AttributeProviderFactory : IAttributeProviderFactory
         // publishHandlerFactory and logger. Inside a recipe these mean the per-call arguments,
         // which come from the properties and fields, not the constructor parameters of the same
         // role.
-        _typeFactoryMappings.Add(typeof(PublishLoggingProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(AttributeMappingProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PublishLoggingProvider(publishHandlerFactory, logger);
+            return new AttributeMappingProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(LoggerProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ActionTypeAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new LoggerProvider(logger);
+            return new ActionTypeAttributeProvider(logger);
         });
 
         _typeFactoryMappings.Add(typeof(AliasAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -89,100 +89,100 @@ public class AttributeProviderFactory : IAttributeProviderFactory
             return new AliasAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(PublishProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(BitEnumeratedItemSetAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PublishProvider(publishHandlerFactory, logger);
+            return new BitEnumeratedItemSetAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PublishHandlerProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(CanDownloadAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PublishHandlerProvider(publishHandlerFactory, logger);
+            return new CanDownloadAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(AddressSpaceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(AttributeEnumMapper), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new AddressSpaceProvider(publishHandlerFactory, logger);
+            return new AttributeEnumMapper(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ValidatedProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(CriticalParameterAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ValidatedProvider(logger);
+            return new CriticalParameterAttributeProvider(logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PublishOnlyProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(AccessControlAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PublishOnlyProvider(publishHandlerFactory);
+            return new AccessControlAttributeProvider(publishHandlerFactory);
         });
 
-        _typeFactoryMappings.Add(typeof(DeviceInfoProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ScanDeviceProgressProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new DeviceInfoProvider(publishHandlerFactory, logger);
+            return new ScanDeviceProgressProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(SubscriptionProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(VisibilityAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new SubscriptionProvider(publishHandlerFactory, logger);
+            return new VisibilityAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ParameterProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ValidityAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ParameterProvider(publishHandlerFactory, logger);
+            return new ValidityAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(SubscriptionManagerProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LinkImageAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // The per-call subscriptionManager argument is passed here, so this provider gets
             // whatever SubscriptionManager holds when CreateAttributeProviders runs.
-            return new SubscriptionManagerProvider(publishHandlerFactory, logger, subscriptionManager);
+            return new LinkImageAttributeProvider(publishHandlerFactory, logger, subscriptionManager);
         });
 
-        _typeFactoryMappings.Add(typeof(ContextProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ChildPrefixAttributeMapping), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ContextProvider(publishHandlerFactory, logger);
+            return new ChildPrefixAttributeMapping(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PlainProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(NodeAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PlainProvider();
+            return new NodeAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(ExtendedProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(EnumeratedItemMappingProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ExtendedProvider(publishHandlerFactory, logger);
+            return new EnumeratedItemMappingProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ResourceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ValueAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // editSession is captured from the constructor. This provider, BulkEditProvider and
-            // ConfigProvider all receive the same EditSession object.
-            return new ResourceProvider(publishHandlerFactory, logger, editSession);
+            // editSession is captured from the constructor. This provider, BulkEditAttributeProvider and
+            // ModifiedVarListAttributeProvider all receive the same editSession object.
+            return new ValueAttributeProvider2(publishHandlerFactory, logger, editSession);
         });
 
-        _typeFactoryMappings.Add(typeof(BulkEditProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(BulkEditAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BulkEditProvider(editSession, bulkEditDataSourceAccess, publishHandlerFactory, logger);
+            return new BulkEditAttributeProvider(editSession, bulkEditDataSourceAccess, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(DeviceValidityProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LinkAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // aliasConfig and deviceConfig are captured constructor values. subscriptionManager is
             // the per-call property value.
-            return new DeviceValidityProvider(aliasConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
+            return new LinkAttributeProvider(aliasConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ReferenceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LockStatusAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ReferenceProvider(publishHandlerFactory);
+            return new LockStatusAttributeProvider(publishHandlerFactory);
         });
 
-        _typeFactoryMappings.Add(typeof(BrowsePathProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(FactoryProtectionAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BrowsePathProvider(publishHandlerFactory);
+            return new FactoryProtectionAttributeProvider(publishHandlerFactory);
         });
 
-        _typeFactoryMappings.Add(typeof(ServiceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LoopWarningAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ServiceProvider(publishHandlerFactory);
+            return new LoopWarningAttributeProvider(publishHandlerFactory);
         });
 
         // NameAttributeProvider here is the alias declared in the using directives for the
@@ -193,244 +193,244 @@ public class AttributeProviderFactory : IAttributeProviderFactory
             return new NameAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(FileResourceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(PreEditActionsProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // dataSource is captured once. This provider, the package providers, the option
-            // providers and ValidationProvider all share the same DataSource object.
-            return new FileResourceProvider(publishHandlerFactory, dataSource, logger);
+            // dataSource is captured once. This provider, the post-edit and refresh action providers, the relation
+            // providers and GraphAttributeProvider all share the same dataSource object.
+            return new PreEditActionsProvider(publishHandlerFactory, dataSource, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PackageProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(PostEditActionsProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PackageProvider(publishHandlerFactory, dataSource, logger);
+            return new PostEditActionsProvider(publishHandlerFactory, dataSource, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PackageServiceProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(RefreshActionsAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PackageServiceProvider(publishHandlerFactory, dataSource, logger);
+            return new RefreshActionsAttributeProvider(publishHandlerFactory, dataSource, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(DeviceInformationProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(SubUidAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // Mixes captured configuration and services (contextConfig, deviceConfig,
             // deviceInformationService) with the per-call publish handler factory, logger and
             // subscription manager.
-            return new DeviceInformationProvider(contextConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager, deviceInformationService);
+            return new SubUidAttributeProvider(contextConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager, deviceInformationService);
         });
 
-        _typeFactoryMappings.Add(typeof(ValueProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ValueAttributeProvider3), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ValueProvider(publishHandlerFactory, logger);
+            return new ValueAttributeProvider3(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ValueLookupProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(UnscaledValueAttributeMapping), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ValueLookupProvider(publishHandlerFactory, logger);
+            return new UnscaledValueAttributeMapping(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(BrowseProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(UserInterfaceAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BrowseProvider(publishConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
+            return new UserInterfaceAttributeProvider(publishConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
         });
 
-        _typeFactoryMappings.Add(typeof(SubscriptionContextProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LinkAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // providerConfig is captured here. Its only use in this file is this recipe.
-            return new SubscriptionContextProvider(providerConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
+            return new LinkAttributeProvider2(providerConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(AddressProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(RangeAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new AddressProvider(publishHandlerFactory, logger);
+            return new RangeAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(TypeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(VariableAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new TypeProvider(publishHandlerFactory, logger);
+            return new VariableAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ListProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(WriteAsOneRelationsAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // Only the captured parameterPathConfig is passed, so this provider does not depend on
             // the properties or the logger.
-            return new ListProvider(parameterPathConfig);
+            return new WriteAsOneRelationsAttributeProvider(parameterPathConfig);
         });
 
-        _typeFactoryMappings.Add(typeof(ConfigProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ModifiedVarListAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // fullyQualifiedNameExtractor is the IParameterBrowsePathBuilder passed to the
             // constructor.
-            return new ConfigProvider(fullyQualifiedNameExtractor, publishHandlerFactory, editSession, logger);
+            return new ModifiedVarListAttributeProvider(fullyQualifiedNameExtractor, publishHandlerFactory, editSession, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(NodeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(HandlingAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new NodeProvider(publishHandlerFactory, logger);
+            return new HandlingAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(NodeValueProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ImageAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new NodeValueProvider(publishHandlerFactory, logger);
+            return new ImageAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(PathProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(IndexedListAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PathProvider(publishHandlerFactory, logger);
+            return new IndexedListAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(TreeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ItemAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new TreeProvider(publishHandlerFactory, logger);
+            return new ItemAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(StateProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ItemIdAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new StateProvider(publishHandlerFactory, logger);
+            return new ItemIdAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(EventProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(UiDefinitionAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new EventProvider(lookupConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
+            return new UiDefinitionAttributeProvider(lookupConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
         });
 
-        _typeFactoryMappings.Add(typeof(CommandProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(BookmarkAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new CommandProvider(lookupConfig, logger);
+            return new BookmarkAttributeProvider2(lookupConfig, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(EmptyProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(BlockAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new EmptyProvider();
+            return new BlockAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(HandleProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LabelAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new HandleProvider(publishHandlerFactory, logger);
+            return new LabelAttributeProvider2(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ChannelProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LabelAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ChannelProvider();
+            return new LabelAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(MethodProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(DefaultBlockMenuAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new MethodProvider(serviceConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new DefaultBlockMenuAttributeProvider(serviceConfig, subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(OptionProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(RelationDependentParametersProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // OptionProvider and NamedOptionProvider take the same three captured and per-call
+            // RelationDependentParametersProvider and RelationDominantParametersProvider take the same three captured and per-call
             // arguments in the same order.
-            return new OptionProvider(dataSource, publishHandlerFactory, addressConfig);
+            return new RelationDependentParametersProvider(dataSource, publishHandlerFactory, addressConfig);
         });
 
-        _typeFactoryMappings.Add(typeof(NamedOptionProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(RelationDominantParametersProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new NamedOptionProvider(dataSource, publishHandlerFactory, addressConfig);
+            return new RelationDominantParametersProvider(dataSource, publishHandlerFactory, addressConfig);
         });
 
-        _typeFactoryMappings.Add(typeof(MessageProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LabelHelpAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new MessageProvider(publishHandlerFactory, logger);
+            return new LabelHelpAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(LoggingProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(LabelHelpAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new LoggingProvider(publishHandlerFactory, logger);
+            return new LabelHelpAttributeProvider2(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ConfigValueProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(MappedConfigurationAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ConfigValueProvider(publishHandlerFactory, logger);
+            return new MappedConfigurationAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(LocaleProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ReferenceIdentifierAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new LocaleProvider();
+            return new ReferenceIdentifierAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(ValidationProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(GraphAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // Takes the captured validityRule, addressConfig and dataSource together with the
             // per-call logger, subscription manager and publish handler factory.
-            return new ValidationProvider(addressConfig, dataSource, validityRule, logger, subscriptionManager, publishHandlerFactory);
+            return new GraphAttributeProvider(addressConfig, dataSource, validityRule, logger, subscriptionManager, publishHandlerFactory);
         });
 
-        _typeFactoryMappings.Add(typeof(DescriptorProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(BookmarkAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new DescriptorProvider(deviceRegistry);
+            return new BookmarkAttributeProvider(deviceRegistry);
         });
 
-        _typeFactoryMappings.Add(typeof(SchemaProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(StandardAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new SchemaProvider(publishHandlerFactory, logger);
+            return new StandardAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ScopeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ResourceImageAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ScopeProvider(resourceFileService);
+            return new ResourceImageAttributeProvider(resourceFileService);
         });
 
-        _typeFactoryMappings.Add(typeof(AccessProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ResourceFileAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new AccessProvider(resourceConfig, deviceConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new ResourceFileAttributeProvider(resourceConfig, deviceConfig, subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(LookupProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ResourceFileSubscriptionAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new LookupProvider(deviceConfig, schemaConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new ResourceFileSubscriptionAttributeProvider(deviceConfig, schemaConfig, subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ModelProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(DefaultResourceAxisAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ModelProvider();
+            return new DefaultResourceAxisAttributeProvider();
         });
 
-        _typeFactoryMappings.Add(typeof(ReaderProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(MaximumValueProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ReaderProvider(subscriptionManager, publishHandlerFactory, logger);
+            return new MaximumValueProvider(subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(WriterProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(MinimumValueProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new WriterProvider(subscriptionManager, publishHandlerFactory, logger);
+            return new MinimumValueProvider(subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(CacheProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ResourceAxisUnitsAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new CacheProvider(subscriptionManager, publishHandlerFactory, logger);
+            return new ResourceAxisUnitsAttributeProvider(subscriptionManager, publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(DiagnosticProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(VariableRangeAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new DiagnosticProvider(publishHandlerFactory, logger);
+            return new VariableRangeAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(MetricProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ViewMaxAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new MetricProvider(publishHandlerFactory, logger);
+            return new ViewMaxAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(FormatProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(FormatAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new FormatProvider(publishHandlerFactory, logger);
+            return new FormatAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(ParserProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(ViewMinAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ParserProvider(publishHandlerFactory, logger);
+            return new ViewMinAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(RegistryProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(WritableAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new RegistryProvider(publishHandlerFactory, logger);
+            return new WritableAttributeProvider(publishHandlerFactory, logger);
         });
 
-        _typeFactoryMappings.Add(typeof(SettingsProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
+        _typeFactoryMappings.Add(typeof(DdInformationAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // packageService is captured. This recipe is the only one in this file that uses it.
-            return new SettingsProvider(packageService);
+            return new DdInformationAttributeProvider(packageService);
         });
     }
 
@@ -453,7 +453,7 @@ public class AttributeProviderFactory : IAttributeProviderFactory
             // The indexer throws KeyNotFoundException for a type that was never registered, and
             // ArgumentNullException for a null element. SubscriptionManager and AddressSpace are
             // read here on every call, not in the constructor, so they must be set before the
-            // first call that needs them. Recipes such as the one for SubscriptionManagerProvider
+            // first call that needs them. Recipes such as the one for LinkImageAttributeProvider
             // receive null if the property is still unset.
             var attributeProvider = _typeFactoryMappings[attributeProviderType](SubscriptionManager,
                 AddressSpace, _publishHandlerFactory, _logger);

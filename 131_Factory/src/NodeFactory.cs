@@ -27,9 +27,9 @@ public class NodeFactory : INodeFactory {
     /// <param name="logger">The logger instance.</param>
     /// <param name="notificationService">The notification service instance.</param>
     /// <param name="browsePathBuilder">The parameter browse path builder.</param>
-    /// <param name="nodeServices">The logging factory instance.</param>
+    /// <param name="nodeServices">The provider of each device node's activity tracker.</param>
     /// <param name="deviceInformationService">The device information service instance.</param>
-    public NodeFactory(ILogger logger, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder, ILoggingFactory nodeServices, IDeviceInformationService deviceInformationService) {
+    public NodeFactory(ILogger logger, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder, ActivityTrackerProvider nodeServices, IDeviceInformationService deviceInformationService) {
         // The dictionary has to exist before the RegisterHandler calls below, since they lock on
         // it and add to it. Because every registration goes through Dictionary.Add, listing a type
         // twice in this constructor throws and stops the factory from being built.
@@ -154,13 +154,13 @@ public class NodeFactory : INodeFactory {
 
         RegisterHandler(typeof(ResourceMenuNode), (data, builder, addressSpace) => new ResourceMenuNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
-        RegisterHandler(typeof(ResourceImageNode), (data, builder, addressSpace) => new ResourceImageNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
+        RegisterHandler(typeof(Velledex.CCS.InformationModel.Fdi.Nodes.ResourceImageNode), (data, builder, addressSpace) => new Velledex.CCS.InformationModel.Fdi.Nodes.ResourceImageNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
         RegisterHandler(typeof(ResourceUidNode), (data, builder, addressSpace) => new ResourceUidNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
         RegisterHandler(typeof(ResourceSubUidNode), (data, builder, addressSpace) => new ResourceSubUidNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
-        RegisterHandler(typeof(ResourceAxisNode), (data, builder, addressSpace) => new ResourceAxisNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
+        RegisterHandler(typeof(Velledex.CCS.InformationModel.Fdi.Nodes.ResourceAxisNode), (data, builder, addressSpace) => new Velledex.CCS.InformationModel.Fdi.Nodes.ResourceAxisNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
         RegisterHandler(typeof(HistoricSetNode), (data, builder, addressSpace) => new HistoricSetNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 

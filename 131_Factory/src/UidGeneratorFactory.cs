@@ -11,62 +11,62 @@ using System.Collections.Generic;
 /// Creates the generator for a requested element type. It combines services fixed at construction
 /// with four values the caller sets per request: context, view, owner and address space.
 /// </summary>
-public class UidGeneratorFactory : LookupConfig
+public class UidGeneratorFactory : IElementWriterProvider
 {
     private readonly IReferenceStore m_dataSource;
     private readonly IValidityRule m_validityRule;
-    private readonly ProjectCache m_projectCache;
-    private readonly ModelRepository m_modelRepository;
-    private readonly ResourceLocator m_resourceLocator;
-    private readonly AddressConfig m_addressConfig;
+    private readonly IActionTypeReader m_projectCache;
+    private readonly IElementUpdater m_modelRepository;
+    private readonly IMenuStyleProvider m_resourceLocator;
+    private readonly IReferenceFilter m_addressConfig;
     private readonly IDataSerializationService m_serializationService;
-    private readonly SettingsStore m_settingsStore;
+    private readonly IStatusXmlFactory m_settingsStore;
     private readonly ILogger m_logSvc;
-    private readonly PageCatalog m_pageCatalog;
-    private readonly LayoutCatalog m_layoutCatalog;
-    private readonly SymbolTable m_symbolTable;
+    private readonly IXmlReferenceWriter m_pageCatalog;
+    private readonly IMenuStyleResolverFactory m_layoutCatalog;
+    private readonly IProviderLookup m_symbolTable;
     private readonly ISubUidRules m_subUidRules;
-    private readonly NodeResolver m_nodeResolver;
-    private readonly Localizer m_localizer;
+    private readonly IDdItemTypeFilter m_nodeResolver;
+    private readonly IReferenceValidator m_localizer;
     private readonly IDotNetWrapper dotnetwrapper;
     /// <summary>
     /// Maps each generator type to a delegate that builds a fresh instance on every call. The
     /// delegate parameters are, in order, context, view, owner and address space, which is the
-    /// order CreateGenerator passes them. Each generator takes only the parts it uses and ignores
+    /// order GetElementWriter passes them. Each generator takes only the parts it uses and ignores
     /// the rest.
     /// </summary>
-    private readonly Dictionary<Type, Func<ProviderConfig, ViewContext, ContextConfig, IAddressSpace, UidGenerator>> _generators;
+    private readonly Dictionary<Type, Func<IMenuStyleWriterFactory, IKeywordApplier, IDdElementWriterFactory, IAddressSpace, IElementWriter>> _generators;
     /// <summary>
     /// These four fields start as null. None of the setters validates its value, so null is passed
     /// through to any generator that takes it.
     /// </summary>
     private IAddressSpace _addressSpace;
-    private ContextConfig _ownerGenerator;
-    private ViewContext _viewContext;
-    private ProviderConfig _uidContext;
+    private IDdElementWriterFactory _ownerGenerator;
+    private IKeywordApplier _viewContext;
+    private IMenuStyleWriterFactory _uidContext;
 
     public UidGeneratorFactory(
         IReferenceStore dataSource,
         IValidityRule validityRule,
-        ProjectCache projectCache,
-        ModelRepository modelRepository,
-        ResourceLocator resourceLocator,
-        AddressConfig addressConfig,
+        IActionTypeReader projectCache,
+        IElementUpdater modelRepository,
+        IMenuStyleProvider resourceLocator,
+        IReferenceFilter addressConfig,
         IDataSerializationService serializationService,
-        SettingsStore settingsStore,
+        IStatusXmlFactory settingsStore,
         ILogger logger,
-        PageCatalog pageCatalog,
-        LayoutCatalog layoutCatalog,
-        SymbolTable symbolTable,
+        IXmlReferenceWriter pageCatalog,
+        IMenuStyleResolverFactory layoutCatalog,
+        IProviderLookup symbolTable,
         ISubUidRules subUidRules,
-        NodeResolver nodeResolver,
-        Localizer localizer,
+        IDdItemTypeFilter nodeResolver,
+        IReferenceValidator localizer,
         IDotNetWrapper dotNetWrapper,
-        IConversionSupport deviceRegistry)
+        IUidAttributeWriter deviceRegistry)
     {
         // Dictionary.Add throws ArgumentException on a duplicate key, so registering the same
         // generator type twice makes the constructor fail rather than overwrite the first entry.
-        _generators = new Dictionary<Type, Func<ProviderConfig, ViewContext, ContextConfig, IAddressSpace, UidGenerator>>();
+        _generators = new Dictionary<Type, Func<IMenuStyleWriterFactory, IKeywordApplier, IDdElementWriterFactory, IAddressSpace, IElementWriter>>();
         m_dataSource = dataSource;
         m_validityRule = validityRule;
         m_projectCache = projectCache;
@@ -85,7 +85,7 @@ public class UidGeneratorFactory : LookupConfig
         dotnetwrapper = dotNetWrapper;
         // deviceRegistry is kept only by being captured in the delegates, not as a field. Every
         // generator built later shares the instance passed to this constructor.
-        _generators.Add(typeof(BaseGenerator), (context, view, owner, space) => new BaseGenerator(m_dataSource,
+        _generators.Add(typeof(ReferenceItemWriter), (context, view, owner, space) => new ReferenceItemWriter(m_dataSource,
         space,
         m_validityRule,
         m_projectCache,
@@ -114,7 +114,7 @@ public class UidGeneratorFactory : LookupConfig
         context,
         m_localizer,
         deviceRegistry));
-        _generators.Add(typeof(QmGenerator), (context, view, owner, space) => new QmGenerator(owner,
+        _generators.Add(typeof(MenuConverter), (context, view, owner, space) => new MenuConverter(owner,
         m_subUidRules,
         m_dataSource,
         m_pageCatalog,
@@ -127,7 +127,7 @@ public class UidGeneratorFactory : LookupConfig
         context,
         m_localizer,
         deviceRegistry));
-        _generators.Add(typeof(QyGenerator), (context, view, owner, space) => new QyGenerator(owner,
+        _generators.Add(typeof(MenuXmlBuilder), (context, view, owner, space) => new MenuXmlBuilder(owner,
         m_subUidRules,
         m_dataSource,
         m_pageCatalog,
@@ -140,7 +140,7 @@ public class UidGeneratorFactory : LookupConfig
         context,
         m_localizer,
         deviceRegistry));
-        _generators.Add(typeof(QcGenerator), (context, view, owner, space) => new QcGenerator(owner,
+        _generators.Add(typeof(MenuDefinitionWriter), (context, view, owner, space) => new MenuDefinitionWriter(owner,
         m_subUidRules,
         m_dataSource,
         m_pageCatalog,
@@ -156,12 +156,12 @@ public class UidGeneratorFactory : LookupConfig
         // Has no dependencies, so every call returns a new instance that does not depend on any
         // state set on the factory.
         _generators.Add(typeof(ColumnBreakUidGenerator), (context, view, owner, space) => new ColumnBreakUidGenerator());
-        _generators.Add(typeof(QkGenerator), (context, view, owner, space) => new QkGenerator(m_settingsStore,
+        _generators.Add(typeof(ValidityAttributeParser), (context, view, owner, space) => new ValidityAttributeParser(m_settingsStore,
         m_validityRule,
         m_logSvc,
         m_dataSource,
         deviceRegistry));
-        _generators.Add(typeof(PdGenerator), (context, view, owner, space) => new PdGenerator(m_serializationService));
+        _generators.Add(typeof(ConstantItemXmlGenerator), (context, view, owner, space) => new ConstantItemXmlGenerator(m_serializationService));
         // Unlike the menu, page, group and table generators, this one also receives the layout
         // catalog and resource locator. The argument order differs from generator to generator, so
         // each list must match its own constructor.
@@ -216,7 +216,7 @@ public class UidGeneratorFactory : LookupConfig
         view,
         m_logSvc,
         deviceRegistry));
-        _generators.Add(typeof(PtGenerator), (context, view, owner, space) => new PtGenerator(m_dataSource,
+        _generators.Add(typeof(ValidityImageBuilder), (context, view, owner, space) => new ValidityImageBuilder(m_dataSource,
         m_pageCatalog,
         m_settingsStore,
         m_validityRule,
@@ -224,7 +224,7 @@ public class UidGeneratorFactory : LookupConfig
         dotnetwrapper,
         deviceRegistry));
         // Receives the per-call context and owner but not the view or address space.
-        _generators.Add(typeof(QbGenerator), (context, view, owner, space) => new QbGenerator(context,
+        _generators.Add(typeof(LinkElementBuilder), (context, view, owner, space) => new LinkElementBuilder(context,
         owner,
         m_settingsStore,
         m_nodeResolver,
@@ -243,7 +243,7 @@ public class UidGeneratorFactory : LookupConfig
         deviceRegistry));
         // Takes the per-call context but no owner, so the OwnerGenerator setting has no effect on
         // it.
-        _generators.Add(typeof(QhGenerator), (context, view, owner, space) => new QhGenerator(context,
+        _generators.Add(typeof(MenuElementRouter), (context, view, owner, space) => new MenuElementRouter(context,
         m_settingsStore,
         m_layoutCatalog,
         m_resourceLocator));
@@ -268,7 +268,7 @@ public class UidGeneratorFactory : LookupConfig
         // Like the column break, this builds an instance with no dependencies, and the per-call
         // values are ignored.
         _generators.Add(typeof(RowBreakUidGenerator), (context, view, owner, space) => new RowBreakUidGenerator());
-        _generators.Add(typeof(QoGenerator), (context, view, owner, space) => new QoGenerator(owner,
+        _generators.Add(typeof(ReferenceXmlBuilder), (context, view, owner, space) => new ReferenceXmlBuilder(owner,
         m_symbolTable,
         m_modelRepository,
         m_settingsStore,
@@ -290,7 +290,7 @@ public class UidGeneratorFactory : LookupConfig
         m_logSvc,
         deviceRegistry));
         // The only generator given the address configuration.
-        _generators.Add(typeof(QzGenerator), (context, view, owner, space) => new QzGenerator(owner,
+        _generators.Add(typeof(VectorXmlBuilder), (context, view, owner, space) => new VectorXmlBuilder(owner,
         m_nodeResolver,
         m_settingsStore,
         m_addressConfig,
@@ -309,7 +309,7 @@ public class UidGeneratorFactory : LookupConfig
         deviceRegistry,
         m_layoutCatalog,
         m_resourceLocator));
-        _generators.Add(typeof(Q2Generator), (context, view, owner, space) => new Q2Generator(owner,
+        _generators.Add(typeof(SubUidElementWriter), (context, view, owner, space) => new SubUidElementWriter(owner,
         m_settingsStore,
         m_subUidRules,
         m_dataSource,
@@ -322,7 +322,7 @@ public class UidGeneratorFactory : LookupConfig
         deviceRegistry));
     }
 
-    public UidGenerator CreateGenerator(Type generatorType)
+    public IElementWriter GetElementWriter(Type generatorType)
     {
         // The four properties are read at the moment of the call, so a caller must set the
         // context, view, owner and address space it needs before asking for a generator. Whatever
@@ -342,15 +342,15 @@ public class UidGeneratorFactory : LookupConfig
         set => _addressSpace = value;
     }
 
-    public ContextConfig OwnerGenerator { get => _ownerGenerator;
+    public IDdElementWriterFactory OwnerGenerator { get => _ownerGenerator;
         set => _ownerGenerator = value;
     }
 
-    public ViewContext ViewContext { get => _viewContext;
+    public IKeywordApplier ViewContext { get => _viewContext;
         set => _viewContext = value;
     }
 
-    public ProviderConfig UidContext { get => _uidContext;
+    public IMenuStyleWriterFactory UidContext { get => _uidContext;
         set => _uidContext = value;
     }
 }

@@ -62,6 +62,31 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void AMenu_ListsItsItems_AsFunctionalGroupVariableAndActionNodes()
+        {
+            new TopLevelMenuReferenceProvider().TryGetReferenceInfo(_device.Workspace, "device_root_menu", DeviceFixture.NewContext(), out var reference);
+            var menu = Node<TopLevelFunctionalGroupNode>(reference);
+
+            // the menu's ITEMS keyword child, then that child's children
+            var items = new ReferenceProvider().GetAllReferenceInfos(menu, DeviceFixture.NewContext(), new NullFilter()).ToDictionary(i => i.NodeInfo.BrowseName, i => i.NodeInfo.NodeType);
+
+            Assert.Equal(new[] { "device_information_menu", "range_menu", "tag", "descriptor", "message", "date", "write_message_method" }, items.Keys);
+            Assert.Equal(typeof(FunctionalGroupNode), items["range_menu"]);
+            Assert.Equal(typeof(UserActionNode), items["write_message_method"]);
+            Assert.True(typeof(VariableNode).IsAssignableFrom(items["tag"]), items["tag"].ToString());
+
+            var status = new ReferenceProvider().TryGetReferenceInfo(menu, "message", DeviceFixture.NewContext(), out var message);
+            Assert.True(status.IsSuccessful, status.ToString());
+            Assert.Equal("message", message.NodeInfo.BrowseName);
+
+            // a sub-menu's node lists its own items (its key runs through the menu above: Menu, Items, Index, Menu)
+            new ReferenceProvider().TryGetReferenceInfo(menu, "range_menu", DeviceFixture.NewContext(), out var range);
+            var rangeItems = new ReferenceProvider().GetAllReferenceInfos(Node<FunctionalGroupNode>(range), DeviceFixture.NewContext(), new NullFilter());
+            Assert.Equal(new[] { "pv_unit", "upper_range_value", "lower_range_value", "damping_value", "transfer_function", "alarm_selection_code" },
+                rangeItems.Select(i => i.NodeInfo.BrowseName));
+        }
+
+        [Fact]
         public void UnknownBrowseNames_GiveAFailedStatusAndNoReference()
         {
             var context = DeviceFixture.NewContext();

@@ -809,5 +809,6 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         ExceptionThrown,
         UnknowVariable,
         InsufficientVariables,
+        ItemNotFound,
     }
 }

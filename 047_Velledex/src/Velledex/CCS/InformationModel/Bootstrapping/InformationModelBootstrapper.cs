@@ -1,3 +1,6 @@
+extern alias FrameworkCore;
+extern alias Implementation;
+
 namespace Velledex.CCS.InformationModel.Bootstrapping
 {
     using System;
@@ -19,6 +22,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
     using Velledex.CCS.Configuration.Interfaces;
     using Velledex.CCS.Fdi.Core;
     using Velledex.CCS.InformationModel.Aliasing;
+    using Velledex.CCS.InformationModel.Factory;
     using Velledex.CCS.InformationModel.Fdi.Attributes;
     using Velledex.CCS.InformationModel.Fdi.Interfaces;
     using Velledex.CCS.InformationModel.Fdi.Nodes;
@@ -103,156 +107,156 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // The caller's statusSerializer is wrapped once. The resulting adapter is shared by
             // the wrapper and by many later components, so all status serialization goes through
             // this one instance.
-            IStatusSerializerAdapter statusSerializerAdapter = new StatusSerializerAdapter(statusSerializer);
-            IStatusSerializerAdapterWrapper statusSerializerWrapper = new StatusSerializerWrapper(statusSerializerAdapter);
-            IDataSerializationAdapter dataSerializationAdapter = new DataSerializationBinding();
-            DeviceActivityState deviceActivityState = new ReferenceProviderTypeRegistry();
-            IReferenceStore activityContext = new SubscriptionRegistry();
+            IStatusXmlFactory statusSerializerAdapter = new StatusXmlWriter(statusSerializer);
+            IXmlReferenceWriter statusSerializerWrapper = new ItemElementBuilder(statusSerializerAdapter);
+            IReferenceValidator dataSerializationAdapter = new SupportedReferenceFilter();
+            IMenuStyleProvider deviceActivityState = new MenuStyleResolver();
+            IReferenceStore activityContext = new FrameworkCore::SubscriptionRegistry();
             IRootNodeIdProvider nodeFactoryStorage = new NodeIdGenerator();
             // A single nodeRegistry is created here and shared by nodeStore,
             // unsolicitedActionHandler, notificationHub, nodeBuilder and addressSpace, and it is
             // published as NodeRegistry.
             INodeRegistry nodeRegistry = new NodeRegistry(logger);
-            INodeStore nodeStore = new NodeStoreImpl(nodeRegistry);
-            IDeviceCommunicator deviceCommunicator = new DeviceMenuProvider(logger);
+            IUiElementBuilder nodeStore = new NodeXmlCache(nodeRegistry);
+            IActionTypeReader deviceCommunicator = new ActionTypeResolver(logger);
             // The pool is created with the value 100 and with settings.UsePrivateThreadPool.
             // settings is dereferenced here, so a null settings argument throws before any wiring
             // happens. The one pool is shared by unsolicitedActionHandler, notificationHub and
             // addressSpaceMonitor.
             InformationModelThreadPool threadPool = new InformationModelThreadPool(logger, 100, settings.UsePrivateThreadPool);
             ITypeLookup activityRoot = new TypeRelationCache();
-            ISubscriptionManager2 deviceSubscriptionHandler = new SubscriptionRegistry();
+            ISubscriptionManager2 deviceSubscriptionHandler = new Implementation::SubscriptionRegistry();
             // These four providers are used only by parameterBrowsePathBuilder. Only
-            // DotNetReferenceProvider needs dotNetWrapper.
+            // ConfigurationReferenceProvider4 needs dotNetWrapper.
             var menuMappingProviders = new List<IReferenceNodeTypes>()
             {
-                new ArrayReferenceProvider(),
-                new CollectionReferenceProvider(),
-                new ReferenceArrayReferenceProvider(),
-                new DotNetReferenceProvider(dotNetWrapper)
+                new ConfigurationReferenceProvider2(),
+                new ConfigurationReferenceProvider6(),
+                new DdItemReferenceProvider2(),
+                new ConfigurationReferenceProvider4(dotNetWrapper)
             };
 
             // This list maps each DD item type to the uid generator type used for it. Variable and
             // Bit both map to ParameterUidGenerator. A DD item type without an entry here gets no
             // binding from this list.
-            var providerTypeRegistrations = new List<IProviderTypeRegistration>()
+            var providerTypeRegistrations = new List<ITypeProvider>()
             {
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Menu), typeof(MenuUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.RowBreak), typeof(RowBreakUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.ColumnBreak), typeof(ColumnBreakUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Collection), typeof(CollectionUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Record), typeof(RecordUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.ValueArray), typeof(ValueArrayUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.List), typeof(ListUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Variable), typeof(ParameterUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Bit), typeof(ParameterUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.ConstantItem), typeof(ConstantItemUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Chart), typeof(ChartUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Source), typeof(SourceUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Grid), typeof(GridUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Vector), typeof(VectorUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.WriteAsOne), typeof(WriteAsOneUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Image), typeof(ImageUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.EditDisplay), typeof(EditDisplayUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Graph), typeof(GraphUidGenerator)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Action), typeof(ActionUidGeneratorBinding)),
-                new ProviderTypeBinding(typeof(Configuration.Interfaces.Items.DDItem.Plugin), typeof(PluginUidGeneratorBinding))
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Menu), typeof(MenuElementRouter)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.RowBreak), typeof(RowBreakUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.ColumnBreak), typeof(ColumnBreakUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Collection), typeof(CollectionUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Record), typeof(MenuConverter)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.ValueArray), typeof(MenuXmlBuilder)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.List), typeof(MenuDefinitionWriter)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Variable), typeof(ParameterUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Bit), typeof(ParameterUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.ConstantItem), typeof(ConstantItemXmlGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Chart), typeof(ChartUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Source), typeof(ReferenceXmlBuilder)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Grid), typeof(GridUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Vector), typeof(VectorXmlBuilder)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.WriteAsOne), typeof(SubUidElementWriter)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Image), typeof(ValidityImageBuilder)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.EditDisplay), typeof(EditDisplayUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Graph), typeof(GraphUidGenerator)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Action), typeof(ReferenceItemWriter)),
+                new GeneratorMapping(typeof(Configuration.Interfaces.Items.DDItem.Plugin), typeof(ValidityAttributeParser))
             };
 
-            // The resolvers that read serialized values (menu style, display format, source and
-            // variable units, variable value) take dataSerializationService. The others need no
+            // The element converters that read serialized values (maximum and minimum value,
+            // units, x increment, x initial) take dataSerializationService. The others need no
             // arguments. The list goes only to aliasResolver.
-            var referenceProviderRegistrations = new List<IReferenceProviderRegistration>()
+            var referenceProviderRegistrations = new List<INamedProvider>()
             {
-                new ActionMenuStyleResolver(),
-                new ColumnBreakMenuStyleResolver(),
-                new ChartMenuStyleResolver(),
-                new CollectionMenuStyleResolver(),
-                new EditDisplayMenuStyleResolver(),
-                new GraphMenuStyleResolver(),
-                new GridMenuStyleResolver(),
-                new ImageMenuStyleResolver(),
-                new MenuMenuStyleResolver(),
-                new PluginMenuStyleResolver(),
-                new MenuStyleAttributeResolver(dataSerializationService),
-                new DisplayFormatAttributeResolver(dataSerializationService),
-                new ConstantItemEnumerationsResolver(),
-                new ConstantItemValueResolver(),
-                new RecordMenuStyleResolver(),
-                new SourceUnitIdsResolver(dataSerializationService),
-                new ValueArrayMenuStyleResolver(),
-                new VariableEnumerationsResolver(),
-                new VariableMenuStyleResolver(),
-                new VariableValueResolver(dataSerializationService),
-                new VariableUnitIdsResolver(dataSerializationService),
-                new VectorMenuStyleResolver(),
-                new ListMenuStyleResolver()
+                new HeightNode(),
+                new HelpNode(),
+                new ItemIdNode(),
+                new LabelNode(),
+                new LengthNode(),
+                new LineColorNode(),
+                new LineTypeNode(),
+                new MaximumValueNode(dataSerializationService),
+                new MinimumValueNode(dataSerializationService),
+                new NumberOfPointsNode(),
+                new OrientationNode(),
+                new ScalingNode(),
+                new UnitsNode(dataSerializationService),
+                new ValidityNode(),
+                new VisibilityNode(),
+                new WaveFormTypeNode(),
+                new WidthNode(),
+                new XIncrementNode(dataSerializationService),
+                new XInitialNode(dataSerializationService),
+                new ChartTypeElement(),
+                new HandlingElement(),
+                new CycleTimeElement(),
+                new EmphasisElement()
             };
 
-            // The workspace node providers are used only by menuEntryProvider. Six of them
-            // translate menus into dialog, window, group, table, page and parameter-overview
-            // nodes.
-            var workspaceNodeProviders = new List<IWorkspaceNodeProvider>()
+            // The child rules are used only by menuEntryProvider, one for each parent DD item type
+            // whose children are checked.
+            var workspaceNodeProviders = new List<ITypeCollectionProvider>()
             {
-                new MenuToDialogTranslator(),
-                new MenuToWindowTranslator(),
-                new MenuToGroupTranslator(),
-                new MenuToTableTranslator(),
-                new MenuToPageTranslator(),
-                new MenuToParameterOverviewTranslator(),
-                new VariableToEditDisplayTranslator(),
-                new ChartTranslator(),
-                new GraphTranslator(),
-                new GridTranslator(),
-                new ImageTranslator(),
-                new PluginTranslator(),
-                new ActionTranslator()
+                new ChartChildRule(),
+                new CollectionChildRule(),
+                new EditDisplayChildRule(),
+                new GraphChildRule(),
+                new GridChildRule(),
+                new LinkChildRule(),
+                new ListChildRule(),
+                new MenuChildRule(),
+                new RecordChildRule(),
+                new SourceChildRule(),
+                new ValueArrayChildRule(),
+                new VectorChildRule(),
+                new WaveFormChildRule(),
+                new WriteAsOneChildRule()
             };
 
-            // These attribute bindings go only to resourceAccessor and are kept in the order
-            // label, help, handling, class, validity, style, unit, visibility.
-            var menuMappingStrategyBindings = new List<IMenuMappingStrategyBinding>()
+            // These menu-style resolvers go only to resourceAccessor, one for each element name:
+            // Menu, Window, Dialog, Group, Page, Table, UidLayoutInformation, Link.
+            var menuMappingStrategyBindings = new List<IMenuStyleNamed>()
             {
-                new LabelAttributeBinding(),
-                new HelpAttributeBinding(),
-                new HandlingAttributeBinding(),
-                new ClassAttributeBinding(),
-                new ValidityAttributeBinding(),
-                new StyleAttributeBinding(),
-                new UnitAttributeBinding(),
-                new VisibilityAttributeBinding()
+                new MenuStyleGenerator(),
+                new MenuStyleNode(),
+                new DialogItem(),
+                new MenuResolver(),
+                new PageItemGenerator(),
+                new TableMenuStyle(),
+                new UidMenuStyle(),
+                new LinkMenuStyleResolver()
             };
 
             // The list is filled one menu style at a time: Menu, Window, Dialog, Group, Page,
             // Table. Each style is paired with its uid generator type, giving six entries for
             // registrationTracker.
-            var nodeAttributeBindings = new List<INodeAttributeBinding>();
+            var nodeAttributeBindings = new List<IMenuStyleTypeProvider>();
 
             // menuStyleBinding is reused. Each assignment creates a new object before Add, so the
             // list holds six separate bindings, not one binding six times.
-            var menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Menu, typeof(MenuUidGenerator));
+            var menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Menu, typeof(MenuUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
-            menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Window, typeof(WindowUidGenerator));
+            menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Window, typeof(WindowUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
-            menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Dialog, typeof(DialogUidGenerator));
+            menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Dialog, typeof(DialogUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
-            menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Group, typeof(GroupUidGenerator));
+            menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Group, typeof(GroupUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
-            menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Page, typeof(PageUidGenerator));
+            menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Page, typeof(PageUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
-            menuStyleBinding = new ImsMenuStyleBinding(ImsMenuStyle.Table, typeof(TableUidGenerator));
+            menuStyleBinding = new MenuStyleMapping(ImsMenuStyle.Table, typeof(TableUidGenerator));
             nodeAttributeBindings.Add(menuStyleBinding);
 
             // parameterBrowsePathBuilder uses the four menuMappingProviders and is shared by
             // contentNotifier, referenceProviderFactory, notificationHub, actionRequestHub and
             // informationModelFactory.
             IParameterBrowsePathBuilder parameterBrowsePathBuilder = new ParameterBrowsePathBuilder(menuMappingProviders, logger);
-            IMenuNodeSource menuNodeSource = new ResourceProviderBinding(activityContext);
-            IMenuEntryProvider menuEntryProvider = new WorkspaceReferenceRouter(workspaceNodeProviders);
-            IMenuPresenter menuPresenter = new MenuStateProvider(logger);
-            IResourceAccessor resourceAccessor = new NodeAttributeRouter(menuMappingStrategyBindings);
-            IAliasResolver aliasResolver = new ReferenceRouter(referenceProviderRegistrations);
-            ILoggingFactory deviceInfoProvider = new LoggingFactory(logger);
+            IWriteRelationProvider menuNodeSource = new WriteAsOneRelationsSource(activityContext);
+            IDdItemTypeFilter menuEntryProvider = new ChildRuleRegistry(workspaceNodeProviders);
+            IReferenceFilter menuPresenter = new DdItemReferenceCollector(logger);
+            IMenuStyleResolverFactory resourceAccessor = new GeneratorRegistry(menuMappingStrategyBindings);
+            IProviderLookup aliasResolver = new ElementRegistry(referenceProviderRegistrations);
+            ActivityTrackerProvider deviceInfoProvider = new ActivityTrackerProvider(logger);
             // menuMappingStrategies comes from the caller and is passed through unchanged. The
             // bindings built locally in menuMappingStrategyBindings go to resourceAccessor
             // instead.
@@ -305,7 +309,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // configurationWriter is one instance shared by actionRequestHub, registrationEngine,
             // two activity handlers and informationModelFactory, so writes from all of them go
             // through the same object.
-            IConfigurationWriter configurationWriter = new DataSerializationService(statusSerializerAdapter, logger, dataSerializationService);
+            BookmarkXmlConverter configurationWriter = new BookmarkXmlConverter(statusSerializerAdapter, logger, dataSerializationService);
             // The three protocol request builders are passed in this order:
             // HartProtocolHandler, FfTransferMessageConverter, GpeMessageTranslator.
             // dotNetWrapper is shared by the first and last.
@@ -320,7 +324,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // The adapter wraps notificationHub, and notificationHub is reached only through this
             // adapter, which actionRequestHub receives.
             IActionManagerResolver deviceActionAdapter = new SystemLocator(notificationHub);
-            IBulkEditAccessor bulkEditAccessor = new BulkEditDataSourceAdapter(bulkEditDataSourceAccess, logger);
+            BulkEditCache bulkEditAccessor = new BulkEditCache(bulkEditDataSourceAccess, logger);
             // actionRequestHub is built without subscriptionManager or addressSpace. Both reach it
             // later through Attach, after they exist.
             RequestDispatcher actionRequestHub = new RequestDispatcher(
@@ -338,7 +342,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 bulkEditAccessor);
 
             PublishHandlerFactory publishHandlerFactory = new PublishHandlerFactory(logger);
-            IDeviceRegistrationBinder deviceRegistrationBinder = new AddressSpaceRegistrationImpl(activityContext, statusSerializerAdapter);
+            IElementUpdater deviceRegistrationBinder = new AxisReferenceWriter(activityContext, statusSerializerAdapter);
             // registrationEngine takes seventeen collaborators. The same statusSerializerAdapter
             // also appears inside statusSerializerWrapper, so the engine reaches that adapter both
             // directly and through the wrapper.
@@ -364,36 +368,36 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // generator type. It is shared with deviceMenuHandler, validityChecker,
             // activityObserver and informationModelFactory, and registered into
             // registrationEngine.
-            IMenuTreeBuilder menuTreeBuilder = new ReferenceProviderRouter(providerTypeRegistrations, registrationEngine);
-            IDeviceMenuHandler deviceMenuHandler = new ActivityBinding(statusSerializerAdapter, menuTreeBuilder, logger);
+            IDdElementWriterFactory menuTreeBuilder = new DdItemGeneratorResolver(providerTypeRegistrations, registrationEngine);
+            ActionUidGenerator deviceMenuHandler = new ActionUidGenerator(statusSerializerAdapter, menuTreeBuilder, logger);
             // registrationTracker uses the six menu-style bindings in nodeAttributeBindings. It
             // feeds blockManagementProvider, activityObserver and informationModelFactory, and is
             // registered into registrationEngine.
-            IRegistrationTracker registrationTracker = new ProviderRouter(nodeAttributeBindings, registrationEngine);
-            IBlockManagementProvider blockManagementProvider = new ProviderTypeRouter(registrationTracker, deviceActivityState);
-            IValidityChecker validityChecker = new BlockManagementBinding(statusSerializerAdapter, validityRule, blockManagement, logger, menuTreeBuilder);
-            IStatusReporter statusReporter = new IStatusReporter(logger);
+            IMenuStyleWriterFactory registrationTracker = new MenuGeneratorFactory(nodeAttributeBindings, registrationEngine);
+            IReferenceResolver blockManagementProvider = new MenuUidGenerator2(registrationTracker, deviceActivityState);
+            IProtocolResolver validityChecker = new MenuBuilderBase(statusSerializerAdapter, validityRule, blockManagement, logger, menuTreeBuilder);
+            UidGeneratorRegistry statusReporter = new UidGeneratorRegistry(logger);
             // The bindings share statusSerializerAdapter, activityContext, subUidRules and
-            // configurationWriter with the rest of the model. Only ActivityHandlerBasic and
-            // ActivityHandlerCommon are built without arguments.
-            var activityBindings = new List<IActivityBinding>()
+            // configurationWriter with the rest of the model. Only RowBreakItemWriter and
+            // ColumnBreakResourceWriter are built without arguments.
+            var activityBindings = new List<IStateWriter>()
             {
-                new ActivityHandlerNode(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
-                new ActivityHandlerDevice(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
-                new ActivityHandlerBasic(),
-                new ActivityHandlerCommon(),
-                new ActivityHandlerSerialization(dataSerializationService),
-                new ActivityHandlerDeviceInfo(activityContext, statusSerializerAdapter, logger),
-                new ActivityHandlerBlock(activityContext, statusSerializerAdapter, subUidRules, configurationWriter, logger),
-                new ActivityHandlerMenu(activityContext, statusSerializerAdapter, configurationWriter, logger)
+                new GroupResourceWriter(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
+                new PageNode(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
+                new RowBreakItemWriter(),
+                new ColumnBreakResourceWriter(),
+                new ConstantItemWriter(dataSerializationService),
+                new ImageResourceBuilder(activityContext, statusSerializerAdapter, logger),
+                new ChartResourceWriter(activityContext, statusSerializerAdapter, subUidRules, configurationWriter, logger),
+                new ParameterXmlBuilder(activityContext, statusSerializerAdapter, configurationWriter, logger)
             };
             // The activity bindings are handed to statusReporter right after it is built and
             // before it is passed to deviceCollectionObserver and informationModelFactory, so
             // those consumers receive a reporter that already has its bindings.
-            statusReporter.RegisterBindings(activityBindings);
-            IPackageFileProvider packageFileProvider = new IPackageFileProvider(logger);
-            IDeviceCollectionObserver deviceCollectionObserver = new ResourceFileBinding(resourceFileService, statusSerializerAdapter, statusReporter, packageFileProvider, logger);
-            IActivityObserver activityObserver = new ProviderRegistry(registrationTracker, menuTreeBuilder, statusSerializerAdapter, menuEntryProvider, logger);
+            statusReporter.RegisterGenerators(activityBindings);
+            IDocumentVersionWriter packageFileProvider = new ResourceFileModeProcessor(logger);
+            ValueResolver deviceCollectionObserver = new ResourceMenuBuilder(resourceFileService, statusSerializerAdapter, statusReporter, packageFileProvider, logger);
+            IElementWriter activityObserver = new LinkElementBuilder(registrationTracker, menuTreeBuilder, statusSerializerAdapter, menuEntryProvider, logger);
             // informationModelFactory is the main consumer of the earlier objects. It must be
             // built after registrationTracker, blockManagementProvider, activityObserver,
             // validityChecker and deviceCollectionObserver, all of which it takes directly.
@@ -448,12 +452,12 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             contentNotifier.NodeBuilder = nodeBuilder;
             // registrationEngine was built before registrationTracker, deviceMenuHandler and
             // menuTreeBuilder, which themselves take registrationEngine in their constructors.
-            // This two-step pattern (construct with the engine, then Register back into it) closes
-            // that circular dependency, so these calls must stay after the three objects are
+            // This two-step pattern (construct with the engine, then hand them back to it) closes
+            // that circular dependency, so these assignments must stay after the three objects are
             // built.
-            registrationEngine.Register(registrationTracker);
-            registrationEngine.Register(deviceMenuHandler);
-            registrationEngine.Register(menuTreeBuilder);
+            registrationEngine.UidContext = registrationTracker;
+            registrationEngine.ViewContext = deviceMenuHandler;
+            registrationEngine.OwnerGenerator = menuTreeBuilder;
 
             // addressSpace takes nodeBuilder and the same nodeRegistry that is published as
             // NodeRegistry. Nodes reached through AddressSpace and through NodeRegistry therefore
@@ -643,11 +647,11 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
         /// <param name="registration">The address space registration</param>
         private void RegisterProviders(IAddressSpaceRegistration registration)
         {
-            // RootNode is the only type bound to RootReferenceProvider.
+            // RootNode is the only type bound to ObjectsReferenceProvider.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(RootNode) },
-                ProviderType = typeof(RootReferenceProvider)
+                ProviderType = typeof(ObjectsReferenceProvider)
             });
 
             // ObjectsNode gets three providers from separate calls: the device folder here, then
@@ -655,48 +659,48 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ObjectsNode) },
-                ProviderType = typeof(DeviceFolderReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(DeviceSetNode) },
                 ProviderType = typeof(DeviceSetReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
-                NodeTypes = new List<Type> { typeof(DeviceNode) },
-                ProviderType = typeof(DeviceReferenceProvider)
+                NodeTypes = new List<Type> { typeof(DeviceSetNode) },
+                ProviderType = typeof(SystemReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DeviceNode) },
-                ProviderType = typeof(DeviceTemplateReferenceProvider)
+                ProviderType = typeof(OnlineViewReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(DeviceNode) },
+                ProviderType = typeof(OfflineViewReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ObjectsNode) },
-                ProviderType = typeof(TemplateFolderReferenceProvider)
+                ProviderType = typeof(TemplateSetReferenceProvider2)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TemplateSetNode) },
-                ProviderType = typeof(TemplateSetReferenceProvider)
+                ProviderType = typeof(TemplateReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TemplateNode) },
-                ProviderType = typeof(TemplateReferenceProvider)
+                ProviderType = typeof(CurrentViewReferenceProvider)
             });
 
             // CurrentViewNode, HistoricViewNode, OfflineViewNode and OnlineViewNode each get both
             // workspace reference providers, one call apiece. Offline, online and current views
-            // also get DdTemplateProvider, the current view through a later call.
+            // also get UnsolicitedUiActionReferenceProvider, the current view through a later call.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CurrentViewNode) },
@@ -712,19 +716,19 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ObjectsNode) },
-                ProviderType = typeof(HistoricFolderReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(HistoricSetNode) },
                 ProviderType = typeof(HistoricSetReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
+                NodeTypes = new List<Type> { typeof(HistoricSetNode) },
+                ProviderType = typeof(HistoricReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
                 NodeTypes = new List<Type> { typeof(HistoricDeviceNode) },
-                ProviderType = typeof(HistoricDeviceReferenceProvider)
+                ProviderType = typeof(HistoricViewReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -742,13 +746,13 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TopologyElementNode) },
-                ProviderType = typeof(TopologyElementReferenceProvider)
+                ProviderType = typeof(BlocksReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DdTemplateSetNode) },
-                ProviderType = typeof(DdTemplateSetReferenceProvider)
+                ProviderType = typeof(DdTemplateReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -766,7 +770,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(OfflineViewNode) },
-                ProviderType = typeof(DdTemplateProvider)
+                ProviderType = typeof(UnsolicitedUiActionReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -784,15 +788,15 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(OnlineViewNode) },
-                ProviderType = typeof(DdTemplateProvider)
+                ProviderType = typeof(UnsolicitedUiActionReferenceProvider)
             });
 
             // A package can list several node types. Here both workspace node types share one
-            // HostViewReferenceProvider registration.
+            // BookmarkSetReferenceProvider registration.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(HostViewReferenceProvider)
+                ProviderType = typeof(BookmarkSetReferenceProvider)
             });
 
             // The three TopLevel providers in this group, and the adapted parameter and menu
@@ -813,123 +817,123 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
-                ProviderType = typeof(TopLevelIdentifyReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(TopLevelResolutionReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(TopLevelOmittedOCRawReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(TopLevelSensingLimitsReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(TopLevelAnalogChannelReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
-                ProviderType = typeof(TopLevelDiscreteInputChannelReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(BookmarkSetNode) },
-                ProviderType = typeof(BookmarkSetReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
-                ProviderType = typeof(AdaptedParameterProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
-                ProviderType = typeof(AdaptedParameterRefProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
-                ProviderType = typeof(MenuReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(UnitRelationSetNode) },
-                ProviderType = typeof(SourceUnitRelationReferenceAccessProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(RefreshRelationSetNode) },
-                ProviderType = typeof(SourceRefreshRelationRefProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(ParameterSetNode) },
-                ProviderType = typeof(ParameterSetReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(ActionSetNode) },
                 ProviderType = typeof(ActionSetReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
+                ProviderType = typeof(UnitRelationSetReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
+                ProviderType = typeof(RefreshRelationSetReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
+                ProviderType = typeof(TemplateSetReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
+                ProviderType = typeof(DeviceIconReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode) },
+                ProviderType = typeof(DeviceIconReferenceProvider2)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(BookmarkSetNode) },
+                ProviderType = typeof(ConfigurationReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
+                ProviderType = typeof(ParameterSetReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
+                ProviderType = typeof(CriticalParameterSetReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(EditWorkspaceNode), typeof(NonEditWorkspaceNode), typeof(BlockNode) },
+                ProviderType = typeof(ResourceMenuReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(UnitRelationSetNode) },
+                ProviderType = typeof(UnitRelationReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(RefreshRelationSetNode) },
+                ProviderType = typeof(RefreshRelationReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(ParameterSetNode) },
+                ProviderType = typeof(DdItemReferenceProvider)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(ActionSetNode) },
+                ProviderType = typeof(ActionReferenceProvider2)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
                 NodeTypes = new List<Type> { typeof(TopLevelFunctionalGroupNode) },
-                ProviderType = typeof(FunctionalGroupRefProvider)
+                ProviderType = typeof(UidReferenceProvider2)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TopLevelFunctionalGroupNode), typeof(FunctionalGroupNode) },
-                ProviderType = typeof(SubFunctionalGroupRefProvider)
+                ProviderType = typeof(ReferenceProvider)
             });
 
-            // ValueArrayNode and ListNode use DotNetReferenceProvider here, the same type that
+            // ValueArrayNode and ListNode use ConfigurationReferenceProvider4 here, the same type that
             // menuMappingProviders also instantiates with dotNetWrapper in the constructor.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ValueArrayNode), typeof(ListNode) },
-                ProviderType = typeof(DotNetReferenceProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider4)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(RecordNode) },
-                ProviderType = typeof(ArrayReferenceProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider2)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ReferenceArrayNode) },
-                ProviderType = typeof(ParameterReferenceProvider)
+                ProviderType = typeof(DdItemReferenceProvider2)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CollectionNode) },
-                ProviderType = typeof(CollectionReferenceProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider6)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -938,7 +942,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 ProviderType = typeof(VariableAliasReferenceProvider)
             });
 
-            // CriticalParameterProvider is registered three times for different node sets: this
+            // VariableReferenceProvider is registered three times for different node sets: this
             // uid-based set, the variable and relation nodes, and the resource uid nodes. Each
             // call extends its coverage.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -953,10 +957,10 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(DefaultBlockMenuUidNode),
                     typeof(GraphNode)
                 },
-                ProviderType = typeof(CriticalParameterProvider)
+                ProviderType = typeof(VariableReferenceProvider)
             });
 
-            // The uid-related sets differ by provider. MenuItemReferenceProvider includes
+            // The uid-related sets differ by provider. ConfigurationReferenceProvider3 includes
             // DefaultBlockMenuUidNode but not GraphNode, while MenuLabel, DisplayContent and
             // MenuAction include neither.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -970,7 +974,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(BookmarkNode),
                     typeof(DefaultBlockMenuUidNode)
                 },
-                ProviderType = typeof(MenuItemReferenceProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider3)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -983,7 +987,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(LinkNode),
                     typeof(BookmarkNode)
                 },
-                ProviderType = typeof(MenuLabelReferenceProvider)
+                ProviderType = typeof(SubUidReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -997,7 +1001,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(BookmarkNode),
                     typeof(GraphNode)
                 },
-                ProviderType = typeof(EnumerationMenuReferenceProvider)
+                ProviderType = typeof(NodeReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -1010,7 +1014,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(LinkNode),
                     typeof(BookmarkNode)
                 },
-                ProviderType = typeof(DisplayContentMenuReferenceProvider)
+                ProviderType = typeof(ImageReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -1023,10 +1027,10 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(LinkNode),
                     typeof(BookmarkNode)
                 },
-                ProviderType = typeof(MenuActionReferenceProvider)
+                ProviderType = typeof(ActionReferenceProvider)
             });
 
-            // ParameterProvider is the only uid-group provider that also covers VariableNode.
+            // VariableReferenceProvider2 is the only uid-group provider that also covers VariableNode.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type>
@@ -1040,7 +1044,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(DefaultBlockMenuUidNode),
                     typeof(GraphNode)
                 },
-                ProviderType = typeof(ParameterProvider)
+                ProviderType = typeof(VariableReferenceProvider2)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
@@ -1051,75 +1055,75 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     typeof(UnitRelationNode),
                     typeof(RefreshRelationNode)
                 },
-                ProviderType = typeof(CriticalParameterProvider)
+                ProviderType = typeof(VariableReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ImageNode) },
-                ProviderType = typeof(ImageNodeProvider)
+                ProviderType = typeof(OfflineLinkReferenceProvider)
             });
 
-            // UserActionNode and UnsolicitedUiActionNode each get both UiActionProvider and
-            // UiDeviceActionProvider, one call per pair.
+            // UserActionNode and UnsolicitedUiActionNode each get both GraphReferenceProvider and
+            // ConfigurationReferenceProvider5, one call per pair.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode) },
-                ProviderType = typeof(UiActionProvider)
+                ProviderType = typeof(GraphReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode) },
-                ProviderType = typeof(UiDeviceActionProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider5)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UnsolicitedUiActionNode) },
-                ProviderType = typeof(UiActionProvider)
+                ProviderType = typeof(GraphReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UnsolicitedUiActionNode) },
-                ProviderType = typeof(UiDeviceActionProvider)
+                ProviderType = typeof(ConfigurationReferenceProvider5)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CurrentViewNode) },
-                ProviderType = typeof(DdTemplateProvider)
+                ProviderType = typeof(UnsolicitedUiActionReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BlockSetNode) },
-                ProviderType = typeof(BlockSetReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(BlockNode) },
                 ProviderType = typeof(BlockReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
+                NodeTypes = new List<Type> { typeof(BlockNode) },
+                ProviderType = typeof(ResourceTopologyProcessor)
+            });
+
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
                 NodeTypes = new List<Type> { typeof(DefaultBlockMenuNode) },
-                ProviderType = typeof(DefaultBlockMenuReferenceProvider)
+                ProviderType = typeof(DefaultBlockMenuUidReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BlockNode) },
-                ProviderType = typeof(BlockMenuReferenceProvider)
+                ProviderType = typeof(DefaultBlockMenuReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceMenuNode) },
-                ProviderType = typeof(ResourceMenuRefProvider)
+                ProviderType = typeof(UidReferenceProvider)
             });
 
             // ResourceUidNode and ResourceSubUidNode share four providers, registered in the order
@@ -1127,25 +1131,25 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceUidNode), typeof(ResourceSubUidNode) },
-                ProviderType = typeof(ResourceUidRefProvider)
+                ProviderType = typeof(ResourceImageReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceUidNode), typeof(ResourceSubUidNode) },
-                ProviderType = typeof(CriticalParameterProvider)
+                ProviderType = typeof(VariableReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceUidNode), typeof(ResourceSubUidNode) },
-                ProviderType = typeof(ResourceUidMenuRefProvider)
+                ProviderType = typeof(ResourceAxisReferenceProvider)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceUidNode), typeof(ResourceSubUidNode) },
-                ProviderType = typeof(ResourceSubUidRefProvider)
+                ProviderType = typeof(ResourceSubUidReferenceProvider)
             });
 
 
@@ -1153,7 +1157,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BaseNode) },
-                ProviderType = typeof(BaseNodeFieldMapper)
+                ProviderType = typeof(NodeAttributeProvider)
             });
 
             // AccessControlNode gets a mapper and an attribute provider as two separate
@@ -1161,19 +1165,19 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AccessControlNode) },
-                ProviderType = typeof(AccessControlNodeMapper)
+                ProviderType = typeof(LockStatusAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AccessControlNode) },
-                ProviderType = typeof(AccessControlNodeAttributeProvider)
+                ProviderType = typeof(AccessControlAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TopLevelFunctionalGroupNode), typeof(FunctionalGroupNode) },
-                ProviderType = typeof(FgMembershipAccessConstraintNodeMapper)
+                ProviderType = typeof(MappedConfigurationAttributeProvider)
             });
 
             // NameAttributeProvider is registered twice: here for FunctionalGroupNode, and later
@@ -1190,18 +1194,18 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 ProviderType = typeof(AliasAttributeProvider)
             });
 
-            // ValueTypeAttributeProvider is registered separately for RecordNode, ValueArrayNode
+            // ViewMaxAttributeProvider is registered separately for RecordNode, ValueArrayNode
             // and VariableNode.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(RecordNode) },
-                ProviderType = typeof(ValueTypeAttributeProvider)
+                ProviderType = typeof(ViewMaxAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ValueArrayNode) },
-                ProviderType = typeof(ValueTypeAttributeProvider)
+                ProviderType = typeof(ViewMaxAttributeProvider)
             });
 
             // VariableNode collects most of the attribute providers that follow, one call each,
@@ -1210,25 +1214,25 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(IdentityAttributeProvider)
+                ProviderType = typeof(FactoryProtectionAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(ValueStateAttributeProvider)
+                ProviderType = typeof(ValueAttributeProvider2)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(StatusAttributeProvider)
+                ProviderType = typeof(ValidityAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(ValueTypeAttributeProvider)
+                ProviderType = typeof(ViewMaxAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1240,43 +1244,43 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(DisplayAttributeProvider)
+                ProviderType = typeof(VisibilityAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(SourceUnitRelationAttributeProvider)
+                ProviderType = typeof(WriteAsOneRelationsAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode), typeof(ReferenceArrayNode) },
-                ProviderType = typeof(InformationNodeAttributeProvider)
+                ProviderType = typeof(CriticalParameterAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode), typeof(ReferenceArrayNode) },
-                ProviderType = typeof(TypeAttributeProvider)
+                ProviderType = typeof(BulkEditAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(ParameterAttributeProvider)
+                ProviderType = typeof(LoopWarningAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(ValueAttributeProvider)
+                ProviderType = typeof(ValueAttributeProvider3)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(EnumerationsAttributeProvider)
+                ProviderType = typeof(PostEditActionsProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1288,128 +1292,128 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(HelpAttributeProvider)
+                ProviderType = typeof(PreEditActionsProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode) },
-                ProviderType = typeof(LabelAttributeProvider)
+                ProviderType = typeof(UnscaledValueAttributeMapping)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UidNode) },
-                ProviderType = typeof(MenuChangeNotifierAttributeProvider)
+                ProviderType = typeof(UiDefinitionAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UidRequestNode) },
-                ProviderType = typeof(MenuRequestNotifierAttributeProvider)
+                ProviderType = typeof(UserInterfaceAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(SubUidNode) },
-                ProviderType = typeof(SubUidMenuNotifierAttributeProvider)
+                ProviderType = typeof(SubUidAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ImageNode) },
-                ProviderType = typeof(MenuStyleAttributeProvider)
+                ProviderType = typeof(LinkImageAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ImageNode) },
-                ProviderType = typeof(FormatAttributeProvider)
+                ProviderType = typeof(ImageAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(LinkNode) },
-                ProviderType = typeof(RefreshActionAttributeProvider)
+                ProviderType = typeof(RefreshActionsAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AxisNode) },
-                ProviderType = typeof(AxisChartReferencesProvider)
+                ProviderType = typeof(LinkAttributeProvider2)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(PluginNode) },
-                ProviderType = typeof(PluginAttributeProvider)
+                ProviderType = typeof(LinkAttributeProvider)
             });
 
             // AxisNode gets three providers: chart references, minimum value and maximum value.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AxisNode) },
-                ProviderType = typeof(AxisChartMinValComputationalMethod)
+                ProviderType = typeof(MinimumValueProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AxisNode) },
-                ProviderType = typeof(AxisChartMaxValComputationalMethod)
+                ProviderType = typeof(MaximumValueProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(OfflineViewNode), typeof(OnlineViewNode) },
-                ProviderType = typeof(ViewPathAttributeProvider)
+                ProviderType = typeof(CanDownloadAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(NonEditWorkspaceNode), typeof(EditWorkspaceNode) },
-                ProviderType = typeof(WorkspaceActiveUserContextAttributeProvider)
+                ProviderType = typeof(ScanDeviceProgressProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BlockNode) },
-                ProviderType = typeof(BlockNodeMapper)
+                ProviderType = typeof(ItemIdAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BlockNode) },
-                ProviderType = typeof(BlockNodeAttributeProvider)
+                ProviderType = typeof(BlockAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(NonEditWorkspaceNode), typeof(EditWorkspaceNode) },
-                ProviderType = typeof(WorkspaceNodeAttributeProvider)
+                ProviderType = typeof(ModifiedVarListAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(VariableNode), typeof(UserActionNode) },
-                ProviderType = typeof(UiNodeUsageProvider)
+                ProviderType = typeof(ViewMinAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DefaultBlockMenuNode) },
-                ProviderType = typeof(DefaultBlockMenuRelationshipAttributeProvider)
+                ProviderType = typeof(LabelAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DefaultBlockMenuUidNode) },
-                ProviderType = typeof(DefaultBlockMenuUidAttributeProvider)
+                ProviderType = typeof(DefaultBlockMenuAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BookmarkNode) },
-                ProviderType = typeof(DataTypeAttributeProvider)
+                ProviderType = typeof(BookmarkAttributeProvider2)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1421,75 +1425,75 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ArithmeticVariableNode) },
-                ProviderType = typeof(ArithmeticAttributeProvider)
+                ProviderType = typeof(AttributeEnumMapper)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(EnumeratedVariableNode) },
-                ProviderType = typeof(EnumeratedAttributeProvider)
+                ProviderType = typeof(EnumeratedItemMappingProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BitEnumeratedVariableNode) },
-                ProviderType = typeof(BitEnumeratedAttributeProvider)
+                ProviderType = typeof(BitEnumeratedItemSetAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BitVariableNode) },
-                ProviderType = typeof(BitAttributeProvider)
+                ProviderType = typeof(StandardAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(IndexVariableNode) },
-                ProviderType = typeof(IndexAttributeProvider)
+                ProviderType = typeof(IndexedListAttributeProvider)
             });
 
             // DateVariableNode, StringVariableNode and BooleanVariableNode all use
-            // StringAttributeProvider. TimeVariableNode has its own TimeAttributeProvider.
+            // FormatAttributeProvider. TimeVariableNode has its own VariableRangeAttributeProvider.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DateVariableNode) },
-                ProviderType = typeof(StringAttributeProvider)
+                ProviderType = typeof(FormatAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(TimeVariableNode) },
-                ProviderType = typeof(TimeAttributeProvider)
+                ProviderType = typeof(VariableRangeAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(StringVariableNode) },
-                ProviderType = typeof(StringAttributeProvider)
+                ProviderType = typeof(FormatAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(BooleanVariableNode) },
-                ProviderType = typeof(StringAttributeProvider)
+                ProviderType = typeof(FormatAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ByteArrayVariableNode) },
-                ProviderType = typeof(ByteArrayAttributeProvider)
+                ProviderType = typeof(VariableAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(DdTemplateNode) },
-                ProviderType = typeof(DdTemplateAttributeProvider)
+                ProviderType = typeof(DdInformationAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ReferenceArrayNode) },
-                ProviderType = typeof(MemberAttributeProvider)
+                ProviderType = typeof(ItemAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1501,100 +1505,100 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CollectionNode), typeof(RecordNode), typeof(ListNode), typeof(ValueArrayNode) },
-                ProviderType = typeof(SubNodeAttributeProvider)
+                ProviderType = typeof(ChildPrefixAttributeMapping)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CollectionNode), typeof(RecordNode), typeof(ListNode), typeof(ValueArrayNode), typeof(VariableNode) },
-                ProviderType = typeof(TypeParameterAttributeProvider)
+                ProviderType = typeof(ReferenceIdentifierAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(CollectionNode), typeof(RecordNode) },
-                ProviderType = typeof(HelpResolver)
+                ProviderType = typeof(LabelHelpAttributeProvider2)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ListNode), typeof(ValueArrayNode) },
-                ProviderType = typeof(ValueNumberAttributeProvider)
+                ProviderType = typeof(LabelAttributeProvider2)
             });
 
             // UserActionNode gets both a device rule and a route rule, as two registrations.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode) },
-                ProviderType = typeof(UserActionDeviceRule)
+                ProviderType = typeof(ActionTypeAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode) },
-                ProviderType = typeof(UserActionRouteRule)
+                ProviderType = typeof(LabelHelpAttributeProvider)
             });
 
             // UnitRelationNode and RefreshRelationNode share both view-condition providers.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UnitRelationNode), typeof(RefreshRelationNode) },
-                ProviderType = typeof(ViewConditionAttributeProvider)
+                ProviderType = typeof(RelationDependentParametersProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UnitRelationNode), typeof(RefreshRelationNode) },
-                ProviderType = typeof(RelationViewConditionAttributeProvider)
+                ProviderType = typeof(RelationDominantParametersProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(GraphNode) },
-                ProviderType = typeof(GraphInterfaceProvider)
+                ProviderType = typeof(GraphAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceImageNode) },
-                ProviderType = typeof(ResourceImageNodeMapper)
+                ProviderType = typeof(ResourceImageAttributeProvider)
             });
 
             // ResourceAxisNode gets four mappers: node, range, scale and label.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(ResourceAxisNodeMapper)
+                ProviderType = typeof(DefaultResourceAxisAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(ResourceAxisRangeMapper)
+                ProviderType = typeof(AttributeMappingProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(ResourceAxisScaleMapper)
+                ProviderType = typeof(WritableAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(ResourceAxisLabelMapper)
+                ProviderType = typeof(ResourceAxisUnitsAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceUidNode) },
-                ProviderType = typeof(ResourceUidNodeMapper)
+                ProviderType = typeof(ResourceFileAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceSubUidNode) },
-                ProviderType = typeof(ResourceSubUidNodeMapper)
+                ProviderType = typeof(ResourceFileSubscriptionAttributeProvider)
             });
         }
     }

@@ -14,7 +14,7 @@ using System.Linq;
 
 namespace Velledex.CCS.InformationModel.Fdi.Attributes
 {
-    public abstract class ConfigurationAttributeProvider : LoggedProviderBase, IAttributeProvider, IAttributeAccess
+    public abstract class ConfigurationAttributeProvider : SubscriptionProviderBase, IAttributeProvider, ISubscriptionProvider
     {
         private readonly IPublishHandlerFactory publishHandlerFactory;
         private readonly ILogger logger;
@@ -61,26 +61,26 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
         {
             // The target node must implement IConfigurationReferenceNode. Any other node type
             // makes the cast throw before anything is sent.
-            var configurationReferenceNode = (IConfigurationReferenceNode)internalReadSpecifier.GetTargetNode();
+            var configurationReferenceNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
             var attributes = new List<AttributeSpecifier>();
-            foreach (var attribute in internalReadSpecifier.GetAttributes())
+            foreach (var attribute in internalReadSpecifier.AttributeNames)
             {
                 // Each requested name is checked before the lookup on the next line, so an unknown
                 // or empty name throws an ArgumentException here instead of a
                 // KeyNotFoundException. This happens synchronously, before any server call is
                 // started.
-                ValidateAttributeName(attribute, internalReadSpecifier.GetTargetNode());
+                PrepareUnsubscribe(attribute, internalReadSpecifier.Node);
                 attributes.Add(new AttributeSpecifier(stringToEnumAttributeMapping[attribute]));
             }
-            var getAttributeSpecifier = new GetAttributesSpecifier(configurationReferenceNode.ReferencedAgBlock.Identifier,
-                configurationReferenceNode.ReferencedAgTransducerBlockId, attributes, internalReadSpecifier.GetContext());
+            var getAttributeSpecifier = new GetAttributesSpecifier(configurationReferenceNode.ConfigurationReference.Identifier,
+                configurationReferenceNode.WorkspaceHandle, attributes, internalReadSpecifier.CallContext);
 
             var result = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
             // The target node and the outgoing specifier go through the async state. The callback
             // needs the node to call EndGetAttributes and the specifier to know which attributes
             // to report as failed.
             Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode, GetAttributesSpecifier> asyncState = new Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode, GetAttributesSpecifier>(result, configurationReferenceNode, getAttributeSpecifier);
-            configurationReferenceNode.ConfigurationFdiCommServer.BeginGetAttributes(getAttributeSpecifier, ReadAttributesCallback, asyncState);
+            configurationReferenceNode.ConfigurationManager.BeginGetAttributes(getAttributeSpecifier, ReadAttributesCallback, asyncState);
 
             return result;
         }
@@ -97,7 +97,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
                 var attributeReadResults = new List<AttributeReadResult>();
                 try
                 {
-                    var readResults = configurationReferenceNode.ConfigurationFdiCommServer.EndGetAttributes(ar);
+                    var readResults = configurationReferenceNode.ConfigurationManager.EndGetAttributes(ar);
                     if (!readResults.Status.IsSuccessful)
                     {
                         throw new StatusException(readResults.Status, "Fail to read attribute from configuration manager");
@@ -144,7 +144,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
                     // Gives every requested attribute the failing status, so the caller sees one
                     // entry per name it asked for even though the server reply could not be used.
                     AddUniqueAttributeErrors(getAttributesSpecifier, exception.Status, ref attributeReadResults);
-                    var logLine = new LogEntry("Status Exception reading Configuration attributes", LogCategories.ReadPath, null, TraceEventType.Error);
+                    var logLine = new LogEntry("Status Exception reading Configuration attributes", AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                     logLine.ExtendedProperties.Add("Exception", exception);
                     logLine.ExtendedProperties.Add("Status", exception.Status);
                     logger.Log(logLine);
@@ -155,7 +155,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
                     // Unknown status, because no server status is available in that case.
                     AddUniqueAttributeErrors(getAttributesSpecifier,
                       new Status(StatusCodes.InformationModelStatus.Unknown, StatusType.Information, false), ref attributeReadResults);
-                    var logLine = new LogEntry("Exception reading Configuration attributes", LogCategories.ReadPath, null, TraceEventType.Error);
+                    var logLine = new LogEntry("Exception reading Configuration attributes", AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                     logLine.ExtendedProperties.Add("Exception", exception);
                     logger.Log(logLine);
                 }
@@ -168,7 +168,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
             }
             catch (Exception e)
             {
-                var logLine = new LogEntry("Unhandled exception in ReadCallback for Configuration AttributeProvider", LogCategories.ReadPath, null, TraceEventType.Error);
+                var logLine = new LogEntry("Unhandled exception in ReadCallback for Configuration AttributeProvider", AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                 logLine.ExtendedProperties.Add("Exception", e);
                 logger.Log(logLine);
             }
@@ -186,7 +186,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
                 if (!EnumToStringAttributeMapping.ContainsKey(attribute.AttributeName))
                 {
                     var logLine = new LogEntry(string.Format("Received an unknown attribute from Configuration:  {0}", attribute.AttributeName),
-                        LogCategories.ReadPath, null,
+                        AttributeProviderHandler.ReadPath, null,
                         TraceEventType.Error);
                     logger.Log(logLine);
                     continue;
@@ -203,26 +203,26 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
         #endregion Read
 
         #region Subscribe
-        public IEnumerable<string> GetAttributeNames()
+        public IEnumerable<string> GetSubscribableAttributes()
         {
             return stringToEnumAttributeMapping.Keys;
         }
 
-        public virtual IAsyncResult BeginSubscribeAttributes(INode node, SubscribeRequest subscribeSpecifier, AsyncCallback callback, object state)
+        public virtual IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeSpecifier, AsyncCallback callback, object state)
         {
             // Validation runs before the cast and the lookup, so a bad name fails synchronously
             // and no subscription is sent to the server.
-            ValidateAttributeName(subscribeSpecifier.Attribute, node);
+            PrepareUnsubscribe(subscribeSpecifier.GetNodeAttribute(), node);
 
             var configurationReferenceNode = (IConfigurationReferenceNode)node;
-            var configurationSubscribeSpecifier = new SubscribeAttributeSpecifier(subscribeSpecifier.Context,
-               configurationReferenceNode.ReferencedAgBlock.Identifier, configurationReferenceNode.ReferencedAgTransducerBlockId,
-               stringToEnumAttributeMapping[subscribeSpecifier.Attribute], subscribeSpecifier.UpdateRate, subscribeSpecifier.ChangeThreshold,
-               subscribeSpecifier.Thresholds, subscribeSpecifier.RejectSafetyCritical);
+            var configurationSubscribeSpecifier = new SubscribeAttributeSpecifier(subscribeSpecifier.GetSystemId(),
+               configurationReferenceNode.ConfigurationReference.Identifier, configurationReferenceNode.WorkspaceHandle,
+               stringToEnumAttributeMapping[subscribeSpecifier.GetNodeAttribute()], subscribeSpecifier.GetIndex(), subscribeSpecifier.GetPublishing(),
+               subscribeSpecifier.GetTag(), subscribeSpecifier.GetCallContext());
 
-            var result = new AsyncResult<SubscribeResult2>(callback, state);
-            Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeAttributeSpecifier> asyncState = new Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>(result, configurationReferenceNode, configurationSubscribeSpecifier);
-            configurationReferenceNode.ConfigurationFdiCommServer.BeginSubscribeAttribute(configurationSubscribeSpecifier, SubscribeCallback, asyncState);
+            var result = new AsyncResult<StatusEntry>(callback, state);
+            Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeAttributeSpecifier> asyncState = new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>(result, configurationReferenceNode, configurationSubscribeSpecifier);
+            configurationReferenceNode.ConfigurationManager.BeginSubscribeAttribute(configurationSubscribeSpecifier, SubscribeCallback, asyncState);
 
             return result;
         }
@@ -231,50 +231,50 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
         {
             try
             {
-                var asyncState = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>)ar.AsyncState;
+                var asyncState = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>)ar.AsyncState;
                 var result = asyncState.Item1;
                 var configurationReferenceNode = asyncState.Item2;
 
-                SubscribeResult2 subscribeResponse;
+                StatusEntry subscribeResponse;
                 try
                 {
-                    var subscribeResultsSpecifier = configurationReferenceNode.ConfigurationFdiCommServer.EndSubscribeAttribute(ar);
+                    var subscribeResultsSpecifier = configurationReferenceNode.ConfigurationManager.EndSubscribeAttribute(ar);
                     if (subscribeResultsSpecifier.Status.IsSuccessful)
                     {
-                        var subscribeResults = new SubscriptionIds();
+                        var subscribeResults = new SubscriptionSet();
                         subscribeResults.SetSubscriptionIds(new List<SubscriptionId> { subscribeResultsSpecifier.SubscriptionId });
 
                         // The publish handler is looked up using the context of the original
                         // subscribe request, which is carried through the async state.
-                        var publishHandler = publishHandlerFactory.GetPublishHandler(typeof(AttributeSubscriptionKind), asyncState.Item3.Context);
+                        var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), asyncState.Item3.Context);
 
-                        var successResponse = new SubscribeResult2();
+                        var successResponse = new StatusEntry();
                         // The server status is wrapped inside a new Information status, so callers
                         // see the configuration server's status as an inner status.
-                        successResponse.SetResultStatus(new Status(null, StatusType.Information, subscribeResultsSpecifier.Status, true));
-                        var subscriptionInfo = new SubscriptionInfo();
-                        subscriptionInfo.SetResults(subscribeResults);
-                        subscriptionInfo.SetPublishHandler(publishHandler);
-                        successResponse.SetResults(subscriptionInfo);
+                        successResponse.SetStatus(new Status(null, StatusType.Information, subscribeResultsSpecifier.Status, true));
+                        var subscriptionInfo = new OperationState();
+                        subscriptionInfo.SetResponse(subscribeResults);
+                        subscriptionInfo.SetRequest(publishHandler);
+                        successResponse.SetState(subscriptionInfo);
                         subscribeResponse = successResponse;
                     }
                     else
                     {
                         // When the server reports failure, its status is passed through unchanged
                         // and no subscription info is attached.
-                        subscribeResponse = new SubscribeResult2();
-                        subscribeResponse.SetResultStatus(subscribeResultsSpecifier.Status);
-                        subscribeResponse.SetResults(null);
+                        subscribeResponse = new StatusEntry();
+                        subscribeResponse.SetStatus(subscribeResultsSpecifier.Status);
+                        subscribeResponse.SetState(null);
                     }
                 }
                 catch (Exception exception)
                 {
                     // An exception while ending the subscription becomes an Unknown status with no
                     // results, so the caller still receives a completed result.
-                    subscribeResponse = new SubscribeResult2();
-                    subscribeResponse.SetResultStatus(new Status(StatusCodes.InformationModelStatus.Unknown, StatusType.Information, false));
-                    subscribeResponse.SetResults(null);
-                    var logLine = new LogEntry("Exception subscribing Configuration attribute", LogCategories.SubscribePath, null, TraceEventType.Error);
+                    subscribeResponse = new StatusEntry();
+                    subscribeResponse.SetStatus(new Status(StatusCodes.InformationModelStatus.Unknown, StatusType.Information, false));
+                    subscribeResponse.SetState(null);
+                    var logLine = new LogEntry("Exception subscribing Configuration attribute", AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
                     logLine.ExtendedProperties.Add("Exception", exception);
                     logger.Log(logLine);
                 }
@@ -282,24 +282,24 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
             }
             catch (Exception e)
             {
-                var logLine = new LogEntry("Unhandled exception in SubscribeCallback for Configuration AttributeProvider", LogCategories.SubscribePath, null, TraceEventType.Error);
+                var logLine = new LogEntry("Unhandled exception in SubscribeCallback for Configuration AttributeProvider", AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
                 logLine.ExtendedProperties.Add("Exception", e);
                 logger.Log(logLine);
             }
         }
 
-        public virtual SubscribeResult2 EndSubscribeAttributes(IAsyncResult asyncResult)
+        public virtual StatusEntry EndSubscribe(IAsyncResult asyncResult)
         {
-            return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke();
+            return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
         }
         #endregion Subscribe
 
         /// <summary>
         /// Rejects null or empty names and any name missing from the text-to-enum mapping. The
-        /// message for an unknown name includes the node's DisplayPath, so node must not be null
+        /// message for an unknown name includes the node's BrowsePath, so node must not be null
         /// for that check.
         /// </summary>
-        protected override void ValidateAttributeName(string attribute, INode node)
+        protected override void PrepareUnsubscribe(string attribute, INode node)
         {
             if (string.IsNullOrEmpty(attribute))
             {
@@ -307,7 +307,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
             }
             if (!stringToEnumAttributeMapping.ContainsKey(attribute))
             {
-                throw new ArgumentException(string.Format("Attribute {0} does not exists for the attribute provider for node {1}", attribute, node.DisplayPath));
+                throw new ArgumentException(string.Format("Attribute {0} does not exists for the attribute provider for node {1}", attribute, node.BrowsePath));
             }
         }
     }

@@ -39,11 +39,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
             var resultsList = new List<AttributeReadResult>();
 
             // Validation runs first, so a bad request throws before the node is cast or read.
-            CheckAttributeExists(internalReadSpecifier.RequestedAttributes, internalReadSpecifier.Node);
+            CheckAttributeExists(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node);
             //Name is defined as the node name within fhe association
             var name =
                 ((IdedItem) ((IConfigurationReferenceNode) internalReadSpecifier.Node)
-                    .GetConfigurationReference().DdItem)
+                    .ConfigurationReference.DdItem)
                 .Name;
             // Status is always Good here; a node that is not an IConfigurationReferenceNode, or
             // whose DD item is not an IdedItem, throws InvalidCastException instead.
@@ -106,7 +106,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
             {
                 throw new ArgumentException(string.Format(
                     "Attribute {0} does exists for the IMS attribute provider for node {1}", attributeList.First(),
-                    node.GetId()));
+                    node.NodeId));
             }
         }
     }

@@ -53,46 +53,46 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             // Entries are checked in a fixed order, so data missing several keys reports only the
             // first absent one: WorkspaceId, then AccessControlNode, ResourceMenuTypeKey and
             // ConfigurationManager.
-            if (!nodeData.ExtensionData.ContainsKey("WorkspaceId"))
+            if (!nodeData.Data.ContainsKey("WorkspaceId"))
             {
                 throw new ArgumentException("WorkspaceId not found in Node Data", nameof(nodeData));
             }
 
             // The key is present but its value is cast directly; a value of another type throws
             // InvalidCastException rather than ArgumentException.
-            this.WorkspaceHandle = (WorkspaceHandle)nodeData.ExtensionData["WorkspaceId"];
+            this.WorkspaceHandle = (WorkspaceHandle)nodeData.Data["WorkspaceId"];
 
-            if (!nodeData.ExtensionData.ContainsKey("AccessControlNode"))
+            if (!nodeData.Data.ContainsKey("AccessControlNode"))
             {
                 throw new ArgumentException("Access control node not found in Node Data", nameof(nodeData));
             }
 
             // A null entry passes the ContainsKey check and leaves the access control node null;
             // only absence of the key is rejected.
-            this.AccessControlNode = (IAccessControlNode)nodeData.ExtensionData["AccessControlNode"];
+            this.AccessControlNode = (IAccessControlNode)nodeData.Data["AccessControlNode"];
 
-            if (!nodeData.ExtensionData.ContainsKey("ResourceMenuTypeKey"))
+            if (!nodeData.Data.ContainsKey("ResourceMenuTypeKey"))
             {
                 throw new ArgumentException("Resource Menu Type not found in Node Data", nameof(nodeData));
             }
                        
             // The cast unboxes or converts the stored object, so the entry must hold exactly a
             // ResourceMenuType.
-            this.ResourceMenuType = (ResourceMenuType)nodeData.ExtensionData["ResourceMenuTypeKey"];
+            this.ResourceMenuType = (ResourceMenuType)nodeData.Data["ResourceMenuTypeKey"];
 
-            if (!nodeData.ExtensionData.ContainsKey("ConfigurationManager"))
+            if (!nodeData.Data.ContainsKey("ConfigurationManager"))
             {
                 throw new ArgumentException("Configuration Manager not found in Node Data", nameof(nodeData));
             }
 
             // Every required entry is read before the optional block details, so a node never
             // exists without its workspace, access control, menu type and configuration manager.
-            this.ConfigurationManager = (IConfigurationManager)nodeData.ExtensionData["ConfigurationManager"];
+            this.ConfigurationManager = (IConfigurationManager)nodeData.Data["ConfigurationManager"];
 
             // Block details are optional; unlike the entries above, their absence is not an error.
-            if (nodeData.ExtensionData.ContainsKey("ResourceBlockInformationKey"))
+            if (nodeData.Data.ContainsKey("ResourceBlockInformationKey"))
             {
-                this.BlockInformation = (BlockInfo)nodeData.ExtensionData["ResourceBlockInformationKey"];
+                this.BlockInformation = (BlockInfo)nodeData.Data["ResourceBlockInformationKey"];
             }
             else
             {

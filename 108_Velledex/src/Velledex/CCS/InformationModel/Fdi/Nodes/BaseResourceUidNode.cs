@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 
 using Velledex.CCS.InformationModel.Framework.Common;
-using Velledex.CCS.InformationModel.Framework.Core.Implementation;
 using Velledex.CCS.InformationModel.Data;
 
 
@@ -34,7 +33,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		/// <summary>
 		/// Event to indicate the Value attribute has been read.
 		/// </summary>
-		public event EventHandler<ChangeEventArgs<AttributeReadInfo>> AttributeRead;
+		public event EventHandler<ValueEventArgs<AttributeReadInfo>> ReadInfoChanged;
 #endregion
 
 #region Methods
@@ -99,7 +98,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		{
 			// The results are materialized once so the same result objects are both inspected and
 			// returned; the edits made below are visible in the returned list.
-			var dResults = base.GetAttributeProvider().EndReadAttributes(asyncResult).ToList();
+			var dResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
 			AttributeValueBox dvc = null;
 
 			// The name match is exact and case-sensitive; ToList keeps the filter from being
@@ -111,11 +110,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 				// Only the first "Value" result decides whether a box is present. The hard cast
 				// throws InvalidCastException if that result is not an AttributeResult<object>.
 				dvc = (((AttributeResult<object>)validRead.First()).AttributeValue as AttributeValueBox);
-				if (dvc != null && AttributeRead != null)
+				if (dvc != null && ReadInfoChanged != null)
 				{
 					// The read info is passed both as the sender and inside the event args, so
 					// handlers receive it whichever one they inspect.
-					AttributeRead(dvc.GetReadInfo(), new ChangeEventArgs<AttributeReadInfo>(dvc.GetReadInfo()));
+					ReadInfoChanged(dvc.ReadInfo, new ValueEventArgs<AttributeReadInfo>(dvc.ReadInfo));
 				}
 			}
 
@@ -128,7 +127,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 					// Every "Value" result gets the text of the first result's boxed value, even
 					// when a later result held a different value. The event is raised before this
 					// replacement, so handlers still see the boxed read details.
-					ar.AttributeValue = dvc.GetValue().ToString();
+					ar.AttributeValue = dvc.Value.ToString();
 				}
 			}
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Velledex.CCS.InformationModel.Framework.Common;
-using Velledex.CCS.InformationModel.Framework.Core.Implementation;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
@@ -29,7 +28,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		/// <summary>
 		/// Gets notified when the Value attribute has been read.
 		/// </summary>
-		public event EventHandler<ChangeEventArgs<AttributeReadInfo>> BaseAttributeRead;
+		public event EventHandler<ValueEventArgs<AttributeReadInfo>> ReadInfoChanged;
 
 
 		/// <summary>
@@ -70,7 +69,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		public override IEnumerable<AttributeReadResult> EndReadAll(IAsyncResult asyncResult)
 		{
 			// Both completion paths run the same conversion, so EndReadAll also raises
-			// BaseAttributeRead.
+			// ReadInfoChanged.
 			return ReadAttributesCore(asyncResult);
 		}
 
@@ -93,7 +92,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		{
 			// Materializing the provider's results lets the "Value" results be modified in place
 			// and still appear in the returned list.
-			var dResults = base.GetAttributeProvider().EndReadAttributes(asyncResult).ToList();
+			var dResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
 			AttributeValueBox dvc = null;
 
 			// Exact, case-sensitive name match; the list is built once so the later checks and the
@@ -104,11 +103,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 				// Only the first "Value" result is checked for a box, and the cast throws if that
 				// result is not an AttributeResult<object>.
 				dvc = (((AttributeResult<object>)validRead.First()).AttributeValue as AttributeValueBox);
-				if (dvc != null && BaseAttributeRead != null)
+				if (dvc != null && ReadInfoChanged != null)
 				{
 					// The handler gets the read info as both sender and event payload; it is
 					// raised only when a box was found and someone subscribed.
-					BaseAttributeRead(dvc.GetReadInfo(), new ChangeEventArgs<AttributeReadInfo>(dvc.GetReadInfo()));
+					ReadInfoChanged(dvc.ReadInfo, new ValueEventArgs<AttributeReadInfo>(dvc.ReadInfo));
 				}
 			}
 			// When the first "Value" value is not a box, later "Value" results are left as they
@@ -119,7 +118,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 				{
 					// All "Value" results take the first box's value as text, replacing the box
 					// after subscribers were notified.
-					ar.AttributeValue = dvc.GetValue().ToString();
+					ar.AttributeValue = dvc.Value.ToString();
 				}
 			}
 

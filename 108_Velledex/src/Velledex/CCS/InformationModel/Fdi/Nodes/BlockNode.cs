@@ -1,5 +1,5 @@
 using System;
-using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;

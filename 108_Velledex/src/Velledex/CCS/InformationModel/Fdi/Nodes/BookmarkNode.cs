@@ -8,7 +8,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
-    public class BookmarkNode : BaseUidNode, IUidSourceNode, ConfigNodeAdapter, IConfigurationReferenceOperations, IConfigurationReferenceNode, IConfigurationNode
+    public class BookmarkNode : BaseUidNode, DdObject, IUidSourceNode, ConfigNodeAdapter, IConfigurationReferenceOperations, IConfigurationReferenceNode, IConfigurationNode
     {
         public Type GeneratorType { get; private set; }
         
@@ -30,7 +30,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public IAsyncResult BeginGetBookmark(Common.Contexts.CallContext context, AsyncCallback callback, object state)
         {
             List<string> attributes = new List<string>() { "GetBookmark" };
-            return this.BeginRead(attributes, AccessControlNode.AccessControl, context, callback, state);
+            return this.BeginRead(attributes, AccessControlNode.SystemId, context, callback, state);
         }
 
         public BookmarkResult EndGetBookmark(IAsyncResult asyncResult)

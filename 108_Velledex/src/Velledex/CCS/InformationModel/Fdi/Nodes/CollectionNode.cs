@@ -34,9 +34,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             List<Reference> allReferences = new List<Reference>();
             string configurationReferenceName;
 
-            foreach (ReferenceInfo item in base.ri().GetAllReferenceInfos(this, callContext, filter))
+            foreach (ReferenceInfo item in base.ReferenceService().GetAllReferenceInfos(this, callContext, filter))
             {
-                var referenceNode = builder.CreateNode(item.NodeInfo, this);
+                var referenceNode = nodeBuilder.CreateNode(item.NodeInfo, this);
 
                 // Every reference info must carry a configuration reference, since its name drives
                 // the rename check.
@@ -49,7 +49,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 configurationReferenceName = ((Configuration.Interfaces.Items.DDItem.IdedItem)((Configuration.Interfaces.Items.Reference.Reference)item.NodeInfo.Data[
                     "ConfigurationReference"]).DdItem).Name;
 
-                var localReferences = base.m_references;
+                var localReferences = base.referenceList;
 
                 var itemExists = false;
 
@@ -57,9 +57,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 // step.
                 lock (localReferences)
                 {
-                    for (int referenceRunner = 0; referenceRunner < base.m_references.Count; referenceRunner++)
+                    for (int referenceRunner = 0; referenceRunner < base.referenceList.Count; referenceRunner++)
                     {
-                        var localReference = base.m_references[referenceRunner];
+                        var localReference = base.referenceList[referenceRunner];
                         if (item.Id == localReference.Id)
                         {
                             // With no recorded name, the comparison falls back to an empty name.
@@ -80,12 +80,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                             // References whose target browse name equals this Id are the ones
                             // built for it, so their nodes are deleted from the builder as well as
                             // dropped from the list.
-                            var referenceToDelete = base.m_references.Where(reference => reference.Target.BrowseName == localReference.Id).ToList();
+                            var referenceToDelete = base.referenceList.Where(reference => reference.Target.BrowseName == localReference.Id).ToList();
 
                             foreach (Reference reference in referenceToDelete)
                             {
-                                builder.DeleteNode(reference.Target.NodeId);
-                                base.m_references.Remove(reference);
+                                nodeBuilder.DeleteNode(reference.Target.NodeId);
+                                base.referenceList.Remove(reference);
                             }
 
                             if (_nameMap.ContainsKey(localReference.Id))
@@ -117,7 +117,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                     // than once.
                     if (!allReferences.Exists(reference => reference.Id == item.Id))
                     {
-                        allReferences.Add(base.m_references.Find(reference => reference.Id == item.Id));
+                        allReferences.Add(base.referenceList.Find(reference => reference.Id == item.Id));
                     }
                 }
             }
@@ -129,7 +129,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// Same rename check for a single reference, adding it with the given node as target when
         /// no current one exists.
         /// </summary>
-        protected override Reference FindOrAddReference(INode sourceNode, ReferenceInfo currentReference, string targetBrowseName, CallContext callContext)
+        protected override Reference GetOrCreateReference(INode sourceNode, ReferenceInfo currentReference, string targetBrowseName, CallContext callContext)
         {
             string configReferenceName;
             bool referenceAlreadyChecked = false;
@@ -148,11 +148,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             string nameInReference;
 
-            for (int referenceRunner = 0; referenceRunner < base.m_references.Count; referenceRunner++)
+            for (int referenceRunner = 0; referenceRunner < base.referenceList.Count; referenceRunner++)
             {
                 var localReference = new
                 {
-                    reference = base.m_references[referenceRunner]
+                    reference = base.referenceList[referenceRunner]
                 };
 
                 if (treatReference.currentReference.Id == localReference.reference.Id)
@@ -169,12 +169,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                         continue;
                     }
 
-                    var referenceToDelete = base.m_references.Where(reference => reference.Target.BrowseName == localReference.reference.Id).ToList();
+                    var referenceToDelete = base.referenceList.Where(reference => reference.Target.BrowseName == localReference.reference.Id).ToList();
 
                     foreach (Reference reference in referenceToDelete)
                     {
-                        builder.DeleteNode(reference.Target.NodeId);
-                        base.m_references.Remove(reference);
+                        nodeBuilder.DeleteNode(reference.Target.NodeId);
+                        base.referenceList.Remove(reference);
                     }
 
                     if (_nameMap.ContainsKey(localReference.reference.Id))
@@ -205,7 +205,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             }
 
             // List.Find gives null when no reference with this Id remains.
-            return base.m_references.Find(reference => reference.Id == currentReference.Id);
+            return base.referenceList.Find(reference => reference.Id == currentReference.Id);
         }
 
     }

@@ -13,7 +13,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// FDI framework to associate a block menu that can be used with specific
     /// Objects
     /// </description>
-    public class DefaultBlockMenuUidNode : BaseUidNode, ConfigNode, ConfigNodeAdapter, IConfigurationReferenceOperations,
+    public class DefaultBlockMenuUidNode : BaseUidNode, ConfigNodeAdapter, IConfigurationReferenceOperations,
         INode, IConfigurationReferenceNode, IConfigurationNode
     {
         /// <summary>

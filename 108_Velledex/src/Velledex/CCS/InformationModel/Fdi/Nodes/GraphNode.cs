@@ -11,14 +11,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// <summary>
     /// Graph NodeObject
     /// </summary>
-    public class GraphNode : ConfigurationNode, IVisualNode
+    public class GraphNode : ConfigurationNode, IConfigurationReferenceOperations
     {
         #region Events
 
         /// <summary>
         /// Raised when the value attribute of the graph has been read.
         /// </summary>
-        public event EventHandler<ChangeEventArgs<AttributeReadInfo>> ValueChanged;
+        public event EventHandler<ValueEventArgs<AttributeReadInfo>> ReadInfoChanged;
         #endregion
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             // The results are materialized once, so the item changed below is one of the items
             // returned.
-            var allResults = base.GetAttributeProviderManager().EndReadAttributes(asyncResult).ToList();
+            var allResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
             var results = allResults.Where(r => r.AttributeName == "Value").ToList();
 
             if (results.Any())
@@ -70,14 +70,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 // Values of any other type pass through unchanged and raise no event.
                 if (valueResult.AttributeValue is GraphBinding value)
                 {
-                    if (ValueChanged != null)
+                    if (ReadInfoChanged != null)
                     {
                         // The sender is the read info, not this node. Subscribers are notified
                         // before the binding is swapped for its graph.
-                        ValueChanged(value.ReadInfo(), new ChangeEventArgs<AttributeReadInfo>(value.ReadInfo()));
+                        ReadInfoChanged(value.ReadInfo, new ValueEventArgs<AttributeReadInfo>(value.ReadInfo));
                     }
 
-                    valueResult.AttributeValue = value.ModelGraph();
+                    valueResult.AttributeValue = value.ModelGraph;
                 }
             }
 

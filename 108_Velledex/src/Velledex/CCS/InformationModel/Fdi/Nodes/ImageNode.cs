@@ -11,7 +11,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// <summary>
     /// Image NodeObject
     /// </summary>
-    public class ImageNode : ConfigurationNode, IImageNode, IVisualNode
+    public class ImageNode : ConfigurationNode, IImageNode, IConfigurationReferenceOperations
     {
         #region Attributes
 
@@ -48,7 +48,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         /// <summary>
         /// Raised when the link attribute of the image has been read.
         /// </summary>
-        public event EventHandler<ChangeEventArgs<AttributeReadInfo>> LinkChanged;
+        public event EventHandler<ValueEventArgs<AttributeReadInfo>> ReadInfoChanged;
 
         #endregion
 
@@ -67,14 +67,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             // This check runs only after the base constructor has finished, and a missing key
             // rejects the whole node.
-            if (!nodeData.NodeBuildingData.ContainsKey("ParentMenuStyle"))
+            if (!nodeData.Data.ContainsKey("ParentMenuStyle"))
             {
                 throw new ArgumentException("ParentMenuStyle not found in Node Data", "nodeData");
             }
 
             // The stored object must be an ImsMenuStyle. Anything else makes this cast throw an
             // InvalidCastException instead of an ArgumentException.
-            ParentMenuStyle = (ImsMenuStyle)nodeData.NodeBuildingData["ParentMenuStyle"];
+            ParentMenuStyle = (ImsMenuStyle)nodeData.Data["ParentMenuStyle"];
         }
 
         /// <inheritdoc />
@@ -100,7 +100,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             // The results are materialized once, so the item changed below is one of the items
             // returned.
-            var allResults = base.GetAttributeProviderManager().EndReadAttributes(asyncResult).ToList();
+            var allResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
             // The link is carried by the "HasLink" attribute. Reads without it are returned
             // untouched.
             var results = allResults.Where(r => r.AttributeName == "HasLink").ToList();
@@ -111,17 +111,17 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 var valueResult = results.Single();
 
                 // Values of any other type pass through unchanged and raise no event.
-                if (valueResult.AttributeValue is LinkLookupResult value)
+                if (valueResult.AttributeValue is AttributeValueBox value)
                 {
-                    if (LinkChanged != null)
+                    if (ReadInfoChanged != null)
                     {
                         // The sender is the read info, not this node. Subscribers are notified
                         // before the lookup result is replaced.
-                        LinkChanged(value.ReadInfo(), new ChangeEventArgs<AttributeReadInfo>(value.ReadInfo()));
+                        ReadInfoChanged(value.ReadInfo, new ValueEventArgs<AttributeReadInfo>(value.ReadInfo));
                     }
 
                     // From here on, callers see only the link, not the lookup result.
-                    valueResult.AttributeValue = value.Link();
+                    valueResult.AttributeValue = value.Value;
                 }
             }
 

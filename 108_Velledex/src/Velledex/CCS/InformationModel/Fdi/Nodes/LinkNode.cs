@@ -18,14 +18,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 		public LinkNode( NodeData nodeData , INodeBuilder nodeBuilder , IReferenceProviderManager referenceProviderManager , IAttributeProviderManager attributeProviderManager  ) : base( nodeData , nodeBuilder , referenceProviderManager , attributeProviderManager )
 		{
 			// Fails fast so a link node is never built without a parent menu style.
-			if ( !nodeData.b().ContainsKey( "ParentMenuStyle" ) )
+			if ( !nodeData.Data.ContainsKey( "ParentMenuStyle" ) )
 			{
 				throw new ArgumentException( "ParentMenuStyle not found in Node Data" , "nodeData" );
 			}
 
 			// An explicit cast, so a value stored under this key that is not an ImsMenuStyle
 			// throws InvalidCastException here.
-			ParentMenuStyle = ( ImsMenuStyle ) nodeData.b()[ "ParentMenuStyle" ];
+			ParentMenuStyle = ( ImsMenuStyle ) nodeData.Data[ "ParentMenuStyle" ];
 		}
 	}
 }

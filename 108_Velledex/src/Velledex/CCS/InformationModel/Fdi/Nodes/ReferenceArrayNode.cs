@@ -29,7 +29,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             List<Reference> newList = new List<Reference>();
 
-            foreach (var item in base.sourceToChildReferenceInfo.GetAllReferenceInfos(this, callContext, filter))
+            foreach (var item in base.ReferenceService().GetAllReferenceInfos(this, callContext, filter))
             {
 
                 var tempNode = base.nodeBuilder.CreateNode(item.NodeInfo, this);

@@ -8,10 +8,8 @@ using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.Common.Data;
-using Velledex.CCS.InformationModel.Fdi.Constants.Attributes;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Fdi.References.Common;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {

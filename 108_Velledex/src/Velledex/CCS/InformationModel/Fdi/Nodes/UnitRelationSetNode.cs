@@ -1,7 +1,5 @@
 using Velledex.CCS.InformationModel.Framework.Common;
-using Velledex.CCS.InformationModel.Framework.Implementation;
 using Velledex.CCS.Common.Logging.Interfaces;
-using Velledex.CCS.InformationModel.Framework.Common.Json;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {

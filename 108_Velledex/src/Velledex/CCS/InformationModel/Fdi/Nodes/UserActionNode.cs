@@ -7,7 +7,6 @@ using Velledex.CCS.Configuration.Interfaces.Results;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
-using Velledex.CCS.InformationModel.Framework.Core.Services.Read;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
@@ -47,11 +46,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             return returnValue;
         }
 
-        public IAsyncResult BeginInvokeAction(ActionRequest ic, AsyncCallback callback, object state)
+        public IAsyncResult BeginInvokeAction(ActionConfigureRequest ic, AsyncCallback callback, object state)
         {
             // The trailing false is passed through unchanged to the specifier; the target is this
             // node's configuration reference inside its workspace.
-            var specifier = new InvokeActionSpecifier(ConfigurationReference.Identifier, WorkspaceHandle, ic.GetSpecifier(), ic.GetParams(), ic.HandleArrays, false);
+            var specifier = new InvokeActionSpecifier(ConfigurationReference.Identifier, WorkspaceHandle, ic.Callback, ic.ClientState, ic.Context, false);
             return ConfigurationManager.BeginInvokeAction(specifier, callback, state);
         }
 

@@ -33,11 +33,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
 
             // The source node must be an IViewNode, otherwise the cast throws
             // InvalidCastException. The target is the edit workspace of the node's configuration
-            // reference, linked by HasEdit.
+            // manager, linked by HasEdit.
             validRefInfo = CreateReferenceInfo(
                     sourceNode,
-                    ((IViewNode)sourceNode).ConfigurationReference.GetWorkspaceHandle(WorkspaceId.EditWorkspaceId),
-                    ((IViewNode)sourceNode).ConfigurationReference.Identifier,
+                    ((IViewNode)sourceNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Edit),
+                    ((IViewNode)sourceNode).ConfigurationManager.Identifier,
                     new HasEdit(),
                     typeof(EditWorkspaceNode),
                     "Edit");
@@ -53,8 +53,8 @@ namespace Velledex.CCS.InformationModel.Fdi.References
 
             var validReference = CreateReferenceInfo(
                     sourceNode,
-                    ((IViewNode)sourceNode).ConfigurationReference.GetWorkspaceHandle(WorkspaceId.EditWorkspaceId),
-                    ((IViewNode)sourceNode).ConfigurationReference.Identifier,
+                    ((IViewNode)sourceNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Edit),
+                    ((IViewNode)sourceNode).ConfigurationManager.Identifier,
                     new HasEdit(),
                     typeof(EditWorkspaceNode),
                     "Edit");

@@ -35,8 +35,8 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             // provider, this links the non-edit workspace with HasComponent rather than HasEdit.
             validRefInfo = CreateReferenceInfo(
                     sourceNode,
-                    ((IViewNode)sourceNode).ConfigurationReference.GetWorkspaceHandle(WorkspaceId.NonEditWorkspaceId),
-                    ((IViewNode)sourceNode).ConfigurationReference.Identifier,
+                    ((IViewNode)sourceNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device),
+                    ((IViewNode)sourceNode).ConfigurationManager.Identifier,
                     new HasComponent(),
                     typeof(NonEditWorkspaceNode),
                     "NonEdit");
@@ -52,8 +52,8 @@ namespace Velledex.CCS.InformationModel.Fdi.References
 
             var validReference = CreateReferenceInfo(
                     sourceNode,
-                    ((IViewNode)sourceNode).ConfigurationReference.GetWorkspaceHandle(WorkspaceId.NonEditWorkspaceId),
-                    ((IViewNode)sourceNode).ConfigurationReference.Identifier,
+                    ((IViewNode)sourceNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device),
+                    ((IViewNode)sourceNode).ConfigurationManager.Identifier,
                     new HasComponent(),
                     typeof(NonEditWorkspaceNode),
                     "NonEdit");

@@ -4,45 +4,36 @@ using System.Collections.Generic;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces;
-using Velledex.CCS.Configuration.Interfaces.EDDIdentifier;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
-using Velledex.CCS.Configuration.Interfaces.Items.Flags;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
-using Velledex.CCS.Configuration.Interfaces.Items.VariableReferenceBase;
-using Velledex.CCS.Configuration.Interfaces.Items.VariableReference.VariableType;
-using Velledex.CCS.Configuration.Interfaces.IteratorAccessors;
-using Velledex.CCS.Configuration.Interfaces.ParameterIDS;
-using Velledex.CCS.Configuration.Interfaces.QualifiedTypes;
-using Velledex.CCS.Configuration.Interfaces.ReferenceArraySetNamespace;
-using Velledex.CCS.Configuration.Interfaces.SetIDs;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
-using Velledex.CCS.Configuration.Interfaces.StringValues;
-using Velledex.CCS.Configuration.Interfaces.Util;
 using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.CCS.Configuration.Interfaces.Results.Configuration;
-using Velledex.CCS.Configuration.Interfaces.Results.Methods;
 using Velledex.CCS.Configuration.Interfaces.Results;
-using Velledex.CCS.Configuration.Interfaces.Results.Parameters;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
-using Velledex.CCS.InformationModel.Implementation.References;
 
 namespace Velledex.CCS.InformationModel.Fdi.References
 {
     /// <summary>
     /// Maps device node references to information model references.
     /// </summary>
-    public class ReferenceArrayReferenceProvider : IReferenceProvider, IDdItemReferenceProvider
+    public class ReferenceArrayReferenceProvider : IReferenceProvider, IReferenceNodeTypes
     {
         /// <summary>
         /// Lists the device item types this provider handles; only ReferenceArray is registered,
         /// matching the single key of _ddItemToNodeTypeMap.
         /// </summary>
-        public IEnumerable<Type> DdItemTypes { get; private set; }
+        private IEnumerable<Type> ddItemTypes;
+
+        public IEnumerable<Type> GetSupportedTypes()
+        {
+            return ddItemTypes;
+        }
 
         /// <summary>
         /// Each handled item type maps to the model type, the default node class and the reference
@@ -57,7 +48,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
 
         public ReferenceArrayReferenceProvider()
         {
-            DdItemTypes = new List<Type>() {
+            ddItemTypes = new List<Type>() {
                 typeof(ReferenceArray),
             };
         }
@@ -67,7 +58,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
         /// an ordinal, case-sensitive comparison. It returns Bad with validRefInfo null when no
         /// item matches, including when the node has no items.
         /// </summary>
-        public Status.Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
+        public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
         {
             validRefInfo = null;
 
@@ -77,26 +68,26 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             
             // Starts as Bad so that an empty or non-matching item list reports failure without any
             // further step.
-            Status.Status returnStatus = new Status.Status(StatusCodes.InformationModelStatus.Bad, StatusType.Warning);
+            Status returnStatus = new Status(StatusCodes.InformationModelStatus.Bad, StatusType.Warning);
 
             foreach (var ddItemReference in GetDdItemReferences(sourceEddNode, callContext))
             {
                 NodeType nodeType;
                 if (!(ddItemReference.DdItem is ReferenceArray) || // This check is redundant for references, but kept here for safety in case our map changes in a way that can break
                     !_ddItemToNodeTypeMap.TryGetValue(ddItemReference.DdItem.GetType(), out nodeType) || // We didn't see this DD Item as a type we know how to handle.
-                    targetBrowseName != GetReferenceName(ddItemReference))
+                    targetBrowseName != BuildBrowsePathFragment(ddItemReference))
                 {
                     continue;
                 }
 
                 // The name is read again here rather than reused from the comparison; both reads
                 // come from the same cast and give the same value.
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ddItemReference, sourceEddNode.ConfigurationManager.PackageInfo.PackageId,
-                                                                                                                        sourceEddNode.ConfigurationManager.PackageInfo.DdRevision,
-                                                                                                                        GetReferenceName(ddItemReference),
-                                                                                                                        nodeType, sourceEddNode.ConfigurationManager.WorkspaceHandle);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ddItemReference, sourceEddNode.TopologyElementNode.View.ConfigurationManager,
+                                                                                                                        sourceEddNode.TopologyElementNode.View.AccessControlNode,
+                                                                                                                        BuildBrowsePathFragment(ddItemReference),
+                                                                                                                        nodeType, sourceEddNode.TopologyElementNode.WorkspaceHandle);
 
-                returnStatus = new Status.Status(null, StatusType.Warning, true);
+                returnStatus = new Status(null, StatusType.Warning, true);
                 // The first match wins, so if two items share a browse name, the later ones are
                 // never returned.
                 break;
@@ -124,10 +115,10 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                     continue;
                 }
 
-                var referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ddItemReference, sourceEddNode.ConfigurationManager.PackageInfo.PackageId,
-                                                                        sourceEddNode.ConfigurationManager.PackageInfo.DdRevision,
-                                                                        GetReferenceName(ddItemReference),
-                                                                        nodeType, sourceEddNode.ConfigurationManager.WorkspaceHandle);
+                var referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ddItemReference, sourceEddNode.TopologyElementNode.View.ConfigurationManager,
+                                                                        sourceEddNode.TopologyElementNode.View.AccessControlNode,
+                                                                        BuildBrowsePathFragment(ddItemReference),
+                                                                        nodeType, sourceEddNode.TopologyElementNode.WorkspaceHandle);
 
                 // Filtering runs after the info is built, because Validate needs the complete
                 // ReferenceInfo.
@@ -158,14 +149,14 @@ namespace Velledex.CCS.InformationModel.Fdi.References
                 }
                 else
                 {
-                    throw new StatusException(istatus.Status, string.Format("Bad status attempting to BeginGetParameterSet: Items reference for Node {0}, with status {1}", setNode.BrowseName, istatus.Status));
+                    throw new StatusException(istatus.Status, string.Format("Bad status attempting to BeginGetParameterSet: Items reference for Node {0}, with status {1}", ((INode)setNode).BrowseName, istatus.Status));
                 }
             }
 
             return istatus.ReferenceArrays;
         }
        
-        public string GetReferenceName(Reference reference)
+        public string BuildBrowsePathFragment(Reference reference)
         {
             // Assumes every reference passed in is a ReferenceArrayReference; any other type
             // throws InvalidCastException.

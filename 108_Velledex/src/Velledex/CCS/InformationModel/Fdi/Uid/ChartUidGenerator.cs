@@ -31,7 +31,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         private readonly ILogger logger;
         private readonly IUidAttributeWriter uidAttributeWriter;
 
-        public ChartUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IUidContext uidContext, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, ILogger logger, IUidAttributeWriter uidAttributeWriter) :
+        public ChartUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, ILogger logger, IUidAttributeWriter uidAttributeWriter) :
             base(statusXmlFactory, providerLookup, validityRule, logger, uidContext)
         {
             this.subUidRules = subUidRules;
@@ -134,7 +134,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             this.AddAttributeElements(this.attributes, nodeContext, reference, ref chartUidContainer, ref attributeReadInfo);
             // The cast assumes the source node also implements INode; if it does not, an
             // InvalidCastException is thrown.
-            chartUidContainer.SetAttributeValue("NodeId", ((INode)uidSourceNode).GetNodeId().ToString());
+            chartUidContainer.SetAttributeValue("NodeId", ((INode)uidSourceNode).NodeId.ToString());
             this.DeSerialzeAttribute(reference, ref chartUidContainer);
 
             // The container is attached last, so an invalid chart leaves the section untouched.
@@ -149,8 +149,8 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             IEnumerable<Reference> memberReferences;
             Status status =
-                ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode(),
-                    nodeContext.CallContext(), reference, AttributeKeyword.MemberItems, out memberReferences);
+                ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode,
+                    nodeContext.CallContext, reference, AttributeKeyword.Members, out memberReferences);
             var sources = new XElement("Sources");
             // Sources is added even when reading the children fails, so consumers can rely on it
             // being present.
@@ -158,7 +158,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             if (status.IsSuccessful)
             {
                 // The read request is recorded only when the member items were read successfully.
-                attributeReadInfo.AddRequest(new AttributeRequest(AttributeKeyword.MemberItems, reference.Identifier));
+                attributeReadInfo.Add(new AttributeRequest(AttributeKeyword.Members, reference.Identifier));
                 foreach (Reference memberReference in memberReferences)
                 {
                     // Members that are not valid chart sources are not written; instead an error
@@ -171,7 +171,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                         LogEntry logEntry = new LogEntry(string.Format("Unsupported child DdItem {0} found for DdItem {1} ",
                                 memberReference.DdItem.GetType(), reference.DdItem.GetType()), new string[] {"General", "Information Model"},
                             null, System.Diagnostics.TraceEventType.Error);
-                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode());
+                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode);
                         logEntry.ExtendedProperties.Add("Status", elementStatus);
                         this.logger.Log(logEntry);
                         continue;
@@ -192,7 +192,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         private void DeSerialzeAttribute(Reference reference, ref XElement sectionDiv)
         {
             // Records the writer type, the DdItem type and the identifier on the element.
-            this.uidAttributeWriter.Write(sectionDiv, this.GetType(), reference.DdItem.GetType(), reference.Identifier);
+            this.uidAttributeWriter.AddBookmarkElement(sectionDiv, this.GetType(), reference.DdItem.GetType(), reference.Identifier);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
         /// <summary>
         /// Keys must cover every style GetMenuStyle can return, or the indexer throws
-        /// KeyNotFoundException; ContainerDefault has no entry, so a resolver returning it fails at
+        /// KeyNotFoundException; NotDefined has no entry, so a resolver returning it fails at
         /// the lookup.
         /// </summary>
         private readonly IDictionary<ImsMenuStyle, string> _menuStyleToElementName = new Dictionary<ImsMenuStyle, string>
@@ -53,11 +53,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 "Menu"
             },
             {
-                ImsMenuStyle.PageHtml5,
+                ImsMenuStyle.Page,
                 "Page"
             },
             {
-                ImsMenuStyle.QualifiedTable,
+                ImsMenuStyle.Table,
                 "Table"
             },
             {
@@ -74,27 +74,27 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             {
                 ImsMenuStyle.Dialog,
-                UidType.DialogUidType
+                UidType.Dialog
             },
             {
                 ImsMenuStyle.Group,
-                UidType.GroupUidType
+                UidType.Group
             },
             {
                 ImsMenuStyle.Menu,
-                UidType.MenuUidType
+                UidType.Menu
             },
             {
-                ImsMenuStyle.PageHtml5,
-                UidType.PageUidType
+                ImsMenuStyle.Page,
+                UidType.Page
             },
             {
-                ImsMenuStyle.QualifiedTable,
-                UidType.TableUidType
+                ImsMenuStyle.Table,
+                UidType.Table
             },
             {
                 ImsMenuStyle.Window,
-                UidType.WindowUidType
+                UidType.Window
             }
         };
 
@@ -130,7 +130,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
         };
 
-        public CollectionUidGenerator(IDdElementWriterFactory elementWriterFactory, ISubUidRules subUidRules, IUidContext uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IMenuStyleResolverFactory menuStyleResolverFactory, IDdItemTypeFilter itemTypeFilter, IMenuStyleWriterFactory menuStyleWriterFactory, IReferenceValidator referenceValidator, IUidAttributeWriter uidAttributeWriter)
+        public CollectionUidGenerator(IDdElementWriterFactory elementWriterFactory, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, ILogger logger, IMenuStyleResolverFactory menuStyleResolverFactory, IDdItemTypeFilter itemTypeFilter, IMenuStyleWriterFactory menuStyleWriterFactory, IReferenceValidator referenceValidator, IUidAttributeWriter uidAttributeWriter)
             : base(elementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger)
         {
             _subUidRules = subUidRules;
@@ -138,9 +138,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             _menuStyleResolverFactory = menuStyleResolverFactory;
             _menuStyleWriterFactory = menuStyleWriterFactory;
             _uidAttributeWriter = uidAttributeWriter;
-            _collectionItemAttributeCollection.Add(AttributeNameEnum.LabelItemAttribute, "Label");
-            _collectionItemAttributeCollection.Add(AttributeNameEnum.HelpItemAttribute, "Help");
-            _collectionItemAttributeCollection.Add(AttributeNameEnum.VisibilityItemAttr, "Visibility");
+            _collectionItemAttributeCollection.Add(AttributeNameEnum.Label, "Label");
+            _collectionItemAttributeCollection.Add(AttributeNameEnum.Help, "Help");
+            _collectionItemAttributeCollection.Add(AttributeNameEnum.Visibility, "Visibility");
         }
 
         /// <summary>
@@ -151,7 +151,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             XElement newElement = null;
             bool newElementCreated = false;
-            ImsMenuStyle menuStyle = ImsMenuStyle.ContainerDefault;
+            ImsMenuStyle menuStyle = ImsMenuStyle.NotDefined;
             bool menuStyleExists = false;
             // A StatusException from style resolution is recorded on the parent as ElementStatus
             // instead of propagating, and the item is skipped.
@@ -177,7 +177,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref newElement, ref readInfo);
@@ -195,11 +195,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
             else
             {
-                bool isRoot = nodeContext.UidNode() is UidRequestNode;
+                bool isRoot = nodeContext.UidNode is UidRequestNode;
                 // Attached to the parent before the children are written, unlike the sub-UID
                 // branch which adds after.
                 parentElement.Add(newElement);
-                WriteChildItems(itemReference, nodeContext, _collectionItemAttributeCollection, AttributeKeyword.AttrHandling, newElementCreated, isRoot, ref newElement, ref readInfo);
+                WriteChildItems(itemReference, nodeContext, _collectionItemAttributeCollection, AttributeKeyword.Members, newElementCreated, isRoot, ref newElement, ref readInfo);
             }
             // The file reference uses the type of the style's writer, so it matches what that
             // dedicated writer would produce.
@@ -216,15 +216,15 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             XElement xElement = new XElement(_menuStyleToElementName[menuStyle]);
             parentElement.Add(xElement);
             bool newElementCreated = _referenceWriter.TryGetReference(uidElement, itemReference, ref xElement);
-            bool isRoot = nodeContext.UidNode() is UidRequestNode;
+            bool isRoot = nodeContext.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref xElement, ref readInfo);
-            WriteChildItems(itemReference, nodeContext, _collectionItemAttributeCollection, AttributeKeyword.AttrHandling, newElementCreated, isRoot, ref xElement, ref readInfo);
+            WriteChildItems(itemReference, nodeContext, _collectionItemAttributeCollection, AttributeKeyword.Members, newElementCreated, isRoot, ref xElement, ref readInfo);
             ProcessItemAttribute(GetMenuStyleWriter(menuStyle).GetType(), itemReference, ref xElement);
             return xElement;
         }
@@ -235,12 +235,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// </summary>
         public void UpdateElementReference(IUidSourceNode node, XElement uidElement, Reference itemReference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
         {
-            XElement newElement = new XElement(_uidGenerators2Element[node.GetGeneratorType()]);
+            XElement newElement = new XElement(_uidGenerators2Element[node.GeneratorType]);
             newElement.Add(new XElement("Review", (object)false));
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref newElement, ref readInfo);
@@ -253,8 +253,8 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(_collectionItemAttributeCollection, nodeContext, itemReference, ref newElement, ref readInfo);
             // The NodeId attribute lets the consumer locate the existing node instead of a freshly
             // generated one.
-            newElement.SetAttributeValue("NodeId", ((INode)node).GetFindableNodeId().ToString());
-            ProcessItemAttribute(node.GetGeneratorType(), itemReference, ref newElement);
+            newElement.SetAttributeValue("NodeId", ((INode)node).NodeId.ToString());
+            ProcessItemAttribute(node.GeneratorType, itemReference, ref newElement);
             uidElement.Add(newElement);
         }
 
@@ -295,9 +295,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
             if (uidElement.Name == "Table")
             {
-                return ImsMenuStyle.QualifiedTable;
+                return ImsMenuStyle.Table;
             }
-            return menuStyleResolver.ResolveMenuStyle(uidElement, ImsMenuStyle.ContainerDefault, itemReference, nodeContext);
+            return menuStyleResolver.ResolveMenuStyle(uidElement, ImsMenuStyle.NotDefined, itemReference, nodeContext);
         }
 
         /// <summary>
@@ -306,7 +306,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// </summary>
         private void ProcessItemAttribute(System.Type type, Reference itemReference, ref XElement newElement)
         {
-            _uidAttributeWriter.CreateFileReferenceAttribute(newElement, type, itemReference.DdItem.GetType(), itemReference.Identifier);
+            _uidAttributeWriter.AddBookmarkElement(newElement, type, itemReference.DdItem.GetType(), itemReference.Identifier);
         }
 
         private IElementWriter GetMenuStyleWriter(ImsMenuStyle menuStyle)

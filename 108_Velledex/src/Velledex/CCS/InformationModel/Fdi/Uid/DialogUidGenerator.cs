@@ -10,8 +10,8 @@ using Velledex.CCS.InformationModel.Framework.Common;
 namespace Velledex.CCS.InformationModel.Fdi.Uid
 {
     /// <summary>
-    /// Writes a Dialog element with validity, label, help and visibility data plus its confirm,
-    /// cancel and button messages.
+    /// Writes a Dialog element with validity, label, help and visibility data plus its six edit,
+    /// read and write action lists.
     /// </summary>
     public class DialogUidGenerator : ChildItemWriterBase, IElementWriter, IUiElementUpdater, IElementRefUpdater
     {
@@ -28,16 +28,16 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// </summary>
         private readonly IDictionary<AttributeNameEnum, string> _dialogAttributeCollection = new Dictionary<AttributeNameEnum, string>();
 
-        public DialogUidGenerator(IDdElementWriterFactory elementWriterFactory, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IUidContext uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter itemTypeFilter, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter uidAttributeWriter, IMenuStyleResolverFactory menuStyleResolverFactory, IMenuStyleProvider menuStyleProvider)
+        public DialogUidGenerator(IDdElementWriterFactory elementWriterFactory, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter itemTypeFilter, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter uidAttributeWriter, IMenuStyleResolverFactory menuStyleResolverFactory, IMenuStyleProvider menuStyleProvider)
             : base(elementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger, menuStyleResolverFactory, menuStyleProvider)
         {
             _referenceWriter = referenceWriter;
             _keywordApplier = keywordApplier;
             _subUidRules = subUidRules;
             _uidAttributeWriter = uidAttributeWriter;
-            _dialogAttributeCollection.Add(AttributeNameEnum.LabelItemAttribute, "Label");
-            _dialogAttributeCollection.Add(AttributeNameEnum.HelpItemAttribute, "Help");
-            _dialogAttributeCollection.Add(AttributeNameEnum.VisibilityItemAttr, "Visibility");
+            _dialogAttributeCollection.Add(AttributeNameEnum.Label, "Label");
+            _dialogAttributeCollection.Add(AttributeNameEnum.Help, "Help");
+            _dialogAttributeCollection.Add(AttributeNameEnum.Visibility, "Visibility");
         }
 
         public void WriteElement(XElement uidElement, XElement parentElement, Reference itemReference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
@@ -51,7 +51,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref newElement, ref readInfo);
@@ -62,17 +62,17 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
             // A sub-UID dialog carries only review and node id data; otherwise it is attached and
             // its children written.
-            if (_subUidRules.IsSubUid(UidType.DialogUidType))
+            if (_subUidRules.IsSubUid(UidType.Dialog))
             {
                 AddReviewNodeId(itemReference, nodeContext, _dialogAttributeCollection, newElementCreated, ref newElement, ref readInfo);
                 parentElement.Add(newElement);
             }
             else
             {
-                bool isRoot = nodeContext.UidNode() is UidRequestNode;
+                bool isRoot = nodeContext.UidNode is UidRequestNode;
                 parentElement.Add(newElement);
                 // Expression handling uses AttrRequested here, while collections use AttrHandling.
-                WriteChildItems(itemReference, nodeContext, _dialogAttributeCollection, AttributeKeyword.AttrRequested, newElementCreated, isRoot, ref newElement, ref readInfo);
+                WriteChildItems(itemReference, nodeContext, _dialogAttributeCollection, AttributeKeyword.Items, newElementCreated, isRoot, ref newElement, ref readInfo);
             }
             ProcessItemAttribute(itemReference, ref newElement);
         }
@@ -86,15 +86,15 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             XElement xElement = new XElement("Dialog");
             parentElement.Add(xElement);
             bool newElementCreated = _referenceWriter.TryGetReference(uidElement, itemReference, ref xElement);
-            bool isRoot = nodeContext.UidNode() is UidRequestNode;
+            bool isRoot = nodeContext.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref xElement, ref readInfo);
-            WriteChildItems(itemReference, nodeContext, _dialogAttributeCollection, AttributeKeyword.AttrRequested, newElementCreated, isRoot, ref xElement, ref readInfo);
+            WriteChildItems(itemReference, nodeContext, _dialogAttributeCollection, AttributeKeyword.Items, newElementCreated, isRoot, ref xElement, ref readInfo);
             ProcessItemAttribute(itemReference, ref xElement);
             return xElement;
         }
@@ -110,7 +110,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
-                    AttributeNameEnum.AttrValidity,
+                    AttributeNameEnum.Validity,
                     "Validity"
                 }
             }, nodeContext, itemReference, ref newElement, ref readInfo);
@@ -121,24 +121,24 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 return;
             }
             AddAttributeElements(_dialogAttributeCollection, nodeContext, itemReference, ref newElement, ref readInfo);
-            newElement.SetAttributeValue("NodeId", ((INode)node).GetFindableNodeId().ToString());
+            newElement.SetAttributeValue("NodeId", ((INode)node).NodeId.ToString());
             ProcessItemAttribute(itemReference, ref newElement);
             uidElement.Add(newElement);
         }
 
         /// <summary>
-        /// Dialog messages are applied after the base children, with newElement as both target and
+        /// The action lists are applied after the base children, with newElement as both target and
         /// source, in this fixed order.
         /// </summary>
         protected override void WriteChildItems(Reference itemReference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributeCollection, AttributeKeyword expressionHandlingKeyword, bool newElementCreated, bool isRoot, ref XElement newElement, ref AttributeReadInfo readInfo)
         {
             base.WriteChildItems(itemReference, nodeContext, attributeCollection, expressionHandlingKeyword, newElementCreated, isRoot, ref newElement, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.ConfirmMessage, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.CancelMessage, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.AcceptButtonMsg, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.CancelButtonMsg, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.DismissButtonMsg, ref readInfo);
-            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.OkButtonMsg, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PreEditActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PostEditActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PreReadActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PostReadActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PreWriteActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(newElement, newElement, itemReference, nodeContext, AttributeKeyword.PostWriteActions, ref readInfo);
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// </summary>
         private void ProcessItemAttribute(Reference itemReference, ref XElement xElement)
         {
-            _uidAttributeWriter.CreateFileReferenceAttribute(xElement, GetType(), itemReference.DdItem.GetType(), itemReference.Identifier);
+            _uidAttributeWriter.AddBookmarkElement(xElement, GetType(), itemReference.DdItem.GetType(), itemReference.Identifier);
         }
     }
 }

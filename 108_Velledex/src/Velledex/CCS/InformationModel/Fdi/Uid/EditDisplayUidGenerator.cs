@@ -11,6 +11,7 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using System.Diagnostics;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 namespace Velledex.CCS.InformationModel.Fdi.Uid
 {
@@ -22,7 +23,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                                            IUiElementUpdater,
                                            IElementRefUpdater
     {
-        private readonly IUidContext m_uidContext;
+        private readonly IReferenceStore m_uidContext;
         private readonly IDdElementWriterFactory m_ddElementWriterFactory;
         private readonly ISubUidRules m_subUidRules;
         private readonly IStatusXmlFactory m_statusXmlFactory;
@@ -45,7 +46,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <param name="keywordApplier">Applies attribute keywords to elements</param>
         /// <param name="logger">Logger</param>
         /// <param name="uidAttributeWriter">Writes the UID attributes of an element</param>
-        public EditDisplayUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IUidContext uidContext, 
+        public EditDisplayUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IReferenceStore uidContext, 
             IStatusXmlFactory statusXmlFactory, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, IKeywordApplier keywordApplier, 
             ILogger logger, IUidAttributeWriter uidAttributeWriter)
             : base(statusXmlFactory, providerLookup, validityRule, logger, uidContext)
@@ -175,7 +176,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
             // The node id comes from the passed source node, not from a reference looked up on the
             // UID node.
-            editDisplayElement.SetAttributeValue("NodeId", ((INode)sourceNode).GetNodeId().ToString());
+            editDisplayElement.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
             PopulateReferenceUid(reference, ref editDisplayElement);
 
             // Added last, so uidRef only ever receives a complete element.
@@ -198,7 +199,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             for (var index = 0; index < itemListNames.Length; index++)
             {
                 IEnumerable<Reference> attributes;
-                var localStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode(), nodeContext.CallContext(),
+                var localStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)nodeContext.UidNode, nodeContext.CallContext,
                         reference, attributeKeywords[index], out attributes);
 
                 var itemList = new XElement(itemListNames[index]);
@@ -215,7 +216,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 }
 
                 // The read request is recorded only after the children were found.
-                attributeReadInfo.AddRequest(new AttributeRequest(attributeKeywords[index], reference.Identifier));
+                attributeReadInfo.Add(new AttributeRequest(attributeKeywords[index], reference.Identifier));
                 foreach (var subReferenceItem in attributes)
                 {
                     // Unsupported children are skipped with an error status and a log entry; the
@@ -226,7 +227,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                         m_statusXmlFactory.AddStatus(itemList, "ElementStatus", childDdTypeStatus);
 
                         var logEntry = new LogEntry(string.Format("Unsupported child DdItem {0} found for DdItem {1} ",subReferenceItem.DdItem.GetType(),reference.DdItem.GetType()), new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode());
+                        logEntry.ExtendedProperties.Add("Node", nodeContext.UidNode);
                         logEntry.ExtendedProperties.Add("Status", childDdTypeStatus);
                         m_logger.Log(logEntry);
 
@@ -263,10 +264,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
             // The item is registered for persistence before the reference is read back from the
             // UID node by the same key.
-            m_uidContext.AddItemToPersist((INode)nodeContext.UidNode(), identifier);
+            m_uidContext.AddReference((INode)nodeContext.UidNode, identifier);
 
-            var nodeId = ((INode)nodeContext.UidNode()).GetReference(attributeAccessKey,
-                nodeContext.CallContext()).Target.NodeId;
+            var nodeId = ((INode)nodeContext.UidNode).GetReference(attributeAccessKey,
+                nodeContext.CallContext).Target.NodeId;
             uidRef.SetAttributeValue("NodeId", nodeId.ToString());
         }
 
@@ -279,7 +280,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             // The UID attributes are built from this generator's type, the DD item type and the
             // reference identifier.
-            this.m_uidAttributeWriter.AddUnknownAttribute(uidRef, GetType(), reference.DdItem.GetType(), reference.Identifier);
+            this.m_uidAttributeWriter.AddBookmarkElement(uidRef, GetType(), reference.DdItem.GetType(), reference.Identifier);
          }
     }
 }

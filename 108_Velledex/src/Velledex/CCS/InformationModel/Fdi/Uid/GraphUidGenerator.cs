@@ -13,6 +13,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.InformationModel.Fdi.References;
 using Velledex.CCS.InformationModel.Framework.Common;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 namespace Velledex.CCS.InformationModel.Fdi.Uid
 {
@@ -21,7 +22,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     /// </summary>
     public class GraphUidGenerator : XmlNodeGeneratorBase, IElementWriter, IElementRefUpdater
     {
-        private readonly IUidContext m_uidContext;
+        private readonly IReferenceStore m_uidContext;
         private readonly IStatusXmlFactory m_statusXmlFactory;
         private readonly IUidAttributeWriter m_uidAttributeWriter;
         
@@ -35,7 +36,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <param name="logger">Logger</param>
         /// <param name="validityRule">Used to check if device matches supported service level for device.</param>
         /// <param name="uidAttributeWriter">Writes the UID attributes of an element</param>
-        public GraphUidGenerator(IUidContext uidContext, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, 
+        public GraphUidGenerator(IReferenceStore uidContext, IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory, 
             ILogger logger, IValidityRule validityRule, IUidAttributeWriter uidAttributeWriter)
             : base(statusXmlFactory, providerLookup, validityRule, logger, uidContext)
         {
@@ -94,7 +95,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 // The node id is that of the target of the reference just inserted on the UID
                 // node.
                 graphElement.Add(new XAttribute("NodeId", subReferences.Target.NodeId));
-                m_uidAttributeWriter.AddUnknownAttribute(graphElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+                m_uidAttributeWriter.AddBookmarkElement(graphElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
                 // Added last, so a failure in any earlier step leaves no partial Graph element in
                 // uidRef.
                 uidRef.Add(graphElement);
@@ -130,18 +131,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // reference.
             var referenceType = new NodeType(typeof(GraphType), typeof(GraphNode), typeof(HasComponentPrivate));
 
-            var referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, ((IConfigurationNode)nodeContext.UidNode()).DeviceIdentity(),
-                ((IConfigurationNode)nodeContext.UidNode()).DeviceConfigurationIdentity(), subReferenceIdentifier, referenceType, ((IConfigurationNode)nodeContext.UidNode()).DeviceResource());
+            var referenceInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(reference, ((IConfigurationNode)nodeContext.UidNode).ConfigurationManager,
+                ((IConfigurationNode)nodeContext.UidNode).AccessControlNode, subReferenceIdentifier, referenceType, ((IConfigurationNode)nodeContext.UidNode).WorkspaceHandle);
 
             var identifier = new GraphReferenceCandidate(subReferenceIdentifier,
-                reference, ((IConfigurationNode)nodeContext.UidNode()).DeviceResource());
+                reference, ((IConfigurationNode)nodeContext.UidNode).WorkspaceHandle);
 
             // The candidate is registered for persistence before the reference is inserted, so it
             // is registered even if the insert then throws.
-            m_uidContext.AddItemToPersist((INode)nodeContext.UidNode(), identifier);
+            m_uidContext.AddReference((INode)nodeContext.UidNode, identifier);
 
 
-            return ((INode)nodeContext.UidNode()).InsertReference(referenceInfo);
+            return ((INode)nodeContext.UidNode).InsertReference(referenceInfo);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
     #region Constructor
 
-    public GridUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IStatusXmlFactory statusXmlFactory, IUidContext uidContext, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, ILogger logger, IUidAttributeWriter uidAttributeWriter)
+    public GridUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IProviderLookup providerLookup, ISubUidRules subUidRules, IStatusXmlFactory statusXmlFactory, IReferenceStore uidContext, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, ILogger logger, IUidAttributeWriter uidAttributeWriter)
       : base(statusXmlFactory, providerLookup, validityRule, logger, uidContext)
     {
       _subUidRules = subUidRules;
@@ -41,7 +41,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       // Shared by WriteElement, UpdateUiElement and UpdateElementReference. The XML element names
       // come from the values.
       _gridAttributeMapping.Add(AttributeNameEnum.Label, "Label");
-      _gridAttributeMapping.Add(AttributeNameEnum.HelpAttribute, "Help");
+      _gridAttributeMapping.Add(AttributeNameEnum.Help, "Help");
       _gridAttributeMapping.Add(AttributeNameEnum.Height, "Height");
       _gridAttributeMapping.Add(AttributeNameEnum.Width, "Width");
       _gridAttributeMapping.Add(AttributeNameEnum.Orientation, "Orientation");
@@ -58,7 +58,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       var gridNodeTypeDefinitionElement = new XElement("Grid");
       // Validity is read first and alone, because IsValidityEnabled below looks for it on this
       // element.
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
 
       // Runs over the full grid mapping against the terminal node before the validity check, so it
       // runs even for a grid that is then dropped.
@@ -73,12 +73,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
       // As a Unit sub-UID the grid gets only Help, Label and Visibility plus a node id, and no
       // Vectors.
-      if (_subUidRules.IsSubUid(UidType.Unit))
+      if (_subUidRules.IsSubUid(UidType.Grid))
       {
         AddAttributeElements(
             new Dictionary<AttributeNameEnum, string>
             {
-                      { AttributeNameEnum.HelpAttribute, "Help"},
+                      { AttributeNameEnum.Help, "Help"},
                       { AttributeNameEnum.Label, "Label"},
                       { AttributeNameEnum.Visibility, "Visibility"}
             }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
@@ -117,7 +117,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       }
 
       // Records the VECTORS read only after the children were read successfully.
-      readInfo.AddRequest(new AttributeRequest(AttributeKeyword.VECTORS, reference.Identifier));
+      readInfo.Add(new AttributeRequest(AttributeKeyword.VECTORS, reference.Identifier));
 
       foreach (Reference nestedReference in nestedReferences)
       {
@@ -149,7 +149,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     {
       XElement gridNodeTypeDefinitionElement = new XElement("Grid");
       uidDefinitionBuilder.Add(gridNodeTypeDefinitionElement);
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
 
       AddAttributeElements(_gridAttributeMapping, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
       AddNestedVectorStructure(reference, nodeContext, ref gridNodeTypeDefinitionElement, ref readInfo);
@@ -159,7 +159,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
     private void AddModificationAllowedElement(Reference reference, ref XElement gridNodeTypeDefinitionElement)
     {
-      _uidAttributeWriter.SetModificationAllowedRequestStatus(gridNodeTypeDefinitionElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+      _uidAttributeWriter.AddBookmarkElement(gridNodeTypeDefinitionElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
     }
 
     /// <summary>
@@ -169,7 +169,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     public void UpdateElementReference(IUidSourceNode uidSourceNode, XElement uidDefinitionBuilder, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
     {
       var gridNodeTypeDefinitionElement = new XElement("Grid");
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
 
       // An invalid grid is dropped before it reaches the builder.
       if (!IsValidityEnabled(gridNodeTypeDefinitionElement, reference.DdItem))
@@ -178,7 +178,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       }
 
       AddAttributeElements(_gridAttributeMapping, nodeContext, reference, ref gridNodeTypeDefinitionElement, ref readInfo);
-      gridNodeTypeDefinitionElement.SetAttributeValue("NodeId", ((INode)uidSourceNode).GetId().ToString());
+      gridNodeTypeDefinitionElement.SetAttributeValue("NodeId", ((INode)uidSourceNode).NodeId.ToString());
       AddModificationAllowedElement(reference, ref gridNodeTypeDefinitionElement);
       // Added last, once fully built, so an early return leaves the builder unchanged.
       uidDefinitionBuilder.Add(gridNodeTypeDefinitionElement);

@@ -25,7 +25,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
     #region Constructor
 
-    public GroupUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IUidContext uidContext, IXmlReferenceWriter xmlReferenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier,
+    public GroupUidGenerator(IDdElementWriterFactory ddElementWriterFactory, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter xmlReferenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter ddItemTypeFilter, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier,
       ILogger logger, IUidAttributeWriter uidAttributeWriter)
       : base(ddElementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, ddItemTypeFilter, referenceValidator, logger)
     {
@@ -36,7 +36,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
       // Label, Help and Visibility only. Groups carry no size, orientation or handling.
       _groupAttributeMapping.Add(AttributeNameEnum.Label, "Label");
-      _groupAttributeMapping.Add(AttributeNameEnum.HelpAttribute, "Help");
+      _groupAttributeMapping.Add(AttributeNameEnum.Help, "Help");
       _groupAttributeMapping.Add(AttributeNameEnum.Visibility, "Visibility");
     }
 
@@ -51,7 +51,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       // the group element itself.
       bool grpReview = _xmlReferenceWriter.TryGetReference(nodeTypeTerminalNode, reference, ref groupNodeTypeDefinitionElement);
       // Validity must be on the element before the IsValidityEnabled check.
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
       ProcessElement(nodeTypeTerminalNode, _groupAttributeMapping, reference, nodeContext, readInfo, groupNodeTypeDefinitionElement);
 
       // Invalid groups are never added to the builder and get no modification-allowed status.
@@ -62,7 +62,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
       // As a Method sub-UID the group gets only its review and node id details and no member
       // children.
-      if (_subUidRules.IsSubUid(UidType.Method))
+      if (_subUidRules.IsSubUid(UidType.Group))
       {
         AddReviewNodeId(reference, nodeContext, _groupAttributeMapping, grpReview, ref groupNodeTypeDefinitionElement, ref readInfo);
         uidDefinitionBuilder.Add(groupNodeTypeDefinitionElement);
@@ -89,7 +89,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       uidDefinitionBuilder.Add(groupNodeTypeDefinitionElement);
       bool grpReview = _xmlReferenceWriter.TryGetReference(nodeTypeTerminalNode, reference, ref groupNodeTypeDefinitionElement);
       bool isUidRequest = nodeContext.UidNode is UidRequestNode;
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
       WriteChildItems(reference, nodeContext, _groupAttributeMapping,
       AttributeKeyword.MEMBERS, grpReview, isUidRequest, ref groupNodeTypeDefinitionElement, ref readInfo);
       AddModificationAllowedElement(reference, ref groupNodeTypeDefinitionElement);
@@ -103,7 +103,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       // Groups written for an existing node are always marked as not under review.
       groupNodeTypeDefinitionElement.Add(new XElement("Review", false));
 
-      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.OfflineRepresentation, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
+      AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
 
       // When validity is off the method returns before the builder is touched.
       if (!IsValidityEnabled(groupNodeTypeDefinitionElement, reference.DdItem))
@@ -113,29 +113,29 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
       AddAttributeElements(_groupAttributeMapping, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
       // The NodeId comes from the source node, which must be an INode or the cast throws.
-      groupNodeTypeDefinitionElement.SetAttributeValue("NodeId", ((INode)uidSourceNode).GetId().ToString());
+      groupNodeTypeDefinitionElement.SetAttributeValue("NodeId", ((INode)uidSourceNode).NodeId.ToString());
       AddModificationAllowedElement(reference, ref groupNodeTypeDefinitionElement);
       uidDefinitionBuilder.Add(groupNodeTypeDefinitionElement);
     }
 
     /// <summary>
-    /// Adds the enable and dependency keywords after the members. Each one is written onto the
+    /// Adds the six edit, read and write action lists after the members. Each one is written onto the
     /// group element itself.
     /// </summary>
     protected override void WriteChildItems(Reference reference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributeMapping, AttributeKeyword attributeToGenerate, bool isReview, bool isUIDRequest, ref XElement groupNodeElement, ref AttributeReadInfo readInfo)
     {
       base.WriteChildItems(reference, nodeContext, attributeMapping, attributeToGenerate, isReview, isUIDRequest, ref groupNodeElement, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.ENABLEIF, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.ENABLEIFCONDITIONAL, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.DEPINDICES, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.DEPINDICES2, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.DEPMIN, ref readInfo);
-      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.DEPMAX, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PreEditActions, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PostEditActions, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PreReadActions, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PostReadActions, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PreWriteActions, ref readInfo);
+      _keywordApplier.ApplyKeyword(groupNodeElement, groupNodeElement, reference, nodeContext, AttributeKeyword.PostWriteActions, ref readInfo);
     }
 
     private void AddModificationAllowedElement(Reference reference, ref XElement gridNodeTypeDefinitionElement)
     {
-      _uidAttributeWriter.SetModificationAllowedRequestStatus(gridNodeTypeDefinitionElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+      _uidAttributeWriter.AddBookmarkElement(gridNodeTypeDefinitionElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
     }
 
     #endregion Public Methods

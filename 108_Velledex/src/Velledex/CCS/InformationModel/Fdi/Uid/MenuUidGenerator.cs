@@ -35,7 +35,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public MenuUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IUidContext uidHandlerStore, IXmlReferenceWriter attributeFormatter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier imageUidGenerator, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
+        public MenuUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter attributeFormatter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier imageUidGenerator, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
         {
             _subUidRules = subUidRules;
             _attributeFormatter = attributeFormatter;
@@ -81,7 +81,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             else
             {
                 // True when the current UID node is the request node itself.
-                bool requestorIsOwnParent = policy.UidNode() is UidRequestNode;
+                bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
                 // The menu is attached to the requestor before its children are written, so it
                 // already has its parent during WriteChildItems.
                 requestor.Add(xElement);
@@ -102,7 +102,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             XElement xElement = new XElement("Menu");
             requestor.Add(xElement);
             bool formattedAttributeAdded = _attributeFormatter.TryGetReference(node, reference, ref xElement);
-            bool requestorIsOwnParent = policy.UidNode() is UidRequestNode;
+            bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref localeUserTag);
             WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref localeUserTag);
             PackageValidityFilter(reference, ref xElement);
@@ -127,7 +127,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
             AddAttributeElements(_attributesToFormat, policy, reference, ref xElement, ref localeUserTag);
             // The cast throws InvalidCastException if menuNode does not implement INode.
-            xElement.SetAttributeValue("NodeId", ((INode)menuNode).Uid().ToString());
+            xElement.SetAttributeValue("NodeId", ((INode)menuNode).NodeId.ToString());
             PackageValidityFilter(reference, ref xElement);
             // The menu is added last, only after all of its attributes are complete.
             requestor.Add(xElement);
@@ -140,21 +140,21 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             base.WriteChildItems(reference, policy, formattedAttributes, keyword, formattedSuccessfully, requestorIsOwnParent, ref xElement, ref userTag);
 
-            // The image keywords are applied after the base items, using the menu element as both
+            // The six action lists are applied after the base items, using the menu element as both
             // source and target.
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.ImagePath, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.IconPath, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.ButtonImage, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.MenuImage, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.DisplayImage, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.LayoutImage, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
+            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
         }
 
         private void PackageValidityFilter(Reference reference, ref XElement xElement)
         {
             // The markup is keyed on this generator's type, the DD item's runtime type and the
             // reference identifier.
-            _bulkDataSourceUidGenerator.SetPackageLocaleMarkup(xElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+            _bulkDataSourceUidGenerator.AddBookmarkElement(xElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
         }
     }
 }

@@ -17,6 +17,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     using Configuration.Interfaces.Items.Reference;
     using InformationModel.Data;
     using Fdi.References;
+    using Reference = Configuration.Interfaces.Items.Reference.Reference;
 
     /// <summary>
     ///     Represents a generator for a UID for a Parameter.
@@ -36,7 +37,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <param name="logger"></param>
         /// <param name="attributeWriter"></param>
         public ParameterUidGenerator(
-            IUidContext uidContext,
+            IReferenceStore uidContext,
             IStatusXmlFactory statusXmlFactory,
             IValidityRule validityRule,
             IXmlReferenceWriter referenceWriter, ILogger logger,IUidAttributeWriter attributeWriter)
@@ -87,9 +88,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                     GetAttributesResult getAttributesResult;
 
                     getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(
-                        configurationNode.ConfigurationService,
+                        configurationNode.ConfigurationManager,
                         drUidReference,
-                        configurationNode.CurrentDevice,
+                        configurationNode.WorkspaceHandle,
                         new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) },
                         nodeContext.CallContext);
 
@@ -199,9 +200,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             ReferenceInfo resolvedVariableRI;
             Status tempSt = VariableReferenceProviderUtility.TryBuildVariableReference(
                drDdItem,
-               configurationNode.ConfigurationService,
-               configurationNode.ServiceProvider,
-               configurationNode.CurrentDevice,
+               configurationNode.ConfigurationManager,
+               configurationNode.AccessControlNode,
+               configurationNode.WorkspaceHandle,
                attributeAccessKey,
                hasReference,
                false,
@@ -218,11 +219,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             var memberReferenceItem = new MemberReferenceItem(
                attributeAccessKey,
                drDdItem,
-               configurationNode.CurrentDevice);
+               configurationNode.WorkspaceHandle);
 
             // The bookmark is added before the reference is inserted, and only after a successful
             // build.
-            m_uidContext.AddBookmark((INode)nodeContext.UidNode, memberReferenceItem);
+            m_uidContext.AddReference((INode)nodeContext.UidNode, memberReferenceItem);
 
             // Create the reference to this node from the current variable node.
             return ((INode)nodeContext.UidNode).InsertReference(resolvedVariableRI);
@@ -242,16 +243,16 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             NodeContext nodeContext,
             ref AttributeReadInfo attributeReadInfo)
         {
-            // Stays Unknown when the Type read fails. That value is still passed on to node id
+            // Stays Unknown when the VariableType read fails. That value is still passed on to node id
             // generation.
             var variableType = VariableTypeEnum.Undefined;
             var configurationNode = (IConfigurationNode)nodeContext.UidNode;
 
             var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(
-                configurationNode.ConfigurationService,
+                configurationNode.ConfigurationManager,
                 drDdItem,
-                configurationNode.CurrentDevice,
-                new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Type) },
+                configurationNode.WorkspaceHandle,
+                new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.VariableType) },
                 nodeContext.CallContext);
 
             var variableTypeElement = new XElement("VariableType");
@@ -284,9 +285,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                     getAttributesResult.Status);
             }
 
-            // The Type read is recorded whatever the outcome, matching the Validity and Visibility
+            // The VariableType read is recorded whatever the outcome, matching the Validity and Visibility
             // reads.
-            attributeReadInfo.Add(new AttributeFailure(AttributeNameEnum.Type, drDdItem.Identifier));
+            attributeReadInfo.Add(new AttributeFailure(AttributeNameEnum.VariableType, drDdItem.Identifier));
             return variableType;
         }
 
@@ -315,9 +316,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             var configurationNode = (IConfigurationNode)nodeContext.UidNode;
 
             var getAttributesResult = ConfigurationSynchronousWrapper.GetAttributes(
-                configurationNode.ConfigurationService,
+                configurationNode.ConfigurationManager,
                 drDdItem,
-                configurationNode.CurrentDevice,
+                configurationNode.WorkspaceHandle,
                 new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Visibility) },
                 nodeContext.CallContext);
 
@@ -361,7 +362,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             // Passes this generator's type and the DD item's runtime type so the writer can pick
             // attributes for the pair.
-            m_attributeWriter.WriteAttributes(element, GetType(), drDdItem.DdItem.GetType(), drDdItem.Identifier);
+            m_attributeWriter.AddBookmarkElement(element, GetType(), drDdItem.DdItem.GetType(), drDdItem.Identifier);
         }
 
         /// <summary>
@@ -398,7 +399,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
         #region Private Variables
 
-        private readonly IUidContext m_uidContext;
+        private readonly IReferenceStore m_uidContext;
         private readonly IStatusXmlFactory m_statusXmlFactory;
         private readonly IXmlReferenceWriter m_referenceWriter;
         private readonly IValidityRule m_validityRule;

@@ -24,7 +24,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
     /// Serves the single attribute IsMarkedForBulkTransfer for configuration reference nodes,
     /// backed by a per-workspace cache that also acts as the subscription registry.
     /// </summary>
-    public class BulkEditAttributeProvider : IAttributeProvider, IAttributeReader2, IAttributeReader, IConfigurationPublishing
+    public class BulkEditAttributeProvider : IAttributeProvider, IAttributeWriter, ISubscriptionProvider, IConfigurationPublishing
     {
         #region Property
         private readonly IPublishHandlerFactory publishHandlerFactory;
@@ -253,10 +253,10 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// <param name="asyncCallback">Async Callback</param>
         /// <param name="state">State</param>
         /// <returns>An Async result</returns>
-        public IAsyncResult BeginSubscribe(INode node, SubscribeRequest subscribeRequest, AsyncCallback asyncCallback, object state)
+        public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback asyncCallback, object state)
         {
-            AsyncResult<SubscribeResult2> returnValue = new AsyncResult<SubscribeResult2>(asyncCallback, state);
-            SubscribeResult2 outBoundSubscription = null;
+            AsyncResult<StatusEntry> returnValue = new AsyncResult<StatusEntry>(asyncCallback, state);
+            StatusEntry outBoundSubscription = null;
 
             try
             {
@@ -275,7 +275,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // when the registry refuses it.
                 this.outboundSubscriptions.Add(outSubscription);
 
-                outBoundSubscription = new SubscribeResult2();
+                outBoundSubscription = new StatusEntry();
 
                 // Item1 is the client's publish handler and Item2 its original subscription state;
                 // Publish casts PublishState back to this exact tuple type, so the two shapes must
@@ -295,7 +295,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 {
                     // The unsubscribe request carries exactly one id, matching the single-id rule
                     // enforced in BeginUnsubscribe.
-                    var unsubscribeState = new SubscriptionIdList()
+                    var unsubscribeState = new SubscriptionSet()
                     {
                         SubscriptionIds = new List<SubscriptionId>()
                             {
@@ -307,7 +307,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                     // later calls run in the same context.
                     IPublishHandler unsubscribeHandler = this.publishHandlerFactory.Create(typeof(PublishHandler), subscribeRequest.CallContext);
                     outBoundSubscription.Status = new Status(null, default(StatusType), true);
-                    outBoundSubscription.UnsubscribeRequest = new WriteRequest()
+                    outBoundSubscription.UnsubscribeRequest = new OperationState()
                     {
                         SubscriptionState = unsubscribeState,
                         PublishHandler = unsubscribeHandler
@@ -338,9 +338,9 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// </summary>
         /// <param name="asyncResult">IAsyncResult</param>
         /// <returns>The subscribe result</returns>
-        public SubscribeResult2 EndSubscribe(IAsyncResult asyncResult)
+        public StatusEntry EndSubscribe(IAsyncResult asyncResult)
         {
-            return ((AsyncResult<SubscribeResult2>)asyncResult).EndInvoke() as SubscribeResult2;
+            return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke() as StatusEntry;
         }
 
         /// <summary>
@@ -353,13 +353,13 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// <param name="asyncCallback">AsyncCallback</param>
         /// <param name="state">State</param>
         /// <returns>An Async result</returns>
-        public IAsyncResult BeginUnsubscribe(INode node, string attributeName, WriteRequest unsubscribeRequest, CallContext callContext, AsyncCallback asyncCallback, object state)
+        public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState unsubscribeRequest, CallContext callContext, AsyncCallback asyncCallback, object state)
         {
             // This cast sits outside the try, so a node of another type throws to the caller
             // instead of returning a failed result.
             IConfigurationReferenceNode configurationNode = (IConfigurationReferenceNode)node;
-            AsyncResult<WriteResult> returnValue = new AsyncResult<WriteResult>(asyncCallback, state);
-            WriteResult returnResult = new WriteResult();
+            AsyncResult<StatusHolder> returnValue = new AsyncResult<StatusHolder>(asyncCallback, state);
+            StatusHolder returnResult = new StatusHolder();
 
             try
             {
@@ -402,7 +402,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             }
             catch (Exception exception)
             {
-                WriteResult failedResult = new WriteResult();
+                StatusHolder failedResult = new StatusHolder();
                 failedResult.Status = new Status(StatusCodes.InformationModelStatus.InformationModelRequestFailed);
                 returnResult = failedResult;
                 returnValue.SetAsCompleted(returnResult, null, true);
@@ -419,9 +419,9 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// </summary>
         /// <param name="asyncResult">The Async Result</param>
         /// <returns>An Unsubscribe Result</returns>
-        public WriteResult EndUnsubscribe(IAsyncResult asyncResult)
+        public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
         {
-            return ((AsyncResult<WriteResult>)asyncResult).EndInvoke() as WriteResult;
+            return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke() as StatusHolder;
         }
 
         /// <summary>
@@ -440,7 +440,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// <param name="callback">Async back</param>
         /// <param name="state">State</param>
         /// <returns>An Async result</returns>
-        public IAsyncResult BeginWriteAttributes(IAttributeWriteSpecifier internalWriteSpecifier, AsyncCallback callback, object state)
+        public IAsyncResult BeginWriteAttributes(NodeRequest internalWriteSpecifier, AsyncCallback callback, object state)
         {
             AttributeWriteResult attributeWriteResult = null;
             IConfigurationReferenceNode configurationNode = null;

@@ -15,7 +15,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// Node for a resource axis. It rewrites link-valued Units, MinValue and MaxValue read results
     /// into their resolved values.
     /// </summary>
-    public class ResourceAxisNode : BaseResourceMenuNode, global::ResourceAxisNode, ConfigurationNode3, IConfigurationNode, INode, IVisualNode
+    public class ResourceAxisNode : BaseResourceMenuNode, global::ResourceAxisNode, ConfigurationNode3, IConfigurationNode, INode, IConfigurationReferenceOperations
     {
         private string axisXml;
 
@@ -28,14 +28,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public ResourceAxisNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager,
               IAttributeProviderManager attributeProviderManager ) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
-            if (!nodeData.DataDictionary.ContainsKey("ResourceAxisXmlKey"))
+            if (!nodeData.Data.ContainsKey("ResourceAxisXmlKey"))
             {
                 throw new ArgumentException("ResourceAxisXml not found in Node Data","nodeData");
             }
-            AxisXml = (string)nodeData.DataDictionary["ResourceAxisXmlKey"];
+            AxisXml = (string)nodeData.Data["ResourceAxisXmlKey"];
         }
 
-		public event EventHandler<ChangeEventArgs<AttributeReadInfo>> ValueChanged;
+		public event EventHandler<ValueEventArgs<AttributeReadInfo>> ReadInfoChanged;
 
         /// <summary>
         /// Single and read-all completions share one filter, so link results never reach callers
@@ -55,7 +55,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         {
             // Materialized once so the value swaps below change the same objects that are
             // returned.
-            var results = NodeBuilder.EndReadAttributes(asyncResult).ToList();
+            var results = AttributeService().EndReadAttributes(asyncResult).ToList();
 
             // Only these three attributes are checked. Every other result is returned unchanged.
             List<AttributeReadResult> axisResults = results.Where(r => r.AttributeName == "Units" || r.AttributeName == "MinValue" || r.AttributeName == "MaxValue").ToList();
@@ -64,12 +64,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 // Failed reads keep their original value and raise no event.
                 if( result.Status.IsSuccessful )
                 {
-                    LinkLookupResult linkResult = result.AttributeValue as LinkLookupResult;
+                    AttributeValueBox linkResult = result.AttributeValue as AttributeValueBox;
                     if (linkResult != null)
                     {
                         //Raise Value change event
-                        if (ValueChanged != null)
-                            ValueChanged(linkResult.ReadInfo, new ChangeEventArgs<AttributeReadInfo>(linkResult.ReadInfo));
+                        if (ReadInfoChanged != null)
+                            ReadInfoChanged(linkResult.ReadInfo, new ValueEventArgs<AttributeReadInfo>(linkResult.ReadInfo));
                         // Callers receive the resolved value in place of the link wrapper.
                         result.AttributeValue = linkResult.Value;
                     }

@@ -31,15 +31,15 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public ResourceImageNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager,
               IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
-            if (!nodeData.DataDictionary.ContainsKey("ResourceImagePathKey")) {
+            if (!nodeData.Data.ContainsKey("ResourceImagePathKey")) {
                 throw new ArgumentException("ResourceImagePathKey not found in Node Data","nodeData");
             }
-            ResourceImagePath = (string)nodeData.DataDictionary["ResourceImagePathKey"];
+            ResourceImagePath = (string)nodeData.Data["ResourceImagePathKey"];
             // The path is checked first, so a node data lacking both keys reports the path key.
-            if( !nodeData.DataDictionary.ContainsKey("SystemId") ) {
+            if( !nodeData.Data.ContainsKey("SystemId") ) {
                 throw new ArgumentException("SystemIdKey not found in Node Data","nodeData");
             }
-            SystemId = (SystemId)nodeData.DataDictionary["SystemId"];
+            SystemId = (SystemId)nodeData.Data["SystemId"];
         }
     }
 }

@@ -22,11 +22,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public ResourceSubUidNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager,
               IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
-            if (!nodeData.DataDictionary.ContainsKey("ResourceXmlKey") )
+            if (!nodeData.Data.ContainsKey("ResourceXmlKey") )
             {
                 throw new ArgumentException("ResourceXmlKey not found in Node Data","nodeData");
             }
-            ResourceXml = (string)nodeData.DataDictionary["ResourceXmlKey"];
+            ResourceXml = (string)nodeData.Data["ResourceXmlKey"];
         }
 
     }

@@ -17,25 +17,25 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public UnsolicitedUiActionNode(NodeData nodeData, INodeBuilder nodeBuilder, IReferenceProviderManager referenceProviderManager, IAttributeProviderManager attributeProviderManager) : base(nodeData, nodeBuilder, referenceProviderManager, attributeProviderManager)
         {
             // Keys are checked in order, so only the first missing entry is reported.
-            if (!nodeData.DataStore.ContainsKey("ConfigurationManager"))
+            if (!nodeData.Data.ContainsKey("ConfigurationManager"))
             {
                 throw new ArgumentException("ConfigurationManager not found in Node Data", nameof(nodeData));
             }
-            this.ConfigurationManager = (IConfigurationManager)nodeData.DataStore["ConfigurationManager"];
+            this.ConfigurationManager = (IConfigurationManager)nodeData.Data["ConfigurationManager"];
 
-            if (!nodeData.DataStore.ContainsKey("AccessControlNode"))
+            if (!nodeData.Data.ContainsKey("AccessControlNode"))
             {
                 throw new ArgumentException("Access control node not found in Node Data", nameof(nodeData));
             }
-            this.AccessControlNode = (IAccessControlNode)nodeData.DataStore["AccessControlNode"];
+            this.AccessControlNode = (IAccessControlNode)nodeData.Data["AccessControlNode"];
 
-            if (!nodeData.DataStore.ContainsKey("ActionType"))
+            if (!nodeData.Data.ContainsKey("ActionType"))
             {
                 throw new ArgumentException("ActionType not found in Node Data", nameof(nodeData));
             }
             // Unboxing needs the stored value to be an ActionTypeEnum, or its underlying integer
             // type; any other type throws.
-            _actionType = (ActionTypeEnum)nodeData.DataStore["ActionType"];
+            _actionType = (ActionTypeEnum)nodeData.Data["ActionType"];
         }
 
         public ActionTypeEnum GetActionType()
