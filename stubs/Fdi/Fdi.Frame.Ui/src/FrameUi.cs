@@ -22,8 +22,5 @@ namespace Fdi.Frame.Ui
 
     public interface IProgressUi
     {
-        void UpdateProgress(ProgressInfo progressInfo);
-
-        void EndProgress(ProgressInfo progressInfo);
     }
 }

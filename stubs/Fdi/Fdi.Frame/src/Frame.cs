@@ -12,7 +12,6 @@ namespace Fdi.Frame
 
     public interface IFrame2 : IFrame
     {
-        FdiList<HostProperty> GetHostingProperties();
     }
 
     public interface IAuditTrail

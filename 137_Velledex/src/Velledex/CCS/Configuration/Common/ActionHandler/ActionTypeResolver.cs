@@ -23,7 +23,6 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 { ActionTypeEnum.VariableAdd ,ItemTypeEnum.VariableAdd },
                 { ActionTypeEnum.VariableDelete, ItemTypeEnum.VariableDelete },
                 { ActionTypeEnum.VariableRemove, ItemTypeEnum.VariableRemove },
-                // A transfer menu's upload actions are its read actions, its download actions its write actions.
                 { ActionTypeEnum.PreUploadActions, ItemTypeEnum.PreReadActions },
                 { ActionTypeEnum.PostUploadActions, ItemTypeEnum.PostReadActions },
                 { ActionTypeEnum.PreDownloadActions, ItemTypeEnum.PreWriteActions },
