@@ -30,12 +30,12 @@ namespace EddService.Tests
         [Fact]
         public void Create_starts_the_engine_and_a_missing_description_is_an_EddWrapperStatus()
         {
-            _engine.CreateHart();
+            _engine.Create();
             Assert.NotNull(_engine.Service.GetHeaderInformation());
 
             using (var other = new Engine())
             {
-                var ex = Assert.Throws<StatusException>(() => other.Create("/nonexistent/device.desc", CommProtocolEnum.HART));
+                var ex = Assert.Throws<StatusException>(() => other.Create(CommProtocolEnum.HART, "/nonexistent/device.desc"));
                 Assert.IsType<EddWrapperStatus>(ex.Status.StatusData);
             }
         }
@@ -43,7 +43,7 @@ namespace EddService.Tests
         [Fact]
         public void Items_are_found_by_symbol_and_id_a_root_menu_lists_its_items_and_an_unknown_symbol_gives_no_item()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var service = _engine.Service;
             var ctx = _engine.Context;
             var menuId = service.GetItemIdFromSymbolName("device_root_menu", ctx);
@@ -70,7 +70,7 @@ namespace EddService.Tests
         [Fact]
         public void Attributes_of_the_PV_and_a_range_bound_asked_of_the_host()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var service = _engine.Service;
             var results = service.GetAttributes(new EddAttributesSpecifier(Variable(0x4014),
                 new[] { new AttributeSpecifier(AttributeNameEnum.Label), new AttributeSpecifier(AttributeNameEnum.ConstantUnits), new AttributeSpecifier(AttributeNameEnum.Handling) },
@@ -101,7 +101,7 @@ namespace EddService.Tests
         [Fact]
         public void Commands_that_read_the_PV_their_reply_items_and_the_PV_size()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var service = _engine.Service;
             var ctx = _engine.Context;
             var commands = service.GetCommandList(Variable(0x4014), RequestOperation.Read, ctx).ToList();
@@ -123,7 +123,7 @@ namespace EddService.Tests
         [Fact]
         public void A_method_runs_to_its_end_and_a_cancelled_one_ends_early()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var service = _engine.Service;
             // A method's definition as the engine interprets it (the stand-in's steps).
             const string definition = "acknowledge \"Write a new message?\"\ninput message \"Enter the new message\"\nsend 17";
@@ -149,7 +149,7 @@ namespace EddService.Tests
         [Fact]
         public void Header_information_and_a_string_translation()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var header = _engine.Service.GetHeaderInformation();
             Assert.Equal(0x1Au, header.MfrId);
             Assert.Equal("Druck", _engine.Service.GetStringTranslation("|en|Pressure|de|Druck", "de"));
@@ -158,23 +158,26 @@ namespace EddService.Tests
         [Fact]
         public void FF_blocks_are_added_and_an_AI_block_parameter_has_its_offset()
         {
-            _engine.Create(Engine.Description("ff_device.desc"), CommProtocolEnum.FF);
-            var service = _engine.Service;
-            var ctx = _engine.Context;
-            service.AddBlocks(new[]
+            using (var ff = new Engine("PT-101"))
             {
-                new BlockInfo(1000, BlockTypeEnum.Resource, 0x0133, new CharacteristicsRecord { DDItemId = 0x80010001, Tag = "RB" }),
-                new BlockInfo(1200, BlockTypeEnum.Function, 0x0101, new CharacteristicsRecord { DDItemId = 0x80010002, Tag = "AI" }),
-            }, ctx);
+                ff.Create(CommProtocolEnum.FF);
+                var service = ff.Service;
+                var ctx = ff.Context;
+                service.AddBlocks(new[]
+                {
+                    new BlockInfo(1000, BlockTypeEnum.Resource, 0x0133, new CharacteristicsRecord { DDItemId = 0x80010001, Tag = "RB" }),
+                    new BlockInfo(1200, BlockTypeEnum.Function, 0x0101, new CharacteristicsRecord { DDItemId = 0x80010002, Tag = "AI" }),
+                }, ctx);
 
-            var outParameter = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(new List<ReferenceIdentifierElement>
-            {
-                new ReferenceIdentifierElement(ItemTypeEnum.Block, 1200u), new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x8002000Au),
-            }), new CompoundKey(new List<ReferenceIdentifierElement>
-            {
-                new ReferenceIdentifierElement(ItemTypeEnum.Block, 1200u), new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x8002000Au),
-            }));
-            Assert.Equal(8, service.GetParamOffset(ctx, outParameter, 0x8002000A));
+                var outParameter = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(new List<ReferenceIdentifierElement>
+                {
+                    new ReferenceIdentifierElement(ItemTypeEnum.Block, 1200u), new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x8002000Au),
+                }), new CompoundKey(new List<ReferenceIdentifierElement>
+                {
+                    new ReferenceIdentifierElement(ItemTypeEnum.Block, 1200u), new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x8002000Au),
+                }));
+                Assert.Equal(8, service.GetParamOffset(ctx, outParameter, 0x8002000A));
+            }
         }
     }
 }

@@ -26,7 +26,7 @@ namespace EddService.Tests
         [Fact]
         public void A_variables_keyword_children_are_its_enumerations_and_an_action_list_it_has_none_of_is_empty()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var units = KeywordChildren(0x4013, ItemTypeEnum.Enumerations).ToList();
             Assert.All(units, u => Assert.Equal(ItemTypeEnum.Enumeration, u.EddServiceReferenceIdentifier.ResolvedItemType));
             Assert.Equal(new uint[] { 6, 7, 8, 11, 12, 237 }, units.Select(u => Convert.ToUInt32(u.LookUpFeature(FeatureType.Value).Value)));
@@ -38,7 +38,7 @@ namespace EddService.Tests
         [Fact]
         public void A_range_bound_the_host_has_no_value_for_stays_undefined()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var range = KeywordChildren(0x401A, ItemTypeEnum.MinMaxValues).Single();
             Assert.False(range.LookUpFeature(FeatureType.MinValue).IsDefined);
             Assert.Equal(400.0, Convert.ToDouble(range.LookUpFeature(FeatureType.MaxValue).Value));
@@ -48,7 +48,7 @@ namespace EddService.Tests
         [Fact]
         public void An_attribute_the_item_lacks_is_an_error_row_beside_the_others()
         {
-            _engine.CreateHart();
+            _engine.Create();
             var results = _engine.Service.GetAttributes(new EddAttributesSpecifier(new IdedValueItemReferenceIdentifier(151, ItemTypeEnum.Variable),
                 new[] { new AttributeSpecifier(AttributeNameEnum.ConstantUnits), new AttributeSpecifier(AttributeNameEnum.Label) }, _engine.Context)).ToList();
             Assert.False(results[0].Status.IsSuccessful);
@@ -59,13 +59,16 @@ namespace EddService.Tests
         [Fact]
         public void A_block_the_description_has_no_block_for_is_refused()
         {
-            _engine.Create(Engine.Description("ff_device.desc"), CommProtocolEnum.FF);
-            var ex = Assert.Throws<StatusException>(() => _engine.Service.AddBlocks(new[]
+            using (var ff = new Engine("PT-101"))
             {
-                new BlockInfo(1000, BlockTypeEnum.Resource, 0x0133, new CharacteristicsRecord { DDItemId = 0x80010001, Tag = "RB" }),
-                new BlockInfo(1400, BlockTypeEnum.Transducer, 0x9999, new CharacteristicsRecord { DDItemId = 0x80019999, Tag = "TB" }),
-            }, _engine.Context));
-            Assert.Equal(Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode.FailedToAddBlock, ex.Status.StatusData);
+                ff.Create(CommProtocolEnum.FF);
+                var ex = Assert.Throws<StatusException>(() => ff.Service.AddBlocks(new[]
+                {
+                    new BlockInfo(1000, BlockTypeEnum.Resource, 0x0133, new CharacteristicsRecord { DDItemId = 0x80010001, Tag = "RB" }),
+                    new BlockInfo(1400, BlockTypeEnum.Transducer, 0x9999, new CharacteristicsRecord { DDItemId = 0x80019999, Tag = "TB" }),
+                }, ff.Context));
+                Assert.Equal(Velledex.CCS.Common.Status.StatusCodes.ConfigurationStatusCode.FailedToAddBlock, ex.Status.StatusData);
+            }
         }
     }
 }

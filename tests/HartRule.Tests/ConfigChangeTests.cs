@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.SendRequest;
 using Velledex.CCS.Common.Data.ValueData;
@@ -43,7 +45,7 @@ namespace HartRule.Tests
 
             Assert.Equal(38, data.HartCommand);
             Assert.Empty(data.RequestData);
-            Assert.Equal(7u, data.Priority);
+            Assert.Equal(_rig.Settings.MethodBuiltinCommPriority, data.Priority);
             Assert.Equal(5UL, reply[Counter].Value);
             Assert.Equal(0x40u, reply[151].Value);
 
@@ -60,11 +62,10 @@ namespace HartRule.Tests
             ClearFlag(out var reply);
             var counter = reply[Counter];
             var polls = new List<object[]>();
-            var reports = new List<NotificationEvent>();
-            var notifications = Stub.Of<INotificationService>(c => { reports.Add((NotificationEvent)c.Args[0]); return null; });
-            var view = Stub.Of<IView>(c => c.MethodName == "get_SystemId" ? _rig.Device : null);
+            var notifications = new NotificationService();
+            var view = new DeviceOnlineView(_rig.Device);
             var monitor = new HartConfigChangeMonitor(_rig.Logger, _rig.Settings);
-            monitor.Initialize(Stub.Of<IDynamicVariableScheduler>(c => { if (c.MethodName == "AddPollItem") polls.Add(c.Args); return null; }), _rig.Edd, view);
+            monitor.Initialize(Stub.Of<IDynamicVariableScheduler>(c => { if (c.MethodName == "AddPollItem") polls.Add(c.Args); return null; }), _rig.Eddservice, view);
 
             // The counter's value as the data source reports it from the reply.
             var change = new ValueChangedEventArgs(_rig.Device);
@@ -72,19 +73,19 @@ namespace HartRule.Tests
             change.ValueList.Add(new ValueChange(counter.ReferenceId, null, "ParameterValue", new SourceValue(counter.Value, counter.Quality, DateTime.UtcNow), _rig.Context));
             Assert.Single(monitor.HandleValueChanged(change, notifications, null, _rig.Context));
 
-            var report = Assert.IsType<ConfigChangeCounterChangedEvent>(Assert.Single(reports));
+            var report = Assert.IsType<ConfigChangeCounterChangedEvent>(Assert.Single(notifications.GetReported()));
             Assert.Same(view, report.View);
             Assert.Equal(5UL, report.ParameterValue.Value);
             Assert.Equal("config_change_counter", report.ParameterValue.Name);
             var poll = Assert.Single(polls);
             Assert.True(HartRig.Variable(Counter).ValueAccessKeyEquals((Velledex.CCS.Common.Data.ReferenceIdentifier.IdedValueItemReferenceIdentifier)poll[0]));
-            Assert.Equal(new object[] { 5000u, true, 3u }, poll.Skip(1));
+            Assert.Equal(new object[] { _rig.Settings.ConfigurationChangeMaxAge, true, _rig.Settings.ConfigurationChangeCounterCommPriority }, poll.Skip(1));
 
             // A counter the device couldn't give is not a change; the counter is polled already.
             var failed = new ValueChangedEventArgs(_rig.Device);
             failed.ValueList.Add(new ValueChange(counter.ReferenceId, null, "ParameterValue", new SourceValue(new DataQuality(QualityEnum.DeviceCommunicationError), DateTime.UtcNow), _rig.Context));
             Assert.Empty(monitor.HandleValueChanged(failed, notifications, null, _rig.Context));
-            Assert.Single(reports);
+            Assert.Single(notifications.GetReported());
             Assert.Single(polls);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using HostRigs;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.ExternalServices.PackageServices.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
@@ -20,7 +21,7 @@ namespace HartRule.Tests
             var package = Stub.Of<IPackageService>(c => c.MethodName == "GetNonDdSpecMenus"
                 ? new GetNonDdSpecMenusResult(new Velledex.CCS.Fdi.Core.ConfigurationStatus(), new[] { "diagnostic_root_menu", "no_such_menu", "range_menu" })
                 : null);
-            var provider = new TopLevelMenuProvider(_rig.Edd, package, _rig.Device, _rig.Logger);
+            var provider = new TopLevelMenuProvider(_rig.Eddservice, package, _rig.Device, _rig.Logger);
 
             var result = provider.GetTopLevelMenus(null, _rig.Context);
 

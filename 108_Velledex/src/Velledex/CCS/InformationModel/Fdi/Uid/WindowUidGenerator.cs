@@ -4,8 +4,6 @@ using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
-using Velledex.CCS.InformationModel.Fdi.Nodes;
-using Velledex.CCS.InformationModel.Framework.Common;
 
 namespace Velledex.CCS.InformationModel.Fdi.Uid
 {
@@ -14,89 +12,35 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     ///     validity, then (label, help, visibility) its items filtered like a dialog's (ChildItemWriterBase) and the
     ///     six edit/read/write action lists. Written like the dialog, which takes the same services.
     /// </summary>
-    public class WindowUidGenerator : ChildItemWriterBase, IElementWriter, IUiElementUpdater, IElementRefUpdater
+    public class WindowUidGenerator : MenuStyleUidGeneratorBase
     {
-        private readonly ISubUidRules _subUidRules;
-        private readonly IXmlReferenceWriter _referenceWriter;
-        private readonly IKeywordApplier _keywordApplier;
-        private readonly IUidAttributeWriter _uidAttributeWriter;
-        private readonly IDictionary<AttributeNameEnum, string> _attributes = new Dictionary<AttributeNameEnum, string>
-        {
-            { AttributeNameEnum.Label, "Label" },
-            { AttributeNameEnum.Help, "Help" },
-            { AttributeNameEnum.Visibility, "Visibility" }
-        };
+        private readonly DialogItemWriter _items;
 
         public WindowUidGenerator(IDdElementWriterFactory elementWriterFactory, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter itemTypeFilter, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter uidAttributeWriter, IMenuStyleResolverFactory menuStyleResolverFactory, IMenuStyleProvider menuStyleProvider)
-            : base(elementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger, menuStyleResolverFactory, menuStyleProvider)
+            : base("Window", UidType.Window, elementWriterFactory, statusXmlFactory, subUidRules, uidContext, referenceWriter, providerLookup, validityRule, itemTypeFilter, referenceValidator, keywordApplier, logger, uidAttributeWriter)
         {
-            _subUidRules = subUidRules;
-            _referenceWriter = referenceWriter;
-            _keywordApplier = keywordApplier;
-            _uidAttributeWriter = uidAttributeWriter;
+            _items = new DialogItemWriter(elementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger, menuStyleResolverFactory, menuStyleProvider);
         }
 
         /// <inheritdoc />
-        public void WriteElement(XElement uidElement, XElement parentElement, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
+        protected override void WriteItems(Reference reference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributes, AttributeKeyword keyword, bool review, bool isUidRequest, ref XElement element, ref AttributeReadInfo readInfo)
         {
-            XElement element = new XElement("Window");
-            bool review = _referenceWriter.TryGetReference(uidElement, reference, ref element);
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref element, ref readInfo);
-            if (!IsValidityEnabled(element, reference.DdItem))
-            {
-                return;
-            }
-
-            if (_subUidRules.IsSubUid(UidType.Window))
-            {
-                AddReviewNodeId(reference, nodeContext, _attributes, review, ref element, ref readInfo);
-                parentElement.Add(element);
-            }
-            else
-            {
-                parentElement.Add(element);
-                WriteChildItems(reference, nodeContext, _attributes, AttributeKeyword.Items, review, nodeContext.UidNode is UidRequestNode, ref element, ref readInfo);
-            }
-
-            _uidAttributeWriter.AddBookmarkElement(element, GetType(), reference.DdItem.GetType(), reference.Identifier);
+            _items.Write(reference, nodeContext, attributes, keyword, review, isUidRequest, ref element, ref readInfo);
         }
 
-        /// <inheritdoc />
-        public XElement UpdateUiElement(XElement uidElement, XElement parentElement, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
+        /// <summary>
+        ///     The dialog's items (ChildItemWriterBase) over this generator's services.
+        /// </summary>
+        private sealed class DialogItemWriter : ChildItemWriterBase
         {
-            XElement element = new XElement("Window");
-            parentElement.Add(element);
-            bool review = _referenceWriter.TryGetReference(uidElement, reference, ref element);
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref element, ref readInfo);
-            WriteChildItems(reference, nodeContext, _attributes, AttributeKeyword.Items, review, nodeContext.UidNode is UidRequestNode, ref element, ref readInfo);
-            _uidAttributeWriter.AddBookmarkElement(element, GetType(), reference.DdItem.GetType(), reference.Identifier);
-            return element;
-        }
-
-        /// <inheritdoc />
-        public void UpdateElementReference(IUidSourceNode sourceNode, XElement uidElement, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
-        {
-            XElement element = new XElement("Window");
-            element.Add(new XElement("Review", false));
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref element, ref readInfo);
-            if (!IsValidityEnabled(element, reference.DdItem))
+            public DialogItemWriter(IDdElementWriterFactory elementWriterFactory, IStatusXmlFactory statusXmlFactory, IReferenceStore uidContext, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter itemTypeFilter, IReferenceValidator referenceValidator, ILogger logger, IMenuStyleResolverFactory menuStyleResolverFactory, IMenuStyleProvider menuStyleProvider)
+                : base(elementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, itemTypeFilter, referenceValidator, logger, menuStyleResolverFactory, menuStyleProvider)
             {
-                return;
             }
 
-            AddAttributeElements(_attributes, nodeContext, reference, ref element, ref readInfo);
-            element.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
-            _uidAttributeWriter.AddBookmarkElement(element, GetType(), reference.DdItem.GetType(), reference.Identifier);
-            uidElement.Add(element);
-        }
-
-        /// <inheritdoc />
-        protected override void WriteChildItems(Reference reference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributes, AttributeKeyword keyword, bool review, bool isUidRequest, ref XElement element, ref AttributeReadInfo readInfo)
-        {
-            base.WriteChildItems(reference, nodeContext, attributes, keyword, review, isUidRequest, ref element, ref readInfo);
-            foreach (var actions in new[] { AttributeKeyword.PreEditActions, AttributeKeyword.PostEditActions, AttributeKeyword.PreReadActions, AttributeKeyword.PostReadActions, AttributeKeyword.PreWriteActions, AttributeKeyword.PostWriteActions })
+            public void Write(Reference reference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributes, AttributeKeyword keyword, bool review, bool isUidRequest, ref XElement element, ref AttributeReadInfo readInfo)
             {
-                _keywordApplier.ApplyKeyword(element, element, reference, nodeContext, actions, ref readInfo);
+                WriteChildItems(reference, nodeContext, attributes, keyword, review, isUidRequest, ref element, ref readInfo);
             }
         }
     }
