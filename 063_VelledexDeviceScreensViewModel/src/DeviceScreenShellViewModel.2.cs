@@ -435,78 +435,6 @@ namespace Velledex.DeviceScreens.ViewModel
         }
 
         /// <summary>
-        /// Process query device screen responses received from the other member.
-        /// </summary>
-        /// <returns> returns task handles completion of query device screen responses. </returns>
-        private async Task ProcessQueryDeviceScreenResponseAsync()
-        {
-            int status = 0;
-
-            // Polls the response queue at most AutoTryCounter times, waiting WaitTime between
-            // tries, so the longest wait is about AutoTryCounter times WaitTime; for example 10
-            // tries with 500 ms waits gives up after about 5 seconds.
-            for (int i = 0; i < AutoTryCounter; i++)
-            {
-                Tuple<MessengerName, QueryDeviceScreenResponse> message = null;
-
-                // Only the first response dequeued is handled; any later ones stay in the queue.
-                if (Messenger.QueryDeviceScreenResponse.TryDequeue(out message))
-                {
-                    QueryDeviceScreenResponseHandler(message);
-                    status = 1;
-                    break;
-                }
-
-                // ConfigureAwait(true) resumes on the captured context, so the handler runs on the
-                // UI thread that started the poll.
-                await Task.Delay(WaitTime).ConfigureAwait(true);
-            }
-
-            // No response arrived within all the tries, so the pending query is cancelled instead
-            // of waiting further.
-            if (0 == status)
-            {
-                PublishCancelRequest();
-            }
-        }
-
-        /// <summary>
-        /// Process scan device responses received from the other member.
-        /// </summary>
-        /// <returns> returns task handles completion of scan device responses. </returns>
-        [SuppressMessage("Microsoft.Usage", "CA2204:Literals should be spelled correctly", MessageId = "autoCopyWLResponse", Justification = "Not a technical term")]
-        private async Task ProcessAutoCopyResponseAsync()
-        {
-            int status = 0;
-            string autoCopyMessage = "autoCopyResponse";
-
-            // Uses the same bounded polling as the query response, with the same AutoTryCounter
-            // and WaitTime limits.
-            for (int i = 0; i < AutoTryCounter; i++)
-            {
-                Tuple<MessengerName, AutoCopyResponse> message = null;
-
-                if (Messenger.AutoCopyResponse.TryDequeue(out message))
-                {
-                    // The handler is awaited before the loop exits, so this task completes only
-                    // after the auto copy response has been fully processed.
-                    await ProcessAutoCopyResponseHandlerAsync(message).ConfigureAwait(true);
-                    status = 1;
-                    break;
-                }
-
-                await Task.Delay(WaitTime).ConfigureAwait(true);
-            }
-
-            // On timeout the messenger state under the "autoCopyResponse" key is reset so that a
-            // later auto copy can start over.
-            if (0 == status)
-            {
-                this.Messenger.Reset(autoCopyMessage);
-            }
-        }
-
-        /// <summary>
         /// tells whether the cancel command can be executed.
         /// </summary>
         /// <param name="parameter">command parameter</param>
@@ -524,23 +452,6 @@ namespace Velledex.DeviceScreens.ViewModel
         private void ExecuteCancelCommand(object parameter)
         {
             ((IDeviceScreenViewModel)DeviceScreenViewModel).Cancel();
-        }
-
-        /// <summary>
-        /// executes save command
-        /// </summary>
-        /// <returns>task that is handed over to the completion</returns>
-        private async Task ProcessSaveCommandAsync()
-        {
-            // Assumes DeviceScreenViewModel is set and that the save returns a result; with no
-            // current screen this throws.
-            ISaveCommandResult saveCommandResult = await ((IDeviceScreenUiViewModel)DeviceScreenViewModel).DeviceScreenViewModel.SaveCommand.ExecuteAsync();
-            // The next tab is opened only when the save asks for it; other statuses leave the
-            // current screen open.
-            if (saveCommandResult.Status == ManageCommandStatus.SuccessSelectNextScreen)
-            {
-                await OpenNextTabAsync(saveCommandResult.TabToBeOpened);
-            }
         }
 
         /// <summary>

@@ -69,57 +69,6 @@ namespace Velledex.DeviceScreens.ViewModel
             callback.DisplayMessage(lockDeviceMessage);
         }
 
-        /// <summary>
-        /// Returns true only when a status entry is found and it is not the releasable
-        /// remote-access lock; the lock case shows a notice and returns false, as do failure, a
-        /// missing entry and an exception.
-        /// </summary>
-        private async Task<bool> TriggerLockDevice(IDeviceConnectionStatusServiceAdministrator deviceConnectionStatusAdministrator, SystemId systemId, IDeviceNodeSelectionCallback callback)
-        {
-            bool bRet = false;
-            try
-            {             
-                var tasks = await deviceConnectionStatusAdministrator.DeviceConnectionStatusService.CheckDeviceConnectionStatusAsync(systemId, Contract.DeviceConnectionStatusContractV01).ConfigureAwait(false);
-
-                if (tasks.IsSuccessfulCompletion)
-                {
-                    // Reading the status content is serialized on the content object for the
-                    // duration of the lookup.
-                    lock (tasks.ResultData.Content)
-                    {
-                        DeviceConnectionOperationStatus deviceConnectionOperationStatus;
-                        var op_result = tasks.ResultData.Content.TryGetValue(Contract.DeviceConnectionStatusContractV01.OperationDefinition, out deviceConnectionOperationStatus);
-                        if (op_result)
-                        {
-                            if (deviceConnectionOperationStatus.RemoteMonitoringStatus == @Interface.Bootstrapping.DeviceConnections.RemoteMonitoringStatus.RemoteAccessLockUserReleasableRedirectMaster)
-                            {
-                                ShowLockDeviceMessage(callback);
-                            }
-                            else
-                            {
-                                bRet = true;
-                            }
-                        }
-                        else
-                        {
-                            return bRet;
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.HandleError(GetType().Name, MethodInfo.GetCurrentMethod().Name, DeviceScreenShell.ErrorOnFetchingDeviceConnectionStatus, ex, ErrorDisposition.Notify);
-            }
-            return bRet;
-        }
-
-        private void OnCompare(CompareNodeDetails nodes)
-        {
-            // Reference values are inserted with true only when the source node reads from
-            // EtherNetIp.
-            InsertReferenceValue(nodes.NodeDetailsFrom.NodeViewDataSource == ViewDataSource.EtherNetIp);
-        }
         private void OnUnsuccessfulInitialization(INodeDetails selectNode)
         {
             try
@@ -213,23 +162,5 @@ namespace Velledex.DeviceScreens.ViewModel
             }
         }
 
-        #region SetupDeviceScreenLayout
-        private async Task<bool> OnSetupDeviceScreenLayout(DeviceMenu deviceMenu)
-        {
-            // A null menu is rejected before it could be added as an action parameter.
-            if (deviceMenu is null)
-                throw new ArgumentNullException("deviceMenu");
-
-            // The menu must be attached to the action context before the action runs, because
-            // PerformApplicationActionAsync receives only the action name.
-            GetApplicationActionContext(AppUiActionConstants.SetupDeviceScreenLayoutAction).AddParameter(deviceMenu);
-            await PerformApplicationActionAsync(
-                                                    AppUiActionConstants.SetupDeviceScreenLayoutAction,
-                                                    ReturnToUi.NotRequired);
-            // Always returns true once the action completes; a failing action surfaces as an
-            // exception, not as false.
-            return true;
-        }
-        #endregion
     }
 }

@@ -129,7 +129,9 @@ namespace Velledex.DeviceScreens.ViewModel
                                     SelectedNodeInformation navigationItem2 = new SelectedNodeInformation()
                                     {
                                         DeviceNodeModelHandler = activeDeviceScreenViewModel.GetNodeModelHandler(),
-                                        SelectedNode = new DeviceNodeInformation(activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails.NodeSystemId, navigationItem.Label, ViewDataSource.Online, activeDeviceScreenViewModel.GetDeviceNodeModelHandler())
+                                        SelectedNode = new DeviceNodeInformation(activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails.NodeSystemId, navigationItem.Label, ViewDataSource.Online, activeDeviceScreenViewModel.GetDeviceNodeModelHandler()),
+                                        NavigationItemPath = navigationItem.NavigationItemPath,
+                                        Device = activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails
                                     };
 
                                     (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshProcessVariableNavigationTreeAsync(navigationItem2);

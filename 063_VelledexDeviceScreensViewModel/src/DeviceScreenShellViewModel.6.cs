@@ -127,7 +127,7 @@ namespace Velledex.DeviceScreens.ViewModel
         private void QueueWorkCallbackB(object args)
         {
             // This is fire and forget as well; the caller never waits for the work to finish.
-            Task.Run(async () => await this.WaitAndRecType());
+            Task.Run(async () => await this.WaitAndRecusiveCloseViewModel());
         }
 
         /// <summary> Key unpressed. </summary>

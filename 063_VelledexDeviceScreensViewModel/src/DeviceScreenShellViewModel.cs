@@ -346,7 +346,7 @@ namespace Velledex.DeviceScreens.ViewModel
             // initialize the commands
             this.CopyAllToLeftCommand = new CommonAsyncCommand(o => CopyAllToLeft());
             this.CopyAllToRightCommand = new CommonAsyncCommand(o => CopyAllToRight());
-            SaveCommand = new CommonAsyncCommand(o => ProcessSaveCommandAsync());
+            SaveCommand = new CommonAsyncCommand(o => Save());
             // Cancel uses a DelegateCommand with a can-execute check. Copy and save use
             // CommonAsyncCommand, which is built here without one.
             CancelCommand = new DelegateCommand(ExecuteCancelCommand, CanExecuteCancelCommand);
@@ -372,7 +372,7 @@ namespace Velledex.DeviceScreens.ViewModel
             // These subscriptions come last, after the commands, collections and messenger are in
             // place, so a handler that runs straight away finds them set.
             this.eventAggregator.GetEvent<NodeSelectionChangedEvent>().Subscribe(OnNodeSelectionChangedAsync);
-            this.eventAggregator.GetEvent<CompareNodeSelectionChangedEvent>().Subscribe(OnCompare);
+            this.eventAggregator.GetEvent<CompareNodeSelectionChangedEvent>().Subscribe(OnCompareNodeSelectionChanged);
             this.eventAggregator.GetEvent<NavigationSelectionChangedEvent>().Subscribe(ProcessDeviceMenuSelected);
             this.eventAggregator.GetEvent<UnsuccessfulInitializationEvent>().Subscribe(OnUnsuccessfulInitialization);
             // The busy indicator is cleared when initialization completes.

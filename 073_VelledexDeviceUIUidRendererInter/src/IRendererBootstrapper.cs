@@ -31,6 +31,11 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         IUidRenderer Bootstrap(IUidEditDisplay uid, LayoutFormat layoutFormat, ILogger logger, IHostServices hostServices, IRendererBehavior rendererBehavior, bool isReadonly);
 
         /// <summary>
+        /// Gets whether the top-level renderer can render the node: it reads the content of a layout or of an edit display.
+        /// </summary>
+        System.Threading.Tasks.Task<bool> IsNodeRenderable(IUidBase uidNode);
+
+        /// <summary>
         /// Flag to disable the rendering elements
         /// </summary>
         bool IsReadOnly { get; }

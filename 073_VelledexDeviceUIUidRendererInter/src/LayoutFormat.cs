@@ -14,6 +14,17 @@ namespace Velledex.DeviceUI.UidRenderer.Interfaces
         WriteAsOne,
         Compare,
         BulkEdit,
-        CriticalParameters
+        CriticalParameters,
+        Classic,
+        Ribbon,
+        OverPress,
+        Scroll,
+        Tabs,
+        Menu,
+        Wizard,
+        Classic_Stretch,
+        Flat,
+        TouchUid,
+        TextUid
     }
 }

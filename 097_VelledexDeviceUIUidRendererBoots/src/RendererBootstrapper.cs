@@ -73,6 +73,14 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
             _tickMarksCountOverrideService = tickMarksCountOverrideService;
         }
 
+        /// <summary>
+        /// Gets whether the top-level renderer can render the node: it loads the content of a layout or of an edit display, and nothing else.
+        /// </summary>
+        public System.Threading.Tasks.Task<bool> IsNodeRenderable(IUidBase uidNode)
+        {
+            return System.Threading.Tasks.Task.FromResult(uidNode is IUidLayout<IUidLayoutContent> || uidNode is IUidLayout<IUidEditDisplayContent>);
+        }
+
         public virtual IUidRenderer Bootstrap(IUidBase uid, LayoutFormat layoutFormat, ILogger logger,
             IHostServices hostServices, IRendererBehavior rendererBehavior)
         {

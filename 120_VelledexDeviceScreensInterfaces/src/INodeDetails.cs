@@ -18,5 +18,10 @@ namespace Velledex.DeviceScreens.Interfaces
 		string Description { get; }
 		 
 		Protocol DeviceProtocol { get; }
+
+		/// <summary>
+		/// Gets the part number of the device type.
+		/// </summary>
+		string PartNumber { get; }
 	}
 }

@@ -21,9 +21,7 @@ namespace Velledex.DeviceScreens
     using Velledex.DeviceScreens.Common.Logging;
     using Velledex.DeviceScreens.Common.Messages;
     using Velledex.DeviceScreens.Interfaces;
-    using Velledex.DeviceScreens.View.Views;
     using Velledex.DeviceScreens.ViewModel.Events;
-    using Velledex.DeviceScreens.ViewModel.ViewModel;
     using Velledex.DeviceUI.Actions.Interfaces;
     using Velledex.DeviceUI.UidRenderer.Interfaces;
     using Velledex.Utilities.Common;

@@ -29,7 +29,6 @@ using Velledex.DeviceUI.Actions.Bootstrapping;
 using Velledex.DeviceUI.Actions.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Bootstrapping;
 
-using Velledex.DeviceScreens.Common.UsageLogger;
 
 using Velledex.DeviceScreens.View;
 using Velledex.CCS.Common.Data;
@@ -37,8 +36,6 @@ using Velledex.CCS.Common.Data;
 using Velledex.DeviceScreens.Common.Messages;
 
 using Velledex.DeviceScreens.Common.ViewModels;
-using Velledex.DeviceScreens.Models;
-using Velledex.DeviceScreens.Launchers;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.ViewModel.Events;
 
@@ -48,8 +45,6 @@ using Velledex.DeviceModel.Core;
 using ILogger = Velledex.CCS.Common.Logging.Interfaces.ILogger;
 
 using System.Windows;
-using Velledex.DeviceScreens.Common.Logging.DeviceScreenUsageLogger;
-using Velledex.CCS.Common.Status.Interfaces;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
 
 using DeviceScreenLogMessages = Velledex.DeviceScreens.Common.LanguageResource.DeviceScreenLogMessages;

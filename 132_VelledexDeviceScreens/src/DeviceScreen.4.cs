@@ -4,31 +4,23 @@ using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.ExternalServices.Notification.Interfaces;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
-using Velledex.CCS.Common.Subscription.Factory;
 using Velledex.CCS.InformationModel.Interfaces;
 
 using Velledex.CCS.UipHosting.Interfaces;
 using Velledex.DeviceModel.Core;
 using Velledex.DeviceScreens.Common;
-using Velledex.DeviceScreens.Common.Context;
-using Velledex.DeviceScreens.Common.Data.Headers;
-using Velledex.DeviceScreens.Common.Data.UA;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
-using Velledex.DeviceScreens.Common.Services;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel;
 using Velledex.DeviceScreens.ViewModel.ContentViewModel;
-using Velledex.DeviceScreens.ViewModel.General;
 using Velledex.DeviceUI.Actions.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common;
 
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 
-using Velledex.Utilities.Common.Config;
 using Velledex.Utilities.Common.Interfaces;
-using Velledex.Utilities.Common.Sorting;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -40,9 +32,7 @@ using Velledex.DeviceScreens.View;
 using Velledex.DeviceUI.Actions.Bootstrapping;
 
 
-using Velledex.DeviceScreens.Common.Classes;
 using System.Windows.Controls;
-using Velledex.DeviceScreens.Services;
 
 namespace Velledex.DeviceScreens
 {

@@ -1,7 +1,6 @@
 using Velledex.CCS.Common.Actions;
 using Velledex.CCS.UipHosting.Interfaces;
 using Velledex.DeviceScreens.Common;
-using Velledex.DeviceScreens.Common.Factories;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
@@ -110,51 +109,6 @@ namespace Velledex.DeviceScreens
 			}
 		}
 
-		/// <summary>
-		///     Remove Sub Window from the List
-		/// </summary>
-		/// <param name="contentViewModel">View model for the content to be removed</param>
-		private void RemoveSubWindowFromTheList(ISubWindowContent contentViewModel)
-		{
-			if (contentViewModel == null)
-				throw new ArgumentNullException(nameof(contentViewModel));
-
-			try
-			{
-				// The content is removed from cl whatever the mode, so later pause, resume and
-				// close calls no longer reach it.
-				if (cl.Any(s => s == contentViewModel))
-				{
-					cl.Remove(contentViewModel);
-				}
-
-				// In full windows mode the other screen owns the sub windows, so closing is passed
-				// to it and the local window list is left untouched.
-				if (cm == DeviceScreenMode.FullWindowsMode && co != null)
-				{
-					co.CloseSubWindow(contentViewModel);
-					return;
-				}
-
-				DeviceScreenWindow deviceScreenSubWindow = null;
-
-				// SubWindowsList is changed on the UI thread, so removal runs through the
-				// dispatcher.
-				Application.Current.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() =>
-				{
-					deviceScreenSubWindow = SubWindowsList?.FirstOrDefault(w => w.Content == contentViewModel);
-
-					if (deviceScreenSubWindow != null)
-						SubWindowsList.Remove(deviceScreenSubWindow);
-
-					CleanupParameters();
-				}));
-			}
-			catch (Exception ex)
-			{
-				Velledex.DeviceScreens.ErrorHandler.HandleError("DeviceScreen", "RemoveSubWindowFromTheList", DeviceScreenResource.ErrorOnRemoveSubwindow, ex);
-			}
-		}
 
 		#region Helper(s)
 
@@ -178,9 +132,9 @@ namespace Velledex.DeviceScreens
 		{
 			// In full windows mode the other screen closes every sub window, and the local list is
 			// not walked.
-			if (cm == DeviceScreenMode.FullWindowsMode && co != null)
+			if (_deviceScreenMode == DeviceScreenMode.FullWindowsMode && _deviceScreenFullCallBack != null)
 			{
-				co.CloseAllSubWindows();
+				_deviceScreenFullCallBack.CloseAllSubWindows();
 				return;
 			}
 
@@ -206,32 +160,6 @@ namespace Velledex.DeviceScreens
 
 		#region Interface: IUipErrorCallback
 
-		/// <summary>
-		///     Handle the completion of a UID action.
-		/// </summary>
-		/// <param name="message">the message contains the unsolicited action view model.</param>
-		private void OnUidActionCompleted(object message)
-		{
-			if (message == null)
-				throw new ArgumentNullException(nameof(message));
-
-			if (!(message is Velledex.DeviceScreens.ViewModel.ContentViewModel.UnsolicitedUidActionScreenContentContentViewModel))
-				throw new InvalidDataException("message is not UnsolicitedUidActionScreenContentContentViewModel");
-
-			// The type was checked above, so this cast cannot fail.
-			Velledex.DeviceScreens.ViewModel.ContentViewModel.UnsolicitedUidActionScreenContentContentViewModel _message = (Velledex.DeviceScreens.ViewModel.ContentViewModel.UnsolicitedUidActionScreenContentContentViewModel)message;
-
-			try
-			{
-				// Closing the sub window touches UI objects, so it runs on the dispatcher and
-				// waits until it is done.
-				Application.Current.Dispatcher.Invoke(() => { CloseUnsolicitedActionScreenSubWindow(_message); });
-			}
-			catch (Exception ex)
-			{
-				Velledex.DeviceScreens.ErrorHandler.HandleError("DeviceScreen", "OnUidActionCompleted", "Launch Method Error", ex);
-			}
-		}
 
 		/// <summary>
 		///     Show the unsolicited UID action view of an action.
@@ -250,7 +178,7 @@ namespace Velledex.DeviceScreens
 			try
 			{
 				// An action id with no entry, or with a null view model, is ignored without error.
-				if (cr.TryGetValue(actionId, out var unsolicitedUidActionScreenContentContentViewModel))
+				if (_pendingActions.TryGetValue(actionId, out var unsolicitedUidActionScreenContentContentViewModel))
 				{
 					if (unsolicitedUidActionScreenContentContentViewModel != null)
 					{
@@ -281,7 +209,7 @@ namespace Velledex.DeviceScreens
 			try
 			{
 				// As with showing, a missing or null entry leaves the screen as it is.
-				if (cr.TryGetValue(actionId, out var unsolicitedUidActionScreenContentContentViewModel))
+				if (_pendingActions.TryGetValue(actionId, out var unsolicitedUidActionScreenContentContentViewModel))
 				{
 					if (unsolicitedUidActionScreenContentContentViewModel != null)
 					{
@@ -312,7 +240,7 @@ namespace Velledex.DeviceScreens
 
 			// Every content gets the same string; each one decides whether the close applies to
 			// it.
-			cl.ForEach(content => content.Close(message as string));
+			_subWindows.ForEach(content => content.Close(message as string));
 		}
 
 		/// <summary>
@@ -320,26 +248,26 @@ namespace Velledex.DeviceScreens
 		/// </summary>
 		private void CloseAllSubWindow(object obj = null)
 		{
-			cl.ForEach(content => content.Close());
+			_subWindows.ForEach(content => content.Close());
 		}
 
 		private void PauseAllUidContentViewModels(object obj = null)
 		{
 			// Only UID screen content is paused; the ToList copy keeps the set fixed while
 			// StopRunning runs.
-			cl.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.StopRunning());
+			_subWindows.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.StopRunning());
 		}
 
 		private void ResumeAllUidContentViewModels(object obj = null)
 		{
 			// Only UID screen content resumes; other sub window content is left alone.
-			cl.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.ResumeRunning());
+			_subWindows.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.ResumeRunning());
 		}
 
 		private void CloseAllUidContentViewModels(object obj = null)
 		{
-			// Cleanup is called on UID content only, and the contents stay in cl.
-			cl.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.Cleanup());
+			// Cleanup is called on UID content only, and the contents stay in _subWindows.
+			_subWindows.OfType<IUidScreenContentViewModel>().ToList().ForEach(i => i.Cleanup());
 		}
 
 		#endregion Interface: IDeviceScreenCallback

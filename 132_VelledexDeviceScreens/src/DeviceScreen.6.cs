@@ -18,67 +18,12 @@ using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Factory;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.View;
-using Velledex.DeviceScreens.ViewModel.ViewModels;
 
 namespace Velledex.DeviceScreens
 {
     public partial class DeviceScreen : ScreenLauncher, IDeviceScreenCallback, IUipClosingCallback, IUipErrorCallback
     {
-    /// <summary>
-    /// When a recieved actionId is done, this method is called to remove the corresponding method from the action dictionary
-    /// </summary>
-    private void OnUidActionCompleted(object message)
-        {
-            if (message == null)
-            {
-                throw new ArgumentNullException(nameof(message));
-            }
-            if (!(message is ActionId))
-            {
-                throw new InvalidDataException("message is not ActionId");
-            }
-            ActionId actionId = message as ActionId;
-            // Any failure while removing or dispatching is passed to the error handler and never
-            // thrown back to the sender of the message.
-            try
-            {
-                // Only a successful removal with a non-null view goes on; an id that is not in the
-                // dictionary, or that was already removed, is ignored without error.
-                if (this.cr.TryRemove(actionId, out var deviceScreenMethodView) && deviceScreenMethodView != null)
-                {
-                    Application.Current.Dispatcher.Invoke(() =>
-                    {
-                        if (deviceScreenMethodView != null)
-                        {
-                            return;
-                        }
-                    });
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.HandleError(nameof(DeviceScreen), "Close Unsolicited UI Action View", "Unsolicited UI Action Error", ex);
-            }
-        }
 
-        private void OnUidActionCompleted(ActionStateEnum res, object result)
-        {
-            try
-            {
-                // The result is released only when it implements IDisposable; any other result, or
-                // null, is ignored, and a failing Dispose goes to the error handler.
-                var scanDeviceUidProgress = result as IDisposable;
-
-                if (scanDeviceUidProgress != null)
-                {
-                    scanDeviceUidProgress.Dispose();
-                }
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.HandleError(nameof(DeviceScreen), "OnUidActionCompleted", "Method Complete Error", ex);
-            }
-        }
 
         private bool AddOrRefocusSubWindow(SubWindowMessage message)
         {
@@ -110,13 +55,13 @@ namespace Velledex.DeviceScreens
             // A sub-window counts as open when its end node key matches and it is either not a
             // navigation view model or one whose parent is not Hidden. The same test is repeated
             // in the lookup below, so the two must stay the same.
-            if (!cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) ))))
+            if (!_subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) ))))
             {
                 return false;
             }
             // Single throws if two open sub-windows share the end node key, so the list must hold
             // at most one visible window per key.
-            IUidScreenContentViewModel subWindowUid = cl.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
+            IUidScreenContentViewModel subWindowUid = _subWindows.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
             if (subWindowUid == null)
             {
                 return false;
@@ -124,16 +69,16 @@ namespace Velledex.DeviceScreens
             // Outside Dependent mode, or when there is no owner to refocus through, the lookup is
             // only run again on the UI thread and its result returned; nothing is brought to the
             // front.
-            if (cm != DeviceScreenMode.Dependent || co == null)
+            if (_deviceScreenMode != DeviceScreenMode.Dependent || _deviceScreenFullCallBack == null)
             {
                 return Application.Current.Dispatcher.Invoke( 
                   delegate
                     {
-                        return cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
+                        return _subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
                     }
                 );
             }
-            return co.RefocusExistingSubWindow((IContent)subWindowUid);
+            return _deviceScreenFullCallBack.RefocusExistingSubWindow((IContent)subWindowUid);
         }
 
     
@@ -150,27 +95,27 @@ namespace Velledex.DeviceScreens
             }
             // Unlike the IUid overload, this one compares the key one level deeper, through
             // w.Uid.Uid, against the UidBase key.
-            if (!cl.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel)))))
+            if (!_subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel)))))
             {
                 return false;
             }
-            IUidScreenContentViewModel subWindowUid = cl.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
+            IUidScreenContentViewModel subWindowUid = _subWindows.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
             if (subWindowUid == null)
             {
                 return false;
             }
-            if (cm != DeviceScreenMode.Dependent || co == null)
+            if (_deviceScreenMode != DeviceScreenMode.Dependent || _deviceScreenFullCallBack == null)
             {
 
                 return Application.Current.Dispatcher.Invoke(
                   delegate
                   {
-                      return cl.OfType<IUidScreenContentViewModel>().ToList().Any(
+                      return _subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(
                       w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
                   }
               );
             }
-            return co.RefocusExistingSubWindow((IContent)subWindowUid);
+            return _deviceScreenFullCallBack.RefocusExistingSubWindow((IContent)subWindowUid);
         }
 
         private void RemoveSubWindowFromTheList(ISubWindowContent contentViewModel)
@@ -187,9 +132,9 @@ namespace Velledex.DeviceScreens
             {
                 // The match is by reference, so an equal but different view model is left in the
                 // list.
-                if (cl.Any(content => ReferenceEquals(content, contentViewModel)))
+                if (_subWindows.Any(content => ReferenceEquals(content, contentViewModel)))
                 {
-                    cl.Remove(contentViewModel); 
+                    _subWindows.Remove(contentViewModel); 
                 }
 
                  // The window is looked up and removed even if the content was not in the list, so
@@ -217,7 +162,7 @@ namespace Velledex.DeviceScreens
             {
                 // A failure to notify the host is reported as Terminated, unlike the sub-window
                 // errors, which are reported as Recovered.
-                cx.DeviceScreenHasClosed(this, null);
+                _deviceScreenErrorCallback.DeviceScreenHasClosed(this, null);
             }
             catch (Exception exception)
             {
@@ -237,13 +182,13 @@ namespace Velledex.DeviceScreens
                 {
                     CurrentMainView = null;
                 }
-                cl?.Clear();
-                cp?.Dispose();
+                _subWindows?.Clear();
+                _asyncOperation?.Dispose();
                 ScanDeviceProgressTracker.Dispose();
                 // In the default mode this screen only unregisters from the messenger. In any
                 // other mode it disposes the messenger, the main view model and the error handler
                 // outright.
-                if (cm == default(DeviceScreenMode))
+                if (_deviceScreenMode == default(DeviceScreenMode))
                 {
                     Messenger?.Unregister(this);
                 }
@@ -255,7 +200,7 @@ namespace Velledex.DeviceScreens
                     Messenger = null;
                     ErrorHandler?.Dispose();
                 }
-                cq.Clear();
+                _messageDispatcher.Clear();
             }
         }
 

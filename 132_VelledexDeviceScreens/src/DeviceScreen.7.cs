@@ -13,7 +13,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces;
-using Velledex.CCS.InformationModel.Interfaces.Converter;
 using Velledex.CCS.UipHosting.Interfaces;
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Interfaces;

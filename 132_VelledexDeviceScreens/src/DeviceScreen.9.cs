@@ -7,14 +7,12 @@ namespace Velledex.DeviceScreens
     using System.Windows;
     using System.Windows.Threading;
 
-    using Utilities.Common.Logging;
 
     using CCS.Client.Interfaces;
     using CCS.Common.Logging.Interfaces;
     using CCS.UipHosting.Interfaces;
 
     using Common;
-    using Common.AmsEvents;
     using Common.LanguageResource;
     using Common.Logging;
     using Common.Messages;
@@ -27,6 +25,7 @@ namespace Velledex.DeviceScreens
 
     using View;
 
+    using Velledex.DeviceScreens.Common.Interfaces;
     using ViewModel;
     using ViewModel.ContentViewModel;
     using DeviceUI.UidRenderer.Interfaces;

@@ -18,7 +18,6 @@ using Velledex.DeviceScreens.View;
 using Velledex.DeviceScreens.ViewModel.ContentViewModel;
 using Velledex.DeviceUI.Actions.Bootstrapping;
 using Velledex.DeviceUI.Actions.Interfaces;
-using Velledex.Utilities.Common.Components;
 using Velledex.Utilities.Common.Interfaces;
 using System;
 using Velledex.CCS.Common.Actions;

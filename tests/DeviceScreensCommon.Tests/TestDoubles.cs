@@ -83,6 +83,7 @@ namespace DeviceScreensCommon.Tests
         public string DeviceRevision => "1";
         public string Description => string.Empty;
         public Protocol DeviceProtocol => Protocol.Hart;
+        public string PartNumber => null;
         public bool Equals(INodeSpecifier other) => other != null && NodeSystemId.Equals(other.NodeSystemId);
         public void Dispose()
         {

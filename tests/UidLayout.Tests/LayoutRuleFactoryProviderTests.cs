@@ -26,6 +26,17 @@ namespace UidLayout.Tests
                 { LayoutFormat.NotDefined, typeof(LayoutRule) },
                 { LayoutFormat.Compare, typeof(LayoutRule) },
                 { LayoutFormat.BulkEdit, typeof(LayoutRule) },
+                { LayoutFormat.Classic, typeof(LayoutRule) },
+                { LayoutFormat.Ribbon, typeof(LayoutRule) },
+                { LayoutFormat.OverPress, typeof(LayoutRule) },
+                { LayoutFormat.Scroll, typeof(LayoutRule) },
+                { LayoutFormat.Tabs, typeof(LayoutRule) },
+                { LayoutFormat.Menu, typeof(LayoutRule) },
+                { LayoutFormat.Wizard, typeof(LayoutRule) },
+                { LayoutFormat.Classic_Stretch, typeof(LayoutRule) },
+                { LayoutFormat.Flat, typeof(LayoutRule) },
+                { LayoutFormat.TouchUid, typeof(LayoutRule) },
+                { LayoutFormat.TextUid, typeof(LayoutRule) },
             };
             Assert.Equal(Enum.GetValues(typeof(LayoutFormat)).Length, expected.Count);
 

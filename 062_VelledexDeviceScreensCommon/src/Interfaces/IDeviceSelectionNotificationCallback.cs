@@ -28,5 +28,15 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         /// SwitchPerspectiveNotify to revert to last node
         /// </summary>
         void RevertToLastSelectedNodeForNodeSelection();
+
+        /// <summary>
+        /// Gets whether the last selection change asked the user.
+        /// </summary>
+        Task<bool> IsDeviceSelectionPopUpDisplayed();
+
+        /// <summary>
+        /// Gets the answer of the device pop-up asked on the last selection change: true when it was shown and answered Yes.
+        /// </summary>
+        Task<bool> ShowDevicePopup();
     }
 }

@@ -31,6 +31,11 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         /// </summary>
         void SetSelectedNavigationItemPath(string navigationItemPath);
 
+        /// <summary>
+        /// Gets the path of the navigation item selected last.
+        /// </summary>
+        string SelectedNavigationItemPath { get; }
+
         void RevertSelectedNavigationItemPath(bool isDeviceConnected);
     }
 }

@@ -10,6 +10,11 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     {
         string NavigationItemPath { get; }
 
+        /// <summary>
+        /// Gets the kind of the navigation item: the name of its view model class.
+        /// </summary>
+        string NavigationItemKind { get; }
+
         string Label { get; }
 
         string Help { get; }

@@ -28,5 +28,10 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         /// instead of throwing.
         /// </summary>
         Task<CCS.Common.Status.Status> ReInitializeChildrenAsync();
+
+        /// <summary>
+        /// Loads the tree of this root for the selected node and selects the selection's navigation path.
+        /// </summary>
+        Task LoadTreeChildren(ISelectedNodeInformation selectedNodeInformation);
     }
 }

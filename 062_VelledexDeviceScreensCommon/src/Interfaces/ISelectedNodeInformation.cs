@@ -10,5 +10,15 @@ namespace Velledex.DeviceScreens.Common.Interfaces
         INodeModelHandler DeviceNodeModelHandler { get; set; }
 
         INodeInformation SelectedNode { get; set; }
+
+        /// <summary>
+        /// Gets or sets the navigation path of the root item whose tree shows the selected node.
+        /// </summary>
+        string NavigationItemPath { get; set; }
+
+        /// <summary>
+        /// Gets or sets the details of the device the selected node belongs to.
+        /// </summary>
+        INodeDetails Device { get; set; }
     }
 }

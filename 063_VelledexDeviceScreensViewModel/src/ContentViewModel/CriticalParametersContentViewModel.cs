@@ -8,6 +8,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Async;
+using Velledex.DeviceScreens.Common.HostServices;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Common.Messages;
@@ -84,15 +85,9 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
         private async Task RenderCriticalParamViewAsync()
         {
             // start awaiting Status, our continuation action will occur on the same thread as we start on
-            Status status = await this.uidRendererBootstrapper.Initialize();
-
-            // we are back on the original thread and can safely make this check
-            if (status.ResultCode == CCSResultCode.Success)
-            {
-                // The parameter list is built on the UID renderer, so it is only initialized after
-                // that renderer reports success; on any other result code nothing is rendered.
-                await this.criticalParamsBootstrapper.Initialize(this.uidRendererBootstrapper.GetRenderer());
-            }
+            var hostServices = new CriticalParamatersHostServices(this.Logger, this.Messenger, this.uidRendererBootstrapper, this);
+            this.UidRendererViewModel = this.criticalParamsBootstrapper.Bootstrap(this.parentView, this.layoutFormat, this.Logger, hostServices, this.RendererBehavior);
+            await this.UidRendererViewModel.InitializeAsync();
         }
 
         /// <summary>
@@ -231,6 +226,31 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
         }
 
         /// <summary>
+        /// Asks, while an edit of the list is in progress, whether to abort the changes and close: Yes discards them,
+        /// any other answer keeps the window open. Without an edit in progress nothing is asked (None).
+        /// </summary>
+        /// <returns>The answer as the closing handler takes it.</returns>
+        private UserInteractionResult HandlePanelCloseEvent()
+        {
+            bool isEditInProgress = (this.onlineSaveCancel != null && this.onlineSaveCancel.IsEditInProgress)
+                || (this.offlineSaveCancel != null && this.offlineSaveCancel.IsEditInProgress);
+            if (!isEditInProgress)
+            {
+                return UserInteractionResult.None;
+            }
+
+            PromptMessage message = new PromptMessage
+            {
+                Button = PopUpMessageButton.YesNo,
+                MessageContent = DeviceScreenResource.ConfirmMessage,
+                MessageTitle = DeviceScreenResource.DeviceScreen,
+                Severity = PopoUpMessageSeverity.Question
+            };
+            this.Messenger.Send(MessengerName.UserNotification, MessageType.PopUpMessage, message);
+            return message.Result == UserInteractionResult.Yes ? UserInteractionResult.UnsavedChangesDiscard : UserInteractionResult.UnsavedChangesCancel;
+        }
+
+        /// <summary>
         /// Subscribes to panel events.
         /// </summary>
         /// <param name="sender">The sender.</param>
@@ -250,7 +270,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                     PromptMessage savingMessage = new PromptMessage()
                     {
                         Button = PopUpMessageButton.OK,
-                        MessageContent = LanguageResource.GetResourceString("KEY_SAVE_CHANGES_COMPLETED"),
+                        MessageContent = DeviceScreenResource.SaveSuccessful,
                         Severity = PopoUpMessageSeverity.Info
                     };
                     this.Messenger.Send(MessengerName.UserNotification, MessageType.PopUpMessage, savingMessage);

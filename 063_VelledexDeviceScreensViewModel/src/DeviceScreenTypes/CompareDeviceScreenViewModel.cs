@@ -310,7 +310,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 // selection callback interfaces. The handler passed is the "compare from" side of
                 // the compare handler, so it is null if no compare handler was created.
                 this.DeviceScreenDeviceNodeSelectionViewModel =
-                this.NodeSelectionViewModelFactory.CreateDeviceSelectionViewModel(this.nodeModelHandler?.CompareFromNodeModelHandler, DeviceScreenType.Compare, this, this.NodeModelHandlerFactory, this);
+                this.NodeSelectionViewModelFactory.CreateDeviceSelectionViewModel((IDeviceNodeModelHandler)this.nodeModelHandler?.CompareFromNodeModelHandler, DeviceScreenType.Compare, this, this.NodeModelHandlerFactory, this);
                 // The order matters: the current device comes first and the compared device
                 // second. This list is handed to the compare selection panel.
                 var selectedDeviceInformation = new List<INodeDetails>();
@@ -411,7 +411,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             {
                 // deviceNodeModelHandler is first assigned here. Code that ran earlier in the load
                 // saw it as null.
-                this.deviceNodeModelHandler = this.nodeModelHandler?.CompareFromNodeModelHandler;
+                this.deviceNodeModelHandler = (IDeviceNodeModelHandler)this.nodeModelHandler?.CompareFromNodeModelHandler;
                 var deviceHandler = this.deviceNodeModelHandler as IEditableNodeModelHandler;
                 if (deviceHandler != null)
                 {
@@ -645,6 +645,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             var updater = this.NavigationControlViewModel as IRootNavigationItemViewModelUpdater;
             if (updater != null)
             {
+                this.SetSelectedRootNavigationItemPath(selectedNodeInformations);
                 await updater.RefreshCompareNavigationTreeAsync(selectedNodeInformations);
             }
         }

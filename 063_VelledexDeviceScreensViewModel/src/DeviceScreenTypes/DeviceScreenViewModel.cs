@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Data;
@@ -8,9 +9,14 @@ using Velledex.CCS.Common.Status;
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Async;
 using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Common.LanguageResource;
+using Velledex.DeviceScreens.Common.Messages;
 using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceScreens.ViewModel.ContentViewModel;
+using Velledex.DeviceScreens.ViewModel.Factories;
 using Velledex.DeviceScreens.ViewModel.UtilityViewModel;
+using Velledex.DeviceUI.UidRenderer.Common.Behaviors;
 using Velledex.Utilities.Common.Interfaces;
 
 namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
@@ -21,13 +27,16 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
     /// control and the node model handlers, and runs save, cancel and close through the save/cancel
     /// services.
     /// </summary>
-    public abstract class DeviceScreenViewModel : DeviceScreenBaseViewModel, IDeviceScreenUiViewModel, ISaveCancelCallback
+    public abstract class DeviceScreenViewModel : DeviceScreenBaseViewModel, IDeviceScreenUiViewModel, ISaveCancelCallback, IDeviceSelectionNotificationCallback, IDisplayAreaCallback
     {
         private readonly List<IDeviceScreenError> rendererErrorList = new List<IDeviceScreenError>();
         private INavigationControlViewModel navigationControlViewModel;
         private DeviceScreenProcessStatusEnum processStatus;
         private string busyDeviceScreenMessage;
         private bool disposed;
+        private UserInteractionResult selectionChangeAnswer = UserInteractionResult.Yes;
+        private bool isSelectionPopUpDisplayed;
+        private bool saveWillProceed;
 
         /// <summary>
         /// Initializes a screen without services (the empty screen).
@@ -88,6 +97,8 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             messenger.Register(this);
 
             this.SaveCancelServices = new SaveCancelServices(logger, errorHandler, messenger, this, this as IDeviceSelectionNotificationCallback, electronicSignatureService);
+            this.DisplayAreaViewModelFactory = new DisplayAreaViewModelFactory(logger, errorHandler,
+                new UidBaseScreenContentViewModel(new DefaultOfflineRendererBehavior(), logger, errorHandler, DeviceScreenStatus.Default), this, messenger, this.SaveCancelServices);
         }
 
         /// <summary>Gets the operation that runs the screen's initialization started by its constructor.</summary>
@@ -131,6 +142,9 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
         /// <summary>Gets the save/cancel services of the screen.</summary>
         public ISaveCancelServices SaveCancelServices { get; protected set; }
+
+        /// <summary>Gets the factory of the screen's display areas: their default view shows a status, and the screen takes their callbacks.</summary>
+        protected IDisplayAreaViewModelFactory DisplayAreaViewModelFactory { get; }
 
         /// <summary>Gets or sets the node the screen shows.</summary>
         protected INodeDetails CurrentNodeInformation { get; set; }
@@ -195,6 +209,100 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         /// <summary>Selects again the node selected before the last selection change (a screen without node selection has none).</summary>
         public virtual void RevertToLastSelectedNodeForNodeSelection()
         {
+        }
+
+        /// <summary>
+        /// A node selection changed: while an edit is in progress the user is asked whether to abort the changes
+        /// (Yes aborts them and lets the selection change; No or Cancel keeps the node selected before); the answer is kept for UserSelectedValue.
+        /// </summary>
+        /// <returns>The task of the operation.</returns>
+        public async Task NotifySelectionChangedAsync()
+        {
+            this.selectionChangeAnswer = UserInteractionResult.Yes;
+            this.isSelectionPopUpDisplayed = false;
+            if (this.SaveCancelServices == null || !this.SaveCancelServices.IsEditInProgress)
+            {
+                return;
+            }
+
+            PromptMessage message = new PromptMessage
+            {
+                Button = PopUpMessageButton.YesNoCancel,
+                MessageContent = DeviceScreenResource.ConfirmMessage,
+                MessageTitle = DeviceScreenResource.DeviceScreen,
+                Severity = PopoUpMessageSeverity.Warning
+            };
+            this.isSelectionPopUpDisplayed = true;
+            await this.Messenger.Send(MessengerName.DeviceScreenErrorHandler, MessageType.Warning, message).ConfigureAwait(false);
+            this.selectionChangeAnswer = message.Result;
+            if (this.selectionChangeAnswer == UserInteractionResult.Yes)
+            {
+                this.Cancel();
+            }
+        }
+
+        /// <summary>Gets the user's answer to the last selection-change question (Yes when none was asked).</summary>
+        public UserInteractionResult UserSelectedValue()
+        {
+            return this.selectionChangeAnswer;
+        }
+
+        /// <summary>Keeps whether the save in progress will go on.</summary>
+        public void SaveWillProceed(bool willProceed)
+        {
+            this.saveWillProceed = willProceed;
+        }
+
+        /// <summary>Gets whether the last selection change asked the user.</summary>
+        public Task<bool> IsDeviceSelectionPopUpDisplayed()
+        {
+            return Task.FromResult(this.isSelectionPopUpDisplayed);
+        }
+
+        /// <summary>
+        /// Gets the answer of the device pop-up, the question NotifySelectionChangedAsync asks on a selection change:
+        /// true when it was shown and the user answered Yes (abort the changes and go on with the selection).
+        /// </summary>
+        public Task<bool> ShowDevicePopup()
+        {
+            return Task.FromResult(this.isSelectionPopUpDisplayed && this.selectionChangeAnswer == UserInteractionResult.Yes);
+        }
+
+        /// <summary>
+        /// Marks each selection that carries no navigation path with the path of the root whose tree holds the
+        /// navigation item selected in the screen, the tree the selected nodes are shown in.
+        /// </summary>
+        /// <param name="selectedNodeInformations">The selections to mark.</param>
+        protected void SetSelectedRootNavigationItemPath(List<ISelectedNodeInformation> selectedNodeInformations)
+        {
+            string selectedPath = this.NavigationControlViewModel?.SelectedNavigationItemPath;
+            IRootNavigationItemViewModel root = selectedPath == null ? null : this.NavigationControlViewModel.RootMenus?.Values
+                .FirstOrDefault(item => !string.IsNullOrEmpty(item.NavigationItemPath) && selectedPath.StartsWith(item.NavigationItemPath, StringComparison.Ordinal));
+            if (selectedNodeInformations == null || root == null)
+            {
+                return;
+            }
+
+            foreach (ISelectedNodeInformation selection in selectedNodeInformations)
+            {
+                if (selection != null && selection.NavigationItemPath == null)
+                {
+                    selection.NavigationItemPath = root.NavigationItemPath;
+                }
+            }
+        }
+
+        /// <summary>Keeps the errors the renderers of the display area reported.</summary>
+        public void UpdateRendererErrorList(List<IDeviceScreenError> rendererErrors)
+        {
+            this.rendererErrorList.Clear();
+            this.rendererErrorList.AddRange(rendererErrors);
+        }
+
+        /// <summary>Shows the top-level menu selected in the display area in the main window.</summary>
+        public void UpdateTopLevelMenuName(string toplevelSelectedMenu, DeviceMenu deviceMenu)
+        {
+            this.DeviceScreenMainWindowCallback?.UpdateTopLevelMenuName(toplevelSelectedMenu, deviceMenu);
         }
 
         /// <summary>Sets the node of the time control (a screen without time control has none).</summary>

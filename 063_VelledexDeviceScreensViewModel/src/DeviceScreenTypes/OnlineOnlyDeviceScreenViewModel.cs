@@ -220,6 +220,30 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             return status;
         }
 
+        /// <summary>
+        /// Initializes the screen: its device node.
+        /// </summary>
+        /// <returns>The status of the initialization.</returns>
+        private Task<Status> InitializeAsync()
+        {
+            return InitializeDeviceNodeAsync();
+        }
+
+        /// <summary>
+        /// Loads and registers the device node's model handler for the model provider's screen type and, once it loaded, sets up the components.
+        /// </summary>
+        /// <returns>The status of the handler's load.</returns>
+        private async Task<Status> InitializeDeviceNodeAsync()
+        {
+            var status = await HandleNodeModelHandler(DeviceModelProvider.GetDeviceScreenType());
+            if (status.IsSuccessful)
+            {
+                InitializeComponents();
+            }
+
+            return status;
+        }
+
         private async Task<Status> HandleNodeModelHandler(DeviceScreenType deviceScreenType)
         {
             // A null factory leaves the handler null, and then awaiting the null task below

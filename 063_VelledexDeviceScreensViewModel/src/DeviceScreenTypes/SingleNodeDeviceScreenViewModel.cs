@@ -416,6 +416,19 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         }
 
         /// <summary>
+        /// Retrieves the device's connection status over the network; a device that is not connected puts the screen into its offline status.
+        /// </summary>
+        /// <returns>The task of the operation.</returns>
+        private async Task HandleDeviceScreenNetworkInformationRetrivalAsync()
+        {
+            var connectionStatus = await this.DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(this.CurrentNodeInformation.NodeSystemId);
+            if (connectionStatus != AmsDeviceConnectionStatus.Connected)
+            {
+                this.UpdateDeviceScreenStatus(DeviceScreenStatus.Offline);
+            }
+        }
+
+        /// <summary>
         /// Loads the menu navigation and view.
         /// </summary>
         /// <param name="deviceScreenType">Type of the device screen.</param>
@@ -647,6 +660,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         {
             if (this.NavigationControlViewModel is IRootNavigationItemViewModelUpdater viewModel)
             {
+                this.SetSelectedRootNavigationItemPath(nodeInformations);
                 // Code after this await may continue off the UI thread, so nothing that touches
                 // bound UI state should be added after it.
                 await viewModel.RefreshCompareNavigationTreeAsync(nodeInformations).ConfigureAwait(false);

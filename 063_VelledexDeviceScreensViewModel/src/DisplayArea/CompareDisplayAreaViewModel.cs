@@ -106,7 +106,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 }
                 else
                 {
-                    this.DefaultScreenView.UpdateDeviceStatus(DeviceScreenStatus.Default);
+                    ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(DeviceScreenStatus.Default);
                     // The default view is assigned before the renderer is initialised from the
                     // layout, so the screen shows the default status while initialisation runs.
                     await this.AssignDeviceRenderer(this.DefaultScreenView);
@@ -119,11 +119,25 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 // ICompareRendererLayout, is reported here. The screen then falls back to the
                 // default view in the Reset state instead of leaving a half-built renderer.
                 this.ErrorHandler.HandleError(this.GetType().Name, "UpdateContent", DeviceScreenResource.ErrorOnRefreshRenderer, exception, ErrorDisposition.LogAndPopUp);
-                this.DefaultScreenView.UpdateDeviceStatus(DeviceScreenStatus.Reset);
+                ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(DeviceScreenStatus.Reset);
 
                 await this.AssignDeviceRenderer(this.DefaultScreenView).ConfigureAwait(false);
             }
             return;
+        }
+
+        /// <summary>
+        /// Creates the compare content view of the layout's node, keeps it under the layout's navigation menu guid and shows it.
+        /// </summary>
+        /// <param name="compareRendererLayout">The compare layout selected.</param>
+        /// <returns>The task of the operation.</returns>
+        private async Task InitializeRenderer(ICompareRendererLayout compareRendererLayout)
+        {
+            var contentViewModel = new ContentViewModel.CompareUidScreenContentViewModel(compareRendererLayout.GetUidNode(), compareRendererLayout.GetMenuPath(), this.isResourceDevice,
+                this.deviceTypeProtocol, this.NodeModelHandler.RendererBootstrapper, this.compareNodeModelHandler, this.Logger, this.ErrorHandler, this.Messenger,
+                this.SaveCancelServices, (ICompareRendererBehavior)this.RendererBehavior, false, null, this.eventAggregator);
+            this.UidRendererViewModelCollection[compareRendererLayout.NavigationMenuGuid] = contentViewModel;
+            await this.AssignDeviceRenderer(contentViewModel).ConfigureAwait(false);
         }
 
         /// <summary>

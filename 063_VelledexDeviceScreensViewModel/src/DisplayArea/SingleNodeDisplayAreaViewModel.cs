@@ -130,7 +130,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
             {
                 case NavigationItemViewModel navigationItemViewModel:
                     // A missing key gives null rather than an exception.
-                    orphanView = navigationItemViewModel.UidRendererViewModelCollection.TryGetValue(orphanId, out IUidScreenContentViewModel ret)
+                    orphanView = this.UidRendererViewModelCollection.TryGetValue(orphanId, out IUidScreenContentViewModel ret)
                        ? ret
                        : null;
 

@@ -377,27 +377,27 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
 
             // The bulk-edit root uses the separate bulk-edit list builder from the constructor,
             // not the standard one.
-            return new BulkEditUidRootNavigationItemViewModel(
+            return new BulkEditBlockNavigationItemViewModel(
                 topLevelMenuItem.Label, pathSeparatedLabel, topLevelMenuItem.TopLevelFunctionalGroup, topLevelMenuItem.ParameterListProvider,
                 _bulkEditNavigationMenuItemListBuilder, _navigationItemViewModelFactory,
                 topLevelMenuItem.MenuSourceType,
-                ConvertLayoutStylesToFormat(topLevelMenuItem.Layout), rendererBehavior,
+                ConvertLayoutStylesToFormat(topLevelMenuItem.Layout),
                 _logger,
                 errorHandler, messenger,
                 isExpanded, topLevelMenuItem.Name,
-                saveCancelServices, displayAreaViewModelFactory, nodeModelHandler, topLevelMenuItem.Help, _eventAggregator);
+                saveCancelServices, displayAreaViewModelFactory, nodeModelHandler, topLevelMenuItem.Help, rendererBehavior, _eventAggregator);
         }
 
         private LayoutFormat ConvertLayoutStylesToFormat(LayoutStyle layoutStyle)
         {
             // Automatic is also the result for any style the switch does not list. An unmapped
             // style therefore still yields a usable format rather than an exception.
-            LayoutFormat layoutFormat = LayoutFormat.Automatic;
+            LayoutFormat layoutFormat = LayoutFormat.Default;
 
             switch (layoutStyle)
             {
                 case LayoutStyle.Automatic:
-                    layoutFormat = LayoutFormat.Automatic;
+                    layoutFormat = LayoutFormat.Default;
                     break;
 
                 case LayoutStyle.Classic:

@@ -105,7 +105,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
             {
                 var logEntry = new LogEntry(
                message: "An exception occurred while processing the CreateNavigationItemList for Default",
-               categories: new List<string> { "DeviceScreen" },
+               categoriesToLog: new List<string> { "DeviceScreen" },
                severity: TraceEventType.Error);
 
                 logEntry.ExtendedProperties.Add("Exception", exception);

@@ -85,6 +85,11 @@ namespace Velledex.DeviceScreens.ViewModel.NodeInformation
             }
         }
 
+        /// <summary>
+        /// Gets or sets the part number of the device type.
+        /// </summary>
+        public string PartNumber { get; set; }
+
         public bool IsSisLocked
         {
             get

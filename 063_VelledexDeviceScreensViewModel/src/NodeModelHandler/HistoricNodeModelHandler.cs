@@ -36,7 +36,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         public HistoricNodeModelHandler(INodeDetails nodeDetails, INodeModelFactory nodeModelFactory, IModelContext modelContext, ILogger logger, IDeviceScreenErrorHandler errorHandler, IDeviceScreenAccessServices deviceScreenAccessServices, IContainerDefaultLabelProvider containerDefaultLabelProvider, IDeviceTypeInfoProvider deviceTypeInfoProvider, IDeviceModelAdministrator deviceModelAdministrator, IEventAggregator eventAggregator) 
             : base(nodeDetails, nodeModelFactory, modelContext, logger, errorHandler, deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, deviceModelAdministrator)
         {
-            this.RendererBehavior = new RendererBehavior(false, hideAlarmFilter: true, showPreferredOutcome: true);
+            this.RendererBehavior = new RendererBehavior(false, false, false);
             this.RendererBootstrapper = new RendererBootstrapper(
                 this.Logger, 
                 this.ContainerDefaultLabelProvider, 
@@ -44,9 +44,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                 TickMarksCountOverrideService, 
                 eventAggregator, 
                 this.NodeDetails.DeviceProtocol,
-                this.NodeDetails.NodeViewDataSource,
-                includeAlarmUI: true,
-                includeCommandsUI: true);
+                this.NodeDetails.NodeViewDataSource);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             bool isOnline = connectionStatus == AmsDeviceConnectionStatus.Connected;
             // The list is rebuilt before any selection is made, so every lookup below runs against
             // the compare-from list when that option is set.
-            NodeInformationList = SetNodeInformationList(DeviceNodeModelHandler);
+            NodeInformationList = SetNodeInformationList((IDeviceNodeModelHandler)DeviceNodeModelHandler);
 
             // Any one of these forces the stored-record path: device not online, historic default
             // requested, a device-history screen, or a locked device. Otherwise the current-time

@@ -163,6 +163,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 // The handler is read again after the online check, so a selected node that is not
                 // an INodeInformationHandler gives a null handler here rather than throwing.
                 item.DeviceNodeModelHandler = item.SelectedNode is INodeInformationHandler nodeInformationHandler ? nodeInformationHandler.NodeModelHandler : null;
+                item.Device = item.DeviceNodeModelHandler?.NodeDetails;
                 selectedDeviceNodeInformationList.Add(item);
             }
 
@@ -246,6 +247,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                         // not a handler, the inner catch returns a failed warning status.
                         selectedDeviceNodeInformation.DeviceNodeModelHandler = ((INodeInformationHandler)item.SelectedDeviceModel).NodeModelHandler;
                         selectedDeviceNodeInformation.SelectedNode = item.SelectedDeviceModel;
+                        selectedDeviceNodeInformation.Device = selectedDeviceNodeInformation.DeviceNodeModelHandler.NodeDetails;
                         selectedDeviceNodeInformationList.Add(selectedDeviceNodeInformation);
                     }
 

@@ -729,6 +729,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 ISelectedNodeInformation nodeInformation = new SelectedNodeInformation();
                 nodeInformation.DeviceNodeModelHandler = ((INodeInformationHandler)SelectedDeviceModel)?.NodeModelHandler;
                 nodeInformation.SelectedNode = SelectedDeviceModel;
+                nodeInformation.Device = nodeInformation.DeviceNodeModelHandler?.NodeDetails;
                 // The navigation tree refresh runs fire-and-forget, and the selection returns
                 // before it completes.
                 Task.Run(async () =>

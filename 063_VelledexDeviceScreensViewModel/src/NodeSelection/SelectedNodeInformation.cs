@@ -57,5 +57,15 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 this.selectedNode = value;
             }
         }
+
+        /// <summary>
+        /// Gets or sets the navigation path of the root item whose tree shows the selected node.
+        /// </summary>
+        public string NavigationItemPath { get; set; }
+
+        /// <summary>
+        /// Gets or sets the details of the device the selected node belongs to.
+        /// </summary>
+        public INodeDetails Device { get; set; }
     }
 }

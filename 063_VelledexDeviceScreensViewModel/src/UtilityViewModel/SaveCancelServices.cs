@@ -131,11 +131,11 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 { 
                   deviceSelectionNotificationPopUpDisplayed = await deviceSelectionNotificationCallback.IsDeviceSelectionPopUpDisplayed();
                 }
-                if(saveCancelData.IsTagChanged)
+                if(saveCancelData.IsTagChanged && deviceSelectionNotificationCallback != null)
                 {
                   // ConfigureAwait(false) means the rest of this method may run off the calling
                   // thread. The code after it only reads locals and fields and shows no UI.
-                  isDevicePopUpDisplayed = await saveCancelData.SubWindowContent.ShowDevicePopup().ConfigureAwait(false);
+                  isDevicePopUpDisplayed = await deviceSelectionNotificationCallback.ShowDevicePopup().ConfigureAwait(false);
                 }
 
                 // All three conditions must hold to refuse. For example, tag changed, notification

@@ -483,6 +483,11 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             _navigationItemPath = navigationItemPath;
         }
 
+        /// <summary>
+        /// Gets the path of the navigation item selected last.
+        /// </summary>
+        public string SelectedNavigationItemPath => _navigationItemPath;
+
         public void RevertSelectedNavigationItemPath(bool isDeviceConnected)
         {
             var previousNavigationItemPath = _navigationItemPath;

@@ -78,27 +78,6 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             return MessengerName.BulkEdit;
         }
 
-        protected override async Task<Status> GetNavigationMenuListAsync()
-        {
-            // The builder is given a snapshot copy of the current children, so appending to
-            // ChildNavigationItems inside this loop does not change the collection the builder was
-            // handed.
-            foreach (INavigationItemViewModel navigationItemViewModel 
-                     in await NavigationMenuItemListBuilder.BuildNavigationMenuList(new FastThreadSafeCollection<INavigationItemViewModel>(ChildNavigationItems), 
-                                                                                    this,
-                                                                                    RendererBehavior.GetMenuShortcuts(this.Uid)))
-            {
-                // New items are appended, and the existing children are not cleared first; calling
-                // this twice can add the same entries again unless the builder filters out what is
-                // already in the copy.
-                this.ChildNavigationItems.Add(navigationItemViewModel);
-            }
-            
-            // Always reports success once the loop ends; an exception from the builder propagates
-            // out instead of being turned into a failed Status.
-            return new Status(null, StatusType.Successful, true);
-        }
-
         public IParameterModelListProvider GetParameterListProvider()
         {
             return m_ParameterModelListProvider;

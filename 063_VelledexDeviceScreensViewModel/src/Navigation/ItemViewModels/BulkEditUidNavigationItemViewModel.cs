@@ -63,61 +63,6 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             this.parameterModelListProvider = parameterModelListProvider;
         }
 
-        public override async Task<Status> InitializeItemsAsync()
-        {
-            return await InitializeItemsAsyncUnified();
-        }
-
-        /// <summary>
-        /// Starts from Success and returns the same status instance that every child creation call
-        /// received.
-        /// </summary>
-        private async Task<Status> InitializeItemsAsyncUnified()
-        {
-            var status = new Status(StatusType.Success);
-
-            foreach (INavigationItemViewModel itemViewModel in this.ChildItems)
-            {
-                NavigationItemCreationData data = new NavigationItemCreationData()
-                {
-                    Menu = this.Menu,
-                    RootMenuLabel = this.rootMenuLabel,
-                    ParentPath = this.NavigationItemPath,
-                    Messenger = this.Messenger as DeviceMessenger,
-                    Parent = this,
-                    Status = status,
-                    Label = itemViewModel.Label,
-                    UidName = itemViewModel.UidChild.ItemName,
-                    NodeId = this.NodeId
-                };
-
-                // Each child is recreated through the factory keyed by its link's self name. The
-                // shared status object is handed in with the creation data, so the factory can
-                // mark it as failed.
-                var t = await navigationItemViewModelFactory.CreateViewModelAsync(itemViewModel.UidChild.Links.SelfName,
-                            data, this.logger);
-
-                // A null status on the result counts as success. The first error stops the loop,
-                // so any later children are not created.
-                if (t.status != null)
-                {
-                    if (t.status.IsError)
-                    {
-                        break;
-                    }
-                }
-            }
-
-            // Receive command setup depends on the shared status, not on the result of the last
-            // child alone. It is skipped whenever any creation call marked that status as failed.
-            if (status.IsSuccess)
-            {
-                this.InitializeReceiveCommand();
-            }
-
-            return status;
-        }
-
         public IParameterModelListProvider GetParameterListProvider()
         {
             return this.parameterModelListProvider;
@@ -140,7 +85,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 // subscribers run after the device screen has been told to switch menus.
                 await Messenger.Send(MessengerName.Device, MessageType.SetMenu, this);
 
-                this.EventAggregator.GetEvent<NavigationSelectionChangedEvent>().Publish(ItemDeviceMenuName);
+                this.EventAggregator.GetEvent<NavigationSelectionChangedEvent>().Publish(RootMenuType);
             }
         }
     }

@@ -70,6 +70,14 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
         }
 
 
+        /// <summary>
+        /// Gets the label of the root menu this item belongs to: the first part of its navigation item path.
+        /// </summary>
+        private string RootMenuLabel
+        {
+            get { return this.NavigationItemPath.Split('\\')[0]; }
+        }
+
         public override async Task<Status> InitializeItemsAsync()
         {
             var result = await CreateUidMenuItemAsync();

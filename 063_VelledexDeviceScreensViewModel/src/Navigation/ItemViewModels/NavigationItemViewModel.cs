@@ -326,6 +326,14 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
         }
 
         /// <summary>
+        /// Gets the kind of the navigation item: the name of its view model class.
+        /// </summary>
+        public string NavigationItemKind
+        {
+            get { return this.GetType().Name; }
+        }
+
+        /// <summary>
         /// The full path to this navigation item, e.g  Home\Diagnostic\Status
         /// </summary>
         public string NavigationItemPath

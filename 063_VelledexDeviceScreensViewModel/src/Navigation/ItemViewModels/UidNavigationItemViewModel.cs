@@ -612,6 +612,36 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
         }
 
         /// <summary>
+        /// Gets whether the child items were rebuilt from the last publish taken.
+        /// </summary>
+        protected bool IsItemTreeFinished { get; private set; }
+
+        /// <summary>
+        /// Takes the latest publish buffered (older ones are dropped), builds the child items from its layout content and reconciles the children with them.
+        /// </summary>
+        /// <returns>The task of the operation.</returns>
+        private async Task SendRefreshToNavigationAsync()
+        {
+            PublishContentResult publishResult;
+            lock (PublishResultStackLock)
+            {
+                PublishContentResultStack.TryPop(out publishResult);
+                PublishContentResultStack.Clear();
+            }
+
+            this.IsItemTreeFinished = false;
+            var layoutContent = publishResult?.ContentValue as IUidLayoutContent;
+            if (layoutContent != null)
+            {
+                var specifier = new Specifiers.GetNavigationItemListFromLayoutContentSpecifier(layoutContent, this.rootMenuSourceType, this.LayoutFormat, this.ErrorHandler,
+                    this.Messenger, this.RootMenuLabel, this.NavigationItemPath, this.DevMenu, this.SaveCancelServices, this.NodeModelHandler);
+                var publishedItems = await this.NavigationMenuItemListBuilder.GetNavigationItemListFromLayoutContent(specifier).ConfigureAwait(false);
+                await this.ProcessPublishedItemsAsync(publishedItems).ConfigureAwait(false);
+                this.IsItemTreeFinished = true;
+            }
+        }
+
+        /// <summary>
         /// Reconciles Children with the published set using the item's equality, so a child whose
         /// NodeId matches is kept rather than replaced. Every child must implement
         /// INavigationItemViewModelInitializer, or the cast below throws.

@@ -127,6 +127,12 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         /// <summary>Builds (or takes from the cache) the tree of the selected node and selects the previously selected item.</summary>
         public abstract Task RefreshChildrenAsync(ISelectedNodeInformation selectedNodeInformation, string previouslySelectedNavigationItem);
 
+        /// <summary>Loads the root's tree for the selected node (built, or taken from the cache) and selects the selection's navigation path.</summary>
+        public Task LoadTreeChildren(ISelectedNodeInformation selectedNodeInformation)
+        {
+            return this.RefreshChildrenAsync(selectedNodeInformation, selectedNodeInformation?.NavigationItemPath);
+        }
+
         /// <summary>Shows the cached tree of the given node view and selects the previously selected item.</summary>
         public abstract Task RefreshChildrenAsync(IView view, string previouslySelectedNavigationItem);
 

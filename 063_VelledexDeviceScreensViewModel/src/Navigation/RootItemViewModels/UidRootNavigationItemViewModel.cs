@@ -71,6 +71,18 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
             get { return this.navigationMenuGuid; }
         }
 
+        /// <summary>Gets the UID of the root's top-level functional group (null when it could not be read).</summary>
+        protected IUid Uid
+        {
+            get
+            {
+                lock (this.dataLockObject)
+                {
+                    return this.uid;
+                }
+            }
+        }
+
         /// <summary>Gets the UID node the root renders (null when it could not be read).</summary>
         public IUidBase GetUidNode()
         {
