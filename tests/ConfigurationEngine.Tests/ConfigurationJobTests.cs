@@ -167,6 +167,34 @@ namespace ConfigurationEngine.Tests
         }
 
         [Fact]
+        public void Attributes_AMenusStyle_IsTheStyleItsDescriptionStates()
+        {
+            // the root menu as the top-level menus give it, its sub-menus as its Items child lists them (the information
+            // model's UID generation asks each of them for its style)
+            var manager = _engine.Manager;
+            MenuStyleEnum StyleOf(DdItemReferenceIdentifier menu)
+            {
+                var style = Attributes(menu, AttributeNameEnum.MenuStyle).Single(r => r.AttributeName == AttributeNameEnum.MenuStyle);
+                Assert.True(style.Status.IsSuccessful, style.Status.ToString());
+                return (MenuStyleEnum)style.Value;
+            }
+            var root = EngineFixture.Call(
+                (cb, s) => manager.BeginGetTopLevelMenus(new GetTopLevelMenuSpecifier(Variable(Pressure), EngineFixture.NewContext()), cb, s),
+                manager.EndGetTopLevelMenus).Menus.Single(m => ((Menu)m.DdItem).Name == "device_root_menu");
+            var items = EngineFixture.Call(
+                (cb, s) => manager.BeginGetChildByAttributeKeyword(new GetChildByAttributeKeywordSpecifier(root.Identifier, Device, AttributeKeyword.Items, EngineFixture.NewContext()), cb, s),
+                manager.EndGetChildByAttributeKeyword).Child.Identifier;
+            var subMenus = EngineFixture.Call(
+                (cb, s) => manager.BeginGetChildren(new GetChildrenSpecifier(items, Device, EngineFixture.NewContext()), cb, s), manager.EndGetChildren)
+                .Children.Where(c => c.DdItem is Menu).ToList();
+
+            Assert.Equal(MenuStyleEnum.Window, StyleOf(root.Identifier));
+            Assert.Equal(new[] { "device_information_menu", "range_menu" }, subMenus.Select(m => ((Menu)m.DdItem).Name));
+            Assert.Equal(MenuStyleEnum.Page, StyleOf(subMenus[0].Identifier));
+            Assert.Equal(MenuStyleEnum.Group, StyleOf(subMenus[1].Identifier));
+        }
+
+        [Fact]
         public void ReadOnline_ThePvTagAndDate_AsTheSimulatedDeviceHoldsThem()
         {
             var parameters = Parameters();

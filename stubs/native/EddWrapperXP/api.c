@@ -463,7 +463,7 @@ static void add_enumerations(Arena *a, RefList *l, const Item *var, const char *
     }
 }
 
-enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
+enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_STYLE = 5, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
        A_SCALING_FACTOR = 9, A_SIZE = 10, A_TIME_SCALE = 19, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
        A_DEFINITION = 23, A_KEYWORDS = 200, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
        A_VISIBILITY = 255 };
@@ -526,13 +526,14 @@ static int attribute(Arena *a, Engine *e, const Item *it, int attr, const char *
     case A_VALIDITY: case A_VISIBILITY: *out = v_bool(a, 1); return 0;
     case A_CLASS: if (!isVar) break; *out = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT64); (*out)->vt_uint64 = it->cls; return 0;
     case A_DEFAULT: if (!isVar || !it->dflt) break; *out = v_typed(a, it, it->dflt); return 0;
-    /* enumerated attributes (type, handling) are the engine's int enums */
+    /* enumerated attributes (type, handling, style) are the engine's int enums */
     case A_TYPE: if (!isVar) break; *out = v_i32(a, it->ptype); return 0;
     case A_SIZE: if (!isVar) break; *out = v_u32(a, (uint32_t)it->size); return 0;
     /* the description gives neither: the defaults, a factor of 1 and no time scale */
     case A_SCALING_FACTOR: if (!isVar) break; *out = v_dbl(a, 1.0); return 0;
     case A_TIME_SCALE: if (!isVar) break; *out = v_i32(a, 0); return 0;
     case A_HANDLING: if (!isVar) break; *out = v_i32(a, (int32_t)it->handling); return 0;
+    case A_STYLE: if (it->itemType != IT_MENU) break; *out = v_i32(a, it->style); return 0;
     case A_UNITS: if (!it->unit) break; *out = v_str(a, translate(it->unit, lang)); return 0;
     case A_DISPLAY_FORMAT: case A_EDIT_FORMAT: if (!it->format) break; *out = v_str(a, strdup(it->format)); return 0;
     case A_DEFINITION: if (!it->definition) break; *out = v_str(a, strdup(it->definition)); return 0;

@@ -27,6 +27,8 @@ static const Name BLOCK_TYPES[] = {{"resource", 0}, {"transducer", 1}, {"functio
 static const Name QUALIFIERS[] = {
     {"readonly", 0x1}, {"display", 0x2}, {"review", 0x4}, {"nolabel", 0x8}, {"nounit", 0x10},
     {"inline", 0x20}, {"hidden", 0x40}, {0, 0}};
+static const Name STYLES[] = {
+    {"window", 0}, {"dialog", 1}, {"page", 2}, {"group", 3}, {"menu", 4}, {"table", 5}, {0, 0}};
 static const Name HANDLINGS[] = {{"r", 1}, {"w", 2}, {"rw", 3}, {0, 0}};
 static const Name CLASSES[] = {
     {"diagnostic", 0x1}, {"dynamic", 0x2}, {"service", 0x4}, {"correction", 0x8}, {"computation", 0x10},
@@ -252,6 +254,7 @@ static void parse_line(Ctx *c, Desc *d, Item **lastCmd, Item **lastMethod, Item 
             if ((v = KV("label"))) it->label = strdup(v);
             if ((v = KV("help"))) it->help = strdup(v);
             if ((v = KV("block"))) it->blockSym = strdup(v);
+            it->style = (v = KV("style")) ? (int)named(c, STYLES, v, "menu style") : STYLE_NONE;
             if ((v = KV("items"))) {
                 char *copy = strdup(v), *save = NULL;
                 for (char *tok = strtok_r(copy, ",", &save); tok; tok = strtok_r(NULL, ",", &save)) {

@@ -38,6 +38,9 @@ enum { ER_OK = 0, ER_GENERIC = 1, ER_INVALID_PARAMETER = 8, ER_UNABLE_TO_CREATE 
        ER_NO_UNIT_RELATION = -1735, ER_INVALID_ATTRIBUTE_FOR_ITEM = 5 };  /* EddWrapperErCode */
 enum { LOG_ERROR = 1, LOG_INFO = 2 };                                     /* WrapperTraceEventTypeEnum */
 
+/* menu styles (WrapperMenuStyleEnumerations): window dialog page group menu table, then none */
+enum { STYLE_NONE = 6 };
+
 /* ItemType numbers used here */
 enum { IT_VARIABLE = 1, IT_COMMAND = 2, IT_MENU = 3, IT_METHOD = 5, IT_UNIT = 7, IT_BLOCK = 13,
        IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155 };
@@ -73,6 +76,7 @@ struct Item {
     /* menu */
     MenuEntry *entries; int nentries;
     char *blockSym; Item *block;
+    int style;                    /* WrapperMenuStyleEnumerations; STYLE_NONE when the menu states none */
     /* method: its steps, one a line, as its definition */
     char *definition;
     /* block */

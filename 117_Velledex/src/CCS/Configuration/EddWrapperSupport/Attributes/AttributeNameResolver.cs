@@ -169,7 +169,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.VariableType, AttributeNameEnum.VariableType },
             {WrapperAttributeEnum.VariableSize, AttributeNameEnum.VariableSize },
             {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale },
-            {WrapperAttributeEnum.Definition, AttributeNameEnum.Definition }
+            {WrapperAttributeEnum.Definition, AttributeNameEnum.Definition },
+            {WrapperAttributeEnum.Style, AttributeNameEnum.MenuStyle }
         };
 
         /// <summary>
@@ -232,7 +233,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.VariableType, WrapperAttributeEnum.VariableType },
             {AttributeNameEnum.VariableSize, WrapperAttributeEnum.VariableSize },
             {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale },
-            {AttributeNameEnum.Definition, WrapperAttributeEnum.Definition }
+            {AttributeNameEnum.Definition, WrapperAttributeEnum.Definition },
+            {AttributeNameEnum.MenuStyle, WrapperAttributeEnum.Style }
         };
 
         /// <summary>

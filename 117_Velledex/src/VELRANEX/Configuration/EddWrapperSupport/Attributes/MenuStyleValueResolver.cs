@@ -39,7 +39,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 { WrapperMenuStyleEnumerations.WrapperMenuStyleList, MenuStyleEnum.WrapperMenuStyleList},
                 { WrapperMenuStyleEnumerations.WrapperMenuStyleWindow, MenuStyleEnum.WrapperMenuStyleWindow},
                 { WrapperMenuStyleEnumerations.WrapperMenuStyleMenuTable, MenuStyleEnum.WrapperMenuStyleMenuTable },
-                { WrapperMenuStyleEnumerations.WrapperMenuStylePerspective, MenuStyleEnum.WrapperMenuStylePerspective }
+                { WrapperMenuStyleEnumerations.WrapperMenuStylePerspective, MenuStyleEnum.WrapperMenuStylePerspective },
+                { WrapperMenuStyleEnumerations.FDI_DIALOG, MenuStyleEnum.Dialog },
+                { WrapperMenuStyleEnumerations.FDI_PAGE, MenuStyleEnum.Page },
+                { WrapperMenuStyleEnumerations.FDI_GROUP, MenuStyleEnum.Group },
+                { WrapperMenuStyleEnumerations.FDI_MENU, MenuStyleEnum.Menu }
         };
 
         public MenuStyleValueResolver()

@@ -43,7 +43,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             AttributeNameEnum.MASK,
             AttributeNameEnum.STRING_ENCODING_FORMAT,
             AttributeNameEnum.EDIT_DISPLAY,
-            AttributeNameEnum.Class
+            AttributeNameEnum.Class,
+            AttributeNameEnum.MenuStyle
         };
 
         /// <summary>
