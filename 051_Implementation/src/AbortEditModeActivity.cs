@@ -22,7 +22,7 @@ public class AbortEditModeActivity : NodeActivityBase
     private readonly IAddressSpace _addressSpace;
     private readonly ILogger _logger;
     private readonly IActionManagerResolver _actionManagerResolver;
-    private readonly BulkTransferTracker _bulkTransferTracker;
+    private readonly ISystemReferenceService _bulkTransferTracker;
 
     /// <summary>
     /// Typed view over the base specifier; the getter yields null if a specifier of another type
@@ -41,7 +41,7 @@ public class AbortEditModeActivity : NodeActivityBase
         IAddressSpace addressSpace,
         AbortEditModeSpecifier specifier, 
         IActionManagerResolver actionManagerResolver,
-        BulkTransferTracker bulkTransferTracker,
+        ISystemReferenceService bulkTransferTracker,
         IAsyncResult asyncResult,
         ILogger logger)
         : base(asyncResult, specifier.Id, specifier.CallContext)
@@ -134,7 +134,7 @@ public class AbortEditModeActivity : NodeActivityBase
         try
         {
             resultStatus = _node.EndAbortEditMode(result);
-            _bulkTransferTracker.Release(_node.SystemId);
+            _bulkTransferTracker.NotifySubscribersForSystem(_node.SystemId);
         }
         catch (StatusException statusException)
         {

@@ -27,7 +27,7 @@ public class ExitEditModeActivity : NodeActivityBase
     private readonly IAddressSpace addressSpace;
     private readonly ILogger Logger;
     private readonly IActionManagerResolver actionManagerResolver;
-    private readonly BulkTransferTracker bulkTransferTracker;
+    private readonly ISystemReferenceService bulkTransferTracker;
     #endregion
 
     #region Properties
@@ -49,7 +49,7 @@ public class ExitEditModeActivity : NodeActivityBase
     /// <param name="callback">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="Logger">ILogger instance to log events.</param>
     public ExitEditModeActivity(IAddressSpace addressSpace, ExitEditModeSpecifier specifier, IActionManagerResolver actionManagerResolver,
-        BulkTransferTracker bulkTransferTracker, IAsyncResult callback, ILogger Logger)
+        ISystemReferenceService bulkTransferTracker, IAsyncResult callback, ILogger Logger)
         : base(callback, specifier.Id, specifier.CallContext)
     {
         this.Specifier = specifier;
@@ -141,7 +141,7 @@ public class ExitEditModeActivity : NodeActivityBase
 
             // The bulk-transfer mark is removed only after a successful commit. If removal fails,
             // a successful commit is turned into a failure.
-            if (result_viewCmm.Status.IsSuccessful == true && !this.bulkTransferTracker.Remove(editableNode.SystemId))
+            if (result_viewCmm.Status.IsSuccessful == true && !this.bulkTransferTracker.SetParameterValues(editableNode.SystemId))
             {
                 //Added verbose error message that is saved into Status.StatusData if we fail to write the entries into the database
                 Status failedToEditDatabase = new Status

@@ -100,19 +100,3 @@ public interface IConversionSupport
 
     Reference ParseBookmark(string bookmarkData);
 }
-
-/// <summary>
-/// Keeps the devices whose parameters are marked for bulk transfer.
-/// </summary>
-public interface BulkTransferTracker
-{
-    /// <summary>
-    /// Transfers and removes the marked parameters of the device; false when that fails.
-    /// </summary>
-    bool Remove(SystemId systemId);
-
-    /// <summary>
-    /// Drops the marks of the device.
-    /// </summary>
-    void Release(SystemId systemId);
-}

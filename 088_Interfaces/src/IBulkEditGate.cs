@@ -7,7 +7,7 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 /// </summary>
 public interface IBulkEditGate
 {
-	bool TryStartBulkEdit(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
+	bool SubscribeMarked(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
 
-	bool TryAttachSubscription(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
+	bool UnsubscribeMarked(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
 }

@@ -8,28 +8,28 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// </summary>
 public interface IReferenceEditor
 {
-	SystemId SystemIdentifier { get; set; }
+	SystemId SystemId { get; set; }
 
 	/// <summary>
 	/// Uses a Try pattern: the result reports whether the parameter was added.
 	/// </summary>
-	bool TryAddParameter(Reference reference, bool isReadOnly, ParameterTypeAndSize typeAndSize, DefaultValue defaultValue, string name);
+	bool TryAdd(Reference reference, bool isReadOnly, ParameterTypeAndSize typeAndSize, DefaultValue defaultValue, string name);
 
-	bool IsReadOnly();
+	bool ClearAll();
 
-	bool CanRemoveReference(Reference reference);
+	bool ShouldTransfer(Reference reference);
 
-	bool IsReferenceValid(Reference reference);
+	bool Contains(Reference reference);
 
 	List<Reference> GetReferences();
 
 	/// <summary>
 	/// Transfer parameter containers are keyed by string name.
 	/// </summary>
-	Dictionary<string, TransferParameterContainer> GetTransferParameters();
+	Dictionary<string, TransferParameterContainer> Snapshot();
 
 	/// <summary>
 	/// Returns a flag for each reference, keyed by string.
 	/// </summary>
-	Dictionary<string, bool> GetReferenceStates(List<Reference> references);
+	Dictionary<string, bool> RemoveRange(List<Reference> references);
 }

@@ -1,12 +1,16 @@
 using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 
 /// <summary>
-/// Holds one reference being edited. HasChanges is settable, so the holder does not track edits
+/// Holds one reference being edited. The enabled flag is settable, so the holder does not track edits
 /// itself.
 /// </summary>
 public interface IReferenceHolder
 {
-	Reference Reference { get; set; }
+	Reference GetReference();
 
-	bool HasChanges { get; set; }
+	void SetReference(Reference value);
+
+	bool GetEnabled();
+
+	void SetEnabled(bool value);
 }

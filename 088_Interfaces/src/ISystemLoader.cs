@@ -2,11 +2,11 @@ using System;
 using Velledex.CCS.Common.Data;
 
 /// <summary>
-/// A false result from TryStartLoad means the load was not started.
+/// A false result from RegisterNode means the node was not registered.
 /// </summary>
 public interface ISystemLoader
 {
-	bool TryStartLoad(SubscriptionSpecifier specifier, Action<SubscriptionSpecifier> callback);
+	bool RegisterNode(SubscriptionSpecifier specifier, Action<SubscriptionSpecifier> callback);
 
-	bool IsSystemAvailable(SystemId systemId);
+	bool UnregisterSystem(SystemId systemId);
 }

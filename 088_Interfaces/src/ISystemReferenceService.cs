@@ -11,23 +11,23 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 /// </summary>
 public interface ISystemReferenceService:ISystemLoader,IBulkEditGate,ITransferGate
 {
-	bool TryAssignReference(SystemId systemId, Reference reference);
+	bool HasValueForReference(SystemId systemId, Reference reference);
 
-	Dictionary<string, TransferParameterContainer> GetSystemTransferParameters(SystemId systemId);
+	Dictionary<string, TransferParameterContainer> GetTransferParameters(SystemId systemId);
 
-	IEnumerable<Reference> GetSystemReferences(SystemId systemId);
+	IEnumerable<Reference> GetModifiedReferences(SystemId systemId);
 
 	/// <summary>
 	/// The enabled flag matches ConfigurationPublishingSetup.IsEnabled for the same node.
 	/// </summary>
-	void ApplyConfiguration(IConfigurationReferenceNode node, bool enabled, CallContext context);
+	void ReadAttributesAndCache(IConfigurationReferenceNode node, bool enabled, CallContext context);
 
 	/// <summary>
-	/// Returns a holder whose HasChanges flag tracks edits to its reference.
+	/// Returns a holder whose enabled flag is the transfer flag of its reference.
 	/// </summary>
-	IReferenceHolder CreateReferenceEditor(SystemId systemId, Reference reference);
+	IReferenceHolder GetReferenceValue(SystemId systemId, Reference reference);
 
-	bool CanEditSystem(SystemId systemId);
+	bool NotifySubscribersForSystem(SystemId systemId);
 
-	bool IsSystemLocked(SystemId systemId);
+	bool SetParameterValues(SystemId systemId);
 }

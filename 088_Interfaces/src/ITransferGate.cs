@@ -10,7 +10,7 @@ public interface ITransferGate
 	/// <summary>
 	/// The setup is passed to the callback, so its Tag can link the completion back to the request.
 	/// </summary>
-	bool TryStartTransfer(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
+	bool SubscribeModified(ConfigurationPublishingSetup setup, Action<ConfigurationPublishingSetup> callback);
 
-	bool TryBindSubscription(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
+	bool UnsubscribeModified(IConfigurationReferenceNode node, SubscriptionId subscriptionId);
 }

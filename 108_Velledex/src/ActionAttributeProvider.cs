@@ -31,7 +31,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     private readonly IReferenceStore uidContext;
 
     /// <summary>
-    /// Holds exactly one name, set in the constructor, so readable and writable lists are the same
+    /// Holds exactly one name, set in the constructor, so readable and subscribable lists are the same
     /// single attribute.
     /// </summary>
     private readonly List<String> attributes;
@@ -79,10 +79,10 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     }
 
     /// <summary>
-    /// Returns writable attributes.
+    /// Returns subscribable attributes.
     /// </summary>
     /// <returns></returns>
-    public IEnumerable<String> GetWritableAttributes()
+    public IEnumerable<String> GetSubscribableAttributes()
     {
         return this.attributes;
     }
@@ -98,7 +98,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     {
 
         // Throws before any work if the request does not name exactly this provider's attribute.
-        CheckAttributeExists(internalReadSpecifier.GetAttributes(), internalReadSpecifier.GetNode());
+        CheckAttributeExists(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node);
         var result = ReadAttributes(internalReadSpecifier, knownAttributes);
         AsyncResult<IEnumerable<AttributeReadResult>> asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
         // The read runs synchronously, so the result is completed on the calling thread and
@@ -124,17 +124,17 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
         // empty list.
         var status = new Status(null, StatusType.Success, true);
 
-        var nodeHandle = internalReadSpecifier.GetNode() as ConfigurationNodeHandle;
+        var nodeHandle = internalReadSpecifier.Node as ConfigurationNodeHandle;
         // Hive nodes are skipped; any other node must be an IConfigurationReferenceNode or the
         // casts below throw.
-        if (nodeHandle == null || !nodeHandle.IsInHiveRootOrRegion())
+        if (nodeHandle == null || !nodeHandle.IsUnderReview)
         {
             // get collection nodemember
-            var node = (IConfigurationReferenceNode)internalReadSpecifier.GetNode();
+            var node = (IConfigurationReferenceNode)internalReadSpecifier.Node;
             status = ConfigurationSynchronousWrapper.TryGetChildren(
                      (IConfigurationNode)node,
-                     internalReadSpecifier.GetContext(),
-                     node.GetReferenceInfo(),
+                     internalReadSpecifier.CallContext,
+                     node.ConfigurationReference,
                      attribute,
                      out references);
         }
@@ -153,12 +153,12 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
                     var accessKeyItem = new AccessKeyItem(attributeString, reference, this.actionType);
                     // The entry is registered before the target is looked up, so the access key
                     // exists when GetReference resolves it.
-                    this.uidContext.AddEntry(
-                        internalReadSpecifier.GetNode(),
+                    this.uidContext.AddReference(
+                        internalReadSpecifier.Node,
                         accessKeyItem);
 
                     // add action target nodeid 
-                    var target = internalReadSpecifier.GetNode().GetReference(attributeString, internalReadSpecifier.GetContext());
+                    var target = internalReadSpecifier.Node.GetReference(attributeString, internalReadSpecifier.CallContext);
                     // One target node id per action, in the order the children were returned.
                     referencedNodes.Add(target.Target.NodeId);
 
@@ -170,7 +170,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
         var attributeReadResult = new AttributeReadResult();
       
         // only one result, see fdi 
-        attributeReadResult.AttributeName = internalReadSpecifier.GetAttributes().Single();
+        attributeReadResult.AttributeName = internalReadSpecifier.AttributeNames.Single();
         // Single() throws unless exactly one attribute was requested, which CheckAttributeExists
         // already enforced.
         attributeReadResult.Status = status;
@@ -198,41 +198,41 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// <param name="callback"></param>
     /// <param name="state"></param>
     /// <returns></returns>
-    public IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, Object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, Object state)
     {
         // Throws for any attribute other than this provider's before a subscription is started.
-        this.PrepareUnsubscribe(subscribeRequest.GetAttributeName(), node);
+        this.PrepareUnsubscribe(subscribeRequest.GetNodeAttribute(), node);
 
         var nodeHandle = node as ConfigurationNodeHandle;
         // Hive nodes complete at once with a not-supported status and no write request, without
         // touching the subscriber.
-        if (nodeHandle != null && nodeHandle.IsInHiveRootOrRegion())
+        if (nodeHandle != null && nodeHandle.IsUnderReview)
         {
             // FDI specification: This AttributeProvider cannot handle hive nodes (and hivesub nodes)
             AsyncResult<StatusEntry> result = new AsyncResult<StatusEntry>(callback, state);
             var notSupportedResult = new StatusEntry();
             notSupportedResult.SetStatus(new Status(StatusCodes.CommonStatus.CommonBadNotSupported, StatusType.Success, false));
-            notSupportedResult.SetWriteRequest(null);
+            notSupportedResult.SetState(null);
             result.SetAsCompleted(notSupportedResult, null, true);
             return result;
         }
 
         var configurationReferenceNode = (IConfigurationReferenceNode)node;
         var sSpecifier = new Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier(
-                                subscribeRequest.GetContext(),
-                                configurationReferenceNode.GetReferenceInfo().Identifier,
-                                ((IConfigurationNode)configurationReferenceNode).GetNodeId(),
+                                subscribeRequest.GetSystemId(),
+                                configurationReferenceNode.ConfigurationReference.Identifier,
+                                ((IConfigurationNode)configurationReferenceNode).WorkspaceHandle,
                                 this.knownAttributes,
-                                subscribeRequest.GetDeviceIdentification(),
-                                subscribeRequest.GetMinimumReportInterval(),
-                                subscribeRequest.GetCallerToken(),
-                                subscribeRequest.GetNotificationsCallback());
+                                subscribeRequest.GetIndex(),
+                                subscribeRequest.GetPublishing(),
+                                subscribeRequest.GetTag(),
+                                subscribeRequest.GetCallContext());
 
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
         // The state carries the outer result, the node and the specifier so the callback can
         // finish the subscription and find the publish context.
         var myState = new Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, Velledex.CCS.Configuration.Interfaces.Specifiers.SubscribeCollectionChangeSpecifier>(asyncResult, configurationReferenceNode, sSpecifier);
-        ((IConfigurationNode)configurationReferenceNode).GetSubscriber().BeginSubscribeCollectionChange(sSpecifier, this.SubscribeCallback, myState);
+        ((IConfigurationNode)configurationReferenceNode).ConfigurationManager.BeginSubscribeCollectionChange(sSpecifier, this.SubscribeCallback, myState);
 
         return asyncResult;
 
@@ -255,27 +255,27 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
             StatusEntry finalResult;
             try
             {
-                var subscribeResult = ((IConfigurationNode)configurationReferenceNode).GetSubscriber().EndSubscribeAttribute(asyncResult);
+                var subscribeResult = ((IConfigurationNode)configurationReferenceNode).ConfigurationManager.EndSubscribeCollectionChange(asyncResult);
                 // Only a successful subscribe yields a write request with the subscription id and
                 // publish handler; otherwise the inner status is passed on unchanged.
                 if (subscribeResult.Status.IsSuccessful)
                 {
                     var subscriptionIds = new SubscriptionSet();
                     subscriptionIds.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
-                    var temp = this.publishFactory.GetPublishHandler(typeof(PublishHandler), state.Item3.Context);
+                    var temp = this.publishFactory.CreatePublishHandler(typeof(PublishActivity), state.Item3.Context);
 
                     finalResult = new StatusEntry();
                     finalResult.SetStatus(new Status(null, StatusType.Success, subscribeResult.Status, true));
                     var request = new OperationState();
-                    request.SetResultItem(subscriptionIds);
-                    request.SetPublishHandler(temp);
-                    finalResult.SetWriteRequest(request);
+                    request.SetResponse(subscriptionIds);
+                    request.SetRequest(temp);
+                    finalResult.SetState(request);
                 }
                 else
                 {
                     finalResult = new StatusEntry();
                     finalResult.SetStatus(subscribeResult.Status);
-                    finalResult.SetWriteRequest(null);
+                    finalResult.SetState(null);
                 }
             }
             catch (Exception ex)
@@ -284,7 +284,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
                 // An exception from the subscriber is turned into a failed status so the caller
                 // still sees completion rather than waiting.
                 finalResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnheldException, StatusType.Success, false));
-                finalResult.SetWriteRequest(null);
+                finalResult.SetState(null);
 
                 this.logger.Log(
                     new LogEntry(
@@ -310,7 +310,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// </summary>
     /// <param name="asyncResult"></param>
     /// <returns></returns>
-    public StatusEntry EndSubscribeAttribute2(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }

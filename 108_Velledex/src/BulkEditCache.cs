@@ -19,7 +19,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// system, and modified and marked subscribers keyed by reference string. Each table has its own
 /// lock, and no method holds two of these locks at once.
 /// </summary>
-public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, ConfigurationSubscriptions
+public class BulkEditCache : ISystemReferenceService
 {
     private readonly ILogger logger;
     private readonly IBulkEditDataSourceAccess dataSourceAccess;
@@ -34,7 +34,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// Guarded by cacheLock. A system's entry is created on first ReadAttributesAndCache and
     /// removed when it is flushed or when its last reference is removed.
     /// </summary>
-    private readonly Dictionary<SystemId, CacheItem> caches = new Dictionary<SystemId, CacheItem>();
+    private readonly Dictionary<SystemId, IReferenceEditor> caches = new Dictionary<SystemId, IReferenceEditor>();
     private readonly object cacheLock = new object();
 
     public BulkEditCache(IBulkEditDataSourceAccess dataSourceAccess, ILogger logger)
@@ -50,7 +50,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// Returns the live dictionary, not a copy, so callers that enumerate or change it do so
     /// without cacheLock.
     /// </summary>
-    public Dictionary<SystemId, CacheItem> GetCaches()
+    public Dictionary<SystemId, IReferenceEditor> GetCaches()
     {
         return this.caches;
     }
@@ -61,7 +61,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// </summary>
     public bool HasValueForReference(SystemId systemId, Reference reference)
     {
-        CacheItem cache;
+        IReferenceEditor cache;
         Reference strippedReference = this.StripBit(reference);
         bool hasValue = false;
         lock (this.cacheLock)
@@ -119,7 +119,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// </summary>
     public Dictionary<string, TransferParameterContainer> GetTransferParameters(SystemId systemId)
     {
-        CacheItem cache;
+        IReferenceEditor cache;
         Dictionary<string, TransferParameterContainer> parameters = new Dictionary<string, TransferParameterContainer>();
         lock (this.cacheLock)
         {
@@ -139,7 +139,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
 
     public IEnumerable<Reference> GetModifiedReferences(SystemId systemId)
     {
-        CacheItem cache;
+        IReferenceEditor cache;
         List<Reference> references = new List<Reference>();
         lock (this.cacheLock)
         {
@@ -165,17 +165,17 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// </summary>
     public void ReadAttributesAndCache(IConfigurationReferenceNode node, bool shouldTransfer, CallContext callContext)
     {
-        Reference reference = this.StripBit(node.af());
+        Reference reference = this.StripBit(node.ConfigurationReference);
         List<AttributeSpecifier> specifiers = new List<AttributeSpecifier>()
                                               {new AttributeSpecifier(AttributeNameEnum.VariableType), new AttributeSpecifier(AttributeNameEnum.VariableSize), new AttributeSpecifier(AttributeNameEnum.DefaultValue)};
-        GetAttributesSpecifier specifier = new GetAttributesSpecifier(reference.Identifier, node.ai(), specifiers, callContext);
+        GetAttributesSpecifier specifier = new GetAttributesSpecifier(reference.Identifier, node.WorkspaceHandle, specifiers, callContext);
         // The Begin call is followed at once by End, so this blocks until the attributes arrive.
         // The empty callback is there because completion is awaited here.
-        IAsyncResult asyncResult = node.ag().BeginGetAttributes(specifier, ignored => { }, null);
-        GetAttributesResult attributesResult = node.ag().EndGetAttributes(asyncResult);
+        IAsyncResult asyncResult = node.ConfigurationManager.BeginGetAttributes(specifier, ignored => { }, null);
+        GetAttributesResult attributesResult = node.ConfigurationManager.EndGetAttributes(asyncResult);
         if (!attributesResult.Status.IsSuccessful)
         {
-            throw new StatusException(attributesResult.Status, string.Format("Bad status attempting to BeginGetAttributes: Items reference for Node {0}, with status {1}", ((INode) node).w(), attributesResult.Status));
+            throw new StatusException(attributesResult.Status, string.Format("Bad status attempting to BeginGetAttributes: Items reference for Node {0}, with status {1}", ((INode) node).BrowseName, attributesResult.Status));
         }
 
         // First throws if the result has no entry for this attribute, so the data source must
@@ -183,41 +183,41 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
         AttributeResult typeResult = attributesResult.AttributeResults.First(result => result.AttributeName == AttributeNameEnum.VariableType);
         if (!typeResult.Status.IsSuccessful)
         {
-            throw new StatusException(typeResult.Status, string.Format("Bad status attempting to get Variable Type: Items reference for Node {0}, with status {1}", ((INode) node).w(), attributesResult.Status));
+            throw new StatusException(typeResult.Status, string.Format("Bad status attempting to get Variable Type: Items reference for Node {0}, with status {1}", ((INode) node).BrowseName, attributesResult.Status));
         }
 
         AttributeResult sizeResult = attributesResult.AttributeResults.First(result => result.AttributeName == AttributeNameEnum.VariableSize);
         if (!sizeResult.Status.IsSuccessful)
         {
-            throw new StatusException(sizeResult.Status, string.Format("Bad status attempting to get Variable Size: Items reference for Node {0}, with status {1}", ((INode) node).w(), attributesResult.Status));
+            throw new StatusException(sizeResult.Status, string.Format("Bad status attempting to get Variable Size: Items reference for Node {0}, with status {1}", ((INode) node).BrowseName, attributesResult.Status));
         }
 
         AttributeResult defaultResult = attributesResult.AttributeResults.First(result => result.AttributeName == AttributeNameEnum.DefaultValue);
         if (!defaultResult.Status.IsSuccessful)
         {
-            throw new StatusException(defaultResult.Status, string.Format("Bad status attempting to get Default Value: Items reference for Node {0}, with status {1}", ((INode) node).w(), attributesResult.Status));
+            throw new StatusException(defaultResult.Status, string.Format("Bad status attempting to get Default Value: Items reference for Node {0}, with status {1}", ((INode) node).BrowseName, attributesResult.Status));
         }
 
         Velledex.CCS.Configuration.Interfaces.Items.DDItem.Variable variable = reference.DdItem as Velledex.CCS.Configuration.Interfaces.Items.DDItem.Variable;
         if (variable == null)
         {
-            throw new StatusException(new Status(StatusCodes.InformationModelStatus.BadIdTypeMismatched, StatusType.Error, false), string.Format("Invalid type attempting to cast {0} to Variable : Items reference for Node {1}", reference.DdItem.GetType(), ((INode) node).w()));
+            throw new StatusException(new Status(StatusCodes.InformationModelStatus.BadIdTypeMismatched, StatusType.Error, false), string.Format("Invalid type attempting to cast {0} to Variable : Items reference for Node {1}", reference.DdItem.GetType(), ((INode) node).BrowseName));
         }
 
         // Convert.ToUInt16 throws OverflowException for sizes above 65535 or below zero.
         ParameterTypeAndSize typeAndSize = new ParameterTypeAndSize((VariableTypeEnum) typeResult.Value, Convert.ToUInt16(sizeResult.Value));
         lock (this.cacheLock)
         {
-            CacheItem cache;
+            IReferenceEditor cache;
             // The cache is keyed by the node's system id, not by the reference. All parameters of
             // one system share one cache.
-            if (!this.caches.TryGetValue(node.ah().am(), out cache) || cache == null)
+            if (!this.caches.TryGetValue(node.AccessControlNode.SystemId, out cache) || cache == null)
             {
                 LogEntry entry = new LogEntry(string.Format("Parameter {0} is not yet cached....", reference.Identifier), new List<string>() {"General", "Information Model", "BulkEdit"}, null, TraceEventType.Information);
                 this.logger.Log(entry);
-                cache = new TransferParameterRegistry(node.ah().am());
+                cache = new TransferParameterRegistry(node.AccessControlNode.SystemId);
                 cache.TryAdd(reference, shouldTransfer, typeAndSize, (DefaultValue) defaultResult.Value, ((Velledex.CCS.Configuration.Interfaces.Items.DDItem.IdedItem) variable).Name);
-                this.caches.Add(node.ah().am(), cache);
+                this.caches.Add(node.AccessControlNode.SystemId, cache);
             }
             else
             {
@@ -231,7 +231,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
         bool isRegistered;
         lock (this.registeredNodes)
         {
-            isRegistered = this.registeredNodes.TryGetValue(node.ah().am(), out registration);
+            isRegistered = this.registeredNodes.TryGetValue(node.AccessControlNode.SystemId, out registration);
         }
 
         if (isRegistered && registration != null)
@@ -279,11 +279,11 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// Gives null both when the system has no cache and when the reference is not in it. Callers
     /// cannot tell the two apart.
     /// </summary>
-    public ConfigurationNodeBase GetReferenceValue(SystemId systemId, Reference reference)
+    public IReferenceHolder GetReferenceValue(SystemId systemId, Reference reference)
     {
-        CacheItem cache;
+        IReferenceEditor cache;
         Reference strippedReference = this.StripBit(reference);
-        ConfigurationNodeBase setting = null;
+        IReferenceHolder setting = null;
         lock (this.cacheLock)
         {
             if (!this.caches.TryGetValue(systemId, out cache) || cache == null)
@@ -312,14 +312,14 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
         Dictionary<string, TransferParameterContainer> parameters = null;
         lock (this.cacheLock)
         {
-            CacheItem cache;
+            IReferenceEditor cache;
             if (this.caches.TryGetValue(systemId, out cache) && cache != null)
             {
                 parameters = cache.Snapshot();
                 cache.ClearAll();
                 // The entry is removed by the cache's own SystemId, which is the id it was created
                 // with in ReadAttributesAndCache.
-                removed = this.caches.Remove(cache.SystemId());
+                removed = this.caches.Remove(cache.SystemId);
             }
         }
 
@@ -389,7 +389,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
         Dictionary<string, TransferParameterContainer> parameters = null;
         lock (this.cacheLock)
         {
-            CacheItem cache;
+            IReferenceEditor cache;
             if (this.caches.TryGetValue(systemId, out cache) && cache != null)
             {
                 parameters = cache.Snapshot();
@@ -398,7 +398,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
                 removedReferences = cache.RemoveRange(references);
                 if (!cache.GetReferences().Any())
                 {
-                    this.caches.Remove(cache.SystemId());
+                    this.caches.Remove(cache.SystemId);
                 }
             }
         }
@@ -506,14 +506,14 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// One node per system: a new registration replaces any previous one for the same system, and
     /// the new node is notified at once.
     /// </summary>
-    public bool RegisterNode(IRegisteredNode node, Action<IRegisteredNode> handler)
+    public bool RegisterNode(SubscriptionSpecifier node, Action<SubscriptionSpecifier> handler)
     {
         CallbackHolderStatus registration = new CallbackHolderStatus()
                                             {Handler = handler, Payload = node};
         lock (this.registeredNodes)
         {
-            this.registeredNodes.Remove(node.i().h4().a1().am());
-            this.registeredNodes.Add(node.i().h4().a1().am(), registration);
+            this.registeredNodes.Remove(node.Node.View.AccessControlNode.SystemId);
+            this.registeredNodes.Add(node.Node.View.AccessControlNode.SystemId, registration);
         }
 
         this.NotifyRegisteredNode(registration);
@@ -535,23 +535,23 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// Subscription ids must be unique per reference. Add throws ArgumentException on a duplicate
     /// id. The new subscriber and all existing ones for that reference are notified straight away.
     /// </summary>
-    public bool SubscribeModified(ISubscribedNode node, Action<ISubscribedNode> handler)
+    public bool SubscribeModified(ConfigurationPublishingSetup node, Action<ConfigurationPublishingSetup> handler)
     {
         CallbackHolder holder = new CallbackHolder()
                                 {Handler = handler, Payload = node};
         Dictionary<SubscriptionId, CallbackHolder> subscriptions = new Dictionary<SubscriptionId, CallbackHolder>();
-        Reference reference = node.k().af();
+        Reference reference = node.ReferenceNode.ConfigurationReference;
         lock (this.modifiedSubscriptions)
         {
             string key = this.GetKey(reference);
             if (this.modifiedSubscriptions.ContainsKey(key))
             {
                 subscriptions = this.modifiedSubscriptions[key];
-                subscriptions.Add(holder.Payload.i(), holder);
+                subscriptions.Add(holder.Payload.SubscriptionId, holder);
             }
             else
             {
-                subscriptions.Add(holder.Payload.i(), holder);
+                subscriptions.Add(holder.Payload.SubscriptionId, holder);
                 this.modifiedSubscriptions.Add(key, subscriptions);
             }
         }
@@ -565,7 +565,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     public bool UnsubscribeModified(IConfigurationReferenceNode node, SubscriptionId subscriptionId)
     {
         bool removed = false;
-        Reference reference = node.af();
+        Reference reference = node.ConfigurationReference;
         Dictionary<SubscriptionId, CallbackHolder> subscriptions = null;
         lock (this.modifiedSubscriptions)
         {
@@ -589,23 +589,23 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     /// Same rules as SubscribeModified, but the handlers are copied under the lock before they are
     /// notified.
     /// </summary>
-    public bool SubscribeMarked(ISubscribedNode node, Action<ISubscribedNode> handler)
+    public bool SubscribeMarked(ConfigurationPublishingSetup node, Action<ConfigurationPublishingSetup> handler)
     {
         CallbackHolder holder = new CallbackHolder() {Handler = handler, Payload = node};
         List<CallbackHolder> holders;
         Dictionary<SubscriptionId, CallbackHolder> subscriptions;
         lock (this.markedSubscriptions)
         {
-            Reference reference = node.k().af();
+            Reference reference = node.ReferenceNode.ConfigurationReference;
             string key = this.GetKey(reference);
             if (this.markedSubscriptions.ContainsKey(key))
             {
                 subscriptions = this.markedSubscriptions[key];
-                subscriptions.Add(holder.Payload.i(), holder);
+                subscriptions.Add(holder.Payload.SubscriptionId, holder);
             }
             else
             {
-                subscriptions = new Dictionary<SubscriptionId, CallbackHolder>() {{holder.Payload.i(), holder}};
+                subscriptions = new Dictionary<SubscriptionId, CallbackHolder>() {{holder.Payload.SubscriptionId, holder}};
                 this.markedSubscriptions.Add(key, subscriptions);
             }
 
@@ -619,7 +619,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
     public bool UnsubscribeMarked(IConfigurationReferenceNode node, SubscriptionId subscriptionId)
     {
         bool removed = false;
-        Reference reference = node.af();
+        Reference reference = node.ConfigurationReference;
         Dictionary<SubscriptionId, CallbackHolder> subscriptions = null;
         lock (this.markedSubscriptions)
         {
@@ -652,7 +652,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
         bool isRegistered;
         lock (this.registeredNodes)
         {
-            isRegistered = this.registeredNodes.TryGetValue(registration.Payload.i().h4().a1().am(), out registration);
+            isRegistered = this.registeredNodes.TryGetValue(registration.Payload.Node.View.AccessControlNode.SystemId, out registration);
         }
 
         if (!isRegistered)
@@ -676,7 +676,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
 
         foreach (var subscription in subscriptions)
         {
-            Reference reference = subscription.Value.Payload.k().af();
+            Reference reference = subscription.Value.Payload.ReferenceNode.ConfigurationReference;
             bool isSubscribed;
             lock (this.modifiedSubscriptions)
             {
@@ -705,7 +705,7 @@ public class BulkEditCache : CacheBase, IBulkEditCache, ISubscriptionRegistry, C
 
         foreach (var holder in holders)
         {
-            Reference reference = holder.Payload.k().af();
+            Reference reference = holder.Payload.ReferenceNode.ConfigurationReference;
             bool isSubscribed;
             lock (this.markedSubscriptions)
             {

@@ -5,7 +5,7 @@ using System;
 /// </summary>
 public class CallbackHolder
 {
-    public Action<ISubscribedNode> Handler;
+    public Action<ConfigurationPublishingSetup> Handler;
 
-    public ISubscribedNode Payload;
+    public ConfigurationPublishingSetup Payload;
 }

@@ -5,7 +5,7 @@ using System;
 /// </summary>
 internal class CallbackHolderStatus
 {
-    public Action<IRegisteredNode> Handler;
+    public Action<SubscriptionSpecifier> Handler;
 
-    public IRegisteredNode Payload;
+    public SubscriptionSpecifier Payload;
 }

@@ -121,8 +121,8 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         // ArgumentException first. A node that is not an IConfigurationReferenceNode then throws
         // InvalidCastException synchronously.
         IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
-        CallContext context = internalReadSpecifier.Context;
-        GetCollectionSetSpecifier collectionSetSpesifier = new GetCollectionSetSpecifier(referenceNode.GetIdentifier<ReferenceIdentifier>(), internalReadSpecifier.Context);
+        CallContext context = internalReadSpecifier.CallContext;
+        GetCollectionSetSpecifier collectionSetSpesifier = new GetCollectionSetSpecifier(referenceNode.ConfigurationReference.Identifier, internalReadSpecifier.CallContext);
 
         referenceNode.ConfigurationManager.BeginGetCollectionSet(
             collectionSetSpesifier,
@@ -160,7 +160,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
             {
                 throw new StatusException(
                     noDownloadCollectionSetResult.Status,
-                    $"Bad status attempting to GetCollectionSet for Node {node.Identifier}, with status {noDownloadCollectionSetResult.Status}");
+                    $"Bad status attempting to GetCollectionSet for Node {node.BrowsePath}, with status {noDownloadCollectionSetResult.Status}");
             }
 
             // Only the first collection whose name starts with "no_download_" is examined. Any
@@ -172,12 +172,12 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                 // then through that child's children. Each step turns a bad status into a
                 // StatusException, which the catch below converts into a failed read.
                 GetChildResult getNoDownloadResult =
-                    ConfigurationSynchronousWrapper.GetChildByAttributeKeyword(node, noDownloadReference.Identifier, AttributeKeyword.Dynamic, context);
+                    ConfigurationSynchronousWrapper.GetChildByAttributeKeyword(node, noDownloadReference.Identifier, AttributeKeyword.Members, context);
                 if (!getNoDownloadResult.Status.IsSuccessful)
                 {
                     throw new StatusException(
                         getNoDownloadResult.Status,
-                        $"Bad status attempting to GetChildByAttributeKeyword: {AttributeKeyword.Dynamic} for Node {node.Identifier}, with status {getNoDownloadResult.Status}");
+                        $"Bad status attempting to GetChildByAttributeKeyword: {AttributeKeyword.Members} for Node {node.BrowsePath}, with status {getNoDownloadResult.Status}");
                 }
 
                 GetChildrenResult getChildrenResult = ConfigurationSynchronousWrapper.GetChildren(node, getNoDownloadResult.Child, context);
@@ -185,7 +185,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                 {
                     throw new StatusException(
                         getChildrenResult.Status,
-                        $"Bad status attempting to GetChildren: for Node {node.Identifier}, with status {getChildrenResult.Status}");
+                        $"Bad status attempting to GetChildren: for Node {node.BrowsePath}, with status {getChildrenResult.Status}");
                 }
 
                 foreach (Reference child in getChildrenResult.Children)
@@ -196,7 +196,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                         // child list, not on the current child. It asks whether any child's value
                         // access key matches this node. If the first child is a Variable and no
                         // child matches, the loop still ends with isCanDownloadTrue false.
-                        if (getChildrenResult.Children.Any(reference => reference.Identifier.ValueAccessKeyEquals(node.GetIdentifier<ReferenceIdentifier>())))
+                        if (getChildrenResult.Children.Any(reference => reference.Identifier.ValueAccessKeyEquals(node.ConfigurationReference.Identifier)))
                         {
                             isCanDownloadTrue = true;
                             break;
@@ -207,7 +207,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                         // ValueArray children are searched through their Readonly attribute and
                         // Record children through their Dynamic attribute. A match in either makes
                         // the node count as listed under no-download.
-                        if (TryGetPropertyAuthorityIdentifier(node, context, child, AttributeKeyword.Readonly))
+                        if (TryGetPropertyAuthorityIdentifier(node, context, child, AttributeKeyword.Elements))
                         {
                             isCanDownloadTrue = true;
                             break;
@@ -215,7 +215,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                     }
                     else if (child.DdItem is Record)
                     {
-                        if (TryGetPropertyAuthorityIdentifier(node, context, child, AttributeKeyword.Dynamic))
+                        if (TryGetPropertyAuthorityIdentifier(node, context, child, AttributeKeyword.Members))
                         {
                             isCanDownloadTrue = true;
                             break;
@@ -245,7 +245,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
             readResult.AttributeValue = false;
 
             LogEntry logEntry = new LogEntry("Status exception occured in ReadCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", statusException);
             logger.Log(logEntry);
@@ -258,7 +258,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
             readResult.AttributeValue = false;
 
             LogEntry logEntry = new LogEntry("Unhandled exception occured in ReadCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", exception);
             logger.Log(logEntry);
@@ -273,7 +273,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         // This completes the outer async result exactly once on every path, including both catch
         // paths. EndReadAttributes therefore never waits forever on a failed read. The result list
         // always holds exactly one entry.
-        readCompleteAsyncResult.SetAsCompleted(readResults);
+        readCompleteAsyncResult.SetAsCompleted(readResults, null, false);
     }
 
     /// <summary>
@@ -298,22 +298,22 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
     {
         AsyncResult<StatusEntry> subscribeCompleteAsyncResult = new AsyncResult<StatusEntry>(callback, state);
 
-        ValidateAttributeName(readSpecifier.AttributeName, node);
+        ValidateAttributeName(readSpecifier.GetNodeAttribute(), node);
         IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)node;
         GetCollectionSetSpecifier collectionSetSpecifier = new GetCollectionSetSpecifier(
-            referenceNode.GetIdentifier<ReferenceIdentifier>(),
-            readSpecifier.Context);
-        // This call blocks: Begin is invoked with no callback, and End is called at once on the
+            referenceNode.ConfigurationReference.Identifier,
+            readSpecifier.GetCallContext());
+        // This call blocks: Begin is invoked with an empty callback, and End is called at once on the
         // calling thread. A failing status or a throw here reaches the caller of BeginSubscribe
         // directly instead of going through the returned async result.
-        IAsyncResult getNoDownloadCollectionSetResult = referenceNode.ConfigurationManager.BeginGetCollectionSet(collectionSetSpecifier, null, null);
+        IAsyncResult getNoDownloadCollectionSetResult = referenceNode.ConfigurationManager.BeginGetCollectionSet(collectionSetSpecifier, ar => { }, null);
         GetCollectionSetResult noDownloadCollectionSetResult = ((IConfigurationReferenceNode)node).ConfigurationManager.EndGetCollectionSet(getNoDownloadCollectionSetResult);
 
         if (!noDownloadCollectionSetResult.Status.IsSuccessful)
         {
             throw new StatusException(
                 noDownloadCollectionSetResult.Status,
-                $"Bad status attempting to GetCollectionSet for Node {node.Identifier}, with status {noDownloadCollectionSetResult.Status}");
+                $"Bad status attempting to GetCollectionSet for Node {node.BrowsePath}, with status {noDownloadCollectionSetResult.Status}");
         }
 
         Reference noDownloadReference = noDownloadCollectionSetResult.Collections.FirstOrDefault(IsNoDownloadCollection);
@@ -323,20 +323,20 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         if (noDownloadReference == default(Reference))
         {
             StatusEntry noDownloadCollectionNotFoundResult = new StatusEntry();
-            noDownloadCollectionNotFoundResult.Status = new Status(StatusCodes.CommonStatus.NoData, StatusType.Good, false);
-            subscribeCompleteAsyncResult.SetAsCompleted(noDownloadCollectionNotFoundResult);
+            noDownloadCollectionNotFoundResult.SetStatus(new Status(StatusCodes.CommonStatus.NoData, StatusType.Good, false));
+            subscribeCompleteAsyncResult.SetAsCompleted(noDownloadCollectionNotFoundResult, null, true);
         }
         else
         {
             SubscribeCollectionChangeSpecifier specifier = new SubscribeCollectionChangeSpecifier(
-                readSpecifier.SubscriptionId,
+                readSpecifier.GetSystemId(),
                 noDownloadReference.Identifier,
-                referenceNode.Identifier,
-                AttributeKeyword.Dynamic,
-                readSpecifier.ServiceType,
-                readSpecifier.ApplicationId,
-                readSpecifier.ClientId,
-                readSpecifier.Context);
+                referenceNode.WorkspaceHandle,
+                AttributeKeyword.Members,
+                readSpecifier.GetIndex(),
+                readSpecifier.GetPublishing(),
+                readSpecifier.GetTag(),
+                readSpecifier.GetCallContext());
             referenceNode.ConfigurationManager.BeginSubscribeCollectionChange(
                 specifier,
                 SubscribeCallback,
@@ -374,49 +374,47 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
             var noDownloadSubscribeCollectionResult = node.ConfigurationManager.EndSubscribeCollectionChange(asyncResult);
             if (noDownloadSubscribeCollectionResult.Status.IsSuccessful)
             {
-                IResultItem canDownloadSubscription = new SubscriptionSet()
-                {
-                    SubscriptionIds = new List<SubscriptionId>() { noDownloadSubscribeCollectionResult.SubscriptionId }
-                };
+                var canDownloadSubscription = new SubscriptionSet();
+                canDownloadSubscription.SetSubscriptionIds(new List<SubscriptionId>() { noDownloadSubscribeCollectionResult.SubscriptionId });
 
                 // The subscription specifier is carried in the async state only so that its
                 // Context can be used here. The cast to SubscribeSpecifier assumes that
                 // SubscribeCollectionChangeSpecifier derives from it.
-                IPublishHandler publishHandler = _publishHandlerFactory.Create(typeof(PublishHandler), ((SubscribeSpecifier)state.Item3).Context);
+                var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), ((SubscribeSpecifier)state.Item3).Context);
                 StatusEntry result = new StatusEntry();
                 // The inner collection-change status is wrapped inside a Good status, so that
                 // status stays available to the caller.
-                result.Status = new Status(null, StatusType.Good, noDownloadSubscribeCollectionResult.Status, true);
+                result.SetStatus(new Status(null, StatusType.Good, noDownloadSubscribeCollectionResult.Status, true));
                 OperationState subscribeDetail = new OperationState();
-                subscribeDetail.Subscription = canDownloadSubscription;
-                subscribeDetail.PublishHandler = publishHandler;
+                subscribeDetail.SetResponse(canDownloadSubscription);
+                subscribeDetail.SetRequest(publishHandler);
                 // The publish handler and the single collection-change subscription id travel back
                 // in SubscribeDetail. BeginUnsubscribe later expects exactly this one id.
-                subscribeDetail.ParticipateInBulkSubscribe = false;
-                result.SubscribeDetail = subscribeDetail;
+                subscribeDetail.SetIsComplete(false);
+                result.SetState(subscribeDetail);
                 subscribeResult = result;
             }
             else
             {
-                subscribeResult.Status = noDownloadSubscribeCollectionResult.Status;
+                subscribeResult.SetStatus(noDownloadSubscribeCollectionResult.Status);
             }
         }
         catch (StatusException statusException)
         {
-            subscribeResult.Status = statusException.Status;
+            subscribeResult.SetStatus(statusException.Status);
 
             LogEntry logEntry = new LogEntry("Status exception occured in SubscribeCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", statusException);
             logger.Log(logEntry);
         }
         catch (Exception exception)
         {
-            subscribeResult.Status = new Status(StatusCodes.InformationModelStatus.UnexpectedError, StatusType.Good, false);
+            subscribeResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnexpectedError, StatusType.Good, false));
 
             LogEntry logEntry = new LogEntry("Unhandled exception occured in SubscribeCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", exception);
             logger.Log(logEntry);
@@ -424,7 +422,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         // This completes the subscribe exactly once on every path. A failed End call still yields
         // a result whose Status comes from the exception.
-        subscribeCompleteAsyncResult.SetAsCompleted(subscribeResult);
+        subscribeCompleteAsyncResult.SetAsCompleted(subscribeResult, null, false);
     }
 
     /// <summary>
@@ -453,7 +451,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         AsyncResult<StatusHolder> unsubscribeCompleteAsyncResult = new AsyncResult<StatusHolder>(callback, state);
         
         ValidateAttributeName(attributeName, node);
-        List<SubscriptionId> canDownloadSubscribedPropertyIds = internalSubscribeProperty.Subscription.SubscriptionIds.ToList();
+        List<SubscriptionId> canDownloadSubscribedPropertyIds = internalSubscribeProperty.GetResponse().GetSubscriptionIds().ToList();
         // A CanDownload subscription is created with exactly one id in SubscribeCallback. Any
         // other count is rejected synchronously, before the configuration manager is called, and
         // the returned AsyncResult is never completed.
@@ -492,29 +490,29 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
             var noDownloadChangeUnsubscribeResult = node.ConfigurationManager.EndUnsubscribe(asyncResult);
             if (noDownloadChangeUnsubscribeResult.Status.IsSuccessful)
             {
-                unsubscribeResult.Status = new Status(null, StatusType.Good, noDownloadChangeUnsubscribeResult.Status, true);
+                unsubscribeResult.SetStatus(new Status(null, StatusType.Good, noDownloadChangeUnsubscribeResult.Status, true));
             }
             else
             {
-                unsubscribeResult.Status = noDownloadChangeUnsubscribeResult.Status;
+                unsubscribeResult.SetStatus(noDownloadChangeUnsubscribeResult.Status);
             }
         }
         catch (StatusException statusException)
         {
-            unsubscribeResult.Status = statusException.Status;
+            unsubscribeResult.SetStatus(statusException.Status);
             
             LogEntry logEntry = new LogEntry("Status exception occured in UnsubscribeCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", statusException);
             logger.Log(logEntry);
         }
         catch (Exception exception)
         {
-            unsubscribeResult.Status = new Status(StatusCodes.InformationModelStatus.UnexpectedError, StatusType.Good, false);
+            unsubscribeResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnexpectedError, StatusType.Good, false));
 
             LogEntry logEntry = new LogEntry("Unhandled exception occured in UnsubscribeCallback", new List<string>() { "General", "Information Model" }, null, System.Diagnostics.TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", node.NodeIdentifier);
+            logEntry.ExtendedProperties.Add("NodeId", node.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", "CanDownload");
             logEntry.ExtendedProperties.Add("Exception", exception);
             logger.Log(logEntry);
@@ -522,7 +520,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         // This completes exactly once, whether the inner unsubscribe succeeded, returned a bad
         // status, or threw.
-        unsubscribeCompleteAsyncResult.SetAsCompleted(unsubscribeResult);
+        unsubscribeCompleteAsyncResult.SetAsCompleted(unsubscribeResult, null, false);
     }
 
     /// <summary>
@@ -556,7 +554,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                 }
                 else
                 {
-                    throw new ArgumentException($"Attribute {attributeName} does not exists for the CanDownload attribute provider for node {node.Name}");
+                    throw new ArgumentException($"Attribute {attributeName} does not exists for the CanDownload attribute provider for node {node.BrowseName}");
                 }
         }
     }
@@ -588,7 +586,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
                     continue;
                 }
 
-                if (childSubChild.Identifier.ValueAccessKeyEquals(node.GetIdentifier<ReferenceIdentifier>()))
+                if (childSubChild.Identifier.ValueAccessKeyEquals(node.ConfigurationReference.Identifier))
                 {
                     isPropertyAuthorityIdentifier = true;
                     break;
@@ -599,7 +597,7 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         {
             // A failed expansion throws instead of returning false. This makes the whole read fail
             // rather than silently report the node as downloadable.
-            throw new StatusException(getChildrenResult, $"Bad status finding NoDownload variable - attempting to GetChildren: for Node {node.Identifier}");
+            throw new StatusException(getChildrenResult, $"Bad status finding NoDownload variable - attempting to GetChildren: for Node {node.BrowsePath}");
         }
         return isPropertyAuthorityIdentifier;
     }

@@ -50,13 +50,13 @@ public class DdInformationAttributeProvider : IAttributeProvider
         var asyncResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
         // Reuses the collection when it is already a list and copies it otherwise, so it is
         // enumerated only once.
-        switch (internalReadSpecifier.Attributes)
+        switch (internalReadSpecifier.AttributeNames)
         {
             case IList<string> s:
                 requestedAttributes = s;
                 break;
             default:
-                requestedAttributes = internalReadSpecifier.Attributes.ToList();
+                requestedAttributes = internalReadSpecifier.AttributeNames.ToList();
                 break;
         }
 
@@ -68,12 +68,12 @@ public class DdInformationAttributeProvider : IAttributeProvider
         var requestedAttribute = requestedAttributes.First();
         // Validation happens before the cast and the request, so an invalid name throws from Begin
         // and no callback runs.
-        CheckAttribute(requestedAttribute, internalReadSpecifier.ParentNode);
-        var topologyElementNode = (ITopologyElementNode)internalReadSpecifier.ParentNode;
+        CheckAttribute(requestedAttribute, internalReadSpecifier.Node);
+        var topologyElementNode = (IConfigurationNode)internalReadSpecifier.Node;
         var specifier = new GetHeaderInformationSpecifier(internalReadSpecifier.CallContext);
         // The node, call context and pending result are packed into the async state so the shared
         // callback can recover them.
-        topologyElementNode.GetTopologyService().GetConfigurationService().BeginGetHeaderInformation(specifier, ReadCallback, new Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, internalReadSpecifier.CallContext, asyncResult));
+        topologyElementNode.ConfigurationManager.BeginGetHeaderInformation(specifier, ReadCallback, new Tuple<IConfigurationNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, internalReadSpecifier.CallContext, asyncResult));
         
         return asyncResult;
     }
@@ -93,7 +93,7 @@ public class DdInformationAttributeProvider : IAttributeProvider
         }
         if (attribute != "DdInformation")
         {
-            throw new ArgumentException(string.Format("Attribute {0} does not exists for the DdInformation attribute provider for node {1}", attribute, node.GetName()));
+            throw new ArgumentException(string.Format("Attribute {0} does not exists for the DdInformation attribute provider for node {1}", attribute, node.BrowsePath));
         }
     }
 
@@ -104,7 +104,7 @@ public class DdInformationAttributeProvider : IAttributeProvider
     private void ReadCallback(IAsyncResult asyncResult)
     {
         var attribute = new AttributeReadResult();
-        var state = (Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>)asyncResult.AsyncState;
+        var state = (Tuple<IConfigurationNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>)asyncResult.AsyncState;
         var node = state.Item1;
         var result = state.Item3;
 
@@ -112,17 +112,17 @@ public class DdInformationAttributeProvider : IAttributeProvider
         {
             // Header information is fetched first; a bad status becomes a StatusException so the
             // package path lookup is skipped.
-            GetHeaderInformationResult headerInfoResult = node.GetTopologyService().GetConfigurationService().EndGetHeaderInformation(asyncResult);
+            GetHeaderInformationResult headerInfoResult = node.ConfigurationManager.EndGetHeaderInformation(asyncResult);
             if (!headerInfoResult.Status.IsSuccessful)
                 throw new StatusException(headerInfoResult.Status,
-                    $"Bad status attempting to GetAttribute DdHeaderInformation for Node {node.GetDisplayName()}, with status {headerInfoResult.Status}");
+                    $"Bad status attempting to GetAttribute DdHeaderInformation for Node {node.BrowseName}, with status {headerInfoResult.Status}");
 
             // The short package path is looked up synchronously by the connected device id, only
             // after the header read succeeded.
-            GetDdPathResult getDdPathResult = _packageService.GetShortDdPath(node.GetTopologyService().GetDevice().ConnectedDeviceId);
+            GetDdPathResult getDdPathResult = _packageService.GetShortDdPath(node.AccessControlNode.SystemId);
             if (!getDdPathResult.Status.IsSuccessful)
                 throw new StatusException(getDdPathResult.Status,
-                    $"Bad status attempting to GetAttribute ShortPath for Node {node.GetDisplayName()}, with status {getDdPathResult.Status}");
+                    $"Bad status attempting to GetAttribute ShortPath for Node {node.BrowseName}, with status {getDdPathResult.Status}");
 
 
             var ddInformation = new DdInformation(headerInfoResult.HeaderInfo, getDdPathResult.Path);
@@ -139,7 +139,7 @@ public class DdInformationAttributeProvider : IAttributeProvider
         catch (Exception)
         {
             // Any other exception is reported as NotAvailable, without its details.
-            attribute.Status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotAvailable);
+            attribute.Status = new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.BadNoDataAvailable);
             attribute.AttributeValue = false;
         }
 

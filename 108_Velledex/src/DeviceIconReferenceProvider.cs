@@ -82,9 +82,9 @@ public class DeviceIconReferenceProvider : IReferenceProvider
       }
       else if (iconResult.Status.StatusData is StatusCodes.CommonStatus)
       {
-         // A failed lookup whose status is not a CommonStatus, or is CommonStatus.Good, yields an
-         // empty list; any other CommonStatus is thrown as a StatusException.
-         if ((StatusCodes.CommonStatus)iconResult.Status.StatusData != StatusCodes.CommonStatus.Good)
+         // A failed lookup whose status is not a CommonStatus, or is CommonStatus.NotFound (the
+         // device defines no icon), yields an empty list; any other CommonStatus is thrown as a StatusException.
+         if ((StatusCodes.CommonStatus)iconResult.Status.StatusData != StatusCodes.CommonStatus.NotFound)
          {
             throw new StatusException(iconResult.Status);
          }

@@ -23,13 +23,13 @@ public class DialogItem : IMenuStyleResolver, IMenuStyleNamed
     {
         this.MenuStyles = new List<ImsMenuStyle>()
         {
-            ImsMenuStyle.DetailedVertical,
-            ImsMenuStyle.Classic,
-            ImsMenuStyle.DetailedHorizontal,
+            ImsMenuStyle.Window,
+            ImsMenuStyle.Page,
+            ImsMenuStyle.Group,
             ImsMenuStyle.Dialog,
             ImsMenuStyle.Menu
         };
-        this.CurrentMenuStyle = ImsMenuStyle.DetailedHorizontal;
+        this.CurrentMenuStyle = ImsMenuStyle.Group;
     }
 
     /// <summary>
@@ -68,11 +68,11 @@ public class DialogItem : IMenuStyleResolver, IMenuStyleNamed
             return ImsMenuStyle.Dialog;
         }
 
-        // DetailedVertical is always replaced by Classic, so it never leaves this method even
+        // Window is always replaced by Page, so it never leaves this method even
         // though it is listed as supported.
-        if (menuStyle == ImsMenuStyle.DetailedVertical)
+        if (menuStyle == ImsMenuStyle.Window)
         {
-            menuStyle = ImsMenuStyle.Classic;
+            menuStyle = ImsMenuStyle.Page;
         }
 
         if (menuStyle == ImsMenuStyle.Menu)
@@ -84,15 +84,15 @@ public class DialogItem : IMenuStyleResolver, IMenuStyleNamed
                 containsNonMenuItem = this.ContainsNonMenuItem(menuRef, nodeContext);
             }
 
-            // A Menu that holds any non-menu item is shown as Classic.
+            // A Menu that holds any non-menu item is shown as Page.
             if (containsNonMenuItem)
             {
-                menuStyle = ImsMenuStyle.Classic;
+                menuStyle = ImsMenuStyle.Page;
             }
         }
 
-        // Styles not in the supported list, such as Normal or Default, fall back to
-        // DetailedHorizontal.
+        // Styles not in the supported list, such as Table or NotDefined, fall back to
+        // Group.
         if (!this.MenuStyles.Contains(menuStyle))
         {
             menuStyle = this.CurrentMenuStyle;

@@ -72,7 +72,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         new AttributeSpecifier(AttributeNameEnum.Height),
         new AttributeSpecifier(AttributeNameEnum.Width),
         new AttributeSpecifier(AttributeNameEnum.CycleTime),
-        new AttributeSpecifier(AttributeNameEnum.TypeVariableIndexed)
+        new AttributeSpecifier(AttributeNameEnum.Visibility)
     };
 
     public IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
@@ -104,7 +104,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
 
     private GraphBinding ReadValue(IConfigurationReferenceNode node, CallContext context)
     {
-        var readResponse = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, node.Item, node.WorkspaceHandle, graphReadAttributeSpecifiers, context);
+        var readResponse = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, node.ConfigurationReference, node.WorkspaceHandle, graphReadAttributeSpecifiers, context);
         if (!readResponse.Status.IsSuccessful)
         {
             // A failed bulk read of the graph attributes throws. Failures of individual attributes
@@ -116,11 +116,11 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         // Graph in the GraphBinding so that a change to any of them can be traced back to this
         // value.
         var references = new AttributeReadInfo();
-        var nodeId = this.GetChildAttributeNodeId(AttributeKeyword.XAxis, node.Item, node, context);
+        var nodeId = this.GetChildAttributeNodeId(AttributeKeyword.XAxis, node.ConfigurationReference, node, context);
         // Reading the Y axis fills references with the waveform entries as a side effect, so it
         // runs before the graph-level specifiers are added.
         var yAxisValues = this.ReadGraphYAxis(node, context, ref references, false);
-        var ddItemIdentifier = node.Item.Identifier;
+        var ddItemIdentifier = node.ConfigurationReference.Identifier;
         AddAttributeFilterSpecifier(ddItemIdentifier, ref references);
 
         references.Add(new AttributeRequest(AttributeKeyword.Members, ddItemIdentifier));
@@ -134,9 +134,9 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         var height = ReadProperty<HeightAndWidthEnum>(readResponse, AttributeNameEnum.Height);
         var width = ReadProperty<HeightAndWidthEnum>(readResponse, AttributeNameEnum.Width);
         var cycleTime = ReadProperty<uint>(readResponse, AttributeNameEnum.CycleTime);
-        var typeVariableIndexed = ReadProperty<bool>(readResponse, AttributeNameEnum.TypeVariableIndexed);
+        var typeVariableIndexed = ReadProperty<bool>(readResponse, AttributeNameEnum.Visibility);
 
-        return new GraphBinding(new Graph(nodeId, validity, label, help, height, width, cycleTime, typeVariableIndexed, yAxisValues), references);
+        return new GraphBinding(new Velledex.CCS.InformationModel.Data.UidModels.Graph(nodeId, validity, label, help, height, width, cycleTime, typeVariableIndexed, yAxisValues), references);
     }
 
     private AttributeResult<NodeId> GetChildAttributeNodeId(AttributeKeyword keyword, Reference ddItemReference, IConfigurationNode node, CallContext context)
@@ -158,7 +158,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
                 var attributeAccessEntry = new AttributeAccessEntry(childReference, node.WorkspaceHandle, attributeAccessAsString);
                 // The registration must happen before GetReference, which resolves the reference
                 // through the same access key.
-                uidContext.AddPhysicalReference(node, attributeAccessEntry);
+                uidContext.AddReference(node, attributeAccessEntry);
                 var reference = node.GetReference(attributeAccessAsString, context);
                 return new AttributeResult<NodeId>(reference.Target.NodeId);
             default:
@@ -170,7 +170,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         bool isReadAttributes)
     {
         List<AttributeResult<Waveform>> members;
-        var references = ConfigurationSynchronousWrapper.TryGetChildren(node, context, node.Item, AttributeKeyword.Members, out var resultReferences);
+        var references = ConfigurationSynchronousWrapper.TryGetChildren(node, context, node.ConfigurationReference, AttributeKeyword.Members, out var resultReferences);
         if (!references.IsSuccessful)
         {
             return new AttributeResult<IEnumerable<AttributeResult<Waveform>>>(references);
@@ -220,7 +220,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     private AttributeResult<Waveform> ReadWaveform(AttributeResult<bool> validity, Reference resultMemberReference, IConfigurationReferenceNode node,
         CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers)
     {
-        // Every attribute read below must appear in waveFormAttributeSpecifiers. KeyPoints is
+        // Every attribute read below must appear in waveFormAttributeSpecifiers. ItemId is
         // requested there but has no filter entry in AddWaveformAttributeFilterSpecifier.
         var response = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, resultMemberReference, node.WorkspaceHandle, waveFormAttributeSpecifiers, context);
         if (!response.Status.IsSuccessful)
@@ -231,16 +231,16 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         AddWaveformAttributeFilterSpecifier(resultMemberReference, ref addReferenceFilterSpecifiers);
         var label = ReadProperty<string>(response, AttributeNameEnum.Label);
         var help = ReadProperty<string>(response, AttributeNameEnum.Help);
-        var protectedWaveform = ReadProperty<bool>(response, AttributeNameEnum.Protected);
+        var protectedWaveform = ReadProperty<bool>(response, AttributeNameEnum.Emphasis);
         var lineType = ReadProperty<LineTypeEnum>(response, AttributeNameEnum.LineType);
-        var type = ReadProperty<WaveFormTypeEnum>(response, AttributeNameEnum.WaveformType);
-        var emphasis = ReadProperty<uint>(response, AttributeNameEnum.Emphasis);
-        var lineColor = ReadProperty<uint>(response, AttributeNameEnum.Line);
+        var type = ReadProperty<WaveFormTypeEnum>(response, AttributeNameEnum.WaveFormType);
+        var emphasis = ReadProperty<uint>(response, AttributeNameEnum.NumberOfPoints);
+        var lineColor = ReadProperty<uint>(response, AttributeNameEnum.LineColor);
         var handling = ReadProperty<AttributeHandlingEnum>(response, AttributeNameEnum.Handling);
-        var keyPt = ReadProperty<uint>(response, AttributeNameEnum.KeyPoints);
-        var type_Var_indexed = ReadProperty<bool>(response, AttributeNameEnum.TypeVariableIndexed);
-        var xValues = ReadProperty<object>(response, AttributeNameEnum.XValues);
-        var yValues = ReadProperty<object>(response, AttributeNameEnum.YValues);
+        var keyPt = ReadProperty<uint>(response, AttributeNameEnum.ItemId);
+        var type_Var_indexed = ReadProperty<bool>(response, AttributeNameEnum.Visibility);
+        var xValues = ReadProperty<object>(response, AttributeNameEnum.XIncrement);
+        var yValues = ReadProperty<object>(response, AttributeNameEnum.XInitial);
 
         var enumListTag = GetEmumListMemberReferenceName(resultMemberReference);
         var enumListDescription = GetEmumListMemberReferenceDescription(resultMemberReference);
@@ -260,12 +260,12 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
-        var refreshActions = this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.Refresh, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        var initActions = this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.Init, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        var exitActions = this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.Exit, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
+        var refreshActions = this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
+        var initActions = this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
+        var exitActions = this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
         var waveForm = new Waveform(validity, label, help, handling, protectedWaveform, lineType, type, lineColor, emphasis, keyPt,
             yValues, xValues, enumListTag, enumListHelp, enumListDescription, type_Var_indexed, yAxis, xValuePoints,
-            yValuePoints, keyPointsXValues, keyPointsYValues, refreshActions, initActions, exitActions);
+            yValuePoints, keyPointsXValues, keyPointsYValues, initActions, refreshActions, exitActions);
 
         return new AttributeResult<Waveform>(waveForm);
     }
@@ -281,8 +281,8 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             return new AttributeResult<IEnumerable<AttributeResult<IXyValue>>>(new Status(CommonStatus.NotSupported, StatusType.Success, false));
         }
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.XValues, waveformReference.Identifier));
-        return this.GetWaveformChildWaveformPoints(AttributeKeyword.XValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
+        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.DataPointsXValues, waveformReference.Identifier));
+        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsXValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
     }
 
     private AttributeResult<IEnumerable<AttributeResult<IXyValue>>> ReadWaveformYValues(Reference waveformReference, IConfigurationReferenceNode node,
@@ -294,8 +294,8 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             return new AttributeResult<IEnumerable<AttributeResult<IXyValue>>>(new Status(CommonStatus.NotSupported, StatusType.Success, false));
         }
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.YValues, waveformReference.Identifier));
-        return this.GetWaveformChildWaveformPoints(AttributeKeyword.YValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
+        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.DataPointsYValues, waveformReference.Identifier));
+        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsYValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
     }
 
     private AttributeResult<IEnumerable<AttributeResult<IXyValue>>> GetWaveformChildWaveformPoints(AttributeKeyword keyword, Reference waveformReference,
@@ -368,7 +368,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
                     // first, or GetReference has nothing to resolve.
                     var attributeAccessAsString = ((IDdAttributeAccessIdentifier) resultChildReference.Identifier).GetAttributeAccessKeyAsString();
                     var accessKeyItem = new AccessKeyItem(attributeAccessAsString, resultChildReference, actionTypeEnum);
-                    uidContext.AddPhysicalReference(node, accessKeyItem);
+                    uidContext.AddReference(node, accessKeyItem);
                     var actionReference = node.GetReference(attributeAccessAsString, context);
                     values.Add(new AttributeResult<NodeId>(actionReference.Target.NodeId));
                 }
@@ -395,7 +395,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         // Type read returns that status and no reference is inserted.
         var variableType = (VariableTypeEnum) attribute.Value;
         var result = VariableReferenceProviderUtility.TryBuildVariableReference(variableReference,
-            node.ConfigurationManager, node.MenuItem, node.WorkspaceHandle,
+            node.ConfigurationManager, node.AccessControlNode, node.WorkspaceHandle,
             variableIdentifier, false, false, false, typeof(HasComponentPrivate), variableType, out var referenceInfo);
         // Registration with the uid context comes before InsertReference, matching the order used
         // for axes and actions.
@@ -403,7 +403,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             case true:
                 var physicalReference = new MemberReferenceItem(variableIdentifier, variableReference, node.WorkspaceHandle);
-                uidContext.AddPhysicalReference(node, physicalReference);
+                uidContext.AddReference(node, physicalReference);
                 var variableRefNodeId = node.InsertReference(referenceInfo).Target.NodeId;
                 var variableResult =
                     new Velledex.CCS.InformationModel.Data.UidModels.Variable(variableRefNodeId, variableType);
@@ -502,22 +502,22 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         references.Add(new AttributeFailure(AttributeNameEnum.Height, ddItemIdentifier));
         references.Add(new AttributeFailure(AttributeNameEnum.Width, ddItemIdentifier));
         references.Add(new AttributeFailure(AttributeNameEnum.CycleTime, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.TypeVariableIndexed, ddItemIdentifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.Visibility, ddItemIdentifier));
     }
 
     private static void AddWaveformAttributeFilterSpecifier(Reference reference, ref AttributeReadInfo references)
     {
         references.Add(new AttributeFailure(AttributeNameEnum.Label, reference.Identifier));
         references.Add(new AttributeFailure(AttributeNameEnum.Help, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Protected, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.LineType, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.WaveformType, reference.Identifier));
         references.Add(new AttributeFailure(AttributeNameEnum.Emphasis, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Line, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.LineType, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.WaveFormType, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.NumberOfPoints, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.LineColor, reference.Identifier));
         references.Add(new AttributeFailure(AttributeNameEnum.Handling, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.TypeVariableIndexed, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.XValues, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.YValues, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.Visibility, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.XIncrement, reference.Identifier));
+        references.Add(new AttributeFailure(AttributeNameEnum.XInitial, reference.Identifier));
     }
 
     /// <summary>
@@ -528,14 +528,14 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     private void AddWaveformReferenceSpecifiers(Reference waveformReference, IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers)
     {
         var response = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, waveformReference, node.WorkspaceHandle,
-            new List<AttributeSpecifier> {new AttributeSpecifier(AttributeNameEnum.WaveformType)}, context);
+            new List<AttributeSpecifier> {new AttributeSpecifier(AttributeNameEnum.WaveFormType)}, context);
         // Here a failed type read throws, and BeginSubscribe turns this into a completed
         // CheckLogs result.
         if (!response.Status.IsSuccessful)
         {
             throw new StatusException(response.Status);
         }
-        var waveformType = ReadProperty<WaveFormTypeEnum>(response, AttributeNameEnum.WaveformType);
+        var waveformType = ReadProperty<WaveFormTypeEnum>(response, AttributeNameEnum.WaveFormType);
         AddWaveformAttributeFilterSpecifier(waveformReference, ref addReferenceFilterSpecifiers);
         var waveformidentifier = waveformReference.Identifier;
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.YAxis, waveformidentifier));
@@ -548,9 +548,9 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
         addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
-        this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.Refresh, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.Init, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.Exit, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
+        this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
+        this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
+        this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
     }
 
     /// <summary>
@@ -571,12 +571,12 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         AsyncResult<StatusEntry> asyncResult;
         try
         {
-            AttributeProviderHandler.CheckAttributeExists(request.AttributeName, instance, readableAttributes);
+            AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), instance, readableAttributes);
             var node = (IConfigurationReferenceNode) instance;
-            var ddItemIdentifier = node.Item.Identifier;
+            var ddItemIdentifier = node.ConfigurationReference.Identifier;
             var references = new AttributeReadInfo();
 
-            ReadGraphYAxis(node, request.CallContext, ref references, true);
+            ReadGraphYAxis(node, request.GetCallContext(), ref references, true);
 
             AddAttributeFilterSpecifier(ddItemIdentifier, ref references);
 
@@ -616,7 +616,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState request, CallContext context, AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, readableAttributes);
-        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) node).ConfigurationManager, request.Subscription.Handles, context);
+        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) node).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), context);
         var writeResult = new StatusHolder();
         writeResult.SetStatus(status);
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
@@ -637,16 +637,16 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     {
         new AttributeSpecifier(AttributeNameEnum.Label),
         new AttributeSpecifier(AttributeNameEnum.Help),
-        new AttributeSpecifier(AttributeNameEnum.Protected),
-        new AttributeSpecifier(AttributeNameEnum.LineType),
-        new AttributeSpecifier(AttributeNameEnum.WaveformType),
         new AttributeSpecifier(AttributeNameEnum.Emphasis),
-        new AttributeSpecifier(AttributeNameEnum.Line),
+        new AttributeSpecifier(AttributeNameEnum.LineType),
+        new AttributeSpecifier(AttributeNameEnum.WaveFormType),
+        new AttributeSpecifier(AttributeNameEnum.NumberOfPoints),
+        new AttributeSpecifier(AttributeNameEnum.LineColor),
         new AttributeSpecifier(AttributeNameEnum.Handling),
-        new AttributeSpecifier(AttributeNameEnum.XValues),
-        new AttributeSpecifier(AttributeNameEnum.YValues),
-        new AttributeSpecifier(AttributeNameEnum.KeyPoints),
-        new AttributeSpecifier(AttributeNameEnum.TypeVariableIndexed)
+        new AttributeSpecifier(AttributeNameEnum.XIncrement),
+        new AttributeSpecifier(AttributeNameEnum.XInitial),
+        new AttributeSpecifier(AttributeNameEnum.ItemId),
+        new AttributeSpecifier(AttributeNameEnum.Visibility)
     };
 
 }

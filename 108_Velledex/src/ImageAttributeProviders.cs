@@ -29,19 +29,19 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
     }
 
     /// <summary>
-    /// Serves only Handling. When the name reference targets a node, or the node is in
-    /// compatibility mode, the answer is AlwaysShow without consulting the configuration; otherwise
-    /// the base provider reads it.
+    /// Serves only Handling. When the name reference asks for review, or the node is under review,
+    /// the answer is Show without consulting the configuration; otherwise the base provider reads
+    /// it.
     /// </summary>
     public override IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
     {
         // if we're in compatibility mode or the node has a reference target on the name attribute,
         // be backwards compatible and always return appearance_always in handling
-        AssertAllAttributeIdentifiersResolved(internalReadSpecifier.ReadIdentifiers, internalReadSpecifier.TargetNode);
+        AssertAllAttributeIdentifiersResolved(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node);
         // Both casts throw InvalidCastException if the target node is not a configuration node
         // handle that is also a reference node.
-        var node = (ConfigurationNodeHandle)internalReadSpecifier.TargetNode;
-        if (TargetNamePropertyHasReference(((IConfigurationReferenceNode)internalReadSpecifier.TargetNode).Name, node))
+        var node = (ConfigurationNodeHandle)internalReadSpecifier.Node;
+        if (TargetNamePropertyHasReference(((IConfigurationReferenceNode)internalReadSpecifier.Node).ConfigurationReference, node))
         {
             var results = new List<AttributeReadResult>
             {
@@ -49,7 +49,7 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
                 {
                     Status = new Status(null, StatusType.None, true),
                     AttributeName = nameof(AttributeNameEnum.Handling),
-                    AttributeValue = AttributeHandlingEnum.AlwaysShow
+                    AttributeValue = AttributeHandlingEnum.Show
                 }
             };
             IEnumerable<AttributeReadResult> res = results;
@@ -63,20 +63,20 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
     }
 
     /// <summary>
-    /// True when the reference is an ItemReference with the Target flag, or when the node is in
-    /// compatibility mode; any other reference kind, including null, falls through to the
-    /// compatibility check.
+    /// True when the reference is an ItemReference with the review qualifier, or when the node is
+    /// under review; any other reference kind, including null, falls through to the node's review
+    /// flag.
     /// </summary>
     private static bool TargetNamePropertyHasReference(Reference reference, ConfigurationNodeHandle node)
     {
         if (reference is ItemReference itemReference)
         {
-            if (itemReference.Qualifier.HasFlag(ItemQualifierEnum.Target))
+            if (itemReference.Qualifier.HasFlag(ItemQualifierEnum.ReviewItem))
             {
                 return true;
             }
         }
-        if (node.ImsCompatibility)
+        if (node.IsUnderReview)
         {
             return true;
         }
@@ -95,7 +95,7 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
             throw new ArgumentException("Invalid attributes count. This provider supports only Handling.");
         }
         var attribute = attributes.Single();
-        ValidateAttributeName(attribute, targetNode);
+        PrepareUnsubscribe(attribute, targetNode);
     }
 }
 
@@ -151,14 +151,14 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     {
         // Runs before the try, so an unknown attribute name or a node that is not an IImageNode
         // throws to the caller rather than becoming a failed result.
-        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.ReadIdentifiers, internalReadSpecifier.TargetNode, SubscribedNames);
+        AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node, SubscribedNames);
         var results = new List<AttributeReadResult>();
-        var node = (IImageNode)internalReadSpecifier.TargetNode;
+        var node = (IImageNode)internalReadSpecifier.Node;
         // Single throws unless exactly one identifier is requested.
-        var attributeResult = new AttributeReadResult { AttributeName = internalReadSpecifier.ReadIdentifiers.Single() };
+        var attributeResult = new AttributeReadResult { AttributeName = internalReadSpecifier.AttributeNames.Single() };
         try
         {
-            var hasLink = GetHasLinkValue(internalReadSpecifier.Context, node);
+            var hasLink = GetHasLinkValue(internalReadSpecifier.CallContext, node);
             attributeResult.Status = new Status(null, StatusType.None, true);
             attributeResult.AttributeValue = hasLink;
         }
@@ -193,7 +193,7 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     /// </summary>
     private static AttributeValueBox GetHasLinkValue(CallContext context, IConfigurationReferenceNode node)
     {
-        var checkStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)node, context, node.Name, AttributeKeyword.LinkAttribute, out IEnumerable<Reference> links);
+        var checkStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)node, context, node.ConfigurationReference, AttributeKeyword.Link, out IEnumerable<Reference> links);
         bool hasLink = false;
         var readInfo = new AttributeReadInfo();
         Reference link;
@@ -203,18 +203,18 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
             // read error in both callers.
             link = links.SingleOrDefault();
             hasLink = link != null;
-            readInfo.Add(new AttributeRequest(AttributeKeyword.LinkAttribute, node.Name.Identifier));
+            readInfo.Add(new AttributeRequest(AttributeKeyword.Link, node.ConfigurationReference.Identifier));
         }
         else
         {
             // Failing to list the children is reported as a StatusException so that callers can
             // keep its status as the inner status.
-            throw new StatusException(checkStatus, $"Unable to GetChildren for Image with Link Attribute Keyword {node.Name.Identifier}");
+            throw new StatusException(checkStatus, $"Unable to GetChildren for Image with Link Attribute Keyword {node.ConfigurationReference.Identifier}");
         }
         if (hasLink)
         {
             var hasLinkResult = ConfigurationSynchronousWrapper.GetAttributes(((IConfigurationNode)node).ConfigurationManager, link,
-                ((IConfigurationNode)node).Workspace, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) }, context);
+                ((IConfigurationNode)node).WorkspaceHandle, new List<AttributeSpecifier> { new AttributeSpecifier(AttributeNameEnum.Validity) }, context);
             if (hasLinkResult.Status.IsSuccessful)
             {
                 // Validity of the link is recorded as a dependency whenever the Validity request
@@ -241,16 +241,16 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     public IAsyncResult BeginSubscribe(INode coreNode, NodeConfiguration request, AsyncCallback callback, object state)
     {
         AsyncResult<StatusEntry> result;
-        AttributeProviderHandler.VisitAttributeNames(request.AttributeNames, coreNode, SubscribedNames);
+        AttributeProviderHandler.VisitAttributeNames(new[] { request.GetNodeAttribute() }, coreNode, SubscribedNames);
         var node = (IImageNode)coreNode;
         try
         {
-            var hasLink = GetHasLinkValue(request.CallContext, node);
+            var hasLink = GetHasLinkValue(request.GetCallContext(), node);
 
             // Subscribes using the dependencies found by the lookup, so a change to the link
             // children or to the link's Validity triggers a new publish.
             result = AttributeProviderHandler.BeginReadAttribute(request, hasLink.ReadInfo,
-                ((IConfigurationNode)node).Workspace, ((IConfigurationNode)node).ConfigurationManager,
+                ((IConfigurationNode)node).WorkspaceHandle, ((IConfigurationNode)node).ConfigurationManager,
                 _publishHandlerFactory, callback, state);
         }
         catch (Exception e)
@@ -292,10 +292,10 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
         var node = (IImageNode)coreNode;
         // Only the items listed in the written value are unsubscribed; the write stores no HasLink
         // value.
-        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, value.Value.Items, context);
+        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, value.GetResponse().GetSubscriptionIds(), context);
 
         StatusHolder mimResults = new StatusHolder();
-        mimResults.Set(status);
+        mimResults.SetStatus(status);
         var completedResult = new AsyncResult<StatusHolder>(callback, state);
         completedResult.SetAsCompleted(mimResults, null, true);
         return completedResult;

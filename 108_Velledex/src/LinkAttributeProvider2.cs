@@ -99,7 +99,7 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
                 {
                     AttributeName = "Value",
                     AttributeValue = null,
-                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, sex.Status),
+                    Status = new Status(StatusCodes.InformationModelStatus.EmuGenerationError, StatusType.Bad, sex.Status, false),
                 });
 
             LogEntry le = new LogEntry("Status exception occurred while reading link attribute.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -146,7 +146,7 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
     {
         AsyncResult<StatusEntry> asyncResult;
 
-        AttributeProviderHandler.CheckAttributeExists(request.AttributeName, node, this.SubscribedNames);
+        AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), node, this.SubscribedNames);
 
         // This cast is outside the try, so a node that is not a ConfigNodeAdapter throws to the
         // caller.
@@ -155,7 +155,7 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         try
         {
             // generate the menu
-            AttributeValueBox menuElement = this.GenerateMenu(new NodeContext(configNode, request.CallContext, request.Protocol));
+            AttributeValueBox menuElement = this.GenerateMenu(new NodeContext(configNode, request.GetCallContext(), request.GetProtocol()));
             // On success, completion depends on BeginReadAttribute, which is given the ReadInfo
             // that the menu writer filled in.
             asyncResult = AttributeProviderHandler.BeginReadAttribute(
@@ -170,7 +170,7 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         catch (StatusException sex)
         {
             StatusEntry result = AttributeProviderHandler.CreateReadResult(
-                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status));
+                new Status(default(StatusCodes.InformationModelStatus), StatusType.Bad, sex.Status, false));
             asyncResult = new AsyncResult<StatusEntry>(callback, state);
             asyncResult.SetAsCompleted(result, null, true);
 
@@ -206,12 +206,10 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
 
         ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
         // A write does not set a value. It unsubscribes every ID carried in the written value.
-        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.Value.SubscriptionIds, callContext);
+        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), callContext);
 
-        StatusHolder writeResult = new StatusHolder
-        {
-            Status = status
-        };
+        StatusHolder writeResult = new StatusHolder();
+        writeResult.SetStatus(status);
 
         AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
         asyncResult.SetAsCompleted(writeResult, null, true);
@@ -235,21 +233,21 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
     private AttributeValueBox GenerateMenu(NodeContext nodeContext)
     {
         AttributeReadInfo info = new AttributeReadInfo();
-        IConfigurationReferenceNode configRefNode = nodeContext.UidNode();
+        IConfigurationReferenceNode configRefNode = nodeContext.UidNode;
         XElement root = UidLayoutFactory.CreateRoot();
         XElement parent = new XElement("UidRequest");
         root.Add(parent);
 
         // The writer must also implement IUiElementUpdater, or the cast throws; callers turn that
         // into a Bad status.
-        IUiElementUpdater menuChoice = (IUiElementUpdater)this.menuStyleWriterFactory.GetMenuStyleWriter(ImsMenuStyle.JSON);
+        IUiElementUpdater menuChoice = (IUiElementUpdater)this.menuStyleWriterFactory.GetMenuStyleWriter(ImsMenuStyle.Dialog);
         // info is passed by ref so the writer can fill the read info that later drives the
         // subscription.
         menuChoice.UpdateUiElement(
             root,
             parent,
-            configRefNode.Reference,
-            new NodeContext((ConfigNodeAdapter)configRefNode, nodeContext.CallContext(), nodeContext.Protocol()),
+            configRefNode.ConfigurationReference,
+            new NodeContext((ConfigNodeAdapter)configRefNode, nodeContext.CallContext, nodeContext.Protocol),
             ref info);
 
         // First() cannot fail here because "UidRequest" was just added. root.Add copies children
@@ -262,7 +260,7 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
         AttributeValueBox menuElement = new AttributeValueBox(root, info);
 
         // The builder works on the UID node, matching the reference the menu was generated from.
-        this.UiElementBuilder.BuildUiElement(nodeContext.UidNode(), menuElement.Element, nodeContext.CallContext());
+        this.UiElementBuilder.BuildUiElement(nodeContext.UidNode, (XElement)menuElement.Value, nodeContext.CallContext);
 
         return menuElement;
     }

@@ -10,19 +10,19 @@ public class LinkMenuStyleResolver : IMenuStyleResolver, IMenuStyleNamed
 {
     public ImsMenuStyle MenuStyle { get; private set; }
 
-    public string GetName
+    public string GetName()
     {
-        get { return "Link"; }
+        return "Link";
     }
 
-    public IMenuStyleResolver GetResolverProvider
+    public IMenuStyleResolver GetResolverProvider()
     {
-        get { return this; }
+        return this;
     }
 
     public LinkMenuStyleResolver()
     {
-        MenuStyle = ImsMenuStyle.Unspecified;
+        MenuStyle = ImsMenuStyle.Window;
     }
 
     public ImsMenuStyle ResolveMenuStyle(XElement element, ImsMenuStyle menuStyle, Reference item, NodeContext context)
@@ -31,9 +31,9 @@ public class LinkMenuStyleResolver : IMenuStyleResolver, IMenuStyleNamed
         {
             return ImsMenuStyle.Table;
         }
-        // An Unspecified incoming style passes through unchanged; any other style becomes this
-        // resolver's MenuStyle, which is Unspecified as built.
-        if (menuStyle == ImsMenuStyle.Unspecified)
+        // A Window incoming style passes through unchanged; any other style becomes this
+        // resolver's MenuStyle, which is Window as built.
+        if (menuStyle == ImsMenuStyle.Window)
         {
             return menuStyle;
         }

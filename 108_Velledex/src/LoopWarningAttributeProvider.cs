@@ -71,7 +71,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         // Materialising the attributes once avoids enumerating a lazy sequence twice. Exactly one
         // attribute is accepted; zero or several throw before any configuration call is made.
-        var requestedAttributes = internalReadSpecifier.Attributes as IList<string> ?? internalReadSpecifier.Attributes.ToList();
+        var requestedAttributes = internalReadSpecifier.AttributeNames as IList<string> ?? internalReadSpecifier.AttributeNames.ToList();
         if (requestedAttributes.Count() != 1)
         {
             throw new ArgumentException("Invalid attribute count requested.  This provider only supports one attribute i.e. IsLoopWarningVariable");
@@ -80,18 +80,18 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         ValidateAttribute(requestedAttributes.First(), internalReadSpecifier.Node);
 
         var referenceNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
-        var context = internalReadSpecifier.Context;
+        var context = internalReadSpecifier.CallContext;
 
         // 1. Get the loop warning variables reference array.
         var getReferenceSpecifier = new GetReferenceArrayByNameSpecifier(
-            referenceNode.FullIdentifier.Identifier,
-            referenceNode.BlockTag,
+            referenceNode.ConfigurationManager.Identifier,
+            referenceNode.WorkspaceHandle,
             LoopWarningVariablesReferenceArrayName,
-            internalReadSpecifier.Context);
+            internalReadSpecifier.CallContext);
 
         // The tuple order (node, context, result) must match the cast in ReadCallback. A change on
         // one side alone makes the callback's cast throw.
-        referenceNode.FullIdentifier.BeginGetReferenceArrayByName(
+        referenceNode.ConfigurationManager.BeginGetReferenceArrayByName(
             getReferenceSpecifier,
             new AsyncCallback(this.ReadCallback),
             new Tuple<IConfigurationReferenceNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(
@@ -127,7 +127,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         try
         {
-            var refArrayResult = configurationReferenceNode.FullIdentifier.EndGetReferenceArrayByName(asyncResult);
+            var refArrayResult = configurationReferenceNode.ConfigurationManager.EndGetReferenceArrayByName(asyncResult);
 
             if (!refArrayResult.Status.IsSuccessful)
             {
@@ -143,14 +143,14 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
                 getChildResult = ConfigurationSynchronousWrapper.GetChildByAttributeKeyword(
                     configurationReferenceNode,
                     refArrayResult.ReferenceArray.Identifier,
-                    AttributeKeyword.SOURCE_VARIABLE_ID,
+                    AttributeKeyword.Elements,
                     context);
 
                 if (!getChildResult.Status.IsSuccessful)
                 {
                     // Thrown so the StatusException handler reports the failing status with
                     // AttributeValue false.
-                    throw new StatusException(getChildResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: {AttributeKeyword.SOURCE_VARIABLE_ID} for Node {configurationReferenceNode.BrowsePath}, with status {getChildResult.Status}");
+                    throw new StatusException(getChildResult.Status, $"Bad status attempting to GetChildByAttributeKeyword: {AttributeKeyword.Elements} for Node {configurationReferenceNode.BrowsePath}, with status {getChildResult.Status}");
                 }
                 var childId = getChildResult.Child;
 
@@ -167,7 +167,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
                 // The node counts as a loop warning variable only when one of the children under
                 // the SOURCE_VARIABLE_ID child matches this node's own reference identifier by
                 // value access key. An empty child list therefore yields false with a good status.
-                var hasChildren = getchildren.Children.Any(x => x.Identifier.ValueAccessKeyEquals(configurationReferenceNode.ReferenceSpecifier.Identifier));
+                var hasChildren = getchildren.Children.Any(x => x.Identifier.ValueAccessKeyEquals(configurationReferenceNode.ConfigurationReference.Identifier));
 
                 retVal.Status = new Status(null, StatusType.Good, true);
                 retVal.AttributeValue = hasChildren;
@@ -214,7 +214,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         // Every path through the try and catch blocks reaches this line, so the caller's
         // AsyncResult completes exactly once. Exceptions from the lookups reach the caller as a
         // status on the result rather than as a throw.
-        callerCallback.SetAsCompleted(attributeReadResults);
+        callerCallback.SetAsCompleted(attributeReadResults, null, false);
     }
 
     /// <inheritdoc/>
@@ -240,12 +240,12 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
             var commonStatus = (CommonStatus)innerStatus.StatusData;
             if (commonStatus != CommonStatus.Good)
             {
-                throw new StatusException(innerStatus, $"Fail to read value of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {node.Name}, having browse path{node.BrowsePath}");
+                throw new StatusException(innerStatus, $"Fail to read value of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {node.BrowseName}, having browse path{node.BrowsePath}");
             }
         }
         else
         {
-            throw new StatusException(innerStatus, $"Fail to read value of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {node.Name}, having browse path{node.BrowsePath}");
+            throw new StatusException(innerStatus, $"Fail to read value of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {node.BrowseName}, having browse path{node.BrowsePath}");
         }
 
         retVal.Status = status;
@@ -272,7 +272,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         if (attributeName != IsLoopWarningVariableAttributeName)
         {
             throw new ArgumentException(
-                $"Attribute {attributeName} does not exists for the IsLoopWarningVariable attribute provider for node {node.Name}");
+                $"Attribute {attributeName} does not exists for the IsLoopWarningVariable attribute provider for node {node.BrowseName}");
         }
     }
 
@@ -285,23 +285,23 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
     {
         var retVal = new AsyncResult<StatusEntry>(callback, state);
 
-        ValidateAttribute(subscribeRequest.AttributeName, node);
+        ValidateAttribute(subscribeRequest.GetNodeAttribute(), node);
 
         var referenceNode = (IConfigurationReferenceNode)node;
 
         var getReferenceSpecifier = new GetReferenceArrayByNameSpecifier(
-            referenceNode.FullIdentifier.Identifier,
-            referenceNode.BlockTag,
+            referenceNode.ConfigurationManager.Identifier,
+            referenceNode.WorkspaceHandle,
             LoopWarningVariablesReferenceArrayName,
-            subscribeRequest.Context);
+            subscribeRequest.GetCallContext());
 
         // The empty callback and the immediate End call make this lookup blocking. BeginSubscribe
         // therefore waits for the reference array before it starts the subscription.
-        var getReferenceAsyncResult = referenceNode.FullIdentifier.BeginGetReferenceArrayByName(
+        var getReferenceAsyncResult = referenceNode.ConfigurationManager.BeginGetReferenceArrayByName(
             getReferenceSpecifier,
             ar => { },
             null);
-        var refArrayResult = referenceNode.FullIdentifier.EndGetReferenceArrayByName(getReferenceAsyncResult);
+        var refArrayResult = referenceNode.ConfigurationManager.EndGetReferenceArrayByName(getReferenceAsyncResult);
         var refArrayStatus = refArrayResult.Status;
 
         if (!refArrayStatus.IsSuccessful)
@@ -311,28 +311,26 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
             // Every other failure throws to the caller of BeginSubscribe.
             if (!(refArrayStatus.StatusData is CommonStatus) || (CommonStatus)refArrayStatus.StatusData != CommonStatus.Good)
             {
-                throw new StatusException(refArrayResult.Status, $"Fail to read IsLoopWarningVariable of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {referenceNode.Name}, having browse path{referenceNode.BrowsePath}");
+                throw new StatusException(refArrayResult.Status, $"Fail to read IsLoopWarningVariable of Attribute {IsLoopWarningVariableAttributeName} from configuration manager for node {referenceNode.BrowseName}, having browse path{referenceNode.BrowsePath}");
             }
 
-            var notFoundResult = new StatusEntry
-            {
-                Status = new Status(CommonStatus.NotFound, StatusType.Good, false)
-            };
-            retVal.SetAsCompleted(notFoundResult);
+            var notFoundResult = new StatusEntry();
+            notFoundResult.SetStatus(new Status(CommonStatus.NotFound, StatusType.Good, false));
+            retVal.SetAsCompleted(notFoundResult, null, true);
             return retVal;
         }
 
         var subscribeSpecifier = new SubscribeCollectionChangeSpecifier(
-            subscribeRequest.Identifier,
+            subscribeRequest.GetSystemId(),
             refArrayResult.ReferenceArray.Identifier,
-            referenceNode.BlockTag,
-            AttributeKeyword.SOURCE_VARIABLE_ID,
-            subscribeRequest.Rate,
-            subscribeRequest.PublishHandle,
-            subscribeRequest.PublishContext,
-            subscribeRequest.Context);
+            referenceNode.WorkspaceHandle,
+            AttributeKeyword.Elements,
+            subscribeRequest.GetIndex(),
+            subscribeRequest.GetPublishing(),
+            subscribeRequest.GetTag(),
+            subscribeRequest.GetCallContext());
 
-        referenceNode.FullIdentifier.BeginSubscribeCollectionChange(
+        referenceNode.ConfigurationManager.BeginSubscribeCollectionChange(
             subscribeSpecifier,
             new AsyncCallback(this.SubscribeCallback),
             new Tuple<IConfigurationReferenceNode, AsyncResult<StatusEntry>, SubscribeCollectionChangeSpecifier>(
@@ -355,42 +353,37 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         try
         {
-            var subscribeResult = configurationReferenceNode.FullIdentifier.EndSubscribeCollectionChange(asyncResult);
+            var subscribeResult = configurationReferenceNode.ConfigurationManager.EndSubscribeCollectionChange(asyncResult);
 
             if (subscribeResult.Status.IsSuccessful)
             {
                 // The single subscription id is wrapped in a list. BeginUnsubscribe expects
                 // exactly one id in this list when the subscription is later removed.
-                IResultItem subscriptionIds = new SubscriptionSet
-                {
-                    SubscriptionIds = new List<SubscriptionId>() { subscribeResult.SubscriptionId }
-                };
+                var subscriptionIds = new SubscriptionSet();
+                subscriptionIds.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
                 // The publish handler uses the context from the original subscribe request, taken
                 // from the carried specifier.
-                var publishHandler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishHandler), internalCallbackState.Item3.Context);
+                var publishHandler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), internalCallbackState.Item3.Context);
 
-                retVal = new StatusEntry
-                {
-                    Status = new Status(null, StatusType.Good, subscribeResult.Status, true),
-                    OperationState = new OperationState
-                    {
-                        ResultItem = subscriptionIds,
-                        PublishHandler = publishHandler,
-                        IsShared = false
-                    }
-                };
+                retVal = new StatusEntry();
+                retVal.SetStatus(new Status(null, StatusType.Good, subscribeResult.Status, true));
+                var operationState = new OperationState();
+                operationState.SetResponse(subscriptionIds);
+                operationState.SetRequest(publishHandler);
+                operationState.SetIsComplete(false);
+                retVal.SetState(operationState);
             }
             else
             {
-                retVal.Status = subscribeResult.Status;
+                retVal.SetStatus(subscribeResult.Status);
                 // No write request is returned on failure, so there is nothing for the caller to
                 // unsubscribe.
-                retVal.OperationState = null;
+                retVal.SetState(null);
             }
         }
         catch (StatusException sEx)
         {
-            retVal.Status = sEx.Status;
+            retVal.SetStatus(sEx.Status);
             new LogEntry("Status exception occured in SubscribeCallback", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error)
             {
                 ExtendedProperties =
@@ -403,7 +396,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         }
         catch (Exception ex)
         {
-            retVal.Status = new Status(InformationModelStatus.UnknownError, StatusType.Good, false);
+            retVal.SetStatus(new Status(InformationModelStatus.UnknownError, StatusType.Good, false));
             new LogEntry("Unhandled exception occured in SubscribeCallback", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error)
             {
                 ExtendedProperties =
@@ -415,7 +408,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
             };
         }
 
-        callerCallback.SetAsCompleted(retVal);
+        callerCallback.SetAsCompleted(retVal, null, false);
     }
 
     /// <inheritdoc/>
@@ -438,7 +431,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         var retVal = new AsyncResult<StatusHolder>(callback, state);
         // The ids are listed before the attribute is validated. A null ResultItem therefore fails
         // here before the validation error could be raised.
-        var subscriptionIds = outBoundSubscription.ResultItem.SubscriptionIds.ToList();
+        var subscriptionIds = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
 
         ValidateAttribute(attributeName, node);
 
@@ -453,7 +446,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         var referenceNode = (IConfigurationReferenceNode)node;
         var unsubscribeSpecifier = new UnsubscribeSpecifier(subscriptionIds.First(), context);
 
-        referenceNode.FullIdentifier.BeginUnsubscribe(
+        referenceNode.ConfigurationManager.BeginUnsubscribe(
             unsubscribeSpecifier,
             new AsyncCallback(this.UnsubscribeCallback),
             new Tuple<IConfigurationReferenceNode, AsyncResult<StatusHolder>>(referenceNode, retVal));
@@ -473,17 +466,17 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         try
         {
-            var unsubscribeResult = configurationReferenceNode.FullIdentifier.EndUnsubscribe(asyncResult);
+            var unsubscribeResult = configurationReferenceNode.ConfigurationManager.EndUnsubscribe(asyncResult);
 
             // On success the configuration manager's status is wrapped inside a good status. On
             // failure it is passed through unchanged.
-            retVal.Status = unsubscribeResult.Status.IsSuccessful
+            retVal.SetStatus(unsubscribeResult.Status.IsSuccessful
                 ? new Status(null, StatusType.Good, unsubscribeResult.Status, true)
-                : unsubscribeResult.Status;
+                : unsubscribeResult.Status);
         }
         catch (StatusException sEx)
         {
-            retVal.Status = sEx.Status;
+            retVal.SetStatus(sEx.Status);
             new LogEntry("Status exception occured in UnsubscribeCallback", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error)
             {
                 ExtendedProperties =
@@ -496,7 +489,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
         }
         catch (Exception ex)
         {
-            retVal.Status = new Status(InformationModelStatus.UnknownError, StatusType.Good, false);
+            retVal.SetStatus(new Status(InformationModelStatus.UnknownError, StatusType.Good, false));
             new LogEntry("Unhandled exception occured in UnsubscribeCallback", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error)
             {
                 ExtendedProperties =
@@ -508,7 +501,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
             };
         }
 
-        callerCallback.SetAsCompleted(retVal);
+        callerCallback.SetAsCompleted(retVal, null, false);
     }
 
     /// <inheritdoc/>

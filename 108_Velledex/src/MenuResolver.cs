@@ -29,7 +29,7 @@ public class MenuResolver : IMenuStyleResolver, IMenuStyleNamed
 
     public MenuResolver()
     {
-        MenuStyles = new List<ImsMenuStyle> { ImsMenuStyle.Unrestricted, ImsMenuStyle.Window, ImsMenuStyle.Dialog, ImsMenuStyle.Page };
+        MenuStyles = new List<ImsMenuStyle> { ImsMenuStyle.Group, ImsMenuStyle.Window, ImsMenuStyle.Dialog, ImsMenuStyle.Page };
         CurrentStyle = ImsMenuStyle.Dialog;
     }
 
@@ -81,9 +81,9 @@ public class MenuResolver : IMenuStyleResolver, IMenuStyleNamed
             }
         }
 
-        if (menuStyle == ImsMenuStyle.Unrestricted)
+        if (menuStyle == ImsMenuStyle.Group)
         {
-            // An unrestricted menu anywhere under a Dialog, the node itself included, is shown as
+            // A group menu anywhere under a Dialog, the node itself included, is shown as
             // a window.
             if (menuNode.AncestorsAndSelf().ToList().Exists(e => e.Name == "Dialog"))
             {
@@ -107,7 +107,7 @@ public class MenuResolver : IMenuStyleResolver, IMenuStyleNamed
             }
         }
 
-        if (menuStyle == ImsMenuStyle.Unrestricted)
+        if (menuStyle == ImsMenuStyle.Group)
         {
             if (menuNode.AncestorsAndSelf().ToList().Exists(e => e.Name == "Dialog"))
             {
@@ -129,7 +129,7 @@ public class MenuResolver : IMenuStyleResolver, IMenuStyleNamed
         IEnumerable<Reference> children;
         // If the children cannot be read, the menu counts as having only menu children and keeps
         // its page style.
-        if (ConfigurationSynchronousWrapper.TryGetChildren(context.UidNode, context.CallContext, deviceDescriptionLanguage, AttributeKeyword.Children, out children).IsSuccessful)
+        if (ConfigurationSynchronousWrapper.TryGetChildren(context.UidNode, context.CallContext, deviceDescriptionLanguage, AttributeKeyword.Items, out children).IsSuccessful)
         {
             foreach (var child in children)
             {

@@ -42,18 +42,18 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 		// Styles accepted as requested; any other requested value falls back to the active style.
 		this.SetMenuStyles(new List<ImsMenuStyle>
 			{
-				ImsMenuStyle.Notebook,
-				ImsMenuStyle.Tab,
-				ImsMenuStyle.Flat,
-				ImsMenuStyle.Tree
+				ImsMenuStyle.Window,
+				ImsMenuStyle.Dialog,
+				ImsMenuStyle.Menu,
+				ImsMenuStyle.Page
 			});
-		this.SetActiveStyle(ImsMenuStyle.Flat);
+		this.SetActiveStyle(ImsMenuStyle.Menu);
 	}
 
 	public ImsMenuStyle ResolveMenuStyle(XElement element, ImsMenuStyle menuStyle, Reference reference, NodeContext context)
 	{
 		bool hasNonMenuItems = false;
-		// An unlisted style becomes Flat, or Tab when a non-HART menu holds items that are not
+		// An unlisted style becomes Menu, or Dialog when a non-HART menu holds items that are not
 		// menus.
 		if (!this.GetMenuStyles().Contains(menuStyle))
 		{
@@ -62,14 +62,14 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 				hasNonMenuItems = this.HasNonMenuItems(reference, context);
 			}
 			menuStyle = this.GetActiveStyle();
-			if (menuStyle == ImsMenuStyle.Flat && hasNonMenuItems)
+			if (menuStyle == ImsMenuStyle.Menu && hasNonMenuItems)
 			{
-				menuStyle = ImsMenuStyle.Tab;
+				menuStyle = ImsMenuStyle.Dialog;
 			}
 		}
-		else if (menuStyle == ImsMenuStyle.Tree)
+		else if (menuStyle == ImsMenuStyle.Page)
 		{
-			// A tree is only kept at the top level; inside a page, dialog, group or window it
+			// A page is only kept at the top level; inside a page, dialog, group or window it
 			// falls back to the active style.
 			IEnumerable<XElement> ancestors = element.Ancestors();
 			if (ancestors.Any((XElement item) => item.Name == "Page" || item.Name == "Dialog" || item.Name == "Group" || item.Name == "Window"))
@@ -77,25 +77,25 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 				menuStyle = this.GetActiveStyle();
 			}
 		}
-		else if (menuStyle == ImsMenuStyle.Flat)
+		else if (menuStyle == ImsMenuStyle.Menu)
 		{
 			if (!(context.Protocol is HartProtocol))
 			{
 				hasNonMenuItems = this.HasNonMenuItems(reference, context);
 			}
-			menuStyle = ImsMenuStyle.Flat;
+			menuStyle = ImsMenuStyle.Menu;
 			if (hasNonMenuItems)
 			{
-				menuStyle = ImsMenuStyle.Tab;
+				menuStyle = ImsMenuStyle.Dialog;
 			}
 		}
-		else if (menuStyle == ImsMenuStyle.Notebook)
+		else if (menuStyle == ImsMenuStyle.Window)
 		{
-			// Self is included, so a notebook that is itself a Dialog is also turned into tabs.
+			// Self is included, so a window that is itself a Dialog is also turned into a dialog.
 			List<XElement> list = element.AncestorsAndSelf().ToList();
 			if (list.Exists((XElement item) => item.Name == "Dialog"))
 			{
-				menuStyle = ImsMenuStyle.Tab;
+				menuStyle = ImsMenuStyle.Dialog;
 			}
 		}
 		return menuStyle;
@@ -104,7 +104,7 @@ public class MenuStyleGenerator : IMenuStyleResolver, IMenuStyleNamed
 	private bool HasNonMenuItems(Reference reference, NodeContext context)
 	{
 		IEnumerable<Reference> children;
-		// A failed child lookup counts as having no non-menu items, which leaves the style Flat.
+		// A failed child lookup counts as having no non-menu items, which leaves the style Menu.
 		if (!ConfigurationSynchronousWrapper.TryGetChildren(context.UidNode, context.CallContext, reference, AttributeKeyword.Items, out children).IsSuccessful)
 		{
 			return false;

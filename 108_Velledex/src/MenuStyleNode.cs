@@ -23,10 +23,10 @@ public class MenuStyleNode
         MenuStyles = new List<ImsMenuStyle>
         {
             ImsMenuStyle.Page,
-            ImsMenuStyle.NotSpecified,
+            ImsMenuStyle.Dialog,
             ImsMenuStyle.Window,
             ImsMenuStyle.Menu,
-            ImsMenuStyle.Collection
+            ImsMenuStyle.Group
         };
         CurrentMenuStyle = ImsMenuStyle.Window;
     }
@@ -43,9 +43,9 @@ public class MenuStyleNode
             currentMenuStyle = CurrentMenuStyle;
         }
 
-        // For the Collection style on protocols other than HART, the children are inspected, but
+        // For the Group style on protocols other than HART, the children are inspected, but
         // the result does not change the returned style.
-        if (currentMenuStyle == ImsMenuStyle.Collection && !(resolution.Protocol is HartProtocol))
+        if (currentMenuStyle == ImsMenuStyle.Group && !(resolution.Protocol is HartProtocol))
         {
             IsParentOfMenu(ddItemReference, resolution);
         }
@@ -65,7 +65,7 @@ public class MenuStyleNode
     {
         bool result = false;
         if (ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)resolution.UidNode, resolution.CallContext,
-                ddItemReference, AttributeKeyword.CHILDREN, out var childrenOfWindow).IsSuccessful)
+                ddItemReference, AttributeKeyword.Items, out var childrenOfWindow).IsSuccessful)
         {
             foreach (var child in childrenOfWindow)
             {

@@ -36,35 +36,35 @@ public class MenuUidGenerator2 : IReferenceResolver
         var menuStyle = AdjustMenuStyle(imsMenuStyle, a_Context.UidNode, a_Context.Protocol);
         // The same root is passed as both parent and target element, so a top-level menu writes
         // its members directly under the root.
-        _layoutHandler.GetMenuStyleWriter(menuStyle).RetrieveUidMemberLayout(retrievedLayout, retrievedLayout, a_Reference, a_Context, ref layoutContext);
+        _layoutHandler.GetMenuStyleWriter(menuStyle).WriteElement(retrievedLayout, retrievedLayout, a_Reference, a_Context, ref layoutContext);
 
         return (new AttributeValueBox(retrievedLayout, layoutContext));
     }
 
-    // Default, hard name and localized menu styles are replaced by a style chosen from the menu's location:
+    // Not defined, group and page menu styles are replaced by a style chosen from the menu's location:
     // online root menus, offline root menus (HART devices get their own style there) and all other menus.
     private ImsMenuStyle AdjustMenuStyle(ImsMenuStyle originalMenuStyle, INode currentNode, IProtocol protocol)
     {
         var menuStyle = originalMenuStyle;
-        if (originalMenuStyle == ImsMenuStyle.HardName
-            || originalMenuStyle == ImsMenuStyle.Localized
-            || originalMenuStyle == ImsMenuStyle.Default)
+        if (originalMenuStyle == ImsMenuStyle.Group
+            || originalMenuStyle == ImsMenuStyle.Page
+            || originalMenuStyle == ImsMenuStyle.NotDefined)
         {
             // Root menu is tested before offline root menu; if an identifier held both segments,
             // the online style would win.
-            if (currentNode.Identifier.Contains("/root_menu/"))
+            if (currentNode.BrowsePath.Contains("/root_menu/"))
             {
-                menuStyle = ImsMenuStyle.ActiveCenterline;
+                menuStyle = ImsMenuStyle.Menu;
             }
-            else if (currentNode.Identifier.Contains("/offline_root_menu/"))
+            else if (currentNode.BrowsePath.Contains("/offline_root_menu/"))
             {
-                // Only HART devices get the second centerline style in the offline root menu;
+                // Only HART devices get the Window style in the offline root menu;
                 // every other protocol keeps the online root style.
-                menuStyle = protocol is HartProtocol ? ImsMenuStyle.ActiveCenterline2 : ImsMenuStyle.ActiveCenterline;
+                menuStyle = protocol is HartProtocol ? ImsMenuStyle.Window : ImsMenuStyle.Menu;
             }
             else
             {
-                menuStyle = ImsMenuStyle.Standard;
+                menuStyle = ImsMenuStyle.Window;
             }
         }
 

@@ -16,6 +16,8 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
+using PublishResult = Velledex.CCS.Configuration.Interfaces.Results.PublishResult;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 
 /// <summary>
 /// Attribute holding the modified variable list
@@ -70,7 +72,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// <summary>
     /// The bulk edit cache
     /// </summary>
-    private readonly CacheBase _bulkEditDataSourceAccess;
+    private readonly ISystemReferenceService _bulkEditDataSourceAccess;
 
     /// <summary>
     /// ModifiedVariableScriptService to get the modified varibales on the device
@@ -87,7 +89,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     public ModifiedVarListAttributeProvider(
         IParameterBrowsePathBuilder parameterBrowsePathBuilder,
         IPublishHandlerFactory publishHandlerFactory,
-        CacheBase bulkEditDataSourceAccess,
+        ISystemReferenceService bulkEditDataSourceAccess,
         ILogger logger)
 
     {
@@ -111,7 +113,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// Get the attribute names
     /// </summary>
     /// <returns> The attribute names </returns>
-    public IEnumerable<string> GetAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return new List<string>() { ModifiedVariableListAttributeName };
     }
@@ -136,11 +138,11 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         ValidateAttribute(attributeNames.First(), internalReadSpecifier.Node);
 
         var topologyElementNode = (ITopologyElementNode)internalReadSpecifier.Node;
-        var callContext = internalReadSpecifier.Context;
-        var element = new GetModifiedVarListSpecifier(internalReadSpecifier.Context);
+        var callContext = internalReadSpecifier.CallContext;
+        var element = new GetModifiedVarListSpecifier(internalReadSpecifier.CallContext);
         // The node, the context and the async result travel through the tuple, because
         // ReadCallback is shared by all concurrent reads and has no other per-call state.
-        topologyElementNode.Device.ModifiedVariableScriptService.BeginGetModifiedVarList(element, ReadCallback, new Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, callContext, asyncResult));
+        topologyElementNode.View.ConfigurationManager.BeginGetModifiedVarList(element, ReadCallback, new Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, callContext, asyncResult));
 
         return asyncResult;
     }
@@ -161,13 +163,13 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         try
         {
-            var result = elementNode.Device.ModifiedVariableScriptService.EndGetModifiedVarList(ar);
+            var result = elementNode.View.ConfigurationManager.EndGetModifiedVarList(ar);
 
             if (result.Status.IsSuccessful)
             {
                 // The bulk-edit references are looked up by the root device identity. All nodes
                 // under the same root device therefore share the same queued entries.
-                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetBulkEditDataSourceReferencesForDevice(elementNode.Device.BlockManagementService.RootDeviceIdentity);
+                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetModifiedReferences(elementNode.View.AccessControlNode.SystemId);
                 var consolidatedModifiedListLocal = ConsolidateModifedVariableLists(result.ModifiedVarList, modifiedBulkEditReferences);
                 {
                     //Update the local consolidated modified list
@@ -187,8 +189,8 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                 // bulk-edit parameters appear to clients just like parameters currently being
                 // edited.
                 var parameterPaths = _parameterBrowsePathBuilder.GetEditBrowsePaths(
-                    elementNode.Device,
-                    elementNode.Device.ModifiedVariableScriptService,
+                    elementNode.View,
+                    elementNode.View.ConfigurationManager,
                     callContext,
                     consolidatedModifiedListLocal.Select(r => r.Identifier));
 
@@ -208,7 +210,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         {
             status = e.Status;
             var logEntry = new LogEntry("Status exception occured in ReadCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
@@ -219,7 +221,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
             // below. The caller's End call therefore never hangs.
             status = new Status(StatusCodes.InformationModelStatus.None, default(StatusType), false);
             var logEntry = new LogEntry("Unhandled exception occured in ReadCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
@@ -261,28 +263,28 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         if (attributeName != ModifiedVariableListAttributeName)
         {
-            throw new ArgumentException($"Attribute {attributeName} does not exists for the ModifiedVariableList attribute provider for node {component.Path}");
+            throw new ArgumentException($"Attribute {attributeName} does not exists for the ModifiedVariableList attribute provider for node {component.BrowsePath}");
         }
     }
 
     /// <summary>
     /// Begins the subscription to the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration outBoundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration outBoundSubscription, AsyncCallback callback, object state)
     {
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
-        ValidateAttribute(outBoundSubscription.AttributeName, node);
+        ValidateAttribute(outBoundSubscription.GetNodeAttribute(), node);
         var topologyElementNode = (ITopologyElementNode)node;
         // The publish callback, the client state and the context are packed into one tuple.
         // Publish later unpacks it, and it relies on this exact order.
-        var element = new SubscribeModifiedVarListSpecifier(outBoundSubscription.RootElementSpecifier, outBoundSubscription.SubscriptionOptions, this, new Tuple<IConfigurationPublishing, object, CallContext>(outBoundSubscription.PublishCallback, outBoundSubscription.PublishState, outBoundSubscription.Context), outBoundSubscription.Context);
+        var element = new SubscribeModifiedVarListSpecifier(outBoundSubscription.GetSystemId(), outBoundSubscription.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(outBoundSubscription.GetPublishing(), outBoundSubscription.GetTag(), outBoundSubscription.GetCallContext()), outBoundSubscription.GetCallContext());
 
-        topologyElementNode.Device.ModifiedVariableScriptService.BeginSubscribeModifiedVarList(element, SubscribeCallback,
+        topologyElementNode.View.ConfigurationManager.BeginSubscribeModifiedVarList(element, SubscribeCallback,
             new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, element));
 
         // These fields are overwritten by every subscription, so change detection always uses the
         // device of the most recently subscribed node.
-        _modifiedVariableService = topologyElementNode.Device.ModifiedVariableScriptService;
+        _modifiedVariableService = topologyElementNode.View.ConfigurationManager;
         _topologyElementNode = (ITopologyElementNode)node;
 
         return asyncResult;
@@ -304,29 +306,29 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         try
         {
-            var result = elementNode.Device.ModifiedVariableScriptService.EndSubscribeModifiedVarList(ar);
+            var result = elementNode.View.ConfigurationManager.EndSubscribeModifiedVarList(ar);
 
 
             if (result.Status.IsSuccessful)
             {
-                var registeredNode = new IRegisteredNode(elementNode, result.SubscriptionId, element.PublishCallback, element.PublishState, element.Context);
+                var registeredNode = new SubscriptionSpecifier(elementNode, result.SubscriptionId, element.PublishCallback, element.PublishState, element.Context);
 
                 // The subscription is reported as successful only if the node could be registered
                 // with the bulk-edit cache. Otherwise the device subscription still exists, but
                 // the status is DeviceConnectionFailure.
-                if (((IBulkEditCache)_bulkEditDataSourceAccess).TryRegisterNode(registeredNode, ModifiedVarListPublishCallback))
+                if (_bulkEditDataSourceAccess.RegisterNode(registeredNode, ModifiedVarListPublishCallback))
                 {
                     variableSubscribeResult = new SubscriptionSet();
-                    variableSubscribeResult.SubscriptionIds = new List<SubscriptionId> { result.SubscriptionId };
+                    variableSubscribeResult.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
                     status = new Status(null, default(StatusType), result.Status, true);
 
-                    var eventPublisherInfo = _publishHandlerFactory.GetPublishHandlerInfo(typeof(PublishHandler), element.Context);
+                    var eventPublisherInfo = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), element.Context);
                     businessRuleInfo = new OperationState();
-                    businessRuleInfo.ResultItem = variableSubscribeResult;
-                    businessRuleInfo.PublishHandler = eventPublisherInfo;
+                    businessRuleInfo.SetResponse(variableSubscribeResult);
+                    businessRuleInfo.SetRequest(eventPublisherInfo);
                     // The resulting OperationState carries the single subscription id, which
-                    // BeginUnsubscribeAttribute later requires.
-                    businessRuleInfo.NotifyForEveryProperty = false;
+                    // BeginUnsubscribe later requires.
+                    businessRuleInfo.SetIsComplete(false);
                 }
                 else
                 {
@@ -343,7 +345,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         {
             status = e.Status;
             var logEntry = new LogEntry("Status exception occured in SubscribeCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
@@ -352,22 +354,22 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         {
             status = new Status(StatusCodes.InformationModelStatus.None, default(StatusType), false);
             var logEntry = new LogEntry("Unhandled exception occured in SubscribeCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
         }
 
         var result1 = new StatusEntry();
-        result1.BusinessRuleInfo = businessRuleInfo;
-        result1.Status = status;
+        result1.SetState(businessRuleInfo);
+        result1.SetStatus(status);
         asyncResult.SetAsCompleted(result1, null, true);
     }
 
     /// <summary>
     /// Ends the subscription to the modified variable list attribute.
     /// </summary>
-    public StatusEntry EndSubscribeAttribute(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
@@ -375,10 +377,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// <summary>
     /// Begins the unsubscription from the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginUnsubscribeAttribute(INode node, string attributeName, OperationState businessRuleInfo, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState businessRuleInfo, CallContext context, AsyncCallback callback, object state)
     {
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
-        var outBoundSubscriptionValues = businessRuleInfo.ResultItem.SubscriptionIds.ToList();
+        var outBoundSubscriptionValues = businessRuleInfo.GetResponse().GetSubscriptionIds().ToList();
         ValidateAttribute(attributeName, node);
 
         // Exactly one subscription id is accepted, matching the single id that SubscribeCallback
@@ -390,7 +392,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         var topologyElementNode = (ITopologyElementNode)node;
         var element = new UnsubscribeSpecifier(outBoundSubscriptionValues.First(), context);
-        topologyElementNode.Device.ModifiedVariableScriptService.BeginUnsubscribe(element, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>(topologyElementNode, asyncResult));
+        topologyElementNode.View.ConfigurationManager.BeginUnsubscribe(element, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>(topologyElementNode, asyncResult));
 
         return asyncResult;
     }
@@ -404,9 +406,9 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         try
         {
-            var result = elementNode.Device.ModifiedVariableScriptService.EndUnsubscribe(ar);
+            var result = elementNode.View.ConfigurationManager.EndUnsubscribe(ar);
             // The device is unregistered from the cache even when the device unsubscribe failed.
-            var isUnregistered = ((IBulkEditCache)_bulkEditDataSourceAccess).TryUnregisterDevice(elementNode.Device.BlockManagementService.RootDeviceIdentity);
+            var isUnregistered = _bulkEditDataSourceAccess.UnregisterSystem(elementNode.View.AccessControlNode.SystemId);
             if (result.Status.IsSuccessful && isUnregistered)
             {
                 status = new Status(null, default(StatusType), result.Status, true);
@@ -425,7 +427,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         {
             status = e.Status;
             var logEntry = new LogEntry("Status exception occured in UnsubscribeCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
@@ -434,21 +436,21 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         {
             status = new Status(StatusCodes.InformationModelStatus.None, default(StatusType), false);
             var logEntry = new LogEntry("Unhandled exception occured in UnsubscribeCallback", LogCategories, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", elementNode.UniqueIdentity);
+            logEntry.ExtendedProperties.Add("NodeId", elementNode.NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
             logEntry.ExtendedProperties.Add("Exception", e);
             Logger.Log(logEntry);
         }
 
         var result1 = new StatusHolder();
-        result1.Status = status;
+        result1.SetStatus(status);
         asyncResult.SetAsCompleted(result1, null, true);
     }
 
     /// <summary>
     /// Ends the unsubscription from the modified variable list attribute.
     /// </summary>
-    public StatusHolder EndUnsubscribeAttribute(IAsyncResult asyncResult)
+    public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
     {
         return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
     }
@@ -462,7 +464,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         try
         {
             // _modifiedVariableService and _topologyElementNode are set by the most recent
-            // BeginSubscribeAttribute. Before any subscription has been made, they are null, and
+            // BeginSubscribe. Before any subscription has been made, they are null, and
             // the resulting exception is caught below, so the method reports no change.
             var modifiedVariableService = _modifiedVariableService;
             var element = new GetModifiedVarListSpecifier(context);
@@ -481,7 +483,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
             }
             else
             {
-                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetBulkEditDataSourceReferencesForDevice(_topologyElementNode.Device.BlockManagementService.RootDeviceIdentity);
+                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetModifiedReferences(_topologyElementNode.View.AccessControlNode.SystemId);
                 var consolidatedModifiedListLocal = ConsolidateModifedVariableLists(result.ModifiedVarList, modifiedBulkEditReferences);
                 var listChanged = false;
                 lock (_threadSemaphore)
@@ -544,7 +546,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
             var publish = new PublishResult { PublishState = result.Item2, Status = publishResult.Status, SubscriptionId = publishResult.SubscriptionId };
 
             // Item1 to Item3 are the publish callback, the client state and the call context,
-            // packed in this order by BeginSubscribeAttribute. The client receives its own
+            // packed in this order by BeginSubscribe. The client receives its own
             // PublishState back, not the tuple.
             if (IsConsolidateModifiedListChanged(result.Item3))
             {
@@ -567,17 +569,17 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// Publishes when the modified var list is updated.
     /// </summary>
     /// <param name="state">The state</param>      
-    private void ModifiedVarListPublishCallback(IRegisteredNode state)
+    private void ModifiedVarListPublishCallback(SubscriptionSpecifier state)
     {
         // The status here is always successful, because the cache callback carries no device
         // status.
-        var result = new PublishResult { PublishState = state.PublishState, SubscriptionId = state.SubscriptionId, Status = new Status(null, default(StatusType), true) };
+        var result = new PublishResult { PublishState = state.Payload, SubscriptionId = state.SubscriptionId, Status = new Status(null, default(StatusType), true) };
         // This path is triggered by the bulk-edit cache after the node is registered in
         // SubscribeCallback. It uses the same change test as Publish, so edits and bulk-edit queue
         // changes notify in the same way.
         if (IsConsolidateModifiedListChanged(state.Context))
         {
-            state.PublishCallback.Publish(result);
+            state.Publishing.Publish(result);
         }
     }
 

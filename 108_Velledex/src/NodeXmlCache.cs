@@ -17,14 +17,14 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class NodeXmlCache : IUiElementBuilder
 {
-   private readonly InformationModelSource informationModel;
+   private readonly INodeRegistry informationModel;
    /// <summary>
    /// Keyed by node id. Each entry keeps the node's object XML as its name, plus its parent id and
    /// the ids of the nodes its XML links to.
    /// </summary>
    private readonly IDictionary<NodeId, NodeIdentity> cache = new Dictionary<NodeId, NodeIdentity>();
 
-   public NodeXmlCache(InformationModelSource informationModel)
+   public NodeXmlCache(INodeRegistry informationModel)
    {
       this.informationModel = informationModel;
    }
@@ -40,10 +40,10 @@ public class NodeXmlCache : IUiElementBuilder
       if (node.IsDeleted())
       {
          throw new StatusException(new Status(StatusCodes.InformationModelStatus.NodeAlreadyDeletedError, StatusType.Error, false), 
-                                   $"Node already deleted: {node.Id()}");
+                                   $"Node already deleted: {node.NodeId}");
       }
 
-      var nodeId = node.Id();
+      var nodeId = node.NodeId;
       // Children are computed before the lock is taken, so the XML walk happens outside it.
       List<NodeId> children = GetContainingNodeIds(nodeObjectElement).ToList();
       NodeId parent;
@@ -57,8 +57,7 @@ public class NodeXmlCache : IUiElementBuilder
             // If this node is being updated, simply update the associated info
             NodeIdentity info = cache[nodeId];
 
-            // The old child ids that are no longer linked get node state requests added to the
-            // given context.
+            // The old child ids that are no longer linked are moved to the registry's obsolete nodes.
             AddNodeStateRequests(info.GetChildIds(), children, context);
             info.SetChildIds(children);
 
@@ -87,7 +86,7 @@ public class NodeXmlCache : IUiElementBuilder
 
          // Subscribe to "deleted" events on this node, so we can remove it from the cache if/when it is
          // deleted.
-         node.NodeStateChanged += NodeStateChanged;
+         node.NodeDeleted += NodeStateChanged;
       }
 
    }
@@ -102,10 +101,10 @@ public class NodeXmlCache : IUiElementBuilder
       if (node.IsDeleted())
       {
          throw new StatusException(new Status(StatusCodes.InformationModelStatus.NodeAlreadyDeletedError, StatusType.Error, false), 
-                                   $"Node already deleted: {node.Id()}");
+                                   $"Node already deleted: {node.NodeId}");
       }
 
-      return GetContainingNodeXml(node.Id());
+      return GetContainingNodeXml(node.NodeId);
    }
 
    /// <summary>
@@ -186,21 +185,21 @@ public class NodeXmlCache : IUiElementBuilder
    /// </summary>
    /// <param name="sender">Should not be null</param>
    /// <param name="args">Should not be null. Indicates the node being removed.</param>
-   private void NodeStateChanged(object sender, ChangeEventArgs<INode> args)
+   private void NodeStateChanged(object sender, ValueEventArgs<INode> args)
    {
-      INode node = args.Node();
+      INode node = args.GetValue();
 
       lock (cache)
       {
          // The handler is detached and the entry removed under the same lock as the lookups.
          // Removing an id that is absent does nothing.
-         node.NodeStateChanged -= NodeStateChanged;
-         cache.Remove(node.Id());
+         node.NodeDeleted -= NodeStateChanged;
+         cache.Remove(node.NodeId);
       }
    }
 
    /// <summary>
-   /// Adds all node state requests to another call context
+   /// Moves the nodes no longer linked to the node registry's obsolete nodes (as ProviderNodeBuilder.ReleaseNode does)
    /// </summary>
    /// <param name="nodeIds">Should not be null</param>
    /// <param name="parentIds">Should not be null</param>
@@ -215,7 +214,7 @@ public class NodeXmlCache : IUiElementBuilder
       {
          if (!parents.Contains(nodeId))
          {
-            informationModel.Node(nodeId).AddNodeStateRequests(context);
+            informationModel.MoveNodeToObsolete(nodeId);
          }
       }
    }

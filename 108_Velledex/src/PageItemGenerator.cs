@@ -22,18 +22,18 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
         MenuStyles = new List<ImsMenuStyle>()
         {
             ImsMenuStyle.Dialog,
-            ImsMenuStyle.SeparatePage,
-            ImsMenuStyle.Subpanel,
+            ImsMenuStyle.Page,
+            ImsMenuStyle.Group,
             ImsMenuStyle.Window,
         };
         // Fallback for any requested style not in MenuStyles, including one downgraded to a style
         // outside the list.
-        CurrentMenuStyle = ImsMenuStyle.Subpanel;
+        CurrentMenuStyle = ImsMenuStyle.Group;
     }
 
     public ImsMenuStyle ResolveMenuStyle(XElement node, ImsMenuStyle fdiStyle, Reference child, NodeContext context)
     {
-        // Styles outside the four supported ones skip the rules below and fall back to Subpanel.
+        // Styles outside the four supported ones skip the rules below and fall back to Group.
         if (!MenuStyles.Contains(fdiStyle))
         {
             fdiStyle = CurrentMenuStyle;
@@ -49,7 +49,7 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
                     // A dialog inside a dialog is shown as a separate page instead.
                     if (ancestors.Exists(ancestor => ancestor.Name == "Dialog"))
                     {
-                        fdiStyle = ImsMenuStyle.SeparatePage;
+                        fdiStyle = ImsMenuStyle.Page;
                     }
                     break;
                 case ImsMenuStyle.Window:
@@ -61,7 +61,7 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
                     }
                     if (hasNonMenuMember)
                     {
-                        fdiStyle = ImsMenuStyle.SeparatePage;
+                        fdiStyle = ImsMenuStyle.Page;
                     }
                     break;
             }
@@ -80,7 +80,7 @@ public class PageItemGenerator : IMenuStyleResolver, IMenuStyleNamed
     bool containsNonMenuMember(Reference child, NodeContext context)
     {
         // If the members cannot be read, the item is treated as having only menu members.
-        if (!ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, child, AttributeKeyword.Members, out IEnumerable<Reference> uds).IsSuccessful)
+        if (!ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, child, AttributeKeyword.Items, out IEnumerable<Reference> uds).IsSuccessful)
         {
             return false;
         }

@@ -21,7 +21,7 @@ public class PostEditActionsProvider : ActionAttributeProvider
     /// The logger.
     /// </param>
     public PostEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IReferenceStore uidContext, ILogger logger)
-        : base(uidContext, publishHandlerFactory, logger, "PostEditActions", AttributeKeyword.PostEditActions, ActionTypeEnum.PostEditAction)
+        : base(uidContext, publishHandlerFactory, logger, "PostEditActions", AttributeKeyword.PostEditActions, ActionTypeEnum.PostEditActions)
     {
     }
 }

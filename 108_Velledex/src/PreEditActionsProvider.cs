@@ -21,7 +21,7 @@ public class PreEditActionsProvider : ActionAttributeProvider
     /// The logger.
     /// </param>
     public PreEditActionsProvider(IPublishHandlerFactory publishHandlerFactory, IReferenceStore uidContext, ILogger logger)
-        : base(uidContext, publishHandlerFactory, logger, "PreEditActions", AttributeKeyword.PreEditActions, ActionTypeEnum.PreEditAction)
+        : base(uidContext, publishHandlerFactory, logger, "PreEditActions", AttributeKeyword.PreEditActions, ActionTypeEnum.PreEditActions)
     {
     }
 }

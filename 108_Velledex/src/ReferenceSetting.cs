@@ -4,7 +4,7 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// Pairs a reference with an enabled flag; both are set once by the constructor and can be replaced
 /// later through the setters.
 /// </summary>
-internal class ReferenceSetting : ConfigurationNodeBase
+internal class ReferenceSetting : IReferenceHolder
 {
     private Reference reference;
 

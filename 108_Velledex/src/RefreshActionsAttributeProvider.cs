@@ -10,7 +10,7 @@ using Velledex.CCS.InformationModel.Framework.Core;
 public class RefreshActionsAttributeProvider : ActionAttributeProvider
 {
     public RefreshActionsAttributeProvider(IPublishHandlerFactory publishCallbackService, IReferenceStore uidContext, ILogger logger)
-      : base(uidContext, publishCallbackService, logger, "RefreshActions", AttributeKeyword.RefreshActions, ActionTypeEnum.Refresh)
+      : base(uidContext, publishCallbackService, logger, "RefreshActions", AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions)
     {
     }
 }

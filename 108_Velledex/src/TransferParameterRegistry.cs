@@ -9,7 +9,7 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// Class which provides services for managing a cache of Bulk Edit Parameters and their
 /// dirty states
 /// </summary>
-internal class TransferParameterRegistry : CacheItem
+internal class TransferParameterRegistry : IReferenceEditor
 {
   /// <summary>
   /// Gets or sets the system identifier.

@@ -86,7 +86,7 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
                 {
                     AttributeName = "Value",
                     AttributeValue = menuElement,
-                    Status = new Status(),
+                    Status = new Status(null, StatusType.Good, true),
                 });
         }
         catch (StatusException sex)

@@ -11,8 +11,8 @@ using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
-/// Reports a node whose base node is missing as valid, and refuses subscriptions on it; every other
-/// node goes to the base provider.
+/// Reports a variable whose validity decides its visibility as valid, and refuses subscriptions on it;
+/// every other node goes to the base provider.
 /// </summary>
 public class ValidityAttributeProvider : ConfigurationAttributeProvider
 {
@@ -27,13 +27,13 @@ public class ValidityAttributeProvider : ConfigurationAttributeProvider
 	{
 		var configurationNodeHandle = internalReadSpecifier.Node as ConfigurationNodeHandle;
 
-		// A node that is not a ConfigurationNodeHandle, or still has its base node, takes the base
-		// path.
-		if ((configurationNodeHandle != null) && configurationNodeHandle.IsMissingBaseNode)
+		// A node that is not a ConfigurationNodeHandle, or whose validity does not decide its
+		// visibility, takes the base path.
+		if ((configurationNodeHandle != null) && configurationNodeHandle.UseValidityForVisibility)
 		{
 			// Checks the requested names against the mapping keys before the fixed answer is
 			// built.
-			AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeName, internalReadSpecifier.Node,
+			AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node,
 				StringToEnumAttributeMapping.Keys);
 
 
@@ -60,26 +60,24 @@ public class ValidityAttributeProvider : ConfigurationAttributeProvider
 	}
 
 
-	public override IAsyncResult BeginSubscribeAttributes(INode receivingNode, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+	public override IAsyncResult BeginSubscribe(INode receivingNode, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
 	{
 		var configurationNodeHandle = receivingNode as ConfigurationNodeHandle;
-		// Unlike Visibility, Validity on a missing base node is not forwarded anywhere, so the
+		// Unlike Visibility, Validity of such a variable is not forwarded anywhere, so the
 		// subscription completes at once as OperationFailed.
-		if ((configurationNodeHandle != null) && configurationNodeHandle.IsMissingBaseNode)
+		if ((configurationNodeHandle != null) && configurationNodeHandle.UseValidityForVisibility)
 		{
-			AttributeProviderHandler.CheckAttributeExists(subscribeRequest.AttributeName, receivingNode, StringToEnumAttributeMapping.Keys);
+			AttributeProviderHandler.CheckAttributeExists(subscribeRequest.GetNodeAttribute(), receivingNode, StringToEnumAttributeMapping.Keys);
 
-			var result = new AsyncResult<SubscribeResult2>(callback, state);
+			var result = new AsyncResult<StatusEntry>(callback, state);
 
-			SubscribeResult2 attributeSubscribeResult = new SubscribeResult2
-			{
-				Status = new Status(CommonStatus.OperationFailed, default(StatusType), false)
-			};
+			StatusEntry attributeSubscribeResult = new StatusEntry();
+			attributeSubscribeResult.SetStatus(new Status(CommonStatus.OperationFailed, default(StatusType), false));
 
 			result.SetAsCompleted(attributeSubscribeResult, null, true);
 			return result;
 		}
 
-		return base.BeginSubscribeAttributes(receivingNode, subscribeRequest, callback, state);
+		return base.BeginSubscribe(receivingNode, subscribeRequest, callback, state);
 	}
 }

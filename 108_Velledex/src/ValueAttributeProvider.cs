@@ -69,20 +69,20 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
 
     public virtual IAsyncResult BeginReadAttributes(InternalReadSpecifier internalReadSpecifier, AsyncCallback callback, object state)
     {
-        IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)internalReadSpecifier.ParentNode;
+        IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
         
         var attributes = new List<ValueAttributeSpecifier>();
 
-        foreach (var attributeName in internalReadSpecifier.AttributesToRead)
+        foreach (var attributeName in internalReadSpecifier.AttributeNames)
         {
             // This runs before the lookup below, so an empty or unknown name fails the whole call
             // with an ArgumentException before any request is sent. Without it, the indexer would
             // throw KeyNotFoundException instead.
-            PrepareUnsubscribe(attributeName, internalReadSpecifier.ParentNode);
-            attributes.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.Context));
+            PrepareUnsubscribe(attributeName, internalReadSpecifier.Node);
+            attributes.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.CallContext));
         }
 
-        var readValueAttributeSpecifier = new GetValueAttributesSpecifier(parentNode.NodeManagementData.Identifier, parentNode.ConfigurationSystemIdentifier, attributes, internalReadSpecifier.Context);
+        var readValueAttributeSpecifier = new GetValueAttributesSpecifier(parentNode.ConfigurationReference.Identifier, parentNode.WorkspaceHandle, attributes, internalReadSpecifier.CallContext);
 
         var result = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
 
@@ -159,7 +159,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
                 var logEntry = new LogEntry($"Status Exception reading Configuration attributes", AttributeProviderHandler.ReadPath, null, System.Diagnostics.TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", exception);
                 logEntry.ExtendedProperties.Add("Status", exception.Status);
-                logEntry.ExtendedProperties.Add("ReferenceIdentifier", node.NodeManagementData.Identifier);
+                logEntry.ExtendedProperties.Add("ReferenceIdentifier", node.ConfigurationReference.Identifier);
                 logger.Log(logEntry);
             }
             catch (Exception exception)
@@ -167,7 +167,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
                 AddFailedReads(parameters, new Status(StatusCodes.InformationModelStatus.GeneralFailure, StatusType.None, false), ref attributesResult);
                 var logEntry = new LogEntry($"Exception reading Configuration Value attributes", AttributeProviderHandler.ReadPath, null, System.Diagnostics.TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", exception);
-                logEntry.ExtendedProperties.Add("ReferenceIdentifier", node.NodeManagementData.Identifier);
+                logEntry.ExtendedProperties.Add("ReferenceIdentifier", node.ConfigurationReference.Identifier);
                 logger.Log(logEntry);
             }
 
@@ -210,19 +210,19 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
     }
 
-    public IEnumerable<string> GetAttributeNames()
+    public IEnumerable<string> GetSubscribableAttributes()
     {
         return GetNameToEnumMap().Keys;
     }
 
-    public virtual IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration attribute, AsyncCallback callback, object state)
+    public virtual IAsyncResult BeginSubscribe(INode node, NodeConfiguration attribute, AsyncCallback callback, object state)
     {
         // This validates the attribute name before the map lookup below, which would otherwise
         // throw KeyNotFoundException.
-        PrepareUnsubscribe(attribute.PropertyAttributeName, node);
+        PrepareUnsubscribe(attribute.GetNodeAttribute(), node);
 
         IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)node;
-        var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(attribute.PropertyName, parentNode.NodeManagementData.Identifier, parentNode.ConfigurationSystemIdentifier, GetNameToEnumMap()[attribute.PropertyAttributeName], attribute.SubscriptionRate, attribute.DeviceStatusMask, attribute.ValueToCompare, attribute.DatumChange);
+        var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(attribute.GetSystemId(), parentNode.ConfigurationReference.Identifier, parentNode.WorkspaceHandle, GetNameToEnumMap()[attribute.GetNodeAttribute()], attribute.GetIndex(), attribute.GetPublishing(), attribute.GetTag(), attribute.GetCallContext());
 
         var result = new AsyncResult<StatusEntry>(callback, state);
 
@@ -251,25 +251,32 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
                 if(result.Status.IsSuccessful)
                 {
                     SubscriptionSet ids = new SubscriptionSet();
-                    ids.AddRange(new List<SubscriptionId> { result.SubscriptionId });
+                    ids.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
 
-                    IPublishHandler type = publishHandlerFactory.GetHandler(typeof(PublishHandler), inputData.Item3.Context);
+                    IAttributeUpdater type = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), inputData.Item3.Context);
 
                     // The configuration status is kept as the inner status of a new successful
                     // one. The publish handler is picked for the request context, so later updates
                     // for this subscription can be routed.
-                    success = new StatusEntry { SubscribeStatus = new Status(null, StatusType.None, result.Status, true), OperationState = new OperationState { SubscriptionId = ids, PublishHandlerType = type } };
+                    var request = new OperationState();
+                    request.SetResponse(ids);
+                    request.SetRequest(type);
+                    success = new StatusEntry();
+                    success.SetStatus(new Status(null, StatusType.None, result.Status, true));
+                    success.SetState(request);
                 }
                 else
                 {
                     // On failure no write request is returned, so the caller gets no subscription
                     // id to track.
-                    success = new StatusEntry { SubscribeStatus = result.Status, OperationState = null };
+                    success = new StatusEntry();
+                    success.SetStatus(result.Status);
                 }
             }
             catch (Exception exception)
             {
-                success = new StatusEntry { SubscribeStatus = new Status(StatusCodes.InformationModelStatus.GeneralFailure, StatusType.None, false), OperationState = null };
+                success = new StatusEntry();
+                success.SetStatus(new Status(StatusCodes.InformationModelStatus.GeneralFailure, StatusType.None, false));
                 var logEntry = new LogEntry("Exception subscribing Configuration value attribute", AttributeProviderHandler.SubscribePath, null, System.Diagnostics.TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", exception);
                 logger.Log(logEntry);
@@ -285,7 +292,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         }
     }
 
-    public StatusEntry EndSubscribeAttribute(IAsyncResult asyncResult)
+    public StatusEntry EndSubscribe(IAsyncResult asyncResult)
     {
         // The argument must come from BeginSubscribeAttribute, or the cast throws.
         return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
@@ -306,7 +313,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         {
             // The node is used only to build the message, so a null node throws
             // NullReferenceException here instead.
-            throw new ArgumentException($"Attribute {attributeName} does not exists for the attribute provider for node {node.NodeName}");
+            throw new ArgumentException($"Attribute {attributeName} does not exists for the attribute provider for node {node.BrowseName}");
         }
     }
 }

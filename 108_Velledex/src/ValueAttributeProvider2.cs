@@ -8,9 +8,6 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Interfaces.Service.NodeManagement;
-using Velledex.CCS.InformationModel.Interfaces.Service.Core;
-using Velledex.CCS.InformationModel.Interfaces.Service.AttributeProvider;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.Configuration.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
@@ -27,7 +24,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 /// </summary>
 public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPublishing
 {
-    private readonly CacheBase mCache;
+    private readonly ISystemReferenceService mCache;
 
     /// <summary>
     /// Constructor
@@ -35,7 +32,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// <param name="publishHandlerFactory">publish handler factory</param>
     /// <param name="logger">logger</param>
     /// <param name="cache">cache of data links and subscriptions</param>
-    public ValueAttributeProvider2(IPublishHandlerFactory publishHandlerFactory, ILogger logger, CacheBase cache)
+    public ValueAttributeProvider2(IPublishHandlerFactory publishHandlerFactory, ILogger logger, ISystemReferenceService cache)
         : base(publishHandlerFactory, logger)
     {
         mCache = cache;
@@ -67,23 +64,23 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     {
         // The node must implement both IConfigurationReferenceNode and IConfigurationNode; any
         // other node fails on the casts below.
-        var theRefNode = internalReadSpecifier.ReferenceNode as IConfigurationReferenceNode;
+        var theRefNode = internalReadSpecifier.Node as IConfigurationReferenceNode;
         var valueAttributesSpecifier = new List<ValueAttributeSpecifier>();
-        foreach (string attributeName in internalReadSpecifier.Attributes)
+        foreach (string attributeName in internalReadSpecifier.AttributeNames)
         {
             // Each requested attribute is passed to PrepareUnsubscribe before the request is
             // built. An attribute name missing from the name map throws KeyNotFoundException at
             // the lookup on the next line.
-            PrepareUnsubscribe(attributeName, internalReadSpecifier.ReferenceNode);
-            valueAttributesSpecifier.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.Context));
+            PrepareUnsubscribe(attributeName, internalReadSpecifier.Node);
+            valueAttributesSpecifier.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.CallContext));
             
         }
 
         GetValueAttributesSpecifier getAttributesSpecifier = new GetValueAttributesSpecifier(
-            theRefNode.ReferenceIdentifier.Identifier,
-            ((IConfigurationNode)theRefNode).NodeIdentifier,
+            theRefNode.ConfigurationReference.Identifier,
+            ((IConfigurationNode)theRefNode).WorkspaceHandle,
             valueAttributesSpecifier,
-            internalReadSpecifier.Context);
+            internalReadSpecifier.CallContext);
 
         AsyncResult<IEnumerable<AttributeReadResult>> asyncResult =
             new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
@@ -172,7 +169,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                     }
 
                     // A data link for the node means it is modified.
-                    if (mCache.FindDataLink(((IConfigurationNode)refNode).ReferenceNodeType.NodeIdentifier, refNode.ReferenceIdentifier) != null)
+                    if (mCache.GetReferenceValue(((IConfigurationNode)refNode).AccessControlNode.SystemId, refNode.ConfigurationReference) != null)
                     {
                         value = true;
                     }
@@ -195,7 +192,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                 LogEntry logEntry = new LogEntry("Status Exception reading Configuration attributes", AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", e);
                 logEntry.ExtendedProperties.Add("Status", e.Status);
-                logEntry.ExtendedProperties.Add("ReferenceIdentifier", refNode.ReferenceIdentifier.Identifier);
+                logEntry.ExtendedProperties.Add("ReferenceIdentifier", refNode.ConfigurationReference.Identifier);
                 logger.Log(logEntry);
             }
             catch (Exception e)
@@ -204,7 +201,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
 
                 LogEntry logEntry = new LogEntry("Exception reading Configuration Value attributes", AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", e);
-                logEntry.ExtendedProperties.Add("ReferenceIdentifier", refNode.ReferenceIdentifier.Identifier);
+                logEntry.ExtendedProperties.Add("ReferenceIdentifier", refNode.ConfigurationReference.Identifier);
                 logger.Log(logEntry);
 
 
@@ -232,20 +229,20 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// <param name="callback">Async Callback</param>
     /// <param name="state">Async state</param>
     /// <returns>continuation</returns>
-    public override IAsyncResult BeginSubscribeAttribute(INode node, NodeConfiguration request, AsyncCallback callback, object state)
+    public override IAsyncResult BeginSubscribe(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
         IConfigurationReferenceNode refNode = node as IConfigurationReferenceNode;
-        PrepareUnsubscribe(request.AttributeName, node);
+        PrepareUnsubscribe(request.GetNodeAttribute(), node);
 
         SubscribeValueAttributeSpecifier valueAttributeSpecifier = new SubscribeValueAttributeSpecifier(
-            request.ClientContext,
-            refNode.ReferenceIdentifier.Identifier,
-            ((IConfigurationNode)refNode).NodeIdentifier,
-            GetNameToEnumMap()[request.AttributeName],
-            request.SamplingIntervalSeconds,
+            request.GetSystemId(),
+            refNode.ConfigurationReference.Identifier,
+            ((IConfigurationNode)refNode).WorkspaceHandle,
+            GetNameToEnumMap()[request.GetNodeAttribute()],
+            request.GetIndex(),
             this,
-            new Tuple<IConfigurationPublishing, object>(request.PublishCallback, request.PublishState),
-            request.KeepAliveIntervalSeconds);
+            new Tuple<IConfigurationPublishing, object>(request.GetPublishing(), request.GetTag()),
+            request.GetCallContext());
 
         AsyncResult<StatusEntry> asyncResult = new AsyncResult<StatusEntry>(callback, state);
         var info = Tuple.Create(asyncResult, refNode, valueAttributeSpecifier);
@@ -279,39 +276,36 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                 var result = ((IConfigurationNode)refNode).ConfigurationManager.EndSubscribeValueAttribute(asyncResult);
                 if (result.Status.IsSuccessful == false)
                 {
-                    theResult.Status = result.Status;
-                    theResult.OutBoundSubscription = null;
+                    theResult.SetStatus(result.Status);
+                    theResult.SetState(null);
                 }
                 else
                 {
 
 
-                    var subscription = new ISubscribedNode(refNode, false,
+                    var subscription = new ConfigurationPublishingSetup(refNode, false,
                         result.SubscriptionId,
                         subscribeValueAttributeSpecifier.PublishCallback,
                         subscribeValueAttributeSpecifier.PublishState,
                         subscribeValueAttributeSpecifier.Context);
 
                     // Add to our subscription list
-                    if (((ConfigurationSubscriptions)mCache).TryAddSubscription(subscription, new Action<ISubscribedNode>(Publish)))
+                    if (mCache.SubscribeModified(subscription, new Action<ConfigurationPublishingSetup>(Publish)))
                     {
-                        var subscriptionIds = new SubscriptionSet()
-                        {
-                            SubscriptionIds = new List<SubscriptionId> { result.SubscriptionId }
-                        };
-                        var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishHandler), subscribeValueAttributeSpecifier.Context);
+                        var subscriptionIds = new SubscriptionSet();
+                        subscriptionIds.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
+                        var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), subscribeValueAttributeSpecifier.Context);
 
-                        theResult.Status = new Status(null, default(StatusType), result.Status, true);
+                        theResult.SetStatus(new Status(null, default(StatusType), result.Status, true));
 
-                        theResult.OutBoundSubscription = new OperationState()
-                        {
-                            ResultItem = subscriptionIds,
-                            PublishHandler = publishHandler
-                        };
+                        var outBoundSubscription = new OperationState();
+                        outBoundSubscription.SetResponse(subscriptionIds);
+                        outBoundSubscription.SetRequest(publishHandler);
+                        theResult.SetState(outBoundSubscription);
                     }
                     else
                     {
-                        theResult.Status = new Status(StatusCodes.InformationModelStatus.SubscriptionFailed, default(StatusType), false);
+                        theResult.SetStatus(new Status(StatusCodes.InformationModelStatus.SubscriptionFailed, default(StatusType), false));
                     }
                 }
 
@@ -321,8 +315,8 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                 // Any exception discards a partially filled result, so the caller receives no
                 // outbound subscription and an Unknown status.
                 theResult = new StatusEntry();
-                theResult.Status = new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false);
-                theResult.OutBoundSubscription = null;
+                theResult.SetStatus(new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false));
+                theResult.SetState(null);
 
                 LogEntry logEntry = new LogEntry("Exception subscribing Configuration value attribute",
                     AttributeProviderHandler.SubscribePath, 
@@ -357,12 +351,12 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// <param name="callback">Async Callback</param>
     /// <param name="state">Publish state</param>
     /// <returns>continuation</returns>
-    public override IAsyncResult BeginUnsubscribe2(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
+    public override IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
     {
         // An outbound subscription from this provider always carries exactly one subscription id,
         // as built in SubscribeCallback. Any other count is rejected synchronously before
         // configuration is contacted.
-        List<SubscriptionId> subs = outBoundSubscription.ResultItem.SubscriptionIds.ToList();
+        List<SubscriptionId> subs = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
 
         PrepareUnsubscribe(attributeName, node);
 
@@ -405,7 +399,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
             var theSubscriptionResult = new StatusHolder();
             // The status defaults to Unknown, so if EndUnsubscribe throws, the caller still gets a
             // completed result showing failure.
-            theSubscriptionResult.Status = new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false);
+            theSubscriptionResult.SetStatus(new Status(StatusCodes.InformationModelStatus.Unknown, default(StatusType), false));
 
             try
             {
@@ -417,7 +411,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                 if (result.Status.IsSuccessful == true)
                 {                     
                     // remove the subscription
-                    removed = ((ConfigurationSubscriptions)mCache).TryRemoveSubscription(refNode, result.SubscriptionId);
+                    removed = mCache.UnsubscribeModified(refNode, result.SubscriptionId);
                     if (removed)
                     {
                         status = new Status(null, default(StatusType), result.Status, true);
@@ -432,7 +426,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                     status = result.Status;    
                 }
 
-                theSubscriptionResult.Status = status;
+                theSubscriptionResult.SetStatus(status);
 
             }
             catch (Exception e)
@@ -467,16 +461,16 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     /// This is called by the subscription cache for a subscription it holds. It sends a successful
     /// notification straight to that subscriber's callback, carrying the stored subscribe state.
     /// </summary>
-    private void Publish(ISubscribedNode subscriptionObject)
+    private void Publish(ConfigurationPublishingSetup subscriptionObject)
     {
         var publishResult = new Velledex.CCS.Configuration.Interfaces.Results.PublishResult
         {
-            PublishState = subscriptionObject.SubscribeState,
+            PublishState = subscriptionObject.Tag,
             SubscriptionId = subscriptionObject.SubscriptionId,
             Status = new Status(null, default(StatusType), true)
         };
 
-        subscriptionObject.PublishCallback.Publish(publishResult);
+        subscriptionObject.Publishing.Publish(publishResult);
     }
 
     /// <summary>

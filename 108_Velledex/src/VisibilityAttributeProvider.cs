@@ -14,8 +14,8 @@ using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 
 /// <summary>
-/// Reports a node whose base node is missing as visible, and tracks its visibility through the
-/// Validity attribute of the underlying configuration item.
+/// Reports a variable whose validity decides its visibility as visible, and tracks its visibility
+/// through the Validity attribute of the underlying configuration item.
 /// </summary>
 public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 {
@@ -37,9 +37,9 @@ public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 		var configurationNodeHandle = internalReadSpecifier.Node as ConfigurationNodeHandle;
 
 		// Reads on such a node always return true without contacting the configuration manager.
-		if ((configurationNodeHandle != null) && configurationNodeHandle.IsMissingBaseNode)
+		if ((configurationNodeHandle != null) && configurationNodeHandle.UseValidityForVisibility)
 		{
-			AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeName, internalReadSpecifier.Node,
+			AttributeProviderHandler.VisitAttributeNames(internalReadSpecifier.AttributeNames, internalReadSpecifier.Node,
 				StringToEnumAttributeMapping.Keys);
 
 			var result = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
@@ -61,31 +61,31 @@ public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 		return base.BeginReadAttributes(internalReadSpecifier, callback, state);
 	}
 
-	public override IAsyncResult BeginSubscribeAttributes(INode receivingNode, SubscribeRequest subscribeRequest, AsyncCallback callback, object state)
+	public override IAsyncResult BeginSubscribe(INode receivingNode, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
 	{
 		var configurationNodeHandle = receivingNode as ConfigurationNodeHandle;
-		if ((configurationNodeHandle != null) && configurationNodeHandle.IsMissingBaseNode)
+		if ((configurationNodeHandle != null) && configurationNodeHandle.UseValidityForVisibility)
 		{
-			AttributeProviderHandler.CheckAttributeExists(subscribeRequest.AttributeName, receivingNode,
+			AttributeProviderHandler.CheckAttributeExists(subscribeRequest.GetNodeAttribute(), receivingNode,
 				StringToEnumAttributeMapping.Keys);
 
-			// Assumes every node with a missing base node also implements
+			// Assumes every node whose validity decides its visibility also implements
 			// IConfigurationReferenceNode; otherwise this cast throws InvalidCastException.
 			var referenceNode = (IConfigurationReferenceNode)receivingNode;
 
 			// Subscribes to Validity, not Visibility, of the underlying item, reusing the caller's
 			// sampling, queue and client settings.
 			var subscribeAttributeSpecifier = new SubscribeAttributeSpecifier(
-				subscribeRequest.CallContext,
-				referenceNode.ConfigurationNode.Identifier,
+				subscribeRequest.GetSystemId(),
+				referenceNode.ConfigurationReference.Identifier,
 				referenceNode.WorkspaceHandle,
 				AttributeNameEnum.Validity,
-				subscribeRequest.SamplingInterval,
-				subscribeRequest.QueueSize,
-				subscribeRequest.ClientHandle,
-				subscribeRequest.DiscardOldest);
+				subscribeRequest.GetIndex(),
+				subscribeRequest.GetPublishing(),
+				subscribeRequest.GetTag(),
+				subscribeRequest.GetCallContext());
 
-			var result = new AsyncResult<SubscribeResult2>(callback, state);
+			var result = new AsyncResult<StatusEntry>(callback, state);
 
 			// The callback needs the pending result to complete, the node to reach its manager,
 			// and the specifier for its call context.
@@ -96,46 +96,39 @@ public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 			return result;
 		}
 
-		return base.BeginSubscribeAttributes(receivingNode, subscribeRequest, callback, state);
+		return base.BeginSubscribe(receivingNode, subscribeRequest, callback, state);
 	}
 
 	private void SubscribeValidityCallback(IAsyncResult asyncResult)
 	{
 		try
 		{
-			var subscribeState = (Tuple<AsyncResult<SubscribeResult2>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>)asyncResult.AsyncState;
+			var subscribeState = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>)asyncResult.AsyncState;
 			var result = subscribeState.Item1;
 
 			SubscribeResult subscribeResult = subscribeState.Item2.ConfigurationManager.EndSubscribeAttribute(asyncResult);
 
-			SubscribeResult2 attributeSubscribeResult;
+			StatusEntry attributeSubscribeResult;
 			// Only a successful subscription carries a request with the subscription id and a
 			// publish handler; a failure passes the manager's status through unchanged.
 			if (subscribeResult.Status.IsSuccessful)
 			{
-				IResultItem subscriptionIds = new SubscriptionIdList
-				{
-					SubscriptionIds = new List<SubscriptionId> { subscribeResult.SubscriptionId }
-				};
-				IPublishHandler publishHandler = _publishHandlerFactory.Create(typeof(PublishHandler), subscribeState.Item3.Context);
+				var subscriptionIds = new SubscriptionSet();
+				subscriptionIds.SetSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
+				var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), subscribeState.Item3.Context);
 
-				attributeSubscribeResult = new SubscribeResult2
-				{
-					Status = new Status(null, default(StatusType), subscribeResult.Status, true),
-					Request = new WriteRequest
-					{
-						ResultItem = subscriptionIds,
-						PublishHandler = publishHandler
-					}
-				};
+				attributeSubscribeResult = new StatusEntry();
+				attributeSubscribeResult.SetStatus(new Status(null, default(StatusType), subscribeResult.Status, true));
+				var request = new OperationState();
+				request.SetResponse(subscriptionIds);
+				request.SetRequest(publishHandler);
+				attributeSubscribeResult.SetState(request);
 			}
 			else
 			{
-				attributeSubscribeResult = new SubscribeResult2
-				{
-					Status = subscribeResult.Status,
-					Request = null
-				};
+				attributeSubscribeResult = new StatusEntry();
+				attributeSubscribeResult.SetStatus(subscribeResult.Status);
+				attributeSubscribeResult.SetState(null);
 			}
 
 			// Completed asynchronously from the manager's callback, so completedSynchronously is

@@ -8,6 +8,7 @@ using Velledex.CCS.InformationModel.Aliasing;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Framework.Core.Subscription;
+using Velledex.CCS.InformationModel.Fdi.BulkEdit;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using NameAttributeProvider = Velledex.CCS.InformationModel.Fdi.Attributes.NameAttributeProvider;
 
@@ -53,12 +54,12 @@ public class AttributeProviderFactory : IAttributeProviderFactory
         IElementWriterProvider lookupConfig,
         IProtocolResolver serviceConfig,
         IValidityRule validityRule,
-        IConversionSupport deviceRegistry,
+        IUidAttributeWriter deviceRegistry,
         IReferenceFilter addressConfig,
         IResourceFileService resourceFileService,
         ValueResolver resourceConfig,
         IStateWriterLookup schemaConfig,
-        BulkTransferTracker editSession,
+        ISystemReferenceService editSession,
         IBulkEditDataSourceAccess bulkEditDataSourceAccess,
         IPackageService packageService,
         IDeviceInformationService deviceInformationService)

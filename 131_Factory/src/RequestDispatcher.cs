@@ -56,7 +56,7 @@ public class RequestDispatcher : IActionResultReader
 		ICommunicationManager communicationManager,
 		INotificationService notificationService,
 		IProtocolProvider responseSink,
-		BulkTransferTracker editSession)
+		ISystemReferenceService editSession)
 	{
 		
 		// Every factory has the same four parameters, so ReadActionResult can call any of them alike.

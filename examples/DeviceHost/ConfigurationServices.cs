@@ -26,6 +26,8 @@ using Velledex.CCS.Fdi.Core;
 
 namespace DeviceHost
 {
+    using BlockInfo = Velledex.CCS.Common.Data.BlockInfoManager.BlockInfo;
+
     /// <summary>Statuses the host's services answer with.</summary>
     internal static class HostStatus
     {

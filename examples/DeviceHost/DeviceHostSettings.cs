@@ -5,14 +5,17 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Velledex.CCS.Common.Data.BlockInfoManager;
+using Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.HsiServices.Interfaces;
 
 namespace DeviceHost
 {
+    using BlockInfo = Velledex.CCS.Common.Data.BlockInfoManager.BlockInfo;
+
     /// <summary>
-    /// The host's settings file (DeviceHost.settings.xml): the log folder (relative to the file), the configuration settings, and for each
-    /// HSI its sid, provider type, typed configuration values and the devices it serves with their typed settings.
+    /// The host's settings file (DeviceHost.settings.xml): the log folder (relative to the file), the configuration settings, the
+    /// information model's validity and sub-UID rules, and for each HSI its sid, provider type, typed configuration values and the devices it serves with their typed settings.
     /// A value is written as &lt;Value Key="..." Type="Int32|Byte|UInt32|Boolean|String|Byte[]"&gt;text&lt;/Value&gt; (Byte[] in hex); the
     /// readers cast stored values directly, so each value gets the exact type its reader asks for.
     /// </summary>
@@ -25,6 +28,12 @@ namespace DeviceHost
 
         public IList<HsiSettings> Hsis { get; set; }
 
+        /// <summary>Whether the information model adds the items the description marks invalid (InformationModel AddInvalidItems).</summary>
+        public bool AddInvalidItems { get; set; }
+
+        /// <summary>The UID types the information model shows as sub-UIDs (InformationModel SubUids, UidType names).</summary>
+        public IList<UidType> SubUidTypes { get; set; } = new List<UidType>();
+
         public IEnumerable<DeviceSettings> Devices => Hsis.SelectMany(h => h.Devices);
 
         public static DeviceHostSettings Load(string path)
@@ -35,7 +44,10 @@ namespace DeviceHost
                 LogFolder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)root.Element("Log")?.Attribute("Folder") ?? string.Empty),
                 ConfigurationValues = (root.Element("ConfigurationSettings")?.Attributes() ?? Enumerable.Empty<XAttribute>())
                     .ToDictionary(a => a.Name.LocalName, a => a.Value),
-                Hsis = root.Elements("Hsi").Select(h => ReadHsi(h, Path.GetDirectoryName(Path.GetFullPath(path)))).ToList()
+                Hsis = root.Elements("Hsi").Select(h => ReadHsi(h, Path.GetDirectoryName(Path.GetFullPath(path)))).ToList(),
+                AddInvalidItems = (bool?)root.Element("InformationModel")?.Attribute("AddInvalidItems") ?? false,
+                SubUidTypes = ((string)root.Element("InformationModel")?.Attribute("SubUids") ?? string.Empty)
+                    .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(t => (UidType)Enum.Parse(typeof(UidType), t)).ToList()
             };
         }
 

@@ -5,6 +5,7 @@ using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.Serialization.Bootstrapping;
 using Velledex.CCS.Common.DotNet.Implementation;
+using Velledex.CCS.Common.ExternalServices.DeviceMenuServices.Interfaces;
 using Velledex.CCS.Common.Logging.Common;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Logging.Simple;
@@ -21,9 +22,11 @@ using Velledex.CCS.Configuration.Bootstrapper.Factories;
 using Velledex.CCS.Configuration.Bootstrapper.Providers;
 using Velledex.CCS.Fdi.Core;
 using Velledex.CCS.HsiServices.Interfaces;
+using Velledex.CCS.InformationModel.Bootstrapping;
 using Velledex.Communication.CommonImplementationXP;
 using Velledex.Communication.Ff.Implementation;
 using Velledex.Communication.HartImplementation.AvengerXP;
+using Constants = Velledex.CCS.InformationModel.Aliasing.Constants;
 
 namespace DeviceHost
 {
@@ -32,7 +35,8 @@ namespace DeviceHost
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
     /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings, then the
     /// configuration engine (ConfigurationBootStrapper, with the host's services, the online data source provider and the host's
-    /// device repository for the offline view); Shutdown stops the
+    /// device repository for the offline view), then the information model on that engine (InformationModelBootstrapper, with
+    /// the host's information-model services); Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
     public class DeviceStack
@@ -54,6 +58,15 @@ namespace DeviceHost
         public ConfigurationBootStrapper ConfigurationBootstrapper { get; private set; }
         public DeviceInformationService DeviceInformation { get; private set; }
         public PackageService Packages { get; private set; }
+
+        /// <summary>The information model on the configuration engine; its ActivityManager serves the host's devices.</summary>
+        public InformationModelBootstrapper InformationModel { get; private set; }
+
+        /// <summary>The client on the information model (ClientBootstrapper, ConventionalDeviceBootstrapper).</summary>
+        public DeviceClient Client { get; private set; }
+
+        /// <summary>The host's unsolicited UI (method prompts), handed to the information model.</summary>
+        public ActionRequestCallbackFactory ActionRequests { get; private set; }
 
         /// <summary>The host's device repository, the configuration engine's offline view.</summary>
         public OfflineDataSourceProvider OfflineDevices { get; private set; }
@@ -113,11 +126,28 @@ namespace DeviceHost
             var onlineDataSources = new OnlineDataSourceProvider(Logger, ConfigurationSettings, CommunicationBootstrapper.CommunicationManager,
                 CommunicationBootstrapper.CommunicationLockManager, new DdParamValueProvider(), new ClearConfigChangeFlagService(), new WorkspaceStorageFactory(), userContexts);
             OfflineDevices = new OfflineDataSourceProvider();
+            var blockManagement = new BlockManagement(Settings);
             ConfigurationBootstrapper = new ConfigurationBootStrapper();
             ConfigurationBootstrapper.CreateWithoutContainer(Logger, DeviceInformation, Packages, Notifications, new SyncServiceFactory(), ConfigurationSettings,
-                new BlockManagement(Settings), new IDataSourceProvider[] { onlineDataSources, OfflineDevices }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
+                blockManagement, new IDataSourceProvider[] { onlineDataSources, OfflineDevices }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
                 userContexts, new ActionModifierFactory(), new ConfigChangeCounterServiceFactory());
             onlineDataSources.SetThreadPool(ConfigurationBootstrapper.ThreadPool);
+
+            ActionRequests = new ActionRequestCallbackFactory();
+            var menuMappings = new IMenuMappingStrategy[]
+            {
+                new MenuMappingStrategy(Constants.ConfigurePurpose, "device_root_menu"),
+                new MenuMappingStrategy(Constants.ProcessVariablesPurpose, "process_variables_root_menu"),
+                new MenuMappingStrategy(Constants.DiagnosticsPurpose, "diagnostic_root_menu")
+            };
+            InformationModel = new InformationModelBootstrapper();
+            InformationModel.CreateWithoutContainer(Logger, ConfigurationSettings, SerializationBootstrapper.DataSerializationService, new SubUidRules(Settings.SubUidTypes),
+                StatusBootstrapper.StatusSerializer, new ValidityRule(Settings.AddInvalidItems), new DeviceCollectionService(Settings), new TemplateCollectionService(), ConfigurationFactory,
+                menuMappings, Notifications, new DotNetWrapper(), blockManagement, CommunicationBootstrapper.CommunicationLockManager,
+                CommunicationBootstrapper.CommunicationManager, DeviceInformation, new ResourceFileService(), new BulkEditDataSourceAccess(), ActionRequests, Packages,
+                userContexts, new InformationModelSettings(ConfigurationSettings));
+            Client = DeviceClient.Start(InformationModel.ActivityManager, InformationModel.SubscriptionActivityManager, InformationModel.UnsolicitedUiActionManager,
+                Logger, StatusBootstrapper.StatusSerializer, SerializationBootstrapper.DataSerializationService, new ClientSettings());
         }
 
         public void Shutdown()

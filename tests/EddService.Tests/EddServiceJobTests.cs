@@ -15,6 +15,9 @@ using Xunit;
 
 namespace EddService.Tests
 {
+    using BlockInfo = Velledex.CCS.Common.Data.BlockInfoManager.BlockInfo;
+    using ReferenceItem = Velledex.CCS.Common.Data.Command.ReferenceItem;
+
     /// <summary>One test a job of 117's EddService on the EDD engine stand-in, as 114 creates and starts it.</summary>
     public class EddServiceJobTests : IDisposable
     {

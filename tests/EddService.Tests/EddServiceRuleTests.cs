@@ -10,6 +10,8 @@ using Xunit;
 
 namespace EddService.Tests
 {
+    using BlockInfo = Velledex.CCS.Common.Data.BlockInfoManager.BlockInfo;
+
     /// <summary>The rules and error paths of EddService that the jobs rest on.</summary>
     public class EddServiceRuleTests : IDisposable
     {

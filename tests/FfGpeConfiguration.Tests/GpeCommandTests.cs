@@ -13,6 +13,8 @@ using Xunit;
 
 namespace FfGpeConfiguration.Tests
 {
+    using ReferenceItem = Velledex.CCS.Common.Data.Command.ReferenceItem;
+
     /// <summary>
     /// 040's WriteCommandHandler, the GPE command path's encoder and decoder, with the helpers its base is given (the codec of
     /// each variable type): a command for two Modbus holding-register variables, a float (two registers) and an unsigned 16-bit

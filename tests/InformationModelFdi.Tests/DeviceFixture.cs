@@ -14,6 +14,10 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
+using Xunit;
+
+// Every class's fixture starts its own stack over the one simulated PT-301: classes run one after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace InformationModelFdi.Tests
 {

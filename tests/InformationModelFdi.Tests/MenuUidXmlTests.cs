@@ -40,7 +40,7 @@ namespace InformationModelFdi.Tests
         }
 
         /// <summary>Builds the nodes a UID node inserts references to with 131's node factory, as the address space's node builder does.</summary>
-        private sealed class FactoryNodeBuilder : INodeBuilder
+        internal sealed class FactoryNodeBuilder : INodeBuilder
         {
             private readonly NodeFactory _factory;
 

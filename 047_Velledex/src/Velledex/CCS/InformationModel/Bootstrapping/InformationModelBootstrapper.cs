@@ -24,6 +24,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
     using Velledex.CCS.InformationModel.Aliasing;
     using Velledex.CCS.InformationModel.Factory;
     using Velledex.CCS.InformationModel.Fdi.Attributes;
+    using Velledex.CCS.InformationModel.Fdi.BulkEdit;
     using Velledex.CCS.InformationModel.Fdi.Interfaces;
     using Velledex.CCS.InformationModel.Fdi.Nodes;
     using Velledex.CCS.InformationModel.Fdi.References;
@@ -1304,13 +1305,13 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UidNode) },
-                ProviderType = typeof(UiDefinitionAttributeProvider)
+                ProviderType = typeof(UserInterfaceAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UidRequestNode) },
-                ProviderType = typeof(UserInterfaceAttributeProvider)
+                ProviderType = typeof(UiDefinitionAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1353,13 +1354,13 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AxisNode) },
-                ProviderType = typeof(MinimumValueProvider)
+                ProviderType = typeof(AttributeMappingProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(AxisNode) },
-                ProviderType = typeof(MaximumValueProvider)
+                ProviderType = typeof(WritableAttributeProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
@@ -1574,13 +1575,13 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(AttributeMappingProvider)
+                ProviderType = typeof(MinimumValueProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(ResourceAxisNode) },
-                ProviderType = typeof(WritableAttributeProvider)
+                ProviderType = typeof(MaximumValueProvider)
             });
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage

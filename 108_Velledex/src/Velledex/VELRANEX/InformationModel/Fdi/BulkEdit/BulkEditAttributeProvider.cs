@@ -14,6 +14,8 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using System;
+using PublishResult = Velledex.CCS.Configuration.Interfaces.Results.PublishResult;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -30,7 +32,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         private readonly IPublishHandlerFactory publishHandlerFactory;
         private readonly List<CallbackHolder> outboundSubscriptions;
         public ILogger Logger { get; set; }
-        public CacheBase CachingService { get; set; }
+        public ISystemReferenceService CachingService { get; set; }
         private readonly IBulkEditDataSourceAccess bulkEditDataSourceAccess;
 
         public IBulkEditDataSourceAccess DataSourceAccess
@@ -47,7 +49,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// <param name="bulkEditDataSourceAccess">Bulk Edit Data Source Access</param>
         /// <param name="publishHandlerFactory">Publish Handler Factory</param>
         /// <param name="logger">Logger</param>
-        public BulkEditAttributeProvider(CacheBase bulkEditCachingService, IBulkEditDataSourceAccess bulkEditDataSourceAccess, IPublishHandlerFactory publishHandlerFactory, ILogger logger)
+        public BulkEditAttributeProvider(ISystemReferenceService bulkEditCachingService, IBulkEditDataSourceAccess bulkEditDataSourceAccess, IPublishHandlerFactory publishHandlerFactory, ILogger logger)
         {
             // All four dependencies are required; the cache must also implement
             // ISubscriptionRegistry, as it is cast to it when subscribing and unsubscribing.
@@ -159,15 +161,15 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                         configurationNode = (IConfigurationReferenceNode)internalReadSpecifier.Node;
                         {
                             // This will happen when the node is cached and bulk edit data has been retrieved
-                            if (this.CachingService.GetObject(((IConfigurationNode)configurationNode).Device.WorkspaceId, configurationNode.ConfigurationReference) != null)
+                            if (this.CachingService.GetReferenceValue(((IConfigurationNode)configurationNode).AccessControlNode.SystemId, configurationNode.ConfigurationReference) != null)
                             {
-                                LogEntry logEntry = new LogEntry(string.Format("Retrieving parameter {0} from local cache...", configurationNode.ConfigurationReference.Identifier), new List<string> { "BulkEdit", ((IConfigurationNode)configurationNode).Device.WorkspaceId.ToString() }, TraceEventType.Information);
+                                LogEntry logEntry = new LogEntry(string.Format("Retrieving parameter {0} from local cache...", configurationNode.ConfigurationReference.Identifier), new List<string> { "BulkEdit", ((IConfigurationNode)configurationNode).AccessControlNode.SystemId.ToString() }, TraceEventType.Information);
                                 this.Logger.Log(logEntry);
-                                markedAttributeValue = this.CachingService.GetCachedValue(((IConfigurationNode)configurationNode).Device.WorkspaceId, configurationNode.ConfigurationReference);
+                                markedAttributeValue = this.CachingService.HasValueForReference(((IConfigurationNode)configurationNode).AccessControlNode.SystemId, configurationNode.ConfigurationReference);
                             }
                             else
                             {
-                                LogEntry logEntry = new LogEntry(string.Format("Retrieving parameter {0} from the BulkEdit DataSource access...", configurationNode.ConfigurationReference.Identifier), new List<string> { "BulkEdit", ((IConfigurationNode)configurationNode).Device.WorkspaceId.ToString() }, TraceEventType.Information);
+                                LogEntry logEntry = new LogEntry(string.Format("Retrieving parameter {0} from the BulkEdit DataSource access...", configurationNode.ConfigurationReference.Identifier), new List<string> { "BulkEdit", ((IConfigurationNode)configurationNode).AccessControlNode.SystemId.ToString() }, TraceEventType.Information);
                                 this.Logger.Log(logEntry);
                                 // Bit-level references are reduced to their whole item first, so
                                 // the DD item read below is the parent variable.
@@ -178,18 +180,18 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                                 // any other item type is an invalid-type error.
                                 if (vari != null)
                                 {
-                                    markedAttributeValue = this.bulkEditDataSourceAccess.GetValue(((IConfigurationNode)configurationNode).Device.WorkspaceId, configurationNode.ConfigurationReference, vari.Name);
+                                    markedAttributeValue = this.bulkEditDataSourceAccess.GetValue(((IConfigurationNode)configurationNode).AccessControlNode.SystemId, configurationNode.ConfigurationReference, vari.Name);
                                 }
                                 else
                                 {
-                                    throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidType), string.Format("Invalid type attempting to cast {0} to Variable : Items reference for Node {1}", reference.DdItem.GetType(), ((INode)configurationNode).Name));
+                                    throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidType), string.Format("Invalid type attempting to cast {0} to Variable : Items reference for Node {1}", reference.DdItem.GetType(), ((INode)configurationNode).BrowseName));
                                 }
                             }
                         }
                     }
                     else
                     {
-                        throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attributeName, internalReadSpecifier.Node.Text));
+                        throw new ArgumentException(string.Format("Attribute {0} does exists for this node {1}", attributeName, internalReadSpecifier.Node.BrowseName));
                     }
                 }
 
@@ -263,12 +265,12 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // The node must be a configuration reference node; any other node throws and is
                 // only logged.
                 IConfigurationReferenceNode configurationNode = (IConfigurationReferenceNode)node;
-                this.ValidateAttributeName(subscribeRequest.AttributeName, node);
-                var subscriptionId = new SubscriptionId(subscribeRequest.SubscriptionId);
+                this.ValidateAttributeName(subscribeRequest.GetNodeAttribute(), node);
+                var subscriptionId = new SubscriptionId(subscribeRequest.GetSystemId());
 
                 var outSubscription = new CallbackHolder()
                 {
-                    Payload = new ISubscribedNode(configurationNode, false, subscriptionId, subscribeRequest.PublishHandler, (object)subscribeRequest.SubscriptionState, subscribeRequest.CallContext)
+                    Payload = new ConfigurationPublishingSetup(configurationNode, false, subscriptionId, subscribeRequest.GetPublishing(), (object)subscribeRequest.GetTag(), subscribeRequest.GetCallContext())
                 };
 
                 // The holder is recorded locally before registration, so it stays in the list even
@@ -280,43 +282,40 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // Item1 is the client's publish handler and Item2 its original subscription state;
                 // Publish casts PublishState back to this exact tuple type, so the two shapes must
                 // stay in step.
-                var state1 = new Tuple<IConfigurationPublishing, object>(subscribeRequest.PublishHandler, (object)subscribeRequest.SubscriptionState);
+                var state1 = new Tuple<IConfigurationPublishing, object>(subscribeRequest.GetPublishing(), (object)subscribeRequest.GetTag());
 
                 // The provider registers itself as the publisher, so change notifications pass
                 // through Publish, which unwraps the tuple set on the next line before forwarding
                 // to the client's handler.
-                outSubscription.Payload.Subscribe((IConfigurationPublishing)this);
-                outSubscription.Payload.SetState((object)state1);
+                outSubscription.Payload.Publishing = (IConfigurationPublishing)this;
+                outSubscription.Payload.Tag = (object)state1;
 
                 // The registry owns change detection; a false return means the subscription was
                 // not taken, and the caller gets a SubscriptionInvalid status with no unsubscribe
                 // request.
-                if (((ISubscriptionRegistry)this.CachingService).AddSubscription(outSubscription.Payload, this.OnIsMarkedForBulkTransferValueChanged) == true)
+                if (this.CachingService.SubscribeMarked(outSubscription.Payload, this.OnIsMarkedForBulkTransferValueChanged) == true)
                 {
                     // The unsubscribe request carries exactly one id, matching the single-id rule
                     // enforced in BeginUnsubscribe.
-                    var unsubscribeState = new SubscriptionSet()
-                    {
-                        SubscriptionIds = new List<SubscriptionId>()
+                    var unsubscribeState = new SubscriptionSet();
+                    unsubscribeState.SetSubscriptionIds(new List<SubscriptionId>()
                             {
                                 subscriptionId
-                            }
-                    };
+                            });
 
                     // The unsubscribe handler is created for the subscriber's call context so
                     // later calls run in the same context.
-                    IPublishHandler unsubscribeHandler = this.publishHandlerFactory.Create(typeof(PublishHandler), subscribeRequest.CallContext);
-                    outBoundSubscription.Status = new Status(null, default(StatusType), true);
-                    outBoundSubscription.UnsubscribeRequest = new OperationState()
-                    {
-                        SubscriptionState = unsubscribeState,
-                        PublishHandler = unsubscribeHandler
-                    };
+                    IAttributeUpdater unsubscribeHandler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), subscribeRequest.GetCallContext());
+                    outBoundSubscription.SetStatus(new Status(null, default(StatusType), true));
+                    var unsubscribeRequest = new OperationState();
+                    unsubscribeRequest.SetResponse(unsubscribeState);
+                    unsubscribeRequest.SetRequest(unsubscribeHandler);
+                    outBoundSubscription.SetState(unsubscribeRequest);
                 }
                 else
                 {
-                    outBoundSubscription.Status = new Status(StatusCodes.InformationModelStatus.InformationModelSubscriptionInvalid);
-                    outBoundSubscription.UnsubscribeRequest = null;
+                    outBoundSubscription.SetStatus(new Status(StatusCodes.InformationModelStatus.InformationModelSubscriptionInvalid));
+                    outBoundSubscription.SetState(null);
                 }
 
                 // Completion is only reached on the success path; the catch below logs the
@@ -365,7 +364,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             {
                 // A null unsubscribe request or missing id list throws here and is reported as
                 // RequestFailed.
-                var subscriptionIds = unsubscribeRequest.SubscriptionState.SubscriptionIds.ToList();
+                var subscriptionIds = unsubscribeRequest.GetResponse().GetSubscriptionIds().ToList();
 
                 this.ValidateAttributeName(attributeName, node);
 
@@ -379,7 +378,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // Both the local list and the cache registry are checked, so success needs the id
                 // known on both sides.
                 bool isSubscribed = this.outboundSubscriptions.Any(s => s.Payload.SubscriptionId == subscriptionIds.First());
-                bool isRemoved = ((ISubscriptionRegistry)this.CachingService).RemoveSubscription(configurationNode, subscriptionIds.First());
+                bool isRemoved = this.CachingService.UnsubscribeMarked(configurationNode, subscriptionIds.First());
 
                 // Only when both agree does the call succeed; removal from the registry alone
                 // reports RequestFailed, and removal from neither reports SubscriptionNotFound.
@@ -387,15 +386,15 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 {
                     // Every local holder is dropped here, not only the one matching the id.
                     this.outboundSubscriptions.Clear();
-                    returnResult.Status = new Status(null, default(StatusType), true);
+                    returnResult.SetStatus(new Status(null, default(StatusType), true));
                 }
                 else if (isRemoved)
                 {
-                    returnResult.Status = new Status(StatusCodes.InformationModelStatus.InformationModelRequestFailed);
+                    returnResult.SetStatus(new Status(StatusCodes.InformationModelStatus.InformationModelRequestFailed));
                 }
                 else
                 {
-                    returnResult.Status = new Status(StatusCodes.InformationModelStatus.InformationModelSubscriptionNotFound);
+                    returnResult.SetStatus(new Status(StatusCodes.InformationModelStatus.InformationModelSubscriptionNotFound));
                 }
 
                 returnValue.SetAsCompleted(returnResult, null, true);
@@ -403,7 +402,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             catch (Exception exception)
             {
                 StatusHolder failedResult = new StatusHolder();
-                failedResult.Status = new Status(StatusCodes.InformationModelStatus.InformationModelRequestFailed);
+                failedResult.SetStatus(new Status(StatusCodes.InformationModelStatus.InformationModelRequestFailed));
                 returnResult = failedResult;
                 returnValue.SetAsCompleted(returnResult, null, true);
 
@@ -440,7 +439,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// <param name="callback">Async back</param>
         /// <param name="state">State</param>
         /// <returns>An Async result</returns>
-        public IAsyncResult BeginWriteAttributes(NodeRequest internalWriteSpecifier, AsyncCallback callback, object state)
+        public IAsyncResult BeginWriteAttribute(NodeRequest internalWriteSpecifier, AsyncCallback callback, object state)
         {
             AttributeWriteResult attributeWriteResult = null;
             IConfigurationReferenceNode configurationNode = null;
@@ -449,27 +448,27 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
 
             try
             {
-                this.ValidateAttributeName(internalWriteSpecifier.AttributeName, internalWriteSpecifier.Node);
-                configurationNode = (IConfigurationReferenceNode)internalWriteSpecifier.Node;
+                this.ValidateAttributeName(internalWriteSpecifier.GetName(), internalWriteSpecifier.GetNode());
+                configurationNode = (IConfigurationReferenceNode)internalWriteSpecifier.GetNode();
 
                 // Writes in the Edit workspace skip the lock and user checks; every other
                 // workspace requires the device to be locked by the caller.
-                if (((IConfigurationNode)configurationNode).DeviceInfo.WorkspaceId != Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit)
+                if (((IConfigurationNode)configurationNode).WorkspaceHandle.WorkspaceId != Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit)
                 {
                     // The device must be a LockableNode outside the Edit workspace; otherwise the
                     // cast fails and is reported as Generic.
-                    deviceLockStatus = ((LockableNode)((IConfigurationNode)configurationNode).Device).LockStatus;
+                    deviceLockStatus = ((IConfigurationNode)configurationNode).AccessControlNode.GetLockStatus();
 
                     if (!deviceLockStatus.IsLocked)
                     {
-                        throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidOperation), string.Format("Cannot edit Attribute {0} , device is not locked ", internalWriteSpecifier.AttributeName));
+                        throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidOperation), string.Format("Cannot edit Attribute {0} , device is not locked ", internalWriteSpecifier.GetName()));
                     }
 
                     // The caller's user context must equal the one holding the lock, so a device
                     // locked by another user cannot be edited.
-                    if (!internalWriteSpecifier.CallContext.UserContext.IsEqual(deviceLockStatus.UserContext))
+                    if (!internalWriteSpecifier.GetCallContext().UserContext.IsEqual(deviceLockStatus.UserContext))
                     {
-                        throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidOperation), string.Format("Cannot edit Attribute {0} , UserContext is invalid", internalWriteSpecifier.AttributeName));
+                        throw new StatusException(new Status(StatusCodes.InformationModelStatus.InformationModelInvalidOperation), string.Format("Cannot edit Attribute {0} , UserContext is invalid", internalWriteSpecifier.GetName()));
                     }
                 }
 
@@ -477,7 +476,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
 
                 // The value is parsed from its string form, so a bool true, "True" or "false" are
                 // accepted, while "1", "yes" or a null value are not treated as Boolean.
-                if (bool.TryParse(internalWriteSpecifier.AttributeValue.ToString(), out isIsMarkedForBulkTransfer))
+                if (bool.TryParse(internalWriteSpecifier.GetPayload().ToString(), out isIsMarkedForBulkTransfer))
                 {
                     LogEntry writeLogEntry = new LogEntry(string.Format("Setting Attribute IsMarkedForTransfer attributeValue for {0} to Cache with a value of {1}.", configurationNode, isIsMarkedForBulkTransfer), new List<string>() { "General", "Information Model", "BulkEdit" }, null, TraceEventType.Information);
                     this.Logger.Log(writeLogEntry);
@@ -485,11 +484,11 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                     bool value = isIsMarkedForBulkTransfer;
                     // Only the cache is written; nothing here writes to the data source, and reads
                     // return the cached value afterwards.
-                    this.CachingService.CacheObject(configurationNode, value, internalWriteSpecifier.CallContext);
+                    this.CachingService.ReadAttributesAndCache(configurationNode, value, internalWriteSpecifier.GetCallContext());
 
                     attributeWriteResult = new AttributeWriteResult()
                     {
-                        AttributeName = internalWriteSpecifier.AttributeName,
+                        AttributeName = internalWriteSpecifier.GetName(),
                         Status = new Status(null, default(StatusType), true)
                     };
                 }
@@ -497,7 +496,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 {
                     attributeWriteResult = new AttributeWriteResult()
                     {
-                        AttributeName = internalWriteSpecifier.AttributeName,
+                        AttributeName = internalWriteSpecifier.GetName(),
                         Status = new Status(StatusCodes.InformationModelStatus.InformationModelInvalidAttributeValue)
                     };
 
@@ -539,7 +538,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// </summary>
         /// <param name="asyncResult">The Async Result</param>
         /// <returns>An Attribute Write result</returns>
-        public AttributeWriteResult EndWriteAttributes(IAsyncResult asyncResult)
+        public AttributeWriteResult EndWriteAttribute(IAsyncResult asyncResult)
         {
             return ((AsyncResult<AttributeWriteResult>)asyncResult).EndInvoke() as AttributeWriteResult;
         }
@@ -592,7 +591,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             // refused.
             if (attributeName != "IsMarkedForBulkTransfer")
             {
-                throw new ArgumentException(string.Format("Attribute {0} does not exists for the IsMarkedForBulkTransfer attribute provider for node {1}", attributeName, Node.Text));
+                throw new ArgumentException(string.Format("Attribute {0} does not exists for the IsMarkedForBulkTransfer attribute provider for node {1}", attributeName, Node.BrowseName));
             }
         }
 
@@ -600,21 +599,21 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
         /// OnIsMarkedForBulkTransferValueChanged. Value has been changed, publish it to clients that have subscribed.
         /// </summary>
         /// <param name="markedForTransferPublisher">The subscribed node whose value changed</param>
-        private void OnIsMarkedForBulkTransferValueChanged(ISubscribedNode markedForTransferPublisher)
+        private void OnIsMarkedForBulkTransferValueChanged(ConfigurationPublishingSetup markedForTransferPublisher)
         {
             PublishResult publishResult = new PublishResult()
             {
-                PublishState = markedForTransferPublisher.State,
+                PublishState = markedForTransferPublisher.Tag,
                 SubscriptionId = markedForTransferPublisher.SubscriptionId,
                 Status = new Status(null, default(StatusType), true),
             };
 
             // GetValue is called only to put the current value into the log message.
-            LogEntry logEntry = new LogEntry(string.Format("OnIsMarkedForBulkTransferValueChanged... Publishing the value {0} to subscribed client...", markedForTransferPublisher.GetValue()), new List<string>() { "General", "Information Model", "BulkEdit" }, null, TraceEventType.Information);
+            LogEntry logEntry = new LogEntry(string.Format("OnIsMarkedForBulkTransferValueChanged... Publishing the value {0} to subscribed client...", markedForTransferPublisher.IsEnabled), new List<string>() { "General", "Information Model", "BulkEdit" }, null, TraceEventType.Information);
             this.Logger.Log(logEntry);
             // Unlike Publish, exceptions here are not caught and reach the registry that raised
             // the change.
-            markedForTransferPublisher.PublishHandler.Publish(publishResult);
+            markedForTransferPublisher.Publishing.Publish(publishResult);
         }
         #endregion
     }
