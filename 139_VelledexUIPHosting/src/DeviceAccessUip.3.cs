@@ -29,6 +29,7 @@ namespace Velledex.UIPHosting
                 case ConfigurationStatusCode x:
                     switch (x)
                     {
+                        case ConfigurationStatusCode.Unspecified:
                         case ConfigurationStatusCode.Success:
                             return StatusCode.Good;
                         case ConfigurationStatusCode.ItemInformationNotFound:

@@ -1,3 +1,4 @@
+using DeviceHost;
 using System;
 using System.Linq;
 using Velledex.CCS.Client.Interfaces;

@@ -1,3 +1,4 @@
+using DeviceHost;
 using Velledex.CCS.Client.Bootstrapping;
 using Velledex.CCS.Common.Data.Serialization.Bootstrapping;
 using Velledex.CCS.Common.DotNet.Implementation;
@@ -7,10 +8,9 @@ using Velledex.CCS.Common.Status.Serializer;
 namespace ClientModel.Tests
 {
     /// <summary>
-    /// The client layer as a host starts it (StatusBootstrapper, SerializationBootstrapper,
-    /// ClientBootstrapper). The information model bootstrapper (047) does not build yet, so the
-    /// activity manager (051's) has no address space behind it: only jobs that need no information
-    /// model node run here.
+    /// The client layer alone (StatusBootstrapper, SerializationBootstrapper, ClientBootstrapper with
+    /// DeviceHost's client settings) on an activity manager (051's) with no address space behind it:
+    /// for jobs that need no information model node. DeviceStackFixture runs the whole stack.
     /// </summary>
     internal class ClientStack
     {

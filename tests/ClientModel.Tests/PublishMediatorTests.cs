@@ -1,3 +1,4 @@
+using DeviceHost;
 using Xunit;
 
 namespace ClientModel.Tests

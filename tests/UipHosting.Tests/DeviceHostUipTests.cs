@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using DeviceHost;
+using Fdi;
+using Fdi.DataTypes;
+using Fdi.DeviceAccess;
+using Fdi.Dtm.Ui;
+using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.UipHosting.Interfaces;
+using Velledex.CCS.UipHosting.UipRenderer.Factories;
+using Xunit;
+using LockManagerFactory = Velledex.UIPHosting.LockManagerFactory;
+using SubscribeChildrenHandlerLocator = Velledex.UIPHosting.SubscribeChildrenHandlerLocator;
+
+namespace UipHosting.Tests
+{
+    /// <summary>The tests that start DeviceHost's stack: one at a time (one simulated HART device per process).</summary>
+    [CollectionDefinition("Device stack", DisableParallelization = true)]
+    public class DeviceStackCollection
+    {
+    }
+
+    /// <summary>
+    /// DeviceHost's stack as it ships (DeviceHost.settings.xml, the simulated HART device PT-301) with the information
+    /// model it starts, and a UIP's device access for PT-301 made as the UIP host makes it: 055's
+    /// UipSubscriptionManagerFactory and UipDeviceAccessFactory and 139's LockManagerFactory over the information model's
+    /// activity managers.
+    /// </summary>
+    public sealed class UipStackFixture : IDisposable
+    {
+        public const string Device = "PT-301";
+        public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
+
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "UipHosting.Tests-" + Guid.NewGuid().ToString("N"));
+
+        public UipStackFixture()
+        {
+            Directory.CreateDirectory(_dir);
+            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
+            settings.LogFolder = _dir;
+            Stack = new DeviceStack(settings);
+            Stack.Start();
+            var context = new CallContext(new UserContext("operator"), "en", 0, "operator");
+            var im = Stack.InformationModel;
+            var subscriptions = new UipSubscriptionManagerFactory(im.ActivityManager, im.SubscriptionActivityManager, new SubscribeChildrenHandlerLocator(Trace), Trace)
+                .Create(new SystemId(Device), Context.Online, context);
+            Access = new UipDeviceAccessFactory(Trace, im.ActivityManager)
+                .Create(new SystemId(Device), Context.Online, context, subscriptions, new LockManagerFactory(im.ActivityManager, Stack.Logger).Create(), Stack.Logger, LaunchSource.External);
+        }
+
+        public DeviceStack Stack { get; }
+
+        internal ListTrace Trace { get; } = new ListTrace();
+
+        public IDeviceAccess Access { get; }
+
+        public void Dispose()
+        {
+            Stack.Shutdown();
+            try
+            {
+                Directory.Delete(_dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// What a UIP does on PT-301 through 139's device access over the information model DeviceHost starts: read the PV
+    /// and the tag, write the tag to the device under the UIP's lock, subscribe the PV (the browse is in
+    /// DeviceHostUipBrowseTests). Each call is a Begin with an AsyncCallback that ends it, as the UIPs' helpers call them.
+    /// </summary>
+    [Collection("Device stack")]
+    public partial class DeviceHostUipTests : IClassFixture<UipStackFixture>
+    {
+        private readonly UipStackFixture _stack;
+
+        public DeviceHostUipTests(UipStackFixture stack)
+        {
+            _stack = stack;
+        }
+
+        internal IDeviceModel Model => _stack.Access.DeviceModel;
+
+        /// <summary>Runs a Begin whose callback calls the End, as a UIP does, and gives the End's result.</summary>
+        internal T Call<T>(Func<AsyncCallback, IAsyncResult> begin, Func<IAsyncResult, T> end)
+        {
+            var ended = new BlockingCollection<Func<T>>();
+            begin(asyncResult =>
+            {
+                try
+                {
+                    var result = end(asyncResult);
+                    ended.Add(() => result);
+                }
+                catch (Exception ex)
+                {
+                    ended.Add(() => throw new Exception("the End call failed", ex));
+                }
+            });
+            Assert.True(ended.TryTake(out var take, UipStackFixture.Timeout), "no callback: " + string.Join(Environment.NewLine, _stack.Trace.Lines.ToArray()));
+            return take();
+        }
+
+        private FdiList<Fdi.DeviceAccess.ReadResult> Read(params string[] paths) =>
+            Call(cb => Model.BeginRead(new FdiList<Fdi.DeviceAccess.ReadSpecifier>(paths.Select(p => new Fdi.DeviceAccess.ReadSpecifier(new NodeSpecifier(p, true), AttributeType.Value))), false, 0, cb, null), Model.EndRead);
+
+        [Fact]
+        public void Read_GivesThePvAndTag_AndAMissingParameterNoValue()
+        {
+            var read = Read("/ParameterSet/pressure", "/ParameterSet/tag", "/ParameterSet/no_such_parameter");
+            Assert.Equal(StatusCode.Good, read[0].StatusCode);
+            Assert.InRange(Convert.ToDouble(read[0].Value.Value), 45.0, 55.0);   // the simulated device's triangle wave
+            Assert.Equal(StatusCode.Good, read[1].StatusCode);
+            Assert.Equal("PT-301", Assert.IsType<StringValue>(read[1].Value).Value.TrimEnd());
+            Assert.NotEqual(StatusCode.Good, read[2].StatusCode);
+            Assert.IsType<NullValue>(read[2].Value);
+        }
+
+        [Fact]
+        public void WriteOfTheTag_UnderTheUipsLock_ReachesTheDevice()
+        {
+            var device = new NodeSpecifier("/", true);
+            Call(cb => _stack.Access.AccessControl.BeginInitLock(device, "UIP", cb, null), r => { _stack.Access.AccessControl.EndInitLock(r); return true; });
+            try
+            {
+                var written = Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(new NodeSpecifier("/ParameterSet/tag", true), new StringValue("LT-102")) }, false, cb, null), Model.EndWrite);
+                Assert.Equal(StatusCode.Good, Assert.Single(written).StatusCode);
+
+                // the device access reads with no age allowed, so from the device
+                Assert.Equal("LT-102", Assert.IsType<StringValue>(Read("/ParameterSet/tag")[0].Value).Value.TrimEnd());
+                Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(new NodeSpecifier("/ParameterSet/tag", true), new StringValue("PT-301")) }, false, cb, null), Model.EndWrite);
+            }
+            finally
+            {
+                Call(cb => _stack.Access.AccessControl.BeginExitLock(device, cb, null), r => { _stack.Access.AccessControl.EndExitLock(r); return true; });
+            }
+        }
+
+        [Fact]
+        public void SubscribedPv_ItsPublicationReachesTheDataChangeCallback()
+        {
+            var changes = new BlockingCollection<ChangeNotificationData>();
+            var subscriptionId = Call(cb => Model.BeginCreateSubscription(1000, (id, values) => { foreach (var value in values) changes.Add(value); }, cb, null), Model.EndCreateSubscription);
+            var subscribed = Call(cb => Model.BeginSubscribe(subscriptionId, new FdiList<MonitoredItemSpecifier> { new MonitoredItemSpecifier(new NodeSpecifier("/ParameterSet/pressure", true), AttributeType.Value, 7, 1000) }, false, cb, null), Model.EndSubscribe);
+            Assert.Equal(StatusCode.Good, Assert.Single(subscribed).ResultCode);
+
+            // the first value, then the changes the polls of the simulated device's triangle wave find
+            var values = new System.Collections.Generic.HashSet<double>();
+            var until = DateTime.UtcNow + UipStackFixture.Timeout;
+            while (values.Count < 2 && changes.TryTake(out var change, until - DateTime.UtcNow < TimeSpan.Zero ? TimeSpan.Zero : until - DateTime.UtcNow))
+            {
+                Assert.Equal(7u, change.ClientHandle);
+                Assert.Equal(StatusCode.Good, change.StatusCode);
+                Assert.InRange(Convert.ToDouble(change.Value.Value), 45.0, 55.0);
+                values.Add(Convert.ToDouble(change.Value.Value));
+            }
+            Assert.True(values.Count >= 2, values.Count + " value(s) of the PV reached the UIP: " + string.Join(Environment.NewLine, _stack.Trace.Lines.ToArray()));
+        }
+    }
+}
