@@ -55,7 +55,8 @@ namespace InformationModelBootstrap.Tests
     /// root node id along a browse path, with the device's system id (the root's for the device set), a target filter
     /// for the top-level menus, lock, edit mode, write and commit for a write, and the Value of a menu's UID node for its layout.
     /// </summary>
-    public class InformationModelStartTests : IClassFixture<InformationModelStack>
+    [Collection(InformationModelStackCollection.Name)]
+    public class InformationModelStartTests
     {
         private const string Device = "/Objects/DeviceSet/PT-301";
         private const string Online = Device + "/Online/NonEdit";
