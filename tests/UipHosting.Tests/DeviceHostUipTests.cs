@@ -72,8 +72,8 @@ namespace UipHosting.Tests
 
     /// <summary>
     /// What a UIP does on PT-301 through 139's device access over the information model DeviceHost starts: read the PV
-    /// and the tag, write the tag to the device under the UIP's lock, subscribe the PV (the browse is in
-    /// DeviceHostUipBrowseTests). Each call is a Begin with an AsyncCallback that ends it, as the UIPs' helpers call them.
+    /// and the tag, write the tag to the device under the UIP's lock, subscribe the PV, browse
+    /// its parameters. Each call is a Begin with an AsyncCallback that ends it, as the UIPs' helpers call them.
     /// </summary>
     [Collection("Device stack")]
     public partial class DeviceHostUipTests : IClassFixture<UipStackFixture>
@@ -120,6 +120,17 @@ namespace UipHosting.Tests
             Assert.Equal("PT-301", Assert.IsType<StringValue>(read[1].Value).Value.TrimEnd());
             Assert.NotEqual(StatusCode.Good, read[2].StatusCode);
             Assert.IsType<NullValue>(read[2].Value);
+        }
+
+        [Fact]
+        public void BrowseOfTheParameterSet_ListsTheParametersWithTheirNames()
+        {
+            // each child's name is read as its "Name" attribute, which the information model serves for parameters
+            var children = Call(cb => Model.BeginBrowse(new NodeSpecifier("/ParameterSet", true), cb, null), Model.EndBrowse);
+            var pressure = Assert.Single(children, c => c.NodePath == "/ParameterSet/pressure");
+            Assert.Equal("pressure", pressure.Name);
+            Assert.Equal("pressure", pressure.Label);
+            Assert.Contains(children, c => c.NodePath == "/ParameterSet/tag" && c.Label == "tag");
         }
 
         [Fact]

@@ -1182,7 +1182,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             });
 
             // NameAttributeProvider is registered twice: here for FunctionalGroupNode, and later
-            // for the reference array, list, record and value array nodes.
+            // for the reference array, list, record, value array and variable nodes.
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(FunctionalGroupNode) },
@@ -1499,7 +1499,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
-                NodeTypes = new List<Type> { typeof(ReferenceArrayNode), typeof(ListNode), typeof(RecordNode), typeof(ValueArrayNode) },
+                NodeTypes = new List<Type> { typeof(ReferenceArrayNode), typeof(ListNode), typeof(RecordNode), typeof(ValueArrayNode), typeof(VariableNode) },
                 ProviderType = typeof(NameAttributeProvider)
             });
 
