@@ -67,10 +67,10 @@ public class UidResolver : IUidBaseFactory
         // The lambdas read the UidResultConverter property when they run, not when they are
         // registered, so a converter set after construction is still passed to every element built
         // later; one left unset reaches the builders as null.
-        this.creationFunctions.Add(typeof(MenuT), (model, modelContext, systemId) => new UidLayoutSummary((MenuT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
+        this.creationFunctions.Add(typeof(MenuT), (model, modelContext, systemId) => new MenuUid((MenuT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         this.creationFunctions.Add(typeof(WindowT), (model, modelContext, systemId) => new WindowUid((WindowT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
-        this.creationFunctions.Add(typeof(PageT), (model, modelContext, systemId) => new UidLayoutSummary((PageT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
-        this.creationFunctions.Add(typeof(GroupT), (model, modelContext, systemId) => new UidLayoutSummary((GroupT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
+        this.creationFunctions.Add(typeof(PageT), (model, modelContext, systemId) => new PageUid((PageT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
+        this.creationFunctions.Add(typeof(GroupT), (model, modelContext, systemId) => new GroupUid((GroupT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         this.creationFunctions.Add(typeof(DialogT), (model, modelContext, systemId) => new DialogLayoutSummary((DialogT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         this.creationFunctions.Add(typeof(TableT), (model, modelContext, systemId) => new TableUidLayout((TableT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         // Column and row breaks take nothing from the item or context, so every resolve returns a

@@ -1,0 +1,25 @@
+using Velledex.CCS.Client.Implementation;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.InformationModel.Interfaces;
+
+/// <summary>
+/// Adds no behaviour of its own; a group model is presented through IUidGroup using everything
+/// from UidLayoutSummary.
+/// </summary>
+public class GroupUid : UidLayoutSummary, IUidGroup
+{
+    public GroupUid(GroupT uidModel,
+        IActivityManager activityManager,
+        ISubscriptionActivityManager subscriptionActivityManager,
+        IModelContext context,
+        IBaseTFactory uidFactory,
+        ILogger logger,
+        IUidResultConverter converter,
+        IUidContentPublishMediatorProvider publishMediatorProvider,
+        SystemId systemId)
+        : base(uidModel, activityManager, subscriptionActivityManager, context, uidFactory, logger, converter, publishMediatorProvider, systemId)
+    {
+    }
+}

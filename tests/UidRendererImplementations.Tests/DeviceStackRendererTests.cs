@@ -1,0 +1,94 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DeviceHost;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Client.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.DeviceUI.UidRenderer.Bootstrapping;
+using Velledex.DeviceUI.UidRenderer.Common.Behaviors;
+using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
+using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels;
+using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers;
+using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
+using Velledex.Utilities.Common;
+using Xunit;
+
+namespace UidRendererImplementations.Tests
+{
+    /// <summary>The tests that start DeviceHost's stack: one at a time, since its simulated devices are one per process.</summary>
+    [CollectionDefinition("Device stack", DisableParallelization = true)]
+    public class DeviceStackCollection
+    {
+    }
+
+    /// <summary>DeviceHost's stack as it ships (DeviceHost.settings.xml) up to the client, with the HART device PT-301.</summary>
+    public sealed class DeviceStackFixture : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "UidRendererImplementations.Tests-" + Guid.NewGuid().ToString("N"));
+
+        public DeviceStackFixture()
+        {
+            Directory.CreateDirectory(_dir);
+            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
+            settings.LogFolder = _dir;
+            Stack = new DeviceStack(settings);
+            Stack.Start();
+        }
+
+        public DeviceStack Stack { get; }
+
+        public void Dispose()
+        {
+            Stack.Shutdown();
+            try
+            {
+                Directory.Delete(_dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    /// <summary>097's renderer on a menu UID the client gives for the simulated HART device PT-301.</summary>
+    [Collection("Device stack")]
+    public class DeviceStackRendererTests : IClassFixture<DeviceStackFixture>
+    {
+        private readonly DeviceStackFixture _stack;
+
+        public DeviceStackRendererTests(DeviceStackFixture stack)
+        {
+            _stack = stack;
+        }
+
+        [Fact]
+        public async Task BootstrapOfTheHartDevicesRootMenuFromTheClient_BuildsItsWindowPageGroupAndParameters()
+        {
+            var view = _stack.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
+            var menus = view.GetTopLevelFunctionalGroups();
+            Assert.True(menus.Status.IsSuccessful, menus.Status.StatusData + "/" + menus.Status.StatusType);
+            var uid = menus.ItemsList.Select(m => m.Data).Single(m => m.BrowseName == "device_root_menu").GetUid();
+            Assert.True(uid.Status.IsSuccessful);
+            var logger = new ListLogger();
+            var device = new FakeDeviceTypeInfo();
+
+            var bootstrapper = new RendererBootstrapper(logger, device, device, device, new TestEventAggregator(), Protocol.Hart, ViewDataSource.Online, false);
+            var top = Assert.IsType<TopLevelMenuViewModel>(bootstrapper.Bootstrap(uid.Data, LayoutFormat.Cyvovan, logger, new FakeHostServices(), new DefaultOnlineRendererBehavior()));
+            await top.InitializeAsync();
+
+            // the menu's window is the top level; its content is the menu's page, group, parameters and method, in order
+            Assert.Equal("Configure", top.Label);
+            Assert.Collection(top.ItemList,
+                item => Assert.Equal("Device information", Assert.IsType<PageContainerViewModel>(item).Label),
+                item => Assert.Equal("Range", Assert.IsType<GroupContainerViewModel>(item).Label),
+                item => Assert.Equal("Tag", Assert.IsType<PackedAsciiStringParameterViewModel>(item).Label),
+                item => Assert.Equal("Descriptor", Assert.IsType<PackedAsciiStringParameterViewModel>(item).Label),
+                item => Assert.Equal("Message", Assert.IsType<PackedAsciiStringParameterViewModel>(item).Label),
+                item => Assert.Equal("Date", Assert.IsType<DateParameterViewModel>(item).Label),
+                item => Assert.IsType<ActionViewModel>(item));
+        }
+    }
+}
