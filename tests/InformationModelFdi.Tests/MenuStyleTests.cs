@@ -36,13 +36,6 @@ namespace InformationModelFdi.Tests
             Assert.True(_device.Created.Status.IsSuccessful, _device.Created.Status.ToString());
         }
 
-        private sealed class DeviceRules : IValidityRule, ISubUidRules
-        {
-            public bool ShouldAddInvalidItems(DdItem ddItem) => false;
-
-            public bool IsSubUid(UidType uidType) => false;
-        }
-
         /// <summary>
         /// The style stored for a menu. PT-301's description gives its menus none, and the configuration engine does not
         /// serve the MenuStyle attribute (it answers AttributeNotSupported), so the test says which style the menus carry.
@@ -74,7 +67,9 @@ namespace InformationModelFdi.Tests
             var logger = _device.Stack.Logger;
             var serialization = _device.Stack.SerializationBootstrapper.DataSerializationService;
             var statusXml = new StatusXmlWriter(_device.Stack.StatusBootstrapper.StatusSerializer);
-            var rules = new DeviceRules();
+            // DeviceHost's rules as its settings give them: invalid items are left out, every UID type is written inline.
+            var validity = new DeviceHost.ValidityRule(false);
+            var subUids = new DeviceHost.SubUidRules(new UidType[0]);
             var bookmarks = new BookmarkXmlConverter(statusXml, logger, serialization);
             var namedProviders = new List<INamedProvider>
             {
@@ -90,9 +85,9 @@ namespace InformationModelFdi.Tests
                 new LinkChildRule(), new ListChildRule(), new MenuChildRule(), new RecordChildRule(), new SourceChildRule(),
                 new ValueArrayChildRule(), new VectorChildRule(), new WaveFormChildRule(), new WriteAsOneChildRule(),
             };
-            var factory = new UidGeneratorFactory(_store, rules, new ActionTypeResolver(logger), new AxisReferenceWriter(_store, statusXml),
+            var factory = new UidGeneratorFactory(_store, validity, new ActionTypeResolver(logger), new AxisReferenceWriter(_store, statusXml),
                 styles, new DdItemReferenceCollector(logger), serialization, statusXml, logger, new ItemElementBuilder(statusXml),
-                new GeneratorRegistry(Resolvers()), new ElementRegistry(namedProviders), rules, new ChildRuleRegistry(childRules),
+                new GeneratorRegistry(Resolvers()), new ElementRegistry(namedProviders), subUids, new ChildRuleRegistry(childRules),
                 new SupportedReferenceFilter(), new DotNetWrapper(), bookmarks);
             var owner = new DdItemGeneratorResolver(new List<ITypeProvider>
             {

@@ -31,14 +31,6 @@ namespace InformationModelFdi.Tests
             Assert.True(_device.Created.Status.IsSuccessful, _device.Created.Status.ToString());
         }
 
-        /// <summary>The device's rules (no implementation in the tree yet): invalid items are left out, menus are written inline.</summary>
-        private sealed class DeviceRules : IValidityRule, ISubUidRules
-        {
-            public bool ShouldAddInvalidItems(DdItem ddItem) => false;
-
-            public bool IsSubUid(UidType uidType) => false;
-        }
-
         /// <summary>Builds the nodes a UID node inserts references to with 131's node factory, as the address space's node builder does.</summary>
         internal sealed class FactoryNodeBuilder : INodeBuilder
         {
@@ -63,7 +55,9 @@ namespace InformationModelFdi.Tests
             var logger = _device.Stack.Logger;
             var serialization = _device.Stack.SerializationBootstrapper.DataSerializationService;
             var statusXml = new StatusXmlWriter(_device.Stack.StatusBootstrapper.StatusSerializer);
-            var rules = new DeviceRules();
+            // DeviceHost's rules as its settings give them: invalid items are left out, every UID type is written inline.
+            var validity = new DeviceHost.ValidityRule(false);
+            var subUids = new DeviceHost.SubUidRules(new UidType[0]);
             var namedProviders = new List<INamedProvider>
             {
                 new HeightNode(), new HelpNode(), new ItemIdNode(), new LabelNode(), new LengthNode(), new LineColorNode(), new LineTypeNode(),
@@ -78,9 +72,9 @@ namespace InformationModelFdi.Tests
                 new LinkChildRule(), new ListChildRule(), new MenuChildRule(), new RecordChildRule(), new SourceChildRule(),
                 new ValueArrayChildRule(), new VectorChildRule(), new WaveFormChildRule(), new WriteAsOneChildRule(),
             };
-            var factory = new UidGeneratorFactory(store, rules, new ActionTypeResolver(logger), new AxisReferenceWriter(store, statusXml),
+            var factory = new UidGeneratorFactory(store, validity, new ActionTypeResolver(logger), new AxisReferenceWriter(store, statusXml),
                 new MenuStyleResolver(), new DdItemReferenceCollector(logger), serialization, statusXml, logger, new ItemElementBuilder(statusXml),
-                new GeneratorRegistry(new List<IMenuStyleNamed>()), new ElementRegistry(namedProviders), rules, new ChildRuleRegistry(childRules),
+                new GeneratorRegistry(new List<IMenuStyleNamed>()), new ElementRegistry(namedProviders), subUids, new ChildRuleRegistry(childRules),
                 new SupportedReferenceFilter(), new DotNetWrapper(), bookmarks);
             var owner = new DdItemGeneratorResolver(new List<ITypeProvider>
             {
