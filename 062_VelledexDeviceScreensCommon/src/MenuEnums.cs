@@ -148,6 +148,12 @@ namespace Velledex.DeviceScreens.Common
         UnRegisterForContentCallbacks,
         UpdateBusyOverlayViewMessage,
         Warning,
+        ChangeLowerLevelNodeSelection,
+        EnableSaveAndCancel,
+        UidClearAllActionData,
+        LaunchUidScreenShortCut,
+        UidInteractionCompleteResult,
+        RefreshDeviceScreenError,
     }
 
     /// <summary>

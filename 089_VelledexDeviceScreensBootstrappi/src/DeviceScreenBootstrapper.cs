@@ -55,7 +55,7 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
     private UidNavigationItemViewModelFactory _uidNavigationItemViewModelFactory;
     private INavigationMenuItemListBuilder _uidNavigationMenuItemListBuilder;
     private BulkEditUidNavigationItemViewModelFactory _bulkEditUidItemViewModelFactory;
-    private BulkEditNavigationMenuListBuilder _blockNavigationMenuListBuilder;
+    private INavigationMenuItemListBuilder _blockNavigationMenuListBuilder;
     private CompareUidNavigationItemViewModelFactory _compareUidNavigationItemViewModelFactory;
     private ICompareNavigationMenuItemListBuilder _compareItemListBuilder;
     private IMainRootNavigationItemViewModelFactory _mainRootUidItemViewModelFactory;
@@ -110,7 +110,7 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
         _uidNavigationItemViewModelFactory = new UidNavigationItemViewModelFactory(_uidItemListProvider, logger, eventAggregator);
         _uidNavigationMenuItemListBuilder = new NavigationMenuItemListBuilder(_uidItemListProvider, _uidNavigationItemViewModelFactory, logger);
         _bulkEditUidItemViewModelFactory = new BulkEditUidNavigationItemViewModelFactory(_uidItemListProvider, _uidNavigationMenuItemListBuilder, logger, eventAggregator);
-        _blockNavigationMenuListBuilder = new BulkEditNavigationMenuListBuilder(_uidItemListProvider, _bulkEditUidItemViewModelFactory, logger);
+        _blockNavigationMenuListBuilder = new NavigationMenuItemListBuilder(_uidItemListProvider, _bulkEditUidItemViewModelFactory, logger);
         _compareUidNavigationItemViewModelFactory = new CompareUidNavigationItemViewModelFactory(_uidItemListProvider, _uidNavigationMenuItemListBuilder, logger, eventAggregator);
         _compareItemListBuilder = new CompareNavigationMenuItemListBuilder(_uidItemListProvider, _compareUidNavigationItemViewModelFactory, logger);
         // The main root factory needs both the plain and the compare builders and factories, so it
@@ -144,16 +144,16 @@ public class DeviceScreenBootstrapper : IDeviceScreenBootstrapper, IDisposable
             deviceConnectionStatusAdministrator);
 
         //Register model handler
-        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.DeviceConfiguration, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
+        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.Online, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
         // Bulk edit is the only screen type with its own bulk edit handler.
         _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.BulkEdit, (d) => new BulkEditNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
         // Offline, historic, conventional, template and compare screens reuse the device handler.
         // They differ only by the screen type the factory is asked for.
-        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.OfflineDeviceConfiguration, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
+        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.Offline, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
         // The online Historic type uses the device handler, while OfflineHistoric on line 133 uses
         // the historic handler.
         _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.Historic, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
-        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.ConventionalDeviceConfiguration, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
+        _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.Conventional, (d) => new DeviceNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, deviceConnectionStatusAdministrator, eventAggregator));
         // This is the only registered handler that is built without the connection status
         // administrator.
         _nodeModelHandlerFactory.RegisterNodeModelHandler(DeviceScreenType.OfflineHistoric, (d) => new HistoricNodeModelHandler(d, _nodeModelFactory, modelContext, logger, _deviceScreenErrorHandler, _deviceScreenAccessServices, containerDefaultLabelProvider, deviceTypeInfoProvider, _deviceModelAdministrator, eventAggregator));

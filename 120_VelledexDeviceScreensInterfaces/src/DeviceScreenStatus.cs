@@ -28,5 +28,9 @@ namespace Velledex.DeviceScreens.Interfaces
 		Running,
 		Saving,
 		UidRendererNotCreated,
+		Completed,
+		NotOperationalBlocking,
+		Normal,
+		Idle,
 	}
 }

@@ -17,5 +17,6 @@ namespace Velledex.DeviceScreens.Interfaces
 		ShowBoth = 5,
 		MessageWithDetails,
 		UserVisible,
+		Normal,
 	}
 }

@@ -29,5 +29,10 @@ namespace Velledex.DeviceScreens.Interfaces
 		OperationNoLongerAvailable,
 		Retry,
 		ReturnToDeviceScreen,
+		DisplayUnhandledErrorText,
+		DisplayTimeExceptionText,
+		ApplicationException,
+		ContinueWithoutPropagation,
+		Recovered,
 	}
 }

@@ -20,5 +20,6 @@ namespace Velledex.DeviceScreens.Interfaces
         Critical,
         Normal,
         Success,
+        Status,
     }
 }

@@ -154,7 +154,7 @@ namespace Velledex.DeviceScreens
                         nameof(UpdateDeviceScreenIcon),
                         "Error Converting Icon",
                         ex,
-                        ErrorDisposition.CatastrophicError);
+                        ErrorDisposition.Critical);
                 }
             }
         }
@@ -178,7 +178,7 @@ namespace Velledex.DeviceScreens
             if (this.CurrentMainViewModel.DeviceScreenViewModel == null)
             {
                 result = true;
-                this.HandleCloseDeviceScreen((object)null);
+                this.CloseDeviceScreen((object)null);
                 return result;
             }
 
@@ -187,7 +187,7 @@ namespace Velledex.DeviceScreens
             if (CurrentMainViewModel.DeviceScreenViewModel.CanHostCloseDeviceScreen())
             {
                 result = true;
-                this.HandleCloseDeviceScreen((object)null);
+                this.CloseDeviceScreen((object)null);
             }
             return result;
         }
@@ -289,18 +289,18 @@ namespace Velledex.DeviceScreens
                 this._deviceScreenErrorCallback = deviceScreenNotifier;
                 this._systemId = nodeDetailsList?.FirstOrDefault()?.NodeSystemId;
                 this._callContext = callContext;
+                this._nodeDetailsList = nodeDetailsList;
                 // Only the first node in the list is used for the scan progress tracker; further
                 // entries reach only the toolbar.
                 this.CreateScanDeviceProgressTracker(eventAggregator, nodeDetailsList.FirstOrDefault(), modelContext, modelFactory);
 
-                this.LaunchToolBar(nodeDetailsList, modelContext, toolbar);
+                this.DisplayDeviceScreen(nodeDetailsList, modelContext, toolbar);
 
 
                 // The view is started before the window-event subscriptions below, so events
                 // published during that start are not received.
                 this._asyncOperation.Execute(async () => await this.View());
 
-                this.DeviceScreenEventAggregator.GetEvent<ShowModifyCriticalParameterWindowEvent>().Subscribe(this.HandleLaunchModifyCriticalParameterWindow);
                 this.DeviceScreenEventAggregator.GetEvent<ShowTransferConfigWindowEvent>().Subscribe(this.HandleLaunchTransferConfigWindow);
                 this.DeviceScreenEventAggregator.GetEvent<ShowDdTemplatesWindowEvent>().Subscribe(this.HandleLaunchDdTemplatesWindow);
             }
@@ -405,7 +405,7 @@ namespace Velledex.DeviceScreens
             }
             catch (Exception ex)
             {
-                this.ErrorHandler.HandleError(nameof(DeviceScreen), nameof(Receive), DeviceScreenResource.ErrorOnReceive, ex, ErrorDisposition.CatastrophicError);
+                this.ErrorHandler.HandleError(nameof(DeviceScreen), nameof(Receive), DeviceScreenResource.ErrorOnReceive, ex, ErrorDisposition.Critical);
             }
         }
 

@@ -95,9 +95,9 @@ namespace Velledex.DeviceScreens
 			}
 			// In edit mode with a full callback, the host shows every message itself, whatever its
 			// type. Its answer and the don't-show-again choice are written back onto the message.
-			if (m_DeviceScreenMode == DeviceScreenMode.EditMode && m_DeviceScreenFullCallBack != null)
+			if (_deviceScreenMode == DeviceScreenMode.Edit && _deviceScreenFullCallBack != null)
 			{
-				IDeviceScreenPopUpResult popUpResult = m_DeviceScreenFullCallBack.ShowMessageBox(popUpMessage);
+				IDeviceScreenPopUpResult popUpResult = _deviceScreenFullCallBack.ShowMessageBox(popUpMessage);
 				popUpMessage.Result = popUpResult.InteractionResult;
 				popUpMessage.CanShowAgain = !popUpResult.DontShowWarningDialog;
 				return;
@@ -152,7 +152,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndPopUp, null, ErrorDisplayType.Popup);
 			}
 		}
 
@@ -200,7 +200,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndPopUp, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}
@@ -223,7 +223,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndPopUp, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}
@@ -246,7 +246,7 @@ namespace Velledex.DeviceScreens
 			}
 			catch (Exception ex)
 			{
-				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndDisplay, null, ErrorDisplayType.Popup);
+				ErrorHandler.HandleError("DeviceScreenHandler", "PopUpMessageToUser", DeviceScreenResource.ErrorOnPopUpMessage, ex, ErrorDisposition.LogAndPopUp, null, ErrorDisplayType.Popup);
 				return null;
 			}
 		}

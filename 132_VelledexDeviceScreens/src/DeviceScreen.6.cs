@@ -25,61 +25,7 @@ namespace Velledex.DeviceScreens
     {
 
 
-        private bool AddOrRefocusSubWindow(SubWindowMessage message)
-        {
-            if (message == null)
-            {
-                throw new ArgumentNullException(nameof(message));
-            }
-            // Uid is tried before UidBase, so a message carrying both is matched by Uid alone, and
-            // a message carrying neither gives false.
-            if (message.Uid != null)
 
-            {
-                return AddOrRefocusSubWindow(message.Uid);
-            }
-            if (message.UidBase != null)
-            {
-                return AddOrRefocusSubWindow(message.UidBase);
-            }
-            return false;
-        }
-
-        private bool AddOrRefocusSubWindow(IUid uid)
-
-        {
-            if (uid == null)
-            {
-                return false;
-            }
-            // A sub-window counts as open when its end node key matches and it is either not a
-            // navigation view model or one whose parent is not Hidden. The same test is repeated
-            // in the lookup below, so the two must stay the same.
-            if (!_subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) ))))
-            {
-                return false;
-            }
-            // Single throws if two open sub-windows share the end node key, so the list must hold
-            // at most one visible window per key.
-            IUidScreenContentViewModel subWindowUid = _subWindows.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
-            if (subWindowUid == null)
-            {
-                return false;
-            }
-            // Outside Dependent mode, or when there is no owner to refocus through, the lookup is
-            // only run again on the UI thread and its result returned; nothing is brought to the
-            // front.
-            if (_deviceScreenMode != DeviceScreenMode.Dependent || _deviceScreenFullCallBack == null)
-            {
-                return Application.Current.Dispatcher.Invoke( 
-                  delegate
-                    {
-                        return _subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.EndNodeKey == uid.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel) )));
-                    }
-                );
-            }
-            return _deviceScreenFullCallBack.RefocusExistingSubWindow((IContent)subWindowUid);
-        }
 
     
         /// <summary>
@@ -87,36 +33,6 @@ namespace Velledex.DeviceScreens
         /// </summary>
         /// <returns>Return Bool , indicating sucessfully added or gave a focus to existing ui </returns>
     
-        private bool AddOrRefocusSubWindow(IUidBase uidBase)
-        {
-            if (uidBase == null)
-            {
-                return false;
-            }
-            // Unlike the IUid overload, this one compares the key one level deeper, through
-            // w.Uid.Uid, against the UidBase key.
-            if (!_subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel)))))
-            {
-                return false;
-            }
-            IUidScreenContentViewModel subWindowUid = _subWindows.OfType<IUidScreenContentViewModel>().ToList().Single(w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
-            if (subWindowUid == null)
-            {
-                return false;
-            }
-            if (_deviceScreenMode != DeviceScreenMode.Dependent || _deviceScreenFullCallBack == null)
-            {
-
-                return Application.Current.Dispatcher.Invoke(
-                  delegate
-                  {
-                      return _subWindows.OfType<IUidScreenContentViewModel>().ToList().Any(
-                      w => w.Uid.Uid.EndNodeKey == uidBase.EndNodeKey && (w is NavigationUidScreenContentViewModel && (w as NavigationUidScreenContentViewModel).ParentVisibility != System.Windows.Visibility.Hidden || !((w is NavigationUidScreenContentViewModel))));
-                  }
-              );
-            }
-            return _deviceScreenFullCallBack.RefocusExistingSubWindow((IContent)subWindowUid);
-        }
 
         private void RemoveSubWindowFromTheList(ISubWindowContent contentViewModel)
 
@@ -167,7 +83,7 @@ namespace Velledex.DeviceScreens
             catch (Exception exception)
             {
                 ErrorHandler.HandleError(nameof(DeviceScreen), nameof(NotifyHostWindowIsClosing),
-                    "Failed to notify host", exception, ErrorDisposition.Terminated);
+                    "Failed to notify host", exception, ErrorDisposition.Terminate);
             }
         }
 
@@ -216,10 +132,5 @@ namespace Velledex.DeviceScreens
             return Task.CompletedTask;
         }
 
-        private void OnDataChangeFired()
-        {
-            // Any change in the data closes every open action.
-            CloseOpenActions();
-        }
     }
 }

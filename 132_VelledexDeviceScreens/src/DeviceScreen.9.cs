@@ -42,20 +42,6 @@ namespace Velledex.DeviceScreens
         /// </summary>
         public async void CloseDeviceScreen(object instanceId)
         {
-            // An unsolicited or method screen owns its own close, so this returns early and skips
-            // the parent notification, host close and subscription log.
-            if (_deviceScreenMode == DeviceScreenMode.Unsolicited && _unsolicitedScreen != null)
-            {
-                _unsolicitedScreen.CloseDeviceScreen();
-                return;
-            }
-
-            if (_deviceScreenMode == DeviceScreenMode.Method && _methodScreen != null)
-            {
-                _methodScreen.CloseDeviceScreen();
-                return;
-            }
-
             // After we close the form, try close the main window nicely.
             if (CurrentMainView != null)
             {
@@ -66,58 +52,21 @@ namespace Velledex.DeviceScreens
             }
 
             // Runs even when there is no main view.
-            _parentCallback.DeviceScreenHasClosed(this, instanceId);
+            _deviceScreenErrorCallback.DeviceScreenHasClosed(this, instanceId);
 
-            if (_uidHost != null)
+            if (_uipHandler != null)
             {
-                await _uidHost.CloseUipAsync();
+                await _uipHandler.CloseUipAsync();
 
                 // Cleared so a repeated close does not close the same host twice.
-                _uidHost = null;
+                _uipHandler = null;
             }
 
             // Counted after closing, so a non-zero value shows subscriptions still open once the
             // screen is gone.
-            int numberOfSubscriptions = ViewModelsSubscription.SubscriptionIds().Count();
+            int numberOfSubscriptions = _uidSubscriptionsTracker.SubscriptionIds().Count();
             Logger.Log(new DeviceScreensSubscriptionTrackerLogEntry($"OnWindowClosed: number of subscriptions = [{numberOfSubscriptions}]", TraceEventType.Information));
         }
 
-        public async Task ShowSubWindowContentAsync(DeviceScreenWindow deviceWindow, IDeviceScreenSubWindowViewModel deviceScreenSubWindowVm, SubWindowMessage windowMessage)
-        {
-            if (deviceWindow == null)
-            {
-                throw new ArgumentNullException("deviceWindow");
-            }
-
-            if (deviceScreenSubWindowVm == null)
-            {
-                throw new ArgumentNullException("deviceScreenSubWindowVm");
-            }
-
-            if (windowMessage == null)
-            {
-                throw new ArgumentNullException("windowMessage");
-            }
-
-            try
-            {
-                // Title example: tag "PT-101", type "3051", revision "7" gives "PT-101 [3051 Rev.
-                // 7]".
-                ISubWindowContent content = await _subWindowContentFactory.CreateSubWindowContentAsync(windowMessage, _stepsComputeService, CurrentMainViewModel.DeviceTag + " [" + CurrentMainViewModel.DeviceType + " Rev. " + CurrentMainViewModel.DeviceRevision + "]");
-                // Render priority applies the content and activates the window before the next
-                // render pass.
-                await Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
-                {
-                    deviceWindow.SubWindowContent = content;
-                    deviceWindow.ActivateWindowIfPossible();
-                }));
-            }
-            catch (Exception e)
-            {
-                // Failures are reported in the notification area and not rethrown, so callers
-                // never see them.
-                ErrorHandler.HandleError("DeviceScreen", "GenerateSubWindowContent", DeviceScreenResource.ErrorOnOpenningNewWindow, e, ErrorDisposition.Continue, null, ErrorDisplayType.NotificationArea);
-            }
-        }
     }
 }

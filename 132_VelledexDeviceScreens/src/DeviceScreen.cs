@@ -164,35 +164,19 @@ namespace Velledex.DeviceScreens
         {
             // Each message type maps to exactly one handler; Dictionary.Add throws on a duplicate
             // key, so registering a type twice makes the constructor fail.
-            _messageDispatcher.Add(MessageType.Exit, HandleExit);
-            _messageDispatcher.Add(MessageType.InitializeDeviceScreen, HandleInitializeDeviceScreen);
-            _messageDispatcher.Add(MessageType.RegenerateSubWindow, HandleSubWindow);
             _messageDispatcher.Add(MessageType.LaunchUipWindow, HandleLaunchUipWindow);
-            _messageDispatcher.Add(MessageType.LaunchUipWindowError, HandleLaunchUipWindowError);
-            _messageDispatcher.Add(MessageType.LaunchModifyCriticalParametersWindow, HandleLaunchModifyCriticalParametersWindow);
-            _messageDispatcher.Add(MessageType.CloseSubWindow, HandleCloseSubWindow);
-            _messageDispatcher.Add(MessageType.SubWindowHidden, HandleSubWindowHidden);
-            _messageDispatcher.Add(MessageType.ReadComplete, HandleReadComplete);
-            _messageDispatcher.Add(MessageType.WriteComplete, HandleWriteComplete);
-            _messageDispatcher.Add(MessageType.AddSubWindow, HandleAddSubWindow);
-            _messageDispatcher.Add(MessageType.UserActionError, HandleUserActionError);
-            _messageDispatcher.Add(MessageType.UpdateSubWindow, HandleSubWindowUpdate);
-            _messageDispatcher.Add(MessageType.ReadActionError, HandleReadActionError);
-            _messageDispatcher.Add(MessageType.WriteActionError, HandleWriteActionError);
-            _messageDispatcher.Add(MessageType.UidActionError, HandleUidActionError);
+            _messageDispatcher.Add(MessageType.PopUpMessage, PopUpMessageToUser);
+            _messageDispatcher.Add(MessageType.CreateDiscreetActionView, OnUidActionCompleted);
+            _messageDispatcher.Add(MessageType.HandleError, message => CurrentMainViewModel.HandleDeviceScreenError((IDeviceScreenError)message));
+            _messageDispatcher.Add(MessageType.ClearError, message => CurrentMainViewModel.HandleClearDeviceScreenError((IDeviceScreenError)message));
+            _messageDispatcher.Add(MessageType.CloseMainWindow, CloseDeviceScreen);
             _messageDispatcher.Add(MessageType.ChangeLowerLevelNodeSelection, HandleChangeLowerLevelNodeSelection);
             _messageDispatcher.Add(MessageType.EnableSaveAndCancel, HandleEnableSaveAndCancel);
-            _messageDispatcher.Add(MessageType.UserAction, HandleUserActionLaunch);
-            _messageDispatcher.Add(MessageType.EnableActionButtons, HandleEnableActionButtons);
+            _messageDispatcher.Add(MessageType.OpenUserAction, HandleUserActionLaunch);
             _messageDispatcher.Add(MessageType.UidClearAllActionData, HandleUidClearAllActionData);
             _messageDispatcher.Add(MessageType.LaunchUidScreenShortCut, HandleLaunchUidScreenShortCut);
             _messageDispatcher.Add(MessageType.UidInteractionCompleteResult, HandleActionComplete);
-            _messageDispatcher.Add(MessageType.UserQuestionResponse, HandleUserQuestionResponse);
-            _messageDispatcher.Add(MessageType.ActionSelectionEvent, HandleActionSelectionEvent);
-            _messageDispatcher.Add(MessageType.ErrorOccured, HandleErrorOccurred);
-            _messageDispatcher.Add(MessageType.HideUserDialog, HandleHideActionDialog);
             _messageDispatcher.Add(MessageType.RefreshDeviceScreenError, HandleRefreshDeviceScreenError);
-            _messageDispatcher.Add(MessageType.CopyAndVerifyAnotherDevice, HandleCopyAnotherDeviceDetails);
         }
         #endregion
 
@@ -318,59 +302,9 @@ namespace Velledex.DeviceScreens
             // Runs on every message that reaches the method, not only in partial or main-window
             // mode, so open content view models re-query their command states after the buttons
             // change; full mode returns above and never gets here.
-            _subWindows.OfType<IUidScreenContentViewModel>().ToList().ForEach(contentViewModel => contentViewModel.RefreshCommandStates());
+            _subWindows.OfType<IUidScreenContentViewModel>().ToList().ForEach(contentViewModel => contentViewModel.UpdateActionsButton());
         }
 
-        /// <summary>
-        /// Handles updation of content
-        /// </summary>
-        /// <param name="obj">message object</param>
-        private void HandleSubWindowUpdate(object obj)
-        {
-            // Content that is not ISubWindowContent is dropped silently; unlike adding, the update
-            // runs on the calling thread.
-            if (obj is ISubWindowContent)
-            {
-                UpdateSubWindow((ISubWindowContent)obj);
-            }
-        }
-
-        /// <summary>
-        /// To handle the Open Sub-Window messages from device window
-        /// </summary>
-        /// <param name="obj">message object</param>
-        private void HandleAddSubWindow(object obj)
-        {
-            if (!(obj is ISubWindowContent))
-            {
-                return;
-            }
-            // Adding content touches WPF objects, so it is marshalled onto the UI thread; Invoke
-            // blocks the calling thread until the add finishes.
-            Application.Current.Dispatcher.Invoke(() =>
-            {
-                AddSubWindow((ISubWindowContent)obj);
-            });
-        }
-
-        /// <summary>
-        /// Handles sub windows actions
-        /// </summary>
-        /// <param name="obj">message object</param>
-        private void HandleSubWindow(object obj)
-        {
-            if (obj is SubWindowMessage)
-            {
-                SubWindowMessage message = (SubWindowMessage)obj;
-                // Showing the sub window runs on a thread-pool task that is not awaited, so the
-                // message handler returns at once and exceptions from ShowSubWindow are not passed
-                // back to the caller.
-                Task.Run(async () =>
-                {
-                    await ShowSubWindow(message);
-                });
-            }
-        }
 
         /// <summary>
         /// Handles Open Uip windows
@@ -381,7 +315,7 @@ namespace Velledex.DeviceScreens
             LaunchUipMessage message = obj as LaunchUipMessage;
             if (message != null)
             {
-                LoadUipContent(message);
+                ShowUip(message);
             }
             else
             {
@@ -391,43 +325,6 @@ namespace Velledex.DeviceScreens
             }
         }
 
-        /// <summary>
-        /// Asks for confirmation before launching the Modify Critical Parameters Window
-        /// </summary>
-        /// <param name="view">View instance</param>
-        private void HandleModifyCriticalParameterAction(IView view)
-        {
-            if (view == null)
-            {
-                // The view is the content that gets closed below, so a missing view is rejected
-                // before anything is logged or the user is asked.
-                throw new ArgumentNullException(nameof(view));
-            } 
-
-            Logger.Log(new CriticalParametersLogEntry("Launching Modify Critical Parameters Window", TraceEventType.Information));
-            IDeviceSelectionNotificationCallback deviceSelectionNotificationCallback = CurrentMainViewModel.DeviceScreenViewModel as IDeviceSelectionNotificationCallback;
-            if (deviceSelectionNotificationCallback != null)
-            {
-                // The returned task is not awaited, so UserSelectedValue below is read straight
-                // after the notification starts and reflects whatever the callback holds at that
-                // moment.
-                deviceSelectionNotificationCallback.NotifySelectionChangedAsync();
-                // Only an explicit NO cancels; any other result, or a view model without this
-                // callback, goes on to close the sub window.
-                if (deviceSelectionNotificationCallback.UserSelectedValue() == UserInteractionResult.NO)
-                {
-                    Logger.Log(new CriticalParametersLogEntry("User cancels the launching of Modify Critical Parameters Window", TraceEventType.Information));
-                    return;
-                }
-            }
-            // The close runs on a thread-pool task and is not awaited, so this method returns
-            // before the sub window is closed and exceptions from the close are not seen here.
-            Task.Run(async () =>
-            {
-                await CloseSubwindowAsync(new SubWindowMessage(MemberName, MessageType.CloseSubWindow,
-                    view));
-            });
-        }
 
         #endregion
     }

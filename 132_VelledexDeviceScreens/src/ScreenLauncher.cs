@@ -367,7 +367,7 @@ namespace Velledex.DeviceScreens
                             {
                                 // Canceled yields a Status whose success flag is false and a
                                 // screen status of Ready.
-                                OnUserActionCompleted(ActionStateEnum.Canceled,
+                                OnUserActionCompleted(ActionStateEnum.Aborted,
                                     new Tuple<DeviceScreenMethodView, AsyncResult<Status>, Dispatcher, DispatcherPriority>(
                                         actionView, actionContentViewModel.AsyncResultObject, dispatcher, dispatcherPriority));
                             });
@@ -393,7 +393,7 @@ namespace Velledex.DeviceScreens
                 // The async result is marked OK as soon as the launch is queued, before the action
                 // itself finishes; OnUserActionCompleted only completes it again if it is not
                 // already completed.
-                actionContentViewModel.AsyncResultObject.SetAsCompleted(new Status(null, StatusType.OK, true));
+                actionContentViewModel.AsyncResultObject.SetAsCompleted(new Status(null, StatusType.OK, true), null, false);
             }
             catch (Exception ex)
             {
@@ -443,7 +443,7 @@ namespace Velledex.DeviceScreens
                         // and completing it twice is not allowed.
                         if (asyncResultObject != null && !asyncResultObject.IsCompleted)
                         {
-                            asyncResultObject.SetAsCompleted(status);
+                            asyncResultObject.SetAsCompleted(status, null, false);
                         }
 
                         // The content view model is disposed only after the status update has read
@@ -461,7 +461,7 @@ namespace Velledex.DeviceScreens
 
                 if (asyncResultObject != null)
                 {
-                    asyncResultObject.SetAsCompleted(status);
+                    asyncResultObject.SetAsCompleted(status, null, false);
                 }
 
                 // A Tuple never implements IDisposable, so for the tuple state this check is

@@ -7,7 +7,7 @@ using Velledex.DeviceUI.UidRenderer.Interfaces;
 
 namespace Velledex.DeviceScreens.Common.Interfaces
 {
-    public interface IUidScreenContentViewModel : IUidContentViewModel
+    public interface IUidScreenContentViewModel : IUidContentViewModel, ISubWindowContent
     {
         bool IsBusy { get; }
 

@@ -158,7 +158,7 @@ namespace Velledex.DeviceScreens.Factory
             {
                 // Failures are shown as a popup and not propagated. The message is also marked
                 // failed so the sender still sees the outcome, and the caller receives null.
-                errorHandler.HandleError(nameof(SubWindowContentFactory), "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(nameof(SubWindowContentFactory), "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowMessage.IsSuccessful = false;
                 subWindowMessage.Exception = ex;
                 subWindowContent = null;
@@ -223,7 +223,7 @@ namespace Velledex.DeviceScreens.Factory
                     // Unsupported launch types show an informational popup and return null. The
                     // message's IsSuccessful and Exception are not changed on this path.
                     default:
-                        await Messenger.Send(MessengerName.Dialog, MessageType.Dialog,
+                        await Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage,
                             new Velledex.DeviceScreens.Common.Messages.PopUpMessage()
                             {
                                 MessageContent = DeviceScreenResource.NotSupported,
@@ -239,7 +239,7 @@ namespace Velledex.DeviceScreens.Factory
             {
                 // This catch only covers failures the inner builders let escape, such as a failing
                 // popup send. It does not update the message result.
-                errorHandler.HandleError(nameof(SubWindowContentFactory), "CreateSubWindowContent", "Failed Creating subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(nameof(SubWindowContentFactory), "CreateSubWindowContent", "Failed Creating subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowContent = null;
             }
             return subWindowContent;
@@ -308,7 +308,7 @@ namespace Velledex.DeviceScreens.Factory
             }
             catch (Exception ex) // Notify for the screen displayed in the sub window.
             {
-                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowMessage.IsSuccessful = false;
                 subWindowMessage.Exception = ex;
             }
@@ -327,7 +327,7 @@ namespace Velledex.DeviceScreens.Factory
             {
                 subWindowVm = new UidNodeScreenContentViewModel(subWindowMessage.Uid, subWindowMessage.LayoutFormat, subWindowMessage.RendererBootstrapper, 
                     logger, errorHandler, Messenger, subWindowMessage.OnlineSaveCancelServices, subWindowMessage.OfflineSaveCancelServices, 
-                    subWindowMessage.NodeModelHandler, subWindowMessage.RendererBehavior, isScreenMenuEntriesAvailable: true, windowLabel);
+                    subWindowMessage.NodeModelHandler, subWindowMessage.RendererBehavior, isSubWindow: true, windowLabel);
 
                 if (subWindowMessage.MarkedForTransferParameterHostCallback != null)
                     ((IBulkEditHostNotificationCallback)subWindowVm.DeviceScreenUidHostServices).UpdateBulkEditParameterHostCallBack(subWindowMessage.MarkedForTransferParameterHostCallback);
@@ -336,7 +336,7 @@ namespace Velledex.DeviceScreens.Factory
             }
             catch (Exception ex) // Notify for the screen displayed in the sub window.
             {
-                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowMessage.IsSuccessful = false;
                 subWindowMessage.Exception = ex;
             }
@@ -358,14 +358,14 @@ namespace Velledex.DeviceScreens.Factory
                 // only used for the title.
                 subWindowVm = new UidBaseScreenContentViewModel(subWindowMessage.UidBase, subWindowMessage.LayoutFormat, subWindowMessage.RendererBootstrapper, 
                     logger, errorHandler, Messenger, subWindowMessage.OnlineSaveCancelServices, subWindowMessage.OfflineSaveCancelServices,
-                    subWindowMessage.NodeModelHandler, subWindowMessage.RendererBehavior, isScreenMenuEntriesAvailable: true, windowLabel);
+                    subWindowMessage.NodeModelHandler, subWindowMessage.RendererBehavior, isSubWindow: true, windowLabel);
                 if (subWindowMessage.MarkedForTransferParameterHostCallback != null)
                     ((IBulkEditHostNotificationCallback)subWindowVm.DeviceScreenUidHostServices).UpdateBulkEditParameterHostCallBack(subWindowMessage.MarkedForTransferParameterHostCallback);
                 SetMessageResult(subWindowMessage, subWindowVm);
             }
             catch (Exception ex) // Notify for the screen displayed in the sub window.
             {
-                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowMessage.IsSuccessful = false;
                 subWindowMessage.Exception = ex;
             }
@@ -397,7 +397,7 @@ namespace Velledex.DeviceScreens.Factory
                 subWindowVm = new WriteAsOneScreenContentViewModel(subWindowMessage.ParameterBase,
                     subWindowMessage.LayoutFormat, subWindowMessage.RendererBehavior, subWindowMessage.ParameterChangeNotificationCallback,
                     subWindowMessage.AsyncResult,
-                    subWindowMessage.RendererBootstrapper, logger, errorHandler, Messenger, isScreenMenuEntriesAvailable: true, label);
+                    subWindowMessage.RendererBootstrapper, logger, errorHandler, Messenger, isSubwindow: true, label);
                 // Grouped-write dialogs are always modal.
                 subWindowVm.IsModal = true;
 
@@ -407,7 +407,7 @@ namespace Velledex.DeviceScreens.Factory
             }
             catch (Exception ex) // Notify for the screen displayed in the sub window.
             {
-                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.PopUpError);
+                errorHandler.HandleError(this.GetType().Name, "UidSubWindowContentBuilder", "Failed Creating Uid subwindow content", ex, ErrorDisposition.ContinueWithoutPropagation, null, ErrorDisplayType.Popup);
                 subWindowMessage.IsSuccessful = false;
                 subWindowMessage.Exception = ex;
             }
