@@ -45,7 +45,7 @@ public abstract class ScanDeviceView : View, IScannable
     {
        SingleResult<string> result;
 
-       var browsePath = this.GetNodeBrowsePath();
+       var browsePath = this.CreateBookmarkPath();
 
        var specifier = new ScanDeviceSpecifier(this.activityManager.RootNodeId, browsePath, this.CreateCallContext(), this.Id);
 
@@ -71,7 +71,7 @@ public abstract class ScanDeviceView : View, IScannable
     // ATTRIBUTE       
     public SingleResult<ScanDeviceProgress> GetScanDeviceProgress()
     {
-       var browsePath = this.GetNodeBrowsePath();
+       var browsePath = this.CreateBookmarkPath();
 
        // Reads the single ScanDeviceProgress attribute. The attribute name comes from nameof and
        // must match the type name.
@@ -114,7 +114,7 @@ public abstract class ScanDeviceView : View, IScannable
         // Changing it sends updates to the base class instead.
         var subscriptionPackage = new PublishingHost<PublishScanDeviceProgressResult>(callback, state);
 
-        var browsePath = this.GetNodeBrowsePath();
+        var browsePath = this.CreateBookmarkPath();
 
         this.pathBrowseId = browsePath;
 

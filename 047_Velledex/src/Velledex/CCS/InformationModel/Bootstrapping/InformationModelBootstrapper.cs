@@ -1371,7 +1371,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
-                NodeTypes = new List<Type> { typeof(NonEditWorkspaceNode), typeof(EditWorkspaceNode) },
+                NodeTypes = new List<Type> { typeof(OfflineViewNode), typeof(OnlineViewNode) },
                 ProviderType = typeof(ScanDeviceProgressProvider)
             });
 
