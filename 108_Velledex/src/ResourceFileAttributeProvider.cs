@@ -73,7 +73,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
                    // The result is always labelled with the single supported attribute, which
                    // matches the one name checked above.
                    AttributeName = attributeNames.First(),
-                   Status = new Status(),
+                   Status = new Status(null, StatusType.Good, true),
                    AttributeValue = resourceFileConfigState
                }
             },

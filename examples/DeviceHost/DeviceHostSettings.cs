@@ -68,6 +68,7 @@ namespace DeviceHost
                     Protocol = (string)d.Attribute("Protocol"),
                     ManufacturerId = d.Attribute("ManufacturerId") == null ? 0u : Convert.ToUInt32((string)d.Attribute("ManufacturerId"), 16),
                     Description = d.Attribute("Description") == null ? null : Path.Combine(folder, (string)d.Attribute("Description")),
+                    ResourceFile = d.Attribute("ResourceFile") == null ? null : Path.Combine(folder, (string)d.Attribute("ResourceFile")),
                     Blocks = d.Elements("Block").Select(ReadBlock).ToList()
                 };
                 ReadValues(d, device.Settings);
@@ -117,7 +118,8 @@ namespace DeviceHost
     /// <summary>
     /// One device: its system id, the sid of the HSI serving it and its communication settings; for the configuration
     /// engine its protocol (HART, FF or GPE), manufacturer id (hex) and the path of its device description (relative to the
-    /// settings file), each an attribute of the Device element, and an FF device's blocks (Block elements).
+    /// settings file), for the information model the path of its resource file (ResourceFile, relative to the settings file),
+    /// each an attribute of the Device element, and an FF device's blocks (Block elements).
     /// </summary>
     public class DeviceSettings
     {
@@ -132,6 +134,9 @@ namespace DeviceHost
         public uint ManufacturerId { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>The path of the device's resource file (its displays), relative to the settings file; null if it has none.</summary>
+        public string ResourceFile { get; set; }
 
         public IList<BlockInfo> Blocks { get; set; } = new List<BlockInfo>();
     }

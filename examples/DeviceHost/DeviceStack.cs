@@ -144,7 +144,7 @@ namespace DeviceHost
             InformationModel.CreateWithoutContainer(Logger, ConfigurationSettings, SerializationBootstrapper.DataSerializationService, new SubUidRules(Settings.SubUidTypes),
                 StatusBootstrapper.StatusSerializer, new ValidityRule(Settings.AddInvalidItems), new DeviceCollectionService(Settings), new TemplateCollectionService(), ConfigurationFactory,
                 menuMappings, Notifications, new DotNetWrapper(), blockManagement, CommunicationBootstrapper.CommunicationLockManager,
-                CommunicationBootstrapper.CommunicationManager, DeviceInformation, new ResourceFileService(), new BulkEditDataSourceAccess(), ActionRequests, Packages,
+                CommunicationBootstrapper.CommunicationManager, DeviceInformation, new ResourceFileService(Settings), new BulkEditDataSourceAccess(), ActionRequests, Packages,
                 userContexts, new InformationModelSettings(ConfigurationSettings));
             Client = DeviceClient.Start(InformationModel.ActivityManager, InformationModel.SubscriptionActivityManager, InformationModel.UnsolicitedUiActionManager,
                 Logger, StatusBootstrapper.StatusSerializer, SerializationBootstrapper.DataSerializationService, new ClientSettings());

@@ -96,10 +96,24 @@ namespace DeviceHost
             menuNames.Contains(_menu) ? _menu : menuNames.FirstOrDefault();
     }
 
-    /// <summary>The host keeps no resource files or device icons: every request answers NotFound.</summary>
+    /// <summary>
+    /// The host's resource files: a device's is the file its Device element names (ResourceFile), read as it is; a device
+    /// without one answers NotFound. The host keeps no resource images or device icons.
+    /// </summary>
     public class ResourceFileService : IResourceFileService
     {
-        public GetResourceFileResult GetResourceFile(SystemId systemId) => new GetResourceFileResult(HostStatus.NotFound, null);
+        private readonly DeviceHostSettings _settings;
+
+        public ResourceFileService(DeviceHostSettings settings)
+        {
+            _settings = settings;
+        }
+
+        public GetResourceFileResult GetResourceFile(SystemId systemId)
+        {
+            string path = DeviceInformationService.Device(_settings, systemId)?.ResourceFile;
+            return path != null && System.IO.File.Exists(path) ? new GetResourceFileResult(HostStatus.Ok, System.IO.File.ReadAllText(path)) : new GetResourceFileResult(HostStatus.NotFound, null);
+        }
 
         public GetResourceImageResult GetResourceImageData(SystemId systemId, string path) => new GetResourceImageResult(HostStatus.NotFound, null);
 
