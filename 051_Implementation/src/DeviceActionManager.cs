@@ -1123,6 +1123,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 {
                     ActionExecution execution = FindExecution(this.rootAction, pending.Action);
                     execution.RunningState = configureResult.RunningState;
+                    execution.SetId(((ActionNode)pending.Owner).GetActionId());
 
                     // Any state reported by the node other than Completed is normalised to
                     // Invoked.

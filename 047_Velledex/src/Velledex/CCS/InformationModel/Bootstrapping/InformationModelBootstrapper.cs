@@ -1079,6 +1079,14 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 ProviderType = typeof(ConfigurationReferenceProvider5)
             });
 
+            // The nodes a running method's requests point at (its action context, its parameter inputs), left under
+            // the method's node by the action manager.
+            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
+            {
+                NodeTypes = new List<Type> { typeof(UserActionNode) },
+                ProviderType = typeof(ActionRequestReferenceProvider)
+            });
+
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UnsolicitedUiActionNode) },

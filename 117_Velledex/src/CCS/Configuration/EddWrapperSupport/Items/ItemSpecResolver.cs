@@ -85,8 +85,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             {
                 referenceElement = keyElements.Last();
                 // A trailing method (Action) element after an owner, a variable's action, is
-                // resolved to the element before it; a method's own key, [Action], is the method.
-                if (referenceElement.ItemType == ItemTypeEnum.Action && count > 1)
+                // resolved to the element before it; a method's own key, [Action], and a menu's
+                // member method, [Menu, Items, Index, Action], are the method.
+                if (referenceElement.ItemType == ItemTypeEnum.Action && count > 1 && keyElements[count - 2].ItemType != ItemTypeEnum.Index)
                 {
                     referenceElement = keyElements.ElementAt(count - 2);
                 }

@@ -57,6 +57,7 @@ namespace Velledex.CCS.InformationModel.Factory
             this.providerFactories.Add(typeof(TopLevelFgAliasReferenceProvider), () => new TopLevelFgAliasReferenceProvider(menuMappingResolver));
             this.providerFactories.Add(typeof(RefreshRelationReferenceProvider), () => new RefreshRelationReferenceProvider());
             this.providerFactories.Add(typeof(GraphReferenceProvider), () => new GraphReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(ActionRequestReferenceProvider), () => new ActionRequestReferenceProvider(dataSource));
             this.providerFactories.Add(typeof(ImageReferenceProvider), () => new ImageReferenceProvider(dataSource));
             this.providerFactories.Add(typeof(DdItemReferenceProvider), () => new DdItemReferenceProvider());
             this.providerFactories.Add(typeof(ConfigurationReferenceProvider4), () => new ConfigurationReferenceProvider4(dotNetWrapper));

@@ -8,6 +8,7 @@ using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
+using Velledex.CCS.InformationModel.Implementation.Actions;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
@@ -16,9 +17,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// and cancelled through the configuration manager.
     /// </summary>
     public class UserActionNode : ConfigurationNode,
-        ConfigurationNode4, IActionTypeProvider, INode, IBookmarkable, IConfigurationReferenceNode, IConfigurationNode
+        ConfigurationNode4, ActionNode, IActionTypeProvider, INode, IBookmarkable, IConfigurationReferenceNode, IConfigurationNode
     {
         private readonly ActionTypeEnum actionType; private Type bookmarkGeneratorType;
+        private ActionId runningActionId;
         readonly object actionTypeLock = new object();
         public UserActionNode(NodeData nodeData, INodeBuilder builder, IReferenceProviderManager referenceProviderManager, IAttributeProviderManager attributeProviderManager)
           : base(nodeData, builder, referenceProviderManager, attributeProviderManager)
@@ -95,6 +97,40 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             invResult.SetReturnValue(actionResult.Status);
             return (invResult);
         }
+
+        /// <summary>
+        /// Raised by OnCompletion when the node's action has ended.
+        /// </summary>
+        public event EventHandler Completed;
+
+        /// <summary>
+        /// The configuration's id of the action the last configure started (null before one started).
+        /// </summary>
+        public ActionId GetActionId() => runningActionId;
+
+        public void OnCompletion(CallContext context) => Completed?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>
+        /// Starts the node's action (BeginInvokeAction).
+        /// </summary>
+        public IAsyncResult BeginConfigureAction(ActionConfigureRequest request, AsyncCallback callback, object state) => BeginInvokeAction(request, callback, state);
+
+        /// <summary>
+        /// The invoke's status; a started action is Invoked and its id is kept for GetActionId.
+        /// </summary>
+        public ConfigureResult EndConfigureAction(IAsyncResult asyncResult)
+        {
+            InvokeActionResponse response = EndInvokeAction(asyncResult);
+            runningActionId = response.GetRunningAction();
+            return new ConfigureResult(response.GetReturnValue(), RunningActionState.Invoked);
+        }
+
+        /// <summary>
+        /// Cancels the running action of that id (BeginCancelAction).
+        /// </summary>
+        public IAsyncResult BeginAbortAction(ActionId actionId, CallContext context, AsyncCallback callback, object state) => BeginCancelAction(actionId, context, callback, state);
+
+        public ActionCallResult EndAbortAction(IAsyncResult asyncResult) => new ActionCallResult(EndCancelAction(asyncResult).GetReturnValue());
 
         /// <summary>
         /// The setter is private, so the generator type is always ReferenceItemWriter unless this
