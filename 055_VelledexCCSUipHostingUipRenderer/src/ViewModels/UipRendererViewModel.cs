@@ -442,7 +442,6 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
             get => this.errorMessage;
             protected set
             {
-                this.errorMessage = value;
                 this.RaiseAndSetIfChanged(nameof(ErrorMessage), ref this.errorMessage, value);
             }
         }
