@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DeviceHost;
+using Moq;
+using Velledex.CCS.Client.Interfaces;
+using Velledex.CCS.Client.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.DeviceModel.Core.DeviceModelServices;
+using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Interfaces;
+using Velledex.Utilities.Common;
+using Xunit;
+
+namespace DeviceModel.Tests
+{
+    /// <summary>DeviceHost's stack as it ships (DeviceHost.settings.xml) up to the client, with the HART device PT-301.</summary>
+    public sealed class DeviceStackFixture : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "DeviceModel.Tests-" + Guid.NewGuid().ToString("N"));
+
+        public DeviceStackFixture()
+        {
+            Directory.CreateDirectory(_dir);
+            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
+            settings.LogFolder = _dir;
+            Stack = new DeviceStack(settings);
+            Stack.Start();
+        }
+
+        public DeviceStack Stack { get; }
+
+        public void Dispose()
+        {
+            Stack.Shutdown();
+            try
+            {
+                Directory.Delete(_dir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+
+    /// <summary>
+    /// The screens' node model factory and device administrator on the client model of PT-301, with the factory's
+    /// online creators registered as the device screens' bootstrapper registers them.
+    /// </summary>
+    public class DeviceStackAdministrationTests : IClassFixture<DeviceStackFixture>
+    {
+        private readonly DeviceStackFixture _stack;
+        private readonly ListLogger _logger = new ListLogger();
+
+        public DeviceStackAdministrationTests(DeviceStackFixture stack)
+        {
+            _stack = stack;
+        }
+
+        private sealed class EditNotification : IEditInProgressNotificationCallback
+        {
+            public void Notify(bool isEditInProgress)
+            {
+            }
+        }
+
+        private static string Describe(Velledex.CCS.Common.Status.Status status) =>
+            status == null ? "(none)" : status.StatusData + "/" + status.StatusType +
+                (status.InnerStatuses == null ? "" : " [" + string.Join(", ", status.InnerStatuses.Select(Describe)) + "]");
+
+        [Fact]
+        public async Task LockEditSetAndCommit_WritesTheTagToTheDevice()
+        {
+            var models = _stack.Stack.Client.ModelFactory;
+            var factory = new NodeModelFactory(_logger);
+            factory.RegisterAccessControl(ViewDataSource.Online, (id, context) => models.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(id), context));
+            factory.RegisterView(ViewDataSource.Online, (editState, id, context) => editState == EditModeState.Editing
+                ? models.Create<IOnlineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(id), context)
+                : (IView)models.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(id), context));
+            var administrator = new DeviceModelAdministrator(_logger, Mock.Of<IPrePostCommitActionService>(), new HostEventAggregator());
+            var pt301 = new SystemId("PT-301");
+            var modelContext = new ModelContext();
+
+            var access = factory.CreateDeviceAccessControlModel(ViewDataSource.Online, pt301, modelContext);
+            Assert.NotNull(access);
+            var locked = await administrator.InitLockAsync(access);
+            Assert.True(locked.IsSuccessful, Describe(locked));
+            try
+            {
+                var entered = await administrator.EnterEditMode(access);
+                Assert.True(entered.IsSuccessful, Describe(entered));
+                var edit = factory.CreateDeviceViewModel(EditModeState.Editing, ViewDataSource.Online, pt301, modelContext);
+                Assert.IsAssignableFrom<IOnlineDeviceEditView>(edit);
+                // The subscription is taken; the engine's read of the list behind its publishes (GetModifiedVarList) fails on
+                // PT-301 (a known engine gap), so no edit-in-progress notice is awaited here.
+                var subscribed = await administrator.SubscribeToModifiedVariableListAsync(edit, new EditNotification());
+                Assert.True(subscribed.IsSuccessful, Describe(subscribed));
+
+                var tag = edit.GetParameter("tag");
+                Assert.True(tag.Status.IsSuccessful, Describe(tag.Status));
+                var set = tag.Data.SetValue("PT-302");
+                Assert.True(set.Status.IsSuccessful, Describe(set.Status));
+
+                var committed = await administrator.ExitEditMode(access, "commit");
+
+                Assert.True(committed.Status.IsSuccessful, Describe(committed.Status));
+                await administrator.UnsubscribeFromModifiedVariableListAsync(edit);
+            }
+            finally
+            {
+                await administrator.ExitLock(access);
+            }
+
+            var online = factory.CreateDeviceViewModel(EditModeState.None, ViewDataSource.Online, pt301, modelContext);
+            var read = online.GetParameter("tag").Data.GetValue(0);
+            Assert.True(read.Status.IsSuccessful, Describe(read.Status));
+            Assert.Equal("PT-302", ((string)Assert.IsType<Value>(read.Data).Data).TrimEnd());
+        }
+    }
+}
