@@ -140,11 +140,11 @@ public abstract class ContentUidLayout<T> : ResultUidBase, IUidLayout<T>, IBookm
 
     public virtual SingleResult<SubscriptionId> SubscribeToContent(IPublishing<PublishContentResult, SubscribeToModelGoneResult> hostCallback, object state)
     {
-        // A fixed-content layout has no node to watch, so it returns a NullResult status rather
+        // A fixed-content layout has no node to watch, so it returns a DataCannotChange status rather
         // than throwing. This check comes before the null check on hostCallback, so a null
         // callback is accepted in this mode.
         if (_uidNodeId == null)
-            return new SingleResult<SubscriptionId>(null, CommonStatus.NullResult);
+            return new SingleResult<SubscriptionId>(null, CommonStatus.DataCannotChange);
 
         if (hostCallback == null)
             throw new ArgumentNullException("hostCallback", "hostCallback cannot be null");

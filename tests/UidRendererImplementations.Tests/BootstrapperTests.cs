@@ -1,9 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Common.Data;
 using Velledex.DeviceUI.UidRenderer.Bootstrapping;
 using Velledex.DeviceUI.UidRenderer.Common.Behaviors;
+using Velledex.DeviceUI.UidRenderer.Common.Events;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers;
@@ -63,6 +65,24 @@ namespace UidRendererImplementations.Tests
             var invoked = host.InvokedSoFar()[0];
             Assert.Equal("Loop test", invoked.Label);
             Assert.Same(method, Assert.Single(invoked.Actions));
+        }
+
+        [Fact]
+        public async Task AMethodButtonsSubscriptionsAreTrackedUnderItsLabel()
+        {
+            var logger = new ListLogger();
+            var events = new TestEventAggregator();
+            var tracked = new List<TrackedSubscriptionItem>();
+            events.GetEvent<SubscribeEvent>().Subscribe(item => { lock (tracked) tracked.Add(item); });
+            var device = new FakeDeviceTypeInfo();
+            var menu = new FakeMenu("Diagnostics", new FakeMethod("Loop test"));
+
+            var bootstrapper = new RendererBootstrapper(logger, device, device, device, events, Protocol.Hart, ViewDataSource.Online, false);
+            var top = (TopLevelMenuViewModel)bootstrapper.Bootstrap((IUidBase)menu, LayoutFormat.Cyvovan, logger, new FakeHostServices(), new DefaultOnlineRendererBehavior());
+            await top.InitializeAsync();
+
+            // the button's Help and Visibility subscriptions are tracked with the button's label, not its attribute's type name
+            Assert.True(await Renderer.EventuallyAsync(() => { lock (tracked) return tracked.Count(t => t.SubscriptionDetails.Contains("ActionLabel:Loop test")) == 2; }));
         }
 
         [Fact]

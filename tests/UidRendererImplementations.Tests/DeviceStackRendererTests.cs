@@ -90,5 +90,36 @@ namespace UidRendererImplementations.Tests
                 item => Assert.Equal("Date", Assert.IsType<DateParameterViewModel>(item).Label),
                 item => Assert.IsType<ActionViewModel>(item));
         }
+
+        [Fact]
+        public async Task RootMenusParameters_ShowTheDevicesValueOnceTheRendererSubscribes()
+        {
+            var top = await BootstrapRootMenuAsync();
+            var tag = (PackedAsciiStringParameterViewModel)top.ItemList.Single(item => (item as PackedAsciiStringParameterViewModel)?.Label == "Tag");
+
+            // the device's tag, read from the device, reaches the view model by its subscription, which starts only
+            // after its Class attribute (a ClassEnum) is resolved
+            var read = _stack.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext()).GetParameter("tag").Data.GetValue(0);
+            Assert.True(read.Status.IsSuccessful);
+            Assert.True(await Renderer.EventuallyAsync(() => tag.Value.Data != null), "the tag parameter got no value");
+            Assert.Equal("PT-301", ((string)tag.Value.Data).TrimEnd());
+
+            // the page's content is fixed in the UID: its content subscription is no error of the page
+            Assert.Equal(ErrorState.NoError, top.ItemList.OfType<PageContainerViewModel>().Single().ErrorState);
+        }
+
+        /// <summary>097's renderer bootstrapped on PT-301's root menu from the client, initialized.</summary>
+        private async Task<TopLevelMenuViewModel> BootstrapRootMenuAsync()
+        {
+            var view = _stack.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
+            var uid = view.GetTopLevelFunctionalGroups().ItemsList.Select(m => m.Data).Single(m => m.BrowseName == "device_root_menu").GetUid();
+            Assert.True(uid.Status.IsSuccessful);
+            var logger = new ListLogger();
+            var device = new FakeDeviceTypeInfo();
+            var bootstrapper = new RendererBootstrapper(logger, device, device, device, new TestEventAggregator(), Protocol.Hart, ViewDataSource.Online, false);
+            var top = Assert.IsType<TopLevelMenuViewModel>(bootstrapper.Bootstrap(uid.Data, LayoutFormat.Cyvovan, logger, new FakeHostServices(), new DefaultOnlineRendererBehavior()));
+            await top.InitializeAsync();
+            return top;
+        }
     }
 }

@@ -65,6 +65,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
         }
 
+        /// <summary>
+        /// The attribute's data as text (empty without data), as labels and log entries show the attribute.
+        /// </summary>
+        public override string ToString()
+        {
+            return Convert.ToString(Data);
+        }
+
         /// <summary>The status of the last read or publish.</summary>
         public Status Status
         {

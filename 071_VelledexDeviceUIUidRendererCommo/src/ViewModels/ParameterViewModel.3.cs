@@ -397,8 +397,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                                 var classValue = GetClass();
 
                                                 // The class attribute may come as a string or as a
-                                                // boxed number; a boxed value other than
-                                                // "Enumeration" is read as uint and turned into its
+                                                // boxed number (ClassEnum); a boxed value other than
+                                                // "Enumeration" is read as its number and turned into its
                                                 // decimal text.
                                                 var stringValue = classValue?.Value as string;
                                                 // !! returns byte 37
@@ -413,7 +413,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                                     {
                                                         if (!stringValue.Equals("Enumeration", StringComparison.InvariantCultureIgnoreCase))
                                                         {
-                                                            stringValue = ((uint)classValue.Value).ToString();
+                                                            stringValue = Convert.ToUInt64(classValue.Value).ToString();
 
                                                         }
                                                         else

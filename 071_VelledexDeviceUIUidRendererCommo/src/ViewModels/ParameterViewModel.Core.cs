@@ -304,6 +304,15 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>Set by a derived view model that does not resolve the class attribute.</summary>
         protected bool IsSuspendClassCheck { get; set; }
 
+        /// <summary>
+        /// Takes the class attribute (its value as decimal text, read once before the subscriptions
+        /// start) as resolved; the Class attribute view model keeps the value itself.
+        /// </summary>
+        public void ClassResolve(string classValue)
+        {
+            IsClassResolved = true;
+        }
+
         protected bool IsSubscriptionSet { get; set; }
 
         protected bool IsInitiatingSubscription { get; set; }
