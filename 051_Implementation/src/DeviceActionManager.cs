@@ -1006,7 +1006,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             request.GetRequestCallback(),
             request.GetPayload(),
             actionId,
-            null);
+            ((IConfigurationReferenceNode)node).ConfigurationReference);
         ActionCompletion2 completion = new ActionCompletion2();
         completion.SetPending(requestContext);
         completion.SetResult(asyncResult);
@@ -1586,6 +1586,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 {
                     ActionExecution execution = FindExecution(this.rootAction, requestContext.Action);
                     execution.RunningState = RunningActionState.Completed;
+                    execution.SubAction = null;
                     actionId = execution.Context.Action;
                 }
 

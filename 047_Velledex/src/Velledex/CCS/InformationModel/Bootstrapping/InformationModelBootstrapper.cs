@@ -1065,8 +1065,8 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 ProviderType = typeof(OfflineLinkReferenceProvider)
             });
 
-            // UserActionNode and UnsolicitedUiActionNode each get both GraphReferenceProvider and
-            // ConfigurationReferenceProvider5, one call per pair.
+            // UserActionNode gets both GraphReferenceProvider and ConfigurationReferenceProvider5,
+            // UnsolicitedUiActionNode (which presents no configuration item) the first, one call per pair.
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode) },
@@ -1080,10 +1080,10 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             });
 
             // The nodes a running method's requests point at (its action context, its parameter inputs), left under
-            // the method's node by the action manager.
+            // the method's node by the action manager (the device's own actions' by the unsolicited one).
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
-                NodeTypes = new List<Type> { typeof(UserActionNode) },
+                NodeTypes = new List<Type> { typeof(UserActionNode), typeof(UnsolicitedUiActionNode) },
                 ProviderType = typeof(ActionRequestReferenceProvider)
             });
 
@@ -1091,12 +1091,6 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             {
                 NodeTypes = new List<Type> { typeof(UnsolicitedUiActionNode) },
                 ProviderType = typeof(GraphReferenceProvider)
-            });
-
-            registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
-            {
-                NodeTypes = new List<Type> { typeof(UnsolicitedUiActionNode) },
-                ProviderType = typeof(ConfigurationReferenceProvider5)
             });
 
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage

@@ -1,12 +1,16 @@
 using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Configuration.Interfaces;
+using Velledex.CCS.Configuration.Interfaces.Specifiers;
+using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
 using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
+using Velledex.CCS.InformationModel.Implementation.Actions;
 using System;
 
 namespace Velledex.CCS.InformationModel.Fdi.Nodes
 {
-    public class UnsolicitedUiActionNode : BaseNode, IActionTypeProvider, INode
+    public class UnsolicitedUiActionNode : BaseNode, ActionNode, IConfigurationNode, IActionTypeProvider, INode
     {
         private readonly object _lockObject = new object();
         /// <summary>
@@ -53,5 +57,40 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
         public IAccessControlNode AccessControlNode { get; private set; }
 
         private readonly ActionTypeEnum _actionType;
+
+        /// <summary>
+        /// None: the action runs in the configuration's own workspaces (its reference info carries no workspace); the
+        /// entries its requests leave under the node name their workspaces themselves.
+        /// </summary>
+        public WorkspaceHandle WorkspaceHandle => null;
+
+        /// <summary>
+        /// Raised by OnCompletion when the device's action has ended.
+        /// </summary>
+        public event EventHandler Completed;
+
+        /// <summary>
+        /// The id of the action the device started: the node is named after it.
+        /// </summary>
+        public ActionId GetActionId() => new ActionId(BrowseName);
+
+        public void OnCompletion(CallContext context) => Completed?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>
+        /// Not supported: the device starts an unsolicited action, the information model never configures one.
+        /// </summary>
+        public IAsyncResult BeginConfigureAction(ActionConfigureRequest request, AsyncCallback callback, object state) =>
+            throw new NotSupportedException("An unsolicited UI action is started by the device.");
+
+        public ConfigureResult EndConfigureAction(IAsyncResult asyncResult) =>
+            throw new NotSupportedException("An unsolicited UI action is started by the device.");
+
+        /// <summary>
+        /// Cancels the running action of that id in the node's configuration.
+        /// </summary>
+        public IAsyncResult BeginAbortAction(ActionId actionId, CallContext context, AsyncCallback callback, object state) =>
+            ConfigurationManager.BeginCancelAction(new CancelActionSpecifier(actionId, context), callback, state);
+
+        public ActionCallResult EndAbortAction(IAsyncResult asyncResult) => new ActionCallResult(ConfigurationManager.EndCancelAction(asyncResult).Status);
     }
 }
