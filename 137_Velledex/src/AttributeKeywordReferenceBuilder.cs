@@ -16,7 +16,7 @@ public class AttributeKeywordReferenceBuilder : ReferenceBuilderBase
 {
     public AttributeKeywordReferenceBuilder(IDdItemProviderLocator ddItemProviderLocator) : base(ddItemProviderLocator)
     {
-        // Some kinds also appear in other builders, such as COLLECTION, BLOCK, ARRAY and VAR.
+        // Some kinds also appear in other builders, such as COLLECTION, ARRAY and VAR.
         // Whichever component picks a builder by ContainerItemTypes has to settle that overlap.
         SetContainerItemTypes(new List<ItemTypeEnum>
         {
@@ -25,7 +25,6 @@ public class AttributeKeywordReferenceBuilder : ReferenceBuilderBase
             ItemTypeEnum.Chart,
             ItemTypeEnum.Graph,
             ItemTypeEnum.Axis,
-            ItemTypeEnum.Block,
             ItemTypeEnum.Image,
             ItemTypeEnum.List,
             ItemTypeEnum.File,

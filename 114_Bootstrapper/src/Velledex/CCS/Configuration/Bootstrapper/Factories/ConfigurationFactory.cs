@@ -297,8 +297,8 @@ public class ConfigurationFactory : IConfigurationFactory
             new AttributeKeywordReferenceBuilder(ddItemProviderLocator),
 #if OVERLAPPING_REFERENCE_BUILDERS
             new SimpleReferenceBuilder(ddItemProviderLocator),
-            new BlockReferenceBuilder(ddItemProviderLocator),
 #endif
+            new BlockReferenceBuilder(ddItemProviderLocator),
             new IndexedReferenceBuilder2(ddItemProviderLocator, indexedBaseReferenceBuilder),
             new EnumerationReferenceBuilder(ddItemProviderLocator)
         };
