@@ -60,7 +60,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         return;
       }
 
-      // As a Method sub-UID the group gets only its review and node id details and no member
+      // As a Method sub-UID the group gets only its review and node id details and no item
       // children.
       if (_subUidRules.IsSubUid(UidType.Group))
       {
@@ -74,14 +74,14 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         // Added before its children are written; those writes change the same element in place.
         uidDefinitionBuilder.Add(groupNodeTypeDefinitionElement);
         WriteChildItems(reference, nodeContext, _groupAttributeMapping,
-        AttributeKeyword.MEMBERS, grpReview, isUidRequest, ref groupNodeTypeDefinitionElement, ref readInfo);
+        AttributeKeyword.Items, grpReview, isUidRequest, ref groupNodeTypeDefinitionElement, ref readInfo);
       }
 
       AddModificationAllowedElement(reference, ref groupNodeTypeDefinitionElement);
     }
 
     /// <summary>
-    /// Skips both the validity check and the sub-UID branch, so members are always written.
+    /// Skips both the validity check and the sub-UID branch, so items are always written.
     /// </summary>
     public XElement UpdateUiElement(XElement nodeTypeTerminalNode, XElement uidDefinitionBuilder, Reference reference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
     {
@@ -91,7 +91,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
       bool isUidRequest = nodeContext.UidNode is UidRequestNode;
       AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, nodeContext, reference, ref groupNodeTypeDefinitionElement, ref readInfo);
       WriteChildItems(reference, nodeContext, _groupAttributeMapping,
-      AttributeKeyword.MEMBERS, grpReview, isUidRequest, ref groupNodeTypeDefinitionElement, ref readInfo);
+      AttributeKeyword.Items, grpReview, isUidRequest, ref groupNodeTypeDefinitionElement, ref readInfo);
       AddModificationAllowedElement(reference, ref groupNodeTypeDefinitionElement);
       return groupNodeTypeDefinitionElement;
     }
@@ -119,7 +119,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
     }
 
     /// <summary>
-    /// Adds the six edit, read and write action lists after the members. Each one is written onto the
+    /// Adds the six edit, read and write action lists after the items. Each one is written onto the
     /// group element itself.
     /// </summary>
     protected override void WriteChildItems(Reference reference, NodeContext nodeContext, IDictionary<AttributeNameEnum, string> attributeMapping, AttributeKeyword attributeToGenerate, bool isReview, bool isUIDRequest, ref XElement groupNodeElement, ref AttributeReadInfo readInfo)
