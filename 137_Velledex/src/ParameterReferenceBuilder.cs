@@ -17,7 +17,8 @@ public class ParameterReferenceBuilder : ReferenceBuilderBase
     {
         List<ItemTypeEnum> sourceReferenceItemTypeCollection = new List<ItemTypeEnum>()
         {
-            ItemTypeEnum.Parameter
+            ItemTypeEnum.Parameter,
+            ItemTypeEnum.CriticalParameters
         };
 
         SetContainerItemTypes(sourceReferenceItemTypeCollection);

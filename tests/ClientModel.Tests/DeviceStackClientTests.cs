@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using System.Linq;
 using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Data;
@@ -23,36 +23,16 @@ namespace ClientModel.Tests
     /// DeviceHost's stack as it ships (DeviceHost.settings.xml) up to the client: the HART device PT-301 on the handheld's
     /// simulated HART master, the configuration engine, the information model and the client (DeviceClient).
     /// </summary>
-    public sealed class DeviceStackFixture : IDisposable
+    public sealed class DeviceStackFixture : StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ClientModel.Tests-" + Guid.NewGuid().ToString("N"));
-
         public DeviceStackFixture()
+            : base("ClientModel.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
         }
-
-        public DeviceStack Stack { get; }
 
         public IModelFactory Models => Stack.Client.ModelFactory;
 
         public static DeviceSpecifier Hart => new DeviceSpecifier(new SystemId("PT-301"));
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
     }
 
     internal static class StatusText

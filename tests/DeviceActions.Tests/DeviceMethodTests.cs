@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Threading;
 using DeviceHost;
+using HostRigs;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
@@ -22,31 +22,11 @@ namespace DeviceActions.Tests
     /// DeviceHost's stack as it ships (DeviceHost.settings.xml) up to the client, with the HART device PT-301 whose
     /// description has the method write_message_method (acknowledge, input message, send command 17).
     /// </summary>
-    public sealed class DeviceHostStack : IDisposable
+    public sealed class DeviceHostStack : StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "DeviceActions.Tests-" + Guid.NewGuid().ToString("N"));
-
         public DeviceHostStack()
+            : base("DeviceActions.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
-        }
-
-        public DeviceStack Stack { get; }
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 

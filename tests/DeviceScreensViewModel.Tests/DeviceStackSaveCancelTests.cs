@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using System.Threading.Tasks;
 using DeviceHost;
+using HostRigs;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
@@ -28,30 +28,11 @@ namespace DeviceScreensViewModel.Tests
     /// services, the device node's handler, the node model factory with the online creators the bootstrapper registers and
     /// the device model administrator.
     /// </summary>
-    public sealed class DeviceStackSaveCancelTests : IDisposable
+    public sealed class DeviceStackSaveCancelTests : StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "DeviceScreensViewModel.Tests-" + Guid.NewGuid().ToString("N"));
-        private readonly DeviceStack _stack;
-
         public DeviceStackSaveCancelTests()
+            : base("DeviceScreensViewModel.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            _stack = new DeviceStack(settings);
-            _stack.Start();
-        }
-
-        public void Dispose()
-        {
-            _stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
         }
 
         private string ReadTag(IView view)
@@ -64,7 +45,7 @@ namespace DeviceScreensViewModel.Tests
         [Fact]
         public async Task Cancel_RevertsTheEditedTag_AndEndsTheEdit()
         {
-            var models = _stack.Client.ModelFactory;
+            var models = Stack.Client.ModelFactory;
             var logger = Mock.Of<ILogger>();
             var factory = new NodeModelFactory(logger);
             factory.RegisterAccessControl(ViewDataSource.Online, (id, context) => models.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(id), context));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using DeviceHost;
 using Velledex.CCS.Common.Contexts;
@@ -27,17 +26,11 @@ namespace InformationModelBootstrap.Tests
     /// services), PT-301's online configuration as a host makes it, and the device's critical-parameter set node over it
     /// (its view, its device workspace, the set), built from node data as the node factory builds them.
     /// </summary>
-    public sealed class HartDeviceFixture : IDisposable
+    public sealed class HartDeviceFixture : HostRigs.StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "InformationModelBootstrap.Tests-" + Guid.NewGuid().ToString("N"));
-
         public HartDeviceFixture()
+            : base("InformationModelBootstrap.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
             Created = Stack.ConfigurationFactory.CreateConfiguration(new CreateConfigurationSpecifier(new DeviceOnlineView(new SystemId("PT-301")), Context, new ActionConfigureCallback(), null));
             var view = new OnlineViewNode(Data("View", ("ConfigurationManager", Created.ConfigurationManager), ("AccessControlNode", null)), null, new ReferenceProviderManager(), null);
             var workspace = new NonEditWorkspaceNode(Data("Current", ("ViewNodeKey", view), ("WorkspaceId", Created.ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device)),
@@ -46,8 +39,6 @@ namespace InformationModelBootstrap.Tests
         }
 
         public CallContext Context { get; } = new CallContext(new UserContext("operator"), "en", 0, "operator");
-
-        public DeviceStack Stack { get; }
 
         public CreateConfigurationResult Created { get; }
 
@@ -59,18 +50,7 @@ namespace InformationModelBootstrap.Tests
             Data = data.ToDictionary(d => d.Key, d => d.Value)
         };
 
-        public void Dispose()
-        {
-            (Created?.ConfigurationManager as IDisposable)?.Dispose();
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
+        protected override void BeforeShutdown() => (Created?.ConfigurationManager as IDisposable)?.Dispose();
     }
 
     public class CriticalParameterAliasTests : IClassFixture<HartDeviceFixture>

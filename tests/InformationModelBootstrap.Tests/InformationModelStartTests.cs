@@ -21,33 +21,14 @@ namespace InformationModelBootstrap.Tests
     /// DeviceHost as it ships (DeviceHost.settings.xml), started once: the information model DeviceStack starts on its
     /// configuration engine, reached through the ActivityManager the bootstrapper publishes.
     /// </summary>
-    public sealed class InformationModelStack : IDisposable
+    public sealed class InformationModelStack : HostRigs.StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "InformationModelBootstrap.Tests-" + Guid.NewGuid().ToString("N"));
-
         public InformationModelStack()
+            : base("InformationModelBootstrap.Tests")
         {
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
         }
-
-        public DeviceStack Stack { get; }
 
         public IActivityManager Manager => Stack.InformationModel.ActivityManager;
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
     }
 
     /// <summary>

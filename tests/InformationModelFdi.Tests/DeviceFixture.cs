@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.View;
@@ -29,20 +29,14 @@ namespace InformationModelFdi.Tests
     /// ConfigurationManager and AccessControlNode, as ViewReferenceProvider writes them; the workspace: ViewNodeKey,
     /// WorkspaceId and ReferenceIdentifierKey, as NonEditWorkspaceReferenceProvider's ReferenceInfoFactory writes them).
     /// </summary>
-    public sealed class DeviceFixture : IDisposable
+    public sealed class DeviceFixture : StartedDeviceStack
     {
         public const string DeviceName = "PT-301";
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
 
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "InformationModelFdi.Tests-" + Guid.NewGuid().ToString("N"));
-
         public DeviceFixture()
+            : base("InformationModelFdi.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            Settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            Settings.LogFolder = _dir;
-            Stack = new DeviceStack(Settings);
-            Stack.Start();
             Created = Stack.ConfigurationFactory.CreateConfiguration(new CreateConfigurationSpecifier(new DeviceOnlineView(new SystemId(DeviceName)), NewContext(), Prompts, null));
             if (Created.ConfigurationManager != null)
             {
@@ -61,10 +55,6 @@ namespace InformationModelFdi.Tests
                 }, View.BrowsePath), null, new ReferenceProviderManager(), null);
             }
         }
-
-        public DeviceHostSettings Settings { get; }
-
-        public DeviceStack Stack { get; }
 
         public ActionConfigureCallback Prompts { get; } = new ActionConfigureCallback();
 
@@ -89,17 +79,9 @@ namespace InformationModelFdi.Tests
             Data = data,
         };
 
-        public void Dispose()
+        protected override void BeforeShutdown()
         {
             (Manager as IDisposable)?.Dispose();
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 }

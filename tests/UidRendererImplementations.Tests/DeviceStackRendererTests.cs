@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Data;
@@ -25,31 +25,11 @@ namespace UidRendererImplementations.Tests
     }
 
     /// <summary>DeviceHost's stack as it ships (DeviceHost.settings.xml) up to the client, with the HART device PT-301.</summary>
-    public sealed class DeviceStackFixture : IDisposable
+    public sealed class DeviceStackFixture : StartedDeviceStack
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "UidRendererImplementations.Tests-" + Guid.NewGuid().ToString("N"));
-
         public DeviceStackFixture()
+            : base("UidRendererImplementations.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
-        }
-
-        public DeviceStack Stack { get; }
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
 using DeviceHost;
 using Fdi;
 using Fdi.DataTypes;
 using Fdi.DeviceAccess;
 using Fdi.Dtm.Ui;
+using HostRigs;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.UipHosting.Interfaces;
@@ -29,20 +29,14 @@ namespace UipHosting.Tests
     /// UipSubscriptionManagerFactory and UipDeviceAccessFactory and 139's LockManagerFactory over the information model's
     /// activity managers.
     /// </summary>
-    public sealed class UipStackFixture : IDisposable
+    public sealed class UipStackFixture : StartedDeviceStack
     {
         public const string Device = "PT-301";
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
 
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "UipHosting.Tests-" + Guid.NewGuid().ToString("N"));
-
         public UipStackFixture()
+            : base("UipHosting.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            var settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            settings.LogFolder = _dir;
-            Stack = new DeviceStack(settings);
-            Stack.Start();
             var context = new CallContext(new UserContext("operator"), "en", 0, "operator");
             var im = Stack.InformationModel;
             var subscriptions = new UipSubscriptionManagerFactory(im.ActivityManager, im.SubscriptionActivityManager, new SubscribeChildrenHandlerLocator(Trace), Trace)
@@ -51,23 +45,9 @@ namespace UipHosting.Tests
                 .Create(new SystemId(Device), Context.Online, context, subscriptions, new LockManagerFactory(im.ActivityManager, Stack.Logger).Create(), Stack.Logger, LaunchSource.External);
         }
 
-        public DeviceStack Stack { get; }
-
         internal ListTrace Trace { get; } = new ListTrace();
 
         public IDeviceAccess Access { get; }
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
     }
 
     /// <summary>
