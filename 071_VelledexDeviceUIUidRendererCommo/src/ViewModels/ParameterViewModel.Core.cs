@@ -386,11 +386,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             ((IOverruleDataAttributeViewModel)Value).SetData(value);
-            ValidateUserInput();
-            if (!Value.IsValid)
+            if (!ValidateValue())
             {
                 GenerateInvalidInputMsg();
-                Value.RevertToPreviousValue();
                 return;
             }
 
