@@ -52,9 +52,9 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     public IAsyncResult BeginGetModifiedVarList(GetModifiedVarListSpecifier unusedSpecifier, AsyncCallback callback, object state)
     {
-        // The specifier is not consulted here; the request always runs against the Main workspace
+        // The specifier is not consulted here; the request always runs against the Edit workspace
         // handle, never a caller-chosen one.
-        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
+        return BeginExecuteWithHandle(unusedSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Edit),
             callback, state, callbackCache.BuildGetModifiedVarListResult, HandleGetModifiedVarList, "GetModifiedVarList", string.Empty);
     }
 

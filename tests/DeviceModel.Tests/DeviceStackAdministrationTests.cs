@@ -41,8 +41,14 @@ namespace DeviceModel.Tests
 
         private sealed class EditNotification : IEditInProgressNotificationCallback
         {
+            public readonly TaskCompletionSource<bool> InProgress = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+
             public void Notify(bool isEditInProgress)
             {
+                if (isEditInProgress)
+                {
+                    InProgress.TrySetResult(true);
+                }
             }
         }
 
@@ -59,7 +65,8 @@ namespace DeviceModel.Tests
             factory.RegisterView(ViewDataSource.Online, (editState, id, context) => editState == EditModeState.Editing
                 ? models.Create<IOnlineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(id), context)
                 : (IView)models.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(id), context));
-            var administrator = new DeviceModelAdministrator(_logger, Mock.Of<IPrePostCommitActionService>(), new HostEventAggregator());
+            var commitActions = new Mock<IPrePostCommitActionService>();
+            var administrator = new DeviceModelAdministrator(_logger, commitActions.Object, new HostEventAggregator());
             var pt301 = new SystemId("PT-301");
             var modelContext = new ModelContext();
 
@@ -73,15 +80,19 @@ namespace DeviceModel.Tests
                 Assert.True(entered.IsSuccessful, Describe(entered));
                 var edit = factory.CreateDeviceViewModel(EditModeState.Editing, ViewDataSource.Online, pt301, modelContext);
                 Assert.IsAssignableFrom<IOnlineDeviceEditView>(edit);
-                // The subscription is taken; the engine's read of the list behind its publishes (GetModifiedVarList) fails on
-                // PT-301 (a known engine gap), so no edit-in-progress notice is awaited here.
-                var subscribed = await administrator.SubscribeToModifiedVariableListAsync(edit, new EditNotification());
+                // The modified-variable list is published after the write: the notice says an edit is in progress and the
+                // list the administrator hands to the pre-commit actions names the tag.
+                var notice = new EditNotification();
+                var subscribed = await administrator.SubscribeToModifiedVariableListAsync(edit, notice);
                 Assert.True(subscribed.IsSuccessful, Describe(subscribed));
 
                 var tag = edit.GetParameter("tag");
                 Assert.True(tag.Status.IsSuccessful, Describe(tag.Status));
                 var set = tag.Data.SetValue("PT-302");
                 Assert.True(set.Status.IsSuccessful, Describe(set.Status));
+                Assert.Same(notice.InProgress.Task, await Task.WhenAny(notice.InProgress.Task, Task.Delay(TimeSpan.FromSeconds(60))));
+                await administrator.GetPreCommitActions(edit, pt301);
+                commitActions.Verify(c => c.GetPreCommitActions(It.Is<System.Collections.Generic.List<string>>(n => n.Contains("tag")), pt301));
 
                 var committed = await administrator.ExitEditMode(access, "commit");
 
