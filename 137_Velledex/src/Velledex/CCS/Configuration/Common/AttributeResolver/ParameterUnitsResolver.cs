@@ -32,7 +32,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         {
             // Only identifiers whose last key element is a parameter are handled; an empty key
             // element list would make Last throw.
-            var lastKeyElementItemTypeIsParam = ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.Parameter;
+            var lastKeyElementItemTypeIsParam = ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType == ItemTypeEnum.Variable;
             return attributeName == AttributeNameEnum.Units && lastKeyElementItemTypeIsParam;
         }
 
@@ -43,7 +43,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 //We need Type and Time Units for parameters
                 var attributeSpecifications = new List<AttributeSpecifier>
                 {
-                    new AttributeSpecifier(AttributeNameEnum.VariableType),
+                    new AttributeSpecifier(AttributeNameEnum.ConstantUnits),
                     new AttributeSpecifier(AttributeNameEnum.TimeScale)
                 };
 
