@@ -40,7 +40,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
         {
             try
             {
-                //We need Type and Time Units for parameters
+                //We need the constant and time units for parameters
                 var attributeSpecifications = new List<AttributeSpecifier>
                 {
                     new AttributeSpecifier(AttributeNameEnum.ConstantUnits),
