@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using DeviceHost;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ScanDeviceProgress;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces;
@@ -80,14 +82,39 @@ namespace InformationModelBootstrap.Tests
             }
         }
 
-        /// <summary>A scan of the device's online view runs on the device's action queue and answers for the device.</summary>
+        /// <summary>A scan of the device's online view answers for the device; its ScanDeviceProgress is published and read.</summary>
         [Fact]
-        public void ScanDevice_TheOnlineView_Completes()
+        public void ScanDevice_TheOnlineView_PublishesAndReadsItsProgress()
         {
-            ScanDeviceResult scanned = Call((cb, s) => _manager.BeginScanDevice(new ScanDeviceSpecifier(_manager.RootNodeId, Device + "/Online", Context, Pt301), cb, s), _manager.EndScanDevice);
+            var subscriptions = _im.Stack.InformationModel.SubscriptionActivityManager;
+            var publications = new Publications();
+            SubscribeResult subscribed = Call((cb, s) => subscriptions.BeginSubscribe(
+                new SubscribeSpecifier(_manager.RootNodeId, Device + "/Online", nameof(ScanDeviceProgress), 0, Context, Pt301, publications, "scan"), cb, s), subscriptions.EndSubscribe);
+            Assert.True(subscribed.Status.IsSuccessful, subscribed.Status.StatusData + "");
+            try
+            {
+                ScanDeviceResult scanned = Call((cb, s) => _manager.BeginScanDevice(new ScanDeviceSpecifier(_manager.RootNodeId, Device + "/Online", Context, Pt301), cb, s), _manager.EndScanDevice);
+                Assert.True(scanned.Status.IsSuccessful, scanned.Status.StatusData + "");
+                Assert.Equal(Pt301, scanned.Id);
 
-            Assert.True(scanned.Status.IsSuccessful, scanned.Status.StatusData + "");
-            Assert.Equal(Pt301, scanned.Id);
+                Assert.True(publications.Received.TryTake(out var published, Timeout), "no scan progress was published");
+                Assert.True(published.Status.IsSuccessful, published.Status.StatusData + "");
+                Assert.Equal("scan", published.PublishState);
+                Assert.IsType<ScanDeviceProgress>(published.AttributeValue);
+
+                ReadResult read = Call((cb, s) => _manager.BeginRead(new ReadSpecifier(_manager.RootNodeId, Device + "/Online", new List<string> { nameof(ScanDeviceProgress) }, Context, Pt301), cb, s), _manager.EndRead);
+                Assert.True(read.Status.IsSuccessful, read.Status.StatusData + "");
+                var attribute = read.AttributeReadResults.Single();
+                Assert.True(attribute.Status.IsSuccessful, attribute.Status.StatusData + "");
+                var progress = Assert.IsType<ScanDeviceProgress>(attribute.AttributeValue);
+                Assert.False(progress.IsInProgress);
+                Assert.True(progress.ScannableParametersCount > 0);
+                Assert.Equal(progress.ScannableParametersCount, progress.ScannedParametersCount);
+            }
+            finally
+            {
+                Call((cb, s) => subscriptions.BeginUnsubscribe(new UnsubscribeSpecifier(subscribed.SubscriptionId, Context, Pt301), cb, s), subscriptions.EndUnsubscribe);
+            }
         }
 
         private static TimeSpan Remaining(DateTime until) => until - DateTime.UtcNow < TimeSpan.Zero ? TimeSpan.Zero : until - DateTime.UtcNow;

@@ -19,7 +19,7 @@ namespace InformationModelBootstrap.Tests
     /// through the prompt's response callback, and the method runs to its end.
     /// </summary>
     [Collection(InformationModelStackCollection.Name)]
-    public class InformationModelMethodTests
+    public partial class InformationModelMethodTests
     {
         private const string Method = "/Objects/DeviceSet/PT-301/Online/NonEdit/device_root_menu/write_message_method";
         private const string Counter = "/Objects/DeviceSet/PT-301/Online/NonEdit/diagnostic_root_menu/config_change_counter";

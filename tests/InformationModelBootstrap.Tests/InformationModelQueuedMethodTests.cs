@@ -16,21 +16,8 @@ namespace InformationModelBootstrap.Tests
     /// once, the caller gets a Queued state update naming the method's node, and the queued method starts when the
     /// running one ends.
     /// </summary>
-    [Collection(InformationModelStackCollection.Name)]
-    public class InformationModelQueuedMethodTests
+    public partial class InformationModelMethodTests
     {
-        private const string Method = "/Objects/DeviceSet/PT-301/Online/NonEdit/device_root_menu/write_message_method";
-        private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(120);
-        private static readonly SystemId Pt301 = new SystemId("PT-301");
-        private static readonly CallContext Context = new CallContext(new UserContext("operator"), "en", 0, "operator");
-
-        private readonly InformationModelStack _im;
-
-        public InformationModelQueuedMethodTests(InformationModelStack im)
-        {
-            _im = im;
-        }
-
         [Fact]
         public void InvokeAction_WhileTheMethodIsHeldAtItsFirstPrompt_IsQueuedAndRunsAfterItEnds()
         {
@@ -133,7 +120,5 @@ namespace InformationModelBootstrap.Tests
 
             throw new Xunit.Sdk.XunitException("the expected request did not arrive");
         }
-
-        private static TimeSpan Remaining(DateTime until) => until - DateTime.UtcNow < TimeSpan.Zero ? TimeSpan.Zero : until - DateTime.UtcNow;
     }
 }

@@ -1079,8 +1079,6 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 ProviderType = typeof(ConfigurationReferenceProvider5)
             });
 
-            // The nodes a running method's requests point at (its action context, its parameter inputs), left under
-            // the method's node by the action manager (the device's own actions' by the unsolicited one).
             registration.RegisterReferenceProvider(new ReferenceProviderTypePackage
             {
                 NodeTypes = new List<Type> { typeof(UserActionNode), typeof(UnsolicitedUiActionNode) },
