@@ -1,8 +1,8 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.View;
@@ -19,26 +19,16 @@ namespace ConfigurationEngine.Tests
     /// host services; and PT-301's online configuration, made as a host makes it (ConfigurationFactory.CreateConfiguration),
     /// with DeviceHost's ActionConfigureCallback for the prompts of its methods.
     /// </summary>
-    public sealed class EngineFixture : IDisposable
+    public sealed class EngineFixture : StartedDeviceStack
     {
         public const string Device = "PT-301";
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
 
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "ConfigurationEngine.Tests-" + Guid.NewGuid().ToString("N"));
-
         public EngineFixture()
+            : base("ConfigurationEngine.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            Settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            Settings.LogFolder = _dir;
-            Stack = new DeviceStack(Settings);
-            Stack.Start();
             Created = Stack.ConfigurationFactory.CreateConfiguration(new CreateConfigurationSpecifier(new DeviceOnlineView(new SystemId(Device)), NewContext(), Prompts, null));
         }
-
-        public DeviceHostSettings Settings { get; }
-
-        public DeviceStack Stack { get; }
 
         public ActionConfigureCallback Prompts { get; } = new ActionConfigureCallback();
 
@@ -57,17 +47,6 @@ namespace ConfigurationEngine.Tests
             return end(pending);
         }
 
-        public void Dispose()
-        {
-            (Manager as IDisposable)?.Dispose();
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
-        }
+        protected override void BeforeShutdown() => (Manager as IDisposable)?.Dispose();
     }
 }

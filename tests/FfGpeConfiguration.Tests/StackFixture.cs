@@ -1,7 +1,7 @@
 using System;
-using System.IO;
 using System.Threading;
 using DeviceHost;
+using HostRigs;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.View;
@@ -25,24 +25,14 @@ namespace FfGpeConfiguration.Tests
     /// of stubs/native/FfLib and its HART master (060) on the simulated HART device, then the configuration engine (114's
     /// ConfigurationBootStrapper) with DeviceHost's host services.
     /// </summary>
-    public sealed class StackFixture : IDisposable
+    public sealed class StackFixture : StartedDeviceStack
     {
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
 
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "FfGpeConfiguration.Tests-" + Guid.NewGuid().ToString("N"));
-
         public StackFixture()
+            : base("FfGpeConfiguration.Tests")
         {
-            Directory.CreateDirectory(_dir);
-            Settings = DeviceHostSettings.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceHost.settings.xml"));
-            Settings.LogFolder = _dir;
-            Stack = new DeviceStack(Settings);
-            Stack.Start();
         }
-
-        public DeviceHostSettings Settings { get; }
-
-        public DeviceStack Stack { get; }
 
         public ActionConfigureCallback Prompts { get; } = new ActionConfigureCallback();
 
@@ -59,18 +49,6 @@ namespace FfGpeConfiguration.Tests
             var pending = begin(_ => done.Set(), null);
             Assert.True(done.Wait(Timeout) || pending.IsCompleted, "the call did not complete");
             return end(pending);
-        }
-
-        public void Dispose()
-        {
-            Stack.Shutdown();
-            try
-            {
-                Directory.Delete(_dir, true);
-            }
-            catch (IOException)
-            {
-            }
         }
     }
 }
