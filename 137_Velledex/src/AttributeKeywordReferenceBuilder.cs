@@ -32,6 +32,7 @@ public class AttributeKeywordReferenceBuilder : ReferenceBuilderBase
             ItemTypeEnum.ITYPE_REFRESH,
             ItemTypeEnum.Menu,
             ItemTypeEnum.Action,
+            ItemTypeEnum.DdTemplate,
             ItemTypeEnum.ITYPE_DOMAIN,
             ItemTypeEnum.ITYPE_ITEM_ARRAY,
             ItemTypeEnum.ITYPE_ARRAY,

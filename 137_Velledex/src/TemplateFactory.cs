@@ -15,8 +15,8 @@ public class TemplateFactory : DdItemProvider
     /// </summary>
     public TemplateFactory()
     {
-        // Registers this factory under ItemTypeEnum.DdTemplate.
-        this.SetItemType(ItemTypeEnum.DdTemplate);
+        // Registers this factory under ItemTypeEnum.Template, the item type the engine resolves templates to.
+        this.SetItemType(ItemTypeEnum.Template);
     }
 
     #endregion

@@ -599,7 +599,7 @@ void EddWrapperXP_GetAttributesEx(void *self, ProtoArg *request, ProtoArg *respo
 }
 
 /* ---- sets ---- */
-enum { S_PARAMETERS, S_CRITICAL, S_METHODS, S_BLOCKS, S_UNIT_RELATIONS, S_NONE };
+enum { S_PARAMETERS, S_CRITICAL, S_METHODS, S_BLOCKS, S_UNIT_RELATIONS, S_TEMPLATES, S_NONE };
 
 /* All set requests carry blockInstance in field 1 (the method set's request is a superset). */
 static void set_of(void *self, ProtoArg *request, ProtoArg *response, ErrStruct *err, int32_t *pErCode, int which)
@@ -624,7 +624,8 @@ static void set_of(void *self, ProtoArg *request, ProtoArg *response, ErrStruct 
                    : which == S_CRITICAL ? it->itemType == IT_VARIABLE && it->critical
                    : which == S_METHODS ? it->itemType == IT_METHOD
                    : which == S_BLOCKS ? it->itemType == IT_BLOCK
-                   : which == S_UNIT_RELATIONS ? it->itemType == IT_UNIT : 0;
+                   : which == S_UNIT_RELATIONS ? it->itemType == IT_UNIT
+                   : which == S_TEMPLATES ? it->itemType == IT_TEMPLATE : 0;
             if (in) list_add(l, item_ref(&a, it));
         }
     }
@@ -642,11 +643,11 @@ SET_EXPORT(GetCriticalParameterSetEx, S_CRITICAL)
 SET_EXPORT(GetMethodSetEx, S_METHODS)
 SET_EXPORT(GetBlockSetEx, S_BLOCKS)
 SET_EXPORT(GetUnitRelationSetEx, S_UNIT_RELATIONS)
-/* The description holds no write-as-one groups, reference arrays, templates, collections, files,
+SET_EXPORT(GetTemplateSetEx, S_TEMPLATES)
+/* The description holds no write-as-one groups, reference arrays, collections, files,
    lists, refresh relations or parameter lists: those sets are empty. */
 SET_EXPORT(GetWriteAsOneSetEx, S_NONE)
 SET_EXPORT(GetReferenceArraySetEx, S_NONE)
-SET_EXPORT(GetTemplateSetEx, S_NONE)
 SET_EXPORT(GetCollectionSetEx, S_NONE)
 SET_EXPORT(GetFileSetEx, S_NONE)
 SET_EXPORT(GetListSetEx, S_NONE)
@@ -995,7 +996,6 @@ void EddWrapperXP_GetCharacteristicsItemIdByBlockEx(void *self, ProtoArg *reques
     }
 NOT_OF_KIND(GetImageDataEx, GetImageDataExRequest, get_image_data_ex_request, req->item ? req->item->_itemid : 0)
 NOT_OF_KIND(GetGridVectorsEx, GetGridVectorsExRequest, get_grid_vectors_ex_request, req->itemspec ? req->itemspec->_itemid : 0)
-NOT_OF_KIND(GetTemplateDefaultValuesEx, GetTemplateDefaultValuesExRequest, get_template_default_values_ex_request, req->itemspec ? req->itemspec->_itemid : 0)
 NOT_OF_KIND(GetAxisMinMaxEx, GetAxisMinMaxExRequest, get_axis_min_max_ex_request, req->itemid)
 NOT_OF_KIND(GetListCountEx, GetListCountExRequest, get_list_count_ex_request, req->itemid)
 NOT_OF_KIND(GetVariableListById, GetVariableListByIdExRequest, get_variable_list_by_id_ex_request, req->variablelistid)
@@ -1097,4 +1097,29 @@ void EddWrapperXP_CancelActionEx(void *self, ProtoArg *request, AsyncResultInter
     if (!a) { set_err(NULL, pErCode, ER_INVALID_PARAMETER); return; }
     action_cancel(a);
     set_err(NULL, pErCode, ER_OK);
+}
+
+/* The values a template of the description sets: each default's variable and its value in the
+   variable's type, as a variable's default= is answered. */
+void EddWrapperXP_GetTemplateDefaultValuesEx(void *self, ProtoArg *request, ProtoArg *response, ErrStruct *err, int32_t *pErCode)
+{
+    ENGINE(self, err, pErCode);
+    EddWrapperXProto__GetTemplateDefaultValuesExRequest *req = REQ(get_template_default_values_ex_request, request);
+    BAD_REQUEST(req, err, pErCode);
+    Item *t = req->itemspec ? desc_by_id(e->desc, req->itemspec->_itemid) : NULL;
+    if (!t || t->itemType != IT_TEMPLATE) { set_err(err, pErCode, ER_ITEM_NOT_FOUND); FREE(get_template_default_values_ex_request, req); return; }
+    Arena a = {0};
+    EddWrapperXProto__GetTemplateDefaultValuesExResponse m = EDD_WRAPPER_XPROTO__GET_TEMPLATE_DEFAULT_VALUES_EX_RESPONSE__INIT;
+    EddWrapperXProto__WrapperDefaultValues *c = m.defaultvaluescontainer = NEW(&a, WrapperDefaultValues, wrapper_default_values);
+    c->_defaultvalues = aalloc(&a, sizeof(void *) * (t->ndefaults + 1));
+    for (int i = 0; i < t->ndefaults; i++) {
+        EddWrapperXProto__WrapperDefaultValue *dv = NEW(&a, WrapperDefaultValue, wrapper_default_value);
+        dv->referencemember = item_ref(&a, t->defaults[i].var);
+        dv->_value = v_typed(&a, t->defaults[i].var, t->defaults[i].value);
+        c->_defaultvalues[c->n__defaultvalues++] = dv;
+    }
+    pack_to(response, &m.base);
+    afree(&a);
+    set_err(err, pErCode, ER_OK);
+    FREE(get_template_default_values_ex_request, req);
 }

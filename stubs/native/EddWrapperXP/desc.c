@@ -87,7 +87,7 @@ static const char *key_of(const char *field, char *key, size_t keylen)
     return eq + 1;
 }
 
-typedef struct { char *line; int lineNo; char *err; size_t errlen; int failed; } Ctx;
+typedef struct { char *line; int lineNo; char *err; size_t errlen; int failed; Item *lastTemplate; } Ctx;
 
 static void fail(Ctx *c, const char *fmt, ...)
 {
@@ -303,6 +303,21 @@ static void parse_line(Ctx *c, Desc *d, Item **lastCmd, Item **lastMethod, Item 
             bp->var = NULL;
             bp->offset = (uint16_t)num(c, pos[3]);
         }
+    } else if (strcmp(kind, "template") == 0) {
+        if ((it = new_item(c, d, pos, npos, 3, IT_TEMPLATE))) {
+            char *v;
+            if ((v = KV("label"))) it->label = strdup(v);
+            if ((v = KV("help"))) it->help = strdup(v);
+            c->lastTemplate = it;
+        }
+    } else if (strcmp(kind, "default") == 0) {
+        if (!c->lastTemplate || npos < 3) fail(c, "default needs a template above, a variable and a value");
+        else {
+            TemplateDefault *td = GROW(c->lastTemplate->defaults, c->lastTemplate->ndefaults);
+            td->var = NULL;
+            td->varSym = strdup(pos[1]);
+            td->value = strdup(pos[2]);
+        }
     } else if (npos) {
         fail(c, "unknown record %s", kind);
     }
@@ -334,6 +349,7 @@ static void resolve_all(Ctx *c, Desc *d)
         for (int j = 0; j < it->nentries; j++) it->entries[j].item = resolve(c, d, it, it->entries[j].sym, 0);
         if (it->blockSym) it->block = resolve(c, d, it, it->blockSym, IT_BLOCK);
         for (int j = 0; j < it->nparams; j++) it->params[j].var = resolve(c, d, it, it->params[j].varSym, IT_VARIABLE);
+        for (int j = 0; j < it->ndefaults; j++) it->defaults[j].var = resolve(c, d, it, it->defaults[j].varSym, IT_VARIABLE);
         if (it->unitSym) {
             it->unitVar = resolve(c, d, it, it->unitSym, IT_VARIABLE);
             it->deps = calloc(it->ndeps, sizeof *it->deps);
@@ -390,6 +406,8 @@ void desc_free(Desc *d)
         free(it->params); free(it->unitSym);
         for (int j = 0; j < it->ndeps; j++) free(it->depSyms[j]);
         free(it->depSyms); free(it->deps);
+        for (int j = 0; j < it->ndefaults; j++) { free(it->defaults[j].varSym); free(it->defaults[j].value); }
+        free(it->defaults);
         free(it);
     }
     free(d->items);

@@ -43,7 +43,7 @@ enum { STYLE_NONE = 6 };
 
 /* ItemType numbers used here */
 enum { IT_VARIABLE = 1, IT_COMMAND = 2, IT_MENU = 3, IT_METHOD = 5, IT_UNIT = 7, IT_BLOCK = 13,
-       IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155 };
+       IT_TEMPLATE = 31, IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155 };
 
 /* ---- the device description ---- */
 typedef struct Item Item;
@@ -54,6 +54,7 @@ typedef struct { Item *var; char *sym; uint32_t constant; int isConst; uint32_t 
 typedef struct { uint32_t code; int type; char *text; } RespCode;
 typedef struct { Item *item; char *sym; uint32_t qualifiers; } MenuEntry;
 typedef struct { char *member; Item *var; char *varSym; uint16_t offset; } BlockParam;
+typedef struct { Item *var; char *varSym; char *value; } TemplateDefault;   /* a value a template sets */
 
 struct Item {
     uint32_t id;
@@ -85,6 +86,8 @@ struct Item {
     /* unit relation */
     char *unitSym; Item *unitVar;
     char **depSyms; Item **deps; int ndeps;
+    /* template */
+    TemplateDefault *defaults; int ndefaults;
 };
 
 typedef struct {

@@ -73,8 +73,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             if (keyElements.Last().ItemType != ItemTypeEnum.Action && (int)_attributeNameResolver.ResolveEddWrapperGetChildrenAttributeName(keyElements.Last().ItemType) != NoGetChildrenAttributeName)
             {
                 // There must be an element before the last one to serve as the owning item; a menu's
-                // own key, [Menu], is the menu.
-                if (count < 2 && keyElements.Last().ItemType != ItemTypeEnum.Menu)
+                // own key, [Menu], is the menu, and a template's, [Template], the template.
+                if (count < 2 && keyElements.Last().ItemType != ItemTypeEnum.Menu && keyElements.Last().ItemType != ItemTypeEnum.Template)
                 {
                     throw new ArgumentException("Invalid attribute access key");
                 }

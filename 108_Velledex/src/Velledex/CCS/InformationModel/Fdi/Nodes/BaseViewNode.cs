@@ -16,7 +16,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
     /// Base for view nodes. Commit, discard, transfer and template application all go through the
     /// configuration manager taken from node data at construction.
     /// </summary>
-    public abstract class BaseViewNode : BaseNode, IConfigurationOperations, IViewNode, IConfigTransfer
+    public abstract class BaseViewNode : BaseNode, IConfigurationOperations, IViewNode, IConfigTransfer, ConfigureNodeBase
     {
         public IConfigurationManager ConfigurationManager { get; private set; }
 
