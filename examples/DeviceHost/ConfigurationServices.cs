@@ -38,7 +38,7 @@ namespace DeviceHost
 
     /// <summary>
     /// The host's device information: each device's protocol (HART, FF or GPE) and manufacturer id, from the settings'
-    /// Device elements.
+    /// Device elements; a conventional device's protocol is the conventional marker protocol.
     /// </summary>
     public class DeviceInformationService : IDeviceInformationService
     {
@@ -51,6 +51,10 @@ namespace DeviceHost
 
         public GetProtocolResult GetProtocol(SystemId systemId)
         {
+            if (_settings.ConventionalDevices.Contains(systemId.ToString()))
+            {
+                return new GetProtocolResult(HostStatus.Ok, new Velledex.CCS.Conventional.Core.Data.ConventionalProtocol());
+            }
             switch (Device(_settings, systemId)?.Protocol)
             {
                 case "HART":
@@ -73,7 +77,7 @@ namespace DeviceHost
         }
 
         internal static DeviceSettings Device(DeviceHostSettings settings, SystemId systemId) =>
-            settings.Devices.FirstOrDefault(d => d.Id == systemId.ToString());
+            settings.Devices.Concat(settings.Templates).FirstOrDefault(d => d.Id == systemId.ToString());
     }
 
     /// <summary>

@@ -36,6 +36,15 @@ namespace DeviceHost
 
         public IEnumerable<DeviceSettings> Devices => Hsis.SelectMany(h => h.Devices);
 
+        /// <summary>The system ids of the host's conventional devices (ConventionalDevice elements), which have no communication and no description.</summary>
+        public IList<string> ConventionalDevices { get; set; } = new List<string>();
+
+        /// <summary>
+        /// The host's device templates (Template elements): a template's system id, and as for a device its protocol, manufacturer
+        /// id (hex) and device description (relative to the settings file), which the configuration engine asks of the host.
+        /// </summary>
+        public IList<DeviceSettings> Templates { get; set; } = new List<DeviceSettings>();
+
         public static DeviceHostSettings Load(string path)
         {
             var root = XDocument.Load(path).Root;
@@ -45,6 +54,13 @@ namespace DeviceHost
                 ConfigurationValues = (root.Element("ConfigurationSettings")?.Attributes() ?? Enumerable.Empty<XAttribute>())
                     .ToDictionary(a => a.Name.LocalName, a => a.Value),
                 Hsis = root.Elements("Hsi").Select(h => ReadHsi(h, Path.GetDirectoryName(Path.GetFullPath(path)))).ToList(),
+                Templates = root.Elements("Template").Select(t => new DeviceSettings
+                {
+                    Id = (string)t.Attribute("Id"), Protocol = (string)t.Attribute("Protocol"),
+                    ManufacturerId = t.Attribute("ManufacturerId") == null ? 0u : Convert.ToUInt32((string)t.Attribute("ManufacturerId"), 16),
+                    Description = t.Attribute("Description") == null ? null : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), (string)t.Attribute("Description"))
+                }).ToList(),
+                ConventionalDevices = root.Elements("ConventionalDevice").Select(d => (string)d.Attribute("Id")).ToList(),
                 AddInvalidItems = (bool?)root.Element("InformationModel")?.Attribute("AddInvalidItems") ?? false,
                 SubUidTypes = ((string)root.Element("InformationModel")?.Attribute("SubUids") ?? string.Empty)
                     .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(t => (UidType)Enum.Parse(typeof(UidType), t)).ToList()

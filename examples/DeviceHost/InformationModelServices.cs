@@ -41,10 +41,17 @@ namespace DeviceHost
         public IEnumerable<SystemId> GetAllSystemIds() => _settings.Devices.Select(d => new SystemId(d.Id)).ToList();
     }
 
-    /// <summary>The host's device templates: it keeps none.</summary>
+    /// <summary>The host's device templates: the system ids of the settings' Template elements.</summary>
     public class TemplateCollectionService : ITemplateCollectionService
     {
-        public IEnumerable<SystemId> GetAllTemplates() => new SystemId[0];
+        private readonly DeviceHostSettings _settings;
+
+        public TemplateCollectionService(DeviceHostSettings settings)
+        {
+            _settings = settings;
+        }
+
+        public IEnumerable<SystemId> GetAllTemplates() => _settings.Templates.Select(t => new SystemId(t.Id)).ToList();
     }
 
     /// <summary>

@@ -18,13 +18,20 @@ namespace DeviceHost
     /// <summary>
     /// The host's device repository for the configuration engine's offline view (DeviceOfflineView): each device's stored
     /// configuration, one value per parameter (by system id and the parameter's value access key), kept in memory for the
-    /// host's run. A transfer from the device (upload) writes it; a transfer to the device (download) reads it.
+    /// host's run. A transfer from the device (upload) writes it; a transfer to the device (download) reads it. The same
+    /// store, for the view type TemplatesCurrentView, keeps the host's device templates (each template's values by its system id).
     /// </summary>
     public class OfflineDataSourceProvider : IDataSourceProvider
     {
         private readonly ConcurrentDictionary<string, OfflineDataSource> _devices = new ConcurrentDictionary<string, OfflineDataSource>();
 
-        public Type DataSourceType => typeof(DeviceOfflineView);
+        /// <param name="viewType">The view whose data source it is: DeviceOfflineView (the default) or TemplatesCurrentView.</param>
+        public OfflineDataSourceProvider(Type viewType = null)
+        {
+            DataSourceType = viewType ?? typeof(DeviceOfflineView);
+        }
+
+        public Type DataSourceType { get; }
 
         public IDataSource CreateDataSource(IView view, IWorkspaceDirector workspaceDirector, IEddService eddService, IDefaultValueResolver defaultValueResolver,
             IActionHandler actionHandler, IDeviceInformationService deviceInformationService, ICommitActions commitActions, ISyncService syncService,
