@@ -9,8 +9,8 @@ using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Fdi.Core;
 
 /// <summary>
-/// Accepts an enumerated value only if some bit enumeration item under the variable has a matching
-/// status code.
+/// Accepts an enumerated value only if some enumeration item under the variable has a matching
+/// value.
 /// </summary>
 public class FeatureValueValidator : IVariableValidator
 {
@@ -40,10 +40,10 @@ public class FeatureValueValidator : IVariableValidator
         if (
             AttributeReader.GetChildReferences(
                 referenceIdentifier,
-                eddService, ItemTypeEnum.Bit, context)
+                eddService, ItemTypeEnum.Enumerations, context)
             .Select(
                 eddServiceReference =>
-                    eddServiceReference.LookUpFeature(FeatureType.BitStatusClass))
+                    eddServiceReference.LookUpFeature(FeatureType.Value))
             .Any(status => Convert.ToUInt32(status.Value) == number))
             return;
 

@@ -379,6 +379,29 @@ namespace ConfigurationEngine.Tests
         }
 
         [Fact]
+        public void Write_ThePvUnit_ADefinedUnitIsCommittedWithCommand44_AnUndefinedOneIsRefused()
+        {
+            var unit = Parameters()["pv_unit"].Identifier;
+            var before = Convert.ToUInt32(ReadFresh(unit).Value.Data);
+            try
+            {
+                var undefined = Set(unit, 9u);
+                Assert.False(undefined.Status.IsSuccessful);
+                Assert.Equal(StatusCodes.ConfigurationStatusCode.InvalidEnumeratedValue, undefined.Status.StatusData);
+
+                Assert.True(Set(unit, 7u).Status.IsSuccessful);
+                var commit = Commit();
+                Assert.True(commit.Status.IsSuccessful, commit.Status.StatusData + "");
+                Assert.Equal(7u, Convert.ToUInt32(ReadFresh(unit).Value.Data));
+            }
+            finally
+            {
+                Set(unit, before);
+                Commit();
+            }
+        }
+
+        [Fact]
         public void Write_DiscardChanges_DropsAnEdit()
         {
             var descriptor = Parameters()["descriptor"].Identifier;

@@ -6,9 +6,9 @@
    It answers STX frames (delimiter 0x02 short / 0x82 long) addressed to its polling address, its unique
    address (0x1A 0x5E + device id, top two bits of the first byte ignored) or, for commands 11 and 21, the
    broadcast address (all zero). The reply is an ACK frame (0x06 / 0x86) echoing the request's address.
-   Commands: 0, 1, 2, 3, 6, 11, 12, 13, 15, 17, 18, 20, 21, 22, 38, 48; any other gives response code 64
-   (command not implemented), too short request data gives 5 (too few data bytes received). Writes (6,
-   17, 18, 22) set the configuration-changed flag (device status bit 0x40) and count the configuration
+   Commands: 0, 1, 2, 3, 6, 11, 12, 13, 15, 17, 18, 20, 21, 22, 38, 44, 48; any other gives response code
+   64 (command not implemented), too short request data gives 5 (too few data bytes received). Writes (6,
+   17, 18, 22, 44) set the configuration-changed flag (device status bit 0x40) and count the configuration
    change counter up; command 38 clears the flag. */
 #include "hart_device.h"
 
@@ -259,6 +259,12 @@ static int run_command(unsigned char cmd, const unsigned char *req, size_t req_l
         dev.config_changed = 0;
         data[n++] = (unsigned char)(dev.config_change_counter >> 8);
         data[n++] = (unsigned char)dev.config_change_counter;
+        return (int)n;
+    case 44:
+        if (req_len < 1) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        dev.pv_unit = req[0];
+        config_change();
+        data[n++] = dev.pv_unit;
         return (int)n;
     case 48:
         memset(data, 0, 9);                     /* device specific status 0..5, extended status, mode, standardized status 0 */
