@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Threading.Tasks;
 using DeviceHost;
 using HostRigs;
@@ -70,6 +71,8 @@ namespace DeviceScreensViewModel.Tests
                 Assert.True((await handler.EnterEditModeAsync()).IsSuccessful);
                 Assert.True(handler.DeviceView.GetParameter("tag").Data.SetValue("PT-399").Status.IsSuccessful);
                 Assert.Equal("PT-399", ReadTag(handler.DeviceView));
+                // A screen cancels an edit it has been told of: the modified-variable list's publication comes asynchronously.
+                Assert.True(SpinWait.SpinUntil(() => handler.EditInProgress, TimeSpan.FromSeconds(60)));
 
                 Assert.True((await services.HandleServiceOperation(new CancelChangesData(handler))).IsSuccessful);
 
