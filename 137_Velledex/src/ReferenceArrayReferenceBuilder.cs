@@ -28,6 +28,7 @@ public class ReferenceArrayReferenceBuilder : ReferenceBuilderBase
 
         List<ItemTypeEnum> sourceReferenceItemTypeCollection = new List<ItemTypeEnum>()
         {
+            ItemTypeEnum.ReferenceArray,
             ItemTypeEnum.ArrayParameter
         };
 

@@ -11,7 +11,7 @@ public class UnitRelationItemFactory : DdItemProvider
 {
   public UnitRelationItemFactory()
   {
-    this.SetItemType(ItemTypeEnum.UnitRelation);
+    this.SetItemType(ItemTypeEnum.Unit);
   }
 
   public override DdItem CreateDdItem(EddServiceReference eddServiceReference)
