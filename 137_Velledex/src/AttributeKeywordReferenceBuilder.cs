@@ -35,6 +35,8 @@ public class AttributeKeywordReferenceBuilder : ReferenceBuilderBase
             ItemTypeEnum.DdTemplate,
             ItemTypeEnum.WriteAsOne,
             ItemTypeEnum.UnitRelation,
+            ItemTypeEnum.RelationDominantParameters,
+            ItemTypeEnum.RelationDependentParameters,
             ItemTypeEnum.RefreshRelation,
             ItemTypeEnum.DeviceIcon,
             ItemTypeEnum.ITYPE_DOMAIN,

@@ -27,6 +27,12 @@ namespace ClientModel.Tests
 
             Assert.True(units.Status.IsSuccessful, units.Status.Describe());
             Assert.Equal(new[] { "pv_unit_relation" }, units.ItemsList.Select(r => r.Data.BrowseName));
+            var left = units.ItemsList[0].Data.GetLeftParameter();
+            var rights = units.ItemsList[0].Data.GetAllRightParameters();
+            Assert.True(left.Status.IsSuccessful, left.Status.Describe());
+            Assert.Equal("PV unit", left.Data.GetAttribute("Label").Data.Value);
+            Assert.True(rights.Status.IsSuccessful, rights.Status.Describe());
+            Assert.Equal(new object[] { "Pressure", "Upper range value", "Lower range value" }, rights.ItemsList.Select(p => p.Data.GetAttribute("Label").Data.Value));
             Assert.True(refreshes.Status.IsSuccessful, refreshes.Status.Describe());
             Assert.Empty(refreshes.ItemsList);
         }

@@ -466,7 +466,7 @@ static void add_enumerations(Arena *a, RefList *l, const Item *var, const char *
 enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_STYLE = 5, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
        A_SCALING_FACTOR = 9, A_SIZE = 10, A_TIME_SCALE = 19, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
        A_DEFINITION = 23, A_KEYWORDS = 200, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
-       A_VISIBILITY = 255 };
+       A_DOMINANT = 253, A_DEPENDENT = 254, A_VISIBILITY = 255 };
 
 void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *response, ErrStruct *err, int32_t *pErCode)
 {
@@ -480,15 +480,23 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
     int kind = req->attrenum;
     if ((int)req->item->_itemtype == IT_MINMAX) kind = A_MIN_MAX;
     else if ((int)req->item->_itemtype == IT_ENUMERATION) kind = A_ENUMERATIONS;
-    else if (kind <= A_KEYWORDS)   /* no keyword named: the item's own list (a menu's: its keywords); other keywords the description holds nothing for give none */
-        kind = it->itemType == IT_MENU ? A_KEYWORDS : it->itemType == IT_BLOCK || it->itemType == IT_UNIT ? A_MEMBERS
+    else if (kind <= A_KEYWORDS)   /* no keyword named: the item's own list (a menu's or a unit relation's: its keywords); other keywords the description holds nothing for give none */
+        kind = it->itemType == IT_MENU || it->itemType == IT_UNIT ? A_KEYWORDS : it->itemType == IT_BLOCK ? A_MEMBERS
              : it->nvalues ? A_ENUMERATIONS : (it->hasMin || it->hasMax) ? A_MIN_MAX : 0;
     RefList *l = list_new(&a, it->nentries + it->nparams + it->nvalues + it->ndeps + 1);
     if (kind == A_KEYWORDS) {
-        /* a menu's keyword child ITEMS (keyword element 0); its children, asked for with the menu-items keyword, are the menu's items */
-        RefMember *r = ref_new(&a, IT_ITEMS, 1, 0);
-        ref_key(&a, r, 0, IT_ITEMS);
-        list_add(l, r);
+        /* a menu's keyword child ITEMS (keyword element 0); its children, asked for with the menu-items keyword, are the menu's items.
+           A unit relation's keyword children are its dominant (the unit variable) and dependent parameters. */
+        int kw[] = {IT_ITEMS, IT_DOMINANT, IT_DEPENDENT}, unit = it->itemType == IT_UNIT;
+        for (int k = unit; k <= 2 * unit; k++) {
+            RefMember *r = ref_new(&a, kw[k], 1, 0);
+            ref_key(&a, r, 0, kw[k]);
+            list_add(l, r);
+        }
+    } else if (kind == A_DOMINANT && it->unitVar) {
+        list_add(l, item_ref(&a, it->unitVar));
+    } else if (kind == A_DEPENDENT) {
+        for (int i = 0; i < it->ndeps; i++) list_add(l, item_ref(&a, it->deps[i]));
     } else if (kind == A_MENU_ITEMS) {
         for (int i = 0; i < it->nentries; i++) {
             RefMember *r = item_ref(&a, it->entries[i].item);
@@ -503,7 +511,6 @@ void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *respons
             ref_feature_add(&a, r, F_INDEX, v_u32(&a, it->params[i].offset), 1);
             list_add(l, r);
         }
-        for (int i = 0; i < it->ndeps; i++) list_add(l, item_ref(&a, it->deps[i]));
     } else if (kind == A_ENUMERATIONS) {
         add_enumerations(&a, l, it, req->languagename);
     } else if (kind == A_MIN_MAX && (it->hasMin || it->hasMax || (it->itemType == IT_VARIABLE && type_bound(it, 0, &(double){0})))) {

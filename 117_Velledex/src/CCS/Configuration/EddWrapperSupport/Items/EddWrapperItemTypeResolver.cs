@@ -85,7 +85,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.Block, ItemTypeEnum.Block),
             new ItemTypeMap(ItemType.Const, ItemTypeEnum.Constant),
             new ItemTypeMap(ItemType.Enumeration, ItemTypeEnum.Enumeration),
-            new ItemTypeMap(ItemType.MinMaxValues, ItemTypeEnum.MinMaxValues)
+            new ItemTypeMap(ItemType.MinMaxValues, ItemTypeEnum.MinMaxValues),
+            new ItemTypeMap(ItemType.RelationDominantParameters, ItemTypeEnum.RelationDominantParameters),
+            new ItemTypeMap(ItemType.RelationDependentParameters, ItemTypeEnum.RelationDependentParameters)
         };
 
         /// <summary>
@@ -194,6 +196,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             {AttributeKeyword.FILE, ItemTypeEnum.File},
             {AttributeKeyword.COMPONENTS, ItemTypeEnum.Components},
             {AttributeKeyword.INTERFACES, ItemTypeEnum.Interfaces},
+            {AttributeKeyword.RelationDominantParameters, ItemTypeEnum.RelationDominantParameters},
+            {AttributeKeyword.RelationDependentParameters, ItemTypeEnum.RelationDependentParameters},
         };
 
         /// <summary>
@@ -228,6 +232,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             {ItemTypeEnum.UpdateActions, AttributeKeyword.UPDATE_ACTIONS},
             {ItemTypeEnum.Components, AttributeKeyword.COMPONENTS},
             {ItemTypeEnum.Interfaces, AttributeKeyword.INTERFACES},
+            {ItemTypeEnum.RelationDominantParameters, AttributeKeyword.RelationDominantParameters},
+            {ItemTypeEnum.RelationDependentParameters, AttributeKeyword.RelationDependentParameters},
         };
 
         #endregion
