@@ -18,7 +18,7 @@ namespace ClientModel.Tests
         }
 
         [Fact]
-        public void GetAllRelations_ListTheDescriptionsUnitRelationAndNoRefreshRelation()
+        public void GetAllRelations_ListTheDescriptionsUnitRelationWithItsParameters_AndNoRefreshRelation()
         {
             var view = _stack.Models.Create<IOnlineDeviceView, DeviceSpecifier>(DeviceStackFixture.Hart, new DeviceModelContext());
 
