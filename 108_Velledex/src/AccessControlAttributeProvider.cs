@@ -91,7 +91,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
             {
                 case "SystemId":
                     currentResult.AttributeName = attribute;
-                    currentResult.Status = new Status();
+                    currentResult.Status = new Status(null, StatusType.Normal, true);
                     currentResult.AttributeValue = accessControlNode.SystemId;
                     results.Add(currentResult);
                     // continue moves to the next attribute; results keep the order the attributes
@@ -101,7 +101,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
                 case "EditModeState":
                     value = ((IEditableNode)accessControlNode).GetEditMode();
                     currentResult.AttributeName = attribute;
-                    currentResult.Status = new Status();
+                    currentResult.Status = new Status(null, StatusType.Normal, true);
                     currentResult.AttributeValue = value;
                     results.Add(currentResult);
                     continue;
@@ -190,7 +190,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
         request.SetResponse(subscriptionResult);
         request.SetRequest(handler);
         var multipleMonitoringResults = new StatusEntry();
-        multipleMonitoringResults.SetStatus(new Status());
+        multipleMonitoringResults.SetStatus(new Status(null, StatusType.Normal, true));
         multipleMonitoringResults.SetState(request);
 
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
@@ -247,7 +247,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
             this.publishingSubscriptions.Clear();
             ((IEditableNode)accessControlNode).RemoveEditModeChanged(this.AccessControlNodePropertyChanged);
 
-            var status = new Status();
+            var status = new Status(null, StatusType.Normal, true);
             var asyncResult = new AsyncResult<StatusHolder>(callback, state);
             var unsubscribed = new StatusHolder();
             unsubscribed.SetStatus(status);

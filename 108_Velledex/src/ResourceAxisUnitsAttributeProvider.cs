@@ -85,7 +85,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
 
             readResults.Add(new AttributeReadResult()
             {
-                AttributeName = attributeName, Status = new Status(), AttributeValue = new AttributeValueBox(units, new AttributeReadInfo())
+                AttributeName = attributeName, Status = new Status(null, StatusType.None, true), AttributeValue = new AttributeValueBox(units, new AttributeReadInfo())
             });
             asyncResult.SetAsCompleted(readResults, null, true);
             return asyncResult;
@@ -151,7 +151,7 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
                 readResults.Add(new AttributeReadResult()
                 {
                     AttributeName = _readableAttributes.First(),
-                    Status = new Status(),
+                    Status = new Status(null, StatusType.None, true),
                     AttributeValue = new AttributeValueBox(goGetAttributesResult.AttributeResults.First().Value, readInfo)
                 });
             }

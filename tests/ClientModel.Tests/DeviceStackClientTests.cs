@@ -101,6 +101,9 @@ namespace ClientModel.Tests
             {
                 var enter = access.EnterEditMode();
                 Assert.True(enter.Status.IsSuccessful, enter.Status.Describe());
+                var state = access.GetAttribute("EditModeState");
+                Assert.True(state.Status.IsSuccessful, state.Status.Describe());
+                Assert.Equal(EditModeState.Editing, state.Data.Value);
                 var edit = _stack.Models.Create<IOnlineDeviceEditView, DeviceSpecifier>(DeviceStackFixture.Hart, context);
                 var message = edit.GetParameter("message");
                 Assert.True(message.Status.IsSuccessful, message.Status.Describe());
