@@ -35,7 +35,7 @@ namespace InformationModelBootstrap.Tests
         /// <summary>
         /// The block set lists the description's two blocks as block nodes (the engine answers for them with block
         /// references), and a block's parameter set browses the parameters the description gives that block (the
-        /// analog input has no RESTART).
+        /// analog input has no RESTART; its octet-string TAG_DESC is among them).
         /// </summary>
         [Fact]
         public void TheBlockSet_ListsTheDevicesBlocks_AndABlockBrowsesItsParameters()
@@ -46,6 +46,7 @@ namespace InformationModelBootstrap.Tests
             var parameters = Browse(Blocks + "/analog_input_block_0/ParameterSet", new TargetFilter(new VariableType()));
             Assert.Contains("__st_rev", parameters);
             Assert.Contains("__alert_key", parameters);
+            Assert.Contains("__tag_desc", parameters);
             Assert.DoesNotContain("__restart", parameters);
         }
 

@@ -48,7 +48,7 @@ namespace Velledex.CCS.InformationModel.Fdi.References
             {VariableTypeEnum.TimeValueFormat, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.DateTime, new NodeType(typeof(VariableType), typeof(DateVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Time, new NodeType(typeof(VariableType), typeof(TimeVariableNode), typeof(HasComponent)) },
-            {VariableTypeEnum.ByteString, new NodeType(typeof(VariableType), typeof(ByteArrayVariableNode), typeof(HasComponent)) },
+            {VariableTypeEnum.Octet, new NodeType(typeof(VariableType), typeof(ByteArrayVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.BitString, new NodeType(typeof(VariableType), typeof(ByteArrayVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Boolean, new NodeType(typeof(VariableType), typeof(BooleanVariableNode), typeof(HasComponent)) },
             {VariableTypeEnum.Bit, new NodeType(typeof(VariableType), typeof(BitVariableNode), typeof(HasComponent)) },
