@@ -47,17 +47,7 @@ namespace UidRendererImplementations.Tests
         [Fact]
         public async Task BootstrapOfTheHartDevicesRootMenuFromTheClient_BuildsItsWindowPageGroupAndParameters()
         {
-            var view = _stack.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
-            var menus = view.GetTopLevelFunctionalGroups();
-            Assert.True(menus.Status.IsSuccessful, menus.Status.StatusData + "/" + menus.Status.StatusType);
-            var uid = menus.ItemsList.Select(m => m.Data).Single(m => m.BrowseName == "device_root_menu").GetUid();
-            Assert.True(uid.Status.IsSuccessful);
-            var logger = new ListLogger();
-            var device = new FakeDeviceTypeInfo();
-
-            var bootstrapper = new RendererBootstrapper(logger, device, device, device, new TestEventAggregator(), Protocol.Hart, ViewDataSource.Online, false);
-            var top = Assert.IsType<TopLevelMenuViewModel>(bootstrapper.Bootstrap(uid.Data, LayoutFormat.Cyvovan, logger, new FakeHostServices(), new DefaultOnlineRendererBehavior()));
-            await top.InitializeAsync();
+            var top = await BootstrapRootMenuAsync();
 
             // the menu's window is the top level; its content is the menu's page, group, parameters and method, in order
             Assert.Equal("Configure", top.Label);
@@ -86,6 +76,23 @@ namespace UidRendererImplementations.Tests
 
             // the page's content is fixed in the UID: its content subscription is no error of the page
             Assert.Equal(ErrorState.NoError, top.ItemList.OfType<PageContainerViewModel>().Single().ErrorState);
+        }
+
+        [Fact]
+        public async Task RangeGroup_HoldsAParameterViewModelPerItemOfTheMenu()
+        {
+            var top = await BootstrapRootMenuAsync();
+            var range = top.ItemList.OfType<GroupContainerViewModel>().Single(g => g.Label == "Range");
+
+            // the group's UID content carries the menu's items (asked under the menu's ITEMS keyword), one view model each
+            Assert.True(await Renderer.EventuallyAsync(() => range.ItemList?.Count == 6), "the range group got no items");
+            Assert.Collection(range.ItemList,
+                item => Assert.Equal("PV unit", Assert.IsType<EnumeratedParameterViewModel>(item).Label),
+                item => Assert.Equal("Upper range value", Assert.IsType<FloatArithmeticParameterViewModel>(item).Label),
+                item => Assert.Equal("Lower range value", Assert.IsType<FloatArithmeticParameterViewModel>(item).Label),
+                item => Assert.Equal("Damping", Assert.IsType<FloatArithmeticParameterViewModel>(item).Label),
+                item => Assert.Equal("Transfer function", Assert.IsType<EnumeratedParameterViewModel>(item).Label),
+                item => Assert.Equal("Alarm selection", Assert.IsType<EnumeratedParameterViewModel>(item).Label));
         }
 
         /// <summary>097's renderer bootstrapped on PT-301's root menu from the client, initialized.</summary>
