@@ -5,6 +5,7 @@ using System.Xml.Linq;
 using DeviceHost;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.Units;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
@@ -17,7 +18,8 @@ namespace InformationModelBootstrap.Tests
 {
     /// <summary>
     /// The alias nodes (046) as 047 registers them, through the ActivityManager of DeviceHost's started stack, called as
-    /// the client (005) calls it: a top-level alias's RelativeBrowsePath, joined to the view's path, reaches the menu.
+    /// the client (005) calls it: a top-level alias's RelativeBrowsePath, joined to the view's path, reaches the menu; the
+    /// FF device's view and blocks, resource menus and units, called the same way.
     /// </summary>
     [Collection(InformationModelStackCollection.Name)]
     public class InformationModelAliasFfResourceTests
@@ -99,6 +101,33 @@ namespace InformationModelBootstrap.Tests
             Assert.Equal(new[] { "ResourceConfigureMenu" }, hart.Where(m => m.StartsWith("Resource")));
 
             Assert.DoesNotContain(Browse(Pt101Online, new TargetFilter(new TopLevelFunctionalGroupType()), Pt101), m => m.StartsWith("Resource"));
+        }
+
+        /// <summary>
+        /// PT-101's block set lists the description's two blocks as block nodes (the engine answers for them with block
+        /// references), and a block's parameter set browses the parameters the description gives that block (the
+        /// analog input has no RESTART; its octet-string TAG_DESC is among them).
+        /// </summary>
+        [Fact]
+        public void TheFfBlockSet_ListsTheDevicesBlocks_AndABlockBrowsesItsParameters()
+        {
+            var blocks = Browse(Pt101Online + "/Blocks", new TargetFilter(new BlockType()), Pt101);
+            Assert.Equal(new[] { "resource_block_0", "analog_input_block_0" }, blocks);
+
+            var parameters = Browse(Pt101Online + "/Blocks/analog_input_block_0/ParameterSet", new TargetFilter(new VariableType()), Pt101);
+            Assert.Contains("__st_rev", parameters);
+            Assert.Contains("__alert_key", parameters);
+            Assert.Contains("__tag_desc", parameters);
+            Assert.DoesNotContain("__restart", parameters);
+        }
+
+        /// <summary>The PV's Units attribute is the unit its description names (unit=kPa).</summary>
+        [Fact]
+        public void Read_ThePvsUnits_GivesTheUnitItsDescriptionNames()
+        {
+            var units = Read(Pt301Online + "/process_variables_root_menu/pressure", Pt301, "Units");
+
+            Assert.Equal("kPa", Assert.IsType<ArithmeticUnits>(units["Units"]).Value);
         }
 
         private List<string> Browse(string path, IFilter filter, SystemId systemId)
