@@ -22,8 +22,8 @@ namespace ClientModel.Tests
             _stack = stack;
         }
 
-        /// <summary>Runs the job on PT-301's edit view with the device locked and in edit mode; the edit is dropped after it.</summary>
-        private void InEditMode(Action<IOnlineDeviceEditView> job)
+        /// <summary>Runs the job on PT-301's edit view with the device locked and in edit mode; an edit the job leaves is dropped after it.</summary>
+        private void InEditMode(Action<IOnlineDeviceEditView, IAccessControl> job)
         {
             var context = new DeviceModelContext();
             var access = _stack.Models.Create<IAccessControl, DeviceSpecifier>(DeviceStackFixture.Hart, context);
@@ -35,7 +35,7 @@ namespace ClientModel.Tests
                 Assert.True(enter.Status.IsSuccessful, enter.Status.Describe());
                 try
                 {
-                    job(_stack.Models.Create<IOnlineDeviceEditView, DeviceSpecifier>(DeviceStackFixture.Hart, context));
+                    job(_stack.Models.Create<IOnlineDeviceEditView, DeviceSpecifier>(DeviceStackFixture.Hart, context), access);
                 }
                 finally
                 {
@@ -60,23 +60,33 @@ namespace ClientModel.Tests
         }
 
         [Fact]
-        public void ApplyDdTemplate_InEditMode_PutsTheTemplatesValuesIntoTheEditView()
+        public void ApplyDdTemplate_InEditModeAndCommitted_WritesTheTemplatesRangeToTheDevice()
         {
-            InEditMode(edit =>
+            InEditMode((edit, access) =>
             {
                 var applied = edit.ApplyDdTemplate(Template);
 
                 Assert.True(applied.Status.IsSuccessful, applied.Status.Describe());
-                var upper = edit.GetParameter("upper_range_value").Data.GetValue(0);
-                Assert.True(upper.Status.IsSuccessful, upper.Status.Describe());
-                Assert.Equal(250.0, Convert.ToDouble(Assert.IsType<Value>(upper.Data).Data));
+                Assert.Equal(250.0, Range(edit, "upper_range_value"));
+                var commit = access.ExitEditMode("commit");
+                Assert.True(commit.Status.IsSuccessful, commit.Status.Describe());
             });
+            var device = _stack.Models.Create<IOnlineDeviceView, DeviceSpecifier>(DeviceStackFixture.Hart, new DeviceModelContext());
+            Assert.Equal(250.0, Range(device, "upper_range_value"));
+            Assert.Equal(0.0, Range(device, "lower_range_value"));
+        }
+
+        private static double Range(IView view, string name)
+        {
+            var value = view.GetParameter(name).Data.GetValue(0);
+            Assert.True(value.Status.IsSuccessful, value.Status.Describe());
+            return Convert.ToDouble(Assert.IsType<Value>(value.Data).Data);
         }
 
         [Fact]
         public void ApplyDdTemplate_OfAnUnknownName_FailsWithTheEnginesItemNotDefined()
         {
-            InEditMode(edit =>
+            InEditMode((edit, _) =>
             {
                 var applied = edit.ApplyDdTemplate("no_such_template");
 

@@ -6,10 +6,12 @@
    It answers STX frames (delimiter 0x02 short / 0x82 long) addressed to its polling address, its unique
    address (0x1A 0x5E + device id, top two bits of the first byte ignored) or, for commands 11 and 21, the
    broadcast address (all zero). The reply is an ACK frame (0x06 / 0x86) echoing the request's address.
-   Commands: 0, 1, 2, 3, 6, 11, 12, 13, 15, 17, 18, 20, 21, 22, 38, 44, 48; any other gives response code
-   64 (command not implemented), too short request data gives 5 (too few data bytes received). Writes (6,
-   17, 18, 22, 44) set the configuration-changed flag (device status bit 0x40) and count the configuration
-   change counter up; command 38 clears the flag. */
+   Commands: 0, 1, 2, 3, 6, 11, 12, 13, 15, 17, 18, 20, 21, 22, 35, 38, 44, 48; any other gives response
+   code 64 (command not implemented), too short request data gives 5 (too few data bytes received). Writes
+   (6, 17, 18, 22, 35, 44) set the configuration-changed flag (device status bit 0x40) and count the
+   configuration change counter up; command 38 clears the flag. Command 35 (write range values) takes the
+   values in any pressure unit the description lists (psi, bar, mbar, Pa, kPa, MPa; command 44 takes these
+   too), checks them against the sensor limits (-100 to 400 kPa) and stores them in the PV unit. */
 #include "hart_device.h"
 
 #include <pthread.h>
@@ -20,11 +22,21 @@
 #define RC_INVALID_SELECTION 2
 #define RC_TOO_FEW_DATA_BYTES 5
 #define RC_INVALID_DATE 9
+#define RC_LOWER_RANGE_TOO_HIGH 9
+#define RC_LOWER_RANGE_TOO_LOW 10
+#define RC_UPPER_RANGE_TOO_HIGH 11
+#define RC_UPPER_RANGE_TOO_LOW 12
+#define RC_RANGE_OUT_OF_LIMITS 13
+#define RC_INVALID_UNITS 18
+#define RC_INVALID_SPAN 29
 #define RC_NOT_IMPLEMENTED 64
 
 #define STATUS_CONFIG_CHANGED 0x40
 
 #define CMD0_DATA_LEN 22
+
+#define SENSOR_LOWER_LIMIT_KPA -100.0
+#define SENSOR_UPPER_LIMIT_KPA 400.0
 
 static pthread_mutex_t dev_lock = PTHREAD_MUTEX_INITIALIZER;
 
@@ -136,6 +148,42 @@ static size_t put_float(unsigned char *p, float f)
     p[0] = (unsigned char)(u >> 24); p[1] = (unsigned char)(u >> 16);
     p[2] = (unsigned char)(u >> 8); p[3] = (unsigned char)u;
     return 4;
+}
+
+static float get_float(const unsigned char *p)
+{
+    unsigned int u = (unsigned int)p[0] << 24 | (unsigned int)p[1] << 16 | (unsigned int)p[2] << 8 | p[3];
+    float f;
+    memcpy(&f, &u, sizeof f);
+    return f;
+}
+
+/* kPa in one unit of a HART pressure units code, 0 for a code the device does not know. */
+static double kpa_per_unit(unsigned char unit)
+{
+    switch (unit) {
+    case 6: return 6.894757;                    /* psi */
+    case 7: return 100.0;                       /* bar */
+    case 8: return 0.1;                         /* mbar */
+    case 11: return 0.001;                      /* Pa */
+    case 12: return 1.0;                        /* kPa */
+    case 237: return 1000.0;                    /* MPa */
+    default: return 0.0;
+    }
+}
+
+/* Command 35's check of the range values (in kPa) against the sensor limits: a response code. */
+static unsigned char check_range(double upper, double lower)
+{
+    int lower_high = lower > SENSOR_UPPER_LIMIT_KPA, lower_low = lower < SENSOR_LOWER_LIMIT_KPA;
+    int upper_high = upper > SENSOR_UPPER_LIMIT_KPA, upper_low = upper < SENSOR_LOWER_LIMIT_KPA;
+    if ((lower_high || lower_low) && (upper_high || upper_low)) return RC_RANGE_OUT_OF_LIMITS;
+    if (lower_high) return RC_LOWER_RANGE_TOO_HIGH;
+    if (lower_low) return RC_LOWER_RANGE_TOO_LOW;
+    if (upper_high) return RC_UPPER_RANGE_TOO_HIGH;
+    if (upper_low) return RC_UPPER_RANGE_TOO_LOW;
+    if (upper == lower) return RC_INVALID_SPAN;
+    return RC_SUCCESS;
 }
 
 static size_t put_identity(unsigned char *p)
@@ -255,6 +303,23 @@ static int run_command(unsigned char cmd, const unsigned char *req, size_t req_l
         config_change();
         memcpy(data, dev.long_tag, sizeof dev.long_tag);
         return (int)sizeof dev.long_tag;
+    case 35: {
+        double factor, upper, lower;
+        if (req_len < 9) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        factor = kpa_per_unit(req[0]);
+        if (factor == 0.0) { *rc = RC_INVALID_UNITS; return 0; }
+        upper = get_float(req + 1) * factor;
+        lower = get_float(req + 5) * factor;
+        *rc = check_range(upper, lower);
+        if (*rc != RC_SUCCESS) return 0;
+        dev.upper_range_value = (float)(upper / kpa_per_unit(dev.pv_unit));
+        dev.lower_range_value = (float)(lower / kpa_per_unit(dev.pv_unit));
+        config_change();
+        data[n++] = dev.pv_unit;
+        n += put_float(data + n, dev.upper_range_value);
+        n += put_float(data + n, dev.lower_range_value);
+        return (int)n;
+    }
     case 38:
         dev.config_changed = 0;
         data[n++] = (unsigned char)(dev.config_change_counter >> 8);
@@ -262,6 +327,7 @@ static int run_command(unsigned char cmd, const unsigned char *req, size_t req_l
         return (int)n;
     case 44:
         if (req_len < 1) { *rc = RC_TOO_FEW_DATA_BYTES; return 0; }
+        if (kpa_per_unit(req[0]) == 0.0) { *rc = RC_INVALID_SELECTION; return 0; }
         dev.pv_unit = req[0];
         config_change();
         data[n++] = dev.pv_unit;
