@@ -39,15 +39,17 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         /// <param name="logger">logger used by the InternalCOMPortManager</param>
         public InternalCOMPortManager(ILogger logger)
         {
-            // The notifier window and the application context are created on the started thread,
-            // not during construction.
+            // The notifier window and the application context are created on the started thread;
+            // construction waits for the window, which SetComPortName uses.
             _logger = logger;
             _isThreadRunning = false;
             // A separate thread is needed because Application.Run blocks until Application.Exit is
             // called.
             Thread t = new Thread(InitializePnpNotifier);
             t.Name = "PnpNotifier Thread";
+            t.IsBackground = true;
             t.Start();
+            SpinWait.SpinUntil(() => _window != null, 5000);
         }
 
         /// <summary>

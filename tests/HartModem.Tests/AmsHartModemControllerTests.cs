@@ -2,8 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Exceptions;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
@@ -32,18 +30,9 @@ namespace HartModem.Tests
             public void LogFormat(Logging.Interfaces.LogEntry entry, string format, params object[] args) { }
         }
 
-        /// <summary>
-        /// Connect needs the port manager's notifier window, which the controller builds on a thread
-        /// of its own without waiting for it (see InternalCOMPortManager.SetComPortName); the test
-        /// waits for it, which also keeps Mono's libgdiplus from building two forms at once.
-        /// </summary>
         private static IHartCommunicator NewController()
         {
-            var controller = new AmsHartModemController(new DiscardingLogger());
-            object listener = typeof(AmsHartModemController).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-            FieldInfo window = listener.GetType().GetField("_window", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(SpinWait.SpinUntil(() => window.GetValue(listener) != null, Timeout), "no notifier window");
-            return controller;
+            return new AmsHartModemController(new DiscardingLogger());
         }
 
         private static AMSHartConfig PrimaryMaster()

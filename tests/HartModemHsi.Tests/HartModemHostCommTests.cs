@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using HartModem.Tests;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
 using Velledex.CCS.Communication.Hsi.Common;
@@ -15,8 +13,7 @@ namespace HartModemHsi.Tests
 {
     /// <summary>
     /// 028's HartModemHostComm, the transport HartModemHsiProvider's channel sends through, over 124's
-    /// AmsHartModemController made ready as 124's own tests make it (its notifier window built before Connect; the
-    /// provider can't wait for it, see HartModemHsiJobTests.NotifierRace), on the simulated HART field device.
+    /// AmsHartModemController, on the simulated HART field device.
     /// </summary>
     [Collection("HartModem")]
     public class HartModemHostCommTests
@@ -33,12 +30,7 @@ namespace HartModemHsi.Tests
         /// <summary>The host communication opened on the modem at COM3 as the channel's Initialize opens it.</summary>
         private static HartModemHostComm Open(uint timeoutMs)
         {
-            var controller = new AmsHartModemController(new DiscardingLogger());
-            object listener = typeof(AmsHartModemController).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
-            FieldInfo window = listener.GetType().GetField("_window", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(SpinWait.SpinUntil(() => window.GetValue(listener) != null, 30000), "no notifier window");
-
-            var hostComm = new HartModemHostComm(controller);
+            var hostComm = new HartModemHostComm(new AmsHartModemController(new DiscardingLogger()));
             hostComm.Initialize(new HsiConfigurationImpl(new HsiInstanceSpecifier(typeof(HartModemHsiProvider), new HsiSid("HART-MODEM")), new HsiConfigurationData
             {
                 { "CommPortAddress", HartModemEnvironment.ModemPort },

@@ -24,12 +24,6 @@ namespace HartModemHsi.Tests
         /// <summary>HartModemNativeHsiProvider's channel, on 031's HartModemSession.</summary>
         public const string Native = "HART-MODEM-NATIVE";
 
-        /// <summary>
-        /// Under Mono, HartModemHsiProvider.Create fails: 124's AmsHartModemController builds its port manager's notifier
-        /// window on a thread of its own, and Connect, which Create reaches at once, uses the window before it exists.
-        /// </summary>
-        public const string NotifierRace = "124: Connect right after new AmsHartModemController meets its notifier window not yet built (NullReferenceException in InternalCOMPortManager.SetComPortName)";
-
         private readonly HartModemStackFixture _stack;
 
         public HartModemHsiJobTests(HartModemStackFixture fixture)
@@ -41,7 +35,7 @@ namespace HartModemHsi.Tests
             BitConverter.ToSingle(BitConverter.IsLittleEndian ? data.Skip(index).Take(4).Reverse().ToArray() : data.Skip(index).Take(4).ToArray(), 0);
 
         [Theory]
-        [InlineData(Controller, Skip = NotifierRace)]
+        [InlineData(Controller)]
         [InlineData(Driver)]
         [InlineData(Native)]
         public void TheProvidersCreate_GivesAnInitializedHartChannel(string hsiSid)
@@ -52,7 +46,7 @@ namespace HartModemHsi.Tests
         }
 
         [Theory]
-        [InlineData(Controller, Skip = NotifierRace)]
+        [InlineData(Controller)]
         [InlineData(Driver)]
         [InlineData(Native)]
         public void Command3_CompletesWithTheDevicesPrimaryVariable(string hsiSid)
@@ -69,7 +63,7 @@ namespace HartModemHsi.Tests
         }
 
         [Theory]
-        [InlineData(Controller, Skip = NotifierRace)]
+        [InlineData(Controller)]
         [InlineData(Driver)]
         [InlineData(Native)]
         public void IdentifyAtPollingAddress0_GivesTheDevicesIdentity(string hsiSid)
@@ -88,7 +82,7 @@ namespace HartModemHsi.Tests
         /// its retries.
         /// </summary>
         [Theory]
-        [InlineData(Controller, Skip = NotifierRace)]
+        [InlineData(Controller)]
         [InlineData(Driver)]
         [InlineData(Native)]
         public void IdentifyAtAnAddressWithoutDevice_EndsUnanswered(string hsiSid)
