@@ -164,8 +164,8 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 	/// </summary>
 	public IAsyncResult BeginCancelAction(CancelActionSpecifier cancelActionSpecifier, AsyncCallback callback, object state)
 	{
-		// Cancellation runs against the Device workspace, which always exists (a user action runs
-		// in its caller's workspace); the running action is found only by its RunningActionId.
+		// Cancellation runs against the Device workspace, which always exists (a method's own
+		// workspace exists only while it runs); the running action is found only by its RunningActionId.
 		return BeginExecuteWithHandle<CancelActionSpecifier, CancelActionResult>(cancelActionSpecifier, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), 
 		                                                              callback, state, callbackCache.BuildCancelActionResult, CancelAction,
 		                                                              "CancelAction", 

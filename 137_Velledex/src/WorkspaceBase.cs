@@ -208,7 +208,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         WorkspaceHandle = new WorkspaceIdentifier.WorkspaceHandle(_wsCount++, workspaceId);
         SetView(view);
         // The data source is subscribed here and unsubscribed in Dispose; the workspace disposes
-        // the data source it was given.
+        // the data source it was given, unless that is the device workspace, which outlives it.
         DataSource.NotifyValueChanged += OnNotifyValueChanged;
         DataSource.NotifyValueWritten += OnNotifyValueWritten;
         this.callContextManager = callContextManager;
@@ -225,7 +225,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
     {
         DataSource.NotifyValueChanged -= OnNotifyValueChanged;
         DataSource.NotifyValueWritten -= OnNotifyValueWritten;
-        ((IDisposable)DataSource).Dispose();
+        if (!(DataSource is IDeviceWorkspace)) ((IDisposable)DataSource).Dispose();
     }
 
     #region Workspace Value handling

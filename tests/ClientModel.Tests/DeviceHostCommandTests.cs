@@ -53,16 +53,18 @@ namespace ClientModel.Tests
         }
 
         [Fact]
-        public void Method_AnswersItsPromptsFromTheInput_RunsToItsEnd()
+        public void Method_AnswersItsPromptsFromTheInput_WritesTheTypedMessageToTheDevice()
         {
-            // Enter for the acknowledgement, an empty line keeps the message the method writes back
-            // (a value typed there is refused: the engine's workspace of the method's parameter takes no write)
-            var (code, output) = Run("\n\n", "method", "PT-301", "write_message_method");
+            // Enter for the acknowledgement, then the new message the method sets and sends to the device
+            var (code, output) = Run("\nTYPED AT THE PROMPT\n", "method", "PT-301", "write_message_method");
 
             Assert.True(code == 0, output);
             Assert.Contains("The device's message is: ", output);
             Assert.Contains("Enter the new message", output);
             Assert.EndsWith("write_message_method: completed", output.Trim());
+            var (readCode, read) = Run("", "read", "PT-301", "message");
+            Assert.True(readCode == 0, read);
+            Assert.Equal("message = TYPED AT THE PROMPT", read.Trim());
         }
 
         [Fact]

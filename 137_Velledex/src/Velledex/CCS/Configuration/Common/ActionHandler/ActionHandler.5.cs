@@ -221,10 +221,9 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
         {
             IWorkspace workspace;
             IDataSource dataSource;
-            // Only a value action with a parent workspace handle gets a workspace
-            // of its own. It wraps the parent's workspace as its data source and is added as a
-            // relative contained workspace.
-            if (isValueActionOfAParentMethod && parentWorkspaceHandle != null)
+            // Every action with a parent workspace handle, except a value action of a parent method,
+            // gets a method workspace of its own. It wraps the parent's workspace as its data source.
+            if (!isValueActionOfAParentMethod && parentWorkspaceHandle != null)
             {
                 dataSource = (IDataSource)_workspaceDirector.GetWorkspace(parentWorkspaceHandle);
                 workspace = _workspaceFactory.CreateWorkspace<ICommitWorkspace>(dataSource, _view,
@@ -236,8 +235,8 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             {
                 // All other actions get no datasource and will be given a main datasource in the Resolve Action method.
                 workspace = _workspaceDirector.GetWorkspace(parentWorkspaceHandle);
-                // Any other action shares the parent's workspace and handle, so nothing new is
-                // added to the workspace director for it.
+                // A value action of a parent method shares the parent's workspace and handle, so
+                // nothing new is added to the workspace director for it.
                 newWorkspaceHandle = parentWorkspaceHandle;
             }
             // Common context handling

@@ -301,9 +301,9 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 }
             }
 
-            // Only a value action of a parent method was given a workspace of its own
-            // (CreateNewWorkspaceAndContext); any other action works in its caller's, which stays.
-            if (wrapperIsParent)
+            // A value action of a parent method works in the parent's workspace, so that workspace
+            // is left in place for the parent.
+            if (!wrapperIsParent)
             {
                 _workspaceDirector.RemoveWorkspace(workspaceId);
             }
