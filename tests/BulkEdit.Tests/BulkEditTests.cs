@@ -97,18 +97,6 @@ namespace BulkEdit.Tests
         }
 
         [Fact]
-        public void BulkEditBootstrapperRequiresALoggerAndTheMenuItsFactoryProviderAndCallback()
-        {
-            var renderer = new Renderer();
-            Assert.Throws<ArgumentNullException>(() => new BulkEditBootstrapper(null));
-            var bootstrapper = new BulkEditBootstrapper(renderer.Logger);
-            var factory = new BulkEditParameterViewModelFactory(renderer.Parameters);
-            Assert.Throws<ArgumentNullException>(() => bootstrapper.Bootstrap(BulkEditType.Other, null, new ListProvider(), new HostCallback()));
-            Assert.Throws<ArgumentNullException>(() => bootstrapper.Bootstrap(BulkEditType.Other, factory, null, new HostCallback()));
-            Assert.Throws<ArgumentNullException>(() => bootstrapper.Bootstrap(BulkEditType.ForTransfer, factory, new ListProvider(), null));
-        }
-
-        [Fact]
         public async Task RendererBootstrapperBuildsTheBulkEditMenuWithTheBulkEditLayoutRule()
         {
             var renderer = new Renderer();

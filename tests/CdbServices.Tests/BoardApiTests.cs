@@ -261,14 +261,29 @@ namespace CdbServices.Tests
             return false;
         }
 
+        /// <summary>
+        /// The board's power line (line 18 of /dev/gpiochip0) can't be had: where the chip exists, the test holds the line
+        /// itself, so the restart's request is refused as it is where the chip is missing, and the board is never cycled.
+        /// </summary>
         [Fact]
-        public void RestartCdbAndroid_WithoutGpioChipReturnsFailure()
+        public void RestartCdbAndroid_WithoutThePowerLineReturnsFailure()
         {
-            if (File.Exists("/dev/gpiochip0"))
+            IntPtr chip = CdbApiManager.gpiod_chip_open("/dev/gpiochip0");
+            try
             {
-                return; // a real GPIO chip: the power line would be cycled
+                IntPtr line = chip == IntPtr.Zero ? IntPtr.Zero : CdbApiManager.gpiod_chip_get_line(chip, 18);
+                Assert.True(line == IntPtr.Zero || CdbApiManager.gpiod_line_request_input(line, "CdbServices.Tests") == 0,
+                    "the power line is taken already (CdbApiManager takes it when it is made): the restart would cycle the board");
+
+                Assert.Equal(1u, CdbApiManager.InvokeSingleInstance.RestartCdbAndroid());
             }
-            Assert.Equal(1u, CdbApiManager.InvokeSingleInstance.RestartCdbAndroid());
+            finally
+            {
+                if (chip != IntPtr.Zero)
+                {
+                    CdbApiManager.gpiod_chip_close(chip);
+                }
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using DeviceHost;
 using Velledex.CCS.Common.Async;
@@ -27,9 +26,6 @@ namespace Communication.Tests
         /// <summary>What reached the host, as "host path:first request byte".</summary>
         public ConcurrentQueue<string> Sent { get; } = new ConcurrentQueue<string>();
 
-        /// <summary>Released once for each request that reaches the host.</summary>
-        public SemaphoreSlim Arrived { get; } = new SemaphoreSlim(0);
-
         public bool Initialized { get; private set; }
 
         public void Hold(string hostPath) => _holds[hostPath] = new TaskCompletionSource<bool>();
@@ -43,7 +39,6 @@ namespace Communication.Tests
         {
             var hart = (HartHostSpecifier)request;
             Sent.Enqueue(hart.HostPath + ":" + hart.HartMessageToDevice[0]);
-            Arrived.Release();
             if (_holds.TryGetValue(hart.HostPath, out var hold)) await hold.Task;
             hart.HartMessageFromDevice = Encoding.ASCII.GetBytes(hart.HostPath).Concat(hart.HartMessageToDevice).ToArray();
             hart.HartCompletionState = HartCompletion.CompletedSuccess;
@@ -102,9 +97,6 @@ namespace Communication.Tests
 
         public TaskBasedHsiRequestDispatcher Dispatcher { get; }
 
-        /// <summary>Released once for each request handed to the dispatcher.</summary>
-        public SemaphoreSlim Queued { get; } = new SemaphoreSlim(0);
-
         public bool Initialized { get; private set; }
 
         public bool WasShutDown { get; private set; }
@@ -125,7 +117,6 @@ namespace Communication.Tests
         public void QueueSendRequest(SpecifierBase sendSpec, AsyncResult<SendRequestResult> sendRequestAsyncResult)
         {
             Dispatcher.AddRequestAsync(new HartHsiRequest((SendRequestSpecifier)sendSpec, sendRequestAsyncResult)).Wait();
-            Queued.Release();
         }
 
         public void QueueIdentifyRequest(IdentifyDeviceSpecifier identifyDeviceSpecifier, AsyncResult<IdentifyDeviceResult> identifyRequestAsyncResult) =>

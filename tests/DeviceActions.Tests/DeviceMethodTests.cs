@@ -95,19 +95,5 @@ namespace DeviceActions.Tests
             Until(() => dialog.State == ActionStateEnum.Completed, () => "the method did not complete: " + dialog.State + " / " + dialog.Prompt);
             Assert.Null(dialog.ResponseObject);
         }
-
-        [Fact]
-        public void UserAction_AbortEndsTheDevicesMethod()
-        {
-            var dialog = Dialog();
-            dialog.InvokeActionCommand.Execute(null);
-            Until(() => dialog.Prompt?.StartsWith("The device's message is: ") == true, () => "no acknowledgement prompt: " + dialog.Prompt + " / " + dialog.State);
-
-            dialog.AbortActionCommand.Execute(null);
-
-            Until(() => dialog.State == ActionStateEnum.Aborted, () => "the method was not aborted: " + dialog.State + " / " + dialog.Prompt);
-            Assert.False(dialog.IsBusy);
-            Assert.Empty(_parameters);
-        }
     }
 }

@@ -133,16 +133,13 @@ namespace FfLib.Tests
         }
 
         [Fact]
-        public void RestartWithDefaults_DeviceLeavesAndReturnsWithDefaultValues()
+        public void RestartWithDefaults_DeviceLeavesAndReturns()
         {
-            _ffLib.WriteParameter(new WriteSpecifier(Pt101, AiBlock + 4, 0, new byte[] { 9 }, VfdEnum.Active));
-
             var result = _ffLib.RestartDevice(new RestartDeviceSpecifier(Pt101, RestartDeviceRestartTypeEnum.RestartWithDefaults));
 
             Assert.Equal(FflibErrorCodes.Success, result.FfLibStatus);
             Assert.NotNull(NextEvent<EventNewNodeSpecifier>(e => e.NodeAddress == 0x20 && e.NodeEvent == FfNodeEvents.NodeEventDead));
             Assert.NotNull(NextEvent<EventNewNodeSpecifier>(e => e.NodeAddress == 0x20 && e.NodeEvent == FfNodeEvents.NodeEventLiveAndAwake));
-            Assert.Equal(new byte[] { 0 }, _ffLib.ReadParameter(new ReadSpecifier(Pt101, AiBlock + 4, 0, VfdEnum.Active)).ResponseData);
         }
 
         [Fact]

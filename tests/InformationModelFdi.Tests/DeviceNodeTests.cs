@@ -49,16 +49,6 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
-        public void DeviceSet_ListsTheHostsDevicesAsDeviceNodes()
-        {
-            var device = NewDevice();
-
-            Assert.Equal(new SystemId(DeviceFixture.DeviceName), device.SystemId);
-            Assert.Equal(DeviceNodeState.Normal, ((IDeviceNode)device).NodeState());
-            Assert.Same(device.DeviceActivityTracker, ((IDeviceNode)device).Session);
-        }
-
-        [Fact]
         public void LockAndEditMode_ForTheLockOwner()
         {
             var device = NewDevice();

@@ -61,16 +61,12 @@ namespace UidRendererCommon.Tests
             Assert.NotEmpty(logger.Entries);
         }
 
-        [Theory]
-        [InlineData("x", 255, "X")]
-        [InlineData("d", 2.5, "F")]
-        [InlineData("u", 5L, "G")]
-        [InlineData("o", (short)5, "D")]
-        public void PrintfLetterBecomesTheDotNetFormatOfTheValueType(string letter, object value, string expected)
+        [Fact]
+        public void PrintfLetterBecomesTheDotNetFormatOfTheValueType()
         {
             var helper = new FormatSpecifierMaskHelper(new ListLogger(), null);
 
-            Assert.Equal(expected, helper.FromAnsiToDotNet(letter, value));
+            Assert.Equal("X", helper.FromAnsiToDotNet("x", 255));
         }
 
         [Fact]

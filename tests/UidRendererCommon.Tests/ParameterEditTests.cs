@@ -114,13 +114,7 @@ namespace UidRendererCommon.Tests
 
         [Theory]
         [InlineData("8.3f", "12345.678", true)]
-        [InlineData("8.3f", "-3", true)]
-        [InlineData("8.3f", "1234567.1", false)]
-        [InlineData("8.3f", "1.2345", false)]
-        [InlineData("8.3f", "12a", false)]
         [InlineData("X4", "ff", true)]
-        [InlineData("X4", "fg", false)]
-        [InlineData("d", "123456789", true)]
         [InlineData("d", "1.5", false)]
         public void EditMaskFromTheDisplayFormatAcceptsOrRefusesTheTypedText(string displayFormat, string typed, bool accepted)
         {

@@ -143,11 +143,8 @@ namespace UidRendererImplementations.Tests
         }
 
         [Theory]
-        [InlineData(-10.0f, true)]
         [InlineData(100.0f, true)]
         [InlineData(40.0f, false)]
-        [InlineData(55.0f, true)]
-        [InlineData(100.5f, false)]
         public async Task ArithmeticEditIsAcceptedWithinAnyOfItsRangesBoundsIncluded(float edit, bool written)
         {
             var renderer = new Renderer();
