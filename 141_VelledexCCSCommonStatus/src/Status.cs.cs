@@ -50,7 +50,8 @@ namespace Velledex.CCS.Common.Status
         /// </summary>
         Unknown,
 
-        // Codes the callers use, appended after the original members so their values stay the same.
+        // The kinds of status the layers report besides the ones above: the layer or service a status
+        // comes from, its severity, and success or failure (the success kinds are listed in IsSuccessType).
         ActionState,
         Advice,
         Append,

@@ -30,9 +30,8 @@ namespace Velledex.CCS.Configuration.Constants
         public static readonly uint DeviceSpecificCommandCode = 152;
 
         /// <summary>
-        /// Item id of the HART configuration change counter variable, which commands 0 and 38 return.
-        /// The value is the one the simulated HART device's description gives it
-        /// (stubs/native/EddWrapperXP/hart_device.desc).
+        /// Item id, in the device description, of the HART configuration change counter variable,
+        /// which commands 0 and 38 return.
         /// </summary>
         public static readonly uint ConfigChangeCounterReferenceId = 0x400E;
 
@@ -47,15 +46,15 @@ namespace Velledex.CCS.Configuration.Constants
         public static readonly uint mCurrentConfigurationCounterCommandNumber = 38;
 
         /// <summary>
-        /// Item id of the HART extended device status variable, which command 0 returns. The value
-        /// is the one the simulated HART device's description gives it.
+        /// Item id, in the device description, of the HART extended device status variable, which
+        /// command 0 returns.
         /// </summary>
         public static readonly uint mExtendedDeviceStatusId = 0x400F;
 
         /// <summary>
-        /// Item id of the FF configuration change counter, a block's static revision (ST_REV), which
-        /// every block holds and raises on each change of a static parameter. The value is the one
-        /// the simulated FF device's description gives it (stubs/native/EddWrapperXP/ff_device.desc).
+        /// Item id, in the device description, of the FF configuration change counter, a block's
+        /// static revision (ST_REV), which every block holds and raises on each change of a static
+        /// parameter.
         /// </summary>
         public static readonly uint CONFIG_CHANGE_COUNTER_ITEM_ID = 0x80020001;
 

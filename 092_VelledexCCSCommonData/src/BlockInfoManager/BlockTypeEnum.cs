@@ -18,7 +18,7 @@ namespace Velledex.CCS.Common.Data.BlockInfoManager
         AGGREGATE_BLOCK,
         Diagnostic,
         Display,
-        // Names the callers use for the same block kinds: BlockInfo and 063 (Undefined), the CFF reader 010 (FB, TB).
+        // Names the callers use for the same block kinds: BlockInfo and BlockNavigationItemViewModelListProvider (Undefined), CffReader (FB, TB).
         Undefined = TypeNone,
         FB = Function,
         TB = Transducer,

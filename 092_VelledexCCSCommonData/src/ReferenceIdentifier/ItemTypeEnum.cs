@@ -91,7 +91,7 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
         ValueArrayAsMenu = 75,
         ListAsMenu = 76,
         Keyword = 77,
-        // Key element kinds the CFF reader (010) looks for: the block index and the DD item of a static block.
+        // Key element kinds CffReader looks for: the block index and the DD item of a static block.
         ValueAccessRes = 78,
         StaticBlock = 79,
         Aggregate,

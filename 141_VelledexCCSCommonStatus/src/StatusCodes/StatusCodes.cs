@@ -20,7 +20,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         ShuttingDown,
         Cancelled,
 
-        // Codes the callers use, appended after the original members so their values stay the same.
+        // Outcomes shared by every layer: access, lookup and support failures, disposed or unavailable
+        // services and sessions, and the plain Good, Bad and Success.
         AccessDenied,
         AccessToResourceDisposedException,
         ActionNotImplemented,
@@ -101,7 +102,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         InvalidResponseError,
         HsiNotFound,
 
-        // Codes the callers use, appended after the original members so their values stay the same.
+        // Outcomes of sending to a device through an HSI: communication, connection and device
+        // failures, timeouts, missing or invalid HSI configurations and providers, and channel faults.
         CCS_CommMgrStatusExecuteError1,
         Cancel,
         CommunicationDeviceLocked,
@@ -251,7 +253,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         TransferConfigSuccessfulWithWarning,
         UnexpectedUiBuiltinAttempted,
 
-        // Codes the callers use, appended after the original members so their values stay the same.
+        // Outcomes of the configuration data sources and the EDD engine: attribute, item and parameter
+        // lookups, value and type checks, commands and their responses, transfers, and internal failures.
         ApiParameterInvalid,
         ApplyModifiedErrorCommunication,
         Argument,
@@ -621,7 +624,8 @@ namespace Velledex.CCS.Common.Status.StatusCodes
         TransferConfigInProgress,
         TransferConfigFailedUnexpectedly,
 
-        // Codes the callers use, appended after the original members so their values stay the same.
+        // Outcomes of the information model's nodes and activities: browse and node lookups, locks,
+        // edit mode and direct access, subscriptions, actions and transfers.
         AccessControlNodeIsNotDevice,
         ActionAborted,
         ActionAborting,

@@ -136,8 +136,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             _rootErrors.Clear();
             _rootErrors = m_TempErrors.Distinct().ToList();
 
-            // Only SubscribeToItemReturnedNull and SubscribeToItemFailed produce a user-facing
-            // message; every other state stays in _rootErrors but adds nothing to UniqueError.
+            // Only a failed subscription (ErrorSubscribing) produces a user-facing message; every
+            // other state stays in _rootErrors but adds nothing to UniqueError.
             if (base.UniqueError != null)
             {
                 base.UniqueError.Clear();
@@ -145,10 +145,6 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 {
                     var str = string.Empty;
                     if (nextState == ErrorState.ErrorSubscribing)
-                    {
-                        str = base.GetErrorMessage(nextState);
-                    }
-                    else if (nextState == ErrorState.ErrorSubscribing)
                     {
                         str = base.GetErrorMessage(nextState);
                     }

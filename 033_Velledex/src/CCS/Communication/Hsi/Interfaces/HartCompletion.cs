@@ -15,9 +15,10 @@ namespace Velledex.CCS.Communication.Hsi.Interfaces
         CompletedNoResponse,
         CompletedOtherError,
 
-        // States the HART host comms (028, 060) and the response validator (104) set: the request
-        // was not sent, the device's reply status (0x20 to 0x24, else a communication error), a
-        // reply frame that is not a slave frame, and failures of the host side.
+        // States the HART host comms (HartModemHostComm, HartDeviceHsiModemFacade, AvengerHartComm)
+        // and HartResponseValidator set: the request was not sent, the device's reply status (0x20
+        // to 0x24, else a communication error), a reply frame that is not a slave frame, and
+        // failures of the host side.
         NotExecuted,
         OperationCompleted,
         EndBlock,

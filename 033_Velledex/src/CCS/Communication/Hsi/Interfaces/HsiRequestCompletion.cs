@@ -10,8 +10,9 @@ namespace Velledex.CCS.Communication.Hsi.Interfaces
         CompletedError,
         Retry,
 
-        // Names the host comms, validators and request processors (035, 101, 104, 112) use for the
-        // same outcomes: what a host comm sets must match what the processor's switch looks for.
+        // Names the host comms (UsbFfHostComm, TrexFfHostComm), HartResponseValidator and the request
+        // processors (HartRequestProcessor, FfRequestProcessor, TaskBasedHsiRequestProcessor) use
+        // for the same outcomes: what a host comm sets must match what the processor's switch looks for.
         Success = CompletedSuccess,
         Complete = CompletedSuccess,
         Completed = CompletedSuccess,
