@@ -234,7 +234,7 @@ namespace Fdi.LevelDetector2140HUip
             txtParameterValue_deviceTestDuration_proofTest.PreviewTextInput += txtParameterValue_UInt_PreviewTextInput;
             txtParameterValue_deviceTestDuration_proofTest.PreviewKeyDown += txtParameterValue_PreviewKeyDown;
             canvasProofTestConfig.Children.Add(lblParameterUnit_deviceTestDuration_proofTest = new Label());
-            canvasProofTestConfig.Children.Add(partial_proof_test_method = new Button());
+            canvasProofTestConfig.Children.Add(partial_proof_test_method = new Button { Content = "Proof Test" });
             partial_proof_test_method.Click += ExecuteMethod_partial_proof_test_method;
             canvasProofTestConfig.Children.Add(lbl_partial_proof_test_method = new Label());
             canvasProofTestConfig.Children.Add(lblParameterName_loopCurrent_proofTest = new Label());
@@ -268,61 +268,61 @@ namespace Fdi.LevelDetector2140HUip
 
             canvasProofTest.Children.Add(canvasProofTestReport = new Canvas());
             canvasProofTestReport.Children.Add(lblProofTestReportTitleValue = new Label());
-            canvasProofTestReport.Children.Add(lblProofTestReport = new Label());
+            canvasProofTestReport.Children.Add(lblProofTestReport = new Label { Content = "Proof Test Report" });
             canvasProofTestReport.Children.Add(canvasProofTestReportDetails = new Canvas());
 
             canvasProofTestReportDetails.Children.Add(canvasProofTestReportDeviceInformation = new Canvas());
-            canvasProofTestReportDeviceInformation.Children.Add(lblProofTestReportDeviceInformation = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_DeviceTag_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblProofTestReportDeviceInformation = new Label { Content = "Device Information" });
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_DeviceTag_PTR = new Label { Content = "Device tag" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_DeviceTag_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_modelTypeAndTemp_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_modelTypeAndTemp_PTR = new Label { Content = "Model" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_modelTypeAndTemp_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_final_assembly_number_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_final_assembly_number_PTR = new Label { Content = "Final assembly number" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_final_assembly_number_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_date_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_date_PTR = new Label { Content = "Date" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_date_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_descriptor_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_descriptor_PTR = new Label { Content = "Descriptor" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_descriptor_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_message_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_message_PTR = new Label { Content = "Message" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_message_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_hardware_revision_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_hardware_revision_PTR = new Label { Content = "Hardware revision" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_hardware_revision_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_transmitter_revision_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_transmitter_revision_PTR = new Label { Content = "Transmitter revision" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_transmitter_revision_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_universal_revision_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_universal_revision_PTR = new Label { Content = "Universal revision" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_universal_revision_PTR = new Label());
-            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_uip_revision_PTR = new Label());
+            canvasProofTestReportDeviceInformation.Children.Add(lblParameterName_uip_revision_PTR = new Label { Content = "UIP revision" });
             canvasProofTestReportDeviceInformation.Children.Add(lblParameterValue_uip_revision_PTR = new Label());
 
             canvasProofTestReportDetails.Children.Add(canvasProofTestReportDeviceStatus = new Canvas());
-            canvasProofTestReportDeviceStatus.Children.Add(lblProofTestReportDeviceStatus = new Label());
+            canvasProofTestReportDeviceStatus.Children.Add(lblProofTestReportDeviceStatus = new Label { Content = "Device Status" });
             canvasProofTestReportDeviceStatus.Children.Add(canvasProofTestReportDeviceStatusApplication = new Canvas());
-            canvasProofTestReportDeviceStatusApplication.Children.Add(lblParameterName_currOutOpMode_PTR = new Label());
+            canvasProofTestReportDeviceStatusApplication.Children.Add(lblParameterName_currOutOpMode_PTR = new Label { Content = "Current output operation mode" });
             canvasProofTestReportDeviceStatusApplication.Children.Add(lblParameterValue_currOutOpMode_PTR = new Label());
             canvasProofTestReportDeviceStatus.Children.Add(canvasProofTestReportDeviceStatusOther = new Canvas());
-            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_sensorState_PTR = new Label());
+            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_sensorState_PTR = new Label { Content = "Sensor state" });
             canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterValue_sensorState_PTR = new Label());
-            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_sensorStatus_PTR = new Label());
+            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_sensorStatus_PTR = new Label { Content = "Sensor status" });
             canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterValue_sensorStatus_PTR = new Label());
-            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_polling_address_PTR = new Label());
+            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_polling_address_PTR = new Label { Content = "Polling address" });
             canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterValue_polling_address_PTR = new Label());
-            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_loopCurrent_PTR = new Label());
+            canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterName_loopCurrent_PTR = new Label { Content = "Loop current" });
             canvasProofTestReportDeviceStatusOther.Children.Add(lblParameterValue_loopCurrent_PTR = new Label());
 
             canvasProofTestReportDetails.Children.Add(canvasProofTestReportVerificationResults = new Canvas());
-            canvasProofTestReportVerificationResults.Children.Add(lblProofTestReportVerificationResults = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_deviceVerification_PTR = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterValue_deviceVerification_PTR = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_dateTime_PTR = new Label());
+            canvasProofTestReportVerificationResults.Children.Add(lblProofTestReportVerificationResults = new Label { Content = "Verification Results" });
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_deviceVerification_PTR = new Label { Content = "Device verification" });
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterValue_deviceVerification_PTR = new Label { Content = "Partial proof test" });
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_dateTime_PTR = new Label { Content = "Date and time" });
             canvasProofTestReportVerificationResults.Children.Add(lblParameterValue_dateTime_PTR = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_overall_results_PTR = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(chkParameterValue_passed_PTR = new CheckBox());
-            canvasProofTestReportVerificationResults.Children.Add(chkParameterValue_failed_PTR = new CheckBox());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_performedBy_PTR = new Label());
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_overall_results_PTR = new Label { Content = "Overall results" });
+            canvasProofTestReportVerificationResults.Children.Add(chkParameterValue_passed_PTR = new CheckBox { Content = "Passed" });
+            canvasProofTestReportVerificationResults.Children.Add(chkParameterValue_failed_PTR = new CheckBox { Content = "Failed" });
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_performedBy_PTR = new Label { Content = "*Performed by" });
             canvasProofTestReportVerificationResults.Children.Add(txtParameterValue_performedBy_PTR = new TextBox());
             txtParameterValue_performedBy_PTR.PreviewKeyDown += txtParameterValue_performedBy_PTR_PreviewKeyDown;
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterSign_performedBy_PTR = new Label());
-            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_note_PTR = new Label());
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterSign_performedBy_PTR = new Label { Content = "Signature" });
+            canvasProofTestReportVerificationResults.Children.Add(lblParameterName_note_PTR = new Label { Content = "Note" });
             canvasProofTestReportVerificationResults.Children.Add(txtParameterValue_note_PTR = new TextBox());
 
             canvasProofTestReportDetails.Children.Add(canvasProofTestReportProofTestSequence = new Canvas());
@@ -338,151 +338,151 @@ namespace Fdi.LevelDetector2140HUip
             canvasProofTestReportProofTestSequence.Children.Add(lblProofTestReport_low_alarm_level = new Label());
 
             canvasProofTestReportDetails.Children.Add(canvasProofTestReportDeviceConfiguration = new Canvas());
-            canvasProofTestReportDeviceConfiguration.Children.Add(lblVariables_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfiguration.Children.Add(lblVariables_VAR_PTR = new Label { Content = "Device Configuration" });
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportDeviceConfigurationApplication = new Canvas());
-            canvasProofTestReportDeviceConfigurationApplication.Children.Add(lblParameterName_currOutOpMode_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationApplication.Children.Add(lblParameterName_currOutOpMode_VAR_PTR = new Label { Content = "Current output operation mode" });
             canvasProofTestReportDeviceConfigurationApplication.Children.Add(txtParameterValue_currOutOpMode_VAR_PTR = new TextBox());
             txtParameterValue_currOutOpMode_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportDeviceConfigurationOther = new Canvas());
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensOpMode_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensOpMode_VAR_PTR = new Label { Content = "Sensor operation mode" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(txtParameterValue_sensOpMode_VAR_PTR = new TextBox());
             txtParameterValue_sensOpMode_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_mediaDensitySel_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_mediaDensitySel_VAR_PTR = new Label { Content = "Media density" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(txtParameterValue_mediaDensitySel_VAR_PTR = new TextBox());
             txtParameterValue_mediaDensitySel_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensOutDelay_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensOutDelay_VAR_PTR = new Label { Content = "Sensor output delay" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(txtParameterValue_sensOutDelay_VAR_PTR = new TextBox());
             txtParameterValue_sensOutDelay_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensFaultDelay_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_sensFaultDelay_VAR_PTR = new Label { Content = "Sensor fault delay" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(txtParameterValue_sensFaultDelay_VAR_PTR = new TextBox());
             txtParameterValue_sensFaultDelay_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_deviceTestDuration_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_deviceTestDuration_PTR = new Label { Content = "Device test duration" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterValue_deviceTestDuration_PTR = new Label());
-            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_dryForkFreq_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationOther.Children.Add(lblParameterName_dryForkFreq_VAR_PTR = new Label { Content = "Dry fork frequency" });
             canvasProofTestReportDeviceConfigurationOther.Children.Add(txtParameterValue_dryForkFreq_VAR_PTR = new TextBox());
             txtParameterValue_dryForkFreq_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportDeviceConfigurationCurrentOutputMode = new Canvas());
-            canvasProofTestReportDeviceConfigurationCurrentOutputMode.Children.Add(lblParameterName_currOutMode_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationCurrentOutputMode.Children.Add(lblParameterName_currOutMode_VAR_PTR = new Label { Content = "Current output mode" });
             canvasProofTestReportDeviceConfigurationCurrentOutputMode.Children.Add(txtParameterValue_currOutMode_VAR_PTR = new TextBox());
             txtParameterValue_currOutMode_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportCustom = new Canvas());
-            canvasProofTestReportCustom.Children.Add(lblParameterName_customOffCurr_VAR_PTR = new Label());
+            canvasProofTestReportCustom.Children.Add(lblParameterName_customOffCurr_VAR_PTR = new Label { Content = "Custom off current" });
             canvasProofTestReportCustom.Children.Add(txtParameterValue_customOffCurr_VAR_PTR = new TextBox());
             txtParameterValue_customOffCurr_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportCustom.Children.Add(lblParameterName_customOnCurr_VAR_PTR = new Label());
+            canvasProofTestReportCustom.Children.Add(lblParameterName_customOnCurr_VAR_PTR = new Label { Content = "Custom on current" });
             canvasProofTestReportCustom.Children.Add(txtParameterValue_customOnCurr_VAR_PTR = new TextBox());
             txtParameterValue_customOnCurr_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportDeviceConfigurationRangeLimits = new Canvas());
-            canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(lblParameterName_upperRange_value_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(lblParameterName_upperRange_value_VAR_PTR = new Label { Content = "Upper range value" });
             canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(txtParameterValue_upperRange_value_VAR_PTR = new TextBox());
             txtParameterValue_upperRange_value_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(lblParameterName_lowerRange_value_VAR_PTR = new Label());
+            canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(lblParameterName_lowerRange_value_VAR_PTR = new Label { Content = "Lower range value" });
             canvasProofTestReportDeviceConfigurationRangeLimits.Children.Add(txtParameterValue_lowerRange_value_VAR_PTR = new TextBox());
             txtParameterValue_lowerRange_value_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportSecurity = new Canvas());
-            canvasProofTestReportSecurity.Children.Add(lblParameterName_alarm_type_VAR_PTR = new Label());
+            canvasProofTestReportSecurity.Children.Add(lblParameterName_alarm_type_VAR_PTR = new Label { Content = "Alarm and saturation type" });
             canvasProofTestReportSecurity.Children.Add(txtParameterValue_alarm_saturation_type_local_VAR_PTR = new TextBox());
             txtParameterValue_alarm_saturation_type_local_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurity.Children.Add(lblParameterName_loop_alarm_code_VAR_PTR = new Label());
+            canvasProofTestReportSecurity.Children.Add(lblParameterName_loop_alarm_code_VAR_PTR = new Label { Content = "Loop alarm code" });
             canvasProofTestReportSecurity.Children.Add(txtParameterValue_loop_alarm_code_VAR_PTR = new TextBox());
             txtParameterValue_loop_alarm_code_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurity.Children.Add(lblParameterName_high_alarm_level_VAR_PTR = new Label());
+            canvasProofTestReportSecurity.Children.Add(lblParameterName_high_alarm_level_VAR_PTR = new Label { Content = "High alarm level" });
             canvasProofTestReportSecurity.Children.Add(txtParameterValue_high_alarm_level_VAR_PTR = new TextBox());
             txtParameterValue_high_alarm_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurity.Children.Add(lblParameterName_low_alarm_level_VAR_PTR = new Label());
+            canvasProofTestReportSecurity.Children.Add(lblParameterName_low_alarm_level_VAR_PTR = new Label { Content = "Low alarm level" });
             canvasProofTestReportSecurity.Children.Add(txtParameterValue_low_alarm_level_VAR_PTR = new TextBox());
             txtParameterValue_low_alarm_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportSecuritySaturation = new Canvas());
-            canvasProofTestReportSecuritySaturation.Children.Add(lblParameterName_high_saturation_level_VAR_PTR = new Label());
+            canvasProofTestReportSecuritySaturation.Children.Add(lblParameterName_high_saturation_level_VAR_PTR = new Label { Content = "High saturation level" });
             canvasProofTestReportSecuritySaturation.Children.Add(txtParameterValue_high_saturation_level_VAR_PTR = new TextBox());
             txtParameterValue_high_saturation_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecuritySaturation.Children.Add(lblParameterName_low_saturation_level_VAR_PTR = new Label());
+            canvasProofTestReportSecuritySaturation.Children.Add(lblParameterName_low_saturation_level_VAR_PTR = new Label { Content = "Low saturation level" });
             canvasProofTestReportSecuritySaturation.Children.Add(txtParameterValue_low_saturation_level_VAR_PTR = new TextBox());
             txtParameterValue_low_saturation_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportSecurityOther = new Canvas());
-            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_security_all_VAR_PTR = new Label());
-            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_write_protect_VAR_PTR = new Label());
+            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_security_all_VAR_PTR = new Label { Content = "Security" });
+            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_write_protect_VAR_PTR = new Label { Content = "Write protect" });
             canvasProofTestReportSecurityOther.Children.Add(txtParameterValue_write_protect_VAR_PTR = new TextBox());
             txtParameterValue_write_protect_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_externalButtonsAssignment_VAR_PTR = new Label());
+            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_externalButtonsAssignment_VAR_PTR = new Label { Content = "External buttons assignment" });
             canvasProofTestReportSecurityOther.Children.Add(txtParameterValue_externalButtonsAssignment_VAR_PTR = new TextBox());
             txtParameterValue_externalButtonsAssignment_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_localKeysControl_VAR_PTR = new Label());
+            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_localKeysControl_VAR_PTR = new Label { Content = "Local keys control" });
             canvasProofTestReportSecurityOther.Children.Add(txtParameterValue_localKeysControl_VAR_PTR = new TextBox());
             txtParameterValue_localKeysControl_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_loiPasswordProtection_VAR_PTR = new Label());
+            canvasProofTestReportSecurityOther.Children.Add(lblParameterName_loiPasswordProtection_VAR_PTR = new Label { Content = "LOI password protection" });
             canvasProofTestReportSecurityOther.Children.Add(txtParameterValue_loiPasswordProtection_VAR_PTR = new TextBox());
             txtParameterValue_loiPasswordProtection_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportMappedVariables = new Canvas());
-            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_mapped_variables_all_VAR_PTR = new Label());
-            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_pv_VAR_PTR = new Label());
+            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_mapped_variables_all_VAR_PTR = new Label { Content = "Mapped Variables" });
+            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_pv_VAR_PTR = new Label { Content = "PV is" });
             canvasProofTestReportMappedVariables.Children.Add(txtParameterAssign_pv_VAR_PTR = new TextBox());
             txtParameterAssign_pv_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_sv_VAR_PTR = new Label());
+            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_sv_VAR_PTR = new Label { Content = "SV is" });
             canvasProofTestReportMappedVariables.Children.Add(txtParameterAssign_sv_VAR_PTR = new TextBox());
             txtParameterAssign_sv_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_tv_VAR_PTR = new Label());
+            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_tv_VAR_PTR = new Label { Content = "TV is" });
             canvasProofTestReportMappedVariables.Children.Add(txtParameterAssign_tv_VAR_PTR = new TextBox());
             txtParameterAssign_tv_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_qv_VAR_PTR = new Label());
+            canvasProofTestReportMappedVariables.Children.Add(lblParameterName_qv_VAR_PTR = new Label { Content = "QV is" });
             canvasProofTestReportMappedVariables.Children.Add(txtParameterAssign_qv_VAR_PTR = new TextBox());
             txtParameterAssign_qv_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportScaledVariable = new Canvas());
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_variable_all_VAR_PTR = new Label());
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_x_1_VAR_PTR = new Label());
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_variable_all_VAR_PTR = new Label { Content = "Scaled Variable" });
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_x_1_VAR_PTR = new Label { Content = "Scaled point X1" });
             canvasProofTestReportScaledVariable.Children.Add(txtParameterValue_scaled_point_x_1_VAR_PTR = new TextBox());
             txtParameterValue_scaled_point_x_1_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_x_2_VAR_PTR = new Label());
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_x_2_VAR_PTR = new Label { Content = "Scaled point X2" });
             canvasProofTestReportScaledVariable.Children.Add(txtParameterValue_scaled_point_x_2_VAR_PTR = new TextBox());
             txtParameterValue_scaled_point_x_2_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_y_1_VAR_PTR = new Label());
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_y_1_VAR_PTR = new Label { Content = "Scaled point Y1" });
             canvasProofTestReportScaledVariable.Children.Add(txtParameterValue_scaled_point_y_1_VAR_PTR = new TextBox());
             txtParameterValue_scaled_point_y_1_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_y_2_VAR_PTR = new Label());
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_point_y_2_VAR_PTR = new Label { Content = "Scaled point Y2" });
             canvasProofTestReportScaledVariable.Children.Add(txtParameterValue_scaled_point_y_2_VAR_PTR = new TextBox());
             txtParameterValue_scaled_point_y_2_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_units_string_long_VAR_PTR = new Label());
+            canvasProofTestReportScaledVariable.Children.Add(lblParameterName_scaled_units_string_long_VAR_PTR = new Label { Content = "Scaled units" });
             canvasProofTestReportScaledVariable.Children.Add(txtParameterValue_scaled_units_string_long_VAR_PTR = new TextBox());
             txtParameterValue_scaled_units_string_long_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportAlerts = new Canvas());
-            canvasProofTestReportAlerts.Children.Add(lblParameterName_alerts_all_VAR_PTR = new Label());
-            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_hi_level_VAR_PTR = new Label());
+            canvasProofTestReportAlerts.Children.Add(lblParameterName_alerts_all_VAR_PTR = new Label { Content = "Alerts" });
+            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_hi_level_VAR_PTR = new Label { Content = "Sensor frequency alert high level" });
             canvasProofTestReportAlerts.Children.Add(txtParameterValue_outputSensFreq_alert_hi_level_VAR_PTR = new TextBox());
             txtParameterValue_outputSensFreq_alert_hi_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_low_level_VAR_PTR = new Label());
+            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_low_level_VAR_PTR = new Label { Content = "Sensor frequency alert low level" });
             canvasProofTestReportAlerts.Children.Add(txtParameterValue_outputSensFreq_alert_low_level_VAR_PTR = new TextBox());
             txtParameterValue_outputSensFreq_alert_low_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_mode_VAR_PTR = new Label());
+            canvasProofTestReportAlerts.Children.Add(lblParameterName_outputSensFreq_alert_mode_VAR_PTR = new Label { Content = "Sensor frequency alert mode" });
             canvasProofTestReportAlerts.Children.Add(txtParameterValue_outputSensFreq_alert_mode_VAR_PTR = new TextBox());
             txtParameterValue_outputSensFreq_alert_mode_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReportDeviceConfiguration.Children.Add(canvasProofTestReportSVAlerts = new Canvas());
-            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_hi_level_VAR_PTR = new Label());
+            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_hi_level_VAR_PTR = new Label { Content = "Scaled variable alert high level" });
             canvasProofTestReportSVAlerts.Children.Add(txtParameterValue_scaledVariableValue_alert_hi_level_VAR_PTR = new TextBox());
             txtParameterValue_scaledVariableValue_alert_hi_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_low_level_VAR_PTR = new Label());
+            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_low_level_VAR_PTR = new Label { Content = "Scaled variable alert low level" });
             canvasProofTestReportSVAlerts.Children.Add(txtParameterValue_scaledVariableValue_alert_low_level_VAR_PTR = new TextBox());
             txtParameterValue_scaledVariableValue_alert_low_level_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
-            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_mode_VAR_PTR = new Label());
+            canvasProofTestReportSVAlerts.Children.Add(lblParameterName_scaledVariableValue_alert_mode_VAR_PTR = new Label { Content = "Scaled variable alert mode" });
             canvasProofTestReportSVAlerts.Children.Add(txtParameterValue_scaledVariableValue_alert_mode_VAR_PTR = new TextBox());
             txtParameterValue_scaledVariableValue_alert_mode_VAR_PTR.TextChanged += txtParameterValue_TextChanged;
 
             canvasProofTestReport.Children.Add(lblParameterName_mandatory_field_note_PTR = new Label());
 
-            canvasProofTest.Children.Add(btnRefresh = new Button());
+            canvasProofTest.Children.Add(btnRefresh = new Button { Content = "Refresh" });
             btnRefresh.Click += btnRefresh_Click;
-            canvasProofTest.Children.Add(btnSave = new Button());
+            canvasProofTest.Children.Add(btnSave = new Button { Content = "Save" });
             btnSave.Click += btnSave_Click;
             canvasProofTest.Children.Add(imgVelledex = new Image());
 
@@ -506,6 +506,12 @@ namespace Fdi.LevelDetector2140HUip
             btnMethodExecutionOk.Click += btnMethodExecutionOk_Click;
             canvasMethodExecution.Children.Add(btnMethodExecutionCancel = new Button());
             btnMethodExecutionCancel.Click += btnMethodExecutionCancel_Click;
+
+            // Each control is named after its field, as x:Name names it: reads address "/ParameterSet/<name>"
+            // and the handlers tell their senders apart by Name.
+            foreach (var field in typeof(ucLevelDetector2140H).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (field.IsAssembly && field.GetValue(this) is FrameworkElement element)
+                    element.Name = field.Name;
         }
 
         #region Group_ProofTest

@@ -5,8 +5,8 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Views
     using Velledex.CCS.UipHosting.UipRenderer.Interfaces;
 
     /// <summary>
-    /// The window a UIP is shown in: the UIP's control above its action buttons, titled by the shell view model,
-    /// which also decides whether the window may close.
+    /// The window a UIP is shown in: the renderer's load error and the shell's error list, then the UIP's control
+    /// above its action buttons, titled by the shell view model, which also decides whether the window may close.
     /// </summary>
     public partial class UipWindowShellView : Window
     {
