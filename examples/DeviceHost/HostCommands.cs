@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace DeviceHost
 {
     /// <summary>
     /// The client jobs DeviceHost runs from its command line, each on one device of the settings through the client's
-    /// model factory: list (the device's parameters and methods), read (a parameter's value from the device), write
+    /// model factory: list (the device's parameters, a block's as block/parameter, and methods), read (a parameter's value from the device), write
     /// (a value written under lock in edit mode and committed), method (a device method, its prompts answered from the
     /// input) and scan. Each writes its result to the output and returns the program's exit code (0 on success).
     /// </summary>
@@ -43,7 +44,7 @@ namespace DeviceHost
         {
             if (command.Length < 2 || !Names.Contains(command[0]))
             {
-                _output.WriteLine("usage: DeviceHost [settings file] list|scan <device> | read <device> <parameter> | write <device> <parameter> <value> | method <device> <method>");
+                _output.WriteLine("usage: DeviceHost [settings file] list|scan <device> | read <device> <[block/]parameter> | write <device> <[block/]parameter> <value> | method <device> <method>");
                 return 2;
             }
             var context = new ModelContext();
@@ -74,6 +75,15 @@ namespace DeviceHost
             {
                 _output.WriteLine("parameter {0}", parameter.Data.BrowseName);
             }
+            // a block's parameters (an FF device's), named block/parameter: the view's parameter set carries no block
+            foreach (var block in Blocks(view))
+            {
+                var blockParameters = block.GetAllParameters();
+                foreach (var parameter in blockParameters.Status.IsSuccessful ? blockParameters.ItemsList.Where(p => p.Status.IsSuccessful) : Enumerable.Empty<SingleResult<IParameter>>())
+                {
+                    _output.WriteLine("parameter {0}/{1}", block.BrowseName, parameter.Data.BrowseName);
+                }
+            }
             var actions = view.GetAllActions();
             if (actions.Status.IsSuccessful)
             {
@@ -87,7 +97,7 @@ namespace DeviceHost
 
         private int Read(IView view, string name)
         {
-            var parameter = view.GetParameter(name);
+            var parameter = Parameter(view, name);
             if (!parameter.Status.IsSuccessful)
             {
                 return Failed(name, parameter.Status);
@@ -104,7 +114,7 @@ namespace DeviceHost
         private int Write(DeviceSpecifier device, ModelContext context, string name, string text)
         {
             // the text takes the type of the parameter's present value
-            var current = _stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context).GetParameter(name);
+            var current = Parameter(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), name);
             if (!current.Status.IsSuccessful)
             {
                 return Failed(name, current.Status);
@@ -128,7 +138,7 @@ namespace DeviceHost
                 {
                     return Failed("edit mode", enter.Status);
                 }
-                var parameter = _stack.Client.ModelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(device, context).GetParameter(name);
+                var parameter = Parameter(_stack.Client.ModelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(device, context), name);
                 var set = parameter.Status.IsSuccessful ? parameter.Data.SetValue(Convert.ChangeType(text, data.GetType(), CultureInfo.InvariantCulture)) : null;
                 if (set == null || !set.Status.IsSuccessful)
                 {
@@ -222,6 +232,20 @@ namespace DeviceHost
             }
             _output.WriteLine("scan: {0}", scan.Data);
             return 0;
+        }
+
+        /// <summary>A parameter of the view's parameter set, or of a block's parameter set when named as block/parameter.</summary>
+        private static SingleResult<IParameter> Parameter(IView view, string name)
+        {
+            var slash = name.IndexOf('/');
+            var block = slash < 0 ? null : Blocks(view).FirstOrDefault(b => b.BrowseName == name.Substring(0, slash));
+            return block?.GetParameter(name.Substring(slash + 1)) ?? view.GetParameter(name);
+        }
+
+        private static IEnumerable<IBlock> Blocks(IView view)
+        {
+            var blocks = view.GetBlocks();
+            return blocks.Status.IsSuccessful ? blocks.ItemsList.Where(b => b.Status.IsSuccessful).Select(b => b.Data) : Enumerable.Empty<IBlock>();
         }
 
         private int Failed(string what, Status status)

@@ -12,7 +12,7 @@ namespace DeviceHost
     /// manufacturer id, device type and revision, then shuts down. Exit code 0 when every device answered.
     /// With a command, runs that client job (HostCommands) on a device of the settings instead of the identify step.
     /// Usage: DeviceHost [settings file (*.xml), default DeviceHost.settings.xml beside the program]
-    ///        [list|scan &lt;device&gt; | read &lt;device&gt; &lt;parameter&gt; | write &lt;device&gt; &lt;parameter&gt; &lt;value&gt; | method &lt;device&gt; &lt;method&gt;]
+    ///        [list|scan &lt;device&gt; | read &lt;device&gt; &lt;[block/]parameter&gt; | write &lt;device&gt; &lt;[block/]parameter&gt; &lt;value&gt; | method &lt;device&gt; &lt;method&gt;]
     /// </summary>
     internal static class Program
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ClientModel.Tests
 {
-    /// <summary>DeviceHost's command-line jobs (HostCommands, as Program runs them) on PT-301 of the stack.</summary>
+    /// <summary>DeviceHost's command-line jobs (HostCommands, as Program runs them) on PT-301 and PT-101 of the stack.</summary>
     [Collection("Device stack")]
     public class DeviceHostCommandTests : IClassFixture<DeviceStackFixture>
     {
@@ -51,6 +51,28 @@ namespace ClientModel.Tests
             Assert.True(code == 0, output);
             Assert.Equal("descriptor = BY THE COMMAND", output.Trim());
         }
+
+        /// <summary>
+        /// PT-101's parameters in its blocks' parameter sets, named block/parameter (the view's parameter set carries no
+        /// block, which the FF channel needs): listed, read from the device and written to it, a value out of range refused.
+        /// </summary>
+        [Fact]
+        public void FfBlockParameters_AreListedReadAndWrittenAsBlockSlashParameter()
+        {
+            var (code, output) = Run("", "list", "PT-101");
+            Assert.True(code == 0, output);
+            Assert.Contains("parameter resource_block_0/__manufac_id", output);
+
+            Assert.Equal((0, "resource_block_0/__manufac_id = 4433"), Trimmed(Run("", "read", "PT-101", "resource_block_0/__manufac_id"))); // 0x1151
+
+            Assert.Equal((0, "resource_block_0/__alert_key = 7"), Trimmed(Run("", "write", "PT-101", "resource_block_0/__alert_key", "7")));
+            var refused = Run("", "write", "PT-101", "resource_block_0/__alert_key", "0");
+            Assert.Equal(1, refused.Code);
+            Assert.StartsWith("resource_block_0/__alert_key: failed", refused.Output);
+            Assert.Equal((0, "resource_block_0/__alert_key = 7"), Trimmed(Run("", "read", "PT-101", "resource_block_0/__alert_key")));
+        }
+
+        private static (int, string) Trimmed((int Code, string Output) run) => (run.Code, run.Output.Trim());
 
         [Fact]
         public void Method_AnswersItsPromptsFromTheInput_RunsToItsEnd()
