@@ -22,10 +22,21 @@ namespace CdbHost
     {
         private static int Main(string[] args)
         {
-            var port = new Port(args.Length > 0 ? int.Parse(args[0]) : 1);
-            var measPt = args.Length > 1
-                ? (IDiagnostics.EVoltMeasPt)Enum.Parse(typeof(IDiagnostics.EVoltMeasPt), args[1])
-                : IDiagnostics.EVoltMeasPt.AnalogPos;
+            Port port;
+            IDiagnostics.EVoltMeasPt measPt;
+            try
+            {
+                port = new Port(args.Length > 0 ? int.Parse(args[0]) : 1);
+                measPt = args.Length > 1
+                    ? (IDiagnostics.EVoltMeasPt)Enum.Parse(typeof(IDiagnostics.EVoltMeasPt), args[1])
+                    : IDiagnostics.EVoltMeasPt.AnalogPos;
+            }
+            catch (Exception e) when (e is FormatException || e is OverflowException || e is ArgumentException || e.GetType() == typeof(Exception))
+            {
+                // Port refuses a number outside 1..8 with a plain Exception
+                Console.Error.WriteLine("CdbHost: " + string.Join(" ", args) + " refused (" + e.Message + "); usage: CdbHost [port 1..8] [measurement point, e.g. AnalogPos]");
+                return 1;
+            }
 
             IOrthrusLogger logger = new LoggerFactory().GetLogger(LoggingTarget.CONSOLE, TraceEventType.Warning);
 

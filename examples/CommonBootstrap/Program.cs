@@ -18,8 +18,19 @@ namespace CommonBootstrap
     {
         private static int Main(string[] args)
         {
-            var type = args.Length > 0 ? (VariableTypeEnum)Enum.Parse(typeof(VariableTypeEnum), args[0]) : VariableTypeEnum.UnsignedInteger;
             var text = args.Length > 1 ? args[1] : "0x1F";
+            VariableTypeEnum type;
+            object value;
+            try
+            {
+                type = args.Length > 0 ? (VariableTypeEnum)Enum.Parse(typeof(VariableTypeEnum), args[0]) : VariableTypeEnum.UnsignedInteger;
+                value = new VariableTypeConverter().Parse(type, 4, text);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException || e is InvalidOperationException || e is StatusException)
+            {
+                Console.Error.WriteLine("CommonBootstrap: " + string.Join(" ", args) + " refused (" + e.Message + "); usage: CommonBootstrap [variable type, e.g. Float] [value text, e.g. 2.5]");
+                return 1;
+            }
 
             var statusBootstrapper = new StatusBootstrapper();
             statusBootstrapper.CreateWithoutContainer();
@@ -32,7 +43,6 @@ namespace CommonBootstrap
             Console.WriteLine(xStatus);
             Console.WriteLine("Status read back equal: {0}", statusBootstrapper.StatusSerializer.Deserialize(XElement.Parse(xStatus.ToString())).Equals(status));
 
-            var value = new VariableTypeConverter().Parse(type, 4, text);
             var xValue = serializationBootstrapper.DataSerializationService.Serialize(value);
             Console.WriteLine(xValue);
             var readBack = serializationBootstrapper.DataSerializationService.Deserialize(XElement.Parse(xValue.ToString()));

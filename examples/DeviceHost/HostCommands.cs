@@ -1,3 +1,5 @@
+extern alias ClientImplementation;
+
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -49,18 +51,26 @@ namespace DeviceHost
             }
             var context = new ModelContext();
             var device = new DeviceSpecifier(new SystemId(command[1]));
-            switch (command[0])
+            try
             {
-                case "list":
-                    return List(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
-                case "read":
-                    return command.Length == 3 ? Read(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), command[2]) : Run(new string[0]);
-                case "write":
-                    return command.Length == 4 ? Write(device, context, command[2], command[3]) : Run(new string[0]);
-                case "method":
-                    return command.Length == 3 ? Method(device, context, command[2]) : Run(new string[0]);
-                default:
-                    return Scan(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                switch (command[0])
+                {
+                    case "list":
+                        return List(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                    case "read":
+                        return command.Length == 3 ? Read(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), command[2]) : Run(new string[0]);
+                    case "write":
+                        return command.Length == 4 ? Write(device, context, command[2], command[3]) : Run(new string[0]);
+                    case "method":
+                        return command.Length == 3 ? Method(device, context, command[2]) : Run(new string[0]);
+                    default:
+                        return Scan(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                }
+            }
+            catch (ClientImplementation::ModelCreationException)
+            {
+                _output.WriteLine("{0}: refused, the client has no online view of it (not a device of the settings, or one without a Description)", command[1]);
+                return 1;
             }
         }
 
@@ -97,34 +107,54 @@ namespace DeviceHost
 
         private int Read(IView view, string name)
         {
-            var parameter = Parameter(view, name);
-            if (!parameter.Status.IsSuccessful)
+            if (!TryRead(view, name, out var data))
             {
-                return Failed(name, parameter.Status);
+                return 1;
             }
-            var value = parameter.Data.GetValue(0);
-            if (!value.Status.IsSuccessful)
-            {
-                return Failed(name, value.Status);
-            }
-            _output.WriteLine("{0} = {1}", name, Text(value.Data));
+            _output.WriteLine("{0} = {1}", name, Text(data));
             return 0;
+        }
+
+        /// <summary>
+        /// Reads the parameter's value; false, with the failure written, when the read fails or its quality is failing
+        /// (the engine then gives a default in place of the device's value).
+        /// </summary>
+        private bool TryRead(IView view, string name, out object data)
+        {
+            var parameter = Parameter(view, name);
+            var value = parameter.Status.IsSuccessful ? parameter.Data.GetValue(0) : null;
+            data = (value?.Data as Value)?.Data ?? value?.Data;
+            var quality = (value?.Data as Value)?.Quality;
+            if (value == null || !value.Status.IsSuccessful)
+            {
+                Failed(name, value == null ? parameter.Status : value.Status);
+                return false;
+            }
+            if (quality != null && (!quality.IsUsable || quality.AdditionalInformation is Status failed && !failed.IsSuccessful))
+            {
+                _output.WriteLine("{0}: failed (quality {1} {2}: no value from the device)", name, quality.Quality, Describe(quality.AdditionalInformation as Status));
+                return false;
+            }
+            return true;
         }
 
         private int Write(DeviceSpecifier device, ModelContext context, string name, string text)
         {
             // the text takes the type of the parameter's present value
-            var current = Parameter(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), name);
-            if (!current.Status.IsSuccessful)
+            if (!TryRead(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), name, out var data))
             {
-                return Failed(name, current.Status);
+                return 1;
             }
-            var value = current.Data.GetValue(0);
-            if (!value.Status.IsSuccessful)
+            object typed;
+            try
             {
-                return Failed(name, value.Status);
+                typed = Convert.ChangeType(text, data.GetType(), CultureInfo.InvariantCulture);
             }
-            var data = (value.Data as Value)?.Data ?? value.Data;
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                _output.WriteLine("{0}: refused, \"{1}\" is no {2} ({3})", name, text, data.GetType().Name, e.Message);
+                return 1;
+            }
             var access = _stack.Client.ModelFactory.Create<IAccessControl, DeviceSpecifier>(device, context);
             var locked = access.InitLock();
             if (!locked.Status.IsSuccessful)
@@ -139,7 +169,7 @@ namespace DeviceHost
                     return Failed("edit mode", enter.Status);
                 }
                 var parameter = Parameter(_stack.Client.ModelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(device, context), name);
-                var set = parameter.Status.IsSuccessful ? parameter.Data.SetValue(Convert.ChangeType(text, data.GetType(), CultureInfo.InvariantCulture)) : null;
+                var set = parameter.Status.IsSuccessful ? parameter.Data.SetValue(typed) : null;
                 if (set == null || !set.Status.IsSuccessful)
                 {
                     access.AbortEditMode();
@@ -258,10 +288,11 @@ namespace DeviceHost
         private static string Describe(Status status) => status == null ? "" : status.StatusData +
             (status.InnerStatuses == null || !status.InnerStatuses.Any() ? "" : " [" + string.Join(", ", status.InnerStatuses.Select(Describe)) + "]");
 
+        /// <summary>A value as text, an octet string in hex.</summary>
         private static string Text(object value)
         {
             var data = (value as Value)?.Data ?? value;
-            return Convert.ToString(data, CultureInfo.InvariantCulture)?.TrimEnd();
+            return data is byte[] octets ? string.Concat(octets.Select(o => o.ToString("X2"))) : Convert.ToString(data, CultureInfo.InvariantCulture)?.TrimEnd();
         }
 
         private sealed class ScanProgress : IPublishing<PublishScanDeviceProgressResult, SubscribeToModelGoneResult>

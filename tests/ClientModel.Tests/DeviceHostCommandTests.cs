@@ -70,6 +70,27 @@ namespace ClientModel.Tests
             Assert.Equal(1, refused.Code);
             Assert.StartsWith("resource_block_0/__alert_key: failed", refused.Output);
             Assert.Equal((0, "resource_block_0/__alert_key = 7"), Trimmed(Run("", "read", "PT-101", "resource_block_0/__alert_key")));
+            // an octet string in hex
+            Assert.Matches("^analog_input_block_0/__tag_desc = ([0-9A-F]{2}){32}$", Run("", "read", "PT-101", "analog_input_block_0/__tag_desc").Output.Trim());
+        }
+
+        /// <summary>
+        /// A wrong command line is refused with one line saying what and why, exit code 1: a device the client has no view
+        /// of, a value that does not convert to the parameter's type, and a read whose quality is failing (PT-101's view
+        /// parameter, which carries no block: the engine's default is not printed as the device's value).
+        /// </summary>
+        [Fact]
+        public void Refusals_AreOneLineEach_WithExitCode1()
+        {
+            var unknown = Run("", "read", "PT-999", "tag");
+            var unconverted = Run("", "write", "PT-301", "date", "2024-02-30");
+            var failing = Run("", "read", "PT-101", "__manufac_id");
+
+            Assert.Equal((1, "PT-999: refused, the client has no online view of it (not a device of the settings, or one without a Description)"), Trimmed(unknown));
+            Assert.Equal(1, unconverted.Code);
+            Assert.Matches("^date: refused, \"2024-02-30\" is no DateTime \\([^\r\n]+\\)$", unconverted.Output.Trim());
+            Assert.Equal(1, failing.Code);
+            Assert.Matches("^__manufac_id: failed \\(quality HostDefaultValue [^\r\n]+\\)$", failing.Output.Trim());
         }
 
         private static (int, string) Trimmed((int Code, string Output) run) => (run.Code, run.Output.Trim());
