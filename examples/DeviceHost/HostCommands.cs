@@ -1,5 +1,8 @@
+extern alias ClientImplementation;
+
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -17,7 +20,7 @@ namespace DeviceHost
 {
     /// <summary>
     /// The client jobs DeviceHost runs from its command line, each on one device of the settings through the client's
-    /// model factory: list (the device's parameters and methods), read (a parameter's value from the device), write
+    /// model factory: list (the device's parameters, a block's as block/parameter, and methods), read (a parameter's value from the device), write
     /// (a value written under lock in edit mode and committed), method (a device method, its prompts answered from the
     /// input) and scan. Each writes its result to the output and returns the program's exit code (0 on success).
     /// </summary>
@@ -43,23 +46,31 @@ namespace DeviceHost
         {
             if (command.Length < 2 || !Names.Contains(command[0]))
             {
-                _output.WriteLine("usage: DeviceHost [settings file] list|scan <device> | read <device> <parameter> | write <device> <parameter> <value> | method <device> <method>");
+                _output.WriteLine("usage: DeviceHost [settings file] list|scan <device> | read <device> <[block/]parameter> | write <device> <[block/]parameter> <value> | method <device> <method>");
                 return 2;
             }
             var context = new ModelContext();
             var device = new DeviceSpecifier(new SystemId(command[1]));
-            switch (command[0])
+            try
             {
-                case "list":
-                    return List(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
-                case "read":
-                    return command.Length == 3 ? Read(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), command[2]) : Run(new string[0]);
-                case "write":
-                    return command.Length == 4 ? Write(device, context, command[2], command[3]) : Run(new string[0]);
-                case "method":
-                    return command.Length == 3 ? Method(device, context, command[2]) : Run(new string[0]);
-                default:
-                    return Scan(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                switch (command[0])
+                {
+                    case "list":
+                        return List(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                    case "read":
+                        return command.Length == 3 ? Read(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), command[2]) : Run(new string[0]);
+                    case "write":
+                        return command.Length == 4 ? Write(device, context, command[2], command[3]) : Run(new string[0]);
+                    case "method":
+                        return command.Length == 3 ? Method(device, context, command[2]) : Run(new string[0]);
+                    default:
+                        return Scan(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context));
+                }
+            }
+            catch (ClientImplementation::ModelCreationException)
+            {
+                _output.WriteLine("{0}: refused, the client has no online view of it (not a device of the settings, or one without a Description)", command[1]);
+                return 1;
             }
         }
 
@@ -74,6 +85,15 @@ namespace DeviceHost
             {
                 _output.WriteLine("parameter {0}", parameter.Data.BrowseName);
             }
+            // a block's parameters (an FF device's), named block/parameter: the view's parameter set carries no block
+            foreach (var block in Blocks(view))
+            {
+                var blockParameters = block.GetAllParameters();
+                foreach (var parameter in blockParameters.Status.IsSuccessful ? blockParameters.ItemsList.Where(p => p.Status.IsSuccessful) : Enumerable.Empty<SingleResult<IParameter>>())
+                {
+                    _output.WriteLine("parameter {0}/{1}", block.BrowseName, parameter.Data.BrowseName);
+                }
+            }
             var actions = view.GetAllActions();
             if (actions.Status.IsSuccessful)
             {
@@ -87,34 +107,54 @@ namespace DeviceHost
 
         private int Read(IView view, string name)
         {
-            var parameter = view.GetParameter(name);
-            if (!parameter.Status.IsSuccessful)
+            if (!TryRead(view, name, out var data))
             {
-                return Failed(name, parameter.Status);
+                return 1;
             }
-            var value = parameter.Data.GetValue(0);
-            if (!value.Status.IsSuccessful)
-            {
-                return Failed(name, value.Status);
-            }
-            _output.WriteLine("{0} = {1}", name, Text(value.Data));
+            _output.WriteLine("{0} = {1}", name, Text(data));
             return 0;
+        }
+
+        /// <summary>
+        /// Reads the parameter's value; false, with the failure written, when the read fails or its quality is failing
+        /// (the engine then gives a default in place of the device's value).
+        /// </summary>
+        private bool TryRead(IView view, string name, out object data)
+        {
+            var parameter = Parameter(view, name);
+            var value = parameter.Status.IsSuccessful ? parameter.Data.GetValue(0) : null;
+            data = (value?.Data as Value)?.Data ?? value?.Data;
+            var quality = (value?.Data as Value)?.Quality;
+            if (value == null || !value.Status.IsSuccessful)
+            {
+                Failed(name, value == null ? parameter.Status : value.Status);
+                return false;
+            }
+            if (quality != null && (!quality.IsUsable || quality.AdditionalInformation is Status failed && !failed.IsSuccessful))
+            {
+                _output.WriteLine("{0}: failed (quality {1} {2}: no value from the device)", name, quality.Quality, Describe(quality.AdditionalInformation as Status));
+                return false;
+            }
+            return true;
         }
 
         private int Write(DeviceSpecifier device, ModelContext context, string name, string text)
         {
             // the text takes the type of the parameter's present value
-            var current = _stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context).GetParameter(name);
-            if (!current.Status.IsSuccessful)
+            if (!TryRead(_stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(device, context), name, out var data))
             {
-                return Failed(name, current.Status);
+                return 1;
             }
-            var value = current.Data.GetValue(0);
-            if (!value.Status.IsSuccessful)
+            object typed;
+            try
             {
-                return Failed(name, value.Status);
+                typed = Convert.ChangeType(text, data.GetType(), CultureInfo.InvariantCulture);
             }
-            var data = (value.Data as Value)?.Data ?? value.Data;
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                _output.WriteLine("{0}: refused, \"{1}\" is no {2} ({3})", name, text, data.GetType().Name, e.Message);
+                return 1;
+            }
             var access = _stack.Client.ModelFactory.Create<IAccessControl, DeviceSpecifier>(device, context);
             var locked = access.InitLock();
             if (!locked.Status.IsSuccessful)
@@ -128,8 +168,8 @@ namespace DeviceHost
                 {
                     return Failed("edit mode", enter.Status);
                 }
-                var parameter = _stack.Client.ModelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(device, context).GetParameter(name);
-                var set = parameter.Status.IsSuccessful ? parameter.Data.SetValue(Convert.ChangeType(text, data.GetType(), CultureInfo.InvariantCulture)) : null;
+                var parameter = Parameter(_stack.Client.ModelFactory.Create<IOnlineDeviceEditView, DeviceSpecifier>(device, context), name);
+                var set = parameter.Status.IsSuccessful ? parameter.Data.SetValue(typed) : null;
                 if (set == null || !set.Status.IsSuccessful)
                 {
                     access.AbortEditMode();
@@ -224,6 +264,20 @@ namespace DeviceHost
             return 0;
         }
 
+        /// <summary>A parameter of the view's parameter set, or of a block's parameter set when named as block/parameter.</summary>
+        private static SingleResult<IParameter> Parameter(IView view, string name)
+        {
+            var slash = name.IndexOf('/');
+            var block = slash < 0 ? null : Blocks(view).FirstOrDefault(b => b.BrowseName == name.Substring(0, slash));
+            return block?.GetParameter(name.Substring(slash + 1)) ?? view.GetParameter(name);
+        }
+
+        private static IEnumerable<IBlock> Blocks(IView view)
+        {
+            var blocks = view.GetBlocks();
+            return blocks.Status.IsSuccessful ? blocks.ItemsList.Where(b => b.Status.IsSuccessful).Select(b => b.Data) : Enumerable.Empty<IBlock>();
+        }
+
         private int Failed(string what, Status status)
         {
             _output.WriteLine("{0}: failed ({1})", what, Describe(status));
@@ -234,10 +288,11 @@ namespace DeviceHost
         private static string Describe(Status status) => status == null ? "" : status.StatusData +
             (status.InnerStatuses == null || !status.InnerStatuses.Any() ? "" : " [" + string.Join(", ", status.InnerStatuses.Select(Describe)) + "]");
 
+        /// <summary>A value as text, an octet string in hex.</summary>
         private static string Text(object value)
         {
             var data = (value as Value)?.Data ?? value;
-            return Convert.ToString(data, CultureInfo.InvariantCulture)?.TrimEnd();
+            return data is byte[] octets ? string.Concat(octets.Select(o => o.ToString("X2"))) : Convert.ToString(data, CultureInfo.InvariantCulture)?.TrimEnd();
         }
 
         private sealed class ScanProgress : IPublishing<PublishScanDeviceProgressResult, SubscribeToModelGoneResult>
