@@ -270,10 +270,16 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
 
         foreach (EddServiceReference relatedReference in related)
         {
-            // The range minimum is read from the RelationType feature and the maximum from the MaxValue
-            // feature, and each is converted to TType before it is compared.
+            // The range minimum is read from the MinValue feature and the maximum from the MaxValue
+            // feature, and each is converted to TType before it is compared. A bound the service
+            // could not evaluate (one naming a value that is not available) is not defined.
             IFeature minimumFeature = relatedReference.LookUpFeature(FeatureType.MinValue);
             IFeature maximumFeature = relatedReference.LookUpFeature(FeatureType.MaxValue);
+            if (!minimumFeature.IsDefined || !maximumFeature.IsDefined)
+            {
+                throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UnableToGetValue), "MinMaxValue pair must be defined");
+            }
+
             object minimumRaw = minimumFeature.Value;
             object maximumRaw = maximumFeature.Value;
 
@@ -436,8 +442,8 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
     }
 
     /// <summary>
-    /// A local variable or local parameter enumeration defaults to 0. An attribute enumeration uses
-    /// its MinimumValueReference feature, and any other item type throws.
+    /// A local variable or local parameter enumeration defaults to 0. A variable defaults to the
+    /// Value feature of its first enumeration, and any other item type throws.
     /// </summary>
     private uint GetEnumeratedValue(EddServiceReference eddServiceReference, CallHandleContext context)
     {
@@ -448,9 +454,9 @@ public class DefaultValueResolver3 : IDefaultValueFetcher
             case Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.VariableLocal:
                 return 0;
 
-            case Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.Attribute:
-                var identifier = new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.MinMaxValues, eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
-                return GetMinimumValue(identifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.MinMaxValues, FeatureType.MinValue);
+            case Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.Variable:
+                var identifier = new AttributeKeywordReferenceIdentifier(Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.Enumerations, eddServiceReference.EddServiceReferenceIdentifier.AttributeAccessKey);
+                return GetMinimumValue(identifier, context, Velledex.CCS.Common.Data.ReferenceIdentifier.ItemTypeEnum.Enumerations, FeatureType.Value);
 
             default:
                 throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UnsupportedVariableType), "Unable to receive correct variable type");

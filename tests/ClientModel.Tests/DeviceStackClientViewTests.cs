@@ -10,7 +10,7 @@ using DeviceModelContext = DeviceHost.ModelContext;
 
 namespace ClientModel.Tests
 {
-    /// <summary>PT-301's other views, and the host's device template, through the model factory DeviceHost's client start builds.</summary>
+    /// <summary>PT-301's other views, the host's device template and PT-101's defaults, through the model factory DeviceHost's client start builds.</summary>
     [Collection("Device stack")]
     public class DeviceStackClientViewTests : IClassFixture<DeviceStackFixture>
     {
@@ -55,6 +55,37 @@ namespace ClientModel.Tests
 
             Assert.True(value.Status.IsSuccessful, value.Status.Describe());
             Assert.Equal("TEMPLATE MESSAGE", ((string)Assert.IsType<Value>(value.Data).Data).TrimEnd());
+        }
+
+        [Fact]
+        public void TemplateView_ValueTheStoreDoesNotHold_AnswersItsDefaultOrAFailingStatus()
+        {
+            var view = _stack.Models.Create<ITemplateView, TemplateSpecifier>(new TemplateSpecifier(new SystemId("HART-TEMPLATE")), new DeviceModelContext());
+
+            // pv_unit: the description's default=12 (kPa)
+            var unit = view.GetParameter("pv_unit").Data.GetValue(0);
+            Assert.True(unit.Status.IsSuccessful, unit.Status.Describe());
+            Assert.Equal(12u, System.Convert.ToUInt32(Assert.IsType<Value>(unit.Data).Data));
+            // the range values have no default=, and the range of each names the other: their fallback defaults depend on
+            // each other, and the read fails with a status rather than an exception
+            foreach (var name in new[] { "upper_range_value", "lower_range_value" })
+            {
+                var range = view.GetParameter(name).Data.GetValue(0);
+                Assert.False(range.Status.IsSuccessful);
+                Assert.Contains("UnableToGetValue", range.Status.Describe());
+            }
+        }
+
+        [Fact]
+        public void FfParameterTheDeviceDoesNotAnswer_DefaultsToItsFirstEnumerationValue()
+        {
+            // PT-101's __restart as the device view offers it, without its block: the device read fails and the engine's
+            // fallback default of an enumerated variable, its first enumeration value (1, Run), answers
+            var view = _stack.Models.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-101")), new DeviceModelContext());
+            var restart = view.GetParameter("__restart").Data.GetValue(0);
+
+            Assert.True(restart.Status.IsSuccessful, restart.Status.Describe());
+            Assert.Equal(1u, System.Convert.ToUInt32(Assert.IsType<Value>(restart.Data).Data));
         }
 
         [Fact]

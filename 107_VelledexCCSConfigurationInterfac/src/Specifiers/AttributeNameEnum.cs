@@ -291,7 +291,6 @@ namespace Velledex.CCS.Configuration.Interfaces.Specifiers
         DDLLineType,
         DdItemReferenceIdentifier,
         Decimal,
-        Default_Image,
         EditDisplay,
         ElementCount,
         EnumValue,

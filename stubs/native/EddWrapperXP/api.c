@@ -532,7 +532,9 @@ static int attribute(Arena *a, Engine *e, const Item *it, int attr, const char *
     case A_HELP: *out = v_str(a, translate(it->help ? it->help : "", lang)); return 0;
     case A_VALIDITY: case A_VISIBILITY: *out = v_bool(a, 1); return 0;
     case A_CLASS: if (!isVar) break; *out = v_new(a, EDD_WRAPPER_XPROTO__VARIANT_XP__ONEOF_VT_VT_UINT64); (*out)->vt_uint64 = it->cls; return 0;
-    case A_DEFAULT: if (!isVar || !it->dflt) break; *out = v_typed(a, it, it->dflt); return 0;
+    case A_DEFAULT: if (!isVar) break; *out = it->dflt ? v_typed(a, it, it->dflt) : v_none(a); return 0;   /* none: no default */
+    /* the item holding an enumerated variable's enumerations: the variable itself */
+    case A_ENUMERATIONS: if (!isVar || !it->nvalues) break; *out = v_u32(a, it->id); return 0;
     /* enumerated attributes (type, handling, style) are the engine's int enums */
     case A_TYPE: if (!isVar) break; *out = v_i32(a, it->ptype); return 0;
     case A_SIZE: if (!isVar) break; *out = v_u32(a, (uint32_t)it->size); return 0;
@@ -768,12 +770,15 @@ void EddWrapperXP_GetParameterMemberNameByParamIdEx(void *self, ProtoArg *reques
     EddWrapperXProto__GetParameterMemberNameByParamIdExRequest *req = REQ(get_parameter_member_name_by_param_id_ex_request, request);
     BAD_REQUEST(req, err, pErCode);
     BlockParam *bp = block_param(e, req->blockinstance, req->paramid);
-    if (bp) {
+    /* a variable outside any block (block instance 0) is its own member: its symbol */
+    Item *var = !bp && !req->blockinstance ? desc_by_id(e->desc, req->paramid) : NULL;
+    if (var && var->itemType != IT_VARIABLE) var = NULL;
+    if (bp || var) {
         EddWrapperXProto__GetParameterMemberNameByParamIdExResponse m = EDD_WRAPPER_XPROTO__GET_PARAMETER_MEMBER_NAME_BY_PARAM_ID_EX_RESPONSE__INIT;
-        m.membername = bp->member;
+        m.membername = bp ? bp->member : var->symbol;
         pack_to(response, &m.base);
     }
-    set_err(err, pErCode, bp ? ER_OK : ER_ITEM_NOT_FOUND);
+    set_err(err, pErCode, bp || var ? ER_OK : ER_ITEM_NOT_FOUND);
     FREE(get_parameter_member_name_by_param_id_ex_request, req);
 }
 

@@ -170,7 +170,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.VariableSize, AttributeNameEnum.VariableSize },
             {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale },
             {WrapperAttributeEnum.Definition, AttributeNameEnum.Definition },
-            {WrapperAttributeEnum.Style, AttributeNameEnum.MenuStyle }
+            {WrapperAttributeEnum.Style, AttributeNameEnum.MenuStyle },
+            {WrapperAttributeEnum.DefaultValue, AttributeNameEnum.DefaultValue }
         };
 
         /// <summary>
@@ -234,7 +235,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.VariableSize, WrapperAttributeEnum.VariableSize },
             {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale },
             {AttributeNameEnum.Definition, WrapperAttributeEnum.Definition },
-            {AttributeNameEnum.MenuStyle, WrapperAttributeEnum.Style }
+            {AttributeNameEnum.MenuStyle, WrapperAttributeEnum.Style },
+            {AttributeNameEnum.DefaultValue, WrapperAttributeEnum.DefaultValue }
         };
 
         /// <summary>
