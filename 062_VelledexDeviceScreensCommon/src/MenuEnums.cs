@@ -33,7 +33,6 @@ namespace Velledex.DeviceScreens.Common
         BusyOverlayView,
         ClientMessenger,
         CompareControl,
-        CurrentSelectionSendMessenger,
         Device,
         DeviceItemsContainerViewModel,
         DeviceMessenger,
@@ -56,6 +55,8 @@ namespace Velledex.DeviceScreens.Common
         UINotification,
         UserNotification,
         UtilityMenu,
+        // The navigation items send their selection to the shell.
+        CurrentSelectionSendMessenger = DeviceScreenMainViewModel,
     }
 
     /// <summary>

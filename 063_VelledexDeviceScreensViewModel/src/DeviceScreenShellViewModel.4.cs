@@ -54,6 +54,7 @@ namespace Velledex.DeviceScreens.ViewModel
                     // Only scans whose layout root is Overview, Diagnostics or Maintenance check
                     // connectivity; any other layout skips the check and goes straight to the view
                     // switch.
+                    case MessageType.CurrentSelected:
                     case MessageType.ProcessScanStarted:
                         IUidRendererLayout layout = message as IUidRendererLayout;
                         bool success = false;

@@ -39,7 +39,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 throw new ArgumentNullException("deviceInformation");
             }
 
-            if (this.mUiMode != DeviceScreenMode.Standalone)
+            if (this.HostingMode != DeviceScreenMode.Standalone)
             {
                 throw new InvalidOperationException("For Standalone hosting mode only.");
             }

@@ -56,7 +56,7 @@ namespace Velledex.DeviceScreens.ViewModel
 
                 // Edit mode takes its own path: the error handler is disposed and resource release
                 // is queued as background work.
-                if (this.mUiMode == DeviceScreenMode.Edit)
+                if (this.HostingMode == DeviceScreenMode.Edit)
                 {
                     if (this.ErrorHandler != null)
                     {

@@ -61,6 +61,10 @@ namespace Velledex.DeviceScreens.ViewModel
         bool hasInitializationFailed;
         string viewError;
         readonly DeviceScreenMode mUiMode;
+        /// <summary>
+        /// The hosting mode of the screen that shows this shell (set by the screen).
+        /// </summary>
+        public DeviceScreenMode HostingMode { get; set; }
         string hostName;
         DeviceScreenStatus mCurrentStatus;
         IDeviceModelProvider deviceModelProvider;

@@ -136,7 +136,8 @@ namespace Velledex.DeviceScreens
                                                                        ScanDeviceProgressTracker,
                                                                        DeviceScreenEventAggregator)
                 {
-                    DeviceScreenViewModel = _deviceScreenViewModelFactory.CreateEmptyDeviceScreenViewModel(ErrorHandler)
+                    DeviceScreenViewModel = _deviceScreenViewModelFactory.CreateEmptyDeviceScreenViewModel(ErrorHandler),
+                    HostingMode = _deviceScreenMode
                 };
                 //Create the Main Window View
                 CurrentMainView = new DeviceScreenMainWindow(CurrentMainViewModel);

@@ -90,7 +90,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         #endregion private readonly properties
 
         /// <summary>
-        /// The deviceScreenDeviceNodeSelectionViewModel is set when the UI binding occurs
+        /// The deviceScreenDeviceNodeSelectionViewModel, made once the screen's handlers have loaded
         /// </summary>
         public IDeviceNodeSelectionViewModel DeviceScreenDeviceNodeSelectionViewModel
         {
@@ -336,10 +336,16 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
             sw.Reset();
             sw.Start();
-            // The menus and handlers are loaded before the selection view model is read. The
-            // selection view model is set by UI binding, so it may still be null at this point; in
-            // that case the node data and network information steps are skipped.
+            // The menus and handlers are loaded before the selection view model is made. When they
+            // fail it stays null, and the node data, network information and navigation steps are
+            // skipped.
             loadMenuStatus = await this.LoadMenuNavigationAndView(deviceScreenType);
+            if (loadMenuStatus.IsSuccessful)
+            {
+                this.InitializeComponents();
+                this.DeviceScreenDeviceNodeSelectionViewModel = this.NodeSelectionViewModelFactory.CreateDeviceSelectionViewModel(
+                    this.DeviceScreenDeviceNodeModelHandler, deviceScreenType, this, this.NodeModelHandlerFactory, this);
+            }
 
             if (this.CurrentNodeInformation != null && this.DeviceScreenDeviceNodeSelectionViewModel != null)
             {
@@ -356,12 +362,37 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 }
 
                 await this.HandleDeviceScreenNetworkInformationRetrivalAsync();
+                await this.CreateNavigationControlViewModelAsync();
             }
 
             sw.Stop();
             System.Diagnostics.Trace.WriteLine(string.Format("!!LT-MSG-TIME-DSCREATE-LoadMenuNavigationAndView:{0}ms", sw.ElapsedMilliseconds));
 
             return loadMenuStatus;
+        }
+
+        /// <summary>
+        /// Builds the navigation control of the selected node with the menu builder and loads each root menu's tree for that node.
+        /// </summary>
+        private async Task CreateNavigationControlViewModelAsync()
+        {
+            INodeInformation selectedNode = this.DeviceScreenDeviceNodeSelectionViewModel.SelectedDeviceModel;
+            INavigationControlMenuBuilder navigationMenuBuilder = this.NavigationControlMenuBuilderFactory.GetBuilder(this.DeviceModelProvider,
+                new List<INodeInformation> { selectedNode }, this.SaveCancelServices, this.DisplayAreaViewModelFactory,
+                this.DeviceScreenDeviceNodeSelectionViewModel.GetCurrentNodeInformation(), this.DeviceScreenDeviceNodeModelHandler as IEditableNodeModelHandler);
+            this.NavigationControlViewModel = this.NavigationControlViewModelFactory.CreateNavigationControlViewModel(this.SaveCancelServices, this, navigationMenuBuilder);
+            this.NavigationControlViewModel.NodeModelHandlerFactory = this.NodeModelHandlerFactory;
+            await ((INavigationItemViewModelInitializer)this.NavigationControlViewModel).InitializeItemsAsync();
+            foreach (IRootNavigationItemViewModel root in this.NavigationControlViewModel.RootMenus.Values)
+            {
+                await root.LoadTreeChildren(new SelectedNodeInformation
+                {
+                    SelectedNode = selectedNode,
+                    DeviceNodeModelHandler = this.DeviceScreenDeviceNodeModelHandler,
+                    Device = this.CurrentNodeInformation,
+                    NavigationItemPath = root.NavigationItemPath
+                });
+            }
         }
 
         /// <summary>

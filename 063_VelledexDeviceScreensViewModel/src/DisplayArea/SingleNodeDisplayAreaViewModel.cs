@@ -6,6 +6,7 @@ using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.DeviceScreens.Common.Interfaces;
 using Velledex.DeviceScreens.Common.LanguageResource;
 using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceScreens.ViewModel.ContentViewModel;
 using Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 
@@ -122,9 +123,9 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
             Guid orphanId = rendererLayout.NavigationMenuGuid;
             IUidScreenContentViewModel orphanView = null;
 
-            object userState = this.DefaultScreenView;
+            object userState = rendererLayout;
 
-            // A view is looked up only when the default view is a NavigationItemViewModel;
+            // A view is looked up only when the selected layout is a NavigationItemViewModel;
             // otherwise it stays null.
             switch (userState)
             {
@@ -165,9 +166,20 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
             else
             {
                 // The view found by menu GUID is assigned only after the node has passed the null
-                // and renderability checks.
+                // and renderability checks; a node shown for the first time gets its content view,
+                // which bootstraps the renderer on the node.
+                if (orphanView == null)
+                {
+                    orphanView = new UidBaseScreenContentViewModel(uidNode, rendererLayout.GetMenuLayoutFormat(), RendererBootstrapper, Logger, ErrorHandler,
+                        Messenger, SaveCancelServices, NodeModelHandler, RendererBehavior, false, null);
+                    this.UidRendererViewModelCollection[orphanId] = orphanView;
+                }
+                else
+                {
+                    orphanView.Refresh();
+                }
+
                 await AssignDeviceRenderer(orphanView).ConfigureAwait(false);
-                await RefreshRendererAsync(rendererLayout).ConfigureAwait(false);
             }
         }
 

@@ -298,6 +298,13 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
 
             mCreateFactory.Add(DeviceMenu.ResourceExplorer, CreateClassicDisplayArea);
 
+            // The device's top-level menus the navigation builders make show their UIDs in the classic panel too.
+            mCreateFactory.Add(DeviceMenu.ProcessVariables, CreateClassicDisplayArea);
+            mCreateFactory.Add(DeviceMenu.Configure, CreateClassicDisplayArea);
+            mCreateFactory.Add(DeviceMenu.ConfigureOffline, CreateClassicDisplayArea);
+            mCreateFactory.Add(DeviceMenu.DeviceDiagnostics, CreateClassicDisplayArea);
+            mCreateFactory.Add(DeviceMenu.Maintenance, CreateClassicDisplayArea);
+
             // Bulk editing of several devices needs its own panel type, but it takes the same
             // three inputs as the classic one. That is why it fits the shared delegate signature.
             mCreateFactory.Add(DeviceMenu.BulkEdit, CreateBulkEditDisplayArea);

@@ -579,6 +579,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
         private void InitializeDefaultDeviceSelectionLabels()
         {
+            _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Online, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.BulkEdit, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Compare, DeviceScreenResource.CurrentTime);
             _deviceDefaultSelectionItemLabels.Add(DeviceScreenType.Configure, DeviceScreenResource.CurrentTime);

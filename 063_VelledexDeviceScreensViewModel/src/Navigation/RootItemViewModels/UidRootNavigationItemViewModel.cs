@@ -203,7 +203,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         {
             if (this.IsSelected && this.CanBeSelected && this.Messenger != null)
             {
-                await this.Messenger.Send(MessengerName.Renderer, MessageType.RefreshRenderer, this);
+                await base.SendRefreshRendererAsync().ConfigureAwait(false);
                 this.eventAggregator?.GetEvent<NavigationSelectionChangedEvent>().Publish(this.RootMenuType);
             }
         }
@@ -286,6 +286,11 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 }
 
                 this.SetChildren(items);
+                foreach (INavigationItemViewModel child in items.ToList())
+                {
+                    await ((INavigationItemViewModelInitializer)child).InitializeItemsAsync().ConfigureAwait(false);
+                }
+
                 if (items.Count == 0 && !this.CanBeSelected)
                 {
                     this.ProcessSelectionWithoutChildren();
