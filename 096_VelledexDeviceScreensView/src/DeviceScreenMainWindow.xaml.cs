@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
 using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels;
 
 namespace Velledex.DeviceScreens.View
 {
@@ -192,6 +193,14 @@ namespace Velledex.DeviceScreens.View
       {
         shellViewModel.Dispose();
       }
+    }
+
+    /// <summary>
+    /// A menu selected in a navigation tree sends its selection to the screen (its refresh command).
+    /// </summary>
+    private void NavigationTree_OnSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+    {
+      (e.NewValue as NavigationItemViewModel)?.RefreshRendererCommand.Execute(null);
     }
 
     /// <summary>
