@@ -1,4 +1,5 @@
 using System.Windows;
+using Velledex.DeviceScreens.ViewModel;
 
 namespace Velledex.DeviceScreens.View
 {
@@ -10,6 +11,14 @@ namespace Velledex.DeviceScreens.View
         /// <summary>Initializes the pop-up.</summary>
         public PopUpDialog()
         {
+            // The view model, set as DataContext, closes the window when a button has recorded its answer.
+            this.DataContextChanged += (sender, e) =>
+            {
+                if (e.NewValue is PopUpWindowViewModel popUp)
+                {
+                    popUp.CloseAction = this.Close;
+                }
+            };
             this.InitializeComponent();
         }
     }

@@ -1,4 +1,5 @@
 using System.Windows;
+using Velledex.DeviceScreens.ViewModel;
 
 namespace Velledex.DeviceScreens.View
 {
@@ -11,6 +12,8 @@ namespace Velledex.DeviceScreens.View
         public SaveConfirmationPopUpWindows(object saveConfirmationPopUpWindowViewModel)
         {
             this.DataContext = saveConfirmationPopUpWindowViewModel;
+            // Its buttons record the answer and close the window.
+            ((PopUpWindowViewModel)saveConfirmationPopUpWindowViewModel).CloseAction = this.Close;
             this.InitializeComponent();
         }
     }

@@ -1,4 +1,5 @@
 using System.Windows;
+using Velledex.DeviceScreens.ViewModel;
 
 namespace Velledex.DeviceScreens.View
 {
@@ -11,6 +12,8 @@ namespace Velledex.DeviceScreens.View
         public WindowMessageBoxView(object popUpWindowViewModel)
         {
             this.DataContext = popUpWindowViewModel;
+            // Its buttons record the answer and close the window.
+            ((PopUpWindowViewModel)popUpWindowViewModel).CloseAction = this.Close;
             this.InitializeComponent();
         }
     }

@@ -8,6 +8,7 @@ using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ValueData;
 using Velledex.DeviceModel.Core;
 using Velledex.DeviceModel.Core.DeviceModelServices;
 using Velledex.DeviceModel.Core.NavigationControlMenuBuilders;
@@ -45,12 +46,35 @@ namespace DeviceScreensViewModel.Tests
     /// </summary>
     public sealed class OpenedDeviceScreen : StartedDeviceStack
     {
+        /// <summary>
+        /// In DeviceScreen's (132, WPF) place on the messenger: its EnableSaveAndCancel entry for a standalone screen, which
+        /// has the shell enable or disable Save and Cancel.
+        /// </summary>
+        private sealed class ScreenHost : IMessengerMember
+        {
+            public IDeviceScreenMainWindowCallback MainWindow { get; set; }
+
+            public MessengerName MemberName => MessengerName.DeviceScreenHost;
+
+            public IDeviceMessenger Messenger { get; set; }
+
+            public void Receive(MessageType type, object message)
+            {
+                if (type == MessageType.EnableSaveAndCancel)
+                {
+                    MainWindow.ActivateActionButtons((bool)message);
+                }
+            }
+        }
+
         public OpenedDeviceScreen()
             : base("DeviceScreensViewModel.Tests")
         {
             var logger = Stack.Logger;
             var events = new EventAggregator();
             var messenger = new DeviceMessenger();
+            var host = new ScreenHost();
+            messenger.Register(host);
             var errorHandler = new DeviceScreenErrorHandler(logger, messenger);
             var access = new DeviceScreenAccessServices(new DeviceAccessServices(), errorHandler);
             var typeInfo = new DeviceTypeInfoProvider();
@@ -87,6 +111,7 @@ namespace DeviceScreensViewModel.Tests
             {
                 DeviceScreenViewModel = new EmptyDeviceScreenViewModel(logger, errorHandler)
             };
+            host.MainWindow = Shell;
             // As 132's DeviceScreenViewModelFactory.CreateDeviceScreenViewModel makes it, but without an electronic signature
             // service: its contract names a WPF Window, which Mono cannot load (only a save asks it).
             Screen = new SingleNodeDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context, access, Shell,
@@ -152,6 +177,55 @@ namespace DeviceScreensViewModel.Tests
             var view = _screen.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
             Assert.True(await Eventually(() => view.GetParameter("tag").Data.GetValue(0).Status.IsSuccessful && tag.Value.Data != null), "the tag got no value");
             Assert.Equal("PT-301", ((string)tag.Value.Data).TrimEnd());
+        }
+
+        [Fact]
+        public async Task AnEditOfTheTag_EntersEditMode_EnablesSaveAndCancel_AndTheWindowsCancelRevertsIt()
+        {
+            var tag = (await SelectTheConfigureMenuAsync()).ItemList.OfType<ParameterViewModel>().Single(p => p.Label == "Tag");
+            var handler = _screen.Screen.GetDeviceNodeModelHandler();
+            var services = _screen.Screen.SaveCancelServices;
+            Assert.True(await Eventually(() => tag.Value.Data != null), "the tag got no value");
+            string before = ReadTag(handler.DeviceView);
+
+            // the user's edit in the tag's editor; the device's modified-variable list reports it
+            await tag.InvokeActionsAndWriteAsync("PT-388");
+
+            Assert.True(await Eventually(() => services.IsEditInProgress && _screen.Shell.EnableSaveButton && _screen.Shell.EnableCancelButton), "the edit did not reach Save and Cancel");
+            Assert.True(handler.IsInEditState());
+            Assert.Equal("PT-388", ReadTag(handler.DeviceView));
+
+            // the window's Cancel button
+            _screen.Shell.CancelCommand.Execute(null);
+
+            Assert.True(await Eventually(() => !services.IsEditInProgress && !_screen.Shell.EnableSaveButton && !_screen.Shell.EnableCancelButton), "the cancel did not end the edit");
+            Assert.False(handler.IsInEditState());
+            // the edit is dropped, not only hidden: the edited view reads the device's value again
+            Assert.Equal(before, ReadTag(handler.DeviceView));
+        }
+
+        /// <summary>Selects the Configure window as the navigation view does and waits for its renderer and the range group's items.</summary>
+        private async Task<TopLevelMenuViewModel> SelectTheConfigureMenuAsync()
+        {
+            var configure = _screen.Screen.NavigationControlViewModel.RootMenus[DeviceMenu.Configure];
+            var window = (NavigationItemViewModel)configure.Children.Single();
+
+            // as the navigation view selects an item: it is selected, then its refresh command sends the selection
+            window.IsSelected = true;
+            window.RefreshRendererCommand.Execute(null);
+
+            var area = (DisplayAreaViewModel)configure.DisplayAreaViewModel;
+            Assert.True(await Eventually(() => area.DeviceScreenUidRendererViewModel?.UidRendererViewModel is TopLevelMenuViewModel), "the menu got no renderer");
+            var renderer = (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
+            Assert.True(await Eventually(() => renderer.ItemList?.OfType<GroupContainerViewModel>().SingleOrDefault()?.ItemList?.Count == 6), "the range menu got no items");
+            return renderer;
+        }
+
+        private static string ReadTag(IView view)
+        {
+            var read = view.GetParameter("tag").Data.GetValue(0);
+            Assert.True(read.Status.IsSuccessful);
+            return ((string)Assert.IsType<Value>(read.Data).Data).TrimEnd();
         }
 
         private static async Task<bool> Eventually(Func<bool> condition)

@@ -58,7 +58,7 @@ namespace DeviceScreensViewModel.Tests
             var screen = new Screen(logger, errorHandler) { Messenger = messenger };
             var services = new SaveCancelServices(logger, errorHandler, messenger, screen, screen, null);
             screen.Use(services);
-            messenger.Send(MessengerName.SaveCancelService, MessageType.ChangeStatus, editInProgress).Wait();
+            screen.Notify(editInProgress);
 
             screen.NotifySelectionChangedAsync().Wait();
 

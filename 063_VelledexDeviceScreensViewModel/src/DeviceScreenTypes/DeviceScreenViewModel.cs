@@ -386,10 +386,10 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         {
         }
 
-        /// <summary>Enables the save and cancel buttons while an edit is in progress.</summary>
+        /// <summary>Tells the save/cancel services whether an edit is in progress (the node's modified-variable list changed).</summary>
         public void Notify(bool isInEditState)
         {
-            this.UpdateSaveAndCancelButton(isInEditState);
+            this.Messenger?.Send(MessengerName.SaveCancelService, MessageType.RaiseEditInProgress, isInEditState);
         }
 
         /// <summary>Sets the process status of the screen.</summary>
@@ -404,10 +404,10 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             this.DeviceScreenMainWindowCallback?.DeviceStatusUpdate(status);
         }
 
-        /// <summary>Enables or disables the main window's save and cancel buttons.</summary>
+        /// <summary>Has the screen's host enable or disable the save and cancel buttons.</summary>
         public void UpdateSaveAndCancelButton(bool isEditInProgress)
         {
-            this.DeviceScreenMainWindowCallback?.ActivateActionButtons(isEditInProgress);
+            this.Messenger?.Send(MessengerName.DeviceScreenHost, MessageType.EnableSaveAndCancel, isEditInProgress);
         }
 
         /// <summary>Sets the message shown while the screen is busy.</summary>

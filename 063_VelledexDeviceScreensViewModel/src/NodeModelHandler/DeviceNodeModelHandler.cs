@@ -21,8 +21,9 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 
     /// <summary>
     /// Handles the models of a device node (online, offline, template, conventional ...): locks the
-    /// device, makes its view (the edit view while editing), enters and leaves edit mode through the
-    /// device model administrator and follows the modified-variable list.
+    /// device, makes its view (the edit view while the device is locked for edit, so that the screen's
+    /// edits are written there), enters edit mode when an edit starts and leaves it through the device
+    /// model administrator, and follows the modified-variable list.
     /// </summary>
     public class DeviceNodeModelHandler : EditableNodeModelHandler, IDeviceNodeModelHandler
     {
@@ -70,7 +71,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                 }
 
                 this.EditModeState = EditModeState.None;
-                this.DeviceView = this.NodeModelFactory.CreateDeviceViewModel(this.EditModeState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
+                this.DeviceView = this.CreateDeviceView();
                 this.DeviceIcon = await this.DeviceModelAdministrator.GetDeviceIconAsync(this.DeviceView).ConfigureAwait(false);
                 await this.DeviceModelAdministrator.SubscribeToModifiedVariableListAsync(this.DeviceView, this).ConfigureAwait(false);
 
@@ -105,7 +106,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                 else
                 {
                     this.NodeDetails = nodeDetails;
-                    this.DeviceView = this.NodeModelFactory.CreateDeviceViewModel(this.EditModeState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
+                    this.DeviceView = this.CreateDeviceView();
                 }
             }
 
@@ -116,8 +117,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         }
 
         /// <summary>
-        /// Enters edit mode on the device (also when this user is in edit mode already) and makes
-        /// the edit view.
+        /// Enters edit mode on the device (also when this user is in edit mode already).
         /// </summary>
         public override async Task<Status> EnterEditModeAsync()
         {
@@ -130,24 +130,27 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
             if (status != null && (status.IsSuccessful || this.IsNodeAlreadyInEditModeBySameUser(status.InnerStatuses.ToList())))
             {
                 this.EditModeState = EditModeState.Editing;
-                this.DeviceView = this.NodeModelFactory.CreateDeviceViewModel(this.EditModeState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
             }
 
             return status;
         }
 
         /// <summary>
-        /// Leaves edit mode writing the edits (commit) with the given reason, and makes the read view again.
+        /// Leaves edit mode writing the edits (commit) with the given reason; a commit the device
+        /// refuses keeps the edit mode, so that the edits can be corrected or cancelled.
         /// </summary>
         public override async Task<List<ExitEditModeResultWrapper>> SaveChangesAsync(string serviceReason)
         {
             ExitEditModeResult result = await this.DeviceModelAdministrator.ExitEditMode(this.AccessControl, serviceReason).ConfigureAwait(false);
-            this.LeaveEditMode();
+            if (result?.Status != null && result.Status.IsSuccessful)
+            {
+                this.LeaveEditMode();
+            }
             return new List<ExitEditModeResultWrapper> { new ExitEditModeResultWrapper(this.NodeDetails, result, this.Logger) };
         }
 
         /// <summary>
-        /// Leaves edit mode dropping the edits, and makes the read view again.
+        /// Leaves edit mode dropping the edits.
         /// </summary>
         public override async Task<Status> CancelChangesAsync()
         {
@@ -208,11 +211,32 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
             }
         }
 
+        /// <summary>
+        /// An edit reported by the modified-variable list starts the edit mode the save commits.
+        /// </summary>
+        public override void Notify(bool isEditInProgress)
+        {
+            if (isEditInProgress)
+            {
+                this.EnterEditModeAsync().GetAwaiter().GetResult();
+            }
+
+            base.Notify(isEditInProgress);
+        }
+
         private void LeaveEditMode()
         {
             this.EditModeState = EditModeState.None;
             this.ResetEditInProgressFlag();
-            this.DeviceView = this.NodeModelFactory.CreateDeviceViewModel(this.EditModeState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
+        }
+
+        /// <summary>
+        /// Makes the node's view: the edit view while the device is locked for edit, else the read view.
+        /// </summary>
+        private IView CreateDeviceView()
+        {
+            EditModeState viewState = this.LockState == DeviceLockState.LockedAndReadyForEdit ? EditModeState.Editing : EditModeState.None;
+            return this.NodeModelFactory.CreateDeviceViewModel(viewState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
         }
     }
 }

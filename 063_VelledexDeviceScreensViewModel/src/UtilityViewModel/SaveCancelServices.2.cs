@@ -67,7 +67,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = saveCancelData.SubWindowContent
                 };
-                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, popUpMessage);
 
                 // The pop-up is shown for every failure, but the error handler only gets a record
                 // when an exception object is attached.
@@ -119,7 +119,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = null
                 };
-                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -188,7 +188,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                         DeviceScreenViewModel = saveCancelData.SubWindowContent
                     };
                 }
-                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -223,7 +223,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     Severity = PopoUpMessageSeverity.Info,
                     DeviceScreenViewModel = null
                 };
-                Messenger.Send(MessengerName.DeviceScreenMainViewModel, MessageType.PopUpMessage, popUpMessage);
+                Messenger.Send(MessengerName.DeviceScreenHost, MessageType.PopUpMessage, popUpMessage);
 
                 if (saveCancelData.Exception != null)
                 {
@@ -258,8 +258,8 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
         #region Implementation of IObserver
 
         /// <summary>
-        /// Entry point for messenger traffic. Only ChangeStatus and SaveCancelInvocation are acted
-        /// on. All other message types are logged and ignored.
+        /// Entry point for messenger traffic. Only RaiseEditInProgress and SaveCancelInvocation are
+        /// acted on. All other message types are logged and ignored.
         /// </summary>
         public void Receive(MessageType type, object message)
         {
@@ -267,7 +267,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             switch (type)
             {
-                case MessageType.ChangeStatus:
+                case MessageType.RaiseEditInProgress:
                     // Payloads that are not a boxed bool are ignored, so null or other types leave
                     // the edit state unchanged.
                     if (!(message is bool))
@@ -306,7 +306,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             {
                 this.registeredOperations.Clear();
 
-                // The handler unregisters from the messenger so it no longer receives ChangeStatus
+                // The handler unregisters from the messenger so it no longer receives RaiseEditInProgress
                 // or SaveCancelInvocation messages after disposal.
                 if (this.Messenger != null)
                 {
