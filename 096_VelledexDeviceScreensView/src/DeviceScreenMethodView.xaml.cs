@@ -3,7 +3,8 @@ using System.Windows;
 namespace Velledex.DeviceScreens.View
 {
     /// <summary>
-    /// Window of a device method (user action); its action view model is set as DataContext.
+    /// Window of a device method (user action); its content view model is set as DataContext, and the window shows
+    /// the content's action.
     /// </summary>
     public partial class DeviceScreenMethodView : Window
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 using DeviceHost;
@@ -7,13 +8,18 @@ using HostRigs;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
+using Velledex.CCS.Common.Actions;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ValueData;
+using Velledex.CCS.Common.Status;
 using Velledex.DeviceModel.Core;
 using Velledex.DeviceModel.Core.DeviceModelServices;
 using Velledex.DeviceModel.Core.NavigationControlMenuBuilders;
 using Velledex.DeviceScreens.Common;
 using Velledex.DeviceScreens.Common.Events;
 using Velledex.DeviceScreens.Common.Interfaces;
+using Velledex.DeviceScreens.Common.Messages;
+using Velledex.DeviceScreens.Common.ScanDevice;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel;
 using Velledex.DeviceScreens.ViewModel.DeviceScreenTypes;
@@ -26,6 +32,9 @@ using Velledex.DeviceScreens.ViewModel.NodeInformation;
 using Velledex.DeviceScreens.ViewModel.NodeModelHandler;
 using Velledex.DeviceScreens.ViewModel.NodeSelection;
 using Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels;
+using Velledex.DeviceUI.Actions.Bootstrapping;
+using Velledex.DeviceUI.Actions.Implementation.ViewModels;
+using Velledex.DeviceUI.Actions.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers;
@@ -49,14 +58,14 @@ namespace DeviceScreensViewModel.Tests
             : base("DeviceScreensViewModel.Tests")
         {
             var logger = Stack.Logger;
-            var events = new EventAggregator();
-            var messenger = new DeviceMessenger();
-            var errorHandler = new DeviceScreenErrorHandler(logger, messenger);
+            var events = Events = new EventAggregator();
+            var messenger = Messenger = new DeviceMessenger();
+            var errorHandler = ErrorHandler = new DeviceScreenErrorHandler(logger, messenger);
             var access = new DeviceScreenAccessServices(new DeviceAccessServices(), errorHandler);
             var typeInfo = new DeviceTypeInfoProvider();
             var connection = new DeviceConnectionStatus(Settings.Devices.Select(d => d.Id));
             var models = Stack.Client.ModelFactory;
-            var context = new ModelContext();
+            var context = Context = new ModelContext();
             var items = new UidItemListProvider(logger);
             var itemFactory = new UidNavigationItemViewModelFactory(items, logger, events);
             var listBuilder = new NavigationMenuItemListBuilder(items, itemFactory, logger);
@@ -79,7 +88,7 @@ namespace DeviceScreensViewModel.Tests
                     administrator, connection, events));
             }
             var information = new DeviceScreenInformation { DeviceScreenType = DeviceScreenType.Online, DeviceProtocol = Protocol.Hart };
-            var node = new NodeDetails { NodeSystemId = new SystemId("PT-301"), NodeViewDataSource = ViewDataSource.Online, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
+            var node = Node = new NodeDetails { NodeSystemId = new SystemId("PT-301"), NodeViewDataSource = ViewDataSource.Online, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
             var provider = new DeviceModelProvider(information, logger);
             // The toolbar's view model is a test double: 063's loads WPF images.
             var toolbar = Mock.Of<IDeviceScreenToolBarViewModel>();
@@ -99,6 +108,16 @@ namespace DeviceScreensViewModel.Tests
         }
 
         public DeviceScreenShellViewModel Shell { get; }
+
+        public EventAggregator Events { get; }
+
+        public DeviceMessenger Messenger { get; }
+
+        public DeviceScreenErrorHandler ErrorHandler { get; }
+
+        public ModelContext Context { get; }
+
+        public NodeDetails Node { get; }
 
         public SingleNodeDeviceScreenViewModel Screen { get; }
 
@@ -128,8 +147,8 @@ namespace DeviceScreensViewModel.Tests
             Assert.All(roots, r => Assert.Equal(r.Label, Assert.Single(r.Children).Label));
         }
 
-        [Fact]
-        public async Task SelectingTheConfigureMenu_ShowsItsRendererWithTheRangeGroupsParametersAndTheDevicesValues()
+        /// <summary>Selects the Configure window in the tree, as the navigation view does, and gives the renderer its display area shows.</summary>
+        private async Task<TopLevelMenuViewModel> ShowConfigure()
         {
             var configure = _screen.Screen.NavigationControlViewModel.RootMenus[DeviceMenu.Configure];
             var window = (NavigationItemViewModel)configure.Children.Single();
@@ -140,7 +159,13 @@ namespace DeviceScreensViewModel.Tests
 
             var area = (DisplayAreaViewModel)configure.DisplayAreaViewModel;
             Assert.True(await Eventually(() => area.DeviceScreenUidRendererViewModel?.UidRendererViewModel is TopLevelMenuViewModel), "the menu got no renderer");
-            var renderer = (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
+            return (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
+        }
+
+        [Fact]
+        public async Task SelectingTheConfigureMenu_ShowsItsRendererWithTheRangeGroupsParametersAndTheDevicesValues()
+        {
+            var renderer = await ShowConfigure();
             Assert.True(await Eventually(() => renderer.ItemList?.OfType<GroupContainerViewModel>().SingleOrDefault()?.ItemList?.Count == 6), "the range menu got no items");
             var range = renderer.ItemList.OfType<GroupContainerViewModel>().Single();
             Assert.Equal("Range", range.Label);
@@ -152,6 +177,84 @@ namespace DeviceScreensViewModel.Tests
             var view = _screen.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
             Assert.True(await Eventually(() => view.GetParameter("tag").Data.GetValue(0).Status.IsSuccessful && tag.Value.Data != null), "the tag got no value");
             Assert.Equal("PT-301", ((string)tag.Value.Data).TrimEnd());
+        }
+
+        /// <summary>132's DeviceScreen as the screen's host member: takes the messages sent to it.</summary>
+        private sealed class ScreenHost : IMessengerMember
+        {
+            public BlockingCollection<Tuple<MessageType, object>> Messages { get; } = new BlockingCollection<Tuple<MessageType, object>>();
+
+            public MessengerName MemberName => MessengerName.DeviceScreenHost;
+
+            public IDeviceMessenger Messenger { get; set; }
+
+            public void Receive(MessageType type, object message) => Messages.Add(Tuple.Create(type, message));
+        }
+
+        [Fact]
+        public async Task TheConfigureMenusMethod_RunsInItsActionDialogAsTheScreenLaunchesIt_AndWritesTheTypedMessage()
+        {
+            var renderer = await ShowConfigure();
+            var host = new ScreenHost();
+            _screen.Messenger.Register(host);
+            Assert.True(await Eventually(() => renderer.ItemList?.OfType<ActionViewModel>().Any() == true), "the menu has no method");
+            var method = renderer.ItemList.OfType<ActionViewModel>().Single();
+            Assert.Equal("Write message", method.Label.Data);
+
+            // the method's button sends OpenUserAction to the screen's host
+            method.LaunchCommand.Execute(null);
+            Assert.True(host.Messages.TryTake(out var sent, TimeSpan.FromSeconds(30)), "the method was not launched");
+            Assert.Equal(MessageType.OpenUserAction, sent.Item1);
+            var launch = Assert.IsType<UidActionMessage>(sent.Item2);
+
+            // what ScreenLauncher.HandleUserActionLaunch and ShowUserAction do, without the window: the user action
+            // bootstrapper (122) bootstraps the method's dialog from the content's action host services, the close callback
+            // is registered, then the action is invoked. The content view model (063's UidUserActionScreenContentViewModel)
+            // holds the window icon, a WPF type Mono cannot load, so its host services are made here as its base class
+            // makes them: 062's ActionHostServices over the message's renderer and that renderer's parameter factory.
+            var logger = _screen.Stack.Logger;
+            var specifier = launch.ClientInvokeActionSpecifier;
+            var content = Mock.Of<IUidContentViewModel>();
+            var screenServices = new Velledex.DeviceScreens.Common.HostServices.ActionHostServices(logger, _screen.ErrorHandler, _screen.Messenger,
+                launch.RendererBootstrapper, specifier.RendererBehavior, content, content);
+            var services = new ActionHostServices(specifier.Label, logger, specifier.Actions, launch.RendererBootstrapper,
+                launch.RendererBootstrapper.GetParameterViewModelFactory(screenServices), screenServices, specifier.RendererBehavior, false);
+            var tracker = new ScanDeviceProgressTracker(_screen.Stack.Client.ModelFactory, _screen.Context, logger, _screen.Events);
+            tracker.Track(_screen.Node);
+            var dialog = Assert.IsType<UserActionViewModel>(new UserActionBootstrapper(logger, tracker, _screen.Events).Bootstrap(services));
+            var closed = new TaskCompletionSource<ActionStateEnum>();
+            dialog.RegisterCloseNotificationCallback((state, _) => closed.TrySetResult(state), null);
+            dialog.InvokeActionCommand.Execute(null);
+            launch.AsyncResult.SetAsCompleted(new Status(null, StatusType.OK, true), null, false);
+
+            // the acknowledgement step: its prompt holds the device's message
+            var view = _screen.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
+            Assert.True(await Eventually(() => dialog.Prompt?.StartsWith("The device's message is: ") == true), "no acknowledgement: " + dialog.Prompt);
+            var read = view.GetParameter("message").Data.GetValue(0);
+            var device = ((string)((Value)read.Data).Data).TrimEnd();
+            Assert.StartsWith("The device's message is: " + device, dialog.Prompt);
+            Assert.Null(dialog.ResponseObject);
+            dialog.InvokeActionCommand.Execute(null);
+
+            // the input step: the method's message as the renderer's parameter view model, holding the device's value
+            Assert.True(await Eventually(() => dialog.Prompt == "Enter the new message" && dialog.ResponseObject != null), "no input: " + dialog.Prompt);
+            var message = Assert.IsAssignableFrom<ParameterViewModel>(dialog.ResponseObject);
+            Assert.True(await Eventually(() => message.Value?.Data != null), "the input has no value");
+            Assert.Equal(device, ((string)message.Value.Data).TrimEnd());
+            Assert.False(message.IsReadOnly);
+
+            // typed in the edit box (its binding sets the value's data) and written when the editor loses the focus (140's
+            // ActionView runs the parameter's SaveCommand); Next sends it to the device and the method ends; the user's last
+            // click closes the dialog (132's close callback closes the window)
+            ((ValueAttributeViewModel)message.Value).Data = "TYPED IN THE DIALOG";
+            message.SaveCommand.Execute(null);
+            dialog.InvokeActionCommand.Execute(null);
+            Assert.True(await Eventually(() => dialog.State == ActionStateEnum.Completed), "the method did not complete: " + dialog.State);
+            Assert.Null(dialog.ResponseObject);
+            dialog.InvokeActionCommand.Execute(null);
+            Assert.True(closed.Task.Wait(TimeSpan.FromSeconds(30)), "the dialog did not close");
+            Assert.Equal(ActionStateEnum.Completed, closed.Task.Result);
+            Assert.Equal("TYPED IN THE DIALOG", ((string)((Value)view.GetParameter("message").Data.GetValue(0).Data).Data).TrimEnd());
         }
 
         private static async Task<bool> Eventually(Func<bool> condition)
