@@ -29,6 +29,8 @@ using Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels;
 using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers;
+using Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.Utilities.Common;
 using Xunit;
 
@@ -147,11 +149,14 @@ namespace DeviceScreensViewModel.Tests
             Assert.Equal(new[] { "PV unit", "Upper range value", "Lower range value", "Damping", "Transfer function", "Alarm selection" },
                 range.ItemList.Cast<ParameterViewModel>().Select(p => p.Label));
 
-            // its parameters show the device's values once the device is read (the information model publishes static values on a read)
-            var tag = renderer.ItemList.OfType<ParameterViewModel>().Single(p => p.Label == "Tag");
-            var view = _screen.Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
-            Assert.True(await Eventually(() => view.GetParameter("tag").Data.GetValue(0).Status.IsSuccessful && tag.Value.Data != null), "the tag got no value");
-            Assert.Equal("PT-301", ((string)tag.Value.Data).TrimEnd());
+            // its parameters show the device's values (the simulated device's upper range value differs from the description's default)
+            var values = range.ItemList.Cast<ParameterViewModel>().ToDictionary(p => p.Label, p => p.Value);
+            Assert.True(await Eventually(() => values.Values.All(v => v.Data != null)), "the range group's parameters got no values");
+            Assert.Equal(12, Convert.ToInt32(values["PV unit"].Data));
+            Assert.Equal(100.0, Convert.ToDouble(values["Upper range value"].Data));
+            Assert.Equal(0.0, Convert.ToDouble(values["Lower range value"].Data));
+            Assert.Equal("kPa", range.ItemList.OfType<FloatArithmeticParameterViewModel>().First().Units.ToString());
+            Assert.Equal(ItemState.Ready, range.State);
         }
 
         private static async Task<bool> Eventually(Func<bool> condition)

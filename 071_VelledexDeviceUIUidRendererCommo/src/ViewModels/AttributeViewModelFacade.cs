@@ -127,12 +127,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         }
 
         /// <summary>
-        /// Starts the subscription in the background; the outcome is kept in the subscription state.
-        /// (ParameterViewModel calls it on the Value attribute through dynamic.)
+        /// Starts the subscription in the background, then reads the data: a subscription publishes
+        /// only changes. The outcome is kept in the subscription state. (ParameterViewModel calls it
+        /// on the Value attribute through dynamic.)
         /// </summary>
         public void InitiateSubscription()
         {
-            _ = SubscribeAsync();
+            _ = SubscribeAsync().ContinueWith(_ => GetDataAsync(false)).Unwrap();
         }
 
         /// <summary>

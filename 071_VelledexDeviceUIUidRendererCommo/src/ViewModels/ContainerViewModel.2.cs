@@ -288,6 +288,15 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 Help      = _data.Help;
                 ViewModelType = _data.ViewModelType;
             }
+
+            // The items of the content are initialized with the container, which is then ready
+            // (unless its content failed to load).
+            await Task.WhenAll((ItemList?.ToList() ?? new List<IItemViewModel>()).OfType<IItemViewModelDataInitialization>().Select(item => item.InitializeDataAsync()));
+            if (State != ItemState.Error)
+            {
+                State = ItemState.Ready;
+            }
+
             return Status;
         }
 

@@ -42,11 +42,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         protected ContainerContentAccess ContentProcessor => _contentAccess ??= new ContainerContentAccess(this);
 
         /// <summary>
-        /// Subscribes to the content of the container node (published content arrives in Publish).
+        /// Subscribes to the content of the container node (published content arrives in Publish),
+        /// then starts the subscriptions of its items.
         /// </summary>
         protected async Task<Status> SubscribeAsync()
         {
             await InitiateSubscriptionToContentAsync();
+            await SubscribeItemsAsync(ItemList?.ToList() ?? new List<IItemViewModel>());
             return _subscriptionId != null ? new Status(null, StatusType.Success, true) : Status;
         }
 
