@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using Velledex.DeviceUI.UidRenderer.Common.Interfaces;
+using Velledex.DeviceUI.UidRenderer.Interfaces;
 
 namespace Velledex.DeviceUI.UidRenderer.View
 {
@@ -18,6 +19,18 @@ namespace Velledex.DeviceUI.UidRenderer.View
             // ImageView binds by element name to UidParameterControl, and ItemStateView looks it
             // up as an ancestor, to read its DataContext.
             InitializeComponent();            
+        }
+
+        /// <summary>
+        /// The value typed in the parameter's editor is written (its SaveCommand) when the editor loses the focus; an
+        /// unchanged value is not written.
+        /// </summary>
+        private void UidParameterContentControl_LostFocus(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is IParameterViewModel parameter && parameter.Value is IOverruleDataAttributeViewModel value && !value.IsCurrentDataEqualToCache())
+            {
+                parameter.SaveCommand.Execute(null);
+            }
         }
     }
 }

@@ -267,8 +267,8 @@ namespace DeviceScreensViewModel.Tests
             Assert.Equal(device, ((string)message.Value.Data).TrimEnd());
             Assert.False(message.IsReadOnly);
 
-            // typed in the edit box (its binding sets the value's data) and written when the editor loses the focus (140's
-            // ActionView runs the parameter's SaveCommand); Next sends it to the device and the method ends; the user's last
+            // typed in the edit box (its binding sets the value's data) and written when the editor loses the focus (113's
+            // UidParameterControl runs the parameter's SaveCommand); Next sends it to the device and the method ends; the user's last
             // click closes the dialog (132's close callback closes the window)
             ((ValueAttributeViewModel)message.Value).Data = "TYPED IN THE DIALOG";
             message.SaveCommand.Execute(null);
@@ -290,8 +290,10 @@ namespace DeviceScreensViewModel.Tests
             Assert.True(await Eventually(() => tag.Value.Data != null), "the tag got no value");
             string before = ReadTag(handler.DeviceView);
 
-            // the user's edit in the tag's editor; the device's modified-variable list reports it
-            await tag.InvokeActionsAndWriteAsync("PT-388");
+            // the user's edit in the tag's editor (its binding sets the value's data; the parameter control saves it when the
+            // editor loses the focus); the device's modified-variable list reports it
+            ((ValueAttributeViewModel)tag.Value).Data = "PT-388";
+            tag.SaveCommand.Execute(null);
 
             Assert.True(await Eventually(() => services.IsEditInProgress && _screen.Shell.EnableSaveButton && _screen.Shell.EnableCancelButton), "the edit did not reach Save and Cancel");
             Assert.True(handler.IsInEditState());
