@@ -43,20 +43,21 @@ namespace Velledex.DeviceScreens.Common
         HybridScreenRegion,
         Layout,
         MainMenuMessenger,
-        MainWindow,
         Menu,
         NavigationControl,
         Notification,
         ParameterServices,
-        Renderer,
         RendererLayout,
-        Shell,
         ShellMessenger,
         UINotification,
         UserNotification,
         UtilityMenu,
         // The navigation items send their selection to the shell.
         CurrentSelectionSendMessenger = DeviceScreenMainViewModel,
+        // The compare roots and items send their selection to the shell; the compare area's pop-ups go to the screen.
+        Renderer = DeviceScreenMainViewModel,
+        Shell = DeviceScreenMainViewModel,
+        MainWindow = DeviceScreenHost,
     }
 
     /// <summary>
@@ -206,5 +207,6 @@ namespace Velledex.DeviceScreens.Common
         CommonUidScreen,
         Configure,
         UidRenderer,
+        Unknown,
     }
 }

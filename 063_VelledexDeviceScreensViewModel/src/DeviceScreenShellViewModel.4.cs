@@ -180,6 +180,8 @@ namespace Velledex.DeviceScreens.ViewModel
                         // Runs in the background without awaiting, like the scan-completed case.
                         _ = Task.Run(() => HandleBulkEditViewAsync());
                         break;
+                    case MessageType.RefreshRenderer:
+                    case MessageType.RefreshSelectedUid:
                     case MessageType.CompareSubMenu:
                         if (navigationItem != null)
                         {

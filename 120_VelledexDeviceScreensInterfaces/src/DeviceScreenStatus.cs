@@ -32,5 +32,6 @@ namespace Velledex.DeviceScreens.Interfaces
 		NotOperationalBlocking,
 		Normal,
 		Idle,
+		ErrorRefreshing,
 	}
 }

@@ -18,5 +18,6 @@ namespace Velledex.DeviceScreens.Interfaces
 		MessageWithDetails,
 		UserVisible,
 		Normal,
+		ErrorMessage,
 	}
 }

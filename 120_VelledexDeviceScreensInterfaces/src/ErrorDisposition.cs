@@ -34,5 +34,6 @@ namespace Velledex.DeviceScreens.Interfaces
 		ApplicationException,
 		ContinueWithoutPropagation,
 		Recovered,
+		Recoverable,
 	}
 }

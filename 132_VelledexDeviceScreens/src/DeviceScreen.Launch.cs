@@ -20,13 +20,19 @@ namespace Velledex.DeviceScreens
 
         /// <summary>
         /// Loads the screen of the first device node into the shell window that DisplayDeviceScreen
-        /// opened with an empty screen.
+        /// opened with an empty screen: a compare screen of the first node against the last, a bulk-edit
+        /// screen of the node, or the node's screen, as the model provider's screen type says.
         /// </summary>
         private Task View()
         {
             INodeDetails nodeDetails = _nodeDetailsList.First();
-            IDeviceScreenUiViewModel viewModel = _deviceScreenViewModelFactory.CreateDeviceScreenViewModel(
-                _deviceModelProvider, (IDeviceScreenMainWindowCallback)CurrentMainViewModel, nodeDetails);
+            var callback = (IDeviceScreenMainWindowCallback)CurrentMainViewModel;
+            DeviceScreenType screenType = _deviceModelProvider.GetDeviceScreenType();
+            IDeviceScreenUiViewModel viewModel = screenType == DeviceScreenType.Compare && _nodeDetailsList.Count > 1
+                ? _deviceScreenViewModelFactory.CreateDeviceScreenViewModel(_deviceModelProvider, callback, nodeDetails, _nodeDetailsList.Last())
+                : screenType == DeviceScreenType.BulkEdit
+                    ? _deviceScreenViewModelFactory.CreateDeviceConfiguratorDeviceScreenViewModel(_deviceModelProvider, callback, nodeDetails)
+                    : _deviceScreenViewModelFactory.CreateDeviceScreenViewModel(_deviceModelProvider, callback, nodeDetails);
             CurrentMainViewModel.UpdateMainViewModel(viewModel, nodeDetails, _deviceModelProvider, _deviceScreenViewModelFactory, _deviceScreenHostOptions);
             return Task.CompletedTask;
         }

@@ -94,7 +94,7 @@ namespace DeviceModel.Tests
             new object[] { DeviceScreenType.Template, new[] { DeviceMenu.Details, DeviceMenu.Configure }, true, false },
             new object[] { DeviceScreenType.Offline, new[] { DeviceMenu.Monitoring }, true, true },
             new object[] { DeviceScreenType.Diagnostics, new[] { DeviceMenu.DeviceDiagnostics }, true, true },
-            new object[] { DeviceScreenType.BulkEdit, new[] { DeviceMenu.CCSDeviceConfiguration }, true, false },
+            new object[] { DeviceScreenType.BulkEdit, new[] { DeviceMenu.CCSDeviceConfiguration, DeviceMenu.BulkEdit, DeviceMenu.ConfigureForBulkTransfer }, true, false },
             // A screen type without a rule of its own gets the default rule, without action button.
             new object[] { DeviceScreenType.DeltaV, new[] { DeviceMenu.Calibration, DeviceMenu.DeviceConfig }, false, false },
         };

@@ -8,6 +8,7 @@ using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.ValueData;
 using Velledex.DeviceModel.Core;
 using Velledex.DeviceModel.Core.DeviceModelServices;
 using Velledex.DeviceModel.Core.NavigationControlMenuBuilders;
@@ -41,11 +42,17 @@ namespace DeviceScreensViewModel.Tests
     /// <summary>
     /// PT-301's screen on DeviceHost's stack: the screen's factories wired as DeviceScreenBootstrapper (089) wires them with the
     /// host services of examples/DeviceScreenHost, and the shell and screen view models made as DeviceScreen (132) makes them
-    /// (DisplayDeviceScreen, then View); no window.
+    /// (DisplayDeviceScreen, then View, which asks DeviceScreenViewModelFactory for the screen of the model provider's type:
+    /// PT-301's screen, its compare screen against its offline configuration, or its bulk-edit screen); no window.
     /// </summary>
-    public sealed class OpenedDeviceScreen : StartedDeviceStack
+    public class OpenedDeviceScreen : StartedDeviceStack
     {
         public OpenedDeviceScreen()
+            : this(DeviceScreenType.Online)
+        {
+        }
+
+        protected OpenedDeviceScreen(DeviceScreenType screenType)
             : base("DeviceScreensViewModel.Tests")
         {
             var logger = Stack.Logger;
@@ -67,9 +74,13 @@ namespace DeviceScreensViewModel.Tests
             roots.BlockNavigationItemViewModelListProvider = new BulkEditBlockNavigationItemViewModelListProvider(bulkEditItemFactory, compareItemFactory, logger);
             var nodeModels = new NodeModelFactory(logger);
             nodeModels.RegisterAccessControl(ViewDataSource.Online, (id, c) => models.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(id), c));
+            nodeModels.RegisterAccessControl(ViewDataSource.Offline, (id, c) => models.Create<IAccessControl, DeviceSpecifier>(new DeviceSpecifier(id), c));
             nodeModels.RegisterView(ViewDataSource.Online, (editState, id, c) => editState == EditModeState.Editing
                 ? models.Create<IOnlineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(id), c)
                 : (IView)models.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(id), c));
+            nodeModels.RegisterView(ViewDataSource.Offline, (editState, id, c) => editState == EditModeState.Editing
+                ? models.Create<IOfflineDeviceEditView, DeviceSpecifier>(new DeviceSpecifier(id), c)
+                : (IView)models.Create<IOfflineDeviceView, DeviceSpecifier>(new DeviceSpecifier(id), c));
             var administrator = new DeviceModelAdministrator(logger, new PrePostCommitActions(), events);
             var labels = new ContainerDefaultLabelProvider();
             var handlers = new NodeModelHandlerFactory(nodeModels, context, logger, errorHandler, access, labels, typeInfo, administrator, connection);
@@ -78,7 +89,9 @@ namespace DeviceScreensViewModel.Tests
                 handlers.RegisterNodeModelHandler(type, d => new DeviceNodeModelHandler(d, nodeModels, context, logger, errorHandler, access, labels, typeInfo,
                     administrator, connection, events));
             }
-            var information = new DeviceScreenInformation { DeviceScreenType = DeviceScreenType.Online, DeviceProtocol = Protocol.Hart };
+            handlers.RegisterNodeModelHandler(DeviceScreenType.BulkEdit, d => new BulkEditNodeModelHandler(d, nodeModels, context, logger, errorHandler, access, labels,
+                typeInfo, administrator, connection, events));
+            var information = new DeviceScreenInformation { DeviceScreenType = screenType, DeviceProtocol = Protocol.Hart };
             var node = new NodeDetails { NodeSystemId = new SystemId("PT-301"), NodeViewDataSource = ViewDataSource.Online, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
             var provider = new DeviceModelProvider(information, logger);
             // The toolbar's view model is a test double: 063's loads WPF images.
@@ -87,20 +100,47 @@ namespace DeviceScreensViewModel.Tests
             {
                 DeviceScreenViewModel = new EmptyDeviceScreenViewModel(logger, errorHandler)
             };
-            // As 132's DeviceScreenViewModelFactory.CreateDeviceScreenViewModel makes it, but without an electronic signature
-            // service: its contract names a WPF Window, which Mono cannot load (only a save asks it).
-            Screen = new SingleNodeDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context, access, Shell,
-                Stack.Client.Bootstrapper.UnsolicitedUiService, new NavigationControlViewModelFactory(logger, messenger, errorHandler, typeInfo),
-                new NavigationControlMenuBuilderFactory(logger, errorHandler, messenger, roots, new NavigationRootMenuSorter(logger), typeInfo), handlers,
-                new NodeSelectionViewModelFactory(logger, new NodeSelectionListProvider(new NodeInformationProvider(), logger), connection, events),
-                node, connection, null, events, null);
+            // As 132's DeviceScreenViewModelFactory makes the screen of the type, but without an electronic signature service:
+            // its contract names a WPF Window, which Mono cannot load (only a save asks it).
+            var navigation = new NavigationControlViewModelFactory(logger, messenger, errorHandler, typeInfo);
+            var menus = new NavigationControlMenuBuilderFactory(logger, errorHandler, messenger, roots, new NavigationRootMenuSorter(logger), typeInfo);
+            var selection = new NodeSelectionViewModelFactory(logger, new NodeSelectionListProvider(new NodeInformationProvider(), logger), connection, events);
+            var unsolicited = Stack.Client.Bootstrapper.UnsolicitedUiService;
+            var offline = new NodeDetails { NodeSystemId = node.NodeSystemId, NodeViewDataSource = ViewDataSource.Offline, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
+            Screen = screenType == DeviceScreenType.Compare
+                ? new CompareDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context, access, Shell, unsolicited,
+                    navigation, menus, handlers, selection, node, offline, connection, null, events, null)
+                : screenType == DeviceScreenType.BulkEdit
+                    ? new OnlineOnlyDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context, access, Shell, unsolicited,
+                        navigation, menus, handlers, selection, node, connection, null, events, null)
+                    : (DeviceScreenViewModel)new SingleNodeDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context,
+                        access, Shell, unsolicited, navigation, menus, handlers, selection, node, connection, null, events, null);
             Shell.UpdateMainViewModel(Screen, node, provider, null, null);
             Assert.True(Screen.AsyncInitOperation.Task.Result.IsSuccessful);
         }
 
         public DeviceScreenShellViewModel Shell { get; }
 
-        public SingleNodeDeviceScreenViewModel Screen { get; }
+        public DeviceScreenViewModel Screen { get; }
+
+        /// <summary>
+        /// Selects a top-level menu as the navigation view does (selected, then its refresh command sends the selection to the shell)
+        /// and gives its display area.
+        /// </summary>
+        public DisplayAreaViewModel Select(DeviceMenu menu)
+        {
+            var root = (NavigationItemViewModel)Screen.NavigationControlViewModel.RootMenus[menu];
+            root.IsSelected = true;
+            root.RefreshRendererCommand.Execute(null);
+            return (DisplayAreaViewModel)((IRootNavigationItemViewModel)root).DisplayAreaViewModel;
+        }
+
+        /// <summary>A parameter's value as the device answers it now.</summary>
+        public string ReadFromDevice(string parameter)
+        {
+            var view = Stack.Client.ModelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(new SystemId("PT-301")), new ModelContext());
+            return ((string)((Value)view.GetParameter(parameter).Data.GetValue(0).Data).Data).TrimEnd();
+        }
 
         protected override void BeforeShutdown()
         {
@@ -154,7 +194,7 @@ namespace DeviceScreensViewModel.Tests
             Assert.Equal("PT-301", ((string)tag.Value.Data).TrimEnd());
         }
 
-        private static async Task<bool> Eventually(Func<bool> condition)
+        internal static async Task<bool> Eventually(Func<bool> condition)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
             while (!condition())

@@ -4,7 +4,7 @@ using Velledex.DeviceScreens.Interfaces;
 namespace Velledex.DeviceModel.Core.DeviceTypeRules
 {
     /// <summary>
-    /// Bulk edit shows only the CCS configuration menu, with the action button visible.
+    /// Bulk edit shows the CCS configuration, bulk-edit and bulk-transfer menus, with the action button visible.
     /// </summary>
     public class BulkEditDeviceRule : DeviceTypeRule
     {
@@ -15,7 +15,7 @@ namespace Velledex.DeviceModel.Core.DeviceTypeRules
         {
             return new List<DeviceMenu>
                    {
-                       DeviceMenu.CCSDeviceConfiguration
+                       DeviceMenu.CCSDeviceConfiguration, DeviceMenu.BulkEdit, DeviceMenu.ConfigureForBulkTransfer
                    };
         }
 

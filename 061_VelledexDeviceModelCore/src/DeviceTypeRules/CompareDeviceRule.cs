@@ -9,8 +9,8 @@ using Velledex.DeviceScreens.Interfaces;
 namespace Velledex.DeviceModel.Core.DeviceTypeRules
 {
     /// <summary>
-    /// Compare uses the same five menus and flags as the classic screen. Changing one of them does
-    /// not change the other.
+    /// Compare uses the classic screen's five menus and flags, and the compare menu. Changing one of
+    /// them does not change the other.
     /// </summary>
     public class CompareDeviceRule : DeviceTypeRule
     {
@@ -23,7 +23,7 @@ namespace Velledex.DeviceModel.Core.DeviceTypeRules
                    {
                        DeviceMenu.TransmitterInfo, DeviceMenu.Calibration,
                        DeviceMenu.DeviceDiagnostics, DeviceMenu.HartConfiguration,
-                       DeviceMenu.DeviceConfig
+                       DeviceMenu.DeviceConfig, DeviceMenu.Compare
                    };
         }
 

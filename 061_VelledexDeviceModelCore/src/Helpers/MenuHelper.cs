@@ -31,8 +31,8 @@ namespace Velledex.DeviceModel.Core.Helpers
         }
 
         /// <summary>
-        /// Sends both configuration menus to Calibration and passes every other menu through
-        /// unchanged, so the result is never one of those two configuration menus.
+        /// Sends both configuration menus to Calibration and the compare, bulk-edit and bulk-transfer menus to
+        /// the device's Configure menu, whose items they show; every other menu passes unchanged.
         /// </summary>
         public static DeviceMenu GetEddlMenu(DeviceMenu menu)
         {
@@ -42,6 +42,10 @@ namespace Velledex.DeviceModel.Core.Helpers
                     return DeviceMenu.Calibration;
                 case DeviceMenu.CCSDeviceConfiguration:
                     return DeviceMenu.Calibration;
+                case DeviceMenu.Compare:
+                case DeviceMenu.BulkEdit:
+                case DeviceMenu.ConfigureForBulkTransfer:
+                    return DeviceMenu.Configure;
                 default:
                     return menu;
             }

@@ -45,8 +45,8 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 foreach (var deviceMenu in deviceMenus)
                 {
                     List<ITopLevelMenuItem> topLevelMenuItems;
-                    // Online and Manual menus are built from the selected node's view.
-                    if (deviceMenu == DeviceMenu.Online || deviceMenu == DeviceMenu.Manual)
+                    // Online, Manual and Compare menus are built from the selected node's view.
+                    if (deviceMenu == DeviceMenu.Online || deviceMenu == DeviceMenu.Manual || deviceMenu == DeviceMenu.Compare)
                     {
                         topLevelMenuItems = menuProvider.BuildMenu(SelectedNodeInformation.View, deviceMenu, DeviceTypeInfoProvider);
                     }

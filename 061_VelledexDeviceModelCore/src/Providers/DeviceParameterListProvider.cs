@@ -3,14 +3,16 @@ using System.Linq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Results;
 using Velledex.DeviceScreens.Interfaces;
+using Velledex.DeviceUI.BulkEdit.Interfaces;
 using Velledex.Utilities.Common;
 
 namespace Velledex.DeviceModel.Core.Providers
 {
     /// <summary>
-    /// This class provides the list of parameters used for some data screens.
+    /// This class provides the list of parameters used for some data screens, and a bulk edit's
+    /// parameters of the device: all of them, and those marked for transfer.
     /// </summary>
-    public class DeviceParameterListProvider : IParameterModelListProvider
+    public class DeviceParameterListProvider : IParameterModelListProvider, IBulkEditParameterViewModelListProvider
     {
         /// <inheritdoc />
         public IEnumerable<IParameter> ParameterList => _parameterList;
@@ -54,6 +56,21 @@ namespace Velledex.DeviceModel.Core.Providers
 
             // On a failed call the previous list, empty here, is returned instead of an error.
             return _parameterList;
+        }
+
+        /// <inheritdoc />
+        public string NodeBrowsePath => _view.BrowsePath;
+
+        /// <inheritdoc />
+        public List<IParameterBase> GetOtherParameters() => GetAllParameters().Cast<IParameterBase>().ToList();
+
+        /// <inheritdoc />
+        public List<IParameterBase> GetForTransferParameters() => GetAllParameters()
+            .Where(parameter => parameter.GetAttribute("IsMarkedForBulkTransfer").Data?.Value as bool? == true).Cast<IParameterBase>().ToList();
+
+        /// <inheritdoc />
+        public void Dispose()
+        {
         }
     }
 }

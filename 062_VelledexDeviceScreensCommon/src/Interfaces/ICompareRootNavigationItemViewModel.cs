@@ -3,7 +3,7 @@ namespace Velledex.DeviceScreens.Common.Interfaces
     /// <summary>
     /// A root navigation item of a compare screen.
     /// </summary>
-    public interface ICompareRootNavigationItemViewModel : INavigationItemViewModel
+    public interface ICompareRootNavigationItemViewModel : IRootNavigationItemViewModel
     {
     }
 }

@@ -466,6 +466,10 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                         new NavigationItemViewModelInitializerSpecifier(this.ErrorHandler);
                     await ((INavigationItemViewModelInitializer)this.NavigationControlViewModel)
                         .InitializeItemsAsync();
+                    foreach (IRootNavigationItemViewModel root in this.NavigationControlViewModel.RootMenus.Values)
+                    {
+                        await root.InitializeItemsAsync();
+                    }
                 }
             }
             catch (Exception ex)

@@ -15,6 +15,7 @@ using Velledex.DeviceScreens.Common.ViewModels;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.DeviceScreens.ViewModel.ContentViewModel;
 using Velledex.DeviceScreens.ViewModel.Factories;
+using Velledex.DeviceScreens.ViewModel.NodeSelection;
 using Velledex.DeviceScreens.ViewModel.UtilityViewModel;
 using Velledex.DeviceUI.UidRenderer.Common.Behaviors;
 using Velledex.Utilities.Common.Interfaces;
@@ -205,6 +206,29 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
         /// <summary>Cancels an edit before the window closes; true when the close is held up.</summary>
         protected abstract bool HandleClosingDeviceScreen();
+
+        /// <summary>
+        /// Builds the navigation control of the selected node with the menu builder and loads each root menu's tree for that node.
+        /// </summary>
+        protected async Task CreateNavigationControlViewModelAsync(INavigationControlMenuBuilderFactory menuBuilderFactory, INavigationControlViewModelFactory navigationControlViewModelFactory,
+            INodeInformation selectedNode, INodeInformation currentNode, IDeviceNodeModelHandler deviceNodeModelHandler, INodeDetails device)
+        {
+            INavigationControlMenuBuilder navigationMenuBuilder = menuBuilderFactory.GetBuilder(this.DeviceModelProvider, new List<INodeInformation> { selectedNode },
+                this.SaveCancelServices, this.DisplayAreaViewModelFactory, currentNode, deviceNodeModelHandler as IEditableNodeModelHandler);
+            this.NavigationControlViewModel = navigationControlViewModelFactory.CreateNavigationControlViewModel(this.SaveCancelServices, this, navigationMenuBuilder);
+            this.NavigationControlViewModel.NodeModelHandlerFactory = this.NodeModelHandlerFactory;
+            await ((INavigationItemViewModelInitializer)this.NavigationControlViewModel).InitializeItemsAsync();
+            foreach (IRootNavigationItemViewModel root in this.NavigationControlViewModel.RootMenus.Values)
+            {
+                await root.LoadTreeChildren(new SelectedNodeInformation
+                {
+                    SelectedNode = selectedNode,
+                    DeviceNodeModelHandler = deviceNodeModelHandler,
+                    Device = device,
+                    NavigationItemPath = root.NavigationItemPath
+                });
+            }
+        }
 
         /// <summary>Selects again the node selected before the last selection change (a screen without node selection has none).</summary>
         public virtual void RevertToLastSelectedNodeForNodeSelection()

@@ -230,7 +230,8 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         }
 
         /// <summary>
-        /// Loads and registers the device node's model handler for the model provider's screen type and, once it loaded, sets up the components.
+        /// Loads and registers the device node's model handler for the model provider's screen type and, once it loaded, sets up the components,
+        /// makes the node's selection view model and builds the navigation control of the node.
         /// </summary>
         /// <returns>The status of the handler's load.</returns>
         private async Task<Status> InitializeDeviceNodeAsync()
@@ -239,6 +240,11 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             if (status.IsSuccessful)
             {
                 InitializeComponents();
+                DeviceScreenDeviceNodeSelectionViewModel = NodeSelectionViewModelFactory.CreateDeviceWithoutSelectionViewModel(DeviceScreenDeviceNodeModelHandler, NodeModelHandlerFactory);
+                await DeviceScreenDeviceNodeSelectionViewModel.InitializeDataAsync();
+                INodeInformation node = DeviceScreenDeviceNodeSelectionViewModel.SelectedDeviceModel;
+                await CreateNavigationControlViewModelAsync(NavigationControlMenuBuilderFactory, NavigationControlViewModelFactory, node, node,
+                    DeviceScreenDeviceNodeModelHandler, CurrentNodeInformation);
             }
 
             return status;

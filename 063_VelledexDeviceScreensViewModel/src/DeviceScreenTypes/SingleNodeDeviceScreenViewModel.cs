@@ -374,25 +374,11 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         /// <summary>
         /// Builds the navigation control of the selected node with the menu builder and loads each root menu's tree for that node.
         /// </summary>
-        private async Task CreateNavigationControlViewModelAsync()
+        private Task CreateNavigationControlViewModelAsync()
         {
-            INodeInformation selectedNode = this.DeviceScreenDeviceNodeSelectionViewModel.SelectedDeviceModel;
-            INavigationControlMenuBuilder navigationMenuBuilder = this.NavigationControlMenuBuilderFactory.GetBuilder(this.DeviceModelProvider,
-                new List<INodeInformation> { selectedNode }, this.SaveCancelServices, this.DisplayAreaViewModelFactory,
-                this.DeviceScreenDeviceNodeSelectionViewModel.GetCurrentNodeInformation(), this.DeviceScreenDeviceNodeModelHandler as IEditableNodeModelHandler);
-            this.NavigationControlViewModel = this.NavigationControlViewModelFactory.CreateNavigationControlViewModel(this.SaveCancelServices, this, navigationMenuBuilder);
-            this.NavigationControlViewModel.NodeModelHandlerFactory = this.NodeModelHandlerFactory;
-            await ((INavigationItemViewModelInitializer)this.NavigationControlViewModel).InitializeItemsAsync();
-            foreach (IRootNavigationItemViewModel root in this.NavigationControlViewModel.RootMenus.Values)
-            {
-                await root.LoadTreeChildren(new SelectedNodeInformation
-                {
-                    SelectedNode = selectedNode,
-                    DeviceNodeModelHandler = this.DeviceScreenDeviceNodeModelHandler,
-                    Device = this.CurrentNodeInformation,
-                    NavigationItemPath = root.NavigationItemPath
-                });
-            }
+            return this.CreateNavigationControlViewModelAsync(this.NavigationControlMenuBuilderFactory, this.NavigationControlViewModelFactory,
+                this.DeviceScreenDeviceNodeSelectionViewModel.SelectedDeviceModel, this.DeviceScreenDeviceNodeSelectionViewModel.GetCurrentNodeInformation(),
+                this.DeviceScreenDeviceNodeModelHandler, this.CurrentNodeInformation);
         }
 
         /// <summary>

@@ -308,6 +308,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
             // Bulk editing of several devices needs its own panel type, but it takes the same
             // three inputs as the classic one. That is why it fits the shared delegate signature.
             mCreateFactory.Add(DeviceMenu.BulkEdit, CreateBulkEditDisplayArea);
+            mCreateFactory.Add(DeviceMenu.ConfigureForBulkTransfer, CreateBulkEditDisplayArea);
         }
     }
 }

@@ -111,10 +111,19 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 
         /// <summary>
         /// Builds the compare renderer: the left node's content against the right node's view, each read-only unless its node is being edited.
+        /// While the left node is edited, its content is the same menu's in its edit view, where the copies to the left are written.
         /// </summary>
         public ICompareUidRenderer CreateCompareUidRenderer(object leftNode, IHostServices hostServices, Protocol deviceProtocol, string label, bool isResourceDevice,
             ICompareRendererBehavior compareRendererBehavior, IEventAggregator eventAggregator)
         {
+            if (this.compareFromNodeModelHandler.IsInEditState() && leftNode is IUidLayoutSummary layout)
+            {
+                string menuLabel = layout.GetLabel().Data;
+                leftNode = this.compareFromNodeModelHandler.DeviceView.GetTopLevelFunctionalGroups().ItemsList
+                    .Select(group => group.Data?.GetUid().Data?.GetItems().ItemsList.FirstOrDefault()?.Data)
+                    .FirstOrDefault(item => item is IUidLayoutSummary summary && summary.GetLabel().Data == menuLabel) ?? leftNode;
+            }
+
             IUidContent leftContent = leftNode as IUidContent ?? (leftNode as IUidLayout<IUidLayoutContent>)?.GetContent().Data;
             var left = new UidCompareContentInfo(leftContent, !this.compareFromNodeModelHandler.IsInEditState(), this.compareFromNodeModelHandler.NodeDetails.NodeViewDataSource,
                 compareRendererBehavior);

@@ -30,7 +30,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         protected readonly IEventAggregator EventAggregator;
 
         /// <summary>
-        /// Initializes the handler of a device node and makes its renderer bootstrapper.
+        /// Initializes the handler of a device node.
         /// </summary>
         public DeviceNodeModelHandler(INodeDetails nodeDetails, INodeModelFactory nodeModelFactory, IModelContext modelContext, ILogger logger,
             IDeviceScreenErrorHandler errorHandler, IDeviceScreenAccessServices deviceScreenAccessServices, IContainerDefaultLabelProvider containerDefaultLabelProvider,
@@ -40,12 +40,12 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                   deviceModelAdministrator, deviceConnectionStatusServiceAdministrator)
         {
             this.EventAggregator = eventAggregator;
-            this.CreateBootstrapper();
         }
 
         /// <summary>
-        /// Locks the device where the user may write to it, makes the node's view, reads its icon
-        /// and follows its modified-variable list.
+        /// Locks the device where the user may write to it, makes the node's renderer bootstrapper
+        /// (a handler of a derived type has its fields set by then) and view, reads its icon and
+        /// follows its modified-variable list.
         /// </summary>
         public override async Task<Status> InitializeDataAsync()
         {
@@ -69,6 +69,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
                     this.LockState = DeviceLockState.NoPermissionToLock;
                 }
 
+                this.CreateBootstrapper();
                 this.EditModeState = EditModeState.None;
                 this.DeviceView = this.NodeModelFactory.CreateDeviceViewModel(this.EditModeState, this.NodeDetails.NodeViewDataSource, this.NodeDetails.NodeSystemId, this.ModelContext);
                 this.DeviceIcon = await this.DeviceModelAdministrator.GetDeviceIconAsync(this.DeviceView).ConfigureAwait(false);

@@ -329,6 +329,15 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         public abstract Task<Status> ReInitializeChildrenAsync();
 
         /// <summary>
+        /// Rebuilds the root's tree for the compared nodes and selects the selection's navigation path.
+        /// </summary>
+        public async Task LoadTreeChildren(ISelectedNodeInformation selectedNodeInformation)
+        {
+            await this.ReInitializeChildrenAsync().ConfigureAwait(false);
+            await this.SetSelectedMenuAsync(selectedNodeInformation?.NavigationItemPath).ConfigureAwait(false);
+        }
+
+        /// <summary>
         /// Messages are received under the DeviceItemsContainerViewModel name, not under a name of
         /// this class.
         /// </summary>
