@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Velledex.CCS.Common.Status;
+using Velledex.DeviceUI.UidRenderer.Common.Helpers;
 using Velledex.DeviceUI.UidRenderer.Common.Events;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;
@@ -134,6 +135,20 @@ namespace UidRendererCommon.Tests
             Assert.Equal("#X", plain);
             parameter.Mask("X2", out string upper);
             Assert.Equal("X", upper);
+        }
+
+        [Fact]
+        public void TypedTextOfAnEditorGoesBackAsTheTypeOfTheValue()
+        {
+            // the date, time, duration and index editors show the value as text and give the typed text back as the
+            // value's type (113's ValueToTargetTypeConverter, through this conversion)
+            var date = new DateTime(2020, 6, 1);
+            Assert.Equal(date, CommonConverter.ConvertToTargetType(CommonConverter.ConvertToTargetType(date, typeof(string)), typeof(DateTime)));
+            Assert.Equal("01:30:00", CommonConverter.ConvertToTargetType(TimeSpan.FromMinutes(90), typeof(string)));
+            Assert.Equal(TimeSpan.FromMinutes(90), CommonConverter.ConvertToTargetType("01:30:00", typeof(TimeSpan)));
+
+            // text that is no duration stays text (which the device refuses)
+            Assert.Equal("soon", CommonConverter.ConvertToTargetType("soon", typeof(TimeSpan)));
         }
     }
 }

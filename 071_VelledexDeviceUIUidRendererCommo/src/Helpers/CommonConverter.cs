@@ -59,8 +59,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
                             {
                                 // Convert.ChangeType rounds fractional values to integral types,
                                 // e.g. 2.5 to int gives 2 (banker's rounding), and throws on
-                                // overflow or null for value types.
-                                actualValue = Convert.ChangeType(value, targetType);
+                                // overflow or null for value types. A TimeSpan is no IConvertible:
+                                // its text is its own.
+                                actualValue = value is TimeSpan && targetType == typeof(string) ? value.ToString() : Convert.ChangeType(value, targetType);
 
                                 convertedValue = actualValue;
                             }
@@ -94,6 +95,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
                                 // here and the outer catch returns the input.
                                 BigInteger.TryParse(value.ToString(), out BigInteger bigInteger);
                                 actualValue = bigInteger;
+                            }
+                            else if (targetType == typeof(TimeSpan))
+                            {
+                                // Parsed from the text as ChangeType cannot; unparsable text throws
+                                // here and the outer catch returns the input.
+                                actualValue = TimeSpan.Parse(value.ToString());
                             }
 
                             // Other Object targets get no conversion; the value is returned as
