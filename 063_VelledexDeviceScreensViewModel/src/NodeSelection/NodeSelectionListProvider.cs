@@ -257,7 +257,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
             INodeDetails node = deviceNodeModelHandler.NodeDetails;
             // Get current node information
-            INodeInformation currentNode = this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.Primary);
+            INodeInformation currentNode = this.CreateNodeInformation(node.NodeSystemId, DeviceScreenResource.CurrentTime, deviceNodeModelHandler, ViewDataSource.ConventionalDevice);
             nodeInformationList.Add(currentNode);
 
             return nodeInformationList;
