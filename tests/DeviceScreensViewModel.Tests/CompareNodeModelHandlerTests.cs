@@ -20,6 +20,7 @@ namespace DeviceScreensViewModel.Tests
             var side = new Mock<IDeviceNodeModelHandler>();
             INodeDetails details = Mock.Of<INodeDetails>();
             side.SetupGet(h => h.NodeDetails).Returns(details);
+            side.Setup(h => h.IsInEditState()).Returns(true);
             var editable = side.As<IEditableNodeModelHandler>();
             editable.Setup(h => h.EnterEditModeAsync()).ReturnsAsync(editStatus);
             editable.Setup(h => h.CancelChangesAsync()).ReturnsAsync(cancelStatus);

@@ -30,14 +30,13 @@ namespace DeviceScreensViewModel.Tests
         }
 
         [Fact]
-        public async Task TheCompareMenu_ShowsTheMessageTheOfflineConfigurationHoldsOtherwise_AndCopyingItToTheLeftWritesItToTheDevice()
+        public async Task TheCompareMenu_ShowsTheMessageTheOfflineConfigurationHoldsOtherwise_AndItsCopyToTheLeftIsAnEditTheSaveWritesToTheDevice()
         {
             // the host's repository holds PT-301's configuration with another message (0x4019)
             var key = new CompoundKey(new List<ReferenceIdentifierElement> { new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x4019) });
             _screen.Stack.OfflineDevices.GetDevice(new SystemId("PT-301")).Store(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, key, key), "STORED IN THE HOST");
-            // both sides are edited (what the screen's edit mode does), so the compare's sides are their edit views
             var handler = (ICompareNodeModelHandler)_screen.Screen.GetNodeModelHandler();
-            Assert.True((await handler.EnterEditModeAsync()).IsSuccessful);
+            string device = _screen.ReadFromDevice("message");
 
             var area = _screen.Select(DeviceMenu.Compare);
             Assert.True(await DeviceScreenTests.Eventually(() => (area.DeviceScreenUidRendererViewModel?.UidRendererViewModel as TopLevelMenuCompareViewModel)?.ItemList?
@@ -45,16 +44,24 @@ namespace DeviceScreensViewModel.Tests
             var message = ((TopLevelMenuCompareViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel).ItemList.OfType<ParameterCompareViewModel>().Single(row => row.Label == "Message");
             var left = (IAttributeViewModel)((IParameterViewModel)message.LeftParameter).Value;
             var right = (IAttributeViewModel)((IParameterViewModel)message.RightParameter).Value;
-            // each side's value as its parameter view model reads it
-            await left.GetDataAsync(true);
-            await right.GetDataAsync(true);
-            Assert.Equal(_screen.ReadFromDevice("message"), ((string)left.Data).TrimEnd());
-            Assert.Equal("STORED IN THE HOST", ((string)right.Data).TrimEnd());
+            // each side shows its value as its parameter view model reads it
+            Assert.True(await DeviceScreenTests.Eventually(() => (left.Data as string)?.TrimEnd() == device && (right.Data as string)?.TrimEnd() == "STORED IN THE HOST"),
+                "the sides did not show their messages");
             Assert.False((await message.CompareValuesAsync()).Data.IsLeftEqualToRight);
+            Assert.False(handler.IsInEditState() || _screen.Shell.EnableSaveButton);
 
-            await message.CopyToLeftAsync();
-            Assert.Equal("STORED IN THE HOST", ((string)left.Data).TrimEnd());
-            await handler.SaveChangesAsync("compare");
+            // the row's copy-to-left button is an edit of the device: it enters edit mode and enables Save and Cancel
+            message.CopyToLeftCommand.Execute(null);
+            Assert.True(await DeviceScreenTests.Eventually(() => _screen.Screen.SaveCancelServices.IsEditInProgress && _screen.Shell.EnableSaveButton && _screen.Shell.EnableCancelButton),
+                "the copy did not reach Save and Cancel");
+            Assert.True(handler.IsInEditState());
+            Assert.True(await DeviceScreenTests.Eventually(() => (left.Data as string)?.TrimEnd() == "STORED IN THE HOST"), "the left side does not show the copy");
+
+            // The window's Save (the shell's SaveCommand -> the screen's Save -> SaveCancelServices) asks IElectronicSignatureService first,
+            // whose contract names WPF's Window: no implementation loads under Mono (no PresentationFramework), so the fixture has none.
+            // Saved from the link after it: the handler the screen's Save hands the services, judged as their save judges it.
+            var saved = await handler.SaveChangesAsync(null);
+            Assert.True(saved.TrueForAll(result => result.Status != null && result.Status.IsSuccessful), "the save failed");
             Assert.Equal("STORED IN THE HOST", _screen.ReadFromDevice("message"));
         }
     }

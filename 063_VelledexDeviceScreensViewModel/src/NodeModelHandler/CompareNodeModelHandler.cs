@@ -20,8 +20,8 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
 
     /// <summary>
     /// Handles the two nodes of a compare screen: the node compared from (left) and the node compared to (right),
-    /// each through a device node model handler of the compare screen type. Lock, edit, save and cancel go to both;
-    /// the compare renderer is built from the left node's content and the right node's view.
+    /// each through a device node model handler of the compare screen type. Lock, edit and cancel go to both, save to
+    /// the nodes being edited; the compare renderer is built from the left node's content and the right node's view.
     /// </summary>
     public class CompareNodeModelHandler : EditableNodeModelHandler, ICompareNodeModelHandler
     {
@@ -110,23 +110,17 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         }
 
         /// <summary>
-        /// Builds the compare renderer: the left node's content against the right node's view, each read-only unless its node is being edited.
-        /// While the left node is edited, its content is the same menu's in its edit view, where the copies to the left are written.
+        /// Builds the compare renderer: the left node's content against the right node's view. The left side is writable where the left
+        /// node's view is its edit view (the device locked for edit): a copy to the left is written there, as an edit on the device screen is,
+        /// and the view's modified-variable list has the left node enter edit mode. The right side is read-only unless its node is being edited.
         /// </summary>
         public ICompareUidRenderer CreateCompareUidRenderer(object leftNode, IHostServices hostServices, Protocol deviceProtocol, string label, bool isResourceDevice,
             ICompareRendererBehavior compareRendererBehavior, IEventAggregator eventAggregator)
         {
-            if (this.compareFromNodeModelHandler.IsInEditState() && leftNode is IUidLayoutSummary layout)
-            {
-                string menuLabel = layout.GetLabel().Data;
-                leftNode = this.compareFromNodeModelHandler.DeviceView.GetTopLevelFunctionalGroups().ItemsList
-                    .Select(group => group.Data?.GetUid().Data?.GetItems().ItemsList.FirstOrDefault()?.Data)
-                    .FirstOrDefault(item => item is IUidLayoutSummary summary && summary.GetLabel().Data == menuLabel) ?? leftNode;
-            }
-
+            IView leftView = this.compareFromNodeModelHandler.DeviceView;
             IUidContent leftContent = leftNode as IUidContent ?? (leftNode as IUidLayout<IUidLayoutContent>)?.GetContent().Data;
-            var left = new UidCompareContentInfo(leftContent, !this.compareFromNodeModelHandler.IsInEditState(), this.compareFromNodeModelHandler.NodeDetails.NodeViewDataSource,
-                compareRendererBehavior);
+            var left = new UidCompareContentInfo(leftContent, !(leftView is IOnlineDeviceEditView || leftView is IOfflineDeviceEditView),
+                this.compareFromNodeModelHandler.NodeDetails.NodeViewDataSource, compareRendererBehavior);
             var right = new ViewCompareContentInfo(label, isResourceDevice, deviceProtocol, this.compareToNodeModelHandler.DeviceView, !this.compareToNodeModelHandler.IsInEditState(),
                 this.compareToNodeModelHandler.NodeDetails.NodeViewDataSource, compareRendererBehavior);
             var rendererBootstrapper = (RendererBootstrapper)this.RendererBootstrapper;
@@ -150,7 +144,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeModelHandler
         public override async Task<List<ExitEditModeResultWrapper>> SaveChangesAsync(string serviceReason)
         {
             var results = new List<ExitEditModeResultWrapper>();
-            foreach (var handler in this.EditableHandlers)
+            foreach (var handler in this.EditableHandlers.Where(handler => handler.IsInEditState()))
             {
                 results.AddRange(await handler.SaveChangesAsync(serviceReason).ConfigureAwait(false));
             }
