@@ -120,7 +120,14 @@ namespace DeviceHost
 
         public IEnumerable<BlockInfo> GetBlocks(SystemId systemId) => DeviceInformationService.Device(_settings, systemId)?.Blocks ?? new List<BlockInfo>();
 
-        public Menu GetDefaultMenu(BlockTypeEnum blockType, uint profileNumber, CallContext context, IDefaultMenuSupport defaultMenuSupport) => null;
+        /// <summary>A block's default menu: one table, labelled by the block's type, of the block's parameters and actions as the menu support gives them.</summary>
+        public Menu GetDefaultMenu(BlockTypeEnum blockType, uint profileNumber, CallContext context, IDefaultMenuSupport defaultMenuSupport)
+        {
+            var menu = new Menu { Label = blockType + " block" };
+            menu.Items.AddRange(defaultMenuSupport.GetParameterSet(context));
+            menu.Items.AddRange(defaultMenuSupport.GetActionSet(context));
+            return menu;
+        }
     }
 
     /// <summary>The host keeps no device files: a sync service that holds no values and accepts every write.</summary>

@@ -89,7 +89,7 @@ namespace DeviceScreensViewModel.Tests
         {
         }
 
-        protected OpenedDeviceScreen(DeviceScreenType screenType)
+        protected OpenedDeviceScreen(DeviceScreenType screenType, string device = "PT-301", Protocol protocol = Protocol.Hart)
             : base("DeviceScreensViewModel.Tests")
         {
             var logger = Stack.Logger;
@@ -130,8 +130,8 @@ namespace DeviceScreensViewModel.Tests
             }
             handlers.RegisterNodeModelHandler(DeviceScreenType.BulkEdit, d => new BulkEditNodeModelHandler(d, nodeModels, context, logger, errorHandler, access, labels,
                 typeInfo, administrator, connection, events));
-            var information = new DeviceScreenInformation { DeviceScreenType = screenType, DeviceProtocol = Protocol.Hart };
-            var node = Node = new NodeDetails { NodeSystemId = new SystemId("PT-301"), NodeViewDataSource = ViewDataSource.Online, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
+            var information = new DeviceScreenInformation { DeviceScreenType = screenType, DeviceProtocol = protocol };
+            var node = Node = new NodeDetails { NodeSystemId = new SystemId(device), NodeViewDataSource = ViewDataSource.Online, DeviceProtocol = protocol, DeviceTag = device };
             var provider = new DeviceModelProvider(information, logger);
             // The toolbar's view model is a test double: 063's loads WPF images.
             var toolbar = Mock.Of<IDeviceScreenToolBarViewModel>();
@@ -146,7 +146,7 @@ namespace DeviceScreensViewModel.Tests
             var menus = new NavigationControlMenuBuilderFactory(logger, errorHandler, messenger, roots, new NavigationRootMenuSorter(logger), typeInfo);
             var selection = new NodeSelectionViewModelFactory(logger, new NodeSelectionListProvider(new NodeInformationProvider(), logger), connection, events);
             var unsolicited = Stack.Client.Bootstrapper.UnsolicitedUiService;
-            var offline = new NodeDetails { NodeSystemId = node.NodeSystemId, NodeViewDataSource = ViewDataSource.Offline, DeviceProtocol = Protocol.Hart, DeviceTag = "PT-301" };
+            var offline = new NodeDetails { NodeSystemId = node.NodeSystemId, NodeViewDataSource = ViewDataSource.Offline, DeviceProtocol = protocol, DeviceTag = device };
             Screen = screenType == DeviceScreenType.Compare
                 ? new CompareDeviceScreenViewModel(provider, DeviceScreenMode.Standalone, logger, messenger, errorHandler, models, context, access, Shell, unsolicited,
                     navigation, menus, handlers, selection, node, offline, connection, null, events, null)

@@ -267,7 +267,8 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
 
             IBuildConfigureMenuSpecifier buildConfigureMenuListSpecifier = new BuildConfigureMenuListSpecifier(nodeView, MenuSourceType, Messenger, selectedNodeInformation.DeviceNodeModelHandler);
 
-            deviceParametersRootTree = NodeViewConfigureRootMenuBuilder.GetConfigureMenuList(buildConfigureMenuListSpecifier);
+            // A root made with its blocks (no node-view builder) is its own tree: its children are those blocks.
+            deviceParametersRootTree = NodeViewConfigureRootMenuBuilder?.GetConfigureMenuList(buildConfigureMenuListSpecifier) ?? this;
 
             // The root tree is initialized first so its Children exist; each child is then
             // initialized one at a time, in order, before the tree is cached or shown.
