@@ -44,6 +44,6 @@ public class PluginFactory : DdItemProvider
 
 		var compoundAttributeAccessKey = BuildCompoundKey(childAttributeAccessKey, parentReferenceIdentifier);
 
-		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.ddItemComponent, compoundAttributeAccessKey);
+		return new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Plugin, compoundAttributeAccessKey);
 	}
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Velledex.CCS.Client.Interfaces;
@@ -82,10 +83,45 @@ namespace DeviceScreenHost
         public Task<List<string>> GetPostCommitActions(List<string> parameterName, SystemId systemId) => Task.FromResult(new List<string>());
     }
 
-    /// <summary>The host has no UIP packages installed: no device names a UIP it knows.</summary>
+    /// <summary>
+    /// The UIPs the host has installed: the level detector's proof-test UIP (083), built beside the program, which PT-301's
+    /// description (hart_device.desc) names by its UUID in the Configure menu. Any other UIP is unknown to the host (null).
+    /// </summary>
     public class UipInformationProvider : IUipInformationProvider
     {
-        public IUipInformation GetUipInformation(SystemId deviceId, Guid uipId) => null;
+        /// <summary>The UUID hart_device.desc gives the proof-test UIP.</summary>
+        private static readonly Guid ProofTestUipId = new Guid("a6fe7d3a-9b44-4397-a6df-ca6d0f366bd5");
+
+        public IUipInformation GetUipInformation(SystemId deviceId, Guid uipId) => uipId == ProofTestUipId
+            ? new UipInformation(uipId, "Proof test", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Fdi.LevelDetector2140HUip.dll"))
+            : null;
+    }
+
+    /// <summary>An installed UIP: a .NET (CLR 4) assembly for workstations, opened in a window of its own.</summary>
+    public class UipInformation : IUipInformation
+    {
+        public UipInformation(Guid id, string name, string path)
+        {
+            Id = id;
+            Name = name;
+            Path = path;
+        }
+
+        public Guid Id { get; }
+
+        public string Name { get; }
+
+        public string Path { get; }
+
+        public Version Version { get; } = new Version(1, 0, 0, 0);
+
+        public Version FdiVersionSupported { get; } = new Version(1, 0);
+
+        public UipStyle Style => UipStyle.WINDOW;
+
+        public UipPlatform Platform => UipPlatform.Workstation;
+
+        public UipRuntimeId RuntimeId => UipRuntimeId.dotNetFrameworkCLR4;
     }
 
     /// <summary>The screen the host asks the device screens to open.</summary>

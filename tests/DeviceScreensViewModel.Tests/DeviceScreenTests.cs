@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using DeviceHost;
 using DeviceScreenHost;
@@ -318,6 +319,33 @@ namespace DeviceScreensViewModel.Tests
             Assert.True(closed.Task.Wait(TimeSpan.FromSeconds(30)), "the dialog did not close");
             Assert.Equal(ActionStateEnum.Completed, closed.Task.Result);
             Assert.Equal("TYPED IN THE DIALOG", ((string)((Value)view.GetParameter("message").Data.GetValue(0).Data).Data).TrimEnd());
+        }
+
+        [Fact]
+        public async Task TheConfigureMenusUip_SendsLaunchUipWindowWithTheDescriptionsUuidAndLabel_AndTheHostGivesTheLevelDetectorsUip()
+        {
+            var renderer = await ShowConfigure();
+            Assert.True(await Eventually(() => renderer.ItemList?.OfType<UidPluginViewModel>().Any() == true), "the menu has no UIP");
+            var uip = renderer.ItemList.OfType<UidPluginViewModel>().Single();
+
+            // the UIP's button sends LaunchUipWindow to the screen's host (132's DeviceScreen, which asks the host's provider)
+            uip.LaunchCommand.Execute(null);
+            Tuple<MessageType, object> sent;
+            do
+            {
+                Assert.True(_screen.Host.Messages.TryTake(out sent, TimeSpan.FromSeconds(30)), "the UIP was not launched");
+            }
+            while (sent.Item1 != MessageType.LaunchUipWindow);
+            var launch = Assert.IsType<LaunchUipMessage>(sent.Item2);
+            Assert.Equal(new Guid("a6fe7d3a-9b44-4397-a6df-ca6d0f366bd5"), launch.UipId);
+            Assert.Equal("Proof test", launch.UipLabel);
+
+            // what DeviceScreen.LaunchUipAsync asks of the host: its provider gives 083's assembly, built beside it; no other UIP
+            var provider = new UipInformationProvider();
+            var information = provider.GetUipInformation(_screen.Node.NodeSystemId, launch.UipId);
+            Assert.Equal(launch.UipId, information.Id);
+            Assert.Equal("Fdi.LevelDetector2140HUip", AssemblyName.GetAssemblyName(information.Path).Name);
+            Assert.Null(provider.GetUipInformation(_screen.Node.NodeSystemId, Guid.NewGuid()));
         }
 
         [Fact]

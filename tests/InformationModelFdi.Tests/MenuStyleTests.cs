@@ -94,6 +94,7 @@ namespace InformationModelFdi.Tests
                 new GeneratorMapping(typeof(Menu), typeof(MenuElementRouter)),
                 new GeneratorMapping(typeof(Variable), typeof(ParameterUidGenerator)),
                 new GeneratorMapping(typeof(Action), typeof(ReferenceItemWriter)),
+                new GeneratorMapping(typeof(Plugin), typeof(ValidityAttributeParser)),
             }, factory);
             var writers = new MenuGeneratorFactory(Generators.Select(g => (IMenuStyleTypeProvider)new MenuStyleMapping(g.Key, g.Value)).ToList(), factory);
             factory.OwnerGenerator = owner;

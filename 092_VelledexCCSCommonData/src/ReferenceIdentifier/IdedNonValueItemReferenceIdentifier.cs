@@ -49,6 +49,7 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
             case ItemTypeEnum.BlockIndex:
             case ItemTypeEnum.Index:
             case ItemTypeEnum.EditDisplay:
+            case ItemTypeEnum.Plugin:
             // Numeric values with no named member are accepted as well; they stay in the list as
             // numbers.
             case (ItemTypeEnum)68:

@@ -280,7 +280,6 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
         ITYPE_RESP_CODES = ResponseCodes,
         ITYPE_UNIT = Unit,
         ITYPE_ELEMENT = Element,
-        ddItemComponent = Component,
         DeviceInstance = Device,
         ArrayItem = Array,
         ItemArrayItem = ItemArray,

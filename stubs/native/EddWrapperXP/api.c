@@ -466,7 +466,7 @@ static void add_enumerations(Arena *a, RefList *l, const Item *var, const char *
 enum { A_SYMBOL = 1, A_LABEL = 2, A_HELP = 3, A_VALIDITY = 4, A_STYLE = 5, A_CLASS = 6, A_DEFAULT = 7, A_TYPE = 8,
        A_SCALING_FACTOR = 9, A_SIZE = 10, A_TIME_SCALE = 19, A_HANDLING = 16, A_UNITS = 18, A_DISPLAY_FORMAT = 21, A_EDIT_FORMAT = 22,
        A_DEFINITION = 23, A_KEYWORDS = 200, A_MENU_ITEMS = 201, A_MEMBERS = 202, A_ENUMERATIONS = 204, A_MIN_MAX = 205,
-       A_DOMINANT = 253, A_DEPENDENT = 254, A_VISIBILITY = 255 };
+       A_DOMINANT = 253, A_DEPENDENT = 254, A_VISIBILITY = 255, A_GUID = 257 };
 
 void EddWrapperXP_GetChildrenEx(void *self, ProtoArg *request, ProtoArg *response, ErrStruct *err, int32_t *pErCode)
 {
@@ -546,6 +546,7 @@ static int attribute(Arena *a, Engine *e, const Item *it, int attr, const char *
     case A_UNITS: if (!it->unit) break; *out = v_str(a, translate(it->unit, lang)); return 0;
     case A_DISPLAY_FORMAT: case A_EDIT_FORMAT: if (!it->format) break; *out = v_str(a, strdup(it->format)); return 0;
     case A_DEFINITION: if (!it->definition) break; *out = v_str(a, strdup(it->definition)); return 0;
+    case A_GUID: if (!it->uuid) break; *out = v_str(a, strdup(it->uuid)); return 0;   /* a plugin's UUID */
     case A_MIN_MAX: {
         if (!it->hasMin || !it->hasMax) break;
         double lo, hi;

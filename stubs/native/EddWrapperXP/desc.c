@@ -303,6 +303,14 @@ static void parse_line(Ctx *c, Desc *d, Item **lastCmd, Item **lastMethod, Item 
             bp->var = NULL;
             bp->offset = (uint16_t)num(c, pos[3]);
         }
+    } else if (strcmp(kind, "plugin") == 0) {
+        if ((it = new_item(c, d, pos, npos, 3, IT_PLUGIN))) {
+            char *v;
+            if (!(v = KV("uuid"))) fail(c, "plugin needs uuid=");
+            else it->uuid = strdup(v);
+            if ((v = KV("label"))) it->label = strdup(v);
+            if ((v = KV("help"))) it->help = strdup(v);
+        }
     } else if (strcmp(kind, "template") == 0) {
         if ((it = new_item(c, d, pos, npos, 3, IT_TEMPLATE))) {
             char *v;
@@ -408,6 +416,7 @@ void desc_free(Desc *d)
         free(it->depSyms); free(it->deps);
         for (int j = 0; j < it->ndefaults; j++) { free(it->defaults[j].varSym); free(it->defaults[j].value); }
         free(it->defaults);
+        free(it->uuid);
         free(it);
     }
     free(d->items);

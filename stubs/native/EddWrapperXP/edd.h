@@ -43,7 +43,7 @@ enum { STYLE_NONE = 6 };
 
 /* ItemType numbers used here */
 enum { IT_VARIABLE = 1, IT_COMMAND = 2, IT_MENU = 3, IT_METHOD = 5, IT_UNIT = 7, IT_BLOCK = 13,
-       IT_TEMPLATE = 31, IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155,
+       IT_PLUGIN = 30, IT_TEMPLATE = 31, IT_CONST = 47, IT_ITEMS = 152, IT_ENUMERATION = 154, IT_MINMAX = 155,
        IT_DOMINANT = 185, IT_DEPENDENT = 186 };
 
 /* ---- the device description ---- */
@@ -89,6 +89,8 @@ struct Item {
     char **depSyms; Item **deps; int ndeps;
     /* template */
     TemplateDefault *defaults; int ndefaults;
+    /* plugin: the UUID of the UIP it names */
+    char *uuid;
 };
 
 typedef struct {

@@ -1493,7 +1493,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
 
             registration.RegisterNodeAttributeProvider(new NodeAttributeProviderTypePackage
             {
-                NodeTypes = new List<Type> { typeof(ReferenceArrayNode) },
+                NodeTypes = new List<Type> { typeof(ReferenceArrayNode), typeof(PluginNode) },
                 ProviderType = typeof(ItemAttributeProvider)
             });
 

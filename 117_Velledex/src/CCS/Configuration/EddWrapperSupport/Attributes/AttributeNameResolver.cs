@@ -171,7 +171,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {WrapperAttributeEnum.TimeScale, AttributeNameEnum.TimeScale },
             {WrapperAttributeEnum.Definition, AttributeNameEnum.Definition },
             {WrapperAttributeEnum.Style, AttributeNameEnum.MenuStyle },
-            {WrapperAttributeEnum.DefaultValue, AttributeNameEnum.DefaultValue }
+            {WrapperAttributeEnum.DefaultValue, AttributeNameEnum.DefaultValue },
+            {WrapperAttributeEnum.Guid, AttributeNameEnum.Uuid }
         };
 
         /// <summary>
@@ -236,7 +237,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
             {AttributeNameEnum.TimeScale, WrapperAttributeEnum.TimeScale },
             {AttributeNameEnum.Definition, WrapperAttributeEnum.Definition },
             {AttributeNameEnum.MenuStyle, WrapperAttributeEnum.Style },
-            {AttributeNameEnum.DefaultValue, WrapperAttributeEnum.DefaultValue }
+            {AttributeNameEnum.DefaultValue, WrapperAttributeEnum.DefaultValue },
+            {AttributeNameEnum.Uuid, WrapperAttributeEnum.Guid }
         };
 
         /// <summary>

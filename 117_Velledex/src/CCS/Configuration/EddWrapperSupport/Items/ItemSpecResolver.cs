@@ -70,7 +70,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             // If the last element's type has a get-children attribute, that element stands for the
             // attribute being read, and its parent is the item. This throws
             // InvalidOperationException from Last() when the key has no elements.
-            if (keyElements.Last().ItemType != ItemTypeEnum.Action && (int)_attributeNameResolver.ResolveEddWrapperGetChildrenAttributeName(keyElements.Last().ItemType) != NoGetChildrenAttributeName)
+            if (keyElements.Last().ItemType != ItemTypeEnum.Action && keyElements.Last().ItemType != ItemTypeEnum.Plugin && (int)_attributeNameResolver.ResolveEddWrapperGetChildrenAttributeName(keyElements.Last().ItemType) != NoGetChildrenAttributeName)
             {
                 // There must be an element before the last one to serve as the owning item; a menu's
                 // own key, [Menu], is the menu, and a template's, [Template], the template.
@@ -86,7 +86,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
                 referenceElement = keyElements.Last();
                 // A trailing method (Action) element after an owner, a variable's action, is
                 // resolved to the element before it; a method's own key, [Action], and a menu's
-                // member method, [Menu, Items, Index, Action], are the method.
+                // member method, [Menu, Items, Index, Action], are the method. A menu's member
+                // plugin, [Menu, Items, Index, Plugin], is the plugin.
                 if (referenceElement.ItemType == ItemTypeEnum.Action && count > 1 && keyElements[count - 2].ItemType != ItemTypeEnum.Index)
                 {
                     referenceElement = keyElements.ElementAt(count - 2);

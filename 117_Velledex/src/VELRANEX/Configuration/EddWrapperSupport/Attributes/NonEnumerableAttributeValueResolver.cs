@@ -69,7 +69,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 AttributeNameEnum.Value,
                 AttributeNameEnum.HandlingActions,
                 AttributeNameEnum.ConstantUnits,
-                AttributeNameEnum.Definition
+                AttributeNameEnum.Definition,
+                AttributeNameEnum.Uuid
             };
 
         }

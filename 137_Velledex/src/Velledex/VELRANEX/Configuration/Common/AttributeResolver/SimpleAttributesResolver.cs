@@ -44,7 +44,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             AttributeNameEnum.STRING_ENCODING_FORMAT,
             AttributeNameEnum.EDIT_DISPLAY,
             AttributeNameEnum.Class,
-            AttributeNameEnum.MenuStyle
+            AttributeNameEnum.MenuStyle,
+            AttributeNameEnum.Uuid
         };
 
         /// <summary>
