@@ -35,7 +35,7 @@ namespace DeviceHost
     /// bootstrappers in the host's order (logger, status, serialization, communication with the HSI providers: the
     /// handheld's FF channel, its HART master, the PC's HART modem channels, the PC's USB FF channel, the GPE (Modbus) channel, the FDI comm-server channel and any given to Start), then the HSI configurations of the settings, then the
     /// configuration engine (ConfigurationBootStrapper, with the host's services, the online data source provider and the host's
-    /// device repository for the offline view and its store of templates' values for the template view), then the information model on that engine (InformationModelBootstrapper, with
+    /// device repository for the offline view, its store of templates' values for the template view and its history of device configurations for the history view), then the information model on that engine (InformationModelBootstrapper, with
     /// the host's information-model services); Shutdown stops the
     /// HSIs and the logger.
     /// </summary>
@@ -73,6 +73,9 @@ namespace DeviceHost
 
         /// <summary>The host's device templates' values, the configuration engine's template view (TemplatesCurrentView).</summary>
         public OfflineDataSourceProvider Templates { get; private set; }
+
+        /// <summary>The host's history of device configurations, the configuration engine's history view (HistoryView).</summary>
+        public OfflineDataSourceProvider History { get; private set; }
 
         /// <summary>The configuration engine's factory (ConfigurationBootStrapper's), which creates a device's configuration.</summary>
         public Velledex.CCS.Configuration.Interfaces.IConfigurationFactory ConfigurationFactory => ConfigurationBootstrapper.ConfigurationFactory;
@@ -130,10 +133,11 @@ namespace DeviceHost
                 CommunicationBootstrapper.CommunicationLockManager, new DdParamValueProvider(), new ClearConfigChangeFlagService(), new WorkspaceStorageFactory(), userContexts);
             OfflineDevices = new OfflineDataSourceProvider();
             Templates = new OfflineDataSourceProvider(typeof(Velledex.CCS.Common.Data.View.TemplatesCurrentView));
+            History = new OfflineDataSourceProvider(typeof(Velledex.CCS.Common.Data.View.HistoryView));
             var blockManagement = new BlockManagement(Settings);
             ConfigurationBootstrapper = new ConfigurationBootStrapper();
             ConfigurationBootstrapper.CreateWithoutContainer(Logger, DeviceInformation, Packages, Notifications, new SyncServiceFactory(), ConfigurationSettings,
-                blockManagement, new IDataSourceProvider[] { onlineDataSources, OfflineDevices, Templates }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
+                blockManagement, new IDataSourceProvider[] { onlineDataSources, OfflineDevices, Templates, History }, new ExternalDefaultValueResolver(), new ConfigChangeMonitorFactory(Logger, ConfigurationSettings, DeviceInformation),
                 userContexts, new ActionModifierFactory(), new ConfigChangeCounterServiceFactory());
             onlineDataSources.SetThreadPool(ConfigurationBootstrapper.ThreadPool);
 

@@ -19,13 +19,14 @@ namespace DeviceHost
     /// The host's device repository for the configuration engine's offline view (DeviceOfflineView): each device's stored
     /// configuration, one value per parameter (by system id and the parameter's value access key), kept in memory for the
     /// host's run. A transfer from the device (upload) writes it; a transfer to the device (download) reads it. The same
-    /// store, for the view type TemplatesCurrentView, keeps the host's device templates (each template's values by its system id).
+    /// store, for the view type TemplatesCurrentView, keeps the host's device templates (each template's values by its system id),
+    /// and for HistoryView the host's history of device configurations (each device's recorded values by its system id).
     /// </summary>
     public class OfflineDataSourceProvider : IDataSourceProvider
     {
         private readonly ConcurrentDictionary<string, OfflineDataSource> _devices = new ConcurrentDictionary<string, OfflineDataSource>();
 
-        /// <param name="viewType">The view whose data source it is: DeviceOfflineView (the default) or TemplatesCurrentView.</param>
+        /// <param name="viewType">The view whose data source it is: DeviceOfflineView (the default), TemplatesCurrentView or HistoryView.</param>
         public OfflineDataSourceProvider(Type viewType = null)
         {
             DataSourceType = viewType ?? typeof(DeviceOfflineView);

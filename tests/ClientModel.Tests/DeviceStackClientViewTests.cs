@@ -38,6 +38,23 @@ namespace ClientModel.Tests
         }
 
         [Fact]
+        public void HistoricEditView_GetValue_ReadsTheHostsHistoryNotTheDevice()
+        {
+            // message (0x4019) as the host's history of PT-301 holds it; the device answers its own
+            var key = new CompoundKey(new List<ReferenceIdentifierElement> { new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x4019) });
+            _stack.Stack.History.GetDevice(DeviceStackFixture.Hart.SystemIdentification).Store(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, key, key), "KEPT IN HISTORY");
+
+            // the view the Historic screen's handler asks for (089's view for ViewDataSource.Historic, locked for edit)
+            var view = _stack.Models.Create<IHistoricEditView, HistoricSpecifier>(new HistoricSpecifier(DeviceStackFixture.Hart.SystemIdentification), new DeviceModelContext());
+            var message = view.GetParameter("message");
+            Assert.True(message.Status.IsSuccessful, message.Status.Describe());
+            var value = message.Data.GetValue(0);
+
+            Assert.True(value.Status.IsSuccessful, value.Status.Describe());
+            Assert.Equal("KEPT IN HISTORY", ((string)Assert.IsType<Value>(value.Data).Data).TrimEnd());
+        }
+
+        [Fact]
         public void TemplateView_BrowsesItsMenusAndReadsTheHostsTemplateValues()
         {
             // the settings' template HART-TEMPLATE, its message (0x4019) as the host keeps it
