@@ -116,7 +116,7 @@ namespace Fdi.LevelDetector2140HUip
 
             _frame = frame;
             _deviceAccess = deviceAccess;
-            if (context == Context.Offline)
+            if (context != Context.Offline)
             {
                 isDevOnline = true;
             }
