@@ -114,7 +114,9 @@ namespace Fdi.LevelDetector2140HUip
     /// <summary>
     /// Sends one HART command to the device through direct access (the HART profile's sendData element, the request
     /// bytes as hex) and hands the parts of the device's reply (receiveData) to the callback on the caller's
-    /// dispatcher thread.
+    /// dispatcher thread. The device takes a command only in direct access, which its lock holder may enter: the
+    /// helper enters it for the command, under the lock the UIP's screen holds for its user, and leaves it again
+    /// once the reply is in.
     /// </summary>
     public class TransferHelper
     {
@@ -135,18 +137,27 @@ namespace Fdi.LevelDetector2140HUip
             var sendData = new XElement(HartProfile + "sendData",
                 new XAttribute("COMMAND", commandNumber.ToString(CultureInfo.InvariantCulture)),
                 new XAttribute("REQUEST", dataFrame ?? string.Empty)).ToString();
+            var directAccess = _deviceAccess.DirectAccess;
             try
             {
-                return _deviceAccess.DirectAccess.BeginTransfer(sendData, ar =>
+                directAccess.EndInitDirectAccess(directAccess.BeginInitDirectAccess(string.Empty, null, "BeginInitDirectAccess"));
+                return directAccess.BeginTransfer(sendData, ar =>
                 {
                     try
                     {
-                        var receiveData = XElement.Parse(_deviceAccess.DirectAccess.EndTransfer(ar));
-                        string reply = (string)receiveData.Attribute("REPLY") ?? string.Empty;
-                        transferResponse.CommandNumber = (string)receiveData.Attribute("COMMAND");
-                        transferResponse.ResponseCode = reply.Length >= 2 ? reply.Substring(0, 2) : string.Empty;
-                        transferResponse.DeviceStatus = reply.Length >= 4 ? reply.Substring(2, 2) : string.Empty;
-                        transferResponse.DataBytes = reply.Length > 4 ? reply.Substring(4) : string.Empty;
+                        try
+                        {
+                            var receiveData = XElement.Parse(directAccess.EndTransfer(ar));
+                            string reply = (string)receiveData.Attribute("REPLY") ?? string.Empty;
+                            transferResponse.CommandNumber = (string)receiveData.Attribute("COMMAND");
+                            transferResponse.ResponseCode = reply.Length >= 2 ? reply.Substring(0, 2) : string.Empty;
+                            transferResponse.DeviceStatus = reply.Length >= 4 ? reply.Substring(2, 2) : string.Empty;
+                            transferResponse.DataBytes = reply.Length > 4 ? reply.Substring(4) : string.Empty;
+                        }
+                        finally
+                        {
+                            directAccess.EndExitDirectAccess(directAccess.BeginExitDirectAccess(false, null, "BeginExitDirectAccess"));
+                        }
                     }
                     catch (Exception e)
                     {

@@ -26,7 +26,7 @@ namespace Velledex.UIPHosting
     /// </summary>
     public partial class DeviceAccessUip
     {
-        /// <summary>Set once the device has entered direct access.</summary>
+        /// <summary>Set while the device is in the direct access entered through this device access.</summary>
         private bool _directAccessEntered;
 
         /// <summary>

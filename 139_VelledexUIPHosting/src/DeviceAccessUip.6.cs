@@ -228,6 +228,7 @@ namespace Velledex.UIPHosting
             else if (result.Status.IsSuccessful == true)
             {
                trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginExitDirectAccess", "Successful BeginExitDirectAccess operation");
+               _directAccessEntered = false;
             }
             else if (result.Status.StatusData is InformationModelStatus)
             {

@@ -1,29 +1,36 @@
 using System;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using DeviceHost;
 using Fdi.DeviceAccess;
+using Velledex.CCS.Client.Interfaces.Specifiers;
+using Velledex.CCS.Common.Data;
 using Velledex.CCS.InformationModel.Implementation;
+using Velledex.UIPHosting;
 using Xunit;
+using ClientAccessControl = Velledex.CCS.Client.Interfaces.IAccessControl;
 
 namespace UipHosting.Tests
 {
     public partial class DeviceHostUipTests
     {
         /// <summary>
-        /// Direct access as a UIP does it on PT-301: under the UIP's lock it enters direct access, transfers a HART
-        /// command XML to the device and leaves direct access (the information model runs these three past the device's
-        /// session, which holds the device's other activities back meanwhile).
+        /// A raw HART command as 083's proof test sends it, on PT-301, with the calls its TransferHelper makes (the
+        /// helper itself hands its reply to a WPF dispatcher, which Mono's WindowsBase does not run): under the lock the
+        /// device screen holds for its user, and none of the UIP's own, it enters direct access, transfers the command
+        /// and leaves direct access (the information model runs these three past the device's session, which holds the
+        /// device's other activities back meanwhile); the window's close then finds no direct access left to leave.
         /// </summary>
         [Fact]
-        public void DirectAccess_UnderTheUipsLock_ATransferOfCommand0ReturnsTheDevicesReply()
+        public void TheUipsRawCommand_UnderTheScreensLock_ReachesTheDevice()
         {
-            var device = new NodeSpecifier("/", true);
             var access = _stack.Access;
-            Call(cb => access.AccessControl.BeginInitLock(device, "UIP", cb, null), r => { access.AccessControl.EndInitLock(r); return true; });
+            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.Device)), new ModelContext("operator"));
+            Assert.True(screensLock.InitLock().Status.IsSuccessful);
             try
             {
                 // BeginInitDirectAccess waits for the information model's answer before it returns
-                var entered = Task.Run(() => Call(cb => access.DirectAccess.BeginInitDirectAccess("UIP", cb, null), r => { access.DirectAccess.EndInitDirectAccess(r); return true; }));
+                var entered = Task.Run(() => Call(cb => access.DirectAccess.BeginInitDirectAccess(string.Empty, cb, null), r => { access.DirectAccess.EndInitDirectAccess(r); return true; }));
                 Assert.True(entered.Wait(UipStackFixture.Timeout), "entering direct access did not end");
                 try
                 {
@@ -43,10 +50,12 @@ namespace UipHosting.Tests
                 {
                     Call(cb => access.DirectAccess.BeginExitDirectAccess(false, cb, null), r => { access.DirectAccess.EndExitDirectAccess(r); return true; });
                 }
+
+                Assert.True(((DeviceAccessUip)access).DisposeAsync().Result);
             }
             finally
             {
-                Call(cb => access.AccessControl.BeginExitLock(device, cb, null), r => { access.AccessControl.EndExitLock(r); return true; });
+                screensLock.ExitLock();
             }
         }
     }
