@@ -19,8 +19,8 @@ public class EnumeratedItemMappingProvider : AttributeMapperBase
       // Dictionary-style Add throws on a duplicate key, so adding a name already present in the
       // base maps would fail construction.
       this.StringToEnumAttributeMapping.Add("EnumeratedItemSet", AttributeNameEnum.EnumeratedItemSet);
-      this.StringToEnumAttributeMapping.Add("EnumeratedItemValue", AttributeNameEnum.EnumValue);
+      this.StringToEnumAttributeMapping.Add("EnumeratedItemValue", AttributeNameEnum.EnumeratedItem);
       this.EnumToStringAttributeMapping.Add(AttributeNameEnum.EnumeratedItemSet, "EnumeratedItemSet");
-      this.EnumToStringAttributeMapping.Add(AttributeNameEnum.EnumValue, "EnumeratedItemValue");
+      this.EnumToStringAttributeMapping.Add(AttributeNameEnum.EnumeratedItem, "EnumeratedItemValue");
    }
 }

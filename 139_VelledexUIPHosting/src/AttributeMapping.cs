@@ -6,7 +6,8 @@ namespace Velledex.UIPHosting
     public static class AttributeMapping
     {
         /// <summary>
-        /// Names match the enum member names; add an entry here whenever a new AttributeType must
+        /// Names match the enum member names, but for the kinds a UIP reads the value under (LocalValue,
+        /// INPUT, TEXT, READ_ONLY), which read Value; add an entry here whenever a new AttributeType must
         /// be resolvable.
         /// </summary>
         static readonly IDictionary<AttributeType, string> Mapping = new Dictionary<Fdi.DeviceAccess.AttributeType, string>
@@ -15,6 +16,10 @@ namespace Velledex.UIPHosting
             {AttributeType.Name, "Name"},
             {AttributeType.Label, "Label"},
             {AttributeType.Value, "Value"},
+            {AttributeType.LocalValue, "Value"},
+            {AttributeType.INPUT, "Value"},
+            {AttributeType.TEXT, "Value"},
+            {AttributeType.READ_ONLY, "Value"},
             {AttributeType.Handling, "Handling"},
             {AttributeType.Help, "Help"},
             {AttributeType.VariableType, "VariableType"},

@@ -9,6 +9,7 @@ using Fdi.DataTypes;
 using Fdi.DeviceAccess;
 using Fdi.Frame;
 using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
 using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using CcsReadResult = Velledex.CCS.InformationModel.Interfaces.Results.ReadResult;
@@ -77,6 +78,12 @@ namespace Velledex.UIPHosting
                 }
 
                 string path = DevicePath(readSpecifier.Node);
+                if (readSpecifier.Attribute == AttributeType.TEXT && ConvertReadResultToBool(path, callContext, activityManager, VariableTypeEnum.Enumerated))
+                {
+                    // the text of an enumerated value is its label: the variable's current item
+                    attributeName = "EnumeratedItemValue";
+                }
+
                 var ccsSpecifier = new CcsReadSpecifier(activityManager.RootNodeId, path, new[] { attributeName }, callContext, ConnectedDeviceSystemId);
                 CcsReadResult ccsReadResult = activityManager.EndRead(activityManager.BeginRead(ccsSpecifier, _ => { }, null));
                 results.Add(ConvertCCSReadResultToFDI(ccsReadResult, path, callContext, activityManager));

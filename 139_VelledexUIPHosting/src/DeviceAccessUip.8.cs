@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.Common.Data.Enumeration;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Interfaces;
@@ -27,7 +28,7 @@ namespace Velledex.UIPHosting
         private DataValue ConvertValue(object value, string browseName, CallContext context, IActivityManager activityManager)
         {
             DataValue result;
-            EnumEntry enumValue;
+            EnumeratedItem enumeratedItem;
             EUInfo euValue;
             ImageData imageValue;
             byte[] byteArrayValue;
@@ -45,9 +46,10 @@ namespace Velledex.UIPHosting
             {
                 result = GetFdiValue((ValueData.TypedValues)value);
             }
-            else if ((enumValue = value as EnumEntry) != null)
+            else if ((enumeratedItem = value as EnumeratedItem) != null)
             {
-                result = new EnumValue(enumValue);
+                // an enumerated variable's item (its EnumeratedItemValue): the entry of its value, its label the text
+                result = new EnumValue(new EnumEntry(enumeratedItem.Value, new LocalizedText(enumeratedItem.Description, string.Empty)));
             }
             else if ((euValue = value as EUInfo) != null)
             {

@@ -32,6 +32,7 @@ namespace Velledex.UIPHosting
                         switch (attributeType)
                         {
                             case AttributeType.Value:
+                            case AttributeType.LocalValue:
                                 return new GenericValueSubscribeChildrenHandler(this.trace, "Value");
 
                             case AttributeType.Name:

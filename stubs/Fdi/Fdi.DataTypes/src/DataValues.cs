@@ -115,18 +115,19 @@ namespace Fdi.DataTypes
         public override DataType DataType => DataType.ByteString;
     }
 
-    /// <summary>An entry of an enumeration: its value, text and descriptor.</summary>
-    public class EnumEntry
+    /// <summary>
+    /// An entry of an enumeration: its value, its text (as an EUInfo, the display name) and descriptor. UIPs take an
+    /// EnumeratedList value as an EUInfo.
+    /// </summary>
+    public class EnumEntry : EUInfo
     {
         public EnumEntry(long value, LocalizedText text)
+            : base((int)value, text, null)
         {
             Value = value;
-            Text = text;
         }
 
         public long Value { get; set; }
-
-        public LocalizedText Text { get; set; }
 
         public LocalizedText Descriptor { get; set; }
     }
