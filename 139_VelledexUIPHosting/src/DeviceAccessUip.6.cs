@@ -350,10 +350,10 @@ namespace Velledex.UIPHosting
                logger.Log(infoResult);
             }
 
-            // A lock already held by this same context counts as success, and the caller receives
-            // the result without an exception. The cast assumes a failed lock always carries an
-            // information-model status.
-            if (!result.Status.IsSuccessful && ((InformationModelStatus)result.Status.StatusData == InformationModelStatus.AlreadyLockedByCurrentContext))
+            // A lock already held by this same user (the device screen's) counts as success, and the
+            // caller receives the result without an exception. The cast assumes a failed lock always
+            // carries an information-model status.
+            if (!result.Status.IsSuccessful && ((InformationModelStatus)result.Status.StatusData == InformationModelStatus.FdiLockAlreadyOwned))
             {
                asyncResult.SetAsCompleted(result, null, true);
 

@@ -30,9 +30,9 @@ namespace Velledex.UIPHosting
         public IAsyncResult BeginExitLock(NodeSpecifier node, AsyncCallback callback, object asyncState)
         {
             AsyncResult<UnlockResult> asyncResult = new AsyncResult<UnlockResult>(callback, asyncState);
-            // Only the root path is accepted; any other node completes at once with an error and
-            // no background work is queued.
-            if (node.NodePath != "/")
+            // Only the device's root ("/", or "" as 083 names it) is accepted; any other node
+            // completes at once with an error and no background work is queued.
+            if (node.NodePath != "/" && node.NodePath != string.Empty)
             {
                 asyncResult.SetAsCompleted(null, new FdiException("FdiInvalidStateException the Node is invalid."), false);
                 return asyncResult;

@@ -101,7 +101,13 @@ namespace Velledex.UIPHosting
 				Interlocked.Decrement(ref _lockCount);
 				return new UnlockResult(unlockSpecifier.Id, new Status(null, StatusType.Success, true), null);
 			}	
-			// With a count of 0 or 1 the unlock request goes to the information model.
+			// With none counted this manager took no lock (InitLock found it already owned by the
+			// user, as the device screen holds it), so the device stays locked; with 1 the unlock
+			// request goes to the information model.
+			if (Interlocked.CompareExchange(ref _lockCount, 0,0) < 1)
+			{
+				return new UnlockResult(unlockSpecifier.Id, new Status(null, StatusType.Success, true), null);
+			}
 			return Exitlock_Internal(unlockSpecifier);
 		}
 		

@@ -7,11 +7,14 @@ using Fdi.DataTypes;
 using Fdi.DeviceAccess;
 using Fdi.Dtm.Ui;
 using HostRigs;
+using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
+using Velledex.CCS.InformationModel.Implementation;
 using Velledex.CCS.UipHosting.Interfaces;
 using Velledex.CCS.UipHosting.UipRenderer.Factories;
 using Xunit;
+using ClientAccessControl = Velledex.CCS.Client.Interfaces.IAccessControl;
 using LockManagerFactory = Velledex.UIPHosting.LockManagerFactory;
 using SubscribeChildrenHandlerLocator = Velledex.UIPHosting.SubscribeChildrenHandlerLocator;
 
@@ -52,7 +55,7 @@ namespace UipHosting.Tests
 
     /// <summary>
     /// What a UIP does on PT-301 through 139's device access over the information model DeviceHost starts: read the PV
-    /// and the tag, write the tag to the device under the UIP's lock, subscribe the PV, browse
+    /// and the tag, save a value as 083 does under the screen's lock, subscribe the PV, browse
     /// its parameters. Each call is a Begin with an AsyncCallback that ends it, as the UIPs' helpers call them.
     /// </summary>
     [Collection("Device stack")]
@@ -113,23 +116,33 @@ namespace UipHosting.Tests
             Assert.Contains(children, c => c.NodePath == "/ParameterSet/tag" && c.Label == "tag");
         }
 
+        /// <summary>
+        /// The UIP's Save as 083's WriteHelper makes it, under the lock the device screen holds for its user: lock node "",
+        /// write, exit the lock on node "", then the value read back READ_ONLY; the screen's lock is still held after.
+        /// </summary>
         [Fact]
-        public void WriteOfTheTag_UnderTheUipsLock_ReachesTheDevice()
+        public void UipsSave_UnderTheScreensLock_WritesAndReadsBack_AndLeavesTheScreensLock()
         {
-            var device = new NodeSpecifier("/", true);
-            Call(cb => _stack.Access.AccessControl.BeginInitLock(device, "UIP", cb, null), r => { _stack.Access.AccessControl.EndInitLock(r); return true; });
+            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.Device)), new ModelContext("operator"));
+            Assert.True(screensLock.InitLock().Status.IsSuccessful);
             try
             {
-                var written = Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(new NodeSpecifier("/ParameterSet/tag", true), new StringValue("LT-102")) }, false, cb, null), Model.EndWrite);
+                var access = _stack.Access.AccessControl;
+                var device = new NodeSpecifier(string.Empty, true);
+                var tag = new NodeSpecifier("/ParameterSet/tag", true);
+                Call(cb => access.BeginInitLock(device, string.Empty, cb, null), r => { access.EndInitLock(r); return true; });
+                var written = Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(tag, new StringValue("LT-102")) }, false, cb, null), Model.EndWrite);
+                Call(cb => access.BeginExitLock(device, cb, null), r => { access.EndExitLock(r); return true; });
                 Assert.Equal(StatusCode.Good, Assert.Single(written).StatusCode);
 
-                // the device access reads with no age allowed, so from the device
-                Assert.Equal("LT-102", Assert.IsType<StringValue>(Read("/ParameterSet/tag")[0].Value).Value.TrimEnd());
-                Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(new NodeSpecifier("/ParameterSet/tag", true), new StringValue("PT-301")) }, false, cb, null), Model.EndWrite);
+                var readBack = Call(cb => Model.BeginRead(new FdiList<Fdi.DeviceAccess.ReadSpecifier> { new Fdi.DeviceAccess.ReadSpecifier(tag, AttributeType.READ_ONLY) }, false, 0, cb, null), Model.EndRead);
+                Assert.Equal("LT-102", Assert.IsType<StringValue>(readBack[0].Value).Value.TrimEnd());
+                Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(tag, new StringValue("PT-301")) }, false, cb, null), Model.EndWrite);
+                Assert.True(screensLock.ExitLock().Status.IsSuccessful, "the screen's lock was not held after the save");
             }
             finally
             {
-                Call(cb => _stack.Access.AccessControl.BeginExitLock(device, cb, null), r => { _stack.Access.AccessControl.EndExitLock(r); return true; });
+                screensLock.ExitLock();
             }
         }
 
