@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using DeviceHost;
@@ -15,41 +17,64 @@ namespace UipHosting.Tests
     public partial class DeviceHostUipTests
     {
         /// <summary>
-        /// A raw HART command as 083's proof test sends it, on PT-301, with the calls its TransferHelper makes (the
+        /// 083's proof test on LT-2140, its raw HART commands sent with the calls its TransferHelper makes for each (the
         /// helper itself hands its reply to a WPF dispatcher, which Mono's WindowsBase does not run): under the lock the
-        /// device screen holds for its user, and none of the UIP's own, it enters direct access, transfers the command
-        /// and leaves direct access (the information model runs these three past the device's session, which holds the
-        /// device's other activities back meanwhile); the window's close then finds no direct access left to leave.
+        /// device screen holds for its user, and none of the UIP's own, enter direct access, transfer the command, leave
+        /// direct access in the transfer's callback. The replies are judged as 083 does (ucLevelDetector2140H.xaml.cs:
+        /// 46-51, 125-206, 254, 273): 204 ready (status byte 8), 202 starts, 204 polled (each running state followed by
+        /// 3) until 0, passed, then 3 the loop current; the window's close then finds no direct access left to leave.
         /// </summary>
         [Fact]
         public void TheUipsRawCommand_UnderTheScreensLock_ReachesTheDevice()
         {
-            var access = _stack.Access;
-            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.Device)), new ModelContext("operator"));
+            var access = _stack.LevelDetectorAccess;
+            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.LevelDetector)), new ModelContext("operator"));
             Assert.True(screensLock.InitLock().Status.IsSuccessful);
             try
             {
-                // BeginInitDirectAccess waits for the information model's answer before it returns
-                var entered = Task.Run(() => Call(cb => access.DirectAccess.BeginInitDirectAccess(string.Empty, cb, null), r => { access.DirectAccess.EndInitDirectAccess(r); return true; }));
-                Assert.True(entered.Wait(UipStackFixture.Timeout), "entering direct access did not end");
-                try
+                // TransferHelper.StartTransfer: the reply's data bytes as hex, after the response code "00"
+                string Send(int command)
                 {
                     var hart = HartProtocolHandler.HartNamespace;
-                    var sendData = new XElement(hart + "sendData", new XAttribute("COMMAND", "0"), new XAttribute("REQUEST", "")).ToString();
-                    var reply = XElement.Parse(Call(cb => access.DirectAccess.BeginTransfer(sendData, cb, null), access.DirectAccess.EndTransfer));
-                    Assert.Equal(hart + "receiveData", reply.Name);
-                    Assert.Equal("0", reply.Attribute("COMMAND").Value);
-                    // response code and device status, then command 0's identity: 254, the expanded device type and the
-                    // device id PT-301 is addressed by (DeviceHost.settings.xml: 1A5E123456)
-                    var replyHex = reply.Attribute("REPLY").Value;
+                    var sendData = new XElement(hart + "sendData", new XAttribute("COMMAND", command.ToString()), new XAttribute("REQUEST", "")).ToString();
+                    var reply = Task.Run(() => Call(cb =>
+                    {
+                        access.DirectAccess.EndInitDirectAccess(access.DirectAccess.BeginInitDirectAccess(string.Empty, null, "BeginInitDirectAccess"));
+                        return access.DirectAccess.BeginTransfer(sendData, cb, "BeginTransfer");
+                    }, r =>
+                    {
+                        try
+                        {
+                            return XElement.Parse(access.DirectAccess.EndTransfer(r));
+                        }
+                        finally
+                        {
+                            access.DirectAccess.EndExitDirectAccess(access.DirectAccess.BeginExitDirectAccess(false, null, "BeginExitDirectAccess"));
+                        }
+                    }));
+                    Assert.True(reply.Wait(UipStackFixture.Timeout), "command " + command + " did not end");
+                    Assert.Equal(command.ToString(), reply.Result.Attribute("COMMAND").Value);
+                    var replyHex = reply.Result.Attribute("REPLY").Value;
                     Assert.StartsWith("00", replyHex);
-                    Assert.Equal("FE1A5E", replyHex.Substring(4, 6));
-                    Assert.Equal("123456", replyHex.Substring(4 + 2 * 9, 6));
+                    return replyHex.Substring(4);
                 }
-                finally
+
+                short Status(string dataBytes) => Convert.ToInt16(dataBytes.Substring(4, 2), 16);
+                float LoopCurrent(string dataBytes) => BitConverter.ToSingle(BitConverter.GetBytes(uint.Parse(dataBytes.Substring(0, 8), NumberStyles.AllowHexSpecifier)), 0);
+
+                Assert.Equal(8, Status(Send(204)));
+                Send(202);
+                var currents = new List<float>();
+                short status;
+                while ((status = Status(Send(204))) > 0 && status < 11)
                 {
-                    Call(cb => access.DirectAccess.BeginExitDirectAccess(false, cb, null), r => { access.DirectAccess.EndExitDirectAccess(r); return true; });
+                    currents.Add(LoopCurrent(Send(3)));
+                    Assert.True(currents.Count < 20, "the proof test did not end");
                 }
+
+                Assert.Equal(0, status);   // passed: "Proof-Test sequence complete. No faults detected."
+                Assert.Equal(new[] { 4.0f, 20.0f, 3.6f, 22.5f }, currents);   // off, on, low alarm, high alarm
+                Assert.Equal("4.00 mA", LoopCurrent(Send(3)).ToString("n2", CultureInfo.InvariantCulture) + " mA");
 
                 Assert.True(((DeviceAccessUip)access).DisposeAsync().Result);
             }

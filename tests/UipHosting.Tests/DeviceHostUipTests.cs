@@ -35,22 +35,32 @@ namespace UipHosting.Tests
     public sealed class UipStackFixture : StartedDeviceStack
     {
         public const string Device = "PT-301";
+        public const string LevelDetector = "LT-2140";
         public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(90);
 
         public UipStackFixture()
             : base("UipHosting.Tests")
         {
-            var context = new CallContext(new UserContext("operator"), "en", 0, "operator");
-            var im = Stack.InformationModel;
-            var subscriptions = new UipSubscriptionManagerFactory(im.ActivityManager, im.SubscriptionActivityManager, new SubscribeChildrenHandlerLocator(Trace), Trace)
-                .Create(new SystemId(Device), Context.Online, context);
-            Access = new UipDeviceAccessFactory(Trace, im.ActivityManager)
-                .Create(new SystemId(Device), Context.Online, context, subscriptions, new LockManagerFactory(im.ActivityManager, Stack.Logger).Create(), Stack.Logger, LaunchSource.External);
+            Access = Create(Device);
+            LevelDetectorAccess = Create(LevelDetector);
         }
 
         internal ListTrace Trace { get; } = new ListTrace();
 
         public IDeviceAccess Access { get; }
+
+        /// <summary>The same for the simulated level detector LT-2140, whose description holds what the proof-test UIP (083) reads.</summary>
+        public IDeviceAccess LevelDetectorAccess { get; }
+
+        private IDeviceAccess Create(string device)
+        {
+            var context = new CallContext(new UserContext("operator"), "en", 0, "operator");
+            var im = Stack.InformationModel;
+            var subscriptions = new UipSubscriptionManagerFactory(im.ActivityManager, im.SubscriptionActivityManager, new SubscribeChildrenHandlerLocator(Trace), Trace)
+                .Create(new SystemId(device), Context.Online, context);
+            return new UipDeviceAccessFactory(Trace, im.ActivityManager)
+                .Create(new SystemId(device), Context.Online, context, subscriptions, new LockManagerFactory(im.ActivityManager, Stack.Logger).Create(), Stack.Logger, LaunchSource.External);
+        }
     }
 
     /// <summary>
@@ -69,6 +79,8 @@ namespace UipHosting.Tests
         }
 
         internal IDeviceModel Model => _stack.Access.DeviceModel;
+
+        internal IDeviceModel LevelDetector => _stack.LevelDetectorAccess.DeviceModel;
 
         /// <summary>Runs a Begin whose callback calls the End, as a UIP does, and gives the End's result.</summary>
         internal T Call<T>(Func<AsyncCallback, IAsyncResult> begin, Func<IAsyncResult, T> end)
@@ -117,27 +129,28 @@ namespace UipHosting.Tests
         }
 
         /// <summary>
-        /// The UIP's Save as 083's WriteHelper makes it, under the lock the device screen holds for its user: lock node "",
-        /// write, exit the lock on node "", then the value read back READ_ONLY; the screen's lock is still held after.
+        /// 083's Save on LT-2140 as its WriteHelper makes it, under the lock the device screen holds for its user: lock node
+        /// "", write deviceTestDuration as an Int16, exit the lock on node "", then the value read back READ_ONLY; the
+        /// screen's lock is still held after.
         /// </summary>
         [Fact]
         public void UipsSave_UnderTheScreensLock_WritesAndReadsBack_AndLeavesTheScreensLock()
         {
-            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.Device)), new ModelContext("operator"));
+            var screensLock = _stack.Stack.Client.ModelFactory.Create<ClientAccessControl, DeviceSpecifier>(new DeviceSpecifier(new SystemId(UipStackFixture.LevelDetector)), new ModelContext("operator"));
             Assert.True(screensLock.InitLock().Status.IsSuccessful);
             try
             {
-                var access = _stack.Access.AccessControl;
+                var access = _stack.LevelDetectorAccess.AccessControl;
                 var device = new NodeSpecifier(string.Empty, true);
-                var tag = new NodeSpecifier("/ParameterSet/tag", true);
+                var duration = new NodeSpecifier("/ParameterSet/deviceTestDuration", true);
                 Call(cb => access.BeginInitLock(device, string.Empty, cb, null), r => { access.EndInitLock(r); return true; });
-                var written = Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(tag, new StringValue("LT-102")) }, false, cb, null), Model.EndWrite);
+                var written = Call(cb => LevelDetector.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(duration, new IntValue(Convert.ToInt16("120"))) }, false, cb, null), LevelDetector.EndWrite);
                 Call(cb => access.BeginExitLock(device, cb, null), r => { access.EndExitLock(r); return true; });
                 Assert.Equal(StatusCode.Good, Assert.Single(written).StatusCode);
 
-                var readBack = Call(cb => Model.BeginRead(new FdiList<Fdi.DeviceAccess.ReadSpecifier> { new Fdi.DeviceAccess.ReadSpecifier(tag, AttributeType.READ_ONLY) }, false, 0, cb, null), Model.EndRead);
-                Assert.Equal("LT-102", Assert.IsType<StringValue>(readBack[0].Value).Value.TrimEnd());
-                Call(cb => Model.BeginWrite(new FdiList<Fdi.DeviceAccess.WriteSpecifier> { new Fdi.DeviceAccess.WriteSpecifier(tag, new StringValue("PT-301")) }, false, cb, null), Model.EndWrite);
+                var readBack = Call(cb => LevelDetector.BeginRead(new FdiList<Fdi.DeviceAccess.ReadSpecifier> { new Fdi.DeviceAccess.ReadSpecifier(duration, AttributeType.READ_ONLY) }, false, 0, cb, null), LevelDetector.EndRead);
+                Assert.Equal(StatusCode.Good, readBack[0].StatusCode);
+                Assert.Equal(120, Convert.ToInt32(readBack[0].Value.Value));
                 Assert.True(screensLock.ExitLock().Status.IsSuccessful, "the screen's lock was not held after the save");
             }
             finally
