@@ -84,12 +84,12 @@ namespace DeviceScreenHost
     }
 
     /// <summary>
-    /// The UIPs the host has installed: the level detector's proof-test UIP (083), built beside the program, which PT-301's
-    /// description (hart_device.desc) names by its UUID in the Configure menu. Any other UIP is unknown to the host (null).
+    /// The UIPs the host has installed: the level detector's proof-test UIP (083), built beside the program, which LT-2140's
+    /// description (level_detector.desc) names by its UUID in the Configure menu. Any other UIP is unknown to the host (null).
     /// </summary>
     public class UipInformationProvider : IUipInformationProvider
     {
-        /// <summary>The UUID hart_device.desc gives the proof-test UIP.</summary>
+        /// <summary>The UUID level_detector.desc gives the proof-test UIP.</summary>
         private static readonly Guid ProofTestUipId = new Guid("a6fe7d3a-9b44-4397-a6df-ca6d0f366bd5");
 
         public IUipInformation GetUipInformation(SystemId deviceId, Guid uipId) => uipId == ProofTestUipId

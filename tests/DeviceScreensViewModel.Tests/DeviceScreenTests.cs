@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using DeviceHost;
 using DeviceScreenHost;
@@ -188,6 +187,21 @@ namespace DeviceScreensViewModel.Tests
             return (DisplayAreaViewModel)((IRootNavigationItemViewModel)root).DisplayAreaViewModel;
         }
 
+        /// <summary>Selects the Configure window in the tree, as the navigation view does, and gives the renderer its display area shows.</summary>
+        public async Task<TopLevelMenuViewModel> ShowConfigure()
+        {
+            var configure = Screen.NavigationControlViewModel.RootMenus[DeviceMenu.Configure];
+            var window = (NavigationItemViewModel)configure.Children.Single();
+
+            // as the navigation view selects an item: it is selected, then its refresh command sends the selection
+            window.IsSelected = true;
+            window.RefreshRendererCommand.Execute(null);
+
+            var area = (DisplayAreaViewModel)configure.DisplayAreaViewModel;
+            Assert.True(await DeviceScreenTests.Eventually(() => area.DeviceScreenUidRendererViewModel?.UidRendererViewModel is TopLevelMenuViewModel), "the menu got no renderer");
+            return (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
+        }
+
         /// <summary>A parameter's value as the device answers it now.</summary>
         public string ReadFromDevice(string parameter)
         {
@@ -221,25 +235,10 @@ namespace DeviceScreensViewModel.Tests
             Assert.All(roots, r => Assert.Equal(r.Label, Assert.Single(r.Children).Label));
         }
 
-        /// <summary>Selects the Configure window in the tree, as the navigation view does, and gives the renderer its display area shows.</summary>
-        private async Task<TopLevelMenuViewModel> ShowConfigure()
-        {
-            var configure = _screen.Screen.NavigationControlViewModel.RootMenus[DeviceMenu.Configure];
-            var window = (NavigationItemViewModel)configure.Children.Single();
-
-            // as the navigation view selects an item: it is selected, then its refresh command sends the selection
-            window.IsSelected = true;
-            window.RefreshRendererCommand.Execute(null);
-
-            var area = (DisplayAreaViewModel)configure.DisplayAreaViewModel;
-            Assert.True(await Eventually(() => area.DeviceScreenUidRendererViewModel?.UidRendererViewModel is TopLevelMenuViewModel), "the menu got no renderer");
-            return (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
-        }
-
         [Fact]
         public async Task SelectingTheConfigureMenu_ShowsItsRendererWithTheRangeGroupsParametersAndTheDevicesValues()
         {
-            var renderer = await ShowConfigure();
+            var renderer = await _screen.ShowConfigure();
             Assert.True(await Eventually(() => renderer.ItemList?.OfType<GroupContainerViewModel>().SingleOrDefault()?.ItemList?.Count == 6), "the range menu got no items");
             var range = renderer.ItemList.OfType<GroupContainerViewModel>().Single();
             Assert.Equal("Range", range.Label);
@@ -259,7 +258,7 @@ namespace DeviceScreensViewModel.Tests
         [Fact]
         public async Task TheConfigureMenusMethod_RunsInItsActionDialogAsTheScreenLaunchesIt_AndWritesTheTypedMessage()
         {
-            var renderer = await ShowConfigure();
+            var renderer = await _screen.ShowConfigure();
             var host = _screen.Host;
             Assert.True(await Eventually(() => renderer.ItemList?.OfType<ActionViewModel>().Any() == true), "the menu has no method");
             var method = renderer.ItemList.OfType<ActionViewModel>().Single();
@@ -322,36 +321,9 @@ namespace DeviceScreensViewModel.Tests
         }
 
         [Fact]
-        public async Task TheConfigureMenusUip_SendsLaunchUipWindowWithTheDescriptionsUuidAndLabel_AndTheHostGivesTheLevelDetectorsUip()
-        {
-            var renderer = await ShowConfigure();
-            Assert.True(await Eventually(() => renderer.ItemList?.OfType<UidPluginViewModel>().Any() == true), "the menu has no UIP");
-            var uip = renderer.ItemList.OfType<UidPluginViewModel>().Single();
-
-            // the UIP's button sends LaunchUipWindow to the screen's host (132's DeviceScreen, which asks the host's provider)
-            uip.LaunchCommand.Execute(null);
-            Tuple<MessageType, object> sent;
-            do
-            {
-                Assert.True(_screen.Host.Messages.TryTake(out sent, TimeSpan.FromSeconds(30)), "the UIP was not launched");
-            }
-            while (sent.Item1 != MessageType.LaunchUipWindow);
-            var launch = Assert.IsType<LaunchUipMessage>(sent.Item2);
-            Assert.Equal(new Guid("a6fe7d3a-9b44-4397-a6df-ca6d0f366bd5"), launch.UipId);
-            Assert.Equal("Proof test", launch.UipLabel);
-
-            // what DeviceScreen.LaunchUipAsync asks of the host: its provider gives 083's assembly, built beside it; no other UIP
-            var provider = new UipInformationProvider();
-            var information = provider.GetUipInformation(_screen.Node.NodeSystemId, launch.UipId);
-            Assert.Equal(launch.UipId, information.Id);
-            Assert.Equal("Fdi.LevelDetector2140HUip", AssemblyName.GetAssemblyName(information.Path).Name);
-            Assert.Null(provider.GetUipInformation(_screen.Node.NodeSystemId, Guid.NewGuid()));
-        }
-
-        [Fact]
         public async Task AnEditOfTheTag_EntersEditMode_EnablesSaveAndCancel_AndTheWindowsCancelRevertsIt()
         {
-            var tag = (await ShowConfigure()).ItemList.OfType<ParameterViewModel>().Single(p => p.Label == "Tag");
+            var tag = (await _screen.ShowConfigure()).ItemList.OfType<ParameterViewModel>().Single(p => p.Label == "Tag");
             var handler = _screen.Screen.GetDeviceNodeModelHandler();
             var services = _screen.Screen.SaveCancelServices;
             Assert.True(await Eventually(() => tag.Value.Data != null), "the tag got no value");

@@ -61,7 +61,7 @@ namespace EddService.Tests
                 new ReferenceIdentifierElement(ItemTypeEnum.Menu, menuId.Id), new ReferenceIdentifierElement(ItemTypeEnum.Items, 0u),
             }));
             var children = service.GetChildren(new EddChildrenSpecifier(items, ctx)).ToList();
-            Assert.Equal(new[] { "device_information_menu", "range_menu", "tag", "descriptor", "message", "date", "write_message_method", "proof_test_uip" },
+            Assert.Equal(new[] { "device_information_menu", "range_menu", "tag", "descriptor", "message", "date", "write_message_method" },
                 children.Select(c => c.LookUpFeature(FeatureType.SymbolName).Value));
             Assert.Equal(ItemTypeEnum.Menu, children[0].EddServiceReferenceIdentifier.ResolvedItemType);
             Assert.Equal(ItemTypeEnum.Variable, children[2].EddServiceReferenceIdentifier.ResolvedItemType);

@@ -58,7 +58,7 @@ namespace InformationModelBootstrap.Tests
         {
             var devices = Browse("/Objects/DeviceSet", new NullFilter(), new SystemId(Constants.RootSystemId));
 
-            Assert.Equal(new[] { "PT-101", "PT-301", "TT-201" }, devices.OrderBy(n => n));
+            Assert.Equal(new[] { "LT-2140", "PT-101", "PT-301", "TT-201" }, devices.OrderBy(n => n));
         }
 
         [Fact]

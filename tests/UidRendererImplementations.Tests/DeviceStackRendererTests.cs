@@ -49,7 +49,7 @@ namespace UidRendererImplementations.Tests
         {
             var top = await BootstrapRootMenuAsync();
 
-            // the menu's window is the top level; its content is the menu's page, group, parameters, method and UIP, in order
+            // the menu's window is the top level; its content is the menu's page, group, parameters and method, in order
             Assert.Equal("Configure", top.Label);
             Assert.Collection(top.ItemList,
                 item => Assert.Equal("Device information", Assert.IsType<PageContainerViewModel>(item).Label),
@@ -58,8 +58,7 @@ namespace UidRendererImplementations.Tests
                 item => Assert.Equal("Descriptor", Assert.IsType<PackedAsciiStringParameterViewModel>(item).Label),
                 item => Assert.Equal("Message", Assert.IsType<PackedAsciiStringParameterViewModel>(item).Label),
                 item => Assert.Equal("Date", Assert.IsType<DateParameterViewModel>(item).Label),
-                item => Assert.IsType<ActionViewModel>(item),
-                item => Assert.IsType<UidPluginViewModel>(item));
+                item => Assert.IsType<ActionViewModel>(item));
         }
 
         [Fact]

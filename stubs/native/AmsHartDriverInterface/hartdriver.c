@@ -1,5 +1,5 @@
 /* Stand-in for AmsHartDriverInterface.dll, the HART modem's vendor library (Windows): hart_open, hart_configure,
- * hart_subscribe, hart_register, hart_write, hart_read and hart_close on the simulated HART field device
+ * hart_subscribe, hart_register, hart_write, hart_read and hart_close on the simulated HART field devices
  * (shared/hart_device.c).
  * - hart_open("HART<n>") opens the modem on COM<n> when that is the port HKLM\HARDWARE\DEVICEMAP\SERIALCOMM
  *   maps the modem's serial device to (shared/hart_modem.h; read from Mono's registry store: MONO_REGISTRY_PATH,

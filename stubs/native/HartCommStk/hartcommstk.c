@@ -1,6 +1,6 @@
 /* Stand-in for libHartCommStk.so, the handheld's HART master stack ("Avenger") that sends HART frames
-   through the SPI HART modem. Here the loop holds one device, the simulated HART field device of
-   stubs/native/shared/hart_device.c. SendHartMsg queues the frame; the stack's own thread puts it on the
+   through the SPI HART modem. Here the loop holds the simulated HART field devices of
+   stubs/native/shared/hart_device.c (PT-301 and LT-2140). SendHartMsg queues the frame; the stack's own thread puts it on the
    loop, taking the time a 1200 baud line takes (11 bits a byte, the request, the device's turnaround, the
    reply with its preambles), and reports the device's reply through the registered event callback:
    type 3 (slave to secondary master) or 1 (slave to primary master), after the master bit of the reply's
