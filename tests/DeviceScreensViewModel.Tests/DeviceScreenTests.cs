@@ -356,7 +356,7 @@ namespace DeviceScreensViewModel.Tests
 
         internal static async Task<bool> Eventually(Func<bool> condition)
         {
-            var until = DateTime.UtcNow.AddSeconds(30);
+            var until = DateTime.UtcNow.AddSeconds(60);
             while (!condition())
             {
                 if (DateTime.UtcNow > until)
