@@ -30,7 +30,7 @@ namespace Velledex.UIPHosting
         public IAsyncResult BeginExitLock(NodeSpecifier node, AsyncCallback callback, object asyncState)
         {
             AsyncResult<UnlockResult> asyncResult = new AsyncResult<UnlockResult>(callback, asyncState);
-            // Only the device's root ("/", or "" as 083 names it) is accepted; any other node
+            // Only the device's root ("/", or "" as a UIP may name it) is accepted; any other node
             // completes at once with an error and no background work is queued.
             if (node.NodePath != "/" && node.NodePath != string.Empty)
             {
