@@ -9,9 +9,11 @@ using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Status;
+using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 using Velledex.DeviceModel.Core;
 using Velledex.DeviceModel.Core.DeviceModelServices;
 using Velledex.DeviceModel.Core.NavigationControlMenuBuilders;
@@ -212,6 +214,17 @@ namespace DeviceScreensViewModel.Tests
         protected override void BeforeShutdown()
         {
             ((IEditableNodeModelHandler)Screen.GetDeviceNodeModelHandler()).ExitLockAsync().Wait();
+
+            // The device's configuration is taken down (the information model's delete of its access control ends its polling
+            // and subscriptions) before the stack stops its HSIs: reads failing on a stopped HSI otherwise go on in the process,
+            // well over a core's worth for LT-2140's screen, and slow the tests after this one.
+            var administration = Stack.InformationModel.AdministrationActivityManager;
+            var deleting = administration.BeginDeleteAccessControl(new DeleteAccessControlSpecifier(Node.NodeSystemId,
+                new CallContext(Context.UserContext, Context.LanguageName, 0, "teardown")), _ => { }, null);
+            if (deleting.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)))
+            {
+                administration.EndDeleteAccessControl(deleting);
+            }
         }
     }
 
