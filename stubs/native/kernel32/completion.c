@@ -55,21 +55,29 @@ static struct
     void *set_last_error;  /* System.Runtime.InteropServices.Marshal.SetLastWin32Error(int) */
 } mono;
 
+/* Looks up the embedding functions the completion thread attaches with. */
+static int find_mono(void)
+{
+    if (mono.runtime_invoke == NULL)
+    {
+        *(void **)&mono.get_root_domain = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+        *(void **)&mono.thread_attach = dlsym(RTLD_DEFAULT, "mono_thread_attach");
+        *(void **)&mono.thread_detach = dlsym(RTLD_DEFAULT, "mono_thread_detach");
+        *(void **)&mono.get_corlib = dlsym(RTLD_DEFAULT, "mono_get_corlib");
+        *(void **)&mono.class_from_name = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+        *(void **)&mono.method_from_name = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+        *(void **)&mono.runtime_invoke = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
+    }
+    return mono.get_root_domain && mono.thread_attach && mono.thread_detach && mono.get_corlib
+        && mono.class_from_name && mono.method_from_name && mono.runtime_invoke;
+}
+
+/* Looks up the two methods once, on a thread attached to Mono. */
 static int bind_mono(void)
 {
     if (mono.bound)
         return mono.bound > 0;
     mono.bound = -1;
-    *(void **)&mono.get_root_domain = dlsym(RTLD_DEFAULT, "mono_get_root_domain");
-    *(void **)&mono.thread_attach = dlsym(RTLD_DEFAULT, "mono_thread_attach");
-    *(void **)&mono.thread_detach = dlsym(RTLD_DEFAULT, "mono_thread_detach");
-    *(void **)&mono.get_corlib = dlsym(RTLD_DEFAULT, "mono_get_corlib");
-    *(void **)&mono.class_from_name = dlsym(RTLD_DEFAULT, "mono_class_from_name");
-    *(void **)&mono.method_from_name = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
-    *(void **)&mono.runtime_invoke = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
-    if (!mono.get_root_domain || !mono.thread_attach || !mono.thread_detach || !mono.get_corlib
-        || !mono.class_from_name || !mono.method_from_name || !mono.runtime_invoke)
-        return 0;
     void *events = mono.class_from_name(mono.get_corlib(), "System.Threading", "NativeEventCalls");
     void *marshal = mono.class_from_name(mono.get_corlib(), "System.Runtime.InteropServices", "Marshal");
     if (events == NULL || marshal == NULL)
@@ -133,7 +141,9 @@ static void *completion_thread(void *unused)
         queue_tail = &queue_head;
         pthread_mutex_unlock(&queue_lock);
 
-        void *attached = bind_mono() ? mono.thread_attach(mono.get_root_domain()) : NULL;
+        void *attached = find_mono() ? mono.thread_attach(mono.get_root_domain()) : NULL;
+        if (attached != NULL)
+            bind_mono();
         while (batch != NULL)
         {
             Completion *next = batch->next;
