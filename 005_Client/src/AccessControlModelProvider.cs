@@ -136,7 +136,17 @@ public class AccessControlModelProvider : IAccessControlModelProvider
         // The provider's own async result travels as the state, so the completion knows which
         // request to finish.
         var ar = (AsyncResult<IModel>)accessControlResult.AsyncState;
-        IAccessControl accessControl = accessControlFactory.EndGetAccessControl(accessControlResult);
+        IAccessControl accessControl;
+        try
+        {
+            accessControl = accessControlFactory.EndGetAccessControl(accessControlResult);
+        }
+        catch (Exception ex)
+        {
+            ar.SetAsCompleted(null, ex, true);
+            return;
+        }
+
         ar.SetAsCompleted(accessControl, null, true);
     }
 
