@@ -113,6 +113,12 @@ public class ControllerNode : ScanDeviceView
                     return;
                 }
 
+                if (!response.VariableResults.Any())
+                {
+                    currentAsyncResult.SetAsCompleted(resultList, null, false);
+                    return;
+                }
+
                 // The batch carries the outer async result, so the caller is released only when
                 // the last parameter search finishes, not when the server answers.
                 ParameterValueBatch parameterValueBatch = new ParameterValueBatch(response.VariableResults.ToList(), currentAsyncResult);
