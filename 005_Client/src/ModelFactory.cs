@@ -142,9 +142,17 @@ public class ModelFactory : IModelFactory
         var tuple = (Tuple<IModelProvider, AsyncResult<TModel>>) ar.AsyncState;
         // A model of the wrong type becomes null through the cast and is reported as a
         // ModelCreationException rather than an InvalidCastException.
-        var model = tuple.Item1.EndCreate(ar) as TModel;
+        TModel model = null;
         Exception ex = null;
-        if (model == null)
+        try
+        {
+            model = tuple.Item1.EndCreate(ar) as TModel;
+        }
+        catch (Exception e)
+        {
+            ex = e;
+        }
+        if (model == null && ex == null)
         {
             ex = new ModelCreationException(string.Format("Unable to Create the model type {0} with specifier type {1}, model is null", typeof(TModel), typeof(TSpecifier)));
         }
