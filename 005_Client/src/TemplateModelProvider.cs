@@ -69,7 +69,16 @@ public class TemplateModelProvider : IModelProvider
 		// BeginGetTemplateView.
 		AsyncResult<IModel> asyncResult = (AsyncResult<IModel>)ar.AsyncState;
 
-		ITemplateView templateView = _utilityFactory.EndGetTemplateView(ar);
+		ITemplateView templateView;
+		try
+		{
+			templateView = _utilityFactory.EndGetTemplateView(ar);
+		}
+		catch (Exception ex)
+		{
+			asyncResult.SetAsCompleted((IModel)null, ex, true);
+			return;
+		}
 
 		// The third argument marks the operation as completed synchronously.
 		asyncResult.SetAsCompleted((IModel)templateView, null, true);
