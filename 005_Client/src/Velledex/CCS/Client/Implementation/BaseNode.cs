@@ -1467,7 +1467,7 @@ namespace Velledex.CCS.Client.Implementation
         /// Completion callback for BeginReadNodeAs; the converter arrives through the closure
         /// because AsyncState already holds the outer result. The failure result is built before
         /// the status check but is only used when the read failed. If expectedType throws here, the
-        /// outer result is never completed, so EndBrowse would not return.
+        /// outer result is completed with FailureToConvertReferenceToObject.
         /// </summary>
         private void BrowseProcessCompleted<T>(IAsyncResult ar, Func<Node, IModelContext, SystemId, T> expectedType) where T : class
         {
@@ -1479,10 +1479,25 @@ namespace Velledex.CCS.Client.Implementation
 
             if (readResult.Status.IsSuccessful)
             {
-                var retVal = expectedType.Invoke(readResult.Data, this.ModelContext, this.Id);
+                SingleResult<T> convertedResult;
 
-                // The converter's output is wrapped as success even when it returns null.
-                parentAR.SetAsCompleted(new SingleResult<T>(retVal), null, false);
+                try
+                {
+                    var retVal = expectedType.Invoke(readResult.Data, this.ModelContext, this.Id);
+
+                    // The converter's output is wrapped as success even when it returns null.
+                    convertedResult = new SingleResult<T>(retVal);
+                }
+                catch (StatusException e)
+                {
+                    convertedResult = new SingleResult<T>(e.Status, ClientStatus.FailureToConvertReferenceToObject);
+                }
+                catch (Exception)
+                {
+                    convertedResult = new SingleResult<T>(null, ClientStatus.FailureToConvertReferenceToObject);
+                }
+
+                parentAR.SetAsCompleted(convertedResult, null, false);
             }
             else
             {
