@@ -112,7 +112,7 @@ namespace Velledex.CCS.Client.Implementation
 			{
 				// Any value that is not a sequence of WriteAsOneRelation fails the whole list,
 				// with nothing added.
-				var writeAsOneRelations = writeAsOneRelationsResult.Data.Value as IEnumerable<WriteAsOneRelation>;
+				var writeAsOneRelations = writeAsOneRelationsResult.Data == null ? null : writeAsOneRelationsResult.Data.Value as IEnumerable<WriteAsOneRelation>;
 				if (writeAsOneRelations == null)
 				{
 					resultList.SetStatusFailure(null, ClientStatus.FailedGetWriteAsOneParameter);
@@ -191,7 +191,7 @@ namespace Velledex.CCS.Client.Implementation
 		    {
 		        // Unlike the write-as-one list, a value of another type is not checked here; a
 		        // null sequence throws inside the try and becomes a single failed entry.
-		        var nodeIds = attribute.Data.Value as IEnumerable<NodeId>;
+		        var nodeIds = attribute.Data == null ? null : attribute.Data.Value as IEnumerable<NodeId>;
 
                 // Create all available actions
                 try
