@@ -24,8 +24,8 @@ namespace Velledex.CCS.Client.Interfaces.Results
         /// </summary>
         public ResultList()
         {
-            // Starting with an empty list lets AddSingleResult append without a null check, until
-            // SetStatusFailure replaces the list with null.
+            // Starting with an empty list lets AddSingleResult append without a null check, and
+            // SetStatusFailure replaces the list with a new empty one.
             ItemsList = new List<SingleResult<T>>();
         }
 
@@ -54,7 +54,7 @@ namespace Velledex.CCS.Client.Interfaces.Results
             base.SetStatusFailure(innerStatus, statusData);
 
             // Reset the items list to contain no items    
-            ItemsList = null;
+            ItemsList = new List<SingleResult<T>>();
         }
 
         /// <summary>
