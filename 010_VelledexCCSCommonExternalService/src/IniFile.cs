@@ -86,7 +86,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             // The default is a control-character string that is unlikely to be a real value. If it
             // comes back, the key was not found. An empty value still counts as present.
             IniFile.GetPrivateProfileString(section, key, "\r\n\u000CUnique\r\nDefault\u0008\u0007\t\u000B", retValue, 255, this.path);
-            return retValue.ToString() != "\r\n\u000CUnique\r\nDefault\u0008\u0007\t\u000B";
+            return section != null && retValue.ToString() != "\r\n\u000CUnique\r\nDefault\u0008\u0007\t\u000B";
         } // End of KeyExists Method
 
         /// <summary>
