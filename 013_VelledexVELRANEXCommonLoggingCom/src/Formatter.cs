@@ -58,9 +58,9 @@ namespace Velledex.CCS.Common.Logging.Common
                 return sb.ToString();
             } // end if (typeof(Byte[]).IsAssignableFrom(objectType))
 
-            // Strings are IEnumerable too, so an unregistered string is rendered character by
-            // character, each in braces.
-            if (typeof(IEnumerable).IsAssignableFrom(objectType))
+            // Strings are IEnumerable too, but an unregistered string is rendered as its text
+            // rather than character by character.
+            if (typeof(IEnumerable).IsAssignableFrom(objectType) && objectType != typeof(string))
             {
                 StringBuilder sb = new StringBuilder();
                 IEnumerable enumerable = (IEnumerable) objectToFormat;

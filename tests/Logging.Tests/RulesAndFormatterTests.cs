@@ -41,6 +41,7 @@ namespace Logging.Tests
             Assert.Equal("\t\t[point 3,4]", formatter.Format(new Point(), 2));
             Assert.Equal("host=example.invalid", formatter.Format(new Uri("http://example.invalid/x"), 0));
             Assert.Equal("42", formatter.Format(42, 0));
+            Assert.Equal("text", formatter.Format("text", 0));
         }
 
         [Fact]
