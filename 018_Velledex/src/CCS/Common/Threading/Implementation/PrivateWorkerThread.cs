@@ -60,6 +60,10 @@ namespace Velledex.CCS.Common.Threading.Implementation
             {
                 if (!IsStarted)
                 {
+                    if ((_thread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
+                    {
+                        _thread = new Thread(ServiceMethod) {IsBackground = true};
+                    }
                     _thread.Name = name;
                     _thread.Start();
                     IsStarted = true;
@@ -88,7 +92,7 @@ namespace Velledex.CCS.Common.Threading.Implementation
         #region Variables
 
         private readonly ILogger _logger;
-        private readonly Thread _thread;
+        private Thread _thread;
         private readonly AutoResetEvent _signal;
         private WorkItem _workItem;
         private bool _isAvailable;
@@ -118,9 +122,8 @@ namespace Velledex.CCS.Common.Threading.Implementation
                 {
                     lock (_syncShutdown)
                     {
-                        // Both flags are cleared on exit, but the same Thread object cannot be
-                        // started a second time, so calling Startup again after this loop ends
-                        // throws.
+                        // Both flags are cleared on exit; the same Thread object cannot be
+                        // started a second time, so Startup creates a new one after this loop ends.
                         IsShutdown = false;
                     }
                     lock (_syncProcess)
