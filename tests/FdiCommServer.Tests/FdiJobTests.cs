@@ -52,6 +52,12 @@ namespace FdiCommServer.Tests
                 var h1 = (FFH1DeviceInformation)ff.DeviceInformation;
                 Assert.Equal(new object[] { (byte)0x14, "FT-401", 0x001151u, (ushort)0x2000, (ushort)3 }, new object[] { h1.Address, h1.DevTag, h1.Identification.ManufactId, h1.Identification.DevType, h1.Identification.DevRev });
                 Assert.Equal(new[] { "RESOURCE_1", "AI_1" }, h1.BlockScanInstanceList.Select(b => b.BlockTag));
+
+                // Shut down, it is not initialized; initialized again, it scans again.
+                Assert.True(hierarchy.ShutdownAsync().Wait(FdiStack.Timeout));
+                Assert.IsType<InvalidDeviceHierarchyItem>(hierarchy.GetHierarchyAsync().Result);
+                Assert.True(hierarchy.InitializeAsync(_fdi.Configuration).Wait(FdiStack.Timeout));
+                Assert.IsNotType<InvalidDeviceHierarchyItem>(hierarchy.GetHierarchyAsync().Result);
             }
             finally
             {

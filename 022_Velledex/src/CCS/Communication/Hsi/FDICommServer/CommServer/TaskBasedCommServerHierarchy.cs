@@ -142,9 +142,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
             if (_communicationBridge != null)
             {
                 await _communicationBridge.ShutdownAsync().ConfigureAwait(false);
-                // Clearing the field makes a repeated shutdown a no-op. Initialized stays true, so
-                // InitializeAsync will not rebuild the bridge, and a later scan would dereference
-                // null.
+                // Clearing the field makes a repeated shutdown a no-op. Initialized is reset, so
+                // InitializeAsync rebuilds the bridge and a later scan reports not initialized.
+                Initialized = false;
                 _communicationBridge = null;
             }
 
