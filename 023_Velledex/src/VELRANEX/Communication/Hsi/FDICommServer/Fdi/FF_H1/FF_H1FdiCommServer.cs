@@ -428,7 +428,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             // A multi-parameter read is sent one view at a time. The element at
             // multipleViewReadIndex selects the view and sub-index for this transfer.
             if (requestBase is FfReadMultiParamsRequest ffReadMultiParamsRequest &&
-                multipleViewReadIndex <= ffReadMultiParamsRequest.FfReadParamRequests.Count())
+                multipleViewReadIndex < ffReadMultiParamsRequest.FfReadParamRequests.Count())
             {
                 operationType = "VIEW_READ";
                 FfReadParamRequest ffReadParam = ffReadMultiParamsRequest.FfReadParamRequests.ElementAt(multipleViewReadIndex);
@@ -638,9 +638,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                                 }
                             }
 
-                            // Not awaited, so the callback returns at once. Any exception from the
-                            // reissued transfer is not seen here.
-                            Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier).ConfigureAwait(false));
+                            // Not awaited, so the callback returns at once. A failure of the
+                            // reissued transfer completes the request with its status.
+                            Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier))
+                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
                             transferCallRetryCount++;
                             // False signals the caller that a further transfer was started for
                             // this request.
@@ -709,7 +710,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                         {
                             // Starts the transfer for the next view. Returning false tells the
                             // caller the request is still in progress.
-                            Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier).ConfigureAwait(false));
+                            Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier))
+                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
                             moreParams = false;
                         }
 
