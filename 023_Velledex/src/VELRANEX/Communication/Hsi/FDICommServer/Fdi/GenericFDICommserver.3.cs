@@ -112,12 +112,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
             {
                 // Cancellation is checked only between attempts, so a browse or sleep already
                 // started runs to completion.
-                if (m_lastHostScanningCancellationTokenSource is null || m_lastHostScanningCancellationTokenSource.IsCancellationRequested)
+                if (cancellationToken.IsCancellationRequested || m_lastHostScanningCancellationTokenSource is null || m_lastHostScanningCancellationTokenSource.IsCancellationRequested)
                 {
                     break;
                 }
                 if (m_Logger != null) m_Logger.Log(new CommServerLogEntry("GenericFdiCommServer::TryGetOpcUaServerNodeListAync() LOOP RETRYING", "FDI Method", TraceEventType.Information));
-                serverNodeRefDescList = (List<ReferenceDescription>)m_opcuaClient.OpcuaServerAllNodeBrowse();
+                serverNodeRefDescList = (List<ReferenceDescription>)m_opcuaClient.OpcuaServerAllNodeBrowse() ?? new List<ReferenceDescription>();
                 if (m_Logger != null) m_Logger.Log(new CommServerLogEntry("GenericFdiCommServer::TryGetOpcUaServerNodeListAync(): DOO While" + serverNodeRefDescList.Count.ToString(), "FDI Method", TraceEventType.Information));
 
                 if (serverNodeRefDescList != null)
