@@ -687,7 +687,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 							}
 
 							// send the request again, the connection is established anew
-							Task.Run(() => this.BeginTransfer(transferSpec.HostPath, sendHsiRequest.Specifier.RequestData, args.Identifier).ConfigureAwait(false));
+							Task.Run(() => this.BeginTransfer(transferSpec.HostPath, sendHsiRequest.Specifier.RequestData, args.Identifier)).ContinueWith(t =>
+							{
+								var retryException = t.Exception?.GetBaseException() as StatusException;
+								sendHsiRequest.SetAsCompleted(retryException != null ? retryException.Status : new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.ERROR, false), null);
+							}, TaskContinuationOptions.OnlyOnFaulted);
 							reSendTimes++;
 							ret = false;
 						}

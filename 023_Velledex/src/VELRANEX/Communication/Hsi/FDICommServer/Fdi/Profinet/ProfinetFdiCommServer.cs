@@ -569,7 +569,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 					// The transfer outputs are, by position: 0 response data, 1 response code, and
 					// 2 service error. The validation call above has already checked that there
 					// are exactly 3 and that index 2 parses as an int.
-					int transferServiceError = Convert.ToInt32(outputParams[2]);
+					int transferServiceError = Convert.ToInt32(outputParams[2].Value);
 					TransferServiceErrorCode transferServiceErrorCode = (TransferServiceErrorCode)transferServiceError;
 
 					if (transferServiceErrorCode == TransferServiceErrorCode.NoExistingComRelation)
@@ -604,7 +604,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 							// The retry reuses the original call identifier, so its completion
 							// arrives here again for the same request. Returning false tells the
 							// caller the request is still pending.
-							Task.Run(() => BeginTransfer(transferSpec.HostPath, hsiRequest.Specifier.RequestData, args.Identifier).ConfigureAwait(false));
+							Task.Run(() => BeginTransfer(transferSpec.HostPath, hsiRequest.Specifier.RequestData, args.Identifier)).ContinueWith(t =>
+							{
+								var retryException = t.Exception?.GetBaseException() as StatusException;
+								hsiRequest.SetAsCompleted(retryException != null ? retryException.Status : new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Error, false), null);
+							}, TaskContinuationOptions.OnlyOnFaulted);
 							numberOfTimeouts++;
 							isCompleted = false;
 						}
