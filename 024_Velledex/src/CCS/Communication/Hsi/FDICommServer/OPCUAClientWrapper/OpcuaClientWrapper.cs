@@ -319,7 +319,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
                     this.Logger?.Log(new CommServerLogEntry($"OpcuaClientWrapper::CreateOpcuaClientConnectServerAsync(): waiting current Server State { this._serverState} to Running.", OpcuaClientLogEntryCategoryClass,
                         TraceEventType.Information));
-                    await this.ReconnectCompleteTaskCompletionSource.Task.ConfigureAwait(false);
+                    await await Task.WhenAny(this.ReconnectCompleteTaskCompletionSource.Task, Task.Delay(EndpointOperationTimeout)).ConfigureAwait(false);
                 }
             }
             catch (Exception exception)
@@ -413,7 +413,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                 this.Logger?.Log(new CommServerLogEntry(
                     $"OpcuaClientWrapper::Call(): ERROR - Cannot Call in Session connected [{this._session?.Connected}] and OPR-UA Server State {this._serverState}",
                     OpcuaClientLogEntryCategoryClass, TraceEventType.Error));
-                return result = default;
+                return result = StatusCodes.BadInvalidState;
             }
 
             try
@@ -666,7 +666,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
                     if (err.StatusCode == StatusCodes.BadCertificateUntrusted)
                     {
-                        accept = _acceptUntrustedCertificate;
+                        accept = accept && _acceptUntrustedCertificate;
                         isUntrusted = true;
                     }
                     else
@@ -820,6 +820,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
             try
             {
+                this.ReconnectCompleteTaskCompletionSource.TrySetCanceled();
+
                 if (this._sessionReconnectHandler != null)
                 {
                     this._sessionReconnectHandler.Dispose();
@@ -1052,7 +1054,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                 nextLevel.Clear();
                 foreach (var reference in currentLevel)
                 {
-                    var typeName = this.ReadNodeBrowseName(reference.TypeDefinition);
+                    var typeName = reference.TypeDefinition == ExpandedNodeId.Null ? string.Empty : this.ReadNodeBrowseName(reference.TypeDefinition);
                     if (isFlag && !typeName.Contains("CommunicationServerType")) continue;
 
                     if (reference.NodeClass == NodeClass.Object)
