@@ -144,8 +144,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
                 if (communicationBridge == null)
                 {
                     communicationBridge = new CommunicationBridge(_logger, on_config, _settings);
-                    communicationBridge.ConnectionChanged += HandleCommunicationBridgeConnectionChanged;
                 }
+                communicationBridge.ConnectionChanged -= HandleCommunicationBridgeConnectionChanged;
+                communicationBridge.ConnectionChanged += HandleCommunicationBridgeConnectionChanged;
             }
 
             await Task.WhenAll(communicationBridge.ConnectAsync());

@@ -93,8 +93,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
                 if (this.bridge == null)
                 {
                     this.bridge = new CommunicationBridge(this.logger, this.configuration);
-                    this.bridge.ConnectionChanged += this.OnConnectionChanged;
                 }
+                this.bridge.ConnectionChanged -= this.OnConnectionChanged;
+                this.bridge.ConnectionChanged += this.OnConnectionChanged;
             }
             // The lock only guards creating the bridge and subscribing to it; the connect runs
             // outside the lock so an await never happens while it is held.
