@@ -95,6 +95,13 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     if (!connectResult)
                     {
                         this._logger?.Log(new BridgeLogEntry(hostSpec.HostPath, "CommunicationBridge::TransferAsync(): (-) ERROR - BeginTransfer() execution times out.", "Communication Bridge", TraceEventType.Error));
+                        lock (this.pendingRequests)
+                        {
+                            if (transactionId != string.Empty)
+                            {
+                                this.pendingRequests.Remove(transactionId);
+                            }
+                        }
                         request.SetAsCompleted(new Status(TransferServiceErrorCode.InvalidSendDataContent), null);
                         return false;
                     }
