@@ -75,8 +75,8 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         }
         public byte[] RtuComPort
         {
-            get { return _rtuComPort; }
-            set { _rtuComPort = value; }
+            get { return (byte[])_rtuComPort.Clone(); }
+            set { value.CopyTo(_rtuComPort, 0); }
         }
         public int[] RtuConnectTimeout
         {
