@@ -35,16 +35,23 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                 if (connected)
                 {
-                    // There is no timeout here: if serverState never reaches Running, this loop
-                    // polls every 50 ms indefinitely.
-                    while (this.serverState != ServerState.Running)
+                    // There is no timeout here: while the server's session stays connected and
+                    // serverState has not reached Running, this loop polls every 50 ms.
+                    while (this.serverState != ServerState.Running && this.commServer.GetSession()?.Connected == true)
                     {
                         await Task.Delay(50).ConfigureAwait(false);
                     }
 
                     // The session is read only after the server reports Running.
-                    this.session = this.commServer.GetSession();
-                    this._clientName = this.session.SessionName;
+                    if (this.serverState == ServerState.Running)
+                    {
+                        this.session = this.commServer.GetSession();
+                        this._clientName = this.session.SessionName;
+                    }
+                    else
+                    {
+                        connected = false;
+                    }
                 }
 
                 this._logger?.Log(new BridgeLogEntry("CommunicationBridge::TryConnectAsync(): (-)", "Communication Bridge", System.Diagnostics.TraceEventType.Information));
