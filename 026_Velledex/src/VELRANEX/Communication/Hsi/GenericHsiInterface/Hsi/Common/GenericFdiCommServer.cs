@@ -462,7 +462,14 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
 
             // Reset runs before Disconnect because calling the server's method needs the session.
-            Reset();
+            // A failed Reset is already logged there and does not stop the disconnect below.
+            try
+            {
+                Reset();
+            }
+            catch (StatusException)
+            {
+            }
 
             _opcuaClient?.Disconnect();
 
