@@ -165,6 +165,8 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
         //
         lock (m_SyncLock)
         {
+            this.m_KillReceiveThreadEvent.Reset();
+
             // This is set last and under m_SyncLock, so Send accepts requests only after every
             // step above has succeeded.
             this._Initialized = true;
@@ -714,6 +716,8 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
 
                 this.SignalPendingMessageOps();
             }
+
+            this.RaiseHostConnection(this.CommPort, false);
         }
         else if (status == ComPortState.ComPortConnected)
         {
@@ -721,6 +725,8 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
             {
                 this._Initialized = true;
             }
+
+            this.RaiseHostConnection(this.CommPort, true);
         }
     }
 

@@ -18,27 +18,36 @@ namespace HartModemHsi.Tests
     [Collection("HartModem")]
     public class HartModemHostCommTests
     {
-        private sealed class DiscardingLogger : Logging.Interfaces.ILogger
+        private sealed class DiscardingLogger : Logging.Interfaces.ILogger, Velledex.CCS.Common.Logging.Interfaces.ILogger
         {
             public bool ShouldLog(Logging.Interfaces.LogEntry entry) => true;
 
             public void Log(Logging.Interfaces.LogEntry entry) { }
 
             public void LogFormat(Logging.Interfaces.LogEntry entry, string format, params object[] args) { }
+
+            public bool ShouldLog(Velledex.CCS.Common.Logging.Interfaces.LogEntry entry) => true;
+
+            public void Log(Velledex.CCS.Common.Logging.Interfaces.LogEntry entry) { }
+
+            public void LogFormat(Velledex.CCS.Common.Logging.Interfaces.LogEntry entry, string format, params object[] args) { }
         }
 
         /// <summary>The host communication opened on the modem at COM3 as the channel's Initialize opens it.</summary>
         private static HartModemHostComm Open(uint timeoutMs)
         {
             var hostComm = new HartModemHostComm(new AmsHartModemController(new DiscardingLogger()));
-            hostComm.Initialize(new HsiConfigurationImpl(new HsiInstanceSpecifier(typeof(HartModemHsiProvider), new HsiSid("HART-MODEM")), new HsiConfigurationData
+            hostComm.Initialize(Configuration(timeoutMs));
+            return hostComm;
+        }
+
+        private static IHsiConfiguration Configuration(uint timeoutMs) =>
+            new HsiConfigurationImpl(new HsiInstanceSpecifier(typeof(HartModemHsiProvider), new HsiSid("HART-MODEM")), new HsiConfigurationData
             {
                 { "CommPortAddress", HartModemEnvironment.ModemPort },
                 { "MasterType", (ushort)128 },
                 { "Timeout", timeoutMs }
-            }));
-            return hostComm;
-        }
+            });
 
         [Fact]
         public void Send_GivesTheRequestTheDevicesReply()
@@ -53,6 +62,30 @@ namespace HartModemHsi.Tests
                 Assert.NotNull(reply);
                 Assert.Equal(new byte[] { 0x06, HartFrames.PrimaryMaster, 3 }, reply.Take(3).ToArray());
                 Assert.Equal(12, HartFrames.ReplyData(reply)[4]); // kPa
+            }
+            finally
+            {
+                hostComm.Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// A port change in the configuration shuts the channel down and initializes it again, here over 030's
+        /// HartCommunicator as HartModemDriverHsiProvider's channel has it.
+        /// </summary>
+        [Fact]
+        public void Send_AfterShutdownAndInitializeAgain_GivesTheRequestTheDevicesReply()
+        {
+            var hostComm = new HartModemHostComm(new HartCommunicator(new DiscardingLogger()));
+            hostComm.Initialize(Configuration(30000));
+            try
+            {
+                hostComm.Shutdown();
+                hostComm.Initialize(Configuration(30000));
+                var request = new HartHostSpecifier(HartFrames.ShortRequest(HartFrames.PrimaryMaster, 3), 0, "0");
+                hostComm.Send(request);
+
+                Assert.NotNull(request.HartMessageFromDevice);
             }
             finally
             {
