@@ -175,6 +175,13 @@ public class HartCommunicator : IHartCommunicator
 
         HartDriverInterop.HartMessage readMsg = new HartDriverInterop.HartMessage();
         var returnCode = HartDriverInterop.hart_read(_port, ref readMsg);
+        if (returnCode != 0)
+        {
+            _logger.Log(new LogEntry(
+                $"hart_read failed with status [{(HartDriverInterop.HartDeviceDriverApiReturnCodes)returnCode}]",
+                new List<string>() { "HartModem" }, TraceEventType.Error));
+            return;
+        }
         _logger.Log(new LogEntry($"hart_read returned [{returnCode}], message Id[{readMsg.Command}], Size[{readMsg.Length}], Status[{readMsg.ErrorCode}], Type[{readMsg.Status}], Packet[{BitConverter.ToString(ConvertPacketToBytes(readMsg.Payload, readMsg.Length))}]", new List<string>() { "HartModem" }, TraceEventType.Information));
 
         HartMessage args = new HartMessage();
