@@ -47,6 +47,9 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
 
     private byte[] buffer = new byte[HART.MAX_PACKET_SIZE];
 
+    [DllImport("kernel32.dll", SetLastError = true)]
+    private static extern bool CancelIoEx(SafeFileHandle hFile, IntPtr lpOverlapped);
+
     public HartModemReader(string className, SafeFileHandle hartDeviceHandle, ILogger logger)
     {
         if (hartDeviceHandle.IsInvalid || hartDeviceHandle.IsClosed)
@@ -103,11 +106,11 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                 return exitValue;
             }
 
-            // The success path does nothing: a read that finishes synchronously is not copied out
-            // or delivered, and the call returns false.
-            if (!NativeMethods.ReadFile(_hartDeviceHandle, _readBuffer, (uint)HART.MAX_PACKET_SIZE, IntPtr.Zero, _pointerToNativeOverlapped))
+            // A read that finishes synchronously still signals the event and goes through the same
+            // wait and copy path as a pending one.
+            bool completedSynchronously = NativeMethods.ReadFile(_hartDeviceHandle, _readBuffer, (uint)HART.MAX_PACKET_SIZE, IntPtr.Zero, _pointerToNativeOverlapped);
             {
-                int errorCode = Marshal.GetLastWin32Error();
+                int errorCode = completedSynchronously ? 0 : Marshal.GetLastWin32Error();
 
                 // 997 = ERROR_IO_PENDING: the read completes asynchronously
                 if (errorCode != 0 && errorCode != 997)
@@ -255,6 +258,15 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
 
             try
             {
+                // A read still in progress is cancelled and waited for so the OS no longer
+                // writes into the buffers that are freed below.
+                if (_hartDeviceHandle != null && !_hartDeviceHandle.IsClosed)
+                {
+                    uint cancelledBytes;
+                    CancelIoEx(_hartDeviceHandle, _pointerToNativeOverlapped);
+                    NativeMethods.GetOverlappedResult(_hartDeviceHandle, _pointerToNativeOverlapped, out cancelledBytes, true);
+                }
+
                 if (_readerThread != null)
                 {
                     // Setting exit wakes a WaitAny blocked in ReadLoop before the events are

@@ -101,6 +101,20 @@ namespace HartModem.Tests
             Assert.StartsWith("Failed to set Protocol Configuration.", error.Message);
         }
 
+        [Fact]
+        public void ACommandStillWaitingForItsReplyEndsWhenTheSessionCloses()
+        {
+            var session = new HartModemSession(new DiscardingLogger());
+            Initialize(session, HartModemEnvironment.ModemPort);
+            IAsyncResult pending = session.BeginSendCommand(new SendCommandSpecifier(new HartMessageCommand(HartFrames.ShortRequest(HartFrames.PrimaryMaster | 5, 0)), 10000, new ResponseCollector(), null), result => { }, null);
+            Thread.Sleep(1000);
+
+            session.Close();
+
+            Assert.True(pending.AsyncWaitHandle.WaitOne(Timeout), "no answer");
+            Assert.False(session.EndSendCommand(pending).IsSuccessful);
+        }
+
         /// <summary>
         /// The session keeps a frame as the command's reply when the delimiter is an ACK and the frame's
         /// master bit is the configured master type's; otherwise the command ends as HART_MODEM_FAILED

@@ -119,7 +119,8 @@ static void complete(Completion *c)
             void *args[1] = { &error };
             mono.runtime_invoke(mono.set_last_error, NULL, args, &exc);
         }
-        c->routine(0, c->transferred, c->overlapped);
+        /* a read ended by CancelIoEx (STATUS_CANCELLED) reports ERROR_OPERATION_ABORTED */
+        c->routine(c->overlapped->Internal == 0xC0000120u ? 995 : 0, c->transferred, c->overlapped);
     }
     else if (c->event != NULL && mono.bound > 0)
     {

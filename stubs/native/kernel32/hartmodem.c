@@ -1,5 +1,5 @@
 /* Stand-in for the HART modem's Windows kernel driver as the code reaches it through kernel32.dll:
- * CreateFileW, DeviceIoControl, WriteFile, ReadFile, ReadFileEx and GetOverlappedResult.
+ * CreateFileW, DeviceIoControl, WriteFile, ReadFile, ReadFileEx, GetOverlappedResult and CancelIoEx.
  * Two kinds of device object are opened with CreateFileW:
  * - the modem's function driver, at the device interface path SetupAPI enumerates (shared/hart_modem.h),
  *   which takes the link control 0x9C400E6C (COM port name + serial device name, UTF-16 with their byte
@@ -14,7 +14,9 @@
  * frame, delimiter & 7 == 6) is the response to the channel that wrote, received there when its mask has
  * 0x02 (bursts, delimiter & 7 == 1, would need 0x01; the device sends none); a device that stays silent
  * gives no frame. The master type is kept for the get control only. ReadFile, ReadFileEx and GetOverlappedResult give the
- * received frames whole, oldest first, to the reads in the order they were posted.
+ * received frames whole, oldest first, to the reads in the order they were posted. CancelIoEx ends the
+ * channel's pending reads (those with the given OVERLAPPED, or all when it is NULL) as cancelled, no bytes;
+ * GetOverlappedResult then fails with ERROR_OPERATION_ABORTED.
  * A channel opened with FILE_FLAG_OVERLAPPED works overlapped (WriteFile and ReadFile return FALSE with
  * ERROR_IO_PENDING and finish later, the event or completion routine through completion.c); one opened
  * without it works synchronously (ReadFile waits for a frame and returns TRUE).
@@ -35,13 +37,16 @@
 
 #define STATUS_SUCCESS 0
 #define STATUS_PENDING 0x103
+#define STATUS_CANCELLED 0xC0000120u
 #define ERROR_INVALID_FUNCTION 1
 #define ERROR_FILE_NOT_FOUND 2
 #define ERROR_INVALID_HANDLE 6
 #define ERROR_INVALID_PARAMETER 87
 #define ERROR_INSUFFICIENT_BUFFER 122
+#define ERROR_OPERATION_ABORTED 995
 #define ERROR_IO_INCOMPLETE 996
 #define ERROR_IO_PENDING 997
+#define ERROR_NOT_FOUND 1168
 #define FILE_FLAG_OVERLAPPED 0x40000000u
 
 #define IOCTL_GET_PROTOCOL 0x9C400E40u
@@ -507,12 +512,53 @@ int GetOverlappedResult(void *handle, OVERLAPPED *overlapped, DWORD *transferred
             pthread_cond_wait(&changed, &lock);
         if (overlapped->Internal == STATUS_PENDING)
             result = fail(ERROR_IO_INCOMPLETE);
+        else if (overlapped->Internal == STATUS_CANCELLED)
+        {
+            if (transferred != NULL)
+                *transferred = 0;
+            result = fail(ERROR_OPERATION_ABORTED);
+        }
         else
         {
             if (transferred != NULL)
                 *transferred = (DWORD)overlapped->InternalHigh;
             result = finish(1);
         }
+    }
+    pthread_mutex_unlock(&lock);
+    return result;
+}
+
+int CancelIoEx(void *handle, OVERLAPPED *overlapped)
+{
+    Handle *h;
+    Read **link, *r;
+    int cancelled = 0, result;
+
+    pthread_mutex_lock(&lock);
+    if ((h = lookup(handle)) == NULL)
+        result = fail(ERROR_INVALID_HANDLE);
+    else
+    {
+        for (link = &h->reads; (r = *link) != NULL;)
+        {
+            if (overlapped != NULL && r->overlapped != overlapped)
+            {
+                link = &r->next;
+                continue;
+            }
+            *link = r->next;
+            r->overlapped->InternalHigh = 0;
+            r->overlapped->Internal = STATUS_CANCELLED;
+            queue_completion(r->routine, r->issuer, r->overlapped, 0, r->routine == NULL ? r->overlapped->hEvent : NULL);
+            free(r);
+            cancelled = 1;
+        }
+        h->reads_tail = link;
+        pthread_cond_broadcast(&changed);
+        if (cancelled)
+            set_error(0);
+        result = cancelled ? finish(1) : fail(ERROR_NOT_FOUND);
     }
     pthread_mutex_unlock(&lock);
     return result;
