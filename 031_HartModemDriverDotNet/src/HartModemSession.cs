@@ -83,7 +83,7 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
         {
             // Opens only when there is no handle or it was closed, so calling Initialize again
             // reuses the open port.
-            if (_hartModemFilehandle == null || _hartModemFilehandle.IsClosed)
+            if (_hartModemFilehandle == null || _hartModemFilehandle.IsInvalid || _hartModemFilehandle.IsClosed)
             {
                 // The symbolic link is registered before CreateFile so that the port path from
                 // GetHartPortPath can be opened.
@@ -98,9 +98,9 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
 
                 _logger.Log(new LogEntry(string.Format("Kernel32.CreateFile() was called to open port {0} on thread {1}", PortName, Thread.CurrentThread.ManagedThreadId), new List<string> { "HartModem" }, TraceEventType.Information));
 
-                // An invalid handle that is not marked closed does not reach this branch, so
-                // IsDeviceConnected can still be set to true.
-                if (_hartModemFilehandle != null && _hartModemFilehandle.IsClosed)
+                // A missing, invalid or closed handle reaches this branch, so IsDeviceConnected
+                // is set to true only for a usable handle.
+                if (_hartModemFilehandle == null || _hartModemFilehandle.IsInvalid || _hartModemFilehandle.IsClosed)
                 {
                     var message = string.Format("Error in Opening the Hart Modem device object: {0}! Error: {1}", _formatedCommPortName, new Win32Exception(Marshal.GetLastWin32Error()).Message);
                     _logger.Log(new LogEntry(message, new List<string> { "HartModem" }, null,
@@ -436,13 +436,17 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
 
             lock (_objHwModemLock)
             {
-                // With no handle the command is never queued and the result never completes. If
+                // With no handle the command is not queued and the result completes with failure. If
                 // the handle exists but the sender is null, the call throws and the catch below
                 // reports failure.
                 if (_hartModemFilehandle != null)
                 {
                     // Invoke the Modem service to add the commands to the Queue.
                     _modemWinService.SendRequest(modemCommand, OnReceivedResponse);
+                }
+                else
+                {
+                    asynchrResultOfStatus.SetAsCompleted(new Status(null, StatusType.Failure, false), null, true);
                 }
             }
         }
@@ -721,9 +725,9 @@ internal class HartModemSession : BackgroundWorkerLauncher, IHartModemDevice, ID
     {
         if (disposing)
         {
-            // Cleanup runs on a background worker, so Dispose returns before the unsubscribe
-            // finishes. It does not close the port; that happens only in Close or
-            // OnComPortRemoval.
+            // Close releases the port, reader and sender; Cleanup then runs on a background
+            // worker, so Dispose returns before it finishes.
+            Close();
             StartBackgroundWorker(null, Cleanup_DoWork, workerCompletedArgs => { });
         }
     }

@@ -93,12 +93,23 @@ namespace HartModem.Tests
         }
 
         [Fact]
-        public void InitializeOnAPortWithoutModemFailsAtTheProtocolSettings()
+        public void InitializeOnAPortWithoutModemFailsAtOpeningThePort()
         {
             var session = new HartModemSession(new DiscardingLogger());
 
-            var error = Assert.Throws<AmsHartModemDriverException>(() => Initialize(session, HartModemEnvironment.PlainSerialPort));
-            Assert.StartsWith("Failed to set Protocol Configuration.", error.Message);
+            var error = Assert.Throws<HartModemInvalidHandleException>(() => Initialize(session, HartModemEnvironment.PlainSerialPort));
+            Assert.StartsWith("Error in Opening the Hart Modem device object", error.Message);
+            Assert.False(session.IsDeviceConnected);
+        }
+
+        [Fact]
+        public void ACommandBeforeInitializeEndsAsFailed()
+        {
+            var session = new HartModemSession(new DiscardingLogger());
+
+            Status status = Send(session, new SendCommandSpecifier(new HartMessageCommand(HartFrames.ShortRequest(HartFrames.PrimaryMaster, 0)), 10000, new ResponseCollector(), null));
+
+            Assert.False(status.IsSuccessful);
         }
 
         [Fact]
