@@ -25,6 +25,7 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
     private static readonly object _directLock = new object();
 
     private DeviceNotificationWindow _eventHandlingForm;
+    private readonly ManualResetEvent _handleCreated = new ManualResetEvent(false);
     private static Dictionary<SubscriptionId, SubscribeToPnPEventNotificationSpecifier> _followUpSubscriptions = new Dictionary<SubscriptionId, SubscribeToPnPEventNotificationSpecifier>();
     private static Dictionary<SubscriptionId, SubscribeToPnPEventNotificationSpecifier> _directSubscriptions = new Dictionary<SubscriptionId, SubscribeToPnPEventNotificationSpecifier>();
 
@@ -48,6 +49,7 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
         };
 
         eventThreadDispatcherThread.Start();
+        _handleCreated.WaitOne();
 
         DeviceNotifications.Subscribe(_eventHandlerThreadDispatcherInstanceId);
     }
@@ -55,10 +57,11 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
     private void EventThreadDispatcher(object data)
     {
         var eventHandlingForm = new DeviceNotificationWindow(OnComPnPChange, _logger);
-        _eventHandlingForm = (DeviceNotificationWindow)data;
+        _eventHandlingForm = eventHandlingForm;
         // The window handle is stored statically so that DeviceNotifications can register against
         // it.
         _eventHandlerThreadDispatcherInstanceId = eventHandlingForm.Handle;
+        _handleCreated.Set();
         Application.Run(_eventHandlingForm);
     }
 
@@ -77,14 +80,12 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
                     // treated as removal.
                     if (trigger == default(HartModemPnPEvents))
                     {
-                        // The completion delegate chains the follow-up listeners after this direct
-                        // callback. With two direct subscribers, follow-ups run once per
-                        // subscriber, so twice.
-                        StartBackgroundWorker(null, (args) => specifier.Callback.OnComPortArrival(portName), (result) => OnArrival(portName));
+                        // Follow-up listeners are notified once, after this loop.
+                        StartBackgroundWorker(null, (args) => specifier.Callback.OnComPortArrival(portName), (result) => { });
                     }
                     else
                     {
-                        StartBackgroundWorker(null, (args) => specifier.Callback.OnComPortRemoval(portName), (result) => OnDeparture(portName));
+                        StartBackgroundWorker(null, (args) => specifier.Callback.OnComPortRemoval(portName), (result) => { });
                     }
                 }
                 catch (Exception ex)
@@ -96,17 +97,14 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
                 }
             }
 
-            // When any direct subscription exists, follow-up listeners are reached only through
-            // OnArrival or OnDeparture once each direct worker completes. They are not notified
-            // from here.
-            if (_directSubscriptions.Count != 0)
+            // For a removal, follow-up listeners are notified through OnDeparture.
+            if (trigger != default(HartModemPnPEvents))
             {
+                OnDeparture(portName);
                 return;
             }
 
-            // This branch runs only when there are no direct subscriptions. Follow-up listeners
-            // then get OnComPortArrival for both triggers, because the trigger value is not
-            // checked here.
+            // For an arrival, follow-up listeners get OnComPortArrival here.
             lock (_followUpLock)
             {
                 foreach (var specifier in _followUpSubscriptions.Values.ToList().Where(specifier => (string.IsNullOrEmpty(specifier.PortName) || specifier.PortName == portName)))
@@ -128,8 +126,7 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
     }
 
     /// <summary>
-    /// Runs as the completion of a direct arrival worker. It fans out to follow-up subscriptions
-    /// matching the port, each on its own worker.
+    /// Fans out an arrival to follow-up subscriptions matching the port, each on its own worker.
     /// </summary>
     private void OnArrival(string portName)
     {
@@ -153,7 +150,7 @@ internal class PnPEventMonitor : BackgroundWorkerLauncher, IHartDriver, IDisposa
     }
 
     /// <summary>
-    /// Removal counterpart of OnArrival. It is chained from direct removal workers.
+    /// Removal counterpart of OnArrival. It is called when a port is removed.
     /// </summary>
     private void OnDeparture(string portName)
     {
