@@ -235,7 +235,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModemDriverDotNet
                 var message = string.Format("There is no SP_INTERFACE_DEVICE_DATA available for this GUID instance {0}", aGuid);
                 var logEntry = new LogEntry(message, new List<string> { "HartModem" }, null, System.Diagnostics.TraceEventType.Error);
                 logger.Log(logEntry);
-                throw new AmsHartModemDriverException(message, null);
+                return string.Empty;
             }
 
             var deviceInterfaceDetailData = default(SetupApi.DeviceInterfaceDetailData);
