@@ -89,20 +89,22 @@ public class DeviceMonitor : IDeviceMonitor
     private void Hosts_LiveListAdded(object state)
     {
         DeviceChangedEventArgs args = new DeviceChangedEventArgs(state as IPhysicalDevice, (ChangeType.Add));
-        // Throws NullReferenceException when no handler is attached, because the event is invoked
-        // without a null check.
-        DeviceChanged(this, args);
+        // Nothing is raised when no handler is attached.
+        EventHandler<DeviceChangedEventArgs> handler = DeviceChanged;
+        if (handler != null) handler(this, args);
     }
 
     private void Hosts_LiveListRemoved(object state)
     {
         DeviceChangedEventArgs args = new DeviceChangedEventArgs(state as IPhysicalDevice, (ChangeType.Remove));
-        DeviceChanged(this, args);
+        EventHandler<DeviceChangedEventArgs> handler = DeviceChanged;
+        if (handler != null) handler(this, args);
     }
 
     private void Hosts_LiveListChanged(object state)
     {
         DeviceChangedEventArgs args = new DeviceChangedEventArgs(state as IPhysicalDevice, (ChangeType.Modified));
-        DeviceChanged(this, args);
+        EventHandler<DeviceChangedEventArgs> handler = DeviceChanged;
+        if (handler != null) handler(this, args);
     }
 }
