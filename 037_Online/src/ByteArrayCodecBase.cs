@@ -62,8 +62,8 @@ public abstract class ByteArrayCodecBase : IIndexedValueAccessor
 
         byte[] rawBytes = new byte[dataTypeId];
 
-        // The limit is the buffer length, not the space left after the offset.
-        while (index < bitPacking.Buffer.Length && index < dataTypeId)
+        // The limit is the space left after the offset.
+        while (bitPacking.Offset < bitPacking.Buffer.Length && index < dataTypeId)
         {
             rawBytes[index] = (byte)bitPacking.Buffer[bitPacking.Offset++];
 

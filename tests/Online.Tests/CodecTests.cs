@@ -145,6 +145,8 @@ namespace Online.Tests
             Assert.Equal(true, new ConstantByteCodec().GetIndexedValue(8, reply, 0));
             Assert.Equal(200, new ByteCodec().GetValue(reply));
             Assert.Equal(new byte[] { 0x1A, 0x5E, 0, 0 }, new ByteArrayCodec().GetIndexedValue(4 * 8, reply, 4));
+            // An array running past the reply's end is read as far as the reply goes.
+            Assert.Equal(new byte[] { 0x5E, 0, 0, 0 }, new ByteArrayCodec().GetIndexedValue(4 * 8, new ByteBuffer(buffer.Buffer) { Offset = 4 }, 4));
 
             // A constant byte other than 0 and its marker is no boolean; a byte holds up to 255;
             // an array longer than its field is refused; no room for a byte.
