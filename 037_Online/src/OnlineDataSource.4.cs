@@ -250,8 +250,8 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             sourceValueList = new List<SourceValue>();
             sourceargs = new List<GetSourceValueResult>();
 
-            // One failed result for each identifier read so far, not for each result pair.
-            for (int i = 0; i < allListRefIds.Count; i++)
+            // One failed result for each result pair, so every waiting request is completed.
+            for (int i = 0; i < DeviceStateTuple.ResultPairs.Count(); i++)
             {
                 sourceargs.Add(new GetSourceValueResult(new Status(null, StatusType.Fail, false), new SourceValue(null, new DataQuality(QualityEnum.DeviceCommunicationError, null, QualityEnum.OutOfService), DateTime.Now)));
             }
