@@ -191,7 +191,7 @@ public partial class OnlineDataSource
                 OnNotifyValueChanged(valueChangedEvent);
             }
 
-            parameter.SetAsCompleted(result, null, true);
+            parameter.SetAsCompleted(result, null, false);
         }
     }
 }

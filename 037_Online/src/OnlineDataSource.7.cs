@@ -159,7 +159,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             // code it set.
             returnStatus.Status.IsSuccessful = successfulStatus;
 
-            asyncResult.SetAsCompleted(returnStatus, null, true);
+            asyncResult.SetAsCompleted(returnStatus, null, false);
          }
    }
 
