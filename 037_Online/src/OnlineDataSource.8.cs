@@ -203,7 +203,8 @@ public partial class OnlineDataSource : IOnlineDataSource
 
         // Reached only when none of the earlier checks decided; a failed validity read throws
         // StatusException instead of returning a value.
-        return this.ReadValidity(id, context);
+        valid = this.ReadValidity(id, context);
+        return true;
     }
 
     /// <summary>
