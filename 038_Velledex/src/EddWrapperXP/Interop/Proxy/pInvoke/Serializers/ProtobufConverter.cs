@@ -133,7 +133,8 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
         public static WrapperReferenceList GetUpdateParameterIdsExResponse(GetUpdateParameterIdsExResponse protoResponse)
         {
             var wrapperReferences =
-                protoResponse.UpdateParameterList.ListOfChildren.Select(c => c.ToWrapperReferenceInterop()).ToArray();
+                protoResponse.UpdateParameterList?.ListOfChildren?.Select(c => c.ToWrapperReferenceInterop()).ToArray() ??
+                Array.Empty<WrapperReference>();
             var wrapperReferenceList = new WrapperReferenceListClass(wrapperReferences);
             return wrapperReferenceList;
         }
@@ -730,7 +731,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
             // The action value keeps the argument type reported by the reply. The async state and
             // end result are always wrapped as variants.
             return new WrapperMethodAsyncResultClass(
-                WrapperValueArgumentClass.FromType((WrapperArgumentTypeEnumerations) valueArgumentType,
+                WrapperValueArgumentClass.FromType(valueArgumentType ?? WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant,
                     protoResponse?.WrapperMethodAsyncResult?.ActionValue.Value),
                 WrapperValueArgumentClass.FromType(WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant,
                     protoResponse?.WrapperMethodAsyncResult?.AsyncState),
@@ -770,7 +771,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
                 (WrapperArgumentTypeEnumerations?) protoResponse.WrapperMethodAsyncResult?.ActionValue
                     .ArgumentTypeEnumeration;
             return new WrapperMethodAsyncResultClass(
-                WrapperValueArgumentClass.FromType((WrapperArgumentTypeEnumerations) valueArgumentType,
+                WrapperValueArgumentClass.FromType(valueArgumentType ?? WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant,
                     protoResponse?.WrapperMethodAsyncResult?.ActionValue.Value),
                 WrapperValueArgumentClass.FromType(WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant,
                     protoResponse?.WrapperMethodAsyncResult?.AsyncState),
