@@ -42,9 +42,10 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
             }
             else
             {
-                // Non-variant rows get only a typed argument without their stored value, unlike
-                // GetFeatureRow, which builds the 64-bit classes from the row's variant.
-                value = new WrapperValueArgumentClass(row.argumentType);
+                // The 64-bit rows are built from the row's variant, as in GetFeatureRow; other
+                // rows get only a typed argument.
+                value = WrapperValueArgumentClass.FromType(row.argumentType, row.featureValue)
+                    ?? new WrapperValueArgumentClass(row.argumentType);
             }
 
             return 0;
