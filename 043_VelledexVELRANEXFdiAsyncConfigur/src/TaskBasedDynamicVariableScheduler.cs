@@ -205,20 +205,20 @@ namespace Velledex.CCS.Fdi.Async.Configuration
                         // read, and this replaces the one passed to Create.
                         CallHandleContext callHandleContext = callContextManager.GetReadContext(deviceWorkspace, false, null);
 
-                        // Validity is resolved before the read starts. An invalid item on an FDI
-                        // compliant system passes true as the second argument of
-                        // GetSourceValueAsync.
-                        var isValid = this.IsValid(resultDeviceVariableReferenceIdentifier, callHandleContext);
-
-                        // Async
-                        var sourceValueResultTask = deviceWorkspace.GetSourceValueAsync(
-                            resultDeviceVariableReferenceIdentifier,
-                            !isValid && this.isFdiCompliant,
-                            callHandleContext,
-                            callContextManager.CallCancellationTokenSource);
-
                         try
                         {
+                            // Validity is resolved before the read starts. An invalid item on an FDI
+                            // compliant system passes true as the second argument of
+                            // GetSourceValueAsync.
+                            var isValid = this.IsValid(resultDeviceVariableReferenceIdentifier, callHandleContext);
+
+                            // Async
+                            var sourceValueResultTask = deviceWorkspace.GetSourceValueAsync(
+                                resultDeviceVariableReferenceIdentifier,
+                                !isValid && this.isFdiCompliant,
+                                callHandleContext,
+                                callContextManager.CallCancellationTokenSource);
+
                             // The read is awaited before the next item is chosen, so at most one
                             // read runs at a time for this system.
                             await sourceValueResultTask.ConfigureAwait(false);
@@ -243,10 +243,20 @@ namespace Velledex.CCS.Fdi.Async.Configuration
                                 },
                                 TraceEventType.Warning));
 
-                            // A failed HTTP read leaves only the inner loop. The task then waits
-                            // on controlEvent again, so polling stays idle until the next
-                            // ResumePolling or EndPolling signal.
-                            break;
+                            // A failed HTTP read is logged and the loop goes on to the next due
+                            // item.
+                            continue;
+                        }
+                        catch (Exception exception)
+                        {
+                            this.logger.Log(new LogEntry(
+                                $"Unable to read value of [{resultDeviceVariableReferenceIdentifier}] from [{systemId}]: {exception.Message}",
+                                new List<string>
+                                {
+                                        "Read",
+                                        "Mechanics"
+                                },
+                                TraceEventType.Warning));
                         }
                         finally
                         {

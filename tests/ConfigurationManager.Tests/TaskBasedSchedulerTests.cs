@@ -144,20 +144,19 @@ namespace ConfigurationManager.Tests
         }
 
         [Fact]
-        public void A_failed_http_read_idles_polling_until_the_next_resume()
+        public void A_failed_read_does_not_stop_polling()
         {
             var scheduler = NewScheduler();
             answer = () => Task.FromException<GetSourceValueResult>(new HttpRequestException("unreachable"));
             scheduler.AddPollItem(Pv, 50, true, 5);
 
             scheduler.ResumePolling();
-            Assert.True(Wait.Until(() => reads.Count == 1));
-            Thread.Sleep(400);
-            Assert.Single(reads);
-
-            answer = () => Task.FromResult<GetSourceValueResult>(null);
-            scheduler.ResumePolling();
             Assert.True(Wait.Until(() => reads.Count >= 3));
+
+            // A read that throws at once, not through its task, does not end the loop either.
+            answer = () => throw new InvalidOperationException("no session");
+            var failed = reads.Count;
+            Assert.True(Wait.Until(() => reads.Count >= failed + 3));
         }
 
         [Fact]
