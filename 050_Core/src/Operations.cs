@@ -87,6 +87,11 @@ public class ReadOperation<T> : IAsyncReadSourceHost<T>
         // cannot find the set complete while later slots are still missing.
         this.InitializeSubOperationResults();
 
+        if (this.readSubOperations.Count == 0)
+        {
+            ((AsyncResult<IEnumerable<T>>)this.asyncResult).SetAsCompleted(new List<T>(), null, true);
+        }
+
         foreach (var subOperation in this.readSubOperations)
         {
             var source = subOperation;
@@ -153,6 +158,7 @@ public class ReadOperation<T> : IAsyncReadSourceHost<T>
             logEntry.ExtendedProperties.Add("Exception", exception);
 
             this.logger.Log(logEntry);
+            this.SaveFailedSubOperationResult(subOperation, asyncResult);
         }
         catch (Exception exception)
         {
@@ -166,6 +172,24 @@ public class ReadOperation<T> : IAsyncReadSourceHost<T>
             logEntry.ExtendedProperties.Add("Exception", exception);
 
             this.logger.Log(logEntry);
+            this.SaveFailedSubOperationResult(subOperation, asyncResult);
+        }
+    }
+
+    private void SaveFailedSubOperationResult(IAsyncReadSource<T> subOperation, IAsyncResult asyncResult)
+    {
+        lock (this.syncObject)
+        {
+            if (this.subOperationResults[subOperation].GetCompletedSynchronously())
+            {
+                return;
+            }
+
+            var failedResult = new SubOperationResult();
+            failedResult.SetAsyncResult(asyncResult);
+            failedResult.SetResults(Enumerable.Empty<T>());
+            failedResult.SetCompletedSynchronously(true);
+            this.SaveSubOperationResult(subOperation, failedResult);
         }
     }
 
@@ -203,7 +227,7 @@ public class ReadOperation<T> : IAsyncReadSourceHost<T>
             foreach (var subOperationPair in this.subOperationResults)
             {
                 // All elements from every source are merged into one flat list.
-                runResult.AddRange(subOperationPair.Value.GetResults());
+                runResult.AddRange(subOperationPair.Value.GetResults() ?? Enumerable.Empty<T>());
             }
 
             // The merged result counts as synchronous only if every source completed
