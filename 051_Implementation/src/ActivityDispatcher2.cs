@@ -112,12 +112,12 @@ public class ActivityDispatcher2 : IActionController, IActionCanceller
 
         if (!alreadyEnabled)
         {
-            // By this point new activities are already refused, so the list can only shrink. If
-            // every activity finished between the two locks, the list is empty and start completes
-            // at once.
+            // Unless a stop has cleared the mode, new activities are already refused by this point,
+            // so the list can only shrink. If every activity finished between the two locks, the
+            // list is empty and start completes at once.
             lock (syncRoot)
             {
-                if (this.activities.Any())
+                if (this.directAccessEnabled && this.activities.Any())
                 {
                     waitForActivities = true;
                     this.pendingStart = result;
