@@ -50,6 +50,8 @@ public class EnterDirectAccessActivity : NodeActivityBase
 	{
 		// Every failure ends in a DirectAccessResult and a log entry, never a thrown exception, so
 		// RaiseCompleted below always runs exactly once.
+		IDeviceNode lockedDeviceNode = null;
+		IViewNode pausedViewNode = null;
 		try
 		{
 			var node = _addressSpace.GetNode(Specifier.NodeRelativePath, Specifier.CallContext);
@@ -72,6 +74,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 				deviceNode.Unlock(Specifier.CallContext.UserContext);
 				throw new StatusException(status, "Error Entering Direct Access for Device Activity Tracker.");
 			}
+			lockedDeviceNode = deviceNode;
 
 			var onlineReference = ((INode)deviceNode).GetReference("Online", Specifier.CallContext);
 			var viewNode = (IViewNode)_addressSpace.GetNode(onlineReference.Target.NodeId);
@@ -96,8 +99,10 @@ public class EnterDirectAccessActivity : NodeActivityBase
 					_logger.Log(resumeEntry);
 				}
 				deviceNode.Unlock(Specifier.CallContext.UserContext);
+				lockedDeviceNode = null;
 				throw new StatusException(pausePollingResult.Status, "Error Entering Direct Access -Pause Polling Failed.");
 			}
+			pausedViewNode = viewNode;
 
 			var actionManager = _actionManagerResolver.ResolveForNode(deviceNode);
 			asyncResult = actionManager.BeginStartManager(ar => { }, null);
@@ -141,8 +146,11 @@ public class EnterDirectAccessActivity : NodeActivityBase
 					_logger.Log(activitiesEntry);
 				}
 				deviceNode.Unlock(Specifier.CallContext.UserContext);
+				lockedDeviceNode = null;
 				throw new StatusException(actionManagerStatus, "Error Entering Direct Access -Pause Action Manager Failed.");
 			}
+			lockedDeviceNode = null;
+			pausedViewNode = null;
 
 			// A failed communication lock only logs a warning; direct access stays entered and the
 			// activity still reports success.
@@ -163,6 +171,10 @@ public class EnterDirectAccessActivity : NodeActivityBase
 		}
 		catch (StatusException ex)
 		{
+			if (lockedDeviceNode != null)
+			{
+				RollBackDirectAccess(lockedDeviceNode, pausedViewNode);
+			}
 			Result = new DirectAccessResult(Target, ex.Status, null);
 			var logEntry = new LogEntry("Direct Access Activity RunAsync() ended unsuccessfully with StatusException.",
 				new List<string> { "General", "Information Model" },
@@ -174,6 +186,10 @@ public class EnterDirectAccessActivity : NodeActivityBase
 		}
 		catch (Exception ex)
 		{
+			if (lockedDeviceNode != null)
+			{
+				RollBackDirectAccess(lockedDeviceNode, pausedViewNode);
+			}
 			// Any exception other than StatusException is reported with the Good code but a false
 			// success flag, so callers must check that flag rather than the code.
 			Result = new DirectAccessResult(
@@ -189,5 +205,47 @@ public class EnterDirectAccessActivity : NodeActivityBase
 			_logger.Log(logEntry);
 		}
 		RaiseCompleted();
+	}
+
+	private void RollBackDirectAccess(IDeviceNode deviceNode, IViewNode viewNode)
+	{
+		Action<Exception> logFailure = ex =>
+		{
+			var rollbackEntry = new LogEntry("Error resuming Activities",
+				new List<string> { "General", "Information Model" },
+				null,
+				TraceEventType.Warning);
+			rollbackEntry.ExtendedProperties.Add("Exception", ex);
+			_logger.Log(rollbackEntry);
+		};
+		if (viewNode != null)
+		{
+			try
+			{
+				var resumeResult = viewNode.ConfigurationManager.BeginResumePolling(new ResumePollingSpecifier(Specifier.CallContext), ar => { }, null);
+				viewNode.ConfigurationManager.EndResumePolling(resumeResult);
+			}
+			catch (Exception ex)
+			{
+				logFailure(ex);
+			}
+		}
+		try
+		{
+			var stopResult = deviceNode.Session.BeginStop(ar => { }, null);
+			deviceNode.Session.EndStop(stopResult);
+		}
+		catch (Exception ex)
+		{
+			logFailure(ex);
+		}
+		try
+		{
+			deviceNode.Unlock(Specifier.CallContext.UserContext);
+		}
+		catch (Exception ex)
+		{
+			logFailure(ex);
+		}
 	}
 }
