@@ -70,8 +70,7 @@ public abstract class ActivityBase : IRunningAction
     protected ActivityBase(IAsyncResult state, SystemId objectId, CallContext callContext)
     {
         PendingResult = state;
-        // Nothing in this class sets IsCompleted to true; derived classes own that through the
-        // protected setter.
+        // RaiseCompleted sets IsCompleted to true once the activity has finished.
         IsCompleted = false;
         Target = objectId;
         _callContext = callContext;
@@ -82,6 +81,7 @@ public abstract class ActivityBase : IRunningAction
     /// </summary>
     protected void RaiseCompleted()
     {
+        IsCompleted = true;
         // Copying the delegate first means a subscriber removed on another thread between the null
         // check and the call cannot cause a null reference.
         var tempCompleted = _completed;

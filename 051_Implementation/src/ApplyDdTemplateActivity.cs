@@ -35,9 +35,6 @@ public class ApplyDdTemplateActivity : NodeActivityBase
         this.addressSpace = addressSpace;
         this.Specifier = specifier;
         this.logger = logger;
-        // Starts out marked completed; RaiseCompleted is what signals callers once a result is
-        // set.
-        base.IsCompleted = true;
     }
 
     public override void Invoke()

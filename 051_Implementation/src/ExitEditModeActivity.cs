@@ -57,9 +57,9 @@ public class ExitEditModeActivity : NodeActivityBase
         this.addressSpace = addressSpace;
         this.actionManagerResolver = actionManagerResolver;
         this.bulkTransferTracker = bulkTransferTracker;
-        // The activity is marked completed from construction on. Completion is then signalled
+        // The activity is not completed until the transfer has finished. Completion is then signalled
         // through RaiseCompleted, either in the catch of Invoke or at the end of the callback.
-        this.IsCompleted = true;
+        this.IsCompleted = false;
     }
     #endregion
 

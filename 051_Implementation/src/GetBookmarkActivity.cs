@@ -11,9 +11,8 @@ using Velledex.CCS.InformationModel.Interfaces.Results;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
 /// <summary>
-/// Reads one bookmark value from a device data object in the background. The constructor marks the
-/// activity completed, so callers that check IsCompleted do not wait on it; the result still
-/// arrives through RaiseCompleted.
+/// Reads one bookmark value from a device data object in the background; the result arrives
+/// through RaiseCompleted.
 /// </summary>
 public class GetBookmarkActivity : NodeActivityBase
 {
@@ -37,10 +36,6 @@ public class GetBookmarkActivity : NodeActivityBase
         m_logger = logger;
         m_conversionSupport = conversionSupport;
         m_InformationModelSubscriptionMgr = informationModelSubscriptionManager;
-
-        // Set before Invoke runs, so IsCompleted is true even while the bookmark read is still
-        // pending.
-        IsCompleted = true;
     }
 
     public override void Invoke()

@@ -63,9 +63,6 @@ public class ReadActivity : NodeActivityBase, IItemNameSource
         _addressSpace = addressSpace;
         ReadSpecifier = readSpecifier;
         _logger = logger;
-        // Set before the derived constructor runs, so SynchronousReadActivity can override it
-        // afterwards.
-        IsCompleted = true;
         // Copied into a list so ItemNames stays fixed even if the specifier's sequence changes or
         // is lazily evaluated.
         ItemNames = ReadSpecifier.AttributeNames.ToList();

@@ -41,9 +41,6 @@ public class ReadAllActivity : NodeActivityBase
         m_AddressSpace = addressSpace;
         m_Specifier = specifier;
         m_Logger = logger;
-
-        // IsCompleted is set before Invoke runs, and nothing in this class sets it back.
-        IsCompleted = true;
     }
 
     public override void Invoke()

@@ -56,9 +56,6 @@ public class ScanDeviceActivity : NodeActivityBase
         _logger = logger;
         ScanSpecifier = specifier;
 
-        // The completion flag is set here at construction, before Invoke has run.
-        IsCompleted = true;
-
         _actionManagerResolver = actionManagerResolver;
     }
 

@@ -52,8 +52,6 @@ public class SendRawRequestActivity : NodeActivityBase
         _addressSpace = addressSpace;
         _logger = logger;
         RawRequestSpecifier = specifier;
-
-        IsCompleted = true;
     }
 
     /// <summary>

@@ -43,9 +43,6 @@ public class SendRequestActivity : NodeActivityBase
         _pathBuilder = pathBuilder;
         _logger = logger;
         Specifier = specifier;
-        // Set at construction, before Invoke runs; completion is signalled separately through
-        // RaiseCompleted.
-        this.IsCompleted = true;
     }
 
     public override void Invoke()

@@ -35,7 +35,6 @@ public class SubscribeActivity : NodeActivityBase, INamed
         _logger = logger;
         _subscriptionManager = subscriptionManager;
         _addressSpace = addressSpace;
-        this.IsCompleted = true;
         // Name exposes the specifier's attribute name.
         Name = specifier.AttributeName;
     }

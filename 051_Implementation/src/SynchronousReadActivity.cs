@@ -17,8 +17,7 @@ public class SynchronousReadActivity : ReadActivity
     /// <param name="logger">The logger.</param>
     public SynchronousReadActivity(IAddressSpace addressSpace, ReadSpecifier readSpecifier, IAsyncResult asyncResult, ILogger logger) : base(addressSpace, readSpecifier, asyncResult, logger)
     {
-        // Reverses the completed flag set by ReadActivity's constructor; the rest of the read
-        // behaviour is inherited unchanged.
+        // The read behaviour is inherited unchanged.
         IsCompleted = false;
     }
 }

@@ -56,9 +56,6 @@ public class TransferConfigActivity : NodeActivityBase
 		_addressSpace = addressSpace;
 		_logger = logger;
 		ActivitySpecifier = specifier;
-		// The activity is flagged complete at construction; callers observing IsCompleted should
-		// not treat it as a progress signal.
-		IsCompleted = true;
 		_actionManagerResolver = actionManagerResolver;
 	}
 
