@@ -38,8 +38,6 @@ public class WriteActivity : NodeActivityBase
         _addressSpace = addressSpace;
         Specifier = specifier;
         _logger = logger; 
-        // This is set before Invoke runs.
-        IsCompleted = true;
     }
     #endregion Constructors
 
