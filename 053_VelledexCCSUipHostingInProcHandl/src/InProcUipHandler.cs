@@ -369,27 +369,36 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
         /// </summary>
         private async void CreateAndShowUipWindow()
         {
-            // The view model must be initialized before the view is built, because IsModal and the
-            // instance id are read from it afterwards.
-            await m_UipWindowShellViewModel.InitializeAsync();
-
-            // create new WindowShllView with corresponding WindowShellViewModel
-            m_UipWindowShellView = new UipWindowShellView(
-                m_UipWindowShellViewModel,
-                m_UipWindowShellViewModel.IsModal,
-                m_Dispatcher);
-
-            uipInstanceId = m_UipWindowShellViewModel.GetUipInstanceId();
-
-            // A modal window is shown as a dialog to its owner and blocks this method until it
-            // closes. A modeless window returns at once.
-            if (m_UipWindowShellViewModel.IsModal)
+            try
             {
-                m_UipWindowShellView.ShowAsDialogToOwner();
+                // The view model must be initialized before the view is built, because IsModal and the
+                // instance id are read from it afterwards.
+                await m_UipWindowShellViewModel.InitializeAsync();
+
+                // create new WindowShllView with corresponding WindowShellViewModel
+                m_UipWindowShellView = new UipWindowShellView(
+                    m_UipWindowShellViewModel,
+                    m_UipWindowShellViewModel.IsModal,
+                    m_Dispatcher);
+
+                uipInstanceId = m_UipWindowShellViewModel.GetUipInstanceId();
+
+                // A modal window is shown as a dialog to its owner and blocks this method until it
+                // closes. A modeless window returns at once.
+                if (m_UipWindowShellViewModel.IsModal)
+                {
+                    m_UipWindowShellView.ShowAsDialogToOwner();
+                }
+                else
+                {
+                    m_UipWindowShellView.Show();
+                }
             }
-            else
+            catch (Exception e)
             {
-                m_UipWindowShellView.Show();
+                var logEntry = new InProcUipHostingLogEntry("An exception occurred while Creating and Showing the UIP Window", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                m_Logger.Log(logEntry);
             }
         }
 
