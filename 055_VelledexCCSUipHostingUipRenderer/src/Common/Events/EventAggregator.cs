@@ -15,14 +15,17 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common.Events
 		{
 			// Matches the exact runtime type, so a subclass of TEventType is kept as a separate
 			// instance.
-			TEventType val = _events.FirstOrDefault((EventBase e) => e.GetType() == typeof(TEventType)) as TEventType;
-			if (val == null)
+			lock (_events)
 			{
-				// TEventType needs a public parameterless constructor, or Activator throws here.
-				val = System.Activator.CreateInstance<TEventType>();
-				_events.Add(val);
+				TEventType val = _events.FirstOrDefault((EventBase e) => e.GetType() == typeof(TEventType)) as TEventType;
+				if (val == null)
+				{
+					// TEventType needs a public parameterless constructor, or Activator throws here.
+					val = System.Activator.CreateInstance<TEventType>();
+					_events.Add(val);
+				}
+				return val;
 			}
-			return val;
 		}
 	}
 }
