@@ -156,15 +156,15 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                         // Invoke handler in the target dispatcher's thread
                         // Specifically, DispatcherPriority should set to "DataBind."	
 
-                        dispatcherObject.Dispatcher.BeginInvoke(DispatcherPriority.DataBind, handler, this, e);
+                        dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
 
                     }
 
                     else // Execute handler as is
                     {
 
-                        // Handlers run here synchronously, while BeginInvoke above returns before
-                        // the handler has run.
+                        // Handlers run here synchronously, as does Invoke above on the target
+                        // dispatcher's thread.
                         handler(this, e);
 
                     }
