@@ -43,9 +43,9 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Factories
 
         public DeviceAccessUip Create(SystemId systemId, Context context, CallContext callContext, ISubscriptionManager subscriptionManager, ILockManager internalLockManager, ILogger logger, LaunchSource launchSource, IUipCommandObserver uipCommandObserver = null)
         {
-            // The observer given to the constructor is always used; the uipCommandObserver
-            // argument of this method is ignored.
-            return new DeviceAccessUip(systemId, context, _trace, _activityManager, subscriptionManager, callContext, logger, internalLockManager, launchSource, _commandObserver);
+            // The uipCommandObserver argument of this method is used when given; otherwise
+            // the observer given to the constructor is used.
+            return new DeviceAccessUip(systemId, context, _trace, _activityManager, subscriptionManager, callContext, logger, internalLockManager, launchSource, uipCommandObserver ?? _commandObserver);
         }
     }
 }
