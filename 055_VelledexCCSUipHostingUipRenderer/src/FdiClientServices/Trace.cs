@@ -91,7 +91,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
                     j++;
                 }
                 // Drop the trailing comma.
-                if (traceFullData.LastIndexOf(',') >= 0)
+                if (traceFullData.EndsWith(", "))
                 {
                     traceFullData = traceFullData.Remove(traceFullData.LastIndexOf(','));
                 }
