@@ -40,7 +40,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
             var asyncResult = new AsyncResult<uint>(callback, asyncState);
             try
             {
-                var fileStream = new FileStream(GetFilePath(suggestedFileName),FileMode.OpenOrCreate, FileAccess.Write, FileShare.None);
+                var fileStream = new FileStream(GetFilePath(suggestedFileName),FileMode.Create, FileAccess.Write, FileShare.None);
 
                 uint fileHandle;
 
