@@ -387,8 +387,9 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                                                                    UipErrorCodes.CannotGetUipMetadata,
                                                                    this._uipErrorCodeMessageService));
                     // On this path the renderer view model has not been created by this method, so
-                    // the State assignment depends on one already being set.
-                    this.UipRendererViewModel.State = UipRendererState.LoadingError;
+                    // the State is only set when one already exists.
+                    if (this.UipRendererViewModel != null)
+                        this.UipRendererViewModel.State = UipRendererState.LoadingError;
                 }
             }
             catch (Exception exception)
@@ -397,9 +398,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 logEntry.ExtendedProperties.Add("Exception", exception);
                 this.Logger.Log(logEntry);
 
-                // Any failure during set-up marks the renderer as a loading error. An exception
-                // thrown before the renderer exists would throw again from this line.
-                this.UipRendererViewModel.State = UipRendererState.LoadingError;
+                // Any failure during set-up marks the renderer as a loading error, when the
+                // renderer exists.
+                if (this.UipRendererViewModel != null)
+                    this.UipRendererViewModel.State = UipRendererState.LoadingError;
             }
         }
 
@@ -572,6 +574,11 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
             catch (Exception exception)
             {
                 Logger.Log(new UipWindowShellLogEntry("An exception occurred while processing the OnCloseCommand callback!", new List<string> { _localSystemId.ToString(), _localUipId.ToString() }, TraceEventType.Error) { ExtendedProperties = { { "Exception", exception } } });
+
+                // The close sequence did not finish, so a later close may start it again.
+                lock (_windowClosingSync)
+                    if (_state == State.CloseCommandTriggered)
+                        _state = State.Opened;
             }
         }
 
