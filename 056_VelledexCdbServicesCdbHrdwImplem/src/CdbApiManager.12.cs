@@ -199,16 +199,17 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // readings in 9 < v < 32 or -32 < v < -9 pass, while 9, 32 and 0 do not.
                         if (((voltage > _mVoltRChkLo && voltage < _mVoltRChkHi) || (voltage > detectionValMinimumNegative && voltage < detectionValMaximumNegative)) && !IsZero(voltage))
                         {
-                            // Unlike the other branches, this one adds bits to the existing
-                            // sub-status instead of first resetting it to defaultSubStatus.
+                            // Like the other branches, this one first resets the sub-status to
+                            // defaultSubStatus before adding bits.
                             m_listTerminalStatus[(int)_mTermPairSelected].status = IHrdwCfg.EConfigStatus.Normal;
+                            m_listTerminalStatus[(int)_mTermPairSelected].subStatus = defaultSubStatus;
+                            // A magnitude below 8 V is flagged External and anything from 8 V
+                            // up is Standard. The same 8 V split is used in the out-of-range
+                            // branch.
+                            m_listTerminalStatus[(int)_mTermPairSelected].subStatus |= ( Math.Abs(voltage) < 8f ) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard;
 
                             if (voltage < 0)
                             {
-                                // A magnitude below 8 V is flagged External and anything from 8 V
-                                // up is Standard. The same 8 V split is used in the out-of-range
-                                // branch.
-                                m_listTerminalStatus[(int)_mTermPairSelected].subStatus |= ( Math.Abs(voltage) < 8f ) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard;
                                 m_listTerminalStatus[(int)_mTermPairSelected].subStatus |= IHrdwCfg.EConfigSubStatus.Reverse;
                                 // After a reversed reading the window is mirrored so later checks
                                 // compare against negative bounds. With Lo = 9 and Hi = 32 it
