@@ -288,7 +288,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 // -------------------------------------------------------
                 // One upload is done. But remaining data to be uploaded
                 // Calculate total number of upload segments. 128 each
-                if (dataByteLength > 0)
+                if (dataByteLength >= 0)
                 {
                     // Request reading 128 bytes of data memory till all are read.
                     // With true/false exact count of upload
@@ -318,7 +318,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     }
 
                     // Now wait for blocking count to reach zero.
-                    status = blockingCount.BlockExecutionAndGetStatus(UploadReqsBolckingTimeout);
+                    if (listOfSegments.Count > 0)
+                    {
+                        status = blockingCount.BlockExecutionAndGetStatus(UploadReqsBolckingTimeout);
+                    }
                     if (status != EStatus.Success)
                     {
                         CdbApiManager.Log("Characterization Upload procedure failed", null, TraceEventType.Error, EVerbosity.Critical);
