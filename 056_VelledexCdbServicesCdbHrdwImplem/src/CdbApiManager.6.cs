@@ -108,6 +108,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                     _mCurrent = measurement = commonModeCurrentPolarity;
                                 }
                             }
+                            else if (evCurrentCnf.m_Status == EStatus.Ok)
+                            {
+                                _mCurrent = measurement;
+                            }
                         }
                     }
 
