@@ -334,8 +334,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 			// path falls back to defaults.
 			if(!bIsWindows)
 			{
-				_mLibSystemMx = LibSystemMx.InvokeSingleInstance;				m_bIsGpioLineCdbPwrOwned = AcquireGpioLineCdbPwr();
-	    		m_bIsGpioLineCdbResetOwned = AcquireGpioLineCdbReset();
+				_mLibSystemMx = LibSystemMx.InvokeSingleInstance;				if(!m_bIsGpioLineCdbPwrOwned) m_bIsGpioLineCdbPwrOwned = AcquireGpioLineCdbPwr();
+	    		if(!m_bIsGpioLineCdbResetOwned) m_bIsGpioLineCdbResetOwned = AcquireGpioLineCdbReset();
 			}
 		}
 		private static bool AcquireGpioLineCdbPwr(){
@@ -390,8 +390,19 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 		{
 			// Chips are closed only if they were opened; line handles belong to their chip and are
 			// not released separately.
-			if(m_pGpioCdbPwr != IntPtr.Zero) gpiod_chip_close(m_pGpioCdbPwr);
-			if(m_pGpioCdbReset != IntPtr.Zero) gpiod_chip_close(m_pGpioCdbReset);
+			lock (MApiManagerLock)
+			{
+				// The handles are shared, so they stay open while a live manager exists.
+				if (_mInstance != null) return;
+				if(m_pGpioCdbPwr != IntPtr.Zero) gpiod_chip_close(m_pGpioCdbPwr);
+				if(m_pGpioCdbReset != IntPtr.Zero) gpiod_chip_close(m_pGpioCdbReset);
+				m_pGpioCdbPwr = IntPtr.Zero;
+				m_pGpioCdbReset = IntPtr.Zero;
+				m_pGpioLineCdbPwr = IntPtr.Zero;
+				m_pGpioLineCdbReset = IntPtr.Zero;
+				m_bIsGpioLineCdbPwrOwned = false;
+				m_bIsGpioLineCdbResetOwned = false;
+			}
 		}
 
 		public static void SetLogger
