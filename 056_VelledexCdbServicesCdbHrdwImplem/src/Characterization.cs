@@ -69,7 +69,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     {
                         Log("Characterization Upload request failed", null, TraceEventType.Error, EVerbosity.Asserts);
                         // Breaking instead of returning still sends the terminate request below.
-                        // The terminate result then replaces this upload error in status.
+                        // The upload error is returned once the terminate request succeeds.
                         break;
                     }
 
@@ -88,6 +88,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     }
                 }
 
+                EStatus uploadStatus = status;
                 ICharacterization.ICalCfgTermUpld objCalCfgTermDwnld = new CalCfgTermUpld();
 
                 // The terminate request is sent on every path that reaches here, including an
@@ -98,6 +99,11 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     Log("Characterization Terminate Upload request failed", null, TraceEventType.Error, EVerbosity.Asserts);
                     return status;
+                }
+
+                if (uploadStatus != EStatus.ERR_OK)
+                {
+                    return uploadStatus;
                 }
 
 
@@ -272,8 +278,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
             {
                 EStatus status;
 
-                // This reads the format through m_Report before the null check on m_Report further
-                // down, so a null report is never reported through that check's status.
+                // The report is checked for null before its format is read through m_Report.
+                if (CdbApiManager._mLatestCharacterizationData.m_Report == null)
+                {
+                    Log("Report not updated", null, TraceEventType.Error, EVerbosity.Asserts);
+                    return EStatus.ERR_CHARACTERIZATION_REPORT_NOT_UPDATED;
+                }
+
                 CharacterizationData.CReport.EFormatVersion formatVersion = CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion;
 
                 if (formatVersion == CharacterizationData.CReport.EFormatVersion.INVALID)
@@ -289,12 +300,6 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 }
 
                 byte[] blobData;
-
-                if (CdbApiManager._mLatestCharacterizationData.m_Report == null)
-                {
-                    Log("Report not updated", null, TraceEventType.Error, EVerbosity.Asserts);
-                    return EStatus.ERR_CHARACTERIZATION_REPORT_NOT_UPDATED;
-                }
 
                 if (CdbApiManager._mLatestCharacterizationData.m_DataObject == null)
                 {
@@ -588,10 +593,11 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     // Break out when |adjustedMeas - cdbMeas| <= TempCompAdj_DesiredAccuracyInMeasUnit
                     float adjustedMeas;
                     float diff;
+                    float previousDiff = float.MaxValue;
 
                     // Each pass moves calculatedMeas by the remaining error. The loop repeats
-                    // until the model output is within the tolerance of cdbMeas, and it has no
-                    // iteration limit. Example: if only B has slope 1 and every other slope and
+                    // until the model output is within the tolerance of cdbMeas, and it fails
+                    // once the error stops shrinking. Example: if only B has slope 1 and every other slope and
                     // offset is 0, then adjustedMeas equals cdbMeas on the first pass, and the
                     // loop exits.
                     do
@@ -611,6 +617,14 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         calculatedMeas += cdbMeas - adjustedMeas;
 
                         diff = adjustedMeas - cdbMeas;
+
+                        if ((Math.Abs(diff) > TempCompAdj_DesiredAccuracyInMeasUnit) && (Math.Abs(diff) >= previousDiff))
+                        {
+                            Log("Temperature adjustment calculation does not converge", null, TraceEventType.Critical, EVerbosity.Database);
+                            return EStatus.ERR_CDB_TEMP_ADJUST_FAIL;
+                        }
+
+                        previousDiff = Math.Abs(diff);
                     } while (Math.Abs(diff) > TempCompAdj_DesiredAccuracyInMeasUnit);
 
 
