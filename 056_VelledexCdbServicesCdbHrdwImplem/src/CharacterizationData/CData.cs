@@ -80,9 +80,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
             {
                 return false;
             }
-            // The nested result is not passed on, so true here only means the first check passed.
-            m_Characterization.Deserialize(ref binReader);
-            return true;
+            // The nested result is passed on, so false means some level could not be read.
+            return m_Characterization.Deserialize(ref binReader);
         }
         #endregion
         #region CPointValue
@@ -253,11 +252,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 {
                     return retVal;
                 }
-                m_C3Polynomial.Deserialize(ref binReader);
-                m_C2Polynomial.Deserialize(ref binReader);
-                m_C1Polynomial.Deserialize(ref binReader);
-                m_BPolynomial.Deserialize(ref binReader);
-                retVal = true;
+                retVal = m_C3Polynomial.Deserialize(ref binReader) &&
+                         m_C2Polynomial.Deserialize(ref binReader) &&
+                         m_C1Polynomial.Deserialize(ref binReader) &&
+                         m_BPolynomial.Deserialize(ref binReader);
                 return retVal;
             }
             #endregion
@@ -564,9 +562,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 {
                     return false;
                 }
-                m_Start.Deserialize(ref binReader);
-                m_End.Deserialize(ref binReader);
-                return true;
+                return m_Start.Deserialize(ref binReader) && m_End.Deserialize(ref binReader);
             }
             #endregion
         }
@@ -716,9 +712,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 {
                     return false;
                 }
-                m_Range.Deserialize(ref binReader);
-                m_TemperatureConstants.Deserialize(ref binReader);
-                return true;
+                return m_Range.Deserialize(ref binReader) && m_TemperatureConstants.Deserialize(ref binReader);
             }
             #endregion
 
@@ -902,9 +896,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 {
                     return false;
                 }
-                m_Range.Deserialize(ref binReader);
-                m_Constant.Deserialize(ref binReader);
-                return true;
+                return m_Range.Deserialize(ref binReader) && m_Constant.Deserialize(ref binReader);
             }
             #endregion
         }
@@ -1414,20 +1406,29 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 // The counts read here decide how many ranges follow, and the constant ranges come
                 // before the temperature ranges. New ranges are appended to whatever the lists
                 // already hold.
-                m_Attribute.Deserialize(ref binReader);
+                if (!m_Attribute.Deserialize(ref binReader))
+                {
+                    return false;
+                }
                 for (int i = 0; i < m_Attribute.m_NumOfConstantsRanges; i++)
                 {
                     // Each new range takes the ADC width from the static _DataSize current at this
                     // moment.
                     CConstantRange constantRange = new CConstantRange();
-                    constantRange.Deserialize(ref binReader);
+                    if (!constantRange.Deserialize(ref binReader))
+                    {
+                        return false;
+                    }
                     m_ConstantRanges.Add(constantRange);
                 }
 
                 for (int i = 0; i < m_Attribute.m_NumOfTemperatureConstantsRanges; i++)
                 {
                     CTemperatureConstantsRange temperatureConstantsRange = new CTemperatureConstantsRange();
-                    temperatureConstantsRange.Deserialize(ref binReader);
+                    if (!temperatureConstantsRange.Deserialize(ref binReader))
+                    {
+                        return false;
+                    }
                     m_TemperatureConstantsRanges.Add(temperatureConstantsRange);
                 }
 
@@ -1570,7 +1571,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
             private CPointValue Add(ICharacterization.CDataEnumeration.EPointId id)
             {
                 // This finds or creates a point by id. A point created here goes into
-                // m_PointValues without m_NumberOfPoints being incremented, unlike
+                // m_PointValues and m_NumberOfPoints is incremented, as in
                 // Add(CPointValue).
                 CPointValue pointValue;
                 lock (_thisLock)
@@ -1581,6 +1582,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                         pointValue = new CPointValue();
                         pointValue.m_Attribute.m_Id = id;
                         m_PointValues.Add(pointValue);
+                        m_OverallStatus.m_NumberOfPoints++;
                     }
                 }
                 return pointValue;
@@ -1816,7 +1818,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
             {
                 lock (_thisLock)
                 {
-                    // Add(id) creates the point when it is missing. Such a point is not counted in
+                    // Add(id) creates the point when it is missing. Such a point is counted in
                     // m_NumberOfPoints, which Serialize uses to decide how many points to write.
                     CPointValue pointValue = this.Add(id);
                     pointValue.Add(constantRange);
@@ -1987,11 +1989,17 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
                 
                 // The header read here decides how many points follow. New points are appended to
                 // any already in the list.
-                m_OverallStatus.Deserialize(ref binReader);
+                if (!m_OverallStatus.Deserialize(ref binReader))
+                {
+                    return false;
+                }
                 for (int i = 0; i < m_OverallStatus.m_NumberOfPoints; i++)
                 {
                     CPointValue pointValue = new CPointValue();
-                    pointValue.Deserialize(ref binReader);
+                    if (!pointValue.Deserialize(ref binReader))
+                    {
+                        return false;
+                    }
                     m_PointValues.Add(pointValue);
                 }
                 return true;
