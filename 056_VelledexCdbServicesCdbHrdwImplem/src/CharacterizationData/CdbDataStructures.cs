@@ -122,6 +122,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
             catch (Exception ex)
             {
                 var st = ex.StackTrace;
+                throw;
             }
         }
 
@@ -353,6 +354,11 @@ namespace Velledex.CdbServices.CdbHrdwImplementation.CharacterizationData
 
                 _mLength = binReader.ReadUInt16();
                 _mUserBuffer = binReader.ReadBytes(_mLength);
+                if (_mUserBuffer.Length < _mLength)
+                {
+                    _mLength = (ushort)_mUserBuffer.Length;
+                    return false;
+                }
 
                 return true;
             }
