@@ -125,7 +125,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         {
             int iSzPld = 0;
             iSzPld += base.SizeOf();
-            iSzPld += Marshal.SizeOf<Boolean>(m_Enable);
+            iSzPld += sizeof(Boolean);
 
             return (UInt16)iSzPld;
         }
@@ -723,6 +723,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         static private FileStream _fileStream;
         static private CsvWriter _csvWriter;
         static private StreamWriter _textWriter;
+        static private int _instanceCount;
 
         // PV FasTrack Values
         private int _NumMeasToSkipPriorToFiltering;
@@ -762,6 +763,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 }
                 // To ensure appending data for next filter
                 _fileStream.Seek(0, SeekOrigin.End);
+                _instanceCount++;
             }
         }
 
@@ -784,9 +786,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         {
             if (CdbApiManager.bIsWindows)
             {
-                // This closes the static stream that all instances share, which ends CSV output
-                // for every one of them.
-                _fileStream.Close();
+                // The shared stream is closed only when the last open filter closes, and the
+                // static field is cleared so a later filter creates the file again.
+                if (_instanceCount > 0 && --_instanceCount == 0)
+                {
+                    _fileStream.Close();
+                    _fileStream = null;
+                }
             }
         }
 
