@@ -142,15 +142,17 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     var status = cdbStatusInd.m_Status;
 
-                    // The lock is held only while reading each entry; subscribers are called
+                    // The lock is held only while copying the list; subscribers are called
                     // outside the lock, so a handler can unregister without deadlocking.
-                    for (var i = 0; i < _mlistIndicationSubscriber.Count; i++)
+                    HardwareIndicationType[] subscribers;
+                    lock (MHardwarestatusIndicationLock)
+                    {
+                        subscribers = _mlistIndicationSubscriber.ToArray();
+                    }
+                    for (var i = 0; i < subscribers.Length; i++)
                     {
                         HardwareIndicationType hardwarstatusIndication;
-                        lock (MHardwarestatusIndicationLock)
-                        {
-                            hardwarstatusIndication = _mlistIndicationSubscriber[i];
-                        }
+                        hardwarstatusIndication = subscribers[i];
                         hardwarstatusIndication(status);
                     }
                 }
