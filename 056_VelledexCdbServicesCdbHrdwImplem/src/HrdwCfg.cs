@@ -79,8 +79,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         case ConfigOutcome.Failed:
                             Log("HrdwCfg(): Returning with bad status. Status: " + retStatus, null,
                                 TraceEventType.Information, EVerbosity.Deeper);
-                            // Template status for the rebuilt list below. Only its status field is
-                            // copied into the new entries.
+                            // Template status for the rebuilt list below. Its status and
+                            // sub-status fields are copied into the new entries.
                             IHrdwCfg.TermStatus terminalStatus = new IHrdwCfg.TermStatus
                             {
                                 status = IHrdwCfg.EConfigStatus.Bad
@@ -114,6 +114,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                                     var status1 = new IHrdwCfg.TermStatus();
                                     status1.status = terminalStatus.status;
+                                    status1.subStatus = terminalStatus.subStatus;
                                     m_listTerminalStatus.Add(status1);
                                 }
                             }
