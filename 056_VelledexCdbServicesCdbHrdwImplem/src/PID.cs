@@ -22,6 +22,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         private static FileStream _fileStream;
         private static CsvWriter _csvWriter;
         private static StreamWriter _textWriter;
+        private static int _instanceCount;
         private float _previousSetPoint = float.NaN;
         private int _NumMeasToSkipPriorToPidControl = 20;
 
@@ -47,6 +48,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 // The log file, writers and header are static, so every instance appends to one
                 // file. Only the first instance creates it and writes the header.
                 _fileStream.Seek(0, SeekOrigin.End);
+                _instanceCount++;
             }
 
         }
@@ -54,6 +56,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         public void Reset(int NumMeasToSkipPriorToPidControl = 20)
         {
             _errorLast = 0.0f;
+            I = 0.0f;
             _previousSetPoint = float.NaN;
             _NumMeasToSkipPriorToPidControl = NumMeasToSkipPriorToPidControl;
         }
@@ -62,9 +65,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
         {
             if (CdbApiManager.bIsWindows)
             {
-                // This closes the shared stream for every instance, but the static field keeps
-                // pointing at it, so later instances reuse the closed stream.
-                _fileStream.Close();
+                // The shared stream is closed only when the last open instance closes, and the
+                // static field is cleared so a later instance creates the file again.
+                if (_instanceCount > 0 && --_instanceCount == 0)
+                {
+                    _fileStream.Close();
+                    _fileStream = null;
+                }
             }
         }
 
@@ -83,7 +90,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
             {
                 P = P_K * error;
                 I = I + (error * I_K * DT);
-                D = D_K * (_errorLast - error) / DT;
+                D = D_K * (error - _errorLast) / DT;
 
                 Controlled = _previousSetPoint + (P + I + D);
                 if (CdbApiManager.bIsWindows)

@@ -227,6 +227,19 @@ namespace CdbServices.Tests
         }
 
         [Fact]
+        public void Pid_DerivativeDampsChangeAndResetStartsANewRun()
+        {
+            var pid = new PID();
+            pid.Reset(0);
+            // Setpoint 10 plus P 0.2 * 10, I 0.1 * 0.05 * 10 and D 0.02 * (10 - 0) / 0.05.
+            Assert.Equal(16.05f, pid.Sample(10f, 0f), 3);
+            // The error falls to 5, so D = 0.02 * (5 - 10) / 0.05 = -2 pulls the output back.
+            Assert.Equal(9.075f, pid.Sample(10f, 5f), 3);
+            pid.Reset(0);
+            Assert.Equal(16.05f, pid.Sample(10f, 0f), 3);
+        }
+
+        [Fact]
         public void StatusIndications_ReachARegisteredListener()
         {
             var received = new System.Collections.Concurrent.BlockingCollection<IHrdwStatus.ECdbStatus>();
