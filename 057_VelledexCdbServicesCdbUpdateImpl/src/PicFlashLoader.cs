@@ -137,8 +137,9 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			CdbUpdateMgr.Log("Starting PIC flash download", null, System.Diagnostics.TraceEventType.Start, EVerbosity.VERBOSE_DETAIL_MESSAGE);
             
 			// Reset here so a repeated download restarts progress at zero; the total to download
-			// is not reset and keeps growing across calls.
+			// is counted afresh from the new image.
 			m_TotalBytesDownloaded = 0;
+			m_TotalBytesToDownload = 0;
 
 			EStatus returnStatus = ReadId();
 			if (returnStatus != EStatus.SUCCESS)
@@ -320,8 +321,10 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			ushort numProgramMemPages = (ushort)m_PicDeviceInfo.NumProgramMemPages;
 			ushort numConfigWords = (ushort)m_PicDeviceInfo.NumConfigWords;
 
-			// Page buffers are created only once per loader and are never cleared, so data from an
-			// earlier image stays in any page the new image does not overwrite.
+			// Page buffers are created afresh for each image, so no data from an earlier image
+			// remains in them.
+			m_ProgramMemPages = null;
+			m_ConfigWords = null;
 			if (m_ProgramMemPages == null)
 			{
 				m_ProgramMemPages = new PicPageMem[numProgramMemPages];
@@ -364,8 +367,8 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 				string record = streamReader.ReadLine();
 
 				// ReadLine returns null only at end of stream; a blank line is an empty string and
-				// fails in Substring instead of reaching the else branch.
-				if (record != null) //hex data is available
+				// is handled by the else branch.
+				if (!string.IsNullOrEmpty(record)) //hex data is available
 				{
 					byte numBytes = Convert.ToByte(record.Substring(NUM_BYTES_FIELD_OFFSET, 2), BASE_OF_DATA_FIELD);
 					uint lower16bitOffset = Convert.ToUInt32(record.Substring(ADDRESS_FIELD_OFFSET, 4), BASE_OF_DATA_FIELD);

@@ -108,6 +108,13 @@ namespace CdbUpdate.Tests
         }
 
         [Fact]
+        public void Download_TakesAPicHexFileEndingInABlankLine()
+        {
+            string hex = new StreamReader(PicHex()).ReadToEnd() + Environment.NewLine;
+            Assert.Equal(EStatus.OK, _f.Manager.Download(new MemoryStream(HornetImage()), new MemoryStream(Encoding.ASCII.GetBytes(hex))));
+        }
+
+        [Fact]
         public void AbortDuringHornetDownload_KeepsOldApplicationAndReportsAbort()
         {
             uint before = _f.Board.ActiveDomain;
