@@ -96,9 +96,15 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
         {
             if (pollingSpec == null) throw new ArgumentNullException("pollingSpec");
 
-            // This check and the flag set inside the queued work are not one atomic step, so two
-            // calls made close together can both pass before either job marks itself in progress.
-            if (PollingInProgress)
+            // The check and the flag set are one atomic step, so only one of two calls made close
+            // together can pass and queue a job.
+            bool alreadyRunning;
+            lock (_syncPolling)
+            {
+                alreadyRunning = _pollingInProgress;
+                _pollingInProgress = true;
+            }
+            if (alreadyRunning)
             {
                 LogEntry logEntry = new LogEntry("HART InitiatePolling was called when another was already running.", new List<string> { "Avenger", "Hart Polling Service" }, null, TraceEventType.Error);
                 _eventLogger.Log(logEntry);
@@ -107,7 +113,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
             
             // Returns whether the work item was queued, not whether polling succeeded; the outcome
             // arrives only through PollingCompleted.
-            return ThreadPool.QueueUserWorkItem((obj) =>
+            bool queued = ThreadPool.QueueUserWorkItem((obj) =>
             {
                 var pollingSpw = (HartPollingSpecifier)obj;
 
@@ -210,6 +216,8 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 PollingInProgress = false;
                 OnPollingCompleted(pollingResult);
             }, pollingSpec);
+            if (!queued) PollingInProgress = false;
+            return queued;
         }
 
         private void UpdatePollingBasedOnFound(ref List<HartDeviceInformation> foundDevices, ref List<uint> pollingAddressSet)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Velledex.CCS.Communication.Interfaces;
 using Velledex.Communication.HartInterfaces.AvengerXP;
 using Xunit;
@@ -62,6 +63,19 @@ namespace HartAvenger.Tests
             Assert.True(completed.Status.IsSuccessful);
             Assert.Equal(new byte[] { 0x12, 0x34, 0x56 }, Assert.IsAssignableFrom<HartDeviceInformationV5>(Assert.Single(completed.Devices).DeviceInformation).DeviceId);
             Assert.Single(found);
+        }
+
+        [Fact]
+        public void PollingRequestedTwiceAtOnce_StartsOneJobOnly()
+        {
+            var spec = new HartPollingSpecifier(HartPollingType.ByPollingAddress, "0");
+            for (int i = 0; i < 5; i++) // the second request races the first job's start
+            {
+                Assert.True(_stack.Polling.InitiatePolling(spec));
+                bool second = _stack.Polling.InitiatePolling(spec);
+                Assert.True(SpinWait.SpinUntil(() => !_stack.Polling.IsPollingInProgress(), HartStackFixture.Timeout));
+                Assert.False(second);
+            }
         }
 
         [Fact]
