@@ -5,6 +5,9 @@ using System.Linq;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.DeviceModel.Core;
+using Velledex.DeviceModel.Core.Interfaces;
+using Velledex.DeviceModel.Core.MenuBuilders;
+using Velledex.DeviceModel.Core.Models;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.Utilities.Common;
 using Xunit;
@@ -194,6 +197,21 @@ namespace DeviceModel.Tests
 
             Assert.Throws<InvalidDataException>(() => menuProvider.BuildMenu(
                 new List<IView> { HartDevice.OnlineView().Object }, new List<DeviceMenu> { DeviceMenu.Configure }, NoOverrides().Object));
+        }
+
+        [Fact]
+        public void OfflineBlockCompareMenus_EachMenuGetsTheBlocks()
+        {
+            var rule = new Mock<IMenuRule>();
+            rule.Setup(r => r.TryGetMenu(It.IsAny<List<ITopLevelFunctionalGroup>>(), It.IsAny<DeviceMenu>())).Returns(new Mock<ITopLevelFunctionalGroup>().Object);
+            var data = new Mock<IDeviceDataSource>();
+            data.Setup(d => d.GetBlocksInfo(It.IsAny<IView>())).Returns(new List<IBlockItem> { new Mock<IBlockItem>().Object });
+            var view = new Mock<IView>().Object;
+            var menus = new List<DeviceMenu> { DeviceMenu.ConfigureOffline, DeviceMenu.Maintenance };
+
+            var built = new OfflineBlockMenuBuilder(logger).Build(new CompareMenuBuilderSpecifier(view, view, menus, new List<IMenuRule> { rule.Object }), NoOverrides().Object, data.Object);
+
+            Assert.Equal(menus, built.Select(m => m.Name));
         }
     }
 }

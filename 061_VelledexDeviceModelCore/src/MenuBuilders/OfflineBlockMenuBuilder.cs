@@ -50,9 +50,9 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             var tasks = new List<Task<ITopLevelMenuItem>>();
             foreach (var menu in specifier.Menus)
             {
-                // Every task receives the same blocks list, and GetMenuInfo removes entries from
-                // the list it is given.
-                tasks.Add(GetMenuInfo(menu, specifier.MenuRules, blocks, deviceTypeInfo, dataSource, specifier.View.BrowsePath));
+                // Every task receives its own copy of the blocks list, because GetMenuInfo removes
+                // entries from the list it is given.
+                tasks.Add(GetMenuInfo(menu, specifier.MenuRules, blocks.ToList(), deviceTypeInfo, dataSource, specifier.View.BrowsePath));
 
             }
 
@@ -86,7 +86,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             {
                 // Menus are built one at a time here, each waited on with Result before the next
                 // one starts.
-                var menuResult = GetMenuInfo(menu, specifier.MenuRules, blocks, deviceInfo, dataSource, specifier.View.BrowsePath).Result as IBlockTopLevelMenuItem;
+                var menuResult = GetMenuInfo(menu, specifier.MenuRules, blocks.ToList(), deviceInfo, dataSource, specifier.View.BrowsePath).Result as IBlockTopLevelMenuItem;
                 if (menu == DeviceMenu.TransducerList && menuResult != null)
                 {
                     // All three flags are false for the second renderer, while the first side
