@@ -75,10 +75,9 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                         continue;
                     }
                     list.AddRange(topLevelMenuItems);
-                    // The whole accumulated list is passed each time, not just this pass's items,
-                    // so root items for earlier menus are gathered again and rootList can hold
-                    // repeats when several menus are built.
-                    var rootItems = GetTopLevelMenuInfo(list, menuProvider.SelectedPage);
+                    // Only this pass's items are passed, so root items for each menu are
+                    // gathered once even when several menus are built.
+                    var rootItems = GetTopLevelMenuInfo(topLevelMenuItems, menuProvider.SelectedPage);
                     rootList.AddRange(rootItems);
                 }
                 var retVal = new BuildMenuResult(new Status(null, StatusType.Success, true), rootList);
