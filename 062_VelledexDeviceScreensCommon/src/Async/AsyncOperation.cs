@@ -168,9 +168,9 @@ namespace Velledex.DeviceScreens.Common.Async
                 if (!CancellationTokenSource.IsCancellationRequested)
                     CancellationTokenSource.Cancel();
 
-                // Task.Dispose throws if the task has not finished, so disposing during a run can
-                // raise an exception after cancellation was requested.
-                if (task != null)
+                // Task.Dispose throws if the task has not finished, so a task still running is
+                // left undisposed.
+                if (task != null && task.IsCompleted)
                     task.Dispose();
 
                 disposed = true;
@@ -181,7 +181,7 @@ namespace Velledex.DeviceScreens.Common.Async
 
     /// <summary>
     /// Typed variant that keeps its own Task&lt;TReturn&gt;; the base Task property is still set
-    /// through the hidden setter, so Status and logging see the same task.
+    /// through the base Execute, so Status and logging follow the same work.
     /// </summary>
     public class AsyncOperation<TReturn> : AsyncOperation
     {
@@ -195,8 +195,7 @@ namespace Velledex.DeviceScreens.Common.Async
         {
             var execution = System.Threading.Tasks.Task.Run<TReturn>(task.Invoke, CancellationTokenSource.Token);
             Task = execution;
-            if (!execution.IsCompleted)
-                TaskWatcherAsync(execution);
+            base.Execute(() => execution);
         }
 
         /// <summary>
