@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Velledex.DeviceScreens.Common.Interfaces;
@@ -48,9 +49,10 @@ namespace Velledex.DeviceScreens.Common
                 return;
             }
 
-            // Removes by name only, so it can take out a different member that holds the same
-            // name. Messenger is cleared on the passed member either way.
-            notificationDest.TryRemove(member.MemberName, out var removedMember);
+            // Removes the entry only when this member is the one held for its name. Messenger is
+            // cleared on the passed member either way.
+            ((ICollection<KeyValuePair<MessengerName, IMessengerMember>>)notificationDest)
+                .Remove(new KeyValuePair<MessengerName, IMessengerMember>(member.MemberName, member));
             member.Messenger = null;
         }
 

@@ -34,6 +34,7 @@ namespace DeviceScreensCommon.Tests
             messenger.Register(host);
             messenger.Register(secondHost);
             messenger.Register(handler);
+            messenger.Unregister(secondHost);
 
             messenger.Send(MessengerName.DeviceScreenHost, MessageType.HandleError, "first").Wait();
             messenger.Unregister(handler);
