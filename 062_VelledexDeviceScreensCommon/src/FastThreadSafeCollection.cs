@@ -129,8 +129,7 @@ namespace Velledex.DeviceScreens.Common
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             // While this block runs, the base class rejects changes made from inside a handler
-            // that is called synchronously; handlers posted to another dispatcher run later,
-            // outside it.
+            // that is called synchronously, including handlers invoked on another dispatcher.
             using (BlockReentrancy())
             {
                 // Set while a locked change is in progress, so the base class's own change event
@@ -150,7 +149,7 @@ namespace Velledex.DeviceScreens.Common
                     if (dispatcherObject != null && dispatcherObject.CheckAccess() == false)
                     {
                         // Invoke handler in the target dispatcher's thread
-                        dispatcherObject.Dispatcher.BeginInvoke(DispatcherPriority.DataBind, handler, this, e);
+                        dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
                     }
                     else
                     {
