@@ -50,7 +50,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
 						// The worker only posts a message to the host window; the async result is
 						// not completed here, so the caller's callback fires only when the host
 						// side completes it. The empty completion handler means worker failures
-						// surface only through the log inside TriggerUserActions.
+						// are handled inside TriggerUserActions, which logs them and completes the result.
 						QueueWork(null, (w) =>
 						{
 							Task result = this.TriggerUserActions(submittedClientSpecifier: clientInvokeActionSpecifier, message: message);
@@ -85,9 +85,10 @@ namespace Velledex.DeviceScreens.Common.HostServices
 			}
 			catch(Exception e)
 			{
-				// Send errors are logged and swallowed, so the async result stays incomplete and
-				// EndInvokeActions would wait on it.
+				// Send errors are logged and the async result is completed with an Error status so
+				// the callback fires and EndInvokeActions does not wait on it.
 				Logger.Log(new RendererLogEntry.CriticalParametersLogEntry($"{GetType().Name}:TriggerUserActions, Error encountered while executing method - {e.Message}", TraceEventType.Error));
+				message.AsyncResult?.SetAsCompleted(new Status(null, StatusType.Error, false), null, false);
 			}
 
 			return Task.CompletedTask;

@@ -440,6 +440,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             catch (Exception e)
             {
                 this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.TriggerUserActions), "Error encountered while executing method", e, ErrorDisposition.Log);
+                actionMessage.AsyncResult?.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, false);
             }
         }
 
