@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
@@ -74,6 +75,18 @@ namespace DeviceScreensCommon.Tests
 
             Assert.False(tracker.IsInProgress());
             Assert.Equal(new[] { "subscribed scan-1", "unsubscribed scan-1", "completed" }, Seen());
+        }
+
+        [Fact]
+        public void TrackingAgainEndsTheEarlierProgressSubscription()
+        {
+            tracker.Track(new Node("PT-301", ViewDataSource.Online));
+            var first = WaitForViewModel();
+
+            tracker.Track(new Node("PT-301", ViewDataSource.Online));
+
+            Assert.True(SpinWait.SpinUntil(() => tracker.ScanDeviceProgressViewModel != first && Seen().Contains("unsubscribed scan-1"), TimeSpan.FromSeconds(30)));
+            Assert.Equal(new[] { device.SubscriptionId }, device.Unsubscribed);
         }
 
         private ScanDeviceProgressViewModel WaitForViewModel()

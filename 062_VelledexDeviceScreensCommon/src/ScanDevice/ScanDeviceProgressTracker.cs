@@ -94,9 +94,11 @@ namespace Velledex.DeviceScreens.Common.ScanDevice
                 // The "as" cast yields null when the created view is not scannable; the progress
                 // view model is then built with a null scannable.
                 _scannable = _modelFactory.Create<IOnlineDeviceView, DeviceSpecifier>(new DeviceSpecifier(nodeDetails.NodeSystemId), _modelContext) as IScannable;
-                // Replacing the view model raises PropertyChanged, but the previous instance is
-                // not disposed here, so repeated Track calls leave earlier ones to the caller.
+                // Replacing the view model raises PropertyChanged, and the previous instance is
+                // disposed once it has been replaced.
+                var previousViewModel = ScanDeviceProgressViewModel;
                 ScanDeviceProgressViewModel = new ScanDeviceProgressViewModel(_scannable, _logger, _messageEventAggregator);
+                previousViewModel?.Dispose();
 
                 _logger.Log(new DeviceScreenLogEntry($"[ScanDeviceProgress] ScanDeviceProgressViewModel created with ScannableView: {_scannable}", TraceEventType.Information));
             }
@@ -138,8 +140,8 @@ namespace Velledex.DeviceScreens.Common.ScanDevice
                 return;
             if (isDisposing)
             {
-                // Only the latest view model is disposed; one replaced by an earlier Track call is
-                // not reached here.
+                // Only the latest view model is disposed here; one replaced by an earlier Track
+                // call was disposed when it was replaced.
                 ScanDeviceProgressViewModel?.Dispose();
             }
             _isDisposed = true;
