@@ -155,29 +155,32 @@ namespace Velledex.DeviceScreens.Common.ViewModels
             // Set before the task starts so the view shows the in-progress text while the
             // background apply runs.
             Status = DeviceScreenResource.AddDdTemplateStatusBegin;
-            try
+            #pragma warning disable 4014
+            // The work runs on a thread-pool task that is not awaited, so this method returns
+            // with Status still at the begin text. Exceptions thrown inside the task are
+            // caught and logged by the handlers within the task.
+            Task.Factory.StartNew(() =>
             {
-                #pragma warning disable 4014
-                // The work runs on a thread-pool task that is not awaited, so this method returns
-                // with Status still at the begin text. Exceptions thrown inside the task are not
-                // caught by the handlers below; those only cover failures in starting the task.
-                Task.Factory.StartNew(() => ApplyDdTemplate());
-                #pragma warning restore 4014
-            }
-            catch (Velledex.CCS.Common.Status.StatusException statusException)
-            {
-                RendererLogEntry.DdTemplatesLogEntry log = new RendererLogEntry.DdTemplatesLogEntry("Status Exception ecountered while applying the DD Template.", TraceEventType.Error);
-                log.ExtendedProperties.Add("Status", statusException);
-                logger.Log(log);
-                Status = DeviceScreenResource.AddDdTemplateStatusFail;
-            }
-            catch (Exception exception)
-            {
-                RendererLogEntry.DdTemplatesLogEntry log = new RendererLogEntry.DdTemplatesLogEntry("An Exception ecountered while applying the DD Template.", TraceEventType.Error);
-                log.ExtendedProperties.Add("Exception", exception);
-                logger.Log(log);
-                Status = DeviceScreenResource.AddDdTemplateStatusFail;
-            }
+                try
+                {
+                    ApplyDdTemplate();
+                }
+                catch (Velledex.CCS.Common.Status.StatusException statusException)
+                {
+                    RendererLogEntry.DdTemplatesLogEntry log = new RendererLogEntry.DdTemplatesLogEntry("Status Exception ecountered while applying the DD Template.", TraceEventType.Error);
+                    log.ExtendedProperties.Add("Status", statusException);
+                    logger.Log(log);
+                    Status = DeviceScreenResource.AddDdTemplateStatusFail;
+                }
+                catch (Exception exception)
+                {
+                    RendererLogEntry.DdTemplatesLogEntry log = new RendererLogEntry.DdTemplatesLogEntry("An Exception ecountered while applying the DD Template.", TraceEventType.Error);
+                    log.ExtendedProperties.Add("Exception", exception);
+                    logger.Log(log);
+                    Status = DeviceScreenResource.AddDdTemplateStatusFail;
+                }
+            });
+            #pragma warning restore 4014
         }
 
         /// <summary>
