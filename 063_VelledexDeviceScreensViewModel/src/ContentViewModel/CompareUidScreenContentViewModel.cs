@@ -69,12 +69,21 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 //Start the Initialization in background.
                 Task.Run(async () =>
                 {
-                    var compareUidRendererResult = await this.UidRendererViewModel.InitializeAsync();
+                    try
+                    {
+                        var compareUidRendererResult = await this.UidRendererViewModel.InitializeAsync();
 
-                    // Initiate Subscription so that Left Window Live values will be Subscribed in History Compare
-                    var uidRendererResult = await ((ISubscribable)this.UidRendererViewModel).InitiateSubscriptionAsync();
-                    //Proceed to send message saying Content is Loaded
-                    await this.Messenger.Send(MessengerName.ClientMessenger, MessageType.LoadingComplete, true);
+                        // Initiate Subscription so that Left Window Live values will be Subscribed in History Compare
+                        var uidRendererResult = await ((ISubscribable)this.UidRendererViewModel).InitiateSubscriptionAsync();
+                        //Proceed to send message saying Content is Loaded
+                        await this.Messenger.Send(MessengerName.ClientMessenger, MessageType.LoadingComplete, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        ErrorHandler.HandleError(this.GetType().Name, "CreateDeviceRenderer", Common.LanguageResource.DeviceScreenResource.ErrorOnRefreshRenderer
+                                                                        , ex, ErrorDisposition.ReturnToDeviceScreen, this, ErrorDisplayType.Popup);
+                        this.UpdateDeviceStatus(DeviceScreenStatus.RendererFailed);
+                    }
                 }).ConfigureAwait(false);
             }
             catch (Exception e)
