@@ -263,7 +263,20 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
 
             // Templates load on a thread-pool thread, so the constructor returns before the list
             // is filled. RetrieveStatus moves from NotStart to Completed when loading ends.
-            System.Threading.Tasks.Task.Run(() => this.GetAllTemplates());
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                try
+                {
+                    this.GetAllTemplates();
+                }
+                catch (Exception ex)
+                {
+                    var deviceScreenLogEntry = new DdTemplateLogEntry("Error ecountered while getting all DD Templates.", System.Diagnostics.TraceEventType.Error);
+                    deviceScreenLogEntry.ExtendedProperties.Add("Exception", ex);
+                    this.Logger.Log(deviceScreenLogEntry);
+                    this.RetrieveStatus = RetrieveDdTemplatesState.Complete;
+                }
+            });
         }
 
         /// <summary>
@@ -287,7 +300,20 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                 {
                     // Runs on the thread pool so the UI thread is not held during the device call.
                     // The task is not awaited, so this method returns before the apply finishes.
-                    System.Threading.Tasks.Task.Run(() => this.ApplyDdTemplate()).ConfigureAwait(false);
+                    System.Threading.Tasks.Task.Run(() =>
+                    {
+                        try
+                        {
+                            this.ApplyDdTemplate();
+                        }
+                        catch (Exception ex)
+                        {
+                            var taskLogEntry = new DdTemplateLogEntry("Error ecountered while applying DD Template.", System.Diagnostics.TraceEventType.Error);
+                            taskLogEntry.ExtendedProperties.Add("Exception", ex);
+                            this.Logger.Log(taskLogEntry);
+                            this.IsApplying = false;
+                        }
+                    }).ConfigureAwait(false);
                 }
                 catch (Exception ex)
                 {
