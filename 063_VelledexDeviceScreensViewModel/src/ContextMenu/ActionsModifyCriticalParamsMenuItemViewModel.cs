@@ -57,7 +57,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
 
         public void Dispose()
         {
-            Dispose();
+            GC.SuppressFinalize(this);
         }
 
         public ObservableCollection<IMenuItemViewModel> SubMenuActions
