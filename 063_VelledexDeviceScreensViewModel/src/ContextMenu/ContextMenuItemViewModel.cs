@@ -28,6 +28,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
             // instances built by this constructor, even with no submenu.
             _subMenuItemViewModels = new List<IMenuItemViewModel>();
             if (logger == null) throw new ArgumentNullException("logger");
+            Logger = logger;
             if (string.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
             // A null or empty submenu leaves an empty list. Items that are neither separators nor
             // action items are skipped without a log entry.
@@ -75,6 +76,7 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
             if (logger == null) throw new ArgumentNullException("logger");
             if (string.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
             if (itemCommand == null) throw new ArgumentNullException("itemCommand");
+            Logger = logger;
  
             Name = name;
             Command = new CommonAsyncCommand((x) =>
