@@ -59,6 +59,7 @@ namespace Velledex.DeviceScreens.ViewModel
                         IUidRendererLayout layout = message as IUidRendererLayout;
                         bool success = false;
                         bool started = false;
+                        bool wasConnected = DeviceIsConnected;
 
                         if (layout != null &&
                                 (layout.RootMenuType == DeviceMenu.Overview ||
@@ -118,12 +119,12 @@ namespace Velledex.DeviceScreens.ViewModel
                         {
                             if (navigationItem != null)
                             {
-                                // Here the check was not started, because a started check that
-                                // reached this branch set DeviceIsConnected to true. A device
+                                // A started check that reached this branch found the device
+                                // connected. A device
                                 // previously marked disconnected gets its three navigation trees
                                 // refreshed for the online source, and is then marked connected
                                 // again.
-                                if (started && !DeviceIsConnected)
+                                if (started && !wasConnected)
                                 {
                                     // Reads activeDeviceScreenViewModel without the null check
                                     // used further down.
