@@ -245,7 +245,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 this.Logger.Log(new LogEntry("DeviceScreenShellViewModel - UpdateStatus: Updating Status...", TraceEventType.Information));
             }
 
-            var nodeHandler = this.DeviceScreenViewModel.GetNodeModelHandler();
+            var nodeHandler = this.DeviceScreenViewModel?.GetNodeModelHandler();
 
             if (nodeHandler == null)
             {
