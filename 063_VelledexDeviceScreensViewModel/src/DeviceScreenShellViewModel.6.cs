@@ -68,9 +68,8 @@ namespace Velledex.DeviceScreens.ViewModel
                         null,
                         this.QueueWorkCallback,
                         completedArgs => { });
-                    // On the edit mode path the method returns here, so the messenger is not
-                    // unregistered, the flag is not set and base.Dispose is not called.
-                    return;
+                    // The edit mode path then continues below, so the messenger is unregistered,
+                    // the flag is set and base.Dispose is called.
                 }
 
                 // Unregistering stops the messenger from delivering further messages to this
@@ -194,10 +193,7 @@ namespace Velledex.DeviceScreens.ViewModel
         /// <param name="args"> Event information to send to registered event handlers arguments. </param>
         private void DeviceErrorRemoved(DeviceScreenError args)
         {
-            if (this.ErrorsList.Count < 3)
-            {
-                this.ErrorsList.AddItem(args);
-            }
+            this.ErrorsList.RemoveItem(args);
         }
 
         /// <summary>
