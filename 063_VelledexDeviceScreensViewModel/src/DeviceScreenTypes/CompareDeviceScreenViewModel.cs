@@ -268,8 +268,6 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             {
                 this.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Initializing);
 
-                // It is a new Content created by the Model so save this information to clean it up later.
-                this.RegisterUnsolicitedUi();
                 var clist = new List<INodeDetails>
                             {
                                 this.compareToDeviceInformation
@@ -357,7 +355,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
                 if (this.DeviceScreenCompareNodeSelectionViewModel != null)
                 {
-                    await this.DeviceScreenCompareNodeSelectionViewModel.InitializeDataAsync();
+                    initializationStatus = await this.DeviceScreenCompareNodeSelectionViewModel.InitializeDataAsync();
                 }
                 if (initializationStatus == null
                     || !initializationStatus.IsSuccessful)
@@ -367,6 +365,10 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
 
                 ////// Create the rooNavigation view model.
                 await this.CreateRootNavigationViewModel();
+
+                // The device handler is assigned by CreateRootNavigationViewModel, so registration
+                // can only take effect from here on.
+                this.RegisterUnsolicitedUi();
 
                 // The menu must exist before this event goes out. CompareFromNodeModelHandler and
                 // its RendererBehavior are dereferenced without a check, so both must be set
