@@ -196,10 +196,12 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
         {
             var status = new Status();
 
-            // When the selection view model is null, the await runs on a null task and throws
-            // NullReferenceException. The Status created above is only a placeholder and is always
-            // overwritten.
-            status = await DeviceScreenDeviceNodeSelectionViewModel?.InitializeDataAsync();
+            // When the selection view model is null, the default Status created above is
+            // returned. Otherwise it is overwritten by the data load result.
+            if (DeviceScreenDeviceNodeSelectionViewModel != null)
+            {
+                status = await DeviceScreenDeviceNodeSelectionViewModel.InitializeDataAsync();
+            }
 
             return status;
         }
