@@ -111,7 +111,7 @@ namespace Velledex.DeviceScreens.ViewModel
                 case PopUpMessageButton.OKCancel:
                     ButtonOkEnabled = true;
                     ButtonOkLabel = DeviceScreenResource.IAgree;
-                    ButtonOkResult = UserInteractionResult.No;
+                    ButtonOkResult = UserInteractionResult.Ok;
 
                     ButtonCancelEnabled = true;
                     ButtonCancelLabel = DeviceScreenResource.Cancel;
