@@ -195,7 +195,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
             // notifications, so each reads RootMenus and assigns AllTopLevelAreLoaded as one step.
             lock (_lockObject)
             {
-                bool allDone = false;
+                bool allDone = true;
 
                 // The values are copied under the lock so the loop reads a fixed set of roots.
                 var roots = RootMenus?.Values.ToList();
@@ -211,7 +211,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
                                   });
                 }
 
-                AllTopLevelAreLoaded = allDone;
+                AllTopLevelAreLoaded = allDone && roots?.Count > 0;
             }
         }
 
