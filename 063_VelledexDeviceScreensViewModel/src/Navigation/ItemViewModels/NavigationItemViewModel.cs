@@ -557,13 +557,13 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                         {
                             // Blocks the calling thread until the children are built, so the
                             // recursive call below sees the loaded list. It recurses only when
-                            // Children is no longer null; if loading leaves it null the result
-                            // stays false.
+                            // Children is no longer null or empty; if loading leaves it null or
+                            // empty the result stays false.
                             InitializeItemsAsync().Wait();
-                            if (Children != null)
+                            if (Children != null && Children.Count > 0)
                             {
-                                // This recursion repeats the check above; if loading left Children
-                                // non-null but empty, this call loads again.
+                                // This recursion repeats the check above and now takes the branch
+                                // that selects the first child.
                                 returnValue = SelectFirstSelectableMenu();
                             }
                         }
@@ -606,7 +606,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 if (Children == null || Children.Count <= 0)
                 {
                     InitializeItemsAsync().Wait();
-                    if (Children != null)
+                    if (Children != null && Children.Count > 0)
                     {
                         returnValue = SelectFirstSelectableMenu();
                     }
@@ -659,12 +659,20 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 IsExpanded = true;
                 returnValue = true;
 
-                // The message is sent only for an entry whose path differs from the requested one.
-                // When the paths are equal the entry is just marked selectable and expanded.
-                if (NavigationItemPath != navigationItemPath)
+                // The message is sent only for the entry whose path equals the requested one.
+                // When the paths differ the entry is marked selectable and expanded, and the
+                // search goes on in its children.
+                if (NavigationItemPath == navigationItemPath)
                 {
                     await Task.Run(() => Messenger
                                     .Send(MessengerName.CurrentSelectionSendMessenger, MessageType.CurrentSelected, this).ConfigureAwait(false));
+                }
+                else if (Children != null)
+                {
+                    foreach (var child in Children.ToList())
+                    {
+                        await child.SetSelectedMenuAsync(navigationItemPath);
+                    }
                 }
             }
 
