@@ -470,6 +470,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                     if (unsubscribeResult != null && unsubscribeResult.Status.IsSuccessful)
                     {
                         this.EventAggregator.GetEvent<UnsubscribeEvent>().Publish(subscriptionId);
+                        subscriptionId = null;
                     }
                     else
                     {
@@ -606,8 +607,18 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             finally
             {
                 // The flag is cleared in finally so that a failed run still lets the next publish
-                // start processing.
-                this.IsProcessingContentPublish = false;
+                // start processing, and results pushed meanwhile start a new run.
+                bool restartProcessing;
+                lock (publishedItemsSynchLock)
+                {
+                    restartProcessing = PublishContentResultStack.IsEmpty == false;
+                    this.IsProcessingContentPublish = restartProcessing;
+                }
+
+                if (restartProcessing)
+                {
+                    Task.Factory.StartNew(async () => await this.ProcessPublishContentAsync(), TaskCreationOptions.LongRunning);
+                }
             }
         }
 
@@ -805,16 +816,18 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
         /// <returns>Hash code.</returns>
         public override int GetHashCode()
         {
-            // Combines the NodeId hash with the identity hash of this instance. For example, two
-            // distinct instances with equal NodeIds usually get different hash codes.
+            // Uses the NodeId hash when there is a NodeId, so equal items share a hash code. An
+            // item without a NodeId uses the identity hash of this instance.
             int returnValue = 0;
 
             if (NodeId != null)
             {
                 returnValue ^= NodeId.GetHashCode();
             }
-
-            returnValue ^= RuntimeHelpers.GetHashCode(this);
+            else
+            {
+                returnValue ^= RuntimeHelpers.GetHashCode(this);
+            }
 
             return returnValue;
         }
