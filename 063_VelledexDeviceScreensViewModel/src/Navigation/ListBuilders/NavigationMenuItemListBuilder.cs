@@ -112,12 +112,13 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ListBuilders
                 if (uidItemList != null)
                 {
                     uidBaseList.AddRange(uidItemList);
-                    if (specifier.LayoutFormat == LayoutFormat.TouchUid)
+                    var firstUidLayout = uidBaseList.FirstOrDefault() as IUidLayout<IUidLayoutContent>;
+                    if (specifier.LayoutFormat == LayoutFormat.TouchUid && firstUidLayout != null)
                     {
                         // In touch layouts only the first provider item is used: its content's
                         // items replace the whole list. If the content or its items cannot be
                         // read, the provider's own items are kept and built instead.
-                        var uidLayoutContentResult = await this.GetUidContent((IUidLayout<IUidLayoutContent>)uidBaseList.ToList().FirstOrDefault());
+                        var uidLayoutContentResult = await this.GetUidContent(firstUidLayout);
                         if (uidLayoutContentResult.Status.IsSuccessful)
                         {
                             var result = uidLayoutContentResult.Data.GetItems();
