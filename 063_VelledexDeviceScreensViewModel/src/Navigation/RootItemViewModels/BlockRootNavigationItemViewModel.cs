@@ -282,12 +282,11 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 }
             }
 
-            // The entry is keyed by _deviceView read under the lock. Another refresh running
-            // between the earlier assignment and this point could change _deviceView, and the tree
-            // would then be stored under that other view.
+            // The entry is keyed by the view looked up for this refresh, so another refresh
+            // changing _deviceView meanwhile does not change where the tree is stored.
             lock (_locker)
             {
-                AddNodeViewInfoToDictionary(_deviceView, CreateNodeInformationViewModel(DisplayAreaViewModel, deviceParametersRootTree, selectedNode.ViewDataSource));
+                AddNodeViewInfoToDictionary(nodeView, CreateNodeInformationViewModel(DisplayAreaViewModel, deviceParametersRootTree, selectedNode.ViewDataSource));
             }
 
             // Children are set only after the tree is fully initialized and cached, so the UI
@@ -380,7 +379,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
 
             lock (_locker)
             {
-                AddNodeViewInfoToDictionary(_deviceView, CreateNodeInformationViewModel(DisplayAreaViewModel, configRootnavigationItemViewModel, selectedNodeInformation.SelectedNode.ViewDataSource));
+                AddNodeViewInfoToDictionary(nodeView, CreateNodeInformationViewModel(DisplayAreaViewModel, configRootnavigationItemViewModel, selectedNodeInformation.SelectedNode.ViewDataSource));
             }
 
             // This must run after AddNodeViewInfoToDictionary; called earlier, it would miss the
