@@ -185,7 +185,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
             try
             {
                 var tasks = navigationItemViewModelChildren.Select(item =>
-                    ((INavigationItemViewModelInitializer)item).InitializeItemsAsync());
+                    ((INavigationItemViewModelInitializer)item).InitializeItemsAsync()).ToList();
 
                 await Task.WhenAll(tasks).ConfigureAwait(false);
 
@@ -229,8 +229,8 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         }
 
         /// <summary>
-        /// Rebuilds Children from navigationItemViewModelChildren. Because the items are added in
-        /// parallel, their order in the new collection is not guaranteed to match the source order.
+        /// Rebuilds Children from navigationItemViewModelChildren. The items are added in source
+        /// order.
         /// A failure is logged and leaves the previous children in place.
         /// </summary>
         private void FillChildrenList()
@@ -238,8 +238,10 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
             try
             {
                 var childrenList = new FastThreadSafeCollection<INavigationItemViewModel>();
-                Parallel.ForEach(navigationItemViewModelChildren,
-                    item => childrenList.AddItem(item));
+                foreach (var item in navigationItemViewModelChildren)
+                {
+                    childrenList.AddItem(item);
+                }
 
                 SetChildren(childrenList);
             }
