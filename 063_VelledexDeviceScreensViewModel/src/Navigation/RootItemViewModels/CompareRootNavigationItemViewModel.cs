@@ -275,10 +275,10 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 {
                     // With no children yet, the items are initialized and the method calls itself
                     // once more. The returned task is not awaited, so the retry sees whatever
-                    // Children holds when the call returns; if the list is still empty the second
-                    // pass starts another initialization.
+                    // Children holds when the call returns; the retry happens only if the list is
+                    // no longer empty.
                     InitializeItemsAsync();
-                    if (Children != null)
+                    if (Children != null && Children.Count > 0)
                         selectedSuccessfuly = SelectFirstSelectableMenu();
                 }
             }
