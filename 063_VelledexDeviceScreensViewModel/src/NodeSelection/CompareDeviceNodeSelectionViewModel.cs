@@ -114,7 +114,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             // The details take descriptive fields from the current device but the system id and
             // data source from the chosen node. That way the chosen node's handler describes the
             // stored instance rather than the live one.
-            if (_shouldSetHistoricNodeAsDefault)
+            if (_shouldSetHistoricNodeAsDefault && SelectedDeviceModel != null)
             {
                 INodeDetails newDetails = new NodeDetails()
                 {
@@ -158,7 +158,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 SelectedDeviceModel = NodeInformationList?.FirstOrDefault(node => node.Label == DeviceScreenResource.CurrentTime);
             }
 
-            if (_shouldSetHistoricNodeAsDefault)
+            if (_shouldSetHistoricNodeAsDefault && SelectedDeviceModel != null)
             {
                 INodeDetails newDetails = new NodeDetails()
                 {
