@@ -133,6 +133,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
 
         public async Task NotifyOnSelectionChangeAsync()
         {
+            this.selectionApplied = false;
             List<ISelectedNodeInformation> selectedDeviceNodeInformationList = new List<ISelectedNodeInformation>();
             foreach (ICompareDeviceNodeSelectionViewModel compareDeviceNodeSelectionViewModel in compareNodeSelectionList)
             {
@@ -168,6 +169,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             }
 
             await compareNodeModelHandler.UpdateNodesToCompareInformationAsync(selectedDeviceNodeInformationList);
+            this.selectionApplied = true;
             await compareNodeSelectionCallback?.RefreshCompareNavigationTreeAsync(selectedDeviceNodeInformationList);
 
             // Indexes 0 and 1 assume the list holds exactly two selections, left then right, and
@@ -267,8 +269,11 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                     {
                         await NotifyOnSelectionChangeAsync();
                         // On success the compare model is updated a second time with the list
-                        // built here, after the update done inside NotifyOnSelectionChangeAsync.
-                        await CompareNodeModelHandler.UpdateNodesToCompareInformationAsync(selectedDeviceNodeInformationList);
+                        // built here, only when NotifyOnSelectionChangeAsync applied the selection.
+                        if (this.selectionApplied)
+                        {
+                            await CompareNodeModelHandler.UpdateNodesToCompareInformationAsync(selectedDeviceNodeInformationList);
+                        }
                     }
 
                     // The child statuses are wrapped into a single warning-type status.
@@ -317,6 +322,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         private readonly ICompareNodeModelHandler compareNodeModelHandler;
 
         private bool disposed;
+        private bool selectionApplied;
         private readonly object _syncRoot = new object();
 
         /// <summary>
