@@ -51,7 +51,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         }
 
         /// <inheritdoc/>
-        public IView View => GetNodeView().Result;
+        public IView View => Task.Run(() => GetNodeView()).GetAwaiter().GetResult();
 
         /// <inheritdoc/>
         public ViewDataSource ViewDataSource => _viewDataSource;
