@@ -172,6 +172,8 @@ namespace Velledex.DeviceScreens.ViewModel
                 TransferConfigLogEntry logEntry = new TransferConfigLogEntry("Exception occurred during configuration transfer.", TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", e);
                 logger.Log(logEntry);
+                TransferStatus = TransferState.Failed;
+                ButtonHelpEnabled = true;
             }
         }
 
@@ -346,10 +348,10 @@ namespace Velledex.DeviceScreens.ViewModel
 
             string statusMessage;
             StringBuilder statusDetailsMessage;
-            // This cast assumes StatusData holds a ConfigurationStatusCode; a value of another
-            // type throws InvalidCastException, which PerformTransferConfig catches and only logs,
-            // leaving the dialog in the Processing state.
-            if ((ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.InvalidParameterValues && isReattempt)
+            // StatusData is only compared when it holds a ConfigurationStatusCode; any other
+            // value falls through to the general failure handling below.
+            if (transferConfigResult.Status.StatusData is ConfigurationStatusCode &&
+                (ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.InvalidParameterValues && isReattempt)
             {
                 TransferStatus = TransferState.Failed;
 
@@ -387,10 +389,10 @@ namespace Velledex.DeviceScreens.ViewModel
                                     string val = value.Data.ToString();
 
                                     // attName may be null if the Label attribute was not read, so
-                                    // attName.Value would throw here. Only parameters whose
+                                    // the browse name is listed instead. Only parameters whose
                                     // secondary quality is OutOfRange are listed; every failed
                                     // parameter with a Value is still logged below.
-                                    statusDetailsMessage.AppendLine(string.Format("\t{0}: {1}", attName.Value, val));
+                                    statusDetailsMessage.AppendLine(string.Format("\t{0}: {1}", attName != null ? attName.Value : parameter.BrowseName, val));
                                 }
 
                                 TransferConfigLogEntry logEntry = new TransferConfigLogEntry(string.Format("Transfer failed for {0}", pTransferConfigViewSpecifier.View.Id), TraceEventType.Error);
@@ -422,12 +424,14 @@ namespace Velledex.DeviceScreens.ViewModel
             // FailedTransferMaxReached inner status adds a detail line, and the break stops after
             // it. Other inner statuses leave the details empty and the message as the plain
             // failure text.
-            if ((ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.TransferFailed &&
+            if (transferConfigResult.Status.StatusData is ConfigurationStatusCode &&
+                (ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.TransferFailed &&
                 transferConfigResult.Status.InnerStatuses.FirstOrDefault() != null)
             {
                 foreach (Velledex.CCS.Common.Status.Status innerStatus in transferConfigResult.Status.InnerStatuses)
                 {
-                    if ((ConfigurationStatusCode)innerStatus.StatusData == ConfigurationStatusCode.FailedTransferMaxReached)
+                    if (innerStatus.StatusData is ConfigurationStatusCode &&
+                        (ConfigurationStatusCode)innerStatus.StatusData == ConfigurationStatusCode.FailedTransferMaxReached)
                     {
                         statusMessage = DeviceScreenResource.TransferOfflineToDeviceFailed;
                         statusDetailsMessage.AppendLine();
@@ -520,14 +524,16 @@ namespace Velledex.DeviceScreens.ViewModel
             string statusMessage = DeviceScreenResource.TransferDeviceToOfflineFailed;
             StringBuilder statusDetailsMessage = new StringBuilder();
 
-            // This mirrors the download path but uses the device-to-offline texts; the cast has
-            // the same InvalidCastException risk.
-            if ((ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.TransferFailed &&
+            // This mirrors the download path but uses the device-to-offline texts; the status
+            // codes are checked the same way.
+            if (transferConfigResult.Status.StatusData is ConfigurationStatusCode &&
+                (ConfigurationStatusCode)transferConfigResult.Status.StatusData == ConfigurationStatusCode.TransferFailed &&
                 transferConfigResult.Status.InnerStatuses.FirstOrDefault() != null)
             {
                 foreach (Velledex.CCS.Common.Status.Status innerStatus in transferConfigResult.Status.InnerStatuses)
                 {
-                    if ((ConfigurationStatusCode)innerStatus.StatusData == ConfigurationStatusCode.FailedTransferMaxReached)
+                    if (innerStatus.StatusData is ConfigurationStatusCode &&
+                        (ConfigurationStatusCode)innerStatus.StatusData == ConfigurationStatusCode.FailedTransferMaxReached)
                     {
                         statusMessage = DeviceScreenResource.TransferDeviceToOfflineFailed;
                         statusDetailsMessage.AppendLine();
