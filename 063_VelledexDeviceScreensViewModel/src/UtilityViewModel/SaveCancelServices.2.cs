@@ -132,6 +132,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             Logger.Log(new LogEntry("SaveCancelServices.OnOperationCompleted - Set DeviceScreen Ready.",
                 TraceEventType.Information));
+            this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Ready);
 
             if (this.Messenger != null)
             {
