@@ -7,8 +7,8 @@ using Velledex.DeviceScreens.Common.Interfaces;
 namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 {
     /// <summary>
-    /// Extracts layout content from screen nodes. The last extracted content is kept in fields, so
-    /// a call that finds nothing returns the result of the previous call.
+    /// Extracts layout content from screen nodes. The last extracted content is kept in fields; a
+    /// call that finds nothing returns null.
     /// </summary>
     public class UidContentProcessor : IUidContentProcessor
     {
@@ -21,11 +21,12 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
             try
             {
+                _uidContent = null;
                 ResultList<IUidBase> uidBaseNodes = uidNode.GetItems();
                 // Only the first child that has Data is used; other children are ignored.
                 var elementNode = uidBaseNodes.ItemsList.Find(uidBase => uidBase.Data != null);
                 // With no such child, or a child whose Data is not a layout, nothing is assigned
-                // and the previous content is returned.
+                // and null is returned.
                 if (elementNode != null)
                 {
                     IUidLayout<IUidLayoutContent> layoutNode = elementNode.Data as IUidLayout<IUidLayoutContent>;
@@ -33,7 +34,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     {
                         SingleResult<IUidLayoutContent> singleLayoutContent = layoutNode.GetContent();
 
-                        // A null or failed result keeps the previous content.
+                        // A null or failed result returns null.
                         if (singleLayoutContent != null && singleLayoutContent.Status.IsSuccessful)
                         {
                             _uidContent = singleLayoutContent.Data;
@@ -63,6 +64,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
             if (uidBaseNode == null) throw new ArgumentNullException("uidBaseNode");
             try
             {
+                _uidContent = null;
                 // Layout content updates both fields, while edit-display content updates only the
                 // content field and leaves the layout content field as it was.
                 if (uidBaseNode is IUidLayout<IUidLayoutContent>)
