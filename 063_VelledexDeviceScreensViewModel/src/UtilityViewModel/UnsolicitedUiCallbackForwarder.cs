@@ -277,6 +277,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     // user, started the action.
                     uidActionContentViewModel = new UnsolicitedUidActionScreenContentContentViewModel(updateStateSpecifer.ActionId, this._label, new List<IActionBase>().AsEnumerable(), RendererBootstrapper, _hostErrorHandler, _logger, Messenger, _saveCancelServices,
                      _unsolicitedUiActionBootstrapper, RendererBehavior, null);
+                    _actionActionIdMap.TryAdd(updateStateSpecifer.ActionId, uidActionContentViewModel);
                     Messenger.Send(MessengerName.UtilityMenu, MessageType.ShowScreenMessage, uidActionContentViewModel);
                 }
 
@@ -289,9 +290,10 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                     _actionActionIdMap.TryRemove(updateStateSpecifer.ActionId, out uidActionContentViewModel);
                 }
 
-                if (uidActionContentViewModel != null)
+                if (uidActionContentViewModel != null &&
+                    uidActionContentViewModel.DeviceScreenActionViewModel != null)
                 {
-                    // Unlike the request callbacks, this does not check
+                    // Like the request callbacks, this checks
                     // DeviceScreenActionViewModel for null before forwarding.
                     uidActionContentViewModel.DeviceScreenActionViewModel.UpdateState(updateStateSpecifer);
                 }
