@@ -68,14 +68,14 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 object result = null;
                 AbortTypeEnum response = AbortTypeEnum.None;
 
-                // Any other value type, including null, is rejected even when the prompt was
+                // Any other value type, including null, is rejected unless the prompt was
                 // aborted.
                 if (actionResponseInfo.Value is IInputLocalVariable)
                 {
                     result = ((IInputLocalVariable)actionResponseInfo.Value).Value;
                     response = AbortTypeEnum.None;
                 }
-                else
+                else if (!actionResponseInfo.IsAborted)
                 {
                     throw new ArgumentException("Invalid type for IActionResponseInfo.Value... The object of Type 'IInputLocalVariable' is expected for this method.",
                         "actionResponseInfo");
