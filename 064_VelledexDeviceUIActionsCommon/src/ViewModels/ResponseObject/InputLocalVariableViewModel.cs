@@ -90,12 +90,12 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels.ResponseObject
         {
             // The finalizer calls the public Dispose, which passes true, so managed members are
             // released here as well as on an explicit call.
-            _logger.Log(new LogEntry(string.Format(CultureInfo.CurrentCulture, "[{0}]Destruction Started.", GetType().Name),
+            _logger?.Log(new LogEntry(string.Format(CultureInfo.CurrentCulture, "[{0}]Destruction Started.", GetType().Name),
                 TraceEventType.Information));
 
             Dispose();
 
-            _logger.Log(new LogEntry(string.Format(CultureInfo.CurrentCulture, "[{0}]Destruction Completed.", GetType().Name),
+            _logger?.Log(new LogEntry(string.Format(CultureInfo.CurrentCulture, "[{0}]Destruction Completed.", GetType().Name),
                 TraceEventType.Information));
         }
 
