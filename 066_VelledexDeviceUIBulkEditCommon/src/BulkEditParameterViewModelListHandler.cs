@@ -93,7 +93,7 @@ namespace Velledex.DeviceUI.BulkEdit.Common
 			Dictionary<string, IParameterBase> result;
 			lock (syncRoot)
 			{
-				result = parameterDictionary;
+				result = new Dictionary<string, IParameterBase>(parameterDictionary);
 			}
 
 			return result;
