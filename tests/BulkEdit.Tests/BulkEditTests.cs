@@ -51,6 +51,11 @@ namespace BulkEdit.Tests
             Assert.Equal(new[] { "PV_UPPER", "TAG" }, menu.BulkEditParameterListToView.Select(p => p.ParameterRendererViewModel.ParameterReferenceId).OrderBy(id => id));
             Assert.All(menu.BulkEditParameterListToView, p => Assert.True(p.ParameterRendererViewModel.IsForBulkEdit));
             Assert.Equal("/Device/Block", menu.NodeBrowsePath);
+
+            // Listing again shows the view models already tracked.
+            var shown = menu.BulkEditParameterListToView.ToList();
+            Assert.True((await menu.InitializeAsync()).IsSuccessful);
+            Assert.All(menu.BulkEditParameterListToView, p => Assert.Contains(p, shown));
         }
 
         [Fact]

@@ -445,6 +445,8 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                 if (_bulkEditSelectedParameterItemDictionary.ContainsKey(referenceId))
                 {
                     log.Append($"\n\tb. Parameter already in bulk edit parameter master list.\n");
+                    viewModel.ParameterRendererViewModel.Dispose();
+                    viewModel = _bulkEditSelectedParameterItemDictionary[referenceId];
                 }
                 else
                 {
