@@ -56,11 +56,13 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                             new List<string> {"Initialize"}, TraceEventType.Information));
 
                         //Initialize all parameters.
-                        await Task.Run(async () => await InitializeParametersAsync().ConfigureAwait(false));
+                        var initializeStatus = await Task.Run(async () => await InitializeParametersAsync().ConfigureAwait(false));
 
                         Logger.Log(new BulkEditForTransferLogEntry(
                             "Parameters in For Transfer tab Initialized and Subscribed asynchronously.",
                             new List<string> {"Initialize"}, TraceEventType.Information));
+
+                        return initializeStatus;
                     }
                 }
                 else

@@ -71,9 +71,11 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                         Logger.Log(new BulkEditOtherParametersLogEntry("ViewModels for parameters in Other Paramaters tab created.", new() { "Initialize" }, TraceEventType.Information));
 
                         // InitializeParametersAsync will be run on a background thread to allow the UI thread to remain responsive.
-                        await Task.Run(InitializeParametersInBackgroundAsync);
+                        var initializeStatus = await Task.Run(InitializeParametersInBackgroundAsync);
 
                         Logger.Log(new BulkEditOtherParametersLogEntry("Parameiters in Other Parameters tab Initialized and Subscribed asynchronously.", new() { "Initialize" }, TraceEventType.Information));
+
+                        return initializeStatus;
                     }
                 }
 
