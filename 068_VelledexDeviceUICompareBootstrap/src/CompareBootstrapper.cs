@@ -21,7 +21,7 @@ namespace Velledex.DeviceUI.Compare.Bootstrapping
     {
         private readonly ILogger _logger;
         private readonly IParameterCompareViewModelFactory _parameterCompareViewModelFactory;
-        private readonly IContainerCompareViewModelFactory _containerCompareViewModelFactory;
+        private IContainerCompareViewModelFactory _containerCompareViewModelFactory;
         private readonly IUidModelWrapperFactory _uidModelWrapperFactory;
         private readonly ILayoutManagerFactory _layoutManagerFactory;
         private ICompareRendererBehavior _compareRendererBehavior;
@@ -44,8 +44,9 @@ namespace Velledex.DeviceUI.Compare.Bootstrapping
             // container.
             var labelProvider = new ParameterCompareLabelProvider();
 
-            // These factories are created once and reused by every renderer this instance returns,
-            // so they share the same logger.
+            // These factories are created once and reused by every renderer this instance returns
+            // (the container factory is rebuilt with each Bootstrap behavior), so they share the
+            // same logger.
             _layoutManagerFactory = new LayoutManagerFactory(_logger);
 
             _parameterCompareViewModelFactory = new ParameterCompareViewModelFactory(_logger);
@@ -107,6 +108,7 @@ namespace Velledex.DeviceUI.Compare.Bootstrapping
             }
             // The latest behavior passed in is kept, overwriting any earlier one.
             _compareRendererBehavior = compareRendererBehavior;
+            _containerCompareViewModelFactory = new ContainerCompareViewModelFactory(_parameterCompareViewModelFactory, _uidModelWrapperFactory, _logger, _compareRendererBehavior);
 
             // The complex-item size formatter is created fresh on each call and handed to the
             // locator below.
