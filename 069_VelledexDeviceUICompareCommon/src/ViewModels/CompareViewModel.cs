@@ -229,10 +229,13 @@ namespace Velledex.DeviceUI.Compare.Common.ViewModels
 
         public virtual void SetErrorState(ErrorState errorState, bool willNotify = true)
         {
-            // With willNotify false the call returns before ErrorState is assigned, so the new
-            // state is not stored either.
+            // With willNotify false the new state is stored and the call returns without
+            // notifying the parent.
             if (!willNotify)
+            {
+                ErrorState = errorState;
                 return;
+            }
             // Repeating the current state neither raises ErrorState change notification nor calls
             // the parent again, so the parent sees only transitions.
             if (errorState == ErrorState)
