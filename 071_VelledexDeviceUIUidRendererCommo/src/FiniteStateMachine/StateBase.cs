@@ -72,9 +72,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine
         {
             if (disposing && this.StateTransitions != null)
             {
+                var transitions = this.StateTransitions;
+                this.StateTransitions = null;
                 // ToList takes a snapshot so the dictionary is not enumerated while the nested
                 // Dispose calls run.
-                this.StateTransitions.Values.ToList().ForEach((st) =>
+                transitions.Values.ToList().ForEach((st) =>
                 {
                     if (st.NextState is StateBase<T>)
                     {
@@ -86,8 +88,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.FiniteStateMachine
                     st.Dispose();
                 });
 
-                this.StateTransitions.Clear();
-                this.StateTransitions = null;
+                transitions.Clear();
             }
         }
     }
