@@ -67,6 +67,7 @@ namespace UidRendererCommon.Tests
             var helper = new FormatSpecifierMaskHelper(new ListLogger(), null);
 
             Assert.Equal("X", helper.FromAnsiToDotNet("x", 255));
+            Assert.Equal("X", helper.FromAnsiToDotNet("x", (ushort)255));
         }
 
         [Fact]

@@ -146,8 +146,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
                     { typeof(float), "" },
                     { typeof(int), "X" },
                     { typeof(uint), "X" },
-                    { typeof(short), "D" },
-                    { typeof(ushort), "D" },
+                    { typeof(short), "X" },
+                    { typeof(ushort), "X" },
                     { typeof(long), "X" },
                     { typeof(ulong), "X" }
                 }
