@@ -111,7 +111,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common
                         itemViewModel = UidRendererServiceLocator.Instance
                                                                   .MainItemViewModelFactory
                                                                   .CreateItemViewModel( item );
-                        itemViewModel.LayoutRule = layoutContentInfo.LayoutRule;
+                        if ( itemViewModel != null )
+                        {
+                            itemViewModel.LayoutRule = layoutContentInfo.LayoutRule;
+                        }
                     }
 
                     if ( itemViewModel == null )
