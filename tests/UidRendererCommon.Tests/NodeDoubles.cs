@@ -103,8 +103,16 @@ namespace UidRendererCommon.Tests
 
         public ResultList<AttributeValue> GetAllAttributes() => GetAttributes(Attributes.Keys.ToList());
 
+        /// <summary>What reading the attributes throws, as a lost connection does (null: they are read).</summary>
+        public Exception ReadFailure { get; set; }
+
         public ResultList<AttributeValue> GetAttributes(IEnumerable<string> attributeNameList)
         {
+            if (ReadFailure != null)
+            {
+                throw ReadFailure;
+            }
+
             var result = new ResultList<AttributeValue>();
             foreach (var name in attributeNameList)
             {

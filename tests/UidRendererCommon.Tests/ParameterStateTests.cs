@@ -31,6 +31,20 @@ namespace UidRendererCommon.Tests
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task FailedAttributeReadEndsAndTheNextReadTriesAgain()
+        {
+            var node = new FakeParameterNode("PV", "Primary value") { ReadFailure = new TimeoutException() };
+            var aggregate = new AggregateAttributeViewModel(node, new List<string> { "Label" });
+
+            await Assert.ThrowsAsync<TimeoutException>(() => aggregate.GetAllDataAsync(true));
+            node.ReadFailure = null;
+            var read = aggregate.GetDataAsync("Label", true);
+
+            Assert.True(read.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Equal("Primary value", read.Result.Item2);
+        }
+
+        [Fact]
         public void GoodValueOnALiveSubscriptionIsReady()
         {
             var state = new ParameterState();

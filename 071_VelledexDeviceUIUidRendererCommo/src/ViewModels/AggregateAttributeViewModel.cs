@@ -171,13 +171,31 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 // The read runs outside the lock so other callers can reach the wait branch
                 // meanwhile.
-                var results = await GetAttributesAsync();
-                PopulateContainers(results);
-                // The flags are reset before the result is set, so a caller woken by it can start
-                // another read at once.
-                m_bActiveSubscription = false;
-                m_subscribed = false;
-                m_completionSource.SetResult(results);
+                var completionSource = m_completionSource;
+                try
+                {
+                    var results = await GetAttributesAsync();
+                    PopulateContainers(results);
+                    // The flags are reset before the result is set, so a caller woken by it can start
+                    // another read at once.
+                    lock (m_subscriptionLock)
+                    {
+                        m_bActiveSubscription = false;
+                        m_subscribed = false;
+                    }
+
+                    completionSource.SetResult(results);
+                }
+                catch (Exception ex)
+                {
+                    lock (m_subscriptionLock)
+                    {
+                        m_bActiveSubscription = false;
+                    }
+
+                    completionSource.TrySetException(ex);
+                    throw;
+                }
             }
             else if (waitForRefresh)
             {
