@@ -73,7 +73,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             //neede to do here, since we are async in here and no where else
             ConcurrentBag<Task> subscribeTasks = new ConcurrentBag<Task>();
             // Parameters that are not ISubscribable are skipped.
-            Parallel.ForEach(source.Parameters.OfType<ISubscribable>().ToList(), subscribe => subscribeTasks.Add(Task.Run(() => subscribe.InitiateSubscriptionAsync().ConfigureAwait(false))));
+            Parallel.ForEach(source.Parameters.OfType<ISubscribable>().ToList(), subscribe => subscribeTasks.Add(Task.Run(() => subscribe.InitiateSubscriptionAsync())));
             await Task.WhenAll(subscribeTasks).ConfigureAwait(false);
         }
 
