@@ -104,6 +104,21 @@ namespace UidRendererCommon.Tests
         }
 
         [Fact]
+        public async Task ExitActionsAfterAbortedInitActionsAreSkipped()
+        {
+            var chart = new TestTrendingChart(StartRenderer()) { ComplexItemActionState = ComplexItemActionState.InitActionAborted };
+            try
+            {
+                await chart.InvokeExitActionsAsync();
+                Assert.Equal(ComplexItemActionState.InitActionAborted, chart.ComplexItemActionState);
+            }
+            finally
+            {
+                chart.Close();
+            }
+        }
+
+        [Fact]
         public async Task ValueThatIsNoNumberPutsTheChartInAReadError()
         {
             var logger = StartRenderer();

@@ -118,7 +118,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // error state and the sources are left unchanged.
             if (this.ComplexItemActionState == ComplexItemActionState.InitActionAborted)
             {
-                var message = string.Format("[{0}] Data: {1} -- Exit Actions will abort from aborted init actions", this.GetType().Name);
+                var message = string.Format("[{0}] Data: {1} -- Exit Actions will abort from aborted init actions", this.GetType().Name, this.Label);
                 this.Logger.Log(new LogEntry(message, TraceEventType.Information));
                 return;
             }
