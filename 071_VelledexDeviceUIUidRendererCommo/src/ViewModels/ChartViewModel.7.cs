@@ -54,8 +54,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // Valid only when the call succeeded and the returned flag is true.
                 this.Validity = isvalid && (bool)validationResult.Data;
 
-                // Visibility is read from Content, not from the item passed in.
-                SingleResult<bool> vresult = this.Content.GetVisibility();
+                // Visibility is read from the item passed in.
+                SingleResult<bool> vresult = uidChartContent.GetVisibility();
                 // Defaults to visible when the visibility result cannot be extracted.
                 this.Visibility = this.ExtractData(vresult, true);
 
