@@ -53,10 +53,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                 foreach (var innerContainerItemViewModel in newCollection.OfType<IContainerViewModel>().ToList())
                 {
-                    // StartNew with an async lambda yields a Task<Task>; the outer task completes
-                    // at the first await, so the wait below does not cover the end of each inner
-                    // container's layout.
-                    innerContainerTasks.Add(Task.Factory.StartNew(async () => { await innerContainerItemViewModel.LayoutManager.ProcessLayoutAsync(); }));
+                    // StartNew with an async lambda yields a Task<Task>; it is unwrapped so the
+                    // wait below covers the end of each inner container's layout.
+                    innerContainerTasks.Add(Task.Factory.StartNew(async () => { await innerContainerItemViewModel.LayoutManager.ProcessLayoutAsync(); }).Unwrap());
                 }
                 // Blocks the calling thread until every started task finishes, rather than
                 // awaiting.
