@@ -137,9 +137,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         }
                     }
 
-                    // All initializations run in parallel, and the call blocks until they finish
+                    // All initializations run in parallel, and the method waits until they finish
                     // so that layout sees initialized data.
-                    Task.WhenAll(tasks).Wait();
+                    await Task.WhenAll(tasks);
                 }
 
                 if (containersInLayout != null)
@@ -163,7 +163,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             {
                                 var tasks = new List<Task>();
                                 ItemList.OfType<IContainerViewModel>().ToList().ForEach(ci => tasks.Add(ci.UpdateContentAsync(ci.GetUidContent())));
-                                Task.WhenAll(tasks).Wait();
+                                await Task.WhenAll(tasks);
                             }
 
                             ErrorState = ErrorState.NoError;
