@@ -49,10 +49,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // The snapshot taken by ToList lets the loop run even if ItemList changes while child
             // initialization is being started.
             this.ItemList?.ToList().ForEach(item => { asyncTasks.Add(item.InitializeDataAsync()); });
-            // This blocks the calling thread until every child has finished, so the layout below
+            // This waits asynchronously until every child has finished, so the layout below
             // is only rebuilt after all children are initialized. If any child fails, the failure
-            // surfaces here as an AggregateException.
-            Task.WhenAll(asyncTasks).Wait();
+            // surfaces here as that child's exception.
+            await Task.WhenAll(asyncTasks);
 
             if (this.ContainerLayoutHeirarchy != null)
             {
