@@ -82,9 +82,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             if (ItemList != null)
             {
                 var index = 0;
-                // Each pass takes the first remaining item, since removing it shifts the rest down
-                // to index 0.
-                while (ItemList.Count > 0)
+                // Each pass takes the first item not yet tried, since removing it shifts the rest down
+                // to that index.
+                while (ItemList.Count > index)
                 {
                     var item = ItemList[index];
                     // Dispose sits in finally, so the item is disposed even when removing it
@@ -97,6 +97,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         }
                         catch (Exception)
                         {
+                            // Skipped only while it stays in place: a handler may throw after the removal.
+                            if (ItemList.Count > index && ItemList[index] == item)
+                            {
+                                index++;
+                            }
                         }
                     }
                     finally
