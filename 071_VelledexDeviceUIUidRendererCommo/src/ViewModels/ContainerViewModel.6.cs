@@ -119,10 +119,10 @@
 			var task = UiItemReceivedCallbackAsync(TaskFactory);
 			task.ConfigureAwait(false);
 
-			// A DataGrid target returns null and every other type returns a
-			// TabViewModelUnSupprotedDataGrid bound to this container, whatever the factory
+			// A DataGrid target returns a TabViewModelUnSupprotedDataGrid bound to this container
+			// and every other type returns null, whatever the factory
 			// builds.
-			return currentUid.UidType != UidType.DataGrid ? new TabViewModelUnSupprotedDataGrid(this) : null;
+			return currentUid.UidType == UidType.DataGrid ? new TabViewModelUnSupprotedDataGrid(this) : null;
 
 		}
 		#endregion
