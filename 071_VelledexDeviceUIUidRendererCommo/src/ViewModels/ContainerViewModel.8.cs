@@ -172,20 +172,20 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                         //If there are child Containers, create ItemViewModel tree for children Containers
                         if (this.ContainerLayoutHeirarchy != null
-                            && this.ItemList != null)
+                            && result?.ItemList != null)
                         {
-                            var containerViewModelChildren = this.ItemList.OfType<IContainerViewModel>().ToList();
+                            var containerViewModelChildren = result.ItemList.OfType<IContainerViewModel>().ToList();
                             var childrenContainerTasks = new List<Task>();
                             containerViewModelChildren.ForEach(childContainerViewModel =>
                             {
                                 childrenContainerTasks.Add(childContainerViewModel.GetItemsAsync());
                             });
 
-                            // Blocks the calling thread until every child container has finished
+                            // Waits asynchronously until every child container has finished
                             // loading, so the item list below is swapped only after the whole
-                            // subtree is built. A failure in any child surfaces here as an
-                            // AggregateException and lands in the catch below.
-                            System.Threading.Tasks.Task.WhenAll(childrenContainerTasks).Wait();
+                            // subtree is built. A failure in any child is rethrown here
+                            // and lands in the catch below.
+                            await System.Threading.Tasks.Task.WhenAll(childrenContainerTasks);
                         }
 
                         // This uses a different lock from the one guarding UidNode and Content, so
