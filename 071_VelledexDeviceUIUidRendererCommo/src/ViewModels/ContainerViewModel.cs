@@ -181,9 +181,15 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
            // The constructor never waits for this: loading runs on a pool thread, so Label, Help,
            // Content and Status may still be unset when construction returns, and an exception
-           // thrown by LoadDataAsync stays inside the discarded task instead of reaching the
+           // thrown by LoadDataAsync moves the view model to Error instead of reaching the
            // caller.
-           var tsk = Task.Factory.StartNew(() => LoadDataAsync());
+           var tsk = Task.Run(() => LoadDataAsync());
+           tsk.ContinueWith(t =>
+           {
+               Status = new Status(t.Exception?.GetBaseException().Message, StatusType.Failure, new List<Status>(), false);
+               State = ItemState.Error;
+               SetErrorState(ErrorState.ErrorLoading, true);
+           }, TaskContinuationOptions.OnlyOnFaulted);
            // ConfigureAwait returns an awaitable that is not kept or awaited, so this line has no
            // effect on how the task runs.
            tsk.ConfigureAwait(false);
