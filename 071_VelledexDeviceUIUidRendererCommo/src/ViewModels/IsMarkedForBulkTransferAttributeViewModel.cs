@@ -88,7 +88,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 Logger.Log(new ParameterLogEntry(
                     GetType().Name + ": Ignoring Data PropertyChanged notification.Value is being modified.",
                     TraceEventType.Information));
-            else
+            else if (result != null)
                 NotifyDataUpdated(result.Item2);
 
             // When the base returns null, the result is false with an error Status in place of
