@@ -463,12 +463,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         }
 
         /// <summary>
-        /// With willNotify false, the state is not stored at all, not just left unannounced.
+        /// With willNotify false, the state is stored but the parent is not notified.
         /// </summary>
         public virtual void SetErrorState(ErrorState errorState, bool willNotify = true)
         {
             if (willNotify == false)
             {
+                this.ErrorState = errorState;
                 return;
             }
 

@@ -78,9 +78,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 Logger.Log(logEntry);
             }
 
-            // With willNotify false the stored ErrorState is left as it was, so a later call with
-            // the same state still notifies.
-            if (!willNotify) return;
+            // With willNotify false the state is stored but the parent is not notified.
+            if (!willNotify)
+            {
+                ErrorState = errorState;
+                return;
+            }
 
             if (ErrorState == errorState) return;
 
