@@ -133,9 +133,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             // Runs after every branch above, so a LocalOverrideMark secondary quality replaces any
-            // state set earlier with Overruling. DataQuality is dereferenced here without a null
-            // check, unlike in the error branch.
-            if (this.RendererBehavior.ShouldAllowValueOutOfRangeInputs)
+            // state set earlier with Overruling. It is skipped when DataQuality is null, as in the
+            // error branch.
+            if (this.RendererBehavior.ShouldAllowValueOutOfRangeInputs && attribute.DataQuality != null)
             {
                 var secondaryQuality = attribute.DataQuality.GetSecondaryQuality();
                 this.ParameterStatus.SetSecondaryQuality(secondaryQuality);
