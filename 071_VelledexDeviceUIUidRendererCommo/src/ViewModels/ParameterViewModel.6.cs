@@ -195,11 +195,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                 {
                                     var isModified = new AggregateAttributeViewModel(matchingGroup.Data, new List<string> { nameof(IsModified) });
                                     var modifiedAttributeViewModel = new AttributeViewModelFacade(nameof(IsModified), isModified, Logger, EventAggregator);
-                                    // The result is read straight after this call without
-                                    // awaiting, so Data is only usable if GetDataAsync(false) has
-                                    // filled it by the time it returns; a non-bool or null Data
-                                    // counts as not modified.
-                                    modifiedAttributeViewModel.GetDataAsync(false);
+                                    // The fetch is waited on before Data is read, off the caller's
+                                    // context so a wait on the UI thread cannot deadlock; a non-bool
+                                    // or null Data counts as not modified.
+                                    Task.Run(() => modifiedAttributeViewModel.GetDataAsync(false)).GetAwaiter().GetResult();
 
                                     if (modifiedAttributeViewModel.Data is bool && (bool)modifiedAttributeViewModel.Data)
                                     {
