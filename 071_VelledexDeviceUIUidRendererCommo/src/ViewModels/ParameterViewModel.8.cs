@@ -53,6 +53,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             NameAttribute.Do(a => ts.Add(a.SubscribeAsync()));
             HelpAttribute.Do(a => ts.Add(a.SubscribeAsync()));
+            LabelAttribute.Do(a => ts.Add(a.SubscribeAsync()));
+            ReferenceIdentifierAttribute.Do(a => ts.Add(a.SubscribeAsync()));
+            BrowsePathAttribute.Do(a => ts.Add(a.SubscribeAsync()));
+            BrowseNameAttribute.Do(a => ts.Add(a.SubscribeAsync()));
 
             // All subscriptions start before any is awaited, so they run concurrently.
             await Task.WhenAll(ts.ToArray());
