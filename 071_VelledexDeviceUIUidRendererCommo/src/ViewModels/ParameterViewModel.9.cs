@@ -50,7 +50,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // The transition only happens from UpForInit, so a call in any other state keeps that
             // state until the final update to Initialized.
-            UpdateStateIf(ItemState.UpForInit, ItemState.UnInitializing);
+            UpdateStateIf(ItemState.UpForInit, ItemState.Initializing);
 
             lock (m_updateStateLock)
             {
