@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
+using Velledex.CCS.Common.Subscription.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Common.Helpers;
 using Velledex.DeviceUI.UidRenderer.Common.Events;
+using Velledex.DeviceUI.UidRenderer.Common.ViewModels;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
 using Velledex.DeviceUI.UidRenderer.Resources;
 using Velledex.Utilities.Common.Events;
@@ -111,6 +114,28 @@ namespace UidRendererCommon.Tests
             await parameter.InvokeActionsAndWriteAsync(12.0);
             Assert.Single(actions.Invoked);
             Assert.Same(node.PostEditActions[0], actions.Invoked[0].Actions.Single());
+        }
+
+        private sealed class TestTimeParameter : TimeParameterViewModel
+        {
+            public TestTimeParameter(FakeParameterNode node)
+                : base(null, new FakeActionService(), null, node, false, new ListLogger(), new TestEventAggregator(), false)
+            {
+            }
+        }
+
+        [Fact]
+        public async Task TimeOnTheBoundOfItsRangeIsWritten()
+        {
+            var node = new FakeParameterNode("DELAY", "Delay");
+            var parameter = new TestTimeParameter(node);
+            ((AttributeViewModelFacade)parameter.ListOfRanges).Publish(new PublishResult(new SystemId("DELAY"), new Status(null, StatusType.Success, true),
+                "ListOfRanges", new List<MinMaxPair> { new MinMaxPair(TimeSpan.Zero, TimeSpan.FromMinutes(1)) }, null, null));
+
+            await parameter.InvokeActionsAndWriteAsync(TimeSpan.FromMinutes(1));
+            await parameter.InvokeActionsAndWriteAsync(TimeSpan.FromMinutes(2));
+
+            Assert.Equal(new object[] { TimeSpan.FromMinutes(1) }, node.WrittenValues);
         }
 
         [Theory]

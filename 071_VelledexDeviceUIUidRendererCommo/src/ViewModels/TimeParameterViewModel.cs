@@ -182,10 +182,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         throw new NotSupportedException();
                     }
 
-                    // A range accepts the value only when it lies strictly between MinValue and
-                    // MaxValue, so a value equal to either bound is not accepted by that range.
+                    // A range accepts the value when it lies between MinValue and MaxValue
+                    // inclusive, so a value equal to either bound is accepted by that range.
                     // The first range that accepts the value ends the check as valid.
-                    if (currentValue.CompareTo(max) < 0 && currentValue.CompareTo(min) > 0)
+                    if (currentValue.CompareTo(max) <= 0 && currentValue.CompareTo(min) >= 0)
                     {
                         this.SetValueValidity(true);
                         return;
@@ -297,7 +297,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 if (displayFormat != string.Empty)
                 {
                     var result = displayFormat.Split('.');
-                    if (result.Count() > 0)
+                    if (result.Count() > 1)
                     {
                         if (result.Last() != string.Empty)
                         {
@@ -349,8 +349,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                 if (ouput.Contains("%I"))
                 {
-                    // "%I" is mapped to "H" here, not to a 12-hour specifier.
-                    ouput = ouput.Replace("%I", "H");
+                    // "%I" is mapped to "hh", the 12-hour specifier.
+                    ouput = ouput.Replace("%I", "hh");
                 }
 
                 if (ouput.Contains("%T"))
