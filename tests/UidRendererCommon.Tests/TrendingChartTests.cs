@@ -86,9 +86,14 @@ namespace UidRendererCommon.Tests
                 new FakeSource(false, Parameter("HI_LIM", 10, logger)),
             };
 
+            var changed = new System.Collections.Generic.List<string>();
+            chart.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
             await chart.BuildFrom(sources);
             try
             {
+                // The bound view learns of the new series and axis.
+                Assert.Contains(nameof(chart.SeriesCollection), changed);
+                Assert.Contains(nameof(chart.HorizontalAxis), changed);
                 Assert.Same(sources, chart.SourceList);
                 Assert.Equal(3, chart.SeriesCollection.Count);
                 Assert.Equal(new[] { 1.5, 2.5 }, chart.SeriesCollection.Take(2).Select(s => s.DataSeries.YValues.Single()));
@@ -130,7 +135,7 @@ namespace UidRendererCommon.Tests
             {
                 Assert.Equal(ErrorState.ErrorReading, chart.ErrorState);
                 Assert.Null(chart.SourceList);
-                Assert.Empty(chart.SeriesCollection);
+                Assert.Null(chart.SeriesCollection);
             }
             finally
             {

@@ -548,25 +548,25 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         protected override Task ProcessSourceListAsync()
         {
             this.AssignTrendingTickMarks();
-            // Writes the backing field directly so that HorizontalAxis raises a change only once,
+            // Builds the range in a local so that HorizontalAxis raises a change only once,
             // after both Min and Max are set.
-            this.horizontalAxis = new DateRange();
+            var newHorizontalAxis = new DateRange();
 
             this.TimeLaunched = DateTime.Now;
-            this.horizontalAxis.Min = this.TimeLaunched;
-            this.horizontalAxis.Max = this.TimeLaunched.AddMilliseconds(this.Length);
+            newHorizontalAxis.Min = this.TimeLaunched;
+            newHorizontalAxis.Max = this.TimeLaunched.AddMilliseconds(this.Length);
 
-            this.HorizontalAxis = this.horizontalAxis;
+            this.HorizontalAxis = newHorizontalAxis;
             // UpdateVisibleRange runs after HorizontalAxis is assigned, so derived classes can
             // read the new range.
             this.UpdateVisibleRange();
 
             try
             {
-                // The collection is built in the backing field without notification. It is
+                // The collection is built in a local without notification. It is
                 // published to the bound property only under the lock further down, so the view
                 // never sees a half-built list.
-                this.seriesCollection = new ObservableCollection<ISeriesViewModel>();
+                var newSeriesCollection = new ObservableCollection<ISeriesViewModel>();
 
                 // Add Production data into DataSeries
                 foreach (var source in this.InitialSourceList.ToList())
@@ -612,7 +612,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                 series.DataSeries.Append(latestXTime, double.NaN);
                             }
 
-                            this.seriesCollection.Add(series);
+                            newSeriesCollection.Add(series);
                         }
                     }
                     else
@@ -631,7 +631,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                     Convert.ToDouble(((IAttributeViewModel)parameter.Value).Data));
                             }
 
-                            this.seriesCollection.Add(series);
+                            newSeriesCollection.Add(series);
                         }
                     }
                 }
@@ -641,7 +641,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // came from.
                 lock (this.ReadOnlySourceListLock)
                 {
-                    this.SeriesCollection = this.seriesCollection;
+                    this.SeriesCollection = newSeriesCollection;
                     this.SourceList = this.PostProcessSourceList(this.InitialSourceList);
                 }
 
