@@ -174,7 +174,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                     continue;
                 }
 
-                if (!item.VerticalAxis.Equals(axis))
+                // A null axis here means sources on every axis are taken.
+                if (axis != null && (item.VerticalAxis == null || !item.VerticalAxis.Equals(axis)))
                 {
                     continue;
                 }
@@ -229,7 +230,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                     continue;
                 }
 
-                if (!item.VerticalAxis.Equals(axis))
+                if (axis != null && (item.VerticalAxis == null || !item.VerticalAxis.Equals(axis)))
                 {
                     continue;
                 }
@@ -314,7 +315,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 }
 
                 // A null axis here means sources on every axis are taken.
-                if (axis != null && !item.VerticalAxis.Equals(axis))
+                if (axis != null && (item.VerticalAxis == null || !item.VerticalAxis.Equals(axis)))
                 {
                     continue;
                 }
@@ -362,7 +363,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 
                 // A limit row has already been added, so an axis with no minimum or an unparsable
                 // one affects only the stored minimum, not the bands.
-                if (item.VerticalAxis.MinimumValue.Data == null)
+                if (item.VerticalAxis == null || item.VerticalAxis.MinimumValue.Data == null)
                 {
                     continue;
                 }
