@@ -115,12 +115,12 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                         index++;
                     }
 
-                    var firstParameter = source.Parameters.Where(x => x != null).FirstOrDefault();
+                    var firstParameter = source.Parameters.Where(x => x != null).FirstOrDefault() as IDisplayParameterViewModel;
                     if (firstParameter != null)
                     {
-                        // The source line ends up with the colour of its first non-null parameter.
-                        // That parameter is expected to be an IDisplayParameterViewModel.
-                        source.LineColor = ((IDisplayParameterViewModel)firstParameter).Color;
+                        // The source line ends up with the colour of its first non-null parameter
+                        // when that parameter is an IDisplayParameterViewModel.
+                        source.LineColor = firstParameter.Color;
                     }
                 }
                 else if (source.Parameters.Any())
@@ -169,6 +169,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 {
                     continue;
                 }
+
+                maximum = 0;
+                minimum = 0;
 
                 if (sourceVM.Parameters != null && sourceVM.Parameters.Count == 1)
                 {
