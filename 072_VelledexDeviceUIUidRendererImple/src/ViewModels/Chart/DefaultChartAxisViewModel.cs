@@ -239,7 +239,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             // Units attribute. If either is missing, only the references are compared, so two null
             // Units count as equal.
             if (Units != null && other.Units != null)
-                unitsEqual = GetUnits(Units).Equals(GetUnits(other.Units));
+                unitsEqual = GetUnits(Units.Data).Equals(GetUnits(other.Units.Data));
             else
                 unitsEqual = Units == other.Units;
 
