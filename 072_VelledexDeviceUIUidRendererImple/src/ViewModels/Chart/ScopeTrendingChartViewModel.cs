@@ -171,7 +171,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                                     // Taken before the append below, so this is the previous
                                     // point's time; the window only advances once an already-drawn
                                     // point has passed HorizontalAxis.Max.
-                                    var dateTime = series.DataSeries.XValues[index];
+                                    var dateTime = series.DataSeries.XValues.Count > 0 ? series.DataSeries.XValues[index] : DateTime.MinValue;
                                     if (parameter.Value?.Data != null)
                                     {
                                         // TryParse uses the current culture, so the text form of
