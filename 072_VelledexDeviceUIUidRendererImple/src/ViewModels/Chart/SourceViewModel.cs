@@ -480,9 +480,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 return;
             }
 
-            foreach (var item in parameterValues.Where(UnsubscribeParameter))
+            foreach (var parameter in this.Parameters.ToList().Where(p => !parameterValues.Any(v => string.Equals(v.Key, p.Label))))
             {
-                var parameter = this.Parameters.ToList().Find(p => p.Label.Equals(item.Key));
                 if (parameter != null && this.Parameters != null)
                 {
                     this.Parameters.Remove(parameter);
@@ -758,6 +757,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             bool isNameEqual = Name != null && other.Name != null
                 ? Name.Equals(other.Name)
                 : (object)Name == (object)other.Name;
+
+            if (!isNameEqual)
+                return false;
 
             if (isNameEqual && Label != null && other.Label != null)
                 return Label.Equals(other.Label);
