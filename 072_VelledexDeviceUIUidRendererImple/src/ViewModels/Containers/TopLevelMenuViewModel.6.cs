@@ -70,7 +70,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                     {
                         // Only items that are containers have elements to release.
                         if (instance is IContainerViewModel item) await item.ReleaseUiItemsAsync();
-                    })));
+                        await instance.ProcessLayoutAsync();
+                    }).Unwrap()));
+                await Task.WhenAll(taskList);
             }
             catch (Exception ex)
             {
