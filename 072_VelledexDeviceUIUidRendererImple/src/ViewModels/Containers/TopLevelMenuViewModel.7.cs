@@ -32,7 +32,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         await Task.Factory.StartNew(async () =>
         {
           status = await DeviceUIFrameViewModel.Instance.ShowDisplay(Common.ShowDisplayActions.ShowNew(UidNode), false).ConfigureAwait(false);
-        }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
+        }, TaskCreationOptions.LongRunning).Unwrap().ConfigureAwait(false);
       }
       else if (UidBaseNode != null)
       {
@@ -43,7 +43,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
           await Task.Factory.StartNew(async () =>
           {
             status = await DeviceUIFrameViewModel.Instance.ShowDisplay(Common.ShowDisplayActions.ShowNew(UidBaseNode), false).ConfigureAwait(false);
-          }, TaskCreationOptions.LongRunning).ConfigureAwait(false);
+          }, TaskCreationOptions.LongRunning).Unwrap().ConfigureAwait(false);
         }
         else
         {
