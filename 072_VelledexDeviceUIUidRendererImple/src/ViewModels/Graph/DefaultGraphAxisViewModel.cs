@@ -310,10 +310,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Graph
             // both must be null, or the same instance, for the check to pass.
             if (Units != null && other.Units != null)
             {
-                // The units attribute object itself is passed, not its Data. Its text is taken
-                // only when the object matches one of the unit types in GetUnitText.
-                var unit = GetUnitText(Units);
-                var otherUnit = GetUnitText(other.Units);
+                // The Data of each units attribute is passed. Its text is taken only when the
+                // data matches one of the unit types in GetUnitText.
+                var unit = GetUnitText(Units.Data);
+                var otherUnit = GetUnitText(other.Units.Data);
 
                 // GetUnitText never returns null on the path shown here, so calling Equals on its
                 // result does not throw.
