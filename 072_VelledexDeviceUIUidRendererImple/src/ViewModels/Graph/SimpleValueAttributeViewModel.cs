@@ -137,9 +137,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Graph
             // value.Data is taken.
             object objectData = new object();
 
-            // The localizing flag is cleared before each read, so it only reflects the status
-            // codes found in this value.
+            // The localizing and low configuration flags are cleared before each read, so they
+            // only reflect the status codes found in this value.
             _isLocalizing = false;
+            _isLowConfig = false;
 
             try
             {
