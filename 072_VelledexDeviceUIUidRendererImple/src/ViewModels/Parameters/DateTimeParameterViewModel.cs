@@ -175,8 +175,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
 
                     if (convertedDateTimeFormat.Contains("%e"))
                     {
-                        // Existing mapping: %e becomes a space followed by the month number.
-                        convertedDateTimeFormat = convertedDateTimeFormat.Replace("%e", " MM");
+                        // %e becomes the two-digit day of the month; .NET has no space padding, so a leading zero is used.
+                        convertedDateTimeFormat = convertedDateTimeFormat.Replace("%e", "dd");
                     }
 
                     if (convertedDateTimeFormat.Contains("%F"))
