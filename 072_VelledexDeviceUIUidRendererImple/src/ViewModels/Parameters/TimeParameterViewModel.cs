@@ -135,7 +135,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                 }
                 if (newFormat.Contains(prefixChar + "e"))
                 {
-                    newFormat = newFormat.Replace("%e", " MM");
+                    newFormat = newFormat.Replace("%e", "dd");
                 }
                 if (newFormat.Contains(prefixChar + "F"))
                 {
