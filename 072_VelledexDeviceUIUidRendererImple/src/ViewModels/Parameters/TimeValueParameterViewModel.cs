@@ -298,8 +298,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                     }
                     if (timeFormat.Contains("%e"))
                     {
-                        // The replacement keeps a leading space, so "%e" becomes " MM".
-                        timeFormat = timeFormat.Replace("%e", " MM");
+                        // .NET has no space padding, so the day of the month takes a leading zero.
+                        timeFormat = timeFormat.Replace("%e", "dd");
                     }
 
                     if (timeFormat.Contains("%F"))
@@ -368,7 +368,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                     if (timeData.Length > 1)
                     {
                         var format = timeData[1];
-                        var timeQualifierfield = format.IndexOfAny("HIMpRSTaAbBcdDeFgGhmxyYFf".ToCharArray());
+                        var timeQualifierfield = format.IndexOfAny("HIMpRSTaAbBcdDeEFgGhmxyYFf".ToCharArray());
 
                         if (timeQualifierfield >= 0)
                         {
