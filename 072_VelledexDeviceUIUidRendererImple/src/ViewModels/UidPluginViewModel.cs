@@ -193,6 +193,12 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
                     Validity = null;
                 }
 
+                // Uuid is disposed but kept, so GetHashCode and equality stay stable after disposal.
+                if (Uuid != null)
+                {
+                    Uuid.Dispose();
+                }
+
                 if (VisibilityFacade != null)
                 {
                     VisibilityFacade.Dispose();
