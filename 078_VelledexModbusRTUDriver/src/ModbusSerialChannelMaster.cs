@@ -37,6 +37,7 @@ namespace Velledex.ModbusRTU.Driver
         private ModbusFrame _ResponseFrame;
         private bool _StopMaster = false;
         private ModbusRequest _CurrentRequest;
+        private Thread _WorkerThread;
         #endregion
 
         #region Constructor
@@ -57,6 +58,11 @@ namespace Velledex.ModbusRTU.Driver
         public bool Open(byte comPort, int baudRate, Parity parity, StopBits stopBits,int responseTimeout = 100, int retryCount = 2)
         {
             bool retVal = false;
+            // A worker stopped by Close is allowed to finish before the stop flag is cleared.
+            if (_StopMaster && _WorkerThread != null && _WorkerThread != Thread.CurrentThread)
+            {
+                _WorkerThread.Join();
+            }
             _StopMaster = false;
             // If the port is already open, Open returns true without applying the new settings or
             // starting another worker.
@@ -108,6 +114,7 @@ namespace Velledex.ModbusRTU.Driver
                         IsBackground = true,
                         Name = System.Guid.NewGuid().ToString()
                     };
+                    _WorkerThread = processRequest;
 
                     processRequest.Start();                    
 				}
@@ -197,9 +204,9 @@ namespace Velledex.ModbusRTU.Driver
         {
             if (_RequestQueue != null && _RequestQueue.Count > 0)
             {
-                // Only a request still in the queue can be cancelled here. It is completed with
-                // null Data but is not removed from the queue.
-                AsyncOperation<ModbusResponse> asyncOperation = GetRequest(transactionId)?.AsyncResult as AsyncOperation<ModbusResponse>;
+                // Only a request still in the queue can be cancelled here. It is removed from the
+                // queue and completed with null Data.
+                AsyncOperation<ModbusResponse> asyncOperation = RemoveRequest(transactionId)?.AsyncResult as AsyncOperation<ModbusResponse>;
                 if (asyncOperation != null)
                 {
                     ModbusResponse modbusResponse = new ModbusResponse();
@@ -281,6 +288,28 @@ namespace Velledex.ModbusRTU.Driver
                             request = req;
                             break;
                         }
+                    }
+                }
+            }
+            return request;
+        }
+
+        private ModbusRequest RemoveRequest(Guid transactionId)
+        {
+            ModbusRequest request = null;
+            lock (_RequestQueueLock)
+            {
+                int count = _RequestQueue.Count;
+                for (int i = 0; i < count; i++)
+                {
+                    ModbusRequest req = _RequestQueue.Dequeue();
+                    if (request == null && req != null && req.TransactionId == transactionId)
+                    {
+                        request = req;
+                    }
+                    else
+                    {
+                        _RequestQueue.Enqueue(req);
                     }
                 }
             }
@@ -433,14 +462,15 @@ namespace Velledex.ModbusRTU.Driver
                                                 Logger.LogError($"ModbusSerialMaster::ProcessRequest:Total bytes read from the device {_CurrentPosition}");
                                             }
                                         }
-                                        while (status != FrameProcessStatus.Error && status != FrameProcessStatus.Completed);
+                                        while (status != FrameProcessStatus.Error && status != FrameProcessStatus.Completed && status != FrameProcessStatus.Retry);
 
                                         if (status == FrameProcessStatus.Completed)
                                         {
                                             _SendState = RequestState.Completed;
                                         }
 
-                                        if (status == FrameProcessStatus.Retry)
+                                        // A refused reply is sent again at once, within the retry limit.
+                                        if (status == FrameProcessStatus.Retry || status == FrameProcessStatus.Error)
                                         {
                                             _SendState = RequestState.Retry;
                                         }
@@ -747,12 +777,12 @@ namespace Velledex.ModbusRTU.Driver
                     }
                     break;
                 case FrameState.CoilOutput:
-                    // Needs three unread bytes. The two bytes tested for the coil state are those
-                    // at cursor + 1 and cursor + 2.
-                    if (HasRequiredData(3))
+                    // Needs two unread bytes. The two bytes tested for the coil state are those
+                    // at the cursor and cursor + 1.
+                    if (HasRequiredData(2))
                     {
                         byte[] data = new byte[2];
-                        Array.Copy(_DataBuffer, _ProcessCursorPosition + 1, data, 0, 2);
+                        Array.Copy(_DataBuffer, _ProcessCursorPosition, data, 0, 2);
                         _ResponseFrame.ResponseData = new byte[1];
                         // The result is reported as 255 only when those bytes are FF 00; any other
                         // pair gives a single 0 byte.
@@ -942,9 +972,9 @@ namespace Velledex.ModbusRTU.Driver
 							_ProcessCursorPosition += 1;
 							byte objLen = _DataBuffer[_ProcessCursorPosition];
 							_ProcessCursorPosition += 1;
-                            // Object ids must arrive as 0, 1, 2, … in order; any other id is
-                            // treated like missing data.
-                            if (!objId.Equals((byte)objIdx))
+                            // Object ids must arrive in order, one apart, starting from the first
+                            // id in the reply; any other id is treated like missing data.
+                            if (!objId.Equals((byte)(_DataBuffer[curProcessCursorPos] + objIdx)))
                             {
                                 Logger.LogError("ModbusSerialMaster::ProcessResponseData:Invalid Object ID found in Response, returning not enough data");
                                 _ProcessCursorPosition = curProcessCursorPos;
@@ -1112,10 +1142,9 @@ namespace Velledex.ModbusRTU.Driver
                 }
             }
 
-            if(_RequestQueue != null && _RequestQueue.Count > 0)
+            while(_RequestQueue != null && _RequestQueue.Count > 0)
             {
-                // Only the request at the head of the queue is taken and completed; any later ones
-                // stay queued.
+                // Each queued request is taken in turn and completed until the queue is empty.
                 ModbusRequest request = GetNextRequest();
                 if(request == null)
                 {

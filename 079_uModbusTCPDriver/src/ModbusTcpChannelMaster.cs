@@ -272,9 +272,8 @@ namespace uModbus.TCPDriver
             {
                 if (socket != null)
                 {
-                    // CancelRequest completes two requests with null data: the one in flight and
-                    // the one at the head of the queue, whichever connection they belong to. Other
-                    // queued requests stay.
+                    // CancelRequest completes with null data the request in flight and every
+                    // queued request, whichever connection they belong to.
                     CancelRequest();
                     socket.Dispose();
                     socket.Close();
@@ -329,9 +328,8 @@ namespace uModbus.TCPDriver
             if (_RequestQueue != null && _RequestQueue.Count > 0)
             {
                 AsyncOperation<ModbusResponse> asyncResult;
-                // The matching request is completed with null data but stays in the queue, so the
-                // worker still sends it later.
-                asyncResult = GetRequest(transactionId)?.AsyncResult as AsyncOperation<ModbusResponse>;
+                // The matching request is taken out of the queue and completed with null data.
+                asyncResult = RemoveRequest(transactionId)?.AsyncResult as AsyncOperation<ModbusResponse>;
                 if (asyncResult != null)
                 {
                     var response = new ModbusResponse();
@@ -412,7 +410,7 @@ namespace uModbus.TCPDriver
             return nextRequest;
         }
 
-        private ModbusRequest GetRequest(Guid transactionId)
+        private ModbusRequest RemoveRequest(Guid transactionId)
         {
             ModbusRequest nextRequest = null;
             lock (_RequestQueueLock)
@@ -424,15 +422,17 @@ namespace uModbus.TCPDriver
 
                 if (_RequestQueue.Count > 0)
                 {
-                    // Returns the first queued request with the given transaction id. The request
-                    // being processed has already left the queue and is not found.
-                    foreach (ModbusRequest request in _RequestQueue)
+                    // Takes the first queued request with the given transaction id out of the queue.
+                    // The request being processed has already left the queue and is not found.
+                    for (int count = _RequestQueue.Count; count > 0; count--)
                     {
-                        if (request != null && request.TransactionId == transactionId)
+                        ModbusRequest request = _RequestQueue.Dequeue();
+                        if (nextRequest == null && request != null && request.TransactionId == transactionId)
                         {
                             nextRequest = request;
-                            break;
+                            continue;
                         }
+                        _RequestQueue.Enqueue(request);
                     }
                 }
             }
@@ -955,7 +955,7 @@ namespace uModbus.TCPDriver
                     if (HasRequiredData(2))
                     {
                         byte[] writeCoilBytes = new byte[2];
-                        Array.Copy(_DataBuffer, _ProcessCursorPosition + 1, writeCoilBytes, 0, 2);
+                        Array.Copy(_DataBuffer, _ProcessCursorPosition, writeCoilBytes, 0, 2);
                         _ResponseFrame.ResponseData = new byte[1];
                         _ResponseFrame.ResponseData = IsCoilOn(writeCoilBytes) ? new byte[] { 0xFF } : new byte[1];
 
@@ -1121,9 +1121,9 @@ namespace uModbus.TCPDriver
                             byte objectValueLength = _DataBuffer[_ProcessCursorPosition];
                             _ProcessCursorPosition++;
 
-                            // Object ids must run 0, 1, 2 and so on in order. Any other id is
-                            // treated like incomplete data and waits for the timer.
-                            if (!objectId.Equals((byte)item))
+                            // Object ids must run in order, one apart, from the first id in the reply.
+                            // Any other id is treated like incomplete data and waits for the timer.
+                            if (!objectId.Equals((byte)(_DataBuffer[tempFrameCursor] + item)))
                             {
                                 Logger.LogError($"ModbusTcpChannelMaster::ProcessResponseData:Invalid Object ID found in Response, returning not enough data");
                                 _ProcessCursorPosition = tempFrameCursor;
@@ -1243,7 +1243,7 @@ namespace uModbus.TCPDriver
                 }
             }
 
-            if (_RequestQueue != null && _RequestQueue.Count > 0)
+            while (_RequestQueue != null && _RequestQueue.Count > 0)
             {
                 var request = GetNextRequest();
                 if (request == null)
@@ -1350,8 +1350,7 @@ namespace uModbus.TCPDriver
             {
                 // The worker checks this flag only between state steps.
                 _StopMaster = true;
-                // Callers of the current request and of the head of the queue get null data.
-                // Requests cleared from the queue below are never completed.
+                // Callers of the current request and of every queued request get null data.
                 CancelRequest();
 
                 _Timer.Stop();

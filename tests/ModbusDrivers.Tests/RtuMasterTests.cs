@@ -78,6 +78,11 @@ namespace ModbusDrivers.Tests
             string text = System.Text.Encoding.ASCII.GetString(response.Data);
             Assert.Contains(_slave.Identification[0], text);
             Assert.Contains(_slave.Identification[2], text);
+
+            // Individual access: the reply's object list starts at the id asked for.
+            var single = Transfer(new ModbusFrame { SlaveAddress = 7, FunctionCode = 0x2B, SubFunction = 0x0E, ReadAddress = 0x0401 });
+            Assert.Equal(0, single.StatusCode);
+            Assert.Contains(_slave.Identification[1], System.Text.Encoding.ASCII.GetString(single.Data));
         }
 
         [Fact]
@@ -132,6 +137,27 @@ namespace ModbusDrivers.Tests
             Assert.True(queued.AsyncWaitHandle.WaitOne(500));
             Assert.Null(queued.Result.Data);
             Assert.False(first.IsCompleted);
+            // The cancelled request is never sent.
+            Assert.True(first.AsyncWaitHandle.WaitOne(5000));
+            System.Threading.Thread.Sleep(500);
+            Assert.Equal(1, _slave.RequestCount);
+        }
+
+        [Fact]
+        public void CloseCompletesEveryQueuedRequest()
+        {
+            _slave.Silent = true;
+            Open(responseTimeout: 3000, retryCount: 1);
+            var requests = new IAsyncResult[3];
+            for (int i = 0; i < requests.Length; i++)
+            {
+                requests[i] = _master.Transfer(Guid.NewGuid(), new ModbusFrame { SlaveAddress = 7, FunctionCode = 0x03, ReadCount = 1 }.GetRequest());
+            }
+            System.Threading.Thread.Sleep(200);
+
+            Assert.True(_master.Close());
+
+            Assert.All(requests, request => Assert.True(request.AsyncWaitHandle.WaitOne(500)));
         }
 
         [Fact]

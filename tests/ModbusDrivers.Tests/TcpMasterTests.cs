@@ -69,6 +69,11 @@ namespace ModbusDrivers.Tests
             Assert.Equal(0, response.StatusCode);
             Assert.Equal(new byte[] { 1, 0x2B, 0x0E, 0x01 }, response.Data.Prefix(4));
             Assert.Contains(_slave.Identification[1], System.Text.Encoding.ASCII.GetString(response.Data));
+
+            // Individual access: the reply's object list starts at the id asked for.
+            var single = Transfer(commId, new ModbusFrame { SlaveAddress = 1, FunctionCode = ModbusFunctionCodes.READ_IDENTIFICATION_DATA, SubFunction = 0x0E, ReadAddress = 0x0401 });
+            Assert.Equal(0, single.StatusCode);
+            Assert.Contains(_slave.Identification[1], System.Text.Encoding.ASCII.GetString(single.Data));
         }
 
         [Fact]
