@@ -95,7 +95,7 @@ namespace uModbus.TCPDriver
 
             {
                 ModbusFunctionCodes.MASK_WRITE_REGISTER,
-                new List<FrameState>(new[] { FrameState.FifoByteCount, FrameState.Complete })
+                new List<FrameState>(new[] { FrameState.Address, FrameState.RegisterValue, FrameState.RegisterValue, FrameState.Complete })
             },
 
             {
