@@ -200,6 +200,18 @@ namespace Logging.Tests
         }
 
         [Fact]
+        public void CategoryRuleTakesEntriesWithoutCategoriesOrWithALazyList()
+        {
+            var logger = new LoggerFactory().GetLogger(LoggingTarget.FILE, TraceEventType.Information, true, _dir.Path, "app.txt",
+                additionalLoggingRules: new List<IOrthrusLoggingRule> { new CategoryRule("comm") });
+            logger.Log(new OrthrusLogEntry("no category", TraceEventType.Error));
+            logger.Log(new OrthrusLogEntry("lazy list", new[] { "Ui", "Comm" }.Where(c => c.Length > 0), TraceEventType.Error));
+            LogManager.Flush();
+
+            Assert.Contains("lazy list", Assert.Single(File.ReadAllLines(_dir.File("app.txt"))));
+        }
+
+        [Fact]
         public void WithoutDetachingEarlierFileTargetsKeepReceivingTheSameLoggerName()
         {
             var other = new TempDir();

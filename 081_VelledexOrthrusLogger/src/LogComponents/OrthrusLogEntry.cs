@@ -10,18 +10,22 @@ namespace Velledex.Orthrus.Logger.LogComponents
     public class OrthrusLogEntry
     {
         /// <summary>
-        /// These static defaults are not read by any constructor; a new entry starts with severity
-        /// 0 and priority and event id 0 from the field defaults.
+        /// These static defaults are read by the parameterless constructor, so every new entry
+        /// starts with them unless an overload sets its own value.
         /// </summary>
         public static TraceEventType DefaultSeverity;
         public static int DefaultPriority = 0;
         public static int DefaultEventId = 0;
         /// <summary>
-        /// Leaves Categories and ExtendedProperties null, which CategoryRule and
-        /// PrettifyForLogcatLog cannot handle.
+        /// Starts Categories and ExtendedProperties empty and applies the static defaults.
         /// </summary>
         public OrthrusLogEntry()
         {
+            this.Categories = new List<string>();
+            this.ExtendedProperties = new Dictionary<string, object>();
+            this.Severity = DefaultSeverity;
+            this.Priority = DefaultPriority;
+            this.EventId = DefaultEventId;
         }
 
         public OrthrusLogEntry(object message, TraceEventType severity)
@@ -32,9 +36,10 @@ namespace Velledex.Orthrus.Logger.LogComponents
 
         public OrthrusLogEntry(object message, IEnumerable<string> categoriesToLog) : this(message)
         {
-            // The sequence must already be an ICollection (a list or array); a lazy LINQ query
-            // throws InvalidCastException. The collection is stored as passed, not copied.
-            this.Categories = (ICollection<string>)categoriesToLog;
+            // An ICollection (a list or array) is stored as passed, not copied; any other
+            // sequence, such as a lazy LINQ query, is copied into a new list.
+            this.Categories = categoriesToLog as ICollection<string>
+                ?? (categoriesToLog == null ? null : new List<string>(categoriesToLog));
         }
 
         public OrthrusLogEntry(object message) : this()

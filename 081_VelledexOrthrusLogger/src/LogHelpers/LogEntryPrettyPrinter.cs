@@ -23,8 +23,7 @@ namespace Velledex.Orthrus.Logger.LogHelpers
         public static string PrettifyForLogcatLog(this OrthrusLogEntry logEntry)
         {
             var res = "";
-            // Needs Categories to be non-null; the constructors without a category list leave it
-            // null. Example: ["Net","UI"] with "hi" gives "Net, UI, hi".
+            // Needs Categories to be non-null. Example: ["Net","UI"] with "hi" gives "Net, UI, hi".
             foreach (var category in logEntry.Categories)
             {
                 res += $"{category}, ";
