@@ -760,10 +760,17 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
         /// Error message will also call BeginClose and error state but the wagoner.ItemClose method is call deep inside where the menu item status is still initializing.</param>
         public virtual void SetErrorState(ErrorState errorState, bool willNotify = true)
         {
-            // Nothing happens when notification is off or when the state is unchanged. This stops
-            // the same error from being reported to the parent more than once. When willNotify is
-            // false, the state is not stored at all.
-            if (!willNotify || ErrorState == errorState)
+            // With willNotify false the new state is stored and the call returns without
+            // notifying the parent.
+            if (!willNotify)
+            {
+                ErrorState = errorState;
+                return;
+            }
+
+            // Nothing happens when the state is unchanged. This stops the same error from being
+            // reported to the parent more than once.
+            if (ErrorState == errorState)
             {
                 return;
             }
