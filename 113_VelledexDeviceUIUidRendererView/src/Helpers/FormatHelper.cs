@@ -39,10 +39,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                         // 24-hour field and is not touched by the later token checks.
                         DisplayFormat = DisplayFormat.Replace("%H", "HH");
                     }
-                    //change %I to H
+                    //change %I to hh, the 12-hour format
                     if (DisplayFormat.Contains("%I"))
                     {
-                        DisplayFormat = DisplayFormat.Replace("%I", "H");
+                        DisplayFormat = DisplayFormat.Replace("%I", "hh");
                     }
                     //change %T to HH:mm:ss has two digit hour format
                     if (DisplayFormat.Contains("%T"))
