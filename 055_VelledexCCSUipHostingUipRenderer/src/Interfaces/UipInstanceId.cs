@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Fdi;
 
@@ -97,11 +96,6 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Interfaces
             {
                 hashCode ^= InstanceId.GetHashCode();
             }
-
-            // Mixing in the identity hash means two distinct objects with equal ids usually get
-            // different hash codes, so equal values will generally not be found as dictionary or
-            // hash set keys; only the same reference hashes consistently.
-            hashCode ^= RuntimeHelpers.GetHashCode(this);
 
             return hashCode;
         }
