@@ -181,9 +181,9 @@ namespace MideTix
                 case Velledex.Modbus.CertificateValidator.ValidatorStatusCodes.BadCertificateRevoked:
                     return StatusCodes.BadCertificateRevoked;
                 case Velledex.Modbus.CertificateValidator.ValidatorStatusCodes.BadCertificateTimeInvalid:
-                    return StatusCodes.BadCertificateChainIncomplete;
+                    return StatusCodes.BadCertificateTimeInvalid;
                 case Velledex.Modbus.CertificateValidator.ValidatorStatusCodes.BadCertificateHostNameInvalid:
-                    return StatusCodes.BadCertificateIssuerTimeInvalid;
+                    return StatusCodes.BadCertificateHostNameInvalid;
                 default:
                     return StatusCodes.Bad;
             }
