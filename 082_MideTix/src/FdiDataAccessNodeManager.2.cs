@@ -396,11 +396,14 @@ namespace MideTix
                     // immediately before Validate reads them. Concurrent requests share that
                     // instance, so the two assignments and the Validate call must stay together in
                     // this order.
-                    validator.OperationType = operationType;
-                    validator.Address = deviceAddress;
-                    // Validate signals rejection by throwing. Returning normally means the
-                    // certificate is permitted for this operation and address.
-                    validator.Validate(session.ClientCertificate);
+                    lock (validator)
+                    {
+                        validator.OperationType = operationType;
+                        validator.Address = deviceAddress;
+                        // Validate signals rejection by throwing. Returning normally means the
+                        // certificate is permitted for this operation and address.
+                        validator.Validate(session.ClientCertificate);
+                    }
                     return true;
                 }
                 catch (Exception ex)
