@@ -312,12 +312,13 @@ namespace MideTix
                             }
                             int counter = 0;
                             bool isValidCOMPort = true;
+                            bool storeCOMPort = false;
                             // The lambda updates statusCode through the closure. When it marks a
                             // port as Bad, the loop keeps going over the remaining items.
                             comPortArray.ToList().ForEach(delegate (byte item)
                             {
-                                // Once any port fails SetCOMPort, isValidCOMPort stays false, and
-                                // no later item can store the array.
+                                // Once a configured channel's port fails SetCOMPort or is in
+                                // use, isValidCOMPort stays false, and the array is not stored.
                                 if (_ServerConfigurations.RtuParameterSet.SetCOMPort(item))
                                 {
                                     // Only valid ports advance the counter. Ports beyond the
@@ -326,29 +327,37 @@ namespace MideTix
                                     if (counter < _ChannelConfigurations.ModbusRTUChannel.Count)
                                     {
                                         // A port already used by an existing RTU channel marks the
-                                        // write Bad. The array may still have been stored on an
-                                        // earlier item.
+                                        // write Bad.
                                         if (_ChannelConfigurations.ModbusRTUChannel.Any(rtu => rtu.RtuComPort == item))
                                         {
+                                            isValidCOMPort = false;
                                             statusCode = StatusCodes.Bad;
                                             Logger.LogError($"{nameof(FdiDataAccessNodeManager)}::{nameof(WriteParameterSetData)}:Invalid COMPort{value}");
                                         }
                                         else if (isValidCOMPort)
                                         {
-                                            // The whole array is stored, not just the current
-                                            // item, so an array can be stored more than once in
-                                            // one pass. An empty array stores nothing and returns
-                                            // Good.
-                                            _ServerConfigurations.RtuParameterSet.RtuComPort = comPortArray;
-                                            if (baseVariableState != null)
-                                                baseVariableState.Value = new Variant(comPortArray);
+                                            // The whole array is stored once, after every item
+                                            // has been checked. An empty array stores nothing and
+                                            // returns Good.
+                                            storeCOMPort = true;
                                         }
                                     }
                                     counter++;
                                     return;
                                 }
-                                isValidCOMPort = false;
+                                // An invalid port beyond the configured RTU channels is ignored.
+                                if (counter < _ChannelConfigurations.ModbusRTUChannel.Count)
+                                {
+                                    isValidCOMPort = false;
+                                    statusCode = StatusCodes.Bad;
+                                }
                             });
+                            if (storeCOMPort && isValidCOMPort)
+                            {
+                                _ServerConfigurations.RtuParameterSet.RtuComPort = comPortArray;
+                                if (baseVariableState != null)
+                                    baseVariableState.Value = new Variant(comPortArray);
+                            }
                         }
                         break;
                     // Baud rate per RTU channel. SetBaudRate decides which rates are allowed, and
