@@ -99,12 +99,17 @@ namespace MideTix
                     return;
                 }
                 // Only a direct child of the parent with that browse name is removed. When no such
-                // child exists, nothing happens.
+                // child exists, only the stored entries for the channel are dropped.
                 BaseInstanceState node = nodeState.FindChild(base.Server.DefaultSystemContext, newChannelInstanceNode.BrowseName);
                 if (node != null)
                 {
                     nodeState.RemoveChild(node);
                 }
+                ushort namespaceIndex = (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace);
+                base.PredefinedNodes.Remove(newChannelInstanceNode.NodeId);
+                base.PredefinedNodes.Remove(new NodeId($"20006.{channelName}", namespaceIndex));
+                base.PredefinedNodes.Remove(new NodeId($"20007.{channelName}", namespaceIndex));
+                base.PredefinedNodes.Remove(new NodeId($"20008.{channelName}", namespaceIndex));
                 Logger.LogInfo("FdiDataAccessNodeManager::OnDeleteChannelInstance(-)");
             }
             catch (Exception ex)
@@ -128,6 +133,11 @@ namespace MideTix
                 if (nodeState == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:subDeviceState is null");
+                    return;
+                }
+                if (nodeState.FindChild(base.Server.DefaultSystemContext, new QualifiedName(channelName, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace))) != null)
+                {
+                    Logger.LogInfo("FdiDataAccessNodeManager::OnCreateChannelInstance:channel node already exists");
                     return;
                 }
                 BaseInstanceState newChannelInstanceNode = GetNewChannelInstanceNode(nodeState, address, channelName, 20005);
@@ -177,8 +187,8 @@ namespace MideTix
                 newChannelInstanceNode.AddChild(serviceProviderNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, serviceProviderNode);
                 // When a child with the same browse name already exists, the new tree is not
-                // attached and the existing child stays. The method set and service provider nodes
-                // were still added and registered under their node ids by the steps above.
+                // attached and the existing child stays. Such a child is also checked for before
+                // any node is built, so no stored entries are replaced.
                 if (nodeState.FindChild(base.Server.DefaultSystemContext, newChannelInstanceNode.BrowseName) == null)
                 {
                     nodeState.AddChild(newChannelInstanceNode);

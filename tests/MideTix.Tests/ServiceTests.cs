@@ -190,9 +190,12 @@ namespace MideTix.Tests
             {
                 NodeId server = session.Find(ObjectIds.ObjectsFolder, "ModbusCommunicationServer");
                 NodeId activate = session.Find(server, "ParameterSet", "TcpActivateChannel");
+                NodeId methodSet = session.Find(session.FindStartingWith(server, "MBTCPChannel 1-sim"), "MethodSet");
+                NodeId scan = session.Find(methodSet, "Scan");
 
                 Assert.True(StatusCode.IsGood(session.Write(activate, new[] { false })));
                 Assert.DoesNotContain(session.Browse(server), r => r.BrowseName != null && r.BrowseName.Name.StartsWith("MBTCPChannel", StringComparison.Ordinal));
+                Assert.Equal(StatusCodes.BadNodeIdUnknown, session.Call(methodSet, scan).StatusCode.Code);
                 Assert.False(SavedChannel().TcpActivateChannel);
 
                 Assert.True(StatusCode.IsGood(session.Write(activate, new[] { true, false })));
