@@ -248,8 +248,8 @@ namespace MideTix
             {
                 Logger.LogInfo("FdiDataAccessNodeManager::Write:Enter:(+)");
 
-                // The base write runs first. The loop below then overwrites every entry of errors,
-                // so the base result never reaches the client.
+                // The base write runs first. The loop below then handles each node of this
+                // manager again and overwrites its result; other managers' items keep theirs.
                 base.Write(context, nodesToWrite, errors);
 
                 for (int ii = 0; ii < nodesToWrite.Count; ii++)
@@ -258,19 +258,19 @@ namespace MideTix
 
                     Logger.LogInfo($"Write request for {nodeToWrite.NodeId}");
 
+                    NodeState node = GetManagerHandle(nodeToWrite.NodeId) as NodeState;
+
+                    // The item is left unprocessed so the owning node manager can handle it.
+                    if (node == null)
+                    {
+                        Logger.LogInfo($"Node {nodeToWrite.NodeId} State is null!");
+                        continue;
+                    }
+
                     // mark the item as processed.
                     nodeToWrite.Processed = true;
                     // Good is the default. Each branch below replaces it with its own outcome.
                     errors[ii] = new ServiceResult(StatusCodes.Good);
-
-                    NodeState node = GetManagerHandle(nodeToWrite.NodeId) as NodeState;
-
-                    if (node == null)
-                    {
-                        errors[ii] = StatusCodes.BadNodeIdInvalid;
-                        Logger.LogInfo($"Node {nodeToWrite.NodeId} State is null!");
-                        continue;
-                    }
 
                     // attributes other than the value are written directly.
                     if (nodeToWrite.AttributeId != Attributes.Value)
