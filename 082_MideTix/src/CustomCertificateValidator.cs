@@ -154,9 +154,8 @@ namespace MideTix
                     }
                     catch (Exception)
                     {
-                        // Any unreadable file ends the search with null, even if later files would
-                        // match.
-                        return null;
+                        // An unreadable file is skipped, so a later file can still match.
+                        continue;
                     }
                 }
             }

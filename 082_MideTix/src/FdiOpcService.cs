@@ -107,9 +107,9 @@ namespace MideTix
                     }
                     catch (Exception)
                     {
-                        // Any file that cannot be loaded as a certificate ends the search with
-                        // null, even if a later file would match.
-                        return null;
+                        // Any file that cannot be loaded as a certificate is skipped, so a later
+                        // file can still match.
+                        continue;
                     }
                 }
             } 
