@@ -147,15 +147,15 @@ namespace MideTix
                     return;
                 }
 
-                if (string.IsNullOrWhiteSpace(userNameToken.UserName) && string.IsNullOrWhiteSpace(userNameToken.DecryptedPassword))
+                if (string.IsNullOrWhiteSpace(userNameToken.UserName) || string.IsNullOrWhiteSpace(userNameToken.DecryptedPassword))
                 {
                     _LastfailedStatusCode = StatusCodes.BadIdentityTokenInvalid;
                     args.IdentityValidationError = new ServiceResult(StatusCodes.BadIdentityTokenInvalid);
                     return;
                 }
 
-                // A blank user name with a non-empty password gets past this point and is accepted
-                // without a domain check.
+                // A blank user name or a blank password is rejected above, so only a full pair
+                // reaches the domain check.
                 if (string.IsNullOrEmpty(userNameToken.DecryptedPassword)) // empty passwords are not permitted
                 {
                     _LastfailedStatusCode = StatusCodes.BadIdentityTokenRejected;

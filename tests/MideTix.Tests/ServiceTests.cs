@@ -231,6 +231,13 @@ namespace MideTix.Tests
             Assert.Equal(StatusCodes.BadUserAccessDenied, error.StatusCode);
         }
 
+        [Fact]
+        public void BlankUserNameWithAPasswordIsRefused()
+        {
+            var error = Assert.Throws<ServiceResultException>(() => _service.Connect(ServiceProcess.ClientCertificate, new UserIdentity("", "secret")).Dispose());
+            Assert.Equal(StatusCodes.BadIdentityTokenInvalid, error.StatusCode);
+        }
+
         /// <summary>
         /// Any other user name goes to PrincipalContext (Windows accounts), which can't be loaded here. ActivateSession
         /// turns that unexpected exception into Good, but the session is not activated, so its requests are refused.
