@@ -178,14 +178,15 @@ namespace Fdi.LevelDetector2140HUip
                     if (_subscriptionId[index] != null)
                     {
                         SubscriptionHelper subscriptionHelper = new SubscriptionHelper(this.Dispatcher, _deviceAccess);
+                        int slot = index;
                         subscriptionHelper.StartUnsubscribe(_subscriptionId[index],
                                                             _monitoredItemIds[index],
                                                             delegate (UnsubscribeResponse unsubscribeResponse)
                                                             {
                                                                 //whether response has error or not,
                                                                 //always delete the subscription id from the list
-                                                                _subscriptionId[index] = null;
-                                                                _monitoredItemIds[index].Clear();
+                                                                _subscriptionId[slot] = null;
+                                                                _monitoredItemIds[slot].Clear();
 
                                                                 PendingCallCompleted();
                                                             });
