@@ -196,7 +196,7 @@ namespace Fdi.LevelDetector2140HUip
                     imgObj = GetEditMappedImage(tbObj);
                 }
 
-                if (imgObj.Visibility.Equals(Visibility.Visible))
+                if (imgObj != null && imgObj.Visibility.Equals(Visibility.Visible))
                 {
                     if (!tbObj.Text.Equals(string.Empty))
                     {
@@ -213,6 +213,7 @@ namespace Fdi.LevelDetector2140HUip
                                 if (IsExceptionOccured(writeResponse))
                                 {
                                     HandleException("Write", writeResponse, false);
+                                    writeID.Text = (Convert.ToInt16(writeID.Text) + 1).ToString();
                                 }
                                 else
                                 {
@@ -364,10 +365,10 @@ namespace Fdi.LevelDetector2140HUip
                             else
                             {
                                 // Accepted test duration is 10 to 600 inclusive. Anything outside
-                                // that range stops the sequence with no write. The value must
-                                // parse as Int16, so a value like "70000" throws rather than
-                                // failing the range check.
-                                if ((Convert.ToInt16(txtParameterValue_deviceTestDuration_proofTest.Text) >= 10) && (Convert.ToInt16(txtParameterValue_deviceTestDuration_proofTest.Text) <= 600))
+                                // that range stops the sequence with no write. A value that does
+                                // not parse as Int16, such as "70000", is treated as out of range.
+                                short testDuration;
+                                if (Int16.TryParse(txtParameterValue_deviceTestDuration_proofTest.Text, out testDuration) && (testDuration >= 10) && (testDuration <= 600))
                                 {
                                     Write(deviceTestDuration, txtParameterValue_deviceTestDuration_proofTest, "Int16");
                                 }
