@@ -84,9 +84,9 @@ namespace Fdi.LevelDetector2140HUip
       _deviceAccess = deviceAccess;
 
       if (context == Context.OfflineContext)
-        isDevOnline = true;
-      else
         isDevOnline = false;
+      else
+        isDevOnline = true;
 
       _uipState = UipState.Active;
     }
@@ -126,7 +126,9 @@ namespace Fdi.LevelDetector2140HUip
         // inside UnsubscribeDynamic, so closing still completes.
         UnsubscribeDynamic(_dynamicParamerVariablesList, 0);
 
-        CloseCompleted(null);
+        // While calls are still pending, PendingCallCompleted posts Close again when they end.
+        if (_pendingCalls == 0)
+          CloseCompleted(null);
       }
       catch (Exception ex)
       {
@@ -951,6 +953,12 @@ namespace Fdi.LevelDetector2140HUip
       Read("scaled_units_string_short", scaledVariableValue_eu, DeviceAccess.AttributeType.VariableValue);
       Read_Scaled_Output();
       // Each code change builds a fresh list, which receives the subscription entries.
+      if (_dynamicParamerVariablesList != null)
+      {
+        UnsubscribeDynamic(_dynamicParamerVariablesList, 0);
+        for (var slot = 0; slot < _dynamicParamerVariablesList.Items.Count; slot++)
+          _monitoredItemIds[slot] = new FdiList<DeviceAccess.MonitoredItemId>();
+      }
       _dynamicParamerVariablesList = new ListBox();
       Subscribe_DynamicVariables();                         // Dynamic parameters added after refresh or save.
     }
@@ -1120,20 +1128,23 @@ namespace Fdi.LevelDetector2140HUip
         // Slot numbers follow the list positions used in Subscribe, starting at lstIndex.
         for (int subscriptionIter = lstIndex; subscriptionIter < (lstIndex + lstBox.Items.Count); subscriptionIter++)
         {
-          if (_subscriptionId[subscriptionIter] != null)
+          var subscriptionSlot = subscriptionIter;
+          var subscriptionId = _subscriptionId[subscriptionSlot];
+          if (subscriptionId != null)
           {
             SubscriptionHelper _subscriptionHelper = new SubscriptionHelper(Dispatcher, _deviceAccess);
-            _subscriptionHelper.StartUnsubscribe(_subscriptionId[subscriptionIter], _monitoredItemIds[subscriptionIter], delegate(UnsubscribeResponse response)
+            _subscriptionHelper.StartUnsubscribe(subscriptionId, _monitoredItemIds[subscriptionSlot], delegate(UnsubscribeResponse response)
             {
-              if (_subscriptionId[subscriptionIter] != null)
+              if (subscriptionId != null)
               {
-                _subscriptionHelper.StartDeleteSubscription(_subscriptionId[subscriptionIter], delegate(DeleteSubscriptionResponse subscriptionResponse)
+                _subscriptionHelper.StartDeleteSubscription(subscriptionId, delegate(DeleteSubscriptionResponse subscriptionResponse)
                 {
                   if (IsExceptionOccured(subscriptionResponse))
                   {
                     HandleException("UnsubscribeDynamic", subscriptionResponse, true);
                   }
-                  _subscriptionId[subscriptionIter] = null;
+                  if (Equals(_subscriptionId[subscriptionSlot], subscriptionId))
+                    _subscriptionId[subscriptionSlot] = null;
                   PendingCallCompleted();
                 });
               }
