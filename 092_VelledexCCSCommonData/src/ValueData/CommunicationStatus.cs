@@ -41,8 +41,8 @@ namespace Velledex.CCS.Common.Data.ValueData
 
         public override int GetHashCode()
             {
-            // A CommandNumber above int.MaxValue makes Convert.ToInt32 throw OverflowException.
-            return Convert.ToInt32(this.CommunicationCode) ^ Convert.ToInt32(this.CommandNumber);
+            // A CommandNumber above int.MaxValue wraps to a negative value here.
+            return Convert.ToInt32(this.CommunicationCode) ^ unchecked((int)this.CommandNumber);
             }
         }
     }
