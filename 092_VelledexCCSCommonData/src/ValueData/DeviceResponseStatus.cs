@@ -32,9 +32,10 @@ namespace Velledex.CCS.Common.Data.ValueData
                 return true;
             }
 
-            // Same code reference (including both null) counts as equal here, before the item ids
-            // are compared.
-            if (ReferenceEquals(CommandResponseCode, object2DeviceResponse.CommandResponseCode))
+            // Same code reference (including both null) counts as equal here when the item ids
+            // also match.
+            if (ReferenceEquals(CommandResponseCode, object2DeviceResponse.CommandResponseCode)
+                && CommandItemId == object2DeviceResponse.CommandItemId)
             {
                 return true;
             }
@@ -57,8 +58,8 @@ namespace Velledex.CCS.Common.Data.ValueData
         {
             if (CommandResponseCode != null)
             {
-                // Convert.ToInt32 throws OverflowException for item ids above int.MaxValue.
-                return CommandResponseCode.GetHashCode() ^ Convert.ToInt32(CommandItemId);
+                // The item id's own hash code covers the whole uint range.
+                return CommandResponseCode.GetHashCode() ^ CommandItemId.GetHashCode();
             }
 
             return 0;
