@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.ValueData;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Common.Status.StatusCodes;
 using Xunit;
@@ -100,6 +101,22 @@ namespace Common.Tests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void ValuesOfParsedOctetsAndResponseStatusesCompareByContent()
+        {
+            var converter = new VariableTypeConverter();
+            var quality = new DataQuality();
+            var octets = new Value(converter.Parse(VariableTypeEnum.Octet, 2, "0xB7A0"), null, quality);
+            var again = new Value(converter.Parse(VariableTypeEnum.Octet, 2, "0xB7A0"), null, quality);
+            Assert.False(octets.Equals(new Value(converter.Parse(VariableTypeEnum.Octet, 2, "0xB7A1"), null, quality)));
+            Assert.True(octets.Equals(again));
+            Assert.Equal(octets.GetHashCode(), again.GetHashCode());
+
+            var code = new CommandResponseCode(16, ResponseCodeType.ModeError, "Access restricted", "");
+            Assert.False(new DeviceResponseStatus(code, 0x2001).Equals(new DeviceResponseStatus(code, 0x2002)));
+            Assert.Equal(new DeviceResponseStatus(code, 0x80002001).GetHashCode(), new DeviceResponseStatus(code, 0x80002001).GetHashCode());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Velledex.CCS.Common.Data.ValueData
 {
@@ -84,9 +85,11 @@ namespace Velledex.CCS.Common.Data.ValueData
                 return false;
             }
 
-            // Data counts as equal when it has the same runtime type and the same ToString text.
-            // Timestamp never takes part in equality.
-            if (this.Data.ToString() != other.Data.ToString())
+            // Data counts as equal when it has the same runtime type and the same ToString text,
+            // or for byte arrays the same contents. Timestamp never takes part in equality.
+            if (this.Data is byte[]
+                ? !((byte[])this.Data).SequenceEqual((byte[])other.Data)
+                : this.Data.ToString() != other.Data.ToString())
             {
                 return false;
             }
@@ -110,7 +113,7 @@ namespace Velledex.CCS.Common.Data.ValueData
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Hashes only Data and Quality, leaving Timestamp out as Equals does.
+            // Hashes only the Data text, since Equals may ignore Quality and always ignores Timestamp.
             if (this.Data == null)
             {
                 if (Quality == null)
@@ -118,15 +121,15 @@ namespace Velledex.CCS.Common.Data.ValueData
                     return 0;
                 }
 
-                return Quality.GetHashCode();
+                return 0;
             }
 
             if (Quality == null)
             {
-                return this.Data.GetHashCode();
+                return this.Data.ToString().GetHashCode();
             }
 
-            return this.Data.GetHashCode() ^ Quality.GetHashCode();
+            return this.Data.ToString().GetHashCode();
         }// eof method
     }//eof class
 }// eof namespace
