@@ -235,9 +235,9 @@ namespace Velledex.Communication.Ff.Implementation
                     ffReadSpecifier.FfCompletionState = HsiRequestCompletion.RequestFailure;
                     var descr = $"FFLib encountered an error. {response.FfLibStatus} : {response.FfLibStatusString} Error type: {response.FfLibStatusType} during read of index {ffReadParamRequest.ObjectIndex}";
                     FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, descr);
-                    // The throw leaves the method before DisconnectCheck runs, so a status of
-                    // DeviceConsideredOffline reaches only this path and never raises
-                    // HostDisconnect from a read.
+                    // DisconnectCheck runs before the throw, so a status of
+                    // DeviceConsideredOffline still raises HostDisconnect from a read.
+                    DisconnectCheck(response, deviceId);
                     throw new StatusException(new Status(0, StatusType.Error), descr);
                 }
                 // This runs after the specifier has been filled, so callers see the result before
@@ -355,8 +355,9 @@ namespace Velledex.Communication.Ff.Implementation
                     ffWriteSpecifier.FfCompletionState = HsiRequestCompletion.RequestFailure;
                     var descr = $"FFLib encountered an error. Code {response.FfLibStatus} : {response.FfLibStatusString} Error type: {response.FfLibStatusType} during write of index {ffWriteParamRequest.ObjectIndex}";
                     FieldDeviceDiagnosticLogging.Log(FieldDeviceDiagnosticLogging.LoggingProtocol.Fieldbus, descr);
-                    // The throw skips DisconnectCheck, so an offline status on a write raises no
-                    // HostDisconnect from here.
+                    // DisconnectCheck runs before the throw, so an offline status on a write
+                    // still raises HostDisconnect.
+                    DisconnectCheck(response, deviceId);
                     throw new StatusException(new Status(0, StatusType.Error), descr);
                 }
                 // Check for disconnect
@@ -739,13 +740,24 @@ namespace Velledex.Communication.Ff.Implementation
                     InitializeSpecifier initSpecifier = new InitializeSpecifier(_trexNodeAddress, _trexHostTag,
                         _trexDeviceId);
                     // Initialized becomes true only after Initialize returns. If anything above
-                    // throws, it stays false, but handlers already attached remain attached.
+                    // throws, it stays false, and the handlers are detached again below.
                     _ffLib.Initialize(initSpecifier);
                     Initialized = true;
                 }
             }
             catch (Exception ex)
             {
+                _ffLib.EhHostUploadComplete -= OnHostUploadComplete;
+                _ffLib.EhHostUploadAborted -= OnHostUploadAborted;
+                _ffLib.EhNewLasEvent -= OnNewLasEvent;
+                _ffLib.EhNewLiveList -= OnNewLiveList;
+                _ffLib.EhNewNodeEvent -= OnNewNodeEvent;
+                _ffLib.EhDeviceUploadComplete -= OnDeviceUploadComplete;
+                _ffLib.EhDeviceUploadAborted -= OnDeviceUploadAborted;
+                _ffLib.EhSystemManagementError -= OnSystemManagementError;
+                _ffLib.EBlockStaticDataChanged -= OnBlockStaticDataChanged;
+                _ffLib.EBlockStaticDataChangedAndReread -= OnBlockStaticDataChangedAndReread;
+                _ffLib.EhNewUploadState -= OnNewUploadState;
                 throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.FFHSIIntializationFFStackFailure, StatusType.Error), "Exception while initializing Trex FF Comm.", ex);
             }
         }
