@@ -163,6 +163,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                     Logger.Log(new LogEntry(
                         string.Format("[{0}] InvokeAction failed because of null UidAction.",
                             GetType().Name), TraceEventType.Error));
+                    ActionsToInvoke.Remove(currentAction);
                     InvokeAction();
                 }
             }
@@ -345,9 +346,9 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                             // On the last action, the window is closed and the closing callback
                             // fires once. Clearing ActionClosingNotificationInfo keeps
                             // FinishAction and later updates from firing it again.
-                            _hostActionUiRequestHandler.CloseWindow(ActionClosingNotificationInfo.State);
                             if (ActionClosingNotificationInfo != null)
                             {
+                                _hostActionUiRequestHandler.CloseWindow(ActionClosingNotificationInfo.State);
                                 ((Action<ActionStateEnum, object>)ActionClosingNotificationInfo.OnClosingCallback).Invoke(State,
                                     ActionClosingNotificationInfo.State);
                                 ActionClosingNotificationInfo = null;
