@@ -159,10 +159,8 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                         }
                         else
                         {
-                            // This hide uses the closing notification's State, not the update's
-                            // ActionId, and it reads ActionClosingNotificationInfo without a null
-                            // check, while FinishAction clears that field.
-                            _actionUiRequestHandler.HideWindow(ActionClosingNotificationInfo.State);
+                            // This hide targets the window for the update's ActionId.
+                            _actionUiRequestHandler.HideWindow(updateStateSpecifier.ActionId);
                         }
                         break;
                     case ActionStateEnum.Paused:
