@@ -93,14 +93,14 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
                     updateStateSpecifier.ActionState == ActionStateEnum.PendingComplete)
                 {
                     // A server-reported abort the user did not request is shown as an error; a
-                    // user abort or a pending completion is shown as aborted.
+                    // user abort or a pending completion keeps the state the server reported.
                     if (updateStateSpecifier.ActionState == ActionStateEnum.Aborted && this.IsActionUserAborted == false)
                     {
                         this.State = ActionStateEnum.Error;
                     }
                     else
                     {
-                        this.State = ActionStateEnum.Aborted;
+                        this.State = updateStateSpecifier.ActionState;
                     }
 
                     this.ProcessState = ActionProcessStateEnum.WaitingForResponse;
