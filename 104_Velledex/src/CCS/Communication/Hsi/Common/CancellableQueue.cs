@@ -122,9 +122,12 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             get
             {
-                // Reads without taking the lock. Indexes follow priority order, not insertion
+                // Reads under the lock. Indexes follow priority order, not insertion
                 // order.
-                return privateQueue[privateQueue.Keys[index]];
+                lock (lockObject)
+                {
+                    return privateQueue[privateQueue.Keys[index]];
+                }
             }
         }
 
