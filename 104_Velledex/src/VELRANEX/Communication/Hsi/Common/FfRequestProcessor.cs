@@ -157,7 +157,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
                             case HsiRequestCompletion.InternalError:
                                 {
                                     multiResults.Add(null);
-                                    statusList.Add(new Status(StatusCodes.CommonStatus.Success, StatusType.Error));
+                                    statusList.Add(new Status(StatusCodes.CommunicationManagerStatus.InternalError, StatusType.Error));
 
                                     break;
                                 }
@@ -283,7 +283,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
                     case HsiRequestCompletion.InternalError:
                         {
-                            identifyRequest.SetAsCompleted(new Status(StatusCodes.CommonStatus.Success, StatusType.Error), null);
+                            identifyRequest.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.InternalError, StatusType.Error), null);
 
                             break;
                         }
@@ -359,7 +359,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
                 case HsiRequestCompletion.InternalError:
                     {
-                        request.SetAsCompleted(new Status(StatusCodes.CommonStatus.Success, StatusType.Error), null);
+                        request.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.InternalError, StatusType.Error), null);
 
                         break;
                     }
