@@ -202,9 +202,8 @@ namespace Velledex.CCS.Communication.Hsi.Common
         /// </summary>
         public void Shutdown()
         {
-            // The Join runs while holding m_addRequestLock, so the processing thread must not need
-            // this lock to exit; if it is inside RemoveRequest at that moment, shutdown waits on
-            // it.
+            // The Join runs after m_addRequestLock is released, so the processing thread can finish
+            // any step that needs this lock before it exits.
             lock (m_addRequestLock)
             { 
                 // Reset before draining so the processing thread does not pick up requests while
@@ -222,14 +221,15 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
                 // Signal the processing thread(s) that we're shutting down
                 m_mreShutdownProcessingThread.Set();
-
-                // Shutdown called from the processing thread itself would deadlock on Join.
-                if (Thread.CurrentThread != m_hsiRequestProcessingThread) // Ensure we don't wait for ourself
-                    // Wait for the processing thread(s) to fully stop before continuing on
-                    m_hsiRequestProcessingThread.Join();
-
-                Initialized = false;
             }
+
+            // Shutdown called from the processing thread itself would deadlock on Join.
+            if (Thread.CurrentThread != m_hsiRequestProcessingThread // Ensure we don't wait for ourself
+                && (m_hsiRequestProcessingThread.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
+                // Wait for the processing thread(s) to fully stop before continuing on
+                m_hsiRequestProcessingThread.Join();
+
+            Initialized = false;
         }
         #endregion
         #region Request processing
@@ -243,20 +243,31 @@ namespace Velledex.CCS.Communication.Hsi.Common
             // Wait for either the start or shutdown signals before continuing on...
             while ((WaitResult)WaitHandle.WaitAny(waitHandles, Timeout.Infinite, false) == WaitResult.RequestsAvailable)
             {
-                if (m_newRequests.Count() > 0)
+                bool queued = true;
+                lock (m_addRequestLock)
                 {
-                    // The request is only peeked, not dequeued, so that if the pool rejects it the
-                    // same request is retried after the sleep instead of being lost.
-                    hsiRequest = m_newRequests.Peek();
-
-                    // Returning to the wait leaves the event set, so a null head makes the loop
-                    // retry immediately.
-                    if (hsiRequest == null)
-                        continue;
-
-                    // asynchronously send the command
-                    if (!m_workerThreadPool.QueueUserWorkItem(ProcessSend, hsiRequest))
+                    if (m_newRequests.Count() > 0)
                     {
+                        // The request is only peeked, not dequeued, so that if the pool rejects it the
+                        // same request is retried after the sleep instead of being lost.
+                        hsiRequest = m_newRequests.Peek();
+
+                        // Returning to the wait leaves the event set, so a null head makes the loop
+                        // retry immediately.
+                        if (hsiRequest == null)
+                            continue;
+
+                        // asynchronously send the command...
+                        queued = m_workerThreadPool.QueueUserWorkItem(ProcessSend, hsiRequest);
+
+                        // ...and remove it from the queue
+                        if (queued)
+                            RemoveRequest();
+                    }
+                }
+
+                if (!queued)
+                {
                         // SARS-333. handle the scenario where threadpool request was rejected
                         // because the threadpool is in the process of shutting down. Unlike
                         // identify above, we don't know the  type of message we are getting
@@ -266,10 +277,6 @@ namespace Velledex.CCS.Communication.Hsi.Common
                         // message if the communication path has gone down.
                         Thread.Sleep(100);
                         continue;
-                    }
-
-                    // ...and remove it from the queue
-                    RemoveRequest();
                 }
             }
         }
