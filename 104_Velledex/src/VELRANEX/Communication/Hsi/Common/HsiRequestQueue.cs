@@ -122,10 +122,12 @@ namespace Velledex.CCS.Communication.Hsi.Common
                         _logger.Log(new LogEntry(string.Format("Queue Request[{1}] [{0}] - ProcessStarted - could not queue",
                             request.Specifier.Device, _queueInstanceId), new List<string> { "Communication" }, TraceEventType.Information));
                     }
-
-                    // The flag is set while _syncRoot is still held, so a concurrent caller cannot
-                    // queue a second worker between the check and this assignment.
-                    IsProcessStarted = true;
+                    else
+                    {
+                        // The flag is set while _syncRoot is still held, so a concurrent caller cannot
+                        // queue a second worker between the check and this assignment.
+                        IsProcessStarted = true;
+                    }
                 }
             }
         }
@@ -206,9 +208,19 @@ namespace Velledex.CCS.Communication.Hsi.Common
                         new List<string> { "Communication" }, TraceEventType.Information));
                     // Send runs outside both locks, so QueueRequest, CancelRequest and Shutdown
                     // are not blocked while a request is being sent.
-                    _requestProcessor.Send(request);
-                    _logger.Log(new LogEntry(string.Format("ProcessQueue[{1}] sent [{0}]", request.Specifier.Device, _queueInstanceId),
-                        new List<string> { "Communication" }, TraceEventType.Information));
+                    try
+                    {
+                        _requestProcessor.Send(request);
+                        _logger.Log(new LogEntry(string.Format("ProcessQueue[{1}] sent [{0}]", request.Specifier.Device, _queueInstanceId),
+                            new List<string> { "Communication" }, TraceEventType.Information));
+                    }
+                    catch (Exception ex)
+                    {
+                        _logger.Log(new LogEntry(string.Format("ProcessQueue[{1}] send failed [{0}] {2}", request.Specifier.Device, _queueInstanceId, ex),
+                            new List<string> { "Communication" }, TraceEventType.Error));
+                        // The failed request is completed too, so its caller does not wait for it forever.
+                        request.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.InternalError, StatusType.Error), ex);
+                    }
                 }
 
                 lock (_queueRoot)
