@@ -59,7 +59,7 @@ public class DefaultHandlingResolver : HandlingResolver
         resultOfHandling = GetHandling(attributesSpecifier);
         // A default applies when the lookup succeeded without a value, or when the value itself is
         // the Unknown status code.
-        if ((resultOfHandling.Status.IsSuccessful && resultOfHandling.Value == null) || (CommonStatusCodes)resultOfHandling.Value == CommonStatusCodes.Unknown)
+        if ((resultOfHandling.Status.IsSuccessful && resultOfHandling.Value == null) || (resultOfHandling.Value != null && (CommonStatusCodes)resultOfHandling.Value == CommonStatusCodes.Unknown))
         {
             // The default result carries a new configuration status even if the original lookup
             // reported something else.
