@@ -780,8 +780,13 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
             }
 
             // The sequence and kind come from the view cache filled by ResolveWholeParameter. If
-            // the list is not cached, itemReference is null.
+            // the list is not cached yet, the block's cache is filled first.
             ItemReference itemReference = GetCachedItemReference(itemId);
+            if (itemReference == null)
+            {
+                ResolveWholeParameter(callHandleContext, itemId);
+                itemReference = GetCachedItemReference(itemId);
+            }
             paramInfo = new CollectionItem(itemId, itemReference.Sequence, itemReference.Kind, members);
         }
 
