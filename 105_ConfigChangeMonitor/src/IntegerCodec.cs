@@ -20,7 +20,7 @@ public class IntegerCodec : BaseCodec, IIntegerCodec, IIndexedValueAccessor
         uint number = Convert.ToUInt32(value);
         for(int byteIndex = 0; byteIndex < byteCount; byteIndex++)
         {
-            byte source = (byte)(number >> byteIndex * BitsPerByte);
+            byte source = byteIndex < sizeof(uint) ? (byte)(number >> byteIndex * BitsPerByte) : (byte)0;
             byte reversed = 0;
             for(int bit = 0; bit < BitsPerByte; bit++)
             {
