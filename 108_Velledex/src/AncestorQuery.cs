@@ -36,9 +36,9 @@ public class AncestorQuery
 
     public IAsyncResult BeginGetAncestors(AsyncCallback callback, object state)
     {
-        // Clearing here lets the same instance run again, but resultsArrived is not reset, so a
-        // second run counts on from the first.
+        // Clearing here and resetting the count lets the same instance run again.
         ancestorResults.Clear();
+        resultsArrived = 0;
         result = new AsyncResult<List<GetParameterAncestorResult>>(callback, state);
         // With no edit paths the result completes synchronously with an empty list and no
         // configuration call is made.
