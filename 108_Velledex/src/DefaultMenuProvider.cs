@@ -292,9 +292,8 @@ public class DefaultMenuProvider : IDefaultMenuSupport {
                     classEnum = (ClassEnum)attributeResult.Value;
                 }
 
-                // The action's DD item must be a DDItem.Action; the same cast is used in the log
-                // message of the catch block, so a different item type throws again from inside
-                // the handler and escapes the method.
+                // The action's DD item must be a DDItem.Action; a different item type throws here,
+                // and the catch block logs it and skips the action.
                 Action action = new Action {
                         Class = classEnum,
                         Name = ((DDItem.Action)actionReference.DdItem).Name,
@@ -320,7 +319,9 @@ public class DefaultMenuProvider : IDefaultMenuSupport {
                         new LogEntry(
                                 string.Format(
                                         "Unhandled exception fetching action class for action {0}.",
-                                        ((DDItem.Action)actionReference.DdItem).Name),
+                                        actionReference.DdItem is DDItem.Action
+                                                ? (object)((DDItem.Action)actionReference.DdItem).Name
+                                                : actionReference.DdItem),
                                 new List<String>() {
                                     "General",
                                     "Information Model",
