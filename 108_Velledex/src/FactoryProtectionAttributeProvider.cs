@@ -379,13 +379,13 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, ISubscript
         switch (status.StatusData)
         {
             // A missing protection array is not an error on read: the variable is then reported as
-            // factory protected (true) with a good status. Any other failure status is rethrown
+            // not factory protected (false) with a good status. Any other failure status is rethrown
             // and reaches the read callback's handler, which reports false.
             case CommonStatus.ConfigurationReferenceArrayNotFound:
                 var result = new AttributeReadResult();
                 result.Status = new Status(null, default(StatusType), true);
                 result.AttributeName = "IsFactoryProtectedVariable";
-                result.AttributeValue = true;
+                result.AttributeValue = false;
                 return result;
             default:
                 throw new StatusException(status, String.Format("Fail to read value of Attribute {0} from configuration manager for node {1}, having browse path{2}", "IsFactoryProtectedVariable", referenceNode.BrowseName, referenceNode.BrowsePath));
