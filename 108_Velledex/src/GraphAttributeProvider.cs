@@ -441,7 +441,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             case true:
                 // A successful status whose value is not a T is turned into a CheckLogs failure,
                 // so callers see a failed attribute rather than an invalid cast. A null value also
-                // fails the type pattern, and the log line then calls GetType on null.
+                // fails the type pattern and is reported the same way.
                 switch (attributeResponse.Value)
                 {
                     case T value:
@@ -449,7 +449,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
                         break;
                     default:
                         attributeResult.Status = new Status(InformationModelStatus.CheckLogs, StatusType.Success, false);
-                        var logEntry = new LogEntry($"Type not supported for Graph Attribute {attribute} : Type {attributeResponse.Value.GetType()}",
+                        var logEntry = new LogEntry($"Type not supported for Graph Attribute {attribute} : Type {attributeResponse.Value?.GetType()}",
                             new List<string> {"General", "Information Model"}, null,
                             TraceEventType.Warning);
                         logger.Log(logEntry);
