@@ -131,8 +131,8 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
             if (!refArrayResult.Status.IsSuccessful)
             {
-                // A failed lookup whose status data is CommonStatus.Good still reports true with a
-                // good status. Any other failure makes CreateAttributeReadResult throw a
+                // A failed lookup whose status data is CommonStatus.Good means the array is absent
+                // and reports false with a good status. Any other failure makes CreateAttributeReadResult throw a
                 // StatusException, which the catch below turns into false with that status.
                 retVal = this.CreateAttributeReadResult(configurationReferenceNode, refArrayResult.Status);
             }
@@ -226,7 +226,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
     }
 
     /// <summary>
-    /// This helper returns true only when the failed status carries CommonStatus.Good. Any other
+    /// This helper returns false with a good status only when the failed status carries CommonStatus.Good. Any other
     /// status data, including a non-CommonStatus type, throws a StatusException for the caller's
     /// catch block to convert.
     /// </summary>
@@ -250,7 +250,7 @@ public class LoopWarningAttributeProvider : IAttributeProvider, ISubscriptionPro
 
         retVal.Status = status;
         retVal.AttributeName = IsLoopWarningVariableAttributeName;
-        retVal.AttributeValue = true;
+        retVal.AttributeValue = false;
 
         return retVal;
     }
