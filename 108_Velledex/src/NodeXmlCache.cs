@@ -66,9 +66,9 @@ public class NodeXmlCache : IUiElementBuilder
          else
          {
             // If we already have this node as a child, that entry is its parent.
-            KeyValuePair<NodeId, NodeIdentity> tempParent = cache.SingleOrDefault(x => x.Value.GetChildIds().Contains(nodeId));
+            KeyValuePair<NodeId, NodeIdentity> tempParent = cache.FirstOrDefault(x => x.Value.GetChildIds().Contains(nodeId));
             // When no cached entry lists this node as a child, Value is null and the node starts
-            // without a parent. SingleOrDefault throws if two entries both list it.
+            // without a parent. The first entry listing it is taken when several do.
             NodeIdentity tempinfo = tempParent.Value;
 
             // Add a new entry and connect to already retrieved parent if there is one.
@@ -82,6 +82,15 @@ public class NodeXmlCache : IUiElementBuilder
             newInfo.SetName(nodeObjectElement.ToString());
 
             cache.Add(nodeId, newInfo);
+
+            // Entries already cached as children of this node are connected to it now.
+            foreach (NodeId childId in children)
+            {
+               if (cache.ContainsKey(childId) && cache[childId].GetParentId() == null)
+               {
+                  cache[childId].SetParentId(nodeId);
+               }
+            }
          }
 
          // Subscribe to "deleted" events on this node, so we can remove it from the cache if/when it is
