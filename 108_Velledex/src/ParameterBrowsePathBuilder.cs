@@ -64,6 +64,8 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
 
             // One failed ancestor lookup discards every path already built, so the caller gets
             // either all paths or an exception.
+            try
+            {
             foreach (var parameterAncestorResult in context.Item1.EndGetAncestors(ar))
                 if (parameterAncestorResult.Status.IsSuccessful)
                 {
@@ -79,6 +81,12 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
                     paths.Clear();
                     break;
                 }
+            }
+            catch (Exception e)
+            {
+                exception = e;
+                paths.Clear();
+            }
 
             context.Item2.SetAsCompleted(paths, exception, false);
         }, new Tuple<AncestorQuery, AsyncResult<List<string>>>(query, result));
