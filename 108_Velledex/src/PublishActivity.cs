@@ -107,7 +107,18 @@ public class PublishActivity : IPublishHandler
         ReadSpecifier readSpecifier = new ReadSpecifier(dataItem.Node.NodeId, "/", new string[] { dataItem.AttributeName }, this.context, dataItem.Options);
         ReadContext readContext = new ReadContext(dataItem, language);
         ((IConfigurationReferenceOperations)dataItem.Node).ReadInfoChanged += this.OnReadInfoChanged;
-        this.fdiAccessService.BeginRead<ReadSpecifier, ReadOptions, ReadResult>(readSpecifier.Id, readSpecifier.CallContext, readSpecifier, this.ReadCallback, readContext);
+        try
+        {
+            this.fdiAccessService.BeginRead<ReadSpecifier, ReadOptions, ReadResult>(readSpecifier.Id, readSpecifier.CallContext, readSpecifier, this.ReadCallback, readContext);
+        }
+        catch
+        {
+            lock (this.locker)
+            {
+                this.requestedLanguages[language].InProgress = false;
+            }
+            throw;
+        }
     }
 
     /// <summary>
