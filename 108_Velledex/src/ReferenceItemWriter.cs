@@ -58,9 +58,14 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
             shouldAdd = true;
             xAction = new XElement("Action");
 
-            // Runs before the validity read so a hidden item in a Menu or Table is handled first,
-            // and only then is the Action filled in.
+            // Runs before the validity read so a hidden item in a Menu or Table is handled first:
+            // it counts as invalid, and its temporary Validity child is removed again.
             ApplyVisibilityToValidity(parentItem, reference, nodeContext, attributeReadInfo, xAction);
+            if (xAction.Element("Validity") != null)
+            {
+                shouldAdd = _validityRule.ShouldAddInvalidItems(reference.DdItem);
+                xAction.Element("Validity").Remove();
+            }
 
             // Validity is read only when the rule does not want invalid items kept. Otherwise the
             // item is always added.
@@ -148,10 +153,13 @@ public class ReferenceItemWriter : IElementWriter, IElementRefUpdater
                 {
                     validityElement = xAction.Element("Validity");
 
-                    if (validityElement != null)
+                    if (validityElement == null)
                     {
-                        validityElement.Value = "false";
+                        validityElement = new XElement("Validity");
+                        xAction.Add(validityElement);
                     }
+
+                    validityElement.Value = "false";
 
                     LogEntry logEntry = new LogEntry("Resetting Validity to false due to Visibility being false within a Menu or Table.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Information);
                     _logger.Log(logEntry);

@@ -43,13 +43,17 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
     {
         try
         {
-            // Stays true unless the Validity attribute is read successfully and is false; a failed
-            // read still lets the image through.
+            // Stays true unless the image is hidden or its Validity attribute is read successfully
+            // and is false; a failed read still lets the image through.
             var isValid = true;
             var xElement = new XElement("Image");
-            // Runs before anything is added, so the Validity child it looks for is not yet on the
-            // new element and only the log entry takes effect.
+            // A hidden image counts as invalid; its temporary Validity child is removed again.
             ProcessVisibility(element, item, context, readInfo, xElement);
+            if (xElement.Element("Validity") != null)
+            {
+                isValid = m_ValidityRule.ShouldAddInvalidItems(item.DdItem);
+                xElement.Element("Validity").Remove();
+            }
             // The Validity attribute is read only when the rule drops invalid items; otherwise the
             // image is written without checking validity.
             if (!m_ValidityRule.ShouldAddInvalidItems(item.DdItem))
@@ -117,8 +121,8 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
     }
 
     /// <summary>
-    /// Only Menu and Table elements are checked; a false Visibility is logged and forces any
-    /// existing Validity child to "false".
+    /// Only Menu and Table elements are checked; a false Visibility is logged and sets a
+    /// Validity child to "false".
     /// </summary>
     private void ProcessVisibility(XElement element, Reference item, NodeContext context, AttributeReadInfo readInfo, XElement xElement)
     {
@@ -132,10 +136,12 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
                 if (attributeResult.Status.IsSuccessful && !(bool)attributeResult.Value)
                 {
                     var validityElement = xElement.Element("Validity");
-                    if (validityElement != null)
+                    if (validityElement == null)
                     {
-                        validityElement.Value = "false";
+                        validityElement = new XElement("Validity");
+                        xElement.Add(validityElement);
                     }
+                    validityElement.Value = "false";
                     var logEntry = new LogEntry("Resetting Validity to false due to Visibility being false within a Menu or Table.", new List<string> { "General", "Information Model" }, null, TraceEventType.Information);
                     m_logger.Log(logEntry);
                 }
