@@ -203,7 +203,13 @@ public class ReferenceProvider : IReferenceProvider
 
                 // Children whose item has no name are skipped. If several children share the name,
                 // the first one in enumeration order is returned.
-                if (idedItem == null || browseName != idedItem.Name) continue;
+                if (idedItem == null) continue;
+
+                // Elements are matched by the same indexed name that BuildReferenceInfo gives them.
+                var itemBrowseName = current is ElementReference
+                    ? idedItem.Name + "_" + ((ElementReference) current).Index
+                    : idedItem.Name;
+                if (browseName != itemBrowseName) continue;
 
                 reference = current;
                 break;
