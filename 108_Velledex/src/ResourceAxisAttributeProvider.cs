@@ -218,8 +218,24 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
         }
         catch (Exception exception)
         {
-            // Exceptions in the callback are only logged so they do not escape onto the device
-            // access thread.
+            // Exceptions in the callback are logged and do not escape onto the device access
+            // thread; the pending read is completed with InternalError so the caller is released.
+            var pending = asyncResult.AsyncState as Tuple<ResourceAxisNode, AsyncResult<IEnumerable<AttributeReadResult>>, AttributeReadInfo>;
+            if (pending != null && !pending.Item2.IsCompleted)
+            {
+                pending.Item2.SetAsCompleted(
+                    new List<AttributeReadResult>
+                    {
+                        new AttributeReadResult
+                        {
+                            AttributeName = this.attributes.First(),
+                            Status = new Status(StatusCodes.InformationModelStatus.InternalError, StatusType.None, false)
+                        }
+                    },
+                    null,
+                    false);
+            }
+
             var logEntry = new LogEntry(
                 "Unhandled exception in ReadCallback for Resource Axis AttributeProvider",
                 AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
