@@ -173,6 +173,12 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
                                         AttributeProviderHandler.ReadPath, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add(exceptionPropertyName, exception);
             _logger.Log(logEntry);
+
+            var pending = asyncResult.AsyncState as Tuple<ResourceAxisNode, AsyncResult<IEnumerable<AttributeReadResult>>, AttributeReadInfo>;
+            if (pending != null && !pending.Item2.IsCompleted)
+            {
+                pending.Item2.SetAsCompleted(null, exception, false);
+            }
         }
     }
 
