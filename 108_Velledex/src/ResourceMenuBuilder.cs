@@ -280,13 +280,13 @@ public class ResourceMenuBuilder : ValueResolver
     private static PageTuple<uint, uint, XElement> ParseUid(XElement display)
     {
         var id = display.Element("ID").Value;
-        // Given the layout "<name>_<uid><page>", the last character is the single-digit page
-        // number and the digits between the last underscore and it are the uid. For
-        // "DEV_CONFIG_31" that gives page 1 and uid 3. A non-digit in either part makes uint.Parse
+        // Given the layout "<name>_<page><uid>", the first character after the last underscore is
+        // the single-digit page number and the digits after it are the uid. For
+        // "DEV_CONFIG_13" that gives page 1 and uid 3. A non-digit in either part makes uint.Parse
         // throw, and GetResourceMenu turns that into a ResourceFileGenerationFailed status.
         var start = id.LastIndexOf("_", StringComparison.Ordinal) + 1;
-        var pageNumber = uint.Parse(id.Last().ToString());
-        var uid = uint.Parse(id.Substring(start, id.Length - 1 - start));
+        var pageNumber = uint.Parse(id[start].ToString());
+        var uid = uint.Parse(id.Substring(start + 1));
 
         return new PageTuple<uint, uint, XElement>(pageNumber, uid, display);
     }
