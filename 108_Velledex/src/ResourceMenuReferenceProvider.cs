@@ -233,14 +233,14 @@ public class ResourceMenuReferenceProvider : IReferenceProvider
                     {
                         // The diagnostics and alert references share the browse name
                         // "ResourceDiagnosticsMenu" and differ only in ResourceMenuType. When both
-                        // categories exist, both can be returned.
+                        // categories exist, only the diagnostics reference is returned.
                         ReferenceInfo diagnosticsRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.Status);
                         if (filter.Validate(diagnosticsRef))
                         {
                             referenceInfos.Add(diagnosticsRef);
                         }
                     }
-                    if (AlertExist)
+                    if (AlertExist && !StatusExist)
                     {
                         ReferenceInfo alertRef = RequestReferencesForMenu(deviceNode, "ResourceDiagnosticsMenu", ResourceMenuType.PlantWebDiagnostics);
                         if (filter.Validate(alertRef))
