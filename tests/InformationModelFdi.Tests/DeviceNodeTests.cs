@@ -68,6 +68,19 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void BreakLock_ByAnotherUser_EndsTheOwnersEditModeAndReleasesTheLock()
+        {
+            var device = NewDevice();
+            var owner = As("operator");
+            End((cb, s) => device.BeginLock(owner, cb, s), device.EndLock);
+            End((cb, s) => device.BeginEnterEditMode(owner, cb, s), device.EndEnterEditMode);
+
+            Assert.True(End((cb, s) => device.BeginBreakLock(As("maintenance"), cb, s), device.EndBreakLock).IsSuccessful);
+            Assert.Equal(EditModeState.None, device.GetEditMode());
+            Assert.False(device.GetLockStatus().IsLocked);
+        }
+
+        [Fact]
         public void DirectAccess_IsEnteredAndLeftByTheLockOwner_AndHoldsTheLock()
         {
             var device = NewDevice();

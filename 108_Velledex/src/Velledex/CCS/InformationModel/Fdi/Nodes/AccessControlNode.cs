@@ -109,7 +109,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             {
                 if(m_editModeState == FdiEditModeState.Editing)
                 {
-                    BeginAbortEditMode(callContext, OnAbortEditModeCompleted, null);
+                    BeginAbortEditMode(callContext, ar =>
+                    {
+                        OnAbortEditModeCompleted(ar);
+                        BeginUnlock(callContext, OnUnlockCompleted, null);
+                    }, null);
                 }
 
                 base.Unlock(callContext);
@@ -135,10 +139,23 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             FdiEditModeState currentEditModeState;
             LockStatus lockStatus;
+            LockStatus originalLockStatus = null;
             lock(m_lock)
             {
                 lockStatus = m_lockStatus;
                 currentEditModeState = m_editModeState;
+                // Any user may break the lock, so it is taken over before the owner-only abort
+                // and unlock run.
+                if(m_lockStatus.IsLocked &&
+                   (m_editModeState == FdiEditModeState.None || m_editModeState == FdiEditModeState.Editing))
+                {
+                    originalLockStatus = new LockStatus
+                    {
+                        IsLocked = true,
+                        UserContext = m_lockStatus.UserContext
+                    };
+                    m_lockStatus.UserContext = callContext.UserContext;
+                }
             }
 
             if(!lockStatus.IsLocked)
@@ -203,6 +220,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                     else
                     {
                         breakLockEvent = new BreakLockEvent(SystemId, callContext);
+                    }
+                }
+            }
+
+            // On failure the lock goes back to its previous owner.
+            if(!status.IsSuccessful && originalLockStatus != null)
+            {
+                lock(m_lock)
+                {
+                    if(m_lockStatus.IsLocked)
+                    {
+                        m_lockStatus.UserContext = originalLockStatus.UserContext;
                     }
                 }
             }
