@@ -75,9 +75,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 var parameterElement = new XElement("Parameter");
 
                 // Visibility is applied before anything else is added to the new parameter
-                // element. At this point the element has no Validity child, so only the logging
-                // and the read record take effect.
+                // element. A temporary Validity child carries the result and is removed again.
+                parameterElement.Add(new XElement("Validity", true));
                 ApplyVisibility(parentElement, drUidReference, nodeContext, attributeReadInfo, parameterElement);
+                var visibilityValidityElement = parameterElement.Element("Validity");
+                isValidParameter = visibilityValidityElement.Value != "false" || m_validityRule.ShouldAddInvalidItems(drUidReference.DdItem);
+                visibilityValidityElement.Remove();
 
                 // Validity is only read when invalid items are to be left out, and never for
                 // members of a Grid's Vectors. Skipping the read keeps the parameter valid, so in
