@@ -262,8 +262,8 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
 
             try
             {
-                // The node must be a configuration reference node; any other node throws and is
-                // only logged.
+                // The node must be a configuration reference node; any other node throws, is
+                // logged and fails the subscription.
                 IConfigurationReferenceNode configurationNode = (IConfigurationReferenceNode)node;
                 this.ValidateAttributeName(subscribeRequest.GetNodeAttribute(), node);
                 var subscriptionId = new SubscriptionId(subscribeRequest.GetSystemId());
@@ -318,12 +318,20 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                     outBoundSubscription.SetState(null);
                 }
 
-                // Completion is only reached on the success path; the catch below logs the
-                // exception without completing the result.
+                // On the success path the result is completed here; the catch below completes it
+                // with a failed status.
                 returnValue.SetAsCompleted(outBoundSubscription, null, true);
             }
             catch (Exception exception)
             {
+                if (!returnValue.IsCompleted)
+                {
+                    StatusEntry failedSubscription = new StatusEntry();
+                    failedSubscription.SetStatus(new Status(StatusCodes.InformationModelStatus.InformationModelGeneric));
+                    failedSubscription.SetState(null);
+                    returnValue.SetAsCompleted(failedSubscription, null, true);
+                }
+
                 LogEntry logEntry = new LogEntry("Exception subscribing to IsMarkedForBulkTransfer Attribute.", new List<string>() { "General", "Information Model", "BulkEdit" }, null, TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", exception);
                 this.Logger.Log(logEntry);
@@ -384,8 +392,8 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // reports RequestFailed, and removal from neither reports SubscriptionNotFound.
                 if (isSubscribed && isRemoved)
                 {
-                    // Every local holder is dropped here, not only the one matching the id.
-                    this.outboundSubscriptions.Clear();
+                    // Only the local holder matching the id is dropped here.
+                    this.outboundSubscriptions.RemoveAll(s => s.Payload.SubscriptionId == subscriptionIds.First());
                     returnResult.SetStatus(new Status(null, default(StatusType), true));
                 }
                 else if (isRemoved)
