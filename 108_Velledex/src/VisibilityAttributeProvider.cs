@@ -101,10 +101,11 @@ public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 
 	private void SubscribeValidityCallback(IAsyncResult asyncResult)
 	{
+		AsyncResult<StatusEntry> result = null;
 		try
 		{
 			var subscribeState = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeAttributeSpecifier>)asyncResult.AsyncState;
-			var result = subscribeState.Item1;
+			result = subscribeState.Item1;
 
 			SubscribeResult subscribeResult = subscribeState.Item2.ConfigurationManager.EndSubscribeAttribute(asyncResult);
 
@@ -141,6 +142,11 @@ public class VisibilityAttributeProvider : ConfigurationAttributeProvider
 				AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
 			logEntry.ExtendedProperties.Add("Exception", exception);
 			_logger.Log(logEntry);
+
+			if ((result != null) && !result.IsCompleted)
+			{
+				result.SetAsCompleted(null, exception, false);
+			}
 		}
 	}
 }
