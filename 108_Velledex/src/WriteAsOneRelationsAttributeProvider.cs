@@ -53,7 +53,7 @@ public class WriteAsOneRelationsAttributeProvider : IAttributeProvider
 		{
 			try
 			{
-				children = _writeAsOneRelationsAttributeHandler.GetWriteRelations(referenceNode, _callContext, result.WriteAsOnes);
+				children = _writeAsOneRelationsAttributeHandler.GetWriteRelations(referenceNode, internalReadSpecifier.CallContext, result.WriteAsOnes);
 			}
 			catch (StatusException statusException)
 			{
