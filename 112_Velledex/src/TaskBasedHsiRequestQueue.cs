@@ -54,7 +54,17 @@ internal class TaskBasedHsiRequestQueue : ITaskBasedHsiRequestQueue
             _logger.Log(new QueueLogEntry(GetName(), $"ProcessQueue[{_identifier}] sending [{current.Item.Request.Specifier.Device}]", TraceEventType.Information));
 
             // Awaiting the send keeps requests strictly one at a time, in queue order.
-            await _processor.SendAsync(current.Item.Request);
+            try
+            {
+                await _processor.SendAsync(current.Item.Request);
+            }
+            catch (Exception ex)
+            {
+                _logger.Log(new QueueLogEntry(GetName(), $"ProcessQueue[{_identifier}] send failed [{current.Item.Request.Specifier.Device}]: {ex}", TraceEventType.Error));
+                // The failed request is completed too, so its caller does not wait for it forever.
+                current.Item.Request.SetAsCompleted(new Status(StatusCodes.CommunicationManagerStatus.SendMessageFailedAtComms, StatusType.Error, false), null);
+                continue;
+            }
 
             current.MarkAsProcessed();
 

@@ -70,5 +70,28 @@ namespace Communication.Tests
             Assert.True(await dispatcher.ShutdownAsync());
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public async Task ASendThatThrows_EndsThatRequestAndTheDevicesNextRequestIsStillSent()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "Communication.Tests-" + Guid.NewGuid().ToString("N"));
+            var hostComm = new TestHostComm();
+            var dispatcher = TaskBasedTestHsiProvider.CreateDispatcher("TB-2", hostComm, DeviceStack.CreateLogger(folder));
+            await dispatcher.InitializeAsync(new HsiConfigurationImpl(new HsiInstanceSpecifier(typeof(TaskBasedTestHsiProvider), new HsiSid("TB-2")), new HsiConfigurationData()));
+            hostComm.FailOnce("A");
+            var pending = new[] { new AsyncResult<SendRequestResult>(null, null), new AsyncResult<SendRequestResult>(null, null) };
+            for (byte i = 0; i < 2; i++)
+            {
+                var spec = new SendRequestSpecifier(new SystemId("A"), CommunicationJobTests.Request((byte)(i + 1)), TestStack.Context("operator"));
+                Assert.True(await dispatcher.AddRequestAsync(new HartHsiRequest(spec, pending[i])));
+            }
+
+            Assert.True(pending[0].AsyncWaitHandle.WaitOne(TestStack.Timeout), "the request whose send threw was left waiting");
+            Assert.False(pending[0].EndInvoke().Status.IsSuccessful);
+            Assert.True(pending[1].AsyncWaitHandle.WaitOne(TestStack.Timeout), "the device's next request was never sent");
+            Assert.Equal(StatusCodes.CommunicationManagerStatus.Ok, pending[1].EndInvoke().Status.StatusData);
+            Assert.True(await dispatcher.ShutdownAsync());
+            Directory.Delete(folder, true);
+        }
     }
 }

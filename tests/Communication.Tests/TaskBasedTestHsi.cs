@@ -20,6 +20,7 @@ namespace Communication.Tests
     internal sealed class TestHostComm : ITaskBasedHostComm
     {
         private readonly ConcurrentDictionary<string, TaskCompletionSource<bool>> _holds = new ConcurrentDictionary<string, TaskCompletionSource<bool>>();
+        private readonly ConcurrentDictionary<string, bool> _fails = new ConcurrentDictionary<string, bool>();
 
         public event Action<string, bool> HostConnectionEvent;
 
@@ -30,6 +31,9 @@ namespace Communication.Tests
 
         public void Hold(string hostPath) => _holds[hostPath] = new TaskCompletionSource<bool>();
 
+        /// <summary>The next send to that host path throws, as a host comm whose port went away.</summary>
+        public void FailOnce(string hostPath) => _fails[hostPath] = true;
+
         public void Release(string hostPath)
         {
             if (_holds.TryRemove(hostPath, out var hold)) hold.TrySetResult(true);
@@ -38,6 +42,7 @@ namespace Communication.Tests
         public async Task<bool> SendAsync(HostSpecifierBase request)
         {
             var hart = (HartHostSpecifier)request;
+            if (_fails.TryRemove(hart.HostPath, out _)) throw new InvalidOperationException("the host is gone");
             Sent.Enqueue(hart.HostPath + ":" + hart.HartMessageToDevice[0]);
             if (_holds.TryGetValue(hart.HostPath, out var hold)) await hold.Task;
             hart.HartMessageFromDevice = Encoding.ASCII.GetBytes(hart.HostPath).Concat(hart.HartMessageToDevice).ToArray();
