@@ -93,7 +93,9 @@ namespace Velledex.CCS.Hsi.Async
                 await queue.ShutdownAsync();
             }
 
-            return await _requestProcessor.ShutdownAsync();
+            var result = await _requestProcessor.ShutdownAsync();
+            Initialized = false;
+            return result;
         }
 
 
