@@ -45,15 +45,15 @@ namespace Velledex.DeviceUI.UidRenderer.View.Controls.PageContainer
 #pragma warning restore 219
             var width = 0d;
             // Widths add up in child order, so once the total passes the width, that child and
-            // every later one is collapsed. For example, widths 100, 120 and 90 in 250 keep the
-            // first two and collapse the third (total 310).
+            // every later one is hidden. For example, widths 100, 120 and 90 in 250 keep the
+            // first two and hide the third (total 310).
             foreach (var child in Children)
             {
                 uiElement = (UIElement) child;
                 width += uiElement.DesiredSize.Width;
                 if (width > arrangeSize.Width)
                 {
-                    uiElement.Visibility = Visibility.Collapsed;
+                    uiElement.Visibility = Visibility.Hidden;
                 }
                 else
                 {
