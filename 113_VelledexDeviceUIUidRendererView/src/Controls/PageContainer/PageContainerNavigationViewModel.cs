@@ -88,7 +88,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Controls.PageContainer
         {
             // Matches by Equals on the wrapped page view model, searching linearly. Pages with no
             // matching entry are skipped.
-            var UIelement = CopyOfPageList.Find(_ => _.OverflowItem.Equals(viewModel));
+            var UIelement = CopyOfPageList?.Find(_ => _.OverflowItem.Equals(viewModel));
             if (UIelement != null)
             {
                 OverflowItems.Add(UIelement);
