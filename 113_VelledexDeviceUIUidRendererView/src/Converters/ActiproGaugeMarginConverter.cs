@@ -18,8 +18,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             double wishDiameter = 0.65;
             // 65% of the chart size is the space the gauge is centred in, so a chart of 200 gives
             // 130.
-            double chartDiameter = (double)values[0] * wishDiameter;
-            double gaugeDiamer = (double)values[1] / 2;
+            if (values[0] == DependencyProperty.UnsetValue || values[1] == DependencyProperty.UnsetValue)
+                return DependencyProperty.UnsetValue;
+            double chartDiameter = System.Convert.ToDouble(values[0], culture) * wishDiameter;
+            double gaugeDiamer = System.Convert.ToDouble(values[1], culture) / 2;
             // Half the gauge diameter is subtracted and the rest halved: with a diameter of 100,
             // (130 - 50) / 2 = 40. The result goes negative when half the diameter exceeds the
             // scaled chart size.
