@@ -94,7 +94,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 if (CheckFormat(format))
                 {
                     char formatChar = format.Contains("x") ? 'x' : format.Contains("X") ? 'X' : ' ';
-                    if (formatChar.Equals(' '))
+                    if (!formatChar.Equals(' '))
                     {
                         return Format(formattedValue, format, _bindableType);
                     }
@@ -135,6 +135,13 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             returnToSource[4] = _width;
             returnToSource[5] = _minimumValueFromApplication;
             returnToSource[6] = true;
+            // Text shown through a hex mask is read back as hex.
+            if (_format != null && CheckFormat(_format))
+            {
+                returnToSource[0] = FormatWithWidth(value, _format, _bindableType);
+                return returnToSource;
+            }
+
             // The edited value is converted to the bindable type, trimmed by the format mask, and
             // then converted again. For example, "1234567.89" with format "5.2" stores "12345.89".
             var target = string.Format("{0}", CommonConverter.ConvertToTargetType(value, _bindableType));
@@ -147,8 +154,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         #region methods
 
         /// <summary>
-        /// A mask of the form "N.M" keeps at most N characters before the first dot. The text after
-        /// the last dot is kept whole, so M is never applied. A mask without a dot, or one starting
+        /// A mask of the form "N.M" keeps at most N characters before the first decimal separator of
+        /// the current culture. The text after the last separator is kept whole, so M is never
+        /// applied. A mask without a dot, or one starting
         /// with a dot, returns the value unchanged. If N cannot be parsed, the value is returned
         /// untouched.
         /// </summary>
@@ -163,7 +171,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     if (splitEditMasks.First() != "")
                     {
                         int widthStart = int.Parse(splitEditMasks.First());
-                        string[] splitFormat = value.ToString().Split(new char[] { '.' });
+                        string[] splitFormat = value.ToString().Split(new string[] { CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator }, StringSplitOptions.None);
                         if (!string.IsNullOrEmpty(splitFormat.First()) && splitFormat.First().Count() > widthStart)
                         {
                             updatedValue.Append(splitFormat.First().Substring(0, widthStart));
@@ -175,7 +183,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                         if (splitFormat.Count() > 1)
                         {
-                            updatedValue.Append("." + splitFormat.Last());
+                            updatedValue.Append(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + splitFormat.Last());
                         }
                     }
                     else
@@ -351,7 +359,13 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 case "System.Int64":
                     builder.Append(long.Parse(value).ToString(string.Format("{0}{1}", format, widthEnd)));
                     break;
-                // Unsigned and other types fall through and yield an empty string.
+                case "System.UInt32":
+                    builder.Append(uint.Parse(value).ToString(string.Format("{0}{1}", format, widthEnd)));
+                    break;
+                case "System.UInt64":
+                    builder.Append(ulong.Parse(value).ToString(string.Format("{0}{1}", format, widthEnd)));
+                    break;
+                // Other types fall through and yield an empty string.
                 default:
                     break;
             }
@@ -412,6 +426,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     return int.Parse(value.ToString(), NumberStyles.HexNumber);
                 case "System.Int64":
                     return long.Parse(value.ToString(), NumberStyles.HexNumber);
+                case "System.UInt32":
+                    return uint.Parse(value.ToString(), NumberStyles.HexNumber);
+                case "System.UInt64":
+                    return ulong.Parse(value.ToString(), NumberStyles.HexNumber);
                 default:
                     break;
             }
