@@ -53,7 +53,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             int i = 0;
             int n = 0;
 
-            b = Encoding.ASCII.GetBytes(value.PadRight(8, ' '));
+            b = Encoding.ASCII.GetBytes(value.PadRight(Math.Max(8, (value.Length + 3) / 4 * 4), ' '));
             while (n < b.Length)
             {
                 // Keeps the low 6 bits of each of four characters and joins them into one 24-bit
