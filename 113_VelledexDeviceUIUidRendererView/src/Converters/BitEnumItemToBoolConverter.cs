@@ -84,7 +84,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 var valueExtracted = System.Convert.ToUInt32(_value);
                 var enumItem = System.Convert.ToUInt32(_enumeratedItem.Value);
-                var mergedValue = 0u;
+                var mergedValue = valueExtracted;
 
                 // Clearing the box turns off every bit of the item mask, and checking it turns
                 // them all on. With 0x5 and item 0x4, unchecking gives 0x1 and checking again
@@ -92,11 +92,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 switch (boolValue)
                 {
                     case false:
-                        // When the state already matches, mergedValue stays 0 rather than the old
-                        // value.
+                        // When the state already matches, mergedValue keeps the old value.
                         if ((valueExtracted & enumItem) != 0)
                         {
-                            mergedValue = valueExtracted ^ enumItem;
+                            mergedValue = valueExtracted & ~enumItem;
                         }
                         break;
                     case true:
