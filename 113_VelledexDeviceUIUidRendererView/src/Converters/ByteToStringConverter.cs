@@ -189,10 +189,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     var leadingZerosCount = _format.Count(character => character == '#');
                     var prefix = string.Empty;
 
-                    // The loop runs one more time than the number of '#' characters, so "#x"
-                    // builds the prefix "00x" rather than "0x". Text beginning "0x" therefore
-                    // keeps its prefix and does not parse as digits.
-                    for (int count = 0; count <= leadingZerosCount; count++)
+                    // The loop adds one '0' for each '#' character, so "#x" builds the prefix
+                    // "0x", matching the text that Convert produces.
+                    for (int count = 0; count < leadingZerosCount; count++)
                     {
                         prefix += "0";
                     }
@@ -201,16 +200,14 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                     if (data.StartsWith(prefix, StringComparison.Ordinal))
                     {
-                        // Only two characters are removed, whatever the length of the prefix.
-                        data = data.Substring(2);
+                        data = data.Substring(prefix.Length);
                     }
 
-                    // This is true for even lengths, so even-length text gets a '0' appended and
-                    // odd-length text is left alone. Integer division then drops the last odd
-                    // character, which makes "abc" parse as one byte.
-                    if ((data.Length + 1) % 2 == 1)
+                    // Odd-length text gets a leading '0', so "abc" parses as the two bytes 0x0a
+                    // and 0xbc, and even-length text is left alone.
+                    if (data.Length % 2 == 1)
                     {
-                        data = data.PadRight(data.Length + 1, '0');
+                        data = data.PadLeft(data.Length + 1, '0');
                     }
 
                     bytes = new byte[data.Length / 2];
