@@ -20,8 +20,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 // whatever the other flags say; when unset it is ignored.
                 if(values[2] != DependencyProperty.UnsetValue)
                 {
-                    result = !(bool)values[2];
-                    if(!result)
+                    if((bool)values[2])
                         return result;
                 }
 
