@@ -9,7 +9,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     /// <summary>
     /// Converter class for X-position of the plot annotation
     /// </summary>
-    public class DataPointsToXDataAnnotationConverter : NonSingletonConverterMarkupExtension<DataPointsToYDataAnnotationConverter>
+    public class DataPointsToXDataAnnotationConverter : NonSingletonConverterMarkupExtension<DataPointsToXDataAnnotationConverter>
     {
         #region DataPointsToXDataAnnotationConverter Members
         /// <summary>
