@@ -8,7 +8,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     /// Like the plain multi-value visibility converter, but needs a third value. The element is
     /// shown only when that value and the attribute visibility both read "True".
     /// </summary>
-    public class ImageHiddenBoolToVisibilityMultiValueConverter : MultiBindingConverterMarkupExtension<HiddenBoolToVisibilityMultiValueConverter>
+    public class ImageHiddenBoolToVisibilityMultiValueConverter : MultiBindingConverterMarkupExtension<ImageHiddenBoolToVisibilityMultiValueConverter>
     {
         public override object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
