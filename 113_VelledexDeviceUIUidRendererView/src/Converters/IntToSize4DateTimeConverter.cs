@@ -57,7 +57,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     value = CommonConverter.GetValueData(values[0]);
                     // Cached before the DateTime check, so that ConvertBack always works from the
                     // last raw count that was seen.
-                    tempvalue = System.Convert.ToInt64(value);
+                    tempvalue = value is DateTime ? (long)((DateTime)value).TimeOfDay.TotalMilliseconds * 32 : System.Convert.ToInt64(value);
 
                     if (value is DateTime)
                     {
@@ -123,21 +123,21 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                 if (value is DateTime || value is TimeSpan)
                 {
-                    DateTime val = (DateTime)value;
+                    DateTime val = value is TimeSpan ? DateTime.MinValue.Add((TimeSpan)value) : (DateTime)value;
                     // Rebuilds the stored time so that the parts not shown by the current format
                     // keep their stored values.
                     DateTime dtOffset = GetDateTimeFromRawOpt(tempvalue);
 
                     // The combined "HH:MM" format keeps the edited hour and minute and takes the
                     // seconds from the stored value.
-                    if (format.ToUpper() == "HH:MM")
+                    if ((format ?? string.Empty).ToUpper() == "HH:MM")
                     {
                         val = new DateTime(val.Year, val.Month, val.Day, val.Hour, val.Minute, dtOffset.Second);
                     }
 
                     // A single-part format takes only that part from the edit and takes the other
                     // two from the stored time.
-                    switch (format.ToUpper())
+                    switch ((format ?? string.Empty).ToUpper())
                     {
                         case "HH":
                         case "H":
