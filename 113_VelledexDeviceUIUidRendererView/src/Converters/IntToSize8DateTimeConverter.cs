@@ -86,7 +86,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 if (value is DateTime || value is TimeSpan)
                 {
-                    DateTime date = (DateTime)value;
+                    DateTime date = value is TimeSpan ? new DateTime(1972, 1, 1).Add((TimeSpan)value) : (DateTime)value;
                     DateTime offset = new DateTime(1972, 1, 1);
                     // Measured from midnight of the reference day, so any date part of the edit is
                     // also counted, at 86400000 ms per day.
