@@ -142,8 +142,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         // format string passed to ToString is invalid and throws.
                         string floatFormat = format.Remove(format.IndexOf(hex), 1);
 
-                        // Both branches parse the value as Int64, so values above Int64.MaxValue
-                        // throw here.
+                        // Unsigned 64-bit values are parsed as UInt64, all others as Int64.
                         if (cType == typeof(Int64))
                         {
                             Int64 conValue = Int64.Parse(value.ToString());
@@ -151,7 +150,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         }
                         else
                         {
-                            value = Int64.Parse(value.ToString()).ToString(string.Format("{0}{1}", hex, floatFormat));
+                            value = cType == typeof(ulong)
+                                ? UInt64.Parse(value.ToString()).ToString(string.Format("{0}{1}", hex, floatFormat))
+                                : Int64.Parse(value.ToString()).ToString(string.Format("{0}{1}", hex, floatFormat));
                         }
 
                         if (isHash)
@@ -382,15 +383,27 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 try
                 {
+                    // NumberStyles.HexNumber does not accept a "0x" prefix, so the prefix is
+                    // removed before parsing. A bare prefix stands for zero.
+                    string hexText = value.ToString().Trim();
+                    if (hexText.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+                    {
+                        hexText = hexText.Substring(2);
+                        if (hexText.Length == 0)
+                        {
+                            hexText = "0";
+                        }
+                    }
+
                     if (cType == typeof(Int64))
                     {
-                        // NumberStyles.HexNumber does not accept a "0x" prefix. Text typed with a
-                        // prefix fails to parse and is logged below.
-                        value = Int64.Parse(value.ToString(), NumberStyles.HexNumber);
+                        value = Int64.Parse(hexText, NumberStyles.HexNumber);
                     }
                     else
                     {
-                        value = Int64.Parse(value.ToString(), NumberStyles.HexNumber);
+                        value = cType == typeof(ulong)
+                            ? (object)UInt64.Parse(hexText, NumberStyles.HexNumber)
+                            : Int64.Parse(hexText, NumberStyles.HexNumber);
                     }
                 }
                 catch (Exception e)
