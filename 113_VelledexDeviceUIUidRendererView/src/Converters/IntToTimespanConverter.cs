@@ -78,7 +78,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 if (value is TimeSpan || value is DateTime)
                 {
-                    var timeSpanvalue = (TimeSpan)value;
+                    var timeSpanvalue = value is DateTime ? ((DateTime)value).TimeOfDay : (TimeSpan)value;
                     // This is the inverse of Convert: seconds times 32000 gives 1/32 ms units, so
                     // 01:00:00 becomes 3600 * 32000 = 115200000. Days and milliseconds are not
                     // encoded. The result is converted to uint.
