@@ -34,10 +34,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             // data must be allowed.
             xyDataSeries.AcceptsUnsortedData = true;
 
-            ItemCollection<object> xValues = (ItemCollection<object>)values[0];
-            ItemCollection<object> yValues = (ItemCollection<object>)values[1];
-            // A direct unbox: values[2] must be a boxed int or this throws.
-            int arithmeticparametersCount = (int)values[2];
+            ItemCollection<object> xValues = values[0] as ItemCollection<object>;
+            ItemCollection<object> yValues = values[1] as ItemCollection<object>;
+            // values[2] is used as the count only when it is a boxed int; otherwise no limit applies.
+            int arithmeticparametersCount = values[2] is int count ? count : 0;
 
             // The name is read only when more than four values are bound, even though it sits at
             // index 3.
@@ -197,7 +197,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     /// Draws the bound value as a horizontal line of points
     /// </summary>
     public class ObjectToDataSeriesConverterHorizontal
-        : ConverterMarkupExtension<ObjectToDataSeriesConverterVertical>
+        : ConverterMarkupExtension<ObjectToDataSeriesConverterHorizontal>
     {
         #region Override Methods
 

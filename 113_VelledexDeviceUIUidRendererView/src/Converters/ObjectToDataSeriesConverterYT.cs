@@ -20,13 +20,13 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             // Set so that appending points whose x values are not ascending is accepted.
             yttSeries.AcceptsUnsortedData = true;
 
-            var arrayParameter = (ItemCollection<object>)values[0];
+            var arrayParameter = values[0] as ItemCollection<object>;
 
             double minimumX = 0.0;
             double maximumX = 0.0;
 
-            // The cast throws if values[3] is null or not a boxed int.
-            int count = (int)values[3];
+            // values[3] is used as the count only when it is a boxed int; otherwise no limit applies.
+            int count = values[3] is int limit ? limit : 0;
 
             // The series name is only read when more than five values are bound.
             if (values.Count() > 5)
