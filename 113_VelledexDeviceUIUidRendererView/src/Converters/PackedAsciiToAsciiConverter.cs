@@ -20,8 +20,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             Encoding encoding = Encoding.ASCII;
-            // A null value throws here.
-            string sourceString = value.ToString();
+            // A null value is treated as empty text.
+            string sourceString = value?.ToString() ?? string.Empty;
             string sGroup = string.Empty;
 
             // Characters outside ASCII are encoded as the '?' byte, so they show as 63.
