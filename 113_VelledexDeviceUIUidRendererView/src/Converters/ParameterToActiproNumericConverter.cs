@@ -20,7 +20,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 return 0.0d;
             }
 
-            if ( this.IsNaN( value ) != false )
+            if ( this.IsNaN( value ) == true )
             {
                 return 0.0d;
             }
@@ -46,7 +46,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
         /// <summary>
         /// Returns null for any type other than float, double or long, and null is not equal to
-        /// false, so those values are treated as NaN and become 0.0.
+        /// true, so those values are not treated as NaN and are parsed instead.
         /// </summary>
         private bool? IsNaN( object value )
         {
