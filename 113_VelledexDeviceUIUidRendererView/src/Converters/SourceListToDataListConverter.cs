@@ -93,8 +93,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 {
                     // A group of several series is sorted under its shared axis label and help
                     // instead of its first series' own text. The other members keep theirs.
-                    itemList[0].MemberDescription = itemList[0].VerticalAxis?.Label.Data?.ToString();
-                    itemList[0].MemberHelp = itemList[0].VerticalAxis?.Help.Data?.ToString();
+                    itemList[0].MemberDescription = itemList[0].VerticalAxis?.Label?.Data?.ToString();
+                    itemList[0].MemberHelp = itemList[0].VerticalAxis?.Help?.Data?.ToString();
                 }
 
                 sourceViewModelCollection.Add(new ObservableCollection<ISourceViewModel>(itemList));
