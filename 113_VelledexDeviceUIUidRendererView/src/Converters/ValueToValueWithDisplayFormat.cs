@@ -166,12 +166,12 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                             formatCharacter = ' ';
                         }
 
-                        // When the display format itself holds an x or X, the value is shown as
-                        // its plain text; only a hex request that comes from the fourth binding
-                        // value is reformatted below.
+                        // When the display format itself holds an x or X, the value is formatted
+                        // through the display format; a hex request that comes from the fourth
+                        // binding value is reformatted below.
                         if (!formatCharacter.Equals(' '))
                         {
-                            parameterValue = blockParameterValue.ToString();
+                            parameterValue = ConvertValueWithDisplayFormat(blockParameterValue.ToString(), displayFormat, blockParameterValue.GetType());
                         }
                         else
                         {
