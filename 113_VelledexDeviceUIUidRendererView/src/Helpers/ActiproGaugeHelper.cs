@@ -223,13 +223,34 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
 
                     if (null != list)
                     {
-                        // Custom ticks are added to the existing ticks and not cleared first, so
-                        // assigning tick marks again adds another set on top of the old ones.
+                        // Custom ticks from an earlier assignment are removed first, so
+                        // assigning tick marks again replaces the old set.
+                        CircularTickSet customTickSet = gauge.Scales?.FirstOrDefault()?.TickSets?.FirstOrDefault();
+                        if (null != customTickSet)
+                        {
+                            foreach (CircularTickMarkCustom oldMark in customTickSet.Ticks.OfType<CircularTickMarkCustom>().ToList())
+                            {
+                                customTickSet.Ticks.Remove(oldMark);
+                            }
+                            foreach (CircularTickLabelCustom oldLabel in customTickSet.Ticks.OfType<CircularTickLabelCustom>().ToList())
+                            {
+                                customTickSet.Ticks.Remove(oldLabel);
+                            }
+                        }
                         SetCustomDecorationTemplates(gauge, list);
 
-                        // Limit ranges are cleared here whenever tick marks are set; they are
-                        // filled again only by the Limits property.
+                        // Limit ranges are cleared here whenever tick marks are set and are
+                        // rebuilt from the limits currently set on the scale.
                         gauge.Scales.FirstOrDefault().TickSets.FirstOrDefault().Ranges.Clear();
+                        ObservableCollection<ILimitViewModel> currentLimits =
+                            gauge.Scales.FirstOrDefault().GetValue(LimitsProperty) as ObservableCollection<ILimitViewModel>;
+                        if (null != currentLimits)
+                        {
+                            foreach (ILimitViewModel limit in currentLimits)
+                            {
+                                gauge.Scales.FirstOrDefault().TickSets.FirstOrDefault().Ranges.Add((CircularRange)limitConverter.Convert(limit, typeof(CircularRange), new object(), CultureInfo.CurrentCulture));
+                            }
+                        }
 
                         Binding minimumBinding = CreateBinding(list, "Minimum", null);
                         Binding maximumBinding = CreateBinding(list, "Maximum", null);
@@ -274,10 +295,10 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
 
             if (null != list)
             {
-                // An empty list keeps the previous ranges, it does not clear them.
+                // The previous ranges are always cleared; an empty list adds none.
+                scale.TickSets.FirstOrDefault().Ranges.Clear();
                 if (list.Count > 0)
                 {
-                    scale.TickSets.FirstOrDefault().Ranges.Clear();
                     foreach (ILimitViewModel limit in list)
                     {
                         // Each limit is turned into a range by the shared converter; the parameter
