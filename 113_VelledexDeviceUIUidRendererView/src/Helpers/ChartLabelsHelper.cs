@@ -73,9 +73,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
             else
             {
                 chartLegend.Label = param.LegendLabel ?? param.MemberDescription ?? param.Label;
-                // Help.Data is read with no null check, so a missing Help or Data throws rather
-                // than leaving the help null.
-                chartLegend.Help = param.LegendHelp ?? param.MemberHelp ?? param.Help.Data.ToString();
+                // Help.Data is read with null checks, so a missing Help or Data leaves the help
+                // null.
+                chartLegend.Help = param.LegendHelp ?? param.MemberHelp ?? param.Help?.Data?.ToString();
             }
 
             if (string.IsNullOrEmpty(chartLegend.Help))
@@ -119,7 +119,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
             return new ChartLegend()
                     {
                         Label = param.LegendLabel ?? param.MemberDescription ?? param.Label,
-                        Help = param.LegendHelp ?? param.MemberHelp ?? param.Help.Data.ToString()
+                        Help = param.LegendHelp ?? param.MemberHelp ?? param.Help?.Data?.ToString()
                     };
         }
 
