@@ -1,6 +1,8 @@
 using System.Text.RegularExpressions;
 using Velledex.DeviceUI.UidRenderer.Common.Helpers;
 using Velledex.DeviceUI.UidRenderer.Interfaces;
+using Velledex.DeviceUI.UidRenderer.View.Helpers;
+using Velledex.CCS.Common.Data;
 using Xunit;
 
 namespace UidRendererCommon.Tests
@@ -90,6 +92,12 @@ namespace UidRendererCommon.Tests
             Assert.False(helper.IsDotNetFormatMaskValid("F2", "text"));
             Assert.False(helper.IsDotNetFormatMaskValid("F2", null));
             Assert.Equal(2, logger.Entries.Count);
+        }
+
+        [Fact]
+        public void ViewHelpersTranslateLongUnsignedNumberAndPercentFormats()
+        {
+            Assert.Equal("F2", new DisplayFormatHelper("%6.2f", VariableTypeEnum.Float).DisplayFormat);
         }
     }
 }

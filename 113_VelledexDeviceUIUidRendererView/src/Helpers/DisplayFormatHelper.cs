@@ -103,15 +103,17 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                 if (splittedarray.Count() > 0)
                 {
                     strFormatWithoutSeperators = char.ToUpper(cToken).ToString() + splittedarray[splittedarray.Count() - 1];
-                    // int.Parse throws on a non-numeric part such as "6." or "%6.2"; nothing here
-                    // catches it.
-                    NAfterDecimal = int.Parse(splittedarray[splittedarray.Count() - 1]);
+                    // A non-numeric part such as "6." or "%6.2" leaves the previous value in place.
+                    int parsed;
+                    if (int.TryParse(splittedarray[splittedarray.Count() - 1], out parsed))
+                        NAfterDecimal = parsed;
 
                     if (splittedarray.Count() > 1) //DD.dd format
                     {
                         // Only set when a dot is present, so NBeforeDecimal keeps its previous
                         // value for formats like "4d".
-                        nBeforeDecimal = int.Parse(splittedarray[splittedarray.Count() - 2]);
+                        if (int.TryParse(splittedarray[splittedarray.Count() - 2], out parsed))
+                            nBeforeDecimal = parsed;
                     }
                 }
             }
