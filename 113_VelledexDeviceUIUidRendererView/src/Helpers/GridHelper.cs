@@ -22,7 +22,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
         public static DependencyProperty VectorListProperty =
             DependencyProperty.RegisterAttached(
                 "VectorList",
-                typeof(ObservableCollection<IVectorViewModel>),
+                typeof(object),
                 typeof(GridHelper),
                 new PropertyMetadata(OnVectorListChanged));
 
