@@ -80,16 +80,17 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                if (chart != null && chart.DataContext is TrendingChartViewModel)
                {
                   viewModel = (TrendingChartViewModel)chart.DataContext;
-                  // Existing axes and series are removed first, so every source-list change starts
-                  // from an empty chart.
+                  // Existing axes, series and annotations are removed first, so every source-list
+                  // change starts from an empty chart.
                   chart.YAxes.Clear();
                   chart.RenderableSeries.Clear();
+                  chart.Annotations.Clear();
 
                   chart.Visibility = sourceList.Any() ? Visibility.Visible : Visibility.Hidden;
                   // This result replaces the one from the line above. The chart is visible only if
                   // at least one source has a parameter, and the axes and series are built only
                   // when it is visible.
-                  chart.Visibility = sourceList.Any(s => s.Parameters.Count() > 0) ? Visibility.Visible : Visibility.Hidden;
+                  chart.Visibility = sourceList.Any(s => s.Parameters != null && s.Parameters.Count() > 0) ? Visibility.Visible : Visibility.Hidden;
                   if (chart.Visibility == Visibility.Visible)
                   {
                      UidRendererServiceLocator.Instance.Logger.Log(new ChartLogEntry(String.Format("SciChartTrendingChartHelper: OnSourceListChanged Count: {0}", sourceList.Count), TraceEventType.Information));
@@ -622,9 +623,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                   try
                   {
                      TrendingChartSeriesView sourceSeries = new TrendingChartSeriesView();
-                     // Limit series are placed on the axis of the first source in the sorted list,
-                     // not on their own axis, so they share the scale of that source.
-                     sourceSeries.YAxisId = GetSeriesName(sourceList.First());
+                     // Limit series are placed on the axis of the first source in the sorted list
+                     // that received an axis, not on their own axis, so they share its scale.
+                     sourceSeries.YAxisId = chart.YAxes.First().Id;
                      sourceSeries.XAxisId = "XPrimary";
                      var dataSeriesBinding = new Binding();
 
@@ -677,7 +678,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                      hLine.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                      // The limit line uses the same first-source axis as its series, so its Y
                      // value is read on that scale.
-                     hLine.YAxisId = GetSeriesName(sourceList.First());
+                     hLine.YAxisId = chart.YAxes.First().Id;
                      hLine.XAxisId = "XPrimary";
                      hLine.StrokeThickness = 2;
 
