@@ -39,7 +39,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
 
             // Follows only visual parents, so content elements outside the visual tree end the
             // search.
-            return FindVisualParent<T>(VisualTreeHelper.GetParent(parentObject));
+            return parentObject is Visual || parentObject is System.Windows.Media.Media3D.Visual3D
+                ? FindVisualParent<T>(VisualTreeHelper.GetParent(parentObject))
+                : null;
         }
         /// <summary>
         /// Find Visual Child
