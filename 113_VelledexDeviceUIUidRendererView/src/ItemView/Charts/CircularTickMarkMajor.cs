@@ -76,8 +76,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                 {
                     double multiplyBy = 10.0;
 
-                    // Zero has no logarithm, so the scale starts at 1.
-                    if (_minimumValue == 0)
+                    // Zero and negative values have no logarithm, so the scale starts at 1.
+                    if (_minimumValue <= 0)
                         _minimumValue = 1;
                     _minimumValue = this.TickMarkHelper.FormatValue(_minimumValue);
 
