@@ -57,8 +57,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                 if (islogchecked)
                 {
                     double baseValue = 10;
-                    // A log axis cannot start at zero, so a zero minimum starts the labels at 1.
-                    double start = min == 0 ? 1 : min;
+                    // A log axis cannot start at zero or below, so a non-positive minimum starts the labels at 1.
+                    double start = min <= 0 ? 1 : min;
                     start = tickMarkHelper.FormatValue(start);
                     values.Add(start);
                     max = tickMarkHelper.FormatValue(max);
