@@ -47,8 +47,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                     // The first source's axis minimum and maximum are scaled by 0.7 before
                     // comparison, so with a maximum of 100 any needle value above 70 counts as
                     // outside.
-                    if ((limitslist[0] != null && GetLimitindex(limitslist[0].VerticalAxis.MinimumValue.Data) * 0.7 > pointer.Value)
-                        || GetLimitindex(limitslist[0].VerticalAxis.MaximumValue.Data) * 0.7 < pointer.Value)
+                    if (limitslist[0] != null && (GetLimitindex(limitslist[0].VerticalAxis.MinimumValue.Data) * 0.7 > pointer.Value
+                        || GetLimitindex(limitslist[0].VerticalAxis.MaximumValue.Data) * 0.7 < pointer.Value))
                     {
                         if (canvas.DataContext is IChartViewModel vm)
                         {
@@ -74,7 +74,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
             {
                 // IsNan returns null for types other than double, float and long, and null also
                 // passes this check, so those values are still parsed from their text.
-                if (IsNan(dataContext) == false)
+                if (IsNan(dataContext) != true)
                 {
                     double returnValue;
                     return double.TryParse(dataContext.ToString(), out returnValue) ? returnValue : 0;
