@@ -30,7 +30,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                 if (gb?.DataContext is IChartViewModel c)
                 {
                     // To identify the min and max from the given config. 
-                    if (sourcevm != null && ((sourcevm[0] != null && ToDouble(sourcevm[0].VerticalAxis.MinimumValue.Data) * 0.8 > pb.Value) || ToDouble(sourcevm[0].VerticalAxis.MaximumValue.Data) * 0.8 < pb.Value))
+                    if (sourcevm != null && sourcevm.Count > 0 && sourcevm[0] != null && (ToDouble(sourcevm[0].VerticalAxis.MinimumValue.Data) * 0.8 > pb.Value || ToDouble(sourcevm[0].VerticalAxis.MaximumValue.Data) * 0.8 < pb.Value))
                     {
                         // Fires when the value falls below 80% of the configured minimum or rises
                         // above 80% of the configured maximum, for example above 80 when the
@@ -46,7 +46,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
         /// </summary>
         private double ToDouble(object val)
         { 
-            if (val != DependencyProperty.UnsetValue && val != null && IsNotANumber(val) == false)
+            if (val != DependencyProperty.UnsetValue && val != null && IsNotANumber(val) != true)
             {
                 double value = 0.0;
                 double.TryParse(val.ToString(), out value);
