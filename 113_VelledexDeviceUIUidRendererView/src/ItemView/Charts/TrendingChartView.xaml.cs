@@ -72,14 +72,14 @@ public partial class TrendingChartView : UserControl
         XAxis.VisibleRangeLimit = new DateRange(this._firstMinimumTime, this._currentMax.AddHours(12));
         XAxisSweep.VisibleRangeLimit = new DateRange(this._firstMinimumTime, this._currentMax.AddHours(12));
 
-        var axis = ChartVM.SourceList.Select(source => source.VerticalAxis).ToList();
-        if (axis.Count > 0)
+        var axis = ChartVM.SourceList?.Select(source => source.VerticalAxis).ToList();
+        if (axis?.Count > 0)
         {
             foreach (var element in axis)
             {
                 // A missing minimum or maximum is stored as 0.
-                _currentYMin.Add(Convert.ToDouble(element.MinimumValue?.Data ?? 0d));
-                _currentYMax.Add(Convert.ToDouble(element.MaximumValue?.Data ?? 0d));
+                _currentYMin.Add(Convert.ToDouble(element?.MinimumValue?.Data ?? 0d));
+                _currentYMax.Add(Convert.ToDouble(element?.MaximumValue?.Data ?? 0d));
             }
         }
     }
@@ -183,19 +183,19 @@ public partial class TrendingChartView : UserControl
             {
 
 
+                int i = 0;
                 foreach (var yAxis in TrendingCharts.YAxes)
                 {
                     var min = Convert.ToDouble(yAxis.VisibleRange.Min);
                     var max = Convert.ToDouble(yAxis.VisibleRange.Max);
-                    int i = 0;
                     // An axis is reset only when it extends past -50000 and +50000 at the same
                     // time, which counts as zoomed too far out.
                     if (min < -50000 && max > 50000)
                 
                        {
                            yAxis.VisibleRange = new DoubleRange(_currentYMin[i], _currentYMax[i]);
-                           i++;
                        }
+                    i++;
                 }
             }
 
