@@ -48,8 +48,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                         // Fires when the bar goes below 0.8 × axis minimum or above 0.8 × axis
                         // maximum. With a maximum of 100, any value over 80 triggers it; with a
                         // minimum of -50, anything under -40 does.
-                        if ((source[0] != null && ToDouble(source[0].VerticalAxis.MinimumValue.Data) * 0.8 > bar.Value)
-                            || ToDouble(source[0].VerticalAxis.MaximumValue.Data) * 0.8 < bar.Value)
+                        if (source.Count > 0 && source[0] != null
+                            && (ToDouble(source[0].VerticalAxis.MinimumValue.Data) * 0.8 > bar.Value
+                            || ToDouble(source[0].VerticalAxis.MaximumValue.Data) * 0.8 < bar.Value))
                         {
                             Common.Interfaces.IChartViewModel model = groupBox.DataContext as Common.Interfaces.IChartViewModel;
                             // Called with null; the model is expected to work out the new range
@@ -86,7 +87,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                 return float.IsNaN((float)value);
             if (value is double)
                 return double.IsNaN((double)value);
-            if (value is long)
+            if (value is long || value is int || value is decimal)
                 return false;
             return null;
         }
