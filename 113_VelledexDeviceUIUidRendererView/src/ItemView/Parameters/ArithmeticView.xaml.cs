@@ -114,9 +114,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Parameters
                 if (!isDigit || _arithmeticVm == null) return;
 
                 textBox = editBox.FindVisualChild<EmbeddedTextBox>();
-                // Builds the text as it would be after the keystroke, by inserting the digit at
-                // the caret, so the pattern tests the result rather than the key alone.
-                var newText = editBox.Parts[0].StringValue.Insert(textBox.SelectionStart, input);
+                // Builds the text as it would be after the keystroke, by replacing any selection
+                // with the digit at the caret, so the pattern tests the result rather than the key alone.
+                var newText = editBox.Parts[0].StringValue.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, input);
                 int keyPrecision;
                 // A number in the edit mask format takes priority; the mask parts precision is
                 // used only when none can be parsed.
