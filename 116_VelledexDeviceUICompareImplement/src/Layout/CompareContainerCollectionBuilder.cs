@@ -240,9 +240,9 @@ namespace Velledex.DeviceUI.Compare.Implementation.Layout
                 loggerEntry.ExtendedProperties.Add("Exception", ex);
                 logger.Log(loggerEntry);
 
-                // Failures are logged and still reported as a successful status, with whatever
+                // Failures are logged and reported through the status flag, with whatever
                 // tempItemCollection holds.
-                status = new CompareSingleResult<IEnumerable<ICompareViewModel>>(new Status(new object(), StatusType.Success, true), tempItemCollection.AsEnumerable());
+                status = new CompareSingleResult<IEnumerable<ICompareViewModel>>(new Status(new object(), StatusType.Success, false), tempItemCollection.AsEnumerable());
             }
 
             return status;
@@ -373,7 +373,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.Layout
                 loggerEntry.ExtendedProperties.Add("Exception", ex);
                 logger.Log(loggerEntry);
 
-                // Unlike the other overload, this path reports the failure through the status flag
+                // As in the other overload, this path reports the failure through the status flag
                 // while keeping the Success status type.
                 status = new CompareSingleResult<IEnumerable<ICompareViewModel>>(new Status(new object(), StatusType.Success, false), tempItemCollection.AsEnumerable());
             }
