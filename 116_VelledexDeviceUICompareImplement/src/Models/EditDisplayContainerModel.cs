@@ -39,6 +39,8 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
 
             // Content must be loaded first, because both item lists read from UidContent.
             var uidContent = await GetContent().ConfigureAwait(false);
+            if (uidContent == null)
+                return list.AsEnumerable();
             var displayItems = Task.Run(GetDisplayItemList).ConfigureAwait(false);
             var editItems = Task.Run(GetEditItemList).ConfigureAwait(false);
 
