@@ -68,6 +68,15 @@ namespace Compare.Tests
         }
 
         [Fact]
+        public async Task A_parameter_whose_class_cannot_be_read_still_gets_its_row()
+        {
+            var compare = (TopLevelMenuCompareViewModel)Bootstrap(new FakeMenu("Device setup", new FakeParameterNode("TAG", "Tag", VariableTypeEnum.Ascii)), false);
+
+            Assert.True((await compare.InitializeAsync()).IsSuccessful);
+            Assert.IsType<ParameterCompareViewModel>(Assert.Single(compare.ItemList));
+        }
+
+        [Fact]
         public async Task Pages_in_a_row_are_gathered_into_one_tab_control_and_a_parameter_after_them_ends_it()
         {
             var menu = new FakeMenu("Device setup",

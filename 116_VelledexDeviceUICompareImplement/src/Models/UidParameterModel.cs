@@ -36,8 +36,8 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
                 classValue = ClassValue;
 
             // classValue is cached after the first read. If the Class attribute read fails,
-            // classValue stays null and this line throws a NullReferenceException.
-            return (((ClassEnum)classValue.Value & ClassEnum.Diagnostic) != 0);
+            // classValue stays null and the method returns false.
+            return (classValue != null && ((ClassEnum)classValue.Value & ClassEnum.Diagnostic) != 0);
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
             if (classValue == null)
                 classValue = ClassValue;
 
-            return (((ClassEnum)classValue.Value & ClassEnum.Dynamic) != 0);
+            return (classValue != null && ((ClassEnum)classValue.Value & ClassEnum.Dynamic) != 0);
         }
 
         #region Private Methods
