@@ -536,9 +536,9 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
                         }
                         else if (LeftParameter is IBitEnumeratedParameter)
                         {
-                            // For the left side, the raw data converted to uint is used directly
-                            // as the index.
-                            leftEnumIndex = Convert.ToUInt32(leftData);
+                            // The left side is reduced to 0 or 1 by testing the display bit, as
+                            // the right side is.
+                            leftEnumIndex = GetBitEnumeratedIndex(LeftParameter, leftData);
                         }
                         else if (LeftParameter is IEnumeratedParameterViewModel enumeratedParameterViewModel)
                         {
@@ -651,10 +651,12 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
                 }
                 else if (leftValue != null && rightValue != null)
                 {
-                    // Bit-enumerated items compare the left raw index with the right display-bit
-                    // result rather than the Value payloads.
+                    // Bit-enumerated items compare the display-bit results of both payloads
+                    // rather than the Value payloads themselves.
                     if (isLeftParamBitEnumerated)
                     {
+                        leftEnumIndex = GetBitEnumeratedIndex(LeftParameter, leftValue.Data);
+                        rightEnumIndex = GetBitEnumeratedIndex(RightParameter, rightValue.Data);
                         IsLeftEqualToRight = leftEnumIndex == rightEnumIndex;
                     }
                     else
@@ -684,6 +686,24 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
             }
 
             return Task.FromResult(result);
+        }
+
+        /// <summary>
+        /// Reduces bit-enumerated data to 0 or 1 using the display bit of the parameter.
+        /// </summary>
+        /// <param name="parameter">The item view model the data belongs to.</param>
+        /// <param name="data">The raw data.</param>
+        /// <returns>1 if the display bit is set, 0 if not; the raw data as uint for other items.</returns>
+        private static uint GetBitEnumeratedIndex(IItemViewModel parameter, object data)
+        {
+            uint bits = Convert.ToUInt32(data);
+
+            if (parameter is IBitEnumeratedParameter bitEnumeratedParameter)
+            {
+                return (bits & (uint)bitEnumeratedParameter.DisplayBit) != 0 ? 1u : 0u;
+            }
+
+            return bits;
         }
 
         /// <summary>
