@@ -27,7 +27,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
         private ILayoutManager<ILayoutItem> _focusLayoutManager;
         private readonly ICompareContainerCollectionBuilder _containerService;
         private readonly ILayoutManagerFactory _layoutManagerFactory;
-        private List<ErrorState> currentState;
+        private List<ErrorState> currentState = new List<ErrorState>();
         private ISubWindowLaunchNotificationCallback subWindowCallbackHandler;
         private IUipLaunchNotificationCallback uipLaunchCallbackHandler;
         private IContainerItemComparer compareService;
