@@ -196,13 +196,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // that returns E_NOT_FOUND is an error for us
             if (wrapperStatus != 0)
             {
-                // Only status -1708 raises here. Any other nonzero status falls through and
-                // returns memberItemID as the wrapper left it, which is 0 unless the wrapper wrote
-                // to it.
-                if (wrapperStatus == -1708)
-                {
-                    throw new StatusException(new EddWrapperStatus(new EddWrapperError(wrapperStatus, _wrapperInforResolver.GetErrorType(errorStruct.erType))), string.Format("Error code {0} and type {1} returned from Edd Wrapper", errorStruct.ercode, errorStruct.erType));
-                }
+                // Every nonzero status raises here, so no unset memberItemID is returned.
+                throw new StatusException(new EddWrapperStatus(new EddWrapperError(wrapperStatus, _wrapperInforResolver.GetErrorType(errorStruct.erType))), string.Format("Error code {0} and type {1} returned from Edd Wrapper", errorStruct.ercode, errorStruct.erType));
             }
             return memberItemID;
         }
