@@ -168,7 +168,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             int result = _eddWrapper.GetSymbolNameFromItemId(itemid.Id, out symbolName, out eddWrapperError);
 
-            if (result != 0 || result != -932)
+            if (result == 0 || result == -932)
                 return symbolName;
 
             throw new StatusException(new EddWrapperStatus(new EddWrapperError(eddWrapperError.ercode,
