@@ -201,7 +201,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             object oAttribValue;
             // Without an element count the array cannot be enumerated, so this is reported as an
             // out-of-bound value.
-            if (!dictResolvedAttrs.TryGetValue(AttributeNameEnum.StoreSize, out oAttribValue))
+            if (!dictResolvedAttrs.TryGetValue(AttributeNameEnum.ElementCount, out oAttribValue))
                 throw new StatusException(
                     new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.OutOfBoundValue),
                     string.Format("Number of elements not found for {0}", childrenSpecifier.DdItemReferenceIdentifier)
