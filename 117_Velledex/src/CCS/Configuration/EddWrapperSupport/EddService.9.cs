@@ -49,9 +49,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 };
                 wsinfo0.callHandle = context.CallHandle;
                 wsinfo0.wsMaxAge = context.Context.MaxAge;
-                // Only the devSpecLang attribute is requested, so row 0 of the response holds the
+                // Only the handling attribute is requested, so row 0 of the response holds the
                 // handling value when the count is nonzero.
-                WrapperAttributeEnum[] attrEnumArray0 = new WrapperAttributeEnum[1] { WrapperAttributeEnum.devSpecLang };
+                WrapperAttributeEnum[] attrEnumArray0 = new WrapperAttributeEnum[1] { WrapperAttributeEnum.Handling };
                 WrapperAttributeResponse response0 = default(WrapperAttributeResponse);
                 _eddWrapper.GetAttributes(ref spec0, ref wsinfo0, attrEnumArray0, context.Context.LanguageName, out response0);
                 // Stays zero when the interpreter returns no attribute rows, which the filter
