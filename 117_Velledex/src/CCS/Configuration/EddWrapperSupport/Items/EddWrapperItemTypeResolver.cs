@@ -116,7 +116,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Items
             new ItemTypeMap(ItemType.ResponseCodes, ItemTypeEnum.ResponseCodes),
             new ItemTypeMap(ItemType.ExplicitLib, ItemTypeEnum.ExplicitLibrary),
             new ItemTypeMap(ItemType.ImplicitLib, ItemTypeEnum.ImplicitLibrary),
-            new ItemTypeMap(ItemType.Lib, ItemTypeEnum.ImplicitLibrary),
             new ItemTypeMap(ItemType.Interface, ItemTypeEnum.Interface),
             new ItemTypeMap(ItemType.PreEditActions, ItemTypeEnum.PreEditActions),
             new ItemTypeMap(ItemType.PostEditActions, ItemTypeEnum.PostEditActions),
