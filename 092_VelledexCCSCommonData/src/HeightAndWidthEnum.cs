@@ -19,7 +19,7 @@ namespace Velledex.CCS.Common.Data
         EddDisplaySizeVGA,
         EddDisplaySize8x3,
         EddDisplaySize8x4,
-        EddDisplaySize12x4,
+        EddDisplaySize12x2,
         EddDisplaySize20x4,
         Fixed,
         Infinite,

@@ -41,7 +41,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Attributes
                 { DisplaySizeEnumerations.WrapperEddDisplaySizeVGA, HeightAndWidthEnum.EddDisplaySizeVGA},
                 { DisplaySizeEnumerations.WrapperEddDisplaySize8x3, HeightAndWidthEnum.EddDisplaySize8x3},
                 { DisplaySizeEnumerations.WrapperEddDisplaySize8x4, HeightAndWidthEnum.EddDisplaySize8x4 },
-                { DisplaySizeEnumerations.WrapperEddDisplaySize12x2, HeightAndWidthEnum.EddDisplaySize12x4 },
+                { DisplaySizeEnumerations.WrapperEddDisplaySize12x2, HeightAndWidthEnum.EddDisplaySize12x2 },
                 { DisplaySizeEnumerations.WrapperEddDisplaySize20x4, HeightAndWidthEnum.EddDisplaySize20x4 },
            };
 
