@@ -201,9 +201,13 @@ public class HsiInstanceFactory : IHsiInstanceFactory
                 throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.HSI_NOT_FOUND), string.Format("HsiInstanceFactory was shutdown"));
             }
         }
-        // Unlike the other overload, a null result from FindHsi is not checked here before
+        // As in the other overload, a null result from FindHsi is checked here before
         // hsiSpecifier.HsiSid is read in CreateCommObject.
         hsiSpecifier = _hsiResolver.FindHsi(identifierSpec.HsiSid);
+        if (hsiSpecifier == null)
+        {
+            throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.HSI_NOT_FOUND), string.Format("Unable to find Hsi for HsiSid [{0}]", identifierSpec.HsiSid));
+        }
         return CreateCommObject(hsiSpecifier, identifierSpec.Context);
     }
 

@@ -1,5 +1,6 @@
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 using Xunit;
 
 namespace Communication.Tests
@@ -21,6 +22,18 @@ namespace Communication.Tests
                 Assert.Equal(StatusCodes.CommunicationManagerStatus.HsiNotFound, result.Status.StatusData);
                 Assert.False(result.Status.IsSuccessful);
                 Assert.Equal("NO-HSI-1", result.Device.Sid);
+            }
+        }
+
+        [Fact]
+        public void IdentifyOnAnHsiTheResolverDoesNotKnow_EndsWithHsiNotFound()
+        {
+            using (var stack = new TestStack(TestStack.EmptySettings()))
+            {
+                var pending = stack.Manager.BeginIdentifyDevice(new IdentifyDeviceSpecifier(new HsiSid("NO-HSI"), "0", TestStack.Context("operator")), _ => { }, null);
+                Assert.True(pending.AsyncWaitHandle.WaitOne(TestStack.Timeout));
+
+                Assert.Equal(StatusCodes.CommunicationManagerStatus.HsiNotFound, stack.Manager.EndIdentifyDevice(pending).Status.StatusData);
             }
         }
     }
