@@ -48,6 +48,7 @@ namespace Velledex.CdbServices.QF.LinkList.Circ
                         // Resets the donor manager to empty; without this it would still point
                         // into our ring.
                         list.SelfLink();
+                        list.Prev = list;
                     }
                 }
             }
