@@ -610,7 +610,7 @@ namespace Velledex.CdbServices.QF.StateMachine
                 Debug.Assert(allowExisting || StartState == null, "Initial state already defined");
                 // The start state is an ordinary child named "__initial__". Its default handler
                 // receives the start event in StartBehavior.
-                StartState = State("__initial__").Event(handler);
+                StartState = allowExisting ? State_Override("__initial__").Event_Override(handler) : State("__initial__").Event(handler);
                 return this;
             }
             #endregion
