@@ -892,8 +892,16 @@ namespace Velledex.CdbServices.QF.Thread
       /// <param name="runnable"></param>
       public void Done(IRunnable runnable)
       {
-         // Calling this twice or with an unknown runnable does nothing.
-         if (_m_RegisteredRunnable.ContainsKey(runnable))
+         // Calling this twice or with an unknown runnable does nothing. The registry is read and
+         // changed under the lock; EndBehavior and Unbind run outside it, because Unbind waits for
+         // a Put that may be waiting for the lock in Schedule.
+         bool registered;
+         lock (_m_lock)
+         {
+            registered = _m_RegisteredRunnable.ContainsKey(runnable);
+         }
+
+         if (registered)
          {
             // I may not have to track this, since it is redundant
             // if the rest of the system is functioning -- this may help with debugging
@@ -902,10 +910,13 @@ namespace Velledex.CdbServices.QF.Thread
             runnable.EndBehavior();
             runnable.Unbind();
 
-            // This Q entry should already be removed, because it was used to terminate the runnable
-            Debug.Assert(_m_RegisteredRunnable[runnable].ELEMENT_ExecRunnable.IsLinked() == false);
+            lock (_m_lock)
+            {
+               // This Q entry should already be removed, because it was used to terminate the runnable
+               Debug.Assert(_m_RegisteredRunnable[runnable].ELEMENT_ExecRunnable.IsLinked() == false);
 
-            _m_RegisteredRunnable.Remove(runnable);
+               _m_RegisteredRunnable.Remove(runnable);
+            }
          }
       }
 
