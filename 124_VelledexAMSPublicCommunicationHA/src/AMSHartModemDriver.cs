@@ -153,13 +153,18 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         }
 
         /// <summary>
-        /// Only clears the singleton, so the next Instance access enumerates the device and opens a
-        /// new handle.
+        /// Closes the function driver handle and clears the singleton, so the next Instance access
+        /// enumerates the device and opens a new handle.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {
+                if (FunctionDriverHandle != null)
+                {
+                    FunctionDriverHandle.Close();
+                    FunctionDriverHandle = null;
+                }
                 _instance = null;
             }
         }
