@@ -565,6 +565,11 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 {
                     Log("AmsHartModem::Write Error: Unknown status.", TraceEventType.Error);
                 }
+                // A write that completed at once (WriteFile returned true) is not a failure.
+                if (!status)
+                {
+                    throw new Win32Exception((int)ret);
+                }
             }
         }
 
@@ -691,7 +696,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 lock (_fileHandleLock)
                 {
                     // Only IsOpen also checks IsClosed. The other members test IsInvalid alone.
-                    if (_modemFileHandle.IsInvalid == false)
+                    if (_modemFileHandle != null && _modemFileHandle.IsInvalid == false)
                     {
                         _modemFileHandle.Close();
                         _modemFileHandle.Dispose();
