@@ -740,8 +740,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
 
                             // Releases the queue processor from its wait so it sees
                             // _queueProcessorRunning false and ends.
-                            _currentrequestdone.Set();
                             _queueProcessorRunning = false;
+                            _currentrequestdone.Set();
                             _stopped = true;
                             lock (_queueLock)
                             {
@@ -1022,10 +1022,13 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             }
             #endregion
 
-            readHartMessage.SetData(_inbytes, (uint)_inbytes.Length);
+            if (_inbytes != null)
+            {
+                readHartMessage.SetData(_inbytes, (uint)_inbytes.Length);
+            }
             readHartMessage.Type = System.Convert.ToUInt16(type);
 
-            string hartByteLogString = string.Format("Received({0} bytes): ", (uint)_inbytes.Length);
+            string hartByteLogString = string.Format("Received({0} bytes): ", (uint)(_inbytes == null ? 0 : _inbytes.Length));
             if (_logger != null)
             {
                 Log(hartByteLogString + BytesToString(readHartMessage.GetData()), TraceEventType.Information);
