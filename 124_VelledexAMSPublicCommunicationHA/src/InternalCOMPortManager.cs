@@ -22,6 +22,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         private ILogger _logger;
         private bool _isThreadRunning;
         private ApplicationContext _ctx;
+        private readonly ManualResetEvent _windowCreated = new ManualResetEvent(false);
+        private SynchronizationContext _notifierContext;
 
         /// <summary>
         /// Event for notifying when a Modem is connected to the PC.
@@ -53,14 +55,16 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         }
 
         /// <summary>
-        /// Blocks in Application.Run until Dispose calls Application.Exit, so this thread lives as
+        /// Blocks in Application.Run until Dispose ends its message loop, so this thread lives as
         /// long as the message loop.
         /// </summary>
         private void InitializePnpNotifier()
         {
             _window = new PnpNotifier(_logger);
             _window.USBModemStateChange += new Action<ComPortState>(DoStateChange);
+            _notifierContext = SynchronizationContext.Current;
             _ctx = new ApplicationContext();
+            _windowCreated.Set();
             CreateParams p = new CreateParams();
             p.Parent = new IntPtr(-3);
 
@@ -87,10 +91,11 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         }
 
         /// <summary>
-        /// Must run after the notifier thread has created _window.
+        /// Waits until the notifier thread has created _window.
         /// </summary>
         public void SetComPortName(string comPortName)
         {
+            _windowCreated.WaitOne();
             if(_logger != null)
             {
                 Log("InternalCOMPortManager::SetComPortName Info: COM port to manage - " + comPortName, TraceEventType.Information);
@@ -102,8 +107,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         /// </summary>
         public void Dispose()
         {
-            // A second call does nothing. Application.Exit asks every message loop in the
-            // application to end, not only the one started here.
+            // A second call does nothing. Only the message loop started here is asked to end, on
+            // its own thread.
             if (!isDisposed)
             {
                 if (_window != null)
@@ -113,7 +118,10 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 }
                 isDisposed = true;
                 GC.SuppressFinalize(this);
-                Application.Exit();
+                if (_ctx != null)
+                {
+                    _notifierContext.Post(state => _ctx.ExitThread(), null);
+                }
             }
         }
 
