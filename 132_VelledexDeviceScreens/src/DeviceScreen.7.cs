@@ -82,11 +82,15 @@ namespace Velledex.DeviceScreens
         {
             if (currentDeviceScreenViewModel is DeviceScreenViewModel deviceScreenViewModel)
             {
-                // Waits for the view model's own initialization to finish; nothing happens here
-                // when it succeeds.
+                // Waits for the view model's own initialization to finish.
                 var loadConfigurationStatus = await deviceScreenViewModel.AsyncInitOperation.Task;
 
-                if (!loadConfigurationStatus.IsSuccessful)
+                if (loadConfigurationStatus.IsSuccessful)
+                {
+                    DeviceScreenEventAggregator.GetEvent<DeviceScreenInitializationCompletedEvent>().Publish(deviceScreenViewModel);
+                    UpdateDeviceScreenViewAsync(deviceScreenViewModel);
+                }
+                else
                 {
                     ErrorHandler.HandleError("DeviceScreen", "LoadDeviceScreen",DeviceScreenResource.ErrorOnDeviceScreensInitialization);
                     // On failure, initialization completion is still published, with a null
@@ -161,6 +165,8 @@ namespace Velledex.DeviceScreens
                         // same target.
                         CurrentMainViewModel.MainScreenStatusUpdate(DeviceScreenStatus.Disabled);
                     }
+
+                    dialog.Show();
 
                     if (viewModel.DeviceScreenActionViewModel != null)
                     {
