@@ -107,7 +107,10 @@ namespace Velledex.DeviceScreens
             // ConfigureAwait(true) brings the code back to the UI thread, which ShowSubWindow
             // needs in order to touch the window.
             await LoadViewModel(subWindow, dvnSubWindowViewModel, subWindowMessage).ConfigureAwait(true);
-            subWindow.ShowSubWindow();
+            if (SubWindowsList.Contains(subWindow))
+            {
+                subWindow.ShowSubWindow();
+            }
         }
 
         /// <summary>
@@ -126,7 +129,10 @@ namespace Velledex.DeviceScreens
             };
 
             await LoadViewModel(subWindow, dvnSubWindowViewModel, subWindowMessage).ConfigureAwait(true);
-            subWindow.ShowSubWindow();
+            if (SubWindowsList.Contains(subWindow))
+            {
+                subWindow.ShowSubWindow();
+            }
         }
 
         /// <summary>
@@ -234,10 +240,10 @@ namespace Velledex.DeviceScreens
             }
             else if ((subWindowMessage.LaunchItemType & LaunchItemType.UnsolActionMethodUid) == LaunchItemType.UnsolActionMethodUid)
             {
-                // ConfigureAwait(false) here means the code below, including the view construction
-                // in LaunchActionMethods, can resume off the captured context, unlike the other
-                // branches, which keep it.
-                UValueContentViewModel unsolContent = await this._methodLauncher.LaunchUnsolicitedUidViewAsync(subWindowMessage.DeviceScreenViewModel, subWindowMessage.UidId, subWindowMessage.IsModeless).ConfigureAwait(false);
+                // ConfigureAwait(true) here means the code below, including the view construction
+                // in LaunchActionMethods, resumes on the captured context, like the other
+                // branches.
+                UValueContentViewModel unsolContent = await this._methodLauncher.LaunchUnsolicitedUidViewAsync(subWindowMessage.DeviceScreenViewModel, subWindowMessage.UidId, subWindowMessage.IsModeless).ConfigureAwait(true);
                 UnsolicitedUidActionScreenContentContentViewModel unsolicitedScreenContentViewModel = new UnsolicitedUidActionScreenContentContentViewModel(unsolContent, subWindowMessage);
 
                 if (subWindowMessage.Action != null)
