@@ -67,6 +67,7 @@ namespace Velledex.DeviceScreens {
 
                         DeviceScreenEventAggregator.GetEvent<DeviceScreenInitializationCompletedEvent>().Publish(null);
                         CurrentMainViewModel?.Close(null, true);
+                        return new Tuple<bool, IDeviceScreenUiViewModel>(result, deviceScreenViewModel);
                     }
 
                     // The shared provider is used as is only when it already has the
