@@ -148,9 +148,10 @@ namespace Velledex.DeviceScreens.Factory
                     // Only MenuNew opens modally. MenuEdit and HelpScreenUid windows are
                     // non-modal.
                     subWindowVm.IsModal = (subWindowMessage.LaunchItemType == LaunchItemType.MenuNew);
-                    // The inner builders already set the result. Setting it again here makes the
-                    // final renderer state decide the outcome.
-                    SetMessageResult(subWindowMessage, subWindowVm);
+                    // The inner builders already set the result. Unless a builder marked it failed,
+                    // setting it again here makes the final renderer state decide the outcome.
+                    if (subWindowMessage.IsSuccessful)
+                        SetMessageResult(subWindowMessage, subWindowVm);
                     subWindowContent = subWindowVm;
                 }
             }
