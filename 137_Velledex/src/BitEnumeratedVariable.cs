@@ -154,12 +154,13 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
 
             // Only the first modification reads the device value. Later calls set or clear bits on
             // the value already kept here, so several bit changes add up.
+            var bitEnumValue = _bitEnumValue;
             if (!IsModified)
             {
                 // Read current value from device, the bit is set or cleared on top of it.
                 try
                 {
-                    _bitEnumValue = GetBitEnumeratedValue (systemId, dataSource, fullRefId, context);
+                    bitEnumValue = GetBitEnumeratedValue (systemId, dataSource, fullRefId, context);
                 }
                 catch (Exception)
                 {
@@ -174,7 +175,7 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
                     }
                     // The default value takes the place of the device value, and the bit is
                     // applied on top of it.
-                    _bitEnumValue = Convert.ToUInt32 (defaultValue.Data);
+                    bitEnumValue = Convert.ToUInt32 (defaultValue.Data);
                 }
             }
 
@@ -182,11 +183,11 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
             {
                 // Inverting the mask clears every bit in it. Bits outside the mask keep their
                 // value.
-                _bitEnumValue &= ~bitMaskValue;
+                bitEnumValue &= ~bitMaskValue;
             }
             else if (inputBitEnumValue == 1)
             {
-                _bitEnumValue |= bitMaskValue;
+                bitEnumValue |= bitMaskValue;
             }
             else
             {
@@ -199,10 +200,10 @@ public class BitEnumeratedVariable : WorkspaceValueItem, IBitEnumeratedVariable
                 );
             }
 
-            // Here _bitEnumValue, already holding the set or cleared bit, is the input of the
+            // Here bitEnumValue, already holding the set or cleared bit, is the input of the
             // merge. If the rule asks for a device read, that read has no default-value fallback,
             // so a failing data source throws from this call.
-            _bitEnumValue = UpdateBitValue (_bitEnumValue, systemId, dataSource, eddService, fullRefId, context);
+            _bitEnumValue = UpdateBitValue (bitEnumValue, systemId, dataSource, eddService, fullRefId, context);
         }
         else
         {
