@@ -74,10 +74,10 @@ public class BitStringSizeValidator : IVariableValidator
         {
             throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.InvalidBitStringLength), $"BitStringVariable::VerifyInputSize() failed - length is not a multiple of 8 - [{length}]. Item id: {referenceIdentifier}, item type: {ItemTypeEnum.Variable}, attribute name: {AttributeNameEnum.Length}, call handle: {context}.");
         }
-        // The byte count of the input is compared with the length figure itself, not with that
-        // figure divided by eight. With a length of 16, an array of up to 16 bytes passes and an
-        // array of 17 fails. An empty array always passes.
-        if (value.Length > Convert.ToInt32(length))
+        // The byte count of the input is compared with the length figure divided by eight.
+        // With a length of 16, an array of up to 2 bytes passes and an
+        // array of 3 fails. An empty array always passes.
+        if (value.Length > Convert.ToInt32(length) / 8)
         {
             throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.InputIsOutOfRange), "BitStringVariable::VerifyInputSize() failed: the input is out of range.");
         }
