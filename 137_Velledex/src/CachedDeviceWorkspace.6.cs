@@ -131,11 +131,13 @@ public partial class CachedDeviceWorkspace
                             {
                                 foreach (var configChangeCounterIdentifier in configChangeCounterIdentifierList)
                                 {
-                                    // This check accepts only IsSuccessful. A result with
-                                    // SuccessfulButCccIncremented was added to valueIdentifiers
-                                    // above but is not matched here, so it does not set
-                                    // cccChanged.
-                                    if (result.Status.IsSuccessful && !result.WriteValueInfo.IsLocal &&
+                                    // This check accepts the same successful statuses, including
+                                    // SuccessfulButCccIncremented, that were added to
+                                    // valueIdentifiers above.
+                                    if ((result.Status.IsSuccessful
+                                         || (result.Status.StatusData is ConfigurationStatusCode &&
+                                             (ConfigurationStatusCode)result.Status.StatusData == ConfigurationStatusCode.SuccessfulButCccIncremented))
+                                        && !result.WriteValueInfo.IsLocal &&
                                         ((DdItemReferenceIdentifier)result.WriteValueInfo.ValueIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier)configChangeCounterIdentifier))
                                     {
                                         var typeAndSize = GetParameterInfo(configChangeCounterIdentifier, context);
