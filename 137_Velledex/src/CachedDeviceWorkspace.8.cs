@@ -166,7 +166,9 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             var checkInStatus = this.configActivityManager.CheckInActivity(ConfigActivity.Scan);
             if (!checkInStatus.IsSuccessful)
             {
+                this.pendingScans.Remove(asyncResult);
                 asyncResult.SetAsCompleted(new ScanDeviceResult(checkInStatus), null, true);
+                return asyncResult;
             }
 
             // The context is passed both for the call and as the async state handed to

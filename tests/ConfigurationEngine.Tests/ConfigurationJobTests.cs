@@ -433,6 +433,30 @@ namespace ConfigurationEngine.Tests
             Assert.Equal(progress.ScanDeviceProgress.ScannableParametersCount, progress.ScanDeviceProgress.ScannedParametersCount);
         }
 
+        [Fact]
+        public void Scan_WhileAMethodRuns_IsRefusedAndALaterScanRuns()
+        {
+            var manager = _engine.Manager;
+            ScanDeviceResult Scan() => EngineFixture.Call(
+                (cb, s) => manager.BeginScanDevice(new ScanDeviceSpecifier(new SystemId(EngineFixture.Device), EngineFixture.NewContext()), cb, s), manager.EndScanDevice);
+            ScanDeviceResult refused = null;
+            var prompts = new ActionConfigureCallback();
+            prompts.Prompted += p =>
+            {
+                if (p is AcknowledgementRequestConfigureSpecifier)
+                {
+                    refused = Scan();
+                    EngineFixture.Call((cb, s) => manager.BeginCancelAction(new CancelActionSpecifier(p.ActionId, EngineFixture.NewContext()), cb, s), manager.EndCancelAction);
+                }
+            };
+
+            Assert.Equal(ActionStateEnum.Aborted, RunMethod(prompts));
+
+            Assert.Equal(StatusCodes.ConfigurationStatusCode.VerifyInProgress, refused.Status.StatusData);
+            var scan = Scan();
+            Assert.True(scan.Status.IsSuccessful, scan.Status.ToString());
+        }
+
         private SetValueResult Set(DdItemReferenceIdentifier item, object value)
         {
             var manager = _engine.Manager;
