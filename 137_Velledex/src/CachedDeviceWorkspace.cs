@@ -82,6 +82,11 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
     /// Reference to the configuration change counter service.
     /// </summary>
     private readonly IConfigChangeCounterService configChangeCounterService;
+
+    /// <summary>
+    /// Scannable data source whose progress events are forwarded, if any.
+    /// </summary>
+    private readonly IScannable scannableDataSource;
     #endregion
 
     /// <summary>
@@ -166,7 +171,8 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         // ScanDeviceProgressChangedNotifyEvent subscribers.
         if (dataSource is IScannable)
         {
-            ((IScannable)dataSource).ScanDeviceProgressChangedNotifyEvent += this.InvokeCompletionCallback;
+            this.scannableDataSource = (IScannable)dataSource;
+            this.scannableDataSource.ScanDeviceProgressChangedNotifyEvent += this.InvokeCompletionCallback;
         }
 
         this.pendingScans = new List<AsyncResult<ScanDeviceResult>>();
@@ -242,6 +248,11 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         if (eventFacilitator != null)
         {
             eventFacilitator.Unsubscribe<InvalidateCacheEventArgs>(this.GetView().SystemId, subscriptionToken);
+        }
+
+        if (this.scannableDataSource != null)
+        {
+            this.scannableDataSource.ScanDeviceProgressChangedNotifyEvent -= this.InvokeCompletionCallback;
         }
     }
 
