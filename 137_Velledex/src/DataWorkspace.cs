@@ -63,6 +63,11 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
     /// <returns>The async result</returns>
     public override IAsyncResult BeginGetValue(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context, AsyncCallback callback, object state)
     {
+        return BeginGetValue(referenceIdentifier, context, callback, state, true);
+    }
+
+    private IAsyncResult BeginGetValue(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context, AsyncCallback callback, object state, bool setPendingQuality)
+    {
         // Both arguments are checked before the async result exists, so a bad call throws instead
         // of completing through the callback.
         if (null == referenceIdentifier)
@@ -145,7 +150,7 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
 
             // A locally edited value that passes the range check is marked PendingDownload, since
             // it is not yet on the device.
-            if (IsValueInRange(referenceIdentifier, context, returnValue))
+            if (setPendingQuality && IsValueInRange(referenceIdentifier, context, returnValue))
             {
                 secondaryQualityToUpdate.UpdateSecondaryQuality(QualityEnum.PendingDownload);
             }
@@ -168,9 +173,9 @@ public class DataWorkspace : TransferConfigWorkspace, IUploadWorkspace
     /// <returns></returns>
     public override IAsyncResult BeginGetValueWithoutPendingQuality(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context, AsyncCallback callback, object state)
     {
-        // This is the same path as BeginGetValue, so local values can still carry PendingDownload
+        // This is the same path as BeginGetValue, but local values do not get PendingDownload
         // here.
-        return BeginGetValue(referenceIdentifier, context, callback, state);
+        return BeginGetValue(referenceIdentifier, context, callback, state, false);
     }
 
     #endregion IValueSupplier impl.
