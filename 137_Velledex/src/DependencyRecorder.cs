@@ -264,7 +264,7 @@ public class DependencyRecorder : IDependencyRecorder, IFormattable
                     inRequestIdSequence = false;
 
                     // Closes the id run at the first record that is not an id. A run that ends the
-                    // log is never written, because nothing after the loop flushes it.
+                    // log is written after the loop.
                     dependencyListString.AppendLine(string.Format("{0}]", inRequestIdSequenceString));
                 }
             }
@@ -286,7 +286,7 @@ public class DependencyRecorder : IDependencyRecorder, IFormattable
                 {
                     inRequestStartSequence = false;
 
-                    // A run of request starts that ends the log is likewise left unwritten.
+                    // A run of request starts that ends the log is likewise written after the loop.
                     dependencyListString.AppendLine(string.Format("{0}]", inRequestStartSequenceString));
                 }
             }
@@ -319,6 +319,16 @@ public class DependencyRecorder : IDependencyRecorder, IFormattable
             {
                 dependencyListString.AppendLine(string.Format("{0}", formatter.Format(dependencyRecord, nextIndentationCount)));
             }
+        }
+
+        if (inRequestIdSequence)
+        {
+            dependencyListString.AppendLine(string.Format("{0}]", inRequestIdSequenceString));
+        }
+
+        if (inRequestStartSequence)
+        {
+            dependencyListString.AppendLine(string.Format("{0}]", inRequestStartSequenceString));
         }
 
         return dependencyListString.ToString();
