@@ -19,9 +19,8 @@ public class IntegerRangeValidator : IVariableValidator
         IEddService eddService, 
         CallHandleContext context)
     {
-        // Unsigned types are not accepted here, although IntegerVariable stores ushort and uint as
-        // well.
-        WorkspaceValueItem.AssertTypeOneOf(new List<Type>{typeof(sbyte), typeof(short), typeof(int), typeof(long)}, value.GetType());
+        // Accepts the same types that IntegerVariable stores, including ushort and uint.
+        WorkspaceValueItem.AssertTypeOneOf(new List<Type>{typeof(short), typeof(int), typeof(long), typeof(ushort), typeof(uint)}, value.GetType());
         var validReferences = AttributeReader.GetChildReferences(referenceIdentifier, 
             eddService,
             ItemTypeEnum.Integer, 
