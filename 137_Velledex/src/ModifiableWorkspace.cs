@@ -357,7 +357,7 @@ public abstract class ModifiableWorkspace : WorkspaceBase, ICommitWorkspace, IWr
         }
 
         GetWorkspaceStorage().ValidateVariableValue(idedValueItemReferenceIdentifier, value, GetEddService(), context);
-        Status status = WriteVariableValue(idedValueItemReferenceIdentifier, context, value, true, false);
+        Status status = WriteVariableValue(idedValueItemReferenceIdentifier, context, value, true, true);
         if (!status.IsSuccessful)
         {
             throw new StatusException(status, "Failed to SetValue.");
