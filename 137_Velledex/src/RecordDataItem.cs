@@ -169,7 +169,8 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
         List<KeyedValue> result = new List<KeyedValue>();
-        // This loop does not take the lock on ChildItems that the other methods use.
+        // This loop takes the lock on ChildItems that the other methods use.
+        lock (ChildItems)
         foreach (var kvp in ChildItems)
         {
             List<KeyedValue> kvs = kvp.Value.BuildModifiedKeyedValues();
@@ -294,6 +295,7 @@ public class RecordDataItem : DataItemBase, IDataItem, IRecord
         try
         {
             // With no children the EDD service is never queried and an empty list is returned.
+            lock (ChildItems)
             if (ChildItems.Count > 0)
             {
                 var recordParameterRid = BuildAttributeRid(referenceIdentifier, ItemTypeEnum.Members);
