@@ -96,9 +96,9 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
             throw new ArgumentNullException("startingKeyElements");
         }
         // Accepted paths are either the array alone (one element) or at least the array, its
-        // structure and an element index. A count of 2 is rejected because the element index is
-        // read from position 2.
-        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 3)
+        // structure, an element index and the element's item. Counts of 2 and 3 are rejected
+        // because the element's item is read from position 3.
+        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 4)
         {
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidRid), "KeyElements' contents");
         }
@@ -164,7 +164,12 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
         var keyedValues = new List<KeyedValue>();
-        foreach (var keyValuePair in arrayElements)
+        KeyValuePair<uint, IDataItem>[] cachedElements;
+        lock (arrayElements)
+        {
+            cachedElements = arrayElements.ToArray();
+        }
+        foreach (var keyValuePair in cachedElements)
         {
             var modifiedKeyedValues = keyValuePair.Value.BuildModifiedKeyedValues();
             // An element with nothing modified returns null and contributes no entries.
@@ -425,14 +430,19 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
         {
             // Only elements that have already been created are reported. With an empty cache, the
             // device description is not queried at all.
-            if (arrayElements.Count > 0)
+            Dictionary<uint, IDataItem> cachedElements;
+            lock (arrayElements)
+            {
+                cachedElements = new Dictionary<uint, IDataItem>(arrayElements);
+            }
+            if (cachedElements.Count > 0)
             {
                 var attributeRid = BuildAttributeRid(idedNonValueItemReferenceIdentifier, ItemTypeEnum.Elements);
                 var eddChildrenSpecifier = new EddChildrenSpecifier(attributeRid, context);
                 // Children are materialized once because they are scanned again for every cached
                 // index.
                 var eddServiceReferences = eddService.GetChildren(eddChildrenSpecifier).ToArray();
-                foreach (var index in arrayElements.Keys)
+                foreach (var index in cachedElements.Keys)
                 {
                     foreach (var current2 in eddServiceReferences)
                     {
@@ -453,7 +463,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                         var dataRid = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));
                         // Unlike the Build methods, this asks the cached element instance, so any
                         // state it holds is reflected in the result.
-                        var collection = arrayElements[index].GetElementRids(dataRid, eddService, wsStorage, systemId, context);
+                        var collection = cachedElements[index].GetElementRids(dataRid, eddService, wsStorage, systemId, context);
                         result.AddRange(collection);
                     }
                 }
