@@ -41,6 +41,11 @@ public class RelationsDependencyResolver2 : ICallActionFactory
 	/// </summary>
 	~RelationsDependencyResolver2()
 	{
+		if (this._logger == null)
+		{
+			return;
+		}
+
 		this._logger.Log(new LogEntry("RelationsDependencyResolver deleted", new[] { "General", "LifetimeManagement" }, null,
 			System.Diagnostics.TraceEventType.Information));
 	}
