@@ -654,7 +654,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
                 Value defaultValue;
                 Exception getDefaultValueException = this.ResolveDefaultValue(referenceIdentifier, valueChange.Context, sourceValue.Quality.AdditionalInformation, false, out defaultValue);
 
-                if (getDefaultValueException != null)
+                if (getDefaultValueException != null || defaultValue == null)
                 {
                     LogEntry log = new LogEntry("Unable to get a default value", new List<String> { "General", "ConfigurationManager", "ParamCache" }, null, TraceEventType.Error);
                     log.ExtendedProperties.Add("Exception", getDefaultValueException);
@@ -1217,7 +1217,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
                 LogEntry logEntry = new LogEntry("Unhandled exception occurred in Comparing Value to the MinMaxPairs.", new List<string> { "General", "ConfigurationManager" }, null, TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("Exception", e);
                 logEntry.ExtendedProperties.Add("ReferenceIdentifier", referenceIdentifier);
-                logEntry.ExtendedProperties.Add("Type of Value", valueToBeCompared.GetType());
+                logEntry.ExtendedProperties.Add("Type of Value", valueToBeCompared == null ? null : valueToBeCompared.GetType());
                 logEntry.ExtendedProperties.Add("Is value out of range", result);
                 this.Logger.Log(logEntry);
             }

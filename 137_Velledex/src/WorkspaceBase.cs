@@ -1287,7 +1287,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                                                 TraceEventType.Error);
                 logEntry1.ExtendedProperties.Add("Exception", e);
                 logEntry1.ExtendedProperties.Add("ReferenceIdentifier", referenceIdentifier);
-                logEntry1.ExtendedProperties.Add("Type of Value", valueToTest.GetType());
+                logEntry1.ExtendedProperties.Add("Type of Value", valueToTest == null ? null : valueToTest.GetType());
                 logEntry1.ExtendedProperties.Add("Is value out of range", result);
                 logger.Log(logEntry1);
             }
