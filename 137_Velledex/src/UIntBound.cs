@@ -47,7 +47,7 @@ public class UIntBound : IArithmeticOperator<uint>
 
     public uint Clamp(uint value, uint minimum, uint maximum)
     {
-        return minimum;
+        return value < minimum ? minimum : (value > maximum ? maximum : value);
     }
 
     /// <summary>
