@@ -44,7 +44,7 @@ public class ULongBound : IArithmeticOperator<ulong>
 
     public ulong Clamp(ulong value, ulong minimum, ulong maximum)
     {
-        return minimum;
+        return value < minimum ? minimum : (value > maximum ? maximum : value);
     }
 
     /// <summary>
