@@ -294,7 +294,12 @@ public class ValueArray : DataItemBase, IValueArray
         // we need to do this the hard way, by spelling out our array identification and each element
         var arrayKeyedValue = new List<KeyedValue>();
 
-        foreach (KeyValuePair<uint, IDataItem> element in elements)
+        List<KeyValuePair<uint, IDataItem>> cachedElements;
+        lock (elements)
+        {
+            cachedElements = elements.ToList();
+        }
+        foreach (KeyValuePair<uint, IDataItem> element in cachedElements)
         {
             List<KeyedValue> monitoredParams = element.Value.BuildModifiedKeyedValues();
             if (monitoredParams == null)
@@ -479,15 +484,17 @@ public class ValueArray : DataItemBase, IValueArray
             var subDataRid = typeItem.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
             var subDataRidBuilder = new ReferenceIdentifierBuilder();
 
-            // Only indexes below the number of cached elements are visited. For example, with
-            // cached indexes 0 and 5, the loop runs over 0 and 1, and only 0 is found.
-            for (uint i = 0; i < elements.Count; ++i)
+            // Every cached index is visited in ascending order. For example, with cached indexes
+            // 0 and 5, the loop runs over 0 and 5.
+            List<KeyValuePair<uint, IDataItem>> cachedElements;
+            lock (elements)
             {
-                IDataItem element;
-                if (!elements.TryGetValue(i, out element))
-                {
-                    continue;
-                }
+                cachedElements = elements.OrderBy(e => e.Key).ToList();
+            }
+            foreach (KeyValuePair<uint, IDataItem> cachedElement in cachedElements)
+            {
+                uint i = cachedElement.Key;
+                IDataItem element = cachedElement.Value;
                 // The key layout matches BuildListElementRids: array keys, cell 0, index, element
                 // item.
                 var subDataKeys = ((IdedItemReferenceIdentifier)identifiedArrayRid).AttributeAccessKey.KeyElements.Concat(new[]
