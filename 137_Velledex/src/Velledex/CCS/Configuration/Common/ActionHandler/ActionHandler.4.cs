@@ -195,6 +195,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                         catch (ObjectDisposedException)
                         {
                             //action was most likely canceled
+                            success = false;
                             break;
                         }
                         finally
