@@ -91,7 +91,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             if (this.firstTimeAppending)
             {
                 // The first successful value is taken as it is, without a leading separator.
-                joinedString = attributeResult.Value.ToString();
+                joinedString = attributeResult.Value != null ? attributeResult.Value.ToString() : string.Empty;
                 this.firstTimeAppending = false;
             }
             else
