@@ -305,6 +305,22 @@ namespace ConfigurationManager.Tests
         }
 
         [Fact]
+        public void The_item_id_of_a_variables_member_is_the_variables_id()
+        {
+            var member = new IdedNonValueItemReferenceIdentifier(ItemTypeEnum.Member, new CompoundKey(new List<ReferenceIdentifierElement>
+                { new ReferenceIdentifierElement(ItemTypeEnum.Variable, 0x4014), new ReferenceIdentifierElement(ItemTypeEnum.Member, 2) }));
+            var itemIds = new Velledex.CCS.Configuration.Common.AttributeResolver.ItemIdAttributeResolver(
+                Recording<IEddService>("edd service"), Stub.Of<IAttributeValueErrorHandlerLocator>(c => null), logger);
+            resolvers = spec => new[] { new AttributeResolverContainer(itemIds, spec) };
+
+            var result = Run(cb => manager.BeginGetAttributes(new GetAttributesSpecifier(member, editHandle, new[] { new AttributeSpecifier(AttributeNameEnum.ItemId) }, NewContext()), cb, null), manager.EndGetAttributes);
+
+            var itemId = Assert.Single(result.AttributeResults);
+            Assert.True(itemId.Status.IsSuccessful, itemId.Status.ToString());
+            Assert.Equal(0x4014u, itemId.Value);
+        }
+
+        [Fact]
         public void An_attribute_is_set_through_the_first_writable_resolver_only()
         {
             var set = new SetAttributeSpecifier(Pv, editHandle, new AttributeSpecifier(AttributeNameEnum.ViewMin), 0.0, NewContext());

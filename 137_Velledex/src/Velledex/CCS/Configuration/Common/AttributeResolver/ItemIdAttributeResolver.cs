@@ -57,9 +57,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     break;
                 case ItemTypeEnum.Member:
                     // Walks backwards from the element before the last one and stops at the first
-                    // variable. With three elements, i = 1 checks index 2 and i = 2 checks index
-                    // 1. Index 0 is never checked.
-                    for (int i = 1; i < numMembers; i++)
+                    // variable. With three elements, i = 2 checks index 1 and i = 3 checks index
+                    // 0.
+                    for (int i = 2; i <= numMembers; i++)
                     {
                         if (ddId.AttributeAccessKey.KeyElements.ElementAt(numMembers - i).ItemType == ItemTypeEnum.Variable)
                         {
