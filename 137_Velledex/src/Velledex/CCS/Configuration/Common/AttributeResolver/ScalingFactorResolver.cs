@@ -98,8 +98,9 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             object timeValueScalingFactorValue;
             ConfigurationStatus timeValueScalingFactorStatus;
 
-            if (!(attributeResult.Status.StatusData is StatusCodes.CommonStatus) ||
-                ((StatusCodes.CommonStatus)attributeResult.Status.StatusData != StatusCodes.CommonStatus.OK))
+            // A successful time value carries its unit kind whatever its status code; a failed
+            // one (NotDefined, which FetchAttribute lets through) has none.
+            if (attributeResult.Status.IsSuccessful)
             {
                 timeScale = (TimeScaleEnum)attributeResult.Value;
             }
