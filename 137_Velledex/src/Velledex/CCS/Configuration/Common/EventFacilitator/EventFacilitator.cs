@@ -16,16 +16,19 @@ namespace Velledex.CCS.Configuration.Common.EventFacilitator
         public SubscriptionToken Subscribe<TPayload>(SystemId systemId, Action<TPayload> action, Predicate<TPayload> filter)
         {
             // Subscribing creates the system's channel on first use.
-            return GetOrCreate(systemId).GetEventChannel<TPayload>().Subscribe(action, ThreadMode.Current, true, filter);
+            lock (_facilitators)
+            {
+                return GetOrCreate(systemId).GetEventChannel<TPayload>().Subscribe(action, ThreadMode.Current, true, filter);
+            }
         }
 
         public void Unsubscribe<TPayload>(SystemId systemId, SubscriptionToken subscriptionToken)
         {
                 // A count of zero after unsubscribing drops the whole channel for that system; a
                 // later call recreates an empty one.
-                if (GetOrCreate(systemId).GetEventChannel<TPayload>().Unsubscribe(subscriptionToken) == 0)
+                lock (_facilitators)
                 {
-                    lock (_facilitators)
+                    if (GetOrCreate(systemId).GetEventChannel<TPayload>().Unsubscribe(subscriptionToken) == 0)
                     {
                         _facilitators.Remove(systemId);
                     }
