@@ -333,7 +333,7 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			}
 			else
 			{
-				reference = this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.UnitRelation).Build(eddServiceReference, refreshRelationByNameSpecifier.ParentReferenceIdentifier);
+				reference = this._referenceBuilderLocator.GetReferenceBuilder(ItemTypeEnum.RefreshRelation).Build(eddServiceReference, refreshRelationByNameSpecifier.ParentReferenceIdentifier);
 				status = new ConfigurationStatus();
 			}
 
