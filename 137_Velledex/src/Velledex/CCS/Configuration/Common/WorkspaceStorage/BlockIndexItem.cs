@@ -172,7 +172,13 @@ namespace Velledex.CCS.Configuration.Common.WorkspaceStorage
         public override List<KeyedValue> BuildModifiedKeyedValues()
         {
             List<KeyedValue> result = new List<KeyedValue>();
-            foreach (var x in this.contents)
+            List<KeyValuePair<uint, IDataItem>> children;
+            lock (contents)
+            {
+                children = this.contents.ToList();
+            }
+
+            foreach (var x in children)
             {
                 List<KeyedValue> modifiedKeyedValues;
 
