@@ -941,9 +941,17 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
         Tuple<CallHandleContext, System.IAsyncResult> stateObj = (Tuple<CallHandleContext, System.IAsyncResult>)ar.AsyncState;
         AsyncResult<SendCommRequestResult> outerAsyncResult = (AsyncResult<SendCommRequestResult>)stateObj.Item2;
         var currentContext = this.callContextManager.GetCallContext(stateObj.Item1.CallHandle);
-        // This call is not guarded, so an exception from the data source here leaves the outer
-        // request uncompleted.
-        SendCommRequestSourceValueResult tempResult = this.DataSource.EndSendSourceRequest(ar);
+        // An exception from the data source here ends the outer request with that error.
+        SendCommRequestSourceValueResult tempResult;
+        try
+        {
+            tempResult = this.DataSource.EndSendSourceRequest(ar);
+        }
+        catch (Exception e)
+        {
+            outerAsyncResult.SetAsCompleted(null, e, false);
+            return;
+        }
 
         List<CommRequestResult> replyParameterReferencedValues = null;
         // A null reply list is passed on as null, not as an empty list.
