@@ -189,8 +189,13 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 	{
 		List<KeyedValue> list = new List<KeyedValue>();
 
-		// Unlike the other members, this enumeration takes no lock on dataItems.
-		foreach (KeyValuePair<uint, IDataItem> item2 in dataItems)
+		// The children are copied under the lock on dataItems, then enumerated from the copy.
+		List<KeyValuePair<uint, IDataItem>> children;
+		lock (dataItems)
+		{
+			children = dataItems.ToList();
+		}
+		foreach (KeyValuePair<uint, IDataItem> item2 in children)
 		{
 			List<KeyedValue> modifiedKeyedValues = item2.Value.BuildModifiedKeyedValues();
 			// A child returns null when it has nothing modified; such children are skipped.
