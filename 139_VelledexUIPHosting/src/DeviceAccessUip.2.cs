@@ -46,13 +46,23 @@ namespace Velledex.UIPHosting
                 Task.Run(
                     async () =>
                         {
-                            // Execute the tasks to read attribute
-                            FdiList<ReadResult> readResults =
-                                await this.InternalReadUipAsync(
-                                    attributesToRead,
-                                    returnInnerErrorInfo,
-                                    maxAge,
-                                    cancelTokenSource.CancellationTokenSource.Token).ConfigureAwait(false);
+                            FdiList<ReadResult> readResults;
+                            try
+                            {
+                                // Execute the tasks to read attribute
+                                readResults =
+                                    await this.InternalReadUipAsync(
+                                        attributesToRead,
+                                        returnInnerErrorInfo,
+                                        maxAge,
+                                        cancelTokenSource.CancellationTokenSource.Token).ConfigureAwait(false);
+                            }
+                            catch (Exception taskEx)
+                            {
+                                this.trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginRead", "Issue in Begin Read" + taskEx.Message);
+                                asyncResultRead.SetAsCompleted(null, new FdiServiceResultException("operation failed", null, SpecificStatusCodes.OperationFailed), false);
+                                return;
+                            }
 
                             // Completion comes from a worker thread, so it is flagged as not
                             // synchronous.
@@ -138,7 +148,17 @@ namespace Velledex.UIPHosting
                 {
                     // The same token that guards the task start is passed to the write, so one
                     // cancel covers both.
-                    FdiList<WriteResult> fdiServiceResult = await this.InternalUipWriteListAsync(variablesToWrite, returnInnerErrorInfo, cancelTokenSource.CancellationTokenSource.Token).ConfigureAwait(false);
+                    FdiList<WriteResult> fdiServiceResult;
+                    try
+                    {
+                        fdiServiceResult = await this.InternalUipWriteListAsync(variablesToWrite, returnInnerErrorInfo, cancelTokenSource.CancellationTokenSource.Token).ConfigureAwait(false);
+                    }
+                    catch (Exception taskEx)
+                    {
+                        this.trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginWrite", "Issue in Begin Write" + taskEx.Message);
+                        asyncResultWrite.SetAsCompleted(null, new FdiServiceResultException("operation failed", null, SpecificStatusCodes.OperationFailed), false);
+                        return;
+                    }
 
                     asyncResultWrite.SetAsCompleted(fdiServiceResult, null, false);
                 }, cancelTokenSource.CancellationTokenSource.Token);
