@@ -141,13 +141,12 @@ namespace Velledex.UIPHosting
                     {
                         switch (informationModelStatus)
                         {
-                            // This success maps to a distinct constant rather than
-                            // StatusCode.Success, unlike the configuration and communication
-                            // manager success cases, so callers comparing against Success will not
-                            // treat it as equal.
+                            // This success maps to StatusCode.Success, like the configuration and
+                            // communication manager success cases, so callers comparing against
+                            // Success treat it as equal.
                             case StatusCodes.InformationModelStatus.Success:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x40000000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.Success;
 
                                     break;
                                 }
