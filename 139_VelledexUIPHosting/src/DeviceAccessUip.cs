@@ -318,6 +318,11 @@ namespace Velledex.UIPHosting
                         trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "B - Browse operation was canceled!");
                         asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException("operation canceled!"), false);
                     }
+                    else if (bReturn == null)
+                    {
+                        trace.TraceEvent(Fdi.Frame.TraceEventTypes.Error, "UIP Hosting -  DoBrowse", "Browse result conversion failed.");
+                        asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException("Browse result conversion failed"), true);
+                    }
                     else if (asyncResult.IsCompleted == false)
                     {
                         trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "Completing Browse request back to the UIP.");
