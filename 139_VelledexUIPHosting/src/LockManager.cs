@@ -38,15 +38,15 @@ namespace Velledex.UIPHosting
         ///</summary>
         public LockResult InitLock(LockSpecifier lockSpecifier)
         {
-			// Reading with CompareExchange(0,0) gives an atomic read. Only when more than one lock
-			// is already counted is the request answered locally: with a count of 2 this returns
-			// success, leaves the count at 3 and sends nothing to the device.
-			if (Interlocked.CompareExchange(ref _lockCount, 0,0) > 1)
+			// Reading with CompareExchange(0,0) gives an atomic read. When a lock is already
+			// counted the request is answered locally: with a count of 1 this returns
+			// success, leaves the count at 2 and sends nothing to the device.
+			if (Interlocked.CompareExchange(ref _lockCount, 0,0) > 0)
 			{	
 				Interlocked.Increment(ref _lockCount);
 				return new LockResult(lockSpecifier.Id, new Status(null, StatusType.Success, true), null);
 			}
-			// With a count of 0 or 1 the lock request goes to the information model.
+			// With a count of 0 the lock request goes to the information model.
 			return InitLock_Internal(lockSpecifier);
 		}
 		

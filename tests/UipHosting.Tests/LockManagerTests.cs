@@ -51,7 +51,7 @@ namespace UipHosting.Tests
             Assert.True(manager.Exitlock(new UnlockSpecifier(Root, "/Objects/DeviceSet/PT-301", Operator, Device)).Status.IsSuccessful);
             Assert.Equal(1, unlocks);
             Assert.False(manager.IsLockOn());
-            Assert.InRange(locks, 1, 2);
+            Assert.Equal(1, locks);
         }
 
         [Fact]
