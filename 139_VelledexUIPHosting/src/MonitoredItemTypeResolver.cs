@@ -44,12 +44,13 @@ namespace Velledex.UIPHosting
         {
             string newPath = nodePath;
             // remove the Root prefix if it exists
-            if (nodePath.Contains("Root"))
+            if (nodePath.StartsWith("Root", StringComparison.Ordinal) || nodePath.StartsWith("/Root", StringComparison.Ordinal))
             {
                 var pathParser = new string[]{"Root"};
-                // Keeps only the text between the first and any second "Root", so anything before
-                // "Root" is dropped too: "Root/Dev/P|Generic" becomes "/Dev/P|Generic".
-                newPath = newPath.Split(pathParser, StringSplitOptions.None)[1];
+                // Keeps all the text after the leading "Root" or "/Root" (the information model's
+                // browse paths), including any later "Root":
+                // "Root/Dev/P|Generic" becomes "/Dev/P|Generic".
+                newPath = newPath.Split(pathParser, 2, StringSplitOptions.None)[1];
             }
             // remove the item type part
             if (nodePath.Contains(NodePathItemTypeSeparator))
