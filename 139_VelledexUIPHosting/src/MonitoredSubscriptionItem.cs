@@ -258,6 +258,8 @@ namespace Velledex.UIPHosting
             catch (Exception)
             {
                 _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginSubscribe", "Issue in BeginSubscribe");
+                SubscribeResult failedResult = new SubscribeResult(StatusCode.Bad, MonitoredItemId, MonitoredItemSpecifier.SamplingInterval);
+                asyncResult.SetAsCompleted(failedResult, null, true);
             }
 
             return asyncResult;
@@ -536,6 +538,13 @@ namespace Velledex.UIPHosting
                 // held up by child subscription and unsubscribe calls.
                 Thread thread = new Thread(SubscribeChildrenAndPublish);
                 thread.Start(result);
+            }
+            else
+            {
+                lock (_publishingResultLockObj)
+                {
+                    _isInProgress = false;
+                }
             }
         }
 
