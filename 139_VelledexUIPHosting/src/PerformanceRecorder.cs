@@ -36,8 +36,8 @@ namespace Velledex.UIPHosting
 
         public void Start()
         {
-            // Each Start replaces the stopwatch, but earlier lines stay in the builder, so a later
-            // trace repeats them.
+            // Each Start replaces the stopwatch; lines added since the last trace stay in the builder
+            // until the next trace.
             this.stopwatch = Stopwatch.StartNew();
             this.previousTimespan = this.stopwatch.Elapsed;
         }
@@ -49,6 +49,7 @@ namespace Velledex.UIPHosting
                 this.stopwatch.Stop();
                 this.outputBuilder.AppendLine($"Total time - {this.stopwatch.Elapsed}");
                 this.trace.TraceEvent(TraceEventTypes.DATA, "UIP Hosting - DeviceAccess.Performance", this.outputBuilder.ToString());
+                this.outputBuilder.Clear();
             }
 
             // Clearing the stopwatch makes AddMark a no-op until the next Start, and a second
