@@ -127,6 +127,7 @@ namespace Velledex.UIPHosting
             {
                 _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting -  DeviceAccess.Subscriptions", string.Format("BeginSubscribe - Unable to find the SubscriptionId {0}", subscriptionId.ToFullString()));
                 _trace.TraceEvent(TraceEventTypes.Information, "UIP Hosting -  DeviceAccess.Subscriptions, DeviceAccess.LightweightSubscription", sb.ToString());
+                result.SetAsCompleted(null, new FdiInvalidSubscriptionIdException(), true);
                 return result;
             }
 
@@ -229,6 +230,18 @@ namespace Velledex.UIPHosting
             catch (Exception ex)
             {
                 _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - SubscribeCallback", "Issue in SubscribeCallback" + ex.Message);
+                if (asyncResult != null && asyncResult.AsyncState is GroupSubscribeAsyncResult failedState)
+                {
+                    bool removed;
+                    lock (_subscribeResponse)
+                    {
+                        removed = _subscribeResponse.Remove(failedState.GroupId);
+                    }
+                    if (removed)
+                    {
+                        failedState.AynscResult.SetAsCompleted(null, ex, asyncResult.CompletedSynchronously);
+                    }
+                }
             }
         }
 
@@ -361,7 +374,10 @@ namespace Velledex.UIPHosting
             catch (Exception ex)
             {
                 _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - DoUnsubscribe", "Issue in DoUnsubscribe" + ex.Message);
-                throw;
+                if (s is Tuple<SubscriptionId, FdiList<MonitoredItemId>, AsyncResult<FdiList<UnsubscribeResult>>> failedData && !failedData.Item3.IsCompleted)
+                {
+                    failedData.Item3.SetAsCompleted(null, ex, false);
+                }
             }
         }
 
@@ -396,7 +412,14 @@ namespace Velledex.UIPHosting
                     {
                         if (currentSubscription.InboundSubscriptionId == subscriptionId)
                         {
-                            currentSubscription.UnsubscribeAll(_callContext);
+                            try
+                            {
+                                currentSubscription.UnsubscribeAll(_callContext);
+                            }
+                            catch (Exception itemEx)
+                            {
+                                _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - BeginDeleteSubscription", "Issue in BeginDeleteSubscription" + itemEx.Message);
+                            }
                         }
                     }
                     _liveSubscriptions.RemoveAll(mi => mi.InboundSubscriptionId == subscriptionId);
