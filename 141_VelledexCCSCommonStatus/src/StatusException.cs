@@ -47,7 +47,7 @@ namespace Velledex.CCS.Common.Status
             // Try to get exception based on the actual exception object. The
             // StatusInfo contained in the actual exception object may not return
             // if the exception object is sent across a process boundary.
-            Exception actualException = ex.InnerException;
+            Exception actualException = ex;
 
             while (actualException != null)
             {

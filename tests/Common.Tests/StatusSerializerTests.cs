@@ -36,7 +36,8 @@ namespace Common.Tests
 
             Assert.Equal(tree, readBack);
             Assert.Equal(new EddWrapperError(-17, EddWrapperErrorType.EddEngine), readBack.StatusData);
-            Assert.Null(StatusException.FindStatusException(new StatusException(tree)));
+            var direct = new StatusException(tree);
+            Assert.Same(direct, StatusException.FindStatusException(direct));
         }
 
         public static IEnumerable<object[]> MalformedStatuses()
