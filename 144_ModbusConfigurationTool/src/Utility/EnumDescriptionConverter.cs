@@ -15,15 +15,15 @@ namespace ModbusConfigurationTool.Utility
         private string GetEnumDescription(Enum enumObj)
         {
             FieldInfo fieldInfo = enumObj.GetType().GetField(enumObj.ToString());
-            object[] attribArray = fieldInfo.GetCustomAttributes(false);
+            object[] attribArray = fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (attribArray.Length == 0)
             {
                 return enumObj.ToString();
             }
             else
             {
-                // Only the first custom attribute is read, and it is assumed to be a
-                // DescriptionAttribute.
+                // Only the first DescriptionAttribute is read; other custom attributes
+                // are ignored.
                 DescriptionAttribute attrib = attribArray[0] as DescriptionAttribute;
                 return attrib.Description;
             }
