@@ -791,9 +791,11 @@ namespace ModbusConfigurationTool.ViewModel
             // With no file, the tool starts with empty channel lists.
             if (File.Exists(filePath))
             {
+                bool decrypted = false;
                 try
                 {
                     var config = EncryptDecryptXML.DecryptData(filePath, typeof(ModbusConfiguration));
+                    decrypted = true;
                     if (config != null)
                     {
                         _ModbusConfiguration = config as ModbusConfiguration;
@@ -851,10 +853,10 @@ namespace ModbusConfigurationTool.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    // A file that cannot be decrypted or read is deleted. The next run then starts
-                    // empty instead of failing again.
+                    // A file that cannot be decrypted is deleted. The next run then starts
+                    // empty instead of failing again. A decrypted file is kept.
                     Logger.LogError("ModbusConfigurationToolVM: LoadConfiguration: Deserialize failed for the file at the path :" + filePath + " , " + ex.Message);
-                    if (File.Exists(filePath))
+                    if (!decrypted && File.Exists(filePath))
                     {
                         File.Delete(filePath);
                     }
@@ -998,7 +1000,7 @@ namespace ModbusConfigurationTool.ViewModel
                     // If either scan-range field of the RTU channel is in an invalid state, both
                     // bounds are reset before saving. They go back to the stored values, or to
                     // 0..247 for a channel that was never saved.
-                    if (_SelectedRTUChannel?.RtuScanStartRangeState != true || _SelectedRTUChannel?.RtuScanEndRangeState != true)
+                    if (_SelectedRTUChannel != null && (_SelectedRTUChannel?.RtuScanStartRangeState != true || _SelectedRTUChannel?.RtuScanEndRangeState != true))
                     {
                         if (this.RTUChannelData != null)
                         {
@@ -1162,8 +1164,8 @@ namespace ModbusConfigurationTool.ViewModel
         private void OnRTUAddChannelClick()
         {            
             // A list count that differs from the saved count means a channel was added but not
-            // saved. The user either saves it or drops it. Dropping removes SelectedRTUChannel,
-            // which is assumed to be that unsaved channel.
+            // saved. The user either saves it or drops it. Dropping removes the listed channel
+            // that has no stored copy.
             if (this.ParameterConfiguration.ParameterRTUChannelList.Count != this.ModbusConfiguration.ModbusRTUChannel.Count)
             {
                 if(WindowDialogService.ShowMessageBox(MessageType.Question, "Do you want to save the channel?",
@@ -1173,7 +1175,8 @@ namespace ModbusConfigurationTool.ViewModel
                 }
                 else
                 {
-                    this.ParameterConfiguration.ParameterRTUChannelList.Remove(SelectedRTUChannel);
+                    this.ParameterConfiguration.ParameterRTUChannelList.Remove(this.ParameterConfiguration.ParameterRTUChannelList
+                        .FirstOrDefault(ch => !this.ModbusConfiguration.ModbusRTUChannel.Any(rtu => rtu.RtuChannelId == ch.RtuChannelId)));
                 }
             }
             // Count <= 4 lets the dialog open while four or fewer channels exist, so adding can
@@ -1272,11 +1275,11 @@ namespace ModbusConfigurationTool.ViewModel
             else
             {
                 // For a never-saved channel, revert rebuilds defaults but keeps the name and the
-                // COM port from SelectedComPort. That port must contain digits for Byte.Parse to
+                // channel's own COM port. That port must contain digits for Byte.Parse to
                 // succeed.
                 RTUChannelData = new ModbusRTUChannel();
                 RTUChannelData.RtuChannelName = SelectedRTUChannel.RtuChannelName;
-                RTUChannelData.RtuComPort = Byte.Parse(GetComPortValue(SelectedComPort));
+                RTUChannelData.RtuComPort = Byte.Parse(GetComPortValue(SelectedRTUChannel.RtuComPort));
                 UpdateRTUData();
             }
             Logger.LogInfo("ModbusConfigurationToolVM::OnRTURevertClick(-)");
@@ -1488,9 +1491,11 @@ namespace ModbusConfigurationTool.ViewModel
             if (checkState == true)
             {
                 SelectedTCPChannel.TcpToRtuConverterState = true;
-                // Turning the converter on copies the stored ModbusAddress of the channel last
-                // read into TCPChannelData as the unit id.
-                SelectedTCPChannel.TcpUnitId = TCPChannelData.ModbusAddress.ToString()??"1";
+                // Turning the converter on copies the stored ModbusAddress of the selected
+                // channel as the unit id, or "1" if the channel was never saved.
+                var storedTCPChannel = this._ModbusConfiguration.ModbusTCPChannel
+                    .Where(tcp => tcp.TcpChannelId == SelectedTCPChannel.TcpChannelId).FirstOrDefault();
+                SelectedTCPChannel.TcpUnitId = storedTCPChannel != null ? storedTCPChannel.ModbusAddress.ToString() : "1";
             }
             else if(checkState==false)
             {                
