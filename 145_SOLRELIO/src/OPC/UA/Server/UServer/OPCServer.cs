@@ -59,7 +59,7 @@ namespace Opc.Ua.Server.UServer
             string certPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\OPC Foundation\UA\Discovery\pki\trusted\certs";
             try
             {
-                File.WriteAllBytes(certPath, oCert.Export(X509ContentType.Cert));
+                File.WriteAllBytes(Path.Combine(certPath, oCert.Thumbprint + ".der"), oCert.Export(X509ContentType.Cert));
             }
             catch(Exception)
             {
