@@ -212,7 +212,12 @@ namespace Fdi.LevelDetector2140HUip
                 //Unsubscribe all
                 UnsubscribeDynamic(_dynamicParamerVariablesList, 0);
 
-                CloseCompleted(null);
+                // While unsubscribes are pending, PendingCallCompleted posts Close again when they
+                // end, and that run completes the close.
+                if (_pendingCalls == 0)
+                {
+                    CloseCompleted(null);
+                }
             }
             catch (Exception ex)
             {
