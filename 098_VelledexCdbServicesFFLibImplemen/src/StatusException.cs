@@ -24,12 +24,12 @@ namespace Velledex.CdbServices.FfLib.Implementation
         public Status Status { get; set; }
 
         /// <summary>
-        /// Searches only inner exceptions, never ex itself, and matches the exact type, so
+        /// Searches ex and its inner exceptions and matches the exact type, so
         /// subclasses of StatusException are skipped.
         /// </summary>
         public static StatusException FindStatusException(Exception ex)
         {
-            Exception curEx = ex.InnerException;
+            Exception curEx = ex;
             while (curEx != null)
             {
                 if (curEx.GetType() == typeof(StatusException))
