@@ -42,9 +42,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
                     if (isLog)
                     {
                         double multiplier = 10;
-                        // A logarithmic scale cannot start at zero, so it starts at 1; from 1 to
+                        // A logarithmic scale cannot start at zero or below, so it starts at 1; from 1 to
                         // 1000 the ticks are 1, 1, 10, 100, 1000, with the start added twice.
-                        double startValue = minValue == 0 ? 1 : minValue;
+                        double startValue = minValue <= 0 ? 1 : minValue;
                         startValue = meterChartTickMarkHelper.FormatValue(startValue);
                         values.Add(startValue);
                         maxValue = meterChartTickMarkHelper.FormatValue(maxValue);
