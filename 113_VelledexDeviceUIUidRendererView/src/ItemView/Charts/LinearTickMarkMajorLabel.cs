@@ -66,9 +66,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
 				else
 				{
 					double n3 = 10.0;
-					// A zero minimum becomes 1, since repeated multiplication from zero would
+					// A zero or negative minimum becomes 1, since repeated multiplication from it would
 					// never grow.
-					double num8 = helper.FormatValue(minValue == 0 ? 1.0 : minValue);
+					double num8 = helper.FormatValue(minValue <= 0 ? 1.0 : minValue);
 					doubleCollection.Add(num8);
 					maxValue = helper.FormatValue(maxValue);
 					for (; num8 <= maxValue; num8 *= n3)
