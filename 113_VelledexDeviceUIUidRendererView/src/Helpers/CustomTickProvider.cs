@@ -88,9 +88,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                     double deltaCount = 1;
                     double deltaScale = 10;
                     var minTickvalue = doubleRange.Min;
-                    // A zero minimum would stay zero when multiplied, so the sequence starts at 1
+                    // A zero or negative minimum would never grow when multiplied, so the sequence starts at 1
                     // instead.
-                    var tickValue = minTickvalue.Equals(0) ? deltaCount : doubleRange.Min;
+                    var tickValue = minTickvalue <= 0 ? deltaCount : doubleRange.Min;
                     // The start value is added here and again on the first pass of the loop, so it
                     // appears twice.
                     dataValues.Add(tickValue);
