@@ -97,6 +97,8 @@ namespace UidRendererCommon.Tests
         [Fact]
         public void ViewHelpersTranslateLongUnsignedNumberAndPercentFormats()
         {
+            Assert.Equal(FormatHelper.ConvertToMask("8d"), FormatHelper.ConvertToMask("8lu"));
+            Assert.Equal("N2", FormatHelper.TranslateNumericFormatToDOTNET("8.2n", ArithmeticValueType.Double));
             Assert.Equal("F2", new DisplayFormatHelper("%6.2f", VariableTypeEnum.Float).DisplayFormat);
         }
     }

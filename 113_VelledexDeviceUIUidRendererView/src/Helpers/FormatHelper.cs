@@ -124,14 +124,14 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
             if (DisplayFormat.Contains("x") || DisplayFormat.Contains("X"))
                 NumericType = 'x';
 
-            // The uppercase form is kept when the format contains it, so the removal below cuts at
+            // The uppercase form is kept when the format contains it, so the check below finds
             // the letter as written.
             if (DisplayFormat.Contains(char.ToUpper(NumericType)))
                 NumericType = char.ToUpper(NumericType);
 
-            //remove the numeric type character and what follows it
+            //remove the first type letter and what follows it, e.g. "lu" of "8lu"
             if (DisplayFormat.Contains(NumericType))
-                DisplayFormat = DisplayFormat.Remove(DisplayFormat.IndexOf(NumericType));
+                DisplayFormat = DisplayFormat.Remove(NumericType == ' ' ? DisplayFormat.IndexOf(NumericType) : DisplayFormat.IndexOfAny("FfEeGgDdNnLlOoUuXx".ToCharArray()));
 
             //Convert format
             if (DisplayFormat != "")
@@ -214,7 +214,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
             {
                 string[] dataFormat;
 
-                char[] chars = "FfEeGgDdLlOoUuXx".ToCharArray();
+                char[] chars = "FfEeGgDdNnLlOoUuXx".ToCharArray();
                 // IndexOfAny returns -1 when no type letter exists. ElementAt then throws, and the
                 // catch returns the format unchanged.
                 var pos = DisplayFormat.IndexOfAny(chars);
