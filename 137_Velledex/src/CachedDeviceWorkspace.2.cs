@@ -32,7 +32,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
             {
                 Value defaultValue;
                 var error = ResolveDefaultValue(refId, item.Context, value.Quality.AdditionalInformation, false, out defaultValue);
-                if (error != null)
+                if (error != null || defaultValue == null)
                 {
                     LogEntry log = new LogEntry("Unable to get a default value", new List<string> { "General", "ConfigurationManager", "ParamCache" }, null, System.Diagnostics.TraceEventType.Error);
                     log.ExtendedProperties.Add("Exception", error);
