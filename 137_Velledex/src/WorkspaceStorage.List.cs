@@ -398,11 +398,18 @@ public class ListDataItem : DataItemBase, IList, IDataItem
     {
         var keyedValues = new List<KeyedValue>();
 
+        // The slots are copied under the lock Create and Remove take, then read from the copy.
+        List<IDataItem> items;
+        lock (this.workspaceItems)
+        {
+            items = this.workspaceItems.ToList();
+        }
+
         // Empty slots and children reporting no changes are skipped; each child key is prefixed
         // with list, elements and index so the caller receives full paths.
-        for (uint indexList = 0; indexList < this.workspaceItems.Count; indexList++)
+        for (uint indexList = 0; indexList < items.Count; indexList++)
         {
-            var unqueriedValue = this.workspaceItems[(int)indexList];
+            var unqueriedValue = items[(int)indexList];
 
             if (unqueriedValue == null)
             {
