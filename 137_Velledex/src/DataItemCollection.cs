@@ -55,10 +55,9 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             throw new ArgumentNullException("eddService");
         if (startingKeyElements == null)
             throw new ArgumentNullException("startingKeyElements");
-        // Accepts exactly one element (this collection itself) or at least three. A count of three
-        // passes this check, but the lookup of startingKeyElements[3] further down needs a fourth
-        // element, so a three-element key fails there with an index error.
-        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 3)
+        // Accepts exactly one element (this collection itself) or at least four, since the lookup
+        // of startingKeyElements[3] further down needs a fourth element.
+        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 4)
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ArgumentInvalid), "KeyElements' contents");
 
         referenceIdentifierElement = startingKeyElements[0];
