@@ -297,7 +297,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     }
 
     /// <summary>
-    /// Reads childDataItems without taking the lock that Create and Remove use.
+    /// Reads childDataItems under the lock that Create and Remove use.
     /// </summary>
     public override List<KeyedValue> BuildModifiedKeyedValues()
     {
@@ -310,6 +310,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         List<ReferenceIdentifierElement> referenceIdentifierElements;
 
         keyedValues = new List<KeyedValue>();
+        lock (this.childDataItems)
         using (enumerator = this.childDataItems.GetEnumerator())
         {
             while (enumerator.MoveNext())
@@ -450,6 +451,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         {
             // Only members that already have child items contribute, and the description is not
             // queried at all while the collection is empty.
+            lock (this.childDataItems)
             if (this.childDataItems.Count > 0)
             {
                 expressionRid = this.BuildAttributeRid(itemRid, ItemTypeEnum.Members);
@@ -462,7 +464,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                         memberId = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                         // This scans the keys because it matches member ids from the description
                         // against the ids stored here. It stops at the first match, and ids are
-                        // unique dictionary keys. These reads happen without the lock.
+                        // unique dictionary keys. These reads happen under the lock.
                         using (enumerator1 = this.childDataItems.Keys.GetEnumerator())
                         {
                             while (enumerator1.MoveNext())
