@@ -108,8 +108,8 @@ public class ValueArray : DataItemBase, IValueArray
         }
 
         // The key is this array alone (one element) or array, cell, index and then the child key.
-        // A key of two elements is rejected.
-        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 3)
+        // Keys of two or three elements are rejected, because the child is read from position 3.
+        if (startingKeyElements.Count != 1 && startingKeyElements.Count < 4)
         {
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.KeyIsNotCorrect), "KeyElements' contents");
         }
