@@ -747,17 +747,7 @@ namespace Velledex.Communication.Ff.Implementation
             }
             catch (Exception ex)
             {
-                _ffLib.EhHostUploadComplete -= OnHostUploadComplete;
-                _ffLib.EhHostUploadAborted -= OnHostUploadAborted;
-                _ffLib.EhNewLasEvent -= OnNewLasEvent;
-                _ffLib.EhNewLiveList -= OnNewLiveList;
-                _ffLib.EhNewNodeEvent -= OnNewNodeEvent;
-                _ffLib.EhDeviceUploadComplete -= OnDeviceUploadComplete;
-                _ffLib.EhDeviceUploadAborted -= OnDeviceUploadAborted;
-                _ffLib.EhSystemManagementError -= OnSystemManagementError;
-                _ffLib.EBlockStaticDataChanged -= OnBlockStaticDataChanged;
-                _ffLib.EBlockStaticDataChangedAndReread -= OnBlockStaticDataChangedAndReread;
-                _ffLib.EhNewUploadState -= OnNewUploadState;
+                DetachHandlers();
                 throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.FFHSIIntializationFFStackFailure, StatusType.Error), "Exception while initializing Trex FF Comm.", ex);
             }
         }
@@ -857,15 +847,11 @@ namespace Velledex.Communication.Ff.Implementation
         }
         #endregion
 
-        #region FFStackIf Interface - Shutdown
-
         /// <summary>
-        /// Shutdown the Trex FF Comm.
+        /// Detaches the FF library handlers that HostInitialize attaches.
         /// </summary>
-        protected override void HostShutdown()
+        private void DetachHandlers()
         {
-            // Unsubscribes the same handlers HostInitialize attached. Initialized is not reset, so
-            // a later HostInitialize will not resubscribe them.
             _ffLib.EhHostUploadComplete -= OnHostUploadComplete;
             _ffLib.EhHostUploadAborted -= OnHostUploadAborted;
             _ffLib.EhNewLasEvent -= OnNewLasEvent;
@@ -877,6 +863,18 @@ namespace Velledex.Communication.Ff.Implementation
             _ffLib.EBlockStaticDataChanged  -= OnBlockStaticDataChanged;
             _ffLib.EBlockStaticDataChangedAndReread -= OnBlockStaticDataChangedAndReread;
             _ffLib.EhNewUploadState -= OnNewUploadState;
+        }
+
+        #region FFStackIf Interface - Shutdown
+
+        /// <summary>
+        /// Shutdown the Trex FF Comm.
+        /// </summary>
+        protected override void HostShutdown()
+        {
+            // Unsubscribes the same handlers HostInitialize attached. Initialized is not reset, so
+            // a later HostInitialize will not resubscribe them.
+            DetachHandlers();
             _ffLib.Shutdown();
 
             Trace.WriteLine("Trex FF communications shutdown completed successfully");
