@@ -240,16 +240,13 @@ namespace MideTix.Tests
 
         /// <summary>
         /// Any other user name goes to PrincipalContext (Windows accounts), which can't be loaded here. ActivateSession
-        /// turns that unexpected exception into Good, but the session is not activated, so its requests are refused.
+        /// turns that unexpected exception into BadUnexpectedError, so the logon is refused.
         /// </summary>
         [Fact]
-        public void WindowsAccountLogonLeavesTheSessionInactive()
+        public void WindowsAccountLogonThatCannotBeCheckedIsRefused()
         {
-            using (Session session = _service.Connect(ServiceProcess.ClientCertificate, new UserIdentity("alice", "secret")))
-            {
-                var error = Assert.Throws<ServiceResultException>(() => session.Browse(ObjectIds.ObjectsFolder));
-                Assert.Equal(StatusCodes.BadSessionNotActivated, error.StatusCode);
-            }
+            var error = Assert.Throws<ServiceResultException>(() => _service.Connect(ServiceProcess.ClientCertificate, new UserIdentity("alice", "secret")).Dispose());
+            Assert.Equal(StatusCodes.BadUnexpectedError, error.StatusCode);
         }
     }
 }

@@ -128,7 +128,7 @@ namespace Opc.Ua.Server
             }
             Session session = m_serverInternal.SessionManager.CreateSession(secureChannelId, clientCertificate, clientApplicationUri, sessionName);
             authenticationToken = session.AuthenticationToken;
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         /// <summary>Activates a session with a user identity token; the password of a user name token is decrypted with the server key.</summary>
@@ -161,7 +161,7 @@ namespace Opc.Ua.Server
                 userName.DecryptedPassword = DecryptPassword(userName);
             }
             m_serverInternal.SessionManager.ActivateSession(session, token, policy);
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public virtual ResponseHeader CloseSession(RequestHeader requestHeader, bool deleteSubscriptions)
@@ -169,7 +169,7 @@ namespace Opc.Ua.Server
             Session session = m_serverInternal.SessionManager.Find(requestHeader != null ? requestHeader.AuthenticationToken : null);
             if (session == null) throw new ServiceResultException(StatusCodes.BadSessionIdInvalid);
             m_serverInternal.SessionManager.CloseSession(session);
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public virtual ResponseHeader Browse(RequestHeader requestHeader, BrowseDescriptionCollection nodesToBrowse, out BrowseResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
@@ -181,28 +181,28 @@ namespace Opc.Ua.Server
             {
                 results.Add(m_serverInternal.NodeManager.Browse(context, description.NodeId));
             }
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public virtual ResponseHeader Read(RequestHeader requestHeader, double maxAge, TimestampsToReturn timestampsToReturn, ReadValueIdCollection nodesToRead, out DataValueCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
             OperationContext context = ValidateRequest(requestHeader);
             m_serverInternal.NodeManager.Read(context, maxAge, nodesToRead, out results, out diagnosticInfos);
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public virtual ResponseHeader Write(RequestHeader requestHeader, WriteValueCollection nodesToWrite, out StatusCodeCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
             OperationContext context = ValidateRequest(requestHeader);
             m_serverInternal.NodeManager.Write(context, nodesToWrite, out results, out diagnosticInfos);
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public virtual ResponseHeader Call(RequestHeader requestHeader, CallMethodRequestCollection methodsToCall, out CallMethodResultCollection results, out DiagnosticInfoCollection diagnosticInfos)
         {
             OperationContext context = ValidateRequest(requestHeader);
             m_serverInternal.NodeManager.Call(context, methodsToCall, out results, out diagnosticInfos);
-            return Response(requestHeader, StatusCodes.Good);
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         /// <summary>This server keeps no subscriptions, so every subscription id is unknown.</summary>
@@ -224,7 +224,7 @@ namespace Opc.Ua.Server
             return new OperationContext(requestHeader, session);
         }
 
-        private static ResponseHeader Response(RequestHeader requestHeader, uint code)
+        protected static ResponseHeader CreateResponse(RequestHeader requestHeader, uint code)
         {
             return new ResponseHeader { RequestHandle = requestHeader != null ? requestHeader.RequestHandle : 0, ServiceResult = code };
         }

@@ -163,7 +163,7 @@ namespace Opc.Ua.Server.UServer
                 }
                 else
                 {
-                    ServiceResult err = ServiceResult.Create(ex, new TranslationInfo(), StatusCodes.Good);
+                    ServiceResult err = ServiceResult.Create(ex, new TranslationInfo(), StatusCodes.BadUnexpectedError);
                     responseHeader.ServiceResult = err.StatusCode;
                 }
                 _LastfailedStatusCode = StatusCodes.Good;
@@ -279,7 +279,10 @@ namespace Opc.Ua.Server.UServer
                                     {
                                         CallMethodResult result = new CallMethodResult();
                                         _SystemEventManager.Call(DataAccessNodeManager.SystemContext, methodToCall, CALLNMethod, result);
-                                        results = new CallMethodResultCollection();
+                                        if (results == null)
+                                        {
+                                            results = new CallMethodResultCollection();
+                                        }
                                         results.Add(result);
                                     }
                                 }
@@ -301,7 +304,7 @@ namespace Opc.Ua.Server.UServer
                 resposeHeader.ServiceDiagnostics.InnerStatusCode = StatusCodes.Good;
                 return resposeHeader;
             }
-            return new ResponseHeader();
+            return CreateResponse(requestHeader, StatusCodes.Good);
         }
 
         public override ResponseHeader SetTriggering(RequestHeader requestHeader, uint subscriptionId, uint triggeringItemId, UInt32Collection linksToAdd, UInt32Collection linksToRemove, out StatusCodeCollection addResults, out DiagnosticInfoCollection addDiagnosticInfos, out StatusCodeCollection removeResults, out DiagnosticInfoCollection removeDiagnosticInfos)
@@ -321,7 +324,7 @@ namespace Opc.Ua.Server.UServer
                 responseHeader = new ResponseHeader();
                 responseHeader.RequestHandle = requestHeader.RequestHandle;
 
-                ServiceResult err = ServiceResult.Create(ex, new TranslationInfo(), StatusCodes.Good);
+                ServiceResult err = ServiceResult.Create(ex, new TranslationInfo(), StatusCodes.BadUnexpectedError);
                 responseHeader.ServiceResult = err.StatusCode;
             }
             return responseHeader;
@@ -427,7 +430,7 @@ namespace Opc.Ua.Server.UServer
         {
             if (args.NewIdentity is IssuedIdentityToken)
             {
-                Utils.Trace("SAML Token Accepted: {0}", args.Identity.DisplayName);
+                Utils.Trace("SAML Token Accepted: {0}", args.NewIdentity.PolicyId);
             }
 
             UserNameIdentityToken userNameToken = args.NewIdentity as UserNameIdentityToken;
@@ -512,10 +515,14 @@ namespace Opc.Ua.Server.UServer
             X509IdentityToken x509Token = args.NewIdentity as X509IdentityToken;
 
             // check for an X509 token.
-            if (x509Token != null && x509Token.Certificate == null && x509Token.CertificateData != null)
+            if (x509Token != null && (x509Token.Certificate != null || x509Token.CertificateData != null))
             {
-                X509Certificate2 certificate = new X509Certificate2();
-                certificate.Import(x509Token.CertificateData);
+                X509Certificate2 certificate = x509Token.Certificate;
+                if (certificate == null)
+                {
+                    certificate = new X509Certificate2();
+                    certificate.Import(x509Token.CertificateData);
+                }
                 //Note:One X509 certificate cannot have two identities.
                 //The client application certificate cannot be used for user validation.
                 if (session.ClientCertificate != null && session.ClientCertificate.Thumbprint == certificate.Thumbprint)
