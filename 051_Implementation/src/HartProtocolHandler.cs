@@ -46,21 +46,21 @@ public class HartProtocolHandler : IRequestBuilder
 	public string ReadResponse(ResponseBase response)
 	{
 		HartResponseData hartResponseData = (HartResponseData)response;
-		int num = 0;
+		int payloadLength = 0;
 		if (hartResponseData.ResponseData != null)
 		{
-			num = hartResponseData.ResponseData.Length;
+			payloadLength = hartResponseData.ResponseData.Length;
 		}
 		// Reply layout is response code, field device status, then the payload; a null or empty
 		// payload still yields two bytes, e.g. "0040" for code 0x00 and status 0x40.
-		byte[] hartResponseData2 = new byte[num + 2];
-		hartResponseData2[0] = hartResponseData.HartResponseCode;
-		hartResponseData2[1] = hartResponseData.HartFieldDeviceStatus;
-		if (num > 0)
+		byte[] replyBytes = new byte[payloadLength + 2];
+		replyBytes[0] = hartResponseData.HartResponseCode;
+		replyBytes[1] = hartResponseData.HartFieldDeviceStatus;
+		if (payloadLength > 0)
 		{
-			dotNetWrapper.ArrayConstrainedCopy(hartResponseData.ResponseData, 0, hartResponseData2, 2, num);
+			dotNetWrapper.ArrayConstrainedCopy(hartResponseData.ResponseData, 0, replyBytes, 2, payloadLength);
 		}
-		string str = TransferXmlHelper.BytesToHex(hartResponseData2);
+		string str = TransferXmlHelper.BytesToHex(replyBytes);
 		return new XElement(HartNamespace + "receiveData", new XAttribute("COMMAND", hartResponseData.HartCommand), new XAttribute("REPLY", str)).ToString();
 	}
 

@@ -54,21 +54,21 @@ public static class TransferXmlHelper
 	/// </summary>
 	public static byte[] HexToBytes(string hex)
 	{
-		int num = hex.Length;
+		int length = hex.Length;
 		// An odd length cannot split into whole bytes, so it is refused before any conversion.
-		if (num % 2 != 0)
+		if (length % 2 != 0)
 		{
 			throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidTransferData, StatusType.Error, false), "Request Data formatting error.  Check that it is hexBinary.");
 		}
-		byte[] array = new byte[num / 2];
-		for (int i = 0; i < num; i += 2)
+		byte[] bytes = new byte[length / 2];
+		for (int i = 0; i < length; i += 2)
 		{
 			// Each pair of characters is read as one base-16 byte, so "0A1B" gives { 0x0A, 0x1B };
 			// a non-hex pair makes Convert.ToByte throw FormatException rather than
 			// StatusException.
-			array[i / 2] = System.Convert.ToByte(hex.Substring(i, 2), 16);
+			bytes[i / 2] = System.Convert.ToByte(hex.Substring(i, 2), 16);
 		}
-		return array;
+		return bytes;
 	}
 
 	public static string BytesToHex(byte[] bytes)

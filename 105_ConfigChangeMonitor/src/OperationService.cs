@@ -67,7 +67,7 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                 // The caller's max age is saved here and restored once the read completes, so
                 // forcing the constant for this read does not leak into later calls on the same
                 // context.
-                uint num2 = context.Context.Context.MaxAge;
+                uint savedMaxAge = context.Context.Context.MaxAge;
                 uint maxAgeConstant = Velledex.CCS.Common.Contexts.DefaultCallContext.MaxAgeConstant;
                 callContext.Context.SetMaxAge(maxAgeConstant);
                 GetValueSpecifier specifier1 = new GetValueSpecifier((DdItemReferenceIdentifier) identifier, context.Workspace.WorkspaceHandle, callContext.Context);
@@ -75,7 +75,7 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                 // until the value is available.
                 IAsyncResult iar = workspaceDirector.BeginGetUnscaledValue(specifier1, callContext, asyncResult => { }, null);
                 Value value2 = workspaceDirector.EndGetUnscaledValue(iar);
-                callContext.Context.SetMaxAge(num2);
+                callContext.Context.SetMaxAge(savedMaxAge);
                 // A usable non-default value is packed as is; default or unusable values fall
                 // through to the checks below.
                 if (value2.Quality.IsUsable && !value2.Quality.IsDefault)
@@ -125,12 +125,12 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
             }
             // Sizes of non-string types are in bytes and become bits here (a 4-byte value gives
             // 32); string sizes are passed through unchanged as bits.
-            uint num = size.Size;
+            uint bitSize = size.Size;
             if (size.Type != VariableTypeEnum.ByteString)
             {
-                num = size.Size * 8u;
+                bitSize = size.Size * 8u;
             }
-            marshaller.SetIndexedValue(argumentValue, num, requestBuffer);
+            marshaller.SetIndexedValue(argumentValue, bitSize, requestBuffer);
         }
         // Only the filled length of the buffer is copied, so the result holds exactly the packed
         // bytes.
