@@ -42,7 +42,7 @@ namespace Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService
             }
 
             // Same reference, including both null, counts as equal before any null checks.
-            if ((object)StatusData == (object)status.StatusData)
+            if (StatusData == status.StatusData)
             {
                 return true;
             }
