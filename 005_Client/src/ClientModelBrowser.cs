@@ -244,7 +244,7 @@ public class ClientModelBrowser
     {
       // Reading by reference identifier needs a view base node. Any other base returns
       // InterfaceNotSupported with no status and no read.
-      return new SingleResult<IParameter>((Velledex.CCS.Common.Status.Status)null, ClientStatus.InterfaceNotSupported);
+      return new SingleResult<IParameter>(null, ClientStatus.InterfaceNotSupported);
     }
 
     if (subPathParameterResult.Status.IsSuccessful)
@@ -257,7 +257,7 @@ public class ClientModelBrowser
           result = new SingleResult<IParameter>(this.parameterFactory.CreateParameter(subPathParameterResult.Data, this.modelContext, this.systemId));
           break;
         default:
-          result = new SingleResult<IParameter>((Velledex.CCS.Common.Status.Status)null, ClientStatus.InterfaceNotSupported);
+          result = new SingleResult<IParameter>(null, ClientStatus.InterfaceNotSupported);
           break;
       }
     }

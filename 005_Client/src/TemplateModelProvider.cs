@@ -76,12 +76,12 @@ public class TemplateModelProvider : IModelProvider
 		}
 		catch (Exception ex)
 		{
-			asyncResult.SetAsCompleted((IModel)null, ex, true);
+			asyncResult.SetAsCompleted(null, ex, true);
 			return;
 		}
 
 		// The third argument marks the operation as completed synchronously.
-		asyncResult.SetAsCompleted((IModel)templateView, null, true);
+		asyncResult.SetAsCompleted(templateView, null, true);
 	}
 
 	public IModel EndCreate(IAsyncResult ar)

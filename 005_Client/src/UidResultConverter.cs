@@ -246,7 +246,7 @@ public class UidResultConverter : IUidResultConverter
                 ret = new SingleResult<T>(result);
                 break;
             default:
-                ret = new SingleResult<T>((Status)null, ClientStatus.ResultTypeInvalid);
+                ret = new SingleResult<T>(null, ClientStatus.ResultTypeInvalid);
                 break;
         }
         return ret;

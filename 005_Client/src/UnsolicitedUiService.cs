@@ -50,7 +50,7 @@ public class UnsolicitedUiService : IUnsolicitedUiService
                 new List<string> { "General", "Client" },
                 new Dictionary<string, object> { { "Exception", e } },
                 TraceEventType.Error));
-            return new SingleResult<string>((Velledex.CCS.Common.Status.Status)null, ClientStatus.ExceptionWhileRegisteringUnsolicitedUiCallback);
+            return new SingleResult<string>(null, ClientStatus.ExceptionWhileRegisteringUnsolicitedUiCallback);
         }
     }
 }

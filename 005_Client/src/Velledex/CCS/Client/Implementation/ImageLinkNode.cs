@@ -207,7 +207,7 @@ namespace Velledex.CCS.Client.Implementation
                 {
                     // An unrecognised converted type gives a result with no status object, only
                     // the failure code.
-                    result = new SingleResult<IUidBase>((Velledex.CCS.Common.Status.Status)null, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
+                    result = new SingleResult<IUidBase>(null, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
                 }
             }
             catch (Velledex.CCS.Common.Status.StatusException e)
@@ -222,7 +222,7 @@ namespace Velledex.CCS.Client.Implementation
             {
                 var le = new LogEntry("An Exception occurred when attempting to create a Link item.", new List<string>() { "General", "Client" }, new Dictionary<string, object>() { { "Exception", e } }, System.Diagnostics.TraceEventType.Error);
                 this.Logger.Log(le);
-                result = new SingleResult<IUidBase>((Velledex.CCS.Common.Status.Status)null, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
+                result = new SingleResult<IUidBase>(null, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
             }
 
             return result;

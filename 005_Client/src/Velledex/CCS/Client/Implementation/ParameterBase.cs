@@ -148,7 +148,7 @@ namespace Velledex.CCS.Client.Implementation
 												        new Dictionary<string, object> { { "Exception", ex } },
 												        TraceEventType.Error);
                             Logger.Log(logEntry);
-                            resultList.AddSingleResult(new SingleResult<IWriteAsOneParameter>((Status)null, ClientStatus.FailedGetWriteAsOneParameter));
+                            resultList.AddSingleResult(new SingleResult<IWriteAsOneParameter>(null, ClientStatus.FailedGetWriteAsOneParameter));
                         }
 					}
 				}
@@ -220,7 +220,7 @@ namespace Velledex.CCS.Client.Implementation
                                                 new Dictionary<string, object> { { "Exception", ex } },
                                                 TraceEventType.Error);
                     Logger.Log(logEntry);
-                    resultList.AddSingleResult(new SingleResult<IAction>((Status)null, ClientStatus.FailedGetPostEditActionList));
+                    resultList.AddSingleResult(new SingleResult<IAction>(null, ClientStatus.FailedGetPostEditActionList));
                 }
             }
 		    else

@@ -458,7 +458,7 @@ namespace Velledex.CCS.Client.Implementation
                     Logger.Log(logEntry);
                     // Other exceptions carry no Status, so the result has a null inner status and
                     // only FailedToResolveBookmark. The exception itself goes only to the log.
-                    result = new SingleResult<IUidBase>((Velledex.CCS.Common.Status.Status)null, ClientStatus.FailedToResolveBookmark);
+                    result = new SingleResult<IUidBase>(null, ClientStatus.FailedToResolveBookmark);
                     resultAvailable = false;     // Don't rethrow, just return formatted result.
                 }
             }
@@ -481,7 +481,7 @@ namespace Velledex.CCS.Client.Implementation
 
             if (string.IsNullOrEmpty(baseTXML))
             {
-                return new SingleResult<IUidBase>((Velledex.CCS.Common.Status.Status)null, ClientStatus.FailedToGetModel);
+                return new SingleResult<IUidBase>(null, ClientStatus.FailedToGetModel);
             }
 
             try
@@ -527,7 +527,7 @@ namespace Velledex.CCS.Client.Implementation
                         System.Diagnostics.TraceEventType.Error);
 
                     Logger.Log(logEntry);
-                    result = new SingleResult<IUidBase>((Velledex.CCS.Common.Status.Status)null, ClientStatus.FailedToCreateBaseTItem);
+                    result = new SingleResult<IUidBase>(null, ClientStatus.FailedToCreateBaseTItem);
                 }
             }
 
