@@ -164,8 +164,7 @@ public class ControllerNode : ScanDeviceView
             return new SingleResult<ResponseBase>(result.Status, ClientStatus.ErrorSendingRawRequest);
         }
 
-        SingleResult<ResponseBase> client = new SingleResult<ResponseBase>(result.Response);
-        return client;
+        return new SingleResult<ResponseBase>(result.Response);
     }
 
     /// <summary>
