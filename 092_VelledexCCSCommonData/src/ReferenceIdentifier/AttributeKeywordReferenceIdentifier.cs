@@ -135,7 +135,7 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
             var ak = new CompoundKey(new List<ReferenceIdentifierElement>
             {
                 new ReferenceIdentifierElement(itemType, itemId),
-                new ReferenceIdentifierElement(keyword, (uint)0)
+                new ReferenceIdentifierElement(keyword, 0)
             });
 
             return new AttributeKeywordReferenceIdentifier(keyword, ak);
