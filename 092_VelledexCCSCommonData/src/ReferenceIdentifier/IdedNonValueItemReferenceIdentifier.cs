@@ -50,14 +50,12 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
             case ItemTypeEnum.Index:
             case ItemTypeEnum.EditDisplay:
             case ItemTypeEnum.Plugin:
-            // Numeric values with no named member are accepted as well; they stay in the list as
-            // numbers.
-            case (ItemTypeEnum)68:
-            case (ItemTypeEnum)69:
-            case (ItemTypeEnum)73:
-            case (ItemTypeEnum)74:
-            case (ItemTypeEnum)75:
-            case (ItemTypeEnum)76:
+            case ItemTypeEnum.UnitRelation:
+            case ItemTypeEnum.RefreshRelation:
+            case ItemTypeEnum.VariableList:
+            case ItemTypeEnum.RecordAsMenu:
+            case ItemTypeEnum.ValueArrayAsMenu:
+            case ItemTypeEnum.ListAsMenu:
                // These are OK.
                break;
             default:
