@@ -67,15 +67,15 @@ public abstract class CommandRequest : IdentifiedValueProvider
     /// Initializes a new instance of the <see cref="CommandRequest"/> class.
     /// </summary>
     /// <param name="requestOperation">The request operation.</param>
-    /// <param name="translateCommandTransaction">The translate command transaction.</param>
-    /// <param name="zeroRevisionVectorIdentifier">The name.</param>
-    /// <param name="commandTransactionIdentifier">The request identifier.</param>
-    protected CommandRequest(RequestOperation requestOperation, ICommandTransaction translateCommandTransaction, string zeroRevisionVectorIdentifier, uint commandTransactionIdentifier)
+    /// <param name="transaction">The command transaction.</param>
+    /// <param name="name">The name.</param>
+    /// <param name="requestId">The request identifier.</param>
+    protected CommandRequest(RequestOperation requestOperation, ICommandTransaction transaction, string name, uint requestId)
     {
         this.operation = requestOperation;
-        this.transaction = translateCommandTransaction;
-        this.name = zeroRevisionVectorIdentifier;
-        this.requestId = commandTransactionIdentifier;
+        this.transaction = transaction;
+        this.name = name;
+        this.requestId = requestId;
     }
 }
 
