@@ -123,7 +123,7 @@ public abstract partial class ChartViewModel : ComplexItemViewModel, IChartViewM
 
             // Iterates over a copy, so disposing an axis cannot change the collection being
             // enumerated.
-            foreach (var limitViewModel in ir.ToList())
+            foreach (var limitViewModel in limits.ToList())
             {
                 var verticalAxis = limitViewModel.VerticalAxis;
 
@@ -133,8 +133,8 @@ public abstract partial class ChartViewModel : ComplexItemViewModel, IChartViewM
                 }
             }
 
-            ir.Clear();
-            ir = null;
+            limits.Clear();
+            limits = null;
         }
     }
 }

@@ -171,13 +171,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 if (_pendingPublishContentResultStateChanges != null)
                 {
                     // The publish is queued even if a worker is already running, so that worker
-                    // can pick it up. If s is null, only a worker start is triggered and the data
+                    // can pick it up. If _pendingPublishContentResultStateChanges is null, only a worker start is triggered and the data
                     // itself is not queued.
                     _pendingPublishContentResultStateChanges.Push(publishResult);
                 }
 
                 var startProcessing = false;
-                // Checking and setting IsProcessingContentPublish under lock t guarantees that one
+                // Checking and setting IsProcessingContentPublish under _stateLock guarantees that one
                 // caller at most starts a worker. Resetting the flag is left to the worker. If the
                 // flag is never cleared, no further worker starts.
                 lock (_stateLock)

@@ -392,7 +392,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         private async Task<Status> GetDataAsync()
         {
-            // Publishes with no arguments; a successful result's data is pushed onto s for later
+            // Publishes with no arguments; a successful result's data is pushed onto _pendingPublishContentResultStateChanges for later
             // use.
             SingleResult<PublishContentResult> publishContentResult = await ContentProcessor.PublishAsync(null, null);
 

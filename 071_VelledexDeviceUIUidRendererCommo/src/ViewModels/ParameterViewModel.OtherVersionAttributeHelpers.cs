@@ -14,7 +14,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
     {
         protected async Task DoWriteAsync()
         {
-            await ak.ParameterMarkedForEditUncheckedAsync(this);
+            await IsMarkedForTransferParameterHostCallback.ParameterMarkedForEditUncheckedAsync(this);
         }
 
         protected static SingleResult<AttributeValue>[] SelectParameterAttributeResults(IEnumerable<SingleResult<AttributeValue>> results)

@@ -94,7 +94,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                     // Set before Handling is unlocked, so a later update that is
                                     // neither in error nor in a failed subscription re-reads
                                     // Handling and clears the flag again.
-                                    this.y = true;
+                                    this.isHandlingUnlocked = true;
                                     ((IOverruleDataAttributeViewModel)this.Handling).SetData(AttributeHandlingEnum.Unlocked);
                                 }
                             }
@@ -108,17 +108,17 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     // Runs under Lock, the same lock taken when IsParameterValueModified is
                     // written, so the state is refreshed against a settled modified flag. Either
-                    // that flag or ah being true is passed as the second argument.
-                    this.ParameterStatus.RefreshState(attribute, this.IsParameterValueModified || this.ah);
+                    // that flag or IsMatchingGroupModified being true is passed as the second argument.
+                    this.ParameterStatus.RefreshState(attribute, this.IsParameterValueModified || this.IsMatchingGroupModified);
                 }
 
                 // Clears any earlier error once a healthy update has arrived.
                 this.SetErrorState(ErrorState.None, true);
 
-                if (View == ViewDataSource.Overrule && !this.IsReadOnly && this.y)
+                if (View == ViewDataSource.Overrule && !this.IsReadOnly && this.isHandlingUnlocked)
                 {
                     ((IAttributeViewModel)this.Handling).GetDataAsync(true).Wait();
-                    this.y = false;
+                    this.isHandlingUnlocked = false;
                 }
 
                 if (DataPointParameterValueChangedCallback != null)

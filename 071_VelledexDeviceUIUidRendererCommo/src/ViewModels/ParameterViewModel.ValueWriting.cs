@@ -25,7 +25,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 ParameterStatus?.SetState(ParameterStateEnum.NotProcessedSet);
 
                 SingleResult<string> writeResult = null;
-                // nb is always taken inside na here, so any other path holding both must take them
+                // _saveSyncObj is always taken inside _mutualExclusive here, so any other path holding both must take them
                 // in the same order.
                 lock (_saveSyncObj)
                 {
@@ -129,7 +129,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         protected virtual void ValidateUserInput()
         {
             bool flag = false;
-            // The value is read under na, but validity is applied under ad after na is released.
+            // The value is read under _mutualExclusive, but validity is applied under _validityLock after _mutualExclusive is released.
             lock (_mutualExclusive)
                 flag = Value != null && ((IAttributeViewModel)Value).Data != null;
             SetValueValidity(flag);
