@@ -13,9 +13,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     public class ByteToBitstringConverter : IMultiValueConverter
     {
         /// <summary>
-        /// Defines the bw
+        /// Defines the bitWidth
         /// </summary>
-        private int bw;
+        private int bitWidth;
 
         /// <summary>
         /// The Convert
@@ -41,7 +41,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     // The cast throws if the first value is not a byte array. The second value
                     // must parse as an integer bit width and is kept for ConvertBack.
                     var valueBytes = (byte[])value[0];
-                    bw = int.Parse(value[1].ToString());
+                    bitWidth = int.Parse(value[1].ToString());
                     bitString = bytesToString(valueBytes);
                 }
             }
@@ -62,7 +62,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             var valueString = (string)value;
             // Short edits are padded on the right with zeros up to the bit width, so "101" with
             // width 8 becomes "10100000".
-            valueString = valueString.PadRight(bw, '0');
+            valueString = valueString.PadRight(bitWidth, '0');
             var convBackObject = new object[2];
             // Text that is not all 0s and 1s is passed back as is, so the binding gets the string
             // instead of bytes.
@@ -76,7 +76,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
 
             // The width is handed back unchanged alongside the bytes.
-            convBackObject[1] = bw;
+            convBackObject[1] = bitWidth;
             return convBackObject;
         }
 
@@ -108,9 +108,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         {
             // The width is assumed to be a multiple of 8. Otherwise the last Substring runs past
             // the end or the index leaves the array. Input longer than the width is dropped.
-            var v = new byte[bw / 8];
+            var v = new byte[bitWidth / 8];
 
-            for (var i = 0; i < bw; i += 8)
+            for (var i = 0; i < bitWidth; i += 8)
             {
                 v[i / 8] = System.Convert.ToByte(s.Substring(i, 8), 2);
             }
