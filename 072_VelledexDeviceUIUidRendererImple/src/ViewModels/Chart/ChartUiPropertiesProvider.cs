@@ -391,7 +391,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             {
                 // Any failure while reading the value is logged, and 0 is returned so the limit
                 // calculation can carry on.
-                UidRendererServiceLocator.Instance.Logger.Log(new LogEntry(string.Format("ChartUiProperties Provider:GetValue An exception occurred while updating tickvalues. Exception: {0}.", (object)ex), TraceEventType.Error));
+                UidRendererServiceLocator.Instance.Logger.Log(new LogEntry(string.Format("ChartUiProperties Provider:GetValue An exception occurred while updating tickvalues. Exception: {0}.", ex), TraceEventType.Error));
             }
 
             return 0;

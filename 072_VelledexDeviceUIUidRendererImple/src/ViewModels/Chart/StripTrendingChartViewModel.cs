@@ -136,7 +136,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                                                 // Any value whose text form parses as a double is
                                                 // plotted; anything else is recorded as NaN, which
                                                 // shows as a gap.
-                                                var isParsable = double.TryParse(((object)data).ToString(), out double paramVal);
+                                                var isParsable = double.TryParse(data.ToString(), out double paramVal);
 
                                                 // Only the first parsed value on any series clears
                                                 // DataSeries, and then only for that series; the
