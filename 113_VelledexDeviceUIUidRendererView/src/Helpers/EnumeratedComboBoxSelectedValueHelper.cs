@@ -24,7 +24,7 @@ public class EnumeratedComboBoxSelectedValueHelper
 
     public static void SetValueData(DependencyObject d, ObservableCollection<ISourceViewModel> m)
     {
-      d.SetValue(EnumeratedComboBoxSelectedValueHelper.ValueDataProperty, (object) m);
+      d.SetValue(EnumeratedComboBoxSelectedValueHelper.ValueDataProperty, m);
     }
 
     private static void OnValueDataChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -68,18 +68,18 @@ public class EnumeratedComboBoxSelectedValueHelper
         EnumeratedItem enumeratedItem = list.FirstOrDefault<EnumeratedItem>((Func<EnumeratedItem, bool>) (item => item.Value == value));
         // With no match the text reads like "7 " followed by CommonStrings.Undefined, so the
         // stored number stays visible.
-        comboBox.Text = enumeratedItem == null ? (!string.IsNullOrWhiteSpace(value.ToString()) ? string.Format("{0} {1}", (object) value, (object) CommonStrings.Undefined) : CommonStrings.Undefined) : enumeratedItem.Description;
+        comboBox.Text = enumeratedItem == null ? (!string.IsNullOrWhiteSpace(value.ToString()) ? string.Format("{0} {1}", value, CommonStrings.Undefined) : CommonStrings.Undefined) : enumeratedItem.Description;
         // Only runs when a match was made or the undefined text was set; without an
         // IParameterViewModel context the number is not passed on.
         IParameterViewModel dataContext = comboBox.DataContext as IParameterViewModel;
         if (dataContext != null)
-          ((IOverruleDataAttributeViewModel) dataContext.Value).SetData((object) value);
+          ((IOverruleDataAttributeViewModel) dataContext.Value).SetData(value);
       }
       catch (Exception ex)
       {
         // A failed conversion or cast is logged, not rethrown, so the binding never breaks the
         // screen.
-        UidRendererServiceLocator.Instance.Logger.Log(new LogEntry(string.Format("EnumeratedComboBoxSelectedValueHelper: Failed to process value data change due to {0}", (object) ex), TraceEventType.Error));
+        UidRendererServiceLocator.Instance.Logger.Log(new LogEntry(string.Format("EnumeratedComboBoxSelectedValueHelper: Failed to process value data change due to {0}", ex), TraceEventType.Error));
       }
     }
 }
