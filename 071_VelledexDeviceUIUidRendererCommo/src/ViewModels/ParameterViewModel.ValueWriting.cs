@@ -128,11 +128,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         protected virtual void ValidateUserInput()
         {
-            bool flag = false;
+            bool isValid = false;
             // The value is read under _mutualExclusive, but validity is applied under _validityLock after _mutualExclusive is released.
             lock (_mutualExclusive)
-                flag = Value != null && ((IAttributeViewModel)Value).Data != null;
-            SetValueValidity(flag);
+                isValid = Value != null && ((IAttributeViewModel)Value).Data != null;
+            SetValueValidity(isValid);
         }
 
         public void SetValueValidity(bool isValid)
