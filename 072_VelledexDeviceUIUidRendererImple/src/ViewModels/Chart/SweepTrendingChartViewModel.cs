@@ -79,18 +79,18 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 // If the series collection is empty, this instance stands in and gets appended to.
                 // It is never added to the collection.
                 series = new SeriesViewModel();
-                var obj = ReadOnlySourceListLock;
+                var sourceListLock = ReadOnlySourceListLock;
                 var lockTaken = false;
                 try
                 {
-                    Monitor.Enter(obj, ref lockTaken);
+                    Monitor.Enter(sourceListLock, ref lockTaken);
                     if ((SourceList != null) && (SourceList.Count > 0))
                     {
-                        var obj2 = ReadOnlyTickLock;
-                        var flag2 = false;
+                        var tickLock = ReadOnlyTickLock;
+                        var tickLockTaken = false;
                         try
                         {
-                            Monitor.Enter(obj2, ref flag2);
+                            Monitor.Enter(tickLock, ref tickLockTaken);
                             // Both lists are copied with ToList so changes from other threads
                             // cannot break the enumeration. The source list lock is always taken
                             // before the tick lock, and the locks are released in reverse order.
@@ -194,9 +194,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                         }
                         finally
                         {
-                            if (flag2)
+                            if (tickLockTaken)
                             {
-                                Monitor.Exit(obj2);
+                                Monitor.Exit(tickLock);
                             }
                         }
                     }
@@ -205,7 +205,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 {
                     if (lockTaken)
                     {
-                        Monitor.Exit(obj);
+                        Monitor.Exit(sourceListLock);
                     }
                 }
             }
