@@ -101,11 +101,11 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                     // the 2nd and 4th go right.
                     if (graphView.YAxes != null && graphView.YAxes.Count > 0)
                     {
-                        bool flag = false;
+                        bool alignRight = false;
                         foreach (var t in graphView.YAxes.ToList())
                         {
-                            t.AxisAlignment = (!flag) ? AxisAlignment.Left : AxisAlignment.Right;
-                            flag = !flag;
+                            t.AxisAlignment = (!alignRight) ? AxisAlignment.Left : AxisAlignment.Right;
+                            alignRight = !alignRight;
                         }
                     }
                 }

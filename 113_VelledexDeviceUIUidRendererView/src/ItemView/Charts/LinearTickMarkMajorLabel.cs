@@ -21,7 +21,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
 		protected override DoubleCollection GetValues()
 		{
 			DoubleCollection doubleCollection = new DoubleCollection();
-			double n = 10.0;
+			double intervalCount = 10.0;
 			double minValue = 0.0;
 			double maxValue = 100.0;
 			bool isLog = false;
@@ -33,7 +33,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
 					maxValue = base.Maximum;
 					// A tick count of zero falls back to 10 intervals, which keeps the step
 					// division below from dividing by zero.
-					n = axisViewModel.TickMarks == 0 ? 10.0 : axisViewModel.TickMarks;
+					intervalCount = axisViewModel.TickMarks == 0 ? 10.0 : axisViewModel.TickMarks;
 					isLog = base.IsLogarithmic;
 				}
 
@@ -51,29 +51,28 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Charts
 					{
 						minValue = helper.FormatValue(minValue);
 						maxValue = helper.FormatValue(maxValue);
-						// For example, 0 to 100 with 10 intervals gives a step of 10 and n+1
+						// For example, 0 to 100 with 10 intervals gives a step of 10 and intervalCount+1
 						// labels: 0, 10, …, 100.
-						double n2 = (maxValue - minValue) / n;
+						double step = (maxValue - minValue) / intervalCount;
 						doubleCollection.Add(helper.FormatValue(minValue));
 
-						for (int i = 1; (double)i <= n; i++)
+						for (int i = 1; (double)i <= intervalCount; i++)
 						{
-							double num4 = minValue + n2 * (double)i;
-							doubleCollection.Add(helper.FormatValue(num4));
+							doubleCollection.Add(helper.FormatValue(minValue + step * (double)i));
 						}
 					}
 				}
 				else
 				{
-					double n3 = 10.0;
+					double logFactor = 10.0;
 					// A zero or negative minimum becomes 1, since repeated multiplication from it would
 					// never grow.
-					double num8 = helper.FormatValue(minValue <= 0 ? 1.0 : minValue);
-					doubleCollection.Add(num8);
+					double labelValue = helper.FormatValue(minValue <= 0 ? 1.0 : minValue);
+					doubleCollection.Add(labelValue);
 					maxValue = helper.FormatValue(maxValue);
-					for (; num8 <= maxValue; num8 *= n3)
+					for (; labelValue <= maxValue; labelValue *= logFactor)
 					{
-						doubleCollection.Add(helper.FormatValue(num8));
+						doubleCollection.Add(helper.FormatValue(labelValue));
 					}
 				}
 			}

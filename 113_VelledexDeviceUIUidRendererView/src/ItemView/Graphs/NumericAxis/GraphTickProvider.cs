@@ -101,12 +101,12 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Graphs.NumericAxis
 
             // Example: visible range 0 to 100 with 5 ticks gives a step of 25 and ticks 0, 25, 50,
             // 75, 100.
-            var num1 = range.Diff / majorTickIncrement;
+            var tickStep = range.Diff / majorTickIncrement;
 
             var minTicks = range.Min;
             for (var i = 0; i < majorTickInc; i++)
             {
-                ticks[i] = minTicks + num1 * i;
+                ticks[i] = minTicks + tickStep * i;
             }
 
             return ticks;
@@ -188,12 +188,12 @@ namespace Velledex.DeviceUI.UidRenderer.View.ItemView.Graphs.NumericAxis
 
             // Example: range 0 to 90 with 19 minor ticks gives a step of 5, so every second minor
             // tick at 0, 10, 20 and so on falls on the same value as a tick 10 apart.
-            var num1 = range.Diff / minorTickIncrement;
+            var tickStep = range.Diff / minorTickIncrement;
 
             var minTicks = range.Min;
             for (var i = 0; i < minorTickInc; i++)
             {
-                ticks[i] = minTicks + num1 * i;
+                ticks[i] = minTicks + tickStep * i;
             }
 
             return ticks;
