@@ -41,8 +41,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>
         /// Executes reset action.
         /// </summary>
-        /// <param name="A_0">Parameter corresponding to ICommand's Execute protocol.</param>
-        private void ExecuteResetAction(object A_0)
+        /// <param name="parameter">Parameter corresponding to ICommand's Execute protocol.</param>
+        private void ExecuteResetAction(object parameter)
         {
             // Reset only re-assesses the behavior before writing; the command argument is not
             // used.
@@ -52,8 +52,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>
         /// Execute refresh action
         /// </summary>
-        /// <param name="A_0">Sender</param>
-        private void ExecuteRefreshAction(object A_0)
+        /// <param name="parameter">Sender</param>
+        private void ExecuteRefreshAction(object parameter)
         {
             // The returned task is not awaited, so the command returns at once and errors from the
             // refresh do not surface here.
@@ -63,8 +63,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>
         /// Execute launch action
         /// </summary>
-        /// <param name="A_0">Launch</param>
-        private void ExecuteLaunchAction(object A_0)
+        /// <param name="parameter">Launch</param>
+        private void ExecuteLaunchAction(object parameter)
         {
             Launch();
         }
@@ -72,8 +72,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>
         /// Executes the write parameter action.
         /// </summary>
-        /// <param name="A_0">Parameter corresponding to ICommand's Execute protocol.</param>
-        private void ExecuteWriteAction(object A_0)
+        /// <param name="parameter">Parameter corresponding to ICommand's Execute protocol.</param>
+        private void ExecuteWriteAction(object parameter)
         {
             // The write is started without awaiting, so the command returns before the write
             // finishes.
@@ -83,8 +83,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// <summary>
         /// Handles the PropertyChanged event of the Class object.
         /// </summary>
-        /// <param name="A_0">Sender</param>
-        private void Class_PropertyChanged(object A_0)
+        /// <param name="sender">Sender</param>
+        private void Class_PropertyChanged(object sender)
         {
             // Any property change on the class re-evaluates whether the parameter can be edited.
             AssessEditBehavior();
