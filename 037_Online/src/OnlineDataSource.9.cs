@@ -1,7 +1,0 @@
-using System;
-
-using Velledex.CCS.Fdi.Core;
-
-public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNotification, IDisposable, IScannable
-{
-}
