@@ -213,7 +213,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
                     foreach (var parsedEntry in parsedEntries)
                     {
-                        var ddValueItem = (object)parsedEntry as DdValueItem;
+                        var ddValueItem = parsedEntry as DdValueItem;
                         if (ddValueItem == null)
                         {
                             continue;

@@ -57,12 +57,12 @@ using System.Threading;
                     // false.
                     if (configChangeFlags.TryGetValue(current, out bool flag) && flag && ReadConfigChangeCounter(context, current, out uint counter))
                     {
-                        sourceValueList.Add(new SourceValue((object)counter, new DataQuality(QualityEnum.Good), DateTime.UtcNow));
+                        sourceValueList.Add(new SourceValue(counter, new DataQuality(QualityEnum.Good), DateTime.UtcNow));
                         valueItemReferenceIdentifierList.Add(current);
                         // The counter is appended to the caller's results as an extra non-local
                         // write with a fresh status, so callers see it as an additional written
                         // value.
-                        results.Add(new WriteValueInfoResult(new WriteValueInfo(current, (object)counter, false), (Status)new ConfigurationStatus()));
+                        results.Add(new WriteValueInfoResult(new WriteValueInfo(current, counter, false), new ConfigurationStatus()));
                     }
                 }
             }
@@ -86,7 +86,7 @@ using System.Threading;
                 return;
             // A null result means the variable could neither be found nor created. This is logged
             // as an error, not thrown.
-            if ((object)((IWorkspaceStorage)this.LocalStorage).CreateWithValue(this.WorkspaceDirector.View.SystemId, valueRid, (IDataSource)this, this.EddService, context, sourceValue) != null)
+            if (((IWorkspaceStorage)this.LocalStorage).CreateWithValue(this.WorkspaceDirector.View.SystemId, valueRid, (IDataSource)this, this.EddService, context, sourceValue) != null)
                 return;
             LogEntry logEntry = new LogEntry("The referenced variable could not be found or created for Class Local Storage.", new List<string>() { "OnlineDataSource", "Configuration" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("ReferenceIdentifier", valueRid);
@@ -251,7 +251,7 @@ using System.Threading;
             foreach (IdentifiedValue identifiedValue in identifiedValues)
             {
                 ValueChangedEventArgs args = new ValueChangedEventArgs(systemId, false);
-                SourceValue sourceValue = new SourceValue((object)identifiedValue.Value, new DataQuality(QualityEnum.Good), DateTime.UtcNow);
+                SourceValue sourceValue = new SourceValue(identifiedValue.Value, new DataQuality(QualityEnum.Good), DateTime.UtcNow);
                 args.ValueList.Add(new ValueChange(identifiedValue.ReferenceIdentifier, (WorkspaceHandle)null, "ParameterValue", sourceValue, context));
                 this.valueChangedHandler(args);
             }
