@@ -178,7 +178,7 @@ public class WriteCommandHandler :
             {
                 // Constant integers are written as they stand, with no codec lookup and no
                 // pre-write action.
-                constantCodec.SetValue((object)constantInteger.Value, commandStyleData);
+                constantCodec.SetValue(constantInteger.Value, commandStyleData);
             }
             else
             {
