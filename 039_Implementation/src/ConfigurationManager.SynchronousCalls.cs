@@ -177,8 +177,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     private GetValueResult EndGetScaledValue(IAsyncResult asyncResult)
     {
         Value val = workspaceDirector.EndGetScaledValue(asyncResult);
-        GetValueResult getValueResult = new GetValueResult(new ConfigurationStatus(), val);
-        return getValueResult;
+        return new GetValueResult(new ConfigurationStatus(), val);
     }
 
     private IAsyncResult BeginScanDevice2(ScanDeviceSpecifier scanDeviceSpecifier, CallHandleContext callHandleContext, AsyncCallback callback, object asyncState)
@@ -191,8 +190,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// </summary>
     private ScanDeviceResult EndScanDevice2(IAsyncResult asyncResult)
     {
-        ScanDeviceResult scanDeviceResult = this.workspaceDirector.EndScanDevice(asyncResult);
-        return scanDeviceResult;
+        return this.workspaceDirector.EndScanDevice(asyncResult);
     }
 
     private IAsyncResult BeginGetUnscaledValue2(GetValueSpecifier getValueSpecifier, CallHandleContext callHandleContext, AsyncCallback callback, object asyncState)
@@ -207,8 +205,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     private GetValueResult EndGetUnscaledValue2(IAsyncResult asyncResult)
     {
         Value val = workspaceDirector.EndGetUnscaledValue(asyncResult);
-        GetValueResult getValueResult = new GetValueResult(new ConfigurationStatus(), val);
-        return getValueResult;
+        return new GetValueResult(new ConfigurationStatus(), val);
     }
 
     #endregion
