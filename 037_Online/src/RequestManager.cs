@@ -25,7 +25,7 @@ public class RequestManager : IItemValueProvider
     private readonly ILogger _logger;
 
     /// <summary>
-    /// Keyed by the request's cz() id. Also serves as the lock object, so it must never be
+    /// Keyed by the request's Name (its id). Also serves as the lock object, so it must never be
     /// reassigned.
     /// </summary>
     private Dictionary<string, IRequestContext> dictionary;
