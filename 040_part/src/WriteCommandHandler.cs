@@ -23,25 +23,25 @@ public class WriteCommandHandler :
     HartCommandProcessor,
     ICommandHandler
 {
-    private const RequestOperation ReadOperation = (RequestOperation)1;
-    private const RequestOperation WriteOperation = (RequestOperation)2;
+    private const RequestOperation ReadOperation = RequestOperation.Read;
+    private const RequestOperation WriteOperation = RequestOperation.Write;
 
-    private const VariableActionType PreReadAction = (VariableActionType)0;
-    private const VariableActionType PostReadAction = (VariableActionType)1;
-    private const VariableActionType PreWriteAction = (VariableActionType)2;
-    private const VariableActionType PostWriteAction = (VariableActionType)3;
+    private const VariableActionType PreReadAction = VariableActionType.PreReadVariableAction;
+    private const VariableActionType PostReadAction = VariableActionType.PostReadVariableAction;
+    private const VariableActionType PreWriteAction = VariableActionType.PreWriteVariableAction;
+    private const VariableActionType PostWriteAction = VariableActionType.PostWriteVariableAction;
 
     private const WorkspaceId ActiveWorkspace = (WorkspaceId)1;
 
-    private const QualityEnum QualityGood = (QualityEnum)0;
-    private const QualityEnum QualityCommunicationFailure = (QualityEnum)9;
-    private const QualityEnum QualityBadStatus = (QualityEnum)11;
-    private const QualityEnum QualityNoData = (QualityEnum)13;
+    private const QualityEnum QualityGood = QualityEnum.Good;
+    private const QualityEnum QualityCommunicationFailure = QualityEnum.DeviceError;
+    private const QualityEnum QualityBadStatus = QualityEnum.StatusError;
+    private const QualityEnum QualityNoData = QualityEnum.InvalidDataFromDevice;
 
     private const VariableTypeEnum OptionalValueType = (VariableTypeEnum)15;
 
-    private const ResponseCodeType SuccessResponse = (ResponseCodeType)0;
-    private const ResponseCodeType WarningResponse = (ResponseCodeType)1;
+    private const ResponseCodeType SuccessResponse = ResponseCodeType.Success;
+    private const ResponseCodeType WarningResponse = ResponseCodeType.MiscWarning;
     private const ResponseCodeType ErrorResponse = (ResponseCodeType)2;
 
     private const ConfigurationStatusCode InvalidCommandDefinition = (ConfigurationStatusCode)3;
@@ -50,10 +50,10 @@ public class WriteCommandHandler :
     private const ConfigurationStatusCode TolerableValueStatusC = (ConfigurationStatusCode)53;
     private const ConfigurationStatusCode ValueNotAvailable = (ConfigurationStatusCode)35;
     private const ConfigurationStatusCode InvalidCommandItem = (ConfigurationStatusCode)36;
-    private const ConfigurationStatusCode PreReadActionAborted = (ConfigurationStatusCode)38;
-    private const ConfigurationStatusCode PostReadActionAborted = (ConfigurationStatusCode)39;
-    private const ConfigurationStatusCode PreWriteActionAborted = (ConfigurationStatusCode)40;
-    private const ConfigurationStatusCode PostWriteActionAborted = (ConfigurationStatusCode)41;
+    private const ConfigurationStatusCode PreReadActionAborted = ConfigurationStatusCode.PreReadActionAborted;
+    private const ConfigurationStatusCode PostReadActionAborted = ConfigurationStatusCode.PostReadActionAborted;
+    private const ConfigurationStatusCode PreWriteActionAborted = ConfigurationStatusCode.PreWriteActionAborted;
+    private const ConfigurationStatusCode PostWriteActionAborted = ConfigurationStatusCode.PostWriteActionAborted;
 
     /// <summary>
     /// The base receives one codec of each kind this handler uses, plus the action handler and
