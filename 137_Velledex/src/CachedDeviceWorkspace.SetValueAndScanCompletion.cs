@@ -154,7 +154,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace
     else
     {
       // Raised when the data item factory yields no root variable for the key.
-      throw new StatusException(new ConfigurationStatus((object)ConfigurationStatusCode.NotFoundError), string.Format("The referenced variable {0} is not found.", idedValueItemReferenceIdentifier));
+      throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.NotFoundError), string.Format("The referenced variable {0} is not found.", idedValueItemReferenceIdentifier));
     }
 
     return new ConfigurationStatus();

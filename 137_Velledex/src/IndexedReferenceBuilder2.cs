@@ -81,11 +81,11 @@ public class IndexedReferenceBuilder2 : ReferenceBuilderBase
         var compoundKey = BuildCompoundKey(eddServiceReference, ItemTypeEnum.IndexedReference, name);
         var ddItemReferenceIdentifier = ddItemProvider.CreateDdItemReferenceIdentifier(compoundKey, parentReferenceIdentifier);
 
-        // The reference is cast through object to ServiceReferenceList, so any other runtime type
+        // The reference is cast to ServiceReferenceList, so any other runtime type
         // throws InvalidCastException. Each indexed value becomes a child built under this
         // vector's identifier. ToList runs the builds right away, so they finish before the vector
         // exists.
-        var indexedReferences = ((ServiceReferenceList)(object)eddServiceReference).GetItems().Select(e => GetIndexedBaseReferenceBuilder().Build(e, ddItemReferenceIdentifier)).ToList();
+        var indexedReferences = ((ServiceReferenceList)eddServiceReference).GetItems().Select(e => GetIndexedBaseReferenceBuilder().Build(e, ddItemReferenceIdentifier)).ToList();
 
         var labelFeature = eddServiceReference.LookUpFeature(FeatureType.Description);
 

@@ -1005,7 +1005,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                     // default value.
                     if (value == null)
                     {
-                        Exception exceptionOccured = this.ResolveDefaultValue((IdedValueItemReferenceIdentifier)(object)currentReplyParameterSourceResult.ReferenceIdentifier, currentContext.Context, primaryQuality, true, out value);
+                        Exception exceptionOccured = this.ResolveDefaultValue((IdedValueItemReferenceIdentifier)currentReplyParameterSourceResult.ReferenceIdentifier, currentContext.Context, primaryQuality, true, out value);
                         // The first defaulting error ends the whole request with that error, and
                         // any replies gathered so far are dropped.
                         if (exceptionOccured != null)
@@ -1546,7 +1546,7 @@ public abstract class WorkspaceBase : IWorkspace, IDataNotification, IDisposable
                 case ItemTypeEnum.Variable:
                     {
                         DdItemReferenceIdentifier variableRid = builder.CreateValueAppendedReferenceIdentifier(parent, itemType, itemId);
-                        return this.IsDefinedInAnyClass((IdedValueItemReferenceIdentifier)(object)variableRid, context);
+                        return this.IsDefinedInAnyClass((IdedValueItemReferenceIdentifier)variableRid, context);
                     }
 
                 // For arrays and lists, only the element type is checked, through the

@@ -128,7 +128,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 
             // The "General" and "LifetimeManagement" categories let this creation entry be
             // filtered together with other lifetime events.
-            LogEntry logEntry = new LogEntry((object)"ActionHandler created", new List<string>() { "General", "LifetimeManagement" }, null, TraceEventType.Information);
+            LogEntry logEntry = new LogEntry("ActionHandler created", new List<string>() { "General", "LifetimeManagement" }, null, TraceEventType.Information);
             // This entry is written only after every field is assigned, so it is logged only for a
             // handler whose required dependencies passed the checks.
             _logger.Log(logEntry);

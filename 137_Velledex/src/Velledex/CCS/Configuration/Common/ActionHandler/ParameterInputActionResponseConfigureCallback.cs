@@ -36,7 +36,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously before being returned, so a callback passed in
             // runs on this thread.
-            asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);
+            asyncResult.SetAsCompleted(new Status(null, StatusType.Succeeded, true), null, true);
             return asyncResult;
         }
 

@@ -36,7 +36,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             _selectionCallback.UserResponse(actionResponse.Abort != AbortTypeEnum.None, actionResponse.Index);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously, so EndRespondAction never blocks.
-            asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);
+            asyncResult.SetAsCompleted(new Status(null, StatusType.Succeeded, true), null, true);
             return asyncResult;
         }
 

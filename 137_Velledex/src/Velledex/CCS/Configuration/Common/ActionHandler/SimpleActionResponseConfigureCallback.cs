@@ -36,10 +36,10 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             // The abort type is set before the builtin callback is released, matching the
             // selection response.
             _actionHandler.SetAbortType(_context, actionResponse.Abort);
-            _acknowledgeCallback.UserResponse(actionResponse.Abort != AbortTypeEnum.None, (object)null);
+            _acknowledgeCallback.UserResponse(actionResponse.Abort != AbortTypeEnum.None, null);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously, so EndRespondAction never blocks.
-            asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);
+            asyncResult.SetAsCompleted(new Status(null, StatusType.Succeeded, true), null, true);
             return asyncResult;
         }
 

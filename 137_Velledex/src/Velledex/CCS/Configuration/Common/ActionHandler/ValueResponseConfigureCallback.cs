@@ -65,7 +65,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             _valueCallback.UserResponse(aborted, value);
             AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
             // The result completes synchronously, so EndRespondAction never blocks.
-            asyncResult.SetAsCompleted(new Status((object)null, StatusType.Succeeded, true), (Exception)null, true);
+            asyncResult.SetAsCompleted(new Status(null, StatusType.Succeeded, true), null, true);
             return asyncResult;
         }
 

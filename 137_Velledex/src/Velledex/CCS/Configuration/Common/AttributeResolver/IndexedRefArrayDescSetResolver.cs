@@ -85,7 +85,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     descriptions.Add(new IndexedReferenceArrayDescription(Convert.ToUInt32(index.Value), name, desc));
                 }
 
-                var result = new AttributeResult(new ConfigurationStatus(), (object)descriptions, AttributeNameEnum.IndexedReferenceArrayDescriptionSet);
+                var result = new AttributeResult(new ConfigurationStatus(), descriptions, AttributeNameEnum.IndexedReferenceArrayDescriptionSet);
 
                 return CreateMultipleResults(attributesSpecifier, result);
             }

@@ -85,7 +85,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // nothing.
             if (!IsFileOrCollection(referenceIdentifierElements) && !IsReferenceArray(referenceIdentifierElements) && !IsRecord(referenceIdentifierElements))
             {
-                throw new StatusException(new ConfigurationStatus((object)(StatusCodes.ConfigurationStatusCode)51),
+                throw new StatusException(new ConfigurationStatus((StatusCodes.ConfigurationStatusCode)51),
                                           "The variable reference is not one of the known types, unable to create the aggregate label");
             }
 
