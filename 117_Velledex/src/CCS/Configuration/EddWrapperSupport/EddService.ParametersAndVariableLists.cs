@@ -49,7 +49,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 else
                 {
                     var logEntry = new LogEntry(
-                        (object)
                             string.Format("Invalid Critical Parameters received with type {0} from Edd Wrapper",
                                 esRef.EddServiceReferenceIdentifier.ResolvedItemType),
                         new List<string> { "General", "ConfigurationManager" },
