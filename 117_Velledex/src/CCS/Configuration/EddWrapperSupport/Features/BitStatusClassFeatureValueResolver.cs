@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Features {
         /// </summary>
         public object ResolveFeatureValue( object eddWrapperFeatureValue ) {
             // An input with no matching bits set gives an empty flag value rather than null.
-            var resultStatusClass = (BitStatusClassEnum)0;
+            var resultStatusClass = BitStatusClassEnum.None;
             // Every defined wrapper flag is tested against the input, so bits that match no
             // defined member are ignored. For example, an input with the device and alarm bits set
             // yields DEVICE | ALARM.
