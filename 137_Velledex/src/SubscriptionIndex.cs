@@ -13,8 +13,8 @@ public class SubscriptionIndex : ISubscriptionRegistry
     /// <summary>
     /// These item type values select the cross-type matching rules in FilterItems.
     /// </summary>
-    private const ItemTypeEnum ReferencedItemType = (ItemTypeEnum)4;
-    private const ItemTypeEnum IdedValueItemType = (ItemTypeEnum)27;
+    private const ItemTypeEnum ReferencedItemType = ItemTypeEnum.Variable;
+    private const ItemTypeEnum IdedValueItemType = ItemTypeEnum.Bit;
 
     private readonly IDictionary<ItemIdentity, IList<ISubscriptionHandle>> _subscriptionIndexer;
     private readonly IDictionary<ItemIdentity, IList<ItemIdentity>> mappingSubItemtoItemIndex;

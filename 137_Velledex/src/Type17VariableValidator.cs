@@ -4,11 +4,11 @@ using Velledex.CCS.Configuration.Common.Interfaces.WorkspaceStorage;
 using Velledex.CCS.Fdi.Core;
 
 /// <summary>
-/// Type 17 gets no checks; every value, null included, passes.
+/// Time (type 17) gets no checks; every value, null included, passes.
 /// </summary>
 public class Type17VariableValidator : IVariableValidator
 {
-    public VariableTypeEnum VariableType => (VariableTypeEnum)17;
+    public VariableTypeEnum VariableType => VariableTypeEnum.Time;
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value,
         IEddService eddService, CallHandleContext context)

@@ -6,9 +6,9 @@ using Velledex.CCS.Fdi.Core;
 public class Type19VariableValidator : IVariableValidator
 {
     /// <summary>
-    /// Type 19 gets no checks; every value, null included, passes.
+    /// TimeValue (type 19) gets no checks; every value, null included, passes.
     /// </summary>
-    public VariableTypeEnum VariableType => (VariableTypeEnum)19;
+    public VariableTypeEnum VariableType => VariableTypeEnum.TimeValue;
 
     public void ValidateVariableValue(IdedValueItemReferenceIdentifier referenceIdentifier, object value,
         IEddService eddService, CallHandleContext context)

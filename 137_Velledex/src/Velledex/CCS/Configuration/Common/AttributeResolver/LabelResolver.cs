@@ -27,8 +27,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             {
                 case AttributeNameEnum.Label:
                     // Only Label is resolved here, and not when the last key element has item type
-                    // 27; that value is left as it stands.
-                    return ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType != (ItemTypeEnum)27;
+                    // Bit; that value is left as it stands.
+                    return ddAttributeAccessIdentifier.AttributeAccessKey.KeyElements.Last().ItemType != ItemTypeEnum.Bit;
                 default:
                     return false;
             }
@@ -85,7 +85,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             // nothing.
             if (!IsFileOrCollection(referenceIdentifierElements) && !IsReferenceArray(referenceIdentifierElements) && !IsRecord(referenceIdentifierElements))
             {
-                throw new StatusException(new ConfigurationStatus((StatusCodes.ConfigurationStatusCode)51),
+                throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.UnexpectedVariableReferenceType),
                                           "The variable reference is not one of the known types, unable to create the aggregate label");
             }
 
