@@ -382,7 +382,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             childrenSpecifier = new EddChildrenSpecifier(attributeAccessKey, context);
             // The type path gets the same Expression 0 step that BuildAttributeRid adds to the
             // data path, so the two identifiers stay parallel as member steps are appended.
-            array = ((IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements.Concat((IEnumerable<ReferenceIdentifierElement>) new ReferenceIdentifierElement[1]
+            array = ((IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[1]
             {
                 new ReferenceIdentifierElement(ItemTypeEnum.Members, 0U)
             }).ToArray<ReferenceIdentifierElement>();
@@ -402,7 +402,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
                     });
                     index = builder.CreateSimpleRid(keyElement.ItemType, new CompoundKey(keyElements));
-                    referenceIdentifierElements = ((IEnumerable<ReferenceIdentifierElement>) array).Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
+                    referenceIdentifierElements = array.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Member, num),
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
@@ -412,7 +412,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     // description, whether or not a child exists in childDataItems, so element
                     // identifiers cover every member.
                     identifiedValues1 = this.DataItemFactory.CreateDataItem(keyElement.ItemType, keyElement.ItemId, eddService, context, this.KeyElements).BuildListElementRids(index, ddItemReferenceIdentifier, dataSource, eddService, wsStorage, systemId, context);
-                    identifiedValues.AddRange((IEnumerable<IdentifiedValue>)identifiedValues1);
+                    identifiedValues.AddRange(identifiedValues1);
                 }
             }
         }
@@ -482,7 +482,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                                 fullRid = builder.CreateSimpleRid(referenceId.ItemType, new CompoundKey(fullKeyElements));
                                 item = this.childDataItems[num];
                                 identifiedValues1 = item.GetElementRids(fullRid, eddService, wsStorage, systemId, context);
-                                identifiedValues.AddRange((IEnumerable<IdentifiedValue>)identifiedValues1);
+                                identifiedValues.AddRange(identifiedValues1);
                                 break;
                             }
                         }
@@ -536,7 +536,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
 
                     IList<IdedValueItemReferenceIdentifier> valueItemReferenceIdentifiers =
                         this.DataItemFactory.CreateDataItem(keyElement.ItemType, keyElement.ItemId, eddService, context, this.KeyElements).BuildAllElementRids(index, dataSource, eddService, wsStorage, systemId, context);
-                    idedValueItemReferenceIdentifiers.AddRange((IEnumerable<IdedValueItemReferenceIdentifier>)valueItemReferenceIdentifiers);
+                    idedValueItemReferenceIdentifiers.AddRange(valueItemReferenceIdentifiers);
                 }
             }
         }
