@@ -114,7 +114,6 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         IDataItem dataItem;
         object obj;
         bool flag;
-        IDataItem dataItem1;
         ReferenceIdentifierElement referenceIdentifierElement;
 
         if (systemId == null)
@@ -132,8 +131,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         // throwing, unlike Create and Remove.
         if (keyElements.Count < 3)
         {
-            dataItem1 = null;
-            return dataItem1;
+            return null;
         }
 
         obj = this.childDataItems;
@@ -143,8 +141,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             Monitor.Enter(obj, ref flag);
             if (!this.childDataItems.TryGetValue(keyElements[2].ItemId, out dataItem))
             {
-                dataItem1 = null;
-                return dataItem1;
+                return null;
             }
         }
         finally

@@ -101,8 +101,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         // Convert.ToUInt32 throws on negative or oversized values and on values
                         // that are not numeric, so a malformed count fails here rather than being
                         // truncated.
-                        var num = System.Convert.ToUInt32(result.Value);
-                        arrDimensions.Add(num);
+                        arrDimensions.Add(System.Convert.ToUInt32(result.Value));
                     }
                     else
                     {
@@ -169,8 +168,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 {
                     if (result.Status.IsSuccessful)
                     {
-                        var num = System.Convert.ToUInt32(result.Value);
-                        arrDimensions.Add(num);
+                        arrDimensions.Add(System.Convert.ToUInt32(result.Value));
                     }
                     else
                     {
