@@ -101,7 +101,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 						// The new count value is read as an unsigned number. Element 2 of the key
 						// is the entry index, so with a count of 3, entries with index 0, 1 and 2
 						// are refreshed.
-						uint num = Convert.ToUInt32(item.Value.Data);
+						uint newCount = Convert.ToUInt32(item.Value.Data);
 						// A key with two or fewer elements has no index element, so it is logged
 						// instead.
 						if (array.Length <= 2)
@@ -113,7 +113,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 								logger.Log(entry);
 							}
 						}
-						else if (variable != null && array[2].ItemId < num)
+						else if (variable != null && array[2].ItemId < newCount)
 						{
 							// The cached value is sent with unknown quality so that the refresh
 							// handler reads it again.

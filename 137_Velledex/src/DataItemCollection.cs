@@ -44,10 +44,10 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     {
         IDataItem dataItem;
         object obj;
-        bool flag;
+        bool lockTaken;
         List<ReferenceIdentifierElement> referenceIdentifierElementList;
         ReferenceIdentifierElement referenceIdentifierElement;
-        uint num;
+        uint memberId;
 
         if (systemId == null)
             throw new ArgumentNullException("systemId");
@@ -69,17 +69,17 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             return this;
 
         obj = this.childDataItems;
-        flag = false;
+        lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref flag);
+            Monitor.Enter(obj, ref lockTaken);
             // The key layout is collection, expression, member, then the member's own key; index 2
             // carries the member id that keys childDataItems.
-            num = startingKeyElements[2].ItemId;
+            memberId = startingKeyElements[2].ItemId;
             // Lookup, validation, creation and insertion happen under one lock, so two concurrent
             // calls for the same member id end up sharing a single child and Add never sees a
             // duplicate key.
-            if (!this.childDataItems.TryGetValue(num, out dataItem))
+            if (!this.childDataItems.TryGetValue(memberId, out dataItem))
             {
                 referenceIdentifierElementList = new List<ReferenceIdentifierElement>();
                 if (this.KeyElements != null)
@@ -93,15 +93,15 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                 referenceIdentifierElementList.AddRange(startingKeyElements.GetRange(0, 3));
                 // The member id is checked against the device description before anything is
                 // created, so an unknown member throws and nothing is added.
-                this.ValidateMemberReference(eddService, this.ItemId, num, context);
+                this.ValidateMemberReference(eddService, this.ItemId, memberId, context);
                 dataItem = this.DataItemFactory.CreateDataItem(startingKeyElements[3].ItemType, startingKeyElements[3].ItemId,
                     eddService, context, referenceIdentifierElementList);
-                this.childDataItems.Add(num, dataItem);
+                this.childDataItems.Add(memberId, dataItem);
             }
         }
         finally
         {
-            if (flag)
+            if (lockTaken)
                 Monitor.Exit(obj);
         }
         // The recursive Create on the child runs after the lock is released, so this collection's
@@ -113,7 +113,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     {
         IDataItem dataItem;
         object obj;
-        bool flag;
+        bool lockTaken;
         ReferenceIdentifierElement referenceIdentifierElement;
 
         if (systemId == null)
@@ -135,10 +135,10 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         }
 
         obj = this.childDataItems;
-        flag = false;
+        lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref flag);
+            Monitor.Enter(obj, ref lockTaken);
             if (!this.childDataItems.TryGetValue(keyElements[2].ItemId, out dataItem))
             {
                 return null;
@@ -146,7 +146,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         }
         finally
         {
-            if (flag)
+            if (lockTaken)
                 Monitor.Exit(obj);
         }
         // The child handles the remainder starting at index 3 outside the lock; if the member was
@@ -156,11 +156,11 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
 
     public override bool Remove(List<ReferenceIdentifierElement> keyElements)
     {
-        uint num;
+        uint memberId;
         object obj;
-        bool flag;
+        bool lockTaken;
         IDataItem dataItem;
-        bool flag1;
+        bool removed;
         ReferenceIdentifierElement referenceIdentifierElement;
 
         if (keyElements == null)
@@ -174,31 +174,31 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         referenceIdentifierElement = keyElements[0];
         this.ValidateItemId(this.ItemId, referenceIdentifierElement.ItemId);
         this.ValidateItemType(ItemTypeEnum.Collection, referenceIdentifierElement.ItemType);
-        num = keyElements[2].ItemId;
+        memberId = keyElements[2].ItemId;
         obj = this.childDataItems;
-        flag = false;
+        lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref flag);
-            if (this.childDataItems.TryGetValue(num, out dataItem))
+            Monitor.Enter(obj, ref lockTaken);
+            if (this.childDataItems.TryGetValue(memberId, out dataItem))
             {
                 if (keyElements.Count == 4)
                 {
-                    this.childDataItems.Remove(num);
-                    flag1 = true;
+                    this.childDataItems.Remove(memberId);
+                    removed = true;
                 }
                 else
-                    flag1 = dataItem.Remove(keyElements.GetRange(3, keyElements.Count - 3));
+                    removed = dataItem.Remove(keyElements.GetRange(3, keyElements.Count - 3));
             }
             else
-                flag1 = false;
+                removed = false;
         }
         finally
         {
-            if (flag)
+            if (lockTaken)
                 Monitor.Exit(obj);
         }
-        return flag1;
+        return removed;
     }
 
     /// <summary>
@@ -209,15 +209,15 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     {
         List<IVariable> variables;
         object obj;
-        bool flag;
+        bool lockTaken;
         IEnumerator<IDataItem> enumerator;
 
         variables = new List<IVariable>();
         obj = this.childDataItems;
-        flag = false;
+        lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref flag);
+            Monitor.Enter(obj, ref lockTaken);
             enumerator = this.childDataItems.Values.GetEnumerator();
             using (enumerator)
             {
@@ -230,7 +230,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         }
         finally
         {
-            if (flag)
+            if (lockTaken)
                 Monitor.Exit(obj);
         }
 
@@ -360,7 +360,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         IEnumerator<EddServiceReference> enumerator;
         ReferenceIdentifierBuilder builder;
         ReferenceIdentifierElement keyElement;
-        uint num;
+        uint memberId;
         IEnumerable<ReferenceIdentifierElement> keyElements;
         DdItemReferenceIdentifier index;
         IEnumerable<ReferenceIdentifierElement> referenceIdentifierElements;
@@ -392,16 +392,16 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     // The first key element of the member's description reference supplies the
                     // member item's type and id.
                     keyElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray<ReferenceIdentifierElement>()[0];
-                    num = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
+                    memberId = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                     keyElements = attributeAccessKey.AttributeAccessKey.KeyElements.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
-                        new ReferenceIdentifierElement(ItemTypeEnum.Member, num),
+                        new ReferenceIdentifierElement(ItemTypeEnum.Member, memberId),
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
                     });
                     index = builder.CreateSimpleRid(keyElement.ItemType, new CompoundKey(keyElements));
                     referenceIdentifierElements = array.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
-                        new ReferenceIdentifierElement(ItemTypeEnum.Member, num),
+                        new ReferenceIdentifierElement(ItemTypeEnum.Member, memberId),
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
                     });
                     ddItemReferenceIdentifier = builder.CreateSimpleRid(keyElement.ItemType, new CompoundKey(referenceIdentifierElements));
@@ -430,7 +430,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         EddServiceReference current;
         uint memberId;
         IEnumerator<uint> enumerator1;
-        uint num;
+        uint storedMemberId;
         ReferenceIdentifierBuilder builder;
         ReferenceIdentifierElement referenceId;
         IEnumerable<ReferenceIdentifierElement> fullKeyElements;
@@ -466,8 +466,8 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                         {
                             while (enumerator1.MoveNext())
                             {
-                                num = enumerator1.Current;
-                                if (num != memberId)
+                                storedMemberId = enumerator1.Current;
+                                if (storedMemberId != memberId)
                                     continue;
                                 builder = new ReferenceIdentifierBuilder();
                                 referenceId = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray<ReferenceIdentifierElement>()[0];
@@ -477,7 +477,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                                     new ReferenceIdentifierElement(referenceId.ItemType, referenceId.ItemId)
                                 });
                                 fullRid = builder.CreateSimpleRid(referenceId.ItemType, new CompoundKey(fullKeyElements));
-                                item = this.childDataItems[num];
+                                item = this.childDataItems[storedMemberId];
                                 identifiedValues1 = item.GetElementRids(fullRid, eddService, wsStorage, systemId, context);
                                 identifiedValues.AddRange(identifiedValues1);
                                 break;
@@ -523,10 +523,10 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     current = enumerator.Current;
                     ReferenceIdentifierBuilder builder = new ReferenceIdentifierBuilder();
                     ReferenceIdentifierElement keyElement = current.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray<ReferenceIdentifierElement>()[0];
-                    uint num = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
+                    uint memberId = (uint)current.LookUpFeature(FeatureType.MemberId).Value;
                     IEnumerable<ReferenceIdentifierElement> keyElements = identifier.AttributeAccessKey.KeyElements.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
-                        new ReferenceIdentifierElement(ItemTypeEnum.Member, num),
+                        new ReferenceIdentifierElement(ItemTypeEnum.Member, memberId),
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
                     });
                     DdItemReferenceIdentifier index = builder.CreateSimpleRid(keyElement.ItemType, new CompoundKey(keyElements));

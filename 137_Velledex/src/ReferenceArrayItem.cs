@@ -447,17 +447,17 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                     foreach (var current2 in eddServiceReferences)
                     {
                         var rIdBuilder = new ReferenceIdentifierBuilder();
-                        var num = (uint)current2.LookUpFeature(FeatureType.Index).Value;
+                        var elementIndex = (uint)current2.LookUpFeature(FeatureType.Index).Value;
                         // A cached index yields results only when the device description lists a
                         // child with the same Rid. Indices with no matching child add nothing.
-                        if (num != index)
+                        if (elementIndex != index)
                         {
                             continue;
                         }
                         var referenceIdentifierElement = current2.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
                         var keyElements = attributeRid.AttributeAccessKey.KeyElements.Concat(new[]
                         {
-                            new ReferenceIdentifierElement(ItemTypeEnum.Element, num),
+                            new ReferenceIdentifierElement(ItemTypeEnum.Element, elementIndex),
                             new ReferenceIdentifierElement(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId)
                         });
                         var dataRid = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));

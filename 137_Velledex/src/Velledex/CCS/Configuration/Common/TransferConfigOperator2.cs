@@ -333,8 +333,8 @@ namespace Velledex.CCS.Configuration.Common
                         string symbolNameFromItemId = this.m_eddService.GetSymbolNameFromItemId(new ItemId(valueIdentifier.GetVariableItemId()), callHandleContext);
                         ParameterTypeAndSize parameterTypeAndSize = this.m_eddService.GetParameterTypeAndSize(valueIdentifier, callHandleContext);
                         ClassEnum parameterClass = this.m_eddService.GetParameterClass(valueIdentifier, callHandleContext);
-                        bool flag = this.m_eddService.IsMemberOfCharacteristicRecord(valueIdentifier, callHandleContext);
-                        transferConfigurationEvent.ParameterValues.Add(new ParameterValue(valueIdentifier, result.WriteValueInfo.Value, symbolNameFromItemId, parameterTypeAndSize, parameterClass, flag));
+                        bool isCharacteristicRecord = this.m_eddService.IsMemberOfCharacteristicRecord(valueIdentifier, callHandleContext);
+                        transferConfigurationEvent.ParameterValues.Add(new ParameterValue(valueIdentifier, result.WriteValueInfo.Value, symbolNameFromItemId, parameterTypeAndSize, parameterClass, isCharacteristicRecord));
                         writtenRefIds.Add(valueIdentifier);
                     }
 
@@ -394,8 +394,8 @@ namespace Velledex.CCS.Configuration.Common
                         string symbolNameFromItemId = this.m_eddService.GetSymbolNameFromItemId(new ItemId(valueIdentifier.GetVariableItemId()), callHandleContext);
                         ParameterTypeAndSize parameterTypeAndSize = this.m_eddService.GetParameterTypeAndSize(valueIdentifier, callHandleContext);
                         ClassEnum parameterClass = this.m_eddService.GetParameterClass(valueIdentifier, callHandleContext);
-                        bool flag = this.m_eddService.IsMemberOfCharacteristicRecord(valueIdentifier, callHandleContext);
-                        transferConfigurationEvent.ParameterValues.Add(new ParameterValue(valueIdentifier, result.WriteValueInfo.Value, symbolNameFromItemId, parameterTypeAndSize, parameterClass, flag));
+                        bool isCharacteristicRecord = this.m_eddService.IsMemberOfCharacteristicRecord(valueIdentifier, callHandleContext);
+                        transferConfigurationEvent.ParameterValues.Add(new ParameterValue(valueIdentifier, result.WriteValueInfo.Value, symbolNameFromItemId, parameterTypeAndSize, parameterClass, isCharacteristicRecord));
                     }
 
                     if (transferConfigurationEvent.ParameterValues.Any())
@@ -446,7 +446,7 @@ namespace Velledex.CCS.Configuration.Common
             // The item id of the menu is taken from the last element of its attribute access key.
             uint menuItemId = menuIdentifier.AttributeAccessKey.KeyElements.Last().ItemId;
 
-            // One id is passed in, so First() reads its single existence flag.
+            // One id is passed in, so First() reads its single existence isCharacteristicRecord.
             if (!this.m_eddService.DoItemsExist(new List<ItemId>() { new ItemId(menuItemId) }, callHandleContext).First())
             {
                 this.m_logger.Log(
@@ -869,7 +869,7 @@ namespace Velledex.CCS.Configuration.Common
         /// <returns>Returns true if the parameter is no-transfer or global.</returns>
         private bool IsTransferRestricted(IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier, CallHandleContext callHandleContext)
         {
-            // The flag names are treated as independent bits. A class holding either NO_TRANSFER
+            // The isCharacteristicRecord names are treated as independent bits. A class holding either NO_TRANSFER
             // or GLOBAL, alone or together with other flags, is restricted.
             ClassEnum parameterClasss = this.m_eddService.GetParameterClass(idedValueItemReferenceIdentifier, callHandleContext);
 
