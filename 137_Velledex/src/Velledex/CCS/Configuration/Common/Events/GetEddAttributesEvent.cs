@@ -41,11 +41,11 @@ namespace Velledex.CCS.Configuration.Common.Events
             }
         }
 
-        public GetEddAttributesEvent(EddAttributesSpecifier s, SystemId id, CallContext c, LatencyItem l)
+        public GetEddAttributesEvent(EddAttributesSpecifier specifier, SystemId id, CallContext context, LatencyItem elapsed)
         {
-            this.ctx = c;
-            this.elapsed = l;
-            this.specifier = s;
+            this.ctx = context;
+            this.elapsed = elapsed;
+            this.specifier = specifier;
             this.id = id;
         }
 
