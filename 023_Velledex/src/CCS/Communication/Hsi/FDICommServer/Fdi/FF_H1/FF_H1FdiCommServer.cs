@@ -246,7 +246,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 
             logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::Connect(): (+)", "FDI Method", TraceEventType.Information));
 
-            status = new Status((object)ConnectServiceErrorCode.CallFailed, StatusType.Fieldbus, false);
+            status = new Status(ConnectServiceErrorCode.CallFailed, StatusType.Fieldbus, false);
 
             // An empty relation id or a missing client is rejected before any server call.
             if (commRelId.Length == 0 || opcuaClientWrapper == null)
@@ -305,7 +305,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                         }
                         else
                         {
-                            status = new Status((object)(ConnectServiceErrorCode)serviceError, StatusType.Fieldbus, serviceError == 0);
+                            status = new Status((ConnectServiceErrorCode)serviceError, StatusType.Fieldbus, serviceError == 0);
 
                             if (serviceError != 0)
                             {
@@ -322,7 +322,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             catch (Exception ex)
             {
                 logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::Connect: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "Exception", ex } } });
-                status = new Status((object)ConnectServiceErrorCode.CallFailed, StatusType.Fieldbus, false);
+                status = new Status(ConnectServiceErrorCode.CallFailed, StatusType.Fieldbus, false);
                 throw new StatusException(status, ex.Message, ex.InnerException);
             }
 
@@ -341,7 +341,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             Status status;
             logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::Disconnect(): (+)", "FDI Method", TraceEventType.Information));
 
-            status = new Status((object)DisconnectServiceErrorCode.InvalidCommRelId, StatusType.Fieldbus, false);
+            status = new Status(DisconnectServiceErrorCode.InvalidCommRelId, StatusType.Fieldbus, false);
 
             if (commRelId.Length == 0 || opcuaClientWrapper == null)
             {
@@ -358,7 +358,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     disconnectParentNodeId == NodeId.Null)
                 {
                     logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::Disconnect(): ERROR - method ID not found", "FDI Method", TraceEventType.Error));
-                    status = new Status((object)DisconnectServiceErrorCode.NoExistingComm, StatusType.Fieldbus, false);
+                    status = new Status(DisconnectServiceErrorCode.NoExistingComm, StatusType.Fieldbus, false);
                 }
                 else
                 {
@@ -374,7 +374,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 
                         if (resultValue.Value != null && int.TryParse(resultValue.Value.ToString(), out serviceError))
                         {
-                            status = new Status((object)serviceError, StatusType.Fieldbus, StatusCode.IsGood(callStatus));
+                            status = new Status(serviceError, StatusType.Fieldbus, StatusCode.IsGood(callStatus));
                         }
                     }
                 }
@@ -382,7 +382,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             catch (Exception ex)
             {
                 logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::Disconnect: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "Exception", ex } } });
-                status = new Status((object)DisconnectServiceErrorCode.NoExistingComm, StatusType.Fieldbus, false);
+                status = new Status(DisconnectServiceErrorCode.NoExistingComm, StatusType.Fieldbus, false);
                 throw new StatusException(status, ex.Message, ex.InnerException);
             }
 
@@ -408,13 +408,13 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (opcuaClientWrapper == null)
             {
                 logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::BeginTransfer(): (-) ERROR - Comm Server is not created", "FDI Method", TraceEventType.Error));
-                throw new StatusException(new Status((object)CommunicationManagerStatus.InvalidRequest, StatusType.Communication, false), "Comm Server is not created");
+                throw new StatusException(new Status(CommunicationManagerStatus.InvalidRequest, StatusType.Communication, false), "Comm Server is not created");
             }
 
             if (!(requestBase is FfParamRequest))
             {
                 logger?.Log(new CommServerLogEntry(hostPath, "FF_H1FdiCommServer::BeginTransfer(): (-) ERROR - invalid input requestBase", "FDI Method", TraceEventType.Error));
-                throw new StatusException(new Status((object)CommunicationManagerStatus.InvalidRequest, StatusType.Communication, false), "invalid input requestBase");
+                throw new StatusException(new Status(CommunicationManagerStatus.InvalidRequest, StatusType.Communication, false), "invalid input requestBase");
             }
 
             string operationType = string.Empty;
@@ -468,7 +468,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                 if (parseHostPath.Length != 5)
                 {
                     logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::BeginTransfer(): (-) ERROR - If device name or/and channel name contain ',' character, please remove the ',' character" + hostPath, "FDI Method", TraceEventType.Error));
-                    throw new StatusException(new Status((object)CommunicationManagerStatus.InvalidRequest, StatusType.Fieldbus, false), "If device name or/and channel name contain ',' character, please remove the ',' character");
+                    throw new StatusException(new Status(CommunicationManagerStatus.InvalidRequest, StatusType.Fieldbus, false), "If device name or/and channel name contain ',' character, please remove the ',' character");
                 }
 
                 // The lock keeps concurrent transfers to the same host path from connecting twice.
@@ -484,7 +484,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 
                         if (!Connect(cyclicData, 0, deviceAddress, Convert.ToUInt16(parseHostPath[2]), Convert.ToBoolean(parseHostPath[1])).IsSuccessful)
                         {
-                            throw new StatusException(new Status((object)TransferServiceErrorCode.WrongModeForRequest, StatusType.Fieldbus, false), $"Device [{deviceAddress}] can't be connected.", null);
+                            throw new StatusException(new Status(TransferServiceErrorCode.WrongModeForRequest, StatusType.Fieldbus, false), $"Device [{deviceAddress}] can't be connected.", null);
                         }
 
                         connectOperationDeviceID.Add(hostPath);
@@ -496,12 +496,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                 logger?.Log(new CommServerLogEntry(string.Concat("FF_H1FdiCommServer::BeginTransfer: (-) ERROR - ", taskException.Message), "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "StatusException", taskException } } });
                 // Errors from the connect phase are wrapped as TransferCallNotPerformed, with the
                 // original status kept as an inner status.
-                throw new StatusException(new Status((object)GenericCommunicationErrorCode.TransferCallNotPerformed, StatusType.Communication, new List<Status>() { taskException.Status }, false), taskException.Message, taskException);
+                throw new StatusException(new Status(GenericCommunicationErrorCode.TransferCallNotPerformed, StatusType.Communication, new List<Status>() { taskException.Status }, false), taskException.Message, taskException);
             }
             catch (Exception ex)
             {
                 logger?.Log(new CommServerLogEntry(string.Concat("FF_H1FdiCommServer::BeginTransfer: (-) ERROR - ", ex.Message), "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "Exception", ex } } });
-                throw new StatusException(new Status((object)GenericCommunicationErrorCode.TransferCallNotPerformed, StatusType.Communication, false), ex.Message, ex);
+                throw new StatusException(new Status(GenericCommunicationErrorCode.TransferCallNotPerformed, StatusType.Communication, false), ex.Message, ex);
             }
 
             try
@@ -513,7 +513,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     transferParentNodeId == NodeId.Null)
                 {
                     logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::BeginTransfer(): (-) ERROR - Transfer method not found", "FDI Method", TraceEventType.Error));
-                    throw new StatusException(new Status((object)GenericCommunicationErrorCode.TransferMethodNotFound, StatusType.Communication, false), "unable to find the transfer method");
+                    throw new StatusException(new Status(GenericCommunicationErrorCode.TransferMethodNotFound, StatusType.Communication, false), "unable to find the transfer method");
                 }
 
                 FfParamRequest ffParamRequest = (FfParamRequest)requestBase;
@@ -550,12 +550,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             {
                 logger?.Log(new CommServerLogEntry(string.Concat("FF_H1FdiCommServer::BeginTransfer: (-) ERROR - ", taskException.Message), "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "StatusException", taskException } } });
                 // Errors after connecting are reported as FailedTransferCall.
-                throw new StatusException(new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, new List<Status>() { taskException.Status }, false), "Status Exception while trying to perform transfer");
+                throw new StatusException(new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, new List<Status>() { taskException.Status }, false), "Status Exception while trying to perform transfer");
             }
             catch (Exception ex)
             {
                 logger?.Log(new CommServerLogEntry(string.Concat("FF_H1FdiCommServer::BeginTransfer: (-) ERROR - ", ex.Message), "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "Exception", ex } } });
-                throw new StatusException(new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Fieldbus, false), ex.Message, ex.InnerException);
+                throw new StatusException(new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Fieldbus, false), ex.Message, ex.InnerException);
             }
 
             logger?.Log(new CommServerLogEntry("FF_H1FdiCommServer::BeginTransfer(): (-)", "FDI Method", TraceEventType.Information));
@@ -587,7 +587,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             {
                 VariantCollection outputArgs = args.OutputParameters;
                 FfParamRequest ffParamRequest = sendRequest.Specifier.RequestData as FfParamRequest;
-                Status validationStatus = new Status((object)GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
+                Status validationStatus = new Status(GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
                 String operationType = "READ";
 
                 if (ffParamRequest is FfReadMultiParamsRequest)
@@ -626,7 +626,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     {
                         if (transferCallRetryCount >= transferCallMaxRetry)
                         {
-                            sendRequest.SetAsCompleted(new Status((object)serviceError, StatusType.Communication, false), null);
+                            sendRequest.SetAsCompleted(new Status(serviceError, StatusType.Communication, false), null);
                         }
                         else
                         {
@@ -641,7 +641,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                             // Not awaited, so the callback returns at once. A failure of the
                             // reissued transfer completes the request with its status.
                             Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier))
-                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
+                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
                             transferCallRetryCount++;
                             // False signals the caller that a further transfer was started for
                             // this request.
@@ -654,7 +654,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     }
                     else if (serviceError != 0)
                     {
-                        sendRequest.SetAsCompleted(new Status((object)serviceError, StatusType.Communication, false), null);
+                        sendRequest.SetAsCompleted(new Status(serviceError, StatusType.Communication, false), null);
                         logger?.Log(new CommServerLogEntry(device, "FF_H1FdiCommServer::TransferCompleted(): Service error received for transfer call: " + serviceError.ToString(), "FDI Method", TraceEventType.Error));
                     }
                     else
@@ -711,7 +711,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                             // Starts the transfer for the next view. Returning false tells the
                             // caller the request is still in progress.
                             Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier))
-                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
+                                .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
                             moreParams = false;
                         }
 
@@ -741,7 +741,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             catch (Exception ex)
             {
                 logger?.Log(new CommServerLogEntry(device, "FF_H1FdiCommServer::TransferCompleted(): (-) ERROR - exception " + ex.Message, "FDI Method", TraceEventType.Error) { ExtendedProperties = { { "Exception", ex } } });
-                sendRequest.SetAsCompleted(new Status((object)GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null);
+                sendRequest.SetAsCompleted(new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null);
                 throw;
             }
 
@@ -921,7 +921,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (outputParams == null)
             {
                 result = false;
-                status = new Status((object)GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
+                status = new Status(GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
                 logger?.Log(new CommServerLogEntry(operationType, "FF_H1FdiCommServer::ValidateTransferResponse(): Invalid response format, output parameters is null", "FDI Method", TraceEventType.Error));
                 return result;
             }
@@ -929,7 +929,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (outputParams.Count != 2)
             {
                 result = false;
-                status = new Status((object)GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
+                status = new Status(GenericCommunicationErrorCode.InvalidResponseOutPutParameters, StatusType.Communication, false);
                 logger?.Log(new CommServerLogEntry(operationType, "FF_H1FdiCommServer::ValidateTransferResponse(): Invalid response format, incorrect number of output parameters", "FDI Method", TraceEventType.Error));
                 return result;
             }
@@ -939,7 +939,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (value.Value != null && !(value.Value is byte[]))
             {
                 result = false;
-                status = new Status((object)GenericCommunicationErrorCode.InvalidResponseData, StatusType.Communication, false);
+                status = new Status(GenericCommunicationErrorCode.InvalidResponseData, StatusType.Communication, false);
 
                 logger?.Log(new CommServerLogEntry(operationType, "FF_H1FdiCommServer::ValidateTransferResponse(): response data from transfer is not a byte array type", "FDI Method", TraceEventType.Error));
             }
@@ -949,7 +949,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (value.Value == null)
             {
                 result = false;
-                status = new Status((object)GenericCommunicationErrorCode.InvalidServiceErrorInResponse, StatusType.Communication, false);
+                status = new Status(GenericCommunicationErrorCode.InvalidServiceErrorInResponse, StatusType.Communication, false);
 
                 logger?.Log(new CommServerLogEntry(operationType, "FF_H1FdiCommServer::ValidateTransferResponse(): service error value from transfer call is null", "FDI Method", TraceEventType.Error));
 
@@ -959,7 +959,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             if (!(value.Value is int) && !int.TryParse(value.Value.ToString(), out int serviceError))
             {
                 result = false;
-                status = new Status((object)GenericCommunicationErrorCode.InvalidServiceErrorInResponse, StatusType.Communication, false);
+                status = new Status(GenericCommunicationErrorCode.InvalidServiceErrorInResponse, StatusType.Communication, false);
 
                 logger?.Log(new CommServerLogEntry(operationType, "FF_H1FdiCommServer::ValidateTransferResponse(): service error value from transfer call is not of type null", "FDI Method", TraceEventType.Error));
             }
