@@ -250,8 +250,7 @@ namespace Velledex.CCS.Common.Threading.Implementation
             {
                 if (_queue.Count > 0)
                 {
-                    WorkItemContext workItemContext = _queue.Dequeue();
-                    return workItemContext;
+                    return _queue.Dequeue();
                 }
             }
             return null;
