@@ -110,8 +110,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
         public async Task<bool> IdentifyAsync(IdentifyRequest identifyRequest)
         {
             this._logger.Log(new SystemId(identifyRequest.Specifier.HostPath), "TaskBasedGpeHsiRequestProcessor::IdentifyAsync(): shouldn't be called", TraceEventType.Warning);
-            var result = await Task.FromResult(true);
-            return result;
+            return await Task.FromResult(true);
 
         }
 
