@@ -106,7 +106,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 									// Decimal IDs that fail to parse fall back to 0 without a log
 									// entry, and the device is still added.
 									uint.TryParse(vendorIdValStr, NumberStyles.Integer, CultureInfo.InvariantCulture, out uint val);
-									devInfo.ManufacturerCode = (uint)val;
+									devInfo.ManufacturerCode = val;
 								}
 							}
 
@@ -132,7 +132,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 								else
 								{
 									uint.TryParse(deviceIDValStr, NumberStyles.Integer, CultureInfo.InvariantCulture, out uint val);
-									devInfo.DeviceTypeCode = (uint)val;
+									devInfo.DeviceTypeCode = val;
 								}
 							}
 
