@@ -362,7 +362,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                                 {
                                     // A ServiceError of 1 returns its status without an error
                                     // entry in the log; any other nonzero value is logged.
-                                    if (serviceError != 1)
+                                    if (serviceError != (int)ScanServiceErrorCode.ScanAgain)
                                         _logger?.Log(new BridgeLogEntry("GenericFdiCommServer::Scan(): ERROR - ServiceError is " + serviceError, "FDI Method", TraceEventType.Error));
                                 }
                                 else
