@@ -45,7 +45,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                     && serverMethodId != NodeId.Null
                     && listMethods != NodeId.Null)
                 {
-                    // When be is null, no call is made and nothing is logged, so the caller gets
+                    // When _opcuaClientWrapper is null, no call is made and nothing is logged, so the caller gets
                     // the initial Failed status.
                     if (this._opcuaClientWrapper is not null)
                     {
@@ -148,7 +148,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 {
                     CallMethodResultCollection channelsOutputArg = null;
 
-                    // Unlike Reset, be is not checked for null here, so a null be ends in the
+                    // Unlike Reset, _opcuaClientWrapper is not checked for null here, so a null wrapper ends in the
                     // catch block and raises an Aborted StatusException.
                     this._opcuaClientWrapper.Call(listMethods, serverMethodId, null, out channelsOutputArg);
 
