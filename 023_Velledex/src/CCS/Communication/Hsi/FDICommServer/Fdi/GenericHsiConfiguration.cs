@@ -93,66 +93,66 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 				throw new ArgumentException("invalid configuration", "configuration");
 			}
 
-			object value;
-			if (configuration.HsiConfigurationData.TryGetValue("CommServerIpAddress", out value))
+			object ipAddressValue;
+			if (configuration.HsiConfigurationData.TryGetValue("CommServerIpAddress", out ipAddressValue))
 			{
-				_commServerIpAddress = value.ToString();
+				_commServerIpAddress = ipAddressValue.ToString();
 			}
 			else
 			{
 				_commServerIpAddress = "localhost";
 			}
 
-			object value2;
-			if (configuration.HsiConfigurationData.TryGetValue("PortNumber", out value2))
+			object portNumberValue;
+			if (configuration.HsiConfigurationData.TryGetValue("PortNumber", out portNumberValue))
 			{
 				// uint.Parse throws on a negative or non-numeric value instead of falling back to
 				// the default port.
-				_portNumber = uint.Parse(value2.ToString());
+				_portNumber = uint.Parse(portNumberValue.ToString());
 			}
 			else
 			{
 				_portNumber = 4840u;
 			}
 
-			object value3;
-			if (configuration.HsiConfigurationData.TryGetValue("TransferTimeoutMs", out value3))
+			object transferTimeoutValue;
+			if (configuration.HsiConfigurationData.TryGetValue("TransferTimeoutMs", out transferTimeoutValue))
 			{
 				// Values are parsed from their string form, so a stored string or number both
 				// work; text that isn't a whole number throws FormatException.
-				_transferTimeout = Convert.ToInt32(value3.ToString());
+				_transferTimeout = Convert.ToInt32(transferTimeoutValue.ToString());
 			}
 			else
 			{
 				_transferTimeout = 30000;
 			}
 
-			object value4;
+			object scanRetriesValue;
 			// The lookup key is spelled "ScanRetires"; a setting stored under "ScanRetries" is not
 			// found and the default of 5 applies.
-			if (configuration.HsiConfigurationData.TryGetValue("ScanRetires", out value4))
+			if (configuration.HsiConfigurationData.TryGetValue("ScanRetires", out scanRetriesValue))
 			{
-				_scanRetries = Convert.ToInt32(value4.ToString());
+				_scanRetries = Convert.ToInt32(scanRetriesValue.ToString());
 			}
 			else
 			{
 				_scanRetries = 5;
 			}
 
-			object value5;
-			if (configuration.HsiConfigurationData.TryGetValue("ScanRetrySleepMs", out value5))
+			object scanRetrySleepValue;
+			if (configuration.HsiConfigurationData.TryGetValue("ScanRetrySleepMs", out scanRetrySleepValue))
 			{
-				_scanRetrySleep = Convert.ToInt32(value5.ToString());
+				_scanRetrySleep = Convert.ToInt32(scanRetrySleepValue.ToString());
 			}
 			else
 			{
 				_scanRetrySleep = 1000;
 			}
 
-			object value6;
-			if (configuration.HsiConfigurationData.TryGetValue("CommServerCertificateDir", out value6))
+			object certificateDirValue;
+			if (configuration.HsiConfigurationData.TryGetValue("CommServerCertificateDir", out certificateDirValue))
 			{
-				_certificateDir = value6.ToString();
+				_certificateDir = certificateDirValue.ToString();
 			}
 			else
 			{
@@ -161,12 +161,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 				_certificateDir = "%CommonApplicationData%\\Velledex";
 			}
 
-			object value7;
-			if (configuration.HsiConfigurationData.TryGetValue("AutoAcceptUntrustedCertificates", out value7))
+			object autoAcceptValue;
+			if (configuration.HsiConfigurationData.TryGetValue("AutoAcceptUntrustedCertificates", out autoAcceptValue))
 			{
 				// Converted from the raw object, not its string, so a bool or "true"/"false" text
 				// works; other text throws.
-				_autoAcceptUntrustedCert = Convert.ToBoolean(value7);
+				_autoAcceptUntrustedCert = Convert.ToBoolean(autoAcceptValue);
 			}
 			else
 			{

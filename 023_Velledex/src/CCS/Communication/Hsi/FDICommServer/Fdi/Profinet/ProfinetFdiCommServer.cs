@@ -818,18 +818,18 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 					{
 						if (StatusCode.IsGood(statusCode))
 						{
-							Variant temp1 = new Variant(outputCollection[0]);
-							var responseData = temp1.Value as byte[];
+							Variant responseDataVariant = new Variant(outputCollection[0]);
+							var responseData = responseDataVariant.Value as byte[];
 
-							Variant temp3 = new Variant(outputCollection[1]);
-							var responseCode = temp3.Value as byte[];
+							Variant responseCodeVariant = new Variant(outputCollection[1]);
+							var responseCode = responseCodeVariant.Value as byte[];
 
-							Variant temp5 = new Variant(outputCollection[2]);
-							int? serviceErrorVal = temp5.Value as int?;
+							Variant serviceErrorVariant = new Variant(outputCollection[2]);
+							int? serviceErrorVal = serviceErrorVariant.Value as int?;
 							// A service error that is not boxed as int is parsed from its text.
 							// Text that cannot be parsed throws, and the catch below logs and
 							// rethrows it.
-							int serviceError = serviceErrorVal ?? int.Parse(temp5.Value.ToString());
+							int serviceError = serviceErrorVal ?? int.Parse(serviceErrorVariant.Value.ToString());
 
 							byte firstResponseCode = (responseCode != null && responseCode.Length > 0) ? responseCode[0] : (byte)0;
 
