@@ -209,7 +209,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         /// Maps each parameter type and size to a data type description at the same index as the
         /// input entry.
         /// </summary>
-        private EddDataTypeInfo[] ConvertToEddDataTypeInfoArray2(List<ParameterTypeAndSize> parameterTypeAndSizeList)
+        private EddDataTypeInfo[] ConvertToEddDataTypeInfoArray(List<ParameterTypeAndSize> parameterTypeAndSizeList)
         {
             _logger?.Log(new BridgeLogEntry("CommunicationBridge::ConvertToEddDataTypeInfoArray(): (+)", "Communication Bridge", TraceEventType.Verbose));
 
