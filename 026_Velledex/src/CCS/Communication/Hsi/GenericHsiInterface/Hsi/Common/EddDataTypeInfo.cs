@@ -24,20 +24,20 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
         /// </summary>
         public byte[] GetBytes()
         {
-            byte[] array;
-            byte[] array2;
-            array = BitConverter.GetBytes((uint)this.EddDataType);
-            array2 = BitConverter.GetBytes(this.Size);
+            byte[] typeBytes;
+            byte[] sizeBytes;
+            typeBytes = BitConverter.GetBytes((uint)this.EddDataType);
+            sizeBytes = BitConverter.GetBytes(this.Size);
             return new byte[8]
             {
-                array[0],
-                array[1],
-                array[2],
-                array[3],
-                array2[0],
-                array2[1],
-                array2[2],
-                array2[3]
+                typeBytes[0],
+                typeBytes[1],
+                typeBytes[2],
+                typeBytes[3],
+                sizeBytes[0],
+                sizeBytes[1],
+                sizeBytes[2],
+                sizeBytes[3]
             };
         }
     }
