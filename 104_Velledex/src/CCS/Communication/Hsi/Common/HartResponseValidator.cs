@@ -139,7 +139,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
             if (hartHostSpecifier.HartMessageFromDevice.Length == 0)
             {
-                throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
+                throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
             }
 
             // Both frames start with preamble bytes; the first byte that is not a preamble is the
@@ -153,7 +153,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
             {
                 if (hartHostSpecifier.HartMessageFromDevice[from] != HartConstData.LfSlaveToMaster)
                 {
-                    throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), string.Format("Frame mismatch - MessageToDevice - Long Frame but received [{0}], expected [{1}]", hartHostSpecifier.HartMessageFromDevice[from], HartConstData.LfSlaveToMaster));
+                    throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), string.Format("Frame mismatch - MessageToDevice - Long Frame but received [{0}], expected [{1}]", hartHostSpecifier.HartMessageFromDevice[from], HartConstData.LfSlaveToMaster));
                 }
             }
 
@@ -161,7 +161,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
             {
                 if (hartHostSpecifier.HartMessageFromDevice[from] != HartConstData.SfSlaveToMaster)
                 {
-                    throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), string.Format("Frame mismatch - MessageToDevice - Short Frame but received [{0}], expected [{1}]", hartHostSpecifier.HartMessageFromDevice[from], HartConstData.SfSlaveToMaster));
+                    throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), string.Format("Frame mismatch - MessageToDevice - Short Frame but received [{0}], expected [{1}]", hartHostSpecifier.HartMessageFromDevice[from], HartConstData.SfSlaveToMaster));
                 }
             }
         }
@@ -187,7 +187,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
             if (hartHostSpecifier.HartMessageFromDevice.Length == 0)
             {
-                throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
+                throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
             }
 
             start = this.m_dotNetWrapper.ArrayFindIndex(hartHostSpecifier.HartMessageToDevice, x => x != HartConstData.Preamble);
@@ -232,7 +232,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
             if (hartHostSpecifier.HartMessageFromDevice.Length == 0)
             {
-                throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
+                throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), "Hart Message is empty");
             }
 
             byte[] sentMessage = new byte[HartConstData.DeviceIdLength];
@@ -276,7 +276,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
                 string toString = string.Concat(hartHostSpecifier.HartMessageToDevice.Select(a => ToStringElement(a)));
                 string fromString = string.Concat(hartHostSpecifier.HartMessageFromDevice.Select(a => ToStringElement(a)));
                 string errString = string.Format("Device Id response mismatch. Sent:<{0}> Received:<{1}>", toString, fromString);
-                throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
+                throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
             }
 
             for (int index = 1; index < HartConstData.DeviceIdLength; index++)
@@ -286,7 +286,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
                     string toString = string.Concat(hartHostSpecifier.HartMessageToDevice.Select(a => ToStringElement(a)));
                     string fromString = string.Concat(hartHostSpecifier.HartMessageFromDevice.Select(a => ToStringElement(a)));
                     string errString = string.Format("Device Id response mismatch. Sent:<{0}> Received:<{1}>", toString, fromString);
-                    throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
+                    throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
                 }
             }
         }
@@ -407,7 +407,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
             {
                 fromString = string.Concat(hartHostSpecifier.HartMessageFromDevice.Select(a => ToStringElement(a)));
                 errString = string.Format("Invalid checksum in received HART message. Received message:<{0}> Expected checksum:<{1}>", fromString, check.ToString("X2"));
-                throw new StatusException(new Status((object)StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
+                throw new StatusException(new Status(StatusCodes.CommunicationManagerStatus.CommunicationManagerBaseStatus, StatusType.Failed, false), errString);
             }
         }
 
