@@ -53,8 +53,8 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
         // The callback takes the pending result and the write specifier back out of this state
         // object.
         var state1 = new ObjectPair();
-        state1.SetPrimary((object)result);
-        state1.SetSecondary((object)internalWriteSpecifier);
+        state1.SetPrimary(result);
+        state1.SetSecondary(internalWriteSpecifier);
         configurationReferenceNode.ConfigurationManager.BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
         {
             var state2 = (ObjectPair) asyncResult.AsyncState;

@@ -270,7 +270,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
 
                 var outSubscription = new CallbackHolder()
                 {
-                    Payload = new ConfigurationPublishingSetup(configurationNode, false, subscriptionId, subscribeRequest.GetPublishing(), (object)subscribeRequest.GetTag(), subscribeRequest.GetCallContext())
+                    Payload = new ConfigurationPublishingSetup(configurationNode, false, subscriptionId, subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext())
                 };
 
                 // The holder is recorded locally before registration, so it stays in the list even
@@ -282,13 +282,13 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // Item1 is the client's publish handler and Item2 its original subscription state;
                 // Publish casts PublishState back to this exact tuple type, so the two shapes must
                 // stay in step.
-                var state1 = new Tuple<IConfigurationPublishing, object>(subscribeRequest.GetPublishing(), (object)subscribeRequest.GetTag());
+                var state1 = new Tuple<IConfigurationPublishing, object>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag());
 
                 // The provider registers itself as the publisher, so change notifications pass
                 // through Publish, which unwraps the tuple set on the next line before forwarding
                 // to the client's handler.
                 outSubscription.Payload.Publishing = (IConfigurationPublishing)this;
-                outSubscription.Payload.Tag = (object)state1;
+                outSubscription.Payload.Tag = state1;
 
                 // The registry owns change detection; a false return means the subscription was
                 // not taken, and the caller gets a SubscriptionInvalid status with no unsubscribe

@@ -106,7 +106,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         public void UpdateElementReference(IUidSourceNode node, XElement uidElement, Reference itemReference, NodeContext nodeContext, ref AttributeReadInfo readInfo)
         {
             XElement newElement = new XElement("Dialog");
-            newElement.Add(new XElement("Review", (object)false));
+            newElement.Add(new XElement("Review", false));
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>
             {
                 {
