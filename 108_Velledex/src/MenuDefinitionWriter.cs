@@ -80,7 +80,7 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
         menuStyleUidTypes.Add(ImsMenuStyle.Table, UidType.Table);
         menuStyleUidTypes.Add(ImsMenuStyle.Window, UidType.Window);
 
-        // Keys are generator types returned by h7(); a type not listed here makes
+        // Keys are generator types returned by IUidSourceNode.GeneratorType; a type not listed here makes
         // UpdateElementReference throw.
         generatorNames.Add(typeof(DialogUidGenerator), "Dialog");
         generatorNames.Add(typeof(GroupUidGenerator), "Group");
@@ -273,28 +273,28 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
     {
         // The element name comes from the generator type of the source node, not from a resolved
         // menu style.
-        XElement kss = new XElement(generatorNames[sourceNode.GeneratorType]);
+        XElement element = new XElement(generatorNames[sourceNode.GeneratorType]);
 
         //Render Review element
-        kss.Add(new XElement("Review", false));
+        element.Add(new XElement("Review", false));
 
         // Validity is checked before the remaining attributes are written, so an invalid item adds
         // nothing to the parent.
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref kss, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref element, ref readInfo);
 
-        if (!IsValidityEnabled(kss, reference.DdItem))
+        if (!IsValidityEnabled(element, reference.DdItem))
         {
             return;
         }
 
-        AddAttributeElements(attributeNames, context, reference, ref kss, ref readInfo);
+        AddAttributeElements(attributeNames, context, reference, ref element, ref readInfo);
 
-        kss.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
+        element.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
 
-        WriteUidAttribute(sourceNode.GeneratorType, reference, ref kss);
+        WriteUidAttribute(sourceNode.GeneratorType, reference, ref element);
         // The element is attached only at the end, after its node id and identifier attribute are
         // set.
-        parent.Add(kss);
+        parent.Add(element);
 
 
     }
