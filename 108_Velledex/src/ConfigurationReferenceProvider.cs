@@ -1,106 +1,92 @@
 using System.Collections.Generic;
 using Velledex.CCS.Common.Contexts;
-using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Status;
-using Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier;
-using Velledex.CCS.InformationModel.BrowseFiltering;
-using Velledex.CCS.InformationModel.Data;
-using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
-using System;
-using Velledex.CCS.InformationModel.Fdi.Nodes;
-using Velledex.CCS.InformationModel.Fdi.References;
+using BrowseFiltering = Velledex.CCS.InformationModel.BrowseFiltering;
+using Data = Velledex.CCS.InformationModel.Data;
+using Nodes = Velledex.CCS.InformationModel.Fdi.Nodes;
 
 /// <summary>
-/// Serves one owner context's configuration entries as references of a source node, looked up by
-/// the source node's node id.
+/// Supplies one bookmark child per stored BookmarkData under the source node, looked
+/// up by node id in the root context.
 /// </summary>
-public class ConfigurationReferenceProvider3 : IReferenceProvider
+public class ConfigurationReferenceProvider : IReferenceProvider
 {
-    private readonly IReferenceStore _ownerNode;
+    private readonly IReferenceStore _root;
 
-    public ConfigurationReferenceProvider3(IReferenceStore ownerNode)
+    public ConfigurationReferenceProvider(IReferenceStore aRoot)
     {
-        _ownerNode = ownerNode;
+        _root = aRoot;
     }
 
-    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext,
-        out ReferenceInfo validRefInfo)
+    public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out Data.ReferenceInfo validRefInfo)
     {
-        // This failure status is returned, with validRefInfo left null, when the name is not found
-        // or the entry is not a MemberReferenceItem.
-        Status valid = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
-        // The cast throws InvalidCastException when the source node does not implement
-        // IConfigurationNode, before any lookup is tried.
-        var viewNode = (IConfigurationNode)sourceNode;
+        // Starts as a failure with a default status code, so a missing bookmark or one of another
+        // type returns false with a null out value rather than UnknownNode.
+        Status status = new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
+
         validRefInfo = null;
-        NamedItem configurationUidNode = null;
-        if (!_ownerNode.TryGetReference(sourceNode.NodeId, targetBrowseName,
-            out configurationUidNode))
+
+        if (_root.TryGetReference(sourceNode.NodeId, targetBrowseName, out NamedItem aBookmark))
         {
-            return valid;
+            // Bookmarks of other kinds are ignored here, so a name can exist in the store and
+            // still not resolve through this provider.
+            var item = aBookmark as BookmarkData;
+
+            if (item != null)
+            {
+                validRefInfo = GetReferenceInfo(sourceNode, item);
+                status = new Status(null, default(StatusType), true);
+            }
         }
 
-        var ur = configurationUidNode as MemberReferenceItem;
-        if (ur == null)
-        {
-            return valid;
-        }
-
-        // A single lookup builds the target as UidRequestNode, while enumeration builds UidNode,
-        // so the two paths yield different node types for the same entry.
-        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ur.Item, viewNode.ConfigurationManager,
-            viewNode.AccessControlNode, ((BookmarkEntry)ur).BrowseName,
-            new NodeType(typeof(UidType), typeof(UidRequestNode), typeof(HasComponentPrivate)),
-            ur.WorkspaceHandle);
-        valid = new Status(null, default(StatusType), true);
-        return valid;
+        return status;
     }
 
-    public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
+    public IEnumerable<Data.ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, Data.IFilter filter)
     {
-        var viewNode = (IConfigurationNode)sourceNode;
-        List<ReferenceInfo> referenceList = new List<ReferenceInfo>();
-        foreach (var enumeratedConfigurationUidNode in _ownerNode.GetReferencesById(sourceNode.NodeId))
+        List<Data.ReferenceInfo> targetRefInfo = new List<Data.ReferenceInfo>();
+
+        // Entry order follows the store; non-configuration bookmarks are skipped and filtered-out
+        // items are dropped.
+        foreach (NamedItem entry in _root.GetReferencesById(sourceNode.NodeId))
         {
-            // Entries of any other type are skipped without error, so the result may be shorter
-            // than the owner's list.
-            var u = enumeratedConfigurationUidNode as MemberReferenceItem;
-            if (u == null)
+            var item = entry as BookmarkData;
+
+            if (item == null)
             {
                 continue;
             }
-            ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(u.Item, viewNode.ConfigurationManager,
-                viewNode.AccessControlNode, ((BookmarkEntry)u).BrowseName,
-                new NodeType(typeof(UidType), typeof(UidNode), typeof(HasComponentPrivate)),
-                u.WorkspaceHandle);
-            // Only references the filter accepts are kept; a null filter throws here.
+
+            Data.ReferenceInfo refInfo = GetReferenceInfo(sourceNode, item);
+
             if (filter.Validate(refInfo))
             {
-                referenceList.Add(refInfo);
+                targetRefInfo.Add(refInfo);
             }
         }
-        return referenceList;
-    }
-}
 
-/// <summary>
-/// Builds a ReferenceInfo that carries the view node, workspace and reference identity in its
-/// additional properties.
-/// </summary>
-public abstract class ReferenceInfoFactory
-{
-    public ReferenceInfo CreateReferenceInfo(INode node, WorkspaceHandle workspaceHandle,
-        ReferenceIdentifier referenceIdentifier, BaseReferenceType wsType, Type nodeType, string browseName)
+        return targetRefInfo;
+    }
+
+    private Data.ReferenceInfo GetReferenceInfo(INode sourceNode, BookmarkData item)
     {
-        // Throws InvalidCastException when the node does not implement IViewNode.
-        var topologyNode = (IViewNode)node;
-        var additionalProperties = new Dictionary<string, object>
-        {
-            { "ViewNodeKey", topologyNode},
-            { "WorkspaceId", workspaceHandle },
-            { "ReferenceIdentifierKey", referenceIdentifier }
-        };
-        return new ReferenceInfo(wsType, new NodeInfo(nodeType, browseName, new TopologyElementType(), additionalProperties));
+        // The cast throws unless the source node is a ConfigurationAwareNode.
+        var configurationNode = (ConfigurationAwareNode)sourceNode;
+
+        // BookmarkNode loads from these five keys; the manager, access control node and workspace
+        // come from the parent, the rest from the stored item.
+        var bookmarkInfoData = new Dictionary<string, object>
+                               {
+                                   { "ConfigurationManager",   configurationNode.View.ConfigurationManager },
+                                   { "ConfigurationReference", item.Reference },
+                                   { "WorkspaceId",            configurationNode.WorkspaceHandle },
+                                   { "AccessControlNode",      configurationNode.View.AccessControlNode },
+                                   { "GeneratorType",          item.ValueType }
+                               };
+
+        return new Data.ReferenceInfo(new BrowseFiltering.HasComponentPrivate(),
+                                      new Data.NodeInfo(typeof(Nodes.BookmarkNode), item.GetName(),
+                                                        new BrowseFiltering.BookmarkType(), bookmarkInfoData));
     }
 }
