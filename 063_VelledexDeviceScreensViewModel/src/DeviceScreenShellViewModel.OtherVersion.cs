@@ -1,5 +1,5 @@
 // Left out of the build (see the project file): members of another version of the shell, called by nothing,
-// moved here from DeviceScreenShellViewModel.2.cs and .3.cs unchanged.
+// moved here from DeviceScreenShellViewModel.Properties.cs and .NodeSelection.cs unchanged.
 using System;
 using System.Diagnostics;
 using System.Reflection;
