@@ -26,7 +26,7 @@ namespace Velledex.DeviceScreens
 {
     public partial class DeviceScreen
     {
-        // From DeviceScreen.5.cs:
+        // From DeviceScreen.OtherVersionSubWindows.cs:
 		/// <summary>
 		///     Handle the completion of a UID action.
 		/// </summary>
@@ -54,7 +54,7 @@ namespace Velledex.DeviceScreens
 			}
 		}
 
-        // From DeviceScreen.5.cs:
+        // From DeviceScreen.OtherVersionSubWindows.cs:
 		/// <summary>
 		///     Remove Sub Window from the List
 		/// </summary>
@@ -101,7 +101,7 @@ namespace Velledex.DeviceScreens
 			}
 		}
 
-        // From DeviceScreen.6.cs:
+        // From DeviceScreen.ClosingAndUipCallbacks.cs:
         private void OnUidActionCompleted(ActionStateEnum res, object result)
         {
             try
@@ -121,7 +121,7 @@ namespace Velledex.DeviceScreens
             }
         }
 
-        // From DeviceScreen.6.cs:
+        // From DeviceScreen.ClosingAndUipCallbacks.cs:
     /// <summary>
     /// When a recieved actionId is done, this method is called to remove the corresponding method from the action dictionary
     /// </summary>
@@ -159,7 +159,7 @@ namespace Velledex.DeviceScreens
             }
         }
     
-        // From DeviceScreen.3.cs (CheckSisLock, DisplayJobInProgressAsync, LaunchJobInProgressViewAsync, CheckandUpdateHighLatencyWarning):
+        // From DeviceScreen.ShellAndActionWindows.cs (CheckSisLock, DisplayJobInProgressAsync, LaunchJobInProgressViewAsync, CheckandUpdateHighLatencyWarning):
         #region Check SIS Lock
         /// <summary>
         /// To check whether device has SIS Lock enabled
@@ -535,7 +535,7 @@ namespace Velledex.DeviceScreens
             });
         }
     
-        // From DeviceScreen.9.cs (sub-window content over _stepsComputeService, declared nowhere in this version; called by nothing):
+        // From DeviceScreen.CloseDeviceScreen.cs (sub-window content over _stepsComputeService, declared nowhere in this version; called by nothing):
         public async Task ShowSubWindowContentAsync(DeviceScreenWindow deviceWindow, IDeviceScreenSubWindowViewModel deviceScreenSubWindowVm, SubWindowMessage windowMessage)
         {
             if (deviceWindow == null)
@@ -574,7 +574,7 @@ namespace Velledex.DeviceScreens
             }
         }
     
-        // From DeviceScreen.9.cs, CloseDeviceScreen(object): the branches for the unsolicited and method screens of a screen that hosts
+        // From DeviceScreen.CloseDeviceScreen.cs, CloseDeviceScreen(object): the branches for the unsolicited and method screens of a screen that hosts
         // such screens of its own (_unsolicitedScreen, _methodScreen, DeviceScreenMode.Unsolicited/Method, declared nowhere here):
         private void CloseDeviceScreenOtherVersion()
         {
@@ -594,13 +594,13 @@ namespace Velledex.DeviceScreens
 
         }
     
-        // From DeviceScreen.2.cs, HandleDeviceScreenDisplay: the subscription of HandleLaunchModifyCriticalParameterWindow, declared nowhere here:
+        // From DeviceScreen.DisplayAndReceive.cs, HandleDeviceScreenDisplay: the subscription of HandleLaunchModifyCriticalParameterWindow, declared nowhere here:
         private void SubscribeOtherVersion()
         {
                 this.DeviceScreenEventAggregator.GetEvent<ShowModifyCriticalParameterWindowEvent>().Subscribe(this.HandleLaunchModifyCriticalParameterWindow);
         }
     
-        // From DeviceScreen.6.cs (sub-window refocus over NavigationUidScreenContentViewModel, IUid.EndNodeKey and DeviceScreenMode.Dependent, declared nowhere here; and OnDataChangeFired over CloseOpenActions; called by nothing):
+        // From DeviceScreen.ClosingAndUipCallbacks.cs (sub-window refocus over NavigationUidScreenContentViewModel, IUid.EndNodeKey and DeviceScreenMode.Dependent, declared nowhere here; and OnDataChangeFired over CloseOpenActions; called by nothing):
         private bool AddOrRefocusSubWindow(SubWindowMessage message)
         {
             if (message == null)
