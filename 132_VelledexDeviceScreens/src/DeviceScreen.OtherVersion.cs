@@ -66,18 +66,18 @@ namespace Velledex.DeviceScreens
 
 			try
 			{
-				// The content is removed from cl whatever the mode, so later pause, resume and
+				// The content is removed from _subWindows whatever the mode, so later pause, resume and
 				// close calls no longer reach it.
-				if (cl.Any(s => s == contentViewModel))
+				if (_subWindows.Any(s => s == contentViewModel))
 				{
-					cl.Remove(contentViewModel);
+					_subWindows.Remove(contentViewModel);
 				}
 
 				// In full windows mode the other screen owns the sub windows, so closing is passed
 				// to it and the local window list is left untouched.
-				if (cm == DeviceScreenMode.FullWindowsMode && co != null)
+				if (_deviceScreenMode == DeviceScreenMode.FullWindowsMode && _deviceScreenFullCallBack != null)
 				{
-					co.CloseSubWindow(contentViewModel);
+					_deviceScreenFullCallBack.CloseSubWindow(contentViewModel);
 					return;
 				}
 
@@ -142,7 +142,7 @@ namespace Velledex.DeviceScreens
             {
                 // Only a successful removal with a non-null view goes on; an id that is not in the
                 // dictionary, or that was already removed, is ignored without error.
-                if (this.cr.TryRemove(actionId, out var deviceScreenMethodView) && deviceScreenMethodView != null)
+                if (this._pendingActions.TryRemove(actionId, out var deviceScreenMethodView) && deviceScreenMethodView != null)
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
