@@ -1547,7 +1547,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         public void PreEditActionsComplete(Status status)
         {
             //send any preedit responses
-            ActionStateEnum? stateEnum = (ActionStateEnum?)(object)status.StatusData;
+            ActionStateEnum? stateEnum = (ActionStateEnum?)status.StatusData;
 
             if (!stateEnum.HasValue)
             {
@@ -1570,7 +1570,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         public void PostEditActionsComplete(Status status)
         {
             //send any post edit responses
-            ActionStateEnum? stateEnum = (ActionStateEnum?)(object)status.StatusData;
+            ActionStateEnum? stateEnum = (ActionStateEnum?)status.StatusData;
 
             if (!stateEnum.HasValue)
             {
@@ -1593,7 +1593,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         public void RefreshActionsActionsComplete(Status status)
         {
             //send any refresh edit responses
-            ActionStateEnum? stateEnum = (ActionStateEnum?)(object)status.StatusData;
+            ActionStateEnum? stateEnum = (ActionStateEnum?)status.StatusData;
 
             if (!stateEnum.HasValue)
             {
