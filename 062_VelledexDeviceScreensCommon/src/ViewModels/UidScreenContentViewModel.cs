@@ -201,7 +201,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
 
             // The cast to object makes this a plain reference check, so any overloaded equality on
             // the renderer type is not used. A missing renderer counts as ready to close.
-            if ((object)UidRendererViewModel == null || UidRendererViewModel.CanClose())
+            if (UidRendererViewModel == null || UidRendererViewModel.CanClose())
             {
                 // The host is told about the close first, and the renderer view models are
                 // disposed only when that work completes. This keeps them alive while the host
@@ -305,7 +305,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
 
             // The same reference check as in OnSubWindowClosing applies here. With no pending
             // edit, the window closes at once when the renderer allows it.
-            if ((object)UidRendererViewModel == null || UidRendererViewModel.CanClose())
+            if (UidRendererViewModel == null || UidRendererViewModel.CanClose())
             {
                 Messenger.Send(MessengerName.DeviceScreenHost, MessageType.CloseSubWindow, this);
                 // The close message is sent before disposal is queued, so the renderer view models
@@ -392,7 +392,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
 
             // The sub-window callback is asked to refresh its actions only after every action's
             // Enable has been set.
-            if ((object)DeviceScreenSubWindowCallBack != null)
+            if (DeviceScreenSubWindowCallBack != null)
             {
                 DeviceScreenSubWindowCallBack.UpdateDeviceScreenActions();
             }
