@@ -178,7 +178,7 @@ namespace Velledex.DeviceScreens
             if (this.CurrentMainViewModel.DeviceScreenViewModel == null)
             {
                 result = true;
-                this.CloseDeviceScreen((object)null);
+                this.CloseDeviceScreen(null);
                 return result;
             }
 
@@ -187,7 +187,7 @@ namespace Velledex.DeviceScreens
             if (CurrentMainViewModel.DeviceScreenViewModel.CanHostCloseDeviceScreen())
             {
                 result = true;
-                this.CloseDeviceScreen((object)null);
+                this.CloseDeviceScreen(null);
             }
             return result;
         }
