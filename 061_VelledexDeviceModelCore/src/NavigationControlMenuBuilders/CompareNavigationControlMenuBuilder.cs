@@ -80,8 +80,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                     var rootItems = GetTopLevelMenuInfo(topLevelMenuItems, menuProvider.SelectedPage);
                     rootList.AddRange(rootItems);
                 }
-                var retVal = new BuildMenuResult(new Status(null, StatusType.Success, true), rootList);
-                return retVal;
+                return new BuildMenuResult(new Status(null, StatusType.Success, true), rootList);
             }
             catch (Exception e)
             {
@@ -95,8 +94,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
 
                 // On any exception the root list is null and the status is InternalError, so
                 // callers must check the status before using the items.
-                var retVal = new BuildMenuResult(new Status(null, StatusType.InternalError, false), null);
-                return retVal;
+                return new BuildMenuResult(new Status(null, StatusType.InternalError, false), null);
             }
         }
     }
