@@ -45,8 +45,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 await this.Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.BusyIndicator, DeviceScreenResource.Saving);
                 // The handler runs on a thread-pool thread so the WPF dispatcher thread stays
                 // responsive during the save; its status replaces the neutral default.
-                var saveCancelResult = await Task.Run(async () => await this.CancelChanges(saveCancelData));
-                status = saveCancelResult;
+                status = await Task.Run(async () => await this.CancelChanges(saveCancelData));
             }
             else
             {

@@ -200,8 +200,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             }
             // The actual selection is always left to the base class; this override only adds
             // logging.
-            var result = await base.SetSelectedMenuAsync(navigationItemPath);
-            return result;
+            return await base.SetSelectedMenuAsync(navigationItemPath);
         }
 
         public LayoutFormat GetMenuLayoutFormat()
