@@ -181,8 +181,7 @@ namespace Velledex.DeviceUI.Compare.Common.Models
 				return false;
 			}
 
-			var result = browseName1.Equals(browseName2);
-			return result;
+			return browseName1.Equals(browseName2);
 		}
 
 		public static bool operator !=(UidContainerModel uidModel1, UidContainerModel uidModel2)
