@@ -95,9 +95,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
 
          // All the work runs synchronously; the result is wrapped in a task that is already
          // complete.
-         var task = Task.FromResult(rootItem);
-
-         return task;
+         return Task.FromResult(rootItem);
       }
 
       public virtual void Dispose()
