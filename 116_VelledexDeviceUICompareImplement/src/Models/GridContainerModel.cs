@@ -129,9 +129,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
                 }
             }
 
-            IUidContent dataTable = UidContent;
-
-            return dataTable;
+            return UidContent;
         }
 
         private ResultList<IUidVector> GetVectorResultList()
