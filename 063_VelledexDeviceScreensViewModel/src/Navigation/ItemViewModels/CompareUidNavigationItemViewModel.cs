@@ -181,13 +181,13 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 {
                     int index = 0;
-                    const string tab = "//";
+                    const string entryPrefix = "//";
                     // Children is not null-checked here and is copied with ToList() before the
                     // loop.
                     foreach (var child in Children.ToList())
                     {
                         ++index;
-                        sb.Append(string.Format("{0}Index: {1}:", tab, index));
+                        sb.Append(string.Format("{0}Index: {1}:", entryPrefix, index));
                         {
                             sb.Append(string.Format("Kind: {0}|Path:{1}", child.NavigationItemKind, child.NavigationItemPath));
                         }
