@@ -26,9 +26,9 @@ namespace Velledex.DeviceScreens.Common
 
         public int GetMajorTickMarksCount()
         {
-            // The provider value is cast straight to int; any zero or negative result is replaced
+            // The provider value is taken as it is; any zero or negative result is replaced
             // below.
-            int count = (int)_deviceTypeInfoProvider.GetNumScaleTicks();
+            int count = _deviceTypeInfoProvider.GetNumScaleTicks();
 
             // fall back to 7 ticks when the device type gives no usable count
             if (count <= 0)
