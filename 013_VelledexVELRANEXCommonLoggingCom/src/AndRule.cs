@@ -58,7 +58,7 @@ namespace Velledex.CCS.Common.Logging.Common
         {
             // Nested rules render recursively, e.g. "((Category == 'Net') AND (Severity ==
             // Error))".
-            return string.Format("({0} AND {1})", (object) this.Rule1, (object) this.Rule2);
+            return string.Format("({0} AND {1})", this.Rule1, this.Rule2);
         } // end public override string ToString()
     } // end public class AndRule : ILoggingRule
 } // end namespace Velledex.CCS.Common.Logging.Common

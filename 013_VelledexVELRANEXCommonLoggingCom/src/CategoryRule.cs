@@ -51,7 +51,7 @@ namespace Velledex.CCS.Common.Logging.Common
         {
             // The category is quoted so an empty or space-padded category stays visible in the
             // rule's text.
-            return string.Format("(Category == '{0}')", (object) this.Category);
+            return string.Format("(Category == '{0}')", this.Category);
         } // end public override string ToString()
     } // end public class CategoryRule : ILoggingRule
 } // end namespace Velledex.CCS.Common.Logging.Common

@@ -55,7 +55,7 @@ namespace Velledex.CCS.Common.Logging.Common
         public override string ToString()
         {
             // Parentheses keep nested combinations unambiguous, e.g. "(A OR (B AND C))".
-            return string.Format("({0} OR {1})", (object) this.Rule1, (object) this.Rule2);
+            return string.Format("({0} OR {1})", this.Rule1, this.Rule2);
         } // end public override string ToString()
     } // end public class OrRule : ILoggingRule
 } // end namespace Velledex.CCS.Common.Logging.Common
