@@ -56,7 +56,7 @@ namespace Velledex.CdbServices.QF
 
         // The circular list returns its own head as the element when nothing is linked, so this
         // comparison detects an empty queue.
-        if ((object)e == (object)_m_QUEUE_Event)
+        if (e == _m_QUEUE_Event)
         {
           // Enter() takes a reference on the binding so the runnable cannot be cleared by Unbind
           // while Yield runs; the using block below releases it.

@@ -89,7 +89,7 @@ namespace Velledex.CdbServices.QF.Runnable
 
                         // The first queued request is answered; the rest are disposed below
                         // without an acknowledgement.
-                        var terminateEvent = (Req)(object)_m_QUEUE_EvTerminate.RemoveOrdered().Data;
+                        var terminateEvent = (Req)_m_QUEUE_EvTerminate.RemoveOrdered().Data;
                         var tr = terminateEvent.Accept(this);
                         // m_NumTerminated is 1, set on entry to the terminating state.
                         var terminateAckn = new Ackn(this, m_NumTerminated);
