@@ -241,10 +241,10 @@ namespace Velledex.CdbServices.QF.Thread
          // We override these to get termination behavior while running
          // These handlers occur while the thread is running
          m_StateMachine.RootState["QActive_top"].Event<Transaction.Event.Ackn>(
-            (Enum)Signal.Base.Q_SIG_TERMINATE_ACKN,
+            Signal.Base.Q_SIG_TERMINATE_ACKN,
             TerminateAcknWhileRunning)
          .Event<Transaction.Event.Ackn>(
-            (Enum)Signal.Base.Q_SIG_UNHANDLED_REQUEST,
+            Signal.Base.Q_SIG_UNHANDLED_REQUEST,
             TerminateAcknWhileRunning)
          .EndState();
 
@@ -310,12 +310,12 @@ namespace Velledex.CdbServices.QF.Thread
          })
          // Confirmation that all registered runnable were terminated -> true only after the child terminates its parent
          .Event<Transaction.Event.Ackn>(
-            (Enum)Signal.Base.Q_SIG_TERMINATE_ACKN,
+            Signal.Base.Q_SIG_TERMINATE_ACKN,
             TerminateAcknWhileTerminating)
          // A runnable may not confirm termination, because of stupid runnable menial exception handling
          // that accepts then processes every evq -> 
          .Event<Transaction.Event.Ackn>(
-            (Enum)Signal.Base.Q_SIG_UNHANDLED_REQUEST,
+            Signal.Base.Q_SIG_UNHANDLED_REQUEST,
             TerminateAcknWhileTerminating)
          .EndState()
          .EndState();

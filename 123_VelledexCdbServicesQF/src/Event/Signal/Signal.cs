@@ -81,7 +81,7 @@ namespace Velledex.CdbServices.QF.Event.Signal{
 		/// The implicit conversions let an enum value stand wherever a signal Object is expected.
 		/// </summary>
 		public static implicit operator uint (Object input){ return input.as_uint();}
-		public static implicit operator Enum (Object input){return (Enum) input.Sig;}
+		public static implicit operator Enum (Object input){return input.Sig;}
 		public static implicit operator Object (Enum input){ return new Object(input);}
 		#endregion // as_int
 	}	// end of [class Event.Signal.Object]
