@@ -155,12 +155,12 @@ public class HartCommitActions : ICommitActions
     {
       var sourceId =
         new ReferenceIdentifierBuilder().MakeFullNonValueReferenceIdentifier(ItemTypeEnum.Action,
-          new CompoundKey((IEnumerable<ReferenceIdentifierElement>)
+          new CompoundKey(
             new List<ReferenceIdentifierElement>()
             {
               new ReferenceIdentifierElement(ItemTypeEnum.Action, 4108U)
             }));
-      var specifier = new InvokeActionSpecifier((DdItemReferenceIdentifier) sourceId,
+      var specifier = new InvokeActionSpecifier(sourceId,
         this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), this._callback, this._callbackContext,
         context.Context, true);
       var actionResult = this._actionHandler.BeginInvokeAction(specifier, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context, (c) => { }, null);
@@ -170,12 +170,12 @@ public class HartCommitActions : ICommitActions
     {
       // Variable 4011 is set to 0 before command 39 is sent, and the command relies on that value
       // being in place.
-      var setSpecifier = new SetValueSpecifier((DdItemReferenceIdentifier) this.GetIdRef(4011U), (object) 0, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context.Context);
+      var setSpecifier = new SetValueSpecifier(this.GetIdRef(4011U), 0, this._workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device), context.Context);
       this._workspaceDirector.SetUnscaledValue(setSpecifier, context);
       var protocolPayload = new HartSendRequestPayload(39U, 0U);
       var sendRequestResult = default(SendCommRequestSourceValueResult);
       // The result of sending command 39 is neither checked nor logged.
-      onlineDataSource.SendBuiltin(context, (SendRequestPayload) protocolPayload, out sendRequestResult);
+      onlineDataSource.SendBuiltin(context, protocolPayload, out sendRequestResult);
     }
     else
     {
@@ -199,6 +199,6 @@ public class HartCommitActions : ICommitActions
     {
       idRef
     };
-    return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey((IEnumerable<ReferenceIdentifierElement>) v), new CompoundKey((IEnumerable<ReferenceIdentifierElement>) v));
+    return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(v), new CompoundKey(v));
   }
 }
