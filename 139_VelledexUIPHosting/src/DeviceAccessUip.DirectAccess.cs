@@ -60,7 +60,7 @@ namespace Velledex.UIPHosting
             {
                var transferSpecifier = new TransferSpecifier(activityManager.RootNodeId, fianlPath, callContext, sendData, ConnectedDeviceSystemId);
 
-               var resultOfIAsyncResult = activityManager.BeginTransfer(transferSpecifier, _ => { }, (object)null);
+               var resultOfIAsyncResult = activityManager.BeginTransfer(transferSpecifier, _ => { }, null);
 
                result = activityManager.EndTransfer(resultOfIAsyncResult);
             }
