@@ -53,8 +53,7 @@ public class HartCommitActions : ICommitActions
       {
         // Only bit 1 (mask 2) matters. For example, a flag of 6 enables the store and a flag of 4
         // does not.
-        var flagBitSet = (Convert.ToUInt32(val) & 2U) == 2U;
-        if (flagBitSet)
+        if ((Convert.ToUInt32(val) & 2U) == 2U)
         {
           hartEnabled = true;
         }
