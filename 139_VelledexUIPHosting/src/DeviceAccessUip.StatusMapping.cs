@@ -48,10 +48,10 @@ namespace Velledex.UIPHosting
         {
             Fdi.DeviceAccess.StatusCode statusCode;
 
-            // The unchecked casts let constants with the top bit set convert to the status code
-            // type without a compile-time overflow error. This default survives every path where
-            // no inner case matches.
-            statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80000000 ) );
+            // Codes StatusCode has no name for are written as unchecked casts, which let constants
+            // with the top bit set convert to the status code type without a compile-time overflow
+            // error. This default survives every path where no inner case matches.
+            statusCode = Fdi.DeviceAccess.StatusCode.Bad;
 
             switch (status)
             {
@@ -71,25 +71,25 @@ namespace Velledex.UIPHosting
                             case StatusCodes.ConfigurationStatusCode.ConfigurationInvalidProperty:
                             case StatusCodes.ConfigurationStatusCode.ConfigurationInvalidResult:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadAttributeIdInvalid;
 
                                     break;
                                 }
                             case StatusCodes.ConfigurationStatusCode.DeviceError:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80360000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadIndexRangeInvalid;
 
                                     break;
                                 }
                             case StatusCodes.ConfigurationStatusCode.ConfigurationInProgress:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80100000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadTooManyOperations;
 
                                     break;
                                 }
                             case StatusCodes.ConfigurationStatusCode.OutOfRange: //Status is Out of Range
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803C0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadOutOfRange;
 
                                     break;
                                 }
@@ -97,19 +97,19 @@ namespace Velledex.UIPHosting
                             case StatusCodes.ConfigurationStatusCode.ConfigurationAccessRestricted:
                             case StatusCodes.ConfigurationStatusCode.ModeIsReadOnly:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803D0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadNotSupported;
 
                                     break;
                                 }
                             case StatusCodes.ConfigurationStatusCode.ResourceUnavailable:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808B0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadDeviceFailure;
 
                                     break;
                                 }
                             case StatusCodes.ConfigurationStatusCode.ConfigurationResultsError:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80010000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadUnexpectedError;
 
                                     break;
                                 }
@@ -123,7 +123,7 @@ namespace Velledex.UIPHosting
                         {
                             case StatusCodes.CommonStatus.ConfigError:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadAttributeIdInvalid;
 
                                     break;
                                 }
@@ -154,13 +154,13 @@ namespace Velledex.UIPHosting
                             case StatusCodes.InformationModelStatus.NotInitialized:
                             case StatusCodes.InformationModelStatus.OperationNotSucceed:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80330000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadNodeIdInvalid;
 
                                     break;
                                 }
                             case StatusCodes.InformationModelStatus.FunctionInvokeNotPermit:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803B0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadNotWritable;
 
                                     break;
                                 }
@@ -168,14 +168,14 @@ namespace Velledex.UIPHosting
                                 {
                                     // Shares its target code with the configuration errors above
                                     // and CommonStatus.ConfigError.
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80350000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadAttributeIdInvalid;
 
                                     break;
                                 }
                             case StatusCodes.InformationModelStatus.UnknowVariable:
                             case StatusCodes.InformationModelStatus.InsufficientVariables:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x803D0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadNotSupported;
 
                                     break;
                                 }
@@ -189,7 +189,7 @@ namespace Velledex.UIPHosting
                         {
                             case StatusCodes.CommunicationManagerStatus.GeneralError:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80010000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadUnexpectedError;
 
                                     break;
                                 }
@@ -208,19 +208,19 @@ namespace Velledex.UIPHosting
                                 }
                             case StatusCodes.CommunicationManagerStatus.InvalidDeviceAddress:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x80890000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadConfigurationError;
 
                                     break;
                                 }
                             case StatusCodes.CommunicationManagerStatus.ChannelFailure:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808B0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadDeviceFailure;
 
                                     break;
                                 }
                             case StatusCodes.CommunicationManagerStatus.UnableToOpenSIF:
                                 {
-                                    statusCode = unchecked( ( Fdi.DeviceAccess.StatusCode )( 0x808D0000 ) );
+                                    statusCode = Fdi.DeviceAccess.StatusCode.BadOutOfService;
 
                                     break;
                                 }
