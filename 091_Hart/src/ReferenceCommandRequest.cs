@@ -29,9 +29,9 @@ public class ReferenceCommandRequest : CommandRequest
     uint address,
     Velledex.CCS.Common.Data.SendRequest.RequestOperation requestOperation,
     ICommandTransaction command,
-    string transactionId,
-    uint tryCount)
-    : base(requestOperation, command, transactionId, tryCount)
+    string name,
+    uint requestId)
+    : base(requestOperation, command, name, requestId)
   {
     this.Address = address;
   }
