@@ -60,7 +60,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // Finalization is suppressed because all cleanup happens in the disposing branch; the
         // non-disposing path does nothing.
-        Dispose2(true);
+        Dispose(true);
         GC.SuppressFinalize(this);
     }
 
@@ -68,7 +68,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// Cleans up the configuration manager.
     /// </summary>
     /// <param name="disposing">Whether or not we're really disposing.</param>
-    protected virtual void Dispose2(bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
         // Repeated calls return early, so the owned services are never disposed twice once the
         // flag is set.

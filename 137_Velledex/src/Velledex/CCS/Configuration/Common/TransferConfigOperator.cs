@@ -1009,7 +1009,7 @@ namespace Velledex.CCS.Configuration.Common
         /// Handle and Dispose events.
         /// </summary>
         /// <param name="disposing">Default dispose.</param>
-        protected virtual void Dispose2(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             // The data source and workspace director passed to the constructor are disposed here.
             // This operator therefore owns them, and they must not be shared with objects that
@@ -1032,8 +1032,8 @@ namespace Velledex.CCS.Configuration.Common
         /// </summary>
         public void Dispose()
         {
-            // Dispose only calls Dispose2(true), so repeated calls do nothing after the first.
-            this.Dispose2(true);
+            // Dispose only calls Dispose(true), so repeated calls do nothing after the first.
+            this.Dispose(true);
         }
     }
 }
