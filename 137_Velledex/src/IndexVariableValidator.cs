@@ -64,7 +64,7 @@ public class IndexVariableValidator : IVariableValidator
         uint index = ValidateAndConvertToIndex(value);
 
         var verifier = new ValueArrayIndexVerifier();
-        verifier.VerifyIndex4(eddService, arrayItemId, index, context);
+        verifier.VerifyIndex(eddService, arrayItemId, index, context);
     }
 
     private static void ValidateValueAgainstList(object value, IEddService eddService, CallHandleContext context, uint arrayItemId)
@@ -72,7 +72,7 @@ public class IndexVariableValidator : IVariableValidator
         uint index = ValidateAndConvertToIndex(value);
 
         var verifier = new ListIndexVerifier();
-        verifier.VerifyIndex2(eddService, arrayItemId, index, context);
+        verifier.VerifyIndex(eddService, arrayItemId, index, context);
     }
 
     private static void ValidateValueAgainstReferenceArray(object value, IEddService eddService, CallHandleContext context, uint arrayItemId)
@@ -80,7 +80,7 @@ public class IndexVariableValidator : IVariableValidator
         uint index = ValidateAndConvertToIndex(value);
 
         var verifier = new ReferenceArrayIndexVerifier();
-        verifier.VerifyIndex3(eddService, arrayItemId, index, context);
+        verifier.VerifyIndex(eddService, arrayItemId, index, context);
     }
 
     /// <summary>

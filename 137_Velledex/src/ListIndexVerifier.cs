@@ -26,7 +26,7 @@ public class ListIndexVerifier
     /// <param name="context">
     /// The CallHandleContext of the call
     /// </param>
-    public void VerifyIndex2(IEddService eddService, uint listId, uint elementIndex, CallHandleContext context)
+    public void VerifyIndex(IEddService eddService, uint listId, uint elementIndex, CallHandleContext context)
     {
         uint numberOfElements;
         var success = false;

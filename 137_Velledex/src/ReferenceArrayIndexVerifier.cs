@@ -27,7 +27,7 @@ public class ReferenceArrayIndexVerifier
     /// <param name="context">
     /// caller context
     /// </param>
-    public void VerifyIndex3(IEddService eddService, uint arrayId, uint elementIndex, CallHandleContext context)
+    public void VerifyIndex(IEddService eddService, uint arrayId, uint elementIndex, CallHandleContext context)
     {
         var success = false;
 

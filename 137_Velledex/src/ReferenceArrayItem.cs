@@ -138,7 +138,7 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                 var indexVerifier = new ReferenceArrayIndexVerifier();
                 // The index is verified before the item is created and cached, so an index that
                 // fails verification never enters arrayElements.
-                indexVerifier.VerifyIndex3(eddService, ItemId, arrayItemRid, context);
+                indexVerifier.VerifyIndex(eddService, ItemId, arrayItemRid, context);
                 arrayItem = DataItemFactory.CreateDataItem(startingKeyElements[3].ItemType, startingKeyElements[3].ItemId, eddService, context, childKeysRids);
                 // Caching the element here lets later Get and Remove calls find it under the same
                 // index.

@@ -27,7 +27,7 @@ public class ValueArrayIndexVerifier
     /// <param name="context">
     /// The CallHandleContext for get a working copy of the interface
     /// </param>
-    public void VerifyIndex4(IEddService eddService, uint arrayId, uint elementIndex, CallHandleContext context)
+    public void VerifyIndex(IEddService eddService, uint arrayId, uint elementIndex, CallHandleContext context)
     {
         var itemReferenceIdentifier = new ReferenceIdentifierElement(ItemTypeEnum.Array, arrayId);
         var compoundKey = new CompoundKey(new[] { itemReferenceIdentifier });
