@@ -16,7 +16,7 @@ public class PackedAsciiVariableValidator : StringVariableBase2, IVariableValida
     {
         WorkspaceValueItem.AssertTypeEquals(typeof(string), value.GetType());
         string stringValue = (string)value;
-        VerifyInputStringSize2((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.Variable, AttributeNameEnum.VariableSize, stringValue, context, out object _);
-        VerifyInputAsciiCharacters2(stringValue);
+        VerifyInputStringSize((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.Variable, AttributeNameEnum.VariableSize, stringValue, context, out object _);
+        VerifyInputAsciiCharacters(stringValue);
     }
 }

@@ -27,7 +27,7 @@ public class StringValueValidator : StringVariableBase2, IVariableValidator
         object eucAttributeValue;
         // The attribute value returned through the out parameter is not used here; only the size
         // check matters.
-        VerifyInputStringSize2(referenceIdentifier, eddService, ItemTypeEnum.EucItem, AttributeNameEnum.VariableSize, euc,
+        VerifyInputStringSize(referenceIdentifier, eddService, ItemTypeEnum.EucItem, AttributeNameEnum.VariableSize, euc,
             context, out eucAttributeValue);
     }
 

@@ -11,7 +11,7 @@ public abstract class StringVariableBase2
 	/// the input fits. If the read fails, the call throws with the reader's status instead of
 	/// checking the length.
 	/// </summary>
-	protected void VerifyInputStringSize2(DdItemReferenceIdentifier itemId, IEddService eddService, ItemTypeEnum itemType, AttributeNameEnum attributeName, string item, CallHandleContext context, out object size)
+	protected void VerifyInputStringSize(DdItemReferenceIdentifier itemId, IEddService eddService, ItemTypeEnum itemType, AttributeNameEnum attributeName, string item, CallHandleContext context, out object size)
 	{
 		Status status = AttributeReader.TryReadAttribute(itemId, eddService, AttributeNameEnum.VariableSize, context, out size);
 		if (!status.IsSuccessful)
@@ -27,7 +27,7 @@ public abstract class StringVariableBase2
 		}
 	}
 
-	protected void VerifyInputAsciiCharacters2(string value)
+	protected void VerifyInputAsciiCharacters(string value)
 	{
 		string checkvalue = value;
 		for (int i = 0; i < checkvalue.Length; ++i)

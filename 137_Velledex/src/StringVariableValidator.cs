@@ -33,11 +33,11 @@ public class StringVariableValidator : StringVariableBase2, IVariableValidator
 		object result;
 		// The length is checked against the item's Value attribute before the characters are
 		// checked, so an over-long string fails on size first.
-		VerifyInputStringSize2((DdItemReferenceIdentifier)referenceIdentifier,
+		VerifyInputStringSize((DdItemReferenceIdentifier)referenceIdentifier,
 			eddService, ItemTypeEnum.Variable, AttributeNameEnum.Value,
 			stringValue, context, out result);
 		// Each character is checked for ASCII only after the size check has passed.
-		VerifyInputAsciiCharacters2(stringValue);
+		VerifyInputAsciiCharacters(stringValue);
 	}
 	#endregion IVariableValidator impl.
 

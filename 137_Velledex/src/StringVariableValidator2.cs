@@ -34,10 +34,10 @@ public class StringVariableValidator2 : StringVariableBase2, IVariableValidator
     // The size is checked before the characters, so a value that is both too long and has bad
     // characters reports the size failure. The cast requires the identifier to be a
     // DdItemReferenceIdentifier at runtime.
-    this.VerifyInputStringSize2((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.Variable, AttributeNameEnum.VariableSize, stringValue, context, out maximumSize);
+    this.VerifyInputStringSize((DdItemReferenceIdentifier)referenceIdentifier, eddService, ItemTypeEnum.Variable, AttributeNameEnum.VariableSize, stringValue, context, out maximumSize);
 
     // Runs only when the size check did not throw.
-    this.VerifyInputAsciiCharacters2((string)value);
+    this.VerifyInputAsciiCharacters((string)value);
   }
 
   #endregion

@@ -43,7 +43,7 @@ public class VisibleVariableValidator : StringVariableBase2, IVariableValidator
 
         // The size check runs before the character check, so a string that is both too long and
         // has out-of-range characters is reported for its size.
-        VerifyInputStringSize2(
+        VerifyInputStringSize(
             (DdItemReferenceIdentifier)referenceIdentifier,
             eddService,
             ItemTypeEnum.Variable,
