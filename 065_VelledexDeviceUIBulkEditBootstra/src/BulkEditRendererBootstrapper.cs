@@ -181,7 +181,7 @@ namespace Velledex.DeviceUI.BulkEdit.Bootstrapping
                 // build yields a null factory rather than an exception; callers must handle null.
                 if (Logger != null && Logger is ILogger)
                 {
-                    (Logger as ILogger).Log(new CCS.Common.Logging.Interfaces.LogEntry(string.Format("[{0}] An exception occurred while creating IParameterViewModelFactory. \nException: {1}.", GetType().Name, exception), System.Diagnostics.TraceEventType.Error));
+                    Logger.Log(new CCS.Common.Logging.Interfaces.LogEntry(string.Format("[{0}] An exception occurred while creating IParameterViewModelFactory. \nException: {1}.", GetType().Name, exception), System.Diagnostics.TraceEventType.Error));
                 }
             }
             return parameterViewModelFactory;
