@@ -84,10 +84,9 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
         {
             try
             {
-                // The cast is inside the try, so a wrapped view model that does not implement
-                // IItemViewModelDataInitialization is logged and reported as a failed status
-                // rather than thrown. The inner status is not passed back to the caller.
-                Status status = await ((IItemViewModelDataInitialization)this.ParameterRendererViewModel).InitializeDataAsync();
+                // An exception from the wrapped view model is logged and reported as a failed
+                // status rather than thrown. The inner status is not passed back to the caller.
+                Status status = await this.ParameterRendererViewModel.InitializeDataAsync();
             }
             catch (Exception ex)
             {
@@ -110,10 +109,9 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
         {
             try
             {
-                // The cast throws for a view model that is not ISubscribable, and the exception is
-                // caught below. If the inner call returns a null task, awaiting it throws, and
-                // that also ends as a failed status.
-                Task<Status> task = ((ISubscribable)this.ParameterRendererViewModel)?.InitiateSubscriptionAsync();
+                // An exception from the inner call is caught below. If the inner call returns a
+                // null task, awaiting it throws, and that also ends as a failed status.
+                Task<Status> task = this.ParameterRendererViewModel?.InitiateSubscriptionAsync();
                 var status = await task;                
             }
             catch (Exception ex)
@@ -140,7 +138,7 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
             {
                 // Only exceptions raised while the inner call starts are caught here. A fault
                 // inside the returned task reaches the caller without being logged.
-                task = ((ISubscribable)this.ParameterRendererViewModel)?.UnsubscribeAsync();
+                task = this.ParameterRendererViewModel?.UnsubscribeAsync();
             }
             catch (Exception ex)
             {
@@ -230,12 +228,10 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
             // This check always passes because the constructor rejects null.
             if (this.parameterRendererViewModel != null)
             {
-                // Only Dispose() calls this method and it always passes true. The cast inside is
-                // not in a try block, so a view model that is not IDisposable throws
-                // InvalidCastException to the caller.
+                // Only Dispose() calls this method and it always passes true.
                 if (true == disposing)
                 {
-                    ((IDisposable)this.parameterRendererViewModel).Dispose();
+                    this.parameterRendererViewModel.Dispose();
                 }
             }
         }
