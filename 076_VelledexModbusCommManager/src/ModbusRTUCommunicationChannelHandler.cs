@@ -873,21 +873,21 @@ namespace Velledex.Modbus.CommManager
                             {
                                 continue;
                             }
-                            requestMessage.ReadCount = (ushort)rc;
+                            requestMessage.ReadCount = rc;
                             break;
                         case "WRITE_ADDRESS":
                             if (!ushort.TryParse(headers[count + 2], out ushort address))
                             {
                                 continue;
                             }
-                            requestMessage.WriteAddress = (ushort)address;
+                            requestMessage.WriteAddress = address;
                             break;
                         case "WRITE_COUNT":
                             if (!ushort.TryParse(headers[count + 2], out ushort wc))
                             {
                                 continue;
                             }
-                            requestMessage.WriteCount = (ushort)wc;
+                            requestMessage.WriteCount = wc;
                             break;                       
                     }
                     count++;
