@@ -175,7 +175,7 @@ namespace Velledex.Modbus.CommManager
                 // Valid ends are 0..247 with start <= end. The throw is caught below and turned
                 // into NotConnectedToNetwork with the scan status back at NotInitialized, so a bad
                 // range never starts the thread.
-                if (_ServerConfiguration.RtuScanRangeEnd > 247 || _ServerConfiguration.RtuScanRangeEnd < 0 || _ServerConfiguration.RtuScanRangeStart > 247 || _ServerConfiguration.RtuScanRangeStart < 0 || _ServerConfiguration.RtuScanRangeStart > _ServerConfiguration.RtuScanRangeEnd)
+                if (_ServerConfiguration.RtuScanRangeEnd > ModbusConstants.MODBUS_MAX_ADDRESS || _ServerConfiguration.RtuScanRangeEnd < 0 || _ServerConfiguration.RtuScanRangeStart > ModbusConstants.MODBUS_MAX_ADDRESS || _ServerConfiguration.RtuScanRangeStart < 0 || _ServerConfiguration.RtuScanRangeStart > _ServerConfiguration.RtuScanRangeEnd)
                 {
                     Logger.LogError($"ModbusRTUCommunicationChannelHandler::InitializeScan:Failed to initialize scan, Invalid Scan range");
                     throw new InvalidDataException("Invalid Scan Range");
@@ -349,7 +349,7 @@ namespace Velledex.Modbus.CommManager
 
                 // Only unicast addresses 1..247 are accepted. 0 is the Modbus broadcast address,
                 // and a broadcast gets no reply to identify.
-                if (deviceAddress > 247 || deviceAddress <= 0)
+                if (deviceAddress > ModbusConstants.MODBUS_MAX_ADDRESS || deviceAddress <= 0)
                 {
                     Logger.LogError($"ModbusRTUCommunicationChannelHandler::Connect:Failed to connect the device, address is invalid, address range should be 1 to 247");
                     return new FdiStatusCode(ConnectServiceErrorCode.FailedInvalidAddress);
@@ -553,7 +553,7 @@ namespace Velledex.Modbus.CommManager
             // 0x2B with MEI type 0x0E is the standard Modbus Read Device Identification request.
             // ReadAddress selects the object, and 0x0100, 0x0101 and 0x0102 are read in turn for
             // the three fields filled here.
-            var modbusFrame = new ModbusFrame() { SlaveAddress = address, FunctionCode = 0x2B, SubFunction = 0x0E, ReadAddress = 0x0100 };
+            var modbusFrame = new ModbusFrame() { SlaveAddress = address, FunctionCode = (byte)ModbusFunctionCodes.GenericEncapsulationInterfaceTransport, SubFunction = (byte)ModbusMeiType.ReadIdentification, ReadAddress = 0x0100 };
             var data = modbusFrame.GetRequest();
             ModbusFrame requestMessage = null;
             var modbusRequest = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);

@@ -396,7 +396,7 @@ namespace Velledex.Modbus.CommManager
                 // The && is evaluated before the ||. An end below the stored start of the same
                 // channel fails, and so does any end above 247. With start 10, an end of 5 or 248
                 // fails and 10 passes.
-                if (0 <= scanRange && scanRange < _TcpScanRangeStart[i] || scanRange > 247)
+                if (0 <= scanRange && scanRange < _TcpScanRangeStart[i] || scanRange > ModbusConstants.MODBUS_MAX_ADDRESS)
                 {
                     state = false;
                 }
@@ -710,7 +710,7 @@ namespace Velledex.Modbus.CommManager
 
                 // Same rule as the TCP end check: an end fails if it is below the stored start of
                 // its channel or above 247.
-                if (0 <= scanRange && scanRange < _RtuScanRangeStart[i] || scanRange > 247)
+                if (0 <= scanRange && scanRange < _RtuScanRangeStart[i] || scanRange > ModbusConstants.MODBUS_MAX_ADDRESS)
                 {
                     state = false;
                 }
