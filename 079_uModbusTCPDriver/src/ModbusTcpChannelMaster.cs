@@ -957,7 +957,7 @@ namespace uModbus.TCPDriver
                         byte[] writeCoilBytes = new byte[2];
                         Array.Copy(_DataBuffer, _ProcessCursorPosition, writeCoilBytes, 0, 2);
                         _ResponseFrame.ResponseData = new byte[1];
-                        _ResponseFrame.ResponseData = IsCoilOn(writeCoilBytes) ? new byte[] { 0xFF } : new byte[1];
+                        _ResponseFrame.ResponseData = IsCoilOn(writeCoilBytes) ? new byte[] { ModbusConstants.COIL_ON } : new byte[1];
 
                         _ProcessCursorPosition += 2;
                         _FrameEnum.MoveNext();
@@ -1270,7 +1270,7 @@ namespace uModbus.TCPDriver
         private bool IsCoilOn(byte[] data)
         {
             // Only FF 00 counts as on; any other pair reads as off.
-            return (data[0] == 0xFF && data[1] == 0x00);
+            return (data[0] == ModbusConstants.COIL_ON && data[1] == ModbusConstants.COIL_OFF);
         }
 
         private int ConvertRtuToInt(byte[] buffer, int index, int count)
