@@ -4,21 +4,31 @@ namespace uModbus.TCPDriver
     #endregion
 
     /// <summary>
-    /// Async operation
+    /// Async operation without a result: the IAsyncResult handed to callers of Transfer. It is
+    /// completed once by the worker thread, which sets the wait handle and runs the callback.
+    /// AsyncOperation&lt;T&gt; adds the result value.
     /// </summary>
-    /// <typeparam name="T"></typeparam>
-    public class AsyncOperation<T> 
-        : AsyncOperation
+    public class AsyncOperation : IAsyncResult
     {
-        private T _Result;
+        /// <summary>
+        /// Guards _IsCompleted, _Exception and the derived class's result.
+        /// </summary>
+        protected readonly object _SyncRoot = new object();
+        protected bool _IsCompleted;
+        protected Exception _Exception;
+
+        private readonly Guid _AsyncResultId;
+        private readonly AsyncCallback _Callback;
+        private readonly object _State;
+        private ManualResetEvent _WaitHandle;
 
         /// <summary>
         /// Constructor
         /// </summary>
-        /// <param name="cb"></param>
-        /// <param name="state"></param>
+        /// <param name="cb">Called with this operation once it completes; may be null</param>
+        /// <param name="state">Caller's state, returned by AsyncState</param>
         public AsyncOperation(AsyncCallback cb, Object state)
-            : base(cb, state)
+            : this(Guid.NewGuid(), cb, state)
         {
         }
 
@@ -29,55 +39,82 @@ namespace uModbus.TCPDriver
         /// <param name="callback"></param>
         /// <param name="state"></param>
         public AsyncOperation(Guid asyncResultId, AsyncCallback callback, object state)
-            : base(asyncResultId, callback, state)
         {
+            _AsyncResultId = asyncResultId;
+            _Callback = callback;
+            _State = state;
         }
 
         /// <summary>
-        /// Result property
+        /// Caller's state object
         /// </summary>
-        public T Result
+        public object AsyncState
         {
-            // Reading before Complete throws rather than blocking; a stored exception is rethrown
-            // here instead of a result being returned.
+            get { return _State; }
+        }
+
+        /// <summary>
+        /// Set once the operation is completed; created on first use.
+        /// </summary>
+        public WaitHandle AsyncWaitHandle
+        {
             get
             {
                 lock (_SyncRoot)
                 {
-                    // _IsCompleted, _Exception and _SyncRoot belong to the base class; every read
-                    // of them is taken under the same lock the writers use.
-                    if (!_IsCompleted)
+                    if (_WaitHandle == null)
                     {
-                        throw new InvalidOperationException("Result of asynchronous operation requested before completion");
+                        _WaitHandle = new ManualResetEvent(_IsCompleted);
                     }
-                    if (_Exception != null)
-                    {
-                        throw _Exception;
-                    }
-
-                    return _Result;
+                    return _WaitHandle;
                 }
             }
         }
 
+        /// <summary>
+        /// Completion always happens on the worker thread.
+        /// </summary>
+        public bool CompletedSynchronously
+        {
+            get { return false; }
+        }
 
         /// <summary>
-        /// Mark asynchronous operation as completed.
+        /// True once Complete was called
         /// </summary>
-        /// <param name="result">Success indicator of asynchronous operation</param>
-        public void Complete(T result)
+        public bool IsCompleted
+        {
+            get
+            {
+                lock (_SyncRoot)
+                {
+                    return _IsCompleted;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mark asynchronous operation as completed without a result.
+        /// </summary>
+        public void Complete()
         {
             lock (_SyncRoot)
             {
-                // The result is stored before the completed flag, both under the lock, so no
-                // reader can see completion without the value.
-                _Result = result;
                 _IsCompleted = true;
             }
-            // Signalling happens outside the lock, so callbacks run by it can read Result without
-            // contending for _SyncRoot.
             SignalCompletion();
         }
 
+        /// <summary>
+        /// Releases the waiters and runs the callback. Called outside the lock.
+        /// </summary>
+        protected void SignalCompletion()
+        {
+            lock (_SyncRoot)
+            {
+                _WaitHandle?.Set();
+            }
+            _Callback?.Invoke(this);
+        }
     }
 }
