@@ -79,7 +79,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
             CollectionItem collectionItem = paramInfo as CollectionItem;
             if (collectionItem == null)
             {
-                request = new FfReadParamRequest((uint)paramInfo.Sequence, index, mConfigurationSettings.DefaultParameterReadPriority, 0u);
+                request = new FfReadParamRequest(paramInfo.Sequence, index, mConfigurationSettings.DefaultParameterReadPriority, 0u);
             }
             else
             {
@@ -99,7 +99,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
         {
             // This path encodes the caller's valueInfo. CreateSendRequest passes null instead.
             byte[] data = FfItemsParser.BuildWriteData(paramInfo, requestOperation, WorkspaceDirector, valueInfo, callHandleContext);
-            request = new FfWriteParamRequest((uint)paramInfo.Sequence, index,
+            request = new FfWriteParamRequest(paramInfo.Sequence, index,
                                               data, mConfigurationSettings.DefaultParameterWritePriority, 0u);
         }
         else
@@ -288,7 +288,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
             CollectionItem collectionItem = paramInfo as CollectionItem;
             if (collectionItem == null)
             {
-                ffRequest = new FfReadParamRequest((uint)paramInfo.Sequence, index, mConfigurationSettings.DefaultParameterReadPriority, 0u);
+                ffRequest = new FfReadParamRequest(paramInfo.Sequence, index, mConfigurationSettings.DefaultParameterReadPriority, 0u);
             }
             else
             {
@@ -305,7 +305,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
         else if (requestOperation == RequestOperation.Write)
         {
             byte[] data = FfItemsParser.BuildWriteData(paramInfo, requestOperation, WorkspaceDirector, null, callHandleContext);
-            ffRequest = new FfWriteParamRequest((uint)paramInfo.Sequence, index,
+            ffRequest = new FfWriteParamRequest(paramInfo.Sequence, index,
                                                 data, mConfigurationSettings.DefaultParameterWritePriority, 0u);
         }
         else
