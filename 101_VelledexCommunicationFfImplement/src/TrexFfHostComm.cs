@@ -140,7 +140,7 @@ namespace Velledex.Communication.Ff.Implementation
             // request paths refuse work while Initialized is false.
             _trexDeviceId = string.Empty;
             _trexHostTag = string.Empty;
-            _trexNodeAddress = (byte)0;
+            _trexNodeAddress = 0;
             Initialized = false;
         }
 
