@@ -261,8 +261,8 @@ namespace Velledex.CdbServices.FfLib.Implementation
                 case FfEventTypes.HostUploadAborted:
                     // wp points to a native UTF-16 string, which is copied into a managed string
                     // here. lp is reinterpreted as a uint value.
-                    var textDescription1 = Marshal.PtrToStringUni(wp);
-                    ProcessHostUploadAbortedEvent(new EventHostUploadAbortedSpecifier(textDescription1,
+                    var hostUploadError = Marshal.PtrToStringUni(wp);
+                    ProcessHostUploadAbortedEvent(new EventHostUploadAbortedSpecifier(hostUploadError,
                         (uint) (int) lp));
                     break;
 
@@ -270,13 +270,13 @@ namespace Velledex.CdbServices.FfLib.Implementation
                     // The node address arrives in the low byte of wp. When lp says the new LAS is
                     // the host, the address is stored in _naOfLas, and later host info results
                     // report it.
-                    var nodeAddress1 = (byte) (int) wp;
+                    var lasNodeAddress = (byte) (int) wp;
                     var isHost = ((byte) (int) lp) != 0;
                     if (isHost)
                     {
-                        _naOfLas = nodeAddress1;
+                        _naOfLas = lasNodeAddress;
                     }
-                    ProcessNewLasEvent(new EventNewLasSpecifier(nodeAddress1, isHost));
+                    ProcessNewLasEvent(new EventNewLasSpecifier(lasNodeAddress, isHost));
                     break;
 
                 case FfEventTypes.NewLiveList:
@@ -301,22 +301,22 @@ namespace Velledex.CdbServices.FfLib.Implementation
                     break;
 
                 case FfEventTypes.DeviceUploadAborted:
-                    var textDescription2 = Marshal.PtrToStringUni(wp);
+                    var deviceUploadError = Marshal.PtrToStringUni(wp);
                     //We do an operation cast as we want to send (IntPtr) not (int)
-                    ProcessDeviceUploadAborted(new EventDeviceUploadAbortedSpecifier(textDescription2, lp));
+                    ProcessDeviceUploadAborted(new EventDeviceUploadAbortedSpecifier(deviceUploadError, lp));
                     break;
 
                 case FfEventTypes.SmError:
-                    var x = Marshal.PtrToStringUni(wp);
+                    var smErrorDescription = Marshal.PtrToStringUni(wp);
                     ProcessSystemManagementError(new EventSystemManagementErrorSpecifier(
-                        (FflibSystemManagementReasonCode) (int) lp, x));
+                        (FflibSystemManagementReasonCode) (int) lp, smErrorDescription));
                     break;
 
 
                 case FfEventTypes.NewUploadState:
-                    var textDescription3 = Marshal.PtrToStringUni(wp);
+                    var uploadState = Marshal.PtrToStringUni(wp);
                     //We do an operation cast as we want to send (IntPtr) not (int) since progress is uint
-                    ProcessNewUploadStateEvent(new EventNewUploadStateSpecifier(textDescription3, lp));
+                    ProcessNewUploadStateEvent(new EventNewUploadStateSpecifier(uploadState, lp));
                     break;
                 case FfEventTypes.BlockStaticDataChanged:
                     // wp holds a block number in its low byte, and lp is passed on unchanged.
