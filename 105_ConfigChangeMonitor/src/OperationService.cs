@@ -39,11 +39,11 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         // instead of a buffer.
         if (operation == RequestOperation.Read)
         {
-            List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> list = null;
+            List<KeyValuePair<IdedValueItemReferenceIdentifier, object>> readActionResults = null;
             foreach (IdedValueItemReferenceIdentifier readIdentifier in requestDefinition.GetAllValueItems)
             {
-                object obj3 = null;
-                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), readIdentifier, ref obj3, out list))
+                object readValue = null;
+                if (!this.ActionHandler.ExecuteVariableActions(callContext, null, VariableActionType.PreRead, workspaceDirector.GetWorkspaceHandle(WorkspaceId.Edit), readIdentifier, ref readValue, out readActionResults))
                 {
                     throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.PreReadActionAborted), $"The pre read action(s) aborted for ItemReference [{readIdentifier.ToFullString()}]");
                 }
@@ -70,24 +70,24 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                 uint savedMaxAge = context.Context.Context.MaxAge;
                 uint maxAgeConstant = Velledex.CCS.Common.Contexts.DefaultCallContext.MaxAgeConstant;
                 callContext.Context.SetMaxAge(maxAgeConstant);
-                GetValueSpecifier specifier1 = new GetValueSpecifier((DdItemReferenceIdentifier) identifier, context.Workspace.WorkspaceHandle, callContext.Context);
+                GetValueSpecifier getValueSpecifier = new GetValueSpecifier((DdItemReferenceIdentifier) identifier, context.Workspace.WorkspaceHandle, callContext.Context);
                 // The read is begun and then ended at once with an empty callback, so it blocks
                 // until the value is available.
-                IAsyncResult iar = workspaceDirector.BeginGetUnscaledValue(specifier1, callContext, asyncResult => { }, null);
-                Value value2 = workspaceDirector.EndGetUnscaledValue(iar);
+                IAsyncResult iar = workspaceDirector.BeginGetUnscaledValue(getValueSpecifier, callContext, asyncResult => { }, null);
+                Value currentValue = workspaceDirector.EndGetUnscaledValue(iar);
                 callContext.Context.SetMaxAge(savedMaxAge);
                 // A usable non-default value is packed as is; default or unusable values fall
                 // through to the checks below.
-                if (value2.Quality.IsUsable && !value2.Quality.IsDefault)
+                if (currentValue.Quality.IsUsable && !currentValue.Quality.IsDefault)
                 {
-                    argumentValue = value2.Data;
+                    argumentValue = currentValue.Data;
                 }
                 else
                 {
-                    Status status = value2.Quality.AdditionalInformation as Status;
-                    if (value2.Quality.IsDefault)
+                    Status status = currentValue.Quality.AdditionalInformation as Status;
+                    if (currentValue.Quality.IsDefault)
                     {
-                        DataQuality dataQuality = value2.Quality.AdditionalInformation as DataQuality;
+                        DataQuality dataQuality = currentValue.Quality.AdditionalInformation as DataQuality;
                         if (dataQuality != null)
                         {
                             DataQuality quality = dataQuality;
@@ -103,7 +103,7 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                                     ConfigurationStatusCode statusData = (ConfigurationStatusCode) info.StatusData;
                                     if (statusData == ConfigurationStatusCode.OutOfRange)
                                     {
-                                        argumentValue = value2.Data;
+                                        argumentValue = currentValue.Data;
                                     }
                                 }
                             }
@@ -113,7 +113,7 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                     // rather than sending a partial request.
                     if (argumentValue == null)
                     {
-                        throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.UnableToRetrieveValueForBufferUpdate, status), $"Could not retrieve Value for [{identifier.ToFullString()}] with quality [{value2.Quality.Quality}]");
+                        throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.UnableToRetrieveValueForBufferUpdate, status), $"Could not retrieve Value for [{identifier.ToFullString()}] with quality [{currentValue.Quality.Quality}]");
                     }
                 }
             }
@@ -134,9 +134,9 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
         }
         // Only the filled length of the buffer is copied, so the result holds exactly the packed
         // bytes.
-        byte[] sourceArray = new byte[requestBuffer.Offset];
-        Buffer.BlockCopy(requestBuffer.Buffer, 0, sourceArray, 0, requestBuffer.Offset);
-        return sourceArray;
+        byte[] requestBytes = new byte[requestBuffer.Offset];
+        Buffer.BlockCopy(requestBuffer.Buffer, 0, requestBytes, 0, requestBuffer.Offset);
+        return requestBytes;
     }
 
     /// <summary>
