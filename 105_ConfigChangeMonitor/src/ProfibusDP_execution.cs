@@ -90,12 +90,12 @@ public class ValueIdListItem : ItemIdentifierBase
             {
                 // A fresh copy of the root key elements is taken on each pass, so the appended
                 // member, index and attribute elements never build up across iterations.
-                var pm = base.Identifier.AttributeAccessKey.KeyElements.ToList();
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Member, 0u));
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, position));
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Attribute, valueId));
+                var keyElements = base.Identifier.AttributeAccessKey.KeyElements.ToList();
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Member, 0u));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, position));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Attribute, valueId));
                 // The same element list is used for both keys of the new reference.
-                valueItems.Add(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Attribute, new CompoundKey(pm), new CompoundKey(pm)));
+                valueItems.Add(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Attribute, new CompoundKey(keyElements), new CompoundKey(keyElements)));
                 position++;
             }
 
@@ -134,15 +134,15 @@ public class SingleValueItem : ItemIdentifierBase
         get
         {
 
-            var pm = (IdedValueItemReferenceIdentifier)base.Identifier;
-            var t = pm.ValueAccessKey.KeyElements.ElementAt(pm.ValueAccessKey.KeyElements.Count() - 4).ItemType;
-            if (t == ItemTypeEnum.Name || t == ItemTypeEnum.List)
+            var valueIdentifier = (IdedValueItemReferenceIdentifier)base.Identifier;
+            var itemType = valueIdentifier.ValueAccessKey.KeyElements.ElementAt(valueIdentifier.ValueAccessKey.KeyElements.Count() - 4).ItemType;
+            if (itemType == ItemTypeEnum.Name || itemType == ItemTypeEnum.List)
             {
-                return Convert.ToByte(pm.ValueAccessKey.KeyElements.ElementAt(pm.ValueAccessKey.KeyElements.Count() - 2).ItemId + 1);
+                return Convert.ToByte(valueIdentifier.ValueAccessKey.KeyElements.ElementAt(valueIdentifier.ValueAccessKey.KeyElements.Count() - 2).ItemId + 1);
             }
             else
             {
-                return Convert.ToByte(pm.ValueAccessKey.KeyElements.ElementAt(pm.ValueAccessKey.KeyElements.Count() - 2).ItemId);
+                return Convert.ToByte(valueIdentifier.ValueAccessKey.KeyElements.ElementAt(valueIdentifier.ValueAccessKey.KeyElements.Count() - 2).ItemId);
 
             }
         }
@@ -228,19 +228,19 @@ public class RangeItem : ItemIdentifierBase
         get
         {
 
-            var SameBytesLength = new List<IdedValueItemReferenceIdentifier>();
+            var valueItems = new List<IdedValueItemReferenceIdentifier>();
             // Indexes run from 0 to Sequence - 1, so a count of 3 gives 0, 1 and 2. A count of
             // zero yields no references.
             for (uint KeyIdx = 0; KeyIdx < Sequence; KeyIdx++)
             {
-                var pm = base.Identifier.AttributeAccessKey.KeyElements.ToList();
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Element, 0u));
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, KeyIdx));
-                pm.Add(new ReferenceIdentifierElement(ItemTypeEnum.Attribute, Identifier));
-                SameBytesLength.Add(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Attribute, new CompoundKey(pm), new CompoundKey(pm)));
+                var keyElements = base.Identifier.AttributeAccessKey.KeyElements.ToList();
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Element, 0u));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, KeyIdx));
+                keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Attribute, Identifier));
+                valueItems.Add(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Attribute, new CompoundKey(keyElements), new CompoundKey(keyElements)));
             }
 
-            return SameBytesLength;
+            return valueItems;
         }
 
     }
