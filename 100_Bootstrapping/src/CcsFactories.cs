@@ -30,11 +30,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class BlockFactory : IBlockFactory
 	{
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 		
 		private readonly IParameterFactory parameterFactory;
 		
@@ -50,9 +50,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		public BlockFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, ILogger logger, IActionFactory actionFactory, IDdTemplateFactory ddTemplatefactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
 		{
-			this.modelManager1 = modelManager;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
-			this.logger1 = logger;
+			this.modelManager = modelManager;
+			this.subscriptionActivityManager = subscriptionActivityManager;
+			this.logger = logger;
 			this.parameterFactory = parameterFactory;
 			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
 			this.actionFactory = actionFactory;
@@ -65,38 +65,38 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Each call builds a new block; all dependencies are shared across every block this
 			// factory creates.
-			return new Block(node, this.modelManager1, this.subscriptionActivityManager1, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.logger1, context, this.actionFactory, this.ddTemplatefactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			return new Block(node, this.modelManager, this.subscriptionActivityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.logger, context, this.actionFactory, this.ddTemplatefactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 		}
 	}
 
     public class DdTemplateFactory : IDdTemplateFactory
 	{
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
 		public DdTemplateFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager1 = modelManager;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
-			this.logger1 = logger;
+			this.modelManager = modelManager;
+			this.subscriptionActivityManager = subscriptionActivityManager;
+			this.logger = logger;
 		}
 
 		public IDdTemplate CreateDdTemplate(Node node, IModelContext context, SystemId systemId)
 		{
-			return new DdTemplateNode(node, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			return new DdTemplateNode(node, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
 		}
 	}
 
     public class FunctionalGroupFactory : IFunctionalGroupFactory   
     {
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
 		/// <summary>
 		/// Constructor for FunctionalGroupFactory
@@ -106,9 +106,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <param name="logger"></param>
 		public FunctionalGroupFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager1 = modelManager;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
-			this.logger1 = logger;
+			this.modelManager = modelManager;
+			this.subscriptionActivityManager = subscriptionActivityManager;
+			this.logger = logger;
 		}
 
 		/// <summary>
@@ -122,17 +122,17 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
            // The factory passes itself in, so the created group can use this instance to build
            // further functional groups.
-           return new FunctionalGroupNode(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);			
+           return new FunctionalGroupNode(node, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);			
 		}	    
     }
 
 	public class GenericNodeFactory : IGenericNodeProvider
 	{
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
 
 		/// <summary>
@@ -143,9 +143,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <param name="logger"></param>
 		public GenericNodeFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager1 = modelManager;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
-			this.logger1 = logger;
+			this.modelManager = modelManager;
+			this.subscriptionActivityManager = subscriptionActivityManager;
+			this.logger = logger;
 		}
 
 		/// <summary>
@@ -159,7 +159,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// The factory passes itself in, so the created node can use this instance to create
 			// further generic nodes.
-			return new GenericNodeModel(node, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			return new GenericNodeModel(node, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
 		}
 
 		/// <summary>
@@ -193,7 +193,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 			// The node is built from the root block uid alone and is not usable until
 			// BeginInitialize completes; callers get it only through EndGetGenericNode.
-			IGenericNode node = new GenericNodeModel(rootBlockUid, this, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, systemId);
+			IGenericNode node = new GenericNodeModel(rootBlockUid, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
 			// The node and the outer async result travel together as the async state, because
 			// CreateGenericNodeCompleted is an instance method shared by every call and has no
 			// other way to find which result to complete.
@@ -238,15 +238,15 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class HistoricEditViewFactory : IHistoricEditViewProvider
 	{
-        private readonly IActivityManager modelManager1;
+        private readonly IActivityManager modelManager;
 		
-		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory1;
+		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory;
 
 		private readonly IParameterFactory parameterFactory;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 		
 		private readonly IBlockFactory blockFactory;
 
@@ -266,11 +266,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		public HistoricEditViewFactory(IActivityManager modelManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory) 
 		{
-            this.modelManager1 = modelManager;
-			this.topLevelFunctionalGroupFactory1 = topLevelFunctionalGroupFactory;
+            this.modelManager = modelManager;
+			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
 			this.parameterFactory = parameterFactory;
-			this.logger1 = logger;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
+			this.logger = logger;
+			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.blockFactory = blockFactory;
 			this.tFactory = tFactory;
 			this.uidResultConverter = uidResultConverter;
@@ -293,7 +293,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricEditView>(callback, state);
 
-			IHistoricEditView historicEditView = new HistoricEditView(uid, this.modelManager1, this.topLevelFunctionalGroupFactory1, this.parameterFactory, this.blockFactory, this.logger1, this.subscriptionActivityManager1, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
+			IHistoricEditView historicEditView = new HistoricEditView(uid, this.modelManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
 				this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view and the outer async result are passed as the async state so the shared
 			// completion handler can complete the right result.
@@ -327,15 +327,15 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class HistoricViewFactory : IHistoricViewProvider
 	{
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory1;
+		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory;
 
 		private readonly IParameterFactory parameterFactory;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
 		private readonly IBlockFactory blockFactory;
 
@@ -355,11 +355,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		public HistoricViewFactory(IActivityManager modelManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
 		{
-			this.modelManager1 = modelManager;
-			this.topLevelFunctionalGroupFactory1 = topLevelFunctionalGroupFactory;
+			this.modelManager = modelManager;
+			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
 			this.parameterFactory = parameterFactory;
-			this.logger1 = logger;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
+			this.logger = logger;
+			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.blockFactory = blockFactory;
 			this.tFactory = tFactory;
 			this.uidResultConverter = uidResultConverter;
@@ -381,7 +381,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricView>(callback, state);
 
-			IHistoricView historicView = new HistoricTransferView(uid, this.modelManager1, this.topLevelFunctionalGroupFactory1, this.parameterFactory, this.blockFactory, this.logger1, this.subscriptionActivityManager1, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			IHistoricView historicView = new HistoricTransferView(uid, this.modelManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view is paired with the outer async result in the state so
 			// CreateHistoricViewCompleted can complete that result when initialization ends.
 			historicView.BeginInitialize(this.CreateHistoricViewCompleted, new Tuple<IHistoricView, AsyncResult<IHistoricView>>(historicView, asyncResult));
@@ -413,11 +413,11 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class ImageFactory : IImageFactory
 	{
-		private readonly IActivityManager modelManager1;
+		private readonly IActivityManager modelManager;
 
-		private readonly ISubscriptionActivityManager subscriptionActivityManager1;
+		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
-		private readonly ILogger logger1;
+		private readonly ILogger logger;
 
 		private readonly IUidResultConverter uidResultConverter;
 		
@@ -425,9 +425,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		public ImageFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IUidResultConverter uidResultConverter, IBaseTFactory tFactory)
 		{
-			this.modelManager1 = modelManager;
-			this.subscriptionActivityManager1 = subscriptionActivityManager;
-			this.logger1 = logger;
+			this.modelManager = modelManager;
+			this.subscriptionActivityManager = subscriptionActivityManager;
+			this.logger = logger;
 			this.uidResultConverter = uidResultConverter;
 			this.tFactory = tFactory;
 		}
@@ -436,6 +436,6 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Only the node's NodeId is handed on; the rest of the node is not used to build the
 			// image.
-			return new ImageLinkNode(node.NodeId, this.modelManager1, this.subscriptionActivityManager1, this.logger1, context, this.uidResultConverter, this.tFactory, systemId);
+			return new ImageLinkNode(node.NodeId, this.modelManager, this.subscriptionActivityManager, this.logger, context, this.uidResultConverter, this.tFactory, systemId);
 		}
 	}
