@@ -16,7 +16,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
     public event Action<string, bool> HostConnectionEvent;
 
     private readonly IDictionary<Type, IHsiProvider> _hsiProvidersByType = new Dictionary<Type, IHsiProvider>();
-    private readonly IDictionary<object, IHsiComm> _hsiCommsByType = new Dictionary<object, IHsiComm>();
+    private readonly IDictionary<object, IHsiComm> _hsiCommsBySid = new Dictionary<object, IHsiComm>();
     private readonly object _lockForDictionaryAccess = new object();
     private readonly ILogger _logger;
     private readonly IHsiResolver _hsiResolver;
@@ -116,7 +116,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
         {
             // Comms are cached per HsiSid, so a second request for the same HSI returns the
             // existing instance without touching configuration, provider or latency recording.
-            if (_hsiCommsByType.TryGetValue(hsiSpecifier.HsiSid, out comm) == false)
+            if (_hsiCommsBySid.TryGetValue(hsiSpecifier.HsiSid, out comm) == false)
             {
                 LatencyItem li = new LatencyItem();
                 // try to create and add the IHsiComm object
@@ -140,7 +140,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
                         // The comm is cached only after Initialize returns; if Create or
                         // Initialize throws, nothing is added and the next request tries again,
                         // while the event subscription on the failed comm stays attached.
-                        _hsiCommsByType.Add(hsiSpecifier.HsiSid, comm);
+                        _hsiCommsBySid.Add(hsiSpecifier.HsiSid, comm);
                         // Latency is stopped only on success, so the recorded time covers config
                         // lookup, provider creation and initialization of a cached comm.
                         li.Stop();
@@ -229,7 +229,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
             {
                 IHsiComm comm;
                 // Removing an HSI that was never created, or was already removed, does nothing.
-                this._hsiCommsByType.TryGetValue(hsiSpec.HsiSid, out comm);
+                this._hsiCommsBySid.TryGetValue(hsiSpec.HsiSid, out comm);
 
                 if (comm != null)
                 {
@@ -237,7 +237,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
                     // entry stays cached and the failure is wrapped as PROVIDER_NOT_FOUND.
                     comm.Shutdown();
                     comm.HostConnectionEvent -= HostConnectionHandler;
-                    this._hsiCommsByType.Remove(hsiSpec.HsiSid);
+                    this._hsiCommsBySid.Remove(hsiSpec.HsiSid);
                 }
             }
         }
@@ -262,9 +262,9 @@ public class HsiInstanceFactory : IHsiInstanceFactory
 
             lock (lockForStatic)
             {
-                if (_hsiCommsByType.Count > 0)
+                if (_hsiCommsBySid.Count > 0)
                 {
-                    using (IEnumerator<KeyValuePair<object, IHsiComm>> enumerator = this._hsiCommsByType.GetEnumerator())
+                    using (IEnumerator<KeyValuePair<object, IHsiComm>> enumerator = this._hsiCommsBySid.GetEnumerator())
                     {
                         KeyValuePair<object, IHsiComm> keyValuePair;
                         while (enumerator.MoveNext())
@@ -277,7 +277,7 @@ public class HsiInstanceFactory : IHsiInstanceFactory
                             keyValuePair.Value.HostConnectionEvent -= HostConnectionHandler;
                         }
                     }
-                    _hsiCommsByType.Clear();
+                    _hsiCommsBySid.Clear();
                 }
             }
         }
