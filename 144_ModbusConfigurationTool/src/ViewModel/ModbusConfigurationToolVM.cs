@@ -1309,7 +1309,7 @@ namespace ModbusConfigurationTool.ViewModel
         /// </summary>
         public bool CheckRTUChannelModifyState()
         {
-            bool Isdata = false;
+            bool isModified = false;
             RTUChannelData = this._ModbusConfiguration.ModbusRTUChannel
                  .Where(rtu => rtu.RtuChannelId == _SelectedRTUChannel.RtuChannelId).FirstOrDefault();
             if (RTUChannelData != null)
@@ -1330,7 +1330,7 @@ namespace ModbusConfigurationTool.ViewModel
                    RTUChannelData.RtuScanRangeStart != SelectedRTUChannel.RtuScanRangeStart ||
                    RTUChannelData.RtuScanRangeEnd != SelectedRTUChannel.RtuScanRangeEnd)
                 {
-                    return Isdata = true;
+                    return isModified = true;
                 }
             }
             else if (RtuDefaultState == true && SelectedRTUChannel != null && ParameterConfiguration.ParameterRTUChannelList.Count > 0)
@@ -1346,10 +1346,10 @@ namespace ModbusConfigurationTool.ViewModel
                         RTUChannelData.RtuScanRangeStart != SelectedRTUChannel.RtuScanRangeStart ||
                         RTUChannelData.RtuScanRangeEnd != SelectedRTUChannel.RtuScanRangeEnd)
                 {
-                    return Isdata = true;
+                    return isModified = true;
                 }
             }
-            return Isdata;
+            return isModified;
         }
         private void OnRTUSaveClick()
         {
@@ -1676,7 +1676,7 @@ namespace ModbusConfigurationTool.ViewModel
         /// </summary>
         public bool CheckTCPChannelModifyState()
         {
-            bool Isdata = false;
+            bool isModified = false;
             TCPChannelData = this._ModbusConfiguration.ModbusTCPChannel
                 .Where(tcp => tcp.TcpChannelId == _SelectedTCPChannel.TcpChannelId).FirstOrDefault();
             if(TCPChannelData != null)
@@ -1693,7 +1693,7 @@ namespace ModbusConfigurationTool.ViewModel
                     TCPChannelData.TcpScanRangeStart != SelectedTCPChannel.TcpScanRangeStart ||
                     TCPChannelData.TcpScanRangeEnd != SelectedTCPChannel.TcpScanRangeEnd)
                 {
-                    return Isdata = true;
+                    return isModified = true;
                 }
             }
             else if (TcpDefaultState == true && SelectedTCPChannel != null && _ParameterConfiguration.ParameterTCPChannelList.Count > 0)
@@ -1711,10 +1711,10 @@ namespace ModbusConfigurationTool.ViewModel
                    TCPChannelData.TcpScanRangeEnd != SelectedTCPChannel.TcpScanRangeEnd ||
                    TCPChannelData.TcpRetry != SelectedTCPChannel.TcpRetry)
                 {
-                    return Isdata = true;
+                    return isModified = true;
                 }
             }
-            return Isdata;
+            return isModified;
         }
         private void OnTCPSaveClick()
         {
