@@ -179,12 +179,12 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
 
             try
             {
-                RegistryKey test = Registry.LocalMachine.OpenSubKey("HARDWARE\\DEVICEMAP\\SERIALCOMM");
-                if (test.ValueCount > 0)
+                RegistryKey serialCommKey = Registry.LocalMachine.OpenSubKey("HARDWARE\\DEVICEMAP\\SERIALCOMM");
+                if (serialCommKey.ValueCount > 0)
                 {
-                    foreach (string valuename in test.GetValueNames())
+                    foreach (string valuename in serialCommKey.GetValueNames())
                     {
-                        if (ComPortName == test.GetValue(valuename).ToString())
+                        if (ComPortName == serialCommKey.GetValue(valuename).ToString())
                         {
                             symbolicLink = valuename;
                             break;
