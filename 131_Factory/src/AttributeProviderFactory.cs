@@ -41,25 +41,25 @@ public class AttributeProviderFactory : IAttributeProviderFactory
     /// once: a second Add with the same key throws ArgumentException and construction fails.
     /// </summary>
     public AttributeProviderFactory(
-        IMenuStyleWriterFactory providerConfig,
+        IMenuStyleWriterFactory menuStyleWriterFactory,
         IPublishHandlerFactory handlerFactory,
-        IReferenceResolver publishConfig,
-        IWriteRelationProvider parameterPathConfig,
-        IParameterBrowsePathBuilder fullyQualifiedNameExtractor,
+        IReferenceResolver referenceResolver,
+        IWriteRelationProvider writeRelationProvider,
+        IParameterBrowsePathBuilder parameterBrowsePathBuilder,
         ILogger factoryLogger,
-        IElementWriter aliasConfig,
-        IDdElementWriterFactory contextConfig,
-        IUiElementBuilder deviceConfig,
-        IReferenceStore dataSource,
-        IElementWriterProvider lookupConfig,
-        IProtocolResolver serviceConfig,
+        IElementWriter elementWriter,
+        IDdElementWriterFactory ddElementWriterFactory,
+        IUiElementBuilder uiElementBuilder,
+        IReferenceStore referenceStore,
+        IElementWriterProvider elementWriterProvider,
+        IProtocolResolver protocolResolver,
         IValidityRule validityRule,
-        IUidAttributeWriter deviceRegistry,
-        IReferenceFilter addressConfig,
+        IUidAttributeWriter uidAttributeWriter,
+        IReferenceFilter referenceFilter,
         IResourceFileService resourceFileService,
-        ValueResolver resourceConfig,
-        IStateWriterLookup schemaConfig,
-        ISystemReferenceService editSession,
+        ValueResolver valueResolver,
+        IStateWriterLookup stateWriterLookup,
+        ISystemReferenceService systemReferenceService,
         IBulkEditDataSourceAccess bulkEditDataSourceAccess,
         IPackageService packageService,
         IDeviceInformationService deviceInformationService)
@@ -154,21 +154,21 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(ValueAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // editSession is captured from the constructor. This provider, BulkEditAttributeProvider and
-            // ModifiedVarListAttributeProvider all receive the same editSession object.
-            return new ValueAttributeProvider2(publishHandlerFactory, logger, editSession);
+            // systemReferenceService is captured from the constructor. This provider, BulkEditAttributeProvider and
+            // ModifiedVarListAttributeProvider all receive the same systemReferenceService object.
+            return new ValueAttributeProvider2(publishHandlerFactory, logger, systemReferenceService);
         });
 
         _typeFactoryMappings.Add(typeof(BulkEditAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BulkEditAttributeProvider(editSession, bulkEditDataSourceAccess, publishHandlerFactory, logger);
+            return new BulkEditAttributeProvider(systemReferenceService, bulkEditDataSourceAccess, publishHandlerFactory, logger);
         });
 
         _typeFactoryMappings.Add(typeof(LinkAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // aliasConfig and deviceConfig are captured constructor values. subscriptionManager is
+            // elementWriter and uiElementBuilder are captured constructor values. subscriptionManager is
             // the per-call property value.
-            return new LinkAttributeProvider(aliasConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
+            return new LinkAttributeProvider(elementWriter, publishHandlerFactory, uiElementBuilder, subscriptionManager, logger);
         });
 
         _typeFactoryMappings.Add(typeof(LockStatusAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -196,27 +196,27 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(PreEditActionsProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // dataSource is captured once. This provider, the post-edit and refresh action providers, the relation
-            // providers and GraphAttributeProvider all share the same dataSource object.
-            return new PreEditActionsProvider(publishHandlerFactory, dataSource, logger);
+            // referenceStore is captured once. This provider, the post-edit and refresh action providers, the relation
+            // providers and GraphAttributeProvider all share the same referenceStore object.
+            return new PreEditActionsProvider(publishHandlerFactory, referenceStore, logger);
         });
 
         _typeFactoryMappings.Add(typeof(PostEditActionsProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new PostEditActionsProvider(publishHandlerFactory, dataSource, logger);
+            return new PostEditActionsProvider(publishHandlerFactory, referenceStore, logger);
         });
 
         _typeFactoryMappings.Add(typeof(RefreshActionsAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new RefreshActionsAttributeProvider(publishHandlerFactory, dataSource, logger);
+            return new RefreshActionsAttributeProvider(publishHandlerFactory, referenceStore, logger);
         });
 
         _typeFactoryMappings.Add(typeof(SubUidAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // Mixes captured configuration and services (contextConfig, deviceConfig,
+            // Mixes captured services (ddElementWriterFactory, uiElementBuilder,
             // deviceInformationService) with the per-call publish handler factory, logger and
             // subscription manager.
-            return new SubUidAttributeProvider(contextConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager, deviceInformationService);
+            return new SubUidAttributeProvider(ddElementWriterFactory, uiElementBuilder, publishHandlerFactory, logger, subscriptionManager, deviceInformationService);
         });
 
         _typeFactoryMappings.Add(typeof(ValueAttributeProvider3), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -231,13 +231,13 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(UserInterfaceAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new UserInterfaceAttributeProvider(publishConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
+            return new UserInterfaceAttributeProvider(referenceResolver, uiElementBuilder, publishHandlerFactory, logger, subscriptionManager);
         });
 
         _typeFactoryMappings.Add(typeof(LinkAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // providerConfig is captured here. Its only use in this file is this recipe.
-            return new LinkAttributeProvider2(providerConfig, publishHandlerFactory, deviceConfig, subscriptionManager, logger);
+            // menuStyleWriterFactory is captured here. Its only use in this file is this recipe.
+            return new LinkAttributeProvider2(menuStyleWriterFactory, publishHandlerFactory, uiElementBuilder, subscriptionManager, logger);
         });
 
         _typeFactoryMappings.Add(typeof(RangeAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -252,16 +252,16 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(WriteAsOneRelationsAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // Only the captured parameterPathConfig is passed, so this provider does not depend on
+            // Only the captured writeRelationProvider is passed, so this provider does not depend on
             // the properties or the logger.
-            return new WriteAsOneRelationsAttributeProvider(parameterPathConfig);
+            return new WriteAsOneRelationsAttributeProvider(writeRelationProvider);
         });
 
         _typeFactoryMappings.Add(typeof(ModifiedVarListAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // fullyQualifiedNameExtractor is the IParameterBrowsePathBuilder passed to the
+            // parameterBrowsePathBuilder is the IParameterBrowsePathBuilder passed to the
             // constructor.
-            return new ModifiedVarListAttributeProvider(fullyQualifiedNameExtractor, publishHandlerFactory, editSession, logger);
+            return new ModifiedVarListAttributeProvider(parameterBrowsePathBuilder, publishHandlerFactory, systemReferenceService, logger);
         });
 
         _typeFactoryMappings.Add(typeof(HandlingAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -291,12 +291,12 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(UiDefinitionAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new UiDefinitionAttributeProvider(lookupConfig, deviceConfig, publishHandlerFactory, logger, subscriptionManager);
+            return new UiDefinitionAttributeProvider(elementWriterProvider, uiElementBuilder, publishHandlerFactory, logger, subscriptionManager);
         });
 
         _typeFactoryMappings.Add(typeof(BookmarkAttributeProvider2), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BookmarkAttributeProvider2(lookupConfig, logger);
+            return new BookmarkAttributeProvider2(elementWriterProvider, logger);
         });
 
         _typeFactoryMappings.Add(typeof(BlockAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -316,19 +316,19 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(DefaultBlockMenuAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new DefaultBlockMenuAttributeProvider(serviceConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new DefaultBlockMenuAttributeProvider(protocolResolver, subscriptionManager, publishHandlerFactory, logger);
         });
 
         _typeFactoryMappings.Add(typeof(RelationDependentParametersProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
             // RelationDependentParametersProvider and RelationDominantParametersProvider take the same three captured and per-call
             // arguments in the same order.
-            return new RelationDependentParametersProvider(dataSource, publishHandlerFactory, addressConfig);
+            return new RelationDependentParametersProvider(referenceStore, publishHandlerFactory, referenceFilter);
         });
 
         _typeFactoryMappings.Add(typeof(RelationDominantParametersProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new RelationDominantParametersProvider(dataSource, publishHandlerFactory, addressConfig);
+            return new RelationDominantParametersProvider(referenceStore, publishHandlerFactory, referenceFilter);
         });
 
         _typeFactoryMappings.Add(typeof(LabelHelpAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -353,14 +353,14 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(GraphAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            // Takes the captured validityRule, addressConfig and dataSource together with the
+            // Takes the captured validityRule, referenceFilter and referenceStore together with the
             // per-call logger, subscription manager and publish handler factory.
-            return new GraphAttributeProvider(addressConfig, dataSource, validityRule, logger, subscriptionManager, publishHandlerFactory);
+            return new GraphAttributeProvider(referenceFilter, referenceStore, validityRule, logger, subscriptionManager, publishHandlerFactory);
         });
 
         _typeFactoryMappings.Add(typeof(BookmarkAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new BookmarkAttributeProvider(deviceRegistry);
+            return new BookmarkAttributeProvider(uidAttributeWriter);
         });
 
         _typeFactoryMappings.Add(typeof(StandardAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
@@ -375,12 +375,12 @@ public class AttributeProviderFactory : IAttributeProviderFactory
 
         _typeFactoryMappings.Add(typeof(ResourceFileAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ResourceFileAttributeProvider(resourceConfig, deviceConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new ResourceFileAttributeProvider(valueResolver, uiElementBuilder, subscriptionManager, publishHandlerFactory, logger);
         });
 
         _typeFactoryMappings.Add(typeof(ResourceFileSubscriptionAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
         {
-            return new ResourceFileSubscriptionAttributeProvider(deviceConfig, schemaConfig, subscriptionManager, publishHandlerFactory, logger);
+            return new ResourceFileSubscriptionAttributeProvider(uiElementBuilder, stateWriterLookup, subscriptionManager, publishHandlerFactory, logger);
         });
 
         _typeFactoryMappings.Add(typeof(DefaultResourceAxisAttributeProvider), (subscriptionManager, addressSpace, publishHandlerFactory, logger) =>
