@@ -45,18 +45,18 @@ public class RequestDispatcher : IActionResultReader
 	}
 	
 	public RequestDispatcher(
-		IActionManagerResolver context,
+		IActionManagerResolver actionManagerResolver,
 		ILogger logger,
 		IConfigurationSettings configurationSettings,
-		IConversionSupport deviceRegistry,
-		IReferenceStore profileCache,
+		IConversionSupport conversionSupport,
+		IReferenceStore referenceStore,
 		IUnsolicitedUiDeviceActionManager unsolicitedUiDeviceActionManager,
 		IParameterBrowsePathBuilder parameterBrowsePathBuilder,
 		ICommunicationLockingManager communicationLockingManager,
 		ICommunicationManager communicationManager,
 		INotificationService notificationService,
-		IProtocolProvider responseSink,
-		ISystemReferenceService editSession)
+		IProtocolProvider protocolProvider,
+		ISystemReferenceService systemReferenceService)
 	{
 		
 		// Every factory has the same four parameters, so ReadActionResult can call any of them alike.
@@ -66,12 +66,12 @@ public class RequestDispatcher : IActionResultReader
 		// Dictionary.Add throws on a duplicate key, so registering the same operation type twice
 		// fails when the dispatcher is constructed rather than silently replacing the earlier
 		// entry.
-		this.requestProcessorMap.Add(typeof(AbortActionActivity), (subscriptionManager, addressSpace, request, asyncResult) => new AbortActionActivity((AbortActionSpecifier)request, context, asyncResult, logger)); 
-		this.requestProcessorMap.Add(typeof(AbortEditModeActivity), (subscriptionManager, addressSpace, request, asyncResult) => new AbortEditModeActivity(addressSpace, (AbortEditModeSpecifier)request, context, editSession, asyncResult, logger)); 
+		this.requestProcessorMap.Add(typeof(AbortActionActivity), (subscriptionManager, addressSpace, request, asyncResult) => new AbortActionActivity((AbortActionSpecifier)request, actionManagerResolver, asyncResult, logger)); 
+		this.requestProcessorMap.Add(typeof(AbortEditModeActivity), (subscriptionManager, addressSpace, request, asyncResult) => new AbortEditModeActivity(addressSpace, (AbortEditModeSpecifier)request, actionManagerResolver, systemReferenceService, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(BrowseActivity), (subscriptionManager, addressSpace, request, asyncResult) => new BrowseActivity(addressSpace, (BrowseSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(EnterEditModeActivity), (subscriptionManager, addressSpace, request, asyncResult) => new EnterEditModeActivity(addressSpace, (EnterEditModeSpecifier)request, asyncResult, logger)); 
-		this.requestProcessorMap.Add(typeof(ExitEditModeActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ExitEditModeActivity(addressSpace, (ExitEditModeSpecifier)request, context, editSession, asyncResult, logger)); 
-		this.requestProcessorMap.Add(typeof(InvokeActionActivity), (subscriptionManager, addressSpace, request, asyncResult) => new InvokeActionActivity(addressSpace, (InvokeActionSpecifier)request, context, asyncResult, logger)); 
+		this.requestProcessorMap.Add(typeof(ExitEditModeActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ExitEditModeActivity(addressSpace, (ExitEditModeSpecifier)request, actionManagerResolver, systemReferenceService, asyncResult, logger)); 
+		this.requestProcessorMap.Add(typeof(InvokeActionActivity), (subscriptionManager, addressSpace, request, asyncResult) => new InvokeActionActivity(addressSpace, (InvokeActionSpecifier)request, actionManagerResolver, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(LockActivity), (subscriptionManager, addressSpace, request, asyncResult) => new LockActivity(addressSpace, (LockSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(ReadActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ReadActivity(addressSpace, (ReadSpecifier)request, asyncResult, logger)); 
 		// This entry builds its operation from a ReadSpecifier, the same request type that
@@ -86,24 +86,24 @@ public class RequestDispatcher : IActionResultReader
 		this.requestProcessorMap.Add(typeof(UnlockActivity), (subscriptionManager, addressSpace, request, asyncResult) => new UnlockActivity(addressSpace, (UnlockSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(WriteActivity), (subscriptionManager, addressSpace, request, asyncResult) => new WriteActivity(addressSpace, (WriteSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(DeleteAccessControlActivity), (subscriptionManager, addressSpace, request, asyncResult) => new DeleteAccessControlActivity(addressSpace, (DeleteAccessControlSpecifier)request, asyncResult, logger, unsolicitedUiDeviceActionManager));
-		this.requestProcessorMap.Add(typeof(GetBookmarkActivity), (subscriptionManager, addressSpace, request, asyncResult) => new GetBookmarkActivity(addressSpace, (GetBookmarkSpecifier)request, asyncResult, logger, deviceRegistry, profileCache)); 
+		this.requestProcessorMap.Add(typeof(GetBookmarkActivity), (subscriptionManager, addressSpace, request, asyncResult) => new GetBookmarkActivity(addressSpace, (GetBookmarkSpecifier)request, asyncResult, logger, conversionSupport, referenceStore)); 
 		this.requestProcessorMap.Add(typeof(SendRequestActivity), (subscriptionManager, addressSpace, request, asyncResult) => new SendRequestActivity(addressSpace, (SendRequestSpecifier)request, asyncResult, parameterBrowsePathBuilder, logger)); 
 		this.requestProcessorMap.Add(typeof(SendRawRequestActivity), (subscriptionManager, addressSpace, request, asyncResult) => new SendRawRequestActivity(addressSpace, (SendRawRequestSpecifier)request, asyncResult, logger)); 
 		// EnterDirectAccessActivity and ExitDirectAccessActivity take the same set of services: the
-		// locking manager, the context and the notification service.
-		this.requestProcessorMap.Add(typeof(EnterDirectAccessActivity), (subscriptionManager, addressSpace, request, asyncResult) => new EnterDirectAccessActivity(addressSpace, (DirectAccessSpecifier)request, asyncResult, logger, communicationLockingManager, context, notificationService)); 
-		this.requestProcessorMap.Add(typeof(ExitDirectAccessActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ExitDirectAccessActivity(addressSpace, (ExitDirectAccessSpecifier)request, asyncResult, logger, communicationLockingManager, context, notificationService)); 
-		this.requestProcessorMap.Add(typeof(TransferActivity), (subscriptionManager, addressSpace, request, asyncResult) => new TransferActivity(addressSpace, (TransferSpecifier)request, asyncResult, logger, configurationSettings, communicationManager, responseSink));
+		// locking manager, the action manager resolver and the notification service.
+		this.requestProcessorMap.Add(typeof(EnterDirectAccessActivity), (subscriptionManager, addressSpace, request, asyncResult) => new EnterDirectAccessActivity(addressSpace, (DirectAccessSpecifier)request, asyncResult, logger, communicationLockingManager, actionManagerResolver, notificationService)); 
+		this.requestProcessorMap.Add(typeof(ExitDirectAccessActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ExitDirectAccessActivity(addressSpace, (ExitDirectAccessSpecifier)request, asyncResult, logger, communicationLockingManager, actionManagerResolver, notificationService)); 
+		this.requestProcessorMap.Add(typeof(TransferActivity), (subscriptionManager, addressSpace, request, asyncResult) => new TransferActivity(addressSpace, (TransferSpecifier)request, asyncResult, logger, configurationSettings, communicationManager, protocolProvider));
 		this.requestProcessorMap.Add(typeof(ApplyDdTemplateActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ApplyDdTemplateActivity(addressSpace, (ApplyDdTemplateSpecifier)request, asyncResult, logger)); 
 		// The arguments here are in a different order from the other entries: the request comes
 		// first and asyncResult comes last.
-		this.requestProcessorMap.Add(typeof(BreakLockAccessControlActivity), (subscriptionManager, addressSpace, request, asyncResult) => new BreakLockAccessControlActivity((BreakLockAccessControlSpecifier)request, addressSpace, communicationLockingManager, context, notificationService, logger, asyncResult));
+		this.requestProcessorMap.Add(typeof(BreakLockAccessControlActivity), (subscriptionManager, addressSpace, request, asyncResult) => new BreakLockAccessControlActivity((BreakLockAccessControlSpecifier)request, addressSpace, communicationLockingManager, actionManagerResolver, notificationService, logger, asyncResult));
 		this.requestProcessorMap.Add(typeof(PausePollingActivity), (subscriptionManager, addressSpace, request, asyncResult) => new PausePollingActivity(addressSpace, (PausePollingSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(ResumePollingActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ResumePollingActivity(addressSpace, (ResumePollingSpecifier)request, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(ReadParameterActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ReadParameterActivity(addressSpace, (ReadParameterByRefIdSpecifier)request, parameterBrowsePathBuilder, asyncResult, logger)); 
-		this.requestProcessorMap.Add(typeof(ScanDeviceActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ScanDeviceActivity(addressSpace, (ScanDeviceSpecifier)request, context, asyncResult, logger)); 
+		this.requestProcessorMap.Add(typeof(ScanDeviceActivity), (subscriptionManager, addressSpace, request, asyncResult) => new ScanDeviceActivity(addressSpace, (ScanDeviceSpecifier)request, actionManagerResolver, asyncResult, logger)); 
 		this.requestProcessorMap.Add(typeof(InvalidateParameterCacheActivity), (subscriptionManager, addressSpace, request, asyncResult) => new InvalidateParameterCacheActivity(addressSpace, (InvalidateParameterCacheSpecifier)request, asyncResult, logger)); 
-		this.requestProcessorMap.Add(typeof(TransferConfigActivity), (subscriptionManager, addressSpace, request, asyncResult) => new TransferConfigActivity(addressSpace, (TransferConfigSpecifier)request, context, asyncResult, logger));
+		this.requestProcessorMap.Add(typeof(TransferConfigActivity), (subscriptionManager, addressSpace, request, asyncResult) => new TransferConfigActivity(addressSpace, (TransferConfigSpecifier)request, actionManagerResolver, asyncResult, logger));
 	}
 	
 	/// <summary>
