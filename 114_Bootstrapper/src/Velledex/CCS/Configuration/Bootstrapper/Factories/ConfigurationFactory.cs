@@ -769,11 +769,11 @@ public class ConfigurationFactory : IConfigurationFactory
 
             if (statusData == null)
             {
-                var logEntry2 = new LogEntry(string.Format("An exception occurred while retrieving the Rule for the Protocol: {0}.", protocol), new List<string> { "General", "Configuration" }, TraceEventType.Error);
+                var logEntry = new LogEntry(string.Format("An exception occurred while retrieving the Rule for the Protocol: {0}.", protocol), new List<string> { "General", "Configuration" }, TraceEventType.Error);
 
-                logEntry2.ExtendedProperties.Add("Exception", ex);
+                logEntry.ExtendedProperties.Add("Exception", ex);
 
-                _logger.Log(logEntry2);
+                _logger.Log(logEntry);
                 return new NoOpTransferConfigOperatorFactory();
             }
 
@@ -796,12 +796,12 @@ public class ConfigurationFactory : IConfigurationFactory
                 return new NoOpTransferConfigOperatorFactory();
             }
 
-            var logEntry3 = new LogEntry(string.Format(
+            var informationLogEntry = new LogEntry(string.Format(
                 "ProtocolRuleLocation.LocateRule() returned: {0} for Protocol: {1}.",
                 resultCode,
                 protocol), new List<string> { "General", "Configuration" }, TraceEventType.Information);
 
-            _logger.Log(logEntry3);
+            _logger.Log(informationLogEntry);
 
             return new NoOpTransferConfigOperatorFactory();
         }
