@@ -33,11 +33,11 @@ public class HsiManager : IHsiManager
         this.hsiInstanceFactory.HostConnectionEvent += this.OnhsiInstanceFactoryHostConnectionEvent;
     }
 
-    void OnhsiInstanceFactoryHostConnectionEvent(string arg1, bool arg2)
+    void OnhsiInstanceFactoryHostConnectionEvent(string hostPath, bool connected)
     {
         if (HostConnectionEvent != null)
         {
-            HostConnectionEvent(arg1, arg2);
+            HostConnectionEvent(hostPath, connected);
         }
     }
 
