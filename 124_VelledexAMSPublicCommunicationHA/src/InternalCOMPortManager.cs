@@ -131,9 +131,9 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
         /// <param name="ComPortState">current state of the hart modem</param>
         private void DoStateChange(ComPortState ComPortState)
         {
-            // Any state other than add is treated as a disconnect. The log line is written only
+            // Any state other than Connected is treated as a disconnect. The log line is written only
             // when the event has a subscriber.
-            if (ComPortState == ComPortState.add)
+            if (ComPortState == ComPortState.Connected)
             {
                 if (ModemConnect != null)
                 {

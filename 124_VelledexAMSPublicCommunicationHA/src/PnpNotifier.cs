@@ -61,7 +61,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 string name = Marshal.PtrToStringUni(new IntPtr(m.LParam.ToInt64() + NameOffset));
                 if (COMPortName != null && name.EndsWith("_" + COMPortName, StringComparison.OrdinalIgnoreCase) && USBModemStateChange != null)
                 {
-                    USBModemStateChange(m.WParam.ToInt32() == DBT_DEVICEARRIVAL ? ComPortState.add : ComPortState.Removed);
+                    USBModemStateChange(m.WParam.ToInt32() == DBT_DEVICEARRIVAL ? ComPortState.Connected : ComPortState.Removed);
                 }
             }
 

@@ -11,7 +11,6 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants
 
         // Other spellings of the members above.
         ComPortConnected = Connected,
-        ComPortDisconnected = Removed,
-        add = Connected
+        ComPortDisconnected = Removed
     }
 }
