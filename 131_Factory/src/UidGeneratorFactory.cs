@@ -15,19 +15,19 @@ public class UidGeneratorFactory : IElementWriterProvider
 {
     private readonly IReferenceStore m_dataSource;
     private readonly IValidityRule m_validityRule;
-    private readonly IActionTypeReader m_projectCache;
-    private readonly IElementUpdater m_modelRepository;
-    private readonly IMenuStyleProvider m_resourceLocator;
-    private readonly IReferenceFilter m_addressConfig;
+    private readonly IActionTypeReader m_actionTypeReader;
+    private readonly IElementUpdater m_elementUpdater;
+    private readonly IMenuStyleProvider m_menuStyleProvider;
+    private readonly IReferenceFilter m_referenceFilter;
     private readonly IDataSerializationService m_serializationService;
-    private readonly IStatusXmlFactory m_settingsStore;
+    private readonly IStatusXmlFactory m_statusXmlFactory;
     private readonly ILogger m_logSvc;
-    private readonly IXmlReferenceWriter m_pageCatalog;
-    private readonly IMenuStyleResolverFactory m_layoutCatalog;
-    private readonly IProviderLookup m_symbolTable;
+    private readonly IXmlReferenceWriter m_xmlReferenceWriter;
+    private readonly IMenuStyleResolverFactory m_menuStyleResolverFactory;
+    private readonly IProviderLookup m_providerLookup;
     private readonly ISubUidRules m_subUidRules;
-    private readonly IDdItemTypeFilter m_nodeResolver;
-    private readonly IReferenceValidator m_localizer;
+    private readonly IDdItemTypeFilter m_itemTypeFilter;
+    private readonly IReferenceValidator m_referenceValidator;
     private readonly IDotNetWrapper dotnetwrapper;
     /// <summary>
     /// Maps each generator type to a delegate that builds a fresh instance on every call. The
@@ -48,278 +48,278 @@ public class UidGeneratorFactory : IElementWriterProvider
     public UidGeneratorFactory(
         IReferenceStore dataSource,
         IValidityRule validityRule,
-        IActionTypeReader projectCache,
-        IElementUpdater modelRepository,
-        IMenuStyleProvider resourceLocator,
-        IReferenceFilter addressConfig,
+        IActionTypeReader actionTypeReader,
+        IElementUpdater elementUpdater,
+        IMenuStyleProvider menuStyleProvider,
+        IReferenceFilter referenceFilter,
         IDataSerializationService serializationService,
-        IStatusXmlFactory settingsStore,
+        IStatusXmlFactory statusXmlFactory,
         ILogger logger,
-        IXmlReferenceWriter pageCatalog,
-        IMenuStyleResolverFactory layoutCatalog,
-        IProviderLookup symbolTable,
+        IXmlReferenceWriter xmlReferenceWriter,
+        IMenuStyleResolverFactory menuStyleResolverFactory,
+        IProviderLookup providerLookup,
         ISubUidRules subUidRules,
-        IDdItemTypeFilter nodeResolver,
-        IReferenceValidator localizer,
+        IDdItemTypeFilter itemTypeFilter,
+        IReferenceValidator referenceValidator,
         IDotNetWrapper dotNetWrapper,
-        IUidAttributeWriter deviceRegistry)
+        IUidAttributeWriter uidAttributeWriter)
     {
         // Dictionary.Add throws ArgumentException on a duplicate key, so registering the same
         // generator type twice makes the constructor fail rather than overwrite the first entry.
         _generators = new Dictionary<Type, Func<IMenuStyleWriterFactory, IKeywordApplier, IDdElementWriterFactory, IAddressSpace, IElementWriter>>();
         m_dataSource = dataSource;
         m_validityRule = validityRule;
-        m_projectCache = projectCache;
-        m_modelRepository = modelRepository;
-        m_resourceLocator = resourceLocator;
-        m_addressConfig = addressConfig;
+        m_actionTypeReader = actionTypeReader;
+        m_elementUpdater = elementUpdater;
+        m_menuStyleProvider = menuStyleProvider;
+        m_referenceFilter = referenceFilter;
         m_serializationService = serializationService;
-        m_settingsStore = settingsStore;
+        m_statusXmlFactory = statusXmlFactory;
         m_logSvc = logger;
-        m_pageCatalog = pageCatalog;
-        m_layoutCatalog = layoutCatalog;
-        m_symbolTable = symbolTable;
+        m_xmlReferenceWriter = xmlReferenceWriter;
+        m_menuStyleResolverFactory = menuStyleResolverFactory;
+        m_providerLookup = providerLookup;
         m_subUidRules = subUidRules;
-        m_nodeResolver = nodeResolver;
-        m_localizer = localizer;
+        m_itemTypeFilter = itemTypeFilter;
+        m_referenceValidator = referenceValidator;
         dotnetwrapper = dotNetWrapper;
-        // deviceRegistry is kept only by being captured in the delegates, not as a field. Every
+        // uidAttributeWriter is kept only by being captured in the delegates, not as a field. Every
         // generator built later shares the instance passed to this constructor.
         _generators.Add(typeof(ReferenceItemWriter), (context, view, owner, space) => new ReferenceItemWriter(m_dataSource,
         space,
         m_validityRule,
-        m_projectCache,
-        m_settingsStore,
+        m_actionTypeReader,
+        m_statusXmlFactory,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(ChartUidGenerator), (context, view, owner, space) => new ChartUidGenerator(owner,
-        m_symbolTable,
+        m_providerLookup,
         m_subUidRules,
         m_dataSource,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_validityRule,
-        m_nodeResolver,
+        m_itemTypeFilter,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(CollectionUidGenerator), (context, view, owner, space) => new CollectionUidGenerator(owner,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
-        m_settingsStore,
+        m_xmlReferenceWriter,
+        m_providerLookup,
+        m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
-        m_layoutCatalog,
-        m_nodeResolver,
+        m_menuStyleResolverFactory,
+        m_itemTypeFilter,
         context,
-        m_localizer,
-        deviceRegistry));
+        m_referenceValidator,
+        uidAttributeWriter));
         _generators.Add(typeof(MenuConverter), (context, view, owner, space) => new MenuConverter(owner,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
-        m_settingsStore,
+        m_xmlReferenceWriter,
+        m_providerLookup,
+        m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
-        m_layoutCatalog,
-        m_nodeResolver,
+        m_menuStyleResolverFactory,
+        m_itemTypeFilter,
         context,
-        m_localizer,
-        deviceRegistry));
+        m_referenceValidator,
+        uidAttributeWriter));
         _generators.Add(typeof(MenuXmlBuilder), (context, view, owner, space) => new MenuXmlBuilder(owner,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
-        m_settingsStore,
+        m_xmlReferenceWriter,
+        m_providerLookup,
+        m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
-        m_layoutCatalog,
-        m_nodeResolver,
+        m_menuStyleResolverFactory,
+        m_itemTypeFilter,
         context,
-        m_localizer,
-        deviceRegistry));
+        m_referenceValidator,
+        uidAttributeWriter));
         _generators.Add(typeof(MenuDefinitionWriter), (context, view, owner, space) => new MenuDefinitionWriter(owner,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
-        m_settingsStore,
+        m_xmlReferenceWriter,
+        m_providerLookup,
+        m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
-        m_layoutCatalog,
-        m_nodeResolver,
+        m_menuStyleResolverFactory,
+        m_itemTypeFilter,
         context,
-        m_localizer,
-        deviceRegistry));
+        m_referenceValidator,
+        uidAttributeWriter));
         // Has no dependencies, so every call returns a new instance that does not depend on any
         // state set on the factory.
         _generators.Add(typeof(ColumnBreakUidGenerator), (context, view, owner, space) => new ColumnBreakUidGenerator());
-        _generators.Add(typeof(ValidityAttributeParser), (context, view, owner, space) => new ValidityAttributeParser(m_settingsStore,
+        _generators.Add(typeof(ValidityAttributeParser), (context, view, owner, space) => new ValidityAttributeParser(m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
         m_dataSource,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(ConstantItemXmlGenerator), (context, view, owner, space) => new ConstantItemXmlGenerator(m_serializationService));
         // Unlike the menu, page, group and table generators, this one also receives the layout
         // catalog and resource locator. The argument order differs from generator to generator, so
         // each list must match its own constructor.
         _generators.Add(typeof(DialogUidGenerator), (context, view, owner, space) => new DialogUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry,
-        m_layoutCatalog,
-        m_resourceLocator));
+        uidAttributeWriter,
+        m_menuStyleResolverFactory,
+        m_menuStyleProvider));
         _generators.Add(typeof(EditDisplayUidGenerator), (context, view, owner, space) => new EditDisplayUidGenerator(owner,
-        m_symbolTable,
+        m_providerLookup,
         m_subUidRules,
         m_dataSource,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_validityRule,
-        m_nodeResolver,
+        m_itemTypeFilter,
         view,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(GraphUidGenerator), (context, view, owner, space) => new GraphUidGenerator(m_dataSource,
-        m_symbolTable,
-        m_settingsStore,
+        m_providerLookup,
+        m_statusXmlFactory,
         m_logSvc,
         m_validityRule,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(GridUidGenerator), (context, view, owner, space) => new GridUidGenerator(owner,
-        m_symbolTable,
+        m_providerLookup,
         m_subUidRules,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_dataSource,
         m_validityRule,
-        m_nodeResolver,
+        m_itemTypeFilter,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(GroupUidGenerator), (context, view, owner, space) => new GroupUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(ValidityImageBuilder), (context, view, owner, space) => new ValidityImageBuilder(m_dataSource,
-        m_pageCatalog,
-        m_settingsStore,
+        m_xmlReferenceWriter,
+        m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
         dotnetwrapper,
-        deviceRegistry));
+        uidAttributeWriter));
         // Receives the per-call context and owner but not the view or address space.
         _generators.Add(typeof(LinkElementBuilder), (context, view, owner, space) => new LinkElementBuilder(context,
         owner,
-        m_settingsStore,
-        m_nodeResolver,
+        m_statusXmlFactory,
+        m_itemTypeFilter,
         m_logSvc));
         _generators.Add(typeof(MenuUidGenerator), (context, view, owner, space) => new MenuUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         // Takes the per-call context but no owner, so the OwnerGenerator setting has no effect on
         // it.
         _generators.Add(typeof(MenuElementRouter), (context, view, owner, space) => new MenuElementRouter(context,
-        m_settingsStore,
-        m_layoutCatalog,
-        m_resourceLocator));
+        m_statusXmlFactory,
+        m_menuStyleResolverFactory,
+        m_menuStyleProvider));
         _generators.Add(typeof(PageUidGenerator), (context, view, owner, space) => new PageUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         _generators.Add(typeof(ParameterUidGenerator), (context, view, owner, space) => new ParameterUidGenerator(m_dataSource,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_validityRule,
-        m_pageCatalog,
+        m_xmlReferenceWriter,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         // Like the column break, this builds an instance with no dependencies, and the per-call
         // values are ignored.
         _generators.Add(typeof(RowBreakUidGenerator), (context, view, owner, space) => new RowBreakUidGenerator());
         _generators.Add(typeof(ReferenceXmlBuilder), (context, view, owner, space) => new ReferenceXmlBuilder(owner,
-        m_symbolTable,
-        m_modelRepository,
-        m_settingsStore,
+        m_providerLookup,
+        m_elementUpdater,
+        m_statusXmlFactory,
         m_validityRule,
-        m_nodeResolver,
+        m_itemTypeFilter,
         view,
         m_logSvc,
         m_dataSource));
         _generators.Add(typeof(TableUidGenerator), (context, view, owner, space) => new TableUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
         // The only generator given the address configuration.
         _generators.Add(typeof(VectorXmlBuilder), (context, view, owner, space) => new VectorXmlBuilder(owner,
-        m_nodeResolver,
-        m_settingsStore,
-        m_addressConfig,
+        m_itemTypeFilter,
+        m_statusXmlFactory,
+        m_referenceFilter,
         m_logSvc));
         _generators.Add(typeof(WindowUidGenerator), (context, view, owner, space) => new WindowUidGenerator(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         view,
         m_logSvc,
-        deviceRegistry,
-        m_layoutCatalog,
-        m_resourceLocator));
+        uidAttributeWriter,
+        m_menuStyleResolverFactory,
+        m_menuStyleProvider));
         _generators.Add(typeof(SubUidElementWriter), (context, view, owner, space) => new SubUidElementWriter(owner,
-        m_settingsStore,
+        m_statusXmlFactory,
         m_subUidRules,
         m_dataSource,
-        m_pageCatalog,
-        m_symbolTable,
+        m_xmlReferenceWriter,
+        m_providerLookup,
         m_validityRule,
-        m_nodeResolver,
-        m_localizer,
+        m_itemTypeFilter,
+        m_referenceValidator,
         m_logSvc,
-        deviceRegistry));
+        uidAttributeWriter));
     }
 
     public IElementWriter GetElementWriter(Type generatorType)
