@@ -108,24 +108,24 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // The caller's statusSerializer is wrapped once. The resulting adapter is shared by
             // the wrapper and by many later components, so all status serialization goes through
             // this one instance.
-            IStatusXmlFactory statusSerializerAdapter = new StatusXmlWriter(statusSerializer);
-            IXmlReferenceWriter statusSerializerWrapper = new ItemElementBuilder(statusSerializerAdapter);
-            IReferenceValidator dataSerializationAdapter = new SupportedReferenceFilter();
-            IMenuStyleProvider deviceActivityState = new MenuStyleResolver();
-            IReferenceStore activityContext = new FrameworkCore::SubscriptionRegistry();
-            IRootNodeIdProvider nodeFactoryStorage = new NodeIdGenerator();
-            // A single nodeRegistry is created here and shared by nodeStore,
-            // unsolicitedActionHandler, notificationHub, nodeBuilder and addressSpace, and it is
+            IStatusXmlFactory statusXmlFactory = new StatusXmlWriter(statusSerializer);
+            IXmlReferenceWriter xmlReferenceWriter = new ItemElementBuilder(statusXmlFactory);
+            IReferenceValidator referenceValidator = new SupportedReferenceFilter();
+            IMenuStyleProvider menuStyleProvider = new MenuStyleResolver();
+            IReferenceStore referenceStore = new FrameworkCore::SubscriptionRegistry();
+            IRootNodeIdProvider rootNodeIdProvider = new NodeIdGenerator();
+            // A single nodeRegistry is created here and shared by uiElementBuilder,
+            // unsolicitedActionHandler, deviceActionManagerProvider, nodeBuilder and addressSpace, and it is
             // published as NodeRegistry.
             INodeRegistry nodeRegistry = new NodeRegistry(logger);
-            IUiElementBuilder nodeStore = new NodeXmlCache(nodeRegistry);
-            IActionTypeReader deviceCommunicator = new ActionTypeResolver(logger);
+            IUiElementBuilder uiElementBuilder = new NodeXmlCache(nodeRegistry);
+            IActionTypeReader actionTypeReader = new ActionTypeResolver(logger);
             // The pool is created with the value 100 and with settings.UsePrivateThreadPool.
             // settings is dereferenced here, so a null settings argument throws before any wiring
-            // happens. The one pool is shared by unsolicitedActionHandler, notificationHub and
-            // addressSpaceMonitor.
+            // happens. The one pool is shared by unsolicitedActionHandler, deviceActionManagerProvider and
+            // actionInvoker.
             InformationModelThreadPool threadPool = new InformationModelThreadPool(logger, 100, settings.UsePrivateThreadPool);
-            ITypeLookup activityRoot = new TypeRelationCache();
+            ITypeLookup typeLookup = new TypeRelationCache();
             ISubscriptionManager2 deviceSubscriptionHandler = new Implementation::SubscriptionRegistry();
             // These four providers are used only by parameterBrowsePathBuilder. Only
             // ConfigurationReferenceProvider4 needs dotNetWrapper.
@@ -166,7 +166,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
 
             // The element converters that read serialized values (maximum and minimum value,
             // units, x increment, x initial) take dataSerializationService. The others need no
-            // arguments. The list goes only to aliasResolver.
+            // arguments. The list goes only to providerLookup.
             var referenceProviderRegistrations = new List<INamedProvider>()
             {
                 new HeightNode(),
@@ -194,7 +194,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 new EmphasisElement()
             };
 
-            // The child rules are used only by menuEntryProvider, one for each parent DD item type
+            // The child rules are used only by ddItemTypeFilter, one for each parent DD item type
             // whose children are checked.
             var workspaceNodeProviders = new List<ITypeCollectionProvider>()
             {
@@ -214,7 +214,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 new WriteAsOneChildRule()
             };
 
-            // These menu-style resolvers go only to resourceAccessor, one for each element name:
+            // These menu-style resolvers go only to menuStyleResolverFactory, one for each element name:
             // Menu, Window, Dialog, Group, Page, Table, UidLayoutInformation, Link.
             var menuMappingStrategyBindings = new List<IMenuStyleNamed>()
             {
@@ -230,7 +230,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
 
             // The list is filled one menu style at a time: Menu, Window, Dialog, Group, Page,
             // Table. Each style is paired with its uid generator type, giving six entries for
-            // registrationTracker.
+            // menuStyleWriterFactory.
             var nodeAttributeBindings = new List<IMenuStyleTypeProvider>();
 
             // menuStyleBinding is reused. Each assignment creates a new object before Add, so the
@@ -249,32 +249,32 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             nodeAttributeBindings.Add(menuStyleBinding);
 
             // parameterBrowsePathBuilder uses the four menuMappingProviders and is shared by
-            // contentNotifier, referenceProviderFactory, notificationHub, actionRequestHub and
-            // informationModelFactory.
+            // nodeFactory, referenceProviderFactory, deviceActionManagerProvider, requestDispatcher and
+            // attributeProviderFactory.
             IParameterBrowsePathBuilder parameterBrowsePathBuilder = new ParameterBrowsePathBuilder(menuMappingProviders, logger);
-            IWriteRelationProvider menuNodeSource = new WriteAsOneRelationsSource(activityContext);
-            IDdItemTypeFilter menuEntryProvider = new ChildRuleRegistry(workspaceNodeProviders);
-            IReferenceFilter menuPresenter = new DdItemReferenceCollector(logger);
-            IMenuStyleResolverFactory resourceAccessor = new GeneratorRegistry(menuMappingStrategyBindings);
-            IProviderLookup aliasResolver = new ElementRegistry(referenceProviderRegistrations);
-            ActivityTrackerProvider deviceInfoProvider = new ActivityTrackerProvider(logger);
+            IWriteRelationProvider menuNodeSource = new WriteAsOneRelationsSource(referenceStore);
+            IDdItemTypeFilter ddItemTypeFilter = new ChildRuleRegistry(workspaceNodeProviders);
+            IReferenceFilter referenceFilter = new DdItemReferenceCollector(logger);
+            IMenuStyleResolverFactory menuStyleResolverFactory = new GeneratorRegistry(menuMappingStrategyBindings);
+            IProviderLookup providerLookup = new ElementRegistry(referenceProviderRegistrations);
+            ActivityTrackerProvider activityTrackerProvider = new ActivityTrackerProvider(logger);
             // menuMappingStrategies comes from the caller and is passed through unchanged. The
-            // bindings built locally in menuMappingStrategyBindings go to resourceAccessor
+            // bindings built locally in menuMappingStrategyBindings go to menuStyleResolverFactory
             // instead.
             IMenuMappingResolver menuMappingResolver = new MenuMappingResolver(menuMappingStrategies);
-            // contentNotifier receives parameterBrowsePathBuilder and deviceInfoProvider, the same
-            // instances used by subscriptionDispatcher and published as
+            // nodeFactory receives parameterBrowsePathBuilder and activityTrackerProvider, the same
+            // instances used by actionStarter and published as
             // ParameterBrowsePathBuilder.
-            NodeFactory contentNotifier = new NodeFactory(logger, notificationService, parameterBrowsePathBuilder, deviceInfoProvider, deviceInformationService);
-            IResponseCallbackFactory nodeBuilderHelper = new ResponseCallbackFactory(logger);
+            NodeFactory nodeFactory = new NodeFactory(logger, notificationService, parameterBrowsePathBuilder, activityTrackerProvider, deviceInformationService);
+            IResponseCallbackFactory responseCallbackFactory = new ResponseCallbackFactory(logger);
             // unsolicitedActionHandler receives the shared threadPool and nodeRegistry. It is also
-            // given to referenceProviderFactory and actionRequestHub, and published twice as a
+            // given to referenceProviderFactory and requestDispatcher, and published twice as a
             // manager.
             UnsolicitedUiActionManager unsolicitedActionHandler = new UnsolicitedUiActionManager(
                 logger,
                 threadPool,
-                nodeBuilderHelper,
-                activityContext,
+                responseCallbackFactory,
+                referenceStore,
                 notificationService,
                 configurationFactory,
                 nodeRegistry,
@@ -285,7 +285,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // RegisterProviders, and it is published as ReferenceProviderFactory. It takes the
             // unsolicitedActionHandler built just above, so that order must stay.
             IReferenceProviderFactory referenceProviderFactory = new ReferenceProviderFactory(
-                activityContext,
+                referenceStore,
                 deviceCollectionService,
                 templateCollectionService,
                 unsolicitedActionHandler,
@@ -295,26 +295,26 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 resourceFileService,
                 logger);
 
-            // notificationHub shares threadPool, nodeBuilderHelper, activityContext and
+            // deviceActionManagerProvider shares threadPool, responseCallbackFactory, referenceStore and
             // nodeRegistry with unsolicitedActionHandler, so work queued by either runs on the
             // same pool.
-            DeviceActionManagerProvider notificationHub = new DeviceActionManagerProvider(
+            DeviceActionManagerProvider deviceActionManagerProvider = new DeviceActionManagerProvider(
                 logger,
                 threadPool,
-                nodeBuilderHelper,
-                activityContext,
+                responseCallbackFactory,
+                referenceStore,
                 notificationService,
                 parameterBrowsePathBuilder,
                 nodeRegistry);
 
-            // configurationWriter is one instance shared by actionRequestHub, registrationEngine,
-            // two activity handlers and informationModelFactory, so writes from all of them go
+            // bookmarkXmlConverter is one instance shared by requestDispatcher, uidGeneratorFactory,
+            // two activity handlers and attributeProviderFactory, so writes from all of them go
             // through the same object.
-            BookmarkXmlConverter configurationWriter = new BookmarkXmlConverter(statusSerializerAdapter, logger, dataSerializationService);
+            BookmarkXmlConverter bookmarkXmlConverter = new BookmarkXmlConverter(statusXmlFactory, logger, dataSerializationService);
             // The three protocol request builders are passed in this order:
             // HartProtocolHandler, FfTransferMessageConverter, GpeMessageTranslator.
             // dotNetWrapper is shared by the first and last.
-            IProtocolProvider actionRequestBinder = new ProtocolResolver(
+            IProtocolProvider protocolProvider = new ProtocolResolver(
                 new List<IRequestBuilder>()
                 {
                     new HartProtocolHandler(dotNetWrapper),
@@ -322,179 +322,179 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                     new GpeMessageTranslator(dotNetWrapper)
                 },
                 deviceInformationService);
-            // The adapter wraps notificationHub, and notificationHub is reached only through this
-            // adapter, which actionRequestHub receives.
-            IActionManagerResolver deviceActionAdapter = new SystemLocator(notificationHub);
-            BulkEditCache bulkEditAccessor = new BulkEditCache(bulkEditDataSourceAccess, logger);
-            // actionRequestHub is built without subscriptionManager or addressSpace. Both reach it
+            // The adapter wraps deviceActionManagerProvider, and deviceActionManagerProvider is reached only through this
+            // adapter, which requestDispatcher receives.
+            IActionManagerResolver actionManagerResolver = new SystemLocator(deviceActionManagerProvider);
+            BulkEditCache bulkEditCache = new BulkEditCache(bulkEditDataSourceAccess, logger);
+            // requestDispatcher is built without subscriptionManager or addressSpace. Both reach it
             // later through Attach, after they exist.
-            RequestDispatcher actionRequestHub = new RequestDispatcher(
-                deviceActionAdapter,
+            RequestDispatcher requestDispatcher = new RequestDispatcher(
+                actionManagerResolver,
                 logger,
                 configurationSettings,
-                configurationWriter,
-                activityContext,
+                bookmarkXmlConverter,
+                referenceStore,
                 unsolicitedActionHandler,
                 parameterBrowsePathBuilder,
                 communicationLockingManager,
                 communicationManager,
                 notificationService,
-                actionRequestBinder,
-                bulkEditAccessor);
+                protocolProvider,
+                bulkEditCache);
 
             PublishHandlerFactory publishHandlerFactory = new PublishHandlerFactory(logger);
-            IElementUpdater deviceRegistrationBinder = new AxisReferenceWriter(activityContext, statusSerializerAdapter);
-            // registrationEngine takes seventeen collaborators. The same statusSerializerAdapter
-            // also appears inside statusSerializerWrapper, so the engine reaches that adapter both
+            IElementUpdater elementUpdater = new AxisReferenceWriter(referenceStore, statusXmlFactory);
+            // uidGeneratorFactory takes seventeen collaborators. The same statusXmlFactory
+            // also appears inside xmlReferenceWriter, so the engine reaches that adapter both
             // directly and through the wrapper.
-            UidGeneratorFactory registrationEngine = new UidGeneratorFactory(
-                activityContext,
+            UidGeneratorFactory uidGeneratorFactory = new UidGeneratorFactory(
+                referenceStore,
                 validityRule,
-                deviceCommunicator,
-                deviceRegistrationBinder,
-                deviceActivityState,
-                menuPresenter,
+                actionTypeReader,
+                elementUpdater,
+                menuStyleProvider,
+                referenceFilter,
                 dataSerializationService,
-                statusSerializerAdapter,
+                statusXmlFactory,
                 logger,
-                statusSerializerWrapper,
-                resourceAccessor,
-                aliasResolver,
+                xmlReferenceWriter,
+                menuStyleResolverFactory,
+                providerLookup,
                 subUidRules,
-                menuEntryProvider,
-                dataSerializationAdapter,
+                ddItemTypeFilter,
+                referenceValidator,
                 dotNetWrapper,
-                configurationWriter);
-            // menuTreeBuilder binds each DD item type in providerTypeRegistrations to its uid
-            // generator type. It is shared with deviceMenuHandler, validityChecker,
-            // activityObserver and informationModelFactory, and registered into
-            // registrationEngine.
-            IDdElementWriterFactory menuTreeBuilder = new DdItemGeneratorResolver(providerTypeRegistrations, registrationEngine);
-            ActionUidGenerator deviceMenuHandler = new ActionUidGenerator(statusSerializerAdapter, menuTreeBuilder, logger);
-            // registrationTracker uses the six menu-style bindings in nodeAttributeBindings. It
-            // feeds blockManagementProvider, activityObserver and informationModelFactory, and is
-            // registered into registrationEngine.
-            IMenuStyleWriterFactory registrationTracker = new MenuGeneratorFactory(nodeAttributeBindings, registrationEngine);
-            IReferenceResolver blockManagementProvider = new MenuUidGenerator2(registrationTracker, deviceActivityState);
-            IProtocolResolver validityChecker = new MenuBuilderBase(statusSerializerAdapter, validityRule, blockManagement, logger, menuTreeBuilder);
-            UidGeneratorRegistry statusReporter = new UidGeneratorRegistry(logger);
-            // The bindings share statusSerializerAdapter, activityContext, subUidRules and
-            // configurationWriter with the rest of the model. Only RowBreakItemWriter and
+                bookmarkXmlConverter);
+            // ddElementWriterFactory binds each DD item type in providerTypeRegistrations to its uid
+            // generator type. It is shared with actionUidGenerator, protocolResolver,
+            // elementWriter and attributeProviderFactory, and registered into
+            // uidGeneratorFactory.
+            IDdElementWriterFactory ddElementWriterFactory = new DdItemGeneratorResolver(providerTypeRegistrations, uidGeneratorFactory);
+            ActionUidGenerator actionUidGenerator = new ActionUidGenerator(statusXmlFactory, ddElementWriterFactory, logger);
+            // menuStyleWriterFactory uses the six menu-style bindings in nodeAttributeBindings. It
+            // feeds referenceResolver, elementWriter and attributeProviderFactory, and is
+            // registered into uidGeneratorFactory.
+            IMenuStyleWriterFactory menuStyleWriterFactory = new MenuGeneratorFactory(nodeAttributeBindings, uidGeneratorFactory);
+            IReferenceResolver referenceResolver = new MenuUidGenerator2(menuStyleWriterFactory, menuStyleProvider);
+            IProtocolResolver protocolResolver = new MenuBuilderBase(statusXmlFactory, validityRule, blockManagement, logger, ddElementWriterFactory);
+            UidGeneratorRegistry uidGeneratorRegistry = new UidGeneratorRegistry(logger);
+            // The bindings share statusXmlFactory, referenceStore, subUidRules and
+            // bookmarkXmlConverter with the rest of the model. Only RowBreakItemWriter and
             // ColumnBreakResourceWriter are built without arguments.
             var activityBindings = new List<IStateWriter>()
             {
-                new GroupResourceWriter(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
-                new PageNode(statusSerializerAdapter, statusReporter, activityContext, subUidRules, logger),
+                new GroupResourceWriter(statusXmlFactory, uidGeneratorRegistry, referenceStore, subUidRules, logger),
+                new PageNode(statusXmlFactory, uidGeneratorRegistry, referenceStore, subUidRules, logger),
                 new RowBreakItemWriter(),
                 new ColumnBreakResourceWriter(),
                 new ConstantItemWriter(dataSerializationService),
-                new ImageResourceBuilder(activityContext, statusSerializerAdapter, logger),
-                new ChartResourceWriter(activityContext, statusSerializerAdapter, subUidRules, configurationWriter, logger),
-                new ParameterXmlBuilder(activityContext, statusSerializerAdapter, configurationWriter, logger)
+                new ImageResourceBuilder(referenceStore, statusXmlFactory, logger),
+                new ChartResourceWriter(referenceStore, statusXmlFactory, subUidRules, bookmarkXmlConverter, logger),
+                new ParameterXmlBuilder(referenceStore, statusXmlFactory, bookmarkXmlConverter, logger)
             };
-            // The activity bindings are handed to statusReporter right after it is built and
-            // before it is passed to deviceCollectionObserver and informationModelFactory, so
+            // The activity bindings are handed to uidGeneratorRegistry right after it is built and
+            // before it is passed to valueResolver and attributeProviderFactory, so
             // those consumers receive a reporter that already has its bindings.
-            statusReporter.RegisterGenerators(activityBindings);
+            uidGeneratorRegistry.RegisterGenerators(activityBindings);
             IDocumentVersionWriter packageFileProvider = new ResourceFileModeProcessor(logger);
-            ValueResolver deviceCollectionObserver = new ResourceMenuBuilder(resourceFileService, statusSerializerAdapter, statusReporter, packageFileProvider, logger);
-            IElementWriter activityObserver = new LinkElementBuilder(registrationTracker, menuTreeBuilder, statusSerializerAdapter, menuEntryProvider, logger);
-            // informationModelFactory is the main consumer of the earlier objects. It must be
-            // built after registrationTracker, blockManagementProvider, activityObserver,
-            // validityChecker and deviceCollectionObserver, all of which it takes directly.
+            ValueResolver valueResolver = new ResourceMenuBuilder(resourceFileService, statusXmlFactory, uidGeneratorRegistry, packageFileProvider, logger);
+            IElementWriter elementWriter = new LinkElementBuilder(menuStyleWriterFactory, ddElementWriterFactory, statusXmlFactory, ddItemTypeFilter, logger);
+            // attributeProviderFactory is the main consumer of the earlier objects. It must be
+            // built after menuStyleWriterFactory, referenceResolver, elementWriter,
+            // protocolResolver and valueResolver, all of which it takes directly.
             // subscriptionManager and addressSpace are supplied later through Attach.
-            AttributeProviderFactory informationModelFactory = new AttributeProviderFactory(
-                registrationTracker,
+            AttributeProviderFactory attributeProviderFactory = new AttributeProviderFactory(
+                menuStyleWriterFactory,
                 publishHandlerFactory,
-                blockManagementProvider,
+                referenceResolver,
                 menuNodeSource,
                 parameterBrowsePathBuilder,
                 logger,
-                activityObserver,
-                menuTreeBuilder,
-                nodeStore,
-                activityContext,
-                registrationEngine,
-                validityChecker,
+                elementWriter,
+                ddElementWriterFactory,
+                uiElementBuilder,
+                referenceStore,
+                uidGeneratorFactory,
+                protocolResolver,
                 validityRule,
-                configurationWriter,
-                menuPresenter,
+                bookmarkXmlConverter,
+                referenceFilter,
                 resourceFileService,
-                deviceCollectionObserver,
-                statusReporter,
-                bulkEditAccessor,
+                valueResolver,
+                uidGeneratorRegistry,
+                bulkEditCache,
                 bulkEditDataSourceAccess,
                 packageService,
                 deviceInformationService);
-            // The holder is built around informationModelFactory, so informationModelFactory must
+            // The holder is built around attributeProviderFactory, so attributeProviderFactory must
             // exist before nodeBuilder, which needs the holder.
-            ITypeMapper attributeProviderHolder = new AttributeRegistry(informationModelFactory);
+            ITypeMapper typeMapper = new AttributeRegistry(attributeProviderFactory);
             INodeBuilder nodeBuilder = new ProviderNodeBuilder(
-                nodeFactoryStorage,
-                contentNotifier,
+                rootNodeIdProvider,
+                nodeFactory,
                 referenceProviderFactory,
                 nodeRegistry,
-                activityRoot,
-                attributeProviderHolder,
-                informationModelFactory);
-            ISubscriptionListenerFactory subscriptionPolicy = new PublishingListenerFactory();
-            // The registration object takes activityRoot and attributeProviderHolder, the same
+                typeLookup,
+                typeMapper,
+                attributeProviderFactory);
+            ISubscriptionListenerFactory subscriptionListenerFactory = new PublishingListenerFactory();
+            // The registration object takes typeLookup and typeMapper, the same
             // instances given to nodeBuilder. Providers registered through it are visible to
             // nodeBuilder by sharing these objects, not by copying.
-            IAddressSpaceRegistration addressSpaceRegistration = new ProviderTypeRegistrar(activityRoot, attributeProviderHolder);
+            IAddressSpaceRegistration addressSpaceRegistration = new ProviderTypeRegistrar(typeLookup, typeMapper);
             // Providers are registered on addressSpaceRegistration before nodeBuilder is attached
-            // to contentNotifier and before addressSpace exists. Any node building that
+            // to nodeFactory and before addressSpace exists. Any node building that
             // nodeBuilder or addressSpace triggers therefore already sees the full reference and
             // attribute provider tables filled by RegisterProviders.
             RegisterProviders(addressSpaceRegistration);
             // nodeBuilder is attached here, but addressSpace is attached to the same
-            // contentNotifier only at the end of the wiring. Until then contentNotifier holds only
+            // nodeFactory only at the end of the wiring. Until then nodeFactory holds only
             // nodeBuilder.
-            contentNotifier.NodeBuilder = nodeBuilder;
-            // registrationEngine was built before registrationTracker, deviceMenuHandler and
-            // menuTreeBuilder, which themselves take registrationEngine in their constructors.
+            nodeFactory.NodeBuilder = nodeBuilder;
+            // uidGeneratorFactory was built before menuStyleWriterFactory, actionUidGenerator and
+            // ddElementWriterFactory, which themselves take uidGeneratorFactory in their constructors.
             // This two-step pattern (construct with the engine, then hand them back to it) closes
             // that circular dependency, so these assignments must stay after the three objects are
             // built.
-            registrationEngine.UidContext = registrationTracker;
-            registrationEngine.ViewContext = deviceMenuHandler;
-            registrationEngine.OwnerGenerator = menuTreeBuilder;
+            uidGeneratorFactory.UidContext = menuStyleWriterFactory;
+            uidGeneratorFactory.ViewContext = actionUidGenerator;
+            uidGeneratorFactory.OwnerGenerator = ddElementWriterFactory;
 
             // addressSpace takes nodeBuilder and the same nodeRegistry that is published as
             // NodeRegistry. Nodes reached through AddressSpace and through NodeRegistry therefore
             // come from one registry.
             IAddressSpace addressSpace = new AddressSpace(nodeBuilder, nodeRegistry, logger);
-            // subscriptionPolicy and deviceSubscriptionHandler are created only to be passed here.
+            // subscriptionListenerFactory and deviceSubscriptionHandler are created only to be passed here.
             // This manager is their only holder in the shown wiring.
-            ISubscriptionManager subscriptionManager = new InformationModelSubscriptionManager(deviceSubscriptionHandler, subscriptionPolicy, logger, deviceInformationService);
-            // subscriptionDispatcher reads from addressSpace, so it can only be built after
-            // addressSpace. deviceInfoProvider is the same instance that contentNotifier received.
-            IActionStarter subscriptionDispatcher = new DeviceActivityStarter(addressSpace);
-            // The monitor takes actionRequestHub, the dispatcher and the shared threadPool. It is
+            ISubscriptionManager subscriptionManager = new InformationModelSubscriptionManager(deviceSubscriptionHandler, subscriptionListenerFactory, logger, deviceInformationService);
+            // actionStarter reads from addressSpace, so it can only be built after
+            // addressSpace. activityTrackerProvider is the same instance that nodeFactory received.
+            IActionStarter actionStarter = new DeviceActivityStarter(addressSpace);
+            // The monitor takes requestDispatcher, the dispatcher and the shared threadPool. It is
             // built before activityManager because activityManager takes it as a constructor
             // argument.
-            IActionInvoker addressSpaceMonitor = new ActivityExecutor(actionRequestHub, subscriptionDispatcher, threadPool, logger);
-            // publishHandlerFactory receives three sources in this order: addressSpaceMonitor,
+            IActionInvoker actionInvoker = new ActivityExecutor(requestDispatcher, actionStarter, threadPool, logger);
+            // publishHandlerFactory receives three sources in this order: actionInvoker,
             // subscriptionManager, addressSpace. publishHandlerFactory was handed to
-            // informationModelFactory earlier, so it is already shared when sources are added.
-            publishHandlerFactory.Context = addressSpaceMonitor;
-            // subscriptionManager is attached to informationModelFactory and actionRequestHub
+            // attributeProviderFactory earlier, so it is already shared when sources are added.
+            publishHandlerFactory.Context = actionInvoker;
+            // subscriptionManager is attached to attributeProviderFactory and requestDispatcher
             // after both were constructed, because subscriptionManager is created after them.
             // Every object that needs it gets it through Attach rather than through its
             // constructor.
-            informationModelFactory.SubscriptionManager = subscriptionManager;
+            attributeProviderFactory.SubscriptionManager = subscriptionManager;
             publishHandlerFactory.SubscriptionManager = subscriptionManager;
-            actionRequestHub.SetSubscriptionManager(subscriptionManager);
+            requestDispatcher.SetSubscriptionManager(subscriptionManager);
             // addressSpace can only be registered and attached once it exists, and it needs
             // nodeBuilder first. This is why all of its Register, Attach and AddSource calls are
             // grouped after its construction rather than with the other registrations.
-            registrationEngine.AddressSpace = addressSpace;
-            informationModelFactory.AddressSpace = addressSpace;
+            uidGeneratorFactory.AddressSpace = addressSpace;
+            attributeProviderFactory.AddressSpace = addressSpace;
             publishHandlerFactory.AddressSpace = addressSpace;
-            actionRequestHub.SetAddressSpace(addressSpace);
-            contentNotifier.AddressSpace = addressSpace;
+            requestDispatcher.SetAddressSpace(addressSpace);
+            nodeFactory.AddressSpace = addressSpace;
 
-            ActivityManager activityManager = new ActivityManager(addressSpace, addressSpaceMonitor, logger);
+            ActivityManager activityManager = new ActivityManager(addressSpace, actionInvoker, logger);
 
             // One ActivityManager instance backs all three activity-manager properties, so
             // IActivityManager, ISubscriptionActivityManager and IAdministrationActivityManager
@@ -505,24 +505,24 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             this.AdministrationActivityManager = activityManager;
             // The same unsolicitedActionHandler instance is published as both
             // UnsolicitedUiActionManager and UnsolicitedUiDeviceActionManager. The same object was
-            // also passed into referenceProviderFactory and actionRequestHub, so all of these
+            // also passed into referenceProviderFactory and requestDispatcher, so all of these
             // paths share one handler.
             this.UnsolicitedUiActionManager = unsolicitedActionHandler;
             this.NodeRegistry = nodeRegistry;
             this.AddressSpace = addressSpace;
             this.SubscriptionManager = subscriptionManager;
             this.AddressSpaceRegistration = addressSpaceRegistration;
-            // NodeFactory is the contentNotifier, not nodeBuilder. nodeBuilder was attached to
-            // contentNotifier above, so callers of NodeFactory reach nodeBuilder only through that
+            // NodeFactory is the nodeFactory, not nodeBuilder. nodeBuilder was attached to
+            // nodeFactory above, so callers of NodeFactory reach nodeBuilder only through that
             // attachment.
-            this.NodeFactory = contentNotifier;
+            this.NodeFactory = nodeFactory;
             this.ReferenceProviderFactory = referenceProviderFactory;
             this.ParameterBrowsePathBuilder = parameterBrowsePathBuilder;
             this.UnsolicitedUiDeviceActionManager = unsolicitedActionHandler;
-            // AttributeProviderFactory is the informationModelFactory itself, the same object
-            // wrapped by attributeProviderHolder and passed to nodeBuilder. Attribute lookups from
+            // AttributeProviderFactory is the attributeProviderFactory itself, the same object
+            // wrapped by typeMapper and passed to nodeBuilder. Attribute lookups from
             // outside and from node building therefore go to one instance.
-            this.AttributeProviderFactory = informationModelFactory;
+            this.AttributeProviderFactory = attributeProviderFactory;
         }
 
         /// <summary>
