@@ -28,7 +28,7 @@ namespace ConfigurationManager.Tests
     /// 039's ConfigurationManager built with 114's argument shape on 137's ScaledWorkspaceDirector
     /// and CallContextManager and a configuration thread pool; the device and edit workspaces, the
     /// resolvers, the reference list builder and the scheduler are doubles that record what reaches
-    /// them (114, which builds the real ones, isn't in the build yet).
+    /// them.
     /// </summary>
     public class ConfigurationManagerTests : IDisposable
     {

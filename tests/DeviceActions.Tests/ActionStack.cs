@@ -17,7 +17,7 @@ using Velledex.DeviceUI.UidRenderer.Interfaces;
 namespace DeviceActions.Tests
 {
     /// <summary>
-    /// What an action dialog is given by its screen (063/132 are not built): the host services
+    /// What an action dialog is given by its screen (063/132): the host services
     /// (110's ActionHostServices), a device method to run (the client's IActionBase, which hands
     /// the dialog to the device as its request callback) and the configuration that takes the
     /// answers behind 131's response callbacks.
