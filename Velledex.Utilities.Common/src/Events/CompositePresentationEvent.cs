@@ -64,7 +64,7 @@ namespace Velledex.Utilities.Common.Events
         private static IDispatcherFacade CurrentUIDispatcher()
         {
             SynchronizationContext context = SynchronizationContext.Current;
-            return context != null ? new SynchronizationContextDispatcher(context) : (IDispatcherFacade)new ApplicationDispatcher();
+            return context != null ? new SynchronizationContextDispatcher(context) : new ApplicationDispatcher();
         }
     }
 }
