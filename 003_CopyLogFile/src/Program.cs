@@ -62,10 +62,10 @@ namespace CopyLogFile
 		{
 			var retVal = string.Empty;
 
-			var uknownItem = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8BEE20B2-F980-4A8A-83F9-149680322022}");
-			if (uknownItem != null)
+			var uninstallKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall\{8BEE20B2-F980-4A8A-83F9-149680322022}");
+			if (uninstallKey != null)
 			{
-				retVal = uknownItem.GetValue("InstallLocation")?.ToString() ?? string.Empty;
+				retVal = uninstallKey.GetValue("InstallLocation")?.ToString() ?? string.Empty;
 			}
 
 			return retVal;
