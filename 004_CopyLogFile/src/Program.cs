@@ -12,23 +12,23 @@ namespace CopyLogFile
 			string logFileName = "AMS Device Configurator.log";
 
 			// Get the Windows folder
-			string systemDrive = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
+			string windowsFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
 
 			// Source file path
-			string sourceFilePath = Path.Combine(systemDrive, logFileName);
+			string sourceFilePath = Path.Combine(windowsFolderPath, logFileName);
 
-			string programFilesPath = GetTargetFolderPath();
+			string targetFolderPath = GetTargetFolderPath();
 
 			// If the install location is missing, empty or not a folder, the path stays unchanged
 			// and no Logs folder is created, so the target becomes relative to the working
 			// directory.
-			if (Directory.Exists(programFilesPath))
+			if (Directory.Exists(targetFolderPath))
 			{
-				programFilesPath = Path.Combine(programFilesPath, @"Velledex\AMS Device Configurator\Logs");
-				Directory.CreateDirectory(programFilesPath);
+				targetFolderPath = Path.Combine(targetFolderPath, @"Velledex\AMS Device Configurator\Logs");
+				Directory.CreateDirectory(targetFolderPath);
 			}
 
-			string targetFilePath = Path.Combine(programFilesPath, logFileName);
+			string targetFilePath = Path.Combine(targetFolderPath, logFileName);
 
 			try
 			{
