@@ -190,8 +190,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
         /// </summary>
         public string RemoveComments(string sInput)
         {
-            var s = Remove(sInput, '/', '\t');
-            return s;
+            return Remove(sInput, '/', '\t');
         }
 
         /// <summary>
@@ -199,8 +198,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
         /// </summary>
         private string Remove_BlockReference_prefix(string input)
         {
-            var s = Remove(input, '/', '\t', ' ');
-            return s;
+            return Remove(input, '/', '\t', ' ');
         }
 
         /// <summary>
@@ -774,8 +772,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             {
                 // Any failure while reading or parsing the file, including a malformed
                 // Block_Index, is reported here as a failed status instead of being thrown.
-                var status = new Status(string.Format("CFFReader GetVariableDefaultValue exception {0}", ex.Message), StatusType.Unknown, false);
-                return status;
+                return new Status(string.Format("CFFReader GetVariableDefaultValue exception {0}", ex.Message), StatusType.Unknown, false);
             }
         }
     }
