@@ -196,7 +196,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
         /// <summary>
         /// Also cutting at a space drops any trailing comment and whitespace after the value.
         /// </summary>
-        private string Remove_BlockReference_prefix(string input)
+        private string CutAtCommentOrSpace(string input)
         {
             return Remove(input, '/', '\t', ' ');
         }
@@ -243,14 +243,14 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 // which accepts both hex and decimal.
                 if (temp != "")
                 {
-                    blockCharRec.DDItemId = Convert.ToUInt32((Remove_BlockReference_prefix(temp)), 16);
+                    blockCharRec.DDItemId = Convert.ToUInt32((CutAtCommentOrSpace(temp)), 16);
                 }
 
                 // Read the Profile
                 temp = _iniFile.Read("Profile", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         // The digits after the first two characters are read as hex, e.g. "0x010A"
@@ -260,7 +260,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.Profile = Convert.ToUInt16(Remove_BlockReference_prefix(temp));
+                        blockCharRec.Profile = Convert.ToUInt16(CutAtCommentOrSpace(temp));
                     }
                 }
 
@@ -268,7 +268,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Profile_Revision", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.ProfileRev = UInt16.Parse(temp.Substring(2, temp.Length - 2),
@@ -276,7 +276,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.ProfileRev = Convert.ToUInt16((Remove_BlockReference_prefix(temp)));
+                        blockCharRec.ProfileRev = Convert.ToUInt16((CutAtCommentOrSpace(temp)));
                     }
                 }
 
@@ -306,7 +306,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Period_Of_Execution", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.PeriodOfExec = UInt32.Parse(temp.Substring(2, temp.Length - 2),
@@ -314,7 +314,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.PeriodOfExec = Convert.ToUInt32(Remove_BlockReference_prefix(temp));
+                        blockCharRec.PeriodOfExec = Convert.ToUInt32(CutAtCommentOrSpace(temp));
                     }
                 }
 
@@ -322,7 +322,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Next_Block_To_Execute", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.NextFB = UInt16.Parse(temp.Substring(2, temp.Length - 2),
@@ -330,7 +330,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.NextFB = Convert.ToUInt16((Remove_BlockReference_prefix(temp)));
+                        blockCharRec.NextFB = Convert.ToUInt16((CutAtCommentOrSpace(temp)));
                     }
                 }
 
@@ -339,7 +339,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Block_Tag", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     blockCharRec.Tag = temp;
                 }
 
@@ -347,7 +347,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Num_Of_Parms", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.NumOfParams = UInt16.Parse(temp.Substring(2, temp.Length - 2),
@@ -355,7 +355,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.NumOfParams = Convert.ToUInt16(Remove_BlockReference_prefix(temp));
+                        blockCharRec.NumOfParams = Convert.ToUInt16(CutAtCommentOrSpace(temp));
                     }
                 }
 
@@ -364,7 +364,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Views_Index", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.ViewIndex = UInt16.Parse(temp.Substring(2, temp.Length - 2),
@@ -372,7 +372,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.ViewIndex = Convert.ToUInt16(Remove_BlockReference_prefix(temp));
+                        blockCharRec.ViewIndex = Convert.ToUInt16(CutAtCommentOrSpace(temp));
                     }
                 }
 
@@ -380,7 +380,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Number_View_3", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.NumOfView3 = Byte.Parse(temp.Substring(2, temp.Length - 2),
@@ -388,7 +388,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.NumOfView3 = Convert.ToByte(Remove_BlockReference_prefix(temp));
+                        blockCharRec.NumOfView3 = Convert.ToByte(CutAtCommentOrSpace(temp));
                     }
                 }
 
@@ -396,7 +396,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 temp = _iniFile.Read("Number_View_4", cffSection);
                 if (temp != "")
                 {
-                    temp = Remove_BlockReference_prefix(temp);
+                    temp = CutAtCommentOrSpace(temp);
                     if (temp.Contains("x") || temp.Contains("X"))
                     {
                         blockCharRec.NumOfView4 = Byte.Parse(temp.Substring(2, temp.Length - 2),
@@ -404,7 +404,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     }
                     else
                     {
-                        blockCharRec.NumOfView4 = Convert.ToByte((Remove_BlockReference_prefix(temp)));
+                        blockCharRec.NumOfView4 = Convert.ToByte((CutAtCommentOrSpace(temp)));
                     }
                 }
             }
@@ -421,7 +421,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
         }
 
         // Return  Collection contain the list of section name
-        private IEnumerable<string> GetSectionName()
+        private IEnumerable<string> GetSectionNames()
         {
             // new char[1] is a single '\0' character, so the section list is treated as
             // null-separated. Empty entries, such as those from the terminating nulls, are
@@ -444,7 +444,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             if (_iniFile.KeyExists("Block_Index", cffSection))
             {
                 var temp = _iniFile.Read("Block_Index", cffSection);
-                blockIndex = convertHexaDecimalorDecimalToUint(Remove_BlockReference_prefix(temp));
+                blockIndex = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
                 blockIndexFound = true;
             }
             else
@@ -463,7 +463,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             if (_iniFile.KeyExists("DD_Item", cffSection))
             {
                 var temp = _iniFile.Read("DD_Item", cffSection);
-                ddItemValue = convertHexaDecimalorDecimalToUint(Remove_BlockReference_prefix(temp));
+                ddItemValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
                 return true;
             }
 
@@ -482,7 +482,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             if (_iniFile.KeyExists("Profile", cffSection))
             {
                 var temp = _iniFile.Read("Profile", cffSection);
-                profileValue = convertHexaDecimalorDecimalToUint(Remove_BlockReference_prefix(temp));
+                profileValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
                 profilePresent = true;
             }
             else
@@ -530,7 +530,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 return false;
             }
 
-            foreach (var currentCffSection in GetSectionName())
+            foreach (var currentCffSection in GetSectionNames())
             {
                 // The section itself is skipped, so its own NumOfInstantiableBlocks entry, if any,
                 // is never consulted.
@@ -545,7 +545,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                     if (_iniFile.KeyExists("NumOfInstantiableBlocks", currentCffSection))
                     {
                         var numberOfInstantiableBlocks = _iniFile.Read("NumOfInstantiableBlocks", currentCffSection);
-                        if (convertHexaDecimalorDecimalToUint(Remove_BlockReference_prefix(numberOfInstantiableBlocks)) > 0)
+                        if (convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(numberOfInstantiableBlocks)) > 0)
                         {
                             return true;
                         }
@@ -564,7 +564,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             cffSection = string.Empty;
             var paramfound = false;
             uint paramIndex = 0;
-            uint bloc = 0;
+            uint sectionBlockIndex = 0;
 
             foreach (var referenceIdentifierElement in paramRid.ValueAccessKey.KeyElements)
             {
@@ -580,11 +580,11 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 return new Status("Unable to get the blockIndex from the IdedValueItemReferenceIdentifier", StatusType.Unknown, false);
             }
 
-            foreach (var section in GetSectionName())
+            foreach (var section in GetSectionNames())
             {
-                if (GetBlockIndex(section, out bloc))
+                if (GetBlockIndex(section, out sectionBlockIndex))
                 {
-                    if (bloc == paramIndex)
+                    if (sectionBlockIndex == paramIndex)
                     {
                         cffSection = section;
                         return new Status(null, StatusType.Unknown, true);
@@ -621,7 +621,7 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             }
 
             var cffSections = new List<string>();
-            foreach (string section in GetSectionName())
+            foreach (string section in GetSectionNames())
             {
                 uint temp;
                 if (GetDDItemNumber(section, out temp))
