@@ -58,9 +58,7 @@ namespace Velledex.CCS.Common.Status.Serializer
             }
 
             var enumName = xStatusData.Descendants(Constants.ErrorValue).First().Value;
-            var result = Enum.Parse(errorType, enumName);
-
-            return result;
+            return Enum.Parse(errorType, enumName);
         }
     }
 }
