@@ -1,5 +1,6 @@
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Communication.Hsi.Common;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.Communication.Interfaces;
 
@@ -47,9 +48,9 @@ public sealed class HartHsiComm : HsiCommBase, IHartComm, IHsiComm
     {
         // Only a MasterType of exactly 128 selects primary master; any other value, including 0,
         // selects secondary. When the key is absent the default of 128 makes this HSI primary.
-        switch (HsiConfig.Get<ushort>("MasterType", 128))
+        switch (HsiConfig.Get<ushort>("MasterType", (ushort)MasterType.Primary))
         {
-            case 128:
+            case (ushort)MasterType.Primary:
                 m_PrimaryMaster = true;
                 break;
             default:

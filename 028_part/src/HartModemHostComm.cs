@@ -5,6 +5,7 @@ using System.Threading;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Constants;
 using Velledex.AMS.Public.Communication.HARTModemDriver.Library.Interfaces;
+using Velledex.CCS.Communication.Hsi.HartModemDriverDotNet.Interfaces.Constants;
 using Velledex.CCS.Communication.Hsi.Interfaces;
 using Velledex.CCS.Common.Status;
 
@@ -271,10 +272,9 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
 
         switch(result)
         {
-            // 258 is WaitHandle.WaitTimeout. On timeout the request is marked InternalError and
-            // its entry is removed, so a reply arriving later is not found by HartMsgReceived and
-            // is dropped.
-            case 258:// Timeout
+            // On timeout the request is marked InternalError and its entry is removed, so a reply
+            // arriving later is not found by HartMsgReceived and is dropped.
+            case WaitHandle.WaitTimeout:
                 {
                     lock (m_MsgLock)
                     {
@@ -472,7 +472,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
         {
             if (configuration.HsiConfigurationData.Keys.All(s => string.Compare(s, "BaudRate", StringComparison.OrdinalIgnoreCase) != 0))
             {
-                configuration.HsiConfigurationData.Add("BaudRate", (ushort)96);
+                configuration.HsiConfigurationData.Add("BaudRate", (ushort)BaudRate.BPS1200);
             }
 
             if (configuration.HsiConfigurationData.Keys.All(s => string.Compare(s, "RetryCount", StringComparison.OrdinalIgnoreCase) != 0))
