@@ -414,7 +414,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     {
         // The CommPort bit is always set. Callers test only the flags they care about, such as
         // NeedsReinitialize.
-        ConfigChanges csv = ConfigChanges.CommPort;
+        ConfigChanges changes = ConfigChanges.CommPort;
 
         try
         {
@@ -425,7 +425,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
                     configuration.HsiConfigurationData["CommPortAddress"].ToString(), 
                     StringComparison.OrdinalIgnoreCase) != 0)
             {
-                csv |= ConfigChanges.NeedsReinitialize;
+                changes |= ConfigChanges.NeedsReinitialize;
             }
 
             // Convert.ToUInt32 accepts the boxed ushort values from DefaultConfiguration. A value
@@ -434,21 +434,21 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
                 ModemSettings.GetPrimary() != 
                     Convert.ToUInt32(configuration.HsiConfigurationData["BaudRate"]))
             {
-                csv |= ConfigChanges.BaudRate;
+                changes |= ConfigChanges.BaudRate;
             }
 
             if (configuration.HsiConfigurationData.Keys.Any(s => string.Compare(s, "MasterType", StringComparison.OrdinalIgnoreCase) == 0) &&
                 ModemSettings.GetSecondary() != 
                     Convert.ToUInt32(configuration.HsiConfigurationData["MasterType"]))
             {
-                csv |= ConfigChanges.MasterType;
+                changes |= ConfigChanges.MasterType;
             }
 
             if (configuration.HsiConfigurationData.Keys.Any(s => string.Compare(s, "RetryCount", StringComparison.OrdinalIgnoreCase) == 0) &&
                 ModemSettings.GetTertiary() != 
                     Convert.ToUInt32(configuration.HsiConfigurationData["RetryCount"]))
             {
-                csv |= ConfigChanges.RetryCount;
+                changes |= ConfigChanges.RetryCount;
             }
         }
         catch(Exception e)
@@ -458,7 +458,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
                                       e.InnerException);
         }
 
-        return csv;
+        return changes;
     }
 
     /// <summary>
