@@ -1,40 +1,39 @@
 /// <summary>
-/// Each accessor pair maps to one field: Primary to hardwareRevision, Secondary to
-/// softwareMajorRevision, Tertiary to softwareMinorRevision; all default to zero until set.
+/// Each accessor pair maps to the field of its name; all default to zero until set.
 /// </summary>
 public class TripleValue
 {
     public ushort GetPrimary()
     {
-        return hardwareRevision;
+        return primary;
     }
 
     public void SetPrimary(ushort value)
     {
-        hardwareRevision = value;
+        primary = value;
     }
 
     public ushort GetSecondary()
     {
-        return softwareMajorRevision;
+        return secondary;
     }
 
     public void SetSecondary(ushort value)
     {
-        softwareMajorRevision = value;
+        secondary = value;
     }
 
     public ushort GetTertiary()
     {
-        return softwareMinorRevision;
+        return tertiary;
     }
 
     public void SetTertiary(ushort value)
     {
-        softwareMinorRevision = value;
+        tertiary = value;
     }
 
-    private ushort hardwareRevision;
-    private ushort softwareMajorRevision;
-    private ushort softwareMinorRevision;
+    private ushort primary;
+    private ushort secondary;
+    private ushort tertiary;
 }
