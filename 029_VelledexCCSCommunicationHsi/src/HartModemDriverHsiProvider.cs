@@ -55,9 +55,9 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 				throw new ArgumentNullException("hsiConfig");
 			}
 
-			// The driver builds HART requests from the device settings and configuration; a new
+			// The message builder builds HART requests from the device settings and configuration; a new
 			// instance is made for every call to Create, so channels do not share request state.
-			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
+			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
@@ -65,11 +65,11 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			// The same adapter instance is passed to both the request processor and the returned
 			// channel, so requests and channel setup reach one modem connection.
-			IHostComm operator1 = new HartModemHostComm(new HartCommunicator(this._deviceServicesLogger));
+			IHostComm hostComm = new HartModemHostComm(new HartCommunicator(this._deviceServicesLogger));
 
 			// The processor ties request building, response validation and modem transport
 			// together and is the only work item the dispatcher runs.
-			HartRequestProcessor requestProcessor = new HartRequestProcessor(driver, validator, operator1, this._deviceServicesLogger);
+			HartRequestProcessor requestProcessor = new HartRequestProcessor(messageBuilder, validator, hostComm, this._deviceServicesLogger);
 
 			IPrivateThreadPool threadPool = new PrivateThreadPool(this._deviceServicesLogger);
 			// An empty name is used when the configuration has no "Name" entry, so pools of
@@ -91,7 +91,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			HartHsiComm protocol = new HartHsiComm(
 											hsiRequestDispatcher,
 											hsiConfig,
-											operator1);
+											hostComm);
 
 			// If Initialize throws, the exception propagates and the objects built above are not
 			// returned to the caller.

@@ -54,7 +54,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 				throw new ArgumentNullException("hsiConfig");
 			}
 
-			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
+			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
@@ -67,12 +67,12 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
             // One adapter instance serves both the request processor and the returned channel, so
             // requests and channel setup use one modem connection.
-            IHostComm operator1 = new HartModemHostComm(communicator);
+            IHostComm hostComm = new HartModemHostComm(communicator);
 
             // The processor combines request building, response validation and transport, and is
             // the only work item the dispatcher runs.
             HartRequestProcessor requestProcessor
-                = new HartRequestProcessor(driver, validator, operator1, this._deviceServicesLogger) ;
+                = new HartRequestProcessor(messageBuilder, validator, hostComm, this._deviceServicesLogger) ;
 
 			IPrivateThreadPool threadPool = new PrivateThreadPool(this._deviceServicesLogger);
 			// The pool name comes from the channel's "Name" entry, or is empty when that entry is
@@ -93,7 +93,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			HartHsiComm protocol = new HartHsiComm(
 											hsiRequestDispatcher,
 											hsiConfig,
-											operator1);
+											hostComm);
 
 			// An exception from Initialize propagates and the objects built above are not
 			// returned.

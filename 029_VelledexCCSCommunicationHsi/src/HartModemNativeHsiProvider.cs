@@ -57,7 +57,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 				throw new ArgumentNullException("hsiConfig");
 			}
 
-			PollingAddressMessageBuilder driver = new PollingAddressMessageBuilder(
+			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._hsiServicesInterface,
 					this._configurationServices);
 
@@ -76,11 +76,11 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
             // The facade adapts the modem device to IHostComm; the same instance is given to the
             // request processor and to the channel, so both reach one modem.
-            IHostComm operator1 = new HartDeviceHsiModemFacade(modemDevice, this._deviceServicesLogger);
+            IHostComm hostComm = new HartDeviceHsiModemFacade(modemDevice, this._deviceServicesLogger);
 
 			// The processor combines request building, response validation and transport, and is
 			// the only work item the dispatcher runs.
-			HartRequestProcessor requestProcessor = new HartRequestProcessor(driver, validator, operator1, this._deviceServicesLogger);
+			HartRequestProcessor requestProcessor = new HartRequestProcessor(messageBuilder, validator, hostComm, this._deviceServicesLogger);
 
 			IPrivateThreadPool threadPool = new PrivateThreadPool(this._deviceServicesLogger);
 			// The pool name comes from the channel's "Name" entry, or is empty when that entry is
@@ -92,7 +92,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			HsiRequestDispatcher hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, threadPool, new HsiRequestQueueFactory(), this._deviceServicesLogger, this._configurationServices);
 
-			HartHsiComm protocol = new HartHsiComm(hsiRequestDispatcher, hsiConfig, operator1);
+			HartHsiComm protocol = new HartHsiComm(hsiRequestDispatcher, hsiConfig, hostComm);
 
 			// The channel is returned only after Initialize completes; an exception from it
 			// propagates and the objects built above are not returned.
