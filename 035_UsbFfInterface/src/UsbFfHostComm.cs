@@ -238,7 +238,7 @@ public class UsbFfHostComm : FfHostCommBase
           ffIdentifyHostSpecifier.DeviceType = (UInt16)IPAddress.NetworkToHostOrder(BitConverter.ToInt16(deviceTypeSection, 0));
           // Only the first byte of the revision section is used. An empty section throws
           // IndexOutOfRangeException.
-          ffIdentifyHostSpecifier.DeviceRev = (Byte)deviceRevSection[0];
+          ffIdentifyHostSpecifier.DeviceRev = deviceRevSection[0];
 
           ffIdentifyHostSpecifier.FfCompletionState = HsiRequestCompletion.Complete;
         }
