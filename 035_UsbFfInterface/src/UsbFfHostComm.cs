@@ -119,12 +119,11 @@ public class UsbFfHostComm : FfHostCommBase
       // The loop always exits on its first pass, so this is a single locked lookup.
       while (true)
       {
-        var id = deviceId;
         lock (_deviceMapLock)
         {
           // A null deviceId makes TryGetValue throw ArgumentNullException; it is rethrown as a
           // StatusException with the inner exception of that error.
-          if (_deviceIdMap.TryGetValue(id, out physicalDevice))
+          if (_deviceIdMap.TryGetValue(deviceId, out physicalDevice))
           {
             // A map entry that is not a Device gives null, the same as a missing entry.
             foundDevice = physicalDevice as Device;
