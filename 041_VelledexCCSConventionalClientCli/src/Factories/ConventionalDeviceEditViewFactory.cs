@@ -92,7 +92,7 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
                     }
                     else
                     {
-                        result.Item2.SetAsCompleted((IConventionalDeviceEditView)null, null, false);
+                        result.Item2.SetAsCompleted(null, null, false);
                     }
                 },
                 new Tuple<IConventionalDeviceEditView, AsyncResult<IConventionalDeviceEditView>>(editView, view));
