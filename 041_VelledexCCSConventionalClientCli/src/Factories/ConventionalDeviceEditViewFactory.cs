@@ -73,7 +73,7 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
 
         public IAsyncResult BeginCreateConventionalDeviceEditView(string systemIdentificationPath, IModelContext modelContext, SystemId systemId, AsyncCallback callback, object state)
         {
-            AsyncResult<IConventionalDeviceEditView> view = new AsyncResult<IConventionalDeviceEditView>(callback, state);
+            AsyncResult<IConventionalDeviceEditView> asyncResult = new AsyncResult<IConventionalDeviceEditView>(callback, state);
             // A new view is built per call, so views never share state across requests.
             IConventionalDeviceEditView editView = new ConventionalDeviceEditView(systemIdentificationPath, activityManager, topLevelFunctionalGroupFactory, parameterFactory, blockFactory,
                                                           logger, subscriptionActivityManager, modelContext, baseTFactory, uidResultConverter, imageFactory, actionFactory, ddTemplateFactory, unitRelationFactory, refreshRelationFactory, systemId);
@@ -95,11 +95,11 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
                         result.Item2.SetAsCompleted(null, null, false);
                     }
                 },
-                new Tuple<IConventionalDeviceEditView, AsyncResult<IConventionalDeviceEditView>>(editView, view));
+                new Tuple<IConventionalDeviceEditView, AsyncResult<IConventionalDeviceEditView>>(editView, asyncResult));
 
             // Returned before initialisation ends; callers must use the callback or EndCreate to
             // get the view.
-            return view;
+            return asyncResult;
         }
 
         public IConventionalDeviceEditView EndCreateConventionalDeviceEditView(IAsyncResult ar)

@@ -114,7 +114,7 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
             // Both the view and the outer async result are passed as state, because the callback
             // needs the view to call EndInitialize and the result to complete it.
             conventionalDeviceView.BeginInitialize(
-                this.DummyCallback,
+                this.OnViewInitialized,
                 new Tuple<IConventionalDeviceView, AsyncResult<IConventionalDeviceView>>(
                     conventionalDeviceView,
                     result));
@@ -127,7 +127,7 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
         /// with null otherwise. Completion is always marked asynchronous, so the callback passed to
         /// Begin runs here.
         /// </summary>
-        private void DummyCallback(IAsyncResult ar)
+        private void OnViewInitialized(IAsyncResult ar)
         {
 
             // The cast relies on BeginCreateConventionalDeviceView being the only caller that
