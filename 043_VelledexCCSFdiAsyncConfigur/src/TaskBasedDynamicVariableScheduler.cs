@@ -297,19 +297,19 @@ namespace Velledex.CCS.Fdi.Async.Configuration
             var pollDataItem = default(PollDataItem);
 
             // Override to standard pollable value.
-            if (((DdItemReferenceIdentifier) referenceIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier) Constants.HartDeviceStatusRefId))
+            if (referenceIdentifier.ValueAccessKeyEquals(Constants.HartDeviceStatusRefId))
             {
                 maxAge = configurationSettings.DeviceStatusMaxAge;
             }
             // Response codes are not polled.
-            else if (((DdItemReferenceIdentifier) referenceIdentifier).ValueAccessKeyEquals((DdItemReferenceIdentifier) Constants.HartResponseCodeRefId))
+            else if (referenceIdentifier.ValueAccessKeyEquals(Constants.HartResponseCodeRefId))
             {
                 // Response codes are never added, so their reference count is never raised.
                 return;
             }
 
             // Anonymize the passed reference identifier (makes it the same as one added in the read that is part of someone's call graph, this ensures they don't overwrite each others age when operating on the same variable.
-            var anonymizedReferenceIdentifier = new ReferenceIdentifierBuilder().MakeFullValueReferenceIdentifier(((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType, referenceIdentifier.ValueAccessKey, referenceIdentifier.ValueAccessKey);
+            var anonymizedReferenceIdentifier = new ReferenceIdentifierBuilder().MakeFullValueReferenceIdentifier(referenceIdentifier.ResolvedItemType, referenceIdentifier.ValueAccessKey, referenceIdentifier.ValueAccessKey);
             // See if it already exists
             if (pollItems.TryGetValue(anonymizedReferenceIdentifier, out pollDataItem) == true)
             {
@@ -352,7 +352,7 @@ namespace Velledex.CCS.Fdi.Async.Configuration
             // Anonymize the passed reference identifier (makes it the same as one added in the read that is part of someone's call graph, this ensures they don't overwrite each others age when operating on the same variable.
             var anonymizedReferenceIdentifier =
                 new ReferenceIdentifierBuilder().MakeFullValueReferenceIdentifier(
-                    ((DdItemReferenceIdentifier) referenceIdentifier).ResolvedItemType,
+                    referenceIdentifier.ResolvedItemType,
                     referenceIdentifier.ValueAccessKey, referenceIdentifier.ValueAccessKey);
 
             // See if it already exists
@@ -585,7 +585,7 @@ namespace Velledex.CCS.Fdi.Async.Configuration
 
             var idedValueItemAttributesSpecifier =
                 new EddAttributesSpecifier(
-                    (DdItemReferenceIdentifier) idedValueItemReferenceIdentifier,
+                    idedValueItemReferenceIdentifier,
                     items,
                     callHandleContext);
 
