@@ -515,13 +515,13 @@ namespace Velledex.CCS.Fdi.Async.Configuration
         /// <summary>
         /// Called when device workspace value has changed.
         /// </summary>
-        /// <param name="obj">The object.</param>
-        private void DataSource_NotifyValueChanged(ValueChangedEventArgs obj)
+        /// <param name="args">The changed values.</param>
+        private void DataSource_NotifyValueChanged(ValueChangedEventArgs args)
         {
             var pollDataItem = default(PollDataItem);
             var maxAge = 0;
 
-            foreach (var valueChange in obj.ValueList)
+            foreach (var valueChange in args.ValueList)
             {
                 // See if it already exists
                 if (pollItems.TryGetValue(valueChange.ReferenceIdentifier, out pollDataItem) == true)
