@@ -651,7 +651,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             {
                 // The transfer requires that the node is locked and that the lock belongs to the
                 // same user context as the caller.
-                lockStatus = ((ILockable)viewNode.AccessControlNode).GetLockStatus();
+                lockStatus = viewNode.AccessControlNode.GetLockStatus();
 
                 if (!lockStatus.IsLocked)
                 {
@@ -1097,10 +1097,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             Callback = this,
             Context = completion.GetPending().Context
         };
-        ActionNode actionNode = (ActionNode)completion.GetPending().Owner;
+        ActionNode actionNode = completion.GetPending().Owner;
         // Marks the node as having an action in progress before configuring; the flag is cleared
         // when configuring fails or the action completes or aborts.
-        this.editModeController.SetRunningState(((INode)actionNode).NodeId, true);
+        this.editModeController.SetRunningState(actionNode.NodeId, true);
         actionNode.BeginConfigureAction(configureRequest, this.ConfigureActionCallback, completion);
     }
 
@@ -1114,7 +1114,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         {
             ActionCompletion2 completion = (ActionCompletion2)result.AsyncState;
             ActionRequestContext pending = completion.GetPending();
-            ConfigureResult configureResult = ((ActionNode)pending.Owner).EndConfigureAction(result);
+            ConfigureResult configureResult = pending.Owner.EndConfigureAction(result);
             ActionStatusSnapshot outcome;
 
             if (configureResult.Status.IsSuccessful)
@@ -1123,7 +1123,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 {
                     ActionExecution execution = FindExecution(this.rootAction, pending.Action);
                     execution.RunningState = configureResult.RunningState;
-                    execution.SetId(((ActionNode)pending.Owner).GetActionId());
+                    execution.SetId(pending.Owner.GetActionId());
 
                     // Any state reported by the node other than Completed is normalised to
                     // Invoked.
@@ -1139,7 +1139,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         ActivityContext activityContext = new ActivityContext(
                             pending.Context,
                             execution.Results.ToList(),
-                            (ActionNode)execution.Context.Owner,
+                            execution.Context.Owner,
                             execution.Context.Action,
                             execution.Id);
                         execution.Results.Clear();
@@ -1170,7 +1170,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     actionId = execution.Context.Action;
                 }
 
-                this.editModeController.SetRunningState(((INode)pending.Owner).NodeId, false);
+                this.editModeController.SetRunningState(pending.Owner.NodeId, false);
                 outcome = new ActionStatusSnapshot();
                 outcome.SetStatus(configureResult.Status);
                 outcome.SetActionId(null);
@@ -1182,7 +1182,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     pending,
                     ActionStateEnum.CancelledNotInvoked,
                     pending.TargetReference,
-                    ((ActionNode)pending.Owner).WorkspaceHandle,
+                    pending.Owner.WorkspaceHandle,
                     0u,
                     0u);
                 // A failed configure completes the execution and lets the owner start its next
@@ -1278,15 +1278,15 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         {
                             try
                             {
-                                ActionNode subNode = (ActionNode)subExecution.Context.Owner;
+                                ActionNode subNode = subExecution.Context.Owner;
                                 // Each sub-action abort is waited for synchronously while the lock
                                 // is held, innermost order following the sub-action chain.
                                 IAsyncResult abortResult = subNode.BeginAbortAction(subExecution.Id, callContext, abortDone => { }, null);
 
-                                if (!((ActionNode)subExecution.Context.Owner).EndAbortAction(abortResult).Status.IsSuccessful)
+                                if (!subExecution.Context.Owner.EndAbortAction(abortResult).Status.IsSuccessful)
                                 {
                                     var logEntry = new LogEntry(
-                                        string.Format("Aborting failed to sub-actions for action node {0}", ((INode)subExecution.Context.Owner).BrowseName),
+                                        string.Format("Aborting failed to sub-actions for action node {0}", subExecution.Context.Owner.BrowseName),
                                         new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
                                     this.logger.Log(logEntry);
                                 }
@@ -1294,7 +1294,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                             catch (Exception exp)
                             {
                                 var logEntry = new LogEntry(
-                                    string.Format("Status exception occurred while executing abort action for action node {0}", ((INode)subExecution.Context.Owner).BrowseName),
+                                    string.Format("Status exception occurred while executing abort action for action node {0}", subExecution.Context.Owner.BrowseName),
                                     new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
                                 logEntry.ExtendedProperties.Add("Exception", exp);
                                 this.logger.Log(logEntry);
@@ -1304,7 +1304,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         ActivityContext activityContext = new ActivityContext(
                             callContext,
                             new List<AsyncResult<ActionStatusHolder>>() { asyncResult },
-                            (ActionNode)owner.Execution.Context.Owner,
+                            owner.Execution.Context.Owner,
                             owner.Execution.Context.Action,
                             owner.Execution.Id);
                         var workItem = new WorkItemContext(owner.Execution.Context.SystemId, owner.Execution.Context.Context, this.AbortWorkItem, activityContext, "BeginAbortAction");
@@ -1416,7 +1416,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         pending,
                         ActionStateEnum.CancelledNotInvoked,
                         pending.TargetReference,
-                        ((ActionNode)pending.Owner).WorkspaceHandle,
+                        pending.Owner.WorkspaceHandle,
                         0u,
                         0u);
                     ActionStatusSnapshot outcome = new ActionStatusSnapshot();
@@ -1466,7 +1466,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             pending,
             ActionStateEnum.CancelledNotInvoked,
             pending.TargetReference,
-            ((ActionNode)pending.Owner).WorkspaceHandle,
+            pending.Owner.WorkspaceHandle,
             0u,
             0u);
         ActionStatusHolder completion = new ActionStatusHolder();
@@ -1594,7 +1594,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 // inside one.
                 ActionBase owner = FindActionOwner(this.rootAction, actionId);
                 this.ProcessExitEditTransition(owner, specifier.Id, specifier.Context);
-                NodeId nodeId = ((INode)requestContext.Owner).NodeId;
+                NodeId nodeId = requestContext.Owner.NodeId;
 
                 if (this.editModeController != null)
                 {
@@ -1969,7 +1969,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                         pending,
                         ActionStateEnum.CancelledNotInvoked,
                         pending.TargetReference,
-                        ((ActionNode)pending.Owner).WorkspaceHandle,
+                        pending.Owner.WorkspaceHandle,
                         0u,
                         0u);
                     ActionStatusSnapshot outcome = new ActionStatusSnapshot();

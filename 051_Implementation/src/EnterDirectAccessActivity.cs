@@ -76,7 +76,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 			}
 			lockedDeviceNode = deviceNode;
 
-			var onlineReference = ((INode)deviceNode).GetReference("Online", Specifier.CallContext);
+			var onlineReference = deviceNode.GetReference("Online", Specifier.CallContext);
 			var viewNode = (IViewNode)_addressSpace.GetNode(onlineReference.Target.NodeId);
 			var pausePollingSpecifier = new PausePollingSpecifier(Specifier.CallContext);
 			asyncResult = viewNode.ConfigurationManager.BeginPausePolling(pausePollingSpecifier, ar => { }, null);
@@ -154,7 +154,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 
 			// A failed communication lock only logs a warning; direct access stays entered and the
 			// activity still reports success.
-			if (!_communicationLockingManager.Lock(new LockingManagerSpecifier(((IAccessControlNode)deviceNode).SystemId, Specifier.CallContext)).Status.IsSuccessful)
+			if (!_communicationLockingManager.Lock(new LockingManagerSpecifier(deviceNode.SystemId, Specifier.CallContext)).Status.IsSuccessful)
 			{
 				var lockEntry = new LogEntry("Warning.  Unable to lock communiction while entering direct access.",
 					new List<string> { "General", "Information Model" },
@@ -165,7 +165,7 @@ public class EnterDirectAccessActivity : NodeActivityBase
 			}
 
 			// The notification is sent only once every step that can roll back has succeeded.
-			_notificationService.ReportNotification(new EnterDirectAccessEvent(((IAccessControlNode)deviceNode).SystemId, Specifier.CallContext));
+			_notificationService.ReportNotification(new EnterDirectAccessEvent(deviceNode.SystemId, Specifier.CallContext));
 
 			Result = new DirectAccessResult(Target, new Status(null, default(StatusType), true), new Node() { NodeId = node.NodeId, BrowseName = node.BrowseName, BrowsePath = node.BrowsePath, TypeDefinition = node.TypeDefinition });
 		}

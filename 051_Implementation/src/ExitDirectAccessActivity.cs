@@ -150,7 +150,7 @@ public class ExitDirectAccessActivity : NodeActivityBase
         // Both locks are released: the caller's lock on the node and the remote communication lock
         // on the device.
         deviceNode.Unlock(specifier.CallContext.UserContext);
-        var unLockResult = communicationLockingManager.UnLock(new LockingManagerSpecifier(((IAccessControlNode)deviceNode).SystemId, specifier.CallContext));
+        var unLockResult = communicationLockingManager.UnLock(new LockingManagerSpecifier(deviceNode.SystemId, specifier.CallContext));
         if (!unLockResult.Status.IsSuccessful)
         {
             LogEntry logEntry = new LogEntry("Exit Direct Access error unlocking communication", new List<string> { "General", "Information Model" }, null, TraceEventType.Warning);
@@ -214,7 +214,7 @@ public class ExitDirectAccessActivity : NodeActivityBase
 
         // The notification is sent even if earlier resume steps reported failure. It tells clients
         // whether the cache was invalidated.
-        notificationService.ReportNotification(new ExitDirectAccessEvent(((IAccessControlNode)deviceNode).SystemId, specifier.InvalidateCache, specifier.CallContext));
+        notificationService.ReportNotification(new ExitDirectAccessEvent(deviceNode.SystemId, specifier.InvalidateCache, specifier.CallContext));
         return new DirectAccessResult(specifier.Id, new Status() { IsSuccessful = true }, new Node { NodeId = node.NodeId, BrowseName = node.BrowseName, BrowsePath = node.BrowsePath, TypeDefinition = node.TypeDefinition });
     }
     #endregion

@@ -99,7 +99,7 @@ public class ReadParameterActivity : NodeActivityBase
                 {
                     //Error
 
-                    throw new StatusException(result.Status, string.Format("Bad status attempting to GetParameterAncestors: for Node {0}, with status {1}", ((INode)viewNode).BrowsePath, result.Status));
+                    throw new StatusException(result.Status, string.Format("Bad status attempting to GetParameterAncestors: for Node {0}, with status {1}", viewNode.BrowsePath, result.Status));
                 }
 
                 // m_Node is replaced with the parameter node, so ReadCallback reads from and

@@ -115,7 +115,7 @@ public class ResumePollingActivity : NodeActivityBase
 
         // m_ViewNode is cast to INode to get its identity fields; it is not null here, since the
         // callback only runs after the type check passed.
-        Result = new ResumePollingResult(Target, status, new Node { NodeId = ((INode)m_ViewNode).NodeId, BrowseName = ((INode)m_ViewNode).BrowseName, BrowsePath = ((INode)m_ViewNode).BrowsePath, TypeDefinition = ((INode)m_ViewNode).TypeDefinition });
+        Result = new ResumePollingResult(Target, status, new Node { NodeId = m_ViewNode.NodeId, BrowseName = m_ViewNode.BrowseName, BrowsePath = m_ViewNode.BrowsePath, TypeDefinition = m_ViewNode.TypeDefinition });
         
         RaiseCompleted();
     }

@@ -75,7 +75,7 @@ public class SendRawRequestActivity : NodeActivityBase
 
             // The configuration manager is reached through IViewNode. The request runs against the
             // device workspace.
-            WorkspaceHandle workspaceHandle = ((IViewNode)_viewNode).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
+            WorkspaceHandle workspaceHandle = _viewNode.ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
             // The request bytes from the caller are passed on unchanged, together with the
             // caller's call context.
             SendRawCommRequestSpecifier sendRawRequestSpecifier = new SendRawCommRequestSpecifier(RawRequestSpecifier.Request, workspaceHandle, RawRequestSpecifier.CallContext);
@@ -114,10 +114,10 @@ public class SendRawRequestActivity : NodeActivityBase
         SendRawRequestResult sendRawRequestResult = new SendRawRequestResult(Target, new Status(null, 0, true),
                                                                              new Node
                                                                              {
-                                                                                 NodeId = ((INode)_viewNode).NodeId,
-                                                                                 BrowseName = ((INode)_viewNode).BrowseName,
-                                                                                 BrowsePath = ((INode)_viewNode).BrowsePath,
-                                                                                 TypeDefinition = ((INode)_viewNode).TypeDefinition
+                                                                                 NodeId = _viewNode.NodeId,
+                                                                                 BrowseName = _viewNode.BrowseName,
+                                                                                 BrowsePath = _viewNode.BrowsePath,
+                                                                                 TypeDefinition = _viewNode.TypeDefinition
                                                                              }, null);
         try
         {

@@ -60,7 +60,7 @@ public class SendRequestActivity : NodeActivityBase
             }
 
             // The request always runs against the device workspace of the view's configuration manager.
-            WorkspaceHandle workspaceHandle = ((IViewNode)_node).ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
+            WorkspaceHandle workspaceHandle = _node.ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device);
             var sendSpecifier = new SendCommRequestSpecifier(this.Specifier.Payload, workspaceHandle, this.Specifier.CallContext);
             // No state is passed; the callback reads _node and Specifier from the fields.
             _node.BeginSendRequest(sendSpecifier, new AsyncCallback(this.SendRequestCallback), null);
@@ -86,10 +86,10 @@ public class SendRequestActivity : NodeActivityBase
         // snapshot is taken before the request result is read.
         var results = new SendRequestResult(this.Target, new Status(null, StatusType.Bad, true), new Node
         {
-            NodeId = ((INode)_node).NodeId,
-            BrowseName = ((INode)_node).BrowseName,
-            BrowsePath = ((INode)_node).BrowsePath,
-            TypeDefinition = ((INode)_node).TypeDefinition
+            NodeId = _node.NodeId,
+            BrowseName = _node.BrowseName,
+            BrowsePath = _node.BrowsePath,
+            TypeDefinition = _node.TypeDefinition
         });
 
         try
@@ -112,7 +112,7 @@ public class SendRequestActivity : NodeActivityBase
                 }
                 // Both results travel as async state so the path callback can fill in the same
                 // result object.
-                _pathBuilder.BeginGetEditBrowsePaths(_node, ((IViewNode)_node).ConfigurationManager, this.Specifier.CallContext, list, new AsyncCallback(this.ResolveOverlappedPathCallBack), new Tuple<SendRequestResult, SendCommRequestResult>(results, commResult));
+                _pathBuilder.BeginGetEditBrowsePaths(_node, _node.ConfigurationManager, this.Specifier.CallContext, list, new AsyncCallback(this.ResolveOverlappedPathCallBack), new Tuple<SendRequestResult, SendCommRequestResult>(results, commResult));
                 // Completion is left to ResolveOverlappedPathCallBack, so this callback must not
                 // raise it as well.
                 return;

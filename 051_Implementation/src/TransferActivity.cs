@@ -83,9 +83,9 @@ public class TransferActivity : NodeActivityBase
 
 			// The request builder is chosen per system, and the same builder is passed on to the
 			// callback so the reply is read with the protocol that built the request.
-			var requestBuilder = _protocolProvider.GetRequestBuilder(((IAccessControlNode)deviceNode).SystemId);
+			var requestBuilder = _protocolProvider.GetRequestBuilder(deviceNode.SystemId);
 			var request = requestBuilder.CreateRequest(ActivitySpecifier.TransferData, _configurationSettings.DirectAccessCommPriority);
-			var sendRequest = new SendRequestSpecifier(((IAccessControlNode)deviceNode).SystemId, request, Specifier.CallContext);
+			var sendRequest = new SendRequestSpecifier(deviceNode.SystemId, request, Specifier.CallContext);
 			// Completion is not raised here on success; TransferCallback raises it once the reply
 			// arrives, so every path raises completion exactly once.
 			_communicationManager.BeginSendRequest(sendRequest, TransferCallback, new Tuple<IRequestBuilder, IDeviceNode>(requestBuilder, deviceNode));

@@ -332,7 +332,7 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 
         actionNode.Completed += (sender, args) =>
         {
-            _infoModelManagerService.RemoveReferenceByName(deviceRootNode.NodeId, ((INode)actionNode).BrowseName);
+            _infoModelManagerService.RemoveReferenceByName(deviceRootNode.NodeId, actionNode.BrowseName);
         };
 
         return actionNode;
