@@ -269,9 +269,9 @@ namespace Velledex.CCS.InformationModel.Framework.Core
 
         private void OnReadCompleted(ReadAllState aggregatedResult, IAsyncResult ar)
         {
-            List<AttributeReadResult> list = new System.Collections.Generic.List<AttributeReadResult>();
+            List<AttributeReadResult> orderedResults = new System.Collections.Generic.List<AttributeReadResult>();
 
-            List<AttributeReadResult> list2 = aggregatedResult.GetReader().EndReadSources(aggregatedResult.GetAsyncResult()).ToList();
+            List<AttributeReadResult> providerResults = aggregatedResult.GetReader().EndReadSources(aggregatedResult.GetAsyncResult()).ToList();
             AttributeReadResult attributeReadResult;
 
             // The output keeps the caller's order and length. Results the providers returned for
@@ -281,7 +281,7 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             {
                 // The first result with a matching name wins. If two providers both return the
                 // same name, the later one is ignored.
-                attributeReadResult = list2.Find(delegate(AttributeReadResult r)
+                attributeReadResult = providerResults.Find(delegate(AttributeReadResult r)
                 {
                     return r.AttributeName == attributeName;
                 });
@@ -291,10 +291,10 @@ namespace Velledex.CCS.InformationModel.Framework.Core
                     attributeReadResult = CreateAttributeNotFoundResult(attributeName);
                 }
 
-                list.Add(attributeReadResult);
+                orderedResults.Add(attributeReadResult);
             }
 
-            ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).SetAsCompleted(list, null, aggregatedResult.GetAsyncResult().CompletedSynchronously);
+            ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).SetAsCompleted(orderedResults, null, aggregatedResult.GetAsyncResult().CompletedSynchronously);
         }
 
         private AttributeReadResult CreateAttributeNotFoundResult(string attributeName)
@@ -408,13 +408,13 @@ namespace Velledex.CCS.InformationModel.Framework.Core
         /// </summary>
         private IEnumerable<string> GetAllReadableAttributes()
         {
-            List<string> list = new List<string>();
+            List<string> readableNames = new List<string>();
 
-            foreach (IAttributeProvider current in AttributeProviders)
+            foreach (IAttributeProvider provider in AttributeProviders)
             {
-                list.AddRange(current.GetReadableAttributes());
+                readableNames.AddRange(provider.GetReadableAttributes());
             }
-            return list;
+            return readableNames;
         }
 
         private IProtocol GetProtocol(SystemId systemId)
