@@ -26,12 +26,12 @@ public class PublishActivity : IAttributeUpdater
 	/// </summary>
 	public void UpdateAttributes(NodeKey target, IEnumerable<string> languages)
 	{
-		foreach (string text in languages.ToList<string>())
+		foreach (string language in languages.ToList<string>())
 		{
 			bool startRead = false;
 			lock (this.syncRoot)
 			{
-				DataIdState dataIdState = this.GetState(text);
+				DataIdState dataIdState = this.GetState(language);
 				if (!dataIdState.IsReading)
 				{
 					dataIdState.IsReading = true;
@@ -46,7 +46,7 @@ public class PublishActivity : IAttributeUpdater
 			// held.
 			if (startRead)
 			{
-				this.Read(target, text);
+				this.Read(target, language);
 			}
 		}
 	}
@@ -88,26 +88,26 @@ public class PublishActivity : IAttributeUpdater
 		try
 		{
 			ReadCallbackContext context = (ReadCallbackContext)asyncResult.AsyncState;
-			NodeKey t = context.Target;
+			NodeKey target = context.Target;
 			// A failed read or publish is only logged, so the state below is still advanced and
 			// the language is not left marked as reading.
 			try
 			{
 				ReadResult readResult = this.actionInvoker.EndInvokeAction<ReadResult>(asyncResult);
-				this.subscriptionManager.InboundPublish(t, context.Language, readResult);
+				this.subscriptionManager.InboundPublish(target, context.Language, readResult);
 			}
-			catch (Exception ex2)
+			catch (Exception readException)
 			{
-				LogEntry logEntry2 = new LogEntry(string.Format("An External unhandled exception occurred while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.GetNode().NodeId, t.GetKey()), new List<string>
+				LogEntry readLogEntry = new LogEntry(string.Format("An External unhandled exception occurred while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", target.GetNode().NodeId, target.GetKey()), new List<string>
 				{
 					"General",
 					"Information Model"
 				}, null, TraceEventType.Error);
-				logEntry2.ExtendedProperties.Add("NodeId", t.GetNode().NodeId);
-				logEntry2.ExtendedProperties.Add("AttributeName", t.GetKey());
-				logEntry2.ExtendedProperties.Add("Language", context.Language);
-				logEntry2.ExtendedProperties.Add("Exception", ex2);
-				this.logger.Log(logEntry2);
+				readLogEntry.ExtendedProperties.Add("NodeId", target.GetNode().NodeId);
+				readLogEntry.ExtendedProperties.Add("AttributeName", target.GetKey());
+				readLogEntry.ExtendedProperties.Add("Language", context.Language);
+				readLogEntry.ExtendedProperties.Add("Exception", readException);
+				this.logger.Log(readLogEntry);
 			}
 			lock (this.syncRoot)
 			{
@@ -119,7 +119,7 @@ public class PublishActivity : IAttributeUpdater
 					if (dataIdState.IsReadPending)
 					{
 						dataIdState.IsReadPending = false;
-						this.Read(t, context.Language);
+						this.Read(target, context.Language);
 					}
 					else
 					{
@@ -128,27 +128,27 @@ public class PublishActivity : IAttributeUpdater
 				}
 				catch (Exception ex)
 				{
-					LogEntry logEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", t.GetNode().NodeId, t.GetKey()), new List<string>
+					LogEntry logEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity for dataId having node id {0} and attribute {1}", target.GetNode().NodeId, target.GetKey()), new List<string>
 					{
 						"General",
 						"Information Model"
 					}, null, TraceEventType.Error);
-					logEntry.ExtendedProperties.Add("NodeId", t.GetNode().NodeId);
-					logEntry.ExtendedProperties.Add("AttributeName", t.GetKey());
+					logEntry.ExtendedProperties.Add("NodeId", target.GetNode().NodeId);
+					logEntry.ExtendedProperties.Add("AttributeName", target.GetKey());
 					logEntry.ExtendedProperties.Add("Exception", ex);
 					this.logger.Log(logEntry);
 				}
 			}
 		}
-		catch (Exception ex3)
+		catch (Exception callbackException)
 		{
-			LogEntry logEntry3 = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity", new object[0]), new List<string>
+			LogEntry callbackLogEntry = new LogEntry(string.Format("Unhandled exception occured while executing ReadCallback() in publish activity", new object[0]), new List<string>
 			{
 				"General",
 				"Information Model"
 			}, null, TraceEventType.Error);
-			logEntry3.ExtendedProperties.Add("Exception", ex3);
-			this.logger.Log(logEntry3);
+			callbackLogEntry.ExtendedProperties.Add("Exception", callbackException);
+			this.logger.Log(callbackLogEntry);
 		}
 	}
 
