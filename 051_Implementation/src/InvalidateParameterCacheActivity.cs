@@ -69,10 +69,10 @@ public class InvalidateParameterCacheActivity : NodeActivityBase
             
             // The configuration layer takes its own specifier type, which carries only the call
             // context.
-            var specifier2 = new Velledex.CCS.Configuration.Interfaces.Specifiers.InvalidateParameterCacheSpecifier(specifier.CallContext);
+            var configurationSpecifier = new Velledex.CCS.Configuration.Interfaces.Specifiers.InvalidateParameterCacheSpecifier(specifier.CallContext);
             // The callback does nothing; End is called straight after Begin and blocks until the
             // invalidation finishes.
-            var result = viewNode.ConfigurationManager.BeginInvalidateParameterCache(specifier2, state => { }, null);
+            var result = viewNode.ConfigurationManager.BeginInvalidateParameterCache(configurationSpecifier, state => { }, null);
             viewNode.ConfigurationManager.EndInvalidateParameterCache(result);
 
             // Success carries no status code.
