@@ -11,47 +11,39 @@ public class ActionRequest3
 {
     private SystemId _SystemId;
     private ActionId _Id;
-    private uint _ActionStatus;
-    private ActionStateEnum _PrevState;
-    private object _Aborted;
-    private string _AbortedViaAction;
-    private object _InputAborted;
+    private uint _RequestNumber;
+    private ActionStateEnum _ActionState;
+    private object _Payload;
+    private string _Label;
+    private object _DefaultValue;
     private InputRequestValueType _ResponseValueType;
-    private uint _DefaultInputResponseTimeout;
+    private uint _ValueSize;
     private IInputLocalResponseCallback _InputLocalResponseCallback;
     private IActionRequestCallback _ActionRequestCallback;
     private NodeId _NodeId;
     private ActionTypeEnum _ActionType;
-    private uint _RetryCount;
+    private uint _ActionContextBit;
 
-    /// <summary>
-    /// Arguments map to setters by position, not by name: argActionActivationStatus becomes the
-    /// request number, argAborted the payload, argAbortedViaAction the label, argInputAborted the
-    /// default value, argDefaultInputResponseTimeout the priority and argRetryCount the options.
-    /// </summary>
-    public ActionRequest3 (SystemId argSystemId, ActionId argActionId, uint argActionActivationStatus, ActionStateEnum argActionState, object argAborted, string argAbortedViaAction, object argInputAborted, InputRequestValueType argResponseValueType, uint argDefaultInputResponseTimeout, IInputLocalResponseCallback argInputLocalResponseCallback, IActionRequestCallback argActionRequestCallback, NodeId argNodeId, ActionTypeEnum argActionType, uint argRetryCount)
+    public ActionRequest3 (SystemId argSystemId, ActionId argActionId, uint argRequestNumber, ActionStateEnum argActionState, object argPayload, string argLabel, object argDefaultValue, InputRequestValueType argResponseValueType, uint argValueSize, IInputLocalResponseCallback argInputLocalResponseCallback, IActionRequestCallback argActionRequestCallback, NodeId argNodeId, ActionTypeEnum argActionType, uint argActionContextBit)
     {
         // Setters are used rather than field writes so construction and later updates store values
         // the same way; null arguments are kept as given.
         SetOwnerSystem(argSystemId);
         SetActionId(argActionId);
-        SetRequestNumber(argActionActivationStatus);
+        SetRequestNumber(argRequestNumber);
         SetActionState(argActionState);
         // Payload and default value are untyped objects; the value type set below tells callers
         // how to read them.
-        SetPayload(argAborted);
-        SetLabel(argAbortedViaAction);
-        SetDefaultValue(argInputAborted);
+        SetPayload(argPayload);
+        SetLabel(argLabel);
+        SetDefaultValue(argDefaultValue);
         SetValueType(argResponseValueType);
-        // Priority is stored in _DefaultInputResponseTimeout, so a changed priority also replaces
-        // that stored value.
-        SetPriority(argDefaultInputResponseTimeout);
+        SetValueSize(argValueSize);
         SetLocalResponseCallback(argInputLocalResponseCallback);
         SetRequestCallback(argActionRequestCallback);
         SetNode(argNodeId);
         SetActionType(argActionType);
-        // Options are stored in _RetryCount and returned unchanged by GetOptions.
-        SetOptions(argRetryCount);
+        SetActionContextBit(argActionContextBit);
     }
 
     public SystemId GetOwnerSystem ()
@@ -76,52 +68,52 @@ public class ActionRequest3
 
     public uint GetRequestNumber ()
     {
-        return _ActionStatus;
+        return _RequestNumber;
     }
 
     public void SetRequestNumber (uint value)
     {
-        _ActionStatus = value;
+        _RequestNumber = value;
     }
 
     public ActionStateEnum GetActionState ()
     {
-        return _PrevState;
+        return _ActionState;
     }
 
     public void SetActionState (ActionStateEnum value)
     {
-        _PrevState = value;
+        _ActionState = value;
     }
 
     public object GetPayload ()
     {
-        return _Aborted;
+        return _Payload;
     }
 
     public void SetPayload (object value)
     {
-        _Aborted = value;
+        _Payload = value;
     }
 
     public string GetLabel ()
     {
-        return _AbortedViaAction;
+        return _Label;
     }
 
     public void SetLabel (string value)
     {
-        _AbortedViaAction = value;
+        _Label = value;
     }
 
     public object GetDefaultValue ()
     {
-        return _InputAborted;
+        return _DefaultValue;
     }
 
     public void SetDefaultValue (object value)
     {
-        _InputAborted = value;
+        _DefaultValue = value;
     }
 
     public InputRequestValueType GetValueType ()
@@ -134,14 +126,14 @@ public class ActionRequest3
         _ResponseValueType = value;
     }
 
-    public uint GetPriority ()
+    public uint GetValueSize ()
     {
-        return _DefaultInputResponseTimeout;
+        return _ValueSize;
     }
 
-    public void SetPriority (uint value)
+    public void SetValueSize (uint value)
     {
-        _DefaultInputResponseTimeout = value;
+        _ValueSize = value;
     }
 
     public IInputLocalResponseCallback GetLocalResponseCallback ()
@@ -184,13 +176,13 @@ public class ActionRequest3
         _ActionType = value;
     }
 
-    public uint GetOptions ()
+    public uint GetActionContextBit ()
     {
-        return _RetryCount;
+        return _ActionContextBit;
     }
 
-    public void SetOptions (uint value)
+    public void SetActionContextBit (uint value)
     {
-        _RetryCount = value;
+        _ActionContextBit = value;
     }
 }

@@ -413,8 +413,8 @@ public abstract class ActionRequestHandlerBase
 			ctx = (ActionRequest3)parameter;
 			InputLocalRequestSpecifier spec = new InputLocalRequestSpecifier(ctx.GetOwnerSystem(), ctx.GetActionId(),
 																	ctx.GetRequestNumber(), ctx.GetActionState(), ctx.GetPayload(), ctx.GetLabel(), ctx.GetDefaultValue(),
-																	ctx.GetPriority(), ctx.GetValueType(), ctx.GetLocalResponseCallback(),
-																	ctx.GetNode(), ctx.GetActionType(), ctx.GetOptions());
+																	ctx.GetValueSize(), ctx.GetValueType(), ctx.GetLocalResponseCallback(),
+																	ctx.GetNode(), ctx.GetActionType(), ctx.GetActionContextBit());
 			ctx.GetRequestCallback().InputLocalRequest(spec);
 		}
 		catch (Exception e)
