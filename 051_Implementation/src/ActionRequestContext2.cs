@@ -15,13 +15,13 @@ public class ActionRequestContext2
 
     private ActionId actionUniqueId;
 
-    private uint actionRefNum;
+    private uint sequence;
 
     private ActionStateEnum actionState;
 
-    private object actionOutput;
+    private object payload;
 
-    private string errorMessage;
+    private string description;
 
     private IEnumerable<SelectionItem> selectionItemList;
 
@@ -33,35 +33,33 @@ public class ActionRequestContext2
 
     private ActionTypeEnum actionType;
 
-    private uint actionReqTimeout;
+    private uint actionContextBit;
 
     /// <summary>
     /// Constructor for Action Request
     /// </summary>
     /// <param name="systemId">system ID</param>
     /// <param name="actionUniqueId">action ID</param>
-    /// <param name="actionRefNum">action reference number</param>
+    /// <param name="sequence">call sequence number</param>
     /// <param name="actionState">action state</param>
-    /// <param name="actionOutput">action output</param>
-    /// <param name="errorMessage">error message</param>
+    /// <param name="payload">payload</param>
+    /// <param name="description">description (the prompt)</param>
     /// <param name="selectionItemList">list of selection items</param>
     /// <param name="selectionResponseCallback">selection response call back</param>
     /// <param name="actionRequestCallback">action request call back</param>
     /// <param name="nodeId">node id</param>
     /// <param name="actionType">action type</param>
-    /// <param name="actionReqTimeout">action request timeout value</param>
-    public ActionRequestContext2(SystemId systemId, ActionId actionUniqueId, uint actionRefNum, ActionStateEnum actionState, object actionOutput, string errorMessage, IEnumerable<SelectionItem> selectionItemList, ISelectionResponseCallback selectionResponseCallback, IActionRequestCallback actionRequestCallback, NodeId nodeId, ActionTypeEnum actionType, uint actionReqTimeout)
+    /// <param name="actionContextBit">action context bit</param>
+    public ActionRequestContext2(SystemId systemId, ActionId actionUniqueId, uint sequence, ActionStateEnum actionState, object payload, string description, IEnumerable<SelectionItem> selectionItemList, ISelectionResponseCallback selectionResponseCallback, IActionRequestCallback actionRequestCallback, NodeId nodeId, ActionTypeEnum actionType, uint actionContextBit)
     {
         // Every field goes through its public setter, so the constructor and later updates store
         // values the same way.
         this.SetTargetSystem(systemId);
         this.SetActionIdentifier(actionUniqueId);
-        this.SetSequence(actionRefNum);
+        this.SetSequence(sequence);
         this.SetState(actionState);
-        this.SetPayload(actionOutput);
-        // The error message goes into the same field that GetDescription returns, so no separate
-        // error property exists.
-        this.SetDescription(errorMessage);
+        this.SetPayload(payload);
+        this.SetDescription(description);
         // The sequence is stored as given and not copied, so changes the caller makes to it later
         // show up through GetSelectionItems.
         this.SetSelectionItems(selectionItemList);
@@ -71,9 +69,7 @@ public class ActionRequestContext2
         this.SetRequestCallback(actionRequestCallback);
         this.SetNode(nodeId);
         this.SetActionType(actionType);
-        // The timeout value is stored in the field that GetPriority and SetPriority read and
-        // write, so those accessors carry the request timeout.
-        this.SetPriority(actionReqTimeout);
+        this.SetActionContextBit(actionContextBit);
     }
 
     /// <summary>
@@ -97,7 +93,7 @@ public class ActionRequestContext2
     /// </summary>
     public object GetPayload()
     {
-        return this.actionOutput;
+        return this.payload;
     }
 
     /// <summary>
@@ -105,7 +101,7 @@ public class ActionRequestContext2
     /// </summary>
     public void SetPayload(object value)
     {
-        this.actionOutput = value;
+        this.payload = value;
     }
 
     /// <summary>
@@ -113,7 +109,7 @@ public class ActionRequestContext2
     /// </summary>
     public uint GetSequence()
     {
-        return this.actionRefNum;
+        return this.sequence;
     }
 
     /// <summary>
@@ -121,7 +117,7 @@ public class ActionRequestContext2
     /// </summary>
     public void SetSequence(uint value)
     {
-        this.actionRefNum = value;
+        this.sequence = value;
     }
 
     /// <summary>
@@ -157,19 +153,19 @@ public class ActionRequestContext2
     }
 
     /// <summary>
-    /// Gets the error message
+    /// Gets the description
     /// </summary>
     public string GetDescription()
     {
-        return this.errorMessage;
+        return this.description;
     }
 
     /// <summary>
-    /// Sets the error message
+    /// Sets the description
     /// </summary>
     public void SetDescription(string value)
     {
-        this.errorMessage = value;
+        this.description = value;
     }
 
     /// <summary>
@@ -253,21 +249,18 @@ public class ActionRequestContext2
     }
 
     /// <summary>
-    /// Gets the Action RequestTimeout Value
+    /// Gets the action context bit
     /// </summary>
-    public uint GetPriority()
+    public uint GetActionContextBit()
     {
-        // Despite the accessor name, this returns the action request timeout passed to the
-        // constructor.
-        return this.actionReqTimeout;
+        return this.actionContextBit;
     }
 
     /// <summary>
-    /// Sets the Action RequestTimeout Value
+    /// Sets the action context bit
     /// </summary>
-    public void SetPriority(uint value)
+    public void SetActionContextBit(uint value)
     {
-        // This overwrites the action request timeout, because no separate priority field exists.
-        this.actionReqTimeout = value;
+        this.actionContextBit = value;
     }
 }

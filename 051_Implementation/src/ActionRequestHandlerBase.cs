@@ -343,7 +343,7 @@ public abstract class ActionRequestHandlerBase
 			SelectionRequestSpecifier spec = new SelectionRequestSpecifier(ctx.GetTargetSystem(), ctx.GetActionIdentifier(),
 																		   ctx.GetSequence(), ctx.GetState(), ctx.GetPayload(), ctx.GetDescription(), ctx.GetSelectionItems(),
 																		   ctx.GetResponseCallback(), ctx.GetNode(), ctx.GetActionType(),
-																		   ctx.GetPriority());
+																		   ctx.GetActionContextBit());
 			ctx.GetRequestCallback().SelectionRequest(spec);
 		}
 		catch (Exception e)
