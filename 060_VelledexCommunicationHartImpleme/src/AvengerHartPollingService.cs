@@ -282,12 +282,11 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
             List<uint> pollingAddresses = new List<uint>();
             try
             {
-                // Despite its name, this variable holds the index of a space and then of a dash.
-                int idxOfComma;
+                int separatorIndex;
                 //Remove all Spaces
-                while ((idxOfComma = pollingValue.IndexOf(' ')) != -1)
+                while ((separatorIndex = pollingValue.IndexOf(' ')) != -1)
                 {
-                    pollingValue = pollingValue.Remove(idxOfComma, 1);
+                    pollingValue = pollingValue.Remove(separatorIndex, 1);
                 }
                 //Seperate values at commas
                 string[] pollingValues = pollingValue.Split(new char[] { ',' } );
@@ -296,13 +295,13 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 {
                     uint parsedValue;
 
-                    if ((idxOfComma = part.IndexOf('-')) != -1)//range
+                    if ((separatorIndex = part.IndexOf('-')) != -1)//range
                     {
                         // Range ends are parsed as UInt16 and are not checked against the 0 to 63
                         // limit, so a range such as 60-70 is accepted here and fails only when its
                         // first high address is polled.
-                        uint startAddr = Convert.ToUInt16(part.Substring(0, idxOfComma));
-                        uint endAddr = Convert.ToUInt16(part.Substring(idxOfComma + 1));
+                        uint startAddr = Convert.ToUInt16(part.Substring(0, separatorIndex));
+                        uint endAddr = Convert.ToUInt16(part.Substring(separatorIndex + 1));
 
                         // A single-address range such as "5-5" is rejected, because the start must
                         // be strictly below the end.
