@@ -217,7 +217,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
         /// Error Code 303, if PIC device does not support boot block version</returns>
         public EStatus ReadId()
         {
-            EStatus rt = EStatus.ERR_RESPONSE_DATA_INVALID; 
+            EStatus returnStatus = EStatus.ERR_RESPONSE_DATA_INVALID; 
 
             byte[] response = new byte[100];
 
@@ -283,12 +283,12 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                         CdbUpdateMgr.Log(String.Format("Received Unexpected BBlkSwRev: {0}", m_PicDeviceInfo.m_BblkSWRev), EVerbosity.VERBOSE_DATA_MESSAGE);
                         // A wrong boot block revision does not end the loop; the request is
                         // retried and this error is returned only if no later reply matches.
-                        rt = EStatus.ERR_BOOT_BLOCK_VERSION_NOT_SUPPORTED;
+                        returnStatus = EStatus.ERR_BOOT_BLOCK_VERSION_NOT_SUPPORTED;
                     }
                     else
                     {
                         CdbUpdateMgr.Log(String.Format("Received Expected BBlkSwRev: {0}", m_PicDeviceInfo.m_BblkSWRev), EVerbosity.VERBOSE_DATA_MESSAGE);
-                        rt = EStatus.SUCCESS;
+                        returnStatus = EStatus.SUCCESS;
                         break;
                     }
                 }
@@ -297,7 +297,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 CdbUpdateMgr.Log(String.Format("Serial Read Timeout: {0} ", totalBytesRcvd), EVerbosity.VERBOSE_DATA_MESSAGE);
             }
             
-            return rt;
+            return returnStatus;
         }
 		#endregion
 
