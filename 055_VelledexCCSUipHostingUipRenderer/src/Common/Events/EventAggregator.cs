@@ -17,14 +17,14 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common.Events
 			// instance.
 			lock (_events)
 			{
-				TEventType val = _events.FirstOrDefault((EventBase e) => e.GetType() == typeof(TEventType)) as TEventType;
-				if (val == null)
+				TEventType eventInstance = _events.FirstOrDefault((EventBase e) => e.GetType() == typeof(TEventType)) as TEventType;
+				if (eventInstance == null)
 				{
 					// TEventType needs a public parameterless constructor, or Activator throws here.
-					val = System.Activator.CreateInstance<TEventType>();
-					_events.Add(val);
+					eventInstance = System.Activator.CreateInstance<TEventType>();
+					_events.Add(eventInstance);
 				}
-				return val;
+				return eventInstance;
 			}
 		}
 	}
