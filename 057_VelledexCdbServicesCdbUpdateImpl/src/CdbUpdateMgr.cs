@@ -132,7 +132,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
         /// Flashes the PIC first and Hornet only if the PIC succeeds, under MgrLock, so only one
         /// download runs at a time. The port is closed and the status returned on every path.
         /// </summary>
-        public EStatus Download(Stream hornetImagePath, Stream picImagePath)
+        public EStatus Download(Stream hornetBinStream, Stream picHexStream)
         {
             Log("Starting Cdb hardware flash download",EVerbosity.Verbose);
 
@@ -149,7 +149,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
               // restart does not stop the download by itself.
               status = RestartCdbHwAndForceIntoBootLoaders();
 
-              status = m_PicFlashLoader.ImageDownload(picImagePath);
+              status = m_PicFlashLoader.ImageDownload(picHexStream);
               if ( status != EStatus.OK )
               {
                 Log("PIC flash download operation failed",new Dictionary<string,object>{{"Status :", status}},TraceEventType.Error,EVerbosity.Silent);
@@ -169,7 +169,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 }
                 else
                 {
-                  status = m_HornetFlashLoader.ImageDownload(hornetImagePath);
+                  status = m_HornetFlashLoader.ImageDownload(hornetBinStream);
                   if ( status != EStatus.OK )
                   {
                     Log("Hornet flash download operation failed",new Dictionary<string,object>{{"Status :", status}},TraceEventType.Error,EVerbosity.Silent);

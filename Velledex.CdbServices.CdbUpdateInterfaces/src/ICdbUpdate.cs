@@ -11,7 +11,7 @@ namespace Velledex.CdbServices.CdbUpdateInterfaces
         event EventHandler<DownloadProgressUpdateArgs> evDownloadProgressUpdate;
         event EventHandler evAbortDownloadComplete;
 
-        EStatus Download(Stream hornetImagePath, Stream picImagePath);
+        EStatus Download(Stream hornetBinStream, Stream picHexStream);
         void AbortDownload();
         EStatus CheckPicBootBlkVersion();
     }
