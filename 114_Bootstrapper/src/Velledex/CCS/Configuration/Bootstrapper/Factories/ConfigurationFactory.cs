@@ -377,7 +377,7 @@ public class ConfigurationFactory : IConfigurationFactory
                 _ddHeaderResolver,
                 callContextManager);
 
-            var deviceParameterLoader = new DefaultValueResolver(valueConverter, eddService, _logger);
+            var hostDefaultValueResolver = new DefaultValueResolver(valueConverter, eddService, _logger);
             var scalingFactorResolver = new ScalingFactorResolver(eddService, _attributeValueErrorHandlerLocator, _logger);
             var floatScalingResolver = new ScalingValueResolver2(scalingFactorResolver, eddService, _logger);
             var configActivityManager = new ConfigActivityManager();
@@ -392,23 +392,23 @@ public class ConfigurationFactory : IConfigurationFactory
             var dynamicVariableScheduler = _dynamicVariableSchedulerFactory.Create(configurationSpecifier.View);
             var syncService = _syncServiceFactory.CreateSyncService(configurationSpecifier.View);
 
-            var editItemFactory = new DeviceFileSync(syncService, eddService, callContextManager, _logger, _userContextFactory);
+            var deviceFileSync = new DeviceFileSync(syncService, eddService, callContextManager, _logger, _userContextFactory);
 
-            var syncValueWrapper = new DeviceValueProvider(editItemFactory);
+            var fileDefaultValueResolver = new DeviceValueProvider(deviceFileSync);
 
-            var userContextStorage = new ListCountProvider(eddService, _userContextFactory);
+            var listCountProvider = new ListCountProvider(eddService, _userContextFactory);
 
             var configRule = _protocolRuleLocator.LocateRule(protocol);
 
-            var arithExprFactory = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
+            var fallbackDefaultValueResolver = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
             var defaultValueResolver =
                 new DefaultValueResolver2(
                     configurationSpecifier.View.SystemId,
-                    deviceParameterLoader,
-                    arithExprFactory,
-                    syncValueWrapper,
+                    hostDefaultValueResolver,
+                    fallbackDefaultValueResolver,
+                    fileDefaultValueResolver,
                     _externalDefaultValueResolver,
-                    userContextStorage,
+                    listCountProvider,
                     eddService);
 
             var axisMinMaxResolver = new AxisMinMaxResolver(eddService, _attributeValueErrorHandlerLocator, _logger, scaledWorkspaceDirector);
@@ -420,10 +420,10 @@ public class ConfigurationFactory : IConfigurationFactory
 
             if (!isFdiCompliantResult.Status.IsSuccessful)
             {
-                var item = new LogEntry($"Unable to get the information on whether FDI package is used or not for device [{configurationSpecifier.View.SystemId}]", new List<string> { "General", "ConfigurationManager" }, TraceEventType.Error);
-                item.ExtendedProperties.Add("Status", isFdiCompliantResult.Status);
+                var logEntry = new LogEntry($"Unable to get the information on whether FDI package is used or not for device [{configurationSpecifier.View.SystemId}]", new List<string> { "General", "ConfigurationManager" }, TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Status", isFdiCompliantResult.Status);
 
-                _logger.Log(item);
+                _logger.Log(logEntry);
             }
             else
             {
@@ -523,17 +523,17 @@ public class ConfigurationFactory : IConfigurationFactory
                 iconBuilder,
                 _logger);
 
-            var dataSourceCreator = new RelationsDependencyResolver2(eddService, _logger);
+            var relatedDependencyResolver = new RelationsDependencyResolver2(eddService, _logger);
 
-            var configurationItemCreator = new ResolverRegistry(
+            var resolverRegistry = new ResolverRegistry(
                 new List<IActionSource>
                     {
-                        new AttributeDependencyResolver(attributeResolverLocator, _logger, dataSourceCreator),
-                        new ReferenceListDependencyResolver(referenceListBuilder, _logger, dataSourceCreator),
+                        new AttributeDependencyResolver(attributeResolverLocator, _logger, relatedDependencyResolver),
+                        new ReferenceListDependencyResolver(referenceListBuilder, _logger, relatedDependencyResolver),
                         new ValueAttributeResolver(),
-                        new RelationsDependencyResolver(attributeResolverLocator, _logger, dataSourceCreator, isFdiCompliant),
-                        new UnscaledValueResolver(_logger, dataSourceCreator),
-                        new RelationsDependencyResolver3(referenceListBuilder, _logger, dataSourceCreator),
+                        new RelationsDependencyResolver(attributeResolverLocator, _logger, relatedDependencyResolver, isFdiCompliant),
+                        new UnscaledValueResolver(_logger, relatedDependencyResolver),
+                        new RelationsDependencyResolver3(referenceListBuilder, _logger, relatedDependencyResolver),
                 });
 
             var subscriptionStore = new SubscriptionIndex();
@@ -543,7 +543,7 @@ public class ConfigurationFactory : IConfigurationFactory
                 scaledWorkspaceDirector,
                 subscriptionStore,
                 dynamicVariableScheduler,
-                configurationItemCreator,
+                resolverRegistry,
                 callContextManager,
                 eddService,
                 _logger,
@@ -580,9 +580,9 @@ public class ConfigurationFactory : IConfigurationFactory
             // created, because the local workspace is built from it.
             scaledWorkspaceDirector.AddWorkspaces(new Tuple<WorkspaceId, IWorkspace>(WorkspaceId.Device, deviceWorkspace));
 
-            // The edit item factory needs the workspace after it is created, so it is set here
+            // The device file sync needs the workspace after it is created, so it is set here
             // rather than passed to its constructor.
-            editItemFactory.SetDeviceWorkspace(deviceWorkspace);
+            deviceFileSync.SetDeviceWorkspace(deviceWorkspace);
 
             var localWorkspace =
                 (ICommitWorkspace)workspaceFactory.CreateWorkspace<ICommitWorkspace>(
@@ -654,13 +654,13 @@ public class ConfigurationFactory : IConfigurationFactory
 
             var bitActionManager = new BitActionManager(scaledWorkspaceDirector, actionHandler, eddService, _logger, configurationSpecifier.UnsolicitedUICallback, configurationSpecifier.UnsolicitedUICallbackState);
 
-            userContextStorage.BuildReferenceList(referenceListBuilder, createEddEngineCallContext);
+            listCountProvider.BuildReferenceList(referenceListBuilder, createEddEngineCallContext);
 
             callContextManager.DestroyCallContext(createEddEngineCallContext.CallHandle, "ConfigFactory");
 
-            var categoryAdapter = new DdTemplateApplier(eddService, scaledWorkspaceDirector, attributeResolverLocator);
+            var ddTemplateApplier = new DdTemplateApplier(eddService, scaledWorkspaceDirector, attributeResolverLocator);
 
-            var passwordAgent = new HeaderInformationProvider(eddService, _logger);
+            var headerInformationProvider = new HeaderInformationProvider(eddService, _logger);
 
             var transferConfigOperatorFactory = CreateTransferConfigOperatorFactory(protocol, callContextManager, configChangeCounterService);
 
@@ -676,9 +676,9 @@ public class ConfigurationFactory : IConfigurationFactory
                 _logger,
                 eddService,
                 dynamicVariableScheduler,
-                editItemFactory,
-                categoryAdapter,
-                passwordAgent,
+                deviceFileSync,
+                ddTemplateApplier,
+                headerInformationProvider,
                 _threadpool,
                 transferConfigOperatorFactory,
                 isFdiCompliant,
