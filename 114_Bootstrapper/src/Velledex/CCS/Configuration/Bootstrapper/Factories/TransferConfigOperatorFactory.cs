@@ -242,9 +242,9 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                     _callContextManager
                 );
 
-                var parameterLoader = new DefaultValueResolver(parameterObjectValueConverter, eddService, _logger);
+                var hostDefaultValueResolver = new DefaultValueResolver(parameterObjectValueConverter, eddService, _logger);
 
-                var scalingFactorResolver = new ScalingValueResolver2(
+                var scalingValueResolver = new ScalingValueResolver2(
                     new ScalingFactorResolver(
                         eddService,
                         _attributeValueErrorHandlerLocator,
@@ -270,22 +270,22 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
 
                 // The sync service is wrapped so that value updates made by default-value
                 // resolution pass through the notifier to the sync service.
-                var updateService = new DeviceValueProvider(new TransferConfigDdFile(syncService, _logger));
+                var fileDefaultValueResolver = new DeviceValueProvider(new TransferConfigDdFile(syncService, _logger));
 
                 // Held as a ReferenceListFinalizer so that the table it fills during setup can be
                 // cleared at the end of Create.
                 referenceListFinalizer = new ListCountProvider(eddService, _userContextFactory);
 
-                var arithmeticOperator = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
+                var fallbackDefaultValueResolver = new DefaultValueResolver3(eddService, _arithmeticOperatorFactory, protocol, _logger);
 
                 // A single instance is passed to the attribute resolvers, the action handler, the
                 // data item factory, the workspace factory and the workspace, so units and default
                 // values are resolved the same way everywhere.
-                IDefaultValueResolver unitRetrievalStrategy = new DefaultValueResolver2(
+                IDefaultValueResolver defaultValueResolver = new DefaultValueResolver2(
                     source.SystemId,
-                    parameterLoader,
-                    arithmeticOperator,
-                    updateService,
+                    hostDefaultValueResolver,
+                    fallbackDefaultValueResolver,
+                    fileDefaultValueResolver,
                     _externalDefaultValueResolver,
                     referenceListFinalizer,
                     eddService
@@ -308,8 +308,8 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                     _logger,
                     workspaceDirector,
                     _callContextManager,
-                    unitRetrievalStrategy,
-                    scalingFactorResolver,
+                    defaultValueResolver,
+                    scalingValueResolver,
                     axisMinMaxResolver,
                     isDdFdiCompliantResult.IsFdiCompliant
                 );
@@ -337,7 +337,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                         source,
                         workspaceDirector,
                         dynamicVariableScheduler,
-                        unitRetrievalStrategy,
+                        defaultValueResolver,
                         attributeResolverLocator,
                         _callContextManager,
                         _referenceBuilderLocator,
@@ -354,7 +354,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                     _logger,
                     _configurationSettings,
                     bitEnumValueModificationRule,
-                    unitRetrievalStrategy
+                    defaultValueResolver
                 );
 
 
@@ -365,7 +365,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                         _configurationSettings,
                         _callContextManager,
                         _circularDependencyChecker,
-                        unitRetrievalStrategy,
+                        defaultValueResolver,
                         workspaceStorageFactory,
                         newActionHandler,
                         bitEnumValueModificationRule,
@@ -410,7 +410,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                             source,
                             destination,
                             workspaceDirector,
-                            unitRetrievalStrategy,
+                            defaultValueResolver,
                             attributeResolverLocator,
                             eddService,
                             newActionHandler,
@@ -426,7 +426,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                             source,
                             destination,
                             workspaceDirector,
-                            unitRetrievalStrategy,
+                            defaultValueResolver,
                             attributeResolverLocator,
                             eddService,
                             newActionHandler,
