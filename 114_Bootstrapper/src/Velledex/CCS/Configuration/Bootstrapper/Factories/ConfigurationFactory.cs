@@ -290,7 +290,7 @@ public class ConfigurationFactory : IConfigurationFactory
             new ParameterReferenceBuilder(ddItemProviderLocator),
             new IndexedReferenceBuilder(ddItemProviderLocator),
             new ItemReferenceBuilder(ddItemProviderLocator, itemQualifierValueResolver),
-            new MemberReferenceBuilder(ddItemProviderLocator, _eddWrapperItemTypeResolver, (IVariableItemTypeResolver)_eddWrapperItemTypeResolver),
+            new MemberReferenceBuilder(ddItemProviderLocator, _eddWrapperItemTypeResolver, _eddWrapperItemTypeResolver),
 #if OVERLAPPING_REFERENCE_BUILDERS
             new GenericReferenceBuilder(ddItemProviderLocator),
 #endif
@@ -515,7 +515,7 @@ public class ConfigurationFactory : IConfigurationFactory
             var referenceListBuilder = configRule.GetReferenceListBuilder(
                 eddService,
                 topLevelMenuBuilder,
-                (IVariableItemTypeResolver)_eddWrapperItemTypeResolver,
+                _eddWrapperItemTypeResolver,
                 scaledWorkspaceDirector,
                 _referenceBuilderLocator,
                 _parameterTypeResolver,

@@ -393,7 +393,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
                 // The cast relies on the item-type resolver created in the constructor also
                 // implementing IItemTypeResolver. If it does not, this throws
                 // InvalidCastException.
-                referenceListBuilder = _protocolRule.GetReferenceListBuilder(eddService, topLevelMenuBuilder, (IVariableItemTypeResolver)_eddWrapperItemTypeResolver, workspaceDirector, _referenceBuilderLocator, _parameterTypeResolver, blockHandleResolver, deviceIconBuilder, _logger);
+                referenceListBuilder = _protocolRule.GetReferenceListBuilder(eddService, topLevelMenuBuilder, _eddWrapperItemTypeResolver, workspaceDirector, _referenceBuilderLocator, _parameterTypeResolver, blockHandleResolver, deviceIconBuilder, _logger);
 
                 commitActions = _protocolRule.GetCommitActions(workspaceDirector, eddService, newActionHandler, _logger, actionConfigureCallback, helpHandler);
 
