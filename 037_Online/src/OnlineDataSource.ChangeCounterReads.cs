@@ -201,7 +201,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 	            new SourceValue[] {earlyExitSourceValueResult.Value});
 	        /* Since we are out of the bail-out-early case, we want to make sure anyone waiting on the currently */
 	        /* pending value gets informed */
-	        lifetimeManager.ApplySourceValues(referenceIdentifiers, sourceValues);
+	        scanController.ApplySourceValues(referenceIdentifiers, sourceValues);
 
 	        /* Set this one as completed */
 	        asyncResult.SetAsCompleted(earlyExitSourceValueResult, null, true);
@@ -211,7 +211,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
 	    /// <summary>
 	    /// Completes a read with a bad-quality, null-valued source value carrying the given status,
-	    /// and gives the same value to the lifetime manager first so pending waiters are released.
+	    /// and gives the same value to the scan controller first so pending waiters are released.
 	    /// </summary>
 	    private void CompleteWithStatus(
 	        Status status,
@@ -229,7 +229,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
 	        // This runs before SetAsCompleted, so waiters are released even when the async result
 	        // was already completed.
-	        lifetimeManager.ApplySourceValues(referenceIdentifiers, new SourceValue[] {sourceValue});
+	        scanController.ApplySourceValues(referenceIdentifiers, new SourceValue[] {sourceValue});
 
 	        try
 	        {

@@ -437,7 +437,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 			// Apply the final values...
 
-			this.lifetimeManager.ApplySourceValues(idsInDependency, results);
+			this.scanController.ApplySourceValues(idsInDependency, results);
 
 			// Completion processing.
 

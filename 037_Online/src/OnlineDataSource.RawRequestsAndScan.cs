@@ -269,7 +269,7 @@ public partial class OnlineDataSource : IOnlineDataSource
             // Filtering may call ReadValidity, which can throw StatusException; that status is
             // then passed into the completed result unchanged.
             var validationResults = this.FilterReferenceIdentifiers(fullScanRefIds, context);
-            this.lifetimeManager.ScanSourceValuesAsync(validationResults, systemId, context, asyncResult);
+            this.scanController.ScanSourceValuesAsync(validationResults, systemId, context, asyncResult);
             return asyncResult;
         }
         catch (StatusException statusException)
@@ -316,7 +316,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
     public GetScanDeviceProgressResult GetScanDeviceProgress()
     {
-        return new GetScanDeviceProgressResult(new ConfigurationStatus(), this.lifetimeManager.GetScanDeviceProgress());
+        return new GetScanDeviceProgressResult(new ConfigurationStatus(), this.scanController.GetScanDeviceProgress());
     }
 
     /// <summary>

@@ -289,7 +289,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
             // Runs on every path, including the early returns: the store, the change notification
             // and each waiting request always see the lists as the last branch left them, so every
             // branch must set both lists before leaving.
-            lifetimeManager.ApplySourceValues(allListRefIds, sourceValueList);
+            scanController.ApplySourceValues(allListRefIds, sourceValueList);
             RaiseValueChanges(reply.Device, allListRefIds, sourceValueList, DeviceStateTuple.Context);
             CompleteSourceValues(DeviceStateTuple.ResultPairs, sourceargs);
         }

@@ -40,7 +40,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
     protected readonly IDefaultValueResolver DefaultValueResolver;
     private readonly ICommitActions commitActions;
     private readonly IAttributeResolverLocator attributeResolverLocator;
-    private readonly IScanDeviceController lifetimeManager;
+    private readonly IScanDeviceController scanController;
     private readonly IPrivateThreadPool2 threadPool;
     private readonly DefaultCallContext defaultCallContext;
     private Action<ValueChangedEventArgs> valueChangedHandler;
@@ -145,7 +145,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         IDefaultValueResolver defaultValueResolver,
         ICommitActions commitActions,
         IAttributeResolverLocator attributeResolverLocator,
-        IScanDeviceController threadManager,
+        IScanDeviceController scanController,
         IUserContextFactory userContextFactory,
         IPrivateThreadPool2 threadPool
         )
@@ -165,7 +165,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         if (commitActions == null) throw new ArgumentNullException(nameof(commitActions));
 
         this.attributeResolverLocator = attributeResolverLocator;
-        lifetimeManager = threadManager;
+        this.scanController = scanController;
         this.threadPool = threadPool;
 
         this.configurationSettings = configurationSettings;
@@ -188,9 +188,9 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         // this instance through this handler.
         this.clearConfigChangeFlagService.NotifyClearConfigChangeFlagRequested += OnClearConfigChangeFlagRequested;
         var logEntry = new LogEntry("OnlineDataSource created", new List<string>() { "General", "LifetimeManagement" }, null, TraceEventType.Information);
-        // Scan completion from the lifetime manager is forwarded to the
+        // Scan completion from the scan controller is forwarded to the
         // ScanDeviceProgressChangedNotifyEvent subscribers.
-        lifetimeManager.AddCompletedHandler(InvokeCompletionCallback);
+        scanController.AddCompletedHandler(InvokeCompletionCallback);
         this.Logger.Log(logEntry);
 
         // One context is built up front and reused as the parent for every clear-flag call, so
