@@ -74,9 +74,9 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
                 throw new NullReferenceException("ThreadPool was not set");
             }
             var dataSourceOperations = new List<IWriteHandler>();
-            var eddCommitActions = new HartCommandHandler(eddService, actionHandler, _logger);
-            var defaultValueCommitter = new WriteCommandHandler(eddService, actionHandler, _logger);
-            var listActions = new OperationService(eddService, actionHandler, _logger);
+            var hartCommandHandler = new HartCommandHandler(eddService, actionHandler, _logger);
+            var writeCommandHandler = new WriteCommandHandler(eddService, actionHandler, _logger);
+            var operationService = new OperationService(eddService, actionHandler, _logger);
 
             // Commit operations draw items from the device information service first and then from
             // an empty source, in list order.
@@ -85,28 +85,28 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
 
             // The order of adds is the order handed to OperationRouter; reordering may change
             // which operation a request reaches.
-            dataSourceOperations.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, eddCommitActions, _logger, _settings, _circularDependencyChecker));
-            dataSourceOperations.Add(new FfCommunicationHandler(workspaceDirector, eddService, listActions, _logger, _settings));
-            dataSourceOperations.Add(new GpeRequestHandler(new CompositeCommandSelector(itemSourcesForDefaultValue), workspaceDirector, eddService, defaultValueCommitter, _logger, _settings, _circularDependencyChecker));
+            dataSourceOperations.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, hartCommandHandler, _logger, _settings, _circularDependencyChecker));
+            dataSourceOperations.Add(new FfCommunicationHandler(workspaceDirector, eddService, operationService, _logger, _settings));
+            dataSourceOperations.Add(new GpeRequestHandler(new CompositeCommandSelector(itemSourcesForDefaultValue), workspaceDirector, eddService, writeCommandHandler, _logger, _settings, _circularDependencyChecker));
 
-            var requestContextProvider = new RequestManager(new RequestContextFactory(), _logger);
-            var onlineDataSourceInitializer = new ParameterScanner(workspaceDirector, _logger, _settings, _threadPool);
+            var requestManager = new RequestManager(new RequestContextFactory(), _logger);
+            var parameterScanner = new ParameterScanner(workspaceDirector, _logger, _settings, _threadPool);
             var operationRouter = new OperationRouter(dataSourceOperations, deviceInformationService);
             var workspaceStorage = _workspaceStorageFactory.CreateLocalWorkspaceStorage(new DataItemFactory(_logger, _settings,
                 bitEnumValueModificationRule, defaultValueResolver), eddService, _logger, syncService);
 
-            // The data source and its initializer need each other, so the data source is built
-            // with the initializer and then passed back to it below.
-            var onlineDataSource = new OnlineDataSource( _logger, _settings, workspaceDirector, eddService, requestContextProvider,
+            // The data source and its scanner need each other, so the data source is built
+            // with the scanner and then passed back to it below.
+            var onlineDataSource = new OnlineDataSource( _logger, _settings, workspaceDirector, eddService, requestManager,
                 operationRouter.GetHandlerFor(view.SystemId), 
                 _communicationManager, _communicationLockingManager, workspaceStorage, _circularDependencyChecker, _ddParamValueProvider, 
                 configChangeCounterService, _clearConfigChangeFlagService, defaultValueResolver, commitActions,
-                attributeResolverLocator, onlineDataSourceInitializer, _userContextFactory, 
+                attributeResolverLocator, parameterScanner, _userContextFactory, 
                 _threadPool);
 
             // Initialization runs only after the data source is fully constructed, so the
-            // initializer never sees a partly built instance.
-            onlineDataSourceInitializer.SetDataSource(onlineDataSource, operationRouter.GetHandlerFor(view.SystemId));
+            // scanner never sees a partly built instance.
+            parameterScanner.SetDataSource(onlineDataSource, operationRouter.GetHandlerFor(view.SystemId));
             
             return onlineDataSource;
         }
