@@ -358,7 +358,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         {
             // Only the stored Specifier is passed; the parameter and the call context do not reach
             // the store.
-            return Owner.configurationStore.ApplyDdTemplate(Specifier);
+            return Owner.ddTemplateApplier.ApplyDdTemplate(Specifier);
         }
     }
 

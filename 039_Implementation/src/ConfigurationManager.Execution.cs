@@ -408,7 +408,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     {
         // The specifier and call handle are not passed on. Header information comes from the
         // command host alone.
-        return commandHost.GetHeaderInformation();
+        return headerInformationProvider.GetHeaderInformation();
     }
 
     #endregion

@@ -31,18 +31,18 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
     private readonly IReferenceListBuilder referenceListBuilder;
     private readonly IActionHandler actionHandler;
-    private readonly IDdTemplateApplier configurationStore;
+    private readonly IDdTemplateApplier ddTemplateApplier;
     private readonly IAttributeResolverLocator attributeResolverLocator;
     private readonly IScaledWorkspaceDirector workspaceDirector;
-    private readonly BitActionManager dataProvider;
+    private readonly BitActionManager bitActionManager;
     private readonly ISubscriptionManager subscriptionManager;
     private readonly ILogger logger;
     private readonly IEddService eddService;
     private readonly IDynamicVariableScheduler dynamicVariableScheduler;
-    private readonly IDeviceValueReader resourceProvider;
+    private readonly IDeviceValueReader deviceValueReader;
     private readonly ICallContextManager callContextManager;
 
-    private readonly IHeaderInformationProvider commandHost;
+    private readonly IHeaderInformationProvider headerInformationProvider;
     private readonly IPrivateThreadPool2 threadPool;
     private readonly ITransferConfigOperatorFactory operatorFactory;
     private volatile bool isDisposed;
@@ -83,7 +83,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
             dynamicVariableScheduler.EndPolling();
             eddService.Dispose();
             workspaceDirector.Dispose();
-            resourceProvider.Dispose();
+            deviceValueReader.Dispose();
             actionHandler.Dispose();
 
             var logEntry = new LogEntry("ConfigurationManager deleted", new List<string> { "General", "LifetimeManagement" }, null, TraceEventType.Information);
@@ -103,30 +103,30 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// <param name="actionHandler">Used to handle actions.</param>
     /// <param name="attributeResolverLocator">Object that locates the attribute resolver objects.</param>
     /// <param name="scaledWorkspaceDirector">The director object for the workspaces.</param>
-    /// <param name="dataProvider">The data provider.</param>
+    /// <param name="bitActionManager">The bit action manager.</param>
     /// <param name="subscriptionManager">For dealing with DV subscription.</param>
     /// <param name="callContextManager">Object for constructing the CallHandleContexts.</param>
     /// <param name="logger">For logging.</param>
     /// <param name="eddService">The eddService.</param>
     /// <param name="dynamicVariableScheduler">To poll and preprocess dynamic variables.</param>
-    /// <param name="resourceProvider">The resource provider.</param>
-    /// <param name="configurationStore">The configuration store.</param>
-    /// <param name="commandHost">The configuration context.</param>
+    /// <param name="deviceValueReader">The device value reader.</param>
+    /// <param name="ddTemplateApplier">The DD template applier.</param>
+    /// <param name="headerInformationProvider">The header information provider.</param>
     /// <param name="threadPool">Thread pool used for queued work items.</param>
     /// <param name="transferConfigOperatorFactory">For getting xfer config operator.</param>
     /// <param name="allowPartialEdd">Set to true if EDD should be loaded in degraded mode</param>
     /// <param name="protocol">Protocol used for the communication</param>
     public ConfigurationManager(SystemId systemId, IReferenceListBuilder referenceListBuilder, IActionHandler actionHandler,
                                 IAttributeResolverLocator attributeResolverLocator, IScaledWorkspaceDirector scaledWorkspaceDirector,
-                                BitActionManager dataProvider, ISubscriptionManager subscriptionManager, ICallContextManager callContextManager,
-                                ILogger logger, IEddService eddService, IDynamicVariableScheduler dynamicVariableScheduler, IDeviceValueReader resourceProvider,
-                                IDdTemplateApplier configurationStore, IHeaderInformationProvider commandHost, IPrivateThreadPool2 threadPool, ITransferConfigOperatorFactory transferConfigOperatorFactory,
+                                BitActionManager bitActionManager, ISubscriptionManager subscriptionManager, ICallContextManager callContextManager,
+                                ILogger logger, IEddService eddService, IDynamicVariableScheduler dynamicVariableScheduler, IDeviceValueReader deviceValueReader,
+                                IDdTemplateApplier ddTemplateApplier, IHeaderInformationProvider headerInformationProvider, IPrivateThreadPool2 threadPool, ITransferConfigOperatorFactory transferConfigOperatorFactory,
                                 bool allowPartialEdd, IProtocol protocol)
     {
         this.logger = logger;
         this.eddService = eddService;
         this.dynamicVariableScheduler = dynamicVariableScheduler;
-        this.resourceProvider = resourceProvider;
+        this.deviceValueReader = deviceValueReader;
         this.systemId = systemId;
 
         // Only these collaborators are checked for null. The ones assigned above are taken as
@@ -174,12 +174,12 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         this.actionHandler = actionHandler;
         this.attributeResolverLocator = attributeResolverLocator;
         this.workspaceDirector = scaledWorkspaceDirector;
-        this.dataProvider = dataProvider;
+        this.bitActionManager = bitActionManager;
         this.subscriptionManager = subscriptionManager;
         this.callContextManager = callContextManager;
 
-        this.configurationStore = configurationStore;
-        this.commandHost = commandHost;
+        this.ddTemplateApplier = ddTemplateApplier;
+        this.headerInformationProvider = headerInformationProvider;
         this.threadPool = threadPool;
         this.operatorFactory = transferConfigOperatorFactory;
 
