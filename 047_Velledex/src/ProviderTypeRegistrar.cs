@@ -13,14 +13,14 @@ using Velledex.CCS.Common.Data;
 /// </summary>
 public class ProviderTypeRegistrar : IAddressSpaceRegistration
 {
-    private readonly ITypeLookup m_activityRoot;
-    private readonly ITypeMapper m_attributeProviderHolder;
+    private readonly ITypeLookup m_referenceProviderTypes;
+    private readonly ITypeMapper m_attributeProviderTypes;
 
 
-    public ProviderTypeRegistrar(ITypeLookup activityRoot, ITypeMapper attributeProviderHolder)
+    public ProviderTypeRegistrar(ITypeLookup referenceProviderTypes, ITypeMapper attributeProviderTypes)
     {
-        m_activityRoot = activityRoot;
-        m_attributeProviderHolder = attributeProviderHolder;
+        m_referenceProviderTypes = referenceProviderTypes;
+        m_attributeProviderTypes = attributeProviderTypes;
     }
 
     public void RegisterReferenceProvider(ReferenceProviderTypePackage providerTypePackage)
@@ -39,7 +39,7 @@ public class ProviderTypeRegistrar : IAddressSpaceRegistration
             if (!nodeType.IsSubclassOf(typeof(BaseNode)))
                 throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
 
-            m_activityRoot.RegisterMapping(nodeType, providerTypePackage.ProviderType);
+            m_referenceProviderTypes.RegisterMapping(nodeType, providerTypePackage.ProviderType);
         }
     }
 
@@ -61,7 +61,7 @@ public class ProviderTypeRegistrar : IAddressSpaceRegistration
                     throw new Exception(string.Format("Node type not derived from BaseNode: {0}", nodeType.FullName));
             }
 
-            m_attributeProviderHolder.AddMapping(nodeType, attributeProviderTypePackage.ProviderType);
+            m_attributeProviderTypes.AddMapping(nodeType, attributeProviderTypePackage.ProviderType);
         }
     }
 }
