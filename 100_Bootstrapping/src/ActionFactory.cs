@@ -6,7 +6,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 using Velledex.CCS.InformationModel.Interfaces.Specifiers;
 
 /// <summary>
-/// Every action it creates is a BlockSpecifierBase that shares this factory's managers, builder and
+/// Every action it creates is a BlockSpecifierBase that shares this factory's managers, callback factory and
 /// logger. Only the node id and the context differ between them.
 /// </summary>
 public class ActionFactory : IActionFactory
@@ -15,19 +15,19 @@ public class ActionFactory : IActionFactory
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
     private readonly ILogger _logger;
 
-    private readonly IActionRequestCallbackFactory _actionBuilder;
+    private readonly IActionRequestCallbackFactory _actionRequestCallbackFactory;
 
-    public ActionFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionBuilder, ILogger logger)
+    public ActionFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionRequestCallbackFactory, ILogger logger)
     {
         this._activityManager = activityManager;
         this._subscriptionActivityManager = subscriptionActivityManager;
-        this._actionBuilder = actionBuilder;
+        this._actionRequestCallbackFactory = actionRequestCallbackFactory;
         this._logger = logger;
     }
 
     public IAction CreateAction(Velledex.CCS.InformationModel.Data.NodeId nodeId, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new ActionNode(nodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+        return new ActionNode(nodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionRequestCallbackFactory, this._logger, modelContextSystemId);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ public class ActionFactory : IActionFactory
     /// </summary>
     public IAction CreateActionFromNode(Node node, IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new ActionNode(node.NodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionBuilder, this._logger, modelContextSystemId);
+        return new ActionNode(node.NodeId, this._activityManager, this._subscriptionActivityManager, modelContext, this._actionRequestCallbackFactory, this._logger, modelContextSystemId);
     }
 }
 

@@ -6,21 +6,21 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Interfaces;
 
 /// <summary>
-/// Builds uid actions for node ids, each sharing this factory's managers, action builder and
+/// Builds uid actions for node ids, each sharing this factory's managers, action callback factory and
 /// logger.
 /// </summary>
 public class UidActionFactory : IUidActionFactory
 {
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
-    private readonly IActionRequestCallbackFactory _actionBuilder;
+    private readonly IActionRequestCallbackFactory _actionRequestCallbackFactory;
     private readonly ILogger _logger;
 
-    public UidActionFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionBuilder, ILogger logger)
+    public UidActionFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IActionRequestCallbackFactory actionRequestCallbackFactory, ILogger logger)
     {
         _activityManager = activityManager;
         _subscriptionActivityManager = subscriptionActivityManager; 
-        _actionBuilder = actionBuilder;
+        _actionRequestCallbackFactory = actionRequestCallbackFactory;
         _logger = logger;
     }
 
@@ -30,6 +30,6 @@ public class UidActionFactory : IUidActionFactory
     /// </summary>
     public IUidAction CreateUidAction( NodeId nodeId, IModelContext context, SystemId readerSystemId )
     {
-        return new ActionNode2( nodeId, _activityManager, _subscriptionActivityManager, context, _actionBuilder, _logger, readerSystemId );
+        return new ActionNode2( nodeId, _activityManager, _subscriptionActivityManager, context, _actionRequestCallbackFactory, _logger, readerSystemId );
     }
 }

@@ -20,7 +20,7 @@ public class UidResolver : IUidBaseFactory
     private readonly ILogger logger;
     private readonly IStatusSerializer statusSerializer;
     private readonly IActionFactory actionFactory;
-    private readonly IActionRequestCallbackFactory actionBuilder;
+    private readonly IActionRequestCallbackFactory actionRequestCallbackFactory;
     private readonly Dictionary<Type, Func<BaseRecord, IModelContext, SystemId, IUidBase>> creationFunctions;
     private readonly IWriteAsOneParameterFactory parameterFactory;
     private readonly IUidContentFactory graphContext;
@@ -44,7 +44,7 @@ public class UidResolver : IUidBaseFactory
         ILogger logger,
         IStatusSerializer statusSerializer,
         IActionFactory actionFactory,
-        IActionRequestCallbackFactory actionBuilder,
+        IActionRequestCallbackFactory actionRequestCallbackFactory,
         IWriteAsOneParameterFactory parameterFactory,
         IUidContentPublishMediatorProvider settingsProvider,
         IUidContentFactory graphContext)
@@ -55,7 +55,7 @@ public class UidResolver : IUidBaseFactory
         this.logger = logger;
         this.statusSerializer = statusSerializer;
         this.actionFactory = actionFactory;
-        this.actionBuilder = actionBuilder;
+        this.actionRequestCallbackFactory = actionRequestCallbackFactory;
         this.parameterFactory = parameterFactory;
         this.graphContext = graphContext;
 
@@ -89,7 +89,7 @@ public class UidResolver : IUidBaseFactory
         this.creationFunctions.Add(typeof(VectorT), (model, modelContext, systemId) => new VectorUid((VectorT)model, UidResultConverter, modelContext, systemId));
         // Actions are given the action builder, while parameters and the root item below are given
         // the action factory together with the parameter factory.
-        this.creationFunctions.Add(typeof(ActionT), (model, modelContext, systemId) => new BookmarkableUidAction((ActionT)model, activityManager, subscriptionsActivityManager, modelContext, actionBuilder, UidResultConverter, logger, systemId));
+        this.creationFunctions.Add(typeof(ActionT), (model, modelContext, systemId) => new BookmarkableUidAction((ActionT)model, activityManager, subscriptionsActivityManager, modelContext, actionRequestCallbackFactory, UidResultConverter, logger, systemId));
         this.creationFunctions.Add(typeof(AxisT), (model, modelContext, systemId) => new AxisNode((AxisT)model, activityManager, subscriptionsActivityManager, modelContext, logger, systemId));
         this.creationFunctions.Add(typeof(ParameterT), (model, modelContext, systemId) => new ParameterUid((ParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, parameterFactory, systemId));
         this.creationFunctions.Add(typeof(MemberParameterT), (model, modelContext, systemId) => new MemberParameterUid((MemberParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, parameterFactory, systemId));
