@@ -18,22 +18,22 @@ public class ParameterFactory : IParameterFactory
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
     private readonly IActionFactory _actionFactory;
-    private readonly IWriteAsOneParameterFactory converter;
+    private readonly IWriteAsOneParameterFactory writeAsOneParameterFactory;
 
-    public ParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory converter)
+    public ParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory writeAsOneParameterFactory)
     {
         this._activityManager = activityManager;
         this._subActivityManager = subActivityManager;
         this._logger = logger;
         this._actionFactory = actionFactory;
-        this.converter = converter;
+        this.writeAsOneParameterFactory = writeAsOneParameterFactory;
     }
     /// <summary>
     /// Builds the parameter from an already resolved Node.
     /// </summary>
     public IParameter CreateParameter(Node node, IModelContext modelContext, SystemId systemId)
     {
-        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
+        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, writeAsOneParameterFactory, systemId);
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ public class ParameterFactory : IParameterFactory
     /// </summary>
     public IParameter CreateParameterFromNodeId(NodeId node, IModelContext modelContext, SystemId systemId)
     {
-        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
+        return new Parameter(node, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, writeAsOneParameterFactory, systemId);
     }
 }
 
@@ -80,20 +80,20 @@ public class RelationsParameterFactory : IRelationsParameterFactory
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
     private readonly IActionFactory _actionFactory;
-    private readonly IWriteAsOneParameterFactory converter;
+    private readonly IWriteAsOneParameterFactory writeAsOneParameterFactory;
 
-    public RelationsParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory converter)
+    public RelationsParameterFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, ILogger logger, IActionFactory actionFactory, IWriteAsOneParameterFactory writeAsOneParameterFactory)
     {
         this._activityManager = activityManager;
         this._subActivityManager = subActivityManager;
         this._logger = logger;
         this._actionFactory = actionFactory;
-        this.converter = converter;
+        this.writeAsOneParameterFactory = writeAsOneParameterFactory;
     }
 
     public IRelationsParameter CreateRelationsParameter(NodeId nodeId, IModelContext modelContext, SystemId systemId)
     {
-        return new RelationsParameter(nodeId, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, converter, systemId);
+        return new RelationsParameter(nodeId, _activityManager, _subActivityManager, modelContext, _actionFactory, _logger, writeAsOneParameterFactory, systemId);
     }
 }
 
