@@ -55,19 +55,19 @@ public class RefreshRelationFactory : IRefreshRelationFactory
     private readonly IActivityManager _activityManager;
     private readonly ILogger _logger;
     private readonly ISubscriptionActivityManager _subActivityManager;
-    private readonly IRelationsParameterFactory _relationsTFactory;
+    private readonly IRelationsParameterFactory _relationsParameterFactory;
 
-    public RefreshRelationFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, IRelationsParameterFactory relationsTFactory, ILogger logger)
+    public RefreshRelationFactory(IActivityManager activityManager, ISubscriptionActivityManager subActivityManager, IRelationsParameterFactory relationsParameterFactory, ILogger logger)
     {
         this._activityManager = activityManager;
         this._logger = logger;
         this._subActivityManager = subActivityManager;
-        this._relationsTFactory = relationsTFactory;
+        this._relationsParameterFactory = relationsParameterFactory;
     }
 
     public IRefreshRelation CreateRefreshRelation(Node node, IModelContext modelContext, SystemId systemId)
     {
-        return new LeftRelation(node, _activityManager, _subActivityManager, _relationsTFactory, _logger, modelContext, systemId);
+        return new LeftRelation(node, _activityManager, _subActivityManager, _relationsParameterFactory, _logger, modelContext, systemId);
     }
 }
 

@@ -6,7 +6,7 @@ using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Interfaces;
 
 /// <summary>
-/// Builds unit relations for nodes, sharing the managers, logger and location factory among every
+/// Builds unit relations for nodes, sharing the managers, logger and relations parameter factory among every
 /// relation it creates.
 /// </summary>
 public class UnitRelationFactory : IUnitRelationFactory
@@ -15,23 +15,23 @@ public class UnitRelationFactory : IUnitRelationFactory
     private readonly ILogger _logger;
     private readonly ISubscriptionActivityManager _subscriptionActivityManager;
     /// <summary>
-    /// Passed to each relation so it can resolve location uids.
+    /// Passed to each relation so it can build its relation parameters.
     /// </summary>
-    private readonly IRelationsParameterFactory _locationUidFactory;
+    private readonly IRelationsParameterFactory _relationsParameterFactory;
 
     /// <summary>
     /// Parameter order differs from field order; the logger comes last here.
     /// </summary>
-    public UnitRelationFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IRelationsParameterFactory locationUidFactory, ILogger logger )
+    public UnitRelationFactory( IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IRelationsParameterFactory relationsParameterFactory, ILogger logger )
     {
         _activityManager = activityManager;
         _logger = logger;
         _subscriptionActivityManager = subscriptionActivityManager;
-        _locationUidFactory = locationUidFactory;
+        _relationsParameterFactory = relationsParameterFactory;
     }
 
     public IUnitRelation CreateUnitRelation( Node node, IModelContext context, SystemId readerSystemId )
     {
-        return new RelationModel( node, _activityManager, _subscriptionActivityManager, _locationUidFactory, _logger, context, readerSystemId );
+        return new RelationModel( node, _activityManager, _subscriptionActivityManager, _relationsParameterFactory, _logger, context, readerSystemId );
     }
 }
