@@ -22,18 +22,18 @@ public class UidContentFactory : IUidContentFactory
     public IUidResultConverter ResultConverter { get; set; }
     private readonly IStatusSerializer _statusSerializer;
     private readonly IUidWaveformFactory _waveformFactory;
-    private readonly IUidAxisFactory _contentFactory;
+    private readonly IUidAxisFactory _axisFactory;
     /// <summary>
     /// Maps an exact runtime type to its decoder; a subtype of a listed type gets no entry of its
     /// own.
     /// </summary>
     private readonly Dictionary<Type,Func<BaseRecord,IModelContext,SystemId,IUidContent>> _decodingFactories;
 
-    public UidContentFactory(IStatusSerializer statusSerializer, IUidWaveformFactory waveformFactory, IUidAxisFactory contentFactory)
+    public UidContentFactory(IStatusSerializer statusSerializer, IUidWaveformFactory waveformFactory, IUidAxisFactory axisFactory)
     {
         _statusSerializer = statusSerializer;
         _waveformFactory = waveformFactory;
-        _contentFactory = contentFactory;
+        _axisFactory = axisFactory;
         // Menu, window, page, group, dialog and table all become LayoutContent, and each decoder
         // casts to LayoutT, so those item types must derive from LayoutT or the cast throws.
         _decodingFactories = new Dictionary<Type, Func<BaseRecord, IModelContext, SystemId, IUidContent>>
@@ -66,8 +66,8 @@ public class UidContentFactory : IUidContentFactory
     public IUidGraphContent CreateUidGraphContent(Graph token, IModelContext context, SystemId readerSystemId)
     {
 		// Graphs go through their own method rather than the type table, and get the waveform and
-		// content factories instead of the result converter.
-		return new GraphContent2( token, context, _waveformFactory, _contentFactory, readerSystemId);
+		// axis factories instead of the result converter.
+		return new GraphContent2( token, context, _waveformFactory, _axisFactory, readerSystemId);
 	}
 
 	private IUidContent CreateMenuDecoder( BaseRecord token, IModelContext context, SystemId readerSystemId )

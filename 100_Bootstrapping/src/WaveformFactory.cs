@@ -5,11 +5,11 @@ using Velledex.CCS.InformationModel.Data.UidModels;
 using Velledex.CCS.InformationModel.Interfaces;
 
 /// <summary>
-/// Creates the four waveform kinds; all share the same content, action and parameter factories.
+/// Creates the four waveform kinds; all share the same axis, action and parameter factories.
 /// </summary>
 public class WaveformFactory : IUidWaveformFactory
 {
-    private readonly IUidAxisFactory _contentFactory;
+    private readonly IUidAxisFactory _axisFactory;
     /// <summary>
     /// Typed on the base classes, so any action or parameter factory deriving from them can be
     /// supplied.
@@ -17,9 +17,9 @@ public class WaveformFactory : IUidWaveformFactory
     private readonly IUidActionFactory _actionFactory;
     private readonly IUidParameterFactory _parameterFactory;
 
-    public WaveformFactory( IUidAxisFactory contentFactory, IUidActionFactory actionFactory, IUidParameterFactory parameterFactory)
+    public WaveformFactory( IUidAxisFactory axisFactory, IUidActionFactory actionFactory, IUidParameterFactory parameterFactory)
     {
-        _contentFactory = contentFactory;
+        _axisFactory = axisFactory;
         _actionFactory = actionFactory;
         _parameterFactory = parameterFactory;
     }
@@ -29,21 +29,21 @@ public class WaveformFactory : IUidWaveformFactory
     /// </summary>
     public IUidBaseWaveform CreateUidBaseWaveform( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _axisFactory, _actionFactory, _parameterFactory, id );
     }
 
     public IUidBaseWaveform CreateUidBaseWaveformView( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _axisFactory, _actionFactory, _parameterFactory, id );
     }
 
     public IUidBaseWaveform CreateUidBaseWaveformEdit( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _axisFactory, _actionFactory, _parameterFactory, id );
     }
 
     public IUidBaseWaveform CreateUidBaseWaveformEditView( Waveform waveformToken, IModelContext modelContext, SystemId id )
     {
-        return WaveformUids.Create( waveformToken, modelContext, _contentFactory, _actionFactory, _parameterFactory, id );
+        return WaveformUids.Create( waveformToken, modelContext, _axisFactory, _actionFactory, _parameterFactory, id );
     }
 }
