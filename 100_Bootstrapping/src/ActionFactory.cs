@@ -47,15 +47,15 @@ public class ActionFactory : IActionFactory
 /// </summary>
 public class ActionRequestCallbackFactory : IActionRequestCallbackFactory
 {
-    private readonly IUidProvider _functionalGroupContext;
+    private readonly IUidProvider _uidFactory;
     private readonly ILogger _logger;
 
     private IParameterFactory _parameterFactory;
     private IAdditionalActionInformationFactory _actionCallbackFactory;
 
-    public ActionRequestCallbackFactory(IUidProvider functionalGroupContext, ILogger logger)
+    public ActionRequestCallbackFactory(IUidProvider uidFactory, ILogger logger)
     {
-        this._functionalGroupContext = functionalGroupContext;
+        this._uidFactory = uidFactory;
         this._logger = logger;
     }
 
@@ -83,6 +83,6 @@ public class ActionRequestCallbackFactory : IActionRequestCallbackFactory
     /// </summary>
     public Velledex.CCS.InformationModel.Interfaces.Specifiers.IActionRequestCallback CreateActionRequestCallback(IModelContext modelContext, Velledex.CCS.Common.Data.SystemId modelContextSystemId)
     {
-        return new ActionRequestForwarder(modelContext, this._functionalGroupContext, this.ParameterFactory, this.ActionCallbackFactory, this._logger, modelContextSystemId);
+        return new ActionRequestForwarder(modelContext, this._uidFactory, this.ParameterFactory, this.ActionCallbackFactory, this._logger, modelContextSystemId);
     }
 }

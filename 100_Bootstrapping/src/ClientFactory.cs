@@ -297,24 +297,24 @@ public class TemplateViewFactory : ITemplateViewProvider
 }
 
 /// <summary>
-/// Creates top-level functional groups that share one functional group context and one model base.
+/// Creates top-level functional groups that share one UID factory and one functional group factory.
 /// </summary>
 public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
 {
-    private readonly IUidProvider _functionalGroupContext;
-    private readonly IFunctionalGroupFactory _modelBase;
+    private readonly IUidProvider _uidFactory;
+    private readonly IFunctionalGroupFactory _functionalGroupFactory;
     private readonly IActivityManager _activityManager;
     private readonly ISubscriptionActivityManager _subActivityManager;
     private readonly ILogger _logger;
 
-    public TopLevelFunctionalGroupFactory(IUidProvider functionalGroupContext,
-        IFunctionalGroupFactory modelBase,
+    public TopLevelFunctionalGroupFactory(IUidProvider uidFactory,
+        IFunctionalGroupFactory functionalGroupFactory,
         IActivityManager activityManager,
         ISubscriptionActivityManager subActivityManager,
         ILogger logger)
     {
-        this._functionalGroupContext = functionalGroupContext;
-        this._modelBase = modelBase;
+        this._uidFactory = uidFactory;
+        this._functionalGroupFactory = functionalGroupFactory;
         this._activityManager = activityManager;
         this._subActivityManager = subActivityManager;
         this._logger = logger;
@@ -325,7 +325,7 @@ public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
     /// </summary>
     public ITopLevelFunctionalGroup CreateTopLevelFunctionalGroup(Node node, IModelContext modelContext, SystemId systemId)
     {
-        return new TopLevelFunctionalGroup(node, _functionalGroupContext, _modelBase, _activityManager, _subActivityManager, _logger, modelContext, systemId);
+        return new TopLevelFunctionalGroup(node, _uidFactory, _functionalGroupFactory, _activityManager, _subActivityManager, _logger, modelContext, systemId);
     }
 
     /// <summary>
@@ -333,7 +333,7 @@ public class TopLevelFunctionalGroupFactory : ITopLevelFunctionalGroupFactory
     /// </summary>
     public ITopLevelFunctionalGroup CreateTopLevelFunctionalGroupByPath(string name, IModelContext modelContext, SystemId systemId)
     {
-        return new TopLevelFunctionalGroup(name, _functionalGroupContext, _modelBase, _activityManager, _subActivityManager, _logger, modelContext, systemId);
+        return new TopLevelFunctionalGroup(name, _uidFactory, _functionalGroupFactory, _activityManager, _subActivityManager, _logger, modelContext, systemId);
     }
 }
 
