@@ -23,7 +23,7 @@ public class UidResolver : IUidBaseFactory
     private readonly IActionRequestCallbackFactory actionRequestCallbackFactory;
     private readonly Dictionary<Type, Func<BaseRecord, IModelContext, SystemId, IUidBase>> creationFunctions;
     private readonly IWriteAsOneParameterFactory parameterFactory;
-    private readonly IUidContentFactory graphContext;
+    private readonly IUidContentFactory contentFactory;
     /// <summary>
     /// Not readonly: it stays settable after construction and is read again on every resolve.
     /// </summary>
@@ -47,7 +47,7 @@ public class UidResolver : IUidBaseFactory
         IActionRequestCallbackFactory actionRequestCallbackFactory,
         IWriteAsOneParameterFactory parameterFactory,
         IUidContentPublishMediatorProvider settingsProvider,
-        IUidContentFactory graphContext)
+        IUidContentFactory contentFactory)
     {
         this.activityManager = activityManager;
         this.subscriptionsActivityManager = subscriptionsActivityManager;
@@ -57,7 +57,7 @@ public class UidResolver : IUidBaseFactory
         this.actionFactory = actionFactory;
         this.actionRequestCallbackFactory = actionRequestCallbackFactory;
         this.parameterFactory = parameterFactory;
-        this.graphContext = graphContext;
+        this.contentFactory = contentFactory;
 
         // Maps each model item type to the builder for its element, and each builder casts the
         // item back to that type. Add rejects a type registered twice, so a duplicate entry fails
@@ -81,7 +81,7 @@ public class UidResolver : IUidBaseFactory
         this.creationFunctions.Add(typeof(ChartT), (model, modelContext, systemId) => new ChartContent((ChartT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         // Graphs get the shared graph context instead of the base factory and settings provider
         // that the other container elements receive.
-        this.creationFunctions.Add(typeof(GraphT), (model, modelContext, systemId) => new GraphContent((GraphT)model, activityManager, subscriptionsActivityManager, modelContext, logger, graphContext, UidResultConverter, systemId));
+        this.creationFunctions.Add(typeof(GraphT), (model, modelContext, systemId) => new GraphContent((GraphT)model, activityManager, subscriptionsActivityManager, modelContext, logger, contentFactory, UidResultConverter, systemId));
         this.creationFunctions.Add(typeof(GridT), (model, modelContext, systemId) => new GridUid((GridT)model, activityManager, subscriptionsActivityManager, modelContext, baseTFactory, logger, UidResultConverter, settingsProvider, systemId));
         this.creationFunctions.Add(typeof(TextT), (model, modelContext, systemId) => new TextUid((TextT)model, UidResultConverter, modelContext, systemId));
         this.creationFunctions.Add(typeof(ImageT), (model, modelContext, systemId) => new ImageUid((ImageT)model, activityManager, subscriptionsActivityManager, modelContext, UidResultConverter, baseTFactory, logger, systemId));
