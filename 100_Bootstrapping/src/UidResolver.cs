@@ -22,7 +22,7 @@ public class UidResolver : IUidBaseFactory
     private readonly IActionFactory actionFactory;
     private readonly IActionRequestCallbackFactory actionRequestCallbackFactory;
     private readonly Dictionary<Type, Func<BaseRecord, IModelContext, SystemId, IUidBase>> creationFunctions;
-    private readonly IWriteAsOneParameterFactory parameterFactory;
+    private readonly IWriteAsOneParameterFactory writeAsOneParameterFactory;
     private readonly IUidContentFactory contentFactory;
     /// <summary>
     /// Not readonly: it stays settable after construction and is read again on every resolve.
@@ -45,7 +45,7 @@ public class UidResolver : IUidBaseFactory
         IStatusSerializer statusSerializer,
         IActionFactory actionFactory,
         IActionRequestCallbackFactory actionRequestCallbackFactory,
-        IWriteAsOneParameterFactory parameterFactory,
+        IWriteAsOneParameterFactory writeAsOneParameterFactory,
         IUidContentPublishMediatorProvider settingsProvider,
         IUidContentFactory contentFactory)
     {
@@ -56,7 +56,7 @@ public class UidResolver : IUidBaseFactory
         this.statusSerializer = statusSerializer;
         this.actionFactory = actionFactory;
         this.actionRequestCallbackFactory = actionRequestCallbackFactory;
-        this.parameterFactory = parameterFactory;
+        this.writeAsOneParameterFactory = writeAsOneParameterFactory;
         this.contentFactory = contentFactory;
 
         // Maps each model item type to the builder for its element, and each builder casts the
@@ -91,8 +91,8 @@ public class UidResolver : IUidBaseFactory
         // the action factory together with the parameter factory.
         this.creationFunctions.Add(typeof(ActionT), (model, modelContext, systemId) => new BookmarkableUidAction((ActionT)model, activityManager, subscriptionsActivityManager, modelContext, actionRequestCallbackFactory, UidResultConverter, logger, systemId));
         this.creationFunctions.Add(typeof(AxisT), (model, modelContext, systemId) => new AxisNode((AxisT)model, activityManager, subscriptionsActivityManager, modelContext, logger, systemId));
-        this.creationFunctions.Add(typeof(ParameterT), (model, modelContext, systemId) => new ParameterUid((ParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, parameterFactory, systemId));
-        this.creationFunctions.Add(typeof(MemberParameterT), (model, modelContext, systemId) => new MemberParameterUid((MemberParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, parameterFactory, systemId));
+        this.creationFunctions.Add(typeof(ParameterT), (model, modelContext, systemId) => new ParameterUid((ParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, writeAsOneParameterFactory, systemId));
+        this.creationFunctions.Add(typeof(MemberParameterT), (model, modelContext, systemId) => new MemberParameterUid((MemberParameterT)model, activityManager, subscriptionsActivityManager, modelContext, actionFactory, UidResultConverter, logger, writeAsOneParameterFactory, systemId));
         // Status entries get only the serializer and the model context; the system id passed to
         // the builder is ignored here.
         this.creationFunctions.Add(typeof(ElementStatusT), (model, modelContext, systemId) => new ElementStatus((ElementStatusT)model, statusSerializer, modelContext));
