@@ -43,7 +43,7 @@ public class AccessControlProvider : IAccessControlProvider
         // validation of its own.
         var accessControl = new EditModeNode(path, this._activityManager, this._subscriptionActivityManager, this._logger, modelContext, this._deviceParameterFactory, modelContextSystemId);
 
-        ((IBaseNode)accessControl).BeginInitialize(CreateCallback, new System.Tuple<IAccessControl, Velledex.CCS.Common.Async.AsyncResult<IAccessControl>>(accessControl, asyncResult));
+        accessControl.BeginInitialize(CreateCallback, new System.Tuple<IAccessControl, Velledex.CCS.Common.Async.AsyncResult<IAccessControl>>(accessControl, asyncResult));
 
         return asyncResult;
     }

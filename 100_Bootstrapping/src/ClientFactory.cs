@@ -165,7 +165,7 @@ public class TemplateEditViewFactory : ITemplateEditViewProvider
         // in the state tuple so the callback can finish it and hand it back.
         ITemplateEditView templateEditView = new TemplateEditView(name, _activityManager, _functionalFactory, _parametersFactory, this._blockFactory, _logger, _subActivityManager, modelContext, _baseTFactory, converter, _imageFactory, _actionFactory, _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory, systemId);
 
-        ((IBaseNode)templateEditView).BeginInitialize(new AsyncCallback(
+        templateEditView.BeginInitialize(new AsyncCallback(
             (initResult) =>
             {
                 // The state tuple passed as the last argument to BeginInitialize comes back here
@@ -174,7 +174,7 @@ public class TemplateEditViewFactory : ITemplateEditViewProvider
                 // EndInitialize returns false when initialization did not succeed; the caller then
                 // receives null rather than a half-initialized view, so callers must check the
                 // result for null.
-                if (((IBaseNode)state.Item1).EndInitialize(initResult))
+                if (state.Item1.EndInitialize(initResult))
                 {
                     state.Item2.SetAsCompleted(state.Item1, null, false);
                 }
@@ -263,7 +263,7 @@ public class TemplateViewFactory : ITemplateViewProvider
 
         ITemplateView templateView = new TemplateView(name, _activityManager, _functionalFactory, _parametersFactory, this._blockFactory, _logger, _subActivityManager, modelContext, _baseTFactory, converter, _imageFactory, _actionFactory, _ddTemplateFactory, _unitRelationFactory, _refreshRelationFactory, systemId);
 
-        ((IBaseNode)templateView).BeginInitialize(new AsyncCallback(
+        templateView.BeginInitialize(new AsyncCallback(
             (initResult) =>
             {
                 // The state tuple passed as the last argument to BeginInitialize comes back here
@@ -272,7 +272,7 @@ public class TemplateViewFactory : ITemplateViewProvider
                 // EndInitialize returns false when initialization did not succeed; the caller then
                 // receives null rather than a half-initialized view, so callers must check the
                 // result for null.
-                if (((IBaseNode)state.Item1).EndInitialize(initResult))
+                if (state.Item1.EndInitialize(initResult))
                 {
                     state.Item2.SetAsCompleted(state.Item1, null, false);
                 }
