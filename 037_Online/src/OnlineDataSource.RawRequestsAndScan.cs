@@ -247,13 +247,13 @@ public partial class OnlineDataSource : IOnlineDataSource
         }
 
         // ReSharper disable once SuspiciousTypeConversion.Global
-        var temp = asyncResult as AsyncResult<ScanDeviceSourceValueResult>;
+        var scanAsyncResult = asyncResult as AsyncResult<ScanDeviceSourceValueResult>;
         if (!(asyncResult is AsyncResult<ScanDeviceSourceValueResult>))
         {
             throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.InvalidArgument));
         }
 
-        return temp.EndInvoke();
+        return scanAsyncResult.EndInvoke();
     }
 
     /// <summary>
