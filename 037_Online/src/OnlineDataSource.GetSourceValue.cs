@@ -219,11 +219,11 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
 				// Form the state.
 
-				var state2 = new Tuple<SendRequestSpecifier, string>(specifier, deviceRequest.Name);
+				var requestState = new Tuple<SendRequestSpecifier, string>(specifier, deviceRequest.Name);
 
 				// Perform the request.
 
-				this.CommunicationManager.BeginSendRequest(specifier, this.OnSendRequestCompleted, state2);
+				this.CommunicationManager.BeginSendRequest(specifier, this.OnSendRequestCompleted, requestState);
 			}
 			finally
 			{

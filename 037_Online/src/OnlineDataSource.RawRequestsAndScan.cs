@@ -40,10 +40,10 @@ public partial class OnlineDataSource : IOnlineDataSource
     {
         // AsyncState must be the tuple of the caller's AsyncResult and its CallContext; any other
         // state throws InvalidCastException here.
-        var tempData = (Tuple<AsyncResult<SendRequestResult>, CallContext>)ar.AsyncState;
+        var requestState = (Tuple<AsyncResult<SendRequestResult>, CallContext>)ar.AsyncState;
         // Completion is moved to the thread pool with the caller's CallContext instead of running
         // on the communication callback thread.
-        var workItemContext = new WorkItemContext(this.WorkspaceDirector.View.SystemId, tempData.Item2, this.CompleteSendSourceRawRequest, ar, "SendSourceRawRequstCallback");
+        var workItemContext = new WorkItemContext(this.WorkspaceDirector.View.SystemId, requestState.Item2, this.CompleteSendSourceRawRequest, ar, "SendSourceRawRequstCallback");
         this.threadPool.QueueUserWorkItem(workItemContext);
     }
 

@@ -400,10 +400,10 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
      #endregion
      SendRequestSpecifier requestSpecifier = new SendRequestSpecifier(systemId, request, context.Context);
-     Tuple<AsyncResult<SendRequestResult>, CallContext> state1 = new Tuple<AsyncResult<SendRequestResult>, CallContext>(asyncResult, context.Context);
+     Tuple<AsyncResult<SendRequestResult>, CallContext> requestState = new Tuple<AsyncResult<SendRequestResult>, CallContext>(asyncResult, context.Context);
      // The raw request goes straight to the communication manager without going through
      // Translator, and any exception from the send reaches the caller directly.
-     CommunicationManager.BeginSendRequest(requestSpecifier, QueueSendSourceRawCallback, state1);
+     CommunicationManager.BeginSendRequest(requestSpecifier, QueueSendSourceRawCallback, requestState);
 
      return asyncResult;
    }
