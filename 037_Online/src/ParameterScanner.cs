@@ -65,15 +65,15 @@ public class ParameterScanner : IScanDeviceController
 	/// </summary>
 	public void AddCompletedHandler(Action handler)
 	{
-		Action action = completed;
-		Action action2;
+		Action oldHandler = completed;
+		Action comparand;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Combine(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, value, action2);
+			comparand = oldHandler;
+			Action newHandler = (Action)Delegate.Combine(comparand, handler);
+			oldHandler = Interlocked.CompareExchange(ref completed, newHandler, comparand);
 		}
-		while ((object)action != action2);
+		while ((object)oldHandler != comparand);
 	}
 
 	/// <summary>
@@ -81,15 +81,15 @@ public class ParameterScanner : IScanDeviceController
 	/// </summary>
 	public void RemoveCompletedHandler(Action handler)
 	{
-		Action action = completed;
-		Action action2;
+		Action oldHandler = completed;
+		Action comparand;
 		do
 		{
-			action2 = action;
-			Action value = (Action)Delegate.Remove(action2, handler);
-			action = Interlocked.CompareExchange(ref completed, value, action2);
+			comparand = oldHandler;
+			Action newHandler = (Action)Delegate.Remove(comparand, handler);
+			oldHandler = Interlocked.CompareExchange(ref completed, newHandler, comparand);
 		}
-		while ((object)action != action2);
+		while ((object)oldHandler != comparand);
 	}
 
 	#endregion Completed Handlers
