@@ -203,7 +203,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
     /// Clear requests carry no workspace, so the call runs against the workspace for
     /// WORKSPACE_NOT_ASSOCIATED_ID_0.
     /// </summary>
-    private void OnClearConfigChangeFlagRequested(ClearConfigChangeFlagRequestedEventArgs obj)
+    private void OnClearConfigChangeFlagRequested(ClearConfigChangeFlagRequestedEventArgs e)
     {
         var callHandleContext =
         WorkspaceDirector.CallContextManager.CreateCallContext
