@@ -285,7 +285,7 @@ public class ParameterScanner : IScanDeviceController
 		{
 			workspaceDirector.CallContextManager.DestroyCallContext(context.CallHandle, "scan");
 		}
-		((IDataSource)onlineDataSource).EndGetSourceValue(result);
+		onlineDataSource.EndGetSourceValue(result);
 	}
 
 	/// <summary>
@@ -348,7 +348,7 @@ public class ParameterScanner : IScanDeviceController
 				// destroys it.
 				CallHandleContext context = workspaceDirector.CallContextManager.CreateCallContext(workspace, callHandleContext.Context, "scan");
 				GetSourceValueSpecifier sourceValueSpecifier = new GetSourceValueSpecifier(deviceId, refId, configurationSettings.ParameterSynchronizationCommPriority, context, true);
-				((IDataSource)onlineDataSource).BeginGetSourceValue(sourceValueSpecifier, context, ReadParametersSynchronouslyAsynchronousCallback, context);
+				onlineDataSource.BeginGetSourceValue(sourceValueSpecifier, context, ReadParametersSynchronouslyAsynchronousCallback, context);
 			}
 			catch (Exception ex2)
 			{

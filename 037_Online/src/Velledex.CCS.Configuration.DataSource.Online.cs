@@ -74,12 +74,12 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                 {
                     if (currentWriteValueInfo.IsLocal)
                     {
-                        var storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage).Get(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier);
+                        var storageVariable = (IVariable)LocalStorage.Get(systemId, currentWriteValueInfo.ValueIdentifier);
                         var variableExisted = true;
                         if (storageVariable == null)
                         {
                             variableExisted = false;
-                            storageVariable = (IVariable)((IWorkspaceStorage)LocalStorage).Create(systemId, (IdedItemReferenceIdentifier)currentWriteValueInfo.ValueIdentifier, this, EddService, context);
+                            storageVariable = (IVariable)LocalStorage.Create(systemId, currentWriteValueInfo.ValueIdentifier, this, EddService, context);
                         }
 
                         if (storageVariable == null)

@@ -86,7 +86,7 @@ using System.Threading;
                 return;
             // A null result means the variable could neither be found nor created. This is logged
             // as an error, not thrown.
-            if (((IWorkspaceStorage)this.LocalStorage).CreateWithValue(this.WorkspaceDirector.View.SystemId, valueRid, (IDataSource)this, this.EddService, context, sourceValue) != null)
+            if (this.LocalStorage.CreateWithValue(this.WorkspaceDirector.View.SystemId, valueRid, this, this.EddService, context, sourceValue) != null)
                 return;
             LogEntry logEntry = new LogEntry("The referenced variable could not be found or created for Class Local Storage.", new List<string>() { "OnlineDataSource", "Configuration" }, null, TraceEventType.Error);
             logEntry.ExtendedProperties.Add("ReferenceIdentifier", valueRid);
@@ -124,7 +124,7 @@ using System.Threading;
           SystemId systemId,
           CallHandleContext context)
         {
-            return this.LocalStorage.GetListCount(listRid, systemId, context, (IDataSource)this);
+            return this.LocalStorage.GetListCount(listRid, systemId, context, this);
         }
 
         public void ListInsert(
@@ -137,7 +137,7 @@ using System.Threading;
         {
             // Storage returns the values touched by the insert, such as shifted elements, and
             // these are forwarded so listeners see the new list contents.
-            List<IdentifiedValue> listIdentifiedValues = this.LocalStorage.ListInsert(listRid, index, systemId, (IDataSource)this, context, valuePairs);
+            List<IdentifiedValue> listIdentifiedValues = this.LocalStorage.ListInsert(listRid, index, systemId, this, context, valuePairs);
             this.ForwardIdedValues(listIdentifiedValues, systemId, context);
         }
 
@@ -149,7 +149,7 @@ using System.Threading;
           CallHandleContext context)
         {
             // As with insert, the values returned after the delete are forwarded to listeners.
-            List<IdentifiedValue> listIdentifiedValues = this.LocalStorage.ListDeleteElementAt(listRid, index, systemId, (IDataSource)this, context);
+            List<IdentifiedValue> listIdentifiedValues = this.LocalStorage.ListDeleteElementAt(listRid, index, systemId, this, context);
             this.ForwardIdedValues(listIdentifiedValues, systemId, context);
         }
 
