@@ -8,30 +8,30 @@ public sealed class AsyncCallbacks
 {
     public static readonly AsyncCallbacks Instance = new AsyncCallbacks();
 
-    /// <summary>The write-complete callback, cached by its first user.</summary>
-    public static AsyncCallback WriteCompleteCallback;
+    /// <summary>The device-read callback, cached by its first user.</summary>
+    public static AsyncCallback DeviceReadCompleteCallback;
 
     public void OnReadComplete(IAsyncResult asyncResult)
     {
     }
 
-    public void OnWriteComplete(IAsyncResult asyncResult)
+    public void OnDeviceReadComplete(IAsyncResult asyncResult)
     {
     }
 
-    public void OnScanComplete(IAsyncResult asyncResult)
+    public void OnWriteRequestComplete(IAsyncResult asyncResult)
     {
     }
 
-    public void OnNotifyComplete(IAsyncResult asyncResult)
+    public void OnWriteSendComplete(IAsyncResult asyncResult)
     {
     }
 
-    public void OnConnectComplete(IAsyncResult asyncResult)
+    public void OnSendSourceRequestComplete(IAsyncResult asyncResult)
     {
     }
 
-    public void OnDisconnectComplete(IAsyncResult asyncResult)
+    public void OnSendCommandComplete(IAsyncResult asyncResult)
     {
     }
 }

@@ -72,8 +72,8 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                 this.BeginGetSourceValue(
                     specifier,
                     virtualCallHandle,
-                    AsyncCallbacks.WriteCompleteCallback
-                    ?? (AsyncCallbacks.WriteCompleteCallback = AsyncCallbacks.Instance.OnWriteComplete),
+                    AsyncCallbacks.DeviceReadCompleteCallback
+                    ?? (AsyncCallbacks.DeviceReadCompleteCallback = AsyncCallbacks.Instance.OnDeviceReadComplete),
                     null));
             // The temporary call context is destroyed only after the synchronous end call returns;
             // if that call throws, this line is skipped.

@@ -98,7 +98,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
     public ConfigurationBuiltinArgumentReturnValues SendBuiltin(CallHandleContext context, SendRequestPayload requestPayload, out SendCommRequestSourceValueResult sendCommRequestResult)
     {
-        var asyncResult = this.BeginSendSourceRequest(requestPayload, context, AsyncCallbacks.Instance.OnConnectComplete, null);
+        var asyncResult = this.BeginSendSourceRequest(requestPayload, context, AsyncCallbacks.Instance.OnSendSourceRequestComplete, null);
         sendCommRequestResult = this.EndSendSourceRequest(asyncResult);
 
         // A canceled status is checked before IsSuccessful so that cancellation reports Cancel
@@ -127,7 +127,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 
     public ConfigurationBuiltinArgumentReturnValues SendCommandBuiltin(CallHandleContext context, uint commandItemId, out int responseCode)
     {
-        var asyncResult = this.BeginSendCommand(commandItemId, context, AsyncCallbacks.Instance.OnDisconnectComplete, null);
+        var asyncResult = this.BeginSendCommand(commandItemId, context, AsyncCallbacks.Instance.OnSendCommandComplete, null);
         var result = this.EndSendCommand(asyncResult);
         // The response code is copied out before the status check, so it is set on failure too.
         responseCode = (int)result.Sequence2;

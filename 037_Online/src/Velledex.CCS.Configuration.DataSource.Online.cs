@@ -146,7 +146,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                         cccRefIdsCollected = true;
                     }
 
-                    var requestPair = Translator.CreateWriteRequest(systemId, currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo, context, RequestOperation.Write, ref ItemResolver, new AsyncResult<GetSourceValueResult>(AsyncCallbacks.Instance.OnScanComplete, null), configurationSettings.DefaultParameterWritePriority);
+                    var requestPair = Translator.CreateWriteRequest(systemId, currentWriteValueInfo.ValueIdentifier, currentWriteValueInfo, context, RequestOperation.Write, ref ItemResolver, new AsyncResult<GetSourceValueResult>(AsyncCallbacks.Instance.OnWriteRequestComplete, null), configurationSettings.DefaultParameterWritePriority);
                     commitValueList = requestPair.GetReferences().ToList();
                     notifyIdentifiers = requestPair.GetDependentReferences().ToList();
                     // Recorded before sending, so later items covered by this request are skipped
@@ -154,7 +154,7 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
                     requestedIdentifiers.AddRange(commitValueList);
                     var sendRequestSpecifier = new SendRequestSpecifier(systemId, requestPair.Request, context.Context);
 
-                    var asyncResult = CommunicationManager.BeginSendRequest(sendRequestSpecifier, AsyncCallbacks.Instance.OnNotifyComplete, null);
+                    var asyncResult = CommunicationManager.BeginSendRequest(sendRequestSpecifier, AsyncCallbacks.Instance.OnWriteSendComplete, null);
                     sendResultHolder.SendResult = CommunicationManager.EndSendRequest(asyncResult);
                     // The request is released right after the synchronous send, before the result
                     // is inspected, so it is also released on a failed send.
