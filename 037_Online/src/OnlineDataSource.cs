@@ -277,10 +277,10 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         try
         {
             // A successful read is stamped good quality with the current UTC time.
-            SourceValue sValue = new SourceValue(ParamValueProvider.ReadParamValue(systemId, itemId),
+            SourceValue readValue = new SourceValue(ParamValueProvider.ReadParamValue(systemId, itemId),
                 new DataQuality(QualityEnum.Good),
                              System.DateTime.UtcNow);
-            return (new GetSourceValueResult(sValue));
+            return (new GetSourceValueResult(readValue));
         }
         catch (Exception ex)
         {
@@ -293,8 +293,8 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 
             // The failed value has no data, OUTOFSERVICE quality and IdentificationFailed status,
             // and the result itself carries DsRequestFailed.
-            SourceValue sVlaue = new SourceValue(null, new DataQuality(QualityEnum.OUTOFSERVICE, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.IdentificationFailed), QualityEnum.Good), System.DateTime.UtcNow);
-            return (new GetSourceValueResult(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DsRequestFailed), sVlaue));
+            SourceValue failedValue = new SourceValue(null, new DataQuality(QualityEnum.OUTOFSERVICE, new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.IdentificationFailed), QualityEnum.Good), System.DateTime.UtcNow);
+            return (new GetSourceValueResult(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DsRequestFailed), failedValue));
         }
     }
 
