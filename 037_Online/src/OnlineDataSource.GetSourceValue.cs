@@ -341,9 +341,9 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
 			attrHandling = (AttributeHandlingEnum)value;
 		}
 
-		int specifier = (int)attrHandling;
+		int handlingBits = (int)attrHandling;
 
-		return (specifier & (int)AttributeHandlingEnum.Read) == 0;
+		return (handlingBits & (int)AttributeHandlingEnum.Read) == 0;
 	}
 
 	/// <summary>
