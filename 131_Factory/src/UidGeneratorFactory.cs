@@ -13,7 +13,7 @@ using System.Collections.Generic;
 /// </summary>
 public class UidGeneratorFactory : IElementWriterProvider
 {
-    private readonly IReferenceStore m_dataSource;
+    private readonly IReferenceStore m_referenceStore;
     private readonly IValidityRule m_validityRule;
     private readonly IActionTypeReader m_actionTypeReader;
     private readonly IElementUpdater m_elementUpdater;
@@ -46,7 +46,7 @@ public class UidGeneratorFactory : IElementWriterProvider
     private IMenuStyleWriterFactory _uidContext;
 
     public UidGeneratorFactory(
-        IReferenceStore dataSource,
+        IReferenceStore referenceStore,
         IValidityRule validityRule,
         IActionTypeReader actionTypeReader,
         IElementUpdater elementUpdater,
@@ -67,7 +67,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         // Dictionary.Add throws ArgumentException on a duplicate key, so registering the same
         // generator type twice makes the constructor fail rather than overwrite the first entry.
         _generators = new Dictionary<Type, Func<IMenuStyleWriterFactory, IKeywordApplier, IDdElementWriterFactory, IAddressSpace, IElementWriter>>();
-        m_dataSource = dataSource;
+        m_referenceStore = referenceStore;
         m_validityRule = validityRule;
         m_actionTypeReader = actionTypeReader;
         m_elementUpdater = elementUpdater;
@@ -85,7 +85,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         dotnetwrapper = dotNetWrapper;
         // uidAttributeWriter is kept only by being captured in the delegates, not as a field. Every
         // generator built later shares the instance passed to this constructor.
-        _generators.Add(typeof(ReferenceItemWriter), (context, view, owner, space) => new ReferenceItemWriter(m_dataSource,
+        _generators.Add(typeof(ReferenceItemWriter), (context, view, owner, space) => new ReferenceItemWriter(m_referenceStore,
         space,
         m_validityRule,
         m_actionTypeReader,
@@ -95,7 +95,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(ChartUidGenerator), (context, view, owner, space) => new ChartUidGenerator(owner,
         m_providerLookup,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_statusXmlFactory,
         m_validityRule,
         m_itemTypeFilter,
@@ -103,7 +103,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         uidAttributeWriter));
         _generators.Add(typeof(CollectionUidGenerator), (context, view, owner, space) => new CollectionUidGenerator(owner,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_statusXmlFactory,
@@ -116,7 +116,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         uidAttributeWriter));
         _generators.Add(typeof(MenuConverter), (context, view, owner, space) => new MenuConverter(owner,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_statusXmlFactory,
@@ -129,7 +129,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         uidAttributeWriter));
         _generators.Add(typeof(MenuXmlBuilder), (context, view, owner, space) => new MenuXmlBuilder(owner,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_statusXmlFactory,
@@ -142,7 +142,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         uidAttributeWriter));
         _generators.Add(typeof(MenuDefinitionWriter), (context, view, owner, space) => new MenuDefinitionWriter(owner,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_statusXmlFactory,
@@ -159,7 +159,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(ValidityAttributeParser), (context, view, owner, space) => new ValidityAttributeParser(m_statusXmlFactory,
         m_validityRule,
         m_logSvc,
-        m_dataSource,
+        m_referenceStore,
         uidAttributeWriter));
         _generators.Add(typeof(ConstantItemXmlGenerator), (context, view, owner, space) => new ConstantItemXmlGenerator(m_serializationService));
         // Unlike the menu, page, group and table generators, this one also receives the layout
@@ -168,7 +168,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(DialogUidGenerator), (context, view, owner, space) => new DialogUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -182,14 +182,14 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(EditDisplayUidGenerator), (context, view, owner, space) => new EditDisplayUidGenerator(owner,
         m_providerLookup,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_statusXmlFactory,
         m_validityRule,
         m_itemTypeFilter,
         view,
         m_logSvc,
         uidAttributeWriter));
-        _generators.Add(typeof(GraphUidGenerator), (context, view, owner, space) => new GraphUidGenerator(m_dataSource,
+        _generators.Add(typeof(GraphUidGenerator), (context, view, owner, space) => new GraphUidGenerator(m_referenceStore,
         m_providerLookup,
         m_statusXmlFactory,
         m_logSvc,
@@ -199,7 +199,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         m_providerLookup,
         m_subUidRules,
         m_statusXmlFactory,
-        m_dataSource,
+        m_referenceStore,
         m_validityRule,
         m_itemTypeFilter,
         m_logSvc,
@@ -207,7 +207,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(GroupUidGenerator), (context, view, owner, space) => new GroupUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -216,7 +216,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         view,
         m_logSvc,
         uidAttributeWriter));
-        _generators.Add(typeof(ValidityImageBuilder), (context, view, owner, space) => new ValidityImageBuilder(m_dataSource,
+        _generators.Add(typeof(ValidityImageBuilder), (context, view, owner, space) => new ValidityImageBuilder(m_referenceStore,
         m_xmlReferenceWriter,
         m_statusXmlFactory,
         m_validityRule,
@@ -232,7 +232,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(MenuUidGenerator), (context, view, owner, space) => new MenuUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -250,7 +250,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(PageUidGenerator), (context, view, owner, space) => new PageUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -259,7 +259,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         view,
         m_logSvc,
         uidAttributeWriter));
-        _generators.Add(typeof(ParameterUidGenerator), (context, view, owner, space) => new ParameterUidGenerator(m_dataSource,
+        _generators.Add(typeof(ParameterUidGenerator), (context, view, owner, space) => new ParameterUidGenerator(m_referenceStore,
         m_statusXmlFactory,
         m_validityRule,
         m_xmlReferenceWriter,
@@ -276,11 +276,11 @@ public class UidGeneratorFactory : IElementWriterProvider
         m_itemTypeFilter,
         view,
         m_logSvc,
-        m_dataSource));
+        m_referenceStore));
         _generators.Add(typeof(TableUidGenerator), (context, view, owner, space) => new TableUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -298,7 +298,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(WindowUidGenerator), (context, view, owner, space) => new WindowUidGenerator(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
@@ -312,7 +312,7 @@ public class UidGeneratorFactory : IElementWriterProvider
         _generators.Add(typeof(SubUidElementWriter), (context, view, owner, space) => new SubUidElementWriter(owner,
         m_statusXmlFactory,
         m_subUidRules,
-        m_dataSource,
+        m_referenceStore,
         m_xmlReferenceWriter,
         m_providerLookup,
         m_validityRule,
