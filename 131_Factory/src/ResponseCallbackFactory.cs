@@ -18,11 +18,11 @@ public class ResponseCallbackFactory : IResponseCallbackFactory {
         return new SelectionResponseCallback(configureCallback, log);
     }
     /// <summary>
-    /// Node-bound variant: context, node, name and actionId pass through unchanged with the
+    /// Node-bound variant: handler, node, name and actionId pass through unchanged with the
     /// configure callback.
     /// </summary>
-    public ISelectionResponseCallback CreateSelectionCallbackForAction(ISelectionResponseConfigureCallback configureCallback, IActionResponseHandler context, INode node, string name, ActionId actionId) {
-        return new SelectionNodeResponseCallback(configureCallback, context, node, name, actionId, log);
+    public ISelectionResponseCallback CreateSelectionCallbackForAction(ISelectionResponseConfigureCallback configureCallback, IActionResponseHandler handler, INode node, string name, ActionId actionId) {
+        return new SelectionNodeResponseCallback(configureCallback, handler, node, name, actionId, log);
     }
     public ISimpleActionResponseCallback CreateSimpleCallback(ISimpleActionResponseConfigureCallback configureCallback) {
         return new SimpleActionResponseCallback(configureCallback, log);
@@ -30,8 +30,8 @@ public class ResponseCallbackFactory : IResponseCallbackFactory {
     /// <summary>
     /// Same node-bound inputs as the selection variant, for parameter input.
     /// </summary>
-    public IParameterInputActionResponseCallback CreateParameterInputCallback(IParameterInputActionResponseConfigureCallback configureCallback, IActionResponseHandler context, INode node, string name, ActionId actionId) {
-        return new ParameterInputActionResponseCallback(configureCallback, context, node, name, actionId, log);
+    public IParameterInputActionResponseCallback CreateParameterInputCallback(IParameterInputActionResponseConfigureCallback configureCallback, IActionResponseHandler handler, INode node, string name, ActionId actionId) {
+        return new ParameterInputActionResponseCallback(configureCallback, handler, node, name, actionId, log);
     }
     public IInputLocalResponseCallback CreateInputLocalCallback(IInputResponseConfigureCallback configureCallback) {
         return new InputLocalResponseCallback(configureCallback, log);
