@@ -30,9 +30,9 @@ public class PublishHandlerFactory : IPublishHandlerFactory
 
 		// The logger passed to the constructor is captured by the creator, so every handler built
 		// by this factory shares that one logger.
-		this.publishHandlersCreator.Add(typeof(PublishActivity), (context, subscriptionManager, addressSpace, callContext) => 
+		this.publishHandlersCreator.Add(typeof(PublishActivity), (actionInvoker, subscriptionManager, addressSpace, callContext) => 
 		{ 
-			return new PublishActivity(context, subscriptionManager, logger, addressSpace, callContext); 
+			return new PublishActivity(actionInvoker, subscriptionManager, logger, addressSpace, callContext); 
 		});
 	}
 	#endregion
