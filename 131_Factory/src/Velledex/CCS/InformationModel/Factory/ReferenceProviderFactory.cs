@@ -23,7 +23,7 @@ namespace Velledex.CCS.InformationModel.Factory
         private readonly IDotNetWrapper dotNetWrapper;
         private readonly Dictionary<Type, System.Func<IReferenceProvider>> providerFactories;
 
-        public ReferenceProviderFactory(IReferenceStore dataSource, IDeviceCollectionService deviceCollectionService,
+        public ReferenceProviderFactory(IReferenceStore referenceStore, IDeviceCollectionService deviceCollectionService,
             ITemplateCollectionService templateCollectionService, 
             IUnsolicitedUiDeviceActionManager unsolicitedUiDeviceActionManager,
             IMenuMappingResolver menuMappingResolver, IParameterBrowsePathBuilder parameterBrowsePathBuilder,
@@ -35,8 +35,8 @@ namespace Velledex.CCS.InformationModel.Factory
             this.providerFactories = new Dictionary<Type, Func<IReferenceProvider>>();
             // Every key here is distinct, so adding a type that is already listed would make the
             // constructor throw. The order of entries has no effect on lookup.
-            this.providerFactories.Add(typeof(ConfigurationReferenceProvider), () => new ConfigurationReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(ConfigurationReferenceProvider3), () => new ConfigurationReferenceProvider3(dataSource));
+            this.providerFactories.Add(typeof(ConfigurationReferenceProvider), () => new ConfigurationReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(ConfigurationReferenceProvider3), () => new ConfigurationReferenceProvider3(referenceStore));
             this.providerFactories.Add(typeof(ObjectsReferenceProvider), () => new ObjectsReferenceProvider());
             this.providerFactories.Add(typeof(DeviceSetReferenceProvider), () => new DeviceSetReferenceProvider());
             this.providerFactories.Add(typeof(SystemReferenceProvider), () => new SystemReferenceProvider(deviceCollectionService));
@@ -53,26 +53,26 @@ namespace Velledex.CCS.InformationModel.Factory
             this.providerFactories.Add(typeof(ReferenceProvider), () => new ReferenceProvider());
             this.providerFactories.Add(typeof(ReferenceArrayReferenceProvider), () => new ReferenceArrayReferenceProvider());
             this.providerFactories.Add(typeof(UnitRelationReferenceProvider), () => new UnitRelationReferenceProvider());
-            this.providerFactories.Add(typeof(ConfigurationReferenceProvider5), () => new ConfigurationReferenceProvider5(dataSource));
+            this.providerFactories.Add(typeof(ConfigurationReferenceProvider5), () => new ConfigurationReferenceProvider5(referenceStore));
             this.providerFactories.Add(typeof(TopLevelFgAliasReferenceProvider), () => new TopLevelFgAliasReferenceProvider(menuMappingResolver));
             this.providerFactories.Add(typeof(RefreshRelationReferenceProvider), () => new RefreshRelationReferenceProvider());
-            this.providerFactories.Add(typeof(GraphReferenceProvider), () => new GraphReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(ActionRequestReferenceProvider), () => new ActionRequestReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(ImageReferenceProvider), () => new ImageReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(GraphReferenceProvider), () => new GraphReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(ActionRequestReferenceProvider), () => new ActionRequestReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(ImageReferenceProvider), () => new ImageReferenceProvider(referenceStore));
             this.providerFactories.Add(typeof(DdItemReferenceProvider), () => new DdItemReferenceProvider());
             this.providerFactories.Add(typeof(ConfigurationReferenceProvider4), () => new ConfigurationReferenceProvider4(dotNetWrapper));
             this.providerFactories.Add(typeof(VariableAliasReferenceProvider), () => new VariableAliasReferenceProvider(parameterBrowsePathBuilder, dotNetWrapper));
-            this.providerFactories.Add(typeof(NodeReferenceProvider), () => new NodeReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(NodeReferenceProvider), () => new NodeReferenceProvider(referenceStore));
             this.providerFactories.Add(typeof(CurrentViewReferenceProvider), () => new CurrentViewReferenceProvider(unsolicitedUiDeviceActionManager));
             this.providerFactories.Add(typeof(TemplateReferenceProvider), () => new TemplateReferenceProvider(templateCollectionService));
             this.providerFactories.Add(typeof(ActionReferenceProvider2), () => new ActionReferenceProvider2());
-            this.providerFactories.Add(typeof(SubUidReferenceProvider), () => new SubUidReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(VariableReferenceProvider), () => new VariableReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(VariableReferenceProvider2), () => new VariableReferenceProvider2(dataSource));
+            this.providerFactories.Add(typeof(SubUidReferenceProvider), () => new SubUidReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(VariableReferenceProvider), () => new VariableReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(VariableReferenceProvider2), () => new VariableReferenceProvider2(referenceStore));
             this.providerFactories.Add(typeof(BlockReferenceProvider), () => new BlockReferenceProvider());
             this.providerFactories.Add(typeof(DefaultBlockMenuReferenceProvider), () => new DefaultBlockMenuReferenceProvider());
             this.providerFactories.Add(typeof(DefaultBlockMenuUidReferenceProvider), () => new DefaultBlockMenuUidReferenceProvider());
-            this.providerFactories.Add(typeof(ActionReferenceProvider), () => new ActionReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(ActionReferenceProvider), () => new ActionReferenceProvider(referenceStore));
             this.providerFactories.Add(typeof(UidReferenceProvider), () => new UidReferenceProvider());
             this.providerFactories.Add(typeof(UidReferenceProvider2), () => new UidReferenceProvider2());
             this.providerFactories.Add(typeof(OfflineLinkReferenceProvider), () => new OfflineLinkReferenceProvider());
@@ -81,7 +81,7 @@ namespace Velledex.CCS.InformationModel.Factory
             this.providerFactories.Add(typeof(DdItemReferenceProvider2), () => new DdItemReferenceProvider2());
             this.providerFactories.Add(typeof(ActionSetReferenceProvider), () => new ActionSetReferenceProvider());
             this.providerFactories.Add(typeof(ParameterSetReferenceProvider), () => new ParameterSetReferenceProvider());
-            this.providerFactories.Add(typeof(UnsolicitedUiActionReferenceProvider), () => new UnsolicitedUiActionReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(UnsolicitedUiActionReferenceProvider), () => new UnsolicitedUiActionReferenceProvider(referenceStore));
             this.providerFactories.Add(typeof(UnitRelationSetReferenceProvider), () => new UnitRelationSetReferenceProvider());
             this.providerFactories.Add(typeof(RefreshRelationSetReferenceProvider), () => new RefreshRelationSetReferenceProvider());
             this.providerFactories.Add(typeof(CriticalParameterSetReferenceProvider), () => new CriticalParameterSetReferenceProvider());
@@ -91,9 +91,9 @@ namespace Velledex.CCS.InformationModel.Factory
             this.providerFactories.Add(typeof(ResourceTopologyProcessor), () => new ResourceTopologyProcessor(resourceFileService, logger));
             this.providerFactories.Add(typeof(DeviceIconReferenceProvider2), () => new DeviceIconReferenceProvider2(resourceFileService));
             this.providerFactories.Add(typeof(BlocksReferenceProvider), () => new BlocksReferenceProvider());
-            this.providerFactories.Add(typeof(ResourceAxisReferenceProvider), () => new ResourceAxisReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(ResourceImageReferenceProvider), () => new ResourceImageReferenceProvider(dataSource));
-            this.providerFactories.Add(typeof(ResourceSubUidReferenceProvider), () => new ResourceSubUidReferenceProvider(dataSource));
+            this.providerFactories.Add(typeof(ResourceAxisReferenceProvider), () => new ResourceAxisReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(ResourceImageReferenceProvider), () => new ResourceImageReferenceProvider(referenceStore));
+            this.providerFactories.Add(typeof(ResourceSubUidReferenceProvider), () => new ResourceSubUidReferenceProvider(referenceStore));
             this.providerFactories.Add(typeof(BookmarkSetReferenceProvider), () => new BookmarkSetReferenceProvider());
             this.providerFactories.Add(typeof(DeviceIconReferenceProvider), () => new DeviceIconReferenceProvider());
             this.providerFactories.Add(typeof(HistoricViewReferenceProvider), () => new HistoricViewReferenceProvider(unsolicitedUiDeviceActionManager));
