@@ -27,9 +27,9 @@ public class NodeFactory : INodeFactory {
     /// <param name="logger">The logger instance.</param>
     /// <param name="notificationService">The notification service instance.</param>
     /// <param name="browsePathBuilder">The parameter browse path builder.</param>
-    /// <param name="nodeServices">The provider of each device node's activity tracker.</param>
+    /// <param name="activityTrackerProvider">The provider of each device node's activity tracker.</param>
     /// <param name="deviceInformationService">The device information service instance.</param>
-    public NodeFactory(ILogger logger, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder, ActivityTrackerProvider nodeServices, IDeviceInformationService deviceInformationService) {
+    public NodeFactory(ILogger logger, INotificationService notificationService, IParameterBrowsePathBuilder browsePathBuilder, ActivityTrackerProvider activityTrackerProvider, IDeviceInformationService deviceInformationService) {
         // The dictionary has to exist before the RegisterHandler calls below, since they lock on
         // it and add to it. Because every registration goes through Dictionary.Add, listing a type
         // twice in this constructor throws and stops the factory from being built.
@@ -53,11 +53,11 @@ public class NodeFactory : INodeFactory {
 
         RegisterHandler(typeof(DateVariableNode), (data, builder, addressSpace) => new DateVariableNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
-        // DeviceNode is the only node kind that also receives nodeServices. Along with
+        // DeviceNode is the only node kind that also receives activityTrackerProvider. Along with
         // TemplateNode and HistoricDeviceNode, it is one of the few kinds that receive the address
         // space, logger, notification service and browse path builder. The addressSpace passed in
         // here is the factory's AddressSpace property value at creation time.
-        RegisterHandler(typeof(DeviceNode), (data, builder, addressSpace) => new DeviceNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService), addressSpace, logger, notificationService, browsePathBuilder, nodeServices));
+        RegisterHandler(typeof(DeviceNode), (data, builder, addressSpace) => new DeviceNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService), addressSpace, logger, notificationService, browsePathBuilder, activityTrackerProvider));
 
         RegisterHandler(typeof(DeviceSetNode), (data, builder, addressSpace) => new DeviceSetNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
@@ -121,7 +121,7 @@ public class NodeFactory : INodeFactory {
 
         RegisterHandler(typeof(CurrentViewNode), (data, builder, addressSpace) => new CurrentViewNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
 
-        // TemplateNode receives the same extra services as DeviceNode, except for nodeServices.
+        // TemplateNode receives the same extra services as DeviceNode, except for activityTrackerProvider.
         RegisterHandler(typeof(TemplateNode), (data, builder, addressSpace) => new TemplateNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService), addressSpace, logger, notificationService, browsePathBuilder));
 
         RegisterHandler(typeof(TemplateSetNode), (data, builder, addressSpace) => new TemplateSetNode(data, builder, new ReferenceProviderManager(), new AttributeProviderManager(logger, deviceInformationService)));
