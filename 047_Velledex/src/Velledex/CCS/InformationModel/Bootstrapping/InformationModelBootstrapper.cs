@@ -252,7 +252,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // nodeFactory, referenceProviderFactory, deviceActionManagerProvider, requestDispatcher and
             // attributeProviderFactory.
             IParameterBrowsePathBuilder parameterBrowsePathBuilder = new ParameterBrowsePathBuilder(menuMappingProviders, logger);
-            IWriteRelationProvider menuNodeSource = new WriteAsOneRelationsSource(referenceStore);
+            IWriteRelationProvider writeRelationProvider = new WriteAsOneRelationsSource(referenceStore);
             IDdItemTypeFilter ddItemTypeFilter = new ChildRuleRegistry(workspaceNodeProviders);
             IReferenceFilter referenceFilter = new DdItemReferenceCollector(logger);
             IMenuStyleResolverFactory menuStyleResolverFactory = new GeneratorRegistry(menuMappingStrategyBindings);
@@ -396,8 +396,8 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
             // before it is passed to valueResolver and attributeProviderFactory, so
             // those consumers receive a reporter that already has its bindings.
             uidGeneratorRegistry.RegisterGenerators(activityBindings);
-            IDocumentVersionWriter packageFileProvider = new ResourceFileModeProcessor(logger);
-            ValueResolver valueResolver = new ResourceMenuBuilder(resourceFileService, statusXmlFactory, uidGeneratorRegistry, packageFileProvider, logger);
+            IDocumentVersionWriter documentVersionWriter = new ResourceFileModeProcessor(logger);
+            ValueResolver valueResolver = new ResourceMenuBuilder(resourceFileService, statusXmlFactory, uidGeneratorRegistry, documentVersionWriter, logger);
             IElementWriter elementWriter = new LinkElementBuilder(menuStyleWriterFactory, ddElementWriterFactory, statusXmlFactory, ddItemTypeFilter, logger);
             // attributeProviderFactory is the main consumer of the earlier objects. It must be
             // built after menuStyleWriterFactory, referenceResolver, elementWriter,
@@ -407,7 +407,7 @@ namespace Velledex.CCS.InformationModel.Bootstrapping
                 menuStyleWriterFactory,
                 publishHandlerFactory,
                 referenceResolver,
-                menuNodeSource,
+                writeRelationProvider,
                 parameterBrowsePathBuilder,
                 logger,
                 elementWriter,
