@@ -237,7 +237,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
             // The result is read before the operator is disposed, because the operator produces
             // it.
             TransferConfigResult result = Operator.EndTransferConfigResult(asyncResult);
-            ((IDisposable)Operator).Dispose();
+            Operator.Dispose();
             return result;
         }
     }

@@ -296,7 +296,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
         // An unsubscribe always runs in the device workspace no matter which workspace created the
         // subscription, so a subscription is removed by its id alone.
         return BeginExecuteWithHandle(unsubscribeSpecifier,
-                                      ((IWorkspaceDirector)workspaceDirector).GetWorkspaceHandle(WorkspaceId.Device),
+                                      workspaceDirector.GetWorkspaceHandle(WorkspaceId.Device),
                                       callback,
                                       state,
                                       callbackCache.BuildUnsubscribeResult,
