@@ -377,11 +377,11 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     public IAsyncResult BeginGetCommandDefinitionByNumberAndTransaction(GetCommandDefinitionByNumberAndTransactionSpecifier sp,
                                                      AsyncCallback callback, object state)
     {
-        // Command definition lookups always run against the workspace handle for the default
+        // Command definition lookups always run against the workspace handle for the device
         // workspace id.
         return BeginExecuteWithHandle<GetCommandDefinitionByNumberAndTransactionSpecifier, GetCommandDefinitionByNumberAndTransactionResult>(
                 sp,
-                workspaceDirector.GetWorkspaceHandle(default(WorkspaceIdentifier.WorkspaceId)),
+                workspaceDirector.GetWorkspaceHandle(WorkspaceIdentifier.WorkspaceId.Device),
                 callback, state,
                 callbackCache.GetCommandDefinitionByNumberAndTransaction,
                 HandleGetCommandDefinitionByNumberAndTransaction,
