@@ -146,7 +146,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                     paramResults.Value,
                     /* We use the current time as the timestamp for the CCC timestamp because that is
                      * the time we read the value */
-                    new DataQuality(default(QualityEnum), null, default(QualityEnum)), DateTime.UtcNow));
+                    new DataQuality(QualityEnum.Good, null, QualityEnum.Good), DateTime.UtcNow));
             }
             catch (ObjectDisposedException) // Session gone or about to go away
             {
@@ -154,7 +154,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // reported as not connected rather than plain bad.
                 SourceValue badSourceValue =
                     new SourceValue(null, new DataQuality(QualityEnum.DeviceCommunicationError, null, 
-                        default(QualityEnum)), DateTime.UtcNow);
+                        QualityEnum.Good), DateTime.UtcNow);
                 return new GetSourceValueResult(new ConfigurationStatus(ConfigurationStatusCode.ObjectDisposedError), badSourceValue);
             }
             catch (StatusException statusException)
@@ -163,7 +163,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // so callers see the same cause either way.
                 SourceValue badSourceValue =
                     new SourceValue(null, new DataQuality(QualityEnum.ShuttingDown, statusException.Status, 
-                        default(QualityEnum)), DateTime.UtcNow);
+                        QualityEnum.Good), DateTime.UtcNow);
                 return new GetSourceValueResult(statusException.Status, badSourceValue);
             }
             catch (Exception exception)
@@ -177,7 +177,7 @@ public partial class OnlineDataSource : IOnlineDataSource
                 // status see the counter failure.
                 SourceValue badSourceValue = new SourceValue(null, 
                     new DataQuality(QualityEnum.ShuttingDown, new ConfigurationStatus(ConfigurationStatusCode.ObjectDisposedError), 
-                        default(QualityEnum)), DateTime.UtcNow);
+                        QualityEnum.Good), DateTime.UtcNow);
                 return new GetSourceValueResult(new ConfigurationStatus(ConfigurationStatusCode.ConfigChangeCounterValueNotDetermined), badSourceValue);
             }
 	    }
@@ -221,7 +221,7 @@ public partial class OnlineDataSource : IOnlineDataSource
 	        List<IdedValueItemReferenceIdentifier> referenceIdentifiers = new List<IdedValueItemReferenceIdentifier>(
 	            new IdedValueItemReferenceIdentifier[] {referenceIdentifier});
 
-	        DataQuality dataQuality = new DataQuality(QualityEnum.ShuttingDown, status, default(QualityEnum));
+	        DataQuality dataQuality = new DataQuality(QualityEnum.ShuttingDown, status, QualityEnum.Good);
 
 	        SourceValue sourceValue = new SourceValue(null, dataQuality, DateTime.UtcNow);
 
