@@ -42,7 +42,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             IDefaultValueResolver defaultValueResolver,
             IWorkspaceStorageFactory workspaceStorageFactory,
             IActionHandler actionHandler,
-            IBitEnumValueModificationRule binEnumValueModificationRule,
+            IBitEnumValueModificationRule bitEnumValueModificationRule,
             Velledex.CCS.Common.Contexts.IUserContextFactory userContextFactory,
             Velledex.CCS.Common.Threading.Implementation.IPrivateThreadPool2 threadpool,
             Velledex.CCS.Common.ExternalServices.ConfigChangeCounterService.IConfigChangeCounterService configChangeCounterService)
@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Factories
             this.DataSourceProviders = new Dictionary<Type, IDataSourceProvider>();
             this._defaultValueResolver = defaultValueResolver;
             this._configChangeCounterService = configChangeCounterService;
-            this._bitEnumValueModificationRule = binEnumValueModificationRule;
+            this._bitEnumValueModificationRule = bitEnumValueModificationRule;
 
             foreach (var provider in datasourceproviders)
             {
