@@ -56,7 +56,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper
             // The worker pool queues at most 100 items. The settings flag is passed through as the
             // base pool's usePrivateThreadPool argument.
             ThreadPool = new ConfigurationPrivateThreadPool(logger, 100, configurationSettings.UsePrivateThreadPool);
-            var factory = new DynamicVariableSchedulerFactory();
+            var schedulerFactory = new DynamicVariableSchedulerFactory();
 
             // Default-value and bit-enum rules are each registered once per view type: device
             // offline, device online, history and current templates.
@@ -83,12 +83,12 @@ namespace Velledex.CCS.Configuration.Bootstrapper
             protocolRuleLocator.AddProtocolRule(new FieldbusProtocolRule());
             
             // create configuration factory 
-            var configurationFactory = new ConfigurationFactory(logger, deviceInformationService, packageService, notificationService, syncServiceFactory, configurationSettings, blockManagement, dataSourceProviders, externalDefaultValueResolver, configChangeMonitorFactory, defaultValueRuleLocator, bitEnumValueModificationRuleLocator, protocolRuleLocator, factory, userContextFactory, ThreadPool, actionModifierFactory, changeCounterServiceFactory, eventFacilitator);
+            var configurationFactory = new ConfigurationFactory(logger, deviceInformationService, packageService, notificationService, syncServiceFactory, configurationSettings, blockManagement, dataSourceProviders, externalDefaultValueResolver, configChangeMonitorFactory, defaultValueRuleLocator, bitEnumValueModificationRuleLocator, protocolRuleLocator, schedulerFactory, userContextFactory, ThreadPool, actionModifierFactory, changeCounterServiceFactory, eventFacilitator);
 
             // The properties are assigned only after every registration and the factory
             // construction succeed. A failure above leaves them at their earlier values.
             ConfigurationFactory = configurationFactory;
-            SchedulerFactory = factory;
+            SchedulerFactory = schedulerFactory;
             BitEnumRuleLocator = bitEnumValueModificationRuleLocator;
             DefaultValueRuleLocator = defaultValueRuleLocator;
             ProtocolRuleLocator = protocolRuleLocator;
