@@ -9,7 +9,7 @@ public class DeviceRequestContext : IRequestContext
 {
     #region Private Fields
 
-    private readonly List<ResultPair> deviceRequests;
+    private readonly List<ResultPair> asyncResults;
     #endregion
 
     #region Constructors and Destructors
@@ -41,7 +41,7 @@ public class DeviceRequestContext : IRequestContext
 
         // The list is never empty because it is created with the first result. Later results are
         // appended in the order they arrive.
-        this.deviceRequests = new List<ResultPair> { asyncResultRefIdPair };
+        this.asyncResults = new List<ResultPair> { asyncResultRefIdPair };
         this.Context = callHandleContext;
     }
 
@@ -76,7 +76,7 @@ public class DeviceRequestContext : IRequestContext
             throw new ArgumentNullException(nameof(asyncResultRefIdPair));
         }
 
-        this.deviceRequests.Add(asyncResultRefIdPair);
+        this.asyncResults.Add(asyncResultRefIdPair);
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ public class DeviceRequestContext : IRequestContext
     {
         // This returns the live list, not a copy. Adding a result while a caller is enumerating it
         // makes that enumeration throw.
-        return this.deviceRequests;
+        return this.asyncResults;
     }
     #endregion
 }
