@@ -28,7 +28,7 @@ public class RequestManager : IItemValueProvider
     /// Keyed by the request's Name (its id). Also serves as the lock object, so it must never be
     /// reassigned.
     /// </summary>
-    private Dictionary<string, IRequestContext> dictionary;
+    private Dictionary<string, IRequestContext> requestContexts;
 
     public RequestManager(IRequestContextFactory requestContextFactory, ILogger logger)
     {
@@ -38,7 +38,7 @@ public class RequestManager : IItemValueProvider
         }
         _requestContextFactory = requestContextFactory;
         _logger = logger;
-        dictionary = new Dictionary<string, IRequestContext>();
+        requestContexts = new Dictionary<string, IRequestContext>();
     }
     /// <summary>
     /// Adds the caller to the first pending READ whose request matches the identifier. Returns
@@ -59,7 +59,7 @@ public class RequestManager : IItemValueProvider
 
         var result = false;
         StringBuilder strbld = new StringBuilder();
-        var requestDictionaryLock = dictionary;
+        var requestDictionaryLock = requestContexts;
         var lockTaken = false;
         try
         {
@@ -68,7 +68,7 @@ public class RequestManager : IItemValueProvider
             Monitor.Enter(requestDictionaryLock, ref lockTaken);
             strbld.AppendLine(String.Format("AppendRead[{1}] - {0}", referenceIdentifier.ToFullString(), tag));
 
-            foreach (var allRequestContext in dictionary)
+            foreach (var allRequestContext in requestContexts)
             {
                 strbld.AppendLine(String.Format("RequestContext - {0}, # of callers {1}, {2}",
                 allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
@@ -109,13 +109,13 @@ public class RequestManager : IItemValueProvider
         }
         var result = false;
         StringBuilder strbld = new StringBuilder();
-        var requestDictionaryLock = dictionary;
+        var requestDictionaryLock = requestContexts;
         var lockTaken = false;
         try
         {
             Monitor.Enter(requestDictionaryLock, ref lockTaken);
             strbld.AppendLine(String.Format("AppendReadAndRemove - {0}, {1}", referenceIdentifier.ToFullString(), readId));
-            foreach (var allRequestContext in dictionary)
+            foreach (var allRequestContext in requestContexts)
             {
                 strbld.AppendLine(String.Format("RequestContext - {0}, # of Callers {1}, {2}",
                     allRequestContext.Key, allRequestContext.Value.GetAsyncResults().Count(), allRequestContext.Value.Request.GetDescription()));
@@ -171,7 +171,7 @@ public class RequestManager : IItemValueProvider
         var result = false;
         var requestContext = new ResultPair(asyncResult, referenceIdentifier);
         StringBuilder strbld = new StringBuilder();
-        var requestDictionaryLock = dictionary;
+        var requestDictionaryLock = requestContexts;
         var lockTaken = false;
         try
         {
@@ -190,14 +190,14 @@ public class RequestManager : IItemValueProvider
                     var rc = _requestContextFactory.CreateRequestContext(request, requestContext, context);
                     // Dictionary.Add throws if the id is already registered, so every request id
                     // must be unique among pending requests.
-                    dictionary.Add(request.Name, rc);
+                    requestContexts.Add(request.Name, rc);
                 }
             }
             else
             {
                 // Non-READ operations are never merged; each one always gets its own context.
                 var rc = _requestContextFactory.CreateRequestContext(request, requestContext, context);
-                dictionary.Add(request.Name, rc);
+                requestContexts.Add(request.Name, rc);
             }
         }
         finally
@@ -220,7 +220,7 @@ public class RequestManager : IItemValueProvider
         {
             throw new ArgumentNullException("requestId");
         }
-        var requestDictionaryLock = dictionary;
+        var requestDictionaryLock = requestContexts;
         var lockTaken = false;
         DeviceResultBatch result;
         try
@@ -229,9 +229,9 @@ public class RequestManager : IItemValueProvider
 
             _logger.Log(new LogEntry(string.Format("RemoveRequest - {0}", requestId),
                 new List<string> { "General", "RequestManager" }, null, TraceEventType.Information));
-            if (dictionary.TryGetValue(requestId, out var rc))
+            if (requestContexts.TryGetValue(requestId, out var rc))
             {
-                dictionary.Remove(requestId);
+                requestContexts.Remove(requestId);
                 result = new DeviceResultBatch(rc.Request, rc.GetAsyncResults(), rc.Context);
             }
             else
@@ -256,7 +256,7 @@ public class RequestManager : IItemValueProvider
             throw new ArgumentNullException("requestId");
         }
 
-        var requestDictionaryLock = dictionary;
+        var requestDictionaryLock = requestContexts;
         var lockTaken = false;
         DeviceResultBatch result;
         try
@@ -265,7 +265,7 @@ public class RequestManager : IItemValueProvider
 
             _logger.Log(new LogEntry(string.Format("GetRequest - {0}", requestId),
                 new List<string> { "General", "RequestManager" }, null, TraceEventType.Information));
-            if (dictionary.TryGetValue(requestId, out var rc))
+            if (requestContexts.TryGetValue(requestId, out var rc))
             {
                 result = new DeviceResultBatch(rc.Request, rc.GetAsyncResults(), rc.Context);
             }
