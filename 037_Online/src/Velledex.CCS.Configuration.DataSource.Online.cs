@@ -51,12 +51,12 @@ public partial class OnlineDataSource : IOnlineDataSource, IDataSource, IDataNot
         var cccRefIdsCollected = false;
         var cccStates = new Dictionary<IdedValueItemReferenceIdentifier, bool>();
 
-        using (var nvi = newValuesInfoList.GetEnumerator())
+        using (var writeValueEnumerator = newValuesInfoList.GetEnumerator())
         {
-            while (nvi.MoveNext())
+            while (writeValueEnumerator.MoveNext())
             {
                 var valueIdentifierFilter = new ValueIdentifierFilter();
-                valueIdentifierFilter.ValueInfo = nvi.Current;
+                valueIdentifierFilter.ValueInfo = writeValueEnumerator.Current;
                 var currentWriteValueInfo = valueIdentifierFilter.ValueInfo;
 
                 // A device write can commit several identifiers at once; an item already covered
