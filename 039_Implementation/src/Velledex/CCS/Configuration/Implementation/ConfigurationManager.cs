@@ -36,9 +36,7 @@ namespace Velledex.CCS.Configuration.Implementation
         {
             // The type argument must be the result type that the matching Begin call passed to
             // BeginExecuteWithHandle, or the stored result cannot be returned as this type.
-            var context = this.EndExecute<SetValueResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<SetValueResult>(asyncResult);
         }
 
         /// <summary>
@@ -64,9 +62,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetParameterSetResult EndGetParameterSet(IAsyncResult paramAsyncResult)
         {
-            var context = this.EndExecute<GetParameterSetResult>(paramAsyncResult);
-
-            return context;
+            return this.EndExecute<GetParameterSetResult>(paramAsyncResult);
         }
 
         /// <summary>
@@ -90,9 +86,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetReferenceArraySetResult EndGetReferenceArraySet(IAsyncResult referenceArrayAsyncResult)
         {
-            var context = this.EndExecute<GetReferenceArraySetResult>(referenceArrayAsyncResult);
-
-            return context;
+            return this.EndExecute<GetReferenceArraySetResult>(referenceArrayAsyncResult);
         }
 
         /// <summary>
@@ -115,9 +109,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetCollectionSetResult EndGetCollectionSet(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetCollectionSetResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetCollectionSetResult>(asyncResult);
         }
 
         /// <summary>
@@ -141,9 +133,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetChildResult EndGetChildByIndex(IAsyncResult paramAsyncResult)
         {
-            var context = this.EndExecute<GetChildResult>(paramAsyncResult);
-
-            return context;
+            return this.EndExecute<GetChildResult>(paramAsyncResult);
         }
 
         /// <summary>
@@ -170,9 +160,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetCriticalParametersResult EndGetCriticalParameters(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetCriticalParametersResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetCriticalParametersResult>(asyncResult);
         }
 
         /// <summary>
@@ -196,9 +184,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetParameterAncestorResult EndGetParameterAncestor(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetParameterAncestorResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetParameterAncestorResult>(asyncResult);
         }
 
         /// <summary>
@@ -222,9 +208,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetReferenceArrayByNameResult EndGetReferenceArrayByName(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetReferenceArrayByNameResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetReferenceArrayByNameResult>(asyncResult);
         }
 
         /// <summary>
@@ -248,9 +232,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetParameterByNameResult EndGetParameterByName(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetParameterByNameResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetParameterByNameResult>(asyncResult);
         }
 
         /// <summary>
@@ -274,9 +256,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetTopLevelMenuByNameResult EndGetTopLevelMenuByName(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetTopLevelMenuByNameResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetTopLevelMenuByNameResult>(asyncResult);
         }
 
         /// <summary>
@@ -299,9 +279,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetWriteAsOneSetResult EndGetWriteAsOneSet(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetWriteAsOneSetResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetWriteAsOneSetResult>(asyncResult);
         }
 
         /// <summary>
@@ -324,9 +302,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetDdTemplateSetResult EndGetDdTemplateSet(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetDdTemplateSetResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetDdTemplateSetResult>(asyncResult);
         }
 
         /// <summary>
@@ -350,9 +326,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetActionSetResult EndGetActionSet(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetActionSetResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetActionSetResult>(asyncResult);
         }
 
         /// <summary>
@@ -376,9 +350,7 @@ namespace Velledex.CCS.Configuration.Implementation
 
         public GetActionByNameResult EndGetActionByName(IAsyncResult asyncResult)
         {
-            var context = this.EndExecute<GetActionByNameResult>(asyncResult);
-
-            return context;
+            return this.EndExecute<GetActionByNameResult>(asyncResult);
         }
     }
 }
