@@ -275,9 +275,9 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
             // The work item carries the caller's context and system id, so the queued reads run
             // under the same call context as the original request.
-            var wic = new WorkItemContext(systemId, attributesSpecifier.Context, ExecuteWorkItemWithHandle,
+            var workItemContext = new WorkItemContext(systemId, attributesSpecifier.Context, ExecuteWorkItemWithHandle,
                 Tuple.Create<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>>(asyncResult, splitGetAttributesSpecifiers), "BeginGetAttributes-Redirect");
-            threadPool.QueueUserWorkItem(wic);
+            threadPool.QueueUserWorkItem(workItemContext);
 
             return asyncResult;
         }
@@ -291,21 +291,21 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// Runs on the thread pool for an attribute read that was split in two. It waits on each half
     /// in turn, then merges them, so the caller's thread never blocks on both reads.
     /// </summary>
-    private void ExecuteWorkItemWithHandle(object o)
+    private void ExecuteWorkItemWithHandle(object state)
     {
         // The state object is always the tuple built in BeginGetAttributes: the caller's pending
         // result and the split specifier list.
-        Tuple<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>> typedTuple = (Tuple<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>>)o;
+        Tuple<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>> splitRead = (Tuple<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>>)state;
         GetAttributesResult getAttributesResult = null;
         try
         {
-            var specifiers = typedTuple.Item2;
+            var specifiers = splitRead.Item2;
             // Each half goes through the ordinary transaction path and is waited on right away.
             // The second read starts only after the first has returned.
-            var asyncResult = BeginGetAttributesCore(specifiers[0], GenericAsyncEndCallback, null);
-            GetAttributesResult leftSpecifiersResponses = EndGetAttributes(asyncResult);
-            var asyncResult1 = BeginGetAttributesCore(specifiers[1], GenericAsyncEndCallback, null);
-            GetAttributesResult rightSpecifiersResponses = EndGetAttributes(asyncResult1);
+            var leftAsyncResult = BeginGetAttributesCore(specifiers[0], GenericAsyncEndCallback, null);
+            GetAttributesResult leftSpecifiersResponses = EndGetAttributes(leftAsyncResult);
+            var rightAsyncResult = BeginGetAttributesCore(specifiers[1], GenericAsyncEndCallback, null);
+            GetAttributesResult rightSpecifiersResponses = EndGetAttributes(rightAsyncResult);
             // The list must hold at least three entries. Index 0 and index 1 are the two reads,
             // and index 2 only guides the merge; it is never sent as a read.
             getAttributesResult = specifierTranslator.MergeAttributeResults(specifiers[2], leftSpecifiersResponses, rightSpecifiersResponses);
@@ -333,7 +333,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
             // This always completes the caller's async result, whether the reads and merge
             // succeeded or threw. The value is null if either read or the merge failed, and the
             // exception argument is always null.
-            typedTuple.Item1.SetAsCompleted(getAttributesResult, (Exception)null, false);
+            splitRead.Item1.SetAsCompleted(getAttributesResult, (Exception)null, false);
         }
     }
 
