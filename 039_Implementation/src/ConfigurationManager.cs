@@ -275,7 +275,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
 
             // The work item carries the caller's context and system id, so the queued reads run
             // under the same call context as the original request.
-            var workItemContext = new WorkItemContext(systemId, attributesSpecifier.Context, ExecuteWorkItemWithHandle,
+            var workItemContext = new WorkItemContext(systemId, attributesSpecifier.Context, ExecuteSplitGetAttributes,
                 Tuple.Create<AsyncResult<GetAttributesResult>, List<GetAttributesSpecifier>>(asyncResult, splitGetAttributesSpecifiers), "BeginGetAttributes-Redirect");
             threadPool.QueueUserWorkItem(workItemContext);
 
@@ -291,7 +291,7 @@ public partial class ConfigurationManager : IConfigurationManager, IDisposable
     /// Runs on the thread pool for an attribute read that was split in two. It waits on each half
     /// in turn, then merges them, so the caller's thread never blocks on both reads.
     /// </summary>
-    private void ExecuteWorkItemWithHandle(object state)
+    private void ExecuteSplitGetAttributes(object state)
     {
         // The state object is always the tuple built in BeginGetAttributes: the caller's pending
         // result and the split specifier list.
