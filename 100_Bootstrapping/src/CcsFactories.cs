@@ -30,7 +30,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class BlockFactory : IBlockFactory
 	{
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
@@ -48,9 +48,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IDdTemplateFactory ddTemplatefactory;
 
-		public BlockFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, ILogger logger, IActionFactory actionFactory, IDdTemplateFactory ddTemplatefactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
+		public BlockFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, ILogger logger, IActionFactory actionFactory, IDdTemplateFactory ddTemplatefactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 			this.parameterFactory = parameterFactory;
@@ -65,34 +65,34 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Each call builds a new block; all dependencies are shared across every block this
 			// factory creates.
-			return new Block(node, this.modelManager, this.subscriptionActivityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.logger, context, this.actionFactory, this.ddTemplatefactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			return new Block(node, this.activityManager, this.subscriptionActivityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.logger, context, this.actionFactory, this.ddTemplatefactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 		}
 	}
 
     public class DdTemplateFactory : IDdTemplateFactory
 	{
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
 		private readonly ILogger logger;
 
-		public DdTemplateFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
+		public DdTemplateFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 		}
 
 		public IDdTemplate CreateDdTemplate(Node node, IModelContext context, SystemId systemId)
 		{
-			return new DdTemplateNode(node, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
+			return new DdTemplateNode(node, this.activityManager, this.subscriptionActivityManager, this.logger, context, systemId);
 		}
 	}
 
     public class FunctionalGroupFactory : IFunctionalGroupFactory   
     {
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
@@ -101,12 +101,12 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <summary>
 		/// Constructor for FunctionalGroupFactory
 		/// </summary>
-		/// <param name="modelManager"></param>
+		/// <param name="activityManager"></param>
 		/// <param name="subscriptionActivityManager"></param>
 		/// <param name="logger"></param>
-		public FunctionalGroupFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
+		public FunctionalGroupFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 		}
@@ -122,13 +122,13 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
            // The factory passes itself in, so the created group can use this instance to build
            // further functional groups.
-           return new FunctionalGroupNode(node, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);			
+           return new FunctionalGroupNode(node, this, this.activityManager, this.subscriptionActivityManager, this.logger, context, systemId);			
 		}	    
     }
 
 	public class GenericNodeFactory : IGenericNodeProvider
 	{
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
@@ -138,12 +138,12 @@ using Velledex.CCS.InformationModel.Interfaces;
 		/// <summary>
 		/// Constructor for GenericNodeFactory
 		/// </summary>
-		/// <param name="modelManager"></param>
+		/// <param name="activityManager"></param>
 		/// <param name="subscriptionActivityManager"></param>
 		/// <param name="logger"></param>
-		public GenericNodeFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
+		public GenericNodeFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 		}
@@ -159,7 +159,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// The factory passes itself in, so the created node can use this instance to create
 			// further generic nodes.
-			return new GenericNodeModel(node, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
+			return new GenericNodeModel(node, this, this.activityManager, this.subscriptionActivityManager, this.logger, context, systemId);
 		}
 
 		/// <summary>
@@ -193,7 +193,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 			// The node is built from the root block uid alone and is not usable until
 			// BeginInitialize completes; callers get it only through EndGetGenericNode.
-			IGenericNode node = new GenericNodeModel(rootBlockUid, this, this.modelManager, this.subscriptionActivityManager, this.logger, context, systemId);
+			IGenericNode node = new GenericNodeModel(rootBlockUid, this, this.activityManager, this.subscriptionActivityManager, this.logger, context, systemId);
 			// The node and the outer async result travel together as the async state, because
 			// CreateGenericNodeCompleted is an instance method shared by every call and has no
 			// other way to find which result to complete.
@@ -238,7 +238,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class HistoricEditViewFactory : IHistoricEditViewProvider
 	{
-        private readonly IActivityManager modelManager;
+        private readonly IActivityManager activityManager;
 		
 		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory;
 
@@ -264,9 +264,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IDdTemplateFactory ddTemplateFactory;
 
-		public HistoricEditViewFactory(IActivityManager modelManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory) 
+		public HistoricEditViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory) 
 		{
-            this.modelManager = modelManager;
+            this.activityManager = activityManager;
 			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
 			this.parameterFactory = parameterFactory;
 			this.logger = logger;
@@ -293,7 +293,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricEditView>(callback, state);
 
-			IHistoricEditView historicEditView = new HistoricEditView(uid, this.modelManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
+			IHistoricEditView historicEditView = new HistoricEditView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
 				this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view and the outer async result are passed as the async state so the shared
 			// completion handler can complete the right result.
@@ -327,7 +327,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class HistoricViewFactory : IHistoricViewProvider
 	{
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory;
 
@@ -353,9 +353,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IDdTemplateFactory ddTemplateFactory;
 
-		public HistoricViewFactory(IActivityManager modelManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
+		public HistoricViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
 			this.parameterFactory = parameterFactory;
 			this.logger = logger;
@@ -381,7 +381,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricView>(callback, state);
 
-			IHistoricView historicView = new HistoricTransferView(uid, this.modelManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			IHistoricView historicView = new HistoricTransferView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view is paired with the outer async result in the state so
 			// CreateHistoricViewCompleted can complete that result when initialization ends.
 			historicView.BeginInitialize(this.CreateHistoricViewCompleted, new Tuple<IHistoricView, AsyncResult<IHistoricView>>(historicView, asyncResult));
@@ -413,7 +413,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 	public class ImageFactory : IImageFactory
 	{
-		private readonly IActivityManager modelManager;
+		private readonly IActivityManager activityManager;
 
 		private readonly ISubscriptionActivityManager subscriptionActivityManager;
 
@@ -423,9 +423,9 @@ using Velledex.CCS.InformationModel.Interfaces;
 		
 		private readonly IBaseTFactory tFactory;
 
-		public ImageFactory(IActivityManager modelManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IUidResultConverter uidResultConverter, IBaseTFactory tFactory)
+		public ImageFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IUidResultConverter uidResultConverter, IBaseTFactory tFactory)
 		{
-			this.modelManager = modelManager;
+			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 			this.uidResultConverter = uidResultConverter;
@@ -436,6 +436,6 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			// Only the node's NodeId is handed on; the rest of the node is not used to build the
 			// image.
-			return new ImageLinkNode(node.NodeId, this.modelManager, this.subscriptionActivityManager, this.logger, context, this.uidResultConverter, this.tFactory, systemId);
+			return new ImageLinkNode(node.NodeId, this.activityManager, this.subscriptionActivityManager, this.logger, context, this.uidResultConverter, this.tFactory, systemId);
 		}
 	}
