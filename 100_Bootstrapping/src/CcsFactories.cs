@@ -250,7 +250,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		
 		private readonly IBlockFactory blockFactory;
 
-		private readonly IBaseTFactory tFactory;
+		private readonly IBaseTFactory baseTFactory;
 
 	    private readonly IUidResultConverter uidResultConverter;
 		
@@ -264,7 +264,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IDdTemplateFactory ddTemplateFactory;
 
-		public HistoricEditViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory) 
+		public HistoricEditViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory baseTFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory) 
 		{
             this.activityManager = activityManager;
 			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
@@ -272,7 +272,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 			this.logger = logger;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.blockFactory = blockFactory;
-			this.tFactory = tFactory;
+			this.baseTFactory = baseTFactory;
 			this.uidResultConverter = uidResultConverter;
 			this.actionFactory = actionFactory;
 			this.imageFactory = imageFactory;
@@ -293,7 +293,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricEditView>(callback, state);
 
-			IHistoricEditView historicEditView = new HistoricEditView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
+			IHistoricEditView historicEditView = new HistoricEditView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.baseTFactory, this.uidResultConverter, this.imageFactory, this.actionFactory,
 				this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view and the outer async result are passed as the async state so the shared
 			// completion handler can complete the right result.
@@ -339,7 +339,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IBlockFactory blockFactory;
 
-		private readonly IBaseTFactory tFactory;
+		private readonly IBaseTFactory baseTFactory;
 		
 		private readonly IUidResultConverter uidResultConverter;
 
@@ -353,7 +353,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IDdTemplateFactory ddTemplateFactory;
 
-		public HistoricViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory tFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
+		public HistoricViewFactory(IActivityManager activityManager, ITopLevelFunctionalGroupFactory topLevelFunctionalGroupFactory, IParameterFactory parameterFactory, IBlockFactory blockFactory, ILogger logger, ISubscriptionActivityManager subscriptionActivityManager, IBaseTFactory baseTFactory, IUidResultConverter uidResultConverter, IImageFactory imageFactory, IActionFactory actionFactory, IDdTemplateFactory ddTemplateFactory, IUnitRelationFactory unitRelationFactory, IRefreshRelationFactory refreshRelationFactory)
 		{
 			this.activityManager = activityManager;
 			this.topLevelFunctionalGroupFactory = topLevelFunctionalGroupFactory;
@@ -361,7 +361,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 			this.logger = logger;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.blockFactory = blockFactory;
-			this.tFactory = tFactory;
+			this.baseTFactory = baseTFactory;
 			this.uidResultConverter = uidResultConverter;
 			this.imageFactory = imageFactory;
 			this.actionFactory = actionFactory;
@@ -381,7 +381,7 @@ using Velledex.CCS.InformationModel.Interfaces;
 		{
 			var asyncResult = new AsyncResult<IHistoricView>(callback, state);
 
-			IHistoricView historicView = new HistoricTransferView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.tFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
+			IHistoricView historicView = new HistoricTransferView(uid, this.activityManager, this.topLevelFunctionalGroupFactory, this.parameterFactory, this.blockFactory, this.logger, this.subscriptionActivityManager, context, this.baseTFactory, this.uidResultConverter, this.imageFactory, this.actionFactory, this.ddTemplateFactory, this.unitRelationFactory, this.refreshRelationFactory, systemId);
 			// The view is paired with the outer async result in the state so
 			// CreateHistoricViewCompleted can complete that result when initialization ends.
 			historicView.BeginInitialize(this.CreateHistoricViewCompleted, new Tuple<IHistoricView, AsyncResult<IHistoricView>>(historicView, asyncResult));
@@ -421,21 +421,21 @@ using Velledex.CCS.InformationModel.Interfaces;
 
 		private readonly IUidResultConverter uidResultConverter;
 		
-		private readonly IBaseTFactory tFactory;
+		private readonly IBaseTFactory baseTFactory;
 
-		public ImageFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IUidResultConverter uidResultConverter, IBaseTFactory tFactory)
+		public ImageFactory(IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, ILogger logger, IUidResultConverter uidResultConverter, IBaseTFactory baseTFactory)
 		{
 			this.activityManager = activityManager;
 			this.subscriptionActivityManager = subscriptionActivityManager;
 			this.logger = logger;
 			this.uidResultConverter = uidResultConverter;
-			this.tFactory = tFactory;
+			this.baseTFactory = baseTFactory;
 		}
 
 		public IImage CreateImage(Node node, IModelContext context, SystemId systemId)
 		{
 			// Only the node's NodeId is handed on; the rest of the node is not used to build the
 			// image.
-			return new ImageLinkNode(node.NodeId, this.activityManager, this.subscriptionActivityManager, this.logger, context, this.uidResultConverter, this.tFactory, systemId);
+			return new ImageLinkNode(node.NodeId, this.activityManager, this.subscriptionActivityManager, this.logger, context, this.uidResultConverter, this.baseTFactory, systemId);
 		}
 	}
