@@ -168,16 +168,16 @@ namespace Velledex.CCS.Client.Bootstrapping
 
             // The registry only accepts the specifier types registered below, each tied to its
             // path prefix. The access control provider is handed to it for the models it creates.
-            var specifierBasedModelProviders = new AccessControlModelProvider(accessControlFactory);
-            specifierBasedModelProviders.RegisterAllowedSpecifierType<DeviceSpecifier>("/Objects/DeviceSet/");
-            specifierBasedModelProviders.RegisterAllowedSpecifierType<TemplateSpecifier>("/Objects/TemplateSet/");
-            specifierBasedModelProviders.RegisterAllowedSpecifierType<HistoricSpecifier>("/Objects/HistoricSet/");
+            var accessControlModelProvider = new AccessControlModelProvider(accessControlFactory);
+            accessControlModelProvider.RegisterAllowedSpecifierType<DeviceSpecifier>("/Objects/DeviceSet/");
+            accessControlModelProvider.RegisterAllowedSpecifierType<TemplateSpecifier>("/Objects/TemplateSet/");
+            accessControlModelProvider.RegisterAllowedSpecifierType<HistoricSpecifier>("/Objects/HistoricSet/");
 
             // ModelFactory gets the providers in list order. The specifier registry
             // comes first.
             var modelProviders = new List<IModelProvider>
             {
-                specifierBasedModelProviders,
+                accessControlModelProvider,
                 new GenericNodeModelProvider(genericNodeFactory),
                 new OfflineDeviceEditModelProvider(offlineDeviceEditProvider),
                 new OfflineDeviceViewModelProvider(offlineDeviceViewProvider),
