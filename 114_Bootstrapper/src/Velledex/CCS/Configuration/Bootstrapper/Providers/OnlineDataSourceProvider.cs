@@ -73,7 +73,7 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
             {
                 throw new NullReferenceException("ThreadPool was not set");
             }
-            var dataSourceOperations = new List<IWriteHandler>();
+            var writeHandlers = new List<IWriteHandler>();
             var hartCommandHandler = new HartCommandHandler(eddService, actionHandler, _logger);
             var writeCommandHandler = new WriteCommandHandler(eddService, actionHandler, _logger);
             var operationService = new OperationService(eddService, actionHandler, _logger);
@@ -85,13 +85,13 @@ namespace Velledex.CCS.Configuration.Bootstrapper.Providers
 
             // The order of adds is the order handed to OperationRouter; reordering may change
             // which operation a request reaches.
-            dataSourceOperations.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, hartCommandHandler, _logger, _settings, _circularDependencyChecker));
-            dataSourceOperations.Add(new FfCommunicationHandler(workspaceDirector, eddService, operationService, _logger, _settings));
-            dataSourceOperations.Add(new GpeRequestHandler(new CompositeCommandSelector(itemSourcesForDefaultValue), workspaceDirector, eddService, writeCommandHandler, _logger, _settings, _circularDependencyChecker));
+            writeHandlers.Add(new HartCommandService(new CompositeCommandSelector(itemSourcesForCommit), workspaceDirector, eddService, hartCommandHandler, _logger, _settings, _circularDependencyChecker));
+            writeHandlers.Add(new FfCommunicationHandler(workspaceDirector, eddService, operationService, _logger, _settings));
+            writeHandlers.Add(new GpeRequestHandler(new CompositeCommandSelector(itemSourcesForDefaultValue), workspaceDirector, eddService, writeCommandHandler, _logger, _settings, _circularDependencyChecker));
 
             var requestManager = new RequestManager(new RequestContextFactory(), _logger);
             var parameterScanner = new ParameterScanner(workspaceDirector, _logger, _settings, _threadPool);
-            var operationRouter = new OperationRouter(dataSourceOperations, deviceInformationService);
+            var operationRouter = new OperationRouter(writeHandlers, deviceInformationService);
             var workspaceStorage = _workspaceStorageFactory.CreateLocalWorkspaceStorage(new DataItemFactory(_logger, _settings,
                 bitEnumValueModificationRule, defaultValueResolver), eddService, _logger, syncService);
 
