@@ -33,7 +33,7 @@ public abstract class ByteArrayCodecBase : IIndexedValueAccessor
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidArgument));
         }
 
-        int paddingLength = (int)(size / 8) - dataSize;
+        int paddingLength = (int)(size / TYPE_SIZE) - dataSize;
 
         // Serialize the byte array
         for (index = 0; index < dataSize; index++)

@@ -72,15 +72,15 @@ public abstract class StringCodecBase : IIndexedValueAccessor
 
         bitPacking.Advance();
 
-        if (bitPacking.Offset + (bitCount / 8) > bitPacking.Buffer.Length)
+        if (bitPacking.Offset + (bitCount / TYPE_SIZE) > bitPacking.Buffer.Length)
         {
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.InvalidArgument));
         }
 
         // The extra slot is never filled by the loop.
-        rawValues = new char[(int)(bitCount / 8) + 1];
+        rawValues = new char[(int)(bitCount / TYPE_SIZE) + 1];
         index = 0;
-        for (index = 0; index < (bitCount / 8); index++)
+        for (index = 0; index < (bitCount / TYPE_SIZE); index++)
         {
             rawValues[index] = (char)bitPacking.Buffer[bitPacking.Offset + index];
 
@@ -91,7 +91,7 @@ public abstract class StringCodecBase : IIndexedValueAccessor
             }
         }
 
-        bitPacking.Offset += (int)(bitCount / 8);
+        bitPacking.Offset += (int)(bitCount / TYPE_SIZE);
         // The index is either where the zero byte was found or the full length, so the zero itself
         // is left out.
         encodingValue = new string(rawValues, 0, index);
