@@ -48,7 +48,7 @@ public class BooleanCodec : IScalarCodec, IIndexedValueAccessor
         }
 
         // Exactly one byte is used whatever bitCount is.
-        byte rawValue = (byte)(bitPacking.Buffer[bitPacking.Offset++]);
+        byte rawValue = bitPacking.Buffer[bitPacking.Offset++];
         return rawValue != 0;
     }
 

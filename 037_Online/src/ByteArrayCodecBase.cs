@@ -65,7 +65,7 @@ public abstract class ByteArrayCodecBase : IIndexedValueAccessor
         // The limit is the space left after the offset.
         while (bitPacking.Offset < bitPacking.Buffer.Length && index < dataTypeId)
         {
-            rawBytes[index] = (byte)bitPacking.Buffer[bitPacking.Offset++];
+            rawBytes[index] = bitPacking.Buffer[bitPacking.Offset++];
 
             index++;
         }
