@@ -12,12 +12,12 @@ public class ByteCodec : IValueAccessor
         if (buffer.Offset + 1 > buffer.Buffer.Length)
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.BufferOverflow));
 
-        int int32 = Convert.ToInt32(value);
+        int byteValue = Convert.ToInt32(value);
         // Only the upper limit of 255 is checked here before the value is narrowed to one byte.
-        if (int32 > (int) byte.MaxValue)
+        if (byteValue > (int) byte.MaxValue)
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ValueOutOfRange), "Byte value exceed 255.");
 
-        buffer.Buffer[buffer.Offset++] = unchecked ((byte) int32);
+        buffer.Buffer[buffer.Offset++] = unchecked ((byte) byteValue);
     }
 
     public object GetValue(ByteBuffer buffer)
