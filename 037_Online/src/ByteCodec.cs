@@ -14,7 +14,7 @@ public class ByteCodec : IValueAccessor
 
         int byteValue = Convert.ToInt32(value);
         // Only the upper limit of 255 is checked here before the value is narrowed to one byte.
-        if (byteValue > (int) byte.MaxValue)
+        if (byteValue > byte.MaxValue)
             throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ValueOutOfRange), "Byte value exceed 255.");
 
         buffer.Buffer[buffer.Offset++] = unchecked ((byte) byteValue);
