@@ -141,10 +141,10 @@ public class DateTimeCodec2 : ValueCodecBase, IIndexedValueAccessor
         var date = baseDate + time;
         // A milliseconds value above 86399999 carries over into the next day or days instead of
         // being rejected.
-        var dt = new TimeSpan(0, 0, 0, 0, mSeconds);
+        var timeOfDay = new TimeSpan(0, 0, 0, 0, mSeconds);
         // Rebuilding from year, month and day drops any time-of-day from date, so the milliseconds
         // are added to midnight.
-        var retVal = new DateTime(date.Year, date.Month, date.Day) + dt;
+        var retVal = new DateTime(date.Year, date.Month, date.Day) + timeOfDay;
 
         return retVal;
     }
