@@ -36,33 +36,33 @@ using System.Threading;
             List<SourceValue> sourceValueList = new List<SourceValue>();
             List<IdedValueItemReferenceIdentifier> valueItemReferenceIdentifierList = new List<IdedValueItemReferenceIdentifier>();
             List<IdedValueItemReferenceIdentifier> writtenList = new List<IdedValueItemReferenceIdentifier>();
-            foreach (WriteValueInfoResult current in results)
+            foreach (WriteValueInfoResult writeResult in results)
             {
                 // A write that failed with ConfigurationWriteFailure is still treated as written,
                 // the same as a success, so its counter can still be read back.
-                bool isConfigurationWriteFailure = current.Status.StatusData is ConfigurationStatusCode && (ConfigurationStatusCode)current.Status.StatusData == ConfigurationStatusCode.ConfigurationWriteFailure;
+                bool isConfigurationWriteFailure = writeResult.Status.StatusData is ConfigurationStatusCode && (ConfigurationStatusCode)writeResult.Status.StatusData == ConfigurationStatusCode.ConfigurationWriteFailure;
                 // Local values are left out here because they are kept in class-local storage, not
                 // written to the device.
-                if ((current.Status.IsSuccessful || isConfigurationWriteFailure) && !current.WriteValueInfo.IsLocal)
-                    writtenList.Add(current.WriteValueInfo.ValueIdentifier);
+                if ((writeResult.Status.IsSuccessful || isConfigurationWriteFailure) && !writeResult.WriteValueInfo.IsLocal)
+                    writtenList.Add(writeResult.WriteValueInfo.ValueIdentifier);
             }
             // Written items are mapped to their data storage definition references. If nothing was
             // written or the mapping fails, no counter is read and no event is raised.
-            if (writtenList.Any<IdedValueItemReferenceIdentifier>() && this.Translator.TryGetPendingReferences(context, writtenList, out List<IdedValueItemReferenceIdentifier> result))
+            if (writtenList.Any<IdedValueItemReferenceIdentifier>() && this.Translator.TryGetPendingReferences(context, writtenList, out List<IdedValueItemReferenceIdentifier> pendingReferences))
             {
-                foreach (IdedValueItemReferenceIdentifier current in result)
+                foreach (IdedValueItemReferenceIdentifier pendingReference in pendingReferences)
                 {
                     // A counter is read only for a reference whose flag in configChangeFlags is
                     // present and true, and only if the read succeeds. A missing flag counts as
                     // false.
-                    if (configChangeFlags.TryGetValue(current, out bool flag) && flag && ReadConfigChangeCounter(context, current, out uint counter))
+                    if (configChangeFlags.TryGetValue(pendingReference, out bool flag) && flag && ReadConfigChangeCounter(context, pendingReference, out uint counter))
                     {
                         sourceValueList.Add(new SourceValue(counter, new DataQuality(QualityEnum.Good), DateTime.UtcNow));
-                        valueItemReferenceIdentifierList.Add(current);
+                        valueItemReferenceIdentifierList.Add(pendingReference);
                         // The counter is appended to the caller's results as an extra non-local
                         // write with a fresh status, so callers see it as an additional written
                         // value.
-                        results.Add(new WriteValueInfoResult(new WriteValueInfo(current, counter, false), new ConfigurationStatus()));
+                        results.Add(new WriteValueInfoResult(new WriteValueInfo(pendingReference, counter, false), new ConfigurationStatus()));
                     }
                 }
             }
