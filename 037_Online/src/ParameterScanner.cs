@@ -146,7 +146,7 @@ public class ParameterScanner : IScanDeviceController
 			try
 			{
 				int i = 0;
-				foreach (SourceValue current in sourceValues)
+				foreach (SourceValue sourceValue in sourceValues)
 				{
 					// The values are matched to refIds by position, so refIds must have at least
 					// as many entries as sourceValues. Otherwise ElementAt throws, and the catch
@@ -157,7 +157,7 @@ public class ParameterScanner : IScanDeviceController
 					// or late delivery cannot overwrite a stored value or raise the count.
 					if (!parameterSourceValues.TryGetValue(key, out SourceValue existing) && onlineScanReferenceIds.Remove(key))
 					{
-						parameterSourceValues.Add(key, current);
+						parameterSourceValues.Add(key, sourceValue);
 					}
 					i++;
 				}
