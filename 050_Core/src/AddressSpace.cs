@@ -17,7 +17,7 @@ public class AddressSpace : IAddressSpace
 
    #region Fields
 
-   private readonly INodeRegistry stateManager;
+   private readonly INodeRegistry nodeRegistry;
 
    private readonly ILogger logger;
 
@@ -28,10 +28,10 @@ public class AddressSpace : IAddressSpace
    /// </summary>
    /// <param name="nodeBuilder">The node builder.</param>
    /// <param name="logger">The logger.</param>
-   /// <param name="stateManager">The state manager.</param>
-   public AddressSpace(INodeBuilder nodeBuilder, INodeRegistry stateManager, ILogger logger)
+   /// <param name="nodeRegistry">The registry the nodes are looked up in.</param>
+   public AddressSpace(INodeBuilder nodeBuilder, INodeRegistry nodeRegistry, ILogger logger)
    {
-      this.stateManager = stateManager;
+      this.nodeRegistry = nodeRegistry;
 
       RootNode = nodeBuilder.CreateNode(new NodeInfo(typeof(RootNode), "Root", new BaseObjectType()), null);
 
@@ -58,7 +58,7 @@ public class AddressSpace : IAddressSpace
       {
          // The walk starts at the path's anchor node, and each segment then moves one reference
          // further.
-         INode root = this.stateManager.GetNode(nodeRelativePath.NodeId);
+         INode root = this.nodeRegistry.GetNode(nodeRelativePath.NodeId);
          string validationPath = nodeRelativePath.RelativePath;
          // A path of exactly "/" means the anchor node itself, so no references are followed.
          if (nodeRelativePath.RelativePath != "/")
@@ -73,7 +73,7 @@ public class AddressSpace : IAddressSpace
                // Each segment is matched as a browse name on the current node only, so the path
                // descends one level per segment.
                var reference = root.GetReference(browseName, callContext);
-               root = this.stateManager.GetNode(reference.Target.NodeId);
+               root = this.nodeRegistry.GetNode(reference.Target.NodeId);
             }
          }
 
@@ -108,7 +108,7 @@ public class AddressSpace : IAddressSpace
       {
          // Only a StatusException is rewrapped, keeping the same status. Other exceptions pass
          // through unchanged.
-         return this.stateManager.GetNode(nodeId);
+         return this.nodeRegistry.GetNode(nodeId);
       }
       catch (StatusException ex)
       {
@@ -127,7 +127,7 @@ public class AddressSpace : IAddressSpace
       {
          // Only a StatusException is rewrapped, keeping the same status. Other exceptions pass
          // through unchanged.
-         return this.stateManager.GetNodeBySystemId(systemId);
+         return this.nodeRegistry.GetNodeBySystemId(systemId);
       }
       catch (StatusException ex)
       {
