@@ -100,9 +100,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     private readonly IParameterBrowsePathBuilder parameterBrowsePathBuilder;
 
     /// <summary>
-    /// This holds the edit mode controller.
+    /// The node registry that tracks running action nodes and removes obsolete ones.
     /// </summary>
-    private readonly INodeRegistry editModeController;
+    private readonly INodeRegistry nodeRegistry;
 
     /// <summary>
     /// Lock object for thread safety.
@@ -118,7 +118,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <param name="nodeContainer">Defines the node container.</param>
     /// <param name="notificationService">Defines the notification service.</param>
     /// <param name="parameterBrowsePathBuilder">Defines the parameter browse path builder.</param>
-    /// <param name="editModeController">Defines the edit mode controller.</param>
+    /// <param name="nodeRegistry">Defines the node registry that tracks running action nodes.</param>
     public DeviceActionManager(
         ILogger logger,
         IPrivateThreadPool2 privateThreadPool,
@@ -126,7 +126,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         IReferenceStore nodeContainer,
         INotificationService notificationService,
         IParameterBrowsePathBuilder parameterBrowsePathBuilder,
-        INodeRegistry editModeController)
+        INodeRegistry nodeRegistry)
         : base(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService)
     {
         this.logger = logger;
@@ -146,7 +146,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         this.scanRequests = new List<ScanDeviceRequest>();
         this.exitEditRequest = null;
         this.parameterBrowsePathBuilder = parameterBrowsePathBuilder;
-        this.editModeController = editModeController;
+        this.nodeRegistry = nodeRegistry;
     }
 
     /// <summary>
@@ -1100,7 +1100,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         ActionNode actionNode = completion.GetPending().Owner;
         // Marks the node as having an action in progress before configuring; the flag is cleared
         // when configuring fails or the action completes or aborts.
-        this.editModeController.SetRunningState(actionNode.NodeId, true);
+        this.nodeRegistry.SetRunningState(actionNode.NodeId, true);
         actionNode.BeginConfigureAction(configureRequest, this.ConfigureActionCallback, completion);
     }
 
@@ -1170,7 +1170,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                     actionId = execution.Context.Action;
                 }
 
-                this.editModeController.SetRunningState(pending.Owner.NodeId, false);
+                this.nodeRegistry.SetRunningState(pending.Owner.NodeId, false);
                 outcome = new ActionStatusSnapshot();
                 outcome.SetStatus(configureResult.Status);
                 outcome.SetActionId(null);
@@ -1596,10 +1596,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
                 this.ProcessExitEditTransition(owner, specifier.Id, specifier.Context);
                 NodeId nodeId = requestContext.Owner.NodeId;
 
-                if (this.editModeController != null)
+                if (this.nodeRegistry != null)
                 {
-                    this.editModeController.SetRunningState(nodeId, false);
-                    this.editModeController.RemoveObsoleteNode(nodeId);
+                    this.nodeRegistry.SetRunningState(nodeId, false);
+                    this.nodeRegistry.RemoveObsoleteNode(nodeId);
                 }
 
                 // After an inner action ends, a user response that waited for it may now be

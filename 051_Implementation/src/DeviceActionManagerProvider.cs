@@ -14,10 +14,10 @@ public class DeviceActionManagerProvider : IActionManagerProvider
     private readonly IReferenceStore nodeContainer;
     private readonly INotificationService notificationService;
     private readonly IParameterBrowsePathBuilder parameterBrowsePathBuilder;
-    private readonly INodeRegistry editModeController;
+    private readonly INodeRegistry nodeRegistry;
 
     public DeviceActionManagerProvider(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, IReferenceStore nodeContainer,
-        INotificationService notificationService, IParameterBrowsePathBuilder parameterBrowsePathBuilder, INodeRegistry editModeController)
+        INotificationService notificationService, IParameterBrowsePathBuilder parameterBrowsePathBuilder, INodeRegistry nodeRegistry)
     {
         this.logger = logger;
         this.privateThreadPool = privateThreadPool;
@@ -25,11 +25,11 @@ public class DeviceActionManagerProvider : IActionManagerProvider
         this.nodeContainer = nodeContainer;
         this.notificationService = notificationService;
         this.parameterBrowsePathBuilder = parameterBrowsePathBuilder;
-        this.editModeController = editModeController;
+        this.nodeRegistry = nodeRegistry;
     }
 
     public IActionManager GetActionManager()
     {
-        return new DeviceActionManager(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService, parameterBrowsePathBuilder, editModeController);
+        return new DeviceActionManager(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService, parameterBrowsePathBuilder, nodeRegistry);
     }
 }
