@@ -40,7 +40,7 @@ public abstract class ActionRequestHandlerBase
 	/// client.
 	/// </summary>
 	private readonly IResponseCallbackFactory callbackFactory;
-	private readonly IReferenceStore nodeContainer;
+	private readonly IReferenceStore referenceStore;
 	private readonly INotificationService notificationService;
 
 	/// <summary>
@@ -49,18 +49,18 @@ public abstract class ActionRequestHandlerBase
 	/// <param name="logger">The logger to be used by this instance.</param>
 	/// <param name="threadPool">Thread pool to be used by this instance.</param>
 	/// <param name="callbackFactory">Factory creating the response callbacks handed to the clients</param>
-	/// <param name="nodeContainer">Container resolving and releasing the nodes of the actions</param>
+	/// <param name="referenceStore">Store the action nodes are added to and removed from as references</param>
 	/// <param name="notificationService">Instance of notification service</param>
 	protected ActionRequestHandlerBase(ILogger logger,
 									IPrivateThreadPool2 threadPool,
 									IResponseCallbackFactory callbackFactory,
-									IReferenceStore nodeContainer,
+									IReferenceStore referenceStore,
 									INotificationService notificationService)
 	{
 		this.logger = logger;
 		this.threadPool = threadPool;
 		this.callbackFactory = callbackFactory;
-		this.nodeContainer = nodeContainer;
+		this.referenceStore = referenceStore;
 		this.notificationService = notificationService;
 	}
 
@@ -567,7 +567,7 @@ public abstract class ActionRequestHandlerBase
 	{
 		string identifier = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
 		WorkspaceReferenceItem resolver = new WorkspaceReferenceItem(identifier, reference, selectedWorkspace);
-		nodeContainer.AddReference(actionNode, resolver);
+		referenceStore.AddReference(actionNode, resolver);
 		var referenceOrSetTarget = actionNode.GetReference(identifier, context).Target;
 		return referenceOrSetTarget.NodeId;
 	}
@@ -700,7 +700,7 @@ public abstract class ActionRequestHandlerBase
 	{
 		string identifier = ((IDdAttributeAccessIdentifier)reference.Identifier).GetAttributeAccessKeyAsString();
 		WorkspaceReferenceSettings resolver = new WorkspaceReferenceSettings(identifier, reference, selectedWorkspace);
-		nodeContainer.AddReference(actionNode, resolver);
+		referenceStore.AddReference(actionNode, resolver);
 		var referenceOrSetTarget = actionNode.GetReference(identifier, context).Target;
 		return referenceOrSetTarget.NodeId;
 	}
@@ -736,7 +736,7 @@ public abstract class ActionRequestHandlerBase
 			// The node container entry and the action reference are removed before the response
 			// starts, so the node no longer lists the action while the configuration processes the
 			// answer.
-			nodeContainer.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
+			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
 			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
 			SelectionConfigureResponse configureResult = new SelectionConfigureResponse(context.Node.Abort,
 				context.Node.Index);
@@ -827,7 +827,7 @@ public abstract class ActionRequestHandlerBase
 		{
 			// Same ordering as the selection response: the container entry and node reference are
 			// removed before the reply is started.
-			nodeContainer.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
+			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
 			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
 			ParameterInputActionConfigureResponse result = new ParameterInputActionConfigureResponse(context.Node.ReponseCode);
 			context.ActionName.BeginRespondAction(result, OnParameterInputConfigurationCompleted, context);

@@ -50,9 +50,9 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     private readonly IResponseCallbackFactory responseCallbackFactory;
 
     /// <summary>
-    /// This holds the node container.
+    /// This holds the reference store.
     /// </summary>
-    private readonly IReferenceStore nodeContainer;
+    private readonly IReferenceStore referenceStore;
 
     /// <summary>
     /// The root action of the device.
@@ -115,7 +115,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// <param name="logger">Defines ILogger instance.</param>
     /// <param name="privateThreadPool">Defines PrivateThreadPool2 instance.</param>
     /// <param name="responseCallbackFactory">Defines the response callback factory.</param>
-    /// <param name="nodeContainer">Defines the node container.</param>
+    /// <param name="referenceStore">Defines the reference store.</param>
     /// <param name="notificationService">Defines the notification service.</param>
     /// <param name="parameterBrowsePathBuilder">Defines the parameter browse path builder.</param>
     /// <param name="nodeRegistry">Defines the node registry that tracks running action nodes.</param>
@@ -123,16 +123,16 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         ILogger logger,
         IPrivateThreadPool2 privateThreadPool,
         IResponseCallbackFactory responseCallbackFactory,
-        IReferenceStore nodeContainer,
+        IReferenceStore referenceStore,
         INotificationService notificationService,
         IParameterBrowsePathBuilder parameterBrowsePathBuilder,
         INodeRegistry nodeRegistry)
-        : base(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService)
+        : base(logger, privateThreadPool, responseCallbackFactory, referenceStore, notificationService)
     {
         this.logger = logger;
         this.privateThreadPool = privateThreadPool;
         this.responseCallbackFactory = responseCallbackFactory;
-        this.nodeContainer = nodeContainer;
+        this.referenceStore = referenceStore;
         // The root action is a sentinel that starts Completed with no context, so
         // HasRunningActions is false until a real request replaces its execution.
         this.rootAction = new DefaultAction();
@@ -2029,7 +2029,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         if (action.Execution.Sink is SelectionActionContext)
         {
             SelectionActionContext selectionContext = (SelectionActionContext)action.Execution.Sink;
-            this.nodeContainer.RemoveReferenceByName(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
+            this.referenceStore.RemoveReferenceByName(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
             ((ActionContextBase)selectionContext).Node.RemoveReference(((ActionContextBase)selectionContext).ActionName);
             selectionContext.ActionName.BeginRespondAction(
                 new SelectionConfigureResponse(selectionContext.Node.Abort, selectionContext.Node.Index),
@@ -2039,7 +2039,7 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         else if (action.Execution.Sink is ParameterInputActionContext)
         {
             ParameterInputActionContext parameterInputContext = (ParameterInputActionContext)action.Execution.Sink;
-            this.nodeContainer.RemoveReferenceByName(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
+            this.referenceStore.RemoveReferenceByName(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
             ((ActionContextBase)parameterInputContext).Node.RemoveReference(((ActionContextBase)parameterInputContext).ActionName);
             parameterInputContext.ActionName.BeginRespondAction(
                 new ParameterInputActionConfigureResponse(parameterInputContext.Node.ReponseCode),

@@ -11,18 +11,18 @@ public class DeviceActionManagerProvider : IActionManagerProvider
     private readonly ILogger logger;
     private readonly IPrivateThreadPool2 privateThreadPool;
     private readonly IResponseCallbackFactory responseCallbackFactory;
-    private readonly IReferenceStore nodeContainer;
+    private readonly IReferenceStore referenceStore;
     private readonly INotificationService notificationService;
     private readonly IParameterBrowsePathBuilder parameterBrowsePathBuilder;
     private readonly INodeRegistry nodeRegistry;
 
-    public DeviceActionManagerProvider(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, IReferenceStore nodeContainer,
+    public DeviceActionManagerProvider(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, IReferenceStore referenceStore,
         INotificationService notificationService, IParameterBrowsePathBuilder parameterBrowsePathBuilder, INodeRegistry nodeRegistry)
     {
         this.logger = logger;
         this.privateThreadPool = privateThreadPool;
         this.responseCallbackFactory = responseCallbackFactory;
-        this.nodeContainer = nodeContainer;
+        this.referenceStore = referenceStore;
         this.notificationService = notificationService;
         this.parameterBrowsePathBuilder = parameterBrowsePathBuilder;
         this.nodeRegistry = nodeRegistry;
@@ -30,6 +30,6 @@ public class DeviceActionManagerProvider : IActionManagerProvider
 
     public IActionManager GetActionManager()
     {
-        return new DeviceActionManager(logger, privateThreadPool, responseCallbackFactory, nodeContainer, notificationService, parameterBrowsePathBuilder, nodeRegistry);
+        return new DeviceActionManager(logger, privateThreadPool, responseCallbackFactory, referenceStore, notificationService, parameterBrowsePathBuilder, nodeRegistry);
     }
 }

@@ -20,7 +20,7 @@ public class GetBookmarkActivity : NodeActivityBase
     private readonly IAddressSpace m_addressSpace;
     private readonly ILogger m_logger;
     private readonly IConversionSupport m_conversionSupport;
-    private readonly IReferenceStore m_InformationModelSubscriptionMgr;
+    private readonly IReferenceStore m_referenceStore;
 
     private GetBookmarkSpecifier Specifier
     {
@@ -28,14 +28,14 @@ public class GetBookmarkActivity : NodeActivityBase
         set { SetNodeSpecifier(value); }
     }
 
-    public GetBookmarkActivity(IAddressSpace addressSpace, GetBookmarkSpecifier specifier, IAsyncResult invokeResult, ILogger logger, IConversionSupport conversionSupport, IReferenceStore informationModelSubscriptionManager)
+    public GetBookmarkActivity(IAddressSpace addressSpace, GetBookmarkSpecifier specifier, IAsyncResult invokeResult, ILogger logger, IConversionSupport conversionSupport, IReferenceStore referenceStore)
         : base(invokeResult, specifier.Id, specifier.CallContext)
     {
         m_addressSpace = addressSpace;
         Specifier = specifier;
         m_logger = logger;
         m_conversionSupport = conversionSupport;
-        m_InformationModelSubscriptionMgr = informationModelSubscriptionManager;
+        m_referenceStore = referenceStore;
     }
 
     public override void Invoke()
@@ -56,7 +56,7 @@ public class GetBookmarkActivity : NodeActivityBase
 
             // The bookmark data is registered with the subscription manager before the device data
             // object is resolved, so it is already recorded if that lookup fails.
-            m_InformationModelSubscriptionMgr.AddReference(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.ParseBookmark(Specifier.BookmarkData)));
+            m_referenceStore.AddReference(methodObject, new BookmarkData(key, valueType, methodObject.TimeStamp, m_conversionSupport.ParseBookmark(Specifier.BookmarkData)));
 
             // Kept in a field because the callback reads its id, name, path and type to build the
             // result node.

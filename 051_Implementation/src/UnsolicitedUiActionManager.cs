@@ -29,7 +29,7 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 {
     private readonly object _lock = new object();
     private readonly ILogger _logger;
-    private readonly IReferenceStore _infoModelManagerService;
+    private readonly IReferenceStore _referenceStore;
     private readonly IConfigurationFactory _configurationFactory;
     private readonly INodeRegistry _infoModelService;
     private readonly IDictionary<DeviceViewIdentifier, ActionRequestContext3> _uiActionCallbackDict;
@@ -38,12 +38,12 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     private readonly IUserContextFactory _userContextFactory;
 
     public UnsolicitedUiActionManager(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, 
-        IReferenceStore nodeManager, INotificationService notifier, IConfigurationFactory configurationFactory, INodeRegistry infoModelService, IActionRequestCallbackFactory actionRequestCallbackFactory, 
+        IReferenceStore referenceStore, INotificationService notifier, IConfigurationFactory configurationFactory, INodeRegistry infoModelService, IActionRequestCallbackFactory actionRequestCallbackFactory, 
         IUserContextFactory userContextFactory)
-        : base(logger, privateThreadPool, responseCallbackFactory, nodeManager, notifier)
+        : base(logger, privateThreadPool, responseCallbackFactory, referenceStore, notifier)
     {
         _logger = logger;
-        _infoModelManagerService = nodeManager;
+        _referenceStore = referenceStore;
         _configurationFactory = configurationFactory;
         _infoModelService = infoModelService;
         _configurationManagerDict = new Dictionary<DeviceViewIdentifier, IConfigurationManager>();
@@ -324,7 +324,7 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
         var metaData = new ActionNodeDescriptor(actionIdString, actionType);
         // The node is added first and then looked up again by its browse name, so actionIdString
         // must name exactly the node just added.
-        _infoModelManagerService.AddReference(deviceRootNode, metaData);
+        _referenceStore.AddReference(deviceRootNode, metaData);
 
         //Finally, Get the reference of the Action Node, and get the node from the node manager
         var actionReference = deviceRootNode.GetReference(actionIdString, context);
@@ -332,7 +332,7 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 
         actionNode.Completed += (sender, args) =>
         {
-            _infoModelManagerService.RemoveReferenceByName(deviceRootNode.NodeId, actionNode.BrowseName);
+            _referenceStore.RemoveReferenceByName(deviceRootNode.NodeId, actionNode.BrowseName);
         };
 
         return actionNode;
