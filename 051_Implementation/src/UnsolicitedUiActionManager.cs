@@ -31,21 +31,21 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     private readonly ILogger _logger;
     private readonly IReferenceStore _referenceStore;
     private readonly IConfigurationFactory _configurationFactory;
-    private readonly INodeRegistry _infoModelService;
+    private readonly INodeRegistry _nodeRegistry;
     private readonly IDictionary<DeviceViewIdentifier, ActionRequestContext3> _uiActionCallbackDict;
     private readonly Dictionary<DeviceViewIdentifier, IConfigurationManager> _configurationManagerDict;
     private readonly IActionRequestCallbackFactory _actionRequestCallbackFactory;
     private readonly IUserContextFactory _userContextFactory;
 
     public UnsolicitedUiActionManager(ILogger logger, IPrivateThreadPool2 privateThreadPool, IResponseCallbackFactory responseCallbackFactory, 
-        IReferenceStore referenceStore, INotificationService notifier, IConfigurationFactory configurationFactory, INodeRegistry infoModelService, IActionRequestCallbackFactory actionRequestCallbackFactory, 
+        IReferenceStore referenceStore, INotificationService notifier, IConfigurationFactory configurationFactory, INodeRegistry nodeRegistry, IActionRequestCallbackFactory actionRequestCallbackFactory, 
         IUserContextFactory userContextFactory)
         : base(logger, privateThreadPool, responseCallbackFactory, referenceStore, notifier)
     {
         _logger = logger;
         _referenceStore = referenceStore;
         _configurationFactory = configurationFactory;
-        _infoModelService = infoModelService;
+        _nodeRegistry = nodeRegistry;
         _configurationManagerDict = new Dictionary<DeviceViewIdentifier, IConfigurationManager>();
         _actionRequestCallbackFactory = actionRequestCallbackFactory;
         _userContextFactory = userContextFactory;
@@ -316,10 +316,10 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     private ActionNode GetNode(ActionRequestInfo requestInfo, string actionIdString, ActionTypeEnum actionType, CallContext context)
     {
         //First, get the node located at the deviceIdentifier
-        var reference = _infoModelService.GetNodeBySystemId(requestInfo.DeviceView.SystemId).GetReference(requestInfo.DeviceView.ViewBrowseName, context);
+        var reference = _nodeRegistry.GetNodeBySystemId(requestInfo.DeviceView.SystemId).GetReference(requestInfo.DeviceView.ViewBrowseName, context);
         // The device view is resolved through its browse name for the given SystemId, then turned
         // into the root node by NodeId.
-        var deviceRootNode = _infoModelService.GetNode(reference.Target.NodeId);
+        var deviceRootNode = _nodeRegistry.GetNode(reference.Target.NodeId);
 
         var metaData = new ActionNodeDescriptor(actionIdString, actionType);
         // The node is added first and then looked up again by its browse name, so actionIdString
@@ -328,7 +328,7 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 
         //Finally, Get the reference of the Action Node, and get the node from the node manager
         var actionReference = deviceRootNode.GetReference(actionIdString, context);
-        var actionNode = (ActionNode)_infoModelService.GetNode(actionReference.Target.NodeId);
+        var actionNode = (ActionNode)_nodeRegistry.GetNode(actionReference.Target.NodeId);
 
         actionNode.Completed += (sender, args) =>
         {
