@@ -134,14 +134,14 @@ public class ExitEditModeActivity : NodeActivityBase
         });
         try
         {
-            CommitViewState result_viewCmm = actionManagerResolver.ResolveForNode(editableNode).EndTransferConfig(asyncResult);
+            CommitViewState transferResult = actionManagerResolver.ResolveForNode(editableNode).EndTransferConfig(asyncResult);
 
-            result.Status = result_viewCmm.Status;
-            result.ViewCommitResults = result_viewCmm.Results;
+            result.Status = transferResult.Status;
+            result.ViewCommitResults = transferResult.Results;
 
             // The bulk-transfer mark is removed only after a successful commit. If removal fails,
             // a successful commit is turned into a failure.
-            if (result_viewCmm.Status.IsSuccessful == true && !this.bulkTransferTracker.SetParameterValues(editableNode.SystemId))
+            if (transferResult.Status.IsSuccessful == true && !this.bulkTransferTracker.SetParameterValues(editableNode.SystemId))
             {
                 //Added verbose error message that is saved into Status.StatusData if we fail to write the entries into the database
                 Status failedToEditDatabase = new Status
@@ -158,12 +158,12 @@ public class ExitEditModeActivity : NodeActivityBase
                 };
                 // The transfer result's own status is changed here. Its existing inner statuses
                 // are kept, and the new error is appended to them.
-                result_viewCmm.Status.IsSuccessful = failedToEditDatabase.IsSuccessful;
+                transferResult.Status.IsSuccessful = failedToEditDatabase.IsSuccessful;
                 //Concat the old with the new inner statuses.
-                IEnumerable<Status> totalInnerStatuses = result_viewCmm.Status.InnerStatuses.Concat(innerStatuses);
-                result_viewCmm.Status.InnerStatuses = totalInnerStatuses;
+                IEnumerable<Status> totalInnerStatuses = transferResult.Status.InnerStatuses.Concat(innerStatuses);
+                transferResult.Status.InnerStatuses = totalInnerStatuses;
                 //Add the result back to status group
-                result.Status = result_viewCmm.Status;
+                result.Status = transferResult.Status;
             }
 
         }
