@@ -20,7 +20,7 @@ public class ParameterInputResponder : IParameterInputActionResponseCallback
     /// <summary>
     /// The action response handler.
     /// </summary>
-    private readonly IActionResponseHandler actionExecutor;
+    private readonly IActionResponseHandler responseHandler;
 
     /// <summary>
     /// The action id.
@@ -46,15 +46,15 @@ public class ParameterInputResponder : IParameterInputActionResponseCallback
     /// Initializes a new instance of the <see cref="ParameterInputResponder"/> class.
     /// </summary>
     /// <param name="configureCallback">The configure callback.</param>
-    /// <param name="actionExecutor">The action response handler.</param>
+    /// <param name="responseHandler">The action response handler.</param>
     /// <param name="node">The node.</param>
     /// <param name="instanceId">The instance id.</param>
     /// <param name="actionId">The action id.</param>
     /// <param name="logger">The logger.</param>
-    public ParameterInputResponder(IParameterInputActionResponseConfigureCallback configureCallback, IActionResponseHandler actionExecutor, INode node, string instanceId, ActionId actionId, ILogger logger)
+    public ParameterInputResponder(IParameterInputActionResponseConfigureCallback configureCallback, IActionResponseHandler responseHandler, INode node, string instanceId, ActionId actionId, ILogger logger)
     {
         this.configureCallback = configureCallback;
-        this.actionExecutor = actionExecutor;
+        this.responseHandler = responseHandler;
         this.actionId = actionId;
         this.logger = logger;
         this.Node = node;
@@ -105,7 +105,7 @@ public class ParameterInputResponder : IParameterInputActionResponseCallback
 
         try
         {
-            this.actionExecutor.BeginParameterInputResponse(actionResponse, this.configureCallback, this.Node, this.ActionName, this.actionId, this.RespondingActionCallback, asyncResult);
+            this.responseHandler.BeginParameterInputResponse(actionResponse, this.configureCallback, this.Node, this.ActionName, this.actionId, this.RespondingActionCallback, asyncResult);
         }
         catch (Exception e)
         {
@@ -139,7 +139,7 @@ public class ParameterInputResponder : IParameterInputActionResponseCallback
             {
                 // A failure while ending the handler call becomes a Bad status, so the caller
                 // still gets a completed result.
-                actionResult = this.actionExecutor.EndParameterInputConfiguration(result);
+                actionResult = this.responseHandler.EndParameterInputConfiguration(result);
             }
             catch (Exception e)
             {

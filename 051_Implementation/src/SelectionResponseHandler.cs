@@ -13,7 +13,7 @@ using Velledex.CCS.Common.Status;
 public class SelectionResponseHandler : ISelectionResponseCallback
 {
     private readonly ISelectionResponseConfigureCallback _configurationCallBack;
-    private readonly IActionResponseHandler _selectionResponseCallback;
+    private readonly IActionResponseHandler _responseHandler;
     private readonly ActionId _actionId;
     private readonly ILogger logger;
     private INode _node;
@@ -24,11 +24,11 @@ public class SelectionResponseHandler : ISelectionResponseCallback
     public INode Node { get => _node; set => _node = value; }
     public string Reference { get => _componentName; private set => _componentName = value; }
 
-    public SelectionResponseHandler(ISelectionResponseConfigureCallback configurationCallBack, IActionResponseHandler selectionResponseCallback,
+    public SelectionResponseHandler(ISelectionResponseConfigureCallback configurationCallBack, IActionResponseHandler responseHandler,
                                     INode node, string componentName, ActionId actionId, ILogger logger)
     {
         _configurationCallBack = configurationCallBack;
-        _selectionResponseCallback = selectionResponseCallback;
+        _responseHandler = responseHandler;
         _actionId = actionId;
         this.logger = logger;
         Node = node;
@@ -56,7 +56,7 @@ public class SelectionResponseHandler : ISelectionResponseCallback
         // call, including when it completes synchronously and re-enters ConfigurationCallBack.
         try
         {
-            _selectionResponseCallback.BeginSelectionResponse(actionResponse, _configurationCallBack, Node, Reference, _actionId, new AsyncCallback(ConfigurationCallBack), ar);
+            _responseHandler.BeginSelectionResponse(actionResponse, _configurationCallBack, Node, Reference, _actionId, new AsyncCallback(ConfigurationCallBack), ar);
         }
 		catch(Exception)
 		{
@@ -84,7 +84,7 @@ public class SelectionResponseHandler : ISelectionResponseCallback
 
             try
             {
-                status = _selectionResponseCallback.EndSelectionConfiguration(asyncResult);
+                status = _responseHandler.EndSelectionConfiguration(asyncResult);
             }
             catch (Exception e)
             {
