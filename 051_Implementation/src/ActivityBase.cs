@@ -8,7 +8,7 @@ using Velledex.CCS.InformationModel.Interfaces.Results;
 /// </summary>
 public abstract class ActivityBase : IRunningAction
 {
-    private IAsyncResult _state;
+    private IAsyncResult _pendingResult;
     /// <summary>
     /// Private backing delegate; subscribers go through the Finished accessors, which update it
     /// atomically.
@@ -16,7 +16,7 @@ public abstract class ActivityBase : IRunningAction
     private event EventHandler<ValueEventArgs<IRunningAction>> _completed;
 
     private IResult _result;
-    private SystemId _objectId;
+    private SystemId _target;
     private readonly CallContext _callContext;
 
     #region Member variables.
@@ -31,9 +31,9 @@ public abstract class ActivityBase : IRunningAction
     /// </summary>
     public IAsyncResult PendingResult
     {
-        get => _state;
+        get => _pendingResult;
 
-        private set => _state = value;
+        private set => _pendingResult = value;
     }
 
     /// <summary>
@@ -51,9 +51,9 @@ public abstract class ActivityBase : IRunningAction
     /// </summary>
     public SystemId Target
     {
-        get => _objectId;
+        get => _target;
 
-        private set => _objectId = value;
+        private set => _target = value;
     }
 
     /// <summary>
@@ -64,15 +64,15 @@ public abstract class ActivityBase : IRunningAction
     /// <summary>
     /// constructor
     /// </summary>
-    /// <param name="state">Reference to async state.</param>
-    /// <param name="objectId">ID of the object.</param>
+    /// <param name="pendingResult">Reference to async state.</param>
+    /// <param name="target">ID of the object.</param>
     /// <param name="callContext">The CallContext.</param>
-    protected ActivityBase(IAsyncResult state, SystemId objectId, CallContext callContext)
+    protected ActivityBase(IAsyncResult pendingResult, SystemId target, CallContext callContext)
     {
-        PendingResult = state;
+        PendingResult = pendingResult;
         // RaiseCompleted sets IsCompleted to true once the activity has finished.
         IsCompleted = false;
-        Target = objectId;
+        Target = target;
         _callContext = callContext;
     }
 
