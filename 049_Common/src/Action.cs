@@ -142,7 +142,7 @@ public class NodeConfiguration
 {
 	private SystemId _nodeSystemId;
 	private string _nodeAttribute;
-	private UInt32 _attributeId;
+	private UInt32 _interval;
 	private CallContext _callContext;
 	private IConfigurationPublishing _publishCallback;
 	private object _customObject;
@@ -170,12 +170,12 @@ public class NodeConfiguration
 
 	public UInt32 GetIndex()
 	{
-		return _attributeId;
+		return _interval;
 	}
 
-	private void SetIndex(UInt32 attributeId)
+	private void SetIndex(UInt32 interval)
 	{
-		_attributeId = attributeId;
+		_interval = interval;
 	}
 
 	public CallContext GetCallContext()
@@ -223,7 +223,7 @@ public class NodeConfiguration
 	/// changed afterwards.
 	/// </summary>
 	public NodeConfiguration(
-		SystemId nodeSystemId, string nodeAttribute, UInt32 attributeId, 
+		SystemId nodeSystemId, string nodeAttribute, UInt32 interval, 
 		CallContext callContext,
 		IConfigurationPublishing publishCallback,
 		object customObject,
@@ -245,7 +245,7 @@ public class NodeConfiguration
 			throw new System.ArgumentException(string.Format("Publish callback is null"));
 		}
 		SetSystemId(nodeSystemId); 
-		SetIndex(attributeId);
+		SetIndex(interval);
 		SetNodeAttribute(nodeAttribute);
 		SetCallContext(callContext);
 		SetPublishing(publishCallback);
