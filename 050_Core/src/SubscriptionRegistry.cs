@@ -161,7 +161,7 @@ public class SubscriptionRegistry : IReferenceStore
 /// <inheritdoc />
 public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
 {
-    private readonly ISubscriptionProvider _asyncOperation;
+    private readonly ISubscriptionProvider _subscriptionProvider;
     private readonly INode _node;
     private readonly NodeConfiguration _parameters;
     private readonly ILogger _logger;
@@ -170,17 +170,17 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
     /// Constructs an object for a subscribe operation on a node.
     /// </summary>
     /// <param name="node">Container node that the attribute is contained in.</param>
-    /// <param name="asyncOperation">Provider used for the subscribe calls.</param>
+    /// <param name="subscriptionProvider">Provider used for the subscribe calls.</param>
     /// <param name="parameters">Parameters for the subscribe.</param>
     /// <param name="logger">Logger</param>
     public SubscribeSubOperation(
         INode node, 
-        ISubscriptionProvider asyncOperation,
+        ISubscriptionProvider subscriptionProvider,
         NodeConfiguration parameters,
         ILogger logger)
     {
         this._node = node;
-        this._asyncOperation = asyncOperation;
+        this._subscriptionProvider = subscriptionProvider;
         this._parameters = parameters;
         this._logger = logger;
     }
@@ -190,7 +190,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
     {
         // The incoming context is not passed on; only the node and the arguments given at
         // construction are used.
-        return this._asyncOperation.BeginSubscribe(this._node, this._parameters, callback, state);
+        return this._subscriptionProvider.BeginSubscribe(this._node, this._parameters, callback, state);
     }
 
     /// <inheritdoc />
@@ -203,7 +203,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
         try
         {
             // Get result 
-            StatusEntry notifier = this._asyncOperation.EndSubscribe(result);
+            StatusEntry notifier = this._subscriptionProvider.EndSubscribe(result);
             notifiees.Add(notifier);
         }
         catch (StatusException ex)
@@ -257,7 +257,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
 /// <inheritdoc />
 public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
 {
-    private readonly ISubscriptionProvider _asyncOperation;
+    private readonly ISubscriptionProvider _subscriptionProvider;
     private readonly ILogger _logger;
     private readonly INode _node;
     private readonly string _notificationMessageName;
@@ -268,21 +268,21 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
     /// Constructs an object for an unsubscribe operation on a node.
     /// </summary>
     /// <param name="node">Node that sub operation is being called on.</param>
-    /// <param name="asyncOperation">Provider used for the unsubscribe calls.</param>
+    /// <param name="subscriptionProvider">Provider used for the unsubscribe calls.</param>
     /// <param name="notificationMessageName">Name of notification needed to unsubscribe.</param>
     /// <param name="parameters">Subscription item needed to complete request.</param>
     /// <param name="logger">Logger</param>
     /// <param name="subscribeContext">Context from subscribe operation.</param>
     public UnsubscribeSubOperation(
         INode node, 
-        ISubscriptionProvider asyncOperation,
+        ISubscriptionProvider subscriptionProvider,
         string notificationMessageName, 
         OperationState parameters,
         ILogger logger,
         CallContext subscribeContext)
     {
         this._node = node;
-        this._asyncOperation = asyncOperation;
+        this._subscriptionProvider = subscriptionProvider;
         this._notificationMessageName = notificationMessageName;
         this._parameters = parameters;
         this._logger = logger;
@@ -294,7 +294,7 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
     {
         // Uses the context captured from the subscribe call rather than the one passed here, so
         // the unsubscribe runs with the same context the subscription was made under.
-        return this._asyncOperation.BeginUnsubscribe(this._node, this._notificationMessageName, this._parameters, this._subscribeContext, callback, state);
+        return this._subscriptionProvider.BeginUnsubscribe(this._node, this._notificationMessageName, this._parameters, this._subscribeContext, callback, state);
     }
 
     /// <inheritdoc />
@@ -305,7 +305,7 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
 
         try
         {
-            ret.Add(this._asyncOperation.EndUnsubscribe(result));
+            ret.Add(this._subscriptionProvider.EndUnsubscribe(result));
         }
         catch (StatusException ex)
         {

@@ -12,15 +12,15 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
     /// <summary>
     /// Constructs an object for an attribute write operation.
     /// </summary>
-    /// <param name="asyncOperation">Service used for the write calls.</param>
+    /// <param name="attributeWriter">Service used for the write calls.</param>
     /// <param name="request">Request describing the attribute to write.</param>
     /// <param name="logger">Logger</param>
     public WriteSubOperation(
-        IAttributeWriter asyncOperation,
+        IAttributeWriter attributeWriter,
         NodeRequest request,
         ILogger logger)
     {
-        this._asyncOperation = asyncOperation;
+        this._attributeWriter = attributeWriter;
         this._request = request;
         this._logger = logger;
     }
@@ -30,7 +30,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
     {
         // The context argument is not used; the request given at construction decides what is
         // written.
-        return this._asyncOperation.BeginWriteAttribute(this._request, callback, state);
+        return this._attributeWriter.BeginWriteAttribute(this._request, callback, state);
     }
 
     /// <inheritdoc />
@@ -41,7 +41,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
         
         try
         {
-            ret.Add(this._asyncOperation.EndWriteAttribute(result));
+            ret.Add(this._attributeWriter.EndWriteAttribute(result));
         }
         catch (StatusException ex)
         {
@@ -99,7 +99,7 @@ public class WriteSubOperation : IAsyncReadSource<AttributeWriteResult>
         };
     }
 
-    private readonly IAttributeWriter _asyncOperation;
+    private readonly IAttributeWriter _attributeWriter;
     private readonly ILogger _logger;
     private readonly NodeRequest _request;
 }
