@@ -198,13 +198,13 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
     {
         // Always holds exactly one result, whether the subscribe succeeded or failed, so callers
         // never see an exception from EndRead.
-        List<StatusEntry> notifiees = new List<StatusEntry>();
+        List<StatusEntry> results = new List<StatusEntry>();
 
         try
         {
             // Get result 
             StatusEntry notifier = this._subscriptionProvider.EndSubscribe(result);
-            notifiees.Add(notifier);
+            results.Add(notifier);
         }
         catch (StatusException ex)
         {
@@ -212,7 +212,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
             StatusEntry failed = new StatusEntry();
             failed.SetStatus(ex.Status);
             failed.SetState(null);
-            notifiees.Add(failed);
+            results.Add(failed);
 
             var entry = new LogEntry(
                 "Subscribe sub operation EndRun() ended unsuccessfully with StatusException.",
@@ -237,7 +237,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
             StatusEntry failed = new StatusEntry();
             failed.SetStatus(status);
             failed.SetState(null);
-            notifiees.Add(failed);
+            results.Add(failed);
 
             var entry = new LogEntry(
                 "Unhandled exception occurred while executing EndRun() for subscribe sub operation.",
@@ -250,7 +250,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
             this._logger.Log(entry);
         }
 
-        return notifiees;
+        return results;
     }
 }
 
