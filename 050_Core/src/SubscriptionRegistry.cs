@@ -203,8 +203,7 @@ public class SubscribeSubOperation : IAsyncReadSource<StatusEntry>
         try
         {
             // Get result 
-            StatusEntry notifier = this._subscriptionProvider.EndSubscribe(result);
-            results.Add(notifier);
+            results.Add(this._subscriptionProvider.EndSubscribe(result));
         }
         catch (StatusException ex)
         {
