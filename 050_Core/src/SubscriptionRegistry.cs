@@ -37,25 +37,25 @@ public class SubscriptionRegistry : IReferenceStore
             }
 
             // Get subscribers assigned to node id
-            if (!this._nodeSubscriptions.TryGetValue(node.NodeId, out Dictionary<string, NamedItem> subOperations))
+            if (!this._nodeSubscriptions.TryGetValue(node.NodeId, out Dictionary<string, NamedItem> subscribers))
             {
                 // The handler is hooked only when the first subscriber for a node id arrives, so
                 // each node carries at most one handler from this registry.
                 node.NodeDeleted += this.NodeDeletingEvent;
 
-                subOperations = new Dictionary<string, NamedItem>();
+                subscribers = new Dictionary<string, NamedItem>();
                 // The dictionary keyed by node id is the only record that the handler is hooked;
                 // removing the entry without unhooking would let a later add hook it a second
                 // time.
-                this._nodeSubscriptions.Add(node.NodeId, subOperations);
+                this._nodeSubscriptions.Add(node.NodeId, subscribers);
 
                 // Add subscriber
-                subOperations.Add(subscriber.GetName(), subscriber);
+                subscribers.Add(subscriber.GetName(), subscriber);
             }
-            else if (!subOperations.ContainsKey(subscriber.GetName()))
+            else if (!subscribers.ContainsKey(subscriber.GetName()))
             {
                 // Add subscriber
-                subOperations.Add(subscriber.GetName(), subscriber);
+                subscribers.Add(subscriber.GetName(), subscriber);
             }
         }
     }
