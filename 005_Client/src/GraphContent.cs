@@ -33,13 +33,13 @@ using Velledex.CCS.Client.Interfaces.Results;
         /// </summary>
         private SubscriptionHandler _valueHandler;
 
-        private readonly IUidContentFactory _contentConverter;
+        private readonly IUidContentFactory _contentFactory;
         private readonly IUidResultConverter _converter;
 
         [SuppressMessage("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         public GraphContent(GraphT graph, IActivityManager activityManager, ISubscriptionActivityManager subscriptionActivityManager, IModelContext modelContext, ILogger logger, IUidContentFactory contentFactory, IUidResultConverter converter, SystemId systemId) : base(new NodeId(graph.GetNodeIdString()), activityManager, subscriptionActivityManager, logger, modelContext, systemId)
         {
-            _contentConverter = contentFactory;
+            _contentFactory = contentFactory;
             _converter = converter;
 
             _bookmarkSource = _converter.ConvertFromFunc(graph.GetBookmark, modelContext, systemId);
@@ -68,7 +68,7 @@ using Velledex.CCS.Client.Interfaces.Results;
             if (!result.Status.IsSuccessful || !(result.Data.Value is Graph))
                 return new SingleResult<IUidGraphContent>(result.Status,ClientStatus.UidAttributeAccessError);
 
-            return new SingleResult<IUidGraphContent>(_contentConverter.CreateUidGraphContent((Graph)result.Data.Value, ModelContext, Id));
+            return new SingleResult<IUidGraphContent>(_contentFactory.CreateUidGraphContent((Graph)result.Data.Value, ModelContext, Id));
         }
 
         /// <inheritdoc />
@@ -114,7 +114,7 @@ using Velledex.CCS.Client.Interfaces.Results;
 
             if (graph != null)
             {
-                var content = new SingleResult<IUidGraphContent>(_contentConverter.CreateUidGraphContent(graph, ModelContext, Id));
+                var content = new SingleResult<IUidGraphContent>(_contentFactory.CreateUidGraphContent(graph, ModelContext, Id));
                 result.ContentValue = content.Data;
                 result.Status       = content.Status;
             }
