@@ -25,7 +25,7 @@ namespace Velledex.CCS.Client.Implementation
         /// Built in OnInitialized; it holds the subscribers to the "Value" attribute and forwards
         /// publishes and subscription-gone notices to them.
         /// </summary>
-        private SubscriptionHandler _criticalLink;
+        private SubscriptionHandler _valueHandler;
         protected readonly IUidResultConverter uidResultConverter;
 
         private readonly IBaseTFactory _baseTFactory;
@@ -69,7 +69,7 @@ namespace Velledex.CCS.Client.Implementation
         /// </summary>
         protected override void OnInitialized()
         {
-            this._criticalLink = new SubscriptionHandler(this, this, this.Logger);
+            this._valueHandler = new SubscriptionHandler(this, this, this.Logger);
         }
 
         #endregion
@@ -112,7 +112,7 @@ namespace Velledex.CCS.Client.Implementation
                 throw new ArgumentNullException("hostCallback", "hostCallback cannot be null");
             }
 
-            return this._criticalLink.Subscribe<PublishLinkResult>("Value", hostCallback, state);
+            return this._valueHandler.Subscribe<PublishLinkResult>("Value", hostCallback, state);
         }
 
         #endregion
@@ -121,7 +121,7 @@ namespace Velledex.CCS.Client.Implementation
 
         public void NotifySubscriptionGone(SubscriptionGoneResult subGoneResult)
         {
-            this._criticalLink.NotifySubscriptionGone<PublishLinkResult>(subGoneResult);
+            this._valueHandler.NotifySubscriptionGone<PublishLinkResult>(subGoneResult);
         }
 
         /// <summary>
@@ -135,7 +135,7 @@ namespace Velledex.CCS.Client.Implementation
                 throw new ArgumentNullException("publishResult", "Must provide a valid publishResult");
             }
 
-            this._criticalLink.Publish<PublishLinkResult>(publishResult, this.ProcessLinkSubscriptionValue);
+            this._valueHandler.Publish<PublishLinkResult>(publishResult, this.ProcessLinkSubscriptionValue);
         }
 
 
