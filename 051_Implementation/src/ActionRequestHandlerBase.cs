@@ -733,7 +733,7 @@ public abstract class ActionRequestHandlerBase
 		Status status;
 		try
 		{
-			// The node container entry and the action reference are removed before the response
+			// The reference store entry and the action reference are removed before the response
 			// starts, so the node no longer lists the action while the configuration processes the
 			// answer.
 			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
