@@ -127,9 +127,8 @@ namespace Velledex.CCS.InformationModel.Framework.Core
                 // The failure result carries both the status and an empty OperationState.
                 subscribeResult.SetStatus(status);
                 subscribeResult.SetState(new OperationState());
-                StatusEntry objeto = subscribeResult;
 
-                asyncResult.SetAsCompleted(objeto, null, true);
+                asyncResult.SetAsCompleted(subscribeResult, null, true);
             }
             else
             {
@@ -171,9 +170,8 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             {
                 StatusHolder unsubscribeResult = new StatusHolder();
                 unsubscribeResult.SetStatus(status);
-                StatusHolder objeto = unsubscribeResult;
 
-                asyncResult.SetAsCompleted(objeto, null, true);
+                asyncResult.SetAsCompleted(unsubscribeResult, null, true);
             }
             else
             {
