@@ -296,12 +296,12 @@ namespace Velledex.CCS.Client.Implementation
             }
         }
 
-        private ResultList<IParameter> _GetModifiedVariableList(ModifiedVariableList modifiedVariableListCSV)
+        private ResultList<IParameter> _GetModifiedVariableList(ModifiedVariableList modifiedVariableList)
         {
             ResultList<IParameter> retVal = new ResultList<IParameter>();
 
             //Get the ModifiedVariableList and break it into browsepaths
-            foreach (string modifiedVariableBrowsePath in modifiedVariableListCSV.ModifiedVariableBrowsePaths)
+            foreach (string modifiedVariableBrowsePath in modifiedVariableList.ModifiedVariableBrowsePaths)
             {
                 //The ModifiedVariableBrowsePaths are relative, so get the nodeid from relative path
                 SingleResult<IParameter> modifiedVariableResult = ReadNodeAs<IParameter, VariableType>(ParameterFactory.CreateParameter, activityManager.RootNodeId, modifiedVariableBrowsePath);
@@ -338,11 +338,11 @@ namespace Velledex.CCS.Client.Implementation
         /// <returns></returns>
         private PublishModifiedVariableListResult _GetValue(Object arg)
         {
-            ModifiedVariableList newCSV = (ModifiedVariableList)arg;
+            ModifiedVariableList modifiedVariableList = (ModifiedVariableList)arg;
 
             PublishModifiedVariableListResult retVal = new PublishModifiedVariableListResult() { Timestamp = DateTime.UtcNow };
 
-            ResultList<IParameter> variableList = _GetModifiedVariableList(newCSV);
+            ResultList<IParameter> variableList = _GetModifiedVariableList(modifiedVariableList);
             retVal.ParameterResultList = variableList;
 
             return retVal;
