@@ -231,17 +231,17 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
 
         // ClientState must be the ActionRequestInfo supplied when the configuration was created;
         // anything else throws InvalidCastException.
-        var newState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = newState.RequestContext;
-        var baseAssyncOperation = GetNode(newState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context);
-        var criteria = new ActionRequestContext(newState.DeviceView.SystemId, baseAssyncOperation, asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessUpdateState(specifier, criteria);
+        var clientState = (ActionRequestInfo)specifier.ClientState;
+        var registeredCallback = clientState.RequestContext;
+        var actionNode = GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context);
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, actionNode, registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessUpdateState(specifier, requestContext);
 
         // Completion is signalled after ProcessUpdateState has seen the entry.
         if ((specifier.ActionState == ActionStateEnum.Completed)
         || (specifier.ActionState == ActionStateEnum.Aborted))
         {
-            baseAssyncOperation.OnCompletion(asyncOperateResult.Context);
+            actionNode.OnCompletion(registeredCallback.Context);
         }
     }
 
@@ -254,59 +254,59 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     public void AcknowledgementRequest(AcknowledgementRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessAcknowledgementRequest(specifier, criteria);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessAcknowledgementRequest(specifier, requestContext);
     }
 
     public void InfoRequest(InfoRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessInfoRequest(specifier, criteria);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessInfoRequest(specifier, requestContext);
     }
 
     public void SelectionRequest(SelectionRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessSelectionRequest(specifier, criteria);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessSelectionRequest(specifier, requestContext);
     }
 
     public void InputRequest(InputRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessInputRequest(specifier, criteria);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessInputRequest(specifier, requestContext);
     }
 
     public void DelayMessageRequest(DelayMessageRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        base.ProcessDelayMessageRequest(specifier, criteria);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        base.ProcessDelayMessageRequest(specifier, requestContext);
     }
 
     public void UidRequest(UidRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
         // Unlike the plain requests, UID and parameter input processing also receive this manager
         // as an extra argument.
-        ProcessUidRequest(specifier, criteria, this);
+        ProcessUidRequest(specifier, requestContext, this);
     }
 
     public void ParameterInputRequest(ParameterInputRequestConfigureSpecifier specifier)
     {
         var clientState = (ActionRequestInfo)specifier.ClientState;
-        var asyncOperateResult = clientState.RequestContext;
-        var criteria = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, asyncOperateResult.Context), asyncOperateResult.Context, asyncOperateResult.Callback, asyncOperateResult.State, specifier.ActionId, specifier.ActionContextReference);
-        ProcessParameterInputRequest(specifier, criteria, this);
+        var registeredCallback = clientState.RequestContext;
+        var requestContext = new ActionRequestContext(clientState.DeviceView.SystemId, GetNode(clientState, specifier.ActionId.ActionIdString, specifier.ActionType, registeredCallback.Context), registeredCallback.Context, registeredCallback.Callback, registeredCallback.State, specifier.ActionId, specifier.ActionContextReference);
+        ProcessParameterInputRequest(specifier, requestContext, this);
     }
 
     /// <summary>
