@@ -81,11 +81,11 @@ public class BreakLockAccessControlActivity : ActivityBase
             {
                 // Runs the exit synchronously on the device's own id with the path "/", reusing
                 // this activity's call context and id.
-                DirectAccessResult exitDararesult = ExitDirectAccessActivity.ExecuteExitDirectAccess(new ExitDirectAccessSpecifier(((Velledex.CCS.InformationModel.Framework.Common.INode)device).NodeId, "/", this.Specifier.CallContext, false, this.Specifier.Id), this.addressSpace, this.logger, this.communicationLockManager, this.actionManagerResolver, this.notificationService);
+                DirectAccessResult exitDirectAccessResult = ExitDirectAccessActivity.ExecuteExitDirectAccess(new ExitDirectAccessSpecifier(((Velledex.CCS.InformationModel.Framework.Common.INode)device).NodeId, "/", this.Specifier.CallContext, false, this.Specifier.Id), this.addressSpace, this.logger, this.communicationLockManager, this.actionManagerResolver, this.notificationService);
 
-                if (!exitDararesult.Status.IsSuccessful)
+                if (!exitDirectAccessResult.Status.IsSuccessful)
                 {
-                    throw new StatusException(exitDararesult.Status, "During BreakLock...  Error exiting Direct Access.");
+                    throw new StatusException(exitDirectAccessResult.Status, "During BreakLock...  Error exiting Direct Access.");
                 }
             }
 
