@@ -104,11 +104,11 @@ public class SendRequestActivity : NodeActivityBase
             else
             {
                 var list = new List<DdItemReferenceIdentifier>();
-                foreach (var rikey in commResult.ReplyParameterValues)
+                foreach (var replyValue in commResult.ReplyParameterValues)
                 {
                     // Every reply parameter must carry a DdItemReferenceIdentifier, or the cast
                     // throws and the catch below reports the failure.
-                    list.Add((DdItemReferenceIdentifier)rikey.ReferenceIdentifier);
+                    list.Add((DdItemReferenceIdentifier)replyValue.ReferenceIdentifier);
                 }
                 // Both results travel as async state so the path callback can fill in the same
                 // result object.
@@ -139,24 +139,24 @@ public class SendRequestActivity : NodeActivityBase
         var operation = (Tuple<SendRequestResult, SendCommRequestResult>)ar.AsyncState;
         var result = operation.Item1;
         var sendCommResult = operation.Item2;
-        var varresults = new List<SendRequestVariableResult>();
+        var variableResults = new List<SendRequestVariableResult>();
         var browsePaths = _pathBuilder.EndGetEditBrowsePaths(ar);
         int i = 0;
         // Browse paths are matched to reply values by position: the third reply value takes
         // browsePaths[2]. The list built in SendRequestCallback keeps the same order.
-        foreach (var key in sendCommResult.ReplyParameterValues)
+        foreach (var replyValue in sendCommResult.ReplyParameterValues)
         {
-            var vr = new SendRequestVariableResult
+            var variableResult = new SendRequestVariableResult
             {
-                Value = key.Value,
+                Value = replyValue.Value,
             };
-            vr.BrowsePath = browsePaths[i];
+            variableResult.BrowsePath = browsePaths[i];
             i++;
-            varresults.Add(vr);
+            variableResults.Add(variableResult);
         }
         // The status set in SendRequestCallback is carried through unchanged; only the variable
         // results are added here.
-        result.VariableResults = varresults;
+        result.VariableResults = variableResults;
         this.Result = result;
         this.RaiseCompleted();
     }
