@@ -113,7 +113,7 @@ public class ReadActivity : NodeActivityBase, IItemNameSource
     private void ReadCallback(IAsyncResult asyncResult)
     {
         // Starts empty so a failed EndRead still yields an empty attribute list rather than null.
-        var attributeReaults = new List<Data.AttributeReadResult>();
+        var attributeResults = new List<Data.AttributeReadResult>();
         Status status;
 
         // The loop body runs exactly once; it only groups the try block.
@@ -121,7 +121,7 @@ public class ReadActivity : NodeActivityBase, IItemNameSource
         {
             try
             {
-                attributeReaults = _node.EndRead(asyncResult).ToList();
+                attributeResults = _node.EndRead(asyncResult).ToList();
                 // A success status with no code is built explicitly because EndRead returns
                 // attribute results, not a status.
                 status = new Status(null, StatusType.None, true);
@@ -154,7 +154,7 @@ public class ReadActivity : NodeActivityBase, IItemNameSource
             BrowseName = _node.BrowseName,
             BrowsePath = _node.BrowsePath,
             TypeDefinition = _node.TypeDefinition
-        }, attributeReaults);
+        }, attributeResults);
 
         RaiseCompleted();
     }
