@@ -67,13 +67,13 @@ public class SubscribeActivity : NodeActivityBase, INamed
     private void SubscribeCallBack(IAsyncResult ar)
     {
         Status result;
-        // A default instance, so si.SubscriptionId can still be read below if
+        // A default instance, so subscription.SubscriptionId can still be read below if
         // EndCreateSubscription throws.
-        StatusSubscription si = new StatusSubscription();
+        StatusSubscription subscription = new StatusSubscription();
         try
         {
-            si = _subscriptionManager.EndCreateSubscription(ar);
-            result = si.GetStatus();
+            subscription = _subscriptionManager.EndCreateSubscription(ar);
+            result = subscription.GetStatus();
         }
         catch (StatusException statusException)
         {
@@ -95,7 +95,7 @@ public class SubscribeActivity : NodeActivityBase, INamed
             BrowsePath = _node.BrowsePath,
             TypeDefinition = _node.TypeDefinition
         },
-        si.GetSubscriptionId());
+        subscription.GetSubscriptionId());
 
         this.RaiseCompleted();
     }
