@@ -212,10 +212,10 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending Acknowledgment request to the client."
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending Acknowledgment request to the client."
 												 , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending Acknowledgment request to the client."
@@ -358,9 +358,9 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending selection request up to Client subsystem.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending selection request up to Client subsystem.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending selection request up to Client subsystem.", new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
@@ -430,10 +430,10 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending input local request to the client.", new List<string>() { "General", "Information Model" }, null,
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending input local request to the client.", new List<string>() { "General", "Information Model" }, null,
 												 TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending parameter input local request to the client."
@@ -502,10 +502,10 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending delay message request to the client.", new List<string>() { "General", "Information Model" }, null,
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending delay message request to the client.", new List<string>() { "General", "Information Model" }, null,
 												 TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending parameter delay message request to the client.", new List<string>() { "General", "Information Model" }, null,
@@ -599,10 +599,10 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending UidRequest to the client.", new List<string>() { "General", "Information Model" }, null,
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending UidRequest to the client.", new List<string>() { "General", "Information Model" }, null,
 												 TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending UidRequest to the client.", new List<string>() { "General", "Information Model" }, null,
@@ -679,10 +679,10 @@ public abstract class ActionRequestHandlerBase
 				}
 				catch (Exception ex)
 				{
-					LogEntry llog = new LogEntry("Unhandled exception occurred while sending parameter input request to the client.", new List<string>() { "General", "Information Model" },
+					LogEntry logEntry = new LogEntry("Unhandled exception occurred while sending parameter input request to the client.", new List<string>() { "General", "Information Model" },
 												 null, TraceEventType.Error);
-					llog.ExtendedProperties.Add("Exception", ex);
-					this.logger.Log(llog);
+					logEntry.ExtendedProperties.Add("Exception", ex);
+					this.logger.Log(logEntry);
 				}
 			}
 			LogEntry le = new LogEntry("Unhandled exception occurred while sending parameter input request to the client."
@@ -750,10 +750,10 @@ public abstract class ActionRequestHandlerBase
 			// that waiters on the returned AsyncResult still finish.
 			status = new Status(StatusCodes.InformationModelStatus.Good);
 			context.Result.SetAsCompleted(status, null, true);
-			LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration"
+			LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration"
 									   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-			lg.ExtendedProperties.Add("Exception", e);
-			this.logger.Log(lg);
+			logEntry.ExtendedProperties.Add("Exception", e);
+			this.logger.Log(logEntry);
 		}
 		return context.Result;
 	}
@@ -791,10 +791,10 @@ public abstract class ActionRequestHandlerBase
 			catch (Exception e)
 			{
 				result = new Status(StatusCodes.InformationModelStatus.Good);
-				LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
+				LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
 										   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-				lg.ExtendedProperties.Add("Exception", e);
-				this.logger.Log(lg);
+				logEntry.ExtendedProperties.Add("Exception", e);
+				this.logger.Log(logEntry);
 			}
 			// asyncResult stays null only if reading context.Result itself threw. Then nothing can
 			// be completed and only the outer log entry remains.
@@ -806,10 +806,10 @@ public abstract class ActionRequestHandlerBase
 		}
 		catch (Exception e)
 		{
-			LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
+			LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
 									   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-			lg.ExtendedProperties.Add("Exception", e);
-			this.logger.Log(lg);
+			logEntry.ExtendedProperties.Add("Exception", e);
+			this.logger.Log(logEntry);
 		}
 	}
 
@@ -838,10 +838,10 @@ public abstract class ActionRequestHandlerBase
 			// starting the response fails.
 			status = new Status(StatusCodes.InformationModelStatus.Good);
 			context.Result.SetAsCompleted(status, null, true);
-			LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration"
+			LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration"
 									   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-			lg.ExtendedProperties.Add("Exception", e);
-			this.logger.Log(lg);
+			logEntry.ExtendedProperties.Add("Exception", e);
+			this.logger.Log(logEntry);
 		}
 		return context.Result;
 	}
@@ -867,10 +867,10 @@ public abstract class ActionRequestHandlerBase
 			catch (Exception e)
 			{
 				result = new Status(StatusCodes.InformationModelStatus.Good);
-				LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
+				LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
 										   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-				lg.ExtendedProperties.Add("Exception", e);
-				this.logger.Log(lg);
+				logEntry.ExtendedProperties.Add("Exception", e);
+				this.logger.Log(logEntry);
 			}
 			if (asyncResult != null)
 			{
@@ -879,10 +879,10 @@ public abstract class ActionRequestHandlerBase
 		}
 		catch (Exception e)
 		{
-			LogEntry lg = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
+			LogEntry logEntry = new LogEntry("Unhandled exception occurred while responding action to configuration call back"
 									   , new List<string>() { "General", "Information Model" }, null, TraceEventType.Error);
-			lg.ExtendedProperties.Add("Exception", e);
-			this.logger.Log(lg);
+			logEntry.ExtendedProperties.Add("Exception", e);
+			this.logger.Log(logEntry);
 		}
 	}
 
