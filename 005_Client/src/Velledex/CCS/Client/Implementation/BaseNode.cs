@@ -918,9 +918,9 @@ namespace Velledex.CCS.Client.Implementation
 
             BrowseResult results = this.activityManager.EndBrowse(ar);
 
-            Status mystatus = ToBrowseStatus(results);
+            Status browseStatus = ToBrowseStatus(results);
 
-            if (mystatus.IsSuccessful)
+            if (browseStatus.IsSuccessful)
             {
                 foreach (IReference reference in results.References)
                 {
@@ -949,7 +949,7 @@ namespace Velledex.CCS.Client.Implementation
             }
             else
             {
-                retVal.SetStatusFailure(mystatus, ClientStatus.BrowseChildrenFailed);
+                retVal.SetStatusFailure(browseStatus, ClientStatus.BrowseChildrenFailed);
             }
 
             return retVal;
