@@ -539,9 +539,9 @@ namespace Velledex.CCS.Client.Implementation
         {
             // If attributeNameList is empty, the request goes out as given; the outcome depends on
             // the backend, and ToAttributeResults does not check the result count.
-            ReadSpecifier reader = new ReadSpecifier(this.NodeId, "/", attributeNameList, base.CreateCallContext(), this.Id);
+            ReadSpecifier readSpecifier = new ReadSpecifier(this.NodeId, "/", attributeNameList, base.CreateCallContext(), this.Id);
 
-            IAsyncResult ar = this.activityManager.BeginRead(reader, completed => { }, null);
+            IAsyncResult ar = this.activityManager.BeginRead(readSpecifier, completed => { }, null);
             ReadResult results = this.activityManager.EndRead(ar);
 
             return ToAttributeResults(results);
@@ -597,9 +597,9 @@ namespace Velledex.CCS.Client.Implementation
             AsyncResult<SingleResult<AttributeValue>> returnAR = new AsyncResult<SingleResult<AttributeValue>>(callback, state);
             List<string> attributeNames = new List<string> { attributeName };
 
-            ReadSpecifier reader = new ReadSpecifier(nodeId, browsePath, attributeNames, base.CreateCallContext(), this.Id);
+            ReadSpecifier readSpecifier = new ReadSpecifier(nodeId, browsePath, attributeNames, base.CreateCallContext(), this.Id);
 
-            this.activityManager.BeginRead(reader, new AsyncCallback(this.GetAttributeProcessCompleted), returnAR);
+            this.activityManager.BeginRead(readSpecifier, new AsyncCallback(this.GetAttributeProcessCompleted), returnAR);
 
             return returnAR;
         }
@@ -683,11 +683,11 @@ namespace Velledex.CCS.Client.Implementation
             AsyncResult<SingleResult<AttributeValue>> returnAR = new AsyncResult<SingleResult<AttributeValue>>(callback, state);
             List<string> attributeNames = new List<string> { attributeName };
 
-            ReadSpecifier reader = new ReadSpecifier(nodeId, browsePath, attributeNames, context, this.Id);
+            ReadSpecifier readSpecifier = new ReadSpecifier(nodeId, browsePath, attributeNames, context, this.Id);
 
             // Completion goes to GetAttributeProcess, which does the same conversion as
             // GetAttributeProcessCompleted, so EndGetAttribute ends both kinds of read.
-            this.activityManager.BeginRead(reader, new AsyncCallback(this.GetAttributeProcess), returnAR);
+            this.activityManager.BeginRead(readSpecifier, new AsyncCallback(this.GetAttributeProcess), returnAR);
 
             return returnAR;
         }
@@ -740,9 +740,9 @@ namespace Velledex.CCS.Client.Implementation
             // GetNodeProcessCompleted, not from attribute results.
             List<string> attributeNames = new List<string> { "NodeId" };
 
-            ReadSpecifier reader = new ReadSpecifier(nodeId, browsePath, attributeNames, base.CreateCallContext(), this.Id);
+            ReadSpecifier readSpecifier = new ReadSpecifier(nodeId, browsePath, attributeNames, base.CreateCallContext(), this.Id);
 
-            this.activityManager.BeginRead(reader, new AsyncCallback(this.GetNodeProcessCompleted), returnAR);
+            this.activityManager.BeginRead(readSpecifier, new AsyncCallback(this.GetNodeProcessCompleted), returnAR);
 
             return returnAR;
         }
@@ -1406,11 +1406,11 @@ namespace Velledex.CCS.Client.Implementation
         {
             // This ends the inner read before AsyncState is cast; the state must be the
             // AsyncResult created in BeginReadAttribute.
-            ReadResult reader = this.activityManager.EndRead(ar);
+            ReadResult readResult = this.activityManager.EndRead(ar);
 
             AsyncResult<SingleResult<AttributeValue>> parentAR = (AsyncResult<SingleResult<AttributeValue>>)ar.AsyncState;
 
-            SingleResult<AttributeValue> retVal = this.ToAttributeResult(reader);
+            SingleResult<AttributeValue> retVal = this.ToAttributeResult(readResult);
 
             // Set the result as complete in the parent AR
             parentAR.SetAsCompleted(retVal, null, false);
@@ -1425,10 +1425,10 @@ namespace Velledex.CCS.Client.Implementation
         /// </param>
         private void GetAttributeProcess(IAsyncResult ar)
         {
-            ReadResult reader = this.activityManager.EndRead(ar);
+            ReadResult readResult = this.activityManager.EndRead(ar);
             AsyncResult<SingleResult<AttributeValue>> parentAR = (AsyncResult<SingleResult<AttributeValue>>)ar.AsyncState;
 
-            SingleResult<AttributeValue> retVal = this.ToAttributeResult(reader);
+            SingleResult<AttributeValue> retVal = this.ToAttributeResult(readResult);
 
             // Set the result as complete in the parent AR
             parentAR.SetAsCompleted(retVal, null, false);
