@@ -41,21 +41,21 @@ namespace Velledex.CCS.Client.Implementation
 			// Counted over all entries, status entries included, so one member parameter beside a
 			// status entry still counts as multiple.
 			var hasMultiple = memberParameterList.Count > 1;
-			var outListStatus = new List<ParameterItem>();
+			var parameterItems = new List<ParameterItem>();
 			foreach (var item in memberParameterList) {
 				var memberParameter = item as MemberParameterT;
 				// Anything that is not a MemberParameterT, such as attribute or element status,
 				// keeps its place unwrapped.
 				if (memberParameter == null)
 				{
-					outListStatus.Add(item);
+					parameterItems.Add(item);
 					continue;
 				}
 
-				outListStatus.Add(new ParameterDescriptor(memberParameter, productInformationStr, versionStr, protocolVersionStr,detailsLevelStr, hasMultiple));
+				parameterItems.Add(new ParameterDescriptor(memberParameter, productInformationStr, versionStr, protocolVersionStr,detailsLevelStr, hasMultiple));
 			}
 
-			return outListStatus;
+			return parameterItems;
 		}
   }
 }
