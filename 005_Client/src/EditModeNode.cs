@@ -125,15 +125,15 @@ public class EditModeNode : BaseNode, IAccessControl
                         {
                             while (variableCommitResults.MoveNext())
                             {
-                                var vcr = variableCommitResults.Current;
+                                var variableCommitResult = variableCommitResults.Current;
 
                                 // Each failing variable costs one extra read, resolved from the
                                 // root node by its browse path, so the returned error carries the
                                 // full parameter rather than just its path.
                                 var parameter =
-                                    this.ReadNodeAs<IParameter, VariableType>(this.parameterFactory.CreateParameter, this.activityManager.RootNodeId, vcr.VariableBrowsePath);
+                                    this.ReadNodeAs<IParameter, VariableType>(this.parameterFactory.CreateParameter, this.activityManager.RootNodeId, variableCommitResult.VariableBrowsePath);
 
-                                parameterErrors.Add(new ParameterErrorDetail(vcr.Status, vcr.CommunicationResponse, parameter));
+                                parameterErrors.Add(new ParameterErrorDetail(variableCommitResult.Status, variableCommitResult.CommunicationResponse, parameter));
                             }
                         }
                     }
