@@ -84,17 +84,17 @@ namespace Velledex.CCS.Client.Implementation
         {
             SingleResult<IUidBase> result = null;
 
-            var pvResult = GetAttribute("Value", "Link");
+            var valueResult = GetAttribute("Value", "Link");
 
-            if (!pvResult.Status.IsSuccessful)
+            if (!valueResult.Status.IsSuccessful)
             {
-                result = new SingleResult<IUidBase>(pvResult.Status, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
+                result = new SingleResult<IUidBase>(valueResult.Status, ClientStatus.ReferencedConfigurableItemDoesNotSupportView);
             }
             else
             {
                 // A non-string value becomes null here and is still handed to CreateLink, which
                 // yields a failed result rather than an exception.
-                var value = pvResult.Data.Value as string;
+                var value = valueResult.Data.Value as string;
                 result = this.CreateLink(value);
             }
 
