@@ -259,16 +259,16 @@ public class UidResultConverter : IUidResultConverter
     public ResultList<T> ConvertToResultList<T>(object value) where T : class
     {
         ResultList<T> ret = new ResultList<T>();
-        SingleResult<List<object>> bb = this.ConvertToSingleResult<List<object>>(value);
-        if (!bb.Status.IsSuccessful)
+        SingleResult<List<object>> listResult = this.ConvertToSingleResult<List<object>>(value);
+        if (!listResult.Status.IsSuccessful)
         {
-            ret.SetStatusFailure(bb.Status, ClientStatus.DataCouldNotBeConvertedToSingleResult);
+            ret.SetStatusFailure(listResult.Status, ClientStatus.DataCouldNotBeConvertedToSingleResult);
         }
         else
         {
             // Each element gets its own SingleResult, so one failed item does not stop the rest
             // being added.
-            foreach (object o in bb.Data)
+            foreach (object o in listResult.Data)
             {
                 ret.AddSingleResult(this.ConvertToSingleResult<T>(o));
             }
