@@ -60,8 +60,8 @@ public class HartProtocolHandler : IRequestBuilder
 		{
 			dotNetWrapper.ArrayConstrainedCopy(hartResponseData.ResponseData, 0, replyBytes, 2, payloadLength);
 		}
-		string str = TransferXmlHelper.BytesToHex(replyBytes);
-		return new XElement(HartNamespace + "receiveData", new XAttribute("COMMAND", hartResponseData.HartCommand), new XAttribute("REPLY", str)).ToString();
+		string replyString = TransferXmlHelper.BytesToHex(replyBytes);
+		return new XElement(HartNamespace + "receiveData", new XAttribute("COMMAND", hartResponseData.HartCommand), new XAttribute("REPLY", replyString)).ToString();
 	}
 
 	static HartProtocolHandler()
