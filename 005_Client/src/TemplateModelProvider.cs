@@ -11,7 +11,7 @@ using Velledex.CCS.Common.Async;
 /// </summary>
 public class TemplateModelProvider : IModelProvider
 {
-	private readonly ITemplateViewProvider _utilityFactory;
+	private readonly ITemplateViewProvider _factory;
 
 	public virtual IEnumerable<Type> AllowedSpecifierTypes
 	{
@@ -28,7 +28,7 @@ public class TemplateModelProvider : IModelProvider
 		if (factory == null)
 			throw new ArgumentNullException("factory", "Must provide a valid factory");
 
-		_utilityFactory = factory;
+		_factory = factory;
 	}
 
 	public virtual IModel Create(IModelSpecifier modelSpecifier, IModelContext modelContext)
@@ -54,7 +54,7 @@ public class TemplateModelProvider : IModelProvider
 		// For system id "X" the path is "/Objects/TemplateSet/X/Current/NonEdit".
 		String method = "/Objects/TemplateSet/" + templateSpecifier.SystemIdentification + "/Current/NonEdit";
 
-		_utilityFactory.BeginGetTemplateView(method,
+		_factory.BeginGetTemplateView(method,
 			modelContext,
 			templateSpecifier.SystemIdentification,
 			InvokeMethodCompleted,
@@ -72,7 +72,7 @@ public class TemplateModelProvider : IModelProvider
 		ITemplateView templateView;
 		try
 		{
-			templateView = _utilityFactory.EndGetTemplateView(ar);
+			templateView = _factory.EndGetTemplateView(ar);
 		}
 		catch (Exception ex)
 		{
