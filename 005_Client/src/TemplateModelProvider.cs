@@ -52,9 +52,9 @@ public class TemplateModelProvider : IModelProvider
 			throw new InvalidOperationException("TemplateSpecifier is needed to create this model");
 
 		// For system id "X" the path is "/Objects/TemplateSet/X/Current/NonEdit".
-		String method = "/Objects/TemplateSet/" + templateSpecifier.SystemIdentification + "/Current/NonEdit";
+		String modelPath = "/Objects/TemplateSet/" + templateSpecifier.SystemIdentification + "/Current/NonEdit";
 
-		_factory.BeginGetTemplateView(method,
+		_factory.BeginGetTemplateView(modelPath,
 			modelContext,
 			templateSpecifier.SystemIdentification,
 			InvokeMethodCompleted,
