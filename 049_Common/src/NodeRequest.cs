@@ -2,24 +2,24 @@ using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.InformationModel.Framework.Common;
 
 /// <summary>
-/// This class defines the GetInstanceRequest data.
+/// This class defines the data of one attribute write: the node, the attribute name and the value.
 /// </summary>
 public class NodeRequest
 {
     /// <summary>
     /// Constructor
     /// </summary>
-    /// <param name="typeDefinition">Node to get</param>
-    /// <param name="instanceBrowseName">Browse name of the instance</param>
-    /// <param name="parentInstance">Parent node</param>
+    /// <param name="node">Node whose attribute is written</param>
+    /// <param name="attributeName">Name of the attribute</param>
+    /// <param name="value">Value to write</param>
     /// <param name="callContext">Call context</param>
-    public NodeRequest(INode typeDefinition, string instanceBrowseName, object parentInstance, CallContext callContext)
+    public NodeRequest(INode node, string attributeName, object value, CallContext callContext)
     {
-        // The type definition is stored as the node to get and the browse name as its name.
-        node = typeDefinition;
-        name = instanceBrowseName;
-        // The parent instance is kept as an untyped payload; callers cast it back.
-        payload = parentInstance;
+        // The node is stored as given and the attribute name as its name.
+        this.node = node;
+        name = attributeName;
+        // The value is kept as an untyped payload; callers cast it back.
+        payload = value;
         // Call context travels with the request so the handler runs under the caller's context.
         this.callContext = callContext;
     }
