@@ -52,7 +52,7 @@ public class TemplateModelProvider : IModelProvider
 			throw new InvalidOperationException("TemplateSpecifier is needed to create this model");
 
 		// For system id "X" the path is "/Objects/TemplateSet/X/Current/NonEdit".
-		String modelPath = "/Objects/TemplateSet/" + templateSpecifier.SystemIdentification + "/Current/NonEdit";
+		String modelPath = NodePaths.TemplateSetPath + templateSpecifier.SystemIdentification + NodePaths.CurrentNonEditPath;
 
 		_factory.BeginGetTemplateView(modelPath,
 			modelContext,
