@@ -77,16 +77,16 @@ public class ParameterValueBatch
     public IEnumerable<SingleResult<ParameterValuePair>> GetParameterValuePairs()
     {
         List<SingleResult<ParameterValuePair>> results = new List<SingleResult<ParameterValuePair>>();
-        int iterator = 0;
+        int index = 0;
 
         foreach (var item in this.sendRequestVariableParameters)
         {
             var parameterValue = new SingleResult<ParameterValuePair>(
-                new ParameterValuePair(this.sendRequestVariableResults[iterator].Value, this.sendRequestVariableParameters[iterator]));
+                new ParameterValuePair(this.sendRequestVariableResults[index].Value, this.sendRequestVariableParameters[index]));
 
             results.Add(parameterValue);
 
-            iterator++;
+            index++;
         }
 
         return results;
