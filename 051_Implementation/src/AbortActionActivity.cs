@@ -23,10 +23,10 @@ public class AbortActionActivity : ActivityBase
     /// </summary>
     /// <param name="specifier">The abort action specifier.</param>
     /// <param name="resolver">Reference to the action manager resolver.</param>
-    /// <param name="state">Reference to async state.</param>
+    /// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="logger">Reference to logger.</param>
-    public AbortActionActivity(AbortActionSpecifier specifier, IActionManagerResolver resolver, IAsyncResult state, ILogger logger) 
-        : base(state, specifier.Id, specifier.CallContext)
+    public AbortActionActivity(AbortActionSpecifier specifier, IActionManagerResolver resolver, IAsyncResult asyncResult, ILogger logger) 
+        : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         Specifier = specifier;
         _logger = logger;

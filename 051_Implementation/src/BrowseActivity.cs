@@ -49,10 +49,10 @@ public class BrowseActivity : NodeActivityBase
     /// </summary>
     /// <param name="addressSpace">The reference of address space in the information model.</param>
     /// <param name="specifier">The <see cref="BrowseSpecifier"/> object.</param>
-    /// <param name="callback">The reference of the this activity results will be provided to the callback object.</param>
+    /// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="logger">The reference to the logger.</param>
-    public BrowseActivity(IAddressSpace addressSpace, BrowseSpecifier specifier, IAsyncResult callback,
-        ILogger logger) : base(callback, specifier.Id, specifier.CallContext)
+    public BrowseActivity(IAddressSpace addressSpace, BrowseSpecifier specifier, IAsyncResult asyncResult,
+        ILogger logger) : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         // The constructor reads specifier.Id and specifier.CallContext before this body runs, so a
         // null specifier throws here instead of inside Invoke.

@@ -40,11 +40,11 @@ public class DeleteAccessControlActivity : ActivityBase
     /// </summary>
     /// <param name="addressSpace">The reference of address space in the information model.</param>
     /// <param name="specifier">The command specifier for deleting an access control.</param>
-    /// <param name="callback">The callback that will be called once the activity completes.</param>
+    /// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="logger">The logging framework.</param>
     /// <param name="actionManager"><see cref="IUnsolicitedUiDeviceActionManager"/></param>
     public DeleteAccessControlActivity(IAddressSpace addressSpace, DeleteAccessControlSpecifier specifier,
-        IAsyncResult callback, ILogger logger, IUnsolicitedUiDeviceActionManager actionManager) : base(callback, specifier.Id, specifier.CallContext)
+        IAsyncResult asyncResult, ILogger logger, IUnsolicitedUiDeviceActionManager actionManager) : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         _addressSpace = addressSpace;
         Specifier = specifier;

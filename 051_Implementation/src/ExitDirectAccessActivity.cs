@@ -60,14 +60,14 @@ public class ExitDirectAccessActivity : NodeActivityBase
     /// </summary>
     /// <param name="addressSpace">addressSpace instance for navigating to nodes in the information model.</param>
     /// <param name="specifier">ExitDirectAccessSpecifier instance to get relevant data.</param>
-    /// <param name="callback">IAsyncResult instance of the asynchronous operation.</param>
+    /// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="Logger">ILogger instance to log events.</param>
     /// <param name="communicationLockingManager">CommunicationLockingManager to release the remote lock of the device</param>
     /// <param name="actionManagerResolver">instance to resolve the action manager of a node</param>
     /// <param name="notificationService">Service to report notification to clients when device exits direct access mode.</param>
-    public ExitDirectAccessActivity(IAddressSpace addressSpace, ExitDirectAccessSpecifier specifier, IAsyncResult callback,
+    public ExitDirectAccessActivity(IAddressSpace addressSpace, ExitDirectAccessSpecifier specifier, IAsyncResult asyncResult,
         ILogger Logger, ICommunicationLockingManager communicationLockingManager, IActionManagerResolver actionManagerResolver, INotificationService notificationService)
-       : base(callback, specifier.Id, specifier.CallContext)
+       : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         this.addressSpace = addressSpace;
         this.Specifier = specifier;

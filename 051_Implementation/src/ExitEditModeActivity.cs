@@ -46,11 +46,11 @@ public class ExitEditModeActivity : NodeActivityBase
     /// <param name="specifier">ExitEditModeSpecifier instance to get relevant data.</param>
     /// <param name="actionManagerResolver">instance to resolve the action manager of a node.</param>
     /// <param name="bulkTransferTracker">instance keeping track of the nodes marked for bulk transfer.</param>
-    /// <param name="callback">IAsyncResult instance of the asynchronous operation.</param>
+    /// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
     /// <param name="Logger">ILogger instance to log events.</param>
     public ExitEditModeActivity(IAddressSpace addressSpace, ExitEditModeSpecifier specifier, IActionManagerResolver actionManagerResolver,
-        ISystemReferenceService bulkTransferTracker, IAsyncResult callback, ILogger Logger)
-        : base(callback, specifier.Id, specifier.CallContext)
+        ISystemReferenceService bulkTransferTracker, IAsyncResult asyncResult, ILogger Logger)
+        : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         this.Specifier = specifier;
         this.Logger = Logger;

@@ -41,12 +41,12 @@ public class TransferActivity : NodeActivityBase
 	/// </summary>
 	/// <param name="addressSpace">The address space.</param>
 	/// <param name="specifier">Specifier for Transfer method.</param>
-	/// <param name="callback">The callback.</param>
+	/// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
 	/// <param name="logger">The logger.</param>
 	/// <param name="configurationSettings">The configuration settings.</param>
 	/// <param name="communicationManager">The communicationManager</param>
 	/// <param name="protocolProvider">The protocol provider.</param>
-	public TransferActivity(IAddressSpace addressSpace, TransferSpecifier specifier, IAsyncResult callback, ILogger logger, IConfigurationSettings configurationSettings, ICommunicationManager communicationManager, IProtocolProvider protocolProvider) : base(callback, specifier.Id, specifier.CallContext)
+	public TransferActivity(IAddressSpace addressSpace, TransferSpecifier specifier, IAsyncResult asyncResult, ILogger logger, IConfigurationSettings configurationSettings, ICommunicationManager communicationManager, IProtocolProvider protocolProvider) : base(asyncResult, specifier.Id, specifier.CallContext)
 	{
 		_addressSpace = addressSpace;
 		ActivitySpecifier = specifier;

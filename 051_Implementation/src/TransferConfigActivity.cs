@@ -48,10 +48,10 @@ public class TransferConfigActivity : NodeActivityBase
 	/// <param name="addressSpace">The address space.</param>
 	/// <param name="specifier">Specifier for Transfer Config method.</param>
 	/// <param name="actionManagerResolver">The action manager resolver.</param>
-	/// <param name="callback">The callback.</param>
+	/// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
 	/// <param name="logger">The logger.</param>
-	public TransferConfigActivity(IAddressSpace addressSpace, TransferConfigSpecifier specifier, IActionManagerResolver actionManagerResolver, IAsyncResult callback, ILogger logger)
-		: base(callback, specifier.Source.SystemId, specifier.CallContext)
+	public TransferConfigActivity(IAddressSpace addressSpace, TransferConfigSpecifier specifier, IActionManagerResolver actionManagerResolver, IAsyncResult asyncResult, ILogger logger)
+		: base(asyncResult, specifier.Source.SystemId, specifier.CallContext)
 	{
 		_addressSpace = addressSpace;
 		_logger = logger;

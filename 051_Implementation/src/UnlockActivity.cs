@@ -46,10 +46,10 @@ public class UnlockActivity : NodeActivityBase
 	/// </summary>
 	/// <param name="addressSpace">The address space.</param>
 	/// <param name="specifier">Specifier for Unlock method.</param>
-	/// <param name="callback">The callback.</param>
+	/// <param name="asyncResult">IAsyncResult instance of the asynchronous operation.</param>
 	/// <param name="logger">The logger.</param>
-	public UnlockActivity(IAddressSpace addressSpace, UnlockSpecifier specifier, IAsyncResult callback, ILogger logger)
-		: base(callback, specifier.Id, specifier.CallContext)
+	public UnlockActivity(IAddressSpace addressSpace, UnlockSpecifier specifier, IAsyncResult asyncResult, ILogger logger)
+		: base(asyncResult, specifier.Id, specifier.CallContext)
 	{
 		_addressSpace = addressSpace;
 		ActivitySpecifier = specifier;

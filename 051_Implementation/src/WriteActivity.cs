@@ -32,8 +32,8 @@ public class WriteActivity : NodeActivityBase
 
     #region Constructors
     
-    public WriteActivity(IAddressSpace addressSpace, WriteSpecifier specifier, IAsyncResult callback, ILogger logger)
-        : base(callback, specifier.Id, specifier.CallContext)
+    public WriteActivity(IAddressSpace addressSpace, WriteSpecifier specifier, IAsyncResult asyncResult, ILogger logger)
+        : base(asyncResult, specifier.Id, specifier.CallContext)
     {
         _addressSpace = addressSpace;
         Specifier = specifier;
