@@ -85,8 +85,8 @@ public class AbortActionActivity : ActivityBase
     /// <summary>
     /// Callback for abort action.
     /// </summary>
-    /// <param name="callback">The async result.</param>
-    private void AbortActionCallBack(IAsyncResult callback)
+    /// <param name="asyncResult">The async result.</param>
+    private void AbortActionCallBack(IAsyncResult asyncResult)
     {
         // Starts as an empty completion so that after a failed EndInvokeAction the result below
         // can still read ActiveOmittedActions.
@@ -96,7 +96,7 @@ public class AbortActionActivity : ActivityBase
         try
         {
             // The cast relies on Invoke having passed the action manager as the async state.
-            data = ((IActionManager)callback.AsyncState).EndInvokeAction(callback);
+            data = ((IActionManager)asyncResult.AsyncState).EndInvokeAction(asyncResult);
             status = data.GetStatus();
         }
         catch (StatusException exception)
