@@ -28,7 +28,7 @@ public class LeftRelation : RelationBase, IRefreshRelation, IRelation
     /// </summary>
     public ResultList<IRelationsParameter> GetAllLeftParameters()
     {
-        return StripRootPrefix("RelationDominantParameters");
+        return ReadRelationsParameters("RelationDominantParameters");
     }
 
     /// <summary>

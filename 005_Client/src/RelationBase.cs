@@ -43,7 +43,7 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
 
     public ResultList<IRelationsParameter> GetAllRightParameters()
     {
-        return StripRootPrefix("RelationDependentParameters");
+        return ReadRelationsParameters("RelationDependentParameters");
     }
 
     /// <summary>
@@ -52,7 +52,7 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
     /// node-id sequence gives ErrorInModel with no inner status. An empty sequence gives an empty
     /// list that has not failed.
     /// </summary>
-    protected ResultList<IRelationsParameter> StripRootPrefix(string attributeName)
+    protected ResultList<IRelationsParameter> ReadRelationsParameters(string attributeName)
     {
         ResultList<IRelationsParameter> result = new ResultList<IRelationsParameter>();
 

@@ -164,24 +164,24 @@ namespace Velledex.CCS.Client.Implementation
 		public ResultList<IAction> GetPreEditActionList()
 		{
 			// The three action lists differ only in the attribute they read.
-			return StripRootPrefix("PreEditActions");
+			return ReadActions("PreEditActions");
 		}
 
 		public ResultList<IAction> GetPostEditActionList()
 		{
-			return StripRootPrefix("PostEditActions");
+			return ReadActions("PostEditActions");
 		}
 
 		public ResultList<IAction> GetRefreshActionList()
 		{
-			return StripRootPrefix("RefreshActions");
+			return ReadActions("RefreshActions");
 		}
 
 	    /// <summary>
 	    /// Builds one action result per node id in the named attribute. A failed read sets the list
 	    /// status instead of adding entries.
 	    /// </summary>
-	    protected ResultList<IAction> StripRootPrefix(string attributeName)
+	    protected ResultList<IAction> ReadActions(string attributeName)
 	    {
 			var resultList = new ResultList<IAction>();
 
