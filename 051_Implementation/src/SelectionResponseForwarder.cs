@@ -74,7 +74,7 @@ public class SelectionResponseForwarder : ISelectionResponseCallback
         {
             this.selectionResponseConfigureCallback.BeginRespondAction(
                 new SelectionConfigureResponse(actionResponse.Abort, actionResponse.Index),
-                this.CustomCallback,
+                this.OnRespondActionCompleted,
                 asyncResult);
         }
         catch (Exception)
@@ -96,7 +96,7 @@ public class SelectionResponseForwarder : ISelectionResponseCallback
     /// Completes the asynchronous operation of responding to the action request.
     /// </summary>
     /// <param name="ar">System's IAsyncResult that represents the asynchronous call to the configuration call back.</param>
-    private void CustomCallback(IAsyncResult ar)
+    private void OnRespondActionCompleted(IAsyncResult ar)
     {
         try
         {
