@@ -136,7 +136,7 @@ public class ActivityExecutor : IActionInvoker
         }
     }
 
-    private void OnActivityCompleted<TResult>(object o, ValueEventArgs<IRunningAction> args)
+    private void OnActivityCompleted<TResult>(object sender, ValueEventArgs<IRunningAction> args)
         where TResult : class, IResult
     {
         var activity = args.GetValue();
