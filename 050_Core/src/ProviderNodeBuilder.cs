@@ -36,21 +36,21 @@ public class ProviderNodeBuilder : INodeBuilder
     /// <inheritdoc />
     public INode CreateNode(NodeInfo nodeInfo, INode parentNode)
     {
-        var nodeIdentifier = string.Empty;
+        var browsePath = string.Empty;
 
         if (parentNode != null)
         {
-            nodeIdentifier = parentNode.BrowsePath;
+            browsePath = parentNode.BrowsePath;
         }
 
         // The path is the parent's path plus "/" and the browse name. For example, parent "/Root"
         // and name "Dev" give "/Root/Dev". Without a parent the result is "/Dev".
-        nodeIdentifier = nodeIdentifier + "/" + nodeInfo.BrowseName;
+        browsePath = browsePath + "/" + nodeInfo.BrowseName;
 
         var nodeData = new NodeData();
         nodeData.NodeId = _rootNodeIdProvider.GetRootNodeId();
         nodeData.BrowseName = nodeInfo.BrowseName;
-        nodeData.BrowsePath = nodeIdentifier;
+        nodeData.BrowsePath = browsePath;
         nodeData.Data = nodeInfo.Data;
         nodeData.TypeDefinition = nodeInfo.TypeDefinition;
 
