@@ -265,17 +265,17 @@ namespace Velledex.CCS.InformationModel.Framework.Core
             return asyncResult;
         }
 
-        private void OnReadCompleted(ReadAllState aggregatedResult, IAsyncResult ar)
+        private void OnReadCompleted(ReadAllState readState, IAsyncResult ar)
         {
             List<AttributeReadResult> orderedResults = new System.Collections.Generic.List<AttributeReadResult>();
 
-            List<AttributeReadResult> providerResults = aggregatedResult.GetReader().EndReadSources(aggregatedResult.GetAsyncResult()).ToList();
+            List<AttributeReadResult> providerResults = readState.GetReader().EndReadSources(readState.GetAsyncResult()).ToList();
             AttributeReadResult attributeReadResult;
 
             // The output keeps the caller's order and length. Results the providers returned for
             // names that were not requested are dropped. A requested name with no matching result
             // becomes AttributeNotFound.
-            foreach (string attributeName in aggregatedResult.GetAttributeNames())
+            foreach (string attributeName in readState.GetAttributeNames())
             {
                 // The first result with a matching name wins. If two providers both return the
                 // same name, the later one is ignored.
@@ -292,7 +292,7 @@ namespace Velledex.CCS.InformationModel.Framework.Core
                 orderedResults.Add(attributeReadResult);
             }
 
-            ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).SetAsCompleted(orderedResults, null, aggregatedResult.GetAsyncResult().CompletedSynchronously);
+            ((AsyncResult<IEnumerable<AttributeReadResult>>)ar).SetAsCompleted(orderedResults, null, readState.GetAsyncResult().CompletedSynchronously);
         }
 
         private AttributeReadResult CreateAttributeNotFoundResult(string attributeName)
