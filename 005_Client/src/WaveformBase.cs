@@ -18,7 +18,7 @@ public abstract class WaveformBase : IUidBaseWaveform
     private readonly Waveform m_dataObject;
     private readonly IModelContext m_modelContext;
     private readonly IUidActionFactory m_uidActionFactory;
-    private readonly IUidParameterFactory m_valueResultFactory;
+    private readonly IUidParameterFactory m_uidParameterFactory;
     private readonly SystemId m_systemId;
     private readonly ResultList<IUidAction> m_initAction;
     private readonly ResultList<IUidAction> m_refreshAction;
@@ -28,12 +28,12 @@ public abstract class WaveformBase : IUidBaseWaveform
     private readonly ResultList<object> m_keyPointYValues;
 
     protected WaveformBase(Waveform dataObject, IModelContext modelContext, IUidAxisFactory uidFactory,
-        IUidActionFactory uidActionFactory, IUidParameterFactory valueResultFactory, SystemId systemId)
+        IUidActionFactory uidActionFactory, IUidParameterFactory uidParameterFactory, SystemId systemId)
     {
         m_dataObject = dataObject;
         m_modelContext = modelContext;
         m_uidActionFactory = uidActionFactory;
-        m_valueResultFactory = valueResultFactory;
+        m_uidParameterFactory = uidParameterFactory;
         m_systemId = systemId;
 
         //Create lists of child object of valid and invalidate all child containers if parent container was invalid
@@ -425,7 +425,7 @@ public abstract class WaveformBase : IUidBaseWaveform
                 // must check each element's type.
                 case Variable _:
                     variable = (Variable)attributeResult.AttributeValue;
-                    returnList.AddSingleResult(new SingleResult<object>(m_valueResultFactory.CreateUidParameter(variable.NodeId, variable.VariableType, m_modelContext, m_systemId)));
+                    returnList.AddSingleResult(new SingleResult<object>(m_uidParameterFactory.CreateUidParameter(variable.NodeId, variable.VariableType, m_modelContext, m_systemId)));
                     break;
                 case Constant _:
                     constant = (Constant)attributeResult.AttributeValue;
