@@ -30,9 +30,9 @@ namespace Velledex.CCS.Client.Implementation
         /// <param name="axisFactory">The axis factory.</param>
         /// <param name="actionFactory">The action factory.</param>
         /// <param name="parameterFactory">The parameter factory.</param>
-        /// <param name="pid">The System Identifier.</param>
-        public WaveformUid(Waveform uidModel, IModelContext modelContext, IUidAxisFactory axisFactory, IUidActionFactory actionFactory, IUidParameterFactory parameterFactory, SystemId pid) :
-            base(uidModel, modelContext, axisFactory, actionFactory, parameterFactory, pid)
+        /// <param name="systemId">The System Identifier.</param>
+        public WaveformUid(Waveform uidModel, IModelContext modelContext, IUidAxisFactory axisFactory, IUidActionFactory actionFactory, IUidParameterFactory parameterFactory, SystemId systemId) :
+            base(uidModel, modelContext, axisFactory, actionFactory, parameterFactory, systemId)
         {
             _uidModel = uidModel;
 
