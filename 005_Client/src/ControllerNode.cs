@@ -173,7 +173,7 @@ public class ControllerNode : ScanDeviceView
     /// <returns>A result showing the success of the operation.</returns>
     public SingleResult<string> EnterDirectAccess()
     {
-        SingleResult<string> client;
+        SingleResult<string> returnValue;
 
         string path = this.GetNodeBrowsePath();
         // Enter, exit and transfer send the browse path with the root prefix removed. Sending
@@ -186,16 +186,16 @@ public class ControllerNode : ScanDeviceView
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.EnterDirectAccessFailed);
+            returnValue = new SingleResult<string>(result.Status, ClientStatus.EnterDirectAccessFailed);
         }
         else
         {
             // On success the value is only a fixed message. Callers should check the status, not
             // the text.
-            client = new SingleResult<string>("EnterDirectAccess succeeded");
+            returnValue = new SingleResult<string>("EnterDirectAccess succeeded");
         }
 
-        return client;
+        return returnValue;
     }
 
     /// <summary>
@@ -205,7 +205,7 @@ public class ControllerNode : ScanDeviceView
     /// <returns>A result showing the success of the operation.</returns>
     public SingleResult<string> ExitDirectAccess(DirectAccessExitSpecifier exitDirectAccessSpecifier)
     {
-        SingleResult<string> client;
+        SingleResult<string> returnValue;
 
         // Checked before any path work so that nothing is sent to the server when the specifier is
         // missing.
@@ -224,14 +224,14 @@ public class ControllerNode : ScanDeviceView
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.ExitDirectAccessFailed);
+            returnValue = new SingleResult<string>(result.Status, ClientStatus.ExitDirectAccessFailed);
         }
         else
         {
-            client = new SingleResult<string>("ExitDirectAccess succeeded");
+            returnValue = new SingleResult<string>("ExitDirectAccess succeeded");
         }
 
-        return client;
+        return returnValue;
     }
 
     /// <summary>
@@ -241,7 +241,7 @@ public class ControllerNode : ScanDeviceView
     /// <returns>A result containing the data from the HHT.</returns>
     public SingleResult<string> Transfer(string transferData)
     {
-        SingleResult<string> client;
+        SingleResult<string> returnValue;
 
         // A null string is rejected. An empty string is not checked and is sent as is.
         if (transferData == null)
@@ -258,15 +258,15 @@ public class ControllerNode : ScanDeviceView
         if (!result.Status.IsSuccessful)
         {
             // Transfer failures are reported as DirectAccessTransferFailure.
-            client = new SingleResult<string>(result.Status, ClientStatus.TransferDirectAccessFailed);
+            returnValue = new SingleResult<string>(result.Status, ClientStatus.TransferDirectAccessFailed);
         }
         else
         {
             // On success the value is the data received back from the terminal.
-            client = new SingleResult<string>(result.ReceiveData);
+            returnValue = new SingleResult<string>(result.ReceiveData);
         }
 
-        return client;
+        return returnValue;
     }
 
     /// <summary>
@@ -275,7 +275,7 @@ public class ControllerNode : ScanDeviceView
     /// <returns>A <see cref="SingleResult{T}" /> indicating when completed.</returns>
     public SingleResult<string> PausePolling()
     {
-        SingleResult<string> client;
+        SingleResult<string> returnValue;
         PausePollingResult result;
 
         string path = this.CreateBookmarkPath();
@@ -286,13 +286,13 @@ public class ControllerNode : ScanDeviceView
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.PausePollingFailed);
-            return client;
+            returnValue = new SingleResult<string>(result.Status, ClientStatus.PausePollingFailed);
+            return returnValue;
         }
 
         // "Successful" carries no data and only marks completion.
-        client = new SingleResult<string>("Successful");
-        return client;
+        returnValue = new SingleResult<string>("Successful");
+        return returnValue;
     }
 
     /// <summary>
@@ -301,7 +301,7 @@ public class ControllerNode : ScanDeviceView
     /// <returns>A <see cref="SingleResult{T}" /> indicating when completed.</returns>
     public SingleResult<string> ResumePolling()
     {
-        SingleResult<string> client;
+        SingleResult<string> returnValue;
         ResumePollingResult result;
 
         string path = this.CreateBookmarkPath();
@@ -312,12 +312,12 @@ public class ControllerNode : ScanDeviceView
 
         if (!result.Status.IsSuccessful)
         {
-            client = new SingleResult<string>(result.Status, ClientStatus.ResumePollingFailed);
-            return client;
+            returnValue = new SingleResult<string>(result.Status, ClientStatus.ResumePollingFailed);
+            return returnValue;
         }
 
-        client = new SingleResult<string>("Successful");
-        return client;
+        returnValue = new SingleResult<string>("Successful");
+        return returnValue;
     }
 
     /// <inheritdoc />
