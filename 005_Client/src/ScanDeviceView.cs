@@ -38,7 +38,7 @@ public abstract class ScanDeviceView : View, IScannable
     /// Set only by SubscribeToScanDeviceProgress, and overwritten on each call. The log entries
     /// below therefore show the path of the most recent subscribe, or null if none was made.
     /// </summary>
-    private string pathBrowseId;
+    private string subscribedBrowsePath;
 
     // COMMAND
     public SingleResult<string> ScanDevice()
@@ -116,7 +116,7 @@ public abstract class ScanDeviceView : View, IScannable
 
         var browsePath = this.CreateBookmarkPath();
 
-        this.pathBrowseId = browsePath;
+        this.subscribedBrowsePath = browsePath;
 
         SubscribeSpecifier specifier =
                  new SubscribeSpecifier(this.activityManager.RootNodeId, browsePath, nameof(ScanDeviceProgress), 0, this.CreateCallContext(), this.Id, this, subscriptionPackage);
@@ -211,7 +211,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException exception)
         {
             var logEntry = new LogEntry("StatusException caught, Unable to interpret the PublishState as a SubscriptionPackage"
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "StatusException", exception }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "StatusException", exception }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             // Rethrowing rather than returning matters: hostCallBack, state and subscriptionId are
             // only assigned in this block, so the code below may only run when it completes.
@@ -220,7 +220,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (Exception exception)
         {
             var logEntry = new LogEntry("Exception caught, Unable to interpret the PublishState as a SubscriptionPackage"
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "exception", exception }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "exception", exception }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             throw;
         }
@@ -252,13 +252,13 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException ex)
         {
             var logEntry = new LogEntry("Status Exception caught while interpreting the value to publish to the Client Host App."
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "StatusException", ex }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "StatusException", ex }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             hostPublishResult.Status = new Status(ClientStatus.AlternateErrorUserInterfaceValue, Velledex.CCS.Common.Status.StatusType.User, ex.Status, false);
         } catch (Exception ex)
         {
             var logEntry = new LogEntry("Exception caught while interpreting the value to publish to the Client Host App."
-                                      , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "exception", ex }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
+                                      , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "exception", ex }, { "PublishResultStatus", publishResult.Status } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             hostPublishResult.Status = new Status(ClientStatus.AlternateErrorUserInterfaceValue, Velledex.CCS.Common.Status.StatusType.User,false);
         }
@@ -277,7 +277,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException exception)
         {
             var logEntry = new LogEntry("The host threw a status exception while the Client Sub System is trying to send a Publish."
-                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "StatusException", exception }, { "hostPublishResultStatus", hostPublishResult.Status } }, severity: TraceEventType.Error);
+                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "StatusException", exception }, { "hostPublishResultStatus", hostPublishResult.Status } }, severity: TraceEventType.Error);
 
             this.Logger.Log(logEntry);
             throw;
@@ -285,7 +285,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (Exception exception)
         {
             var logEntry = new LogEntry("The host threw an exception while the Client Sub System is trying to send a Publish."
-                            , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "exception", exception }, { "hostPublishResultStatus", hostPublishResult.Status } }, severity: TraceEventType.Error);
+                            , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "exception", exception }, { "hostPublishResultStatus", hostPublishResult.Status } }, severity: TraceEventType.Error);
 
             this.Logger.Log(logEntry);
             throw;
@@ -323,7 +323,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException exception)
         {
             var logEntry = new LogEntry("Status Exception caught, Unable to interpret the PublishState as a SubscriptionPackage"
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", exception } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", exception } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             // Returning is required, not just a choice: hostCallBack is unassigned on this path.
             return;
@@ -332,7 +332,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (Exception exception)
         {
             var logEntry = new LogEntry("Exception caught, Unable to interpret the PublishState as a SubscriptionPackage"
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", exception } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", exception } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
             return;
         }
@@ -355,7 +355,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException ex)
         {
             var logEntry = new LogEntry("Status Exception caught while interpreting a NotifySubscriptoinGone publish status."
-                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", ex } }, severity: TraceEventType.Error);
+                , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", ex } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
 
             hostSubscriptionGoneResult.Status =
@@ -364,7 +364,7 @@ public abstract class ScanDeviceView : View, IScannable
         catch (Exception ex)
         {
             var logEntry = new LogEntry("Exception caught while interpreting a NotifySubscriptoinGone publish status."
-                                      , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", ex } }, severity: TraceEventType.Error);
+                                      , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", ex } }, severity: TraceEventType.Error);
             this.Logger.Log(logEntry);
 
             hostSubscriptionGoneResult.Status =
@@ -380,14 +380,14 @@ public abstract class ScanDeviceView : View, IScannable
         catch (StatusException exception)
         {
             var logEntry = new LogEntry("The host threw a status exception while trying to send a NotifySubscriptionGone."
-                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", exception } }, severity: TraceEventType.Error);
+                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "StatusException", exception } }, severity: TraceEventType.Error);
 
             this.Logger.Log(logEntry);
         }
         catch (Exception exception)
         {
             var logEntry = new LogEntry("The host threw an exception while trying to send a NotifySubscriptionGone."
-                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.pathBrowseId }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", exception } }, severity: TraceEventType.Error);
+                             , categoriesToLog: new List<string> { "General", "Client" }, properties: new Dictionary<string, object> { { "BrowsePath", this.subscribedBrowsePath }, { "HostSubscriptionGoneResult", hostSubscriptionGoneResult }, { "exception", exception } }, severity: TraceEventType.Error);
 
             this.Logger.Log(logEntry);
         }
