@@ -84,8 +84,7 @@ public class GpeMessageTranslator : IRequestBuilder
                 responseParamTypes.Add(parameterType);
             }
 
-            var ftRequest = new GpeRequestData(header, requestParamTypes, responseParamTypes, requestData, (uint)0, (uint)0);
-            return ftRequest;
+            return new GpeRequestData(header, requestParamTypes, responseParamTypes, requestData, (uint)0, (uint)0);
         }
         catch (Exception ex)
         {
