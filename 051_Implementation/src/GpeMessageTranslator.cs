@@ -84,7 +84,7 @@ public class GpeMessageTranslator : IRequestBuilder
                 responseParamTypes.Add(parameterType);
             }
 
-            return new GpeRequestData(header, requestParamTypes, responseParamTypes, requestData, (uint)0, (uint)0);
+            return new GpeRequestData(header, requestParamTypes, responseParamTypes, requestData, 0, 0);
         }
         catch (Exception ex)
         {
