@@ -51,8 +51,8 @@ public class FfTransferMessageConverter : IRequestBuilder
                         break;
 
                     case "WRITE":
-                        var vrData = TransferXmlHelper.HexToBytes(TransferXmlHelper.GetRequiredAttribute(sendData, "DATA").Value);
-                        request = new FfWriteParamRequest(odIndex, odSubIndex, vrData, session, 0);
+                        var writeData = TransferXmlHelper.HexToBytes(TransferXmlHelper.GetRequiredAttribute(sendData, "DATA").Value);
+                        request = new FfWriteParamRequest(odIndex, odSubIndex, writeData, session, 0);
                         break;
 
                     default:
@@ -92,12 +92,12 @@ public class FfTransferMessageConverter : IRequestBuilder
         {
             // ErrorClass and ErrorCode are packed into one UInt16 in machine byte order; on
             // little-endian hosts ErrorClass is the low byte, so class 5 and code 3 give 773.
-            var vrError = BitConverter.ToUInt16(new byte[] { ffResponse.ErrorClass, ffResponse.ErrorCode }, 0);
-            var vrAddError = ffResponse.AddCode;
-            var vrErrorCode = new XElement(ProfileNamespace + "ResponseCode", new XAttribute("ErrorClass", vrError),
-                new XAttribute("AdditionalCode", vrAddError));
+            var errorClassAndCode = BitConverter.ToUInt16(new byte[] { ffResponse.ErrorClass, ffResponse.ErrorCode }, 0);
+            var additionalCode = ffResponse.AddCode;
+            var responseCode = new XElement(ProfileNamespace + "ResponseCode", new XAttribute("ErrorClass", errorClassAndCode),
+                new XAttribute("AdditionalCode", additionalCode));
 
-            responseXml.Add(vrErrorCode);
+            responseXml.Add(responseCode);
         }
 
         return responseXml.ToString();
