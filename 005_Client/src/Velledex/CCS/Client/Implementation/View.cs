@@ -614,9 +614,7 @@ namespace Velledex.CCS.Client.Implementation
             // The cast fails with InvalidCastException for any handle not produced by
             // BeginGetDeviceIcon.
             AsyncResult<SingleResult<IImage>> asyncResult = (AsyncResult<SingleResult<IImage>>)ar;
-            SingleResult<IImage> resultList = asyncResult.EndInvoke();
-
-            return resultList;
+            return asyncResult.EndInvoke();
         }
 
         /// <summary>
