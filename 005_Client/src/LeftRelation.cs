@@ -93,11 +93,11 @@ public class LeftRelation : RelationBase, IRefreshRelation, IRelation
                 {
                     PublishLeftParameterListResult result = new PublishLeftParameterListResult();
                     result.RelationsParameterList = new ResultList<IRelationsParameter>();
-                    if (data is IEnumerable<NodeId> RelationsParameterList)
+                    if (data is IEnumerable<NodeId> nodeIds)
                     {
-                        foreach (var RelationsParameter in RelationsParameterList)
+                        foreach (var nodeId in nodeIds)
                         {
-                            result.RelationsParameterList.AddSingleResult(CreateRelationsParameter(RelationsParameter));
+                            result.RelationsParameterList.AddSingleResult(CreateRelationsParameter(nodeId));
                         }
                     }
                     else

@@ -56,14 +56,14 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
     {
         ResultList<IRelationsParameter> result = new ResultList<IRelationsParameter>();
 
-        var relationsParametersRef = GetAttribute(attributeName);
-        if (relationsParametersRef.Status.IsSuccessful)
+        var attributeResult = GetAttribute(attributeName);
+        if (attributeResult.Status.IsSuccessful)
         {
-            if (relationsParametersRef.Data.Value is IEnumerable<NodeId> RelationsParameters)
+            if (attributeResult.Data.Value is IEnumerable<NodeId> nodeIds)
             {
-                foreach (var RelationsParameter in RelationsParameters)
+                foreach (var nodeId in nodeIds)
                 {
-                    result.AddSingleResult(CreateRelationsParameter(RelationsParameter));
+                    result.AddSingleResult(CreateRelationsParameter(nodeId));
                 }
             }
             else
@@ -73,7 +73,7 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
         }
         else
         {
-            result.SetStatusFailure(relationsParametersRef.Status, ClientStatus.ErrorInModel);
+            result.SetStatusFailure(attributeResult.Status, ClientStatus.ErrorInModel);
         }
 
         return result;
@@ -169,11 +169,11 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
     {
         PublishRightParameterListResult result = new PublishRightParameterListResult();
         result.RelationsParameterList = new ResultList<IRelationsParameter>();
-        if (data is IEnumerable<NodeId> RelationsParameterList)
+        if (data is IEnumerable<NodeId> nodeIds)
         {
-            foreach (var RelationsParameter in RelationsParameterList)
+            foreach (var nodeId in nodeIds)
             {
-                result.RelationsParameterList.AddSingleResult(CreateRelationsParameter(RelationsParameter));
+                result.RelationsParameterList.AddSingleResult(CreateRelationsParameter(nodeId));
             }
         }
         else
