@@ -86,12 +86,12 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
     /// </summary>
     protected SingleResult<IRelationsParameter> CreateRelationsParameter(NodeId id)
     {
-        SingleResult<IRelationsParameter> RelationsParameter;
+        SingleResult<IRelationsParameter> relationsParameter;
 
         try
         {
 
-            RelationsParameter = new SingleResult<IRelationsParameter>(
+            relationsParameter = new SingleResult<IRelationsParameter>(
                                                                 _relationsParameterFactory.CreateRelationsParameter(
                                                                 id,
                                                                 this.ModelContext,
@@ -104,7 +104,7 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
                             new string[] { "General", "Client" }, new Dictionary<string, object> { { "StatusException", e } }, System.Diagnostics.TraceEventType.Error);
             Logger.Log(exceptionLogEntry);
 
-            RelationsParameter = new SingleResult<IRelationsParameter>(e.Status, ClientStatus.ErrorInRelationsParameter);
+            relationsParameter = new SingleResult<IRelationsParameter>(e.Status, ClientStatus.ErrorInRelationsParameter);
         }
         catch(Exception e)
         {
@@ -112,10 +112,10 @@ public class RelationBase : BaseNode, IRelation, IPublishing<PublishResult, Subs
                             new string[] { "General", "Client" }, new Dictionary<string, object> { { "Exception", e } }, System.Diagnostics.TraceEventType.Error);
             Logger.Log(exceptionLogEntry);
 
-            RelationsParameter = new SingleResult<IRelationsParameter>(null, ClientStatus.ErrorInRelationsParameter);
+            relationsParameter = new SingleResult<IRelationsParameter>(null, ClientStatus.ErrorInRelationsParameter);
         }
 
-        return RelationsParameter;
+        return relationsParameter;
     }
 
     /// <summary>
