@@ -137,15 +137,15 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
                 // This may register a default callback for the context identifier, so a
                 // configuration manager always has callback state to route its requests to.
                 var state = GetState(contextDeviceViewIdentifier, context);
-                var UserData = new ActionRequestInfo
+                var clientState = new ActionRequestInfo
                 {
                     RequestContext = state,
                     DeviceView = contextDeviceViewIdentifier
                 };
-                // This instance is passed as the configure callback and UserData travels as client
+                // This instance is passed as the configure callback and clientState travels as client
                 // state. The request handlers below cast ClientState back to ActionRequestInfo, so
                 // this object type must stay in sync with them.
-                var createConfigurationSpecifier = new CreateConfigurationSpecifier(view, context, this, UserData);
+                var createConfigurationSpecifier = new CreateConfigurationSpecifier(view, context, this, clientState);
 
                 var createConfigurationResult = _configurationFactory.CreateConfiguration(createConfigurationSpecifier);
 
