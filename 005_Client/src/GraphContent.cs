@@ -107,10 +107,10 @@ using Velledex.CCS.Client.Interfaces.Results;
         /// A payload that is not a Graph, including null, yields null content with
         /// InvalidPublishObjectType. Subscribers still get a result instead of an exception.
         /// </summary>
-        private PublishContentResult ConvertContent(object publishResult)
+        private PublishContentResult ConvertContent(object value)
         {
             var result = new PublishContentResult();
-            var graph = publishResult as Graph;
+            var graph = value as Graph;
 
             if (graph != null)
             {

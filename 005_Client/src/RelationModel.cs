@@ -157,16 +157,16 @@ public class RelationModel : RelationBase, IUnitRelation
     /// <dev-status>
     /// Proven
     /// </dev-status>
-    /// <param name="state">The state.</param>
-    private PublishLeftParameterResult CreateLeftParameterResult(object state)
+    /// <param name="value">The published value.</param>
+    private PublishLeftParameterResult CreateLeftParameterResult(object value)
     {
         var publishedAttributeValue = new PublishLeftParameterResult();
 
-        // The published state is expected to be the same node id sequence that GetLeftParameter
+        // The published value is expected to be the same node id sequence that GetLeftParameter
         // reads, and it is checked by the same rules.
-        var nodeIds = state as IEnumerable<NodeId>;
+        var nodeIds = value as IEnumerable<NodeId>;
 
-        // A publication with zero or several ids, or with a non-sequence state, still yields a
+        // A publication with zero or several ids, or with a non-sequence value, still yields a
         // result object, so subscribers are always called with an uninitialized parameter rather
         // than nothing.
         if (nodeIds == null || nodeIds.Count() != 1)

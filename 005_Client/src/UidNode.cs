@@ -95,14 +95,14 @@ public class UidNode : BaseNode, IUid, IPublishing<PublishResult, SubscriptionGo
     }
 
     /// <summary>
-    /// A published state that is not a string, including null, gives a failed item list with no
+    /// A published value that is not a string, including null, gives a failed item list with no
     /// cause status instead of throwing.
     /// </summary>
-    private PublishItemsResult ValueSubscribedCallBackMessageHandler(object state)
+    private PublishItemsResult ValueSubscribedCallBackMessageHandler(object value)
     {
         var subscriptionCallBackResult = new PublishItemsResult();
 
-        if (state is string valueStrings)
+        if (value is string valueStrings)
         {
             ResultList<IUidBase> consolidatedValueCommunications = ConvertToListUidBase(valueStrings);
             subscriptionCallBackResult.Items = consolidatedValueCommunications;
