@@ -334,11 +334,11 @@ namespace Velledex.CCS.Client.Implementation
         /// <summary>
         /// This gets called when the subscription has fired and the publishModifiedVariableList() has been called in the callback object you supplied.
         /// </summary>
-        /// <param name="arg"></param>
+        /// <param name="value"></param>
         /// <returns></returns>
-        private PublishModifiedVariableListResult _GetValue(Object arg)
+        private PublishModifiedVariableListResult _GetValue(Object value)
         {
-            ModifiedVariableList modifiedVariableList = (ModifiedVariableList)arg;
+            ModifiedVariableList modifiedVariableList = (ModifiedVariableList)value;
 
             PublishModifiedVariableListResult retVal = new PublishModifiedVariableListResult() { Timestamp = DateTime.UtcNow };
 
