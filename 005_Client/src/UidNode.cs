@@ -104,14 +104,14 @@ public class UidNode : BaseNode, IUid, IPublishing<PublishResult, SubscriptionGo
 
         if (value is string valueStrings)
         {
-            ResultList<IUidBase> consolidatedValueCommunications = ConvertToListUidBase(valueStrings);
-            subscriptionCallBackResult.Items = consolidatedValueCommunications;
+            ResultList<IUidBase> items = ConvertToListUidBase(valueStrings);
+            subscriptionCallBackResult.Items = items;
         }
         else
         {
-            var consolidatedValueCommunications = new ResultList<IUidBase>();
-            consolidatedValueCommunications.SetStatusFailure(null, ClientStatus.UnableToReadPublishedValue);
-            subscriptionCallBackResult.Items = consolidatedValueCommunications;
+            var items = new ResultList<IUidBase>();
+            items.SetStatusFailure(null, ClientStatus.UnableToReadPublishedValue);
+            subscriptionCallBackResult.Items = items;
         }
 
         return subscriptionCallBackResult;
