@@ -69,8 +69,8 @@ public class UidNode : BaseNode, IUid, IPublishing<PublishResult, SubscriptionGo
 
         if (valueResult.Status.IsSuccessful)
         {
-            string valueStrings = valueResult.Data.Value as string;
-            uidItems = ConvertToListUidBase(valueStrings);
+            string xml = valueResult.Data.Value as string;
+            uidItems = ConvertToListUidBase(xml);
         }
         else
         {
@@ -102,9 +102,9 @@ public class UidNode : BaseNode, IUid, IPublishing<PublishResult, SubscriptionGo
     {
         var subscriptionCallBackResult = new PublishItemsResult();
 
-        if (value is string valueStrings)
+        if (value is string xml)
         {
-            ResultList<IUidBase> items = ConvertToListUidBase(valueStrings);
+            ResultList<IUidBase> items = ConvertToListUidBase(xml);
             subscriptionCallBackResult.Items = items;
         }
         else
