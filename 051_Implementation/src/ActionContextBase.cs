@@ -22,8 +22,6 @@ public abstract class ActionContextBase
         this.Result = asyncResult;
         this.ActionId = actionId;
         this.Node = actionNode;
-        // Derived contexts may hide Node and ActionName with members of the same name, so what
-        // these return depends on the static type used to read them.
         this.ActionName = instanceId;
     }
 

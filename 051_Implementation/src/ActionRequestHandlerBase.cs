@@ -738,11 +738,11 @@ public abstract class ActionRequestHandlerBase
 			// answer.
 			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
 			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
-			SelectionConfigureResponse configureResult = new SelectionConfigureResponse(context.Node.Abort,
-				context.Node.Index);
+			SelectionConfigureResponse configureResult = new SelectionConfigureResponse(context.Response.Abort,
+				context.Response.Index);
 			// Completion is reported through OnSelectionConfigurationCompleted with the context as
 			// async state. On success the returned result completes later, not here.
-			context.ActionName.BeginRespondAction(configureResult, OnSelectionConfigurationCompleted, context);
+			context.ConfigureCallback.BeginRespondAction(configureResult, OnSelectionConfigurationCompleted, context);
 		}
 		catch (Exception e)
 		{
@@ -786,7 +786,7 @@ public abstract class ActionRequestHandlerBase
 				// The result is captured before EndRespondAction. If ending throws, the async
 				// result still gets completed below.
 				asyncResult = context.Result;
-				result = context.ActionName.EndRespondAction(ar);
+				result = context.ConfigureCallback.EndRespondAction(ar);
 			}
 			catch (Exception e)
 			{
@@ -829,8 +829,8 @@ public abstract class ActionRequestHandlerBase
 			// removed before the reply is started.
 			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
 			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
-			ParameterInputActionConfigureResponse result = new ParameterInputActionConfigureResponse(context.Node.ReponseCode);
-			context.ActionName.BeginRespondAction(result, OnParameterInputConfigurationCompleted, context);
+			ParameterInputActionConfigureResponse result = new ParameterInputActionConfigureResponse(context.Response.ReponseCode);
+			context.ConfigureCallback.BeginRespondAction(result, OnParameterInputConfigurationCompleted, context);
 		}
 		catch (Exception e)
 		{
@@ -862,7 +862,7 @@ public abstract class ActionRequestHandlerBase
 				// Captured first so the result can still be completed when EndRespondAction
 				// throws.
 				asyncResult = context.Result;
-				result = context.ActionName.EndRespondAction(ar);
+				result = context.ConfigureCallback.EndRespondAction(ar);
 			}
 			catch (Exception e)
 			{

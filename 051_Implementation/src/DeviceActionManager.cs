@@ -2031,8 +2031,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             SelectionActionContext selectionContext = (SelectionActionContext)action.Execution.Sink;
             this.referenceStore.RemoveReferenceByName(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
             ((ActionContextBase)selectionContext).Node.RemoveReference(((ActionContextBase)selectionContext).ActionName);
-            selectionContext.ActionName.BeginRespondAction(
-                new SelectionConfigureResponse(selectionContext.Node.Abort, selectionContext.Node.Index),
+            selectionContext.ConfigureCallback.BeginRespondAction(
+                new SelectionConfigureResponse(selectionContext.Response.Abort, selectionContext.Response.Index),
                 this.OnSelectionConfigurationCompleted,
                 selectionContext);
         }
@@ -2041,8 +2041,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             ParameterInputActionContext parameterInputContext = (ParameterInputActionContext)action.Execution.Sink;
             this.referenceStore.RemoveReferenceByName(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
             ((ActionContextBase)parameterInputContext).Node.RemoveReference(((ActionContextBase)parameterInputContext).ActionName);
-            parameterInputContext.ActionName.BeginRespondAction(
-                new ParameterInputActionConfigureResponse(parameterInputContext.Node.ReponseCode),
+            parameterInputContext.ConfigureCallback.BeginRespondAction(
+                new ParameterInputActionConfigureResponse(parameterInputContext.Response.ReponseCode),
                 this.OnParameterInputConfigurationCompleted,
                 parameterInputContext);
         }

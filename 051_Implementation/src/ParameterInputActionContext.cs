@@ -20,13 +20,10 @@ public class ParameterInputActionContext : ActionContextBase
     /// <param name="instanceId">The instance id.</param>
     public ParameterInputActionContext(AsyncResult<Status> asyncResult, ActionId actionId, ParameterInputActionResponse actionResponse, IParameterInputActionResponseConfigureCallback configureCallback, INode optionNode, string instanceId) : base(asyncResult, actionId, optionNode, instanceId)
     {
-        // These properties hide the base Node and ActionName with other types; code holding this
-        // object as ActionContextBase still sees the option node and instance id given to the base
-        // constructor.
-        this.Node = actionResponse;
-        // ActionName here is the configure callback, not a name; the instance id stays reachable
-        // only through the base class.
-        this.ActionName = configureCallback;
+        // The option node and instance id given to the base constructor are kept in the base
+        // class; the response and its configure callback are kept here.
+        this.Response = actionResponse;
+        this.ConfigureCallback = configureCallback;
     }
 
     /// <summary>
@@ -35,7 +32,7 @@ public class ParameterInputActionContext : ActionContextBase
     /// <value>
     /// The action response constructed by the configuration.
     /// </value>
-    public new ParameterInputActionResponse Node { get; private set; }
+    public ParameterInputActionResponse Response { get; private set; }
 
     /// <summary>
     /// Gets the configure callback.
@@ -43,5 +40,5 @@ public class ParameterInputActionContext : ActionContextBase
     /// <value>
     /// The configure callback.
     /// </value>
-    public new IParameterInputActionResponseConfigureCallback ActionName { get; private set; }
+    public IParameterInputActionResponseConfigureCallback ConfigureCallback { get; private set; }
 }

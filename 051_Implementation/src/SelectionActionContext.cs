@@ -20,12 +20,10 @@ public class SelectionActionContext : ActionContextBase
     /// <param name="instanceId">The instance id.</param>
     public SelectionActionContext(AsyncResult<Status> asyncResult, ActionId actionId, SelectionResponse response, ISelectionResponseConfigureCallback callback, INode node, string instanceId) : base(asyncResult, actionId, node, instanceId)
     {
-        // As in the parameter-input context, Node and ActionName hide the base members; here they
-        // hold the selection response and its configure callback.
-        this.Node = response;
-        // The node and instance id passed in are kept only in the base class and are read through
-        // an ActionContextBase reference.
-        this.ActionName = callback;
+        // As in the parameter-input context, the selection response and its configure callback
+        // are kept here; the node and instance id passed in are kept in the base class.
+        this.Response = response;
+        this.ConfigureCallback = callback;
     }
 
     /// <summary>
@@ -34,7 +32,7 @@ public class SelectionActionContext : ActionContextBase
     /// <value>
     /// The action response constructed by the configuration.
     /// </value>
-    public new SelectionResponse Node { get; private set; }
+    public SelectionResponse Response { get; private set; }
 
     /// <summary>
     /// Gets the response call back method.
@@ -42,5 +40,5 @@ public class SelectionActionContext : ActionContextBase
     /// <value>
     /// The response call back method.
     /// </value>
-    public new ISelectionResponseConfigureCallback ActionName { get; private set; }
+    public ISelectionResponseConfigureCallback ConfigureCallback { get; private set; }
 }
