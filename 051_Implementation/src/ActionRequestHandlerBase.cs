@@ -736,8 +736,8 @@ public abstract class ActionRequestHandlerBase
 			// The reference store entry and the action reference are removed before the response
 			// starts, so the node no longer lists the action while the configuration processes the
 			// answer.
-			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
-			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
+			referenceStore.RemoveReferenceByName(context.Node.NodeId, context.ActionName);
+			context.Node.RemoveReference(context.ActionName);
 			SelectionConfigureResponse configureResult = new SelectionConfigureResponse(context.Response.Abort,
 				context.Response.Index);
 			// Completion is reported through OnSelectionConfigurationCompleted with the context as
@@ -827,8 +827,8 @@ public abstract class ActionRequestHandlerBase
 		{
 			// Same ordering as the selection response: the container entry and node reference are
 			// removed before the reply is started.
-			referenceStore.RemoveReferenceByName(((ActionContextBase)context).Node.NodeId, ((ActionContextBase)context).ActionName);
-			((ActionContextBase)context).Node.RemoveReference(((ActionContextBase)context).ActionName);
+			referenceStore.RemoveReferenceByName(context.Node.NodeId, context.ActionName);
+			context.Node.RemoveReference(context.ActionName);
 			ParameterInputActionConfigureResponse result = new ParameterInputActionConfigureResponse(context.Response.ReponseCode);
 			context.ConfigureCallback.BeginRespondAction(result, OnParameterInputConfigurationCompleted, context);
 		}

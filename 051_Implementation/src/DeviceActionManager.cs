@@ -2029,8 +2029,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         if (action.Execution.Sink is SelectionActionContext)
         {
             SelectionActionContext selectionContext = (SelectionActionContext)action.Execution.Sink;
-            this.referenceStore.RemoveReferenceByName(((ActionContextBase)selectionContext).Node.NodeId, ((ActionContextBase)selectionContext).ActionName);
-            ((ActionContextBase)selectionContext).Node.RemoveReference(((ActionContextBase)selectionContext).ActionName);
+            this.referenceStore.RemoveReferenceByName(selectionContext.Node.NodeId, selectionContext.ActionName);
+            selectionContext.Node.RemoveReference(selectionContext.ActionName);
             selectionContext.ConfigureCallback.BeginRespondAction(
                 new SelectionConfigureResponse(selectionContext.Response.Abort, selectionContext.Response.Index),
                 this.OnSelectionConfigurationCompleted,
@@ -2039,8 +2039,8 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         else if (action.Execution.Sink is ParameterInputActionContext)
         {
             ParameterInputActionContext parameterInputContext = (ParameterInputActionContext)action.Execution.Sink;
-            this.referenceStore.RemoveReferenceByName(((ActionContextBase)parameterInputContext).Node.NodeId, ((ActionContextBase)parameterInputContext).ActionName);
-            ((ActionContextBase)parameterInputContext).Node.RemoveReference(((ActionContextBase)parameterInputContext).ActionName);
+            this.referenceStore.RemoveReferenceByName(parameterInputContext.Node.NodeId, parameterInputContext.ActionName);
+            parameterInputContext.Node.RemoveReference(parameterInputContext.ActionName);
             parameterInputContext.ConfigureCallback.BeginRespondAction(
                 new ParameterInputActionConfigureResponse(parameterInputContext.Response.ReponseCode),
                 this.OnParameterInputConfigurationCompleted,
