@@ -1839,17 +1839,17 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// BeginSelectionResponse method implementation.
     /// </summary>
     /// <param name="response">Defines the SelectionResponse instance.</param>
-    /// <param name="method">Defines ISelectionResponseConfigureCallback.</param>
+    /// <param name="configureCallback">Defines ISelectionResponseConfigureCallback.</param>
     /// <param name="node">Defines the AccessControl node instance.</param>
-    /// <param name="workspaceHandle">Defines the name passed to the response context.</param>
+    /// <param name="actionName">Defines the name passed to the response context.</param>
     /// <param name="actionId">Defines the Action Id.</param>
     /// <param name="callback">Defines the AsyncCallback instance.</param>
     /// <param name="state">Defines the object instance.</param>
     /// <returns>Returns the AsyncResult instance.</returns>
-    public IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback method, INode node, string workspaceHandle, ActionId actionId, AsyncCallback callback, object state)
+    public IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object state)
     {
         AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
-        SelectionActionContext selectionContext = new SelectionActionContext(asyncResult, actionId, response, method, node, workspaceHandle);
+        SelectionActionContext selectionContext = new SelectionActionContext(asyncResult, actionId, response, configureCallback, node, actionName);
 
         // The response is sent now only if no nested action is still running; otherwise it is
         // parked as the owner's sink.
@@ -1865,17 +1865,17 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     /// BeginParameterInputResponse method implementation.
     /// </summary>
     /// <param name="response">Defines the ParameterInputActionResponse instance.</param>
-    /// <param name="method">Defines IParameterInputActionResponseConfigureCallback.</param>
+    /// <param name="configureCallback">Defines IParameterInputActionResponseConfigureCallback.</param>
     /// <param name="node">Defines the AccessControl node instance.</param>
-    /// <param name="workspaceHandle">Defines the name passed to the response context.</param>
+    /// <param name="actionName">Defines the name passed to the response context.</param>
     /// <param name="actionId">Defines the Action Id.</param>
     /// <param name="callback">Defines the AsyncCallback instance.</param>
     /// <param name="state">Defines the object instance.</param>
     /// <returns>Returns the AsyncResult instance.</returns>
-    public IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback method, INode node, string workspaceHandle, ActionId actionId, AsyncCallback callback, object state)
+    public IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object state)
     {
         AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
-        ParameterInputActionContext parameterInputContext = new ParameterInputActionContext(asyncResult, actionId, response, method, node, workspaceHandle);
+        ParameterInputActionContext parameterInputContext = new ParameterInputActionContext(asyncResult, actionId, response, configureCallback, node, actionName);
 
         if (this.TryAttachResponse(actionId, parameterInputContext, asyncResult))
         {

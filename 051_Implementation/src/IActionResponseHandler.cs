@@ -12,14 +12,14 @@ public interface IActionResponseHandler
     /// <summary>
     /// Begins handling a selection response; completed by EndSelectionConfiguration.
     /// </summary>
-    IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback configureCallback, INode node, string systemId, ActionId actionId, AsyncCallback callback, object state);
+    IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object state);
 
     Status EndSelectionConfiguration(IAsyncResult asyncResult);
 
     /// <summary>
     /// Begins handling a parameter input response; completed by EndParameterInputConfiguration.
     /// </summary>
-    IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback configureCallback, INode node, string systemId, ActionId actionId, AsyncCallback callback, object state);
+    IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object state);
 
     Status EndParameterInputConfiguration(IAsyncResult asyncResult);
 }

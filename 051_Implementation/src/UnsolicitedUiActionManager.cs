@@ -342,19 +342,19 @@ public class UnsolicitedUiActionManager : ActionRequestHandlerBase, IUnsolicited
     /// Wraps the caller's AsyncCallback and state in an AsyncResult&lt;Status&gt;, which completes
     /// through RespondSelectionConfiguration.
     /// </summary>
-    public IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback configureCallback, INode userData, string contextReference, ActionId actionId, AsyncCallback callback, object asyncState)
+    public IAsyncResult BeginSelectionResponse(SelectionResponse response, ISelectionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object asyncState)
     {
-        var asyncResult = new SelectionActionContext(new AsyncResult<Status>(callback, asyncState), actionId, response, configureCallback, userData, contextReference);
-        return RespondSelectionConfiguration(asyncResult);
+        var selectionContext = new SelectionActionContext(new AsyncResult<Status>(callback, asyncState), actionId, response, configureCallback, node, actionName);
+        return RespondSelectionConfiguration(selectionContext);
     }
 
     /// <summary>
     /// Same pattern as the selection response, for parameter input responses.
     /// </summary>
-    public IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback configureCallback, INode userData, string contextReference, ActionId actionId, AsyncCallback callback, object asyncState)
+    public IAsyncResult BeginParameterInputResponse(ParameterInputActionResponse response, IParameterInputActionResponseConfigureCallback configureCallback, INode node, string actionName, ActionId actionId, AsyncCallback callback, object asyncState)
     {
-        var asyncResult = new ParameterInputActionContext(new AsyncResult<Status>(callback, asyncState), actionId, response, configureCallback, userData, contextReference);
-        return RespondParameterInputConfiguration(asyncResult);
+        var parameterInputContext = new ParameterInputActionContext(new AsyncResult<Status>(callback, asyncState), actionId, response, configureCallback, node, actionName);
+        return RespondParameterInputConfiguration(parameterInputContext);
     }
 
 }
