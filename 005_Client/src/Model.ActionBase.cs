@@ -40,9 +40,9 @@ public class ActionNodeBase : BaseNode, IActionBase
             // The completion callback is empty and the state is null because the result is taken
             // synchronously right after; EndInvokeAction blocks the caller until the invoke
             // finishes.
-            var commitAsyncResult = activityManager.BeginInvokeAction(requestSpecifier, delegate(System.IAsyncResult args) { }, null);
+            var invokeAsyncResult = activityManager.BeginInvokeAction(requestSpecifier, delegate(System.IAsyncResult args) { }, null);
 
-            InvokeActionResult invokeActionResult = activityManager.EndInvokeAction(commitAsyncResult);
+            InvokeActionResult invokeActionResult = activityManager.EndInvokeAction(invokeAsyncResult);
             // A failed invoke returns a status result tagged ActionError instead of throwing; only
             // a null callback throws.
             if (!invokeActionResult.Status.IsSuccessful)
