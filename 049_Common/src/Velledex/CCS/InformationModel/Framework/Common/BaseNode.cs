@@ -297,9 +297,9 @@ namespace Velledex.CCS.InformationModel.Framework.Common
             return attributeProviderManager.EndUnsubscribe(asyncResult);
         }
 
-        public Status WriteAttributeSync(SystemId systemId, string attestationName, object value, CallContext callContext)
+        public Status WriteAttributeSync(SystemId systemId, string attributeName, object value, CallContext callContext)
         {
-            return attributeProviderManager.WriteAttributeSync(systemId, this, attestationName, value, callContext);
+            return attributeProviderManager.WriteAttributeSync(systemId, this, attributeName, value, callContext);
         }
     }
 }

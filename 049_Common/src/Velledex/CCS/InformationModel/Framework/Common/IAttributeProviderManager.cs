@@ -56,6 +56,6 @@ namespace Velledex.CCS.InformationModel.Framework.Common
         /// A blocking alternative to the BeginWriteAttribute and EndWriteAttribute pair that
         /// returns a Status directly.
         /// </summary>
-        Status WriteAttributeSync(SystemId systemId, INode node, string attestationName, object value, CallContext callContext);
+        Status WriteAttributeSync(SystemId systemId, INode node, string attributeName, object value, CallContext callContext);
     }
 }

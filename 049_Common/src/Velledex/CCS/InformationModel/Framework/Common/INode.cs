@@ -101,6 +101,6 @@ namespace Velledex.CCS.InformationModel.Framework.Common
         /// <summary>
         /// Blocking write that returns a Status instead of using the Begin/End pair.
         /// </summary>
-        Status WriteAttributeSync(SystemId systemId, string attestationName, object value, CallContext callContext);
+        Status WriteAttributeSync(SystemId systemId, string attributeName, object value, CallContext callContext);
     }
 }
