@@ -20,7 +20,7 @@ public interface ISubscriptionProvider
     /// <summary>
     /// Unsubscribe takes a CallContext and service type, which subscribe does not.
     /// </summary>
-    IAsyncResult BeginUnsubscribe(INode node, string serviceType, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, object state);
+    IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, object state);
 
     StatusHolder EndUnsubscribe(IAsyncResult asyncResult);
 }

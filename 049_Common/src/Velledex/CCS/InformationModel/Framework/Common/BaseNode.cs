@@ -287,9 +287,9 @@ namespace Velledex.CCS.InformationModel.Framework.Common
             return attributeProviderManager.EndSubscribe(asyncResult);
         }
 
-        public IAsyncResult BeginUnsubscribe(string serviceType, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, object state)
+        public IAsyncResult BeginUnsubscribe(string attributeName, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, object state)
         {
-            return attributeProviderManager.BeginUnsubscribe(this, serviceType, unsubscribeSpecifier, callContext, callback, state);
+            return attributeProviderManager.BeginUnsubscribe(this, attributeName, unsubscribeSpecifier, callContext, callback, state);
         }
 
         public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)

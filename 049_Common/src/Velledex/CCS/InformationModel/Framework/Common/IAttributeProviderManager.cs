@@ -48,7 +48,7 @@ namespace Velledex.CCS.InformationModel.Framework.Common
 
         StatusEntry EndSubscribe(IAsyncResult ar);
 
-        IAsyncResult BeginUnsubscribe(INode node, string serviceType, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, Object state);
+        IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, Object state);
 
         StatusHolder EndUnsubscribe(IAsyncResult ar);
 

@@ -94,7 +94,7 @@ namespace Velledex.CCS.InformationModel.Framework.Common
 
         StatusEntry EndSubscribe(IAsyncResult asyncResult);
 
-        IAsyncResult BeginUnsubscribe(string serviceType, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, Object state);
+        IAsyncResult BeginUnsubscribe(string attributeName, OperationState unsubscribeSpecifier, CallContext callContext, AsyncCallback callback, Object state);
 
         StatusHolder EndUnsubscribe(IAsyncResult asyncResult);
 
