@@ -259,7 +259,7 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
     private readonly ISubscriptionProvider _subscriptionProvider;
     private readonly ILogger _logger;
     private readonly INode _node;
-    private readonly string _notificationMessageName;
+    private readonly string _attributeName;
     private readonly CallContext _subscribeContext;
     private readonly OperationState _parameters;
 
@@ -268,21 +268,21 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
     /// </summary>
     /// <param name="node">Node that sub operation is being called on.</param>
     /// <param name="subscriptionProvider">Provider used for the unsubscribe calls.</param>
-    /// <param name="notificationMessageName">Name of notification needed to unsubscribe.</param>
+    /// <param name="attributeName">Name of the subscribed attribute.</param>
     /// <param name="parameters">Subscription item needed to complete request.</param>
     /// <param name="logger">Logger</param>
     /// <param name="subscribeContext">Context from subscribe operation.</param>
     public UnsubscribeSubOperation(
         INode node, 
         ISubscriptionProvider subscriptionProvider,
-        string notificationMessageName, 
+        string attributeName, 
         OperationState parameters,
         ILogger logger,
         CallContext subscribeContext)
     {
         this._node = node;
         this._subscriptionProvider = subscriptionProvider;
-        this._notificationMessageName = notificationMessageName;
+        this._attributeName = attributeName;
         this._parameters = parameters;
         this._logger = logger;
         this._subscribeContext = subscribeContext;
@@ -293,7 +293,7 @@ public class UnsubscribeSubOperation : IAsyncReadSource<StatusHolder>
     {
         // Uses the context captured from the subscribe call rather than the one passed here, so
         // the unsubscribe runs with the same context the subscription was made under.
-        return this._subscriptionProvider.BeginUnsubscribe(this._node, this._notificationMessageName, this._parameters, this._subscribeContext, callback, state);
+        return this._subscriptionProvider.BeginUnsubscribe(this._node, this._attributeName, this._parameters, this._subscribeContext, callback, state);
     }
 
     /// <inheritdoc />
