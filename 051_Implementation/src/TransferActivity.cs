@@ -123,14 +123,14 @@ public class TransferActivity : NodeActivityBase
 	/// <summary>
 	/// The callback function is called when the request is done.
 	/// </summary>
-	/// <param name="async">The result of "doing" the callback.</param>
-	private void TransferCallback(IAsyncResult async)
+	/// <param name="asyncResult">The result of "doing" the callback.</param>
+	private void TransferCallback(IAsyncResult asyncResult)
 	{
 		try
 		{
 			// EndSendRequest must be called with the same async result; its status decides whether
 			// the response is parsed at all.
-			var sendResult = _communicationManager.EndSendRequest(async);
+			var sendResult = _communicationManager.EndSendRequest(asyncResult);
 			if (!sendResult.Status.IsSuccessful)
 			{
 				Result = new TransferResult(Target, sendResult.Status, null, "");
@@ -139,7 +139,7 @@ public class TransferActivity : NodeActivityBase
 			{
 				// The state is the tuple passed to BeginSendRequest; changing that tuple's shape
 				// there requires changing this cast too.
-				var callbackState = (Tuple<IRequestBuilder, IDeviceNode>)async.AsyncState;
+				var callbackState = (Tuple<IRequestBuilder, IDeviceNode>)asyncResult.AsyncState;
 
 				var deviceNode = (INode)callbackState.Item2;
 
