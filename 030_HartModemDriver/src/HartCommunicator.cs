@@ -289,28 +289,28 @@ public class HartCommunicator : IHartCommunicator
             // read and the exchange, CompareExchange returns the newer value and the loop retries
             // with it, so no handler is lost.
             var eventHandler = _responseReceivedEvent;
-            Action<IHartMessage> tmp;
+            Action<IHartMessage> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
-                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Combine(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _responseReceivedEvent, newEventHandler, tmp);
+                expectedEventHandler = eventHandler;
+                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Combine(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _responseReceivedEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
         remove
         {
             var eventHandler = _responseReceivedEvent;
-            Action<IHartMessage> tmp;
+            Action<IHartMessage> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
+                expectedEventHandler = eventHandler;
                 // Removing a handler that was never added leaves the list unchanged. Removing the
                 // last handler sets the field to null.
-                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Remove(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _responseReceivedEvent, newEventHandler, tmp);
+                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Remove(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _responseReceivedEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
     }
 
@@ -328,26 +328,26 @@ public class HartCommunicator : IHartCommunicator
         add
         {
             var eventHandler = _burstSentEvent;
-            Action<IHartMessage> tmp;
+            Action<IHartMessage> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
-                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Combine(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, tmp);
+                expectedEventHandler = eventHandler;
+                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Combine(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
         remove
         {
             var eventHandler = _burstSentEvent;
-            Action<IHartMessage> tmp;
+            Action<IHartMessage> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
-                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Remove(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, tmp);
+                expectedEventHandler = eventHandler;
+                Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Remove(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
     }
 
@@ -363,26 +363,26 @@ public class HartCommunicator : IHartCommunicator
         add
         {
             Action<ComPortState> eventHandler = _connectionStateChangeEvent;
-            Action<ComPortState> tmp;
+            Action<ComPortState> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
-                Action<ComPortState> newEventHandler = (Action<ComPortState>)Delegate.Combine(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _connectionStateChangeEvent, newEventHandler, tmp);
+                expectedEventHandler = eventHandler;
+                Action<ComPortState> newEventHandler = (Action<ComPortState>)Delegate.Combine(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _connectionStateChangeEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
         remove
         {
             Action<ComPortState> eventHandler = _connectionStateChangeEvent;
-            Action<ComPortState> tmp;
+            Action<ComPortState> expectedEventHandler;
             do
             {
-                tmp = eventHandler;
-                Action<ComPortState> newEventHandler = (Action<ComPortState>)Delegate.Remove(tmp, value);
-                eventHandler = Interlocked.CompareExchange(ref _connectionStateChangeEvent, newEventHandler, tmp);
+                expectedEventHandler = eventHandler;
+                Action<ComPortState> newEventHandler = (Action<ComPortState>)Delegate.Remove(expectedEventHandler, value);
+                eventHandler = Interlocked.CompareExchange(ref _connectionStateChangeEvent, newEventHandler, expectedEventHandler);
             }
-            while (tmp != eventHandler);
+            while (expectedEventHandler != eventHandler);
         }
     }
 
