@@ -378,7 +378,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                     CdbApiManager._mCurrentAmmeterPotValue = desiredPotValue;
 
                                     // Give the smoke pot time to set up before taking a measurement
-                                    Thread.Sleep((int)PotentiometerSetWait);
+                                    Thread.Sleep(PotentiometerSetWait);
                                 }
                             }
                         }
@@ -428,7 +428,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                 CdbApiManager._mCurrentAmmeterPotValue = desiredPotValue;
 
                                 // Give the smoke pot time to set up before taking a measurement
-                                Thread.Sleep((int)PotentiometerSetWait);
+                                Thread.Sleep(PotentiometerSetWait);
                             }
 
                             currentRequestStatus = SendCurrentRequest();
