@@ -252,7 +252,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 // one segment holds at most 255 bytes.
                 byte uploadedDataLength = singleUploadSegment.m_Length;
                 MemoryStream memoryStream = new MemoryStream(uploadedData);
-                BinaryReader binaryReader = new BinaryReader((Stream)memoryStream);
+                BinaryReader binaryReader = new BinaryReader(memoryStream);
 
                 CCharacterizationHeader characterizationHeader = new CCharacterizationHeader();
                 if (characterizationHeader.Deserialize(ref binaryReader) == false)
@@ -384,7 +384,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     CdbApiManager.Log("Retrieved all data in binary format. now Deserialize it", null, TraceEventType.Information, EVerbosity.Verbose);
 
                     MemoryStream memoryStream2 = new MemoryStream(dataBytes);
-                    BinaryReader binaryReader2 = new BinaryReader((Stream)memoryStream2);
+                    BinaryReader binaryReader2 = new BinaryReader(memoryStream2);
 
                     // ------------------------------------------------------------------------
                     //  START DESERIALIZATION
