@@ -251,11 +251,11 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 // The first segment holds the header followed by data. Its length is a byte, so
                 // one segment holds at most 255 bytes.
                 byte uploadedDataLength = singleUploadSegment.m_Length;
-                MemoryStream memoryStream = new MemoryStream(uploadedData);
-                BinaryReader binaryReader = new BinaryReader(memoryStream);
+                MemoryStream headerStream = new MemoryStream(uploadedData);
+                BinaryReader headerReader = new BinaryReader(headerStream);
 
                 CCharacterizationHeader characterizationHeader = new CCharacterizationHeader();
-                if (characterizationHeader.Deserialize(ref binaryReader) == false)
+                if (characterizationHeader.Deserialize(ref headerReader) == false)
                 {
                     CdbApiManager.Log("Characterization Upload data error", null, TraceEventType.Error, EVerbosity.Critical);
                     return EStatus.ParsingFailed;
@@ -383,8 +383,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     // Now deserilization starts
                     CdbApiManager.Log("Retrieved all data in binary format. now Deserialize it", null, TraceEventType.Information, EVerbosity.Verbose);
 
-                    MemoryStream memoryStream2 = new MemoryStream(dataBytes);
-                    BinaryReader binaryReader2 = new BinaryReader(memoryStream2);
+                    MemoryStream dataStream = new MemoryStream(dataBytes);
+                    BinaryReader dataReader = new BinaryReader(dataStream);
 
                     // ------------------------------------------------------------------------
                     //  START DESERIALIZATION
@@ -393,7 +393,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     CReport report = new CReport();
                     // The report, data and user parts lie back to back in the buffer and must be
                     // read in this order. The report's format version decides the data size.
-                    if (report.Deserialize(ref binaryReader2) == false)
+                    if (report.Deserialize(ref dataReader) == false)
                     {
                         CdbApiManager.Log("Unable to deserialize Report", null, TraceEventType.Error, EVerbosity.Critical);
                         return EStatus.ParsingFailed;
@@ -418,7 +418,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         CData data = new CData(CDefaultFormat.Cdb_1_0_DataSize);
                         CdbApiManager.Log("Default Data format", null, TraceEventType.Information, EVerbosity.Verbose);
 
-                        if (data.Deserialize(ref binaryReader2) == false)
+                        if (data.Deserialize(ref dataReader) == false)
                         {
                             CdbApiManager.Log("Unable to deserialize Data", null, TraceEventType.Error, EVerbosity.Critical);
                             return EStatus.ParsingFailed;
@@ -431,7 +431,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         CData data = new CData(CDefaultFormat.Cdb_2_0_DataSize);
                         CdbApiManager.Log("CDB2.0 Data format", null, TraceEventType.Information, EVerbosity.Verbose);
 
-                        if (data.Deserialize(ref binaryReader2) == false)
+                        if (data.Deserialize(ref dataReader) == false)
                         {
                             CdbApiManager.Log("Unable to deserialize Data", null, TraceEventType.Error, EVerbosity.Critical);
                             return EStatus.ParsingFailed;
@@ -442,7 +442,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                     // deserialize user buffer 3rd
                     CUserBuffer user = new CUserBuffer();
-                    if (user.Deserialize(ref binaryReader2) == false)
+                    if (user.Deserialize(ref dataReader) == false)
                     {
                         CdbApiManager.Log("Unable to deserialize User Data", null, TraceEventType.Error, EVerbosity.Critical);
                         return EStatus.ParsingFailed;
