@@ -270,8 +270,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                 dataByteLength = characterizationHeader.m_Length;
 
-                string text = "Latest Characterization data length" + dataByteLength.ToString();
-                CdbApiManager.Log(text, null, TraceEventType.Information, EVerbosity.Verbose);
+                CdbApiManager.Log("Latest Characterization data length" + dataByteLength.ToString(), null, TraceEventType.Information, EVerbosity.Verbose);
 
                 // The buffer is sized from the header length alone. Later copies rely on it, and a
                 // negative length throws here.
@@ -403,8 +402,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     if (report.m_FormatVersion == CReport.EFormatVersion.INVALID ||
                         report.m_FormatVersion >= CReport.EFormatVersion.MAX_SUPPORTED_FORMAT)
                     {
-                        string text1 = "Wrong Characterization Data Format: " + report.m_FormatVersion.ToString();
-                        CdbApiManager.Log(text1, null, TraceEventType.Error, EVerbosity.Critical);
+                        CdbApiManager.Log("Wrong Characterization Data Format: " + report.m_FormatVersion.ToString(), null, TraceEventType.Error, EVerbosity.Critical);
                         return EStatus.CharacterizationUnSupportedVersion;
                     }
 
