@@ -368,11 +368,11 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     EStatus ret;
 
-                    IHrdwCfg.ISetModeCharacterized lHrdwCfg = new HrdwCfg.SetModeCharacterized(IHrdwCfg.EHrdwSel.HART_ActiveTerm_4mALoopIntoActiveTermWith500Ohm167Selected, this._mMode); // Setting 500 Ohms to bleed off voltage
+                    IHrdwCfg.ISetModeCharacterized lBleedOffModeCfg = new HrdwCfg.SetModeCharacterized(IHrdwCfg.EHrdwSel.HART_ActiveTerm_4mALoopIntoActiveTermWith500Ohm167Selected, this._mMode); // Setting 500 Ohms to bleed off voltage
                     // Overrides the high voltage range check so the bleed configuration is not
                     // rejected by the normal limit.
-                    lHrdwCfg.m_VoltRChkHi = HighVoltageRangeCheckForBleedingOffVoltage;
-                    ret = lHrdwCfg.Send();
+                    lBleedOffModeCfg.m_VoltRChkHi = HighVoltageRangeCheckForBleedingOffVoltage;
+                    ret = lBleedOffModeCfg.Send();
 
                     if (ret != EStatus.SUCCESS)
                     {
@@ -380,9 +380,9 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     }
 
                     Thread.Sleep(WaitForBleedingOffVoltage);
-                    IHrdwCfg.ISetMode lHrdwCfg1 = new HrdwCfg.SetMode(); // Set Default mode (No Comms, No Diags)
+                    IHrdwCfg.ISetMode lDefaultModeCfg = new HrdwCfg.SetMode(); // Set Default mode (No Comms, No Diags)
 
-                    ret = lHrdwCfg1.Send();
+                    ret = lDefaultModeCfg.Send();
 
                     if (ret != EStatus.SUCCESS)
                     {
