@@ -466,15 +466,15 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         Log("HrdwCfg(): Applied Good Config. Verify Power Supply", null,
                             TraceEventType.Warning, EVerbosity.Deeper);
                         var blockingCounter = new BlockingCount();
-                        IDiagnostics.IDcVoltage dcParameter =
+                        IDiagnostics.IDcVoltage supplyInputVoltage =
                             new Diagnostics.DcVoltage(IDiagnostics.EVoltMeasPt.FfPwrSupplyInput);
                         blockingCounter.Increment();
-                        retStatus = dcParameter.Send(blockingCounter.ConfirmationReceived);
+                        retStatus = supplyInputVoltage.Send(blockingCounter.ConfirmationReceived);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
-                        IDiagnostics.IDcVoltage dcParameter1 =
+                        IDiagnostics.IDcVoltage internalResistorVoltage =
                             new Diagnostics.DcVoltage(IDiagnostics.EVoltMeasPt.FfInternalResistor);
                         blockingCounter.Increment();
-                        retStatus = dcParameter1.Send(blockingCounter.ConfirmationReceived);
+                        retStatus = internalResistorVoltage.Send(blockingCounter.ConfirmationReceived);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
                         IDiagnostics.ICurrent measurement = new Diagnostics.Current(
                             IDiagnostics.ECurrentMeasPt.FfPwrSource,
@@ -490,8 +490,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         retStatus = blockingCounter.BlockExecutionAndGetStatus(
                             MaxTimeoutTransmiterForValidAnalogOutputForInternalPowerSupply);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
-                        var measuredVoltage = dcParameter.m_Voltage;
-                        var measuredUpperTerminalOfInternalResistor = dcParameter1.m_Voltage;
+                        var measuredVoltage = supplyInputVoltage.m_Voltage;
+                        var measuredUpperTerminalOfInternalResistor = internalResistorVoltage.m_Voltage;
                         var measuredCurrent = measurement.m_Current;
                         float maxTerminalVoltageForCurrentLimited;
                         float maxCurrentForCurrentLimited;
@@ -650,15 +650,15 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         }
 
                         var blockingCounter = new BlockingCount();
-                        IDiagnostics.IDcVoltage dcParameter = new Diagnostics.DcVoltage(
+                        IDiagnostics.IDcVoltage supplyInputVoltage = new Diagnostics.DcVoltage(
                             IDiagnostics.EVoltMeasPt.HartPwrSupplyInput);
                         blockingCounter.Increment();
-                        retStatus = dcParameter.Send(blockingCounter.ConfirmationReceived);
+                        retStatus = supplyInputVoltage.Send(blockingCounter.ConfirmationReceived);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
-                        IDiagnostics.IDcVoltage dcParameter1 = new Diagnostics.DcVoltage(
+                        IDiagnostics.IDcVoltage internalResistorVoltage = new Diagnostics.DcVoltage(
                             IDiagnostics.EVoltMeasPt.HartInternalResistor);
                         blockingCounter.Increment();
-                        retStatus = dcParameter1.Send(blockingCounter.ConfirmationReceived);
+                        retStatus = internalResistorVoltage.Send(blockingCounter.ConfirmationReceived);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
                         var measurement = new Diagnostics.Current(
                             IDiagnostics.ECurrentMeasPt.From4to20MaPwrSource,
@@ -709,8 +709,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         retStatus = blockingCounter.BlockExecutionAndGetStatus(
                             MaxTimeoutTransmiterForValidAnalogOutputForInternalPowerSupply);
                         if (retStatus != EStatus.Success) return ConfigOutcome.Failed;
-                        var measuredVoltage = dcParameter.m_Voltage;
-                        var measuredUpperTerminalOfInternalResistor = dcParameter1.m_Voltage;
+                        var measuredVoltage = supplyInputVoltage.m_Voltage;
+                        var measuredUpperTerminalOfInternalResistor = internalResistorVoltage.m_Voltage;
                         var measuredCurrent = measurement.m_Current;
                         var measured167CurrentWhenInternalIsSelected = measurement167.m_Current;
                         var measured4UstCurrentWhenInternalIsSelected = measurement4ua.m_Current;
