@@ -112,10 +112,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                     // count to TerminalStatusEntryCount.
                                     if (m_listTerminalStatus.Count >= TerminalStatusEntryCount) break;
 
-                                    var status1 = new IHrdwCfg.TermStatus();
-                                    status1.status = terminalStatus.status;
-                                    status1.subStatus = terminalStatus.subStatus;
-                                    m_listTerminalStatus.Add(status1);
+                                    var pairStatus = new IHrdwCfg.TermStatus();
+                                    pairStatus.status = terminalStatus.status;
+                                    pairStatus.subStatus = terminalStatus.subStatus;
+                                    m_listTerminalStatus.Add(pairStatus);
                                 }
                             }
 
@@ -215,9 +215,9 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         {
                             if (m_listTerminalStatus.Count >= TerminalStatusEntryCount) break;
 
-                            var status1 = new IHrdwCfg.TermStatus();
-                            status1.status = IHrdwCfg.EConfigStatus.Good;
-                            m_listTerminalStatus.Add(status1);
+                            var pairStatus = new IHrdwCfg.TermStatus();
+                            pairStatus.status = IHrdwCfg.EConfigStatus.Good;
+                            m_listTerminalStatus.Add(pairStatus);
                         }
 
                         return ConfigOutcome.Done;
