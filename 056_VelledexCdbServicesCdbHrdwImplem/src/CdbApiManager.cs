@@ -309,10 +309,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 						if(m_bIsGpioLineCdbPwrOwned){
 						// Pulling the power line low for 100 ms and back high power-cycles the
 						// board; 0 is returned only when both writes succeed, 1 otherwise.
-						int status1 = gpiod_line_set_value(m_pGpioLineCdbPwr, 0);
+						int powerOffResult = gpiod_line_set_value(m_pGpioLineCdbPwr, 0);
 						Thread.Sleep(100);
-						int status2 = gpiod_line_set_value(m_pGpioLineCdbPwr, 1);
-						if((status1 == 0) && (status2 == 0)) {
+						int powerOnResult = gpiod_line_set_value(m_pGpioLineCdbPwr, 1);
+						if((powerOffResult == 0) && (powerOnResult == 0)) {
 							status = 0;
 						}
 					}
