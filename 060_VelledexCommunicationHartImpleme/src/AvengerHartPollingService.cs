@@ -125,7 +125,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 _pollingRetries = (pollingSpw.PollingType == HartPollingType.ByPollingAddressNoRetry)?0:_config.Get<int>(AvengerHartHostComm.PollingRetries, DefaultPollingRetries);
 
                 Status status;
-                var startit = Environment.TickCount;
+                var startTicks = Environment.TickCount;
 
                 Trace.WriteLine(string.Format("HART Polling Service - Initiate Polling - Type:{0} Value:{1}",pollingSpec.PollingType, pollingSpec.PollingValue));
 
@@ -209,7 +209,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                     logEntry.ExtendedProperties.Add("Exception", ex);
                     _eventLogger.Log(logEntry);
                 }
-                Trace.WriteLine(string.Format("HART Polling Service - Polling Completed - ET {0}ms",Environment.TickCount - startit));
+                Trace.WriteLine(string.Format("HART Polling Service - Polling Completed - ET {0}ms",Environment.TickCount - startTicks));
 
                 // Cleared before the completion event is queued, so a handler that starts a new
                 // poll is not refused as a duplicate.
