@@ -14,10 +14,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
         private readonly ConcurrentDictionary<uint, FileStream> _fileHandles = new ConcurrentDictionary<uint, FileStream>();
 
         private const uint InvalidHandle = 0u;
-        //The file handler with values starting with 1
-        private uint _nextFileHandler = 1;
+        //The file handle with values starting with 1
+        private uint _nextFileHandle = 1;
         
-        private readonly object _fileHandlersLock =new object();
+        private readonly object _fileHandlesLock =new object();
 
         protected abstract string GetFilePath(string suggestedFileName);
 
@@ -44,10 +44,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
 
                 uint fileHandle;
 
-                lock (_fileHandlersLock)
+                lock (_fileHandlesLock)
                 {
                     //Ensure no filehandler is zero
-                    fileHandle = _nextFileHandler++;
+                    fileHandle = _nextFileHandle++;
                 }
                 
                 _fileHandles[fileHandle] = fileStream;
@@ -155,10 +155,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
         public void Dispose()
         {
             //Close all open files
-            lock (_fileHandlersLock)
+            lock (_fileHandlesLock)
             {
                 //Set to initial state and release dictionary
-                _nextFileHandler = 1;
+                _nextFileHandle = 1;
                 using (var fieldStreams = _fileHandles.Values.GetEnumerator())
                 {    
                     //Close all filewriters
