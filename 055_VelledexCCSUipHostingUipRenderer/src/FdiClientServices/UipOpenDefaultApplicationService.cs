@@ -159,12 +159,12 @@ namespace Velledex.CCS.UipHosting.UipRenderer.FdiClientServices
             {
                 //Set to initial state and release dictionary
                 _nextFileHandle = 1;
-                using (var fieldStreams = _fileHandles.Values.GetEnumerator())
+                using (var fileStreams = _fileHandles.Values.GetEnumerator())
                 {    
                     //Close all filewriters
-                    while (fieldStreams.MoveNext())
+                    while (fileStreams.MoveNext())
                     {
-                        fieldStreams.Current.Close();
+                        fileStreams.Current.Close();
                     }
                 }
                 _fileHandles.Clear();
