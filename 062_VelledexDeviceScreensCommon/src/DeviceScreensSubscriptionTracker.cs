@@ -73,11 +73,11 @@ namespace Velledex.DeviceScreens.Common
         {
             // Looks the key up by Equals over all keys; a null id or one not tracked leaves the
             // dictionary unchanged.
-            SubscriptionId temp = _subscriptions.Keys.FirstOrDefault(subId => subId.Equals(id));
-            if (temp != null)
+            SubscriptionId trackedId = _subscriptions.Keys.FirstOrDefault(subId => subId.Equals(id));
+            if (trackedId != null)
             {
                 TrackedSubscriptionItem subsItem;
-                _subscriptions.TryRemove(temp,out subsItem);
+                _subscriptions.TryRemove(trackedId,out subsItem);
             }
         }
         public System.Collections.Generic.IEnumerable<SubscriptionId> SubscriptionIds()
