@@ -531,7 +531,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
             m_TotalBytesDownloaded = 0;                                             // Inital download size, counter increments every 128 bytes downloaded
             // Integer division counts whole 128-byte pages only, so a 1000-byte image gives 7
             // pages.
-            uint wholeNoOfPagesCount = m_TotalBytesToDownload / 128;                // Total number of pages each hornet can suppert max 128 bytes, So no. of pages = Total bytes / 128 
+            uint wholeNoOfPagesCount = m_TotalBytesToDownload / BinImageData.HORNET_PAGE_SIZE;                // Total number of pages each hornet can suppert max 128 bytes, So no. of pages = Total bytes / 128 
             uint pageDownloadTotalTimeCount = 0;                                    // Overall time taken to download all the pages at hornet flash
 
             CdbUpdateMgr.Log("Hornet flash download", new Dictionary<string, object> { { "Page Count :", wholeNoOfPagesCount } }, TraceEventType.Information, EVerbosity.Diagnostic);
@@ -540,7 +540,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 ConvUInt32toByteArr(ref msgBody, 0, DownloadDomainAddress);         //  Update Download address to which page to be downloaded
                 // Each page is the next 128 bytes of the image, taken at the running byte count.
                 // It goes into the body after the 4-byte target address.
-                Array.Copy(m_BinImageData.GetData, m_TotalBytesDownloaded, msgBody, 4, 128);    //  Fill page to download in to msg body
+                Array.Copy(m_BinImageData.GetData, m_TotalBytesDownloaded, msgBody, 4, BinImageData.HORNET_PAGE_SIZE);    //  Fill page to download in to msg body
 
                 byte[] txBuff = BuildTxReq(m_HornetDeviceInfo.m_DeviceAddress, HOST_ADDRESS, MessagesDesignator.DOWNLOAD, msgBody);     // Build request message
 
@@ -626,8 +626,8 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 }
 
                 // Finished downloading of one page 128 bytes
-                m_TotalBytesDownloaded += 128;
-                DownloadDomainAddress += 128;  // increment address to get next page
+                m_TotalBytesDownloaded += BinImageData.HORNET_PAGE_SIZE;
+                DownloadDomainAddress += BinImageData.HORNET_PAGE_SIZE;  // increment address to get next page
                 // Raised once per finished page. A handler can call GetDownloadProgress to turn
                 // the byte counts into a percentage.
                 OnPageDownloadEvent(null);
