@@ -255,7 +255,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
             CdbUpdateMgr.Log("Polling hornet device", null, TraceEventType.Information, EVerbosity.Diagnostic);
             // The counter is nominal. It adds 150 per attempt, giving at most 34 polls (0, 150,
             // ..., 4950), while the real elapsed time depends on how long RcvData waits.
-            while (pollTime < 5000)                             // maximum allowed time to get response is 5 sec
+            while (pollTime < HornetDeviceConfig.POLLING_TIMEOUT_MS)                             // maximum allowed time to get response is 5 sec
             {
                 if (!m_PhysicalPort.SendData(txBuff))                  // Send Polling message
                 {
@@ -421,7 +421,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
             }
 
             // Wait for erasing flash progress
-            while (erraseProgressWaitTime < 90000)           // 150 * 10 * 60 - 90 sec timeout waiting 
+            while (erraseProgressWaitTime < HornetDeviceConfig.INIT_DOWNLOAD_TIMEOUT_MS)           // 150 * 10 * 60 - 90 sec timeout waiting 
             {
                 int bytesRead = m_PhysicalPort.RcvData(ref hornetRxBuff, 0);
 
@@ -657,7 +657,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
             // Document ALD6674 say 60 sec as max time required to write to flash, For some reason it seams to be fixed time of 20 sec always
             // even if we use Hornet Flash Ram downloader, change to max time as 60 sec => 150 * 10 * 65
-            while (writeProgressWaitTimeCount < 65000)
+            while (writeProgressWaitTimeCount < HornetDeviceConfig.TERMINATE_DOWNLOAD_TIMEOUT_MS)
             {
                 int bytesRead = m_PhysicalPort.RcvData(ref hornetRxBuff, 0);
 
