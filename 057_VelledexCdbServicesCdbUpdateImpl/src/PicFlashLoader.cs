@@ -253,7 +253,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
             // The counter is not a byte count: it grows by 150 per attempt, so the request is
             // resent up to about 34 times.
-            while (totalBytesRcvd < 5000)
+            while (totalBytesRcvd < PicDeviceConfig.READ_ID_TIMEOUT_MS)
             {
                 if (!m_PhysicalPort.SendData(request))
                 {
@@ -625,7 +625,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 				return EStatus.ERRCOMM_DEV_DATA_WRITE;
 			}
 
-			while (totalBytesRcvd < 3000)
+			while (totalBytesRcvd < PicDeviceConfig.READ_PAGE_MEM_TIMEOUT_MS)
 			{
 				int readTimeOut = 500; 
 
@@ -713,7 +713,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			}
 			var stopWatch = new System.Diagnostics.Stopwatch();
 			stopWatch.Start();
-			while (totalBytesRcvd < 3000)
+			while (totalBytesRcvd < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
 			{
 			    var strm = $"ElapsedTime: {stopWatch.ElapsedMilliseconds} msec";
 				CdbUpdateMgr.Log(strm, new Dictionary<string, object>{{"Write time :", stopWatch.ElapsedMilliseconds}	}, System.Diagnostics.TraceEventType.Error, EVerbosity.VERBOSE_ERROR);
@@ -805,7 +805,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
 			CdbUpdateMgr.Log("Writing CM word", new Dictionary<string, object>{{"Address :", address}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_EVENT_NOTIFY);
 
-			while (totalBytesRcvd < 3000)
+			while (totalBytesRcvd < PicDeviceConfig.WRITE_CONFIG_MEM_TIMEOUT_MS)
 			{
 				// Unlike WritePm, the request is resent on every round until an ACK arrives, up to
 				// 12 rounds of 250 ms.
