@@ -245,7 +245,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
             //checksum
             request[count] = checksum;
 
-            int totalBytesRcvd = 0;
+            int responseWaitTime = 0;
 
             m_PhysicalPort.Flush();
 
@@ -253,7 +253,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
             // The counter is not a byte count: it grows by 150 per attempt, so the request is
             // resent up to about 34 times.
-            while (totalBytesRcvd < PicDeviceConfig.READ_ID_TIMEOUT_MS)
+            while (responseWaitTime < PicDeviceConfig.READ_ID_TIMEOUT_MS)
             {
                 if (!m_PhysicalPort.SendData(request))
                 {
@@ -276,7 +276,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
                     m_PicDeviceInfo.m_BblkSWRev = response[PIC_BBLK_REV_BYTE];
 
-                    CdbUpdateMgr.Log("PIC device Id successfully read", new Dictionary<string,object>{{"Time :", totalBytesRcvd},{"Response :", BitConverter.ToString(response)}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
+                    CdbUpdateMgr.Log("PIC device Id successfully read", new Dictionary<string,object>{{"Time :", responseWaitTime},{"Response :", BitConverter.ToString(response)}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
 
                     if (m_PicDeviceInfo.m_BblkSWRev != PIC_BBLK_SW_REV_SUPPORTED)
                     {
@@ -293,8 +293,8 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                     }
                 }
 
-                totalBytesRcvd += 150;
-                CdbUpdateMgr.Log(String.Format("Serial Read Timeout: {0} ", totalBytesRcvd), EVerbosity.VERBOSE_DATA_MESSAGE);
+                responseWaitTime += 150;
+                CdbUpdateMgr.Log(String.Format("Serial Read Timeout: {0} ", responseWaitTime), EVerbosity.VERBOSE_DATA_MESSAGE);
             }
             
             return returnStatus;
@@ -616,7 +616,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			request[count] = checksum;
 
 			// variable to keep track of total time spent waiting for all bytes in a message
-			int totalBytesRcvd = 0;
+			int responseWaitTime = 0;
 
 			CdbUpdateMgr.Log("Reading PM page", new Dictionary<string, object>{{"Address :", address}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_EVENT_NOTIFY);
 
@@ -625,7 +625,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 				return EStatus.ERRCOMM_DEV_DATA_WRITE;
 			}
 
-			while (totalBytesRcvd < PicDeviceConfig.READ_PAGE_MEM_TIMEOUT_MS)
+			while (responseWaitTime < PicDeviceConfig.READ_PAGE_MEM_TIMEOUT_MS)
 			{
 				int readTimeOut = 500; 
 
@@ -635,7 +635,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 
 				if (bytesRead != 0)
 				{
-					CdbUpdateMgr.Log("PM Page successfully read", new Dictionary<string, object>{{"Read time :", totalBytesRcvd}}, 
+					CdbUpdateMgr.Log("PM Page successfully read", new Dictionary<string, object>{{"Read time :", responseWaitTime}}, 
 						System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
 					return EStatus.SUCCESS;
 				}
@@ -646,7 +646,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                 }
 				// The counter adds up timeout values, giving at most six reads of 500 ms before
 				// failing.
-				totalBytesRcvd += readTimeOut;
+				responseWaitTime += readTimeOut;
             }
 
 			return EStatus.ERR_READ_PM_TIMEOUT;
@@ -702,7 +702,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			request[count] = checksum;
 
 			// variable to keep track of total time spent waiting for all bytes in a message
-			int totalBytesRcvd = 0;
+			int responseWaitTime = 0;
 
 			CdbUpdateMgr.Log("Writing PM page", new Dictionary<string, object>{{"Address :", address}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_EVENT_NOTIFY);
 			// The request is sent only once; later rounds only wait for a reply, up to 20 reads of
@@ -713,7 +713,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			}
 			var stopWatch = new System.Diagnostics.Stopwatch();
 			stopWatch.Start();
-			while (totalBytesRcvd < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
+			while (responseWaitTime < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
 			{
 			    var strm = $"ElapsedTime: {stopWatch.ElapsedMilliseconds} msec";
 				CdbUpdateMgr.Log(strm, new Dictionary<string, object>{{"Write time :", stopWatch.ElapsedMilliseconds}	}, System.Diagnostics.TraceEventType.Error, EVerbosity.VERBOSE_ERROR);
@@ -727,13 +727,13 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 					// NACK is logged and the wait continues.
 					if (response[0] == (byte)Command.ACK)
 					{
-						CdbUpdateMgr.Log("PM Page successfully written", new Dictionary<string, object>{{"Write time :", totalBytesRcvd}}, 
+						CdbUpdateMgr.Log("PM Page successfully written", new Dictionary<string, object>{{"Write time :", responseWaitTime}}, 
 							System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
 						return EStatus.SUCCESS;
 					}
 					else if (response[0] == (byte)Command.NACK)
 					{
-						CdbUpdateMgr.Log("PM Page Neg Ack", new Dictionary<string, object>{{"Write time :", totalBytesRcvd}}, 
+						CdbUpdateMgr.Log("PM Page Neg Ack", new Dictionary<string, object>{{"Write time :", responseWaitTime}}, 
 							System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
 						return EStatus.ERR_NEG_ACK;
 					}
@@ -749,7 +749,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                     return EStatus.ERR_DOWNLOAD_ABORTED;
                 }
 
-				totalBytesRcvd += readTimeOut;
+				responseWaitTime += readTimeOut;
             }
             return EStatus.ERR_WRITE_PM_TIMEOUT;
         }
@@ -801,11 +801,11 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			request[count] = checksum;
 
 			// variable to keep track of total time spent waiting for all bytes in a message
-			int totalBytesRcvd = 0;
+			int responseWaitTime = 0;
 
 			CdbUpdateMgr.Log("Writing CM word", new Dictionary<string, object>{{"Address :", address}}, System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_EVENT_NOTIFY);
 
-			while (totalBytesRcvd < PicDeviceConfig.WRITE_CONFIG_MEM_TIMEOUT_MS)
+			while (responseWaitTime < PicDeviceConfig.WRITE_CONFIG_MEM_TIMEOUT_MS)
 			{
 				// Unlike WritePm, the request is resent on every round until an ACK arrives, up to
 				// 12 rounds of 250 ms.
@@ -822,7 +822,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 				{
 					if (response[0] == (byte)Command.ACK)
 					{
-						CdbUpdateMgr.Log("CM word successfully written", new Dictionary<string, object>{{"Write time :", totalBytesRcvd}}, 
+						CdbUpdateMgr.Log("CM word successfully written", new Dictionary<string, object>{{"Write time :", responseWaitTime}}, 
 							System.Diagnostics.TraceEventType.Information, EVerbosity.VERBOSE_DATA_MESSAGE);
 						return EStatus.SUCCESS;
 					}
@@ -837,7 +837,7 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
                     RestartProcessor();
                     return EStatus.ERR_DOWNLOAD_ABORTED;
                 }
-				totalBytesRcvd += readTimeOut;
+				responseWaitTime += readTimeOut;
             }
 
 			return EStatus.ERR_WRITE_CM_TIMEOUT;
