@@ -449,8 +449,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                 // The high-accuracy converter count does not fit in 16 bits, so
                                 // only its upper 16 bits are sent. For example, a count of
                                 // 0x00123456 becomes 0x0012.
-                                var v100 = (Int32)tempValue;
-                                base.m_VoltRChkLo = (short)(v100 >> 16);
+                                var adcCount = (Int32)tempValue;
+                                base.m_VoltRChkLo = (short)(adcCount >> 16);
                             }
                             else
                             {
@@ -470,8 +470,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                             if (ICharacterization.CDataEnumeration.EPointId.CdbHighAccAdcVoltageVMeasHighLimit == pointIdVolts) //need to convert here
                             {
-                                var v100 = (Int32)tempValue;
-                                base.m_VoltRChkHi = (short)(v100 >> 16);
+                                var adcCount = (Int32)tempValue;
+                                base.m_VoltRChkHi = (short)(adcCount >> 16);
                             }
                             else
                             {
@@ -495,8 +495,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                             // voltage.
                             if (ICharacterization.CDataEnumeration.EPointId.CdbHighAccAdcCurrentCurrentILimitLowLimit == pointIdCurrent) //need to convert here
                             {
-                                var v100 = (Int32)tempValue;
-                                base.m_CurrRChkLo = (short)(v100 >> 16);
+                                var adcCount = (Int32)tempValue;
+                                base.m_CurrRChkLo = (short)(adcCount >> 16);
                             }
                             else
                             {
@@ -515,8 +515,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                             if (ICharacterization.CDataEnumeration.EPointId.CdbHighAccAdcCurrentCurrentILimitLowLimit == pointIdCurrent) //need to convert here
                             {
-                                var v100 = (Int32)tempValue;
-                                base.m_CurrRChkHi = (short)(v100 >> 16);
+                                var adcCount = (Int32)tempValue;
+                                base.m_CurrRChkHi = (short)(adcCount >> 16);
                             }
                             else
                             {
