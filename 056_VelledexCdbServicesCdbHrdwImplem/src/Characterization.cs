@@ -225,25 +225,25 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                 // xmlTextWriter needs at least as many entries as sets read. A null writer stops
                 // serialization at that index, and later sets are not written.
-                int tempIndex = retrievedData.Count;
-                for (int count = 0; count < tempIndex; count++)
+                int setCount = retrievedData.Count;
+                for (int setIndex = 0; setIndex < setCount; setIndex++)
                 {
-                    var tempRetrievedChar = retrievedData[count];
-                    var textWriter = xmlTextWriter[count];
+                    var retrievedSet = retrievedData[setIndex];
+                    var textWriter = xmlTextWriter[setIndex];
 
-                    if ((textWriter == null) || (tempRetrievedChar == null))
+                    if ((textWriter == null) || (retrievedSet == null))
                     {
                         break;
                     }
 
                     // The data size chosen here must match the one used when deserializing above,
                     // so the XML holds the same layout.
-                    if (tempRetrievedChar.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.DEFAULT_FORMAT)
+                    if (retrievedSet.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.DEFAULT_FORMAT)
                     {
                         CharacterizationData.CDefaultFormat defaultFormat = new CharacterizationData.CDefaultFormat(CharacterizationData.CDefaultFormat.Cdb_1_0_DataSize);
-                        defaultFormat.m_ReportAndData.m_Report = tempRetrievedChar.m_Report;
-                        defaultFormat.m_ReportAndData.m_Data = (CharacterizationData.CData)tempRetrievedChar.m_DataObject;
-                        defaultFormat.m_UserData = tempRetrievedChar.m_User;
+                        defaultFormat.m_ReportAndData.m_Report = retrievedSet.m_Report;
+                        defaultFormat.m_ReportAndData.m_Data = (CharacterizationData.CData)retrievedSet.m_DataObject;
+                        defaultFormat.m_UserData = retrievedSet.m_User;
 
                         XmlSerializer serializer = new XmlSerializer(typeof(CharacterizationData.CDefaultFormat));
                         serializer.Serialize(textWriter, defaultFormat);
@@ -251,9 +251,9 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     else
                     {
                         CharacterizationData.CDefaultFormat defaultFormat = new CharacterizationData.CDefaultFormat(CharacterizationData.CDefaultFormat.Cdb_2_0_DataSize);
-                        defaultFormat.m_ReportAndData.m_Report = tempRetrievedChar.m_Report;
-                        defaultFormat.m_ReportAndData.m_Data = (CharacterizationData.CData)tempRetrievedChar.m_DataObject;
-                        defaultFormat.m_UserData = tempRetrievedChar.m_User;
+                        defaultFormat.m_ReportAndData.m_Report = retrievedSet.m_Report;
+                        defaultFormat.m_ReportAndData.m_Data = (CharacterizationData.CData)retrievedSet.m_DataObject;
+                        defaultFormat.m_UserData = retrievedSet.m_User;
 
                         XmlSerializer serializer = new XmlSerializer(typeof(CharacterizationData.CDefaultFormat));
                         serializer.Serialize(textWriter, defaultFormat);
