@@ -23,18 +23,18 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     // same loop, so this method only gives a meaningful answer after the HART Comm
                     // voltage check has set those bits.
                     var currentStatus = m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.Ammeter];
-                    var tempStatus = new IHrdwCfg.TermStatus();
+                    var ammeterStatus = new IHrdwCfg.TermStatus();
                     // The three accepted cases are Ammeter mode together with either Standard
                     // voltage plus Low or Ok current, or Zero voltage plus Ok current. Every other
                     // combination falls to the Unknown branch at the end.
                     if (_mMode == IHrdwCfg.EMode.Ammeter && IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.Standard) && IsSubStatusSet(currentStatus.subStatus, IHrdwCfg.EConfigSubStatus.Low))
                     {
-                        tempStatus.status = IHrdwCfg.EConfigStatus.Fault;
+                        ammeterStatus.status = IHrdwCfg.EConfigStatus.Fault;
                         // External or Standard is copied from the HART Comm pair so the ammeter
                         // result shows which kind of loop supply was seen. Any other bits from
-                        // currentStatus are dropped, because tempStatus starts empty.
-                        tempStatus.subStatus = (IHrdwCfg.EConfigSubStatus)(IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.External) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard);
-                        tempStatus.subStatus |= IHrdwCfg.EConfigSubStatus.Low;
+                        // currentStatus are dropped, because ammeterStatus starts empty.
+                        ammeterStatus.subStatus = (IHrdwCfg.EConfigSubStatus)(IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.External) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard);
+                        ammeterStatus.subStatus |= IHrdwCfg.EConfigSubStatus.Low;
                         Log("HrdwCfg(): SW117A: Warning, No current detected", null, TraceEventType.Warning);
                     }
                     else if (_mMode == IHrdwCfg.EMode.Ammeter && IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.Standard) && IsSubStatusSet(currentStatus.subStatus, IHrdwCfg.EConfigSubStatus.Ok))
@@ -42,19 +42,19 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // This keeps the same External or Standard rule as the Low-current case.
                         // Ok is then added, so a healthy result carries both the supply kind and
                         // Ok.
-                        tempStatus.subStatus = (IHrdwCfg.EConfigSubStatus)(IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.External) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard);
-                        tempStatus.subStatus |=  IHrdwCfg.EConfigSubStatus.Ok;
+                        ammeterStatus.subStatus = (IHrdwCfg.EConfigSubStatus)(IsSubStatusSet(m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.HartComm].subStatus, IHrdwCfg.EConfigSubStatus.External) ? IHrdwCfg.EConfigSubStatus.External : IHrdwCfg.EConfigSubStatus.Standard);
+                        ammeterStatus.subStatus |=  IHrdwCfg.EConfigSubStatus.Ok;
                         // HighCurr is only looked at once Ok is set. A reading with Ok and
                         // HighCurr is a Fault, not Normal.
                         if (!IsSubStatusSet(currentStatus.subStatus, IHrdwCfg.EConfigSubStatus.HighCurr))
                         {
-                            tempStatus.status = IHrdwCfg.EConfigStatus.Normal;
+                            ammeterStatus.status = IHrdwCfg.EConfigStatus.Normal;
                             Log("HrdwCfg(): SW114D: Good configuration, current detected");
                         }
                         else
                         {
-                            tempStatus.status = IHrdwCfg.EConfigStatus.Fault;
-                            tempStatus.subStatus |= IHrdwCfg.EConfigSubStatus.HighCurr;
+                            ammeterStatus.status = IHrdwCfg.EConfigStatus.Fault;
+                            ammeterStatus.subStatus |= IHrdwCfg.EConfigSubStatus.HighCurr;
                             Log("HrdwCfg(): Current too high");
                         }
                     }
@@ -64,13 +64,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // sub-status holds only HighCurr or nothing.
                         if (!IsSubStatusSet(currentStatus.subStatus, IHrdwCfg.EConfigSubStatus.HighCurr))
                         {
-                            tempStatus.status = IHrdwCfg.EConfigStatus.Normal;
+                            ammeterStatus.status = IHrdwCfg.EConfigStatus.Normal;
                             Log("HrdwCfg(): SW114D: Good configuration, current detected");
                         }
                         else
                         {
-                            tempStatus.status = IHrdwCfg.EConfigStatus.Fault;
-                            tempStatus.subStatus |= IHrdwCfg.EConfigSubStatus.HighCurr;
+                            ammeterStatus.status = IHrdwCfg.EConfigStatus.Fault;
+                            ammeterStatus.subStatus |= IHrdwCfg.EConfigSubStatus.HighCurr;
                             Log("HrdwCfg(): Current too high");
                         }
                     }
@@ -78,13 +78,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     {
                         // Unknown is also the result whenever the mode is not Ammeter, because
                         // every accepted branch tests for it.
-                        tempStatus.status = IHrdwCfg.EConfigStatus.Unknown;
+                        ammeterStatus.status = IHrdwCfg.EConfigStatus.Unknown;
                         Log("HrdwCfg(): SW116H: Bad configuration, internal logic error");
                     }
 
                     // The whole entry is replaced rather than merged, so bits from the earlier
-                    // ammeter measurement that were not copied into tempStatus are lost.
-                    m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.Ammeter] = tempStatus;
+                    // ammeter measurement that were not copied into ammeterStatus are lost.
+                    m_listTerminalStatus[(short)IHrdwCfg.ETermPairIdentifier.Ammeter] = ammeterStatus;
                 }
                 /// <summary>
                 /// Primary Verify Terminal Pair Status
