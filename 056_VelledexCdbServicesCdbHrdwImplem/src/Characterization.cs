@@ -719,13 +719,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     if (CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.DEFAULT_FORMAT || CdbApiManager._mLatestCharacterizationData.m_Report.m_FormatVersion == CharacterizationData.CReport.EFormatVersion.CDB_2_0_FORMAT)
                     {
                         var defaultData = CdbApiManager._mLatestCharacterizationData.m_DataObject as CharacterizationData.CData;
-                        var tmpPointValue = defaultData.m_Characterization.GetPointValue(pointId);
+                        var storedPointValue = defaultData.m_Characterization.GetPointValue(pointId);
 
                         // A point with no stored value leaves the caller's pointValue unchanged,
                         // and the method still returns ERR_OK.
-                        if (tmpPointValue != null)
+                        if (storedPointValue != null)
                         {
-                            pointValue = tmpPointValue;
+                            pointValue = storedPointValue;
                         }
                     }
                 }
