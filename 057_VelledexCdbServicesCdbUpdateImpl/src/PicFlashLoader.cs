@@ -715,8 +715,8 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			stopWatch.Start();
 			while (responseWaitTime < PicDeviceConfig.WRITE_PAGE_MEM_TIMEOUT_MS)
 			{
-			    var strm = $"ElapsedTime: {stopWatch.ElapsedMilliseconds} msec";
-				CdbUpdateMgr.Log(strm, new Dictionary<string, object>{{"Write time :", stopWatch.ElapsedMilliseconds}	}, System.Diagnostics.TraceEventType.Error, EVerbosity.VERBOSE_ERROR);
+			    var elapsedTimeMessage = $"ElapsedTime: {stopWatch.ElapsedMilliseconds} msec";
+				CdbUpdateMgr.Log(elapsedTimeMessage, new Dictionary<string, object>{{"Write time :", stopWatch.ElapsedMilliseconds}	}, System.Diagnostics.TraceEventType.Error, EVerbosity.VERBOSE_ERROR);
 				int readTimeOut = 150; // timeout after 150 milli seconds
 
 				int bytesRead = m_PhysicalPort.RcvData(ref response, readTimeOut);
