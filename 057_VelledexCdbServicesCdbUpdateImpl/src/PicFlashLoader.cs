@@ -507,9 +507,9 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 		/// </summary>
 		/// <param name="address">The pic instruction address.</param>
 		/// <param name="numBytes">Number of bytes in the specified hex record</param>
-		/// <param name="dataStream">Pic instruction data stream</param>
+		/// <param name="hexData">Pic instruction data as hex text</param>
 		/// <returns>Returns EStatus.SUCCESS if the page data are extracted successfully else an appropriate error code</returns>
-		private EStatus ExtractPageData(uint address, byte numBytes, string dataStream)
+		private EStatus ExtractPageData(uint address, byte numBytes, string hexData)
 		{
 			var data = new byte[m_PicDeviceInfo.PicInstSizeByte];
 
@@ -519,9 +519,9 @@ namespace Velledex.CdbServices.CdbUpdateImplementation
 			// byte that is skipped.
 			for (byte count = 0; count < numBytes; count += 4)
 			{
-				data[0] = Convert.ToByte(dataStream.Substring(count * 2, 2), BASE_OF_DATA_FIELD);
-				data[1] = Convert.ToByte(dataStream.Substring((count + 1) * 2, 2), BASE_OF_DATA_FIELD);
-				data[2] = Convert.ToByte(dataStream.Substring((count + 2) * 2, 2), BASE_OF_DATA_FIELD);
+				data[0] = Convert.ToByte(hexData.Substring(count * 2, 2), BASE_OF_DATA_FIELD);
+				data[1] = Convert.ToByte(hexData.Substring((count + 1) * 2, 2), BASE_OF_DATA_FIELD);
+				data[2] = Convert.ToByte(hexData.Substring((count + 2) * 2, 2), BASE_OF_DATA_FIELD);
 
 				if (address < m_PicDeviceInfo.ConfigMemStartAddress)
 				{
