@@ -839,12 +839,12 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         private async Task<UipInstanceId> OpenDtmUiAsync(Guid functionId)
         {
             var result = default(UipInstanceId);
-            UipInstanceId ipInstanceId = null;
+            UipInstanceId uipInstanceId = null;
             try
             {
                 // The service result is cast to UipInstanceId. Any other IUipInstanceId type
                 // throws InvalidCastException and takes the failure path.
-                ipInstanceId = (UipInstanceId)await this.dtmUiService.OpenDtmUiAsync(functionId);
+                uipInstanceId = (UipInstanceId)await this.dtmUiService.OpenDtmUiAsync(functionId);
             }
             catch (Exception ex)
             {
@@ -860,14 +860,14 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
 
                 var errorInformation = new UipErrorInformationWithException(
                     this.deviceId,
-                    ipInstanceId,
+                    uipInstanceId,
                     UipErrorCodes.FailedToOpenDtmUi,
                     this.uipErrorCodeMessageService,
                     ex);
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
             }
 
-            result = ipInstanceId;
+            result = uipInstanceId;
             return result;
         }
 
@@ -981,10 +981,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         private async Task<UipInstanceId> OpenDtmUiModalAsync(Guid functionId)
         {
             var result = default(UipInstanceId);
-            UipInstanceId ipInstanceId = null;
+            UipInstanceId uipInstanceId = null;
             try
             {
-                ipInstanceId = (UipInstanceId)await this.dtmUiService.OpenDtmUiModalAsync(functionId);
+                uipInstanceId = (UipInstanceId)await this.dtmUiService.OpenDtmUiModalAsync(functionId);
             }
             catch (Exception ex)
             {
@@ -1000,14 +1000,14 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
 
                 var errorInformation = new UipErrorInformationWithException(
                     this.deviceId,
-                    ipInstanceId,
+                    uipInstanceId,
                     UipErrorCodes.FailedToOpenDtmUiModal, 
                     this.uipErrorCodeMessageService,
                     ex);
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
             }
 
-            result = ipInstanceId;
+            result = uipInstanceId;
             return result;
         }
 
