@@ -838,7 +838,6 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         /// </summary>
         private async Task<UipInstanceId> OpenDtmUiAsync(Guid functionId)
         {
-            var result = default(UipInstanceId);
             UipInstanceId uipInstanceId = null;
             try
             {
@@ -867,8 +866,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
             }
 
-            result = uipInstanceId;
-            return result;
+            return uipInstanceId;
         }
 
         /// <summary>
@@ -980,7 +978,6 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         /// </summary>
         private async Task<UipInstanceId> OpenDtmUiModalAsync(Guid functionId)
         {
-            var result = default(UipInstanceId);
             UipInstanceId uipInstanceId = null;
             try
             {
@@ -1007,8 +1004,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                 await this.uipErrorCallback.OnUipErrorAsync(errorInformation);
             }
 
-            result = uipInstanceId;
-            return result;
+            return uipInstanceId;
         }
 
         /// <summary>
