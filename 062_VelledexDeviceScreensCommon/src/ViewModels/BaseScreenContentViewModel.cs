@@ -630,7 +630,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
             {
                 // The notification is copied once so the clear pass and the raise pass below
                 // compare against the same set of descriptions.
-                List<string> unseenError = errorNotification.UniqueError.ToList();
+                List<string> currentErrorDescriptions = errorNotification.UniqueError.ToList();
 
                 List<IDeviceScreenError> removeRendererError = new List<IDeviceScreenError>();
                 List<IDeviceScreenError> errorUIDisplayList = new List<IDeviceScreenError>();
@@ -648,9 +648,9 @@ namespace Velledex.DeviceScreens.Common.ViewModels
                     // With at least one current error, only stored errors whose description no
                     // longer appears are cleared and queued for removal; matching is by exact
                     // ErrorDescription text.
-                    if (unseenError.Count >= 1)
+                    if (currentErrorDescriptions.Count >= 1)
                     {
-                        if (!unseenError.Any(errorDesc => errorDesc == deviceScreenError.ErrorDescription))
+                        if (!currentErrorDescriptions.Any(errorDesc => errorDesc == deviceScreenError.ErrorDescription))
                         {
                             deviceScreenError.Disposition = ErrorDisposition.Clear;
                             ErrorHandler.HandleError(deviceScreenError);
@@ -667,7 +667,7 @@ namespace Velledex.DeviceScreens.Common.ViewModels
                 }
                 #endregion
 
-                if (unseenError.Count >= 1)
+                if (currentErrorDescriptions.Count >= 1)
                 {
                     if (removeRendererError.Count > 0)
                     {
