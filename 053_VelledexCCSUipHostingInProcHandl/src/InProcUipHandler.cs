@@ -268,11 +268,11 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
             return response;
         }
 
-        public Task<Status> OnUipClosingAsync(SystemId systemId, IUipInstanceId uipId)
+        public Task<Status> OnUipClosingAsync(SystemId systemId, IUipInstanceId uipInstanceId)
         {
             // The cast is outside the try block. Any other IUipInstanceId implementation throws
             // out of this method instead of being logged.
-            var targetUipInstanceId = (UipInstanceId)uipId;
+            var targetUipInstanceId = (UipInstanceId)uipInstanceId;
 
             var logEntry = new InProcUipHostingLogEntry($"Notification that the Uip [UipId: {targetUipInstanceId.UipId.ToString()} UipInstanceId: {targetUipInstanceId.InstanceId.ToString()} can now be closed.", systemId, UipId, TraceEventType.Information);
             m_Logger.Log(logEntry);
