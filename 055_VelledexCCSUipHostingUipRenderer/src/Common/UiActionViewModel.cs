@@ -71,7 +71,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
         /// The command parameter is ignored. The null check on invoke never fires, because the
         /// constructor already rejects a null delegate.
         /// </summary>
-        public void ExecuteAction(object obj)
+        public void ExecuteAction(object parameter)
         {
             _executeAction?.Invoke();
         }

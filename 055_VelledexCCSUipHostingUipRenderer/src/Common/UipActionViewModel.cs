@@ -55,7 +55,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
         /// <summary>Runs the action in the UIP.</summary>
         protected abstract void Execute();
 
-        public void ExecuteAction(object obj)
+        public void ExecuteAction(object parameter)
         {
             try
             {
@@ -71,6 +71,6 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
             }
         }
 
-        public bool CanExecute(object arg) => IsEnabled;
+        public bool CanExecute(object parameter) => IsEnabled;
     }
 }

@@ -9,7 +9,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Interfaces
 		bool IsEnabled { get; }
 		string Label { get; }
 		DelegateCommand ButtonCommand { get; }
-		void ExecuteAction(object obj);
-		bool CanExecute(object arg);
+		void ExecuteAction(object parameter);
+		bool CanExecute(object parameter);
 	}
 }
