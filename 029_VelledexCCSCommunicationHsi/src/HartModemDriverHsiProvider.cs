@@ -17,7 +17,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 	/// </summary>
 	public class HartModemDriverHsiProvider : IHartModemHsiProvider
 	{
-		private readonly IDevicesCommSettings _hsiServicesInterface;
+		private readonly IDevicesCommSettings _devicesCommSettings;
 
 		private readonly ILogger _deviceServicesLogger;
 
@@ -34,7 +34,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
         /// <param name="dotNetProvider">.Net Wrapper</param>
 		public HartModemDriverHsiProvider(IDevicesCommSettings settings, ILogger logger, IConfigurationSettings configure, IDotNetWrapper dotNetProvider)
 		{
-			this._hsiServicesInterface = settings;
+			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
 			this._configurationServices = configure;
 			this._dotNetProvider = dotNetProvider;
@@ -58,7 +58,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			// The message builder builds HART requests from the device settings and configuration; a new
 			// instance is made for every call to Create, so channels do not share request state.
 			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
-					this._hsiServicesInterface,
+					this._devicesCommSettings,
 					this._configurationServices);
 
 			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);

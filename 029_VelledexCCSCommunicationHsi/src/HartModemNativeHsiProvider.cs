@@ -20,7 +20,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 	/// </summary>
 	public class HartModemNativeHsiProvider : IHartModemHsiProvider
 	{
-		private readonly IDevicesCommSettings _hsiServicesInterface;
+		private readonly IDevicesCommSettings _devicesCommSettings;
 
 		private readonly ILogger _deviceServicesLogger;
 
@@ -37,7 +37,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		/// <param name="dotNetProvider">.Net Wrapper</param>
 		public HartModemNativeHsiProvider(IDevicesCommSettings settings, ILogger logger, IConfigurationSettings configure, IDotNetWrapper dotNetProvider)
 		{
-			this._hsiServicesInterface = settings;
+			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
 			this._configurationServices = configure;
 			this._dotNetProvider = dotNetProvider;
@@ -58,7 +58,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			}
 
 			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
-					this._hsiServicesInterface,
+					this._devicesCommSettings,
 					this._configurationServices);
 
 			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
