@@ -21,7 +21,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 		private readonly ILogger _deviceServicesLogger;
 
-		private readonly IConfigurationSettings _configurationServices;
+		private readonly IConfigurationSettings _configurationSettings;
 
 		private readonly IDotNetWrapper _dotNetProvider;
 
@@ -36,7 +36,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		{
 			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
-			this._configurationServices = configure;
+			this._configurationSettings = configure;
 			this._dotNetProvider = dotNetProvider;
 
 		}
@@ -59,7 +59,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			// instance is made for every call to Create, so channels do not share request state.
 			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._devicesCommSettings,
-					this._configurationServices);
+					this._configurationSettings);
 
 			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
 
@@ -84,7 +84,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 											threadPool,
 											new HsiRequestQueueFactory(),
 											this._deviceServicesLogger,
-											this._configurationServices);
+											this._configurationSettings);
 
 			// The channel takes the dispatcher, configuration and adapter; it is returned only
 			// after Initialize, so callers never receive an unstarted channel.

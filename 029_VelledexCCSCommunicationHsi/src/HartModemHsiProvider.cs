@@ -21,7 +21,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		
 		private readonly ILogger _deviceServicesLogger;
 
-		private readonly IConfigurationSettings _configurationServices;
+		private readonly IConfigurationSettings _configurationSettings;
 
 		private readonly IDotNetWrapper _dotNetProvider;
 
@@ -36,7 +36,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		{			
 			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
-			this._configurationServices = configure;
+			this._configurationSettings = configure;
 			this._dotNetProvider = dotNetProvider;
 		}
 
@@ -56,7 +56,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._devicesCommSettings,
-					this._configurationServices);
+					this._configurationSettings);
 
             IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
 
@@ -86,7 +86,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 											threadPool,
 											new HsiRequestQueueFactory(),
 											this._deviceServicesLogger,
-											this._configurationServices);
+											this._configurationSettings);
 
 			// The channel is returned only after Initialize completes, so callers always get a
 			// started channel.

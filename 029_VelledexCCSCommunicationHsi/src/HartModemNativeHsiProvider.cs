@@ -24,7 +24,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 		private readonly ILogger _deviceServicesLogger;
 
-		private readonly IConfigurationSettings _configurationServices;
+		private readonly IConfigurationSettings _configurationSettings;
 
 		private readonly IDotNetWrapper _dotNetProvider;
 
@@ -39,7 +39,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		{
 			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
-			this._configurationServices = configure;
+			this._configurationSettings = configure;
 			this._dotNetProvider = dotNetProvider;
 		}
 
@@ -59,7 +59,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 
 			PollingAddressMessageBuilder messageBuilder = new PollingAddressMessageBuilder(
 					this._devicesCommSettings,
-					this._configurationServices);
+					this._configurationSettings);
 
 			IResponseValidator validator = new HartResponseValidator(this._dotNetProvider, this._deviceServicesLogger);
 
@@ -90,7 +90,7 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 			// providers.
 			threadPool.MaxPrivatePoolSize = 10;
 
-			HsiRequestDispatcher hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, threadPool, new HsiRequestQueueFactory(), this._deviceServicesLogger, this._configurationServices);
+			HsiRequestDispatcher hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, threadPool, new HsiRequestQueueFactory(), this._deviceServicesLogger, this._configurationSettings);
 
 			HartHsiComm protocol = new HartHsiComm(hsiRequestDispatcher, hsiConfig, hostComm);
 
