@@ -33,13 +33,13 @@ namespace Velledex.CCS.Communication.Hsi.HartModem.Bootstrapper
 		/// </summary>
 		/// <param name="settings">device's settings to determine which type of Service to obtain</param>
 		/// <param name="logger">Hsi Services logger</param>
-		/// <param name="configure">Configuration Manager</param>
+		/// <param name="configurationSettings">Configuration Manager</param>
 		/// <param name="dotNetProvider">.Net Wrapper</param>
-		public HartModemNativeHsiProvider(IDevicesCommSettings settings, ILogger logger, IConfigurationSettings configure, IDotNetWrapper dotNetProvider)
+		public HartModemNativeHsiProvider(IDevicesCommSettings settings, ILogger logger, IConfigurationSettings configurationSettings, IDotNetWrapper dotNetProvider)
 		{
 			this._devicesCommSettings = settings;
 			this._deviceServicesLogger = logger;
-			this._configurationSettings = configure;
+			this._configurationSettings = configurationSettings;
 			this._dotNetProvider = dotNetProvider;
 		}
 
