@@ -68,9 +68,9 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
             {
                 // Only the Avenger specifier is accepted; any other HostSpecifierBase subtype, or
                 // null, ends in ArgumentNullException.
-                AvengerHartHostSpecifier lartSpec = hostspec as AvengerHartHostSpecifier;
+                AvengerHartHostSpecifier avengerHostSpec = hostspec as AvengerHartHostSpecifier;
 
-                if (lartSpec == null)
+                if (avengerHostSpec == null)
                 {
                     throw new ArgumentNullException("hartHostSpecifier");
                 }
@@ -79,7 +79,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 // StatusException, with the cause kept as the inner exception.
                 try
                 {
-                    AvengerHartComm.Send(lartSpec);
+                    AvengerHartComm.Send(avengerHostSpec);
                 }
                 catch (Exception exc)
                 {
