@@ -184,16 +184,16 @@ public class HartCommunicator : IHartCommunicator
         }
         _logger.Log(new LogEntry($"hart_read returned [{returnCode}], message Id[{readMsg.Command}], Size[{readMsg.Length}], Status[{readMsg.ErrorCode}], Type[{readMsg.Status}], Packet[{BitConverter.ToString(ConvertPacketToBytes(readMsg.Payload, readMsg.Length))}]", new List<string>() { "HartModem" }, TraceEventType.Information));
 
-        HartMessage args = new HartMessage();
-        args.SetData(readMsg.Payload);
+        HartMessage receivedMessage = new HartMessage();
+        receivedMessage.SetData(readMsg.Payload);
         // The native short fields are widened into the uint properties of the managed message. A
         // negative native value becomes a large unsigned number.
-        args.Size = (uint)readMsg.Length;
-        args.Type = (uint)readMsg.Status;
-        args.Id = (uint)readMsg.Command;
-        args.Status = readMsg.ErrorCode;
+        receivedMessage.Size = (uint)readMsg.Length;
+        receivedMessage.Type = (uint)readMsg.Status;
+        receivedMessage.Id = (uint)readMsg.Command;
+        receivedMessage.Status = readMsg.ErrorCode;
 
-        RaiseReceiveHartMessage(args);
+        RaiseReceiveHartMessage(receivedMessage);
     }
 
     private byte[] ConvertPacketToBytes(byte[] input, short size)
