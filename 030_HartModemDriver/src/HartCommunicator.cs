@@ -24,7 +24,7 @@ public class HartCommunicator : IHartCommunicator
     private IHartModemConfig _configuration;
 
     private Action<IHartMessage> _responseReceivedEvent;
-    private Action<IHartMessage> _burstSentEvent;
+    private Action<IHartMessage> _burstReceivedEvent;
     private Action<ComPortState> _connectionStateChangeEvent;
 
     public HartCommunicator(ILogger logger)
@@ -327,25 +327,25 @@ public class HartCommunicator : IHartCommunicator
     {
         add
         {
-            var eventHandler = _burstSentEvent;
+            var eventHandler = _burstReceivedEvent;
             Action<IHartMessage> expectedEventHandler;
             do
             {
                 expectedEventHandler = eventHandler;
                 Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Combine(expectedEventHandler, value);
-                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, expectedEventHandler);
+                eventHandler = Interlocked.CompareExchange(ref _burstReceivedEvent, newEventHandler, expectedEventHandler);
             }
             while (expectedEventHandler != eventHandler);
         }
         remove
         {
-            var eventHandler = _burstSentEvent;
+            var eventHandler = _burstReceivedEvent;
             Action<IHartMessage> expectedEventHandler;
             do
             {
                 expectedEventHandler = eventHandler;
                 Action<IHartMessage> newEventHandler = (Action<IHartMessage>)Delegate.Remove(expectedEventHandler, value);
-                eventHandler = Interlocked.CompareExchange(ref _burstSentEvent, newEventHandler, expectedEventHandler);
+                eventHandler = Interlocked.CompareExchange(ref _burstReceivedEvent, newEventHandler, expectedEventHandler);
             }
             while (expectedEventHandler != eventHandler);
         }
@@ -353,7 +353,7 @@ public class HartCommunicator : IHartCommunicator
 
     protected virtual void RaiseReceiveBurstHartMessage(IHartMessage e)
     {
-        Action<IHartMessage> handler = _burstSentEvent;
+        Action<IHartMessage> handler = _burstReceivedEvent;
 
         handler?.Invoke(e);
     }
