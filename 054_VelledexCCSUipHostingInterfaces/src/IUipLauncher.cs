@@ -9,6 +9,6 @@ namespace Velledex.CCS.UipHosting.Interfaces
     {
         Task<LaunchUipResult> LaunchAsync(LaunchUipSpecifier launchUipSpecifier, object state);
 
-        Task<LaunchUipResult> LaunchAsync(LaunchUipSpecifier launchUipSpecifier, object state, ILockManager internaLockManager);
+        Task<LaunchUipResult> LaunchAsync(LaunchUipSpecifier launchUipSpecifier, object state, ILockManager internalLockManager);
     }
 }
