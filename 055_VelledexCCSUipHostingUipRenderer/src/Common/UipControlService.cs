@@ -92,11 +92,11 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                 {
                     // Only the first loader exception's message goes into the log text; the full
                     // exception, with all loader exceptions, is attached as an extended property.
-                    var loaderExceptions = ex.LoaderExceptions.FirstOrDefault();
-                    if (loaderExceptions != null)
+                    var firstLoaderException = ex.LoaderExceptions.FirstOrDefault();
+                    if (firstLoaderException != null)
                     {
                         var logEntry = new UipControlServiceLogEntry(
-                            "UIP load exception occurred [assemblyFullPath: " + assemblyFullPath + "]. Exeption: " + loaderExceptions.Message,
+                            "UIP load exception occurred [assemblyFullPath: " + assemblyFullPath + "]. Exeption: " + firstLoaderException.Message,
                             System.Diagnostics.TraceEventType.Error);
                         logEntry.ExtendedProperties.Add("Exception", ex);
 
