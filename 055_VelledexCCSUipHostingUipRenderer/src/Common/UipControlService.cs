@@ -81,7 +81,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                 }
 
                 Type[] assemblyTypes;
-                Type safeType = null;
+                Type uipControlType = null;
                 try
                 {
                     // GetTypes throws ReflectionTypeLoadException if any single type cannot be
@@ -133,11 +133,11 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
 
                 // The first marked type found wins; any later marked types in the assembly are
                 // ignored.
-                safeType = await this.LoadAssemblyAttributesAsync(assemblyTypes);
+                uipControlType = await this.LoadAssemblyAttributesAsync(assemblyTypes);
 
                 // An assembly that loads but has no marked entry type is reported as
                 // UipControlIsNotValid.
-                if (safeType == null)
+                if (uipControlType == null)
                 {
                     result = new GetUipControlInstanceResult(null, null, new Status(UipErrorCodes.UipControlIsNotValid, StatusType.Failed, false));
                     return result;
@@ -151,7 +151,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                     // Needs a public parameterless constructor; any exception it throws comes back
                     // through the awaited InvokeAsync and is handled by the outer catch as
                     // FailedToLoadUipFileAssembly.
-                    object uiControl = Activator.CreateInstance(safeType);
+                    object uiControl = Activator.CreateInstance(uipControlType);
                     FrameworkElement element = null;
                     // If the instance is neither a WPF nor a Windows Forms user control, element
                     // stays null, but a result is still returned with the instance.
