@@ -197,7 +197,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
         private Task<Type> LoadAssemblyAttributesAsync(Type[] assemblyTypes)
         {
             UipRendererLogEntry logEntry = null;
-            var loadedAttrs = new StringBuilder();
+            var attributeSearchLog = new StringBuilder();
 
             foreach (var type in assemblyTypes)
             {
@@ -217,11 +217,11 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                         // built against another copy of that assembly.
                         if (attr.GetType().Name.Contains("UIPActivationClassAttribute"))
                         {
-                            loadedAttrs.AppendLine("Found attribute that looks like UIPActivationClassAttribute");
+                            attributeSearchLog.AppendLine("Found attribute that looks like UIPActivationClassAttribute");
                             // This instance is created only to test the cast and is then
                             // discarded; the caller creates its own instance later.
                             object uipInstance = Activator.CreateInstance(type);
-                            loadedAttrs.AppendLine("Created Instance of type successfully");
+                            attributeSearchLog.AppendLine("Created Instance of type successfully");
 
                             try
                             {
@@ -229,10 +229,10 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                                 // this exact IDtmUiFunction; the catch records diagnostics and
                                 // moves on to the next attribute.
                                 IDtmUiFunction uipInterface = (IDtmUiFunction)uipInstance;
-                                loadedAttrs.AppendLine("UIP is a valid IDtmUiFunction control");
+                                attributeSearchLog.AppendLine("UIP is a valid IDtmUiFunction control");
 
                                 logEntry = new UipRendererLogEntry(
-                                    string.Format("{0}", loadedAttrs),
+                                    string.Format("{0}", attributeSearchLog),
                                     System.Diagnostics.TraceEventType.Information);
                                 this.logger.Log(logEntry);
 
@@ -240,8 +240,8 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                             }
                             catch (Exception ex)
                             {
-                                loadedAttrs.AppendLine(string.Format("Caught Exception casting to IDtmUiFunction - Type was [{0}]", uipInstance.GetType()));
-                                loadedAttrs.AppendLine("Exception - " + ex.Message);
+                                attributeSearchLog.AppendLine(string.Format("Caught Exception casting to IDtmUiFunction - Type was [{0}]", uipInstance.GetType()));
+                                attributeSearchLog.AppendLine("Exception - " + ex.Message);
 
                                 // Lists interfaces whose name matches, so the log can show which
                                 // IDtmUiFunction the type actually implements.
@@ -249,7 +249,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
                                 {
                                     if (inter.Name.Contains("IDtmUiFunction"))
                                     {
-                                        loadedAttrs.AppendLine("Type implements " + inter.FullName + ", " + inter.AssemblyQualifiedName);
+                                        attributeSearchLog.AppendLine("Type implements " + inter.FullName + ", " + inter.AssemblyQualifiedName);
                                     }
                                 }
 
@@ -262,8 +262,8 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
 
             // The collected diagnostics are written once, as an error, only when no usable type
             // was found.
-            loadedAttrs.AppendLine("Not Loaded");
-            logEntry = new UipRendererLogEntry(string.Format("{0}", loadedAttrs), System.Diagnostics.TraceEventType.Error);
+            attributeSearchLog.AppendLine("Not Loaded");
+            logEntry = new UipRendererLogEntry(string.Format("{0}", attributeSearchLog), System.Diagnostics.TraceEventType.Error);
             this.logger.Log(logEntry);
 
             return Task.FromResult<Type>(null);
