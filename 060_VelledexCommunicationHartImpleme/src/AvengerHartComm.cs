@@ -319,7 +319,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                     _firstLfMasterToSlave = true;
                 }
 
-                return (int)hartMessage[idx + 2];
+                return hartMessage[idx + 2];
             }
 
             // In a long frame the delimiter is followed by a five-byte address, so the command is
@@ -337,7 +337,7 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                     }
                 }
 
-                return (int)hartMessage[idx + 6];
+                return hartMessage[idx + 6];
             }
 
             return NoCommandInProgress;
