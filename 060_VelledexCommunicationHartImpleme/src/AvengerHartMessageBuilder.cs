@@ -212,8 +212,8 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 packedBufferLen++; // Add one if packing doesn't align on byte boundary
             }
 
-            var hartMsg = new byte[packedBufferLen];
-            int hartMsgIndex = 0;
+            var packedBytes = new byte[packedBufferLen];
+            int packedIndex = 0;
             int value;
 
             const byte ASCII_CONTROL_MAX = 64;
@@ -257,23 +257,23 @@ namespace Velledex.Communication.HartImplementation.AvengerXP
                 switch (i % 4)
                 {
                     case 0:
-                        hartMsg[hartMsgIndex] = (byte)(packValue << 2);
+                        packedBytes[packedIndex] = (byte)(packValue << 2);
                         break;
                     case 1:
-                        hartMsg[hartMsgIndex++] |= (byte)((packValue & 0x30) >> 4);
-                        hartMsg[hartMsgIndex] = (byte)((packValue & 0x0F) << 4);
+                        packedBytes[packedIndex++] |= (byte)((packValue & 0x30) >> 4);
+                        packedBytes[packedIndex] = (byte)((packValue & 0x0F) << 4);
                         break;
                     case 2:
-                        hartMsg[hartMsgIndex++] |= (byte)((packValue & 0x3C) >> 2);
-                        hartMsg[hartMsgIndex] = (byte)((packValue & 0x03) << 6);
+                        packedBytes[packedIndex++] |= (byte)((packValue & 0x3C) >> 2);
+                        packedBytes[packedIndex] = (byte)((packValue & 0x03) << 6);
                         break;
                     case 3:
-                        hartMsg[hartMsgIndex++] |= (byte)(packValue & 0x3F);
+                        packedBytes[packedIndex++] |= (byte)(packValue & 0x3F);
                         break;
                 }
             }
 
-            return hartMsg;
+            return packedBytes;
         }
     }
 }
