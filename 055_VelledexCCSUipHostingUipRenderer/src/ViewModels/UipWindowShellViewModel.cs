@@ -231,7 +231,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
 
             // When any nested handler refuses, the close is cancelled before the state changes, so
             // the user can try again later.
-            if (!this.HandlesCanClose())
+            if (!this.HandlersCanClose())
             {
                 e.Cancel = true; // Cancel the Close Event
                 logEntry = new UipWindowShellLogEntry("CanClose returned false... cancelling Close event.", TraceEventType.Information);
@@ -414,7 +414,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         /// Asks every registered Uip handler whether it can close; returns true only when all of them agree.
         /// </summary>
         /// <returns></returns>
-        private bool HandlesCanClose()
+        private bool HandlersCanClose()
         {
             var closeAsyncTasks = new ConcurrentBag<Task<bool>>();
             lock (_uipHandlers_Sync)
