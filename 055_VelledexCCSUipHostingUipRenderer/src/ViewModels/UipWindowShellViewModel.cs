@@ -416,16 +416,16 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
         /// <returns></returns>
         private bool HandlersCanClose()
         {
-            var closeAsyncTasks = new ConcurrentBag<Task<bool>>();
+            var canCloseTasks = new ConcurrentBag<Task<bool>>();
             lock (_uipHandlers_Sync)
                 foreach (var uipHandlerPair in this._uipHandlers.ToList())
-                    closeAsyncTasks.Add(uipHandlerPair.Value.CanCloseUipAsync());
+                    canCloseTasks.Add(uipHandlerPair.Value.CanCloseUipAsync());
 
             // Task.WhenAll is not awaited here, so it adds no waiting; each task.Result below
             // blocks the calling thread until that handler answers. With no registered handlers
             // the loop never runs and the method returns true.
-            Task.WhenAll(closeAsyncTasks);
-            foreach (var task in closeAsyncTasks)
+            Task.WhenAll(canCloseTasks);
+            foreach (var task in canCloseTasks)
                 if (task.Result == false)
                     return false;
 
