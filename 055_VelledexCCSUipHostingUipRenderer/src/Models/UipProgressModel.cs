@@ -96,8 +96,8 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Models
             // mistake is visible in the host log as well.
             if (progressInfo == null)
             {
-                UipRendererLogEntry info = new UipRendererLogEntry("UpdateProgress: progressInfo is null!", TraceEventType.Error);
-                logger.Log(info);
+                UipRendererLogEntry errorLogEntry = new UipRendererLogEntry("UpdateProgress: progressInfo is null!", TraceEventType.Error);
+                logger.Log(errorLogEntry);
                 throw new FdiException("progressInfo must not be null!");
             }
             // With no callback attached the update is quietly ignored rather than failing the
@@ -120,8 +120,8 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Models
             // Same null rule as UpdateProgress: log, then throw FdiException.
             if (progressInfo == null)
             {
-                UipRendererLogEntry info = new UipRendererLogEntry("EndProgress: progressInfo is null!", TraceEventType.Error);
-                logger.Log(info);
+                UipRendererLogEntry errorLogEntry = new UipRendererLogEntry("EndProgress: progressInfo is null!", TraceEventType.Error);
+                logger.Log(errorLogEntry);
                 throw new FdiException("progressInfo must not be null!");
             }
             if (progressCallbackHandler != null)
