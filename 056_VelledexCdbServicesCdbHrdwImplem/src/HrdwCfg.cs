@@ -849,13 +849,13 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // the supply is only current limited and stays Good.
                         if (_mExpectedTopology == IHrdwCfg.EExpectedTopology.Transmitter)
                         {
-                            var t_measuredCurrent = float.IsNaN(measured4UstCurrentWhenInternalIsSelected)
+                            var transmitterCurrentLimit = float.IsNaN(measured4UstCurrentWhenInternalIsSelected)
                                 ? 23f
                                 : MaxTransmitterCurrentForInternalAmmeter;
                             var t_current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
                                 measuredCurrent : measured4UstCurrentWhenInternalIsSelected;
 
-                            if (t_current <= t_measuredCurrent && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
+                            if (t_current <= transmitterCurrentLimit && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
                             {
                                 m_listTerminalStatus[(int)_mTermPairSelected].subStatus |=
                                     IHrdwCfg.EConfigSubStatus.TransmitterDetected;
@@ -867,7 +867,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                                 Log("HrdwCfg(): Expected Transmitter and detected too", null);
                             }
-                            else if (t_current > t_measuredCurrent)
+                            else if (t_current > transmitterCurrentLimit)
                             {
                                 // With a 4 uA reading above
                                 // MaxTransmitterCurrentForInternalAmmeter, a valve is seen
@@ -1004,7 +1004,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // open.
                         if ((_mHrdwSel & IHrdwCfg.EHrdwSel.NcScBypass) == IHrdwCfg.EHrdwSel.NcScBypass)
                         {
-                            var t_measuredCurrent = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
+                            var transmitterCurrentLimit = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
                                 23f :
                                 MaxTransmitterCurrentForInternalAmmeter;
                             var current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
@@ -1012,7 +1012,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                             if (IsSubStatusSet(m_listTerminalStatus[(int)_mTermPairSelected].subStatus,
                                     IHrdwCfg.EConfigSubStatus.TransmitterDetected) ||
-                                current <= t_measuredCurrent && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
+                                current <= transmitterCurrentLimit && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
                             {
                                 m_listTerminalStatus[(int)_mTermPairSelected].subStatus |=
                                     IHrdwCfg.EConfigSubStatus.TransmitterDetected;
