@@ -852,10 +852,10 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                             var transmitterCurrentLimit = float.IsNaN(measured4UstCurrentWhenInternalIsSelected)
                                 ? 23f
                                 : MaxTransmitterCurrentForInternalAmmeter;
-                            var t_current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
+                            var current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
                                 measuredCurrent : measured4UstCurrentWhenInternalIsSelected;
 
-                            if (t_current <= transmitterCurrentLimit && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
+                            if (current <= transmitterCurrentLimit && !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
                             {
                                 m_listTerminalStatus[(int)_mTermPairSelected].subStatus |=
                                     IHrdwCfg.EConfigSubStatus.TransmitterDetected;
@@ -867,7 +867,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                                 Log("HrdwCfg(): Expected Transmitter and detected too", null);
                             }
-                            else if (t_current > transmitterCurrentLimit)
+                            else if (current > transmitterCurrentLimit)
                             {
                                 // With a 4 uA reading above
                                 // MaxTransmitterCurrentForInternalAmmeter, a valve is seen
