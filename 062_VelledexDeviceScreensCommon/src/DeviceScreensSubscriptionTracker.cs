@@ -100,20 +100,20 @@ namespace Velledex.DeviceScreens.Common
                 {
                     // Builds one log entry listing every open subscription id with its detail
                     // lines, indented under it.
-                    StringBuilder stringbldr = new StringBuilder();
+                    StringBuilder subscriptionLog = new StringBuilder();
                     // No separator follows the count, so the header text runs straight on after
                     // the closing bracket.
-                    stringbldr.Append(string.Format("Number of subscriptions = [{0}]", _subscriptions.Count));
+                    subscriptionLog.Append(string.Format("Number of subscriptions = [{0}]", _subscriptions.Count));
                     if(_subscriptions.Any())
                     {
-                        stringbldr.Append("Subsctriptions:\n");
+                        subscriptionLog.Append("Subsctriptions:\n");
                         foreach (KeyValuePair<SubscriptionId, TrackedSubscriptionItem> item in _subscriptions)
                         {
-                            stringbldr.Append(string.Format(" Id={0}\n", item.Key));
-                            item.Value.SubscriptionDetails.ForEach(str => stringbldr.Append("   " + str + "\n"));
+                            subscriptionLog.Append(string.Format(" Id={0}\n", item.Key));
+                            item.Value.SubscriptionDetails.ForEach(str => subscriptionLog.Append("   " + str + "\n"));
                         }
                     }
-                    _logger.Log(new DeviceScreensSubscriptionTrackerLogEntry(stringbldr.ToString(), TraceEventType.Information));
+                    _logger.Log(new DeviceScreensSubscriptionTrackerLogEntry(subscriptionLog.ToString(), TraceEventType.Information));
 
                     // Unsubscribes after logging, so the list logged is final once event delivery
                     // has stopped.
