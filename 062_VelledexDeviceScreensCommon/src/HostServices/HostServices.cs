@@ -232,24 +232,24 @@ namespace Velledex.DeviceScreens.Common.HostServices
         /// <returns>AsyncResult returned to the caller, on this caller closed the window</returns>
         public IAsyncResult BeginInvokeWriteAsOneWindow(IWriteAsOneSpecifier writeAsOneSpecifier, AsyncCallback callback, object state)
         {
-            AsyncResult<Status> enableResult = new AsyncResult<Status>(callback, state);
+            AsyncResult<Status> writeAsOneResult = new AsyncResult<Status>(callback, state);
             try
             {
                 // The tuple carries both the async result and the specifier because the worker
                 // receives one argument; InvokeWriteAsOneWindow unpacks it in the same order and
                 // type, so any change here must be matched there.
-                this.QueueWork(new Tuple<AsyncResult<Status>, IWriteAsOneSpecifier>(enableResult, writeAsOneSpecifier), this.InvokeWriteAsOneWindow, (args) => { });
+                this.QueueWork(new Tuple<AsyncResult<Status>, IWriteAsOneSpecifier>(writeAsOneResult, writeAsOneSpecifier), this.InvokeWriteAsOneWindow, (args) => { });
             }
             catch (Exception exception)
             {
                 // If queuing fails, the result is completed right away with an Unknown status, so
                 // the caller's callback still fires and EndInvokeWriteAsOneWindow has a finished
                 // result to read.
-                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
+                writeAsOneResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
                 this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.Invoke), DeviceScreenResource.ErrorOnInvoke, exception, ErrorDisposition.Log, null);
             }
 
-            return enableResult;
+            return writeAsOneResult;
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                    throw new ArgumentNullException(nameof(args));
                 }
 
-                var enableResult = tuple.Item1;
+                var writeAsOneResult = tuple.Item1;
                 var writeAsOne = tuple.Item2;
 
                 // The async result travels inside the message, so completing it is left to whoever
@@ -287,7 +287,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                     RendererBootstrapper = this.RendererBootstrapper,
                     DeviceScreenViewModel = this.ParentContent,
                     ParameterChangeNotificationCallback = writeAsOne.ParameterChangeNotificationCallback,
-                    AsyncResult = enableResult,
+                    AsyncResult = writeAsOneResult,
                     RendererBehavior = writeAsOne.RendererBehavior,
                     MarkedForTransferParameterHostCallback = this.IsMarkedForTransferParameterHostCallback,
                 };
@@ -380,9 +380,9 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.BeginInvokeActions), "Error encountered while executing method", exception, ErrorDisposition.Log);
                 // On failure a new result is created and completed with Unknown status, so the
                 // caller still gets a finished IAsyncResult whose callback has run.
-                AsyncResult<Status> enableResult = new AsyncResult<Status>(callback, state);
-                enableResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
-                return enableResult;
+                AsyncResult<Status> invokeActionsResult = new AsyncResult<Status>(callback, state);
+                invokeActionsResult.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, true);
+                return invokeActionsResult;
             }
         }
 
