@@ -382,7 +382,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
         /// <param name="args">object of data to be processed by another method when invoked</param>
         public override void InvokeWriteAsOneWindow(DoWorkEventArgs args)
         {
-            AsyncResult<Velledex.CCS.Common.Status.Status> callback;
+            AsyncResult<Velledex.CCS.Common.Status.Status> writeAsOneResult;
             IWriteAsOneSpecifier writeAllSpecifier;
             SubWindowMessage launchDisplayMessage;
 
@@ -400,7 +400,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 Tuple<AsyncResult<Velledex.CCS.Common.Status.Status>, IWriteAsOneSpecifier> tup =
                     args.Argument as Tuple<AsyncResult<Velledex.CCS.Common.Status.Status>, IWriteAsOneSpecifier>;
 
-                callback = tup.Item1;
+                writeAsOneResult = tup.Item1;
                 writeAllSpecifier = tup.Item2;
 
                 // The write-all window takes its node, change callback and renderer behavior from
@@ -415,7 +415,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                     RendererBootstrapper = RendererBootstrapper,
                     DeviceScreenViewModel = ParentContent,
                     ParameterChangeNotificationCallback = writeAllSpecifier.ParameterChangeNotificationCallback,
-                    AsyncResult = callback,
+                    AsyncResult = writeAsOneResult,
                     MarkedForTransferParameterHostCallback = IsMarkedForTransferParameterHostCallback,
                     NodeModelHandler = nodeModelHandler,
                     RendererBehavior = writeAllSpecifier.RendererBehavior
