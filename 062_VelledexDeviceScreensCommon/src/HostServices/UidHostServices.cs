@@ -397,11 +397,11 @@ namespace Velledex.DeviceScreens.Common.HostServices
                     throw new ArgumentNullException("args");
                 }
 
-                Tuple<AsyncResult<Velledex.CCS.Common.Status.Status>, IWriteAsOneSpecifier> tup =
+                Tuple<AsyncResult<Velledex.CCS.Common.Status.Status>, IWriteAsOneSpecifier> writeAsOneArguments =
                     args.Argument as Tuple<AsyncResult<Velledex.CCS.Common.Status.Status>, IWriteAsOneSpecifier>;
 
-                writeAsOneResult = tup.Item1;
-                writeAllSpecifier = tup.Item2;
+                writeAsOneResult = writeAsOneArguments.Item1;
+                writeAllSpecifier = writeAsOneArguments.Item2;
 
                 // The write-all window takes its node, change callback and renderer behavior from
                 // the specifier, not from this host. No save/cancel services are attached to it.
