@@ -293,8 +293,8 @@ namespace Velledex.DeviceScreens.Common.ViewModels
                 }
                 else if (clickResult == UserInteractionResult.No)
                 {
-                    SubWindowClosingCancelData dataOut = new SubWindowClosingCancelData(this, NodeModelHandler as IEditableNodeModelHandler);
-                    activeSaveCancelServices.HandleServiceOperation(dataOut);
+                    SubWindowClosingCancelData cancelData = new SubWindowClosingCancelData(this, NodeModelHandler as IEditableNodeModelHandler);
+                    activeSaveCancelServices.HandleServiceOperation(cancelData);
                 }
 
                 // After the prompt this method always returns without closing, whatever the user
