@@ -132,7 +132,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     evCdbStopDacOutputReq.m_Handle.m_Channel = (byte) EChannel.APPL;
                     evCdbStopDacOutputReq.m_Handle.m_PcrId = 0;
 
-                    var pos = evCdbStopDacOutputReq.Serialize();
+                    var pReq = evCdbStopDacOutputReq.Serialize();
 
                     DelegateTransmitRequesterType delTransmitRequester;
 
@@ -143,7 +143,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         delTransmitRequester = _mDelTransmitRequester;
                     }
 
-                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStopDacOutputReq.m_Handle.m_UniqueId, pos,
+                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStopDacOutputReq.m_Handle.m_UniqueId, pReq,
                         evCdbStopDacOutputReq.SizeOf(), true);
 
                     // A nonzero return code means the frame was not sent; the unique-id entry must
@@ -183,7 +183,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     evCdbStartFbAnalyzerReq.m_Handle.m_Channel = (byte) EChannel.APPL;
                     evCdbStartFbAnalyzerReq.m_Handle.m_PcrId = 0;
 
-                    var pos = evCdbStartFbAnalyzerReq.Serialize();
+                    var pReq = evCdbStartFbAnalyzerReq.Serialize();
 
                     DelegateTransmitRequesterType delTransmitRequester;
 
@@ -192,7 +192,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         delTransmitRequester = _mDelTransmitRequester;
                     }
 
-                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStartFbAnalyzerReq.m_Handle.m_UniqueId, pos,
+                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStartFbAnalyzerReq.m_Handle.m_UniqueId, pReq,
                         evCdbStartFbAnalyzerReq.SizeOf(), true);
 
                     if (rc != 0)
@@ -227,7 +227,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     evCdbStopFbAnalyzerReq.m_Handle.m_Channel = (byte) EChannel.APPL;
                     evCdbStopFbAnalyzerReq.m_Handle.m_PcrId = 0;
 
-                    var pos = evCdbStopFbAnalyzerReq.Serialize();
+                    var pReq = evCdbStopFbAnalyzerReq.Serialize();
 
                     DelegateTransmitRequesterType delTransmitRequester;
 
@@ -236,7 +236,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         delTransmitRequester = _mDelTransmitRequester;
                     }
 
-                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStopFbAnalyzerReq.m_Handle.m_UniqueId, pos,
+                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbStopFbAnalyzerReq.m_Handle.m_UniqueId, pReq,
                         evCdbStopFbAnalyzerReq.SizeOf(), true);
 
                     if (rc != 0)
@@ -319,7 +319,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                     evCdbDetectFfOnHartReq.m_Handle.m_Channel = (byte) EChannel.APPL;
                     evCdbDetectFfOnHartReq.m_Handle.m_PcrId = 0;
 
-                    var pos = evCdbDetectFfOnHartReq.Serialize();
+                    var pReq = evCdbDetectFfOnHartReq.Serialize();
 
                     DelegateTransmitRequesterType delTransmitRequester;
 
@@ -328,7 +328,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         delTransmitRequester = _mDelTransmitRequester;
                     }
 
-                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbDetectFfOnHartReq.m_Handle.m_UniqueId, pos,
+                    var rc = delTransmitRequester(EScClient.EM_SC_CLIENT_CDB2, evCdbDetectFfOnHartReq.m_Handle.m_UniqueId, pReq,
                         evCdbDetectFfOnHartReq.SizeOf(), true);
 
                     if (rc != 0)
