@@ -465,8 +465,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
             // says. A shorter reply makes ReadUInt16 throw EndOfStreamException.
             for (int i = 0; i < MaxFfSamplesSupported; i++)
             {
-                UInt16 m_PowerAmp = EvCdbTrans.ReverseBytes(binReader.ReadUInt16());
-                m_PowerAmplitude[i] = m_PowerAmp;
+                UInt16 powerAmplitude = EvCdbTrans.ReverseBytes(binReader.ReadUInt16());
+                m_PowerAmplitude[i] = powerAmplitude;
             }
         }
     }
