@@ -35,8 +35,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 {
                     _fileStream = File.Open("PID.csv", FileMode.Create, FileAccess.Write);
                     _textWriter = new StreamWriter(_fileStream, Encoding.UTF8, 1024, leaveOpen: true);
-                    CsvConfiguration c = new CsvConfiguration(CultureInfo.CurrentCulture);
-                    _csvWriter = new CsvWriter(_textWriter, c);
+                    CsvConfiguration csvConfig = new CsvConfiguration(CultureInfo.CurrentCulture);
+                    _csvWriter = new CsvWriter(_textWriter, csvConfig);
                     _csvWriter.WriteField("Timestamp");
                     _csvWriter.WriteField("Cfgd Setpoint");
                     _csvWriter.WriteField("Process Var Meas");
