@@ -124,9 +124,9 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                             // what gets reported.
                             Log("HrdwCfg(): Setting No Comm, No Diags Mode", null,
                                 TraceEventType.Information, EVerbosity.Deep);
-                            IHrdwCfg.ISetMode m_HrdwCfg = new HrdwCfg.SetMode(IHrdwCfg.EHrdwSel.NoCommNoDiags,
+                            IHrdwCfg.ISetMode noCommNoDiagsMode = new HrdwCfg.SetMode(IHrdwCfg.EHrdwSel.NoCommNoDiags,
                                 IHrdwCfg.EMode.NoCommNoDiags);
-                            m_HrdwCfg.Send();
+                            noCommNoDiagsMode.Send();
                             break;
                     }
 
