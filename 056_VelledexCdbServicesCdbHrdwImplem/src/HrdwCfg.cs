@@ -850,7 +850,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         if (_mExpectedTopology == IHrdwCfg.EExpectedTopology.Transmitter)
                         {
                             var transmitterCurrentLimit = float.IsNaN(measured4UstCurrentWhenInternalIsSelected)
-                                ? 23f
+                                ? MaxTransmitterCurrent
                                 : MaxTransmitterCurrentForInternalAmmeter;
                             var current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
                                 measuredCurrent : measured4UstCurrentWhenInternalIsSelected;
@@ -1005,7 +1005,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         if ((_mHrdwSel & IHrdwCfg.EHrdwSel.NcScBypass) == IHrdwCfg.EHrdwSel.NcScBypass)
                         {
                             var transmitterCurrentLimit = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
-                                23f :
+                                MaxTransmitterCurrent :
                                 MaxTransmitterCurrentForInternalAmmeter;
                             var current = float.IsNaN(measured4UstCurrentWhenInternalIsSelected) ?
                                 measuredCurrent : measured4UstCurrentWhenInternalIsSelected;
@@ -1030,7 +1030,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                             }
                             else if (IsSubStatusSet(m_listTerminalStatus[(int)_mTermPairSelected].subStatus,
                                          IHrdwCfg.EConfigSubStatus.ValveDetected) ||
-                                     (current > 23f) &&
+                                     (current > MaxTransmitterCurrent) &&
                                      !IsSame(measuredVoltage, measuredUpperTerminalOfInternalResistor))
                             {
                                 Log("HrdwCfg(): Starting default power supply for valve", null,
