@@ -575,7 +575,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                                 {
                                     substatusAmmeter = IHrdwCfg.EConfigSubStatus.CFG_CURRENT_IN_AMP;
                                     Log("HrdwCfg(): Current Detected in Ammeter", null);
-                                    if (Math.Abs(extCurrentMeasure) > 23f)
+                                    if (Math.Abs(extCurrentMeasure) > MaxAllowedExternalAmmeterCurrent)
                                     {
                                         substatusAmmeter |= IHrdwCfg.EConfigSubStatus.CFG_AMPS_EXCEED_10AMP;
                                         Log("HrdwCfg(): Ammeter current is exceeded", null);
