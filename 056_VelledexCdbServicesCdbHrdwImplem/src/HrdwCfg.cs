@@ -730,7 +730,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                         // limits (7 instead of 6).
                         if (_mHwMajorRevision >= 3 || _mHwMajorRevision == 0)
                         {
-                            maxTerminalVoltageForCurrentLimited = 24f;
+                            maxTerminalVoltageForCurrentLimited = HartPowerSupplyTerminalVoltageMaxForCurrentLimitedRev3;
                             maxPoweredPsCurrent = 7f;
                             maxPotentialInternalAnelogOutForCurrentLimited = 7f;
                         }
