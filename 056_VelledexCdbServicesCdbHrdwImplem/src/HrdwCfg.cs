@@ -499,7 +499,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                         // Revision 0 is treated like revision 3 and later. Both branches use the
                         // same current limits; only the terminal voltage limit differs.
-                        if (_mHwMajorRevision >= 3 || _mHwMajorRevision == 0)
+                        if (_mHwMajorRevision >= FfHardwareMajorRevision3 || _mHwMajorRevision == 0)
                         {
                             maxTerminalVoltageForCurrentLimited =
                                 FfTerminalVoltageMaxForCurrentLimitedRev3;
@@ -632,7 +632,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                         // rev3167 means revision 0 or 3+ hardware with every 167-ohm bit selected.
                         // On such hardware the current is read at the 4 uA measurement point.
-                        var rev3167 = (_mHwMajorRevision == 0 || _mHwMajorRevision >= 3) &&
+                        var rev3167 = (_mHwMajorRevision == 0 || _mHwMajorRevision >= HartHardwareMajorRevision3) &&
                                       (_mHrdwSel & _HrdwSelFor167Ohms) == _HrdwSelFor167Ohms;
                         // A transmitter must first power up. The wait is for 2.5 units of loop
                         // current before the measurements are taken.
@@ -728,7 +728,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                         // Revision 0 is again grouped with revision 3 and later, using the higher
                         // limits (7 instead of 6).
-                        if (_mHwMajorRevision >= 3 || _mHwMajorRevision == 0)
+                        if (_mHwMajorRevision >= HartHardwareMajorRevision3 || _mHwMajorRevision == 0)
                         {
                             maxTerminalVoltageForCurrentLimited = HartPowerSupplyTerminalVoltageMaxForCurrentLimitedRev3;
                             maxPoweredPsCurrent = 7f;
