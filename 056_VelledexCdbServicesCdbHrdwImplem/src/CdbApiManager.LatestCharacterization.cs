@@ -262,7 +262,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
                 }
                 // 0xDEAF marks a valid data section. Any other value rejects the whole upload
                 // before any data is allocated.
-                if (characterizationHeader.m_DataSectionSignature != 0xDEAF)
+                if (characterizationHeader.m_DataSectionSignature != CCharacterizationHeader.CharacterizationSignature)
                 {
                     CdbApiManager.Log("Characterization Signature mismatch", null, TraceEventType.Error, EVerbosity.Critical);
                     return EStatus.ParsingFailed;

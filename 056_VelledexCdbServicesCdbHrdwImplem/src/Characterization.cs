@@ -133,7 +133,7 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
                     // A header without this signature value is taken as the end of the stored
                     // sets, not as an error.
-                    if (charHeader.m_DataSectionSignature != 0xDEAF)
+                    if (charHeader.m_DataSectionSignature != CharacterizationData.CCharacterizationHeader.CharacterizationSignature)
                     {
                         // Most likely no more data available
                         break;
