@@ -62,10 +62,10 @@ namespace Velledex.CCS.UipHosting.InProc.Handler
         /// Each call returns a new handler; reusing one per device is left to the launcher that
         /// calls this.
         /// </summary>
-        public IUipHandler Create(SystemId systemId, Guid uipId, UipContext context, CallContext callContext, string label, LaunchSource launchSource, ILockManager internallockManager, IUipLauncher uipLauncher)
+        public IUipHandler Create(SystemId systemId, Guid uipId, UipContext context, CallContext callContext, string label, LaunchSource launchSource, ILockManager internalLockManager, IUipLauncher uipLauncher)
         {
             return new InProcUipHandler(systemId, uipId, context, callContext, _uipWindowViewModelFactory, UipLauncherFactory, _notificationService,
-                 _informationProvider, _dispatcher, _logger, label, launchSource, internallockManager, uipLauncher);
+                 _informationProvider, _dispatcher, _logger, label, launchSource, internalLockManager, uipLauncher);
         }
     }
 }

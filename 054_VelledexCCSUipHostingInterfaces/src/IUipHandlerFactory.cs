@@ -11,6 +11,6 @@ namespace Velledex.CCS.UipHosting.Interfaces
     public interface IUipHandlerFactory
     {
         IUipLauncherFactory UipLauncherFactory { get; set; }
-        IUipHandler Create(SystemId systemId, Guid uipId, UipContext context, CallContext callContext, string label, LaunchSource launchSource, ILockManager internallockManager, IUipLauncher uipLauncher);
+        IUipHandler Create(SystemId systemId, Guid uipId, UipContext context, CallContext callContext, string label, LaunchSource launchSource, ILockManager internalLockManager, IUipLauncher uipLauncher);
     }
 }
