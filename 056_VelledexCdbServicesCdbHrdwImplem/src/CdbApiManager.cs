@@ -1076,8 +1076,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 
 			public virtual EStatus Send(DelegateWaitForConfirmation delWaitForConfirmation = null)
 			{
-				string data = ToString() + "Send()";
-				Log(data, null, TraceEventType.Information, EVerbosity.COARSE);
+				string logMessage = ToString() + "Send()";
+				Log(logMessage, null, TraceEventType.Information, EVerbosity.COARSE);
 
 				if (delWaitForConfirmation == null)
 				{
@@ -1098,8 +1098,8 @@ namespace Velledex.CdbServices.CdbHrdwImplementation
 				// still waits; the send is refused rather than overwrite that waiter.
 				if (m_IdAcknList[m_RequestId].reference.Target != null)
 				{
-					data = ToString() + "Send(). " + "Acknowledge list target is not NULL";
-					Log(data, null, TraceEventType.Error, EVerbosity.TERSE);
+					logMessage = ToString() + "Send(). " + "Acknowledge list target is not NULL";
+					Log(logMessage, null, TraceEventType.Error, EVerbosity.TERSE);
 					return EStatus.CDB_ACK_FAILURE;
 				}
 				m_IdAcknList[m_RequestId].reference = weakReference;
