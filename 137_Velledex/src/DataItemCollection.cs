@@ -43,7 +43,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         IEddService eddService, CallHandleContext context)
     {
         IDataItem dataItem;
-        object obj;
+        object childDataItemsLock;
         bool lockTaken;
         List<ReferenceIdentifierElement> referenceIdentifierElementList;
         ReferenceIdentifierElement referenceIdentifierElement;
@@ -68,11 +68,11 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         if (startingKeyElements.Count == 1)
             return this;
 
-        obj = this.childDataItems;
+        childDataItemsLock = this.childDataItems;
         lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref lockTaken);
+            Monitor.Enter(childDataItemsLock, ref lockTaken);
             // The key layout is collection, expression, member, then the member's own key; index 2
             // carries the member id that keys childDataItems.
             memberId = startingKeyElements[2].ItemId;
@@ -102,7 +102,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         finally
         {
             if (lockTaken)
-                Monitor.Exit(obj);
+                Monitor.Exit(childDataItemsLock);
         }
         // The recursive Create on the child runs after the lock is released, so this collection's
         // lock is not held while the child builds its own nested items.
@@ -112,7 +112,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     public override IDataItem Get(SystemId systemId, List<ReferenceIdentifierElement> keyElements)
     {
         IDataItem dataItem;
-        object obj;
+        object childDataItemsLock;
         bool lockTaken;
         ReferenceIdentifierElement referenceIdentifierElement;
 
@@ -134,11 +134,11 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             return null;
         }
 
-        obj = this.childDataItems;
+        childDataItemsLock = this.childDataItems;
         lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref lockTaken);
+            Monitor.Enter(childDataItemsLock, ref lockTaken);
             if (!this.childDataItems.TryGetValue(keyElements[2].ItemId, out dataItem))
             {
                 return null;
@@ -147,7 +147,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         finally
         {
             if (lockTaken)
-                Monitor.Exit(obj);
+                Monitor.Exit(childDataItemsLock);
         }
         // The child handles the remainder starting at index 3 outside the lock; if the member was
         // removed in the meantime, the child reference obtained under the lock is still used.
@@ -157,7 +157,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     public override bool Remove(List<ReferenceIdentifierElement> keyElements)
     {
         uint memberId;
-        object obj;
+        object childDataItemsLock;
         bool lockTaken;
         IDataItem dataItem;
         bool removed;
@@ -175,11 +175,11 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         this.ValidateItemId(this.ItemId, referenceIdentifierElement.ItemId);
         this.ValidateItemType(ItemTypeEnum.Collection, referenceIdentifierElement.ItemType);
         memberId = keyElements[2].ItemId;
-        obj = this.childDataItems;
+        childDataItemsLock = this.childDataItems;
         lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref lockTaken);
+            Monitor.Enter(childDataItemsLock, ref lockTaken);
             if (this.childDataItems.TryGetValue(memberId, out dataItem))
             {
                 if (keyElements.Count == 4)
@@ -196,7 +196,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         finally
         {
             if (lockTaken)
-                Monitor.Exit(obj);
+                Monitor.Exit(childDataItemsLock);
         }
         return removed;
     }
@@ -208,16 +208,16 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     public override IEnumerable<IVariable> SetQualityBelow(List<IdedValueItemReferenceIdentifier> exceptedParamRefIds, DataQuality quality)
     {
         List<IVariable> variables;
-        object obj;
+        object childDataItemsLock;
         bool lockTaken;
         IEnumerator<IDataItem> enumerator;
 
         variables = new List<IVariable>();
-        obj = this.childDataItems;
+        childDataItemsLock = this.childDataItems;
         lockTaken = false;
         try
         {
-            Monitor.Enter(obj, ref lockTaken);
+            Monitor.Enter(childDataItemsLock, ref lockTaken);
             enumerator = this.childDataItems.Values.GetEnumerator();
             using (enumerator)
             {
@@ -231,7 +231,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         finally
         {
             if (lockTaken)
-                Monitor.Exit(obj);
+                Monitor.Exit(childDataItemsLock);
         }
 
         return variables;
