@@ -99,12 +99,11 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 			throw new StatusException(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.MoreKeyElementsNeeded), "The second element of keyElementList must be a Block.");
 		}
 
-		Dictionary<uint, IDataItem> dictionary = dataItems;
 		IDataItem dataItem;
 		// Lookup and insertion happen under one lock so two callers asking for the same block
 		// index get one shared item instead of racing to add it, which would make Dictionary.Add
 		// throw.
-		lock (dictionary)
+		lock (dataItems)
 		{
 			uint itemId = startingKeyElements[1].ItemId; //The blockIndex of the block
 			if (!dataItems.TryGetValue(itemId, out dataItem))
@@ -268,9 +267,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 		}
 
 		IDataItem value;
-		Dictionary<uint, IDataItem> obj = dataItems;
-
-		lock (obj)
+		lock (dataItems)
 		{
 			// Only the lookup is locked; the nested Get runs after the lock is released. A missing
 			// block index returns null instead of creating the item, unlike Create.
