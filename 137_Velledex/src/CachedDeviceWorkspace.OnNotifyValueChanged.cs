@@ -97,14 +97,14 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 						IdedValueItemReferenceIdentifier referenceIdentifier = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Parameter, keyedValue.Key, keyedValue.Key);
 						IVariable variable = GetWorkspaceStorage().Get(GetView().SystemId, referenceIdentifier) as IVariable;
 						listItemIds.Add(referenceIdentifier);
-						ReferenceIdentifierElement[] array = referenceIdentifier.ValueAccessKey.KeyElements.ToArray();
+						ReferenceIdentifierElement[] keyElements = referenceIdentifier.ValueAccessKey.KeyElements.ToArray();
 						// The new count value is read as an unsigned number. Element 2 of the key
 						// is the entry index, so with a count of 3, entries with index 0, 1 and 2
 						// are refreshed.
 						uint newCount = Convert.ToUInt32(item.Value.Data);
 						// A key with two or fewer elements has no index element, so it is logged
 						// instead.
-						if (array.Length <= 2)
+						if (keyElements.Length <= 2)
 						{
 							LogEntry entry = new LogEntry($"Unsupported list ref id detected: '{referenceIdentifier.ToFullString()}'.", new List<string> { "General", "ConfigurationManager", "ParamCache" }, TraceEventType.Error);
 							entry.Categories.Add(GetView().SystemId.ToString());
@@ -113,7 +113,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 								logger.Log(entry);
 							}
 						}
-						else if (variable != null && array[2].ItemId < newCount)
+						else if (variable != null && keyElements[2].ItemId < newCount)
 						{
 							// The cached value is sent with unknown quality so that the refresh
 							// handler reads it again.

@@ -356,7 +356,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         IdedNonValueItemReferenceIdentifier itemRid;
         AttributeKeywordReferenceIdentifier attributeAccessKey;
         EddChildrenSpecifier childrenSpecifier;
-        ReferenceIdentifierElement[] array;
+        ReferenceIdentifierElement[] typeKeyElements;
         IEnumerator<EddServiceReference> enumerator;
         ReferenceIdentifierBuilder builder;
         ReferenceIdentifierElement keyElement;
@@ -379,7 +379,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             childrenSpecifier = new EddChildrenSpecifier(attributeAccessKey, context);
             // The type path gets the same Expression 0 step that BuildAttributeRid adds to the
             // data path, so the two identifiers stay parallel as member steps are appended.
-            array = ((IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[1]
+            typeKeyElements = ((IdedNonValueItemReferenceIdentifier) typeRid).AttributeAccessKey.KeyElements.Concat(new ReferenceIdentifierElement[1]
             {
                 new ReferenceIdentifierElement(ItemTypeEnum.Members, 0U)
             }).ToArray<ReferenceIdentifierElement>();
@@ -399,7 +399,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)
                     });
                     index = builder.CreateSimpleRid(keyElement.ItemType, new CompoundKey(keyElements));
-                    referenceIdentifierElements = array.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
+                    referenceIdentifierElements = typeKeyElements.Concat<ReferenceIdentifierElement>(new ReferenceIdentifierElement[2]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Member, memberId),
                         new ReferenceIdentifierElement(keyElement.ItemType, keyElement.ItemId)

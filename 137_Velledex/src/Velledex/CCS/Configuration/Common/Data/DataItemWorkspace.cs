@@ -374,10 +374,10 @@ namespace Velledex.CCS.Configuration.Common.Data
                     new AttributeSpecifier(AttributeNameEnum.TypeDefinition)
                 };
                 EddAttributesSpecifier attributesSpecifier = new EddAttributesSpecifier((DdItemReferenceIdentifier)containerRid, attrSpecifiers, context);
-                AttributeResult[] array = eddService.GetAttributes(attributesSpecifier).ToArray();
+                AttributeResult[] attributeResults = eddService.GetAttributes(attributesSpecifier).ToArray();
                 // The type definition is fetched only as a check; its value is not used. A missing
                 // or failed result stops the call before any element identifiers are built.
-                AttributeResult attributeResult = array.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
+                AttributeResult attributeResult = attributeResults.FirstOrDefault(result => result.AttributeName == AttributeNameEnum.TypeDefinition);
 
                 if (attributeResult == null)
                     throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.StatusAttributeNotFound), "Failed to get type definition");
