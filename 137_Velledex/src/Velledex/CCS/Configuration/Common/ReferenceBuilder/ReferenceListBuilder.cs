@@ -223,16 +223,16 @@ namespace Velledex.CCS.Configuration.Common.ReferenceBuilder
 			// Builds an identifier for the list item from the remaining elements. For a key such
 			// as [A, L, E], the range keeps [A, L] and L's item type and id become the target, so
 			// the count is asked of L rather than of its elements.
-			var temp = referenceIdentifierBuilder.CreateNonValueAppendedReferenceIdentifier(listElementsRid, referenceIdentifierElements[referenceIdentifierElements.Count - 1].ItemType, referenceIdentifierElements[referenceIdentifierElements.Count - 1].ItemId);
+			var listItemRid = referenceIdentifierBuilder.CreateNonValueAppendedReferenceIdentifier(listElementsRid, referenceIdentifierElements[referenceIdentifierElements.Count - 1].ItemType, referenceIdentifierElements[referenceIdentifierElements.Count - 1].ItemId);
 
-			listCount = this._eddService.GetListCountAttribute((DdItemReferenceIdentifier)temp, context);
+			listCount = this._eddService.GetListCountAttribute((DdItemReferenceIdentifier)listItemRid, context);
 
 			// A count attribute of zero is taken to mean the description gives no fixed count, so
 			// the actual count is read from the workspace instead. A list that truly has zero
 			// elements also takes this path.
 			if (listCount == 0)
 			{
-				listCount = this._workspaceDirector.GetActualListCount((DdItemReferenceIdentifier)temp, context);
+				listCount = this._workspaceDirector.GetActualListCount((DdItemReferenceIdentifier)listItemRid, context);
 			}
 
 			return listCount;
