@@ -104,11 +104,11 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
                         // The callback does nothing because EndGetScaledValue is called right away
                         // and waits for the result, which makes this read synchronous.
-                        var obj = WorkspaceDirector.BeginGetScaledValue(gsVal, context, asyncResult =>
+                        var pendingRead = WorkspaceDirector.BeginGetScaledValue(gsVal, context, asyncResult =>
                         {
                         }, null);
 
-                        attributeValueOrError = WorkspaceDirector.EndGetScaledValue(obj).Data;
+                        attributeValueOrError = WorkspaceDirector.EndGetScaledValue(pendingRead).Data;
                     }
 
                     // A missing value replaces the shared status, so every later result in this
