@@ -45,12 +45,12 @@ namespace Velledex.CCS.Configuration.Common.ConfigChangeMonitor
             }
         }
 
-        protected virtual void OnValueChanged(ValueChangedEventArgs obj)
+        protected virtual void OnValueChanged(ValueChangedEventArgs e)
         {
             // Copy to a local first so a concurrent unsubscribe to null cannot cause a null call
             // between the check and the invoke.
             Action<ValueChangedEventArgs> handler = _valueChanged;
-            handler?.Invoke(obj);
+            handler?.Invoke(e);
         }
         /// <summary>
         /// Relay event with the same thread-safe add and remove pattern as NotifyValueChanged.
@@ -82,10 +82,10 @@ namespace Velledex.CCS.Configuration.Common.ConfigChangeMonitor
             }
         }
 
-        protected virtual void OnValueChangedRelay(ValueChangedEventArgs obj)
+        protected virtual void OnValueChangedRelay(ValueChangedEventArgs e)
         {
             Action<ValueChangedEventArgs> handler = _valueChangedRelay;
-            handler?.Invoke(obj);
+            handler?.Invoke(e);
         }
 
         public List<ReferenceIdentifier> HandleValueChanged(ValueChangedEventArgs valueChangedEvent, INotificationService notificationService, IDeviceWorkspace deviceWorkspace, CallHandleContext context)
