@@ -32,25 +32,25 @@ public class AttributeNameItem : ReferenceValue
     /// <summary>
     /// Equality comparison.
     /// </summary>
-    /// <param name="obj1"> The first object to compare. </param>
-    /// <param name="obj2"> The second object to compare. </param>
+    /// <param name="item1"> The first object to compare. </param>
+    /// <param name="item2"> The second object to compare. </param>
     /// <returns> True, if the objects are equal.  Otherwise, false. </returns>
-    public static bool AreEqual(AttributeNameItem obj1, AttributeNameItem obj2)
+    public static bool AreEqual(AttributeNameItem item1, AttributeNameItem item2)
     {
         // This also covers both arguments being null, which count as equal.
-        if (ReferenceEquals(obj1, obj2))
+        if (ReferenceEquals(item1, item2))
         {
             return true;
         }
 
         // If one is null, but not both, return false.
-        if (((object)obj1 == null) || ((object)obj2 == null))
+        if (((object)item1 == null) || ((object)item2 == null))
         {
             return false;
         }
 
         // Now we know neither are null.  Implement the value equality here
-        return obj1.AttributeName == obj2.AttributeName;
+        return item1.AttributeName == item2.AttributeName;
     }
 
     /// <summary>
@@ -109,13 +109,13 @@ public class AttributeNameItem : ReferenceValue
     /// <summary>
     /// Inequality comparison.
     /// </summary>
-    /// <param name="obj1"> The first object to compare. </param>
-    /// <param name="obj2"> The second object to compare. </param>
+    /// <param name="item1"> The first object to compare. </param>
+    /// <param name="item2"> The second object to compare. </param>
     /// <returns> True, if the instances are not equal.  Otherwise, false. </returns>
-    public static bool AreNotEqual(AttributeNameItem obj1, AttributeNameItem obj2)
+    public static bool AreNotEqual(AttributeNameItem item1, AttributeNameItem item2)
     {
         // Negation keeps this exactly consistent with AreEqual, including the null cases.
-        return !AreEqual(obj1, obj2);
+        return !AreEqual(item1, item2);
     }
 
     /// <summary>
