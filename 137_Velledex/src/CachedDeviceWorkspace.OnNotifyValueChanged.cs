@@ -44,10 +44,10 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 				countList = defaultValueResolver.GetListCountVariableTable((DdItemReferenceIdentifier)args.ValueList.First().ReferenceIdentifier, args.ValueList.First().Context).ToList();
 			}
 			List<IdedValueItemReferenceIdentifier> list = new List<IdedValueItemReferenceIdentifier>();
-			ValueChangedEventArgs valueChangedEventArgs = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
-			ValueChangedEventArgs valueChangedEventArgs2 = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
+			ValueChangedEventArgs propagatedChanges = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
+			ValueChangedEventArgs filteredMethodWrites = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
 			List<IdedValueItemReferenceIdentifier> listItemIds = new List<IdedValueItemReferenceIdentifier>();
-			ValueChangedEventArgs valueChangedEventArgs3 = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
+			ValueChangedEventArgs refreshChanges = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
 			foreach (ValueChange item in args.ValueList)
 			{
 				if (!ShouldPropagateChange(item))
@@ -56,7 +56,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 					// it is not cached, marked or recorded.
 					if (args.IsBuiltinSendWriteCmd)
 					{
-						valueChangedEventArgs2.ValueList.Add(new ValueChange(item.ReferenceIdentifier, WorkspaceHandle, item.DependentAttribute, item.Value, item.Context));
+						filteredMethodWrites.ValueList.Add(new ValueChange(item.ReferenceIdentifier, WorkspaceHandle, item.DependentAttribute, item.Value, item.Context));
 					}
 					continue;
 				}
@@ -117,11 +117,11 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 						{
 							// The cached value is sent with unknown quality so that the refresh
 							// handler reads it again.
-							valueChangedEventArgs3.ValueList.Add(new ValueChange(referenceIdentifier, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), new DataQuality(QualityEnum.Invalidated), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
+							refreshChanges.ValueList.Add(new ValueChange(referenceIdentifier, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), new DataQuality(QualityEnum.Invalidated), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
 						}
 					}
 				}
-				valueChangedEventArgs.ValueList.Add(new ValueChange(item.ReferenceIdentifier, WorkspaceHandle, item.DependentAttribute, item.Value, item.Context));
+				propagatedChanges.ValueList.Add(new ValueChange(item.ReferenceIdentifier, WorkspaceHandle, item.DependentAttribute, item.Value, item.Context));
 				list.Add(item.ReferenceIdentifier);
 				if (args.IsBuiltinSendWriteCmd)
 				{
@@ -135,7 +135,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 			// Caching takes the original args, including filtered changes, and runs before the
 			// pending marks and the removal of list entries.
 			CacheValues(args);
-			foreach (ValueChange vc in valueChangedEventArgs.ValueList)
+			foreach (ValueChange vc in propagatedChanges.ValueList)
 			{
 				try
 				{
@@ -146,7 +146,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 				catch (ObjectDisposedException)
 				{
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
 					LogEntry entry = new LogEntry("exception caught while calling SetRelationPendingQuality()", new List<string>
 					{
@@ -155,27 +155,27 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 					{
 						{
 							"Exception",
-							ex2
+							ex
 						}
 					}, TraceEventType.Error);
 					logger.Log(entry);
 				}
 			}
-			foreach (IdedValueItemReferenceIdentifier item2 in listItemIds)
+			foreach (IdedValueItemReferenceIdentifier listItemId in listItemIds)
 			{
 				// Collected list entries are dropped only after caching, so their stale values are
 				// not kept.
-				GetWorkspaceStorage().Remove(item2);
+				GetWorkspaceStorage().Remove(listItemId);
 			}
 			// Forwarded changes and method-only changes are combined into one background work
 			// item, ordered propagated changes first.
-			if (valueChangedEventArgs.ValueList.Any() || valueChangedEventArgs2.ValueList.Any())
+			if (propagatedChanges.ValueList.Any() || filteredMethodWrites.ValueList.Any())
 			{
-				ValueChangedEventArgs valueChangedEventArgs4 = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
-				valueChangedEventArgs4.ValueList.AddRange(valueChangedEventArgs.ValueList);
-				valueChangedEventArgs4.ValueList.AddRange(valueChangedEventArgs2.ValueList);
-				WorkItemContext item3 = new WorkItemContext(GetView().SystemId, valueChangedEventArgs4.ValueList.First().Context.Context, new WaitCallback(HandleValueChanged), valueChangedEventArgs4, "OnValueChanged");
-				privateThreadPool.QueueUserWorkItem(item3);
+				ValueChangedEventArgs forwardedChanges = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
+				forwardedChanges.ValueList.AddRange(propagatedChanges.ValueList);
+				forwardedChanges.ValueList.AddRange(filteredMethodWrites.ValueList);
+				WorkItemContext forwardWorkItem = new WorkItemContext(GetView().SystemId, forwardedChanges.ValueList.First().Context.Context, new WaitCallback(HandleValueChanged), forwardedChanges, "OnValueChanged");
+				privateThreadPool.QueueUserWorkItem(forwardWorkItem);
 			}
 			// This call context exists only for the invalidation check, and the finally block
 			// destroys it even if the check throws.
@@ -183,7 +183,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 			List<ReferenceIdentifier> invalidatedIds;
 			try
 			{
-				invalidatedIds = configChangeMonitor.HandleValueChanged(valueChangedEventArgs, notificationService, this, cacheCheckContext);
+				invalidatedIds = configChangeMonitor.HandleValueChanged(propagatedChanges, notificationService, this, cacheCheckContext);
 			}
 			finally
 			{
@@ -195,33 +195,33 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 				// ids of the changed values in list are passed along with them.
 				foreach (IVariable variable in GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, invalidatedId, list, new DataQuality(QualityEnum.Invalidated)))
 				{
-					valueChangedEventArgs3.ValueList.Add(new ValueChange(variable.RefId, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), variable.GetValueAttribute<DataQuality>(ValueAttributeNameEnum.Quality), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
+					refreshChanges.ValueList.Add(new ValueChange(variable.RefId, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), variable.GetValueAttribute<DataQuality>(ValueAttributeNameEnum.Quality), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
 				}
 			}
 			// List entries and invalidated dependents are refreshed together in one background
 			// work item.
-			if (valueChangedEventArgs3.ValueList.Any())
+			if (refreshChanges.ValueList.Any())
 			{
-				WorkItemContext refreshWorkItem = new WorkItemContext(GetView().SystemId, valueChangedEventArgs3.ValueList.First().Context.Context, new WaitCallback(HandleConfigChanged), valueChangedEventArgs3, "OnValueChanged");
+				WorkItemContext refreshWorkItem = new WorkItemContext(GetView().SystemId, refreshChanges.ValueList.First().Context.Context, new WaitCallback(HandleConfigChanged), refreshChanges, "OnValueChanged");
 				privateThreadPool.QueueUserWorkItem(refreshWorkItem);
 			}
 		}
 		catch (ObjectDisposedException)
 		{
 		}
-		catch (Exception ex3)
+		catch (Exception ex)
 		{
-			LogEntry entry2 = new LogEntry("exception caught during OnValueChanged()", new List<string>
+			LogEntry entry = new LogEntry("exception caught during OnValueChanged()", new List<string>
 			{
 				"Configuration"
 			}, new Dictionary<string, object>
 			{
 				{
 					"Exception",
-					ex3
+					ex
 				}
 			}, TraceEventType.Error);
-			logger.Log(entry2);
+			logger.Log(entry);
 		}
 	}
 }
