@@ -74,7 +74,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
         /// <returns>string</returns>
         static string ResolveLanguageName(string userInputLanguage)
         {
-            string temp;
+            string canonicalName;
 
             // A null or empty locale is rejected here, which also keeps the index of the first
             // character below in range.
@@ -91,35 +91,35 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             }
 
             // build the canonical form of the locale specification string, which needs always to begin with the terminator character, '|'
-            temp = "|"; // start the copy with a leading '|'
+            canonicalName = "|"; // start the copy with a leading '|'
 
             // trim any leading or trailing space
             char[] charsToTrim = { ' ' };
             // A string of only spaces passes the empty check above, trims to nothing, and yields
             // "||".
-            var temp2 = userInputLanguage.ToLower();
-            temp2 = temp2.Trim(charsToTrim);
+            var lowerCaseInput = userInputLanguage.ToLower();
+            lowerCaseInput = lowerCaseInput.Trim(charsToTrim);
 
             // Lowercasing happens before the letter test, so upper-case input is kept rather than
             // ending the copy at its first capital.
             int i = 0;
             // Copying stops at the first character that is neither a lowercase letter nor a space,
             // so input like "en-US" becomes "|en|" and "de_DE" becomes "|de|".
-            while (i < temp2.Count())
+            while (i < lowerCaseInput.Count())
             {
                 // copy letters and spaces; stop at the first other character
-                if ((temp2[i] < 'a' || temp2[i] > 'z') && temp2[i] != ' ')
+                if ((lowerCaseInput[i] < 'a' || lowerCaseInput[i] > 'z') && lowerCaseInput[i] != ' ')
                 {
                     break;
                 }
-                temp += temp2[i];
+                canonicalName += lowerCaseInput[i];
                 i++;
             }
             // Spaces copied just before the stopping character would otherwise sit in front of the
             // closing '|', e.g. "en us-x" would give "|en us|" only after this trim.
-            temp = temp.TrimEnd(charsToTrim);
-            temp += "|"; //need to terminate with the terminator character '|'            
-            return temp;
+            canonicalName = canonicalName.TrimEnd(charsToTrim);
+            canonicalName += "|"; //need to terminate with the terminator character '|'            
+            return canonicalName;
         }
 
         /// <summary>
