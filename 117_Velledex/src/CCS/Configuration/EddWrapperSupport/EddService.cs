@@ -432,14 +432,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             // Any reference other than a configuration one must implement
             // IDdAttributeAccessIdentifier, or this cast throws InvalidCastException.
-            foreach (ReferenceIdentifierElement temp in ((IDdAttributeAccessIdentifier)referenceIdentifier).AttributeAccessKey.KeyElements.ToList())
+            foreach (ReferenceIdentifierElement keyElement in ((IDdAttributeAccessIdentifier)referenceIdentifier).AttributeAccessKey.KeyElements.ToList())
             {
                 // Only the first block element in the key is used; later block elements are
                 // ignored.
-                if (temp.ItemType == ItemTypeEnum.Block)
+                if (keyElement.ItemType == ItemTypeEnum.Block)
                 {
-                    uint temp2 = temp.ItemId;
-                    iRet = _blockHandleResolver.GetBlockInstanceByIndex(temp2);
+                    iRet = _blockHandleResolver.GetBlockInstanceByIndex(keyElement.ItemId);
                     return iRet;
                 }
             }
