@@ -140,9 +140,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     string.Format("EddWrapper:GetAttributes failed. Error code: {0}", result));
             }
             var rowIndex = 0u;
-            // obj is declared outside the loop and ConvertToObject sets it again for every row, so
+            // rowValue is declared outside the loop and ConvertToObject sets it again for every row, so
             // a row cannot see the previous row's value.
-            object obj = null;
+            object rowValue = null;
             while (rowIndex < rowCount)
             {
                 WrapperAttributeEnum wrapperAttributeEnum = default(WrapperAttributeEnum);
@@ -154,7 +154,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 try
                 {
                     wrapperAttributeResponse.GetAttributeRow(rowIndex, out wrapperAttributeEnum, out valueArgument, out errorStruct);
-                    _converter.ConvertToObject(valueArgument, out obj);
+                    _converter.ConvertToObject(valueArgument, out rowValue);
 
                     Status status;
                     object resolveAttributeValue = null;
@@ -167,10 +167,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
                         // A successful row whose converted value is null keeps a null value. In
                         // that case no resolver is looked up for it.
-                        if (obj != null)
+                        if (rowValue != null)
                         {
                             resolveAttributeValue = _attributeValueResolverLocator.GetAttributeValueResolver(_attributeNameResolver.ResolveAttributeSpecifierNameEnum(wrapperAttributeEnum))
-                                .ResolveAttributeValue(obj);
+                                .ResolveAttributeValue(rowValue);
                         }
                     }
                     else
@@ -242,9 +242,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             for (uint rowIndx = 0; rowIndx < rowCount; rowIndx++)
             {
-                object obj = null;
+                object rowValue = null;
                 wrapperAttributeResponse.GetAttributeRow(rowIndx, out wrapperAttributeEnum, out valueArgument, out errorStruct);
-                _converter.ConvertToObject(valueArgument, out obj);
+                _converter.ConvertToObject(valueArgument, out rowValue);
                 if (errorStruct.erType != ErrorType.ExecutionStatus)
                 {
                     throw new StatusException(new EddWrapperStatus(new EddWrapperError(errorStruct.ercode, _wrapperInforResolver.GetErrorType(errorStruct.erType))),
@@ -253,7 +253,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 var eddWrapperAttributeEnum = _attributeNameResolver.ResolveAttributeSpecifierNameEnum(wrapperAttributeEnum);
                 // Dictionary.Add throws if two rows resolve to the same attribute name, so
                 // duplicate enums in the request fail here.
-                attributePairs.Add(eddWrapperAttributeEnum, obj);
+                attributePairs.Add(eddWrapperAttributeEnum, rowValue);
             }
         }
 
