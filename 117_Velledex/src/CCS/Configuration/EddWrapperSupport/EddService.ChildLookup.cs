@@ -254,16 +254,16 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var children = GetChildren(specifier);
             // An array result is used as is; any other sequence is copied once so it is enumerated
             // a single time.
-            var array = children as EddServiceReference[];
+            var childReferences = children as EddServiceReference[];
 
-            if (array == null)
+            if (childReferences == null)
             {
-                array = children.ToArray();
+                childReferences = children.ToArray();
             }
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < childReferences.Length; i++)
             {
-                childRef = array[i];
+                childRef = childReferences[i];
                 if (childRef.LookUpFeature(FeatureType.FeatureName).Value.Equals(childSpecifier.Name))
                 {
                     return childRef;
