@@ -731,13 +731,13 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
             }
             else if (leftValue.Data is ulong && rightValue.Data is uint)
             {
-                object temp = CommonConverter.ConvertToTargetType(rightValue, leftType);
-                IsLeftEqualToRight = leftValue.Data.Equals(temp);
+                object convertedRight = CommonConverter.ConvertToTargetType(rightValue, leftType);
+                IsLeftEqualToRight = leftValue.Data.Equals(convertedRight);
             }
             else if (rightValue.Data is ulong && leftValue.Data is uint)
             {
-                object temp2 = CommonConverter.ConvertToTargetType(leftValue, rightType);
-                IsLeftEqualToRight = rightValue.Data.Equals(temp2);
+                object convertedLeft = CommonConverter.ConvertToTargetType(leftValue, rightType);
+                IsLeftEqualToRight = rightValue.Data.Equals(convertedLeft);
             }
         }
 
