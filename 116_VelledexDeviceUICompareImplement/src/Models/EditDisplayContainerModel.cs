@@ -111,13 +111,13 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
                 return false;
 
             var uidModel1Label = uidModel1.GetLabel();
-            var uidModel1Label2 = uidModel2.GetLabel();
+            var uidModel2Label = uidModel2.GetLabel();
 
             if (string.IsNullOrEmpty(uidModel1Label))
                 return false;
-            else if (string.IsNullOrEmpty(uidModel1Label2))
+            else if (string.IsNullOrEmpty(uidModel2Label))
                 return false;
-            else if (uidModel1Label.Equals(uidModel1Label2))
+            else if (uidModel1Label.Equals(uidModel2Label))
                 rv = true;
 
             return rv;
