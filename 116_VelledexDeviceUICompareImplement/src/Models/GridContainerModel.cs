@@ -100,8 +100,7 @@ namespace Velledex.DeviceUI.Compare.Implementation.Models
                         // still returned in the items.
                         if (string.IsNullOrEmpty(setHeading) == false)
                         {
-                            string heading1 = setHeading;
-                            parameterLabelProvider.Add(this, new ParameterContainerLabel(parameter, row, heading1));
+                            parameterLabelProvider.Add(this, new ParameterContainerLabel(parameter, row, setHeading));
                         }
                     }
 
