@@ -47,7 +47,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         /// </summary>
         private byte[] to6bitPacked(string value)
         {
-            byte[] temp;
+            byte[] groupBytes;
             byte[] b;
             var pack = new List<byte>();
             int i = 0;
@@ -58,7 +58,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 // Keeps the low 6 bits of each of four characters and joins them into one 24-bit
                 // number, the first character in the top bits.
-                temp = BitConverter.GetBytes(((b[i] & 0x3F) << 18)
+                groupBytes = BitConverter.GetBytes(((b[i] & 0x3F) << 18)
                     + ((b[i + 1] & 0x3F) << 12)
                     + ((b[i + 2] & 0x3F) << 6)
                     + ((b[i + 3] & 0x3F)));
@@ -68,18 +68,18 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 // bytes, most significant first.
                 if (BitConverter.IsLittleEndian)
                 {
-                    Array.Reverse(temp);
+                    Array.Reverse(groupBytes);
 
                     for (int j = 1; j < 4; j++)
                     {
-                        pack.Add(temp[j]);
+                        pack.Add(groupBytes[j]);
                     }
                 }
                 else
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        pack.Add(temp[k]);
+                        pack.Add(groupBytes[k]);
                     }
                 }
                 i += 4;
