@@ -41,13 +41,13 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                 yttSeries.SeriesName = string.IsNullOrEmpty(seriesName) ? String.Empty : seriesName;
             }
 
-            if (values[1] !=null && double.TryParse(values[1].ToString(), out double temp))//minimumX
+            if (values[1] !=null && double.TryParse(values[1].ToString(), out double parsedMinimumX))//minimumX
             {
-                minimumX = temp;
+                minimumX = parsedMinimumX;
             }
-            if(values[2]!=null && double.TryParse(values[2].ToString(), out double temp2))//maximum
+            if(values[2]!=null && double.TryParse(values[2].ToString(), out double parsedMaximumX))//maximum
             {
-                maximumX = temp2;
+                maximumX = parsedMaximumX;
             }
 
             if (arrayParameter != null)

@@ -21,9 +21,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             double x = 0.0;
             // Parsing uses the current thread culture, not the culture argument, so decimal
             // separators follow the machine settings.
-            if(value != null && double.TryParse(value.ToString(),out double temp))
+            if(value != null && double.TryParse(value.ToString(),out double parsed))
             {
-                x = temp;
+                x = parsed;
             }
             return x;
         }
