@@ -345,9 +345,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters.Helpers
                     {
                         Grid layoutTempGrid = new Grid();
                         // A single child is unwrapped, as in the row path.
-                        ILayoutHeirarchyItem temp = column.LayoutItems.Count == 1 ? column.LayoutItems[0] : (ILayoutHeirarchyItem)column;
+                        ILayoutHeirarchyItem columnItemLayout = column.LayoutItems.Count == 1 ? column.LayoutItems[0] : (ILayoutHeirarchyItem)column;
                         //Process the heirarchy
-                        CreateGridHeirarchy(layoutTempGrid, temp, layoutRules, columnNumber, containerGrid, containerLayoutItem);
+                        CreateGridHeirarchy(layoutTempGrid, columnItemLayout, layoutRules, columnNumber, containerGrid, containerLayoutItem);
                         // columnNumber advances by the span so the next cell in this level starts
                         // after this column.
                         columnNumber += column.XSpanCount;
