@@ -97,7 +97,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
             else if (values[0] != null && values[0] != DependencyProperty.UnsetValue)
             {
-                var temp = values[0];
+                var displayValue = values[0];
                 if (this.IsHexFormat(values[1].ToString()))
                 {
                     var displayText = values[1].ToString();
@@ -137,13 +137,13 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         {
                             // Parsing the decimal text means a negative or non-integral value
                             // throws FormatException or OverflowException here.
-                            var hex = ulong.Parse(temp.ToString()).ToString(string.Format("{0}{1}", hexSymbol, precision));
-                            temp = hex;
+                            var hex = ulong.Parse(displayValue.ToString()).ToString(string.Format("{0}{1}", hexSymbol, precision));
+                            displayValue = hex;
                         }
                         else
                         {
-                            var hex = uint.Parse(temp.ToString()).ToString(string.Format("{0}{1}", hexSymbol, precision));
-                            temp = hex;
+                            var hex = uint.Parse(displayValue.ToString()).ToString(string.Format("{0}{1}", hexSymbol, precision));
+                            displayValue = hex;
                         }
                     }
                     else
@@ -154,18 +154,18 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                         if ((Type)this.convertedValue == typeof(ulong))
                         {
-                            var hex = ulong.Parse(temp.ToString()).ToString(string.Format("{0}{1}", symbol, precision));
-                            temp = hex;
+                            var hex = ulong.Parse(displayValue.ToString()).ToString(string.Format("{0}{1}", symbol, precision));
+                            displayValue = hex;
                         }
                         else
                         {
-                            var hex = uint.Parse(temp.ToString()).ToString(string.Format("{0}{1}", symbol, precision));
-                            temp = hex;
+                            var hex = uint.Parse(displayValue.ToString()).ToString(string.Format("{0}{1}", symbol, precision));
+                            displayValue = hex;
                         }
                     }
                 }
 
-                returnValue = CommonConverter.ConvertToTargetType(temp, targetType);
+                returnValue = CommonConverter.ConvertToTargetType(displayValue, targetType);
             }
 
             // values[5] is not used for display; it is only stored so ConvertBack can return it
