@@ -356,7 +356,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
 
             var newValue = new StringBuilder();
-            var dummyFormat = new StringBuilder();
+            var zeroPadding = new StringBuilder();
 
             string dataTypeName = dataType.ToString();
 
@@ -420,11 +420,11 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                         while (paddingLength > 0)
                         {
-                            dummyFormat.Append("0");
+                            zeroPadding.Append("0");
                             paddingLength--;
                         }
 
-                        newValue.Insert(0, dummyFormat.ToString());
+                        newValue.Insert(0, zeroPadding.ToString());
 
                         break;
                     }
@@ -478,11 +478,11 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                         while (paddingLength > 0)
                         {
-                            dummyFormat.Append("0");
+                            zeroPadding.Append("0");
                             paddingLength--;
                         }
 
-                        newValue.Insert(0, dummyFormat.ToString());
+                        newValue.Insert(0, zeroPadding.ToString());
 
                         break;
                     }
