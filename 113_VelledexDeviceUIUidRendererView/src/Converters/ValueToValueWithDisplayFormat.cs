@@ -378,7 +378,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                             break;
                         }
 
-                        float temp = float.Parse("." + arrayToConvert[1]);
+                        float fraction = float.Parse("." + arrayToConvert[1]);
                         newValue.Append(".");
 
                         // Without an explicit width, a float gets 8 hex digits in total minus
@@ -392,18 +392,18 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         // one hex digit; the loop stops early once the fraction is exhausted.
                         for (int tempDecimalValueLength = 0; tempDecimalValueLength < displayLength; tempDecimalValueLength++)
                         {
-                            temp = temp * 16;
+                            fraction = fraction * 16;
 
-                            // The integer part of temp is taken from its text form, so the current
+                            // The integer part of fraction is taken from its text form, so the current
                             // culture must use '.' as decimal separator; on other cultures the
                             // split returns the whole text and the parse fails.
-                            int curInt = int.Parse(temp.ToString().Split('.')[0]);
+                            int curInt = int.Parse(fraction.ToString().Split('.')[0]);
 
                             newValue.Append(curInt.ToString(formatCharacter.ToString()));
 
-                            temp = temp - curInt;
+                            fraction = fraction - curInt;
 
-                            if (temp == 0)
+                            if (fraction == 0)
                             {
                                 break;
                             }
@@ -443,7 +443,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                             break;
                         }
 
-                        double temp = double.Parse("." + arrayToConvert[1]);
+                        double fraction = double.Parse("." + arrayToConvert[1]);
 
                         newValue.Append(".");
 
@@ -455,15 +455,15 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
                         for (int tempDecimalValueLength = 0; tempDecimalValueLength < displayLength; tempDecimalValueLength++)
                         {
-                            temp = temp * 16;
+                            fraction = fraction * 16;
 
-                            int curInt = int.Parse(temp.ToString().Split('.')[0]);
+                            int curInt = int.Parse(fraction.ToString().Split('.')[0]);
 
                             newValue.Append(curInt.ToString(formatCharacter.ToString()));
 
-                            temp = temp - curInt;
+                            fraction = fraction - curInt;
 
-                            if (temp == 0)
+                            if (fraction == 0)
                             {
                                 break;
                             }
