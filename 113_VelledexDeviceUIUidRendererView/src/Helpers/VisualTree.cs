@@ -47,17 +47,17 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
         /// Find Visual Child
         /// </summary>
         /// <typeparam name="childItem"></typeparam>
-        /// <param name="obj"></param>
+        /// <param name="parentObject"></param>
         /// <returns></returns>
-        public static childItem FindVisualChild<childItem>(DependencyObject obj) where childItem : DependencyObject
+        public static childItem FindVisualChild<childItem>(DependencyObject parentObject) where childItem : DependencyObject
         {
-            if (obj != null)
+            if (parentObject != null)
             {
                 // Depth-first, pre-order: a child is tested before its own descendants, then the
                 // next sibling.
-                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parentObject); i++)
                 {
-                    DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                    DependencyObject child = VisualTreeHelper.GetChild(parentObject, i);
                     if (child != null && child is childItem)
                         return (childItem)child;
                     else
@@ -76,16 +76,16 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
         /// Find Visual Child
         /// </summary>
         /// <typeparam name="childItem"></typeparam>
-        /// <param name="obj"></param>
+        /// <param name="parentObject"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-        public static childItem FindVisualChild<childItem>(DependencyObject obj, string name) where childItem : DependencyObject
+        public static childItem FindVisualChild<childItem>(DependencyObject parentObject, string name) where childItem : DependencyObject
         {
-            if (obj != null)
+            if (parentObject != null)
             {
-                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
+                for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parentObject); i++)
                 {
-                    DependencyObject child = VisualTreeHelper.GetChild(obj, i);
+                    DependencyObject child = VisualTreeHelper.GetChild(parentObject, i);
                     // Throws if a matching child of type T is not a FrameworkElement, because Name
                     // is read on a null.
                     if (child != null && child is childItem && (child as FrameworkElement).Name.Equals(name))
