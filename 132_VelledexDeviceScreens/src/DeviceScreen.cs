@@ -185,10 +185,10 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// Hides the action dialog when all action data is cleared
         /// </summary>
-        /// <param name="obj"></param>
-        private void HandleUidClearAllActionData(object obj)
+        /// <param name="payload"></param>
+        private void HandleUidClearAllActionData(object payload)
         {
-            DeviceScreenMethodView deviceScreenMethodView = obj as DeviceScreenMethodView;
+            DeviceScreenMethodView deviceScreenMethodView = payload as DeviceScreenMethodView;
             if (deviceScreenMethodView == null)
             {
                 return;
@@ -201,7 +201,7 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// Refresh device screen
         /// </summary>
-        private void HandleRefreshDeviceScreenError(object obj = null)
+        private void HandleRefreshDeviceScreenError(object payload = null)
         {
             // A refresh request that arrives before a main view model exists is ignored.
             if (CurrentMainViewModel == null)
@@ -214,10 +214,10 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// To handle the action complete messages from device window
         /// </summary>
-        /// <param name="obj">message object</param>
-        private void HandleActionComplete(object obj)
+        /// <param name="payload">message object</param>
+        private void HandleActionComplete(object payload)
         {
-            DeviceScreenMethodView currentActiveMethodWindow = obj as DeviceScreenMethodView;
+            DeviceScreenMethodView currentActiveMethodWindow = payload as DeviceScreenMethodView;
             if (currentActiveMethodWindow == null)
             {
                 return;
@@ -230,10 +230,10 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// To handle the screen shortcut launch messages from device window
         /// </summary>
-        /// <param name="obj">message object</param>
-        private void HandleLaunchUidScreenShortCut(object obj)
+        /// <param name="payload">message object</param>
+        private void HandleLaunchUidScreenShortCut(object payload)
         {
-            DeviceScreenMethodView currentActiveMethodWindow = obj as DeviceScreenMethodView;
+            DeviceScreenMethodView currentActiveMethodWindow = payload as DeviceScreenMethodView;
             if (currentActiveMethodWindow == null)
             {
                 return;
@@ -246,16 +246,16 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// Enables Or Disables CopyAll To Left And Copy All To Right Button
         /// </summary>
-        /// <param name="obj"></param>
-        private void HandleChangeLowerLevelNodeSelection(object obj = null)
+        /// <param name="payload"></param>
+        private void HandleChangeLowerLevelNodeSelection(object payload = null)
         {
             // Payloads that are not a boxed bool, including null, are ignored silently rather than
             // treated as false.
-            if (!(obj is bool))
+            if (!(payload is bool))
             {
                 return;
             }
-            bool isEnable = (bool)obj;
+            bool isEnable = (bool)payload;
             // Mode and callback are both checked, so a full-mode screen with no full callback
             // drops to the partial check and then to the main window path.
             if (_deviceScreenMode == DeviceScreenMode.FullHosted && _deviceScreenFullCallBack != null)
@@ -276,16 +276,16 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// Enables Or Disables Save And Cancel Buttons
         /// </summary>
-        /// <param name="obj"></param>
-        private void HandleEnableSaveAndCancel(object obj = null)
+        /// <param name="payload"></param>
+        private void HandleEnableSaveAndCancel(object payload = null)
         {
             // Payloads that are not a boxed bool, including null, are ignored silently, so no
             // button state changes and no command states are refreshed.
-            if (!(obj is bool))
+            if (!(payload is bool))
             {
                 return;
             }
-            bool isEnable = (bool)obj;
+            bool isEnable = (bool)payload;
             if (_deviceScreenMode == DeviceScreenMode.FullHosted && _deviceScreenFullCallBack != null)
             {
                 _deviceScreenFullCallBack.EnableSaveAndCancel(isEnable);
@@ -309,10 +309,10 @@ namespace Velledex.DeviceScreens
         /// <summary>
         /// Handles Open Uip windows
         /// </summary>
-        /// <param name="obj"></param>
-        private void HandleLaunchUipWindow(object obj)
+        /// <param name="payload"></param>
+        private void HandleLaunchUipWindow(object payload)
         {
-            LaunchUipMessage message = obj as LaunchUipMessage;
+            LaunchUipMessage message = payload as LaunchUipMessage;
             if (message != null)
             {
                 ShowUip(message);
