@@ -241,7 +241,7 @@ namespace Velledex.DeviceScreens
                 throw new InvalidDataException("Message is not UidActionMessage.");
             }
 
-            var message1 = (UidActionMessage)message;
+            var actionMessage = (UidActionMessage)message;
 
             try
             {
@@ -254,15 +254,15 @@ namespace Velledex.DeviceScreens
                 }
                 else
                 {
-                    windowLabel = message1.ClientInvokeActionSpecifier.Label;
+                    windowLabel = actionMessage.ClientInvokeActionSpecifier.Label;
                 }
 
                 actionBootstrapper = new UserActionBootstrapper(Logger, ScanDeviceProgressTracker, eventAggregator);
                 var contentViewModel =
-                        new UidUserActionScreenContentViewModel(message1.ClientInvokeActionSpecifier.Label,
-                        message1.ClientInvokeActionSpecifier.Actions, message1.RendererBootstrapper, ErrorHandler, Logger, Messenger, actionBootstrapper, message1.ClientInvokeActionSpecifier.RendererBehavior, message1.AsyncResult, false)
+                        new UidUserActionScreenContentViewModel(actionMessage.ClientInvokeActionSpecifier.Label,
+                        actionMessage.ClientInvokeActionSpecifier.Actions, actionMessage.RendererBootstrapper, ErrorHandler, Logger, Messenger, actionBootstrapper, actionMessage.ClientInvokeActionSpecifier.RendererBehavior, actionMessage.AsyncResult, false)
                         {
-                            ViewModel = message1.SubWindowContent,
+                            ViewModel = actionMessage.SubWindowContent,
                             MethodWindowTitle = windowLabel,
                             WindowIcon = WindowIcon
                         };
