@@ -422,7 +422,7 @@ namespace Velledex.DeviceScreens
                 var status = new Status(null, StatusType.OK, actionStateEnum == ActionStateEnum.Completed);
                 // Completed maps to Normal and every other state maps to Ready; UpdateParentStatus
                 // then sets Idle afterwards.
-                var status1 = actionStateEnum != ActionStateEnum.Completed
+                var screenStatus = actionStateEnum != ActionStateEnum.Completed
                     ? DeviceScreenStatus.Ready
                     : DeviceScreenStatus.Normal;
 
@@ -437,7 +437,7 @@ namespace Velledex.DeviceScreens
                         RemoveActionView(actionView);
 
                         // Set UI status.
-                        UpdateParentStatus(actionView.DataContext as IUidActionContentViewModel, status1, status);
+                        UpdateParentStatus(actionView.DataContext as IUidActionContentViewModel, screenStatus, status);
 
                         // Guarded because the launch path may already have completed this result,
                         // and completing it twice is not allowed.
@@ -513,19 +513,19 @@ namespace Velledex.DeviceScreens
         /// Update parent view status.
         /// </summary>
         /// <param name="actionContentViewModel">Action content view model</param>
-        /// <param name="status1">Device screen status</param>
-        /// <param name="status2">Device status</param>
-        protected void UpdateParentStatus(IUidActionContentViewModel actionContentViewModel, DeviceScreenStatus status1, Status status2)
+        /// <param name="deviceScreenStatus">Device screen status</param>
+        /// <param name="status">Device status</param>
+        protected void UpdateParentStatus(IUidActionContentViewModel actionContentViewModel, DeviceScreenStatus deviceScreenStatus, Status status)
         {
             // The interim status goes to the same target that was blocked in ShowUserAction, so
             // block and unblock stay paired.
             if (actionContentViewModel != null && actionContentViewModel.ViewModel is ISubWindowContent)
             {
-                (actionContentViewModel.ViewModel as ISubWindowContent).UpdateDeviceStatus(status1);
+                (actionContentViewModel.ViewModel as ISubWindowContent).UpdateDeviceStatus(deviceScreenStatus);
             }
             else if (CurrentMainViewModel != null)
             {
-                CurrentMainViewModel.MainScreenStatusUpdate(status1);
+                CurrentMainViewModel.MainScreenStatusUpdate(deviceScreenStatus);
             }
 
             // The final Idle state overwrites the interim Ready or Normal on that same target; if
