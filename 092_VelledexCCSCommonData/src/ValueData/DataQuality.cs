@@ -117,22 +117,22 @@ namespace Velledex.CCS.Common.Data.ValueData
                 return false;
             }
 
-            var dataQuality2 = obj as DataQuality;
+            var other = obj as DataQuality;
 
-            if (ReferenceEquals(this, dataQuality2))
+            if (ReferenceEquals(this, other))
             {
                 return true;
             }
 
             // Equality covers Quality and AdditionalInformation only.
-            if (Quality != dataQuality2.Quality)
+            if (Quality != other.Quality)
             {
                 return false;
             }
 
             // Reference comparison: true for the same object or both null; otherwise the values
             // are compared below.
-            if (AdditionalInformation == dataQuality2.AdditionalInformation)
+            if (AdditionalInformation == other.AdditionalInformation)
             {
                 return true;
             }
@@ -142,13 +142,13 @@ namespace Velledex.CCS.Common.Data.ValueData
                 return false;
             }
 
-            if (dataQuality2.AdditionalInformation == null)
+            if (other.AdditionalInformation == null)
             {
                 return false;
             }
             // Uses the detail object's own Equals, so a type without an override compares by
             // reference.
-            return AdditionalInformation.Equals(dataQuality2.AdditionalInformation);
+            return AdditionalInformation.Equals(other.AdditionalInformation);
         }
 
         public override int GetHashCode()

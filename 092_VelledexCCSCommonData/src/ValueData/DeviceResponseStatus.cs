@@ -25,33 +25,33 @@ namespace Velledex.CCS.Common.Data.ValueData
             }
 
 
-            var object2DeviceResponse = obj as DeviceResponseStatus;
+            var other = obj as DeviceResponseStatus;
 
-            if (ReferenceEquals(this, object2DeviceResponse))
+            if (ReferenceEquals(this, other))
             {
                 return true;
             }
 
             // Same code reference (including both null) counts as equal here when the item ids
             // also match.
-            if (ReferenceEquals(CommandResponseCode, object2DeviceResponse.CommandResponseCode)
-                && CommandItemId == object2DeviceResponse.CommandItemId)
+            if (ReferenceEquals(CommandResponseCode, other.CommandResponseCode)
+                && CommandItemId == other.CommandItemId)
             {
                 return true;
             }
 
-            if (CommandItemId != object2DeviceResponse.CommandItemId)
+            if (CommandItemId != other.CommandItemId)
             {
                 return false;
             }
 
             // A null code on only one side never matches a non-null code.
-            if (CommandResponseCode == null || object2DeviceResponse.CommandResponseCode == null)
+            if (CommandResponseCode == null || other.CommandResponseCode == null)
             {
                 return false;
             }
 
-            return CommandResponseCode.Equals(object2DeviceResponse.CommandResponseCode);
+            return CommandResponseCode.Equals(other.CommandResponseCode);
         }
 
         public override int GetHashCode()

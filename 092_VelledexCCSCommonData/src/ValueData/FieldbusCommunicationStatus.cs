@@ -26,15 +26,15 @@ namespace Velledex.CCS.Common.Data.ValueData
             }
 
 
-            var object2FieldbusCommunication = obj as FieldbusCommunicationStatus;
+            var other = obj as FieldbusCommunicationStatus;
 
-            if (AddCode != object2FieldbusCommunication.AddCode
-                || ErrorClass != object2FieldbusCommunication.ErrorClass)
+            if (AddCode != other.AddCode
+                || ErrorClass != other.ErrorClass)
             {
                 return false;
             }
 
-            return ErrorCode == object2FieldbusCommunication.ErrorCode;
+            return ErrorCode == other.ErrorCode;
         }
 
         public override int GetHashCode()
