@@ -11,7 +11,7 @@ namespace Velledex.CCS.Common.Data.Enumeration
     public class Help
     {
         String helpString;
-        bool flag;
+        bool defined;
 
         /// <summary>
         /// Help String
@@ -31,10 +31,10 @@ namespace Velledex.CCS.Common.Data.Enumeration
         /// </summary>
         public bool IsDefined
         {
-            get { return flag; }
+            get { return defined; }
             private set
             {
-                flag = value;
+                defined = value;
             }
         }
 
