@@ -232,63 +232,63 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
         {
             var status = 0;
 
-            string temp;
+            string keyValue;
             blockCharRec = new CharacteristicsRecord();
 
             try
             {
                 //Read the DD Item
-                temp = _iniFile.Read("DD_Item", cffSection);
+                keyValue = _iniFile.Read("DD_Item", cffSection);
                 // DD_Item is always read as hex, with no "0x" handling, unlike GetDDItemNumber,
                 // which accepts both hex and decimal.
-                if (temp != "")
+                if (keyValue != "")
                 {
-                    blockCharRec.DDItemId = Convert.ToUInt32((CutAtCommentOrSpace(temp)), 16);
+                    blockCharRec.DDItemId = Convert.ToUInt32((CutAtCommentOrSpace(keyValue)), 16);
                 }
 
                 // Read the Profile
-                temp = _iniFile.Read("Profile", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Profile", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
                         // The digits after the first two characters are read as hex, e.g. "0x010A"
                         // gives "010A", which is 266.
-                        blockCharRec.Profile = UInt16.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.Profile = UInt16.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                             NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.Profile = Convert.ToUInt16(CutAtCommentOrSpace(temp));
+                        blockCharRec.Profile = Convert.ToUInt16(CutAtCommentOrSpace(keyValue));
                     }
                 }
 
                 // Read the Profile Revision
-                temp = _iniFile.Read("Profile_Revision", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Profile_Revision", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.ProfileRev = UInt16.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.ProfileRev = UInt16.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                                NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.ProfileRev = Convert.ToUInt16((CutAtCommentOrSpace(temp)));
+                        blockCharRec.ProfileRev = Convert.ToUInt16((CutAtCommentOrSpace(keyValue)));
                     }
                 }
 
                 //Read the Execution time
-                temp = _iniFile.Read("Execution_Time", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Execution_Time", cffSection);
+                if (keyValue != "")
                 {
                     // Tabs become spaces so that a single split on spaces isolates the first
                     // token. The '/' and tab trimming used by the other keys is not applied to
                     // this one.
-                    temp = temp.Replace('\t', ' ');
-                    string[] splitted_communication = temp.Split(new[] {' '});
+                    keyValue = keyValue.Replace('\t', ' ');
+                    string[] splitted_communication = keyValue.Split(new[] {' '});
                     // An empty first token, for example from leading whitespace, goes to
                     // Convert.ToUInt32 and throws, which the catch below turns into status 1.
                     if (splitted_communication[0].Contains("x") || splitted_communication[0].Contains("X"))
@@ -303,108 +303,108 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
                 }
 
                 // Read the Period Of Execution
-                temp = _iniFile.Read("Period_Of_Execution", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Period_Of_Execution", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.PeriodOfExec = UInt32.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.PeriodOfExec = UInt32.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                                  NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.PeriodOfExec = Convert.ToUInt32(CutAtCommentOrSpace(temp));
+                        blockCharRec.PeriodOfExec = Convert.ToUInt32(CutAtCommentOrSpace(keyValue));
                     }
                 }
 
                 // Read the Next block to execute
-                temp = _iniFile.Read("Next_Block_To_Execute", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Next_Block_To_Execute", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.NextFB = UInt16.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.NextFB = UInt16.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                            NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.NextFB = Convert.ToUInt16((CutAtCommentOrSpace(temp)));
+                        blockCharRec.NextFB = Convert.ToUInt16((CutAtCommentOrSpace(keyValue)));
                     }
                 }
 
 
                 // Read the BlockTag
-                temp = _iniFile.Read("Block_Tag", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Block_Tag", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    blockCharRec.Tag = temp;
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    blockCharRec.Tag = keyValue;
                 }
 
                 // Read the Number of parameters
-                temp = _iniFile.Read("Num_Of_Parms", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Num_Of_Parms", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.NumOfParams = UInt16.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.NumOfParams = UInt16.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                                 NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.NumOfParams = Convert.ToUInt16(CutAtCommentOrSpace(temp));
+                        blockCharRec.NumOfParams = Convert.ToUInt16(CutAtCommentOrSpace(keyValue));
                     }
                 }
 
 
                 // Read the ViewIndex 
-                temp = _iniFile.Read("Views_Index", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Views_Index", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.ViewIndex = UInt16.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.ViewIndex = UInt16.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                               NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.ViewIndex = Convert.ToUInt16(CutAtCommentOrSpace(temp));
+                        blockCharRec.ViewIndex = Convert.ToUInt16(CutAtCommentOrSpace(keyValue));
                     }
                 }
 
                 // Read number of view3
-                temp = _iniFile.Read("Number_View_3", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Number_View_3", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.NumOfView3 = Byte.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.NumOfView3 = Byte.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                              NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.NumOfView3 = Convert.ToByte(CutAtCommentOrSpace(temp));
+                        blockCharRec.NumOfView3 = Convert.ToByte(CutAtCommentOrSpace(keyValue));
                     }
                 }
 
                 // Read number of view4
-                temp = _iniFile.Read("Number_View_4", cffSection);
-                if (temp != "")
+                keyValue = _iniFile.Read("Number_View_4", cffSection);
+                if (keyValue != "")
                 {
-                    temp = CutAtCommentOrSpace(temp);
-                    if (temp.Contains("x") || temp.Contains("X"))
+                    keyValue = CutAtCommentOrSpace(keyValue);
+                    if (keyValue.Contains("x") || keyValue.Contains("X"))
                     {
-                        blockCharRec.NumOfView4 = Byte.Parse(temp.Substring(2, temp.Length - 2),
+                        blockCharRec.NumOfView4 = Byte.Parse(keyValue.Substring(2, keyValue.Length - 2),
                                                              NumberStyles.AllowHexSpecifier);
                     }
                     else
                     {
-                        blockCharRec.NumOfView4 = Convert.ToByte((CutAtCommentOrSpace(temp)));
+                        blockCharRec.NumOfView4 = Convert.ToByte((CutAtCommentOrSpace(keyValue)));
                     }
                 }
             }
@@ -443,8 +443,8 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
 
             if (_iniFile.KeyExists("Block_Index", cffSection))
             {
-                var temp = _iniFile.Read("Block_Index", cffSection);
-                blockIndex = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
+                var keyValue = _iniFile.Read("Block_Index", cffSection);
+                blockIndex = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(keyValue));
                 blockIndexFound = true;
             }
             else
@@ -462,8 +462,8 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
 
             if (_iniFile.KeyExists("DD_Item", cffSection))
             {
-                var temp = _iniFile.Read("DD_Item", cffSection);
-                ddItemValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
+                var keyValue = _iniFile.Read("DD_Item", cffSection);
+                ddItemValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(keyValue));
                 return true;
             }
 
@@ -481,8 +481,8 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
 
             if (_iniFile.KeyExists("Profile", cffSection))
             {
-                var temp = _iniFile.Read("Profile", cffSection);
-                profileValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(temp));
+                var keyValue = _iniFile.Read("Profile", cffSection);
+                profileValue = convertHexaDecimalorDecimalToUint(CutAtCommentOrSpace(keyValue));
                 profilePresent = true;
             }
             else
@@ -623,10 +623,10 @@ namespace Velledex.CCS.Common.ExternalServices.BlockManagement.Interfaces
             var cffSections = new List<string>();
             foreach (string section in GetSectionNames())
             {
-                uint temp;
-                if (GetDDItemNumber(section, out temp))
+                uint ddItemId;
+                if (GetDDItemNumber(section, out ddItemId))
                 {
-                    if (temp == paramIndex)
+                    if (ddItemId == paramIndex)
                     {
                         cffSections.Add(section);
                     }
