@@ -301,8 +301,8 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         List<KeyedValue> keyedValues;
         IEnumerator<KeyValuePair<uint, IDataItem>> enumerator;
         KeyValuePair<uint, IDataItem> current;
-        List<KeyedValue> keyedValues1;
-        IEnumerator<KeyedValue> enumerator1;
+        List<KeyedValue> childKeyedValues;
+        IEnumerator<KeyedValue> childEnumerator;
         KeyedValue keyedValue;
         List<ReferenceIdentifierElement> referenceIdentifierElements;
 
@@ -314,13 +314,13 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
             {
                 current = enumerator.Current;
                 // Children that report no changes return null and are skipped.
-                if ((keyedValues1 = current.Value.BuildModifiedKeyedValues()) == null)
+                if ((childKeyedValues = current.Value.BuildModifiedKeyedValues()) == null)
                     continue;
-                using (enumerator1 = keyedValues1.GetEnumerator())
+                using (childEnumerator = childKeyedValues.GetEnumerator())
                 {
-                    while (enumerator1.MoveNext())
+                    while (childEnumerator.MoveNext())
                     {
-                        keyedValue = enumerator1.Current;
+                        keyedValue = childEnumerator.Current;
                         // Each child key is re-rooted under this collection: Collection(ItemId),
                         // Expression 0, Member(member id), then the child's own elements. For
                         // example, a child key of length 1 becomes length 4.
@@ -365,7 +365,7 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         DdItemReferenceIdentifier index;
         IEnumerable<ReferenceIdentifierElement> referenceIdentifierElements;
         DdItemReferenceIdentifier ddItemReferenceIdentifier;
-        IList<IdentifiedValue> identifiedValues1;
+        IList<IdentifiedValue> memberIdentifiedValues;
 
         if (!(dataRid is IdedNonValueItemReferenceIdentifier))
             throw new ArgumentException("dataRid");
@@ -408,8 +408,8 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                     // A fresh, temporary data item is built for every member defined in the
                     // description, whether or not a child exists in childDataItems, so element
                     // identifiers cover every member.
-                    identifiedValues1 = this.DataItemFactory.CreateDataItem(keyElement.ItemType, keyElement.ItemId, eddService, context, this.KeyElements).BuildListElementRids(index, ddItemReferenceIdentifier, dataSource, eddService, wsStorage, systemId, context);
-                    identifiedValues.AddRange(identifiedValues1);
+                    memberIdentifiedValues = this.DataItemFactory.CreateDataItem(keyElement.ItemType, keyElement.ItemId, eddService, context, this.KeyElements).BuildListElementRids(index, ddItemReferenceIdentifier, dataSource, eddService, wsStorage, systemId, context);
+                    identifiedValues.AddRange(memberIdentifiedValues);
                 }
             }
         }
@@ -429,14 +429,14 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
         IEnumerator<EddServiceReference> enumerator;
         EddServiceReference current;
         uint memberId;
-        IEnumerator<uint> enumerator1;
+        IEnumerator<uint> memberIdEnumerator;
         uint storedMemberId;
         ReferenceIdentifierBuilder builder;
         ReferenceIdentifierElement referenceId;
         IEnumerable<ReferenceIdentifierElement> fullKeyElements;
         DdItemReferenceIdentifier fullRid;
         IDataItem item;
-        IList<IdentifiedValue> identifiedValues1;
+        IList<IdentifiedValue> memberIdentifiedValues;
 
         if (!(collectionRid is IdedNonValueItemReferenceIdentifier))
             throw new ArgumentException("arrayRid");
@@ -462,11 +462,11 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                         // This scans the keys because it matches member ids from the description
                         // against the ids stored here. It stops at the first match, and ids are
                         // unique dictionary keys. These reads happen under the lock.
-                        using (enumerator1 = this.childDataItems.Keys.GetEnumerator())
+                        using (memberIdEnumerator = this.childDataItems.Keys.GetEnumerator())
                         {
-                            while (enumerator1.MoveNext())
+                            while (memberIdEnumerator.MoveNext())
                             {
-                                storedMemberId = enumerator1.Current;
+                                storedMemberId = memberIdEnumerator.Current;
                                 if (storedMemberId != memberId)
                                     continue;
                                 builder = new ReferenceIdentifierBuilder();
@@ -478,8 +478,8 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
                                 });
                                 fullRid = builder.CreateSimpleRid(referenceId.ItemType, new CompoundKey(fullKeyElements));
                                 item = this.childDataItems[storedMemberId];
-                                identifiedValues1 = item.GetElementRids(fullRid, eddService, wsStorage, systemId, context);
-                                identifiedValues.AddRange(identifiedValues1);
+                                memberIdentifiedValues = item.GetElementRids(fullRid, eddService, wsStorage, systemId, context);
+                                identifiedValues.AddRange(memberIdentifiedValues);
                                 break;
                             }
                         }
@@ -502,18 +502,18 @@ public class DataItemCollection : DataItemBase, ICollection, IDataItem
     {
         List<IdedValueItemReferenceIdentifier> idedValueItemReferenceIdentifiers;
         IEnumerator<EddServiceReference> enumerator;
-        IdedNonValueItemReferenceIdentifier dataRid1;
+        IdedNonValueItemReferenceIdentifier itemRid;
         AttributeKeywordReferenceIdentifier identifier;
         EddServiceReference current;
 
         if (!(dataRid is IdedNonValueItemReferenceIdentifier))
             throw new ArgumentException("dataRid");
-        dataRid1 = (IdedNonValueItemReferenceIdentifier)dataRid;
+        itemRid = (IdedNonValueItemReferenceIdentifier)dataRid;
 
         idedValueItemReferenceIdentifiers = new List<IdedValueItemReferenceIdentifier>();
         try
         {
-            identifier = this.BuildAttributeRid(dataRid1, ItemTypeEnum.Members);
+            identifier = this.BuildAttributeRid(itemRid, ItemTypeEnum.Members);
 
             EddChildrenSpecifier childrenSpecifier = new EddChildrenSpecifier(identifier, context);
             using (enumerator = eddService.GetChildren(childrenSpecifier).GetEnumerator())
