@@ -28,32 +28,32 @@ public class DeviceWorkspace : ModifiableWorkspace, IWorkspaceCompletionNotifier
   {
     add
     {
-      Action action2;
-      Action action = _changeValidValueEvent;
+      Action current;
+      Action seen = _changeValidValueEvent;
       do
       {
-        action2 = action;
+        current = seen;
 
-        Action value2 = (Action)System.Delegate.Combine(action2, value);
+        Action updated = (Action)System.Delegate.Combine(current, value);
 
         // Retries when another thread replaced the delegate between the read and the swap.
-        action = System.Threading.Interlocked.CompareExchange(ref _changeValidValueEvent, value2, action2);
+        seen = System.Threading.Interlocked.CompareExchange(ref _changeValidValueEvent, updated, current);
       }
-      while (action != action2);
+      while (seen != current);
     }
     remove
     {
-      Action action2;
-      Action action = _changeValidValueEvent;
+      Action current;
+      Action seen = _changeValidValueEvent;
       do
       {
-        action2 = action;
+        current = seen;
 
-        Action value2 = (Action)System.Delegate.Remove(action2, value);
+        Action updated = (Action)System.Delegate.Remove(current, value);
 
-        action = System.Threading.Interlocked.CompareExchange(ref _changeValidValueEvent, value2, action2);
+        seen = System.Threading.Interlocked.CompareExchange(ref _changeValidValueEvent, updated, current);
       }
-      while (action != action2);
+      while (seen != current);
     }
   }
 
