@@ -484,18 +484,18 @@
                 // If anything outside the per-pass handler throws, isRefreshing is reset so later
                 // notifications can start a new loop; without this every later change would only
                 // be queued and never processed.
-                IList<ItemIdentity> list2 = this.pendingChanges;
+                IList<ItemIdentity> pendingChangesLock = this.pendingChanges;
                 bool lockTaken = false;
                 try
                 {
-                    System.Threading.Monitor.Enter(list2, ref lockTaken);
+                    System.Threading.Monitor.Enter(pendingChangesLock, ref lockTaken);
                     this.isRefreshing = false;
                 }
                 finally
                 {
                     if (lockTaken)
                     {
-                        System.Threading.Monitor.Exit(list2);
+                        System.Threading.Monitor.Exit(pendingChangesLock);
                     }
                 }
             }
@@ -516,11 +516,11 @@
         {
             // Monitor.Enter re-enters the same pendingChanges lock that OnValueChanged already
             // holds, which is allowed because .NET monitors are reentrant.
-            var values = this.pendingChanges;
+            var pendingChangesLock = this.pendingChanges;
             bool lockTaken = false;
             try
             {
-                System.Threading.Monitor.Enter(values, ref lockTaken);
+                System.Threading.Monitor.Enter(pendingChangesLock, ref lockTaken);
 
                 foreach (var change in changes)
                 {
@@ -538,7 +538,7 @@
             {
                 if (lockTaken)
                 {
-                    System.Threading.Monitor.Exit(values);
+                    System.Threading.Monitor.Exit(pendingChangesLock);
                 }
             }
         }
