@@ -30,8 +30,7 @@ public class AttributeKey : ReferenceValue
         // This also covers both arguments being null, which counts as equal.
         if (ReferenceEquals(key2, key1))
             return true;
-        // The casts to object keep these null checks as reference comparisons.
-        if (((object)key1 == null) || ((object)key2 == null))
+        if ((key1 == null) || (key2 == null))
             return false;
         return key1.Keyword == key2.Keyword;
     }

@@ -44,7 +44,7 @@ public class AttributeNameItem : ReferenceValue
         }
 
         // If one is null, but not both, return false.
-        if (((object)item1 == null) || ((object)item2 == null))
+        if ((item1 == null) || (item2 == null))
         {
             return false;
         }
@@ -62,8 +62,7 @@ public class AttributeNameItem : ReferenceValue
     {
         // Any relation that is not an AttributeNameItem gives null here and so never matches.
         var item = obj as AttributeNameItem;
-        // AreEqual with null is a null check; the cast to object inside avoids a recursive
-        // operator.
+        // AreEqual with null is a null check.
         if (AreEqual(item, null))
         {
             return false;
