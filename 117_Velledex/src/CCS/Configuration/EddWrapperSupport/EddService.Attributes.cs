@@ -182,10 +182,10 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 }
                 catch (Exception)
                 {
-                    var errorStruct1 = wrapperAttributeResponse.GetAttributeResponseStatus();
+                    var responseError = wrapperAttributeResponse.GetAttributeResponseStatus();
                     attributeResult = new AttributeResult(
-                        new EddWrapperStatus(new EddWrapperError(errorStruct1.ercode,
-                            _wrapperInforResolver.GetErrorType(errorStruct1.erType))), null, 0);
+                        new EddWrapperStatus(new EddWrapperError(responseError.ercode,
+                            _wrapperInforResolver.GetErrorType(responseError.erType))), null, 0);
                 }
                 attributes.Add(attributeResult);
                 rowIndex++;
@@ -227,8 +227,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     string.Format("EddWrapper:GetAttributeByName failed. Error code: {0}", result));
                 }
 
-                var errorStruct1 = wrapperAttributeResponse.GetAttributeResponseStatus();
-                throw new StatusException(new EddWrapperStatus(new EddWrapperError(errorStruct1.ercode, _wrapperInforResolver.GetErrorType(errorStruct1.erType))),
+                var responseError = wrapperAttributeResponse.GetAttributeResponseStatus();
+                throw new StatusException(new EddWrapperStatus(new EddWrapperError(responseError.ercode, _wrapperInforResolver.GetErrorType(responseError.erType))),
                     string.Format("EddWrapper:GetAttributeByName failed. Error code: {0}", result));
             }
 
