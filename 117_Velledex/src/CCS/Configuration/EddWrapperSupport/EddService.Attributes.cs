@@ -185,7 +185,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                     var responseError = wrapperAttributeResponse.GetAttributeResponseStatus();
                     attributeResult = new AttributeResult(
                         new EddWrapperStatus(new EddWrapperError(responseError.ercode,
-                            _wrapperInforResolver.GetErrorType(responseError.erType))), null, 0);
+                            _wrapperInforResolver.GetErrorType(responseError.erType))), null, AttributeNameEnum.NotDefined);
                 }
                 attributes.Add(attributeResult);
                 rowIndex++;
