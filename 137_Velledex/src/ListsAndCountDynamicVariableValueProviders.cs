@@ -180,10 +180,10 @@ public class ListCountProvider : IReferenceListProvider
             // While this flag is set, GetListAndCountParameters returns an empty list, so lookups
             // made during table building see no count parameters.
             this.isUpdateCachedListAndCountParameters = true;
-            var tmp = this.eddService.GetBlockInstanceFromRefId(blockRefId);
+            var blockInstance = this.eddService.GetBlockInstanceFromRefId(blockRefId);
             // Dictionary.Add throws ArgumentException if a block instance is already cached, so
             // collecting twice for the same block fails rather than refreshing the table.
-            this.listAndCountParameters.Add(tmp, this.eddService.GetListCountVariableTable(blockRefId, context).ToList());
+            this.listAndCountParameters.Add(blockInstance, this.eddService.GetListCountVariableTable(blockRefId, context).ToList());
             this.isUpdateCachedListAndCountParameters = false;
         }
     }
@@ -196,10 +196,10 @@ public class ListCountProvider : IReferenceListProvider
             return new List<ListAndCountParameter>();
         }
 
-        var tmp = this.eddService.GetBlockInstanceFromRefId(blockRefId);
+        var blockInstance = this.eddService.GetBlockInstanceFromRefId(blockRefId);
 
         // Blocks never collected also yield an empty list, not null.
-        if (this.listAndCountParameters.TryGetValue(tmp, out var listandcount))
+        if (this.listAndCountParameters.TryGetValue(blockInstance, out var listandcount))
         {
             return listandcount;
         }
