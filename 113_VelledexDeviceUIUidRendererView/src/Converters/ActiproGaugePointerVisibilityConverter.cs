@@ -28,8 +28,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
             // Null result means the value is neither double nor float, and any such value hides
             // the pointer, as does NaN.
-            bool? boolTarget = Convert(value[2]);
-            if (boolTarget != false) return Visibility.Hidden;
+            bool? isNaN = IsNaN(value[2]);
+            if (isNaN != false) return Visibility.Hidden;
 
             // A non-NaN double or float is shown only if its culture-independent text parses back
             // as a double.
@@ -39,9 +39,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         /// <summary>
         /// Returns whether the value is NaN, or null when it is not a floating-point type.
         /// </summary>
-        private bool? Convert(object a)
+        private bool? IsNaN(object value)
         {
-            switch (a)
+            switch (value)
             {
                 case double dbl:
                     return double.IsNaN(dbl);
