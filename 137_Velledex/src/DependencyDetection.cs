@@ -98,8 +98,7 @@ public class DependencyDetection : IDependencyRecord, IFormattable
 
         // Name and record are shown as stored; neither is checked for null, and the formatter is
         // given the record even if it is null.
-        string format = string.Format("{0}DependencyDetection [{1}, {2}]", spaces, this.GetName(), formatter.Format(this.GetRecord(), 0));
-        return format;
+        return string.Format("{0}DependencyDetection [{1}, {2}]", spaces, this.GetName(), formatter.Format(this.GetRecord(), 0));
     }
 }
 #endregion

@@ -94,8 +94,7 @@ public class DependencyEndCommand : IDependencyRelation, IDependencyRecord, IFor
         var spaces = formatter.GetIndentation(indentationCount);
 
         // The command element is passed to the formatter as stored and may be null.
-        string format = string.Format("{0}DependencyEndCommand [{1}]", spaces, formatter.Format(this.GetCommandElement(), 0));
-        return format;
+        return string.Format("{0}DependencyEndCommand [{1}]", spaces, formatter.Format(this.GetCommandElement(), 0));
     }
 }
 #endregion

@@ -99,8 +99,7 @@ public class DependencyEndDefaulting : IDependencyRelation, IDependencyRecord, I
 
         // The identifier is passed to the formatter as stored; it is not checked for null at
         // construction.
-        string format = string.Format("{0}DependencyEndDefaulting [{1}]", spaces, formatter.Format(this.GetReferenceId(), 0));
-        return format;
+        return string.Format("{0}DependencyEndDefaulting [{1}]", spaces, formatter.Format(this.GetReferenceId(), 0));
     }
 }
 #endregion
