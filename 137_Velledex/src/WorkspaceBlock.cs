@@ -186,7 +186,7 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 
 	public override List<KeyedValue> BuildModifiedKeyedValues()
 	{
-		List<KeyedValue> list = new List<KeyedValue>();
+		List<KeyedValue> keyedValues = new List<KeyedValue>();
 
 		// The children are copied under the lock on dataItems, then enumerated from the copy.
 		List<KeyValuePair<uint, IDataItem>> children;
@@ -194,30 +194,30 @@ public class WorkspaceBlock : DataItemBase, IBlock, IDataItem
 		{
 			children = dataItems.ToList();
 		}
-		foreach (KeyValuePair<uint, IDataItem> item2 in children)
+		foreach (KeyValuePair<uint, IDataItem> child in children)
 		{
-			List<KeyedValue> modifiedKeyedValues = item2.Value.BuildModifiedKeyedValues();
+			List<KeyedValue> modifiedKeyedValues = child.Value.BuildModifiedKeyedValues();
 			// A child returns null when it has nothing modified; such children are skipped.
 			if (modifiedKeyedValues == null)
 			{
 				continue;
 			}
-			foreach (KeyedValue item3 in modifiedKeyedValues)
+			foreach (KeyedValue modifiedKeyedValue in modifiedKeyedValues)
 			{
 				// Each child key is prefixed with this block's element, so a child key [Block
 				// 3, x] becomes [BlockIndex n, Block 3, x].
-				List<ReferenceIdentifierElement> list2 = new List<ReferenceIdentifierElement>();
-				list2.Add(new ReferenceIdentifierElement(ItemTypeEnum.BlockIndex, ItemId));
-				list2.AddRange(item3.Key.KeyElements);
+				List<ReferenceIdentifierElement> keyElements = new List<ReferenceIdentifierElement>();
+				keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.BlockIndex, ItemId));
+				keyElements.AddRange(modifiedKeyedValue.Key.KeyElements);
 
-				list.Add(new KeyedValue(new CompoundKey(list2), item3.Parameter));
+				keyedValues.Add(new KeyedValue(new CompoundKey(keyElements), modifiedKeyedValue.Parameter));
 			}
 		}
 		// Returns null rather than an empty list when nothing was modified, matching how the
 		// children signal it.
-		if (list.Count != 0)
+		if (keyedValues.Count != 0)
 		{
-			return list;
+			return keyedValues;
 		}
 		return null;
 	}
