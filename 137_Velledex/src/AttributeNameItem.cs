@@ -80,8 +80,7 @@ public class AttributeNameItem : ReferenceValue
     public override int GetHashCode()
     {
         // The hash uses only AttributeName, in step with Equals, so equal items hash alike.
-        var value0 = this.AttributeName;
-        return value0.GetHashCode();
+        return this.AttributeName.GetHashCode();
     }
 
     /// <summary>
