@@ -260,8 +260,8 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
         {
             // If the source was disposed mid-call, the result still completes, with a null value
             // and OperationalError quality, so the caller's callback always runs.
-            Value value2 = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.ShuttingDown));
-            result.SetAsCompleted(value2, null, true);
+            Value shuttingDownValue = new Value(null, new Timestamp(DateTime.UtcNow, DateTime.UtcNow), new DataQuality(QualityEnum.ShuttingDown));
+            result.SetAsCompleted(shuttingDownValue, null, true);
         }
         return result;
     }
