@@ -211,7 +211,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
         /// </summary>
         private static void OnTickMarksChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ITickMarksViewModel list = null;
+            ITickMarksViewModel tickMarks = null;
 
             CircularGauge gauge = sender as CircularGauge;
 
@@ -219,9 +219,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
             {
                 if (null != gauge)
                 {
-                    list = (ITickMarksViewModel)e.NewValue;
+                    tickMarks = (ITickMarksViewModel)e.NewValue;
 
-                    if (null != list)
+                    if (null != tickMarks)
                     {
                         // Custom ticks from an earlier assignment are removed first, so
                         // assigning tick marks again replaces the old set.
@@ -237,7 +237,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                                 customTickSet.Ticks.Remove(oldLabel);
                             }
                         }
-                        SetCustomDecorationTemplates(gauge, list);
+                        SetCustomDecorationTemplates(gauge, tickMarks);
 
                         // Limit ranges are cleared here whenever tick marks are set and are
                         // rebuilt from the limits currently set on the scale.
@@ -252,8 +252,8 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
                             }
                         }
 
-                        Binding minimumBinding = CreateBinding(list, "Minimum", null);
-                        Binding maximumBinding = CreateBinding(list, "Maximum", null);
+                        Binding minimumBinding = CreateBinding(tickMarks, "Minimum", null);
+                        Binding maximumBinding = CreateBinding(tickMarks, "Maximum", null);
                         
                         // Minimum and maximum are bound to the tick-mark model, so the scale range
                         // follows it after this.
