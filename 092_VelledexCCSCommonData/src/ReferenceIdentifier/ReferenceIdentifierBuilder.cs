@@ -372,8 +372,8 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
             itemAccessKey.AddRange(new List<ReferenceIdentifierElement>(keyword.AttributeAccessKey.KeyElements));
             itemAccessKey.Add(new ReferenceIdentifierElement(ItemTypeEnum.Index, index));
             itemAccessKey.AddRange(varKey.KeyElements);
-            CompoundKey itemAccessKey1 = new CompoundKey(itemAccessKey);
-            return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, itemAccessKey1, itemAccessKey1);
+            CompoundKey accKey = new CompoundKey(itemAccessKey);
+            return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, accKey, accKey);
         }
 
         /// <summary>
