@@ -43,7 +43,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 				// place.
 				countList = defaultValueResolver.GetListCountVariableTable((DdItemReferenceIdentifier)args.ValueList.First().ReferenceIdentifier, args.ValueList.First().Context).ToList();
 			}
-			List<IdedValueItemReferenceIdentifier> list = new List<IdedValueItemReferenceIdentifier>();
+			List<IdedValueItemReferenceIdentifier> changedIds = new List<IdedValueItemReferenceIdentifier>();
 			ValueChangedEventArgs propagatedChanges = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
 			ValueChangedEventArgs filteredMethodWrites = new ValueChangedEventArgs(GetView().SystemId, args.IsBuiltinSendWriteCmd);
 			List<IdedValueItemReferenceIdentifier> listItemIds = new List<IdedValueItemReferenceIdentifier>();
@@ -122,7 +122,7 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 					}
 				}
 				propagatedChanges.ValueList.Add(new ValueChange(item.ReferenceIdentifier, WorkspaceHandle, item.DependentAttribute, item.Value, item.Context));
-				list.Add(item.ReferenceIdentifier);
+				changedIds.Add(item.ReferenceIdentifier);
 				if (args.IsBuiltinSendWriteCmd)
 				{
 					// Method writes are recorded with their type and class info so the action
@@ -192,8 +192,8 @@ public partial class CachedDeviceWorkspace : WorkspaceBase, IDeviceWorkspace, IW
 			foreach (ReferenceIdentifier invalidatedId in invalidatedIds)
 			{
 				// Values below each invalidated id are set to pending plausibility quality. The
-				// ids of the changed values in list are passed along with them.
-				foreach (IVariable variable in GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, invalidatedId, list, new DataQuality(QualityEnum.Invalidated)))
+				// ids of the changed values in changedIds are passed along with them.
+				foreach (IVariable variable in GetWorkspaceStorage().SetQualityBelow(GetView().SystemId, invalidatedId, changedIds, new DataQuality(QualityEnum.Invalidated)))
 				{
 					refreshChanges.ValueList.Add(new ValueChange(variable.RefId, WorkspaceHandle, "ParameterValue", new SourceValue(variable.GetValue(variable.RefId), variable.GetValueAttribute<DataQuality>(ValueAttributeNameEnum.Quality), variable.GetValueAttribute<DateTime>(ValueAttributeNameEnum.UpdateTimeStamp)), args.ValueList.First().Context));
 				}
