@@ -315,8 +315,8 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
         /// <summary>
         /// Starts copying the right parameter value to the left parameter.
         /// </summary>
-        /// <param name="obj">Represents an object that is passed to command.</param>
-        private void CopyValueLeft(object obj)
+        /// <param name="parameter">Represents an object that is passed to command.</param>
+        private void CopyValueLeft(object parameter)
         {
             // The copy runs on a thread-pool task and is not awaited, so a slow device write does
             // not block the UI thread that invokes the command.
@@ -326,8 +326,8 @@ namespace Velledex.DeviceUI.Compare.Implementation.ViewModels
         /// <summary>
         /// Starts copying the left parameter value to the right parameter.
         /// </summary>
-        /// <param name="obj">Represents an object that is passed to command.</param>
-        private void CopyValueRight(object obj)
+        /// <param name="parameter">Represents an object that is passed to command.</param>
+        private void CopyValueRight(object parameter)
         {
             _ = Task.Run(async () => await CopyToRightAsync());
         }
