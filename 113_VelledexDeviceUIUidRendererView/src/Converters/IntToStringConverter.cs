@@ -208,25 +208,25 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         string[] words = values[1].ToString().Split(new char[] { ',', '}' });
                         var caseHex = format.Contains("A-F") ? 'X' : 'x';
                         int size = -1;
-                        string format1 = "";
+                        string precision = "";
                         if (int.TryParse(words[1], out size))
                         {
                             // Widths outside 1..16 are ignored, which leaves the hex output
                             // unpadded. Sixteen digits is the full width of an Int64.
                             if (size > 0 && size <= 16)
                             {
-                                format1 = size.ToString();
+                                precision = size.ToString();
                             }
                         }
 
                         if (this.cType == typeof(Int64))
                         {
                             Int64 conValue = Int64.Parse(value.ToString());
-                            value = conValue.ToString(string.Format("{0}{1}", caseHex, format1));
+                            value = conValue.ToString(string.Format("{0}{1}", caseHex, precision));
                         }
                         else
                         {
-                            value = Int64.Parse(value.ToString()).ToString(string.Format("{0}{1}", caseHex, format1));
+                            value = Int64.Parse(value.ToString()).ToString(string.Format("{0}{1}", caseHex, precision));
                         }
                     }
                 }
