@@ -34,7 +34,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             {
                 // The item to query is taken from the last element of the file reference's access
                 // key, which names the file itself.
-                ItemSpec spec0 = new ItemSpec
+                ItemSpec fileSpec = new ItemSpec
                 {
                     _itemId = System.Linq.Enumerable.Last(item.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements).ItemId,
                     _itemType = _eddWrapperItemTypeResolver.ResolveEddWrapperItemType(
@@ -42,57 +42,57 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                 };
                 // The block instance comes from the requesting reference, not from the file
                 // reference, so every file is read in the caller's block.
-                int bi0 = GetBlockInstanceFromRefId(refId);
-                WrapperWorkspaceInformation wsinfo0 = new WrapperWorkspaceInformation
+                int blockInstance = GetBlockInstanceFromRefId(refId);
+                WrapperWorkspaceInformation workspaceInfo = new WrapperWorkspaceInformation
                 {
-                    BlockInstance = bi0
+                    BlockInstance = blockInstance
                 };
-                wsinfo0.callHandle = context.CallHandle;
-                wsinfo0.wsMaxAge = context.Context.MaxAge;
+                workspaceInfo.callHandle = context.CallHandle;
+                workspaceInfo.wsMaxAge = context.Context.MaxAge;
                 // Only the handling attribute is requested, so row 0 of the response holds the
                 // handling value when the count is nonzero.
-                WrapperAttributeEnum[] attrEnumArray0 = new WrapperAttributeEnum[1] { WrapperAttributeEnum.Handling };
-                WrapperAttributeResponse response0 = default(WrapperAttributeResponse);
-                _eddWrapper.GetAttributes(ref spec0, ref wsinfo0, attrEnumArray0, context.Context.LanguageName, out response0);
+                WrapperAttributeEnum[] requestedAttributes = new WrapperAttributeEnum[1] { WrapperAttributeEnum.Handling };
+                WrapperAttributeResponse handlingResponse = default(WrapperAttributeResponse);
+                _eddWrapper.GetAttributes(ref fileSpec, ref workspaceInfo, requestedAttributes, context.Context.LanguageName, out handlingResponse);
                 // Stays zero when the interpreter returns no attribute rows, which the filter
                 // below treats as unrestricted.
-                WrapperHandlingEnumerations handling0 = 0;
-                if (((IWrapperAttributeResponse)response0).GetAttributeCount() > 0)
+                WrapperHandlingEnumerations handling = 0;
+                if (((IWrapperAttributeResponse)handlingResponse).GetAttributeCount() > 0)
                 {
                     WrapperAttributeEnum attrName = default(WrapperAttributeEnum);
                     WrapperValueArgument attrValue = default(WrapperValueArgument);
                     EddWrapperErrorStruct err = default(EddWrapperErrorStruct);
-                    ((IWrapperAttributeResponse)response0).GetAttributeRow(0, out attrName, out attrValue, out err);
-                    _converter.ConvertToObject(attrValue, out object vo0);
+                    ((IWrapperAttributeResponse)handlingResponse).GetAttributeRow(0, out attrName, out attrValue, out err);
+                    _converter.ConvertToObject(attrValue, out object handlingValue);
                     // The converted value is read as a bit set of handling flags; a value that
                     // does not fit in an unsigned 32-bit integer makes Convert throw.
-                    handling0 = (WrapperHandlingEnumerations)Convert.ToUInt32(vo0);
+                    handling = (WrapperHandlingEnumerations)Convert.ToUInt32(handlingValue);
                 }
                 // An absent or zero handling value lets the file element through for both reads
                 // and writes; otherwise the read bit admits it only for a read request and the
                 // write bit only for a write request.
-                if ((handling0 == 0) ||
-                    (((handling0 & WrapperHandlingEnumerations.wrhRead) == WrapperHandlingEnumerations.wrhRead) && (!bWrite)) ||
-                    (((handling0 & WrapperHandlingEnumerations.wrhWrite) == WrapperHandlingEnumerations.wrhWrite) && (bWrite))
+                if ((handling == 0) ||
+                    (((handling & WrapperHandlingEnumerations.wrhRead) == WrapperHandlingEnumerations.wrhRead) && (!bWrite)) ||
+                    (((handling & WrapperHandlingEnumerations.wrhWrite) == WrapperHandlingEnumerations.wrhWrite) && (bWrite))
                     )
                 {
                     WrapperReferenceList referenceList = default(WrapperReferenceList);
-                    EddWrapperErrorStruct err00 = default(EddWrapperErrorStruct);
+                    EddWrapperErrorStruct childrenError = default(EddWrapperErrorStruct);
                     // A nonzero return is an interpreter error code, reported as a StatusException
-                    // together with the error type from err00.
-                    int count0 = _eddWrapper.GetChildren(bi0, ref spec0, context.CallHandle, WrapperAttributeEnum.members, context.Context.LanguageName, out referenceList, out err00);
-                    if (count0 != 0)
+                    // together with the error type from childrenError.
+                    int wrapperStatus = _eddWrapper.GetChildren(blockInstance, ref fileSpec, context.CallHandle, WrapperAttributeEnum.members, context.Context.LanguageName, out referenceList, out childrenError);
+                    if (wrapperStatus != 0)
                         throw new StatusException(
                             new EddWrapperStatus(
-                                new EddWrapperError(count0,
-                                    _wrapperInforResolver.GetErrorType(err00.erType))),
-                            "GetFileSet: (" + count0.ToString() + err00.erType.ToString() + ")");
-                    var refs0 = BuildEddServiceReferences(referenceList);
-                    IdedItemReferenceIdentifier ri0 = null;
-                    foreach (var serv in refs0)
+                                new EddWrapperError(wrapperStatus,
+                                    _wrapperInforResolver.GetErrorType(childrenError.erType))),
+                            "GetFileSet: (" + wrapperStatus.ToString() + childrenError.erType.ToString() + ")");
+                    var childReferences = BuildEddServiceReferences(referenceList);
+                    IdedItemReferenceIdentifier elementRid = null;
+                    foreach (var serv in childReferences)
                     {
-                        EddServiceReferenceIdentifier evi0 = serv.EddServiceReferenceIdentifier;
-                        switch (evi0.ResolvedItemType)
+                        EddServiceReferenceIdentifier childRid = serv.EddServiceReferenceIdentifier;
+                        switch (childRid.ResolvedItemType)
                         {
                             case ItemTypeEnum.ItemTypeCommand:
                             case ItemTypeEnum.Collection:
@@ -138,11 +138,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                             }
                                         }
                                     }
-                                    foreach (var kelt in evi0.AttributeAccessKey.KeyElements.ToList())
+                                    foreach (var kelt in childRid.AttributeAccessKey.KeyElements.ToList())
                                     {
                                         xkl.Add(kelt);
                                     }
-                                    ri0 = new IdedNonValueItemReferenceIdentifier(evi0.ResolvedItemType, new CompoundKey(xkl));
+                                    elementRid = new IdedNonValueItemReferenceIdentifier(childRid.ResolvedItemType, new CompoundKey(xkl));
                                 }
                                 break;
                             default:
@@ -151,18 +151,18 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                     // access key is built relative to the requesting reference;
                                     // the same key is passed for both key arguments of the value
                                     // identifier.
-                                    var ree = _refIdBuilder.MakeFullValueAccessKey(refId, evi0.AttributeAccessKey);
-                                    ri0 = new IdedValueItemReferenceIdentifier(evi0.ResolvedItemType, ree, ree);
+                                    var ree = _refIdBuilder.MakeFullValueAccessKey(refId, childRid.AttributeAccessKey);
+                                    elementRid = new IdedValueItemReferenceIdentifier(childRid.ResolvedItemType, ree, ree);
                                 }
                                 break;
                         }
                         // The first file reference recorded for an identifier is kept; later
                         // children or file entries resolving to the same identifier are ignored
                         // instead of raising a duplicate-key error.
-                        if (!fileElementDict.ContainsKey(ri0))
+                        if (!fileElementDict.ContainsKey(elementRid))
                         {
-                            string sf0 = (string)serv.LookUpFeature(FeatureType.FeatureTypeFileReference).Value;
-                            fileElementDict.Add(ri0, sf0);
+                            string fileReference = (string)serv.LookUpFeature(FeatureType.FeatureTypeFileReference).Value;
+                            fileElementDict.Add(elementRid, fileReference);
                         }
                     }
                 }
