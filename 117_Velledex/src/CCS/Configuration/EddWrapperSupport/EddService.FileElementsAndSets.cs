@@ -182,25 +182,25 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // Dispose.
             if (_bDisposed)
                 throw new ObjectDisposedException("EddService has been disposed");
-            EddWrapperErrorStruct err0 = default(EddWrapperErrorStruct);
+            EddWrapperErrorStruct errorStruct = default(EddWrapperErrorStruct);
             WrapperReferenceList referenceList = default(WrapperReferenceList);
             // The requested language name is resolved before the call; GetFileElements passes the
             // raw language name instead.
             string strLang = ResolveLanguageName(collectionSetSpecifier.Context.Context.LanguageName);
-            int count = _eddWrapper.GetCollectionSet(
+            int wrapperStatus = _eddWrapper.GetCollectionSet(
                 GetBlockInstanceFromRefId(collectionSetSpecifier.ParentReferenceIdentifier),
                 strLang,
                 out referenceList,
-                out err0);
-            // Zero means success; any other count is an interpreter error code and is raised with
+                out errorStruct);
+            // Zero means success; any other value is an interpreter error code and is raised with
             // its resolved error type.
-            if (count != 0)
+            if (wrapperStatus != 0)
             {
                 throw new StatusException(
                     new EddWrapperStatus(
-                        new EddWrapperError(count,
-                            _wrapperInforResolver.GetErrorType(err0.erType))),
-                    "GetCollectionSet: (" + count.ToString() + err0.erType.ToString() + ")");
+                        new EddWrapperError(wrapperStatus,
+                            _wrapperInforResolver.GetErrorType(errorStruct.erType))),
+                    "GetCollectionSet: (" + wrapperStatus.ToString() + errorStruct.erType.ToString() + ")");
             }
             return BuildEddServiceReferences(referenceList);
         }
