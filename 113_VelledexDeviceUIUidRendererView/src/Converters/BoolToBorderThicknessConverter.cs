@@ -13,9 +13,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     public class BoolToBorderThicknessConverter : ConverterMarkupExtension<BoolToBorderThicknessConverter>
     {
         /// <summary>
-        /// Defines the _dummyValue
+        /// Defines the _thinThickness
         /// </summary>
-        private double _dummyValue = 0.5;
+        private double _thinThickness = 0.5;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="BoolToBorderThicknessConverter"/> class.
@@ -55,7 +55,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
 
             // The default is a double, the same type as the 3 returned on true.
-            return _dummyValue;
+            return _thinThickness;
         }
 
         /// <summary>
