@@ -14,16 +14,16 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            var test = string.Empty;
+            var packedText = string.Empty;
             try
             {
                 var encoding = Encoding.ASCII;
                 // A null value throws here and is caught below, so the result stays empty.
-                var p = this.to6bitPacked(value.ToString());
-                for (int i = 0; i < p.Length; i++)
+                var packed = this.to6bitPacked(value.ToString());
+                for (int i = 0; i < packed.Length; i++)
                 {
-                    var d = p[i];
-                    test += " " + d;
+                    var d = packed[i];
+                    packedText += " " + d;
                 }
             }
             catch (Exception e)
@@ -32,7 +32,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             }
             // On failure the text built so far is returned, possibly empty, and the exception goes
             // only to the console.
-            return test;
+            return packedText;
         }
 
         public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
