@@ -11,7 +11,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
             /// <summary>
             /// Intentionally empty; receiving a completion notice has no effect here.
             /// </summary>
-            internal void OnAsyncCompleted(IAsyncResult obj)
+            internal void OnAsyncCompleted(IAsyncResult asyncResult)
             {
             }
         }
