@@ -372,7 +372,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                 var results = EddService.GetChildren(newSpecifier);
 
                 IFeature fileFeature = null;
-                var found2 = false;
+                var childMatched = false;
                 foreach (var fileResult in results)
                 {
                     IFeature idFeature;
@@ -390,14 +390,14 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     if (Convert.ToUInt32(idFeature.Value) == variableElement.ItemId)
                     {
                         fileFeature = fileResult.LookUpFeature(featureType);
-                        found2 = true;
+                        childMatched = true;
                         break;
                     }
                 }
 
                 // Not found if no child matched, if the feature is undefined or null, or if it
                 // holds an empty string.
-                if (found2 && fileFeature.IsDefined)
+                if (childMatched && fileFeature.IsDefined)
                 {
                     if (fileFeature.Value != null)
                     {
