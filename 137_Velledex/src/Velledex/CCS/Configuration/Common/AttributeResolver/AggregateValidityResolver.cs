@@ -239,8 +239,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             var items = _listDynamicAttributesResolver.GetAttributes(attributeSpecifier, context);
             if (items == null)
             {
-                var msg1 = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DataNotAvailable);
-                result = new AttributeResult(msg1, null, attribute.AttributeName);
+                var notAvailableStatus = new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.DataNotAvailable);
+                result = new AttributeResult(notAvailableStatus, null, attribute.AttributeName);
                 return false;
             }
 
@@ -272,8 +272,8 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
 
             // A successful status with value false makes the caller stop and report the whole item
             // as not valid.
-            var configurationStatus1 = new ConfigurationStatus();
-            result = new AttributeResult(configurationStatus1, false, attribute.AttributeName);
+            var successStatus = new ConfigurationStatus();
+            result = new AttributeResult(successStatus, false, attribute.AttributeName);
             return false;
         }
 
