@@ -384,16 +384,16 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                         new ReferenceIdentifierElement(ItemTypeEnum.Element, value),
                         new ReferenceIdentifierElement(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId)
                     });
-                    var dataRid2 = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));
-                    var keyElements2 = keyEleArray.Concat(new[]
+                    var elementDataRid = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));
+                    var elementTypeKeyElements = keyEleArray.Concat(new[]
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Element, value),
                         new ReferenceIdentifierElement(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId)
                     });
-                    var typeRid2 = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements2));
+                    var elementTypeRid = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(elementTypeKeyElements));
                     // A new data item is created for each child on every call and is not added to
                     // arrayElements, so this enumeration leaves the cache unchanged.
-                    IList<IdentifiedValue> collection = DataItemFactory.CreateDataItem(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId, eddService, context, KeyElements).BuildListElementRids(dataRid2, typeRid2, dataSource, eddService, wsStorage, systemId, context);
+                    IList<IdentifiedValue> collection = DataItemFactory.CreateDataItem(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId, eddService, context, KeyElements).BuildListElementRids(elementDataRid, elementTypeRid, dataSource, eddService, wsStorage, systemId, context);
                     result.AddRange(collection);
                 }
             }
@@ -501,10 +501,10 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                         new ReferenceIdentifierElement(ItemTypeEnum.Element, value),
                         new ReferenceIdentifierElement(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId)
                     });
-                    var dataRid2 = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));
+                    var elementDataRid = rIdBuilder.CreateSimpleRid(referenceIdentifierElement.ItemType, new CompoundKey(keyElements));
                     // Each child is created fresh, and its identifiers are built with the data
                     // path only, because no type identifier is involved here.
-                    IList<IdedValueItemReferenceIdentifier> collection = DataItemFactory.CreateDataItem(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId, eddService, context, KeyElements).BuildAllElementRids(dataRid2, dataSource, eddService, wsStorage, systemId, context);
+                    IList<IdedValueItemReferenceIdentifier> collection = DataItemFactory.CreateDataItem(referenceIdentifierElement.ItemType, referenceIdentifierElement.ItemId, eddService, context, KeyElements).BuildAllElementRids(elementDataRid, dataSource, eddService, wsStorage, systemId, context);
                     result.AddRange(collection);
                 }
             }
