@@ -444,17 +444,17 @@ public class ReferenceArrayItem : DataItemBase, IReferenceArray
                 var eddServiceReferences = eddService.GetChildren(eddChildrenSpecifier).ToArray();
                 foreach (var index in cachedElements.Keys)
                 {
-                    foreach (var current2 in eddServiceReferences)
+                    foreach (var childReference in eddServiceReferences)
                     {
                         var rIdBuilder = new ReferenceIdentifierBuilder();
-                        var elementIndex = (uint)current2.LookUpFeature(FeatureType.Index).Value;
+                        var elementIndex = (uint)childReference.LookUpFeature(FeatureType.Index).Value;
                         // A cached index yields results only when the device description lists a
                         // child with the same Rid. Indices with no matching child add nothing.
                         if (elementIndex != index)
                         {
                             continue;
                         }
-                        var referenceIdentifierElement = current2.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
+                        var referenceIdentifierElement = childReference.EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.ToArray()[0];
                         var keyElements = attributeRid.AttributeAccessKey.KeyElements.Concat(new[]
                         {
                             new ReferenceIdentifierElement(ItemTypeEnum.Element, elementIndex),
