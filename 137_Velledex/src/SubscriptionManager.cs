@@ -598,11 +598,11 @@
             }
 
             var dependencyResult = dependencyResolver.GetActionSource(itemRelation).Create(callContextManager, notifyIdentifier, context);
-            var list = dependencyResult.FirstItems.Select(dependency => MakeDependent(dependency)).ToList();
+            var dependencies = dependencyResult.FirstItems.Select(dependency => MakeDependent(dependency)).ToList();
 
             // An item that resolves to no dependencies gets no registration and no id; the caller
             // receives NotSubscribable with a null SubscriptionId.
-            if (!list.Any())
+            if (!dependencies.Any())
             {
                 var logEntry2 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] not subscribable", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
                 this.logger.Log(logEntry2);
@@ -615,14 +615,14 @@
             var dependentItems = new List<ItemIdentity>();
             // Every dependency is stored with the relation of the subscription, not the relation
             // of the dependency, together with the subscribed item's workspace.
-            dependentItems.AddRange(list.Select(dependency => new ItemIdentity(SystemId, dependency, relation, ws)));
+            dependentItems.AddRange(dependencies.Select(dependency => new ItemIdentity(SystemId, dependency, relation, ws)));
             var pollItems = subscriptionRegistry.SelectReferences(dependentItems, notifyIdentifier);
             SchedulePollItems(context, dependencyResult, pollItems);
 
             var str = new StringBuilder();
-            foreach (var str2 in list)
+            foreach (var dependency in dependencies)
             {
-                str.AppendLine(string.Format("\t[{0}]", FormatReferenceIdentifier(str2)));
+                str.AppendLine(string.Format("\t[{0}]", FormatReferenceIdentifier(dependency)));
             }
 
             var logEntry3 = new LogEntry(String.Format("Subscription [{0}], [{1}], [{2}] has dependents{5}{3}{5}for [{4}]", FormatReferenceIdentifier(notifyIdentifier.Reference), notifyIdentifier.Value, notifyIdentifier.Workspace, str, subscribeResult.SubscriptionId, Environment.NewLine), new List<string> { "General", "SubscriptionManager" }, TraceEventType.Information);
