@@ -1368,7 +1368,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
         if (variable == null)
         {
-            LogEntry logEntry3 = new LogEntry("Reference " + ((ReferenceIdentifier)referenceIdentifier).ToFullString() + " not in storage - CACHE MISS", new List<string> { "General", "ParamCache" }, null, TraceEventType.Information);
+            LogEntry logEntry3 = new LogEntry("Reference " + referenceIdentifier.ToFullString() + " not in storage - CACHE MISS", new List<string> { "General", "ParamCache" }, null, TraceEventType.Information);
             this.Logger.Log(logEntry3);
             return true;
         }
@@ -1384,7 +1384,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
 
         if (!quality.IsUsable)
         {
-            LogEntry logEntry2 = new LogEntry("Reference " + ((ReferenceIdentifier)referenceIdentifier).ToFullString() + " not usable - CACHE MISS", new List<string> { "General", "ParamCache" }, new Dictionary<string, object>() { { "Quality", quality } }, TraceEventType.Information);
+            LogEntry logEntry2 = new LogEntry("Reference " + referenceIdentifier.ToFullString() + " not usable - CACHE MISS", new List<string> { "General", "ParamCache" }, new Dictionary<string, object>() { { "Quality", quality } }, TraceEventType.Information);
             this.Logger.Log(logEntry2);
             return true;
         }
@@ -1416,7 +1416,7 @@ public abstract class TransferConfigWorkspace : ITransferConfigWorkspace
             return false;
         }
 
-        LogEntry logEntry1 = new LogEntry(string.Format("Reference {0} out of date], MaxAge[{1}] - CACHE MISS", ((ReferenceIdentifier)referenceIdentifier).ToFullString(), maxAge), new List<string> { "General", "ParamCache" }, null, TraceEventType.Information);
+        LogEntry logEntry1 = new LogEntry(string.Format("Reference {0} out of date], MaxAge[{1}] - CACHE MISS", referenceIdentifier.ToFullString(), maxAge), new List<string> { "General", "ParamCache" }, null, TraceEventType.Information);
         this.Logger.Log(logEntry1);
         return true;
     }

@@ -450,7 +450,7 @@ namespace Velledex.CCS.Configuration.Common
             if (!this.m_eddService.DoItemsExist(new List<ItemId>() { new ItemId(menuItemId) }, callHandleContext).First())
             {
                 this.m_logger.Log(
-                    new LogEntry("Menu [" + ((ReferenceIdentifier)menuIdentifier).ToFullString() + "] not found in the EDD",
+                    new LogEntry("Menu [" + menuIdentifier.ToFullString() + "] not found in the EDD",
                     new List<string> { "ConfigurationManager", "TransferConfig" }, TraceEventType.Error));
                 return new ConfigurationStatus(ConfigurationStatusCode.FailedNoSodsReferenceBuilt);
             }
