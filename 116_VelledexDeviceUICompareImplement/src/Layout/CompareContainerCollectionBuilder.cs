@@ -410,8 +410,8 @@ namespace Velledex.DeviceUI.Compare.Implementation.Layout
             }
             else if (!IsParameterClassDynamic((IUidParameterModel)item))
             {
-                var c = new UidModelInfo(item.Uid, compareFromUidContentInfo);
-                tabContainerViewModel = parameterCompareViewModelFactory.CreateViewModel(c, compareViewModelInfo, compareItemEqualityChangeNotification, compareRendererBehavior, parameterLabelProvider, fromContainerModel);
+                var parameterModelInfo = new UidModelInfo(item.Uid, compareFromUidContentInfo);
+                tabContainerViewModel = parameterCompareViewModelFactory.CreateViewModel(parameterModelInfo, compareViewModelInfo, compareItemEqualityChangeNotification, compareRendererBehavior, parameterLabelProvider, fromContainerModel);
             }
 
             return tabContainerViewModel;
