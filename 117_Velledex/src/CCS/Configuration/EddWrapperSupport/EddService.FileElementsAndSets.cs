@@ -104,19 +104,19 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                     // elements of the requesting reference, followed by the
                                     // child's own key elements, so the non-value identifier stays
                                     // tied to the same qualified context as the request.
-                                    List<ReferenceIdentifierElement> xkl = new List<ReferenceIdentifierElement>();
+                                    List<ReferenceIdentifierElement> keyElements = new List<ReferenceIdentifierElement>();
                                     // The exact runtime type is compared, so a subclass of either
                                     // identifier type matches neither branch and contributes no
                                     // prefix elements.
                                     if (refId.GetType() == typeof(IDdAttributeAccessIdentifier))
                                     {
-                                        foreach (var kelt in ((IDdAttributeAccessIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
+                                        foreach (var keyElement in ((IDdAttributeAccessIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
                                         {
-                                            switch (kelt.ItemType)
+                                            switch (keyElement.ItemType)
                                             {
                                                 case ItemTypeEnum.ItemTypeQualifier:
                                                 case ItemTypeEnum.VariableList:
-                                                    xkl.Add(kelt);
+                                                    keyElements.Add(keyElement);
                                                     break;
                                                 default:
                                                     break;
@@ -125,24 +125,24 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                     }
                                     else if (refId.GetType() == typeof(Velledex.CCS.Common.Data.ReferenceIdentifier.IdedNonValueItemReferenceIdentifier))
                                     {
-                                        foreach (var kelt in ((IdedItemReferenceIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
+                                        foreach (var keyElement in ((IdedItemReferenceIdentifier)refId).AttributeAccessKey.KeyElements.ToList())
                                         {
-                                            switch (kelt.ItemType)
+                                            switch (keyElement.ItemType)
                                             {
                                                 case ItemTypeEnum.ItemTypeQualifier:
                                                 case ItemTypeEnum.VariableList:
-                                                    xkl.Add(kelt);
+                                                    keyElements.Add(keyElement);
                                                     break;
                                                 default:
                                                     break;
                                             }
                                         }
                                     }
-                                    foreach (var kelt in childRid.AttributeAccessKey.KeyElements.ToList())
+                                    foreach (var keyElement in childRid.AttributeAccessKey.KeyElements.ToList())
                                     {
-                                        xkl.Add(kelt);
+                                        keyElements.Add(keyElement);
                                     }
-                                    elementRid = new IdedNonValueItemReferenceIdentifier(childRid.ResolvedItemType, new CompoundKey(xkl));
+                                    elementRid = new IdedNonValueItemReferenceIdentifier(childRid.ResolvedItemType, new CompoundKey(keyElements));
                                 }
                                 break;
                             default:
@@ -151,8 +151,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
                                     // access key is built relative to the requesting reference;
                                     // the same key is passed for both key arguments of the value
                                     // identifier.
-                                    var ree = _refIdBuilder.MakeFullValueAccessKey(refId, childRid.AttributeAccessKey);
-                                    elementRid = new IdedValueItemReferenceIdentifier(childRid.ResolvedItemType, ree, ree);
+                                    var valueAccessKey = _refIdBuilder.MakeFullValueAccessKey(refId, childRid.AttributeAccessKey);
+                                    elementRid = new IdedValueItemReferenceIdentifier(childRid.ResolvedItemType, valueAccessKey, valueAccessKey);
                                 }
                                 break;
                         }
