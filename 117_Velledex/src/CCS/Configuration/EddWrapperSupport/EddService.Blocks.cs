@@ -38,9 +38,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
 
             var blockReferenceList = (BlockReferenceList)_eddServiceWrapperBlockReferenceListFactory.GetWrapperBlockReferenceListReplicator(blocks);
 
-            // A nonzero return means the call itself failed, and res and err are left unchecked
+            // A nonzero return means the call itself failed, and blockHandles and err are left unchecked
             // for per-block results.
-            var ret = _eddWrapper.AddFFBlocks(blockReferenceList, out int[] res, out EddWrapperErrorStruct err);
+            var ret = _eddWrapper.AddFFBlocks(blockReferenceList, out int[] blockHandles, out EddWrapperErrorStruct err);
             if (ret != 0)
             {
                 // not successful add handle result and error code to exception and throw
@@ -67,11 +67,11 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var bErrorFound = false;
             var sbErrors = new StringBuilder();
             int listBlockIndex;
-            // res holds the engine's instance of each block; a zero entry marks a failed block; all
+            // blockHandles holds the engine's instance of each block; a zero entry marks a failed block; all
             // failures are gathered first so a single exception lists every bad block.
-            for (listBlockIndex = 0; listBlockIndex < res.Count(); listBlockIndex++)
+            for (listBlockIndex = 0; listBlockIndex < blockHandles.Count(); listBlockIndex++)
             {
-                if (res[listBlockIndex] == 0)
+                if (blockHandles[listBlockIndex] == 0)
                 {
                     bErrorFound = true;
                     // The message gives the block instance first and its position second.
@@ -88,9 +88,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // the blocks and handle results should be in the same order
             for (listBlockIndex = 0; listBlockIndex < blockInstances.Count; listBlockIndex++)
             {
-                // res, blockInstances and blocksInfo are matched by position, so the engine must
+                // blockHandles, blockInstances and blocksInfo are matched by position, so the engine must
                 // return one result per block in input order.
-                listOfBlocks.Add(new Tuple<Int32, BlockInfo>(res[listBlockIndex], blocksInfo[listBlockIndex]));
+                listOfBlocks.Add(new Tuple<Int32, BlockInfo>(blockHandles[listBlockIndex], blocksInfo[listBlockIndex]));
             }
 
             var blockIdNameMappings = MakeBlockIdNameMappings(listOfBlocks, context);
