@@ -21,7 +21,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         /// Raw count from the most recent Convert call. ConvertBack reads it to keep the fields the
         /// user did not edit, so both calls must go through the same instance.
         /// </summary>
-        private long tempvalue;
+        private long lastRawValue;
 
         /// <summary>
         /// Variable for holding the Format string
@@ -57,7 +57,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     value = CommonConverter.GetValueData(values[0]);
                     // Cached before the DateTime check, so that ConvertBack always works from the
                     // last raw count that was seen.
-                    tempvalue = value is DateTime ? (long)((DateTime)value).TimeOfDay.TotalMilliseconds * 32 : System.Convert.ToInt64(value);
+                    lastRawValue = value is DateTime ? (long)((DateTime)value).TimeOfDay.TotalMilliseconds * 32 : System.Convert.ToInt64(value);
 
                     if (value is DateTime)
                     {
@@ -67,7 +67,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     {
                         // For example, a raw count of 115200000 is 3600000 ms, which gives
                         // 01:00:00.
-                        retValue = GetDateTimeFromRawOpt(tempvalue);
+                        retValue = GetDateTimeFromRawOpt(lastRawValue);
                         if (values.Length >= 2)
                         {
                             // The format is kept in a field because ConvertBack uses it to decide
@@ -126,7 +126,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     DateTime val = value is TimeSpan ? DateTime.MinValue.Add((TimeSpan)value) : (DateTime)value;
                     // Rebuilds the stored time so that the parts not shown by the current format
                     // keep their stored values.
-                    DateTime dtOffset = GetDateTimeFromRawOpt(tempvalue);
+                    DateTime dtOffset = GetDateTimeFromRawOpt(lastRawValue);
 
                     // The combined "HH:MM" format keeps the edited hour and minute and takes the
                     // seconds from the stored value.
