@@ -63,7 +63,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         }
 
                         double yValue = 0.0;
-                        double temp_data = 0.0;
+                        double parsedY = 0.0;
                         var item = arrayParameter[i];
 
                         // Items that fail to parse, or that carry null data, are plotted as zero
@@ -71,14 +71,14 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                         if (item is IParameterViewModel)
                         {
                             object data = ((IParameterViewModel)item).Value.Data;
-                            if (data != null && double.TryParse(data.ToString(), out temp_data))
+                            if (data != null && double.TryParse(data.ToString(), out parsedY))
                             {
-                                yValue = temp_data;
+                                yValue = parsedY;
                             }
                         }
-                        else if (double.TryParse(item.ToString(), out temp_data))
+                        else if (double.TryParse(item.ToString(), out parsedY))
                         {
-                            yValue = temp_data;
+                            yValue = parsedY;
                         }
 
                         // For example, with values[2] at 10 and values[1] at 0.5, item 4 is placed
