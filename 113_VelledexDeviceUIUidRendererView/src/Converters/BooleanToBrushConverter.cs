@@ -46,18 +46,18 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
                     // The first value is read as a decimal integer and written as six hex digits,
                     // so 255 gives "#0000FF". Values above 0xFFFFFF give longer strings that may
                     // fail to parse.
-                    var tempIntegerGuid = int.Parse(values[0].ToString());
-                    var tempStringGuid = String.Format("#{0:X6}", tempIntegerGuid);
+                    var colorValue = int.Parse(values[0].ToString());
+                    var colorText = String.Format("#{0:X6}", colorValue);
                     newBrush = Brushes.Black;
 
-                    switch (tempIntegerGuid)
+                    switch (colorValue)
                     {
                         // Zero keeps black instead of being parsed.
                         case 0:
                             break;
                         default:
                             // A parse failure leaves newBrush black, since it was set just before.
-                            newBrush = (SolidColorBrush)(new BrushConverter().ConvertFrom(tempStringGuid));
+                            newBrush = (SolidColorBrush)(new BrushConverter().ConvertFrom(colorText));
                             break;
                     }
                 }
