@@ -24,10 +24,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
-            // Despite the names, this variable ends up as the range minimum and the next one as
-            // the maximum; defaults give a 0 to 100 range.
-            var axisYViewMaxAttrValue = 0.0d;
-            var axisYViewMinAttrValue = 100d;
+            // Defaults give a 0 to 100 range.
+            var rangeMinimum = 0.0d;
+            var rangeMaximum = 100d;
             // Binding order is min, max, then the min and max attribute view models.
             var maxAttrValue = values[1];
             var minAttrValue = values[0];
@@ -38,27 +37,27 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
             {
                 // An unparsable min falls back to 0, same as the default.
                 if (double.TryParse(minAttrValue.ToString(), out parsedAxisYMinAttr))
-                    axisYViewMaxAttrValue = parsedAxisYMinAttr;
+                    rangeMinimum = parsedAxisYMinAttr;
 
                 else
-                    axisYViewMaxAttrValue = 0.0d;
+                    rangeMinimum = 0.0d;
             }
             double parsedAxisYMaxAttr;
             if (maxAttrValue != null)
             {
                 if (double.TryParse(maxAttrValue.ToString(), out parsedAxisYMaxAttr))
-                    axisYViewMinAttrValue = parsedAxisYMaxAttr;
+                    rangeMaximum = parsedAxisYMaxAttr;
 
             }
             // Swaps reversed limits so the range minimum never exceeds the maximum, e.g. min 80
             // and max 20 become 20 to 80.
-            if (axisYViewMaxAttrValue > axisYViewMinAttrValue)
+            if (rangeMinimum > rangeMaximum)
             {
-                var tempMin = axisYViewMinAttrValue;
-                axisYViewMinAttrValue = axisYViewMaxAttrValue;
-                axisYViewMaxAttrValue = tempMin;
+                var previousMaximum = rangeMaximum;
+                rangeMaximum = rangeMinimum;
+                rangeMinimum = previousMaximum;
             }
-            return new DoubleRange(axisYViewMaxAttrValue, axisYViewMinAttrValue);
+            return new DoubleRange(rangeMinimum, rangeMaximum);
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
