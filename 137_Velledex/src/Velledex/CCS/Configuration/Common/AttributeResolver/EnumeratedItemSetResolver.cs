@@ -100,22 +100,20 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                                     var current = enumerator.Current;
                                     var index = current.LookUpFeature(FeatureType.Index);
                                     var value = current.LookUpFeature(FeatureType.Value);
-                                    var help = current.LookUpFeature(FeatureType.Help);
+                                    var helpFeature = current.LookUpFeature(FeatureType.Help);
 
-                                    Help help1;
+                                    Help helpValue;
                                     // A missing help feature becomes an empty Help built with the
                                     // second argument false; a defined help is cast straight to
                                     // string, so a non-string value throws InvalidCastException.
-                                    if (!help.IsDefined)
+                                    if (!helpFeature.IsDefined)
                                     {
-                                        help1 = new Help("", false);
+                                        helpValue = new Help("", false);
                                     }
                                     else
                                     {
-                                        help1 = new Help((string)help.Value, true);
+                                        helpValue = new Help((string)helpFeature.Value, true);
                                     }
-
-                                    Help helpValue = help1;
 
                                     // Convert.ToUInt32 throws for a negative or oversized index,
                                     // and value.Value.ToString() throws when the value is null;
