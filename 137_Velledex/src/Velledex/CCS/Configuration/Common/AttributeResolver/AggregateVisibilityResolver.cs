@@ -178,8 +178,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
 
             var listResults = isVisibleResults as IList<AttributeResult> ?? isVisibleResults.ToList();
-            var results = listResults;
-            result = results.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Visibility);
+            result = listResults.FirstOrDefault(rslt => rslt.AttributeName == AttributeNameEnum.Visibility);
             if (result == null)
             {
                 var status = new ConfigurationStatus(Status.StatusCodes.ConfigurationStatusCode.AttributeUnsupported);
