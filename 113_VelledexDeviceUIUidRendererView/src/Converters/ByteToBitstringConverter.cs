@@ -88,10 +88,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         private string bytesToString(byte[] bytes)
         {
             var sb = new StringBuilder();
-            var v = bytes;
-            for (var i = 0; i < v.Length; i++)
+            for (var i = 0; i < bytes.Length; i++)
             {
-                var x = v[i];
+                var x = bytes[i];
                 // Each byte becomes 8 digits, most significant bit first, so 5 gives "00000101".
                 sb.Append(System.Convert.ToString(x, 2).PadLeft(8, '0'));
             }
