@@ -26,10 +26,9 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
 
             // Characters outside ASCII are encoded as the '?' byte, so they show as 63.
             var bytes = encoding.GetBytes(sourceString);
-            var ordinals = bytes;
-            for (int i = 0; i < ordinals.Length; i++)
+            for (int i = 0; i < bytes.Length; i++)
             {
-                var stringByte = ordinals[i];
+                var stringByte = bytes[i];
 
                 // Every code is prefixed with a space, so "AB" gives " 65 66" and empty input
                 // gives an empty string.
