@@ -75,11 +75,9 @@ namespace Velledex.CCS.Common.Data.ReferenceIdentifier
         /// <returns></returns>
         public override int GetHashCode()
         {
-            ItemTypeEnum type = ItemType;
-            uint id = ItemId;
             // XOR of the two part hashes. Equal elements share both parts and so always give equal
             // hashes. The setters are public, so changing either part changes the hash.
-            return type.GetHashCode() ^ id.GetHashCode();
+            return ItemType.GetHashCode() ^ ItemId.GetHashCode();
         }
     }
 }
