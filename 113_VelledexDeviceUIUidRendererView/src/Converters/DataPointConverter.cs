@@ -77,8 +77,7 @@ namespace Velledex.DeviceUI.UidRenderer.View.Converters
         /// </summary>
         private IComparable ToComparable(object input)
         {
-            ArithmeticValueType valueType = arithmeticValueType;
-            switch(valueType)
+            switch(arithmeticValueType)
             {
                 case ArithmeticValueType.Unsigned:
                     {
