@@ -359,17 +359,15 @@ namespace Velledex.DeviceUI.UidRenderer.View.Helpers
 
                 cellView.SetBinding(CyvovanFormatCellView.DataContextProperty, bind);
 
-                CyvovanFormatCellView cellViewMain = cellView;
-
                 // Cells holding a tab control keep their default alignment so the tab control can
                 // fill the width; other cells align by the layout rule only when the layout cannot
                 // stretch.
                 if (!parentlayoutRule.CanLayoutStretch && !cellObject.FieldItemsList.Any(item => item is ITabControlViewModel))
                 {
-                    cellViewMain.HorizontalAlignment = parentlayoutRule.IsLayoutCentered ? HorizontalAlignment.Center : HorizontalAlignment.Left;
+                    cellView.HorizontalAlignment = parentlayoutRule.IsLayoutCentered ? HorizontalAlignment.Center : HorizontalAlignment.Left;
                 }
 
-                cellviewMain = cellViewMain;
+                cellviewMain = cellView;
             }
             catch (Exception exp)
             {
