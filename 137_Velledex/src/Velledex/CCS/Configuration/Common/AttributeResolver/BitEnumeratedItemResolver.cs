@@ -192,8 +192,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                         BitOutputClassList outputClasses = new BitOutputClassList(
                             outputClassList,
                             modesAffectedFeature.IsDefined);
-                        BitStatusClass generalStatusClass = bitStatusClass;
-                        StatusClass statusClassObject = new StatusClass(generalStatusClass, outputClasses);
+                        StatusClass statusClassObject = new StatusClass(bitStatusClass, outputClasses);
                         bitEnumeratedItem = new BitEnumeratedItem(
                             Convert.ToUInt32(itemInfo.Value),
                             labelFeature.Value.ToString(),
