@@ -96,8 +96,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     maxMinPairsList.Add(minMaxPair);
                 }
 
-                var minMaxPairsEnumerable = maxMinPairsList;
-                var attributeResult = new AttributeResult(new ConfigurationStatus(), minMaxPairsEnumerable, AttributeNameEnum.MinMaxValues);
+                var attributeResult = new AttributeResult(new ConfigurationStatus(), maxMinPairsList, AttributeNameEnum.MinMaxValues);
                 return CreateMultipleResults(attributesSpecifier, attributeResult);
             }
             catch (ObjectDisposedException)

@@ -86,9 +86,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
             }
 
             // With no children the result is still successful but holds an empty list.
-            IEnumerable<MinMaxPair> unscaledMinMaxValues = minMaxPairs;
-
-            AttributeResult result = new AttributeResult(new ConfigurationStatus(), unscaledMinMaxValues, AttributeNameEnum.UnscaledMinMaxValues);
+            AttributeResult result = new AttributeResult(new ConfigurationStatus(), minMaxPairs, AttributeNameEnum.UnscaledMinMaxValues);
 
             // The same result is turned into the results for the whole specifier, not only
             // UNSCALED_MIN_MAX_VALUES.
