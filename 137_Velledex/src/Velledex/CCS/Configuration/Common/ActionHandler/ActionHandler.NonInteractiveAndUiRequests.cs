@@ -129,12 +129,11 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
 								actionState = ActionStateEnum.Complete;
 							}
 
-							var entry = actionTableEntry;
-							nonInteractiveActionsResult.AbortTypeEnum = entry.AbortType;
+							nonInteractiveActionsResult.AbortTypeEnum = actionTableEntry.AbortType;
 							// Each message to the user interface for an action carries the next
 							// sequence number, which lets the receiver order it after the earlier
 							// requests.
-							entry.UiRequsetCallSequenceNumber++;
+							actionTableEntry.UiRequsetCallSequenceNumber++;
 
 							var specifier = new UpdateStateConfigureSpecifer(_view.SystemId, callContext.Context.Context, actionId, actionTableEntry.UiRequsetCallSequenceNumber, actionState, _unsolicitedUiCallbackState, reference, 0, workspaceHandle, actionType);
 							_unsolicitedUiCallback.UpdateState(specifier);
