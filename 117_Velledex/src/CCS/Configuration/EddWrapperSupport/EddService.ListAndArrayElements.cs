@@ -78,12 +78,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             }
 
             var workspace = new WrapperWorkspace((uint) GetBlockInstanceFromRefId(rid), context);
-            var objTypeInfo = _wrapperInforResolver.ResolveEddWrapperItemType(workspace);
+            var workspaceInfo = _wrapperInforResolver.ResolveEddWrapperItemType(workspace);
             var itemSpec = _itemSpecResolver.GetEddWrapperItemSpec(rid);
             var attributeEnum = new[] {wrapperAttributeEnum};
 
             var langName = ResolveLanguageName(context.Context.LanguageName);
-            status = _eddWrapper.GetAttributes(ref itemSpec, ref objTypeInfo, attributeEnum, langName, out responseVar);
+            status = _eddWrapper.GetAttributes(ref itemSpec, ref workspaceInfo, attributeEnum, langName, out responseVar);
             IWrapperAttributeResponse response = responseVar;
 
             if (status == 0)
@@ -276,7 +276,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             var rid = childByIndexSpecifier.DdItemReferenceIdentifier;
 
             var workspace = new WrapperWorkspace((uint) blockInstance, childByIndexSpecifier.Context);
-            var itemTypeInfo = _wrapperInforResolver.ResolveEddWrapperItemType(workspace);
+            var workspaceInfo = _wrapperInforResolver.ResolveEddWrapperItemType(workspace);
 
             var itemSpec = _itemSpecResolver.GetEddWrapperItemSpec(rid);
 
@@ -291,7 +291,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport
             // MASTER_RID and ID are requested. The features are then read under ValueArray and
             // TypeDefinitionName, so this code relies on GetAttributeByName storing them under
             // those names.
-            GetAttributeByName(itemSpec, itemTypeInfo, queryAttributes, childByIndexSpecifier.Context, out features);
+            GetAttributeByName(itemSpec, workspaceInfo, queryAttributes, childByIndexSpecifier.Context, out features);
 
             //Get the number of actual elements supported by the value array element.
             object propertyValue;
