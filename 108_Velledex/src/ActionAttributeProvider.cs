@@ -262,13 +262,13 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
                 {
                     var subscriptionIds = new SubscriptionSet();
                     subscriptionIds.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
-                    var temp = this.publishFactory.CreatePublishHandler(typeof(PublishActivity), state.Item3.Context);
+                    var publishHandler = this.publishFactory.CreatePublishHandler(typeof(PublishActivity), state.Item3.Context);
 
                     finalResult = new StatusEntry();
                     finalResult.SetStatus(new Status(null, StatusType.Success, subscribeResult.Status, true));
                     var request = new OperationState();
                     request.SetResponse(subscriptionIds);
-                    request.SetRequest(temp);
+                    request.SetRequest(publishHandler);
                     finalResult.SetState(request);
                 }
                 else

@@ -260,14 +260,14 @@ public class AttributeProviderHandler
 
 	private static StatusEntry CreatePublishResult(IPublishHandlerFactory publishHandlerFactory, SubscriptionRegistry registry, CallContext context)
 	{
-		IAttributeUpdater item = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context);
+		IAttributeUpdater publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context);
 		StatusEntry result = new StatusEntry();
 		result.SetStatus(new Status(null, StatusType.Global, true));
 		OperationState writeRequest = new OperationState();
 		// The publish result carries the registry of both live subscriptions and read-only keys,
 		// together with the publish handler.
 		writeRequest.SetResponse(registry);
-		writeRequest.SetRequest(item);
+		writeRequest.SetRequest(publishHandler);
 		result.SetState(writeRequest);
 		return result;
 	}

@@ -322,10 +322,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                     variableSubscribeResult.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
                     status = new Status(null, default(StatusType), result.Status, true);
 
-                    var eventPublisherInfo = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), element.Context);
+                    var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), element.Context);
                     businessRuleInfo = new OperationState();
                     businessRuleInfo.SetResponse(variableSubscribeResult);
-                    businessRuleInfo.SetRequest(eventPublisherInfo);
+                    businessRuleInfo.SetRequest(publishHandler);
                     // The resulting OperationState carries the single subscription id, which
                     // BeginUnsubscribe later requires.
                     businessRuleInfo.SetIsComplete(false);

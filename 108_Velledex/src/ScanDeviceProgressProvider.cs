@@ -268,7 +268,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
                 // The publish handler is registered with the call context taken from the subscribe
                 // specifier passed through the state tuple, so notifications for this subscription
                 // are tied to the original subscribe call.
-                var subInfo = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), internalNode.Item3.Context);
+                var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), internalNode.Item3.Context);
                 // The view's successful status is wrapped as the inner status of a
                 // ConfigurationService status instead of being passed through as is. The failure
                 // branch below returns the view's status unwrapped.
@@ -276,7 +276,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
 
                 outBoundSubscription = new OperationState();
                 outBoundSubscription.SetResponse(inSub);
-                outBoundSubscription.SetRequest(subInfo);
+                outBoundSubscription.SetRequest(publishHandler);
             }
             else
             {

@@ -253,14 +253,14 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
                     SubscriptionSet ids = new SubscriptionSet();
                     ids.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
 
-                    IAttributeUpdater type = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), inputData.Item3.Context);
+                    IAttributeUpdater publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), inputData.Item3.Context);
 
                     // The configuration status is kept as the inner status of a new successful
                     // one. The publish handler is picked for the request context, so later updates
                     // for this subscription can be routed.
                     var request = new OperationState();
                     request.SetResponse(ids);
-                    request.SetRequest(type);
+                    request.SetRequest(publishHandler);
                     success = new StatusEntry();
                     success.SetStatus(new Status(null, StatusType.None, result.Status, true));
                     success.SetState(request);
