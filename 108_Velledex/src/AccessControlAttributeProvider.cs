@@ -152,28 +152,28 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
     /// Asynchronous implementation of Subscribe
     /// </summary>
     /// <param name="node">This is used to find the identifier of the INode</param>
-    /// <param name="context">subscription request</param>
+    /// <param name="subscribeRequest">subscription request</param>
     /// <param name="callback">callback to consume states</param>
     /// <param name="state">async state</param>
     /// <returns>IAsyncResult</returns>
-    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration context, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
         // Validation runs before the event handler is attached, so a rejected attribute leaves the
         // node unchanged.
-        CheckInternalData(context.GetNodeAttribute(), node);
+        CheckInternalData(subscribeRequest.GetNodeAttribute(), node);
 
         ((IEditableNode)node).AddEditModeChanged(this.AccessControlNodePropertyChanged);
 
         // The entry keeps the publisher, node id and publish state so the change handler can
         // publish without the original request.
-        var publishingSubscription = new SubscriptionId(context.GetSystemId());
+        var publishingSubscription = new SubscriptionId(subscribeRequest.GetSystemId());
 
         SubscriptionEntry newHandler = new SubscriptionEntry
         {
             Subscription = publishingSubscription,
-            Tag = context.GetPublishing(),
+            Tag = subscribeRequest.GetPublishing(),
             Node = node.NodeId,
-            Value = context.GetTag(),
+            Value = subscribeRequest.GetTag(),
         };
 
         // Entries are never de-duplicated; two subscriptions for the same node make the change
@@ -184,7 +184,7 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
         subscriptionResult.SetSubscriptionIds(new List<SubscriptionId> { publishingSubscription });
 
         // create the publish handler according to the requested transport
-        IAttributeUpdater handler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context.GetCallContext());
+        IAttributeUpdater handler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), subscribeRequest.GetCallContext());
 
         var request = new OperationState();
         request.SetResponse(subscriptionResult);

@@ -290,19 +290,19 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
     /// Subscribe to this attribute asynchronously
     /// </summary>
     /// <param name="node">node on which subscribe is called</param>
-    /// <param name="readSpecifier">read specifier details</param>
+    /// <param name="subscribeRequest">subscribe request details</param>
     /// <param name="callback">callback method to be called after publish is complete</param>
     /// <param name="state">state to be passed to the callback method as state</param>
     /// <returns>async result</returns>
-    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration readSpecifier, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
         AsyncResult<StatusEntry> subscribeCompleteAsyncResult = new AsyncResult<StatusEntry>(callback, state);
 
-        ValidateAttributeName(readSpecifier.GetNodeAttribute(), node);
+        ValidateAttributeName(subscribeRequest.GetNodeAttribute(), node);
         IConfigurationReferenceNode referenceNode = (IConfigurationReferenceNode)node;
         GetCollectionSetSpecifier collectionSetSpecifier = new GetCollectionSetSpecifier(
             referenceNode.ConfigurationReference.Identifier,
-            readSpecifier.GetCallContext());
+            subscribeRequest.GetCallContext());
         // This call blocks: Begin is invoked with an empty callback, and End is called at once on the
         // calling thread. A failing status or a throw here reaches the caller of BeginSubscribe
         // directly instead of going through the returned async result.
@@ -329,14 +329,14 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
         else
         {
             SubscribeCollectionChangeSpecifier specifier = new SubscribeCollectionChangeSpecifier(
-                readSpecifier.GetSystemId(),
+                subscribeRequest.GetSystemId(),
                 noDownloadReference.Identifier,
                 referenceNode.WorkspaceHandle,
                 AttributeKeyword.Members,
-                readSpecifier.GetIndex(),
-                readSpecifier.GetPublishing(),
-                readSpecifier.GetTag(),
-                readSpecifier.GetCallContext());
+                subscribeRequest.GetIndex(),
+                subscribeRequest.GetPublishing(),
+                subscribeRequest.GetTag(),
+                subscribeRequest.GetCallContext());
             referenceNode.ConfigurationManager.BeginSubscribeCollectionChange(
                 specifier,
                 SubscribeCallback,

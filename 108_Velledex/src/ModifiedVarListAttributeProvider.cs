@@ -270,14 +270,14 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// <summary>
     /// Begins the subscription to the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration outBoundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
-        ValidateAttribute(outBoundSubscription.GetNodeAttribute(), node);
+        ValidateAttribute(subscribeRequest.GetNodeAttribute(), node);
         var topologyElementNode = (ITopologyElementNode)node;
         // The publish callback, the client state and the context are packed into one tuple.
         // Publish later unpacks it, and it relies on this exact order.
-        var element = new SubscribeModifiedVarListSpecifier(outBoundSubscription.GetSystemId(), outBoundSubscription.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(outBoundSubscription.GetPublishing(), outBoundSubscription.GetTag(), outBoundSubscription.GetCallContext()), outBoundSubscription.GetCallContext());
+        var element = new SubscribeModifiedVarListSpecifier(subscribeRequest.GetSystemId(), subscribeRequest.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext()), subscribeRequest.GetCallContext());
 
         topologyElementNode.View.ConfigurationManager.BeginSubscribeModifiedVarList(element, SubscribeCallback,
             new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, element));

@@ -215,14 +215,14 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
         return GetNameToEnumMap().Keys;
     }
 
-    public virtual IAsyncResult BeginSubscribe(INode node, NodeConfiguration attribute, AsyncCallback callback, object state)
+    public virtual IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
         // This validates the attribute name before the map lookup below, which would otherwise
         // throw KeyNotFoundException.
-        PrepareUnsubscribe(attribute.GetNodeAttribute(), node);
+        PrepareUnsubscribe(subscribeRequest.GetNodeAttribute(), node);
 
         IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)node;
-        var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(attribute.GetSystemId(), parentNode.ConfigurationReference.Identifier, parentNode.WorkspaceHandle, GetNameToEnumMap()[attribute.GetNodeAttribute()], attribute.GetIndex(), attribute.GetPublishing(), attribute.GetTag(), attribute.GetCallContext());
+        var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(subscribeRequest.GetSystemId(), parentNode.ConfigurationReference.Identifier, parentNode.WorkspaceHandle, GetNameToEnumMap()[subscribeRequest.GetNodeAttribute()], subscribeRequest.GetIndex(), subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext());
 
         var result = new AsyncResult<StatusEntry>(callback, state);
 
