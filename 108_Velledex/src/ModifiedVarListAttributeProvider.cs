@@ -299,7 +299,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         var tuple = (Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>)ar.AsyncState;
         var elementNode = tuple.Item1;
         var asyncResult = tuple.Item2;
-        OperationState businessRuleInfo = null;
+        OperationState outBoundSubscription = null;
         SubscriptionSet variableSubscribeResult = null;
         var element = tuple.Item3;
         Status status = null;
@@ -323,12 +323,12 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                     status = new Status(null, default(StatusType), result.Status, true);
 
                     var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), element.Context);
-                    businessRuleInfo = new OperationState();
-                    businessRuleInfo.SetResponse(variableSubscribeResult);
-                    businessRuleInfo.SetRequest(publishHandler);
+                    outBoundSubscription = new OperationState();
+                    outBoundSubscription.SetResponse(variableSubscribeResult);
+                    outBoundSubscription.SetRequest(publishHandler);
                     // The resulting OperationState carries the single subscription id, which
                     // BeginUnsubscribe later requires.
-                    businessRuleInfo.SetIsComplete(false);
+                    outBoundSubscription.SetIsComplete(false);
                 }
                 else
                 {
@@ -361,7 +361,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         }
 
         var result1 = new StatusEntry();
-        result1.SetState(businessRuleInfo);
+        result1.SetState(outBoundSubscription);
         result1.SetStatus(status);
         asyncResult.SetAsCompleted(result1, null, true);
     }
@@ -377,10 +377,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// <summary>
     /// Begins the unsubscription from the modified variable list attribute.
     /// </summary>
-    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState businessRuleInfo, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
     {
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
-        var outBoundSubscriptionValues = businessRuleInfo.GetResponse().GetSubscriptionIds().ToList();
+        var outBoundSubscriptionValues = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
         ValidateAttribute(attributeName, node);
 
         // Exactly one subscription id is accepted, matching the single id that SubscribeCallback
