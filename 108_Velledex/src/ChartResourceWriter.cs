@@ -209,8 +209,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         // The parameter is marked as foreign and is registered under this chart's node along with
         // its block name.
         parameter.SetIsForeign(true);
-        var obj = parameter;
-        _uidContext.AddReference((INode)context.GetNode(), obj);
+        _uidContext.AddReference((INode)context.GetNode(), parameter);
 
         var reference = ((INode)context.GetNode()).GetReference(strAttributeName, context.GetCallContext());
         // The variable type is built from the translated reference, not from the node reference
