@@ -7,7 +7,7 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// </summary>
 public interface IXmlReferenceWriter
 {
-    XElement WriteReference(XElement parent, Reference reference, bool replace, XElement element);
+    XElement WriteReference(XElement parent, Reference reference, bool hasReference, XElement element);
     bool HasReference(XElement parent, Reference reference);
     bool TryGetReference(XElement parent, Reference reference, ref XElement element);
     XElement ReplaceReference(XElement parent, Reference reference, XElement element);

@@ -14,7 +14,7 @@ public class ItemElementBuilder : IXmlReferenceWriter
     }
 
 
-    public XElement WriteReference(XElement element, Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference reference, bool flag, XElement target)
+    public XElement WriteReference(XElement element, Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference reference, bool hasReference, XElement target)
     {
         XElement xEle = null;
         XElement xEle1 = null;
