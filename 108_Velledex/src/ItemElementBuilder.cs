@@ -16,50 +16,50 @@ public class ItemElementBuilder : IXmlReferenceWriter
 
     public XElement WriteReference(XElement element, Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference reference, bool hasReference, XElement target)
     {
-        XElement xEle = null;
-        XElement xEle1 = null;
-        XElement xEle2 = null;
-        bool bQual = false;
-        bool bQual1 = false;
+        XElement valueElement = null;
+        XElement labelElement = null;
+        XElement unitsElement = null;
+        bool displayValue = false;
+        bool noUnit = false;
 
-        Status btus = new Status(StatusCodes.CommonStatus.Good, StatusType.Information, false);
+        Status goodStatus = new Status(StatusCodes.CommonStatus.Good, StatusType.Information, false);
 
         Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference item = reference as Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference;
 
         // The IsCollection marker is added by MenuDefinitionWriter.WriteChildItems, so a
         // collection element always shows its value and gets no status.
-        XElement ple2 = element.Element("IsCollection");
+        XElement isCollectionElement = element.Element("IsCollection");
 
-        xEle = new XElement("DisplayValue");
+        valueElement = new XElement("DisplayValue");
 
-        if (ple2 != null)
+        if (isCollectionElement != null)
         {
 
-            xEle.Value = Constants.UidXml.BoolTrue;
+            valueElement.Value = Constants.UidXml.BoolTrue;
 
         }
 
         else
         {
 
-            statusFactory.AddStatus(xEle, "AttributeStatus", btus);
+            statusFactory.AddStatus(valueElement, "AttributeStatus", goodStatus);
 
         }
 
-        xEle1 = new XElement("DisplayLabel");
+        labelElement = new XElement("DisplayLabel");
 
-        statusFactory.AddStatus(xEle1, "AttributeStatus", btus);
+        statusFactory.AddStatus(labelElement, "AttributeStatus", goodStatus);
 
-        xEle2 = new XElement("DisplayUnits");
+        unitsElement = new XElement("DisplayUnits");
 
-        statusFactory.AddStatus(xEle2, "AttributeStatus", btus);
+        statusFactory.AddStatus(unitsElement, "AttributeStatus", goodStatus);
 
         // For a plain Reference there are no qualifiers, so the three display elements are added
         // with their defaults: value, label and units carry only a status.
         if (item == null)
         {
 
-            target.Add(xEle1, xEle, xEle2);
+            target.Add(labelElement, valueElement, unitsElement);
 
             return target;
 
@@ -69,36 +69,36 @@ public class ItemElementBuilder : IXmlReferenceWriter
         // built above.
         bool noLabel = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NoLabelItem);
 
-        bQual = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.DisplayValueItem);
+        displayValue = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.DisplayValueItem);
 
-        bQual1 = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NoUnitItem);
+        noUnit = item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.NoUnitItem);
 
         if (noLabel)
         {
 
-            xEle1.Value = Constants.UidXml.BoolFalse;
+            labelElement.Value = Constants.UidXml.BoolFalse;
 
         }
 
 
-        if (bQual)
+        if (displayValue)
         {
 
-            xEle.Value = Constants.UidXml.BoolTrue;
+            valueElement.Value = Constants.UidXml.BoolTrue;
 
         }
 
 
-        if (bQual1)
+        if (noUnit)
         {
 
-            xEle2.Value = Constants.UidXml.BoolFalse;
+            unitsElement.Value = Constants.UidXml.BoolFalse;
 
         }
 
 
         // Order is label, value, units; readers that expect this sequence depend on it.
-        target.Add(xEle1, xEle, xEle2);
+        target.Add(labelElement, valueElement, unitsElement);
 
         return target;
 
@@ -106,17 +106,17 @@ public class ItemElementBuilder : IXmlReferenceWriter
 
     public bool HasReference(XElement element, Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference reference)
     {
-        bool bQual1 = false;
+        bool hasReview = false;
 
-        var reqRefEx = reference as Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference;
+        var itemReference = reference as Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference;
 
         // The review flag is inherited: it is true if the reference asks for review or if this
         // element or any ancestor has a Review child equal to true, compared without case.
-        bool reviewQual = reqRefEx == null ? false : reqRefEx.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.ReviewItem);
+        bool reviewQual = itemReference == null ? false : itemReference.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.ReviewItem);
 
-        bQual1 = reviewQual || element.AncestorsAndSelf().Elements("Review").Any(dly => dly.Value.ToUpper() == Constants.UidXml.BoolTrue.ToUpper());
+        hasReview = reviewQual || element.AncestorsAndSelf().Elements("Review").Any(dly => dly.Value.ToUpper() == Constants.UidXml.BoolTrue.ToUpper());
 
-        return bQual1;
+        return hasReview;
     }
 
     public bool TryGetReference(XElement element, Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference reference, ref XElement target)
@@ -136,7 +136,7 @@ public class ItemElementBuilder : IXmlReferenceWriter
     {
         // Inline defaults to false and becomes true only for an ItemReference with the INLINE
         // flag.
-        XElement xEle2 = new XElement("Inline") { Value = Constants.UidXml.BoolFalse };
+        XElement inlineElement = new XElement("Inline") { Value = Constants.UidXml.BoolFalse };
 
         Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference item = reference as Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemReference;
 
@@ -145,13 +145,13 @@ public class ItemElementBuilder : IXmlReferenceWriter
 
             if (item.Qualifier.HasFlag(Velledex.CCS.Configuration.Interfaces.Items.Reference.ItemQualifierEnum.InlineItem))
             {
-                xEle2.Value = Constants.UidXml.BoolTrue;
+                inlineElement.Value = Constants.UidXml.BoolTrue;
             }
         }
 
-        target.Add(xEle2);
+        target.Add(inlineElement);
 
-        return xEle2;
+        return inlineElement;
     }
 
 }
