@@ -32,7 +32,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             foreach (var item in base.ReferenceService().GetAllReferenceInfos(this, callContext, filter))
             {
 
-                var tempNode = base.nodeBuilder.CreateNode(item.NodeInfo, this);
+                var elementNode = base.nodeBuilder.CreateNode(item.NodeInfo, this);
 
                 if (item.NodeInfo.Data.ContainsKey("ConfigurationReference") == false)
                 {
@@ -51,23 +51,23 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
                     for (int i = 0; i < base.referenceList.Count; i++)
                     {
-                        var temp = base.referenceList[i];
+                        var current = base.referenceList[i];
 
-                        if (temp.Id != item.Id)
+                        if (current.Id != item.Id)
                         {
                             continue;
                         }
 
-                        var temp2 = "";
+                        var cachedMemberName = "";
 
-                        if (mapNameToMemberName.ContainsKey(temp.Id))
+                        if (mapNameToMemberName.ContainsKey(current.Id))
                         {
-                            temp2 = mapNameToMemberName[temp.Id];
+                            cachedMemberName = mapNameToMemberName[current.Id];
                         }
 
                         // The name matches the cached one, so the existing reference is kept and
                         // no second one is added.
-                        if (temp2.CompareTo(memberName) == 0)
+                        if (cachedMemberName.CompareTo(memberName) == 0)
                         {
                             createReference = false;
                             continue;
@@ -76,15 +76,15 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                         // ToList takes a snapshot, because removing from referenceList while
                         // enumerating the Where query would throw. Only references whose target
                         // browse name equals this Id are deleted along with their nodes.
-                        foreach (var temp3 in referenceList.Where(c => c.Target.BrowseName == temp.Id).ToList())
+                        foreach (var staleReference in referenceList.Where(c => c.Target.BrowseName == current.Id).ToList())
                         {
-                            base.nodeBuilder.DeleteNode(temp3.Target.NodeId);
-                            base.referenceList.Remove(temp3);
+                            base.nodeBuilder.DeleteNode(staleReference.Target.NodeId);
+                            base.referenceList.Remove(staleReference);
                         }
 
-                        if (mapNameToMemberName.ContainsKey(temp.Id))
+                        if (mapNameToMemberName.ContainsKey(current.Id))
                         {
-                            mapNameToMemberName.Remove(temp.Id);
+                            mapNameToMemberName.Remove(current.Id);
                         }
 
                         // Removal shifts the list, so the scan starts over.
@@ -93,17 +93,17 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
                     if (createReference)
                     {
-                        var tempReference = new Reference();
-                        tempReference.Source = base.NodeId;
-                        tempReference.Target = new Node();
-                        tempReference.Target.BrowseName = tempNode.BrowseName;
-                        tempReference.Target.BrowsePath = tempNode.BrowsePath;
-                        tempReference.Target.NodeId = tempNode.NodeId;
-                        tempReference.Target.TypeDefinition = tempNode.TypeDefinition;
-                        tempReference.Type = item.ReferenceType;
-                        tempReference.Id = item.Id;
+                        var newReference = new Reference();
+                        newReference.Source = base.NodeId;
+                        newReference.Target = new Node();
+                        newReference.Target.BrowseName = elementNode.BrowseName;
+                        newReference.Target.BrowsePath = elementNode.BrowsePath;
+                        newReference.Target.NodeId = elementNode.NodeId;
+                        newReference.Target.TypeDefinition = elementNode.TypeDefinition;
+                        newReference.Type = item.ReferenceType;
+                        newReference.Id = item.Id;
 
-                        AddReference(tempReference);
+                        AddReference(newReference);
                         // Dictionary.Add throws if this Id is still cached.
                         mapNameToMemberName.Add(item.Id, memberName);
                     }
@@ -129,7 +129,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             // Cache the refreshed names
             string memberName = ((IdedItem)((ConfigurationReference)referenceInfo.NodeInfo.Data["ConfigurationReference"]).DdItem).Name;
-            bool memberNameFound = true;
+            bool createReference = true;
 
             // Check to see if name has changed
             for (int i = 0; i < referenceList.Count; i++)
@@ -141,26 +141,26 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                     continue;
                 }
 
-                var temp = "";
+                var cachedMemberName = "";
 
                 if (mapNameToMemberName.ContainsKey(current.Id))
                 {
-                    temp = mapNameToMemberName[current.Id];
+                    cachedMemberName = mapNameToMemberName[current.Id];
                 }
 
-                // If the name is unchanged, memberNameFound is set to false, which makes the
+                // If the name is unchanged, createReference is set to false, which makes the
                 // method return the existing reference instead of building a new one.
-                if (temp.CompareTo(memberName) == 0)
+                if (cachedMemberName.CompareTo(memberName) == 0)
                 {
-                    memberNameFound = false;
+                    createReference = false;
                     continue;
                 }
 
                 // Name change detected: Remove the node from our caches, delete the node, and restart the enumeration
-                foreach (var temp2 in referenceList.Where(c => c.Target.BrowseName == current.Id).ToList())
+                foreach (var staleReference in referenceList.Where(c => c.Target.BrowseName == current.Id).ToList())
                 {
-                    base.nodeBuilder.DeleteNode(temp2.Target.NodeId);
-                    base.referenceList.Remove(temp2);
+                    base.nodeBuilder.DeleteNode(staleReference.Target.NodeId);
+                    base.referenceList.Remove(staleReference);
                 }
 
                 if (mapNameToMemberName.ContainsKey(current.Id))
@@ -171,22 +171,22 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
                 i = 0;
             }
 
-            if (!memberNameFound)
+            if (!createReference)
             {
                 return referenceList.Find(reference => reference.Id == referenceInfo.Id);
             }
 
-            var temp3 = new Reference();
-            temp3.Source = base.NodeId;
-            temp3.Target = new Node();
-            temp3.Target.BrowseName = node.BrowseName;
-            temp3.Target.BrowsePath = node.BrowsePath;
-            temp3.Target.NodeId = node.NodeId;
-            temp3.Target.TypeDefinition = node.TypeDefinition;
-            temp3.Type = referenceInfo.ReferenceType;
-            temp3.Id = referenceInfo.Id;
+            var newReference = new Reference();
+            newReference.Source = base.NodeId;
+            newReference.Target = new Node();
+            newReference.Target.BrowseName = node.BrowseName;
+            newReference.Target.BrowsePath = node.BrowsePath;
+            newReference.Target.NodeId = node.NodeId;
+            newReference.Target.TypeDefinition = node.TypeDefinition;
+            newReference.Type = referenceInfo.ReferenceType;
+            newReference.Id = referenceInfo.Id;
 
-            AddReference(temp3);
+            AddReference(newReference);
 
             // Guarded because Add throws on an existing key.
             if (!mapNameToMemberName.ContainsKey(referenceInfo.Id))
