@@ -100,22 +100,22 @@ internal sealed class PageTuple<T0, T1, T2>
 		{
 			return false;
 		}
-		PageTuple<T0, T1, T2> flag = value as PageTuple<T0, T1, T2>;
-		if (flag == null)
+		PageTuple<T0, T1, T2> other = value as PageTuple<T0, T1, T2>;
+		if (other == null)
 		{
 			return false;
 		}
 		// Reference check is a shortcut only; the item-wise comparison below gives the same
 		// answer.
-		if (this == flag)
+		if (this == other)
 		{
 			return true;
 		}
 		// Items are compared with each type's default comparer, so null items compare equal to
 		// null and unequal to non-null values.
-		if (EqualityComparer<T0>.Default.Equals(m_Item0, flag.m_Item0) && EqualityComparer<T1>.Default.Equals(m_Item1, flag.m_Item1))
+		if (EqualityComparer<T0>.Default.Equals(m_Item0, other.m_Item0) && EqualityComparer<T1>.Default.Equals(m_Item1, other.m_Item1))
 		{
-			return EqualityComparer<T2>.Default.Equals(m_Item2, flag.m_Item2);
+			return EqualityComparer<T2>.Default.Equals(m_Item2, other.m_Item2);
 		}
 		return false;
 	}
