@@ -122,14 +122,14 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         _uidContext.AddReference((INode)context.GetNode(), chartItem);
         var reference = ((INode)context.GetNode()).GetReference(uid, context.GetCallContext());
         // A missing ChartType becomes an empty placeholder element rather than being left out.
-        var xElement1 = source.Element("ChartType") ?? new XElement("ChartType", translator.CreateEmptyElement());
+        var chartType = source.Element("ChartType") ?? new XElement("ChartType", translator.CreateEmptyElement());
         var chartUid = new XElement("Chart", new object[]
         {
             new XAttribute("NodeId", reference.Target.NodeId),
             new XElement("Validity", UidXml.BoolTrue),
             new XElement("Label", translator.CreateEmptyElement()),
             new XElement("Help", translator.CreateEmptyElement()),
-            xElement1,
+            chartType,
             new XElement("Visibility", UidXml.BoolTrue),
             new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
         });
@@ -165,29 +165,29 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         // Descendants matches Source elements at any depth under the chart, not only its direct
         // children.
         var elements = parent.Descendants("Source");
-        foreach (var xelement2 in elements)
+        foreach (var sourceElement in elements)
         {
-            var xelement3 = new XElement("MemberParameters");
-            var xelement4 = new XElement("VerticalAxis");
+            var memberParameters = new XElement("MemberParameters");
+            var verticalAxisElement = new XElement("VerticalAxis");
             // The two containers are created empty and passed into the source first, then filled
             // by the loops below.
-            var item = CreateSourceElement(xelement3, xelement4);
+            var item = CreateSourceElement(memberParameters, verticalAxisElement);
 
             // Every Source must have a Parameters child; if it is missing, Element returns null
             // and the exception turns the whole chart into a status element.
-            foreach (var xelement5 in xelement2.Element("Parameters").Elements("Parameter"))
+            foreach (var parameterElement in sourceElement.Element("Parameters").Elements("Parameter"))
             {
                 // A parameter whose moniker cannot be translated adds an ElementStatus here
                 // instead of a MemberParameter, and the remaining parameters are still processed.
-                var xelement6 = CreateMemberParameter(context, xelement5, ref info);
-                xelement3.Add(xelement6);
+                var memberParameter = CreateMemberParameter(context, parameterElement, ref info);
+                memberParameters.Add(memberParameter);
             }
 
             // Single throws unless the Source has exactly one VerticalAxis descendant, so zero or
             // several axes fail the entire chart.
-            var axisSource = xelement2.Descendants("VerticalAxis").Single();
+            var axisSource = sourceElement.Descendants("VerticalAxis").Single();
             var axis = CreateVerticalAxisChild(context, axisSource);
-            xelement4.Add(axis);
+            verticalAxisElement.Add(axis);
             sources.Add(item);
         }
         return chart;
@@ -201,11 +201,11 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             return translator.CreateStatusElement("ElementStatus", result.Status);
         }
 
-        var reference1 = result.Reference;
+        var translatedReference = result.Reference;
         // The cast assumes the translated reference carries an IDdAttributeAccessIdentifier; its
         // key string becomes the bookmark name and the lookup name.
-        var strAttributeName = ((IDdAttributeAccessIdentifier)reference1.Identifier).GetAttributeAccessKeyAsString();
-        var parameter = new MemberReferenceItem(strAttributeName, reference1, ((IConfigurationNode)context.GetNode()).WorkspaceHandle);
+        var strAttributeName = ((IDdAttributeAccessIdentifier)translatedReference.Identifier).GetAttributeAccessKeyAsString();
+        var parameter = new MemberReferenceItem(strAttributeName, translatedReference, ((IConfigurationNode)context.GetNode()).WorkspaceHandle);
         // The parameter is marked as foreign and is registered under this chart's node along with
         // its block name.
         parameter.SetIsForeign(true);
@@ -214,7 +214,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         var reference = ((INode)context.GetNode()).GetReference(strAttributeName, context.GetCallContext());
         // The variable type is built from the translated reference, not from the node reference
         // looked up on the line above.
-        var paramSource = ParameterXmlBuilder.BuildVariableType(reference1, context, translator, ref info);
+        var paramSource = ParameterXmlBuilder.BuildVariableType(translatedReference, context, translator, ref info);
 
         var xelement = new XElement("MemberParameter",
             new XAttribute("NodeId", reference.Target.NodeId),
@@ -227,7 +227,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             new XElement("DisplayUnits", translator.CreateEmptyElement()));
         // The uid details are attributed to ParameterUidGenerator so that member parameters carry
         // the same details as ordinary parameters.
-        _attributeWriter.AddBookmarkElement(xelement, typeof(Velledex.CCS.InformationModel.Fdi.Uid.ParameterUidGenerator), reference1.DdItem.GetType(), reference1.Identifier);
+        _attributeWriter.AddBookmarkElement(xelement, typeof(Velledex.CCS.InformationModel.Fdi.Uid.ParameterUidGenerator), translatedReference.DdItem.GetType(), translatedReference.Identifier);
         return xelement;
     }
 
