@@ -112,26 +112,26 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
             return new Status(InformationModelStatus.Successful);
         }
 
-        var potential1 = ConfigurationReferenceProviderUtility.TryGetElementReferenceInfo(thisNode, indexBasedLookup, callContext, out ElementReference elementReference);
+        var status = ConfigurationReferenceProviderUtility.TryGetElementReferenceInfo(thisNode, indexBasedLookup, callContext, out ElementReference elementReference);
 
         // The key is built before the status check, so it relies on elementReference being usable
         // even when the lookup failed.
         var elementReferenceName = this.BuildBrowsePathFragment(elementReference);
 
-        if (!potential1.IsSuccessful)
+        if (!status.IsSuccessful)
         {
-            return potential1;
+            return status;
         }
 
         // Variable elements are handled apart because their reference needs the variable type
         // attribute; other items go through the type map.
         if (((Reference)elementReference).DdItem is Variable)
         {
-            potential1 = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.ConfigurationManager, thisNode.WorkspaceHandle, elementReference, callContext, out VariableTypeEnum variableType);
+            status = VariableReferenceProviderUtility.TryGetVariableTypeAttribute(thisNode.ConfigurationManager, thisNode.WorkspaceHandle, elementReference, callContext, out VariableTypeEnum variableType);
 
-            if (!potential1.IsSuccessful)
+            if (!status.IsSuccessful)
             {
-                return potential1;
+                return status;
             }
 
             // The parsed index alone is not enough: the whole requested name must equal "<item
@@ -180,9 +180,9 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
             targetNodeType,
             thisNode.WorkspaceHandle);
 
-        // potential1 here is still the successful status from the element lookup, as the failure
+        // status here is still the successful status from the element lookup, as the failure
         // branch has already returned.
-        return potential1;
+        return status;
     }
 
     /// <summary>
