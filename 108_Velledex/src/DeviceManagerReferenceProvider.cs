@@ -25,12 +25,12 @@ public class OfflineLinkReferenceProvider : IReferenceProvider
         // The source node must implement both interfaces. Either cast throws InvalidCastException
         // otherwise, even for an unknown browse name, because the casts run before the switch.
         var node = (IConfigurationReferenceNode)sourceNode;
-        var node2 = (IImageNode)sourceNode;
+        var imageNode = (IImageNode)sourceNode;
         validRefInfo = null;
         switch (targetBrowseName)
         {
             case "Link":
-                validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, node2.ParentMenuStyle);
+                validRefInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, imageNode.ParentMenuStyle);
                 return new Status(null, default(StatusType), true);
             default:
                 return new Status(default(StatusCodes.InformationModelStatus), default(StatusType), false);
@@ -44,9 +44,9 @@ public class OfflineLinkReferenceProvider : IReferenceProvider
     public IEnumerable<ReferenceInfo> GetAllReferenceInfos(INode sourceNode, CallContext callContext, IFilter filter)
     {
         var node = (IConfigurationReferenceNode)sourceNode;
-        var node2 = (IImageNode)sourceNode;
+        var imageNode = (IImageNode)sourceNode;
         var list = new List<ReferenceInfo>();
-        var refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, node2.ParentMenuStyle);
+        var refInfo = ConfigurationReferenceProviderUtility.BuildImageLinkReferenceInfo(node.ConfigurationReference, node.ConfigurationManager, node.AccessControlNode, "Link", new NodeType(typeof(LinkType), typeof(LinkNode), typeof(HasComponentPrivate)), node.WorkspaceHandle, imageNode.ParentMenuStyle);
         if (filter.Validate(refInfo))
         {
             list.Add(refInfo);

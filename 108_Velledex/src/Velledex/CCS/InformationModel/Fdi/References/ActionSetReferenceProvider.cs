@@ -65,11 +65,11 @@ namespace Velledex.CCS.InformationModel.Fdi.References
 		/// </summary>
 		private ReferenceInfo BuildReferenceInfo(INode sourceNode)
 		{
-			ITopologyElementNode node1 = (ITopologyElementNode)sourceNode;
+			ITopologyElementNode topologyElementNode = (ITopologyElementNode)sourceNode;
 			// The "TopologyElement" key must match the key the ActionSetNode constructor requires,
 			// or node creation throws. The cast requires the source node to be an
 			// ITopologyElementNode.
-			Dictionary<string, object> nodeData = new Dictionary<string, object>() { { "TopologyElement", node1 } };
+			Dictionary<string, object> nodeData = new Dictionary<string, object>() { { "TopologyElement", topologyElementNode } };
 			return new ReferenceInfo((BaseReferenceType)new HasComponent(), new NodeInfo(typeof(T), this.setBrowseName, new BaseObjectType(), nodeData));
 		}
 		#endregion
