@@ -176,15 +176,15 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
     public void WriteElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
     {
         bool bFetched = false;
-        XElement xGenElement1;
-        ImsMenuStyle ims3 = ImsMenuStyle.NotDefined;
+        XElement element;
+        ImsMenuStyle menuStyle = ImsMenuStyle.NotDefined;
 
         try
         {
 
             // A resolver failure is reported as an ElementStatus on the parent and the element is
             // skipped instead of aborting the whole build.
-            ims3 = ResolveMenuStyle(source, reference, context);
+            menuStyle = ResolveMenuStyle(source, reference, context);
 
             bFetched = true;
 
@@ -201,25 +201,25 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
             return;
         }
 
-        xGenElement1 = new XElement(menuStyleNames[ims3]);
+        element = new XElement(menuStyleNames[menuStyle]);
 
-        bool bReview = referenceWriter.TryGetReference(source, reference, ref xGenElement1);
+        bool bReview = referenceWriter.TryGetReference(source, reference, ref element);
 
         // Validity is written first because IsValidityEnabled reads it from the new element; an
         // invalid item is dropped before being added to the parent.
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xGenElement1, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref element, ref readInfo);
 
-        if (!IsValidityEnabled(xGenElement1, reference.DdItem))
+        if (!IsValidityEnabled(element, reference.DdItem))
         {
             return;
         }
 
         // Sub-identifier styles get only review, node id and attributes; other styles are added to
         // the parent first and then get their full child item list.
-        if (subUidRules.IsSubUid(menuStyleUidTypes[ims3]))
+        if (subUidRules.IsSubUid(menuStyleUidTypes[menuStyle]))
         {
-            AddReviewNodeId(reference, context, attributeNames, bReview, ref xGenElement1, ref readInfo);
-            parent.Add(xGenElement1);
+            AddReviewNodeId(reference, context, attributeNames, bReview, ref element, ref readInfo);
+            parent.Add(element);
         }
         else
         {
@@ -227,14 +227,14 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
             // can be written for an identifier request.
             bool bHasUidReq = context.UidNode is UidRequestNode;
 
-            parent.Add(xGenElement1);
+            parent.Add(element);
 
-            WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref xGenElement1, ref readInfo);
+            WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref element, ref readInfo);
         }
 
         // The identifier attribute is set after the element is in the tree, so it uses the writer
         // type of the resolved style.
-        WriteUidAttribute(GetMenuStyleWriter(ims3).GetType(), reference, ref xGenElement1);
+        WriteUidAttribute(GetMenuStyleWriter(menuStyle).GetType(), reference, ref element);
 
     }
 
@@ -246,25 +246,25 @@ public class MenuDefinitionWriter : ReferenceWriterBase, IElementWriter, IUiElem
         // written.
         ImsMenuStyle ims = ResolveMenuStyle(source, reference, context);
 
-        XElement xGenElement1 = new XElement(menuStyleNames[ims]);
+        XElement element = new XElement(menuStyleNames[ims]);
 
 
 
-        parent.Add(xGenElement1);
+        parent.Add(element);
 
         //Render Review element
-        bool bReview = referenceWriter.TryGetReference(source, reference, ref xGenElement1);
+        bool bReview = referenceWriter.TryGetReference(source, reference, ref element);
         bool bHasUidReq = context.UidNode is UidRequestNode;
 
-        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xGenElement1, ref readInfo);
+        AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref element, ref readInfo);
 
-        WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref xGenElement1, ref readInfo);
+        WriteChildItems(reference, context, attributeNames, AttributeKeyword.Items, bReview, bHasUidReq, ref element, ref readInfo);
 
 
 
-        WriteUidAttribute(GetMenuStyleWriter(ims).GetType(), reference, ref xGenElement1);
+        WriteUidAttribute(GetMenuStyleWriter(ims).GetType(), reference, ref element);
 
-        return xGenElement1;
+        return element;
 
     }
 
