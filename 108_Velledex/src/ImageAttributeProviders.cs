@@ -266,9 +266,9 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
             }
             else
             {
-                StatusEntry subscribeResult2 = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, false));
+                StatusEntry subscribeResult = AttributeProviderHandler.CreateReadResult(new Status(StatusCodes.InformationModelStatus.ConfigurationReadError, StatusType.None, false));
                 result = new AsyncResult<StatusEntry>(callback, state);
-                result.SetAsCompleted(subscribeResult2, null, true);
+                result.SetAsCompleted(subscribeResult, null, true);
             }
         }
         return result;
