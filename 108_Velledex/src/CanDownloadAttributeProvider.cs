@@ -441,17 +441,17 @@ public class CanDownloadAttributeProvider : IAttributeProvider, ISubscriptionPro
     /// </summary>
     /// <param name="node">node on which subscribe is called</param>
     /// <param name="attributeName">name of the attribute to be subscribed</param>
-    /// <param name="internalSubscribeProperty">subscription details</param>
+    /// <param name="subscription">subscription details</param>
     /// <param name="context">context in which the request is sent</param>
     /// <param name="callback">callback method to be called after publish is complete</param>
     /// <param name="state">state to be passed to the callback method as state</param>
     /// <returns>async result</returns>
-    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState internalSubscribeProperty, CallContext context, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext context, AsyncCallback callback, object state)
     {
         AsyncResult<StatusHolder> unsubscribeCompleteAsyncResult = new AsyncResult<StatusHolder>(callback, state);
         
         ValidateAttributeName(attributeName, node);
-        List<SubscriptionId> canDownloadSubscribedPropertyIds = internalSubscribeProperty.GetResponse().GetSubscriptionIds().ToList();
+        List<SubscriptionId> canDownloadSubscribedPropertyIds = subscription.GetResponse().GetSubscriptionIds().ToList();
         // A CanDownload subscription is created with exactly one id in SubscribeCallback. Any
         // other count is rejected synchronously, before the configuration manager is called, and
         // the returned AsyncResult is never completed.

@@ -113,10 +113,10 @@ public class DefaultResourceAxisAttributeProvider : IAttributeProvider, IAttribu
         return ((AsyncResult<StatusEntry>)asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginUnsubscribe(INode node, string methodName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext callContext, AsyncCallback callback, object state)
     {
-        // The method name is checked against the readable attributes, not against any method list.
-        AttributeProviderHandler.CheckAttributeExists(methodName, node, this.readableAttributes);
+        // The attribute name is checked against the readable attributes.
+        AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.readableAttributes);
         if (!(node is ResourceAxisNode))
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidNode), NotResourceAxisNodeMessage);

@@ -285,14 +285,13 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
     /// <summary>
     /// Write Image Has Link
     /// </summary>
-    public IAsyncResult BeginUnsubscribe(INode coreNode, string attributeName, OperationState value, CallContext context,
+    public IAsyncResult BeginUnsubscribe(INode coreNode, string attributeName, OperationState subscription, CallContext context,
                                             AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, coreNode, SubscribedNames);
         var node = (IImageNode)coreNode;
-        // Only the items listed in the written value are unsubscribed; the write stores no HasLink
-        // value.
-        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, value.GetResponse().GetSubscriptionIds(), context);
+        // Only the ids listed in the subscription are unsubscribed; no HasLink value is stored.
+        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), context);
 
         StatusHolder mimResults = new StatusHolder();
         mimResults.SetStatus(status);

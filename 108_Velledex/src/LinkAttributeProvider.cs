@@ -185,14 +185,14 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 		return ((AsyncResult<StatusEntry>)result).EndInvoke();
 	}
 
-	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext,
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext callContext,
 										AsyncCallback callback, object state)
 	{
 		AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
 		// Acts as the unsubscribe entry point. Every subscription id in the request is released
 		// through the node's configuration manager, and the combined status is returned.
 		var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager,
-			writeRequest.GetResponse().GetSubscriptionIds(), callContext);
+			subscription.GetResponse().GetSubscriptionIds(), callContext);
 		var results = new StatusHolder();
 		results.SetStatus(status);
 

@@ -200,13 +200,13 @@ public class LinkAttributeProvider2 : OutboundSubscriptionHandler, IAttributePro
     }
 
     /// <see cref="ISubscriptionProvider.BeginUnsubscribe"/>
-    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext callContext, AsyncCallback callback, object state)
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
 
         ConfigNodeAdapter configNode = (ConfigNodeAdapter)node;
-        // A write does not set a value. It unsubscribes every ID carried in the written value.
-        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), callContext);
+        // No value is set. It unsubscribes every ID carried in the subscription.
+        Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), callContext);
 
         StatusHolder writeResult = new StatusHolder();
         writeResult.SetStatus(status);

@@ -271,14 +271,14 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
     }
 
     /// <inheritdoc />
-    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext writeContext, AsyncCallback callback, object state)
+    public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext callContext, AsyncCallback callback, object state)
     {
         // Checks the name against the names given to the base subscription handler, which is also
         // just "Units".
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, SubscribedNames);
-        // A write stores no units value. The handles carried in the written value name the
-        // subscriptions to release, and the unsubscribe status becomes the write status.
-        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) (ResourceAxisNode) node).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), writeContext);
+        // No units value is stored. The handles carried in the subscription name the
+        // subscriptions to release, and the unsubscribe status becomes the result status.
+        var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) (ResourceAxisNode) node).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), callContext);
         var writeResult = new StatusHolder();
         writeResult.SetStatus(status);
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
