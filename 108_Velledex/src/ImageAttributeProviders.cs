@@ -293,10 +293,10 @@ public class LinkImageAttributeProvider : OutboundSubscriptionHandler, IAttribut
         // Only the ids listed in the subscription are unsubscribed; no HasLink value is stored.
         var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)node).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), context);
 
-        StatusHolder mimResults = new StatusHolder();
-        mimResults.SetStatus(status);
+        StatusHolder unsubscribeResult = new StatusHolder();
+        unsubscribeResult.SetStatus(status);
         var completedResult = new AsyncResult<StatusHolder>(callback, state);
-        completedResult.SetAsCompleted(mimResults, null, true);
+        completedResult.SetAsCompleted(unsubscribeResult, null, true);
         return completedResult;
     }
 

@@ -279,11 +279,11 @@ public class ResourceAxisUnitsAttributeProvider : OutboundSubscriptionHandler, I
         // No units value is stored. The handles carried in the subscription name the
         // subscriptions to release, and the unsubscribe status becomes the result status.
         var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) (ResourceAxisNode) node).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), callContext);
-        var writeResult = new StatusHolder();
-        writeResult.SetStatus(status);
+        var unsubscribeResult = new StatusHolder();
+        unsubscribeResult.SetStatus(status);
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
         // Completes before returning, so EndUnsubscribe never blocks.
-        asyncResult.SetAsCompleted(writeResult, null, true);
+        asyncResult.SetAsCompleted(unsubscribeResult, null, true);
         return asyncResult;
     }
 

@@ -183,10 +183,10 @@ using Velledex.CCS.InformationModel.Framework.Core.Subscription;
       // The write carries no value. Its payload items name the subscriptions to end through the
       // node's configuration manager, and the resulting status becomes the write result.
       Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ResourceFileNode)node).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), callContext);
-      StatusHolder writeResult = new StatusHolder();
-      writeResult.SetStatus(status);
+      StatusHolder unsubscribeResult = new StatusHolder();
+      unsubscribeResult.SetStatus(status);
       AsyncResult<StatusHolder> retVal = new AsyncResult<StatusHolder>(callback, state);
-      retVal.SetAsCompleted(writeResult, null, true);
+      retVal.SetAsCompleted(unsubscribeResult, null, true);
       return retVal;
     }
 

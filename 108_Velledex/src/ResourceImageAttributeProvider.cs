@@ -209,11 +209,11 @@ using Velledex.CCS.InformationModel.Framework.Common;
         throw new StatusException(new Status(InformationModelStatus.Failure), "Resource Image Attribute provider must be attached to a ResourceImageNode.");
       }
       AsyncResult<StatusHolder> retVal = new AsyncResult<StatusHolder>(callback, state);
-      StatusHolder writeResult = new StatusHolder();
+      StatusHolder unsubscribeResult = new StatusHolder();
       // Every request that passes the checks is completed with AccessDenied; the payload is never
       // read.
-      writeResult.SetStatus(new Status(CommonStatus.AccessDenied));
-      retVal.SetAsCompleted(writeResult, null, true);
+      unsubscribeResult.SetStatus(new Status(CommonStatus.AccessDenied));
+      retVal.SetAsCompleted(unsubscribeResult, null, true);
       return retVal;
     }
 

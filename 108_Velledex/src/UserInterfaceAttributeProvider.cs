@@ -207,11 +207,11 @@ public class UserInterfaceAttributeProvider : OutboundSubscriptionHandler, IAttr
         // No value is set. It unsubscribes every ID carried in the subscription.
         Status status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), callContext);
 
-        StatusHolder writeResult = new StatusHolder();
-        writeResult.SetStatus(status);
+        StatusHolder unsubscribeResult = new StatusHolder();
+        unsubscribeResult.SetStatus(status);
 
         AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
-        asyncResult.SetAsCompleted(writeResult, null, true);
+        asyncResult.SetAsCompleted(unsubscribeResult, null, true);
         return asyncResult;
     }
 
