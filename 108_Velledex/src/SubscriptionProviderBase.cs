@@ -25,23 +25,23 @@ public abstract class SubscriptionProviderBase
 
 	public virtual IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
 	{
-		List<SubscriptionId> list = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList<SubscriptionId>();
+		List<SubscriptionId> subscriptionIds = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList<SubscriptionId>();
 		// PrepareUnsubscribe runs before the count check, so it is called even when the request is
 		// then rejected with an ArgumentException.
 		this.PrepareUnsubscribe(attributeName, node);
 		// Exactly one subscription id is accepted; zero or several ids throw before any
 		// unsubscribe is started.
-		if (list.Count<SubscriptionId>() != 1)
+		if (subscriptionIds.Count<SubscriptionId>() != 1)
 		{
-			throw new ArgumentException(string.Format("Unsuscribe with count of subscriptions {0} is invalid. It should always be one", list.Count<SubscriptionId>()), "outBoundSubscription");
+			throw new ArgumentException(string.Format("Unsuscribe with count of subscriptions {0} is invalid. It should always be one", subscriptionIds.Count<SubscriptionId>()), "outBoundSubscription");
 		}
-		IConfigurationNode configuration = (IConfigurationNode)node;
-		UnsubscribeSpecifier specifier = new UnsubscribeSpecifier(list.First<SubscriptionId>(), context);
+		IConfigurationNode configurationNode = (IConfigurationNode)node;
+		UnsubscribeSpecifier specifier = new UnsubscribeSpecifier(subscriptionIds.First<SubscriptionId>(), context);
 		AsyncResult<StatusHolder> asyncResult = new AsyncResult<StatusHolder>(callback, state);
-		Tuple<AsyncResult<StatusHolder>, IConfigurationNode> state2 = new Tuple<AsyncResult<StatusHolder>, IConfigurationNode>(asyncResult, configuration);
+		Tuple<AsyncResult<StatusHolder>, IConfigurationNode> callbackState = new Tuple<AsyncResult<StatusHolder>, IConfigurationNode>(asyncResult, configurationNode);
 		// The tuple carries the caller's result and the node so the callback can reach the same
 		// Manager for EndUnsubscribe.
-		configuration.ConfigurationManager.BeginUnsubscribe(specifier, new AsyncCallback(this.UnSubscribeCallback), state2);
+		configurationNode.ConfigurationManager.BeginUnsubscribe(specifier, new AsyncCallback(this.UnSubscribeCallback), callbackState);
 		return asyncResult;
 	}
 
@@ -50,19 +50,19 @@ public abstract class SubscriptionProviderBase
 		try
 		{
 			Tuple<AsyncResult<StatusHolder>, IConfigurationNode> tuple = (Tuple<AsyncResult<StatusHolder>, IConfigurationNode>)asyncResult.AsyncState;
-			AsyncResult<StatusHolder> item = tuple.Item1;
-			IConfigurationNode item2 = tuple.Item2;
-			StatusHolder writeResult = new StatusHolder();
+			AsyncResult<StatusHolder> callerAsyncResult = tuple.Item1;
+			IConfigurationNode configurationNode = tuple.Item2;
+			StatusHolder result = new StatusHolder();
 			// Starts as UnknownError so a throwing EndUnsubscribe still completes the caller with
 			// a failure status instead of leaving it waiting.
-			writeResult.SetStatus(new Status(StatusCodes.InformationModelStatus.UnknownError, StatusType.None, false));
+			result.SetStatus(new Status(StatusCodes.InformationModelStatus.UnknownError, StatusType.None, false));
 			try
 			{
-				UnsubscribeResult unsubscribeResult = item2.ConfigurationManager.EndUnsubscribe(asyncResult);
+				UnsubscribeResult unsubscribeResult = configurationNode.ConfigurationManager.EndUnsubscribe(asyncResult);
 				// A successful status is wrapped as an inner status of a new one; a failed status
 				// is passed on unchanged.
 				Status status = unsubscribeResult.Status.IsSuccessful ? new Status(null, StatusType.None, unsubscribeResult.Status, true) : unsubscribeResult.Status;
-				writeResult.SetStatus(status);
+				result.SetStatus(status);
 			}
 			catch (Exception ex)
 			{
@@ -79,9 +79,9 @@ public abstract class SubscriptionProviderBase
 			}
 			// Completes with completedSynchronously false, since this runs from the manager's
 			// callback.
-			item.SetAsCompleted(writeResult, null, false);
+			callerAsyncResult.SetAsCompleted(result, null, false);
 		}
-		catch (Exception ex2)
+		catch (Exception ex)
 		{
 			this._logger.Log(new LogEntry("Unhandled exception in UnSubscribeCallback for Configuration AttributeProvider", AttributeProviderHandler.SubscribePath, null, TraceEventType.Error)
 			{
@@ -89,7 +89,7 @@ public abstract class SubscriptionProviderBase
 				{
 					{
 						"Exception",
-						ex2
+						ex
 					}
 				}
 			});
