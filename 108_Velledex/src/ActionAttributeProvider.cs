@@ -201,7 +201,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     public IAsyncResult BeginSubscribe(INode node, NodeConfiguration subscribeRequest, AsyncCallback callback, Object state)
     {
         // Throws for any attribute other than this provider's before a subscription is started.
-        this.PrepareUnsubscribe(subscribeRequest.GetNodeAttribute(), node);
+        this.ValidateAttributeName(subscribeRequest.GetNodeAttribute(), node);
 
         var nodeHandle = node as ConfigurationNodeHandle;
         // Hive nodes complete at once with a not-supported status and no write request, without
@@ -321,7 +321,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     {
         // Single() throws if zero or several attributes are requested.
         string attribute = attributes.Single();
-        this.PrepareUnsubscribe(attribute, node);
+        this.ValidateAttributeName(attribute, node);
     }
 
     /// <summary>
@@ -329,7 +329,7 @@ public abstract class ActionAttributeProvider : SubscriptionProviderBase, IAttri
     /// </summary>
     /// <param name="attribute"></param>
     /// <param name="node"></param>
-    protected override void PrepareUnsubscribe(string attribute, INode node)
+    protected override void ValidateAttributeName(string attribute, INode node)
     {
         // Null or empty throws, as does any name not in this provider's single-entry list; nothing
         // is unsubscribed here.

@@ -95,7 +95,7 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
             throw new ArgumentException("Invalid attributes count. This provider supports only Handling.");
         }
         var attribute = attributes.Single();
-        PrepareUnsubscribe(attribute, targetNode);
+        ValidateAttributeName(attribute, targetNode);
     }
 }
 

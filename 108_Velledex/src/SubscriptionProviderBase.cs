@@ -16,7 +16,7 @@ public abstract class SubscriptionProviderBase
 {
 	private readonly ILogger _logger;
 
-	protected abstract void PrepareUnsubscribe(string attributeName, INode node);
+	protected abstract void ValidateAttributeName(string attributeName, INode node);
 
 	protected SubscriptionProviderBase(ILogger logger)
 	{
@@ -26,9 +26,9 @@ public abstract class SubscriptionProviderBase
 	public virtual IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState outBoundSubscription, CallContext context, AsyncCallback callback, object state)
 	{
 		List<SubscriptionId> subscriptionIds = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList<SubscriptionId>();
-		// PrepareUnsubscribe runs before the count check, so it is called even when the request is
+		// ValidateAttributeName runs before the count check, so it is called even when the request is
 		// then rejected with an ArgumentException.
-		this.PrepareUnsubscribe(attributeName, node);
+		this.ValidateAttributeName(attributeName, node);
 		// Exactly one subscription id is accepted; zero or several ids throw before any
 		// unsubscribe is started.
 		if (subscriptionIds.Count<SubscriptionId>() != 1)

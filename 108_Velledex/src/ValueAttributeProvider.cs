@@ -78,7 +78,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
             // This runs before the lookup below, so an empty or unknown name fails the whole call
             // with an ArgumentException before any request is sent. Without it, the indexer would
             // throw KeyNotFoundException instead.
-            PrepareUnsubscribe(attributeName, internalReadSpecifier.Node);
+            ValidateAttributeName(attributeName, internalReadSpecifier.Node);
             attributes.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.CallContext));
         }
 
@@ -219,7 +219,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
     {
         // This validates the attribute name before the map lookup below, which would otherwise
         // throw KeyNotFoundException.
-        PrepareUnsubscribe(subscribeRequest.GetNodeAttribute(), node);
+        ValidateAttributeName(subscribeRequest.GetNodeAttribute(), node);
 
         IConfigurationReferenceNode parentNode = (IConfigurationReferenceNode)node;
         var readValueAttributeSpecifier = new SubscribeValueAttributeSpecifier(subscribeRequest.GetSystemId(), parentNode.ConfigurationReference.Identifier, parentNode.WorkspaceHandle, GetNameToEnumMap()[subscribeRequest.GetNodeAttribute()], subscribeRequest.GetIndex(), subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext());
@@ -302,7 +302,7 @@ public abstract class ValueAttributeProvider : SubscriptionProviderBase, IAttrib
     /// The name must be non-empty and present in the name-to-enum map. Otherwise an
     /// ArgumentException is thrown and nothing is requested.
     /// </summary>
-    protected override void PrepareUnsubscribe(string attributeName, INode node)
+    protected override void ValidateAttributeName(string attributeName, INode node)
     {
         if (string.IsNullOrEmpty(attributeName))
         {

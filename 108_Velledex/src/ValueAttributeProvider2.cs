@@ -68,10 +68,10 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
         var valueAttributesSpecifier = new List<ValueAttributeSpecifier>();
         foreach (string attributeName in internalReadSpecifier.AttributeNames)
         {
-            // Each requested attribute is passed to PrepareUnsubscribe before the request is
+            // Each requested attribute is passed to ValidateAttributeName before the request is
             // built. An attribute name missing from the name map throws KeyNotFoundException at
             // the lookup on the next line.
-            PrepareUnsubscribe(attributeName, internalReadSpecifier.Node);
+            ValidateAttributeName(attributeName, internalReadSpecifier.Node);
             valueAttributesSpecifier.Add(new ValueAttributeSpecifier(GetNameToEnumMap()[attributeName], internalReadSpecifier.CallContext));
             
         }
@@ -232,7 +232,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
     public override IAsyncResult BeginSubscribe(INode node, NodeConfiguration request, AsyncCallback callback, object state)
     {
         IConfigurationReferenceNode refNode = node as IConfigurationReferenceNode;
-        PrepareUnsubscribe(request.GetNodeAttribute(), node);
+        ValidateAttributeName(request.GetNodeAttribute(), node);
 
         SubscribeValueAttributeSpecifier valueAttributeSpecifier = new SubscribeValueAttributeSpecifier(
             request.GetSystemId(),
@@ -358,7 +358,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
         // configuration is contacted.
         List<SubscriptionId> subs = outBoundSubscription.GetResponse().GetSubscriptionIds().ToList();
 
-        PrepareUnsubscribe(attributeName, node);
+        ValidateAttributeName(attributeName, node);
 
         if (subs.Count != 1)
         {

@@ -43,7 +43,7 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
         var result = new AsyncResult<AttributeWriteResult>(callback, state);
         var attributeName = internalWriteSpecifier.GetName();
         // Validation runs before the name is looked up in the forward map below.
-        this.PrepareUnsubscribe(attributeName, configurationReferenceNode);
+        this.ValidateAttributeName(attributeName, configurationReferenceNode);
         var setAttributeSpecifier = new SetAttributeSpecifier(
             configurationReferenceNode.ConfigurationReference.Identifier,
             configurationReferenceNode.WorkspaceHandle,

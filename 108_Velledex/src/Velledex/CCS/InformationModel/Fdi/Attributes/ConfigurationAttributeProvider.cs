@@ -69,7 +69,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
                 // or empty name throws an ArgumentException here instead of a
                 // KeyNotFoundException. This happens synchronously, before any server call is
                 // started.
-                PrepareUnsubscribe(attribute, internalReadSpecifier.Node);
+                ValidateAttributeName(attribute, internalReadSpecifier.Node);
                 attributes.Add(new AttributeSpecifier(stringToEnumAttributeMapping[attribute]));
             }
             var getAttributeSpecifier = new GetAttributesSpecifier(configurationReferenceNode.ConfigurationReference.Identifier,
@@ -212,7 +212,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
         {
             // Validation runs before the cast and the lookup, so a bad name fails synchronously
             // and no subscription is sent to the server.
-            PrepareUnsubscribe(subscribeSpecifier.GetNodeAttribute(), node);
+            ValidateAttributeName(subscribeSpecifier.GetNodeAttribute(), node);
 
             var configurationReferenceNode = (IConfigurationReferenceNode)node;
             var configurationSubscribeSpecifier = new SubscribeAttributeSpecifier(subscribeSpecifier.GetSystemId(),
@@ -299,7 +299,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Attributes
         /// message for an unknown name includes the node's BrowsePath, so node must not be null
         /// for that check.
         /// </summary>
-        protected override void PrepareUnsubscribe(string attribute, INode node)
+        protected override void ValidateAttributeName(string attribute, INode node)
         {
             if (string.IsNullOrEmpty(attribute))
             {
