@@ -52,23 +52,23 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
             internalWriteSpecifier.GetCallContext());
         // The callback takes the pending result and the write specifier back out of this state
         // object.
-        var state1 = new ObjectPair();
-        state1.SetPrimary(result);
-        state1.SetSecondary(internalWriteSpecifier);
+        var writeState = new ObjectPair();
+        writeState.SetPrimary(result);
+        writeState.SetSecondary(internalWriteSpecifier);
         configurationReferenceNode.ConfigurationManager.BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
         {
-            var state2 = (ObjectPair) asyncResult.AsyncState;
-            var internalWriteSpecifier1 = (NodeRequest) state2.GetSecondary();
-            var configurationReferenceNode1 =
-                (IConfigurationReferenceNode)internalWriteSpecifier1.GetNode();
+            var returnedState = (ObjectPair) asyncResult.AsyncState;
+            var writeSpecifier = (NodeRequest) returnedState.GetSecondary();
+            var writtenNode =
+                (IConfigurationReferenceNode)writeSpecifier.GetNode();
             // The configuration status is passed through unchanged as the write result's status.
-            var setAttributeResult = configurationReferenceNode1.ConfigurationManager.EndSetAttribute(asyncResult);
+            var setAttributeResult = writtenNode.ConfigurationManager.EndSetAttribute(asyncResult);
             var attributeWriteResult = new AttributeWriteResult();
-            attributeWriteResult.AttributeName = internalWriteSpecifier1.GetName();
+            attributeWriteResult.AttributeName = writeSpecifier.GetName();
             attributeWriteResult.Status = setAttributeResult.Status;
-            ((AsyncResult<AttributeWriteResult>) state2.GetPrimary()).SetAsCompleted(attributeWriteResult,
+            ((AsyncResult<AttributeWriteResult>) returnedState.GetPrimary()).SetAsCompleted(attributeWriteResult,
                 null, false);
-        }), state1);
+        }), writeState);
         // May be returned while the configuration write is still pending. The callback completes
         // it.
         return result;
