@@ -266,18 +266,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             newElement.Add(new XElement("IsCollection"));
             base.WriteChildItems(itemReference, nodeContext, attributeCollection, expressionHandlingKeyword, newElementCreated, isRoot, ref newElement, ref readInfo);
-            XElement content = new XElement("PreEditActions");
-            XElement content2 = new XElement("PostEditActions");
-            XElement content3 = new XElement("PreReadActions");
-            XElement content4 = new XElement("PostReadActions");
-            XElement content5 = new XElement("PreWriteActions");
-            XElement content6 = new XElement("PostWriteActions");
-            newElement.Add(content);
-            newElement.Add(content2);
-            newElement.Add(content3);
-            newElement.Add(content4);
-            newElement.Add(content5);
-            newElement.Add(content6);
+            XElement preEditActions = new XElement("PreEditActions");
+            XElement postEditActions = new XElement("PostEditActions");
+            XElement preReadActions = new XElement("PreReadActions");
+            XElement postReadActions = new XElement("PostReadActions");
+            XElement preWriteActions = new XElement("PreWriteActions");
+            XElement postWriteActions = new XElement("PostWriteActions");
+            newElement.Add(preEditActions);
+            newElement.Add(postEditActions);
+            newElement.Add(preReadActions);
+            newElement.Add(postReadActions);
+            newElement.Add(preWriteActions);
+            newElement.Add(postWriteActions);
         }
 
         /// <summary>
