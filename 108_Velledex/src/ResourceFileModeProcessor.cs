@@ -107,9 +107,9 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
         {
             // Begin and End are called back to back, so each call blocks until the service
             // answers. The callback does nothing.
-            IAsyncResult ar1 = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(blockNode.ConfigurationManager.Identifier, blockNode.WorkspaceHandle, stringInfo.GetLabel(), callContext), r => { },
+            IAsyncResult translateMonikerAsyncResult = blockNode.ConfigurationManager.BeginTranslateMoniker(new TranslateMonikerSpecifier(blockNode.ConfigurationManager.Identifier, blockNode.WorkspaceHandle, stringInfo.GetLabel(), callContext), r => { },
                 null);
-            var transMonikerResult = blockNode.ConfigurationManager.EndTranslateMoniker(ar1);
+            var transMonikerResult = blockNode.ConfigurationManager.EndTranslateMoniker(translateMonikerAsyncResult);
             if (!transMonikerResult.Status.IsSuccessful)
             {
                 throw new StatusException(transMonikerResult.Status, $"Error translating moniker: {stringInfo.GetLabel()}, Device: {blockNode.AccessControlNode.SystemId}");
@@ -122,8 +122,8 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
 
             GetAttributesSpecifier getAttributesSpecifier =
                 new GetAttributesSpecifier((DdItemReferenceIdentifier)record.GetIdentifier(), blockNode.WorkspaceHandle, attribs, callContext);
-            IAsyncResult ar2 = blockNode.ConfigurationManager.BeginGetAttributes(getAttributesSpecifier, r => { },null);
-            var getAttribsResult = blockNode.ConfigurationManager.EndGetAttributes(ar2);
+            IAsyncResult getAttributesAsyncResult = blockNode.ConfigurationManager.BeginGetAttributes(getAttributesSpecifier, r => { },null);
+            var getAttribsResult = blockNode.ConfigurationManager.EndGetAttributes(getAttributesAsyncResult);
             if (!getAttribsResult.Status.IsSuccessful)
             {
                 throw new StatusException(getAttribsResult.Status, $"Error Fetching validity attribute for id: {transMonikerResult.Reference.Identifier}, Device: {blockNode.AccessControlNode.SystemId}");
@@ -244,12 +244,12 @@ public class ResourceFileModeProcessor : IDocumentVersionWriter
 
     private static bool IsValueInRange(XElement p)
     {
-        XAttribute attrib2 = p.Attribute("Value");
-        if (attrib2 == null)
+        XAttribute valueAttribute = p.Attribute("Value");
+        if (valueAttribute == null)
         {
             return false;
         }
-        uint value = uint.Parse(attrib2.Value);
+        uint value = uint.Parse(valueAttribute.Value);
         // The half-open range 900 to 909 keeps HART results in 0 to 9 and FF bit positions below
         // ten. uint.Parse throws on a non-numeric or negative Value.
         return value >= 900 && value < 910;
