@@ -111,13 +111,13 @@ public class ResourceMenuBuilder : ValueResolver
                     break;
 
                 default:
-                    var logEntry2 = new LogEntry(
+                    var logEntry = new LogEntry(
                         $"Unknown Menu Type found: {node.ResourceMenuType}, for device: {((IConfigurationNode)node).AccessControlNode.SystemId}",
                         new List<string> { "Information Model", "ResourceFiles" },
                         null,
                         TraceEventType.Error);
 
-                    this.logger.Log(logEntry2);
+                    this.logger.Log(logEntry);
                     // The window is still added below, but its Items element carries a Bad status.
                     this.statusXmlFactory.AddStatus(items, "ElementStatus", new Status(StatusCodes.InformationModelStatus.ResourceFileGenerationFailed, StatusType.Bad));
                     break;

@@ -78,9 +78,9 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
                         }
                         catch (Exception ex)
                         {
-                            var logEntry2 = new LogEntry("Unhandled exception parsing validity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-                            logEntry2.ExtendedProperties.Add("Exception", ex);
-                            m_logger.Log(logEntry2);
+                            var logEntry = new LogEntry("Unhandled exception parsing validity.", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
+                            logEntry.ExtendedProperties.Add("Exception", ex);
+                            m_logger.Log(logEntry);
                         }
                     }
                 }
