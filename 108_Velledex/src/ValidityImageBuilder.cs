@@ -106,8 +106,8 @@ public class ValidityImageBuilder : IElementWriter, IElementRefUpdater
             // The bookmark must be added before GetReference, which looks up the reference by the
             // same access key.
             m_UidContext.AddReference((INode)context.UidNode, reference);
-            var reference2 = ((INode)context.UidNode).GetReference(associatedFileClass, context.CallContext);
-            xElement.Add(new XAttribute("NodeId", reference2.Target.NodeId));
+            var nodeReference = ((INode)context.UidNode).GetReference(associatedFileClass, context.CallContext);
+            xElement.Add(new XAttribute("NodeId", nodeReference.Target.NodeId));
             m_ReferenceWriter.ReplaceReference(element, item, xElement);
             AddUidAttribute(item, ref xElement);
             parent.Add(xElement);
