@@ -106,8 +106,8 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
         var browsePath = string.Empty;
         // A list input is indexed directly, anything else is materialised once; an empty sequence
         // throws at index 0.
-        var index = ancestorReferences as IList<Reference> ?? ancestorReferences.ToList();
-        var firstReference = index[0];
+        var ancestors = ancestorReferences as IList<Reference> ?? ancestorReferences.ToList();
+        var firstReference = ancestors[0];
         ParameterReference parameterReference;
         int startIndex;
         // A leading block reference means the chain is block, then parameter, so walking starts at
@@ -115,7 +115,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
         var blockReference = firstReference as BlockReference;
         if (blockReference != null)
         {
-            parameterReference = (ParameterReference)index[1];
+            parameterReference = (ParameterReference)ancestors[1];
             startIndex = 2;
             browsePath = "/Blocks/" + blockReference.BlockName + "/ParameterSet";
         }
@@ -130,16 +130,16 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
 
         // Attribute keyword references add no fragment and leave previousReference unchanged, so
         // the next fragment is still built by the handler for the last kept item.
-        for (var index1 = startIndex; index1 < index.Count; ++index1)
-            if (index[index1].GetType() != typeof(AttributeKeywordReference))
+        for (var i = startIndex; i < ancestors.Count; ++i)
+            if (ancestors[i].GetType() != typeof(AttributeKeywordReference))
             {
                 var type = previousReference.DdItem.GetType();
                 // The fragment is built by the handler for the parent item's type; an unregistered
                 // type throws KeyNotFoundException.
                 var supportedType = _supportedTypesForBrowsePath[type];
 
-                browsePath = browsePath + "/" + supportedType.BuildBrowsePathFragment(index[index1]);
-                previousReference = index[index1];
+                browsePath = browsePath + "/" + supportedType.BuildBrowsePathFragment(ancestors[i]);
+                previousReference = ancestors[i];
             }
 
         return browsePath;
