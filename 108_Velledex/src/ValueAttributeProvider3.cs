@@ -285,9 +285,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueSpecifier>)asyncResult.AsyncState;
-            var result = attributeValueResult.Item1;
-            var nodeReferenceValueVariable = attributeValueResult.Item2;
+            var callbackState = (Tuple<AsyncResult<StatusEntry>, IConfigurationReferenceNode, SubscribeValueSpecifier>)asyncResult.AsyncState;
+            var result = callbackState.Item1;
+            var nodeReferenceValueVariable = callbackState.Item2;
             StatusEntry subscribeValueResult;
 
             try
@@ -302,30 +302,30 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
                     // The single subscription id from the device is returned to the caller inside
                     // the additions. BeginUnsubscribe later reads it back from
                     // additions.GetResponse() to unsubscribe.
-                    var read = new SubscriptionSet();
-                    read.SetSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
+                    var subscriptionIds = new SubscriptionSet();
+                    subscriptionIds.SetSubscriptionIds(new List<SubscriptionId> { subscribeResult.SubscriptionId });
                     // The handler is created for the context captured in the subscribe specifier,
                     // which is why the specifier travels in the tuple as Item3.
                     var handler =
-                        publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), attributeValueResult.Item3.Context);
-                    var value = new StatusEntry();
+                        publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), callbackState.Item3.Context);
+                    var operationResult = new StatusEntry();
                     // As in UnSubscribeCallback, a successful device status is wrapped rather than
                     // copied.
-                    value.SetStatus(new Status(null, StatusType.Bad, subscribeResult.Status, true));
+                    operationResult.SetStatus(new Status(null, StatusType.Bad, subscribeResult.Status, true));
                     var additions = new OperationState();
-                    additions.SetResponse(read);
+                    additions.SetResponse(subscriptionIds);
                     additions.SetRequest(handler);
-                    value.SetState(additions);
-                    subscribeValueResult = value;
+                    operationResult.SetState(additions);
+                    subscribeValueResult = operationResult;
                 }
                 else
                 {
-                    var operationResult2 = new StatusEntry();
-                    operationResult2.SetStatus(subscribeResult.Status);
+                    var operationResult = new StatusEntry();
+                    operationResult.SetStatus(subscribeResult.Status);
                     // On failure no additions are returned, so the caller has no subscription id
                     // to unsubscribe.
-                    operationResult2.SetState(null);
-                    subscribeValueResult = operationResult2;
+                    operationResult.SetState(null);
+                    subscribeValueResult = operationResult;
                     var logEntry = new LogEntry("Failed to Subscribe Value.",
                         AttributeProviderHandler.SubscribePath, null, TraceEventType.Error);
                     logEntry.ExtendedProperties.Add("Status", subscribeResult.Status);
