@@ -282,13 +282,13 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // Item1 is the client's publish handler and Item2 its original subscription state;
                 // Publish casts PublishState back to this exact tuple type, so the two shapes must
                 // stay in step.
-                var state1 = new Tuple<IConfigurationPublishing, object>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag());
+                var clientState = new Tuple<IConfigurationPublishing, object>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag());
 
                 // The provider registers itself as the publisher, so change notifications pass
                 // through Publish, which unwraps the tuple set on the next line before forwarding
                 // to the client's handler.
                 outSubscription.Payload.Publishing = (IConfigurationPublishing)this;
-                outSubscription.Payload.Tag = state1;
+                outSubscription.Payload.Tag = clientState;
 
                 // The registry owns change detection; a false return means the subscription was
                 // not taken, and the caller gets a SubscriptionInvalid status with no unsubscribe
@@ -561,17 +561,17 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             {
                 // PublishState must be the Tuple built in BeginSubscribe; any other state fails
                 // the cast and is logged here instead of reaching the caller.
-                Tuple<IConfigurationPublishing, object> item2 = (Tuple<IConfigurationPublishing, object>)publishResult.PublishState;
+                Tuple<IConfigurationPublishing, object> clientState = (Tuple<IConfigurationPublishing, object>)publishResult.PublishState;
                 // The client gets its own subscription state back in place of the wrapping tuple,
                 // with the status and subscription id passed through unchanged.
                 var result = new PublishResult()
                 {
-                    PublishState = item2.Item2,
+                    PublishState = clientState.Item2,
                     Status = publishResult.Status,
                     SubscriptionId = publishResult.SubscriptionId
                 };
 
-                item2.Item1.Publish(result);
+                clientState.Item1.Publish(result);
             }
             catch (Exception exception)
             {
