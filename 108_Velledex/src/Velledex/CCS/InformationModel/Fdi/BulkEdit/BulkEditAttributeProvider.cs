@@ -287,7 +287,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                 // The provider registers itself as the publisher, so change notifications pass
                 // through Publish, which unwraps the tuple set on the next line before forwarding
                 // to the client's handler.
-                outSubscription.Payload.Publishing = (IConfigurationPublishing)this;
+                outSubscription.Payload.Publishing = this;
                 outSubscription.Payload.Tag = clientState;
 
                 // The registry owns change detection; a false return means the subscription was
