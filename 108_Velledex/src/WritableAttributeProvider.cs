@@ -55,7 +55,7 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
         var writeState = new ObjectPair();
         writeState.SetPrimary(result);
         writeState.SetSecondary(internalWriteSpecifier);
-        configurationReferenceNode.ConfigurationManager.BeginSetAttribute(setAttributeSpecifier, (AsyncCallback) (asyncResult =>
+        configurationReferenceNode.ConfigurationManager.BeginSetAttribute(setAttributeSpecifier, asyncResult =>
         {
             var returnedState = (ObjectPair) asyncResult.AsyncState;
             var writeSpecifier = (NodeRequest) returnedState.GetSecondary();
@@ -68,7 +68,7 @@ public class WritableAttributeProvider : ConfigurationAttributeProvider, IAttrib
             attributeWriteResult.Status = setAttributeResult.Status;
             ((AsyncResult<AttributeWriteResult>) returnedState.GetPrimary()).SetAsCompleted(attributeWriteResult,
                 null, false);
-        }), writeState);
+        }, writeState);
         // May be returned while the configuration write is still pending. The callback completes
         // it.
         return result;
