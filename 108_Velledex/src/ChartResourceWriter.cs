@@ -258,12 +258,12 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
     {
         // The prefix is spelled "veriticalAxis_" and must match wherever these axis ids are
         // resolved, because GetReference below looks it up by this exact string.
-        var str = "veriticalAxis_" + ModelXmlExtensions.GetElementPath(item);
+        var axisId = "veriticalAxis_" + ModelXmlExtensions.GetElementPath(item);
         // The AxisDataItem arguments are in the order content, then id, which is the reverse of
         // ChartDataItem.
-        var nodeForRequest = new AxisDataItem(item.ToString(), str);
-        _uidContext.AddReference((INode)context.GetNode(), nodeForRequest);
-        var reference = ((INode)context.GetNode()).GetReference(str, context.GetCallContext());
+        var axisItem = new AxisDataItem(item.ToString(), axisId);
+        _uidContext.AddReference((INode)context.GetNode(), axisItem);
+        var reference = ((INode)context.GetNode()).GetReference(axisId, context.GetCallContext());
         return new XElement("Axis", new XAttribute("NodeId", reference.Target.NodeId));
     }
     #endregion
