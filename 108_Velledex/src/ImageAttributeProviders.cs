@@ -52,11 +52,10 @@ public class HandlingAttributeProvider : ConfigurationAttributeProvider
                     AttributeValue = AttributeHandlingEnum.Show
                 }
             };
-            IEnumerable<AttributeReadResult> res = results;
             var completedResult = new AsyncResult<IEnumerable<AttributeReadResult>>(callback, state);
             // Completes synchronously, so the callback runs on the calling thread before this
             // method returns.
-            completedResult.SetAsCompleted(res, null, true);
+            completedResult.SetAsCompleted(results, null, true);
             return completedResult;
         }
         return base.BeginReadAttributes(internalReadSpecifier, callback, state);
