@@ -93,9 +93,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>)asyncResult.AsyncState;
-            var result = attributeValueResult.Item1;
-            var nodeReferenceValueVariable = attributeValueResult.Item2;
+            var callbackState = (Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var result = callbackState.Item1;
+            var nodeReferenceValueVariable = callbackState.Item2;
             var attributeReadResults = new List<AttributeReadResult>();
 
             try
@@ -195,9 +195,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<AttributeWriteResult>, IConfigurationReferenceNode>)asyncResult.AsyncState;
-            var result = attributeValueResult.Item1;
-            var nodeReferenceValueVariable = attributeValueResult.Item2;
+            var callbackState = (Tuple<AsyncResult<AttributeWriteResult>, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var result = callbackState.Item1;
+            var nodeReferenceValueVariable = callbackState.Item2;
             // The attribute name is set up front, so it is present even when the device call
             // throws.
             var attributeWriteResult = new AttributeWriteResult {AttributeName = AttributeNames.First()};
@@ -395,9 +395,9 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
     {
         try
         {
-            var attributeValueResult = (Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>)asyncResult.AsyncState;
-            var result = attributeValueResult.Item1;
-            var nodeReferenceValueVariable = attributeValueResult.Item2;
+            var callbackState = (Tuple<AsyncResult<StatusHolder>, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var result = callbackState.Item1;
+            var nodeReferenceValueVariable = callbackState.Item2;
             var operationResult = new StatusHolder();
             // Starts as Bad so that if EndUnsubscribe throws, the completed result still reports a
             // failure. The catch below therefore sets no status of its own.
