@@ -155,12 +155,12 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
         return ((AsyncResult<IEnumerable<AttributeReadResult>>)asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginWriteAttribute(NodeRequest dataAccessValueRecord, AsyncCallback callback, object state)
+    public IAsyncResult BeginWriteAttribute(NodeRequest internalWriteSpecifier, AsyncCallback callback, object state)
     {
-        ValidateAttributeName(dataAccessValueRecord.GetName(), dataAccessValueRecord.GetNode());
+        ValidateAttributeName(internalWriteSpecifier.GetName(), internalWriteSpecifier.GetNode());
         // A source node that does not implement IConfigurationReferenceNode throws
         // InvalidCastException here, before any device call is made.
-        var nodeReferenceValueVariable = (IConfigurationReferenceNode)dataAccessValueRecord.GetNode();
+        var nodeReferenceValueVariable = (IConfigurationReferenceNode)internalWriteSpecifier.GetNode();
         // Outside the edit workspace, a write is accepted only while the node's device is
         // locked. The lock check comes before the user check, so an unlocked device is reported as
         // "not locked" rather than as a user mismatch. Both checks throw synchronously from Begin,
@@ -168,17 +168,17 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
         if (nodeReferenceValueVariable.WorkspaceHandle.WorkspaceId != Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit && !nodeReferenceValueVariable.AccessControlNode.GetLockStatus().IsLocked)
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidOperation, StatusType.Bad, false),
-                $"Cannot edit Attribute {dataAccessValueRecord.GetName()} , device is not locked ");
+                $"Cannot edit Attribute {internalWriteSpecifier.GetName()} , device is not locked ");
         }
         // The caller's user context must equal the context that holds the lock. Writes inside the
         // edit workspace skip both checks.
-        if (nodeReferenceValueVariable.WorkspaceHandle.WorkspaceId != Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit && !dataAccessValueRecord.GetCallContext().UserContext.IsEqual(nodeReferenceValueVariable.AccessControlNode.GetLockStatus().UserContext))
+        if (nodeReferenceValueVariable.WorkspaceHandle.WorkspaceId != Velledex.CCS.Configuration.Interfaces.WorkspaceIdentifier.WorkspaceId.Edit && !internalWriteSpecifier.GetCallContext().UserContext.IsEqual(nodeReferenceValueVariable.AccessControlNode.GetLockStatus().UserContext))
         {
             throw new StatusException(new Status(StatusCodes.InformationModelStatus.InvalidOperation, StatusType.Bad, false),
-                $"Cannot edit Attribute {dataAccessValueRecord.GetName()} , UserContext is invalid");
+                $"Cannot edit Attribute {internalWriteSpecifier.GetName()} , UserContext is invalid");
         }
         var setValueSpec = new SetValueSpecifier(nodeReferenceValueVariable.ConfigurationReference.Identifier,
-            dataAccessValueRecord.GetPayload(), nodeReferenceValueVariable.WorkspaceHandle, dataAccessValueRecord.GetCallContext());
+            internalWriteSpecifier.GetPayload(), nodeReferenceValueVariable.WorkspaceHandle, internalWriteSpecifier.GetCallContext());
         var result = new AsyncResult<AttributeWriteResult>(callback, state);
         var resultTuple = new Tuple<AsyncResult<AttributeWriteResult>, IConfigurationReferenceNode>(result, nodeReferenceValueVariable);
 
@@ -255,15 +255,15 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
         return ((AsyncResult<AttributeWriteResult>) asyncResult).EndInvoke();
     }
 
-    public IAsyncResult BeginSubscribe(INode sourceNode, NodeConfiguration valueChangedInboundSubscription, AsyncCallback callback, object state)
+    public IAsyncResult BeginSubscribe(INode sourceNode, NodeConfiguration subscribeRequest, AsyncCallback callback, object state)
     {
-        ValidateAttributeName(valueChangedInboundSubscription.GetNodeAttribute(), sourceNode);
+        ValidateAttributeName(subscribeRequest.GetNodeAttribute(), sourceNode);
         // A source node that does not implement IConfigurationReferenceNode throws
         // InvalidCastException here, before any device call is made.
         IConfigurationReferenceNode nodeReferenceValueVariable = (IConfigurationReferenceNode) sourceNode;
-        var subscriptionSpec = new SubscribeValueSpecifier(valueChangedInboundSubscription.GetSystemId(), nodeReferenceValueVariable.ConfigurationReference.Identifier,
-            nodeReferenceValueVariable.WorkspaceHandle, valueChangedInboundSubscription.GetIndex(),
- valueChangedInboundSubscription.GetPublishing(), valueChangedInboundSubscription.GetTag(), valueChangedInboundSubscription.GetCallContext());
+        var subscriptionSpec = new SubscribeValueSpecifier(subscribeRequest.GetSystemId(), nodeReferenceValueVariable.ConfigurationReference.Identifier,
+            nodeReferenceValueVariable.WorkspaceHandle, subscribeRequest.GetIndex(),
+ subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext());
 
         var result = new AsyncResult<StatusEntry>(callback, state);
         // The specifier is carried along so that the callback can reach its Context when it
