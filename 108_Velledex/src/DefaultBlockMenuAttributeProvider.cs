@@ -152,10 +152,10 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       AttributeProviderHandler.CheckAttributeExists(attribute, internalNode, SubscribedNames);
       var configNode = (ConfigNodeAdapter)internalNode;
       var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)configNode).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), callContext);
-      var writeResult = new StatusHolder();
-      writeResult.SetStatus(status);
+      var unsubscribeResult = new StatusHolder();
+      unsubscribeResult.SetStatus(status);
       var asyncResult = new AsyncResult<StatusHolder>(callback, state);
-      asyncResult.SetAsCompleted(writeResult, null, true);
+      asyncResult.SetAsCompleted(unsubscribeResult, null, true);
       return asyncResult;
    }
 

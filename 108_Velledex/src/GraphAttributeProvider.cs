@@ -617,10 +617,10 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     {
         AttributeProviderHandler.CheckAttributeExists(attributeName, node, readableAttributes);
         var status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode) node).ConfigurationManager, request.GetResponse().GetSubscriptionIds(), context);
-        var writeResult = new StatusHolder();
-        writeResult.SetStatus(status);
+        var unsubscribeResult = new StatusHolder();
+        unsubscribeResult.SetStatus(status);
         var asyncResult = new AsyncResult<StatusHolder>(callback, state);
-        asyncResult.SetAsCompleted(writeResult, null, true);
+        asyncResult.SetAsCompleted(unsubscribeResult, null, true);
         return asyncResult;
     }
 

@@ -132,11 +132,11 @@ public class LockStatusAttributeProvider : IAttributeProvider, ISubscriptionProv
 	}
 
 	public IAsyncResult BeginUnsubscribe(INode node, string attributeName,
-										 OperationState writeRequest, CallContext callContext,
+										 OperationState subscription, CallContext callContext,
 										 AsyncCallback callback, object state)
 	{
 		StatusHolder result;
-		var subscriptionIds = writeRequest.GetResponse().GetSubscriptionIds().ToList();
+		var subscriptionIds = subscription.GetResponse().GetSubscriptionIds().ToList();
 		ValidateReadAttributeData(attributeName, node);
 
 		if (subscriptionIds.Count != 1)

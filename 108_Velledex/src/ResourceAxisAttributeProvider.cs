@@ -383,7 +383,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     /// </summary>
     /// <param name="node">The node.</param>
     /// <param name="attributeName">Name of the attribute.</param>
-    /// <param name="writeRequest">The write request.</param>
+    /// <param name="subscription">The subscription to end.</param>
     /// <param name="context">The context.</param>
     /// <param name="callback">The callback.</param>
     /// <param name="asyncState">The async state.</param>
@@ -393,7 +393,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
     public IAsyncResult BeginUnsubscribe(
         INode node, 
         string attributeName, 
-        OperationState writeRequest,
+        OperationState subscription,
         CallContext context, 
         AsyncCallback callback, 
         object asyncState)
@@ -405,7 +405,7 @@ public abstract class ResourceAxisAttributeProvider : OutboundSubscriptionHandle
         // carried in the request, and the status of that release becomes the write status.
         var status = AttributeProviderHandler.UnsubscribeAll(
             ((IConfigurationNode)(ResourceAxisNode)node).ConfigurationManager,
-            writeRequest.GetResponse().GetSubscriptionIds(),
+            subscription.GetResponse().GetSubscriptionIds(),
             context);
 
         var result = new StatusHolder();

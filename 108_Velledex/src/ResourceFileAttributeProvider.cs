@@ -201,14 +201,14 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
     /// </summary>
     /// <param name="inode"></param>
     /// <param name="attributeName"></param>
-    /// <param name="writeSpecifier"></param>
+    /// <param name="subscription"></param>
     /// <param name="callContext"></param>
     /// <param name="asyncCallback"></param>
     /// <param name="asyncState"></param>
     /// <returns></returns>
     public IAsyncResult BeginUnsubscribe(INode inode
         , string attributeName
-        , OperationState writeSpecifier
+        , OperationState subscription
         , CallContext callContext
         , AsyncCallback asyncCallback, object asyncState)
     {
@@ -219,7 +219,7 @@ public class ResourceFileAttributeProvider : OutboundSubscriptionHandler, IAttri
         // Whatever status UnsubscribeAll returns becomes the write result, and no exception is
         // caught here, so any failure in the call throws to the caller.
         status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)resourceFilesNode).ConfigurationManager
-            , writeSpecifier.GetResponse().GetSubscriptionIds(), callContext);
+            , subscription.GetResponse().GetSubscriptionIds(), callContext);
         result = new StatusHolder();
         result.SetStatus(status);
         AsyncResult<StatusHolder> asyncResult =

@@ -337,14 +337,14 @@ public class SubUidAttributeProvider :
 	/// Accepting a write for this item only drops all subscriptions under the edited path; no value
 	/// is checked here, and the resulting status becomes the write result.
 	/// </summary>
-	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext context, AsyncCallback callback, object state)
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext context, AsyncCallback callback, object state)
 	{
 		Status status;
 		StatusHolder result;
 
 		AttributeProviderHandler.CheckAttributeExists(attributeName, node, this.SubscribedNames);
 
-		status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager, writeRequest.GetResponse().GetSubscriptionIds(), context);
+		status = AttributeProviderHandler.UnsubscribeAll(((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager, subscription.GetResponse().GetSubscriptionIds(), context);
 
 		result = new StatusHolder();
 		result.SetStatus(status);

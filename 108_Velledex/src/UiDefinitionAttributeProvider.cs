@@ -232,12 +232,12 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 	/// </summary>
 	/// <param name="node">The node.</param>
 	/// <param name="attributeName">The name of the attribute to write.</param>
-	/// <param name="writeRequest">The request, containing the data to be written.</param>
+	/// <param name="subscription">The subscription to end.</param>
 	/// <param name="callContext">The call context.</param>
 	/// <param name="callback">Callback to call when the write operation completes asynchronously.</param>
 	/// <param name="state">The object state.</param>
 	/// <exception cref="StatusException">Thrown if an error occurs while handling the attribute processing.</exception>
-	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState writeRequest, CallContext callContext, AsyncCallback callback, object state)
+	public IAsyncResult BeginUnsubscribe(INode node, string attributeName, OperationState subscription, CallContext callContext, AsyncCallback callback, object state)
 	{
 		// Writing "Value" does not change the definition; it removes every subscription for the
 		// written items.
@@ -246,14 +246,14 @@ public class UiDefinitionAttributeProvider : OutboundSubscriptionHandler, IAttri
 		// The cast through ConfigNodeAdapter throws if the node is of another type.
 		Status status = AttributeProviderHandler.UnsubscribeAll(
 			((IConfigurationNode)(ConfigNodeAdapter)node).ConfigurationManager,
-			writeRequest.GetResponse().GetSubscriptionIds(),
+			subscription.GetResponse().GetSubscriptionIds(),
 			callContext);
 
-		var writeResult = new StatusHolder();
-		writeResult.SetStatus(status);
+		var unsubscribeResult = new StatusHolder();
+		unsubscribeResult.SetStatus(status);
 
 		var asyncResult = new AsyncResult<StatusHolder>(callback, state);
-		asyncResult.SetAsCompleted(writeResult, null, true);
+		asyncResult.SetAsCompleted(unsubscribeResult, null, true);
 		return asyncResult;
 	}
 
