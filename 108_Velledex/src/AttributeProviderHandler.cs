@@ -263,12 +263,12 @@ public class AttributeProviderHandler
 		IAttributeUpdater publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), context);
 		StatusEntry result = new StatusEntry();
 		result.SetStatus(new Status(null, StatusType.Global, true));
-		OperationState writeRequest = new OperationState();
+		OperationState subscription = new OperationState();
 		// The publish result carries the registry of both live subscriptions and read-only keys,
 		// together with the publish handler.
-		writeRequest.SetResponse(registry);
-		writeRequest.SetRequest(publishHandler);
-		result.SetState(writeRequest);
+		subscription.SetResponse(registry);
+		subscription.SetRequest(publishHandler);
+		result.SetState(subscription);
 		return result;
 	}
 

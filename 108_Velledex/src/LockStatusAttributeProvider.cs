@@ -115,10 +115,10 @@ public class LockStatusAttributeProvider : IAttributeProvider, ISubscriptionProv
 		var result = new StatusEntry();
 		result.SetStatus(new Status(null, StatusType.Normal, true));
 
-		var writeRequest = new OperationState();
-		writeRequest.SetResponse(subscriptionInfo);
-		writeRequest.SetRequest(publishHandler);
-		result.SetState(writeRequest);
+		var subscription = new OperationState();
+		subscription.SetResponse(subscriptionInfo);
+		subscription.SetRequest(publishHandler);
+		result.SetState(subscription);
 
 		var asyncResult = new AsyncResult<StatusEntry>(callback, state);
 		asyncResult.SetAsCompleted(result, null, true);
