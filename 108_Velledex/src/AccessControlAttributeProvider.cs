@@ -166,11 +166,11 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
 
         // The entry keeps the publisher, node id and publish state so the change handler can
         // publish without the original request.
-        var publishingSubscription = new SubscriptionId(subscribeRequest.GetSystemId());
+        var subscriptionId = new SubscriptionId(subscribeRequest.GetSystemId());
 
-        SubscriptionEntry newHandler = new SubscriptionEntry
+        SubscriptionEntry entry = new SubscriptionEntry
         {
-            Subscription = publishingSubscription,
+            Subscription = subscriptionId,
             Tag = subscribeRequest.GetPublishing(),
             Node = node.NodeId,
             Value = subscribeRequest.GetTag(),
@@ -178,10 +178,10 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
 
         // Entries are never de-duplicated; two subscriptions for the same node make the change
         // handler's Single call throw.
-        this.publishingSubscriptions.Add(newHandler);
+        this.publishingSubscriptions.Add(entry);
 
         var subscriptionResult = new SubscriptionSet();
-        subscriptionResult.SetSubscriptionIds(new List<SubscriptionId> { publishingSubscription });
+        subscriptionResult.SetSubscriptionIds(new List<SubscriptionId> { subscriptionId });
 
         // create the publish handler according to the requested transport
         IAttributeUpdater handler = this.publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), subscribeRequest.GetCallContext());
@@ -189,12 +189,12 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
         var request = new OperationState();
         request.SetResponse(subscriptionResult);
         request.SetRequest(handler);
-        var multipleMonitoringResults = new StatusEntry();
-        multipleMonitoringResults.SetStatus(new Status(null, StatusType.Normal, true));
-        multipleMonitoringResults.SetState(request);
+        var subscribeResult = new StatusEntry();
+        subscribeResult.SetStatus(new Status(null, StatusType.Normal, true));
+        subscribeResult.SetState(request);
 
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
-        asyncResult.SetAsCompleted(multipleMonitoringResults, null, true);
+        asyncResult.SetAsCompleted(subscribeResult, null, true);
         return asyncResult;
     }
 
