@@ -171,9 +171,9 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
         SubscriptionEntry entry = new SubscriptionEntry
         {
             Subscription = subscriptionId,
-            Tag = subscribeRequest.GetPublishing(),
+            Publisher = subscribeRequest.GetPublishing(),
             Node = node.NodeId,
-            Value = subscribeRequest.GetTag(),
+            PublishState = subscribeRequest.GetTag(),
         };
 
         // Entries are never de-duplicated; two subscriptions for the same node make the change
@@ -319,9 +319,9 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
 
         if (current != null)
         {
-            ((IConfigurationPublishing)current.Tag).Publish(new PublishResult
+            ((IConfigurationPublishing)current.Publisher).Publish(new PublishResult
             {
-                PublishState = current.Value,
+                PublishState = current.PublishState,
                 Status = new Status(null, StatusType.Publishing, true),
                 SubscriptionId = current.Subscription,
             });
