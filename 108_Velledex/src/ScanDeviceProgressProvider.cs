@@ -230,13 +230,13 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
 
         var internalNode = (IConfigurationOperations)parentNode;
 
-        var internalReadSpecifier = new SubscribeScanDeviceProgressSpecifier(
+        var subscribeSpecifier = new SubscribeScanDeviceProgressSpecifier(
             inboundSubscription.GetSystemId(),
             inboundSubscription.GetIndex(),
             inboundSubscription.GetPublishing(),
             inboundSubscription.GetTag(),
             inboundSubscription.GetCallContext());
-        ((IViewNode)internalNode).ConfigurationManager.BeginSubscribeScanDeviceProgress(internalReadSpecifier, SubscribeCallback, Tuple.Create(internalNode, asyncResult, internalReadSpecifier));
+        ((IViewNode)internalNode).ConfigurationManager.BeginSubscribeScanDeviceProgress(subscribeSpecifier, SubscribeCallback, Tuple.Create(internalNode, asyncResult, subscribeSpecifier));
 
         return asyncResult;
     }
@@ -249,14 +249,14 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
     {
         // The tuple shape must match the one built in BeginSubscribe, or this cast throws
         // before the try block and the request never completes.
-        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<StatusEntry>, SubscribeScanDeviceProgressSpecifier>)asyncResult.AsyncState;
-        var appRequestAsyncResult = internalNode.Item2;
+        var callbackState = (Tuple<IConfigurationOperations, AsyncResult<StatusEntry>, SubscribeScanDeviceProgressSpecifier>)asyncResult.AsyncState;
+        var appRequestAsyncResult = callbackState.Item2;
         OperationState outBoundSubscription = null;
         Status status;
 
         try
         {
-            var subscriptionResult = ((IViewNode)internalNode.Item1).ConfigurationManager.EndSubscribeScanDeviceProgress(asyncResult);
+            var subscriptionResult = ((IViewNode)callbackState.Item1).ConfigurationManager.EndSubscribeScanDeviceProgress(asyncResult);
 
             if (subscriptionResult.Status.IsSuccessful)
             {
@@ -268,7 +268,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
                 // The publish handler is registered with the call context taken from the subscribe
                 // specifier passed through the state tuple, so notifications for this subscription
                 // are tied to the original subscribe call.
-                var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), internalNode.Item3.Context);
+                var publishHandler = publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), callbackState.Item3.Context);
                 // The view's successful status is wrapped as the inner status of a
                 // ConfigurationService status instead of being passed through as is. The failure
                 // branch below returns the view's status unwrapped.
@@ -287,7 +287,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
         {
             status = dmException.Status;
             var logEntry = new LogEntry("Status exception occured in SubscribeCallback", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", ((INode)internalNode.Item1).NodeId);
+            logEntry.ExtendedProperties.Add("NodeId", ((INode)callbackState.Item1).NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ScanDeviceProgressAttributeName);
             logEntry.ExtendedProperties.Add("Exception", dmException);
             GetLogger().Log(logEntry);
@@ -296,7 +296,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
         {
             status = new Status(StatusCodes.InformationModelStatus.Bad, StatusType.ConfigurationService, false);
             var logEntry = new LogEntry("Unhandled exception occured in SubscribeCallback", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", ((INode)internalNode.Item1).NodeId);
+            logEntry.ExtendedProperties.Add("NodeId", ((INode)callbackState.Item1).NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ScanDeviceProgressAttributeName);
             logEntry.ExtendedProperties.Add("Exception", ex);
             GetLogger().Log(logEntry);
@@ -346,8 +346,8 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
 
         var internalNode = (IConfigurationOperations)parentNode;
 
-        var unsubscribeResult = new UnsubscribeSpecifier(subs.First(), callContext);
-        ((IViewNode)internalNode).ConfigurationManager.BeginUnsubscribe(unsubscribeResult, UnsubscribeCallback, Tuple.Create(internalNode, asyncResult));
+        var unsubscribeSpecifier = new UnsubscribeSpecifier(subs.First(), callContext);
+        ((IViewNode)internalNode).ConfigurationManager.BeginUnsubscribe(unsubscribeSpecifier, UnsubscribeCallback, Tuple.Create(internalNode, asyncResult));
 
         return asyncResult;
     }
@@ -360,13 +360,13 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
     {
         // The tuple shape must match the one built in BeginUnsubscribe, or this cast
         // throws before the try block and the request never completes.
-        var internalNode = (Tuple<IConfigurationOperations, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
-        var appRequestAsyncResult = internalNode.Item2;
+        var callbackState = (Tuple<IConfigurationOperations, AsyncResult<StatusHolder>>)asyncResult.AsyncState;
+        var appRequestAsyncResult = callbackState.Item2;
         Status status;
 
         try
         {
-            var result = ((IViewNode)internalNode.Item1).ConfigurationManager.EndUnsubscribe(asyncResult);
+            var result = ((IViewNode)callbackState.Item1).ConfigurationManager.EndUnsubscribe(asyncResult);
 
             if (result.Status.IsSuccessful)
             {
@@ -383,7 +383,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
         {
             status = dmException.Status;
             var logEntry = new LogEntry("Status exception occured in UnsubscribeCallback", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", ((INode)internalNode.Item1).NodeId);
+            logEntry.ExtendedProperties.Add("NodeId", ((INode)callbackState.Item1).NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ScanDeviceProgressAttributeName);
             logEntry.ExtendedProperties.Add("Exception", dmException);
             GetLogger().Log(logEntry);
@@ -392,7 +392,7 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
         {
             status = new Status(StatusCodes.InformationModelStatus.Bad, StatusType.ConfigurationService, false);
             var logEntry = new LogEntry("Unhandled exception occured in UnsubscribeCallback", new List<string> { "General", "Information Model" }, null, TraceEventType.Error);
-            logEntry.ExtendedProperties.Add("NodeId", ((INode)internalNode.Item1).NodeId);
+            logEntry.ExtendedProperties.Add("NodeId", ((INode)callbackState.Item1).NodeId);
             logEntry.ExtendedProperties.Add("AttributeName", ScanDeviceProgressAttributeName);
             logEntry.ExtendedProperties.Add("Exception", ex);
             GetLogger().Log(logEntry);
@@ -424,17 +424,17 @@ public class ScanDeviceProgressProvider : IAttributeProvider, ISubscriptionProvi
             // PublishState must be a tuple of the next publisher and that publisher's own state.
             // Any other shape throws an InvalidCastException, which is logged below and the
             // notification is dropped.
-            var internalNode = (Tuple<IConfigurationPublishing, object>)publishResult.PublishState;
+            var clientState = (Tuple<IConfigurationPublishing, object>)publishResult.PublishState;
             // A new PublishResult is built so the downstream publisher sees its own state object
             // in PublishState, while status and subscription id are passed through unchanged.
             var ddPublishResult = new PublishResult
             {
-                PublishState = internalNode.Item2,
+                PublishState = clientState.Item2,
                 Status = publishResult.Status,
                 SubscriptionId = publishResult.SubscriptionId
             };
 
-            internalNode.Item1.Publish(ddPublishResult);
+            clientState.Item1.Publish(ddPublishResult);
         }
         catch (Exception ex)
         {
