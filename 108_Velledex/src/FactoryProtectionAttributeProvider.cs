@@ -262,7 +262,7 @@ public class FactoryProtectionAttributeProvider : IAttributeProvider, ISubscript
             if (subscribeResult.Status.IsSuccessful)
             {
                 // The single configuration subscription id is wrapped in a list so the returned
-                // handle can be passed back to BeginUnsubscribe5 later.
+                // handle can be passed back to BeginUnsubscribe later.
                 var aggregateSubscription = new SubscriptionSet();
                 aggregateSubscription.SetSubscriptionIds(new List<SubscriptionId>() { subscribeResult.SubscriptionId });
 
