@@ -77,9 +77,9 @@ public class CriticalParameterAttributeProvider : IAttributeProvider
         // result is never completed.
         try
         {
-            var workSpecifier = (Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>)asyncResult.AsyncState;
-            var result = workSpecifier.Item1;
-            var refNode = workSpecifier.Item2;
+            var callbackState = (Tuple<AsyncResult<IEnumerable<AttributeReadResult>>, IConfigurationReferenceNode>)asyncResult.AsyncState;
+            var result = callbackState.Item1;
+            var refNode = callbackState.Item2;
             var readResult = new List<AttributeReadResult>();
 
             try

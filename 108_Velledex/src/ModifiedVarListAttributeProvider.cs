@@ -541,18 +541,18 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     {
         try
         {
-            var result = (Tuple<IConfigurationPublishing, object, CallContext>)publishResult.PublishState;
+            var clientState = (Tuple<IConfigurationPublishing, object, CallContext>)publishResult.PublishState;
 
-            var publish = new PublishResult { PublishState = result.Item2, Status = publishResult.Status, SubscriptionId = publishResult.SubscriptionId };
+            var publish = new PublishResult { PublishState = clientState.Item2, Status = publishResult.Status, SubscriptionId = publishResult.SubscriptionId };
 
             // Item1 to Item3 are the publish callback, the client state and the call context,
             // packed in this order by BeginSubscribe. The client receives its own
             // PublishState back, not the tuple.
-            if (IsConsolidateModifiedListChanged(result.Item3))
+            if (IsConsolidateModifiedListChanged(clientState.Item3))
             {
                 // The notification is forwarded only when the merged list differs from the last
                 // snapshot that was read, so clients are not woken for unrelated device changes.
-                result.Item1.Publish(publish);
+                clientState.Item1.Publish(publish);
             }
 
         }

@@ -58,7 +58,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
 
         query.BeginGetAncestors(ar =>
         {
-            var context = (Tuple<AncestorQuery, AsyncResult<List<string>>>)ar.AsyncState;
+            var callbackState = (Tuple<AncestorQuery, AsyncResult<List<string>>>)ar.AsyncState;
             var paths = new List<string>();
             Exception exception = null;
 
@@ -66,7 +66,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
             // either all paths or an exception.
             try
             {
-            foreach (var parameterAncestorResult in context.Item1.EndGetAncestors(ar))
+            foreach (var parameterAncestorResult in callbackState.Item1.EndGetAncestors(ar))
                 if (parameterAncestorResult.Status.IsSuccessful)
                 {
                     var relativeBrowsePath = BuildRelativeBrowsePath(parameterAncestorResult.References);
@@ -88,7 +88,7 @@ public class ParameterBrowsePathBuilder : IParameterBrowsePathBuilder
                 paths.Clear();
             }
 
-            context.Item2.SetAsCompleted(paths, exception, false);
+            callbackState.Item2.SetAsCompleted(paths, exception, false);
         }, new Tuple<AncestorQuery, AsyncResult<List<string>>>(query, result));
 
         return result;
