@@ -105,15 +105,15 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 // Any failure becomes an ElementStatus on uidRef instead of propagating: a
                 // StatusException keeps its own status, any other exception is reported as
                 // ReferenceNotFound.
-                var sex = e as StatusException;
-                if (sex == null)
+                var statusException = e as StatusException;
+                if (statusException == null)
                 {
                     var status = new Status(StatusCodes.InformationModelStatus.ReferenceNotFound,
                         StatusType.Error, false);
                     m_statusXmlFactory.AddStatus(uidRef, "ElementStatus", status);
                     return;
                 }
-                m_statusXmlFactory.AddStatus(uidRef, "ElementStatus", sex.Status);
+                m_statusXmlFactory.AddStatus(uidRef, "ElementStatus", statusException.Status);
             }
         }
 
