@@ -99,35 +99,35 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 			// The results are materialized once so the same result objects are both inspected and
 			// returned; the edits made below are visible in the returned list.
 			var dResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
-			AttributeValueBox dvc = null;
+			AttributeValueBox valueBox = null;
 
 			// The name match is exact and case-sensitive; ToList keeps the filter from being
 			// re-evaluated by Any, First and the loop below.
-			IEnumerable<AttributeReadResult> validRead = dResults.Where(x => x.AttributeName == "Value").ToList();
+			IEnumerable<AttributeReadResult> valueResults = dResults.Where(x => x.AttributeName == "Value").ToList();
 
-			if (validRead.Any())
+			if (valueResults.Any())
 			{
 				// Only the first "Value" result decides whether a box is present. The hard cast
 				// throws InvalidCastException if that result is not an AttributeResult<object>.
-				dvc = (((AttributeResult<object>)validRead.First()).AttributeValue as AttributeValueBox);
-				if (dvc != null && ReadInfoChanged != null)
+				valueBox = (((AttributeResult<object>)valueResults.First()).AttributeValue as AttributeValueBox);
+				if (valueBox != null && ReadInfoChanged != null)
 				{
 					// The read info is passed both as the sender and inside the event args, so
 					// handlers receive it whichever one they inspect.
-					ReadInfoChanged(dvc.ReadInfo, new ValueEventArgs<AttributeReadInfo>(dvc.ReadInfo));
+					ReadInfoChanged(valueBox.ReadInfo, new ValueEventArgs<AttributeReadInfo>(valueBox.ReadInfo));
 				}
 			}
 
 			// With no "Value" result, or a first value that is not an AttributeValueBox, all
 			// results are returned unchanged.
-			if (dvc != null)
+			if (valueBox != null)
 			{
-				foreach (AttributeResult<object> ar in validRead)
+				foreach (AttributeResult<object> ar in valueResults)
 				{
 					// Every "Value" result gets the text of the first result's boxed value, even
 					// when a later result held a different value. The event is raised before this
 					// replacement, so handlers still see the boxed read details.
-					ar.AttributeValue = dvc.Value.ToString();
+					ar.AttributeValue = valueBox.Value.ToString();
 				}
 			}
 

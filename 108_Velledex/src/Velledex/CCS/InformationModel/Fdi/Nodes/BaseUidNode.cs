@@ -93,32 +93,32 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 			// Materializing the provider's results lets the "Value" results be modified in place
 			// and still appear in the returned list.
 			var dResults = base.AttributeService().EndReadAttributes(asyncResult).ToList();
-			AttributeValueBox dvc = null;
+			AttributeValueBox valueBox = null;
 
 			// Exact, case-sensitive name match; the list is built once so the later checks and the
 			// loop see the same results.
-			IEnumerable<AttributeReadResult> validRead = dResults.Where(x => x.AttributeName == "Value").ToList();
-			if (validRead.Any())
+			IEnumerable<AttributeReadResult> valueResults = dResults.Where(x => x.AttributeName == "Value").ToList();
+			if (valueResults.Any())
 			{
 				// Only the first "Value" result is checked for a box, and the cast throws if that
 				// result is not an AttributeResult<object>.
-				dvc = (((AttributeResult<object>)validRead.First()).AttributeValue as AttributeValueBox);
-				if (dvc != null && ReadInfoChanged != null)
+				valueBox = (((AttributeResult<object>)valueResults.First()).AttributeValue as AttributeValueBox);
+				if (valueBox != null && ReadInfoChanged != null)
 				{
 					// The handler gets the read info as both sender and event payload; it is
 					// raised only when a box was found and someone subscribed.
-					ReadInfoChanged(dvc.ReadInfo, new ValueEventArgs<AttributeReadInfo>(dvc.ReadInfo));
+					ReadInfoChanged(valueBox.ReadInfo, new ValueEventArgs<AttributeReadInfo>(valueBox.ReadInfo));
 				}
 			}
 			// When the first "Value" value is not a box, later "Value" results are left as they
 			// are, even if they hold boxes.
-			if (dvc != null)
+			if (valueBox != null)
 			{
-				foreach (AttributeResult<Object> ar in validRead)
+				foreach (AttributeResult<Object> ar in valueResults)
 				{
 					// All "Value" results take the first box's value as text, replacing the box
 					// after subscribers were notified.
-					ar.AttributeValue = dvc.Value.ToString();
+					ar.AttributeValue = valueBox.Value.ToString();
 				}
 			}
 
