@@ -145,7 +145,7 @@ public class SubUidAttributeProvider :
 		var uidRootParent = uidRoot.Parent;
 		var protocol = this.GetProtocol(systemId);
 		uidRoot.Remove();
-		var uimc = this.ddElementWriterFactory.GetDdElementWriter(((IConfigurationReferenceNode)nodeConfig).ConfigurationReference.DdItem);
+		var elementWriter = this.ddElementWriterFactory.GetDdElementWriter(((IConfigurationReferenceNode)nodeConfig).ConfigurationReference.DdItem);
 		var subUidlatencyItem = new LatencyItem();
 		subUidlatencyItem.Start();
 		List<string> traceIds = new List<string>(context.GetTraceIds());
@@ -154,7 +154,7 @@ public class SubUidAttributeProvider :
 		traceIds.Add($"FDI:SubUid:{Guid.NewGuid()}");
 		CallContext subUidContext = new CallContext(context.UserContext, context.LanguageName, context.MaxAge, traceIds);
 		NodeContext uidContext = new NodeContext(nodeConfig, subUidContext, protocol);
-		var subUid = ((IUiElementUpdater)uimc).UpdateUiElement(subUidsParent, uidRootParent, ((IConfigurationReferenceNode)nodeConfig).ConfigurationReference, uidContext, ref availableDeviceVariables);
+		var subUid = ((IUiElementUpdater)elementWriter).UpdateUiElement(subUidsParent, uidRootParent, ((IConfigurationReferenceNode)nodeConfig).ConfigurationReference, uidContext, ref availableDeviceVariables);
 		// The timing covers only the writer's rebuild, not the initial tree build or protocol
 		// lookup.
 		subUidlatencyItem.Stop();
