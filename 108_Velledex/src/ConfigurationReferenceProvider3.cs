@@ -41,18 +41,18 @@ public class ConfigurationReferenceProvider3 : IReferenceProvider
             return valid;
         }
 
-        var ur = configurationUidNode as MemberReferenceItem;
-        if (ur == null)
+        var memberReference = configurationUidNode as MemberReferenceItem;
+        if (memberReference == null)
         {
             return valid;
         }
 
         // A single lookup builds the target as UidRequestNode, while enumeration builds UidNode,
         // so the two paths yield different node types for the same entry.
-        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(ur.Item, viewNode.ConfigurationManager,
-            viewNode.AccessControlNode, ((BookmarkEntry)ur).BrowseName,
+        validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference.Item, viewNode.ConfigurationManager,
+            viewNode.AccessControlNode, ((BookmarkEntry)memberReference).BrowseName,
             new NodeType(typeof(UidType), typeof(UidRequestNode), typeof(HasComponentPrivate)),
-            ur.WorkspaceHandle);
+            memberReference.WorkspaceHandle);
         valid = new Status(null, default(StatusType), true);
         return valid;
     }
@@ -65,15 +65,15 @@ public class ConfigurationReferenceProvider3 : IReferenceProvider
         {
             // Entries of any other type are skipped without error, so the result may be shorter
             // than the owner's list.
-            var u = enumeratedConfigurationUidNode as MemberReferenceItem;
-            if (u == null)
+            var memberReference = enumeratedConfigurationUidNode as MemberReferenceItem;
+            if (memberReference == null)
             {
                 continue;
             }
-            ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(u.Item, viewNode.ConfigurationManager,
-                viewNode.AccessControlNode, ((BookmarkEntry)u).BrowseName,
+            ReferenceInfo refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(memberReference.Item, viewNode.ConfigurationManager,
+                viewNode.AccessControlNode, ((BookmarkEntry)memberReference).BrowseName,
                 new NodeType(typeof(UidType), typeof(UidNode), typeof(HasComponentPrivate)),
-                u.WorkspaceHandle);
+                memberReference.WorkspaceHandle);
             // Only references the filter accepts are kept; a null filter throws here.
             if (filter.Validate(refInfo))
             {
