@@ -78,11 +78,11 @@ public class ReferenceProvider : IReferenceProvider
         // their items. This choice must match the one in FindReference, so that lookup
         // by name and listing see the same children.
         var attributeKeyword = AttributeKeyword.Items;
-        var fGN = sourceNode as FunctionalGroupNode;
+        var functionalGroupNode = sourceNode as FunctionalGroupNode;
 
-        if (fGN != null)
+        if (functionalGroupNode != null)
         {
-            switch (fGN.ConfigurationReference.Identifier.ResolvedItemType)
+            switch (functionalGroupNode.ConfigurationReference.Identifier.ResolvedItemType)
             {
                 case ReferenceIdentifier.ItemTypeEnum.ValueArray:
                 case ReferenceIdentifier.ItemTypeEnum.ItemArray:
@@ -161,13 +161,13 @@ public class ReferenceProvider : IReferenceProvider
 
         var attributeKeyword = AttributeKeyword.Items;
 
-        var fGN = parent as FunctionalGroupNode;
+        var functionalGroupNode = parent as FunctionalGroupNode;
 
-        if (fGN != null)
+        if (functionalGroupNode != null)
         {
             // Array and list item types browse their Elements; collection, record, parameter list
             // and file item types browse their Members.
-            switch (fGN.ConfigurationReference.Identifier.ResolvedItemType)
+            switch (functionalGroupNode.ConfigurationReference.Identifier.ResolvedItemType)
             {
                 case ReferenceIdentifier.ItemTypeEnum.ValueArray:
                 case ReferenceIdentifier.ItemTypeEnum.ItemArray:
