@@ -56,13 +56,13 @@ public class UidReferenceProvider2 : IReferenceProvider
     {
         // A new info is built on each call, carrying the source node's configuration context into
         // the UID node's values.
-        var dic = new Dictionary<string, object>()
+        var nodeData = new Dictionary<string, object>()
         {
             { "ConfigurationManager", configRefNode.ConfigurationManager },
             { "ConfigurationReference", configRefNode.ConfigurationReference },
             { "WorkspaceId", configRefNode.WorkspaceHandle },
             { "AccessControlNode", configRefNode.AccessControlNode },
         };
-        return new ReferenceInfo(new UaReference(), new NodeInfo(typeof(UidNode), "UID", new UaType(), dic));
+        return new ReferenceInfo(new UaReference(), new NodeInfo(typeof(UidNode), "UID", new UaType(), nodeData));
     }
 }
