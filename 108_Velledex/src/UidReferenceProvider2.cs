@@ -24,7 +24,7 @@ public class UidReferenceProvider2 : IReferenceProvider
                     // The cast throws InvalidCastException if sourceNode is not an
                     // IConfigurationReferenceNode.
                     var configRefNode = (IConfigurationReferenceNode)sourceNode;
-                    validRefInfo = UidNodeReferenceProvider(configRefNode);
+                    validRefInfo = BuildUidNodeReferenceInfo(configRefNode);
                     status = new Status(null, default(StatusType), true);
                     break;
                 }
@@ -44,7 +44,7 @@ public class UidReferenceProvider2 : IReferenceProvider
         // Same cast as in TryGetReferenceInfo, so any other node type throws.
         var configRefNode = (IConfigurationReferenceNode)sourceNode;
 
-        var uidInfo = UidNodeReferenceProvider(configRefNode);
+        var uidInfo = BuildUidNodeReferenceInfo(configRefNode);
         // If the filter rejects the UID, the result is an empty list, not an error.
         if (!filter.Validate(uidInfo)) { /*No UID for this instance*/  }
         else { refInfos.Add(uidInfo); }
@@ -52,7 +52,7 @@ public class UidReferenceProvider2 : IReferenceProvider
         return refInfos;
     }
 
-    private ReferenceInfo UidNodeReferenceProvider(IConfigurationReferenceNode configRefNode)
+    private ReferenceInfo BuildUidNodeReferenceInfo(IConfigurationReferenceNode configRefNode)
     {
         // A new info is built on each call, carrying the source node's configuration context into
         // the UID node's values.
