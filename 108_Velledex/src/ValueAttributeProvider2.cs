@@ -116,17 +116,17 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
             var theResults = new List<AttributeReadResult>();
             try
             {
-                var rslt = ((IConfigurationNode)refNode).ConfigurationManager.EndGetValueAttributes(asyncResult);
+                var getValueAttributesResult = ((IConfigurationNode)refNode).ConfigurationManager.EndGetValueAttributes(asyncResult);
 
-                if (!rslt.Status.IsSuccessful)
+                if (!getValueAttributesResult.Status.IsSuccessful)
                 {
-                    throw new StatusException(rslt.Status, "Fail to read value attribute from configuration manager");
+                    throw new StatusException(getValueAttributesResult.Status, "Fail to read value attribute from configuration manager");
                 }
 
                 //Verify that we got what we expected.
                 var expectedAttributes = getAttributeRequest.Attributes.Select(v => v.AttributeName);
 
-                var actualAttributes = rslt.AttributeResults.Select(v=>v.AttributeName);
+                var actualAttributes = getValueAttributesResult.AttributeResults.Select(v=>v.AttributeName);
 
                 // Except compares enum values as sets, so duplicates are ignored. Extra attributes
                 // in the reply do not fail here; they are caught by the unknown-name check below.
@@ -142,7 +142,7 @@ public class ValueAttributeProvider2 : ValueAttributeProvider, IConfigurationPub
                             String.Join(",", missingAttributes)));
                 }
 
-                foreach (var valueAttributeResult in rslt.AttributeResults)
+                foreach (var valueAttributeResult in getValueAttributesResult.AttributeResults)
                 {
                     object value;
                     string attributeName;
