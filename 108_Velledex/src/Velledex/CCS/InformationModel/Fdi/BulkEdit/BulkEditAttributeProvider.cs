@@ -132,7 +132,7 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
             object markedAttributeValue = null;
             IConfigurationReferenceNode configurationNode = null;
             Reference reference = null;
-            Variable vari = null;
+            Variable variable = null;
 
             try
             {
@@ -174,13 +174,13 @@ namespace Velledex.CCS.InformationModel.Fdi.BulkEdit
                                 // Bit-level references are reduced to their whole item first, so
                                 // the DD item read below is the parent variable.
                                 reference = this.GetItemReferenceFromReference(configurationNode.ConfigurationReference);
-                                vari = reference.DdItem as Variable;
+                                variable = reference.DdItem as Variable;
 
                                 // Only Variable items have a name to query the data source with;
                                 // any other item type is an invalid-type error.
-                                if (vari != null)
+                                if (variable != null)
                                 {
-                                    markedAttributeValue = this.bulkEditDataSourceAccess.GetValue(((IConfigurationNode)configurationNode).AccessControlNode.SystemId, configurationNode.ConfigurationReference, vari.Name);
+                                    markedAttributeValue = this.bulkEditDataSourceAccess.GetValue(((IConfigurationNode)configurationNode).AccessControlNode.SystemId, configurationNode.ConfigurationReference, variable.Name);
                                 }
                                 else
                                 {
