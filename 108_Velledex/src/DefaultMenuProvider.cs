@@ -195,9 +195,9 @@ public class DefaultMenuProvider : IDefaultMenuSupport {
             // Each child must describe a plain variable; the first child that does not ends the
             // whole composite with an error status, so a record or list with one unsupported
             // member is left out of the parameter set entirely rather than shown partially.
-            var type = ((Reference) child).DdItem;
+            var ddItem = ((Reference) child).DdItem;
 
-            var variable = type as DDItem.Variable;
+            var variable = ddItem as DDItem.Variable;
 
             if (variable == null) {
                 this.logger.Log(
