@@ -63,13 +63,13 @@ public class MenuStyleResolver : IMenuStyleProvider
         throw new StatusException(result.Status, string.Format("Fail to retrieve Menu Style attribute from configuration subsystem with status code {0} ", result.Status.StatusData));
     }
 
-    private static GetAttributesResult GetAttributes(IConfigurationManager configurator, Reference node, WorkspaceHandle workspaceHandle, IEnumerable<AttributeSpecifier> attributeList, CallContext callContext)
+    private static GetAttributesResult GetAttributes(IConfigurationManager configurationManager, Reference reference, WorkspaceHandle workspaceHandle, IEnumerable<AttributeSpecifier> attributeList, CallContext callContext)
     {
-        var getItemsSpecifier = new GetAttributesSpecifier(node.Identifier, workspaceHandle, attributeList, callContext);
+        var getAttributesSpecifier = new GetAttributesSpecifier(reference.Identifier, workspaceHandle, attributeList, callContext);
         // The empty callback and the immediate EndGetAttributes call make this asynchronous pair
         // act as a blocking call.
-        var call = configurator.BeginGetAttributes(getItemsSpecifier, asyncResult => { }, null);
-        var result = configurator.EndGetAttributes(call);
+        var call = configurationManager.BeginGetAttributes(getAttributesSpecifier, asyncResult => { }, null);
+        var result = configurationManager.EndGetAttributes(call);
         // The call as a whole must succeed; attribute-level failures are left to the caller to
         // judge.
         if (!result.Status.IsSuccessful)
