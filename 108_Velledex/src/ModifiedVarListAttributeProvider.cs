@@ -139,10 +139,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
         var topologyElementNode = (ITopologyElementNode)internalReadSpecifier.Node;
         var callContext = internalReadSpecifier.CallContext;
-        var element = new GetModifiedVarListSpecifier(internalReadSpecifier.CallContext);
+        var specifier = new GetModifiedVarListSpecifier(internalReadSpecifier.CallContext);
         // The node, the context and the async result travel through the tuple, because
         // ReadCallback is shared by all concurrent reads and has no other per-call state.
-        topologyElementNode.View.ConfigurationManager.BeginGetModifiedVarList(element, ReadCallback, new Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, callContext, asyncResult));
+        topologyElementNode.View.ConfigurationManager.BeginGetModifiedVarList(specifier, ReadCallback, new Tuple<ITopologyElementNode, CallContext, AsyncResult<IEnumerable<AttributeReadResult>>>(topologyElementNode, callContext, asyncResult));
 
         return asyncResult;
     }
@@ -277,10 +277,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         var topologyElementNode = (ITopologyElementNode)node;
         // The publish callback, the client state and the context are packed into one tuple.
         // Publish later unpacks it, and it relies on this exact order.
-        var element = new SubscribeModifiedVarListSpecifier(subscribeRequest.GetSystemId(), subscribeRequest.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext()), subscribeRequest.GetCallContext());
+        var specifier = new SubscribeModifiedVarListSpecifier(subscribeRequest.GetSystemId(), subscribeRequest.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext()), subscribeRequest.GetCallContext());
 
-        topologyElementNode.View.ConfigurationManager.BeginSubscribeModifiedVarList(element, SubscribeCallback,
-            new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, element));
+        topologyElementNode.View.ConfigurationManager.BeginSubscribeModifiedVarList(specifier, SubscribeCallback,
+            new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, specifier));
 
         // These fields are overwritten by every subscription, so change detection always uses the
         // device of the most recently subscribed node.
@@ -301,7 +301,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         var asyncResult = tuple.Item2;
         OperationState outBoundSubscription = null;
         SubscriptionSet variableSubscribeResult = null;
-        var element = tuple.Item3;
+        var specifier = tuple.Item3;
         Status status = null;
 
         try
@@ -311,7 +311,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
 
             if (result.Status.IsSuccessful)
             {
-                var registeredNode = new SubscriptionSpecifier(elementNode, result.SubscriptionId, element.PublishCallback, element.PublishState, element.Context);
+                var registeredNode = new SubscriptionSpecifier(elementNode, result.SubscriptionId, specifier.PublishCallback, specifier.PublishState, specifier.Context);
 
                 // The subscription is reported as successful only if the node could be registered
                 // with the bulk-edit cache. Otherwise the device subscription still exists, but
@@ -322,7 +322,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                     variableSubscribeResult.SetSubscriptionIds(new List<SubscriptionId> { result.SubscriptionId });
                     status = new Status(null, default(StatusType), result.Status, true);
 
-                    var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), element.Context);
+                    var publishHandler = _publishHandlerFactory.CreatePublishHandler(typeof(PublishActivity), specifier.Context);
                     outBoundSubscription = new OperationState();
                     outBoundSubscription.SetResponse(variableSubscribeResult);
                     outBoundSubscription.SetRequest(publishHandler);
@@ -391,8 +391,8 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         }
 
         var topologyElementNode = (ITopologyElementNode)node;
-        var element = new UnsubscribeSpecifier(outBoundSubscriptionValues.First(), context);
-        topologyElementNode.View.ConfigurationManager.BeginUnsubscribe(element, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>(topologyElementNode, asyncResult));
+        var specifier = new UnsubscribeSpecifier(outBoundSubscriptionValues.First(), context);
+        topologyElementNode.View.ConfigurationManager.BeginUnsubscribe(specifier, UnsubscribeCallback, new Tuple<ITopologyElementNode, AsyncResult<StatusHolder>>(topologyElementNode, asyncResult));
 
         return asyncResult;
     }
@@ -467,11 +467,11 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
             // BeginSubscribe. Before any subscription has been made, they are null, and
             // the resulting exception is caught below, so the method reports no change.
             var modifiedVariableService = _modifiedVariableService;
-            var element = new GetModifiedVarListSpecifier(context);
+            var specifier = new GetModifiedVarListSpecifier(context);
             // This waits synchronously for the result by calling End directly on the returned
             // IAsyncResult. The empty callback exists only because the Begin call requires one.
             // This path runs on the publish notification, not on a client request.
-            var task = modifiedVariableService.BeginGetModifiedVarList(element, ar => { }, null);
+            var task = modifiedVariableService.BeginGetModifiedVarList(specifier, ar => { }, null);
 
             var result = _modifiedVariableService.EndGetModifiedVarList(task);
 
