@@ -17,9 +17,9 @@ public class VectorXmlBuilder: IElementWriter
     /// Factory of the child DD element writers.
     /// </summary>
     private readonly IDdElementWriterFactory fdiDdItemConverterRepository;
-    private readonly IDdItemTypeFilter referenceValidator; 
+    private readonly IDdItemTypeFilter ddItemTypeFilter; 
     private readonly IStatusXmlFactory statusSerializer;
-    private readonly IReferenceFilter nodeFactory;
+    private readonly IReferenceFilter referenceFilter;
 
     private readonly ILogger logger;
     #endregion
@@ -30,18 +30,18 @@ public class VectorXmlBuilder: IElementWriter
     /// The constructor for the VectorXmlBuilder.
     /// </summary>
     /// <param name="fdiDdItemConverterRepository">The factory of child DD element writers.</param>
-    /// <param name="referenceValidator">DD item type filter</param>
+    /// <param name="ddItemTypeFilter">DD item type filter</param>
     /// <param name="statusSerializer">The factory that adds status elements.</param>
-    /// <param name="nodeFactory">The filter that yields the child references.</param>
+    /// <param name="referenceFilter">The filter that yields the child references.</param>
     public VectorXmlBuilder(IDdElementWriterFactory fdiDdItemConverterRepository,
-                            IDdItemTypeFilter referenceValidator,
+                            IDdItemTypeFilter ddItemTypeFilter,
                             IStatusXmlFactory statusSerializer,
-                            IReferenceFilter nodeFactory, ILogger logger)
+                            IReferenceFilter referenceFilter, ILogger logger)
     {
         this.fdiDdItemConverterRepository = fdiDdItemConverterRepository;
-        this.referenceValidator = referenceValidator;
+        this.ddItemTypeFilter = ddItemTypeFilter;
         this.statusSerializer = statusSerializer;
-        this.nodeFactory = nodeFactory;
+        this.referenceFilter = referenceFilter;
         this.logger = logger;
     }
 
@@ -77,7 +77,7 @@ public class VectorXmlBuilder: IElementWriter
         vector.Add(valuesElement);
 
         // create nodes for the iterated references
-        using (var iteratedReferences = nodeFactory.FilterReferences(vectorReference.VectorItems, context.UidNode,
+        using (var iteratedReferences = referenceFilter.FilterReferences(vectorReference.VectorItems, context.UidNode,
                                                                      context.CallContext).GetEnumerator())
         {
             while(iteratedReferences.MoveNext())
@@ -85,7 +85,7 @@ public class VectorXmlBuilder: IElementWriter
                 var iteratedItem = iteratedReferences.Current;
                 // The child writer gets the Vector as its configuration root and Items as its
                 // parent, so child status and output end up inside Items.
-                if (referenceValidator.IsMatchingDdItem(typeof(Vector), iteratedItem.DdItem))
+                if (ddItemTypeFilter.IsMatchingDdItem(typeof(Vector), iteratedItem.DdItem))
                 {
                     fdiDdItemConverterRepository.GetDdElementWriter(iteratedItem.DdItem).WriteElement(vector, valuesElement, iteratedItem, context, ref readInfo);
                 }
