@@ -23,22 +23,22 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 /// </summary>
 public abstract class XmlNodeGeneratorBase
 {
-  private readonly IStatusXmlFactory _fdiNodeGenerationHelper;
+  private readonly IStatusXmlFactory _statusXmlFactory;
   private readonly IProviderLookup _attributeUidGeneratorFinder;
   private readonly ILogger _logger;
-  private readonly IReferenceStore _generateNodeCommand;
+  private readonly IReferenceStore _uidContext;
   private readonly IValidityRule _validityRule;
 
-  protected XmlNodeGeneratorBase(IStatusXmlFactory fdiNodeGenerationHelper,
+  protected XmlNodeGeneratorBase(IStatusXmlFactory statusXmlFactory,
                                  IProviderLookup attributeUidGeneratorFinder,
                                  IValidityRule validityRule,
                                  ILogger logger,
-                                 IReferenceStore generateNodeCommand)
+                                 IReferenceStore uidContext)
   {
-    _fdiNodeGenerationHelper = fdiNodeGenerationHelper;
+    _statusXmlFactory = statusXmlFactory;
     _attributeUidGeneratorFinder = attributeUidGeneratorFinder;
     _logger = logger;
-    _generateNodeCommand = generateNodeCommand;
+    _uidContext = uidContext;
     _validityRule = validityRule;
   }
 
@@ -112,7 +112,7 @@ public abstract class XmlNodeGeneratorBase
           // "AttributeStatus" child instead of a value.
           newElement = new XElement(attributeNameMap[attributeResult.AttributeName]);
           appSpecificItem.Add(newElement);
-          _fdiNodeGenerationHelper.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
+          _statusXmlFactory.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
         }
 
         attributeReadInfo.Add(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
@@ -126,7 +126,7 @@ public abstract class XmlNodeGeneratorBase
         {
           XElement newElement = new XElement(attributeNameMap[attributeResult.AttributeName]);
           appSpecificItem.Add(newElement);
-          _fdiNodeGenerationHelper.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
+          _statusXmlFactory.AddStatus(newElement, "AttributeStatus", attributeResult.Status);
         }
 
         attributeReadInfo.Add(new AttributeFailure(attributeResult.AttributeName, reference.Identifier));
@@ -258,7 +258,7 @@ public abstract class XmlNodeGeneratorBase
     AccessKeyReference command = new AccessKeyReference(attributeAccessKey, reference);
     // Validation runs before the lookup so the reference resolved by GetReference uses the same
     // index-free key.
-    _generateNodeCommand.AddReference((INode)nodeContext.UidNode, command);
+    _uidContext.AddReference((INode)nodeContext.UidNode, command);
 
     NodeId nodeId = ((INode)nodeContext.UidNode).GetReference(attributeAccessKey, nodeContext.CallContext).Target.NodeId;
     appSpecificItem.SetAttributeValue("NodeId", nodeId.ToString());
