@@ -14,11 +14,11 @@ using Velledex.CCS.InformationModel.Framework.Common;
 /// </summary>
 public class ActionReferenceProvider : IReferenceProvider
 {
-    private readonly IReferenceStore _packageCollectionService;
+    private readonly IReferenceStore _uidContext;
 
-    public ActionReferenceProvider(IReferenceStore packageCollectionService)
+    public ActionReferenceProvider(IReferenceStore uidContext)
     {
-        _packageCollectionService = packageCollectionService;
+        _uidContext = uidContext;
     }
     
     public Status TryGetReferenceInfo(INode sourceNode, string targetBrowseName, CallContext callContext, out ReferenceInfo validRefInfo)
@@ -31,7 +31,7 @@ public class ActionReferenceProvider : IReferenceProvider
         var topologyElementNode = (IConfigurationReferenceNode) sourceNode;
         validRefInfo = null;
 
-        if (_packageCollectionService.TryGetReference(sourceNode.NodeId, targetBrowseName, out var reference))
+        if (_uidContext.TryGetReference(sourceNode.NodeId, targetBrowseName, out var reference))
         {
             var action = reference as AccessKeyItem;
             if (action != null)
@@ -55,7 +55,7 @@ public class ActionReferenceProvider : IReferenceProvider
     {
         var topologyElementNode = (IConfigurationReferenceNode)sourceNode;
         var refInfos = new List<ReferenceInfo>();
-        foreach (var action in _packageCollectionService.GetReferencesById(sourceNode.NodeId))
+        foreach (var action in _uidContext.GetReferencesById(sourceNode.NodeId))
         {
             // Items that are not AccessKeyItem are skipped without notice, as in the single
             // lookup.

@@ -12,11 +12,11 @@ using Velledex.CCS.InformationModel.Framework.Common;
 public class VariableReferenceProvider : IReferenceProvider
 {
 	#region Method Implement from IReferenceProviderManager
-	private readonly IReferenceStore IndexNode;
+	private readonly IReferenceStore uidContext;
 
-	public VariableReferenceProvider(IReferenceStore indexNode)
+	public VariableReferenceProvider(IReferenceStore uidContext)
 	{
-		IndexNode = indexNode;
+		this.uidContext = uidContext;
 	}
 
 	/// <summary>
@@ -30,7 +30,7 @@ public class VariableReferenceProvider : IReferenceProvider
 		IConfigurationNode provider = (IConfigurationNode)sourceNode;
 		Status status = new Status(StatusCodes.InformationModelStatus.ReferenceNotFound, StatusType.Success, false);
 		NamedItem entry = default(NamedItem);
-		if (IndexNode.TryGetReference(sourceNode.NodeId, targetBrowseName, out entry))
+		if (uidContext.TryGetReference(sourceNode.NodeId, targetBrowseName, out entry))
 		{
 			MemberReferenceItem memberItem = entry as MemberReferenceItem;
 			if (memberItem != null && memberItem.Item.DdItem is Variable)
@@ -55,7 +55,7 @@ public class VariableReferenceProvider : IReferenceProvider
 	{
 		IConfigurationNode provider = (IConfigurationNode)sourceNode;
 		List<ReferenceInfo> referenceInfos = new List<ReferenceInfo>();
-		foreach (NamedItem entry in IndexNode.GetReferencesById(sourceNode.NodeId))
+		foreach (NamedItem entry in uidContext.GetReferencesById(sourceNode.NodeId))
 		{
 			MemberReferenceItem memberItem = entry as MemberReferenceItem;
 			if (memberItem == null || !(memberItem.Item.DdItem is Variable))
