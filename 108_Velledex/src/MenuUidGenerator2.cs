@@ -15,13 +15,13 @@ using IProtocol = Velledex.CCS.Common.Data.IProtocol;
 /// </summary>
 public class MenuUidGenerator2 : IReferenceResolver
 {
-    private readonly IMenuStyleWriterFactory _layoutHandler;
-    private readonly IMenuStyleProvider _imsNodeProcessor;
+    private readonly IMenuStyleWriterFactory _menuStyleWriterFactory;
+    private readonly IMenuStyleProvider _menuStyleProvider;
 
-    public MenuUidGenerator2(IMenuStyleWriterFactory a_Handler, IMenuStyleProvider a_Processor)
+    public MenuUidGenerator2(IMenuStyleWriterFactory menuStyleWriterFactory, IMenuStyleProvider menuStyleProvider)
     {
-        _layoutHandler = a_Handler;
-        _imsNodeProcessor = a_Processor;
+        _menuStyleWriterFactory = menuStyleWriterFactory;
+        _menuStyleProvider = menuStyleProvider;
     }
 
     /// <summary>
@@ -31,14 +31,14 @@ public class MenuUidGenerator2 : IReferenceResolver
     public AttributeValueBox ResolveReference(Reference a_Reference, NodeContext a_Context)
     {
         var retrievedLayout = UidLayoutFactory.CreateRoot();
-        var layoutContext = new AttributeReadInfo();
-        var imsMenuStyle = _imsNodeProcessor.GetMenuStyle(a_Context.UidNode, a_Reference, a_Context.CallContext);
+        var readInfo = new AttributeReadInfo();
+        var imsMenuStyle = _menuStyleProvider.GetMenuStyle(a_Context.UidNode, a_Reference, a_Context.CallContext);
         var menuStyle = AdjustMenuStyle(imsMenuStyle, a_Context.UidNode, a_Context.Protocol);
         // The same root is passed as both parent and target element, so a top-level menu writes
         // its members directly under the root.
-        _layoutHandler.GetMenuStyleWriter(menuStyle).WriteElement(retrievedLayout, retrievedLayout, a_Reference, a_Context, ref layoutContext);
+        _menuStyleWriterFactory.GetMenuStyleWriter(menuStyle).WriteElement(retrievedLayout, retrievedLayout, a_Reference, a_Context, ref readInfo);
 
-        return (new AttributeValueBox(retrievedLayout, layoutContext));
+        return (new AttributeValueBox(retrievedLayout, readInfo));
     }
 
     // Not defined, group and page menu styles are replaced by a style chosen from the menu's location:
