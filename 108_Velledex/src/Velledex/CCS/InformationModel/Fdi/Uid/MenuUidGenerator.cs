@@ -23,8 +23,8 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// inline.
         /// </summary>
         private readonly ISubUidRules _subUidRules;
-        private readonly IXmlReferenceWriter _attributeFormatter;
-        private readonly IKeywordApplier _imageUidGenerator;
+        private readonly IXmlReferenceWriter _referenceWriter;
+        private readonly IKeywordApplier _keywordApplier;
         private readonly IUidAttributeWriter _bulkDataSourceUidGenerator;
         /// <summary>
         /// Label, Help and Visibility only. Validity is kept out because every path writes and
@@ -35,11 +35,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public MenuUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter attributeFormatter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier imageUidGenerator, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
+        public MenuUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter referenceWriter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
         {
             _subUidRules = subUidRules;
-            _attributeFormatter = attributeFormatter;
-            _imageUidGenerator = imageUidGenerator;
+            _referenceWriter = referenceWriter;
+            _keywordApplier = keywordApplier;
 
             _bulkDataSourceUidGenerator = bulkDataSourceUidGenerator;
             // Dictionary.Add throws on a duplicate key, so each attribute name may appear only
@@ -57,7 +57,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
             XElement xElement = new XElement("Menu");
-            bool success = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            bool success = _referenceWriter.TryGetReference(node, reference, ref xElement);
             // Validity is written before anything else so that IsValidityEnabled can read it from
             // the element.
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref userTag);
@@ -101,7 +101,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // the requestor and returned.
             XElement xElement = new XElement("Menu");
             requestor.Add(xElement);
-            bool formattedAttributeAdded = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            bool formattedAttributeAdded = _referenceWriter.TryGetReference(node, reference, ref xElement);
             bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref localeUserTag);
             WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref localeUserTag);
@@ -142,12 +142,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
             // The six action lists are applied after the base items, using the menu element as both
             // source and target.
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
         }
 
         private void PackageValidityFilter(Reference reference, ref XElement xElement)

@@ -23,8 +23,8 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// inline.
         /// </summary>
         private readonly ISubUidRules _subUidRules;
-        private readonly IXmlReferenceWriter _attributeFormatter;
-        private readonly IKeywordApplier _imageUidGenerator;
+        private readonly IXmlReferenceWriter _referenceWriter;
+        private readonly IKeywordApplier _keywordApplier;
         private readonly IUidAttributeWriter _bulkDataSourceUidGenerator;
         /// <summary>
         /// Label, Help and Visibility only. Validity is written and checked separately first on
@@ -35,11 +35,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public PageUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter attributeFormatter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier imageUidGenerator, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
+        public PageUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter referenceWriter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
         {
             _subUidRules = subUidRules;
-            _attributeFormatter = attributeFormatter;
-            _imageUidGenerator = imageUidGenerator;
+            _referenceWriter = referenceWriter;
+            _keywordApplier = keywordApplier;
 
             _bulkDataSourceUidGenerator = bulkDataSourceUidGenerator;
             // Dictionary.Add throws on a duplicate key, so each attribute name may appear only
@@ -57,7 +57,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
             XElement xElement = new XElement("Page");
-            bool success = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            bool success = _referenceWriter.TryGetReference(node, reference, ref xElement);
             // Validity must be on the element before IsValidityEnabled reads it.
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref userTag);
             // An invalid page returns before it is added. Unlike the menu path, Label, Help and
@@ -98,7 +98,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // returned.
             XElement xElement = new XElement("Page");
             requestor.Add(xElement);
-            bool formattedAttributeAdded = _attributeFormatter.TryGetReference(node, reference, ref xElement);
+            bool formattedAttributeAdded = _referenceWriter.TryGetReference(node, reference, ref xElement);
             bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy,reference, ref xElement, ref localeUserTag);
             WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded,
@@ -140,12 +140,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
 
             // The six action lists are applied after the base items, using the page element as both
             // source and target.
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
-            _imageUidGenerator.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
         }
 
         private void PackageValidityFilter(Reference reference, ref XElement xElement)
