@@ -25,7 +25,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         private readonly ISubUidRules _subUidRules;
         private readonly IXmlReferenceWriter _referenceWriter;
         private readonly IKeywordApplier _keywordApplier;
-        private readonly IUidAttributeWriter _bulkDataSourceUidGenerator;
+        private readonly IUidAttributeWriter _uidAttributeWriter;
         /// <summary>
         /// Label, Help and Visibility only. Validity is kept out because every path writes and
         /// checks it first on its own.
@@ -35,13 +35,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public MenuUidGenerator(IDdElementWriterFactory communication, IStatusXmlFactory serviceConfiguration, ISubUidRules subUidRules, IReferenceStore uidHandlerStore, IXmlReferenceWriter referenceWriter, IProviderLookup packageUidHandler, IValidityRule validityRule, IDdItemTypeFilter collectionValidityRule, IReferenceValidator whereClauseConditionResolver, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter bulkDataSourceUidGenerator) : base(communication, serviceConfiguration, uidHandlerStore, packageUidHandler, validityRule, collectionValidityRule, whereClauseConditionResolver, logger)
+        public MenuUidGenerator(IDdElementWriterFactory writerFactory, IStatusXmlFactory statusReporter, ISubUidRules subUidRules, IReferenceStore uidContext, IXmlReferenceWriter referenceWriter, IProviderLookup providerLookup, IValidityRule validityRule, IDdItemTypeFilter childTypeChecker, IReferenceValidator referenceValidator, IKeywordApplier keywordApplier, ILogger logger, IUidAttributeWriter uidAttributeWriter) : base(writerFactory, statusReporter, uidContext, providerLookup, validityRule, childTypeChecker, referenceValidator, logger)
         {
             _subUidRules = subUidRules;
             _referenceWriter = referenceWriter;
             _keywordApplier = keywordApplier;
 
-            _bulkDataSourceUidGenerator = bulkDataSourceUidGenerator;
+            _uidAttributeWriter = uidAttributeWriter;
             // Dictionary.Add throws on a duplicate key, so each attribute name may appear only
             // once here.
             _attributesToFormat.Add(AttributeNameEnum.Label, "Label");
@@ -154,7 +154,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         {
             // The markup is keyed on this generator's type, the DD item's runtime type and the
             // reference identifier.
-            _bulkDataSourceUidGenerator.AddBookmarkElement(xElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
+            _uidAttributeWriter.AddBookmarkElement(xElement, GetType(), reference.DdItem.GetType(), reference.Identifier);
         }
     }
 }
