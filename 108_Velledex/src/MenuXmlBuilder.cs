@@ -22,20 +22,20 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 	#region Constructors and Destructors
 
     public MenuXmlBuilder(IDdElementWriterFactory ddElementWriterFactory, ISubUidRules subUidRules,
-                          IReferenceStore uidContext, IXmlReferenceWriter nodeTreeAppender,
+                          IReferenceStore uidContext, IXmlReferenceWriter referenceWriter,
                           IProviderLookup providerLookup, IStatusXmlFactory statusXmlFactory,
                           IValidityRule validityRule, ILogger logger,
-                          IMenuStyleResolverFactory imsMenuStyle, IDdItemTypeFilter ddItemTypeFilter,
-                          IMenuStyleWriterFactory fdiMenuConverterFactory, IReferenceValidator referenceValidator,
-                          IUidAttributeWriter imsUidRegistry)
+                          IMenuStyleResolverFactory menuStyleResolverFactory, IDdItemTypeFilter ddItemTypeFilter,
+                          IMenuStyleWriterFactory menuStyleWriterFactory, IReferenceValidator referenceValidator,
+                          IUidAttributeWriter uidAttributeWriter)
         : base(ddElementWriterFactory, statusXmlFactory, uidContext, providerLookup, validityRule, ddItemTypeFilter,
                referenceValidator, logger)
 	{
         this.subUidRules = subUidRules;
-        this.nodeTreeAppender = nodeTreeAppender;
-        this.imsMenuStyle = imsMenuStyle;
-        this.fdiMenuConverterFactory = fdiMenuConverterFactory;
-        this.imsUidRegistry = imsUidRegistry;
+        this.referenceWriter = referenceWriter;
+        this.menuStyleResolverFactory = menuStyleResolverFactory;
+        this.menuStyleWriterFactory = menuStyleWriterFactory;
+        this.uidAttributeWriter = uidAttributeWriter;
         // The three tables are keyed by the same six styles, so a style missing from any of them
         // makes the lookups in WriteElement and UpdateUiElement throw KeyNotFoundException,
         // including ImsMenuStyle.NotDefined when the resolver returns it unchanged.
@@ -107,7 +107,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 
         // The element is passed by ref and can be replaced by the appender, so every later step
         // must use the variable rather than a copy taken before this call.
-        var isEditDisplay = nodeTreeAppender.TryGetReference(fullConfiguration, reference, ref element);
+        var isEditDisplay = referenceWriter.TryGetReference(fullConfiguration, reference, ref element);
 
         /// Validity
         AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } },
@@ -157,7 +157,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
         ImsMenuStyle uiType = GetMenuType(fullConfiguration, reference, context, ref child);
         var element = new XElement(imsMenuStyles[uiType]);
         parent.Add(element);
-        var isEditDisplay = nodeTreeAppender.TryGetReference(fullConfiguration, reference, ref element);
+        var isEditDisplay = referenceWriter.TryGetReference(fullConfiguration, reference, ref element);
         var isCollection = context.UidNode is UidRequestNode;
         AddAttributeElements(new Dictionary<AttributeNameEnum, string> { { AttributeNameEnum.Validity, "Validity" } },                                       
                              context, reference, ref element, ref readInfo);
@@ -241,7 +241,7 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
     {
         // Reset first so that a caller reusing the flag never keeps a stale true.
         isElementType = false;
-        ImsMenuStyle uiType = imsMenuStyle.GetResolver(fullConfiguration.Name.LocalName)
+        ImsMenuStyle uiType = menuStyleResolverFactory.GetResolver(fullConfiguration.Name.LocalName)
                                           .ResolveMenuStyle(fullConfiguration, ImsMenuStyle.NotDefined, reference, context);
 
         // Any resolver result is overridden by the configuration root name: the page, window,
@@ -271,21 +271,21 @@ public class MenuXmlBuilder : ReferenceWriterBase, IElementWriter, IUiElementUpd
 
     private void SetImsStyleType(Type uiType, Reference reference, ref XElement element)
     {
-        imsUidRegistry.AddBookmarkElement(element, uiType, reference.DdItem.GetType(), reference.Identifier);
+        uidAttributeWriter.AddBookmarkElement(element, uiType, reference.DdItem.GetType(), reference.Identifier);
     }
 
     private IElementWriter GetMenuFromUiType(ImsMenuStyle uiType)
     {
-        return fdiMenuConverterFactory.GetMenuStyleWriter(uiType);
+        return menuStyleWriterFactory.GetMenuStyleWriter(uiType);
     }
 	#endregion
 	
 	#region Private Read-Only Fields
     private readonly ISubUidRules subUidRules;
-    private readonly IXmlReferenceWriter nodeTreeAppender;
-    private readonly IMenuStyleResolverFactory imsMenuStyle;
-    private readonly IMenuStyleWriterFactory fdiMenuConverterFactory;
-    private readonly IUidAttributeWriter imsUidRegistry;
+    private readonly IXmlReferenceWriter referenceWriter;
+    private readonly IMenuStyleResolverFactory menuStyleResolverFactory;
+    private readonly IMenuStyleWriterFactory menuStyleWriterFactory;
+    private readonly IUidAttributeWriter uidAttributeWriter;
     private readonly IDictionary<AttributeNameEnum, string> standardMenuAttributes = new Dictionary<AttributeNameEnum, string>();
     private readonly IDictionary<ImsMenuStyle, string> imsMenuStyles = new Dictionary<ImsMenuStyle, string>();
     private readonly IDictionary<ImsMenuStyle, UidType> imsUidTypes = new Dictionary<ImsMenuStyle, UidType>();
