@@ -23,18 +23,18 @@ using Velledex.CCS.InformationModel.Data;
 /// </summary>
 public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
-	private readonly IElementWriter _linkingAdapter;
+	private readonly IElementWriter _elementWriter;
 	private readonly ILogger _logger;
-	private readonly IUiElementBuilder _renderingService;
+	private readonly IUiElementBuilder _uiElementBuilder;
 	private readonly IPublishHandlerFactory _publishHandlerFactory;
 
-	public LinkAttributeProvider(IElementWriter linkingAdapter, IPublishHandlerFactory publishHandlerFactory,
-						IUiElementBuilder renderingService, ISubscriptionManager subscriptionManager, ILogger logger)
+	public LinkAttributeProvider(IElementWriter elementWriter, IPublishHandlerFactory publishHandlerFactory,
+						IUiElementBuilder uiElementBuilder, ISubscriptionManager subscriptionManager, ILogger logger)
 		: base(logger, subscriptionManager, new List<string> { "Value" })
 	{
-		_linkingAdapter = linkingAdapter;
+		_elementWriter = elementWriter;
 		_logger = logger;
-		_renderingService = renderingService;
+		_uiElementBuilder = uiElementBuilder;
 		_publishHandlerFactory = publishHandlerFactory;
 	}
 
@@ -65,7 +65,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 			// The same root is passed as both layout arguments, so the link definition is
 			// generated into a single tree.
 			var links = UidLayoutFactory.CreateRoot();
-			this._linkingAdapter.WriteElement(links, links,
+			this._elementWriter.WriteElement(links, links,
 														((IConfigurationReferenceNode)internalReadSpecifier.Node).ConfigurationReference, 
 														new NodeContext((ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol),
 														ref blockDefinitionContext);
@@ -76,7 +76,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 
 			// The UI element is built before the value is assigned. If it throws, the catch blocks
 			// leave AttributeValue null and the read reports failure.
-			this._renderingService.BuildUiElement(internalReadSpecifier.Node, (XElement)linkDefinition.Value, internalReadSpecifier.CallContext);
+			this._uiElementBuilder.BuildUiElement(internalReadSpecifier.Node, (XElement)linkDefinition.Value, internalReadSpecifier.CallContext);
 
 			linkResult.AttributeValue = linkDefinition;
 			linkResult.Status = new Status(null, StatusType.Normal, true);
@@ -139,7 +139,7 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 			IConfigurationReferenceNode cfgRefNode = configNode;
 
 			var links = UidLayoutFactory.CreateRoot();
-			this._linkingAdapter.WriteElement(links, links,
+			this._elementWriter.WriteElement(links, links,
 														cfgRefNode.ConfigurationReference, new NodeContext(configNode, specifier.GetCallContext(), specifier.GetProtocol()),
 														ref blockDefinitionContext);
 
