@@ -8,12 +8,12 @@ using System.Collections.Generic;
 /// </summary>
 public class DdItemGeneratorResolver : IDdElementWriterFactory
 {
-  private readonly IElementWriterProvider _nodeGeneratorFactory;
+  private readonly IElementWriterProvider _elementWriterProvider;
   private readonly IDictionary<Type, Type> _ddItemMap = new Dictionary<Type, Type>();
 
-  public DdItemGeneratorResolver(IEnumerable<ITypeProvider> ddItemTypeMaps, IElementWriterProvider nodeGeneratorFactory)
+  public DdItemGeneratorResolver(IEnumerable<ITypeProvider> ddItemTypeMaps, IElementWriterProvider elementWriterProvider)
   {
-    _nodeGeneratorFactory = nodeGeneratorFactory;
+    _elementWriterProvider = elementWriterProvider;
 
     foreach(ITypeProvider ddItemTypeMap in ddItemTypeMaps)
     {
@@ -33,6 +33,6 @@ public class DdItemGeneratorResolver : IDdElementWriterFactory
                                 String.Format("Generator not found for DDItem type {0}", ddItem.GetType().Name));
     }
 
-    return _nodeGeneratorFactory.GetElementWriter(_ddItemMap[ddItem.GetType()]);
+    return _elementWriterProvider.GetElementWriter(_ddItemMap[ddItem.GetType()]);
   }
 }
