@@ -22,13 +22,13 @@ using Velledex.CCS.Common.Status;
 /// </summary>
 public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IAttributeProvider, ISubscriptionProvider
 {
-   private readonly IProtocolResolver manager;
+   private readonly IProtocolResolver protocolResolver;
    private readonly IPublishHandlerFactory publishHandlerFactory;
    private readonly ILogger logger;
 
-   public DefaultBlockMenuAttributeProvider(IProtocolResolver manager, ISubscriptionManager subscriptionManager, IPublishHandlerFactory publishHandlerFactory, ILogger logger) : base(logger, subscriptionManager, new List<string> { "Value" })
+   public DefaultBlockMenuAttributeProvider(IProtocolResolver protocolResolver, ISubscriptionManager subscriptionManager, IPublishHandlerFactory publishHandlerFactory, ILogger logger) : base(logger, subscriptionManager, new List<string> { "Value" })
    {
-      this.manager = manager;
+      this.protocolResolver = protocolResolver;
       this.publishHandlerFactory = publishHandlerFactory;
       this.logger = logger;
    }
@@ -50,7 +50,7 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       {
          // Resolution failures are turned into a failed read result and logged rather than thrown,
          // so the caller always gets exactly one result.
-         var value = this.manager.ResolveProtocol((ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
+         var value = this.protocolResolver.ResolveProtocol((ConfigNodeAdapter)internalReadSpecifier.Node, internalReadSpecifier.CallContext, internalReadSpecifier.Protocol);
          attributeReadResult = new AttributeReadResult
          {
             AttributeName = name,
@@ -110,7 +110,7 @@ public class DefaultBlockMenuAttributeProvider : OutboundSubscriptionHandler, IA
       AsyncResult<StatusEntry> asyncResult;
       try
       {
-         var value = this.manager.ResolveProtocol(configNode, request.GetCallContext(), request.GetProtocol());
+         var value = this.protocolResolver.ResolveProtocol(configNode, request.GetCallContext(), request.GetProtocol());
          asyncResult = AttributeProviderHandler.BeginReadAttribute(request, value.ReadInfo, ((IConfigurationNode)configNode).WorkspaceHandle, ((IConfigurationNode)configNode).ConfigurationManager, this.publishHandlerFactory, callback, state);
       }
       catch (StatusException ex)
