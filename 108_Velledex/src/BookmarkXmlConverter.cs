@@ -69,7 +69,7 @@ public class BookmarkXmlConverter : IUidAttributeWriter, IConversionSupport
     public const string ReferenceIdentifierName = "ReferenceIdentifier";
 
     [NotNull]
-    private readonly IStatusXmlFactory attributeManager;
+    private readonly IStatusXmlFactory statusXmlFactory;
 
     [NotNull]
     private readonly ILogger logger;
@@ -126,12 +126,12 @@ public class BookmarkXmlConverter : IUidAttributeWriter, IConversionSupport
     /// <summary>
     /// Initializes a new instance of the <see cref="BookmarkXmlConverter"/> class.
     /// </summary>
-    /// <param name="attributeManager">The attribute manager.</param>
+    /// <param name="statusXmlFactory">The status XML factory.</param>
     /// <param name="logger">The logger this should use.</param>
     /// <param name="dataSerializationService">The object that will manage serializing/deserializing identity.</param>
-    public BookmarkXmlConverter( [NotNull] IStatusXmlFactory attributeManager, [NotNull] ILogger logger, [NotNull] IDataSerializationService dataSerializationService )
+    public BookmarkXmlConverter( [NotNull] IStatusXmlFactory statusXmlFactory, [NotNull] ILogger logger, [NotNull] IDataSerializationService dataSerializationService )
     {
-        this.attributeManager = attributeManager;
+        this.statusXmlFactory = statusXmlFactory;
         this.logger = logger;
         this.dataSerializationService = dataSerializationService;
     }
@@ -241,7 +241,7 @@ public class BookmarkXmlConverter : IUidAttributeWriter, IConversionSupport
         }
         else
         {
-            attributeManager.AddStatus(bookmark, "AttributeStatus", bookmarkStatus);
+            statusXmlFactory.AddStatus(bookmark, "AttributeStatus", bookmarkStatus);
         }
 
         location.Add( bookmark );
