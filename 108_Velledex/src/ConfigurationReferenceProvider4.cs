@@ -33,7 +33,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
     /// <summary>
     /// The configuration item types reported as supported by this provider.
     /// </summary>
-    private IEnumerable<Type> neverAgainChecker;
+    private IEnumerable<Type> supportedTypes;
 
     /// <summary>
     /// Maps the configuration item type (e.g. <see cref="List"/>) to the corresponding target node type, node and
@@ -48,7 +48,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
     /// </summary>
     public IEnumerable<Type> GetSupportedTypes()
     {
-        return this.neverAgainChecker;
+        return this.supportedTypes;
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
         // Only value arrays and lists are reported as supported, although the map also covers
         // records, collections and reference arrays as element types.
-        this.neverAgainChecker = new List<Type>
+        this.supportedTypes = new List<Type>
         {
             typeof(ValueArray),
             typeof(List)
