@@ -52,7 +52,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void WriteElement(XElement node, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo userTag)
+        public void WriteElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
@@ -60,10 +60,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             bool success = _referenceWriter.TryGetReference(node, reference, ref xElement);
             // Validity is written before anything else so that IsValidityEnabled can read it from
             // the element.
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref userTag);
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             // Label, Help and Visibility are written here, before the validity check, so they are
             // present in both branches below.
-            ProcessElement(node, _attributesToFormat, reference, policy, userTag, xElement);
+            ProcessElement(node, _attributesToFormat, reference, context, readInfo, xElement);
             // An invalid menu returns before it is added, leaving the requestor unchanged.
             if (!IsValidityEnabled(xElement, reference.DdItem))
             {
@@ -75,17 +75,17 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 // In sub-UID mode the menu is written as a reference by node id. It is added only
                 // after AddReviewNodeId, so the requestor gets the instance that call leaves in
                 // xElement.
-                AddReviewNodeId(reference, policy, _attributesToFormat, success, ref xElement, ref userTag);
+                AddReviewNodeId(reference, context, _attributesToFormat, success, ref xElement, ref readInfo);
                 requestor.Add(xElement);
             }
             else
             {
                 // True when the current UID node is the request node itself.
-                bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
+                bool requestorIsOwnParent = context.UidNode is UidRequestNode;
                 // The menu is attached to the requestor before its children are written, so it
                 // already has its parent during WriteChildItems.
                 requestor.Add(xElement);
-                WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref userTag);
+                WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref readInfo);
             }
 
             // Package markup is set last, on the element that is already attached.
@@ -95,16 +95,16 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public XElement UpdateUiElement(XElement node, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo localeUserTag)
+        public XElement UpdateUiElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             // Unlike WriteElement, this path has no validity check. The menu is always attached to
             // the requestor and returned.
             XElement xElement = new XElement("Menu");
             requestor.Add(xElement);
             bool formattedAttributeAdded = _referenceWriter.TryGetReference(node, reference, ref xElement);
-            bool requestorIsOwnParent = policy.UidNode is UidRequestNode;
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref localeUserTag);
-            WriteChildItems(reference, policy, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref localeUserTag);
+            bool requestorIsOwnParent = context.UidNode is UidRequestNode;
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
+            WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref readInfo);
             PackageValidityFilter(reference, ref xElement);
             return xElement;
         }
@@ -112,20 +112,20 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void UpdateElementReference(IUidSourceNode menuNode, XElement requestor, Reference reference, NodeContext policy, ref AttributeReadInfo localeUserTag)
+        public void UpdateElementReference(IUidSourceNode menuNode, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             XElement xElement = new XElement("Menu");
 
             // Review is always false for a reference written by node id.
             xElement.Add(new XElement("Review", false));
-            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, policy, reference, ref xElement, ref localeUserTag);
+            AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             // When invalid, nothing is added and no node id is written.
             if (!IsValidityEnabled(xElement, reference.DdItem))
             {
                 return;
             }
 
-            AddAttributeElements(_attributesToFormat, policy, reference, ref xElement, ref localeUserTag);
+            AddAttributeElements(_attributesToFormat, context, reference, ref xElement, ref readInfo);
             // The cast throws InvalidCastException if menuNode does not implement INode.
             xElement.SetAttributeValue("NodeId", ((INode)menuNode).NodeId.ToString());
             PackageValidityFilter(reference, ref xElement);
@@ -136,18 +136,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         /// <inheritdoc/>
         /// </summary>
-        protected override void WriteChildItems(Reference reference, NodeContext policy, IDictionary<AttributeNameEnum, string> formattedAttributes, AttributeKeyword keyword, bool formattedSuccessfully, bool requestorIsOwnParent, ref XElement xElement, ref AttributeReadInfo userTag)
+        protected override void WriteChildItems(Reference reference, NodeContext context, IDictionary<AttributeNameEnum, string> formattedAttributes, AttributeKeyword keyword, bool formattedSuccessfully, bool requestorIsOwnParent, ref XElement xElement, ref AttributeReadInfo readInfo)
         {
-            base.WriteChildItems(reference, policy, formattedAttributes, keyword, formattedSuccessfully, requestorIsOwnParent, ref xElement, ref userTag);
+            base.WriteChildItems(reference, context, formattedAttributes, keyword, formattedSuccessfully, requestorIsOwnParent, ref xElement, ref readInfo);
 
             // The six action lists are applied after the base items, using the menu element as both
             // source and target.
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreEditActions, ref userTag);
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostEditActions, ref userTag);
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreReadActions, ref userTag);
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostReadActions, ref userTag);
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PreWriteActions, ref userTag);
-            _keywordApplier.ApplyKeyword(xElement, xElement, reference, policy, AttributeKeyword.PostWriteActions, ref userTag);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PreEditActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PostEditActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PreReadActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PostReadActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PreWriteActions, ref readInfo);
+            _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PostWriteActions, ref readInfo);
         }
 
         private void PackageValidityFilter(Reference reference, ref XElement xElement)
