@@ -89,7 +89,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
 
             // Package markup is set last, on the element that is already attached.
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             bool requestorIsOwnParent = context.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref readInfo);
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
             return xElement;
         }
 
@@ -128,7 +128,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(_attributesToFormat, context, reference, ref xElement, ref readInfo);
             // The cast throws InvalidCastException if menuNode does not implement INode.
             xElement.SetAttributeValue("NodeId", ((INode)menuNode).NodeId.ToString());
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
             // The menu is added last, only after all of its attributes are complete.
             requestor.Add(xElement);
         }
@@ -150,7 +150,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PostWriteActions, ref readInfo);
         }
 
-        private void PackageValidityFilter(Reference reference, ref XElement xElement)
+        private void AddBookmark(Reference reference, ref XElement xElement)
         {
             // The markup is keyed on this generator's type, the DD item's runtime type and the
             // reference identifier.

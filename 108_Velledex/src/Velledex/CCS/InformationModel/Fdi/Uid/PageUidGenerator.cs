@@ -86,7 +86,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             }
 
             // Package markup is set last, on the element that is already attached.
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context,reference, ref xElement, ref readInfo);
             WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded,
                 requestorIsOwnParent, ref xElement, ref readInfo);
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
             return xElement;
         }
 
@@ -126,7 +126,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             AddAttributeElements(_attributesToFormat, context, reference, ref xElement, ref readInfo);
             // The cast throws InvalidCastException if menunode does not implement INode.
             xElement.SetAttributeValue("NodeId", ((INode)menunode).NodeId.ToString());
-            PackageValidityFilter(reference, ref xElement);
+            AddBookmark(reference, ref xElement);
             // The page is added last, only after all of its attributes are complete.
             requestor.Add(xElement);
         }
@@ -148,7 +148,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             _keywordApplier.ApplyKeyword(xElement, xElement, reference, context, AttributeKeyword.PostWriteActions, ref readInfo);
         }
 
-        private void PackageValidityFilter(Reference reference, ref XElement xElement)
+        private void AddBookmark(Reference reference, ref XElement xElement)
         {
             // The markup is keyed on this generator's type, the DD item's runtime type and the
             // reference identifier.
