@@ -115,16 +115,16 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         // Collects every attribute and child keyword the value depends on. It travels with the
         // Graph in the GraphBinding so that a change to any of them can be traced back to this
         // value.
-        var references = new AttributeReadInfo();
+        var readInfo = new AttributeReadInfo();
         var nodeId = this.GetChildAttributeNodeId(AttributeKeyword.XAxis, node.ConfigurationReference, node, context);
-        // Reading the Y axis fills references with the waveform entries as a side effect, so it
+        // Reading the Y axis fills readInfo with the waveform entries as a side effect, so it
         // runs before the graph-level specifiers are added.
-        var yAxisValues = this.ReadGraphYAxis(node, context, ref references, false);
+        var yAxisValues = this.ReadGraphYAxis(node, context, ref readInfo, false);
         var ddItemIdentifier = node.ConfigurationReference.Identifier;
-        AddAttributeFilterSpecifier(ddItemIdentifier, ref references);
+        AddAttributeFilterSpecifier(ddItemIdentifier, ref readInfo);
 
-        references.Add(new AttributeRequest(AttributeKeyword.Members, ddItemIdentifier));
-        references.Add(new AttributeRequest(AttributeKeyword.XAxis, ddItemIdentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.Members, ddItemIdentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.XAxis, ddItemIdentifier));
 
         // The reads below must name only attributes in graphReadAttributeSpecifiers, or
         // ReadProperty's Single throws.
@@ -136,7 +136,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         var cycleTime = ReadProperty<uint>(readResponse, AttributeNameEnum.CycleTime);
         var typeVariableIndexed = ReadProperty<bool>(readResponse, AttributeNameEnum.Visibility);
 
-        return new GraphBinding(new Velledex.CCS.InformationModel.Data.UidModels.Graph(nodeId, validity, label, help, height, width, cycleTime, typeVariableIndexed, yAxisValues), references);
+        return new GraphBinding(new Velledex.CCS.InformationModel.Data.UidModels.Graph(nodeId, validity, label, help, height, width, cycleTime, typeVariableIndexed, yAxisValues), readInfo);
     }
 
     private AttributeResult<NodeId> GetChildAttributeNodeId(AttributeKeyword keyword, Reference ddItemReference, IConfigurationNode node, CallContext context)
@@ -166,14 +166,14 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         }
     }
 
-    private AttributeResult<IEnumerable<AttributeResult<Waveform>>> ReadGraphYAxis(IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers,
+    private AttributeResult<IEnumerable<AttributeResult<Waveform>>> ReadGraphYAxis(IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo readInfo,
         bool isReadAttributes)
     {
         List<AttributeResult<Waveform>> members;
-        var references = ConfigurationSynchronousWrapper.TryGetChildren(node, context, node.ConfigurationReference, AttributeKeyword.Members, out var resultReferences);
-        if (!references.IsSuccessful)
+        var getMembersStatus = ConfigurationSynchronousWrapper.TryGetChildren(node, context, node.ConfigurationReference, AttributeKeyword.Members, out var resultReferences);
+        if (!getMembersStatus.IsSuccessful)
         {
-            return new AttributeResult<IEnumerable<AttributeResult<Waveform>>>(references);
+            return new AttributeResult<IEnumerable<AttributeResult<Waveform>>>(getMembersStatus);
         }
         members = new List<AttributeResult<Waveform>>();
         foreach (var memberReference in resultReferences)
@@ -181,7 +181,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             switch (memberReference.DdItem)
             {
                 case WaveForm _:
-                    addReferenceFilterSpecifiers.Add(new AttributeFailure(AttributeNameEnum.Validity, memberReference.Identifier));
+                    readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, memberReference.Identifier));
                     var waveformValidity = ReadValidity(node, memberReference, context);
                     // A waveform is kept when its validity reads true, or when the validity rule
                     // asks for invalid items of this kind. A failed validity read counts as
@@ -193,11 +193,11 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
                         // this mode and discards the returned list.
                         if (isReadAttributes)
                         {
-                            AddWaveformReferenceSpecifiers(memberReference, node, context, ref addReferenceFilterSpecifiers);
+                            AddWaveformReferenceSpecifiers(memberReference, node, context, ref readInfo);
                         }
                         else
                         {
-                            members.Add(ReadWaveform(waveformValidity, memberReference, node, context, ref addReferenceFilterSpecifiers));
+                            members.Add(ReadWaveform(waveformValidity, memberReference, node, context, ref readInfo));
                         }
                     }
                     break;
@@ -218,7 +218,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     }
 
     private AttributeResult<Waveform> ReadWaveform(AttributeResult<bool> validity, Reference resultMemberReference, IConfigurationReferenceNode node,
-        CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers)
+        CallContext context, ref AttributeReadInfo readInfo)
     {
         // Every attribute read below must appear in waveFormAttributeSpecifiers. ItemId is
         // requested there but has no filter entry in AddWaveformAttributeFilterSpecifier.
@@ -228,7 +228,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             return new AttributeResult<Waveform>(response.Status);
         }
 
-        AddWaveformAttributeFilterSpecifier(resultMemberReference, ref addReferenceFilterSpecifiers);
+        AddWaveformAttributeFilterSpecifier(resultMemberReference, ref readInfo);
         var label = ReadProperty<string>(response, AttributeNameEnum.Label);
         var help = ReadProperty<string>(response, AttributeNameEnum.Help);
         var protectedWaveform = ReadProperty<bool>(response, AttributeNameEnum.Emphasis);
@@ -249,20 +249,20 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         // Each AttributeRequest for a child keyword is added before those children are resolved.
         // The subscription path in AddWaveformReferenceSpecifiers records the same keywords in the
         // same order.
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.YAxis, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.YAxis, waveformidentifier));
         var yAxis = this.GetChildAttributeNodeId(AttributeKeyword.YAxis, resultMemberReference, node, context);
-        var xValuePoints = this.ReadWaveformXValues(resultMemberReference, node, context, type, false, ref addReferenceFilterSpecifiers);
-        var yValuePoints = this.ReadWaveformYValues(resultMemberReference, node, context, type, false, ref addReferenceFilterSpecifiers);
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.KeyPointsXValues, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.KeyPointsYValues, waveformidentifier));
-        var keyPointsXValues = this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsXValues, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        var keyPointsYValues = this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsYValues, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
-        var refreshActions = this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        var initActions = this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
-        var exitActions = this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, resultMemberReference, node, context, ref addReferenceFilterSpecifiers, false);
+        var xValuePoints = this.ReadWaveformXValues(resultMemberReference, node, context, type, false, ref readInfo);
+        var yValuePoints = this.ReadWaveformYValues(resultMemberReference, node, context, type, false, ref readInfo);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.KeyPointsXValues, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.KeyPointsYValues, waveformidentifier));
+        var keyPointsXValues = this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsXValues, resultMemberReference, node, context, ref readInfo, false);
+        var keyPointsYValues = this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsYValues, resultMemberReference, node, context, ref readInfo, false);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
+        var refreshActions = this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, resultMemberReference, node, context, ref readInfo, false);
+        var initActions = this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, resultMemberReference, node, context, ref readInfo, false);
+        var exitActions = this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, resultMemberReference, node, context, ref readInfo, false);
         var waveForm = new Waveform(validity, label, help, handling, protectedWaveform, lineType, type, lineColor, emphasis, keyPt,
             yValues, xValues, enumListTag, enumListHelp, enumListDescription, type_Var_indexed, yAxis, xValuePoints,
             yValuePoints, keyPointsXValues, keyPointsYValues, initActions, refreshActions, exitActions);
@@ -271,7 +271,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     }
 
     private AttributeResult<IEnumerable<AttributeResult<IXyValue>>> ReadWaveformXValues(Reference waveformReference, IConfigurationReferenceNode node,
-        CallContext context, AttributeResult<WaveFormTypeEnum> waveformType, bool isReadAttributes, ref AttributeReadInfo addReferenceFilterSpecifiers)
+        CallContext context, AttributeResult<WaveFormTypeEnum> waveformType, bool isReadAttributes, ref AttributeReadInfo readInfo)
     {
         // Yt and Horizontal waveforms carry no X values, so neither X points nor an XValues filter
         // request are produced for them. If the type read failed, the code falls through and tries
@@ -281,12 +281,12 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             return new AttributeResult<IEnumerable<AttributeResult<IXyValue>>>(new Status(CommonStatus.NotSupported, StatusType.Success, false));
         }
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.DataPointsXValues, waveformReference.Identifier));
-        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsXValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.DataPointsXValues, waveformReference.Identifier));
+        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsXValues, waveformReference, node, context, ref readInfo, isReadAttributes);
     }
 
     private AttributeResult<IEnumerable<AttributeResult<IXyValue>>> ReadWaveformYValues(Reference waveformReference, IConfigurationReferenceNode node,
-        CallContext context, AttributeResult<WaveFormTypeEnum> waveformType, bool isReadAttributes, ref AttributeReadInfo addReferenceFilterSpecifiers)
+        CallContext context, AttributeResult<WaveFormTypeEnum> waveformType, bool isReadAttributes, ref AttributeReadInfo readInfo)
     {
         // Vertical waveforms carry no Y values and are skipped the same way; every other type, or
         // a failed type read, reads Y points.
@@ -294,12 +294,12 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             return new AttributeResult<IEnumerable<AttributeResult<IXyValue>>>(new Status(CommonStatus.NotSupported, StatusType.Success, false));
         }
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.DataPointsYValues, waveformReference.Identifier));
-        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsYValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, isReadAttributes);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.DataPointsYValues, waveformReference.Identifier));
+        return this.GetWaveformChildWaveformPoints(AttributeKeyword.DataPointsYValues, waveformReference, node, context, ref readInfo, isReadAttributes);
     }
 
     private AttributeResult<IEnumerable<AttributeResult<IXyValue>>> GetWaveformChildWaveformPoints(AttributeKeyword keyword, Reference waveformReference,
-        IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers, bool isReadAttributes)
+        IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo readInfo, bool isReadAttributes)
     {
         List<AttributeResult<IXyValue>> values;
         var result = ConfigurationSynchronousWrapper.TryGetChildren(node, context, waveformReference, keyword, out var resultReferences);
@@ -316,7 +316,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             switch (resultChildReference.DdItem)
             {
                 case Variable _:
-                    addReferenceFilterSpecifiers.Add(new AttributeFailure(AttributeNameEnum.Validity, resultChildReference.Identifier));
+                    readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, resultChildReference.Identifier));
                     // The Validity filter entry is recorded in both modes, so a subscription
                     // covers the same items that a value read would check. Only the value read
                     // evaluates validity and builds the variable reference.
@@ -343,7 +343,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     }
 
     private AttributeResult<IEnumerable<AttributeResult<NodeId>>> GetActionReferences(AttributeKeyword keyword, ActionTypeEnum actionTypeEnum,
-        Reference waveformReference, IConfigurationNode node, CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers, bool isReadAttributes)
+        Reference waveformReference, IConfigurationNode node, CallContext context, ref AttributeReadInfo readInfo, bool isReadAttributes)
     {
         List<AttributeResult<NodeId>> values;
         var result = ConfigurationSynchronousWrapper.TryGetChildren(node, context, waveformReference, keyword, out var resultReferences);
@@ -357,7 +357,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         {
             // Each action child gets a Validity filter entry before the mode check, which keeps
             // subscription and read paths in step.
-            addReferenceFilterSpecifiers.Add(new AttributeFailure(AttributeNameEnum.Validity, resultChildReference.Identifier));
+            readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, resultChildReference.Identifier));
             if (!isReadAttributes)
             {
                 var validity = ReadValidity(node, resultChildReference, context);
@@ -494,30 +494,30 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
         return new AttributeResult<string>(memberReference.MemberDescription.Value);
     }
 
-    private static void AddAttributeFilterSpecifier(DdItemReferenceIdentifier ddItemIdentifier, ref AttributeReadInfo references)
+    private static void AddAttributeFilterSpecifier(DdItemReferenceIdentifier ddItemIdentifier, ref AttributeReadInfo readInfo)
     {
-        references.Add(new AttributeFailure(AttributeNameEnum.Validity, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Label, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Help, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Height, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Width, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.CycleTime, ddItemIdentifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Visibility, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Validity, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Label, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Help, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Height, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Width, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.CycleTime, ddItemIdentifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Visibility, ddItemIdentifier));
     }
 
-    private static void AddWaveformAttributeFilterSpecifier(Reference reference, ref AttributeReadInfo references)
+    private static void AddWaveformAttributeFilterSpecifier(Reference reference, ref AttributeReadInfo readInfo)
     {
-        references.Add(new AttributeFailure(AttributeNameEnum.Label, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Help, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Emphasis, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.LineType, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.WaveFormType, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.NumberOfPoints, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.LineColor, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Handling, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.Visibility, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.XIncrement, reference.Identifier));
-        references.Add(new AttributeFailure(AttributeNameEnum.XInitial, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Label, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Help, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Emphasis, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.LineType, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.WaveFormType, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.NumberOfPoints, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.LineColor, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Handling, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.Visibility, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.XIncrement, reference.Identifier));
+        readInfo.Add(new AttributeFailure(AttributeNameEnum.XInitial, reference.Identifier));
     }
 
     /// <summary>
@@ -525,7 +525,7 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
     /// decides whether the X or Y value specifiers apply, and all child reads run with
     /// isReadAttributes true so that only specifiers are collected.
     /// </summary>
-    private void AddWaveformReferenceSpecifiers(Reference waveformReference, IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo addReferenceFilterSpecifiers)
+    private void AddWaveformReferenceSpecifiers(Reference waveformReference, IConfigurationReferenceNode node, CallContext context, ref AttributeReadInfo readInfo)
     {
         var response = ConfigurationSynchronousWrapper.GetAttributes(node.ConfigurationManager, waveformReference, node.WorkspaceHandle,
             new List<AttributeSpecifier> {new AttributeSpecifier(AttributeNameEnum.WaveFormType)}, context);
@@ -536,21 +536,21 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             throw new StatusException(response.Status);
         }
         var waveformType = ReadProperty<WaveFormTypeEnum>(response, AttributeNameEnum.WaveFormType);
-        AddWaveformAttributeFilterSpecifier(waveformReference, ref addReferenceFilterSpecifiers);
+        AddWaveformAttributeFilterSpecifier(waveformReference, ref readInfo);
         var waveformidentifier = waveformReference.Identifier;
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.YAxis, waveformidentifier));
-        this.ReadWaveformXValues(waveformReference, node, context, waveformType, true, ref addReferenceFilterSpecifiers);
-        this.ReadWaveformYValues(waveformReference, node, context, waveformType, true, ref addReferenceFilterSpecifiers);
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.KeyPointsXValues, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.KeyPointsYValues, waveformidentifier));
-        this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsXValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsYValues, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
-        addReferenceFilterSpecifiers.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
-        this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
-        this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, waveformReference, node, context, ref addReferenceFilterSpecifiers, true);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.YAxis, waveformidentifier));
+        this.ReadWaveformXValues(waveformReference, node, context, waveformType, true, ref readInfo);
+        this.ReadWaveformYValues(waveformReference, node, context, waveformType, true, ref readInfo);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.KeyPointsXValues, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.KeyPointsYValues, waveformidentifier));
+        this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsXValues, waveformReference, node, context, ref readInfo, true);
+        this.GetWaveformChildWaveformPoints(AttributeKeyword.KeyPointsYValues, waveformReference, node, context, ref readInfo, true);
+        readInfo.Add(new AttributeRequest(AttributeKeyword.RefreshActions, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.InitActions, waveformidentifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.ExitActions, waveformidentifier));
+        this.GetActionReferences(AttributeKeyword.RefreshActions, ActionTypeEnum.RefreshActions, waveformReference, node, context, ref readInfo, true);
+        this.GetActionReferences(AttributeKeyword.InitActions, ActionTypeEnum.InitActions, waveformReference, node, context, ref readInfo, true);
+        this.GetActionReferences(AttributeKeyword.ExitActions, ActionTypeEnum.ExitActions, waveformReference, node, context, ref readInfo, true);
     }
 
     /// <summary>
@@ -574,16 +574,16 @@ public class GraphAttributeProvider : OutboundSubscriptionHandler, IAttributePro
             AttributeProviderHandler.CheckAttributeExists(request.GetNodeAttribute(), instance, readableAttributes);
             var node = (IConfigurationReferenceNode) instance;
             var ddItemIdentifier = node.ConfigurationReference.Identifier;
-            var references = new AttributeReadInfo();
+            var readInfo = new AttributeReadInfo();
 
-            ReadGraphYAxis(node, request.GetCallContext(), ref references, true);
+            ReadGraphYAxis(node, request.GetCallContext(), ref readInfo, true);
 
-            AddAttributeFilterSpecifier(ddItemIdentifier, ref references);
+            AddAttributeFilterSpecifier(ddItemIdentifier, ref readInfo);
 
-            references.Add(new AttributeRequest(AttributeKeyword.Members, ddItemIdentifier));
-            references.Add(new AttributeRequest(AttributeKeyword.XAxis, ddItemIdentifier));
+            readInfo.Add(new AttributeRequest(AttributeKeyword.Members, ddItemIdentifier));
+            readInfo.Add(new AttributeRequest(AttributeKeyword.XAxis, ddItemIdentifier));
 
-            asyncResult = AttributeProviderHandler.BeginReadAttribute(request, references, node.WorkspaceHandle, node.ConfigurationManager,
+            asyncResult = AttributeProviderHandler.BeginReadAttribute(request, readInfo, node.WorkspaceHandle, node.ConfigurationManager,
                 publishHandlerFactory, callback, state);
         }
         catch (Exception error)
