@@ -46,9 +46,9 @@ public abstract class ChildItemWriterBase : ReferenceWriterBase
         bool discreteSubIndex,
         bool asOneUid,
         ref XElement node,
-        ref AttributeReadInfo status)
+        ref AttributeReadInfo readInfo)
     {
-        AddAttributeElements(attributes, resolution, identifier, ref node, ref status);
+        AddAttributeElements(attributes, resolution, identifier, ref node, ref readInfo);
 
         Status result = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)resolution.UidNode,
             resolution.CallContext, identifier, childKeyword, out IEnumerable<Reference> children);
@@ -65,7 +65,7 @@ public abstract class ChildItemWriterBase : ReferenceWriterBase
         }
 
         // The request is recorded only after the children are obtained successfully.
-        status.Add(new AttributeRequest(childKeyword, identifier.Identifier));
+        readInfo.Add(new AttributeRequest(childKeyword, identifier.Identifier));
 
         IEnumerator<Reference> enumerator = FilterChildren(children, node, resolution).GetEnumerator();
 
@@ -101,7 +101,7 @@ public abstract class ChildItemWriterBase : ReferenceWriterBase
                     continue;
 
                 writerFactory.GetDdElementWriter(child.DdItem)
-                    .WriteElement(node, itemsNode, child, resolution, ref status);
+                    .WriteElement(node, itemsNode, child, resolution, ref readInfo);
             }
         }
         finally

@@ -75,7 +75,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		var blockMenuRootUid = UidLayoutFactory.CreateRoot();
 
-		var status = new AttributeReadInfo();
+		var readInfo = new AttributeReadInfo();
 
 		try
 		{
@@ -90,7 +90,7 @@ public class MenuBuilderBase : IProtocolResolver
 							, callContext
 							, configNode
 							, protocol
-							, ref status
+							, ref readInfo
 							);
 		}
 		catch ( Exception e )
@@ -125,10 +125,10 @@ public class MenuBuilderBase : IProtocolResolver
 
 			// The status is reset as well, so attribute failures collected before the exception
 			// are not returned.
-			status = new AttributeReadInfo();
+			readInfo = new AttributeReadInfo();
 		}
 
-		return new AttributeValueBox( blockMenuRootUid, status );
+		return new AttributeValueBox( blockMenuRootUid, readInfo );
 	}
 
 	private XElement CreateMenuElement( MenuStyleEnum style
@@ -180,7 +180,7 @@ public class MenuBuilderBase : IProtocolResolver
 								 , CallContext           callContext
 								 , ConfigNodeAdapter            configNode
 								 , IProtocol             protocol
-								 , ref AttributeReadInfo status
+								 , ref AttributeReadInfo readInfo
 								 )
 	{
 		// The block's own menu is always marked valid; no validity is read for it.
@@ -200,23 +200,23 @@ public class MenuBuilderBase : IProtocolResolver
 			{
 				// Recursion nests a sub-menu under the Items of the current menu, so the XML depth
 				// follows the menu depth.
-				CreateBlockMenus( itemListElement, (BlockMenu)item, callContext, configNode, protocol, ref status );
+				CreateBlockMenus( itemListElement, (BlockMenu)item, callContext, configNode, protocol, ref readInfo );
 			}
 			else if ( itemType == typeof ( Variable ) )
 			{
-				GenerateDataItems( itemListElement, (Variable)item, callContext, configNode, protocol, ref status );
+				GenerateDataItems( itemListElement, (Variable)item, callContext, configNode, protocol, ref readInfo );
 			}
 			else if ( itemType == typeof ( BlockArray ) )
 			{
-				GenerateBlockArray( itemListElement, (VariableContainer)item, callContext, configNode, protocol, ref status );
+				GenerateBlockArray( itemListElement, (VariableContainer)item, callContext, configNode, protocol, ref readInfo );
 			}
 			else if ( itemType == typeof ( Record ) || itemType == typeof ( BlockList ) )
 			{
-				GenerateBlockMenu( itemListElement, (VariableContainer)item, callContext, configNode, protocol, ref status );
+				GenerateBlockMenu( itemListElement, (VariableContainer)item, callContext, configNode, protocol, ref readInfo );
 			}
 			else if ( itemType == typeof ( BlockAction ) )
 			{
-				GenerateBlockAction( itemListElement, (BlockAction)item, callContext, configNode, protocol, ref status );
+				GenerateBlockAction( itemListElement, (BlockAction)item, callContext, configNode, protocol, ref readInfo );
 			}
 			else
 			{
@@ -236,16 +236,16 @@ public class MenuBuilderBase : IProtocolResolver
 								  , CallContext           callContext
 								  , ConfigNodeAdapter            configNode
 								  , IProtocol             protocol
-								  , ref AttributeReadInfo status
+								  , ref AttributeReadInfo readInfo
 								  )
 	{
-		GenerateBlockContainer( parent, block, callContext, configNode, ref status );
+		GenerateBlockContainer( parent, block, callContext, configNode, ref readInfo );
 
 		foreach ( var item in block.Variables )
 		{
 			// The variables are added to the same parent as the group element, not to the group's
 			// Items. In the layout the group and its variables are siblings.
-			GenerateDataItems( parent, item, callContext, configNode, protocol, ref status );
+			GenerateDataItems( parent, item, callContext, configNode, protocol, ref readInfo );
 		}
 	}
 
@@ -254,16 +254,16 @@ public class MenuBuilderBase : IProtocolResolver
 								   , CallContext           callContext
 								   , ConfigNodeAdapter            configNode
 								   , IProtocol             protocol
-								   , ref AttributeReadInfo status
+								   , ref AttributeReadInfo readInfo
 								   )
 	{
-		GenerateBlockContainer( parent, block, callContext, configNode, ref status );
+		GenerateBlockContainer( parent, block, callContext, configNode, ref readInfo );
 
 		foreach ( var item in block.Variables )
 		{
 			// A local-class variable stops the whole array at that point. Variables after it are
 			// not written, unlike in GenerateBlockMenu, which ignores the result and keeps going.
-			if ( !GenerateDataItems( parent, item, callContext, configNode, protocol, ref status ) )
+			if ( !GenerateDataItems( parent, item, callContext, configNode, protocol, ref readInfo ) )
 			{
 				return;
 			}
@@ -274,7 +274,7 @@ public class MenuBuilderBase : IProtocolResolver
 									   , VariableContainer     block
 									   , CallContext           callContext
 									   , ConfigNodeAdapter            configNode
-									   , ref AttributeReadInfo status
+									   , ref AttributeReadInfo readInfo
 									   )
 	{
 		// An excluded container writes no group element and records no attribute failures. Its
@@ -288,7 +288,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// A validity failure is recorded for every included container before anything is read.
 		// Label and help failures are added further down, and only for containers that are shown.
-		status.Add( new AttributeFailure( AttributeNameEnum.Validity, reference.Identifier ) );
+		readInfo.Add( new AttributeFailure( AttributeNameEnum.Validity, reference.Identifier ) );
 
 		var attributeSpecifiers = new List<AttributeSpecifier>
 		                          {
@@ -353,8 +353,8 @@ public class MenuBuilderBase : IProtocolResolver
 			return;
 		}
 
-		status.Add( new AttributeFailure( AttributeNameEnum.Label, reference.Identifier ) );
-		status.Add( new AttributeFailure( AttributeNameEnum.Help,  reference.Identifier ) );
+		readInfo.Add( new AttributeFailure( AttributeNameEnum.Label, reference.Identifier ) );
+		readInfo.Add( new AttributeFailure( AttributeNameEnum.Help,  reference.Identifier ) );
 
 		var menuContainer = CreateMenuElement( MenuStyleEnum.Group, "", true );
 		ApplyContainerAttributes( menuContainer, validity, label, help );
@@ -418,7 +418,7 @@ public class MenuBuilderBase : IProtocolResolver
 								  , CallContext           callContext
 								  , ConfigNodeAdapter            configNode
 								  , IProtocol             protocol
-								  , ref AttributeReadInfo status
+								  , ref AttributeReadInfo readInfo
 								  )
 	{
 		// Only the class attribute is read here; it decides whether the variable is written at
@@ -446,7 +446,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// The same parent is passed as both target arguments, so the writer adds its elements
 		// directly beside the other items.
-		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref status );
+		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref readInfo );
 
 		return true;
 	}
@@ -456,7 +456,7 @@ public class MenuBuilderBase : IProtocolResolver
 									, CallContext           callContext
 									, ConfigNodeAdapter            configNode
 									, IProtocol             protocol
-									, ref AttributeReadInfo status
+									, ref AttributeReadInfo readInfo
 									)
 	{
 		var nodeContext = new NodeContext( configNode, callContext, protocol );
@@ -465,7 +465,7 @@ public class MenuBuilderBase : IProtocolResolver
 
 		// Actions are written through the same element-writer lookup as variables, with no class
 		// or validity check.
-		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref status );
+		elementWriterFactory_.GetDdElementWriter( reference.DdItem ).WriteElement( parent, parent, reference, nodeContext, ref readInfo );
 	}
 
 	private readonly IStatusXmlFactory                 statusXmlFactory_;

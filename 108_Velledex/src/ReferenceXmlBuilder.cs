@@ -80,12 +80,12 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
 
     /// <inheritdoc/>
     public void WriteElement(XElement rootContainer, XElement grandParentContainer, Reference reference, NodeContext node,
-        ref AttributeReadInfo status)
+        ref AttributeReadInfo readInfo)
     {
         // Validity is read first and on its own, so that a source whose validity is off produces
         // no element in the output at all.
         XElement sourceContainerFdi = new XElement("Source");
-        this.AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, node, reference, ref sourceContainerFdi, ref status);
+        this.AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, node, reference, ref sourceContainerFdi, ref readInfo);
 
         // On an early return the Source element is never added to the grandparent, so any status
         // recorded while reading validity is dropped with it.
@@ -97,11 +97,11 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
         // Members and the display attributes are added before the element is attached, so the
         // parent never holds a partly built Source.
         MemberElementWriter.AddMemberElements(sourceContainerFdi, reference, myStatusXmlFactory);
-        this.AddAttributeElements(myRequiredAttributeList, node, reference, ref sourceContainerFdi, ref status);
+        this.AddAttributeElements(myRequiredAttributeList, node, reference, ref sourceContainerFdi, ref readInfo);
         grandParentContainer.Add(sourceContainerFdi);
         // Children are serialized after the element is attached; they write into the same
         // instance, so the output still receives them.
-        this.SerializeChildren(reference, node, ref sourceContainerFdi, ref status);
+        this.SerializeChildren(reference, node, ref sourceContainerFdi, ref readInfo);
     }
 
     #endregion
@@ -114,8 +114,8 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
     /// <param name="reference">The source reference.</param>
     /// <param name="context">The node context.</param>
     /// <param name="destinationElement">The source element.</param>
-    /// <param name="status">The attribute read information.</param>
-    private void SerializeChildren(Reference reference, NodeContext context, ref XElement destinationElement, ref AttributeReadInfo status)
+    /// <param name="readInfo">The attribute read information.</param>
+    private void SerializeChildren(Reference reference, NodeContext context, ref XElement destinationElement, ref AttributeReadInfo readInfo)
     {
         // A failed child read still leaves an empty MemberParameters element carrying an
         // AttributeStatus, so the output keeps its shape whether or not the read succeeds.
@@ -127,7 +127,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
         {
             // The child identifiers request is recorded in the read info only when the read
             // succeeded.
-            status.Add(new AttributeRequest(AttributeKeyword.Members, reference.Identifier));
+            readInfo.Add(new AttributeRequest(AttributeKeyword.Members, reference.Identifier));
 
             foreach (Reference childReference in childReferences)
             {
@@ -135,7 +135,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
                 // the writer the factory picks for its item kind.
                 if (myDdItemTypeFilter.IsMatchingDdItem(typeof(Source), childReference.DdItem))
                 {
-                    myDdElementWriterFactory.GetDdElementWriter(childReference.DdItem).WriteElement(destinationElement, memberParametersItem, childReference, context, ref status);
+                    myDdElementWriterFactory.GetDdElementWriter(childReference.DdItem).WriteElement(destinationElement, memberParametersItem, childReference, context, ref readInfo);
                 }
                 else
                 {
@@ -162,10 +162,10 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
 
         // The vertical axis comes before the Init, Refresh and Exit action lists, and the element
         // order in the output follows the order of these calls.
-        this.SerializeVerticalAxis(reference, context, destinationElement, ref status);
-        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.InitActions, ref status);
-        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.RefreshActions, ref status);
-        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.ExitActions, ref status);
+        this.SerializeVerticalAxis(reference, context, destinationElement, ref readInfo);
+        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.InitActions, ref readInfo);
+        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.RefreshActions, ref readInfo);
+        myKeywordApplier.ApplyKeyword(destinationElement, destinationElement, reference, context, AttributeKeyword.ExitActions, ref readInfo);
     }
 
     /// <summary>
@@ -174,8 +174,8 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
     /// <param name="reference">The source reference.</param>
     /// <param name="context">The node context.</param>
     /// <param name="destinationElement">The source element.</param>
-    /// <param name="status">The attribute read information.</param>
-    private void SerializeVerticalAxis(Reference reference, NodeContext context, XElement destinationElement, ref AttributeReadInfo status)
+    /// <param name="readInfo">The attribute read information.</param>
+    private void SerializeVerticalAxis(Reference reference, NodeContext context, XElement destinationElement, ref AttributeReadInfo readInfo)
     {
         Status axisStatus = ConfigurationSynchronousWrapper.TryGetChildren((IConfigurationNode)context.UidNode, context.CallContext, reference, AttributeKeyword.YAxis, out IEnumerable<Reference> axisReferences);
         XElement verticalAxisItem = new XElement("VerticalAxis");
@@ -189,7 +189,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
             return;
         }
 
-        status.Add(new AttributeRequest(AttributeKeyword.YAxis, reference.Identifier));
+        readInfo.Add(new AttributeRequest(AttributeKeyword.YAxis, reference.Identifier));
         List<Reference> axisReferenceList = axisReferences.ToList();
 
         // Having no axis is not an error: the empty VerticalAxis gets an explicit success status
@@ -203,7 +203,7 @@ public class ReferenceXmlBuilder : XmlNodeGeneratorBase, IElementWriter
 
         // Only the first axis reference is used; any further ones are ignored.
         Reference axisReference = axisReferenceList.First();
-        myElementUpdater.UpdateElement(destinationElement, verticalAxisItem, axisReference, context, ref status);
+        myElementUpdater.UpdateElement(destinationElement, verticalAxisItem, axisReference, context, ref readInfo);
     }
 
     #endregion

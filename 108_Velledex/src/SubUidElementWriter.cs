@@ -44,7 +44,7 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
 
     public void WriteElement(XElement variableMetadataNode, XElement insertNode,
         Reference referenceToItem, NodeContext resolutionContext,
-        ref AttributeReadInfo status)
+        ref AttributeReadInfo readInfo)
     {
         XElement writeAsOneNode = new XElement("WriteAsOne");
 
@@ -52,7 +52,7 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
         // expanding its children.
         if (subUidRules.IsSubUid(UidType.WriteAsOne))
         {
-            AddReviewNodeId(referenceToItem, resolutionContext, attributes, false, ref writeAsOneNode, ref status);
+            AddReviewNodeId(referenceToItem, resolutionContext, attributes, false, ref writeAsOneNode, ref readInfo);
             insertNode.Add(writeAsOneNode);
         }
         else
@@ -65,28 +65,28 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
             insertNode.Add(writeAsOneNode);
             WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.WriteAsOneItems,
                 referenceWriter.HasReference(variableMetadataNode, referenceToItem),
-                isUidRequestFactory, ref writeAsOneNode, ref status);
+                isUidRequestFactory, ref writeAsOneNode, ref readInfo);
         }
         SetStatus(referenceToItem, ref writeAsOneNode);
     }
 
     public XElement UpdateUiElement(XElement variableMetadataNode, XElement insertNode,
         Reference referenceToItem, NodeContext resolutionContext,
-        ref AttributeReadInfo status)
+        ref AttributeReadInfo readInfo)
     {
         XElement writeAsOneNode = new XElement("WriteAsOne");
         insertNode.Add(writeAsOneNode);
         bool isUidRequestFactory = resolutionContext.UidNode is UidRequestNode;
         WriteChildItems(referenceToItem, resolutionContext, attributes, AttributeKeyword.WriteAsOneItems,
             referenceWriter.HasReference(variableMetadataNode, referenceToItem),
-            isUidRequestFactory, ref writeAsOneNode, ref status);
+            isUidRequestFactory, ref writeAsOneNode, ref readInfo);
         SetStatus(referenceToItem, ref writeAsOneNode);
         return writeAsOneNode;
     }
 
     public void UpdateElementReference(IUidSourceNode sourceNode, XElement insertNode,
         Reference referenceToItem, NodeContext resolutionContext,
-        ref AttributeReadInfo status)
+        ref AttributeReadInfo readInfo)
     {
         XElement writeAsOneNode = new XElement("WriteAsOne");
         var validityAttributes = new Dictionary<AttributeNameEnum, string>
@@ -96,14 +96,14 @@ public class SubUidElementWriter : ReferenceWriterBase, IElementWriter, IUiEleme
 
         // Validity is read first so that an invalid item exits before any other attributes are
         // read and before anything is inserted.
-        AddAttributeElements(validityAttributes, resolutionContext, referenceToItem, ref writeAsOneNode, ref status);
+        AddAttributeElements(validityAttributes, resolutionContext, referenceToItem, ref writeAsOneNode, ref readInfo);
 
         if (!IsValidityEnabled(writeAsOneNode, referenceToItem.DdItem))
         {
             return;
         }
 
-        AddAttributeElements(attributes, resolutionContext, referenceToItem, ref writeAsOneNode, ref status);
+        AddAttributeElements(attributes, resolutionContext, referenceToItem, ref writeAsOneNode, ref readInfo);
         // The cast assumes every IUidSourceNode passed here also implements INode, and it throws
         // otherwise.
         writeAsOneNode.SetAttributeValue("NodeId", ((INode)sourceNode).NodeId.ToString());
