@@ -30,7 +30,7 @@ public class ImageResourceBuilder : IStateWriter
         return "Image";
     }
 
-    public void WriteState(ParameterArguments data, ref AttributeReadInfo context)
+    public void WriteState(ParameterArguments data, ref AttributeReadInfo readInfo)
     {
         // A missing Path attribute and an empty Path value are logged separately but both end in
         // the same ElementStatus error.

@@ -39,7 +39,7 @@ public abstract class ResourceFileBuilder
     /// Writes one resource element into the value element; any exception is logged and replaced by
     /// an ElementStatus element, so the caller always receives exactly one child.
     /// </summary>
-    public void WriteState(ParameterArguments data, ref AttributeReadInfo context)
+    public void WriteState(ParameterArguments data, ref AttributeReadInfo readInfo)
     {
         XElement element;
         try
@@ -50,7 +50,7 @@ public abstract class ResourceFileBuilder
             }
             else
             {
-                element = GenerateWithItems(new ParameterContext(data), ref context);
+                element = GenerateWithItems(new ParameterContext(data), ref readInfo);
             }
         }
         catch (Exception e)
@@ -112,9 +112,9 @@ public abstract class ResourceFileBuilder
     /// state writers fill its Items from the items of the definition.
     /// </summary>
     /// <param name="item">current item to be processed</param>
-    /// <param name="context">where errors are reported to</param>
+    /// <param name="readInfo">where errors are reported to</param>
     /// <returns type="XElement">item processed</returns>
-    private XElement GenerateWithItems(ParameterContext item, ref AttributeReadInfo context)
+    private XElement GenerateWithItems(ParameterContext item, ref AttributeReadInfo readInfo)
     {
         XElement aNewElement = ModelXmlExtensions.BuildDataElement(ResourceElementName, _statusXmlFactory);
         XElement label = item.GetElement().Element("Label");
@@ -131,7 +131,7 @@ public abstract class ResourceFileBuilder
             // Item kinds with no registered writer are skipped silently.
             if (writer != null)
             {
-                writer.WriteState(new ParameterArguments(itemSurrogate, aItemsXe, item.GetNode(), item.GetCallContext()), ref context);
+                writer.WriteState(new ParameterArguments(itemSurrogate, aItemsXe, item.GetNode(), item.GetCallContext()), ref readInfo);
             }
         }
         return aNewElement;
@@ -140,8 +140,8 @@ public abstract class ResourceFileBuilder
     /// <summary>
     /// Always uses the item-based layout, whatever the UID type.
     /// </summary>
-    public XElement Transform(ParameterContext item, ref AttributeReadInfo context)
+    public XElement Transform(ParameterContext item, ref AttributeReadInfo readInfo)
     {
-        return GenerateWithItems(item, ref context);
+        return GenerateWithItems(item, ref readInfo);
     }
 }
