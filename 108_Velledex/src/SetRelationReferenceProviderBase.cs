@@ -18,16 +18,16 @@ using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Referenc
 public abstract class SetRelationReferenceProviderBase
 {
     private readonly Type _relationType;
-    private readonly Type _relationNode;
+    private readonly Type _relationNodeType;
     private readonly Func<ISetNode, string, CallContext, GetItemByNameResult> _getRelationByName;
 
     /// <param name="relationType">The node type's type definition (e.g. RefreshRelationType).</param>
-    /// <param name="relationNode">The node class (e.g. RefreshRelationNode).</param>
+    /// <param name="relationNodeType">The node class (e.g. RefreshRelationNode).</param>
     /// <param name="getRelationByName">The configuration's lookup of one relation of the set by name.</param>
-    protected SetRelationReferenceProviderBase(Type relationType, Type relationNode, Func<ISetNode, string, CallContext, GetItemByNameResult> getRelationByName)
+    protected SetRelationReferenceProviderBase(Type relationType, Type relationNodeType, Func<ISetNode, string, CallContext, GetItemByNameResult> getRelationByName)
     {
         _relationType = relationType;
-        _relationNode = relationNode;
+        _relationNodeType = relationNodeType;
         _getRelationByName = getRelationByName;
     }
 
@@ -63,7 +63,7 @@ public abstract class SetRelationReferenceProviderBase
             topologyElement.View.ConfigurationManager,
             topologyElement.View.AccessControlNode,
             ((IdedItem)relation.DdItem).Name,
-            new NodeType(_relationType, _relationNode, typeof(HasComponent)),
+            new NodeType(_relationType, _relationNodeType, typeof(HasComponent)),
             topologyElement.WorkspaceHandle);
     }
 }
