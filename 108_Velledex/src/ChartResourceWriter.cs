@@ -16,7 +16,7 @@ using Velledex.CCS.InformationModel.Framework.Common;
 public class ChartResourceWriter : IStateWriter, IXmlTransformer
 {
     private readonly IReferenceStore _uidContext;
-    private readonly IStatusXmlFactory translator;
+    private readonly IStatusXmlFactory _statusXmlFactory;
     private readonly ISubUidRules _subUidRules;
     private readonly IUidAttributeWriter _attributeWriter;
     private readonly ILogger _logger;
@@ -32,7 +32,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
     public ChartResourceWriter(IReferenceStore uidContext, IStatusXmlFactory statusXmlFactory, ISubUidRules subUidRules, IUidAttributeWriter attributeWriter, ILogger logger)
     {
         _uidContext = uidContext;
-        translator = statusXmlFactory;
+        _statusXmlFactory = statusXmlFactory;
         _subUidRules = subUidRules;
         _attributeWriter = attributeWriter;
         _logger = logger;
@@ -72,7 +72,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         } catch (Exception exception) {
             // Any failure in either build path is replaced by a Bad ElementStatus, so the value
             // element still gets exactly one child.
-            element = translator.CreateStatusElement("ElementStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.ResourceFileGenerationFailed, StatusType.Bad, false));
+            element = _statusXmlFactory.CreateStatusElement("ElementStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.ResourceFileGenerationFailed, StatusType.Bad, false));
             // The log message reads the system id from the node again, so this line assumes the
             // node is an IConfigurationNode with a device.
             LogEntry logEntry = new LogEntry(string.Format("Error building XML for Resource File Chart.  SystemId: {0}", ((IConfigurationNode)arguments.GetNode()).AccessControlNode.SystemId), new List<string> { "Information Model", "ResourceFiles" }, System.Diagnostics.TraceEventType.Error);
@@ -122,16 +122,16 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         _uidContext.AddReference((INode)context.GetNode(), chartItem);
         var reference = ((INode)context.GetNode()).GetReference(uid, context.GetCallContext());
         // A missing ChartType becomes an empty placeholder element rather than being left out.
-        var chartType = source.Element("ChartType") ?? new XElement("ChartType", translator.CreateEmptyElement());
+        var chartType = source.Element("ChartType") ?? new XElement("ChartType", _statusXmlFactory.CreateEmptyElement());
         var chartUid = new XElement("Chart", new object[]
         {
             new XAttribute("NodeId", reference.Target.NodeId),
             new XElement("Validity", UidXml.BoolTrue),
-            new XElement("Label", translator.CreateEmptyElement()),
-            new XElement("Help", translator.CreateEmptyElement()),
+            new XElement("Label", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("Help", _statusXmlFactory.CreateEmptyElement()),
             chartType,
             new XElement("Visibility", UidXml.BoolTrue),
-            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
+            new XElement("Bookmark", _statusXmlFactory.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
         });
         return chartUid;
     }
@@ -145,13 +145,13 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         var width = parent.Element("Width") ?? new XElement("Width", "Medium");
         var length = parent.Element("Length") ?? new XElement("Length", "600000");
         var cycleTime = parent.Element("CycleTime") ?? new XElement("CycleTime", "1000");
-        var chartType = parent.Element("ChartType") ?? new XElement("ChartType", translator.CreateEmptyElement());
+        var chartType = parent.Element("ChartType") ?? new XElement("ChartType", _statusXmlFactory.CreateEmptyElement());
         var sources = new XElement("Sources");
         var chart = new XElement("Chart", new object[]
         {
             new XElement("Validity", UidXml.BoolTrue),
-            new XElement("Label", translator.CreateEmptyElement()),
-            new XElement("Help", translator.CreateEmptyElement()),
+            new XElement("Label", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("Help", _statusXmlFactory.CreateEmptyElement()),
             height,
             width,
             chartType,
@@ -159,7 +159,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
             cycleTime,
             new XElement("Visibility", UidXml.BoolTrue),
             sources,
-            new XElement("Bookmark", translator.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
+            new XElement("Bookmark", _statusXmlFactory.CreateStatusElement("AttributeStatus", new Status(Velledex.CCS.Common.Status.StatusCodes.InformationModelStatus.NotBookmarkable, StatusType.Bad, false)))
         });
 
         // Descendants matches Source elements at any depth under the chart, not only its direct
@@ -198,7 +198,7 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         var result = ModelXmlExtensions.TranslateMoniker(context.GetNode(), source, ref info, context.GetCallContext());
         if (!result.Status.IsSuccessful)
         {
-            return translator.CreateStatusElement("ElementStatus", result.Status);
+            return _statusXmlFactory.CreateStatusElement("ElementStatus", result.Status);
         }
 
         var translatedReference = result.Reference;
@@ -214,17 +214,17 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         var reference = ((INode)context.GetNode()).GetReference(strAttributeName, context.GetCallContext());
         // The variable type is built from the translated reference, not from the node reference
         // looked up on the line above.
-        var paramSource = ParameterXmlBuilder.BuildVariableType(translatedReference, context, translator, ref info);
+        var paramSource = ParameterXmlBuilder.BuildVariableType(translatedReference, context, _statusXmlFactory, ref info);
 
         var xelement = new XElement("MemberParameter",
             new XAttribute("NodeId", reference.Target.NodeId),
-            new XElement("MemberName", translator.CreateEmptyElement()),
-            new XElement("MemberHelp", translator.CreateEmptyElement()),
-            new XElement("MemberDescription", translator.CreateEmptyElement()),
+            new XElement("MemberName", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("MemberHelp", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("MemberDescription", _statusXmlFactory.CreateEmptyElement()),
             paramSource,
-            new XElement("DisplayLabel", translator.CreateEmptyElement()),
-            new XElement("DisplayValue", translator.CreateEmptyElement()),
-            new XElement("DisplayUnits", translator.CreateEmptyElement()));
+            new XElement("DisplayLabel", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("DisplayValue", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("DisplayUnits", _statusXmlFactory.CreateEmptyElement()));
         // The uid details are attributed to ParameterUidGenerator so that member parameters carry
         // the same details as ordinary parameters.
         _attributeWriter.AddBookmarkElement(xelement, typeof(Velledex.CCS.InformationModel.Fdi.Uid.ParameterUidGenerator), translatedReference.DdItem.GetType(), translatedReference.Identifier);
@@ -236,15 +236,15 @@ public class ChartResourceWriter : IStateWriter, IXmlTransformer
         return new XElement("Source", new object[]
         {
             new XElement("Validity", UidXml.BoolTrue),
-            new XElement("MemberName", translator.CreateEmptyElement()),
-            new XElement("MemberHelp", translator.CreateEmptyElement()),
-            new XElement("MemberDescription", translator.CreateEmptyElement()),
-            new XElement("Label", translator.CreateEmptyElement()),
-            new XElement("Help", translator.CreateEmptyElement()),
+            new XElement("MemberName", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("MemberHelp", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("MemberDescription", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("Label", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("Help", _statusXmlFactory.CreateEmptyElement()),
             new XElement("Emphasis", UidXml.BoolFalse),
-            new XElement("LineType", translator.CreateEmptyElement()),
-            new XElement("LineColor", translator.CreateEmptyElement()),
-            new XElement("ItemId", translator.CreateEmptyElement()),
+            new XElement("LineType", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("LineColor", _statusXmlFactory.CreateEmptyElement()),
+            new XElement("ItemId", _statusXmlFactory.CreateEmptyElement()),
             new XElement("Visibility", UidXml.BoolTrue),
             memberParameters,
             verticalAxisElement,
