@@ -6,5 +6,5 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// </summary>
 public interface IElementRefUpdater
 {
-    void UpdateElementReference(IUidSourceNode node, XElement element, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
+    void UpdateElementReference(IUidSourceNode node, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
 }

@@ -6,5 +6,5 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// </summary>
 public interface IElementWriter
 {
-    void WriteElement(XElement specifier, XElement element, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
+    void WriteElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
 }

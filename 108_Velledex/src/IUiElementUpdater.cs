@@ -6,5 +6,5 @@ using Velledex.CCS.Configuration.Interfaces.Items.Reference;
 /// </summary>
 public interface IUiElementUpdater
 {
-    XElement UpdateUiElement(XElement specifier, XElement element, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
+    XElement UpdateUiElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo);
 }
