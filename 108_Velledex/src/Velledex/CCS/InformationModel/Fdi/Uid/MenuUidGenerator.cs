@@ -52,19 +52,19 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void WriteElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public void WriteElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
             XElement xElement = new XElement("Menu");
-            bool success = _referenceWriter.TryGetReference(node, reference, ref xElement);
+            bool success = _referenceWriter.TryGetReference(source, reference, ref xElement);
             // Validity is written before anything else so that IsValidityEnabled can read it from
             // the element.
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             // Label, Help and Visibility are written here, before the validity check, so they are
             // present in both branches below.
-            ProcessElement(node, _attributesToFormat, reference, context, readInfo, xElement);
-            // An invalid menu returns before it is added, leaving the requestor unchanged.
+            ProcessElement(source, _attributesToFormat, reference, context, readInfo, xElement);
+            // An invalid menu returns before it is added, leaving the parent unchanged.
             if (!IsValidityEnabled(xElement, reference.DdItem))
             {
                 return;
@@ -73,18 +73,18 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             if (_subUidRules.IsSubUid(UidType.Menu))
             {
                 // In sub-UID mode the menu is written as a reference by node id. It is added only
-                // after AddReviewNodeId, so the requestor gets the instance that call leaves in
+                // after AddReviewNodeId, so the parent gets the instance that call leaves in
                 // xElement.
                 AddReviewNodeId(reference, context, _attributesToFormat, success, ref xElement, ref readInfo);
-                requestor.Add(xElement);
+                parent.Add(xElement);
             }
             else
             {
                 // True when the current UID node is the request node itself.
                 bool requestorIsOwnParent = context.UidNode is UidRequestNode;
-                // The menu is attached to the requestor before its children are written, so it
+                // The menu is attached to the parent before its children are written, so it
                 // already has its parent during WriteChildItems.
-                requestor.Add(xElement);
+                parent.Add(xElement);
                 WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref readInfo);
             }
 
@@ -95,13 +95,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public XElement UpdateUiElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public XElement UpdateUiElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             // Unlike WriteElement, this path has no validity check. The menu is always attached to
-            // the requestor and returned.
+            // the parent and returned.
             XElement xElement = new XElement("Menu");
-            requestor.Add(xElement);
-            bool formattedAttributeAdded = _referenceWriter.TryGetReference(node, reference, ref xElement);
+            parent.Add(xElement);
+            bool formattedAttributeAdded = _referenceWriter.TryGetReference(source, reference, ref xElement);
             bool requestorIsOwnParent = context.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded, requestorIsOwnParent, ref xElement, ref readInfo);
@@ -112,7 +112,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void UpdateElementReference(IUidSourceNode menuNode, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public void UpdateElementReference(IUidSourceNode menuNode, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             XElement xElement = new XElement("Menu");
 
@@ -130,7 +130,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             xElement.SetAttributeValue("NodeId", ((INode)menuNode).NodeId.ToString());
             AddBookmark(reference, ref xElement);
             // The menu is added last, only after all of its attributes are complete.
-            requestor.Add(xElement);
+            parent.Add(xElement);
         }
 
         /// <summary>

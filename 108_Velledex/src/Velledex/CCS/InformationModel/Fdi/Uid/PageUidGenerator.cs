@@ -52,12 +52,12 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void WriteElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public void WriteElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
             XElement xElement = new XElement("Page");
-            bool success = _referenceWriter.TryGetReference(node, reference, ref xElement);
+            bool success = _referenceWriter.TryGetReference(source, reference, ref xElement);
             // Validity must be on the element before IsValidityEnabled reads it.
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             // An invalid page returns before it is added. Unlike the menu path, Label, Help and
@@ -70,10 +70,10 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             if (_subUidRules.IsSubUid(UidType.Page))
             {
                 // In sub-UID mode the page is written as a reference by node id. It is added after
-                // AddReviewNodeId, so the requestor gets the instance that call leaves in
+                // AddReviewNodeId, so the parent gets the instance that call leaves in
                 // xElement.
                 AddReviewNodeId(reference, context, _attributesToFormat, success, ref xElement, ref readInfo);
-                requestor.Add(xElement);
+                parent.Add(xElement);
             }
             else
             {
@@ -81,7 +81,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 bool requestorIsOwnParent = context.UidNode is UidRequestNode;
                 // The page is attached before its children are written, so it already has its
                 // parent during WriteChildItems.
-                requestor.Add(xElement);
+                parent.Add(xElement);
                 WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref readInfo);
             }
 
@@ -92,13 +92,13 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public XElement UpdateUiElement(XElement node, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public XElement UpdateUiElement(XElement source, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
-            // This path has no validity check. The page is always attached to the requestor and
+            // This path has no validity check. The page is always attached to the parent and
             // returned.
             XElement xElement = new XElement("Page");
-            requestor.Add(xElement);
-            bool formattedAttributeAdded = _referenceWriter.TryGetReference(node, reference, ref xElement);
+            parent.Add(xElement);
+            bool formattedAttributeAdded = _referenceWriter.TryGetReference(source, reference, ref xElement);
             bool requestorIsOwnParent = context.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context,reference, ref xElement, ref readInfo);
             WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded,
@@ -110,7 +110,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         ///     <inheritdoc />
         /// </summary>
-        public void UpdateElementReference(IUidSourceNode menunode, XElement requestor, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
+        public void UpdateElementReference(IUidSourceNode menunode, XElement parent, Reference reference, NodeContext context, ref AttributeReadInfo readInfo)
         {
             XElement xElement = new XElement("Page");
 
@@ -128,7 +128,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             xElement.SetAttributeValue("NodeId", ((INode)menunode).NodeId.ToString());
             AddBookmark(reference, ref xElement);
             // The page is added last, only after all of its attributes are complete.
-            requestor.Add(xElement);
+            parent.Add(xElement);
         }
 
         /// <summary>
