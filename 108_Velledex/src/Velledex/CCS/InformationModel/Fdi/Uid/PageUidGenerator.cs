@@ -57,7 +57,7 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // Passed by ref to the helpers below, so this variable always holds the element they
             // last produced.
             XElement xElement = new XElement("Page");
-            bool success = _referenceWriter.TryGetReference(source, reference, ref xElement);
+            bool reviewMode = _referenceWriter.TryGetReference(source, reference, ref xElement);
             // Validity must be on the element before IsValidityEnabled reads it.
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context, reference, ref xElement, ref readInfo);
             // An invalid page returns before it is added. Unlike the menu path, Label, Help and
@@ -72,17 +72,17 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
                 // In sub-UID mode the page is written as a reference by node id. It is added after
                 // AddReviewNodeId, so the parent gets the instance that call leaves in
                 // xElement.
-                AddReviewNodeId(reference, context, _attributesToFormat, success, ref xElement, ref readInfo);
+                AddReviewNodeId(reference, context, _attributesToFormat, reviewMode, ref xElement, ref readInfo);
                 parent.Add(xElement);
             }
             else
             {
                 // True when the current UID node is the request node itself.
-                bool requestorIsOwnParent = context.UidNode is UidRequestNode;
+                bool isUidRequest = context.UidNode is UidRequestNode;
                 // The page is attached before its children are written, so it already has its
                 // parent during WriteChildItems.
                 parent.Add(xElement);
-                WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, success, requestorIsOwnParent, ref xElement, ref readInfo);
+                WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, reviewMode, isUidRequest, ref xElement, ref readInfo);
             }
 
             // Package markup is set last, on the element that is already attached.
@@ -98,11 +98,11 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
             // returned.
             XElement xElement = new XElement("Page");
             parent.Add(xElement);
-            bool formattedAttributeAdded = _referenceWriter.TryGetReference(source, reference, ref xElement);
-            bool requestorIsOwnParent = context.UidNode is UidRequestNode;
+            bool reviewMode = _referenceWriter.TryGetReference(source, reference, ref xElement);
+            bool isUidRequest = context.UidNode is UidRequestNode;
             AddAttributeElements(new Dictionary<AttributeNameEnum, string>() { { AttributeNameEnum.Validity, "Validity" } }, context,reference, ref xElement, ref readInfo);
-            WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, formattedAttributeAdded,
-                requestorIsOwnParent, ref xElement, ref readInfo);
+            WriteChildItems(reference, context, _attributesToFormat, AttributeKeyword.Items, reviewMode,
+                isUidRequest, ref xElement, ref readInfo);
             AddBookmark(reference, ref xElement);
             return xElement;
         }
@@ -134,9 +134,9 @@ namespace Velledex.CCS.InformationModel.Fdi.Uid
         /// <summary>
         /// <inheritdoc/>
         /// </summary>
-        protected override void WriteChildItems(Reference reference, NodeContext context, IDictionary<AttributeNameEnum,string> formattedAttributes, AttributeKeyword keyword, bool formattedSuccessfully, bool requestorIsOwnParent, ref XElement xElement, ref AttributeReadInfo readInfo)
+        protected override void WriteChildItems(Reference reference, NodeContext context, IDictionary<AttributeNameEnum,string> formattedAttributes, AttributeKeyword keyword, bool reviewMode, bool isUidRequest, ref XElement xElement, ref AttributeReadInfo readInfo)
         {
-            base.WriteChildItems(reference, context, formattedAttributes, keyword, formattedSuccessfully, requestorIsOwnParent, ref xElement, ref readInfo);
+            base.WriteChildItems(reference, context, formattedAttributes, keyword, reviewMode, isUidRequest, ref xElement, ref readInfo);
 
             // The six action lists are applied after the base items, using the page element as both
             // source and target.
