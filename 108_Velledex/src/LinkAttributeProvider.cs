@@ -204,7 +204,6 @@ public class LinkAttributeProvider : OutboundSubscriptionHandler, IAttributeProv
 
 	public StatusHolder EndUnsubscribe(IAsyncResult result)
 	{
-		var results = ((AsyncResult<StatusHolder>)result).EndInvoke();
-		return results;
+		return ((AsyncResult<StatusHolder>)result).EndInvoke();
 	}
 }

@@ -173,8 +173,7 @@ public class LockStatusAttributeProvider : IAttributeProvider, ISubscriptionProv
 
 	public StatusHolder EndUnsubscribe(IAsyncResult asyncResult)
 	{
-		var result = ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
-		return result;
+		return ((AsyncResult<StatusHolder>)asyncResult).EndInvoke();
 	}
 
 	private void LockStatusChangedEventHandler(object sender, ValueEventArgs<ILockable> lockStatusChangedEventInfo)
