@@ -57,29 +57,29 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         /// Any exception during a transition reaches ErrorSet, which does nothing, so a failed
         /// action leaves the result lists as they were at the failure.
         /// </summary>
-        private void EmptyString(ILayoutItem arg1, IContext arg2)
+        private void EmptyString(ILayoutItem item, IContext context)
         {
-            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
             // Each call builds a new empty list so no two cells share one list.
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
             conversion.MasterResultList.Add(clone);
         }
 
-        private void EmptyCell(ILayoutItem item, IContext arg2)
+        private void EmptyCell(ILayoutItem item, IContext context)
         {
-            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
             conversion.MasterResultList.Add(clone);
             // Order matters: the empty cell must precede the item in MasterResultList.
             conversion.MasterResultList.Add(item);
         }
 
-        private static void AddItemToCurrentCell(ILayoutItem item, IContext arg2)
+        private static void AddItemToCurrentCell(ILayoutItem item, IContext context)
         {
-            var context = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
             // Replaces rather than appends, discarding whatever CellItemList held before the
             // break.
-            context.CellItemList = new List<ILayoutItem> {item};
+            conversion.CellItemList = new List<ILayoutItem> {item};
         }
 
         private void FinalCellAdded(ILayoutItem item, IContext context)
@@ -89,7 +89,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
             conversion.MasterResultList.Add(clone);
         }
-        private void ErrorSet(Exception arg1, IContext arg2)
+        private void ErrorSet(Exception ex, IContext context)
         {
         }
     }

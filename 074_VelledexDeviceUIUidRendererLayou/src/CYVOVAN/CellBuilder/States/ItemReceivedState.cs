@@ -49,9 +49,9 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
                     states[CellAnalyzerStateEnum.EndState]));
         }
 
-        private void EmptyString(ILayoutItem arg1, IContext arg2)
+        private void EmptyString(ILayoutItem item, IContext context)
         {
-            var conversion = arg2 as ICellAnalyzerContext<ILayoutItem>;
+            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
             // The cell wraps CellItemList itself; AddItemToCurrentCell in CbFromRbState replaces
             // that list with a new one, so this cell is not affected later.
             var clone = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
@@ -93,7 +93,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
                 }
             }
         }
-        private void ErrorSet(Exception arg1, IContext arg2)
+        private void ErrorSet(Exception ex, IContext context)
         {
         }
     }
