@@ -59,35 +59,35 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         /// </summary>
         private void EmptyString(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // Each call builds a new empty list so no two cells share one list.
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            conversion.MasterResultList.Add(clone);
+            cellAnalyzerContext.MasterResultList.Add(clone);
         }
 
         private void EmptyCell(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            conversion.MasterResultList.Add(clone);
+            cellAnalyzerContext.MasterResultList.Add(clone);
             // Order matters: the empty cell must precede the item in MasterResultList.
-            conversion.MasterResultList.Add(item);
+            cellAnalyzerContext.MasterResultList.Add(item);
         }
 
         private static void AddItemToCurrentCell(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // Replaces rather than appends, discarding whatever CellItemList held before the
             // break.
-            conversion.CellItemList = new List<ILayoutItem> {item};
+            cellAnalyzerContext.CellItemList = new List<ILayoutItem> {item};
         }
 
         private void FinalCellAdded(ILayoutItem item, IContext context)
         {
            
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            conversion.MasterResultList.Add(clone);
+            cellAnalyzerContext.MasterResultList.Add(clone);
         }
         private void ErrorSet(Exception ex, IContext context)
         {

@@ -21,7 +21,7 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         /// </summary>
         public override void HandleEvent(IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
            
         }
     }

@@ -51,26 +51,26 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
 
         private void EmptyString(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // The cell wraps CellItemList itself; AddItemToCurrentCell in CbFromRbState replaces
             // that list with a new one, so this cell is not affected later.
-            var clone = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
-            conversion.MasterResultList.Add(clone);
+            var clone = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(clone);
         }
 
         private void ItemReceived(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
-            var clone = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
-            conversion.MasterResultList.Add(clone);
-            conversion.MasterResultList.Add(item);
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
+            var clone = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(clone);
+            cellAnalyzerContext.MasterResultList.Add(item);
         }
 
         private static void AddItemToCurrentCell(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // Appends to the same list the next closed cell will wrap.
-            conversion.CellItemList.Add(item);
+            cellAnalyzerContext.CellItemList.Add(item);
         }
 
         /// <summary>
@@ -78,18 +78,18 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         /// </summary>
         private void FinalCellAdded(ILayoutItem item, IContext context)
         {
-            var conversion = context as ICellAnalyzerContext<ILayoutItem>;
-            var finalCell = new CellViewModel(conversion.CellItemList, Logger, LayoutRule);
-            conversion.MasterResultList.Add(finalCell);
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
+            var finalCell = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(finalCell);
             // A wide image that is not inline ends its row, so an extra empty cell follows it. For
             // example an image spanning XSpanCount 2 yields the closed cell and then one empty
             // cell; a span of 1 yields only the closed cell.
-            if (conversion.CellItemList.Last() is IImageViewModel image && !image.IsInLineImage)
+            if (cellAnalyzerContext.CellItemList.Last() is IImageViewModel image && !image.IsInLineImage)
             {
                 if (image.XSpanCount > 1)
                 {
                     var lastCell = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-                    conversion.MasterResultList.Add(lastCell);
+                    cellAnalyzerContext.MasterResultList.Add(lastCell);
                 }
             }
         }
