@@ -61,15 +61,15 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         {
             var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // Each call builds a new empty list so no two cells share one list.
-            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            cellAnalyzerContext.MasterResultList.Add(clone);
+            var emptyCell = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(emptyCell);
         }
 
         private void EmptyCell(ILayoutItem item, IContext context)
         {
             var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
-            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            cellAnalyzerContext.MasterResultList.Add(clone);
+            var emptyCell = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(emptyCell);
             // Order matters: the empty cell must precede the item in MasterResultList.
             cellAnalyzerContext.MasterResultList.Add(item);
         }
@@ -86,8 +86,8 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         {
            
             var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
-            var clone = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
-            cellAnalyzerContext.MasterResultList.Add(clone);
+            var emptyCell = new CellViewModel(new List<ILayoutItem>(), Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(emptyCell);
         }
         private void ErrorSet(Exception ex, IContext context)
         {

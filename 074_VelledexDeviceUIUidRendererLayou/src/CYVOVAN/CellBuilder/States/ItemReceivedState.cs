@@ -54,15 +54,15 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
             var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             // The cell wraps CellItemList itself; AddItemToCurrentCell in CbFromRbState replaces
             // that list with a new one, so this cell is not affected later.
-            var clone = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
-            cellAnalyzerContext.MasterResultList.Add(clone);
+            var closedCell = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(closedCell);
         }
 
         private void ItemReceived(ILayoutItem item, IContext context)
         {
             var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
-            var clone = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
-            cellAnalyzerContext.MasterResultList.Add(clone);
+            var closedCell = new CellViewModel(cellAnalyzerContext.CellItemList, Logger, LayoutRule);
+            cellAnalyzerContext.MasterResultList.Add(closedCell);
             cellAnalyzerContext.MasterResultList.Add(item);
         }
 
