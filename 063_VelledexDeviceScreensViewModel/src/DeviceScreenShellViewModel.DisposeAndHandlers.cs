@@ -130,48 +130,48 @@ namespace Velledex.DeviceScreens.ViewModel
         }
 
         /// <summary> Key unpressed. </summary>
-        /// <param name="obj"> Specifies the key that was released. </param>
-        private void KeyUnpressed(Key? obj)
+        /// <param name="key"> Specifies the key that was released. </param>
+        private void KeyUnpressed(Key? key)
         {
-            Console.WriteLine($"KeyUnpressed({obj})");
+            Console.WriteLine($"KeyUnpressed({key})");
             // Only left and right Shift and Ctrl are tracked; a null or any other key leaves every
             // flag unchanged.
-            if (obj == Key.LeftShift)
+            if (key == Key.LeftShift)
             {
                 this.LeftShiftPressed = false;
             }
-            else if (obj == Key.LeftCtrl)
+            else if (key == Key.LeftCtrl)
             {
                 this.LeftCtrlPressed = false;
             }
-            else if (obj == Key.RightShift)
+            else if (key == Key.RightShift)
             {
                 this.RightShiftPressed = false;
             }
-            else if (obj == Key.RightCtrl)
+            else if (key == Key.RightCtrl)
             {
                 this.RightCtrlPressed = false;
             }
         }
 
         /// <summary> Key pressed. </summary>
-        /// <param name="obj"> Specifies the key that was pressed. </param>
-        private void KeyPressed(Key? obj)
+        /// <param name="key"> Specifies the key that was pressed. </param>
+        private void KeyPressed(Key? key)
         {
-            Console.WriteLine($"KeyPressed({obj})");
-            if (obj == Key.LeftShift)
+            Console.WriteLine($"KeyPressed({key})");
+            if (key == Key.LeftShift)
             {
                 this.LeftShiftPressed = true;
             }
-            else if (obj == Key.LeftCtrl)
+            else if (key == Key.LeftCtrl)
             {
                 this.LeftCtrlPressed = true;
             }
-            else if (obj == Key.RightShift)
+            else if (key == Key.RightShift)
             {
                 this.RightShiftPressed = true;
             }
-            else if (obj == Key.RightCtrl)
+            else if (key == Key.RightCtrl)
             {
                 this.RightCtrlPressed = true;
             }
