@@ -796,10 +796,10 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                     }
                 }
 
-                var local = Messenger;
-                if (local != null)
+                var messenger = Messenger;
+                if (messenger != null)
                 {
-                    local.Unregister(this);
+                    messenger.Unregister(this);
                 }
             }
 
