@@ -386,13 +386,13 @@ namespace Velledex.DeviceScreens.ViewModel
                                 Value value = (Value)attValue.Value;
                                 if (value.Quality.SecondaryQuality == QualityEnum.ValueOutOfRange)
                                 {
-                                    string val = value.Data.ToString();
+                                    string valueText = value.Data.ToString();
 
                                     // attName may be null if the Label attribute was not read, so
                                     // the browse name is listed instead. Only parameters whose
                                     // secondary quality is OutOfRange are listed; every failed
                                     // parameter with a Value is still logged below.
-                                    statusDetailsMessage.AppendLine(string.Format("\t{0}: {1}", attName != null ? attName.Value : parameter.BrowseName, val));
+                                    statusDetailsMessage.AppendLine(string.Format("\t{0}: {1}", attName != null ? attName.Value : parameter.BrowseName, valueText));
                                 }
 
                                 TransferConfigLogEntry logEntry = new TransferConfigLogEntry(string.Format("Transfer failed for {0}", pTransferConfigViewSpecifier.View.Id), TraceEventType.Error);
