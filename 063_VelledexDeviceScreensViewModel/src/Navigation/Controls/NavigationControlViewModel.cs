@@ -444,13 +444,13 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
 
             // Only the first node information selects the root. Its NavigationItemPath must equal
             // a root's path exactly.
-            var testValue = nodeInformations.FirstOrDefault().NavigationItemPath;
+            var firstNodePath = nodeInformations.FirstOrDefault().NavigationItemPath;
 
             bool isBound = false;
             // The first root with a matching path is loaded, and the search stops there.
             foreach (var keyValuePair in RootMenus)
             {
-                if (keyValuePair.Value.NavigationItemPath == testValue)
+                if (keyValuePair.Value.NavigationItemPath == firstNodePath)
                 {
                     var t = RootMenus[keyValuePair.Key].LoadTreeChildren(nodeInformations.FirstOrDefault());
 
