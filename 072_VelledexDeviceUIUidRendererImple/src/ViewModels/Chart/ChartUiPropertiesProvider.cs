@@ -359,7 +359,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 
             try
             {
-                string dummy = string.Empty;
+                string valueText = string.Empty;
                 // Parameter view models are read through their attribute data. Any other object is
                 // parsed from its own string form.
                 if (value is IParameterViewModel)
@@ -367,16 +367,16 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                     var param = (IParameterViewModel)value;
                     if (param.Value != null && ((IAttributeViewModel)param.Value).Data != null)
                     {
-                        dummy = ((IAttributeViewModel)param.Value).Data.ToString();
+                        valueText = ((IAttributeViewModel)param.Value).Data.ToString();
                     }
                 }
                 else if (value != null)
                 {
-                    dummy = value.ToString();
+                    valueText = value.ToString();
                 }
 
                 valueBasedDefaultValue = 0;
-                bool status = double.TryParse(dummy, out valueBasedDefaultValue);
+                bool status = double.TryParse(valueText, out valueBasedDefaultValue);
 
                 // Non-numeric text and NaN both return 0, so they count as a zero value in the
                 // limit calculation.
