@@ -172,10 +172,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
                 var actionSpecifier = e.Argument as ClientInvokeActionSpecifier;
                 if (actionSpecifier != null)
                 {
-                    var temp = actionSpecifier;
                     // The callback does nothing, and EndInvokeActions blocks this background
                     // worker until the device action finishes.
-                    IAsyncResult asyncResult = this.hostActionNotificationService.BeginInvokeActions(temp, new AsyncCallback(result => { }), null);
+                    IAsyncResult asyncResult = this.hostActionNotificationService.BeginInvokeActions(actionSpecifier, new AsyncCallback(result => { }), null);
                     this.hostActionNotificationService.EndInvokeActions(asyncResult);
                 }
             }
