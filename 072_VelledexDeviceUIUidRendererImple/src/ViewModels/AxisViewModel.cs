@@ -463,8 +463,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj is AxisViewModel obj1)
-                return Equals(obj1);
+            if (obj is AxisViewModel other)
+                return Equals(other);
             return false;
         }
 

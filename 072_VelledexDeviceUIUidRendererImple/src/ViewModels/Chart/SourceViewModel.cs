@@ -804,10 +804,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
         }
         public override bool Equals(object obj)
         {
-            SourceViewModel temp;
-            if ((temp = (obj as SourceViewModel)) != null)
+            SourceViewModel other;
+            if ((other = (obj as SourceViewModel)) != null)
             {   
-                return Equals(temp);
+                return Equals(other);
             }
 
             return false;
