@@ -404,10 +404,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             {
                 // Unit types that are not recognised all map to an empty string, so two such axes
                 // compare equal on units.
-                object val = GetUnitsValueString(Units.Data);
-                var oval = GetUnitsValueString(other.Units.Data);
+                object unitsText = GetUnitsValueString(Units.Data);
+                var otherUnitsText = GetUnitsValueString(other.Units.Data);
 
-                result = val.Equals(oval);
+                result = unitsText.Equals(otherUnitsText);
             }
 
             if (!result)
