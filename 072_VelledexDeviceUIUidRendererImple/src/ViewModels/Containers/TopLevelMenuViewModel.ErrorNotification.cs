@@ -143,16 +143,16 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 base.UniqueError.Clear();
                 foreach (var nextState in _rootErrors)
                 {
-                    var str = string.Empty;
+                    var errorMessage = string.Empty;
                     if (nextState == ErrorState.ErrorSubscribing)
                     {
-                        str = base.GetErrorMessage(nextState);
+                        errorMessage = base.GetErrorMessage(nextState);
                     }
 
-                    if (str != string.Empty)
+                    if (errorMessage != string.Empty)
                     {
 
-                        base.UniqueError.Add(str);
+                        base.UniqueError.Add(errorMessage);
 
                     }
                 }
