@@ -206,15 +206,15 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
                     return;
                 }
 
-                foreach (var temp in ValueList.ToList())
+                foreach (var element in ValueList.ToList())
                 {
-                    if (temp is IItemViewModel)
+                    if (element is IItemViewModel)
                     {
-                        (temp as IItemViewModel).View = this.View;
-                        (temp as IItemViewModel).IsReadOnly = IsReadOnly;
-                        if (temp is ISubWindowViewModel)
+                        (element as IItemViewModel).View = this.View;
+                        (element as IItemViewModel).IsReadOnly = IsReadOnly;
+                        if (element is ISubWindowViewModel)
                         {
-                            (temp as ISubWindowViewModel).SubWindowLaunchNotificationCallback = subWindowLaunchNotificationCallback;
+                            (element as ISubWindowViewModel).SubWindowLaunchNotificationCallback = subWindowLaunchNotificationCallback;
                         }
                     }
                 }
@@ -351,11 +351,11 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
             {
                 if (ValueList != null)
                 {
-                    foreach (var temp in ValueList.ToList())
+                    foreach (var element in ValueList.ToList())
                     {
-                        if (temp is IDynamicItem)
+                        if (element is IDynamicItem)
                         {
-                            (temp as IDynamicItem).RefreshState();
+                            (element as IDynamicItem).RefreshState();
                         }
                     }
                 }
@@ -367,11 +367,11 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
             {
                 if (ValueList != null)
                 {
-                    foreach (var temp in ValueList.ToList())
+                    foreach (var element in ValueList.ToList())
                     {
-                        if (temp is IDynamicItem)
+                        if (element is IDynamicItem)
                         {
-                            (temp as IDynamicItem).ResetFlags();
+                            (element as IDynamicItem).ResetFlags();
                         }
                     }
                 }
@@ -397,9 +397,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Grid
             {
                 lock (_lockObject)
                 {
-                    foreach (var temp in ValueList.ToList())
+                    foreach (var element in ValueList.ToList())
                     {
-                        (temp as IDisposable).Dispose();
+                        (element as IDisposable).Dispose();
                     }
 
                     ValueList.Clear();
