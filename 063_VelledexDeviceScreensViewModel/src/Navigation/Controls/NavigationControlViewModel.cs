@@ -540,8 +540,8 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
                     }
                 }
 
-                var d = Messenger;
-                d?.Unregister(this);
+                var messenger = Messenger;
+                messenger?.Unregister(this);
             }
 
             // The flag is set even when disposing is false, so a later call does no work.
