@@ -183,8 +183,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
            // Content and Status may still be unset when construction returns, and an exception
            // thrown by LoadDataAsync moves the view model to Error instead of reaching the
            // caller.
-           var tsk = Task.Run(() => LoadDataAsync());
-           tsk.ContinueWith(t =>
+           var loadTask = Task.Run(() => LoadDataAsync());
+           loadTask.ContinueWith(t =>
            {
                Status = new Status(t.Exception?.GetBaseException().Message, StatusType.Failure, new List<Status>(), false);
                State = ItemState.Error;
@@ -192,7 +192,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
            }, TaskContinuationOptions.OnlyOnFaulted);
            // ConfigureAwait returns an awaitable that is not kept or awaited, so this line has no
            // effect on how the task runs.
-           tsk.ConfigureAwait(false);
+           loadTask.ConfigureAwait(false);
         }
         #endregion ViewModel
 
