@@ -410,13 +410,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             try
             {
-                var ret = await ContentProcessor.SubscribeToModelGoneAsync();
+                var modelGoneResult = await ContentProcessor.SubscribeToModelGoneAsync();
 
                 // Only a ModelGone reply yields its status; otherwise null is returned, and
                 // UnsubscribeAsync passes that on to its caller.
-                if (ret.Data.ModelGone)
+                if (modelGoneResult.Data.ModelGone)
                 {
-                    return ret.Status;
+                    return modelGoneResult.Status;
                 }
             }
             catch (Exception err)
