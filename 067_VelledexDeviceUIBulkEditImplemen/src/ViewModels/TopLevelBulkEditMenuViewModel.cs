@@ -356,16 +356,16 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
         public bool HasParameters()
         {
             // The do/while(false) runs once. Only the read of Count is guarded by the lock.
-            bool ret;
+            bool hasParameters;
             do
             {
                 lock (_stateLockObject)
                 {
-                    ret = _bulkEditParameterItemDictionary.Count > 0;
+                    hasParameters = _bulkEditParameterItemDictionary.Count > 0;
                 }
             } while (false);
 
-            return ret;
+            return hasParameters;
         }
 
         /// <summary>
