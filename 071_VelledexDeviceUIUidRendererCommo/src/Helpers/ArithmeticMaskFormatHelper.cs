@@ -174,8 +174,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
         private ArithmeticFormatSpecifier.ParamFormatConversionDef GetDefaultFormatConversionType(ArithmeticValueType formatType, string variableType, int varSize)
         {
             var result = new ArithmeticFormatSpecifier.ParamFormatConversionDef();
-            var ct = variableType.IndexOfAny(formatSpecifier.SupportedTypes.ToCharArray());
-            result.ConversionType = variableType[ct];
+            var conversionTypeIndex = variableType.IndexOfAny(formatSpecifier.SupportedTypes.ToCharArray());
+            result.ConversionType = variableType[conversionTypeIndex];
 
             // Undefined value types are always matched against size-1 entries, whatever size was
             // passed in.
