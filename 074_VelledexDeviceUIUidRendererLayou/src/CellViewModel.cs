@@ -545,9 +545,9 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager
         }
         catch (Exception ex)
         {
-          var ste = new Velledex.CCS.Common.Logging.Interfaces.LogEntry("An exception occurred while process the Dispose(...)  for CellViewModel!", new List<string> { "UidRenderer" }, TraceEventType.Error);
-          ste.ExtendedProperties.Add("Exception", ex);
-          this.logger.Log(ste);
+          var logEntry = new Velledex.CCS.Common.Logging.Interfaces.LogEntry("An exception occurred while process the Dispose(...)  for CellViewModel!", new List<string> { "UidRenderer" }, TraceEventType.Error);
+          logEntry.ExtendedProperties.Add("Exception", ex);
+          this.logger.Log(logEntry);
         }
       }
     }
