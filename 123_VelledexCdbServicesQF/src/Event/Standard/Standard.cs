@@ -205,10 +205,10 @@ namespace Velledex.CdbServices.QF.Event.Standard{
 			lock(_Lock()){
 				// Gives -1 when the receiver is unknown. The entry is removed once its count
 				// reaches 0.
-				int x = ! _m_Receivers.ContainsKey(evRcvr) ? -1 : --_m_Receivers[evRcvr];
-				if (x <= 0){
+				int remainingCount = ! _m_Receivers.ContainsKey(evRcvr) ? -1 : --_m_Receivers[evRcvr];
+				if (remainingCount <= 0){
 					_m_Receivers.Remove(evRcvr);
-					Debug.Assert(x == 0, "No receiver to remove");
+					Debug.Assert(remainingCount == 0, "No receiver to remove");
 				}
 			}
 		}	// end of [class AutoAckn.RemoveRcvr()]
