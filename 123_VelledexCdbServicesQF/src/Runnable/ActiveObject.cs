@@ -37,9 +37,9 @@ namespace Velledex.CdbServices.QF.Runnable
                     {
                         // Read before the put, so only the first queued request starts
                         // termination.
-                        bool din = _m_QUEUE_EvTerminate.IsLinked();
+                        bool terminateAlreadyQueued = _m_QUEUE_EvTerminate.IsLinked();
                         _m_QUEUE_EvTerminate.PutFIFO(new LinkList.Circ.Single.Element<Event.Object>(ev.AddReference()));  // queue the terminate request
-                        if (!din)
+                        if (!terminateAlreadyQueued)
                         {
                             HandleTerminateReq();   // if there is anything in the queue, handle it
                         }
