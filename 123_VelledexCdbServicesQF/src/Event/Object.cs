@@ -158,10 +158,10 @@ namespace Velledex.CdbServices.QF.Event{
 			// by the PIM/PIMgr then we have to make sure all the backend subscriptions get cleaned up
 			// properly...
 
-			uint bw = _m_OOO.Id;
+			uint idBeforeDispose = _m_OOO.Id;
 			Dispose(true);
 
-			if(_m_OOO.Id != bw){
+			if(_m_OOO.Id != idBeforeDispose){
 				m_EventState	= InternalEventState.Disposed;
 				m_EventSigValue = Kernel.Q_SIG_EMPTY;
 				RefCount		= 0;
@@ -193,14 +193,14 @@ namespace Velledex.CdbServices.QF.Event{
 				// Only the drop from 1 to 0 runs the final hooks. Exec runs first when it has not
 				// run yet, so every event passes through Exec before Done.
 				if (refCnt == 1) {	// previous value, prior to modification
-					uint bw = _m_OOO.Id;
+					uint idBeforeHooks = _m_OOO.Id;
 					if(m_EventState == InternalEventState.Created)
 						LC_Exec((DEL_EventIn) null);
 					LC_Done();
 
 					// If a Done hook revived the event, the Id differs and the event stays alive
 					// without suppressing finalization.
-					if(_m_OOO.Id == bw){
+					if(_m_OOO.Id == idBeforeHooks){
 						m_EventState	= InternalEventState.Disposed;
 						System.GC.SuppressFinalize(this);
 					}
