@@ -153,7 +153,7 @@ namespace Velledex.CdbServices.QF
         return ev.LC_Reject(this);
       }
 
-      var e = new Element<Event.Object>(ev);
+      var element = new Element<Event.Object>(ev);
 
       using (_m_Binding)
       {
@@ -164,7 +164,7 @@ namespace Velledex.CdbServices.QF
           // empty-to-non-empty transition and schedules.
           bool wasEmpty = !_m_QUEUE_Event.IsLinked();
 
-          insertInQueue(e);
+          insertInQueue(element);
 
           // ensure this stimulation is one-and-only-one event for the ooo object
           if (wasEmpty) // was it empty before: inform the Runnable

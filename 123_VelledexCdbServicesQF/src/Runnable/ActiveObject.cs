@@ -196,12 +196,12 @@ namespace Velledex.CdbServices.QF.Runnable
         public override void Execute()
         {
             // Null means no event was waiting for this run.
-            var e = m_EventQueue.RemoveOrdered();
-            if (e != null)
+            var ev = m_EventQueue.RemoveOrdered();
+            if (ev != null)
             {
-                e.LC_Exec(this);
+                ev.LC_Exec(this);
                 // Events the queue receives are passed on to the state machine.
-                Event.Receiver.Auto.Handle(e.LC_Forward, this, m_StateMachine);
+                Event.Receiver.Auto.Handle(ev.LC_Forward, this, m_StateMachine);
             }
         }
 
