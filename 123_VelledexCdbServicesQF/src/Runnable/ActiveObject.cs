@@ -59,8 +59,8 @@ namespace Velledex.CdbServices.QF.Runnable
                         // acknowledged with a count of 0 and not terminated.
                         if (ev.RunLevel > RunLevel)  // event of higher priority than my_priority (_m_RunLevel)?
                         {
-                            var tr = ev.Accept(this);      // accept the transaction for the req event
-                            tr.SendAckn(new Ackn(this, 0));    // send event to myself
+                            var transaction = ev.Accept(this);      // accept the transaction for the req event
+                            transaction.SendAckn(new Ackn(this, 0));    // send event to myself
                             return SH_Action.HANDLED;           // element was handled
                         }
                         else
@@ -90,12 +90,12 @@ namespace Velledex.CdbServices.QF.Runnable
                         // The first queued request is answered; the rest are disposed below
                         // without an acknowledgement.
                         var terminateEvent = (Req)_m_QUEUE_EvTerminate.RemoveOrdered().Data;
-                        var tr = terminateEvent.Accept(this);
+                        var transaction = terminateEvent.Accept(this);
                         // m_NumTerminated is 1, set on entry to the terminating state.
                         var terminateAckn = new Ackn(this, m_NumTerminated);
                         terminateEvent.Dispose();
 
-                        tr.SendAckn(terminateAckn);
+                        transaction.SendAckn(terminateAckn);
 
                         DisposeEventList(_m_QUEUE_EvTerminate);
                     })
