@@ -16,7 +16,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
     /// </summary>
     public class CompareBlockRootNavigationItemViewModelFactory : ICompareRootNavigationItemViewModelFactory
     {
-        private readonly ICompareNavigationMenuItemListBuilder _compageNavigationMenuItemListBuilder;
+        private readonly ICompareNavigationMenuItemListBuilder _compareNavigationMenuItemListBuilder;
         private readonly ICompareNavigationItemViewModelFactory _compareNavigationItemViewModelFactory;
         private readonly ILogger _logger;
 
@@ -33,7 +33,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
             if (logger == null)
                 throw new ArgumentNullException("logger");
 
-            _compageNavigationMenuItemListBuilder = compageNavigationMenuItemListBuilder;
+            _compareNavigationMenuItemListBuilder = compageNavigationMenuItemListBuilder;
             _compareNavigationItemViewModelFactory = compareNavigationItemViewModelFactory;
             _logger = logger;
         }
@@ -63,7 +63,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
             return new CompareBlockRootNavigationItemViewModel(label, navigationItemPath, _logger, errorHandler,
                 messenger, deviceProtocol, saveCancelServices, compareNodeModelHandler,
                 displayAreaViewModelFactory, compareBlockBasedRootMenuSpecifier,
-                    nodeViewConfigureRootMenuListBuilder, compareRendererBehavior, _compageNavigationMenuItemListBuilder, help,
+                    nodeViewConfigureRootMenuListBuilder, compareRendererBehavior, _compareNavigationMenuItemListBuilder, help,
                     eventAggregator);
         }
     }

@@ -16,7 +16,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
     /// </summary>
     public class CompareUidRootNavigationItemViewModelFactory : ICompareRootNavigationItemViewModelFactory
     {
-        private readonly ICompareNavigationMenuItemListBuilder _compageNavigationMenuItemListBuilder;
+        private readonly ICompareNavigationMenuItemListBuilder _compareNavigationMenuItemListBuilder;
         private readonly ICompareNavigationItemViewModelFactory _compareNavigationItemViewModelFactory;
         private readonly ILogger _logger;
         private readonly INavigationMenuItemListBuilder _navigationMenuItemListBuilder;
@@ -39,7 +39,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
             if (navigationMenuItemListBuilder == null)
                 throw new ArgumentNullException("navigationMenuItemListBuilder");
 
-            _compageNavigationMenuItemListBuilder = compageNavigationMenuItemListBuilder;
+            _compareNavigationMenuItemListBuilder = compageNavigationMenuItemListBuilder;
             _compareNavigationItemViewModelFactory = compareNavigationItemViewModelFactory;
             _navigationMenuItemListBuilder = navigationMenuItemListBuilder;
             _logger = logger;
@@ -71,7 +71,7 @@ namespace Velledex.DeviceScreens.ViewModel.Factories
             // of this method; keep that order if the view model constructor changes.
             return new CompareUidRootNavigationItemViewModel(label, navigationItemPath, compareTopLevelBasedRootMenuSpecifier.TopLevelFunctionalGroup,
                 compareTopLevelBasedRootMenuSpecifier.CompareToTopLevelFunctionalGroup, _compareNavigationItemViewModelFactory,
-                _compageNavigationMenuItemListBuilder, compareTopLevelBasedRootMenuSpecifier.MenuSourceType, _logger, errorHandler, messenger,
+                _compareNavigationMenuItemListBuilder, compareTopLevelBasedRootMenuSpecifier.MenuSourceType, _logger, errorHandler, messenger,
                 deviceProtocol, isExpanded,isHighLatency, saveCancelServices, displayAreaViewModelFactory, nodeModelHandler, nodeViewConfigureRootMenuBuilder,
                 compareRendererBehavior, _navigationMenuItemListBuilder, help, eventAggregator);
         }
