@@ -357,14 +357,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
                     await UnsubscribeAsync();
                     lock (_lockObject)
                     {
-                        ((IDisposable)Label)?.Dispose();
-                        ((IDisposable)Help)?.Dispose();
-                        ((IDisposable)Units).Dispose();
-                        ((IDisposable)MaximumValue)?.Dispose();
-                        ((IDisposable)MinimumValue)?.Dispose();
-                        ((IDisposable)Scaling)?.Dispose();
-                        ((IDisposable)ViewMax)?.Dispose();
-                        ((IDisposable)ViewMin)?.Dispose();
+                        Label?.Dispose();
+                        Help?.Dispose();
+                        Units.Dispose();
+                        MaximumValue?.Dispose();
+                        MinimumValue?.Dispose();
+                        Scaling?.Dispose();
+                        ViewMax?.Dispose();
+                        ViewMin?.Dispose();
                     }
 
                     // This runs after the attribute facades are disposed, since they were built on

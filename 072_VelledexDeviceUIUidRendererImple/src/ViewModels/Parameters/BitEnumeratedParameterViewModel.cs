@@ -140,19 +140,19 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
             {
                 if (BitEnumeratedItemSet != null)
                 {
-                    ((IDisposable)BitEnumeratedItemSet).Dispose();
+                    BitEnumeratedItemSet.Dispose();
                     BitEnumeratedItemSet = null;
                 }
 
                 if (Size != null)
                 {
-                    ((IDisposable)Size).Dispose();
+                    Size.Dispose();
                     Size = null;
                 }
 
                 if (Class != null)
                 {
-                    ((IDisposable)Class).Dispose();
+                    Class.Dispose();
                     Class = null;
                 }
             }

@@ -145,10 +145,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                 Task.Run(async () =>
                 {
                     await UnsubscribeAsync();
-                    ((IDisposable)EnumeratedItemSet).Dispose();
-                    ((IDisposable)Class).Dispose();
-                    ((IDisposable)Size).Dispose();
-                    ((IDisposable)EnumeratedItemValue).Dispose();
+                    EnumeratedItemSet.Dispose();
+                    Class.Dispose();
+                    Size.Dispose();
+                    EnumeratedItemValue.Dispose();
                 }).ConfigureAwait(false);
             }
 

@@ -196,10 +196,10 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
                 {
                     await UnsubscribeAsync();
 
-                    ((IDisposable)IndexItemType).Dispose();
-                    ((IDisposable)IndexedReferenceArrayDescriptions).Dispose();
-                    ((IDisposable)ListOfRanges).Dispose();
-                    ((IDisposable)Size).Dispose();
+                    IndexItemType.Dispose();
+                    IndexedReferenceArrayDescriptions.Dispose();
+                    ListOfRanges.Dispose();
+                    Size.Dispose();
                 }).ConfigureAwait(false);   // Since this is an known awaitable call done via dispose pattern - ConfigureAwait(false) is
                                             // done to prevent warning CA2007.
             }
