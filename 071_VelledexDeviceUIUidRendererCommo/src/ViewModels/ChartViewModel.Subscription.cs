@@ -140,7 +140,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // A failure does not stop the loop, so every remaining source still runs its exit
                 // actions, and the error is set only once at the end.
                 if (!status.IsSuccessful) exitActionFailed = true;
-                ((IDisposable)source).Dispose();
+                source.Dispose();
             }
 
             if (exitActionFailed)

@@ -130,7 +130,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                                 if (source != null)
                                 {
-                                    ((IDisposable)source).Dispose();
+                                    source.Dispose();
                                 }
                             }
                         }

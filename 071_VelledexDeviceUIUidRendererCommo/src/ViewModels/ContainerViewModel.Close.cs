@@ -75,7 +75,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // Nulling after dispose makes a second release skip the layout model.
             if (ContainerLayoutHeirarchy != null)
             {
-                ((IDisposable)ContainerLayoutHeirarchy).Dispose();
+                ContainerLayoutHeirarchy.Dispose();
                 ContainerLayoutHeirarchy = null;
             }
 
@@ -106,7 +106,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     }
                     finally
                     {
-                        ((IDisposable)item)?.Dispose();
+                        item?.Dispose();
                     }
                 }
             }

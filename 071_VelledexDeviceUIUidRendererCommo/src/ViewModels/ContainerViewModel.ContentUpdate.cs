@@ -172,7 +172,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
                             var currentContainerLayoutHeirarchy = ContainerLayoutHeirarchy;
                             ContainerLayoutHeirarchy = layoutHeirarchy;
-                            ((IDisposable)currentContainerLayoutHeirarchy).Dispose();
+                            currentContainerLayoutHeirarchy.Dispose();
                         }
 
                         XSpanCount = LayoutManager.ContainerXSpan;
@@ -196,7 +196,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         removeOldItems.ForEach(i =>
                         {
                             i.Cleanup();
-                            ((IDisposable)i).Dispose();
+                            i.Dispose();
                         });
                     }
 
@@ -217,7 +217,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     var vm = newPublishedItemList.ToList().First();
                     newPublishedItemList.Remove(vm);
-                    ((IDisposable)vm).Dispose();
+                    vm.Dispose();
                 }
 
                 newPublishedItemList.Clear();

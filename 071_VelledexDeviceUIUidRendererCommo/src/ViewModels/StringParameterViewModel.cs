@@ -136,7 +136,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // The unsubscribe is started on the thread pool and not awaited, so it may
                     // still be running after this method returns and after Size has been disposed.
                     Task.Run(async () => await UnsubscribeAsync()).ConfigureAwait(false);
-                    ((IDisposable)Size).Dispose();
+                    Size.Dispose();
                 }
 
                 this.disposed = true;

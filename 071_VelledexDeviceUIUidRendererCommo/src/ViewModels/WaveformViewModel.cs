@@ -723,12 +723,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 if (dataPoint.XValue is IParameterViewModel xValue)
                 {
-                    ((IDisposable)xValue).Dispose();
+                    xValue.Dispose();
                 }
 
                 if (dataPoint.YValue is IParameterViewModel yValue)
                 {
-                    ((IDisposable)yValue).Dispose();
+                    yValue.Dispose();
                 }
             }
         }
