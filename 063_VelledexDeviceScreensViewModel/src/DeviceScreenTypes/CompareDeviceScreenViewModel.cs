@@ -830,22 +830,22 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 {
                     if (this.deviceNodeModelHandler is IDisposable)
                     {
-                        ((IDisposable)this.deviceNodeModelHandler).Dispose();
+                        this.deviceNodeModelHandler.Dispose();
                     }
 
                     if (this.nodeModelHandler is IDisposable)
                     {
-                        ((IDisposable)this.nodeModelHandler).Dispose();
+                        this.nodeModelHandler.Dispose();
                     }
 
                     if (this.DeviceScreenDeviceNodeSelectionViewModel is IDisposable)
                     {
-                        ((IDisposable)this.DeviceScreenDeviceNodeSelectionViewModel).Dispose();
+                        this.DeviceScreenDeviceNodeSelectionViewModel.Dispose();
                     }
 
                     if (this.DeviceScreenCompareNodeSelectionViewModel is IDisposable)
                     {
-                        ((IDisposable)this.DeviceScreenCompareNodeSelectionViewModel).Dispose();
+                        this.DeviceScreenCompareNodeSelectionViewModel.Dispose();
                     }
 
                     if (this.NavigationControlViewModel is IDisposable)

@@ -708,7 +708,7 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
                 {
                     if (this.DeviceScreenDeviceNodeModelHandler is IDisposable)
                     {
-                        ((IDisposable)this.DeviceScreenDeviceNodeModelHandler).Dispose();
+                        this.DeviceScreenDeviceNodeModelHandler.Dispose();
                     }
 
                     (this.DeviceScreenCompareNodeModelHandler as IDisposable)?.Dispose();

@@ -184,7 +184,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             {
                 if (disposing)
                 {
-                    ((IDisposable)DeviceNodeModelHandler)?.Dispose();
+                    DeviceNodeModelHandler?.Dispose();
                 }
             }
 
