@@ -178,7 +178,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         XSpanCount = LayoutManager.ContainerXSpan;
                     }
 
-                    Logger.Log((LogEntry)new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2}:", GetType().Name, Label, NodeId), "Ended processing ContainerLayoutHeirarchy", TraceEventType.Information));
+                    Logger.Log(new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2}:", GetType().Name, Label, NodeId), "Ended processing ContainerLayoutHeirarchy", TraceEventType.Information));
 
                     lock (_itemListLock)
                     {
@@ -200,7 +200,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         });
                     }
 
-                    Logger.Log((LogEntry)new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2} :", GetType().Name, Label, NodeId), "Start Subscribing Published ItemList", TraceEventType.Information));
+                    Logger.Log(new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2} :", GetType().Name, Label, NodeId), "Start Subscribing Published ItemList", TraceEventType.Information));
                     await SubscribeItemsAsync(subscribeItems);
                     // ProcessLayoutAsync continues without the captured context, so the state
                     // change to Subscribed may run on a thread-pool thread.
@@ -224,7 +224,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Log((LogEntry)new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2} :", GetType().Name, Label, NodeId), $"OnPublishProcessContentCompleted Exception: {ex}", TraceEventType.Error));
+                Logger.Log(new RendererLogEntry.ContainerLogEntry(string.Format("{0}-{1} - NodeId: {2} :", GetType().Name, Label, NodeId), $"OnPublishProcessContentCompleted Exception: {ex}", TraceEventType.Error));
             }
         }
     }
