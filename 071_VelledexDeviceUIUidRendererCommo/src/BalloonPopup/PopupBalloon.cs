@@ -92,13 +92,13 @@ namespace Velledex.DeviceUI.UidRenderer.Common.BalloonPopup
                         popupView.CallOutUpRight.Visibility = Visibility.Visible;
                         // Right margin places the prong under the target's centre. Example: popup
                         // 300, point.X -100, target 80 gives 300 - (100 + 40) = 160.
-                        popupView.CallOutUpRight.Margin = new Thickness(0, 0, ((double)popupWidth) - (Math.Abs(point.X) + (targetWidth / 2)), -1.25);
+                        popupView.CallOutUpRight.Margin = new Thickness(0, 0, popupWidth - (Math.Abs(point.X) + (targetWidth / 2)), -1.25);
                         popupView.CallOutUpLeft.Visibility = Visibility.Hidden;
                     }
                     else
                     {
                         popupView.CallOutBottomRight.Visibility = Visibility.Visible;
-                        popupView.CallOutBottomRight.Margin = new Thickness(0, -1.25, ((double)popupWidth) - (Math.Abs(point.X) + (targetWidth / 2)), 0);
+                        popupView.CallOutBottomRight.Margin = new Thickness(0, -1.25, popupWidth - (Math.Abs(point.X) + (targetWidth / 2)), 0);
                         popupView.CallOutBottomLeft.Visibility = Visibility.Hidden;
                     }
                 }
