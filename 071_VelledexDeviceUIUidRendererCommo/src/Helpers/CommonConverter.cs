@@ -46,10 +46,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
                         if (viewModel != null)
                         {
                             // A parameter view model is converted through its attribute's Data,
-                            // recursing with the same target type; the cast throws if Value is not
-                            // an IAttributeViewModel, and the outer catch then returns the
-                            // original input.
-                            actualValue = ConvertToTargetType(((IAttributeViewModel)viewModel.Value).Data, targetType);
+                            // recursing with the same target type; a null Value throws, and the
+                            // outer catch then returns the original input.
+                            actualValue = ConvertToTargetType(viewModel.Value.Data, targetType);
 
                             convertedValue = actualValue;
                         }

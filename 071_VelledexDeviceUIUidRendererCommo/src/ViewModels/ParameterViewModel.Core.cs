@@ -385,7 +385,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 return;
             }
 
-            ((IOverruleDataAttributeViewModel)Value).SetData(value);
+            Value.SetData(value);
             if (!ValidateValue())
             {
                 GenerateInvalidInputMsg();

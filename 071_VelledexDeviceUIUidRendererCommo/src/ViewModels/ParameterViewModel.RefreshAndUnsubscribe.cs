@@ -35,14 +35,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             if (null != this.Value)
             {
                 //// this code is added to reject user edits if any and continue with refresh 
-                ((IOverruleDataAttributeViewModel)this.Value).RemoveOverruledData();
+                this.Value.RemoveOverruledData();
             }
 
             // The bulk transfer mark is used only in bulk edit mode, so its edits are dropped only
             // then.
             if (this.IsForBulkEdit && null != this.IsMarkedForBulkTransfer)
             {
-                ((IOverruleDataAttributeViewModel)this.IsMarkedForBulkTransfer).RemoveOverruledData();
+                this.IsMarkedForBulkTransfer.RemoveOverruledData();
             }
 
             // Both flags are cleared before the pre-edit step runs. Without this, a success left
@@ -106,7 +106,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     if (null != this.Value)
                     {
-                        subscription.Add(((IAttributeViewModel)this.Value).UnsubscribeAsync());
+                        subscription.Add(this.Value.UnsubscribeAsync());
                     }
 
                     if (null != this.IsModified)
@@ -128,7 +128,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     if (null != this.Value)
                     {
-                        subscription.Add(((IAttributeViewModel)this.Value).UnsubscribeAsync());
+                        subscription.Add(this.Value.UnsubscribeAsync());
                     }
 
                     if (null != this.ValidityFacade)
@@ -179,14 +179,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     // Handling is released only for parameters that are not read-only.
                     if (!this.IsReadOnly && null != this.Handling)
                     {
-                        subscription.Add(((IAttributeViewModel)this.Handling).UnsubscribeAsync());
+                        subscription.Add(this.Handling.UnsubscribeAsync());
                     }
 
                     // The bulk transfer mark is released only in bulk edit mode, the same
                     // condition under which the refresh drops its overruled data.
                     if (this.IsForBulkEdit && null != this.IsMarkedForBulkTransfer)
                     {
-                        subscription.Add(((IAttributeViewModel)this.IsMarkedForBulkTransfer).UnsubscribeAsync());
+                        subscription.Add(this.IsMarkedForBulkTransfer.UnsubscribeAsync());
                     }
                 }
 

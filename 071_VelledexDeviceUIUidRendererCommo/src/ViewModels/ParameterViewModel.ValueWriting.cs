@@ -32,7 +32,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     if (UidNode != null && IsMarkedForBulkTransfer != null)
                     {
                         // 执行实际的SetAttribute操作
-                        bool isMarkedForBulkTransfer = (bool)((IAttributeViewModel)IsMarkedForBulkTransfer).Data;
+                        bool isMarkedForBulkTransfer = (bool)IsMarkedForBulkTransfer.Data;
                         writeResult = UidNode.SetAttribute(new AttributeValue("IsMarkedForBulkTransfer", isMarkedForBulkTransfer));
                     }
                 }
@@ -49,8 +49,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     ParameterStatus?.RevertState();
                     if (IsMarkedForBulkTransfer != null)
                     {
-                        ((IOverruleDataAttributeViewModel)IsMarkedForBulkTransfer).SetValidity(false);
-                        ((IOverruleDataAttributeViewModel)IsMarkedForBulkTransfer).RevertToPreviousValue();
+                        IsMarkedForBulkTransfer.SetValidity(false);
+                        IsMarkedForBulkTransfer.RevertToPreviousValue();
                     }
                     return;
                 }
@@ -83,8 +83,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         }
                         ParameterStatus.RevertState();
                     }
-                    ((IOverruleDataAttributeViewModel)IsMarkedForBulkTransfer).SetValidity(false);
-                    ((IOverruleDataAttributeViewModel)IsMarkedForBulkTransfer).RevertToPreviousValue();
+                    IsMarkedForBulkTransfer.SetValidity(false);
+                    IsMarkedForBulkTransfer.RevertToPreviousValue();
                     return;
                 }
 
@@ -131,7 +131,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             bool isValid = false;
             // The value is read under _mutualExclusive, but validity is applied under _validityLock after _mutualExclusive is released.
             lock (_mutualExclusive)
-                isValid = Value != null && ((IAttributeViewModel)Value).Data != null;
+                isValid = Value != null && Value.Data != null;
             SetValueValidity(isValid);
         }
 
@@ -140,7 +140,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             lock (_validityLock)
             {
                 if (Value != null)
-                    ((IOverruleDataAttributeViewModel)Value).SetValidity(isValid);
+                    Value.SetValidity(isValid);
             }
         }
 

@@ -63,7 +63,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             // The flag is set when the current value differs from its cached copy, so an edit that
             // restores the cached value clears it again.
-            ValueModificationFromUiFlagService.SetModificationFlag(!((IOverruleDataAttributeViewModel)Value).IsCurrentDataEqualToCache());
+            ValueModificationFromUiFlagService.SetModificationFlag(!Value.IsCurrentDataEqualToCache());
             Logger.Log(new ParameterLogEntry(this.GetType().Name + ": Set UI Modification flag to " + ValueModificationFromUiFlagService.IsBeingModified().ToString().ToUpper(), TraceEventType.Information));
             base.AssessEditBehavior();
         }

@@ -595,14 +595,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             {
                                 series.DataSeries.Append(
                                     latestXTime,
-                                    Convert.ToDouble(((IAttributeViewModel)parameter.Value).Data));
+                                    Convert.ToDouble(parameter.Value.Data));
 
                                 // Only line charts seed the sweep series with the first point.
                                 if (this.ChartType == ChartTypeEnum.Line)
                                 {
                                     series.DataSeriesSweep.Append(
                                         latestXTime,
-                                        Convert.ToDouble(((IAttributeViewModel)parameter.Value).Data));
+                                        Convert.ToDouble(parameter.Value.Data));
                                 }
                             }
                             else
@@ -628,7 +628,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                             {
                                 series.DataSeriesLimit.Append(
                                     latestXTime,
-                                    Convert.ToDouble(((IAttributeViewModel)parameter.Value).Data));
+                                    Convert.ToDouble(parameter.Value.Data));
                             }
 
                             newSeriesCollection.Add(series);
@@ -802,7 +802,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                                 // The timestamp uses the sortable "s" format, for example
                                 // 2000-01-01T12:00:00.
                                 this.Logger.Log(new ChartLogEntry(
-                                    $"InvokeRefresh {DateTime.Now.ToString("s")} - Source {parameter.Label}- {((IAttributeViewModel)parameter.Value).Data}",
+                                    $"InvokeRefresh {DateTime.Now.ToString("s")} - Source {parameter.Label}- {parameter.Value.Data}",
                                     new List<string>() { "ChartCycleRefresh" },
                                     TraceEventType.Information));
                             }
