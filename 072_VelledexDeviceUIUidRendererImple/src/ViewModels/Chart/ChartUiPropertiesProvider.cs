@@ -365,9 +365,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                 if (value is IParameterViewModel)
                 {
                     var param = (IParameterViewModel)value;
-                    if (param.Value != null && ((IAttributeViewModel)param.Value).Data != null)
+                    if (param.Value != null && param.Value.Data != null)
                     {
-                        valueText = ((IAttributeViewModel)param.Value).Data.ToString();
+                        valueText = param.Value.Data.ToString();
                     }
                 }
                 else if (value != null)

@@ -126,13 +126,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                                                 continue;
                                             }
 
-                                            if (param.Value == null || ((IAttributeViewModel)param.Value).Data == null)
+                                            if (param.Value == null || param.Value.Data == null)
                                             {
                                                 seriesViewModel.DataSeries.Append(dateTimeNow, double.NaN);
                                             }
                                             else
                                             {
-                                                var data = ((IAttributeViewModel)param.Value).Data;
+                                                var data = param.Value.Data;
                                                 // Any value whose text form parses as a double is
                                                 // plotted; anything else is recorded as NaN, which
                                                 // shows as a gap.

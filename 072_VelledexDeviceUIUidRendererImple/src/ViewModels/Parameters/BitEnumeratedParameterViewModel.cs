@@ -60,7 +60,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
         {
             // The modification flag is raised only while the edited value differs from the cached
             // one.
-            ValueModificationFromUiFlagService.SetModificationFlag(!((IOverruleDataAttributeViewModel)Value).IsCurrentDataEqualToCache());
+            ValueModificationFromUiFlagService.SetModificationFlag(!Value.IsCurrentDataEqualToCache());
             Logger.Log(new RendererLogEntry.ParameterLogEntry($"{GetType().Name}: Set UI Modification flag to " + ValueModificationFromUiFlagService.IsBeingModified().ToString().ToUpper(), TraceEventType.Information));
 
             if (InWriteAsOneFormat)

@@ -64,7 +64,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Parameters
         {
             // The flag is set when the current data differs from the cached data, so an unchanged
             // value leaves it cleared.
-            ValueModificationFromUiFlagService.SetModificationFlag(!((IOverruleDataAttributeViewModel)Value).IsCurrentDataEqualToCache());
+            ValueModificationFromUiFlagService.SetModificationFlag(!Value.IsCurrentDataEqualToCache());
             Logger.Log(new RendererLogEntry.ParameterLogEntry($"{GetType().Name}: Set UI Modification flag to {ValueModificationFromUiFlagService.IsBeingModified().ToString().ToUpper()}", System.Diagnostics.TraceEventType.Information));
 
             if (InWriteAsOneFormat)
