@@ -68,7 +68,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             // The source itself is subscribed before any of its parameters.
-            await ((ISubscribable)source).InitiateSubscriptionAsync().ConfigureAwait(false);
+            await source.InitiateSubscriptionAsync().ConfigureAwait(false);
 
             //neede to do here, since we are async in here and no where else
             ConcurrentBag<Task> subscribeTasks = new ConcurrentBag<Task>();
