@@ -42,9 +42,7 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             // DeviceView is still null after initialization, the next call initializes again.
             if (_view == null) 
             {
-                // The handler must also implement IItemViewModelDataInitialization; otherwise the
-                // cast throws InvalidCastException on the first view request.
-                await ((IItemViewModelDataInitialization)_nodeModelHandler).InitializeDataAsync();
+                await _nodeModelHandler.InitializeDataAsync();
                 // DeviceView is read only after InitializeDataAsync completes, because it is
                 // filled in by that initialization.
                 _view = _nodeModelHandler.DeviceView;
