@@ -152,7 +152,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 }
                 else
                 {
-                    ////slip2478 Added this check to fix screens disappear issue                
+                    // This check keeps the screens from disappearing.
                     throw new InvalidDataException("node is not Valid!");
                 }
             }
