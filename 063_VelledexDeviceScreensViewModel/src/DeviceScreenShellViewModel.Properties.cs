@@ -451,7 +451,7 @@ namespace Velledex.DeviceScreens.ViewModel
         /// <param name="parameter">command parameter</param>
         private void ExecuteCancelCommand(object parameter)
         {
-            ((IDeviceScreenViewModel)DeviceScreenViewModel).Cancel();
+            DeviceScreenViewModel.Cancel();
         }
 
         /// <summary>

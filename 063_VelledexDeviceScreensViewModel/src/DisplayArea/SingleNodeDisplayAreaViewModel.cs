@@ -158,7 +158,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
             }
             else if (!RendererBootstrapper.IsNodeRenderable(uidNode).Result)
             {
-                string type = ((IRendererLayout)rendererLayout).GetUidNode().GetType()?.ToString();
+                string type = rendererLayout.GetUidNode().GetType()?.ToString();
                 // The message carries the node's runtime type name so the unsupported kind of node
                 // can be seen in the error report.
                 throw new InvalidDataException("Selected node is not supported. The type is " + type);

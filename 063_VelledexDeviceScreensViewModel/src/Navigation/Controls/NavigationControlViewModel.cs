@@ -206,7 +206,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
                                   {
                                       if (allDone)
                                       {
-                                          allDone = ((INavigationItemViewModel)r).DoneLoading;
+                                          allDone = r.DoneLoading;
                                       }
                                   });
                 }
@@ -230,7 +230,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.Controls
                           {
                               if (!allWorking)
                               {
-                                  allWorking = ((INavigationItemViewModel)r).IsDataGood;
+                                  allWorking = r.IsDataGood;
                               }
                           });
 
