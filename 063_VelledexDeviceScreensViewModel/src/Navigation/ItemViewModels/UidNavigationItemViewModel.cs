@@ -691,7 +691,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             // This loop runs outside the lock.
             foreach (var child in Children)
             {
-                initializeTaskList.Add(((INavigationItemViewModelInitializer)child).InitializeItemsAsync());
+                initializeTaskList.Add(child.InitializeItemsAsync());
             }
 
             await Task.WhenAll(initializeTaskList).ConfigureAwait(false);

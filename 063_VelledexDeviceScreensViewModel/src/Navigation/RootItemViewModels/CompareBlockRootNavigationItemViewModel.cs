@@ -185,7 +185,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
             try
             {
                 var tasks = navigationItemViewModelChildren.Select(item =>
-                    ((INavigationItemViewModelInitializer)item).InitializeItemsAsync()).ToList();
+                    item.InitializeItemsAsync()).ToList();
 
                 await Task.WhenAll(tasks).ConfigureAwait(false);
 
@@ -330,7 +330,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 // has refilled the list.
                 foreach (var child in rootNavigationItemViewModel.Children)
                 {
-                    await ((INavigationItemViewModelInitializer)child).InitializeItemsAsync();
+                    await child.InitializeItemsAsync();
                 }
             }
 
@@ -401,7 +401,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 // the remaining children stay uninitialized.
                 foreach (var item in navigationItemViewModelChildren)
                 {
-                    var initTask = await ((INavigationItemViewModelInitializer)item).InitializeItemsAsync()
+                    var initTask = await item.InitializeItemsAsync()
                         .ConfigureAwait(false);
                 }
             }

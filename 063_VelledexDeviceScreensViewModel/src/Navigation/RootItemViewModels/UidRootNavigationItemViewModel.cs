@@ -288,7 +288,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 this.SetChildren(items);
                 foreach (INavigationItemViewModel child in items.ToList())
                 {
-                    await ((INavigationItemViewModelInitializer)child).InitializeItemsAsync().ConfigureAwait(false);
+                    await child.InitializeItemsAsync().ConfigureAwait(false);
                 }
 
                 if (items.Count == 0 && !this.CanBeSelected)
