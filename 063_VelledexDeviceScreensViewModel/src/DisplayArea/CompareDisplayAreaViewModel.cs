@@ -106,7 +106,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 }
                 else
                 {
-                    ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(DeviceScreenStatus.Default);
+                    this.DefaultScreenView.UpdateDeviceStatus(DeviceScreenStatus.Default);
                     // The default view is assigned before the renderer is initialised from the
                     // layout, so the screen shows the default status while initialisation runs.
                     await this.AssignDeviceRenderer(this.DefaultScreenView);
@@ -119,7 +119,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 // ICompareRendererLayout, is reported here. The screen then falls back to the
                 // default view in the Reset state instead of leaving a half-built renderer.
                 this.ErrorHandler.HandleError(this.GetType().Name, "UpdateContent", DeviceScreenResource.ErrorOnRefreshRenderer, exception, ErrorDisposition.LogAndPopUp);
-                ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(DeviceScreenStatus.Reset);
+                this.DefaultScreenView.UpdateDeviceStatus(DeviceScreenStatus.Reset);
 
                 await this.AssignDeviceRenderer(this.DefaultScreenView).ConfigureAwait(false);
             }

@@ -80,7 +80,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
         /// <summary>Shows the default view with the given status.</summary>
         public void SetContentToStatusDisplay(DeviceScreenStatus deviceScreenStatus)
         {
-            (this.DefaultScreenView as ISubWindowContent)?.UpdateDeviceStatus(deviceScreenStatus);
+            this.DefaultScreenView?.UpdateDeviceStatus(deviceScreenStatus);
             this.DeviceScreenUidRendererViewModel = this.DefaultScreenView;
         }
 

@@ -89,7 +89,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 // Any failure while refreshing is reported through the error handler with this
                 // concrete type's name and is not rethrown.
                 ErrorHandler.HandleError(this.GetType().Name, "UpdateContent", DeviceScreenResource.ErrorOnRefreshRenderer, exception);
-                ((ISubWindowContent)DefaultScreenView).UpdateDeviceStatus(Interfaces.DeviceScreenStatus.Error);
+                DefaultScreenView.UpdateDeviceStatus(Interfaces.DeviceScreenStatus.Error);
                 // The default view receives its Error status before it is assigned, so it shows
                 // the error when it appears.
                 await AssignDeviceRenderer(DefaultScreenView).ConfigureAwait(false);
@@ -146,7 +146,7 @@ namespace Velledex.DeviceScreens.ViewModel.DisplayArea
                 // shows it as soon as it appears.
                 if (rendererLayout.IsUnimplementedView)
                 {
-                    ((ISubWindowContent)this.DefaultScreenView).UpdateDeviceStatus(Interfaces.DeviceScreenStatus.UnImplemented);
+                    this.DefaultScreenView.UpdateDeviceStatus(Interfaces.DeviceScreenStatus.UnImplemented);
 
                     await AssignDeviceRenderer(this.DefaultScreenView).ConfigureAwait(false);
                 }
