@@ -188,7 +188,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ListBuilders
                     for (int i = 0; i < uidBaseItemList.Count; i++)
                     {
                         IUidBase uid = uidBaseItemList[i];
-                        IUidBase uid01 = uidBaseList[i];
+                        IUidBase partnerUid = uidBaseList[i];
                         // Only windows, dialogs, menus and tables become entries. The type is
                         // checked on the first device's item only, and its partner at the same
                         // position is taken as it is.
@@ -220,7 +220,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ListBuilders
 
                         // The first device's layout always comes first, followed by its partner
                         // from the second device.
-                        List<IUidLayout> uids = new List<IUidLayout>() { (IUidLayout)uid, (IUidLayout)uid01 };
+                        List<IUidLayout> uids = new List<IUidLayout>() { (IUidLayout)uid, (IUidLayout)partnerUid };
 
                         // A failure while creating one entry is logged and skipped, so the
                         // remaining pairs are still built.
@@ -332,7 +332,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ListBuilders
                 for (; i < iMax; i++)
                 {
                     IUidBase uid = uidList1[i];
-                    IUidBase uid01 = uidList2[i];
+                    IUidBase partnerUid = uidList2[i];
                     // Every layout is kept except groups, edit displays and pages. Items that are
                     // not layouts are skipped. The partner item is not checked.
                     if ((!(uid is IUidLayout)) || (uid is IUidGroup) || (uid is IUidEditDisplay)
@@ -359,7 +359,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ListBuilders
                         helptext = helpResult.Data;
                     }
 
-                    List<IUidLayout> uids = new List<IUidLayout>() { (IUidLayout)uid, (IUidLayout)uid01 };
+                    List<IUidLayout> uids = new List<IUidLayout>() { (IUidLayout)uid, (IUidLayout)partnerUid };
 
                     // Unlike the method above, the parent path is passed on unchanged rather than
                     // extended with the label. There is also no per-item catch, so any failure
