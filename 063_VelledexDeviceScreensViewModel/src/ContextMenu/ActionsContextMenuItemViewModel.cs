@@ -104,12 +104,12 @@ namespace Velledex.DeviceScreens.ViewModel.ContextMenu
                         continue;
                     }
 
-                    string name1 = menuActionItemChild.GetName();
+                    string childName = menuActionItemChild.GetName();
                     ICommand command = menuActionItemChild.GetCommand();
                     var subMenuItemsChild = menuActionItemChild.SubMenu();
                     // Recursion builds the whole sub-menu tree; a child with no command and no
                     // sub-menu throws and aborts the parent.
-                    var subMenuViewModel = new ActionsContextMenuItemViewModel(name1, command, subMenuItemsChild, logger, errorHandler);
+                    var subMenuViewModel = new ActionsContextMenuItemViewModel(childName, command, subMenuItemsChild, logger, errorHandler);
                     SubMenuActions.Add(subMenuViewModel);
                 }
             }
