@@ -128,7 +128,7 @@ namespace Velledex.DeviceScreens.ViewModel
                                 {
                                     // Reads activeDeviceScreenViewModel without the null check
                                     // used further down.
-                                    SelectedNodeInformation navigationItem2 = new SelectedNodeInformation()
+                                    SelectedNodeInformation onlineNodeInformation = new SelectedNodeInformation()
                                     {
                                         DeviceNodeModelHandler = activeDeviceScreenViewModel.GetNodeModelHandler(),
                                         SelectedNode = new DeviceNodeInformation(activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails.NodeSystemId, navigationItem.Label, ViewDataSource.Online, activeDeviceScreenViewModel.GetDeviceNodeModelHandler()),
@@ -136,9 +136,9 @@ namespace Velledex.DeviceScreens.ViewModel
                                         Device = activeDeviceScreenViewModel.GetNodeModelHandler().NodeDetails
                                     };
 
-                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshProcessVariableNavigationTreeAsync(navigationItem2);
-                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshDiagnosticsNavigationTreeAsync(navigationItem2);
-                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshMaintenanceNavigationTreeAsync(navigationItem2);
+                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshProcessVariableNavigationTreeAsync(onlineNodeInformation);
+                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshDiagnosticsNavigationTreeAsync(onlineNodeInformation);
+                                    (activeDeviceScreenViewModel.NavigationControlViewModel as IDeviceNodeSelectionCallback).RefreshMaintenanceNavigationTreeAsync(onlineNodeInformation);
 
                                     DeviceIsConnected = true;
                                 }
