@@ -298,9 +298,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         // tooltip text unchanged.
                         childViewModel.Tooltip += childViewModel.Status.InnerStatuses.FirstOrDefault(c => Equals(c.StatusData, ex.Message))?.StatusData;
 
-                        var message1 = string.Format("Item {0}: {1} -- NodeId: \"{2}\", \"{3}\", Exception while processing content... Exception: \n{4}", childViewModel.GetType().Name, (childViewModel as IParameterViewModel)?.Label ?? (childViewModel as IContainerViewModel)?.Label, (childViewModel as IParameterViewModel)?.ParameterReferenceId, (childViewModel as IParameterViewModel)?.BrowseName, ex.ToString());
-                        var containerLogEntry1 = new ContainerLogEntry($"{GetType().Name}-{Label} :", message1, TraceEventType.Critical);
-                        Logger.Log(containerLogEntry1);
+                        var failureMessage = string.Format("Item {0}: {1} -- NodeId: \"{2}\", \"{3}\", Exception while processing content... Exception: \n{4}", childViewModel.GetType().Name, (childViewModel as IParameterViewModel)?.Label ?? (childViewModel as IContainerViewModel)?.Label, (childViewModel as IParameterViewModel)?.ParameterReferenceId, (childViewModel as IParameterViewModel)?.BrowseName, ex.ToString());
+                        var failureLogEntry = new ContainerLogEntry($"{GetType().Name}-{Label} :", failureMessage, TraceEventType.Critical);
+                        Logger.Log(failureLogEntry);
                     }
                 }
             }
