@@ -24,9 +24,9 @@ namespace Velledex.DeviceUI.UidRenderer.Common
         private static ILogger logger;
 
         /// <summary>
-        /// The column break type
+        /// The row break type
         /// </summary>
-        private const string ColumnBreakType = "RowBreak";
+        private const string RowBreakType = "RowBreak";
 
         /// <summary>
         /// The tab control type
@@ -249,11 +249,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common
             IItemViewModel viewModel;
 
             // For each derived CCS type implement a factory that builds the associated item view model for the UID.
-            if (itemToCreate == ColumnBreakType)
+            if (itemToCreate == RowBreakType)
             {
-                // The string "RowBreak" is stored in ColumnBreakType but maps to the IUidRowBreak
-                // factory. The factory is called with null, so it must build a view model without
-                // a UID item.
+                // The string "RowBreak" maps to the IUidRowBreak factory. The factory is called
+                // with null, so it must build a view model without a UID item.
                 viewModel = this.itemViewModelFactoryRegistry.GetViewModelFactory(typeof(IUidRowBreak)).CreateItemViewModel(null);
             }
             else if (itemToCreate == TabControlType)
