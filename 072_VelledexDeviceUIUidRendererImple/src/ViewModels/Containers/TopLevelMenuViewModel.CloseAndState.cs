@@ -221,19 +221,19 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
 
         public override void SetErrorState(ErrorState errorState, bool willNotify = true)
         {
-            List<ErrorState> tempErrorStates;
+            List<ErrorState> errorStates;
             base.ErrorState = errorState;
             if (base.ErrorState == ErrorState.NoError)
             {
                 // Clearing the error state drops every stored error state before the level is
                 // recomputed; otherwise the stored states in _rootErrors are used.
-                tempErrorStates = new List<ErrorState>();
+                errorStates = new List<ErrorState>();
             }
             else
             {
-                tempErrorStates = _rootErrors.ToList();
+                errorStates = _rootErrors.ToList();
             }
-            HandleRemovePublishedAsync(tempErrorStates);
+            HandleRemovePublishedAsync(errorStates);
         }
     }
 }

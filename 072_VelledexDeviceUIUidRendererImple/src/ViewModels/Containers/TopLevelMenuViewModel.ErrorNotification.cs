@@ -95,15 +95,15 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                 }
 
                 // Push to primary error list
-                List<ErrorState> badItems = new List<ErrorState>();
+                List<ErrorState> childErrorStates = new List<ErrorState>();
                 // The combined list can repeat a state reported by several children; duplicates
                 // are removed when _rootErrors is rebuilt.
                 foreach (var error in _errorsByItem.Values)
                 {
-                    badItems.AddRange(error);
+                    childErrorStates.AddRange(error);
                 }
 
-                HandleRemovePublishedAsync(badItems);
+                HandleRemovePublishedAsync(childErrorStates);
             }
         }
         /// <summary>
@@ -128,13 +128,13 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         /// Adds this container's own ErrorState unless it is None, then stores the distinct states
         /// in _rootErrors. For example, child lists {A, B} and {B} plus own state A give _rootErrors = {A, B}.
         /// </summary>
-        private void HandleRemovePublishedAsync(List<ErrorState> m_TempErrors)
+        private void HandleRemovePublishedAsync(List<ErrorState> errorStates)
         {
             if (base.ErrorState != ErrorState.NoError)
-                m_TempErrors.Add(base.ErrorState);
+                errorStates.Add(base.ErrorState);
 
             _rootErrors.Clear();
-            _rootErrors = m_TempErrors.Distinct().ToList();
+            _rootErrors = errorStates.Distinct().ToList();
 
             // Only a failed subscription (ErrorSubscribing) produces a user-facing message; every
             // other state stays in _rootErrors but adds nothing to UniqueError.
