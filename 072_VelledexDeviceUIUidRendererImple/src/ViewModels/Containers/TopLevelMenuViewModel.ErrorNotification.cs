@@ -45,9 +45,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             if (errorStates != null)
             {
                 msg.Append("\n" + "ErrorStates: " + "\n\n");
-                foreach (var eror in errorStates.ToList())
+                foreach (var errorState in errorStates.ToList())
                 {
-                    msg.Append(string.Format("\n{0}", eror));
+                    msg.Append(string.Format("\n{0}", errorState));
                 }
             }
 
