@@ -112,17 +112,17 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         /// </summary>
         protected List<object> ExtractStatusData(Status sourceStatus)
         {
-            List<object> errors_Lists = new List<object>();
-            errors_Lists.Add(sourceStatus.StatusData);
+            List<object> statusDataList = new List<object>();
+            statusDataList.Add(sourceStatus.StatusData);
             if (sourceStatus.InnerStatuses != null
                && sourceStatus.InnerStatuses.Any())
             {
                 foreach (var nextInnerStatus in sourceStatus.InnerStatuses)
                 {
-                    errors_Lists.AddRange(ExtractStatusData(nextInnerStatus));
+                    statusDataList.AddRange(ExtractStatusData(nextInnerStatus));
                 }
             }
-            return errors_Lists;
+            return statusDataList;
         }
         /// <summary>
         /// Adds this container's own ErrorState unless it is None, then stores the distinct states
