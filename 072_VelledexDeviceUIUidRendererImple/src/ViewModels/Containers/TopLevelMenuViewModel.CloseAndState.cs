@@ -233,7 +233,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             {
                 errorStates = _rootErrors.ToList();
             }
-            HandleRemovePublishedAsync(errorStates);
+            UpdateRootErrors(errorStates);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
                     childErrorStates.AddRange(error);
                 }
 
-                HandleRemovePublishedAsync(childErrorStates);
+                UpdateRootErrors(childErrorStates);
             }
         }
         /// <summary>
@@ -128,7 +128,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
         /// Adds this container's own ErrorState unless it is None, then stores the distinct states
         /// in _rootErrors. For example, child lists {A, B} and {B} plus own state A give _rootErrors = {A, B}.
         /// </summary>
-        private void HandleRemovePublishedAsync(List<ErrorState> errorStates)
+        private void UpdateRootErrors(List<ErrorState> errorStates)
         {
             if (base.ErrorState != ErrorState.NoError)
                 errorStates.Add(base.ErrorState);
