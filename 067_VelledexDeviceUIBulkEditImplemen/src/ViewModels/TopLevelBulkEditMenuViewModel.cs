@@ -824,16 +824,16 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
         {
             // Only parameter view models are accepted as senders. Any other type throws an
             // ArgumentException, which goes to the notifier.
-            if (s is not IParameterViewModel compareViewModel)
+            if (s is not IParameterViewModel parameterViewModel)
             {
                 throw new ArgumentException("s is not of type ICompareViewModel!");
             }
 
             // Log the error notification
             var logDesp = new StringBuilder();
-            logDesp.Append($"\"{Label}\" BulkEditTopLevel was notified with an error. Will bubble up error through callback.\n" + $"Compare Item: {compareViewModel.Label}");
+            logDesp.Append($"\"{Label}\" BulkEditTopLevel was notified with an error. Will bubble up error through callback.\n" + $"Compare Item: {parameterViewModel.Label}");
             var log = new BulkEditLogEntry.BulkEditMenuLogEntry(logDesp.ToString(), [nameof(OnErrorNotify)], TraceEventType.Error);
-            log.ExtendedProperties.Add("SourceStatus", compareViewModel.Status);
+            log.ExtendedProperties.Add("SourceStatus", parameterViewModel.Status);
             Logger.Log(log);
 
             lock (_errorStatesLockObject)
@@ -841,26 +841,26 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
                 // The states are kept exactly as the sender gives them. Duplicates within one
                 // sender are removed later by Distinct.
                 var distinctErrorStates = errorStates.ToList();
-                if (_errorStates.ContainsKey(compareViewModel))
+                if (_errorStates.ContainsKey(parameterViewModel))
                 {
                     // An empty list means the sender has recovered, so its entry is dropped. A
                     // sender with no entry and no errors is never added.
                     if (distinctErrorStates.Count <= 0)
                     {
-                        // Remove compareViewModel from dictionary when there is no error state to record because it is no longer necessary to track this compareViewModel.
-                        _errorStates.Remove(compareViewModel);
+                        // Remove parameterViewModel from dictionary when there is no error state to record because it is no longer necessary to track this parameterViewModel.
+                        _errorStates.Remove(parameterViewModel);
                     }
                     else if (distinctErrorStates.Count >= 1)
                     {
                         // The stored list is replaced in place rather than swapped out. The list
                         // the sender passed first stays as the stored instance.
-                        _errorStates[compareViewModel].Clear();
-                        _errorStates[compareViewModel].AddRange(distinctErrorStates);
+                        _errorStates[parameterViewModel].Clear();
+                        _errorStates[parameterViewModel].AddRange(distinctErrorStates);
                     }
                 }
                 else if (distinctErrorStates.Count > 0)
                 {
-                    _errorStates.Add(compareViewModel, distinctErrorStates);
+                    _errorStates.Add(parameterViewModel, distinctErrorStates);
                 }
 
                 // All senders' states are flattened. For example, A:{Commfail}, B:{Commfail,
