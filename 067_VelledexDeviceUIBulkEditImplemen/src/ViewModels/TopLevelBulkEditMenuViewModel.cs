@@ -830,9 +830,9 @@ namespace Velledex.DeviceUI.BulkEdit.Implementation.ViewModels
             }
 
             // Log the error notification
-            var logDesp = new StringBuilder();
-            logDesp.Append($"\"{Label}\" BulkEditTopLevel was notified with an error. Will bubble up error through callback.\n" + $"Compare Item: {parameterViewModel.Label}");
-            var log = new BulkEditLogEntry.BulkEditMenuLogEntry(logDesp.ToString(), [nameof(OnErrorNotify)], TraceEventType.Error);
+            var logString = new StringBuilder();
+            logString.Append($"\"{Label}\" BulkEditTopLevel was notified with an error. Will bubble up error through callback.\n" + $"Compare Item: {parameterViewModel.Label}");
+            var log = new BulkEditLogEntry.BulkEditMenuLogEntry(logString.ToString(), [nameof(OnErrorNotify)], TraceEventType.Error);
             log.ExtendedProperties.Add("SourceStatus", parameterViewModel.Status);
             Logger.Log(log);
 
