@@ -43,9 +43,9 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         {
             // An as-cast yields null for any other context type, and the next Add would then throw
             // inside the transition.
-            var contextCasted = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             ILayoutItem newItem = new CellViewModel(new List<ILayoutItem>(), this.Logger, this.LayoutRule);
-            contextCasted.MasterResultList.Add(newItem);
+            cellAnalyzerContext.MasterResultList.Add(newItem);
         }
         private void CbStateState(ILayoutItem layoutItem, IContext context)
         {
@@ -53,16 +53,16 @@ namespace Velledex.DeviceUI.UidRenderer.LayoutManager.CYVOVAN.CellBuilder.States
         }
         private void DefaultFsmTransition(ILayoutItem layoutItem, IContext context)
         {
-            var contextCasted = context as ICellAnalyzerContext<ILayoutItem>;
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
             ILayoutItem newItem = new CellViewModel(new List<ILayoutItem>(), this.Logger, this.LayoutRule);
-            contextCasted.MasterResultList.Add(newItem);
+            cellAnalyzerContext.MasterResultList.Add(newItem);
         }
         private void RbStateState(ILayoutItem layoutItem, IContext context)
         {
             ILayoutItem newItem = new CellViewModel(new List<ILayoutItem>(), this.Logger, this.LayoutRule);
-            var contextCasted = context as ICellAnalyzerContext<ILayoutItem>;
-            contextCasted.MasterResultList.Add(newItem);
-            contextCasted.MasterResultList.Add(layoutItem);
+            var cellAnalyzerContext = context as ICellAnalyzerContext<ILayoutItem>;
+            cellAnalyzerContext.MasterResultList.Add(newItem);
+            cellAnalyzerContext.MasterResultList.Add(layoutItem);
         }
         #endregion
     }
