@@ -268,14 +268,14 @@ namespace Velledex.DeviceScreens.ViewModel.DeviceScreenTypes
             {
                 this.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.Initializing);
 
-                var clist = new List<INodeDetails>
+                var compareToDevices = new List<INodeDetails>
                             {
                                 this.compareToDeviceInformation
                             };
 
                 //// Initialization of NodeModelHandler need to be complete before accessing the properties.
                 this.nodeModelHandler =
-                    this.NodeModelHandlerFactory?.CreateCompareNodeModelHandler(this.CurrentNodeInformation, clist);
+                    this.NodeModelHandlerFactory?.CreateCompareNodeModelHandler(this.CurrentNodeInformation, compareToDevices);
                 if (this.nodeModelHandler != null)
                 {
                     initializationStatus =
