@@ -622,8 +622,8 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
             {
                 // A snapshot of the list is taken so the count logged below is not affected by
                 // items added or removed during logging.
-                var localChild = children.ToList();
-                childCount = localChild.Count();
+                var childrenSnapshot = children.ToList();
+                childCount = childrenSnapshot.Count();
             }
 
             LogEntry logEntry = new NavigationControlLogEntry(
