@@ -664,20 +664,20 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                 // Remove children which do not exist in the publish
                 for (int i = Children.Count - 1; i >= 0; --i)
                 {
-                    var nivm = Children[i];
-                    if (publishedItems.Contains(nivm) == false)
+                    var existingChild = Children[i];
+                    if (publishedItems.Contains(existingChild) == false)
                     {
                         Children.RemoveAt(i);
-                        (nivm as IDisposable)?.Dispose();
+                        (existingChild as IDisposable)?.Dispose();
                     }
                 }
                 // Add new children 
-                var childrenToInserFlt =
+                var prunedChildren =
                     new FastThreadSafeCollection<INavigationItemViewModel>(Children.ToList());
                 // New children are found against a snapshot of the pruned list. A published item
                 // that equals an existing child is therefore skipped, and the existing instance
                 // stays in the list.
-                var newChildren = publishedItems.Where(_ => childrenToInserFlt.Contains(_) == false);
+                var newChildren = publishedItems.Where(_ => prunedChildren.Contains(_) == false);
                 foreach (var childToInsert in newChildren)
                 {
                     Children.Add(childToInsert);
