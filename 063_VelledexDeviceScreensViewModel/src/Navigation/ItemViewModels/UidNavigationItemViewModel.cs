@@ -734,14 +734,14 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
                         subscriptionId = subscriptionResult.Data;
                         Logger.Log(new DeviceScreensLogEntry.NavigationControlLogEntry(string.Format("Item : {0} -- Active Subscription to Content", Label), new List<string>() { "UidRootNaviItemVm.InitiateSubscriptionAsync()" }, TraceEventType.Information));
 
-                        var subscrioptionItem = new TrackedSubscriptionItem(
+                        var subscriptionItem = new TrackedSubscriptionItem(
                             subscriptionId,
                             new List<string>() { "Label:" + this.Label,
                                     string.Format("RootMenuType:{0}", this.RootMenuType) 
                             }
                         );
 
-                        EventAggregator.GetEvent<SubscribeEvent>().Publish(subscrioptionItem);
+                        EventAggregator.GetEvent<SubscribeEvent>().Publish(subscriptionItem);
                     }
                     else
                     {
