@@ -68,10 +68,10 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                                 var helpInfo = string.Empty;
                                 // Help stays empty when it cannot be read; the entry is still
                                 // created.
-                                var hResults = ((IUidLayoutSummary)firstUidLayout).GetHelp();
-                                if (hResults.Status.IsSuccessful)
+                                var helpResult = ((IUidLayoutSummary)firstUidLayout).GetHelp();
+                                if (helpResult.Status.IsSuccessful)
                                 {
-                                    helpInfo = hResults.Data;
+                                    helpInfo = helpResult.Data;
                                 }
 
                                 var nodeID = ((IUidLayoutSummary)firstUidLayout).GetNodeId();
