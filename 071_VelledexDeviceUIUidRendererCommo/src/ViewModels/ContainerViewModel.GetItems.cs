@@ -247,12 +247,12 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             catch (Exception ex)
             {
 
-                var container_log_entry = new ContainerLogEntry($"{this.GetType().Name}-{this.Label}",
+                var containerLogEntry = new ContainerLogEntry($"{this.GetType().Name}-{this.Label}",
                     $"An exception occurred while processing the GetItemsAsync() for Container [Label: {this.Label}]",
                     new List<string>(),
                     TraceEventType.Error);
-                container_log_entry.ExtendedProperties.Add("Exception", ex);
-                this.Logger.Log(container_log_entry);
+                containerLogEntry.ExtendedProperties.Add("Exception", ex);
+                this.Logger.Log(containerLogEntry);
 
                 // Any exception, including a child's, is reduced to an Assert status with no
                 // message. The partially built state is left as it was.
