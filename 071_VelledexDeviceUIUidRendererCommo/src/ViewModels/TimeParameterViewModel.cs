@@ -327,8 +327,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         protected virtual string ConvertToTimeFormat(string format)
         {
-            var ouput = format;
-            var formats = ouput.Split(':');
+            var output = format;
+            var formats = output.Split(':');
             // These checks are case-sensitive. A format without any of these letters falls back to
             // "HH:mm:ss", the same default used for an empty format.
             var keywords = "HIMpRST".ToCharArray();
@@ -342,41 +342,41 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // no "%" codes remain, so the later passes change nothing.
             while (idx < formats.Length)
             {
-                if (ouput.Contains("%H"))
+                if (output.Contains("%H"))
                 {
-                    ouput = ouput.Replace("%H", "HH");
+                    output = output.Replace("%H", "HH");
                 }
 
-                if (ouput.Contains("%I"))
+                if (output.Contains("%I"))
                 {
                     // "%I" is mapped to "hh", the 12-hour specifier.
-                    ouput = ouput.Replace("%I", "hh");
+                    output = output.Replace("%I", "hh");
                 }
 
-                if (ouput.Contains("%T"))
+                if (output.Contains("%T"))
                 {
                     // For example, "%H:%M" becomes "HH:mm", and "%T" expands to "HH:mm:ss".
-                    ouput = ouput.Replace("%T", "HH:mm:ss");
+                    output = output.Replace("%T", "HH:mm:ss");
                 }
 
-                if (ouput.Contains("%M"))
+                if (output.Contains("%M"))
                 {
-                    ouput = ouput.Replace("%M", "mm");
+                    output = output.Replace("%M", "mm");
                 }
 
-                if (ouput.Contains("%R"))
+                if (output.Contains("%R"))
                 {
-                    ouput = ouput.Replace("%R", "HH:mm");
+                    output = output.Replace("%R", "HH:mm");
                 }
 
-                if (ouput.Contains("%S"))
+                if (output.Contains("%S"))
                 {
-                    ouput = ouput.Replace("%S", "ss");
+                    output = output.Replace("%S", "ss");
                 }
 
-                if (ouput.Contains("%p"))
+                if (output.Contains("%p"))
                 {
-                    ouput = ouput.Replace("%p", "tt");
+                    output = output.Replace("%p", "tt");
                 }
 
                 idx += 1;
@@ -384,7 +384,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             if (formats.Length != 0)
             {
-                format = ouput;
+                format = output;
             }
 
             return format;
