@@ -568,7 +568,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             {
                 RendererLogEntry.GraphLogEntry logObj = new RendererLogEntry.GraphLogEntry("Unable to create the point collection because the pointResultList return an unsuccessful status! ", TraceEventType.Error);
                 logObj.ExtendedProperties.Add("Status", ((Velledex.CCS.Client.Interfaces.Results.StatusResult)pointResultList).Status);
-                Logger.Log((LogEntry)logObj);
+                Logger.Log(logObj);
                 return Task.FromResult(dataPoints);
             }
 
