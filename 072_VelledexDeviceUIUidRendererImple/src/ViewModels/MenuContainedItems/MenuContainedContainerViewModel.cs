@@ -54,11 +54,11 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
             SelectionNotifierCallback = selectionNotifierCallback;
 
             // initalize data
-            var tempUidNode = UidNode as IUidLayoutSummary;
-            if (tempUidNode != null)
+            var layoutSummary = UidNode as IUidLayoutSummary;
+            if (layoutSummary != null)
             {
-                NodeId = tempUidNode.GetNodeId();
-                SingleResult<bool> visibility = tempUidNode.GetVisibility();
+                NodeId = layoutSummary.GetNodeId();
+                SingleResult<bool> visibility = layoutSummary.GetVisibility();
 
                 // Visibility defaults to true when the layout cannot report it, so the entry is
                 // still shown.
