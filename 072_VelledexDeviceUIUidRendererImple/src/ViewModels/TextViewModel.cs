@@ -86,12 +86,12 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels
             // Hash depends only on Text so equal items hash alike; a null Text hashes to 0.
             // Changing Text after the item is placed in a hashed collection leaves it under the
             // wrong bucket.
-            var hCode = 0;
+            var hashCode = 0;
             if (Text != null)
             {
-                hCode ^= Text.GetHashCode();
+                hashCode ^= Text.GetHashCode();
             }
-            return hCode;
+            return hashCode;
         }
 
         /// <summary>
