@@ -181,7 +181,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
         /// </summary>
         public override async Task<Velledex.CCS.Common.Status.Status> InitializeItemsAsync()
         {
-            var itemIsIitialized = true;
+            var itemsAreInitialized = true;
             try
             {
                 var tasks = navigationItemViewModelChildren.Select(item =>
@@ -189,7 +189,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
 
                 await Task.WhenAll(tasks).ConfigureAwait(false);
 
-                itemIsIitialized = tasks.All(t => t.Result.IsSuccessful);
+                itemsAreInitialized = tasks.All(t => t.Result.IsSuccessful);
 
                 // When a selectable child exists, the first entry of the current Children is
                 // marked selected, even if it is not the one that matched.
@@ -225,7 +225,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.RootItemViewModels
                 return new Velledex.CCS.Common.Status.Status(ex, StatusType.Success, false);
             }
 
-            return new Velledex.CCS.Common.Status.Status(null, StatusType.Success, itemIsIitialized);
+            return new Velledex.CCS.Common.Status.Status(null, StatusType.Success, itemsAreInitialized);
         }
 
         /// <summary>
