@@ -80,8 +80,7 @@ namespace Velledex.DeviceScreens.ViewModel.Navigation.ItemViewModels
 
         public override async Task<Status> InitializeItemsAsync()
         {
-            var result = await CreateUidMenuItemAsync();
-            return result;
+            return await CreateUidMenuItemAsync();
         }
 
         /// <summary>
