@@ -257,8 +257,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // Any exception, including a child's, is reduced to an Assert status with no
                 // message. The partially built state is left as it was.
                 Status status = new Status(null, StatusType.Assert);
-                var result = new GetItemsResult(status);
-                return result;
+                return new GetItemsResult(status);
             }
 
             return getItemsResult;
