@@ -196,8 +196,7 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Containers
             {
                 // Any failure to end the call, including an ar that is not an AsyncResult<Status>,
                 // is reported as a faulted Status instead of an exception.
-                var subResult = ((AsyncResult<Status>)ar).EndInvoke();
-                return subResult;
+                return ((AsyncResult<Status>)ar).EndInvoke();
             }
             catch (Exception)
             {
