@@ -89,7 +89,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                     }
 
                     string navigationItemLabel;
-                    string navigationItemPathList;
+                    string blockNavigationItemPath;
                     NodeId nodeId = null;
 
                     string blockType = string.Empty;
@@ -134,7 +134,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                         default:
                         {
                             navigationItemLabel = string.Format("{0} {1}", blockMenuInformation.BlockLabel, blockType.ToUpper());
-                            navigationItemPathList = navigationItemPath + navigationItemLabel + "\\";
+                            blockNavigationItemPath = navigationItemPath + navigationItemLabel + "\\";
                             nodeId = null;
 
                             // The node id stays null when the layout is not an IUidLayoutSummary,
@@ -162,7 +162,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                                 // block's layout.
                                 var uidLayoutList = new List<IUidLayout>() { (IUidLayout)topLevelFunctionalGroup, (IUidLayout)topLevelFunctionalGroup };
                                 navigationItemViewModel =  this.compareNavigationItemViewModelFactory.CreateViewModel(navigationItemLabel,
-                                    navigationItemPathList,
+                                    blockNavigationItemPath,
                                     navigationItemLabel,
                                     uidLayoutList,
                                     specifier.ErrorHandler,
@@ -176,7 +176,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                             {
                                 var navigationItemSpecifier = new NavigationItemVmCreationSpecifier(
                                 navigationItemLabel,
-                                navigationItemPathList,
+                                blockNavigationItemPath,
                                 specifier.LayoutFormat,
                                 (IUidLayout) topLevelFunctionalGroup,
                                 this.navigationItemViewModelFactory,
