@@ -92,16 +92,16 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                     string blockNavigationItemPath;
                     NodeId nodeId = null;
 
-                    string blockType = string.Empty;
+                    string blockTypeSuffix = string.Empty;
                     // Resource blocks get no index, so the suffix is "(Resource)". Other blocks
                     // append BlockIndex directly after the enum name, for example "(Function1)".
                     if (blockMenuInformation.BlockType != BlockInfoManager.BlockTypeEnum.Resource)
                     {
-                            blockType = string.Format("({0}{1})", blockMenuInformation.BlockType, blockMenuInformation.BlockIndex);
+                            blockTypeSuffix = string.Format("({0}{1})", blockMenuInformation.BlockType, blockMenuInformation.BlockIndex);
                     }
                     else
                     {
-                            blockType = string.Format("({0})", blockMenuInformation.BlockType);
+                            blockTypeSuffix = string.Format("({0})", blockMenuInformation.BlockType);
                     }
 
                     // If the items cannot be read, the block is left out of the list.
@@ -133,7 +133,7 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
                         // navigationItemPath + "Main (TRANSDUCER2)\".
                         default:
                         {
-                            navigationItemLabel = string.Format("{0} {1}", blockMenuInformation.BlockLabel, blockType.ToUpper());
+                            navigationItemLabel = string.Format("{0} {1}", blockMenuInformation.BlockLabel, blockTypeSuffix.ToUpper());
                             blockNavigationItemPath = navigationItemPath + navigationItemLabel + "\\";
                             nodeId = null;
 
