@@ -561,7 +561,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         protected Task<ItemCollection<object>> ExtractPointsFromListAsync(Velledex.CCS.Client.Interfaces.Results.ResultList<object> pointResultList, bool isEditable, int numberOfPoints = 0)
         {
             ItemCollection<object> dataPoints = null;
-            var tempDataPoints = new List<object>();
+            var rawPoints = new List<object>();
             // On an unsuccessful status the returned task holds null, not an empty collection, so
             // callers must check for null.
             if (!pointResultList.Status.IsSuccessful)
@@ -573,7 +573,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             }
 
             dataPoints = new ItemCollection<object>();
-            tempDataPoints = new List<object>();
+            rawPoints = new List<object>();
             // A numberOfPoints of zero takes every successful item. A positive count limits the
             // number of indices read, not the number of points returned, so failed or null entries
             // in that range reduce the result. For example, a count of 3 with the second entry
@@ -584,7 +584,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 {
                     if (singleResult == null || !singleResult.Status.IsSuccessful)
                         continue;
-                    tempDataPoints.Add(singleResult.Data);
+                    rawPoints.Add(singleResult.Data);
                 }
             }
             else
@@ -599,14 +599,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     var singlePoint = pointResultList.ItemsList[currentPoint];
                     if (singlePoint != null && singlePoint.Status.IsSuccessful)
                     {
-                        tempDataPoints.Add(singlePoint.Data);
+                        rawPoints.Add(singlePoint.Data);
                     }
 
                     currentPoint++;
                 }
             }
 
-            foreach (var item in tempDataPoints.ToList())
+            foreach (var item in rawPoints.ToList())
             {
                 // Parameters become data point view models. Any other item is kept only if its
                 // text parses as a double under the current culture, and items that do not parse
