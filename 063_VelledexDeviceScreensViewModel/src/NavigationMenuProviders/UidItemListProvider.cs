@@ -177,9 +177,9 @@ namespace Velledex.DeviceScreens.ViewModel.NavigationMenuProviders
             {
                 // Only layouts that carry IUidLayoutContent are read; any other layout gives an
                 // empty list with nothing logged.
-                if (uidLayout is IUidLayout<IUidLayoutContent> tempUidLayout)
+                if (uidLayout is IUidLayout<IUidLayoutContent> contentLayout)
                 {
-                    var layoutContent = tempUidLayout.GetContent();
+                    var layoutContent = contentLayout.GetContent();
 
                     // A failed content fetch is logged without an exception and returns the still
                     // empty list before any item is read.
