@@ -75,14 +75,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
             // Starts as Bad so that an exception before the read completes is reported as a
             // failure rather than success.
             Status status = new Status(null, StatusType.Bad);
-            IUidLayout<IUidLayoutContent> tempLayout;
+            IUidLayout<IUidLayoutContent> uidLayout;
 
             try
             {
-                tempLayout = UidNode as IUidLayout<IUidLayoutContent>;
+                uidLayout = UidNode as IUidLayout<IUidLayoutContent>;
                 // The read runs on a worker thread so the blocking layout call stays off the UI
                 // thread; the item stays non-Active until it returns successfully.
-                status = await Task.Run(() => ReadContentFromUidLayout(tempLayout));
+                status = await Task.Run(() => ReadContentFromUidLayout(uidLayout));
 
                 // On failure LaunchCommand stays unset and State is not set to Active, so the
                 // entry cannot be chosen.
@@ -104,14 +104,14 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.MenuContained
         }
 
 
-        private Status ReadContentFromUidLayout(IUidLayout<IUidLayoutContent> tempLayout)
+        private Status ReadContentFromUidLayout(IUidLayout<IUidLayoutContent> uidLayout)
         {
             Status retVal;
             // Serializes concurrent content reads on this instance so Label and TooltipHelp are
             // written from a single result at a time.
             lock (_lockObj)
             {
-                var result = tempLayout.GetContent();
+                var result = uidLayout.GetContent();
                 // A null result, a failed status or null data all fault the item; each would
                 // otherwise leave Label and TooltipHelp unset.
                 if (result == null || !result.Status.IsSuccessful || result.Data == null)
