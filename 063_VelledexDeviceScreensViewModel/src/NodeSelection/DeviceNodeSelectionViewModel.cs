@@ -484,11 +484,11 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             if (_lastSelectedDeviceModel.View is IOnlineDeviceView || _lastSelectedDeviceModel.View is IOnlineDeviceEditView)
             {
                 // This blocks the calling thread on the asynchronous status query.
-                var res = this.DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(_deviceNodeModelHandler.NodeDetails.NodeSystemId, false).Result;
+                var connectionStatus = this.DeviceConnectionStatusServiceAdministrator.GetDeviceConnectionStatus(_deviceNodeModelHandler.NodeDetails.NodeSystemId, false).Result;
                 // A previous online view is not restored while the connection is in use by others
                 // or closed. Stored data is selected instead.
-                if (res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.InUse
-                    || res == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.NotConnected)
+                if (connectionStatus == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.InUse
+                    || connectionStatus == DeviceScreens.Interfaces.AmsDeviceConnectionStatus.NotConnected)
                 {
                     SelectHistoricOrOfflineNode();
                     return;
