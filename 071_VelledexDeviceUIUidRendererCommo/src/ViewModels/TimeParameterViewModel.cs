@@ -394,7 +394,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         {
             TimeValueType unit = TimeValueType.Undefined;
             string value = "U";
-            int idx1, idx2;
+            int relativeLetterIndex, absoluteLetterIndex;
             switch (true)
             {
                 case bool _ when this.EditFormat is not null:
@@ -404,14 +404,14 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         // Letters from both sets are matched in either case. If any of E, F or G
                         // is present the value is treated as relative, even when time letters also
                         // appear.
-                        idx1 = value.IndexOfAny("EeFfGg".ToCharArray());
-                        idx2 = value.IndexOfAny("HhIiMmPpRrSsTt".ToCharArray());
-                        if (idx1 >= 0)
+                        relativeLetterIndex = value.IndexOfAny("EeFfGg".ToCharArray());
+                        absoluteLetterIndex = value.IndexOfAny("HhIiMmPpRrSsTt".ToCharArray());
+                        if (relativeLetterIndex >= 0)
                         {
                             unit = TimeValueType.Relative;
                             break;
                         }
-                        else if (idx2 >= 0)
+                        else if (absoluteLetterIndex >= 0)
                         {
                             unit = TimeValueType.Absolute;
                             break;
