@@ -93,8 +93,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 			bool hasChanges = false;
 			if(Data != null && result.Item2 is Value)
 			{
-				Value val = (Value)result.Item2;
-				hasChanges = !Data.Equals(val.Data);
+				Value fetchedValue = (Value)result.Item2;
+				hasChanges = !Data.Equals(fetchedValue.Data);
 			}
 
 			// Non-short-circuit OR: an update is applied when no UI edit is in progress, or when
