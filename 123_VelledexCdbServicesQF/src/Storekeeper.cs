@@ -22,11 +22,11 @@ namespace Velledex.CdbServices.QF
     /// </summary>
     private void _OnEOL()
     {
-      var fc = GetAndClear.Exec(ref _m_evOnClosed);
+      var onClosedHandler = GetAndClear.Exec(ref _m_evOnClosed);
 
-      if (fc != null)
+      if (onClosedHandler != null)
       {
-        fc();
+        onClosedHandler();
       }
       else
       {
