@@ -16,7 +16,7 @@ namespace Velledex.CdbServices.QF.Operations
 
       public static T Exec<T>(ref T obj) where T : class
       {
-         return (T)Interlocked.Exchange<T>(ref obj, null);
+         return Interlocked.Exchange<T>(ref obj, null);
       }
    }
 }
