@@ -9,14 +9,14 @@ namespace Velledex.CdbServices.QF.Operations
    /// </summary>
    public class GetAndClear
    {
-      public static Int32 Exec(ref Int32 val)
+      public static Int32 Exec(ref Int32 field)
       {
-         return Interlocked.Exchange(ref val, 0);
+         return Interlocked.Exchange(ref field, 0);
       }
 
-      public static T Exec<T>(ref T obj) where T : class
+      public static T Exec<T>(ref T field) where T : class
       {
-         return Interlocked.Exchange<T>(ref obj, null);
+         return Interlocked.Exchange<T>(ref field, null);
       }
    }
 }
