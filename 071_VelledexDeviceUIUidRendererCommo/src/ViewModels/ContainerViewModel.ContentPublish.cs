@@ -236,21 +236,21 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             // The loop works on a copy, so changes to ItemList during the awaits cannot invalidate
             // the enumeration. The null check below can never be false after new.
-            List<IItemViewModel> lists = new List<IItemViewModel>(list);
+            List<IItemViewModel> listCopy = new List<IItemViewModel>(list);
 
-            if (lists != null)
+            if (listCopy != null)
             {
-                await UpdateStateByStateStraetgyAsync(lists);
+                await UpdateStateByStateStraetgyAsync(listCopy);
             }
         }
 
         /// <summary>
         /// Updates the state by state straetgy asynchronously.
         /// </summary>
-        /// <param name="lists">The lists.</param>
-        private async Task UpdateStateByStateStraetgyAsync(List<IItemViewModel> lists)
+        /// <param name="items">The child view models.</param>
+        private async Task UpdateStateByStateStraetgyAsync(List<IItemViewModel> items)
         {
-            foreach (var childViewModel in lists.OfType<ItemViewModel>())
+            foreach (var childViewModel in items.OfType<ItemViewModel>())
             {
                 try
                 {
