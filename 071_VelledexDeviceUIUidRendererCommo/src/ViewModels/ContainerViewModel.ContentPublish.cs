@@ -240,7 +240,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
             if (listCopy != null)
             {
-                await UpdateStateByStateStraetgyAsync(listCopy);
+                await UpdateStateByStateStrategyAsync(listCopy);
             }
         }
 
@@ -248,7 +248,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
         /// Updates the state by state straetgy asynchronously.
         /// </summary>
         /// <param name="items">The child view models.</param>
-        private async Task UpdateStateByStateStraetgyAsync(List<IItemViewModel> items)
+        private async Task UpdateStateByStateStrategyAsync(List<IItemViewModel> items)
         {
             foreach (var childViewModel in items.OfType<ItemViewModel>())
             {
