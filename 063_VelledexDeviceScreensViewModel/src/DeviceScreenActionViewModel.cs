@@ -135,8 +135,8 @@ namespace Velledex.DeviceScreens.ViewModel
         /// <summary>
         ///     Executes the device screen action
         /// </summary>
-        /// <param name="a_parameter">The command parameter.</param>
-        private void Execute(object a_parameter)
+        /// <param name="parameter">The command parameter.</param>
+        private void Execute(object parameter)
         {
             try
             {

@@ -87,8 +87,8 @@ namespace Velledex.DeviceScreens.ViewModel
         }
 
         /// <summary> Closes the view mode. </summary>
-        /// <param name="lArgs"> Event information to send to registered event handlers arguments. </param>
-        private void CloseViewModel(object lArgs)
+        /// <param name="args"> Event information to send to registered event handlers arguments. </param>
+        private void CloseViewModel(object args)
         {
             // The close runs on a thread pool thread and is not awaited, so this method returns
             // before the screen is closed.
