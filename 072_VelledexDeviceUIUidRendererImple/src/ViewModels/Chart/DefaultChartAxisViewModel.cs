@@ -282,9 +282,9 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
 
         public override bool Equals(object obj)
         {
-            var axisvm = obj as DefaultChartAxisViewModel;
-            if (axisvm != null)
-                return Equals(axisvm);
+            var other = obj as DefaultChartAxisViewModel;
+            if (other != null)
+                return Equals(other);
 
             return false;
         }
