@@ -200,8 +200,11 @@ namespace DeviceScreensViewModel.Tests
             window.RefreshRendererCommand.Execute(null);
 
             var area = (DisplayAreaViewModel)configure.DisplayAreaViewModel;
-            Assert.True(await DeviceScreenTests.Eventually(() => area.DeviceScreenUidRendererViewModel?.UidRendererViewModel is TopLevelMenuViewModel), "the menu got no renderer");
-            return (TopLevelMenuViewModel)area.DeviceScreenUidRendererViewModel.UidRendererViewModel;
+            // the selection and the refresh may each show the menu, the second replacing the first: the renderer returned is
+            // the one shown once its items are there
+            TopLevelMenuViewModel renderer = null;
+            Assert.True(await DeviceScreenTests.Eventually(() => (renderer = area.DeviceScreenUidRendererViewModel?.UidRendererViewModel as TopLevelMenuViewModel)?.ItemList?.Any() == true), "the menu got no renderer");
+            return renderer;
         }
 
         /// <summary>A parameter's value as the device answers it now.</summary>
