@@ -319,7 +319,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
             // UnsuccessfullySubscribed and returns null.
             if (status != null && status.IsSuccessful)
             {
-                // possible already successfully subscribed. CCR00867
+                // possible already successfully subscribed.
                 if (SubscriptionState != SubscriptionState.SuccessfullySubscribed)
                 {
                     status = await SubscribeAsync();
@@ -327,7 +327,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     {
                         if (status.IsSuccessful)
                         {
-                            // possible already successfully subscribed. CCR00875
+                            // possible already successfully subscribed.
                             if (SubscriptionState != SubscriptionState.SuccessfullySubscribed)
                             {
                                 SubscriptionState = SubscriptionState.SuccessfullySubscribed;
@@ -337,7 +337,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                         {
                             Status = status;
 
-                            // possible already successfully subscribed. CCR00875
+                            // possible already successfully subscribed.
                             if (SubscriptionState != SubscriptionState.SuccessfullySubscribed)
                             {
                                 SubscriptionState = SubscriptionState.UnsuccessfullySubscribed;
@@ -346,7 +346,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                     }
                     else
                     {
-                        // possible already successfully subscribed. CCR00875
+                        // possible already successfully subscribed.
                         if (SubscriptionState != SubscriptionState.SuccessfullySubscribed)
                         {
                             SubscriptionState = SubscriptionState.UnsuccessfullySubscribed;
