@@ -57,7 +57,7 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
 
             var workspaceHandle = _actionHandler.GetWorkspaceHandle(context);
 
-            //++ Req 32538: Supporting huge value using unscaled
+            // Supporting huge value using unscaled
             var callerMaxAge = context.Context.MaxAge;
             // The caller's max age is swapped for the default constant during the read and write,
             // then put back before returning so the caller's setting is unchanged.
@@ -68,7 +68,6 @@ namespace Velledex.CCS.Configuration.Common.BuiltinSupport
                 (DdItemReferenceIdentifier)inValueReference,
                 workspaceHandle, context.Context
             );
-            //-- Req 32538
 
             var asyncResult = _workspaceDirector.BeginGetUnscaledValue(getValueSpecifier, context, new AsyncCallback(delegate (IAsyncResult obj)
             {
