@@ -196,7 +196,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
             // logger exceptions leave this method.
             try
             {
-                var sourceStream = new UnmanagedMemoryStream((byte*)((IntPtr)logMessagePack.pData).ToPointer(), ((UIntPtr)logMessagePack.ulSize).ToUInt32());
+                var sourceStream = new UnmanagedMemoryStream((byte*)logMessagePack.pData.ToPointer(), logMessagePack.ulSize.ToUInt32());
                 var input = ProtoSerializer.Deserialize<EddWrapperXProto.LogMessagePack>(sourceStream);
 
                 _wrapperLogger.Log(input.Message, input.Category, wrapperTraceEventType);
@@ -217,7 +217,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
             // propagates instead of returning false.
             try
             {
-                var sourceStream = new UnmanagedMemoryStream((byte*)((IntPtr)logMessagePack.pData).ToPointer(), ((UIntPtr)logMessagePack.ulSize).ToUInt32());
+                var sourceStream = new UnmanagedMemoryStream((byte*)logMessagePack.pData.ToPointer(), logMessagePack.ulSize.ToUInt32());
                 var input = ProtoSerializer.Deserialize<EddWrapperXProto.LogMessagePack>(sourceStream);
 
                 return _wrapperLogger.ShouldLog(input.Message, input.Category, wrapperTraceEventType);
