@@ -106,14 +106,14 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                         // with the Variant type.
                         switch (variantObject)
                         {
-                            case int asInt: xpArgument.Value = new EddWrapperXProto.VariantXP { VtInt32 = (int)variantObject }; break;
-                            case long asLong: xpArgument.Value = new EddWrapperXProto.VariantXP { VtInt64 = (long)variantObject }; break;
-                            case float asFloat: xpArgument.Value = new EddWrapperXProto.VariantXP { VtFloat = (float)variantObject }; break;
-                            case double asDouble: xpArgument.Value = new EddWrapperXProto.VariantXP { VtDouble = (double)variantObject }; break;
-                            case string asString: xpArgument.Value = new EddWrapperXProto.VariantXP { VtString = (string)variantObject }; break;
-                            case uint asUint: xpArgument.Value = new EddWrapperXProto.VariantXP { VtUint32 = (uint)variantObject }; break;
-                            case ulong asUlong: xpArgument.Value = new EddWrapperXProto.VariantXP { VtUint64 = (ulong)variantObject }; break;
-                            case bool asBool: xpArgument.Value = new EddWrapperXProto.VariantXP { VtBool = (bool)variantObject }; break;
+                            case int asInt: xpArgument.Value = new EddWrapperXProto.VariantXP { VtInt32 = asInt }; break;
+                            case long asLong: xpArgument.Value = new EddWrapperXProto.VariantXP { VtInt64 = asLong }; break;
+                            case float asFloat: xpArgument.Value = new EddWrapperXProto.VariantXP { VtFloat = asFloat }; break;
+                            case double asDouble: xpArgument.Value = new EddWrapperXProto.VariantXP { VtDouble = asDouble }; break;
+                            case string asString: xpArgument.Value = new EddWrapperXProto.VariantXP { VtString = asString }; break;
+                            case uint asUint: xpArgument.Value = new EddWrapperXProto.VariantXP { VtUint32 = asUint }; break;
+                            case ulong asUlong: xpArgument.Value = new EddWrapperXProto.VariantXP { VtUint64 = asUlong }; break;
+                            case bool asBool: xpArgument.Value = new EddWrapperXProto.VariantXP { VtBool = asBool }; break;
                             // A byte array is sent as a VT_UI1 safe array with element size 1, so
                             // NumberOfElements equals the byte count. For example, 4 bytes give
                             // NumberOfElements 4 and a 4-byte Data. CopyFrom copies the bytes, so
