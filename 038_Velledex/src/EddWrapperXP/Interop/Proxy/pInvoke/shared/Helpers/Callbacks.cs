@@ -240,22 +240,22 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
 
 
             // step 1.5: Collect all arguments for Unhandled Builtins
-            WrapperBuiltinArgumentListClass cArgumentList = new WrapperBuiltinArgumentListClass();
+            WrapperBuiltinArgumentListClass hostArgumentList = new WrapperBuiltinArgumentListClass();
             {
-                // Every native argument is copied in order, so index i in cArgumentList is index i
+                // Every native argument is copied in order, so index i in hostArgumentList is index i
                 // in the native list. The output indexes used below rely on this.
                 uint argumentCount = unwrappedArgumentList.GetArgumentCount();
                 for (uint i = 0; i < argumentCount; i++)
                 {
-                    WrapperArgument wargument;
-                    unwrappedArgumentList.GetArgument(i, out wargument);
+                    WrapperArgument argument;
+                    unwrappedArgumentList.GetArgument(i, out argument);
 
-                    cArgumentList.AddArgument(wargument);
+                    hostArgumentList.AddArgument(argument);
                 }
             }
 
             // step 2: Make the call to the Wrapper delegate that resides inside the test application
-            WrapperBuiltinCompletionReturnCode returnCode = _builtinCallback.ExecuteBuiltin(callHandle, wrapperBuiltinEnum, cArgumentList);
+            WrapperBuiltinCompletionReturnCode returnCode = _builtinCallback.ExecuteBuiltin(callHandle, wrapperBuiltinEnum, hostArgumentList);
 
             // step 3: Process and wrap the outpu t arguments.
 
@@ -308,13 +308,13 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                     {
                         foreach (uint index in indexesToCheck)
                         {
-                            WrapperArgument wvargument;
-                            cArgumentList.GetArgument(index, out wvargument);
+                            WrapperArgument outputArgument;
+                            hostArgumentList.GetArgument(index, out outputArgument);
 
                             // A null argument gives a null type. It matches no case and is logged
                             // with an empty value.
-                            WrapperArgumentTypeEnumerations? argumentType = wvargument?.GetArgumentType();
-                            object arg = null;
+                            WrapperArgumentTypeEnumerations? argumentType = outputArgument?.GetArgumentType();
+                            object outputValue = null;
 
                             // This try only guards reading the value for the log line. A failed
                             // read is logged, and the write-back still runs.
@@ -323,22 +323,22 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                                 switch (argumentType)
                                 {
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant:
-                                        arg = ((WrapperVariantArgument)wvargument).GetVariant();
+                                        outputValue = ((WrapperVariantArgument)outputArgument).GetVariant();
                                         break;
 
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeULONGLONG:
-                                        arg = ((WrapperULONGLONGArgumentClass)wvargument).GetULONGLONG();
+                                        outputValue = ((WrapperULONGLONGArgumentClass)outputArgument).GetULONGLONG();
                                         break;
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeLONGLONG:
-                                        arg = ((WrapperLONGLONGArgumentClass)wvargument).GetLONGLONG();
+                                        outputValue = ((WrapperLONGLONGArgumentClass)outputArgument).GetLONGLONG();
                                         break;
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeNone:
-                                        arg = null;
+                                        outputValue = null;
                                         break;
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeReference:
                                     case WrapperArgumentTypeEnumerations.WrapperArgumentTypeAcknowledgeCallback:
                                         {
-                                            arg = null;
+                                            outputValue = null;
                                             break;
                                         }
                                 }
@@ -352,8 +352,8 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
                             // side before this synchronous call returns. The cast passes null
                             // through but throws for an argument that is not a
                             // WrapperValueArgument.
-                            _wrapperLogger.Log($"Output parameter value for {wrapperBuiltinEnum} managed builtin -> type: {argumentType}, value: {arg}", "eddWrapper_debug", WrapperTraceEventTypeEnum.Information);
-                            ((WrapperBuiltinArgumentListUnwrapper)unwrappedArgumentList).SetArgument(index, (WrapperValueArgument)wvargument);
+                            _wrapperLogger.Log($"Output parameter value for {wrapperBuiltinEnum} managed builtin -> type: {argumentType}, value: {outputValue}", "eddWrapper_debug", WrapperTraceEventTypeEnum.Information);
+                            ((WrapperBuiltinArgumentListUnwrapper)unwrappedArgumentList).SetArgument(index, (WrapperValueArgument)outputArgument);
                         }
 
                         break;
