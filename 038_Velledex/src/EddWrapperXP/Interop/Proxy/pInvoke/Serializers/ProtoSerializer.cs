@@ -18,9 +18,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
         {
             var parser = new MessageParser<T>(() => new T());
 
-            var req = parser.ParseFrom(response);
-
-            return req;
+            return parser.ParseFrom(response);
         }
 
         public static unsafe void ConvertRawResponseToProtobuf<TResponse>(ref ProtoWrapperArgument protoWrapperArgument, out TResponse protoResponse)
