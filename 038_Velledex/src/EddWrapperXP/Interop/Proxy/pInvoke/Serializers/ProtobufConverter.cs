@@ -113,8 +113,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
                 protoResponse.ListOfChildren?.ListOfChildren?.Select(c => c.ToWrapperReferenceInterop()).ToArray() ??
                 Array.Empty<WrapperReference>();
             // Create a new class instance and return it in the API response
-            var response = new WrapperReferenceListClass(listOfChildren);
-            return response;
+            return new WrapperReferenceListClass(listOfChildren);
         }
 
         public static GetUpdateParameterIdsExRequest BuildGetUpdateParameterIdsExRequest(
@@ -135,8 +134,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
             var wrapperReferences =
                 protoResponse.UpdateParameterList?.ListOfChildren?.Select(c => c.ToWrapperReferenceInterop()).ToArray() ??
                 Array.Empty<WrapperReference>();
-            var wrapperReferenceList = new WrapperReferenceListClass(wrapperReferences);
-            return wrapperReferenceList;
+            return new WrapperReferenceListClass(wrapperReferences);
         }
 
         public static GetGridVectorsExRequest BuildGetGridVectorsExRequest(ItemSpec itemSpec, int blockInstance,
@@ -377,8 +375,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
                 protoResponse.ListOfChildren?.ListOfChildren?.Select(c => c.ToWrapperReferenceInterop()).ToArray() ??
                 Array.Empty<WrapperReference>();
             // Create a new class instance and return it in the API response
-            var response = new WrapperReferenceListClass(listOfChildren);
-            return response;
+            return new WrapperReferenceListClass(listOfChildren);
         }
 
 // GetVariableListByIdEx
@@ -400,8 +397,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
             var listOfChildren =
                 protoResponse.ListOfChildren?.ListOfChildren?.Select(c => c.ToWrapperReferenceInterop()).ToArray() ??
                 Array.Empty<WrapperReference>();
-            var response = new WrapperReferenceListClass(listOfChildren);
-            return response;
+            return new WrapperReferenceListClass(listOfChildren);
         }
 
 
@@ -692,11 +688,10 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
 
         public static AddFFBlocksExRequest BuildAddFFBlocksExRequest(BlockReferenceList blocklist)
         {
-            var request = new AddFFBlocksExRequest()
+            return new AddFFBlocksExRequest()
             {
                 Blocklist = blocklist.ToProtobuf()
             };
-            return request;
         }
 
         public static Int32[] GetAddFFBlocksExResponse(AddFFBlocksExResponse response)
