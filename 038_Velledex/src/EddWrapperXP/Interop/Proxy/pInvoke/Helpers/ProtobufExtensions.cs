@@ -15,24 +15,20 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
     {
         public static EddWrapperXProto.ItemSpec ToProtobuf(this ItemSpec item)
         {
-            var itemSpec = new EddWrapperXProto.ItemSpec
+            return new EddWrapperXProto.ItemSpec
             {
                 ItemId = item._itemId,
                 ItemType = (EddWrapperXProto.ItemType)item._itemType
             };
-
-            return itemSpec;
         }
 
         public static ItemSpec ToInterop(this EddWrapperXProto.ItemSpec item)
         {
-            var itemSpec = new ItemSpec
+            return new ItemSpec
             {
                 _itemId = item.ItemId,
                 _itemType = (ItemType)item.ItemType
             };
-
-            return itemSpec;
         }
 
         /// <summary>
@@ -40,19 +36,16 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
         /// </summary>
         public static ItemSpec ToInterop(this EddWrapperXProto.KeyRowMember item)
         {
-            var itemSpec = new ItemSpec
+            return new ItemSpec
             {
                 _itemId = item.ItemId,
                 _itemType = (ItemType)item.ItemType
             };
-
-            return itemSpec;
         }
 
         public static FeatureRowMember ToInterop(this EddWrapperXProto.FeatureRowMember feature)
         {
-            var fr = new FeatureRowMember((WrapperFeatureTypeEnum)feature.FeatureType, feature.FeatureValue, feature.FeatureDefined, (WrapperArgumentTypeEnumerations)feature.FeatureValueType);
-            return fr;
+            return new FeatureRowMember((WrapperFeatureTypeEnum)feature.FeatureType, feature.FeatureValue, feature.FeatureDefined, (WrapperArgumentTypeEnumerations)feature.FeatureValueType);
         }
 
         public static WrapperReference ToWrapperReferenceInterop(this EddWrapperXProto.ReferenceMember c)
@@ -64,13 +57,11 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
                 return null;
             }
 
-            var wrapperReferenceClass = new WrapperReferenceClass((ItemType)c.ResolvedItemType,
+            return new WrapperReferenceClass((ItemType)c.ResolvedItemType,
                          c.ListOfKeyMembers.Select(x => (x.ToInterop()))
                          .ToArray(),
                          c.ListOfFeatureMembers.Select(x => x.ToInterop())
                          .ToArray());
-
-            return wrapperReferenceClass;
         }
 
         /// <summary>
@@ -122,12 +113,10 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             protoReference.ListOfKeyMembers.AddRange(reference.GetKeyRowMembers());
             protoReference.ListOfFeatureMembers.AddRange(reference.GetFeatureRowMembers());
 
-            var wrapperReference = new EddWrapperXProto.WrapperReference
+            return new EddWrapperXProto.WrapperReference
             {
                 ReferenceMember = protoReference
             };
-
-            return wrapperReference;
         }
 
         public static WrapperVector ToInterop(this EddWrapperXProto.WrapperVector vector)
@@ -137,16 +126,14 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             // because ToWrapperReferenceInterop returns null for them.
             var protoItemsArray = protoItems?.Select(i => i.ToWrapperReferenceInterop()).ToArray();
             var refItems = protoItemsArray ?? Array.Empty<WrapperReference>();
-            var vectorInterop = new WrapperVectorClass(vector.Description, refItems);
-            return vectorInterop;
+            return new WrapperVectorClass(vector.Description, refItems);
         }
 
         public static WrapperDefaultValue ToInterop(this EddWrapperXProto.WrapperDefaultValue dv)
         {
             // The default value's reference goes through the same empty-means-null rule, so the
             // class may get a null reference.
-            var result = new WrapperDefaultValueClass(dv.ReferenceMember.ToWrapperReferenceInterop(), new WrapperVariantArgumentClass(dv.Value));
-            return result;
+            return new WrapperDefaultValueClass(dv.ReferenceMember.ToWrapperReferenceInterop(), new WrapperVariantArgumentClass(dv.Value));
         }
 
         public static AttributeRowMember ToInterop(this EddWrapperXProto.AttributeRowMember proto)
@@ -192,8 +179,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             }
             // The attribute error is mapped together with the row, so an error comes along even
             // when the value is null.
-            var b = new AttributeRowMember((WrapperAttributeEnum)proto.AttrEnum, proto.AttrErr.ToInterop(), arg);
-            return b;
+            return new AttributeRowMember((WrapperAttributeEnum)proto.AttrEnum, proto.AttrErr.ToInterop(), arg);
         }
 
         /// <summary>
@@ -201,13 +187,11 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
         /// </summary>
         public static EddWrapperErrorStruct ToInterop(this EddWrapperXProto.EddWrapperErrorStruct proto)
         {
-            var erReturn = new EddWrapperErrorStruct
+            return new EddWrapperErrorStruct
             {
                 ercode = (int)proto.ErCode,
                 erType = (ErrorType)proto.ErType
             };
-
-            return erReturn;
         }
 
         public static WrapperCommandListElement ToInterop(this EddWrapperXProto.WrapperCommandListElement proto)
@@ -215,28 +199,24 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             var c = proto.CommandElement;
             var commandIndexes = c.IndexList.Select(ils =>
                 {
-                    var a = new CommandIndex(ils.Id, ils.Value);
-                    return a;
+                    return new CommandIndex(ils.Id, ils.Value);
                 })
                 .ToList();
 
             // Weight is narrowed to ushort, so any value above 65535 keeps only its low 16 bits.
-            var wrapperInterop = new WrapperCommandListElementClass(c.CommandId, c.Transaction, (ushort)c.Weight, commandIndexes);
-            return wrapperInterop;
+            return new WrapperCommandListElementClass(c.CommandId, c.Transaction, (ushort)c.Weight, commandIndexes);
         }
 
         public static WrapperCommandOperation ToInterop(this EddWrapperXProto.WrapperCommandOperation proto)
         {
             // Relies on an explicit conversion operator from the protobuf message to the interop
             // type.
-            var interop = (WrapperCommandOperation)proto;
-            return interop;
+            return (WrapperCommandOperation)proto;
         }
 
         public static WrapperValueArgument ToInterop(this EddWrapperXProto.WrapperValueArgument proto)
         {
-            var interop = WrapperValueArgumentClass.FromType((WrapperArgumentTypeEnumerations)proto.ArgumentTypeEnumeration, proto.Value);
-            return interop;
+            return WrapperValueArgumentClass.FromType((WrapperArgumentTypeEnumerations)proto.ArgumentTypeEnumeration, proto.Value);
         }
 
         public static EddWrapperXProto.WrapperValueArgument ToProtobuf(this WrapperValueArgument wrapperValueArgument)
@@ -314,7 +294,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
 
             // Convert.ToUInt32 turns null into 0 and throws for a negative or too-large number, so
             // a missing row reads as zero, not as an error.
-            var blockReference = new EddWrapperXProto.BlockReference
+            return new EddWrapperXProto.BlockReference
             {
                 BlockIndex = blockIndex,
                 BlockType = (EddWrapperXProto.BlockTypeEnum)blockType,
@@ -335,8 +315,6 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
                     NumOfView4 = Convert.ToUInt32(numOfView4)
                 }
             };
-
-            return blockReference;
         }
 
         public static EddWrapperXProto.BlockReferenceList ToProtobuf(this BlockReferenceList refernce)
