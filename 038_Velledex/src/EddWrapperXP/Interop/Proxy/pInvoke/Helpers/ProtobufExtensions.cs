@@ -317,15 +317,15 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             };
         }
 
-        public static EddWrapperXProto.BlockReferenceList ToProtobuf(this BlockReferenceList refernce)
+        public static EddWrapperXProto.BlockReferenceList ToProtobuf(this BlockReferenceList blocklist)
         {
             var blockReferenceList = new EddWrapperXProto.BlockReferenceList();
             // Blocks are fetched by index from 0 to count - 1 and added in that order.
-            var blockCount = refernce.GetBlockCount();
+            var blockCount = blocklist.GetBlockCount();
 
             for (uint i = 0; i < blockCount; i++)
             {
-                refernce.GetBlockReference(i, out BlockReference blockReference);
+                blocklist.GetBlockReference(i, out BlockReference blockReference);
                 var bref = blockReference.ToProtobuf();
 
                 blockReferenceList.ListOfChildren.Add(bref);
