@@ -48,19 +48,19 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             return new FeatureRowMember((WrapperFeatureTypeEnum)feature.FeatureType, feature.FeatureValue, feature.FeatureDefined, (WrapperArgumentTypeEnumerations)feature.FeatureValueType);
         }
 
-        public static WrapperReference ToWrapperReferenceInterop(this EddWrapperXProto.ReferenceMember c)
+        public static WrapperReference ToWrapperReferenceInterop(this EddWrapperXProto.ReferenceMember member)
         {
             // A reference with no key rows and no feature rows maps to null rather than an empty
             // reference.
-            if (c.ListOfKeyMembers.Count == 0 && c.ListOfFeatureMembers.Count == 0)
+            if (member.ListOfKeyMembers.Count == 0 && member.ListOfFeatureMembers.Count == 0)
             {
                 return null;
             }
 
-            return new WrapperReferenceClass((ItemType)c.ResolvedItemType,
-                         c.ListOfKeyMembers.Select(x => (x.ToInterop()))
+            return new WrapperReferenceClass((ItemType)member.ResolvedItemType,
+                         member.ListOfKeyMembers.Select(x => (x.ToInterop()))
                          .ToArray(),
-                         c.ListOfFeatureMembers.Select(x => x.ToInterop())
+                         member.ListOfFeatureMembers.Select(x => x.ToInterop())
                          .ToArray());
         }
 
@@ -196,15 +196,15 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
 
         public static WrapperCommandListElement ToInterop(this EddWrapperXProto.WrapperCommandListElement proto)
         {
-            var c = proto.CommandElement;
-            var commandIndexes = c.IndexList.Select(ils =>
+            var element = proto.CommandElement;
+            var commandIndexes = element.IndexList.Select(ils =>
                 {
                     return new CommandIndex(ils.Id, ils.Value);
                 })
                 .ToList();
 
             // Weight is narrowed to ushort, so any value above 65535 keeps only its low 16 bits.
-            return new WrapperCommandListElementClass(c.CommandId, c.Transaction, (ushort)c.Weight, commandIndexes);
+            return new WrapperCommandListElementClass(element.CommandId, element.Transaction, (ushort)element.Weight, commandIndexes);
         }
 
         public static WrapperCommandOperation ToInterop(this EddWrapperXProto.WrapperCommandOperation proto)
