@@ -139,7 +139,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
         public static AttributeRowMember ToInterop(this EddWrapperXProto.AttributeRowMember proto)
         {
             // Any value type not matched below leaves the argument null and still builds the row.
-            WrapperValueArgument arg = null;
+            WrapperValueArgument value = null;
             switch (proto.ValueType)
             {
                 case EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeNone:
@@ -148,7 +148,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
                     }
                 case EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant:
                     {
-                        arg = new WrapperVariantArgumentClass(proto.AttrValue);
+                        value = new WrapperVariantArgumentClass(proto.AttrValue);
                         break;
                     }
                 case EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeReference:
@@ -161,13 +161,13 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
                     }
                 case EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeLonglong:
                     {
-                        arg = new WrapperLONGLONGArgumentClass(proto.AttrValue);
+                        value = new WrapperLONGLONGArgumentClass(proto.AttrValue);
                         break;
                     }
 
                 case EddWrapperXProto.WrapperArgumentTypeEnumerations.WrapperArgumentTypeUlonglong:
                     {
-                        arg = new WrapperULONGLONGArgumentClass(proto.AttrValue);
+                        value = new WrapperULONGLONGArgumentClass(proto.AttrValue);
                         break;
                     }
 
@@ -179,7 +179,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             }
             // The attribute error is mapped together with the row, so an error comes along even
             // when the value is null.
-            return new AttributeRowMember((WrapperAttributeEnum)proto.AttrEnum, proto.AttrErr.ToInterop(), arg);
+            return new AttributeRowMember((WrapperAttributeEnum)proto.AttrEnum, proto.AttrErr.ToInterop(), value);
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             }
 
             var argType = (EddWrapperXProto.WrapperArgumentTypeEnumerations)wrapperValueArgument.GetArgumentType();
-            var tx = new EddWrapperXProto.WrapperValueArgument
+            var protoArgument = new EddWrapperXProto.WrapperValueArgument
             {
                 ArgumentTypeEnumeration = argType
             };
@@ -257,10 +257,10 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
                 // Long and unsigned long values also go out as a variant, with the type field
                 // telling the reader how to interpret it.
                 var valueArgumentClass = new WrapperVariantArgumentClass(VariantHelper.GetXPVariant(value));
-                tx.Value = valueArgumentClass.GetVariantXP();
+                protoArgument.Value = valueArgumentClass.GetVariantXP();
             }
 
-            return tx;
+            return protoArgument;
         }
 
         public static EddWrapperXProto.WrapperMethodAsyncResult ToProtobuf(this WrapperMethodAsyncResult wrapperMethodAsyncResult)
