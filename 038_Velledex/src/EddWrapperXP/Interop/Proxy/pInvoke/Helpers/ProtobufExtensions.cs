@@ -326,9 +326,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
             for (uint i = 0; i < blockCount; i++)
             {
                 blocklist.GetBlockReference(i, out BlockReference blockReference);
-                var bref = blockReference.ToProtobuf();
-
-                blockReferenceList.ListOfChildren.Add(bref);
+                blockReferenceList.ListOfChildren.Add(blockReference.ToProtobuf());
             }
             return blockReferenceList;
         }
