@@ -44,7 +44,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
         /// <inheritdoc/>
         public unsafe void SetArgument(uint nIndex, Velledex.CCS.Configuration.EddWrapper.Interop.WrapperValueArgument argument)
         {
-            var d = Marshal.GetDelegateForFunctionPointer<SetListArgument>(this._interop.SetArgument);
+            var setArgument = Marshal.GetDelegateForFunctionPointer<SetListArgument>(this._interop.SetArgument);
             var listArgument = new ProtoWrapperArgument();
 
             var wrapper = argument!.ToProtobuf();
@@ -69,7 +69,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
                 // index is left unchanged.
                 if (listArgument.ulSize.ToUInt32() > 0)
                 {
-                    d(_interop.self, nIndex, ref listArgument);
+                    setArgument(_interop.self, nIndex, ref listArgument);
                 }
             }
             finally
@@ -89,12 +89,12 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
             {
                 // The delegate is built inside try, so a bad function pointer is logged like any
                 // other failure.
-                var d = Marshal.GetDelegateForFunctionPointer<GetListArgument>(this._interop.GetArgument);
+                var getArgument = Marshal.GetDelegateForFunctionPointer<GetListArgument>(this._interop.GetArgument);
                 var protoArgumentValue = new ProtoWrapperArgument();
                 var wrapperReferenceInterop = new WrapperReferenceInterop();
                 var wrapperResponseCallbackInterop =
                     new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseCallbackInterop();
-                d(this._interop.self, nIndex, ref protoArgumentValue, ref wrapperReferenceInterop, ref wrapperResponseCallbackInterop);
+                getArgument(this._interop.self, nIndex, ref protoArgumentValue, ref wrapperReferenceInterop, ref wrapperResponseCallbackInterop);
 
                 EddWrapperXProto.WrapperValueArgument wrapperValue;
                 // The argument type is taken from the decoded message, not from the native
@@ -153,8 +153,8 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
             uint nCount = 0;
             try
             {
-                var d = Marshal.GetDelegateForFunctionPointer<GetArgumentCount>(this._interop.GetArgumentCount);
-                nCount = d(this._interop.self);
+                var getArgumentCount = Marshal.GetDelegateForFunctionPointer<GetArgumentCount>(this._interop.GetArgumentCount);
+                nCount = getArgumentCount(this._interop.self);
             }
             catch (Exception e)
             {
