@@ -47,17 +47,17 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
             var setArgument = Marshal.GetDelegateForFunctionPointer<SetListArgument>(this._interop.SetArgument);
             var listArgument = new ProtoWrapperArgument();
 
-            var wrapper = argument!.ToProtobuf();
+            var message = argument!.ToProtobuf();
 
             IntPtr pBuffer = IntPtr.Zero;
             try
             {
                 // Serialized into unmanaged memory so native code reads the bytes directly; a
                 // message of 12 bytes allocates exactly 12 bytes.
-                int size = wrapper.CalculateSize();
+                int size = message.CalculateSize();
                 pBuffer = Marshal.AllocHGlobal(size);
                 Span<byte> span = new Span<byte>(pBuffer.ToPointer(), size);
-                wrapper.WriteTo(span);
+                message.WriteTo(span);
 
                 listArgument.pData = pBuffer;
                 listArgument.ulSize = (UIntPtr)size;
@@ -101,31 +101,31 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
                 // structures filled alongside it.
                 ProtoSerializer.ConvertRawResponseToProtobuf(ref protoArgumentValue, out wrapperValue);
 
-                Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations eWrapperArgType =
+                Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations argumentType =
                     (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations)wrapperValue.ArgumentTypeEnumeration;
-                switch (eWrapperArgType)
+                switch (argumentType)
                 {
                     // These three types carry their value inside the message itself.
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant:
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeLONGLONG:
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeULONGLONG:
                         var varArgValue = wrapperValue.Value;
-                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)Velledex.CCS.Configuration.EddWrapper.Interop.WrapperValueArgumentClass.FromType(eWrapperArgType, varArgValue);
+                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)Velledex.CCS.Configuration.EddWrapper.Interop.WrapperValueArgumentClass.FromType(argumentType, varArgValue);
                         break;
 
                     // References are read from the reference table filled by the same native call;
                     // the message only supplies the type.
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeReference:
-                        var strb = WrapperReferenceUnwrapper.Unwrap(wrapperReferenceInterop, _logger);
-                        Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgument refArg = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgumentClass(strb);
+                        var reference = WrapperReferenceUnwrapper.Unwrap(wrapperReferenceInterop, _logger);
+                        Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgument refArg = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgumentClass(reference);
                         argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)refArg;
                         break;
 
                     // The callback table filled by the native call is wrapped, so the builtin can
                     // answer later through it.
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeAcknowledgeCallback:
-                        var cb = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseCallbackClass(wrapperResponseCallbackInterop);
-                        var bargumentValue = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseArgumentClass(eWrapperArgType, cb);
+                        var responseCallback = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseCallbackClass(wrapperResponseCallbackInterop);
+                        var bargumentValue = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseArgumentClass(argumentType, responseCallback);
 
                         argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)bargumentValue;
                         break;
