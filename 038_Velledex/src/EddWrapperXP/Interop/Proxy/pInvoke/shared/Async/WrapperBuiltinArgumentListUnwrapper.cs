@@ -109,25 +109,21 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Async
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant:
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeLONGLONG:
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeULONGLONG:
-                        var varArgValue = wrapperValue.Value;
-                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)Velledex.CCS.Configuration.EddWrapper.Interop.WrapperValueArgumentClass.FromType(argumentType, varArgValue);
+                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)Velledex.CCS.Configuration.EddWrapper.Interop.WrapperValueArgumentClass.FromType(argumentType, wrapperValue.Value);
                         break;
 
                     // References are read from the reference table filled by the same native call;
                     // the message only supplies the type.
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeReference:
                         var reference = WrapperReferenceUnwrapper.Unwrap(wrapperReferenceInterop, _logger);
-                        Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgument refArg = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgumentClass(reference);
-                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)refArg;
+                        argument = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinReferenceArgumentClass(reference);
                         break;
 
                     // The callback table filled by the native call is wrapped, so the builtin can
                     // answer later through it.
                     case Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgumentTypeEnumerations.WrapperArgumentTypeAcknowledgeCallback:
                         var responseCallback = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseCallbackClass(wrapperResponseCallbackInterop);
-                        var bargumentValue = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseArgumentClass(argumentType, responseCallback);
-
-                        argument = (Velledex.CCS.Configuration.EddWrapper.Interop.WrapperArgument)bargumentValue;
+                        argument = new Velledex.CCS.Configuration.EddWrapper.Interop.WrapperBuiltinUIResponseArgumentClass(argumentType, responseCallback);
                         break;
                     // Unknown types become a None argument instead of throwing.
                     default:
