@@ -26,12 +26,12 @@ namespace EddWrapper
             // GetFrame(1) is the caller of this method, so NoInlining is needed: if this method
             // were inlined, frame 1 would be one level higher and the wrong name would come back.
             // The caller itself may still be inlined, which would also shift the frame.
-            var st = new StackTrace();
-            var sf = st.GetFrame(1);
+            var stackTrace = new StackTrace();
+            var callerFrame = stackTrace.GetFrame(1);
 
             // Builds a full stack trace on every call, so it is costly. No method in this class
             // calls it; each log line spells out its method name as a literal instead.
-            return sf.GetMethod().Name;
+            return callerFrame.GetMethod().Name;
         }
 
         /// <summary>
