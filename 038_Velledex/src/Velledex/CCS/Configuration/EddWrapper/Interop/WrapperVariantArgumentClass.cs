@@ -1,4 +1,5 @@
 using EddWrapperXProto;
+using EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers;
 using System;
 
 namespace Velledex.CCS.Configuration.EddWrapper.Interop
@@ -136,7 +137,7 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
                 case byte[] byteArray:
                     _value.VtSafeArray = new SafeArrayXP()
                     {
-                        VarType = 17,
+                        VarType = (uint)VariantHelper.VarTypes.VT_UI1,
                         VarTypeSize = 1,
                         NumberOfElements = (ulong)byteArray.Length,
                         Data = Google.Protobuf.ByteString.CopyFrom(byteArray)
