@@ -38,24 +38,24 @@ public class WrapperValueArgumentClass: WrapperArgumentClass, WrapperValueArgume
     /// </summary>
     public static WrapperValueArgument FromType(WrapperArgumentTypeEnumerations type, EddWrapperXProto.VariantXP variant)
     {
-        WrapperValueArgument rv = null;
+        WrapperValueArgument argument = null;
         switch (type)
         {
             case WrapperArgumentTypeEnumerations.WrapperArgumentTypeNone:
-                rv = new WrapperValueArgumentClass(type);
+                argument = new WrapperValueArgumentClass(type);
                 break;
             case WrapperArgumentTypeEnumerations.WrapperArgumentTypeVariant:
-                rv = new WrapperVariantArgumentClass(variant);
+                argument = new WrapperVariantArgumentClass(variant);
                 break;
             case WrapperArgumentTypeEnumerations.WrapperArgumentTypeLONGLONG:
-                rv = new WrapperLONGLONGArgumentClass(variant);
+                argument = new WrapperLONGLONGArgumentClass(variant);
                 break;
             case WrapperArgumentTypeEnumerations.WrapperArgumentTypeULONGLONG:
-                rv = new WrapperULONGLONGArgumentClass(variant);
+                argument = new WrapperULONGLONGArgumentClass(variant);
                 break;
         }
 
         // Null for any type not listed in the switch; callers must handle that.
-        return rv;
+        return argument;
     }
 }
