@@ -23,9 +23,9 @@ namespace Velledex.CCS.Configuration.EddWrapper.Interop
             return (uint)_arguments.Count;
         }
 
-        public void GetArgument(uint nIndex, out WrapperArgument argList)
+        public void GetArgument(uint nIndex, out WrapperArgument argument)
         {
-            argList = _arguments[(int)nIndex];
+            argument = _arguments[(int)nIndex];
         }
     }
 
