@@ -26,9 +26,9 @@ public class WrapperReferenceListClass
         return (uint)_children.Length;
     }
 
-    public void GetChildReference(uint nIndex, out WrapperReference refList)
+    public void GetChildReference(uint nIndex, out WrapperReference child)
     {
         // Indexes past GetChildCount throw IndexOutOfRangeException.
-        refList = _children[nIndex];
+        child = _children[nIndex];
     }
 }
