@@ -74,11 +74,11 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
 
             for (uint featureIdx = 0; featureIdx < featureCount; featureIdx++)
             {
-                reference.GetFeatureRow(featureIdx, out WrapperFeatureTypeEnum featureType, out WrapperValueArgument featureValue, out int boolDefined);
+                reference.GetFeatureRow(featureIdx, out WrapperFeatureTypeEnum featureType, out WrapperValueArgument featureValue, out int defined);
 
                 yield return new EddWrapperXProto.FeatureRowMember
                 {
-                    FeatureDefined = boolDefined == 0 ? false : true,
+                    FeatureDefined = defined == 0 ? false : true,
                     FeatureType = (EddWrapperXProto.WrapperFeatureTypeEnum)featureType,
                     FeatureValue = ((WrapperReferenceClass)reference).FeatureRows[(int)featureIdx].featureValue,
                     FeatureValueType = (EddWrapperXProto.WrapperArgumentTypeEnumerations)featureValue.GetArgumentType()
