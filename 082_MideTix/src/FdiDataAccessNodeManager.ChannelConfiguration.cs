@@ -228,16 +228,16 @@ namespace MideTix
         /// makes the whole call return null instead of a partial array. An empty input returns an
         /// empty array.
         /// </summary>
-        private EddDataTypeInfo[] ToEddDataTypeInfo(ExtensionObject[] extensionObject)
+        private EddDataTypeInfo[] ToEddDataTypeInfo(ExtensionObject[] extensionObjects)
         {
             List<EddDataTypeInfo> eddDataTypeInfos = new List<EddDataTypeInfo>();
 
-            foreach (var eddExtObject in extensionObject)
+            foreach (var eddExtObject in extensionObjects)
             {
                 var eddDataTypeInfo = new EddDataTypeInfo();
-                var obj = eddExtObject.Body as byte[];
+                var body = eddExtObject.Body as byte[];
 
-                if (obj == null)
+                if (body == null)
                 {
                     Logger.LogError("NodeManager:ToEddDataTypeInfo:Unable to process conversion, extension body object is invalid, returning null");
                     return null;
@@ -247,18 +247,18 @@ namespace MideTix
                 // hold the variable type and bytes 4-7 hold the size. For example the bytes 02 00
                 // 00 00 08 00 00 00 give type value 2 and size 8. A body shorter than 8 bytes
                 // throws, and nothing here catches it.
-                var eventVal = BitConverter.ToInt32(obj, 0);
+                var typeValue = BitConverter.ToInt32(body, 0);
 
-                if (!Enum.TryParse<EddVariableType>(eventVal.ToString(), out result))
+                if (!Enum.TryParse<EddVariableType>(typeValue.ToString(), out result))
                 {
-                    Logger.LogError("NodeManager:ToEddDataTypeInfo:Unable to retrive the EddVariable Type for the value " + eventVal.ToString() + ", return null");
+                    Logger.LogError("NodeManager:ToEddDataTypeInfo:Unable to retrive the EddVariable Type for the value " + typeValue.ToString() + ", return null");
                     return null;
                 }
                 // Enum.TryParse on the decimal string of the int also accepts numeric values that
                 // match no named member of EddVariableType, so any 32-bit value in the first four
                 // bytes passes this check.
                 eddDataTypeInfo.EddDataType = result;
-                var size = BitConverter.ToInt32(obj, 4);
+                var size = BitConverter.ToInt32(body, 4);
                 eddDataTypeInfo.Size = size;
                 eddDataTypeInfos.Add(eddDataTypeInfo);
             }
