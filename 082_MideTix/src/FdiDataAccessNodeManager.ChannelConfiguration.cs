@@ -478,21 +478,21 @@ namespace MideTix
             Logger.LogInfo("FdiDataAccessNodeManager::GetConfigurationPath(+)");
             // If the common application data folder resolves to an empty string, this still yields
             // a relative path rather than an empty one.
-            string outStr2 = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Velledex\\Modbus FDI Comm Server\\Configuration";
+            string configurationFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Velledex\\Modbus FDI Comm Server\\Configuration";
 
-            if (string.IsNullOrEmpty(outStr2))
+            if (string.IsNullOrEmpty(configurationFolder))
             {
                 return string.Empty;
             }
-            if (!System.IO.Directory.Exists(outStr2))
+            if (!System.IO.Directory.Exists(configurationFolder))
             {
-                System.IO.Directory.CreateDirectory(outStr2);
+                System.IO.Directory.CreateDirectory(configurationFolder);
                 Logger.LogInfo("directory created");
             }
             Logger.LogInfo("FdiDataAccessNodeManager::GetConfigurationPath(-)");
-            if (!string.IsNullOrEmpty(outStr2))
+            if (!string.IsNullOrEmpty(configurationFolder))
             {
-                return Path.Combine(outStr2, @"Configuration.xml");
+                return Path.Combine(configurationFolder, @"Configuration.xml");
             }
             return string.Empty;
         }
