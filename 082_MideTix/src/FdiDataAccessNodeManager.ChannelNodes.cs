@@ -171,17 +171,17 @@ namespace MideTix
                 }
                 // An early return past this point leaves the nodes already created in
                 // PredefinedNodes without attaching the channel node to its parent.
-                BaseInstanceState newMethodSetNode2 = GetNewMethodSetNode(nodeState, channelName, "MethodSet", 20008);
-                if (newMethodSetNode2 == null)
+                BaseInstanceState serviceProviderMethodSetNode = GetNewMethodSetNode(nodeState, channelName, "MethodSet", 20008);
+                if (serviceProviderMethodSetNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:serviceProviderMethodSetNode is null");
                     return;
                 }
-                newMethodSetNode2.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2030u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                newMethodSetNode2.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2033u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                newMethodSetNode2.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2036u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderNode.AddChild(newMethodSetNode2);
-                AddPredefinedNode(base.Server.DefaultSystemContext, newMethodSetNode2);
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2030u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2033u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2036u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderNode.AddChild(serviceProviderMethodSetNode);
+                AddPredefinedNode(base.Server.DefaultSystemContext, serviceProviderMethodSetNode);
                 // The service provider and its method set are both finished before the service
                 // provider is attached to the channel node.
                 newChannelInstanceNode.AddChild(serviceProviderNode);
