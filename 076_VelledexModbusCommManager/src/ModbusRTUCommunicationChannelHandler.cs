@@ -675,17 +675,17 @@ namespace Velledex.Modbus.CommManager
                             byte[] wAddress = new byte[2];
                             ms.Read(wAddress, 0, 2);                           
                             requestMessage.WriteAddress = BitConverter.ToUInt16(wAddress, 0);
-                            byte[] wAddress1 = new byte[2];
-                            ms.Read(wAddress1, 0, 2);
+                            byte[] coilValue = new byte[2];
+                            ms.Read(coilValue, 0, 2);
                             requestMessage.ResponseData = new byte[1];                            
                             // A coil echo of FF 00 means ON and becomes {0xFF}; any other value
                             // becomes {0x00}.
-                            requestMessage.ResponseData = IsCoilOn(wAddress1) ? new byte[] { 0xFF } : new byte[1];
+                            requestMessage.ResponseData = IsCoilOn(coilValue) ? new byte[] { 0xFF } : new byte[1];
                             break;
                         case (byte)ModbusFunctionCodes.WriteSingleRegister:
-                            byte[] wAddress2 = new byte[2];
-                            ms.Read(wAddress2, 0, 2);
-                            requestMessage.WriteAddress = BitConverter.ToUInt16(wAddress2, 0);
+                            byte[] registerAddress = new byte[2];
+                            ms.Read(registerAddress, 0, 2);
+                            requestMessage.WriteAddress = BitConverter.ToUInt16(registerAddress, 0);
                             requestMessage.ResponseData = new byte[2];
                             ms.Read(requestMessage.ResponseData, 0, 2);
                             break;
