@@ -88,7 +88,7 @@ namespace Velledex.Modbus.CommManager
 
             bool isIpAddress = false;
             bool isErrorState = false;
-            var cout = 0;
+            var position = 0;
 
             ipAddress.ToList().ForEach(ipAddr =>
             {
@@ -99,7 +99,7 @@ namespace Velledex.Modbus.CommManager
                 {
                     // An address equal to the one already stored at the same index counts as
                     // unchanged and is accepted without the regex or duplicate check.
-                    if (ipAddr != _TcpParameterSet.TcpIPAddress[cout])
+                    if (ipAddr != _TcpParameterSet.TcpIPAddress[position])
                     {
                         // Once a duplicate has been found, later entries cannot turn the result
                         // back to true.
@@ -141,7 +141,7 @@ namespace Velledex.Modbus.CommManager
 
                 // The input array is matched to TcpIPAddress by position, so an input longer than
                 // TcpIPAddress throws IndexOutOfRangeException on the comparison above.
-                ++cout;
+                ++position;
             });
 
             Logger.LogInfo("ParemeterSetConfigurations :: SetIpAddress(-)");
