@@ -699,10 +699,10 @@ namespace Velledex.Modbus.CommManager
                             break;
                         case (byte)ModbusFunctionCodes.GetCommunicationEventLog:
                             requestMessage.ResponseData = new byte[70];
-                            var d = ms.ToArray();
+                            var frame = ms.ToArray();
                             // The third byte of the frame is the byte count. That many bytes from
                             // offset 3 are copied into a fixed 70-byte buffer.
-                            Array.Copy(d, 3, requestMessage.ResponseData, 0, d[2]);
+                            Array.Copy(frame, 3, requestMessage.ResponseData, 0, frame[2]);
                             break;
                         case (byte)ModbusFunctionCodes.ReadFileRecord:
                         case (byte)ModbusFunctionCodes.WriteFileRecord:
