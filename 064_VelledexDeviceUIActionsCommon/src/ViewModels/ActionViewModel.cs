@@ -1128,19 +1128,19 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 // its pre-edit and refresh actions once each before the parameter is shown. An
                 // Aborted or Interrupted result from those actions is reported back through
                 // SendResponse.
-                ParameterViewModel objVM = (ResponseObject as ParameterViewModel);
-                if (objVM != null)
+                ParameterViewModel parameterViewModel = (ResponseObject as ParameterViewModel);
+                if (parameterViewModel != null)
                 {
-                    objVM.RefreshActionsCompleteCallback    = this;
-                    objVM.PreEditActionsCompleteCallback    = this;
-                    objVM.PostEditActionsCompleteCallback   = this;
+                    parameterViewModel.RefreshActionsCompleteCallback    = this;
+                    parameterViewModel.PreEditActionsCompleteCallback    = this;
+                    parameterViewModel.PostEditActionsCompleteCallback   = this;
 
-                    objVM.InvokePreEditActionOnce = true;
-                    objVM.InvokeRefreshActionOnce = true;
-                    objVM.InvokePreEditActionCommand.Execute(null);
-                    objVM.InvokeRefreshActionCommand.Execute(null);
+                    parameterViewModel.InvokePreEditActionOnce = true;
+                    parameterViewModel.InvokeRefreshActionOnce = true;
+                    parameterViewModel.InvokePreEditActionCommand.Execute(null);
+                    parameterViewModel.InvokeRefreshActionCommand.Execute(null);
 
-                    objVM.KeepDynamicVariablesStatic = true;
+                    parameterViewModel.KeepDynamicVariablesStatic = true;
                 }
 
                 // These waits block the callback thread, which is still holding
