@@ -257,7 +257,7 @@ namespace MideTix
             try
             {
                 byte[] communicationRelationId = null;
-                string edddHeader = string.Empty;
+                string eddHeader = string.Empty;
                 var args = method.InputArguments;
                 communicationRelationId = args[0].Value as byte[];
                 if (communicationRelationId == null)
@@ -271,8 +271,8 @@ namespace MideTix
                 // Unlike the other arguments, this one is taken as text through Variant.ToString.
                 // A Variant holding some other type can therefore still produce a non-empty
                 // header.
-                edddHeader = args[1].ToString();
-                if (string.IsNullOrEmpty(edddHeader))
+                eddHeader = args[1].ToString();
+                if (string.IsNullOrEmpty(eddHeader))
                 {
                     Logger.LogError("NodeManager::Transfer:Failed input arguments Edd Header is empty");
                     serviceErrorCode = (int)TransferServiceErrorCode.NullInvalidArgument;
@@ -317,7 +317,7 @@ namespace MideTix
 
                 // The two out arrays are filled only by this call. If any step before it fails,
                 // they stay null and are returned as empty values.
-                FdiStatusCode serviceStatus = _CommunicationServer.Transfer(channelID, communicationRelationId, edddHeader,
+                FdiStatusCode serviceStatus = _CommunicationServer.Transfer(channelID, communicationRelationId, eddHeader,
                     inDataBytes, reqEddDataTypes, resEddDataTypes, out outReqDataBytes, out outErrorResDataBytes);
                 serviceErrorCode = serviceStatus.ServiceErrorCode;
                 serviceErrorDescription = serviceStatus.ServiceErrorDesc;
