@@ -88,18 +88,18 @@ namespace MideTix
                       
             if (Directory.Exists(serverCertPath))
             {
-                List<string> certs = Directory.GetFiles(serverCertPath).ToList();
+                List<string> certFiles = Directory.GetFiles(serverCertPath).ToList();
 
-                foreach (string cert in certs)
+                foreach (string certFile in certFiles)
                 {
                     try
                     {
-                        X509Certificate2 svrcert = new X509Certificate2(cert);
+                        X509Certificate2 svrcert = new X509Certificate2(certFile);
                         // Takes the first comma-separated RDN and drops its three-character "CN="
                         // prefix, e.g. "CN=ModbusCommServer, O=X" gives "ModbusCommServer".
-                        string certObject = svrcert.Subject.Split(',')[0].Remove(0, 3);
+                        string commonName = svrcert.Subject.Split(',')[0].Remove(0, 3);
 
-                        if (certObject == Constants.SERVER_CERT_NAME)
+                        if (commonName == Constants.SERVER_CERT_NAME)
                         {
                             serverCertificate = svrcert;
                             break;
