@@ -41,7 +41,7 @@
            // **************************************************************************
            public bool ConvertRawEddValueToCcsValue(VariableTypeEnum varTypeEnum, uint size, Object rawEddValue, out Object ccsValue)
            {
-               Boolean retUsePvc = false;
+               Boolean converted = false;
                Int64 varValue = 0;
                Int32 dateValue = 0;
                Int32 month = 0;
@@ -56,7 +56,7 @@
                Int32 days = 0;
                UInt32 millisecondsInDay = 0;
 
-               retUsePvc = false;
+               converted = false;
                ccsValue = rawEddValue;
 
                switch (varTypeEnum)
@@ -68,7 +68,7 @@
                        if (size >= 8)
                        {
                            ccsValue = varValue;
-                           retUsePvc = true;
+                           converted = true;
                        }
                        else
                        {
@@ -76,7 +76,7 @@
                            if (varValue < this.m_maxMinByteSizeHelper[size - 1].Item1)
                            {
                                ccsValue = varValue;
-                               retUsePvc = true;
+                               converted = true;
                            }
                            else if (varValue / this.m_maxMinByteSizeHelper[size - 1].Item1 <= 1)
                            {
@@ -89,7 +89,7 @@
                                    varValue -= this.m_maxMinByteSizeHelper[size - 1].Item1;
                                }
                                ccsValue = varValue;
-                               retUsePvc = true;
+                               converted = true;
                            }
                        }
                        break;
@@ -100,7 +100,7 @@
                    // Unsigned, float, enum and unknown types pass through unchanged and are
                    // reported as converted.
                    default:
-                       retUsePvc = true;
+                       converted = true;
                        break;
 
                    case VariableTypeEnum.Boolean:
@@ -109,7 +109,7 @@
                        try
                        {
                            ccsValue = Convert.ToBoolean(rawEddValue);
-                           retUsePvc = true;
+                           converted = true;
                        }
                        catch (Exception ex)
                        {
@@ -125,7 +125,7 @@
                        try
                        {
                            ccsValue = (Byte[])rawEddValue;
-                           retUsePvc = true;
+                           converted = true;
                        }
                        catch (Exception ex)
                        {
@@ -141,7 +141,7 @@
                        try
                        {
                            ccsValue = (Byte[])rawEddValue;
-                           retUsePvc = true;
+                           converted = true;
                        }
                        catch (Exception ex)
                        {
@@ -156,7 +156,7 @@
                    case VariableTypeEnum.BitEnumerated:
                        // Bit enums are handled as unsigned, so a set top bit stays positive.
                        ccsValue = Convert.ToUInt64(rawEddValue);
-                       retUsePvc = true;
+                       converted = true;
                        break;
 
                    case VariableTypeEnum.TimeValue:
@@ -180,7 +180,7 @@
                        DateTime baseTs = new DateTime(1984, 1, 1);
                        var newTs = baseTs.Add(ts);
                        ccsValue = newTs;
-                       retUsePvc = true;
+                       converted = true;
                        break;
 
                    case VariableTypeEnum.Time:
@@ -190,7 +190,7 @@
                        msecs = (Int32)((varValue & 0x000FFFFFFFFF0000) >> 16);
                        days = (Int32)(varValue & 0x000000000000FFFF);
                        ccsValue = new TimeSpan(days, 0, 0, 0, msecs);
-                       retUsePvc = true;
+                       converted = true;
                        break;
 
                    case VariableTypeEnum.Date:
@@ -208,7 +208,7 @@
                                // DateTime rejects an impossible month or day. The exception is
                                // logged and the raw value is kept.
                                ccsValue = new DateTime(year, month, day);
-                               retUsePvc = true;
+                               converted = true;
                            }
                            catch (Exception ex)
                            {
@@ -259,7 +259,7 @@
                            try
                            {
                                ccsValue = new DateTime(fullYear, month, day, hours, minutes, seconds, msecs);
-                               retUsePvc = true;
+                               converted = true;
                            }
                            catch (Exception ex)
                            {
@@ -274,7 +274,7 @@
                        break;
                }
 
-               return retUsePvc;
+               return converted;
            }
        }
    }
