@@ -67,11 +67,11 @@ namespace Velledex.CCS.Fdi.Core
 		public string Format(uint indentationCount, IFormatter formatter)
 		{
 			// indentationCount is passed on to the formatter.
-			var _indentation = formatter.GetIndentation(indentationCount);
-			var _format = "{0}CommandListElement [{1}, {2}, {3}, {4}, {5}]";
+			var indentation = formatter.GetIndentation(indentationCount);
+			var format = "{0}CommandListElement [{1}, {2}, {3}, {4}, {5}]";
 			// Output looks like "CommandListElement [1, 2, 3, 4, {a,b}]" behind the indentation;
 			// indices use CommandIndex.ToString.
-			return string.Format(_format, _indentation, CommandId, CommandNumber, TransactionNumber, Weight, GetIndicesDisplayText(CommandIndices));
+			return string.Format(format, indentation, CommandId, CommandNumber, TransactionNumber, Weight, GetIndicesDisplayText(CommandIndices));
 		}
 
 		/// <summary>
@@ -83,20 +83,20 @@ namespace Velledex.CCS.Fdi.Core
         {
 			// Reuses an existing list to avoid enumerating twice, otherwise materialises once so
 			// indexing works.
-			var _commandIndices = commandIndices as IList<CommandIndex> ?? commandIndices.ToList();
-			if (_commandIndices.Any())
+			var indices = commandIndices as IList<CommandIndex> ?? commandIndices.ToList();
+			if (indices.Any())
 			{
-				var _stringBuilder = new StringBuilder();
-				_stringBuilder.Append("{");
+				var stringBuilder = new StringBuilder();
+				stringBuilder.Append("{");
 				// The first entry is written without a leading comma so the loop can prefix every
 				// later one.
-				_stringBuilder.Append($"{_commandIndices[0]}");
-				for (var _commandIndicesIndex = 1; _commandIndicesIndex < _commandIndices.Count(); _commandIndicesIndex++)
+				stringBuilder.Append($"{indices[0]}");
+				for (var index = 1; index < indices.Count(); index++)
 				{
-					_stringBuilder.Append($",{_commandIndices[_commandIndicesIndex]}");
+					stringBuilder.Append($",{indices[index]}");
 				}
-				_stringBuilder.Append("}");
-				return _stringBuilder.ToString();
+				stringBuilder.Append("}");
+				return stringBuilder.ToString();
 			}
 			// An empty sequence yields this text instead of "{}".
 			return "No Indices";
