@@ -43,7 +43,7 @@ namespace Velledex.CCS.InformationModel.Interfaces
         InvokeActionResult EndInvokeAction(IAsyncResult ar);
         IAsyncResult BeginAbortAction(AbortActionSpecifier abortActionSpecifier, AsyncCallback callback, object state);
         AbortActionResult EndAbortAction(IAsyncResult ar);
-        IAsyncResult BeginGetBookmark(GetBookmarkSpecifier readSpecifier, AsyncCallback callback, object state);
+        IAsyncResult BeginGetBookmark(GetBookmarkSpecifier getBookmarkSpecifier, AsyncCallback callback, object state);
         GetBookmarkResult EndGetBookmark(IAsyncResult ar);
         IAsyncResult BeginSendRequest(SendRequestSpecifier sendRequestSpecifier, AsyncCallback callback, object state);
         /// <summary>
