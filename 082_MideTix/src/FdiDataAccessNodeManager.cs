@@ -513,7 +513,7 @@ namespace MideTix
         private ServiceResult Intialize(CallMethodRequest method, CallMethodResult result)
         {
             Logger.LogInfo("FdiDataAccessNodeManager:Intialize:(+)");
-            ServiceResult sResult = (ServiceResult)StatusCodes.Good;
+            ServiceResult sResult = StatusCodes.Good;
             StatusCodeCollection inputError = null;
             // Input arguments are checked before permissions. An invalid call gets
             // BadInvalidArgument even if the user lacks rights, and gets no output arguments.
@@ -521,7 +521,7 @@ namespace MideTix
             {
                 result.InputArgumentResults = inputError;
                 Logger.LogError("FdiDataAccessNodeManager::Initialize:Failed to initialize, InputArguments are invalid");
-                sResult = (ServiceResult)StatusCodes.BadInvalidArgument;
+                sResult = StatusCodes.BadInvalidArgument;
                 return sResult;
             }
 
@@ -546,7 +546,7 @@ namespace MideTix
             if (!ValidateRequest(OperationType.Write))
             {
                 Logger.LogError("FdiDataAccessNodeManager::Initialize:User is not permitted to perform this request.");
-                sResult = (ServiceResult)StatusCodes.BadUserAccessDenied;
+                sResult = StatusCodes.BadUserAccessDenied;
                 return sResult;
             }
 
@@ -602,13 +602,13 @@ namespace MideTix
         private ServiceResult Reset(CallMethodRequest method, CallMethodResult result)
         {
             Logger.LogInfo("FdiDataAccessNodeManager:Reset:(+)");
-            ServiceResult sResult = (ServiceResult)StatusCodes.Good;
+            ServiceResult sResult = StatusCodes.Good;
             StatusCodeCollection inputError = null;
             if (!ValidateInputArguments(method.InputArguments, out inputError))
             {
                 result.InputArgumentResults = inputError;
                 Logger.LogError("FdiDataAccessNodeManager::Reset:Failed Reset operation, InputArguments are invalid");
-                sResult = (ServiceResult)StatusCodes.BadInvalidArgument;
+                sResult = StatusCodes.BadInvalidArgument;
                 return sResult;
             }
             result.InputArgumentResults = inputError;
@@ -633,7 +633,7 @@ namespace MideTix
             if (!ValidateRequest(OperationType.Write))
             {
                 Logger.LogError("FdiDataAccessNodeManager::Reset:User is not permitted to perform this request.");
-                sResult = (ServiceResult)StatusCodes.BadUserAccessDenied;
+                sResult = StatusCodes.BadUserAccessDenied;
                 return sResult;
             }
 
@@ -689,7 +689,7 @@ namespace MideTix
         private ServiceResult Scan(CallMethodRequest method, CallMethodResult result, Guid channelID)
         {
             Logger.LogInfo($"FdiDataAccessNodeManager::Scan:(+), channelID =>{channelID}");
-            ServiceResult sResult = (ServiceResult)StatusCodes.Good;
+            ServiceResult sResult = StatusCodes.Good;
 
             StatusCodeCollection inputError;
             // Scan follows the same order as the other methods: input validation, then permission
@@ -698,7 +698,7 @@ namespace MideTix
             {
                 result.InputArgumentResults = inputError;
                 Logger.LogError("FdiDataAccessNodeManager::Scan:Failed to Scan operation, InputArguments are invalid");
-                sResult = (ServiceResult)StatusCodes.BadInvalidArgument;
+                sResult = StatusCodes.BadInvalidArgument;
                 return sResult;
             }
             result.InputArgumentResults = inputError;
@@ -729,7 +729,7 @@ namespace MideTix
             if (!ValidateRequest(OperationType.Read))
             {
                 Logger.LogError("FdiDataAccessNodeManager::Scan:User is not permitted to perform this request.");
-                sResult = (ServiceResult)StatusCodes.BadUserAccessDenied;
+                sResult = StatusCodes.BadUserAccessDenied;
                 return sResult;
             }
 
@@ -785,14 +785,14 @@ namespace MideTix
         {
             Logger.LogInfo($"FdiDataAccessNodeManager::ResetScan:(+), channelID =>{channelID}");
 
-            ServiceResult sResult = (ServiceResult)StatusCodes.Good;
+            ServiceResult sResult = StatusCodes.Good;
 
             StatusCodeCollection inputError;
             if (!ValidateInputArguments(method.InputArguments, out inputError))
             {
                 result.InputArgumentResults = inputError;
                 Logger.LogError("FdiDataAccessNodeManager::ResetScan:Failed ResetScan operation, InputArguments are invalid");
-                sResult = (ServiceResult)StatusCodes.BadInvalidArgument;
+                sResult = StatusCodes.BadInvalidArgument;
                 return sResult;
             }
             result.InputArgumentResults = inputError;
@@ -817,7 +817,7 @@ namespace MideTix
             if (!ValidateRequest(OperationType.Write))
             {
                 Logger.LogError("FdiDataAccessNodeManager::ResetScan:User is not permitted to perform this request.");
-                sResult = (ServiceResult)StatusCodes.BadUserAccessDenied;
+                sResult = StatusCodes.BadUserAccessDenied;
                 return sResult;
             }
 
