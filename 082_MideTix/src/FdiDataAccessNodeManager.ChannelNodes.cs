@@ -159,8 +159,8 @@ namespace MideTix
                 // namespace must be registered with the server. The method set is attached to the
                 // channel node before it is registered, so it is stored with its parent link in
                 // place.
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(157u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(159u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(157u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(159u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
                 newChannelInstanceNode.AddChild(newMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, newMethodSetNode);
                 BaseInstanceState serviceProviderNode = GetServiceProviderNode(nodeState, channelName, "ServiceProvider", 20007);
@@ -177,9 +177,9 @@ namespace MideTix
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:serviceProviderMethodSetNode is null");
                     return;
                 }
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2030u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2033u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, (ExpandedNodeId)new NodeId(2036u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2030u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2033u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2036u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
                 serviceProviderNode.AddChild(serviceProviderMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, serviceProviderMethodSetNode);
                 // The service provider and its method set are both finished before the service
