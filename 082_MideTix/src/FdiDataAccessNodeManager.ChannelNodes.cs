@@ -81,7 +81,7 @@ namespace MideTix
             try
             {
                 Logger.LogInfo("FdiDataAccessNodeManager::OnDeleteChannelInstance(+)");
-                NodeId nodeId = new NodeId(20004u, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace));
+                NodeId nodeId = new NodeId(NodeIds.SUBDEVICE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace));
                 string address = string.Empty;
                 NodeState nodeState = base.PredefinedNodes[nodeId];
                 if (nodeState == null)
@@ -92,7 +92,7 @@ namespace MideTix
                 // A fresh node is built only to get the browse name to look for. It uses the same
                 // name and prefix as creation and replaces the entry under the same node id in
                 // PredefinedNodes.
-                BaseInstanceState newChannelInstanceNode = GetNewChannelInstanceNode(nodeState, address, channelName, 20005);
+                BaseInstanceState newChannelInstanceNode = GetNewChannelInstanceNode(nodeState, address, channelName, NodeIds.DEVICE_INFO_NODE_ID);
                 if (newChannelInstanceNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:newDeviceNode is null");
@@ -107,9 +107,9 @@ namespace MideTix
                 }
                 ushort namespaceIndex = (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace);
                 base.PredefinedNodes.Remove(newChannelInstanceNode.NodeId);
-                base.PredefinedNodes.Remove(new NodeId($"20006.{channelName}", namespaceIndex));
-                base.PredefinedNodes.Remove(new NodeId($"20007.{channelName}", namespaceIndex));
-                base.PredefinedNodes.Remove(new NodeId($"20008.{channelName}", namespaceIndex));
+                base.PredefinedNodes.Remove(new NodeId($"{NodeIds.METHODSET_NODE_ID}.{channelName}", namespaceIndex));
+                base.PredefinedNodes.Remove(new NodeId($"{NodeIds.SERVICE_PROVIDER_NODE_ID}.{channelName}", namespaceIndex));
+                base.PredefinedNodes.Remove(new NodeId($"{NodeIds.SERVICE_PROVIDER_METHODSET_NODE_ID}.{channelName}", namespaceIndex));
                 Logger.LogInfo("FdiDataAccessNodeManager::OnDeleteChannelInstance(-)");
             }
             catch (Exception ex)
@@ -128,7 +128,7 @@ namespace MideTix
             {
                 Logger.LogInfo("FdiDataAccessNodeManager::OnCreateChannelInstance(+)");
                 string address = string.Empty;
-                NodeId nodeId = new NodeId(20004u, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace));
+                NodeId nodeId = new NodeId(NodeIds.SUBDEVICE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace));
                 NodeState nodeState = base.PredefinedNodes[nodeId];
                 if (nodeState == null)
                 {
@@ -140,7 +140,7 @@ namespace MideTix
                     Logger.LogInfo("FdiDataAccessNodeManager::OnCreateChannelInstance:channel node already exists");
                     return;
                 }
-                BaseInstanceState newChannelInstanceNode = GetNewChannelInstanceNode(nodeState, address, channelName, 20005);
+                BaseInstanceState newChannelInstanceNode = GetNewChannelInstanceNode(nodeState, address, channelName, NodeIds.DEVICE_INFO_NODE_ID);
                 if (newChannelInstanceNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:newDeviceNode is null");
@@ -149,7 +149,7 @@ namespace MideTix
                 // The channel's method set and the service provider's method set both use the
                 // browse name "MethodSet". They are kept apart only by their numeric prefixes,
                 // 20006 and 20008, in the node id.
-                BaseInstanceState newMethodSetNode = GetNewMethodSetNode(nodeState, channelName, "MethodSet", 20006);
+                BaseInstanceState newMethodSetNode = GetNewMethodSetNode(nodeState, channelName, "MethodSet", NodeIds.METHODSET_NODE_ID);
                 if (newMethodSetNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:methodSetNode is null");
@@ -159,11 +159,11 @@ namespace MideTix
                 // namespace must be registered with the server. The method set is attached to the
                 // channel node before it is registered, so it is stored with its parent link in
                 // place.
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(157u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(159u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.RESET_SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
                 newChannelInstanceNode.AddChild(newMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, newMethodSetNode);
-                BaseInstanceState serviceProviderNode = GetServiceProviderNode(nodeState, channelName, "ServiceProvider", 20007);
+                BaseInstanceState serviceProviderNode = GetServiceProviderNode(nodeState, channelName, "ServiceProvider", NodeIds.SERVICE_PROVIDER_NODE_ID);
                 if (serviceProviderNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:serviceProviderNode is null");
@@ -171,15 +171,15 @@ namespace MideTix
                 }
                 // An early return past this point leaves the nodes already created in
                 // PredefinedNodes without attaching the channel node to its parent.
-                BaseInstanceState serviceProviderMethodSetNode = GetNewMethodSetNode(nodeState, channelName, "MethodSet", 20008);
+                BaseInstanceState serviceProviderMethodSetNode = GetNewMethodSetNode(nodeState, channelName, "MethodSet", NodeIds.SERVICE_PROVIDER_METHODSET_NODE_ID);
                 if (serviceProviderMethodSetNode == null)
                 {
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:serviceProviderMethodSetNode is null");
                     return;
                 }
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2030u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2033u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(2036u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.DISCONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.CONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.TRANSFER_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
                 serviceProviderNode.AddChild(serviceProviderMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, serviceProviderMethodSetNode);
                 // The service provider and its method set are both finished before the service
@@ -265,7 +265,7 @@ namespace MideTix
                     BrowseName = new QualifiedName(methodName, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace)),
                     DisplayName = new LocalizedText(methodName),
                     ReferenceTypeId = Opc.Ua.ReferenceTypeIds.HasComponent,
-                    ModellingRuleId = new NodeId(80u)
+                    ModellingRuleId = new NodeId(NodeIds.MODELLING_RULE_OPTIONAL_ID)
                 };
                 // The type definition is taken from BaseObjectState's default, unlike the service
                 // provider node, whose type is set from the FDI namespace.
@@ -298,8 +298,8 @@ namespace MideTix
                     BrowseName = new QualifiedName(methodName, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace)),
                     DisplayName = new LocalizedText(methodName),
                     ReferenceTypeId = Opc.Ua.ReferenceTypeIds.HasComponent,
-                    ModellingRuleId = new NodeId(78u),
-                    TypeDefinitionId = new NodeId(1295u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
+                    ModellingRuleId = new NodeId(NodeIds.MODELLING_RULE_MADATORY_ID),
+                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_SERVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
                     NodeId = new NodeId($"{nodeId}.{deviceName}", (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace))
                 };
                 base.PredefinedNodes[baseInstanceState.NodeId] = baseInstanceState;
@@ -334,7 +334,7 @@ namespace MideTix
                     BrowseName = new QualifiedName(methodName, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace)),
                     DisplayName = new LocalizedText(methodName),
                     ReferenceTypeId = Opc.Ua.ReferenceTypeIds.Organizes,
-                    TypeDefinitionId = new NodeId(830u, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
+                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_DEVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
                     NodeId = new NodeId($"{nodeId}.{methodName}", (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace))
                 };
                 base.PredefinedNodes[baseInstanceState.NodeId] = baseInstanceState;
