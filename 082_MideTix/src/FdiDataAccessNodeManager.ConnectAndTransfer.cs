@@ -43,7 +43,7 @@ namespace MideTix
             };
             // The node may be absent, in which case the outcome is still returned in the result
             // but is not published to the node.
-            BaseVariableState variableNode = this.GetVariableNode("445");
+            BaseVariableState variableNode = this.GetVariableNode(NodeIds.CONNECT_OUTPUT_ARG_NODE_ID);
             string serviceErrorDescription = string.Empty;
             int serviceErrorCode = 0;
             StatusCode retStatus = StatusCodes.Good;
@@ -152,7 +152,7 @@ namespace MideTix
             Argument[] outputArguments = new Argument[]{
                 new Argument{Name = "ServiceError", DataType = DataTypeIds.Int32, ValueRank = ValueRanks.Scalar }
             };
-            BaseVariableState variableNode = this.GetVariableNode("442");
+            BaseVariableState variableNode = this.GetVariableNode(NodeIds.DISCONNECT_OUTPUT_ARG_NODE_ID);
             string serviceErrorDescription = string.Empty;
             int serviceErrorCode = 0;
             StatusCode retStatus = StatusCodes.Good;
@@ -237,7 +237,7 @@ namespace MideTix
                 new Argument{Name = "RESPONSE_CODE", DataType = DataTypeIds.ByteString, ValueRank = ValueRanks.Scalar },
                 new Argument{Name = "ServiceError", DataType = DataTypeIds.Int32, ValueRank = ValueRanks.Scalar }
             };
-            BaseVariableState variableNode = this.GetVariableNode("448");
+            BaseVariableState variableNode = this.GetVariableNode(NodeIds.TRANSFER_OUTPUT_ARG_NODE_ID);
             string serviceErrorDescription = string.Empty;
             int serviceErrorCode = 0;
             StatusCode retStatus = StatusCodes.Good;

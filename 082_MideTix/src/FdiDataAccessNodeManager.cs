@@ -540,7 +540,7 @@ namespace MideTix
 
             // The argument array is stored on the node with this identifier when that node exists.
             // Otherwise only the method output carries the result.
-            var resultNode = GetVariableNode("76");
+            var resultNode = GetVariableNode(NodeIds.INITIALIZE_OUTPUT_ARG_NODE_ID);
 
             // Validate permissions to perform the requested action.
             if (!ValidateRequest(OperationType.Write))
@@ -623,7 +623,7 @@ namespace MideTix
                 };
             // The cast gives null if the node is not a BaseVariableState, and then only the method
             // output carries the result.
-            var resultNode = GetVariableNode("78") as BaseVariableState;
+            var resultNode = GetVariableNode(NodeIds.RESET_OUTPUT_ARG_NODE_ID) as BaseVariableState;
 
 
             string errorDescription = string.Empty;
@@ -719,7 +719,7 @@ namespace MideTix
                         ValueRank=ValueRanks.Scalar
                     }
                 };
-            var resultNode = GetVariableNode("158") as BaseVariableState;
+            var resultNode = GetVariableNode(NodeIds.SCAN_OUTPUT_ARG_NODE_ID) as BaseVariableState;
 
             string errorDescription = string.Empty;
             int errorCode = 0;
@@ -799,7 +799,7 @@ namespace MideTix
 
             // This is not cast, unlike Reset and Scan. The Value assignment in finally relies on
             // the type GetVariableNode returns.
-            var resultNode = GetVariableNode("160");
+            var resultNode = GetVariableNode(NodeIds.RESET_SCAN_OUTPUT_ARG_NODE_ID);
 
             Argument[] argument = new Argument[]
                 {
