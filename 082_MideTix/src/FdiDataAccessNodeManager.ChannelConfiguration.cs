@@ -105,67 +105,67 @@ namespace MideTix
 
                     switch (nodeToRead.NodeId.Identifier.ToString())
                     {
-                        case "7012":
+                        case NodeIds.IP_ADDRESS_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             // DateTime.Now stamps the value with local time, not UTC.
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpIPAddress, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7013":
+                        case NodeIds.SERVER_PORT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpServerPort, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7014":
+                        case NodeIds.TCP_CONNECT_TIMEOUT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpConnectTimeout, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7015":
+                        case NodeIds.TCP_REQUEST_TIMEOUT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpRequestTimeout, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7016":
+                        case NodeIds.TCP_RETRY_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpRetry, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7017":
+                        case NodeIds.TCP_INTER_REQUEST_DELAY_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpInterRequestDelay, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7030":
+                        case NodeIds.TCP_SCAN_START_RANGE_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpScanRangeStart, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7031":
+                        case NodeIds.TCP_SCAN_END_RANGE_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpScanRangeEnd, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7019":
+                        case NodeIds.TCP_TO_RTU_CONVERTER_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpRtuConverter, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7010":
+                        case NodeIds.TCP_ACTIVATE_CHANNEL_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.TcpParameterSet.TcpActivateChannel, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7021":
+                        case NodeIds.COM_PORT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuComPort, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7022":
+                        case NodeIds.BAUD_RATE_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuBaudRate, StatusCodes.Good, DateTime.Now);
                             break;
-                        case "7023":
+                        case NodeIds.PARITY_NODE_ID:
                             // Parity and stop bits are sent as byte arrays holding the numeric
                             // value of each enum member instead of the enum arrays themselves. The
                             // write path in OnConfigurationWrite converts them the same way, so
@@ -175,38 +175,38 @@ namespace MideTix
                             values[index] = new DataValue(new Variant(rtuParityBit), StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7024":
+                        case NodeIds.STOP_BITS_NODE_ID:
                             object stopBit = ConvertEnumToByte(_ServerConfigurations.RtuParameterSet.RtuStopBit);
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(new Variant(stopBit), StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7029":
+                        case NodeIds.RTU_SCAN_END_RANGE_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuScanRangeEnd, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7028":
+                        case NodeIds.RTU_SCAN_START_RANGE_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuScanRangeStart, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7025":
+                        case NodeIds.RTU_CONNECT_TIMEOUT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuConnectTimeout, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7026":
+                        case NodeIds.RTU_REQUEST_TIMEOUT_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuRequestTimeout, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7027":
+                        case NodeIds.RTU_RETRY_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuRetry, StatusCodes.Good, DateTime.Now);
                             break;
 
-                        case "7020":
+                        case NodeIds.RTU_ACTIVATE_CHANNEL_NODE_ID:
                             errors[index] = new ServiceResult(StatusCodes.Good);
                             values[index] = new DataValue(_ServerConfigurations.RtuParameterSet.RtuActivateChannel, StatusCodes.Good, DateTime.Now);
                             break;
@@ -517,85 +517,85 @@ namespace MideTix
                     {
                         switch (node)
                         {
-                            case "7012":
+                            case NodeIds.IP_ADDRESS_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpIPAddress);
                                 break;
 
-                            case "7013":
+                            case NodeIds.SERVER_PORT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpServerPort);
                                 break;
 
-                            case "7014":
+                            case NodeIds.TCP_CONNECT_TIMEOUT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpConnectTimeout);
                                 break;
 
-                            case "7015":
+                            case NodeIds.TCP_REQUEST_TIMEOUT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpRequestTimeout);
                                 break;
 
-                            case "7016":
+                            case NodeIds.TCP_RETRY_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpRetry);
                                 break;
 
-                            case "7017":
+                            case NodeIds.TCP_INTER_REQUEST_DELAY_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpInterRequestDelay);
                                 break;
 
-                            case "7019":
+                            case NodeIds.TCP_TO_RTU_CONVERTER_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpRtuConverter);
                                 break;
 
-                            case "7030":
+                            case NodeIds.TCP_SCAN_START_RANGE_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpScanRangeStart);
                                 break;
 
-                            case "7031":
+                            case NodeIds.TCP_SCAN_END_RANGE_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpScanRangeEnd);
                                 break;
 
-                            case "7010":
+                            case NodeIds.TCP_ACTIVATE_CHANNEL_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.TcpParameterSet.TcpActivateChannel);
                                 break;
 
-                            case "7021":
+                            case NodeIds.COM_PORT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuComPort);
                                 break;
 
-                            case "7022":
+                            case NodeIds.BAUD_RATE_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuBaudRate);
                                 break;
 
-                            case "7023":
+                            case NodeIds.PARITY_NODE_ID:
                                 byte[] rtuParityBit = ConvertEnumToByte(_ServerConfigurations.RtuParameterSet.RtuParityBit);
                                 variableNode.Value = new Variant(rtuParityBit);
                                 break;
 
-                            case "7024":
+                            case NodeIds.STOP_BITS_NODE_ID:
                                 object stopBit = ConvertEnumToByte(_ServerConfigurations.RtuParameterSet.RtuStopBit);
                                 variableNode.Value = new Variant(stopBit);
                                 break;
 
-                            case "7029":
+                            case NodeIds.RTU_SCAN_END_RANGE_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuScanRangeEnd);
                                 break;
 
-                            case "7028":
+                            case NodeIds.RTU_SCAN_START_RANGE_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuScanRangeStart);
                                 break;
 
-                            case "7025":
+                            case NodeIds.RTU_CONNECT_TIMEOUT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuConnectTimeout);
                                 break;
 
-                            case "7026":
+                            case NodeIds.RTU_REQUEST_TIMEOUT_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuRequestTimeout);
                                 break;
 
-                            case "7027":
+                            case NodeIds.RTU_RETRY_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuRetry);
                                 break;
 
-                            case "7020":
+                            case NodeIds.RTU_ACTIVATE_CHANNEL_NODE_ID:
                                 variableNode.Value = new Variant(_ServerConfigurations.RtuParameterSet.RtuActivateChannel);
                                 break;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Velledex.Modbus.CommManager;
 using Velledex.Modbus.Common.Logger;
 using Velledex.Modbus.Configuration;
 using Opc.Ua;
@@ -39,7 +40,7 @@ namespace MideTix
                 {
                     // TCP channel activation flags. The finally block rebuilds the activation
                     // nodes after this write.
-                    case "7010":
+                    case NodeIds.TCP_ACTIVATE_CHANNEL_NODE_ID:
                         {
                             bool[] isActive = new bool[5];
                             int counter = 0;
@@ -68,7 +69,7 @@ namespace MideTix
                         }
                     // RTU channel activation flags. These are parsed and stored the same way as
                     // the TCP flags in 7010.
-                    case "7020":
+                    case NodeIds.RTU_ACTIVATE_CHANNEL_NODE_ID:
                         {
                             bool[] isActive = new bool[5];
                             int counter = 0;
@@ -88,7 +89,7 @@ namespace MideTix
                         }
                     // TCP-to-RTU converter flags per channel. A short array leaves the remaining
                     // channels false.
-                    case "7019":
+                    case NodeIds.TCP_TO_RTU_CONVERTER_NODE_ID:
                         {
                             bool[] isTCPToRTU = new bool[5];
                             int counter = 0;
@@ -106,7 +107,7 @@ namespace MideTix
                                 baseVariableState.Value = new Variant(isTCPToRTU);
                             break;
                         }
-                    case "7012":
+                    case NodeIds.IP_ADDRESS_NODE_ID:
                         // A payload that is not a string array becomes null here and is passed on
                         // as null to SetIpAddress.
                         string[] ipAddress = value.Value as string[];
@@ -127,12 +128,12 @@ namespace MideTix
                         }
                         break;
                     // This node is read-only for clients.
-                    case "7013":
+                    case NodeIds.SERVER_PORT_NODE_ID:
                         statusCode = Opc.Ua.StatusCodes.BadWriteNotSupported;
                         break;
                     // TCP connect timeout per channel. A parse failure returns at once. A value
                     // that fails the range check sets Bad and leaves the stored setting unchanged.
-                    case "7014":
+                    case NodeIds.TCP_CONNECT_TIMEOUT_NODE_ID:
                         {
                             int[] timeout = new int[5];
                             int counter = 0;
@@ -162,7 +163,7 @@ namespace MideTix
                         }
                     // TCP request timeout per channel, validated the same way as the connect
                     // timeout.
-                    case "7015":
+                    case NodeIds.TCP_REQUEST_TIMEOUT_NODE_ID:
                         {
                             int[] timeout = new int[5];
                             int counter = 0;
@@ -189,7 +190,7 @@ namespace MideTix
                             break;
                         }
                     // TCP retry count per channel. CheckRetry decides the allowed range.
-                    case "7016":
+                    case NodeIds.TCP_RETRY_NODE_ID:
                         {
                             int[] retries = new int[5];
                             int counter = 0;
@@ -217,7 +218,7 @@ namespace MideTix
                         }
                     // TCP inter-request delay. It is checked against the timeout rule, not a rule
                     // of its own.
-                    case "7017":
+                    case NodeIds.TCP_INTER_REQUEST_DELAY_NODE_ID:
                         {
                             int[] timeout = new int[5];
                             int counter = 0;
@@ -245,7 +246,7 @@ namespace MideTix
                         }
                     // TCP scan start address per channel. Byte.TryParse rejects anything outside 0
                     // to 255 before the range check runs.
-                    case "7030":
+                    case NodeIds.TCP_SCAN_START_RANGE_NODE_ID:
                         {
                             byte[] ScanStart = new byte[5];
                             int counter = 0;
@@ -272,7 +273,7 @@ namespace MideTix
                             break;
                         }
                     // TCP scan end address per channel, parsed as a byte like the start address.
-                    case "7031":
+                    case NodeIds.TCP_SCAN_END_RANGE_NODE_ID:
                         {
                             byte[] scanStop = new byte[5];
                             int counter = 0;
@@ -302,7 +303,7 @@ namespace MideTix
                         }
                     // COM port numbers must arrive as a byte array. Any other element type is
                     // rejected here, unlike the other nodes, which accept any enumerable payload.
-                    case "7021":
+                    case NodeIds.COM_PORT_NODE_ID:
                         {
                             byte[] comPortArray = value.Value as byte[];
                             if (comPortArray == null)
@@ -362,7 +363,7 @@ namespace MideTix
                         break;
                     // Baud rate per RTU channel. SetBaudRate decides which rates are allowed, and
                     // the array is stored only after it accepts them.
-                    case "7022":
+                    case NodeIds.BAUD_RATE_NODE_ID:
                         {
                             int[] baudRate = new int[5];
                             int counter = 0;
@@ -390,7 +391,7 @@ namespace MideTix
                         }
                     // Parity codes per RTU channel. They are parsed as bytes, so values above 255
                     // fail during parsing.
-                    case "7023":
+                    case NodeIds.PARITY_NODE_ID:
                         {
                             byte[] parity = new byte[5];
                             int counter = 0;
@@ -416,7 +417,7 @@ namespace MideTix
                         break;
                     // Stop-bit codes per RTU channel. Like parity, nothing is assigned here beyond
                     // SetStopBits and the node value.
-                    case "7024":
+                    case NodeIds.STOP_BITS_NODE_ID:
                         {
                             byte[] stopBits = new byte[5];
                             int counter = 0;
@@ -441,7 +442,7 @@ namespace MideTix
                             break;
                         }
                     // RTU connect timeout per channel, using the shared CheckTimeout rule.
-                    case "7025":
+                    case NodeIds.RTU_CONNECT_TIMEOUT_NODE_ID:
                         {
                             int[] timeout = new int[5];
                             int counter = 0;
@@ -468,7 +469,7 @@ namespace MideTix
                             break;
                         }
                     // RTU request timeout per channel, using the shared CheckTimeout rule.
-                    case "7026":
+                    case NodeIds.RTU_REQUEST_TIMEOUT_NODE_ID:
                         {
                             int[] timeout = new int[5];
                             int counter = 0;
@@ -495,7 +496,7 @@ namespace MideTix
                             break;
                         }
                     // RTU retry count per channel, using the shared CheckRetry rule.
-                    case "7027":
+                    case NodeIds.RTU_RETRY_NODE_ID:
                         {
                             int[] retries = new int[5];
                             int counter = 0;
@@ -523,7 +524,7 @@ namespace MideTix
                         }
                     // RTU scan start address per channel. Values must fit in a byte before the RTU
                     // range check runs.
-                    case "7028":
+                    case NodeIds.RTU_SCAN_START_RANGE_NODE_ID:
                         {
                             byte[] ScanStart = new byte[5];
                             int counter = 0;
@@ -551,7 +552,7 @@ namespace MideTix
                         }
                     // RTU scan end address per channel. It is checked on its own, without
                     // reference to the start addresses.
-                    case "7029":
+                    case NodeIds.RTU_SCAN_END_RANGE_NODE_ID:
                         {
                             byte[] scanStop = new byte[5];
                             int counter = 0;
@@ -601,7 +602,7 @@ namespace MideTix
                 // it succeeded or not.
                 UpdateChannelConfiguration();
                 //Creating ActivateChanel nodes and removing ActivateChanel nodes. 
-                if (nodeId == "7020" || nodeId == "7010")
+                if (nodeId == NodeIds.RTU_ACTIVATE_CHANNEL_NODE_ID || nodeId == NodeIds.TCP_ACTIVATE_CHANNEL_NODE_ID)
                 {
                     // Only the activation nodes add or remove per-channel nodes. This also runs
                     // when those writes were rejected.
