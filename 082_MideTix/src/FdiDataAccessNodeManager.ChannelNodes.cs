@@ -159,8 +159,8 @@ namespace MideTix
                 // namespace must be registered with the server. The method set is attached to the
                 // channel node before it is registered, so it is stored with its parent link in
                 // place.
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.RESET_SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)));
+                newMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.RESET_SCAN_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)));
                 newChannelInstanceNode.AddChild(newMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, newMethodSetNode);
                 BaseInstanceState serviceProviderNode = GetServiceProviderNode(nodeState, channelName, "ServiceProvider", NodeIds.SERVICE_PROVIDER_NODE_ID);
@@ -177,9 +177,9 @@ namespace MideTix
                     Logger.LogError("FdiDataAccessNodeManager::OnCreateChannelInstance:serviceProviderMethodSetNode is null");
                     return;
                 }
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.DISCONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.CONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
-                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.TRANSFER_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.DISCONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.CONNECT_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)));
+                serviceProviderMethodSetNode.AddReference(Opc.Ua.ReferenceTypeIds.HasComponent, isInverse: false, new NodeId(NodeIds.TRANSFER_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)));
                 serviceProviderNode.AddChild(serviceProviderMethodSetNode);
                 AddPredefinedNode(base.Server.DefaultSystemContext, serviceProviderMethodSetNode);
                 // The service provider and its method set are both finished before the service
@@ -299,7 +299,7 @@ namespace MideTix
                     DisplayName = new LocalizedText(methodName),
                     ReferenceTypeId = Opc.Ua.ReferenceTypeIds.HasComponent,
                     ModellingRuleId = new NodeId(NodeIds.MODELLING_RULE_MADATORY_ID),
-                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_SERVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
+                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_SERVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)),
                     NodeId = new NodeId($"{nodeId}.{deviceName}", (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace))
                 };
                 base.PredefinedNodes[baseInstanceState.NodeId] = baseInstanceState;
@@ -334,7 +334,7 @@ namespace MideTix
                     BrowseName = new QualifiedName(methodName, (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace)),
                     DisplayName = new LocalizedText(methodName),
                     ReferenceTypeId = Opc.Ua.ReferenceTypeIds.Organizes,
-                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_DEVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex("http://fdi-cooperation.com/OPCUA/FDI7/")),
+                    TypeDefinitionId = new NodeId(NodeIds.SERVER_COMMUNICATION_MODBUS_DEVICE_TYPE_NODE_ID, (ushort)base.Server.NamespaceUris.GetIndex(NodeIds.FDI7_NAMESPACE)),
                     NodeId = new NodeId($"{nodeId}.{methodName}", (ushort)base.Server.NamespaceUris.GetIndex(_MBServerNamespace))
                 };
                 base.PredefinedNodes[baseInstanceState.NodeId] = baseInstanceState;

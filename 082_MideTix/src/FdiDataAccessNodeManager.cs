@@ -47,8 +47,8 @@ namespace MideTix
             // must use the same system name.
             _MBServerNamespace = "urn:localhost:ModbusCommServer".Replace("localhost", systemName);
             namespaceUris.Add(_MBServerNamespace);
-            namespaceUris.Add("http://fdi-cooperation.com/OPCUA/FDI7/");
-            namespaceUris.Add("http://opcfoundation.org/UA/DI/");
+            namespaceUris.Add(NodeIds.FDI7_NAMESPACE);
+            namespaceUris.Add(NodeIds.DI_NAMESPACE);
             NamespaceUris = namespaceUris;
 
             // Empty configurations are created here so the fields are never null before
