@@ -15,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Input;
-using RX = Velledex.CCS.Client.Interfaces.Results;
 using Status = Velledex.CCS.Common.Status.Status;
 
 namespace Velledex.DeviceUI.Actions.Common.ViewModels
@@ -485,7 +484,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 return;
             }
 
-            var bStatus = ((RX.StatusResult)resultCollection).Status?.IsSuccessful;
+            var bStatus = resultCollection.Status?.IsSuccessful;
 
             if (bStatus.GetValueOrDefault() == true)
             {
