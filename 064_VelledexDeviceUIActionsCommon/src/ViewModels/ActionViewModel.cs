@@ -484,13 +484,13 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
                 return;
             }
 
-            var bStatus = resultCollection.Status?.IsSuccessful;
+            var isSuccessful = resultCollection.Status?.IsSuccessful;
 
-            if (bStatus.GetValueOrDefault() == true)
+            if (isSuccessful.GetValueOrDefault() == true)
             {
-                var UidResult1 = resultCollection.ItemsList?.Find(x => x.Data != null);
+                var itemWithData = resultCollection.ItemsList?.Find(x => x.Data != null);
 
-                IUidLayout<IUidLayoutContent> uidLayout = UidResult1?.Data as IUidLayout<IUidLayoutContent>;
+                IUidLayout<IUidLayoutContent> uidLayout = itemWithData?.Data as IUidLayout<IUidLayoutContent>;
 
                 if (uidLayout != null)
                 {
