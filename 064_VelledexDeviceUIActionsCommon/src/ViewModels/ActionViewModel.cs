@@ -227,11 +227,11 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         /// <param name="buttons"></param>
         public void SetButtons(IList<IButton> buttons)
         {
-            var closeActionButton = GetNextButton(AbortActionCommand, actionString.GetString("Cancel"));
+            var abortActionButton = GetNextButton(AbortActionCommand, actionString.GetString("Cancel"));
 
-            if (closeActionButton != null)
+            if (abortActionButton != null)
             {
-                buttons.Add(closeActionButton);
+                buttons.Add(abortActionButton);
             }
 
             lock (_actionResponseLockObject)
