@@ -188,7 +188,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         {
             var buttons = new List<IButton>();
 
-            var invokeActionButton = GetNextButton(InvokeActionCommand, actionString.GetString("Next"));
+            var invokeActionButton = CreateButton(InvokeActionCommand, actionString.GetString("Next"));
 
             if (invokeActionButton != null)
             {
@@ -198,12 +198,12 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         }
 
         /// <summary>
-        /// The GetNextButton private method.
+        /// The CreateButton private method.
         /// </summary>
         /// <param name="buttonCommand">It is generic Button command interface</param>
         /// <param name="buttonName">It is the button name</param>
         /// <returns>IButton interface</returns>
-        private IButton GetNextButton(ICommand buttonCommand, string buttonName)
+        private IButton CreateButton(ICommand buttonCommand, string buttonName)
         {
             IButton button = null;
 
@@ -227,7 +227,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         /// <param name="buttons"></param>
         public void SetButtons(IList<IButton> buttons)
         {
-            var abortActionButton = GetNextButton(AbortActionCommand, actionString.GetString("Cancel"));
+            var abortActionButton = CreateButton(AbortActionCommand, actionString.GetString("Cancel"));
 
             if (abortActionButton != null)
             {
