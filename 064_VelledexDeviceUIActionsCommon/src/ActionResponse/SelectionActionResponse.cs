@@ -39,7 +39,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 throw new ArgumentNullException("callback");
             }
 
-            AsyncResult<Status> ret = new AsyncResult<Status>(callback, state);
+            AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
 
             try
             {
@@ -94,8 +94,8 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
 
                 // The caller's result travels as the async state so the completion handler can
                 // finish it; it completes only from that handler, not here.
-                selectionResponseCallback.BeginRespondAction(selectionResponse, OnRespondActionCompleted, ret);
-                return ret;
+                selectionResponseCallback.BeginRespondAction(selectionResponse, OnRespondActionCompleted, asyncResult);
+                return asyncResult;
             }
             catch (Exception ex)
             {

@@ -40,7 +40,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 throw new ArgumentNullException("callback");
             }
 
-            AsyncResult<Status> ret = new AsyncResult<Status>(callback, state);
+            AsyncResult<Status> asyncResult = new AsyncResult<Status>(callback, state);
 
             try
             {
@@ -73,9 +73,9 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
 
                 // The caller's result is passed as the async state; only the completion handler
                 // completes it.
-                simpleActionResponseCallback.BeginRespondAction(simpleActionResponse, OnRespondActionCompleted, ret);
+                simpleActionResponseCallback.BeginRespondAction(simpleActionResponse, OnRespondActionCompleted, asyncResult);
 
-                return ret;
+                return asyncResult;
             }
             catch (Exception ex)
             {
