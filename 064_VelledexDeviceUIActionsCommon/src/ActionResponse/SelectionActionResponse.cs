@@ -51,13 +51,13 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 // pass the response to the CCS abort type and selection index value for processing.
                 //
 
-                uint iSelectionIndex = 0;
+                uint selectionIndex = 0;
 
                 // The value is either the selection itself or a request that wraps one; any other
                 // type is rejected before anything is sent.
                 if (actionResponseInfo.Value is ISelectionItem)
                 {
-                    iSelectionIndex = ((ISelectionItem)actionResponseInfo.Value).SelectedIndex;
+                    selectionIndex = ((ISelectionItem)actionResponseInfo.Value).SelectedIndex;
                 }
                 else if (actionResponseInfo.Value is IUidRequest)
                 {
@@ -67,7 +67,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
 
                     if (selectionObject is ISelectionItem)
                     {
-                        iSelectionIndex = ((ISelectionItem)selectionObject).SelectedIndex;
+                        selectionIndex = ((ISelectionItem)selectionObject).SelectedIndex;
                     }
                 }
                 else
@@ -90,7 +90,7 @@ namespace Velledex.DeviceUI.Actions.Common.ActionResponse
                 // provided to us a instantiation.
                 //
 
-                SelectionResponse selectionResponse = new SelectionResponse(abortType, iSelectionIndex);
+                SelectionResponse selectionResponse = new SelectionResponse(abortType, selectionIndex);
 
                 // The caller's result travels as the async state so the completion handler can
                 // finish it; it completes only from that handler, not here.
