@@ -555,79 +555,79 @@ namespace Velledex.Modbus.CommManager
             // the three fields filled here.
             var modbusFrame = new ModbusFrame() { SlaveAddress = address, FunctionCode = (byte)ModbusFunctionCodes.GenericEncapsulationInterfaceTransport, SubFunction = (byte)ModbusMeiType.ReadIdentification, ReadAddress = 0x0100 };
             var data = modbusFrame.GetRequest();
-            ModbusFrame requestMessage = null;
-            var modbusRequest = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
-            modbusRequest.AsyncWaitHandle.WaitOne();
-            if (modbusRequest == null || modbusRequest.Result == null)
+            ModbusFrame responseMessage = null;
+            var operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            operation.AsyncWaitHandle.WaitOne();
+            if (operation == null || operation.Result == null)
             {
                 Logger.LogError($"ModbusRTUCommunicationChannelHandler::GetDeviceIdentificationData:Unable to get Device identification data.");
                 return null;
             }
 
-            if (modbusRequest.IsCompleted)
+            if (operation.IsCompleted)
             {
-                requestMessage = Parse(modbusRequest.Result.Data);
+                responseMessage = Parse(operation.Result.Data);
             }
-            Logger.LogInfo($"ModbusRTUCommunicationChannelHandler::GetDeviceIdentification:Request for address {address} is sucess with Status Code {modbusRequest?.Result?.StatusCode}");
-            if (FdiStatusCode.IsGood(modbusRequest.Result.StatusCode) && requestMessage != null)
+            Logger.LogInfo($"ModbusRTUCommunicationChannelHandler::GetDeviceIdentification:Request for address {address} is sucess with Status Code {operation?.Result?.StatusCode}");
+            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null)
             {
                 // The fifth byte of the request is used as the object id key into the parsed
                 // object dictionary. A missing key leaves the field as "Unknown".
-                identification.Manufacturer = FdiStatusCode.IsGood(modbusRequest.Result.StatusCode) && requestMessage.DeviceIdentificatinData.ContainsKey(data[4]) ? requestMessage.DeviceIdentificatinData[data[4]] : "Unknown";
+                identification.Manufacturer = FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]) ? responseMessage.DeviceIdentificatinData[data[4]] : "Unknown";
             }
-            else if (FdiStatusCode.IsError(modbusRequest.Result.StatusCode) && modbusRequest.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
+            else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
                 return null;
             }
             modbusFrame.ReadAddress = 0x0101;
             data = modbusFrame.GetRequest();
-            modbusRequest = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
-            modbusRequest.AsyncWaitHandle.WaitOne();
-            if (modbusRequest == null || modbusRequest.Result == null)
+            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            operation.AsyncWaitHandle.WaitOne();
+            if (operation == null || operation.Result == null)
             {
                 return null;
             }
 
-            if (modbusRequest.IsCompleted)
+            if (operation.IsCompleted)
             {
-                requestMessage = Parse(modbusRequest.Result.Data);
+                responseMessage = Parse(operation.Result.Data);
             }
-            if (FdiStatusCode.IsGood(modbusRequest.Result.StatusCode) && requestMessage != null && requestMessage.DeviceIdentificatinData.ContainsKey(data[4]))
+            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]))
             {
-                identification.DeviceModel = requestMessage.DeviceIdentificatinData[data[4]];
+                identification.DeviceModel = responseMessage.DeviceIdentificatinData[data[4]];
             }
-            else if (FdiStatusCode.IsError(modbusRequest.Result.StatusCode) && modbusRequest.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
+            else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
                 return null;
             }
             modbusFrame.ReadAddress = 0x0102;
             data = modbusFrame.GetRequest();
-            modbusRequest = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
-            modbusRequest.AsyncWaitHandle.WaitOne();
-            if (modbusRequest == null || modbusRequest.Result == null)
+            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            operation.AsyncWaitHandle.WaitOne();
+            if (operation == null || operation.Result == null)
             {
                 return null;
             }
 
-            if (modbusRequest.IsCompleted)
+            if (operation.IsCompleted)
             {
-                requestMessage = Parse(modbusRequest.Result.Data);
+                responseMessage = Parse(operation.Result.Data);
             }
 
-            if (FdiStatusCode.IsGood(modbusRequest.Result.StatusCode) && requestMessage != null && requestMessage.DeviceIdentificatinData.ContainsKey(data[4]))
+            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]))
             {
                 // The revision is first tried as a plain number. Text such as "2.1" fails that
                 // parse, so it is read as a Version and only the major part is kept, which gives
                 // 2.
-                if(!ushort.TryParse(requestMessage.DeviceIdentificatinData[data[4]], out ushort Rev))
+                if(!ushort.TryParse(responseMessage.DeviceIdentificatinData[data[4]], out ushort Rev))
                 {
                     Logger.LogError("ModbusRTUCommunicationChannelHandler::GetDeviceIdentificationData: Unable to parse the Device Revision.");                    
-                    Version revision = new Version(requestMessage.DeviceIdentificatinData[data[4]].ToString());                   
+                    Version revision = new Version(responseMessage.DeviceIdentificatinData[data[4]].ToString());                   
                     Rev = (ushort)revision.Major;
                 }
                 identification.DeviceRevision = Rev;
             }
-            else if (FdiStatusCode.IsError(modbusRequest.Result.StatusCode) && modbusRequest.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
+            else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
                 return null;
             }
