@@ -554,9 +554,9 @@ namespace Velledex.Modbus.CommManager
             // ReadAddress selects the object, and 0x0100, 0x0101 and 0x0102 are read in turn for
             // the three fields filled here.
             var modbusFrame = new ModbusFrame() { SlaveAddress = address, FunctionCode = (byte)ModbusFunctionCodes.GenericEncapsulationInterfaceTransport, SubFunction = (byte)ModbusMeiType.ReadIdentification, ReadAddress = 0x0100 };
-            var data = modbusFrame.GetRequest();
+            var request = modbusFrame.GetRequest();
             ModbusFrame responseMessage = null;
-            var operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            var operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), request) as AsyncOperation<ModbusResponse>);
             operation.AsyncWaitHandle.WaitOne();
             if (operation == null || operation.Result == null)
             {
@@ -573,15 +573,15 @@ namespace Velledex.Modbus.CommManager
             {
                 // The fifth byte of the request is used as the object id key into the parsed
                 // object dictionary. A missing key leaves the field as "Unknown".
-                identification.Manufacturer = FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]) ? responseMessage.DeviceIdentificatinData[data[4]] : "Unknown";
+                identification.Manufacturer = FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage.DeviceIdentificatinData.ContainsKey(request[4]) ? responseMessage.DeviceIdentificatinData[request[4]] : "Unknown";
             }
             else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
                 return null;
             }
             modbusFrame.ReadAddress = 0x0101;
-            data = modbusFrame.GetRequest();
-            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            request = modbusFrame.GetRequest();
+            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), request) as AsyncOperation<ModbusResponse>);
             operation.AsyncWaitHandle.WaitOne();
             if (operation == null || operation.Result == null)
             {
@@ -592,17 +592,17 @@ namespace Velledex.Modbus.CommManager
             {
                 responseMessage = Parse(operation.Result.Data);
             }
-            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]))
+            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(request[4]))
             {
-                identification.DeviceModel = responseMessage.DeviceIdentificatinData[data[4]];
+                identification.DeviceModel = responseMessage.DeviceIdentificatinData[request[4]];
             }
             else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
                 return null;
             }
             modbusFrame.ReadAddress = 0x0102;
-            data = modbusFrame.GetRequest();
-            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), data) as AsyncOperation<ModbusResponse>);
+            request = modbusFrame.GetRequest();
+            operation = (_ModbusRTUChannelMaster.Transfer(Guid.NewGuid(), request) as AsyncOperation<ModbusResponse>);
             operation.AsyncWaitHandle.WaitOne();
             if (operation == null || operation.Result == null)
             {
@@ -614,15 +614,15 @@ namespace Velledex.Modbus.CommManager
                 responseMessage = Parse(operation.Result.Data);
             }
 
-            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(data[4]))
+            if (FdiStatusCode.IsGood(operation.Result.StatusCode) && responseMessage != null && responseMessage.DeviceIdentificatinData.ContainsKey(request[4]))
             {
                 // The revision is first tried as a plain number. Text such as "2.1" fails that
                 // parse, so it is read as a Version and only the major part is kept, which gives
                 // 2.
-                if(!ushort.TryParse(responseMessage.DeviceIdentificatinData[data[4]], out ushort Rev))
+                if(!ushort.TryParse(responseMessage.DeviceIdentificatinData[request[4]], out ushort Rev))
                 {
                     Logger.LogError("ModbusRTUCommunicationChannelHandler::GetDeviceIdentificationData: Unable to parse the Device Revision.");                    
-                    Version revision = new Version(responseMessage.DeviceIdentificatinData[data[4]].ToString());                   
+                    Version revision = new Version(responseMessage.DeviceIdentificatinData[request[4]].ToString());                   
                     Rev = (ushort)revision.Major;
                 }
                 identification.DeviceRevision = Rev;
