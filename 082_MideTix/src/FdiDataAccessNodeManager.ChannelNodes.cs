@@ -28,13 +28,13 @@ namespace MideTix
                     // channel's number is its position in the configuration list. The same name is
                     // rebuilt on deactivation, which lets the removal find the node that creation
                     // added.
-                    string text = "MBTCPChannel " + tcpCount++ + "-" + channelInfo.TcpChannelName;
+                    string channelName = "MBTCPChannel " + tcpCount++ + "-" + channelInfo.TcpChannelName;
                     if (channelInfo.TcpActivateChannel)
                     {
                         // The node is built before the channel is activated.
                         // OnCreateChannelInstance catches its own exceptions, so activation still
                         // runs when the node could not be built.
-                        OnCreateChannelInstance(text);
+                        OnCreateChannelInstance(channelName);
                         _CommunicationServer.ActivateChannel(channelInfo.TcpChannelId);
                     }
                     else
@@ -42,7 +42,7 @@ namespace MideTix
                         // The node is removed before the channel is deactivated. As with creation,
                         // a failure in the node step is logged and does not stop the deactivation
                         // call.
-                        OnChannelInstanceDeactivated(text);
+                        OnChannelInstanceDeactivated(channelName);
                         _CommunicationServer.DeactivateChannel(channelInfo.TcpChannelId);
                     }
                 });
@@ -52,15 +52,15 @@ namespace MideTix
                     // RTU channels have their own counter starting at 1, and the prefix differs
                     // from TCP, so a TCP and an RTU channel in the same position still get
                     // distinct names.
-                    string text = "MBRTUChannel " + rtuCount++ + "-" + channelInfo.RtuChannelName;
+                    string channelName = "MBRTUChannel " + rtuCount++ + "-" + channelInfo.RtuChannelName;
                     if (channelInfo.RtuActivateChannel)
                     {
-                        OnCreateChannelInstance(text);
+                        OnCreateChannelInstance(channelName);
                         _CommunicationServer.ActivateChannel(channelInfo.RtuChannelId);
                     }
                     else
                     {
-                        OnChannelInstanceDeactivated(text);
+                        OnChannelInstanceDeactivated(channelName);
                         _CommunicationServer.DeactivateChannel(channelInfo.RtuChannelId);
                     }
                 });
