@@ -26,7 +26,7 @@ namespace MideTix
             {
                 // Every parameter array is indexed 0 to 4, so each array in TcpParameterSet and
                 // RtuParameterSet must hold at least five elements or this throws.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED; i++)
                 {
                     ModbusTCPChannel frameworkChannelInfo = _ChannelConfigurations.ModbusTCPChannel.Find(c => c.TcpChannelId == _ServerConfigurations.TcpParameterSet.TcpParameterID[i]);
 
@@ -45,7 +45,7 @@ namespace MideTix
                     frameworkChannelInfo.TcpScanRangeStart = _ServerConfigurations.TcpParameterSet.TcpScanRangeStart[i];
                     frameworkChannelInfo.TcpScanRangeEnd = _ServerConfigurations.TcpParameterSet.TcpScanRangeEnd[i];
                 }
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED; i++)
                 {
                     ModbusRTUChannel frameworkChannelInfo = _ChannelConfigurations.ModbusRTUChannel.Find(c => c.RtuChannelId == _ServerConfigurations.RtuParameterSet.RtuParameterID[i]);
 
@@ -324,7 +324,7 @@ namespace MideTix
                     // index reaches 5, the list is cut down to its first five entries. The loop
                     // bound was captured before the cut, so the later passes just rebuild the same
                     // five-entry list.
-                    if (channelIndex < 5)
+                    if (channelIndex < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED)
                     {
                         var channelId = _ChannelConfigurations.ModbusTCPChannel[channelIndex].TcpChannelId;
                         _ServerConfigurations.TcpParameterSet.TcpParameterID[channelIndex] = channelId;
@@ -344,7 +344,7 @@ namespace MideTix
                     {
                         List<ModbusTCPChannel> lstModbusTCPChannel = new List<ModbusTCPChannel>();
 
-                        for (int index = 0; index < 5; index++)
+                        for (int index = 0; index < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED; index++)
                         {
                             lstModbusTCPChannel.Add(_ChannelConfigurations.ModbusTCPChannel[index]);
                         }
@@ -356,7 +356,7 @@ namespace MideTix
 
                 for (var channelIndex = 0; channelIndex < rtuChannelCount; channelIndex++)
                 {
-                    if (channelIndex < 5)
+                    if (channelIndex < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED)
                     {
                         var channelId = _ChannelConfigurations.ModbusRTUChannel[channelIndex].RtuChannelId;
                         _ServerConfigurations.RtuParameterSet.RtuParameterID[channelIndex] = channelId;
@@ -375,7 +375,7 @@ namespace MideTix
                     {
                         List<ModbusRTUChannel> lstModbusRTUChannel = new List<ModbusRTUChannel>();
 
-                        for (int index = 0; index < 5; index++)
+                        for (int index = 0; index < ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED; index++)
                         {
                             lstModbusRTUChannel.Add(_ChannelConfigurations.ModbusRTUChannel[index]);
                         }

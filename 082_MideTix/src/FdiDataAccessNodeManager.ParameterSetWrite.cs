@@ -42,7 +42,7 @@ namespace MideTix
                     // nodes after this write.
                     case NodeIds.TCP_ACTIVATE_CHANNEL_NODE_ID:
                         {
-                            bool[] isActive = new bool[5];
+                            bool[] isActive = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             // The payload is enumerated through dynamic, so any array type the
                             // client sends is accepted. A value that cannot be enumerated throws
@@ -71,7 +71,7 @@ namespace MideTix
                     // the TCP flags in 7010.
                     case NodeIds.RTU_ACTIVATE_CHANNEL_NODE_ID:
                         {
-                            bool[] isActive = new bool[5];
+                            bool[] isActive = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -91,7 +91,7 @@ namespace MideTix
                     // channels false.
                     case NodeIds.TCP_TO_RTU_CONVERTER_NODE_ID:
                         {
-                            bool[] isTCPToRTU = new bool[5];
+                            bool[] isTCPToRTU = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -135,7 +135,7 @@ namespace MideTix
                     // that fails the range check sets Bad and leaves the stored setting unchanged.
                     case NodeIds.TCP_CONNECT_TIMEOUT_NODE_ID:
                         {
-                            int[] timeout = new int[5];
+                            int[] timeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -165,7 +165,7 @@ namespace MideTix
                     // timeout.
                     case NodeIds.TCP_REQUEST_TIMEOUT_NODE_ID:
                         {
-                            int[] timeout = new int[5];
+                            int[] timeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -192,7 +192,7 @@ namespace MideTix
                     // TCP retry count per channel. CheckRetry decides the allowed range.
                     case NodeIds.TCP_RETRY_NODE_ID:
                         {
-                            int[] retries = new int[5];
+                            int[] retries = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -220,7 +220,7 @@ namespace MideTix
                     // of its own.
                     case NodeIds.TCP_INTER_REQUEST_DELAY_NODE_ID:
                         {
-                            int[] timeout = new int[5];
+                            int[] timeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -248,7 +248,7 @@ namespace MideTix
                     // to 255 before the range check runs.
                     case NodeIds.TCP_SCAN_START_RANGE_NODE_ID:
                         {
-                            byte[] ScanStart = new byte[5];
+                            byte[] ScanStart = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -275,7 +275,7 @@ namespace MideTix
                     // TCP scan end address per channel, parsed as a byte like the start address.
                     case NodeIds.TCP_SCAN_END_RANGE_NODE_ID:
                         {
-                            byte[] scanStop = new byte[5];
+                            byte[] scanStop = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -365,7 +365,7 @@ namespace MideTix
                     // the array is stored only after it accepts them.
                     case NodeIds.BAUD_RATE_NODE_ID:
                         {
-                            int[] baudRate = new int[5];
+                            int[] baudRate = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -393,7 +393,7 @@ namespace MideTix
                     // fail during parsing.
                     case NodeIds.PARITY_NODE_ID:
                         {
-                            byte[] parity = new byte[5];
+                            byte[] parity = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -419,7 +419,7 @@ namespace MideTix
                     // SetStopBits and the node value.
                     case NodeIds.STOP_BITS_NODE_ID:
                         {
-                            byte[] stopBits = new byte[5];
+                            byte[] stopBits = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -444,7 +444,7 @@ namespace MideTix
                     // RTU connect timeout per channel, using the shared CheckTimeout rule.
                     case NodeIds.RTU_CONNECT_TIMEOUT_NODE_ID:
                         {
-                            int[] timeout = new int[5];
+                            int[] timeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -471,7 +471,7 @@ namespace MideTix
                     // RTU request timeout per channel, using the shared CheckTimeout rule.
                     case NodeIds.RTU_REQUEST_TIMEOUT_NODE_ID:
                         {
-                            int[] timeout = new int[5];
+                            int[] timeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -498,7 +498,7 @@ namespace MideTix
                     // RTU retry count per channel, using the shared CheckRetry rule.
                     case NodeIds.RTU_RETRY_NODE_ID:
                         {
-                            int[] retries = new int[5];
+                            int[] retries = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach(var item in (dynamic)value.Value)
                             {
@@ -526,7 +526,7 @@ namespace MideTix
                     // range check runs.
                     case NodeIds.RTU_SCAN_START_RANGE_NODE_ID:
                         {
-                            byte[] ScanStart = new byte[5];
+                            byte[] ScanStart = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach (var item in (dynamic)value.Value)
                             {
@@ -554,7 +554,7 @@ namespace MideTix
                     // reference to the start addresses.
                     case NodeIds.RTU_SCAN_END_RANGE_NODE_ID:
                         {
-                            byte[] scanStop = new byte[5];
+                            byte[] scanStop = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
                             int counter = 0;
                             foreach(var item in (dynamic)value.Value)
                             {
