@@ -340,20 +340,20 @@ namespace Velledex.Modbus.CommManager
         {
             // Every per-channel array holds five entries, one for each channel, and all arrays of
             // a channel share the same index. New Guids are created for each instance.
-            TcpParameterID = new Guid[5] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
-            TcpActivateChannel = new bool[5] { false, false, false, false, false };
+            TcpParameterID = new Guid[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+            TcpActivateChannel = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { false, false, false, false, false };
             // Addresses start empty, so SetIpAddress treats any non-empty entry as new.
-            TcpIPAddress = new string[5] { "", "", "", "", "" };
-            TcpServerPort = new int[5] { 502, 502, 502, 502, 502 };
-            TcpConnectTimeout = new int[5] { 100, 100, 100, 100, 100 };
-            TcpRequestTimeout = new int[5] { 100, 100, 100, 100, 100 };
-            TcpRetry = new int[5] { 3, 3, 3, 3, 3 };
-            TcpInterRequestDelay = new int[5] { 500, 500, 500, 500, 500 };
-            ModbusAddress = new byte[5] { 1, 1, 1, 1, 1 };
-            TcpRtuConverter = new bool[5] { false, false, false, false, false };
-            TcpScanRangeStart = new byte[5] { 0, 0, 0, 0, 0 };
+            TcpIPAddress = new string[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { "", "", "", "", "" };
+            TcpServerPort = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 502, 502, 502, 502, 502 };
+            TcpConnectTimeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 100, 100, 100, 100, 100 };
+            TcpRequestTimeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 100, 100, 100, 100, 100 };
+            TcpRetry = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 3, 3, 3, 3, 3 };
+            TcpInterRequestDelay = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 500, 500, 500, 500, 500 };
+            ModbusAddress = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 1, 1, 1, 1, 1 };
+            TcpRtuConverter = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { false, false, false, false, false };
+            TcpScanRangeStart = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 0, 0, 0, 0, 0 };
             // The default scan covers addresses 0 to 247 on every channel.
-            TcpScanRangeEnd = new byte[5] { 247, 247, 247, 247, 247 };
+            TcpScanRangeEnd = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 247, 247, 247, 247, 247 };
         }
 
         /// <summary>
@@ -551,17 +551,17 @@ namespace Velledex.Modbus.CommManager
         /// </summary>
         public RtuParameterSetConfiguration()
         {
-            RtuParameterID = new Guid[5] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
-            RtuComPort = new byte[5];
-            RtuBaudRate = new int[5] { 9600, 9600, 9600, 9600, 9600 };
-            RtuParityBit = new Parity[5] { Parity.None, Parity.None, Parity.None, Parity.None, Parity.None };
-            RtuStopBit = new StopBits[5] { StopBits.One, StopBits.One, StopBits.One, StopBits.One, StopBits.One };
-            RtuConnectTimeout = new int[5] { 100, 100, 100, 100, 100 };
-            RtuRequestTimeout = new int[5] { 100, 100, 100, 100, 100 };
-            RtuRetry = new int[5] { 3, 3, 3, 3, 3 };
-            RtuScanRangeStart = new byte[5] { 0, 0, 0, 0, 0 };
-            RtuScanRangeEnd = new byte[5] { 247, 247, 247, 247, 247 };
-            RtuActivateChannel = new bool[5] { false, false, false, false, false };
+            RtuParameterID = new Guid[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid() };
+            RtuComPort = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED];
+            RtuBaudRate = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 9600, 9600, 9600, 9600, 9600 };
+            RtuParityBit = new Parity[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { Parity.None, Parity.None, Parity.None, Parity.None, Parity.None };
+            RtuStopBit = new StopBits[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { StopBits.One, StopBits.One, StopBits.One, StopBits.One, StopBits.One };
+            RtuConnectTimeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 100, 100, 100, 100, 100 };
+            RtuRequestTimeout = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 100, 100, 100, 100, 100 };
+            RtuRetry = new int[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 3, 3, 3, 3, 3 };
+            RtuScanRangeStart = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 0, 0, 0, 0, 0 };
+            RtuScanRangeEnd = new byte[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { 247, 247, 247, 247, 247 };
+            RtuActivateChannel = new bool[ModbusConstants.MAX_CHANNEL_COUNT_SUPPORTED] { false, false, false, false, false };
             AvailableComPorts = new List<string>();
         }
 
