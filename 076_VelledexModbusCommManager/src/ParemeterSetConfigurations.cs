@@ -366,19 +366,19 @@ namespace Velledex.Modbus.CommManager
             // The input is paired by index with TcpScanRangeEnd, so more than five entries throws
             // IndexOutOfRangeException.
             int i = 0;
-            bool state = true;
+            bool isValid = true;
             scanRangeArray.ToList().ForEach(scanRange =>
             {
                 // A byte is never negative, so only a start greater than the stored end of the
                 // same channel fails. Start equal to end is accepted.
                 if (0 <= scanRange && scanRange > _TcpScanRangeEnd[i])
                 {
-                    state = false;
+                    isValid = false;
                 }
                 i++;
             });
 
-            return state;
+            return isValid;
         }
 
         /// <summary>
@@ -389,7 +389,7 @@ namespace Velledex.Modbus.CommManager
         public bool CheckTCPScanEndRange(byte[] scanRangeArray)
         {
             int i = 0;
-            bool state = true;
+            bool isValid = true;
             scanRangeArray.ToList().ForEach(scanRange =>
             {
 
@@ -398,12 +398,12 @@ namespace Velledex.Modbus.CommManager
                 // fails and 10 passes.
                 if (0 <= scanRange && scanRange < _TcpScanRangeStart[i] || scanRange > ModbusConstants.MODBUS_MAX_ADDRESS)
                 {
-                    state = false;
+                    isValid = false;
                 }
                 i++;
             });
 
-            return state;
+            return isValid;
         }
     }
 
@@ -683,17 +683,17 @@ namespace Velledex.Modbus.CommManager
             // Same rule as the TCP start check: a start fails only when it exceeds the stored end
             // at the same channel index.
             int i = 0;
-            bool state = true;
+            bool isValid = true;
             scanRangeArray.ToList().ForEach(scanRange =>
             {
                 if (0 <= scanRange && scanRange > _RtuScanRangeEnd[i])
                 {
-                    state = false;
+                    isValid = false;
                 }
                 i++;
             });
 
-            return state;
+            return isValid;
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace Velledex.Modbus.CommManager
         public bool CheckRTUScanEndRange(byte[] scanRangeArray)
         {
             int i = 0;
-            bool state = true;
+            bool isValid = true;
             scanRangeArray.ToList().ForEach(scanRange =>
             {
 
@@ -712,12 +712,12 @@ namespace Velledex.Modbus.CommManager
                 // its channel or above 247.
                 if (0 <= scanRange && scanRange < _RtuScanRangeStart[i] || scanRange > ModbusConstants.MODBUS_MAX_ADDRESS)
                 {
-                    state = false;
+                    isValid = false;
                 }
                 i++;
             });
 
-            return state;
+            return isValid;
         }
 
         /// <summary>
@@ -752,7 +752,7 @@ namespace Velledex.Modbus.CommManager
         /// <returns>True or false</returns>
         public bool SetBaudRate(int[] value)
         {
-            bool state = true;
+            bool isValid = true;
             int i = 0;
             value.ToList().ForEach(item =>
             {
@@ -761,13 +761,13 @@ namespace Velledex.Modbus.CommManager
                 string formatBaudRate = EnumUtility.GetEnumDescription(SetBaudRateValue(item));
                 if (string.IsNullOrEmpty(formatBaudRate))
                 {
-                    state = false;
+                    isValid = false;
                 }
                 int integerBaudRate = item;
 
                 if (formatBaudRate != item.ToString())
                 {
-                    state = false;
+                    isValid = false;
                 }
                 else
                 {
@@ -779,7 +779,7 @@ namespace Velledex.Modbus.CommManager
 
                 i++;
             });
-            return state;
+            return isValid;
         }
 
         /// <summary>
@@ -789,7 +789,7 @@ namespace Velledex.Modbus.CommManager
         /// <returns>True or false</returns>
         public bool SetParity(byte[] value)
         {
-            bool state = true;
+            bool isValid = true;
             int i = 0;
             value.ToList().ForEach(item =>
             {
@@ -797,7 +797,7 @@ namespace Velledex.Modbus.CommManager
                 // although SetParityValue maps 0 to it. Accepted values are 1 to 4.
                 if (0 >= item || 4 < item)
                 {
-                    state = false;
+                    isValid = false;
                 }
                 else
                 {
@@ -808,7 +808,7 @@ namespace Velledex.Modbus.CommManager
                 i++;
             });
 
-            return state;
+            return isValid;
         }
 
         /// <summary>
@@ -818,7 +818,7 @@ namespace Velledex.Modbus.CommManager
         /// <returns>True or false</returns>
         public bool SetStopBits(byte[] value)
         {
-            bool state = true;
+            bool isValid = true;
             int i = 0;
             value.ToList().ForEach(item =>
             {
@@ -826,7 +826,7 @@ namespace Velledex.Modbus.CommManager
                 // method. Accepted values are 1 to 3.
                 if (0 >= item || 3 < item)
                 {
-                    state = false;
+                    isValid = false;
                 }
                 else
                 {
@@ -837,7 +837,7 @@ namespace Velledex.Modbus.CommManager
                 i++;
             });
 
-            return state;
+            return isValid;
         }
     }
 }
