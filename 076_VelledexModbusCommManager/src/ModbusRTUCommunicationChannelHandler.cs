@@ -619,13 +619,13 @@ namespace Velledex.Modbus.CommManager
                 // The revision is first tried as a plain number. Text such as "2.1" fails that
                 // parse, so it is read as a Version and only the major part is kept, which gives
                 // 2.
-                if(!ushort.TryParse(responseMessage.DeviceIdentificatinData[request[4]], out ushort Rev))
+                if(!ushort.TryParse(responseMessage.DeviceIdentificatinData[request[4]], out ushort deviceRevision))
                 {
                     Logger.LogError("ModbusRTUCommunicationChannelHandler::GetDeviceIdentificationData: Unable to parse the Device Revision.");                    
                     Version revision = new Version(responseMessage.DeviceIdentificatinData[request[4]].ToString());                   
-                    Rev = (ushort)revision.Major;
+                    deviceRevision = (ushort)revision.Major;
                 }
-                identification.DeviceRevision = Rev;
+                identification.DeviceRevision = deviceRevision;
             }
             else if (FdiStatusCode.IsError(operation.Result.StatusCode) && operation.Result.StatusCode != (uint)ModbusStatusCodes.BadUnknownResponse)
             {
