@@ -37,7 +37,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         protected IActionStatusCallback ActionStatusCallback; 
         protected readonly object CurrentActionLock = new object();
         private readonly object _responseObjectLockObject = new object();
-        private readonly ActionStrings actionString = new ActionStrings();
+        private readonly ActionStrings _actionStrings = new ActionStrings();
 
         protected IActionItemFactory ActionItemFactory;
         protected IActionResponse ActionResponse;
@@ -188,7 +188,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         {
             var buttons = new List<IButton>();
 
-            var invokeActionButton = CreateButton(InvokeActionCommand, actionString.GetString("Next"));
+            var invokeActionButton = CreateButton(InvokeActionCommand, _actionStrings.GetString("Next"));
 
             if (invokeActionButton != null)
             {
@@ -227,7 +227,7 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
         /// <param name="buttons"></param>
         public void SetButtons(IList<IButton> buttons)
         {
-            var abortActionButton = CreateButton(AbortActionCommand, actionString.GetString("Cancel"));
+            var abortActionButton = CreateButton(AbortActionCommand, _actionStrings.GetString("Cancel"));
 
             if (abortActionButton != null)
             {
@@ -1486,9 +1486,9 @@ namespace Velledex.DeviceUI.Actions.Common.ViewModels
 
                         Information = null;
 
-                        if (actionString != null)
+                        if (_actionStrings != null)
                         {
-                            actionString.Dispose();
+                            _actionStrings.Dispose();
                         }
                     
                         if(ActionItemFactory != null)
