@@ -244,8 +244,8 @@ namespace MideTix
             byte[] inDataBytes;
             EddDataTypeInfo[] reqEddDataTypes;
             EddDataTypeInfo[] resEddDataTypes;
-            byte[] outReqDataBytes = null;
-            byte[] outErrorResDataBytes = null;
+            byte[] responseData = null;
+            byte[] responseCodes = null;
             // The permission check uses OperationType.Connect for transfers as well, so no
             // separate operation type is checked here.
             if (!ValidateRequest(OperationType.Connect))
@@ -318,7 +318,7 @@ namespace MideTix
                 // The two out arrays are filled only by this call. If any step before it fails,
                 // they stay null and are returned as empty values.
                 FdiStatusCode serviceStatus = _CommunicationServer.Transfer(channelID, communicationRelationId, eddHeader,
-                    inDataBytes, reqEddDataTypes, resEddDataTypes, out outReqDataBytes, out outErrorResDataBytes);
+                    inDataBytes, reqEddDataTypes, resEddDataTypes, out responseData, out responseCodes);
                 serviceErrorCode = serviceStatus.ServiceErrorCode;
                 serviceErrorDescription = serviceStatus.ServiceErrorDesc;
             }
@@ -334,11 +334,11 @@ namespace MideTix
                 // The output order is ResponseData, RESPONSE_CODE, then ServiceError. Clients
                 // match the values by position, so this order has to stay in step with the
                 // declared argument list. On failure paths, both byte strings are null Variants.
-                outputArguments[0].Value = new Variant(outReqDataBytes);
-                result.OutputArguments.Add(new Variant(outReqDataBytes));
+                outputArguments[0].Value = new Variant(responseData);
+                result.OutputArguments.Add(new Variant(responseData));
 
-                outputArguments[1].Value = new Variant(outErrorResDataBytes);
-                result.OutputArguments.Add(new Variant(outErrorResDataBytes));
+                outputArguments[1].Value = new Variant(responseCodes);
+                result.OutputArguments.Add(new Variant(responseCodes));
 
                 outputArguments[2].Description = serviceErrorDescription;
                 outputArguments[2].Value = new Variant(serviceErrorCode);
@@ -351,7 +351,7 @@ namespace MideTix
                 result.OutputArguments.Add(new Variant(serviceErrorCode));
                 outputArguments = null;
                 inDataBytes = null;
-                outReqDataBytes = null;
+                responseData = null;
 
                 Logger.LogInfo("FdiDataAccessNodeManager:Transfer:(-),channelID =>" + channelID);
             }
