@@ -13,5 +13,5 @@ public interface ICallActionFactory
     /// <summary>
     /// Creates the call action for the specified list of items.
     /// </summary>
-    ReferenceItemLists CreateCallAction(ICallContextManager callContextManager, CallHandleContext context, IEnumerable<IdedValueItemReferenceIdentifier> references, bool flag, ILogger logger);
+    ReferenceItemLists CreateCallAction(ICallContextManager callContextManager, CallHandleContext context, IEnumerable<IdedValueItemReferenceIdentifier> references, bool revertedBy, ILogger logger);
 }
