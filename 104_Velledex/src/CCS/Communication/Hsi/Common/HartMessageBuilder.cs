@@ -225,18 +225,18 @@ namespace Velledex.CCS.Communication.Hsi.Common
             }
 
             var message = new byte[0];
-            var buff1 = new byte[] {HartConstData.Preamble};
-            var buff2 = new byte[] { HartConstData.LfMasterToSlave };
-            var buff3 = new byte[] {hartCommand};
-            var buff4 = new byte[1];
-            var buff5 = new byte[1];
+            var preamble = new byte[] {HartConstData.Preamble};
+            var delimiter = new byte[] { HartConstData.LfMasterToSlave };
+            var command = new byte[] {hartCommand};
+            var byteCount = new byte[1];
+            var checkByte = new byte[1];
             
             for (int i = 0; i < minPreambles; i++)
             {
-                message = message.Concat(buff1).ToArray();
+                message = message.Concat(preamble).ToArray();
             }
 
-            message = message.Concat(buff2).ToArray();
+            message = message.Concat(delimiter).ToArray();
             message = message.Concat(deviceId).ToArray();
 
             if (primaryMaster)
@@ -252,23 +252,23 @@ namespace Velledex.CCS.Communication.Hsi.Common
                 message[message.Length - HartConstData.DeviceIdLength] = (byte)(message[message.Length - HartConstData.DeviceIdLength] & 0x3F);
             }
             
-            message = message.Concat(buff3).ToArray();
+            message = message.Concat(command).ToArray();
 
             if (requestData == null || requestData.Length == 0)
             {
-                buff4[0] = 0; // adding space for the size of the data
-                message = message.Concat(buff4).ToArray();
+                byteCount[0] = 0; // adding space for the size of the data
+                message = message.Concat(byteCount).ToArray();
             }
             else
             {
-                buff4[0] = (byte)requestData.Length;
-                message = message.Concat(buff4).ToArray();
+                byteCount[0] = (byte)requestData.Length;
+                message = message.Concat(byteCount).ToArray();
                 message = message.Concat(requestData).ToArray();
             }
 
-            buff5[0] = CalcCheckByte(message);
+            checkByte[0] = CalcCheckByte(message);
             
-            message = message.Concat(buff5).ToArray();
+            message = message.Concat(checkByte).ToArray();
 
             return message;
         }
