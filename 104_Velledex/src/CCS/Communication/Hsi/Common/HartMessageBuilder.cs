@@ -58,11 +58,11 @@ namespace Velledex.CCS.Communication.Hsi.Common
                 throw new ArgumentNullException(nameof(hostSpec));
             }
             
-            var res = new HartDeviceInformationCreator();
+            var deviceInfoCreator = new HartDeviceInformationCreator();
             // The direct cast throws InvalidCastException if the specifier is not a
             // HartHostSpecifier.
             var hartHostSpec = (HartHostSpecifier) hostSpec;
-            return res.DecomposeHartResponse(hartHostSpec.HartMessageFromDevice);
+            return deviceInfoCreator.DecomposeHartResponse(hartHostSpec.HartMessageFromDevice);
         }
 
         public DeviceInformation FetchDeviceInformation(HostSpecifierBase sendToHostSpec)
