@@ -48,31 +48,31 @@ public class HartCommitActions : ICommitActions
     var hartEnabled = false;
     if (deviceFlagVal.Quality.IsUsable)
     {
-      var val = deviceFlagVal.Data;
-      if (val != null)
+      var deviceFlags = deviceFlagVal.Data;
+      if (deviceFlags != null)
       {
         // Only bit 1 (mask 2) matters. For example, a flag of 6 enables the store and a flag of 4
         // does not.
-        if ((Convert.ToUInt32(val) & 2U) == 2U)
+        if ((Convert.ToUInt32(deviceFlags) & 2U) == 2U)
         {
           hartEnabled = true;
         }
         else
         {
           // The revision is read only when the flag bit is clear, so it serves as a fallback test.
-          var val2 = this._workspaceDirector.EndGetUnscaledValue(
+          var universalRevisionVal = this._workspaceDirector.EndGetUnscaledValue(
             _workspaceDirector.BeginGetUnscaledValue(
               new GetValueSpecifier(this.GetIdRef(156U), handle, context.Context),
               context, (c) => { }, null));
-          if (val2.Quality.IsUsable)
+          if (universalRevisionVal.Quality.IsUsable)
           {
-            uint uniRev1Value;
-            if (val2.Data != null)
+            uint universalRevision;
+            if (universalRevisionVal.Data != null)
             {
-              uniRev1Value = Convert.ToUInt32(val2.Data);
+              universalRevision = Convert.ToUInt32(universalRevisionVal.Data);
               // Only revisions 3 and 4 enable the store. Any other revision leaves it disabled and
               // logs nothing.
-              switch (uniRev1Value)
+              switch (universalRevision)
               {
                 case 3U:
                 case 4U:
