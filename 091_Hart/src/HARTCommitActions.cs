@@ -194,10 +194,10 @@ public class HartCommitActions : ICommitActions
   private IdedValueItemReferenceIdentifier GetIdRef(uint itemId)
   {
     var idRef = new ReferenceIdentifierElement(ItemTypeEnum.Variable, itemId);
-    var v = new List<ReferenceIdentifierElement>()
+    var elements = new List<ReferenceIdentifierElement>()
     {
       idRef
     };
-    return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(v), new CompoundKey(v));
+    return new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(elements), new CompoundKey(elements));
   }
 }
