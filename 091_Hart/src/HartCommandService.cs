@@ -395,12 +395,12 @@ public class HartCommandService :
             callContext).First())
         {
             ReferenceIdentifierBuilder referenceIdentifierBuilder = new ReferenceIdentifierBuilder();
-            IdedValueItemReferenceIdentifier l_referenceIdentifier 
+            IdedValueItemReferenceIdentifier referenceIdentifier 
                 = referenceIdentifierBuilder.CreateSimpleRid(ConfigConstants.mCurrentConfigurationCounter, ItemTypeEnum.Variable) as IdedValueItemReferenceIdentifier;
 
             outBuiltInItemIds = new List<IdedValueItemReferenceIdentifier>()
             {
-                l_referenceIdentifier
+                referenceIdentifier
             };
             
             return true;
@@ -472,14 +472,14 @@ public class HartCommandService :
         return new ConfigurationStatus();
     }
 
-    public bool IsReferenceSupported(IdedValueItemReferenceIdentifier l_referenceIdentifier)
+    public bool IsReferenceSupported(IdedValueItemReferenceIdentifier referenceIdentifier)
     {
         // Only a Variable whose last attribute key element is the configuration counter counts as
         // the default attribute reference.
-        if (l_referenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemType != ItemTypeEnum.Variable)
+        if (referenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemType != ItemTypeEnum.Variable)
             return false;
 
-        return l_referenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemId ==
+        return referenceIdentifier.AttributeAccessKey.KeyElements.Last().ItemId ==
                ConfigConstants.mCurrentConfigurationCounter;
     }
     #endregion
@@ -794,7 +794,7 @@ public class HartCommandService :
         EddChildrenSpecifier uploadSpecifier;
         List<IdedValueItemReferenceIdentifier> uploadVariables = new List<IdedValueItemReferenceIdentifier>();
         ItemId uploadVariablesItemId;
-        List<ReferenceIdentifierElement> l_referenceIdentifierElements;
+        List<ReferenceIdentifierElement> referenceIdentifierElements;
 
         try
         {
@@ -804,7 +804,7 @@ public class HartCommandService :
             {
                 if (RequestSearch.DoItemsExist(new List<ItemId>() {uploadVariablesItemId}, callContextHandle).First())
                 {
-                    l_referenceIdentifierElements = new List<ReferenceIdentifierElement>()
+                    referenceIdentifierElements = new List<ReferenceIdentifierElement>()
                     {
                         new ReferenceIdentifierElement(ItemTypeEnum.Collection, uploadVariablesItemId.Id),
                         new ReferenceIdentifierElement(ItemTypeEnum.Member, 0)
@@ -812,7 +812,7 @@ public class HartCommandService :
                     uploadSpecifier =
                         new EddChildrenSpecifier(
                             new AttributeKeywordReferenceIdentifier(ItemTypeEnum.Member,
-                                new CompoundKey(l_referenceIdentifierElements)), callContextHandle);
+                                new CompoundKey(referenceIdentifierElements)), callContextHandle);
 
                     uploadVariables =
                         RequestSearch.GetChildren(uploadSpecifier)
