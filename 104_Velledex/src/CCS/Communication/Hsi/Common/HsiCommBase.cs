@@ -43,31 +43,31 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             add
             {
-                var loc_eventHandler = _hostConnectionEvent;
-                Action<string, bool> loc_newEventHandler;
-                Action<string, bool> loc_comparandEventHandler;
+                var eventHandler = _hostConnectionEvent;
+                Action<string, bool> newEventHandler;
+                Action<string, bool> comparandEventHandler;
                 do
                 {
-                    loc_comparandEventHandler = loc_eventHandler;
-                    loc_newEventHandler = (Action<string, bool>)Delegate.Combine(loc_comparandEventHandler, value);
+                    comparandEventHandler = eventHandler;
+                    newEventHandler = (Action<string, bool>)Delegate.Combine(comparandEventHandler, value);
                     // CompareExchange returns the value actually found; if another thread changed
                     // the field in between, the loop retries with that newer delegate.
-                    loc_eventHandler = Interlocked.CompareExchange(ref _hostConnectionEvent, loc_newEventHandler, loc_comparandEventHandler);
-                } while (loc_eventHandler != loc_comparandEventHandler);
+                    eventHandler = Interlocked.CompareExchange(ref _hostConnectionEvent, newEventHandler, comparandEventHandler);
+                } while (eventHandler != comparandEventHandler);
             }
             remove
             {
-                var loc_eventHandler = _hostConnectionEvent;
-                Action<string, bool> loc_newEventHandler;
-                Action<string, bool> loc_comparandEventHandler;
+                var eventHandler = _hostConnectionEvent;
+                Action<string, bool> newEventHandler;
+                Action<string, bool> comparandEventHandler;
                 do
                 {
-                    loc_comparandEventHandler = loc_eventHandler;
+                    comparandEventHandler = eventHandler;
                     // Removing the last handler leaves the field null, which OnHostConnectionEvent
                     // treats as no subscribers.
-                    loc_newEventHandler = (Action<string, bool>)Delegate.Remove(loc_comparandEventHandler, value);
-                    loc_eventHandler = Interlocked.CompareExchange(ref _hostConnectionEvent, loc_newEventHandler, loc_comparandEventHandler);
-                } while (loc_eventHandler != loc_comparandEventHandler);
+                    newEventHandler = (Action<string, bool>)Delegate.Remove(comparandEventHandler, value);
+                    eventHandler = Interlocked.CompareExchange(ref _hostConnectionEvent, newEventHandler, comparandEventHandler);
+                } while (eventHandler != comparandEventHandler);
             }
         }
         #endregion
