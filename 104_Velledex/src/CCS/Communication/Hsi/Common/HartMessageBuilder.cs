@@ -164,14 +164,14 @@ namespace Velledex.CCS.Communication.Hsi.Common
                 throw new InvalidDataException(nameof(minPreambles));
             }
 
-            var lst = new List<byte>();
+            var message = new List<byte>();
 
             for (int i = 0; i < minPreambles; i++)
             {
-                lst.Add(HartConstData.Preamble);
+                message.Add(HartConstData.Preamble);
             }
 
-            lst.Add(HartConstData.SfMasterToSlave);
+            message.Add(HartConstData.SfMasterToSlave);
 
             if (primaryMaster)
             {
@@ -182,27 +182,27 @@ namespace Velledex.CCS.Communication.Hsi.Common
             // address that arrives with 0x80 set keeps it even when primaryMaster is false.
             deviceId &= 0xBF;
 
-            lst.Add(deviceId);
-            lst.Add(hartCommand);
+            message.Add(deviceId);
+            message.Add(hartCommand);
 
             // A null or empty payload still writes a zero byte-count byte, so the frame layout is
             // the same with and without data. A payload longer than 255 bytes would be truncated
             // in the count byte by the cast.
             if (requestData == null || requestData.Length == 0)
             {
-                lst.Add(0); // adding space for the size of the data
+                message.Add(0); // adding space for the size of the data
             }
             else
             {
-                lst.Add((byte)requestData.Length);
-                lst.AddRange(requestData);
+                message.Add((byte)requestData.Length);
+                message.AddRange(requestData);
             }
 
             // The check byte is computed over the frame built so far and appended last, so nothing
             // may be added after it.
-            lst.Add(CalcCheckByte(lst.ToArray()));
+            message.Add(CalcCheckByte(message.ToArray()));
 
-            return lst.ToArray();
+            return message.ToArray();
         }
 
         protected byte[] InitializeHartMessageToDevice(uint minPreambles, byte[] deviceId, bool primaryMaster, byte hartCommand, byte[] requestData = null)
