@@ -52,18 +52,18 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
     public void AddRequest(HsiRequestBase hsiRequest)
     {
-      var iHsiRequestQueue = GetRequestQueue(hsiRequest.Specifier.Device);
+      var requestQueue = GetRequestQueue(hsiRequest.Specifier.Device);
 
-      iHsiRequestQueue.QueueRequest(hsiRequest);
+      requestQueue.QueueRequest(hsiRequest);
     }
 
     public void CancelRequest(CancelRequest hsiRequest)
     {
       // Cancellations use the same per-device queue as the requests they target, creating it if
       // absent.
-      var iHsiRequestQueue = GetRequestQueue(hsiRequest.Specifier.Device);
+      var requestQueue = GetRequestQueue(hsiRequest.Specifier.Device);
 
-      iHsiRequestQueue.CancelRequest(hsiRequest);
+      requestQueue.CancelRequest(hsiRequest);
     }
 
     public void AddRequest(IdentifyRequest hsiRequest)
@@ -107,23 +107,23 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
     private IHsiRequestQueue GetRequestQueue(SystemId device)
     {
-      IHsiRequestQueue iHsiRequestQueue = default;
+      IHsiRequestQueue requestQueue = default;
       // Lookup and creation share one lock so concurrent first requests for a device get the same
       // queue rather than two.
       lock (_syncRoot)
       {
         if (!SpecifierQueue.ContainsKey(device))
         {
-          iHsiRequestQueue = _requestQueueFactory.CreateHsiRequestQueue(_requestProcessor, _workerThreadPool, _logger, _configurationSettings);
-          SpecifierQueue[device] = iHsiRequestQueue;
+          requestQueue = _requestQueueFactory.CreateHsiRequestQueue(_requestProcessor, _workerThreadPool, _logger, _configurationSettings);
+          SpecifierQueue[device] = requestQueue;
         }
         else
         {
-          iHsiRequestQueue = SpecifierQueue[device];
+          requestQueue = SpecifierQueue[device];
         }
       }
 
-      return iHsiRequestQueue;
+      return requestQueue;
     }
 
     private void IdentifyDeviceWorker(object state)
