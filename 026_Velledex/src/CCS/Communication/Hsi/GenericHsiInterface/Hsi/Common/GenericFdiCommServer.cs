@@ -1031,21 +1031,21 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                 // Empty arrays, never null, are sent when no type info is given, so the server
                 // always receives all five arguments.
-                ExtensionObject[] _requestDataTypes = new ExtensionObject[0];
-                ExtensionObject[] _responseDataTypes = new ExtensionObject[0];
+                ExtensionObject[] requestDataTypeObjects = new ExtensionObject[0];
+                ExtensionObject[] responseDataTypeObjects = new ExtensionObject[0];
 
                 if (requestDataTypes.Length != 0)
                 {
-                    _requestDataTypes = new ExtensionObject[requestDataTypes.Length];
+                    requestDataTypeObjects = new ExtensionObject[requestDataTypes.Length];
                     for (var x = 0; x < requestDataTypes.Length; x++)
-                        _requestDataTypes[x] = new ExtensionObject(MethodSetNodeId, requestDataTypes[x].GetBytes());
+                        requestDataTypeObjects[x] = new ExtensionObject(MethodSetNodeId, requestDataTypes[x].GetBytes());
                 }
 
                 if (responseDataTypes.Length != 0)
                 {
-                    _responseDataTypes = new ExtensionObject[responseDataTypes.Length];
+                    responseDataTypeObjects = new ExtensionObject[responseDataTypes.Length];
                     for (var x = 0; x < responseDataTypes.Length; x++)
-                        _responseDataTypes[x] = new ExtensionObject(MethodSetNodeId, responseDataTypes[x].GetBytes());
+                        responseDataTypeObjects[x] = new ExtensionObject(MethodSetNodeId, responseDataTypes[x].GetBytes());
                 }
 
                 // call method async
@@ -1054,8 +1054,8 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     new Variant(commRelId),
                     new Variant(header),
                     new Variant(requestData),
-                    new Variant(_requestDataTypes),
-                    new Variant(_responseDataTypes)
+                    new Variant(requestDataTypeObjects),
+                    new Variant(responseDataTypeObjects)
                 };
                 // Only the start of the call is awaited, on a pool thread. Completion arrives
                 // later through the client's MethodCallCompleted event, which
