@@ -550,8 +550,8 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                             }
                             else
                             {
-                                ConnectServiceErrorCode cscec = (ConnectServiceErrorCode)serviceError;
-                                if (cscec == ConnectServiceErrorCode.Good)
+                                ConnectServiceErrorCode connectErrorCode = (ConnectServiceErrorCode)serviceError;
+                                if (connectErrorCode == ConnectServiceErrorCode.Good)
                                 {
                                     // Good is the only outcome that marks the status successful.
                                     returnStatus = new Status(serviceError, Velledex.CCS.Common.Status.StatusType.Error, true);
