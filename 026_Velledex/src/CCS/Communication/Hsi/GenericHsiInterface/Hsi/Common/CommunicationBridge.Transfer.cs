@@ -79,13 +79,13 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 try
                 {
                     // The host path is sent to the server as UTF-8 bytes.
-                    byte[] objPath = new UTF8Encoding().GetBytes(hostSpec.HostPath);
+                    byte[] commRelId = new UTF8Encoding().GetBytes(hostSpec.HostPath);
 
                     EddDataTypeInfo[] requestDataTypeInfos = this.ConvertToEddDataTypeInfoArray(requestData.RequestDataTypes);
                     EddDataTypeInfo[] responseDataTypeInfos = this.ConvertToEddDataTypeInfoArray(requestData.ResponseDataTypes);
 
                     // Add a timeout to the BeginTransfer() call to prevent it from stuck
-                    var transferTask = this.commServer.BeginTransfer(objPath, requestData.Header, requestData.RequestData, requestDataTypeInfos, responseDataTypeInfos, transactionId).TimeoutAfter((int)hostSpec.TimeoutMs);
+                    var transferTask = this.commServer.BeginTransfer(commRelId, requestData.Header, requestData.RequestData, requestDataTypeInfos, responseDataTypeInfos, transactionId).TimeoutAfter((int)hostSpec.TimeoutMs);
                     connectTask = transferTask;
                     var connectResult = await connectTask;
 
