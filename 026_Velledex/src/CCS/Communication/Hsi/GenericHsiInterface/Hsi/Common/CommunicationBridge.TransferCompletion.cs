@@ -164,9 +164,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (StatusException ex)
             {
-                BridgeLogEntry le = new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): (-) ERROR - exception " + ex.Message, "Communication Bridge", TraceEventType.Error);
-                le.ExtendedProperties.Add("StatusException", ex);
-                _logger?.Log(le);
+                BridgeLogEntry logEntry = new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): (-) ERROR - exception " + ex.Message, "Communication Bridge", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("StatusException", ex);
+                _logger?.Log(logEntry);
 
                 request.SetAsCompleted(ex.Status, null);
                 throw;
@@ -174,9 +174,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
             catch (Exception ex)
             {
-                BridgeLogEntry le = new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): (-) ERROR - exception " + ex.Message, "Communication Bridge", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", ex);
-                _logger?.Log(le);
+                BridgeLogEntry logEntry = new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): (-) ERROR - exception " + ex.Message, "Communication Bridge", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", ex);
+                _logger?.Log(logEntry);
 
                 // Any other exception completes the request as InvalidReceiveDataContent, whatever
                 // the real cause, before it is rethrown.

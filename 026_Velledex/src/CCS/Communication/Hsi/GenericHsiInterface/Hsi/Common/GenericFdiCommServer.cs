@@ -231,9 +231,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Initialize(): (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Initialize(): (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 // The thrown StatusException carries returnStatus as it stood when the exception
                 // occurred.
@@ -293,9 +293,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Reset: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Reset: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
             }
@@ -381,9 +381,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Scan: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Scan: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 returnStatus = new Status(ScanServiceErrorCode.Aborted, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
@@ -437,9 +437,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::ResetScan: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::ResetScan: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 returnStatus = new Status(ResetScanServiceErrorCode.NotConnected, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
@@ -569,9 +569,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Connect: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Connect: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 // Any exception during the call is reported as CallFailed.
                 returnStatus = new Status(ConnectServiceErrorCode.CallFailed, Velledex.CCS.Common.Status.StatusType.Error, false);
@@ -636,9 +636,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Disconnect: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Disconnect: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 returnStatus = new Status(DisconnectServiceErrorCode.NoExistingComm, Velledex.CCS.Common.Status.StatusType.Error, false);
                 throw new StatusException(returnStatus, e.Message, e.InnerException);
@@ -785,9 +785,9 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (Exception ex)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::Session_CallCompletedUpdate: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", ex);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::Session_CallCompletedUpdate: (-) ERROR - " + ex.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", ex);
+                _logger?.Log(logEntry);
 
                 // A handler exception is logged and then rethrown into the client code that raised
                 // the event.
@@ -1003,17 +1003,17 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (StatusException e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("StatusException", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("StatusException", e);
+                _logger?.Log(logEntry);
 
                 throw;
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
 
                 throw new StatusException(new Status(TransferServiceErrorCode.CancelledbyCaller, Velledex.CCS.Common.Status.StatusType.Error, false), e.Message, e);
             }
@@ -1065,17 +1065,17 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (StatusException e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("StatusException", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("StatusException", e);
+                _logger?.Log(logEntry);
 
                 throw;
             }
             catch (Exception e)
             {
-                LogEntry le = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
-                le.ExtendedProperties.Add("Exception", e);
-                _logger?.Log(le);
+                LogEntry logEntry = new BridgeLogEntry("GenericFdiCommServer::BeginTransfer: (-) ERROR - " + e.Message, "FDI Method", TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", e);
+                _logger?.Log(logEntry);
                 throw new StatusException(new Status(TransferServiceErrorCode.FailedUnknownServiceId, Velledex.CCS.Common.Status.StatusType.Error, false), e.Message, e.InnerException);
             }
 
