@@ -24,7 +24,7 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             uint responseCode  = 0;
             int serviceError = 0;
 
-            StringBuilder exSb = null;
+            StringBuilder errorText = null;
             TransferServiceErrorCode serviceErrorCode = default(TransferServiceErrorCode);
 
             GpeResponseData response = null;
@@ -66,13 +66,13 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                     }
                     else
                     {
-                        exSb = new StringBuilder();
-                        exSb.Append("ERROR - method Transfer() failed");
-                        exSb.AppendLine("");
-                        exSb.AppendLine("    The header: " + ((GpeRequestData)request.Specifier.RequestData).Header);
-                        exSb.AppendLine("    The request data: " + BitConverter.ToString(request.Specifier.RequestData.RequestData));
-                        exSb.AppendLine("    The response code is not in byte[]");
-                        _logger?.Log(new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): " + exSb, TraceEventType.Error));
+                        errorText = new StringBuilder();
+                        errorText.Append("ERROR - method Transfer() failed");
+                        errorText.AppendLine("");
+                        errorText.AppendLine("    The header: " + ((GpeRequestData)request.Specifier.RequestData).Header);
+                        errorText.AppendLine("    The request data: " + BitConverter.ToString(request.Specifier.RequestData.RequestData));
+                        errorText.AppendLine("    The response code is not in byte[]");
+                        _logger?.Log(new BridgeLogEntry(request.Specifier.Device.ToString(), "CommunicationBridge::TransferCompleted(): " + errorText, TraceEventType.Error));
 
                         request.SetAsCompleted(new Status(TransferServiceErrorCode.ParameterCheck, StatusType.Error, false), null);
                         // Returning here also skips the closing verbose log at the end of the
