@@ -110,8 +110,8 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
 
                // The codes come from the same text as Manufacturer and DeviceModel: "26" gives 26,
                // while a name such as "UNKNOWN" gives 0, so 0 means "not numeric".
-               deviceInformation.ManufacturerCode = uint.TryParse(deviceInformation.Manufacturer, out uint mc) ? mc : 0;
-               deviceInformation.DeviceTypeCode = uint.TryParse(deviceInformation.DeviceModel, out uint tc) ? tc : 0;
+               deviceInformation.ManufacturerCode = uint.TryParse(deviceInformation.Manufacturer, out uint manufacturerCode) ? manufacturerCode : 0;
+               deviceInformation.DeviceTypeCode = uint.TryParse(deviceInformation.DeviceModel, out uint deviceTypeCode) ? deviceTypeCode : 0;
 
                // The Address attribute is required here; the host path joins it with the channel,
                // so address "5" on channel "COM1" gives "5:COM1".
