@@ -414,13 +414,13 @@ namespace Velledex.CCS.Communication.Hsi.Common
         /// <summary>
         /// To the string element.
         /// </summary>
-        /// <param name="a">The byte.</param>
+        /// <param name="messageByte">The byte.</param>
         /// <returns>Return one string</returns>
-        private static string ToStringElement(byte a)
+        private static string ToStringElement(byte messageByte)
         {
             // Two uppercase hex digits per byte, so a joined message reads as a continuous hex
             // string such as "FFFF06".
-            return a.ToString("X2");
+            return messageByte.ToString("X2");
         }
     }
 }
