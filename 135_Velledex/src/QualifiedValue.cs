@@ -46,22 +46,22 @@ public class QualifiedValue : ValueBase
     /// <summary>
     /// Sets the data quality.
     /// </summary>
-    /// <param name="dq">The data quality.</param>
-    public void SetQuality(DataQuality dq)
+    /// <param name="quality">The data quality.</param>
+    public void SetQuality(DataQuality quality)
     {
-        this.quality = dq;
+        this.quality = quality;
     }
 
     /// <summary>
     /// Initializes a new instance of the <see cref="QualifiedValue"/> class.
     /// </summary>
-    /// <param name="rid">The rid.</param>
+    /// <param name="identifier">The value's reference identifier.</param>
     /// <param name="value">The value.</param>
-    /// <param name="dq">The dq.</param>
-    public QualifiedValue(IdedValueItemReferenceIdentifier rid, object value, DataQuality dq)
+    /// <param name="quality">The data quality.</param>
+    public QualifiedValue(IdedValueItemReferenceIdentifier identifier, object value, DataQuality quality)
     {
-        this.identifier = rid;
+        this.identifier = identifier;
         this.data = value;
-        this.quality = dq;
+        this.quality = quality;
     }
 }
