@@ -103,11 +103,11 @@ namespace Velledex.CCS.Configuration.Protocol.FF.ConfigChangeMonitor
 
                 // This runs for every change, counters included, so every entry must be a
                 // DdItemReferenceIdentifier or the cast throws.
-                var ri = (DdItemReferenceIdentifier)valueChange.ReferenceIdentifier;
+                var changedReference = (DdItemReferenceIdentifier)valueChange.ReferenceIdentifier;
 
                 // The counter reference is built by appending the counter item id, so parameters
                 // sharing the same key map to one counter.
-                var newRI = appendIDReferenceIdentifierBuilder.CreateValueAppendedReferenceIdentifier(ri, ItemTypeEnum.Variable, ConfigConstants.CONFIG_CHANGE_COUNTER_ITEM_ID);
+                var counterReference = appendIDReferenceIdentifierBuilder.CreateValueAppendedReferenceIdentifier(changedReference, ItemTypeEnum.Variable, ConfigConstants.CONFIG_CHANGE_COUNTER_ITEM_ID);
 
                 // The lock is held on the list itself, so concurrent handlers serialize the
                 // check-then-add below.
@@ -122,13 +122,13 @@ namespace Velledex.CCS.Configuration.Protocol.FF.ConfigChangeMonitor
 
                     // Duplicates are found by value access key, not by reference equality, so each
                     // counter is scheduled only once.
-                    if (!_pollerRIList.Any(r => r.ValueAccessKeyEquals(newRI)))
+                    if (!_pollerRIList.Any(r => r.ValueAccessKeyEquals(counterReference)))
                     {
                         //poll for configChangeCounter
-                        _pollerRIList.Add(newRI);
+                        _pollerRIList.Add(counterReference);
                         // Added while the lock is held, so the list and the scheduler stay in step
                         // even if another thread runs at the same time.
-                        _dynamicVarScheduler.AddPollItem(newRI, _configurationSettings.ConfigurationChangeMaxAge, false, _configurationSettings.ConfigurationChangeCounterCommPriority);
+                        _dynamicVarScheduler.AddPollItem(counterReference, _configurationSettings.ConfigurationChangeMaxAge, false, _configurationSettings.ConfigurationChangeCounterCommPriority);
                     }
                 }
                 finally
