@@ -65,10 +65,10 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
         ItemIdentifierBase paramInfo = ConvertToFFParameter(callHandleContext, (IdedItemReferenceIdentifier)id.ToFullReferenceIdentifier(), requestOperation, false);
         uint index = 0;
 
-        SingleValueItem pInfo = paramInfo as SingleValueItem;
-        if (pInfo != null)
+        SingleValueItem singleValueItem = paramInfo as SingleValueItem;
+        if (singleValueItem != null)
         {
-            index = pInfo.Identifier;
+            index = singleValueItem.Identifier;
         }
 
         if (requestOperation == RequestOperation.Read)
@@ -276,10 +276,10 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
         ItemIdentifierBase paramInfo = ConvertToFFParameter(callHandleContext, referenceIdentifier, requestOperation, payLoad.SingleObject);
         uint index = 0;
 
-        SingleValueItem pInfo = paramInfo as SingleValueItem;
-        if (pInfo != null)
+        SingleValueItem singleValueItem = paramInfo as SingleValueItem;
+        if (singleValueItem != null)
         {
-            index = pInfo.Identifier;
+            index = singleValueItem.Identifier;
         }
 
         if (requestOperation == RequestOperation.Read)
