@@ -356,9 +356,9 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
     {
         // This keeps the first two key elements, which are the block level, and appends the
         // general enum member. It returns null when the device description has no such item.
-        List<ReferenceIdentifierElement> ElementList = id.ValueAccessKey.KeyElements.ToList().GetRange(0, 2);
-        ElementList.Add(new ReferenceIdentifierElement(ItemTypeEnum.Variable, ConfigConstants.ItemId_Attr_Generalenum_member));
-        IdedValueItemReferenceIdentifier appended = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(ElementList), new CompoundKey(ElementList));
+        List<ReferenceIdentifierElement> keyElements = id.ValueAccessKey.KeyElements.ToList().GetRange(0, 2);
+        keyElements.Add(new ReferenceIdentifierElement(ItemTypeEnum.Variable, ConfigConstants.ItemId_Attr_Generalenum_member));
+        IdedValueItemReferenceIdentifier appended = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, new CompoundKey(keyElements), new CompoundKey(keyElements));
         if (EddBlock.GetItemById(appended, callHandleContext) != null)
         {
             return appended;
