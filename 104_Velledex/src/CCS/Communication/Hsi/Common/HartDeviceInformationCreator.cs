@@ -141,7 +141,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             // The legacy layout carries no manufacturer byte, so a fixed code is set here.
             deviceInformation.ManufacturerCode = 38;
-            deviceInformation.DeviceTypeCode = (uint)response[0];
+            deviceInformation.DeviceTypeCode = response[0];
             deviceInformation.NumberOfPreamblesRequired = response[1];
             deviceInformation.UniversalCommandRevision = response[2];
             deviceInformation.DeviceSpecificCommandRevision = response[3];
@@ -166,8 +166,8 @@ namespace Velledex.CCS.Communication.Hsi.Common
         private void Decompose(byte[] response, HartDeviceInformationV5 deviceInformation)
         {
             EnsureLength(response, 12);
-            deviceInformation.ManufacturerCode = (uint)response[1];
-            deviceInformation.DeviceTypeCode = (uint)response[2];
+            deviceInformation.ManufacturerCode = response[1];
+            deviceInformation.DeviceTypeCode = response[2];
             deviceInformation.NumberOfPreamblesRequired = response[3];
             deviceInformation.UniversalCommandRevision = response[4];
             deviceInformation.DeviceSpecificCommandRevision = response[5];
