@@ -399,7 +399,7 @@ public class FfCommunicationHandler : FfCommunicatorBase, IWriteHandler
 
         ReferenceIdentifierBuilder referenceIdentifierBuilder = new ReferenceIdentifierBuilder();
         ushort blockIndex = GetBlockIndex(id);
-        CharacteristicsRecord characteristics = EddBlock.GetCharacteristics((uint)blockIndex, callHandleContext);
+        CharacteristicsRecord characteristics = EddBlock.GetCharacteristics(blockIndex, callHandleContext);
 
         // The check, the fill and the lookup all run under one lock, so a block's reference map
         // and the member-to-list map are built only once. Readers never see a half-filled map for
