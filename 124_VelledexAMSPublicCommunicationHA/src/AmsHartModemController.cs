@@ -121,16 +121,16 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 {
                     // Sets value 2 (responses to us) and keeps the other bits; e.g. a mask of 1
                     // becomes 3.
-                    byte tempReadMask = (byte)(_amsHartModem.GetReadMask() | 2);
+                    byte newReadMask = (byte)(_amsHartModem.GetReadMask() | 2);
 
-                    if (_amsHartModem.SubscribeForMessage(tempReadMask) == 0)
+                    if (_amsHartModem.SubscribeForMessage(newReadMask) == 0)
                     {
                         if (_logger != null)
                         {
                             Log("Attaching to ResponseMessageToUs.", TraceEventType.Information);
                         }
 
-                        _readMask = tempReadMask;
+                        _readMask = newReadMask;
                         OnReceiveHARTMessage += value;
                     }
                     else
@@ -149,15 +149,15 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 {
                     // 253 clears value 2 only; e.g. 3 becomes 1. If the modem refuses, the handler
                     // stays attached.
-                    byte tempReadMask = (byte)(_amsHartModem.GetReadMask() & 253);
-                    if (_amsHartModem.SubscribeForMessage(tempReadMask) == 0)
+                    byte newReadMask = (byte)(_amsHartModem.GetReadMask() & 253);
+                    if (_amsHartModem.SubscribeForMessage(newReadMask) == 0)
                     {
                         if (_logger != null)
                         {
                             Log("Detaching from ResponseMessageToUs.", TraceEventType.Information);
                         }
 
-                        _readMask = tempReadMask;
+                        _readMask = newReadMask;
                         OnReceiveHARTMessage -= value;
                     }
                     else
@@ -179,16 +179,16 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 {
                     // Sets value 1 (burst messages) and keeps the other bits; e.g. a mask of 2
                     // becomes 3.
-                    byte tempReadMask = (byte)(_amsHartModem.GetReadMask() | 1);
+                    byte newReadMask = (byte)(_amsHartModem.GetReadMask() | 1);
 
-                    if (_amsHartModem.SubscribeForMessage(tempReadMask) == 0)
+                    if (_amsHartModem.SubscribeForMessage(newReadMask) == 0)
                     {
                         if (_logger != null)
                         {
                             Log("Attaching to BurstMessageToUs.", TraceEventType.Information);
                         }
 
-                        _readMask = tempReadMask;
+                        _readMask = newReadMask;
                         OnReceiveBurstHARTMessage += value;
                     }
                     else
@@ -205,10 +205,10 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 lock (_lockThis)
                 {
                     // 254 clears value 1 only; e.g. 3 becomes 2.
-                    byte tempReadMask = (byte)(_amsHartModem.GetReadMask() & 254);
-                    if (_amsHartModem.SubscribeForMessage(tempReadMask) == 0)
+                    byte newReadMask = (byte)(_amsHartModem.GetReadMask() & 254);
+                    if (_amsHartModem.SubscribeForMessage(newReadMask) == 0)
                     {                 
-                        _readMask = tempReadMask;
+                        _readMask = newReadMask;
                         OnReceiveBurstHARTMessage -= value;
                         if (_logger != null)
                         {
