@@ -142,8 +142,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             string comPortName = "COM";
             string hartText = "HART";
             int hartLoc = hartLinkName.LastIndexOf(hartText);
-            string szPortNo = hartLinkName.Substring(hartLoc + hartText.Length);
-            comPortName += szPortNo;
+            string portNumber = hartLinkName.Substring(hartLoc + hartText.Length);
+            comPortName += portNumber;
 
             return comPortName;
         }
@@ -159,8 +159,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             string hartText = "HART";
             int comLoc = symbolicLinkName.LastIndexOf(comText);
             string hartModemFunctionDriverLinkName = symbolicLinkName.Substring(0, comLoc);
-            string szPortNo = symbolicLinkName.Substring(comLoc + comText.Length);
-            hartModemFunctionDriverLinkName += hartText + szPortNo;
+            string portNumber = symbolicLinkName.Substring(comLoc + comText.Length);
+            hartModemFunctionDriverLinkName += hartText + portNumber;
             string devicePath = "\\\\.\\";
             string fileHandleLinkName = devicePath + hartModemFunctionDriverLinkName;
 
