@@ -827,7 +827,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
 
                                 if (OnReceiveHARTMessage != null)
                                 {
-                                    OnReceiveHARTMessage((Interfaces.IHartMessage)readMessage);
+                                    OnReceiveHARTMessage(readMessage);
                                     // Disposed right after the handlers return, so subscribers
                                     // must copy what they need inside the handler.
                                     readMessage.Dispose();
@@ -843,7 +843,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
 
                                 if (OnReceiveBurstHARTMessage != null)
                                 {
-                                    OnReceiveBurstHARTMessage((Interfaces.IHartMessage)readMessage);
+                                    OnReceiveBurstHARTMessage(readMessage);
                                     readMessage.Dispose();
                                     readMessage = null;
                                     readMessage = new HartMessage();
@@ -929,7 +929,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                     reqMesg.Size = 0;
                     if (OnReceiveHARTMessage != null)
                     {
-                        OnReceiveHARTMessage((Interfaces.IHartMessage)reqMesg);
+                        OnReceiveHARTMessage(reqMesg);
                         reqMesg.Dispose();
                         reqMesg = null;
                     }
