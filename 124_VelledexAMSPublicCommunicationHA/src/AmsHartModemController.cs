@@ -620,12 +620,12 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                     handleReceivedMesg = false;
                     bool checkWriteQueue = false;
 
-                    int waitret = -1;
+                    int signalledIndex = -1;
 
                     //Wait for event, 5 events to check 
-                    waitret = WaitHandle.WaitAny(_waitHandles, -1);   //notice: evtReadCompleted handle has to be the first
+                    signalledIndex = WaitHandle.WaitAny(_waitHandles, -1);   //notice: evtReadCompleted handle has to be the first
 
-                    switch (waitret)
+                    switch (signalledIndex)
                     {
                         case 0:                 // evtReadCompleted
                             if (_logger != null)
@@ -807,7 +807,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                         // status is the write result if a request was sent, otherwise the result
                         // of reposting the read; nonzero replaces the received message with a
                         // failure reply for the last request.
-                        if ((waitret == 0) && (status != 0))
+                        if ((signalledIndex == 0) && (status != 0))
                         {
                             readMessage.Type = 6;
                             readMessage.Id = writeMsg.Id;
@@ -890,9 +890,9 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 {
                     _evtRequestArrived.Set();
 
-                    int waitret = -1;
-                    waitret = WaitHandle.WaitAny(_qpwaithandles, -1);
-                    if (waitret == 0)
+                    int signalledIndex = -1;
+                    signalledIndex = WaitHandle.WaitAny(_qpwaithandles, -1);
+                    if (signalledIndex == 0)
                     {
                         _currentrequestdone.Reset();
                     }
