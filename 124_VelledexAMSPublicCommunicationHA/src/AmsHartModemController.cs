@@ -623,7 +623,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                     int signalledIndex = -1;
 
                     //Wait for event, 5 events to check 
-                    signalledIndex = WaitHandle.WaitAny(_waitHandles, -1);   //notice: evtReadCompleted handle has to be the first
+                    signalledIndex = WaitHandle.WaitAny(_waitHandles, Timeout.Infinite);   //notice: evtReadCompleted handle has to be the first
 
                     switch (signalledIndex)
                     {
@@ -891,7 +891,7 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                     _evtRequestArrived.Set();
 
                     int signalledIndex = -1;
-                    signalledIndex = WaitHandle.WaitAny(_qpwaithandles, -1);
+                    signalledIndex = WaitHandle.WaitAny(_qpwaithandles, Timeout.Infinite);
                     if (signalledIndex == 0)
                     {
                         _currentrequestdone.Reset();
