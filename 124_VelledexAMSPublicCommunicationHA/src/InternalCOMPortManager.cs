@@ -47,10 +47,10 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             _isThreadRunning = false;
             // A separate thread is needed because Application.Run blocks until Application.Exit is
             // called.
-            Thread t = new Thread(InitializePnpNotifier);
-            t.Name = "PnpNotifier Thread";
-            t.IsBackground = true;
-            t.Start();
+            Thread notifierThread = new Thread(InitializePnpNotifier);
+            notifierThread.Name = "PnpNotifier Thread";
+            notifierThread.IsBackground = true;
+            notifierThread.Start();
             SpinWait.SpinUntil(() => _window != null, 5000);
         }
 
@@ -65,8 +65,8 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             _notifierContext = SynchronizationContext.Current;
             _ctx = new ApplicationContext();
             _windowCreated.Set();
-            CreateParams p = new CreateParams();
-            p.Parent = new IntPtr(-3);
+            CreateParams createParams = new CreateParams();
+            createParams.Parent = new IntPtr(-3);
 
             Application.Run(_ctx);
             isDisposed = false; 
