@@ -730,15 +730,15 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
             string symbolicLinkName = GetComPortSymbolicLinkName(ComPortName);
             if (symbolicLinkName.Length != 0)
             {
-                HART_MODEM_INIT_INFO hmii = new HART_MODEM_INIT_INFO();
+                HART_MODEM_INIT_INFO initInfo = new HART_MODEM_INIT_INFO();
                 int BytesReturned = 0;
 
                 // Lengths are in bytes and include the terminator. For "COM12" that is 5 * 2 + 2 =
                 // 12.
-                hmii.szComPortName = ComPortName + '\0';
-                hmii.szComPortNameLen = (uint)(ComPortName.Length * sizeof(char) + 2);
-                hmii.szPortDeviceLinkName = symbolicLinkName + '\0';
-                hmii.szPortDeviceLinkNameLen = (uint)(symbolicLinkName.Length * sizeof(char) + 2);
+                initInfo.szComPortName = ComPortName + '\0';
+                initInfo.szComPortNameLen = (uint)(ComPortName.Length * sizeof(char) + 2);
+                initInfo.szPortDeviceLinkName = symbolicLinkName + '\0';
+                initInfo.szPortDeviceLinkNameLen = (uint)(symbolicLinkName.Length * sizeof(char) + 2);
                 
                 // Uses the shared function driver handle, not the modem handle, so it doesn't
                 // depend on Open.
@@ -753,10 +753,10 @@ namespace Velledex.AMS.Public.Communication.HARTModemDriver.Library
                 
                 status = Kernel32.DeviceIoControl(_amsHARTModemDriver.FunctionDriverHandle,
                                                    0x9C400E6C, 
-                                                   ref hmii, 
-                                                   Marshal.SizeOf(hmii), 
-                                                   ref hmii, 
-                                                   Marshal.SizeOf(hmii), 
+                                                   ref initInfo, 
+                                                   Marshal.SizeOf(initInfo), 
+                                                   ref initInfo, 
+                                                   Marshal.SizeOf(initInfo), 
                                                    ref BytesReturned, 
                                                    IntPtr.Zero);
 
