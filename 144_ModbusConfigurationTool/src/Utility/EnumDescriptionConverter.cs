@@ -34,8 +34,8 @@ namespace ModbusConfigurationTool.Utility
             // The value is cast to Enum below, so a bound value of another type throws here.
             if (!string.IsNullOrEmpty(value.ToString()))
             {
-                Enum myEnum = (Enum)value;
-                string description = GetEnumDescription(myEnum);
+                Enum enumValue = (Enum)value;
+                string description = GetEnumDescription(enumValue);
                 return description;
             }
             return string.Empty;
