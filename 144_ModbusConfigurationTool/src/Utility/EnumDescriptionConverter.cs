@@ -35,8 +35,7 @@ namespace ModbusConfigurationTool.Utility
             if (!string.IsNullOrEmpty(value.ToString()))
             {
                 Enum enumValue = (Enum)value;
-                string description = GetEnumDescription(enumValue);
-                return description;
+                return GetEnumDescription(enumValue);
             }
             return string.Empty;
         }
