@@ -15,8 +15,8 @@ namespace ModbusConfigurationTool.Utility
         private string GetEnumDescription(Enum enumObj)
         {
             FieldInfo fieldInfo = enumObj.GetType().GetField(enumObj.ToString());
-            object[] attribArray = fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
-            if (attribArray.Length == 0)
+            object[] descriptionAttributes = fieldInfo.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            if (descriptionAttributes.Length == 0)
             {
                 return enumObj.ToString();
             }
@@ -24,8 +24,8 @@ namespace ModbusConfigurationTool.Utility
             {
                 // Only the first DescriptionAttribute is read; other custom attributes
                 // are ignored.
-                DescriptionAttribute attrib = attribArray[0] as DescriptionAttribute;
-                return attrib.Description;
+                DescriptionAttribute descriptionAttribute = descriptionAttributes[0] as DescriptionAttribute;
+                return descriptionAttribute.Description;
             }
         }
 
