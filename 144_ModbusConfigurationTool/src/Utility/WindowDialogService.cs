@@ -17,7 +17,7 @@ namespace ModbusConfigurationTool.Utility
         {
             get; set;
         }
-        public static MessageBoxResult ShowMessageBox(MessageType notificationState, string message, MessageBoxButton messBoxButtons, bool isModelDialog = true)
+        public static MessageBoxResult ShowMessageBox(MessageType notificationState, string message, MessageBoxButton messBoxButtons, bool isModalDialog = true)
         {
             if (PopupCollection == null)
             {
@@ -34,7 +34,7 @@ namespace ModbusConfigurationTool.Utility
                 dialog.Owner = Application.Current.MainWindow;
                 PopupCollection.Add(new Tuple<Guid, Window>(messgBoxId, dialog));
 
-                if (isModelDialog)
+                if (isModalDialog)
                 {
                     dialog.ShowDialog();
                 }
