@@ -25,14 +25,14 @@ namespace ModbusConfigurationTool.Utility
             }
             // The id lets CloseMessageBox find this dialog; a modeless caller has no other handle
             // on it.
-            Guid messgBoxId = Guid.NewGuid();
-            var dialog = new MessageBoxWindow(messgBoxId, notificationState, message, messBoxButtons);
+            Guid messageBoxId = Guid.NewGuid();
+            var dialog = new MessageBoxWindow(messageBoxId, notificationState, message, messBoxButtons);
             try
             {
                 // Setting Owner or showing the dialog may fail, for example when no main window
                 // exists; the caller then gets None.
                 dialog.Owner = Application.Current.MainWindow;
-                PopupCollection.Add(new Tuple<Guid, Window>(messgBoxId, dialog));
+                PopupCollection.Add(new Tuple<Guid, Window>(messageBoxId, dialog));
 
                 if (isModalDialog)
                 {
