@@ -65,13 +65,13 @@ namespace ModbusConfigurationTool.Utility
                 if (PopupCollection != null && PopupCollection.Count > 0)
                 {
                     // Only the first entry with this id is used; an unknown id does nothing.
-                    var tuple = PopupCollection.Where(whr => whr.Item1 == guid).FirstOrDefault();
-                    if (tuple != null)
+                    var popup = PopupCollection.Where(entry => entry.Item1 == guid).FirstOrDefault();
+                    if (popup != null)
                     {
                         // Closes the window before removing the entry, so a failing Close leaves
                         // the entry in place.
-                        tuple.Item2.Close();
-                        PopupCollection.Remove(tuple);
+                        popup.Item2.Close();
+                        PopupCollection.Remove(popup);
                     }
                 }
             }
