@@ -268,8 +268,8 @@ namespace ModbusConfigurationTool.Model
                 if (unitIdRegex.IsMatch(value) && !value.Equals(string.Empty))
                 {
                     // Cannot overflow, since at most three digits reach this point.
-                    int valueInInt = Int32.Parse(value);
-                    if (valueInInt >= 0 && valueInInt <= 247)
+                    int unitId = Int32.Parse(value);
+                    if (unitId >= 0 && unitId <= 247)
                     {
                         _TcpUnitId = value;
                         TcpUnitIdState = true;
