@@ -97,9 +97,9 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
                         parTypeandSize = _eddService.GetParameterTypeAndSize(item.ReferenceIdentifier, context);
                         @class = _eddService.GetParameterClass(item.ReferenceIdentifier, context);
 
-                        var _parameter = new ParameterValue(item.ReferenceIdentifier, sourceValue.Data, symbolName, parTypeandSize, @class, _eddService.IsMemberOfCharacteristicRecord(item.ReferenceIdentifier, context));
+                        var deviceParameterValue = new ParameterValue(item.ReferenceIdentifier, sourceValue.Data, symbolName, parTypeandSize, @class, _eddService.IsMemberOfCharacteristicRecord(item.ReferenceIdentifier, context));
 
-                        var consistencyEvent = new ConfigChangeCounterChangedEvent(_view, _parameter, context.Context);
+                        var consistencyEvent = new ConfigChangeCounterChangedEvent(_view, deviceParameterValue, context.Context);
                         notificationService.ReportNotification(consistencyEvent);
                         // A new ConfigurationReferenceIdentifier is returned instead of the
                         // counter's own reference. The list therefore holds at most one entry.
