@@ -150,9 +150,9 @@ public class DateTimeCodec : IEventNotifier, IIndexedValueAccessor
         buffer.Offset = position + 1;
         value[0] = buffer.Buffer[position];
 
-        int ms = Convert.ToInt32(BitConverter.ToUInt16(value, 0));
-        millisecond = Convert.ToInt32(ms % 1000);
-        second = Convert.ToInt32((ms - millisecond) / 1000);
+        int milliseconds = Convert.ToInt32(BitConverter.ToUInt16(value, 0));
+        millisecond = Convert.ToInt32(milliseconds % 1000);
+        second = Convert.ToInt32((milliseconds - millisecond) / 1000);
 
         position = buffer.Offset;
         buffer.Offset = position + 1;
