@@ -118,7 +118,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
         /// <summary>
         /// Backing field for Initialized. It defaults to false.
         /// </summary>
-        private bool Initalized;
+        private bool initialized;
 
         /// <summary>
         /// Gets a value indicating whether or not host communications is initialized
@@ -127,12 +127,12 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             get
             {
-                return Initalized;
+                return initialized;
             }
 
             set
             {
-                Initalized = value;
+                initialized = value;
             }
         }
 
