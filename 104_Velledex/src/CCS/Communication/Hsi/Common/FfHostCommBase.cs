@@ -142,7 +142,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
         /// <value>
         /// The retry delay in ms.
         /// </value>
-        private uint RetryDelayMsImplement;
+        private uint retryDelayMs;
 
         /// <summary>
         /// Gets the delay in milliseconds between each retry atempt
@@ -154,13 +154,13 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             get
             {
-                return this.RetryDelayMsImplement;
+                return this.retryDelayMs;
             }
 
             // Only derived classes can set the delay. Until one does, it reads 0.
             protected set
             {
-                this.RetryDelayMsImplement = value;
+                this.retryDelayMs = value;
             }
         }
 
