@@ -175,7 +175,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
             if (primaryMaster)
             {
-                deviceId |= 0x80;
+                deviceId |= HartConstData.PrimaryMasterBit;
             }
 
             // Bit 6 is always cleared, and bit 7 is set only for a primary master, so a polling
