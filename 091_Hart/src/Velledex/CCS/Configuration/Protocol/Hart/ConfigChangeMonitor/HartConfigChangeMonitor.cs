@@ -99,8 +99,8 @@ namespace Velledex.CCS.Configuration.Protocol.Hart.ConfigChangeMonitor
 
                         var deviceParameterValue = new ParameterValue(item.ReferenceIdentifier, sourceValue.Data, symbolName, parTypeandSize, @class, _eddService.IsMemberOfCharacteristicRecord(item.ReferenceIdentifier, context));
 
-                        var consistencyEvent = new ConfigChangeCounterChangedEvent(_view, deviceParameterValue, context.Context);
-                        notificationService.ReportNotification(consistencyEvent);
+                        var counterChangedEvent = new ConfigChangeCounterChangedEvent(_view, deviceParameterValue, context.Context);
+                        notificationService.ReportNotification(counterChangedEvent);
                         // A new ConfigurationReferenceIdentifier is returned instead of the
                         // counter's own reference. The list therefore holds at most one entry.
                         changedReferences.Add(new ConfigurationReferenceIdentifier());
