@@ -48,12 +48,12 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
             }
             catch (System.Exception ex)
             {
-                LogEntry log = new BridgeLogEntry(funcName + ": (-) ERROR - " + ex.Message, logSource, TraceEventType.Error);
-                log.ExtendedProperties.Add("Exception", ex);
+                LogEntry logEntry = new BridgeLogEntry(funcName + ": (-) ERROR - " + ex.Message, logSource, TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", ex);
 
                 if (_logger != null)
                 {
-                    _logger.Log(log);
+                    _logger.Log(logEntry);
                 }
                 // The exception is rethrown, so isReconnecting stays true here; only the caller's
                 // error path clears it.
@@ -123,12 +123,12 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common
                 }
                 catch (System.Exception ex)
                 {
-                    LogEntry log = new BridgeLogEntry(funcName + ": (-) ERROR - " + ex.Message, logSource, TraceEventType.Error);
-                    log.ExtendedProperties.Add("Exception", ex);
+                    LogEntry logEntry = new BridgeLogEntry(funcName + ": (-) ERROR - " + ex.Message, logSource, TraceEventType.Error);
+                    logEntry.ExtendedProperties.Add("Exception", ex);
 
                     if (_logger != null)
                     {
-                        _logger.Log(log);
+                        _logger.Log(logEntry);
                     }
 
                     // The reconnect flag is cleared before disconnect handling starts, so that
