@@ -49,14 +49,14 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 
 		// The isFdiCompliant flag is forwarded so default handling matches the compliance mode the
 		// caller chose.
-		DefaultHandlingResolver minMaxValueAccumulator =
+		DefaultHandlingResolver defaultHandlingResolver =
 			new DefaultHandlingResolver(eddService, attributeValueErrorHandlerLocator, logger, isFdiCompliant);
 
 		// No index number resolver is added here, which is the only resolver difference from
 		// FieldbusProtocolRule.
 		resolver.Add(labelResolver);
 		resolver.Add(valueArrayElementResolver);
-		resolver.Add(minMaxValueAccumulator);
+		resolver.Add(defaultHandlingResolver);
 
 		return resolver;
 	}

@@ -49,7 +49,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 
 		// The isFdiCompliant flag is passed on so default handling follows the same compliance
 		// mode as the base resolvers.
-		DefaultHandlingResolver minMaxValueAccumulator =
+		DefaultHandlingResolver defaultHandlingResolver =
 			new DefaultHandlingResolver(eddService, attributeValueErrorHandlerLocator, logger, isFdiCompliant);
 
 		// Unlike the legacy rule, this rule also adds a single attribute resolver for index
@@ -59,7 +59,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 
 		resolver.Add(labelResolver);
 		resolver.Add(valueArrayElementResolver);
-		resolver.Add(minMaxValueAccumulator);
+		resolver.Add(defaultHandlingResolver);
 		resolver.Add(indexNumberResolver);
 
 		return resolver;
