@@ -40,7 +40,7 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 	{
 		// Fieldbus resolvers are added after those from ProtocolRuleBase, so base resolvers come
 		// first in the list.
-		List<IAttributeResolver> resolver = base.GetAttributeResolvers(eddService, attributeValueErrorHandlerLocator, logger, workspaceDirector, callContextManager, defaultValueResolver, scalingValueResolver, axisMinMaxResolver, isFdiCompliant);
+		List<IAttributeResolver> resolvers = base.GetAttributeResolvers(eddService, attributeValueErrorHandlerLocator, logger, workspaceDirector, callContextManager, defaultValueResolver, scalingValueResolver, axisMinMaxResolver, isFdiCompliant);
 
 		// This label resolver gives one-based array indexes and falls back to the base label when
 		// no description exists.
@@ -54,11 +54,11 @@ public class FieldbusLegacyRule : ProtocolRuleBase
 
 		// No index number resolver is added here, which is the only resolver difference from
 		// FieldbusProtocolRule.
-		resolver.Add(labelResolver);
-		resolver.Add(valueArrayElementResolver);
-		resolver.Add(defaultHandlingResolver);
+		resolvers.Add(labelResolver);
+		resolvers.Add(valueArrayElementResolver);
+		resolvers.Add(defaultHandlingResolver);
 
-		return resolver;
+		return resolvers;
 	}
 
 	public override IActionHandler GetActionHandler(

@@ -40,7 +40,7 @@ public class FieldbusProtocolRule : CommonProtocolRule
 	{
 		// The fieldbus resolvers are appended after the base list, so they come after every base
 		// resolver in the returned list.
-		List<IAttributeResolver> resolver = base.GetAttributeResolvers(eddService, attributeValueErrorHandlerLocator, logger, workspaceDirector, callContextManager, defaultValueResolver, scalingValueResolver, axisMinMaxResolver, isFdiCompliant);
+		List<IAttributeResolver> resolvers = base.GetAttributeResolvers(eddService, attributeValueErrorHandlerLocator, logger, workspaceDirector, callContextManager, defaultValueResolver, scalingValueResolver, axisMinMaxResolver, isFdiCompliant);
 
 		// The label resolver renders array indexes one-based and takes labels from parameter
 		// descriptions when they exist.
@@ -57,12 +57,12 @@ public class FieldbusProtocolRule : CommonProtocolRule
 		SingleAttributeResolver indexNumberResolver = new SingleAttributeResolver(eddService,
 			attributeValueErrorHandlerLocator, logger);
 
-		resolver.Add(labelResolver);
-		resolver.Add(valueArrayElementResolver);
-		resolver.Add(defaultHandlingResolver);
-		resolver.Add(indexNumberResolver);
+		resolvers.Add(labelResolver);
+		resolvers.Add(valueArrayElementResolver);
+		resolvers.Add(defaultHandlingResolver);
+		resolvers.Add(indexNumberResolver);
 
-		return resolver;
+		return resolvers;
 	}
 
 	public override IActionHandler GetActionHandler(
