@@ -64,15 +64,15 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             // All four HART resolvers share only the EDD service, error handler locator and
             // logger. The default, scaling and axis resolvers and the FDI flag reach only the base
             // resolvers.
-            var hartValueAttributeResolver = new CycleTimeAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartRangeAttributeResolver = new BracketIndexLabelResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartUnitAttributeResolver = new ParameterHelpResolver(eddService, attributeValueErrorHandlerLocator, logger);
-            var hartDefaultAttributeResolver = new HandlingAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var cycleTimeAttributeResolver = new CycleTimeAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var bracketIndexLabelResolver = new BracketIndexLabelResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var parameterHelpResolver = new ParameterHelpResolver(eddService, attributeValueErrorHandlerLocator, logger);
+            var handlingAttributeResolver = new HandlingAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
 
-            response.Add(hartValueAttributeResolver);
-            response.Add(hartRangeAttributeResolver);
-            response.Add(hartUnitAttributeResolver);
-            response.Add(hartDefaultAttributeResolver);
+            response.Add(cycleTimeAttributeResolver);
+            response.Add(bracketIndexLabelResolver);
+            response.Add(parameterHelpResolver);
+            response.Add(handlingAttributeResolver);
             return response;
         }
 
