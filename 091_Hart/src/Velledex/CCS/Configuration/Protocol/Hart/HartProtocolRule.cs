@@ -50,7 +50,7 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
         {
             // The common resolvers are kept and the HART ones are appended after them rather than
             // replacing them. Anything that depends on list order sees the common resolvers first.
-            var response = base.GetAttributeResolvers(
+            var resolvers = base.GetAttributeResolvers(
                 eddService,  
                 attributeValueErrorHandlerLocator,
                 logger,
@@ -69,11 +69,11 @@ namespace Velledex.CCS.Configuration.Protocol.Hart
             var parameterHelpResolver = new ParameterHelpResolver(eddService, attributeValueErrorHandlerLocator, logger);
             var handlingAttributeResolver = new HandlingAttributeResolver(eddService, attributeValueErrorHandlerLocator, logger);
 
-            response.Add(cycleTimeAttributeResolver);
-            response.Add(bracketIndexLabelResolver);
-            response.Add(parameterHelpResolver);
-            response.Add(handlingAttributeResolver);
-            return response;
+            resolvers.Add(cycleTimeAttributeResolver);
+            resolvers.Add(bracketIndexLabelResolver);
+            resolvers.Add(parameterHelpResolver);
+            resolvers.Add(handlingAttributeResolver);
+            return resolvers;
         }
 
         public override IActionHandler GetActionHandler(
