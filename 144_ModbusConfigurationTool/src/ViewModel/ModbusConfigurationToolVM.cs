@@ -76,13 +76,13 @@ namespace ModbusConfigurationTool.ViewModel
         /// This pattern matches partial input while typing: one to four octets of 0..255, where the
         /// last dot may have nothing after it.
         /// </summary>
-        private Regex ipValue = new Regex(@"^(?:[0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])(?:\.(?:[0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])?){0,3}$");
-        private Regex ip = new Regex(@"^([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}$");
+        private Regex partialIpAddressRegex = new Regex(@"^(?:[0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])(?:\.(?:[0-9]|[1-9][0-9]|1[0-9]{2}|2[0-4][0-9]|25[0-5])?){0,3}$");
+        private Regex ipAddressRegex = new Regex(@"^([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}$");
         /// <summary>
         /// A name starts with a letter, followed by up to 50 letters, digits or spaces. The '|'
         /// inside the classes is also matched literally.
         /// </summary>
-        private Regex regxString = new Regex("^([a-z|A-Z][a-z|A-Z|0-9 ]{0,50}$)");
+        private Regex channelNameRegex = new Regex("^([a-z|A-Z][a-z|A-Z|0-9 ]{0,50}$)");
          #endregion
 
         public ModbusConfigurationToolVM()
@@ -188,7 +188,7 @@ namespace ModbusConfigurationTool.ViewModel
             {
                 // Non-matching input is dropped, and the property keeps its last accepted value.
                 // An empty string is allowed so the field can be reset after an add.
-                if (regxString.IsMatch(value) || value == "")
+                if (channelNameRegex.IsMatch(value) || value == "")
                 {
                     _ChannelName = value;
                     OnPropertyChanged("ChannelName");
@@ -224,10 +224,10 @@ namespace ModbusConfigurationTool.ViewModel
             get { return _SetIPAddress; }
             set
             {
-                if (ipValue.IsMatch(value))
+                if (partialIpAddressRegex.IsMatch(value))
                 {
                     ValidateIPAddress = false;
-                    if (ip.IsMatch(value))
+                    if (ipAddressRegex.IsMatch(value))
                     {
                         ValidateIPAddress = true;
                     }
