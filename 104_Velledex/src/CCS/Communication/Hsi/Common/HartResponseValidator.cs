@@ -175,7 +175,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
         private void ValidateCommand(HartHostSpecifier hartHostSpecifier)
         {
             int start = 0;
-            int checkLength = 0;
+            int responseStart = 0;
             byte checkStart;
             byte checkStop;
             LogEntry logEntry;
@@ -191,7 +191,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
             }
 
             start = this.m_dotNetWrapper.ArrayFindIndex(hartHostSpecifier.HartMessageToDevice, x => x != HartConstData.Preamble);
-            checkLength = this.m_dotNetWrapper.ArrayFindIndex(hartHostSpecifier.HartMessageFromDevice, y => y != HartConstData.Preamble);
+            responseStart = this.m_dotNetWrapper.ArrayFindIndex(hartHostSpecifier.HartMessageFromDevice, y => y != HartConstData.Preamble);
 
             // Only long frame requests are compared, because the command offset used below relies
             // on a long frame layout with a device id after the delimiter.
@@ -203,7 +203,7 @@ namespace Velledex.CCS.Communication.Hsi.Common
             // The command byte follows the delimiter and the device id, so it sits DeviceIdLength
             // + 1 bytes after the delimiter in both the request and the reply.
             checkStart = hartHostSpecifier.HartMessageToDevice[start + HartConstData.DeviceIdLength + 1];
-            checkStop = hartHostSpecifier.HartMessageFromDevice[checkLength + HartConstData.DeviceIdLength + 1];
+            checkStop = hartHostSpecifier.HartMessageFromDevice[responseStart + HartConstData.DeviceIdLength + 1];
 
             // A command mismatch is only logged and does not throw, so evaluation continues and
             // the status byte still decides the outcome.
