@@ -176,8 +176,8 @@ namespace Velledex.CCS.Communication.Hsi.Common
         {
             int start = 0;
             int responseStart = 0;
-            byte checkStart;
-            byte checkStop;
+            byte sentCommand;
+            byte receivedCommand;
             LogEntry logEntry;
 
             if (hartHostSpecifier == null)
@@ -202,14 +202,14 @@ namespace Velledex.CCS.Communication.Hsi.Common
 
             // The command byte follows the delimiter and the device id, so it sits DeviceIdLength
             // + 1 bytes after the delimiter in both the request and the reply.
-            checkStart = hartHostSpecifier.HartMessageToDevice[start + HartConstData.DeviceIdLength + 1];
-            checkStop = hartHostSpecifier.HartMessageFromDevice[responseStart + HartConstData.DeviceIdLength + 1];
+            sentCommand = hartHostSpecifier.HartMessageToDevice[start + HartConstData.DeviceIdLength + 1];
+            receivedCommand = hartHostSpecifier.HartMessageFromDevice[responseStart + HartConstData.DeviceIdLength + 1];
 
             // A command mismatch is only logged and does not throw, so evaluation continues and
             // the status byte still decides the outcome.
-            if (checkStart != checkStop)
+            if (sentCommand != receivedCommand)
             {
-                logEntry = new LogEntry(string.Format("Hart Command Mismatch Expected [{0}], Actual [{1}]", checkStart, checkStop), new System.Collections.Generic.List<string>() { "General" }, System.Diagnostics.TraceEventType.Error);
+                logEntry = new LogEntry(string.Format("Hart Command Mismatch Expected [{0}], Actual [{1}]", sentCommand, receivedCommand), new System.Collections.Generic.List<string>() { "General" }, System.Diagnostics.TraceEventType.Error);
                 logEntry.ExtendedProperties.Add("To", hartHostSpecifier.HartMessageToDevice);
                 logEntry.ExtendedProperties.Add("From", hartHostSpecifier.HartMessageFromDevice);
                 m_logger.Log(logEntry);
