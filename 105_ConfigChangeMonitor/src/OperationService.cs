@@ -90,14 +90,13 @@ public class OperationService : ReadWriteServiceBase, IWriteProtocolCodec
                         DataQuality dataQuality = currentValue.Quality.AdditionalInformation as DataQuality;
                         if (dataQuality != null)
                         {
-                            DataQuality quality = dataQuality;
                             // A default value whose quality is ValueOutOfRange with an
                             // OutOfRange configuration status is still packed, so a stored
                             // out-of-range value can be sent back unchanged.
-                            if (quality.Quality == QualityEnum.ValueOutOfRange)
+                            if (dataQuality.Quality == QualityEnum.ValueOutOfRange)
                             {
-                                status = quality.AdditionalInformation as Status;
-                                Status info = quality.AdditionalInformation as Status;
+                                status = dataQuality.AdditionalInformation as Status;
+                                Status info = dataQuality.AdditionalInformation as Status;
                                 if ((info != null) && (info.StatusData is ConfigurationStatusCode))
                                 {
                                     ConfigurationStatusCode statusData = (ConfigurationStatusCode) info.StatusData;
