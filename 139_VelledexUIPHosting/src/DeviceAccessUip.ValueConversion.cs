@@ -194,14 +194,14 @@ namespace Velledex.UIPHosting
         /// </summary>
         private ArrayValue<DataValue> ConvertValues<T>(IEnumerable<ValueData.Value> values, Func<object, DataValue<T>> converter)
         {
-            DataValue[] array = new DataValue[values.Count()];
-            int num = 0;
+            DataValue[] convertedValues = new DataValue[values.Count()];
+            int index = 0;
             foreach (ValueData.Value current in values)
             {
-                array[num] = converter(current.Data);
-                num++;
+                convertedValues[index] = converter(current.Data);
+                index++;
             }
-            return new ArrayValue<DataValue>(array);
+            return new ArrayValue<DataValue>(convertedValues);
         }
 
         /// <summary>
