@@ -27,7 +27,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 		/// <summary>
 		/// The lock protecting the node reference description list
 		/// </summary>
-		private readonly object lockName = new object();
+		private readonly object nodeRefDescListLock = new object();
 
 		/// <summary>
 		/// set of connected device names
@@ -52,7 +52,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 		/// <summary>
 		/// The lock protecting the connected device names
 		/// </summary>
-		private readonly object objLock = new object();
+		private readonly object connectedDeviceNamesLock = new object();
 
 		/// <summary>
 		/// max times of re-send
@@ -498,11 +498,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								"If device name or/and channel name contain ',' character, please remove the ',' character");
 						}
 
-						lock (this.objLock)
+						lock (this.connectedDeviceNamesLock)
 						{
 							// The host path is the key for an open connection. Connect is only
 							// called when this exact path has not been connected already, and the
-							// check and the Add happen under objLock, so two callers cannot both
+							// check and the Add happen under connectedDeviceNamesLock, so two callers cannot both
 							// connect the same path.
 							if (this.connectedDeviceNames.Count == 0
 								|| this.connectedDeviceNames.Contains(hostPath) == false)
@@ -672,7 +672,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 						}
 						else
 						{
-							lock (this.objLock)
+							lock (this.connectedDeviceNamesLock)
 							{
 								if (this.connectedDeviceNames != null)
 								{
@@ -861,7 +861,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 					throw new Exception("If device name or/and channel name contain ',' character, please remove the ',' character", null);
 				}
 
-				lock (this.objLock)
+				lock (this.connectedDeviceNamesLock)
 				{
 					if (this.connectedDeviceNames.Count == 0
 						|| this.connectedDeviceNames.Contains(hostPath) == false)
@@ -904,7 +904,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 			// callers still check for Null after a true return.
 			parentObjId = NodeId.Null;
 
-			lock (this.lockName)
+			lock (this.nodeRefDescListLock)
 			{
 				index = this.profibusServerNodeRefDescList.FindIndex(refDesc => refDesc.DisplayName == (LocalizedText)methodName);
 
@@ -1020,7 +1020,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 			this.Logger?.Log(new CommServerLogEntry("ProfibusFdiCommServer::Shutdown(): (+)", "FDI Method", TraceEventType.Information));
 			// Clearing the connected names only forgets the connections locally. No Disconnect
 			// call is made for them.
-			lock (this.objLock)
+			lock (this.connectedDeviceNamesLock)
 			{
 				if (this.connectedDeviceNames != null)
 				{
@@ -1033,7 +1033,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 
 			// The node list passed to the constructor is cleared in place, so the caller's list is
 			// emptied too, and every later method lookup then fails.
-			lock (this.lockName)
+			lock (this.nodeRefDescListLock)
 			{
 				if (this.profibusServerNodeRefDescList != null)
 				{
