@@ -239,12 +239,12 @@ namespace Velledex.UIPHosting
                 // The token given to Task.Run only stops the task from starting if cancellation
                 // comes before it is scheduled. Once the work is running, cancellation is observed
                 // through the checks in OnBrowseCompleted.
-                var aArs = new AsyncResult<FdiList<BrowseResult>>(callback, cancelTokenSource);
+                var browseAsyncResult = new AsyncResult<FdiList<BrowseResult>>(callback, cancelTokenSource);
                 // Go make the call
-                Task.Run(() => DoBrowseAsync(nodeSpecifierMod, aArs), cancelTokenSource.CancellationTokenSource.Token);
+                Task.Run(() => DoBrowseAsync(nodeSpecifierMod, browseAsyncResult), cancelTokenSource.CancellationTokenSource.Token);
 
                 // We're done.
-                asr = aArs;
+                asr = browseAsyncResult;
             }
             catch (Exception ex)
             {
@@ -252,10 +252,10 @@ namespace Velledex.UIPHosting
                 // On a failure here the result carries the caller's asyncState directly, not a
                 // CancelTokenSource. It is completed at once with completedSynchronously set to
                 // true.
-                var callback2 = new AsyncResult<FdiList<BrowseResult>>(callback, asyncState);
+                var failedResult = new AsyncResult<FdiList<BrowseResult>>(callback, asyncState);
                 // Well, that went well.
-                callback2.SetAsCompleted(null, new Fdi.FdiServiceResultException("operation failed", null, Fdi.DeviceAccess.StatusCode.UnexpectedError), true);
-                asr = callback2;
+                failedResult.SetAsCompleted(null, new Fdi.FdiServiceResultException("operation failed", null, Fdi.DeviceAccess.StatusCode.UnexpectedError), true);
+                asr = failedResult;
             }
             return asr;
         }
@@ -272,7 +272,7 @@ namespace Velledex.UIPHosting
             {
                 trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "BeginBrowse - OnBrowseCompleted");
                 var cancelTokenSource = (CancelTokenSource)asyncResult.AsyncState;
-                var bReturn = new FdiList<Fdi.DeviceAccess.BrowseResult>();
+                var fdiBrowseResults = new FdiList<Fdi.DeviceAccess.BrowseResult>();
 
                 // If the result is already completed, it returns at once so that SetAsCompleted is
                 // never called a second time.
@@ -308,8 +308,8 @@ namespace Velledex.UIPHosting
                     trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "BeginBrowse - Successful!");
 
                     // The conversion issues one read per child and returns null if any exception
-                    // occurs. In that case bReturn is null.
-                    bReturn = ConvertCCSBrowseResultToFDI(browseResult);
+                    // occurs. In that case fdiBrowseResults is null.
+                    fdiBrowseResults = ConvertCCSBrowseResultToFDI(browseResult);
 
                     // Cancellation is checked again because the per-child reads can take long
                     // enough for CancelBrowse to arrive during the conversion.
@@ -318,7 +318,7 @@ namespace Velledex.UIPHosting
                         trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "B - Browse operation was canceled!");
                         asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException("operation canceled!"), false);
                     }
-                    else if (bReturn == null)
+                    else if (fdiBrowseResults == null)
                     {
                         trace.TraceEvent(Fdi.Frame.TraceEventTypes.Error, "UIP Hosting -  DoBrowse", "Browse result conversion failed.");
                         asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException("Browse result conversion failed"), true);
@@ -326,7 +326,7 @@ namespace Velledex.UIPHosting
                     else if (asyncResult.IsCompleted == false)
                     {
                         trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "Completing Browse request back to the UIP.");
-                        asyncResult.SetAsCompleted(bReturn, null, true);
+                        asyncResult.SetAsCompleted(fdiBrowseResults, null, true);
                     }
                 }
                 else
@@ -362,7 +362,7 @@ namespace Velledex.UIPHosting
                     trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting - DoBrowse", "Exception in Do browse operation");
                     // On failure the data is the empty list created above, never null, and it is
                     // completed together with the exception.
-                    asyncResult.SetAsCompleted(bReturn, fdiException, true);
+                    asyncResult.SetAsCompleted(fdiBrowseResults, fdiException, true);
                 }
             }
             catch (Exception ex)
@@ -384,23 +384,23 @@ namespace Velledex.UIPHosting
         {
             // Only results created by BeginBrowse are accepted. Any other IAsyncResult is traced
             // and rejected with an unexpected error.
-            var cResult = asyncResult as AsyncResult<FdiList<BrowseResult>>;
+            var browseAsyncResult = asyncResult as AsyncResult<FdiList<BrowseResult>>;
             trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoCancelBrowse", "Initiating CancelBrowse operation.");
-            if (cResult != null)
+            if (browseAsyncResult != null)
             {
-                var dState = (CancelTokenSource)cResult.AsyncState;
+                var cancelTokenSource = (CancelTokenSource)browseAsyncResult.AsyncState;
                 // Cancelling a completed request does nothing. A second cancel is skipped by the
                 // IsCancellationRequested check, so repeated calls are harmless.
-                if (cResult.IsCompleted == false)
+                if (browseAsyncResult.IsCompleted == false)
                 {
                     CancellationToken cToken;
-                    cToken = dState.CancellationTokenSource.Token; //save CancellationToken before calling CancellationTokenSource.Cancel() so that it does not give Object Disposed Exception when accessing CancellationToken
+                    cToken = cancelTokenSource.CancellationTokenSource.Token; //save CancellationToken before calling CancellationTokenSource.Cancel() so that it does not give Object Disposed Exception when accessing CancellationToken
 
                     if (cToken.CanBeCanceled == true)
                     {
-                        if (dState.CancellationTokenSource.IsCancellationRequested == false)
+                        if (cancelTokenSource.CancellationTokenSource.IsCancellationRequested == false)
                         {
-                            dState.CancellationTokenSource.Cancel();
+                            cancelTokenSource.CancellationTokenSource.Cancel();
                         }
                     }
                 }
