@@ -45,7 +45,7 @@ namespace Velledex.UIPHosting
          {
             // Transfers always target the connected device node under the device set, whatever the
             // caller's context.
-            var fianlPath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
+            var devicePath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
 
             trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginTransfer - context[{0}]", callContext));
 
@@ -58,7 +58,7 @@ namespace Velledex.UIPHosting
 
             try
             {
-               var transferSpecifier = new TransferSpecifier(activityManager.RootNodeId, fianlPath, callContext, sendData, ConnectedDeviceSystemId);
+               var transferSpecifier = new TransferSpecifier(activityManager.RootNodeId, devicePath, callContext, sendData, ConnectedDeviceSystemId);
 
                var resultOfIAsyncResult = activityManager.BeginTransfer(transferSpecifier, _ => { }, null);
 
@@ -196,7 +196,7 @@ namespace Velledex.UIPHosting
          {
             trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - DeviceAccess", String.Format("BeginExitDirectAccess - invalidateCache[{0}]", invalidateCache));
 
-            var fianlPath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
+            var devicePath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
 
             // set up the async result object
 
@@ -208,7 +208,7 @@ namespace Velledex.UIPHosting
 
             try
             {
-               var resultOfIAsyncResult = activityManager.BeginExitDirectAccess(new ExitDirectAccessSpecifier(activityManager.RootNodeId, fianlPath, callContext, invalidateCache, ConnectedDeviceSystemId), _ => { }, null);
+               var resultOfIAsyncResult = activityManager.BeginExitDirectAccess(new ExitDirectAccessSpecifier(activityManager.RootNodeId, devicePath, callContext, invalidateCache, ConnectedDeviceSystemId), _ => { }, null);
 
                result = activityManager.EndExitDirectAccess(resultOfIAsyncResult);
             }
@@ -296,15 +296,15 @@ namespace Velledex.UIPHosting
          {
             var useOnline = node.UseOnline;
 
-            var fianlPath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
+            var devicePath = "/Objects/DeviceSet/" + ConnectedDeviceSystemId;
 
-            var nodeS = new NodeSpecifier(fianlPath, node.UseOnline);
+            var deviceNode = new NodeSpecifier(devicePath, node.UseOnline);
 
             trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitLock", String.Format("BeginBrowse - NodePath[{0}], UseOnline[{1}]", node.NodePath, node.UseOnline));
 
             var asyncResult = new AsyncResult<LockResult>(callback, asyncState);
 
-            System.Threading.ThreadPool.QueueUserWorkItem(DoInitLock, new Tuple<NodeSpecifier, AsyncResult<LockResult>>(nodeS,asyncResult));
+            System.Threading.ThreadPool.QueueUserWorkItem(DoInitLock, new Tuple<NodeSpecifier, AsyncResult<LockResult>>(deviceNode,asyncResult));
 
             return asyncResult;
          }
@@ -313,10 +313,10 @@ namespace Velledex.UIPHosting
          {
             var parameters = (Tuple<NodeSpecifier, AsyncResult<LockResult>>)context;
 
-            var nodeS = parameters.Item1;
+            var deviceNode = parameters.Item1;
             var asyncResult = parameters.Item2;
 
-            LockSpecifier lockSpecifier = new LockSpecifier(activityManager.RootNodeId, nodeS.NodePath, callContext, this.ConnectedDeviceSystemId);
+            LockSpecifier lockSpecifier = new LockSpecifier(activityManager.RootNodeId, deviceNode.NodePath, callContext, this.ConnectedDeviceSystemId);
 
             LockResult result = null;
 
