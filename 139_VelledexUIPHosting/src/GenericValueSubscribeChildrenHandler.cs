@@ -76,9 +76,9 @@ namespace Velledex.UIPHosting
             // With a null list the caller's dataValue is returned unchanged, still marked Good.
             if (enumList != null)
             {
-                int strValLen = enumList.Count;
-                var enumValues = new Fdi.DataTypes.EnumValue[strValLen];
-                for (int i = 0; i < strValLen; i++)
+                int itemCount = enumList.Count;
+                var enumValues = new Fdi.DataTypes.EnumValue[itemCount];
+                for (int i = 0; i < itemCount; i++)
                 {
                     enumValues[i] = new Fdi.DataTypes.EnumValue();
                     // Here Description becomes the entry text and Help.Value the descriptor, the
@@ -111,9 +111,9 @@ namespace Velledex.UIPHosting
 
             if (enumList != null)
             {
-                int strValLen = enumList.Count;
-                var enumValues = new Fdi.DataTypes.EnumValue[strValLen];
-                for (int i = 0; i < strValLen; i++)
+                int itemCount = enumList.Count;
+                var enumValues = new Fdi.DataTypes.EnumValue[itemCount];
+                for (int i = 0; i < itemCount; i++)
                 {
                     enumValues[i] = new Fdi.DataTypes.EnumValue();
                     // Here Help.Value becomes the entry text and Description the descriptor, the
@@ -190,10 +190,10 @@ namespace Velledex.UIPHosting
 
             if (iEnumList != null)
             {
-                int strValLen = iEnumList.Count;
-                var uintValues = new Fdi.DataTypes.UIntValue[strValLen];
+                int itemCount = iEnumList.Count;
+                var uintValues = new Fdi.DataTypes.UIntValue[itemCount];
 
-                for (int i = 0; i < strValLen; i++)
+                for (int i = 0; i < itemCount; i++)
                 {
                     uintValues[i] = new Fdi.DataTypes.UIntValue();
                     uintValues[i].Value = iEnumList[i];
