@@ -620,9 +620,9 @@ namespace Velledex.UIPHosting
 
             // EndRead is called straight after BeginRead, so the read blocks; the callback does
             // nothing.
-            var taskSize1 = activityManager.BeginRead(readSpecifier, asyncResult => { }, null);
+            var readAsyncResult = activityManager.BeginRead(readSpecifier, asyncResult => { }, null);
 
-            var readResult = activityManager.EndRead(taskSize1);
+            var readResult = activityManager.EndRead(readAsyncResult);
 
             if (readResult.Status.IsSuccessful &&
                 readResult.AttributeReadResults.Any() &&
@@ -662,9 +662,9 @@ namespace Velledex.UIPHosting
 
             ReadSpecifier readSpecifier = new ReadSpecifier(activityManager.RootNodeId, browsePath, new List<string> { "VariableType" }, callContext, systemId);
 
-            var taskSize1 = activityManager.BeginRead(readSpecifier, asyncResult => { }, null);
+            var readAsyncResult = activityManager.BeginRead(readSpecifier, asyncResult => { }, null);
 
-            var readResult = activityManager.EndRead(taskSize1);
+            var readResult = activityManager.EndRead(readAsyncResult);
 
             if (readResult.Status.IsSuccessful &&
                 readResult.AttributeReadResults.Any() &&
