@@ -161,9 +161,9 @@ namespace Velledex.UIPHosting
                 values.Add(range);
             }
 
-            var mytRangeVal = new ArrayValue<DataValue>();
-            mytRangeVal.Value = values;
-            dataValue = mytRangeVal;
+            var rangeValues = new ArrayValue<DataValue>();
+            rangeValues.Value = values;
+            dataValue = rangeValues;
 
             statusCode = StatusCode.Good;
 
