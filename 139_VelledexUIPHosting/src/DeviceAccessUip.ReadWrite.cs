@@ -185,25 +185,25 @@ namespace Velledex.UIPHosting
         {
             // The default attribute is the unscaled value; only paths containing ViewMax or ViewMin pick
             // another attribute.
-            string emrWriteValue = "UnscaledValue";
-            object objWrite = sourceWriteSpecfier.Value.Value;
+            string attributeName = "UnscaledValue";
+            object attributeValue = sourceWriteSpecfier.Value.Value;
             if (sourceWriteSpecfier.Node.NodePath.Contains(_ViewMax))
             {
                 // Values for these paths are sent as single precision, whatever numeric type
                 // arrived.
-                objWrite = Convert.ToSingle(objWrite);
-                emrWriteValue = _ViewMax;
+                attributeValue = Convert.ToSingle(attributeValue);
+                attributeName = _ViewMax;
             }
             else if (sourceWriteSpecfier.Node.NodePath.Contains(_ViewMin))
             {
-                objWrite = Convert.ToSingle(objWrite);
-                emrWriteValue = _ViewMin;
+                attributeValue = Convert.ToSingle(attributeValue);
+                attributeName = _ViewMin;
             }
-            else if (objWrite is bool && sourceWriteSpecfier.Node.NodePath.EndsWith("|Bit"))
+            else if (attributeValue is bool && sourceWriteSpecfier.Node.NodePath.EndsWith("|Bit"))
             {
                 // A boolean aimed at a "|Bit" node is sent as an unsigned 1 or 0, e.g. true
                 // becomes 1U.
-                objWrite = Convert.ToBoolean(objWrite) ? 1U : 0U;
+                attributeValue = Convert.ToBoolean(attributeValue) ? 1U : 0U;
             }
 
             // With no connected system id the path ends in a bare slash, "/Objects/DeviceSet/".
@@ -215,7 +215,7 @@ namespace Velledex.UIPHosting
                 EmrDevicePath + "/"
                 + (sourceWriteSpecfier.Node.UseOnline ? "Online" : "Offline") + _NonEditPath + sourceWriteSpecfier.Node.NodePath;
 
-            return new EmrSpecWrite(activityManager.RootNodeId, opPath, emrWriteValue, objWrite, callContext, ConnectedDeviceSystemId);
+            return new EmrSpecWrite(activityManager.RootNodeId, opPath, attributeName, attributeValue, callContext, ConnectedDeviceSystemId);
         }
     }
 }
