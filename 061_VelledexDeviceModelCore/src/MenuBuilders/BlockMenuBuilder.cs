@@ -42,7 +42,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         /// <returns><see cref="TopLevelMenuItem"/></returns>
         public virtual List<ITopLevelMenuItem> Build(MenuBuilderSpecifier specifier, IDeviceTypeInfoProvider deviceTypeInfo, IDeviceDataSource dataSource)
         {
-            var tlmi = new List<ITopLevelMenuItem>();
+            var topLevelMenuItems = new List<ITopLevelMenuItem>();
             var blockMenus = dataSource.GetBlocksInfo(specifier.View);
 
             ITopLevelMenuItem topLevelMenu = null;
@@ -53,10 +53,10 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 // specifier.Menus.
                 topLevelMenu = GetMenuInfo(menu, specifier.MenuRules, blockMenus, deviceTypeInfo, dataSource, specifier.View.BrowsePath);
                 if (topLevelMenu != null)
-                    tlmi.Add(topLevelMenu);
+                    topLevelMenuItems.Add(topLevelMenu);
             }
 
-            return tlmi;
+            return topLevelMenuItems;
         }
 
 
@@ -67,37 +67,37 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         public virtual List<ITopLevelMenuItem> Build(CompareMenuBuilderSpecifier specifier, IDeviceTypeInfoProvider deviceInfo, IDeviceDataSource dataSource)
         {
             DeviceMenu menu; // which device menu is being considered
-            IBlockTopLevelMenuItem tlmi; // top level menu item of the device menu
-            var tlmis = new List<ITopLevelMenuItem>();
+            IBlockTopLevelMenuItem topLevelMenuItem; // top level menu item of the device menu
+            var topLevelMenuItems = new List<ITopLevelMenuItem>();
             var blockMenus = dataSource.GetBlocksInfo(specifier.View);
             foreach (var menuEnum in specifier.Menus)
             {
                 menu = menuEnum;
 
                 // create a top level menu intance
-                tlmi = GetMenuInfo(menu, specifier.MenuRules, blockMenus, deviceInfo, dataSource, specifier.View.BrowsePath) as IBlockTopLevelMenuItem;
-                if (menu == DeviceMenu.DeviceDiagnostics && tlmi != null)
+                topLevelMenuItem = GetMenuInfo(menu, specifier.MenuRules, blockMenus, deviceInfo, dataSource, specifier.View.BrowsePath) as IBlockTopLevelMenuItem;
+                if (menu == DeviceMenu.DeviceDiagnostics && topLevelMenuItem != null)
                 {
                     // The inner behaviour allows nothing while the three permission flags are
                     // copied from the rule's behaviour.
                     var baseBehavior = new RendererBehavior(false, false, false);
                     var compareBehavior = new CompareRendererBehavior(
-                        tlmi.RendererBehavior.ShouldAllowValueOutOfRangeInputs,
-                        tlmi.RendererBehavior.ShouldAllowUserMethodsToRun,
-                        tlmi.RendererBehavior.ShouldAllowUipsToRun,
+                        topLevelMenuItem.RendererBehavior.ShouldAllowValueOutOfRangeInputs,
+                        topLevelMenuItem.RendererBehavior.ShouldAllowUserMethodsToRun,
+                        topLevelMenuItem.RendererBehavior.ShouldAllowUipsToRun,
                         baseBehavior);
 
                     // The same item list is passed for both sides of the comparison.
-                    var markd = new CompareBlockTopLevelMenuItem(tlmi.Items, tlmi.Items, tlmi.Label, tlmi.Name, specifier.View.BrowsePath, help: tlmi.Help, compareRendererBehavior: compareBehavior);
-                    tlmis.Add(markd);
+                    var compareMenuItem = new CompareBlockTopLevelMenuItem(topLevelMenuItem.Items, topLevelMenuItem.Items, topLevelMenuItem.Label, topLevelMenuItem.Name, specifier.View.BrowsePath, help: topLevelMenuItem.Help, compareRendererBehavior: compareBehavior);
+                    topLevelMenuItems.Add(compareMenuItem);
                 }
-                else if (tlmi != null)
+                else if (topLevelMenuItem != null)
                 {
-                    tlmis.Add(tlmi);
+                    topLevelMenuItems.Add(topLevelMenuItem);
                 }
             }
 
-            return tlmis;
+            return topLevelMenuItems;
         }
 
         /// <summary>
