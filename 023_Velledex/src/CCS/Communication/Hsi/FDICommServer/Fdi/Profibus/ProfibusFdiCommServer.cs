@@ -481,7 +481,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 					// The UTF-8 bytes of the host path are used as the communication relation id
 					// for Connect and as the first Transfer argument, so the same path always maps
 					// to the same relation.
-					byte[] requestData = new UTF8Encoding().GetBytes(hostPath);
+					byte[] hostPathBytes = new UTF8Encoding().GetBytes(hostPath);
 
 					try
 					{
@@ -514,7 +514,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								byte deviceAddr = byte.Parse(devicePath[0]);
 
 								// Precondition for calling transfer method: connect must be performed first
-								if (this.Connect(requestData, deviceAddr, Convert.ToUInt16(devicePath[1].Trim())).IsSuccessful)
+								if (this.Connect(hostPathBytes, deviceAddr, Convert.ToUInt16(devicePath[1].Trim())).IsSuccessful)
 								{
 									// keep record of services where connect operation are successfully performed
 									this.connectedDeviceNames.Add(hostPath);
@@ -562,23 +562,23 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								// The request bytes are copied into a separate array that fills
 								// the fifth argument slot; the caller's RequestData array is not
 								// handed to the call.
-								byte[] responseData = new byte[data.RequestData.Length];
-								data.RequestData.CopyTo(responseData, 0);
+								byte[] requestBytes = new byte[data.RequestData.Length];
+								data.RequestData.CopyTo(requestBytes, 0);
 
 								var inputOutput = new VariantCollection
 								{
-									requestData,
+									hostPathBytes,
 									operation,
 									slot,
 									commandIndex,
-									responseData,
+									requestBytes,
 								};
 								// CallAsync is started on the thread pool and awaited, and
 								// ConfigureAwait(false) lets the code continue without returning
 								// to the caller's context. The reply arrives later and is handled
 								// by TransferCompleted.
 								await Task.Run(() => this.opcUaClientWrapper.CallAsync(transferParentObjId, transferMethodId, inputOutput, callIdentifier)).ConfigureAwait(false);
-								this.Logger?.Log(new CommServerLogEntry(hostPath, string.Format("ProfibusFdiCommServer::BeginTransfer(): The request is index: {0}, Slot: {1}, Operation: {2}, RequestData: {3}.", commandIndex, slot, operation, BitConverter.ToString(responseData)), "FDI Method", TraceEventType.Information));
+								this.Logger?.Log(new CommServerLogEntry(hostPath, string.Format("ProfibusFdiCommServer::BeginTransfer(): The request is index: {0}, Slot: {1}, Operation: {2}, RequestData: {3}.", commandIndex, slot, operation, BitConverter.ToString(requestBytes)), "FDI Method", TraceEventType.Information));
 							}
 							else
 							{
