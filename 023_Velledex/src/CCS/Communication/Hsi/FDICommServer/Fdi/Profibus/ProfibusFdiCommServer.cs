@@ -565,7 +565,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								byte[] requestBytes = new byte[data.RequestData.Length];
 								data.RequestData.CopyTo(requestBytes, 0);
 
-								var inputOutput = new VariantCollection
+								var inputParameters = new VariantCollection
 								{
 									hostPathBytes,
 									operation,
@@ -577,7 +577,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								// ConfigureAwait(false) lets the code continue without returning
 								// to the caller's context. The reply arrives later and is handled
 								// by TransferCompleted.
-								await Task.Run(() => this.opcUaClientWrapper.CallAsync(transferParentObjId, transferMethodId, inputOutput, callIdentifier)).ConfigureAwait(false);
+								await Task.Run(() => this.opcUaClientWrapper.CallAsync(transferParentObjId, transferMethodId, inputParameters, callIdentifier)).ConfigureAwait(false);
 								this.Logger?.Log(new CommServerLogEntry(hostPath, string.Format("ProfibusFdiCommServer::BeginTransfer(): The request is index: {0}, Slot: {1}, Operation: {2}, RequestData: {3}.", commandIndex, slot, operation, BitConverter.ToString(requestBytes)), "FDI Method", TraceEventType.Information));
 							}
 							else
