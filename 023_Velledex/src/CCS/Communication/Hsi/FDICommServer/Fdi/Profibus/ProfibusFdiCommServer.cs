@@ -714,29 +714,29 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 							this.Logger?.Log(new CommServerLogEntry(device, string.Format("ProfibusFdiCommServer::TransferCompleted(): WARN - Response code is {0}", responseOptionCode), "FDI Method", TraceEventType.Warning));
 						}
 
-						var responseData_ = new ProfibusPaResponseData(serviceErrorCode, (uint)responseOptionCode, null);
+						var response = new ProfibusPaResponseData(serviceErrorCode, (uint)responseOptionCode, null);
 
 						if (responseData != null && responseData.Length > 0)
 						{
-							responseData_.ResponseData = new byte[responseData.Length];
-							responseData.CopyTo(responseData_.ResponseData, 0);
+							response.ResponseData = new byte[responseData.Length];
+							responseData.CopyTo(response.ResponseData, 0);
 						}
 						else
 						{
 							// An empty array is used instead of null, so consumers and the log
 							// below can always read ResponseData.
-							responseData_.ResponseData = new byte[0];
+							response.ResponseData = new byte[0];
 						}
 
 						var sendHsiResult = new SendRequestResult(
 							sendHsiRequest.Specifier.Device,
 							CommunicationManagerStatus.OK,
-							responseData_);
+							response);
 						sendHsiRequest.SetAsCompleted(sendHsiResult);
 
 						reSendTimes = 0;
 
-						this.Logger?.Log(new CommServerLogEntry(device, "ProfibusFdiCommServer::TransferCompleted() succeeds: the response data received: " + BitConverter.ToString(responseData_.ResponseData), "FDI Method", TraceEventType.Information));
+						this.Logger?.Log(new CommServerLogEntry(device, "ProfibusFdiCommServer::TransferCompleted() succeeds: the response data received: " + BitConverter.ToString(response.ResponseData), "FDI Method", TraceEventType.Information));
 					}
 					else
 					{
