@@ -747,7 +747,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 				return;
 			}
 
-			byte[] hostPathxBytes = new UTF8Encoding().GetBytes(hostPath);
+			byte[] hostPathBytes = new UTF8Encoding().GetBytes(hostPath);
 
 			try
 			{
@@ -770,7 +770,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 					{
 						string deviceName = hostpath[0];
 						// Proceed with connect
-						if (!ConnectImplementation(hostPathxBytes, deviceName, Convert.ToUInt16(hostpath[1].Trim()), Convert.ToUInt16(hostpath[2].Trim())).IsSuccessful)
+						if (!ConnectImplementation(hostPathBytes, deviceName, Convert.ToUInt16(hostpath[1].Trim()), Convert.ToUInt16(hostpath[2].Trim())).IsSuccessful)
 						{
 							throw new Exception("Device " + deviceName + " can't be connected.", null);
 						}
@@ -808,7 +808,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 					byte[] outputs = new byte[0];
 
 					// Call the OPC-UA method for Transfer.
-					VariantCollection inputParameters = new VariantCollection { hostPathxBytes, readData, slot, subSlot, (ushort)(0xAFF0), api, outputs };
+					VariantCollection inputParameters = new VariantCollection { hostPathBytes, readData, slot, subSlot, (ushort)(0xAFF0), api, outputs };
 
 					StatusCode statusCode = opcuaClientWrapper.Call(methodParentNodeId, transferMethodId, inputParameters, out CallMethodResultCollection outputCollection);
 
