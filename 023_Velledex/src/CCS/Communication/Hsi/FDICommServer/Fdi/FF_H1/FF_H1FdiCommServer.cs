@@ -94,7 +94,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     if (xmlNcpDeviceBlock.Attributes == null)
                         continue;
 
-                    var deviceAddress1 = xmlNcpDeviceBlock.Attributes["Address"].Value;
+                    var deviceAddress = xmlNcpDeviceBlock.Attributes["Address"].Value;
                     var ordinalNumber = uint.Parse(xmlNcpDeviceBlock.Attributes["OrdinalNumber"].Value);
                     var sifConnection = bool.Parse(xmlNcpDeviceBlock.Attributes["SIFConnection"].Value);
 
@@ -105,7 +105,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 
                     // byte.Parse limits the device address to 0 to 255. Values outside that range
                     // throw.
-                    var deviceInfo = new FFH1DeviceInformation(0, 0, byte.Parse(deviceAddress1), sifConnection, ordinalNumber, 0, PdTag, deviceId);
+                    var deviceInfo = new FFH1DeviceInformation(0, 0, byte.Parse(deviceAddress), sifConnection, ordinalNumber, 0, PdTag, deviceId);
 
                     // device identification
                     System.Xml.XmlElement xmlNcpDeviceBlockIdentification = xmlNcpDeviceBlock["Identification"];
@@ -201,8 +201,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     // name "123_4_20".
                     var identifiedDeviceHierarchyItem = new IdentifiedDeviceHierarchyItem
                     {
-                        HostPath = deviceAddress1.ToString() + "," + sifConnection.ToString() + "," + ordinalNumber.ToString(),
-                        Name = deviceInfo.ManufacturerCode.ToString() + "_" + deviceInfo.DeviceTypeCode.ToString() + "_" + deviceAddress1.ToString(),
+                        HostPath = deviceAddress.ToString() + "," + sifConnection.ToString() + "," + ordinalNumber.ToString(),
+                        Name = deviceInfo.ManufacturerCode.ToString() + "_" + deviceInfo.DeviceTypeCode.ToString() + "_" + deviceAddress.ToString(),
                         DeviceInformation = deviceInfo
                     };
 
