@@ -140,18 +140,18 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                                 if (outResult == 0)
                                 {
                                     // Collect server node id and references
-                                    var res = this.GetOpcuaServerInformationAsync();
+                                    var serverInformationTask = this.GetOpcuaServerInformationAsync();
                                     // Reading Result blocks the calling thread until
                                     // GetOpcuaServerInformationAsync completes; Initialize is synchronous,
                                     // so it waits here.
-                                    if (res.Result.Item1)
+                                    if (serverInformationTask.Result.Item1)
                                     {
                                         // The node list and device list are replaced under the
                                         // same lock that Disconnect uses to clear them, so a
                                         // reader never sees one list updated without the other.
                                         lock (this._opcuaClientWrapperLockTarget)
                                         {
-                                            this._serverNodeRefDescList = res.Result.Item2;
+                                            this._serverNodeRefDescList = serverInformationTask.Result.Item2;
                                             this.ServerCommunicationDevices = this._opcuaClientWrapper.GetServerCommunicationDevices();
                                         }
 
