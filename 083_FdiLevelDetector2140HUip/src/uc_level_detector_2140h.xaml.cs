@@ -496,8 +496,8 @@ namespace Fdi.LevelDetector2140HUip
         {
 
             float floatOutput = 0;
-            uint uiTemp = UInt32.Parse(hexInput, System.Globalization.NumberStyles.AllowHexSpecifier);
-            byte[] bytes = BitConverter.GetBytes(uiTemp);
+            uint bits = UInt32.Parse(hexInput, System.Globalization.NumberStyles.AllowHexSpecifier);
+            byte[] bytes = BitConverter.GetBytes(bits);
             floatOutput = BitConverter.ToSingle(bytes, 0);
             return floatOutput;
         }
