@@ -18,7 +18,7 @@ namespace Velledex.UIPHosting
     public class LockManager : ILockManager
     {
         private readonly ILogger _logger;
-        private readonly IActivityManager _im;
+        private readonly IActivityManager _activityManager;
         private bool _lockIsEngaged;
         /// <summary>
         /// Number of lock requests counted as held. Changed only through Interlocked, so nested
@@ -30,7 +30,7 @@ namespace Velledex.UIPHosting
         ///</summary>
         public LockManager(IActivityManager activityManager, ILogger logger)
         {
-            _im = activityManager;
+            _activityManager = activityManager;
             _logger = logger;
         }
         ///<summary>
@@ -54,8 +54,8 @@ namespace Velledex.UIPHosting
 		{
             // Blocks on EndLock right away, so InitLock is synchronous and the callback is left
             // empty.
-            var asyncResult = _im.BeginLock(lockSpecifier, ar => { }, null);
-            var lockResult = _im.EndLock(asyncResult);
+            var asyncResult = _activityManager.BeginLock(lockSpecifier, ar => { }, null);
+            var lockResult = _activityManager.EndLock(asyncResult);
 
             if (lockResult.Status.IsSuccessful)
             {
@@ -116,8 +116,8 @@ namespace Velledex.UIPHosting
         ///</summary>
         private UnlockResult Exitlock_Internal(UnlockSpecifier unlockSpecifier)
 		{
-			var asyncResult = _im.BeginUnlock(unlockSpecifier, ar => { }, null);
-			var unlockResult = _im.EndUnlock(asyncResult);
+			var asyncResult = _activityManager.BeginUnlock(unlockSpecifier, ar => { }, null);
+			var unlockResult = _activityManager.EndUnlock(asyncResult);
 
 			if (unlockResult.Status.IsSuccessful)
 			{

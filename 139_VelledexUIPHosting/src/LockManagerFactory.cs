@@ -11,7 +11,7 @@ namespace Velledex.UIPHosting
     public class LockManagerFactory : ILockManagerFactory
     {
         private readonly ILogger _logger;
-        private readonly IActivityManager _im;
+        private readonly IActivityManager _activityManager;
 
         ///<summary>
         /// The LockManagerFactory constructor initializes the activity manager and logger instances.
@@ -30,7 +30,7 @@ namespace Velledex.UIPHosting
                 throw(new ArgumentNullException("logger"));
             }
 
-            _im = activityManager;
+            _activityManager = activityManager;
             _logger = logger;
         }
         ///<summary>
@@ -40,7 +40,7 @@ namespace Velledex.UIPHosting
         {
             // Every call returns a new manager with its own lock count, so nesting is counted only
             // within one manager instance.
-            return new LockManager(_im,_logger);
+            return new LockManager(_activityManager,_logger);
         }
     }
 }
