@@ -10,7 +10,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Results
     /// </summary>
     public class GetWriteAsOneSetResult
     {
-        public GetWriteAsOneSetResult(Status status, IEnumerable<Reference> waos)
+        public GetWriteAsOneSetResult(Status status, IEnumerable<Reference> writeAsOnes)
         {
             // Only the status is guarded, and the check runs before any property is set. A null
             // sequence of write-as-one groups is still accepted and is stored as passed, without
@@ -19,7 +19,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Results
             {
                 throw new ArgumentNullException(nameof(status));
             }
-            this.WriteAsOnes = waos;
+            this.WriteAsOnes = writeAsOnes;
             this.Status = status;
         }
 
