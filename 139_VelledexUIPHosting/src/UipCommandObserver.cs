@@ -9,12 +9,12 @@ namespace Velledex.UIPHosting
     public class UipCommandObserver : IUipCommandObserver
     {
         private readonly Action<WriteData> _writeCommandAction;
-        private readonly Action<TransferData> _tasnferCommandAction;
+        private readonly Action<TransferData> _transferCommandAction;
 
-        public UipCommandObserver(Action<WriteData> writeCommandAction, Action<TransferData> tasnferCommandAction)
+        public UipCommandObserver(Action<WriteData> writeCommandAction, Action<TransferData> transferCommandAction)
         {
             _writeCommandAction = writeCommandAction;
-            _tasnferCommandAction = tasnferCommandAction;
+            _transferCommandAction = transferCommandAction;
         }
 
         /// <summary>
@@ -22,9 +22,9 @@ namespace Velledex.UIPHosting
         /// </summary>
         public void NotifyTransferCommand(TransferData transferData)
         {
-            if (_tasnferCommandAction != null)
+            if (_transferCommandAction != null)
             {
-                _tasnferCommandAction?.Invoke(transferData);
+                _transferCommandAction?.Invoke(transferData);
             }
         }
 
