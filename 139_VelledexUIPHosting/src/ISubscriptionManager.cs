@@ -83,8 +83,8 @@ namespace Velledex.UIPHosting
         /// <summary>
         /// This method will check for the subscription Identifier
         /// </summary>
-        /// <param name="tmpSubId">Subscription Identifier</param>
+        /// <param name="subscriptionId">Subscription Identifier</param>
         /// <returns>true if valid subscription Identifier</returns>
-        bool IsValidSubscriptionId(SubscriptionId tmpSubId);
+        bool IsValidSubscriptionId(SubscriptionId subscriptionId);
     }
 }

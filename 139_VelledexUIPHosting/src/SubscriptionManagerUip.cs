@@ -458,9 +458,9 @@ namespace Velledex.UIPHosting
         /// <summary>
         /// An id counts as valid from a successful create until it is deleted.
         /// </summary>
-        public bool IsValidSubscriptionId(SubscriptionId tmpSubId)
+        public bool IsValidSubscriptionId(SubscriptionId subscriptionId)
         {
-            return _subscriptionBasicInformations.ContainsKey(tmpSubId);
+            return _subscriptionBasicInformations.ContainsKey(subscriptionId);
         }
 
         /// <summary>
