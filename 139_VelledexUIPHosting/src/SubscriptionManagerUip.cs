@@ -245,11 +245,11 @@ namespace Velledex.UIPHosting
             }
         }
 
-        private void AddSubscribeResult(Guid key, MonitoredItemId itemId, SubscribeResult subRlt)
+        private void AddSubscribeResult(Guid key, MonitoredItemId itemId, SubscribeResult subscribeResult)
         {
             lock (_subscribeResponse)
             {
-                _subscribeResponse[key][itemId].SubscribeResult = subRlt;
+                _subscribeResponse[key][itemId].SubscribeResult = subscribeResult;
             }
         }
 
