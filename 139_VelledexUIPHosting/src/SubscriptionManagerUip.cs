@@ -334,11 +334,11 @@ namespace Velledex.UIPHosting
         {
         }
 
-        private void DoUnsubscribe(object s)
+        private void DoUnsubscribe(object state)
         {
             try
             {
-                var data = ((Tuple<SubscriptionId, FdiList<MonitoredItemId>, AsyncResult<FdiList<UnsubscribeResult>>>)s);
+                var data = ((Tuple<SubscriptionId, FdiList<MonitoredItemId>, AsyncResult<FdiList<UnsubscribeResult>>>)state);
                 var result = new FdiList<UnsubscribeResult>();
                 foreach (var itemId in data.Item2)
                 {
@@ -374,7 +374,7 @@ namespace Velledex.UIPHosting
             catch (Exception ex)
             {
                 _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - DoUnsubscribe", "Issue in DoUnsubscribe" + ex.Message);
-                if (s is Tuple<SubscriptionId, FdiList<MonitoredItemId>, AsyncResult<FdiList<UnsubscribeResult>>> failedData && !failedData.Item3.IsCompleted)
+                if (state is Tuple<SubscriptionId, FdiList<MonitoredItemId>, AsyncResult<FdiList<UnsubscribeResult>>> failedData && !failedData.Item3.IsCompleted)
                 {
                     failedData.Item3.SetAsCompleted(null, ex, false);
                 }
