@@ -417,33 +417,33 @@ namespace Velledex.UIPHosting
         /// <summary>
         /// cCvert CCS Browse Result to FDI Browse Result
         /// </summary>
-        /// <param name="brResult"></param>
+        /// <param name="browseResult"></param>
         /// <returns></returns>
-        private FdiList<BrowseResult> ConvertCCSBrowseResultToFDI(Velledex.CCS.InformationModel.Interfaces.Results.BrowseResult brResult)
+        private FdiList<BrowseResult> ConvertCCSBrowseResultToFDI(Velledex.CCS.InformationModel.Interfaces.Results.BrowseResult browseResult)
         {
 
-            FdiList<Fdi.DeviceAccess.BrowseResult> objFDIBrowseResult = new FdiList<Fdi.DeviceAccess.BrowseResult>();
+            FdiList<Fdi.DeviceAccess.BrowseResult> fdiBrowseResults = new FdiList<Fdi.DeviceAccess.BrowseResult>();
             try
             {
 
                 // The references are copied into a new list, so the loop does not enumerate the
                 // source collection directly.
-                foreach (var objCCSBrowseResult in new List<IReference>(brResult.References))
+                foreach (var reference in new List<IReference>(browseResult.References))
                 {
                     // The reported path is the parent browse name plus the child browse name. For
                     // example, parent "ParameterSet" and child "Temp" give "/ParameterSet/Temp".
-                    string browsePath = "/" + brResult.Node.BrowseName + "/" + objCCSBrowseResult.Target.BrowseName;
+                    string browsePath = "/" + browseResult.Node.BrowseName + "/" + reference.Target.BrowseName;
 
                     // Only the "Name" attribute of each child is read, addressed by its browse
                     // path with the root removed and scoped to the connected device.
-                    var specifier = new ReadSpecifier(activityManager.RootNodeId, MonitoredItemTypeResolver.GetBrowsePathWithNoRoot(objCCSBrowseResult.Target.BrowsePath),
+                    var specifier = new ReadSpecifier(activityManager.RootNodeId, MonitoredItemTypeResolver.GetBrowsePathWithNoRoot(reference.Target.BrowsePath),
                         new[] { "Name" }, callContext, ConnectedDeviceSystemId);
 
                     // The read is started and then ended at once, so children are read one after
                     // another on the browse thread. The empty callback is never relied on.
                     IAsyncResult readAsyncResult = activityManager.BeginRead(specifier, readAsync => { }, null);
                     var ccsReadResult = activityManager.EndRead(readAsyncResult);
-                    ReadResult readResult = ConvertCCSReadResultToFDI(ccsReadResult, MonitoredItemTypeResolver.GetBrowsePathWithNoRoot(objCCSBrowseResult.Target.BrowsePath), callContext, activityManager);
+                    ReadResult readResult = ConvertCCSReadResultToFDI(ccsReadResult, MonitoredItemTypeResolver.GetBrowsePathWithNoRoot(reference.Target.BrowsePath), callContext, activityManager);
 
                     // A child whose name cannot be read is left out and traced. It does not fail
                     // the whole browse.
@@ -451,12 +451,12 @@ namespace Velledex.UIPHosting
                     {
 
                         // add the new element
-                        BrowseResult fdiObjResult = new BrowseResult(browsePath, objCCSBrowseResult.Target.BrowseName, readResult.Value.Value.ToString());
-                        objFDIBrowseResult.Add(fdiObjResult);
+                        BrowseResult childResult = new BrowseResult(browsePath, reference.Target.BrowseName, readResult.Value.Value.ToString());
+                        fdiBrowseResults.Add(childResult);
                     }
                     else
                     {
-                        trace.TraceEvent(Fdi.Frame.TraceEventTypes.Error, "UIP Hosting - ConvertCCSBrowseResultToFDI", "ConvertCCSBrowseResultToFDI failed to read parameter attribute" + objCCSBrowseResult.Target.BrowsePath);
+                        trace.TraceEvent(Fdi.Frame.TraceEventTypes.Error, "UIP Hosting - ConvertCCSBrowseResultToFDI", "ConvertCCSBrowseResultToFDI failed to read parameter attribute" + reference.Target.BrowsePath);
                     }
                 }
 
@@ -466,9 +466,9 @@ namespace Velledex.UIPHosting
                 trace.TraceEvent(Fdi.Frame.TraceEventTypes.Error, "UIP Hosting - ConvertCCSBrowseResultToFDIBrowseResult", "Issue in converting CCS browse result to FDI browse result: " + ex.StackTrace);
                 // Any exception discards the children gathered so far and returns null instead of
                 // a partial list.
-                objFDIBrowseResult = null;
+                fdiBrowseResults = null;
             }
-            return objFDIBrowseResult;
+            return fdiBrowseResults;
 
         }
 
