@@ -22,9 +22,9 @@ namespace Velledex.UIPHosting
         /// without consulting IsSuccessful. Any unlisted value within a known enum becomes
         /// StatusCode.Bad.
         /// </summary>
-        private StatusCode ConvertIResultToFDIStatusCode(IResult res)
+        private StatusCode ConvertIResultToFDIStatusCode(IResult result)
         {
-            switch (res.Status.StatusData)
+            switch (result.Status.StatusData)
             {
                 case ConfigurationStatusCode x:
                     switch (x)
@@ -62,7 +62,7 @@ namespace Velledex.UIPHosting
                 // For information-model results IsSuccessful is checked before the code itself, so
                 // any successful result maps to Good whatever its StatusData value.
                 case InformationModelStatus x :
-                    if (res.Status.IsSuccessful)
+                    if (result.Status.IsSuccessful)
                     {
                         return StatusCode.Good;
                     }
@@ -113,7 +113,7 @@ namespace Velledex.UIPHosting
 
             // Reached only when StatusData is none of the three enums above, since every branch of
             // the first switch returns.
-            switch (res.Status.StatusData)
+            switch (result.Status.StatusData)
             {
                 // EddWrapperErrorType has only two outcomes here: Success becomes Good and every
                 // other value becomes Bad.
@@ -128,7 +128,7 @@ namespace Velledex.UIPHosting
 
             // Fallback for any unrecognised status type, including a null StatusData, which
             // matches no type pattern. The result then depends only on IsSuccessful.
-            if (res.Status.IsSuccessful)
+            if (result.Status.IsSuccessful)
             {
                 return StatusCode.Good;
             }
