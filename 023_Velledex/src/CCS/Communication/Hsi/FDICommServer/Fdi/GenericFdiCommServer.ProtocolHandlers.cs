@@ -118,17 +118,17 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         /// <param name="strChannelName">Channel name parsed</param>
         private void SeperateHostPath(string hostPath, out string strNodeName, out string strChannelName)
         {
-            string[] strArray;
+            string[] hostPathParts;
             // Only the last two comma-separated segments are used. For example, "a, Dev1,
             // PROFINETDeviceType" gives channel "PROFINETDeviceType" and node name "Dev1,
             // PROFINETDeviceType"; any leading segments are ignored.
-            strArray = hostPath.Split(',');
+            hostPathParts = hostPath.Split(',');
             // A path with no comma cannot supply both parts, so it is rejected with an exception
             // rather than returning partial names.
-            if (strArray.Length >= 2)
+            if (hostPathParts.Length >= 2)
             {
-                strChannelName = (strArray[strArray.Length - 1]).Trim();
-                String strDeviceName = ((strArray[strArray.Length - 2])).Trim();
+                strChannelName = (hostPathParts[hostPathParts.Length - 1]).Trim();
+                String strDeviceName = ((hostPathParts[hostPathParts.Length - 2])).Trim();
                 // The node name includes the channel, so the same device on two channels gets two
                 // separate cache keys.
                 strNodeName = strDeviceName + ", " + strChannelName;
