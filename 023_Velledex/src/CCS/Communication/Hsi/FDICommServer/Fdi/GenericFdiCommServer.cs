@@ -308,17 +308,17 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
         /// <summary>
         /// Returns true if the specified string is a valid URL
         /// </summary>
-        /// <param name="str">input string</param>
+        /// <param name="url">input string</param>
         /// <returns></returns>
-        private static bool IsValidUrl(string str)
+        private static bool IsValidUrl(string url)
         {
             // Short-circuits null or blank input before Uri.TryCreate.
-            if (string.IsNullOrWhiteSpace(str))
+            if (string.IsNullOrWhiteSpace(url))
                 return false;
             Uri uri;
             // Only absolute URIs with the opc.tcp scheme pass, in any letter case; http or
             // relative forms are rejected.
-            return Uri.TryCreate(str, UriKind.Absolute, out uri) && uri.Scheme.Equals("opc.tcp", StringComparison.CurrentCultureIgnoreCase);
+            return Uri.TryCreate(url, UriKind.Absolute, out uri) && uri.Scheme.Equals("opc.tcp", StringComparison.CurrentCultureIgnoreCase);
         }
 
         /// <summary>
