@@ -161,9 +161,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 var status = new Status(status: StatusType.Success);
                 // The result holds every root item collected; an empty menu list still reports
                 // success with an empty collection.
-                var buildMenuResult = new BuildMenuResult(status, result.AsEnumerable());
-
-                return buildMenuResult;
+                return new BuildMenuResult(status, result.AsEnumerable());
             }
             catch (Exception ex)
             {
@@ -182,9 +180,7 @@ namespace Velledex.DeviceModel.Core.NavigationControlMenuBuilders
                 // The type stays Success while isSuccess is false; callers must check the success
                 // flag, not the type. The item collection is null on this path.
                 var status = new Status(null, StatusType.Success, false);
-                var buildMenuResult = new BuildMenuResult(status, null);
-
-                return buildMenuResult;
+                return new BuildMenuResult(status, null);
             }
         }
     }
