@@ -116,7 +116,6 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         /// </summary>
         private async Task<ITopLevelMenuItem> GetMenuInfo(DeviceMenu menu, List<IMenuRule> menuRules, List<IBlockItem> blocks, IDeviceTypeInfoProvider deviceInfo, IDeviceDataSource dataSource, string browsePath)
         {
-            var data = dataSource;
             string label;
             List<IBlockMenuItem> blockMenuItems = new List<IBlockMenuItem>();
 
@@ -154,11 +153,11 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
                         await Task.Factory.StartNew(() =>
                         {
-                            uidLayout = data.GetUidLayout(funcGroup);
+                            uidLayout = dataSource.GetUidLayout(funcGroup);
                             menuSourceType = menuRule.GetMenuType();
                             // If the UID gives no layout (None), the rule's default layout is used
                             // instead.
-                            layout = menuRule.GetMenuLayoutFromUid(data, funcGroup);
+                            layout = menuRule.GetMenuLayoutFromUid(dataSource, funcGroup);
 
                             if (layout == LayoutStyle.NotDefined)
                                 layout = menuRule.GetMenuLayout();
