@@ -265,8 +265,7 @@ namespace Velledex.UIPHosting
             // The browse's AsyncState must be the AsyncResult created in BeginBrowse. This cast
             // sits outside the try block, so a mismatch throws out of the callback and never
             // completes the AsyncResult.
-            var browseTask = result;
-            var asyncResult = (AsyncResult<FdiList<BrowseResult>>)browseTask.AsyncState;
+            var asyncResult = (AsyncResult<FdiList<BrowseResult>>)result.AsyncState;
 
             try
             {
@@ -302,7 +301,7 @@ namespace Velledex.UIPHosting
                 StatusCodes.InformationModelStatus status;
 
                 // EndBrowse is called only for requests that are neither completed nor cancelled.
-                var browseResult = activityManager.EndBrowse(browseTask);
+                var browseResult = activityManager.EndBrowse(result);
                 if (browseResult != null && browseResult.Status.IsSuccessful && browseResult.References != null)
                 {
                     trace.TraceEvent(Fdi.Frame.TraceEventTypes.Information, "UIP Hosting -  DoBrowse", "BeginBrowse - Successful!");
