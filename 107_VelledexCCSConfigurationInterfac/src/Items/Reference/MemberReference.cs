@@ -58,23 +58,23 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
 			if (Identifier is IdedValueItemReferenceIdentifier && Identifier.ResolvedItemType == ItemTypeEnum.Bit)
 			{
 				IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier = (IdedValueItemReferenceIdentifier)Identifier;
-				List<ReferenceIdentifierElement> list = new List<ReferenceIdentifierElement>();
+				List<ReferenceIdentifierElement> elements = new List<ReferenceIdentifierElement>();
 				foreach (ReferenceIdentifierElement referenceIdentifierElement in idedValueItemReferenceIdentifier.ValueAccessKey.KeyElements)
 				{
 					// Dropping every bit element leaves the key path to the containing variable.
 					if (referenceIdentifierElement.ItemType != ItemTypeEnum.Bit)
 					{
-						list.Add(referenceIdentifierElement);
+						elements.Add(referenceIdentifierElement);
 					}
 				}
 				// The same key serves as both keys of the new identifier.
-				CompoundKey keyElements = new CompoundKey(list);
-				IdedValueItemReferenceIdentifier ddItemRefIdent = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, keyElements, keyElements);
+				CompoundKey newKey = new CompoundKey(elements);
+				IdedValueItemReferenceIdentifier ddItemRefIdent = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, newKey, newKey);
 				// Brackets are stripped from the item name, so "[Status]" becomes "Status".
 				string name = ((IdedItem)base.DdItem).Name.Replace("[", "").Replace("]", "");
 				// Last() throws if only bit elements were present; the last remaining element
 				// supplies the variable id.
-				return new MemberReference(ddItemRefIdent, new Variable(name, keyElements.KeyElements.Last().ItemId), MemberName, MemberDescription, MemberHelp);
+				return new MemberReference(ddItemRefIdent, new Variable(name, newKey.KeyElements.Last().ItemId), MemberName, MemberDescription, MemberHelp);
 			}
 			return this;
 		}

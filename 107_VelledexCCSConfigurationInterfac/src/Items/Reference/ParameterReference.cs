@@ -35,20 +35,20 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
 			if (Identifier is IdedValueItemReferenceIdentifier && Identifier.ResolvedItemType == ItemTypeEnum.Bit)
 			{
 				IdedValueItemReferenceIdentifier idedValueItemReferenceIdentifier = (IdedValueItemReferenceIdentifier)Identifier;
-				List<ReferenceIdentifierElement> list = new List<ReferenceIdentifierElement>();
+				List<ReferenceIdentifierElement> elements = new List<ReferenceIdentifierElement>();
 				foreach (ReferenceIdentifierElement referenceIdentifierElement in idedValueItemReferenceIdentifier.ValueAccessKey.KeyElements)
 				{
 					// Every element typed as a bit is removed, so only the path to the variable
 					// stays.
 					if (referenceIdentifierElement.ItemType != ItemTypeEnum.Bit)
 					{
-						list.Add(referenceIdentifierElement);
+						elements.Add(referenceIdentifierElement);
 					}
 				}
-				CompoundKey keyElements = new CompoundKey(list);
+				CompoundKey newKey = new CompoundKey(elements);
 				// Unlike the member version, the new variable reuses ParameterName unchanged;
 				// Last() throws on an empty key.
-				return new ParameterReference(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, keyElements, keyElements), new Variable(ParameterName, keyElements.KeyElements.Last().ItemId), ParameterName);
+				return new ParameterReference(new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable, newKey, newKey), new Variable(ParameterName, newKey.KeyElements.Last().ItemId), ParameterName);
 			}
 			return this;
 		}
