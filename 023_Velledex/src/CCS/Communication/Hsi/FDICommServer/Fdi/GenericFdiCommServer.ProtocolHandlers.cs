@@ -212,13 +212,13 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
 
                 // Reached when server communication devices is empty or the node is already
                 // cached.
-                if (!(this._protocolHandlers.TryGetValue(strNodeName, out IProtocolHandler protocolHandlerdata)))
+                if (!(this._protocolHandlers.TryGetValue(strNodeName, out IProtocolHandler cachedProtocolHandler)))
                 {
                     _logger?.Log(new FDICommServer.Common.CommServerLogEntry(hostPath, "GenericFdiCommServer::FindProtocolHandler(): ERROR - no protocol handler is found for " + strNodeName, "FDI Method", TraceEventType.Error));
                     return null;
                 }
 
-                commProtocolHandler = protocolHandlerdata;
+                commProtocolHandler = cachedProtocolHandler;
             }
 
             return commProtocolHandler;
