@@ -75,12 +75,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                         }
                         else
                         {
-                            Variant tmp = outputArguments[0];
+                            Variant outputArgument = outputArguments[0];
                             int resetScan;
                             // The value is parsed through its string form, so any numeric type or
                             // numeric string is accepted; a value that does not parse leaves the
                             // default status without logging.
-                            if (tmp.Value != null && Int32.TryParse(tmp.Value.ToString(), out resetScan))
+                            if (outputArgument.Value != null && Int32.TryParse(outputArgument.Value.ToString(), out resetScan))
                             {
                                 // The device's integer becomes the status code, while success
                                 // comes from the transport status of the call.
