@@ -106,10 +106,10 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         /// <summary>
         /// Function to return a ITopLevelMenuItem object representing the input View
         /// </summary>
-        /// <param name="pView">Input View that must be supported</param>
-        /// <param name="pRules">List of all the rules that are specified under specifier</param>
+        /// <param name="menu">Input View that must be supported</param>
+        /// <param name="menuRules">List of all the rules that are specified under specifier</param>
         /// <returns>ITopLevelMenuItem</returns>
-        private ITopLevelMenuItem GetSupportedViewMenu(DeviceMenu pView, List<IMenuRule> pRules
+        private ITopLevelMenuItem GetSupportedViewMenu(DeviceMenu menu, List<IMenuRule> menuRules
             , List<ITopLevelFunctionalGroup> topLevelFunctionalGroups, IDeviceTypeInfoProvider deviceInfo
             , IDeviceDataSource dataSource, IView view)
         {
@@ -130,16 +130,16 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
             if (deviceInfo != null)
             {
-                // Check to see if the pView has been overridden
-                menuLabel = deviceInfo.GetLabelOverride(pView);
+                // Check to see if the menu has been overridden
+                menuLabel = deviceInfo.GetLabelOverride(menu);
                 rowBreakAfterNonInlineImage = deviceInfo.RowbreakAfterNonInlineImage();
 
                 // Populate the return variables
-                menuType = deviceInfo.GetLayoutSourceOverride(pView);
+                menuType = deviceInfo.GetLayoutSourceOverride(menu);
 
                 menuLayout = MenuHelper.GetLayout(menuType);
 
-                layoutMenuSourceOverride = deviceInfo.GetLayoutMenuSourceOverride(pView);
+                layoutMenuSourceOverride = deviceInfo.GetLayoutMenuSourceOverride(menu);
 
                 var menuInformationLogMessage = new StringBuilder();
                 menuInformationLogMessage.AppendLine("Menu Override Information: ");
@@ -172,15 +172,15 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             {
                 // The rules look up the EDDL menu mapped from the requested view, not the view
                 // itself.
-                DeviceMenu activeDeviceMenu = MenuHelper.GetEddlMenu(pView);
+                DeviceMenu activeDeviceMenu = MenuHelper.GetEddlMenu(menu);
 
-                foreach (IMenuRule pRule in pRules)
+                foreach (IMenuRule menuRule in menuRules)
                 {
                     // A wireless root-menu rule in the list makes the device root-menu rule skip
                     // the operate menus, unless the layout is already Cyvovan or CyvovanWithNoRowbreaksAfterNonInlineImage; the loop then
                     // falls through to the next rule.
-                    if (pRules.Any(rule => rule.GetType() == typeof(WirelessRootMenuRule))
-                        && pRule.GetType() == typeof(DeviceRootMenuRule)
+                    if (menuRules.Any(rule => rule.GetType() == typeof(WirelessRootMenuRule))
+                        && menuRule.GetType() == typeof(DeviceRootMenuRule)
                         && menuLayout != LayoutStyle.Cyvovan
                         && menuLayout != LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage
                         && (activeDeviceMenu == DeviceMenu.OperateBasic || activeDeviceMenu == DeviceMenu.OperateAdvanced))
@@ -192,10 +192,10 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
 
                     // The first rule that returns a group wins; it also supplies the menu type,
                     // layout and behaviour used below.
-                    functionalGroup = pRule.TryGetMenu(topLevelFunctionalGroups, activeDeviceMenu);
+                    functionalGroup = menuRule.TryGetMenu(topLevelFunctionalGroups, activeDeviceMenu);
                     if (functionalGroup != null)
                     {
-                        activeMenuRule = pRule;
+                        activeMenuRule = menuRule;
                         // With image row breaks turned off, Cyvovan and Default both become CyvovanWithNoRowbreaksAfterNonInlineImage,
                         // and the rule is told too, so the Default step below is never reached
                         // for this menu.
@@ -238,20 +238,20 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             // then the MenuHelper default; tools and setup menus skip the data-source label.
             if (String.IsNullOrEmpty(menuLabel))
             {
-                if (pView != DeviceMenu.DeviceIndTools && pView != DeviceMenu.Setup)
+                if (menu != DeviceMenu.DeviceIndTools && menu != DeviceMenu.Setup)
                 {
                     menuLabel = dataSource.GetMenuLabel(functionalGroup);
                 }
 
                 if (String.IsNullOrEmpty(menuLabel))
                 {
-                    menuLabel = MenuHelper.HandleMenuLabel(pView);
+                    menuLabel = MenuHelper.HandleMenuLabel(menu);
                 }
             }
 
             // Build the menu given the building blocks (Functional Group, Label, and Rules) of the menu
             topLevelMenuItem = new DeviceTopLevelMenuItem(
-                functionalGroup, menuLayout, menuType, menuLabel, pView, activeMenuRule.GetBehavior(), new DeviceParameterListProvider(view), "");
+                functionalGroup, menuLayout, menuType, menuLabel, menu, activeMenuRule.GetBehavior(), new DeviceParameterListProvider(view), "");
 
             // Log out the completed menu that the logic accumulated
             StringBuilder messageBuilder = new StringBuilder();
