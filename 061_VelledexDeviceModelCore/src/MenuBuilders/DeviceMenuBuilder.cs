@@ -56,20 +56,20 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 ITopLevelMenuItem topLevelMenu = GetSupportedViewMenu(viewMenu, specifier.MenuRules, topLevelFunctionalGroups, deviceInfo, dataSource, specifier.View);
                 // Only DeviceTopLevelMenuItem results are kept, so a null result or any other item
                 // type is dropped from the compare list.
-                DeviceTopLevelMenuItem pDeviceTopLevelMenuItem = topLevelMenu as DeviceTopLevelMenuItem;
-                if (pDeviceTopLevelMenuItem != null)
+                DeviceTopLevelMenuItem deviceMenuItem = topLevelMenu as DeviceTopLevelMenuItem;
+                if (deviceMenuItem != null)
                 {
                     // For comparison the tools menu is rebuilt with a nested renderer behaviour of
                     // all false, while the outer flags are copied from the original item's
                     // behaviour.
                     if (viewMenu == DeviceMenu.DeviceIndTools)
                     {
-                        IRendererBehavior pRendererBehavior = new RendererBehavior(false, false, false);
-                        ICompareRendererBehavior ppRendererBehavior = new CompareRendererBehavior(pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowValueOutOfRangeInputs, pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowUserMethodsToRun, pDeviceTopLevelMenuItem.RendererBehavior.ShouldAllowUipsToRun, pRendererBehavior);
+                        IRendererBehavior baseBehavior = new RendererBehavior(false, false, false);
+                        ICompareRendererBehavior compareBehavior = new CompareRendererBehavior(deviceMenuItem.RendererBehavior.ShouldAllowValueOutOfRangeInputs, deviceMenuItem.RendererBehavior.ShouldAllowUserMethodsToRun, deviceMenuItem.RendererBehavior.ShouldAllowUipsToRun, baseBehavior);
                         // The functional group is passed twice, once for each side of the
                         // comparison.
-                        CompareDeviceTopLevelMenuItem pCompareIndTopLevelItem = new CompareDeviceTopLevelMenuItem(pDeviceTopLevelMenuItem.TopLevelFunctionalGroup, pDeviceTopLevelMenuItem.TopLevelFunctionalGroup, pDeviceTopLevelMenuItem.Layout, pDeviceTopLevelMenuItem.MenuSourceType, pDeviceTopLevelMenuItem.Label, pDeviceTopLevelMenuItem.Name, pDeviceTopLevelMenuItem.Help, ppRendererBehavior);
-                        menuList.Add(pCompareIndTopLevelItem);
+                        CompareDeviceTopLevelMenuItem compareMenuItem = new CompareDeviceTopLevelMenuItem(deviceMenuItem.TopLevelFunctionalGroup, deviceMenuItem.TopLevelFunctionalGroup, deviceMenuItem.Layout, deviceMenuItem.MenuSourceType, deviceMenuItem.Label, deviceMenuItem.Name, deviceMenuItem.Help, compareBehavior);
+                        menuList.Add(compareMenuItem);
 
                     }
                     else
