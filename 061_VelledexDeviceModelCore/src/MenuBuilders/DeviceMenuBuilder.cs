@@ -34,8 +34,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
         public virtual List<ITopLevelMenuItem> Build(CompareMenuBuilderSpecifier specifier, IDeviceTypeInfoProvider deviceInfo, IDeviceDataSource dataSource)
         {
             List<ITopLevelMenuItem> menuList = new List<ITopLevelMenuItem>();
-            MenuBuilderLogEntry pMenuBuilderLogEntry = new MenuBuilderLogEntry("Retrieving Compare topLevelFunctionalGroup items");
-            Logger.Log(pMenuBuilderLogEntry);
+            MenuBuilderLogEntry logEntry = new MenuBuilderLogEntry("Retrieving Compare topLevelFunctionalGroup items");
+            Logger.Log(logEntry);
             List<ITopLevelFunctionalGroup> topLevelFunctionalGroups = dataSource.GetTopLevelFunctionalGroups(specifier.View);
 
             var itemListLogMessage = new StringBuilder();
@@ -47,8 +47,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             }
 
             var logMessage = itemListLogMessage.ToString();
-            pMenuBuilderLogEntry = new MenuBuilderLogEntry(logMessage);
-            Logger.Log(pMenuBuilderLogEntry);
+            logEntry = new MenuBuilderLogEntry(logMessage);
+            Logger.Log(logEntry);
 
 
             foreach (var viewMenu in specifier.Menus)
@@ -126,7 +126,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             bool rowBreakAfterNonInlineImage = true;
 
 
-            MenuBuilderLogEntry pMenuBuilderLogEntry;
+            MenuBuilderLogEntry logEntry;
 
             if (deviceInfo != null)
             {
@@ -149,8 +149,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 menuInformationLogMessage.AppendLine("\tlayoutMenuSourceOverride: " + layoutMenuSourceOverride);
                 menuInformationLogMessage.AppendLine($"rowBreakAfterNonInlineImage: {rowBreakAfterNonInlineImage}");
                 var logMessage = menuInformationLogMessage.ToString();
-                pMenuBuilderLogEntry = new MenuBuilderLogEntry(logMessage);
-                Logger.Log(pMenuBuilderLogEntry);
+                logEntry = new MenuBuilderLogEntry(logMessage);
+                Logger.Log(logEntry);
             }
 
             // A non-empty source override bypasses the rule list entirely: the override rule looks
@@ -185,8 +185,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                         && menuLayout != LayoutStyle.CyvovanWithNoRowbreaksAfterNonInlineImage
                         && (activeDeviceMenu == DeviceMenu.OperateBasic || activeDeviceMenu == DeviceMenu.OperateAdvanced))
                     {
-                        pMenuBuilderLogEntry = new MenuBuilderLogEntry("Skip the current rule if high latency and device_root_menu is existing but deviceinfo does not indicate to use EDDL rules based on the workflow for HART high latency device");
-                        Logger.Log(pMenuBuilderLogEntry);
+                        logEntry = new MenuBuilderLogEntry("Skip the current rule if high latency and device_root_menu is existing but deviceinfo does not indicate to use EDDL rules based on the workflow for HART high latency device");
+                        Logger.Log(logEntry);
                         continue;
                     }
 
@@ -216,8 +216,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
                 return null;
             }
 
-            pMenuBuilderLogEntry = new MenuBuilderLogEntry("funcionalGroup [BrowseName: " + functionalGroup?.BrowseName + " BrowsePath: " + functionalGroup?.BrowsePath + "]");
-            Logger.Log(pMenuBuilderLogEntry);
+            logEntry = new MenuBuilderLogEntry("funcionalGroup [BrowseName: " + functionalGroup?.BrowseName + " BrowsePath: " + functionalGroup?.BrowsePath + "]");
+            Logger.Log(logEntry);
 
             // Default doubles as "not decided yet": the matching rule supplies the menu type,
             // then the layout from the UID, and only if that is still Default does the rule's
@@ -225,7 +225,7 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             if (menuLayout == LayoutStyle.Default)
             {
                 // This logs the same group entry a second time.
-                Logger.Log(pMenuBuilderLogEntry);
+                Logger.Log(logEntry);
                 menuType = activeMenuRule.GetMenuType();
                 menuLayout = activeMenuRule.GetMenuLayoutFromUid(dataSource, functionalGroup);
                 if (menuLayout == LayoutStyle.Default)
@@ -259,8 +259,8 @@ namespace Velledex.DeviceModel.Core.MenuBuilders
             messageBuilder.AppendLine($"\nName: {topLevelMenuItem.Name}");
             messageBuilder.AppendLine("\nLabel: " + topLevelMenuItem.Label);
             messageBuilder.AppendLine("\nBrowsePath: " + topLevelMenuItem.BrowsePath);
-            pMenuBuilderLogEntry = new MenuBuilderLogEntry(messageBuilder.ToString());
-            Logger.Log(pMenuBuilderLogEntry);
+            logEntry = new MenuBuilderLogEntry(messageBuilder.ToString());
+            Logger.Log(logEntry);
 
             return topLevelMenuItem;
         }
