@@ -424,8 +424,8 @@ namespace Velledex.UIPHosting
             {
                 // The callback is empty and EndRead blocks, so this read runs synchronously on the
                 // CCS callback thread.
-                IAsyncResult IAsyncResult = ActivityManager.BeginRead(readSpecifier, ar => { }, null);
-                readSpecifierResult = ActivityManager.EndRead(IAsyncResult);
+                IAsyncResult readAsyncResult = ActivityManager.BeginRead(readSpecifier, ar => { }, null);
+                readSpecifierResult = ActivityManager.EndRead(readAsyncResult);
             }
             catch (Exception)
             {
