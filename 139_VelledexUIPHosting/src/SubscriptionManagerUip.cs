@@ -203,10 +203,10 @@ namespace Velledex.UIPHosting
                 Guid groupId = asyncDataRequestState.GroupId;
                 MonitoredItemId monitoredItemId = monitoredSubscriptionItem.MonitoredItemId;
                 AsyncResult<FdiList<SubscribeResult>> result = asyncDataRequestState.AynscResult;
-                SubscribeResult rltval = monitoredSubscriptionItem.EndSubscribe(asyncResult);
+                SubscribeResult itemResult = monitoredSubscriptionItem.EndSubscribe(asyncResult);
                 // The result is recorded before the completeness check, so the last item to answer
                 // sees its own entry filled.
-                AddSubscribeResult(groupId, monitoredItemId, rltval);
+                AddSubscribeResult(groupId, monitoredItemId, itemResult);
                 if (IsGroupResponseAvailable(groupId))
                 {
                     FdiList<SubscribeResult> fdiSubscribeResults = new FdiList<SubscribeResult>();
