@@ -962,8 +962,8 @@ namespace Velledex.UIPHosting
         {
             // The baseline is replaced before the comparison, so a value counts as new only once;
             // the next identical value compares equal.
-            DataValue myValue = _previousPublishedValue;
-            StatusCode myQualifier = _previousPublishedQualifier;
+            DataValue previousValue = _previousPublishedValue;
+            StatusCode previousQualifier = _previousPublishedQualifier;
             _previousPublishedValue = value;
             _previousPublishedQualifier = qualifier;
 
@@ -971,19 +971,19 @@ namespace Velledex.UIPHosting
 
             // There is no baseline before the first publish, so the first value always counts as
             // changed.
-            if (myValue == null)
+            if (previousValue == null)
             {
                 returnValue = true;
             }
-            else if (value.DataType != myValue.DataType)
+            else if (value.DataType != previousValue.DataType)
             {
                 returnValue = true;
             }
-            else if (!value.Value.Equals(myValue.Value))
+            else if (!value.Value.Equals(previousValue.Value))
             {
                 returnValue = true;
             }
-            else if (qualifier != myQualifier)
+            else if (qualifier != previousQualifier)
             {
                 returnValue = true;
             }
