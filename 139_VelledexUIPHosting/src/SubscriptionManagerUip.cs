@@ -133,14 +133,14 @@ namespace Velledex.UIPHosting
 
             // One Guid per call groups all of its items, so that their separate callbacks can
             // complete the single result given back to the caller.
-            Guid id = Guid.NewGuid();
-            Dictionary<MonitoredItemId, MonitoredItemResponse> methodCallResponse = new Dictionary<MonitoredItemId, MonitoredItemResponse>();
+            Guid groupId = Guid.NewGuid();
+            Dictionary<MonitoredItemId, MonitoredItemResponse> itemResponses = new Dictionary<MonitoredItemId, MonitoredItemResponse>();
             foreach (MonitoredItemSpecifier monitoredItemSpecifier in monitoredItemsToAdd)
             {
                 MonitoredItemId monitoredItemId = new MonitoredItemId();
                 // A null SubscribeResult marks an item as still pending. The group is complete
                 // once no entry is null.
-                methodCallResponse.Add(monitoredItemId, new MonitoredItemResponse { MonitoredItemSpecifier = monitoredItemSpecifier, SubscribeResult = null });
+                itemResponses.Add(monitoredItemId, new MonitoredItemResponse { MonitoredItemSpecifier = monitoredItemSpecifier, SubscribeResult = null });
                 sb.AppendLine(string.Format("\tMonitoredItemId [{0}] - NodePath[{1}]", monitoredItemId.ToFullString(), monitoredItemSpecifier.Node.NodePath));
             }
 
@@ -149,14 +149,14 @@ namespace Velledex.UIPHosting
             // without the entry.
             lock (_subscribeResponse)
             {
-                _subscribeResponse.Add(id, methodCallResponse);
+                _subscribeResponse.Add(groupId, itemResponses);
             }
 
-            foreach (KeyValuePair<MonitoredItemId, MonitoredItemResponse> keyValuePair in methodCallResponse)
+            foreach (KeyValuePair<MonitoredItemId, MonitoredItemResponse> keyValuePair in itemResponses)
             {
                 MonitoredItemId monitoredItemId = keyValuePair.Key;
 
-                MonitoredSubscriptionItem info = new MonitoredSubscriptionItem(
+                MonitoredSubscriptionItem monitoredSubscriptionItem = new MonitoredSubscriptionItem(
                     _activityManager,
                     _subscriptionActivityManager,
                     monitoredItemId,
@@ -175,19 +175,19 @@ namespace Velledex.UIPHosting
                 // arrive.
                 lock (_liveSubscriptions)
                 {
-                    _liveSubscriptions.Add(info);
+                    _liveSubscriptions.Add(monitoredSubscriptionItem);
                 }
 
                 GroupSubscribeAsyncResult dataRequestState = new GroupSubscribeAsyncResult
                 {
-                    GroupId = id,
-                    MonitoredSubscriptionItem = info,
+                    GroupId = groupId,
+                    MonitoredSubscriptionItem = monitoredSubscriptionItem,
                     AynscResult = result
                 };
 
                 // Each item completes on its own. The caller's result is completed from
                 // SubscribeCallback by whichever item answers last.
-                info.BeginSubscribe(SubscribeCallback, dataRequestState);
+                monitoredSubscriptionItem.BeginSubscribe(SubscribeCallback, dataRequestState);
             }
 
             _trace.TraceEvent(TraceEventTypes.Information, "UIP Hosting -  DeviceAccess.Subscriptions, DeviceAccess.LightweightSubscription", sb.ToString());
