@@ -342,19 +342,19 @@ namespace Velledex.UIPHosting
                 var result = new FdiList<UnsubscribeResult>();
                 foreach (var itemId in data.Item2)
                 {
-                    MonitoredSubscriptionItem info;
+                    MonitoredSubscriptionItem monitoredSubscriptionItem;
 
                     lock (_liveSubscriptions)
                     {
                         // Find and remove happen under one lock, so a concurrent unsubscribe or
                         // delete cannot handle the same item twice.
-                        info = _liveSubscriptions.Find((mi) => mi.InboundSubscriptionId == data.Item1 && mi.MonitoredItemId == itemId);
+                        monitoredSubscriptionItem = _liveSubscriptions.Find((mi) => mi.InboundSubscriptionId == data.Item1 && mi.MonitoredItemId == itemId);
                         _liveSubscriptions.RemoveAll((mi) => mi.InboundSubscriptionId == data.Item1 && mi.MonitoredItemId == itemId);
                     }
 
                     // An unknown or already removed item still adds an UnknownMonitoredItemId
                     // entry, which keeps one result per requested id.
-                    if (info == null)
+                    if (monitoredSubscriptionItem == null)
                     {
                         _trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting -  DeviceAccess.Subscriptions", string.Format("Monitored Item ID [{0}] does not exist.  BeginUnsubscribe", itemId));
                         result.Add(new UnsubscribeResult(StatusCode.UnknownMonitoredItemId));
@@ -362,9 +362,9 @@ namespace Velledex.UIPHosting
                     }
 
                     // Monitoring stops before the item unsubscribes.
-                    info.StopMonitor();
+                    monitoredSubscriptionItem.StopMonitor();
 
-                    result.Add(info.UnsubscribeAll(_callContext));
+                    result.Add(monitoredSubscriptionItem.UnsubscribeAll(_callContext));
                 }
 
                 // The caller's result is completed from the worker thread once every id has been
