@@ -192,14 +192,14 @@ namespace Velledex.DeviceModel.Core.Helpers
                 var uidResult = topLevelFunctionalGroup.GetUid();
                 if (uidResult.Status.IsSuccessful)
                 {
-                    var resultIUidBaseList = uidResult.Data.GetItems();
-                    if (resultIUidBaseList.Status.IsSuccessful)
+                    var itemsResult = uidResult.Data.GetItems();
+                    if (itemsResult.Status.IsSuccessful)
                     {
                         // Only the first successful item is used. The cast throws
                         // InvalidCastException if that item is not an IUidLayout, and the catch
                         // then returns null. The result is null when there are no successful
                         // items.
-                        uidLayout = (IUidLayout)resultIUidBaseList.ItemsList.Where((result) => result.Status.IsSuccessful).Select(resultItem => resultItem.Data).ToList().FirstOrDefault();
+                        uidLayout = (IUidLayout)itemsResult.ItemsList.Where((result) => result.Status.IsSuccessful).Select(resultItem => resultItem.Data).ToList().FirstOrDefault();
                     }
                 }
                 else
@@ -235,10 +235,10 @@ namespace Velledex.DeviceModel.Core.Helpers
                     var uidResult = topLevelFunctionalGroup.GetUid();
                     if (uidResult.Status.IsSuccessful)
                     {
-                        var resultUidBaseListTLFG = uidResult.Data.GetItems();
-                        if (resultUidBaseListTLFG.Status.IsSuccessful)
+                        var itemsResult = uidResult.Data.GetItems();
+                        if (itemsResult.Status.IsSuccessful)
                         {
-                            var uidBase = resultUidBaseListTLFG.ItemsList.Where(result => result.Status.IsSuccessful).Select(resultItem => resultItem.Data).ToList().FirstOrDefault();
+                            var uidBase = itemsResult.ItemsList.Where(result => result.Status.IsSuccessful).Select(resultItem => resultItem.Data).ToList().FirstOrDefault();
                             // If the first successful item is not a summary, the label stays
                             // empty. Later items are not searched.
                             if (uidBase is IUidLayoutSummary)
