@@ -29,28 +29,28 @@ namespace Velledex.CCS.Diagnostics
     {
       // Double division makes zero span give Infinity or NaN; e.g. 30 over 60 s is 0.5/sec, then
       // 30/min.
-      double temp = Current / totalTime.TotalSeconds;
+      double rate = Current / totalTime.TotalSeconds;
       string unit = "sec";
 
-      if (temp < 1)
+      if (rate < 1)
       {
-        temp *= 60;
+        rate *= 60;
         unit = "min";
 
-        if (temp < 1)
+        if (rate < 1)
         {
-          temp *= 60;
+          rate *= 60;
           unit = "hour";
 
-          if (temp < 1)
+          if (rate < 1)
           {
-            temp *= 24;
+            rate *= 24;
             unit = "day";
           }
         }
       }
 
-      return String.Format("{0}/{1}", temp, unit);
+      return String.Format("{0}/{1}", rate, unit);
     }
   }
 
