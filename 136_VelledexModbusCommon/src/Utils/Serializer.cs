@@ -70,7 +70,7 @@ namespace Velledex.Modbus.Common.Utils
         /// <returns></returns>
         public static T Deserialize(string filePath)
         {
-            T obj = default(T);
+            T result = default(T);
             try
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
@@ -85,7 +85,7 @@ namespace Velledex.Modbus.Common.Utils
                     {
                         // If the root element deserializes to a type that is not T, the "as" cast
                         // yields null rather than throwing.
-                        obj = deserializeObj as T;
+                        result = deserializeObj as T;
                     }
                     reader.Close();
                 }
@@ -95,7 +95,7 @@ namespace Velledex.Modbus.Common.Utils
                 
                 throw ex;
             }
-            return obj;
+            return result;
         }
     }
 }
