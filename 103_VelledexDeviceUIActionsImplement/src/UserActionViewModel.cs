@@ -335,7 +335,7 @@ namespace Velledex.DeviceUI.Actions.Implementation.ViewModels
             }
         }
 
-        void OnScanDeviceCompletedEvent(object obj)
+        void OnScanDeviceCompletedEvent(object payload)
         {
             // The handler unsubscribes before calling InvokeAction again. If a new scan is still
             // running, InvokeAction subscribes again with a fresh token, so each wait has one live
