@@ -154,11 +154,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
             _logger.Log(new CommServerLogEntry($"{_ClassName}::{ctx}: (-)", TraceEventType.Information));
         }
 
-        void HandleCommunicationBridgeConnectionChanged(string s, bool state)
+        void HandleCommunicationBridgeConnectionChanged(string hostName, bool state)
         {
             // Snapshot via the null-conditional operator, so a change with no listeners is
             // ignored.
-            HostConnectionEvent?.Invoke(s, state);
+            HostConnectionEvent?.Invoke(hostName, state);
         }
 
         #endregion // private helpers
