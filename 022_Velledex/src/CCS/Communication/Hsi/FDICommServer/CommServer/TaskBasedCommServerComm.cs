@@ -41,7 +41,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
         {
             if (!Initialized)
             {
-                on_config = configuration;
+                _configuration = configuration;
                 await ConnectToCommServerAsync();
                 // Set only after the connection attempt finishes; if ConnectAsync throws, the flag
                 // stays false and a later call tries again, reusing the bridge already created.
@@ -143,7 +143,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
             {
                 if (communicationBridge == null)
                 {
-                    communicationBridge = new CommunicationBridge(_logger, on_config, _settings);
+                    communicationBridge = new CommunicationBridge(_logger, _configuration, _settings);
                 }
                 communicationBridge.ConnectionChanged -= HandleCommunicationBridgeConnectionChanged;
                 communicationBridge.ConnectionChanged += HandleCommunicationBridgeConnectionChanged;
@@ -172,7 +172,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 
         readonly IDevicesCommSettings _settings = null;
 
-        IHsiConfiguration on_config = null;
+        IHsiConfiguration _configuration = null;
 
 
         readonly ILogger _logger = null;
