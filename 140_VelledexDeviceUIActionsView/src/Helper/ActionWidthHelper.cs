@@ -34,20 +34,20 @@ namespace Velledex.DeviceUI.Actions.View.Helper
                 return;
 
             // Only a FrameworkElement has a Width to size; other targets are ignored.
-            if (d is not FrameworkElement fs)
+            if (d is not FrameworkElement element)
                 return;
 
             //Width
-            if (e.NewValue is IUidRequest c)
+            if (e.NewValue is IUidRequest request)
             {
                 // Width is bound to the renderer's MaxWidth rather than copied from it once.
-                var binding = CreateBinding(c.Renderer, nameof(FrameworkElement.MaxWidth));
-                fs.SetBinding(FrameworkElement.WidthProperty, binding);
+                var binding = CreateBinding(request.Renderer, nameof(FrameworkElement.MaxWidth));
+                element.SetBinding(FrameworkElement.WidthProperty, binding);
             }
             else
             {
                 // Assigning a local value removes any width binding set by an earlier request.
-                fs.Width = 450;
+                element.Width = 450;
             }
         }
 
