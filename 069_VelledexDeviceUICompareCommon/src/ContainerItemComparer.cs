@@ -88,10 +88,10 @@ namespace Velledex.DeviceUI.Compare.Common
 								this.comparisonResultList = this.comparisonResultList.OrderBy(item => item?.Index).ToList();
 							}
 
-							var status1 = new Status(null, StatusType.Successful, true);
+							var status = new Status(null, StatusType.Successful, true);
 							// Equal means no item, plain or container, was found differing.
 							bool isEqual = this.comparisonResultList.Count == 0;
-							result = new CompareSingleResult<ICompareEqualityResult>(status: status1, data: new CompareEqualityResult(isLeftEqualToRight: isEqual, itemsWithDifferentValues: this.comparisonResultList.ToList()));
+							result = new CompareSingleResult<ICompareEqualityResult>(status: status, data: new CompareEqualityResult(isLeftEqualToRight: isEqual, itemsWithDifferentValues: this.comparisonResultList.ToList()));
 						}
 					}
 				}
