@@ -647,8 +647,7 @@ namespace Velledex.Communication.Ff.Implementation
         {
             // Identify requests are serialized with each other only, independent of the read and
             // write locks.
-            var torniquet = SyncIdentifyRequest;
-            lock (torniquet)
+            lock (SyncIdentifyRequest)
             {
                 // An empty HostPath is treated as a connectivity probe: success only means the
                 // host is initialized, and no device is queried. A null HostPath does not match
