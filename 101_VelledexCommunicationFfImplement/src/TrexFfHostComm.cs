@@ -532,20 +532,20 @@ namespace Velledex.Communication.Ff.Implementation
         public LinkMasterCapabilityResult ReadLinkMasterCapability(string deviceId)
         {
             // The MIB index lookup is the only call made; no parameter is read here.
-            GetMibOdIndexResult statusInfo = _ffLib.GetMibOdIndex(new GetMibOdIndexSpecifier(deviceId, MibStandardIndexesEnum.LinkMasterCapability));
+            GetMibOdIndexResult mibIndexResult = _ffLib.GetMibOdIndex(new GetMibOdIndexSpecifier(deviceId, MibStandardIndexesEnum.LinkMasterCapability));
 
             // A lookup failure is logged but not thrown. The result still carries the status, so
             // callers must inspect FfLibStatus before trusting BaseOdIndex.
-            if (statusInfo.FfLibStatus != FflibErrorCodes.Ok)
+            if (mibIndexResult.FfLibStatus != FflibErrorCodes.Ok)
             {
                 // unable to get MIB OD Index
                 var strData = string.Format("FFLib Get MibOd Index error. Status {0} : {1} Error type: {2}",
-                    statusInfo.FfLibStatus, statusInfo.FfLibStatusString, statusInfo.FfLibStatusType);
+                    mibIndexResult.FfLibStatus, mibIndexResult.FfLibStatusString, mibIndexResult.FfLibStatusType);
                 _logger.Log(new LogEntry("Get MibOd Index Error", new List<string> { strData }, null, TraceEventType.Error));
                 // Do not return error - this result (link master: yes/no) is very handy when working with FFM3 handhelds -
                 // it is a bit of information that could be used 
             }
-            return new LinkMasterCapabilityResult(statusInfo.BaseOdIndex, statusInfo.FfLibStatus, statusInfo.FfLibStatusString);
+            return new LinkMasterCapabilityResult(mibIndexResult.BaseOdIndex, mibIndexResult.FfLibStatus, mibIndexResult.FfLibStatusString);
         }
 
         /// <summary>
@@ -558,17 +558,17 @@ namespace Velledex.Communication.Ff.Implementation
             // short.
             DeviceBootFunctionalClassEnum bootFunctionalClassValue = DeviceBootFunctionalClassEnum.Microcontroller;
             // Get MIB OD index
-            GetMibOdIndexResult statusInfo = _ffLib.GetMibOdIndex(new GetMibOdIndexSpecifier(deviceId, MibStandardIndexesEnum.DlmeVfdInformation));
+            GetMibOdIndexResult mibIndexResult = _ffLib.GetMibOdIndex(new GetMibOdIndexSpecifier(deviceId, MibStandardIndexesEnum.DlmeVfdInformation));
 
             // On a failed index lookup, returns an empty byte array rather than null, together
             // with the lookup status.
-            if (statusInfo.FfLibStatus != FflibErrorCodes.Ok)
+            if (mibIndexResult.FfLibStatus != FflibErrorCodes.Ok)
             {
                 // unable to get MIB OD Index
-                return new BootFunctionalClassResult(new byte[0], statusInfo.FfLibStatus, statusInfo.FfLibStatusString, bootFunctionalClassValue);
+                return new BootFunctionalClassResult(new byte[0], mibIndexResult.FfLibStatus, mibIndexResult.FfLibStatusString, bootFunctionalClassValue);
             }
             // Read boot-up class
-            ReadSpecifier readSpecifier = new ReadSpecifier(deviceId, statusInfo.BaseOdIndex, 0,
+            ReadSpecifier readSpecifier = new ReadSpecifier(deviceId, mibIndexResult.BaseOdIndex, 0,
                 VfdEnum.Device);
             ResponseDataResult readResult = _ffLib.ReadParameter(readSpecifier);
 
