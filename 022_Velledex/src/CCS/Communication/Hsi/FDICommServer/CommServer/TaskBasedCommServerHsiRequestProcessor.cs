@@ -95,10 +95,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
             {
                 // The status exception is logged and its own status is put on the request, so the
                 // caller sees the specific error code.
-                var ld = new CommServerLogEntry("TaskBasedCommServerHsiRequestProcessor::SendAsync(): (-) ERROR - " + ex.Message, TraceEventType.Error);
-                ld.ExtendedProperties.Add("StatusException", ex);
+                var logEntry = new CommServerLogEntry("TaskBasedCommServerHsiRequestProcessor::SendAsync(): (-) ERROR - " + ex.Message, TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("StatusException", ex);
 
-                logger.Log(ld);
+                logger.Log(logEntry);
 
                 ((HsiRequestBase<SendRequestSpecifier, SendRequestResult>)request).SetAsCompleted(ex.Status);
                 return false;
@@ -107,10 +107,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
             {
                 // Unexpected exceptions are logged and reported as otherError, with the exception
                 // kept on the request.
-                var ld = new CommServerLogEntry("TaskBasedCommServerHsiRequestProcessor::SendAsync(): (-) ERROR - " + ex.Message, TraceEventType.Error);
-                ld.ExtendedProperties.Add("Exception", ex);
+                var logEntry = new CommServerLogEntry("TaskBasedCommServerHsiRequestProcessor::SendAsync(): (-) ERROR - " + ex.Message, TraceEventType.Error);
+                logEntry.ExtendedProperties.Add("Exception", ex);
 
-                logger.Log(ld);
+                logger.Log(logEntry);
 
                 ((HsiRequestBase<SendRequestSpecifier, SendRequestResult>)request).SetAsCompleted(new Status(GenericCommunicationErrorCode.otherError, StatusType.Communication, false), ex);
                 return false;
@@ -175,10 +175,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
                 if (!string.IsNullOrEmpty(ex.Message))
                 {
                     //only create log when there is an exception message available.
-                    var ld = new CommLogEntry("TaskBasedCommServerHsiRequestProcessor::IdentifyAsync()", ex.Message, TraceEventType.Error);
-                    ld.ExtendedProperties.Add("Exception", ex);
+                    var logEntry = new CommLogEntry("TaskBasedCommServerHsiRequestProcessor::IdentifyAsync()", ex.Message, TraceEventType.Error);
+                    logEntry.ExtendedProperties.Add("Exception", ex);
 
-                    this.logger.Log(ld);
+                    this.logger.Log(logEntry);
                 }
                 identifyRequest.SetAsCompleted(ex.Status);
             }
