@@ -382,10 +382,10 @@ public class UsbFfHostComm : FfHostCommBase
 
       if (device != null)
       {
-        Vfd rvfd = device.FbapVfd;
+        Vfd vfd = device.FbapVfd;
         LogWriteRequest(writeParam);
         {
-          rvfd.WriteToIndex((int)writeParam.ObjectIndex, (int)writeParam.SubIndex, writeParam.RequestData);
+          vfd.WriteToIndex((int)writeParam.ObjectIndex, (int)writeParam.SubIndex, writeParam.RequestData);
           ffHostSpecifier.FfCompletionState = HsiRequestCompletion.Complete;
           _logger.Log(new LogEntry("Write Request Success", new List<String> { "General", "FF USB Modem" }, TraceEventType.Information));
         }
