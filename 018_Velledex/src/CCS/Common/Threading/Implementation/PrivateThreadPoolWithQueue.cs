@@ -217,8 +217,8 @@ namespace Velledex.CCS.Common.Threading.Implementation
                 count = _threadPool.Count;
             }
 
-            PrivateThreadPoolLogEntry l = new PrivateThreadPoolLogEntry($"Created a new ThreadPool thread, current thread pool size [{count}]", TraceEventType.Information);
-            _logger.Log(l);
+            PrivateThreadPoolLogEntry logEntry = new PrivateThreadPoolLogEntry($"Created a new ThreadPool thread, current thread pool size [{count}]", TraceEventType.Information);
+            _logger.Log(logEntry);
         }
 
         /// <summary>
