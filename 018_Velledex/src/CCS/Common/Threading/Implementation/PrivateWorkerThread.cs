@@ -148,9 +148,9 @@ namespace Velledex.CCS.Common.Threading.Implementation
                         }
                         catch (Exception ex)
                         {
-                            var le = new LogEntry(string.Format("PrivateWorkerThread[{0}] encountered an Exception", _thread.Name), new List<string> {"General"}, null, TraceEventType.Error);
-                            le.ExtendedProperties.Add("Exception", ex);
-                            _logger.Log(le);
+                            var logEntry = new LogEntry(string.Format("PrivateWorkerThread[{0}] encountered an Exception", _thread.Name), new List<string> {"General"}, null, TraceEventType.Error);
+                            logEntry.ExtendedProperties.Add("Exception", ex);
+                            _logger.Log(logEntry);
                         }
                         // Clearing the slot after the callback, not before, keeps
                         // AssignNewWorkItem rejecting new items for the whole run.
