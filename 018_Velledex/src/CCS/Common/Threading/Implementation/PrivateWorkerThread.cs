@@ -203,7 +203,7 @@ namespace Velledex.CCS.Common.Threading.Implementation
 
         public bool AssignNewWorkItem(WorkItem workItem)
         {
-            bool ret = false;
+            bool assigned = false;
             try
             {
                 lock (_syncAssign)
@@ -216,7 +216,7 @@ namespace Velledex.CCS.Common.Threading.Implementation
                         // Set happens inside the lock so the item is in place before the worker
                         // can wake and read the slot.
                         _signal.Set();
-                        ret = true;
+                        assigned = true;
                     }
                 }
             }
@@ -224,7 +224,7 @@ namespace Velledex.CCS.Common.Threading.Implementation
             {
                 //do nothing
             }
-            return ret;
+            return assigned;
         }
     }
 }
