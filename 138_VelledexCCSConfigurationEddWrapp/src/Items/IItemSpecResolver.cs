@@ -9,6 +9,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Items
         /// <summary>
         /// Builds the wrapper item spec for a workspace item reference.
         /// </summary>
-        ItemSpec GetEddWrapperItemSpec(DdItemReferenceIdentifier ddItemReferenceIdentifierr);
+        ItemSpec GetEddWrapperItemSpec(DdItemReferenceIdentifier ddItemReferenceIdentifier);
     }
 }

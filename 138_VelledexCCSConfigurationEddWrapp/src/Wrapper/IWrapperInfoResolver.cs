@@ -11,6 +11,6 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.Interfaces.Wrapper
         /// <summary>
         /// Maps a workspace status error type to the wrapper error type.
         /// </summary>
-        EddWrapperErrorType GetErrorType(ErrorType errroType);
+        EddWrapperErrorType GetErrorType(ErrorType errorType);
     }
 }
