@@ -295,11 +295,11 @@ public class HsiInstanceFactory : IHsiInstanceFactory
         RemoveHsiComm(e.Value);
     }
 
-    private void HostConnectionHandler(string kid, bool status)
+    private void HostConnectionHandler(string host, bool connected)
     {
         // Relays each comm's connection change unchanged; handlers run on the thread that raised
         // the comm event.
-        HostConnectionEvent?.Invoke(kid, status);
+        HostConnectionEvent?.Invoke(host, connected);
     }
 
     static HsiInstanceFactory()
