@@ -22,11 +22,11 @@ namespace FFHsiInterface.Hsi.Common.Logger
         /// <summary>
         /// Lazy builds the single instance once, on first access, in a thread-safe way.
         /// </summary>
-        private static readonly Lazy<Logger> _loger = new Lazy<Logger>(() => new Logger());
+        private static readonly Lazy<Logger> _instance = new Lazy<Logger>(() => new Logger());
 
         public static Logger Instance
         {
-            get { return _loger.Value; }
+            get { return _instance.Value; }
         }
 
         private Logger()
