@@ -107,8 +107,8 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
     /// Notifies Subscribers of changes to the status of the Comm connection.
     /// </summary>
     /// <param name="port">The port.</param>
-    /// <param name="conn">if set to <c>true</c> [conn].</param>
-    protected virtual void RaiseHostConnection(string port, bool conn)
+    /// <param name="connected">if set to <c>true</c> [connected].</param>
+    protected virtual void RaiseHostConnection(string port, bool connected)
     {
         // The delegate is copied to a local so that an unsubscribe between the null check and the
         // call cannot leave a null to invoke.
@@ -116,7 +116,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
 
         if (hostConnectionEvent != null)
         {
-            hostConnectionEvent(port, conn);
+            hostConnectionEvent(port, connected);
         }
     }
 
