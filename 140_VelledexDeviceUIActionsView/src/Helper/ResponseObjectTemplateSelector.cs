@@ -40,8 +40,7 @@ namespace Velledex.DeviceUI.Actions.View.Helper
                 var responseName = item.GetType().Name;
                 // Gives null when neither the type name nor the UidParameterControl key is in the
                 // dictionary.
-                var tmpl = GetDataTemplate(responseName) ?? GetDataTemplate("UidParameterControl");
-                template = tmpl;
+                template = GetDataTemplate(responseName) ?? GetDataTemplate("UidParameterControl");
             }
             catch (Exception)
             {
