@@ -178,18 +178,18 @@ namespace Velledex.CCS.Hsi.Async
                         break;
                 }
             }
-            catch (StatusException s)
+            catch (StatusException statusException)
             {
                 // log the exception if there is an error message
-                if(!String.IsNullOrEmpty(s.Message))
+                if(!String.IsNullOrEmpty(statusException.Message))
                 {
-                    CommLogEntry logEntry = new CommLogEntry(_name, s.Message, System.Diagnostics.TraceEventType.Error);
-                    logEntry.ExtendedProperties.Add("Exception", s);
+                    CommLogEntry logEntry = new CommLogEntry(_name, statusException.Message, System.Diagnostics.TraceEventType.Error);
+                    logEntry.ExtendedProperties.Add("Exception", statusException);
                     _logger.Log(logEntry);
                 }
 
                 // Response needs to be on the current request as this function is exited.
-                request.SetAsCompleted(s.Status);
+                request.SetAsCompleted(statusException.Status);
             }
             catch (Exception e)
             {
