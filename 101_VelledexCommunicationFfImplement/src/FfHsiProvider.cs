@@ -78,11 +78,11 @@ namespace Velledex.Communication.Ff.Implementation
 
             var hsiRequestDispatcher = new HsiRequestDispatcher(requestProcessor, privateThreadPool, new HsiRequestQueueFactory(), _logger, _configurationSettings);
 
-            TrexFfHsi device = new TrexFfHsi(hsiRequestDispatcher, hsiConfig, HostComm);
-            device.Initialize();
+            TrexFfHsi hsiComm = new TrexFfHsi(hsiRequestDispatcher, hsiConfig, HostComm);
+            hsiComm.Initialize();
             // Raised only after Initialize returns, so a failed initialization announces nothing.
             OnHsiCreated();
-            return device;
+            return hsiComm;
         }
 
         protected virtual void OnHsiCreated()
