@@ -17,17 +17,17 @@ public class UsbFfHostComm : FfHostCommBase
   private const int RevisionLocation_MIP = 12;
   private const int DeviceTypeLocation_MIP = 11;
   private const int ManufacturerIdLocation_MIP = 10;
-  private readonly IDeviceMonitor _foundationFieldbus;
+  private readonly IDeviceMonitor _deviceMonitor;
   private readonly ILogger _logger;
   private readonly Dictionary<string, IPhysicalDevice> _deviceIdMap = new Dictionary<string, IPhysicalDevice>();
   private readonly object _deviceMapLock = new object();
 
-  public UsbFfHostComm( IDeviceMonitor foundationFieldbus, ILogger logger)
+  public UsbFfHostComm( IDeviceMonitor deviceMonitor, ILogger logger)
   {
-    _foundationFieldbus = foundationFieldbus;
+    _deviceMonitor = deviceMonitor;
     _logger = logger;
 
-    _foundationFieldbus.DeviceChanged += OnLiveListChanged;
+    _deviceMonitor.DeviceChanged += OnLiveListChanged;
   }
 
   /// <summary>
@@ -169,7 +169,7 @@ public class UsbFfHostComm : FfHostCommBase
 
     lock (_deviceMapLock)
     {
-      foreach (var node in _foundationFieldbus.EnumerateDevices())
+      foreach (var node in _deviceMonitor.EnumerateDevices())
       {
         // Devices already added by an event that arrived first are kept, not overwritten.
         if (_deviceIdMap.ContainsKey(node.DeviceId) == false)
@@ -505,8 +505,8 @@ public class UsbFfHostComm : FfHostCommBase
 
     // Unsubscribing before Stop keeps events raised during shutdown from reaching the map. After
     // this the instance does not resubscribe, even if it is initialized again.
-    _foundationFieldbus.DeviceChanged -= OnLiveListChanged;
-    _foundationFieldbus.Stop();
+    _deviceMonitor.DeviceChanged -= OnLiveListChanged;
+    _deviceMonitor.Stop();
 
     Initialized = false;
   }
