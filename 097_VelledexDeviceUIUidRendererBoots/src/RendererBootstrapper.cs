@@ -57,7 +57,7 @@ namespace Velledex.DeviceUI.UidRenderer.Bootstrapping
         public RendererBootstrapper(ILogger logger, IContainerDefaultLabelProvider containerDefaultLabelProvider,
             IDeviceTypeInfoProvider deviceTypeInfoProvider,
             ITickMarksCountOverrideService tickMarksCountOverrideService,
-            IEventAggregator eventAggregator, Protocol deviceProtocol, ViewDataSource view = 0, bool isReadOnly = true,
+            IEventAggregator eventAggregator, Protocol deviceProtocol, ViewDataSource view = ViewDataSource.None, bool isReadOnly = true,
             bool isWriteAsOnePopupAllowed = true)
             : base(logger, deviceTypeInfoProvider, eventAggregator)
         {
