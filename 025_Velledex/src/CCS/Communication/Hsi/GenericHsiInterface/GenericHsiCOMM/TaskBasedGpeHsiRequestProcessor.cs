@@ -44,14 +44,14 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
 
                     if (request is GpeHsiRequest && this._hostComm.Initialized)
                     {
-                        GpeHsiRequest myGpeHsiRequest = (GpeHsiRequest)request;
-                        specifier = myGpeHsiRequest.Specifier;
+                        GpeHsiRequest gpeHsiRequest = (GpeHsiRequest)request;
+                        specifier = gpeHsiRequest.Specifier;
 
                         if (specifier != null)
                         {
                             // The request travels with its own timeout in milliseconds and its
                             // device as a string, so the host link needs no other lookup.
-                            GpeTransferSpecifier gpeTransferSpecifier = new GpeTransferSpecifier(myGpeHsiRequest, specifier.RequestData.TimeoutMs, specifier.Device.ToString());
+                            GpeTransferSpecifier gpeTransferSpecifier = new GpeTransferSpecifier(gpeHsiRequest, specifier.RequestData.TimeoutMs, specifier.Device.ToString());
 
                             var result = await this._hostComm.SendAsync(gpeTransferSpecifier);
                             // The closing log is written only on success. A false result from the
