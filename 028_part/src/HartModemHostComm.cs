@@ -227,20 +227,20 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
         }
 
         // Cast to SDM HostSpecifier
-        HartHostSpecifier hhs = hostspec as HartHostSpecifier;
+        HartHostSpecifier hartSpecifier = hostspec as HartHostSpecifier;
         // Only HartHostSpecifier requests can be carried. Any other specifier type is rejected
         // before anything is registered or sent.
-        if (hhs == null)
+        if (hartSpecifier == null)
         {
             throw new StatusException(new Status(ModemCommand.Disconnect, StatusType.Error, false));
         }
 
         IHartMessage msg = new HartMessage();
         Tuple<HartHostSpecifier, AutoResetEvent> operationalState =
-            new Tuple<HartHostSpecifier, AutoResetEvent>(hhs, new AutoResetEvent(false));
+            new Tuple<HartHostSpecifier, AutoResetEvent>(hartSpecifier, new AutoResetEvent(false));
 
-        msg.SetData(hhs.HartMessageToDevice);
-        msg.Size = (uint)hhs.HartMessageToDevice.Length;
+        msg.SetData(hartSpecifier.HartMessageToDevice);
+        msg.Size = (uint)hartSpecifier.HartMessageToDevice.Length;
 
         // Send the message.
         lock (m_MsgLock)
