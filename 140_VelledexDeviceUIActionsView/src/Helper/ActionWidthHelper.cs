@@ -19,9 +19,9 @@ namespace Velledex.DeviceUI.Actions.View.Helper
                 typeof(object), typeof(ActionWidthHelper),
             new PropertyMetadata(OnResponseObjectChanged));
 
-        public static void SetResponseObject(DependencyObject d, object m)
+        public static void SetResponseObject(DependencyObject d, object value)
         {
-            d.SetValue(ResponseObjectProperty, m);
+            d.SetValue(ResponseObjectProperty, value);
         }
 
         #endregion Property ResponseObject

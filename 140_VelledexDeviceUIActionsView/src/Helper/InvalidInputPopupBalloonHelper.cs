@@ -16,9 +16,9 @@ namespace Velledex.DeviceUI.Actions.View.Helper
                 typeof(bool), typeof(InvalidInputPopupBalloonHelper),
                 new PropertyMetadata(OnIsValueValidChanged));
 
-        public static void SetIsValueValid(DependencyObject d, bool m)
+        public static void SetIsValueValid(DependencyObject d, bool value)
         {
-            d.SetValue(IsValueValidProperty, m);
+            d.SetValue(IsValueValidProperty, value);
         }
         #endregion Property IsValueValid
 
