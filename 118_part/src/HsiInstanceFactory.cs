@@ -118,9 +118,9 @@ public class HsiInstanceFactory : IHsiInstanceFactory
             // existing instance without touching configuration, provider or latency recording.
             if (_hsiCommsBySid.TryGetValue(hsiSpecifier.HsiSid, out comm) == false)
             {
-                LatencyItem li = new LatencyItem();
+                LatencyItem latency = new LatencyItem();
                 // try to create and add the IHsiComm object
-                li.Start();
+                latency.Start();
                 // Get the IHsiConfiguration
                 var hsiConfig = _hsiConfigurations.GetConfig(hsiSpecifier);
 
@@ -143,9 +143,9 @@ public class HsiInstanceFactory : IHsiInstanceFactory
                         _hsiCommsBySid.Add(hsiSpecifier.HsiSid, comm);
                         // Latency is stopped only on success, so the recorded time covers config
                         // lookup, provider creation and initialization of a cached comm.
-                        li.Stop();
+                        latency.Stop();
                         //  Insert latency record with CallContext
-                        DiagnosticCollector.StaticRecord(hsiSpecifier.HsiSid.Sid, new CreateHsiEvent(hsiSpecifier, context, li));
+                        DiagnosticCollector.StaticRecord(hsiSpecifier.HsiSid.Sid, new CreateHsiEvent(hsiSpecifier, context, latency));
                     }
                     else
                     {
