@@ -13,13 +13,13 @@ namespace Velledex.CCS.Diagnostics
         /// <summary>
         /// The base starts with an empty message, which is replaced below by the serialized object.
         /// </summary>
-        public DiagnosticLogEntry(SystemId entity, RootObject ro, string category = "Diagnostic") : base("", TraceEventType.Information)
+        public DiagnosticLogEntry(SystemId entity, RootObject rootObject, string category = "Diagnostic") : base("", TraceEventType.Information)
         {
             // The entity's string form goes first, followed by the category.
             Categories.Add(entity.ToString());
             Categories.Add(category);
 
-            Message = DiagnosticSerializer.Serialize(ro);
+            Message = DiagnosticSerializer.Serialize(rootObject);
         }
     }
 }

@@ -8,9 +8,9 @@ namespace Velledex.CCS.Diagnostics.JSON
         /// Uses default Newtonsoft settings, so property names are written as declared and null
         /// members are kept.
         /// </summary>
-        public static string Serialize(RootObject ro)
+        public static string Serialize(RootObject rootObject)
         {
-            return JsonConvert.SerializeObject(ro);
+            return JsonConvert.SerializeObject(rootObject);
         }
     }
 }
