@@ -38,16 +38,16 @@ namespace Velledex.CCS.Common.Contexts
 
         public List<string> GetTraceIds()
         {
-            List<string> tempResult;
+            List<string> snapshot;
 
             lock( m_Lock )
             {
                 // This returns a snapshot copy, so callers can iterate it while other threads push
                 // or pop.
-                tempResult = m_TraceIds.ToList();
+                snapshot = m_TraceIds.ToList();
             }
 
-            return tempResult;
+            return snapshot;
         }
 
         public void Push( string traceId )
@@ -114,21 +114,21 @@ namespace Velledex.CCS.Common.Contexts
 
         public override string ToString()
         {
-            string tempResult;
+            string text;
             lock( m_Lock )
             {
                 string joinedTracingIds = string.Join(",", m_TraceIds);
                 // The result looks like "[a,b] - [|en|, 2147483647]".
-                tempResult = string.Format("[{0}] - [{1}, {2}]", joinedTracingIds, LanguageName, MaxAge);
+                text = string.Format("[{0}] - [{1}, {2}]", joinedTracingIds, LanguageName, MaxAge);
             }
 
-            return tempResult;
+            return text;
         }
 
 
         public bool Equals(CallContext other)
         {
-            bool tempResult = false;
+            bool isEqual = false;
             if(other != null)
             {
                 // Equality ignores MaxAge and the trace ids. It compares only the user context and
@@ -136,10 +136,10 @@ namespace Velledex.CCS.Common.Contexts
                 if( UserContext.IsEqual( other.UserContext ) &&
                     LanguageName.Equals( other.LanguageName , StringComparison.CurrentCultureIgnoreCase) )
                 {
-                       tempResult = true;
+                       isEqual = true;
                 }
             }
-            return tempResult;
+            return isEqual;
         }
 
         IUserContext m_UserContext ;
