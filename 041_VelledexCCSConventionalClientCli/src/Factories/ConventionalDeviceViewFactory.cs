@@ -132,15 +132,15 @@ namespace Velledex.CCS.Conventional.Client.Client.Factories
 
             // The cast relies on BeginCreateConventionalDeviceView being the only caller that
             // passes this tuple as state.
-            var arData = 
+            var viewAndResult = 
             (Tuple<IConventionalDeviceView, AsyncResult<IConventionalDeviceView>>)ar.AsyncState;
-            if (arData.Item1.EndInitialize(ar))
+            if (viewAndResult.Item1.EndInitialize(ar))
             {
-                arData.Item2.SetAsCompleted(arData.Item1, null, false);
+                viewAndResult.Item2.SetAsCompleted(viewAndResult.Item1, null, false);
             }
             else
             {
-                arData.Item2.SetAsCompleted(null, null, false);
+                viewAndResult.Item2.SetAsCompleted(null, null, false);
             }
         }
 
