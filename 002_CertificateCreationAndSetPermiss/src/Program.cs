@@ -75,7 +75,7 @@ namespace CertificateCreationAndSetPermission
         static Task<X509Certificate2> GetCertFromStore()
         {
             const string subjectName = "CN=AMSDCSelfSigned, O=VelledexSelfSigned";
-            var certSubjectName = GetSubjecName(subjectName);
+            var certSubjectName = GetSubjectName(subjectName);
             using (X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine))
             {
                 // Reading the LocalMachine store needs no elevation, so read-only access is enough
@@ -142,7 +142,7 @@ namespace CertificateCreationAndSetPermission
                             store.Open(OpenFlags.ReadWrite);
 
                             // remove certificate if exists.
-                            string modifiedSubjectName = GetSubjecName(subjectName);
+                            string modifiedSubjectName = GetSubjectName(subjectName);
                             // FindBySubjectName matches on a substring. Any certificate whose
                             // subject contains the common name can be found here, and only the
                             // first match is removed.
@@ -184,7 +184,7 @@ namespace CertificateCreationAndSetPermission
         /// <summary>
         /// Extracts the common name from the provided subject string.
         /// </summary>
-        private static string GetSubjecName(string subjectName)
+        private static string GetSubjectName(string subjectName)
         {
             // Keeps only the part before the first comma, then strips spaces and the "CN=" prefix.
             // Example: "CN=AMSDCSelfSigned, O=VelledexSelfSigned" gives "AMSDCSelfSigned", the
