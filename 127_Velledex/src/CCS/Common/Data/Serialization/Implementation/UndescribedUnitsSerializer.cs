@@ -25,10 +25,10 @@ namespace Velledex.CCS.Common.Data.Serialization.Implementation
             // the requested type passed the check.
             units = (UndescribedUnits)data;
 
-            var res = new XElement("Data");
-            res.Add(new XElement("Value", units.Value));
+            var xData = new XElement("Data");
+            xData.Add(new XElement("Value", units.Value));
 
-            return res;
+            return xData;
         }
 
         public Object Deserialize(Type dataType, XElement xSerializableData)
