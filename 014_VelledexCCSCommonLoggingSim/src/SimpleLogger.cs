@@ -61,23 +61,23 @@ namespace Velledex.CCS.Common.Logging.Simple
 
       // The date is formatted with the current culture's short date pattern; only "/" is replaced,
       // so cultures using other separators keep them in the file name.
-      var log = $"{directoryToLog}\\trace_{DateTime.UtcNow.Date.ToShortDateString().Replace("/", "_")}.log";
+      var logFilePath = $"{directoryToLog}\\trace_{DateTime.UtcNow.Date.ToShortDateString().Replace("/", "_")}.log";
 
       try
       {
         // Opening and closing at once probes whether the daily file can be appended to; if another
         // process holds it, a unique fallback name is used below.
-        File.Open(log, FileMode.Append, FileAccess.Write, FileShare.Read).Close();
+        File.Open(logFilePath, FileMode.Append, FileAccess.Write, FileShare.Read).Close();
       }
       catch (Exception)
       {
         // A new GUID per fallback means each instance that fails the probe writes its own file for
         // the day.
-        log = $"{directoryToLog}\\trace_{DateTime.UtcNow.Date.ToShortDateString().Replace("/", "_")}_{Guid.NewGuid()}.log";
-        File.Open(log, FileMode.Append, FileAccess.Write, FileShare.Read).Close();
+        logFilePath = $"{directoryToLog}\\trace_{DateTime.UtcNow.Date.ToShortDateString().Replace("/", "_")}_{Guid.NewGuid()}.log";
+        File.Open(logFilePath, FileMode.Append, FileAccess.Write, FileShare.Read).Close();
       }
 
-      this._streamWriter = File.AppendText(log);
+      this._streamWriter = File.AppendText(logFilePath);
 
       // AutoFlush makes every Write reach the file immediately, so entries survive a crash without
       // an explicit flush.
