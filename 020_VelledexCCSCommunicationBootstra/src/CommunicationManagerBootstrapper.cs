@@ -32,8 +32,8 @@ namespace Velledex.CCS.Communication.Bootstrapping
             CommunicationLockManager = new CommunicationLockingManager(notificationService);
             // The communication manager gets the validating wrapper, not the bare lock manager, so
             // its lock calls go through the validator.
-            var validatorLockManager = new LockStatusChecker(CommunicationLockManager);
-            var communicationManager = new CommunicationManager(new RequestValidator(validatorLockManager), hsiManager, logger);
+            var lockChecker = new LockStatusChecker(CommunicationLockManager);
+            var communicationManager = new CommunicationManager(new RequestValidator(lockChecker), hsiManager, logger);
 
             CommunicationManager = communicationManager;
             HsiInstanceFactory = hsiInstanceFactory;
