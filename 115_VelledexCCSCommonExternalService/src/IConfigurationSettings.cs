@@ -143,8 +143,8 @@ namespace Velledex.CCS.Common.ExternalServices.DeviceServices.Interfaces
         /// <summary>
         /// Sets the default parameter write priority.
         /// </summary>
-        /// <param name="ParameterWriteCommPriority">Parameter write priority.</param>
-        void SetDefaultParameterWritePriority(uint ParameterWriteCommPriority);
+        /// <param name="defaultParameterWritePriority">Parameter write priority.</param>
+        void SetDefaultParameterWritePriority(uint defaultParameterWritePriority);
 
         /// <summary>
         /// Sets the dynamic parameter re-read comm priority.
