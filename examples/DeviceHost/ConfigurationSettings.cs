@@ -46,7 +46,7 @@ namespace DeviceHost
         public void SetDirectAccessCommPriority(uint directAccessCommPriority) => DirectAccessCommPriority = directAccessCommPriority;
         public void SetMethodBuiltinCommPriority(uint methodBuiltinCommPriority) => MethodBuiltinCommPriority = methodBuiltinCommPriority;
         public void SetDefaultParameterReadPriority(uint defaultParameterReadPriority) => DefaultParameterReadPriority = defaultParameterReadPriority;
-        public void SetDefaultParameterWritePriority(uint ParameterWriteCommPriority) => DefaultParameterWritePriority = ParameterWriteCommPriority;
+        public void SetDefaultParameterWritePriority(uint defaultParameterWritePriority) => DefaultParameterWritePriority = defaultParameterWritePriority;
         public void SetDynamicParameterReReadCommPriority(uint dynamicParameterReReadCommPriority) => DynamicParameterReReadCommPriority = dynamicParameterReReadCommPriority;
         public void SetDeviceIdentificationCommPriority(uint deviceIdentificationCommPriority) => DeviceIdentificationCommPriority = deviceIdentificationCommPriority;
         public void SetParameterSynchronizationCommPriority(uint parameterSynchronizationCommPriority) => ParameterSynchronizationCommPriority = parameterSynchronizationCommPriority;
