@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                 new List<string> { "General", "BuiltinSupport" },
                 TraceEventType.Information));
             _converter.ConvertToWrapperValue(selection, out WrapperValueArgument argument);
-            ((IWrapperBuiltinUIResponseCallback)_wrapperAcknowledgeCallback).BuiltinAcknowledgement(builtinCompletionState, argument);
+            _wrapperAcknowledgeCallback.BuiltinAcknowledgement(builtinCompletionState, argument);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             // Unlike the selection callback, data is not narrowed to an integer first, so the
             // converter decides how each runtime type is mapped.
             _converter.ConvertToWrapperValue(data, out WrapperValueArgument argument);
-            ((IWrapperBuiltinUIResponseCallback)_wrapperAcknowledgeCallback).BuiltinAcknowledgement(builtinCompletionState, argument);
+            _wrapperAcknowledgeCallback.BuiltinAcknowledgement(builtinCompletionState, argument);
         }
     }
 }
