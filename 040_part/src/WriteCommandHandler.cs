@@ -212,20 +212,20 @@ public class WriteCommandHandler :
             throw new ArgumentNullException("workspaceDirector");
         }
         commandResultsData = new List<ParsedResponseEntry>();
-        byte[] array = response.ResponseData;
-        List<CommandDataItem> list = ((CommandRequest)commandDefinition).GetTransaction().ReplyItems.ToList();
+        byte[] dataBytes = response.ResponseData;
+        List<CommandDataItem> dataItems = ((CommandRequest)commandDefinition).GetTransaction().ReplyItems.ToList();
         // When a write gets no response bytes and the command defines no reply items, the request
         // bytes and request items are decoded instead, so the written values are reported back as
         // results.
-        if (commandDefinition.GetOperation() == WriteOperation && (array == null || array.Length == 0) && list.Count == 0)
+        if (commandDefinition.GetOperation() == WriteOperation && (dataBytes == null || dataBytes.Length == 0) && dataItems.Count == 0)
         {
-            array = requestData.RequestData;
-            list = ((CommandRequest)commandDefinition).GetTransaction().RequestItems.ToList();
+            dataBytes = requestData.RequestData;
+            dataItems = ((CommandRequest)commandDefinition).GetTransaction().RequestItems.ToList();
         }
-        ByteBuffer buffer = new ByteBuffer(array);
-        // This check comes after the buffer is created, and list comes from ToList, so it does not
+        ByteBuffer buffer = new ByteBuffer(dataBytes);
+        // This check comes after the buffer is created, and dataItems comes from ToList, so it does not
         // catch a missing reply collection.
-        if (list == null)
+        if (dataItems == null)
         {
             throw new Velledex.CCS.Common.Status.StatusException(new ConfigurationStatus(InvalidCommandDefinition));
         }
@@ -240,7 +240,7 @@ public class WriteCommandHandler :
                     // An error or warning response code alone does not fail the command; only an
                     // error with an empty buffer and more than two reply items marks every item
                     // failed. Any response type other than success, warning or error always fails.
-                    if (buffer.Buffer.Length == 0 && list.Count > 2 && responseCode.Type == ErrorResponse)
+                    if (buffer.Buffer.Length == 0 && dataItems.Count > 2 && responseCode.Type == ErrorResponse)
                     {
                         failed = true;
                     }
@@ -253,7 +253,7 @@ public class WriteCommandHandler :
         }
         if (failed)
         {
-            foreach (CommandDataItem item in list)
+            foreach (CommandDataItem item in dataItems)
             {
                 if (item is ReferenceItem failedItem)
                 {
@@ -271,9 +271,9 @@ public class WriteCommandHandler :
                     bool isInReply = false;
                     // The scan starts at index 2, so the first two reply items are never matched
                     // against written items.
-                    for (int replyIndex = 2; replyIndex < list.Count; replyIndex++)
+                    for (int replyIndex = 2; replyIndex < dataItems.Count; replyIndex++)
                     {
-                        if (list[replyIndex] is ReferenceItem replyItem && ((ReferenceIdentifier)replyItem.ReferenceIdentifier).Equals((ReferenceIdentifier)writtenItem.ReferenceIdentifier))
+                        if (dataItems[replyIndex] is ReferenceItem replyItem && ((ReferenceIdentifier)replyItem.ReferenceIdentifier).Equals((ReferenceIdentifier)writtenItem.ReferenceIdentifier))
                         {
                             isInReply = true;
                             break;
@@ -298,9 +298,9 @@ public class WriteCommandHandler :
         }
         // Items are decoded in definition order from one shared buffer, so each codec consumes its
         // bytes and the order here must match the wire layout.
-        for (int index = 0; index < list.Count; index++)
+        for (int index = 0; index < dataItems.Count; index++)
         {
-            CommandDataItem item = list[index];
+            CommandDataItem item = dataItems[index];
             ParsedResponseEntry responseItem;
             if (item is ReferenceItem referenceItem)
             {
