@@ -1046,7 +1046,7 @@ namespace Velledex.ModbusRTU.Driver
 							}
 							// An exception code of 6 returns Retry straight away, without reaching
 							// the CRC comparison below.
-							if (_ResponseFrame.ErrorCode.Equals((byte)6) == true)
+							if (_ResponseFrame.ErrorCode.Equals((byte)ModbusResponseCodes.SlaveDeviceBusy) == true)
 							{
 								return FrameProcessStatus.Retry;
 							}
