@@ -1046,7 +1046,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
             var result = new List<ReferenceDescription>();
             var nextLevel = new List<ReferenceDescription>();
-            var isFlag = true;
+            var seekingCommunicationServer = true;
 
             var currentLevel = this.OpcuaServerNodeBrowse(ObjectIds.ObjectsFolder);
             while (currentLevel != null && currentLevel.Count > 0)
@@ -1055,7 +1055,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                 foreach (var reference in currentLevel)
                 {
                     var typeName = reference.TypeDefinition == ExpandedNodeId.Null ? string.Empty : this.ReadNodeBrowseName(reference.TypeDefinition);
-                    if (isFlag && !typeName.Contains("CommunicationServerType")) continue;
+                    if (seekingCommunicationServer && !typeName.Contains("CommunicationServerType")) continue;
 
                     if (reference.NodeClass == NodeClass.Object)
                     {
@@ -1112,16 +1112,16 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                     }
                     else if (reference.NodeClass == NodeClass.Variable)
                     {
-                        if (!isFlag && reference.NodeId.NamespaceIndex > 0)
+                        if (!seekingCommunicationServer && reference.NodeId.NamespaceIndex > 0)
                         {
                             result.Add(reference);
                         }
                     }
 
-                    if (!isFlag) continue;
+                    if (!seekingCommunicationServer) continue;
 
                     result.Add(reference);
-                    isFlag = false;
+                    seekingCommunicationServer = false;
                     break;
                 }
 
