@@ -1066,10 +1066,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                             {
                                 foreach (var device in children)
                                 {
-                                    var s = this.ReadNodeBrowseName(device.TypeDefinition);
-                                    if (!s.Contains("ServerCommunicationPROFINETDeviceType")
-                                        && !s.Contains("ServerCommunicationPROFIBUSDeviceType")
-                                        && !s.Contains("ServerCommunicationFFH1DeviceType"))
+                                    var deviceTypeName = this.ReadNodeBrowseName(device.TypeDefinition);
+                                    if (!deviceTypeName.Contains("ServerCommunicationPROFINETDeviceType")
+                                        && !deviceTypeName.Contains("ServerCommunicationPROFIBUSDeviceType")
+                                        && !deviceTypeName.Contains("ServerCommunicationFFH1DeviceType"))
                                     {
                                         continue;
                                     }
@@ -1078,16 +1078,16 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                                     browserNameStr = browserNameStr.Replace(" ", "");
                                     browserNameStr = browserNameStr.Replace(',', '-');
 
-                                    if (s.Contains(":ServerCommunication"))
+                                    if (deviceTypeName.Contains(":ServerCommunication"))
                                     {
-                                        s = s.Substring(21, s.Length - 21);
+                                        deviceTypeName = deviceTypeName.Substring(21, deviceTypeName.Length - 21);
                                     }
                                     else
                                     {
-                                        s = s.Substring(19, s.Length - 19);
+                                        deviceTypeName = deviceTypeName.Substring(19, deviceTypeName.Length - 19);
                                     }
 
-                                    this._expandedNodeId.Add(browserNameStr + ", " + s, device.NodeId);
+                                    this._expandedNodeId.Add(browserNameStr + ", " + deviceTypeName, device.NodeId);
                                     result.Add(device);
                                     var messages = this.ServerCommunicationDeviceTypeNodeBrowse(device.NodeId);
                                     result.AddRange(messages);
