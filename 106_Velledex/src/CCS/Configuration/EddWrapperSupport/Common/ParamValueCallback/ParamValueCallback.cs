@@ -121,12 +121,12 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.ParamValueCallback
 						variableList.Add(referenceElement);
 					}
 
-					var compoundKey = new CompoundKey(variableList);
+					var valueAccessKey = new CompoundKey(variableList);
 					// Two separate CompoundKey instances are built from the same list and passed
 					// as the two keys of the identifier.
-					var compoundKey1 = new CompoundKey(variableList);
+					var attributeAccessKey = new CompoundKey(variableList);
 
-					var identifier = referenceIdentifierBuilder.MakeFullValueReferenceIdentifier(resolvedItemTypeEnum, compoundKey1, compoundKey);
+					var identifier = referenceIdentifierBuilder.MakeFullValueReferenceIdentifier(resolvedItemTypeEnum, attributeAccessKey, valueAccessKey);
 
 					var latencyItem = new LatencyItem();
 					latencyItem.Start();
