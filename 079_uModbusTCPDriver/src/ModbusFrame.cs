@@ -406,10 +406,10 @@ namespace uModbus.TCPDriver
                         // many bytes or Write throws.
                         var remainder = WriteCount % 8;
                         var quotient = WriteCount / 8;
-                        var data_count = remainder == 0 ? quotient : quotient + 1;
-                        ms.WriteByte((byte)data_count);
+                        var byteCount = remainder == 0 ? quotient : quotient + 1;
+                        ms.WriteByte((byte)byteCount);
 
-                        ms.Write(RequestData, 0, data_count);
+                        ms.Write(RequestData, 0, byteCount);
                         break;
                     }
                 case ModbusFunctionCodes.WRITE_MULTIPLE_REGISTERS:
