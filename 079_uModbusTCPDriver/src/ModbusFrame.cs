@@ -524,12 +524,12 @@ namespace uModbus.TCPDriver
                 }
             }
 
-            var intAry = BitConverter.GetBytes(flags);
-            var ary = new byte[requestLength];
+            var flagBytes = BitConverter.GetBytes(flags);
+            var coilBytes = new byte[requestLength];
 
             // requestLength must be 0 to 4, since the int supplies only four bytes.
-            Array.Copy(intAry, 0, ary, 0, requestLength);
-            return ary;
+            Array.Copy(flagBytes, 0, coilBytes, 0, requestLength);
+            return coilBytes;
         }
 
         /// <summary>
