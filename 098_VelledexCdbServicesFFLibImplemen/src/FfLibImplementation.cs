@@ -1204,20 +1204,20 @@ namespace Velledex.CdbServices.FfLib.Implementation
         {
             // A shift of errorClass 0x80 or higher sets the sign bit of the short, so the key
             // becomes negative. For example, 0x80 << 8 gives -32768.
-            var myNumber = (short)(errorClass << 8);
+            var errorKey = (short)(errorClass << 8);
             var eClass = (FmsErrorClass) errorClass;
             // The additional code was narrowed to a byte by the callers, so only its low 8 bits
             // can reach the key.
             if ((eClass == FmsErrorClass.Block) && (additionalCode != 0x00))
             {
-                myNumber = (short) (myNumber + additionalCode);
+                errorKey = (short) (errorKey + additionalCode);
             }
             else
             {
-                myNumber = (short) (myNumber + errorCode);
+                errorKey = (short) (errorKey + errorCode);
             }
 
-            var errorEnum = (FmsErrorCodes) myNumber;
+            var errorEnum = (FmsErrorCodes) errorKey;
             var errorMsg = _resourceManager.GetString(errorEnum.ToString());
 
             // When no resource string matches the enum name, the FF_NO_ERROR text is returned
