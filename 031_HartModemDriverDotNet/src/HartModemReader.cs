@@ -168,7 +168,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                             Marshal.Copy(_readBuffer, returnBytes, 0, (int)numberOfBytesRead);
 
                             var stat = new Status((long)0, StatusType.Info, true);
-                            var m = new HartMessage(returnBytes);
+                            var responseMessage = new HartMessage(returnBytes);
                             var le = new LogEntry("Response received from device", new List<string>()
                             {
                                 "HartModem"
@@ -177,7 +177,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                             _log.Log(le);
                             // Subscribers run on the thread calling ReadLoop, so a slow handler
                             // delays the next read.
-                            OnReadCompleted(m, stat);
+                            OnReadCompleted(responseMessage, stat);
 
                             exitValue = true;
                         }
