@@ -73,7 +73,7 @@ namespace Opc.Ua.Server.UServer
         /// </summary>
         protected virtual void CopyLDSToServerTrustList()
         {
-            string fName = "ualdscert.der";
+            string fName = uServer.Constants.OPC_LDS_CERT;
             string folderName = System.Configuration.ConfigurationManager.AppSettings["DiscoveryOwnCertificatePath"];
             if (string.IsNullOrWhiteSpace(folderName))
                 folderName = uServer.Constants.OPC_LDS_PKI_OWN_CERTPATH;
