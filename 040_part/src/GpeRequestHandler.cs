@@ -727,45 +727,45 @@ public class GpeRequestHandler : GpeProtocolBase, IWriteHandler
         IEnumerable<WriteValueInfo> list,
         CallHandleContext aCallHandle)
     {
-        List<WriteValueInfo> ivi = list.ToList();
+        List<WriteValueInfo> remainingValues = list.ToList();
 
-        List<WriteValueInfo> tempWVInfo = new List<WriteValueInfo>();
+        List<WriteValueInfo> orderedValues = new List<WriteValueInfo>();
 
-        if (!ivi.Any())
+        if (!remainingValues.Any())
         {
             // Nothing to write
-            return tempWVInfo;
+            return orderedValues;
         }
 
         List<IdedValueItemReferenceIdentifier> allCommandedItems = new List<IdedValueItemReferenceIdentifier>();
 
         // Only the first entry decides whether the values are local. For local values no commanded
         // items are looked up, and the order of the list stays as it was.
-        if (!ivi.First().IsLocal)
+        if (!remainingValues.First().IsLocal)
         {
             allCommandedItems = this.GetIDsFromCommandedItems(aCallHandle).ToList();
         }
 
-        foreach (IdedValueItemReferenceIdentifier irt in allCommandedItems)
+        foreach (IdedValueItemReferenceIdentifier commandedItem in allCommandedItems)
         {
-            foreach (WriteValueInfo wri in ivi)
+            foreach (WriteValueInfo valueInfo in remainingValues)
             {
-                if (irt.ValueAccessKeyEquals(wri.ValueIdentifier))
+                if (commandedItem.ValueAccessKeyEquals(valueInfo.ValueIdentifier))
                 {
-                    tempWVInfo.Add(wri);
+                    orderedValues.Add(valueInfo);
                     // Removing the entry inside the inner loop is allowed only because of the
                     // break that follows, which stops the enumeration before it goes on. Each
                     // commanded item moves at most one matching value to the front.
-                    ivi.Remove(wri);
+                    remainingValues.Remove(valueInfo);
                     break;
                 }
             }
         }
 
         // Values that no commanded item matches follow in their original order.
-        tempWVInfo.AddRange(ivi);
+        orderedValues.AddRange(remainingValues);
 
-        return tempWVInfo;
+        return orderedValues;
     }
 
     /// <summary>
