@@ -528,10 +528,10 @@ namespace Velledex.CdbServices.FfLib.Implementation
         public DeviceInfoResult GetDeviceInfo(DeviceInfoSpecifier deviceInfoSpecifier)
         {
             var ffLibRes =
-                PInvokeSignatures.Dragon_FI_GetDeviceTypeInfo(deviceInfoSpecifier.ByteArrayDeviceId, out var dev, out var dType,
-                    out var dRev);
+                PInvokeSignatures.Dragon_FI_GetDeviceTypeInfo(deviceInfoSpecifier.ByteArrayDeviceId, out var manufacturerId, out var deviceType,
+                    out var deviceRev);
 
-            var retVal = new DeviceInfoResult(dev, dType, dRev, (FflibErrorCodes) ffLibRes,
+            var retVal = new DeviceInfoResult(manufacturerId, deviceType, deviceRev, (FflibErrorCodes) ffLibRes,
                 GetFfLibErrorString((FflibErrorCodes) ffLibRes));
             return retVal;
         }
