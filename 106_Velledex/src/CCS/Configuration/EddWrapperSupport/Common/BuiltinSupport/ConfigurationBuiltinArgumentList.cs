@@ -46,7 +46,7 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
         /// Returns null for argument kinds not handled here, after logging an error, so callers
         /// must check the result before using it.
         /// </summary>
-        public void GetArgument(uint nIndex, out IConfigurationBuiltinArgument argList)
+        public void GetArgument(uint nIndex, out IConfigurationBuiltinArgument builtinArgument)
         {
             var argument = default(WrapperArgument);
 
@@ -60,33 +60,33 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
             {
                 case WrapperArgumentTypeEnumerations.WRAPPER_ARG_TYPE_VARIANT:
                     var variantArgument = (WrapperVariantArgument)argument;
-                    argList = new ConfigurationBuiltinVariantArgument(ref variantArgument, _logger);
+                    builtinArgument = new ConfigurationBuiltinVariantArgument(ref variantArgument, _logger);
                     break;
 
                 case WrapperArgumentTypeEnumerations.WRAPPER_ARG_TYPE_BUILTIN_REFERENCE:
                     var referenceArgument = (WrapperBuiltinReferenceArgument)argument;
                     // Only reference arguments get the EDD service, because resolving them needs
                     // block information from it.
-                    argList = new ConfigurationBuiltinReferenceArgument(ref referenceArgument, _logger, _eddService);
+                    builtinArgument = new ConfigurationBuiltinReferenceArgument(ref referenceArgument, _logger, _eddService);
                     break;
 
                 case WrapperArgumentTypeEnumerations.WRAPPER_ARG_TYPE_RESPONSE:
                     var uiResponseArgument = (WrapperBuiltinUIResponseArgument)argument;
-                    argList = new ConfigurationBuiltinUIResponseArgument(ref uiResponseArgument, _logger);
+                    builtinArgument = new ConfigurationBuiltinUIResponseArgument(ref uiResponseArgument, _logger);
                     break;
 
                 case WrapperArgumentTypeEnumerations.WRAPPER_ARG_TYPE_ULONGLONG:
                     var intArgument = (WrapperULONGLONGArgument)argument;
-                    argList = new ConfigurationULONGLONGArgument(ref intArgument, _logger);
+                    builtinArgument = new ConfigurationULONGLONGArgument(ref intArgument, _logger);
                     break;
 
                 case WrapperArgumentTypeEnumerations.WRAPPER_ARG_TYPE_LONGLONG:
                     var int64Argument = (WrapperLONGLONGArgument)argument;
-                    argList = new ConfigurationLONGLONGArgument(ref int64Argument, _logger);
+                    builtinArgument = new ConfigurationLONGLONGArgument(ref int64Argument, _logger);
                     break;
                 default:
                     _logger.Log(new LogEntry($"GetArgument cannot resolve {argumentType.ToString()} ", new List<string> { "General", "BuiltinSupport" }, TraceEventType.Error));
-                    argList = null;
+                    builtinArgument = null;
                     break;
             }
 
