@@ -1089,8 +1089,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
                                     this._expandedNodeId.Add(browserNameStr + ", " + deviceTypeName, device.NodeId);
                                     result.Add(device);
-                                    var messages = this.ServerCommunicationDeviceTypeNodeBrowse(device.NodeId);
-                                    result.AddRange(messages);
+                                    var serviceMethods = this.ServerCommunicationDeviceTypeNodeBrowse(device.NodeId);
+                                    result.AddRange(serviceMethods);
                                 }
                             }
                             else if (reference.NodeId.NamespaceIndex > 0 && reference.BrowseName.Name == "MethodSet")
