@@ -169,10 +169,10 @@ namespace uModbus.TCPDriver
                 Logger.LogError("ModbusTcpChannelMaster:: Open: " + argNullEx.ToString());
                 throw new ArgumentNullException(argNullEx.ToString());
             }
-            catch (ArgumentOutOfRangeException argOutOfRendEx)
+            catch (ArgumentOutOfRangeException argOutOfRangeEx)
             {
-                Logger.LogError("ModbusTcpChannelMaster:: Open: " + argOutOfRendEx.ToString());
-                throw new ArgumentOutOfRangeException(argOutOfRendEx.ToString());
+                Logger.LogError("ModbusTcpChannelMaster:: Open: " + argOutOfRangeEx.ToString());
+                throw new ArgumentOutOfRangeException(argOutOfRangeEx.ToString());
             }
             catch (System.Net.Sockets.SocketException socketException)
             {
@@ -234,10 +234,10 @@ namespace uModbus.TCPDriver
                     Logger.LogError("ModbusTcpChannelMaster:: Reconnect: " + argNullEx.ToString());
                     throw new ArgumentNullException(argNullEx.ToString());
                 }
-                catch (ArgumentOutOfRangeException argOutOfRendEx)
+                catch (ArgumentOutOfRangeException argOutOfRangeEx)
                 {
-                    Logger.LogError("ModbusTcpChannelMaster:: Reconnect: " + argOutOfRendEx.ToString());
-                    throw new ArgumentOutOfRangeException(argOutOfRendEx.ToString());
+                    Logger.LogError("ModbusTcpChannelMaster:: Reconnect: " + argOutOfRangeEx.ToString());
+                    throw new ArgumentOutOfRangeException(argOutOfRangeEx.ToString());
                 }
                 catch (System.Net.Sockets.SocketException socketException)
                 {
