@@ -194,10 +194,10 @@ namespace Velledex.ModbusRTU.Driver
             // Each request carries its own transaction id and retry count; the caller waits on the
             // returned result.
             ModbusRequest request = new ModbusRequest(transactionId, requestData);
-            AsyncOperation<ModbusResponse> modbusResponse = new AsyncOperation<ModbusResponse>(null, null);
-            request.AsyncResult = modbusResponse;
+            AsyncOperation<ModbusResponse> operation = new AsyncOperation<ModbusResponse>(null, null);
+            request.AsyncResult = operation;
             AddRequest(request);
-            return modbusResponse;
+            return operation;
         }
 
         public void CancelTransfer(Guid transactionId)
