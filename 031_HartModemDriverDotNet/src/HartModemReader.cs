@@ -98,11 +98,11 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
 
             if (_hartDeviceHandle == null)
             {
-                var lei = new LogEntry($"Aborting Continuous reader thread since Device Handle is no longer valid...", new List<string>()
+                var logEntry = new LogEntry($"Aborting Continuous reader thread since Device Handle is no longer valid...", new List<string>()
                 {
                     "HartModem"
                 }, null, System.Diagnostics.TraceEventType.Error);
-                _log.Log(lei);
+                _log.Log(logEntry);
                 return exitValue;
             }
 
@@ -118,21 +118,21 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                     // 995 = ERROR_OPERATION_ABORTED
                     if (errorCode == 995)
                     {
-                        var ler = new LogEntry($"OnReadCompleted ReadFileEx Error. GetLastError: {new Win32Exception(errorCode).Message}",
+                        var logEntry = new LogEntry($"OnReadCompleted ReadFileEx Error. GetLastError: {new Win32Exception(errorCode).Message}",
                             new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Information);
-                        _log.Log(ler);
+                        _log.Log(logEntry);
                     }
                     else
                     {
-                        var ler = new LogEntry($"ReaderThreadProc ReadFileEx Error. GetLastError: {new Win32Exception(errorCode).Message}",
+                        var logEntry = new LogEntry($"ReaderThreadProc ReadFileEx Error. GetLastError: {new Win32Exception(errorCode).Message}",
                             new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Error);
-                        _log.Log(ler);
+                        _log.Log(logEntry);
                     }
 
                     return exitValue;
@@ -169,12 +169,12 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
 
                             var stat = new Status((long)0, StatusType.Info, true);
                             var responseMessage = new HartMessage(returnBytes);
-                            var le = new LogEntry("Response received from device", new List<string>()
+                            var logEntry = new LogEntry("Response received from device", new List<string>()
                             {
                                 "HartModem"
                             }, System.Diagnostics.TraceEventType.Information);
-                            le.ExtendedProperties.Add("From", returnBytes);
-                            _log.Log(le);
+                            logEntry.ExtendedProperties.Add("From", returnBytes);
+                            _log.Log(logEntry);
                             // Subscribers run on the thread calling ReadLoop, so a slow handler
                             // delays the next read.
                             OnReadCompleted(responseMessage, stat);
@@ -191,20 +191,20 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                         break;
                     case 1:
                         {
-                            var le = new LogEntry("Exit Requested", new List<string>()
+                            var logEntry = new LogEntry("Exit Requested", new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Warning);
-                            _log.Log(le);
+                            _log.Log(logEntry);
                         }
                         break;
                     case WaitHandle.WaitTimeout:
                         {
-                            var le = new LogEntry("Timeout", new List<string>()
+                            var logEntry = new LogEntry("Timeout", new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Error);
-                            _log.Log(le);
+                            _log.Log(logEntry);
                         }
                         break;
                     default:
@@ -218,12 +218,12 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
         }
         catch (Exception ex)
         {
-            var le = new LogEntry("An exception occurred in Read.", new List<string>()
+            var logEntry = new LogEntry("An exception occurred in Read.", new List<string>()
             {
                 "HartModem"
             }, null, System.Diagnostics.TraceEventType.Error);
-            le.ExtendedProperties.Add("Exception", ex);
-            _log.Log(le);
+            logEntry.ExtendedProperties.Add("Exception", ex);
+            _log.Log(logEntry);
         }
 
         return exitValue;

@@ -129,9 +129,9 @@ internal class RequestSender
     {
         Marshal.StructureToPtr(new NativeOverlapped(), overlapped, false);
 
-        var le = new LogEntry("Request sent to device", new List<string> { "HartModem" }, TraceEventType.Information);
-        le.ExtendedProperties.Add("To", frame);
-        _logger.Log(le);
+        var logEntry = new LogEntry("Request sent to device", new List<string> { "HartModem" }, TraceEventType.Information);
+        logEntry.ExtendedProperties.Add("To", frame);
+        _logger.Log(logEntry);
 
         uint written;
         if ((!NativeMethods.WriteFile(_hartModemFilehandle, frame, (uint)frame.Length, IntPtr.Zero, overlapped) && Marshal.GetLastWin32Error() != ErrorIoPending)
