@@ -31,7 +31,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
         ContinuousReadCompleted -= handler;
     }
 
-    private readonly string className;
+    private readonly string portName;
     private bool _disposed = false;
     private readonly IntPtr _readBuffer;
     /// <summary>
@@ -50,7 +50,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
     [DllImport("kernel32.dll", SetLastError = true)]
     private static extern bool CancelIoEx(SafeFileHandle hFile, IntPtr lpOverlapped);
 
-    public HartModemReader(string className, SafeFileHandle hartDeviceHandle, ILogger logger)
+    public HartModemReader(string portName, SafeFileHandle hartDeviceHandle, ILogger logger)
     {
         if (hartDeviceHandle.IsInvalid || hartDeviceHandle.IsClosed)
             throw new ArgumentException("Device Handle is not valid!", nameof(hartDeviceHandle));
@@ -58,7 +58,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
         if (logger == null)
             throw new ArgumentNullException(nameof(logger));
 
-        this.className = className;
+        this.portName = portName;
         _hartDeviceHandle = hartDeviceHandle;
         _log = logger;
 
@@ -152,7 +152,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                         // final.
                         if (!NativeMethods.GetOverlappedResult(_hartDeviceHandle, _pointerToNativeOverlapped, out numberOfBytesRead, true))
                         {
-                            _log.Log(new LogEntry($"{className} GetOverlappedResult was not successful!", new List<string>()
+                            _log.Log(new LogEntry($"{portName} GetOverlappedResult was not successful!", new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Error));
@@ -183,7 +183,7 @@ internal class HartModemReader : BackgroundWorkerLauncher, IDisposable
                         }
                         else
                         {
-                            _log.Log(new LogEntry($"{className} GetOverlappedResult was not successful!", new List<string>()
+                            _log.Log(new LogEntry($"{portName} GetOverlappedResult was not successful!", new List<string>()
                             {
                                 "HartModem"
                             }, null, System.Diagnostics.TraceEventType.Error));
