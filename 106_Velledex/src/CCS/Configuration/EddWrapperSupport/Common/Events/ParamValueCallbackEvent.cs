@@ -61,8 +61,8 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.Events
 		/// </summary>
 		public override RootObject MakeRootObject()
 		{
-			var generateEventDescription = $"ParamValueCallback for [{Identifier.ToFullString()}], Value [{Value}], Type [{TypeAndSize.Type}], Size [{TypeAndSize.Size}]";
-			return MakeTimeSpanEvent(GetId(), $"ParamValueCallback [{Identifier.ToFullString()}]", "ParamValueCallback", Context.GetTraceIds(), generateEventDescription, Elapsed.StartTime, Elapsed.GetEndTime(), "FDI.Config");
+			var details = $"ParamValueCallback for [{Identifier.ToFullString()}], Value [{Value}], Type [{TypeAndSize.Type}], Size [{TypeAndSize.Size}]";
+			return MakeTimeSpanEvent(GetId(), $"ParamValueCallback [{Identifier.ToFullString()}]", "ParamValueCallback", Context.GetTraceIds(), details, Elapsed.StartTime, Elapsed.GetEndTime(), "FDI.Config");
 		}
 
 		/// <summary>
