@@ -98,13 +98,13 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                                                     new ItemId(change.WriteValueInfo.ValueIdentifier.GetVariableItemId()),
                                                     context);
 
-                    var typeAndSizes = _eddService.GetParameterTypeAndSize(change.WriteValueInfo.ValueIdentifier,
+                    var typeAndSize = _eddService.GetParameterTypeAndSize(change.WriteValueInfo.ValueIdentifier,
                                                                            context);
 
                     var paramClass = _eddService.GetParameterClass(change.WriteValueInfo.ValueIdentifier,
                                                                    context);
 
-                    var belongsChar = _eddService.IsMemberOfCharacteristicRecord(change.WriteValueInfo.ValueIdentifier,
+                    var isCharacteristicRecord = _eddService.IsMemberOfCharacteristicRecord(change.WriteValueInfo.ValueIdentifier,
                                                                                  context);
 
                     _actionHandler.StoreMethodValueChange(context,
@@ -112,9 +112,9 @@ namespace Velledex.CCS.Configuration.EddWrapperSupport.Common.BuiltinSupport
                                                                 change.WriteValueInfo.ValueIdentifier,
                                                                 change.WriteValueInfo.Value,
                                                                 symbolName,
-                                                                typeAndSizes,
+                                                                typeAndSize,
                                                                 paramClass,
-                                                                belongsChar));
+                                                                isCharacteristicRecord));
                 }
 
                 // Reversing before the scan makes the break below pick the response of the last
