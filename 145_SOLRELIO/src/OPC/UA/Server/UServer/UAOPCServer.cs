@@ -483,10 +483,10 @@ namespace Opc.Ua.Server.UServer
                         }
 
                         //Validate the credentials against the Windows accounts.
-                        bool userAuthorizedByCert = false;
+                        bool userAuthorizedByCredentials = false;
                         if (ValidateUserPriciple(userNameToken.UserName, userNameToken.DecryptedPassword))
-                            userAuthorizedByCert = true;
-                        if (!userAuthorizedByCert)
+                            userAuthorizedByCredentials = true;
+                        if (!userAuthorizedByCredentials)
                         {
                             _LastfailedStatusCode = StatusCodes.BadUserAccessDenied;
                             args.IdentityValidationError = new ServiceResult(StatusCodes.BadUserAccessDenied);
