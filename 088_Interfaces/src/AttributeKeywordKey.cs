@@ -20,14 +20,14 @@ public class AttributeKeywordKey : IEquivalent
 	/// <summary>
 	/// Creates a new instance of an AttributeKeywordKey
 	/// </summary>
-	/// <param name="Keyword">the attribute keyword</param>
-	/// <param name="Value">the identifier of the Device Dependent Item</param>
-	public AttributeKeywordKey(AttributeKeyword Keyword, DdItemReferenceIdentifier Value)
+	/// <param name="keyword">the attribute keyword</param>
+	/// <param name="identifier">the identifier of the Device Dependent Item</param>
+	public AttributeKeywordKey(AttributeKeyword keyword, DdItemReferenceIdentifier identifier)
 	{
 		// Both values are fixed at construction by the private setters. That keeps IsEquivalentTo stable
 		// for the whole life of the key.
-		this.AttributeKeyword = Keyword;
-		this.Identifier = Value;
+		this.AttributeKeyword = keyword;
+		this.Identifier = identifier;
 	}
 
 	/// <summary>

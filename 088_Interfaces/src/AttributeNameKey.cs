@@ -10,13 +10,13 @@ public class AttributeNameKey : IEquivalent
 	/// Creates a new instance of an AttributeNameKey
 	/// </summary>
 	/// <param name="attributeName">The name of an attribute</param>
-	/// <param name="value">The identifier of the Device Dependent Item</param>
-	public AttributeNameKey(AttributeNameEnum attributeName, DdItemReferenceIdentifier value)
+	/// <param name="identifier">The identifier of the Device Dependent Item</param>
+	public AttributeNameKey(AttributeNameEnum attributeName, DdItemReferenceIdentifier identifier)
 	{
 		// Both values are fixed at construction by the private setters. That keeps IsEquivalentTo stable
 		// for the whole life of the key.
 		AttributeName = attributeName;
-		Identifier = value;
+		Identifier = identifier;
 	}
 
 
