@@ -376,7 +376,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
             }
             catch (Exception exception)
             {
-                if (string.IsNullOrEmpty(_acceptedServerCertificate))
+                if (string.IsNullOrEmpty(_untrustedServerCertificate))
                 {
                     var logEntry =
                         new CommServerLogEntry("OpcuaClientWrapper::ReconnectSessionAsync(): (-) ERROR - Failed to reconnect the session.",
@@ -389,7 +389,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                     var logEntry =
                         new CommServerLogEntry(
                             "OpcuaClientWrapper::ReconnectSessionAsync(): (-) ERROR - Failed to reconnect the session. The untrusted OPC-UA Server certificate is '"
-                            + _acceptedServerCertificate + "'", OpcuaClientLogEntryCategoryClass,
+                            + _untrustedServerCertificate + "'", OpcuaClientLogEntryCategoryClass,
                             TraceEventType.Error);
                     logEntry.ExtendedProperties.Add("Exception", exception);
                     this.Logger?.Log(logEntry);
@@ -617,7 +617,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
         private ApplicationInstance _applicationInstance;
         private ServerState _serverState = ServerState.Unknown;
         private string _serviceUrl;
-        private string _acceptedServerCertificate = string.Empty;
+        private string _untrustedServerCertificate = string.Empty;
         private bool _acceptUntrustedCertificate;
         private static readonly int DefaultReconnectPeriod = 1;
         public static readonly int DefaultReconnectPeriodExponentialBackOff = 10;
@@ -688,7 +688,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                 throw;
             }
 
-            _acceptedServerCertificate = string.Empty;
+            _untrustedServerCertificate = string.Empty;
 
             if (accept)
             {
@@ -739,7 +739,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
             var validYear = e.Certificate.NotBefore.ToString("yyyy-MM-dd HH:mm:ss") + " - " +
                             e.Certificate.NotAfter.ToString("yyyy-MM-dd HH:mm:ss");
-            _acceptedServerCertificate = "Organization: " + org + ".\n" + "Valid Time: " + validYear + ".\nCertificate Name: " + issuerCN + " ["
+            _untrustedServerCertificate = "Organization: " + org + ".\n" + "Valid Time: " + validYear + ".\nCertificate Name: " + issuerCN + " ["
                                   + e.Certificate.Thumbprint + "]";
 
             this.Logger?.Log(new CommServerLogEntry(
@@ -749,7 +749,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
 
         public Task<string> GetUntrustedOpcUaServerCertificateAsync()
         {
-            return Task.FromResult(_acceptedServerCertificate);
+            return Task.FromResult(_untrustedServerCertificate);
         }
 
         /// <summary>
