@@ -737,9 +737,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.OPCUAClientWrapper
                 }
             }
 
-            var validYear = e.Certificate.NotBefore.ToString("yyyy-MM-dd HH:mm:ss") + " - " +
+            var validPeriod = e.Certificate.NotBefore.ToString("yyyy-MM-dd HH:mm:ss") + " - " +
                             e.Certificate.NotAfter.ToString("yyyy-MM-dd HH:mm:ss");
-            _untrustedServerCertificate = "Organization: " + org + ".\n" + "Valid Time: " + validYear + ".\nCertificate Name: " + issuerCN + " ["
+            _untrustedServerCertificate = "Organization: " + org + ".\n" + "Valid Time: " + validPeriod + ".\nCertificate Name: " + issuerCN + " ["
                                   + e.Certificate.Thumbprint + "]";
 
             this.Logger?.Log(new CommServerLogEntry(
