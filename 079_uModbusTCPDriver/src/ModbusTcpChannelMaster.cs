@@ -789,11 +789,11 @@ namespace uModbus.TCPDriver
                 case FrameState.Identifier:
                     if (HasRequiredData(2))
                     {
-                        int header = ConvertRtuToInt(_DataBuffer, _ProcessCursorPosition, 2);
+                        int transactionIdentifier = ConvertRtuToInt(_DataBuffer, _ProcessCursorPosition, 2);
                         // A reply with a different transaction identifier is not consumed. The
                         // cursor stays put and NotEnoughData is returned, so the request keeps
                         // waiting until the timer expires and then retries.
-                        if ((ushort)header != _Identifier)
+                        if ((ushort)transactionIdentifier != _Identifier)
                         {
                             return FrameProcessStatus.NotEnoughData;
                         }
