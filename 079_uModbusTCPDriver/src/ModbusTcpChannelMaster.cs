@@ -1141,16 +1141,16 @@ namespace uModbus.TCPDriver
                             Array.Copy(_DataBuffer, _ProcessCursorPosition, objectValue, 0, objectValueLength);
                             _ProcessCursorPosition += objectValueLength;
 
-                            string parseToString = ParseToString(objectValue);
-                            Logger.LogInfo($"ModbusTcpChannelMaster::ProcessResponseData:Receive Response - ObjectId {objectId} and Object Value {parseToString}");
+                            string objectText = ParseToString(objectValue);
+                            Logger.LogInfo($"ModbusTcpChannelMaster::ProcessResponseData:Receive Response - ObjectId {objectId} and Object Value {objectText}");
 
                             if (_ResponseFrame.DeviceIdentificatinData.ContainsKey(objectId))
                             {
-                                _ResponseFrame.DeviceIdentificatinData[objectId] = parseToString;
+                                _ResponseFrame.DeviceIdentificatinData[objectId] = objectText;
                             }
                             else
                             {
-                                _ResponseFrame.DeviceIdentificatinData.Add(objectId, parseToString);
+                                _ResponseFrame.DeviceIdentificatinData.Add(objectId, objectText);
                             }
                         }
 
