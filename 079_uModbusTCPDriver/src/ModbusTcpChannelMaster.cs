@@ -1106,13 +1106,13 @@ namespace uModbus.TCPDriver
                         // The object list is parsed all or nothing. Any shortfall or unexpected id
                         // restores this cursor, so the whole list is parsed again once more bytes
                         // arrive.
-                        int tempFrameCursor = _ProcessCursorPosition;//in case if we find invalid response we should restore the cursor
+                        int objectListStart = _ProcessCursorPosition;//in case if we find invalid response we should restore the cursor
 
                         for (int item = 0; item < _ResponseFrame.NoOfObjects; item++)
                         {
                             if (!HasRequiredData(2))
                             {
-                                _ProcessCursorPosition = tempFrameCursor;
+                                _ProcessCursorPosition = objectListStart;
                                 return FrameProcessStatus.NotEnoughData;
                             }
 
@@ -1123,17 +1123,17 @@ namespace uModbus.TCPDriver
 
                             // Object ids must run in order, one apart, from the first id in the reply.
                             // Any other id is treated like incomplete data and waits for the timer.
-                            if (!objectId.Equals((byte)(_DataBuffer[tempFrameCursor] + item)))
+                            if (!objectId.Equals((byte)(_DataBuffer[objectListStart] + item)))
                             {
                                 Logger.LogError($"ModbusTcpChannelMaster::ProcessResponseData:Invalid Object ID found in Response, returning not enough data");
-                                _ProcessCursorPosition = tempFrameCursor;
+                                _ProcessCursorPosition = objectListStart;
                                 return FrameProcessStatus.NotEnoughData;
                             }
 
                             if (!HasRequiredData(objectValueLength))
                             {
                                 Logger.LogError($"ModbusTcpChannelMaster::ProcessResponseData:Response does not match with response data");
-                                _ProcessCursorPosition = tempFrameCursor;
+                                _ProcessCursorPosition = objectListStart;
                                 return FrameProcessStatus.NotEnoughData;
                             }
 
