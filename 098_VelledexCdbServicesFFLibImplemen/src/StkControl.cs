@@ -17,18 +17,18 @@ namespace Velledex.CdbServices.FfLib.Implementation
 
         public void DefaultNetworkManagementParameters(ref NetworkManagementStruct asDlmeLinkSettings)
         {
-            var Managementstruct = new NetManagementParams();
-            asDlmeLinkSettings.UiSlotTime = Managementstruct.SlotTime;
-            asDlmeLinkSettings.UcPerDlpduPhlOverhead = Managementstruct.PerDlpduPhlOverhead;
-            asDlmeLinkSettings.UcMaxResponseDelay = Managementstruct.MaxResponseDelay;
-            asDlmeLinkSettings.UcFirstUnpolledNodeId = Managementstruct.FirstUnpolledNodeId;
-            asDlmeLinkSettings.UiThisLink = Managementstruct.ThisLink;
-            asDlmeLinkSettings.UcMinInterPduDelay = Managementstruct.MinInterPduDelay;
-            asDlmeLinkSettings.UcNumConsecUnpolledNodeId = Managementstruct.NumConsecUnpolledNodeId;
-            asDlmeLinkSettings.UcPreambleExtension = Managementstruct.PreambleExtension;
-            asDlmeLinkSettings.UcPostTransGapExtension = Managementstruct.PostTransGapExtension;
-            asDlmeLinkSettings.UcMaxInterChanSignalSkew = Managementstruct.MaxInterChanSignalSkew;
-            asDlmeLinkSettings.UcTimeSyncClass = Managementstruct.TimeSyncClass;
+            var defaults = new NetManagementParams();
+            asDlmeLinkSettings.UiSlotTime = defaults.SlotTime;
+            asDlmeLinkSettings.UcPerDlpduPhlOverhead = defaults.PerDlpduPhlOverhead;
+            asDlmeLinkSettings.UcMaxResponseDelay = defaults.MaxResponseDelay;
+            asDlmeLinkSettings.UcFirstUnpolledNodeId = defaults.FirstUnpolledNodeId;
+            asDlmeLinkSettings.UiThisLink = defaults.ThisLink;
+            asDlmeLinkSettings.UcMinInterPduDelay = defaults.MinInterPduDelay;
+            asDlmeLinkSettings.UcNumConsecUnpolledNodeId = defaults.NumConsecUnpolledNodeId;
+            asDlmeLinkSettings.UcPreambleExtension = defaults.PreambleExtension;
+            asDlmeLinkSettings.UcPostTransGapExtension = defaults.PostTransGapExtension;
+            asDlmeLinkSettings.UcMaxInterChanSignalSkew = defaults.MaxInterChanSignalSkew;
+            asDlmeLinkSettings.UcTimeSyncClass = defaults.TimeSyncClass;
         }
 
         public void Initialize(InitializeSpecifier initializeSpecifier, NetworkManagementStruct mnParms, byte comPort, PInvokeSignatures.EventCallbackDelegate fpDelegate)
