@@ -23,7 +23,7 @@ namespace Velledex.Orthrus.Logger.LogHelpers
                 case "CompoundLayout":
                     // JSON record followed by a literal comma, so consecutive entries can be
                     // wrapped into a JSON array.
-                    var compundLayout = new CompoundLayout
+                    var compoundLayout = new CompoundLayout
                     {
                         Layouts =
                             {
@@ -31,7 +31,7 @@ namespace Velledex.Orthrus.Logger.LogHelpers
                                 new SimpleLayout(",")
                             }
                     };
-                    return (T)Convert.ChangeType(compundLayout, typeof(T));
+                    return (T)Convert.ChangeType(compoundLayout, typeof(T));
                 case "SimpleLayout":
                     // Renders as date|LEVEL|logger|message, e.g. "2000-01-01
                     // 00:00:00.0000|INFO|FileLogger|started".
