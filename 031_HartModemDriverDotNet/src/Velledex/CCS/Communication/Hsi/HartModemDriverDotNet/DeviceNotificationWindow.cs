@@ -58,8 +58,8 @@ internal class DeviceNotificationWindow : Form
         {
             case 0x219: // WM_DEVICECHANGE
                 IntPtr wParam = m.WParam;
-                var device_event = wParam.ToInt32();
-                switch (device_event)
+                var deviceEvent = wParam.ToInt32();
+                switch (deviceEvent)
                 {
                     case 0x8000: // DBT_DEVICEARRIVAL
                         // Offset 4 is DeviceType in DeviceBroadcastHeader; only device-interface
