@@ -464,12 +464,12 @@ public class GpeRequestHandler : GpeProtocolBase, IWriteHandler
 
         // The commands that would cause a cycle are taken from the recorder before filtering, so
         // the resolver can leave them out of the candidate list.
-        IEnumerable<CommandListElement> cce = this.CircularDependencyChecker.GetCircularDependencyCausingCommands(
+        IEnumerable<CommandListElement> circularCommands = this.CircularDependencyChecker.GetCircularDependencyCausingCommands(
                 icc.DependencyRecorder);
 
         IEnumerable<CommandListElement> commandList = this.EddService.GetCommandList(referenceIdentifier, requestOperation, callContext);
 
-        commandList = resolver.BuildCommandList(systemId, referenceIdentifier, requestOperation, commandList, cce);
+        commandList = resolver.BuildCommandList(systemId, referenceIdentifier, requestOperation, commandList, circularCommands);
 
         statusInfo = new List<Status>();
 
@@ -489,14 +489,14 @@ public class GpeRequestHandler : GpeProtocolBase, IWriteHandler
                     // index variable is written for it.
                     if (index.IndexValue != uint.MaxValue)
                     {
-                        var x = this.GetIDOfIndexVariable(
+                        var indexValue = this.GetIDOfIndexVariable(
                             callContext,
                             referenceIdentifier,
                             index.IndexRefId,
                             index.IndexValue);
                         icc.SetValue(
                             index.IndexRefId,
-                            x & 0x7fff);
+                            indexValue & 0x7fff);
                     }
                 }
 
