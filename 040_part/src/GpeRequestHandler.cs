@@ -303,18 +303,18 @@ public class GpeRequestHandler : GpeProtocolBase, IWriteHandler
             return new DataQuality(QualityEnum.Good, null, QualityEnum.Good);
         }
 
-        DeviceResponseStatus d = new DeviceResponseStatus(code, requestContext.GetRequestId());
+        DeviceResponseStatus deviceResponseStatus = new DeviceResponseStatus(code, requestContext.GetRequestId());
         DataQuality responseQuality;
 
         // StatusError is used only when parsing failed and the code is a warning or an error. Any other
         // non-success code gives Uncertain.
         if (!parsed && (code.Type == ResponseCodeType.MiscWarning || code.Type == ResponseCodeType.MiscError))
         {
-            responseQuality = new DataQuality(QualityEnum.StatusError, d, QualityEnum.Good);
+            responseQuality = new DataQuality(QualityEnum.StatusError, deviceResponseStatus, QualityEnum.Good);
         }
         else
         {
-            responseQuality = new DataQuality(QualityEnum.Uncertain, d, QualityEnum.Good);
+            responseQuality = new DataQuality(QualityEnum.Uncertain, deviceResponseStatus, QualityEnum.Good);
         }
 
         // Only items whose quality already shows an error take the response quality. Items that
