@@ -5,7 +5,7 @@ namespace Velledex.CCS.Fdi.Core
     /// </summary>
     public interface IConfigurationBuiltinArgumentList
     {
-        void GetArgument(uint nIndex, out IConfigurationBuiltinArgument argList);
+        void GetArgument(uint nIndex, out IConfigurationBuiltinArgument builtinArgument);
         uint GetArgumentCount();
     }
 }
