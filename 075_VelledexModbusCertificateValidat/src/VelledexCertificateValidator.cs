@@ -11,7 +11,8 @@ namespace Velledex.Modbus.CertificateValidator
         /// </summary>
         public ValidatorStatusCodes ValidateCertificate(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate, OperationType operationType)
         {
-            return ValidatorStatusCodes.Good;
+            // Only the validity period is judged here; trust in the issuer is the caller's trust list's.
+            return System.DateTime.Now < certificate.NotBefore || System.DateTime.Now > certificate.NotAfter ? ValidatorStatusCodes.BadCertificateTimeInvalid : ValidatorStatusCodes.Good;
         }
 
         /// <summary>
@@ -19,7 +20,7 @@ namespace Velledex.Modbus.CertificateValidator
         /// </summary>
         public ValidatorStatusCodes ValidateCertificate(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate, OperationType operationType, string address)
         {
-            return ValidatorStatusCodes.Good;
+            return ValidateCertificate(certificate, operationType);
         }
 
         #endregion ICertificateValidator Members

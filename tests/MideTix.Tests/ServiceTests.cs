@@ -225,6 +225,21 @@ namespace MideTix.Tests
         }
 
         [Fact]
+        public void ClientWithExpiredCertificateIsRefused()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer");
+            using (var makecert = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("makecert", "-r -n \"CN=Expired, O=Tests\" -b 01/01/2020 -e 01/01/2021 \"" + file + "\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                makecert.StandardOutput.ReadToEnd();
+                makecert.WaitForExit();
+            }
+            var expired = new X509Certificate2(file);
+            File.Delete(file);
+            var error = Assert.Throws<ServiceResultException>(() => _service.Connect(expired).Dispose());
+            Assert.Equal(StatusCodes.BadSecurityChecksFailed, error.StatusCode);
+        }
+
+        [Fact]
         public void NotApplicableAccountIsDenied()
         {
             var error = Assert.Throws<ServiceResultException>(() => _service.Connect(ServiceProcess.ClientCertificate, new UserIdentity("n/a", "n/a")).Dispose());
