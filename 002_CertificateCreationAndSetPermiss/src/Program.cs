@@ -160,7 +160,7 @@ namespace CertificateCreationAndSetPermission
                             certificateCreated = true;
                             // Runs after the certificate is marked created. A failure here is
                             // caught inside that method and does not change the returned result.
-                            SetCertificateRightsToEveryOne(certificateCopy);
+                            SetCertificateRightsToGroup(certificateCopy);
                         }
                     }
                     finally
@@ -198,15 +198,15 @@ namespace CertificateCreationAndSetPermission
         }
         /// <summary>
         /// Sets the necessary access rights on the certificate's private key to allow
-        /// the "Everyone" group read access.  This is necessary for applications
-        /// running in an "Everyone" context to be able to access the certificate's
-        /// private key.
+        /// the local "AMSDC" group read access (the group that ACDremoveACL removes with
+        /// the certificate). This is necessary for applications running as members of
+        /// that group to be able to access the certificate's private key.
         /// </summary>
         /// <param name="certificate">
         /// The X.509 certificate whose private key needs to be accessible.
         /// This method uses CNG key file path for PersistKeySet keys.
         /// </param>
-        static void SetCertificateRightsToEveryOne(X509Certificate2 certificate)
+        static void SetCertificateRightsToGroup(X509Certificate2 certificate)
         {
             try
             {
@@ -225,15 +225,15 @@ namespace CertificateCreationAndSetPermission
                         FileInfo file = new FileInfo(fullKeyPath);
                         FileSecurity fileSecurity = file.GetAccessControl();
 
-                        // Adds an allow rule for the World SID on top of the existing ACL;
-                        // existing entries stay in place. Using the SID rather than the name
-                        // "Everyone" keeps it independent of the OS language.
-                        fileSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Read, AccessControlType.Allow));
+                        // Adds an allow rule for the AMSDC group on top of the existing ACL;
+                        // existing entries stay in place. Without that group this throws into
+                        // the catch below.
+                        fileSecurity.AddAccessRule(new FileSystemAccessRule(new NTAccount("AMSDC"), FileSystemRights.Read, AccessControlType.Allow));
 
                         // Writing the ACL back requires the right to change permissions on the key
                         // file. Without it this throws into the catch below.
                         file.SetAccessControl(fileSecurity);
-                        Console.WriteLine("Granted read access to Everyone for: " + fullKeyPath);
+                        Console.WriteLine("Granted read access to AMSDC for: " + fullKeyPath);
                     }
                     else
                     {
@@ -242,12 +242,12 @@ namespace CertificateCreationAndSetPermission
                 }
                 else
                 {
-                    Console.WriteLine("The private key is not a CNG key, cannot set permissions for Everyone.");
+                    Console.WriteLine("The private key is not a CNG key, cannot set permissions for AMSDC.");
                 }
             }
             catch
             {
-                Console.WriteLine("Error setting certificate rights to Everyone. Ensure you have the necessary permissions to modify the key file.");
+                Console.WriteLine("Error setting certificate rights to AMSDC. Ensure you have the necessary permissions to modify the key file.");
             }
         }
 
