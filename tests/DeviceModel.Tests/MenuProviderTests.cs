@@ -5,6 +5,7 @@ using System.Linq;
 using Moq;
 using Velledex.CCS.Client.Interfaces;
 using Velledex.DeviceModel.Core;
+using Velledex.DeviceModel.Core.Factories;
 using Velledex.DeviceModel.Core.Interfaces;
 using Velledex.DeviceModel.Core.MenuBuilders;
 using Velledex.DeviceModel.Core.Models;
@@ -212,6 +213,30 @@ namespace DeviceModel.Tests
             var built = new OfflineBlockMenuBuilder(logger).Build(new CompareMenuBuilderSpecifier(view, view, menus, new List<IMenuRule> { rule.Object }), NoOverrides().Object, data.Object);
 
             Assert.Equal(menus, built.Select(m => m.Name));
+        }
+
+        [Fact]
+        public void OfflineFieldbusHandheldBlock_RendersOffline()
+        {
+            // The offline Fieldbus rule's block builder, as the offline template screen builds it.
+            var process = new OfflineDeviceProtocolRuleFactory(Protocol.FoundationFieldbus, false, false, Page.ProcessVariables, logger)
+                .GetRule().GetMenuBuilderProcess();
+            var blockBuilder = process.Keys.OfType<OfflineBlockMenuBuilder>().Single();
+            var block = new Mock<IBlockItem>();
+            block.SetupGet(b => b.BlockLabel).Returns("Level");
+            block.SetupGet(b => b.BlockType).Returns(Velledex.CCS.Common.Data.BlockInfoManager.BlockTypeEnum.Transducer);
+            block.SetupGet(b => b.TopLevelFunctionalGroups).Returns(new List<ITopLevelFunctionalGroup> { HartDevice.Group("DefaultBlockMenu", "Block").Object });
+            var data = new Mock<IDeviceDataSource>();
+            data.Setup(d => d.GetBlocksInfo(It.IsAny<IView>())).Returns(new List<IBlockItem> { block.Object });
+
+            var configure = (IBlockTopLevelMenuItem)blockBuilder.Build(
+                new MenuBuilderSpecifier(new Mock<IView>().Object, new List<DeviceMenu> { DeviceMenu.ConfigureOffline }, process[blockBuilder]),
+                NoOverrides().Object, data.Object).Single();
+
+            // Only the handheld block rule knows the block's menu; offline, no method or UIP may run.
+            Assert.Equal(MenuSourceType.Self, configure.Items.Single().MenuSourceType);
+            Assert.False(configure.RendererBehavior.ShouldAllowUserMethodsToRun);
+            Assert.False(configure.RendererBehavior.ShouldAllowUipsToRun);
         }
     }
 }

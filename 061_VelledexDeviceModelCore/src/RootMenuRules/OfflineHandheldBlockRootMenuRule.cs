@@ -24,5 +24,8 @@ namespace Velledex.DeviceModel.Core.RootMenuRules
 
         /// <inheritdoc />
         public override MenuSourceType GetMenuType() => MenuSourceType.Self;
+
+        /// <inheritdoc />
+        public override IRendererBehavior GetBehavior() => new DefaultOfflineRendererBehavior();
     }
 }
