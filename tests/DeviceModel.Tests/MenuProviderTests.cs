@@ -9,6 +9,7 @@ using Velledex.DeviceModel.Core.Factories;
 using Velledex.DeviceModel.Core.Interfaces;
 using Velledex.DeviceModel.Core.MenuBuilders;
 using Velledex.DeviceModel.Core.Models;
+using Velledex.DeviceModel.Core.ProtocolRules;
 using Velledex.DeviceScreens.Interfaces;
 using Velledex.Utilities.Common;
 using Xunit;
@@ -237,6 +238,14 @@ namespace DeviceModel.Tests
             Assert.Equal(MenuSourceType.Self, configure.Items.Single().MenuSourceType);
             Assert.False(configure.RendererBehavior.ShouldAllowUserMethodsToRun);
             Assert.False(configure.RendererBehavior.ShouldAllowUipsToRun);
+        }
+
+        [Fact]
+        public void TemplateFieldbusRule_ReportsFieldbus()
+        {
+            var rule = (TemplateFFDeviceProtocolRule)new TemplateDeviceProtocolRuleFactory(Protocol.FoundationFieldbus, false, false, Page.ProcessVariables, logger).GetRule();
+
+            Assert.Equal(Protocol.FoundationFieldbus, rule.GetProtocol());
         }
     }
 }

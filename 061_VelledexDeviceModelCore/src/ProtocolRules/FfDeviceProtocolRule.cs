@@ -20,8 +20,8 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         public FfDeviceProtocolRule(ILogger logger) : base(logger) { }
 
         /// <summary>
-        /// This method is virtual, but TemplateFFDeviceProtocolRule derives from
-        /// HartDeviceProtocolRule and not from this class. The device builder gets only the device
+        /// This method is virtual so that TemplateFFDeviceProtocolRule, which derives from this
+        /// class, can swap in its template rules. The device builder gets only the device
         /// root rule, while the block builder also gets the resource and handheld block rules. Both
         /// builders share the device root rule type, but each list holds its own instance of it.
         /// </summary>

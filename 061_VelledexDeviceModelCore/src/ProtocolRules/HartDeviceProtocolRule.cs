@@ -53,7 +53,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         public Protocol GetProtocol()
         {
             // The offline and template subclasses inherit this value because they do not override
-            // it. That includes TemplateFFDeviceProtocolRule, which therefore reports HART.
+            // it.
             return Protocol.Hart;
         }
     }

@@ -10,7 +10,7 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
     /// This class defines the menu rules which are specific to
     /// Template Ff Devices.
     /// </summary>
-    public class TemplateFFDeviceProtocolRule : HartDeviceProtocolRule
+    public class TemplateFFDeviceProtocolRule : FfDeviceProtocolRule
     {
          /// <summary>
         /// Public Constructor_ FOR TEMPLATE FFDevice
@@ -19,8 +19,8 @@ namespace Velledex.DeviceModel.Core.ProtocolRules
         public TemplateFFDeviceProtocolRule(ILogger logger) : base(logger) { }
 
         /// <summary>
-        /// This class inherits from HartDeviceProtocolRule, so GetProtocol returns HART even though
-        /// the menus follow the FF layout. The device builder gets only the template device root
+        /// This class inherits from FfDeviceProtocolRule, so GetProtocol returns Fieldbus, and the
+        /// menus follow the FF layout. The device builder gets only the template device root
         /// rule. The block builder gets the template device, resource and handheld block rules,
         /// mirroring the two builders in FfDeviceProtocolRule.
         /// </summary>
