@@ -173,7 +173,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.Common
 
                     // The "as" cast yields null when the control does not implement
                     // IDtmUiFunction, so callers must allow a null function interface.
-                    result = new GetUipControlInstanceResult(element, uiControl as IDtmUiFunction, new Status(UipErrorCodes.Success, StatusType.Failed, true));
+                    result = new GetUipControlInstanceResult(element, uiControl as IDtmUiFunction, new Status(UipErrorCodes.Success, StatusType.Success, true));
                 });
             }
             catch (Exception exception)
