@@ -4,6 +4,9 @@ using System.Linq;
 using Velledex.CCS.Common.Data.BlockInfoManager;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Status;
+using EddWrapperXP.Interop.Proxy.pInvoke.Serializers;
+using Velledex.CCS.Configuration.EddWrapper.Interop;
+using Velledex.CCS.Configuration.EddWrapperSupport.WrapperReference;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.Fdi.Core;
 using Xunit;
@@ -56,6 +59,18 @@ namespace EddService.Tests
             Assert.False(results[0].Status.IsSuccessful);
             Assert.True(results[1].Status.IsSuccessful);
             Assert.Equal("Device status", results[1].Value);
+        }
+
+        [Fact]
+        public void A_reference_sent_to_the_engine_and_mapped_back_keeps_its_item_type()
+        {
+            var reference = new EddServiceWrapperReference();
+            reference.CreateWrapperReference(new IdedValueItemReferenceIdentifier(0x4013, ItemTypeEnum.Variable));
+
+            var request = ProtobufConverter.BuildGetUnitsIdExRequest(reference, 0, 0, "en");
+            var back = ProtobufConverter.GetGetUnitsIdExResponse(new EddWrapperXProto.GetUnitsIdExResponse { WrapperUnitReference = request.ItemReference });
+
+            Assert.Equal(ItemType.Variable, back.GetResolvedItemType());
         }
 
         [Fact]

@@ -108,7 +108,10 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Helpers
         /// </summary>
         public static EddWrapperXProto.WrapperReference ToProtobuf(this WrapperReference reference)
         {
-            var protoReference = new EddWrapperXProto.ReferenceMember();
+            var protoReference = new EddWrapperXProto.ReferenceMember
+            {
+                ResolvedItemType = (EddWrapperXProto.ItemType)reference.GetResolvedItemType()
+            };
             
             protoReference.ListOfKeyMembers.AddRange(reference.GetKeyRowMembers());
             protoReference.ListOfFeatureMembers.AddRange(reference.GetFeatureRowMembers());
