@@ -74,6 +74,15 @@ namespace EddService.Tests
         }
 
         [Fact]
+        public void A_header_reply_without_a_header_block_gives_no_profile_and_no_layout()
+        {
+            var header = ProtobufConverter.GetGetWrapperHeaderInfoResponse(new EddWrapperXProto.GetHeaderInformationExResponse());
+
+            Assert.Equal(WrapperEddProfile.NoProfileSpecified, header.EddProfile);
+            Assert.Equal(0, (int)header.Layout);
+        }
+
+        [Fact]
         public void A_block_the_description_has_no_block_for_is_refused()
         {
             using (var ff = new Engine("PT-101"))

@@ -601,9 +601,9 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.Serializers
             // missing.
             header.DeviceTypeExt = protoResponse?.WrapperHeaderInfo?.DeviceTypeExt;
             var eddProfile = protoResponse?.WrapperHeaderInfo?.EddProfile;
-            header.EddProfile = (WrapperEddProfile) eddProfile.Value;
+            header.EddProfile = (WrapperEddProfile) eddProfile.GetValueOrDefault();
             var layout = protoResponse?.WrapperHeaderInfo?.Layout;
-            header.Layout = (WrapperLayoutType) layout.Value;
+            header.Layout = (WrapperLayoutType) layout.GetValueOrDefault();
             header.MajorRev = Convert.ToByte(protoResponse?.WrapperHeaderInfo?.MajorRev);
             header.ManufacturerExt = protoResponse?.WrapperHeaderInfo?.ManufacturerExt;
             header.MfrId = Convert.ToUInt32(protoResponse?.WrapperHeaderInfo?.MfrId);
