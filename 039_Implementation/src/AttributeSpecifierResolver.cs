@@ -24,7 +24,7 @@ public class AttributeSpecifierResolver
     private readonly bool _isToOnlineView;
 
     /// <summary>
-    /// Only membership is tested with Contains, so the repeated Members entry changes nothing. An
+    /// Only membership is tested with Contains, so the repeated TypeDefinition entry changes nothing. An
     /// attribute on this list stays with the device workspace; every other attribute goes to the
     /// SceneBuilder workspace.
     /// </summary>
@@ -98,8 +98,8 @@ public class AttributeSpecifierResolver
 
                     // With both kinds present the result has three entries in this order: the
                     // SceneBuilder part, the device part, then the unchanged original request. For
-                    // example, a request for Members and Label gives SceneBuilder with Label, the
-                    // device with Members, and the original with both.
+                    // example, a request for TypeDefinition and Label gives SceneBuilder with Label, the
+                    // device with TypeDefinition, and the original with both.
                     if (nonDeviceAttributeSpecifiers.Count > 0 && deviceAttributeSpecifiers.Count > 0)
                     {
                         var nonDeviceSpecifier = new GetAttributesSpecifier(
