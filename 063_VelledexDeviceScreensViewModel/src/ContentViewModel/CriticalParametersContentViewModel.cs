@@ -283,15 +283,6 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                     e.Cancel = true;
                     break;
                 case UserInteractionResult.Ok:
-                    // With a renderer view model present, this close is cancelled and finished
-                    // asynchronously through BeginClose and OnCloseCompleted; the confirmation
-                    // below is still shown.
-                    if (this.UidRendererViewModel != null)
-                    {
-                        e.Cancel = true;
-                        this.UidRendererViewModel.BeginClose(this.OnCloseCompleted, sender);
-                    }
-
                     PromptMessage clearDynamicAlertMessage = new PromptMessage
                     {
                         Button = PopUpMessageButton.OKCancel,
@@ -307,6 +298,14 @@ namespace Velledex.DeviceScreens.ViewModel.ContentViewModel
                     // check if the user has selected OK
                     if (clearDynamicAlertMessage.Result == UserInteractionResult.Ok)
                     {
+                        // With a renderer view model present, this close is cancelled and finished
+                        // asynchronously through BeginClose and OnCloseCompleted.
+                        if (this.UidRendererViewModel != null)
+                        {
+                            e.Cancel = true;
+                            this.UidRendererViewModel.BeginClose(this.OnCloseCompleted, sender);
+                        }
+
                         break;
                     }
                     else
