@@ -25,9 +25,9 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
 
         public async Task<Status> SaveData(ISaveCancelData saveCancelData)
         {
-            // Only the Cancel operation is accepted here; any other value throws
+            // Only the Save operation is accepted here; any other value throws
             // InvalidDataException before any screen state is touched.
-            if (saveCancelData.Operation != SaveCancelOperation.CancelChanges) throw new InvalidDataException("saveCancelData is not of expected type!");
+            if (saveCancelData.Operation != SaveCancelOperation.SaveChanges) throw new InvalidDataException("saveCancelData is not of expected type!");
             this.UpdateEditStatus(false);
             this.saveCancel.UpdateDeviceScreenStatus(DeviceScreenProcessStatusEnum.DeviceScreenCancelComplete);
             this.saveCancel.UpdateBusyDeviceScreenMessage(DeviceScreenResource.StatusBusy);
@@ -45,7 +45,7 @@ namespace Velledex.DeviceScreens.ViewModel.UtilityViewModel
                 await this.Messenger.Send(MessengerName.DeviceScreenViewModel, MessageType.BusyIndicator, DeviceScreenResource.Saving);
                 // The handler runs on a thread-pool thread so the WPF dispatcher thread stays
                 // responsive during the save; its status replaces the neutral default.
-                status = await Task.Run(async () => await this.CancelChanges(saveCancelData));
+                status = await Task.Run(async () => await this.SaveChanges(saveCancelData));
             }
             else
             {
