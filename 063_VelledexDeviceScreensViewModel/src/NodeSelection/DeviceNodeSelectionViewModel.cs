@@ -770,10 +770,11 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
         /// </summary>
         private async Task UpdateNodeAvailabilityAsync()
         {
-            // Historic availability is based on the provider's list, not on entries already in
-            // NodeInformationList.
+            // Historic and offline availability are based on the provider's lists, not on entries
+            // already in NodeInformationList, which holds only the placeholder before the first
+            // list is built.
             var historySelectionList = this.NodeSelectionProvider.GetHistoricSelectionNodeInformationList(this._deviceNodeModelHandler.NodeDetails, this._deviceNodeModelhandlerFactory);
-            var offlineNode = this.NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
+            var offlineNode = this.NodeSelectionProvider.GetDeviceSelectionNodeInformationList(this._deviceNodeModelHandler).FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
             var currentTimeNode = this.NodeInformationList.FirstOrDefault(n => n.Label == DeviceScreenResource.CurrentTime);
             // This property assignment is ignored when no current-time node exists.
             this.SelectedDeviceModel = currentTimeNode;
