@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using MideTix.Tests;
+using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM;
 using Velledex.CCS.Communication.Hsi.GenericHsiInterface.Hsi.Common;
@@ -103,6 +104,22 @@ namespace Gpe.Tests
             var response = (GpeResponseData)result.Response;
             Assert.Equal(2u, response.ResponseCode);
             Assert.Null(response.ResponseData);
+        }
+
+        /// <summary>
+        /// A channel that has not been initialized refuses the request and completes it with CommNotInitialized, so
+        /// whoever waits on its async result is released.
+        /// </summary>
+        [Fact]
+        public void ASendQueuedBeforeInitialize_CompletesWithCommNotInitialized()
+        {
+            var comm = new GpeHsiProvider(null, _gpe.Stack.Logger).Create(_gpe.Configuration);
+            var pending = new AsyncResult<SendRequestResult>(_ => { }, null);
+
+            comm.QueueSendRequest(new SendRequestSpecifier(new SystemId("2:MBTCPChannel 1-sim"), GpeHierarchyTests.ReadHoldingRegisters(10, 1), GpeStack.Context), pending);
+
+            Assert.True(pending.AsyncWaitHandle.WaitOne(GpeStack.Timeout), "the send did not complete");
+            Assert.Equal(StatusCodes.CommunicationManagerStatus.CommNotInitialized, pending.EndInvoke().Status.StatusData);
         }
     }
 }

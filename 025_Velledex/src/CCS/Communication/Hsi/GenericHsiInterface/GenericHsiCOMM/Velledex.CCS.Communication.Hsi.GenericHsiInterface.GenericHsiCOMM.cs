@@ -212,11 +212,16 @@ namespace Velledex.CCS.Communication.Hsi.GenericHsiInterface.GenericHsiCOMM
         {
             this.logger?.Log(new FdiCommLogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (+)", TraceEventType.Information));
 
-            // Requests arriving before Initialize or after Shutdown are dropped only with a log
-            // entry; the async result is never completed for them.
+            // Requests arriving before Initialize or after Shutdown complete at once with
+            // CommNotInitialized, so a caller waiting on the async result is released.
             if (!this.Initialized || !(sendSpec is SendRequestSpecifier sendRequestSpecifier))
             {
                 this.logger?.Log(new FdiCommLogEntry(sendSpec.Device, "TaskBasedGpeHsiComm::QueueSendRequest(): (-) ERROR - wrong input type", TraceEventType.Error));
+                if (!this.Initialized)
+                {
+                    sendRequestAsyncResult.SetAsCompleted(new SendRequestResult(sendSpec.Device, new Status(StatusCodes.CommunicationManagerStatus.CommNotInitialized, StatusType.Failure), null), null, false);
+                }
+
                 return;
             }
 
