@@ -52,6 +52,21 @@ namespace ClientModel.Tests
         }
 
         [Fact]
+        public void ActionInAMenuGivesTheBookmarkOfItsElement()
+        {
+            var stack = new ClientStack();
+            var factories = stack.Client.FactoryCollection;
+            string xml = "<UidLayoutInformation><Menu><Label>Methods</Label><Items>" +
+                "<Action NodeId=\"ns=1;s=LoopTest\"><Bookmark>loop test</Bookmark></Action>" +
+                "</Items><Bookmark>menu</Bookmark></Menu></UidLayoutInformation>";
+
+            var menu = (IUidLayout<IUidLayoutContent>)factories.UidResultConverter.ConvertObject(factories.BaseTFactory.CreateBaseT(xml), new ModelContext(), new SystemId("hart-1"));
+            var action = Assert.IsAssignableFrom<IUidAction>(Assert.Single(menu.GetContent().Data.GetItems().ItemsList).Data);
+
+            Assert.Equal("loop test", ((IBookmarkable)action).GetBookmark().Data);
+        }
+
+        [Fact]
         public void ModelFactoryRefusesPairsNoProviderMakesAndASecondConventionalInjection()
         {
             var stack = new ClientStack();

@@ -9,8 +9,8 @@ using Velledex.CCS.InformationModel.Interfaces;
 namespace Velledex.CCS.Client.Implementation
 {
     /// <summary>
-    /// Action node that also offers a bookmark, built from the node ids of the action element given
-    /// to the constructor.
+    /// Action node that also offers a bookmark, built from the action element given to the
+    /// constructor: its node id names the node, its Bookmark child is the bookmark.
     /// </summary>
     public class BookmarkableUidAction : ActionNodeBase, IUidAction, IBookmarkable
     {
@@ -47,9 +47,9 @@ namespace Velledex.CCS.Client.Implementation
             }
 
             _uidResultConverter = uidResultConverter;
-            // Needs _uidResultConverter assigned first. The node ids are passed as a delegate and
-            // converted once here; every GetBookmark call reuses this stored result.
-            _childCollection = _uidResultConverter.ConvertFromFunc(new Func<object>(actionT.GetNodeIds), modelContext, systemId);
+            // Needs _uidResultConverter assigned first. The element's bookmark is passed as a
+            // delegate and converted once here; every GetBookmark call reuses this stored result.
+            _childCollection = _uidResultConverter.ConvertFromFunc(new Func<object>(actionT.GetBookmark), modelContext, systemId);
         }
 
         /// <summary>Returns a bookmark identifying this action.</summary>

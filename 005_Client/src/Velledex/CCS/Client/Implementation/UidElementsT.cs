@@ -180,8 +180,14 @@ namespace Velledex.CCS.Client.Implementation
     [Serializable]
     public class ActionT : SubUidT
     {
-        /// <summary>The node id of the action, which is what bookmarks it.</summary>
+        /// <summary>The node id of the action.</summary>
         public object GetNodeIds() => GetNodeIdString();
+
+        /// <summary>"Bookmark".</summary>
+        public BookmarkDataOrStatusT Bookmark { get; set; }
+
+        /// <summary>The bookmark, its status, or null.</summary>
+        public object GetBookmark() => Bookmark?.GetValue();
     }
 
     /// <summary>"Plugin".</summary>
