@@ -62,12 +62,14 @@ internal class DeviceNotificationWindow : Form
                 switch (deviceEvent)
                 {
                     case 0x8000: // DBT_DEVICEARRIVAL
-                        // Offset 4 is DeviceType in DeviceBroadcastHeader; only device-interface
-                        // broadcasts carry a name, so other device types are ignored.
+                        // Offset 4 is DeviceType in DeviceBroadcastHeader; only port broadcasts
+                        // (DEV_BROADCAST_PORT) are read, since their name is the COM port name the
+                        // handler matches; other device types, device interfaces (5) included, are
+                        // ignored.
                         if (Marshal.ReadInt32(m.LParam, 4) == 3)
-                        { // DBT_DEVTYP_DEVICEINTERFACE;
+                        { // DBT_DEVTYP_PORT;
                             var deviceInterface = (DeviceBroadcastHeader)Marshal.PtrToStructure(m.LParam, typeof(DeviceBroadcastHeader));
-                            // The name starts after the three uint fields (3 x 4 = 12 bytes),
+                            // dbcp_name starts after the three uint fields (3 x 4 = 12 bytes),
                             // where NameStart sits, and runs to its terminating null.
                             var name = Marshal.PtrToStringAuto(new IntPtr(m.LParam.ToInt64() + 12));
                             mDeviceNotificationChangeHandler(name, HartModemPnPEvents.Arrival);
@@ -77,7 +79,7 @@ internal class DeviceNotificationWindow : Form
                     // Same handling as arrival, except the handler is told Removal.
                     case 0x8004:// DBT_DEVICEREMOVECOMPLETE
                         if (Marshal.ReadInt32(m.LParam, 4) == 3)
-                        { // DBT_DEVTYP_DEVICEINTERFACE;
+                        { // DBT_DEVTYP_PORT;
                             var deviceInterface = (DeviceBroadcastHeader)Marshal.PtrToStructure(m.LParam, typeof(DeviceBroadcastHeader));
                             var name = Marshal.PtrToStringAuto(new IntPtr(m.LParam.ToInt64() + 12));
                             mDeviceNotificationChangeHandler(name, HartModemPnPEvents.Removal);
