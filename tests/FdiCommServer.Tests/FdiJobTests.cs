@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Velledex.CCS.Common.Async;
+using Velledex.CCS.Common.DotNet.Implementation;
 using Velledex.CCS.Common.Data;
 using Velledex.CCS.Communication.Hsi.FDICommServer.CommServer;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi;
@@ -8,6 +10,7 @@ using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus;
 using Velledex.CCS.Communication.Hsi.Hierarchy;
 using Velledex.CCS.Communication.Interfaces;
+using Velledex.CCS.HsiServices.Interfaces;
 using Xunit;
 
 namespace FdiCommServer.Tests
@@ -88,6 +91,22 @@ namespace FdiCommServer.Tests
             Assert.Equal(new byte[] { 0x40, 0x20, 0x00, 0x00, 0x80 }, profibus.Response.ResponseData);
             Assert.Equal(StatusCodes.CommunicationManagerStatus.Success, ff.Status.StatusData);
             Assert.Equal(_fdi.Server.FfDevice.GetParameter("AI_1", 8), ff.Response.ResponseData);
+        }
+
+        /// <summary>A channel not yet initialized completes a send and an identify at once with CommNotInitialized.</summary>
+        [Fact]
+        public void SendAndIdentifyBeforeInitialize_CompleteWithCommNotInitialized()
+        {
+            var comm = new CommServerHsiProvider(_fdi.Stack.DevicesCommSettings, _fdi.Stack.Logger, _fdi.Stack.ConfigurationSettings, new DotNetWrapper()).Create(_fdi.Configuration);
+            var send = new AsyncResult<SendRequestResult>(_ => { }, null);
+            var identify = new AsyncResult<IdentifyDeviceResult>(_ => { }, null);
+
+            comm.QueueSendRequest(new SendRequestSpecifier(new SystemId(FdiStack.FfDevice), new FfReadParamRequest(400 + 8, 0, 4), FdiStack.Context()), send);
+            comm.QueueIdentifyRequest(new IdentifyDeviceSpecifier(new HsiSid(_fdi.Hsi.Sid), _fdi.HostPath(FdiStack.FfDevice), FdiStack.Context()), identify);
+
+            Assert.True(send.AsyncWaitHandle.WaitOne(FdiStack.Timeout) && identify.AsyncWaitHandle.WaitOne(FdiStack.Timeout), "a request did not complete");
+            Assert.Equal(StatusCodes.CommunicationManagerStatus.CommNotInitialized, send.EndInvoke().Status.StatusData);
+            Assert.Equal(StatusCodes.CommunicationManagerStatus.CommNotInitialized, identify.EndInvoke().Status.StatusData);
         }
 
         [Fact]

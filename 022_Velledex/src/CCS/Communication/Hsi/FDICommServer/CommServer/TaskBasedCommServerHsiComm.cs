@@ -2,6 +2,7 @@ using System;
 using Velledex.CCS.Async;
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Logging.Interfaces;
+using Velledex.CCS.Common.Status;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Common;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi;
 using Velledex.CCS.Communication.Hsi.Interfaces;
@@ -49,8 +50,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 
 		public void QueueSendRequest(SpecifierBase sendSpec, AsyncResult<SendRequestResult> sendRequestAsyncResult)
 		{
-			// Requests made before Initialize, after Shutdown, or with a specifier that is not a
-			// SendRequestSpecifier are dropped without completing the async result.
+			// Requests made before Initialize or after Shutdown complete at once with
+			// CommNotInitialized; a specifier that is not a SendRequestSpecifier is dropped.
 			if (Initialized && sendSpec is SendRequestSpecifier)
 			{
 				var genericHsiRequest = new GenericHsiRequest((SendRequestSpecifier) sendSpec, sendRequestAsyncResult);
@@ -58,6 +59,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 				// Enqueue is not awaited; the caller learns the outcome only through
 				// sendRequestAsyncResult, and a failure while adding is not reported here.
 				_incomingQueue.AddRequestAsync(genericHsiRequest).FireAndForget();
+			}
+			else if (!Initialized)
+			{
+				sendRequestAsyncResult.SetAsCompleted(new SendRequestResult(sendSpec.Device, new Status(StatusCodes.CommunicationManagerStatus.CommNotInitialized, StatusType.Failure), null), null, false);
 			}
 		}
 
@@ -68,6 +73,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.CommServer
 				var request = new NoProtocolIdentifyRequest(identifyDeviceSpecifier, identifyRequestAsyncResult);
 
 				_incomingQueue.AddRequestAsync(request).FireAndForget();
+			}
+			else
+			{
+				identifyRequestAsyncResult.SetAsCompleted(new IdentifyDeviceResult(null, new Status(StatusCodes.CommunicationManagerStatus.CommNotInitialized, StatusType.Failure)), null, false);
 			}
 		}
 
