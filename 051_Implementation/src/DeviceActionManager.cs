@@ -494,9 +494,12 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
     {
         lock (this.syncRoot)
         {
-            // Resets the exit edit gate even when the operation was refused at start, which also
-            // clears a Pending state left by a failed start.
-            this.exitEditState = ResultKind.Success;
+            // Clears a Pending state left by this request's own failed start; a request refused as
+            // busy leaves the gate to the exit edit that holds it.
+            if (this.exitEditRequest != null && this.exitEditRequest.Result == result)
+            {
+                this.exitEditState = ResultKind.Success;
+            }
         }
 
         return ((AsyncResult<CommitViewState>)result).EndInvoke();

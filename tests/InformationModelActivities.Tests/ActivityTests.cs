@@ -7,6 +7,7 @@ using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Status;
 using Velledex.CCS.Configuration.Interfaces.Specifiers;
 using Velledex.CCS.InformationModel.Data;
+using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Interfaces.Results;
@@ -155,6 +156,51 @@ namespace InformationModelActivities.Tests
                 var third = actions.BeginScan(scanner, specifier, _ => { }, null);
                 Assert.Equal(2, scanner.Scans.Count);
                 Assert.False(third.IsCompleted);
+            }
+        }
+
+        /// <summary>A device whose exit edits wait until the test completes them.</summary>
+        private class ExitEditDevice : TestDeviceNode, IAccessControlNode
+        {
+            public readonly List<AsyncResult<CommitViewState>> ExitEdits = new List<AsyncResult<CommitViewState>>();
+
+            public ExitEditDevice() : base("PT-301", new TestUser()) { }
+
+            public new IAsyncResult BeginExitEditMode(string reason, CallContext callContext, AsyncCallback callback, object state)
+            {
+                var asyncResult = new AsyncResult<CommitViewState>(callback, state);
+                lock (ExitEdits) ExitEdits.Add(asyncResult);
+                return asyncResult;
+            }
+
+            public new CommitViewState EndExitEditMode(IAsyncResult ar) => ((AsyncResult<CommitViewState>)ar).EndInvoke();
+        }
+
+        [Fact]
+        public void ExitEditRefusedAsBusy_LeavesTheWaitingExitEditToStartAfterTheScan_AndHoldsLaterScansBack()
+        {
+            var logger = new RecordingLogger();
+            using (var pool = new Pool(logger))
+            {
+                var actions = ActionManager(pool, logger);
+                var scanner = new Scanner();
+                var device = new ExitEditDevice();
+                var specifier = new ConfigurationScanDeviceSpecifier(device.SystemId, Context);
+                actions.BeginScan(scanner, specifier, _ => { }, null);
+
+                var waiting = actions.BeginTransferConfig(device, "done", Context, _ => { }, null);
+                var refused = actions.BeginTransferConfig(device, "done", Context, _ => { }, null);
+                Assert.Equal(StatusCodes.InformationModelStatus.DeviceBusy, actions.EndTransferConfig(refused).Status.StatusData);
+                scanner.Scans[0].SetAsCompleted(new ConfigurationScanDeviceResult(new Status(null, StatusType.Good, true)), null, false);
+
+                Assert.Single(device.ExitEdits);
+                actions.BeginScan(scanner, specifier, _ => { }, null);
+                Assert.Single(scanner.Scans);
+                var committed = new CommitViewState { Status = new Status(null, StatusType.Good, true) };
+                device.ExitEdits[0].SetAsCompleted(committed, null, false);
+                Wait.For(waiting);
+                Assert.Same(committed, actions.EndTransferConfig(waiting));
+                Assert.Equal(2, scanner.Scans.Count);
             }
         }
 
