@@ -140,23 +140,37 @@ public class SendRequestActivity : NodeActivityBase
         var result = operation.Item1;
         var sendCommResult = operation.Item2;
         var variableResults = new List<SendRequestVariableResult>();
-        var browsePaths = _pathBuilder.EndGetEditBrowsePaths(ar);
-        int i = 0;
-        // Browse paths are matched to reply values by position: the third reply value takes
-        // browsePaths[2]. The list built in SendRequestCallback keeps the same order.
-        foreach (var replyValue in sendCommResult.ReplyParameterValues)
+        try
         {
-            var variableResult = new SendRequestVariableResult
+            var browsePaths = _pathBuilder.EndGetEditBrowsePaths(ar);
+            int i = 0;
+            // Browse paths are matched to reply values by position: the third reply value takes
+            // browsePaths[2]. The list built in SendRequestCallback keeps the same order.
+            foreach (var replyValue in sendCommResult.ReplyParameterValues)
             {
-                Value = replyValue.Value,
-            };
-            variableResult.BrowsePath = browsePaths[i];
-            i++;
-            variableResults.Add(variableResult);
+                var variableResult = new SendRequestVariableResult
+                {
+                    Value = replyValue.Value,
+                };
+                variableResult.BrowsePath = browsePaths[i];
+                i++;
+                variableResults.Add(variableResult);
+            }
+            // The status set in SendRequestCallback is carried through unchanged; only the variable
+            // results are added here.
+            result.VariableResults = variableResults;
         }
-        // The status set in SendRequestCallback is carried through unchanged; only the variable
-        // results are added here.
-        result.VariableResults = variableResults;
+        catch (Exception ex)
+        {
+            // A failed path resolution replaces that status, as a failure in SendRequestCallback does.
+            var status = new Status(InformationModelStatus.GeneralFailure, StatusType.Bad, false);
+            if (ex is StatusException)
+            {
+                status = (ex as StatusException).Status;
+            }
+
+            result.Status = status;
+        }
         this.Result = result;
         this.RaiseCompleted();
     }

@@ -11,7 +11,14 @@ using Velledex.CCS.InformationModel.Fdi.Interfaces;
 using Velledex.CCS.InformationModel.Framework.Common;
 using Velledex.CCS.InformationModel.Framework.Core;
 using Velledex.CCS.InformationModel.Interfaces.Results;
+using Moq;
+using Velledex.CCS.Common.Data.ReferenceIdentifier;
+using Velledex.CCS.Common.Data.SendRequest;
+using Velledex.CCS.Configuration.Interfaces;
 using Xunit;
+using SendRequestSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.SendRequestSpecifier;
+using CommRequestResult = Velledex.CCS.Configuration.Interfaces.Results.CommRequestResult;
+using SendCommRequestResult = Velledex.CCS.Configuration.Interfaces.Results.SendCommRequestResult;
 using ConfigurationScanDeviceResult = Velledex.CCS.Configuration.Interfaces.Results.ScanDeviceResult;
 using ConfigurationScanDeviceSpecifier = Velledex.CCS.Configuration.Interfaces.Specifiers.ScanDeviceSpecifier;
 using ScanDeviceSpecifier = Velledex.CCS.InformationModel.Interfaces.Specifiers.ScanDeviceSpecifier;
@@ -202,6 +209,56 @@ namespace InformationModelActivities.Tests
                 Assert.Same(committed, actions.EndTransferConfig(waiting));
                 Assert.Equal(2, scanner.Scans.Count);
             }
+        }
+
+        /// <summary>Browse paths of reply parameters, resolved when the test completes them.</summary>
+        private class HeldPaths : IParameterBrowsePathBuilder
+        {
+            public AsyncResult<List<string>> Pending;
+
+            public IAsyncResult BeginGetEditBrowsePaths(IViewNode viewNode, IConfigurationManager configurationManager, CallContext callContext,
+                IEnumerable<DdItemReferenceIdentifier> refIds, AsyncCallback callBack, object state) =>
+                Pending = new AsyncResult<List<string>>(callBack, state);
+
+            public List<string> EndGetEditBrowsePaths(IAsyncResult ar) => ((AsyncResult<List<string>>)ar).EndInvoke();
+
+            public List<string> GetEditBrowsePaths(IViewNode viewNode, IConfigurationManager configurationManager, CallContext callContext,
+                IEnumerable<DdItemReferenceIdentifier> refIds) => throw new NotSupportedException();
+
+            public string BuildRelativeBrowsePath(IEnumerable<Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference> ancestorReferences) => throw new NotSupportedException();
+
+            public void RegisterSet(string setToRegister) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void SendRequest_WhoseReplyPathsCannotBeResolved_CompletesWithThatFailure()
+        {
+            var view = new Mock<DeviceOnlineViewNode>();
+            view.Setup(v => v.ConfigurationManager).Returns(new Mock<IConfigurationManager>().Object);
+            var reply = new SendCommRequestResult(new Status(null, StatusType.Good, true),
+                new[] { new CommRequestResult(new ItemKeywordReferenceIdentifier(ItemTypeEnum.Keyword), null) });
+            view.Setup(v => v.BeginSendRequest(It.IsAny<SendCommRequestSpecifier>(), It.IsAny<AsyncCallback>(), It.IsAny<object>()))
+                .Returns((SendCommRequestSpecifier specifier, AsyncCallback callback, object state) =>
+                {
+                    var sent = new AsyncResult<SendCommRequestResult>(callback, state);
+                    sent.SetAsCompleted(reply, null, true);
+                    return sent;
+                });
+            view.Setup(v => v.EndSendRequest(It.IsAny<IAsyncResult>())).Returns((IAsyncResult ar) => ((AsyncResult<SendCommRequestResult>)ar).EndInvoke());
+            var space = new Mock<IAddressSpace>();
+            space.Setup(s => s.GetNode(It.IsAny<NodeRelativePath>(), It.IsAny<CallContext>())).Returns(view.Object);
+            var paths = new HeldPaths();
+            var activity = new SendRequestActivity(space.Object, new SendRequestSpecifier(new NodeId("online"), "/", Context, new HartSendRequestPayload(3, 0), new SystemId("PT-301")),
+                null, paths, new RecordingLogger());
+            SendRequestResult result = null;
+            activity.Finished += (s, e) => result = (SendRequestResult)e.GetValue().Result;
+
+            activity.Invoke();
+            var notFound = new Status(StatusCodes.InformationModelStatus.NodeNotFound, StatusType.Bad, false);
+            paths.Pending.SetAsCompleted(null, new StatusException(notFound, "no ancestors of the reply parameter"), false);
+
+            Assert.NotNull(result);
+            Assert.Same(notFound, result.Status);
         }
 
         [Fact]
