@@ -82,6 +82,15 @@ namespace UidRendererCommon.Tests
         }
 
         [Fact]
+        public void StringOrCharLetterHasNoDotNetFormat()
+        {
+            var helper = new FormatSpecifierMaskHelper(new ListLogger(), null);
+
+            Assert.Null(helper.FromAnsiToDotNet("s", 255));
+            Assert.Null(helper.FromAnsiToDotNet("c", (ushort)65));
+        }
+
+        [Fact]
         public void DotNetMaskIsCheckedAgainstTheValue()
         {
             var logger = new ListLogger();

@@ -245,10 +245,8 @@ namespace Velledex.DeviceUI.UidRenderer.Common.Helpers
             // Lower- and upper-case printf letters map alike, e.g. "x" becomes "X".
             var upperAnsiString = ansiString.ToUpper();
 
-            // First throws InvalidOperationException when the letter has no entry, so the empty
-            // checks below never see an unknown key; callers must pass a mapped letter such as
-            // "D", "E" or "X".
-            var key = _formatSpecifierCorrelation.Keys.First(i => i.Equals(upperAnsiString));
+            // A letter with no entry, such as "S" or "C", gives a null key and so an empty string.
+            var key = _formatSpecifierCorrelation.Keys.FirstOrDefault(i => i.Equals(upperAnsiString));
 
             if (key.IsEmpty())
             {
