@@ -59,7 +59,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
                 // Keep the old layout so it can be disposed once the new one has been assigned.
                 ILayoutHeirarchyItem previousLayoutHeirarchy = this.ContainerLayoutHeirarchy;
                 ILayoutHeirarchyItem layoutHeirarchy;
-                layoutHeirarchy = await LayoutManager?.ProcessItemsAsync(new List<ILayoutItem>());
+                layoutHeirarchy = await LayoutManager?.ProcessItemsAsync(this.ItemList.OfType<ILayoutItem>().ToList());
                 this.ContainerLayoutHeirarchy = layoutHeirarchy;
                 // Dispose only after the swap, so ContainerLayoutHeirarchy never refers to a
                 // disposed layout.
