@@ -68,8 +68,8 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
             {
                 if (SourceList == null)
                 {
-                    // This return leaves TickProcessLock held, so every later tick fails
-                    // WaitAsync(0) and the refresh stops until the lock is released elsewhere.
+                    // Nothing to refresh yet; the lock is given back so later ticks run.
+                    TickProcessLock.Release(1);
                     return;
                 }
 
