@@ -793,9 +793,8 @@ namespace Velledex.Modbus.CommManager
             int i = 0;
             value.ToList().ForEach(item =>
             {
-                // The value 0 is rejected here, so Parity.None cannot be set through this method,
-                // although SetParityValue maps 0 to it. Accepted values are 1 to 4.
-                if (0 >= item || 4 < item)
+                // Accepted values are 0 (Parity.None) to 4.
+                if (4 < item)
                 {
                     isValid = false;
                 }

@@ -1,3 +1,4 @@
+using System.IO.Ports;
 using Velledex.Modbus.CommManager;
 using Xunit;
 
@@ -21,6 +22,14 @@ namespace ModbusCommManager.Tests
         public void ComPortThatDoesNotExistIsRefused()
         {
             Assert.False(new ParemeterSetConfigurations().RtuParameterSet.SetCOMPort(250));
+        }
+
+        [Fact]
+        public void ParityZeroSetsNoParity()
+        {
+            var rtu = new ParemeterSetConfigurations().RtuParameterSet;
+            Assert.True(rtu.SetParity(new byte[] { 2, 0, 1, 0, 0 }));
+            Assert.Equal(new[] { Parity.Even, Parity.None, Parity.Odd, Parity.None, Parity.None }, rtu.RtuParityBit);
         }
     }
 }
