@@ -109,7 +109,7 @@ namespace uModbus.TCPDriver
                 socket = new ModbusTCPClient(host, port, connectionTimeout,
                                                          requestTimeout,
                                                          numOfRetryAttempts, interRequestDelay);
-                _SocketMap.Add(socket.CommId, socket);
+                lock (_RequestQueueLock) _SocketMap.Add(socket.CommId, socket);
                 commID = socket.CommId;
             }
             else
@@ -123,7 +123,7 @@ namespace uModbus.TCPDriver
                     socket = new ModbusTCPClient(host, port, connectionTimeout,
                                                             requestTimeout,
                                                             numOfRetryAttempts, interRequestDelay);
-                    _SocketMap.Add(socket.CommId, socket);
+                    lock (_RequestQueueLock) _SocketMap.Add(socket.CommId, socket);
                     commID = socket.CommId;
                 }
                 else
@@ -192,7 +192,7 @@ namespace uModbus.TCPDriver
                 // then no longer resolves.
                 if (!socket.Connected)
                 {
-                    _SocketMap?.Remove(socket.CommId);
+                    lock (_RequestQueueLock) _SocketMap?.Remove(socket.CommId);
                     socket.Dispose();
                     socket = null;
                 }
@@ -226,7 +226,7 @@ namespace uModbus.TCPDriver
                         }
 
                         socket.Initialize();
-                        _SocketMap[commId] = socket;
+                        lock (_RequestQueueLock) _SocketMap[commId] = socket;
                     }
                 }
                 catch (ArgumentNullException argNullEx)
@@ -278,7 +278,7 @@ namespace uModbus.TCPDriver
                     socket.Dispose();
                     socket.Close();
                     socket = null;
-                    _SocketMap.Remove(commID);
+                    lock (_RequestQueueLock) _SocketMap.Remove(commID);
                     result = true;
                 }
             }
@@ -366,9 +366,14 @@ namespace uModbus.TCPDriver
         private ModbusTCPClient GetModbusTCPClient(Guid socketId)
         {
             ModbusTCPClient modbusClient = null;
-            if (_SocketMap.ContainsKey(socketId))
+            // Connect, Reconnect and Disconnect change the map on caller threads while the worker
+            // looks clients up, so both sides take the queue lock.
+            lock (_RequestQueueLock)
             {
-                _SocketMap.TryGetValue(socketId, out modbusClient);
+                if (_SocketMap.ContainsKey(socketId))
+                {
+                    _SocketMap.TryGetValue(socketId, out modbusClient);
+                }
             }
 
             return modbusClient;
@@ -1365,7 +1370,7 @@ namespace uModbus.TCPDriver
                             if (item.Value != null)
                                 item.Value.Dispose();
                         }
-                        _SocketMap.Clear();
+                        lock (_RequestQueueLock) _SocketMap.Clear();
                         _SocketMap = null;
                     }
                 }
