@@ -200,6 +200,17 @@ namespace Logging.Tests
         }
 
         [Fact]
+        public void SeverityRulePassesEntriesAtLeastAsSevereAsItsType()
+        {
+            var logger = new LoggerFactory().GetLogger(LoggingTarget.FILE, TraceEventType.Verbose, true, _dir.Path, "app.txt",
+                additionalLoggingRules: new List<IOrthrusLoggingRule> { new SeverityRule(TraceEventType.Warning) });
+            Assert.True(logger.ShouldLog(Entry("c", TraceEventType.Critical)));
+            Assert.True(logger.ShouldLog(Entry("e", TraceEventType.Error)));
+            Assert.True(logger.ShouldLog(Entry("w", TraceEventType.Warning)));
+            Assert.False(logger.ShouldLog(Entry("v", TraceEventType.Verbose)));
+        }
+
+        [Fact]
         public void CategoryRuleTakesEntriesWithoutCategoriesOrWithALazyList()
         {
             var logger = new LoggerFactory().GetLogger(LoggingTarget.FILE, TraceEventType.Information, true, _dir.Path, "app.txt",

@@ -14,9 +14,9 @@ namespace Velledex.Orthrus.Logger.LogComponents
         public bool ShouldAllow(OrthrusLogEntry entry)
         {
             // TraceEventType numbers grow as severity drops (Critical 1, Error 2, Warning 4,
-            // Information 8, Verbose 16), so with Type = Warning this passes Warning, Information
-            // and Verbose but not Error or Critical. An entry left at severity 0 never passes.
-            return entry.Severity >= this.Type;
+            // Information 8, Verbose 16), so with Type = Warning this passes Critical, Error
+            // and Warning but not Information or Verbose. An entry left at severity 0 never passes.
+            return 0 < entry.Severity && entry.Severity <= this.Type;
         }
     }
 }
