@@ -60,7 +60,7 @@ namespace Velledex.CCS.Configuration.Interfaces.Items.Reference
                         enumerator?.Dispose();
                     }
                     var newKey = new CompoundKey(elements);
-                    // The same key is passed for both key arguments of the new primary-index
+                    // The same key is passed for both key arguments of the new variable
                     // identifier.
                     var newIdentifier = new IdedValueItemReferenceIdentifier(ItemTypeEnum.Variable,
                         newKey, newKey);
