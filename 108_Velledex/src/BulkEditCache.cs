@@ -556,8 +556,6 @@ public class BulkEditCache : ISystemReferenceService
             }
         }
 
-        // This enumerates the live inner dictionary outside the lock. A subscribe or unsubscribe
-        // for the same reference during a handler changes the collection being enumerated.
         this.NotifyModifiedSubscribers(subscriptions);
         return true;
     }
@@ -586,8 +584,7 @@ public class BulkEditCache : ISystemReferenceService
     }
 
     /// <summary>
-    /// Same rules as SubscribeModified, but the handlers are copied under the lock before they are
-    /// notified.
+    /// Same rules as SubscribeModified.
     /// </summary>
     public bool SubscribeMarked(ConfigurationPublishingSetup node, Action<ConfigurationPublishingSetup> handler)
     {
@@ -674,7 +671,15 @@ public class BulkEditCache : ISystemReferenceService
             throw new ArgumentNullException("isMarkedForBulkTransferSubData");
         }
 
-        foreach (var subscription in subscriptions)
+        // The handlers are copied under the lock, so a subscribe or unsubscribe for the same
+        // reference, from a handler or another thread, does not break the enumeration.
+        KeyValuePair<SubscriptionId, CallbackHolder>[] copied;
+        lock (this.modifiedSubscriptions)
+        {
+            copied = subscriptions.ToArray();
+        }
+
+        foreach (var subscription in copied)
         {
             Reference reference = subscription.Value.Payload.ReferenceNode.ConfigurationReference;
             bool isSubscribed;

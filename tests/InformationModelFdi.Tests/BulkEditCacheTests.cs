@@ -148,6 +148,24 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void AModifiedSubscriberMaySubscribeTheSameReferenceWhileItIsNotified()
+        {
+            var context = DeviceFixture.NewContext();
+            var cache = new BulkEditCache(new DataSource(), _device.Stack.Logger);
+            var node = (Velledex.CCS.InformationModel.Fdi.Interfaces.IConfigurationReferenceNode)Parameter("pressure", WorkspaceId.Device, context);
+            var told = new List<object>();
+            ConfigurationPublishingSetup Setup(string tag) => new ConfigurationPublishingSetup(node, false, new SubscriptionId(_device.Device.SystemId), null, tag, context);
+
+            Assert.True(cache.SubscribeModified(Setup("first"), s =>
+            {
+                told.Add(s.Tag);
+                if (told.Count == 1)
+                    cache.SubscribeModified(Setup("second"), n => told.Add(n.Tag));
+            }));
+            Assert.Equal(new object[] { "first", "first", "second" }, told);
+        }
+
+        [Fact]
         public void SubscribingTheModifiedVariableList_RegistersTheDeviceInTheCache_AndUnsubscribingUnregistersIt()
         {
             var context = DeviceFixture.NewContext();
