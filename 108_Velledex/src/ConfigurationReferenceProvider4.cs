@@ -114,14 +114,12 @@ public class ConfigurationReferenceProvider4 : IReferenceProvider, IReferenceNod
 
         var status = ConfigurationReferenceProviderUtility.TryGetElementReferenceInfo(thisNode, indexBasedLookup, callContext, out ElementReference elementReference);
 
-        // The key is built before the status check, so it relies on elementReference being usable
-        // even when the lookup failed.
-        var elementReferenceName = this.BuildBrowsePathFragment(elementReference);
-
         if (!status.IsSuccessful)
         {
             return status;
         }
+
+        var elementReferenceName = this.BuildBrowsePathFragment(elementReference);
 
         // Variable elements are handled apart because their reference needs the variable type
         // attribute; other items go through the type map.
