@@ -63,13 +63,15 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
         ConfigurationSynchronousWrapper.GetChildren(source, source.ConfigurationReference, callContext);
 
         //Function to search only index
-        uint index = Convert.ToUInt32(targetBrowseName);
+        if (!uint.TryParse(targetBrowseName, out uint index))
+        {
+            return new Velledex.CCS.Common.Status.Status(StatusCodes.InformationModelStatus.NodeNotFound, StatusType.Bad, false);
+        }
 
         ElementReference reference;
         Velledex.CCS.Common.Status.Status status;
 
-        // The index was parsed with Convert.ToUInt32, which throws on non-numeric or negative
-        // names before this lookup.
+        // A non-numeric or negative name was reported as not found above, before this lookup.
         status = ConfigurationReferenceProviderUtility.TryGetElementReferenceInfo(source, index, callContext, out reference);
 
         if (status.IsSuccessful)

@@ -108,6 +108,21 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void AnElementByANonNumericOrNegativeName_IsNotFound()
+        {
+            // the device holds no reference array, so the menu node stands as the container asked
+            new TopLevelMenuReferenceProvider().TryGetReferenceInfo(_device.Workspace, "device_root_menu", DeviceFixture.NewContext(), out var reference);
+            var menu = Node<TopLevelFunctionalGroupNode>(reference);
+
+            foreach (var name in new[] { "range_menu", "-1" })
+            {
+                var status = new DdItemReferenceProvider2().TryGetReferenceInfo(menu, name, DeviceFixture.NewContext(), out var element);
+                Assert.Equal(StatusCodes.InformationModelStatus.NodeNotFound, status.StatusData);
+                Assert.Null(element);
+            }
+        }
+
+        [Fact]
         public void ParameterSet_ListsAndReadsTheDevicesParameters()
         {
             var parameterSet = ParameterSet();
