@@ -242,9 +242,8 @@ public class AccessControlAttributeProvider : IAttributeProvider, ISubscriptionP
         var accessControlNode = (IAccessControlNode)node;
         if (found)
         {
-            // A match clears every subscription entry, not only the matched one, and detaches the
-            // handler only from this node.
-            this.publishingSubscriptions.Clear();
+            // Only the matched entry is removed, and the handler is detached only from this node.
+            this.publishingSubscriptions.RemoveAll(info => info.Subscription == subscriptions.First());
             ((IEditableNode)accessControlNode).RemoveEditModeChanged(this.AccessControlNodePropertyChanged);
 
             var status = new Status(null, StatusType.Normal, true);

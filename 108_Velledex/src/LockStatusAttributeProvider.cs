@@ -151,8 +151,8 @@ public class LockStatusAttributeProvider : IAttributeProvider, ISubscriptionProv
 
 		if (isSubscribed)
 		{
-			// A match on one id clears every stored binding, not only the matching one.
-			_publishInfoList.Clear();
+			// Only the matching binding is removed; the other subscribers keep theirs.
+			_publishInfoList.RemoveAll(item => item.SubscriptionId == subscriptionIds.First());
 			((ILockable)writableNode).RemoveLockChanged(LockStatusChangedEventHandler);
 			result = new StatusHolder();
 			result.SetStatus(new Status(null, StatusType.Normal, true));

@@ -80,6 +80,39 @@ namespace InformationModelFdi.Tests
             Assert.False(device.GetLockStatus().IsLocked);
         }
 
+        /// <summary>A client's publish callback: keeps the publish states it is sent.</summary>
+        private sealed class Client : Velledex.CCS.Configuration.Interfaces.IConfigurationPublishing
+        {
+            public readonly System.Collections.Generic.List<object> Published = new System.Collections.Generic.List<object>();
+
+            public void Publish(Velledex.CCS.Configuration.Interfaces.Results.PublishResult publishResult) => Published.Add(publishResult.PublishState);
+        }
+
+        [Fact]
+        public void LockAndEditModeSubscribers_AreStillTold_AfterTheSubscriberOfAnotherNodeUnsubscribes()
+        {
+            var owner = As("operator");
+            var (first, second) = (NewDevice(), NewDevice());
+            var told = new System.Collections.Generic.List<Client>();
+            foreach (var (provider, attribute) in new (ISubscriptionProvider, string)[]
+            {
+                (new LockStatusAttributeProvider(new PublishHandlerFactory(_device.Stack.Logger)), "LockStatus"),
+                (new AccessControlAttributeProvider(new PublishHandlerFactory(_device.Stack.Logger)), "EditModeState"),
+            })
+            {
+                var (firstClient, secondClient) = (new Client(), new Client());
+                var firstSubscription = End((cb, s) => provider.BeginSubscribe(first, new NodeConfiguration(first.SystemId, attribute, 0, owner, firstClient, "first", _device.Stack.DeviceInformation), cb, s), provider.EndSubscribe);
+                End((cb, s) => provider.BeginSubscribe(second, new NodeConfiguration(second.SystemId, attribute, 0, owner, secondClient, "second", _device.Stack.DeviceInformation), cb, s), provider.EndSubscribe);
+                Assert.True(End((cb, s) => provider.BeginUnsubscribe(first, attribute, firstSubscription.GetState(), owner, cb, s), provider.EndUnsubscribe).GetStatus().IsSuccessful);
+                told.Add(secondClient);
+            }
+
+            Assert.True(End((cb, s) => second.BeginLock(owner, cb, s), second.EndLock).IsSuccessful);
+            Assert.True(End((cb, s) => second.BeginEnterEditMode(owner, cb, s), second.EndEnterEditMode).IsSuccessful);
+
+            Assert.All(told, client => Assert.Contains("second", client.Published));
+        }
+
         [Fact]
         public void DirectAccess_IsEnteredAndLeftByTheLockOwner_AndHoldsTheLock()
         {
