@@ -1,5 +1,6 @@
 using Velledex.CCS.Common.Contexts;
 using Velledex.CCS.Common.Status;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
 using Velledex.CCS.InformationModel.BrowseFiltering;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Framework.Common;
@@ -48,12 +49,12 @@ public class NodeReferenceProvider : IReferenceProvider
             // missing name.
             if (bookmark is AttributeAccessEntry accessInfo)
             {
-                // Single lookup builds the reference as a plugin (PluginType/PluginNode), while
-                // the full listing below builds axis nodes for the same bookmarks.
+                // A plugin's bookmark is built as a plugin (PluginType/PluginNode), any other as an
+                // axis, the same as in the full listing below.
                 validRefInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Item,
                                                                                         source.ConfigurationManager,
                                                                                         source.AccessControlNode,
-                                                                                        accessInfo.BrowseName, new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)),
+                                                                                        accessInfo.BrowseName, accessInfo.Item.DdItem is Plugin ? new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)) : new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
                                                                                         source.WorkspaceHandle);
                 return referenceSuccess;
 
@@ -72,12 +73,12 @@ public class NodeReferenceProvider : IReferenceProvider
         {
             if (bookmark is AttributeAccessEntry accessInfo)
             {
-                // Every AttributeAccessEntry is built as an axis reference here; the filter then
-                // decides which ones are kept.
+                // A plugin's bookmark is built as a plugin reference, any other as an axis reference;
+                // the filter then decides which ones are kept.
                 var refInfo = ConfigurationReferenceProviderUtility.BuildReferenceInfo(accessInfo.Item,
                                                                                        source.ConfigurationManager,
                                                                                        source.AccessControlNode,
-                                                                                       accessInfo.BrowseName, new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
+                                                                                       accessInfo.BrowseName, accessInfo.Item.DdItem is Plugin ? new NodeType(typeof(PluginType), typeof(PluginNode), typeof(HasComponentPrivate)) : new NodeType(typeof(AxisType), typeof(AxisNode), typeof(HasComponentPrivate)),
                                                                                        source.WorkspaceHandle);
                 if (filter.Validate(refInfo))
                 {

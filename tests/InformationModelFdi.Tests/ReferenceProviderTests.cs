@@ -2,6 +2,8 @@ extern alias core;
 
 using System.Linq;
 using Velledex.CCS.Common.Actions;
+using Velledex.CCS.Configuration.Interfaces.Items.DDItem;
+using Reference = Velledex.CCS.Configuration.Interfaces.Items.Reference.Reference;
 using Velledex.CCS.InformationModel.Data;
 using Velledex.CCS.InformationModel.Fdi.Nodes;
 using Velledex.CCS.InformationModel.Framework.Core;
@@ -12,7 +14,8 @@ namespace InformationModelFdi.Tests
     /// <summary>
     /// Rules of 108's reference providers on PT-301's online view: the unsolicited UI actions of a view, which 051's
     /// UnsolicitedUiActionManager stores in the UID context (IReferenceStore) and reads back through the view's
-    /// UnsolicitedUiActionReferenceProvider.
+    /// UnsolicitedUiActionReferenceProvider; and the axis and plugin bookmarks of a UID node, which NodeReferenceProvider builds as
+    /// axis and plugin nodes.
     /// </summary>
     public class ReferenceProviderTests : IClassFixture<DeviceFixture>
     {
@@ -49,6 +52,25 @@ namespace InformationModelFdi.Tests
                 { "AccessControlNode", _device.Device },
             }), null, new ReferenceProviderManager(), null);
             Assert.Empty(provider.GetAllReferenceInfos(otherView, context, new NullFilter()));
+        }
+
+        [Fact]
+        public void AUidsAxisAndPluginBookmarks_AreTheSameNodeTypes_LookedUpByNameAndListed()
+        {
+            var context = DeviceFixture.NewContext();
+            Assert.True(new TopLevelMenuReferenceProvider().TryGetReferenceInfo(_device.Workspace, "process_variables_root_menu", context, out var menu).IsSuccessful);
+            var uidNode = new UidNode(DeviceFixture.Data("Uid", menu.NodeInfo.Data, _device.Workspace.BrowsePath), null, new ReferenceProviderManager(), null);
+            var identifier = ((Reference)menu.NodeInfo.Data["ConfigurationReference"]).Identifier;
+            var store = new core::SubscriptionRegistry();
+            var provider = new NodeReferenceProvider(store);
+
+            foreach (var (name, item, nodeType) in new (string, DdItem, System.Type)[] { ("y_axis", new Axis("y_axis"), typeof(AxisNode)), ("uip", new Plugin("uip"), typeof(PluginNode)) })
+            {
+                store.AddReference(uidNode, new AttributeAccessEntry(new Reference(identifier, item), uidNode.WorkspaceHandle, name));
+                Assert.True(provider.TryGetReferenceInfo(uidNode, name, context, out var single).IsSuccessful);
+                Assert.Equal(nodeType, single.NodeInfo.NodeType);
+                Assert.Equal(nodeType, provider.GetAllReferenceInfos(uidNode, context, new NullFilter()).Single(r => r.NodeInfo.BrowseName == name).NodeInfo.NodeType);
+            }
         }
     }
 }
