@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using Velledex.CCS.Common.Async;
 using Velledex.CCS.Common.Contexts;
+using Velledex.CCS.Common.Data;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Logging.Interfaces;
 using Velledex.CCS.Common.Status;
@@ -55,14 +56,9 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     public ILogger Logger { get; set; }
 
     /// <summary>
-    /// The root element node this attribute provider
+    /// Consolidated modified variable list of each device, as its last read left it
     /// </summary>
-    private ITopologyElementNode _topologyElementNode;
-
-    /// <summary>
-    /// Consolidated modified variable list
-    /// </summary>
-    private IList<Reference> _lastConsolidatedModifiedList = new List<Reference>();
+    private readonly Dictionary<SystemId, IList<Reference>> _lastConsolidatedModifiedList = new Dictionary<SystemId, IList<Reference>>();
 
     /// <summary>
     /// The semaphore used to deal with multi threading
@@ -73,11 +69,6 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     /// The bulk edit cache
     /// </summary>
     private readonly ISystemReferenceService _bulkEditDataSourceAccess;
-
-    /// <summary>
-    /// ModifiedVariableScriptService to get the modified varibales on the device
-    /// </summary>
-    private IConfigurationManager _modifiedVariableService;
 
     /// <summary>
     /// Constructor
@@ -177,10 +168,10 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                     {
                         // A new list is assigned instead of clearing the old one. Any code still
                         // holding the previous reference keeps a consistent copy.
-                        _lastConsolidatedModifiedList = new List<Reference>();
+                        _lastConsolidatedModifiedList[elementNode.View.AccessControlNode.SystemId] = new List<Reference>();
                         foreach (var reference in consolidatedModifiedListLocal.ToList())
                         {
-                            _lastConsolidatedModifiedList.Add(reference);
+                            _lastConsolidatedModifiedList[elementNode.View.AccessControlNode.SystemId].Add(reference);
                         }
                     }
                 }
@@ -275,17 +266,12 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         var asyncResult = new AsyncResult<StatusEntry>(callback, state);
         ValidateAttribute(subscribeRequest.GetNodeAttribute(), node);
         var topologyElementNode = (ITopologyElementNode)node;
-        // The publish callback, the client state and the context are packed into one tuple.
-        // Publish later unpacks it, and it relies on this exact order.
-        var specifier = new SubscribeModifiedVarListSpecifier(subscribeRequest.GetSystemId(), subscribeRequest.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext()), subscribeRequest.GetCallContext());
+        // The publish callback, the client state, the context and the node are packed into one
+        // tuple. Publish later unpacks it, and it relies on this exact order.
+        var specifier = new SubscribeModifiedVarListSpecifier(subscribeRequest.GetSystemId(), subscribeRequest.GetIndex(), this, new Tuple<IConfigurationPublishing, object, CallContext, ITopologyElementNode>(subscribeRequest.GetPublishing(), subscribeRequest.GetTag(), subscribeRequest.GetCallContext(), topologyElementNode), subscribeRequest.GetCallContext());
 
         topologyElementNode.View.ConfigurationManager.BeginSubscribeModifiedVarList(specifier, SubscribeCallback,
             new Tuple<ITopologyElementNode, AsyncResult<StatusEntry>, SubscribeModifiedVarListSpecifier>(topologyElementNode, asyncResult, specifier));
-
-        // These fields are overwritten by every subscription, so change detection always uses the
-        // device of the most recently subscribed node.
-        _modifiedVariableService = topologyElementNode.View.ConfigurationManager;
-        _topologyElementNode = (ITopologyElementNode)node;
 
         return asyncResult;
     }
@@ -456,24 +442,21 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     }
 
     /// <summary>
-    /// Checks to see if the CV List is changed.
+    /// Checks to see if the CV List of the subscribed node's device is changed.
     /// </summary>
-    private bool IsConsolidateModifiedListChanged(CallContext context)
+    private bool IsConsolidateModifiedListChanged(CallContext context, ITopologyElementNode topologyElementNode)
     {
         var isChanged = false;
         try
         {
-            // _modifiedVariableService and _topologyElementNode are set by the most recent
-            // BeginSubscribe. Before any subscription has been made, they are null, and
-            // the resulting exception is caught below, so the method reports no change.
-            var modifiedVariableService = _modifiedVariableService;
+            var modifiedVariableService = topologyElementNode.View.ConfigurationManager;
             var specifier = new GetModifiedVarListSpecifier(context);
             // This waits synchronously for the result by calling End directly on the returned
             // IAsyncResult. The empty callback exists only because the Begin call requires one.
             // This path runs on the publish notification, not on a client request.
             var task = modifiedVariableService.BeginGetModifiedVarList(specifier, ar => { }, null);
 
-            var result = _modifiedVariableService.EndGetModifiedVarList(task);
+            var result = modifiedVariableService.EndGetModifiedVarList(task);
 
             if (!result.Status.IsSuccessful)
             {
@@ -483,16 +466,19 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
             }
             else
             {
-                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetModifiedReferences(_topologyElementNode.View.AccessControlNode.SystemId);
+                var modifiedBulkEditReferences = _bulkEditDataSourceAccess.GetModifiedReferences(topologyElementNode.View.AccessControlNode.SystemId);
                 var consolidatedModifiedListLocal = ConsolidateModifedVariableLists(result.ModifiedVarList, modifiedBulkEditReferences);
                 var listChanged = false;
+                IList<Reference> lastConsolidatedModifiedList;
                 lock (_threadSemaphore)
                 {
+                    // A device that no read has left a list for compares with an empty one.
+                    lastConsolidatedModifiedList = _lastConsolidatedModifiedList.TryGetValue(topologyElementNode.View.AccessControlNode.SystemId, out var last) ? last : new List<Reference>();
                     // Change detection compares the counts first and then checks that every new
                     // identifier exists in the previous snapshot. The order of entries is ignored.
                     // Because the counts must match, a swap of one entry for another shows up as a
                     // missing identifier.
-                    if (_lastConsolidatedModifiedList.Count() == consolidatedModifiedListLocal.Count())
+                    if (lastConsolidatedModifiedList.Count() == consolidatedModifiedListLocal.Count())
                     {
                         foreach (var reference in consolidatedModifiedListLocal.ToList())
                         {
@@ -500,7 +486,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                             // stored. It does not compare against the previous publish. The
                             // snapshot is never updated here, so repeated notifications keep
                             // reporting a change until a client reads the attribute again.
-                            if (!_lastConsolidatedModifiedList.Any(a => a.Identifier.ValueAccessKeyEquals(reference.Identifier)))
+                            if (!lastConsolidatedModifiedList.Any(a => a.Identifier.ValueAccessKeyEquals(reference.Identifier)))
                             {
                                 listChanged = true;
                                 break;
@@ -517,7 +503,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
                 {
                     isChanged = true;
                     var changedEntry = new LogEntry(
-                        string.Format("ConsolidateModifedVariableLists count [{0}] is different than lastconsolidatedModifiedList Count [{1}]...", consolidatedModifiedListLocal.Count(), _lastConsolidatedModifiedList.Count()),
+                        string.Format("ConsolidateModifedVariableLists count [{0}] is different than lastconsolidatedModifiedList Count [{1}]...", consolidatedModifiedListLocal.Count(), lastConsolidatedModifiedList.Count()),
                         LogCategories, TraceEventType.Information);
                     changedEntry.ExtendedProperties.Add("AttributeName", ModifiedVariableListAttributeName);
                     Logger.Log(changedEntry);
@@ -541,14 +527,14 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
     {
         try
         {
-            var clientState = (Tuple<IConfigurationPublishing, object, CallContext>)publishResult.PublishState;
+            var clientState = (Tuple<IConfigurationPublishing, object, CallContext, ITopologyElementNode>)publishResult.PublishState;
 
             var publish = new PublishResult { PublishState = clientState.Item2, Status = publishResult.Status, SubscriptionId = publishResult.SubscriptionId };
 
-            // Item1 to Item3 are the publish callback, the client state and the call context,
-            // packed in this order by BeginSubscribe. The client receives its own
+            // Item1 to Item4 are the publish callback, the client state, the call context and the
+            // subscribed node, packed in this order by BeginSubscribe. The client receives its own
             // PublishState back, not the tuple.
-            if (IsConsolidateModifiedListChanged(clientState.Item3))
+            if (IsConsolidateModifiedListChanged(clientState.Item3, clientState.Item4))
             {
                 // The notification is forwarded only when the merged list differs from the last
                 // snapshot that was read, so clients are not woken for unrelated device changes.
@@ -577,7 +563,7 @@ public class ModifiedVarListAttributeProvider : IAttributeProvider, ISubscriptio
         // This path is triggered by the bulk-edit cache after the node is registered in
         // SubscribeCallback. It uses the same change test as Publish, so edits and bulk-edit queue
         // changes notify in the same way.
-        if (IsConsolidateModifiedListChanged(state.Context))
+        if (IsConsolidateModifiedListChanged(state.Context, state.Node))
         {
             state.Publishing.Publish(result);
         }

@@ -182,6 +182,44 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void AModifiedVariableListSubscriber_IsToldOfAnEditOnItsDevice_AfterAnotherDevicesNodeWasSubscribed()
+        {
+            var owner = DeviceFixture.NewContext();
+            var provider = new ModifiedVarListAttributeProvider(new ParameterBrowsePathBuilder(new IReferenceNodeTypes[0], _device.Stack.Logger), new PublishHandlerFactory(_device.Stack.Logger), new BulkEditCache(new DataSource(), _device.Stack.Logger), _device.Stack.Logger);
+            var other = _device.Stack.ConfigurationFactory.CreateConfiguration(new Velledex.CCS.Configuration.Interfaces.Specifiers.CreateConfigurationSpecifier(new Velledex.CCS.Common.Data.View.DeviceOnlineView(new SystemId("LT-2140")), owner, _device.Prompts, null));
+            Assert.True(other.Status.IsSuccessful, other.Status.ToString());
+            var otherDevice = new DeviceNode(DeviceFixture.Data("LT-2140", new Dictionary<string, object> { { "SystemId", new SystemId("LT-2140") } }), null, new ReferenceProviderManager(), null, null,
+                _device.Stack.Logger, _device.Stack.Notifications, null, new ActivityTrackerProvider(_device.Stack.Logger));
+            var otherView = new OnlineViewNode(DeviceFixture.Data("Online", new Dictionary<string, object> { { "ConfigurationManager", other.ConfigurationManager }, { "AccessControlNode", otherDevice } }), null, new ReferenceProviderManager(), null);
+            var otherWorkspace = new NonEditWorkspaceNode(DeviceFixture.Data("NonEdit", new Dictionary<string, object>
+            {
+                { "ViewNodeKey", otherView },
+                { "WorkspaceId", other.ConfigurationManager.GetWorkspaceHandle(WorkspaceId.Device) },
+                { "ReferenceIdentifierKey", other.ConfigurationManager.Identifier },
+            }), null, new ReferenceProviderManager(), null);
+            var client = new Client();
+            End((cb, s) => provider.BeginSubscribe(_device.Workspace, new NodeConfiguration(_device.Device.SystemId, "ModifiedVariableList", 1000, owner, client, "PT-301", _device.Stack.DeviceInformation), cb, s), provider.EndSubscribe);
+            End((cb, s) => provider.BeginSubscribe(otherWorkspace, new NodeConfiguration(otherDevice.SystemId, "ModifiedVariableList", 1000, owner, new Client(), "LT-2140", _device.Stack.DeviceInformation), cb, s), provider.EndSubscribe);
+            Assert.True(End((cb, s) => provider.BeginReadAttributes(new InternalReadSpecifier(_device.Workspace, new List<string> { "ModifiedVariableList" }, owner, _device.Device.SystemId, null), cb, s), provider.EndReadAttributes).Single().Status.IsSuccessful);
+
+            Assert.True(End((cb, s) => _device.Device.BeginLock(owner, cb, s), _device.Device.EndLock).IsSuccessful);
+            try
+            {
+                Assert.True(End((cb, s) => _device.Device.BeginEnterEditMode(owner, cb, s), _device.Device.EndEnterEditMode).IsSuccessful);
+                var written = End((cb, s) => new ValueAttributeProvider3(null, _device.Stack.Logger).BeginWriteAttribute(new NodeRequest(Parameter("upper_range_value", WorkspaceId.Edit, owner), "Value", 300.0f, owner), cb, s), new ValueAttributeProvider3(null, _device.Stack.Logger).EndWriteAttribute);
+                Assert.True(written.Status.IsSuccessful, written.Status.StatusData?.ToString());
+
+                Assert.True(SpinWait.SpinUntil(() => client.Published.Any(p => Equals(p.PublishState, "PT-301")), TimeSpan.FromSeconds(10)), "the PT-301 subscriber was not told of the edit");
+            }
+            finally
+            {
+                End((cb, s) => _device.Device.BeginAbortEditMode(owner, cb, s), _device.Device.EndAbortEditMode);
+                End((cb, s) => _device.Device.BeginUnlock(owner, cb, s), _device.Device.EndUnlock);
+                (other.ConfigurationManager as IDisposable)?.Dispose();
+            }
+        }
+
+        [Fact]
         public void TheDevicesRegisteredNode_IsToldWhenItsMarksAreDropped_UntilReplacedOrUnregistered()
         {
             var context = DeviceFixture.NewContext();
