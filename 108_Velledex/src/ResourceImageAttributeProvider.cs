@@ -31,8 +31,6 @@ using Velledex.CCS.InformationModel.Framework.Common;
     public ResourceImageAttributeProvider(IResourceFileService resourceFileService)
     {
         _resourceFileService = resourceFileService;
-        // Label and Help are advertised as readable, but the read switch has no case for them, so
-        // reading either one returns BadAttributeUnknown.
         _readableAttributes.Add("ImagePath");
         _readableAttributes.Add("ImageData");
         _readableAttributes.Add("Label");
@@ -86,6 +84,13 @@ using Velledex.CCS.InformationModel.Framework.Common;
                       readData.Add(GetImageData(imageNode));
                       break;
                   }
+              case "Label":
+              case "Help":
+              {
+                      // A resource image carries no label or help text, so both read with no value.
+                      readData.Add(new AttributeReadResult { AttributeName = attributeName, Status = new Status(null, StatusType.None, true) });
+                      break;
+              }
               case "Validity":
               {
                       // Validity and Visibility are constant true for images and never consult the

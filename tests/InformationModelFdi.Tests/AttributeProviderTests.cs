@@ -87,6 +87,26 @@ namespace InformationModelFdi.Tests
         }
 
         [Fact]
+        public void ResourceImage_LabelAndHelp_AreReadWithoutAValue()
+        {
+            var image = new Velledex.CCS.InformationModel.Fdi.Nodes.ResourceImageNode(DeviceFixture.Data("ResourceDeviceIcon", new Dictionary<string, object>
+            {
+                { "ResourceImagePathKey", "icon.png" },
+                { "SystemId", new SystemId(DeviceFixture.DeviceName) },
+            }), null, new ReferenceProviderManager(), null);
+            var provider = new ResourceImageAttributeProvider(null);
+            var names = new List<string> { "ImagePath", "Label", "Help" };
+
+            var results = End((cb, s) => provider.BeginReadAttributes(new InternalReadSpecifier(image, names, DeviceFixture.NewContext(), new SystemId(DeviceFixture.DeviceName), null), cb, s), provider.EndReadAttributes).ToList();
+
+            Assert.Equal(names, results.Select(r => r.AttributeName));
+            Assert.All(results, r => Assert.True(r.Status.IsSuccessful, r.AttributeName + ": " + r.Status.StatusData));
+            Assert.Equal("icon.png", results[0].AttributeValue);
+            Assert.Null(results[1].AttributeValue);
+            Assert.Null(results[2].AttributeValue);
+        }
+
+        [Fact]
         public void ConfigurationAttributes_AreReadUnderTheProvidersNames()
         {
             var context = DeviceFixture.NewContext();
