@@ -100,7 +100,7 @@ public class ValueAttributeProvider3 : IAttributeProvider, IAttributeWriter, ISu
 
             try
             {
-                var getValueResult = nodeReferenceValueVariable.ConfigurationManager.EndGetValue(asyncResult);
+                var getValueResult = IsUnscaled ? nodeReferenceValueVariable.ConfigurationManager.EndGetUnscaledValue(asyncResult) : nodeReferenceValueVariable.ConfigurationManager.EndGetValue(asyncResult);
                 if (getValueResult.Status.IsSuccessful)
                 {
                     attributeReadResults.Add(new AttributeReadResult
