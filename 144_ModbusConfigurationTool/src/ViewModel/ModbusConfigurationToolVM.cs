@@ -665,13 +665,14 @@ namespace ModbusConfigurationTool.ViewModel
                                 IsProgressEnable = true;
                             }));
                             // Start is issued only from Stopped or StopPending. WaitForStatus
-                            // blocks the calling thread until the service reports Running.
+                            // blocks the calling thread until the service reports Running, at most
+                            // 30 seconds; a service that does not start is logged as a timeout.
                             if (_Server.Status.Equals(ServiceControllerStatus.Stopped) || _Server.Status.Equals(ServiceControllerStatus.StopPending))
                             {
                                 EllipseFill = "Green";
                                 _Server.Start();
                                 _Server.Refresh();
-                                _Server.WaitForStatus(ServiceControllerStatus.Running);                                
+                                _Server.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));                                
                             }
                             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                             {
@@ -702,7 +703,7 @@ namespace ModbusConfigurationTool.ViewModel
                                 EllipseFill = "Yellow";
                                 _Server.Stop();
                                 _Server.Refresh();
-                                _Server.WaitForStatus(ServiceControllerStatus.Stopped);
+                                _Server.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
                                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                 {
                                     IsProgressEnable = false;
