@@ -74,6 +74,22 @@ namespace FdiCommServer.Tests
         }
 
         [Fact]
+        public void DisconnectOpcuaSession_ClosesTheSession()
+        {
+            using (var fdi = new FdiStack())
+            {
+                var configuration = new GenericHsiConfiguration(fdi.Configuration);
+                var server = new GenericFdiCommServer(fdi.Stack.Logger, fdi.Configuration, fdi.Stack.DevicesCommSettings);
+                Assert.True(server.ConnectOpcuaServer(configuration.CommServerIpAddress, configuration.PortNumber));
+
+                server.DisconnectOpcuaSessionAsync().Wait(FdiStack.Timeout);
+
+                Assert.False(server.Connected());
+                server.Shutdown();
+            }
+        }
+
+        [Fact]
         public void Logger_WritesThroughLog4NetWithTheConfigurationBesideItsAssembly()
         {
             string marker = Guid.NewGuid().ToString("N");

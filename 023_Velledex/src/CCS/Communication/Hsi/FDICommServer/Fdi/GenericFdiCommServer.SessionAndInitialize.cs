@@ -32,8 +32,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                 return Task.CompletedTask;
             }
 
-            // Handlers are disposed before the node and device caches are cleared. Each group is
-            // guarded by its own lock, so the two locks are never held together.
+            // Handlers are disposed before the node and device caches are cleared, and the session
+            // is closed after both. Each group is guarded by its own lock, so the two locks are
+            // never held together.
             lock (this._connectionLockTarget)
             {
                 if (this._protocolHandlers != null && this._protocolHandlers.Count > 0)
@@ -61,6 +62,8 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi
                     this.ServerCommunicationDevices.Clear();
                 }
             }
+
+            this._opcuaClientWrapper.Shutdown();
 
             if (this._logger != null)
             {
