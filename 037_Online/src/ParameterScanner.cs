@@ -179,10 +179,11 @@ public class ParameterScanner : IScanDeviceController
 			catch (Exception ex)
 			{
 				logger.Log(new LogEntry($"Exception caught while manipulating scanned items list for {deviceId.ToString()} in AddScannedParameterValues().  Message: {ex.Message} ", new List<string> { "Scanner" }, null, TraceEventType.Error));
-				// After a failure the pending list is emptied so that no further reads are queued.
-				// The scan is not finished here, so scanInProgress stays true.
+				// After a failure the pending list is emptied so that no further reads are queued,
+				// and the scan finishes with ScanFailed.
 				onlineScanReferenceIds.Clear();
 				hasRemaining = false;
+				FinishScan(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ScanFailed));
 			}
 		}
 		try

@@ -90,5 +90,19 @@ namespace Online.Tests
             Assert.False(scanner.GetScanDeviceProgress().IsInProgress);
             Assert.True(progressEvents >= 3);
         }
+
+        [Fact]
+        public void MoreValuesThanReferencesEndTheScanAsFailed()
+        {
+            var scanner = new ParameterScanner(null, new RecordingLogger(), null, new HeldWorkPool());
+            var scan = new AsyncResult<ScanDeviceSourceValueResult>(ar => { }, null);
+            scanner.ScanSourceValuesAsync(new[] { Items.ConfigChangeCounter, Items.Pressure }, Pt301, new CallHandleContext(1, new DefaultCallContext(new TestUser(), "scan")), scan);
+
+            scanner.ApplySourceValues(new[] { Items.ConfigChangeCounter }, new[] { Good(7u), Good(1.5f) });
+
+            Assert.True(scan.IsCompleted);
+            Assert.False(scan.EndInvoke().Status.IsSuccessful);
+            Assert.False(scanner.GetScanDeviceProgress().IsInProgress);
+        }
     }
 }
