@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
+using EddWrapper;
+using Google.Protobuf;
+using HostRigs;
 using Velledex.CCS.Common.Data.BlockInfoManager;
 using Velledex.CCS.Common.Data.ReferenceIdentifier;
 using Velledex.CCS.Common.Status;
@@ -80,6 +84,23 @@ namespace EddService.Tests
 
             Assert.Equal(WrapperEddProfile.NoProfileSpecified, header.EddProfile);
             Assert.Equal(0, (int)header.Layout);
+        }
+
+        [Fact]
+        public void A_log_message_the_engine_hands_over_is_freed_through_its_deleter()
+        {
+            var freed = IntPtr.Zero;
+            Deleter deleter = p => freed = p;
+            var message = new EddWrapperXProto.LogMessagePack { Message = "m", Category = "c" }.ToByteArray();
+            var pack = new ProtoWrapperArgument { pData = Marshal.AllocHGlobal(message.Length), ulSize = (UIntPtr)message.Length, deleter = Marshal.GetFunctionPointerForDelegate(deleter) };
+            Marshal.Copy(message, 0, pack.pData, message.Length);
+            var callbacks = Activator.CreateInstance(typeof(PInvokeSignatures).Assembly.GetType("EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers.Callbacks"), new object[] { null, null, Stub.Of<IWrapperLogger>(c => null) });
+            var log = (PInvokeSignatures.WrapperLoggerLogDelegate)Delegate.CreateDelegate(typeof(PInvokeSignatures.WrapperLoggerLogDelegate), callbacks, "LogCallback");
+
+            log(ref pack, WrapperTraceEventTypeEnum.Information);
+
+            Assert.Equal(pack.pData, freed);
+            Marshal.FreeHGlobal(pack.pData);
         }
 
         [Fact]

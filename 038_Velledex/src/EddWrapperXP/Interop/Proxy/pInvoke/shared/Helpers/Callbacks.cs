@@ -204,6 +204,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
             finally
             {
                 var deleter = Marshal.GetDelegateForFunctionPointer<Deleter>(logMessagePack.deleter);
+                deleter(logMessagePack.pData);
             }
         }
 
@@ -225,6 +226,7 @@ namespace EddWrapperXP.Interop.Proxy.pInvoke.shared.Helpers
             finally
             {
                 var deleter = Marshal.GetDelegateForFunctionPointer<Deleter>(logMessagePack.deleter);
+                deleter(logMessagePack.pData);
             }
         }
 
