@@ -25,5 +25,18 @@ namespace DeviceScreensCommon.Tests
             Assert.True(result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the action never ended");
             Assert.Equal(StatusType.Error, services.EndInvokeActions(result).StatusType);
         }
+
+        [Fact]
+        public void AWriteAsOneWindowTheHostCannotBeToldOfStillEnds()
+        {
+            var messenger = new Mock<IDeviceMessenger>();
+            messenger.Setup(m => m.Send(It.IsAny<MessengerName>(), It.IsAny<MessageType>(), It.IsAny<object>())).Throws(new InvalidOperationException("no host window"));
+            var services = new ActionHostServices(new ListLogger(), Mock.Of<IDeviceScreenErrorHandler>(), messenger.Object, Mock.Of<IRendererBootstrapper>(), null, null, Mock.Of<IHostServicesCallback>());
+
+            var result = services.BeginInvokeWriteAsOneWindow(Mock.Of<IWriteAsOneSpecifier>(), _ => { }, null);
+
+            Assert.True(result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the write as one window never ended");
+            Assert.Equal(StatusType.Unknown, services.EndInvokeWriteAsOneWindow(result).StatusType);
+        }
     }
 }

@@ -276,7 +276,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 var writeAsOne = tuple.Item2;
 
                 // The async result travels inside the message, so completing it is left to whoever
-                // handles the launch window message rather than to this method.
+                // handles the launch window message; this method completes it only on a failure.
                 SubWindowMessage message = new SubWindowMessage()
                 {
                     LaunchItemType = LaunchItemType.WriteAsOne,
@@ -297,6 +297,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
             catch (Exception exception)
             {
                 this.ErrorHandler.HandleError(this.GetType().Name, nameof(this.InvokeWriteAsOneWindow), "Failed to launch Write As One window!", exception, ErrorDisposition.Log);
+                (args?.Argument as Tuple<AsyncResult<Status>, IWriteAsOneSpecifier>)?.Item1?.SetAsCompleted(new Status(null, StatusType.Unknown, false), null, false);
             }
         }
 

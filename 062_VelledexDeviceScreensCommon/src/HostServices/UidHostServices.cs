@@ -382,7 +382,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
         /// <param name="args">object of data to be processed by another method when invoked</param>
         public override void InvokeWriteAsOneWindow(DoWorkEventArgs args)
         {
-            AsyncResult<Velledex.CCS.Common.Status.Status> writeAsOneResult;
+            AsyncResult<Velledex.CCS.Common.Status.Status> writeAsOneResult = null;
             IWriteAsOneSpecifier writeAllSpecifier;
             SubWindowMessage launchDisplayMessage;
 
@@ -429,6 +429,7 @@ namespace Velledex.DeviceScreens.Common.HostServices
                 ErrorHandler.HandleError(GetType().Name, "InvokeWriteAsOneWindow",
                     @"Failed to launch Write As One window!", exc, ErrorDisposition.Log, null,
                     ErrorDisplayType.Popup);
+                writeAsOneResult?.SetAsCompleted(new Velledex.CCS.Common.Status.Status(null, Velledex.CCS.Common.Status.StatusType.Unknown, false), null, false);
             }
         }
     }
