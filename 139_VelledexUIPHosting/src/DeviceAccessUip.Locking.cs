@@ -125,9 +125,14 @@ namespace Velledex.UIPHosting
             }
             catch (Exception)
             {
-                // Errors at this level are only traced, so the pending result may never be
-                // completed.
+                // Errors at this level are traced, and the pending result, unless already
+                // completed, is completed with a generic unexpected error.
                 trace.TraceEvent(TraceEventTypes.Error, "UIP Hosting - DoExitLock", "Issue in DoExitLock");
+                AsyncResult<UnlockResult> asyncResult = ((Tuple<NodeSpecifier, AsyncResult<UnlockResult>>)state).Item2;
+                if (!asyncResult.IsCompleted)
+                {
+                    asyncResult.SetAsCompleted(null, new FdiUnexpectedErrorException(), false);
+                }
             }
         }
 

@@ -65,5 +65,23 @@ namespace UipHosting.Tests
             Assert.False(manager.InitLock(new LockSpecifier(Root, "/Objects/DeviceSet/PT-301", Operator, Device)).Status.IsSuccessful);
             Assert.False(manager.IsLockOn());
         }
+
+        [Fact]
+        public void AnUnlockRefusedWithoutAnInformationModelCode_StillEndsTheUipsExitLock()
+        {
+            var im = new Mock<IActivityManager>();
+            im.Setup(m => m.BeginLock(It.IsAny<LockSpecifier>(), It.IsAny<AsyncCallback>(), It.IsAny<object>())).Returns(Completed);
+            im.Setup(m => m.EndLock(It.IsAny<IAsyncResult>())).Returns(new LockResult(Device, new Status(null, StatusType.Success, true), null));
+            im.Setup(m => m.BeginUnlock(It.IsAny<UnlockSpecifier>(), It.IsAny<AsyncCallback>(), It.IsAny<object>())).Returns(Completed);
+            im.Setup(m => m.EndUnlock(It.IsAny<IAsyncResult>())).Returns(new UnlockResult(Device, new Status(null, StatusType.Bad, false), null));
+            var manager = new LockManager(im.Object, new InformationModelActivities.Tests.RecordingLogger());
+            var access = new DeviceAccessUip(Device, Fdi.Dtm.Ui.Context.Online, new ListTrace(), im.Object, null, Operator, new InformationModelActivities.Tests.RecordingLogger(), manager, Velledex.CCS.UipHosting.Interfaces.LaunchSource.External);
+            Assert.True(manager.InitLock(new LockSpecifier(Root, "/Objects/DeviceSet/PT-301", Operator, Device)).Status.IsSuccessful);
+
+            var result = access.BeginExitLock(new Fdi.DeviceAccess.NodeSpecifier("/", true), null, null);
+
+            Assert.True(result.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)), "the exit lock never ended");
+            Assert.Throws<Fdi.FdiUnexpectedErrorException>(() => access.EndExitLock(result));
+        }
     }
 }
