@@ -259,8 +259,8 @@ public class ParameterCacheSource : DataSourceWorkspace
 		// The range check runs on the reduced value, so for bit enumerations it sees 0 or 1.
 		if (this.IsValueInAllowedRange(referenceIdentifier, context, data))
 		{
-			// The secondary quality is set to Pending only when the value is within range.
-			originalDefaultQuality.UpdateSecondaryQuality(QualityEnum.RefreshPending);
+			// IsValueInAllowedRange returns true when the value lies outside every min/max range.
+			originalDefaultQuality.UpdateSecondaryQuality(QualityEnum.ValueOutOfRange);
 		}
 		
 		Value value = new Value(data, timestamp, originalDefaultQuality);
