@@ -247,10 +247,10 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
                 case ItemTypeEnum.ValueArray:
                     {
                         DdItemReferenceIdentifier arrayRid = referenceIdentifierBuilder.CreateNonValueAppendedReferenceIdentifier((ReferenceIdentifier)rid, type, itemId);
-                        EddAttributesSpecifier specifier = new EddAttributesSpecifier(arrayRid, new[] { new AttributeSpecifier(AttributeNameEnum.LocalOrNonLocal) }, context);
+                        EddAttributesSpecifier specifier = new EddAttributesSpecifier(arrayRid, new[] { new AttributeSpecifier(AttributeNameEnum.ValueType) }, context);
 
                         IEnumerable<AttributeResult> queryResult = _eddService.GetAttributes(specifier);
-                        AttributeResult attributeResult = queryResult.FirstOrDefault(ar => ar.AttributeName == AttributeNameEnum.LocalOrNonLocal);
+                        AttributeResult attributeResult = queryResult.FirstOrDefault(ar => ar.AttributeName == AttributeNameEnum.ValueType);
                         // A missing attribute and a failed attribute read both raise the same
                         // status code. The failed read also carries the inner status.
                         if (attributeResult == null)
@@ -262,9 +262,9 @@ public class LocalWorkspaceStorage : DataItemWorkspace, ILocalWorkspaceStorage
                             throw new StatusException(new ConfigurationStatus(ConfigurationStatusCode.FailedGettingAttribute, attributeResult.Status));
                         }
 
-                        // The LocalOrNonLocal attribute value is used as the item id of the
-                        // array's element item. That element's type then decides the check on the
-                        // next recursive call.
+                        // The ValueType attribute value is the item id of the array's element
+                        // item. That element's type then decides the check on the next recursive
+                        // call.
                         uint arrayIndex = Convert.ToUInt32(attributeResult.Value);
                         ReferenceIdentifierElement lastElement = _eddService.GetItemById((ReferenceIdentifier)rid, arrayIndex, context).EddServiceReferenceIdentifier.AttributeAccessKey.KeyElements.Last();
                         return HasListDataChanged(rid, lastElement.ItemId, lastElement.ItemType, context);
