@@ -193,7 +193,7 @@ namespace Velledex.CCS.Configuration.Common.ActionHandler
                 for (int index = 0; index < _runningActionTable.Count; ++index)
                 {
                     ActionTableEntry table = _runningActionTable[index];
-                    if (table is UserActionTableEntry)
+                    if (table is UserActionTableEntry && table.ActionId == cancelActionSpecifier.RunningActionId)
                     {
                         _workspaceDirector.ConfigActivityManager.CheckOutActivity(ConfigActivity.UserAction);
                     }
