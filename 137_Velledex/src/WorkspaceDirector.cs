@@ -526,10 +526,10 @@ public partial class WorkspaceDirector : ITransferConfigWorkspaceDirector
     /// <returns>The IAsyncResult for this call.</returns>
     public IAsyncResult BeginSendRequest(SendRequestPayload requestPayload, CallHandleContext context, AsyncCallback callback, object state)
     {
-        var stub = new AsyncResult<SendRequestResult>(callback, state);
-        // As with raw requests, nothing is sent. The result is completed synchronously with an
-        // empty-Guid SystemId and EMPTY_RESULT.
-        var commRes = new SendRequestResult(new SystemId(Guid.Empty.ToString()), Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus.EMPTY_RESULT, null);
+        var stub = new AsyncResult<Configuration.Interfaces.Results.SendCommRequestResult>(callback, state);
+        // As with raw requests, nothing is sent. The result is completed synchronously with the
+        // EMPTY_RESULT status and no reply values.
+        var commRes = new Configuration.Interfaces.Results.SendCommRequestResult(new SendRequestResult(new SystemId(Guid.Empty.ToString()), Velledex.CCS.Common.Status.StatusCodes.CommunicationManagerStatus.EMPTY_RESULT, null).Status, null);
         stub.SetAsCompleted(commRes, null, true);
         return stub;
     }
