@@ -234,7 +234,7 @@ namespace Velledex.CCS.Configuration.Common.AttributeResolver
                     throw new ArgumentNullException(nameof(ddAttributeAccessIdentifier));
 
                 default:
-                    // Only indirect references asking for ValueAndStatus are claimed by this
+                    // Only indirect references asking for Visibility are claimed by this
                     // resolver.
                     result = !IsDirectVariableReferenceId(ddAttributeAccessIdentifier);
                     result &= attributeName == AttributeNameEnum.Visibility;
