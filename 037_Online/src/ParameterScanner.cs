@@ -262,8 +262,7 @@ public class ParameterScanner : IScanDeviceController
 				}
 				ScanDeviceSourceValueResult result = new ScanDeviceSourceValueResult(status, results);
 				// The caller receives the results before the stored values are cleared. If an
-				// exception is thrown anywhere in this block, it is only logged and the caller is
-				// never completed.
+				// exception is thrown before that, the catch ends the scan as failed.
 				asyncResult.SetAsCompleted(result, null, false);
 				parameterSourceValues.Clear();
 				logger.Log(new LogEntry($"Finish Scan successfully completed for {deviceId.ToString()} with {successCount} variables successfully read and {failureCount} variables with failures", new List<string> { "Scanner" }, null, TraceEventType.Information));
@@ -271,6 +270,10 @@ public class ParameterScanner : IScanDeviceController
 			catch (Exception ex)
 			{
 				logger.Log(new LogEntry($"Exception caught in FinishScan() for {deviceId.ToString()}.  Message:{ex.Message} ", new List<string> { "Scanner" }, null, TraceEventType.Error));
+				if (!asyncResult.IsCompleted)
+				{
+					asyncResult.SetAsCompleted(new ScanDeviceSourceValueResult(new ConfigurationStatus(StatusCodes.ConfigurationStatusCode.ScanFailed), new List<ScanParamSourceValueResult>()), null, false);
+				}
 			}
 		}
 		// Completed handlers are raised outside the lock, so a handler that calls back into this

@@ -32,7 +32,11 @@ namespace Online.Tests
         /// <summary>A write handler of which the scan asks only the change counter a reference belongs to.</summary>
         private class CounterResolver : IWriteHandler
         {
+            /// <summary>Set where the description the counter is looked up in can't be read.</summary>
+            public bool DescriptionFails;
+
             public IdedValueItemReferenceIdentifier ResolveReference(IdedValueItemReferenceIdentifier referenceIdentifier, CallHandleContext context) =>
+                DescriptionFails ? throw new StatusException(new Status(null, StatusType.Unknown, false)) :
                 referenceIdentifier.ValueAccessKeyEquals(SecondCounter) ? SecondCounter : Items.ConfigChangeCounter;
 
             public Type ValueType => throw new NotSupportedException();
@@ -103,6 +107,20 @@ namespace Online.Tests
             Assert.True(scan.IsCompleted);
             Assert.False(scan.EndInvoke().Status.IsSuccessful);
             Assert.False(scanner.GetScanDeviceProgress().IsInProgress);
+        }
+
+        [Fact]
+        public void AScanWhoseCountersCannotBeResolvedAfterACommunicationErrorEndsAsFailed()
+        {
+            var scanner = new ParameterScanner(null, new RecordingLogger(), null, new HeldWorkPool());
+            scanner.SetDataSource(null, new CounterResolver { DescriptionFails = true });
+            var scan = new AsyncResult<ScanDeviceSourceValueResult>(ar => { }, null);
+            scanner.ScanSourceValuesAsync(new[] { Items.Pressure }, Pt301, new CallHandleContext(1, new DefaultCallContext(new TestUser(), "scan")), scan);
+
+            scanner.ApplySourceValues(new[] { Items.Pressure }, new[] { NoReply() });
+
+            Assert.True(scan.IsCompleted);
+            Assert.False(scan.EndInvoke().Status.IsSuccessful);
         }
     }
 }
