@@ -165,8 +165,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
         lock (this.syncRoot)
         {
             // Device-wide waiting operations are only resumed when the root action itself has gone
-            // idle; sub-actions only resume their own queue.
-            if (action == this.rootAction && this.rootAction.Execution.RunningState == RunningActionState.Completed)
+            // idle and no scan, transfer config or exit edit still runs (its callback resumes them);
+            // sub-actions only resume their own queue.
+            bool busy = this.scanInProgress || this.exitEditState == ResultKind.Pending;
+            if (action == this.rootAction && this.rootAction.Execution.RunningState == RunningActionState.Completed && !busy && !this.transferConfigInProgress)
             {
                 // Priority when the root goes idle: a waiting direct access first, then a waiting
                 // exit edit, then waiting scans, and only if none of these started, the next
@@ -198,8 +200,10 @@ public class DeviceActionManager : ActionRequestHandlerBase, IActionManager, IAc
             }
 
             // A queued action may run after the owner has completed or while it waits for user
-            // feedback, because a user input step can itself invoke nested actions.
-            if (!handled && action.PendingRequests.Any() &&
+            // feedback, because a user input step can itself invoke nested actions; the root's
+            // queue not while a scan or exit edit, which holds actions back, still runs (its
+            // callback resumes the root).
+            if (!handled && !(busy && action == this.rootAction) && action.PendingRequests.Any() &&
                 (action.Execution.RunningState == RunningActionState.Completed ||
                  action.Execution.RunningState == RunningActionState.WaitingForUserFeedback))
             {

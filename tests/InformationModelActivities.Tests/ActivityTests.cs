@@ -166,6 +166,30 @@ namespace InformationModelActivities.Tests
             }
         }
 
+        [Fact]
+        public void LeavingDirectAccessWhileAScanRuns_StartsNeitherTheScanAgainNorTheWaitingDirectAccess()
+        {
+            var logger = new RecordingLogger();
+            using (var pool = new Pool(logger))
+            {
+                var actions = ActionManager(pool, logger);
+                var scanner = new Scanner();
+                var device = new SystemId("PT-301");
+                var scan = actions.BeginScan(scanner, new ConfigurationScanDeviceSpecifier(device, Context), _ => { }, null);
+
+                Assert.False(actions.EndScanDevice(actions.BeginScanDevice(device, Context, _ => { }, null)).IsSuccessful);
+                Assert.Single(scanner.Scans);
+                var enter = actions.BeginStartManager(_ => { }, null);
+                Assert.False(actions.EndScanDevice(actions.BeginScanDevice(device, Context, _ => { }, null)).IsSuccessful);
+                Assert.False(enter.IsCompleted);
+
+                scanner.Scans[0].SetAsCompleted(new ConfigurationScanDeviceResult(new Status(null, StatusType.Good, true)), null, false);
+                Wait.For(scan);
+                Wait.For(enter);
+                Assert.True(actions.EndStartManager(enter).IsSuccessful);
+            }
+        }
+
         /// <summary>A device whose exit edits wait until the test completes them.</summary>
         private class ExitEditDevice : TestDeviceNode, IAccessControlNode
         {
