@@ -61,6 +61,11 @@ namespace Velledex.Modbus.CommManager
         public FdiStatusCode Initialize()
         {
             Logger.LogInfo($"ModbusRTUCommunicationChannelHandler::Initialize(+)");
+            // A pass still running is stopped and waited for, and the devices of the last pass are
+            // dropped, so the new pass neither runs beside it nor lists a device twice.
+            ResetScan();
+            _PollDeviceThread?.Join();
+            _Network.ConnectionPoint.Clear();
             // The master and map are created only from the UnInitialize state. Reset returns here,
             // so after a Reset a new master replaces the disposed one.
             if(_CommunicationState == CommunicationState.UnInitialize)

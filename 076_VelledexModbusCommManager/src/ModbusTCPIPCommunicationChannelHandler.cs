@@ -57,6 +57,11 @@ namespace Velledex.Modbus.CommManager
         public FdiStatusCode Initialize()
         {
             Logger.LogInfo($"ModbusTCPIPCommunicationChannelHandler::Initialize(+)");
+            // A pass still running is stopped and waited for, and the devices of the last pass are
+            // dropped, so the new pass neither runs beside it nor lists a device twice.
+            ResetScan();
+            _PollDeviceThread?.Join();
+            _Network.ConnectionPoint.Clear();
             if (_CommunicationState == CommunicationState.UnInitialize)
             {
                 _ModbusTCPChannelMaster = new ModbusTcpChannelMaster();

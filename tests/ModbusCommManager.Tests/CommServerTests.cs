@@ -137,6 +137,27 @@ namespace ModbusCommManager.Tests
         }
 
         [Fact]
+        public void RtuChannelInitializedAgainListsEachDeviceOnce()
+        {
+            using (var channel = new ModbusRTUCommunicationChannelHandler(_configuration.ModbusRTUChannel[0], _rtuId))
+            {
+                XmlElement network = null;
+                for (int pass = 0; pass < 2; pass++)
+                {
+                    channel.Initialize();
+                    var watch = Stopwatch.StartNew();
+                    while (channel.Scan(out network).ServiceErrorCode == (int)ScanServiceErrorCode.ScanAgain)
+                    {
+                        Assert.True(watch.ElapsedMilliseconds < 20000, "scan did not finish");
+                        Thread.Sleep(50);
+                    }
+                }
+
+                Assert.Equal(new[] { "1", "3" }, Addresses(network));
+            }
+        }
+
+        [Fact]
         public void ChannelCallsNeedInitialize()
         {
             _handler = new ModbusCommunicationServerHandler(_configuration);
