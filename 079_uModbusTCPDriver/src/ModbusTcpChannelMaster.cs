@@ -1013,7 +1013,7 @@ namespace uModbus.TCPDriver
                     {
                         try
                         {
-                            int length = _DataBuffer.Length - 2 - _ProcessCursorPosition;
+                            int length = _CurrentPosition - 2 - _ProcessCursorPosition;
                             _ResponseFrame.ResponseData = new byte[length];
                             Array.Copy(_DataBuffer, _ProcessCursorPosition, _ResponseFrame.ResponseData, 0, length);
                             _ProcessCursorPosition += length;
