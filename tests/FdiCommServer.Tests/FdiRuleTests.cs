@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Velledex.CCS.Communication.Hsi.FDICommServer.Fdi;
@@ -35,6 +36,21 @@ namespace FdiCommServer.Tests
             Assert.True(written.Status.IsSuccessful);
             Assert.Equal(tag, _fdi.Server.FfDevice.GetParameter("RESOURCE_1", 2));
             Assert.Equal(tag, readBack.Response.ResponseData);
+        }
+
+        [Fact]
+        public void MultiViewRead_EndedByAFailingView_LeavesNoViewBytesForTheNextMultiViewRead()
+        {
+            var resourceView = new FfReadParamRequest(256 + 1, 0, 4);
+            var missingView = new FfReadParamRequest(256 + 2, 0, 4);
+            var inputView = new FfReadParamRequest(400 + 1, 0, 4);
+
+            var failed = _fdi.Send(FdiStack.FfDevice, new FfReadMultiParamsRequest(new List<FfReadParamRequest> { resourceView, missingView }, 4));
+            var read = _fdi.Send(FdiStack.FfDevice, new FfReadMultiParamsRequest(new List<FfReadParamRequest> { inputView, resourceView }, 4));
+
+            Assert.Equal((int)TransferServiceErrorCode.InvalidIndexSubIndexArg, failed.Status.StatusData);
+            Assert.True(read.Status.IsSuccessful);
+            Assert.Equal(new byte[] { 0x00, 0x05, 0x10, 0x10, 0x19, 0x10, 0x80, 0x42, 0x48, 0x00, 0x00, 0x00, 0x01 }, read.Response.ResponseData);
         }
 
         [Fact]

@@ -27,22 +27,6 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
         /// </summary>
         private const int transferCallMaxRetry = 3;
         /// <summary>
-        /// These static fields are shared by every instance of this class and by every device. They
-        /// carry retry and multi-view state from one transfer callback to the next.
-        /// </summary>
-        static private int transferCallRetryCount;
-        /// <summary>
-        /// Position of the next view to request within the current multi-parameter read.
-        /// TransferCompleted advances it, and it is reset to 0 when a read completes or a single
-        /// read or write starts.
-        /// </summary>
-        static private int multipleViewReadIndex = 0;
-        /// <summary>
-        /// Collects the response bytes of each view until the last view arrives. It is then
-        /// replaced by a new list.
-        /// </summary>
-        static List<byte> fullRecord = new List<byte>();
-        /// <summary>
         /// Host paths that already have a connection. BeginTransfer connects only paths not listed
         /// here. A lost-connection response clears the list so that the next transfer reconnects.
         /// </summary>
@@ -424,23 +408,23 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             // Connect and Transfer. The two calls therefore refer to the same relation.
             byte[] cyclicData = new UTF8Encoding().GetBytes(hostPath);
             uint subIndex = ((FfParamRequest)requestBase).SubIndex;
+            TransferSpecifier transferSpec = (TransferSpecifier)callIdentifier;
 
-            // A multi-parameter read is sent one view at a time. The element at
-            // multipleViewReadIndex selects the view and sub-index for this transfer.
+            // A multi-parameter read is sent one view at a time. The element at the request's
+            // MultipleViewReadIndex selects the view and sub-index for this transfer.
             if (requestBase is FfReadMultiParamsRequest ffReadMultiParamsRequest &&
-                multipleViewReadIndex < ffReadMultiParamsRequest.FfReadParamRequests.Count())
+                transferSpec.MultipleViewReadIndex < ffReadMultiParamsRequest.FfReadParamRequests.Count())
             {
                 operationType = "VIEW_READ";
-                FfReadParamRequest ffReadParam = ffReadMultiParamsRequest.FfReadParamRequests.ElementAt(multipleViewReadIndex);
+                FfReadParamRequest ffReadParam = ffReadMultiParamsRequest.FfReadParamRequests.ElementAt(transferSpec.MultipleViewReadIndex);
                 GetBlockTagNIndexNSubIndex(systemID, (ffReadParam as FfParamRequest).ObjectIndex, out blockTag, out paramIndex, out subIndex);
 
-                logger?.Log(new CommServerLogEntry("Transfer Started.", "Operation Type : VIEW_READ for Multiple Param and multipleViewReadIndex :: " + multipleViewReadIndex, "FDI Method", TraceEventType.Information));
+                logger?.Log(new CommServerLogEntry("Transfer Started.", "Operation Type : VIEW_READ for Multiple Param and multipleViewReadIndex :: " + transferSpec.MultipleViewReadIndex, "FDI Method", TraceEventType.Information));
             }
             else if (requestBase is FfReadParamRequest ffReadParamRequest)
             {
-                // A single read or write discards any multi-view progress left in the shared
-                // index.
-                multipleViewReadIndex = 0;
+                // A single read or write has no views: its request stays at view 0.
+                transferSpec.MultipleViewReadIndex = 0;
                 logger?.Log(new CommServerLogEntry("Transfer Started. ", "Operation Type : READ", "FDI Method", TraceEventType.Information));
                 operationType = "READ";
 
@@ -448,7 +432,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
             }
             else if (requestBase is FfWriteParamRequest ffWriteParamRequest)
             {
-                multipleViewReadIndex = 0;
+                transferSpec.MultipleViewReadIndex = 0;
                 logger?.Log(new CommServerLogEntry("Transfer Started :: ", "Operation Type : WRITE", "FDI Method", TraceEventType.Information));
                 operationType = "WRITE";
 
@@ -624,7 +608,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                     // transferCallMaxRetry attempts the request completes with the service error.
                     if (transferCallStatus == TransferServiceErrorCode.NoExistingComRelation)
                     {
-                        if (transferCallRetryCount >= transferCallMaxRetry)
+                        if (transferSpec.TransferCallRetryCount >= transferCallMaxRetry)
                         {
                             sendRequest.SetAsCompleted(new Status(serviceError, StatusType.Communication, false), null);
                         }
@@ -642,14 +626,14 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                             // reissued transfer completes the request with its status.
                             Task.Run(() => BeginTransfer(transferSpec.HostPath, sendRequest.Specifier.RequestData, args.Identifier))
                                 .ContinueWith(t => sendRequest.SetAsCompleted((t.Exception.InnerException as StatusException)?.Status ?? new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Communication, false), null), TaskContinuationOptions.OnlyOnFaulted);
-                            transferCallRetryCount++;
+                            transferSpec.TransferCallRetryCount++;
                             // False signals the caller that a further transfer was started for
                             // this request.
                             moreParams = false;
                         }
 
                         logger?.Log(new CommServerLogEntry(device,
-                            $"FF_H1FdiCommServer::TransferCompleted(): Service error received for transfer call: {serviceError} in times of {transferCallRetryCount}.",
+                            $"FF_H1FdiCommServer::TransferCompleted(): Service error received for transfer call: {serviceError} in times of {transferSpec.TransferCallRetryCount}.",
                             "FDI Method", TraceEventType.Warning));
                     }
                     else if (serviceError != 0)
@@ -667,12 +651,12 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                         // Only when the index reaches the number of views is the whole record
                         // returned. Example: three views returning 4, 6 and 2 bytes complete the
                         // request with one 12-byte response after the third callback.
-                        if (multiParamsRequest != null && multipleViewReadIndex < multiParamsRequest.FfReadParamRequests.Count())
+                        if (multiParamsRequest != null && transferSpec.MultipleViewReadIndex < multiParamsRequest.FfReadParamRequests.Count())
                         {
-                            fullRecord.AddRange(recData);
-                            multipleViewReadIndex++;
+                            transferSpec.FullRecord.AddRange(recData);
+                            transferSpec.MultipleViewReadIndex++;
 
-                            if (multipleViewReadIndex != multiParamsRequest.FfReadParamRequests.Count())
+                            if (transferSpec.MultipleViewReadIndex != multiParamsRequest.FfReadParamRequests.Count())
                             {
                                 // More views remain, so the request is not completed here. The
                                 // next view is requested below instead.
@@ -680,16 +664,16 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
                             }
                             else
                             {
-                                recData = fullRecord.ToArray();
+                                recData = transferSpec.FullRecord.ToArray();
                             }
                         }
 
                         if (lastViewReceived)
                         {
-                            // Resets the shared multi-view state before completing, so the next
-                            // request starts from view 0 with an empty buffer.
-                            multipleViewReadIndex = 0;
-                            fullRecord = new List<byte>();
+                            // Resets the request's multi-view state before completing: view 0 with
+                            // an empty buffer.
+                            transferSpec.MultipleViewReadIndex = 0;
+                            transferSpec.FullRecord = new List<byte>();
                             responseData = new FfResponseData();
 
                             // A null or empty payload is reported as an empty byte array, never as
@@ -717,7 +701,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.FF_H1
 
                         // Any successful response ends the run of retries, so later lost
                         // connections get the full retry budget again.
-                        transferCallRetryCount = 0;
+                        transferSpec.TransferCallRetryCount = 0;
 
                         if (recData == null)
                         {

@@ -58,11 +58,6 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 		/// max times of re-send
 		/// </summary>
 		private const int MAXRESENDTIMES = 3;
-
-		/// <summary>
-		/// record the time of re-send
-		/// </summary>
-		private static int reSendTimes;
 		#endregion
 
 		#region Constructors
@@ -663,10 +658,9 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 					}
 					else if (transferServiceErrorCode == TransferServiceErrorCode.NoExistingComRelation)
 					{
-						// reSendTimes is static, so every instance and every device share one
-						// counter. It is only reset after a transfer that succeeds with service
-						// error 0, so earlier failures count against later requests.
-						if (reSendTimes >= MAXRESENDTIMES)
+						// The re-sends are counted per request (on its transfer specifier). The
+						// count is reset after a transfer that succeeds with service error 0.
+						if (transferSpec.TransferCallRetryCount >= MAXRESENDTIMES)
 						{
 							sendHsiRequest.SetAsCompleted(new Status(serviceErrorCode, StatusType.ERROR, false), null);
 						}
@@ -692,11 +686,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 								var retryException = t.Exception?.GetBaseException() as StatusException;
 								sendHsiRequest.SetAsCompleted(retryException != null ? retryException.Status : new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.ERROR, false), null);
 							}, TaskContinuationOptions.OnlyOnFaulted);
-							reSendTimes++;
+							transferSpec.TransferCallRetryCount++;
 							ret = false;
 						}
 
-						this.Logger?.Log(new CommServerLogEntry(device, string.Format("ProfibusFdiCommServer::TransferCompleted(): Service error received for transfer call: {0} in times of {1}.", serviceErrorCode, reSendTimes), "FDI Method", TraceEventType.Warning));
+						this.Logger?.Log(new CommServerLogEntry(device, string.Format("ProfibusFdiCommServer::TransferCompleted(): Service error received for transfer call: {0} in times of {1}.", serviceErrorCode, transferSpec.TransferCallRetryCount), "FDI Method", TraceEventType.Warning));
 					}
 					else if (serviceErrorCode == 0)
 					{
@@ -734,7 +728,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profibus
 							response);
 						sendHsiRequest.SetAsCompleted(sendHsiResult);
 
-						reSendTimes = 0;
+						transferSpec.TransferCallRetryCount = 0;
 
 						this.Logger?.Log(new CommServerLogEntry(device, "ProfibusFdiCommServer::TransferCompleted() succeeds: the response data received: " + BitConverter.ToString(response.ResponseData), "FDI Method", TraceEventType.Information));
 					}

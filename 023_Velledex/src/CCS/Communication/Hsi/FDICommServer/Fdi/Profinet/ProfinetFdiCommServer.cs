@@ -34,7 +34,6 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 		private readonly List<string> deviceList = new List<string>();
 
 		private const int NUMBER_OF_TIMEOUT_ATTEMPTS = 3;
-		private static int numberOfTimeouts;
 
 		private readonly object synchObjDeviceList = new object();
 		private readonly object synchObjInstanceList = new object();
@@ -574,11 +573,10 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 
 					if (transferServiceErrorCode == TransferServiceErrorCode.NoExistingComRelation)
 					{
-						// numberOfTimeouts is static, so it is shared by every instance and every
-						// device. It is reset to 0 only on a successful response. After three
-						// retries, any further NoExistingComRelation response completes the
-						// request with that error.
-						if (numberOfTimeouts >= NUMBER_OF_TIMEOUT_ATTEMPTS)
+						// The retries are counted per request (on its transfer specifier) and reset
+						// to 0 on a successful response. After three retries, a further
+						// NoExistingComRelation response completes the request with that error.
+						if (transferSpec.TransferCallRetryCount >= NUMBER_OF_TIMEOUT_ATTEMPTS)
 						{
 							hsiRequest.SetAsCompleted(new Status(transferServiceError, StatusType.Error, false), null);
 						}
@@ -609,11 +607,11 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 								var retryException = t.Exception?.GetBaseException() as StatusException;
 								hsiRequest.SetAsCompleted(retryException != null ? retryException.Status : new Status(GenericCommunicationErrorCode.FailedTransferCall, StatusType.Error, false), null);
 							}, TaskContinuationOptions.OnlyOnFaulted);
-							numberOfTimeouts++;
+							transferSpec.TransferCallRetryCount++;
 							isCompleted = false;
 						}
 
-						logger.Log(new CommServerLogEntry(devStr, string.Format("ProfinetFdiCommServer::TransferCompleted(): Service error received for transfer call: {0} in times of {1}.", transferServiceError, numberOfTimeouts), "FDI Method", TraceEventType.Warning));
+						logger.Log(new CommServerLogEntry(devStr, string.Format("ProfinetFdiCommServer::TransferCompleted(): Service error received for transfer call: {0} in times of {1}.", transferServiceError, transferSpec.TransferCallRetryCount), "FDI Method", TraceEventType.Warning));
 					}
 					else if (transferServiceErrorCode == TransferServiceErrorCode.InvalidReceiveDataContent || transferServiceError != 0)
 					{
@@ -649,7 +647,7 @@ namespace Velledex.CCS.Communication.Hsi.FDICommServer.Fdi.Profinet
 						}
 
 						hsiRequest.SetAsCompleted(new SendRequestResult(hsiRequest.Specifier.Device, CommunicationManagerStatus.OK, response));
-						numberOfTimeouts = 0;
+						transferSpec.TransferCallRetryCount = 0;
 
 						logger.Log(new CommServerLogEntry(devStr, $"ProfinetFdiCommServer::TransferCompleted() succeeds: the response data received: {BitConverter.ToString(response.ResponseData)}", "FDI Method", TraceEventType.Information));
 					}
