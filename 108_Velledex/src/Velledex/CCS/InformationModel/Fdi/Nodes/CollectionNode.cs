@@ -148,64 +148,67 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
 
             string nameInReference;
 
-            for (int referenceRunner = 0; referenceRunner < base.referenceList.Count; referenceRunner++)
+            lock (base.referenceList)
             {
-                var localReference = new
+                for (int referenceRunner = 0; referenceRunner < base.referenceList.Count; referenceRunner++)
                 {
-                    reference = base.referenceList[referenceRunner]
-                };
-
-                if (treatReference.currentReference.Id == localReference.reference.Id)
-                {
-                    nameInReference = "";
-                    if (_nameMap.ContainsKey(localReference.reference.Id))
+                    var localReference = new
                     {
-                        nameInReference = _nameMap[localReference.reference.Id];
-                    }
+                        reference = base.referenceList[referenceRunner]
+                    };
 
-                    if (nameInReference.CompareTo(configReferenceName) == 0)
+                    if (treatReference.currentReference.Id == localReference.reference.Id)
                     {
-                        referenceAlreadyChecked = true;
-                        continue;
+                        nameInReference = "";
+                        if (_nameMap.ContainsKey(localReference.reference.Id))
+                        {
+                            nameInReference = _nameMap[localReference.reference.Id];
+                        }
+
+                        if (nameInReference.CompareTo(configReferenceName) == 0)
+                        {
+                            referenceAlreadyChecked = true;
+                            continue;
+                        }
+
+                        var referenceToDelete = base.referenceList.Where(reference => reference.Target.BrowseName == localReference.reference.Id).ToList();
+
+                        foreach (Reference reference in referenceToDelete)
+                        {
+                            nodeBuilder.DeleteNode(reference.Target.NodeId);
+                            base.referenceList.Remove(reference);
+                        }
+
+                        if (_nameMap.ContainsKey(localReference.reference.Id))
+                        {
+                            _nameMap.Remove(localReference.reference.Id);
+                        }
+
+                        referenceRunner = 0;
                     }
-
-                    var referenceToDelete = base.referenceList.Where(reference => reference.Target.BrowseName == localReference.reference.Id).ToList();
-
-                    foreach (Reference reference in referenceToDelete)
-                    {
-                        nodeBuilder.DeleteNode(reference.Target.NodeId);
-                        base.referenceList.Remove(reference);
-                    }
-
-                    if (_nameMap.ContainsKey(localReference.reference.Id))
-                    {
-                        _nameMap.Remove(localReference.reference.Id);
-                    }
-
-                    referenceRunner = 0;
                 }
-            }
 
-            if (!referenceAlreadyChecked)
-            {
-                Reference localReference = new Reference()
+                if (!referenceAlreadyChecked)
                 {
-                    Source = NodeId,
-                    Target = new Node() { BrowseName = sourceNode.BrowseName, BrowsePath = sourceNode.BrowsePath, NodeId = sourceNode.NodeId, TypeDefinition = sourceNode.TypeDefinition },
-                    Type = currentReference.ReferenceType,
-                    Id = currentReference.Id
-                };
-                AddReference(localReference);
+                    Reference localReference = new Reference()
+                    {
+                        Source = NodeId,
+                        Target = new Node() { BrowseName = sourceNode.BrowseName, BrowsePath = sourceNode.BrowsePath, NodeId = sourceNode.NodeId, TypeDefinition = sourceNode.TypeDefinition },
+                        Type = currentReference.ReferenceType,
+                        Id = currentReference.Id
+                    };
+                    AddReference(localReference);
 
-                // The map may already hold this Id, and Dictionary.Add throws on a duplicate key.
-                if (!_nameMap.ContainsKey(currentReference.Id))
-                {
-                    _nameMap.Add(currentReference.Id, configReferenceName);
+                    // The map may already hold this Id, and Dictionary.Add throws on a duplicate key.
+                    if (!_nameMap.ContainsKey(currentReference.Id))
+                    {
+                        _nameMap.Add(currentReference.Id, configReferenceName);
+                    }
                 }
-            }
 
-            // List.Find gives null when no reference with this Id remains.
-            return base.referenceList.Find(reference => reference.Id == currentReference.Id);
+                // List.Find gives null when no reference with this Id remains.
+                return base.referenceList.Find(reference => reference.Id == currentReference.Id);
+            }
         }
 
     }

@@ -131,70 +131,73 @@ namespace Velledex.CCS.InformationModel.Fdi.Nodes
             string memberName = ((IdedItem)((ConfigurationReference)referenceInfo.NodeInfo.Data["ConfigurationReference"]).DdItem).Name;
             bool createReference = true;
 
-            // Check to see if name has changed
-            for (int i = 0; i < referenceList.Count; i++)
+            lock (base.referenceList)
             {
-                var current = referenceList[i];
-
-                if (referenceInfo.Id != current.Id)
+                // Check to see if name has changed
+                for (int i = 0; i < referenceList.Count; i++)
                 {
-                    continue;
+                    var current = referenceList[i];
+
+                    if (referenceInfo.Id != current.Id)
+                    {
+                        continue;
+                    }
+
+                    var cachedMemberName = "";
+
+                    if (mapNameToMemberName.ContainsKey(current.Id))
+                    {
+                        cachedMemberName = mapNameToMemberName[current.Id];
+                    }
+
+                    // If the name is unchanged, createReference is set to false, which makes the
+                    // method return the existing reference instead of building a new one.
+                    if (cachedMemberName.CompareTo(memberName) == 0)
+                    {
+                        createReference = false;
+                        continue;
+                    }
+
+                    // Name change detected: Remove the node from our caches, delete the node, and restart the enumeration
+                    foreach (var staleReference in referenceList.Where(c => c.Target.BrowseName == current.Id).ToList())
+                    {
+                        base.nodeBuilder.DeleteNode(staleReference.Target.NodeId);
+                        base.referenceList.Remove(staleReference);
+                    }
+
+                    if (mapNameToMemberName.ContainsKey(current.Id))
+                    {
+                        mapNameToMemberName.Remove(current.Id);
+                    }
+
+                    i = 0;
                 }
 
-                var cachedMemberName = "";
-
-                if (mapNameToMemberName.ContainsKey(current.Id))
+                if (!createReference)
                 {
-                    cachedMemberName = mapNameToMemberName[current.Id];
+                    return referenceList.Find(reference => reference.Id == referenceInfo.Id);
                 }
 
-                // If the name is unchanged, createReference is set to false, which makes the
-                // method return the existing reference instead of building a new one.
-                if (cachedMemberName.CompareTo(memberName) == 0)
+                var newReference = new Reference();
+                newReference.Source = base.NodeId;
+                newReference.Target = new Node();
+                newReference.Target.BrowseName = node.BrowseName;
+                newReference.Target.BrowsePath = node.BrowsePath;
+                newReference.Target.NodeId = node.NodeId;
+                newReference.Target.TypeDefinition = node.TypeDefinition;
+                newReference.Type = referenceInfo.ReferenceType;
+                newReference.Id = referenceInfo.Id;
+
+                AddReference(newReference);
+
+                // Guarded because Add throws on an existing key.
+                if (!mapNameToMemberName.ContainsKey(referenceInfo.Id))
                 {
-                    createReference = false;
-                    continue;
+                    mapNameToMemberName.Add(referenceInfo.Id, memberName);
                 }
 
-                // Name change detected: Remove the node from our caches, delete the node, and restart the enumeration
-                foreach (var staleReference in referenceList.Where(c => c.Target.BrowseName == current.Id).ToList())
-                {
-                    base.nodeBuilder.DeleteNode(staleReference.Target.NodeId);
-                    base.referenceList.Remove(staleReference);
-                }
-
-                if (mapNameToMemberName.ContainsKey(current.Id))
-                {
-                    mapNameToMemberName.Remove(current.Id);
-                }
-
-                i = 0;
-            }
-
-            if (!createReference)
-            {
                 return referenceList.Find(reference => reference.Id == referenceInfo.Id);
             }
-
-            var newReference = new Reference();
-            newReference.Source = base.NodeId;
-            newReference.Target = new Node();
-            newReference.Target.BrowseName = node.BrowseName;
-            newReference.Target.BrowsePath = node.BrowsePath;
-            newReference.Target.NodeId = node.NodeId;
-            newReference.Target.TypeDefinition = node.TypeDefinition;
-            newReference.Type = referenceInfo.ReferenceType;
-            newReference.Id = referenceInfo.Id;
-
-            AddReference(newReference);
-
-            // Guarded because Add throws on an existing key.
-            if (!mapNameToMemberName.ContainsKey(referenceInfo.Id))
-            {
-                mapNameToMemberName.Add(referenceInfo.Id, memberName);
-            }
-
-            return referenceList.Find(reference => reference.Id == referenceInfo.Id);
         }
     }
 }
