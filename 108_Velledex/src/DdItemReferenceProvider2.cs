@@ -161,8 +161,11 @@ public class DdItemReferenceProvider2 : IReferenceProvider, IReferenceNodeTypes
                 if (VariableReferenceProviderUtility.TryGetVariableTypeAttribute(source.ConfigurationManager, source.WorkspaceHandle, reference, callContext, out variableType).IsSuccessful)
                 {
                     ReferenceInfo variableRefInfo;
-                    VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ConfigurationManager, source.AccessControlNode, source.WorkspaceHandle, BuildBrowsePathFragment(reference), false, false, false, typeof(HasComponent), variableType, out variableRefInfo);
-                    references.Add(variableRefInfo);
+                    if (VariableReferenceProviderUtility.TryBuildVariableReference(reference, source.ConfigurationManager, source.AccessControlNode, source.WorkspaceHandle, BuildBrowsePathFragment(reference), false, false, false, typeof(HasComponent), variableType, out variableRefInfo).IsSuccessful
+                        && filter.Validate(variableRefInfo))
+                    {
+                        references.Add(variableRefInfo);
+                    }
                 }
             }
         }
