@@ -209,8 +209,7 @@ namespace Velledex.UIPHosting
                 trace.TraceEvent(TraceEventTypes.Verbose, "UIP Hosting - BeginInitDirectAccess",
                     "Unsuccessful BeginInitDirectAccess operation. Status : " + status.ToString());
 
-                // Status codes not listed below leave fdiException null, so the result completes
-                // with false and no error.
+                // Status codes not listed below end as a generic device error, as an exit does.
                 switch (status)
                 {
                     // Both a running device activity and a device lock report that a lock is
@@ -233,6 +232,10 @@ namespace Velledex.UIPHosting
 
                     case InformationModelStatus.NotInDirectAccess:
                         fdiException = new FdiInvalidStateException();
+                        break;
+
+                    default:
+                        fdiException = new FdiException();
                         break;
                 }
             }

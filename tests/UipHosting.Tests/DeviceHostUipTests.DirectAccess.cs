@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using DeviceHost;
+using Fdi;
 using Fdi.DeviceAccess;
 using Velledex.CCS.Client.Interfaces.Specifiers;
 using Velledex.CCS.Common.Data;
@@ -82,6 +83,13 @@ namespace UipHosting.Tests
             {
                 screensLock.ExitLock();
             }
+        }
+
+        [Fact]
+        public void EnteringDirectAccess_WithoutTheDevicesLock_EndsWithAnError()
+        {
+            var direct = _stack.Access.DirectAccess;
+            Assert.ThrowsAny<FdiException>(() => direct.EndInitDirectAccess(direct.BeginInitDirectAccess(string.Empty, null, null)));
         }
     }
 }
