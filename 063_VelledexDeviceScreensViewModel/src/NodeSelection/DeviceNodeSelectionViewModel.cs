@@ -724,8 +724,9 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
             RefreshSelectionList(false);
 
             // Historic data takes priority over the offline entry.
-            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Historic);
-            if (SelectedDeviceModel != null)
+            var historicNode = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Historic);
+            SelectedDeviceModel = historicNode;
+            if (historicNode != null)
             {
                 ISelectedNodeInformation nodeInformation = new SelectedNodeInformation();
                 nodeInformation.DeviceNodeModelHandler = ((INodeInformationHandler)SelectedDeviceModel)?.NodeModelHandler;
@@ -744,10 +745,10 @@ namespace Velledex.DeviceScreens.ViewModel.NodeSelection
                 return;
             }
 
-            // If the lookup returns null, the setter keeps the old selection, so this test sees
-            // that old node. It reads null only if nothing was ever selected.
-            SelectedDeviceModel = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
-            if (SelectedDeviceModel != null)
+            // The lookup itself is tested: the setter ignores null and would keep the old node.
+            var offlineNode = NodeInformationList.FirstOrDefault(n => n.ViewDataSource == ViewDataSource.Offline);
+            SelectedDeviceModel = offlineNode;
+            if (offlineNode != null)
             {
                 return;
             }
