@@ -501,6 +501,7 @@ namespace Velledex.CCS.UipHosting.UipRenderer.ViewModels
                         System.Diagnostics.TraceEventType.Error);
                 log.ExtendedProperties.Add("Exception", ex);
                 this.Logger.Log(log);
+                this.State = UipRendererState.LoadingError;
 
                 //We need to show some UI to the end user if the exception is thrown. 
                 //E.g. UIP Control is not Loaded... 
