@@ -73,25 +73,34 @@ namespace Velledex.DeviceUI.UidRenderer.Implementations.ViewModels.Chart
                     return;
                 }
 
-                // UpdateAxisData may return null when there is nothing to read; the data points,
-                // cycle model and tooltip below still refresh in that case.
-                var readTask = UpdateAxisData();
-                if (readTask != null)
+                try
                 {
-                    await Task.WhenAll(readTask).ConfigureAwait(false);
+                    // UpdateAxisData may return null when there is nothing to read; the data points,
+                    // cycle model and tooltip below still refresh in that case.
+                    var readTask = UpdateAxisData();
+                    if (readTask != null)
+                    {
+                        await Task.WhenAll(readTask).ConfigureAwait(false);
+                    }
+
+                    OnTickAddDataPoints();
+                    RefreshCycleModel(TimerInterval);
+
+                    if (_shouldRefreshTooltip)
+                    {
+                        RefreshTooltip();
+                    }
                 }
-
-                OnTickAddDataPoints();
-                RefreshCycleModel(TimerInterval);
-
-                if (_shouldRefreshTooltip)
+                catch (Exception exc)
                 {
-                    RefreshTooltip();
+                    // async void: an exception escaping here could not be observed and would end the process.
+                    Logger.Log(new RendererLogEntry.ChartLogEntry(string.Format("Error on OnTick = {0}", exc), new List<string> { "ChartCycleRefresh" }, TraceEventType.Error));
                 }
-
-                // The release comes only after every step above, so if any of them throws, the
-                // lock stays taken and later ticks are skipped.
-                TickProcessLock.Release(1);
+                finally
+                {
+                    // Released even when a step above throws (a failed axis read), so later ticks still run.
+                    TickProcessLock.Release(1);
+                }
             }
         }
         #endregion
