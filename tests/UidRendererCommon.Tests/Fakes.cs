@@ -262,4 +262,22 @@ namespace UidRendererCommon.Tests
     internal sealed class FakeChartNode : IUidBase
     {
     }
+
+    /// <summary>A parent item: keeps the error states a child last reported to it.</summary>
+    internal sealed class ReportedErrors : IItemErrorCallback
+    {
+        public List<ErrorState> Last { get; private set; }
+
+        public IItemErrorCallback ErrorCallback => null;
+
+        public void SetErrorState(ErrorState errorState, bool willNotify = true)
+        {
+        }
+
+        public void SetErrorNotificationCallback(IItemErrorCallback cb)
+        {
+        }
+
+        public void OnErrorNotify<T>(IEnumerable<ErrorState> errorStates, T itemViewModel) => Last = errorStates.ToList();
+    }
 }

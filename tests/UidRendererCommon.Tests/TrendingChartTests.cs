@@ -124,6 +124,24 @@ namespace UidRendererCommon.Tests
         }
 
         [Fact]
+        public void ChartThatClearsItsOwnErrorReportsNoErrorUpward()
+        {
+            var parent = new ReportedErrors();
+            var chart = new TestTrendingChart(StartRenderer());
+            chart.SetErrorNotificationCallback(parent);
+            try
+            {
+                chart.SetErrorState(ErrorState.ErrorReading);
+                chart.SetErrorState(ErrorState.NoError);
+                Assert.Empty(parent.Last);
+            }
+            finally
+            {
+                chart.Close();
+            }
+        }
+
+        [Fact]
         public async Task ValueThatIsNoNumberPutsTheChartInAReadError()
         {
             var logger = StartRenderer();

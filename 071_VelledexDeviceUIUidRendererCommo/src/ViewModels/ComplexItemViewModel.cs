@@ -210,10 +210,11 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
         public override void SetErrorState(ErrorState errorState, bool willNotify = true)
         {
-            // ErrorState is stored even when it is None, but only a real error is forwarded.
+            // ErrorState is stored even when it is None; None is forwarded only to clear this item's
+            // own earlier error.
             ErrorState = errorState;
 
-            if (errorState == ErrorState.NoError)
+            if (errorState == ErrorState.NoError && !_CurrentActionsErrorDictionaryHolder.ContainsKey(this))
             {
                 return;
             }
