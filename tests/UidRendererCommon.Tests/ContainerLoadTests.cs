@@ -37,5 +37,22 @@ namespace UidRendererCommon.Tests
             Assert.Equal(ItemState.Error, container.State);
             Assert.Equal(ErrorState.ErrorLoading, container.ErrorState);
         }
+
+        [Fact]
+        public void ContainerWhoseOwnErrorChangesReportsOnlyTheNewOne()
+        {
+            var container = new TestContainer(new FakeChartNode());
+            var watch = Stopwatch.StartNew();
+            while (container.State != ItemState.Error && watch.Elapsed.TotalSeconds < 30)
+            {
+                Thread.Sleep(10);
+            }
+
+            var parent = new ReportedErrors();
+            container.SetErrorNotificationCallback(parent);
+            container.SetErrorState(ErrorState.ErrorSubscribing);
+
+            Assert.Equal(ErrorState.ErrorSubscribing, Assert.Single(parent.Last));
+        }
     }
 }

@@ -117,7 +117,7 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
 
     /// <summary>
     /// Setting None sends an empty list and so clears the errors reported upward; any other state
-    /// sends the last published list again with the new state merged in.
+    /// sends the children's tracked errors with the new state merged in, so a replaced own state is dropped.
     /// </summary>
     public override void SetErrorState(ErrorState errorState, bool willNotify = true)
     {
@@ -130,7 +130,10 @@ namespace Velledex.DeviceUI.UidRenderer.Common.ViewModels
       }
       else
       {
-        states = _controllerErrors.ToList();
+        lock (_errorDictionaryLock)
+        {
+          states = _errorDictionary.Values.SelectMany(childStates => childStates).ToList();
+        }
       }
 
       UpdateAndNotifyErrorCallback(states);
