@@ -70,6 +70,7 @@ public class HartDeviceHsiModemFacade : IHostComm, IHartResponseCallback
     public void Send(HostSpecifierBase hostspec)
     {
         var request = (HartHostSpecifier)hostspec;
+        request.HartMessageFromDevice = null;
         var reply = new StrongBox<byte[]>();
 
         IAsyncResult pending = _modemDevice.BeginSendCommand(

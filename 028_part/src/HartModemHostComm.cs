@@ -235,6 +235,7 @@ public class HartModemHostComm : HostCommunicationBase, IHostComm
             throw new StatusException(new Status(ModemCommand.Disconnect, StatusType.Error, false));
         }
 
+        hartSpecifier.HartMessageFromDevice = null;
         IHartMessage msg = new HartMessage();
         Tuple<HartHostSpecifier, AutoResetEvent> operationalState =
             new Tuple<HartHostSpecifier, AutoResetEvent>(hartSpecifier, new AutoResetEvent(false));

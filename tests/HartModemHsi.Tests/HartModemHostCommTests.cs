@@ -112,5 +112,26 @@ namespace HartModemHsi.Tests
                 hostComm.Shutdown();
             }
         }
+
+        /// <summary>The request processor sends the same specifier again when a reply asks for a retry.</summary>
+        [Fact]
+        public void Send_ThatGetsNoReply_KeepsNoReplyFromAnEarlierSend()
+        {
+            var hostComm = Open(2000);
+            try
+            {
+                var answered = new HartHostSpecifier(HartFrames.ShortRequest(HartFrames.PrimaryMaster, 3), 0, "0");
+                hostComm.Send(answered);
+                var request = new HartHostSpecifier(HartFrames.ShortRequest(HartFrames.PrimaryMaster | 5, 3), 0, "5") { HartMessageFromDevice = answered.HartMessageFromDevice };
+                hostComm.Send(request);
+
+                Assert.NotNull(answered.HartMessageFromDevice);
+                Assert.Null(request.HartMessageFromDevice);
+            }
+            finally
+            {
+                hostComm.Shutdown();
+            }
+        }
     }
 }
